@@ -38,10 +38,7 @@ namespace ElvaRo.WPF.Charting
         internal global::System.Windows.Input.MouseButtonEventArgs rjpee;
         internal global::System.Windows.Input.MouseButtonEventArgs rjpef;
         internal bool rjpeq;
-        internal int rjpfo;
         internal bool rjpiq;
-        internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.TextShadow> rjpiu;
-        internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.Maps.MapItemTitle> rjpix;
         internal bool rjpkw;
         internal bool rjpks;
         internal bool rjpkt;
@@ -493,7 +490,7 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpja);
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpbp);
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpik);
-                this.rjpft = null;
+                this.rbjbe = null;
                 this.m_rd = (this.m_OrgEngine = null);
                 if (this.rjpkp != null)
                 {
@@ -515,9 +512,9 @@ namespace ElvaRo.WPF.Charting
                 }
             }
             // This runs whether or not dispose is set. With dispose false, every reference is
-            // dropped without disposing, and rjpfo is reset to -1.
-            this.rjpfo = -1;
-            this.rjpft = null;
+            // dropped without disposing, and m_iRenderEngine is reset to -1.
+            this.m_iRenderEngine = -1;
+            this.rbjbe = null;
             this.m_OrgEngine = null;
             this.m_reGDI = null;
             this.m_rd = null;
@@ -536,52 +533,52 @@ namespace ElvaRo.WPF.Charting
         {
             if (disposing)
             {
-                if (this.rjpir != null)
+                if (this.rbjee != null)
                 {
                     // Null entries are skipped. Each item's three references are cleared after
                     // Dispose.
-                    foreach (global::xtovi item in this.rjpir)
+                    foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in this.rbjee)
                     {
                         if (item != null)
                         {
                             item.Dispose();
-                            item.rjnbb = (null);
-                            item.rjnox = (null);
-                            item.rjnoy = (null);
+                            item.m_font = (null);
+                            item.m_objectRelated = (null);
+                            item.m_titleRelated = (null);
                         }
                     }
-                    this.rjpir.Clear();
+                    this.rbjee.Clear();
                 }
-                if (this.rjpiu != null)
+                if (this.rbjeh != null)
                 {
-                    IList<TextShadow> list = this.rjpiu;
-                    foreach (TextShadow textShadow in list ?? global::xtpat<TextShadow>.Value)
+                    IList<TextShadow> list = this.rbjeh;
+                    foreach (TextShadow textShadow in list ?? System.Linq.Enumerable.Empty<TextShadow>())
                     {
                         textShadow.Dispose();
                     }
                 }
-                if (this.rjpiu != null)
+                if (this.rbjeh != null)
                 {
-                    this.rjpiu.Clear();
+                    this.rbjeh.Clear();
                 }
-                ElvaRo.RenderingEngine.DrawData.Dispose(this.rjpiw);
-                if (this.rjpix != null)
+                ElvaRo.RenderingEngine.DrawData.Dispose(this.rbjej);
+                if (this.rbjek != null)
                 {
-                    IList<ElvaRo.WPF.Charting.Maps.MapItemTitle> list2 = this.rjpix;
-                    foreach (ElvaRo.WPF.Charting.Maps.MapItemTitle mapItemTitle in list2 ?? global::xtpat<ElvaRo.WPF.Charting.Maps.MapItemTitle>.Value)
+                    IList<ElvaRo.WPF.Charting.Maps.MapItemTitle> list2 = this.rbjek;
+                    foreach (ElvaRo.WPF.Charting.Maps.MapItemTitle mapItemTitle in list2 ?? System.Linq.Enumerable.Empty<ElvaRo.WPF.Charting.Maps.MapItemTitle>())
                     {
                         mapItemTitle.Dispose();
                     }
                 }
-                if (this.rjpix != null)
+                if (this.rbjek != null)
                 {
-                    this.rjpix.Clear();
+                    this.rbjek.Clear();
                 }
             }
-            this.rjpir = null;
-            this.rjpiu = null;
-            this.rjpiw = null;
-            this.rjpix = null;
+            this.rbjee = null;
+            this.rbjeh = null;
+            this.rbjej = null;
+            this.rbjek = null;
         }
 
         /// <summary>
@@ -946,7 +943,7 @@ namespace ElvaRo.WPF.Charting
                 if (this.m_viewXY.m_listPersistentRenderingLayers != null)
                 {
                     IList<PersistentSeriesRenderingLayerBase> list = this.m_viewXY.m_listPersistentRenderingLayers;
-                    foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in list ?? global::xtpat<PersistentSeriesRenderingLayerBase>.Value)
+                    foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in list ?? System.Linq.Enumerable.Empty<PersistentSeriesRenderingLayerBase>())
                     {
                         persistentSeriesRenderingLayerBase.rjxla();
                     }
@@ -991,7 +988,7 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpiz);
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpbp);
             }
-            ElvaRo.RenderingEngine.DrawData.Dispose(this.rjpiw);
+            ElvaRo.RenderingEngine.DrawData.Dispose(this.rbjej);
             if (this.rbiyh != null && this.rbiyh._label != null && this.rbiyh._label.m_fill != null)
             {
                 this.rbiyh._label.m_fill.FreeDrawData();

@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             // Example: 500 px, a 20 px label box and 25 % extra space give 500 / 25 = 20
             // divisions.
-            int count = (int)(lengthPx / (nvkqz * (100.0 + m_dAutoDivSpacePercent) / 100.0));
+            int count = (int)(lengthPx / (m_iLabelsDimensionsOnAxis * (100.0 + m_dAutoDivSpacePercent) / 100.0));
             double spacing;
             // With one division or fewer, the whole range becomes a single step.
             if (count <= 1)
@@ -2496,7 +2496,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             double[] result = null;
             // The label font height is refreshed first because the automatic spacing is based on
             // it.
-            nvkqz = CalculateLabelFontHeightPlusMargins(m_Chart.lmtik);
+            m_iLabelsDimensionsOnAxis = CalculateLabelFontHeightPlusMargins(m_Chart.lmtik);
             TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
             if (groupIndex == 0)
             {
@@ -4541,7 +4541,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             base.Construct();
 
-            ChartTools.AssignColorUI(ref m_axisColorUI, DefaultColors.XAxis, ref nvkrn);
+            ChartTools.AssignColorUI(ref m_axisColorUI, DefaultColors.XAxis, ref m_axisColor);
             m_valueType = AxisValueType.Number;
             /* set mouse cursor shape to be cursor for the east-west direction */
             m_cursorNibScaleDrag = MouseCursors.SizeWE;

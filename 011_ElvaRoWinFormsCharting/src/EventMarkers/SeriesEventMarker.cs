@@ -201,15 +201,15 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 nvkmv.m_bitmapImage = m_symbol.nvjek;
                 nvkmv.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
                 nvkmv.qmgvf = m_symbol.m_bUseImageSize;
-                nvkmv.qmguo = m_symbol.m_color1;
+                nvkmv.m_color1 = m_symbol.m_color1;
                 nvkmv.qmgur = m_symbol.m_color1UI;
-                nvkmv.qmgup = m_symbol.m_color2;
+                nvkmv.m_color2 = m_symbol.m_color2;
                 nvkmv.qmgus = m_symbol.m_color2UI;
-                nvkmv.qmguq = m_symbol.m_color3;
+                nvkmv.m_color3 = m_symbol.m_color3;
                 nvkmv.qmgut = m_symbol.m_color3UI;
-                nvkmv.qmgvd = m_symbol.m_colorBitmapImageTint;
+                nvkmv.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTint;
                 nvkmv.qmgve = m_symbol.m_colorBitmapImageTintUI;
-                nvkmv.qmguy = m_symbol.m_colorBorder;
+                nvkmv.m_colorBorder = m_symbol.m_colorBorder;
                 nvkmv.qmguz = m_symbol.m_colorBorderUI;
                 nvkmv.qmguw = m_symbol.m_enumGradientFill;
                 nvkmv.qmguv = m_symbol.m_enumLinearGradientDirection;
@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                 if (xAndYAxes == null)
                 {
-                    natjr = natjr || nvjfg != m_eInteraction;
+                    m_bFireUserInteractiveEvent = m_bFireUserInteractiveEvent || nvjfg != m_eInteraction;
 
                     return result;
                 }
@@ -541,15 +541,15 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                     // A handler may cancel rendering, but an ongoing drag always redraws so the
                     // marker keeps following the mouse.
-                    natjr = natjr || !bCancelRendering;
+                    m_bFireUserInteractiveEvent = m_bFireUserInteractiveEvent || !bCancelRendering;
                     if (m_eInteraction == InteractionState.Drag)
                     {
-                        natjr = true;
+                        m_bFireUserInteractiveEvent = true;
                     }
                 }
                 else
                 {
-                    natjr = natjr || nvjfg != m_eInteraction;
+                    m_bFireUserInteractiveEvent = m_bFireUserInteractiveEvent || nvjfg != m_eInteraction;
                 }
             }
 
@@ -1228,7 +1228,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 coordY2 += m_offset.m_iY;
             }
             // A successful layout clears the pending-redraw flag that ycjuo raises.
-            natjr = false;
+            m_bFireUserInteractiveEvent = false;
             return true;
         }
 

@@ -1717,7 +1717,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 region.nvkko = null;
                 region.nvkkm = null;
                 region.nvkkn = null;
-                region.nvkks.Clear();
+                region.m_listADrawBorderCoords.Clear();
                 region.m_dictValues.Clear();
             }
             else if (mapItem is Line)

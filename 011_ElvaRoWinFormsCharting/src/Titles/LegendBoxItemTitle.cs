@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			nvjtw = new BorderedFilledTitle(this);
 			//set same parameters for the BorderedFilledTitle
 			nvjtw.m_strTitleText = m_strTitleText;
-			nvjtw.nvjet = nvjet;
+			nvjtw.m_font = nvjet;
 			
 			// The cast to object forces a reference null check, avoiding any overloaded equality.
 			if((object)nvjtw.m_fontRef != null)
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				{
 					 CreateFont();
 				}//extra copies, yes but saves some time when drawing
-				nvjtw.nvjet = nvjet;
+				nvjtw.m_font = nvjet;
 				nvjtv = RectangleRD.Empty;//force a recalc
 				// 0x10000 differs from the plain 0 redraw flag used elsewhere; the text setter
 				// sends 0x10010.

@@ -1297,7 +1297,7 @@ namespace ElvaRo.WinForms.Charting.Views
             if (global::tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
             {
                 AxisX axisX = m_axisX;
-                AxisY axisY = nvjga;
+                AxisY axisY = m_axisY;
                 if (m_Chart.m_chartType == ActiveView.ViewXY)
                 {
                     ViewXY.ViewXY viewXY = m_Chart.m_viewXY;
@@ -1872,7 +1872,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
-            m_Chart.qbuej(rect, center, scrollBar.m_backgroundFill, false,
+            m_Chart.DrawRectFillRotatedBordered(rect, center, scrollBar.m_backgroundFill, false,
             ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style,
             (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.m_color1, scrollBar.m_border.m_color2, false);
             oval = false;
@@ -2107,7 +2107,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             rect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
-            m_Chart.qbuej(rect, center, m_verticalScrollBar.m_backgroundFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1, m_verticalScrollBar.m_border.m_color2, false);
+            m_Chart.DrawRectFillRotatedBordered(rect, center, m_verticalScrollBar.m_backgroundFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1, m_verticalScrollBar.m_border.m_color2, false);
             oval = false;
             if (m_verticalScrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {

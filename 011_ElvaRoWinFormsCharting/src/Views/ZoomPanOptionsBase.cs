@@ -467,7 +467,7 @@ namespace ElvaRo.WinForms.Charting.Views
 						{
 							// Do not accept.
 							value = target;
-							this.m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, Resources.PTFW149, "", true, null);
+							this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, Resources.PTFW149, "", true, null);
 						}
 					}
 				}

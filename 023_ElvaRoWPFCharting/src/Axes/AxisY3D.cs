@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // Cached drawing data is released first so the next render rebuilds it with the
                 // new placement before OnChanged notifies listeners.
                 this.FreeDrawData();
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // The orientation plane decides how the bar and ticks are laid out, so cached
                 // drawing data must be dropped before listeners are told of the change.
                 this.FreeDrawData();
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 

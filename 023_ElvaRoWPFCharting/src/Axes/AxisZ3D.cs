@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // Cached drawing data is released first so the next render rebuilds it for the new
                 // placement before OnChanged notifies listeners.
                 this.FreeDrawData();
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // A new orientation plane changes the geometry of the bar and ticks, so cached
                 // drawing data is dropped before the change is announced.
                 this.FreeDrawData();
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             // Starts from the initial m_color (white) and converts it so m_colorUI holds the same
             // color.
-            SetColor(m_color.ToColor());
+            SetColor(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
 
         }
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 this.m_dValue = value;
 
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 this.m_strText = value;
 
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_bVisible = value;
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     m_iLength = value;
                 }
 
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // SetColor updates both color fields; RefreshProperties.All makes property grids
                 // re-read every property afterwards.
                 SetColor(value);
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting.Axes
             set
             {
                 m_style = value;
-                OnChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion

@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting.Axes
             if (this.m_lineStyle != null)
             {
                 // Makes the new style report its changes to this break.
-                this.m_lineStyle.OnChanged(this);
+                this.m_lineStyle.SetNewParent(this);
             }
         }
         private void __SetFill(Fill fill)
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             if (this.m_fill != null)
             {
-                this.m_fill.OnChanged(this);
+                this.m_fill.SetNewParent(this);
             }
         }
 
@@ -163,19 +163,19 @@ namespace ElvaRo.WPF.Charting.Axes
                 copy.m_fill.Dispose();
             }
 
-            copy.m_fill = global::ElvaRo.WPF.Charting.Fill.__GetCopy(this.m_fill, true);
+            copy.m_fill = global::ElvaRo.WPF.Charting.Fill.HandleFill(this.m_fill, true);
             if (copy.m_lineStyle != null)
             {
                 copy.m_lineStyle.Dispose();
             }
 
             // Throws if m_lineStyle is null, which the LineStyle setter allows.
-            copy.m_lineStyle = this.m_lineStyle.__GetCopy();
+            copy.m_lineStyle = this.m_lineStyle.DeepCopy();
             copy.m_style = this.m_style;
             copy.m_iGapRenderingIndex = this.m_iGapRenderingIndex;
 
             // The copy is attached to this break's parent, not to this break.
-            copy.OnChanged(((IChartNodeInt)this).Parent);
+            copy.SetNewParent(((IChartNodeInt)this).Parent);
             return copy;
         }
         // true, if there are common coordinates
@@ -205,9 +205,9 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             atBegin = false;
 
-            if (this.__Parent is AxisX)
+            if (this.m_Parent is AxisX)
             {
-                AxisX parent = this.__Parent as AxisX;
+                AxisX parent = this.m_Parent as AxisX;
                 if (this.m_dBegin <= value && value <= this.m_dEnd)
                 {
                     // At exactly Begin the whole gap applies, and atBegin tells the caller so.
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     }
 
                     // begin to middle
-                    if (parent.m_scaleType == AxisScaleType.Linear)
+                    if (parent.m_scaleType == ScaleType.Linear)
                     {
                         return (float)((this.m_dEnd - value) / this.m_dRange * m_dGap);
                     }
@@ -244,9 +244,9 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             atEnd = false;
 
-            if (this.__Parent is AxisX)
+            if (this.m_Parent is AxisX)
             {
-                AxisX parent = this.__Parent as AxisX;
+                AxisX parent = this.m_Parent as AxisX;
                 if (this.m_dBegin <= value && value <= this.m_dEnd)
                 {
                     if (value == this.m_dEnd)
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     }
 
                     // middle to end
-                    if (parent.m_scaleType == AxisScaleType.Linear)
+                    if (parent.m_scaleType == ScaleType.Linear)
                     {
                         return (float)(m_dGap - (this.m_dEnd - value) / this.m_dRange * m_dGap);
                     }
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting.Axes
                    m_dRange = this.m_dEnd - this.m_dBegin;
                     // Flag 128 is sent for value and gap changes; Style, LineStyle and Fill
                     // changes send 0.
-                    OnChanged(this, this, 128u, "");
+                    OnPropertyChanged(this, this, 128u, "");
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     this.m_dEnd = value;
                     m_dRange = this.m_dEnd - this.m_dBegin;
-                    OnChanged(this, this, 128u, "");
+                    OnPropertyChanged(this, this, 128u, "");
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (value != this.m_bEnabled)
                 {
                     this.m_bEnabled = value;
-                    OnChanged(this, this, 128u, "");
+                    OnPropertyChanged(this, this, 128u, "");
                 }
             }
         }
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 if (this.m_dGap != old)
                 {
-                    OnChanged(this, this, 128u, "");
+                    OnPropertyChanged(this, this, 128u, "");
                 }
             }
         }
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (value != this.m_style)
                 {
                     this.m_style = value;
-                    OnChanged(this, this, 0u, "");
+                    OnPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (value != this.m_lineStyle)
                 {
                     this.__SetLinestyle(value);
-                    OnChanged(this, this, 0u, "");
+                    OnPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (value != this.m_fill)
                 {
                     this.__SetFill(value);
-                    OnChanged(this, this, 0u, "");
+                    OnPropertyChanged(this, this, 0u, "");
                 }
             }
         }
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 if (this.m_dDiagonalLineSpacing != old)
                 {
-                    OnChanged(this, this, 128u, "");
+                    OnPropertyChanged(this, this, 128u, "");
                 }
             }
         }

@@ -2014,7 +2014,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		{
 			if(m_aCities != null)
 				for(int count = m_aCities.Length, index = 0; index < count; index++)
-					m_aCities[index].rjusx = true;
+					m_aCities[index].m_bUpdateNeeded = true;
 		}
 
 		/// <summary>

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_strName = value;
-                NotifyChange( this, this, 0, "" );
+                OnPropertyChanged(this, this, 0, "" );
             }
         }
 
@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_bVisible = value;
-                NotifyChange( this, this, 0, "" );
+                OnPropertyChanged(this, this, 0, "" );
             }
         }
 
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_iPriority = value;
-                NotifyChange( this, this, 0, "" );
+                OnPropertyChanged(this, this, 0, "" );
             }
         }
 
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             Boolean bReallocated = base.SetNewParent( owner );
 
-            m_map = m_owner as Map;
+            m_map = m_Parent as Map;
 
             if( m_aMapItems != null )
             {

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 SetColor( value );
-                NotifyChange( this, this, 0, "" );
+                OnPropertyChanged(this, this, 0, "" );
             }
         }
 

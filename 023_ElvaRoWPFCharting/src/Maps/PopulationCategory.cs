@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 SetCityTitle( value );
-                NotifyChange( this, this, sealed_namespace.NodeFlags.MA, "" );
+                OnPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "" );
             }
         }
 
@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 SetPointStyle( value );
-                NotifyChange( this, this, sealed_namespace.NodeFlags.MA, "" );
+                OnPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "" );
             }
         }
 
@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_uiMinPopulation = value;
-                NotifyChange( this, this, sealed_namespace.NodeFlags.MA, "" );
+                OnPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "" );
             }
         }
 
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             Boolean bReallocated = base.SetNewParent( owner );
 
-            m_cityOptions = m_owner as CityOptions;
+            m_cityOptions = m_Parent as CityOptions;
 
             if( m_pointStyle != null )
             {

@@ -81,14 +81,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       {
         for (int i = 0, j = this.m_listAdditiveStencilData.Count; i < j; i++)
         {
-          this.m_listAdditiveStencilData[i].Invalidate();
+          this.m_listAdditiveStencilData[i].RefreshDrawData();
         }
       }
       if (this.m_listSubtractiveStencilData != null)
       {
         for (int i = 0, j = this.m_listSubtractiveStencilData.Count; i < j; i++)
         {
-          this.m_listSubtractiveStencilData[i].Invalidate();
+          this.m_listSubtractiveStencilData[i].RefreshDrawData();
         }
       }
     }

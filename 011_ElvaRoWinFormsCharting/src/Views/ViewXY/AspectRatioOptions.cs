@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				if(_viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || _viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented) 
 				{
 					// Not valid situation, therefore warn user and put back value off.
-					_viewXY.m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, Resources.PTFW150 + value.ToString() + Resources.FOR + YAxesLayout.Stacked.ToString() + Resources.COMMA + YAxesLayout.Segmented.ToString() + Resources.COMMA + Resources.PTFW93, "", false, null);
+					_viewXY.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, Resources.PTFW150 + value.ToString() + Resources.FOR + YAxesLayout.Stacked.ToString() + Resources.COMMA + YAxesLayout.Segmented.ToString() + Resources.COMMA + Resources.PTFW93, "", false, null);
 					this.m_aspectRatio = ViewAspectRatio.Off;
 				}
 				else 

@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.BindableCharting
         void SetColorUI(Color value)
         {
             m_colorUI = value;
-            m_color = Tools.ConvertFromUIColor(m_colorUI);
+            m_color = ChartTools.CalcColor(m_colorUI);
         }
 
         #endregion
@@ -89,9 +89,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
-            if (m_ownerNode != null && m_ownerNode is ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase)
+            if (m_owner != null && m_owner is ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase)
             {
-                (m_ownerNode as ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase).mgi = true;
+                (m_owner as ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase).mgi = true;
             }
 
             base.ChildPropertyChanged(this, e, change_type, additionalData);
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             options.m_bVisible = value;
-            options.ChildPropertyChanged((uint)ChangeType.Change, null);
+            options.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             options.SetColorUI(newColor);
-            options.ChildPropertyChanged((uint)ChangeType.Change, null);
+            options.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             options.m_enumPattern = value;
-            options.ChildPropertyChanged((uint)ChangeType.Change, null);
+            options.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             options.m_iPatternScale = value;
-            options.ChildPropertyChanged((uint)ChangeType.Change, null);
+            options.InvalidateChart(0u, null);
         }
         /// <summary>
         /// Gets or sets pattern scale. This is a dependency property.

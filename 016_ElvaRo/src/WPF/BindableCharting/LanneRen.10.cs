@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 PointFloat[] ref1 = null;
                 RectangleRD rect = new RectangleRD();
-                m_rd.MakeCircleSectorDrawData(center, startAngle, endAngle, 0, 0, radius,
+                m_rd.MakeCircleSectorDrawData(center.ToRenderingType(), startAngle, endAngle, 0, 0, radius,
                     ColorRD.White, ColorRD.White, radius, ref ref1, ref rect, ref m_ddBGRoundStencil);
                 m_BGLastCenter = center;
                 m_BGLastRadius = radius;

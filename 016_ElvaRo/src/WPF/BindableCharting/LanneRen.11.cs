@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.BindableCharting
             // angle worked out above.
             if (title.m_bDraggedByUser)
             {
-                drawPosition = axis.CalculateDraggedTitlePositionRound(title);
+                drawPosition = axis.CalculateDraggedTitlePositionRound(title).ToChartType();
             }
             ElvaRo.RenderingDefinitions.BatchTextDrawItem item = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(title,
                 title, //source object

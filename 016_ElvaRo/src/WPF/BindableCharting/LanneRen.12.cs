@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // baked in at build time and go stale when the box moves.
                         if (series.m_ddLegendIconArea == null || viewRoundBase.m_legendBox.m_bDraggedByUser | bScrolling)
                         {
-                            m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f), new PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0, (sb as AreaSeriesPolar).m_fillColor, (sb as AreaSeriesPolar).m_fillColor, ref series.m_ddLegendIconArea);
+                            m_rd.MakeRectangle((new PointFloat(0.5f, 0.5f)).ToRenderingType(), (new PointFloat(iconX + iconWidth / 2, iconY)).ToRenderingType(), iconWidth, iconHeight, 0, (sb as AreaSeriesPolar).m_fillColor, (sb as AreaSeriesPolar).m_fillColor, ref series.m_ddLegendIconArea);
                         }
 
                         // The scissor rectangle is centred vertically on the icon row. With iconY
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.BindableCharting
                             series.m_pointStyle.m_dWidth = iconWidth * 2 / 3.0;
                             series.m_pointStyle.m_dHeight = iconHeight * 2 / 3.0;
 
-                            m_rd.MakeShapeListDrawData(ref series.m_ddLegendIconPoint, new PointFloat[] { new PointFloat(iconX + iconWidth / 2, iconY) }, series.m_pointStyle.ToPointShapeData(), !series.m_bUserInteraction, false, null, PointColoringTarget.Off);
+                            m_rd.MakeShapeListDrawData(ref series.m_ddLegendIconPoint, (new PointFloat[] { new PointFloat(iconX + iconWidth / 2, iconY) }).ToRenderingType(), series.m_pointStyle.ToPointShapeData(), !series.m_bUserInteraction, false, null, PointColoringTarget.Off);
                             series.m_pointStyle.m_dWidth = orig_pointStyle_dWidth;
                             series.m_pointStyle.m_dHeight = orig_pointStyle_dHeight;
                         }
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 // A title dragged by the user ignores the series location and its offset. The axis
                 // computes the position instead.
-                pointAnchorCoordinates = axis.CalculateDraggedTitlePositionRound(title);
+                pointAnchorCoordinates = axis.CalculateDraggedTitlePositionRound(title).ToChartType();
             }
             BatchTextDrawItem titleText = new BatchTextDrawItem(title, title, title.m_strTitleText, pointAnchorCoordinates.ToRenderingType(), title.m_font, title.m_color, horizontalAlign.ToRenderingType(), verticalAlign.ToRenderingType(), title.m_dAngle, ref title.m_rectTextMeasured);
 

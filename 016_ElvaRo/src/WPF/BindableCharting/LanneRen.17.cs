@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.BindableCharting
                             map_item.m_rectText = m_measureString(b.m_strText, b.m_font);
                             if (mapItemTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
                             {
-                                map_item.m_rectText.Size = new SizeFloat(map_item.m_rectText.Width + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iX), map_item.m_rectText.Height + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iY));
+                                map_item.m_rectText.Size = (new SizeFloat(map_item.m_rectText.Width + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iX), map_item.m_rectText.Height + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iY))).ToRenderingType();
                             }
                             else if (mapItemTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
                             {

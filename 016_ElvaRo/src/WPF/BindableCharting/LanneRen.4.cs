@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 ptHintText = new PointFloat((float)_evaluationNag._label.m_pnLocation.m_dX, (float)(_evaluationNag._label.m_pnLocation.m_dY + _evaluationNag._label.Size.Height / 2.0f));
             }
-            m_rd.DrawString(m_strHint, ptHintText, m_fontHintText, m_colorHintText, Alignment.Center, Alignment.Far);
+            m_rd.DrawString(m_strHint, ptHintText.ToRenderingType(), m_fontHintText, m_colorHintText, Alignment.Center.ToRenderingType(), Alignment.Far.ToRenderingType());
         }
 
         void DrawDebugData()
@@ -849,7 +849,7 @@ namespace ElvaRo.WPF.BindableCharting
             // The debug text is drawn light green at alpha 220, starting at (2, 0).
             ColorRD colorInfoLine = ColorRD.FromArgb(220, ColorRD.LightGreen);
 
-            m_rd.DrawString(str, ptInfoLine, m_fontRenderType, colorInfoLine, Alignment.Far, Alignment.Far);
+            m_rd.DrawString(str, ptInfoLine.ToRenderingType(), m_fontRenderType, colorInfoLine, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType());
         }
 
 

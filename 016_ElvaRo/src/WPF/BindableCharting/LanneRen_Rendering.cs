@@ -14,6 +14,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D; // the block series hand back the series-side point
 
 namespace ElvaRo.WPF.BindableCharting
 {

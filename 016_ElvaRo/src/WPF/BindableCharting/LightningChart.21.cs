@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.BindableCharting
                 if (axisX.m_minorGrid != null && axisX.m_minorGrid.m_bVisible
                     && !axisX.m_bCustomTicksEnabled)
                 {
-                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks, fLeftEdge, fRightEdge);
+                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge);
 
                     // Minor div grid
 
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     // Half a pixel of tolerance keeps grid lines on ticks that were rounded onto
                     // the exact plot edge.
-                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points, fLeftEdge - 0.5f, fRightEdge + 0.5f);
+                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge - 0.5f, fRightEdge + 0.5f);
 
                     if (sweepPageIndex == 0 && axisX.m_ddMajorGrid0 == null)
                     {
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.BindableCharting
                     if (d2[axisIndex] == null || axisRange != null)
                     {
                         // add tips of border lines
-                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks, fLeftEdge, fRightEdge);
+                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge);
 
                         if (d2[axisIndex] != null)
                             DrawData.Dispose(d2[axisIndex]);
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     if (d1[axisIndex] == null)
                     {
-                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points, fLeftEdge, fRightEdge);
+                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge, fRightEdge);
 
                         // Custom ticks are built as temporary draw data coloured per tick and
                         // disposed right after drawing, so they are not cached.

@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 annotation.m_listBatchTexts.Add(batch);
                             }
                             else
-                            { m_rdGDI.DrawRotatedString(sRow, pnTL2, pnAnchor_RotatedTextAnchor, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref rectRow2); }
+                            { m_rdGDI.DrawRotatedString(sRow, pnTL2.ToRenderingType(), pnAnchor_RotatedTextAnchor.ToRenderingType(), font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref rectRow2); }
 
                         }
                         else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 }
                                 else
                                 {
-                                    m_rdGDI.DrawRotatedString(sRow, pnTL2, pnAnchor_RotatedTextAnchor, font, annotation.m_textStyle.m_shadow.m_contrastColor, annotation.m_dAngle, ref rectRowNew);
+                                    m_rdGDI.DrawRotatedString(sRow, pnTL2.ToRenderingType(), pnAnchor_RotatedTextAnchor.ToRenderingType(), font, annotation.m_textStyle.m_shadow.m_contrastColor, annotation.m_dAngle, ref rectRowNew);
                                 }
                             }
                         }
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                         }
                         else
-                        { m_rdGDI.DrawRotatedString(sRow, pnTL, pnAnchor_RotatedTextAnchor, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rectRow); }
+                        { m_rdGDI.DrawRotatedString(sRow, pnTL.ToRenderingType(), pnAnchor_RotatedTextAnchor.ToRenderingType(), font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rectRow); }
                     }
                 }
             }

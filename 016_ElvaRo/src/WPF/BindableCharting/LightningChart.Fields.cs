@@ -265,6 +265,8 @@ namespace ElvaRo.WPF.BindableCharting
         internal System.Random m_randomizer = new System.Random();
         internal System.Lazy<uint> m_maxAntiAliasLevel;
         internal RendererDeviceType m_deviceTypeCurrent;
+        /// <summary> Raised when the monitor DPI changes (LanneRen.cs); a handler may refuse the window resize. </summary>
+        public event DPIChangedHandler OnDPIChanged;
         // Win32 constants that the partial files name (window messages and SetWindowPos flags; values per the Windows SDK).
         private const int WM_PAINT = 0x000F;
         private const int WM_DISPLAYCHANGE = 0x007E;

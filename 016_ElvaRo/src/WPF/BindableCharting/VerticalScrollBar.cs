@@ -46,10 +46,10 @@ namespace ElvaRo.WPF.BindableCharting {
 		}
 
 		internal override void ImplDispose(ChartNode node) {
-			// The bar is removed from the chart's vertical scroll bar list only when rbfhb is set
+			// The bar is removed from the chart's vertical scroll bar list only when m_bIsDisposedByOwner is set
 			// and the owner chain is complete.
-			if( rbfhb && (rbiko != null) && (rbiko.Chart != null) && (rbiko.Chart.m_listVerticalScrollBars != null) ) {
-				rbiko.Chart.m_listVerticalScrollBars.Remove( (VerticalScrollBar)node );
+			if( m_bIsDisposedByOwner && (m_owner != null) && (m_owner.Chart != null) && (m_owner.Chart.m_listVerticalScrollBars != null) ) {
+				m_owner.Chart.m_listVerticalScrollBars.Remove( (VerticalScrollBar)node );
 			}
 		}
 		
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.BindableCharting {
 			get { return m_alignment; }
 			set { m_alignment = value;
 				// Alignment uses change flag 512 rather than 0, unlike the other setters here.
-				OnPropertyChanged(this, this, 512, "");}
+				InvalidateChart(512u, "");}
 		}
 		#endregion
 	}

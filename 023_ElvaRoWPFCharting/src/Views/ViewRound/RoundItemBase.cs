@@ -201,6 +201,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.m_bUpdateRequired = true;
 		}
 
+		internal virtual void FreeLegendBoxIconData()
+		{
+		}
+
 		// Set value range palette.
 		private void SetPalette(ValueRangePalette palette)
 		{

@@ -29,8 +29,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (changedItem == (object)m_fillBackground)
 			{
-				m_iColorRenderDeviceClear = m_fillBackground.nvjes.vhurj();
-				((Control)this).BackColor = global::tcwxo.hqdsz(m_fillBackground.nvjes);
+				m_iColorRenderDeviceClear = m_fillBackground.m_color.vhurj();
+				((Control)this).BackColor = global::tcwxo.hqdsz(m_fillBackground.m_color);
 				HighqualityFontConflictCheck();
 			}
 			else if (changedItem is ElvaRo.WinForms.Charting.Axes.AxisX)

@@ -451,8 +451,8 @@ namespace ElvaRo.RenderingEngines.Gdi
                     max = nextLowMinY;
 
 
-                float xLeft = (float)aCoords[idx].fX;
-                float xRight = (float)aCoords[idx + 1].fX;
+                float xLeft = (float)aCoords[idx].iX;
+                float xRight = (float)aCoords[idx + 1].iX;
                 // The 0.5 widening on each side of a reversed axis closes hairline gaps between
                 // neighboring segments.
                 if (xAxisReversed)
@@ -655,7 +655,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 return null;
             for (int i = 0; i < aCoords.Length; i++)
             {
-                float x = aCoords[i].fX;
+                float x = aCoords[i].iX;
                 if (lineDataLow != null)
                 {
                     lineDataLow.Add(new PointFloat(x, aCoords[i].fFirstLowY));

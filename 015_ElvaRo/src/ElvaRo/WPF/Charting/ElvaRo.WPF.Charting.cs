@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
 		/// Nothing is drawn without a renderer, a pie legend box, or when that box is hidden; rbhnn
 		/// is not touched on these early returns.
 		/// </summary>
-		private void RenderPie3DLegendBox(tawdr layout)
+		private void RenderPie3DLegendBox(global::LegendBoxPie3DLayout layout)
 		{
 			if (m_rd == null || m_viewPie3D.m_legendBox3DPie == null || !m_viewPie3D.m_legendBox3DPie.m_bVisible)
 			{
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// The legend box frame is drawn before any item, so checkboxes, icons and texts land
 			// on top of it.
-			rbjkf(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwp, layout.rbkwq, layout.rbkwr, false);
+			DrawLegendBox(legendBox, layout.X, layout.Y, layout.Width, layout.Height, layout.Padding, false);
 			int itemCount = ((m_viewPie3D.m_listPieItems != null) ? m_viewPie3D.m_listPieItems.Count : 0);
 			for (int i = 0; i < itemCount; i++)
 			{
@@ -188,9 +188,9 @@ namespace ElvaRo.WPF.Charting
 				{
 					int scrollX = ((legendBox.m_horizontalScrollBar != null) ? ((int)legendBox.m_horizontalScrollBar.Value) : 0);
 					int scrollY = ((legendBox.m_verticalScrollBar != null) ? ((int)legendBox.m_verticalScrollBar.Value) : 0);
-					for (int j = 0; j < layout.rbkws; j++)
+					for (int j = 0; j < layout.RowCount; j++)
 					{
-						for (int k = 0; k < layout.rbkwu; k++)
+						for (int k = 0; k < layout.ColumnCount; k++)
 						{
 							// This stops at the last shown slice, so a grid with more slots than
 							// slices leaves the rest empty and slices[sliceIndex] never goes out
@@ -206,8 +206,8 @@ namespace ElvaRo.WPF.Charting
 							{
 								itemColor = slices[sliceIndex].m_title.m_color;
 							}
-							rbjji(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, j, k, layout.rbkwt, layout.rbkwv, layout.rbkww, bNaN: false, bValue: false, out var textX, out var textY, out var checkBoxX, out var checkBoxY, out var iconX, out var iconY, out _, out _, ref position);
-							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.rbkxp, layout.rbkxq, checkBoxX, checkBoxY, legendBox.m_iCheckBoxSize, legendBox.m_fontSeriesTitle, textX, textY, itemColor, ref texts);
+							CalculateLegendEntryLayout(legendBox, layout.X, layout.Y, layout.Padding, scrollX, scrollY, j, k, layout.ItemHeight, layout.ColumnWidth, layout.TextHeight, false, false, out var textX, out var textY, out var checkBoxX, out var checkBoxY, out var iconX, out var iconY, out _, out _, ref position);
+							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.OffsetX, layout.OffsetY, checkBoxX, checkBoxY, legendBox.m_iCheckBoxSize, legendBox.m_fontSeriesTitle, textX, textY, itemColor, ref texts);
 							sliceIndex++;
 							entryIndex++;
 						}
@@ -232,9 +232,9 @@ namespace ElvaRo.WPF.Charting
 					// Vertical layouts swap the loops: the outer loop runs over rbkwu and the
 					// inner over rbkws. rbjjj gets (m, l) so items fill down a column before
 					// moving to the next.
-					for (int l = 0; l < layout.rbkwu; l++)
+					for (int l = 0; l < layout.ColumnCount; l++)
 					{
-						for (int m = 0; m < layout.rbkws; m++)
+						for (int m = 0; m < layout.RowCount; m++)
 						{
 							if (entryIndex >= entries.Count)
 							{
@@ -245,8 +245,8 @@ namespace ElvaRo.WPF.Charting
 							{
 								itemColor = slices[sliceIndex].m_title.m_color;
 							}
-							rbjjj(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, m, l, layout.rbkwt, layout.rbkwv, layout.rbkww, bNaN: false, bValue: false, out var textX, out var textY, out var checkBoxX, out var checkBoxY, out var iconX, out var iconY, out _, out _, ref position);
-							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.rbkxp, layout.rbkxq, checkBoxX, checkBoxY, legendBox.m_iCheckBoxSize, legendBox.m_fontSeriesTitle, textX, textY, itemColor, ref texts);
+							CalculateLegendItemLayout(legendBox, layout.X, layout.Y, layout.Padding, scrollX, scrollY, m, l, layout.ItemHeight, layout.ColumnWidth, layout.TextHeight, false, false, out var textX, out var textY, out var checkBoxX, out var checkBoxY, out var iconX, out var iconY, out _, out _, ref position);
+							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.OffsetX, layout.OffsetY, checkBoxX, checkBoxY, legendBox.m_iCheckBoxSize, legendBox.m_fontSeriesTitle, textX, textY, itemColor, ref texts);
 							sliceIndex++;
 							entryIndex++;
 						}

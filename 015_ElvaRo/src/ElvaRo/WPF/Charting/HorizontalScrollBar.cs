@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting
         {
             // Only acts when rbfhb is set and the owning chart and its horizontal scroll bar list
             // all exist; otherwise detaching leaves every list unchanged.
-            if( IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_listHorizontalScrollBars != null )
+            if( m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_listHorizontalScrollBars != null )
             {
                 // The cast throws if a node other than a HorizontalScrollBar is passed in.
                 m_Parent.Chart.m_listHorizontalScrollBars.Remove( ( HorizontalScrollBar ) node );

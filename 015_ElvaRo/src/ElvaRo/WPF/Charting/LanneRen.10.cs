@@ -50,21 +50,21 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					{
 						// Icons are rebuilt when missing, when the series set changed, or whenever
 						// a scrollbar is visible, since scrolling moves the icon position.
-						if (targetSeries.m_clvNSeriesLegendIconHandle == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
+						if (targetSeries.m_ddLegendIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 						{
-							targetSeries.m_clvNSeriesLegendIconHandle = m_rd.rbrad(new PointFloat(iIconX + iIconWidth / 2f, iIconY), new SizeFloat(iIconWidth, iIconHeight),
+							targetSeries.m_ddLegendIcon = m_rd.rbrad(new PointFloat(iIconX + iIconWidth / 2f, iIconY), new SizeFloat(iIconWidth, iIconHeight),
 								(tavvr)(target as ElvaRo.WPF.Charting.Series3D.BarSeries3D).m_shape, targetSeries.m_material.m_material.m_diffuseColor);
 						}
 
 						//Actual rendering of the icon
 						RectangleRD rcIcon = new RectangleRD(iIconX, iIconY - iIconWidth / 2, iIconWidth, iIconHeight);
-						if (RectangleIsVisible(legendBox, ref rcIcon, false))
+						if (ClipToLegendContent(legendBox, ref rcIcon, false))
 						{
 							RectangleRD rcView = m_rd.GetClipRect();
 							// Viewport is narrowed to the icon rectangle while drawing and
 							// restored afterwards so later drawing is not clipped.
 							m_rd.SetClipRect(rcIcon);
-							m_rd.DrawWithDrawData(targetSeries.m_clvNSeriesLegendIconHandle);
+							m_rd.DrawWithDrawData(targetSeries.m_ddLegendIcon);
 							m_rd.SetClipRect(rcView);
 						}
 					}
@@ -75,20 +75,20 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						#region Point icon
 						if (targetCast.m_bPointsVisible)
 						{
-							if (targetCast.m_nseriesPointIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
+							if (targetCast.m_ddLegendIconPoint == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 							{
-								global::ElvaRo.RenderingEngine.DrawData.Dispose(targetCast.m_nseriesPointIcon);
-								targetCast.m_nseriesPointIcon = m_rd.rbrim(new PointFloat(iIconX + iIconWidth / 2, iIconY), iIconWidth, iIconHeight,
+								global::ElvaRo.RenderingEngine.DrawData.Dispose(targetCast.m_ddLegendIconPoint);
+								targetCast.m_ddLegendIconPoint = m_rd.rbrim(new PointFloat(iIconX + iIconWidth / 2, iIconY), iIconWidth, iIconHeight,
 									(tavvq)targetCast.m_pointStyle.m_shape, targetCast.m_material.m_material.m_diffuseColor);
 							}
 
 							//Actual rendering of the icon
 							RectangleRD rcIcon = new RectangleRD(iIconX, iIconY - iIconWidth / 2, iIconWidth, iIconHeight);
-							if (RectangleIsVisible(legendBox, ref rcIcon, false))
+							if (ClipToLegendContent(legendBox, ref rcIcon, false))
 							{
 								RectangleRD rcView = m_rd.GetClipRect();
 								m_rd.SetClipRect(rcIcon);
-								m_rd.DrawWithDrawData(targetCast.m_nseriesPointIcon);
+								m_rd.DrawWithDrawData(targetCast.m_ddLegendIconPoint);
 								m_rd.SetClipRect(rcView);
 							}
 						}
@@ -97,10 +97,10 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						#region Line icon
 						if (targetCast.m_bLineVisible)
 						{
-							if (targetCast.m_nseriesLineIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
+							if (targetCast.m_ddLegendIconLine == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 							{
-								global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref targetCast.m_nseriesLineIcon);
-								targetCast.m_nseriesLineIcon = m_rd.MakeLegendIconLineDrawData(
+								global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref targetCast.m_ddLegendIconLine);
+								targetCast.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(
 									iIconWidth, new PointFloat[] { new PointFloat(iIconX, iIconY), new PointFloat(iIconX + iIconWidth, iIconY) },
 									false, (float)targetCast.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(targetCast.m_lineStyle.m_enumPattern),
 									(ElvaRo.RenderingDefinitions.LineAntialias)targetCast.m_lineStyle.m_enumAntiAliasing, targetCast.m_lineStyle.m_rdColor, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
@@ -109,11 +109,11 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 
 							//Actual rendering of the icon
 							RectangleRD rcIcon = new RectangleRD(iIconX, iIconY - iIconWidth / 2, iIconWidth, iIconHeight);
-							if (RectangleIsVisible(legendBox, ref rcIcon, false))
+							if (ClipToLegendContent(legendBox, ref rcIcon, false))
 							{
 								RectangleRD rcView = m_rd.GetClipRect();
 								m_rd.SetClipRect(rcIcon);
-								m_rd.DrawWithDrawData(targetCast.m_nseriesLineIcon);
+								m_rd.DrawWithDrawData(targetCast.m_ddLegendIconLine);
 								m_rd.SetClipRect(rcView);
 							}
 						}
@@ -147,7 +147,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			RectangleRD rcFontExtent = rbjbe(sText, font);
 			RectangleRD rcTextRectangle = new RectangleRD(iX, iY, rcFontExtent.Width, rcFontExtent.Height);
 
-			bool bFullTextShown = RectangleIsVisible(legendBox, ref rcTextRectangle, false);
+			bool bFullTextShown = ClipToLegendContent(legendBox, ref rcTextRectangle, false);
 			if (bFullTextShown)
 			{
 				// Text that is clipped by the legend box is shortened to fit the visible width.
@@ -172,7 +172,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				ElvaRo.WPF.Charting.Series3D.SeriesBase3D target2 = target as ElvaRo.WPF.Charting.Series3D.SeriesBase3D;
 
 				RectangleRD rectangleRD2 = new RectangleRD(iCheckBoxIconX, iCheckBoxIconY, iCheckBoxIconSize, iCheckBoxIconSize);
-				if (RectangleIsVisible(legendBox, ref rectangleRD2, false))
+				if (ClipToLegendContent(legendBox, ref rectangleRD2, false))
 				{
 					if ((object)target2 != null)
 					{

@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 1);
 							}
-							else if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							else if (series.m_palette.m_type == PaletteType.Uniform)
 							{
 								if (!drawContours)
 								{
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 1);
 							}
-							else if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							else if (series.m_palette.m_type == PaletteType.Uniform)
 							{
 								if (!drawContours)
 								{
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.Charting
 						m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.surfaceHasWireframe())
 						{
-							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							if (series.m_palette.m_type == PaletteType.Uniform)
 							{
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberTraderPro);
 							}
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 0);
-							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							if (series.m_palette.m_type == PaletteType.Uniform)
 							{
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 10);
 							}
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.Charting
 						m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.surfaceHasWireframe())
 						{
-							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							if (series.m_palette.m_type == PaletteType.Uniform)
 							{
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberTraderPro);
 							}
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 3);
 							}
-							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
+							if (series.m_palette.m_type == PaletteType.Uniform)
 							{
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 10);
 							}

@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting
                     // Texts are drawn after all markers so they sit on top, and only inside a
                     // non-empty legend area; a zero-sized area skips the texts while markers are
                     // already drawn.
-                    RectangleRD legendArea = this.GetLegendContentRectangle(polar, false);
+                    RectangleRD legendArea = GetLegendContentRectangle(polar, false);
                     if ((legendArea.Height > 0f) && (legendArea.Width > 0f))
                     {
                         // The previous clip is restored so later chart drawing is not cut to the
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting
                             entryIndex++;
                         }
                     }
-                    RectangleRD legendArea = this.GetLegendContentRectangle(polar, false);
+                    RectangleRD legendArea = GetLegendContentRectangle(polar, false);
                     if ((legendArea.Height > 0f) && (legendArea.Width > 0f))
                     {
                         RectangleRD previousClip = this.m_rd.GetClipRect();

@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.Charting
                                         // rbjwx may overwrite both alignments through `ref`. The
                                         // values passed in are whatever the previous series left,
                                         // so it must set them itself.
-                                        titlePosition = rbjwx(title, ref alignVertical, ref alignHorizontal);
+                                        titlePosition = GetPropagatedTitlePosition(title, ref alignVertical, ref alignHorizontal);
                                     }
                                     else if (placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
                                     {//Get Location from series

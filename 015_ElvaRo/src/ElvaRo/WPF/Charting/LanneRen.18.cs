@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.Charting
             // calculated above.
             if (this.m_title.m_bDraggedByUser)
             {
-                PointFloat location = rbjwx(this.m_title, ref bounds.rbkvq, ref bounds.rbkvr);
+                PointFloat location = GetPropagatedTitlePosition(this.m_title, ref bounds.rbkvq, ref bounds.rbkvr);
                 bounds.rbhvx.X = location.X;
                 bounds.rbhvx.Y = location.Y;
             }

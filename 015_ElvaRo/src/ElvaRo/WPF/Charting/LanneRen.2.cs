@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting
 			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
 			{
 				LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
-				if (!legendBoxXY.m_bVisible || legendBoxXY.rbkqd)
+				if (!legendBoxXY.m_bVisible || legendBoxXY.m_bDraggedByUser)
 				{
 					continue;
 				}
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting
 			for (int j = 0; j < m_viewXY.m_listLegendBoxes.Count; j++)
 			{
 				LegendBoxXY legendBox = m_viewXY.m_listLegendBoxes[j];
-				if (!legendBox.m_bVisible || legendBox.rbkqd)
+				if (!legendBox.m_bVisible || legendBox.m_bDraggedByUser)
 				{
 					continue;
 				}
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.Charting
 			// This relies on the declaration order of LegendBoxPosition. Only values from
 			// GraphTopLeft to GraphBottomRight are handled, and both margin-center positions must
 			// fall in that range.
-			if (lbxy.rbkqd || lbxy.m_position < LegendBoxPosition.GraphTopLeft || lbxy.m_position > LegendBoxPosition.GraphBottomRight)
+			if (lbxy.m_bDraggedByUser || lbxy.m_position < LegendBoxPosition.GraphTopLeft || lbxy.m_position > LegendBoxPosition.GraphBottomRight)
 			{
 				return;
 			}

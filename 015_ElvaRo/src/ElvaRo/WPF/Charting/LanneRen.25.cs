@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Charting
 			//
 			bool flag = false;
 			LineStyle lineStyle2 = null;
-			this.rbjvh(map, region, layer, ref flag, ref lineStyle2);
+			rbjvh(map, region, layer, ref flag, ref lineStyle2);
 			if (!flag)
 			{
 				return;

@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting
 								borderedFilledTitle.m_rectTextMeasured = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned)
 								{
-									pointFloat = this.rbkbp(borderedFilledTitle, ref vertAlignment, ref horizAlignment);
+									pointFloat = this.CalculateTitlePosition(borderedFilledTitle, ref vertAlignment, ref horizAlignment);
 									new PointFloat(pointFloat.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
 								}
 								else if (placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)

@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
             // value.
             if (series.m_axisX != axisX)
             {
-                this.GetSeriesAxisRange(series, minX, maxX, passIndex, ref clipTopOffset, ref left, ref right, out axisX, ref graphicsYShowAreaMinGraphically, ref graphicsYShowAreaMaxGraphically, out zGraphicsValue);
+                GetSeriesAxisRange(series, minX, maxX, passIndex, ref clipTopOffset, ref left, ref right, out axisX, ref graphicsYShowAreaMinGraphically, ref graphicsYShowAreaMaxGraphically, out zGraphicsValue);
             }
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedMarkers = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> clippedMarkers = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();

@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     // Draw all texts on rendering host
-                    RectangleRD clipRect = rbjze(legendBox, true);
+                    RectangleRD clipRect = GetLegendContentRectangle(legendBox, true);
                     // An empty clip rectangle skips drawing entirely. The text items are still
                     // disposed below in either case.
                     if (clipRect.Height > 0 && clipRect.Width > 0)
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // Draw all texts on rendering host
                     {
-                        RectangleRD clipRect = rbjze(legendBox, true);
+                        RectangleRD clipRect = GetLegendContentRectangle(legendBox, true);
                         if (clipRect.Height > 0 && clipRect.Width > 0)
                         {
                             RectangleRD previousClip = m_rdGDI.GetClipRect();

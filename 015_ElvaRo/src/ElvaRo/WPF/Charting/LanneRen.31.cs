@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting
             // Title lines are placed in the last rows of the titleRows slots, so shorter titles
             // align with the bottom. For example, 3 rows and 1 line gives firstRow = 2.
             int firstRow = titleRows - titleLines.Length;
-            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? GetSeriesTitleColor(item, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             // When rbllz rejects the series palette, the scale label height is treated as 0. This
             // moves the units text up, since its offset uses half of this height.
             if (item is IntensitySeriesBase)
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int lineHeight = (int)rbjbe(titleLines[0], title.m_font).Height;
             int firstRow = titleRows - titleLines.Length;
-            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? GetSeriesTitleColor(item, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             // The highlight colour is used when the series is highlighted, or when it is hovered
             // and hover highlighting is enabled.
             if (item is IntensitySeriesBase)
@@ -447,13 +447,13 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD savedRect = m_viewXY.rblup;
                 m_viewXY.rblup = new RectangleRD((int)clipRect.X,
                     (int)clipRect.Y, (int)clipRect.Width, (int)clipRect.Height);
-                rbkcu(fillStyle, segmentRect, segmentFill, segmentRect);
+                FillScaleRectangle(fillStyle, segmentRect, segmentFill, segmentRect);
                 m_viewXY.rblup = savedRect;
                 // The clip is saved, narrowed to the visible part of the band for the grid, and
                 // restored afterwards. The same pattern is used for every band.
                 RectangleRD savedClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(clipRect);
-                rbkco(item, scaleX, scaleY,
+                DrawSurfaceWireframeToScale(item, scaleX, scaleY,
                     gridWidth, gridHeight,
                     scaleLength, scaleThickness,
                     steps, 0);
@@ -549,11 +549,11 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD savedRect = m_viewXY.rblup;
                     m_viewXY.rblup = new RectangleRD((int)clipRect.X,
                         (int)clipRect.Y, (int)clipRect.Width, (int)clipRect.Height);
-                    rbkcu(fillStyle, segmentRect, segmentFill, segmentRect);
+                    FillScaleRectangle(fillStyle, segmentRect, segmentFill, segmentRect);
                     m_viewXY.rblup = savedRect;
                     RectangleRD savedClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(clipRect);
-                    rbkco(item, segmentX, scaleY,
+                    DrawSurfaceWireframeToScale(item, segmentX, scaleY,
                         gridWidth, gridHeight,
                         segmentWidth, scaleThickness,
                         steps, stepIndex);
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting
                 labelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
                 // A label is skipped when its rectangle would overlap text already placed. The
                 // step's own flag can also hide it.
-                if (stepIndex < stepCount - 1 && !rbgwu(textItems, labelRect))
+                if (stepIndex < stepCount - 1 && !Intersect(textItems, labelRect))
                 {
                     if (steps[stepIndex - 1].m_bShowLegendLabel)
                     {
@@ -598,10 +598,10 @@ namespace ElvaRo.WPF.Charting
                     string lastText = taweo.rblma(item, palette, stepCount - 1);
                     RectangleRD lastRect = rbjbe(lastText, labelFont);
                     lastRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)(labelX + segmentWidth), (int)labelY);
-                    if (steps[stepCount - 1].m_bShowLegendLabel && !rbgwu(textItems, labelRect))
+                    if (steps[stepCount - 1].m_bShowLegendLabel && !Intersect(textItems, labelRect))
                     {
                         // Check whether it overlaps its previous legend item.
-                        if (!rbgwu(new List<ElvaRo.RenderingDefinitions.TextWithDimensions>() {
+                        if (!Intersect(new List<ElvaRo.RenderingDefinitions.TextWithDimensions>() {
                             new ElvaRo.RenderingDefinitions.TextWithDimensions(labelText, labelRect, false)
                             }, lastRect))
                         {
@@ -684,6 +684,52 @@ namespace ElvaRo.WPF.Charting
                 segmentFill.Dispose();
             }
             borderLine.Dispose();
+        }
+
+        /// <summary>
+        /// True if the rectangle overlaps the measured rectangle of any listed text (016's Intersect,
+        /// which the scale label placement above calls); an empty list gives false.
+        /// </summary>
+        private bool Intersect(List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, RectangleRD rect)
+        {
+            foreach (ElvaRo.RenderingDefinitions.TextWithDimensions item in textItems)
+            {
+                if (item.m_rectTextMeasured.IntersectsWith(rect))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The title colour of a legend item (016's GetSeriesTitleColor, which the legend drawing
+        /// calls when UseSeriesTitlesColors is on): the series' own title colour, or colorText when
+        /// the item type has none.
+        /// </summary>
+        private ColorRD GetSeriesTitleColor(object series, ColorRD colorText)
+        {
+            if (series is SeriesBaseXY)
+            {
+                return (series as SeriesBaseXY).GetLegendBoxColor();
+            }
+            if (series is ElvaRo.WPF.Charting.Series3D.BarSeries3D)
+            {
+                return (series as ElvaRo.WPF.Charting.Series3D.BarSeries3D).m_title.m_color;
+            }
+            if (series is ElvaRo.WPF.Charting.Series3D.PointLineSeries3D)
+            {
+                return (series as ElvaRo.WPF.Charting.Series3D.PointLineSeries3D).m_title.m_color;
+            }
+            if (series is ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase)
+            {
+                return (series as ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase).m_title.m_color;
+            }
+            if (series is ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer)
+            {
+                return (series as ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer).m_titleItem.m_color;
+            }
+            return colorText;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         float cursorCoord = 0f;
                         float lineCoord = 0f;
-                        if (lineSeriesCursor.rbkqd)
+                        if (lineSeriesCursor.m_bDraggedByUser)
                         {
                             lineCoord = lineSeriesCursor.m_axisX.ValueToCoordPx(lineSeriesCursor.m_dXValue, minimum, maximum);
                         }
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
                         // example, coord 100.3 with width 3 gives 100.3 − 1.5 + 0.5 = 99.3, which
                         // rounds to 99.
                         float left = MathRoutines.RoundToInt((double)lineCoord - lineSeriesCursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
-                        lineSeriesCursor.rblsb = new ElvaRo.RenderingDefinitions.RectangleRD(left, (float)top, (float)lineSeriesCursor.m_lineStyle.m_dWidth, (float)height);
+                        lineSeriesCursor.m_rectVerticalLine = new ElvaRo.RenderingDefinitions.RectangleRD(left, (float)top, (float)lineSeriesCursor.m_lineStyle.m_dWidth, (float)height);
                         // A bitmap marker is loaded into the renderer when it has no handle yet
                         // (negative) or when rbfzx reports that the existing handle needs
                         // reloading.
@@ -423,11 +423,11 @@ namespace ElvaRo.WPF.Charting
                                 this.rbixa++;
                                 lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(this.rbiwi, 50.0);
                             }
-                            float lineX = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
+                            float lineX = (float)(lineSeriesCursor.m_rectVerticalLine.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
                             this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref lineSeriesCursor.rbfid, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
-                                new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top), 
-                                new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
+                                new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Top), 
+                                new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Bottom)
                             }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineColor.ToArgb(), lineSeriesCursor.m_lineStyle.m_dashStyle, false, false, true);
                             this.m_rd.DrawWithDrawData(lineSeriesCursor.rbfid);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
@@ -486,11 +486,11 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            float lineX = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
+                            float lineX = (float)(lineSeriesCursor.m_rectVerticalLine.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
                             this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref lineSeriesCursor.rbfid, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
-                                new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top), 
-                                new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
+                                new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Top), 
+                                new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Bottom)
                             }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineSeriesCursor.m_lineStyle.m_color.ToArgb(), lineSeriesCursor.m_lineStyle.m_dashStyle, false, false, true);
                             this.m_rd.DrawWithDrawData(lineSeriesCursor.rbfid);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)

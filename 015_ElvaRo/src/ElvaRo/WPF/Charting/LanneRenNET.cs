@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 m_rdGDI.m_bExportBitmapsWithSVG = false;
                 rbjgb = RectangleRD.Empty;
-                if (m_title != null && m_title.m_bVisible && !m_title.rbkqd)
+                if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser)
                 {
                     m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.rbgjr, m_title.m_dAngle, rbjbe);
                 }

@@ -43,11 +43,11 @@ namespace ElvaRo.WPF.Charting
                 {
                     series.SetNewParent(m_viewXY);
                 }
-                if (!m_viewXY.rblyt(series))
+                if (!m_viewXY.AssignSeriesXAxis(series))
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(68971), false);
                 }
-                if (!m_viewXY.rblyu(series))
+                if (!m_viewXY.AssignSeriesYAxis(series))
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(68821), false);
                 }
@@ -232,9 +232,9 @@ namespace ElvaRo.WPF.Charting
                         {
                             title.m_rectTextMeasured = rbjbe(title.m_strTitleText, font);
                         }
-                        if (title.rbkqd == true)
+                        if (title.m_bDraggedByUser == true)
                         {
-                            position = rbkbp(title, ref verticalAlign, ref horizAlign);
+                            position = CalculateTitlePosition(title, ref verticalAlign, ref horizAlign);
                         }
                         // The title is drawn at 90% of the font size. For example, a 10 pt font
                         // gives 9 pt, and the size is measured again with that font.
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
                         title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
                         // Auto placement is skipped for titles with rbkqd set. Those titles are
                         // added straight to the label list.
-                        if (autoPlace == true && !title.rbkqd)
+                        if (autoPlace == true && !title.m_bDraggedByUser)
                         {
                             m_viewXY.m_autoLabelLocator.AddItem(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(titleText));
                         }
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingDefinitions.PointFloat shadowPos = new ElvaRo.RenderingDefinitions.PointFloat(posX + title.m_shadow.m_offset.m_iX, posY + title.m_shadow.m_offset.m_iY);
                 // With rbkqd set, the shadow is placed from the stored position rather than the
                 // local copies.
-                if (title.rbkqd == true)
+                if (title.m_bDraggedByUser == true)
                 {
                     shadowPos = new ElvaRo.RenderingDefinitions.PointFloat(position.X + title.m_shadow.m_offset.m_iX, position.Y + title.m_shadow.m_offset.m_iY);
                 }
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting
             {
                 ElvaRo.RenderingDefinitions.RectangleRD outlineRect;
                 outlineRect = new ElvaRo.RenderingDefinitions.RectangleRD();
-                if (title.rbkqd == true)
+                if (title.m_bDraggedByUser == true)
                 {
                     posX = position.X;
                     posY = position.Y;
@@ -507,11 +507,11 @@ namespace ElvaRo.WPF.Charting
                 {
                     continue;
                 }
-                if (!m_viewXY.rblyt(collection))
+                if (!m_viewXY.AssignSeriesXAxis(collection))
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(68759), false);
                 }
-                if (!m_viewXY.rblyu(collection))
+                if (!m_viewXY.AssignSeriesYAxis(collection))
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(68690), false);
                 }
@@ -875,12 +875,12 @@ namespace ElvaRo.WPF.Charting
             }
             // Y is rounded to the nearest whole pixel. For example, 12.6 gives 13.
             ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(posX, (int)(posY + 0.5f));
-            if (title.rbkqd == true)
+            if (title.m_bDraggedByUser == true)
             {
                 // With rbkqd set, the size is measured first, because rbkbp needs it to compute
                 // the position.
                 title.m_rectTextMeasured = rbjbe(title.m_strTitleText, title.m_font);
-                position = rbkbp(title, ref vertAlign, ref horizAlign);
+                position = CalculateTitlePosition(title, ref vertAlign, ref horizAlign);
             }
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, position, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.m_rectTextMeasured);
             titleText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, title.m_font);

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
             this.m_rd.DrawRotatedStringBatch(shapes, false);
         }
 
-        private void rbjtk(tawdo layout)
+        private void rbjtk(global::LegendBoxLayout layout)
         {
             // Nothing is drawn, and no clip is changed, when there is no renderer or the legend
             // box is missing or hidden.
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
             LegendBoxRound legendBox = this.m_viewSmith.m_legendBox;
             if (legendBox != null)
                 legendBox.SetNewParent(this.m_viewSmith);
-            this.rbjkf(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwp, layout.rbkwq, layout.rbkwr, false);
+            this.DrawLegendBox(legendBox, layout.X, layout.Y, layout.Width, layout.Height, layout.Padding, false);
             int seriesIndex = 0;
             List<ElvaRo.RenderingDefinitions.TextWithDimensions> items = new List<ElvaRo.RenderingDefinitions.TextWithDimensions>();
             List<object> objectList = new List<object>();
@@ -223,15 +223,15 @@ namespace ElvaRo.WPF.Charting
                     // The horizontal layouts fill cells row by row. For example, with 2 rows, 3
                     // columns and 5 items, row 0 takes items 0–2, row 1 takes items 3–4, and the
                     // sixth cell is left empty.
-                    for (int row = 0; row < layout.rbkws; ++row)
+                    for (int row = 0; row < layout.RowCount; ++row)
                     {
-                        for (int column = 0; column < layout.rbkwu; ++column)
+                        for (int column = 0; column < layout.ColumnCount; ++column)
                         {
                             if (itemIndex < items.Count)
                             {
                                 bool flag;
                                 if (items[itemIndex].m_bCategoryTitle)
-                                    this.rbjju(legendBox, layout.rbklp, layout.rbkwo, column, row, layout.rbkwv, layout.rbkwt, scrollX, scrollY, layout.rbkwr, layout.rbkxj, legendBox.rblrq, items, itemIndex, out flag, shapes);
+                                    this.AddLegendEntryLabel(legendBox, layout.X, layout.Y, column, row, layout.ColumnWidth, layout.ItemHeight, scrollX, scrollY, layout.Padding, layout.TitleFont, legendBox.rblrq, items, itemIndex, out flag, shapes);
                                 else {
                                     flag = true;
                                     ColorRD textColor = legendBox.m_colorSeriesTitle;
@@ -249,8 +249,8 @@ namespace ElvaRo.WPF.Charting
                                     int iMaxY2;
                                     int iUnusedA;
                                     int iUnusedB;
-                                    this.rbjji(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, row, column, layout.rbkwt, layout.rbkwv, layout.rbkww, false, false, out iMinX, out iMaxX, out iMinY1, out iMinY2, out iMaxY1, out iMaxY2, out iUnusedA, out iUnusedB, ref legendPosition);
-                                    this.DrawLegendBoxItem(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.m_iCheckBoxSize, iMaxY1, iMaxY2, legendBox.m_iIconWidth, legendBox.m_iIconHeight, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
+                                    CalculateLegendEntryLayout(legendBox, layout.X, layout.Y, layout.Padding, scrollX, scrollY, row, column, layout.ItemHeight, layout.ColumnWidth, layout.TextHeight, false, false, out iMinX, out iMaxX, out iMinY1, out iMinY2, out iMaxY1, out iMaxY2, out iUnusedA, out iUnusedB, ref legendPosition);
+                                    this.DrawLegendBoxItem(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.TitleFont, iMinY1, iMinY2, legendBox.m_iCheckBoxSize, iMaxY1, iMaxY2, legendBox.m_iIconWidth, legendBox.m_iIconHeight, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
                                 }
                                 // The item index always advances, but the series index advances
                                 // only when the cell consumed a series. This keeps objectList
@@ -283,15 +283,15 @@ namespace ElvaRo.WPF.Charting
                     // The vertical layouts fill cells column by column. For example, with 2 rows,
                     // 3 columns and 5 items, column 0 takes items 0–1, column 1 takes items 2–3,
                     // and column 2 takes item 4.
-                    for (int column = 0; column < layout.rbkwu; ++column)
+                    for (int column = 0; column < layout.ColumnCount; ++column)
                     {
-                        for (int row = 0; row < layout.rbkws; ++row)
+                        for (int row = 0; row < layout.RowCount; ++row)
                         {
                             if (itemIndex < items.Count)
                             {
                                 bool flag;
                                 if (items[itemIndex].m_bCategoryTitle)
-                                    this.rbjju(legendBox, layout.rbklp, layout.rbkwo, column, row, layout.rbkwv, layout.rbkwt, scrollX, scrollY, layout.rbkwr, layout.rbkxj, legendBox.rblrq, items, itemIndex, out flag, shapes);
+                                    this.AddLegendEntryLabel(legendBox, layout.X, layout.Y, column, row, layout.ColumnWidth, layout.ItemHeight, scrollX, scrollY, layout.Padding, layout.TitleFont, legendBox.rblrq, items, itemIndex, out flag, shapes);
                                 else {
                                     flag = true;
                                     ColorRD textColor = legendBox.m_colorSeriesTitle;
@@ -309,14 +309,14 @@ namespace ElvaRo.WPF.Charting
                                     int iMaxY2;
                                     int iUnusedA;
                                     int iUnusedB;
-                                    this.rbjjj(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, row, column, layout.rbkwt, layout.rbkwv, layout.rbkww, false, false, out iMinX, out iMaxX, out iMinY1, out iMinY2, out iMaxY1, out iMaxY2, out iUnusedA, out iUnusedB, ref legendPosition);
+                                    CalculateLegendItemLayout(legendBox, layout.X, layout.Y, layout.Padding, scrollX, scrollY, row, column, layout.ItemHeight, layout.ColumnWidth, layout.TextHeight, false, false, out iMinX, out iMaxX, out iMinY1, out iMinY2, out iMaxY1, out iMaxY2, out iUnusedA, out iUnusedB, ref legendPosition);
                                     // In the vertical layouts, the computed cell bounds are
                                     // widened 3 px to the right, and the second Y pair is shifted
                                     // down 1 px before drawing.
                                     iMaxX += 3;
                                     ++iMinY2;
                                     ++iMaxY2;
-                                    this.DrawLegendBoxItem(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.m_iCheckBoxSize, iMaxY1, iMaxY2, legendBox.m_iIconWidth, legendBox.m_iIconHeight, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
+                                    this.DrawLegendBoxItem(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.TitleFont, iMinY1, iMinY2, legendBox.m_iCheckBoxSize, iMaxY1, iMaxY2, legendBox.m_iIconWidth, legendBox.m_iIconHeight, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
                                 }
                                 if (flag)
                                     ++seriesIndex;
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.Charting
                         if (this.m_viewXY.m_listCursors != null)
                         {
                             foreach (LineSeriesCursor listCursor in this.m_viewXY.m_listCursors)
-                                listCursor.rblsb = new RectangleRD(-1f, -1f, 0.0f, 0.0f);
+                                listCursor.m_rectVerticalLine = new RectangleRD(-1f, -1f, 0.0f, 0.0f);
                         }
                         this.rbjpl();
                         // The white graph-sized resource is created once and then reused on later

@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting
 			// This is the bottom edge of the plot in pixels, measured from rbixc.
 			float fMarginBottom = rbixc - iMarginBottom - 1;
 
-			if (axisLayout != null && bAutoAdjustMargins && m_title != null && m_title.m_bVisible && !m_title.rbkqd)
+			if (axisLayout != null && bAutoAdjustMargins && m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser)
 			{
 				if (m_title.rbnbf.Height < 0)
 				{
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.Charting
 				float fThisExtraMarginBottom = 0;
 
 				// How much geometry have we (already) occupied for the title, above...
-				if (m_title != null && m_title.m_bVisible && !m_title.rbkqd)
+				if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser)
 				{
 					if (m_title.rbnbf.Width <= 0)
 					{

@@ -35,11 +35,11 @@ namespace ElvaRo.WPF.Charting
 					{
 						series.SetNewParent(this.m_viewXY);
 					}
-					if (!this.m_viewXY.rblyt(series))
+					if (!this.m_viewXY.AssignSeriesXAxis(series))
 					{
 						throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(75146), false);
 					}
-					if (!this.m_viewXY.rblyu(series))
+					if (!this.m_viewXY.AssignSeriesYAxis(series))
 					{
 						throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(75080), false);
 					}
@@ -325,11 +325,11 @@ namespace ElvaRo.WPF.Charting
 											titleX += (float)title.m_offset.m_iX;
 											titleY += (float)title.m_offset.m_iY;
 											titlePosition = new global::ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY);
-											if (title.rbkqd)
+											if (title.m_bDraggedByUser)
 											{
 												// When rbkqd is set, rbjwx replaces the computed
 												// position and may change both alignments.
-												titlePosition = this.rbjwx(title, ref horizAlign, ref vertAlign);
+												titlePosition = this.GetPropagatedTitlePosition(title, ref horizAlign, ref vertAlign);
 											}
 											global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, new global::ElvaRo.RenderingDefinitions.PointFloat(titlePosition.X, titlePosition.Y), font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, title.m_dAngle, ref title.m_rectTextMeasured);
 											global::ElvaRo.RenderingDefinitions.PointFloat position = this.rbjol(label, this.rbjbe);
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting
 											// Titles that take part in auto placement go to the
 											// label locator. Titles positioned by rbjwx or without
 											// auto placement go straight to the drawn label list.
-											if (autoPlacement && !title.rbkqd)
+											if (autoPlacement && !title.m_bDraggedByUser)
 											{
 												this.m_viewXY.m_autoLabelLocator.AddItem(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(label));
 											}
@@ -493,11 +493,11 @@ namespace ElvaRo.WPF.Charting
 					collection.SetNewParent(this.m_viewXY);
 					if (collection.m_iAssignXAxisIndex >= 0 && collection.m_iAssignYAxisIndex >= 0)
 					{
-						if (!this.m_viewXY.rblyt(collection))
+						if (!this.m_viewXY.AssignSeriesXAxis(collection))
 						{
 							throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(74194), false);
 						}
-						if (!this.m_viewXY.rblyu(collection))
+						if (!this.m_viewXY.AssignSeriesYAxis(collection))
 						{
 							throw new global::ElvaRo.WPF.Charting.ChartException(this, global::ElvaRo.WPF.Charting.MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(74145), false);
 						}

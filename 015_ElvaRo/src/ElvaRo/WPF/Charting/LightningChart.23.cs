@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
 					style.m_color3 = style.m_color3.CalculateGradient(highlightColor, 50.0);
 					style.m_colorBorder = style.m_colorBorder.CalculateGradient(highlightColor, 50.0);
 					style.m_colorBitmapImageTint = style.m_colorBitmapImageTint.CalculateGradient(highlightColor, 50.0);
-					ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.SymbolTextureID);
+					ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (global::ElvaRo.RenderingDefinitions.Shape) shape, marker.SymbolTextureID);
 					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, pixelX, pixelY, shapeParams);
 					marker.rbpia = pixelX;
 					marker.rbpib = pixelY;
@@ -347,32 +347,32 @@ namespace ElvaRo.WPF.Charting
 					shapeParams.color1 = savedColor1.ToArgb();
 					shapeParams.color2 = savedColor2.ToArgb();
 					shapeParams.color3 = savedColor3.ToArgb();
-					shapeParams.rbhat = savedColor4.ToArgb();
-					shapeParams.rbhav = savedColor5.ToArgb();
+					shapeParams.colorBorder = savedColor4.ToArgb();
+					shapeParams.colorBitmapTint = savedColor5.ToArgb();
 					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, pixelX, pixelY, shapeParams);
 				} else {
 					// The shape is rebuilt only when it is missing, when rbiaf is set on it, or
 					// when its pixel position has changed. Otherwise the cached geometry is drawn
 					// as it is.
 					if (marker.m_dd == null || marker.m_dd.rbiaf || marker.rbpia != pixelX || marker.rbpib != pixelY) {
-						ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.SymbolTextureID);
+						ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (global::ElvaRo.RenderingDefinitions.Shape) shape, marker.SymbolTextureID);
 						// When the new parameters pass the rbejs test against the previous ones,
 						// the old pixel position is passed along with rbhbe set, so the renderer
 						// can move the existing shape instead of rebuilding it.
-						if (shapeParams.rbejs(marker.m_ddPSD) && marker.m_dd != null) {
-							shapeParams.rbhbe = true;
-							shapeParams.rbhax.X = marker.rbpia;
-							shapeParams.rbhax.Y = marker.rbpib;
+						if (shapeParams.Equals(marker.m_ddPSD) && marker.m_dd != null) {
+							shapeParams.OnlyPositionChanged = true;
+							shapeParams.position2D.X = marker.rbpia;
+							shapeParams.position2D.Y = marker.rbpib;
 						} else {
-							shapeParams.rbhax.X = pixelX;
-							shapeParams.rbhax.Y = pixelY;
+							shapeParams.position2D.X = pixelX;
+							shapeParams.position2D.Y = pixelY;
 						}
 						m_rd.UpdatePointShapeDrawData(ref marker.m_dd, pixelX, pixelY, shapeParams);
 						marker.rbpia = pixelX;
 						marker.rbpib = pixelY;
 						marker.m_ddPSD = shapeParams;
-						marker.m_ddPSD.rbhax.X = pixelX;
-						marker.m_ddPSD.rbhax.Y = pixelY;
+						marker.m_ddPSD.position2D.X = pixelX;
+						marker.m_ddPSD.position2D.Y = pixelY;
 					}
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.m_axisY, pixelX); }
 					if (marker.m_dd != null) {

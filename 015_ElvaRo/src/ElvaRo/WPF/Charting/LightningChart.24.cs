@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // Items are collected first and drawn together inside the box clip. With a
                     // zero-sized clip nothing is drawn.
-                    ElvaRo.RenderingDefinitions.RectangleRD clipRect = this.GetLegendContentRectangle(legendBoxXY, false);
+                    ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendContentRectangle(legendBoxXY, false);
                     if (clipRect.Height > 0f && clipRect.Width > 0f)
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rd.GetClipRect();
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // The clip is applied, then restored and disposed the same way as in the row-wise
                 // path.
-                ElvaRo.RenderingDefinitions.RectangleRD verticalClipRect = this.GetLegendContentRectangle(legendBoxXY, false);
+                ElvaRo.RenderingDefinitions.RectangleRD verticalClipRect = GetLegendContentRectangle(legendBoxXY, false);
                 if (verticalClipRect.Height > 0f && verticalClipRect.Width > 0f)
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD verticalSavedClip = this.m_rd.GetClipRect();

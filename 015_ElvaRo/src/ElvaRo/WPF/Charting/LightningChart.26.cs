@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.Charting
 
             #region Advanced XAxis Features
 
-            var activeSeg = this.rbjty(part, axis, segmentIndex);
+            var activeSeg = rbjty(part, axis, segmentIndex);
 			if (skipScaleRendering == false)
 			{
 				RenderXAxisMajorGrid(axis, part, partCount, min, max, axisIndex, activeSeg);
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
                 // half of a wrapped sweep.
                 if (part != 1 && partCount != 2)
                 {
-                    this.rbkaw(axis, area, activeSeg);
+                    this.DrawBarSeries(axis, area, activeSeg);
                 }
             }
 
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting
 
             if (this._featureNumbers[8] > 0)
             {
-                this.rbkat(axis, min, max, part, origin, partCount, false);
+                this.DrawHighLowSeries(axis, min, max, part, origin, partCount, false);
                 this.rbkao(axis, min, max, part, origin, partCount, true);
                 this.rbkap(axis, min, max, part, origin, partCount);
 

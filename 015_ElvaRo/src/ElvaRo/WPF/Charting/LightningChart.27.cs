@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting
 							// left edge is RoundToInt(99.3), which gives 99. This rectangle is
 							// also stored on the cursor for hit testing.
 							float cursorLeft = MathRoutines.RoundToInt((double)xCoord - lineSeriesCursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
-							lineSeriesCursor.rblsb = new ElvaRo.RenderingDefinitions.RectangleRD(cursorLeft, (float)cursorTop, (float)lineSeriesCursor.m_lineStyle.m_dWidth, (float)cursorHeight);
+							lineSeriesCursor.m_rectVerticalLine = new ElvaRo.RenderingDefinitions.RectangleRD(cursorLeft, (float)cursorTop, (float)lineSeriesCursor.m_lineStyle.m_dWidth, (float)cursorHeight);
 							if (lineSeriesCursor.IsHighlighted())
 							{
 								// The result of this call is thrown away, so it changes nothing.
@@ -390,11 +390,11 @@ namespace ElvaRo.WPF.Charting
 								lineStyle.m_enumPattern = lineSeriesCursor.m_lineStyle.m_enumPattern;
 								lineStyle.m_dWidth = lineSeriesCursor.m_lineStyle.m_dWidth;
 								lineStyle.m_iPatternScale = lineSeriesCursor.m_lineStyle.m_iPatternScale;
-								float lineX = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
+								float lineX = (float)(lineSeriesCursor.m_rectVerticalLine.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
 								global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi lineGeometry = this.m_rdGDI.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
 								{
-									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top),
-									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
+									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Top),
+									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Bottom)
 								}, true, lineStyle, false);
 								this.m_rdGDI.DrawWithDrawData(lineGeometry, true);
 								lineStyle.Dispose();
@@ -430,11 +430,11 @@ namespace ElvaRo.WPF.Charting
 							}
 							else
 							{
-								float lineX2 = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
+								float lineX2 = (float)(lineSeriesCursor.m_rectVerticalLine.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
 								global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi lineGeometry2 = this.m_rdGDI.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
 								{
-									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.rblsb.Top),
-									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.rblsb.Bottom)
+									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.m_rectVerticalLine.Top),
+									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.m_rectVerticalLine.Bottom)
 								}, true, lineSeriesCursor.m_lineStyle, false);
 								this.m_rdGDI.DrawWithDrawData(lineGeometry2, true);
 								if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)

@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting
                                 if (title.m_rectTextMeasured == RectangleRD.Empty)
                                     title.m_rectTextMeasured = rbjbe(title.m_strTitleText, font);
 
-                                if (title.rbkqd)
+                                if (title.m_bDraggedByUser)
                                     sector.m_pointTitle = axis.rbrnh(title);
 
 

@@ -66,10 +66,26 @@ namespace ElvaRo.WPF.Charting
 		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listTextsDrawAnnotationsXY = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		internal int m_iRenderEngine = -1;
 
+		// The clamp range for line end coordinates before they go to the engine: the GDI device's values
+		// (RenderDeviceGDIPlus MIN_/MAX_COORDINATE_ON_CLIP; 016's chart declares the same pair).
+		private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
+		private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;
+
 		// The map's "powered by" footer annotation and the links that a click on it opens (016 names; the
 		// footer draw fills both, and stays away while the annotation is null).
 		internal Annotations.AnnotationXY m_annotationMapPowered;
 		internal System.Collections.Generic.List<string> m_listMapPoweredLinks = new System.Collections.Generic.List<string>();
+
+		// The map's labels and city shapes of the current frame, parallel lists filled and cleared together
+		// (016 m_listMapItemNames, m_listMapItemNameRectangles, m_listMapItemNameRectangleAngles, m_listMapItemNameShadows,
+		// m_listMapItemNameRectangleLayers, m_listCityShapeDrawData, m_listMapItemTitles).
+		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbjee = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD> rbjef = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD>();
+		internal System.Collections.Generic.List<double> rbjeg = new System.Collections.Generic.List<double>();
+		internal System.Collections.Generic.List<TextShadow> rbjeh = new System.Collections.Generic.List<TextShadow>();
+		internal System.Collections.Generic.List<int> rbjei = new System.Collections.Generic.List<int>();
+		internal System.Collections.Generic.List<DrawData> rbjej = new System.Collections.Generic.List<DrawData>();
+		internal System.Collections.Generic.List<Maps.MapItemTitle> rbjek = new System.Collections.Generic.List<Maps.MapItemTitle>();
 
 		// The common properties of the multi-series (block) rendering, rebuilt when the series count changes.
 		internal ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties rbjft;

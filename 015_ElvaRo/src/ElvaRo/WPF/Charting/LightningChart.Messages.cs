@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (rethrow || (severity >= MessageSeverity.Critical && m_chartOptions != null && m_chartOptions.m_bThrowOnError))
 			{
-				throw new ChartException(info.ToString(), exception);
+				throw new ChartException(this, info, true);
 			}
 		}
 	}

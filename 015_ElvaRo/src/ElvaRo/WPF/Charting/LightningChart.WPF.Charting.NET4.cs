@@ -45,14 +45,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 
                 // An assigned axis index that cannot be resolved is a hard error and stops
                 // rendering of every later line as well.
-                if (!this.m_viewXY.rblyt(constantLine)) {
+                if (!this.m_viewXY.AssignSeriesXAxis(constantLine)) {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(69057), false);
                 }
 
                 // Each call draws only the lines whose X axis is the given one, so this method
                 // runs once per X axis and each line is drawn on exactly one of those calls.
                 if (constantLine.m_axisX == axisX) {
-                    if (!this.m_viewXY.rblyu(constantLine)) {
+                    if (!this.m_viewXY.AssignSeriesYAxis(constantLine)) {
                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(68999), false);
                     }
 

@@ -277,9 +277,9 @@ namespace ElvaRo.WPF.Charting
      pls.SetNewParent(m_viewXY);
     // Axis indexes that cannot be resolved are treated as a configuration error and stop
     // rendering. Negative indexes were already skipped above.
-    if (!m_viewXY.rblyt(pls))
+    if (!m_viewXY.AssignSeriesXAxis(pls))
      throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global_tawgm.rbqwg(80656), false);
-    if (!m_viewXY.rblyu(pls))
+    if (!m_viewXY.AssignSeriesYAxis(pls))
      throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global_tawgm.rbqwg(80594), false);
     ElvaRo.WPF.Charting.Axes.AxisY axisY = pls.m_axisY;
     if (axisY == null)

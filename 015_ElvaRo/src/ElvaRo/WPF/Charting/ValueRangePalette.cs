@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting {
 					SurfaceSeries3DBase surface = m_Parent as SurfaceSeries3DBase;
 					// A reversed axis appends an extra step at MinValue. In bands mode every color
 					// then shifts up one slot, so each band takes the color of the step below it.
-					if( (surface.rbmov != null) && surface.rbmov.m_bReversed) {
+					if( (surface.m_axisY != null) && surface.m_axisY.m_bReversed) {
 						PointDouble3D pt = new PointDouble3D( 0, this.m_dMinValue, 0);
 						maxValue = (surface.m_Parent as View3D).rbmtx(pt.X, pt.Y, pt.Z, surface).Y;
 						PaletteStep ps = new PaletteStep(this);

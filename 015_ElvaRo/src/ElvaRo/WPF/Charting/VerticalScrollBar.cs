@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting {
 		internal override void rbriy(ChartNode node) {
 			// The bar is removed from the chart's vertical scroll bar list only when rbfhb is set
 			// and the owner chain is complete.
-			if( IsDisposed && (m_Parent != null) && (m_Parent.Chart != null) && (m_Parent.Chart.m_listVerticalScrollBars != null) ) {
+			if( m_bIsDisposedByOwner && (m_Parent != null) && (m_Parent.Chart != null) && (m_Parent.Chart.m_listVerticalScrollBars != null) ) {
 				m_Parent.Chart.m_listVerticalScrollBars.Remove( (VerticalScrollBar)node );
 			}
 		}

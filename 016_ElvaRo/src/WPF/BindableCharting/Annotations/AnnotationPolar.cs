@@ -1,5 +1,6 @@
 // Joined from 018_ElvaRoWPFChartingMVVM/src/Annotations/AnnotationPolar.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
@@ -9,6 +10,8 @@ using System.Windows;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation for ViewPolar.
     /// </summary>
@@ -82,7 +85,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <param name="axis">ChartTools polar axis owner.</param>
         public AnnotationPolar(ViewPolar owner, AxisPolar axis) : base(owner)
         {
-            AssignedPolarAxis = axis;
+            m_axisPolar = axis;
             if (owner != null)
             {
                 // IndexOf gives -1 when the axis is not in the view's list, which is the same
@@ -190,29 +193,29 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {
                 return false;
             }
-            // The base call must come first because OwnerChart, used below, depends on the owner
+            // The base call must come first because m_chart, used below, depends on the owner
             // being set.
             bool result = base.SetSubNodeOwners(owner);
             bool bAxisAssigned = false;
-            if (OwnerChart.m_viewPolar == null || OwnerChart.m_viewPolar.m_listAxesPolar == null)
+            if (m_chart.m_viewPolar == null || m_chart.m_viewPolar.m_listAxesPolar == null)
             {
                 return true;
             }
 
             // Resolves a pending index once the chart is loaded; the index is not range checked
             // here, so an index past the end of the axis list throws.
-            if (AssignedPolarAxis == null && OwnerChart.IsLoaded(false) && m_iAssignPolarAxisIndex >= 0)
+            if (m_axisPolar == null && m_chart.IsValidRef(false) && m_iAssignPolarAxisIndex >= 0)
             {
-                AssignedPolarAxis = OwnerChart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 bAxisAssigned = true;
             }
 
             // When the axis was already held, the stored index is refreshed from its current place
             // in the list, so removing or reordering axes keeps the index accurate; it becomes -1
             // if the axis is gone.
-            if (!bAxisAssigned && AssignedPolarAxis != null && OwnerChart.IsLoaded(false))
+            if (!bAxisAssigned && m_axisPolar != null && m_chart.IsValidRef(false))
             {
-                m_iAssignPolarAxisIndex = OwnerChart.m_viewPolar.m_listAxesPolar.IndexOf(AssignedPolarAxis);
+                m_iAssignPolarAxisIndex = m_chart.m_viewPolar.m_listAxesPolar.IndexOf(m_axisPolar);
             }
             if (m_pnTargetAxisValues != null)
             {
@@ -233,7 +236,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {
                 // Without an axis, a target in axis values has no place on screen, so it falls
                 // back to the origin (0, 0).
-                if (AssignedPolarAxis == null)
+                if (m_axisPolar == null)
                 {
                     coord.X = 0;
                     coord.Y = 0;
@@ -241,8 +244,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 }
                 // The out values come back in the order height then width, matching the argument
                 // order AxisValuesToCoord expects.
-                AssignedPolarAxis.GetRenderArea(out double height, out double iWidth);
-                AssignedPolarAxis.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetRenderArea(out double height, out double iWidth);
+                m_axisPolar.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -263,10 +266,10 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             PointFloat coord;
             coord.X = 0;
             coord.Y = 0;
-            if (m_locationCoordSystem == CoordinateSystem.AxisValues && AssignedPolarAxis != null)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisPolar != null)
             {
-                AssignedPolarAxis.GetRenderArea(out double height, out double iWidth);
-                AssignedPolarAxis.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetRenderArea(out double height, out double iWidth);
+                m_axisPolar.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -336,13 +339,13 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// Assumes an assigned axis; half the render width is passed to CoordToAxisValues, and
         /// coordinates are truncated to whole pixels.
         /// </summary>
-        protected override void SetLocationFromAxisValues(PointFloat Coords)
+        protected override void SetLocationFromAxisValues(ElvaRo.WPF.BindableCharting.PointFloat Coords)
         {
-            double iWidth = AssignedPolarAxis.RenderWidth / 2;
-            AssignedPolarAxis.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
+            double iWidth = m_axisPolar.RenderWidth / 2;
+            m_axisPolar.CoordToValue((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
-            m_locationAxisValues.m_dAngle = dAngle;
+            m_locationAxisValues.m_Angle = dAngle;
             m_locationAxisValues.Amplitude = dAmplitude;
             m_locationAxisValues.NotifyValueChanged();
         }
@@ -355,16 +358,16 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// </summary>
         private bool AssignPolarAxis(int index)
         {
-            if (OwnerChart.IsLoaded(false))
+            if (m_chart.IsValidRef(false))
             {
-                AxisPolar previousAxis = AssignedPolarAxis;
+                AxisPolar previousAxis = m_axisPolar;
                 if (index == -1)
                 {
-                    AssignedPolarAxis = null;
+                    m_axisPolar = null;
                 }
-                else if (index >= 0 && index < (OwnerChart.m_viewPolar.m_listAxesPolar).Count)
+                else if (index >= 0 && index < (m_chart.m_viewPolar.m_listAxesPolar).Count)
                 {
-                    AssignedPolarAxis = ((OwnerChart.m_viewPolar.m_listAxesPolar))[index];
+                    m_axisPolar = ((m_chart.m_viewPolar.m_listAxesPolar))[index];
                 }
                 else
                 {
@@ -374,7 +377,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 }
 
                 m_iAssignPolarAxisIndex = index;
-                if (AssignedPolarAxis != previousAxis)
+                if (m_axisPolar != previousAxis)
                 {
                     return true;
                 }
@@ -384,14 +387,14 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         }
         protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
         {
-            if (AssignedPolarAxis != null)
+            if (m_axisPolar != null)
             {
-                double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                double iWidth = m_axisPolar.RenderWidth / 2;
                 // The new position is the render location at button-down plus the mouse movement
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
-                AssignedPolarAxis.CoordToAxisValues((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
-                m_locationAxisValues.m_dAngle = dAngle;
+                m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
+                m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
             }
@@ -402,13 +405,13 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             PointFloat offset;
             offset = m_pnLocationRenderOffset;
 
-            if (AssignedPolarAxis != null)
+            if (m_axisPolar != null)
             {
-                double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                double iWidth = m_axisPolar.RenderWidth / 2;
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
-                AssignedPolarAxis.CoordToAxisValues(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
-                m_locationAxisValues.m_dAngle = dAngle;
+                m_axisPolar.CoordToValue(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
+                m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
             }
@@ -418,13 +421,13 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (AssignedPolarAxis != null)
+                if (m_axisPolar != null)
                 {
-                    double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                    double iWidth = m_axisPolar.RenderWidth / 2;
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
-                    AssignedPolarAxis.CoordToAxisValues((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
-                    m_pnTargetAxisValues.m_dAngle = dAngle;
+                    m_axisPolar.CoordToValue((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
+                    m_pnTargetAxisValues.m_Angle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
                     m_pnTargetAxisValues.NotifyValueChanged();
                 }
@@ -460,7 +463,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {
                 TargetChangedByUserPolarEventArgs args = new TargetChangedByUserPolarEventArgs();
                 args.Annotation = this;
-                args.Angle = m_pnTargetAxisValues.m_dAngle;
+                args.Angle = m_pnTargetAxisValues.m_Angle;
                 // Handlers may set CancelRendering, and the value is copied back through the ref
                 // parameter to the caller.
                 args.CancelRendering = cancelRendering;
@@ -476,7 +479,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {
                 LocationAxisValuesChangedByUserPolarEventArgs args = new LocationAxisValuesChangedByUserPolarEventArgs();
                 args.Annotation = this;
-                args.Angle = m_locationAxisValues.m_dAngle;
+                args.Angle = m_locationAxisValues.m_Angle;
                 args.CancelRendering = cancelRendering;
                 args.Radius = m_locationAxisValues.Amplitude;
                 LocationAxisValuesChangedByUser(this, args);

@@ -66,15 +66,19 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// </summary>
         public AnnotationRoundSizing Sizing
         {
-            set
-            {
-                m_sizing = value;
-                ChildPropertyChanged(this, this, 0u, String.Empty);
-            }
-            get
-            {
-                return m_sizing;
-            }
+            get { return (AnnotationRoundSizing)GetValue(SizingProperty); }
+            set { SetValue(SizingProperty, value); }
+        }
+
+        /// <summary>Dependency property for <see cref="Sizing"/> (AnnotationPolar and AnnotationSmith set it in Construct).</summary>
+        public static readonly System.Windows.DependencyProperty SizingProperty = System.Windows.DependencyProperty.Register("Sizing",
+            typeof(AnnotationRoundSizing), typeof(AnnotationRound), new System.Windows.PropertyMetadata(default(AnnotationRoundSizing), OnSizingChanged));
+
+        internal static void OnSizingChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            AnnotationRound annotation = (AnnotationRound)d;
+            annotation.m_sizing = (AnnotationRoundSizing)e.NewValue;
+            annotation.ChildPropertyChanged(annotation, annotation, 0u, String.Empty);
         }
 
         internal override SizeFloat GetSizeInScreenCoordinates(double w, double h, int sweepPageIndex = 0)

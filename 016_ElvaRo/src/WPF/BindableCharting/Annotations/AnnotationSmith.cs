@@ -6,9 +6,12 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 
     /// <summary>
     /// Annotation for ViewSmith.
@@ -116,9 +119,9 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
             // Resolves the axis lazily for annotations created without one, so the coordinate
             // conversions have something to use.
-            if (m_axisSmith == null && ChartUtils.IsChartValid(m_ownerChart, false))
+            if (m_axisSmith == null && ChartUtils.IsChartValid(m_chart, false))
             {
-                m_axisSmith = m_ownerChart.m_viewSmith.Axis;
+                m_axisSmith = m_chart.m_viewSmith.Axis;
             }
 
             // Non-short-circuit OR, so the target point is always re-linked even when the base
@@ -258,7 +261,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <summary>
         /// Location axis values converted from screen coordinates.
         /// </summary>
-        protected override void SetLocationFromAxisValues(PointFloat Coords)
+        protected override void SetLocationFromAxisValues(ElvaRo.WPF.BindableCharting.PointFloat Coords)
         {
             double xval;
             double yval;

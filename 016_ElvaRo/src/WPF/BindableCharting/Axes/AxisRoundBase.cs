@@ -949,7 +949,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		[NonSerialized]
 		internal double m_diameter;
 		[NonSerialized]
-		internal List<TickTextData> m_tickTextDataAngular;
+		internal List<BatchTextDrawItem> m_listAngleTexts;
 		internal double m_dAngleScaleNib;
 		internal RoundGridTickmarkLocation m_tickMarkLocation;
 		internal AngularUnits m_angularUnitDisplay;
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>Set when the chart creates the axis itself (as on AxisBase).</summary>
 		internal bool m_bCreatedInternally;
 		internal WpfFont m_labelsFontRef;
-		internal CoreFont m_labelsFont;
+		internal SharedFont m_labelsFont;
 
 		[NonSerialized]
 		internal int m_iTicktextHeight = 10;
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// Reset to the default order, not read back from the dependency property.
 			_gridVisibilityOrder = defaultGridVisibilityOrder;
 			m_diameter = 0;
-			m_tickTextDataAngular = null;
+			m_listAngleTexts = null;
 			m_rectAxisLine = new RectangleRD();
 			m_rectAmplitudeScaleMin = new RectangleRD();
 			m_rectAmplitudeScaleMax = new RectangleRD();
@@ -1252,9 +1252,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				{
 					m_gridOptionsAngular.Dispose();
 				}
-				if (m_tickTextDataAngular != null)
+				if (m_listAngleTexts != null)
 				{
-					ExtensionsClass.DisposeAllAndClear(m_tickTextDataAngular);
+					ExtensionsClass.DisposeAllAndClear(m_listAngleTexts);
 				}
 				if (m_scaleNib != null)
 				{
@@ -1266,7 +1266,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_cursorCircDrag = null;
 			m_cursorNibScaleDrag = null;
 			m_scaleNib = null;
-			m_tickTextDataAngular = null;
+			m_listAngleTexts = null;
 			m_gridOptionsAngular = null;
 			m_units = null;
 			m_title = null;
@@ -1841,7 +1841,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			float dFromBorderOrigin = (float)(((m_ViewBase?.ViewWidth ?? 0) - m_diameter) / 2);
 
 			double magicScaler = 1;
-			CoreFont labelsFont = m_labelsFont;
+			SharedFont labelsFont = m_labelsFont;
 			m_rectTextMeasured = m_chart.MeasureText(
 				StringTable.Get(97507),
 				labelsFont);
@@ -1963,11 +1963,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			double diamDiffCounterDivs = renderRadius;
 			// The previous label set is disposed on every rebuild. Only labels built in this pass
 			// remain.
-			if (m_tickTextDataAngular != null)
+			if (m_listAngleTexts != null)
 			{
-				ExtensionsClass.DisposeAllAndClear(m_tickTextDataAngular);
+				ExtensionsClass.DisposeAllAndClear(m_listAngleTexts);
 			}
-			m_tickTextDataAngular = new List<TickTextData>();
+			m_listAngleTexts = new List<BatchTextDrawItem>();
 
 			// calculate tick offset
 			double tickOffset = 0;
@@ -2146,18 +2146,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 						ColorRD gridcol = m_gridOptionsAngular.VisualColor;
 						if (correctSize)
 						{
-							TickTextData textData = new TickTextData(
+							BatchTextDrawItem textData = new BatchTextDrawItem(
 								this,
 								null,
 								tickText,
 								diamEndDivs,
-								RenderTools.ToTextFont(labelsFont),
+								labelsFont,
 								gridcol,
-								TextAlignmentRD.Center,
-								TextAlignmentRD.Center,
+								Alignment.Center,
+								Alignment.Center,
 								tickTextAngle,
 								ref size);
-							m_tickTextDataAngular.Add(textData);
+							m_listAngleTexts.Add(textData);
 						}
 					}
 

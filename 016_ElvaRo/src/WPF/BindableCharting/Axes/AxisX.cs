@@ -2634,7 +2634,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Stores the pan start and current values for zoom-rectangle adjusting, and which end is
         /// nearer the axis anchor. Broken axes use the gap-aware conversion.
         /// </summary>
-        internal void SetPanningDataValues(PointFloat panStartPoint, PointFloat panCurrentPoint)
+        internal void TouchZoomInitialize(ElvaRo.RenderingDefinitions.PointFloat panStartPoint, ElvaRo.RenderingDefinitions.PointFloat panCurrentPoint)
         {
             if (m_bZoomingEnabled)
             {
@@ -2655,7 +2655,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         }
 
         /* Adjust the axis according to zooming rectangle */
-        internal void AdjustValuesByZoomingRectangle(PointFloat panStartPoint, PointFloat panCurrentPoint, PointFloat zoomRectStartPoint, PointFloat zoomRectEndpoint)
+        internal void TouchZoom(ElvaRo.RenderingDefinitions.PointFloat panStartPoint, ElvaRo.RenderingDefinitions.PointFloat panCurrentPoint, ElvaRo.RenderingDefinitions.PointFloat zoomRectStartPoint, ElvaRo.RenderingDefinitions.PointFloat zoomRectEndpoint)
         {
             if (m_bZoomingEnabled)
             {

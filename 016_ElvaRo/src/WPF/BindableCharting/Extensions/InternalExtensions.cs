@@ -245,6 +245,12 @@ namespace ElvaRo.Common.InternalExtensions
             return ToRD(pf);
         }
 
+        /// <summary> The series-side double point as the engine-side one (MathRoutines' RD wrappers). </summary>
+        static internal ElvaRo.RenderingDefinitions.PointDouble2D RDConv(this ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D p)
+        {
+            return new ElvaRo.RenderingDefinitions.PointDouble2D(p.X, p.Y);
+        }
+
         static internal RDPoint[] RDConv(this PointFloat[] pf)
         {
             var Dest = new RDPoint[pf.Length];

@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			// series.
 			m_barRenderingData = new XYBarRenderingData(this);
 			
-			m_colorBorderUI = ColorTools.ToColor(m_colorBorderRD);
+			m_colorBorderUI = (m_colorBorder).ToPlatColor();
 
 			CreateFill();
 			CreateShadow();
@@ -506,8 +506,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			// not leave the old sub-objects undisposed.
 			if (m_fill != null) m_fill.Dispose();
 			m_fill = new Fill(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_color, ColorTools.ToColorRD(DefaultColors.DefaultColor), ref m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_gradientColor, ColorTools.ToColorRD(DefaultColors.DefaultColor), ref m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_color, (DefaultColors.DefaultColor).ToColorRD(), ref m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_gradientColor, (DefaultColors.DefaultColor).ToColorRD(), ref m_fill.m_colorGradientUI);
 		}
 
         private void CreateShadow()
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         private void SetBorderColor(Color color)
 		{
 			m_colorBorderUI = color;
-			m_colorBorderRD = ColorTools.ToColorRD(m_colorBorderUI);
+			m_colorBorder = (m_colorBorderUI).ToColorRD();
         }
 
         #region Multiple value management
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// update m_rects pointer/struct with visible rectangles (m_rectangles)
         /// here to reduce complexity of the function IsPositionOver()
         /// </summary>
-        internal void UpdateVisibleBars(RectangleRD visibleSegmentRect)
+        internal void CopyRenderingRectsToMouseRectContainer(RectangleRD visibleSegmentRect)
         {
             // The visible rectangles are appended to m_rects without clearing it first; the list
             // is cleared elsewhere, in FreeDrawData.
@@ -889,21 +889,21 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// </summary>
 		/// <param name="position">Position of the rectangles</param>
 		/// <param name="count">Cout of the rectangles</param>
-		internal void RemoveRectangles(int position, int count)
+		internal void RemoveFills(int position, int count)
 		{
 			int removedCount = count;
 			// The count is limited to the list length, but position is not checked; a position
 			// near the end can still go past it.
-			if (m_barRenderingData.m_rectanglesDataCursor.Count < count) removedCount = m_barRenderingData.m_rectanglesDataCursor.Count;
+			if (m_barRenderingData.m_fills.Count < count) removedCount = m_barRenderingData.m_fills.Count;
 
 			int removedIndex = position;
 			for (int i = 0; i < removedCount; i++)
 			{
 				// Each removed rectangle is disposed before the range is taken out of the list.
-				m_barRenderingData.m_rectanglesDataCursor[removedIndex++].Dispose();
+				m_barRenderingData.m_fills[removedIndex++].Dispose();
 			}
 
-            m_barRenderingData.m_rectanglesDataCursor.RemoveRange(position, removedCount);
+            m_barRenderingData.m_fills.RemoveRange(position, removedCount);
 		}
 
 
@@ -1275,7 +1275,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 		internal double m_dBorderWidth = 1.0;
 		[NonSerialized]
-		internal ColorRD m_colorBorderRD = ColorRD.FromArgb(128, ColorRD.Black);
+		internal ColorRD m_colorBorder = ColorRD.FromArgb(128, ColorRD.Black);
 		internal SeriesTitle m_title;
 		internal Fill m_fill;
 		internal BarLabelsStyle m_labelStyle;
@@ -1286,6 +1286,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		internal double m_dBaseLevel;
 		[NonSerialized]
 		internal XYBarRenderingData m_barRenderingData;
+		/// <summary>Shadow rectangles of the bars; built and drawn by the chart (LightningChart.28).</summary>
+		[NonSerialized]
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddBarShadows;
 		internal Fill m_fillLegendIcon;
 		[NonSerialized]
 		internal WorkerThread m_threadLoadValuesFromCSV;

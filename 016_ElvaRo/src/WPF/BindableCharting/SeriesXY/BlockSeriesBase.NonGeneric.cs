@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 m_title?.Dispose();
                 naucm?.Dispose();
-                naucl?.Dispose();
+                m_ddLegendIconLine?.Dispose();
                 if (m_listSeriesEventMarkers != null)
                 {
                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_listSeriesEventMarkers);
@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             m_title = null;
             naucm = null;
-            naucl = null;
+            m_ddLegendIconLine = null;
             m_listSeriesEventMarkers = null;
         }
         #region --- Construct ---
@@ -956,7 +956,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 nauax = numn;
                 double max = min + w;
                 int hit = GetIndexBelowOrAtX(max, out nn, out numn);
-                nauaz = hit - first + 1;
+                m_iPointCountToRender = hit - first + 1;
                 nauav = nn;
             }
             else
@@ -1341,7 +1341,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             else
             {
                 transforms[seriesIndex] = new float[4];
-                nauaz = 0;
+                m_iPointCountToRender = 0;
                 m_iBinCountToRender = 0;
             }
             // Binned mode hands the bin ring to the renderer: vertex count is two per bin, and the
@@ -1371,7 +1371,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 renderData.NewEndIndex[seriesIndex] = nauav;
                 renderData.AxisMin[seriesIndex, 0] = minX;
                 renderData.RenderIndex[seriesIndex] = nauax;
-                renderData.RenderCount[seriesIndex] = nauaz;
+                renderData.RenderCount[seriesIndex] = m_iPointCountToRender;
                 renderData.RequireRefresh = m_bRefreshAllDDFromBlocks;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
@@ -1494,7 +1494,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             if (pointsPerPixelInt != m_iPointsPerPixel) m_iPointsPerPixel = pointsPerPixelInt;
             return pointsPerPixel;
         }
-        internal bool inhwj(double minX, double maxX)
+        internal bool IsAtLeastOneSeriesMarkerVisible(double minX, double maxX)
         {
             if (m_listSeriesEventMarkers != null && 0 < m_listSeriesEventMarkers.Count)
             {
@@ -1627,7 +1627,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 throw new ObjectDisposedException(StringTable.Get(11626), StringTable.Get(11612));
             }
-            inhxt();
+            ClearInt();
             InvalidateChart(0u, "");
         }
         /// <summary>
@@ -1635,7 +1635,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// concurrent readers see the busy flag and throw. With reset the block table is
         /// reallocated and draw buffers are fully freed.
         /// </summary>
-        internal virtual void inhxt(bool reset = true)
+        internal virtual void ClearInt(bool reset = true)
         {
             lock (m_lockPointsChanged)
             {
@@ -1666,8 +1666,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 }
                 ModifyingDataPoints(StringTable.Get(11495), false);
             }
-            naucn[0] = true;
-            naucn[1] = true;
+            m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
+            m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             FreeDrawData(reset);
         }
         internal override long GetPointCountLong()
@@ -1728,12 +1728,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 var max = GetIndexBelowOrAtX(val2, out _, out _);
                 // One extra sample on each side keeps the lines to off-screen neighbours drawn;
                 // the count is capped at the samples that remain.
-                nauaz = max - min + 2;
-                if (m_iActualPointCount <= min + nauaz - 1)
+                m_iPointCountToRender = max - min + 2;
+                if (m_iActualPointCount <= min + m_iPointCountToRender - 1)
                 {
-                    nauaz = m_iActualPointCount - min;
+                    m_iPointCountToRender = m_iActualPointCount - min;
                 }
-                if (0 < nauaz)
+                if (0 < m_iPointCountToRender)
                 {
                     double firstX = GetSeriesXFromIndex(min);
                     float yReference = m_chart.m_iMarginLeft;
@@ -1754,11 +1754,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 if (m_iBinCountToRender <= 0) return;
                 double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
                 m_iDrawStartIndex = 0;
-                nauaz = m_iBinCountToRender;
+                m_iPointCountToRender = m_iBinCountToRender;
                 if (grabVisible)
                 {
                     // With visible grabbing two vertices are counted per bin.
-                    nauaz *= 2;
+                    m_iPointCountToRender *= 2;
                 }
                 double xRange = maxX - minX;
                 float yReference2 = m_chart.m_iMarginLeft;
@@ -1935,6 +1935,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <summary>X and Y pixel edges the digital series' rectangles start from (DigitalLineSeries sets them, LanneRen.15 reads them).</summary>
         internal float m_fEdgeHorizontal;
         internal float m_fEdgeVertical;
+        /// <summary>Data index the data cursor was last solved to (LanneRen_Rendering), -1 for none.</summary>
+        [NonSerialized]
+        internal int m_iLastCursoredDataIndex = -1;
         [System.NonSerialized]
         internal int naubp;
         [System.NonSerialized]
@@ -1948,15 +1951,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.NonSerialized]
         internal bool m_bRefreshAllDDFromBlocks = true;
         [System.NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData naucl;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
         [System.NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData naucm;
         [System.NonSerialized]
-        internal bool[] naucn = new bool[2] { true, true };
+        internal bool[] m_aHasPointsChangedSinceLastDrawdataUpdate = new bool[2] { true, true };
         [System.NonSerialized]
         internal bool m_bPointsAddedSinceCursorResolverFullUpdate = true;
         [System.NonSerialized]
-        internal bool naucp = false;
+        internal bool m_bAddedPointsWithoutInvalidatingChart = false;
         [System.NonSerialized]
         internal float naucq = float.MinValue;
         [System.NonSerialized]
@@ -1985,7 +1988,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [NonSerialized]
         internal int m_iDrawStartIndex;
         [NonSerialized]
-        internal int nauaz;
+        internal int m_iPointCountToRender;
         [NonSerialized]
         internal int m_iStartBlockIndexForReader;
         [NonSerialized]

@@ -2785,7 +2785,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
     #region ITrackable
 
-    internal int GetActivePageIndex()
+    internal override int GetActivePageIndex()
     {
       if (null == m_axisX)
       {

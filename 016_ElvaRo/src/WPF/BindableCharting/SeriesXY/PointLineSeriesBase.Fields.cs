@@ -152,5 +152,54 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         [NonSerialized]
         internal int m_texturePointsPixels;
+
+        /// <summary>
+        /// Vertex buffer of the first line page; the chart stores and disposes it (LightningChart.22).
+        /// </summary>
+        [NonSerialized]
+        internal object m_vbPage0;
+
+        /// <summary>
+        /// Index of the line and point draw data page for the X axis' active range, in the form of
+        /// HighLowSeriesBase.GetActivePageIndex (015's copy of this class holds the same as rbnlp): while the
+        /// axis scrolls there is one page, index 0; otherwise a page is added when none holds the range.
+        /// </summary>
+        internal virtual int GetActivePageIndex()
+        {
+            if (m_axisX == null)
+            {
+                return -1;
+            }
+            if (m_ddLineList0 == null)
+            {
+                m_ddLineList0 = new List<PagedDrawData>();
+            }
+            if (m_ddPointsList0 == null)
+            {
+                m_ddPointsList0 = new List<PagedDrawData>();
+            }
+            if (m_axisX.m_enumScrollMode != Axes.XAxisScrollMode.None)
+            {
+                if (m_ddLineList0.Count < 1)
+                {
+                    m_ddLineList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+                }
+                if (m_ddPointsList0.Count < 1)
+                {
+                    m_ddPointsList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+                }
+                return 0;
+            }
+            for (int i = 0; i < m_ddLineList0.Count; i++)
+            {
+                if (m_ddLineList0[i].Contains(m_axisX.m_activeAxisRange))
+                {
+                    return i;
+                }
+            }
+            m_ddLineList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+            m_ddPointsList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+            return m_ddLineList0.Count - 1;
+        }
     }
 }

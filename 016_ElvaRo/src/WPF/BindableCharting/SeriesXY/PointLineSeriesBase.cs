@@ -747,15 +747,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_iLastProcessedIndex = -1;
 		}
 
-		internal virtual List<PointFloat[]> GetLineCoordinates(double xMin, double xMax, int firstIndex, int lastIndex,
+		internal virtual List<PointFloat[]> LinePointsToCoords(double xMin, double xMax, int firstIndex, int lastIndex,
 		                                           int coordStart, int coordEnd, double coordScale, int sweepPageIndex,
 		                                           double coordOffset, bool incremental, out List<int[]> lineDataPointIndices, bool ignoreChangedPointsWhenCached = true)
 		{
 			int[] dataPointIndicesOut;
-			return GetLineCoordinates(xMin, xMax, firstIndex, lastIndex, coordStart, coordEnd, coordScale, sweepPageIndex, coordOffset, out dataPointIndicesOut, incremental, out lineDataPointIndices, ignoreChangedPointsWhenCached);
+			return LinePointsToCoords(xMin, xMax, firstIndex, lastIndex, coordStart, coordEnd, coordScale, sweepPageIndex, coordOffset, out dataPointIndicesOut, incremental, out lineDataPointIndices, ignoreChangedPointsWhenCached);
 		}
 
-		internal virtual List<PointFloat[]> GetLineCoordinates(double xMin, double xMax, int firstIndex, int lastIndex,
+		internal virtual List<PointFloat[]> LinePointsToCoords(double xMin, double xMax, int firstIndex, int lastIndex,
 		                                           int coordStart, int coordEnd, double coordScale, int sweepPageIndex,
 		                                           double coordOffset, out int[] dataPointIndicesOut, bool incremental, out List<int[]> lineDataPointIndices, bool ignoreChangedPointsWhenCached = true)
 		{
@@ -764,15 +764,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			return null;
 		}
 
-		internal virtual PointFloat[] GetPointCoordinates(double xMin, double xMax, int firstIndex, int lastIndex,
+		internal virtual PointFloat[] PointsToCoords(double xMin, double xMax, int firstIndex, int lastIndex,
 		                                     int coordStart, int coordEnd, double coordScale, int sweepPageIndex,
 		                                     double coordOffset)
 		{
 			int[] dataPointIndicesOut;
-			return GetPointCoordinates(xMin, xMax, firstIndex, lastIndex, coordStart, coordEnd, coordScale, sweepPageIndex, coordOffset, out dataPointIndicesOut);
+			return PointsToCoords(xMin, xMax, firstIndex, lastIndex, coordStart, coordEnd, coordScale, sweepPageIndex, coordOffset, out dataPointIndicesOut);
 		}
 
-		internal virtual PointFloat[] GetPointCoordinates(double xMin, double xMax, int firstIndex, int lastIndex,
+		internal virtual PointFloat[] PointsToCoords(double xMin, double xMax, int firstIndex, int lastIndex,
 		                                     int coordStart, int coordEnd, double coordScale, int sweepPageIndex,
 		                                     double coordOffset, out int[] dataPointIndicesOut)
 		{

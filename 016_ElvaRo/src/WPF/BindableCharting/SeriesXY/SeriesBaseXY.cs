@@ -9,6 +9,7 @@ using System.Windows.Media;
 
 using ElvaRo.RenderingDefinitions;
 using InternalEnums = ElvaRo.Common.InternalEnums;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;

@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.Titles
 {
@@ -121,7 +122,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             // The shadow offset's own method pushes the field offsets into its properties. It must
             // run after the offsets are set above.
-            m_shadow.m_offset.mtucq();
+            m_shadow.m_offset.UpdateDPValues();
             SetCurrentValue(VisibleProperty, m_bVisible);
             SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);

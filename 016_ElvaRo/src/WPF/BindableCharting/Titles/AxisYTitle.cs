@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.Titles
 {
@@ -118,7 +119,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_colorUI);
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             // The shadow offset is pushed into its properties after its fields are set.
-            m_shadow.m_offset.mtucq();
+            m_shadow.m_offset.UpdateDPValues();
             SetCurrentValue(DistanceToAxisProperty, m_iDistanceFromAxis);
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
             SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);

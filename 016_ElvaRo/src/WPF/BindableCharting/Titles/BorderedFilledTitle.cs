@@ -15,6 +15,12 @@ namespace ElvaRo.WPF.BindableCharting.Titles
     [System.ComponentModel.Description("Bordered, filled title. Used for creating titles with borders and fill.")]
     public class BorderedFilledTitle : TitleBase
     {
+        /// <summary>
+        /// Axis values of the title centre captured when an auto-placed series title is locked
+        /// (SeriesTitle.LockAutoPosition); the chart draws a locked title there. NaN when unset.
+        /// </summary>
+        [NonSerialized] internal PointDouble m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
+
         #region DP
         //BorderProperty
         public static readonly DependencyProperty BorderProperty =

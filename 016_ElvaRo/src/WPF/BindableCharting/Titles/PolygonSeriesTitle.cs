@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (m_fontRef != null)
                 m_fontRef.Dispose();
             m_font = DefaultFonts.Create(FontUsage.PolygonSeriesTitle);
-            m_fontRef = tasnc.amtqa(m_font, this);
+            m_fontRef = m_font.ToPlatFont(this);
             SetCurrentValue(TitleBase.FontProperty, m_fontRef);
         }
 
@@ -319,34 +319,34 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         }
 
         /// <summary>
-        /// Locking pins the title at the integer centre of anbzg and zeroes anbyn, anbyo, amzbz and
-        /// amzca. Unlocking clears amzco and sets amzcn to NaN on both axes.
+        /// Locking pins the title at the integer centre of m_rectDraw and zeroes m_iDraggedOffsetStartX, m_iDraggedOffsetStartY, m_iMouseMoveOffsetFromDownX and
+        /// m_iMouseMoveOffsetFromDownY. Unlocking clears m_bDraggedByUser and sets m_pointMouseMoveValuePosition to NaN on both axes.
         /// </summary>
         private void SetLockAutoPosition(bool lockPosition)
         {
             m_bLockAutoPosition = lockPosition;
             if (m_bLockAutoPosition)
             {
-                anbyn = 0;
-                anbyo = 0;
-                amzbz = 0;
-                amzca = 0;
+                m_iDraggedOffsetStartX = 0;
+                m_iDraggedOffsetStartY = 0;
+                m_iMouseMoveOffsetFromDownX = 0;
+                m_iMouseMoveOffsetFromDownY = 0;
 
                 // The centre is computed in float and truncated toward zero. For example, X 10 and
                 // Width 31 give 10 + 15.5 = 25.5, which is stored as 25.
-                amzbv = (int)(anbzg.X + anbzg.Width / 2f);
-                amzbw = (int)(anbzg.Y + anbzg.Height / 2f);
-                amzbx = amzbv;
-                amzby = amzbw;
+                m_iDragStartItemPositionX = (int)(m_rectDraw.X + m_rectDraw.Width / 2f);
+                m_iDragStartItemPositionY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2f);
+                m_iMouseDownX = m_iDragStartItemPositionX;
+                m_iMouseDownY = m_iDragStartItemPositionY;
 
                 // Recomputes the same centre with the same truncation, so the drag position and
-                // amzbv/amzbw agree.
-                SetItemDragPosition((int)(anbzg.X + anbzg.Width / 2f), (int)(anbzg.Y + anbzg.Height / 2f), false);
+                // m_iDragStartItemPositionX/m_iDragStartItemPositionY agree.
+                SetItemDragPosition((int)(m_rectDraw.X + m_rectDraw.Width / 2f), (int)(m_rectDraw.Y + m_rectDraw.Height / 2f), false);
             }
             else
             {
-                amzco = false;
-                amzcn = new PointDouble2D(Double.NaN, Double.NaN);
+                m_bDraggedByUser = false;
+                m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(Double.NaN, Double.NaN);
             }
         }
         #endregion --- [Public PROPERTIES] ---

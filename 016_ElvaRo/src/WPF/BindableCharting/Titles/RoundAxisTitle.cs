@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         }
 
         /// <summary>
-        /// Hit test against anbzg, with edges inclusive. When a draw angle is set, the point is
+        /// Hit test against m_rectDraw, with edges inclusive. When a draw angle is set, the point is
         /// first turned by m_dDrawAngle about the rectangle centre, so the test runs against the
         /// unrotated rectangle.
         /// </summary>
@@ -111,14 +111,14 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (m_dDrawAngle != 0)
             {
                 // The centre is kept as a float. For example, Left 0 and Right 101 give 50.5.
-                float cx = (anbzg.Left + anbzg.Right) / 2f, cy = (anbzg.Top + anbzg.Bottom) / 2f;
+                float cx = (m_rectDraw.Left + m_rectDraw.Right) / 2f, cy = (m_rectDraw.Top + m_rectDraw.Bottom) / 2f;
                 PointFloat p = MathRoutines.Rotate(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dDrawAngle));
                 // The casts truncate toward zero, so a rotated coordinate of 12.9 is tested as 12.
                 x = (int)(p.X + cx);
                 y = (int)(p.Y + cy);
             }
             // An empty rectangle never matches, even for a point on its bounds.
-            if (anbzg != RectangleRD.Empty && anbzg.Left <= x && x <= anbzg.Right && anbzg.Top <= y && y <= anbzg.Bottom)
+            if (m_rectDraw != RectangleRD.Empty && m_rectDraw.Left <= x && x <= m_rectDraw.Right && m_rectDraw.Top <= y && y <= m_rectDraw.Bottom)
                 return true;
             
             return false;

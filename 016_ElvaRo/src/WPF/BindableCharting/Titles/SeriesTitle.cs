@@ -152,27 +152,27 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_bLockAutoPosition = value;
             if (m_bLockAutoPosition)
             {
-                // With an empty anbzj, locking only sets the flag. No position is captured, and
-                // anbyp keeps whatever it held before.
-                if (anbzj != RectangleRD.Empty)
+                // With an empty m_rectDraw, locking only sets the flag. No position is captured, and
+                // m_pointLockedValuePosition keeps whatever it held before.
+                if (m_rectDraw != RectangleRD.Empty)
                 {
-                    anbyn = 0;
-                    anbyo = 0;
-                    amzbz = 0;
-                    amzca = 0;
+                    m_iDraggedOffsetStartX = 0;
+                    m_iDraggedOffsetStartY = 0;
+                    m_iMouseMoveOffsetFromDownX = 0;
+                    m_iMouseMoveOffsetFromDownY = 0;
                     // The horizontal centre is shifted one pixel right and truncated by the int
                     // cast. For X 100 and Width 50 this gives 100 + 1 + 25 = 126.
-                    amzbv = (int)(anbzj.X + 1 + anbzj.Width / 2);
-                    amzbw = (int)(anbzj.Y + anbzj.Height / 2);
-                    double y = anbzj.Y + anbzj.Height / 2;
+                    m_iDragStartItemPositionX = (int)(m_rectDraw.X + 1 + m_rectDraw.Width / 2);
+                    m_iDragStartItemPositionY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2);
+                    double y = m_rectDraw.Y + m_rectDraw.Height / 2;
                     // This replaces the truncated value from the line above with a rounded one, so
-                    // amzbw, and amzby copied from it, hold the rounded centre. For X 100, Width
+                    // m_iDragStartItemPositionY, and m_iMouseDownY copied from it, hold the rounded centre. For X 100, Width
                     // 50, Y 20 and Height 16 the locked point is (126, 28).
-                    amzbw = (int)Math.Round(y);
-                    amzbx = amzbv;
-                    amzby = amzbw;
+                    m_iDragStartItemPositionY = (int)Math.Round(y);
+                    m_iMouseDownX = m_iDragStartItemPositionX;
+                    m_iMouseDownY = m_iDragStartItemPositionY;
                     // The screen centre is turned into axis values only for XY series. Other
-                    // owners leave anbyp unchanged.
+                    // owners leave m_pointLockedValuePosition unchanged.
                     if (m_owner is SeriesBaseXY)
                     {
                         SeriesBaseXY series = m_owner as SeriesBaseXY;
@@ -183,42 +183,42 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                         // has at least one X axis. If neither applies, x2 stays 0.
                         if (series.m_axisX != null)
                         {
-                            series.m_axisX.CoordToValue(amzbv, out x2, false, false);
+                            series.m_axisX.CoordToValue(m_iDragStartItemPositionX, out x2, false, false);
                         }
                         else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
                         {
-                            m_chart.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
+                            m_chart.m_viewXY.m_listXAxes[0].CoordToValue(m_iDragStartItemPositionX, out x2, false, false);
                         }
                         // The same fallback applies to Y: the series axis first, then the view's
                         // first Y axis, otherwise 0.
                         if (series.m_axisY != null)
                         {
-                            series.m_axisY.CoordToValue(amzbw, out y2, false);
+                            series.m_axisY.CoordToValue(m_iDragStartItemPositionY, out y2, false);
                         }
                         else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
                         {
-                            m_chart.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
+                            m_chart.m_viewXY.m_listYAxes[0].CoordToValue(m_iDragStartItemPositionY, out y2, false);
                         }
-                        anbyp = new PointDouble(x2, y2);
+                        m_pointLockedValuePosition = new PointDouble(x2, y2);
                     }
                 }
             }
             else
             {
-                // Unlocking clears amzco and marks the locked data point as unset with NaN in both
+                // Unlocking clears m_bDraggedByUser and marks the locked data point as unset with NaN in both
                 // coordinates.
-                amzco = false;
-                anbyp = new PointDouble(double.NaN, double.NaN);
+                m_bDraggedByUser = false;
+                m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
             }
         }
         /// <summary> Set item drag position. </summary>
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            // The base drag runs before amzco is set and before the conversion. If the owner is
+            // The base drag runs before m_bDraggedByUser is set and before the conversion. If the owner is
             // not an XY series, the exception is thrown after the base has already applied the
             // move.
             base.SetItemDragPosition(x, y, FinalPosition);
-            amzco = true;
+            m_bDraggedByUser = true;
             if (m_owner is SeriesBaseXY)
             {
                 SeriesBaseXY series = m_owner as SeriesBaseXY;
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 {
                     m_chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
                 }
-                amzcn = new PointDouble2D(x2, y2);
+                m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(x2, y2);
             }
             else
             {
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (o.m_bLockAutoPosition != NewValue)
             {
                 // The lock state is captured or cleared before the refresh, so the refresh sees
-                // the updated anbyp.
+                // the updated m_pointLockedValuePosition.
                 o.SetLockAutoPosition(NewValue);
                 o.InvalidateChart(0, null);
             }

@@ -3,6 +3,7 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using System;
 using System.ComponentModel;
 using System.Windows;
+using ElvaRo.Common.InternalExtensions; // IsValidRef
 
 namespace ElvaRo.WPF.BindableCharting.Views
 {
@@ -351,13 +352,13 @@ namespace ElvaRo.WPF.BindableCharting.Views
 		/// </summary>
 		private void SetButtonAction(UserInteractiveDeviceButtonAction action, ref UserInteractiveDeviceButtonAction userInteractiveDeviceButtonAction)
 		{
-			if (m_viewOwner is ViewXY.ViewXY && ChartTools.rjoko(m_chart, false) && ((ViewXY.ViewXY) m_viewOwner).m_listXAxes != null)
+			if (m_owner is ViewXY.ViewXY && m_chart.IsValidRef(false) && ((ViewXY.ViewXY) m_owner).m_listXAxes != null)
 			{
 				if (action == UserInteractiveDeviceButtonAction.Zoom)
 				{
 					// A single sweeping axis is enough to block zoom, whatever the other axes use.
 					bool bScrolling = false;
-					foreach (AxisX axisX in ((ViewXY.ViewXY) m_viewOwner).m_listXAxes)
+					foreach (AxisX axisX in ((ViewXY.ViewXY) m_owner).m_listXAxes)
 					{
 						if (axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
 						{
@@ -379,9 +380,9 @@ namespace ElvaRo.WPF.BindableCharting.Views
 				}
 			}
 
-			if (m_viewOwner is ViewRound.ViewRoundBase)
+			if (m_owner is ViewRound.ViewRoundBase)
 			{
-				ChartTools.rjoko(m_chart, false);
+				m_chart.IsValidRef(false);
 			}
 
 			// Every path ends here, so the field is written exactly once with either the new or

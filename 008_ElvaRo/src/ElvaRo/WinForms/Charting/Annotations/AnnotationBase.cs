@@ -1276,7 +1276,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (reason != FreeReason.jhwrh)
             {
-                natjr = true;
+                m_bFireUserInteractiveEvent = true;
                 if (navfi != null)
                 {
                     navfi[0] = true;
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 navfi[0] = true;
                 navfi[1] = true;
-                natjr = true;
+                m_bFireUserInteractiveEvent = true;
             }
             navff = null;
             navfg = null;
@@ -4330,17 +4330,17 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     || m_bAllowAnchorAdjustByMouse
                     )
                     {
-                        natjs = true;
+                        m_bSelected = true;
                         handled = true;
-                        natjr = true;
+                        m_bFireUserInteractiveEvent = true;
                         FreeDrawData(FreeReason.jhwrm);
                     }
                 }
                 if (m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting)
                 {
-                    natjs = false;
+                    m_bSelected = false;
                     handled = true;
-                    natjr = true;
+                    m_bFireUserInteractiveEvent = true;
                     FreeDrawData(FreeReason.jhwrm);
                 }
                 return handled;
@@ -4387,7 +4387,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
 
             // User start dragging while this item is selected.
-            if (natjs)
+            if (m_bSelected)
             {
                 handled = true;
                 RD.PointFloat[] corners = navgq;
@@ -4464,7 +4464,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 && !limited
                 && previousNibState != navfn)
                 {
-                    natjr = true;
+                    m_bFireUserInteractiveEvent = true;
                     return true;
                 }
 
@@ -4789,7 +4789,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_iResizeNibIndex = -1;
                 navfj = AnnotationBase.shtrq.hkqpp;
 
-                if (natjs)
+                if (m_bSelected)
                 {
                     return handled;
                 }
@@ -4951,7 +4951,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 SetChartCursor(MouseCursors.SizeAll);
             }
             else
-            if (natjs
+            if (m_bSelected
                 && m_eInteraction != 0)
             {
                 SetChartCursor(MouseCursors.Hand);
@@ -5059,7 +5059,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             navfl = index;
                             // The active resize nib index is latched only when natju is 0, so a
                             // nib passed over during a drag does not take over.
-                            if (natju == 0)
+                            if (m_enumInputWhat == 0)
                             {
                                 m_iResizeNibIndex = index;
                             }
@@ -5483,11 +5483,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             get
             {
-                return natjs;
+                return m_bSelected;
             }
             set
             {
-                natjs = value;
+                m_bSelected = value;
                 ExecPropertyChanged(this, this, 0u, "");
                 return;
             }

@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
             m_AngularTickStyle = new AxisTickStyleRound(this);
             m_AngularTickStyle.m_iLineLength = 8;
-            ChartTools.amypp(ref m_AngularTickStyle.m_colorUI, DefaultColors.amyto, ref m_AngularTickStyle.natja);
+            ChartTools.amypp(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.natja);
             m_AngularTickStyle.m_enumAlignment = Alignment.Near;
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
@@ -294,7 +294,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             m_GridOptionsReal = new GridOptionsSmith(this);
             // The real grid uses the default axis colour at one third of its alpha.
-            ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.amyto.A / 3, (int)DefaultColors.amyto.R, (int)DefaultColors.amyto.G, (int)DefaultColors.amyto.B);
+            ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A / 3, (int)DefaultColors.AxisMajorDivTick.R, (int)DefaultColors.AxisMajorDivTick.G, (int)DefaultColors.AxisMajorDivTick.B);
             ChartTools.amypq(ref m_GridOptionsReal.m_color, colorGrid, ref m_GridOptionsReal.m_colorUI);
         }
 
@@ -579,24 +579,24 @@ namespace ElvaRo.WinForms.Charting.Axes
             base.ProcessUserInteraction(e, enumEventType, mp, true, bOutside, bAxis);
 
             anfdh = m_mouseOverState;
-            m_mouseOverState = mbjvf.amtxn;
+            m_mouseOverState = MouseOverState.amtxn;
 
             if (!bOutside)
             {
                 if ((m_bAllowMouseScaling) && (anfek(anfdu, e)))
                 {
-                    m_mouseOverState = mbjvf.anffh;
+                    m_mouseOverState = MouseOverState.anffh;
                 }
                 else if ((m_bDiamAxisLineVisible) && (anfel(m_iMouseX, m_iMouseY)))
                 {
-                    m_mouseOverState = mbjvf.anewz;
+                    m_mouseOverState = MouseOverState.anewz;
                 }
                 else if ((m_bAngularAxisCircleVisible) && (anfem(m_iMouseX, m_iMouseY)))
                 {
-                    m_mouseOverState = mbjvf.anfff;
+                    m_mouseOverState = MouseOverState.anfff;
                 }
             }
-            if (m_mouseOverState != mbjvf.amtxn)
+            if (m_mouseOverState != MouseOverState.amtxn)
             {
                 // Being over a handle takes priority in this order: scale nib, diameter line,
                 // angular circle.
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
 
             // paint the visible handles if we're idling over axis
-            if ((m_mouseOverState != mbjvf.amtxn) && (amzbq == InteractionState.Idle))
+            if ((m_mouseOverState != MouseOverState.amtxn) && (amzbq == InteractionState.Idle))
             {
                 amzbq = InteractionState.IdleOver;
             }
@@ -626,10 +626,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                     m_dRefValueAtDragStart = m_dRefValue;
 
                     switch (m_mouseOverState) {
-                        case mbjvf.anewz:                            
+                        case MouseOverState.anewz:                            
                             if (m_bAllowMouseScaling) { anfdg = mbjve.anffb; }
                             break;
-                        case mbjvf.anffh:
+                        case MouseOverState.anffh:
                             if (m_bAllowMouseScaling) { anfdg = mbjve.anffe; }
                             break;
                         default:
@@ -697,14 +697,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (amzbq != InteractionState.Release)
             {
                 anfdg = mbjve.amwmd;
-                if (m_mouseOverState == mbjvf.amtxn)
+                if (m_mouseOverState == MouseOverState.amtxn)
                 {
                     amzbq = InteractionState.Idle;
                 }
             }
             else
             {
-                if (m_mouseOverState == mbjvf.amtxn)
+                if (m_mouseOverState == MouseOverState.amtxn)
                 {
                     amzbq = InteractionState.Idle;
                 }
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         void RequestViewUpdate(uint updateType)
         {
-            if (m_ViewBase != null) { m_ViewBase.amxoy(updateType, null); }
+            if (m_ViewBase != null) { m_ViewBase.InvalidateChart(updateType, null); }
         }
 
         internal static void AngularTickStylePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				return;
 
 			tickStyle.m_iLineLength = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.InvalidateChart(0, null);
 		}
 
 		internal static void OnVisibleChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				return;
 
 			tickStyle.m_bVisible = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.InvalidateChart(0, null);
 		}
 
 		internal static void OnAlignmentChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				return;
 
 			tickStyle.m_enumAlignment = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.InvalidateChart(0, null);
 		}
 
 		internal static void OnColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				return;
 
 			tickStyle.SetColor(newValue);
-			tickStyle.amxoy(0, null);
+			tickStyle.InvalidateChart(0, null);
 		}
 
 		private static Boolean ValidateLineLength(Object value)

@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			tickStyle.m_iTickMarkWidth = newValue;
 			// Passes 1024 where the base-class handlers pass 0.
-			tickStyle.amxoy(1024, null);
+			tickStyle.InvalidateChart(1024, null);
 		}
 
 		internal static Object CoerceTickMarkWidth(DependencyObject obj, Object value)

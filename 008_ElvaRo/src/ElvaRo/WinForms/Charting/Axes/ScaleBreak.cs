@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             scaleBreak.m_dBegin = newValue;
             scaleBreak.m_dRangeLength = scaleBreak.m_dEnd - scaleBreak.m_dBegin;
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         internal static void OnEndChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             scaleBreak.m_dEnd = newValue;
             scaleBreak.m_dRangeLength = scaleBreak.m_dEnd - scaleBreak.m_dBegin;
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         internal static void OnEnabledChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -407,7 +407,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (scaleBreak.m_bEnabled == newValue) return;
 
             scaleBreak.m_bEnabled = newValue;
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         internal static void OnGapChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (scaleBreak.m_dGap == newValue) return;
 
             scaleBreak.m_dGap = newValue;
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         private static void OnStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             scaleBreak.m_style = newValue;
             // Style, fill and line style changes pass 0, while range, gap, enabled and spacing
             // changes pass 128.
-            scaleBreak.amxoy(0u, null);
+            scaleBreak.InvalidateChart(0u, null);
         }
 
         internal static void OnLineStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (scaleBreak.m_lineStyle == newValue) return;
 
             scaleBreak.SetLineStyle(newValue);
-            scaleBreak.amxoy(0u, null);
+            scaleBreak.InvalidateChart(0u, null);
         }
 
         internal static void OnFillChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -453,7 +453,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (scaleBreak.m_fill == newValue) return;
 
             scaleBreak.SetFill(newValue);
-            scaleBreak.amxoy(0u, null);
+            scaleBreak.InvalidateChart(0u, null);
         }
 
         internal static void OnDiagonalLineSpacingChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             scaleBreak.m_dDiagonalLineSpacing = newValue;
             // Passes 128, as the range, gap and enabled callbacks do.
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         internal static object CoerceGap(DependencyObject sender, object value)

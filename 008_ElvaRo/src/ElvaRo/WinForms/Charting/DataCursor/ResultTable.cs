@@ -418,8 +418,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.amypq(ref m_border.amyme, ChartExtensions.ColorToRD(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.amypq(ref m_border.amymf, ChartExtensions.ColorToRD(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.amypq(ref m_border.m_color1, ChartExtensions.ColorToRD(DefaultColors.amyrx), ref m_border.m_color1UI);
+            ChartTools.amypq(ref m_border.m_color2, ChartExtensions.ColorToRD(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
             m_titleFontRD = global::taspg.amwqd(global::taspf.amyxa);
             m_titleFont = ChartExtensions.ToFont(m_titleFontRD, this);
@@ -676,7 +676,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // Disposes the previous fill and adopts the new one, which may be null when the
             // property is cleared.
             resultTable.SetBackground(newValue);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -689,7 +689,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 return;
             }
             resultTable.SetBorder(newValue);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -704,7 +704,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 return;
             }
             resultTable.SetPadding(newValue);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -719,7 +719,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 return;
             }
             resultTable.SetFont(newValue, ref resultTable.m_titleFont, ref resultTable.m_titleFontRD);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -732,7 +732,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 return;
             }
             resultTable.SetFont(newValue, ref resultTable.m_dataRowFont, ref resultTable.m_dataRowFontRD);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -745,7 +745,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 return;
             }
             resultTable.m_dRotateAngle = newValue;
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -758,7 +758,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 return;
             }
             resultTable.m_bUseSeriesTitleColor = newValue;
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -773,7 +773,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // Passes the colour through the same conversion as the default colour before storing
             // it, so the UI copy and the rendering copy come from the same value.
             resultTable.SetTextColor((Color)ChartExtensions.ColorToRD(newValue));
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
         #endregion 
 

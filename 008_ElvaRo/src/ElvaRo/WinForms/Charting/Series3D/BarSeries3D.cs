@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             barSeries3D.SetCurrentValue(BarSeries3D.ValueCountProperty, barSeries3D.m_iActualPointCount);
             // Draw data depends on every value, so it is freed before the change is signalled.
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnValueCountChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 return;
             }
             barSeries3D.SetValueLabelStyle(valueTitle3DBar);
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnTitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 return;
             }
             barSeries3D.SetTitle(seriesTitle3DBar);
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnBaseLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             barSeries3D.m_dBaseLevel = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnShapeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             barSeries3D.m_shape = barShape3D;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnBarWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             barSeries3D.m_dBarWidth = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnBarDepthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             barSeries3D.m_dBarDepth = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnCornerPercentageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             barSeries3D.m_dCornerPercentage = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnDetailLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             barSeries3D.m_iDetailLevel = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 {
                     if (values[i] != null)
                     {
-                        values[i].amziy = this;
+                        values[i].m_series = this;
                     }
                 }
                 natsc = true;
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 {
                     if (m_aValues[j] != null)
                     {
-                        m_aValues[j].amziy = this;
+                        m_aValues[j].m_series = this;
                     }
                 }
             }

@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             {
                                 if (this.m_Chart != null)
                                 {
-                                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                                    this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                                 }
                                 return;
                             }
@@ -549,7 +549,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 {
                                     if (this.m_Chart != null)
                                     {
-                                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                                        this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                                     }
                                     return;
                                 }
@@ -603,7 +603,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (this.m_Chart != null)
                             {
-                                this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                                this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                             }
                             return;
                         }
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (this.m_Chart != null)
                 {
-                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points don't contain errors.", "", false, null);
+                    this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points don't contain errors.", "", false, null);
                 }
                 return this.m_iPointCount;
             }
@@ -670,7 +670,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if (this.m_Chart != null)
                     {
-                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                        this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                     }
                     return this.m_iPointCount;
                 }
@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (this.m_Chart != null)
                 {
-                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points don't contain errors.", "", false, null);
+                    this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points don't contain errors.", "", false, null);
                 }
                 return this.m_iPointCount;
             }
@@ -809,7 +809,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             {
                                 if (this.m_Chart != null)
                                 {
-                                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                                    this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                                 }
                                 return this.m_iPointCount;
                             }
@@ -854,7 +854,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (this.m_Chart != null)
                 {
-                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points contain errors.", "", false, null);
+                    this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Points contain errors.", "", false, null);
                 }
                 return this.m_iPointCount;
             }
@@ -954,7 +954,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             {
                                 if (this.m_Chart != null)
                                 {
-                                    this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                                    this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                                 }
                                 return this.m_iPointCount;
                             }
@@ -1567,19 +1567,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (ChartTools.IsNaN(x))
             {
-                this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "X given to SolveYValueAtXValue(x) is not a number.", "", false, null);
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "X given to SolveYValueAtXValue(x) is not a number.", "", false, null);
                 return rlist;
             }
 
             if (null == this.m_axisX || null == this.m_axisY)
             {
-                this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Warning, MessageType.NullReference, this, "X and Y Axes were not set for line series.", "", false, null);
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "X and Y Axes were not set for line series.", "", false, null);
                 return rlist;
             }
 
             if (this.m_iPointCount < 1)
             {
-                this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Points have not been added.", "", false, null);
+                this.m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Points have not been added.", "", false, null);
                 return rlist;
             }
 
@@ -1953,7 +1953,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if (this.m_Chart != null)
                     {
-                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                        this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                     }
                     return null;
                 }
@@ -2052,7 +2052,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 {
                                     if (this.m_Chart != null)
                                     {
-                                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
+                                        this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed", ex.StackTrace, false, ex);
                                     }
                                     return null;
                                 }
@@ -2379,7 +2379,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (this.m_Chart != null)
                         {
-                            this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                            this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                         }
                         return null;
                     }
@@ -2672,7 +2672,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if (this.m_Chart != null)
                     {
-                        this.m_Chart.ShowMessageBasedOnDebugState(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
+                        this.m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Internal data allocation failed.", ex.StackTrace, false, ex);
                     }
                     return null;
                 }

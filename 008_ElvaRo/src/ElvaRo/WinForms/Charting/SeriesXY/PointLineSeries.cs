@@ -681,7 +681,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.Points before adding data points.",
                         "", false, null);
                 }
@@ -722,7 +722,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_Chart.RaiseMessage(
+                                m_Chart.ReportChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -786,7 +786,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
                         "", false, null);
                 }
@@ -820,7 +820,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_Chart.RaiseMessage(
+                                m_Chart.ReportChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -876,7 +876,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (ChartNode.CCheck(m_Chart, false))
                 {
-                    m_Chart.RaiseMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+                    m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "To use this method, try changing PointsType to PointsType.Points.",
                         "", false, null);
                 }
@@ -909,7 +909,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if (ChartNode.CCheck(m_Chart, false))
                     {
-                        m_Chart.RaiseMessage(
+                        m_Chart.ReportChartMessage(
                             MessageSeverity.RecoverableError,
                             MessageType.MemoryAllocationError, this, "",
                             ex.StackTrace, false, ex);
@@ -1071,7 +1071,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_Chart.RaiseMessage(
+                                m_Chart.ReportChartMessage(
                                     MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
@@ -1113,7 +1113,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             if (ChartNode.CCheck(m_Chart, false))
                             {
-                                m_Chart.RaiseMessage(
+                                m_Chart.ReportChartMessage(
                                    MessageSeverity.RecoverableError,
                                    MessageType.MemoryAllocationError, this, "",
                                    ex.StackTrace, false, ex);

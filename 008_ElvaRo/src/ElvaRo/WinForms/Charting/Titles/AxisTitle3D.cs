@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			// 3D axis titles cannot be dragged; the read-only AllowDragging property below exposes
 			// this fixed value.
 			m_bAllowDragging = false;
-			ChartTools.cyjff(ref m_colorUI, this.DefaultColors.AxisTitle, ref this.nvjes);
+			ChartTools.cyjff(ref m_colorUI, this.DefaultColors.AxisTitle, ref this.m_color);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				m_fontRef.Dispose();
 			}
 			m_fontRef = null;
-			nvjet = null;
+			m_font = null;
 			base.Dispose(disposing);
 		}
 
@@ -86,8 +86,8 @@ namespace ElvaRo.WinForms.Charting.Titles
 			{
 				// Center of the bounds, used as the pivot. For example, bounds from 10 to 30 give
 				// a center of 20.
-				float centerX = (nvjub.Left + nvjub.Right) / 2f;
-				float centerY = (nvjub.Top + nvjub.Bottom) / 2f;
+				float centerX = (m_rectDraw.Left + m_rectDraw.Right) / 2f;
+				float centerY = (m_rectDraw.Top + m_rectDraw.Bottom) / 2f;
 				PointFloat p = MathRoutines.kjldk(
 					new ElvaRo
 						.RenderingDefinitions
@@ -100,9 +100,9 @@ namespace ElvaRo.WinForms.Charting.Titles
 			}
 			// Empty bounds mean no layout has happened yet, so nothing can be hit. The edges are
 			// inclusive on all four sides.
-			if(nvjub != RectangleRD.Empty && 
-				x >= nvjub.Left && x <= nvjub.Right && 
-				y >= nvjub.Top && y <= nvjub.Bottom)
+			if(m_rectDraw != RectangleRD.Empty && 
+				x >= m_rectDraw.Left && x <= m_rectDraw.Right && 
+				y >= m_rectDraw.Top && y <= m_rectDraw.Bottom)
 				return true;
 			else
 				return false;

@@ -48,14 +48,14 @@ namespace ElvaRo.WinForms.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-            nvjet = m_owner.Interface.FontCollection.bnqlm(ChartFontCollection.ChartFontUsage.Axis);
-			m_fontRef = ChartTools.hqdst(nvjet, this);
+            m_font = m_owner.Interface.FontCollection.bnqlm(ChartFontCollection.ChartFontUsage.Axis);
+			m_fontRef = ChartTools.hqdst(m_font, this);
 
 			// Shadow color is black at alpha 200, adjusted by the text color, with a 1,1 pixel
 			// drop offset.
 			ChartTools.cyjff(ref m_shadow.m_colorUI, 
-				ChartTools.hqdsy(this.nvjes.vhurk(ColorRD.FromArgb(200, 0, 0, 0),
-					90.0)), ref m_shadow.nvjes);
+				ChartTools.hqdsy(this.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0),
+					90.0)), ref m_shadow.m_color);
             m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_shadow.m_offset.m_iX = 1;
 			m_shadow.m_offset.m_iY = 1;

@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			// Keeps m_ColorUI and the render colour anaba in step; both must change together.
 			ChartTools.amypp( ref This.m_ColorUI, NewValue, ref This.anaba );
             
-			This.amxoy( 0, null );
+			This.InvalidateChart( 0, null );
 		}
 
 		// Properties
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				return;
 
 			This.m_Visible = NewValue;
-			This.amxoy( 0, null );
+			This.InvalidateChart( 0, null );
 		}
 
 		// Properties

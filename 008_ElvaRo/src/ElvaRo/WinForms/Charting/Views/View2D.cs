@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
 			This.SetGraphBackground( NewValue );
 
-			This.amxoy( 0, null );
+			This.InvalidateChart( 0, null );
 		}
 
 		// Properties
@@ -221,12 +221,12 @@ namespace ElvaRo.WinForms.Charting.Views
 				{
 					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
 					// with factor 1.5 gives X = 40. Values are truncated to whole units.
-					rect.X = (int)( m_iMarginLeft / m_Chart.amxbu );
+					rect.X = (int)( m_iMarginLeft / m_Chart.m_fDPIXCoeff );
 					rect.Y = (int)( m_iMarginTop / m_Chart.dpi_y );
                     // Size is the client extent minus both margins, clamped at zero when the
                     // margins exceed it.
                     rect.Height =  Math.Max( (int)((m_Chart.amwzc - m_iMarginTop - m_iMarginBottom) / m_Chart.dpi_y), 0 );
-					rect.Width =  Math.Max( (int)((m_Chart.amwzb - m_iMarginLeft - m_iMarginRight) / m_Chart.amxbu), 0 );                    
+					rect.Width =  Math.Max( (int)((m_Chart.amwzb - m_iMarginLeft - m_iMarginRight) / m_Chart.m_fDPIXCoeff), 0 );                    
 				}
 				else
 				{

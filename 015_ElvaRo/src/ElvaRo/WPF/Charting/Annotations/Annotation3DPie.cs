@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             // Set again here, presumably typed as the pie view; the base constructor already
             // received the same owner.
-            m_owner = owner;
+            m_Parent = owner;
 
             Initialize();
         }

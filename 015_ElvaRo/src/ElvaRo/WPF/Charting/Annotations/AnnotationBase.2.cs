@@ -362,12 +362,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 		/// </summary>
 		internal bool OwnerAndChartValid(ViewBase view)
 		{
-			if (m_owner != null && view != null && m_owner != view)
+			if (m_Parent != null && view != null && m_Parent != view)
 			{
 				throw new ChartException(this, MessageType.InvalidOwnerViewForItem, "Drawing View not same as owner view for annotation.", true);
 			}
 
-			return m_owner != null && view != null && m_owner == view && m_Chart.IsValidRef();
+			return m_Parent != null && view != null && m_Parent == view && m_Chart.IsValidRef();
 		}
 
 

@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // Setting a color replaces any alpha set earlier through Alpha with the new
                 // color's own alpha.
                 SetColor(ref m_colorUI, value, ref m_color);
-                InvalidateNode(this, this, ChartInvalidationFlags.None);
+                OnPropertyChanged(this, this, 0u, "");
             }
             get
             {
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // gives an alpha of 0.
                 m_iAlpha = value;
                 m_color = new ColorRD((byte)m_iAlpha, m_colorUI.R, m_colorUI.G, m_colorUI.B);
-                InvalidateNode(this, this, ChartInvalidationFlags.None);
+                OnPropertyChanged(this, this, 0u, "");
             }
             get
             {
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // Not range-checked; the value is stored as given.
                 m_dSizeFactor = value;
-                InvalidateNode(this, this, ChartInvalidationFlags.None);
+                OnPropertyChanged(this, this, 0u, "");
             }
             get
             {

@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 LocationAxisValues_Changed(value);
-                InvalidateNode(this, this, ChartInvalidationFlags.None);
+                OnPropertyChanged(this, this, 0u, "");
             }
             get
             {
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 TargetAxisValues_Changed(value);
-                InvalidateNode(this, this, ChartInvalidationFlags.None);
+                OnPropertyChanged(this, this, 0u, "");
             }
             get
             {
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // verified, so Verify can resolve it later.
                 if (SetAxis(value))
                 {
-                    InvalidateNode(this, this);
+                    OnPropertyChanged(this, this, 0u, "");
                 }
                 m_iAssignPolarAxisIndex = value;
             }

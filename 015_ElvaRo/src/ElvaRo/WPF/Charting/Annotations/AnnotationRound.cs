@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 m_sizing = value;
-                InvalidateNode(this, this, ChartInvalidationFlags.None);
+                OnPropertyChanged(this, this, 0u, "");
             }
             get
             {
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             if (bCancel)
                 vMask |= (uint)ChartInvalidationFlags.IgnoreNodeChanges;
 
-            InvalidateNode(this, this, vMask);
+            OnPropertyChanged(this, this, vMask, "");
         }
 
         internal override bool SetNewParent(IChartNodeInt Sender)

@@ -39,9 +39,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal override void rbriy(ChartNode node)
         {
-            if ((this.m_poolIndexValid && (this.m_owner != null)) && (this.m_owner.Chart != null) && (this.m_owner.Chart.m_viewSmith.m_listAnnotations != null))
+            if ((this.m_poolIndexValid && (this.m_Parent != null)) && (this.m_Chart != null) && (this.m_Chart.m_viewSmith.m_listAnnotations != null))
             {
-                this.m_owner.Chart.m_viewSmith.m_listAnnotations.Remove((AnnotationSmith) node);
+                this.m_Chart.m_viewSmith.m_listAnnotations.Remove((AnnotationSmith) node);
             }
         }
 
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 this.SetLocationAxisValues(value);
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 this.SetTargetAxisValues(value);
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 

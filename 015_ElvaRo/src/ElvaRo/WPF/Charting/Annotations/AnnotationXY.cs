@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
 		internal override void rbriy(ChartNode node)
 		{
-			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listAnnotations != null)
+			if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listAnnotations != null)
 			{
 				m_Parent.Chart.m_viewXY.m_listAnnotations.Remove((AnnotationXY)node);
 			}

@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 axis.SetProperty(flags, null);
                 if (newValue > axis.m_dMinimum)
                 {
-                    ((AxisX)axis).DropOldData();
+                    ((AxisX)axis).Dropold();
                 }
             }
             else if (axis is AxisY)
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // For AxisX, a changed maximum above the minimum also calls DropOldData.
                 if (newValue > axis.m_dMinimum)
                 {
-                    ((AxisX)axis).DropOldData();
+                    ((AxisX)axis).Dropold();
                 }
             }
             else if (axis is AxisY)
@@ -2264,21 +2264,21 @@ namespace ElvaRo.WPF.Charting.Axes
             if (this is AxisX)
             {
                 flags |= 128u;
-                this.ChildPropertyChanged(this, this, flags, "");
+                this.OnPropertyChanged(this, this, flags, "");
                 if (dropOldData)
                 {
-                    ((AxisX)this).DropOldData();
+                    ((AxisX)this).Dropold();
                 }
             }
             else if (this is AxisY)
             {
                 flags |= 128u;
-                this.ChildPropertyChanged(this, this, flags, "");
+                this.OnPropertyChanged(this, this, flags, "");
             }
             else if (this is Axis3DBase)
             {
                 flags |= 2048u;
-                this.ChildPropertyChanged(this, this, flags, "");
+                this.OnPropertyChanged(this, this, flags, "");
             }
         }
 
@@ -2488,7 +2488,7 @@ namespace ElvaRo.WPF.Charting.Axes
             this.m_iDateOriginMonths = date.Month;
             this.m_iDateOriginYears = date.Year;
             this.UpdateDateOrigin();
-            this.ChildPropertyChanged(this, this, 0, "");
+            this.OnPropertyChanged(this, this, 0, "");
         }
 
         private void UpdateDateOrigin()

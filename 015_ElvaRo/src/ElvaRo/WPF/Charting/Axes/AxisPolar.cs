@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal override void rbriy(ChartNode avwyh) 
         {
-            if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listAxesPolar != null) 
+            if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listAxesPolar != null) 
             {
                 m_Parent.Chart.m_viewPolar.m_listAxesPolar.Remove((AxisPolar)avwyh);
             }

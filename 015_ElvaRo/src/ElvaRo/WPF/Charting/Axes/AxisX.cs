@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal override void rbriy(ChartNode n)
         {
-            if (IsDisposed == true)
+            if (m_bIsDisposedByOwner == true)
             {
                 if (m_Parent != null)
                 {

@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 // The colour is kept as ColorRD and converted to and from a WPF Color on each
                 // access, so the getter returns a new value each time.
-                return m_XAxisArrowBackground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_XAxisArrowBackground);
             }
             set
             {
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             get
             {
-                return m_ZAxisArrowBackground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ZAxisArrowBackground);
             }
             set
             {
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             get
             {
-                return m_YAxisArrowBackground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_YAxisArrowBackground);
             }
             set
             {

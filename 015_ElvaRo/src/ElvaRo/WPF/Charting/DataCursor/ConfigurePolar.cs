@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_AmplitudeLabelBackground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AmplitudeLabelBackground);
             }
             set
             {
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_AngleLabelBorderColor.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AngleLabelBorderColor);
             }
             set
             {
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_AmplitudeLabelBorderColor.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AmplitudeLabelBorderColor);
             }
             set
             {
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_AmplitudeLabelForeground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AmplitudeLabelForeground);
             }
             set
             {
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_AngleLabelBackground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AngleLabelBackground);
             }
             set
             {
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_AngleLabelForeground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AngleLabelForeground);
             }
             set
             {

@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_ImgLabelBackground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ImgLabelBackground);
             }
             set
             {
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // colour fields.
             get
             {
-                return m_RealLabelBorderColor.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_RealLabelBorderColor);
             }
             set
             {
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_ImgLabelBorderColor.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ImgLabelBorderColor);
             }
             set
             {
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_ImgLabelForeground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ImgLabelForeground);
             }
             set
             {
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_RealLabelBackground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_RealLabelBackground);
             }
             set
             {
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             get
             {
-                return m_RealLabelForeground.From();
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_RealLabelForeground);
             }
             set
             {

@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             // Removal happens only when rbfhb is set and every link down to the marker list is
             // non-null.
-            if (this.IsDisposed && this.m_Parent != null && this.m_Parent.Chart != null && this.m_Parent.Chart.m_viewXY.m_listChartEventMarkers != null)
+            if (this.m_bIsDisposedByOwner && this.m_Parent != null && this.m_Parent.Chart != null && this.m_Parent.Chart.m_viewXY.m_listChartEventMarkers != null)
             {
                 this.m_Parent.Chart.ViewXY.m_listChartEventMarkers.Remove((ChartEventMarker)avwyh);
             }

@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             // Removes the node from the owning polar view's marker list, but only when rbfhb is
             // set and the whole owner chain exists.
-            if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listEventMarkers != null)
+            if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listEventMarkers != null)
                 m_Parent.Chart.m_viewPolar.m_listEventMarkers.Remove((PolarEventMarker)node);
         }
 

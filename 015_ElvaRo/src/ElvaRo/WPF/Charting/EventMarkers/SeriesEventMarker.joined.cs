@@ -462,10 +462,10 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // skipped.
                 if (m_axisX.FindAxisRangeAtCoordinate(iMarkerX, iPage, out axisRangeCurrent) == false)
                 {
-                    if (iPage == 0 && 0 < m_axisX.m_drawingSettings.ListVisibleRangePage0.Count)
-                        axisRangeCurrent = m_axisX.m_drawingSettings.ListVisibleRangePage0[0];
-                    else if (iPage == 1 && 0 < m_axisX.m_drawingSettings.ListVisibleRangePage1.Count)
-                        axisRangeCurrent = m_axisX.m_drawingSettings.ListVisibleRangePage1[0];
+                    if (iPage == 0 && 0 < m_axisX.m_segments.ListVisibleRangePage0.Count)
+                        axisRangeCurrent = m_axisX.m_segments.ListVisibleRangePage0[0];
+                    else if (iPage == 1 && 0 < m_axisX.m_segments.ListVisibleRangePage1.Count)
+                        axisRangeCurrent = m_axisX.m_segments.ListVisibleRangePage1[0];
                 }
 
                 if (axisRangeCurrent == null)

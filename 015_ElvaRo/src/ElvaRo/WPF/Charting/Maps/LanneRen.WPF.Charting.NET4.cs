@@ -56,10 +56,6 @@ namespace ElvaRo.WPF.Charting.Maps
     Description("City.")]
     public class City : MapItem
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal bool rboll;
-        internal bool rjusx;
-
         #region Fields
 
         internal PointDouble m_pointLocation;
@@ -100,10 +96,10 @@ namespace ElvaRo.WPF.Charting.Maps
             m_pointLocation.Y = reader.ReadSingle();
 
             // A city is a point, so its bounds collapse to the location on both axes.
-            rbosa = m_pointLocation.X;
-            rbosb = m_pointLocation.X;
-            rbosc = m_pointLocation.Y;
-            rbosd = m_pointLocation.Y;
+            m_dLonMin = m_pointLocation.X;
+            m_dLonMax = m_pointLocation.X;
+            m_dLatMin = m_pointLocation.Y;
+            m_dLatMax = m_pointLocation.Y;
 
             int iValuesCount = reader.ReadInt32();
             // Values are replaced, not merged. A key repeated in the stream makes Dictionary.Add
@@ -474,7 +470,7 @@ namespace ElvaRo.WPF.Charting.Maps
     #endregion
 }
 
-internal class TitleTextItem : tawfg
+internal class TitleTextItem : global::ElvaRo.WPF.Charting.Nags.Nag
 {
     #region Lifecycle
 
@@ -488,15 +484,15 @@ internal class TitleTextItem : tawfg
         // rendered title.
         PointInt size = chart.MeasureText(s, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(fontSettings, null));
         // The size object from the base is disposed before a new measured one replaces it.
-        if (rbokn.m_size != null)
+        if (_label.m_size != null)
         {
-            rbokn.m_size.Dispose();
+            _label.m_size.Dispose();
         }
-        rbokn.m_size = new SizeDoubleXY(size.X, size.Y);
-        rbokn.m_strText = s;
+        _label.m_size = new SizeDoubleXY(size.X, size.Y);
+        _label.m_strText = s;
 
-        ChartTools.SetColorAndUpdateColorWPF(ref rbokn.m_textStyle.m_color, ColorRD.Red, ref rbokn.m_textStyle.m_colorUI);
-        rbokn.m_textStyle.rbgjr = fontSettings;
+        ChartTools.SetColorAndUpdateColorWPF(ref _label.m_textStyle.m_color, ColorRD.Red, ref _label.m_textStyle.m_colorUI);
+        _label.m_textStyle.m_font = fontSettings;
     }
 
     protected override void Dispose(bool disposing)
@@ -504,9 +500,9 @@ internal class TitleTextItem : tawfg
         if (disposing)
         {
             // Disposing managed resources.
-            if (rbokn.m_fill != null && rbokn.m_fill.Bitmap != null)
+            if (_label.m_fill != null && _label.m_fill.Bitmap != null)
             {
-                rbokn.m_fill.Bitmap.Dispose();
+                _label.m_fill.Bitmap.Dispose();
             }
         }
 
@@ -516,7 +512,7 @@ internal class TitleTextItem : tawfg
     #endregion
 }
 
-internal class IndicatorTextItem : tawfg
+internal class IndicatorTextItem : global::ElvaRo.WPF.Charting.Nags.Nag
 {
     #region Lifecycle
 
@@ -526,34 +522,34 @@ internal class IndicatorTextItem : tawfg
         string strIndicator = indicator;
 
         global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = tawcn.rbibu(tawcm.rbisf);
-        if (rbokn.m_size != null)
+        if (_label.m_size != null)
         {
-            rbokn.m_size.Dispose();
+            _label.m_size.Dispose();
         }
 
-        rbokn.m_fill.Style = RectFillStyle.ColorOnly;
-        rbokn.m_textStyle.m_shadow.Style = TextShadowStyle.DropShadow;
-        rbokn.m_textStyle.m_shadow.DropColor = (Color)ColorRD.Black;
+        _label.m_fill.Style = RectFillStyle.ColorOnly;
+        _label.m_textStyle.m_shadow.Style = TextShadowStyle.DropShadow;
+        _label.m_textStyle.m_shadow.DropColor = (Color)ColorRD.Black;
 
-        rbokn.m_strText = strIndicator;
+        _label.m_strText = strIndicator;
         if (isAlert)
         {
-            ChartTools.SetColorAndUpdateColorWPF(ref rbokn.m_textStyle.m_color, ColorRD.Red, ref rbokn.m_textStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref _label.m_textStyle.m_color, ColorRD.Red, ref _label.m_textStyle.m_colorUI);
         }
         else
         {
             // Non-alert indicators are drawn in a partly transparent amber; alerts are drawn in
             // opaque red.
-            ChartTools.SetColorAndUpdateColorWPF(ref rbokn.m_textStyle.m_color, ColorRD.FromArgb((byte)(200), (byte)(247), (byte)(194), (byte)(0)), ref rbokn.m_textStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref _label.m_textStyle.m_color, ColorRD.FromArgb((byte)(200), (byte)(247), (byte)(194), (byte)(0)), ref _label.m_textStyle.m_colorUI);
         }
 
-        rbokn.m_textStyle.rbgjr = fontSettings;
+        _label.m_textStyle.m_font = fontSettings;
         // The font reference is resolved from the settings just assigned, so the text is measured
         // below with the final font.
-        rbokn.m_textStyle.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(rbokn.m_textStyle.rbgjr, null);
+        _label.m_textStyle.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(_label.m_textStyle.m_font, null);
 
-        RectangleRD size = chart.rbjbe(rbokn.m_strText, rbokn.m_textStyle.rbgjr);
-        rbokn.Size = new SizeDoubleXY(size.Width, size.Height);
+        RectangleRD size = chart.rbjbe(_label.m_strText, _label.m_textStyle.m_font);
+        _label.Size = new SizeDoubleXY(size.Width, size.Height);
     }
 
     protected override void Dispose(bool disposing)
@@ -561,9 +557,9 @@ internal class IndicatorTextItem : tawfg
         if (disposing)
         {
             // Disposing managed resources.
-            if (rbokn.m_fill != null && rbokn.m_fill.Bitmap != null)
+            if (_label.m_fill != null && _label.m_fill.Bitmap != null)
             {
-                rbokn.m_fill.Bitmap.Dispose();
+                _label.m_fill.Bitmap.Dispose();
             }
         }
 

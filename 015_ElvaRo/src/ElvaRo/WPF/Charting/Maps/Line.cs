@@ -134,10 +134,10 @@ namespace ElvaRo.WPF.Charting.Maps
 		internal unsafe void rbolm(System.IO.BinaryReader reader)
 		{
 			this.m_strName = reader.ReadString();
-			this.rbosa = reader.ReadSingle();
-			this.rbosc = reader.ReadSingle();
-			this.rbosb = reader.ReadSingle();
-			this.rbosd = reader.ReadSingle();
+			this.m_dLonMin = reader.ReadSingle();
+			this.m_dLatMin = reader.ReadSingle();
+			this.m_dLonMax = reader.ReadSingle();
+			this.m_dLatMax = reader.ReadSingle();
 			// A stored width of zero is read as 1, so a line never ends up with zero width.
 			float dWidth = reader.ReadSingle(); // Line width.
 			if (dWidth == 0)

@@ -84,11 +84,11 @@ namespace ElvaRo.WPF.Charting.Maps
         }
         internal override void OnPropertyChanged(object sender, object senderParent, uint eventId, string propName)
         {
-            if (this.m_owner != null)
+            if (this.m_Parent != null)
             {
                 // The map is looked up again from the owner on each change, since the owner can be
                 // set after construction.
-                this.m_map = this.m_owner as Map;
+                this.m_map = this.m_Parent as Map;
                 this.m_map._NotifyVisualPropertyChanged(false);
                 base.OnPropertyChanged(this, senderParent, eventId, propName);
             }
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting.Maps
             if (this.m_map == null)
             {
                 bSet = true;
-                this.m_map = this.m_owner as Map;
+                this.m_map = this.m_Parent as Map;
             }
             return bSet;
         }
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_dLongitudeMin = value;
-                _NotifyPropertyChanged(this, this, 16384, "");
+                OnPropertyChanged(this, this, 16384, "");
             }
         }
 
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_dLongitudeMax = value;
-                _NotifyPropertyChanged(this, this, 16384, "");
+                OnPropertyChanged(this, this, 16384, "");
             }
         }
 
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_dLatitudeMin = value;
-                _NotifyPropertyChanged(this, this, 16384, "");
+                OnPropertyChanged(this, this, 16384, "");
             }
         }
 
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_dLatitudeMax = value;
-                _NotifyPropertyChanged(this, this, 16384, "");
+                OnPropertyChanged(this, this, 16384, "");
             }
         }
 
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
                 OnPropertiesChanged(0, null);
 
-                _NotifyPropertyChanged(this, this, 16384, "");
+                OnPropertyChanged(this, this, 16384, "");
             }
         }
         [Description("Image alpha. 0 is transparent, 255 fully visible (opaque).")]
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.Maps
                     if (this.iImageRenderObject >= 0)
                         XIRWP.XIRWP_DeleteObject(this.chartId, ref this.iImageRenderObject);
 
-                    _NotifyPropertyChanged(this, this, 16384, "");
+                    OnPropertyChanged(this, this, 16384, "");
                 }
             }
         }
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_bVisible = value;
-                _NotifyPropertyChanged(this, this, 16384, "");
+                OnPropertyChanged(this, this, 16384, "");
             }
         }
     }

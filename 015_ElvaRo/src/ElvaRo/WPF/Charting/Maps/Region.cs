@@ -260,10 +260,10 @@ namespace ElvaRo.WPF.Charting.Maps
             m_strName = reader.ReadString();
 
             //Left/Right/Top/Bottom
-            rbosa = reader.ReadSingle();
-            rbosc = reader.ReadSingle();
-            rbosb = reader.ReadSingle();
-            rbosd = reader.ReadSingle();
+            m_dLonMin = reader.ReadSingle();
+            m_dLatMin = reader.ReadSingle();
+            m_dLonMax = reader.ReadSingle();
+            m_dLatMax = reader.ReadSingle();
 
             //Border count.
             iBorderCount = (int)reader.ReadInt32();

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting.Maps {
     /// </summary>
     private void SetChartAndTileLayerFromOwner() {
       // get parent chart, if any
-      if (m_tileProvider != null && m_tileProvider.m_tpOwner != null && m_tileProvider.m_tpOwner.m_map != null && m_tileProvider.m_tpOwner.m_map.m_owner != null) {
+      if (m_tileProvider != null && m_tileProvider.m_tpOwner != null && m_tileProvider.m_tpOwner.m_map != null && m_tileProvider.m_tpOwner.m_map.m_Parent != null) {
         m_tileLayer = m_tileProvider.m_tpOwner;
       } // if valid ref
     }
@@ -188,8 +188,8 @@ namespace ElvaRo.WPF.Charting.Maps {
             // write succeeds.
             m_strLastFetchFailedPath = m_strPathWithBackslash; // prevent further writes
 
-            if (m_tileLayer != null && m_tileLayer.m_chart.IsValidRef(false)) {
-              m_tileLayer.m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", e.StackTrace, false, e);
+            if (m_tileLayer != null && m_tileLayer.m_Chart.IsValidRef(false)) {
+              m_tileLayer.m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", e.StackTrace, false, e);
             }
           } finally {
             if (fs != null) {

@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			   Create(m_dCurLat, m_dCurLon, m_dCurHeight, m_dCurWidth, m_dCurViewW, m_dCurViewH);
 			}
 			else {
-				ChildPropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1490,7 +1490,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				m_bTimerDrawRunning = true;
 			}
 
-			ChildPropertyChanged(this, this, 0, "");
+			OnPropertyChanged(this, this, 0, "");
 
 			m_bTimerDrawRunning = false;
 		}
@@ -2023,7 +2023,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_hereCopyrightReader = null;
 		}
 
-		internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+		internal override void OnPropertyChanged(object relayer, object source, uint flags, string param)
 		{
 			// This is a reentrancy guard. A nested call made while propagating to the map returns
 			// at once. The call is also dropped while the chart is mid-render, so a redraw
@@ -2062,12 +2062,12 @@ namespace ElvaRo.WPF.Charting.Maps
 				if (!m_map.m_Chart.Dispatcher.CheckAccess()) {
 					m_map.m_Chart.Dispatcher.BeginInvoke((Action)delegate() {
 						if (m_map != null) {
-							m_map.ChildPropertyChanged(relayer, source, flags, param);
+							m_map.OnPropertyChanged(relayer, source, flags, param);
 						}
 					});
 				}
 				else {
-					m_map.ChildPropertyChanged(relayer, source, flags, param);
+					m_map.OnPropertyChanged(relayer, source, flags, param);
 				}
 			}
 			
@@ -2164,7 +2164,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			ResetTileFetchStatus();
 			
 			if (childPropertyChanged) {
-				ChildPropertyChanged(this, this, 0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 			else {
 				UpdateTileProviderPath();

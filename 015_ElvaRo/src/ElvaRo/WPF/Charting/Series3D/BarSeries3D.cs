@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// <param name="caller">Parent object.</param>
 		internal override void rbriy(ChartNode caller)
 		{
-			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listBarSeries3D != null) 
+			if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listBarSeries3D != null) 
 			{
 				m_Parent.Chart.m_view3D.m_listBarSeries3D.Remove(caller as BarSeries3D);
 			}
@@ -415,9 +415,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         #region Drawing and hit testing
 
-		internal override bool HandleUserInteractiveDeviceEvent(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray userInteractiveDeviceRay, UserInteractiveDeviceState state)
+		internal override bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray userInteractiveDeviceRay, global::ElvaRo.Common.InternalEnums.PositionOverStatus state)
 		{
-			return base.HandleUserInteractiveDeviceEvent(args, eventType, userInteractiveDeviceRay, state);
+			return base.InteractiveObjectStateChanged(args, eventType, userInteractiveDeviceRay, state);
 		}
 
 		/// <summary>

@@ -27,6 +27,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 		// Fields that this class reads and writes and that none of its files declared.
 		internal bool m_bNeedsPreparing;
+		// Legend box icons (point and line), built and drawn by the chart (016 m_ddLegendIconPoint / m_ddLegendIconLine).
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconPoint;
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
 
 		#region protected constants
 		protected const int ciPointInitialSize = 0;
@@ -1286,7 +1289,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal override void rbriy(ChartNode node)
         {
-            if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listPointLineSeries3D != null)
+            if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listPointLineSeries3D != null)
             {
                 m_Parent.Chart.m_view3D.m_listPointLineSeries3D.Remove((PointLineSeries3D)node);
             }

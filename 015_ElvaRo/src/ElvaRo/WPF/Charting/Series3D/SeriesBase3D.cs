@@ -16,7 +16,6 @@ using ElvaRo.WPF.Charting.Views;
 using SharpDX.Direct3D9;
 using SharpDX;
 
-using MouseTargetType = ElvaRo.WPF.Charting.Views.View3D.View3DCore.MouseTargetType;
 
 
 
@@ -162,6 +161,11 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         [NonSerialized]
         internal LegendBoxObject m_legendBoxObject;
+        /// <summary>
+        /// Legend box icon, built and drawn by the chart (016 SeriesBase3D.m_ddLegendIcon).
+        /// </summary>
+        [NonSerialized]
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIcon;
         /// <summary>
         /// Set when the draw data must be built again before the next draw (016 m_bIsDrawDataDirty).
         /// </summary>
@@ -513,10 +517,10 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 
 
-        internal virtual bool HandleMouseInteraction(UserInteractiveDeviceEventArgs args,
+        internal virtual bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs args,
                                     UserInteractiveDeviceEventType evntType,
                                   SharpDX.Ray ray,
-            MouseTargetType targetType)
+            global::ElvaRo.Common.InternalEnums.PositionOverStatus targetType)
         {
             // A series without user interaction is forced to the Idle state and never reports an
             // event.
@@ -559,19 +563,19 @@ namespace ElvaRo.WPF.Charting.Series3D
             // done to be able to check if some event was generated.
             m_enumPrevState = m_interactionState;
 
-            if (targetType == MouseTargetType.rbhvo)
+            if (targetType == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
             {
                 m_bMouseIsOver = true;
             }
 
-            if (targetType == MouseTargetType.rbhvp)
+            if (targetType == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
                 m_bMouseIsOver = false;
             }
 
             // Only this target type runs the ray hit test. The other two set the over flag
             // directly, and any other type leaves it unchanged from the previous call.
-            if (targetType == MouseTargetType.rbhvq)
+            if (targetType == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float distance = 0;
                 m_bMouseIsOver = IsPositionOver(m_iMouseX, m_iMouseY, ray, out distance);

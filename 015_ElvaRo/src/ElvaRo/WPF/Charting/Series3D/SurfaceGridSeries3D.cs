@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		internal override void rbriy(ChartNode nodeWhoCalls)
 		{
 			// Find chart we belong to
-			if (IsDisposed && m_Parent != null && m_Parent.Chart != null)
+			if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null)
 			{
 				View3D view = m_Parent.Chart.m_view3D;
 

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal override void rbriy(ChartNode node)
         {
-            if (this.IsDisposed && this.m_Parent != null && this.m_Parent.Chart != null)
+            if (this.m_bIsDisposedByOwner && this.m_Parent != null && this.m_Parent.Chart != null)
             {
                 if (this.m_Parent.Chart.m_view3D.m_listWaterfallSeries3D != null)
                 {

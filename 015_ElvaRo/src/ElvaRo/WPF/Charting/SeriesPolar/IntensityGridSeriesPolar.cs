@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// The draw data is patched with the incoming block only, using the stored grid's
 				// dimensions for the wrap.
 				m_Chart.m_rd.UpdateIntensityPolarPartialDrawData(ref m_drawData, data, (uint)angleStart, (uint)amplitudeStart, num, num2);
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		internal override void rbriy(ChartNode node)
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// The radian copy is what cursor tracking and rendering read. Set angles only
 				// through this property so both stay consistent.
 				m_dBeginAngleRad = m_dBeginAngleUI.DegToRad();
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("End angle of data in degrees.")]
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				m_dEndAngleUI = value;
 				m_dEndAngleRad = m_dEndAngleUI.DegToRad();
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Minimum amplitude  of data.")]
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_dMinAmplitude = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Maximum amplitude  of data.")]
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_dMaxAmplitude = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Intensity data in format: [Angle, Amplitude].")]
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// partial changes instead.
 				m_data = value;
 				rbmdm = true;
-				OnPropertyChanged(this, this, 32u);
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 		[Description("Show series in LegendBox.")]
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_bShowInLegendBox = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Legend box value format.")]
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Units texts, shown in legend box.")]
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strUnitsText = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Palette colors for values.")]
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_palette = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Palette value LegendBox format string.")]
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Gets or sets title.")]
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				if (value != m_title)
 				{
 					SetTitle(value);
-					OnPropertyChanged(this, this);
+					OnPropertyChanged(this, this, 0u, "");
 				}
 			}
 		}

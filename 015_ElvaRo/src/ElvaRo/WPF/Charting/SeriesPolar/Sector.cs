@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal override void rbriy(ChartNode node)
 		{
-			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listSectors != null)
+			if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listSectors != null)
 				m_Parent.Chart.m_viewPolar.m_listSectors.Remove((Sector)node);
 		}
 

@@ -280,8 +280,8 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         #region UserInteraction
 
 
-        internal override bool rbrjg(ElvaRo.WPF.Charting.Views.UserInteractiveDeviceEventArgs eventArgs, 
-            ElvaRo.WPF.Charting.Views.UserInteractiveDeviceEventType eventType, tawar target, bool isActive, 
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, 
+            UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus target, bool isActive, 
             bool isOutsideGraph, bool isFinal)
         {
             // With no interaction, no renderer, or a clipped series under a pointer outside the
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                 return false;
             }
 
-            base.rbrjg(eventArgs, eventType, target, isActive, isOutsideGraph, isFinal);
+            base.InteractiveDeviceStateChanged(eventArgs, eventType, target, isActive, isOutsideGraph, isFinal);
 
             // Once the mouse button is released, a drag ends and this returns true so the chart
             // updates.

@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override void rbriy(ChartNode obj)
 		{
-			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listBarSeries != null)
+			if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listBarSeries != null)
 			{
 				m_Parent.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)obj);
 			}
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_fill != null) m_fill.Dispose();
 			m_fill = new Fill(this);
 			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_color, ColorTools.ToColorRD(DefaultColors.DefaultColor), ref m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_gradientColor, ColorTools.ToColorRD(DefaultColors.DefaultColor), ref m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradient, ColorTools.ToColorRD(DefaultColors.DefaultColor), ref m_fill.m_colorGradientUI);
 		}
 
         private void CreateShadow()

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal override void rbriy(ChartNode node)
         {
-            if (!this.IsDisposed || this.m_Parent == null || (object)this.m_Parent.Chart == (object)null || this.m_Parent.Chart.m_viewXY.m_listDigitalLineSeries == null)
+            if (!this.m_bIsDisposedByOwner || this.m_Parent == null || (object)this.m_Parent.Chart == (object)null || this.m_Parent.Chart.m_viewXY.m_listDigitalLineSeries == null)
                 return;
             this.m_Parent.Chart.m_viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
         }

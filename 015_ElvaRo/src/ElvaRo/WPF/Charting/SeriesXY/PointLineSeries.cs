@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal override void rbriy(ChartNode prop)
         {
-            if (IsDisposed
+            if (m_bIsDisposedByOwner
                 && m_Parent.Chart != null
                 && m_Parent.Chart.m_viewXY.m_listPointLineSeries != null)
             {

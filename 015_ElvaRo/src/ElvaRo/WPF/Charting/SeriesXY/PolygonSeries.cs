@@ -865,15 +865,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// <param name="bInsideView3D"></param>
 	/// <param name="isCheckMode"></param>
 	/// <returns>Returns true if event was eaten inside series.</returns>
-	internal override bool rbrjg(
+	internal override bool InteractiveDeviceStateChanged(
 					UserInteractiveDeviceEventArgs uidEvent,
 					UserInteractiveDeviceEventType eventType,
-					tawar positionDIP,
+					global::ElvaRo.Common.InternalEnums.PositionOverStatus positionDIP,
 					bool resetGraph,
 					bool bInsideView3D,
 					bool isCheckMode)
 	{
-		bool flag = base.rbrjg(uidEvent, eventType, positionDIP, resetGraph, bInsideView3D, isCheckMode);
+		bool flag = base.InteractiveDeviceStateChanged(uidEvent, eventType, positionDIP, resetGraph, bInsideView3D, isCheckMode);
 
 		// When the highlight state changes, cached shapes are dropped so they are rebuilt with the
 		// highlight or normal border color.

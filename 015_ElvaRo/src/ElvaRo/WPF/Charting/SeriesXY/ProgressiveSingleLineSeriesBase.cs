@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     bool inside_scale_break = false;
                                     if (owner is PointLineSeries || owner is SampleDataSeries)
                                     {
-                                        foreach (ScaleBreak sb in OwnerView.m_aScaleBreaks)
+                                        foreach (ScaleBreak sb in m_axisX.m_listScaleBreaks)
                                         {
                                             // Both bounds are strict, so a point exactly on a
                                             // break edge is kept.
@@ -486,10 +486,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     //
                     // Look for NaN or Inf X-values: find the nearest valid one and continue!
                     //
-                    if (SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed))
+                    if (SkipInvalidPoints(x, points, ref low, ref high, m_axisX.m_bReversed))
                     {
                         continue;
-                    }//End if (SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed))
+                    }//End if (SkipInvalidPoints(x, points, ref low, ref high, m_axisX.m_bReversed))
                     else
                     {
                         // If no limit could be moved, the search falls back to the low end so that
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             middle = low;
                             current = points[middle];
                         }//End if (middle != low)
-                    }//End if (SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed)) else
+                    }//End if (SkipInvalidPoints(x, points, ref low, ref high, m_axisX.m_bReversed)) else
                 }//End if (ChartTools.IsNanOrInf(current.m_axisPoint))
 
                 // middle equals low only once high is at most low + 1. Both remaining candidates
@@ -541,26 +541,26 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         distance = x - current.m_axisPoint;
                         // With a reversed axis, pixel X falls as the index rises, so each half of
                         // the range is swapped.
-                        if (OwnerView.m_bReversed)
+                        if (m_axisX.m_bReversed)
                         {
                             high = middle;
-                        }//End if (OwnerView.m_bReversed)
+                        }//End if (m_axisX.m_bReversed)
                         else
                         {
                             low = middle;
-                        }//End if (OwnerView.m_bReversed) else
+                        }//End if (m_axisX.m_bReversed) else
                     }//End if (current.m_axisPoint < x)
                     else if (x < current.m_axisPoint)
                     {
                         distance = current.m_axisPoint - x;
-                        if (OwnerView.m_bReversed)
+                        if (m_axisX.m_bReversed)
                         {
                             low = middle;
-                        }//End if (OwnerView.m_bReversed)
+                        }//End if (m_axisX.m_bReversed)
                         else
                         {
                             high = middle;
-                        }//End if (OwnerView.m_bReversed) else
+                        }//End if (m_axisX.m_bReversed) else
                     }//End if (x < current.m_axisPoint)
                     else
                     {
@@ -586,10 +586,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }//End if (current.m_dataPointCount > 0)
                 else
                 {
-                    if (!SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed))
+                    if (!SkipInvalidPoints(x, points, ref low, ref high, m_axisX.m_bReversed))
                     {
                         break;
-                    }//End if (!SkipInvalidPoints(x, points, ref low, ref high, OwnerView.m_bReversed))
+                    }//End if (!SkipInvalidPoints(x, points, ref low, ref high, m_axisX.m_bReversed))
                 }//End if (...) else
             }//End for (;;)
 #pragma warning restore

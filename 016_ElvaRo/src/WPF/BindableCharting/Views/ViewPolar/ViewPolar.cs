@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                 {
                     foreach (AxisPolar axis in m_listAxesPolar ?? Enumerable.Empty<AxisPolar>())
                     {
-                        axis.DrawCenter = pfPlotAreaCenter;
+                        axis.DrawCenter = pfPlotAreaCenter.ToRenderingType();
 
                         // Each axis shrinks inward by the label ring width of the axis before it,
                         // unless it asks to reuse the previous diameter. For example, 400 px with

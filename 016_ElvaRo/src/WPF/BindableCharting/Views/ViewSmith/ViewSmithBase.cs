@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
           if (Clip)
           {
             /// <see cref="AxisSmith.AxisScaleCircle"/>.
-            InWindow = pfCenter.DistanceCbSquareTo(ucValue.RDConv()) < 1.0;
+            InWindow = pfCenter.DistanceCbSquareTo(ucValue.RDConv().ToRenderingType()) < 1.0;
           }
 
           if (InWindow)
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
         if (bClip)
         {
           /// <see cref="AxisSmith.AxisScaleCircle"/>.
-          bInWindow = pfCenter.DistanceCbSquareTo(ucValue.RDConv()) < 1.0;
+          bInWindow = pfCenter.DistanceCbSquareTo(ucValue.RDConv().ToRenderingType()) < 1.0;
         }
 
         if (bInWindow)

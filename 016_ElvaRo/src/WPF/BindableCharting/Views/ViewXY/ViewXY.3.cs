@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 		/// <param name="eventType">Event type.</param>
 		/// <param name="chart">Chart.</param>
 		/// <returns>True if this object handled the button down event, False otherwise.</returns>
-		protected override bool DeviceButtonDown(ElvaRo.RenderingDefinitions.UserInteractiveDeviceEventArgs eventArguments, ElvaRo.RenderingDefinitions.UserInteractiveDeviceEventType eventType, LightningChart chart) {
+		protected override bool DeviceButtonDown(ElvaRo.WPF.BindableCharting.UserInteractiveDeviceEventArgs eventArguments, ElvaRo.WPF.BindableCharting.UserInteractiveDeviceEventType eventType, LightningChart chart) {
 			#region Validate
 			// Without a chart there is nothing to hit-test, so the press is reported as unhandled.
 			if (m_chart == null) {
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 				// Legend boxes are walked from last to first, so a later entry wins where boxes
 				// overlap. The same reverse order is used for annotations, titles and markers.
 				for (int i = m_listLegendBoxes.Count - 1; 0 <= i; i--) {
-					ElvaRo.WPF.BindableCharting.Legends.LegendBoxXY legendBoxCur = m_listLegendBoxes[i];
+					LegendBoxXY legendBoxCur = m_listLegendBoxes[i];
 					if (legendBoxCur != null && legendBoxCur.m_bVisible && legendBoxCur.m_bUserInteraction) {
 						// If mouse was pressed above a legend box, check if a series visibility should be toggled.
 						if (iEventCoordX >= legendBoxCur.m_borderRect.X && iEventCoordX <= legendBoxCur.m_borderRect.Right && iEventCoordY >= legendBoxCur.m_borderRect.Y && iEventCoordY <= legendBoxCur.m_borderRect.Bottom) {
@@ -428,9 +428,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 
 			// Check if zoom (of points) should be executed.
 			bool bKeepAspectRatio = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ElvaRo.WPF.BindableCharting.Axes.AxisAspectRatioPreset.None;
-			bool bLeftButton = eventArguments.IsButtonPressed(ElvaRo.RenderingDefinitions.UserInteractiveDeviceButton.Primary);
-			bool bMiddleButton = eventArguments.IsButtonPressed(ElvaRo.RenderingDefinitions.UserInteractiveDeviceButton.Tertiary);
-			bool bRightButton = eventArguments.IsButtonPressed(ElvaRo.RenderingDefinitions.UserInteractiveDeviceButton.Secondary);
+			bool bLeftButton = eventArguments.IsButtonPressed(ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButton.Primary);
+			bool bMiddleButton = eventArguments.IsButtonPressed(ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButton.Tertiary);
+			bool bRightButton = eventArguments.IsButtonPressed(ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButton.Secondary);
 			bool bContainsShift = m_zoomPanOptions.m_bShiftEnabled && (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
 			bool bContainsCtrl = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
 
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 			}
 
 			// Check if zoom should be executed.
-			if ((m_zoomPanOptions.m_mouseButtonActionLeft == ElvaRo.WPF.BindableCharting.Views.UserInteractiveDeviceButtonAction.Zoom & bLeftButton) || (m_zoomPanOptions.m_mouseButtonActionMiddle == ElvaRo.WPF.BindableCharting.Views.UserInteractiveDeviceButtonAction.Zoom & bMiddleButton) || (m_zoomPanOptions.m_mouseButtonActionRight == ElvaRo.WPF.BindableCharting.Views.UserInteractiveDeviceButtonAction.Zoom & bRightButton)) {
+			if ((m_zoomPanOptions.m_mouseButtonActionLeft == ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButtonAction.Zoom & bLeftButton) || (m_zoomPanOptions.m_mouseButtonActionMiddle == ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButtonAction.Zoom & bMiddleButton) || (m_zoomPanOptions.m_mouseButtonActionRight == ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButtonAction.Zoom & bRightButton)) {
 				m_mousedObject.Item = null;
 				// Unlike the modifier and pan checks, the left and top margin lines count as
 				// inside here.
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 			}
 
 			// Check if pan should be executed.
-			if ((m_zoomPanOptions.m_mouseButtonActionLeft == ElvaRo.WPF.BindableCharting.Views.UserInteractiveDeviceButtonAction.Pan & bLeftButton) || (m_zoomPanOptions.m_mouseButtonActionMiddle == ElvaRo.WPF.BindableCharting.Views.UserInteractiveDeviceButtonAction.Pan & bMiddleButton) || (m_zoomPanOptions.m_mouseButtonActionRight == ElvaRo.WPF.BindableCharting.Views.UserInteractiveDeviceButtonAction.Pan & bRightButton)) {
+			if ((m_zoomPanOptions.m_mouseButtonActionLeft == ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButtonAction.Pan & bLeftButton) || (m_zoomPanOptions.m_mouseButtonActionMiddle == ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButtonAction.Pan & bMiddleButton) || (m_zoomPanOptions.m_mouseButtonActionRight == ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButtonAction.Pan & bRightButton)) {
 				m_mousedObject.Item = null;
 				// Assume that mouse was started to drag inside the area of the chart.
 				if (iEventCoordX > m_iMarginLeft && iEventCoordX < m_chart.m_iClientSizeW - m_iMarginRight && iEventCoordY > m_iMarginTop && iEventCoordY < m_chart.m_iClientSizeH - m_iMarginBottom) {

@@ -165,17 +165,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, 
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, 
                     "Not enough memory to execute this action.", "", false, e);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
                     "Failed to find file", "", false, e);
             }
             catch (System.IO.DirectoryNotFoundException e)
             {
-                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
                     "Failed to find file", "", false, e);
             }
         }
@@ -224,22 +224,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "Not enough memory to execute this action.", e.StackTrace, false, e);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Failed to find folder.", e.StackTrace, false, e);
             }
             catch (System.IO.DirectoryNotFoundException e)
             {
-                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Failed to find folder.", e.StackTrace, false, e);
             }
             catch (Exception e)
             {
-                this.m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     e.Message, e.StackTrace, false, e);
             }
         }
@@ -1326,7 +1326,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         // map fails this check.
                         if (maxXYSize < m_width || maxXYSize < m_height)
                         {
-                            m_Chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                            m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                                 "Volume model supports max square size " + maxXYSize.ToString() + ", but slice size is [" + m_width + "," + m_height + "], visualization broken.", "", false, null);
                         }
                         else
@@ -1431,7 +1431,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     // Any failure while uploading is reported as recoverable, so the chart keeps
                     // rendering. The model matrix below is still updated after a failure.
-                    m_Chart.HandleMessage(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "Cannot render volumes", e.StackTrace, false, e);
+                    m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "Cannot render volumes", e.StackTrace, false, e);
                 }
 
                 // The matrix needs the View3D owner for axis offsets. Without an owner,

@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // so that two objects are never left in a pressed state.
             if (item is Axis3DBase)
             {
-                (item as Axis3DBase).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
+                (item as Axis3DBase).InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if (item is Rectangle3D)
             {
-                (item as Rectangle3D).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
+                (item as Rectangle3D).InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if (item is Polygon3D)
             {
-                (item as Polygon3D).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
+                (item as Polygon3D).InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;

@@ -25,8 +25,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 	public abstract class ViewRoundBase : View2D
 	{
 		// Fields that this class reads and writes and that none of its files declared.
-		internal global::ElvaRo.RenderingDefinitions.RectangleRD mtxmk;
-		internal global::ElvaRo.RenderingDefinitions.RectangleRD mtxml;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectZoom;
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectZoomOut;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddZoomRect;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddZoomRectCross;
+		internal global::ElvaRo.Common.InternalEnums.FreeDrawDataReason m_freeDrawDataReason;
 
 		public static readonly DependencyProperty ZoomScaleProperty = DependencyProperty.Register(
 			"ZoomScale", typeof(double), typeof(ViewRoundBase),
@@ -303,9 +306,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			base.Dispose(disposing);
 		}
 
-		internal void mtuov(jjkru freeMode)
+		internal void mtuov(ElvaRo.Common.InternalEnums.FreeDrawDataReason freeMode)
 		{
-			this.mtxnh=freeMode;
+			this.m_freeDrawDataReason=freeMode;
 			this.FreeDrawData();
 		}
 
@@ -318,7 +321,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			this.FreeMarkersDrawData(false);
 			this.FreeZoomDrawData();
-			this.mtybf(this.mtxnh);
+			this.FreeAnnotationsDrawData(this.m_freeDrawDataReason);
 			if (this.m_legendBox!=null)
 			{
 				this.m_legendBox.FreeDrawData();
@@ -346,9 +349,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		/// <summary>
 		/// The freeMode value is passed to each annotation unchanged. When called without an
-		/// argument, it uses the mttnt mode.
+		/// argument, it uses the PropertyChanged mode.
 		/// </summary>
-		internal void mtybf(jjkru freeMode=jjkru.mttnt)
+		internal void FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason freeMode=ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
 		{
 			MultiList<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
@@ -368,12 +371,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 		}
 
-		internal override void muehg()
+		internal override void PendingFreeLegendBoxIconData()
 		{
-			base.muehg();
+			base.PendingFreeLegendBoxIconData();
 			foreach (RoundItemBase b in this.GetChildsList())
 			{
-				b.muatd();
+				b.FreeLegendBoxIconData();
 			}
 		}
 
@@ -593,13 +596,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		}
 
 		/// <summary>
-		/// This converts a pixel position to a unit-circle center, using mtxne as the origin and
+		/// This converts a pixel position to a unit-circle center, using m_pfCenterViewPoint as the origin and
 		/// mtyiw as the pixels per unit. The Y value is negated because screen Y grows downward.
-		/// Example: mtxne=(200,150), coord=(150,150), mtyiw=100 gives (0.5, 0).
+		/// Example: m_pfCenterViewPoint=(200,150), coord=(150,150), mtyiw=100 gives (0.5, 0).
 		/// </summary>
 		private PointUnitCircle CoordToZoomCenter(RD_DX::PointFloat coord)
 		{
-			RD_DX::PointFloat ptMouseCurrent=(this.mtxne - coord) / this.mtyiw;
+			RD_DX::PointFloat ptMouseCurrent=(this.m_pfCenterViewPoint - coord) / this.mtyiw;
 			return new PointUnitCircle((double)ptMouseCurrent.X, (double)(-ptMouseCurrent.Y), (IChartNode)null);
 		}
 
@@ -609,7 +612,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		private RD_DX::PointFloat ZoomCenterToCoord(PointUnitCircle center)
 		{
-			RD_DX::PointFloat point=this.mtxne;
+			RD_DX::PointFloat point=this.m_pfCenterViewPoint;
 			RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)center.X, (float)(-center.Y));
 			return point - pointFloat * this.mtyiw;
 		}
@@ -941,17 +944,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					(sender as AxisRoundBase).FreeDrawData();
 					foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(false))
 					{
-						if (annotationRound.m_axisPolar!=sender && annotationRound.mtwmy!=sender)
+						if (annotationRound.m_axisPolar!=sender && annotationRound.m_axisSmith!=sender)
 						{
 							continue;
 						}
-						annotationRound.FreeDrawData(jjkru.mtrbe);
+						annotationRound.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 					}
 					foreach (SeriesBaseRound series in this.GetChildsList())
 					{
 						// For Smith series the second axis reference is also checked, so a series
 						// bound to the changed axis through either of its two axes is rebuilt.
-						if (series.mtwmx!=sender && !(series is ElvaRo.WPF.Charting.SeriesSmith.SeriesBaseSmith && (series as ElvaRo.WPF.Charting.SeriesSmith.SeriesBaseSmith).mtwmy==sender))
+						if (series.m_axis!=sender && !(series is ElvaRo.WPF.Charting.SeriesSmith.SeriesBaseSmith && (series as ElvaRo.WPF.Charting.SeriesSmith.SeriesBaseSmith).mtwmy==sender))
 						{
 							continue;
 						}
@@ -968,7 +971,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				else
 				{
-					annotationRou.FreeDrawData(jjkru.mtrbe);
+					annotationRou.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 				}
 			}
 			// Flag 1024 covers everything flag 1 does, and also frees the annotations and the
@@ -977,8 +980,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.FreeAllLegendBoxIconData();
 				this.FreeAllSeriesDrawData(false);
-				this.mtybf(jjkru.mttnt);
-				this.mtvef();
+				this.FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
+				this.FreeAxesDrawData();
 			}
 			else if ((flags & 1) == 1)
 			{
@@ -995,7 +998,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				foreach (RoundItemBase roundItemBase1 in this.GetChildsList())
 				{
-					roundItemBase1.muatd();
+					roundItemBase1.FreeLegendBoxIconData();
 				}
 			}
 			if (this.UpdateViewItemCount())
@@ -1012,7 +1015,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		protected virtual void HandleViewChanged()
 		{
-			this.mtybf(jjkru.mttnt);
+			this.FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 			this.FreeMarkersDrawData(false);
 			if (this.m_pucZoomCenter!=null)
 			{
@@ -1029,7 +1032,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal override void SetViewSize(int width, int height)
 		{
-			this.mtvef();
+			this.FreeAxesDrawData();
 			this.FreeAllSeriesDrawData(false);
 			base.SetViewSize(width, height);
 		}
@@ -1076,12 +1079,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				return true;
 			}
-			RD_DX::Double2 position=this.m_Chart.mtutn;
+			RD_DX::Double2 position=this.m_Chart.rjped;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible && this.m_legendBox.m_bUserInteraction)
 			{
-				if (x >= this.m_legendBox.mtxfx.X && x <= this.m_legendBox.mtxfx.Right && y >= this.m_legendBox.mtxfx.Y && y <= this.m_legendBox.mtxfx.Bottom)
+				if (x >= this.m_legendBox.m_rectLegendBox.X && x <= this.m_legendBox.m_rectLegendBox.Right && y >= this.m_legendBox.m_rectLegendBox.Y && y <= this.m_legendBox.m_rectLegendBox.Bottom)
 				{
 					List<RoundItemBase> roundItemBases=this.GetChildsList();
 					this.m_legendBox.m_seriesVisibleStateChanged=null;
@@ -1132,7 +1135,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				// the press first.
 				for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
 				{
-					if (this.mtyjg[i].mtsob is ElvaRo.WPF.Charting.Titles.TitleBase && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjg[i].mtsoc as ElvaRo.WPF.Charting.Titles.TitleBase))
+					if (this.mtyjg[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjg[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase))
 					{
 						return true;
 					}
@@ -1142,7 +1145,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].mtsoc==null || !this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjh[j].mtsoc as ElvaRo.WPF.Charting.Titles.TitleBase))
+					if (this.mtyjh[j].m_objectRelated==null || !this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjh[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase))
 					{
 						continue;
 					}
@@ -1187,17 +1190,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				// When the chart has this annotation, it is made interactive only for the hit
 				// test. If it takes the press, no zoom rectangle starts. Its interaction flags are
 				// then switched off again either way.
-				if (this.m_Chart.mtuyv!=null)
+				if (this.m_Chart.m_annotationMapPowered!=null)
 				{
-					ElvaRo.WPF.Charting.Annotations.AnnotationXY annotationXY=this.m_Chart.mtuyv;
+					ElvaRo.WPF.Charting.Annotations.AnnotationXY annotationXY=this.m_Chart.m_annotationMapPowered;
 					annotationXY.m_bUserInteraction=true;
-					if (this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_Chart.mtuyv))
+					if (this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_Chart.m_annotationMapPowered))
 					{
 						startZoom=false;
 					}
 					annotationXY.m_bUserInteraction=false;
 					annotationXY.m_bSelected=false;
-					annotationXY.mudmh=ElvaRo.WPF.Charting.Annotations.AnnotationBase.lbsgh.mttov;
+					annotationXY.m_eSelectedState=ElvaRo.WPF.Charting.Annotations.AnnotationXY.SelectedState.Idle;
 				}
 				if (startZoom)
 				{
@@ -1205,8 +1208,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					this.SetChartCursor(MouseCursors.Cross);
 					this.ZoomPanStateInternal=View2D.ZoomPanState.RectangleZooming;
 				}
-				this.mtxmk=RD_DX::RectangleRD.Empty;
-				this.mtxml=RD_DX::RectangleRD.Empty;
+				this.m_rectZoom=RD_DX::RectangleRD.Empty;
+				this.m_rectZoomOut=RD_DX::RectangleRD.Empty;
 				return true;
 			}
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Pan & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Pan & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Pan & secondaryPressed))
@@ -1215,7 +1218,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.mtyiy=new RD_DX::PointFloat((float)x, (float)y);
 				// The pan start center is captured only when the chart's debug zoom key is not
 				// active. With that key active, panning keeps the previous start center.
-				if (this.m_Chart.mtvhu()!=LightningChart.m_KeyDebugZoom)
+				if (this.m_Chart.GetModifierKeys()!=LightningChart.m_KeyDebugZoom)
 				{
 					this.mtyiz=this.m_ptCenter;
 				}
@@ -1250,7 +1253,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			this.HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
 			this.HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
-			RD_DX::Double2 position=this.m_Chart.mtutn;
+			RD_DX::Double2 position=this.m_Chart.rjped;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
@@ -1296,9 +1299,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
 			{
-				if (this.mtyjg[i].mtsob is ElvaRo.WPF.Charting.Titles.TitleBase)
+				if (this.mtyjg[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase)
 				{
-					ElvaRo.WPF.Charting.Titles.TitleBase title=this.mtyjg[i].mtsob as ElvaRo.WPF.Charting.Titles.TitleBase;
+					ElvaRo.WPF.Charting.Titles.TitleBase title=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 					this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, title);
 				}
 			}
@@ -1306,9 +1309,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].mtsoc!=null)
+					if (this.mtyjh[j].m_objectRelated!=null)
 					{
-						UserInteractiveObject userInteractiveObject=this.mtyjh[j].mtsoc as ElvaRo.WPF.Charting.Titles.TitleBase;
+						UserInteractiveObject userInteractiveObject=this.mtyjh[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 						this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, userInteractiveObject);
 					}
 				}
@@ -1337,8 +1340,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					ViewBase.SetInteractiveObjectToIdle(this.mibMouseOn.Item as UserInteractiveObject);
 					handled=true;
 				}
-				this.mtxmk=RD_DX::RectangleRD.Empty;
-				this.mtxml=RD_DX::RectangleRD.Empty;
+				this.m_rectZoom=RD_DX::RectangleRD.Empty;
+				this.m_rectZoomOut=RD_DX::RectangleRD.Empty;
 				this.ZoomPanStateInternal=View2D.ZoomPanState.None;
 			}
 			else if (this.ZoomPanStateInternal==View2D.ZoomPanState.Panning)
@@ -1348,7 +1351,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			return handled;
 		}
 		/// <summary>
-		/// Wheel zooming happens only when it is enabled, mturx is null and the delta is non-zero.
+		/// Wheel zooming happens only when it is enabled, m_activeScrollBar is null and the delta is non-zero.
 		/// Example with zoom factor 2: delta +120 gives 1 + 2·120/1000 = 1.24, capped at 8; delta
 		/// −120 gives 0.76, with a floor of 0.2. The floor also catches a negative factor when
 		/// zoomFactor·delta exceeds 1000.
@@ -1362,7 +1365,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			base.WheelScrolled(eventArguments, chart);
 			double zoomFactor=zoomPanOptions.m_dZoomFactor;
-			if (zoomPanOptions.m_mouseWheelZooming && this.m_Chart.mturx==null && eventArguments.Delta!=0)
+			if (zoomPanOptions.m_mouseWheelZooming && this.m_Chart.m_activeScrollBar==null && eventArguments.Delta!=0)
 			{
 				PointInt position=ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), jjkrs.mtrvz);
 				if (eventArguments.Delta > 0)
@@ -1427,7 +1430,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				bExit = bExit | this.mibMouseOn.Item==item;
 				AxisPolarBase axisPolarBase=item as AxisPolarBase;
-				if (axisPolarBase.muegv(eventArguments, eventType, jjkro.mttmw, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.InteractionState.Idle)
+				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.InteractionState.Idle)
 				{
 					if (!bMousedObjectFirst)
 					{
@@ -1461,12 +1464,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			base.DeviceButtonClicked(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			RD_DX::Double2 position=this.m_Chart.mtutn;
+			RD_DX::Double2 position=this.m_Chart.rjped;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_Chart.m_title!=null && this.m_Chart.m_title.m_bVisible && this.m_Chart.m_title.m_bUserInteraction)
 			{
-				this.m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, true, outsideGraph, false);
+				this.m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, outsideGraph, false);
 				if (this.m_Chart.m_title.m_interactionState!=0)
 				{
 					this.mibMouseOn.Item=this.m_Chart.m_title;
@@ -1483,7 +1486,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible && this.m_legendBox.m_bUserInteraction)
 			{
-				if (x >= this.m_legendBox.mtxfx.X && x <= this.m_legendBox.mtxfx.Right && y >= this.m_legendBox.mtxfx.Y && y <= this.m_legendBox.mtxfx.Bottom)
+				if (x >= this.m_legendBox.m_rectLegendBox.X && x <= this.m_legendBox.m_rectLegendBox.Right && y >= this.m_legendBox.m_rectLegendBox.Y && y <= this.m_legendBox.m_rectLegendBox.Bottom)
 				{
 					this.m_legendBox.m_seriesVisibleStateChanged=null;
 					this.m_legendBox.m_seriesTitleMouseStateChanged=null;
@@ -1514,7 +1517,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					return true;
 				}
-				this.m_legendBox.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
+				this.m_legendBox.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
 				if (this.m_legendBox.m_interactionState!=0)
 				{
 					this.mibMouseOn.Item=this.m_legendBox;
@@ -1523,7 +1526,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 			{
-				annotationRound.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+				annotationRound.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 				if (annotationRound.m_interactionState!=0)
 				{
 					this.mibMouseOn.Item=annotationRound;
@@ -1539,7 +1542,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 								continue;
 							}
 							other.m_bSelected=false;
-							other.FreeDrawData(jjkru.mtrbe);
+							other.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 							deselected=true;
 						}
 						if (deselected)
@@ -1555,12 +1558,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				for (int i=count - 1; 0 <= i; i--)
 				{
-					if (!(this.mtyjg[i].mtsob is ElvaRo.WPF.Charting.Titles.TitleBase))
+					if (!(this.mtyjg[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase))
 					{
 						continue;
 					}
-					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.mtyjg[i].mtsob as ElvaRo.WPF.Charting.Titles.TitleBase;
-					titleBase.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
+					titleBase.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 					if (titleBase.m_interactionState==0)
 					{
 						continue;
@@ -1574,12 +1577,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				for (int j=count2 - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].mtsoc==null)
+					if (this.mtyjh[j].m_objectRelated==null)
 					{
 						continue;
 					}
-					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.mtyjh[j].mtsoc as ElvaRo.WPF.Charting.Titles.TitleBase;
-					titleBase1.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.mtyjh[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
+					titleBase1.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 					if (titleBase1.m_interactionState==0)
 					{
 						continue;
@@ -1591,7 +1594,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			IEnumerator<ElvaRo.WPF.Charting.EventMarkers.RoundEventMarkerBase> markers=this.GetEventMarkerEnumerator(true);
 			while (markers.MoveNext())
 			{
-				markers.Current.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, false, outsideGraph, false);
+				markers.Current.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 				if (markers.Current.m_interactionState==0)
 				{
 					continue;
@@ -1642,7 +1645,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			RD_DX::Double2 position=this.m_Chart.mtutn;
+			RD_DX::Double2 position=this.m_Chart.rjped;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.MoveOnSameCoordinate(x, y))
@@ -1713,14 +1716,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 									{
 										if (highlightingItem!=null)
 										{
-											highlightingItem.muegu(true);
+											highlightingItem.SetLegendbox(true);
 										}
 										legendChanged=true;
 										itemFound=true;
 									}
 									else if (highlightingItem!=null)
 									{
-										highlightingItem.muegu(false);
+										highlightingItem.SetLegendbox(false);
 									}
 									highlightedAfter=interactiveItem.mtwmn;
 									if (highlightedBefore!=highlightedAfter)
@@ -1754,7 +1757,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 								{
 									continue;
 								}
-								highlightingItem1.muegu(false);
+								highlightingItem1.SetLegendbox(false);
 							}
 							this.m_legendBox.mtxgn=false;
 						}
@@ -1790,11 +1793,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
 				{
-					if (!(this.mtyjg[i].mtsob is ElvaRo.WPF.Charting.Titles.TitleBase))
+					if (!(this.mtyjg[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase))
 					{
 						continue;
 					}
-					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.mtyjg[i].mtsob as ElvaRo.WPF.Charting.Titles.TitleBase;
+					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 					if (!titleBase.m_bVisible || titleBase==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, titleBase))
 					{
 						continue;
@@ -1803,11 +1806,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].mtsoc==null)
+					if (this.mtyjh[j].m_objectRelated==null)
 					{
 						continue;
 					}
-					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.mtyjh[j].mtsoc as ElvaRo.WPF.Charting.Titles.TitleBase;
+					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.mtyjh[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 					if (!titleBase1.m_bVisible || titleBase1==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, titleBase1))
 					{
 						continue;
@@ -1856,8 +1859,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				// cleared, but the move still counts as handled.
 				if (top==bottom)
 				{
-					this.mtxmk=RD_DX::RectangleRD.Empty;
-					this.mtxml=RD_DX::RectangleRD.Empty;
+					this.m_rectZoom=RD_DX::RectangleRD.Empty;
+					this.m_rectZoomOut=RD_DX::RectangleRD.Empty;
 					return true;
 				}
 				bool rightToLeft=this.m_ptZoomStart.X > this.m_ptZoomEnd.X;
@@ -1870,17 +1873,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.m_Chart.m_rd.mudwd(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_dashStyle, true, false, true);
-					this.mtxmm=this.m_Chart.m_rd.mudwd(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_dashStyle, true, false, true);
-					this.mtxmk=RD_DX::RectangleRD.Empty;
-					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
+					this.m_ddZoomRectCross=this.m_Chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (RD_DX::LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomOutRectLine.m_dashStyle, true, false);
+					this.m_ddZoomRect=this.m_Chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (RD_DX::LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomOutRectLine.m_dashStyle, true, false);
+					this.m_rectZoom=RD_DX::RectangleRD.Empty;
+					this.m_rectZoomOut=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
 				else
 				{
-					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.mtxmm);
-					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
-					this.mtxml=RD_DX::RectangleRD.Empty;
-					this.mtxmm=this.m_Chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.m_dashStyle);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_ddZoomRect);
+					this.m_rectZoom=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
+					this.m_rectZoomOut=RD_DX::RectangleRD.Empty;
+					this.m_ddZoomRect=this.m_Chart.m_rd.MakeBorderRectDrawData(this.m_rectZoom, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (RD_DX::LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomRectLine.m_dashStyle);
 				}
 				((IChartNodeInt)this.m_Chart).OnPropertyChanged(this, this, 0u, "");
 				return true;
@@ -2144,7 +2147,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			// The angle range 0 to 2π makes a full circle. When the inner and outer radii are
 			// equal, the shape is a filled disc rather than a ring.
-			this.m_Chart.m_rd.mudxx(this.m_ptCenter, 0, 6.283185307179586, 0, 0, outerRadius, RD_DX::ColorRD.White, RD_DX::ColorRD.White, innerRadius, ref pointFloatArray, ref rectangleRD, ref mask);
+			this.m_Chart.m_rd.MakeCircleSectorDrawData(this.m_ptCenter, 0, 6.283185307179586, 0, 0, outerRadius, RD_DX::ColorRD.White, RD_DX::ColorRD.White, innerRadius, ref pointFloatArray, ref rectangleRD, ref mask);
 			this.m_contentMask=mask;
 			this.m_bContentMaskDirty=false;
 			return this.m_contentMask;
@@ -2210,15 +2213,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		[Description("Zoom the chart in or out.")]
 		public void Zoom(int startX, int startY, int stopX, int stopY)
 		{
-			if (this.mtxmm!=null)
+			if (this.m_ddZoomRect!=null)
 			{
-				this.mtxmm.Dispose();
-				this.mtxmm=null;
+				this.m_ddZoomRect.Dispose();
+				this.m_ddZoomRect=null;
 			}
-			if (this.mtxmn!=null)
+			if (this.m_ddZoomRectCross!=null)
 			{
-				this.mtxmn.Dispose();
-				this.mtxmn=null;
+				this.m_ddZoomRectCross.Dispose();
+				this.m_ddZoomRectCross=null;
 			}
 			if (System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.Escape))
 			{
@@ -2363,7 +2366,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					// An unrecognised area value is reported as a warning and the zoom is left
 					// unchanged.
-					this.mtucv(MessageSeverity.Warning, MessageType.MissingImplementation, "Unknown enumeration ZoomAreaPolar.", null, false, null, null);
+					this.OnChartMessage(MessageSeverity.Warning, MessageType.MissingImplementation, "Unknown enumeration ZoomAreaPolar.", null, false, null, null);
 					break;
 				}
 			}

@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // the index of the same axis causes no redraw.
                 if (this.m_axisX != oldReferenceXAxis)
                 {
-                    InvalidateChart(0, "");
+                    SetProperty(0, "");
                 }
             }
             m_iAssignXAxisIndex = value;
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     flags |= 32768u;
                 }
-                InvalidateChart(flags, "");
+                SetProperty(flags, "");
             }
         }
 
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_iAssignXAxisIndex == value)
                 return;
             cursor.AssignXAxisIndexProxy(value);
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnLineStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_lineStyle == value)
                 return;
             cursor.SetLineStyleProxy(value);
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnThinHairCrossChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (component.m_bThinHairCross == value)
                 return;
             component.m_bThinHairCross = value;
-            component.InvalidateChart(0u, null);
+            component.SetProperty(0u, null);
         }
 
         internal static void OnHairCrossColorMixingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (component.m_bHairCrossColorMixing == value)
                 return;
             component.m_bHairCrossColorMixing = value;
-            component.InvalidateChart(0u, null);
+            component.SetProperty(0u, null);
         }
 
         /// <summary>
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_enumStyle == value)
                 return;
             cursor.m_enumStyle = value;
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnTrackPointChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_pointStyle == value)
                 return;
             cursor.SetTrackPointProxy(value);
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnFullHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_bFullHeight == value)
                 return;
             cursor.m_bFullHeight = value;
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnSnapToPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Switching snapping on or off also clears the flag that marks the position as set by
             // dragging.
             cursor.m_bPositionSetByDrag = false;
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnIndicateTrackingYRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_bIndicateTrackYRange == value)
                 return;
             cursor.m_bIndicateTrackYRange = value;
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_bVisible == value)
                 return;
             cursor.m_bVisible = value;
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnBehindChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_bBehind == value)
                 return;
             cursor.m_bBehind = value;
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         internal static void OnGrabPaddingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_dMouseGrabPadding == value)
                 return;
             cursor.m_dMouseGrabPadding = value;
-            cursor.InvalidateChart(0u, null);
+            cursor.SetProperty(0u, null);
         }
 
         /// <summary>
