@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting
                 // has not yet handled it
                 if (!eventArgs.Handled)
                 {
-                    this.rjppa(this.rjpib, new object[] { this, eventArgs });
+                    this.RaiseChartEvent(this.MouseClick, new object[] { this, eventArgs });
                 }
 
                 this.rjpkv = false;

@@ -567,7 +567,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         void init()
         {
-            ChartTools.AssignColorUI(ref m_lineStyleTargetCrosshair.m_color, 
+            ChartTools.AssignColorUI(ref m_lineStyleTargetCrosshair.natja, 
                 ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Yellow),
                 ref m_lineStyleTargetCrosshair.m_colorUI);
         }
@@ -645,7 +645,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 pts, true, 
                 (float)this.m_lineStyleTargetCrosshair.m_dWidth, (LineCapRD)m_lineStyleTargetCrosshair.m_enumPattern,
                 m_lineStyleTargetCrosshair.m_iPatternScale, (ALineAntialiasingMethodRD)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
-                this.m_lineStyleTargetCrosshair.m_color.getColorRD(), m_lineStyleTargetCrosshair.m_eLineStepMode, false,
+                this.m_lineStyleTargetCrosshair.natja.getColorRD(), m_lineStyleTargetCrosshair.m_eLineStepMode, false,
                 false);
         }
         protected override void MoveTargetLocationByUser(float x, float y, Charting.PointFloat vButtonDownFromTargetRenderCenter)

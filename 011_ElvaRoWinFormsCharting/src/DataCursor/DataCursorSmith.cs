@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // edge of the diameter. Its radius is half of radius_default.
             var offestValue = (mRealLabelCoord_2.X - this.mRealLabelCoord.X) / 2f;
             var angleLocationTrans = new PointFloat((float)(mRealLabelCoord.X + offestValue), mRealLabelCoord_2.Y);
-            engine.CreateCircleSector(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pRealLine);
+            engine.CreateCircleSector(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.natja, m_Configure.m_RealLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pRealLine);
 
             // The imaginary label point pairs img with the real value found far to the right of
             // the chart edge. The offset of 400 pixels plus half the label width pushes it toward
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // A three-point polyline links two corners of the rotated box, 0 and 3, to the label's
             // anchor on the axis.
             engine.CreatePolyline(ref m_poindicator_TEST, new PointFloat[] { new PointFloat() { X = coordsbb[0].X, Y = coordsbb[0].Y }, new PointFloat() { X = coordsbb[3].X, Y = coordsbb[3].Y }, new PointFloat() { X = mImgLabelCoord_2.X, Y = mImgLabelCoord_2.Y } }, m_Configure.m_ImgBorderColor, true);
-            engine.CreateCircleSector(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
+            engine.CreateCircleSector(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.m_dWidth, false, (DashStyleRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
 
             var boundingArea_2 = m_Chart.m_viewSmith.m_viewportRD;
             TextPicture rFnt = null;
@@ -614,7 +614,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         {
             // This assumes the node is a PointLineSeriesSmith; any other node makes the cast
             // return null, and the member access then throws.
-            return (chartNode as PointLineSeriesSmith).m_lineStyle.m_color;
+            return (chartNode as PointLineSeriesSmith).m_lineStyle.natja;
         }
 
         internal override ColorRD ForeColorDefinition(ChartNode chartNode)

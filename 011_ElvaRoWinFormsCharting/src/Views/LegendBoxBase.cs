@@ -523,7 +523,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_shadow.Dispose();
             }
             m_shadow = new Shadow(this);
-            ChartTools.cyjff(ref m_shadow.m_colorUI, Charting.DefaultColors.LegendBoxShadow, ref m_shadow.natja);
+            ChartTools.cyjff(ref m_shadow.m_colorUI, Charting.DefaultColors.LegendBoxShadow, ref m_shadow.color);
             m_shadow.m_offset.m_iX = 2;
             m_shadow.m_offset.m_iY = 2;
             m_shadow.m_bVisible = true;

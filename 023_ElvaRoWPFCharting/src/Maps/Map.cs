@@ -206,11 +206,11 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// <summary>
 		/// Item labels.
 		/// </summary>
-		[NonSerialized] internal List<global::xtovi> m_listItemLabels;
+		[NonSerialized] internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listItemLabels;
 		/// <summary>
 		/// City labels.
 		/// </summary>
-		[NonSerialized] internal List<global::xtovi> m_listCityLabels;
+		[NonSerialized] internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listCityLabels;
 		/// <summary>
 		/// Full name of the loaded map file.
 		/// </summary>
@@ -1951,7 +1951,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			
 			if(m_listItemLabels != null)
 			{
-				foreach(global::xtovi label in m_listItemLabels)
+				foreach(global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label in m_listItemLabels)
 				{
 					// Labels are detached from their content and font before the lists are
 					// cleared.
@@ -1963,7 +1963,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			
 			if(m_listCityLabels != null)
 			{
-				foreach(global::xtovi label in m_listCityLabels)
+				foreach(global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label in m_listCityLabels)
 				{
 					label.rjnox = null;
 					label.rjnbb = null;

@@ -37,6 +37,7 @@ namespace ElvaRo.WPF.BindableCharting
 		LegendBoxItemTitle,
 		LegendBoxPolarCategory,
 		LegendBoxXYCategory,
+		OverlayElementTitle,
 		PieSliceTitle,
 		PolarSectorTitle,
 		PolygonSeriesTitle,

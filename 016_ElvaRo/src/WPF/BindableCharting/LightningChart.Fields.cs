@@ -265,6 +265,10 @@ namespace ElvaRo.WPF.BindableCharting
         internal System.Random m_randomizer = new System.Random();
         internal System.Lazy<uint> m_maxAntiAliasLevel;
         internal RendererDeviceType m_deviceTypeCurrent;
+        /// <summary> Root of the visual tree that holds the chart, cached by the pixel-alignment walk (LanneRen.2). </summary>
+        internal System.Windows.Media.Visual m_VisualRoot;
+        /// <summary> Tick count when the evaluation notice was last shown (LanneRen.2 shows it again after 12 hours). </summary>
+        internal int m_iLastTickCountForEvalLicense;
         /// <summary> Raised when the monitor DPI changes (LanneRen.cs); a handler may refuse the window resize. </summary>
         public event DPIChangedHandler OnDPIChanged;
         // Win32 constants that the partial files name (window messages and SetWindowPos flags; values per the Windows SDK).

@@ -56,8 +56,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal int m_iPreviousCursorCount;
         internal int m_iPreviousEventMarkerCount;
         internal int m_iPreviousSeriesCountForLegendBoxes;
-        internal global::ElvaRo.RenderingDefinitions.RectangleRD rjrye;
-        internal global::ElvaRo.RenderingDefinitions.RectangleRD rjryf;
         internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.ZoomedEventHandler rjryo;
         internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.PannedEventHandler rjryr;
         internal global::ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor rjrzb;

@@ -407,8 +407,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 
 				// These resets run even when no button action is Zoom, so this state always ends
 				// at ZoomPanState.None.
-				rjrye = RectangleRD.Empty;
-				rjryf = RectangleRD.Empty;
+				m_rectZoom = RectangleRD.Empty;
+				m_rectZoomOut = RectangleRD.Empty;
 				ZoomPanStateInternal = ZoomPanState.None;
 				m_zoomingInfo.Reset();
 			}

@@ -794,7 +794,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (stepColors)
                         {
                             PaletteStep step = series.m_palette.m_listSteps[j];
-                            m_rd.ChangeVerticeColors3D(contourLabelObject, step.natja);
+                            m_rd.ChangeVerticeColors3D(contourLabelObject, step.m_colorRD);
                         }
                         for (int k = 0; k < transforms.Length; k++)
                         {

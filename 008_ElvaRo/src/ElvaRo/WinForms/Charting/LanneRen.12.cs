@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
 				if (series.m_bLineVisible && series.m_lineStyle != null && series.naucv != null)
 				{
 					bool isSelected = false;
-					selectionColor = series.m_lineStyle.natja;
+					selectionColor = series.m_lineStyle.m_colorRD;
 					// The cast to object makes this a reference comparison with the selected item.
 					if ((object)series == m_view3D.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem || series.IsHighlighted())
 					{
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 					}
 
-					var normalColor = series.m_lineStyle.natja;
+					var normalColor = series.m_lineStyle.m_colorRD;
 					// The line buffer is recoloured only while drawing, and it is reverted after
 					// 201.
 					if (isSelected)

@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting
             // against steps, and otherwise the given line colour is kept.
             if (wireframeType == SurfaceWireframeType3D.WireframePalettedByY && stepIndex < steps.Count)
             {
-                ls.natja = steps[stepIndex].natja;
+                ls.natja = steps[stepIndex].m_colorRD;
             }
 
             List<DrawData> list = null;

@@ -288,14 +288,14 @@ namespace ElvaRo.WinForms.Charting
             ElvaRo.RenderingDefinitions.ColorRD color1;
             // A seriesId past the end of the palette falls back to opaque red instead of throwing.
             if (values.Count > seriesId)
-                color1 = new ElvaRo.RenderingDefinitions.ColorRD(values[seriesId].natja.Color);
+                color1 = new ElvaRo.RenderingDefinitions.ColorRD(values[seriesId].m_colorRD.Color);
             else
                 color1 = new ElvaRo.RenderingDefinitions.ColorRD(255, 255, 0, 0);
             // color2 reads values[seriesId - 1] without a count check, so seriesId above
             // values.Count throws here.
             ElvaRo.RenderingDefinitions.ColorRD color2 =
                 (1 <= seriesId) ?
-                    (new ElvaRo.RenderingDefinitions.ColorRD(values[seriesId - 1].natja.Color)) :
+                    (new ElvaRo.RenderingDefinitions.ColorRD(values[seriesId - 1].m_colorRD.Color)) :
                     color1;
 
             // dx and dy count grid points including both ends, e.g. width 40 and step 10 give 5;
@@ -508,8 +508,8 @@ namespace ElvaRo.WinForms.Charting
             List<DrawData> primitives = new List<DrawData>();
             // A seriesId past the end of the palette falls back to red; color2 uses the previous
             // step so each row blends between neighbouring palette colours.
-            ElvaRo.RenderingDefinitions.ColorRD color1 = values.Count <= seriesId ? ElvaRo.RenderingDefinitions.ColorRD.Red : values[seriesId].natja;
-            ElvaRo.RenderingDefinitions.ColorRD color2 = 1 <= seriesId ? values[seriesId - 1].natja : color1;
+            ElvaRo.RenderingDefinitions.ColorRD color1 = values.Count <= seriesId ? ElvaRo.RenderingDefinitions.ColorRD.Red : values[seriesId].m_colorRD;
+            ElvaRo.RenderingDefinitions.ColorRD color2 = 1 <= seriesId ? values[seriesId - 1].m_colorRD : color1;
             double alpha = 0;
             double Steps = height / wfStepY;
 
@@ -675,8 +675,8 @@ namespace ElvaRo.WinForms.Charting
             SurfaceWireframeType3D type, List<PaletteStep> values, int seriesId, LineStyle line, bool gridRowsWire, bool useCopy = false)
         {
             List<DrawData> primitives = new List<DrawData>();
-            ElvaRo.RenderingDefinitions.ColorRD color1 = values.Count <= seriesId ? ElvaRo.RenderingDefinitions.ColorRD.Red : values[seriesId].natja;
-            ElvaRo.RenderingDefinitions.ColorRD color2 = 1 <= seriesId ? values[seriesId - 1].natja : color1;
+            ElvaRo.RenderingDefinitions.ColorRD color1 = values.Count <= seriesId ? ElvaRo.RenderingDefinitions.ColorRD.Red : values[seriesId].m_colorRD;
+            ElvaRo.RenderingDefinitions.ColorRD color2 = 1 <= seriesId ? values[seriesId - 1].m_colorRD : color1;
             if (type == SurfaceWireframeType3D.Wireframe)
             {
                 gridRowsWire = false;
@@ -816,7 +816,7 @@ namespace ElvaRo.WinForms.Charting
             // series use the contour line colour.
             if (!series.IsPaletted)
             {
-                return series.Palette.m_listSortedPaletteStepsForLegendBox[index].natja;
+                return series.Palette.m_listSortedPaletteStepsForLegendBox[index].m_colorRD;
             }
             else
             {

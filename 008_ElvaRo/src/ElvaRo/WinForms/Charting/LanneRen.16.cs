@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting {
 				// right after drawing, so the caller's fill is never changed.
 				Fill fgFill = new Fill(null);
 
-				fgFill.m_color = shadow.natja;
+				fgFill.m_color = shadow.color;
 				fgFill.m_enumStyle = RectFillStyle.ColorOnly;
 				fgFill.m_enumGradientFillType = GradientFill.Solid;
 				// The shadow is drawn first, offset from the box, so the box painted next covers
@@ -326,8 +326,8 @@ namespace ElvaRo.WinForms.Charting {
 						2 > paletteSteps.Count ||
 						0 == stepIndex)
 					{
-						fgFill.m_color = paletteSteps[stepIndex].natja;
-						fgFill.m_colorGradient = paletteSteps[stepIndex].natja;
+						fgFill.m_color = paletteSteps[stepIndex].m_colorRD;
+						fgFill.m_colorGradient = paletteSteps[stepIndex].m_colorRD;
 						fgFill.m_enumGradientFillType = GradientFill.Solid;
 					}
 					else
@@ -335,8 +335,8 @@ namespace ElvaRo.WinForms.Charting {
 						// A gradient palette blends from the previous step into this one, so
 						// stepIndex must be at least 1 here. Vertical gradients run at 90 degrees,
 						// or at 270 when reversed.
-						fgFill.m_color = paletteSteps[stepIndex - 1].natja;
-						fgFill.m_colorGradient = paletteSteps[stepIndex].natja;
+						fgFill.m_color = paletteSteps[stepIndex - 1].m_colorRD;
+						fgFill.m_colorGradient = paletteSteps[stepIndex].m_colorRD;
 						if(bHorizontal)
 							fgFill.m_dGradientDirection = 0;
 						else
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting {
 				// The palette colour is taken from the middle step. For example, 5 steps gives
 				// index 2, and 4 steps also gives index 2.
 				if(null != palette)
-					fill.m_color = palette.m_listSortedPaletteStepsForLegendBox[palette.m_listSortedPaletteStepsForLegendBox.Count / 2].natja;
+					fill.m_color = palette.m_listSortedPaletteStepsForLegendBox[palette.m_listSortedPaletteStepsForLegendBox.Count / 2].m_colorRD;
 				else
 					fill.m_color = ColorRD.Green;
 			}

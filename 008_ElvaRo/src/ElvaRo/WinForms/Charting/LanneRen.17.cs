@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting
 							// Parameter names are built from the step index: step 2 sets
 							// "Value2Threshold" and "Value2Color".
 							m_rd.CurrentEffectSetValue("Value" + step + "Threshold", valueThresholds[step]);
-							ElvaRo.RenderingDefinitions.ColorRD col = item.m_palette.m_listSortedScaledPaletteSteps[step].natja;
+							ElvaRo.RenderingDefinitions.ColorRD col = item.m_palette.m_listSortedScaledPaletteSteps[step].m_colorRD;
 							// While highlighted, every palette colour is mixed with the highlight
 							// colour at the weight of 50, not only the line colour.
 							if (bHighlight)

@@ -535,19 +535,19 @@ namespace ElvaRo.WinForms.Charting
                     if (bSeriesHighlighted == true)
                     {
                         bFillWithLighterColour = true;
-                        lighterColour = m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.m_colorLine;
+                        lighterColour = m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja;
                         switch (m_viewSmith.m_listSmithLineSeries[i1].m_mouseHighlight)
                         {
                             case Highlight.Blink:
                                     lmtcq++;
                                     m_viewSmith.m_listSmithLineSeries[i1].m_bIsHighlighting = true; 
-                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.m_colorLine = lighterColour.LightenColor(lmtby, 50.0);
+                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour.LightenColor(lmtby, 50.0);
                             break;
                             // Any highlight mode other than Blink is handled like Simple.
                             default: 
                             case Highlight.Simple: 
                                     m_viewSmith.m_listSmithLineSeries[i1].m_bIsHighlighting = true; 
-                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.m_colorLine = lighterColour.LightenColor(DefaultColors.SimpleHighlightGradient.GradientLerpGetFirst(), 50.0);
+                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour.LightenColor(DefaultColors.SimpleHighlightGradient.GradientLerpGetFirst(), 50.0);
                                     break;
                         }
                     }
@@ -595,7 +595,7 @@ namespace ElvaRo.WinForms.Charting
                     // not build up from frame to frame.
                     if (bSeriesHighlighted == true)
                     {
-                        m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.m_colorLine = lighterColour;
+                        m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour;
                     }
                     if (m_viewSmith.m_listSmithLineSeries[i1].ClipInsideGraph == true)
                     {

@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting
                 if (label.m_shadow.m_bVisible)
                 {
                     Fill fillStyle = new Fill( (IChartNode) null );
-                    fillStyle.m_color = label.m_shadow.natja;
+                    fillStyle.m_color = label.m_shadow.color;
                     fillStyle.m_enumGradientFillType = GradientFill.Solid;
                     // The shadow is a solid box the size of the label, moved by the shadow offset.
                     // It is drawn before the label fill so it lies underneath.

@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
 			for (int count = palette.m_listSortedScaledPaletteSteps.Count, i = 0; i < count; i++)
 			{
 				this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(85648) + i.ToString() + gtbbp.ljpln(85645), (float)palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
-				ColorRD value = palette.m_listSortedScaledPaletteSteps[i].natja;
+				ColorRD value = palette.m_listSortedScaledPaletteSteps[i].m_colorRD;
 				if (halfTransparent)
 				{
 					// Only alpha is halved, so 255 becomes 127.

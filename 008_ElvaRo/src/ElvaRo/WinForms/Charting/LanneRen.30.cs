@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting
                 float value = axisY.faozf(palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
                 string name = gtbbp.ljpln(86468) + text + gtbbp.ljpln(86304);
                 m_rd.CurrentEffectSetValue(name, value);
-                ColorRD color = palette.m_listSortedScaledPaletteSteps[i].natja;
+                ColorRD color = palette.m_listSortedScaledPaletteSteps[i].m_colorRD;
                 if (halfTransparent)
                 {
                     // Integer halving of alpha, e.g. 255 becomes 127 and 1 becomes 0.

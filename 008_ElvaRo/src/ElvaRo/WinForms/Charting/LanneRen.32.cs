@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 
 						// Draw shadow
-						DrawData.Dispose(serie.nauam); serie.nauam = m_rd.MakeRectListDrawData(offsetRect, serie.m_shadow.natja, serie.m_shadow.natja, Direction.None, 0, serie.m_shadow.natja);
+						DrawData.Dispose(serie.nauam); serie.nauam = m_rd.MakeRectListDrawData(offsetRect, serie.m_shadow.color, serie.m_shadow.color, Direction.None, 0, serie.m_shadow.color);
 
 
 

@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting
                         }
 
                         // The shadow colour natja is passed for all three colour arguments.
-                        DrawDataGdi shadowData = lmtlq.dyclj(shadowRects, series.m_shadow.natja, series.m_shadow.natja, Direction.None, 0f, series.m_shadow.natja);
+                        DrawDataGdi shadowData = lmtlq.dyclj(shadowRects, series.m_shadow.color, series.m_shadow.color, Direction.None, 0f, series.m_shadow.color);
                         RectangleRD shadowClip;
                         // Shadows use the segment clip only for the Stacked layout. Fills and
                         // labels below also use it for Segmented.

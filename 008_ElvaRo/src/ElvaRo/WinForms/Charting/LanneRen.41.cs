@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting
                 // This is a temporary solid fill using the shadow color. It is disposed after
                 // drawing so it does not persist.
                 Fill fill = new Fill(null);
-                fill.m_color = dely_annotation.m_shadow.natja;
+                fill.m_color = dely_annotation.m_shadow.color;
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 
                 DrawRectFillRotatedBorderedGDI(
@@ -804,7 +804,7 @@ namespace ElvaRo.WinForms.Charting
                                 text,
                                 point2,
                                 tb,
-                                deld_annotation.m_textStyle.natja,
+                                deld_annotation.m_textStyle.m_colorRD,
                                 ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                 ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                 deld_annotation.m_dAngle,
@@ -848,7 +848,7 @@ namespace ElvaRo.WinForms.Charting
                                     text,
                                     point2,
                                     tb,
-                                    deld_annotation.m_textStyle.natja,
+                                    deld_annotation.m_textStyle.m_colorRD,
                                     ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                     ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                     deld_annotation.m_dAngle,
@@ -915,7 +915,7 @@ namespace ElvaRo.WinForms.Charting
                                 text,
                                 point,
                                 tb,
-                                deld_annotation.m_textStyle.natja,
+                                deld_annotation.m_textStyle.m_colorRD,
                                 ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                 ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                 deld_annotation.m_dAngle,
@@ -934,7 +934,7 @@ namespace ElvaRo.WinForms.Charting
                                 ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                 ElvaRo.RenderingDefinitions.EnumTextRenderingReason.valueMarker,
                                 tb,
-                                deld_annotation.m_textStyle.natja,
+                                deld_annotation.m_textStyle.m_colorRD,
                                 deld_annotation.m_dAngle,
                                 ref textRectangle);
                         }                        

@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting
 					center.Y - (size.Height / 2f) + annotation.m_shadow.m_offset.m_iY,
 					size.Width, size.Height);
 				Fill shadowFill = new Fill(null);
-				shadowFill.m_color = annotation.m_shadow.natja;
+				shadowFill.m_color = annotation.m_shadow.color;
 				shadowFill.m_enumGradientFillType = GradientFill.Solid;
 
 				DrawRectFillRotatedBordered(shadowBounds, annotation.navgn, shadowFill, false,

@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
                         ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
                         ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                        ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_textStyle.m_colorRD, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                     }
 
                 // Line series
@@ -676,7 +676,7 @@ namespace ElvaRo.WinForms.Charting
                             ChartTools.AssignColorUI(ref legendBox.m_colorSeriesTitleUI, ChartExtensions.ToColor(legendBoxText), ref legendBox.natmj);
                             ChartTools.AssignColorUI(ref legendBox.m_colorCheckBoxUI, ChartExtensions.ToColor(legendBoxCheckBox), ref legendBox.natmh);
                             ChartTools.AssignColorUI(ref legendBox.m_colorCheckMarkUI, (Color)legendBoxCheckMark, ref legendBox.natmi);
-                            ChartTools.AssignColorUI(ref legendBox.m_shadow.m_colorUI, (Color)legendBoxShadow, ref legendBox.m_shadow.natja);
+                            ChartTools.AssignColorUI(ref legendBox.m_shadow.m_colorUI, (Color)legendBoxShadow, ref legendBox.m_shadow.color);
                             ChartTools.AssignColorUI(ref legendBox.m_colorSeriesValueUI, (Color)legendBoxValueLabels, ref legendBox.natmk);
                             ChartTools.AssignColorUI(ref legendBox.m_colorUnitsUI, (Color)legendBoxUnitLabels, ref legendBox.natml);
                         }
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_textStyle.m_colorRD, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                 }
 
                 ChartTools.AssignColor(ref model.m_legendBox3D.m_fill.m_color, legendBoxFill, ref model.m_legendBox3D.m_fill.m_colorUI);
@@ -730,7 +730,7 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref model.m_legendBox3D.natmj, legendBoxText, ref model.m_legendBox3D.m_colorSeriesTitleUI);
                 ChartTools.AssignColor(ref model.m_legendBox3D.natmh, legendBoxCheckBox, ref model.m_legendBox3D.m_colorCheckBoxUI);
                 ChartTools.AssignColor(ref model.m_legendBox3D.natmi, legendBoxCheckMark, ref model.m_legendBox3D.m_colorCheckMarkUI);
-                ChartTools.AssignColor(ref model.m_legendBox3D.m_shadow.natja, legendBoxShadow, ref model.m_legendBox3D.m_shadow.m_colorUI);
+                ChartTools.AssignColor(ref model.m_legendBox3D.m_shadow.color, legendBoxShadow, ref model.m_legendBox3D.m_shadow.m_colorUI);
                 ChartTools.AssignColor(ref model.m_legendBox3D.natmk, legendBoxValueLabels, ref model.m_legendBox3D.m_colorSeriesValueUI);
                 ChartTools.AssignColor(ref model.m_legendBox3D.natml, legendBoxUnitLabels, ref model.m_legendBox3D.m_colorUnitsUI);
             }
@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_textStyle.m_colorRD, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                 }
 
                 //Polar axis
@@ -859,7 +859,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref model.m_legendBox.natmj, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref model.m_legendBox.natmh, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
                     ChartTools.AssignColor(ref model.m_legendBox.natmi, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref model.m_legendBox.m_shadow.natja, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.m_shadow.color, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
                 }
 
             }
@@ -919,7 +919,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
                     ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                    ChartTools.AssignColor(ref annotationXY.m_textStyle.m_colorRD, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                 }
 
                 //Legendbox
@@ -932,7 +932,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref model.m_legendBox.natmj, legendBoxText, ref model.m_legendBox.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref model.m_legendBox.natmh, legendBoxCheckBox, ref model.m_legendBox.m_colorCheckBoxUI);
                     ChartTools.AssignColor(ref model.m_legendBox.natmi, legendBoxCheckMark, ref model.m_legendBox.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref model.m_legendBox.m_shadow.natja, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox.m_shadow.color, legendBoxShadow, ref model.m_legendBox.m_shadow.m_colorUI);
                 }
             }
 
@@ -949,7 +949,7 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref annotationXY.m_lineStyleArrow.natja, annotationArrow, ref annotationXY.m_lineStyleArrow.m_colorUI);
                         ChartTools.AssignColor(ref annotationXY.m_fill.m_color, annotationFill, ref annotationXY.m_fill.m_colorUI);
                         ChartTools.AssignColor(ref annotationXY.m_fill.m_colorGradient, annotationFillGradient, ref annotationXY.m_fill.m_colorGradientUI);
-                        ChartTools.AssignColor(ref annotationXY.m_textStyle.natja, annotationText, ref annotationXY.m_textStyle.m_colorUI);
+                        ChartTools.AssignColor(ref annotationXY.m_textStyle.m_colorRD, annotationText, ref annotationXY.m_textStyle.m_colorUI);
                     }
 
                 int index = 0;
@@ -979,7 +979,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.natmj, legendBoxText, ref model.m_legendBox3DPie.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.natmh, legendBoxCheckBox, ref model.m_legendBox3DPie.m_colorCheckBoxUI);
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.natmi, legendBoxCheckMark, ref model.m_legendBox3DPie.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref model.m_legendBox3DPie.m_shadow.natja, legendBoxShadow, ref model.m_legendBox3DPie.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref model.m_legendBox3DPie.m_shadow.color, legendBoxShadow, ref model.m_legendBox3DPie.m_shadow.m_colorUI);
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.natmk, legendBoxValueLabels, ref model.m_legendBox3DPie.m_colorSeriesValueUI);
                     ChartTools.AssignColor(ref model.m_legendBox3DPie.natml, legendBoxUnitLabels, ref model.m_legendBox3DPie.m_colorUnitsUI);
                 }

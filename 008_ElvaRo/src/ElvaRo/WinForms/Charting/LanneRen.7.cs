@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting
                 m_fillBackground.m_bitmapFill.Image = null;
             }
             m_fillBackground.m_color = backgroundColor;
-            m_fillBackground.m_colorGradientRD = backgroundGradientColor;
+            m_fillBackground.m_colorGradient = backgroundGradientColor;
             // The background gradient direction is reset to 45.0 on every theme change.
             m_fillBackground.m_dGradientDirection = 45.0;
             if (m_viewXY != null)
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting
                 if (viewXY.m_fillGraph != null)
                 {
                     ChartTools.AssignColor(ref viewXY.m_fillGraph.m_color, graphBackgroundColor, ref viewXY.m_fillGraph.m_colorUI);
-                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewXY.m_fillGraph.m_colorGradient, graphBackgroundGradientColor, ref viewXY.m_fillGraph.m_colorGradientUI);
                 }
                 ChartTools.AssignColor(ref viewXY.m_tbMarginBorder.m_colorRD, borderColor, ref viewXY.m_tbMarginBorder.m_ColorUI);
                 if (viewXY.m_zoomPanOptions != null)
@@ -177,11 +177,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (theme.UsePalette)
                     {
-                        colors = CreatePaletteColors(theme, viewXY.m_listXAxes.Count).ToTypedArray();
+                        colors = theme.CreatePaletteColors(theme, viewXY.m_listXAxes.Count).ToTypedArray();
                     }
                     else
                     {
-                        colors = CreateColorsFromBase(theme, viewXY.m_listXAxes.Count, baseColor).ToTypedArray();
+                        colors = theme.CreateGradientColors(theme, viewXY.m_listXAxes.Count, baseColor).ToTypedArray();
                     }
                     for (int i = 0; i < viewXY.m_listXAxes.Count; i++)
                     {
@@ -218,11 +218,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (theme.UsePalette)
                     {
-                        colors = CreatePaletteColors(theme, viewXY.m_listYAxes.Count).ToTypedArray();
+                        colors = theme.CreatePaletteColors(theme, viewXY.m_listYAxes.Count).ToTypedArray();
                     }
                     else
                     {
-                        colors = CreateColorsFromBase(theme, viewXY.m_listYAxes.Count, baseColor).ToTypedArray();
+                        colors = theme.CreateGradientColors(theme, viewXY.m_listYAxes.Count, baseColor).ToTypedArray();
                     }
                     for (int i = 0; i < viewXY.m_listYAxes.Count; i++)
                     {
@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref annotation.m_lineStyleBorder.natja, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_lineStyleArrow.natja, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_fill.m_color, annotationFillColor, ref annotation.m_fill.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_fill.m_colorGradientRD, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_colorGradient, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
                         ChartTools.AssignColor(ref annotation.m_textStyle.m_colorRD, annotationTextColor, ref annotation.m_textStyle.m_colorUI);
                     }
                 }
@@ -279,11 +279,11 @@ namespace ElvaRo.WinForms.Charting
                 IList<PointLineSeriesBase> allLineSeries = viewXY.GetAllLineSeries();
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, allLineSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, allLineSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, allLineSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, allLineSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < allLineSeries.Count; i++)
                 {
@@ -335,26 +335,26 @@ namespace ElvaRo.WinForms.Charting
                 IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, listPolygonSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, listPolygonSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, listPolygonSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, listPolygonSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < listPolygonSeries.Count; i++)
                 {
                     // The polygon fill runs from the generated colour to its mix with the gradient
                     // target, both at the theme alpha level.
-                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorGradientRD, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(gradientTargetColor, gradientStrength), alphaLevel), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorGradient, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(gradientTargetColor, gradientStrength), alphaLevel), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, viewXY.m_listSampleDataBlockSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, viewXY.m_listSampleDataBlockSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, viewXY.m_listSampleDataBlockSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, viewXY.m_listSampleDataBlockSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++)
                 {
@@ -363,11 +363,11 @@ namespace ElvaRo.WinForms.Charting
                 IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, allLineCollectionSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, allLineCollectionSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, allLineCollectionSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, allLineCollectionSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < allLineCollectionSeries.Count; i++)
                 {
@@ -376,11 +376,11 @@ namespace ElvaRo.WinForms.Charting
                 IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, listDigitalLineSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, listDigitalLineSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, listDigitalLineSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, listDigitalLineSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < listDigitalLineSeries.Count; i++)
                 {
@@ -389,11 +389,11 @@ namespace ElvaRo.WinForms.Charting
                 IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, listLiteFreeformLineSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, listLiteFreeformLineSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, listLiteFreeformLineSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, listLiteFreeformLineSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < listLiteFreeformLineSeries.Count; i++)
                 {
@@ -402,11 +402,11 @@ namespace ElvaRo.WinForms.Charting
                 IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, listLiteLineSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, listLiteLineSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, listLiteLineSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, listLiteLineSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < listLiteLineSeries.Count; i++)
                 {
@@ -415,11 +415,11 @@ namespace ElvaRo.WinForms.Charting
                 List<Band> bands = viewXY.Bands;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, bands.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, bands.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, bands.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, bands.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < bands.Count; i++)
                 {
@@ -430,11 +430,11 @@ namespace ElvaRo.WinForms.Charting
                 IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, allHighLowSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, allHighLowSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, allHighLowSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, allHighLowSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < allHighLowSeries.Count; i++)
                 {
@@ -456,14 +456,14 @@ namespace ElvaRo.WinForms.Charting
                     // The fill runs from the colour mixed toward black to the colour mixed toward
                     // white, both at the theme alpha level.
                     ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(ColorRD.Black, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorGradientRD, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(ColorRD.White, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorGradient, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(ColorRD.White, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
                     // HighLowSeries also paint the reverse fill and the low line with Invert
                     // applied to the same colours. This keeps them distinct from the high-side
                     // fill and line.
                     if (allHighLowSeries[i] is HighLowSeries)
                     {
                         ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD)WithAlpha(Invert((Color)colors[i].CalculateGradient(ColorRD.Black, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
-                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorGradientRD, (ColorRD)WithAlpha(Invert((Color)colors[i].CalculateGradient(ColorRD.White, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorGradient, (ColorRD)WithAlpha(Invert((Color)colors[i].CalculateGradient(ColorRD.White, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
                         allHighLowSeries[i].m_lineStyleLow.SetColor(Invert((Color)colors[i]));
                     }
                 }
@@ -471,29 +471,29 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (theme.UsePalette)
                     {
-                        colors = CreatePaletteColors(theme, viewXY.m_listBarSeries.Count).ToTypedArray();
+                        colors = theme.CreatePaletteColors(theme, viewXY.m_listBarSeries.Count).ToTypedArray();
                     }
                     else
                     {
-                        colors = CreateColorsFromBase(theme, viewXY.m_listBarSeries.Count, baseColor).ToTypedArray();
+                        colors = theme.CreateGradientColors(theme, viewXY.m_listBarSeries.Count, baseColor).ToTypedArray();
                     }
                     for (int i = 0; i < viewXY.m_listBarSeries.Count; i++)
                     {
                         // Bar fills run from darker to lighter like the high-low fills but without
                         // the theme alpha level.
                         ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_color, colors[i].CalculateGradient(ColorRD.Black, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref viewXY.m_listBarSeries[i].m_fill.m_colorGradient, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref viewXY.m_listBarSeries[i].m_fill.m_colorGradientUI);
                     }
                 }
                 if (viewXY.m_listConstantLineSeries != null)
                 {
                     if (theme.UsePalette)
                     {
-                        colors = CreatePaletteColors(theme, viewXY.m_listConstantLineSeries.Count).ToTypedArray();
+                        colors = theme.CreatePaletteColors(theme, viewXY.m_listConstantLineSeries.Count).ToTypedArray();
                     }
                     else
                     {
-                        colors = CreateColorsFromBase(theme, viewXY.m_listConstantLineSeries.Count, baseColor).ToTypedArray();
+                        colors = theme.CreateGradientColors(theme, viewXY.m_listConstantLineSeries.Count, baseColor).ToTypedArray();
                     }
                     for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++)
                     {
@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting
                         if (viewXY.m_listLegendBoxes[i] != null)
                         {
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, legendFillColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, legendFillGradientColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, legendFillGradientColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradient);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, legendBorderColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorBorderRD);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, legendCategoryColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCategoryRD);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, legendTextColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleRD);
@@ -568,11 +568,11 @@ namespace ElvaRo.WinForms.Charting
                 List<Axis3DBase> axes = view3D.GetAxes();
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, axes.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, axes.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, axes.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, axes.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < axes.Count; i++)
                 {
@@ -606,11 +606,11 @@ namespace ElvaRo.WinForms.Charting
                 List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, all3DSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, all3DSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, all3DSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, all3DSeries.Count, baseColor).ToTypedArray();
                 }
                 // Bar and point-line series read the same colour array through separate counters,
                 // so each kind starts at colors[0]. For series ordered bar, line, bar, surface,
@@ -677,11 +677,11 @@ namespace ElvaRo.WinForms.Charting
                 List<Polygon3D> polygons = view3D.Polygons;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, polygons.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, polygons.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, polygons.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, polygons.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < polygons.Count; i++)
                 {
@@ -692,11 +692,11 @@ namespace ElvaRo.WinForms.Charting
                 List<Rectangle3D> rectangles = view3D.Rectangles;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, rectangles.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, rectangles.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, rectangles.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, rectangles.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < rectangles.Count; i++)
                 {
@@ -708,11 +708,11 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleBorder.natja, annotationBorderColor, ref listAnnotations[i].m_lineStyleBorder.m_colorUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleArrow.natja, annotationArrowColor, ref listAnnotations[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_color, annotationFillColor, ref listAnnotations[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref listAnnotations[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_colorGradient, annotationFillGradientColor, ref listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref listAnnotations[i].m_textStyle.m_colorUI);
                 }
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_color, legendFillColor, ref view3D.m_legendBox3D.m_fill.m_colorUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_colorGradientRD, legendFillGradientColor, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_fill.m_colorGradient, legendFillGradientColor, ref view3D.m_legendBox3D.m_fill.m_colorGradientUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorBorderRD, legendBorderColor, ref view3D.m_legendBox3D.m_colorBorderUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCategoryRD, legendCategoryColor, ref view3D.m_legendBox3D.m_colorCategoryUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesTitleRD, legendTextColor, ref view3D.m_legendBox3D.m_colorSeriesTitleUI);
@@ -728,7 +728,7 @@ namespace ElvaRo.WinForms.Charting
                 if (viewPolar.m_fillGraph != null)
                 {
                     ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_color, graphBackgroundColor, ref viewPolar.m_fillGraph.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewPolar.m_fillGraph.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPolar.m_fillGraph.m_colorGradient, graphBackgroundGradientColor, ref viewPolar.m_fillGraph.m_colorGradientUI);
                 }
                 ZoomPanOptionsRound zoomOptions = viewPolar.GetZoomPanOptions();
                 if (zoomOptions != null)
@@ -756,11 +756,11 @@ namespace ElvaRo.WinForms.Charting
                 List<PointLineSeriesPolar> listPolarLineSeries = viewPolar.m_listPolarLineSeries;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, listAreaSeriesPolar.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, listAreaSeriesPolar.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, listAreaSeriesPolar.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, listAreaSeriesPolar.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < listAreaSeriesPolar.Count; i++)
                 {
@@ -779,11 +779,11 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, listPolarLineSeries.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, listPolarLineSeries.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, listPolarLineSeries.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, listPolarLineSeries.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < listPolarLineSeries.Count; i++)
                 {
@@ -801,11 +801,11 @@ namespace ElvaRo.WinForms.Charting
                 List<PolarEventMarker> listEventMarkers = viewPolar.m_listEventMarkers;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, listEventMarkers.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, listEventMarkers.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, listEventMarkers.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, listEventMarkers.Count, baseColor).ToTypedArray();
                 }
                 // The generated array is read only when MultiColorSeries is set. Otherwise every
                 // symbol takes MarkerSingleColor.
@@ -823,11 +823,11 @@ namespace ElvaRo.WinForms.Charting
                 List<Sector> listSectors = viewPolar.m_listSectors;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, listSectors.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, listSectors.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, listSectors.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, listSectors.Count, baseColor).ToTypedArray();
                 }
                 // Sector fills always carry the theme alpha level. The colour comes from the
                 // generated colour or from SectorSingleColor.
@@ -847,16 +847,16 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.natja, annotationBorderColor, ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.natja, annotationArrowColor, ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_color, annotationFillColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradient, annotationFillGradientColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, viewPolar.Axes.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, viewPolar.Axes.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, viewPolar.Axes.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, viewPolar.Axes.Count, baseColor).ToTypedArray();
                 }
                 // The loop is bounded by colors.Length, not viewPolar.Axes.Count. It reaches every
                 // axis without overrunning only while the generator returns exactly one colour per
@@ -893,7 +893,7 @@ namespace ElvaRo.WinForms.Charting
                 if (viewPolar.m_legendBox != null)
                 {
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_color, legendFillColor, ref viewPolar.m_legendBox.m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_fill.m_colorGradient, legendFillGradientColor, ref viewPolar.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorBorderRD, legendBorderColor, ref viewPolar.m_legendBox.m_colorBorderUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewPolar.m_legendBox.m_colorCategoryUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesTitleRD, legendTextColor, ref viewPolar.m_legendBox.m_colorSeriesTitleUI);
@@ -910,7 +910,7 @@ namespace ElvaRo.WinForms.Charting
                 if (viewSmith.m_fillGraph != null)
                 {
                     ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_color, graphBackgroundColor, ref viewSmith.m_fillGraph.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_colorGradientRD, graphBackgroundGradientColor, ref viewSmith.m_fillGraph.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewSmith.m_fillGraph.m_colorGradient, graphBackgroundGradientColor, ref viewSmith.m_fillGraph.m_colorGradientUI);
                 }
                 ZoomPanOptionsRound zoomOptions = viewSmith.GetZoomPanOptions();
                 if (zoomOptions != null)
@@ -937,17 +937,17 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.natja, annotationBorderColor, ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.natja, annotationArrowColor, ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_color, annotationFillColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradient, annotationFillGradientColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
                 List<RoundItemBase> list = viewSmith.GetItems();
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, list.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, list.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, list.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, list.Count, baseColor).ToTypedArray();
                 }
                 // Colours are indexed by position in the full item list, so items that are not
                 // SeriesBaseRound still use up a slot. With items [non-series item, series], the
@@ -963,11 +963,11 @@ namespace ElvaRo.WinForms.Charting
                 List<SmithEventMarker> smithEventMarkers = viewSmith.m_listEventMarkers;
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, smithEventMarkers.Count).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, smithEventMarkers.Count).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, smithEventMarkers.Count, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, smithEventMarkers.Count, baseColor).ToTypedArray();
                 }
                 for (int i = 0; i < smithEventMarkers.Count; i++)
                 {
@@ -977,11 +977,11 @@ namespace ElvaRo.WinForms.Charting
                 // is read.
                 if (theme.UsePalette)
                 {
-                    colors = CreatePaletteColors(theme, 1).ToTypedArray();
+                    colors = theme.CreatePaletteColors(theme, 1).ToTypedArray();
                 }
                 else
                 {
-                    colors = CreateColorsFromBase(theme, 1, baseColor).ToTypedArray();
+                    colors = theme.CreateGradientColors(theme, 1, baseColor).ToTypedArray();
                 }
                 ColorRD lineColor = axisColor;
                 ColorRD labelColor = axisTitleColor;
@@ -1009,7 +1009,7 @@ namespace ElvaRo.WinForms.Charting
                 if (viewSmith.m_legendBox != null)
                 {
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_color, legendFillColor, ref viewSmith.m_legendBox.m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_fill.m_colorGradient, legendFillGradientColor, ref viewSmith.m_legendBox.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorBorderRD, legendBorderColor, ref viewSmith.m_legendBox.m_colorBorderUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCategoryRD, legendCategoryColor, ref viewSmith.m_legendBox.m_colorCategoryUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesTitleRD, legendTextColor, ref viewSmith.m_legendBox.m_colorSeriesTitleUI);
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref annotation.m_lineStyleBorder.natja, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_lineStyleArrow.natja, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_fill.m_color, annotationFillColor, ref annotation.m_fill.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_fill.m_colorGradientRD, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
+                        ChartTools.AssignColor(ref annotation.m_fill.m_colorGradient, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
                         ChartTools.AssignColor(ref annotation.m_textStyle.m_colorRD, annotationTextColor, ref annotation.m_textStyle.m_colorUI);
                     }
                 }
@@ -1038,11 +1038,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (theme.UsePalette)
                     {
-                        colors = CreatePaletteColors(theme, viewPie3D.m_listPieItems.Count).ToTypedArray();
+                        colors = theme.CreatePaletteColors(theme, viewPie3D.m_listPieItems.Count).ToTypedArray();
                     }
                     else
                     {
-                        colors = CreateColorsFromBase(theme, viewPie3D.m_listPieItems.Count, baseColor).ToTypedArray();
+                        colors = theme.CreateGradientColors(theme, viewPie3D.m_listPieItems.Count, baseColor).ToTypedArray();
                     }
                     for (int i = 0; i < viewPie3D.m_listPieItems.Count; i++)
                     {
@@ -1055,7 +1055,7 @@ namespace ElvaRo.WinForms.Charting
                 if (viewPie3D.m_legendBox3DPie != null)
                 {
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_color, legendFillColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradientRD, legendFillGradientColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradient, legendFillGradientColor, ref viewPie3D.m_legendBox3DPie.m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorBorderRD, legendBorderColor, ref viewPie3D.m_legendBox3DPie.m_colorBorderUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleRD, legendTextColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxRD, legendCheckBoxColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxUI);
@@ -1071,7 +1071,7 @@ namespace ElvaRo.WinForms.Charting
             foreach (HorizontalScrollBar scrollBar in m_listHorizontalScrollBars)
             {
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_color, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
-                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradientRD, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
+                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradient, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
                 ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderRD, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WinForms.Charting
             foreach (VerticalScrollBar scrollBar in m_listVerticalScrollBars)
             {
                 ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_color, scrollBackgroundColor, ref scrollBar.m_backgroundFill.m_colorUI);
-                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradientRD, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
+                ChartTools.AssignColor(ref scrollBar.m_backgroundFill.m_colorGradient, scrollBackgroundGradientColor, ref scrollBar.m_backgroundFill.m_colorGradientUI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color1RD, scrollBorderColor1, ref scrollBar.m_border.m_color1UI);
                 ChartTools.AssignColor(ref scrollBar.m_border.m_color2RD, scrollBorderColor2, ref scrollBar.m_border.m_color2UI);
                 ChartTools.AssignColor(ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderRD, buttonBorderColor, ref scrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);

@@ -863,7 +863,7 @@ namespace ElvaRo.WinForms.Charting
                                                                      global::gtawl.ToLinePattern( lineFormatting.m_enumPattern ),
                                                                      lineFormatting.m_iPatternScale,
                                                                      (ElvaRo.RenderingDefinitions.LineAntialias)lineFormatting.m_enumAntiAliasing,
-                                                                     lineFormatting.m_color.ToArgb(),
+                                                                     lineFormatting.natja.ToArgb(),
                                                                      lineFormatting.m_rawId,
                                                                      true,
                                                                      false,

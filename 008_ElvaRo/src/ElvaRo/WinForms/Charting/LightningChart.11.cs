@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (aptptg != null)
 						{
-							listContourPaths.Add(this.m_rd.CreateProcessedGraphicsPath(aptptg, false, (float)lineStyle.m_dWidth, RenderingRoutines.Patterns(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (LineAntialiasingRD)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumShadingStyle, true, false, false));
+							listContourPaths.Add(this.m_rd.CreateProcessedGraphicsPath(aptptg, false, (float)lineStyle.m_dWidth, RenderingRoutines.Patterns(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (LineAntialiasingRD)lineStyle.m_enumAntiAliasing, lineStyle.natja.ToArgb(), lineStyle.m_enumShadingStyle, true, false, false));
 							region.DrawListRegionsContour.Add(aptptg);
 						}
 						bCreated = true;
@@ -532,7 +532,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// The copy has no owner node and takes only these six fields.
 			LineStyle newLineStyle = new LineStyle((IChartNode)null);
-			newLineStyle.m_color = ls.m_color;
+			newLineStyle.natja = ls.natja;
 			newLineStyle.m_enumAntiAliasing = ls.m_enumAntiAliasing;
 			newLineStyle.m_enumShadingStyle = ls.m_enumShadingStyle;
 			newLineStyle.m_enumPattern = ls.m_enumPattern;

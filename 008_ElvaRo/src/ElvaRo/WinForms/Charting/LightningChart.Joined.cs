@@ -3755,7 +3755,7 @@ namespace ElvaRo.WinForms.Charting
                     m_annotationMapPowered.m_bUserInteraction = false;
                     m_annotationMapPowered.m_fill.m_enumStyle = RectFillStyle.None;
                     m_annotationMapPowered.m_bBorderVisible = false;
-                    m_annotationMapPowered.m_lineStyleArrow.m_color = ColorRD.Transparent;
+                    m_annotationMapPowered.m_lineStyleArrow.natja = ColorRD.Transparent;
                     m_annotationMapPowered.m_axisX = (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null);
                     this.m_annotationMapPowered.ChangeParentChartNode(m_viewXY);
                 }

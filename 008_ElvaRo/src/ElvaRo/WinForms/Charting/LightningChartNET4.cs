@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting {
                                 // of drawn now, so it can be drawn later with the rest of that
                                 // annotation's layer.
                                 if (annotation.m_bLayerGrouping) {
-                                    BatchTextDrawItem shadowText = new BatchTextDrawItem(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect, false);
+                                    BatchTextDrawItem shadowText = new BatchTextDrawItem(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect, false);
                                     shadowText.m_pnAnchor = textOrigin;
                                     annotation.navgu.Add(shadowText);
                                 } else {
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting {
                                     RectangleRD contrastRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
                                     PointFloat contrastPoint = new PointFloat(rowPoint.X + offsetsX[j], rowPoint.Y + offsetsY[j]);
                                     if (annotation.m_bLayerGrouping) {
-                                        BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect, false);
+                                        BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect, false);
                                         contrastText.m_pnAnchor = textOrigin;
                                         annotation.navgu.Add(contrastText);
                                     } else {
@@ -271,11 +271,11 @@ namespace ElvaRo.WinForms.Charting {
                     }
 
                     if (annotation.m_bLayerGrouping) {
-                        BatchTextDrawItem rowText = new BatchTextDrawItem(annotation, null, text2, point, textFormat, annotation.m_textStyle.natja, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rect, false);
+                        BatchTextDrawItem rowText = new BatchTextDrawItem(annotation, null, text2, point, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rect, false);
                         rowText.m_pnAnchor = textOrigin;
                         annotation.navgu.Add(rowText);
                     } else {
-                        m_rd.DrawRotatedString(text2, point, textOrigin, textFormat, annotation.m_textStyle.natja, annotation.m_dAngle, ref rect);
+                        m_rd.DrawRotatedString(text2, point, textOrigin, textFormat, annotation.m_textStyle.m_colorRD, annotation.m_dAngle, ref rect);
                     }
                 }
             }

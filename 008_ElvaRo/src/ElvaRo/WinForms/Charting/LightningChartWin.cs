@@ -662,7 +662,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			m_rd.DrawDataAsStencil(shadowRegion);
 			m_rd.ClearDataFromStencil(scaleBreakClip);
 			Fill fill = new Fill((IChartNode)null);
-			fill.m_color = annotation.m_shadow.natja;
+			fill.m_color = annotation.m_shadow.color;
 			fill.m_enumGradientFillType = GradientFill.Solid;
 			DrawRectFillRotatedBordered(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 			m_rd.DisableLights();

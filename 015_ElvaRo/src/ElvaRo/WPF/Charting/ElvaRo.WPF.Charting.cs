@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting
 				return;
 			}
 			m_viewPolar.SetNewParent(this);
-			m_viewPolar.rbmer();
+			m_viewPolar.MakePreRenderChecks();
 			if (((global::System.Enum)m_viewPolar.rbloj).HasFlag((global::System.Enum)global::tawaw.rbhwj))
 			{
 				m_viewPolar.rbrjr();
@@ -357,16 +357,16 @@ namespace ElvaRo.WPF.Charting
 			m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
 			if (m_viewPolar.UpdateViewItemCount())
 			{
-				m_viewPolar.rbrjq();
+				m_viewPolar.FreeAllLegendBoxIconData();
 			}
 			try
 			{
-				m_viewPolar.rbmee.Clear();
+				m_viewPolar.m_listRoundSeriesTitles.Clear();
 				DrawBackground();
 				global::tawds layoutInfo = m_viewPolar.rbmip(rbjaj, rbjbe);
 				m_rd.SetMargins(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight, m_viewPolar.m_iMarginBottom);
 				UpdateRoundViewCache();
-				global::ElvaRo.RenderingDefinitions.RectangleRD savedRect = m_viewPolar.rbmew();
+				global::ElvaRo.RenderingDefinitions.RectangleRD savedRect = m_viewPolar.SetMarginClipping();
 				rbjsu(m_viewPolar);
 				// This call draws the grids that are not FrontOfSeries, before the series. The
 				// call after the series draws the FrontOfSeries ones, so the order decides which
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Charting
 				RenderPolarAxes();
 				rbjsp();
 				// This restores the rectangle saved before the series and axes were drawn.
-				m_viewPolar.rbmew(savedRect);
+				m_viewPolar.SetMarginClipping(savedRect);
 				m_viewPolar.RenderMarginBorder(m_rd, false);
 				rbjsr();
 				rbjss(layoutInfo);
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			rbjdw = m_viewPolar.rbmfb;
+			rbjdw = m_viewPolar.Diameter;
 		}
 
 		private void RenderCachedShape(global::ElvaRo.RenderingDefinitions.PointFloat position, float width, double firstValue, double secondValue)
@@ -509,10 +509,10 @@ namespace ElvaRo.WPF.Charting
 				return;
 			}
 			global::ElvaRo.WPF.Charting.Views.ViewPolar.ViewPolar view = this.m_viewPolar;
-			global::ElvaRo.RenderingDefinitions.PointFloat center = view.rbmfa;
+			global::ElvaRo.RenderingDefinitions.PointFloat center = view.DrawingCenter;
 			// rbmed is cleared each pass and then refilled with the title and unit texts of the
 			// visible axes.
-			view.rbmed.Clear();
+			view.m_listRoundAxisTitles.Clear();
 			int axisNumber = 0;
 			foreach (global::ElvaRo.WPF.Charting.Axes.AxisPolar axis in view.m_listAxesPolar)
 			{
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.Charting
 						axis.m_title.m_rectTextMeasured = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
 					}
 					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = CreateRoundAxisTitle(view, axis, axis.m_title, center, axis.m_dGridDiameterMax, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
-					view.rbmed.AddRange(texts);
+					view.m_listRoundAxisTitles.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = rbjol(titleText, rbjbe);
 					// The box is centred on the text's anchor point. rbnbe keeps it with each edge
 					// truncated to an integer.
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.Charting
 					// The units are placed with the angular axis angle, while the title uses the
 					// amplitude axis angle.
 					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = CreateRoundAxisTitle(view, axis, axis.m_units, center, axis.m_dGridDiameterMax, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
-					view.rbmed.AddRange(texts);
+					view.m_listRoundAxisTitles.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = rbjol(unitsText, rbjbe);
 					global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(unitsCenter.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsCenter.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
 					axis.m_units.m_rectDraw = new global::ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);

@@ -52,8 +52,8 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						// a scrollbar is visible, since scrolling moves the icon position.
 						if (targetSeries.m_ddLegendIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 						{
-							targetSeries.m_ddLegendIcon = m_rd.rbrad(new PointFloat(iIconX + iIconWidth / 2f, iIconY), new SizeFloat(iIconWidth, iIconHeight),
-								(tavvr)(target as ElvaRo.WPF.Charting.Series3D.BarSeries3D).m_shape, targetSeries.m_material.m_material.m_diffuseColor);
+							targetSeries.m_ddLegendIcon = m_rd.Make3DBarShape2DDrawData(new ElvaRo.RenderingDefinitions.PointFloat(iIconX + iIconWidth / 2f, iIconY), new ElvaRo.RenderingDefinitions.SizeFloat(iIconWidth, iIconHeight),
+								(global::ElvaRo.RenderingDefinitions.BarShape3D)(target as ElvaRo.WPF.Charting.Series3D.BarSeries3D).m_shape, targetSeries.m_material.m_material.m_diffuseColor);
 						}
 
 						//Actual rendering of the icon
@@ -78,8 +78,8 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 							if (targetCast.m_ddLegendIconPoint == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 							{
 								global::ElvaRo.RenderingEngine.DrawData.Dispose(targetCast.m_ddLegendIconPoint);
-								targetCast.m_ddLegendIconPoint = m_rd.rbrim(new PointFloat(iIconX + iIconWidth / 2, iIconY), iIconWidth, iIconHeight,
-									(tavvq)targetCast.m_pointStyle.m_shape, targetCast.m_material.m_material.m_diffuseColor);
+								targetCast.m_ddLegendIconPoint = m_rd.MakeShapeDrawData(new ElvaRo.RenderingDefinitions.PointFloat(iIconX + iIconWidth / 2, iIconY), iIconWidth, iIconHeight,
+									(global::ElvaRo.RenderingDefinitions.PointShape3D)targetCast.m_pointStyle.m_shape, targetCast.m_material.m_material.m_diffuseColor);
 							}
 
 							//Actual rendering of the icon
@@ -669,10 +669,10 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, ElvaRo.RenderingDefinitions.BlendOperation.Add);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, tavvf.rbgeg);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, tavvf.rbged);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, tavvf.rbgeh);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, tavvf.rbgeh);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, global::ElvaRo.RenderingDefinitions.BlendOption.One);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
 		}
 	    /// <summary>
 	    /// Sets the render target for a transparency render item

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
 						if ((series.m_bitmapFill != null) && (series.m_bitmapFill.m_image != null) && shadersEnabled)
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
-							rbjrg(series.m_palette);
+							SetPaletteProperties(series.m_palette);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (!drawContours)
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting
 							// reverse order; each shader branch keeps this pairing.
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
-							rbjrk(series);
+							BeginTransparencyRenderItem(series);
 							// rbrap is the fallback, used only when rbrbi returns false for the
 							// buffer.
 							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(50980), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbnnx));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
-							rbjrg(series.m_palette);
+							SetPaletteProperties(series.m_palette);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
 							// Toned fill draws contour lines only when the palette has steps. With
 							// an empty palette, mode 7 is used even when contours are requested.
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectCommitChanges();
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
-							rbjrk(series);
+							BeginTransparencyRenderItem(series);
 							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
 								m_rd.DrawWith3DDrawData(series.rbofg);
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting
 						if (shadersEnabled)
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
-							rbjrg(series.m_palette);
+							SetPaletteProperties(series.m_palette);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (drawContours)
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectCommitChanges();
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
-							rbjrk(series);
+							BeginTransparencyRenderItem(series);
 							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
 								m_rd.DrawWith3DDrawData(series.rbofg);
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting
 						if (shadersEnabled)
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
-							rbjrg(series.m_palette);
+							SetPaletteProperties(series.m_palette);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							// An empty palette falls back to mode 1, the same mode as no fill
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectCommitChanges();
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
-							rbjrk(series);
+							BeginTransparencyRenderItem(series);
 							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
 								m_rd.DrawWith3DDrawData(series.rbofg);
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting
 						if (shadersEnabled)
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
-							rbjrg(series.m_palette);
+							SetPaletteProperties(series.m_palette);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							// PalettedByValue differs from PalettedByY only in this value of 3.
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectCommitChanges();
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
-							rbjrk(series);
+							BeginTransparencyRenderItem(series);
 							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
 								m_rd.DrawWith3DDrawData(series.rbofg);
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting
 						if (shadersEnabled)
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
-							rbjrg(series.m_palette);
+							SetPaletteProperties(series.m_palette);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (!drawContours)
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectCommitChanges();
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
-							rbjrk(series);
+							BeginTransparencyRenderItem(series);
 							if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.rbofg))
 							{
 								m_rd.DrawWith3DDrawData(series.rbofg);
@@ -434,10 +434,10 @@ namespace ElvaRo.WPF.Charting
 					}
 				}
 				// Closes what rbjpx opened, using the same flag.
-				rbjpy(vInSeries);
+				FinishTransparencyPass(vInSeries);
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 				// Only the first of these four wireframe checks that holds is drawn.
-				if (rbjrw(series))
+				if (IsWireframeSingleColor(series))
 				{
 					// Lines wider than 1.0 need the shader path. Without shaders, nothing is drawn
 					// for this wireframe.
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting
 							SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
-							rbjrk(series);
+							BeginTransparencyRenderItem(series);
 							// When rbofs exists, rbrbj draws rbofh with rboft; otherwise the whole
 							// rbofh buffer goes through rbrap.
 							if (series.rbofs != null)
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
 						SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-						rbjrk(series);
+						BeginTransparencyRenderItem(series);
 						if (series.rbofs != null)
 						{
 							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.Charting
 						}
 					}
 				}
-				else if (rbjrx(series))
+				else if (IsWireframeSourcePointColored(series))
 				{
 					if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.surfaceHasWireframe())
 					{
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting
 							SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
-							rbjrk(series);
+							BeginTransparencyRenderItem(series);
 							if (series.rbofs != null)
 							{
 								m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
 						SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-						rbjrk(series);
+						BeginTransparencyRenderItem(series);
 						if (series.rbofs != null)
 						{
 							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.Charting
 						}
 					}
 				}
-				else if (rbjry(series))
+				else if (IsWireframePalettedByY(series))
 				{
 					if (shadersEnabled)
 					{
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.Charting
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 13);
 							}
 						}
-						rbjrh(series);
+						SetPaletteProperties(series);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 						if (series.m_bDrawWireframeThrough)
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.Charting
 						m_rd.CurrentEffectCommitChanges();
 						m_rd.CurrentEffectBegin();
 						m_rd.CurrentEffectBeginPass(0);
-						rbjrk(series);
+						BeginTransparencyRenderItem(series);
 						if (series.rbofs != null)
 						{
 							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						rbjrk(series);
+						BeginTransparencyRenderItem(series);
 						if (series.rbofs != null)
 						{
 							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
 						}
 					}
 				}
-				else if (rbjrz(series))
+				else if (IsWireframePalettedByValue(series))
 				{
 					if (shadersEnabled)
 					{
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 13);
 							}
 						}
-						rbjrh(series);
+						SetPaletteProperties(series);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 						if (series.m_bDrawWireframeThrough)
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting
 						m_rd.CurrentEffectCommitChanges();
 						m_rd.CurrentEffectBegin();
 						m_rd.CurrentEffectBeginPass(0);
-						rbjrk(series);
+						BeginTransparencyRenderItem(series);
 						if (series.rbofs != null)
 						{
 							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting
 					else
 					{
 						SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-						rbjrk(series);
+						BeginTransparencyRenderItem(series);
 						if (series.rbofs != null)
 						{
 							m_rd.DrawWithVertexBufferData3D(series.rbofh, series.rboft);
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.Charting
 				SetSpecularEnabled(true);
 				if (vInSeries)
 				{
-					m_rd.rbreh();
+					m_rd.RestoreFromBlendOITRendering();
 				}
 				// Contour meshes are drawn only if they exist and at least one contour mode is on.
 				if (series.rbofi != null && (drawContours | vApproximate | paletteContours))
@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.Charting
 					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 					SetSpecularEnabled(false);
-					rbjrk(series);
+					BeginTransparencyRenderItem(series);
 					for (int i = 0; i < series.rbofi.Length; i++)
 					{
 						global::ElvaRo.RenderingEngine.DrawData deviceBundle = series.rbofi[i];
@@ -780,11 +780,11 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (vInSeries)
 				{
-					m_rd.rbreh();
+					m_rd.RestoreFromBlendOITRendering();
 				}
-				// Only wireframes drawn on the thin-line path of rbjrw or rbjrx get rbrbs; wide
+				// Only wireframes drawn on the thin-line path of IsWireframeSingleColor or IsWireframeSourcePointColored get rbrbs; wide
 				// shader-drawn lines skip it.
-				if (rbjrw(series) || rbjrx(series))
+				if (IsWireframeSingleColor(series) || IsWireframeSourcePointColored(series))
 				{
 					if (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.surfaceHasWireframe())
 					{

@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting {
                     // it.
                     m_rd.CurrentEffectSet(null);
 
-                    rbjpy(hastranspcolor);
+                    FinishTransparencyPass(hastranspcolor);
                 }
 
                 // draw line of line series
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.EnableAntiAlias(true);
                     }
 
-                    this.rbjpy(hastranspcolor);
+                    this.FinishTransparencyPass(hastranspcolor);
                 }
 
                 // restore matrix
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.DrawWith3DDrawData(bar.Geometry);
                     }
 
-                    rbjpy(hastranspcolor);
+                    FinishTransparencyPass(hastranspcolor);
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
                 }
                 if (bar.TitleText != null) {
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.Charting {
                     if (!wireframetemp.IsEmpty && model.rbmoy != null) {
                         model.rbmoy.rbibe.rbiay.rbihq = wireframetemp;
                     }
-                    this.rbjpy(hasTransparentColor);
+                    this.FinishTransparencyPass(hasTransparentColor);
                 }
                 // Shared render states are reset once after all models, not after each one.
                 m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);

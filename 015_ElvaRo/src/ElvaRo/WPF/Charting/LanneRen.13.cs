@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting
             // Fixed 5-pixel margin shared by the frame and every cell position below; changing it
             // shifts both together.
             int margin = 5;
-            List<ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase> source = this.m_viewPolar.rbmiz();
+            List<ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase> source = this.m_viewPolar.GetRoundItems();
             this.DrawLegendBox(polar, layoutInfo.X, layoutInfo.Y, layoutInfo.Width, layoutInfo.Height, margin, false);
             // Entries are built only when there are round items or sectors; an empty chart still
             // gets the frame drawn just above.
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
                     foreach (ElvaRo.WPF.Charting.Axes.AxisPolar axis in this.m_viewPolar.m_listAxesPolar)
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axis.m_title.m_strTitleText, RectangleRD.Empty, true));
-                        foreach (ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase axisItem in this.m_viewPolar.rbmja(axis).Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
+                        foreach (ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase axisItem in this.m_viewPolar.GetSeriesOfAxis(axis).Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
                         {
                             entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axisItem.m_title.m_strTitleText, RectangleRD.Empty, false));
                             entryObjects.Add(axisItem);
@@ -336,31 +336,31 @@ namespace ElvaRo.WPF.Charting
         }
         /// <summary>
         /// Draws the zoom rectangle, and the zoom-out rectangle unless right-to-left dragging is
-        /// set to always zoom out; both only while the view is in the rblnw state.
+        /// set to always zoom out; both only while the view is in the RectangleZooming state.
         /// </summary>
         private void RenderZoomRectanglesRound(ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase view)
         {
-            if (view.rblnu == ElvaRo.WPF.Charting.Views.View2D.fifsw.rblnw)
+            if (view.ZoomPanStateInternal == ElvaRo.WPF.Charting.Views.View2D.ZoomPanState.RectangleZooming)
             {
-                ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomOptions = view.rbrkg();
-                if (view.rblno != RectangleRD.Empty)
+                ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomOptions = view.GetZoomPanOptions();
+                if (view.m_rectZoom != RectangleRD.Empty)
                 {
                     if (zoomOptions.m_zoomRectFill.m_enumStyle != ChartFillStyle.NoColor)
                     {
-                        this.FillShape(view.rblno, zoomOptions.m_zoomRectFill, false, RectangleRD.Empty);
+                        this.FillShape(view.m_rectZoom, zoomOptions.m_zoomRectFill, false, RectangleRD.Empty);
                     }
                     // The outline is drawn even when the fill style is NoColor.
-                    this.m_rd.DrawWithDrawData(view.rblnq);
+                    this.m_rd.DrawWithDrawData(view.m_ddZoomRect);
                 }
-                if ((zoomOptions.m_rightToLeftZoomAction != RoundRightToLeftZoomAction.RightAlwaysZoomOut) && (view.rblnp != RectangleRD.Empty))
+                if ((zoomOptions.m_rightToLeftZoomAction != RoundRightToLeftZoomAction.RightAlwaysZoomOut) && (view.m_rectZoomOut != RectangleRD.Empty))
                 {
                     if (zoomOptions.m_zoomOutRectFill.m_enumStyle != ChartFillStyle.NoColor)
                     {
-                        this.FillShape(view.rblnp, zoomOptions.m_zoomOutRectFill, false, RectangleRD.Empty);
+                        this.FillShape(view.m_rectZoomOut, zoomOptions.m_zoomOutRectFill, false, RectangleRD.Empty);
                     }
                     // The zoom-out rectangle gets a second outline, rblnr, on top of rblnq.
-                    this.m_rd.DrawWithDrawData(view.rblnq);
-                    this.m_rd.DrawWithDrawData(view.rblnr);
+                    this.m_rd.DrawWithDrawData(view.m_ddZoomRect);
+                    this.m_rd.DrawWithDrawData(view.m_ddZoomRectCross);
                 }
             }
         }
@@ -368,8 +368,8 @@ namespace ElvaRo.WPF.Charting
         {
             if ((view.m_fillGraph != null) && (view.m_fillGraph.m_enumStyle != ChartFillStyle.NoColor))
             {
-                PointFloat center = view.rbmfa;
-                float diameter = view.rbmfb;
+                PointFloat center = view.DrawingCenter;
+                float diameter = view.Diameter;
                 // Clipping to the circle is needed only when the circle is not wholly inside the
                 // control rectangle, as rbldt tests for the four corners; otherwise the fill is
                 // drawn unclipped.
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
                 // The fill rectangle is the circle's bounding square, for example center (200,
                 // 150) and diameter 100 give (150, 100, 100, 100).
                 RectangleRD bounds = new RectangleRD(center.X - (diameter / 2f), center.Y - (diameter / 2f), diameter, diameter);
-                this.FillShape(bounds, view.m_fillGraph, false, view.rblof);
+                this.FillShape(bounds, view.m_fillGraph, false, view.graphArea);
                 if (clip)
                 {
                     // Pops the circular clip pushed above; it must pair with rbjsj or later

@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting
         	// The title box is stored as whole pixels, truncated toward zero.
         	roundSeriesTitle.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)rCenter.Left, (int)rCenter.Top, (int)rCenter.Width, (int)rCenter.Height);
         	FillShape(rCenter, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), roundSeriesTitle.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, roundSeriesTitle.m_dAngle, roundSeriesTitle.m_border.m_style, (float)roundSeriesTitle.m_border.m_dWidth, roundSeriesTitle.m_border.m_color1, roundSeriesTitle.m_border.m_color2, false);
-        	view.rbmee.AddRange(seriesTitleElements);
+        	view.m_listRoundSeriesTitles.AddRange(seriesTitleElements);
         	m_rd.DrawRotatedStringBatch(seriesTitleElements, false);
         }
 
@@ -304,17 +304,17 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
             m_viewSmith.SetNewParent(this);
-            m_viewSmith.rbmer();
+            m_viewSmith.MakePreRenderChecks();
             if (m_viewSmith.rbloj.HasFlag(global::tawaw.rbhwj))
             {
-                m_viewSmith.rbrjr();
+                m_viewSmith.PendingFreeLegendBoxIconData();
             }
             // Antialiasing is on only when the level is above 1, and it is switched off after the
             // try block even if drawing failed.
             m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
             if (m_viewSmith.UpdateViewItemCount())
             {
-                m_viewSmith.rbrjq();
+                m_viewSmith.FreeAllLegendBoxIconData();
             }
             // Drawing errors are reported as a warning instead of thrown, and the cleanup after
             // the try block still runs.
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Charting
                 saveViewMatrix = m_viewSmith.rbmip(rbjaj, rbjbe);
                 m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
                 CacheViewSmithValue();
-                viewBounds = m_viewSmith.rbmew();
+                viewBounds = m_viewSmith.SetMarginClipping();
                 rbjsu(m_viewSmith);
                 // The grid is drawn twice, before and after the series steps; DrawViewSmithGrid
                 // draws it only in the pass that matches the grid's order setting.
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting
                 rbjth();
                 // The view bounds read before the series steps are restored, so steps between them
                 // can change the bounds only temporarily.
-                m_viewSmith.rbmew(viewBounds);
+                m_viewSmith.SetMarginClipping(viewBounds);
                 m_viewSmith.RenderMarginBorder(m_rd, false);
                 rbjtj();
                 rbjtk(saveViewMatrix);
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
                     m_viewSmith.m_dataCursor.SetNewParent(m_viewSmith);
-                    UpdateDataCursor(m_viewSmith.m_dataCursor, cursorPosition, false);
+                    UpdateDataCursor(m_viewSmith.m_dataCursor, cursorPosition.ToChartType(), false);
                 }
                 m_viewSmith.rbfis();
             }
@@ -383,9 +383,9 @@ namespace ElvaRo.WPF.Charting
         	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Left, area.Top), new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Top), ElvaRo.RenderingDefinitions.ColorRD.Red);
         	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Left, area.Bottom), new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Bottom), ElvaRo.RenderingDefinitions.ColorRD.Red);
         	DrawGuideLine(new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Top), new ElvaRo.RenderingDefinitions.PointFloat(area.Right, area.Bottom), ElvaRo.RenderingDefinitions.ColorRD.Red);
-        	if (ViewSmith.rbmea != null)
+        	if (ViewSmith.m_DebugDD != null)
             {
-        	    foreach (global::ElvaRo.RenderingEngine.DrawData element in ViewSmith.rbmea)
+        	    foreach (global::ElvaRo.RenderingEngine.DrawData element in ViewSmith.m_DebugDD)
         	    {
         	        m_rd.DrawWithDrawData(element);
         	    }
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Charting
 
         private void CacheViewSmithValue()
         {
-        	rbjec = m_viewSmith.rbmdr;
+        	rbjec = m_viewSmith.m_dOuterDiameter;
         }
 
         private void DrawViewSmithGrid(Boolean behindSeries)
@@ -477,8 +477,8 @@ namespace ElvaRo.WPF.Charting
                 axis.rbqhi.Clear();
                 return;
             }
-            ElvaRo.RenderingDefinitions.PointFloat center = view.rbmfa;
-            Double radius = view.rbmfb;
+            ElvaRo.RenderingDefinitions.PointFloat center = view.DrawingCenter;
+            Double radius = view.Diameter;
             // Rotation and start angle are always zero here, so titles and units are drawn at
             // their own set angle.
             Double rotation = 0d;
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.Charting
             {
                 axis.SetNewParent(view);
             }
-            view.rbmed.Clear();
+            view.m_listRoundAxisTitles.Clear();
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleElements = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             Double angle = startAngle + rotation;
             if (axis.m_title != null && axis.m_title.m_bVisible)
@@ -496,8 +496,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     axis.m_title.m_rectTextMeasured = rbjbe.Invoke(axis.m_title.m_strTitleText, axis.m_title.m_font);
                 }
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = CreateRoundAxisTitle(view, axis, axis.m_title, center, radius, angle, 0d, ref titleElements);
-                view.rbmed.AddRange(titleElements);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = CreateRoundAxisTitle(view, axis, axis.m_title, center.ToChartType(), radius, angle, 0d, ref titleElements);
+                view.m_listRoundAxisTitles.AddRange(titleElements);
                 ElvaRo.RenderingDefinitions.PointFloat titlePosition = rbjol(titleElement, rbjbe);
                 ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titlePosition.X - axis.m_title.m_rectTextMeasured.Width / 2f, titlePosition.Y - axis.m_title.m_rectTextMeasured.Height / 2f, axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
                 axis.m_title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
@@ -514,10 +514,10 @@ namespace ElvaRo.WPF.Charting
                 {
                     axis.m_units.m_rectTextMeasured = rbjbe.Invoke(axis.m_units.m_strTitleText, axis.m_units.m_font);
                 }
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsElement = CreateRoundAxisTitle(view, axis, axis.m_units, center, radius, angle, 0d, ref titleElements);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsElement = CreateRoundAxisTitle(view, axis, axis.m_units, center.ToChartType(), radius, angle, 0d, ref titleElements);
                 // The same list already holds the title elements when the title is visible, so
                 // they are added to the view a second time here.
-                view.rbmed.AddRange(titleElements);
+                view.m_listRoundAxisTitles.AddRange(titleElements);
                 ElvaRo.RenderingDefinitions.PointFloat unitsPosition = rbjol(unitsElement, rbjbe);
                 ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new ElvaRo.RenderingDefinitions.RectangleRD(unitsPosition.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsPosition.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
                 axis.m_units.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
@@ -537,8 +537,8 @@ namespace ElvaRo.WPF.Charting
                     m_rd.DrawWithDrawData(axis.m_ddAxis);
                 }
                 ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfg.X, axis.rbqfg.Y);
-                ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfg.Width, axis.rbqfg.Height);
+                ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(axis.m_rectAxisLine.X, axis.m_rectAxisLine.Y);
+                ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.m_rectAxisLine.Width, axis.m_rectAxisLine.Height);
                 ElvaRo.RenderingDefinitions.ColorRD nibColor = axis.m_axisColor;
                 // The amplitude handle is lightened by 50 percent toward white when hovered or
                 // being dragged with highlighting on, and darkened toward black otherwise.

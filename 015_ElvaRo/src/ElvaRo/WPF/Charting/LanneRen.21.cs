@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting {
             // A manually placed title replaces the computed position and may change both
             // alignments.
             if (title.m_bDraggedByUser) {
-                ElvaRo.RenderingDefinitions.PointFloat manualPosition = GetPropagatedTitlePosition(title, ref vertAlign, ref horizAlign);
+                ElvaRo.RenderingDefinitions.PointFloat manualPosition = GetPropagatedTitlePosition(title, ref vertAlign, ref horizAlign).ToRenderingType();
                 position.X = manualPosition.X;
                 position.Y = manualPosition.Y;
             }

@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeries.rbnek);
 
-                            blockSeries.rbnek = m_rd.MakeLegendIconLineDrawData((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                            blockSeries.rbnek = m_rd.MakeLegendIconLineDrawData((int)iconWidth, (new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) }).ToRenderingType(),
                                 false, (float)blockSeries.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, blockSeries.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 
                                 true, false);
                         }

@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				// The polar and Smith views get their zoom options through rbrkg, and those may be
 				// null. The zoom-out entries are themed as well as the zoom ones.
-				ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomPanOptions = viewPolar1.rbrkg();
+				ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomPanOptions = viewPolar1.GetZoomPanOptions();
 				if (zoomPanOptions != null)
 				{
 					if (zoomPanOptions.m_zoomRectLine != null)
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_fillGraph.m_color, titleColor, ref viewSmith1.m_fillGraph.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_fillGraph.m_colorGradient, borderColor, ref viewSmith1.m_fillGraph.m_colorGradientUI);
 				}
-				ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomPanOptions = viewSmith1.rbrkg();
+				ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomPanOptions = viewSmith1.GetZoomPanOptions();
 				if (zoomPanOptions != null)
 				{
 					if (zoomPanOptions.m_zoomRectLine != null)

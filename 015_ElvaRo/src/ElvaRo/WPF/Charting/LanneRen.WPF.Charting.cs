@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
                 }
 
-                rbjpy(stateChanged);
+                FinishTransparencyPass(stateChanged);
             }
 
             // Texture, world matrix and 3D flag are reset here so the 2D drawing that follows
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting
                             m_rd.DrawWith3DDrawData(item.rbfid);
                         }
 
-                        rbjpy(stateChanged);
+                        FinishTransparencyPass(stateChanged);
                     }
                 }
             }

@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
                     // release stay paired.
                     if (smithLineSeries.ClipInsideGraph)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData clipArea = this.ViewSmith.rbmev(axis, true, false);
+                        global::ElvaRo.RenderingEngine.DrawData clipArea = this.ViewSmith.GetContentAreaMask(axis, true, false);
                         this.m_rd.ClearStencil(this.rbjad, 0);
                         this.m_rd.DrawDataAsStencil(clipArea);
                     }
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting
         {
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allShapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             PointFloat center = new PointFloat(0.5f, 0.5f);
-            if (this.m_viewSmith.rbmfc)
+            if (this.m_viewSmith.EventMarkerPositionsDirty)
                 this.m_viewSmith.rbrjz();
             foreach (RoundEventMarkerBase eventMarker in this.m_viewSmith.m_listEventMarkers)
             {
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
             // With clipping on, a marker is skipped when the value derived from its offset
             // position exceeds 1.0. It then adds no shapes, and its stored pixel position is not
             // updated.
-            if (marker.ClipInsideGraph && (double) this.ViewSmith.rbmeo(position, false).rbhtg().rbgwe() > 1.0)
+            if (marker.ClipInsideGraph && (double) this.ViewSmith.mtyjr(position, false).rbhtg().rbgwe() > 1.0)
                 return;
             this.rbjyx<PointShapeStyle>(position.X, position.Y, marker, 0, ref shapes, false, true, null);
             // The pixel position is truncated to ints, not rounded. For example, 12.8 is stored as
@@ -594,20 +594,20 @@ namespace ElvaRo.WPF.Charting
                         // Zoom and zoom-out rectangles are drawn only in the matching view state.
                         // The zoom-out rectangle is drawn only if a right-to-left zoom action is
                         // configured.
-                        if (this.m_viewXY.rblnu == fifsw.rblnw)
+                        if (this.m_viewXY.ZoomPanStateInternal == ZoomPanState.RectangleZooming)
                         {
-                            if (this.m_viewXY.rblno != RectangleRD.Empty)
+                            if (this.m_viewXY.m_rectZoom != RectangleRD.Empty)
                             {
                                 if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.NoFill)
-                                    this.FillShape(this.m_viewXY.rblno, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.rbluo);
-                                this.m_rd.DrawWithDrawData(this.m_viewXY.rblnq);
+                                    this.FillShape(this.m_viewXY.m_rectZoom, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.rbluo);
+                                this.m_rd.DrawWithDrawData(this.m_viewXY.m_ddZoomRect);
                             }
-                            if (this.m_viewXY.rblnp != RectangleRD.Empty && this.m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != ZoomOutActionX.None)
+                            if (this.m_viewXY.m_rectZoomOut != RectangleRD.Empty && this.m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != ZoomOutActionX.None)
                             {
                                 if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)
-                                    this.FillShape(this.m_viewXY.rblnp, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.rbluo);
-                                this.m_rd.DrawWithDrawData(this.m_viewXY.rblnq);
-                                this.m_rd.DrawWithDrawData(this.m_viewXY.rblnr);
+                                    this.FillShape(this.m_viewXY.m_rectZoomOut, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.rbluo);
+                                this.m_rd.DrawWithDrawData(this.m_viewXY.m_ddZoomRect);
+                                this.m_rd.DrawWithDrawData(this.m_viewXY.m_ddZoomRectCross);
                             }
                         }
                         this.m_viewXY.rbluo = rectangleRd;

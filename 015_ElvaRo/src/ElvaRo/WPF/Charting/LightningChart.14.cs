@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
             AxisY axY = map.m_axisY;
             float y0, height;
             axY.GetGraphSegmentTopAndHeight(out y0, out height);
-            if (m_viewXY.rblnu != View2D.fifsw.rbloa)
+            if (m_viewXY.ZoomPanStateInternal != View2D.ZoomPanState.rbloa)
             {
                 map.rboty(true);
             }
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return null;
             }
-            bool flag1 = ((this.m_viewXY.rblnu == View2D.fifsw.rblnw) || (this.m_viewXY.rblnu == View2D.fifsw.rblnx) || (this.m_viewXY.m_bResizing) || (this.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (this.m_bTriggerGDIRender) || (aspectRatio == ViewAspectRatio.AutoLatitude) || (map.rbose));
+            bool flag1 = ((this.m_viewXY.ZoomPanStateInternal == View2D.ZoomPanState.RectangleZooming) || (this.m_viewXY.ZoomPanStateInternal == View2D.ZoomPanState.Panning) || (this.m_viewXY.m_bResizing) || (this.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (this.m_bTriggerGDIRender) || (aspectRatio == ViewAspectRatio.AutoLatitude) || (map.rbose));
             // Ratio of axis span over pixel span; label angles stored in map degrees are skewed by
             // it so they follow the line as drawn. For example a 2:1 degree span on a 1:1 viewport
             // gives ratio 2.

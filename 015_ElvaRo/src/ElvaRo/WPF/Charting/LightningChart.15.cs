@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting
             // while resizing, with GDI rendering, when the region was partly hidden last time or
             // has no cached lines, with AutoLatitude aspect, or when the map sets its flag.
             // Otherwise the cached renderables are only shifted by the map's offset.
-            var bUpdateRegion = ((m_viewXY.rblnu == global::ElvaRo.WPF.Charting.Views.View2D.fifsw.rblnw) || (m_viewXY.rblnu == global::ElvaRo.WPF.Charting.Views.View2D.fifsw.rblnx) || (m_viewXY.m_bResizing) || (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (m_bTriggerGDIRender) || (region.rbowj) || (region.rboxo == null) || (aspectRatio == global::ElvaRo.WPF.Charting.ViewAspectRatio.AutoLatitude) || (map.rbose));
+            var bUpdateRegion = ((m_viewXY.ZoomPanStateInternal == global::ElvaRo.WPF.Charting.Views.View2D.ZoomPanState.RectangleZooming) || (m_viewXY.ZoomPanStateInternal == global::ElvaRo.WPF.Charting.Views.View2D.ZoomPanState.Panning) || (m_viewXY.m_bResizing) || (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (m_bTriggerGDIRender) || (region.rbowj) || (region.rboxo == null) || (aspectRatio == global::ElvaRo.WPF.Charting.ViewAspectRatio.AutoLatitude) || (map.rbose));
             global::System.Boolean bChanges = false;
             if (bUpdateRegion)
             {

@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (samples != null)
                             {
-                                this.m_rd.rbhna(ref series.rbnkp, samples, series.rbnkr, series.rbnkq, bReversed, (series.rbnkw || series.rbnkx), series.m_fill.m_color, series.m_fillReverse.m_color, ref series.rbnko);
+                                this.m_rd.MakeHighLowAreaStencilDrawData(ref series.rbnkp, samples, series.rbnkr, series.rbnkq, bReversed, (series.rbnkw || series.rbnkx), series.m_fill.m_color, series.m_fillReverse.m_color, ref series.rbnko);
                                 if (segmentIndex == 0)
                                 {
                                     series.rbnkc[segment].AddDrawData(series.rbnkp);

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting
             if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
                 return;
 
-            List<RoundItemBase> items = this.m_viewPolar.rbmiz();
+            List<RoundItemBase> items = this.m_viewPolar.GetRoundItems();
             RoundItemBase mouseOverItem = null;
             if (m_viewPolar.mibMouseOn.Item is RoundItemBase)
                 mouseOverItem = (RoundItemBase)m_viewPolar.mibMouseOn.Item;
@@ -110,11 +110,11 @@ namespace ElvaRo.WPF.Charting
                         // Is clipping needed
                         if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
                         {
-                            this.m_viewPolar.rbmet();
+                            this.m_viewPolar.MarkContentMaskDirty();
                             // For InnerCircle clipping the whole area is set as the clip first and
                             // the inner geometry is then removed from it; with ClipInsideGraph the
                             // geometry itself becomes the clip.
-                            global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.rbmev(axis, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
+                            global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.GetContentAreaMask(axis, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
                             this.m_rd.ClearStencil(this.rbjad, 0);
                             if (item.ClipInsideGraph)
                                 this.m_rd.DrawDataAsStencil(clipGeometry);
@@ -381,8 +381,8 @@ namespace ElvaRo.WPF.Charting
                                 bool clip = sector.ClipInsideGraph;
                                 if (clip)
                                 {
-                                    this.m_viewPolar.rbmet();
-                                    global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.rbmev(axis, true, false);
+                                    this.m_viewPolar.MarkContentMaskDirty();
+                                    global::ElvaRo.RenderingEngine.DrawData clipGeometry = ViewPolar.GetContentAreaMask(axis, true, false);
                                     this.m_rd.ClearStencil(rbjad, 0);
                                     this.m_rd.DrawDataAsStencil(clipGeometry);
                                 }
@@ -406,8 +406,8 @@ namespace ElvaRo.WPF.Charting
                             // The title is drawn only when the sector's near edge maps inside the
                             // unit circle of the view when clipped, and its amplitude range passes
                             // the same center clipping tests used for series.
-                            bool inRange = !(sector.ClipInsideGraph && !axis.m_bAmplitudeReversed && axis.m_ViewBase.rbmeo(new PointFloat(f1, f2), false).rbhtg().rbgwe() > 1.0d) &&
-                              !(sector.ClipInsideGraph && axis.m_bAmplitudeReversed && axis.m_ViewBase.rbmeo(new PointFloat(f3, f4), false).rbhtg().rbgwe() > 1.0d) &&
+                            bool inRange = !(sector.ClipInsideGraph && !axis.m_bAmplitudeReversed && axis.m_ViewBase.mtyjr(new PointFloat(f1, f2), false).rbhtg().rbgwe() > 1.0d) &&
+                              !(sector.ClipInsideGraph && axis.m_bAmplitudeReversed && axis.m_ViewBase.mtyjr(new PointFloat(f3, f4), false).rbhtg().rbgwe() > 1.0d) &&
                                 !(sector.CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dMinAmplitude) &&
                                 !(sector.CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && sector.m_dMinAmplitude > axis.m_dMaxAmplitude) &&
                                 !(sector.CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dGridDiameterMax / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting
 
                             if (title.m_bVisible && inRange)
                             {
-                                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> saTextForRender = this.m_viewPolar.rbmee;
+                                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> saTextForRender = this.m_viewPolar.m_listRoundSeriesTitles;
 
                                 global::ElvaRo.RenderingDefinitions.SharedFont font = title.m_font;
 
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Charting
                 // When clipped, a marker whose offset position falls outside the unit circle of
                 // the view is hidden; amplitude tests follow the same center clipping rules as
                 // series and sectors.
-                bool visible = !(marker.ClipInsideGraph && axis.m_ViewBase.rbmeo(position, false).rbhtg().rbgwe() > 1.0d) &&
+                bool visible = !(marker.ClipInsideGraph && axis.m_ViewBase.mtyjr(position, false).rbhtg().rbgwe() > 1.0d) &&
                     !(marker.m_CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dMinAmplitude) &&
                     !(marker.m_CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && marker.m_dAmplitude > axis.m_dMaxAmplitude) &&
                     !(marker.m_CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dGridDiameterMax / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&

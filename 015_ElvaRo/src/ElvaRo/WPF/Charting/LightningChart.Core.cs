@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting
                                     }
 
                                     float lineWidth = (float)series.m_lineStyle.m_dWidth;
-                                    int lineColor = series.m_lineStyle.rbkpf;
+                                    int lineColor = series.m_lineStyle.m_iColorCached;
 
                                     if (series.IsHighlighted())
                                     {
@@ -692,21 +692,21 @@ namespace ElvaRo.WPF.Charting
                                 firstGeometry = series.rbnug[layerIndex].ListDrawData[0];
                             }
 
-                            // When rbrbf reports the first geometry unsuitable, the cache is
+                            // When IsDrawDataTooBigForVertexBuffer reports the first geometry too big, the cache is
                             // released and not rebuilt on this pass.
-                            if (useCache && m_rd.rbrbf(firstGeometry))
+                            if (useCache && m_rd.IsDrawDataTooBigForVertexBuffer(firstGeometry))
                             {
                                 useCache = false;
                                 if (series.rbnut != null)
                                 {
-                                    m_rd.DisposeIndexBuffer(ref series.rbnut);
+                                    m_rd.DisposeVertexBuffer(ref series.rbnut);
                                     series.rbnut = null;
                                 }
                             }
 
                             if (useCache && series.rbnug[layerIndex].ListDrawData.Count > 0)
                             {
-                                series.rbnut = m_rd.rbrbg(series.rbnut, firstGeometry, true, out series.rbnop);
+                                series.rbnut = m_rd.StoreVertexBufferDataFromVertices(series.rbnut, firstGeometry, true, out series.rbnop);
                             }
                         }
                     }

@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (bFinish)
 			{
-				this.m_rd.rbreh();
+				this.m_rd.RestoreFromBlendOITRendering();
 			}
 		}
 		#endregion Private methods

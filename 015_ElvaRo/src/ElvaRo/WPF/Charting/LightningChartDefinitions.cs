@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting
                     axisRect.X = rbjex;
                 }
                 // The drawn bar rectangle is stored on the axis in rbqfg.
-                axis.rbqfg = axisRect;
+                axis.m_rectAxisLine = axisRect;
                 if (hardware)
                 {
                     m_rd.DrawRect(axisRect, axis.m_axisColor);

@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					Views.ViewPolar.ViewPolar view = polarAxis.m_Parent as Views.ViewPolar.ViewPolar;
 					view.rbjkh();
-					view.rbrjq();
+					view.FreeAllLegendBoxIconData();
 					view.rbjki(false);
 					view.rblyh(tawax.rbhwn);
 				}

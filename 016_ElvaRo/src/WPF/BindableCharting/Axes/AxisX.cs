@@ -1635,7 +1635,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         LineCollection lineCollection = series as LineCollection;
                         if (!lineCollection.m_stat.StatDataValid)
                         {
-                            lineCollection.ntyod();
+                            lineCollection.InitializeStat();
                         }
                         extrema[i].Max = lineCollection.m_stat.XMax;
                         extrema[i].Min = lineCollection.m_stat.XMin;

@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.BindableCharting.OverlayElements
 
         #region Methods
 
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param = null)
         {
             base.ChildPropertyChanged(relayer, source, flags, param);
         }

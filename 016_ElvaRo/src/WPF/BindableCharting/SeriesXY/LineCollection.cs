@@ -230,12 +230,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// Line draw data is invalidated.
         /// </summary>
         [NonSerialized]
-        internal bool muaga = true;
+        internal bool m_bDrawDataDirty0 = true;
         /// <summary>
         /// Marker draw data is invalidated.
         /// </summary>
         [NonSerialized]
-        internal bool muagb = true;
+        internal bool m_bDrawDataDirty1 = true;
 
         //Make sure you set this value every time new pointsarr is used
         private int m_iCachePointCount = MaxCachedPointCount;
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// the segments that cross either limit. If no segment falls inside, min stays
         /// double.MaxValue and max stays double.MinValue, but the method still returns true.
         /// </summary>
-        internal bool muagf(out double min, out double max, double startX, double endX, bool onlyVisible)
+        internal bool GetMinMaxFromXRange(out double min, out double max, double startX, double endX, bool onlyVisible)
         {
             // Start values chosen so that the first value compared replaces them.
             min = double.MaxValue;
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// Builds line draw buffers for the segments within [minX, maxX] for the given Y axis
         /// index. Index 0 keeps its buffers in muafu and muafv, other indexes in muafw.
         /// </summary>
-        internal void mtyqa(double minX, double maxX, int yAxisIndex)
+        internal void RebuildDrawData(double minX, double maxX, int yAxisIndex)
         {
             if (m_chart == null || m_chart.m_rd == null || m_axisX == null || m_axisY == null)
             {
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
 
             // Trims the array so that later code sees only the n points that were filled. Only
-            // aPoints is resized, and mtyay takes aPointsCoords by ref.
+            // aPoints is resized, and ValuesToCoords takes aPointsCoords by ref.
             if (n != iAllPointCount)
             {
                 Array.Resize(ref aPoints, n);
@@ -950,7 +950,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
 
-            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+            ev.ValuesToCoords(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Finds the buffer group for the current X axis segment, or creates one. Each X axis
@@ -1071,11 +1071,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // Invalidated nothing remains to be invalidated.
             if (yAxisIndex == 0)
             {
-                muaga = false;
+                m_bDrawDataDirty0 = false;
             }
             else
             {
-                muagb = false;
+                m_bDrawDataDirty1 = false;
             }
 
             InitializeStat();
@@ -1262,9 +1262,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// series uses a temporary style with a 50-blended color and extra width for Blink and
         /// Simple. That style is disposed right after mttdo uses it.
         /// </summary>
-        internal void muagh(double minX, double maxX, int yAxisIndex)
+        internal void RebuildDrawDataGDI(double minX, double maxX, int yAxisIndex)
         {
-            mtuov(yAxisIndex, true);
+            FreeDrawData(yAxisIndex, true);
             if (m_chart == null || m_chart.m_rd == null)
             {
                 return;
@@ -1291,7 +1291,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
             PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
-            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+            ev.ValuesToCoords(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Create segment marker collection.
@@ -1364,7 +1364,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             FreeDrawData(true);
             // After Clear, m_aLineSegments is null. Readers that take Length without checking for
-            // null, such as GetSegmentsAtPoint and muagf, will throw.
+            // null, such as GetSegmentsAtPoint and GetMinMaxFromXRange, will throw.
             m_aLineSegments = null;
 
             ChildPropertyChanged(this, this, 0, "");
@@ -1372,7 +1372,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         /// <param name="axisIndex">Y-axis index [0,1].</param>
         /// <param name="userCleared">Resources will be disposed if the statement is true.</param>
-        internal void mtuov(int axisIndex, bool userCleared = false)
+        internal void FreeDrawData(int axisIndex, bool userCleared = false)
         {
             base.FreeDrawData(false);
             if (m_title != null)
@@ -1402,7 +1402,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     }
                     m_listPointsCacheHighlightOff.Clear();
                 }
-                muaga = true;
+                m_bDrawDataDirty0 = true;
             }
             else
             {
@@ -1410,14 +1410,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
                 }
-                muagb = true;
+                m_bDrawDataDirty1 = true;
             }
         }
 
         internal override void FreeDrawData(bool disposing = false)
         {
-            mtuov(0, disposing);
-            mtuov(1, disposing);
+            FreeDrawData(0, disposing);
+            FreeDrawData(1, disposing);
             if (m_title != null)
             {
                 m_title.mtznt = RectangleRD.Empty;
@@ -1425,8 +1425,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
         }
 
+        /// <summary>Legend box icon line; built and drawn by the chart (LanneRen.24), freed with the icon data.</summary>
+        [NonSerialized]
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendBoxIcon;
+
         internal override void FreeLegendBoxIconData()
         {
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendBoxIcon);
             VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
             VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
             base.FreeLegendBoxIconData();

@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_lineStyle.m_enumPattern,
             m_lineStyle.m_iPatternScale,
             m_lineStyle.m_enumAntiAliasing,
-            m_lineStyle.m_color,
+            m_lineStyle.natja,
             ThicknessModeEnum.PIXEL,
             xyInScreen: false,
             keepFences: false);

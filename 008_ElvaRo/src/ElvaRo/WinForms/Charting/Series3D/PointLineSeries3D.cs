@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         m_lineStyle.Dispose();
       }
       m_lineStyle = new LineStyle3D(this);
-      ChartTools.AssignColor(ref m_lineStyle.natja, RenderingDefinitions.ColorRD.Yellow, ref m_lineStyle.m_colorUI);
+      ChartTools.AssignColor(ref m_lineStyle.m_colorRD, RenderingDefinitions.ColorRD.Yellow, ref m_lineStyle.m_colorUI);
     }
 
     /// <summary>
@@ -1408,7 +1408,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
 
             m_lineSegmentModel = rd.CreateSphere(fLineWidth, iCount, iCount);
-            m_Chart.m_rd.ChangeVerticeColors3D(m_lineSegmentModel, m_lineStyle.natja);
+            m_Chart.m_rd.ChangeVerticeColors3D(m_lineSegmentModel, m_lineStyle.m_colorRD);
 
             if (m_lineTransforms == null || m_lineTransforms.Length < iPointCount)
             {
@@ -1515,7 +1515,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           {
             m_lineGraphics = m_Chart.m_rd.MakeLineDrawData3D(verticesArray, bBuildColors,
               (float)m_lineStyle.m_dWidth, (gtasb)m_lineStyle.m_enumLineOptimization, (LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
-              (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja, m_lineStyle.natjn);
+              (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_colorRD, m_lineStyle.natjn);
           }
 
           // Restore line data
@@ -2339,7 +2339,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (m_bCursorOnLine || !m_bPointsVisible)
       {
-        return m_lineStyle.natja;
+        return m_lineStyle.m_colorRD;
       }
 
       switch (m_pointsType)
@@ -2395,7 +2395,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // Indexes outside the data fall back to the line colour.
       if (index < 0 || this.m_iPointCount <= index)
       {
-        return m_lineStyle.natja;
+        return m_lineStyle.m_colorRD;
       }
 
       switch (m_pointsType)
@@ -2403,13 +2403,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
         case PointsType3D.Points:
           if (m_points == null)
           {
-            return m_lineStyle.natja;
+            return m_lineStyle.m_colorRD;
           }
           return ChartExtensions.ColorToRD(m_points[index].Color);
         case PointsType3D.CompactPointsColor:
           if (m_pointsCompactColored == null)
           {
-            return m_lineStyle.natja;
+            return m_lineStyle.m_colorRD;
           }
 
           return RenderingDefinitions.ColorRD.FromArgb(m_pointsCompactColored[index].Color);

@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			}
 		}
 
-		ColorRD ILegendBoxItem.ContourLineColor => m_lineStyle.m_color;
+		ColorRD ILegendBoxItem.ContourLineColor => m_lineStyle.natja;
 
 		/// <summary>
 		/// A palette shows in the legend only when one is set and the colour style is not
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			}
 		}
 
-		ColorRD ILegendBoxItem.ToneColor => m_lineStyle.m_color;
+		ColorRD ILegendBoxItem.ToneColor => m_lineStyle.natja;
 
 		public override string ToString()
 		{

@@ -387,10 +387,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Defaults: black color, width 2, normal anti-aliasing. They are pushed to the
             // dependency properties with SetCurrentValue, so that local values set later still
             // win.
-            ChartTools.mtufq(ref m_lineStyle.mtsnw, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.mtufq(ref m_lineStyle.natja, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.mttmc(m_lineStyle.mtsnw));
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.mttmc(m_lineStyle.natja));
             m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
 
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>Line color.</returns>
         internal override ColorRD GetSeriesColor()
         {
-            return m_lineStyle.mtsnw;
+            return m_lineStyle.natja;
         }
 
         #endregion
@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.ToArgb());
+                      m_lineStyle.natja.ToArgb());
 
                     muafu[index].jdtsm(first);
                     if (index == 0)
@@ -1012,7 +1012,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.ToArgb());
+                      m_lineStyle.natja.ToArgb());
                 }
             }
             else
@@ -1029,7 +1029,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.ToArgb());
+                      m_lineStyle.natja.ToArgb());
 
                     muafu[index].jdtsm(first);
                     if (index == 0)
@@ -1048,7 +1048,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.ToArgb());
+                      m_lineStyle.natja.ToArgb());
                 }
             }
 
@@ -1296,7 +1296,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    c = m_lineStyle.mtsnw;
+                    c = m_lineStyle.natja;
                 }
 
                 // Make a custom linestyle for cursor over effect
@@ -1305,7 +1305,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 highlight.m_enumPattern = m_lineStyle.m_enumPattern;
                 highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
                 highlight.mtwja = m_lineStyle.mtwja;
-                highlight.mtsnw = m_lineStyle.mtsnw.ivhfx(c, 50);
+                highlight.natja = m_lineStyle.natja.ivhfx(c, 50);
                 highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 
                 if (yAxisIndex == 0)

@@ -409,7 +409,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					PointFloat[] aPoints = new PointFloat[2] { new PointFloat(nLeft, nTop), new PointFloat(nLeft + nWidth, nTop) };
 					RenderPrimitive.Free(ref this.m_legendLineSample);
-					this.m_legendLineSample = renderingEngine.CreateLineGeometry(nWidth, aPoints, false, (float)m_lineStyle.m_dWidth, RenderHelper.ToPatternStyle(m_lineStyle.m_enumPattern), (RenderAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), LineJoinStyle.Miter, true, false);
+					this.m_legendLineSample = renderingEngine.CreateLineGeometry(nWidth, aPoints, false, (float)m_lineStyle.m_dWidth, RenderHelper.ToPatternStyle(m_lineStyle.m_enumPattern), (RenderAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(), LineJoinStyle.Miter, true, false);
 				}
 
 				if ((rectStored.Width > 0) && (rectStored.Height > 0))
@@ -515,10 +515,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				// The legend line always uses miter joins. The series' join style is restored
 				// right after the path is built.
-				LineJoinStyle lineJoinOld = this.m_lineStyle.m_lineJoin;
-				this.m_lineStyle.m_lineJoin = LineJoinStyle.Miter;
+				LineJoinStyle lineJoinOld = this.m_lineStyle.natjn;
+				this.m_lineStyle.natjn = LineJoinStyle.Miter;
 				GraphicsPath pathLine = graphicsMetafile.CreateCompatibleLinePath(nWidth, new PointFloat[2] { new PointFloat(nLeft, nTop), new PointFloat(nLeft + nWidth, nTop) }, this.m_lineStyle);
-				this.m_lineStyle.m_lineJoin = lineJoinOld;
+				this.m_lineStyle.natjn = lineJoinOld;
 
 				if ((rectStored.Width > 0) && (rectStored.Height > 0))
 				{
@@ -1619,7 +1619,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			ColorRD colorIndividualCheck;
 			if (this.IsCustomColoringAndShapingUsed() && ChartTools.TryGetColorAtCoord(this.m_aCustomCoords, this.m_aiCustomColors, this.m_cursorCoordX, out colorIndividualCheck))
 				return colorIndividualCheck;
-			return m_lineStyle.m_color;
+			return m_lineStyle.natja;
 		}
 
 		/// <summary>

@@ -30,6 +30,10 @@ namespace ElvaRo.WPF.Charting.Axes
 		internal int m_labelCountPerSide;
 		internal global::SharpDX.Plane m_labelScalerPlane;
 		internal double[] m_majorTickValues;
+		internal double[] m_minorTickValues;
+		[NonSerialized]
+		internal bool m_bSwitchGridFillOnAxisLast;
+		internal double m_dLastGridFillGridRange;
 		internal bool m_needRedraw;
 		internal global::ElvaRo.RenderingDefinitions.BatchTextDrawItem m_title3D;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_title3DShadowGeometry;
@@ -1287,7 +1291,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <summary>
         /// Triggers operations depending on the event type and mouse position.
         /// </summary>
-        internal bool HandleInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, tawar button)
+        internal bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus button)
         {
             this.m_MouseRay = ray;
 			//Remember old states to check later if re-painting the control is needed.
@@ -1295,7 +1299,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			Axis3DBase.AxisDragMode eInteractionModeX2Old = this.m_eInteractionModeX2;
 			var eInteractionStateOld = this.m_interactionState;
 
-			base.rbrjg(args, eventType, tawar.rbhvq, true, false, false);
+			base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
 			
 			// Check that chart infromation is availabel.
 			if (this.m_Chart.rbiwc == null)

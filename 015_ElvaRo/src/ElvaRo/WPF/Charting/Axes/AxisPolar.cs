@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
             }
 
-            RectangleRD contentBounds = this.m_View.rblof;
+            RectangleRD contentBounds = this.m_View.graphArea;
 
             if ((m_majorTickStyle != null && m_majorTickStyle.m_bVisible) || m_bAmplitudeLabelsVisible)
             {

@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 needUpdate = true;
                 m_ViewBase = owner as ViewRoundBase;
                 if (m_ViewBase != null)
-                    this.CenterPoint = m_ViewBase.rbmfa;
+                    this.CenterPoint = m_ViewBase.DrawingCenter;
             }
 
 
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Charting.Axes
             this.m_bUpdateGraphicsData = true;
 
             if (m_ViewBase != null)
-                m_ViewBase.rbmes();
+                m_ViewBase.MarkSizingDirty();
 
             return true;
         }
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 m_tickMarkLocation = location;
 
                 if (m_ViewBase != null)
-                    m_ViewBase.rbmes();
+                    m_ViewBase.MarkSizingDirty();
 
                 this.m_bUpdateGraphicsData = true;
                 return true;
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_iAxisThickness = thickness;
 
             if (m_ViewBase != null)
-                m_ViewBase.rbmes();
+                m_ViewBase.MarkSizingDirty();
 
             this.m_bUpdateGraphicsData = true;
             return true;
@@ -981,6 +981,12 @@ namespace ElvaRo.WPF.Charting.Axes
         [NonSerialized]
         internal RectangleRD m_scaleNibRect2;
 
+        /// <summary>
+        /// The amplitude axis line rectangle (016 AxisRoundBase m_rectAxisLine), stored by the chart when the axis is drawn.
+        /// </summary>
+        [NonSerialized]
+        internal RectangleRD m_rectAxisLine;
+
         internal bool m_bReversed;
 
         internal AxisDragNib m_scaleNib;
@@ -1025,7 +1031,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             if (limitToView)
             {
-                var limit = m_ViewBase.rbmdt;
+                var limit = m_ViewBase.mtyiw;
 
                 // The values are clamped above to the view's rbmdt limit. There is no lower bound.
                 second = Math.Min(secondValue, limit);
@@ -1321,7 +1327,7 @@ namespace ElvaRo.WPF.Charting.Axes
             // This is half the difference between the view's rbmds and the labels diameter, the
             // band outside the labels circle. It is used to shrink the view rectangle when labels
             // are kept in view.
-            float outerTicksRadiusOffset = (float)(((m_ViewBase != null ? m_ViewBase.rbmds : 0) - this.m_dLabelsDiameter) / 2);
+            float outerTicksRadiusOffset = (float)(((m_ViewBase != null ? m_ViewBase.m_dContentDiameter : 0) - this.m_dLabelsDiameter) / 2);
 
             double lWidthPixels = 1;
             var font = this.m_labelsFont;
@@ -1483,7 +1489,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
 
                 //Step 3 and 4: create angular grid and ticks
-                RectangleRD vrect = m_ViewBase.rblof;
+                RectangleRD vrect = m_ViewBase.graphArea;
 
                 bool drawLabel = true;
                 for (int i = 0; i < lWidthPixels; i++)

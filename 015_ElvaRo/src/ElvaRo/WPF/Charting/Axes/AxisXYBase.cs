@@ -121,6 +121,12 @@ namespace ElvaRo.WPF.Charting.Axes
         internal RectangleRD m_rectAxisActiveArea;
 
         /// <summary>
+        /// The axis line rectangle, stored by the chart when the axis is drawn.
+        /// </summary>
+        [System.NonSerialized]
+        internal RectangleRD m_rectAxisLine;
+
+        /// <summary>
         /// Grid lines of the two sweep pages.
         /// </summary>
         [System.NonSerialized]
@@ -170,6 +176,22 @@ namespace ElvaRo.WPF.Charting.Axes
         protected virtual void CreateScaleNib()
         {
             m_scaleNib = new AxisDragNib(this);
+        }
+
+        /// <summary>
+        /// True when the position is on the axis with its ticks and labels (016 AxisXYBase).
+        /// </summary>
+        internal bool IsPositionOverActiveArea(double x, double y)
+        {
+            return m_rectAxisActiveArea.Contains((float)x, (float)y);
+        }
+
+        /// <summary>
+        /// True when the position is on the axis line (016 AxisXYBase).
+        /// </summary>
+        internal bool IsCoordOverAxis(double x, double y)
+        {
+            return m_rectAxisLine.Contains((float)x, (float)y);
         }
 
         /// <summary>

@@ -329,8 +329,8 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         ElvaRo.WPF.Charting.Axes.AxisY axis = vOther.m_listYAxes[i];
                         if (axis.m_bAllowSeriesDragDrop)
                         {
-                            if (axis.ConvertIntPairToPx(mousePoint2.X, mousePoint2.Y) ||
-                                axis.ConvertIntPairToPx(mousePoint2.X, mousePoint2.Y))
+                            if (axis.IsCoordOverAxis(mousePoint2.X, mousePoint2.Y) ||
+                                axis.IsPositionOverActiveArea(mousePoint2.X, mousePoint2.Y))
                             {
                                 // SupportedSeriesType is evaluated only for a different chart, and
                                 // it is not a pure test. When it returns true it has already moved
@@ -387,8 +387,8 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         ElvaRo.WPF.Charting.Axes.AxisX axis = vOther.m_listXAxes[i];
                         if (axis.m_bAllowSeriesDragDrop)
                         {
-                            if (axis.ConvertIntPairToPx(mousePoint2.X, mousePoint2.Y) ||
-                                axis.ConvertIntPairToPx(mousePoint2.X, mousePoint2.Y))
+                            if (axis.IsCoordOverAxis(mousePoint2.X, mousePoint2.Y) ||
+                                axis.IsPositionOverActiveArea(mousePoint2.X, mousePoint2.Y))
                             {
                                 if (otherChart != _chart && SupportedSeriesType(_seriesUnderMouse, v, vOther, AxisBinding.XAxis))
                                 {
@@ -684,8 +684,8 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         {
                             if (axis.m_bAllowSeriesDragDrop)
                             {
-                                if (axis.ConvertIntPairToPx(pointOther.X, pointOther.Y) ||
-                                    axis.ConvertIntPairToPx(pointOther.X, pointOther.Y))
+                                if (axis.IsCoordOverAxis(pointOther.X, pointOther.Y) ||
+                                    axis.IsPositionOverActiveArea(pointOther.X, pointOther.Y))
                                 {
                                     // Over a Y axis, an X-bound Band gets the No cursor; every
                                     // other series gets DragDrop.
@@ -717,8 +717,8 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         {
                             if (axis.m_bAllowSeriesDragDrop)
                             {
-                                if (axis.ConvertIntPairToPx(pointOther.X, pointOther.Y) ||
-                                    axis.ConvertIntPairToPx(pointOther.X, pointOther.Y))
+                                if (axis.IsCoordOverAxis(pointOther.X, pointOther.Y) ||
+                                    axis.IsPositionOverActiveArea(pointOther.X, pointOther.Y))
                                 {
                                     // Over an X axis, an X-bound Band gets Hand and a Y-bound Band
                                     // gets No.

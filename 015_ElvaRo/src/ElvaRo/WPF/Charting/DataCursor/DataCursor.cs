@@ -113,9 +113,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			return ElvaRo.RenderingDefinitions.ColorRD.Black;
 		}
 		internal virtual void DrawLabels(ElvaRo.RenderingEngine.IRenderingEngine engine) { }
-		internal virtual void FreeDrawData(tawax freeMode)
+		internal virtual void FreeDrawData(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason freeMode)
 		{
-			if (tawax.rbhwk == freeMode)
+			if (global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged == freeMode)
 			{
 				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawData);
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_trackingPointDrawData);

@@ -279,10 +279,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			this.rbpjl = null;
 		}
 
-		internal override void FreeDrawData(tawax level)
+		internal override void FreeDrawData(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason level)
 		{
 			base.FreeDrawData(level);
-			if (level == tawax.rbhwk)
+			if (level == global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged)
 			{
 				this.UpdateVisibility(true);
 			}
@@ -854,7 +854,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 				// The points go in pairs of line endpoints, so the list length is always a
 				// multiple of 4.
-				engine.rbqyy(ref this.rbpiy, points, true, (float)m_lineStyle.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.rbfjx, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.rbkpf, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+				engine.rbqyy(ref this.rbpiy, points, true, (float)m_lineStyle.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.rbfjx, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.m_iColorCached, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 			}
 	}
 

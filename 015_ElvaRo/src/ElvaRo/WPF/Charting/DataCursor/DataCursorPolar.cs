@@ -197,12 +197,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
         }
 
-        internal override void FreeDrawData(tawax cleanType)
+        internal override void FreeDrawData(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason cleanType)
         {
             base.FreeDrawData(cleanType);
             // The indicator shapes are released only for this clean type. Other clean types keep
             // them for reuse.
-            if (cleanType == tawax.rbhwk)
+            if (cleanType == global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged)
             {
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angleLabelArrow);
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_indicatorShape);
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             AxisPolar axis = null;
             if (seriesBasePolar != null)
             {
-                axis = seriesBasePolar.rbkqg;
+                axis = seriesBasePolar.m_axis;
                 // The series color matches the series' own coloring mode. Amplitude, angle and
                 // value are read from Y, X and Z of the current hit. Any other mode keeps the
                 // previous color.
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
             else if (intensityGridSeriesPolar != null)
             {
-                axis = intensityGridSeriesPolar.rbkqg;
+                axis = intensityGridSeriesPolar.m_axis;
                 intensityGridSeriesPolar.m_palette.GetColorByValue(m_DrawData.rblcz.Z, out System.Windows.Media.Color gridColor);
                 m_seriesColor = (ColorRD)gridColor;
             }
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 new PointFloat(mousePosition.X, mousePosition.Y),
                 rimPoint
-            }, true, (float)m_Configure.m_AngleLineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_Configure.m_AngleLineStyle.m_enumPattern), m_Configure.m_AngleLineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_Configure.m_AngleLineStyle.m_enumAntiAliasing, m_Configure.m_AngleLineStyle.rbkpf, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
+            }, true, (float)m_Configure.m_AngleLineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_Configure.m_AngleLineStyle.m_enumPattern), m_Configure.m_AngleLineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_Configure.m_AngleLineStyle.m_enumAntiAliasing, m_Configure.m_AngleLineStyle.m_iColorCached, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
         }
 
         internal override PointFloat FindTrackedPoint(IRenderingEngine engine, PointFloat mousePosition, bool refresh)
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
 
 			IList<IDataCursor<PointDouble3D>> trackedItems = new List<IDataCursor<PointDouble3D>>();
-			List<RoundItemBase> items = m_Chart.ViewPolar.rbmiz();
+			List<RoundItemBase> items = m_Chart.ViewPolar.GetRoundItems();
 			m_results.ClearResults();
 
 			foreach (RoundItemBase roundItem in items)

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
         }
         #endregion
-        internal override void DisposeDataCursorItems(bool disposing)
+        internal override void UpdateVisibility(bool disposing)
         {
             if (disposing)
             {
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
             else if ((m_dataCursorItems.ClosestItem as SeriesBaseSmith).ColorStyle == PolarColorStyle.Single)
             {
-                BackGroundColor = GetLabelFillColor(seriesTest);
+                BackGroundColor = GetColorIndicatorColor(seriesTest);
             }
             else if ((m_dataCursorItems.ClosestItem as SeriesBaseSmith).ColorStyle == PolarColorStyle.PalettedByAngle)
             {
@@ -199,11 +199,11 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 (m_dataCursorItems.ClosestItem as SeriesBaseSmith).ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.Z, out Color);
                 BackGroundColor = Color;
             }
-            AxisSmith axis = seriesTest.m_axisSmith;
+            AxisSmith axis = seriesTest.rbkqh;
             TextColor = seriesTest.m_title.m_color;
 
             // Grid radius in pixels. For a grid diameter of 400 the radius is 200.
-            double maxDiameter = ((m_dataCursorItems.ClosestItem as SeriesBaseSmith).m_axisSmith.m_dGridDiameterMax) / 2;
+            double maxDiameter = ((m_dataCursorItems.ClosestItem as SeriesBaseSmith).rbkqh.m_dGridDiameterMax) / 2;
 
             #region Real part. 
             double x, y;
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             pfRealTextLocation = axis.ValueToCoord(new PointSmith(x, 0, null), false).ToPointFloatRD();
 
             if (pfRealTextLocation.IsNaN) return;
-            PointSmith zeroZeroValue = (m_dataCursorItems.ClosestItem as SeriesBaseSmith).m_axisSmith.CoordToValue((new PointFloat(axis.m_centerPoint.X, axis.m_centerPoint.Y)).ToChartType(), false);
+            PointSmith zeroZeroValue = (m_dataCursorItems.ClosestItem as SeriesBaseSmith).rbkqh.CoordToValue((new PointFloat(axis.m_centerPoint.X, axis.m_centerPoint.Y)).ToChartType(), false);
             axis.m_bDiamAxisLineVisible = true;
 
             // The padding here is the same as for the imaginary label, so both label boxes get the
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             #endregion
 
         }
-        internal override PointFloat UpdateRenderingData(RenderingEngine.IRenderingEngine engine, PointFloat location, bool snapToNearestDataPoint)
+        internal override PointFloat FindTrackedPoint(RenderingEngine.IRenderingEngine engine, PointFloat location, bool snapToNearestDataPoint)
         {
             
             if (m_dataCursorItems == null)
@@ -507,9 +507,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 if (m_bShowTrackingPoint)
                 {
-                    UpdateTrackingPointDD(engine, NearestPoint);//Trackingpoint
+                    PrepareTrackingPoint(engine, NearestPoint);//Trackingpoint
                 }
-                UpdateResultTableDD(engine, NearestPoint);
+                PrepareResultTable(engine, NearestPoint);
             }
             #endregion
             // This is called even when nothing was found. UpdateData then sees a null ClosestItem
@@ -534,18 +534,18 @@ namespace ElvaRo.WPF.Charting.DataCursor
                     if (m_Chart.ViewSmith.m_Axis.ShowAbsoluteValues)
                     {
                         resultList.Add(m_dataCursorItems.ClosestDataPoint.X.ToString());
-                        RefreshResultTableData(seriesBasePolar, m_strSeriesName, "RealValue", resultList);
+                        m_results.SetResult(seriesBasePolar, m_strSeriesName, "RealValue", resultList);
                         resultList.Clear();
                         resultList.Add(m_dataCursorItems.ClosestDataPoint.Y.ToString());
-                        RefreshResultTableData(seriesBasePolar, m_strSeriesName, "ImgaginaryValue", resultList);
+                        m_results.SetResult(seriesBasePolar, m_strSeriesName, "ImgaginaryValue", resultList);
                     }
                     else
                     {
                         resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(m_dataCursorItems.ClosestDataPoint.X).ToString());
-                        RefreshResultTableData(seriesBasePolar, m_strSeriesName, "RealValue", resultList);
+                        m_results.SetResult(seriesBasePolar, m_strSeriesName, "RealValue", resultList);
                         resultList.Clear();
                         resultList.Add(m_Chart.ViewSmith.m_Axis.AbsToNorm(m_dataCursorItems.ClosestDataPoint.Y).ToString());
-                        RefreshResultTableData(seriesBasePolar, m_strSeriesName, "ImgaginaryValue", resultList);
+                        m_results.SetResult(seriesBasePolar, m_strSeriesName, "ImgaginaryValue", resultList);
                     }
                 }
             }
@@ -578,12 +578,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 SharpDX.Vector2.TransformCoordinate(p, ref rotationNtranslation, p);
             return p;
         }
-        internal override ColorRD GetLabelColor(ChartNode series)
+        internal override ColorRD GetSeriesTitleColor(ChartNode series)
         {
             return (series as PointLineSeriesSmith).m_title.m_color;
 
         }
-        internal override ColorRD GetLabelFillColor(ChartNode series)
+        internal override ColorRD GetColorIndicatorColor(ChartNode series)
         {
             ColorRD newColor = (series as PointLineSeriesSmith).m_lineStyle.m_color;
             // The line color is blended halfway (50) toward the chart background and then given

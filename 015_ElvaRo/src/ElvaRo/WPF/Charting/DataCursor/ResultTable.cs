@@ -549,9 +549,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
         }
 
-        internal void HandleDeviceEvent(global::tawax kind)
+        internal void HandleDeviceEvent(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason kind)
         {
-            if (kind == global::tawax.rbhwk)
+            if (kind == global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged)
             {
                 m_backGround.FreeDrawData();
             }

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
         internal override void UpdateValue(double value)
         {
-            _ = m_View.rbmds;
+            _ = m_View.m_dContentDiameter;
             // Nothing is drawn until the axis and all styles exist; the earlier draw data is kept
             // and rbmdm stays set.
             if (rbkqh == null || m_lineStyle == null || m_pointStyle == null || m_title == null) return;

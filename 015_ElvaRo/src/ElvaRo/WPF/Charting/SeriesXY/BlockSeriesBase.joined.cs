@@ -213,6 +213,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             throw new NotSupportedException();
         }
 
+        // The oldest-block hooks of DigitalLineSeries' generation (017's BlockSeriesBase<T>:
+        // GetBlockLastX, GetOldestBlockPointCount, ReindexAfterDrop).
+        internal virtual double rbrlo(int blockIndex)
+        {
+            throw new NotSupportedException();
+        }
+
+        internal virtual int rbrlp()
+        {
+            throw new NotSupportedException();
+        }
+
+        internal virtual void rbrlu(int removedCount)
+        {
+            UpdatePropertiesAfterDeletingBeforeX(m_iStartBlockIndexForAllData, removedCount);
+        }
+
         internal virtual void UpdatePropertiesAfterDeletingBeforeX(int newAllDataStartBlock, int reducedSampleCount)
         {
             int temp = newAllDataStartBlock;

@@ -1,7 +1,7 @@
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WPF.Charting.SeriesXY
 {  
-    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using PointFloat = ElvaRo.WPF.Charting.PointFloat;
     using PointDouble2D = ElvaRo.WPF.Charting.PointDouble2D;
     using System;
     using System.Collections.Generic;
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal int GetPointCount()
+		override internal int rbrlp()
         {
             return rbnff[m_iStartBlockIndexForAllData].Length;
         }
@@ -1845,12 +1845,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 while (rbnsm(sampleIndex, ref waverArrayIndex, ref waverArrayStartIndex, out var point, yCoord, false))
                 {
                     var dataPoint = chart.rjsie(point.X, point.Y, axisYGraphTop, axisYGraphHeight, m_axisX, m_axisY);
-                    var dataPointDist = MathRoutines.rbleg(dataPoint, mouse);
+                    var dataPointDist = MathRoutines.DistanceOfPoints(dataPoint, mouse);
                     if (dataPointDist < closest)
                     {
                         closest = dataPointDist;
                         closestV = point;
-                        closestC = dataPoint.ToRenderingType();
+                        closestC = dataPoint;
                     }
                     ++sampleIndex;
                 }
@@ -1875,7 +1875,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 var startSampleIndex = rbnsk(x1, out var startDataArrayIndex, out var startSampleArrayIndex);
                 var startDataArrayIdx = m_aSampleIndex[startDataArrayIndex];
                 var lastSampleIndex = m_nMMCount - 1;
-                _ = stack.rbgqp;
+                _ = stack.Maximum;
                 if (rbnsm(startSampleIndex, ref startDataArrayIndex, ref startDataArrayIdx, out var point1, yCoord, false))
                 {
                     var timeStampLeft = point1.X;
@@ -1891,7 +1891,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             diffY *= diffY;
                             if (diffY < closest) {
                                 closest = diffY;
-                                coord = pixelPointLeft.ToRenderingType();
+                                coord = pixelPointLeft;
                                 closestV.X = timeStampLeft;
                                 closestV.Y = dataPointLeft;
                             }
@@ -1916,7 +1916,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             {
                                 var pixelPointLeft = new PointFloat(leftCoord, m_axisY.ValueToCoordNonDPI(dataPointLeft));
                                 var pixelPointRight = new PointFloat(rightCoord, pixelPointLeft.Y);
-                                coord = rbnfe(pixelPointLeft, pixelPointRight, stack, axisRect, axisSegmentNdx, sampleIndex - 1, sampleIndex,
+                                coord = GetClosestPoint(pixelPointLeft, pixelPointRight, stack, axisRect, axisSegmentNdx, sampleIndex - 1, sampleIndex,
                                     mouse, ref closest, out closestV);
                                 if (double.IsNaN(closestV.X)) {
                                     return closestV;

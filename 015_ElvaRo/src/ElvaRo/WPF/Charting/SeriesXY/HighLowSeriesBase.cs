@@ -2686,7 +2686,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				float coordLow = 0f;
 				float coordHigh = 0f;
-				rbnle(ref coordX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref coordLow, ref coordHigh, segment.rbgqo, segment.rbgqp);
+				rbnle(ref coordX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref coordLow, ref coordHigh, segment.Minimum, segment.Maximum);
 				snappedPosition.X = coordX;
 				// Snaps to whichever edge, low or high, is closer vertically. The choice is stored
 				// so rbrks reports that line's colour.

@@ -76,6 +76,10 @@ namespace ElvaRo.WPF.Charting.Titles
         /// </summary>
         [NonSerialized] internal float m_fAxisTitleSize = -1;
         /// <summary>
+        /// Measured text size of the title (AxisBase.CalculateSizeOfString); (-1, -1) when it must be measured again.
+        /// </summary>
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.SizeFloat rbnbf = new ElvaRo.RenderingDefinitions.SizeFloat(-1f, -1f);
+        /// <summary>
         /// Size increment that a top-aligned X-axis title is moved up by.
         /// </summary>
         [NonSerialized] internal float m_fAxisTitleSizeInc;

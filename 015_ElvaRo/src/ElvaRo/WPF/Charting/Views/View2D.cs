@@ -272,6 +272,10 @@ namespace ElvaRo.WPF.Charting.Views
 		internal Bitmap m_bitmapForm;
 		internal bool m_bResizing;
 		internal bool m_bLastRenderGDI;
+		[NonSerialized] internal RectangleRD m_rectZoom;
+		[NonSerialized] internal RectangleRD m_rectZoomOut;
+		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddZoomRect;
+		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddZoomRectCross;
 		[NonSerialized]
 		internal RectangleRD m_graphRectangle;
 		[NonSerialized]

@@ -141,10 +141,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, ElvaRo.RenderingDefinitions.BlendOperation.Add);
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 
-            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, tavvf.rbgeh);
-            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, tavvf.rbgeh);
-            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, tavvf.rbgeg);
-            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, tavvf.rbgeg);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, global::ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+            renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
 
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, false);

@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
         internal override void rbrjr()
         {
-            base.rbrjr();
+            base.PendingFreeLegendBoxIconData();
             if (m_listSectors != null)
                 foreach (Sector s in m_listSectors)
                     s.rbobv();

@@ -25,10 +25,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 	public abstract class ViewRoundBase : View2D
 	{
 		// Fields that this class reads and writes and that none of its files declared.
-		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectZoom;
-		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectZoomOut;
-		internal global::ElvaRo.RenderingEngine.DrawData m_ddZoomRect;
-		internal global::ElvaRo.RenderingEngine.DrawData m_ddZoomRectCross;
 		internal global::ElvaRo.Common.InternalEnums.FreeDrawDataReason m_freeDrawDataReason;
 
 		public static readonly DependencyProperty ZoomScaleProperty = DependencyProperty.Register(
@@ -73,21 +69,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		protected PointUnitCircle m_pucZoomCenter;
 		[NonSerialized]
-		internal double mtyiu;
+		internal double m_dOuterDiameter;
 		[NonSerialized]
 		protected float m_fDiameterNaturalPx=float.NaN;
 		[NonSerialized]
 		protected double m_dOuterRadSq;
 		[NonSerialized]
-		internal double mtyiv;
+		internal double m_dContentDiameter;
 		[NonSerialized]
 		internal float mtyiw;
 		[NonSerialized]
 		private RD_DX::PointFloat m_ptCenter=new RD_DX::PointFloat(float.NaN, float.NaN);
 		[NonSerialized]
-		internal RD_DX::PointFloat mtyiy;
+		internal RD_DX::PointFloat m_pointPanStart;
 		[NonSerialized]
-		internal RD_DX::PointFloat mtyiz;
+		internal RD_DX::PointFloat m_PanStartZP;
 		[NonSerialized]
 		private bool m_bPanning;
 		[NonSerialized]
@@ -102,13 +98,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		private bool m_bSizingDirty;
 		internal LegendBoxRound m_legendBox;
 		[NonSerialized]
-		internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtyjg;
+		internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listRoundAxisTitles;
 		[NonSerialized]
-		internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtyjh;
+		internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listRoundSeriesTitles;
 		[NonSerialized]
 		private global::ElvaRo.RenderingEngine.DrawData m_contentMask;
 		[NonSerialized]
-		internal List<global::ElvaRo.RenderingEngine.DrawData> mtyjd=new List<global::ElvaRo.RenderingEngine.DrawData>();
+		internal List<global::ElvaRo.RenderingEngine.DrawData> m_DebugDD=new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized]
 		private bool m_bAxesDirty=true;
 		[NonSerialized]
@@ -192,8 +188,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// The zoom is reset silently, so no BeforeZooming or BeforePanning events fire during
 			// construction.
 			this.ResetZoom(true);
-			this.mtyjg=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
-			this.mtyjh=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
+			this.m_listRoundAxisTitles=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
+			this.m_listRoundSeriesTitles=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
 			this.m_bConstructed=true;
 			// This creates the border only after m_bConstructed is set. CreatetbMarginBorder sets
 			// BorderProperty, and that triggers the property callback on this view.
@@ -274,13 +270,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound=(ElvaRo.WPF.Charting.Annotations.AnnotationRound)annotation;
 					annotationRound.Dispose();
 				}
-				if (this.mtyjg!=null)
+				if (this.m_listRoundAxisTitles!=null)
 				{
-					this.mtyjg.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+					this.m_listRoundAxisTitles.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 				}
-				if (this.mtyjh!=null)
+				if (this.m_listRoundSeriesTitles!=null)
 				{
-					this.mtyjh.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+					this.m_listRoundSeriesTitles.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 				}
 				if (this.m_legendBox!=null)
 				{
@@ -294,19 +290,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					this.m_pucZoomCenter.Dispose();
 				}
-				this.mtyjd.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
+				this.m_DebugDD.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
 			}
 			this.m_tbMarginBorder=null;
-			this.mtyjh=null;
-			this.mtyjg=null;
+			this.m_listRoundSeriesTitles=null;
+			this.m_listRoundAxisTitles=null;
 			this.m_legendBox=null;
-			this.mtyjd=null;
+			this.m_DebugDD=null;
 			this.m_contentMask=null;
 			this.m_pucZoomCenter=null;
 			base.Dispose(disposing);
 		}
 
-		internal void mtuov(ElvaRo.Common.InternalEnums.FreeDrawDataReason freeMode)
+		internal void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason freeMode)
 		{
 			this.m_freeDrawDataReason=freeMode;
 			this.FreeDrawData();
@@ -314,7 +310,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		/// <summary>
 		/// This releases rendering resources only. The objects themselves stay alive and are
-		/// rebuilt on the next render. The content mask is nulled as well, so mtyjy must recreate
+		/// rebuilt on the next render. The content mask is nulled as well, so GetContentAreaMask must recreate
 		/// it.
 		/// </summary>
 		internal override void FreeDrawData()
@@ -332,7 +328,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_contentMask);
 			this.m_contentMask=null;
-			this.mtyjd.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
+			this.m_DebugDD.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
 			base.FreeDrawData();
 		}
 		public virtual void FreeMarkersDrawData(bool creatingDeviceOrDisposing=false)
@@ -480,29 +476,29 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		protected void OnDeserialized(StreamingContext context)
 		{
 			this.m_fDiameterNaturalPx=float.NaN;
-			this.mtyiu=0;
+			this.m_dOuterDiameter=0;
 			this.m_dOuterRadSq=0;
-			this.mtyiv=0;
+			this.m_dContentDiameter=0;
 			this.mtyiw=0f;
 			this.m_ptCenter=new RD_DX::PointFloat(float.NaN, float.NaN);
-			this.mtyiy=new RD_DX::PointFloat();
-			this.mtyiz=new RD_DX::PointFloat();
+			this.m_pointPanStart=new RD_DX::PointFloat();
+			this.m_PanStartZP=new RD_DX::PointFloat();
 			this.m_bPanning=false;
 			this.m_ptZoomStart=new PointInt();
 			this.m_ptZoomEnd=new PointInt();
 			this.m_zoomStack=new Stack<ZoomState>(10);
-			this.mtyjd=new List<global::ElvaRo.RenderingEngine.DrawData>();
+			this.m_DebugDD=new List<global::ElvaRo.RenderingEngine.DrawData>();
 			this.m_iItemCount=0;
 			this.m_bAxesDirty=true;
 			this.m_bViewDirty=true;
 			this.m_bContentMaskDirty=true;
-			this.mtyjg=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
-			this.mtyjh=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
+			this.m_listRoundAxisTitles=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
+			this.m_listRoundSeriesTitles=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
 			this.m_contentMask=null;
 			this.m_fDiameterNaturalPx=this.CalcNaturalDiameter();
 		}
 
-		internal RD_DX::PointFloat mtykg
+		internal RD_DX::PointFloat DrawingCenter
 		{
 			get
 			{
@@ -510,14 +506,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			private set
 			{
-				this.mtyjj(value);
+				this.QuietSetDrawingCenter(value);
 			}
 		}
 		/// <summary>
 		/// The content mask is flagged dirty only on a real change of the center. Setting the same
 		/// center keeps the cached mask.
 		/// </summary>
-		internal void mtyjj(RD_DX::PointFloat center)
+		internal void QuietSetDrawingCenter(RD_DX::PointFloat center)
 		{
 			if (this.m_ptCenter!=center)
 			{
@@ -622,11 +618,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.HandleViewChanged();
 		}
 
-		internal float mtykh
+		internal float Diameter
 		{
 			get
 			{
-				return (float)this.mtyiu;
+				return (float)this.m_dOuterDiameter;
 			}
 		}
 		/// <summary>
@@ -634,7 +630,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// changes do not trigger a redraw. Both updates take the same lock as every other writer
 		/// of mtuvg.
 		/// </summary>
-		internal void mtyad(int startX, int startY, int stopX, int stopY)
+		internal void ZoomNoRefresh(int startX, int startY, int stopX, int stopY)
 		{
 			lock (this.m_Chart.m_updateLock)
 			{
@@ -652,7 +648,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// than 0.001, including any negative factor, is replaced by 0.001, so graphSize / factor
 		/// stays finite.
 		/// </summary>
-		internal void mtyau(PointInt coord, double factor)
+		internal void DoZoomByFactor(PointInt coord, double factor)
 		{
 			if (this.m_Chart==null)
 			{
@@ -704,10 +700,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		}
 
 		/// <summary>
-		/// This is the same calculation as mtyau, but the zoomScale is applied as an absolute scale
+		/// This is the same calculation as DoZoomByFactor, but the zoomScale is applied as an absolute scale
 		/// rather than multiplied onto the current one.
 		/// </summary>
-		internal void mtyjn(PointInt coord, double zoomScale)
+		internal void UpdateZoomFactor(PointInt coord, double zoomScale)
 		{
 			if (this.m_Chart==null)
 			{
@@ -754,7 +750,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// scale 1 and a 200 px rectangle gives scale 4. The calls to mttkl and mttkm bracket the
 		/// update on the chart.
 		/// </summary>
-		internal void mtyjo(RectangleXYF rect)
+		internal void ZoomToCoordRect(RectangleXYF rect)
 		{
 			MathRoutines.MakeRectPositive(ref rect);
 			RD_DX::PointFloat graphSize=this.mtxoc;
@@ -780,7 +776,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			if (this.m_pucZoomCenter!=null)
 			{
-				this.mtyjj(this.ZoomCenterToCoord(this.m_pucZoomCenter));
+				this.QuietSetDrawingCenter(this.ZoomCenterToCoord(this.m_pucZoomCenter));
 			}
 		}
 
@@ -816,7 +812,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.m_fDiameterNaturalPx=this.CalcNaturalDiameter();
 			if (this.m_pucZoomCenter!=null)
 			{
-				this.mtyjj(this.ZoomCenterToCoord(this.m_pucZoomCenter));
+				this.QuietSetDrawingCenter(this.ZoomCenterToCoord(this.m_pucZoomCenter));
 			}
 			this.HandleViewChanged();
 		}
@@ -842,7 +838,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				throw new ArgumentException("LightningChart has not engine yet");
 			}
-			RD_DX::PointFloat center=this.mtykg;
+			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
 			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / num);
 			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-num));
@@ -853,7 +849,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				throw new ArgumentException("LightningChart has not engine yet");
 			}
-			RD_DX::PointFloat center=this.mtykg;
+			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
 			coords.X=(float)(((double)coords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / num);
 			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-num));
@@ -878,7 +874,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		public void UCValueToCoord(ref PointFloat coords, bool useDip=true)
 		{
-			RD_DX::PointFloat center=this.mtykg;
+			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
 			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.rbjaj : (double)1) + (double)center.X);
 			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.rbjak : (double)1) + (double)center.Y);
@@ -886,7 +882,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		internal void mtyjs(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
-			RD_DX::PointFloat center=this.mtykg;
+			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
 			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.rbjaj : (double)1) + (double)center.X);
 			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.rbjak : (double)1) + (double)center.Y);
@@ -1011,7 +1007,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// <summary>
 		/// This invalidates everything that depends on zoom or size. Annotations and markers are
 		/// freed, the pixel center is recomputed from the unit-circle center, and the view and
-		/// content mask are flagged dirty. It also clears the sizing-dirty flag that mtyju checks.
+		/// content mask are flagged dirty. It also clears the sizing-dirty flag that MakePreRenderChecks checks.
 		/// </summary>
 		protected virtual void HandleViewChanged()
 		{
@@ -1019,7 +1015,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.FreeMarkersDrawData(false);
 			if (this.m_pucZoomCenter!=null)
 			{
-				this.mtyjj(this.ZoomCenterToCoord(this.m_pucZoomCenter));
+				this.QuietSetDrawingCenter(this.ZoomCenterToCoord(this.m_pucZoomCenter));
 			}
 			this.m_bViewDirty=true;
 			this.m_bSizingDirty=false;
@@ -1050,7 +1046,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)coord.X, (float)coord.Y);
 			double num=this.m_dOuterRadSq;
-			return pointFloat.mtsmx(this.mtykg) < num;
+			return pointFloat.mtsmx(this.DrawingCenter) < num;
 		}
 
 		/// <summary>
@@ -1129,23 +1125,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				return true;
 			}
-			if (0 < this.mtyjg.Count)
+			if (0 < this.m_listRoundAxisTitles.Count)
 			{
 				// This walks backwards so that the last added entry, which is drawn on top, gets
 				// the press first.
-				for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
+				for (int i=this.m_listRoundAxisTitles.Count - 1; 0 <= i; i--)
 				{
-					if (this.mtyjg[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjg[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase))
+					if (this.m_listRoundAxisTitles[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_listRoundAxisTitles[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase))
 					{
 						return true;
 					}
 				}
 			}
-			if (0 < this.mtyjh.Count)
+			if (0 < this.m_listRoundSeriesTitles.Count)
 			{
-				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
+				for (int j=this.m_listRoundSeriesTitles.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].m_objectRelated==null || !this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjh[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase))
+					if (this.m_listRoundSeriesTitles[j].m_objectRelated==null || !this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_listRoundSeriesTitles[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase))
 					{
 						continue;
 					}
@@ -1215,12 +1211,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Pan & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Pan & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Pan & secondaryPressed))
 			{
 				this.mibMouseOn.Item=null;
-				this.mtyiy=new RD_DX::PointFloat((float)x, (float)y);
+				this.m_pointPanStart=new RD_DX::PointFloat((float)x, (float)y);
 				// The pan start center is captured only when the chart's debug zoom key is not
 				// active. With that key active, panning keeps the previous start center.
 				if (this.m_Chart.GetModifierKeys()!=LightningChart.m_KeyDebugZoom)
 				{
-					this.mtyiz=this.m_ptCenter;
+					this.m_PanStartZP=this.m_ptCenter;
 				}
 				this.ZoomPanStateInternal=View2D.ZoomPanState.Panning;
 				return true;
@@ -1297,21 +1293,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, annotationRound);
 			}
-			for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
+			for (int i=this.m_listRoundAxisTitles.Count - 1; 0 <= i; i--)
 			{
-				if (this.mtyjg[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase)
+				if (this.m_listRoundAxisTitles[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase)
 				{
-					ElvaRo.WPF.Charting.Titles.TitleBase title=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
+					ElvaRo.WPF.Charting.Titles.TitleBase title=this.m_listRoundAxisTitles[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 					this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, title);
 				}
 			}
-			if (0 < this.mtyjh.Count)
+			if (0 < this.m_listRoundSeriesTitles.Count)
 			{
-				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
+				for (int j=this.m_listRoundSeriesTitles.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].m_objectRelated!=null)
+					if (this.m_listRoundSeriesTitles[j].m_objectRelated!=null)
 					{
-						UserInteractiveObject userInteractiveObject=this.mtyjh[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
+						UserInteractiveObject userInteractiveObject=this.m_listRoundSeriesTitles[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 						this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, userInteractiveObject);
 					}
 				}
@@ -1336,7 +1332,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				// Zoom then applies its own threshold and direction rules.
 				if (zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Zoom || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Zoom || zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Zoom)
 				{
-					this.mtyad(this.m_ptZoomStart.X, this.m_ptZoomStart.Y, x, y);
+					this.ZoomNoRefresh(this.m_ptZoomStart.X, this.m_ptZoomStart.Y, x, y);
 					ViewBase.SetInteractiveObjectToIdle(this.mibMouseOn.Item as UserInteractiveObject);
 					handled=true;
 				}
@@ -1375,11 +1371,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					{
 						factorIn=8;
 					}
-					this.mtyau(position, factorIn);
+					this.DoZoomByFactor(position, factorIn);
 					this.ZoomPanStateInternal=View2D.ZoomPanState.None;
 					// After a wheel zoom, every polar series on the chart's polar view is told to
 					// update. Other round series are skipped.
-					foreach (RoundItemBase roundItemBase in this.m_Chart.m_viewPolar.mtyon())
+					foreach (RoundItemBase roundItemBase in this.m_Chart.m_viewPolar.GetRoundItems())
 					{
 						ElvaRo.WPF.Charting.SeriesPolar.SeriesBasePolar seriesBasePolar=roundItemBase as ElvaRo.WPF.Charting.SeriesPolar.SeriesBasePolar;
 						if (seriesBasePolar==null)
@@ -1397,9 +1393,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					{
 						factorOut=0.2;
 					}
-					this.mtyau(position, factorOut);
+					this.DoZoomByFactor(position, factorOut);
 					this.ZoomPanStateInternal=View2D.ZoomPanState.None;
-					foreach (RoundItemBase roundItemBase1 in this.m_Chart.m_viewPolar.mtyon())
+					foreach (RoundItemBase roundItemBase1 in this.m_Chart.m_viewPolar.GetRoundItems())
 					{
 						ElvaRo.WPF.Charting.SeriesPolar.SeriesBasePolar seriesBasePolar1=roundItemBase1 as ElvaRo.WPF.Charting.SeriesPolar.SeriesBasePolar;
 						if (seriesBasePolar1==null)
@@ -1553,16 +1549,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					return true;
 				}
 			}
-			int count=this.mtyjg.Count;
+			int count=this.m_listRoundAxisTitles.Count;
 			if (0 < count)
 			{
 				for (int i=count - 1; 0 <= i; i--)
 				{
-					if (!(this.mtyjg[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase))
+					if (!(this.m_listRoundAxisTitles[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase))
 					{
 						continue;
 					}
-					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
+					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.m_listRoundAxisTitles[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 					titleBase.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 					if (titleBase.m_interactionState==0)
 					{
@@ -1572,16 +1568,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					return true;
 				}
 			}
-			int count2=this.mtyjh.Count;
+			int count2=this.m_listRoundSeriesTitles.Count;
 			if (0 < count2)
 			{
 				for (int j=count2 - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].m_objectRelated==null)
+					if (this.m_listRoundSeriesTitles[j].m_objectRelated==null)
 					{
 						continue;
 					}
-					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.mtyjh[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
+					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.m_listRoundSeriesTitles[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 					titleBase1.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 					if (titleBase1.m_interactionState==0)
 					{
@@ -1791,26 +1787,26 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					}
 					return true;
 				}
-				for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
+				for (int i=this.m_listRoundAxisTitles.Count - 1; 0 <= i; i--)
 				{
-					if (!(this.mtyjg[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase))
+					if (!(this.m_listRoundAxisTitles[i].m_objectRelated is ElvaRo.WPF.Charting.Titles.TitleBase))
 					{
 						continue;
 					}
-					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
+					ElvaRo.WPF.Charting.Titles.TitleBase titleBase=this.m_listRoundAxisTitles[i].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 					if (!titleBase.m_bVisible || titleBase==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, titleBase))
 					{
 						continue;
 					}
 					return true;
 				}
-				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
+				for (int j=this.m_listRoundSeriesTitles.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].m_objectRelated==null)
+					if (this.m_listRoundSeriesTitles[j].m_objectRelated==null)
 					{
 						continue;
 					}
-					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.mtyjh[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
+					ElvaRo.WPF.Charting.Titles.TitleBase titleBase1=this.m_listRoundSeriesTitles[j].m_objectRelated as ElvaRo.WPF.Charting.Titles.TitleBase;
 					if (!titleBase1.m_bVisible || titleBase1==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, titleBase1))
 					{
 						continue;
@@ -1893,11 +1889,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// the pan start center plus the cursor offset, converted to unit-circle values.
 			if (this.ZoomPanStateInternal==View2D.ZoomPanState.Panning)
 			{
-				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)x, (float)y) - this.mtyiy;
+				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)x, (float)y) - this.m_pointPanStart;
 				if (this.m_bPanning || System.Math.Abs(pointFloat.X) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(pointFloat.Y) >= this.GetZoomPanOptions().m_iMousePanThreshold)
 				{
 					this.m_bPanning=true;
-					this.SetZoomCenter(this.CoordToZoomCenter(this.mtyiz + pointFloat), true);
+					this.SetZoomCenter(this.CoordToZoomCenter(this.m_PanStartZP + pointFloat), true);
 					this.HandleViewChanged();
 					return true;
 				}
@@ -1910,7 +1906,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			return false;
 		}
 
-		internal void mtyjt(bool highlighted, HighlightingItemBase item)
+		internal void RaiseSeriesTitleMouseMoveOverOnOff(bool highlighted, HighlightingItemBase item)
 		{
 			if (item!=null)
 			{
@@ -1941,10 +1937,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		}
 
 		/// <summary>
-		/// Returns true once after mtyjv has flagged the sizing as dirty, and applies the pending
+		/// Returns true once after MarkSizingDirty has flagged the sizing as dirty, and applies the pending
 		/// view change at that point.
 		/// </summary>
-		internal bool mtyju()
+		internal bool MakePreRenderChecks()
 		{
 			if (this.m_bSizingDirty)
 			{
@@ -1955,24 +1951,24 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			return false;
 		}
 
-		internal void mtyjv()
+		internal void MarkSizingDirty()
 		{
 			this.m_bSizingDirty=true;
 		}
 
-		internal void mtyjw()
+		internal void MarkContentMaskDirty()
 		{
 			this.m_bContentMaskDirty=true;
 		}
 
-		internal bool mtyki
+		internal bool EventMarkerPositionsDirty
 		{
 			get
 			{
 				return this.m_bAxesDirty;
 			}
 		}
-		internal virtual void mueho()
+		internal virtual void UpdateEventMarkerPositions()
 		{
 			this.m_bAxesDirty=false;
 		}
@@ -2059,7 +2055,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			return false;
 		}
 
-		internal void mtxnt(UserInteractiveObject item)
+		internal void UpdateCursor(UserInteractiveObject item)
 		{
 			bool cursorSet=false;
 			if (this.ZoomPanStateInternal==View2D.ZoomPanState.RectangleZooming)
@@ -2115,11 +2111,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		/// <summary>
 		/// This returns the cached mask unless it is dirty. Non-polar axes use a full disc of
-		/// diameter mtyiv. For a polar axis the inner circle radius is InnerCircleRadiusPercentage
+		/// diameter m_dContentDiameter. For a polar axis the inner circle radius is InnerCircleRadiusPercentage
 		/// of mucyh divided by 200 (percent times half), and the mask can be either that inner disc
 		/// or the ring outside it.
 		/// </summary>
-		internal global::ElvaRo.RenderingEngine.DrawData mtyjy(AxisRoundBase axis, bool outerOnly, bool innerCircle)
+		internal global::ElvaRo.RenderingEngine.DrawData GetContentAreaMask(AxisRoundBase axis, bool outerOnly, bool innerCircle)
 		{
 			if (!this.m_bContentMaskDirty && this.m_contentMask!=null)
 			{
@@ -2132,7 +2128,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			global::ElvaRo.RenderingEngine.DrawData mask=this.m_contentMask;
 			if (!(axis is AxisPolar))
 			{
-				outerRadius=this.mtyiv / 2;
+				outerRadius=this.m_dContentDiameter / 2;
 				innerRadius=outerRadius;
 			}
 			else if (!outerOnly && innerCircle)
@@ -2142,8 +2138,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			else
 			{
-				outerRadius=this.mtyiv / 2;
-				innerRadius=(innerCircle ? this.mtyiv / 2 - (axis as AxisPolar).m_dGridDiameterMax * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d : outerRadius);
+				outerRadius=this.m_dContentDiameter / 2;
+				innerRadius=(innerCircle ? this.m_dContentDiameter / 2 - (axis as AxisPolar).m_dGridDiameterMax * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d : outerRadius);
 			}
 			// The angle range 0 to 2π makes a full circle. When the inner and outer radii are
 			// equal, the shape is a filled disc rather than a ring.
@@ -2157,7 +2153,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// This sets the clip to the graph rectangle and returns the previous clip, so that the
 		/// caller can restore it with the overload below. Without an engine it returns Empty.
 		/// </summary>
-		internal RD_DX::RectangleRD mtyjz()
+		internal RD_DX::RectangleRD SetMarginClipping()
 		{
 			if (this.m_Chart==null || this.m_Chart.m_rd==null)
 			{
@@ -2170,7 +2166,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			return previousClip;
 		}
 
-		internal void mtyjz(RD_DX::RectangleRD clip)
+		internal void SetMarginClipping(RD_DX::RectangleRD clip)
 		{
 			if (this.m_Chart==null || this.m_Chart.m_rd==null)
 			{
@@ -2197,7 +2193,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				return false;
 			}
-			diameter=(int)this.mtyiu;
+			diameter=(int)this.m_dOuterDiameter;
 			centerX=(int)this.m_ptCenter.X;
 			centerY=(int)this.m_ptCenter.Y;
 			return true;
@@ -2319,7 +2315,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if (zoomToRectangle)
 			{
-				this.mtyjo(rectangleXYF);
+				this.ZoomToCoordRect(rectangleXYF);
 			}
 			if (pushToStack)
 			{
@@ -2380,7 +2376,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			RectangleXYF dataBounds=this.GetDataBounds();
 			this.FixAspectRatio(ref dataBounds, true);
-			this.mtyjo(dataBounds);
+			this.ZoomToCoordRect(dataBounds);
 		}
 		/// <summary>
 		/// The scale is chosen so that the graph rectangle minus the padding matches the natural
@@ -2434,7 +2430,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			BeforePanningEventHandler handler=this.BeforePanning;
 			if (handler!=null)
 			{
-				BeforePanningRoundEventArgs args = new BeforePanningRoundEventArgs(){Cancel = false,NewValue = NewCenter,OldValue = this.CoordsToUCValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.mtykg), false)};
+				BeforePanningRoundEventArgs args = new BeforePanningRoundEventArgs(){Cancel = false,NewValue = NewCenter,OldValue = this.CoordsToUCValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.DrawingCenter), false)};
 				handler(this, args);
 				return args.Cancel;
 			}
@@ -2446,7 +2442,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			PannedEventHandler handler=this.Panned;
 			if (handler!=null)
 			{
-				PannedRoundEventArgs args = new PannedRoundEventArgs(){CancelRendering = false,NewValue = this.CoordsToUCValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.mtykg), false),OldValue = OldCenter};
+				PannedRoundEventArgs args = new PannedRoundEventArgs(){CancelRendering = false,NewValue = this.CoordsToUCValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.DrawingCenter), false),OldValue = OldCenter};
 				handler(this, args);
 				return args.CancelRendering;
 			}
@@ -2480,29 +2476,29 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// This starts an external pan. The start center is captured from the current pixel center,
 		/// and the deltas are not used here.
 		/// </summary>
-		internal void mtykb(float deltaX, float deltaY)
+		internal void StartPan(float deltaX, float deltaY)
 		{
-			this.mtyiz=this.m_ptCenter;
+			this.m_PanStartZP=this.m_ptCenter;
 			this.m_bPanning=false;
 			this.ZoomPanStateInternal=View2D.ZoomPanState.Panning;
 		}
 
 		/// <summary>
-		/// This applies an external pan delta relative to the start captured in mtykb, with the
+		/// This applies an external pan delta relative to the start captured in StartPan, with the
 		/// same threshold rule as mouse panning.
 		/// </summary>
-		internal void mtykc(float deltaX, float deltaY)
+		internal void Pan(float deltaX, float deltaY)
 		{
 			if (this.m_bPanning || System.Math.Abs(deltaX) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(deltaY) >= this.GetZoomPanOptions().m_iMousePanThreshold)
 			{
 				this.m_bPanning=true;
 				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat(deltaX, deltaY);
-				this.SetZoomCenter(this.CoordToZoomCenter(this.mtyiz + pointFloat), true);
+				this.SetZoomCenter(this.CoordToZoomCenter(this.m_PanStartZP + pointFloat), true);
 				this.HandleViewChanged();
 			}
 		}
 
-		internal static void mtykd(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		internal static void ZoomScaleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			ViewRoundBase viewRoundBase=(ViewRoundBase)d;
 			LegendBoxRound mNewValue=(LegendBoxRound)e.NewValue;
