@@ -145,6 +145,10 @@ namespace ElvaRo.WPF.Charting
         {
             return (ElvaRo.RenderingDefinitions.LineAntialias)(int)value;
         }
+        internal static ElvaRo.RenderingDefinitions.Alignment ToRenderingType(this Alignment value)
+        {
+            return (ElvaRo.RenderingDefinitions.Alignment)(int)value;
+        }
         // The core's engine takes the point colouring target as ElvaRo.WPF.BindableCharting's enum
         // (same members, same order).
         internal static ElvaRo.WPF.BindableCharting.PointColoringTarget ToRenderingType(this PointColoringTarget value)

@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Non-serialized draw state must be rebuilt after loading, and the render color is
             // derived again from the stored UI color.
             m_bNeedsUpdate = true;
-            m_title.m_colorRD = global::ChartHelper.ToColorRD(m_title.m_colorUI);
+            m_title.m_colorRD = global::ChartExtensions.ColorToRD(m_title.m_colorUI);
         }
         #endregion
 
@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 bChanged |= m_title.ChangeParentChartNode(this);
             }
-            if (global::ChartHelper.IsAlive(m_owner, false))
+            if (global::ChartExtensions.IsValid(m_owner, false))
             {
                 if (m_axisX == null && m_iAssignXAxisIndex >= 0)
                 {
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 cursor = MouseCursors.Default;
             }
 
-            if (global::ChartHelper.IsAlive(m_owner, false) && m_owner.m_viewXY != null)
+            if (global::ChartExtensions.IsValid(m_owner, false) && m_owner.m_viewXY != null)
             {
                 m_owner.m_viewXY.SetChartCursor(cursor);
             }

@@ -10,6 +10,7 @@ namespace ElvaRo.RenderingDefinitions
         AddressW,
         MagFilter,
         MinFilter,
-        MipFilter
+        MipFilter,
+        BorderColor
     }
 }

@@ -37,15 +37,15 @@ namespace ElvaRo.WPF.Charting.Maps
         { }
 
         /// <summary>
-        /// The default owner flags are NodeFlags.MA, the same flags PopulationCategory uses when it
+        /// The default font usage is FontUsage.Default, the same one PopulationCategory uses when it
         /// creates its default title.
         /// </summary>
         public MapItemTitle( IChartNode owner )
-            : this( owner, sealed_namespace.NodeFlags.MA )
+            : this( owner, FontUsage.Default )
         { }
 
-        internal MapItemTitle( IChartNode owner, sealed_namespace.NodeFlags flags )
-            : base( owner, flags )
+        internal MapItemTitle( IChartNode owner, FontUsage fontUsage )
+            : base( owner, fontUsage )
         {
             initialise( );
         }
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             m_shadow.m_style = TextShadowStyle.HighContrast;
 
-            ChartTools.SetColorAndUpdateColorRD( ref m_color, sealed_namespace.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
+            ChartTools.SetColorAndUpdateColorRD( ref m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
         }
 
         #endregion

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
                 if( m_aMapItems != null )
                 {
-                    sealed_namespace.Library.Free( m_aMapItems );
+                    m_aMapItems.DisposeAllItems( );
                 }
 
                 m_aMapItems = new MapItem[ 0 ];
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
         protected void FreeDrawData( )
         {
-            sealed_namespace.Library.FreeEx( m_aMapItems );
+            m_aMapItems.FreeAllDrawData( );
         }
 
         public override String ToString( )

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting.Maps
         private void SetColor( Color color )
         {
             m_colorUI = color;
-            m_color = sealed_namespace.Library.ToColorRD( m_colorUI );
+            m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( m_colorUI );
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 SetCityTitle( value );
-                OnPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "" );
+                OnPropertyChanged(this, this, 0u, "" );
             }
         }
 
@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 SetPointStyle( value );
-                OnPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "" );
+                OnPropertyChanged(this, this, 0u, "" );
             }
         }
 
@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting.Maps
             set
             {
                 m_uiMinPopulation = value;
-                OnPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "" );
+                OnPropertyChanged(this, this, 0u, "" );
             }
         }
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             if( m_cityTitle != null ) m_cityTitle.Dispose( );
 
-            m_cityTitle = new MapItemTitle( this, sealed_namespace.NodeFlags.MA );
+            m_cityTitle = new MapItemTitle( this );
 
             ChartTools.SetColorAndUpdateColorRD( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
         }

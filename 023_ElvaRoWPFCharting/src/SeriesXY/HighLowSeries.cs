@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_fillReverse = srcProperty;
             if (m_fillReverse != null)
             {
-                m_fillReverse.AttachTo(this);
+                m_fillReverse.SetNewParent(this);
             }
             else
             {

@@ -16,6 +16,7 @@ using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using Rectangle = System.Drawing.Rectangle;
 
+using SurfaceContourLineType = ElvaRo.WPF.BindableCharting.ContourLineType3D; // the surface series' contour type (None = no lines)
 namespace ElvaRo.WPF.BindableCharting
 {
     #region class ChartViewGdiDraw

@@ -25,7 +25,12 @@ namespace ElvaRo.WPF.BindableCharting
         /// Highlight with blinking color, and possibly thicker object.
         /// </summary>
         [Description("Highlight with blinking color, and possibly thicker object.")]
-        Blink
+        Blink,
+        /// <summary> Other names the chart and views compare against for "no highlight" (same value as None). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        NoEffect = None,
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Default = None
     }
 
     /// <summary>

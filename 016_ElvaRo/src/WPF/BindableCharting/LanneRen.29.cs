@@ -1,3 +1,4 @@
+using SurfaceContourLineType = ElvaRo.WPF.BindableCharting.ContourLineType3D; // the surface series' contour type (None = no lines)
 namespace ElvaRo.WPF.BindableCharting
 {
     using System;

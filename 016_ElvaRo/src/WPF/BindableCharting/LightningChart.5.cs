@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.BindableCharting
 	/// <summary>
 	/// Chart control.
 	/// </summary>
-	[Description("Chart control."), DefaultProperty("ChartBackground")]
+	// [Description, DefaultProperty] stand on the other half of this partial class (GCF.LanneRen.cs).
 	public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
 

@@ -568,7 +568,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // then relaid using the width from the old margins.
         if (this.rbjfj != previousXAxisCount || this.rbjfp != previousYAxisCount || marginLeft != this.m_viewXY.m_iMarginLeft || marginTop != this.m_viewXY.m_iMarginTop || marginRight != this.m_viewXY.m_iMarginRight || marginBottom != this.m_viewXY.m_iMarginBottom)
         {
-            this.m_viewXY.rbjkh();
+            this.m_viewXY.FreeAxesDrawData();
             this.rbiwh = true;
             this.m_viewXY.rblyy(this.rbixd - marginLeft - marginRight, this.rbjbe, true);
         }
@@ -577,7 +577,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // geometry.
         if (this.rbiwh)
         {
-            this.m_viewXY.rbjkh();
+            this.m_viewXY.FreeAxesDrawData();
             this.m_viewXY.rblum = this.m_viewXY.GetGraphSegmentInfo();
             this.UpdateXYMargins(adjustMargins);
             this.m_viewXY.rblum = this.m_viewXY.GetGraphSegmentInfo();

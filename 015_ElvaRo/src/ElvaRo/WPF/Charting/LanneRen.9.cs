@@ -50,7 +50,7 @@ using ElvaRo.RenderingDefinitions;
 			{
 				// Any of the five results may come back null; each is merged only when present, so
 				// an axis can add some groups and not others.
-				this.GenerateAxisMesh3D(this.m_view3D.m_XAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.Draw3DAxis(this.m_view3D.m_XAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -70,7 +70,7 @@ using ElvaRo.RenderingDefinitions;
 
 			if (this.m_view3D.m_XAxisSecondary3D.m_bVisible)
 			{
-				this.GenerateAxisMesh3D(this.m_view3D.m_XAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.Draw3DAxis(this.m_view3D.m_XAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -91,7 +91,7 @@ using ElvaRo.RenderingDefinitions;
 			//AxisY3D
 			if (this.m_view3D.m_YAxisPrimary3D.m_bVisible)
 			{
-				this.GenerateAxisMesh3D(this.m_view3D.m_YAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.Draw3DAxis(this.m_view3D.m_YAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -111,7 +111,7 @@ using ElvaRo.RenderingDefinitions;
 
 			if (this.m_view3D.m_YAxisSecondary3D.m_bVisible)
 			{
-				this.GenerateAxisMesh3D(this.m_view3D.m_YAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.Draw3DAxis(this.m_view3D.m_YAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -132,7 +132,7 @@ using ElvaRo.RenderingDefinitions;
 			//AxisZ3D
 			if (this.m_view3D.m_ZAxisPrimary3D.m_bVisible)
 			{
-				this.GenerateAxisMesh3D(this.m_view3D.m_ZAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.Draw3DAxis(this.m_view3D.m_ZAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -152,7 +152,7 @@ using ElvaRo.RenderingDefinitions;
 
 			if (this.m_view3D.m_ZAxisSecondary3D.m_bVisible)
 			{
-				this.GenerateAxisMesh3D(this.m_view3D.m_ZAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.Draw3DAxis(this.m_view3D.m_ZAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);

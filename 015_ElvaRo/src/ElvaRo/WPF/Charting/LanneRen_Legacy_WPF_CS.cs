@@ -114,22 +114,22 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.m_viewXY != null;
 			if (flag)
 			{
-				this.m_viewXY.rbjkh();
+				this.m_viewXY.FreeAxesDrawData();
 			}
 			bool flag2 = this.m_view3D != null;
 			if (flag2)
 			{
-				this.m_view3D.rbjkh();
+				this.m_view3D.FreeAxesDrawData();
 			}
 			bool flag3 = this.m_viewPolar != null;
 			if (flag3)
 			{
-				this.m_viewPolar.rbjkh();
+				this.m_viewPolar.FreeAxesDrawData();
 			}
 			bool flag4 = this.m_viewSmith != null;
 			if (flag4)
 			{
-				this.m_viewSmith.rbjkh();
+				this.m_viewSmith.FreeAxesDrawData();
 			}
 		}
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.m_view3D != null;
 			if (flag)
 			{
-				this.m_view3D.rbjki(false);
+				this.m_view3D.FreeAllSeriesDrawData(false);
 			}
 			bool flag2 = this.m_viewPie3D != null;
 			if (flag2)
@@ -152,17 +152,17 @@ namespace ElvaRo.WPF.Charting
 			bool flag3 = this.m_viewXY != null;
 			if (flag3)
 			{
-				this.m_viewXY.rbjki(false);
+				this.m_viewXY.FreeAllSeriesDrawData(false);
 			}
 			bool flag4 = this.m_viewPolar != null;
 			if (flag4)
 			{
-				this.m_viewPolar.rbjki(false);
+				this.m_viewPolar.FreeAllSeriesDrawData(false);
 			}
 			bool flag5 = this.m_viewSmith != null;
 			if (flag5)
 			{
-				this.m_viewSmith.rbjki(false);
+				this.m_viewSmith.FreeAllSeriesDrawData(false);
 			}
 		}
 
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
 				if (flag2)
 				{
 					this.m_viewXY.rbmku();
-					this.m_viewXY.rbjki(freeAll);
+					this.m_viewXY.FreeAllSeriesDrawData(freeAll);
 					this.m_viewXY.rbivg(reason);
 					bool flag3 = this.m_viewXY.m_listChartEventMarkers != null;
 					if (flag3)
@@ -229,13 +229,13 @@ namespace ElvaRo.WPF.Charting
 				if (flag9)
 				{
 					this.m_viewPolar.rbmku();
-					this.m_viewPolar.rbjki(freeAll);
+					this.m_viewPolar.FreeAllSeriesDrawData(freeAll);
 				}
 				bool flag10 = this.m_viewSmith != null;
 				if (flag10)
 				{
 					this.m_viewSmith.rbmku();
-					this.m_viewSmith.rbjki(freeAll);
+					this.m_viewSmith.FreeAllSeriesDrawData(freeAll);
 					this.m_viewSmith.FreeMarkersDrawData(freeAll);
 				}
 				bool flag11 = this.rbjem != null;

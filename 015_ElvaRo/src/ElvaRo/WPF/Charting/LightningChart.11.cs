@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting
 				iMarginLeftInt != iMarginLeftOriginal || iMarginRightInt != iMarginRightOriginal ||
 				iMarginTopInt != iMarginTopOriginal || iMarginBottomInt != iMarginBottomOriginal)
 			{
-				m_viewXY.rbjki(false);
+				m_viewXY.FreeAllSeriesDrawData(false);
 				return true;
 			}
 			else

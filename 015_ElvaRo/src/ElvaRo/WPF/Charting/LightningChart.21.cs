@@ -414,22 +414,22 @@ namespace ElvaRo.WPF.Charting
                 FreeformPointLineSeries plSeries2 = series as FreeformPointLineSeries;
                 bool errorpoints = false;
                 ErrorBarSettings errorSettings = null;
-                List<RenderObject> xErrorList = null;
-                List<RenderObject> yErrorList = null;
+                List<global::ElvaRo.RenderingEngine.DrawData> xErrorList = null;
+                List<global::ElvaRo.RenderingEngine.DrawData> yErrorList = null;
 
                 if (plSeries1 != null)
                 {
                     errorpoints = plSeries1.m_pointsType == PointsType.ErrorPoints;
                     errorSettings = plSeries1.m_errorBarSettings;
-                    xErrorList = nAxisIndex == 0 ? plSeries1.m_listErrorLinesX0 : plSeries1.m_listErrorLinesX1;
-                    yErrorList = nAxisIndex == 0 ? plSeries1.m_listErrorLinesY0 : plSeries1.m_listErrorLinesY1;
+                    xErrorList = nAxisIndex == 0 ? plSeries1.rbnib : plSeries1.rbnic;
+                    yErrorList = nAxisIndex == 0 ? plSeries1.rbnid : plSeries1.rbnie;
                 }
                 else if (plSeries2 != null)
                 {
                     errorpoints = plSeries2.m_pointsType == PointsType.ErrorPoints;
                     errorSettings = plSeries2.m_errorBarSettings;
-                    xErrorList = nAxisIndex == 0 ? plSeries2.m_listErrorLinesX0 : plSeries2.m_listErrorLinesX1;
-                    yErrorList = nAxisIndex == 0 ? plSeries2.m_listErrorLinesY0 : plSeries2.m_listErrorLinesY1;
+                    xErrorList = nAxisIndex == 0 ? plSeries2.rbnib : plSeries2.rbnic;
+                    yErrorList = nAxisIndex == 0 ? plSeries2.rbnid : plSeries2.rbnie;
                 }
 
                 if (errorSettings != null && errorpoints)
@@ -442,9 +442,9 @@ namespace ElvaRo.WPF.Charting
                         SeriesErrorPoint[] errorPoints = null;
 
                         if (plSeries1 != null)
-                            errorPoints = plSeries1.CalculateSeriesErrorPoints(from, till, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, nAxisIndex, pixelsPerValue, pointStride);
+                            errorPoints = plSeries1.GetErrorDrawData(from, till, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, nAxisIndex, pixelsPerValue, pointStride);
                         else
-                            errorPoints = plSeries2.CalculateSeriesErrorPoints(from, till, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, nAxisIndex, pixelsPerValue, pointStride);
+                            errorPoints = plSeries2.CalculateErrorPointCoords(from, till, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, nAxisIndex, pixelsPerValue, pointStride);
 
                         int iErrorLen = 0;
 
@@ -495,19 +495,19 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
-                                    series.m_isMouseHighlighted = true;
+                                    series.m_bIsDrawnHighlighted = true;
                                     // Each blinking error bar raises this counter by one.
                                     rbixa++;
-                                    colorX = colorX.LightenLineColor(rbiwi, 50);
+                                    colorX = colorX.CalculateGradient(rbiwi, 50);
                                 }
                                 else
                                 {
-                                    series.m_isMouseHighlighted = true;
-                                    colorX = colorX.LightenLineColor(SeriesComponentHelper.ToColorRD(DefaultColors.Highlight), 50);
+                                    series.m_bIsDrawnHighlighted = true;
+                                    colorX = colorX.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                                 }
                             }
 
-                            xErrorList.Add(m_rd.DrawLine(points, true, (float)errorSettings.m_iXThickness, LineColorMode.Uniform, 1, LineRenderMode.HighQuality, colorX.ToArgb(), LinePatternType.Solid, false, false, true));
+                            xErrorList.Add(m_rd.MakeLineDrawData(points.ToRenderingType(), true, errorSettings.m_iXThickness, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, colorX.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false));
                         }
 
                         if (errorSettings.m_bShowYError && errorPoints != null && 0 < iErrorLen)
@@ -554,24 +554,24 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
-                                    series.m_isMouseHighlighted = true;
+                                    series.m_bIsDrawnHighlighted = true;
                                     rbixa++;
-                                    colorY = colorY.LightenLineColor(rbiwi, 50);
+                                    colorY = colorY.CalculateGradient(rbiwi, 50);
                                 }
                                 else
                                 {
-                                    series.m_isMouseHighlighted = true;
-                                    colorY = colorY.LightenLineColor(SeriesComponentHelper.ToColorRD(DefaultColors.Highlight), 50);
+                                    series.m_bIsDrawnHighlighted = true;
+                                    colorY = colorY.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                                 }
                             }
                             else
                             {
                                 // Only the Y bar path clears the highlight flag, so when Y bars
                                 // are drawn their state decides the final flag.
-                                series.m_isMouseHighlighted = false;
+                                series.m_bIsDrawnHighlighted = false;
                             }
 
-                            yErrorList.Add(m_rd.DrawLine(errorPointFloats, true, (float)errorSettings.m_iYThickness, LineColorMode.Uniform, 1, LineRenderMode.HighQuality, colorY.ToArgb(), LinePatternType.Solid, false, false, true));
+                            yErrorList.Add(m_rd.MakeLineDrawData(errorPointFloats.ToRenderingType(), true, errorSettings.m_iYThickness, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, colorY.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false));
                         }
                     }
                 }
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (series != null)
             {
-                series.CheckPersistentSeries(m_viewXY);
+                series.SetNewParent(m_viewXY);
             }
 
             // When the series is null, the check above is skipped and this line throws.
@@ -595,33 +595,33 @@ namespace ElvaRo.WPF.Charting
 
             // Auto-adjust drawing is turned off while cached textures are looked up, and the
             // previous setting is restored on every exit.
-            bool adjusted = m_rd.GetAutoAdjustDrawing();
+            bool adjusted = m_rd.AntiAliasActive();
 
-            m_rd.SetAutoAdjustDrawing(false);
+            m_rd.EnableAntiAlias(false);
 
-            RenderObject texture = null;
-            List<RenderObject> xErrorList = null;
-            List<RenderObject> yErrorList = null;
+            global::ElvaRo.RenderingEngine.DrawData texture = null;
+            List<global::ElvaRo.RenderingEngine.DrawData> xErrorList = null;
+            List<global::ElvaRo.RenderingEngine.DrawData> yErrorList = null;
             ErrorBarSettings errorSettings = null;
 
             if (series is PointLineSeries)
             {
                 PointLineSeries plSeries = (PointLineSeries)series;
-                xErrorList = nAxisIndex == 0 ? plSeries.m_listErrorLinesX0 : plSeries.m_listErrorLinesX1;
-                yErrorList = nAxisIndex == 0 ? plSeries.m_listErrorLinesY0 : plSeries.m_listErrorLinesY1;
+                xErrorList = nAxisIndex == 0 ? plSeries.rbnib : plSeries.rbnic;
+                yErrorList = nAxisIndex == 0 ? plSeries.rbnid : plSeries.rbnie;
                 errorSettings = plSeries.m_errorBarSettings;
             }
             else if (series is FreeformPointLineSeries)
             {
                 FreeformPointLineSeries plSeries = (FreeformPointLineSeries)series;
-                xErrorList = nAxisIndex == 0 ? plSeries.m_listErrorLinesX0 : plSeries.m_listErrorLinesX1;
-                yErrorList = nAxisIndex == 0 ? plSeries.m_listErrorLinesY0 : plSeries.m_listErrorLinesY1;
+                xErrorList = nAxisIndex == 0 ? plSeries.rbnib : plSeries.rbnic;
+                yErrorList = nAxisIndex == 0 ? plSeries.rbnid : plSeries.rbnie;
                 errorSettings = plSeries.m_errorBarSettings;
             }
 
             if (errorSettings == null)
             {
-                m_rd.SetAutoAdjustDrawing(adjusted);
+                m_rd.EnableAntiAlias(adjusted);
                 return;
             }
 
@@ -633,18 +633,18 @@ namespace ElvaRo.WPF.Charting
                     // While scrolling on the primary axis, a cached error texture is looked up by
                     // the scroll offset f; otherwise the lookup passes f with the extra true flag.
                     if (isScrolling && nAxisIndex == 0)
-                        texture = m_rd.FindLastUsedTextureFrom(xErrorList, f);
+                        texture = m_rd.ShiftDataX(xErrorList, f);
                     else
-                        texture = m_rd.FindLastUsedTextureFrom(xErrorList, f, true);
+                        texture = m_rd.CombineDrawData(xErrorList, f, true);
                 }
                 else
-                    texture = m_rd.FindLastUsedTextureFrom(xErrorList, false, true);
+                    texture = m_rd.CombineDrawData(xErrorList, false, true);
 
                 if (texture != null)
                 {
                     // A reused texture is appended to its list and marked checked.
                     xErrorList.Add(texture);
-                    m_rd.SetTextureChecked(texture);
+                    m_rd.DrawWithDrawData(texture);
                 }
             }
 
@@ -654,21 +654,21 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Y error textures follow the same lookup rules as the X ones above.
                     if (isScrolling && nAxisIndex == 0)
-                        texture = m_rd.FindLastUsedTextureFrom(yErrorList, f);
+                        texture = m_rd.ShiftDataX(yErrorList, f);
                     else
-                        texture = m_rd.FindLastUsedTextureFrom(yErrorList, f, true);
+                        texture = m_rd.CombineDrawData(yErrorList, f, true);
                 }
                 else
-                    texture = m_rd.FindLastUsedTextureFrom(yErrorList, false, true);
+                    texture = m_rd.CombineDrawData(yErrorList, false, true);
 
                 if (texture != null)
                 {
                     yErrorList.Add(texture);
-                    m_rd.SetTextureChecked(texture);
+                    m_rd.DrawWithDrawData(texture);
                 }
             }
 
-            m_rd.SetAutoAdjustDrawing(adjusted);
+            m_rd.EnableAntiAlias(adjusted);
         }
 
         /// <summary>
@@ -712,16 +712,16 @@ namespace ElvaRo.WPF.Charting
                 }
             }
 
-            CalculateStockSeriesPoints(renderList, width, pixelsPerValue, axisIndex, pAxisX, minimum, maximum);
+            RenderStockSeries(renderList, width, pixelsPerValue, axisIndex, pAxisX, minimum, maximum);
 
             RectangleRD rectGraph;
 
             if (axisIndex == 0)
-                rectGraph = pAxisX.m_rectGraph;
+                rectGraph = pAxisX.m_rectPrimaryRange;
             else
-                rectGraph = pAxisX.m_rectGraphSecondary;
+                rectGraph = pAxisX.m_rectSecondaryRange;
 
-            bool xAxisReversed = pAxisX.IsReversed(axisIndex);
+            bool xAxisReversed = pAxisX.HasScaleBreaksInRange(axisIndex);
 
             YAxesLayout layout = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
@@ -743,10 +743,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         // With a reversed primary X axis the clip area comes from the axis
                         // annotation rectangle, when the index points to an existing annotation.
-                        if (0 <= pAxisX.m_iAnnotationIndex && pAxisX.m_iAnnotationIndex < pAxisX.m_annotationContainer.m_listAnnotations.Count)
+                        if (0 <= pAxisX.m_iVisibleRangeIndex0 && pAxisX.m_iVisibleRangeIndex0 < pAxisX.m_segments.ListVisibleRangePage0.Count)
                         {
-                            RectangleRD rd = pAxisX.m_annotationContainer.m_listAnnotations[pAxisX.m_iAnnotationIndex].m_rectAnnotation;
-                            rd.GetValueFromRectangle(rect);
+                            RectangleRD rd = pAxisX.m_segments.ListVisibleRangePage0[pAxisX.m_iVisibleRangeIndex0].DrawRectangle;
+                            rd.Intersect(rect);
                             rect = rd;
                         }
                     }
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.Charting
                     if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                     {
                         rectDefault = new RectangleRD(rect.Left, segmentTop, rect.Width, segmentHeight);
-                        rectDefault.GetValueFromRectangle(rect);
+                        rectDefault.Intersect(rect);
                         m_rd.SetClipRect(rectDefault);
                     }
                     else
@@ -766,32 +766,32 @@ namespace ElvaRo.WPF.Charting
 
                     if (series.m_aClipAreas != null)
                     {
-                        m_rd.SetColorRD(rbjad, 0);
-                        m_rd.BeginRenderToTexture(rbjem);
+                        m_rd.ClearStencil(rbjad, 0);
+                        m_rd.DrawDataAsStencil(rbjem);
 
                         // create a temporary texture from the whole series with clear colored background
-                        RenderObject clipTexture = RenderSeriesSemiTransparentToTexture(series, minimum, maximum, segmentTop, segmentHeight);
+                        global::ElvaRo.RenderingEngine.DrawData clipTexture = CreateClipAreaData(series, minimum, maximum, segmentTop, segmentHeight);
 
                         // Begin rendering using seriesClipping into back buffer
-                        m_rd.SetSeriesClipping(clipTexture);
+                        m_rd.ClearDataFromStencil(clipTexture);
                         // The clip texture is freed right after it is handed over for clipping.
-                        RenderObject.FreeHelperMemFrom(clipTexture);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clipTexture);
                     }
                     else
-                        series.m_aProcessedSeriesClippingTexture = null;
+                        series.m_aClipAreasInternal = null;
 
-                    DrawClipSeries(axisIndex, series, rect);
+                    DrawStockSeries(axisIndex, series, rect);
 
                     if (series.m_aClipAreas != null)
                     {
                         // Series clipping is stopped only when it was started above, and before
                         // the clip rectangle is reset.
-                        m_rd.StopSeriesClipping();
+                        m_rd.DisableStencil();
                     }
 
                     m_rd.SetClipRect(rectDefault);
 
-                    DrawStockSeriesOverlay(minimum, maximum, series, axisIndex, width);
+                    RenderSeriesEventMarkers(minimum, maximum, series, axisIndex, width);
                 }
             }
             // The whole graph clip rectangle is restored so later drawing is not limited to the

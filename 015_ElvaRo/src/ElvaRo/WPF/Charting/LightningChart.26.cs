@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.Charting
 			this.m_rdGDI.Flush();
 			this.m_rdGDI = null;
 			this.rbiwq = graphics;
-			this.m_viewXY.rbjki(false);
+			this.m_viewXY.FreeAllSeriesDrawData(false);
 			this.rbjif();
 			// A new graphics can measure text differently, so the cached title sizes are reset.
 			this.rbjzy();

@@ -1865,5 +1865,12 @@ namespace ElvaRo.WPF.Charting
           // one deviation away.
           return 1 * Math.Exp(-(input - mean) * (input - mean) / (2 * std * std));
         }
+
+        // The whole-pixel cut the chart's and the series' pixel snapping calls (008's HighLowSeriesBase
+        // twin names it Truncate): callers add +-0.5 first to round half away from zero.
+        internal static double rblfn(double value)
+        {
+          return Math.Truncate(value);
+        }
   } 
 }

@@ -144,9 +144,9 @@ namespace ElvaRo.WPF.Charting
 				if (polarAxis.m_Parent is Views.ViewPolar.ViewPolar)
 				{
 					Views.ViewPolar.ViewPolar view = polarAxis.m_Parent as Views.ViewPolar.ViewPolar;
-					view.rbjkh();
+					view.FreeAxesDrawData();
 					view.FreeAllLegendBoxIconData();
-					view.rbjki(false);
+					view.FreeAllSeriesDrawData(false);
 					view.rblyh(tawax.rbhwn);
 				}
 			}

@@ -368,7 +368,8 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             seriesPointsCombined.Clear();
             foreach (IDataCursor<PointDouble3D> series in cursorSeries)
             {
-                PointDouble3D pd = series.GetNearestDataPoint(location.ToChartType(), this, out PointFloat nearestScreenPoint, out float radius);
+                PointDouble3D pd = series.GetNearestDataPoint(location.ToChartType(), this, out ElvaRo.WPF.BindableCharting.PointFloat nearestScreenPointChart, out float radius);
+                PointFloat nearestScreenPoint = nearestScreenPointChart.ToRenderingType();
                 if (!nearestScreenPoint.IsNaN)
                 {
                     float valueAtPoint = float.NaN;

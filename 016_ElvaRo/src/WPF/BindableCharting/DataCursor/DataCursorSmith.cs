@@ -394,7 +394,8 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             foreach (IDataCursor<PointDouble3D> iseries in list)
             {
                 #region testing the closest data point
-                PointDouble3D CurrentDataPoint = iseries.GetNearestDataPoint(location.ToChartType(), this, out PointFloat CurrentPoint, out float Distance);//Keeps the values for the closest items to the mouse
+                PointDouble3D CurrentDataPoint = iseries.GetNearestDataPoint(location.ToChartType(), this, out ElvaRo.WPF.BindableCharting.PointFloat CurrentPointChart, out float Distance);//Keeps the values for the closest items to the mouse
+                PointFloat CurrentPoint = CurrentPointChart.ToRenderingType();
                 if (!CurrentPoint.IsNaN)
                 {
                     float colorIndex = float.NaN;

@@ -1,6 +1,6 @@
 // RegenFlags: declared in no part. Written from its callers (IntensityGridSeriesPolar, PointLineSeriesPolar), which pass
-// RegenFlags.DrawData or RegenFlags.None to InvalidateChart(uint). The values are the bits the receiving round view
-// reads (ViewRoundBase.ChildPropertyChanged): a series whose draw properties changed has its draw data freed.
+// RegenFlags.DrawData or RegenFlags.None to InvalidateChart(uint). The values are the numbers 017's PointLineSeriesPolar/
+// IntensityGridSeriesPolar pass at the same setters (32, 0); ViewRoundBase.ChildPropertyChanged frees the series' draw data on 32.
 namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 {
 	/// <summary>
@@ -12,6 +12,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 		internal const uint None = 0;
 
 		/// <summary>The series' draw data is built again.</summary>
-		internal const uint DrawData = (uint)ElvaRo.Common.InternalEnums.PropertyApplyFlags.DRAWPROPS_CHANGED;
+		internal const uint DrawData = (uint)ElvaRo.Common.InternalEnums.PropertyApplyFlags.MARGINS_CHANGED;
 	}
 }

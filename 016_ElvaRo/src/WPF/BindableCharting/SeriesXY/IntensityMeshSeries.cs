@@ -162,7 +162,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// projected onto the grid's outer edge when the cursor is outside the mesh. Every early
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(
+        // IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
+        {
+            PointDouble2D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);
+            screenCoordinates = coord.ToChartType();
+            return value;
+        }
+
+        private PointDouble2D GetNearestDataPointRD(
             RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;

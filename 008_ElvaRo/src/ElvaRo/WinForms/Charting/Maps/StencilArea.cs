@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             LightningChart lanneRen = null;
             Map map = null;
 
-            if (m_intensityStencil != null && m_intensityStencil.m_parentSeries != null && ChartHelper.IsChartValid(m_intensityStencil.m_parentSeries.m_lanneRen, false))
+            if (m_intensityStencil != null && m_intensityStencil.m_parentSeries != null && ChartExtensions.IsValid(m_intensityStencil.m_parentSeries.m_lanneRen, false))
             {
                 lanneRen = m_intensityStencil.m_parentSeries.m_lanneRen;
                 if (lanneRen.m_viewXY != null)

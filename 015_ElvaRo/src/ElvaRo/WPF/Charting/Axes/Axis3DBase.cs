@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         private void Construct_Title()
         {
-            m_title = new AxisTitle3D(this, tawcm.rbism);
+            m_title = new AxisTitle3D(this, FontUsage.Axis3DTitle);
             m_title.m_strTitleText = tawgm.rbqwg(54888);
             m_title.m_dAngle = 0.0f;
             ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         void Construct_Units()
         {
-            m_units = new AxisTitle3D(this, tawcm.rbisn);
+            m_units = new AxisTitle3D(this, FontUsage.Axis3DUnits);
 
             m_units.m_bVisible = false;
             m_units.m_dAngle = 0.0f;

@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 
             }
 
-            m_title = new RoundAxisTitle(this, tawcm.rbisj);
+            m_title = new RoundAxisTitle(this, FontUsage.Default);
             m_title.m_strTitleText = tawgm.rbqwg(54149);
             m_title.m_dAngle = 0;
             ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 
             }
 
-            m_units = new RoundAxisTitle(this, tawcm.rbisq);
+            m_units = new RoundAxisTitle(this, FontUsage.Default);
             m_units.m_strTitleText = tawgm.rbqwg(54089);
             m_units.m_dAngle = 90;
             ChartTools.SetColorAndUpdateColorWPF(ref m_units.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);

@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         protected virtual void CreateUnits()
         {
-            m_units = new AxisXTitle(this, global::tawcm.rbist);
+            m_units = new AxisXTitle(this, FontUsage.Default);
             m_units.m_strTitleText = "Units";
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             m_labelBorderStyle.m_color1UI = DefaultColors.DataCursorBorder;
 			m_labelBorderStyle.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelBorderStyle.m_color1UI);
 			m_labelBorderStyle.m_dWidth = 2;
-			m_labelFontRD = tawcn.rbibu(tawcm.rbiuj);
+			m_labelFontRD = DefaultFonts.Create(FontUsage.DataCursorLabel);
 			m_labelFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_labelFontRD, this);
 			m_labelFill = new Fill(this);
             m_labelFill.m_colorUI = DefaultColors.DataCursorLabelFill1;

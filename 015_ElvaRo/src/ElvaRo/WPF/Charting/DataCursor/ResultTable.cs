@@ -536,9 +536,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
             ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color1, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBorder1), ref this.m_border.m_color1UI);
             ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color2, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBorder2), ref this.m_border.m_color2UI);
             m_padding = new System.Windows.Thickness(2);
-            m_titleRenderFont = global::tawcn.rbibu(global::tawcm.rbiuk);
+            m_titleRenderFont = DefaultFonts.Create(FontUsage.DataCursorResultTableTitle);
             m_titleFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_titleRenderFont, this);
-            m_dataRowRenderFont = global::tawcn.rbibu(global::tawcm.rbiul);
+            m_dataRowRenderFont = DefaultFonts.Create(FontUsage.DataCursorResultTableRow);
             m_dataRowFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_dataRowRenderFont, this);
             m_groups = new List<ResultGroup>();
             ChartTools.SetColorAndUpdateColorWPF(ref this.m_textColor, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableText), ref this.m_textColorUI);

@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             if (m_label != null)
                 m_label.Dispose();
 
-            m_label = new EventMarkerTitle(this, tawcm.rbisi);
+            m_label = new EventMarkerTitle(this, FontUsage.Default);
             // Sets the UI colour and its rendering copy together, so the two stay in step.
             ChartTools.SetColorAndUpdateColorRD(ref m_label.m_colorUI, System.Windows.Media.Colors.White, ref m_label.m_color);
             m_label.m_enumHorizAlign = AlignmentHorizontal.Right;

@@ -240,12 +240,12 @@ namespace ElvaRo.WPF.Charting.Maps
             m_listPopulationCategories = new PopulationCategoryList();
 
             global::ElvaRo.RenderingDefinitions.SharedFont[] arFontSettings = new global::ElvaRo.RenderingDefinitions.SharedFont[iCount];
-            arFontSettings[0] = tawcn.rbibu(tawcm.rbitw);
-            arFontSettings[1] = tawcn.rbibu(tawcm.rbitx);
-            arFontSettings[2] = tawcn.rbibu(tawcm.rbity);
-            arFontSettings[3] = tawcn.rbibu(tawcm.rbitz);
-            arFontSettings[4] = tawcn.rbibu(tawcm.rbiua);
-            arFontSettings[5] = tawcn.rbibu(tawcm.rbiub);
+            arFontSettings[0] = new global::ElvaRo.RenderingDefinitions.SharedFont("GenericSansSerif", 8f, true, false);
+            arFontSettings[1] = new global::ElvaRo.RenderingDefinitions.SharedFont("GenericSansSerif", 8f, true, false);
+            arFontSettings[2] = new global::ElvaRo.RenderingDefinitions.SharedFont("GenericSansSerif", 9f, true, false);
+            arFontSettings[3] = new global::ElvaRo.RenderingDefinitions.SharedFont("GenericSansSerif", 10f, true, false);
+            arFontSettings[4] = new global::ElvaRo.RenderingDefinitions.SharedFont("GenericSansSerif", 11f, true, false);
+            arFontSettings[5] = new global::ElvaRo.RenderingDefinitions.SharedFont("GenericSansSerif", 12f, true, false);
 
             Color color1 = System.Windows.Media.Colors.White;
             Color color2 = System.Windows.Media.Colors.Cyan;
@@ -479,7 +479,7 @@ internal class TitleTextItem : global::ElvaRo.WPF.Charting.Nags.Nag
     {
         // Create Title.
         string s = tawgm.rbqwg(58213);
-        global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = tawcn.rbibu(tawcm.rbisf);
+        global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = DefaultFonts.Create(FontUsage.EvaluationNag);
         // The text is measured with the same font it is drawn with, so the stored size fits the
         // rendered title.
         PointInt size = chart.MeasureText(s, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(fontSettings, null));
@@ -521,7 +521,7 @@ internal class IndicatorTextItem : global::ElvaRo.WPF.Charting.Nags.Nag
     {
         string strIndicator = indicator;
 
-        global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = tawcn.rbibu(tawcm.rbisf);
+        global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = DefaultFonts.Create(FontUsage.EvaluationNag);
         if (_label.m_size != null)
         {
             _label.m_size.Dispose();

@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 		private void CreateLabelStyle()
 		{
-			this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.Maps.IChartNode) this, global::tawcm.rbiue);
+			this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.Maps.IChartNode) this, FontUsage.Default);
 		}
 
 		public override string ToString()
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			if (this.m_itemNameTextStyle == null)
 			{
-				this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.Maps.IChartNode) this, global::tawcm.rbiue);
+				this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.Maps.IChartNode) this, FontUsage.Default);
 			}
 
 			// Uses the non-short-circuit | so both styles are always re-parented.

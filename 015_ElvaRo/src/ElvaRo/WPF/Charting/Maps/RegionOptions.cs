@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
         void CreateLabelStyle()
         {
-            m_itemNameTextStyle = new MapItemTitle(this, tawcm.rbiuc);
+            m_itemNameTextStyle = new MapItemTitle(this, FontUsage.Default);
         }
 
         void CreateFill()
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             bool bStyleChanged = base.SetNewParent(owner);
             if (m_lineStyle == null) m_lineStyle = new LineStyle(this);
-            if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, tawcm.rbiuc);
+            if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, FontUsage.Default);
             if (m_fill == null) m_fill = new Fill(this);
             return bStyleChanged | m_lineStyle.SetNewParent(this)
                                   | m_itemNameTextStyle.SetNewParent(this)

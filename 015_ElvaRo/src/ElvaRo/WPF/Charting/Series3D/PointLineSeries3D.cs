@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
 		    if (m_pointsType != PointsType3D.Points)
 			{
-                if (ChartHelpers.ShouldShowError(m_Chart, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             	{
                     m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("wrongSeriesPointType"), "", false, null);
                 }
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         }
                         catch(OutOfMemoryException ex)
                         {
-                            if (ChartHelpers.ShouldShowError(m_Chart, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("allocationFailedError"), ex.StackTrace, false, ex);
                             }
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		{
 			if( m_pointsType != PointsType3D.CompactPoints )
 			{
-                if (ChartHelpers.ShouldShowError(m_Chart, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
     			{
                     m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("incorrectCompactPointType"), "", false, null);
     			}
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         }
                         catch(OutOfMemoryException ex)
                         {
-                            if (ChartHelpers.ShouldShowError(m_Chart, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactAllocFail"), ex.StackTrace, false, ex);
                             }
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		{
 			if( m_pointsType != PointsType3D.CompactPointsColor )
 			{
-                if (ChartHelpers.ShouldShowError(m_Chart, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
     			{
                     m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, Localization.GetString("compactColoredPointsArray"), "", false, null);
     			}
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartHelpers.ShouldShowError(m_Chart, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Localization.GetString("compactColAllocFail"), ex.StackTrace, false, ex);
                             }

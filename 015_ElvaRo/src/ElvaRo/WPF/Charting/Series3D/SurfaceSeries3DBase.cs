@@ -80,6 +80,15 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// <summary>Contour line colour handed to the surface effect.</summary>
         [NonSerialized]
         internal ColorRD rbogc = ColorRD.Black;
+        /// <summary>Contour line meshes, the marker mesh drawn where contour lines cross and its world
+        /// matrices per contour line (016 m_ddContourLines, m_meshContourLineIntersectionPoint,
+        /// m_aWTMatricesForContourLineIntersectionPoints); the chart draws them when set.</summary>
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData[] rbofi;
+        [NonSerialized]
+        internal object rbofj;
+        [NonSerialized]
+        internal Matrix[][] rbofk;
 
         #endregion
 

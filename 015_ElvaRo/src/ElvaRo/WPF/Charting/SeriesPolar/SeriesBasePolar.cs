@@ -834,8 +834,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                         var p1 = m_PreCalculatedPF[m];
                         var p2 = m_PreCalculatedPF[m + 1];
 
-                        float fDistance1 = MathRoutines.DistanceOfPoints(p1, ptScreenLocationParam);
-                        float fDistance2 = MathRoutines.DistanceOfPoints(p2, ptScreenLocationParam);
+                        float fDistance1 = MathRoutines.DistanceOfPoints(p1.ToChartType(), ptScreenLocationParam);
+                        float fDistance2 = MathRoutines.DistanceOfPoints(p2.ToChartType(), ptScreenLocationParam);
 
                         if(fDistance1 <= fMinTotalDistance)
                         {
@@ -878,8 +878,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                         }
                         else
                         {
-                            float fDistancep1ToMouseCursor = MathRoutines.DistanceOfPoints(p1, ptScreenLocationParam);
-                            float fDistancep2ToMouseCursor = MathRoutines.DistanceOfPoints(p2, ptScreenLocationParam);
+                            float fDistancep1ToMouseCursor = MathRoutines.DistanceOfPoints(p1.ToChartType(), ptScreenLocationParam);
+                            float fDistancep2ToMouseCursor = MathRoutines.DistanceOfPoints(p2.ToChartType(), ptScreenLocationParam);
 
                             if(fDistancep1ToMouseCursor <= fMinTotalDistance)
                             {

@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                             ptFound = new PointFloat(pt.X, pt.Y);
                             foundPointDouble = new PointDouble3D(localPoints[index].m_Img, localPoints[index].m_Real, double.NaN);
                             foundPointDouble.Tag = localPoints[index].Tag;
-                            distancePixels = MathRoutines.rbleh(pt, ptFound);
+                            distancePixels = MathRoutines.RelativeDistanceOfPoints(pt, ptFound);
                             nearestIndex = index;
                             rboaw = index;
                             ptFoundFlag = true;
@@ -451,8 +451,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                         PointFloat ptNext = m_PreCalculatedPF[index + 1];
 
 
-                        float distancePixels1 = MathRoutines.rbleh(pt2, pt);
-                        float distancePixels2 = MathRoutines.rbleh(ptNext, pt);
+                        float distancePixels1 = MathRoutines.RelativeDistanceOfPoints(pt2, pt);
+                        float distancePixels2 = MathRoutines.RelativeDistanceOfPoints(ptNext, pt);
 
                         if (distancePixels1 <= distancePixels)
                         {
@@ -504,8 +504,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                             }
                             else
                             {
-                                float distancePixels1 = MathRoutines.rbleh(pt2, pt);
-                                float distancePixels2 = MathRoutines.rbleh(ptNext, pt);
+                                float distancePixels1 = MathRoutines.RelativeDistanceOfPoints(pt2, pt);
+                                float distancePixels2 = MathRoutines.RelativeDistanceOfPoints(ptNext, pt);
 
                                 if (distancePixels1 <= distancePixels)
                                 {

@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_fill = value;
 			if (m_fill != null)
 			{
-				m_fill.ChangeOwner(this);
+				m_fill.SetNewParent(this);
 			}
 			else
 				ConstructFill();
@@ -361,11 +361,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_title == null)
 				CreateTitle();
 			else
-				change |= m_title.ChangeOwner(this);
+				change |= m_title.SetNewParent(this);
 			if (m_fill == null)
 				ConstructFill();
 			else
-				change |= m_fill.ChangeOwner(this);
+				change |= m_fill.SetNewParent(this);
 
 			return change;
 		}
@@ -865,8 +865,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                             // These are positions relative to the axis segment given by top and
                             // height. The mouse pixel offset is added to them directly.
-                            float oldCoordBegin = m_Chart.m_viewXY.AxisValueToRelative(0, m_dTempValueBegin, top, height, m_axisX, m_axisY).Y;
-                            float oldCoordEnd = m_Chart.m_viewXY.AxisValueToRelative(0, m_dTempValueEnd, top, height, m_axisX, m_axisY).Y;
+                            float oldCoordBegin = m_Chart.m_viewXY.GraphPointConvert(0, m_dTempValueBegin, top, height, m_axisX, m_axisY).Y;
+                            float oldCoordEnd = m_Chart.m_viewXY.GraphPointConvert(0, m_dTempValueEnd, top, height, m_axisX, m_axisY).Y;
                             int diffInCurMousePosFromBegMousePos = m_iMouseY - m_iSelectingMouseY;
 							if (m_bUseLimits)
 							{
@@ -878,13 +878,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 									if (newCoordBegin < m_dMinLimit)
 									{
 										newBegin = m_dMinLimit;
-										float coordBegin = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + originalLength;
+										float coordBegin = m_Chart.m_viewXY.GraphPointConvert(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + originalLength;
 										newEnd = m_axisY.CoordToValue(coordBegin, top, height);
 									}
 									else if (newCoordEnd > m_dMaxLimit)
 									{
 										newEnd = m_dMaxLimit;
-										float coordEnd = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - originalLength;
+										float coordEnd = m_Chart.m_viewXY.GraphPointConvert(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - originalLength;
 										newBegin = m_axisY.CoordToValue(coordEnd, top, height);
 									}
 									else
@@ -898,13 +898,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 									if (newCoordBegin > m_dMaxLimit)
 									{
 										newBegin = m_dMaxLimit;
-										float coordBegin = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + originalLength;
+										float coordBegin = m_Chart.m_viewXY.GraphPointConvert(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + originalLength;
 										newEnd = m_axisY.CoordToValue(coordBegin, top, height);
 									}
 									else if (newCoordEnd < m_dMinLimit)
 									{
 										newEnd = m_dMinLimit;
-										float coordEnd = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - originalLength;
+										float coordEnd = m_Chart.m_viewXY.GraphPointConvert(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - originalLength;
 										newBegin = m_axisY.CoordToValue(coordEnd, top, height);
 									}
 									else

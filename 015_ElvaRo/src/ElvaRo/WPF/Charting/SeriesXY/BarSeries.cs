@@ -615,10 +615,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             else
             {
                 // Re-attaching reports whether any sub-object's owner changed.
-                changed |= m_shadow.AttachTo(this);
-                if (m_fill != null) changed |= m_fill.AttachTo(this);
-                if (m_labelStyle != null) changed |= m_labelStyle.AttachTo(this);
-                if (m_title != null) changed |= m_title.AttachTo(this);
+                changed |= m_shadow.SetNewParent(this);
+                if (m_fill != null) changed |= m_fill.SetNewParent(this);
+                if (m_labelStyle != null) changed |= m_labelStyle.SetNewParent(this);
+                if (m_title != null) changed |= m_title.SetNewParent(this);
             }
             return changed;
         }
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if ( m_fill != null) m_fill.Dispose();
 			m_fill = fill;
 			if (m_fill != null)
-				m_fill.AttachTo(this);
+				m_fill.SetNewParent(this);
 			else CreateFill();
 		}
 
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if ( m_labelStyle != null) m_labelStyle.Dispose();
 			m_labelStyle = BarValuelabelstyle;
 			if (m_labelStyle != null)
-				m_labelStyle.AttachTo(this);
+				m_labelStyle.SetNewParent(this);
 			else CreateBarValueLabelsStyle();
 		}
 
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// The previous shadow is replaced without being disposed.
 			m_shadow = shadow;
 			if (m_shadow != null)
-				m_shadow.AttachTo(this);
+				m_shadow.SetNewParent(this);
 			else CreateShadow();
         }
 

@@ -731,10 +731,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // In interpolated mode m_renderingPoints holds screen positions of grid nodes. Horizontal
                 // extents come from the first and last column of row 0, vertical extents from the
                 // first and last row of column 0.
-                float left = reversedX ? m_renderingPoints[sizeX - 1][0].rbejo : m_renderingPoints[0][0].rbejo;
-                float right = reversedX ? m_renderingPoints[0][0].rbejo : m_renderingPoints[sizeX - 1][0].rbejo;
-                float top = reversedY ? m_renderingPoints[0][0].rbejp : m_renderingPoints[0][sizeY - 1].rbejp;
-                float bottom = reversedY ? m_renderingPoints[0][sizeY - 1].rbejp : m_renderingPoints[0][0].rbejp;
+                float left = reversedX ? m_renderingPoints[sizeX - 1][0].X : m_renderingPoints[0][0].X;
+                float right = reversedX ? m_renderingPoints[0][0].X : m_renderingPoints[sizeX - 1][0].X;
+                float top = reversedY ? m_renderingPoints[0][0].Y : m_renderingPoints[0][sizeY - 1].Y;
+                float bottom = reversedY ? m_renderingPoints[0][sizeY - 1].Y : m_renderingPoints[0][0].Y;
                 if (left <= bounds.X && right <= bounds.X || (bounds.Right <= left && bounds.Right <= right || (bounds.Bottom <= top && bounds.Bottom <= bottom || top <= bounds.Y && bottom <= bounds.Y)))
                     return pointDouble2D;
                 // Nodes sit on cell edges, so the span holds sizeX-1 intervals, unlike sizeX in

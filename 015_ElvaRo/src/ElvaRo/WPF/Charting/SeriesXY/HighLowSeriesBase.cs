@@ -1087,7 +1087,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// Points whose X or high value equal the break value, or are NaN when NaN
 					// breaking is on, are skipped entirely. This leaves a gap in the output rather
 					// than a zero.
-					if (dataBreaking && ((breakOnNaN && ChartTools.rbimf(yHigh)) || (breakOnNaN && ChartTools.rbimf(xValue)) || (yHigh == m_dataBreaking.m_dValue || xValue == m_dataBreaking.m_dValue)))
+					if (dataBreaking && ((breakOnNaN && ChartTools.IsNaN(yHigh)) || (breakOnNaN && ChartTools.IsNaN(xValue)) || (yHigh == m_dataBreaking.m_dValue || xValue == m_dataBreaking.m_dValue)))
 					{
 						continue;
 					}
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					// For area series yLow is the base value, so a base value equal to the break
 					// value does not remove every point.
-					if (dataBreaking && ((breakOnNaN & isHighLow && ChartTools.rbimf(yLow)) || (breakOnNaN && ChartTools.rbimf(xValue)) || (yLow == m_dataBreaking.m_dValue && yLow != baseValue) || xValue == m_dataBreaking.m_dValue))
+					if (dataBreaking && ((breakOnNaN & isHighLow && ChartTools.IsNaN(yLow)) || (breakOnNaN && ChartTools.IsNaN(xValue)) || (yLow == m_dataBreaking.m_dValue && yLow != baseValue) || xValue == m_dataBreaking.m_dValue))
 					{
 						continue;
 					}
@@ -1945,7 +1945,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public LineSeriesValueSolveResult SolveYValueAtXValue(double x)
 		{
 			LineSeriesValueSolveResult result = default(LineSeriesValueSolveResult);
-			if (m_iPointCount < 1 || ChartTools.rbimf(x))
+			if (m_iPointCount < 1 || ChartTools.IsNaN(x))
 			{
 				result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 				return result;

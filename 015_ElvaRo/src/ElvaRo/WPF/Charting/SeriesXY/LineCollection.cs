@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             float fPixelYGraphTop = 0;
             float fPixelYGraphHeight = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out fPixelYGraphTop, out fPixelYGraphHeight);
-            viewxyu.ValueToPixelCoord(iLayer, aPointsDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
+            viewxyu.PointXYConvert(iLayer, aPointsDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
 
             // One cache item exists per X-axis accuracy key. An item is added on first use, so its
             // index is valid for the stroke calls below.
@@ -662,8 +662,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     double bxiX = m_aLineSegments[i].BX;
                     double bxiY = m_aLineSegments[i].BY;
 
-                    RenderingDefinitions.PointFloat pixelA = viewDone.ValueToPixelCoord(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
-                    RenderingDefinitions.PointFloat pixelB = viewDone.ValueToPixelCoord(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
+                    RenderingDefinitions.PointFloat pixelA = viewDone.GraphPointConvert(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
+                    RenderingDefinitions.PointFloat pixelB = viewDone.GraphPointConvert(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
 
                     // Cheap bounding-box rejection, widened by the tolerance, runs before the
                     // exact point-to-line distance.
@@ -714,8 +714,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         double bxiX = m_aLineSegments[i].BX;
                         double bxiY = m_aLineSegments[i].BY;
 
-                        RenderingDefinitions.PointFloat pixelA = viewDone.ValueToPixelCoord(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
-                        RenderingDefinitions.PointFloat pixelB = viewDone.ValueToPixelCoord(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
+                        RenderingDefinitions.PointFloat pixelA = viewDone.GraphPointConvert(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
+                        RenderingDefinitions.PointFloat pixelB = viewDone.GraphPointConvert(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
 
                         if (detectPixel.X < pixelA.X - detectionDistance && detectPixel.X < pixelB.X - detectionDistance)
                         {
@@ -787,13 +787,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     else
                     {
-                        aAngle[i] = ChartTools.atan2((float)(m_aLineSegments[iLineSegment].BY - m_aLineSegments[iLineSegment].AY),
+                        aAngle[i] = ChartTools.fxAtan2((float)(m_aLineSegments[iLineSegment].BY - m_aLineSegments[iLineSegment].AY),
                                                     (float)(m_aLineSegments[iLineSegment].BX - m_aLineSegments[iLineSegment].AX));
                     }
                 }
                 else
                 {
-                    aAngle[i] = ChartTools.atan2(aPointStrokeFloat[i * 2 + 1].Y - aPointStrokeFloat[i * 2].Y, aPointStrokeFloat[i * 2 + 1].X - aPointStrokeFloat[i * 2].X);
+                    aAngle[i] = ChartTools.fxAtan2(aPointStrokeFloat[i * 2 + 1].Y - aPointStrokeFloat[i * 2].Y, aPointStrokeFloat[i * 2 + 1].X - aPointStrokeFloat[i * 2].X);
                 }
             }
             return aAngle;
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_axisY.GetGraphSegmentTopAndHeight(out fPixelYGraphTop, out fPixelYGraphHeight);
 
             RenderingDefinitions.PointFloat[] aPointsFloat = new RenderingDefinitions.PointFloat[aPointDouble.Length];
-            viewxy.ValueToPixelCoord(iLayer, aPointDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
+            viewxy.PointXYConvert(iLayer, aPointDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
 
             if (IsHighlighted())
             {
@@ -1105,7 +1105,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (ChartTools.CheckFile(file) == false)
+            if (ChartTools.FileExists(file) == false)
             {
                 return false;
             }
@@ -1113,11 +1113,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             List<SegmentLine> list = new List<SegmentLine>();
             char cSeparator;
             char cSeparatorReal;
-            ChartTools.ConvertSeparatorCSV(separator, out cSeparator, out cSeparatorReal);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSeparator, out cSeparatorReal);
 
             // The whole file must parse before Lines is replaced. On failure the current segments
             // are kept.
-            if (ChartTools.ReadCsvFileLineByLine(file, separator, line => ParseLineFromCSV(line, cSeparator, list)).Item1)
+            if (ChartTools.ReadCsvFile(file, separator, line => ParseLineFromCSV(line, cSeparator, list)).Item1)
             {
                 Lines = list.ToArray();
                 return true;
@@ -1135,7 +1135,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // the file has no header row.
             bool bReturn = false;
 
-            ChartTools.PrepareCsvFileToWriteToIt(file);
+            ChartTools.TryDelete(file);
 
             using (StreamWriter sw = File.CreateText(file))
             {
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                     char cSeparator;
                     char cSeparatorReal;
-                    ChartTools.ConvertSeparatorCSV(separator, out cSeparator, out cSeparatorReal);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSeparator, out cSeparatorReal);
 
                     //write header
                     sw.WriteLine("AX" + cSeparator + "AY" + cSeparator + "BX" + cSeparator + "BY" + cSeparator);
@@ -1156,10 +1156,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         lineseg = m_aLineSegments[i];
                         //                                  AX                          AY                          BX                              BY
-                        string strWrite = ChartTools.DoubleToStringInvariant(lineseg.AX, cSeparatorReal) + cSeparator +
-                                          ChartTools.DoubleToStringInvariant(lineseg.AY, cSeparatorReal) + cSeparator +
-                                          ChartTools.DoubleToStringInvariant(lineseg.BX, cSeparatorReal) + cSeparator +
-                                          ChartTools.DoubleToStringInvariant(lineseg.BY, cSeparatorReal) + cSeparator;
+                        string strWrite = ChartTools.DoubleValueToLineCSV(lineseg.AX, cSeparatorReal) + cSeparator +
+                                          ChartTools.DoubleValueToLineCSV(lineseg.AY, cSeparatorReal) + cSeparator +
+                                          ChartTools.DoubleValueToLineCSV(lineseg.BX, cSeparatorReal) + cSeparator +
+                                          ChartTools.DoubleValueToLineCSV(lineseg.BY, cSeparatorReal) + cSeparator;
 
                         sw.WriteLine(strWrite);
                     }
@@ -1182,10 +1182,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return false;
             }
             SegmentLine line = new SegmentLine();
-            line.AX = ParseCsvDouble(split[0]);
-            line.AY = ParseCsvDouble(split[1]);
-            line.BX = ParseCsvDouble(split[2]);
-            line.BY = ParseCsvDouble(split[3]);
+            line.AX = ConvertStringToDouble(split[0]);
+            line.AY = ConvertStringToDouble(split[1]);
+            line.BX = ConvertStringToDouble(split[2]);
+            line.BY = ConvertStringToDouble(split[3]);
 
             list.Add(line);
             return true;
@@ -1256,7 +1256,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         posPixelsSnappedToNearestDataPoints_pixels.X = (int)fPixelX;
                         posPixelsSnappedToNearestDataPoints_pixels.Y = (float)Math.Floor(m_axisY.CoordToPixelWithinSegment(dY) + 0.5);
 
-                        float fDistancePixels = MathRoutines.DistanceOfPoints(position, posPixelsSnappedToNearestDataPoints_pixels);
+                        float fDistancePixels = MathRoutines.DistanceOfPoints(position.ToRenderingType(), posPixelsSnappedToNearestDataPoints_pixels);
                         if (fDistancePixels <= fTrackingSnappedDistanceMin)
                         {
                             fTrackingSnappedDistanceMin = fDistancePixels;
@@ -1274,7 +1274,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         posPixelsSnappedToNearestDataPoints_pixels.X = (int)fPixelX;
                         posPixelsSnappedToNearestDataPoints_pixels.Y = (float)Math.Floor(m_axisY.CoordToPixelWithinSegment(dY2) + 0.5);
 
-                        float fDistancePixels = MathRoutines.DistanceOfPoints(position, posPixelsSnappedToNearestDataPoints_pixels);
+                        float fDistancePixels = MathRoutines.DistanceOfPoints(position.ToRenderingType(), posPixelsSnappedToNearestDataPoints_pixels);
                         if (fDistancePixels <= fTrackingSnappedDistanceMin)
                         {
                             fTrackingSnappedDistanceMin = fDistancePixels;

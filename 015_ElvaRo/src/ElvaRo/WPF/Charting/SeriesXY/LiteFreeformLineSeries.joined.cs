@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_axisY.CoordToValue(y, out yValue, useDIP);
 
                 // Convert test point to internal coordinates.
-                PointFloat pFloatInternal = CommonInternalExtension.ToPointFloat(m_Chart.m_viewXY.ValueToCoordNonDPI(xValue, yValue, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY));
+                PointFloat pFloatInternal = CommonInternalExtension.ToPointFloat(m_Chart.m_viewXY.GraphPointConvert(xValue, yValue, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY));
 
                 // Create rect for boundary check (value space).
                 double vMinX, vMinY, vMaxX, vMaxY;
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (GetPointAtIndex(0, ref blockIndex, ref indexToBlockStart, out dataPoint))
                 {
                     var offs = m_dOffset;
-                    ElvaRo.RenderingDefinitions.PointFloat pFloatInternal1 = m_Chart.m_viewXY.ValueToCoordNonDPI(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+                    ElvaRo.RenderingDefinitions.PointFloat pFloatInternal1 = m_Chart.m_viewXY.GraphPointConvert(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
                     ElvaRo.RenderingDefinitions.PointFloat pFloatInternal2;
                     bool bNotInView = true;
 
@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // is already carried over.
                         if (bNotInView == false)
                         {
-                            pFloatInternal1 = m_Chart.m_viewXY.ValueToCoordNonDPI(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+                            pFloatInternal1 = m_Chart.m_viewXY.GraphPointConvert(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
                         }
                         bNotInView = false;
 
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             }
                         }
 
-                        pFloatInternal2 = m_Chart.m_viewXY.ValueToCoordNonDPI(data.m_X, data.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+                        pFloatInternal2 = m_Chart.m_viewXY.GraphPointConvert(data.m_X, data.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
 
                         // The exact test runs in unscaled pixel space, the same space the test
                         // point was converted to.
@@ -1124,7 +1124,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         break;
 
                     // Calculate where the data point is in screen coordinates.
-                    var screenPosCurrent = viewXY.ValueToCoordNonDPI(dataPoint.m_X, dataPoint.m_Y, y, height, m_axisX, m_axisY);
+                    var screenPosCurrent = viewXY.GraphPointConvert(dataPoint.m_X, dataPoint.m_Y, y, height, m_axisX, m_axisY);
 
                     // Distance from cursor to this data point.
                     var distCurrent = MathRoutines.DistanceOfPoints(screenPosCurrent, refPos);

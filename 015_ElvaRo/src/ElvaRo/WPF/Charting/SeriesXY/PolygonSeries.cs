@@ -1215,7 +1215,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				PointFloat intersection;
 				while (branchEnd != null)
 				{
-					if (MathRoutines.rbiei(lineStart.Value, lineEnd.Value,
+					if (MathRoutines.LineIntersection(lineStart.Value, lineEnd.Value,
 						branchStart.Value, branchEnd.Value, out intersection))
 					{
 						var p = lineStart.Value;
@@ -1547,7 +1547,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					PointFloat point = rbnwt[i];
 					if (!m_bLimitYToStackSegment || segmentRect.Contains(point))
 					{
-						float pointDistance = MathRoutines.rbleh(position, point);
+						float pointDistance = MathRoutines.RelativeDistanceOfPoints(position, point);
 						if (pointDistance < minDistance)
 						{
 							minDistance = pointDistance;

@@ -1539,7 +1539,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// ends are compared instead.
 					if ( float.IsNaN( distance ) )
 					{
-						distance = MathRoutines.SquaredDistance( pnt1, mousePoint );
+						distance = MathRoutines.RelativeDistanceOfPoints( pnt1, mousePoint );
 
 						if ( distance <= minDistance )
 						{
@@ -1558,7 +1558,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 						}
 
-						distance = MathRoutines.SquaredDistance( pnt2, mousePoint );
+						distance = MathRoutines.RelativeDistanceOfPoints( pnt2, mousePoint );
 
 						if ( distance <= minDistance )
 						{
@@ -2118,7 +2118,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 					if ( float.IsNaN( distance ) )
 					{
-						distance = MathRoutines.SquaredDistance( mousePoint, pnt1 );
+						distance = MathRoutines.RelativeDistanceOfPoints( mousePoint, pnt1 );
 
 						if ( distance < minDistance )
 						{
@@ -2127,7 +2127,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							minDistance = distance;
 						}
 
-						distance = MathRoutines.SquaredDistance( mousePoint, pnt2 );
+						distance = MathRoutines.RelativeDistanceOfPoints( mousePoint, pnt2 );
 
 						if ( distance < minDistance )
 						{

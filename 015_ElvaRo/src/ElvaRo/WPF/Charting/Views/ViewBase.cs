@@ -1594,6 +1594,8 @@ namespace ElvaRo.WPF.Charting.Views
         {
         }
 
+        [NonSerialized] internal ElvaRo.Common.InternalEnums.FreeDrawDataReason m_freeDrawDataReason;
+
         internal virtual void FreeAllSeriesDrawData(bool engineChanged = false)
         {
         }

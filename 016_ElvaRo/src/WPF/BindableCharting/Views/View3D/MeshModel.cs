@@ -1510,7 +1510,15 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 m_zAxis = view3d.m_ZAxisSecondary3D;
         }
 
-        PointDouble3D IDataCursor<PointDouble3D>.GetNearestDataPoint(PointFloat refPos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float closestDistance)
+        // IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+        PointDouble3D IDataCursor<PointDouble3D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
+        {
+            PointDouble3D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);
+            screenCoordinates = coord.ToChartType();
+            return value;
+        }
+
+        private PointDouble3D GetNearestDataPointRD(PointFloat refPos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float closestDistance)
         {
             screenCoordinates = PointFloat.NaN;
             closestDistance = float.MaxValue;

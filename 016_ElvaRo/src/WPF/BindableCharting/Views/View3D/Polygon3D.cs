@@ -1024,7 +1024,15 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 	
 		#region IDataCursor<PointDouble3D> Members
 
-		PointDouble3D IDataCursor<PointDouble3D>.GetNearestDataPoint(ElvaRo.RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
+		// IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+		PointDouble3D IDataCursor<PointDouble3D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
+		{
+		    PointDouble3D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);
+		    screenCoordinates = coord.ToChartType();
+		    return value;
+		}
+
+		private PointDouble3D GetNearestDataPointRD(ElvaRo.RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
 		{
 			screenCoordinates = ElvaRo.RenderingDefinitions.PointFloat.NaN;
 			closestDistance = float.MaxValue;

@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // Passing true frees annotation memory only; false frees all of their draw data.
             // Series are always fully freed.
-            FreeDrawDataForAnnotations(bOnlyMemory ? FreeDrawDataMode.MemoryOnly : FreeDrawDataMode.All);
+            FreeAnnotationsDrawData(bOnlyMemory ? ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged : ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
         }
 
         internal void FreeMemoryOnlyBarSeries3D()
@@ -593,11 +593,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             return privateListXYsorted;
         }
 
-        internal override void FreeDrawDataForAnnotations(FreeDrawDataMode mode = FreeDrawDataMode.Default)
+        internal override void FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason mode = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
         {
             // The base annotations are freed first, then this view's 3D annotations, using the
             // same mode.
-            base.FreeDrawDataForAnnotations(mode);
+            base.FreeAnnotationsDrawData(mode);
             if (m_listAnnotations != null)
             {
                 foreach (Annotation3D ann in m_listAnnotations)
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     if (ann.m_axisX == axis || ann.m_axisY == axis || ann.m_zAxis == axis)
                     {
-                        ann.FreeDrawData(FreeDrawDataMode.MemoryOnly);
+                        ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
                     }
                 }
             }

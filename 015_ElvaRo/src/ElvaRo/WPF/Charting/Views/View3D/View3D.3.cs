@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 				PointInt cntr = Convert3DWorldCoordToScreenCoords(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
 				//Get ray
-				this.m_rayOnMovePoint = ScreenPointToRay(new SharpDX.Vector2(cntr.X, cntr.Y));
+				this.m_rayOnMovePoint = CreatePickRay(new SharpDX.Vector2(cntr.X, cntr.Y));
 
 				m_fDistanceMovePoint = SharpDX.Vector3.Distance(MoveOr, m_camera.cameraLocation);
 
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				xx = DpiHelper.DipToPx(xx, true);
 				yy = DpiHelper.DipToPx(yy, true);
 			}
-			SharpDX.Ray ray = ScreenPointToRay(new SharpDX.Vector2(xx, yy));
+			SharpDX.Ray ray = CreatePickRay(new SharpDX.Vector2(xx, yy));
 			//Convert destination point from result
 			PointDouble3D destination = new PointDouble3D(double.NaN, double.NaN, double.NaN);
 
@@ -698,14 +698,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				if (m_legendBox3D != null && m_legendBox3D.m_bVisible)
 				{
-					ResetLegendBox3D();
+					FreeAllLegendBoxIconData();
 				}
 			}
 
 			if (sender is Camera3D)
 			{
-				ResetAxes();
-				ResetAndStartAnimations(AnimationStart.View3DPropertyChange);
+				FreeAxesDrawData();
+				FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.View3DPropertyChange);
 				ResetPerfWallLines();
 
 				drawingStructureChanged = true;
@@ -720,20 +720,20 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			if (child is BarViewOptions3D)
 			{
-				ResetBarPaths(false);
+				FreeAllSeriesDrawData(false);
 			}
 
 			// A dimension change resizes world space, so every cache sized from the width, height
 			// or depth is dropped. This includes surface drawing data and point-line models.
 			if (child == m_dimensions)
 			{
-				ResetAxes();
+				FreeAxesDrawData();
 				ResetPerfWallLines();
-				ResetBarPaths(false);
-				ResetFunctionMinAndMax();
-				ResetAndStartAnimations(AnimationStart.View3DPropertyChange);
-				ResetAxisScreenPosition();
-				ResetAxesTitleAndLabelPositions();
+				FreeAllSeriesDrawData(false);
+				FreeMemoryOnlyMeshModels();
+				FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.View3DPropertyChange);
+				FreeMemoryOnlyPolygons();
+				FreeMemoryOnlyRectangles();
 
 				List<SeriesBase3D> all3DSeries = GetAll3DSeries();
 				foreach (SeriesBase3D series in all3DSeries)
@@ -764,19 +764,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				}
 				else
 				{
-					annotation.FreeDrawData(AnimationStart.Default);
+					annotation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Default);
 				}
 			}
 
 
 			if (m_legendBox3D != null && m_legendBox3D.m_bVisible && LegendAboutToUpdate())
 			{
-				ResetLegendBox3D();
+				FreeAllLegendBoxIconData();
 			}
 
 			if ((UPDATEFLAGMASK & (uint)ChildPropertyChangedFlags.LegendRefreshChildren) == (uint)ChildPropertyChangedFlags.LegendRefreshChildren)
 			{
-				ResetLegendBox3D();
+				FreeAllLegendBoxIconData();
 			}
 
 			// The camera event is raised after the caches are reset, so handlers see the updated
@@ -825,9 +825,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// The stored animation start is used by FreeDrawData below and by the data cursor, so it
 		/// must be set first.
 		/// </summary>
-		internal void SetChartLoadinStatus(AnimationStart refresh)
+		internal void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason refresh)
 		{
-			m_refresh = refresh;
+			m_freeDrawDataReason = refresh;
 			FreeDrawData();
 		}
 		internal override void FreeDrawData()
@@ -836,15 +836,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_legendBox3D.FreeDrawData();
 			}
-			ResetAxes();
+			FreeAxesDrawData();
 			ResetPerfWallLines();
-			ResetLegendBox3D();
-			ResetLabelView();
-			ResetFunctionMinAndMax();
-			ResetBarPaths(false);
-			ResetAxisScreenPosition();
-			ResetAxesTitleAndLabelPositions();
-			ResetAndStartAnimations(m_refresh);
+			FreeAllLegendBoxIconData();
+			PendingFreeLegendBoxIconData();
+			FreeMemoryOnlyMeshModels();
+			FreeAllSeriesDrawData(false);
+			FreeMemoryOnlyPolygons();
+			FreeMemoryOnlyRectangles();
+			FreeAnnotationsDrawData(m_freeDrawDataReason);
 
 			// The objects in these fields are disposed and cleared, so they are rebuilt on next
 			// use. The object in the first field is only freed.
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			if (m_dataCursor != null)
 			{
-				m_dataCursor.FreeDrawData(m_refresh);
+				m_dataCursor.FreeDrawData(m_freeDrawDataReason);
 			}
 
 			base.FreeDrawData();
@@ -881,14 +881,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					{
 						// Polygons without axis links are linked first, so the identity check
 						// below can match the changed axis.
-						if (currentPolygon.m_analysisXValue == null || currentPolygon.m_analysisYValue == null || currentPolygon.m_analysisZValue == null)
+						if (currentPolygon.m_axisXUsed == null || currentPolygon.m_axisYUsed == null || currentPolygon.m_axisZUsed == null)
 						{
-							currentPolygon.UpdateAxisLinks(this);
+							currentPolygon.SetNewParent(this);
 						}
 
-						if (currentPolygon.m_analysisXValue == axis3D || currentPolygon.m_analysisYValue == axis3D || currentPolygon.m_analysisZValue == axis3D)
+						if (currentPolygon.m_axisXUsed == axis3D || currentPolygon.m_axisYUsed == axis3D || currentPolygon.m_axisZUsed == axis3D)
 						{
-							currentPolygon.InvalidateDrawData();
+							currentPolygon.FreeDrawData();
 						}
 					}
 				}
@@ -904,14 +904,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					{
 						// Models without axis links are linked first, so the identity check below
 						// can match the changed axis.
-						if (currentModel.m_analysisXValue == null || currentModel.m_analysisYValue == null || currentModel.m_analysisZValue == null)
+						if (currentModel.m_xAxis == null || currentModel.m_yAxis == null || currentModel.m_zAxis == null)
 						{
-							currentModel.UpdateAxisLinks(this);
+							currentModel.SetNewParent(this);
 						}
 
-						if (currentModel.m_analysisXValue == axis3D || currentModel.m_analysisYValue == axis3D || currentModel.m_analysisZValue == axis3D)
+						if (currentModel.m_xAxis == axis3D || currentModel.m_yAxis == axis3D || currentModel.m_zAxis == axis3D)
 						{
-							currentModel.InvalidateDrawData();
+							currentModel.FreeDrawData();
 						}
 					}
 				}
@@ -927,21 +927,21 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					{
 						// Volume models without axis links are linked first, so the identity check
 						// below can match the changed axis.
-						if (currentModel.m_analysisXValue == null || currentModel.m_analysisYValue == null || currentModel.m_analysisZValue == null)
+						if (currentModel.m_xAxis == null || currentModel.m_yAxis == null || currentModel.m_zAxis == null)
 						{
-							currentModel.UpdateAxisLinks(this);
+							currentModel.SetNewParent(this);
 						}
 
-						if (currentModel.m_analysisXValue == axis3D || currentModel.m_analysisYValue == axis3D || currentModel.m_analysisZValue == axis3D)
+						if (currentModel.m_xAxis == axis3D || currentModel.m_yAxis == axis3D || currentModel.m_zAxis == axis3D)
 						{
-							currentModel.InvalidateDrawData();
+							currentModel.FreeDrawData();
 						}
 					}
 				}
 			}
 
 		}
-		internal override void ResetAxes()
+		internal override void FreeAxesDrawData()
 		{
 			ResetLineGDC(m_XAxisPrimary3D);
 			ResetLineGDC(m_XAxisSecondary3D);

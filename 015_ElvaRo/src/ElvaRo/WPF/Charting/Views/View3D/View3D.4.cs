@@ -808,27 +808,27 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 						}
 						if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom)
 						{
-							rbmuu(flag, axis3D, axis3D.rbqaf(rbmot));
+							ZoomAxisAtPosition(flag, axis3D, axis3D.GetCoordinateAtRay(rbmot));
 							mibMouseOn.Item = axis3D;
 							return true;
 						}
 						if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.ZoomAll)
 						{
-							float mousePos = axis3D.rbqaf(rbmot);
+							float mousePos = axis3D.GetCoordinateAtRay(rbmot);
 							if (axis3D is AxisX3D)
 							{
-								rbmuu(flag, m_XAxisPrimary3D, mousePos);
-								rbmuu(flag, m_XAxisSecondary3D, mousePos);
+								ZoomAxisAtPosition(flag, m_XAxisPrimary3D, mousePos);
+								ZoomAxisAtPosition(flag, m_XAxisSecondary3D, mousePos);
 							}
 							else if (axis3D is AxisY3D)
 							{
-								rbmuu(flag, m_YAxisPrimary3D, mousePos);
-								rbmuu(flag, m_YAxisSecondary3D, mousePos);
+								ZoomAxisAtPosition(flag, m_YAxisPrimary3D, mousePos);
+								ZoomAxisAtPosition(flag, m_YAxisSecondary3D, mousePos);
 							}
 							else if (axis3D is AxisZ3D)
 							{
-								rbmuu(flag, m_ZAxisPrimary3D, mousePos);
-								rbmuu(flag, m_ZAxisSecondary3D, mousePos);
+								ZoomAxisAtPosition(flag, m_ZAxisPrimary3D, mousePos);
+								ZoomAxisAtPosition(flag, m_ZAxisSecondary3D, mousePos);
 							}
 							mibMouseOn.Item = axis3D;
 							return true;

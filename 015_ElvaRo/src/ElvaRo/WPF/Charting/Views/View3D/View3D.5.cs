@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 
             // A change in the series count refreshes the legend, when it is visible, and calls
-            // rbjki, but it does not set changed. On its own it does not make this method return
+            // FreeAllSeriesDrawData, but it does not set changed. On its own it does not make this method return
             // true.
             int iSeriesCount = list_series.Count;
             if (iSeriesCount != m_listPreviousSeriesCount)
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     rbrjq();
                     rbrjr();
                 }
-                rbjki(false);
+                FreeAllSeriesDrawData(false);
                 m_listPreviousSeriesCount = iSeriesCount;
             }
 
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             base.StartPanZoom( x, y, action );
 
-            switch( rbmxn )
+            switch( m_userInteractiveDeviceAction )
             {
                 case UserInteractiveDeviceButtonAction3D.Pan:
                 case UserInteractiveDeviceButtonAction3D.PanPrimaryXZ:
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             m_eZoomBoxStyle = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
 
-            switch( rbmxn )
+            switch( m_userInteractiveDeviceAction )
             {
                 // The target is set from the stored start target plus the total delta, so each
                 // move replaces the offset rather than adding to it.
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // In the two-axis modes the hit point and the start point m_zoomPointIntersectStartW bound the box on the
             // plane's two axes. The remaining axis always spans the whole box, from one half
             // extent to the other.
-            if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomXY )
+            if( m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXY )
             {
                 Vector3 rSP;
                 if( IntersectXYPlane( ref rbmot, out rSP ) )
@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 else
                     return;
             }
-            else if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomXZ )
+            else if( m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXZ )
             {
                 pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
 
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 else
                     return;
             }
-            else if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomYZ )
+            else if( m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomYZ )
             {
                 pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
 
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 else
                     return;
             }
-            else if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomX )
+            else if( m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomX )
             {
                 // Single-axis zooms use the plane named by m_zoomPlaneForSingleAxis. If m_zoomPlaneForSingleAxis names no plane
                 // containing this axis, or the ray misses that plane, nothing is drawn. pZP
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 rbmrp.Y = -pYHalf;
                 rbmrp.Z = pZHalf;
             }
-            else if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomY )
+            else if( m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomY )
             {
                 Vector3 rSP;
 
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 rbmrp.X = pXHalf;
                 rbmrp.Z = pZHalf;
             }
-            else if( rbmxn == UserInteractiveDeviceButtonAction3D.ZoomZ )
+            else if( m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomZ )
             {
                 Vector3 rSP;
 

@@ -165,9 +165,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             base.SetViewSize(width, height);
 
             rblpu();
-            rbjki(false);
+            FreeAllSeriesDrawData(false);
             rbmul();
-            rbjkh();
+            FreeAxesDrawData();
             rbmts();
         }
 
@@ -1290,12 +1290,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 return m_barViewOptions;
             }
-            // Bar option and orientation arrow changes also trigger rbjki(false), as the resize
+            // Bar option and orientation arrow changes also trigger FreeAllSeriesDrawData(false), as the resize
             // path does.
             set
             {
                 SetBarViewOptions(value);
-                rbjki(false);
+                FreeAllSeriesDrawData(false);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -1313,7 +1313,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 SetOrientationArrowsOptions(value);
-                rbjki(false);
+                FreeAllSeriesDrawData(false);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }

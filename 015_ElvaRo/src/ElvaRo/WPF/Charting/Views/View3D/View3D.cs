@@ -606,7 +606,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             }
 
             this.NotifySeriesAxesChanged();
-            this.rbjkh();
+            this.FreeAxesDrawData();
         }
 
         private void SetXAxisSecondary(AxisX3D axis)
@@ -625,7 +625,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             }
 
             this.NotifySeriesAxesChanged();
-            this.rbjkh();
+            this.FreeAxesDrawData();
         }
 
         private void SetYAxisPrimary(AxisY3D axis)
@@ -644,7 +644,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             }
 
             this.NotifySeriesAxesChanged();
-            this.rbjkh();
+            this.FreeAxesDrawData();
         }
 
         private void SetYAxisSecondary(AxisY3D axis)
@@ -663,7 +663,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             }
 
             this.NotifySeriesAxesChanged();
-            this.rbjkh();
+            this.FreeAxesDrawData();
         }
 
         private void SetZAxisPrimary(AxisZ3D axis)
@@ -682,7 +682,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             }
 
             this.NotifySeriesAxesChanged();
-            this.rbjkh();
+            this.FreeAxesDrawData();
         }
 
         private void SetZAxisSecondary(AxisZ3D axis)
@@ -700,7 +700,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
                 this.CreateZAxisSecondary();
             }
             this.NotifySeriesAxesChanged();
-            this.rbjkh();
+            this.FreeAxesDrawData();
         }
 
 

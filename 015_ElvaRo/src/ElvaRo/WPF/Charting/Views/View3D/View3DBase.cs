@@ -393,15 +393,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // Projection scaling needs positive heights for the chart, back area and zoom area.
             // Otherwise the camera keeps its previous scaling.
-            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.rbixc && 0 < m_areaBackRectangle.Height && 0 < m_zoomAreaRectangle.Height)
+            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.rbixc && 0 < graphArea.Height && 0 < m_zoomAreaRectangle.Height)
             {
                 float fRenderControlAspectRatio = 1f;
                 if (OwnerChart != null && OwnerChart.rbixc > 0)
                     fRenderControlAspectRatio = OwnerChart.rbixd / (float)OwnerChart.rbixc;
 
                 float fAreaBackAspectRatio = 1;
-                if (m_areaBackRectangle.Height > 0f)
-                    fAreaBackAspectRatio = m_areaBackRectangle.Width / m_areaBackRectangle.Height;
+                if (graphArea.Height > 0f)
+                    fAreaBackAspectRatio = graphArea.Width / graphArea.Height;
 
                 float fGridScreenAspectRatio = 1;
                 if (m_zoomAreaRectangle.Height > 0f)
@@ -1344,9 +1344,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             return bReturn;
         }
 
+        internal virtual void FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
+        {
+        }
+
         internal Ray CreatePickRay(Vector2 screenPoint)
         {
-            RectangleRD tRectangle = m_areaBackRectangle;
+            RectangleRD tRectangle = graphArea;
             Vector3 vPointA = new Vector3(screenPoint.X, screenPoint.Y, 0);
             Vector3 vPointB = new Vector3(screenPoint.X, screenPoint.Y, 1.0f);
 
@@ -1471,7 +1475,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 PointFloat vOriginal = vViewArea;
                 // The area is enlarged by the back-area to zoom-area size ratio, so that after
                 // padding the data still fills the smaller zoom area.
-                vViewArea /= Utils.GetSize(m_zoomAreaRectangle) / Utils.GetSize(m_areaBackRectangle);
+                vViewArea /= Utils.GetSize(m_zoomAreaRectangle) / Utils.GetSize(graphArea);
 
                 PointFloat vPaddingRatio = new PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
                 // The target is shifted by the share of the growth belonging to the right and top
@@ -1496,7 +1500,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
                 // Also zoom it to pixel scale
-                float fMinimumMarginPixels = Utils.GetMinSide(m_areaBackRectangle);
+                float fMinimumMarginPixels = Utils.GetMinSide(graphArea);
                 // The target scale is 200 units multiplied by the smaller side of the back area in
                 // pixels. Legacy orthographic zoom works on the dimensions, so it is applied on
                 // top of the camera move.

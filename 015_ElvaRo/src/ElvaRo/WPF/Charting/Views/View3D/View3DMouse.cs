@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             if ((anno != annotation) && (anno.m_bSelected))
                             {
                                 anno.m_bSelected = false;
-                                anno.FreeDrawData(FreeDrawDataMode.None);
+                                anno.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
                                 bFireRepaint = true;
                             }
                         }

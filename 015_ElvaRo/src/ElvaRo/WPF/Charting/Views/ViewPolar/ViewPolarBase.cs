@@ -88,12 +88,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 foreach (Sector s in m_listSectors)
                     if (s != null)
                         b |= s.SetNewParent(this);
-            // A change in sector count since the last pass triggers rbjki and a legend refresh.
+            // A change in sector count since the last pass triggers FreeAllSeriesDrawData and a legend refresh.
             // The stored count is updated only after that work, so each change is handled once.
             if (m_listSectors != null)
                 if (m_listSectors.Count != m_iPreviousTimerSectorCount)
                 {
-                    rbjki(false);
+                    FreeAllSeriesDrawData(false);
                     if (m_legendBox != null && m_legendBox.m_bVisible) rbrjq();
                     m_iPreviousTimerSectorCount = m_listSectors.Count;
                 }
@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listPolarLineSeries = new PointLineSeriesPolarList();
-                rbjki(false);
+                FreeAllSeriesDrawData(false);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listAreaSeriesPolar = new AreaSeriesPolarList();
-                rbjki(false);
+                FreeAllSeriesDrawData(false);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listIntensityGridSeries = new IntensityGridSeriesPolarList();
-                rbjki(false);
+                FreeAllSeriesDrawData(false);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         if (scr != null) scr.SetNewParent(this);
                 }
                 else m_listEventMarkers = new PolarEventMarkerList();
-                rbjki(false);
+                FreeAllSeriesDrawData(false);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         if (pla != null) pla.SetNewParent(this);
                 }
                 else m_listAnnotations = new AnnotationPolarList();
-                // Unlike the series setters, the annotation, legend and sector setters skip rbjki
+                // Unlike the series setters, the annotation, legend and sector setters skip FreeAllSeriesDrawData
                 // and only send the change notification.
                 OnPropertyChanged(this, this, 0u, "");
             }

@@ -25,7 +25,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 	public abstract class ViewRoundBase : View2D
 	{
 		// Fields that this class reads and writes and that none of its files declared.
-		internal global::ElvaRo.Common.InternalEnums.FreeDrawDataReason m_freeDrawDataReason;
 
 		public static readonly DependencyProperty ZoomScaleProperty = DependencyProperty.Register(
 			"ZoomScale", typeof(double), typeof(ViewRoundBase),
