@@ -26,6 +26,13 @@ namespace ElvaRo.WinForms.Charting.Axes
     [Description("X axis class.")]
     public class AxisX : AxisXYBase
     {
+        /// <summary>
+        /// Axis value per pixel, from the view's length conversion; the touch pan and the scale break
+        /// gap steps set it and read it.
+        /// </summary>
+        [NonSerialized]
+        internal double nvkuv;
+
         #region >--- Real time scrolling 1 ---
 
         [NonSerialized]
@@ -202,7 +209,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 nvkrw = m_strLabelsNumberFormat;
             }
-            nvkrg = m_strLabelsTimeFormat;
+            m_strTimeFormat = m_strLabelsTimeFormat;
             if (!string.IsNullOrEmpty(m_strLabelsNumberFormat))
             {
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
@@ -561,11 +568,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             // Both branches make the same call; the DIP choice has no effect here.
             if (useDip)
             {
-                bounds = m_Chart.lmtgt.Invoke(text, nvksc);
+                bounds = m_Chart.lmtgt.Invoke(text, m_labelsFontColor);
             }
             else
             {
-                bounds = m_Chart.lmtgt.Invoke(text, nvksc);
+                bounds = m_Chart.lmtgt.Invoke(text, m_labelsFontColor);
             }
             return (int)Math.Ceiling((double)tcxam.hqdak(bounds, m_dLabelsAngle, direction));
         }
@@ -2222,7 +2229,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 return m_clientSize;
             }
-            TextBoxLook labelFont = nvksc;
+            TextBoxLook labelFont = m_labelsFontColor;
             float labelsSize = 0f;
             if (m_bLabelsVisible)
             {
@@ -2276,7 +2283,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 labelsSize = m_fCachedExtent;
                 if (m_bCustomTicksEnabled)
                 {
-                    labelsSize += rimyp();
+                    labelsSize += GetCustomAxisMaxTickLength();
                 }
             }
             if (m_title != null && m_title.m_bVisible)

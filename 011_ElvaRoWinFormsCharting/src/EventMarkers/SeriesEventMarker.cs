@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 {
                     nvkmv = new ElvaRo.WinForms.Charting.MarkerSymbolData();
                 }
-                nvkmv.qmgvg = m_symbol.m_bAntialiasing;
+                nvkmv.m_bAntialiasing = m_symbol.m_bAntialiasing;
                 nvkmv.m_bitmapImage = m_symbol.nvjek;
                 nvkmv.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
                 nvkmv.qmgvf = m_symbol.m_bUseImageSize;
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 nvkmv.qmguw = m_symbol.m_enumGradientFill;
                 nvkmv.qmguv = m_symbol.m_enumLinearGradientDirection;
                 nvkmv.qmguu = m_symbol.m_dAngle;
-                nvkmv.qmgvh = m_symbol.m_dBodyThickness;
+                nvkmv.m_dBodyThickness = m_symbol.m_dBodyThickness;
                 nvkmv.qmgux = m_symbol.m_dBorderWidth;
                 nvkmv.m_dHeight = m_symbol.m_dHeight;
                 nvkmv.m_dWidth = m_symbol.m_dWidth;

@@ -2314,7 +2314,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 ColorRD.FromArgb(60, 255, 255, 255),
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
             ChartTools.AssignColor(
-                ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.nvjhe,
+                ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColor,
                 ColorRD.FromArgb(200, 255, 255, 255),
                 ref this.m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
         }

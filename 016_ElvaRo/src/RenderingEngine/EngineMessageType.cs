@@ -35,14 +35,14 @@ namespace ElvaRo.WPF.BindableCharting
         PerformanceWarning,
 
         /// <summary>
-        /// FrontbufferAvailable and FrontbufferNotAvailable form a pair reporting that presentation
+        /// FrontBufferAvailable and FrontBufferNotAvailable form a pair reporting that presentation
         /// can resume or must stop.
         /// </summary>
         [Description("Fast WPF presentation element has retrieved the front buffer, and normal presentation of the LC can continue.")]
-        FrontbufferAvailable,
+        FrontBufferAvailable,
 
         [Description("Fast WPF presentation element has lost the front buffer, and LC cannot be presented using it.")]
-        FrontbufferNotAvailable,
+        FrontBufferNotAvailable,
 
         [Description("SharpDX Buffer Creation Error.")]
         SharpDXBufferCreationError,

@@ -126,7 +126,7 @@ namespace ElvaRo.RenderingEngine
                     if (EngineMessage != null && m_bNotifyBufferChanges == true)
                     {
                         EngineMessage(new EngineMessageInfo(MessageSeverity.Information,
-                            m_bFrontBufferAvailable ? EngineMessageType.FrontbufferAvailable : EngineMessageType.FrontbufferNotAvailable,
+                            m_bFrontBufferAvailable ? EngineMessageType.FrontBufferAvailable : EngineMessageType.FrontBufferNotAvailable,
                             "", "", this, this, DateTime.Now));
                     }
                 }

@@ -601,14 +601,14 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_landOptions = new RegionOptions(this);
 			m_landOptions.m_fill.m_enumGradientFillType = GradientFill.Linear;
 			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_fill.m_color, ColorLandFill1, ref m_landOptions.m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_fill.rjqzu, ColorLandFill2, ref m_landOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_fill.m_colorGradient, ColorLandFill2, ref m_landOptions.m_fill.m_colorGradientUI);
 
 			// The old font is disposed before the new one is created from the text style, so only
 			// one font per style is held.
 			if(m_landOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_landOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_landOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyt);
-			m_landOptions.m_itemNameTextStyle.m_fontRef = m_landOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_landOptions.m_itemNameTextStyle);
+			m_landOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
+			m_landOptions.m_itemNameTextStyle.m_fontRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_landOptions.m_itemNameTextStyle.m_font, m_landOptions.m_itemNameTextStyle);
 
 			ChartTools.SetColorAndUpdateColorWPF(ref m_landOptions.m_lineStyle.m_color, ColorBorder, ref m_landOptions.m_lineStyle.m_colorUI);
 			m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
@@ -625,12 +625,12 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_lakeOptions = new RegionOptions(this);
 			m_lakeOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
 			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_fill.m_color, ColorLakeFill1, ref m_lakeOptions.m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_fill.rjqzu, ColorLakeFill2, ref m_lakeOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lakeOptions.m_fill.m_colorGradient, ColorLakeFill2, ref m_lakeOptions.m_fill.m_colorGradientUI);
 
 			if(m_lakeOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_lakeOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyu);
-			m_lakeOptions.m_itemNameTextStyle.m_fontRef = m_lakeOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_lakeOptions.m_itemNameTextStyle);
+			m_lakeOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
+			m_lakeOptions.m_itemNameTextStyle.m_fontRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_lakeOptions.m_itemNameTextStyle.m_font, m_lakeOptions.m_itemNameTextStyle);
 
 			// Lake outlines are hidden by default, and their line color matches the second fill
 			// color.
@@ -651,8 +651,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			if(m_riverOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_riverOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_riverOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyv);
-			m_riverOptions.m_itemNameTextStyle.m_fontRef = m_riverOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_riverOptions.m_itemNameTextStyle);
+			m_riverOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
+			m_riverOptions.m_itemNameTextStyle.m_fontRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_riverOptions.m_itemNameTextStyle.m_font, m_riverOptions.m_itemNameTextStyle);
 		}
 
 		/// <summary>
@@ -668,12 +668,12 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			if(m_roadOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_roadOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_roadOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyw);
-			m_roadOptions.m_itemNameTextStyle.m_fontRef = m_roadOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_roadOptions.m_itemNameTextStyle);
+			m_roadOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
+			m_roadOptions.m_itemNameTextStyle.m_fontRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_roadOptions.m_itemNameTextStyle.m_font, m_roadOptions.m_itemNameTextStyle);
 
 			// Road labels get a light, semi-transparent shadow and a stronger contrast color.
 			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(60, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
-			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_itemNameTextStyle.m_shadow.rjrrf, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColor, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_contrastColorUI);
 		}
 
 		/// <summary>
@@ -686,11 +686,11 @@ namespace ElvaRo.WPF.Charting.Maps
 			m_otherOptions = new RegionOptions(this);
 			if(m_otherOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_otherOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_otherOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyx);
-			m_otherOptions.m_itemNameTextStyle.m_fontRef = m_otherOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_otherOptions.m_itemNameTextStyle);
+			m_otherOptions.m_itemNameTextStyle.m_font = DefaultFonts.Create(FontUsage.Default);
+			m_otherOptions.m_itemNameTextStyle.m_fontRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_otherOptions.m_itemNameTextStyle.m_font, m_otherOptions.m_itemNameTextStyle);
 			m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
 			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_fill.m_color, ColorOthersRegion1, ref m_otherOptions.m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_fill.rjqzu, ColorOthersRegion2, ref m_otherOptions.m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_fill.m_colorGradient, ColorOthersRegion2, ref m_otherOptions.m_fill.m_colorGradientUI);
 			ChartTools.SetColorAndUpdateColorWPF(ref m_otherOptions.m_lineStyle.m_color, ColorOthersRegion2, ref m_otherOptions.m_lineStyle.m_colorUI);
 		}
 		 
@@ -1052,7 +1052,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		{
 			// Only streams opened here are closed. A caller-supplied stream has closeStream false.
 			if(closeStream)
-				stream.rjokp();
+				stream.Close();
 		}
 		}
 
@@ -1077,7 +1077,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				try
 				{
 					if(import.DeleteConfigFile)
-					ChartTools.rjqrl(import.ConfigFile);
+					ChartTools.TryDelete(import.ConfigFile);
 				}
 				catch(Exception)
 				{}
@@ -1125,8 +1125,8 @@ namespace ElvaRo.WPF.Charting.Maps
 			import.Mode = ImportMode.New;
 			import.FileName = shpFilename;
 			import.LayerIndex = targetLayerIndex;
-			import.ConfigFile = converter.rjvbk;
-			import.DeleteConfigFile = converter.rjvbl;
+			import.ConfigFile = converter.mConfigFile;
+			import.DeleteConfigFile = converter.mCleanFile;
 			// The import is only queued. It takes effect on the next successful LoadMap or when
 			// the map is attached to an owner, in ProcessPendingImports.
 			m_listPendingImports.Add(import);
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			}
 
 			MapConverter converter = new MapConverter(true);
-			converter.rjvbr(shpFilename, configFile);
+			converter.UseConfiguration(shpFilename, configFile);
 			// The converted stream is checked only for emptiness. The using block releases it
 			// whether or not the check fails.
 			using (FileStream stream = converter.GetConvertedMap())
@@ -1199,7 +1199,7 @@ namespace ElvaRo.WPF.Charting.Maps
             }
 
 			MapConverter converter = new MapConverter(true);
-			converter.rjvbr(shpFilename, configFile);
+			converter.UseConfiguration(shpFilename, configFile);
 			FileStream convertedMap = converter.GetConvertedMap();
 			if(convertedMap.Length < 1)
 			{
@@ -1263,8 +1263,8 @@ namespace ElvaRo.WPF.Charting.Maps
 			import.Mode = ImportMode.Replace;
 			import.FileName = shpFilename;
 			import.LayerIndex = targetLayerIndex;
-			import.ConfigFile = converter.rjvbk;
-			import.DeleteConfigFile = converter.rjvbl;
+			import.ConfigFile = converter.mConfigFile;
+			import.DeleteConfigFile = converter.mCleanFile;
 			m_listPendingImports.Add(import);
 
 			return MapConverter.ConversionResult.OK;
@@ -1305,7 +1305,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			else
 			{
 				converter.ConvertFromFile(fileName, configFile);
-				result = converter.rjvbi;
+				result = converter.mFinalResult;
 			}
 			if(result != MapConverter.ConversionResult.OK) 
 			{
@@ -1402,7 +1402,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			else
 			{
 				converter.ConvertFromFile(fileName, configFile);
-				result = converter.rjvbi;
+				result = converter.mFinalResult;
 			}
 			if(result != MapConverter.ConversionResult.OK) 
 			{
@@ -1647,13 +1647,13 @@ namespace ElvaRo.WPF.Charting.Maps
 			MapLayer.LayerType layerType = (MapLayer.LayerType)reader.ReadInt32();
 			// The shape type selects point, line or region items. Cities are built only for the
 			// point shape type.
-			MapConverter.tlhsu shapeType = (MapConverter.tlhsu)reader.ReadInt32();
+			MapConverter.MapLayerSubtype shapeType = (MapConverter.MapLayerSubtype)reader.ReadInt32();
 			// float.MaxValue means no line was seen. It is later replaced by 1, as is 0, so the
 			// scale 1/minWidth stays finite.
 			float minWidth = float.MaxValue;
 			MapLayer layer = null;
 
-			if(shapeType == MapConverter.tlhsu.rjull)
+			if(shapeType == MapConverter.MapLayerSubtype.Point)
 			{
 				PointLayer pointLayer = new PointLayer(this);
 				layer = pointLayer;
@@ -1667,7 +1667,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				}
 				pointLayer.m_aMapItems = cities;
 			}
-			else if(shapeType == MapConverter.tlhsu.rjosg)
+			else if(shapeType == MapConverter.MapLayerSubtype.Line)
 			{
 				LineLayer lineLayer = new LineLayer(this);
 				layer = lineLayer;
@@ -1684,7 +1684,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				}
 				lineLayer.m_aMapItems = lines;
 			}
-			else if(shapeType == MapConverter.tlhsu.rjoct)
+			else if(shapeType == MapConverter.MapLayerSubtype.Area)
 			{
 				RegionLayer regionLayer = new RegionLayer(this);
 				layer = regionLayer;
@@ -1900,9 +1900,9 @@ namespace ElvaRo.WPF.Charting.Maps
                 m_Chart.rjokw(ref m_iWindowProcIndex);
             global::xtoyp.rjolc<MapLayer>(m_aLayers);
 			global::xtoyp.rjolc<TileLayer>(m_listTileLayers);
-			if (m_landOptions != null) m_landOptions.rjqzw();
-			if(m_lakeOptions != null) m_lakeOptions.rjqzw();
-			if(m_otherOptions != null) m_otherOptions.rjqzw();
+			if (m_landOptions != null) m_landOptions.rbivg();
+			if(m_lakeOptions != null) m_lakeOptions.rbivg();
+			if(m_otherOptions != null) m_otherOptions.rbivg();
 			// Background texture handles are released through the renderer, and each handle is
 			// reset to -1, only when streams are being closed.
 			if(	closeStreams)
@@ -1955,8 +1955,8 @@ namespace ElvaRo.WPF.Charting.Maps
 				{
 					// Labels are detached from their content and font before the lists are
 					// cleared.
-					label.rjnox = null;
-					label.rjnbb = null;
+					label.m_objectRelated = null;
+					label.m_font = null;
 				}
 				m_listItemLabels.Clear();
 			}
@@ -1965,8 +1965,8 @@ namespace ElvaRo.WPF.Charting.Maps
 			{
 				foreach(global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label in m_listCityLabels)
 				{
-					label.rjnox = null;
-					label.rjnbb = null;
+					label.m_objectRelated = null;
+					label.m_font = null;
 				}
 				m_listCityLabels.Clear();
 			}
@@ -1988,17 +1988,17 @@ namespace ElvaRo.WPF.Charting.Maps
 					region.m_fillArea = null;
 				}
 				// Region buffers are released and then nulled, so a second call finds null.
-				region.rjvdt.rjnck(); region.rjvdv.rjnck(); region.rjvds.rjnck();
-				region.rjvdt = null; region.rjvdv = null; region.rjvds = null;
-				region.rjvdq = null; region.rjvdr = null; region.rjvdw.Clear();
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(region.rboxp); global::ElvaRo.RenderingEngine.DrawData.Dispose(region.rboxr); global::ElvaRo.RenderingEngine.DrawData.Dispose(region.rboxo);
+				region.rboxp = null; region.rboxr = null; region.rboxo = null;
+				region.rboxm = null; region.rboxn = null; region.rboxs.Clear();
 				region.m_dictValues.Clear();
 			}
 			else if(mapItem is Line)
 			{
-				((Line)mapItem).rjuxu = null; ((Line)mapItem).rjuxv = null; ((Line)mapItem).rjuxw = null;
+				((Line)mapItem).rboro = null; ((Line)mapItem).rborp = null; ((Line)mapItem).rborq = null;
 				Line line = mapItem as Line;
-				line.rjsqz.rjnck();
-				line.rjsqz = null;
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(line.rbmjj);
+				line.rbmjj = null;
 			}
 			else if(mapItem is City) 
 				((City)mapItem).m_dictValues.Clear();
@@ -2052,7 +2052,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			foreach(TileLayer tileLayer in m_listTileLayers)
 			{
 				// Each tile layer may use its own cache folder, and each is emptied separately.
-				string folder = tileLayer.rjvjz.m_strTileDiskCacheFolder;
+				string folder = tileLayer.m_map.m_strTileDiskCacheFolder;
 				if(Directory.Exists(folder)) DeleteTileCacheFolder(folder);
 			}
 		}
@@ -2126,7 +2126,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				if(graphWidth < 1 || graphHeight < 1 || rangeX <= 0 || rangeY <= 0) return false;
 
 				foreach(TileLayer tileLayer in m_listTileLayers)
-					if(tileLayer.m_bVisible) tileLayer.rjotf(maxY, minX, rangeY, rangeX, graphWidth, graphHeight);
+					if(tileLayer.m_bVisible) tileLayer.Create(maxY, minX, rangeY, rangeX, graphWidth, graphHeight);
 			}
 			return true;
 		}
@@ -2141,7 +2141,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				bool loading = false;
 			if(m_listTileLayers!=null)
 				foreach(TileLayer tileLayer in m_listTileLayers)
-					loading |= (tileLayer.rjrfw == TileLayer.mbmls.rjvmq || tileLayer.rjrfw == TileLayer.mbmls.rjvmp || 0 < tileLayer.rjvkz);
+					loading |= (tileLayer.m_eState == TileLayer.State.Fetching || tileLayer.m_eState == TileLayer.State.FetchPending || 0 < tileLayer.m_iFetchCount);
 				return loading;
 			}
 		}
@@ -2170,7 +2170,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			{
 				try
 				{
-					ChartTools.rjqrl(file);
+					ChartTools.TryDelete(file);
 				}
 				catch
 				{}
@@ -2179,7 +2179,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			{
 				try
 				{
-					ChartTools.rjqrl(file);
+					ChartTools.TryDelete(file);
 				}
 				catch
 				{}
@@ -2195,7 +2195,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			try
 			{
-				ChartTools.rjqrl(folder + global::xtpes.rjwxm(43615));
+				ChartTools.TryDelete(folder + global::xtpes.rjwxm(43615));
 			}
 			catch
 			{}
@@ -2982,7 +2982,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		{
 			get
 			{
-				return m_colorSimpleHighlight.rjomk();
+				return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorSimpleHighlight);
 			}
 			set
 			{

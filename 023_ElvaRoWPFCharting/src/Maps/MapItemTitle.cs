@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             m_shadow.m_style = TextShadowStyle.HighContrast;
 
-            ChartTools.SetColorAndUpdateColorRD( ref m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
+            ChartTools.SetColor( ref m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
         }
 
         #endregion

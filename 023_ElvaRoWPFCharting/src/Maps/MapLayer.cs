@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
                 if( m_aMapItems != null )
                 {
-                    m_aMapItems.DisposeAllItems( );
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllItems( m_aMapItems );
                 }
 
                 m_aMapItems = new MapItem[ 0 ];
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
         protected void FreeDrawData( )
         {
-            m_aMapItems.FreeAllDrawData( );
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.FreeAllDrawData( m_aMapItems );
         }
 
         public override String ToString( )

@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
             m_cityTitle = new MapItemTitle( this );
 
-            ChartTools.SetColorAndUpdateColorRD( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
+            ChartTools.SetColor( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
         }
 
         /// <summary>

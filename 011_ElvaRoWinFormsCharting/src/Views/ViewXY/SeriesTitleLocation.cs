@@ -12,5 +12,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal int m_indexInUse;
         internal AxisX m_xAxis;
         internal AxisY m_yAxis;
+        internal BatchTextDrawItem m_titleBorderedFilled;
+        internal PointDouble2D m_currentLocationValue;
     }
 }

@@ -4,7 +4,7 @@ namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>
     /// Converts this flavour's public points, sizes and enums to the rendering core's internal types of the
-    /// same names where they are handed to the engine, and engine points back. Each enum pair has the same
+    /// same names where they are handed to the engine, and engine points, sizes and enums back. Each enum pair has the same
     /// members with the same values, so a cast carries them across; points and sizes are copied field-wise.
     /// </summary>
     internal static class ConversionExtensions
@@ -62,6 +62,34 @@ namespace ElvaRo.WPF.BindableCharting
         internal static ElvaRo.RenderingDefinitions.Direction ToRenderingType(this Direction value)
         {
             return (ElvaRo.RenderingDefinitions.Direction)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.BorderType ToRenderingType(this BorderType value)
+        {
+            return (ElvaRo.RenderingDefinitions.BorderType)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.LineOptimization ToRenderingType(this LineOptimization value)
+        {
+            return (ElvaRo.RenderingDefinitions.LineOptimization)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.PointInt ToRenderingType(this PointInt value)
+        {
+            return new ElvaRo.RenderingDefinitions.PointInt(value.X, value.Y);
+        }
+        internal static PointInt ToChartType(this ElvaRo.RenderingDefinitions.PointInt value)
+        {
+            return new PointInt(value.X, value.Y);
+        }
+        internal static SizeFloat ToChartType(this ElvaRo.RenderingDefinitions.SizeFloat value)
+        {
+            return new SizeFloat(value.Width, value.Height);
+        }
+        internal static Alignment ToChartType(this ElvaRo.RenderingDefinitions.Alignment value)
+        {
+            return (Alignment)(int)value;
+        }
+        internal static LineAntialias ToChartType(this ElvaRo.RenderingDefinitions.LineAntialias value)
+        {
+            return (LineAntialias)(int)value;
         }
     }
 }

@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // notification.
             if (!rjseu)
             {                   
-                handleKeepInsideGraphForChannels(zoomXAxes, zoomYAxes);
+                fireRangeCallbacks(zoomXAxes, zoomYAxes);
                 CheckAndHandleValueChanged();
             }
             lock (m_Chart.m_updateLock)
@@ -491,6 +491,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 a.TouchZoomInitialize(startPoint1, endPoint1);
             }
         }       
+
+        internal override void ResetUserInteraction()
+        {
+            base.ResetUserInteraction();
+            ZoomPanStateInternal = ZoomPanState.None;
+        }
 
         /// <summary>
         /// Resets the keep-inside-graph state of all axes.
@@ -894,7 +900,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_Chart.rbjaj);
                 zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.rbjak);
             }
-            ZoomPanGraph(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
+            DoZoomByFactor(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
 
             // Mouse state is cleared before the zoom lock is released.
             MouseUsage = MouseUsageInNormalMouseMode.NoStateActive;

@@ -994,14 +994,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						zoomInfo.Axis.rjvwq = zoomInfo.OldMax;
 					}
 
-					this.rjsia(m_listXAxes, m_listYAxes, false, false);
+					this.CheckAndHandleValueChangingByDrag(m_listXAxes, m_listYAxes, false, false);
 
 					if (!this.rjseu)
 					{
 						// Copies of the axis lists are passed so the handler works on a fixed set
 						// even if the lists change during notification.
-						this.rjshp(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null);
-						this.rjsib();
+						this.fireRangeCallbacks(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null);
+						this.CheckAndHandleValueChanged();
 					}
 
 					lock (m_Chart.m_updateLock)

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         /// <param name="zoomOutCoord"></param>
         /// <param name="zoomfactor"></param>
-        internal void rjsid(PointInt zoomOutCoord, double zoomfactor, bool zoomXAxes, bool zoomYAxes, bool moveOnlyMode, bool alignedIntervals)
+        internal void DoZoomByFactor(PointInt zoomOutCoord, double zoomfactor, bool zoomXAxes, bool zoomYAxes, bool moveOnlyMode, bool alignedIntervals)
         {
             int debugOffset = 1;
 
@@ -301,13 +301,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 if (renderingStarted == true)
                 {
-                    // The lists passed on are fresh copies, so rjsia works on lists that are
+                    // The lists passed on are fresh copies, so CheckAndHandleValueChangingByDrag works on lists that are
                     // separate from m_listXAxes and m_listYAxes.
-                    rjsia(m_listXAxes  != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null, true, alignedIntervals);
+                    CheckAndHandleValueChangingByDrag(m_listXAxes  != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null, true, alignedIntervals);
                     if (!rjseu)
                     {
-                        rjshp(m_listXAxes, m_listYAxes);
-                        rjsib();
+                        fireRangeCallbacks(m_listXAxes, m_listYAxes);
+                        CheckAndHandleValueChanged();
                     }
 
                     // Apu-tekstin uusiminen.

@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting
 			foreach (var item in allBars)
 			{
 				// Each bar's dpxlt must be computed from the camera before the sort uses it.
-				item.yxqnp(m_view3D.m_camera.relativeViewPos);
+				item.CalculateDistanceToCamera(m_view3D.m_camera.relativeViewPos);
 			}
 
 			System.Comparison<ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData> mySC;
@@ -446,13 +446,13 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetClipRect(lastRect);
 			foreach (var item in allBars)
 			{
-				var series = item.dpxlu;
+				var series = item.m_barSeries;
 
 				// The clip rectangle is set again for every bar, because the label drawing below
 				// switches it to the whole control.
 				m_rd.SetViewPort(lastRect);
 
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, item.dpxlo);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, item.m_worldTransformMatrix);
 
 				if (item.m_ddDrawData != null)
 				{

@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_title.m_rectText = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.m_rectText, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectText, false);
                 PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).
@@ -334,15 +334,15 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (useAlternate)
                 {
-                    layout.Location = this.ibjbl(this.m_title, ref layout.xqvov, ref layout.TextHorizAlign);
+                    layout.Location = this.ibjbl(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign);
                 }
                 else
                 {
-                    layout.Location = this.ibiwr(this.m_title, ref layout.xqvov, ref layout.TextHorizAlign);
+                    layout.Location = this.ibiwr(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign);
                 }
                 return layout;
             }
-            layout.xqvov = Alignment.Center;
+            layout.TextVertAlign = Alignment.Center;
             float  num = 0f;
             float  num2 = 0f;
             float  num3 = 0f;

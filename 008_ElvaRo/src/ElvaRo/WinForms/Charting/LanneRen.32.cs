@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									serie.nauan.fbhiz[highlighted_fills_iter].m_color = OriginalColor1.CalculateGradient(lmtby, 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.CalculateGradient(lmtby, 50);
-									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.natil = OriginalBitmapColor.CalculateGradient(lmtby, 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.m_imageTintColor = OriginalBitmapColor.CalculateGradient(lmtby, 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_enumGradientFillType = OriginalDirectionType;
 								}
 							}
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									serie.nauan.fbhiz[highlighted_fills_iter].m_color = OriginalColor1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
-									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.natil = OriginalBitmapColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.m_imageTintColor = OriginalBitmapColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_enumGradientFillType = OriginalDirectionType;
 								}
 							}
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								serie.nauan.fbhiz[bar_iter].m_color = OriginalColor1;
 								serie.nauan.fbhiz[bar_iter].natjg = OriginalColor2;
-								serie.nauan.fbhiz[bar_iter].m_bitmapFill.natil = OriginalBitmapColor;
+								serie.nauan.fbhiz[bar_iter].m_bitmapFill.m_imageTintColor = OriginalBitmapColor;
 							}
 						}
 					}

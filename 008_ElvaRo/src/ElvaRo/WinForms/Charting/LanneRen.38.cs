@@ -759,13 +759,13 @@ namespace ElvaRo.WinForms.Charting
 					float neYAxisPos, neYAxisHeight;
 					seriesList[index].natkq.GetGraphSegmentTopAndHeight( out neYAxisPos, out neYAxisHeight );
 					this.lmtll.Color[index] = seriesList[index].natja;
-					renderSettings.aobci[index] = seriesList[index].m_eLimitYToSegment;
-					renderSettings.aobcd[index] = neYAxisHeight;
-					renderSettings.aobcc[index] = neYAxisPos;
-					renderSettings.aobcg[index] = seriesList[index].natkp;
-					renderSettings.aobch[index] = seriesList[index].natkq;
-					renderSettings.aobce[index] = minimum;
-					renderSettings.aobcf[index] = maximum;
+					renderSettings.LimitStyle[index] = seriesList[index].m_eLimitYToSegment;
+					renderSettings.SegmentHeight[index] = neYAxisHeight;
+					renderSettings.SegmentTop[index] = neYAxisPos;
+					renderSettings.XAxis[index] = seriesList[index].natkp;
+					renderSettings.YAxis[index] = seriesList[index].natkq;
+					renderSettings.XAxisMin[index] = minimum;
+					renderSettings.XAxisMax[index] = maximum;
 				});
 				#endregion
             }
@@ -779,13 +779,13 @@ namespace ElvaRo.WinForms.Charting
                     float neYAxisPos, neYAxisHeight;
                     seriesList[index].natkq.GetGraphSegmentTopAndHeight( out neYAxisPos, out neYAxisHeight );
                     this.lmtll.Color[index] = seriesList[index].natja;
-                    renderSettings.aobci[index] = seriesList[index].m_eLimitYToSegment;
-                    renderSettings.aobcd[index] = neYAxisHeight;
-                    renderSettings.aobcc[index] = neYAxisPos;
-                    renderSettings.aobcg[index] = seriesList[index].natkp;
-                    renderSettings.aobch[index] = seriesList[index].natkq;
-                    renderSettings.aobce[index] = minimum;
-                    renderSettings.aobcf[index] = maximum;
+                    renderSettings.LimitStyle[index] = seriesList[index].m_eLimitYToSegment;
+                    renderSettings.SegmentHeight[index] = neYAxisHeight;
+                    renderSettings.SegmentTop[index] = neYAxisPos;
+                    renderSettings.XAxis[index] = seriesList[index].natkp;
+                    renderSettings.YAxis[index] = seriesList[index].natkq;
+                    renderSettings.XAxisMin[index] = minimum;
+                    renderSettings.XAxisMax[index] = maximum;
                 }
                 #endregion
             }

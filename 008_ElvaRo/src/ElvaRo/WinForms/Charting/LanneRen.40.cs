@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     series.nauan.fbhiz[fillIndex].m_color = color1.CalculateGradient(lmtby, 50.0);
                                     series.nauan.fbhiz[fillIndex].natjg = color2.CalculateGradient(lmtby, 50.0);
-                                    series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor.CalculateGradient(lmtby, 50.0);
+                                    series.nauan.fbhiz[fillIndex].m_bitmapFill.m_imageTintColor = backColor.CalculateGradient(lmtby, 50.0);
                                     series.nauan.fbhiz[fillIndex].m_enumGradientFillType = gradientFillType;
                                 }
                             }
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     series.nauan.fbhiz[fillIndex].m_color = color1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.nauan.fbhiz[fillIndex].natjg = color2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.nauan.fbhiz[fillIndex].m_bitmapFill.m_imageTintColor = backColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.nauan.fbhiz[fillIndex].m_enumGradientFillType = gradientFillType;
                                 }
                             }
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 series.nauan.fbhiz[fillIndex].m_color = color1;
                                 series.nauan.fbhiz[fillIndex].natjg = color2;
-                                series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor;
+                                series.nauan.fbhiz[fillIndex].m_bitmapFill.m_imageTintColor = backColor;
                             }
                         }
                     }

@@ -249,13 +249,13 @@ namespace ElvaRo.WinForms.Charting
                 m_titlePosition = ibivx(view, lmtgt, true);
                 titlePosition.Location = new ElvaRo.RenderingDefinitions.PointFloat(m_titlePosition.Location.X, m_titlePosition.Location.Y);
                 titlePosition.TextHorizAlign = m_titlePosition.TextHorizAlign;
-                titlePosition.xqvov = m_titlePosition.xqvov;
+                titlePosition.TextVertAlign = m_titlePosition.TextVertAlign;
                 List<BatchTextDrawItem> textItems = new List<BatchTextDrawItem>();
                 ElvaRo.RenderingDefinitions.RectangleRD prevTextRect = m_title.m_rectText;
                 // natzp temporarily holds the measured size of the title text. Its previous value
                 // is put back once the title is drawn.
                 m_title.m_rectText = lmtgt.Invoke(m_title.m_strTitleText, m_title.m_font);
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.Location, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.m_rectText, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.Location, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectText, false);
                 titleText.m_rectFTextMeasured = m_title.m_rectText;
                 ElvaRo.RenderingDefinitions.PointFloat titleCenter = ibimb(titleText, lmtgt);
                 // The title rectangle is the measured size centred on the computed title centre.

@@ -615,13 +615,13 @@ namespace ElvaRo.WinForms.Charting
                 // reflect the series state at that point.
                 this.ngelw[index].natkq.GetGraphSegmentTopAndHeight(out top, out height);
                 this.ngemj.lmtll.Color[index] = this.ngelw[index].natja;
-                this.ngeml.aobci[index] = this.ngelw[index].m_eLimitYToSegment;
-                this.ngeml.aobcd[index] = height;
-                this.ngeml.aobcc[index] = top;
-                this.ngeml.aobcg[index] = this.ngelw[index].natkp;
-                this.ngeml.aobch[index] = this.ngelw[index].natkq;
-                this.ngeml.aobce[index] = this.ngelx;
-                this.ngeml.aobcf[index] = this.ngely;
+                this.ngeml.LimitStyle[index] = this.ngelw[index].m_eLimitYToSegment;
+                this.ngeml.SegmentHeight[index] = height;
+                this.ngeml.SegmentTop[index] = top;
+                this.ngeml.XAxis[index] = this.ngelw[index].natkp;
+                this.ngeml.YAxis[index] = this.ngelw[index].natkq;
+                this.ngeml.XAxisMin[index] = this.ngelx;
+                this.ngeml.XAxisMax[index] = this.ngely;
             }
         }
 

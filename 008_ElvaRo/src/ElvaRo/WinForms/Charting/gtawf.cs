@@ -4470,9 +4470,9 @@ namespace ElvaRo.WinForms.Charting
 
 		private void SetSampleSeriesLine(MultiSeriesCommonProperties layout, GDIMultiseriesProperties mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointFloat[] samplePoints)
 		{
-			float segmentTop = mapping.aobcc[seriesIndex];
-			float segmentHeight = mapping.aobcd[seriesIndex];
-			PointFloatRD[] screenPoints = this.m_chart.m_viewXY.nihqq(samplePoints, segmentTop, segmentHeight, mapping.aobce[seriesIndex], mapping.aobcf[seriesIndex], mapping.aobcg[seriesIndex], mapping.aobch[seriesIndex]);
+			float segmentTop = mapping.SegmentTop[seriesIndex];
+			float segmentHeight = mapping.SegmentHeight[seriesIndex];
+			PointFloatRD[] screenPoints = this.m_chart.m_viewXY.nihqq(samplePoints, segmentTop, segmentHeight, mapping.XAxisMin[seriesIndex], mapping.XAxisMax[seriesIndex], mapping.XAxis[seriesIndex], mapping.YAxis[seriesIndex]);
 			ColorRD[] colors = new ColorRD[screenPoints.Length];
 			for (int i = 0; i < seriesCount; i++)
 			{
@@ -4480,7 +4480,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// Clamping keeps the line inside its segment band instead of letting it cross into
 			// other segments.
-			if (mapping.aobci[seriesIndex] == LimitYToSegment.ClampToSegment)
+			if (mapping.LimitStyle[seriesIndex] == LimitYToSegment.ClampToSegment)
 			{
 				float segmentBottom = segmentTop + segmentHeight;
 				for (int j = 0; j < screenPoints.Length; j++)
@@ -4503,16 +4503,16 @@ namespace ElvaRo.WinForms.Charting
 
 		private void SetPointSeriesLine(MultiSeriesCommonProperties layout, GDIMultiseriesProperties mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointDouble2D[] dataPoints)
 		{
-			float segmentTop = mapping.aobcc[seriesIndex];
-			float segmentHeight = mapping.aobcd[seriesIndex];
+			float segmentTop = mapping.SegmentTop[seriesIndex];
+			float segmentHeight = mapping.SegmentHeight[seriesIndex];
 			PointFloatRD[] screenPoints = new PointFloatRD[dataPoints.Length];
-			this.m_chart.m_viewXY.nihqs(0, dataPoints, segmentTop, segmentHeight, mapping.aobce[seriesIndex], mapping.aobcf[seriesIndex], mapping.aobcg[seriesIndex], mapping.aobch[seriesIndex], ref screenPoints);
+			this.m_chart.m_viewXY.nihqs(0, dataPoints, segmentTop, segmentHeight, mapping.XAxisMin[seriesIndex], mapping.XAxisMax[seriesIndex], mapping.XAxis[seriesIndex], mapping.YAxis[seriesIndex], ref screenPoints);
 			ColorRD[] colors = new ColorRD[screenPoints.Length];
 			for (int i = 0; i < seriesCount; i++)
 			{
 				colors[i] = layout.Color[seriesIndex];
 			}
-			if (mapping.aobci[seriesIndex] == LimitYToSegment.ClampToSegment)
+			if (mapping.LimitStyle[seriesIndex] == LimitYToSegment.ClampToSegment)
 			{
 				float segmentBottom = segmentTop + segmentHeight;
 				for (int j = 0; j < screenPoints.Length; j++)

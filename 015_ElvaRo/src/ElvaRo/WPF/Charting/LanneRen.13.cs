@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (usePalette)
                                 {
-                                    this.rbjjl(paletteX, paletteY, markerX, markerY, roundItem, layoutInfo.TitleFont, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.TextWidth, ref layoutInfo.Origin, ref layoutInfo.ContentOrigin, ref layoutInfo.ItemOrigin, entries, texts, polar, true);
+                                    this.AddSurfaceTitleCompact(paletteX, paletteY, markerX, markerY, roundItem, layoutInfo.TitleFont, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.TextWidth, ref layoutInfo.Origin, ref layoutInfo.ContentOrigin, ref layoutInfo.ItemOrigin, entries, texts, polar, true);
                                 }
                                 else
                                 {

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting
       {
         if (dir != 1 && phase != 2)
         {
-          this.rbjxw(xAxis);
+          this.ResetIntensitySizeInGPU(xAxis);
         }
         this.DrawHighLowSeriesOfAxis(xAxis, yMinView, yMaxView, dir, viewValue, phase);
         if (this.m_viewXY.m_listStockStickSeries.Count > 0)

@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting
                                 if (item is IntensityGridSeries || item is IntensityMeshSeries)
                                 {
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
-                                    rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, intensitySeries,
+                                    AddSurfaceTitleCompact(scaleX, scaleY, checkBoxX, checkBoxY, intensitySeries,
                                         legendBox.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
                                         intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries),
                                         intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox, false);
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting
                                     // Layers have no visible flag, contour width or wireframe
                                     // color here. They always pass visible, width 0, white and
                                     // PalettedByY.
-                                    rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, layer,
+                                    AddSurfaceTitleCompact(scaleX, scaleY, checkBoxX, checkBoxY, layer,
                                     legendBox.m_layoutInfo.TitleFont, true, layer.m_bShowTextInLegendBox,
                                     0.0, ColorRD.White,
                                     SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
     {
         internal void AddPersistentIntensity(PersistentSeriesRenderingLayerBase layer)
         {
-            if (m_rd != null && m_rd.IsUsingGPU() && rbjac == ChartRenderMode.Advanced)
+            if (m_rd != null && m_rd.IsValidDevice() && rbjac == LightningChart.dkalw.rbkes)
             {
                 if (layer is PersistentSeriesRenderingIntensityLayer)
                 {
@@ -30,15 +30,15 @@ namespace ElvaRo.WPF.Charting
 
                     // A target that still exists but no longer matches the current size is
                     // released first, so the check below recreates it at the new size.
-                    if (pLayer.m_renderTargetIntensity >= 0)
-                        if (!m_rd.IsRenderTargetLost(pLayer.m_renderTargetIntensity))
-                            if (!m_rd.RenderTargetSizeMatches(pLayer.m_renderTargetIntensity, rbixd, rbixc))
-                                SeriesComponentHelper.ReleaseSizeHelperMem(this, ref pLayer.m_renderTargetIntensity); // Size changed? Must create a new one.
+                    if (pLayer.rblsz >= 0)
+                        if (!m_rd.IsTextureDisposed(pLayer.rblsz))
+                            if (!m_rd.TextureSizeMatch(pLayer.rblsz, rbixd, rbixc))
+                                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref pLayer.rblsz); // Size changed? Must create a new one.
 
                     // A released, never created or lost target is recreated at the current size
                     // before any drawing into it.
-                    if (pLayer.m_renderTargetIntensity < 0 || m_rd.IsRenderTargetLost(pLayer.m_renderTargetIntensity))
-                        pLayer.m_renderTargetIntensity = m_rd.CreateRenderTarget(rbixd, rbixc);
+                    if (pLayer.rblsz < 0 || m_rd.IsTextureDisposed(pLayer.rblsz))
+                        pLayer.rblsz = m_rd.CreateRenderTargetTexture(rbixd, rbixc);
 
                     if (pLayer.m_bUseEncodeEffect)
                     {
@@ -50,34 +50,34 @@ namespace ElvaRo.WPF.Charting
                         // When the device is unavailable, nothing is drawn this frame; only the
                         // output target may be released and the clip rectangle restored so later
                         // drawing is not clipped to the wrong area.
-                        if (!m_rd.IsDeviceAvailable())
+                        if (!m_rd.CurrentEffectLoaded())
                         {
-                            if ((!m_rd.IsColoringPersistent()) && (!m_rd.IsColoringAmbient()))
-                                if ((layer.m_rtargetOutput >= 0) && (m_iRenderEngine == 9))
-                                    SeriesComponentHelper.ReleaseSizeHelperMem(this, ref layer.m_rtargetOutput);
+                            if ((!m_rd.UseAuxSurface()) && (!m_rd.UseSaveSurface()))
+                                if ((layer.rbeqa >= 0) && (m_iRenderEngine == 9))
+                                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref layer.rbeqa);
 
                             m_rd.SetClipRect(rbjfv);
                             return;
                         }
 
-                        m_rd.SetRenderTarget(0, ref pLayer.m_renderTargetIntensity, false);
+                        m_rd.SetRenderTarget(0, ref pLayer.rblsz, false);
 
                         if (pLayer.m_bUseBeginSceneEndScene == true)
-                            m_rd.BeginScene(false);
+                            m_rd.StartDrawingFrame(false);
 
                         // The intensity target is cleared before the history texture is blended
                         // in, so only the decayed history and new traces remain.
-                        m_rd.ClearRenderTarget(layer.m_defaultrendertarget, 0.0f, 0);
+                        m_rd.Clear(layer.rbltf, 0.0f, 0);
 
-                        m_rd.SetEffectTexture(StringTable.Get(79999), pLayer.m_lastRenderTarget);
-                        m_rd.SetEffectTexture(StringTable.Get(79980), pLayer.m_intensityDecodeOut);
+                        m_rd.CurrentEffectSetTexture(StringTable.Get(79999), pLayer.rbfbk);
+                        m_rd.CurrentEffectSetTexture(StringTable.Get(79980), pLayer.rblsy);
                         m_rd.CurrentEffectSetTechnique(StringTable.Get(79890));
 
                         m_rd.CurrentEffectSetValue(StringTable.Get(79924), (float)pLayer.m_dHistoryIntensityFactor);
 
                         // The palette must have at least one sorted step here; an empty step list
                         // throws on the index.
-                        double maxValue = pLayer.m_palette.m_sortedSteps[pLayer.m_palette.m_sortedSteps.Count - 1].m_dMaxValue;
+                        double maxValue = pLayer.m_palette.rblhf[pLayer.m_palette.rblhf.Count - 1].m_dMaxValue;
                         double minValue = pLayer.m_palette.m_dMinValue;
                         double valueNew = pLayer.m_dNewTraceIntensity;
 
@@ -96,44 +96,44 @@ namespace ElvaRo.WPF.Charting
 
                         m_rd.CurrentEffectCommitChanges();
 
-                        m_rd.ActivateEffect();
+                        m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectBeginPass(0);
                     }
                     else
                     {
-                        m_rd.SetRenderTarget(0, ref pLayer.m_renderTargetIntensity, false);
+                        m_rd.SetRenderTarget(0, ref pLayer.rblsz, false);
 
                         if (pLayer.m_bUseBeginSceneEndScene == true)
-                            m_rd.BeginScene(false);
+                            m_rd.StartDrawingFrame(false);
 
-                        m_rd.ClearRenderTarget(layer.m_defaultrendertarget, 0.0f, 0);
+                        m_rd.Clear(layer.rbltf, 0.0f, 0);
                     }
 
                     // When m_iRenderEngine is 9 the texture is drawn one pixel smaller in each direction;
                     // ResetIntensitySizeInGPU applies the same one-pixel margin.
                     if (m_iRenderEngine == 9)
-                        m_rd.DrawTexture(layer.m_lastRenderTarget, 0, 0, width - 1, height - 1);
+                        m_rd.DrawTexture(layer.rbfbk, 0, 0, width - 1, height - 1);
                     else
-                        m_rd.DrawTexture(layer.m_lastRenderTarget, 0, 0, width, height);
+                        m_rd.DrawTexture(layer.rbfbk, 0, 0, width, height);
 
                     // Effect pass and effect are closed in the reverse order they were opened
                     // above.
                     if (pLayer.m_bUseEncodeEffect)
                     {
                         m_rd.CurrentEffectEndPass();
-                        m_rd.DeactivateEffect();
+                        m_rd.CurrentEffectEnd();
                     }
 
                     if (pLayer.m_bUseBeginSceneEndScene == true)
                         m_rd.EndScene();
 
                     // Now tilt the render targets around in circle
-                    int tmp = pLayer.m_lastRenderTarget;
+                    int tmp = pLayer.rbfbk;
                     // Swap the two intensity targets so the frame just drawn becomes next frame's
                     // history source and the old history target gets reused as the next write
                     // target; this keeps two targets alive instead of allocating one per frame.
-                    pLayer.m_lastRenderTarget = pLayer.m_renderTargetIntensity;
-                    pLayer.m_renderTargetIntensity = tmp;
+                    pLayer.rbfbk = pLayer.rblsz;
+                    pLayer.rblsz = tmp;
                 }
                 else if (m_iRenderEngine == 9)
                 {
@@ -142,11 +142,11 @@ namespace ElvaRo.WPF.Charting
 
                 // Drawing returns to the layer's output target whether or not this layer is an
                 // intensity layer.
-                m_rd.SetRenderTarget(0, ref layer.m_rtargetOutput, false);
+                m_rd.SetRenderTarget(0, ref layer.rbeqa, false);
 
-                if ((m_iRenderEngine == 9) && !m_rd.IsColoringPersistent() && !m_rd.IsColoringAmbient())
-                    if (0 <= layer.m_rtargetOutput)
-                        SeriesComponentHelper.ReleaseSizeHelperMem(this, ref layer.m_rtargetOutput);
+                if ((m_iRenderEngine == 9) && !m_rd.UseAuxSurface() && !m_rd.UseSaveSurface())
+                    if (0 <= layer.rbeqa)
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref layer.rbeqa);
 
                 m_rd.SetClipRect(rbjfv);
             }
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
 
         internal void DrawClippedSeries(List<PointLineSeriesBase> seriesList, AxisX pAxisX)
         {
-            if ((m_rd != null) && (rbjac == ChartRenderMode.Advanced))
+            if ((m_rd != null) && (rbjac == LightningChart.dkalw.rbkes))
             {
                 if (pAxisX != null)
                 {
@@ -173,18 +173,18 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Stock series are drawn twice: first for the secondary axis index 1, then
                         // for the primary index 0.
-                        DrawClippedStock(highLowList, 1, pAxisX.m_dMinimum, 0, pAxisX.m_dMinimum, pAxisX.m_dMaximum);
-                        DrawClippedStock(highLowList, 0, pAxisX, pAxisX.m_dMinimum, pAxisX.m_dMaximum, true, 1);
+                        RenderHighLowSeries(highLowList, 1, pAxisX.m_dMinimum, 0, pAxisX.m_dMinimum, pAxisX.m_dMaximum);
+                        RenderHighLowSeries(highLowList, 0, pAxisX, pAxisX.m_dMinimum, pAxisX.m_dMaximum, true, 1);
                     }
 
                     if (nonhighLowList.Count > 0)
                     {
                         // The reversal state is taken for axis index 0 and passed to the
                         // secondary-axis pass.
-                        bool bXAxisInverted = pAxisX.IsReversed(0);
+                        bool bXAxisInverted = pAxisX.HasScaleBreaksInRange(0);
 
-                        DrawClippedNonStock(nonhighLowList, 1, pAxisX.m_dMinimum, 0, pAxisX.m_dMinimum, pAxisX.m_dMaximum, bXAxisInverted);
-                        DrawClippedNonStock(nonhighLowList, 0, pAxisX, pAxisX.m_dMinimum, pAxisX.m_dMaximum, true, 1, -1);
+                        RenderPointLineSeries(nonhighLowList, 1, pAxisX.m_dMinimum, 0, pAxisX.m_dMinimum, pAxisX.m_dMaximum, bXAxisInverted);
+                        DrawPointLineSeries(nonhighLowList, 0, pAxisX, pAxisX.m_dMinimum, pAxisX.m_dMaximum, true, 1, -1);
                     }
                 }
             }
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting
         private int GetMaxEffectSteps()
         {
             int nMaxEffectSteps = 0;
-            foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_aLayers)
+            foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_listPersistentRenderingLayers)
             {
                 if (layer is PersistentSeriesRenderingIntensityLayer)
                 {
@@ -217,13 +217,13 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void ResetIntensitySizeInGPU(AxisX pAxisX)
         {
-            if (m_viewXY.m_aLayers != null)
+            if (m_viewXY.m_listPersistentRenderingLayers != null)
             {
                 int nMaxEffectSteps = GetMaxEffectSteps();
 
-                foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_aLayers)
+                foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_listPersistentRenderingLayers)
                 {
-                    if (layer.m_axisX == pAxisX)
+                    if (layer.rbkqe == pAxisX)
                         ResetIntensitySizeInGPU(layer, nMaxEffectSteps);
                 }
             }
@@ -248,12 +248,12 @@ namespace ElvaRo.WPF.Charting
                     PersistentSeriesRenderingIntensityLayer pLayer = (PersistentSeriesRenderingIntensityLayer)layer;
                     // Decoding needs both the flag and an existing decode target; a negative index
                     // means no target exists.
-                    bUseDecode = pLayer.m_bUseDecodeEffect && !(pLayer.m_intensityDecodeOut < 0);
+                    bUseDecode = pLayer.m_bUseDecodeEffect && !(pLayer.rblsy < 0);
                 }
 
                 int width = layer.m_iWidth;
                 int height = layer.m_iHeight;
-                int lastSourceTarget = layer.m_lastRenderTarget;
+                int lastSourceTarget = layer.rbfbk;
                 // When both blur and decoding are on, decoding goes into an intermediate target
                 // first and the blur is applied afterwards when copying that target back.
                 bAAAfter = bAntiAliasing && bUseDecode;
@@ -267,22 +267,22 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The current device target is remembered so it can be restored after the
                         // intermediate decode pass.
-                        tempSourceRenderTargetOut = m_rd.GetDeviceRenderTarget();
+                        tempSourceRenderTargetOut = m_rd.GetRenderTarget();
 
-                        if (!m_rd.RenderTargetSizeMatches(pLayer.m_renderTargetIntensity, rbixd, rbixc))
-                            SeriesComponentHelper.ReleaseSizeHelperMem(this, ref pLayer.m_renderTargetIntensity);
-                        if (pLayer.m_renderTargetIntensity == -1 || m_rd.IsRenderTargetLost(pLayer.m_renderTargetIntensity))
-                            pLayer.m_renderTargetIntensity = m_rd.CreateRenderTarget(rbixd, rbixc);
+                        if (!m_rd.TextureSizeMatch(pLayer.rblsz, rbixd, rbixc))
+                            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref pLayer.rblsz);
+                        if (pLayer.rblsz == -1 || m_rd.IsTextureDisposed(pLayer.rblsz))
+                            pLayer.rblsz = m_rd.CreateRenderTargetTexture(rbixd, rbixc);
 
-                        m_rd.SetRenderTarget(0, ref pLayer.m_renderTargetIntensity, false);
-                        m_rd.ClearRenderTarget(pLayer.m_defaultrendertarget, 0.0f, 0);
+                        m_rd.SetRenderTarget(0, ref pLayer.rblsz, false);
+                        m_rd.Clear(pLayer.rbltf, 0.0f, 0);
                     }
 
                     m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { iNumOfPaletteSteps }));
 
                     m_rd.CurrentEffectSetTechnique(StringTable.Get(79863));
 
-                    SetEffectsPaletteStepsToColorPalette(pLayer.m_palette, false);
+                    UpdatePaletteColorsInternal(pLayer.m_palette, false);
 
                     // Continuous = 1 .. Steps = 0
                     int continuous = 1;
@@ -295,10 +295,10 @@ namespace ElvaRo.WPF.Charting
                     m_rd.CurrentEffectSetValue(StringTable.Get(79771), (float)pLayer.m_palette.m_dMinValue);
                     // The palette must have at least one sorted step; its last step's maximum is
                     // the top of the color range.
-                    m_rd.CurrentEffectSetValue(StringTable.Get(79796), (float)pLayer.m_palette.m_sortedSteps[pLayer.m_palette.m_sortedSteps.Count - 1].m_dMaxValue);
+                    m_rd.CurrentEffectSetValue(StringTable.Get(79796), (float)pLayer.m_palette.rblhf[pLayer.m_palette.rblhf.Count - 1].m_dMaxValue);
 
                     m_rd.CurrentEffectCommitChanges();
-                    m_rd.ActivateEffect();
+                    m_rd.CurrentEffectBegin();
                     m_rd.CurrentEffectBeginPass(0);
 
                     int myMargin = (m_iRenderEngine == 9) ? 1 : 0;
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.DrawTexture(lastSourceTarget, 0, 0, width, height);
 
                     m_rd.CurrentEffectEndPass();
-                    m_rd.DeactivateEffect();
+                    m_rd.CurrentEffectEnd();
 
                     if (bAAAfter)
                     {
@@ -330,13 +330,13 @@ namespace ElvaRo.WPF.Charting
                     m_rd.CurrentEffectSetValue(StringTable.Get(79699), 1.0f / rbixc);
 
                     m_rd.CurrentEffectCommitChanges();
-                    m_rd.ActivateEffect();
+                    m_rd.CurrentEffectBegin();
                     m_rd.CurrentEffectBeginPass(0);
                 }
 
                 int textureshowtemp = lastSourceTarget;
                 if (bAAAfter)
-                    textureshowtemp = ((PersistentSeriesRenderingIntensityLayer)layer).m_renderTargetIntensity;
+                    textureshowtemp = ((PersistentSeriesRenderingIntensityLayer)layer).rblsz;
 
                 // Without decoding the raw texture is shown directly; with decoding but no blur
                 // the decode pass already drew the result, so nothing more is drawn.
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting
                 if (bAntiAliasing)
                 {
                     m_rd.CurrentEffectEndPass();
-                    m_rd.DeactivateEffect();
+                    m_rd.CurrentEffectEnd();
                 }
 
                 // Marks that this layer's texture has reached the back buffer at least once.
@@ -365,11 +365,11 @@ namespace ElvaRo.WPF.Charting
 
         internal void ResetTextures()
         {
-            if ((m_viewXY != null) && (m_viewXY.m_aLayers != null))
+            if ((m_viewXY != null) && (m_viewXY.m_listPersistentRenderingLayers != null))
             {
-                foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_aLayers)
+                foreach (PersistentSeriesRenderingLayerBase layer in m_viewXY.m_listPersistentRenderingLayers)
                 {
-                    layer.FreeMemory();
+                    layer.rblth();
                 }
             }
         }

@@ -56,11 +56,11 @@ namespace ElvaRo.WPF.Charting
             // refresh, or the axis is blinking. Blink changes the color on every frame, so a
             // blinking axis is rebuilt on every call.
             if (axis.m_recreateGraphicsDeviceIndepentDrawData || axis.m_drawDataBackground2 == null || 
-                (axis.m_title != null && axis.m_title.m_bRefreshDraw) || 
+                (axis.m_title != null && axis.m_title.m_bForceRedraw) || 
                 (axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink) || 
                 bAxisSharesView)
             {
-                BoxCorners bBox = rbiwc.GetBoundingBox();
+                Views.View3D.BoundBox3D bBox = rbiwc.GetViewBoundBox();
 
                 // Cached text is cleared before the rebuild. Title and units are only re-created
                 // when visible, so a hidden title or units is returned as null rather than as a
@@ -84,8 +84,8 @@ namespace ElvaRo.WPF.Charting
                 int argbAxis = axis.m_axisColor.ToArgb();
                 // Both nibs start in the drag-nib color. Only the nib under the mouse, or the one
                 // being dragged, is recolored below.
-                int argbHighlightBeginNib = axis.m_axisDragNib.m_color.ToArgb();
-                int argbHighlightEndNib = axis.m_axisDragNib.m_color.ToArgb();
+                int argbHighlightBeginNib = axis.m_axisDragNib.m_colorRD.ToArgb();
+                int argbHighlightEndNib = axis.m_axisDragNib.m_colorRD.ToArgb();
                 int iNibSize = 6;
                 double dSpanAxis = 0;
 
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Every blinking axis adds one to the active effect count during its
                         // rebuild.
-                        m_iActiveEffectCount++;
+                        rbixa++;
 
                         // The begin and end nibs are never highlighted together, and neither is
                         // highlighted while the whole axis is dragged. The axis line is not
@@ -122,16 +122,16 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (bMouseOverBeginNib && axis.m_eInteractionModeX2 != Axis3DBase.AxisDragMode.Scroll)
                         {
-                            argbHighlightBeginNib = DefaultColors.SimpleHighlightGradient.ToArgb();
+                            argbHighlightBeginNib = InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient).ToArgb();
                         }
                         else if (bMouseOverEndNib && axis.m_eInteractionModeX2 != Axis3DBase.AxisDragMode.Scroll)
                         {
-                            argbHighlightEndNib = DefaultColors.SimpleHighlightGradient.ToArgb();
+                            argbHighlightEndNib = InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient).ToArgb();
                         }
                         if (bMouseOverAxis && axis.m_eInteractionModeX2 != Axis3DBase.AxisDragMode.ScaleMaximum &&
                             axis.m_eInteractionModeX2 != Axis3DBase.AxisDragMode.ScaleMinimum)
                         {
-                            argbAxis = DefaultColors.SimpleHighlightGradient.ToArgb();
+                            argbAxis = InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient).ToArgb();
                         }
                     }
                 }
@@ -228,10 +228,10 @@ namespace ElvaRo.WPF.Charting
 
                     if (axis2.m_location == AxisXLocation3D.TopFront)
                     {
-                        vAxisLeft = bBox.FTL;
-                        vAxisRight = bBox.FTR;
-                        fCoordAxisTopLeftY = bBox.FTL.Y;
-                        fCoordAxisTopLeftZ = bBox.FTL.Z;
+                        vAxisLeft = bBox.LeftTopNear;
+                        vAxisRight = bBox.RightTopNear;
+                        fCoordAxisTopLeftY = bBox.LeftTopNear.Y;
+                        fCoordAxisTopLeftZ = bBox.LeftTopNear.Z;
 
                         if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
@@ -278,10 +278,10 @@ namespace ElvaRo.WPF.Charting
                     }
                     else if (axis2.m_location == AxisXLocation3D.TopBack)
                     {
-                        vAxisLeft = bBox.BTL;
-                        vAxisRight = bBox.BTR;
-                        fCoordAxisTopLeftY = bBox.BTL.Y;
-                        fCoordAxisTopLeftZ = bBox.BTL.Z;
+                        vAxisLeft = bBox.LeftTopFar;
+                        vAxisRight = bBox.RightTopFar;
+                        fCoordAxisTopLeftY = bBox.LeftTopFar.Y;
+                        fCoordAxisTopLeftZ = bBox.LeftTopFar.Z;
 
                         if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
@@ -328,10 +328,10 @@ namespace ElvaRo.WPF.Charting
 
                     else if (axis2.m_location == AxisXLocation3D.BottomFront)
                     {
-                        vAxisLeft = bBox.FBL;
-                        vAxisRight = bBox.FBR;
-                        fCoordAxisTopLeftY = bBox.FBL.Y;
-                        fCoordAxisTopLeftZ = bBox.FBL.Z;
+                        vAxisLeft = bBox.LeftBottomNear;
+                        vAxisRight = bBox.RightBottomNear;
+                        fCoordAxisTopLeftY = bBox.LeftBottomNear.Y;
+                        fCoordAxisTopLeftZ = bBox.LeftBottomNear.Z;
 
                         if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
@@ -376,10 +376,10 @@ namespace ElvaRo.WPF.Charting
                     }
                     else if (axis2.m_location == AxisXLocation3D.BottomBack)
                     {
-                        vAxisLeft = bBox.BBL;
-                        vAxisRight = bBox.BBR;
-                        fCoordAxisTopLeftY = bBox.BBL.Y;
-                        fCoordAxisTopLeftZ = bBox.BBL.Z;
+                        vAxisLeft = bBox.LeftBottomFar;
+                        vAxisRight = bBox.RightBottomFar;
+                        fCoordAxisTopLeftY = bBox.LeftBottomFar.Y;
+                        fCoordAxisTopLeftZ = bBox.LeftBottomFar.Z;
 
                         if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
@@ -431,10 +431,10 @@ namespace ElvaRo.WPF.Charting
 
                         if (axis2.m_location == AxisYLocation3D.FrontLeft)
                         {
-                            vAxisLeft = bBox.FBL;
-                            vAxisRight = bBox.FTL;
-                            fCoordAxisLeftX = bBox.FTL.X;
-                            fCoordAxisTopLeftZ = bBox.FTL.Z;
+                            vAxisLeft = bBox.LeftBottomNear;
+                            vAxisRight = bBox.LeftTopNear;
+                            fCoordAxisLeftX = bBox.LeftTopNear.X;
+                            fCoordAxisTopLeftZ = bBox.LeftTopNear.Z;
 
                             if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
                             {
@@ -479,10 +479,10 @@ namespace ElvaRo.WPF.Charting
                         }
                         else if (axis2.m_location == AxisYLocation3D.FrontRight)
                         {
-                            vAxisLeft = bBox.FBR;
-                            vAxisRight = bBox.FTR;
-                            fCoordAxisLeftX = bBox.FTR.X;
-                            fCoordAxisTopLeftZ = bBox.FTR.Z;
+                            vAxisLeft = bBox.RightBottomNear;
+                            vAxisRight = bBox.RightTopNear;
+                            fCoordAxisLeftX = bBox.RightTopNear.X;
+                            fCoordAxisTopLeftZ = bBox.RightTopNear.Z;
 
                             if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
                             {
@@ -527,10 +527,10 @@ namespace ElvaRo.WPF.Charting
                         }
                         else if (axis2.m_location == AxisYLocation3D.BackLeft)
                         {
-                            vAxisLeft = bBox.BBL;
-                            vAxisRight = bBox.BTL;
-                            fCoordAxisLeftX = bBox.BTL.X;
-                            fCoordAxisTopLeftZ = bBox.BTL.Z;
+                            vAxisLeft = bBox.LeftBottomFar;
+                            vAxisRight = bBox.LeftTopFar;
+                            fCoordAxisLeftX = bBox.LeftTopFar.X;
+                            fCoordAxisTopLeftZ = bBox.LeftTopFar.Z;
 
                             if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
                             {
@@ -575,10 +575,10 @@ namespace ElvaRo.WPF.Charting
                         }
                         else if (axis2.m_location == AxisYLocation3D.BackRight)
                         {
-                            vAxisLeft = bBox.BBR;
-                            vAxisRight = bBox.BTR;
-                            fCoordAxisLeftX = bBox.BTR.X;
-                            fCoordAxisTopLeftZ = bBox.BTR.Z;
+                            vAxisLeft = bBox.RightBottomFar;
+                            vAxisRight = bBox.RightTopFar;
+                            fCoordAxisLeftX = bBox.RightTopFar.X;
+                            fCoordAxisTopLeftZ = bBox.RightTopFar.Z;
 
                             if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
                             {
@@ -630,10 +630,10 @@ namespace ElvaRo.WPF.Charting
 
                         if (axis2.m_location == AxisZLocation3D.TopLeft)
                         {
-                            vAxisLeft = bBox.FTL;
-                            vAxisRight = bBox.BTL;
-                            fCoordAxisLeftX = bBox.FTL.X;
-                            fCoordAxisTopLeftY = bBox.FTL.Y;
+                            vAxisLeft = bBox.LeftTopNear;
+                            vAxisRight = bBox.LeftTopFar;
+                            fCoordAxisLeftX = bBox.LeftTopNear.X;
+                            fCoordAxisTopLeftY = bBox.LeftTopNear.Y;
 
                             if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
                             {
@@ -680,10 +680,10 @@ namespace ElvaRo.WPF.Charting
                         // branch, so the result is the same.
                         if (axis2.m_location == AxisZLocation3D.TopRight)
                         {
-                            vAxisLeft = bBox.FTR;
-                            vAxisRight = bBox.BTR;
-                            fCoordAxisLeftX = bBox.FTR.X;
-                            fCoordAxisTopLeftY = bBox.FTR.Y;
+                            vAxisLeft = bBox.RightTopNear;
+                            vAxisRight = bBox.RightTopFar;
+                            fCoordAxisLeftX = bBox.RightTopNear.X;
+                            fCoordAxisTopLeftY = bBox.RightTopNear.Y;
 
                             if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
                             {
@@ -730,10 +730,10 @@ namespace ElvaRo.WPF.Charting
 
                         if (axis2.m_location == AxisZLocation3D.BottomLeft)
                         {
-                            vAxisLeft = bBox.FBL;
-                            vAxisRight = bBox.BBL;
-                            fCoordAxisLeftX = bBox.FBL.X;
-                            fCoordAxisTopLeftY = bBox.FBL.Y;
+                            vAxisLeft = bBox.LeftBottomNear;
+                            vAxisRight = bBox.LeftBottomFar;
+                            fCoordAxisLeftX = bBox.LeftBottomNear.X;
+                            fCoordAxisTopLeftY = bBox.LeftBottomNear.Y;
 
                             if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
                             {
@@ -778,10 +778,10 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (axis2.m_location == AxisZLocation3D.BottomRight)
                         {
-                            vAxisLeft = bBox.FBR;
-                            vAxisRight = bBox.BBR;
-                            fCoordAxisLeftX = bBox.FBR.X;
-                            fCoordAxisTopLeftY = bBox.FBR.Y;
+                            vAxisLeft = bBox.RightBottomNear;
+                            vAxisRight = bBox.RightBottomFar;
+                            fCoordAxisLeftX = bBox.RightBottomNear.X;
+                            fCoordAxisTopLeftY = bBox.RightBottomNear.Y;
 
                             if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
                             {
@@ -986,7 +986,7 @@ namespace ElvaRo.WPF.Charting
                 // the projected screen endpoints, so tick density follows the on-screen length.
                 if (axis.m_bAutoDivSpacing && !bAxisLogScale && !axis.m_bCustomTicksEnabled)
                 {
-                    axis.m_aTickValuesMajor0 = axis.CalculateAutoMajorTicks(screenCoordTickMin, screenCoordTickMax, out strLabelString);
+                    axis.m_aTickValuesMajor0 = axis.GetDivisionValues(screenCoordTickMin, screenCoordTickMax, out strLabelString);
 
                     // now calculate time/label formats
                     if (axis.m_bAutoFormatLabels)
@@ -1000,7 +1000,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     // get max label occupation in pixels
-                    string strMax = axis.GetAxisMaxValueString();
+                    string strMax = axis.GetMaxLabelText();
                     // The widest label is projected onto the screen axis direction and rounded. A
                     // projection of 37.6 gives 38.
                     RectangleRD recString = rbjbe(strMax, m_sLabelsFont);
@@ -1138,7 +1138,7 @@ namespace ElvaRo.WPF.Charting
                     // ticks, so fewer vertices may be filled.
                     if (axis.m_dMinimum <= dValue && dValue <= axis.m_dMaximum)
                     {
-                        fPosInMap = axis.ValueToCoordW(dValue, dSpanAxis);
+                        fPosInMap = axis.ValueToCoordinate(dValue, dSpanAxis);
 
                         // Only the coordinate along this axis changes per tick. The other two stay
                         // at the edge values set above.
@@ -1172,7 +1172,7 @@ namespace ElvaRo.WPF.Charting
                             // Tick, Grid and Both styles change the tick length by the custom
                             // length minus the major tick length. Other styles get the default end
                             // points but write no vertices.
-                            if (tempTick != null && (tempTick.m_style == CustomTickStyle.Both || tempTick.m_style == CustomTickStyle.Tick || tempTick.m_style == CustomTickStyle.Grid))
+                            if (tempTick != null && (tempTick.m_style == CustomTickStyle.TickAndGrid || tempTick.m_style == CustomTickStyle.Tick || tempTick.m_style == CustomTickStyle.Grid))
                             {
                                 if (axis.m_dimension == AxisDimension3D.X)
                                 {
@@ -1357,11 +1357,11 @@ namespace ElvaRo.WPF.Charting
                             PointFloat labelPoint = new PointFloat(drawDispl.X, drawDispl.Y);
 
                             RectangleRD rectLabel = rbjbe(strLabently, m_sLabelsFont);
-                            PointFloat drawOffset = CalculateLabelEllipseAlignedCenter(labelPoint, vDrawHorzAlign, rectLabel, (float)dAngle);
+                            ElvaRo.RenderingDefinitions.PointFloat drawOffset = GetLabelEdgePosition(labelPoint.ToRenderingType(), vDrawHorzAlign.ToRenderingType(), rectLabel, (float)dAngle);
 
                             axis.m_drawDataBackgroundMajors.Add(new BatchTextDrawItem(axis,
                                 null,
-                                strLabently, drawOffset.ToRenderingType(),
+                                strLabently, drawOffset,
                                 m_sLabelsFont, axis.m_labelsFontColor,
                                 Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
                                 axis.m_dLabelsAngle, ref rectZero));
@@ -1402,7 +1402,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Minor tick values come from the major ticks just computed, so this must run
                     // after the major tick step.
-                    axis.m_drawDataBackgroundD = MakeMinorTicksFromMajorTicks(axis.m_aTickValuesMajor0, axis);
+                    axis.m_drawDataBackgroundD = AddMinorTick2List(axis.m_aTickValuesMajor0, axis);
 
 
                     int aTickValueCount2 = axis.m_drawDataBackgroundD.Length;
@@ -1417,7 +1417,7 @@ namespace ElvaRo.WPF.Charting
                         dValue2 = axis.m_drawDataBackgroundD[i];
                         if (axis.m_dMinimum <= dValue2 && dValue2 <= axis.m_dMaximum)
                         {
-                            fPosInMap = axis.ValueToCoordW(dValue2, dSpanAxis);
+                            fPosInMap = axis.ValueToCoordinate(dValue2, dSpanAxis);
 
                             if (axis.m_dimension == AxisDimension3D.X)
                                 fCoordAxisLeftX = fPosInMap;
@@ -1499,7 +1499,7 @@ namespace ElvaRo.WPF.Charting
                         ref axis.m_title.m_rectTextMeasured);
 
 
-                    axis.m_title.m_dTitleDrawAngle = fAngle;
+                    axis.m_title.m_rotationAngle = fAngle;
                     // The draw rectangle is centered on the label point: x 300 with width 80 gives
                     // X 260.
                     axis.m_title.m_rectDraw.X = (int)(drawOffset.X - axis.m_title.m_rectTextMeasured.Width / 2);
@@ -1571,7 +1571,7 @@ namespace ElvaRo.WPF.Charting
                 axis.m_drawDataBackgroundReverse = ddDragNibEnd;
                 if (axis.m_title != null)
                 {
-                    axis.m_title.m_bRefreshDraw = false;
+                    axis.m_title.m_bForceRedraw = false;
                 }
             }
 
@@ -1581,8 +1581,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     // The title color is reset on every call, even without a rebuild, so the mouse
                     // highlight follows the current hover state.
-                    if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.m_mousedObject.Item == axis.m_title)
-                        axis.m_drawDataX1.m_color = MouseTitleHighlightColor(axis.m_title);
+                    if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.mibMouseOn.Item == axis.m_title)
+                        axis.m_drawDataX1.m_color = rbjwa(axis.m_title);
                     else
                         axis.m_drawDataX1.m_color = axis.m_title.m_color;
                 }
@@ -1600,7 +1600,7 @@ namespace ElvaRo.WPF.Charting
             m_rd.SetRenderState<BlendOption>(RenderState.SourceBlend, BlendOption.SourceAlpha);
 
 
-            EnableShading(false);
+            SetSpecularEnabled(false);
             m_rd.DrawWith3DDrawData(axis.m_drawDataBackground2);
             if (axis.m_bAllowMouseScaling)
             {
@@ -1634,7 +1634,7 @@ namespace ElvaRo.WPF.Charting
                     axis.m_title.m_rectTextMeasured.Width,
                     axis.m_title.m_rectTextMeasured.Height);
 
-                DrawRectFillRotatedBordered(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_drawDataX1.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+                FillShape(rInflatedRect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_drawDataX1.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
             }
 
             if (axis.m_drawDataX2 != null && axis.m_units != null)
@@ -1650,7 +1650,7 @@ namespace ElvaRo.WPF.Charting
                     axis.m_units.m_rectTextMeasured.Width,
                     axis.m_units.m_rectTextMeasured.Height);
 
-                DrawRectFillRotatedBordered(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_drawDataX2.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+                FillShape(rInflatedRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_drawDataX2.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
             }
 
             // After any 2D background, the 3D view and projection matrices and the z-buffer are
@@ -1662,7 +1662,7 @@ namespace ElvaRo.WPF.Charting
                 m_rd.SetRenderState<ZBufferType>(RenderState.ZEnable, ZBufferType.UseZBuffer);
                 m_rd.SetRenderState(RenderState.ZWriteEnable, true);
             }
-            EnableShading(true);
+            SetSpecularEnabled(true);
             // These are the axis's own cached objects. The next rebuild clears or replaces them.
             labelTexts = axis.m_drawDataBackgroundMajors;
             titleText = axis.m_drawDataX1;

@@ -45,6 +45,12 @@ namespace ElvaRo.WPF.Charting
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwi;
 		internal int rbixa;
 
+		// Feature numbers the partial files compare (016 LightningChart.Fields): the function-key mapping
+		// gives F11 -> FeatureNumberViewPie3D, F12 -> FeatureNumberViewSmith, and the 3D passes compare
+		// the first with the engine's DirectX version (11).
+		private const int FeatureNumberViewPie3D = 11;
+		private const int FeatureNumberViewSmith = 12;
+
 		// The blink fill of map regions and its colour (016's m_fillBlinkOnMap, m_colorFillBlinkOnMap).
 		internal Fill rbiww;
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwk;

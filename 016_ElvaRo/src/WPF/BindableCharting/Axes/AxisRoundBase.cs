@@ -866,12 +866,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				axisObj.m_labelsFontRef = null;
 			}
 			axisObj.m_labelsFontRef = newValue;
-			axisObj.m_labelsFont = axisObj.m_labelsFontRef.ToSharedFont();
+			axisObj.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axisObj.m_labelsFontRef);
 			// Tick text height is re-measured only when a renderer and MeasureText are available.
 			// Otherwise the previous height is kept.
-			if (RenderTools.HasRenderer(axisObj.m_chart, false) && axisObj.m_chart.MeasureText != null && axisObj.m_labelsFont != null)
+			if (axisObj.m_chart.m_rd != null && axisObj.m_chart.m_measureString != null && axisObj.m_labelsFont != null)
 			{
-				axisObj.m_iTicktextHeight = (int)axisObj.m_chart.MeasureText(
+				axisObj.m_iTicktextHeight = (int)axisObj.m_chart.m_measureString(
 					StringTable.Get(97708),
 					axisObj.m_labelsFont)
 				.Height;
@@ -1224,7 +1224,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_title.m_color = ChartTools.CalcColor(m_title.m_colorUI);
 
 			// Labels
-			m_labelsFont = m_labelsFontRef.ToSharedFont();
+			m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_labelsFontRef);
 		}
 
 		/// <summary>
@@ -1322,7 +1322,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				updatedAnything = true;
 				m_ViewBase = sender as ViewRoundBase;
-				DrawCenter = m_ViewBase.m_pointViewCenter;
+				DrawCenter = m_ViewBase.DrawingCenter;
 			}
 
 			if (bInvalidateAll)
@@ -1341,7 +1341,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_title?.Dispose();
 
 			// create
-			m_title = new RoundAxisTitle(this, RoundTitleLocation.Outside);
+			m_title = new RoundAxisTitle(this);
 
 			// apply defaults
 			m_title.m_strTitleText = StringTable.Get(97444);
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			ChartTools.AssignColor(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			// The second assignment replaces the default title color with a version blended with
 			// black at 50.
-			Color newColor = ChartTools.CalcColor(m_title.m_color.Blend(ColorRD.FromArgb(200, 0, 0, 0), 50));
+			Color newColor = ChartTools.CalcColor(m_title.m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0), 50));
 			ChartTools.AssignColor(ref m_title.m_colorUI, newColor, ref m_title.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
@@ -1363,7 +1363,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_title.SetCurrentValue(RoundAxisTitle.ColorProperty, m_title.m_colorUI);
 			m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
-			m_title.m_shadow.m_offset.ApplyCurrentValues();
+			m_title.m_shadow.m_offset.UpdateDPValues();
 			m_title.SetCurrentValue(RoundAxisTitle.RadialOffsetPercentageProperty, m_title.m_iRadialOffsetPercentage);
 			m_title.SetCurrentValue(RoundAxisTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
 			SetCurrentValue(TitleProperty, m_title);
@@ -1373,7 +1373,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_units?.Dispose();
 
 			// create
-			m_units = new RoundAxisTitle(this, RoundTitleLocation.Inside);
+			m_units = new RoundAxisTitle(this);
 
 			// apply defaults
 			m_units.m_strTitleText = StringTable.Get(97455);
@@ -1417,10 +1417,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// The grid uses the default grid-line color at one third of its alpha. Example: alpha
 			// 255 becomes 85 with integer division.
 			Color newColor = ChartTools.CalcColor(ColorRD.FromArgb(
-				DefaultColors.GridLine.A / 3,
-				DefaultColors.GridLine.R,
-				DefaultColors.GridLine.G,
-				DefaultColors.GridLine.B));
+				m_gridOptionsAngular.m_color.A / 3,
+				m_gridOptionsAngular.m_color.R,
+				m_gridOptionsAngular.m_color.G,
+				m_gridOptionsAngular.m_color.B));
 
 			ChartTools.AssignColor(ref m_gridOptionsAngular.m_colorUI, newColor, ref m_gridOptionsAngular.m_color);
 			m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
@@ -1482,7 +1482,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_iMarginOuter = marginOuter;
 			m_bIsAxisDrawDataDirty = true;
 			m_bIsAngularAxisDrawDataDirty = true;
-			m_ViewBase?.ReArrangeAxes();
 			return true;
 		}
 		/// <summary>
@@ -1506,22 +1505,21 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 		}
 		/// <summary>
-		/// Tick location moves labels inside or outside the circle, so the view layout is
-		/// re-arranged.
+		/// Tick location moves labels inside or outside the circle, so the axis draw data is
+		/// rebuilt.
 		/// </summary>
 		private bool SetTickMarkLocation(RoundGridTickmarkLocation tickMarkLocation)
 		{
 			if (m_tickMarkLocation != tickMarkLocation)
 			{
 				m_tickMarkLocation = tickMarkLocation;
-				m_ViewBase?.ReArrangeAxes();
 				m_bIsAngularAxisDrawDataDirty = true;
 				return true;
 			}
 			return false;
 		}
 		/// <summary>
-		/// Thickness also enters the layout margins, so the view layout is re-arranged.
+		/// Thickness also enters the layout margins, so the axis draw data is rebuilt.
 		/// </summary>
 		private bool SetAxisThickness(int thickness)
 		{
@@ -1530,7 +1528,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return false;
 			}
 			m_iAxisThickness = thickness;
-			m_ViewBase?.ReArrangeAxes();
 			m_bIsAngularAxisDrawDataDirty = true;
 			return true;
 		}
@@ -1639,9 +1636,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				// Calculate height of ticks
 				if (m_labelsFont != null
 					&& m_chart.m_rd != null
-					&& m_chart.MeasureText != null)
+					&& m_chart.m_measureString != null)
 				{
-					m_rectTextMeasured = m_chart.MeasureText(
+					m_rectTextMeasured = m_chart.m_measureString(
 					StringTable.Get(97501),
 					m_labelsFont);
 				}
@@ -1706,7 +1703,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// </summary>
 		internal void MeasureTickTextHeight()
 		{
-			m_iTicktextHeight = (int)m_chart.MeasureText(
+			m_iTicktextHeight = (int)m_chart.m_measureString(
 				StringTable.Get(97487),
 				m_labelsFont)
 			.Height;
@@ -1842,7 +1839,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 			double magicScaler = 1;
 			SharedFont labelsFont = m_labelsFont;
-			m_rectTextMeasured = m_chart.MeasureText(
+			m_rectTextMeasured = m_chart.m_measureString(
 				StringTable.Get(97507),
 				labelsFont);
 			// The drag ring used for hit-testing lies inside the circle for Inside ticks and
@@ -2099,7 +2096,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 							}
 						}
 
-						RectangleRD size = m_chart.MeasureText(tickText, labelsFont);
+						RectangleRD size = m_chart.m_measureString(tickText, labelsFont);
 						SizeFloat sizeTextSize = size.Size;
 						RectangleRD rect2 = m_chart.m_rd.GetRotatedTextBounds(
 							sizeTextSize,

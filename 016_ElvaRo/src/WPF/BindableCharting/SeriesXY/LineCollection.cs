@@ -18,17 +18,15 @@ using System.IO;
 using System.Threading.Tasks;
 
 using VariableBuffer = global::ElvaRo.RenderingEngine.DrawData;
-using VariableBufferGroup = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
-using SegmentMarkerCollection = global::jjkqy;
+using VariableBufferGroup = ElvaRo.WPF.BindableCharting.PagedDrawData;
+using SegmentMarkerCollection = ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
 using RenderHelper = ElvaRo.Common.InternalExtensions.InternalExtensions;
-using Pattern = global::jjkmw;
-using AntiAliasing = global::LineAntialias;
-using AxisSegmentRange = global::tasqq;
-using ParallelSettings = global::jjkim;
+using AxisSegmentRange = ElvaRo.WPF.BindableCharting.AxisRange;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {
     using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Line collection. Just a bunch of lines, going from point A to B. This is not a polyline.
     /// </summary>
@@ -117,7 +115,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         public static readonly DependencyProperty StatisticsProperty =
             DependencyProperty.Register("Statistics", typeof(LineSeriesStat), typeof(LineCollection),
             new PropertyMetadata(default(LineSeriesStat),
-            new PropertyChangedCallback(UserInteractiveObject.mtwms)));
+            new PropertyChangedCallback(UserInteractiveObject.ReadOnlyChanged)));
 
         /// <summary>
         /// Gets statistics of the series. This is a dependency property.
@@ -184,11 +182,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [NonSerialized]
         internal VariableBuffer m_bufContextStrokeHighlightOff;
         [NonSerialized]
-        internal VariableBuffer m_bufContextStrokeHighlightOn;
+        internal VariableBuffer m_ddLines1;
         [NonSerialized]
-        internal SegmentMarkerCollection m_polyLineHighlightOff;
+        internal SegmentMarkerCollection m_ddLines0GDI;
         [NonSerialized]
-        internal SegmentMarkerCollection m_polyLineHighlightOn;
+        internal SegmentMarkerCollection m_ddLines1GDI;
         [NonSerialized]
         internal VariableBuffer m_bufContextPointHighlightOff;
         [NonSerialized]
@@ -224,7 +222,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// Line draw data. Not serializable.
         /// </summary>
         [NonSerialized]
-        internal List<VariableBufferGroup> m_listPointsCacheHighlightOff =
+        internal List<VariableBufferGroup> m_ddLines0 =
             new List<VariableBufferGroup>();
         /// <summary>
         /// Line draw data is invalidated.
@@ -286,7 +284,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             // Non-serialized fields are not restored, so the buffer list and the lock are rebuilt
             // here. Without them, drawing and Lines_Changed would hit null.
-            m_listPointsCacheHighlightOff = new List<VariableBufferGroup>();
+            m_ddLines0 = new List<VariableBufferGroup>();
             m_lineSegmentsLock = new object();
         }
 
@@ -319,18 +317,18 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
                 // Disposes the buffers first, then nulls every field in both paths, so that a
                 // finalizer-path call leaves no references behind.
-                VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
-                VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
-                m_listPointsCacheHighlightOff.DisposeAllAndClear();
+                VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOff);
+                VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOn);
+                m_ddLines0.DisposeAllAndClear();
                 RenderHelper.NullSafeDispose(m_bufContextStrokeHighlightOff);
-                VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
-                if (m_polyLineHighlightOff != null)
+                VariableBuffer.DisposeAndNull(ref m_ddLines1);
+                if (m_ddLines0GDI != null)
                 {
-                    m_polyLineHighlightOff.Dispose();
+                    m_ddLines0GDI.Dispose();
                 }
-                if (m_polyLineHighlightOn != null)
+                if (m_ddLines1GDI != null)
                 {
-                    m_polyLineHighlightOn.Dispose();
+                    m_ddLines1GDI.Dispose();
                 }
             }
 
@@ -338,11 +336,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_lineStyle = null;
             m_bufContextPointHighlightOff = null;
             m_bufContextPointHighlightOn = null;
-            m_listPointsCacheHighlightOff = null;
+            m_ddLines0 = null;
             m_bufContextStrokeHighlightOff = null;
-            m_bufContextStrokeHighlightOn = null;
-            m_polyLineHighlightOff = null;
-            m_polyLineHighlightOn = null;
+            m_ddLines1 = null;
+            m_ddLines0GDI = null;
+            m_ddLines1GDI = null;
 
             base.Dispose(disposing);
         }
@@ -621,7 +619,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         private void UpdateTitle(SeriesTitle m)
         {
-            mtvbr(ref m_title, m);
+            SetMember(ref m_title, m, this);
         }
 
         private void UpdateLineStyle(LineStyle o)
@@ -734,16 +732,16 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
 
             // Detect if pointer is over line segments.
-            foreach (VariableBufferGroup value in m_listPointsCacheHighlightOff)
+            foreach (VariableBufferGroup value in m_ddLines0)
             {
-                if (value.mtwti(x, y, m_chart.m_rd))
+                if (value.IsPointInside(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
             }
 
             // Detect if pointer is over marker (only center annotation point).
-            if (m_chart.m_rd.IsMouseOverDrawData(m_bufContextStrokeHighlightOn, x, y))
+            if (m_chart.m_rd.IsMouseOverDrawData(m_ddLines1, x, y))
             {
                 return true;
             }
@@ -754,7 +752,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <summary>
         /// Finds the data point nearest to the given position.
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat position, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
+        // IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
+        {
+            PointDouble2D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);
+            screenCoordinates = coord.ToChartType();
+            return value;
+        }
+
+        private PointDouble2D GetNearestDataPointRD(PointFloat position, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
         {
             // Snaps either to the nearest end point in pixels or, through muaoj, to the nearest
             // point along a segment. Both results stay NaN when no segment qualifies.
@@ -769,8 +775,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // Only segments inside the X range of the axis segment under the pointer are
             // considered. Without such a range the cursor gets NaN, just as it does for an empty
             // or hidden series.
-            int segmentIndex = m_axisX.muddq(position.X);
-            AxisSegmentRange range = m_axisX.mudej((int)position.X, (int)position.Y, segmentIndex, false);
+            int segmentIndex = m_axisX.GetSweepPageIndexFromCoordinate(position.X);
+            AxisSegmentRange range = m_axisX.GetAxisRangeOnPoint((int)position.X, (int)position.Y, segmentIndex, false);
             if (range == null)
             {
                 nearestCoord = new PointFloat(float.NaN, float.NaN);
@@ -799,7 +805,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     // Adds 0.5 and truncates to round the value to the nearest pixel column. On a
                     // reversed axis one pixel is taken off so the pixel matches the drawn line.
-                    float coordX = m_axisX.mtyav(ax, false, range) + 0.5f;
+                    float coordX = m_axisX.ValueToCoordNonDPI(ax, false, range) + 0.5f;
                     if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
@@ -810,7 +816,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         PointFloat pointA;
                         pointA.X = (int)coordX;
-                        pointA.Y = (float)Math.Floor(m_axisY.mtyav(ay) + 0.5);
+                        pointA.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(ay) + 0.5);
                         float distA = MathRoutines.RelativeDistanceOfPoints(position, pointA);
                         // Uses <= so that when distances tie, the later end point wins. B is
                         // tested after A, so B wins over A of the same segment.
@@ -823,7 +829,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         }
                     }
 
-                    coordX = m_axisX.mtyav(bx, false, range) + 0.5f;
+                    coordX = m_axisX.ValueToCoordNonDPI(bx, false, range) + 0.5f;
                     if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
@@ -832,7 +838,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         PointFloat pointB;
                         pointB.X = (int)coordX;
-                        pointB.Y = (float)Math.Floor(m_axisY.mtyav(by) + 0.5);
+                        pointB.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(by) + 0.5);
                         float distB = MathRoutines.RelativeDistanceOfPoints(position, pointB);
                         if (distB <= minDistance)
                         {
@@ -846,7 +852,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 else
                 {
                     bool isOver;
-                    muaoj(position, ref minDistance, ref nearest, ref nearestValue, ax, ay, bx, by, range, m_bLimitYToStackSegment, out isOver, false);
+                    UpdateClosestDistance(position, ref minDistance, ref nearest, ref nearestValue, ax, ay, bx, by, range, m_bLimitYToStackSegment, out isOver, false);
                 }
             }
 
@@ -918,15 +924,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     continue;
                 }
 
-                aPoints[n].m_X = m_aLineSegments[i].AX;
-                aPoints[n].m_Y = m_aLineSegments[i].AY;
-                // Tag keeps the source segment index. CalculateSegmentAngles uses it to look back
-                // at the data values when the two pixels coincide.
-                aPoints[n++].Tag = i;
-
-                aPoints[n].m_X = m_aLineSegments[i].BX;
-                aPoints[n].m_Y = m_aLineSegments[i].BY;
-                aPoints[n++].Tag = i;
+                // Tag keeps the source segment index.
+                aPoints[n++] = new PointDouble2D(m_aLineSegments[i].AX, m_aLineSegments[i].AY, i);
+                aPoints[n++] = new PointDouble2D(m_aLineSegments[i].BX, m_aLineSegments[i].BY, i);
             }
 
             // Nothing to draw when every segment was filtered out, and the draw-data flags are
@@ -953,119 +953,52 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             ev.ValuesToCoords(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
-            // Finds the buffer group for the current X axis segment, or creates one. Each X axis
-            // segment keeps its own group of line buffers.
-            int index = -1;
-            if (0 < m_listPointsCacheHighlightOff.Count)
+            // Line colour and width; a highlighted collection is drawn 2 wider, mixed 50% toward the
+            // simple highlight gradient or (Blink) the chart's blink colour, as PolygonSeries does.
+            ColorRD color = m_lineStyle.m_color;
+            float width = (float)m_lineStyle.m_dWidth;
+            if (IsHighlighted())
             {
-                for (int i = 0; i < m_listPointsCacheHighlightOff.Count; i++)
+                if (m_mouseHighlight == Highlight.Blink)
                 {
-                    if (m_listPointsCacheHighlightOff[i].Contains(m_axisX.m_activeAxisRange))
+                    m_chart.m_iActiveEffectCount++;
+                    color = color.CalculateGradient(m_chart.m_colorBlinkGradient, 50.0);
+                }
+                else
+                {
+                    color = color.CalculateGradient(RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                }
+                width += 2;
+            }
+            VariableBuffer dd = m_chart.m_rd.MakeLineDrawData(aPointsCoords, true, width,
+              (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
+              (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, color.ToArgb(),
+              m_lineStyle.m_enumJointMitering, false, false);
+
+            if (yAxisIndex == 0)
+            {
+                // Each X axis range (scale break page) keeps its own page of draw data.
+                int index = -1;
+                for (int i = 0; i < m_ddLines0.Count; i++)
+                {
+                    if (m_ddLines0[i].Contains(m_axisX.m_activeAxisRange))
                     {
                         index = i;
                         break;
                     }
                 }
-            }
-
-            if (index < 0)
-            {
-                m_listPointsCacheHighlightOff.Add(new VariableBufferGroup(m_axisX.m_activeAxisRange));
-                index = m_listPointsCacheHighlightOff.Count - 1;
-            }
-
-            float[] angele = CalculateSegmentAngles(aPointsCoords, aPoints);
-
-            // draw line
-            if (IsHighlighted())
-            {
-                RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
-
-                // Highlighted segments are drawn 2 units wider than the line style width.
-                float dx = 0;
-                if (m_mouseHighlight == Highlight.Blink)
+                if (index < 0)
                 {
-                    dx = 2;
+                    m_ddLines0.Add(new VariableBufferGroup(m_axisX.m_activeAxisRange));
+                    index = m_ddLines0.Count - 1;
                 }
-                else
-                {
-                    RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
-                    dx = 2;
-                }
-
-                if (yAxisIndex == 0)
-                {
-                    // A buffer flagged by mttro is dropped and not reused, so a new one is created
-                    // by mudwc.
-                    if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.IsDisposed)
-                    {
-                        m_bufContextStrokeHighlightOff = null;
-                    }
-                    // Only the first group reuses the buffer kept in muafv. Other groups always
-                    // get a fresh buffer.
-                    VariableBuffer first = (index == 0) ? m_bufContextStrokeHighlightOff : null;
-                    m_chart.m_rd.PointStroke(ref first, aPointsCoords, angele,
-                      (float)(m_lineStyle.m_dWidth + dx),
-                      (Pattern)m_lineStyle.m_enumPattern,
-                      m_lineStyle.m_iPatternScale,
-                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.m_color.mtssf());
-
-                    m_listPointsCacheHighlightOff[index].mtwyz(first);
-                    if (index == 0)
-                    {
-                        m_bufContextStrokeHighlightOff = first;
-                    }
-                }
-                else
-                {
-                    if (m_bufContextStrokeHighlightOn != null && m_bufContextStrokeHighlightOn.IsDisposed)
-                    {
-                        m_bufContextStrokeHighlightOn = null;
-                    }
-                    m_chart.m_rd.PointStroke(ref m_bufContextStrokeHighlightOn, aPointsCoords, angele,
-                      (float)(m_lineStyle.m_dWidth + dx),
-                      (Pattern)m_lineStyle.m_enumPattern,
-                      m_lineStyle.m_iPatternScale,
-                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.m_color.mtssf());
-                }
+                m_ddLines0[index].DisposeAndClear();
+                m_ddLines0[index].AddDrawData(dd);
             }
             else
             {
-                if (yAxisIndex == 0)
-                {
-                    if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.IsDisposed)
-                    {
-                        m_bufContextStrokeHighlightOff = null;
-                    }
-                    VariableBuffer first = (index == 0) ? m_bufContextStrokeHighlightOff : null;
-                    m_chart.m_rd.PointStroke(ref first, aPointsCoords, angele,
-                      (float)m_lineStyle.m_dWidth,
-                      (Pattern)m_lineStyle.m_enumPattern,
-                      m_lineStyle.m_iPatternScale,
-                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.m_color.mtssf());
-
-                    m_listPointsCacheHighlightOff[index].mtwyz(first);
-                    if (index == 0)
-                    {
-                        m_bufContextStrokeHighlightOff = first;
-                    }
-                }
-                else
-                {
-                    if (m_bufContextStrokeHighlightOn != null && m_bufContextStrokeHighlightOn.IsDisposed)
-                    {
-                        m_bufContextStrokeHighlightOn = null;
-                    }
-                    m_chart.m_rd.PointStroke(ref m_bufContextStrokeHighlightOn, aPointsCoords, angele,
-                      (float)m_lineStyle.m_dWidth,
-                      (Pattern)m_lineStyle.m_enumPattern,
-                      m_lineStyle.m_iPatternScale,
-                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.m_color.mtssf());
-                }
+                VariableBuffer.DisposeAndNull(ref m_ddLines1);
+                m_ddLines1 = dd;
             }
 
             // Invalidated nothing remains to be invalidated.
@@ -1133,8 +1066,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat aCoord = ev.ValueToCoordNonDPI(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.ValueToCoordNonDPI(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1150,7 +1083,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     PointFloat b;
                     b.X = bCoord.X;
                     b.Y = bCoord.Y;
-                    if (MathRoutines.PointDistanceFromLine(a, b, po) <= D)
+                    if (MathRoutines.PointDistanceFromLine(a.ToChartType(), b.ToChartType(), po.ToChartType()) <= D)
                     {
                         indexHits.Add(i);
                     }
@@ -1158,7 +1091,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             else
             {
-                Parallel.For(0, count, ParallelSettings.mtpwk, () =>
+                Parallel.For(0, count, ElvaRo.SM.DefaultParallelOptions, () =>
                 {
                     return (new List<int>());
                 }, (i, loop, hits) =>
@@ -1167,8 +1100,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat aCoord = ev.ValueToCoordNonDPI(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.ValueToCoordNonDPI(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1184,7 +1117,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     PointFloat b;
                     b.X = bCoord.X;
                     b.Y = bCoord.Y;
-                    if (MathRoutines.PointDistanceFromLine(a, b, po) <= D)
+                    if (MathRoutines.PointDistanceFromLine(a.ToChartType(), b.ToChartType(), po.ToChartType()) <= D)
                     {
                         hits.Add(i);
                     }
@@ -1236,13 +1169,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     }
                     else
                     {
-                        angels[i] = ChartTools.mtufi((float)(m_aLineSegments[index].BY - m_aLineSegments[index].AY),
+                        angels[i] = (float)Math.Atan2((float)(m_aLineSegments[index].BY - m_aLineSegments[index].AY),
                           (float)(m_aLineSegments[index].BX - m_aLineSegments[index].AX));
                     }
                 }
                 else
                 {
-                    angels[i] = ChartTools.mtufi(aPoints[i * 2 + 1].Y - aPoints[i * 2].Y,
+                    angels[i] = (float)Math.Atan2(aPoints[i * 2 + 1].Y - aPoints[i * 2].Y,
                       aPoints[i * 2 + 1].X - aPoints[i * 2].X);
                 }
             }
@@ -1280,10 +1213,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             int n = 0;
             for (int i = 0; i < iSeg; i++)
             {
-                aPoints[n].m_X = m_aLineSegments[i].AX;
-                aPoints[n++].m_Y = m_aLineSegments[i].AY;
-                aPoints[n].m_X = m_aLineSegments[i].BX;
-                aPoints[n++].m_Y = m_aLineSegments[i].BY;
+                aPoints[n++] = new PointDouble2D(m_aLineSegments[i].AX, m_aLineSegments[i].AY);
+                aPoints[n++] = new PointDouble2D(m_aLineSegments[i].BX, m_aLineSegments[i].BY);
             }
 
             ViewXY ev = (ViewXY)m_owner;
@@ -1302,7 +1233,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    c = m_chart.mtuqh;
+                    c = m_chart.m_colorBlinkGradient;
                     extraThickness = 2;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
@@ -1320,18 +1251,18 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 highlight.m_dWidth = m_lineStyle.m_dWidth + extraThickness;
                 highlight.m_enumPattern = m_lineStyle.m_enumPattern;
                 highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
-                highlight.mtwja = m_lineStyle.mtwja;
+                highlight.m_enumJointMitering = m_lineStyle.m_enumJointMitering;
                 highlight.m_color = m_lineStyle.m_color.CalculateGradient(c, 50);
                 highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 
                 if (yAxisIndex == 0)
                 {
-                    m_polyLineHighlightOff = m_chart.m_rdGDI.mttdo(
+                    m_ddLines0GDI = m_chart.m_rdGDI.MakeLineDrawData(
                       aPointsCoords, true, highlight, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_chart.m_rdGDI.mttdo(
+                    m_ddLines1GDI = m_chart.m_rdGDI.MakeLineDrawData(
                       aPointsCoords, true, highlight, true);
                 }
                 // The temporary style is owned here and disposed once the markers are built.
@@ -1341,12 +1272,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    m_polyLineHighlightOff = m_chart.m_rdGDI.mttdo(
+                    m_ddLines0GDI = m_chart.m_rdGDI.MakeLineDrawData(
                       aPointsCoords, true, m_lineStyle, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_chart.m_rdGDI.mttdo(
+                    m_ddLines1GDI = m_chart.m_rdGDI.MakeLineDrawData(
                       aPointsCoords, true, m_lineStyle, true);
                 }
             }
@@ -1384,12 +1315,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 if (userCleared)
                 {
-                    m_listPointsCacheHighlightOff.DisposeAllAndClear();
-                    VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOff);
+                    m_ddLines0.DisposeAllAndClear();
+                    VariableBuffer.DisposeAndNull(ref m_bufContextStrokeHighlightOff);
                 }
                 else
                 {
-                    foreach (VariableBufferGroup buffers in m_listPointsCacheHighlightOff)
+                    foreach (VariableBufferGroup buffers in m_ddLines0)
                     {
                         foreach (object buffer in buffers.ListDrawData)
                         {
@@ -1400,7 +1331,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                             }
                         }
                     }
-                    m_listPointsCacheHighlightOff.Clear();
+                    m_ddLines0.Clear();
                 }
                 m_bDrawDataDirty0 = true;
             }
@@ -1408,7 +1339,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 if (userCleared)
                 {
-                    VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
+                    VariableBuffer.DisposeAndNull(ref m_ddLines1);
                 }
                 m_bDrawDataDirty1 = true;
             }
@@ -1420,8 +1351,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             FreeDrawData(1, disposing);
             if (m_title != null)
             {
-                m_title.mtznt = RectangleRD.Empty;
-                m_title.mtsnr = RectangleRD.Empty;
+                m_title.m_rectDraw = RectangleRD.Empty;
+                m_title.m_rectTextMeasured = RectangleRD.Empty;
             }
         }
 
@@ -1432,8 +1363,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal override void FreeLegendBoxIconData()
         {
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendBoxIcon);
-            VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
-            VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
+            VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOff);
+            VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOn);
             base.FreeLegendBoxIconData();
         }
 
@@ -1548,7 +1479,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.mtuex(file))
+            if (!ChartTools.FileReadyForAccess(file))
             {
                 return false;
             }
@@ -1557,10 +1488,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             char sepChar;
             char sepCharDot;
-            ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+            ChartTools.GetCSVSeparatorChars(separator, out sepChar, out sepCharDot);
             // Every line must hold exactly four fields: x1, y1, x2, y2. A false return for any
             // line fails the whole load, and Lines is then left unchanged.
-            bool bSuccess = ChartTools.mtufa(file, separator, (line) =>
+            bool bSuccess = ChartTools.LoadFromCSVHelper(file, separator, (line) =>
             {
                 // line is separated by the custom divider
                 string[] pieces = line.Split(sepChar);
@@ -1570,10 +1501,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     return false;
                 }
                 SegmentLine segment = new SegmentLine();
-                segment.AX = ParseCsvDouble(pieces[0]);
-                segment.AY = ParseCsvDouble(pieces[1]);
-                segment.BX = ParseCsvDouble(pieces[2]);
-                segment.BY = ParseCsvDouble(pieces[3]);
+                segment.AX = ParseDouble(pieces[0]);
+                segment.AY = ParseDouble(pieces[1]);
+                segment.BX = ParseDouble(pieces[2]);
+                segment.BY = ParseDouble(pieces[3]);
                 listSegments.Add(segment);
                 return true;
             }).Item1;
@@ -1592,7 +1523,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             // This may fail, but the outcome doesn't matter
-            ChartTools.mtuey(file);
+            ChartTools.DeleteFile(file);
 
             // Open file
             bool result = false;
@@ -1602,7 +1533,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     char sepChar;
                     char sepCharDot;
-                    ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+                    ChartTools.GetCSVSeparatorChars(separator, out sepChar, out sepCharDot);
 
                     // Write column headers
                     writer.WriteLine("x1" + sepChar.ToString() + "y1" + sepChar.ToString() +
@@ -1614,10 +1545,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         SegmentLine segment = m_aLineSegments[i];
                         var strSegment = string.Format("{0}" + sepChar.ToString() + "{1}" + sepChar.ToString() + "{2}" + sepChar.ToString() + "{3}",
-                          ChartTools.mtuei(segment.AX, sepCharDot),
-                          ChartTools.mtuei(segment.AY, sepCharDot),
-                          ChartTools.mtuei(segment.BX, sepCharDot),
-                          ChartTools.mtuei(segment.BY, sepCharDot));
+                          ChartTools.FormatValueForCSV(segment.AX, sepCharDot),
+                          ChartTools.FormatValueForCSV(segment.AY, sepCharDot),
+                          ChartTools.FormatValueForCSV(segment.BX, sepCharDot),
+                          ChartTools.FormatValueForCSV(segment.BY, sepCharDot));
 
                         writer.WriteLine(strSegment);
                     }

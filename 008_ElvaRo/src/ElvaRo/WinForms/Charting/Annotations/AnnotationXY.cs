@@ -1015,7 +1015,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
             }
             RectangleRD t;
-            t = MathRoutines.amzaz(abs);
+            t = MathRoutines.BoundingRectagle(abs);
             for (int i = 0; i < avs.Length; i++)
             {
                 if (t.Contains(avs[i]))

@@ -1222,7 +1222,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             // The projected label size is raised to at least the width and the height, so labels
             // are always spaced by their larger box side.
-            float fLabelSize = tawei.rblgs(labelSize, m_dLabelsAngle, start - end);
+            float fLabelSize = Tools3D.CalculateRectProjectionOnVector(labelSize, m_dLabelsAngle, start - end);
 
             if (fLabelSize < labelSize.Width)
             {

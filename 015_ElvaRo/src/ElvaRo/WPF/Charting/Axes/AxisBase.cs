@@ -2815,6 +2815,16 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
+        /// True for the map coordinate value types (degrees, degrees-minutes-seconds), the value types
+        /// that are neither numbers nor times. AxisX's auto division spacing keeps their label format
+        /// (written from that caller: no flavour declares it).
+        /// </summary>
+        internal bool rbqcx()
+        {
+            return this.m_valueType != AxisValueType.Number && !IsLabelTimeFormat();
+        }
+
+        /// <summary>
         /// Round-trip text of the current range, using a fixed invariant pattern with fractional
         /// ticks and zone offset. If conversion fails, the raw axis numbers are used instead.
         /// </summary>
@@ -3793,6 +3803,26 @@ namespace ElvaRo.WPF.Charting.Axes
             }
         }
 
+        /// <summary>
+        /// Snaps a raw division step up to 1, 2 or 5 times a power of ten. magnitude is the rounded
+        /// decade of the step (AxisX's auto division spacing passes Math.Round(Math.Log10(step))).
+        /// The result is never smaller than the step, so the labels the step was measured for still
+        /// fit. Example: 37 with magnitude 2 gives 50. Written from AxisX's calls: no flavour declares it.
+        /// </summary>
+        internal double rbqdh(double step, int magnitude)
+        {
+            double decade = Math.Pow(10.0, magnitude);
+            double[] multiples = { 0.1, 0.2, 0.5, 1.0, 2.0, 5.0, 10.0 };
+            foreach (double multiple in multiples)
+            {
+                if (step <= multiple * decade)
+                {
+                    return multiple * decade;
+                }
+            }
+            return step;
+        }
+
         internal string CalculateAutolabelsFormatForLogAxis()
         {
             // Numeric log axes always use "G", since tick values can span many decades.
@@ -4360,6 +4390,35 @@ namespace ElvaRo.WPF.Charting.Axes
         internal bool HasClientLabelFormatter()
         {
             return (this.FormatValueLabel != null);
+        }
+
+        /// <summary>
+        /// Adds one decimal place to a label format; AxisX's auto division spacing calls it while the
+        /// step is below 1 or neighbouring labels still print alike. A numeric format gets one more "0"
+        /// after the decimal point ("0" gives "0.0", "0.0" gives "0.00"); a format without a digit
+        /// placeholder stays as it is. A time format gets one more fraction-of-second digit, starting
+        /// from the visible range's time format. Written from AxisX's calls: no flavour declares it.
+        /// </summary>
+        internal string rbqdt(string format, double range)
+        {
+            if (IsLabelTimeFormat())
+            {
+                if (string.IsNullOrEmpty(format) || !format.Contains("f"))
+                {
+                    return GetTimeFormatByVisibleRange(range) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + "f";
+                }
+                return format + "f";
+            }
+            if (string.IsNullOrEmpty(format))
+            {
+                return "0.0";
+            }
+            int lastDigit = format.LastIndexOfAny(new char[] { '0', '#' });
+            if (lastDigit < 0)
+            {
+                return format;
+            }
+            return format.Insert(lastDigit + 1, format.Contains(".") ? "0" : ".0");
         }
         #endregion non-public
         #endregion WelveLio specific internal functions

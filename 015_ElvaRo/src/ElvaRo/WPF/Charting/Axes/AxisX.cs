@@ -735,8 +735,8 @@ namespace ElvaRo.WPF.Charting.Axes
                 RectangleRD rr = m_Chart.rbjbe.Invoke(formatLabel, m_labelsFont);
                 // The width and height come from the rotated bounds, projected onto the x and y
                 // unit vectors.
-                float w = global::tawei.rblgs(rr, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
-                float h = global::tawei.rblgs(rr, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
+                float w = Tools3D.CalculateRectProjectionOnVector(rr, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
+                float h = Tools3D.CalculateRectProjectionOnVector(rr, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
                 return ((int)Math.Ceiling((double)w), (int)Math.Ceiling((double)h));
             }
             return (0, 0);
@@ -1077,7 +1077,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 int coordCount = xCoords.Length;
                 float dipScale = m_Chart.rbjaj;
-                Parallel.For(0, coordCount, global::tavrp.rbegm, (i) =>
+                Parallel.For(0, coordCount, global::ElvaRo.LCMultiThreading.Options, (i) =>
                 {
                     float scaled = dipScale * xCoords[i];
                     if (scaled < 0f)
@@ -1623,7 +1623,7 @@ namespace ElvaRo.WPF.Charting.Axes
             bool hasBars = false;
             ConcurrentBag<BarSeries> barSeriesBag = new ConcurrentBag<BarSeries>();
             object lockObject = new object();
-            Parallel.For(0, seriesCount, global::tavrp.rbegm, (i) =>
+            Parallel.For(0, seriesCount, global::ElvaRo.LCMultiThreading.Options, (i) =>
             {
                 SeriesBaseXY seriesBaseXY = seriesList[i];
                 if (seriesBaseXY.m_bVisible && seriesBaseXY.m_bIncludeInAutoFit)
@@ -1808,7 +1808,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         LineCollection lineCollection = seriesBaseXY as LineCollection;
                         if (!lineCollection.m_stat.StatDataValid)
                         {
-                            lineCollection.rbnrf();
+                            lineCollection.InitializeStat();
                         }
                         ranges[i].Max = lineCollection.m_stat.XMax;
                         ranges[i].Min = lineCollection.m_stat.XMin;
@@ -1855,11 +1855,11 @@ namespace ElvaRo.WPF.Charting.Axes
                                     int groupWidth = 0;
                                     if (barViewOptions.m_enumStacking == BarsStacking.None)
                                     {
-                                        groupWidth = axisY.m_barGroupDataFirst.rbkvk + (axisY.m_barGroupDataFirst.rbkvg.Count - 1) * barViewOptions.m_iBarSpacing;
+                                        groupWidth = axisY.m_barGroupDataFirst.TotalThickness + (axisY.m_barGroupDataFirst.Values.Count - 1) * barViewOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        groupWidth = axisY.m_barGroupDataFirst.rbkvk;
+                                        groupWidth = axisY.m_barGroupDataFirst.TotalThickness;
                                     }
                                     if (groupWidth > leftExtent)
                                     {
@@ -1871,11 +1871,11 @@ namespace ElvaRo.WPF.Charting.Axes
                                     int groupWidth2 = 0;
                                     if (barViewOptions.m_enumStacking == BarsStacking.None)
                                     {
-                                        groupWidth2 = axisY.m_barGroupDataLast.rbkvk + (axisY.m_barGroupDataLast.rbkvg.Count - 1) * barViewOptions.m_iBarSpacing;
+                                        groupWidth2 = axisY.m_barGroupDataLast.TotalThickness + (axisY.m_barGroupDataLast.Values.Count - 1) * barViewOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        groupWidth2 = axisY.m_barGroupDataLast.rbkvk;
+                                        groupWidth2 = axisY.m_barGroupDataLast.TotalThickness;
                                     }
                                     if (groupWidth2 > rightExtent)
                                     {
@@ -2122,7 +2122,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             // Each series is trimmed independently, in parallel.
             Parallel.For(0, count,
-                global::tavrp.rbegm,
+                global::ElvaRo.LCMultiThreading.Options,
                 (k) => DropOldDataOfSeries(seriesList[k], xLimit, limitCoord)
             );
         }
@@ -2145,7 +2145,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         PointLineSeries pointLineSeries = series as PointLineSeries;
                         if (pointLineSeries.m_iPointCount > 0)
                         {
-                            if (pointLineSeries.m_pointsType == ESeriesPointsType.Points)
+                            if (pointLineSeries.m_pointsType == PointsType.Points)
                             {
                                 if (pointLineSeries.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (pointLineSeries.m_iScrollModePointsKeepLevel / 10.0))
                                 {
@@ -2236,7 +2236,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     if (series is PointLineSeries)
                     {
-                        (series as PointLineSeries).rbnfi(this, xLimit);
+                        (series as PointLineSeries).ClipGeometriesAtX(this, xLimit);
                     }
                     else if (series is SampleDataSeries)
                     {
@@ -2256,7 +2256,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     PointLineSeries pointLineSeries2 = series as PointLineSeries;
                     if (pointLineSeries2.m_iPointCount > 0)
                     {
-                        if (pointLineSeries2.m_pointsType == ESeriesPointsType.Points)
+                        if (pointLineSeries2.m_pointsType == PointsType.Points)
                         {
                             if (pointLineSeries2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                             {
@@ -2529,7 +2529,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (m_title.rbnbf.Width < 0f)
                 {
-                    m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureText);
+                    m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureText).ToRenderingType();
                 }
                 m_fTitleHeight = m_title.rbnbf.Height;
             }
@@ -2541,7 +2541,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (m_units.rbnbf.Width < 0f)
                 {
-                    m_units.rbnbf = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureText);
+                    m_units.rbnbf = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureText).ToRenderingType();
                 }
                 m_fUnitsHeight = m_units.rbnbf.Height;
             }
@@ -3552,7 +3552,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 breaksMaximum = scaleBreak.m_dEnd;
                             }
                         }
-                        merged.Add(scaleBreak.rbikj());
+                        merged.Add(scaleBreak.__GetCopy());
                     }
                 }
                 if (0 < merged.Count)
@@ -3724,7 +3724,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 CreateSegments(m_dMinimum, m_dMaximum, out scaleBreaks, out valueRange, out totalGap);
                 global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
                 // m_dValuePerPixel is the value change for one pixel of plot width, with the gaps excluded.
-                m_dValuePerPixel = view.PixelRangeToValueRange(this, 100, 100, (int)(m_Chart.rbkeb - gapsWidth), valueRange) / 100.0;
+                m_dValuePerPixel = view.PixelRangeToValueRange(this, 100, 100, (int)(m_Chart.GraphWidth - gapsWidth), valueRange) / 100.0;
                 offset = m_dValuePerPixel * delta;
                 bool minimumHandled = false;
                 if (minimumBreak != null)

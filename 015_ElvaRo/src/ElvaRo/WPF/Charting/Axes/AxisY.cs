@@ -1603,7 +1603,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         double dFactor = (segmentHeight - 2 * marginPixels) / segmentHeight;
                         m_viewXY.DoZoomByFactor(ptZoomCenter, dFactor, false, true, true,false);
-                        m_viewXY.ResetInteractedObjectState();
+                        m_viewXY.ResetUserInteraction();
                     }
                 }
                 else

@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			if (null == m_Chart)
 				return;
-			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)m_Chart.rbjex, (float)m_Chart.rbjey, m_Chart.rbkeb, m_Chart.rbkec);
+			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)m_Chart.rbjex, (float)m_Chart.rbjey, m_Chart.GraphWidth, m_Chart.GraphHeight);
 			m_results.ClearResults();
 			if (!ChartRect.Contains(point))
 			{

@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		private void SetupValueSettings()
 		{
 			m_valueLabelStyle= new ValueTitle3DBar(this, TitleKind.Value);
-			m_valueLabelStyle.m_shadow.SetParent(m_title);
+			m_valueLabelStyle.m_shadow.SetNewParent(m_title);
 
 			m_valueLabelStyle.m_bVisible = false;
 			m_valueLabelStyle.m_strTitleText = Strings.BarSeries3D_Value;
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			if (m_valueLabelStyle != null) 
 			{
-				m_valueLabelStyle.SetParent(this);
+				m_valueLabelStyle.SetNewParent(this);
 			}
 			else
 			{
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			if (m_title != null) 
 			{
-				m_title.SetParent(this);
+				m_title.SetNewParent(this);
 			}
 			else
 			{
@@ -1174,7 +1174,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			}
 			if (m_material != null)
 			{
-				firstValue = firstValue | m_material.SetParent(this);
+				firstValue = firstValue | m_material.SetNewParent(this);
 			}
 			return firstValue;
 		}

@@ -865,8 +865,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                             // These are positions relative to the axis segment given by top and
                             // height. The mouse pixel offset is added to them directly.
-                            float oldCoordBegin = m_Chart.m_viewXY.GraphPointConvert(0, m_dTempValueBegin, top, height, m_axisX, m_axisY).Y;
-                            float oldCoordEnd = m_Chart.m_viewXY.GraphPointConvert(0, m_dTempValueEnd, top, height, m_axisX, m_axisY).Y;
+                            float oldCoordBegin = m_Chart.m_viewXY.rjsie(0, m_dTempValueBegin, top, height, m_axisX, m_axisY).Y;
+                            float oldCoordEnd = m_Chart.m_viewXY.rjsie(0, m_dTempValueEnd, top, height, m_axisX, m_axisY).Y;
                             int diffInCurMousePosFromBegMousePos = m_iMouseY - m_iSelectingMouseY;
 							if (m_bUseLimits)
 							{
@@ -878,13 +878,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 									if (newCoordBegin < m_dMinLimit)
 									{
 										newBegin = m_dMinLimit;
-										float coordBegin = m_Chart.m_viewXY.GraphPointConvert(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + originalLength;
+										float coordBegin = m_Chart.m_viewXY.rjsie(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + originalLength;
 										newEnd = m_axisY.CoordToValue(coordBegin, top, height);
 									}
 									else if (newCoordEnd > m_dMaxLimit)
 									{
 										newEnd = m_dMaxLimit;
-										float coordEnd = m_Chart.m_viewXY.GraphPointConvert(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - originalLength;
+										float coordEnd = m_Chart.m_viewXY.rjsie(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - originalLength;
 										newBegin = m_axisY.CoordToValue(coordEnd, top, height);
 									}
 									else
@@ -898,13 +898,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 									if (newCoordBegin > m_dMaxLimit)
 									{
 										newBegin = m_dMaxLimit;
-										float coordBegin = m_Chart.m_viewXY.GraphPointConvert(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + originalLength;
+										float coordBegin = m_Chart.m_viewXY.rjsie(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + originalLength;
 										newEnd = m_axisY.CoordToValue(coordBegin, top, height);
 									}
 									else if (newCoordEnd < m_dMinLimit)
 									{
 										newEnd = m_dMinLimit;
-										float coordEnd = m_Chart.m_viewXY.GraphPointConvert(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - originalLength;
+										float coordEnd = m_Chart.m_viewXY.rjsie(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - originalLength;
 										newBegin = m_axisY.CoordToValue(coordEnd, top, height);
 									}
 									else

@@ -114,6 +114,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized] internal object rbnok, rbnol;	// m_ibStaticSurface0/1
 		[NonSerialized] internal object rbnom, rbnon;	// m_ibStaticSurfaceCross0/1
 		[NonSerialized] internal int rbnop;	// m_iVertexStrideSize
+		internal IntensityGridValuesDataOrder rbnow = IntensityGridValuesDataOrder.ColumnsRows;	// m_fastDataOrder (order of the fast data arrays)
 		[NonSerialized] internal int m_staticSurfaceDrawDataType;
 		[NonSerialized] internal List<BatchTextDrawItem> rbnox, rbnoy;	// m_aDDContourLabels0/1
 

@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             float fPixelYGraphTop = 0;
             float fPixelYGraphHeight = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out fPixelYGraphTop, out fPixelYGraphHeight);
-            viewxyu.PointXYConvert(iLayer, aPointsDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
+            viewxyu.rjsih(iLayer, aPointsDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
 
             // One cache item exists per X-axis accuracy key. An item is added on first use, so its
             // index is valid for the stroke calls below.
@@ -662,8 +662,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     double bxiX = m_aLineSegments[i].BX;
                     double bxiY = m_aLineSegments[i].BY;
 
-                    RenderingDefinitions.PointFloat pixelA = viewDone.GraphPointConvert(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
-                    RenderingDefinitions.PointFloat pixelB = viewDone.GraphPointConvert(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
+                    RenderingDefinitions.PointFloat pixelA = viewDone.rjsie(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY).ToRenderingType();
+                    RenderingDefinitions.PointFloat pixelB = viewDone.rjsie(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY).ToRenderingType();
 
                     // Cheap bounding-box rejection, widened by the tolerance, runs before the
                     // exact point-to-line distance.
@@ -714,8 +714,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         double bxiX = m_aLineSegments[i].BX;
                         double bxiY = m_aLineSegments[i].BY;
 
-                        RenderingDefinitions.PointFloat pixelA = viewDone.GraphPointConvert(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
-                        RenderingDefinitions.PointFloat pixelB = viewDone.GraphPointConvert(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
+                        RenderingDefinitions.PointFloat pixelA = viewDone.rjsie(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY).ToRenderingType();
+                        RenderingDefinitions.PointFloat pixelB = viewDone.rjsie(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY).ToRenderingType();
 
                         if (detectPixel.X < pixelA.X - detectionDistance && detectPixel.X < pixelB.X - detectionDistance)
                         {
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_axisY.GetGraphSegmentTopAndHeight(out fPixelYGraphTop, out fPixelYGraphHeight);
 
             RenderingDefinitions.PointFloat[] aPointsFloat = new RenderingDefinitions.PointFloat[aPointDouble.Length];
-            viewxy.PointXYConvert(iLayer, aPointDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
+            viewxy.rjsih(iLayer, aPointDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
 
             if (IsHighlighted())
             {

@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             // graphWidth is the graph width as a fraction of the client width, later scaled into
             // the -1..1 device range by CalculateXOffsetNonPacked.
-            float graphWidth = m_Chart.GraphWidth / m_Chart.rbixd;
+            float graphWidth = (float)m_Chart.GetGraphWidth() / m_Chart.rbixd;
             xFactor = 2.0f / ((float)m_Chart.rbixd);
             float xEdge = m_Chart.rbjex;
 
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_axisY.CoordToValue(y, out yValue, useDIP);
 
                 // Convert test point to internal coordinates.
-                PointFloat pFloatInternal = CommonInternalExtension.ToPointFloat(m_Chart.m_viewXY.GraphPointConvert(xValue, yValue, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY));
+                PointFloat pFloatInternal = m_Chart.m_viewXY.rjsie(xValue, yValue, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
 
                 // Create rect for boundary check (value space).
                 double vMinX, vMinY, vMaxX, vMaxY;
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (GetPointAtIndex(0, ref blockIndex, ref indexToBlockStart, out dataPoint))
                 {
                     var offs = m_dOffset;
-                    ElvaRo.RenderingDefinitions.PointFloat pFloatInternal1 = m_Chart.m_viewXY.GraphPointConvert(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+                    ElvaRo.RenderingDefinitions.PointFloat pFloatInternal1 = m_Chart.m_viewXY.rjsie(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY).ToRenderingType();
                     ElvaRo.RenderingDefinitions.PointFloat pFloatInternal2;
                     bool bNotInView = true;
 
@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // is already carried over.
                         if (bNotInView == false)
                         {
-                            pFloatInternal1 = m_Chart.m_viewXY.GraphPointConvert(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+                            pFloatInternal1 = m_Chart.m_viewXY.rjsie(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY).ToRenderingType();
                         }
                         bNotInView = false;
 
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             }
                         }
 
-                        pFloatInternal2 = m_Chart.m_viewXY.GraphPointConvert(data.m_X, data.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+                        pFloatInternal2 = m_Chart.m_viewXY.rjsie(data.m_X, data.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY).ToRenderingType();
 
                         // The exact test runs in unscaled pixel space, the same space the test
                         // point was converted to.
@@ -1028,10 +1028,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <param name="closestDistance">Set to the maximum float value.</param>
         /// <returns>The data point if found, otherwise structure containing NaNs.</returns>
         /// 
-        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(
-    RC.PointFloat refPos,
+        PointDouble2D IDataCursor<PointDouble2D>.rbrkj(
+    PointFloat refPos,
     DataCursor.DataCursor cursor,
-    out RC.PointFloat screenCoordinates,
+    out PointFloat screenCoordinates,
     out float closestDistance
 )
         {
@@ -1039,20 +1039,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             if (m_bEnableCursorTracking != true)
             {
-                screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                screenCoordinates = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
 
 
             if (m_bVisible == false)
             {
-                screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                screenCoordinates = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
 
             if (m_iPointCount < 1)
             {
-                screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                screenCoordinates = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
 
@@ -1062,7 +1062,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             if (pageIndex < 0)
             {
-                screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                screenCoordinates = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
 
@@ -1096,7 +1096,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             var closestPointInDataSpace = new PointDouble2D(double.NaN, double.NaN); // The closest data point in data space.
 
-            var ss = new RC.PointFloat(float.NaN, float.NaN); // Closest screen position.
+            var ss = new PointFloat(float.NaN, float.NaN); // Closest screen position.
 
             if (cursor.m_bSnapToNearestDataPoint)
             {
@@ -1124,7 +1124,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         break;
 
                     // Calculate where the data point is in screen coordinates.
-                    var screenPosCurrent = viewXY.GraphPointConvert(dataPoint.m_X, dataPoint.m_Y, y, height, m_axisX, m_axisY);
+                    var screenPosCurrent = viewXY.rjsie(dataPoint.m_X, dataPoint.m_Y, y, height, m_axisX, m_axisY);
 
                     // Distance from cursor to this data point.
                     var distCurrent = MathRoutines.DistanceOfPoints(screenPosCurrent, refPos);
@@ -1154,7 +1154,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 if (axisRange == null || m_iPointCount < 1)
                 {
-                    screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                    screenCoordinates = new PointFloat(float.NaN, float.NaN);
                     return new PointDouble2D(double.NaN, double.NaN);
                 }
 
@@ -1181,7 +1181,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         double currentY = c.m_Y;
                         bool rayCrossedRange;
 
-                        UpdateClosestDistance(refPos, ref px, ref ss, ref closestPointInDataSpace, prevX, prevY, currentX, currentY, axisRange, limitYToSegment, out rayCrossedRange, false);
+                        SolveNearestPointOnLine(refPos, ref px, ref ss, ref closestPointInDataSpace, prevX, prevY, currentX, currentY, axisRange, limitYToSegment, out rayCrossedRange, false);
 
                         prevX = currentX;
                         prevY = currentY;

@@ -1071,7 +1071,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				foreach ( RectangleRD	segment in axisX.m_listGraphSegmentBounds )
 				{
-					if ( segment.IsPointOverRectangle( x, y ) )
+					if ( segment.Contains( x, y ) )
 						return	true;
 				}
 
@@ -1637,8 +1637,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				clipRect.Height = segmentHeight;
 			}
 
-			nearest.m_bIsMinVisible = clipRect.IsPointOverRectangle( pnt1 );
-			nearest.m_bIsMaxVisible = clipRect.IsPointOverRectangle( pnt2 );
+			nearest.m_bIsMinVisible = clipRect.Contains( pnt1.ToRenderingType() );
+			nearest.m_bIsMaxVisible = clipRect.Contains( pnt2.ToRenderingType() );
 
 			// When an end lies outside the rectangle, the intersection search gives the new ends.
 			// One hit replaces the outside end, two hits give the chord of a line that passes
@@ -2470,8 +2470,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			minimumPoint = nearest.m_MinimumPoint;
 			maximumPoint = nearest.m_MaximumPoint;
 
-			nearest.m_bIsMinVisible = clipRect.IsPointOverRectangle( minimumPoint );
-			nearest.m_bIsMaxVisible = clipRect.IsPointOverRectangle( maximumPoint );
+			nearest.m_bIsMinVisible = clipRect.Contains( minimumPoint.ToRenderingType() );
+			nearest.m_bIsMaxVisible = clipRect.Contains( maximumPoint.ToRenderingType() );
 
 			if ( !( nearest.m_bIsMinVisible & nearest.m_bIsMaxVisible ) )
 			{

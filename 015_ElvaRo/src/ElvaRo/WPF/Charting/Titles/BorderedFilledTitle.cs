@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             _this.SetBorderInternal(value);
             _this.m_bColorCached = false;//Redraw
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.SetProperty(0u, null);
         }
 
         //OnFillPropertyChanged
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             _this.SetFillInternal(value);
             _this.m_bColorCached = false;//Redraw
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.SetProperty(0u, null);
         }
         #endregion
 

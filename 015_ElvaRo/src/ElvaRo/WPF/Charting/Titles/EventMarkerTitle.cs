@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             _this.m_enumVertAlign = value;
             // Alignment and distance changes report OK without clearing m_bColorCached.
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.SetProperty(0u, null);
         }
 
         //OnHorizontalAlignPropertyChanged
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (_this.m_enumHorizAlign == value) return;
 
             _this.m_enumHorizAlign = value;
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.SetProperty(0u, null);
         }
 
         //OnDistancePropertyChanged
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (_this.m_iDistance == value) return;
 
             _this.m_iDistance = value;
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.SetProperty(0u, null);
         }
         #endregion
 

@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting.Titles
             _this.m_drawPosRD = RectangleRD.Empty;//Redraw
 
             // A font change reports All, a text change reports Draw and a color change reports OK.
-            _this.ChangeReport(ProcessStatus.All, null);
+            _this.SetProperty(65536u, null);
         }
 
         //OnColorPropertyChanged
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting.Titles
             // Only the rendering color is passed on to the internal title.
             _this.m_titleInternal.m_color = _this.m_color;
 
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.SetProperty(0u, null);
         }
 
         //OnTextPropertyChanged
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             _this.m_drawPosRD = RectangleRD.Empty;//Redraw
 
-            _this.ChangeReport(ProcessStatus.Draw, null);
+            _this.SetProperty(65552u, null);
         }
         #endregion
 

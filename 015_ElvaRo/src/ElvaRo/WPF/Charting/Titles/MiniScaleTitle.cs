@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (_this.m_enumAlign == value) return;
 
             _this.m_enumAlign = value;
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.SetProperty(0u, null);
         }
 
         //OnDistancePropertyChanged
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (_this.m_iDistance == value) return;
 
             _this.m_iDistance = value;
-            _this.ChangeReport(ProcessStatus.OK, null);
+            _this.SetProperty(0u, null);
         }
         #endregion
 

@@ -319,8 +319,8 @@ namespace ElvaRo.WPF.Charting.Titles
         }
 
         /// <summary>
-        /// Locking pins the title at the integer centre of anbzg and zeroes anbyn, anbyo, amzbz and
-        /// amzca. Unlocking clears amzco and sets amzcn to NaN on both axes.
+        /// Locking pins the title at the integer centre of anbzg and zeroes anbyn, anbyo, m_itemDragOffsetX and
+        /// m_itemDragOffsetY. Unlocking clears m_bDraggedByUser and sets amzcn to NaN on both axes.
         /// </summary>
         private void SetLockAutoPosition(bool lockPosition)
         {
@@ -329,23 +329,23 @@ namespace ElvaRo.WPF.Charting.Titles
             {
                 anbyn = 0;
                 anbyo = 0;
-                amzbz = 0;
-                amzca = 0;
+                m_itemDragOffsetX = 0;
+                m_itemDragOffsetY = 0;
 
                 // The centre is computed in float and truncated toward zero. For example, X 10 and
                 // Width 31 give 10 + 15.5 = 25.5, which is stored as 25.
-                amzbv = (int)(m_rectDraw.X + m_rectDraw.Width / 2f);
-                amzbw = (int)(m_rectDraw.Y + m_rectDraw.Height / 2f);
-                amzbx = amzbv;
-                amzby = amzbw;
+                m_itemDragStartX = (int)(m_rectDraw.X + m_rectDraw.Width / 2f);
+                m_itemDragStartY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2f);
+                m_iSelectingMouseX = m_itemDragStartX;
+                m_iSelectingMouseY = m_itemDragStartY;
 
                 // Recomputes the same centre with the same truncation, so the drag position and
-                // amzbv/amzbw agree.
+                // m_itemDragStartX/m_itemDragStartY agree.
                 SetItemDragPosition((int)(m_rectDraw.X + m_rectDraw.Width / 2f), (int)(m_rectDraw.Y + m_rectDraw.Height / 2f), false);
             }
             else
             {
-                amzco = false;
+                m_bDraggedByUser = false;
                 m_pointMouseMoveValuePosition = new PointDouble2D(Double.NaN, Double.NaN);
             }
         }

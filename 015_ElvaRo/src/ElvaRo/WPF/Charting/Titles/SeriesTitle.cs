@@ -42,16 +42,16 @@ namespace ElvaRo.WPF.Charting.Titles
         #region Construction
         /// <summary> Constructor. </summary>
         public SeriesTitle()
-            : this(null, ConstructionArgs.amyvo)
+            : this(null, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvo)
+            : this(owner, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting.Titles
             SetCurrentValue(VisibleProperty, m_bVisible);
             SetCurrentValue(TextProperty, m_strTitleText);
             SetCurrentValue(AngleProperty, m_dAngle);
-            SetCurrentValue(ColorProperty, m_color.amwjl());
+            SetCurrentValue(ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
             SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
         }
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting.Titles
             m_shadow.m_offset.m_iY = 1;
             // Each field set above is mirrored into its dependency property so that the property
             // getters report the same values.
-            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.amwjl());
+            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_shadow.m_color));
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_shadow.m_offset.m_iX);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_shadow.m_offset.m_iY);
@@ -157,52 +157,52 @@ namespace ElvaRo.WPF.Charting.Titles
             m_bLockAutoPosition = value;
             if (m_bLockAutoPosition)
             {
-                // With an empty anbzj, locking only sets the flag. No position is captured, and
+                // With an empty m_rectDraw, locking only sets the flag. No position is captured, and
                 // anbyp keeps whatever it held before.
-                if (anbzj != RectangleRD.Empty)
+                if (m_rectDraw != RectangleRD.Empty)
                 {
                     anbyn = 0;
                     anbyo = 0;
-                    amzbz = 0;
-                    amzca = 0;
+                    m_itemDragOffsetX = 0;
+                    m_itemDragOffsetY = 0;
                     // The horizontal centre is shifted one pixel right and truncated by the int
                     // cast. For X 100 and Width 50 this gives 100 + 1 + 25 = 126.
-                    amzbv = (int)(anbzj.X + 1 + anbzj.Width / 2);
-                    amzbw = (int)(anbzj.Y + anbzj.Height / 2);
-                    double y = anbzj.Y + anbzj.Height / 2;
+                    m_itemDragStartX = (int)(m_rectDraw.X + 1 + m_rectDraw.Width / 2);
+                    m_itemDragStartY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2);
+                    double y = m_rectDraw.Y + m_rectDraw.Height / 2;
                     // This replaces the truncated value from the line above with a rounded one, so
-                    // amzbw, and amzby copied from it, hold the rounded centre. For X 100, Width
+                    // m_itemDragStartY, and m_iSelectingMouseY copied from it, hold the rounded centre. For X 100, Width
                     // 50, Y 20 and Height 16 the locked point is (126, 28).
-                    amzbw = (int)Math.Round(y);
-                    amzbx = amzbv;
-                    amzby = amzbw;
+                    m_itemDragStartY = (int)Math.Round(y);
+                    m_iSelectingMouseX = m_itemDragStartX;
+                    m_iSelectingMouseY = m_itemDragStartY;
                     // The screen centre is turned into axis values only for XY series. Other
                     // owners leave anbyp unchanged.
-                    if (amynb is SeriesBaseXY)
+                    if (m_Parent is SeriesBaseXY)
                     {
-                        SeriesBaseXY series = amynb as SeriesBaseXY;
+                        SeriesBaseXY series = m_Parent as SeriesBaseXY;
                         double x2 = 0;
                         double y2 = 0;
                         // The series' own X axis is used first. Without one, the first X axis of
-                        // the view is used, but only when amtbt.amwhn(false) holds and the view
+                        // the view is used, but only when IsValidRef(m_Chart, false) holds and the view
                         // has at least one X axis. If neither applies, x2 stays 0.
                         if (series.m_axisX != null)
                         {
-                            series.m_axisX.CoordToValue(amzbv, out x2, false, false);
+                            series.m_axisX.CoordToValue(m_itemDragStartX, out x2, false, false);
                         }
-                        else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.Count > 0)
+                        else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.Count > 0)
                         {
-                            m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
+                            m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(m_itemDragStartX, out x2, false, false);
                         }
                         // The same fallback applies to Y: the series axis first, then the view's
                         // first Y axis, otherwise 0.
                         if (series.m_axisY != null)
                         {
-                            series.m_axisY.CoordToValue(amzbw, out y2, false);
+                            series.m_axisY.CoordToValue(m_itemDragStartY, out y2, false);
                         }
-                        else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.Count > 0)
+                        else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.Count > 0)
                         {
-                            m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
+                            m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(m_itemDragStartY, out y2, false);
                         }
                         anbyp = new PointDouble(x2, y2);
                     }
@@ -210,23 +210,23 @@ namespace ElvaRo.WPF.Charting.Titles
             }
             else
             {
-                // Unlocking clears amzco and marks the locked data point as unset with NaN in both
+                // Unlocking clears m_bDraggedByUser and marks the locked data point as unset with NaN in both
                 // coordinates.
-                amzco = false;
+                m_bDraggedByUser = false;
                 anbyp = new PointDouble(double.NaN, double.NaN);
             }
         }
         /// <summary> Set item drag position. </summary>
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            // The base drag runs before amzco is set and before the conversion. If the owner is
+            // The base drag runs before m_bDraggedByUser is set and before the conversion. If the owner is
             // not an XY series, the exception is thrown after the base has already applied the
             // move.
             base.SetItemDragPosition(x, y, FinalPosition);
-            amzco = true;
-            if (amynb is SeriesBaseXY)
+            m_bDraggedByUser = true;
+            if (m_Parent is SeriesBaseXY)
             {
-                SeriesBaseXY series = amynb as SeriesBaseXY;
+                SeriesBaseXY series = m_Parent as SeriesBaseXY;
                 double x2 = 0;
                 double y2 = 0;
                 if (series.m_axisX != null)
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Titles
                     // cannot be found leaves its value at 0.
                     series.m_axisX.CoordToValue(x, out x2, false, false);
                 }
-                else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.Count > 0)
+                else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null && m_Chart.m_viewXY.m_listXAxes.Count > 0)
                 {
                     m_Chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
                 }
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 {
                     series.m_axisY.CoordToValue(y, out y2, false);
                 }
-                else if (m_Chart.amwhn(false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.Count > 0)
+                else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listYAxes != null && m_Chart.m_viewXY.m_listYAxes.Count > 0)
                 {
                     m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
                 }
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Charting.Titles
             else
             {
                 // Dragging a title is supported only when its owner is a SeriesBaseXY.
-                throw new Exception("Type of m_owner is not SeriesBaseXY: " + amynb.ToString());
+                throw new Exception("Type of m_owner is not SeriesBaseXY: " + m_Parent.ToString());
             }
         }
         internal override bool SetNewParent(IChartNodeInt parent)
@@ -503,11 +503,11 @@ namespace ElvaRo.WPF.Charting.Titles
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle3D(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvo)
+            : this(owner, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3D(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3D(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -643,11 +643,11 @@ namespace ElvaRo.WPF.Charting.Titles
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle3DBar(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvx)
+            : this(owner, FontUsage.BarSeries3DTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3DBar(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3DBar(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3DBase(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3DBase(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
         }

@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 foreach (MeshModel item in m_listMeshModels)
                 {
-                    item.FreeDiagramStyleMemory();
+                    item.FreeDrawData();
                 }
             }
         }
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 foreach (VolumeModel item in m_listVolumeModels)
                 {
-                    item.FreeDiagramStyleMemory();
+                    item.DeleteModel();
                 }
             }
         }
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 foreach (Polygon3D item in m_listPolygons)
                 {
-                    item.FreeDiagramStyleMemory();
+                    item.InvalidateDrawableObject();
                 }
             }
         }
@@ -820,15 +820,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         internal PointDouble3D GetValueTo3DWorldCoord(Polygon3D polygon, PointDouble3D pointF)
         {
             // A polygon with any unset axis yields PointDouble3D.Empty rather than a position.
-            if (polygon.m_xAxis == null || polygon.m_yAxis == null || polygon.m_zAxis == null)
+            if (polygon.m_axisXUsed == null || polygon.m_axisYUsed == null || polygon.m_axisZUsed == null)
             {
                 return PointDouble3D.Empty;
             }
 
             return new PointDouble3D(
-                polygon.m_xAxis.ConvertValueToPosition(pointF.X, m_dimensions.m_dWidth),
-                polygon.m_yAxis.ConvertValueToPosition(pointF.Y, m_dimensions.m_dHeight),
-                polygon.m_zAxis.ConvertValueToPosition(pointF.Z, m_dimensions.m_dDepth)
+                polygon.m_axisXUsed.ConvertValueToPosition(pointF.X, m_dimensions.m_dWidth),
+                polygon.m_axisYUsed.ConvertValueToPosition(pointF.Y, m_dimensions.m_dHeight),
+                polygon.m_axisZUsed.ConvertValueToPosition(pointF.Z, m_dimensions.m_dDepth)
                 );
         }
 

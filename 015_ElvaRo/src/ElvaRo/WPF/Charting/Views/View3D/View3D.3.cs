@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (sender is Camera3D)
 			{
 				FreeAxesDrawData();
-				FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.View3DPropertyChange);
+				FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 				ResetPerfWallLines();
 
 				drawingStructureChanged = true;
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				ResetPerfWallLines();
 				FreeAllSeriesDrawData(false);
 				FreeMemoryOnlyMeshModels();
-				FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.View3DPropertyChange);
+				FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 				FreeMemoryOnlyPolygons();
 				FreeMemoryOnlyRectangles();
 
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				}
 				else
 				{
-					annotation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Default);
+					annotation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 				}
 			}
 
@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 						if (currentPolygon.m_axisXUsed == axis3D || currentPolygon.m_axisYUsed == axis3D || currentPolygon.m_axisZUsed == axis3D)
 						{
-							currentPolygon.FreeDrawData();
+							currentPolygon.InvalidateDrawableObject();
 						}
 					}
 				}
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 						if (currentModel.m_xAxis == axis3D || currentModel.m_yAxis == axis3D || currentModel.m_zAxis == axis3D)
 						{
-							currentModel.FreeDrawData();
+							currentModel.DeleteModel();
 						}
 					}
 				}
