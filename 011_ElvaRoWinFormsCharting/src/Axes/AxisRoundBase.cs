@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		[NonSerialized]
 		internal RectangleRD m_rectLabelBounds;
 		[NonSerialized]
-		internal ColorRD m_axisColor = (ColorRD)DefaultColors.PolarAxis;
+		internal ColorRD m_axisColor = DefaultColors.PolarAxis.ColorToRD();
 		internal Color m_axisColorUI;
 		internal bool m_bAutoFormatLabels = true;
 		internal int m_iAxisThickness = 4;		
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			CreateUnitsTitle();
 			CreateScaleNib();
 			CreateGridOptionsAngular();
-			DoSetAxisColor(tcwxo.hqdsy(m_axisColor));
+			DoSetAxisColor(ChartExtensions.ToColor(m_axisColor));
 		}
 		/// <summary>
 		/// Construct after deserialization of this object.
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title.m_dAngle = 0;
 			ChartTools.AssignColorUI(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			// The title colour is derived from the default title colour with a dark tint applied.
-			Color cl=tcwxo.hqdsy(m_title.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0), 50));
+			Color cl=ChartExtensions.ToColor(m_title.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0), 50));
 			ChartTools.AssignColorUI(ref m_title.m_colorUI,cl, ref m_title.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
@@ -508,7 +508,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			m_gridOptionsAngular = new GridOptionsAngular(this);
 			// The default grid colour is the major tick colour at one third of its alpha.
-			Color cl = tcwxo.hqdsy(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A/3, DefaultColors.AxisMajorDivTick.R, DefaultColors.AxisMajorDivTick.G, DefaultColors.AxisMajorDivTick.B));
+			Color cl = ChartExtensions.ToColor(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A/3, DefaultColors.AxisMajorDivTick.R, DefaultColors.AxisMajorDivTick.G, DefaultColors.AxisMajorDivTick.B));
 			ChartTools.AssignColorUI(ref m_gridOptionsAngular.m_colorUI, cl, ref m_gridOptionsAngular.m_color);
 			m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
 		}
@@ -1524,7 +1524,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						
 						if (bCustomAngle)
 						{
-							PointFloatRD pointHalfSize = tcwxo.hqdon(textRectSingle);
+							PointFloatRD pointHalfSize = ChartExtensions.SizeAsPoint(textRectSingle);
 							double dTextHeightHalf = pointHalfSize.dwlmt() / 2.0;
 							
 							// For a custom text angle, the radial gap is scaled by how much of the
@@ -1542,7 +1542,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 						if (render.ClampLabelsToView)
 						{
-							RectangleRD clampRect = tcwxo.hqdnu(viewRect, centerX);
+							RectangleRD clampRect = ChartExtensions.Deflate(viewRect, centerX);
 								
 							// A label that does not fit the view is pulled toward the centre until
 							// it fits, using a rectangle shrunk by half the text size on each
@@ -1555,7 +1555,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 								
 								if (!clampRect.jowim(pt))
 								{
-									pt = tcwxo.hqdpk(tcwxo.hqdpj(clampRect, m_ptCenter, pt), pt);
+									pt = ChartExtensions.Nearest(ChartExtensions.GetIntersections(clampRect, m_ptCenter, pt), pt);
 									bTmp = pt.dwlms(m_ptCenter) > Math.Pow(dDotlen, 2);
 								}
 							}
@@ -1567,7 +1567,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			 			ColorRD col = m_gridOptionsAngular.nvjey;
 						if (bTmp)
 						{
-							ElvaRo.RenderingDefinitions.BatchTextDrawItem surfText = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strLabel, pt, tcwxo.hqdrg(labelsFont), col, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, dAngleTextDegrees, ref textRectSingle);
+							ElvaRo.RenderingDefinitions.BatchTextDrawItem surfText = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, strLabel, pt, ChartExtensions.CloneFont(labelsFont), col, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, dAngleTextDegrees, ref textRectSingle);
 							m_angularLabels.Add(surfText);
 						}
 					}

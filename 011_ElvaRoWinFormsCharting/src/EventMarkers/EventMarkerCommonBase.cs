@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             if (onDispose && 0 <= Index)
             {
                 int tmpIndex = Index;
-                tcwxo.hqdqd(m_Chart, ref tmpIndex);
+                ChartExtensions.ReleaseRendererObject(m_Chart, ref tmpIndex);
                 Index = tmpIndex;
             }
 
@@ -551,7 +551,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// <summary>Fill color.</summary>
         [DefaultValue(typeof(Color), "White")]
         [Description("Fill color.")]
-        public System.Drawing.Color Color { get { return (System.Drawing.Color)m_colorRD; } set { setc(value); ExecPropertyChanged(this, this, 0); } }
+        public System.Drawing.Color Color { get { return m_colorRD.ToColor(); } set { setc(value); ExecPropertyChanged(this, this, 0); } }
         /// <summary>Gradient color.</summary>
         [Description("Gradient color.")]
         public System.Drawing.Color GradientColor { get { return m_colorGradientUI; } set { setr(value); ExecPropertyChanged(this, this, 0); } }

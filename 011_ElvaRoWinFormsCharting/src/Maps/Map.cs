@@ -765,7 +765,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			get
 			{
-				return global::tcwxo.hqdsy(this.m_colorSimpleHighlight);
+				return ChartExtensions.ToColor(this.m_colorSimpleHighlight);
 			}
 			set
 			{
@@ -1600,10 +1600,10 @@ namespace ElvaRo.WinForms.Charting.Maps
             bool bDispose = this.nvkjm;
             if (0 <= this.naupo)
             {
-                global::tcwxo.hqdqd(this.m_Chart, ref this.naupo);
+                ChartExtensions.ReleaseRendererObject(this.m_Chart, ref this.naupo);
             }
-            global::tcwxo.hqdqq(this.naupq);
-            global::tcwxo.hqdqq(this.m_listTileLayers);
+            ChartExtensions.FreeAllDrawData(this.naupq);
+            ChartExtensions.FreeAllDrawData(this.m_listTileLayers);
             if (this.m_landOptions != null)
             {
                 this.m_landOptions.mnrke();
@@ -1798,9 +1798,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 				if (this.nvkjj != null)
 				{
-					global::tcwxo.hqdqp(this.nvkjj);
+					ChartExtensions.DisposeItems(this.nvkjj);
 				}
-				global::tcwxo.hqdqp(this.naupq);
+				ChartExtensions.DisposeItems(this.naupq);
 				// An empty array, not null, is left behind, so later length checks do not throw.
 				this.naupq = new MapLayer[0];
 
@@ -1870,7 +1870,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// and an owner exists.
 				if (this.naupo >= 0 && this.m_Chart != null)
 				{
-					global::tcwxo.hqdqd(this.m_Chart, ref this.naupo);
+					ChartExtensions.ReleaseRendererObject(this.m_Chart, ref this.naupo);
 				}
 			}
 			#region Nullify

@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		protected virtual void Construct()
 		{
 			CreateFont();
-			m_colorUI = ChartTools.hqdsy(natja);
+			m_colorUI = ChartExtensions.ToColor(natja);
 
 			// The mirror title copies text, font and color. Every setter must update it as well,
 			// or drawing will use stale values.
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		[DefaultValue(typeof(Color), "White")]
 		public Color Color
 		{
-			get {return ChartTools.hqdsy(natja);}
+			get {return ChartExtensions.ToColor(natja);}
 			set
 			{
 				SetColor(value); 

@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// </summary>
         internal TitleBase(IChartNode owner, ComponentFont fontUsage) : base(owner)
         {
-            this.m_colorUI = m_color.hqdsy();
+            this.m_colorUI = m_color.ToColor();
             this.m_rectDrawUI = ChartTools.cyjfh(m_rectDraw);
             // Must be assigned before m_construct, because CreateFont reads it.
             m_fontUsage = fontUsage;
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             // Refresh the serializable copies so they match m_rectDraw and m_color as they stand
             // after construction.
             this.m_rectDrawUI = ChartTools.cyjfh(m_rectDraw);
-            this.m_colorUI = m_color.hqdsy();
+            this.m_colorUI = m_color.ToColor();
         }
         /// <summary>
         /// Creates title shadow object.

@@ -333,13 +333,13 @@ namespace ElvaRo.WinForms.Charting.Views
 
             // The UI colour fields are derived from the render colours set where they are
             // declared, so both sets start equal.
-            m_colorHighlightSeriesTitleUI = global::tcwxo.hqdsy(nvjhm);
-            m_colorBorderUI = global::tcwxo.hqdsy(natku);
-            m_colorCheckBoxUI = global::tcwxo.hqdsy(nvjhn);
-            m_colorCheckMarkUI = global::tcwxo.hqdsy(nvjho);
-            m_colorSeriesTitleUI = global::tcwxo.hqdsy(nvjhp);
-            m_colorSeriesValueUI = global::tcwxo.hqdsy(nvjhq);
-            m_colorUnitsUI = global::tcwxo.hqdsy(nvjhr);
+            m_colorHighlightSeriesTitleUI = ChartExtensions.ToColor(nvjhm);
+            m_colorBorderUI = ChartExtensions.ToColor(natku);
+            m_colorCheckBoxUI = ChartExtensions.ToColor(nvjhn);
+            m_colorCheckMarkUI = ChartExtensions.ToColor(nvjho);
+            m_colorSeriesTitleUI = ChartExtensions.ToColor(nvjhp);
+            m_colorSeriesValueUI = ChartExtensions.ToColor(nvjhq);
+            m_colorUnitsUI = ChartExtensions.ToColor(nvjhr);
         }
 
         /// <summary>

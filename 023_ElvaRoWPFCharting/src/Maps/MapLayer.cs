@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
         protected void FreeDrawData( )
         {
-            global::ElvaRo.Common.InternalExtensions.InternalExtensions.FreeAllDrawData( m_aMapItems );
+            if( m_aMapItems != null ) foreach( MapItem item in m_aMapItems ) item.FreeDrawData( );
         }
 
         public override String ToString( )

@@ -238,7 +238,7 @@ namespace ElvaRo.PrivateExtensions
 
             if (m_Type == tcxat.pipvd)
             {
-                m_AxisPointRD = tcwxo.hqdob(m_AxisHandler.m_Axis.eseyt(new PointDouble(0, ImgValue)));
+                m_AxisPointRD = ChartExtensions.AsRenderPoint(m_AxisHandler.m_Axis.eseyt(new PointDouble(0, ImgValue)));
 
                 if (pivot.IsNaN)
                 {
@@ -371,7 +371,7 @@ namespace ElvaRo.PrivateExtensions
                 // view is also clipped.
                 if (m_AxisHandler.ClippingEnabled && (!startPointIsOnView || !endPointIsOnView || !centerPointIsOnView))
                 {
-                    List<RPointFloat> UCPoints = tcwxo.hqdpi(vUCRd, rotationCenter, radius, m_transformParameters.lalwp, m_transformParameters.lalwr);
+                    List<RPointFloat> UCPoints = ChartExtensions.GetIntersections(vUCRd, rotationCenter, radius, m_transformParameters.lalwp, m_transformParameters.lalwr);
 
                     if (!startPointIsOnView || !endPointIsOnView)
                     {

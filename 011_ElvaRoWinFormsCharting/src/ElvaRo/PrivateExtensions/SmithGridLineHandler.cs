@@ -342,7 +342,7 @@ namespace ElvaRo.PrivateExtensions
                     for (; i >= 0; i--)
                     {
                         addToLine = addTo[i];
-                        prevValueImg = tcwxo.hqdob(addToLine.ValueToImagCoord(increment));
+                        prevValueImg = ChartExtensions.AsRenderPoint(addToLine.ValueToImagCoord(increment));
                         if (addToLine.m_AssociatedLine == null)
                         {
                             break;
@@ -365,18 +365,18 @@ namespace ElvaRo.PrivateExtensions
                             maxDist = m_gridLine_ArrayOffset / m_gridLine_MinimumDistance * 0.5 - m_gridLine_ArrayWidth;
                         }
 
-                        RPointFloat wherePointShouldBe = tcwxo.hqdob(line.ValueToImagCoord(addToLine.ImgValue));
+                        RPointFloat wherePointShouldBe = ChartExtensions.AsRenderPoint(line.ValueToImagCoord(addToLine.ImgValue));
                         if (prevValueImg.DistanceTo(wherePointShouldBe) < maxDist)
                         {
                             break;
                         }
                     }
 
-                    PointFloat point = tcwxo.hqdoa(prevValueImg);
+                    PointFloat point = ChartExtensions.AsChartPoint(prevValueImg);
                     m_Axis.m_View.CoordsToUCValue(ref point, false);
 
                     SmithGridLine newLine = new SmithGridLine(this, ChartExtensions.Toggle(addToLine.m_Type), addToLine, increment, steps);
-                    newLine.Pivot = tcwxo.hqdob(point);
+                    newLine.Pivot = ChartExtensions.AsRenderPoint(point);
                     newLine.m_Text = gridTextDesc;
 
                     // Lines attached to a back line also get a mirrored copy, so the grid on both
@@ -414,7 +414,7 @@ namespace ElvaRo.PrivateExtensions
 
             RPointFloat outPnt = m_Axis.m_View.eacll(lastLine.m_AxisPointRD, false) + why;
 
-            double valueImg = m_Axis.NormImg(m_Axis.CoordToValue(tcwxo.hqdoa(outPnt), false).ImgValue);
+            double valueImg = m_Axis.NormImg(m_Axis.CoordToValue(ChartExtensions.AsChartPoint(outPnt), false).ImgValue);
 
             return Max(finalValue, valueImg);
         }

@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				// A negative update ID means no alpha overwrite is registered, so there is nothing
 				// to release.
 				if (0 <= m_iOverwriteAlphaUpdateID)
-					tcwxo.hqdqd(m_Chart, ref m_iOverwriteAlphaUpdateID);
+					ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iOverwriteAlphaUpdateID);
 			}
 			m_image = null;
 			// The ID is reset even when disposing is false, so no later call tries to release it
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			// Any registered alpha overwrite is released before the new image's texture is built,
 			// so the old alpha state is not applied to the new image.
 			if (0 <= m_iOverwriteAlphaUpdateID)
-				tcwxo.hqdqd(m_Chart, ref m_iOverwriteAlphaUpdateID);
+				ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iOverwriteAlphaUpdateID);
 			// With a null image the previous color texture is left as it is.
 			if (null != m_image)
 			{
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			if (alpha != m_iImageAlpha)
 			{
 				m_iImageAlpha = alpha;
-				tcwxo.hqdqd(m_Chart, ref m_iOverwriteAlphaUpdateID);
+				ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iOverwriteAlphaUpdateID);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
 			}
@@ -381,7 +381,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		{
 			// The release needs the node reference as well, so it is skipped when that is null.
 			if (null != m_Chart && 0 <= m_iOverwriteAlphaUpdateID)
-				tcwxo.hqdqd(m_Chart, ref m_iOverwriteAlphaUpdateID);
+				ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iOverwriteAlphaUpdateID);
 		}
 		#endregion
 

@@ -1388,7 +1388,7 @@ namespace ElvaRo.WPF.BindableCharting
                         tempCustomColors[x * 2 + 1] = (ColorRD) colorList[x];
                     }
 
-                    DrawData ddCustomTicks = m_rd.MakeLineDrawData3D(adLinePoints, true, 1f, LineOptimization.Hairline, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.Normal.ToRenderingType(), tempCustomColors, LineJointMitering.Mitered);
+                    DrawData ddCustomTicks = m_rd.MakeLineDrawData3D(adLinePoints, true, 1f, LineOptimization.Hairline.ToRenderingType(), LinePattern.Solid.ToRenderingType(), 1, LineAntialias.Normal.ToRenderingType(), tempCustomColors, LineJointMitering.Mitered);
                     InternalExtensions.NullSafeDispose(axis.m_ddMajorTicks3D);
                     axis.m_ddMajorTicks3D = ddCustomTicks;
                 }

@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.BindableCharting
           pointSeparation += lineSpacingValue;
         }
 
-        DrawData lineDrawData = m_rd.MakeLineDrawData(linePoints, true,
+        DrawData lineDrawData = m_rd.MakeLineDrawData(linePoints.ToRenderingType(), true,
           (float)er.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)er.m_lineStyle.m_enumPattern,
           er.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)er.m_lineStyle.m_enumAntiAliasing,
           er.m_lineStyle.m_colorInt, er.m_lineStyle.m_enumJointMitering);

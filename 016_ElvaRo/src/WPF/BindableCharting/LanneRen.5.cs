@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.BindableCharting
 			DrawData[] aSelectedStateResizeNibsDD0 = annotation.m_aSelectedStateResizeNibsDD0;
 
 			PointFloat pnRenderLocationCoord0 = annotation.m_pnRenderLocationCoord0.ToChartType();
-			SizeFloat renderFillSize0 = annotation.m_renderFillSize0;
+			SizeFloat renderFillSize0 = annotation.m_renderFillSize0.ToChartType();
 			PointFloat pnTextLocation0 = annotation.m_pnTextLocation0.ToChartType();
 			PointFloat pnTextAnchor0 = annotation.m_pnTextAnchor0.ToChartType();
 

@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.BindableCharting
                         (border == BorderType.Outer ? fPaddingY : 0);
                     // Far horizontal alignment means the text lies to the right of the point, so
                     // left-side positions use Far and right-side positions use Near.
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far.ToChartType();
                     break;
                 case ChartTitleAlignment.BottomLeft:
                     fLeftMargin =
@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.BindableCharting
                     fTopMargin +=
                         m_title.m_offset.m_iY -
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far.ToChartType();
                     break;
                 case ChartTitleAlignment.TopLeftMargin:
                     fLeftMargin =
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.BindableCharting
                         fPaddingY +
                         m_title.m_offset.m_iY +
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far.ToChartType();
                     break;
                 case ChartTitleAlignment.BottomLeftMargin:
                     fLeftMargin =
@@ -796,7 +796,7 @@ namespace ElvaRo.WPF.BindableCharting
                     fTopMargin +=
                         m_title.m_offset.m_iY -
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far.ToChartType();
                     break;
                 case ChartTitleAlignment.TopCenter:
                     // Centre positions use the full client width and ignore the side margins. They
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.BindableCharting
                         fPaddingY +
                         m_title.m_offset.m_iY +
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Center;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Center.ToChartType();
                     break;
                 case ChartTitleAlignment.BottomCenter:
                     fLeftMargin =
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.BindableCharting
                     fTopMargin +=
                         m_title.m_offset.m_iY -
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Center;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Center.ToChartType();
                     break;
                 case ChartTitleAlignment.TopRightMargin:
                     fLeftMargin =
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.BindableCharting
                         fPaddingY +
                         m_title.m_offset.m_iY +
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near.ToChartType();
                     break;
                 case ChartTitleAlignment.BottomRightMargin:
                     fLeftMargin =
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.BindableCharting
                     fTopMargin +=
                         m_title.m_offset.m_iY -
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near.ToChartType();
                     break;
                 case ChartTitleAlignment.TopRight:
                     fLeftMargin =
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.BindableCharting
                         fPaddingY +
                         m_title.m_offset.m_iY +
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near.ToChartType();
                     break;
                 case ChartTitleAlignment.BottomRight:
                     fLeftMargin =
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.BindableCharting
                     fTopMargin +=
                         m_title.m_offset.m_iY -
                         (border == BorderType.Outer ? fPaddingY : 0);
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near.ToChartType();
                     break;
                 case ChartTitleAlignment.LeftCenter:
                     fLeftMargin =
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.BindableCharting
                         (border == BorderType.Outer ? fPaddingY : 0);
                     fTopMargin +=
                         m_title.m_offset.m_iY;
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Far.ToChartType();
                     break;
                 case ChartTitleAlignment.RightCenter:
                     fLeftMargin =
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.BindableCharting
                         (border == BorderType.Outer ? fPaddingY : 0);
                     fTopMargin +=
                         m_title.m_offset.m_iY;
-                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near;
+                    position.TextHorizAlign = ElvaRo.RenderingDefinitions.Alignment.Near.ToChartType();
                     break;
             }
 

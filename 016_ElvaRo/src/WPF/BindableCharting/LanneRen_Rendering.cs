@@ -348,14 +348,14 @@ namespace ElvaRo.WPF.BindableCharting
 													{
 														if ( bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint )
 															yPointTrack = yCenter;
-														listPointShapes.Add( new PointInt( ( int ) ( cp ), ( int ) yPointTrack ) );
+														listPointShapes.Add( (new PointInt( ( int ) ( cp ), ( int ) yPointTrack )).ToRenderingType() );
 													}
 													if ( bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint )
 														yPointTrack = yTop;
 													else
 														yPointTrack = ssrhl.CoordTop;
 
-													listPointShapes.Add( new PointInt( ( int ) ( cp ), ( int ) yPointTrack ) );
+													listPointShapes.Add( (new PointInt( ( int ) ( cp ), ( int ) yPointTrack )).ToRenderingType() );
 
 												}
 
@@ -423,8 +423,8 @@ namespace ElvaRo.WPF.BindableCharting
 								}
 
 								float xCenterForCursorLine = ( float ) ( cursor.m_rectVerticalLine.Left + ( cursor.m_lineStyle.m_dWidth / 2d ) );
-								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Bottom ) },
-													   true, ( float ) cursor.m_lineStyle.m_dWidth, ( LinePattern ) cursor.m_lineStyle.m_enumPattern, cursor.m_lineStyle.m_iPatternScale, ( LineAntialias ) cursor.m_lineStyle.m_enumAntiAliasing, color.ToArgb(), cursor.m_lineStyle.m_enumJointMitering );
+								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, (new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Bottom ) }).ToRenderingType(),
+													   true, ( float ) cursor.m_lineStyle.m_dWidth, (( LinePattern ) cursor.m_lineStyle.m_enumPattern).ToRenderingType(), cursor.m_lineStyle.m_iPatternScale, (( LineAntialias ) cursor.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), color.ToArgb(), cursor.m_lineStyle.m_enumJointMitering );
 								m_rd.DrawWithDrawData( cursor.m_dd );
 								// Mouse hovering highlight
 
@@ -488,8 +488,8 @@ namespace ElvaRo.WPF.BindableCharting
 							{
 								// No mouse hover
 								float xCenterForCursorLine = ( float ) ( cursor.m_rectVerticalLine.Left + ( cursor.m_lineStyle.m_dWidth / 2d ) );
-								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Bottom ) },
-													   true, ( float ) cursor.m_lineStyle.m_dWidth, ( LinePattern ) cursor.m_lineStyle.m_enumPattern, cursor.m_lineStyle.m_iPatternScale, ( LineAntialias ) cursor.m_lineStyle.m_enumAntiAliasing, cursor.m_lineStyle.m_color.ToArgb(), cursor.m_lineStyle.m_enumJointMitering );
+								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, (new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Bottom ) }).ToRenderingType(),
+													   true, ( float ) cursor.m_lineStyle.m_dWidth, (( LinePattern ) cursor.m_lineStyle.m_enumPattern).ToRenderingType(), cursor.m_lineStyle.m_iPatternScale, (( LineAntialias ) cursor.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), cursor.m_lineStyle.m_color.ToArgb(), cursor.m_lineStyle.m_enumJointMitering );
 								m_rd.DrawWithDrawData( cursor.m_dd );
 
 								if ( cursor.m_enumStyle == CursorStyle.PointTracking )

@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     // The axis bar uses the amplitude axis angle. The nibs below use their own
                     // angle, m_dAngleScaleNib.
-                    m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.AmplitudeAxisRenderedAngle, BorderType.Outer, 0f, axisItem.m_axisColor, axisItem.m_axisColor );
+                    m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.AmplitudeAxisRenderedAngle, BorderType.Outer.ToRenderingType(), 0f, axisItem.m_axisColor, axisItem.m_axisColor );
 
                     if ( axisItem.m_bAllowMouseScaling )
                     {
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.BindableCharting
                             enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient( ColorRD.Black, (double)50 );
                         }
 
-                        m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.m_dAngleScaleNib, BorderType.Outer, 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
+                        m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.m_dAngleScaleNib, BorderType.Outer.ToRenderingType(), 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
 
                         // Max scale nib
                         position = new PointFloat( axisItem.m_rectScaleNibMax.Left, axisItem.m_rectScaleNibMax.Top );
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // Size is set after the colour is chosen, but before the draw call, so the
                         // max nib keeps its own dimensions.
                         size = new SizeFloat( axisItem.m_rectScaleNibMax.Size.Width, axisItem.m_rectScaleNibMax.Size.Height );
-                        m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.m_dAngleScaleNib, BorderType.Outer, 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
+                        m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.m_dAngleScaleNib, BorderType.Outer.ToRenderingType(), 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
                     }
                 }	// if(AxisLineVisible)
 

@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.BindableCharting
                 if (axisX.m_minorGrid != null && axisX.m_minorGrid.m_bVisible
                     && !axisX.m_bCustomTicksEnabled)
                 {
-                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge);
+                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
 
                     // Minor div grid
 
@@ -644,12 +644,12 @@ namespace ElvaRo.WPF.BindableCharting
                         // The grid draw data is cached per sweep page and rebuilt only after it
                         // has been disposed and nulled.
                         if (axisX.m_ddMinorGrid0 == null)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMinorGrid0, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_minorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, axisX.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMinorGrid0, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_minorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), axisX.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
                     else if (sweepPageIndex == 1)
                     {
                         if (axisX.m_ddMinorGrid1 == null)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMinorGrid1, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_minorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, axisX.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMinorGrid1, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_minorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), axisX.m_minorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (sweepPageIndex == 0)
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     // Half a pixel of tolerance keeps grid lines on ticks that were rounded onto
                     // the exact plot edge.
-                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge - 0.5f, fRightEdge + 0.5f);
+                    PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge - 0.5f, fRightEdge + 0.5f).ToChartType();
 
                     if (sweepPageIndex == 0 && axisX.m_ddMajorGrid0 == null)
                     {
@@ -703,12 +703,12 @@ namespace ElvaRo.WPF.BindableCharting
                         }
                         else
                         {
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, axisX.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), axisX.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                         }
                     }
                     else if (sweepPageIndex == 1 && axisX.m_ddMajorGrid1 == null)
                     {
-                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMajorGrid1, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, axisX.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                        m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMajorGrid1, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), axisX.m_majorGrid.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (sweepPageIndex == 0)
@@ -835,13 +835,13 @@ namespace ElvaRo.WPF.BindableCharting
                     if (d2[axisIndex] == null || axisRange != null)
                     {
                         // add tips of border lines
-                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge);
+                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(minorDivTicks.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
 
                         if (d2[axisIndex] != null)
                             DrawData.Dispose(d2[axisIndex]);
 
-                        d2[axisIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, LinePattern.Solid,
-                                1, LineAntialias.None, axisX.m_minorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                        d2[axisIndex] = m_rd.MakeLineDrawData(divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
+                                1, LineAntialias.None.ToRenderingType(), axisX.m_minorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
                     m_rd.DrawWithDrawData(d2[axisIndex]);
                 }
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     if (d1[axisIndex] == null)
                     {
-                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge, fRightEdge);
+                        PointFloat[] divTicks = RemoveTicksOutOfAxisRangeByX(points.ToRenderingType(), fLeftEdge, fRightEdge).ToChartType();
 
                         // Custom ticks are built as temporary draw data coloured per tick and
                         // disposed right after drawing, so they are not cached.
@@ -870,8 +870,8 @@ namespace ElvaRo.WPF.BindableCharting
                             m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
                                     1, LineAntialias.None.ToRenderingType(), 0, LineJointMitering.Rounded, true, false, gridColors);
                         else
-                            d1[axisIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, LinePattern.Solid,
-                                    1, LineAntialias.None, axisX.m_majorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
+                            d1[axisIndex] = m_rd.MakeLineDrawData(divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
+                                    1, LineAntialias.None.ToRenderingType(), axisX.m_majorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
                     }
 
                     if (axisX.m_bCustomTicksEnabled)

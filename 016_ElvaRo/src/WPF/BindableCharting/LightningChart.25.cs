@@ -659,11 +659,11 @@ namespace ElvaRo.WPF.BindableCharting {
                                     colorGradientHighlight = (DefaultColors.SimpleHighlightGradient.ToColorRD());
                                     fHighlightWidth = 2.0f;
                                 }
-                                cn.m_ddLine = this.m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(m_iMarginLeft, fY), new PointFloat(m_iClientSizeW - m_iMarginRight, fY) },
+                                cn.m_ddLine = this.m_rd.MakeLineDrawData((new PointFloat[] { new PointFloat(m_iMarginLeft, fY), new PointFloat(m_iClientSizeW - m_iMarginRight, fY) }).ToRenderingType(),
                                     false, (float)(cn.m_lineStyle.m_dWidth + fHighlightWidth), (RenderingDefinitions.LinePattern)cn.m_lineStyle.m_enumPattern, cn.m_lineStyle.m_iPatternScale, (RenderingDefinitions.LineAntialias)cn.m_lineStyle.m_enumAntiAliasing, cn.m_lineStyle.m_color.CalculateGradient(colorGradientHighlight, 50).ToArgb(), cn.m_lineStyle.m_enumJointMitering);
                             } else {
                                 cn.m_bIsDrawnHighlighted = false;
-                                cn.m_ddLine = this.m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(m_iMarginLeft, fY), new PointFloat(m_iClientSizeW - m_iMarginRight, fY) },
+                                cn.m_ddLine = this.m_rd.MakeLineDrawData((new PointFloat[] { new PointFloat(m_iMarginLeft, fY), new PointFloat(m_iClientSizeW - m_iMarginRight, fY) }).ToRenderingType(),
                                     false, (float)cn.m_lineStyle.m_dWidth, (RenderingDefinitions.LinePattern)cn.m_lineStyle.m_enumPattern, cn.m_lineStyle.m_iPatternScale, (RenderingDefinitions.LineAntialias)cn.m_lineStyle.m_enumAntiAliasing, cn.m_lineStyle.m_color.ToArgb(), cn.m_lineStyle.m_enumJointMitering);
                             }
                         }

@@ -122,14 +122,14 @@ namespace ElvaRo.WPF.BindableCharting
             if (sweepPageIndex == 0)
             {
                 pnLocatCoord = annotation.m_pnRenderLocationCoord0.ToChartType();
-                SizeFill = annotation.m_renderFillSize0;
+                SizeFill = annotation.m_renderFillSize0.ToChartType();
                 pnTextLoc = annotation.m_pnTextLocation0.ToChartType();
                 pnTextAnchor = annotation.m_pnTextAnchor0.ToChartType();
             }
             else
             {
                 pnLocatCoord = annotation.m_pnRenderLocationCoord1.ToChartType();
-                SizeFill = annotation.m_renderFillSize1;
+                SizeFill = annotation.m_renderFillSize1.ToChartType();
                 pnTextLoc = annotation.m_pnTextLocation1.ToChartType();
                 pnTextAnchor = annotation.m_pnTextAnchor1.ToChartType();
             }

@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.BindableCharting
                       }
                       if (drawLabel)
                       {
-                        ElvaRo.RenderingDefinitions.Alignment tickTextAlignment = Alignment.Near;
+                        ElvaRo.RenderingDefinitions.Alignment tickTextAlignment = Alignment.Near.ToRenderingType();
 
                         if (drawItem.axisY.m_majorTickStyle != null)
                           tickTextAlignment = (Alignment)drawItem.axisY.m_majorTickStyle.m_enumAlignment;
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.BindableCharting
                     && batchAxisLabels.Count <= drawItem.axisY.m_iEndPointMajorTickThreshold
                     && drawItem.axisY.m_bEndPointLabelsVisible)
                 {
-                  ElvaRo.RenderingDefinitions.Alignment tickTextAlignment = Alignment.Near;
+                  ElvaRo.RenderingDefinitions.Alignment tickTextAlignment = Alignment.Near.ToRenderingType();
 
                   if (drawItem.axisY.m_majorTickStyle != null)
                     tickTextAlignment = (Alignment)drawItem.axisY.m_majorTickStyle.m_enumAlignment;

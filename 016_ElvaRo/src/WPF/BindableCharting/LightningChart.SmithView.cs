@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.BindableCharting
                     drawCenter2.ToRenderingType(), axisLineLocation.ToRenderingType(), axisLineSize.ToRenderingType(),
                     colGradient, colGradient,
                     Direction.None.ToRenderingType(), smithAxis.AmplitudeAxisRenderedAngle,
-                    BorderType.Outer, 0f, smithAxis.m_axisColor, smithAxis.m_axisColor);
+                    BorderType.Outer.ToRenderingType(), 0f, smithAxis.m_axisColor, smithAxis.m_axisColor);
 
                 //draw the axis anchor
                 if (smithAxis.m_bAllowMouseScaling)
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.BindableCharting
                         drawCenter.ToRenderingType(), axisLineLocation.ToRenderingType(), axisLineSize.ToRenderingType(),
                         col, col,
                         Direction.None.ToRenderingType(), smithAxis.m_dAngleScaleNib,
-                        BorderType.Outer, 1f, smithAxis.m_scaleNib.m_color,
+                        BorderType.Outer.ToRenderingType(), 1f, smithAxis.m_scaleNib.m_color,
                         smithAxis.m_scaleNib.m_color);
                 }
             }

@@ -119,15 +119,15 @@ namespace ElvaRo.WPF.BindableCharting
             // Draw the text.
             // Calculate text location.
             // Get text alignment.
-            PointFloat stringRectLT;
-            PointFloat rotatedStringLoc;
+            RenderingDefinitions.PointFloat stringRectLT;
+            RenderingDefinitions.PointFloat rotatedStringLoc;
             // Works out where the text goes inside the rotated box, using the alignment and the
             // distance from the edge. stringRectLT is the unrotated top-left corner of the text.
             // rotatedStringLoc is the point the text canvas turns around.
             Tools2D.CalcLabelTextLocationForRotatedRect(
-                new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight),
-                new PointFloat((float)label.m_pnLocation.X, (float)label.m_pnLocation.Y),
-                rotCenter,
+                (new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight)).ToRenderingType(),
+                (new PointFloat((float)label.m_pnLocation.X, (float)label.m_pnLocation.Y)).ToRenderingType(),
+                rotCenter.ToRenderingType(),
                 label.m_textStyle.m_enumHorizAlign,
                 label.m_textStyle.m_enumVertAlign,
                 label.m_dAngle,
@@ -175,8 +175,8 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rdGDI.DrawRotatedString
                         (
                         label.m_strText,
-                        ptfTextShadowLoc,
-                        centerTextLoc,
+                        ptfTextShadowLoc.ToRenderingType(),
+                        centerTextLoc.ToRenderingType(),
                         label.m_textStyle.m_font,
                         label.m_textStyle.m_shadow.m_color,
                         label.m_textStyle.m_dAngle + label.m_dAngle,
@@ -204,8 +204,8 @@ namespace ElvaRo.WPF.BindableCharting
                         m_rdGDI.DrawRotatedString
                             (
                             label.m_strText,
-                            ptfTextShadowLoc,
-                            centerTextLoc,
+                            ptfTextShadowLoc.ToRenderingType(),
+                            centerTextLoc.ToRenderingType(),
                             label.m_textStyle.m_font,
                             label.m_textStyle.m_shadow.m_contrastColor,
                             label.m_textStyle.m_dAngle + label.m_dAngle,
@@ -217,8 +217,8 @@ namespace ElvaRo.WPF.BindableCharting
                 // Draw string by rotating the string canvas.
                 m_rdGDI.DrawRotatedString(
                     label.m_strText,
-                    new PointFloat(stringRectLT.X + label.m_textStyle.m_offset.m_iX, stringRectLT.Y + label.m_textStyle.m_offset.m_iY),
-                    centerTextLoc,
+                    (new PointFloat(stringRectLT.X + label.m_textStyle.m_offset.m_iX, stringRectLT.Y + label.m_textStyle.m_offset.m_iY)).ToRenderingType(),
+                    centerTextLoc.ToRenderingType(),
                     label.m_textStyle.m_font,
                     label.m_textStyle.m_color,
                     label.m_textStyle.m_dAngle + label.m_dAngle,

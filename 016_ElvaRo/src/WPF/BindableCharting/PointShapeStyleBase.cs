@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (m_bitmapImage != null)
             {
                 m_bitmapData = ChartTools.Make32BitBitmapData(m_bitmapImage);
-                SizeFloat size = m_bitmapData.GetSize();
+                SizeFloat size = m_bitmapData.GetSize().ToChartType();
                 // The size comes from the converted data rather than from the frame's pixel size,
                 // so it matches what will actually be drawn. Fractional sizes are truncated by the
                 // int cast.

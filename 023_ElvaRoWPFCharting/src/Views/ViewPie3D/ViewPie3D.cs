@@ -20,7 +20,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 	public class ViewPie3D : View3DBase
 	{
 		// Fields that this class reads and writes and that none of its files declared.
-		internal global::ElvaRo.RenderingEngine.DrawData rjryz;
 		internal global::SharpDX.Ray rjswj;
 		internal global::ElvaRo.WPF.Charting.PointInt rjtfc;
 		internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D rjtfd;
@@ -469,9 +468,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			}
 		}
 
-		internal void SetDrawDataAndFree(DrawData drawData)
+		internal void SetDrawDataAndFree(ElvaRo.Common.InternalEnums.FreeDrawDataReason drawData)
 		{
-			rjryz = drawData;
+			m_freeDrawDataReason = drawData;
 			FreeDrawData();
 		}
 
@@ -511,23 +510,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				IList<Annotation3DPie> items = m_listAnnotations;
 				foreach (Annotation3DPie annotation in items ?? Array.Empty<Annotation3DPie>())
 				{
-					annotation.FreeDrawData(rjryz);
+					annotation.FreeDrawData(m_freeDrawDataReason);
 				}
 			}
 		}
 
-		internal override void rjpox(bool all = false)
+		internal override void FreeAllSeriesDrawData(bool all = false)
 		{
-			rjsio(all ? DrawData.rjmcw : DrawData.rjona);
+			FreeAnnotationsDrawData(all ? ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged : ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 		}
 
 		internal override void FreeAxesDrawData()
 		{
 		}
 
-		internal override void rjsio(DrawData drawData = DrawData.rjony)
+		internal override void FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason drawData = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
 		{
-			base.rjsio(drawData);
+			base.FreeAnnotationsDrawData(drawData);
 
 			if (m_listAnnotations == null)
 			{
@@ -965,8 +964,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 					m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
 					m_vPanZoomStartCamLocation = m_camera.cameraLocation;
-					rjtff = m_camera.rjssy;
-					rjtfg = m_camera.rjstb;
+					rjtff = m_camera.viewMatrix;
+					rjtfg = m_camera.projMatrix;
 
 					m_dCamRotationXOnStart = m_camera.m_dRotationX;
 					m_dCamRotationYOnStart = m_camera.m_dRotationY;
@@ -981,8 +980,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 					m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
 					m_vPanZoomStartCamLocation = m_camera.cameraLocation;
-					rjtff = m_camera.rjssy;
-					rjtfg = m_camera.rjstb;
+					rjtff = m_camera.viewMatrix;
+					rjtfg = m_camera.projMatrix;
 				}
 
 				return false;
@@ -1092,7 +1091,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 							if (ann != annotation && ann.m_bSelected)
 							{
 								ann.m_bSelected = false;
-								ann.FreeDrawData(DrawData.rjmcw);
+								ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 								bOtherSelected = true;
 							}
 						}
@@ -1515,7 +1514,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				// Slices whose start or end angle is NaN, or whose two angles are equal, are
 				// skipped, so zero-width slices add no points.
-				if (!double.IsNaN(m_listPieItems[i].rjsrn) && !double.IsNaN(m_listPieItems[i].rjsro) && m_listPieItems[i].rjsrn != m_listPieItems[i].rjsro)
+				if (!double.IsNaN(m_listPieItems[i].m_dAngleStart) && !double.IsNaN(m_listPieItems[i].m_dAngleEnd) && m_listPieItems[i].m_dAngleStart != m_listPieItems[i].m_dAngleEnd)
 				{
 					float rx2 = radius;
 					if (m_listPieItems[i].m_bExplode)
@@ -1524,8 +1523,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						// Example: radius 75 with 10 percent gives a rim at 82.5.
 						rx2 += (float)(radius * m_dExplodePercent / 100.0);
 					}
-					double rad = m_listPieItems[i].rjsrn;
-					double targetRad = m_listPieItems[i].rjsro;
+					double rad = m_listPieItems[i].m_dAngleStart;
+					double targetRad = m_listPieItems[i].m_dAngleEnd;
 					// Sample count is the slice's angular span divided by 10-degree steps,
 					// truncated; the do-while then emits count+1 samples. Example: a 95-degree
 					// slice gives 9, so 10 samples at 0, 10, ..., 90 degrees relative to the

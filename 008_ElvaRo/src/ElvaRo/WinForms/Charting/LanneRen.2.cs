@@ -584,7 +584,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (dNormalizedBlinkTimer <= 50)
 			{
-				lmtby = ((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStart).ivhfx((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStop, dNormalizedBlinkTimer*2);
+				lmtby = (DefaultColors.BlinkGradientStart.ColorToRD()).ivhfx(DefaultColors.BlinkGradientStop.ColorToRD(), dNormalizedBlinkTimer*2);
 
 				lmtca = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
 				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.Black.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, dNormalizedBlinkTimer*2);
@@ -594,7 +594,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				lmtby = ((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStop).ivhfx((ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.BlinkGradientStart, (dNormalizedBlinkTimer-50)*2);
+				lmtby = (DefaultColors.BlinkGradientStop.ColorToRD()).ivhfx(DefaultColors.BlinkGradientStart.ColorToRD(), (dNormalizedBlinkTimer-50)*2);
 
 				lmtca = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);
 				lmtbz = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, (dNormalizedBlinkTimer-50)*2);

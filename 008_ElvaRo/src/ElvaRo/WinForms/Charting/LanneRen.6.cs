@@ -592,11 +592,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDarkMode)
                     {
-                        series.m_lineStyle.kwker((Color)DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0));
+                        series.m_lineStyle.kwker(DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0).ToColor());
                     }
                     else
                     {
-                        series.m_lineStyle.kwker((Color)DefaultSeriesColors[index % DefaultSeriesColors.Length]);
+                        series.m_lineStyle.kwker(DefaultSeriesColors[index % DefaultSeriesColors.Length].ToColor());
                     }
 
                     // The fill is derived from m_lineStyle.natja read after the kwker call above,
@@ -675,10 +675,10 @@ namespace ElvaRo.WinForms.Charting
                             ChartTools.AssignColorUI(ref legendBox.m_colorCategoryUI, ChartExtensions.ToColor(legendBoxCategory), ref legendBox.natnl);
                             ChartTools.AssignColorUI(ref legendBox.m_colorSeriesTitleUI, ChartExtensions.ToColor(legendBoxText), ref legendBox.natmj);
                             ChartTools.AssignColorUI(ref legendBox.m_colorCheckBoxUI, ChartExtensions.ToColor(legendBoxCheckBox), ref legendBox.natmh);
-                            ChartTools.AssignColorUI(ref legendBox.m_colorCheckMarkUI, (Color)legendBoxCheckMark, ref legendBox.natmi);
-                            ChartTools.AssignColorUI(ref legendBox.m_shadow.m_colorUI, (Color)legendBoxShadow, ref legendBox.m_shadow.color);
-                            ChartTools.AssignColorUI(ref legendBox.m_colorSeriesValueUI, (Color)legendBoxValueLabels, ref legendBox.natmk);
-                            ChartTools.AssignColorUI(ref legendBox.m_colorUnitsUI, (Color)legendBoxUnitLabels, ref legendBox.natml);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorCheckMarkUI, legendBoxCheckMark.ToColor(), ref legendBox.natmi);
+                            ChartTools.AssignColorUI(ref legendBox.m_shadow.m_colorUI, legendBoxShadow.ToColor(), ref legendBox.m_shadow.color);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorSeriesValueUI, legendBoxValueLabels.ToColor(), ref legendBox.natmk);
+                            ChartTools.AssignColorUI(ref legendBox.m_colorUnitsUI, legendBoxUnitLabels.ToColor(), ref legendBox.natml);
                         }
                     }
 
@@ -804,7 +804,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref axis.m_units.m_color, axisSerieColor, ref axis.m_units.m_colorUI);
 
                     // Angular grid
-                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref axis.m_gridOptionsAngular.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref axis.m_gridOptionsAngular.m_colorUI);
                     ChartTools.AssignColor(ref axis.m_gridOptionsAngular.natji, axisLabelsColor, ref axis.m_gridOptionsAngular.m_colLabelColorUI);
                     ChartTools.AssignColor(ref axis.m_title.m_color, axisTitle, ref axis.m_title.m_colorUI);
                     // The scale nib is the axis color with White at 30 rather than the axisNib
@@ -814,10 +814,10 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref axis.m_minorGrid.natji, axisLabelsColor, ref axis.m_minorGrid.m_colLabelColorUI);
                     // The major and minor ticks and grids start from the 2D tick shades and are
                     // then passed through SetColorAlpha with the fixed polar alpha values above.
-                    ChartTools.AssignColor(ref axis.m_majorTickStyle.natja, (ColorRD)SetColorAlpha((Color)axisTick2D, gridAngularAlpha), ref axis.m_majorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_minorTickStyle.natja, (ColorRD)SetColorAlpha((Color)axisTick2D50, gridAngularAlpha2), ref axis.m_minorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_majorGrid.m_color, (ColorRD)SetColorAlpha((Color)axisTick2D25, gridAngularAlpha2), ref axis.m_majorGrid.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_minorGrid.m_color, (ColorRD)SetColorAlpha((Color)axisTick2D12, gridAngularAlpha4), ref axis.m_minorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_majorTickStyle.natja, (ColorRD)SetColorAlpha(axisTick2D.ToColor(), gridAngularAlpha), ref axis.m_majorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_minorTickStyle.natja, (ColorRD)SetColorAlpha(axisTick2D50.ToColor(), gridAngularAlpha2), ref axis.m_minorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_majorGrid.m_color, (ColorRD)SetColorAlpha(axisTick2D25.ToColor(), gridAngularAlpha2), ref axis.m_majorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_minorGrid.m_color, (ColorRD)SetColorAlpha(axisTick2D12.ToColor(), gridAngularAlpha4), ref axis.m_minorGrid.m_colorUI);
                 }
 
                 //Line beries
@@ -845,7 +845,7 @@ namespace ElvaRo.WinForms.Charting
                 // and the line is the palette entry with White at 30.
                 for (int i = 0; i < tmpArSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref tmpArSeries[i].naumd, (ColorRD)SetColorAlpha((Color)DefaultSeriesColors[i % DefaultSeriesColors.Length], AlphaValue), ref tmpArSeries[i].m_fillColorUI);
+                    ChartTools.AssignColor(ref tmpArSeries[i].naumd, (ColorRD)SetColorAlpha(DefaultSeriesColors[i % DefaultSeriesColors.Length].ToColor(), AlphaValue), ref tmpArSeries[i].m_fillColorUI);
                     ChartTools.AssignColor(ref tmpArSeries[i].m_lineStyle.natja, DefaultSeriesColors[i % DefaultSeriesColors.Length].CalculateGradient(ColorRD.White, 30), ref tmpArSeries[i].m_lineStyle.m_colorUI);
                 }
 
@@ -899,16 +899,16 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 //Axis
-                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.m_color, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
 
                 ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.natji, axisLabelsColor, ref model.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 // Angular ticks use the full 160 alpha, while the real, angular and imaginary
                 // grids use 80.
-                ChartTools.AssignColor(ref model.m_Axis.m_AngularTickStyle.natja, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha), ref model.m_Axis.m_AngularTickStyle.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_AngularTickStyle.natja, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha), ref model.m_Axis.m_AngularTickStyle.m_colorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.m_color, (ColorRD)SetColorAlpha((Color)gridAngular, gridAngularAlpha2), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_axisColor, axisSerieColor, ref model.m_Axis.m_axisColorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_units.m_color, axisSerieColor, ref model.m_Axis.m_units.m_colorUI);
 

@@ -41,21 +41,21 @@ namespace ElvaRo.WinForms.Charting
             // The theme's zoom rectangle colour does more than tint the zoom box. It is the mix
             // target for baseColor and for every multi-colour axis line, so changing it also
             // shifts axis colours and colours generated from the base.
-            ColorRD zoomRectColor = (ColorRD)ExtensionsClass.ToCurrentPlat(theme.ZoomRectcolor);
-            ColorRD gradientTargetColor = (ColorRD)theme.ColorToGradient;
+            ColorRD zoomRectColor = ExtensionsClass.ToCurrentPlat(theme.ZoomRectcolor).ColorToRD();
+            ColorRD gradientTargetColor = theme.ColorToGradient.ColorToRD();
             // Reassigned before every use. Each block below regenerates it for the collection it
             // colours.
             ColorRD[] colors = null;
             int alphaLevel = theme.AlphaLevel;
-            ColorRD axisLabelColor = (ColorRD)theme.AxisLabelColor;
-            ColorRD chartTitleColor = (ColorRD)theme.ChartTitleColor;
-            ColorRD legendTextColor = (ColorRD)theme.LegendTextColor;
-            ColorRD markerSingleColor = (ColorRD)theme.MarkerSingleColor;
+            ColorRD axisLabelColor = theme.AxisLabelColor.ColorToRD();
+            ColorRD chartTitleColor = theme.ChartTitleColor.ColorToRD();
+            ColorRD legendTextColor = theme.LegendTextColor.ColorToRD();
+            ColorRD markerSingleColor = theme.MarkerSingleColor.ColorToRD();
             // Base for generated colours when the palette is off. It is an opaque HSV colour from
             // the theme's master hue, saturation and strength, passed through CalcGradient toward
             // the zoom rectangle colour with factor 20.0.
-            ColorRD baseColor = (ColorRD)ChartTools.CalcGradient(ChartTools.ColorHSVA(theme.MasterHueDeg, theme.ColorSaturation, theme.ColorStrength, 1.0), (Color)zoomRectColor, 20.0);
-            ColorRD axisTitleColor = (ColorRD)theme.AxisTitleColor;
+            ColorRD baseColor = ChartTools.CalcGradient(ChartTools.ColorHSVA(theme.MasterHueDeg, theme.ColorSaturation, theme.ColorStrength, 1.0), zoomRectColor.ToColor(), 20.0).ColorToRD();
+            ColorRD axisTitleColor = theme.AxisTitleColor.ColorToRD();
             // Forcing white overrides the four label colours read above. In the multi-colour axis
             // branches below, it also keeps axis labels white instead of letting them follow the
             // axis line colour.
@@ -66,13 +66,13 @@ namespace ElvaRo.WinForms.Charting
                 chartTitleColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
                 axisTitleColor = (ColorRD)CreateColor(byte.MaxValue, byte.MaxValue, byte.MaxValue, 1.0);
             }
-            ColorRD axisColor = (ColorRD)theme.AxisColor;
+            ColorRD axisColor = theme.AxisColor.ColorToRD();
             double gradientStrength = theme.GradientStrength;
-            ColorRD backgroundColor = (ColorRD)theme.BackgroundColor;
-            ColorRD backgroundGradientColor = (ColorRD)theme.BackgroundGradientColor;
-            ColorRD graphBackgroundColor = (ColorRD)theme.GraphBackgroundColor;
-            ColorRD graphBackgroundGradientColor = (ColorRD)theme.GraphBackgroundGradientColor;
-            ColorRD borderColor = (ColorRD)theme.BorderColor;
+            ColorRD backgroundColor = theme.BackgroundColor.ColorToRD();
+            ColorRD backgroundGradientColor = theme.BackgroundGradientColor.ColorToRD();
+            ColorRD graphBackgroundColor = theme.GraphBackgroundColor.ColorToRD();
+            ColorRD graphBackgroundGradientColor = theme.GraphBackgroundGradientColor.ColorToRD();
+            ColorRD borderColor = theme.BorderColor.ColorToRD();
             // Fixed alpha ladder shared by every axis in every view: major ticks 160, minor ticks
             // 160 / 2 = 80, major grid 80, minor grid 80 / 2 = 40. Changing majorTickAlpha
             // rescales all four.
@@ -80,36 +80,36 @@ namespace ElvaRo.WinForms.Charting
             int minorTickAlpha = majorTickAlpha / 2;
             int majorGridAlpha = minorTickAlpha;
             int minorGridAlpha = majorGridAlpha / 2;
-            ColorRD annotationBorderColor = (ColorRD)theme.AnnotationBorderColor;
-            ColorRD annotationArrowColor = (ColorRD)WithAlpha(theme.AnnotationBorderColor, 150);
+            ColorRD annotationBorderColor = theme.AnnotationBorderColor.ColorToRD();
+            ColorRD annotationArrowColor = WithAlpha(theme.AnnotationBorderColor, 150).ColorToRD();
             // The annotation fill is the border colour with its alpha lowered by 30 and clamped at
             // zero. Border alpha 255 gives 225, and alpha 20 gives 0. The arrow and the fill
             // gradient use a fixed 150 whatever the border alpha.
-            ColorRD annotationFillColor = (ColorRD)WithAlpha(theme.AnnotationBorderColor, (theme.AnnotationBorderColor.A - 30 > 0) ? (theme.AnnotationBorderColor.A - 30) : 0);
-            ColorRD annotationFillGradientColor = (ColorRD)WithAlpha(theme.AnnotationBorderColor, 150);
-            ColorRD annotationTextColor = (ColorRD)theme.AnnotationTextColor;
+            ColorRD annotationFillColor = WithAlpha(theme.AnnotationBorderColor, (theme.AnnotationBorderColor.A - 30 > 0) ? (theme.AnnotationBorderColor.A - 30) : 0).ColorToRD();
+            ColorRD annotationFillGradientColor = WithAlpha(theme.AnnotationBorderColor, 150).ColorToRD();
+            ColorRD annotationTextColor = theme.AnnotationTextColor.ColorToRD();
             // Zoom-in and zoom-out rectangles are coloured the same: line at alpha 150, fill at
             // alpha 50.
-            ColorRD zoomRectLineColor = (ColorRD)WithAlpha(theme.ZoomRectcolor, 150);
-            ColorRD zoomOutRectLineColor = (ColorRD)WithAlpha(theme.ZoomRectcolor, 150);
-            ColorRD zoomRectFillColor = (ColorRD)WithAlpha(theme.ZoomRectcolor, 50);
-            ColorRD zoomOutRectFillColor = (ColorRD)WithAlpha(theme.ZoomRectcolor, 50);
+            ColorRD zoomRectLineColor = WithAlpha(theme.ZoomRectcolor, 150).ColorToRD();
+            ColorRD zoomOutRectLineColor = WithAlpha(theme.ZoomRectcolor, 150).ColorToRD();
+            ColorRD zoomRectFillColor = WithAlpha(theme.ZoomRectcolor, 50).ColorToRD();
+            ColorRD zoomOutRectFillColor = WithAlpha(theme.ZoomRectcolor, 50).ColorToRD();
             // Each scroll bar colour is one of two theme colours with a fixed alpha. The alphas
             // run from 100 to 255 on the background side and from 80 to 255 on the front side.
-            ColorRD scrollBackgroundColor = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 150);
-            ColorRD scrollBackgroundGradientColor = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 100);
-            ColorRD scrollBorderColor1 = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, byte.MaxValue);
-            ColorRD scrollBorderColor2 = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 200);
-            ColorRD buttonBorderColor = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 240);
-            ColorRD buttonColor1 = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 126);
-            ColorRD buttonColor2 = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 100);
-            ColorRD buttonSymbolBorderColor = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 230);
-            ColorRD buttonSymbolColor1 = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 180);
-            ColorRD buttonSymbolColor2 = (ColorRD)WithAlpha(theme.ScrollBarBackgroundFillColor, 175);
-            ColorRD thumbBorderColor = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, byte.MaxValue);
-            ColorRD thumbColor1 = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 80);
-            ColorRD thumbColor2 = (ColorRD)WithAlpha(theme.ScrollBarFrontFillColor, 150);
-            ColorRD sectorSingleColor = (ColorRD)theme.SectorSingleColor;
+            ColorRD scrollBackgroundColor = WithAlpha(theme.ScrollBarBackgroundFillColor, 150).ColorToRD();
+            ColorRD scrollBackgroundGradientColor = WithAlpha(theme.ScrollBarBackgroundFillColor, 100).ColorToRD();
+            ColorRD scrollBorderColor1 = WithAlpha(theme.ScrollBarBackgroundFillColor, byte.MaxValue).ColorToRD();
+            ColorRD scrollBorderColor2 = WithAlpha(theme.ScrollBarBackgroundFillColor, 200).ColorToRD();
+            ColorRD buttonBorderColor = WithAlpha(theme.ScrollBarFrontFillColor, 240).ColorToRD();
+            ColorRD buttonColor1 = WithAlpha(theme.ScrollBarFrontFillColor, 126).ColorToRD();
+            ColorRD buttonColor2 = WithAlpha(theme.ScrollBarFrontFillColor, 100).ColorToRD();
+            ColorRD buttonSymbolBorderColor = WithAlpha(theme.ScrollBarBackgroundFillColor, 230).ColorToRD();
+            ColorRD buttonSymbolColor1 = WithAlpha(theme.ScrollBarBackgroundFillColor, 180).ColorToRD();
+            ColorRD buttonSymbolColor2 = WithAlpha(theme.ScrollBarBackgroundFillColor, 175).ColorToRD();
+            ColorRD thumbBorderColor = WithAlpha(theme.ScrollBarFrontFillColor, byte.MaxValue).ColorToRD();
+            ColorRD thumbColor1 = WithAlpha(theme.ScrollBarFrontFillColor, 80).ColorToRD();
+            ColorRD thumbColor2 = WithAlpha(theme.ScrollBarFrontFillColor, 150).ColorToRD();
+            ColorRD sectorSingleColor = theme.SectorSingleColor.ColorToRD();
             ColorRD legendFillColor = theme.LegendFillColor.ToColorRD();
             // The legend gradient is darkened toward black by GradientStrength. Border, category,
             // shadow, value and units colours are the legend fill mixed toward white by fixed
@@ -206,10 +206,10 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listXAxes[i].m_axisColorUI);
                         // The scale nib is the axis line colour mixed 30.0 toward white.
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorTickAlpha), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorGridAlpha), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
                     }
                 }
                 // Y axes get their own array, so the first Y axis takes the same generated colour
@@ -242,10 +242,10 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_title.m_colorRD, lineColor, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_axisColorRD, lineColor, ref viewXY.m_listYAxes[i].m_axisColorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorTickAlpha), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorGridAlpha), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
                     }
                 }
                 if (viewXY.m_listAnnotations != null)
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting
                     allLineSeries[i].m_palette = palette;
                     // The line takes the generated colour as is. The point fill is that colour
                     // mixed toward the theme's gradient target by GradientStrength.
-                    allLineSeries[i].m_lineStyle.SetColor((Color)colors[i]);
+                    allLineSeries[i].m_lineStyle.SetColor(colors[i].ToColor());
                     ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                     // Only freeform series also get error bar colours, mixed toward white, and
                     // per-series event marker colours. The marker fill is the point fill colour
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref allLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                         for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++)
                         {
-                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1RD, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(gradientTargetColor, gradientStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1RD, WithAlpha(colors[i].CalculateGradient(gradientTargetColor, gradientStrength).ToColor(), 180).ColorToRD(), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
                             ChartTools.AssignColor(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderRD, colors[i].CalculateGradient(gradientTargetColor, gradientStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
                         }
                     }
@@ -345,8 +345,8 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // The polygon fill runs from the generated colour to its mix with the gradient
                     // target, both at the theme alpha level.
-                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorGradient, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(gradientTargetColor, gradientStrength), alphaLevel), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
-                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listPolygonSeries[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_colorGradient, WithAlpha(colors[i].CalculateGradient(gradientTargetColor, gradientStrength).ToColor(), alphaLevel).ColorToRD(), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref listPolygonSeries[i].m_fill.m_color, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
                 if (theme.UsePalette)
                 {
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++)
                 {
-                    viewXY.m_listSampleDataBlockSeries[i].m_colorRD = (ColorRD)colors[i].ToColor();
+                    viewXY.m_listSampleDataBlockSeries[i].m_colorRD = colors[i].ToColor().ColorToRD();
                 }
                 IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
                 if (theme.UsePalette)
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < allLineCollectionSeries.Count; i++)
                 {
-                    allLineCollectionSeries[i].m_lineStyle.SetColor((Color)colors[i]);
+                    allLineCollectionSeries[i].m_lineStyle.SetColor(colors[i].ToColor());
                 }
                 IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
                 if (theme.UsePalette)
@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < listDigitalLineSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref listDigitalLineSeries[i].m_colorRD, (ColorRD)colors[i].ToColor(), ref listDigitalLineSeries[i].m_colorRef);
+                    ChartTools.AssignColor(ref listDigitalLineSeries[i].m_colorRD, colors[i].ToColor().ColorToRD(), ref listDigitalLineSeries[i].m_colorRef);
                 }
                 IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
                 if (theme.UsePalette)
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < listLiteFreeformLineSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref listLiteFreeformLineSeries[i].m_colorRD, (ColorRD)colors[i].ToColor(), ref listLiteFreeformLineSeries[i].m_colorRef);
+                    ChartTools.AssignColor(ref listLiteFreeformLineSeries[i].m_colorRD, colors[i].ToColor().ColorToRD(), ref listLiteFreeformLineSeries[i].m_colorRef);
                 }
                 IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
                 if (theme.UsePalette)
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < listLiteLineSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref listLiteLineSeries[i].m_colorRD, (ColorRD)colors[i].ToColor(), ref listLiteLineSeries[i].m_colorRef);
+                    ChartTools.AssignColor(ref listLiteLineSeries[i].m_colorRD, colors[i].ToColor().ColorToRD(), ref listLiteLineSeries[i].m_colorRef);
                 }
                 List<Band> bands = viewXY.Bands;
                 if (theme.UsePalette)
@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Charting
                         palette.m_listSteps.Add(ClonePaletteStep(theme.CustomPalette.m_listSteps[s]));
                     }
                     allHighLowSeries[i].m_palette = palette;
-                    allHighLowSeries[i].m_lineStyle.SetColor((Color)colors[i]);
+                    allHighLowSeries[i].m_lineStyle.SetColor(colors[i].ToColor());
                     // Area series colour only their high-side points, using the generated colour
                     // mixed toward white.
                     if (allHighLowSeries[i] is AreaSeries)
@@ -455,16 +455,16 @@ namespace ElvaRo.WinForms.Charting
                     }
                     // The fill runs from the colour mixed toward black to the colour mixed toward
                     // white, both at the theme alpha level.
-                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_color, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(ColorRD.Black, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorUI);
-                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorGradient, (ColorRD)WithAlpha((Color)colors[i].CalculateGradient(ColorRD.White, gradientStrength), alphaLevel), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_color, WithAlpha(colors[i].CalculateGradient(ColorRD.Black, gradientStrength).ToColor(), alphaLevel).ColorToRD(), ref allHighLowSeries[i].m_fill.m_colorUI);
+                    ChartTools.AssignColor(ref allHighLowSeries[i].m_fill.m_colorGradient, WithAlpha(colors[i].CalculateGradient(ColorRD.White, gradientStrength).ToColor(), alphaLevel).ColorToRD(), ref allHighLowSeries[i].m_fill.m_colorGradientUI);
                     // HighLowSeries also paint the reverse fill and the low line with Invert
                     // applied to the same colours. This keeps them distinct from the high-side
                     // fill and line.
                     if (allHighLowSeries[i] is HighLowSeries)
                     {
-                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_color, (ColorRD)WithAlpha(Invert((Color)colors[i].CalculateGradient(ColorRD.Black, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
-                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorGradient, (ColorRD)WithAlpha(Invert((Color)colors[i].CalculateGradient(ColorRD.White, gradientStrength)), alphaLevel), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
-                        allHighLowSeries[i].m_lineStyleLow.SetColor(Invert((Color)colors[i]));
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_color, WithAlpha(Invert(colors[i].CalculateGradient(ColorRD.Black, gradientStrength).ToColor()), alphaLevel).ColorToRD(), ref allHighLowSeries[i].m_fillReverse.m_colorUI);
+                        ChartTools.AssignColor(ref allHighLowSeries[i].m_fillReverse.m_colorGradient, WithAlpha(Invert(colors[i].CalculateGradient(ColorRD.White, gradientStrength).ToColor()), alphaLevel).ColorToRD(), ref allHighLowSeries[i].m_fillReverse.m_colorGradientUI);
+                        allHighLowSeries[i].m_lineStyleLow.SetColor(Invert(colors[i].ToColor()));
                     }
                 }
                 if (viewXY.m_listBarSeries != null)
@@ -523,16 +523,16 @@ namespace ElvaRo.WinForms.Charting
                         colors = CreateCursorColors(theme, viewXY.m_listChartEventMarkers.Count).ToTypedArray();
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                         {
-                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color)colors[i], ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color)colors[i], ref viewXY.m_listChartEventMarkers[i].m_label.m_colorRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, colors[i].ToColor(), ref viewXY.m_listChartEventMarkers[i].m_label.m_colorRD);
                         }
                     }
                     else
                     {
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                         {
-                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color)markerSingleColor, ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color)axisLabelColor, ref viewXY.m_listChartEventMarkers[i].m_label.m_colorRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, markerSingleColor.ToColor(), ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, axisLabelColor.ToColor(), ref viewXY.m_listChartEventMarkers[i].m_label.m_colorRD);
                         }
                     }
                 }
@@ -593,12 +593,12 @@ namespace ElvaRo.WinForms.Charting
                     }
                     ChartTools.AssignColorUI(ref axes[i].m_axisColorUI, lineColor.ToColor(), ref axes[i].m_axisColorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_title.m_colorUI, lineColor.ToColor(), ref axes[i].m_title.m_colorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_majorTickStyle.m_colorUI, WithAlpha((Color)tickColor, majorTickAlpha), ref axes[i].m_majorTickStyle.m_colorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_minorTickStyle.m_colorUI, WithAlpha((Color)tickColor, minorTickAlpha), ref axes[i].m_minorTickStyle.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_majorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), majorTickAlpha), ref axes[i].m_majorTickStyle.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_minorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), minorTickAlpha), ref axes[i].m_minorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_labelsFontColorUI, labelColor.ToColor(), ref axes[i].m_labelsFontColorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.CalculateGradient(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.m_colorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_majorGrid.m_colorUI, WithAlpha((Color)tickColor, majorGridAlpha), ref axes[i].m_majorGrid.m_colorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_minorGrid.m_colorUI, WithAlpha((Color)tickColor, minorGridAlpha), ref axes[i].m_minorGrid.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_majorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), majorGridAlpha), ref axes[i].m_majorGrid.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_minorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), minorGridAlpha), ref axes[i].m_minorGrid.m_colorRD);
                 }
                 // The back wall's current specular power is passed through unchanged. The other
                 // wall material colours and the grid strips come from the theme.
@@ -623,7 +623,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (all3DSeries[i] is BarSeries3D)
                     {
-                        ChartTools.AssignColorUI(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI, (Color)colors[barIndex], ref (all3DSeries[i] as BarSeries3D).m_material.m_materialRD.DiffuseColor);
+                        ChartTools.AssignColorUI(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI, colors[barIndex].ToColor(), ref (all3DSeries[i] as BarSeries3D).m_material.m_materialRD.DiffuseColor);
                         barIndex++;
                         // A series is coloured by the first type test it matches and skips the
                         // remaining tests.
@@ -632,7 +632,7 @@ namespace ElvaRo.WinForms.Charting
                     if (all3DSeries[i] is PointLineSeries3D)
                     {
                         ChartTools.AssignColor(ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_colorRD, colors[lineIndex], ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_colorUI);
-                        ChartTools.AssignColorUI(ref (all3DSeries[i] as PointLineSeries3D).m_material.m_diffuseColorUI, (Color)colors[lineIndex], ref (all3DSeries[i] as PointLineSeries3D).m_material.m_materialRD.DiffuseColor);
+                        ChartTools.AssignColorUI(ref (all3DSeries[i] as PointLineSeries3D).m_material.m_diffuseColorUI, colors[lineIndex].ToColor(), ref (all3DSeries[i] as PointLineSeries3D).m_material.m_materialRD.DiffuseColor);
                         lineIndex++;
                         continue;
                     }
@@ -687,7 +687,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // 3D polygons, and the rectangles below, carry the theme alpha level in their
                     // diffuse colour.
-                    ChartTools.AssignColor(ref polygons[i].m_material.m_materialRD.DiffuseColor, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref polygons[i].m_material.m_diffuseColorUI);
+                    ChartTools.AssignColor(ref polygons[i].m_material.m_materialRD.DiffuseColor, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref polygons[i].m_material.m_diffuseColorUI);
                 }
                 List<Rectangle3D> rectangles = view3D.Rectangles;
                 if (theme.UsePalette)
@@ -700,7 +700,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < rectangles.Count; i++)
                 {
-                    ChartTools.AssignColor(ref rectangles[i].m_rectangleFill.m_material.m_materialRD.DiffuseColor, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
+                    ChartTools.AssignColor(ref rectangles[i].m_rectangleFill.m_material.m_materialRD.DiffuseColor, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
                 }
                 List<Annotation3D> listAnnotations = view3D.m_listAnnotations;
                 for (int i = 0; i < listAnnotations.Count; i++)
@@ -774,7 +774,7 @@ namespace ElvaRo.WinForms.Charting
                     listAreaSeriesPolar[i].m_palette = palette;
                     // The area fill uses the theme alpha level. The outline is the same colour
                     // mixed toward white.
-                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_fillColorRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listAreaSeriesPolar[i].m_fillColorUI);
+                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_fillColorRD, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref listAreaSeriesPolar[i].m_fillColorUI);
                     ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.natja, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
                 if (theme.UsePalette)
@@ -835,11 +835,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (theme.MultiColorSeries)
                     {
-                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listSectors[i].m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref listSectors[i].m_fill.m_colorUI);
                     }
                     else
                     {
-                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color, (ColorRD)WithAlpha((Color)sectorSingleColor, alphaLevel), ref listSectors[i].m_fill.m_colorUI);
+                        ChartTools.AssignColor(ref listSectors[i].m_fill.m_color, WithAlpha(sectorSingleColor.ToColor(), alphaLevel).ColorToRD(), ref listSectors[i].m_fill.m_colorUI);
                     }
                 }
                 for (int i = 0; i < viewPolar.m_listAnnotations.Count; i++)
@@ -879,16 +879,16 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_units.m_colorRD, lineColor, ref viewPolar.Axes[i].m_units.m_colorUI);
                     // The angular grid uses the major grid alpha, and the angular, major and minor
                     // grid labels all take the axis label colour.
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_title.m_colorRD, lineColor, ref viewPolar.Axes[i].m_title.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
                     ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorRD, labelColor, ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorTickAlpha), ref viewPolar.Axes[i].m_minorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, minorGridAlpha), ref viewPolar.Axes[i].m_minorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewPolar.Axes[i].m_majorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewPolar.Axes[i].m_minorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_majorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_majorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.Axes[i].m_minorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewPolar.Axes[i].m_minorGrid.m_colorUI);
                 }
                 if (viewPolar.m_legendBox != null)
                 {
@@ -997,13 +997,13 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // Real, imaginary and angular grids all use the major grid alpha. The angular
                 // ticks use the major tick alpha.
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_GridOptionsReal.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_AngularTickStyle.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorTickAlpha), ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_AngularTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorRD, labelColor, ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colorRD, (ColorRD)WithAlpha((Color)tickColor, majorGridAlpha), ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
+                ChartTools.AssignColor(ref viewSmith.m_Axis.m_GridOptionsImg.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewSmith.m_Axis.m_GridOptionsImg.m_colorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_axisColorRD, lineColor, ref viewSmith.m_Axis.m_axisColorUI);
                 ChartTools.AssignColor(ref viewSmith.m_Axis.m_units.m_colorRD, lineColor, ref viewSmith.m_Axis.m_units.m_colorUI);
                 if (viewSmith.m_legendBox != null)
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WinForms.Charting
                     for (int i = 0; i < viewPie3D.m_listPieItems.Count; i++)
                     {
                         // Pie slices are filled at the theme alpha level.
-                        ChartTools.AssignColor(ref viewPie3D.m_listPieItems[i].m_colorPieRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref viewPie3D.m_listPieItems[i].m_colorPieUI);
+                        ChartTools.AssignColor(ref viewPie3D.m_listPieItems[i].m_colorPieRD, WithAlpha(colors[i].ToColor(), alphaLevel).ColorToRD(), ref viewPie3D.m_listPieItems[i].m_colorPieUI);
                     }
                 }
                 // The 3D pie legend gets no category colour. Its other colours match the legends

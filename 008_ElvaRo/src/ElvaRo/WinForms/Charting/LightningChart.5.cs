@@ -628,7 +628,7 @@ namespace ElvaRo.WinForms.Charting
 				// Each colour steps the hue by SliceHueStep from the master hue and is then
 				// blended toward the custom master colour with a factor of 30. A count of 0
 				// returns an empty array, and a negative count throws.
-				retVal[i] = ChartTools.CalcGradient(ChartTools.ColorHSVA(theme.MasterHueDeg + theme.SliceHueStep * i, theme.ColorSaturation, theme.ColorStrength, 1), (Color)customMasterColor, 30);
+				retVal[i] = ChartTools.CalcGradient(ChartTools.ColorHSVA(theme.MasterHueDeg + theme.SliceHueStep * i, theme.ColorSaturation, theme.ColorStrength, 1), customMasterColor.ToColor(), 30);
 			}
 
 			return retVal;

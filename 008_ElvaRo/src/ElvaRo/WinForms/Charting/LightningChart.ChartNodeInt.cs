@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting
 			else if (changedItem == (object)m_fillBackground)
 			{
 				m_iColorRenderDeviceClear = m_fillBackground.m_color.vhurj();
-				((Control)this).BackColor = global::tcwxo.hqdsz(m_fillBackground.m_color);
+				((Control)this).BackColor = ChartExtensions.ToDrawingColor(m_fillBackground.m_color);
 				HighqualityFontConflictCheck();
 			}
 			else if (changedItem is ElvaRo.WinForms.Charting.Axes.AxisX)

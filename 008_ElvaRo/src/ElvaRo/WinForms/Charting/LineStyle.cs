@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting
         internal int m_iPatternScale = 1;
         internal Color m_colorUI;
         [NonSerialized]
-        internal ColorRD natja = (ColorRD) DefaultColors.SeriesForBlackBackground[0];
+        internal ColorRD natja = DefaultColors.SeriesForBlackBackground[0].ColorToRD();
         [NonSerialized]
         internal int natjm;
         [NonSerialized]

@@ -282,7 +282,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Hues advance by SliceHueStep from MasterHueDeg, giving 30, 53, 76, ... with the
                 // defaults. Each colour goes to CalcGradient with gradientColor and 30.
-                colors[i] = ChartTools.CalcGradient(ChartTools.ColorHSVA(theme.MasterHueDeg + theme.SliceHueStep * (double)i, theme.ColorSaturation, theme.ColorStrength, 1), (Color)gradientColor, 30);
+                colors[i] = ChartTools.CalcGradient(ChartTools.ColorHSVA(theme.MasterHueDeg + theme.SliceHueStep * (double)i, theme.ColorSaturation, theme.ColorStrength, 1), gradientColor.ToColor(), 30);
             }
             return colors;
         }

@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					series.m_bIsDrawnHighlighted = false;
 				}
-				m_rd.SetMaterial(m_view3D.rbmxs);
+				m_rd.SetMaterial(m_view3D.m_materialDefault);
 				if (shadersEnabled)
 				{
 					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52812), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_diffuseColor));
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectEnd();
 							m_rd.CurrentEffectSetTexture(tawgm.rbqwg(51551), -1);
 							m_rd.SetTexture(0, -1);
-							m_rd.SetMaterial(m_view3D.rbmxs);
+							m_rd.SetMaterial(m_view3D.m_materialDefault);
 						}
 					}
 					else if (series.m_fillStyle == SurfaceFillStyle.Toned)
@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					// Projects the title's world offset to screen coordinates; the pixel point
 					// truncates toward zero.
-					Vector2 titleScreenPoint = m_view3D.rbmxz(new Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+					Vector2 titleScreenPoint = m_view3D.Convert3DWorldCoordToScreenCoordVector(new Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
 					PointInt titlePoint = new PointInt((int)titleScreenPoint.X, (int)titleScreenPoint.Y);
 					// The measured size is cached in rbgwz and reused until the next rebuild
 					// clears it.

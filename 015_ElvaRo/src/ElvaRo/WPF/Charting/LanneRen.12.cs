@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting {
                 // set camera matrices
                 m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
                 m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
-                m_rd.SetMaterial(m_view3D.rbmxs);
+                m_rd.SetMaterial(m_view3D.m_materialDefault);
                 // set culling
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting {
                         // A highlighted 2D-shape series keeps the blended material set above.
                         // Otherwise the default rbmxs material replaces it.
                         if (!series.IsHighlighted()) {
-                            m_rd.SetMaterial(m_view3D.rbmxs);
+                            m_rd.SetMaterial(m_view3D.m_materialDefault);
                         }
                         if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap) {
                             if (series.m_pointStyle.m_shape2D.m_bAntialiasing) {
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting {
                     // set shading mode
                     bool shaded = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
                     rbjsc(shaded);
-                    m_rd.SetMaterial(m_view3D.rbmxs);
+                    m_rd.SetMaterial(m_view3D.m_materialDefault);
 
                     bool hastranspcolor = false;
                     CheckTransparencyPass(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbnfn }, true);
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting {
                                     selectionMaterial.m_diffuseColor = RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[actualPointIndex].Color);
                                 }
 
-                                m_rd.SetMaterial(m_view3D.rbmxs);
+                                m_rd.SetMaterial(m_view3D.m_materialDefault);
                                 m_rd.ChangeVerticeColors3D(series.rbodc, selectionMaterial.m_diffuseColor);
                                 m_rd.DrawMesh(series.rbodc);
                             }
@@ -289,11 +289,11 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, RenderingDefinitions.ColorRD.Black.ToArgb());
 
-                m_rd.SetMaterial(m_view3D.rbmxs);
+                m_rd.SetMaterial(m_view3D.m_materialDefault);
 
                 // draw titles
                 if (series.m_title.m_bVisible && !string.IsNullOrEmpty(series.m_title.m_strTitleText)) {
-                    SharpDX.Vector2 v2position = m_view3D.rbmxz(new SharpDX.Vector3(
+                    SharpDX.Vector2 v2position = m_view3D.Convert3DWorldCoordToScreenCoordVector(new SharpDX.Vector3(
                         (float)series.m_title.m_worldOffset.X,
                         (float)series.m_title.m_worldOffset.Y,
                         (float)series.m_title.m_worldOffset.Z),
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting {
             m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
             m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-            m_view3D.rblpu();
+            m_view3D.CalcCameraProjectionScaling();
             ElvaRo.RenderingDefinitions.RectangleRD viewport = m_view3D.rblof;
             m_rd.SetClipRect(viewport);
             foreach (BarDrawItemData3D bar in bars) {
@@ -471,9 +471,9 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
                 }
                 if (bar.TitleText != null) {
-                    m_view3D.rblpu();
+                    m_view3D.CalcCameraProjectionScaling();
                     // The label is anchored at the screen projection of Bounds.Maximum.
-                    SharpDX.Vector2 vector = m_view3D.rbmxz(bar.Bounds.Maximum, false);
+                    SharpDX.Vector2 vector = m_view3D.Convert3DWorldCoordToScreenCoordVector(bar.Bounds.Maximum, false);
                     // Every bar of a series shares the one m_valueLabelStyle, so its text is
                     // overwritten for each bar just before drawing.
                     series.m_valueLabelStyle.m_strTitleText = bar.TitleText;
@@ -484,29 +484,29 @@ namespace ElvaRo.WPF.Charting {
                     }
 
                     m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
-                    m_view3D.rblpu();
+                    m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     rbjrs(new PointFloat(vector.X, vector.Y), series.m_valueLabelStyle);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
                     }
-                    m_view3D.rblpu();
+                    m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                 }
                 if (bar.Title != null && bar.Title.m_bVisible) {
-                    m_view3D.rblpu();
-                    SharpDX.Vector2 vector2 = m_view3D.rbmxz(bar.Bounds.Maximum, false);
+                    m_view3D.CalcCameraProjectionScaling();
+                    SharpDX.Vector2 vector2 = m_view3D.Convert3DWorldCoordToScreenCoordVector(bar.Bounds.Maximum, false);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                     }
                     m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
-                    m_view3D.rblpu();
+                    m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     rbjrs(new PointFloat(vector2.X, vector2.Y), bar.Title);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
                     }
-                    m_view3D.rblpu();
+                    m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                 }
             }
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.Charting {
             m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, RenderingDefinitions.ColorRD.Black.ToArgb());
-            m_rd.SetMaterial(m_view3D.rbmxs);
+            m_rd.SetMaterial(m_view3D.m_materialDefault);
             m_rd.DisableLights();
         }
 
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
-                m_rd.SetMaterial(m_view3D.rbmxs);
+                m_rd.SetMaterial(m_view3D.m_materialDefault);
                 m_rd.CurrentEffectSet(null);
             }
         }

@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingDefinitions.RectangleRD viewBounds;
                 if (rbjap)
                 {
-                    ElvaRo.RenderingDefinitions.RectangleRD sizeRemained = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_viewSmith.rblpc.X, m_viewSmith.rblpc.Y);
+                    ElvaRo.RenderingDefinitions.RectangleRD sizeRemained = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_viewSmith.m_pfViewArea.X, m_viewSmith.m_pfViewArea.Y);
                     m_rd.SetClipRect(sizeRemained);
                 }
                 DrawBackground();
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.Charting
         	Thickness dOffsets = m_viewSmith.Margins;
         	// The guide area is the view size minus the margins; for a 400 by 300 view with
         	// margins of 20 on every side it is a 360 by 260 box from (20, 20).
-        	ElvaRo.RenderingDefinitions.RectangleRD area = new ElvaRo.RenderingDefinitions.RectangleRD((float)dOffsets.Left, (float)dOffsets.Top, (float)(m_viewSmith.rblpc.X - dOffsets.Right - dOffsets.Left), (float)(m_viewSmith.rblpc.Y - dOffsets.Bottom - dOffsets.Top));
+        	ElvaRo.RenderingDefinitions.RectangleRD area = new ElvaRo.RenderingDefinitions.RectangleRD((float)dOffsets.Left, (float)dOffsets.Top, (float)(m_viewSmith.m_pfViewArea.X - dOffsets.Right - dOffsets.Left), (float)(m_viewSmith.m_pfViewArea.Y - dOffsets.Bottom - dOffsets.Top));
         	// The first two lines cross at the centre of the area; the other four outline its
         	// edges.
         	float x = area.Width / 2f + area.Left, y = area.Height / 2f + area.Top;

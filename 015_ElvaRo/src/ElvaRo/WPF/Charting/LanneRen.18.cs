@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting
                     m_title.m_rectTextMeasured = rbjbe(m_title.m_strTitleText, vTextStyle);
 
                 TextPaintCommand titleCommand = new TextPaintCommand(m_title, m_title, m_title.m_strTitleText,
-                    rbiyg.rbhvx, vTextStyle, m_title.m_color, (TextAlignmentRD)rbiyg.rbkvr, (TextAlignmentRD)rbiyg.rbkvq, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
+                    rbiyg.Location, vTextStyle, m_title.m_color, (TextAlignmentRD)rbiyg.TextHorizAlign, (TextAlignmentRD)rbiyg.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
             
                 // The returned point is used as the centre of the title box. The rectangle below
                 // extends half the measured width and height around it, for example a centre of
@@ -134,8 +134,8 @@ namespace ElvaRo.WPF.Charting
                     {
                          // The screen point used here is the title origin shifted by half the
                          // stored title size, which is the centre of the title in pixels.
-                         axisX.CoordToValuePx((int)(rbiyg.rbhvx.X + (m_title.m_rectDraw.Width / 2f)), out userX, false);
-                         axisY.CoordToValueNonDPI((rbiyg.rbhvx.Y + (m_title.m_rectDraw.Height / 2f)), out userY);
+                         axisX.CoordToValuePx((int)(rbiyg.Location.X + (m_title.m_rectDraw.Width / 2f)), out userX, false);
+                         axisY.CoordToValueNonDPI((rbiyg.Location.Y + (m_title.m_rectDraw.Height / 2f)), out userY);
                         m_title.m_pointMouseMoveValuePosition = new PointDouble2D(userX, userY);
                     }
                 }
@@ -390,15 +390,15 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Calculates the location and alignment of the chart title.
         /// </summary>
-        private ChartTitleBounds rbjwd(Views.ViewBase view,
+        private ChartTitlePosition rbjwd(Views.ViewBase view,
             RenderTarget measureText)
         {
-            ChartTitleBounds bounds = new ChartTitleBounds();
+            ChartTitlePosition bounds = new ChartTitlePosition();
             if ((view == null) || (this.m_title == null))
             {
                 return bounds;
             }
-            bounds.rbkvq = Alignment.Center;
+            bounds.TextVertAlign = Alignment.Center;
             float marginTop = 0f;
             float marginLeft = 0f;
             float marginRight = 0f;
@@ -636,73 +636,73 @@ namespace ElvaRo.WPF.Charting
                     // for Outer.
                     titleX = this.m_title.m_offset.m_iX + ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY = ((titleY + borderWidth) + this.m_title.m_offset.m_iY) + ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Far;
+                    bounds.TextHorizAlign = Alignment.Far;
                     break;
 
                 case ChartTitleAlignment.BottomLeft:
                     titleX = this.m_title.m_offset.m_iX + ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY = titleY + this.m_title.m_offset.m_iY - ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Far;
+                    bounds.TextHorizAlign = Alignment.Far;
                     break;
 
                 case ChartTitleAlignment.TopLeftMargin:
                     titleX = ((float)marginLeft) + this.m_title.m_offset.m_iX + ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY = ((titleY + borderWidth) + this.m_title.m_offset.m_iY) + ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Far;
+                    bounds.TextHorizAlign = Alignment.Far;
                     break;
 
                 case ChartTitleAlignment.BottomLeftMargin:
                     titleX = ((float)marginLeft) + this.m_title.m_offset.m_iX + ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY = titleY + this.m_title.m_offset.m_iY - ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Far;
+                    bounds.TextHorizAlign = Alignment.Far;
                     break;
 
                 case ChartTitleAlignment.TopCenter:
                     titleX = (this.rbixd / 2f) + this.m_title.m_offset.m_iX;
                     titleY = ((titleY + borderWidth) + this.m_title.m_offset.m_iY) + ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Center;
+                    bounds.TextHorizAlign = Alignment.Center;
                     break;
 
                 case ChartTitleAlignment.BottomCenter:
                     titleX = (this.rbixd / 2f) + this.m_title.m_offset.m_iX;
                     titleY = titleY + this.m_title.m_offset.m_iY - ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Center;
+                    bounds.TextHorizAlign = Alignment.Center;
                     break;
 
                 case ChartTitleAlignment.TopRightMargin:
                     titleX = ((this.rbixd - marginRight) + this.m_title.m_offset.m_iX) - ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY = ((titleY + borderWidth) + this.m_title.m_offset.m_iY) + ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Near;
+                    bounds.TextHorizAlign = Alignment.Near;
                     break;
 
                 case ChartTitleAlignment.BottomRightMargin:
                     titleX = ((this.rbixd - marginRight) + this.m_title.m_offset.m_iX) - ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY = titleY + this.m_title.m_offset.m_iY - ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Near;
+                    bounds.TextHorizAlign = Alignment.Near;
                     break;
 
                 case ChartTitleAlignment.TopRight:
                     titleX = (this.rbixd + this.m_title.m_offset.m_iX) - ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY = ((titleY + borderWidth) + this.m_title.m_offset.m_iY) + ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Near;
+                    bounds.TextHorizAlign = Alignment.Near;
                     break;
 
                 case ChartTitleAlignment.BottomRight:
                     titleX = (this.rbixd + this.m_title.m_offset.m_iX) - ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY = titleY + this.m_title.m_offset.m_iY - ((borderType == BorderType.Outer) ? borderWidth : 0f);
-                    bounds.rbkvr = Alignment.Near;
+                    bounds.TextHorizAlign = Alignment.Near;
                     break;
 
                 case ChartTitleAlignment.LeftCenter:
                     titleX = this.m_title.m_offset.m_iX + ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY += this.m_title.m_offset.m_iY;
-                    bounds.rbkvr = Alignment.Far;
+                    bounds.TextHorizAlign = Alignment.Far;
                     break;
 
                 case ChartTitleAlignment.RightCenter:
                     titleX = (this.rbixd + this.m_title.m_offset.m_iX) - ((borderType == BorderType.Outer) ? borderWidth : 0f);
                     titleY += this.m_title.m_offset.m_iY;
-                    bounds.rbkvr = Alignment.Near;
+                    bounds.TextHorizAlign = Alignment.Near;
                     break;
             }
             // The title centre is clamped to stay between half its height and rbixc minus half its
@@ -715,16 +715,16 @@ namespace ElvaRo.WPF.Charting
             {
                 titleY = this.rbixc - halfTitleHeight;
             }
-            bounds.rbhvx.X = (int)titleX;
-            bounds.rbhvx.Y = (int)titleY;
+            bounds.Location.X = (int)titleX;
+            bounds.Location.Y = (int)titleY;
 
             // When rbkqd is set, the location and both alignments from rbjwx replace everything
             // calculated above.
             if (this.m_title.m_bDraggedByUser)
             {
-                PointFloat location = GetPropagatedTitlePosition(this.m_title, ref bounds.rbkvq, ref bounds.rbkvr);
-                bounds.rbhvx.X = location.X;
-                bounds.rbhvx.Y = location.Y;
+                PointFloat location = GetPropagatedTitlePosition(this.m_title, ref bounds.TextVertAlign, ref bounds.TextHorizAlign);
+                bounds.Location.X = location.X;
+                bounds.Location.Y = location.Y;
             }
             return bounds;
         }

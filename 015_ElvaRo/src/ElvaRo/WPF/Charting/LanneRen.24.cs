@@ -357,9 +357,9 @@ namespace ElvaRo.WPF.Charting
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.m_colorStickUp);
                             }
-                            global::ElvaRo.RenderingEngine.DrawData ticks = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
-                                new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}, true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
-                                stockSeries.m_colorStickUp.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
+                            global::ElvaRo.RenderingEngine.DrawData ticks = m_rd.MakeLineDrawData((new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
+                                new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}).ToRenderingType(), true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                                stockSeries.m_colorStickUp.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
                             RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(ticks);
@@ -372,9 +372,9 @@ namespace ElvaRo.WPF.Charting
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.m_colorStickDown);
                             }
-                            ticks = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + 3), new PointFloat(stickX, checkBoxY + 3),
-                                new PointFloat(stickX+1, checkBoxY +  iconHeight - 6), new PointFloat(stickX + 5, checkBoxY + iconHeight - 6)}, true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, 
-                                global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickDown.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
+                            ticks = m_rd.MakeLineDrawData((new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + 3), new PointFloat(stickX, checkBoxY + 3),
+                                new PointFloat(stickX+1, checkBoxY +  iconHeight - 6), new PointFloat(stickX + 5, checkBoxY + iconHeight - 6)}).ToRenderingType(), true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, 
+                                global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickDown.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
                             previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(ticks);

@@ -8,6 +8,8 @@ using ElvaRo.WPF.Charting.Series3D;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewRound;
 using ElvaRo.WPF.Charting.Titles;
+// This generation's legend text entry is the core's TextWithDimensions (same 3-argument ctor: text, rectangle, category flag).
+using LegendText = ElvaRo.RenderingDefinitions.TextWithDimensions;
 
 namespace ElvaRo.WPF.Charting
 {

@@ -32,7 +32,7 @@ using ElvaRo.RenderingDefinitions;
 			this.m_rd.SetTransform(ElvaRo.WPF.Charting.CommonEnums.CameraMatrixTypes.CameraView, this.rbiwc.m_camera.viewMatrix);
 			this.m_rd.SetTransform(ElvaRo.WPF.Charting.CommonEnums.CameraMatrixTypes.CameraTransform, this.rbiwc.m_camera.projMatrix);
 			this.m_rd.SetRenderState<ElvaRo.WPF.Charting.Renderer.ERenderingMode>(ElvaRo.WPF.Charting.Renderer.ERenderingParameter.RenderingMode, ElvaRo.WPF.Charting.Renderer.ERenderingMode.DrawFrameBuffer);
-			this.m_rd.SetMaterial(this.rbiwc.rbmxs);
+			this.m_rd.SetMaterial(this.rbiwc.m_materialDefault);
 
 			// Each rbjqt call overwrites all five out locals, so every result has to be copied
 			// into these lists before the next axis is visited.

@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting
 
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
-            m_rd.SetMaterial(m_view3D.rbmxs);
+            m_rd.SetMaterial(m_view3D.m_materialDefault);
             m_rd.DisableLights();
             // The image type is set back to Mono because it was switched to Material for the whole
             // rectangle pass.
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting
 
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
-            m_rd.SetMaterial(m_view3D.rbmxs);
+            m_rd.SetMaterial(m_view3D.m_materialDefault);
             m_rd.DisableLights();
         }
 
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.Charting
                     rbjre(item);
                 }
             }
-            m_rd.SetMaterial(m_view3D.rbmxs);
+            m_rd.SetMaterial(m_view3D.m_materialDefault);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, false);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ColorFog, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
             // The second loop runs over the same distance split but also covers fully transparent
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.Charting
                         // drawing uses the given viewport again.
                         ElvaRo.RenderingDefinitions.RectangleRD savedViewport = view.rblof;
 
-                        view.rblpu();
+                        view.CalcCameraProjectionScaling();
                         m_rd.PrepareFor3D(false);
 
                         m_rd.SetViewAndProjectionMatrix(view.m_camera.rbmls);
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Charting
                         m_rd.DrawWithDrawData(item.m_ddTargetProjection);
 
                         m_rd.SetViewPort(viewport);
-                        view.rblpu();
+                        view.CalcCameraProjectionScaling();
 
                         m_rd.SetViewAndProjectionMatrix(view.m_camera.rbmls);
 

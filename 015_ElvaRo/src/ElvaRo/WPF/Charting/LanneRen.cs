@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting
             {
                 ConfigureChartDPIBeforeRenderingIfNeeded();
 
-                // Renders only when the device is usable, no m_chartDrawingAboutToStart handler is
+                // Renders only when the device is usable, no rbjdm handler is
                 // running, and no frame is already rendering. A timer-scheduled frame also blocks
                 // this unless an immediate render was asked for.
                 if (!m_bDeviceLost && m_iNoWaitCount == 0 && (!m_bRenderScheduled || m_bImmediateRender) && m_viewXYRenderState != LightningChart.ViewXYRenderState.Rendering)
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting
                 }
             }
 
-            int status = m_chartState != null ? m_chartState.Status : 0;
+            int status = rbjbz != null ? rbjbz.Status : 0;
 
             if (m_hasIdentifyLicenseWarningEmitted)
             {
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting
 
             if (bGDIRenderingEnabled || m_bTriggerGDIRender)
             {
-                if (m_chartState.Status > 0 && iIdentifyResult <= 2 && m_reView != null)
+                if (rbjbz.Status > 0 && iIdentifyResult <= 2 && m_reView != null)
                 {
                     if (m_reView.GraphicsContainer == null)
                         m_reView.RegisterTo(this);
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting
                     iFrameInterval = m_renderOptions.m_iFrameInterval;
                 // Restricted pacing applies only when status is 1, the result is 2 and the
                 // deployment exemption is off.
-                if (status == 1 && iIdentifyResult == 2 && !m_chartState.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
+                if (status == 1 && iIdentifyResult == 2 && !rbjbz.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
                 {
                     waitMode = m_restrictedFrameWaitMode;
                     iFrameInterval = m_iRestrictedFrameInterval;
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.Charting
                 if (ChartTools.IsTimerRunning(m_deviceRecreateTimer))
                     m_deviceRecreateTimer.Stop();
 
-                if (m_presentationTarget == null || !m_rd.CanPresent())
+                if (m_presentationTarget == null || !m_rd.IsReadyForDrawing())
                 {
                     lock (m_renderStateLock)
                     {
@@ -449,10 +449,10 @@ namespace ElvaRo.WPF.Charting
 
                 // A size of 1 pixel or less is recomputed once from ActualWidth and ActualHeight.
                 // If it is still too small, the frame is skipped.
-                if (m_iPhysicalWidth <= 1 || m_iPhysicalHeight <= 1)
+                if (rbixd <= 1 || rbixc <= 1)
                     AdaptChartToDPI((int)ActualWidth, (int)ActualHeight);
 
-                if (m_iPhysicalWidth <= 1 || m_iPhysicalHeight <= 1)
+                if (rbixd <= 1 || rbixc <= 1)
                 {
                     m_iPendingRenderCount = 0;
 
@@ -463,8 +463,8 @@ namespace ElvaRo.WPF.Charting
                     return true;
                 }
 
-                m_iClientWidth = m_iPhysicalWidth;
-                m_iClientHeight = m_iPhysicalHeight;
+                m_iClientWidth = rbixd;
+                m_iClientHeight = rbixc;
 
                 // Map tiles are updated only for a 2D map, and only when entry 9 of
                 // _featureNumbers is positive.
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting
 
                     m_viewXY.m_map.m_iSceneRenewedFlags |= GetSceneRenewedFlags();
 
-                    bool mapWorkDone = m_viewXY.m_map.UpdateTiles(m_iPhysicalWidth, m_iPhysicalHeight);
+                    bool mapWorkDone = m_viewXY.m_map.UpdateTiles(rbixd, rbixc);
 
                     // Returns before m_iLastRenderTick is set, so frame pacing ignores this call.
                     if (m_viewXY.m_map.m_bTileUpdateSuspended && m_bImmediateRender)
@@ -490,11 +490,11 @@ namespace ElvaRo.WPF.Charting
                 m_iLastRenderTick = iStartTick;
 
                 if (m_clientRectangle == null)
-                    m_rd.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)m_iPhysicalWidth, (float)m_iPhysicalHeight), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_clientRectangle);
+                    m_rd.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_clientRectangle);
 
-                UpdateClientRectangle(m_iPhysicalWidth, m_iPhysicalHeight);
+                UpdateClientRectangle(rbixd, rbixc);
 
-                if (m_chartDrawingAboutToStart != null)
+                if (rbjdm != null)
                 {
                     BeforeRenderingEventArgs ev = new BeforeRenderingEventArgs();
                     ev.Chart = this;
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         ev.Height = (int)ActualHeight;
                         ev.Width = (int)ActualWidth;
-                        m_chartDrawingAboutToStart(this, ev);
+                        rbjdm(this, ev);
                     }
                     catch { }
                     m_iNoWaitCount--;
@@ -512,9 +512,9 @@ namespace ElvaRo.WPF.Charting
                 if (!m_rd.IsRenderLoopRunning())
                     MessageInjection.Record(MessageInjection.Spot.RenderLoopCheck);
 
-                if (m_rd.CanPresent())
+                if (m_rd.IsReadyForDrawing())
                 {
-                    m_rd.SetViewport(m_iPhysicalWidth, m_iPhysicalHeight);
+                    m_rd.BeginRenderWPF(rbixd, rbixc);
                 }
                 else
                 {
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.Charting
                 m_rd.SetLinePatternShader(m_renderOptions.m_bUseShaderForLinePattern);
                 m_bState = false;
                 m_rd.SetClearColor();
-                m_rd.SetRenderState(RenderStateType.Lighting, false);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, false);
                 m_bFrameInProgress = true;
                 m_rd.Clear(true);
                 bSceneClosed = false;
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting
 
                 String a1 = null;
                 bool f1 = false;
-                if (status > 0 && _featureNumbers != null && m_chartState != null)
+                if (status > 0 && _featureNumbers != null && rbjbz != null)
                 {
                     switch (iIdentifyResult)
                     {
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting
                             // Result 0, restricted pacing or the deployment exemption lets the
                             // enabled views bind their renderers. a1 names the source of the
                             // restriction, and f1 is passed on to RenderContent.
-                            if (iIdentifyResult == 0 || bRestrictedFrameRate || m_chartState.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
+                            if (iIdentifyResult == 0 || bRestrictedFrameRate || rbjbz.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
                             {
                                 f1 = true;
                                 byte[] b1 = _featureNumbers;
@@ -563,8 +563,8 @@ namespace ElvaRo.WPF.Charting
                                     if (b1[10] > 0 || b1[17] > 0)
                                     {
                                         rbiwc = m_view3D;
-                                        BindView3DRenderersToDevice();
-                                        m_rd.SetRenderState<ShadeModeRD>(RenderStateType.ShadeMode, RenderConversions.ToShadeModeRD(ShadeMode.Gouraud));
+                                        RenderView3D();
+                                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                                         if (b1[10] < 1)
                                         {
                                             if (b21)
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_rd.Clear(true);
                     m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
-                    m_rd.SetScissorRect(new ElvaRo.RenderingDefinitions.RectangleRD((float)m_iShiftX, (float)m_iShiftY, (float)(m_iPhysicalWidth - m_iShiftX - m_iShiftXRight), (float)(m_iPhysicalHeight - m_iShiftY - m_iShiftYTop)));
+                    m_rd.SetScissorRect(new ElvaRo.RenderingDefinitions.RectangleRD((float)m_iShiftX, (float)m_iShiftY, (float)(rbixd - m_iShiftX - m_iShiftXRight), (float)(rbixc - m_iShiftY - m_iShiftYTop)));
                     m_rd.EnableAntiAlias(false);
 
                     ApplyPerformSSAATweak();

@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting
 
 
 			// Set camera & light
-			m_viewPie3D.rblpu();
+			m_viewPie3D.CalcCameraProjectionScaling();
 
 
 			m_rd.PrepareFor3D(false);
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.Charting
 			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 
 
-			m_rd.SetMaterial(m_viewPie3D.rbmxs);
+			m_rd.SetMaterial(m_viewPie3D.m_materialDefault);
 
 			m_rd.DisableLights();
 
@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.Charting
 
 
 			// Reset camera-specifics
-			m_viewPie3D.rblpu();
+			m_viewPie3D.CalcCameraProjectionScaling();
 			m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.rbmls);
 
 
@@ -964,8 +964,8 @@ namespace ElvaRo.WPF.Charting
 
 
 
-				m_viewPie3D.rblpu();
-				Vector2 vecPointSCIPanel = rbiwc.rbmxz(vecTranslation, false);
+				m_viewPie3D.CalcCameraProjectionScaling();
+				Vector2 vecPointSCIPanel = rbiwc.Convert3DWorldCoordToScreenCoordVector(vecTranslation, false);
 
 				PointFloat pointSCIPanelIn = new PointFloat(vecPointSCIPanel.X, vecPointSCIPanel.Y);
 
@@ -995,7 +995,7 @@ namespace ElvaRo.WPF.Charting
 			}
 
 
-			m_viewPie3D.rblpu();
+			m_viewPie3D.CalcCameraProjectionScaling();
 			m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.rbmls);
 		}
 

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.SetClipRect(rctScene);
 
 			// Apply lighting
-			m_view3D.rblpu();
+			m_view3D.CalcCameraProjectionScaling();
 
 			// Apply additional settings
 			this.m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting
 
 			this.m_rd.SetViewPort(rctScene);
 			this.m_rd.SetClipRect(rctScene);
-			m_view3D.rblpu();
+			m_view3D.CalcCameraProjectionScaling();
 			this.m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
 			if (_featureNumbers[10] > 0)
 			{
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting
 			#endregion
 
 			#region Draw Point-Line series 3D Marker and Line Legends
-			m_view3D.rblpu();
+			m_view3D.CalcCameraProjectionScaling();
 
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 			// Feature slot 17 gates the legend pass.
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.Charting
 				this.UpdateDataCursor(m_view3D.m_dataCursor, ptCPosition, false);
 			}
 			#endregion
-			m_view3D.rblpu();
+			m_view3D.CalcCameraProjectionScaling();
 			m_view3D.rbloq();
 
 			this.rbjne(m_view3D);
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Charting
 
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
-					this.m_rd.SetMaterial(m_view3D.rbmxs);
+					this.m_rd.SetMaterial(m_view3D.m_materialDefault);
 					this.m_rd.DisableLights();
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 				}

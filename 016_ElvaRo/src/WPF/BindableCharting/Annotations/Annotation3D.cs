@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             }
         }
 
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vDownLocationFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat vDownLocationFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {

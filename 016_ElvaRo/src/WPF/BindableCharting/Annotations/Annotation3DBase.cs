@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
 		#region Annotations interaction methods
 
-		protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnMouseDown)
+		protected override void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat pnRenderLocationCoordOnMouseDown)
 		{
 			double scale = 1.0;
 

@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                         true, (float)m_lineStyleTargetCrosshair.m_dWidth, (LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (LineAntialias)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.m_color.ToArgb(), m_lineStyleTargetCrosshair.m_enumJointMitering);
         }
         // Method for move target location by user.
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {

@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 							m_bAllowSecondaryDragging == MultipleMouseMoveObjects.AnchorAndTarget)
 						{
 							if (m_locationCoordSystem == CoordinateSystem.AxisValues)
-								MoveValueLocationByUser(fMouseX, fMouseY, pnLocCoordOnMouseDown.ToPointFloat().ToRenderingType());
+								MoveValueLocationByUser(fMouseX, fMouseY, pnLocCoordOnMouseDown.ToPointFloat());
 							else if (m_locationCoordSystem == CoordinateSystem.Screen)
 							{
 								m_pnLocationScreenCoords.m_dX = m_pnScreenLocationOnMouseDown.X + (fMouseX - m_pnMouseDownCoord.X);
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 						ptMouseDown.X = m_pnMouseDownCoord.X - pnTargetCoordOnMouseDown.X;
 						ptMouseDown.Y = m_pnMouseDownCoord.Y - pnTargetCoordOnMouseDown.Y;
 
-						MoveTargetLocationByUser(fMouseX, fMouseY, ptMouseDown);
+						MoveTargetLocationByUser(fMouseX, fMouseY, ptMouseDown.ToChartType());
 
 						bool bCanceled = false;
 						uint iPropId = 0;

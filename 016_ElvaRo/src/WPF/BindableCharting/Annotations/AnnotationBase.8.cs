@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <param name="x"></param>
         /// <param name="y"></param>
         /// <param name="buttonDownFromTargetRenderCenter"></param>
-        protected virtual void MoveTargetLocationByUser(float x, float y, PointFloat buttonDownFromTargetRenderCenter) { }
+        protected virtual void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat buttonDownFromTargetRenderCenter) { }
 
         /// <summary>
         /// Moves the <see cref="AnnotationBase.Anchor"/> by user in OnMouseMove event handler.
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <param name="x"></param>
         /// <param name="y"></param>
         /// <param name="pnRenderLocationCoordOnButtonDown"></param>
-        protected virtual void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown) { }
+        protected virtual void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat pnRenderLocationCoordOnButtonDown) { }
 
         /// <summary>
         /// Handles the situation when the user is over a resize nib.
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             if (useDIP)
                 UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
-            int sweepPageIndex = m_axisX != null ? m_axisX.GetMouseSweepPageIndex(x) : 0;
+            int sweepPageIndex = m_axisX != null ? m_axisX.GetSweepPageIndexFromCoordinate(x) : 0;
             // A position left of all pages is tested as page 0, so the -1 guard in
             // DetectNibUnderCoordinates is never reached from here.
             if (sweepPageIndex < 0)

@@ -244,8 +244,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 }
                 // The out values come back in the order height then width, matching the argument
                 // order AxisValuesToCoord expects.
-                m_axisPolar.GetRenderArea(out double height, out double iWidth);
-                m_axisPolar.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetValueToCoordConversionValues(out double height, out double iWidth);
+                m_axisPolar.ValueToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             coord.Y = 0;
             if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisPolar != null)
             {
-                m_axisPolar.GetRenderArea(out double height, out double iWidth);
-                m_axisPolar.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetValueToCoordConversionValues(out double height, out double iWidth);
+                m_axisPolar.ValueToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -341,13 +341,13 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// </summary>
         protected override void SetLocationFromAxisValues(ElvaRo.WPF.BindableCharting.PointFloat Coords)
         {
-            double iWidth = m_axisPolar.RenderWidth / 2;
+            double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
             m_axisPolar.CoordToValue((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
             m_locationAxisValues.m_Angle = dAngle;
             m_locationAxisValues.Amplitude = dAmplitude;
-            m_locationAxisValues.NotifyValueChanged();
+            m_locationAxisValues.UpdateDPValues();
         }
 
 
@@ -385,51 +385,51 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
             return false;
         }
-        protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
+        protected override void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat pnRenderLocationCoordOnButtonDown)
         {
             if (m_axisPolar != null)
             {
-                double iWidth = m_axisPolar.RenderWidth / 2;
+                double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                 // The new position is the render location at button-down plus the mouse movement
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
-                m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y)), iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
-                m_locationAxisValues.NotifyValueChanged();
+                m_locationAxisValues.UpdateDPValues();
             }
         }
 
         protected override void AdjustLocationAxisValueByUser(int sweepPageIndex)
         {
             PointFloat offset;
-            offset = m_pnLocationRenderOffset;
+            offset = m_pnRenderLocationCoordOnMouseDown0;
 
             if (m_axisPolar != null)
             {
-                double iWidth = m_axisPolar.RenderWidth / 2;
+                double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
-                m_axisPolar.CoordToValue(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToValue(m_iMouseMoveOffsetFromDownX + (int)offset.X, m_iMouseMoveOffsetFromDownY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
-                m_locationAxisValues.NotifyValueChanged();
+                m_locationAxisValues.UpdateDPValues();
             }
         }
 
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
                 if (m_axisPolar != null)
                 {
-                    double iWidth = m_axisPolar.RenderWidth / 2;
+                    double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
                     m_axisPolar.CoordToValue((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
                     m_pnTargetAxisValues.m_Angle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
-                    m_pnTargetAxisValues.NotifyValueChanged();
+                    m_pnTargetAxisValues.UpdateDPValues();
                 }
             }
             else
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 // screen coordinate.
                 m_targetScreenCoord.m_dX = x;
                 m_targetScreenCoord.m_dY = y;
-                m_targetScreenCoord.NotifyValueChanged();
+                m_targetScreenCoord.UpdateDPValues();
             }
         }
 
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
             annotation.SetLocationAxisValues(value);
             // Passing 0u requests an update with no extra change flags.
-            annotation.RequestUpdate(0u);
+            annotation.InvalidateChart(0u, null);
         }
 
         internal static void OnChange_TargetAxisValues(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             }
 
             annotation.SetTargetAxisValues(value);
-            annotation.RequestUpdate(0u);
+            annotation.InvalidateChart(0u, null);
         }
 
         internal static void OnChange_AssignPolarAxisIndex(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             // requested at that point.
             if (annotation.AssignPolarAxis(index))
             {
-                annotation.RequestUpdate(0u);
+                annotation.InvalidateChart(0u, null);
             }
 
             return;
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 m_sizing = AnnotationRoundSizing.ScreenCoordinates;
                 // The field is switched before SetCurrentValue, so OnChange_Sizing sees an equal
                 // value and does not request another update.
-                m_sizeScreenCoords.NotifyValueChanged();
+                m_sizeScreenCoords.RaiseDependenciesInternally();
                 SetCurrentValue(AnnotationRound.SizingProperty, m_sizing);
             }
         }

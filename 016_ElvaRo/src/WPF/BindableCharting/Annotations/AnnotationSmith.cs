@@ -108,18 +108,11 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 
         internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
-            if (m_isBatchUpdating)
-            {
-                // Parent events raised during a batch update are ignored here and report no
-                // change.
-                return false;//ignore parental events of Batching.
-            }
-
             bool changed = base.SetSubNodeOwners(sender);
 
             // Resolves the axis lazily for annotations created without one, so the coordinate
             // conversions have something to use.
-            if (m_axisSmith == null && ChartUtils.IsChartValid(m_chart, false))
+            if (m_axisSmith == null && m_chart.IsValidRef(false))
             {
                 m_axisSmith = m_chart.m_viewSmith.Axis;
             }
@@ -276,7 +269,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <param name="x">Mouse down X screen coordinate.</param>
         /// <param name="y">Mouse down Y screen coordinate.</param>
         /// <param name="pnRenderLocationCoordOnButtonDown">Location screen coordinates on mouse button down event.</param>
-        protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
+        protected override void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat pnRenderLocationCoordOnButtonDown)
         {
             if (m_axisSmith != null)
             {
@@ -284,7 +277,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 // Applies the mouse travel since button down to the location held at button down.
                 // Example: start (200, 120), mouse moved from (210, 130) to (230, 125), so the new
                 // location is (220, 115).
-                m_axisSmith.CoordToValue(pnRenderLocationCoordOnButtonDown.X + (x - ptLocationCoord.X), pnRenderLocationCoordOnButtonDown.Y + (y - ptLocationCoord.Y), out xval, out yval);
+                m_axisSmith.CoordToValue(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X), pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y), out xval, out yval);
                 m_locationAxisValues.SetValues(xval, yval);
             }
         }
@@ -301,7 +294,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
             // The earlier zero assignments are overwritten; the snap offset comes from the base
             // class.
-            ptSnap = m_snapOffset;
+            ptSnap = m_pnRenderLocationCoordOnMouseDown0;
 
 
             //set axis values
@@ -311,7 +304,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 double yVal;
                 // The snap offset is truncated to whole pixels before it is added to the last
                 // mouse-down point.
-                m_axisSmith.CoordToValue(lastMouseDownX + (int)ptSnap.X, lastMouseDownY + (int)ptSnap.Y, out xVal, out yVal);
+                m_axisSmith.CoordToValue(m_iMouseMoveOffsetFromDownX + (int)ptSnap.X, m_iMouseMoveOffsetFromDownY + (int)ptSnap.Y, out xVal, out yVal);
                 m_locationAxisValues.SetValues(xVal, yVal);
             }
         }
@@ -322,7 +315,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <param name="x">Mouse down X screen coordinate.</param>
         /// <param name="y">Mouse down Y screen coordinate.</param>
         /// <param name="vButtonDownFromTargetRenderCenter">Button down from target render center.</param>
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -341,7 +334,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 m_targetScreenCoord.m_dY = y;
                 // Screen coordinates are written to the fields directly, so bindings are refreshed
                 // explicitly.
-                m_targetScreenCoord.UpdateBindings();
+                m_targetScreenCoord.UpdateDPValues();
             }
         }
 
@@ -418,7 +411,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 // From here on the size is fixed in screen coordinates and no longer follows the
                 // content.
                 m_sizing = AnnotationRoundSizing.ScreenCoordinates;
-                m_sizeScreenCoords.UpdateBindings();
+                m_sizeScreenCoords.RaiseDependenciesInternally();
 
                 // Reflects the changed sizing mode to bindings without removing them.
                 SetCurrentValue(AnnotationRound.SizingProperty, m_sizing);
@@ -528,7 +521,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
             AddThis.SetLocationAxisValues(newValue);
             // Notified only after the point has been swapped and linked.
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0u, null);
         }
 
 
@@ -543,7 +536,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             }
 
             AddThis.SetTargetAxisValues(newValue);
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0u, null);
         }
 
 

@@ -1413,7 +1413,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <summary>
         /// Move annotation location to mouse position
         /// </summary>
-        protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
+        protected override void MoveValueLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat pnRenderLocationCoordOnButtonDown)
         {
             // Nothing moves unless secondary dragging is allowed. The new position is the render
             // location at button down plus the mouse travel since then.
@@ -1445,7 +1445,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <summary>
         /// Move target location to mouse position. When target axis values, use X and Y-axis.
         /// </summary>
-        protected override void MoveTargetLocationByUser(float x, float y, PointFloat vButtonDownFromTargetRenderCenter)
+        protected override void MoveTargetLocationByUser(float x, float y, ElvaRo.WPF.BindableCharting.PointFloat vButtonDownFromTargetRenderCenter)
         {
             if (m_bAllowTargetMoveByMouse)
             {
@@ -1505,7 +1505,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             int sweepPageIndex = -1;
             if (m_axisX != null)
             {
-                sweepPageIndex = m_axisX.GetMouseSweepPageIndex(x);
+                sweepPageIndex = m_axisX.GetSweepPageIndexFromCoordinate(x);
                 // -1 means the mouse is outside both sweep pages. With ClipInsideGraph off it is
                 // treated as page 0. With no X axis the result is always 0.
                 if (sweepPageIndex == -1 && m_bLimitInsideGraphMargins == false)

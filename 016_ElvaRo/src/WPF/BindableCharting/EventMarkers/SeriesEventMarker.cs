@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
                 // selects which visible range is searched.
                 if (m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
                 {
-                    iPage = m_axisX.GetMouseSweepPageIndex(iMarkerX);
+                    iPage = m_axisX.GetSweepPageIndexFromCoordinate(iMarkerX);
                 }
 
                 // If no range covers the pixel, the first visible range of that page is used. If

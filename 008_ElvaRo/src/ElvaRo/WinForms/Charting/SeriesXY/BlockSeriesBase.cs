@@ -2072,7 +2072,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
                 lineStyle.Width = m_dLineWidth;
                 lineStyle.Pattern = LinePattern.Solid;
-                lineStyle.Color = (System.Drawing.Color)natja;
+                lineStyle.Color = natja.ToColor();
                 lineStyle.AntiAliasing = LineAntialias.Normal;
                 lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
                 DrawDataGdi line = graphics.dyclx(width, new PointFloat[2]

@@ -601,7 +601,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 else if (m_data != null)
                 {
                     ancme = m_data[i, k].Value;
-                    ancmf = (ColorRD)m_data[i, k].Color;
+                    ancmf = m_data[i, k].Color.ColorToRD();
                 }
                 else if (ancmc != null)
                 {
@@ -725,7 +725,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // matches the interpolated value. Example: weights 0.5, 0.25, 0.25 over values 10,
                 // 20, 30 give 17.5.
                 ancme = dL0 * m_data[iX0, iY0].Value + dL1 * m_data[iX1, iY1].Value + dL2 * m_data[iX2, iY2].Value;
-                ancmf = dL0 * (ColorRD)m_data[iX0, iY0].Color + dL1 * (ColorRD)m_data[iX1, iY1].Color + dL2 * (ColorRD)m_data[iX2, iY2].Color;
+                ancmf = dL0 * m_data[iX0, iY0].Color.ColorToRD() + dL1 * m_data[iX1, iY1].Color.ColorToRD() + dL2 * m_data[iX2, iY2].Color.ColorToRD();
             }
         }
         #endregion // --- private methods ---

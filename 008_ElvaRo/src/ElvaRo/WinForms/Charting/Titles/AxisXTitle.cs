@@ -49,12 +49,12 @@ namespace ElvaRo.WinForms.Charting.Titles
 			}
 
             m_font = m_owner.Interface.FontCollection.bnqlm(ChartFontCollection.ChartFontUsage.Axis);
-			m_fontRef = ChartTools.hqdst(m_font, this);
+			m_fontRef = ChartExtensions.ToFont(m_font, this);
 
 			// Shadow color is black at alpha 200, adjusted by the text color, with a 1,1 pixel
 			// drop offset.
 			ChartTools.cyjff(ref m_shadow.m_colorUI, 
-				ChartTools.hqdsy(this.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0),
+				ChartExtensions.ToColor(this.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0),
 					90.0)), ref m_shadow.m_color);
             m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_shadow.m_offset.m_iX = 1;

@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             if (useDIP)
                 UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 
-            int sweepPageIndex = m_axisX != null ? m_axisX.GetMouseSweepPageIndex(x) : 0;
+            int sweepPageIndex = m_axisX != null ? m_axisX.GetRangeIndexAt(x) : 0;
             // A position left of all pages is tested as page 0, so the -1 guard in
             // DetectNibUnderCoordinates is never reached from here.
             if (sweepPageIndex < 0)

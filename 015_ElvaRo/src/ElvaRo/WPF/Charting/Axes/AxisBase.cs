@@ -4617,7 +4617,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 var ctsl = m_listCustomAxisTicks;
                 IList<CustomAxisTick> cts = ctsl;
-                foreach (CustomAxisTick ct in cts ?? EmptyList<CustomAxisTick>.Value)
+                foreach (CustomAxisTick ct in cts ?? System.Linq.Enumerable.Empty<CustomAxisTick>())
                 {
                     if (ct.m_bVisible && m_dMinimum <= ct.m_dValue && ct.m_dValue <= m_dMaximum)
                     {

@@ -1880,7 +1880,7 @@ namespace ElvaRo.WPF.Charting.Axes
             int arrLeng = coordsY.Length;
             double[] values = new double[arrLeng];
             // DPI input is multiplied by the chart's Y DPI coefficient to get pixels.
-            float mult = useDPI ? m_Chart.m_fDPIYCoeff : 1;
+            float mult = useDPI ? m_Chart.rbjak : 1;
             if (ScaleType.Linear == m_scaleType)
             {
                 double k = 0;
@@ -2430,7 +2430,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         if (aVisible[i])
                         {
                             if (tickLines[i].m_style == CustomTickStyle.Tick ||
-                                tickLines[i].m_style == CustomTickStyle.Both)
+                                tickLines[i].m_style == CustomTickStyle.TickAndGrid)
                             {
                                 aCustomTickLen[n] = tickLines[i].m_iLength;
                                 iMaxTickLen = Math.Max(aCustomTickLen[n], iMaxTickLen);
@@ -2473,7 +2473,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             if (aVisible[i])
                             {
                                 if (custGrids[i].m_style == CustomTickStyle.Grid ||
-                                    custGrids[i].m_style == CustomTickStyle.Both)
+                                    custGrids[i].m_style == CustomTickStyle.TickAndGrid)
                                     aCustomTickColor[iCountColor] = custGrids[i].m_color.ToArgb();
                             }
 

@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, this.rbpjl.rblcz);
 
-			tavxn rendParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(this.m_trackingPointStyle);
+			PointShapeData rendParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(this.m_trackingPointStyle);
 			rendParams.color1 = ExtensionsClass.rbhbh(this.m_trackingPointStyle.m_material.m_diffuseColorUI);
 			engine.rbqzb(
 			  ref this.rbpiz,
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			engine.SetViewPort(viewport);
 			engine.SetClipRect(viewport);
 
-			this.m_view.rblpu();
+			this.m_view.CalcCameraProjectionScaling();
 
 			engine.PrepareFor3D(this.m_view.m_bUseFlatShading);
 
@@ -407,10 +407,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			if (useObjectsColor)
 			{
-				RDLight3DList lights = LightningChart.rbjqd(this.m_view);
+				global::ElvaRo.WPF.BindableCharting.RDLight3DList lights = LightningChart.CreateLightList(this.m_view);
 				engine.SetLighting(lights, this.m_view.m_camera.cameraLocation);
 			}
-			this.m_Chart.rbjqi(!useObjectsColor);
+			this.m_Chart.SetUseDirectLightOnly(!useObjectsColor);
 
 			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, useObjectsColor);
 			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.Color);
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				engine.CurrentEffectSetValue("epsilon", new SharpDX.Mathematics.Interop.RawColor4(0f, 0f, 0f, 0f));
 
 				engine.CurrentEffectCommitChanges();
-				this.m_Chart.rbjqh(this.m_view);
+				this.m_Chart.SetupShaderLights(this.m_view);
 			}
 		}
 
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			bool isShader = engine.GetDirectX() == 9;
 			if (isShader)
 			{
-				this.SetEffectParameters(engine, material.rbgzs);
+				this.SetEffectParameters(engine, material.m_specularColor);
 				engine.CurrentEffectBegin();
 				engine.CurrentEffectBeginPass(0);
 			}
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 			else
 			{
-				if (axis.rbqcw())
+				if (axis.IsLabelTimeFormat())
 				{
 					labelFormat = axis.m_strLabelsTimeFormat;
 				}

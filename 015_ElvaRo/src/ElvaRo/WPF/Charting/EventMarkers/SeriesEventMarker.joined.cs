@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 }
 
                 m_symbolData.m_bAntialiasing = m_symbol.m_bAntialiasing;
-                m_symbolData.m_bitmapImage = m_symbol.m_bitmapData;
+                m_symbolData.m_bitmapImage = m_symbol.m_renderingBitmap;
                 m_symbolData.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
                 m_symbolData.m_bUseImageSize = m_symbol.m_bUseImageSize;
                 m_symbolData.m_color1 = m_symbol.m_color1RD;
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 m_symbolData.m_color2UI = m_symbol.m_color2UI;
                 m_symbolData.m_color3 = m_symbol.m_color3RD;
                 m_symbolData.m_color3UI = m_symbol.m_color3UI;
-                m_symbolData.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTint;
+                m_symbolData.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTintRD;
                 m_symbolData.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTintUI;
                 m_symbolData.m_colorBorder = m_symbol.m_colorBorderRD;
                 m_symbolData.m_colorBorderUI = m_symbol.m_colorBorderUI;
@@ -172,8 +172,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 m_symbolData.m_dBorderWidth = m_symbol.m_dBorderWidth;
                 m_symbolData.m_dHeight = m_symbol.m_dHeight;
                 m_symbolData.m_dWidth = m_symbol.m_dWidth;
-                m_symbolData.m_iBitmapImageWidth = m_symbol.m_iBitmapImageWidth;
-                m_symbolData.m_iBitmapImageHeight = m_symbol.m_iBitmapImageHeight;
+                m_symbolData.m_iBitmapImageWidth = m_symbol.m_iBitmapWidth;
+                m_symbolData.m_iBitmapImageHeight = m_symbol.m_iBitmapHeight;
                 m_symbolData.m_enumShape = GetBasicShape();
 
                 return m_symbolData;
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 if (this.m_symbol != null)
                 {
-                    return m_symbol.m_texture;
+                    return m_symbol.m_iBitmapResourceIndex;
                 }
                 // -1 means no symbol and so no texture. Setting the texture without a symbol is
                 // ignored.
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 if (this.m_symbol != null)
                 {
-                    m_symbol.m_texture = value;
+                    m_symbol.m_iBitmapResourceIndex = value;
                 }
             }
         }
@@ -454,13 +454,13 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // selects which visible range is searched.
                 if (m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
                 {
-                    iPage = m_axisX.GetMouseSweepPageIndex(iMarkerX);
+                    iPage = m_axisX.GetRangeIndexAt(iMarkerX);
                 }
 
                 // If no range covers the pixel, the first visible range of that page is used. If
                 // the page has no ranges at all, axisRangeCurrent stays null and the drag step is
                 // skipped.
-                if (m_axisX.FindAxisRangeAtCoordinate(iMarkerX, iPage, out axisRangeCurrent) == false)
+                if (m_axisX.FindSegmentAtCoord(iMarkerX, iPage, out axisRangeCurrent) == false)
                 {
                     if (iPage == 0 && 0 < m_axisX.m_segments.ListVisibleRangePage0.Count)
                         axisRangeCurrent = m_axisX.m_segments.ListVisibleRangePage0[0];
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             if (Double.IsNaN(this.m_dXValue) || (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue && Double.IsNaN(this.m_dYValue)))
                 return false;
 
-            if (AxisX.IsValueValidOnCurrentAxisRange(axisX, sweepPageIndex, m_dXValue, m_bClipInsideGraph) == false)
+            if (AxisX.IsValueInPrimarySegment(axisX, sweepPageIndex, m_dXValue, m_bClipInsideGraph) == false)
                 return false;
 
             m_axisX = ls.m_axisX;
@@ -1012,13 +1012,13 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 }
                 else
                 {
-                    fX = (float)axisX.ValueToCoordNonDPId(xAxisMin, logMin, logMax, m_dXValue,
+                    fX = (float)axisX.ValueToCoordInSegment(xAxisMin, logMin, logMax, m_dXValue,
                         xFactor, graphWidth, leftEdge, rightEdge);
                 }
             }
             else
             {
-                fX = (float)axisX.ValueToCoordNonDPId(xAxisMin, logMin, logMax, m_dXValue,
+                fX = (float)axisX.ValueToCoordInSegment(xAxisMin, logMin, logMax, m_dXValue,
                     xFactor, graphWidth, leftEdge, rightEdge);
             }
 

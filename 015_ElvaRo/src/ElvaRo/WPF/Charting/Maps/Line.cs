@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// cleared on both paths.
 			if (disposing)
 			{
-				global::tavxs.rbeju(this.rbmjj);
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(this.rbmjj);
 				if (this.m_lineStyle != null)
 				{
 					this.m_lineStyle.Dispose();
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		internal override void FreeDrawData()
 		{
-			global::tavxs.rbeju(this.rbmjj);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(this.rbmjj);
 			this.rbmjj = null;
 		}
 
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 		private void CreateLineStyle()
 		{
-			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.IChartNode) this);
 		}
 
 		internal unsafe void rbolm(System.IO.BinaryReader reader)
@@ -264,14 +264,14 @@ namespace ElvaRo.WPF.Charting.Maps
 			base.OnPropertyChanged(this, source, flags, propertyName);
 		}
 
-		internal override bool SetNewParent(global::ElvaRo.WPF.Charting.Maps.IChartNodeInt owner)
+		internal override bool SetNewParent(global::ElvaRo.WPF.Charting.IChartNodeInt owner)
 		{
 			bool bChanged = base.SetNewParent(owner);
 			// After deserialization or detachment the style may be missing, so it is rebuilt
 			// before the owner is set.
 			if (this.m_lineStyle == null)
 			{
-				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.IChartNode) this);
 			}
 
 			bChanged = bChanged | this.m_lineStyle.SetNewParent(this);

@@ -5,7 +5,7 @@ namespace ElvaRo.WPF.Charting.Maps
 	/// </summary>
 	[System.Serializable]
 	[System.ComponentModel.Description("Line Options.")]
-	public class LineOptions : ElvaRo.WPF.Charting.Maps.ChartNode
+	public class LineOptions : ElvaRo.WPF.Charting.ChartNode
 	{
 		// Style options.
 		/// <summary>
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// LineOptions constructor.
 		/// </summary>
 		/// <param name="owner">Owner</param>
-		public LineOptions(ElvaRo.WPF.Charting.Maps.Map owner) : base((ElvaRo.WPF.Charting.Maps.IChartNode) owner)
+		public LineOptions(ElvaRo.WPF.Charting.Maps.Map owner) : base((ElvaRo.WPF.Charting.IChartNode) owner)
 		{
 			this.Construct();
 		}
@@ -137,12 +137,12 @@ namespace ElvaRo.WPF.Charting.Maps
 
 		private void CreateLineStyle()
 		{
-			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.IChartNode) this);
 		}
 
 		private void CreateLabelStyle()
 		{
-			this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.Maps.IChartNode) this, FontUsage.Default);
+			this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.IChartNode) this, FontUsage.Default);
 		}
 
 		public override string ToString()
@@ -154,17 +154,17 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// Recreates any missing style, for example after deserialization, then re-parents both.
 		/// Reports a change if the base or either style changed.
 		/// </summary>
-		internal override bool SetNewParent(global::ElvaRo.WPF.Charting.Maps.IChartNodeInt owner)
+		internal override bool SetNewParent(global::ElvaRo.WPF.Charting.IChartNodeInt owner)
 		{
 			bool bChg = base.SetNewParent(owner);
 			if (this.m_lineStyle == null)
 			{
-				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.Maps.IChartNode) this);
+				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.IChartNode) this);
 			}
 
 			if (this.m_itemNameTextStyle == null)
 			{
-				this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.Maps.IChartNode) this, FontUsage.Default);
+				this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.IChartNode) this, FontUsage.Default);
 			}
 
 			// Uses the non-short-circuit | so both styles are always re-parented.

@@ -170,9 +170,9 @@ namespace ElvaRo.WPF.Charting.Maps
         /// </summary>
         internal override void FreeDrawData()
         {
-            tavxs.rbeju(rboxo);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(rboxo);
             rboxo = null;
-            tavxs.rbeju(rboxp);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(rboxp);
             rboxp = null;
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboxr);
             if (m_fillArea != null)

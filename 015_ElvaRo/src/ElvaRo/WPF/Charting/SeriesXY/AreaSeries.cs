@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_pointStyleHigh = newStyle;
             if (m_pointStyleHigh != null)
             {
-                m_pointStyleHigh.ysrit(this);
+                m_pointStyleHigh.SetNewParent(this);
             }
             else
             {
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return nvjrc;
             }
 
-            lock (nvkeb)
+            lock (m_lockPointsChanged)
             {
                 // Expand storage size, if needed.
                 if (sendEvent && nvjrc + val.Length > m_points.Length)
@@ -163,9 +163,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (System.OutOfMemoryException e)
                         {
-                            if (nvjeq != null)
+                            if (m_Chart != null)
                             {
-                                nvjeq.qbtwo(MessageSeverity.RecoverableError,
+                                m_Chart.OnChartMessage(MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this,
                                     "Out of memory while copying Points arrays: ", e.StackTrace, false, e);
                             }
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // Y is stored as YHigh, the field GetPoint, Points and SaveToCSV read back.
                 for (int i = nvjrc, n = val.Length; i < nvjrc + n; i++)
                 {
-                    m_points[i] = HighLowSeriesPoint.eudvc(val[i - nvjrc], 0);
+                    m_points[i] = HighLowSeriesPoint.FromAreaSeriesPoint(val[i - nvjrc], 0);
                 }
 
                 nvjrc += val.Length;
@@ -193,10 +193,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
 
                 bool scrollCorrect = false;
-                if (nvjeq != null && nvjfz != null)
+                if (m_Chart != null && m_axisX != null)
                 {
-                    scrollCorrect = nvjfz.m_enumScrollMode == XAxisScrollMode.Sweeping
-                               && nvjfz.m_dScrollPos > nvjfz.m_dMaximum;
+                    scrollCorrect = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
+                               && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
                 }
                 // The first change flag is cleared only in sweeping scroll mode with the scroll
                 // position past the axis maximum; the second is always set.
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 nvjwv = true;
             }
             // Send event
-            ysris(this, this);
+            SetProperty(0);
 
             return nvjrc;
         }
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
             char cFirst, cRest;
-            bool ret = ChartTools.cyjem(file);
+            bool ret = ChartTools.FileExists(file);
             if (!ret)
             {
                 return false;
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cFirst, out cRest);
             try
             {
-                bool success = ChartTools.cyjep(file, separator, (s) =>
+                bool success = ChartTools.ReadCsvFile(file, separator, (s) =>
                 {
                     // Each line must split into exactly two fields on the separator; any other
                     // count makes the read fail.
@@ -274,8 +274,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         return false;
                     }
                     AreaSeriesPoint pt = new AreaSeriesPoint();
-                    pt.X = fofqe(tok[0]);
-                    pt.Y = fofqe(tok[1]);
+                    pt.X = ConvertStringToDouble(tok[0]);
+                    pt.Y = ConvertStringToDouble(tok[1]);
                     points.Add(pt);
                     return true;
                 }).Item1;
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             bool bRet = false;
 
-            ChartTools.cyjen(file);
+            ChartTools.TryDelete(file);
             using (StreamWriter fs = File.CreateText(file))
             {
                 if (m_points != null)
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public double BaseValue
         {
             get { return m_dBaseValue; }
-            set { m_dBaseValue = value; ysris(this, this, 32); }
+            set { m_dBaseValue = value; SetProperty(32); }
         }
         
         /// <summary>
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public override bool PointsVisible
         {
             get { return m_bPointsVisibleHigh; }
-            set { m_bPointsVisibleHigh = value; ysris(this, this, 32); }
+            set { m_bPointsVisibleHigh = value; SetProperty(32); }
         }
         
         /// <summary>
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public override PointShapeStyle PointStyle
         {
             get { return m_pointStyleHigh; }
-            set { m_ioSetPointStyle(value); ysris(this, this, 32); }
+            set { m_ioSetPointStyle(value); SetProperty(32); }
         }
         
         /// <summary>
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // appending.
                 nvjrc = 0;
                 m_ioAddPointsToArray(value, false);
-                ysris(this, this, 32);
+                SetProperty(32);
             }
         }
     }

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
         //Drawing start position
         [NonSerialized]
-        internal PointRD m_drawStartPositionRD = new PointRD(double.NaN, double.NaN);
+        internal PointDouble2D m_drawStartPositionRD = new PointDouble2D(double.NaN, double.NaN);
         #endregion
 
         #region Serialization
@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.Titles
             // Field initializers do not run during deserialization and this field is not
             // serialized, so NaN is restored here. Without this line the start position would read
             // as (0, 0).
-            m_drawStartPositionRD = new PointRD(double.NaN, double.NaN);
+            m_drawStartPositionRD = new PointDouble2D(double.NaN, double.NaN);
             // After loading, the UI colors are the source and the rendering colors are rebuilt
             // from them. This requires m_border and m_fill to have been deserialized non-null.
             m_border.m_color1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_border.m_color1UI);
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             m_border = border;
             if (m_border != null)
-                m_border.ChangeOwner(this);
+                m_border.SetNewParent(this);
             else
                 CreateBorder();
         }
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             m_fill = fill;
             if (m_fill != null)
-                m_fill.ChangeOwner(this);
+                m_fill.SetNewParent(this);
             else
                 CreateFill();
         }
@@ -271,9 +271,9 @@ namespace ElvaRo.WPF.Charting.Titles
             {
                 // |= does not short-circuit, so every child is still processed after an earlier
                 // one reports a change.
-                b |= m_border.ProcessChanges(this);
+                b |= m_border.SetNewParent(this);
                 if (m_fill != null)
-                    b |= m_fill.ProcessChanges(this);
+                    b |= m_fill.SetNewParent(this);
             }
             return b;
         }

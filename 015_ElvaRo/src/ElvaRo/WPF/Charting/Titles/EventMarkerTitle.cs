@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting.Titles
             //Do not remove
 
             if (m_shadow != null)
-                m_shadow.ChangeOwner(this);
+                m_shadow.SetNewParent(this);
         }
         #endregion
 

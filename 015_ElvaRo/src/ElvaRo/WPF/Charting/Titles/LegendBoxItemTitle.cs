@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting.Titles
             }
 
             if (m_fontRef != null)
-                b |= m_fontRef.ProcessChanges(this);
+                b |= m_fontRef.SetNewParent(this);
 
             return b;
         }

@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
             // Hairline solid line, width 1, with antialiasing, in the given ARGB color.
             DrawData drawData = m_chart.m_rd.MakeLineDrawData3D( vertex, true, 1F,
-                                                                 LineOptimization.Hairline, LinePattern.Solid, 1,
+                                                                 LineOptimization.Hairline.ToRenderingType(), LinePattern.Solid, 1,
                                                                  LineAntialias.Normal, colorBorder, LineJointMitering.Rounded );
 
             return drawData;

@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 				if (iEventCoordX > m_iMarginLeft && iEventCoordX < m_chart.m_iClientSizeW - m_iMarginRight && iEventCoordY > m_iMarginTop && iEventCoordY < m_chart.m_iClientSizeH - m_iMarginBottom) {
 					// The start point is saved before the axes and the map begin panning, so the
 					// map is given the same origin as the axes.
-					m_pointPanStart = new PointInt(iEventCoordX, iEventCoordY);
+					m_pointPanStart = (new PointInt(iEventCoordX, iEventCoordY)).ToRenderingType();
 					this.StartPanning(iEventCoordX, iEventCoordY);
 					ZoomPanState = ZoomPanState2D.Panning;
 

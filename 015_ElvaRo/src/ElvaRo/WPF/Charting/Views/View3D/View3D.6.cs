@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             renderingEngine.DisableLights();
 
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
-            renderingEngine.SetMaterial(rbmxs);
+            renderingEngine.SetMaterial(m_materialDefault);
 
             renderingEngine.EnableAntiAlias(true);
 
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             base.SetViewSize(width, height);
 
-            rblpu();
+            CalcCameraProjectionScaling();
             FreeAllSeriesDrawData(false);
             rbmul();
             FreeAxesDrawData();

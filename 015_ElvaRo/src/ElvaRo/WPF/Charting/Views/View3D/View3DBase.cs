@@ -1437,9 +1437,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
 
             Matrix tViewMatrix = m_camera.viewMatrix;
-            Vector3 vRight = Utils.AsVector3(tViewMatrix.Column1);
-            Vector3 vUp = Utils.AsVector3(tViewMatrix.Column2);
-            Vector3 vForward = Utils.AsVector3(tViewMatrix.Column3);
+            Vector3 vRight = ElvaRo.Common.InternalExtensions.InternalExtensions.ToNormalVector3(tViewMatrix.Column1);
+            Vector3 vUp = ElvaRo.Common.InternalExtensions.InternalExtensions.ToNormalVector3(tViewMatrix.Column2);
+            Vector3 vForward = ElvaRo.Common.InternalExtensions.InternalExtensions.ToNormalVector3(tViewMatrix.Column3);
 
             Vector3[] directions =
             {
@@ -1467,7 +1467,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             PointFloat vPaddingShift = new PointFloat();
 
             Thickness zoomPadding = GetZoomPadding();
-            PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
+            PointFloat zoomMarginsF = ElvaRo.Common.InternalExtensions.InternalExtensions.SizeAsRDPF(zoomPadding);
 
             if (zoomMarginsF.Y > 0 || zoomMarginsF.X > 0)
             {
@@ -1475,7 +1475,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 PointFloat vOriginal = vViewArea;
                 // The area is enlarged by the back-area to zoom-area size ratio, so that after
                 // padding the data still fills the smaller zoom area.
-                vViewArea /= Utils.GetSize(m_zoomAreaRectangle) / Utils.GetSize(graphArea);
+                vViewArea /= ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(m_zoomAreaRectangle) / ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(graphArea);
 
                 PointFloat vPaddingRatio = new PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
                 // The target is shifted by the share of the growth belonging to the right and top
@@ -1493,7 +1493,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // Only the target's component in the screen plane is kept from the old target. Depth
             // along the forward axis is replaced by the computed view distance.
-            Vector3 newTarget = vOffsetHorizontal + vOffsetVertical + Utils.ProjectOnPlane(vTarget, vForward);
+            Vector3 newTarget = vOffsetHorizontal + vOffsetVertical + ElvaRo.Common.InternalExtensions.InternalExtensions.ProjectTo(vTarget, vForward);
             Vector3 newPos = newTarget + vForward * -workVDistance;
             m_camera.SetCameraView(newPos, newTarget, new Vector3());
 
@@ -1535,12 +1535,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Quaternion qBottom = Quaternion.RotationAxis(vRight, fVerticalFov / 2f);
 
             // Normals of the frustum side planes
-            Vector3 vNormalLeft = Vector3.Cross(Utils.Normalize(Vector3.Transform(vForward, qLeft)), vUp);
-            Vector3 vDirRight = Utils.Normalize(Vector3.Transform(vForward, qRight));
+            Vector3 vNormalLeft = Vector3.Cross(ElvaRo.Common.InternalExtensions.InternalExtensions.Normalized(Vector3.Transform(vForward, qLeft)), vUp);
+            Vector3 vDirRight = ElvaRo.Common.InternalExtensions.InternalExtensions.Normalized(Vector3.Transform(vForward, qRight));
             Vector3 vNormalRight = Vector3.Cross(vDirRight, -vUp);
-            Vector3 vDirTop = Utils.Normalize(Vector3.Transform(vForward, qTop));
+            Vector3 vDirTop = ElvaRo.Common.InternalExtensions.InternalExtensions.Normalized(Vector3.Transform(vForward, qTop));
             Vector3 vNormalTop = Vector3.Cross(vDirTop, vRight);
-            Vector3 vNormalBottom = Vector3.Cross(Utils.Normalize(Vector3.Transform(vForward, qBottom)), -vRight);
+            Vector3 vNormalBottom = Vector3.Cross(ElvaRo.Common.InternalExtensions.InternalExtensions.Normalized(Vector3.Transform(vForward, qBottom)), -vRight);
 
             float[] result;
             if (!TryCalcHitDistances(new Vector3[] { vNormalLeft, vNormalTop, vNormalRight, vNormalBottom }, out result))
@@ -1558,7 +1558,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             Vector3 vPointRight, vPointLeft, vPointTop, vPointBottom;
             Thickness zoomPadding = GetZoomPadding();
-            PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
+            PointFloat zoomMarginsF = ElvaRo.Common.InternalExtensions.InternalExtensions.SizeAsRDPF(zoomPadding);
             if (zoomMarginsF.X > 0 || zoomMarginsF.Y > 0)
             {
                 // Padding is applied in pixels. The extreme point is projected to the screen,
@@ -1587,12 +1587,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // corrected, so both extents stay inside the frustum.
             if (vHorizontalIntersection.LengthSquared() > vVerticalIntersection.LengthSquared())
             {
-                vCorrection = Vector3.Dot(vVerticalIntersection - vHorizontalIntersection, Utils.Normalize(vUp)) * vUp;
+                vCorrection = Vector3.Dot(vVerticalIntersection - vHorizontalIntersection, ElvaRo.Common.InternalExtensions.InternalExtensions.Normalized(vUp)) * vUp;
                 vNewPosition = vHorizontalIntersection + vCorrection;
             }
             else
             {
-                vCorrection = Vector3.Dot(vHorizontalIntersection - vVerticalIntersection, Utils.Normalize(vRight)) * vRight;
+                vCorrection = Vector3.Dot(vHorizontalIntersection - vVerticalIntersection, ElvaRo.Common.InternalExtensions.InternalExtensions.Normalized(vRight)) * vRight;
                 vNewPosition = vVerticalIntersection + vCorrection;
             }
 

@@ -681,8 +681,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             rblog = new RectangleRD(
                 (float)(m_margins.Left + m_zoomPanOptions.m_ppZoomPadding.Left),
                 (float)(m_margins.Top + m_zoomPanOptions.m_ppZoomPadding.Top),
-                (float)(rblpc.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left - m_zoomPanOptions.m_ppZoomPadding.Right),
-                (float)(rblpc.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom));
+                (float)(m_pfViewArea.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left - m_zoomPanOptions.m_ppZoomPadding.Right),
+                (float)(m_pfViewArea.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom));
         }
 
         /// <summary>
