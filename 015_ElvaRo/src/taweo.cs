@@ -2215,7 +2215,7 @@ internal class taweo
             }
             else
             {
-                ElvaRo.WPF.Charting.Axes.AxisValueType axisValueType = ElvaRo.WPF.Charting.Axes.AxisValueType.Number;
+                ElvaRo.WPF.Charting.AxisValueType axisValueType = ElvaRo.WPF.Charting.AxisValueType.Number;
                 string format = tawgm.rbqwg(42313);
                 if (scaleItem is ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase)
                 {
@@ -2235,11 +2235,11 @@ internal class taweo
                 }
                 switch (axisValueType)
                 {
-                case ElvaRo.WPF.Charting.Axes.AxisValueType.Number:
+                case ElvaRo.WPF.Charting.AxisValueType.Number:
                     text = value.ToString(format);
                     break;
-                case ElvaRo.WPF.Charting.Axes.AxisValueType.Time:
-                case ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime:
+                case ElvaRo.WPF.Charting.AxisValueType.Time:
+                case ElvaRo.WPF.Charting.AxisValueType.DateTime:
                     // Negative times are formatted as their absolute value behind a fixed prefix,
                     // because a DateTime cannot hold negative ticks.
                     if (value < 0.0)
@@ -2259,10 +2259,10 @@ internal class taweo
                         text += dateTime.ToString();
                     }
                     break;
-                case ElvaRo.WPF.Charting.Axes.AxisValueType.MapCoordsDegrees:
-                case ElvaRo.WPF.Charting.Axes.AxisValueType.MapCoordsDegNESW:
-                case ElvaRo.WPF.Charting.Axes.AxisValueType.MapCoordsDegMinSecNESW:
-                case ElvaRo.WPF.Charting.Axes.AxisValueType.MapCoordsDegPadMinSecNESW:
+                case ElvaRo.WPF.Charting.AxisValueType.MapCoordsDegrees:
+                case ElvaRo.WPF.Charting.AxisValueType.MapCoordsDegNESW:
+                case ElvaRo.WPF.Charting.AxisValueType.MapCoordsDegMinSecNESW:
+                case ElvaRo.WPF.Charting.AxisValueType.MapCoordsDegPadMinSecNESW:
                     text = ElvaRo.WPF.Charting.Axes.AxisBase.FormatValueToMapCoordinate(value, format, ElvaRo.WPF.Charting.AxisDimension.Y, 1E-300, axisValueType);
                     break;
                 }

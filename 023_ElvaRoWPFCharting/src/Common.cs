@@ -15,19 +15,16 @@ using Colors = System.Windows.Media.Colors;
 
 namespace ElvaRo.WPF.Charting
 {
-    namespace Axes
+    public enum AxisValueType
     {
-        public enum AxisValueType
-        {
-            Number = 1,
-            DateTime = 2,
-            // The 016/018 copies also hold these (their numbering differs: Time = 2 there).
-            Time = 3,
-            MapCoordsDegrees = 4,
-            MapCoordsDegNESW = 5,
-            MapCoordsDegMinSecNESW = 6,
-            MapCoordsDegPadMinSecNESW = 7
-        }
+        Number = 1,
+        DateTime = 2,
+        // The 016/018 copies also hold these (their numbering differs: Time = 2 there).
+        Time = 3,
+        MapCoordsDegrees = 4,
+        MapCoordsDegNESW = 5,
+        MapCoordsDegMinSecNESW = 6,
+        MapCoordsDegPadMinSecNESW = 7
     }
 
     #region Chart
@@ -371,6 +368,12 @@ namespace ElvaRo.WPF.Charting
         {
             X = x;
             Y = y;
+        }
+
+        /// <summary>Point with both coordinates NaN: "no point".</summary>
+        public static PointFloat NaN
+        {
+            get { return new PointFloat(float.NaN, float.NaN); }
         }
     }
 

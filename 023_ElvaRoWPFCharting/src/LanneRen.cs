@@ -481,15 +481,15 @@ namespace ElvaRo.WPF.Charting
                 if (this.m_OrgEngine != null)
                 {
                     this.FreeDrawData(false);
-                    this.rjpoy(global::xtozc.rjonv);
+                    this.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                     this.m_rd = this.m_OrgEngine;
                 }
-                this.rjpoy(global::xtozc.rjonv);
+                this.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 this.FreeDrawData(true);
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpiz);
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpja);
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpbp);
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpik);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjem);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_ddFillWholeArea);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbiwo);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjdx);
                 this.rbjbe = null;
                 this.m_rd = (this.m_OrgEngine = null);
                 if (this.rjpkp != null)
@@ -518,10 +518,10 @@ namespace ElvaRo.WPF.Charting
             this.m_OrgEngine = null;
             this.m_reGDI = null;
             this.m_rd = null;
-            this.rjpiz = null;
-            this.rjpja = null;
-            this.rjpbp = null;
-            this.rjpik = null;
+            this.rbjem = null;
+            this.m_ddFillWholeArea = null;
+            this.rbiwo = null;
+            this.rbjdx = null;
             this.rjpfs = null;
         }
 
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (this.rjpfa && !result)
                 {
-                    this.rjpmy();
+                    this.RestrictView();
                     result = true;
                 }
             }
@@ -816,12 +816,12 @@ namespace ElvaRo.WPF.Charting
             if (width != 0 && height != 0)
             {
                 this.rjqbw();
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpja);
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpiz);
-                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rjpda);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_ddFillWholeArea);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjem);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rbiyb);
                 if (this.m_rd != null)
                 {
-                    this.rjpoy(global::xtozc.rjoob);
+                    this.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.Resize);
                     try
                     {
                         // If rjwzo fails, the engines are disposed and rjpeq is set, but result
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.Charting
             // Nothing is drawn without an engine, or outside the two states ResizeEventConsumptionRedepiction and InitialResizeEventConsumptionRedepiction.
             if (this.m_rd != null && (this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction))
             {
-                this.m_rd.rjoei(rectanglRD, 0d, ColorRD.White, ColorRD.White, ref this.rjpiz);
+                this.m_rd.rjoei(rectanglRD, 0d, ColorRD.White, ColorRD.White, ref this.rbjem);
             }
         }
 
@@ -975,18 +975,18 @@ namespace ElvaRo.WPF.Charting
             {
                 this.m_title.FreeDrawData();
             }
-            // This runs only when rjpda is zero or more.
-            if (0 <= this.rjpda)
+            // This runs only when rbiyb is zero or more.
+            if (0 <= this.rbiyb)
             {
-                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rjpda);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rbiyb);
             }
             // These three resources are kept on a partial free and released only when freeAll is
             // set.
             if (freeAll)
             {
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpja);
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpiz);
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpbp);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_ddFillWholeArea);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjem);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbiwo);
             }
             ElvaRo.RenderingEngine.DrawData.Dispose(this.rbjej);
             if (this.rbiyh != null && this.rbiyh._label != null && this.rbiyh._label.m_fill != null)
@@ -999,9 +999,9 @@ namespace ElvaRo.WPF.Charting
                 this.m_annotationMapPowered.FreeDrawData(freeAll ? ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged : ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
             }
             // This extra step runs only when the engine reports FeatureNumberViewPie3D.
-            if (this.m_rd != null && this.m_rd.rjwyn() == FeatureNumberViewPie3D)
+            if (this.m_rd != null && this.m_rd.GetDirectX() == FeatureNumberViewPie3D)
             {
-                (this.m_rd as global::xtosr).rjmtq();
+                (this.m_rd as global::ElvaRo.RenderingEngine11.RenderingEngine11).ClearAllTextBuffers();
             }
         }
 
@@ -1018,7 +1018,7 @@ namespace ElvaRo.WPF.Charting
             }
             this.FreeDrawData(true);
             this.rjpmt();
-            this.rjpmy();
+            this.RestrictView();
         }
     }
 }

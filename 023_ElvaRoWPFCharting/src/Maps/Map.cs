@@ -2986,7 +2986,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			}
 			set
 			{
-				m_colorSimpleHighlight = value.ToColorRD();
+				m_colorSimpleHighlight = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
 				OnPropertyChanged(this, this, 16384u, "");
 			}
 		}

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // font is fetched.
             m_title.m_fRenderingFontHeight = ElvaRo.WPF.Charting.FontHeightConverter.ConvertFromPointsToPixels(ChartDefaults.SeriesTitleFontSize);
 			m_title.m_fontRef = RenderTools.FontGet(m_title.m_fRenderingFontHeight, m_title);
-			ChartTools.ColorToColorRefAndUint(ref m_title.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
 		}
 		protected virtual void CreatePointStyleHigh()
 		{
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_lineStyleLow = new LineStyle(this);
 			m_lineStyleLow.m_dWidth = 2.0;
             m_lineStyleLow.m_enumAntiAliasing = LineAntialias.Normal;
-            ChartTools.ColorToColorRefAndUint(ref m_lineStyleLow.m_color, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleLow.m_color, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
 		}
 		private void CreateBaseLineStyle()
 		{
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_pointStyleHigh = srcProperty;
             if (m_pointStyleHigh != null)
             {
-                m_pointStyleHigh.AttachTo(this);
+                m_pointStyleHigh.SetNewParent(this);
             }
             else
             {
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 return;
             }
-            lock (m_lock)
+            lock (m_lockPointsChanged)
             {
                 // Reallocation happens only when the caller allows it and the new points would
                 // overflow the storage. The Points setter passes false because it has already
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 bool scopeBufferClear = false;
                 // The scroll-mode check runs only when the owner chart is valid and a scroll-mode
                 // source is set. Otherwise the scope buffer is flagged as changed.
-                if (RenderTools.IsChartValid(m_Chart, false) && m_axisX != null)
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_axisX != null)
                 {
                     scopeBufferClear = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
                                         && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
@@ -357,12 +357,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.FileCanBeOpened(file)) { return false; }
+            if (!ChartTools.FileExists(file)) { return false; }
             List<HighLowSeriesPoint> points = new List<HighLowSeriesPoint>();
             char delimiter;
             char sep;
-            ChartTools.GetSeparatorChars(separator, out delimiter, out sep);
-            bool success = ChartTools.LoadFromCSVLogic(file, separator, (line) =>
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out delimiter, out sep);
+            bool success = ChartTools.ReadCsvFile(file, separator, (line) =>
                                                                           {
                                                                               string[] lineItems = line.Split(delimiter);
                                                                               // Each data line must split into exactly three
@@ -370,9 +370,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                                                               // rejects the line.
                                                                               if (lineItems.Length != 3) { return false; }
                                                                               HighLowSeriesPoint rawPoint = new HighLowSeriesPoint();
-                                                                              rawPoint.X = ParseDouble(lineItems[0]);
-                                                                              rawPoint.YHigh = ParseDouble(lineItems[1]);
-                                                                              rawPoint.YLow = ParseDouble(lineItems[2]);
+                                                                              rawPoint.X = ConvertStringToDouble(lineItems[0]);
+                                                                              rawPoint.YHigh = ConvertStringToDouble(lineItems[1]);
+                                                                              rawPoint.YLow = ConvertStringToDouble(lineItems[2]);
                                                                               points.Add(rawPoint);
                                                                               return true;
                                                                           }).Item1;
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             bool success = false;
-            ChartTools.EnsureCreatePath(file);
+            ChartTools.TryDelete(file);
             // CreateText creates the file or overwrites an existing one. A series with no point
             // array still produces a file.
             using (System.IO.StreamWriter output = System.IO.File.CreateText(file))
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     HighLowSeriesPoint rawPoint;
                     char delimiter, sep;
-                    ChartTools.GetSeparatorChars(separator, out delimiter, out sep);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out delimiter, out sep);
                     // The header line is written before the data rows and uses the chosen
                     // delimiter.
                     output.WriteLine("sep=" + delimiter.ToString() + "delimiter=" + delimiter.ToString() + "Xpos" + "Ypos1Ypos2");
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         rawPoint = m_points[i];
                         // Each row holds X, high Y and low Y in that order, matching the field
                         // order that LoadFromCSV reads.
-                        line = string.Format("{0}" + delimiter.ToString() + "{1}" + delimiter.ToString() + "{2}", ChartTools.ConvertDoubleToString(rawPoint.X, sep), ChartTools.ConvertDoubleToString(rawPoint.YHigh, sep), ChartTools.ConvertDoubleToString(rawPoint.YLow, sep)); 
+                        line = string.Format("{0}" + delimiter.ToString() + "{1}" + delimiter.ToString() + "{2}", ChartTools.DoubleValueToLineCSV(rawPoint.X, sep), ChartTools.DoubleValueToLineCSV(rawPoint.YHigh, sep), ChartTools.DoubleValueToLineCSV(rawPoint.YLow, sep)); 
                         output.WriteLine(line);
                     }
 

@@ -1,7 +1,19 @@
-// Written from its callers: declared nowhere in any part; only what they use.
+// Written from its callers (SmithGridLine's m_transformParameters): declared nowhere in any part; only what they use.
 namespace ElvaRo.PrivateExtensions
 {
     internal class tcxau
     {
+        // start angle of the drawn arc, degrees
+        internal double lalwp;
+        // start angle as computed before clipping, degrees
+        internal double lalwq;
+        // end angle of the drawn arc, degrees
+        internal double lalwr;
+        // end angle as computed before clipping, degrees
+        internal double lalws;
+        // normalized value of the grid line (circle scale)
+        internal double lalwt;
+        // circle centre in normalized chart coordinates
+        internal ElvaRo.RenderingDefinitions.PointFloat lalwu;
     }
 }

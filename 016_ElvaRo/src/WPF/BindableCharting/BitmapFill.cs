@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.BindableCharting
 		#region Statics
 		/// <summary>Creates a copy of passed object.</summary>
 		/// <returns>The Copy.</returns>
-		internal static BitmapFill Copy(BitmapFill source, bool shareResources)
+		internal static BitmapFill Clone(BitmapFill source, bool shareResources)
 		{
 			if (null == source)
 			{
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.BindableCharting
 			}
 
 			return o;
-		} // Copy
+		} // Clone
 		#endregion
 
 		#region Public methods

@@ -106,6 +106,35 @@ namespace ElvaRo.WPF.BindableCharting
 		}
 		#endregion
 
+		/// <summary>
+		/// Builds a new Fill with the same owner, a copy of the bitmap fill, the colours, the gradient
+		/// settings and the style (the chart's legend icon and bar fills); null gives null. Joined from
+		/// 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (HandleFill, called at the same places).
+		/// </summary>
+		internal static Fill Clone(Fill fill, bool shareResources)
+		{
+			if (null == fill)
+			{
+				return null;
+			}
+
+			Fill returnOb = new Fill(fill.m_owner as IChartNode);
+			if (null != fill.m_bitmapFill)
+			{
+				// The fresh Fill already owns a default BitmapFill, which is disposed before it is
+				// replaced.
+				returnOb.m_bitmapFill.Dispose();
+				returnOb.m_bitmapFill = BitmapFill.Clone(fill.m_bitmapFill, shareResources);
+			}
+
+			returnOb.SetColor(fill.m_colorUI);
+			returnOb.SetGradientColor(fill.m_colorGradientUI);
+			returnOb.m_dGradientDirection = fill.m_dGradientDirection;
+			returnOb.m_enumGradientFillType = fill.m_enumGradientFillType;
+			returnOb.m_enumStyle = fill.m_enumStyle;
+			return returnOb;
+		}
+
 		private void CreateBitmapFill()
 		{
 			if (m_bitmapFill != null)

@@ -6,6 +6,7 @@ namespace ElvaRo.WPF.BindableCharting
     using Axes;
     using Common;
     using Common.InternalEnums;
+    using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
     using Common.InternalExtensions;
     using RenderingDefinitions;
     using RenderingEngine;

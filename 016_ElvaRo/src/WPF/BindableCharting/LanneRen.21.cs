@@ -18,6 +18,7 @@ using Font = ElvaRo.RenderingDefinitions.SharedFont;
 using Matrix = SharpDX.Matrix;
 using FontStyle = ElvaRo.RenderingDefinitions.FontStyle;
 using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 namespace ElvaRo.WPF.BindableCharting
 {

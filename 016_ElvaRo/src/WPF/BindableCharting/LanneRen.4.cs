@@ -15,6 +15,7 @@ using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
+using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
 
 namespace ElvaRo.WPF.BindableCharting
 {
@@ -541,7 +542,7 @@ namespace ElvaRo.WPF.BindableCharting
             points[2].X = 202f;
             points[2].Y = 202f;
 
-            m_rd.DrawPolyLine(points, 1f, LinePattern.Solid, 1, LineAntialias.None, ColorRD.Black.ToArgb(), LineJointMitering.Rounded);
+            m_rd.DrawPolyLine(points.ToRenderingType(), 1f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), ColorRD.Black.ToArgb(), LineJointMitering.Rounded);
         }
 
         void DrawLicensingNag(String text)

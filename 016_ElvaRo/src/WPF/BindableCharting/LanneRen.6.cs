@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.BindableCharting
 				}
 				if (ShcoreDLL != IntPtr.Zero)
 				{
-					FreeLibrary(ShcoreDLL);
+					RenderingEngineBase.FreeLibrary(ShcoreDLL);
 					ShcoreDLL = IntPtr.Zero;
 				}
 				if (_academicNag != null)

@@ -561,12 +561,12 @@ namespace ElvaRo.WPF.BindableCharting
                                         axis.m_majorTickStyle.m_bVisible)
                                     {
                                         if (axis.m_majorTickStyle.m_bVisible &&
-                                            axis.m_majorTickStyle.m_enumAlignment == ElvaRo.RenderingDefinitions.Alignment.Near)
+                                            axis.m_majorTickStyle.m_enumAlignment == ElvaRo.RenderingDefinitions.Alignment.Near.ToChartType())
                                         {
                                             iAddMarginForXaxisShownOn += (int)(axis.m_majorTickStyle.m_iLineLength);
                                         }
                                         else if (axis.m_majorTickStyle.m_bVisible &&
-                                            axis.m_majorTickStyle.m_enumAlignment == ElvaRo.RenderingDefinitions.Alignment.Center)
+                                            axis.m_majorTickStyle.m_enumAlignment == ElvaRo.RenderingDefinitions.Alignment.Center.ToChartType())
                                         {
                                             iAddMarginForXaxisShownOn += (int)(axis.m_majorTickStyle.m_iLineLength);
                                         }
@@ -575,14 +575,14 @@ namespace ElvaRo.WPF.BindableCharting
                                     // Remembers the extent up to the ticks, so centred labels add
                                     // only the part that sticks out past the ticks.
                                     iLabelTickOnThisAxisSide = iAddMarginForXaxisShownOn;
-                                    if (axis.m_enumLabelsPos == ElvaRo.RenderingDefinitions.Alignment.Near)
+                                    if (axis.m_enumLabelsPos == ElvaRo.RenderingDefinitions.Alignment.Near.ToChartType())
                                     {
                                         // For example, thickness 2, Near ticks of length 5, gap 3
                                         // and label height 14 give an extent of 2 + 5 + 3 + 14 =
                                         // 24.
                                         iAddMarginForXaxisShownOn += (int)(axis.m_dLabelTickGap) + iLabelHeight;
                                     }
-                                    else if (axis.m_enumLabelsPos == ElvaRo.RenderingDefinitions.Alignment.Center &&
+                                    else if (axis.m_enumLabelsPos == ElvaRo.RenderingDefinitions.Alignment.Center.ToChartType() &&
                                         (axis.m_iLabelsDimensionsOnAxis / 2) > iLabelTickOnThisAxisSide)
                                     {
                                         iAddMarginForXaxisShownOn += (int)(iLabelHeight / 2) - iLabelTickOnThisAxisSide;
@@ -667,23 +667,23 @@ namespace ElvaRo.WPF.BindableCharting
                                         axis.m_majorTickStyle.m_bVisible)
                                     {
                                         if (axis.m_majorTickStyle.m_bVisible &&
-                                            axis.m_majorTickStyle.m_enumAlignment == ElvaRo.RenderingDefinitions.Alignment.Far)
+                                            axis.m_majorTickStyle.m_enumAlignment == ElvaRo.RenderingDefinitions.Alignment.Far.ToChartType())
                                         {
                                             iAddMarginForXaxisShownOn += (int)(axis.m_majorTickStyle.m_iLineLength);
                                         }
                                         else if (axis.m_majorTickStyle.m_bVisible &&
-                                            axis.m_majorTickStyle.m_enumAlignment == ElvaRo.RenderingDefinitions.Alignment.Center)
+                                            axis.m_majorTickStyle.m_enumAlignment == ElvaRo.RenderingDefinitions.Alignment.Center.ToChartType())
                                         {
                                             iAddMarginForXaxisShownOn += (int)(axis.m_majorTickStyle.m_iLineLength);
                                         }
                                     }
 
                                     iLabelTickOnThisAxisSide = iAddMarginForXaxisShownOn;
-                                    if (axis.m_enumLabelsPos == ElvaRo.RenderingDefinitions.Alignment.Far)
+                                    if (axis.m_enumLabelsPos == ElvaRo.RenderingDefinitions.Alignment.Far.ToChartType())
                                     {
                                         iAddMarginForXaxisShownOn += (int)(axis.m_dLabelTickGap) + iLabelHeight;
                                     }
-                                    else if (axis.m_enumLabelsPos == ElvaRo.RenderingDefinitions.Alignment.Center &&
+                                    else if (axis.m_enumLabelsPos == ElvaRo.RenderingDefinitions.Alignment.Center.ToChartType() &&
                                         (axis.m_iLabelsDimensionsOnAxis / 2) > iLabelTickOnThisAxisSide)
                                     {
                                         iAddMarginForXaxisShownOn += (int)(iLabelHeight / 2) - iLabelTickOnThisAxisSide;

@@ -33,6 +33,7 @@ using PixelFormats = System.Windows.Media.PixelFormats;
 using FontFamily = System.Windows.Media.FontFamily;
 using Matrix = System.Windows.Media.Matrix;
 using Pen = System.Windows.Media.Pen;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 namespace ElvaRo.WPF.BindableCharting
 {

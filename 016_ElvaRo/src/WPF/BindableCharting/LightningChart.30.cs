@@ -16,6 +16,7 @@ using ElvaRo.WPF.BindableCharting.EventMarkers;
 using ElvaRo.RenderingDefinitions;
 
 using ElvaRo.RenderingEngine;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 
 namespace ElvaRo.WPF.BindableCharting

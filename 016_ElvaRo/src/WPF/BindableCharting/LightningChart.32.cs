@@ -21,6 +21,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Resources;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 
 namespace ElvaRo.WPF.BindableCharting

@@ -15,6 +15,7 @@ using ElvaRo.WPF.BindableCharting.SeriesXY;
 using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
 
 using RepaintEventArgs = System.Windows.Forms.PaintEventArgs;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 
 namespace ElvaRo.WPF.BindableCharting

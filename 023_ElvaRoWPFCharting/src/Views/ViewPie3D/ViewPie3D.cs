@@ -20,9 +20,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 	public class ViewPie3D : View3DBase
 	{
 		// Fields that this class reads and writes and that none of its files declared.
-		internal global::SharpDX.Ray rjswj;
 		internal global::ElvaRo.WPF.Charting.PointInt rjtfc;
-		internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D rjtfd;
 
 		#region Private properties
 
@@ -57,7 +55,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		[NonSerialized]
 		private Object m_syncRoot;
 		[NonSerialized]
-		private List<HitTestItem3DPie> m_listHitTestItems;
+		private List<UserInteractiveObjectHitInfo3D> m_listHitTestItems;
 		[NonSerialized]
 		private CameraViewChangedHandler m_cameraViewChanged;
 		[NonSerialized]
@@ -583,7 +581,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			UserInteractiveObject objectConsumedThisAction = null;
 
 			#region Check drag and action
-			if (!rjtfh)
+			if (!m_bRotationInProgress)
 			{
 				if (mibMouseOn.Item is UserInteractiveObject activeIdle)
 				{
@@ -700,7 +698,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 							mibMouseOn.Item = m_legendBox3DPie;
 						}
 
-						m_legendBox3DPie.rjrdc = true;
+						m_legendBox3DPie.m_bCurrentStateChanged = true;
 						return true;
 					}
 				}
@@ -733,7 +731,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					if (bOldStateForSeries)
 					{
-						m_legendBox3DPie.rjrdc = true;
+						m_legendBox3DPie.m_bCurrentStateChanged = true;
 					}
 
 					return true;
@@ -743,7 +741,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					if (bOldStateForSeries)
 					{
-						m_legendBox3DPie.rjrdc = true;
+						m_legendBox3DPie.m_bCurrentStateChanged = true;
 					}
 
 					return true;
@@ -792,8 +790,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Hit test area
-			rjswj = CreatePickRay(new Vector2(iMouseX, iMouseY));
-			var hitObject = HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, rjswj);
+			m_pickRay = CreatePickRay(new Vector2(iMouseX, iMouseY));
+			var hitObject = HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, m_pickRay);
 			if (hitObject is PieSlice)
 			{
 				if (HandleDeviceMoveAction(eventArguments, eventType, hitObject as PieSlice, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
@@ -942,11 +940,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Hit test area
-			rjswj = CreatePickRay(new Vector2(iMouseX, iMouseY));
+			m_pickRay = CreatePickRay(new Vector2(iMouseX, iMouseY));
 			// Rotate or pan starts only when no slice was hit, or when the hit slice did not take
 			// the button-down. The method then returns false so later handlers still see the
 			// event.
-			if (!(HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, rjswj) is UserInteractiveObject hitObject && HandleDeviceButtonDownAction(eventArguments, isChartFocused, hitObject)))
+			if (!(HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, m_pickRay) is UserInteractiveObject hitObject && HandleDeviceButtonDownAction(eventArguments, isChartFocused, hitObject)))
 			{
 				// rotate
 				bool bMouse1Down = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary);
@@ -964,8 +962,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 					m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
 					m_vPanZoomStartCamLocation = m_camera.cameraLocation;
-					rjtff = m_camera.viewMatrix;
-					rjtfg = m_camera.projMatrix;
+					m_matPanZoomStartCamRotation = m_camera.viewMatrix;
+					m_matPanZoomStartProjection = m_camera.projMatrix;
 
 					m_dCamRotationXOnStart = m_camera.m_dRotationX;
 					m_dCamRotationYOnStart = m_camera.m_dRotationY;
@@ -975,13 +973,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				// pan
 				if (bMouse1Down && m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction3DPie.Pan || (bMouse2Down && m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction3DPie.Pan) || (bMouse3Down && m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction3DPie.Pan))
 				{
-					rjtfd = UserInteractiveDeviceButtonAction3D.Pan;
+					m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.Pan;
 					rjtfc = new PointInt(iMouseX, iMouseY);
 
 					m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
 					m_vPanZoomStartCamLocation = m_camera.cameraLocation;
-					rjtff = m_camera.viewMatrix;
-					rjtfg = m_camera.projMatrix;
+					m_matPanZoomStartCamRotation = m_camera.viewMatrix;
+					m_matPanZoomStartProjection = m_camera.projMatrix;
 				}
 
 				return false;
@@ -1123,13 +1121,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Hit test area
-			rjswj = CreatePickRay(new Vector2(iMouseX, iMouseY));
-			UserInteractiveObject hitObject = HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, rjswj) as UserInteractiveObject;
+			m_pickRay = CreatePickRay(new Vector2(iMouseX, iMouseY));
+			UserInteractiveObject hitObject = HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, m_pickRay) as UserInteractiveObject;
 			if (hitObject != null)
 			{
 				if (hitObject is PieSlice)
 				{
-					(hitObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, rjswj, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
+					(hitObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, m_pickRay, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
 				}
 
 				if (hitObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
@@ -1245,14 +1243,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#endregion
 
 			#region Hit test area
-			rjswj = CreatePickRay(new Vector2(iMouseX, iMouseY));
-			if (HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, rjswj) is UserInteractiveObject hitObject)
+			m_pickRay = CreatePickRay(new Vector2(iMouseX, iMouseY));
+			if (HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, m_pickRay) is UserInteractiveObject hitObject)
 			{
 				bool bEventConsumed = false;
 
 				if (hitObject is PieSlice)
 				{
-					bEventConsumed = (hitObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, rjswj, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
+					bEventConsumed = (hitObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, m_pickRay, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
 				}
 
 				if (bEventConsumed)
@@ -1283,7 +1281,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				for (int i = 1; i < iHitTestAreaCount; i++)
 				{
-					SetInteractiveObjectToIdle(m_listHitTestItems[i].rjrjl as UserInteractiveObject);
+					SetInteractiveObjectToIdle(m_listHitTestItems[i].UserInteractiveObject as UserInteractiveObject);
 				}
 			}
 			#endregion
@@ -1297,7 +1295,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			#region Active user interactive object action
 
-			if (!rjtfh)
+			if (!m_bRotationInProgress)
 			{
 				if (mibMouseOn.Item is UserInteractiveObject activeIdle)
 				{
@@ -1337,7 +1335,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			if (interactiveObject is PieSlice)
 			{
-				(interactiveObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, rjswj, drawData);
+				(interactiveObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, m_pickRay, drawData);
 			}
 			else
 			{
@@ -1356,7 +1354,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Selected
 			   )
 			{
-				interactiveObject.rjrdc = true;
+				interactiveObject.m_bCurrentStateChanged = true;
 				consumed = true;
 				if (mibMouseOn.Item == null)
 				{
@@ -1395,8 +1393,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			base.ResetZoomPanState();
 
-			m_Chart.m_viewPie3D.rjtfd = UserInteractiveDeviceButtonAction3D.None;
-			m_Chart.m_viewPie3D.rjtfh = false;
+			m_Chart.m_viewPie3D.m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
+			m_Chart.m_viewPie3D.m_bRotationInProgress = false;
 		}
 
 
@@ -1414,7 +1412,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			// it only holds the hits from the latest test.
 			if (m_listHitTestItems == null)
 			{
-				m_listHitTestItems = new List<HitTestItem3DPie>(10);
+				m_listHitTestItems = new List<UserInteractiveObjectHitInfo3D>(10);
 			}
 			else
 			{
@@ -1433,11 +1431,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					// returned.
 					if (item.IsPositionOver(x, y, ray, out single))
 					{
-						HitTestItem3DPie hitTestItem3DPi = new HitTestItem3DPie()
+						UserInteractiveObjectHitInfo3D hitTestItem3DPi = new UserInteractiveObjectHitInfo3D()
 						{
-							rjrjl = item,
-							rjrjm = single,
-							rjrjn = buttonState
+							UserInteractiveObject = item,
+							HitDistance = single,
+							ButtonStates = buttonState
 						};
 
 						m_listHitTestItems.Add(hitTestItem3DPi);
@@ -1447,9 +1445,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			if (m_listHitTestItems.Count > 0)
 			{
-				Comparison<HitTestItem3DPie> comparison = View3D.View3D.rjtci;
+				Comparison<UserInteractiveObjectHitInfo3D> comparison = View3D.View3D.CompareHitDistances;
 				m_listHitTestItems.Sort(comparison);
-				obj = m_listHitTestItems[0].rjrjl;
+				obj = m_listHitTestItems[0].UserInteractiveObject;
 			}
 			else
 			{

@@ -185,12 +185,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         #region Default
         internal override bool SetNewParent(IChartNodeInt parent)
         {
-            var origParent = (IChartNodeInt)this.ChartRef;
+            var origParent = (IChartNodeInt)this.m_Chart;
             // The parent is read before base.SetNewParent so that a change of chart can be detected
             // afterwards.
             bool bPropertiesChanged = base.SetNewParent(parent);
 
-            bool bParentChanged = (origParent != this.ChartRef);
+            bool bParentChanged = (origParent != this.m_Chart);
 
             if (m_Axis != null)
                 bPropertiesChanged |= m_Axis.SetNewParent(this);
@@ -230,10 +230,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             if (dest == m_ZoomCenter && !m_bSettingZoomCenter)
             {
                 // The cursor is switched off while the view re-centers and restored afterwards.
-                ChartRef.CursorOff();
+                m_Chart.CursorOff();
 
                 ForceViewZoomCenter(m_ZoomCenter);               
-                ChartRef.CursorOn(true);
+                m_Chart.CursorOn(true);
             }
 
             base.OnPropertyChanged(src, dest, objectState, propertyNameThatWasChanged);
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             BuildGraphArea();
 
             if (m_Axis != null)
-                m_Axis.m_asblUnitCircle = m_pxUnitCircleCenter;
+                m_Axis.m_asblUnitCircle = DrawingCenter;
 
             if (m_listSmithLineSeries != null)
                 foreach (PointLineSeriesSmith ls in m_listSmithLineSeries)
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
             PointFloat ptTemp;
             bool bFirst = true;
-            PointFloat center = this.m_pxUnitCircleCenter;
+            PointFloat center = this.DrawingCenter.ToChartType();
             // Squared radius of the data circle, using half of m_fRadius; with m_fRadius 200 this
             // is 100² = 10000.
             double radSq = Math.Pow(m_fRadius / 2, 2);
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             {
                 if (!item.IsComment && item.m_bShowInLegendBox)
                 {
-                           int len = LegendBoxItemInfo.MeasureString(m_legendBox.m_fontPR, gr, item.m_title.m_strTitleText);
+                           int len = LegendBoxItemInfo.MeasureString(m_legendBox.m_fontSeriesTitle, gr, item.m_title.m_strTitleText);
                         // The widest visible title sets the width used by the item layout.
                         if (iMaxDescrLen < len)
                             iMaxDescrLen = len;

@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                     else
                     {
-                        if (csrH != null && csrH.rjrdq)
+                        if (csrH != null && csrH.m_bMouseIsOver)
                         {
                             mibMouseOn.Item = csrH;
                             ViewBase.SetInteractiveObjectToIdle(em);
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     em.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                     if (em.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        if (!em.m_label.rjrdq)
+                        if (!em.m_label.m_bMouseIsOver)
                         {
                             ViewBase.SetInteractiveObjectToIdle(em.m_label);
                         }
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 }
                                 else
                                 {
-                                    if (csrH != null && csrH.rjrdq)
+                                    if (csrH != null && csrH.m_bMouseIsOver)
                                     {
                                         mibMouseOn.Item = csrH;
                                         ViewBase.SetInteractiveObjectToIdle(em);
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 em.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                                 if (em.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                                 {
-                                    if (!em.m_label.rjrdq)
+                                    if (!em.m_label.m_bMouseIsOver)
                                     {
                                         ViewBase.SetInteractiveObjectToIdle(em.m_label);
                                     }
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
                         else if (userInteractiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
-                            if (!userInteractiveObject.rjrdq)
+                            if (!userInteractiveObject.m_bMouseIsOver)
                             {
                                 SetInteractiveObjectToIdle(userInteractiveObject);
                                 mibMouseOn.Item = seriesBaseXY;
@@ -927,7 +927,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else if (userInteractiveObject2.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                 {
-                    if (!userInteractiveObject2.rjrdq)
+                    if (!userInteractiveObject2.m_bMouseIsOver)
                     {
                         SetInteractiveObjectToIdle(userInteractiveObject2);
                     }

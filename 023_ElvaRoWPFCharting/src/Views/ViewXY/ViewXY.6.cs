@@ -462,8 +462,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						bool bZoomOutX = false;
 						bool bZoomOutY = false;
 
-						bool bIsShiftZoom = this.m_zoomPanOptions.m_bShiftEnabled && ((this.m_Chart.rjpsj() & VirtualKeys.Shift) != 0);
-						bool bIsCtrlZoom = this.m_zoomPanOptions.m_bCtrlEnabled && ((this.m_Chart.rjpsj() & VirtualKeys.Control) != 0);
+						bool bIsShiftZoom = this.m_zoomPanOptions.m_bShiftEnabled && ((this.m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0);
+						bool bIsCtrlZoom = this.m_zoomPanOptions.m_bCtrlEnabled && ((this.m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0);
 
 						// With no modifier both axes zoom; Shift alone zooms only X, Ctrl alone
 						// only Y, and both keys zoom both.

@@ -497,11 +497,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (m_zoomPanOptions.ZoomOutRectFill != null)
                 {
-                    m_zoomPanOptions.ZoomOutRectFill.rjqzw();
+                    m_zoomPanOptions.ZoomOutRectFill.FreeDrawData();
                 }
                 if (m_zoomPanOptions.ZoomRectFill != null)
                 {
-                    m_zoomPanOptions.ZoomRectFill.rjqzw();
+                    m_zoomPanOptions.ZoomRectFill.FreeDrawData();
                 }
             }
             base.FreeZoomDrawData();

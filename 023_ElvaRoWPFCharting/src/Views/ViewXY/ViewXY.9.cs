@@ -990,8 +990,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					foreach (RangeChangeInfo zoomInfo in rangeChangeInfos)
 					{
-						zoomInfo.Axis.rjvwp = zoomInfo.OldMin;
-						zoomInfo.Axis.rjvwq = zoomInfo.OldMax;
+						zoomInfo.Axis.m_dBeforeZoomMin = zoomInfo.OldMin;
+						zoomInfo.Axis.m_dBeforeZoomMax = zoomInfo.OldMax;
 					}
 
 					this.CheckAndHandleValueChangingByDrag(m_listXAxes, m_listYAxes, false, false);

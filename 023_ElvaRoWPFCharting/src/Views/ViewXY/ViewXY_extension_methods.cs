@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     // mode, every zoomable Y axis zooms about its own middle rather than the
                     // cursor. Holding Alt, when the option allows it, falls through to cursor
                     // zooming instead.
-                    if (!(m_zoomPanOptions.m_bAltEnabled && (m_Chart.rjpsj() & Keys.Alt) != 0) &&
+                    if (!(m_zoomPanOptions.m_bAltEnabled && (m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Alt) != 0) &&
                         (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked ||
                          m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented) &&
                         !moveOnlyMode &&

@@ -771,6 +771,17 @@ namespace ElvaRo.WinForms.Charting
             return (YAxisTitleAlignmentHorizontal)alignment;
             }
 
+        // Written from its callers (SmithGridLine, AxisSmith, views: ChartExtensions.RadToDeg/DegToRad and x.RadToDeg()).
+        internal static double RadToDeg(this double radians)
+            {
+            return radians * 180.0 / Math.PI;
+            }
+
+        internal static double DegToRad(this double degrees)
+            {
+            return degrees * Math.PI / 180.0;
+            }
+
         internal static double RadiansToTurns(this double radians)
             {
             // One full turn is 2π radians, so π gives 0.5 and -π/2 gives -0.25.

@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting
 						else if (item.m_mouseHighlight == Highlight.Simple)
 						{
 							item.natjj = true;
-							colorItemHightlightBlink = ElvaRo.WinForms.Charting.Extensions.Extensions.cwndp(ElvaRo.WinForms.Charting.Support.DefaultColors.SimpleHighlightGradient);
+							colorItemHightlightBlink = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 						}
 						else
 						{
@@ -747,7 +747,7 @@ namespace ElvaRo.WinForms.Charting
 				pointText.Y = pointEventMarkerY;
 				// The offset is added after mapping to screen; the graph clip test uses the offset
 				// point, the amplitude tests the raw amplitude.
-				ElvaRo.RenderingDefinitions.PointFloat offExtra = ElvaRo.WinForms.Charting.Extensions.Extensions.cwnao(marker.m_offset);
+				ElvaRo.RenderingDefinitions.PointFloat offExtra = ChartExtensions.IntPointToRenderPoint(marker.m_offset);
 				ElvaRo.RenderingDefinitions.PointFloat pointEvent = pointText + offExtra;
 				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.CoordsToUCValue(pointEvent, false).goyvj().euoci() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.navaf / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.navaf / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
 				{

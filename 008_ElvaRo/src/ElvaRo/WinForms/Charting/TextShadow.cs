@@ -74,9 +74,9 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_offset.ChangeParentChartNode(this);
             }
-            else if (dwjyh)
+            else if (m_bReferenceValidOpenForUse)
             {
-                // Reached only for a null offset while dwjyh holds. Otherwise the offset stays
+                // Reached only for a null offset while m_bReferenceValidOpenForUse holds. Otherwise the offset stays
                 // null.
                 CreateDefaultOffset();
             }

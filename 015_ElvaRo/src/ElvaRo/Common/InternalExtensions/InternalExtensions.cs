@@ -59,6 +59,13 @@ namespace ElvaRo.Common.InternalExtensions
     {
         internal static ColorRD ToColorRD(this ColorRD color) { return color; }
 
+        // Disposes the list item at index and removes it from the list.
+        internal static void RemoveAndDispose<T>(System.Collections.Generic.IList<T> list, int index) where T : System.IDisposable
+        {
+            list[index].Dispose();
+            list.RemoveAt(index);
+        }
+
         #region DimensionConversion
 
 

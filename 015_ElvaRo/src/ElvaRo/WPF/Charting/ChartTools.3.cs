@@ -235,6 +235,7 @@ namespace ElvaRo.WPF.Charting
         internal static void SetColor(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor) { SetColorAndUpdateColorWPF(ref colorRD, colorToSet, ref wpfColor); }
 
         internal static void SetColorRD(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor) { SetColorAndUpdateColorWPF(ref colorRD, colorToSet, ref wpfColor); }
+        internal static void SetColorAndUpdateColorRD(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor) { SetColorAndUpdateColorWPF(ref colorRD, colorToSet, ref wpfColor); }
 
         /// <summary>
         /// Converts RectangleRD to RectangleXY helper structure.

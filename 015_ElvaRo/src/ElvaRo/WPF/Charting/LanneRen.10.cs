@@ -414,11 +414,11 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					{
 						// Assigns the mode flag on the render data and keeps it for accumulating
 						// the frame-wide approximation flag.
-						bool bIsApproximationRendering = m.rbmyt.rbijn = m.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
+						bool bIsApproximationRendering = m.rbmyt.m_bUseOITRendering = m.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
 						rbixb |= bIsApproximationRendering;
 
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m.rbemh);
-						m_rd.rbqzy(m.rbmyt, bCameraStateChanged);
+						m_rd.DrawVolume(m.rbmyt, bCameraStateChanged);
 					}
 				}
 				// World matrix is put back to identity so later drawing is not affected by the

@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting {
                 if (model == null || !model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder) {
                     continue;
                 }
-                if (model.m_bIsDrawDataDirty || model.m_mesh == null || model.m_mesh.rbgjc == null) {
+                if (model.m_bIsDrawDataDirty || model.m_mesh == null || model.m_mesh.DrawData == null) {
                     model.SetNewParent(m_view3D);
                     model.RebuildDrawData();
                 }
@@ -605,16 +605,16 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, model.m_cull);
                     // get material colors
                     if (model.m_bRenderFill && model.m_mesh != null) {
-                        highlighttempcolor = model.m_mesh.rbibe.rbiay.rbihq;
-                        origambcolor = model.m_mesh.rbibe.rbiay.rbgzs;
-                        origcolor = model.m_mesh.rbibe.rbiay.rbgzr;
+                        highlighttempcolor = model.m_mesh.Material.material.m_emissiveColor;
+                        origambcolor = model.m_mesh.Material.material.m_specularColor;
+                        origcolor = model.m_mesh.Material.material.m_diffuseColor;
                     }
                     // get wireframe ambient color
                     if (model.m_bRenderWireframe) {
-                        // rbmpo runs before rbmoy is read.
-                        model.rbmpo();
-                        if (model.rbmoy != null) {
-                            wireframetemp = model.rbmoy.rbibe.rbiay.rbihq;
+                        // CreateWireframeData runs before m_meshWireframe is read.
+                        model.CreateWireframeData();
+                        if (model.m_meshWireframe != null) {
+                            wireframetemp = model.m_meshWireframe.Material.material.m_emissiveColor;
                         }
                     }
 
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.Charting {
                             highlightColor = rbiwi;
                         }
                         if (model.m_mesh != null) {
-                            selectioncolor = model.m_mesh.rbibe.rbiay.rbihq.rbhbi(highlightColor, 25);
+                            selectioncolor = model.m_mesh.Material.material.m_emissiveColor.CalculateGradient(highlightColor, 25);
                         }
                     }
                     // update effect constants for textured models
@@ -663,14 +663,14 @@ namespace ElvaRo.WPF.Charting {
                     bool hasTransparentColor = false;
                     // The transparency check covers both fill and wireframe data, passing null for
                     // whichever is absent.
-                    this.CheckTransparencyPass(model, ref hasTransparentColor, new global::ElvaRo.RenderingEngine.DrawData[] { model.m_mesh != null ? model.m_mesh.rbgjc : null, model.rbmoy != null ? model.rbmoy.rbgjc : null }, true);
+                    this.CheckTransparencyPass(model, ref hasTransparentColor, new global::ElvaRo.RenderingEngine.DrawData[] { model.m_mesh != null ? model.m_mesh.DrawData : null, model.m_meshWireframe != null ? model.m_meshWireframe.DrawData : null }, true);
 
                     // fill
                     if (model.m_mesh != null) {
                         // selectioncolor stays Empty unless the model is highlighted.
-                        m_rd.rbqzx(
+                        m_rd.DrawEngineMesh(
                             model.m_mesh,
-                            model.rbmoy,
+                            model.m_meshWireframe,
                             model.m_bRenderFill,
                             model.m_bRenderWireframe,
                             (global::ElvaRo.RenderingDefinitions.Cull)model.m_cull,
@@ -678,12 +678,12 @@ namespace ElvaRo.WPF.Charting {
                             selectioncolor);
 
                         if (!highlighttempcolor.IsEmpty) {
-                            model.m_mesh.rbibe.rbiay.rbihq = highlighttempcolor;
+                            model.m_mesh.Material.material.m_emissiveColor = highlighttempcolor;
                         }
                     }
 
-                    if (!wireframetemp.IsEmpty && model.rbmoy != null) {
-                        model.rbmoy.rbibe.rbiay.rbihq = wireframetemp;
+                    if (!wireframetemp.IsEmpty && model.m_meshWireframe != null) {
+                        model.m_meshWireframe.Material.material.m_emissiveColor = wireframetemp;
                     }
                     this.FinishTransparencyPass(hasTransparentColor);
                 }

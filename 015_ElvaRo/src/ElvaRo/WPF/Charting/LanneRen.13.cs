@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.Charting
                 // Clipping to the circle is needed only when the circle is not wholly inside the
                 // control rectangle, as rbldt tests for the four corners; otherwise the fill is
                 // drawn unclipped.
-                bool clip = !MathRoutines.rbldt(new PointFloat[] { new PointFloat(0.0f, 0.0f), new PointFloat((float)this.rbixd, 0.0f), new PointFloat((float)this.rbixd, (float)this.rbixc), new PointFloat(0.0f, (float)this.rbixc) }, center, diameter / 2f);
+                bool clip = !MathRoutines.PointsInsideCircle(new PointFloat[] { new PointFloat(0.0f, 0.0f), new PointFloat((float)this.rbixd, 0.0f), new PointFloat((float)this.rbixd, (float)this.rbixc), new PointFloat(0.0f, (float)this.rbixc) }, center, diameter / 2f);
                 if (clip)
                 {
                     // 6.2831853071795862 is 2π, a full circle from angle 0.
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.m_font, title.m_color, alignSecond, alignFirst, angleDeg, ref title.m_rectTextMeasured);
             // Highlight color applies only while this title is the object under the mouse and has
             // a highlight effect.
-            if (view.mibMouseOn.Item == (object)title && title.m_mouseHighlight != MouseOverEffect.NoEffect)
+            if (view.mibMouseOn.Item == (object)title && title.m_mouseHighlight != Highlight.None)
             {
                 text.m_color = this.rbjwa(title);
             }

@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
 
             // Y is rounded to a whole pixel to keep text sharp; X is already an integer.
             PointFloat renderPos = new PointFloat((float)xPos, MathRoutines.RoundToInt(yPos));
-            if (obj.m_bUseDragLocation)
+            if (obj.m_bDraggedByUser)
             {
                 if (calculatePropagated)
                 {
@@ -346,19 +346,19 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Uses the horizontal centre of the title's rendered width, while the Y value is
                 // taken at its anchor.
-                tempXAxis.SetScreen((int)(renderPos.X + obj.m_renderedSize.Width / 2f), out spX, false);
-                tempYAxis.SetScreen(renderPos.Y, out spY);
-                obj.m_sampleValue = new PointDouble2D(spX, spY);
+                tempXAxis.CoordToValuePx((int)(renderPos.X + obj.m_rectDraw.Width / 2f), out spX, false);
+                tempYAxis.CoordToValueNonDPI(renderPos.Y, out spY);
+                obj.m_pointMouseMoveValuePosition = new PointDouble2D(spX, spY);
             }
 
-            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(obj, obj, obj.m_strTitleText, renderPos.ToRenderingType(), obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
+            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(obj, obj, obj.m_strTitleText, renderPos.ToRenderingType(), obj.m_font, obj.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)textAlignHoriz, (global::ElvaRo.RenderingDefinitions.Alignment)textAlignVert, obj.m_dAngle, ref obj.m_rectTextMeasured);
 
-            if (object.ReferenceEquals(obj, m_viewXY.m_mouseState.m_highlightedObject) && obj.m_mouseHighlight != MouseOverHighlight.None)
+            if (object.ReferenceEquals(obj, m_viewXY.mibMouseOn.Item) && obj.m_mouseHighlight != Highlight.None)
             {
-                objCreated.m_color = GetMouseHighlightColor(obj);
+                objCreated.m_color = this.rbjwa(obj);
             }
 
-            shadowStore.AddRange(obj.m_shadow.CreateShadowFill(objCreated));
+            shadowStore.AddRange(obj.m_shadow.MakeShadowBatchTextDrawItems(objCreated));
             shadowStore.Add(objCreated);
             return objCreated;
         }
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             PointFloat renderPos = new PointFloat((float)xPos, MathRoutines.RoundToInt(yPos));
-            if (obj.m_bUseDragLocation)
+            if (obj.m_bDraggedByUser)
             {
                 if (calculatePropagated)
                 {
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Measures the text before the initial position is computed, since that
                     // position depends on m_resultDim.
-                    obj.m_resultDim = rbjbe(obj.m_strTitleText, obj.m_labelsFont);
+                    obj.m_rectTextMeasured = rbjbe(obj.m_strTitleText, obj.m_font);
                     renderPos = GetInitialTitlePosition(obj, ref textAlignVert, ref textAlignHoriz);
                 }
             }
@@ -445,12 +445,12 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Unlike the X title, the stored X value is the anchor itself, not the centre of
                 // the text.
-                tempXAxis.SetScreen((int)(renderPos.X), out spX, false);
-                tempYAxis.SetScreen(renderPos.Y, out spY);
-                obj.m_sampleValue = new PointDouble2D(spX, spY);
+                tempXAxis.CoordToValuePx((int)(renderPos.X), out spX, false);
+                tempYAxis.CoordToValueNonDPI(renderPos.Y, out spY);
+                obj.m_pointMouseMoveValuePosition = new PointDouble2D(spX, spY);
             }
 
-            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, obj, obj.m_strTitleText, renderPos.ToRenderingType(), obj.m_labelsFont, obj.m_color, (TitleTextAlignment)textAlignHoriz, (TitleTextAlignment)textAlignVert, obj.m_dAngle, ref obj.m_resultDim);
+            var objCreated = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, obj, obj.m_strTitleText, renderPos.ToRenderingType(), obj.m_font, obj.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)textAlignHoriz, (global::ElvaRo.RenderingDefinitions.Alignment)textAlignVert, obj.m_dAngle, ref obj.m_rectTextMeasured);
 
             if (calculatePropagated)   // inner axisY title
             {
@@ -458,10 +458,10 @@ namespace ElvaRo.WPF.Charting
             }
             else                        // outer calculated axisY title
             {
-                objCreated.m_measuredSize = rbjbe(obj.m_strTitleText, obj.m_labelsFont);
+                objCreated.m_rectFTextMeasured = rbjbe(obj.m_strTitleText, obj.m_font);
             }
 
-            shadowStoreFills.AddRange(obj.m_shadow.CreateShadowFill(objCreated));
+            shadowStoreFills.AddRange(obj.m_shadow.MakeShadowBatchTextDrawItems(objCreated));
             shadowStoreFills.Add(objCreated);
 
             return objCreated;
@@ -476,18 +476,18 @@ namespace ElvaRo.WPF.Charting
             // The vertical alignment is always centred for dragged titles.
             valign = Alignment.Center;
             // if data-tied position not available, use drag only position
-            var result = new PointFloat(obj.m_iInitialPosX + obj.m_iOffsetX, obj.m_iInitialPosY + obj.m_iOffsetY);
-            if (!ChartTools.CalcIsNaN(obj.m_sampleValue.m_X))
+            var result = new PointFloat(obj.m_itemDragStartX + obj.m_itemDragOffsetX, obj.m_itemDragStartY + obj.m_itemDragOffsetY);
+            if (!ChartTools.IsNaN(obj.m_pointMouseMoveValuePosition.m_X))
             {
                 AxisX axisX = obj.m_axisX;
                 AxisY axisY = obj.m_axisY;
                 bool chartSeriesFound = false;
-                float offsetX = obj.m_iInitialPosX + obj.m_iOffsetX;
-                float offsetY = obj.m_iInitialPosY + obj.m_iOffsetY;
+                float offsetX = obj.m_itemDragStartX + obj.m_itemDragOffsetX;
+                float offsetY = obj.m_itemDragStartY + obj.m_itemDragOffsetY;
                 // A title owned by a series follows that series' axes rather than its own.
-                if (obj.m_owner is SeriesBaseXY)
+                if (obj.m_Parent is SeriesBaseXY)
                 {
-                    SeriesBaseXY series = (obj.m_owner as SeriesBaseXY);
+                    SeriesBaseXY series = (obj.m_Parent as SeriesBaseXY);
                     //calculate new position in pixels
                     axisX = series.m_axisX;
                     axisY = series.m_axisY;
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (axisY != null)
                 {
-                    offsetY = axisY.ValueToCoordNonDPI(obj.m_sampleValue.m_Y);
+                    offsetY = axisY.ValueToCoordNonDPI(obj.m_pointMouseMoveValuePosition.m_Y);
                 }
                 // Keeps the vertical place as a fraction of the height above the bottom margin.
                 obj.m_fObjectAttachedVertToViewRatio = offsetY / (rbixc - m_viewXY.m_iMarginBottom);
@@ -513,30 +513,30 @@ namespace ElvaRo.WPF.Charting
                 {
                     obj.m_fObjectAttachedHorizToViewRatio = offsetX / m_viewXY.m_iMarginLeft;
                     obj.m_bTouchingLeftPanel = true;
-                    result = new PointFloat(obj.m_fObjectAttachedHorizToViewRatio * m_viewXY.m_iMarginLeft - obj.m_resultDim.Width / 2, offsetY);
+                    result = new PointFloat(obj.m_fObjectAttachedHorizToViewRatio * m_viewXY.m_iMarginLeft - obj.m_rectTextMeasured.Width / 2, offsetY);
                 }
                 else if (rbixd - m_viewXY.m_iMarginRight < offsetX)
                 {
                     float diff = offsetX - rbixd + m_viewXY.m_iMarginRight;
                     obj.m_fObjectAttachedHorizToViewRatio = diff / m_viewXY.m_iMarginRight;
                     obj.m_bTouchingRightPanel = true;
-                    result = new PointFloat(rbixd - m_viewXY.m_iMarginRight + obj.m_fObjectAttachedHorizToViewRatio * m_viewXY.m_iMarginRight - obj.m_resultDim.Width / 2, offsetY);
+                    result = new PointFloat(rbixd - m_viewXY.m_iMarginRight + obj.m_fObjectAttachedHorizToViewRatio * m_viewXY.m_iMarginRight - obj.m_rectTextMeasured.Width / 2, offsetY);
                 }
                 else if (chartSeriesFound)
                 {
                     // Only series-owned titles follow the X data value; others keep their pixel X.
-                    result = new PointFloat(axisX.ValueToCoordPx(obj.m_sampleValue.m_X, false, null) - (obj.m_resultDim.Width / 2.0f), offsetY);
+                    result = new PointFloat(axisX.ValueToCoordPx(obj.m_pointMouseMoveValuePosition.m_X, false, null) - (obj.m_rectTextMeasured.Width / 2.0f), offsetY);
                 }
                 else
                 {
-                    result = new PointFloat(offsetX - obj.m_resultDim.Width / 2.0f, offsetY);
+                    result = new PointFloat(offsetX - obj.m_rectTextMeasured.Width / 2.0f, offsetY);
                 }
             }
             // Rotated text is anchored at its centre, so the half width removed above is added
             // back.
             if (obj.m_dAngle % 360 != 0)
             {
-                result.X += (float)(obj.m_resultDim.Width / 2.0f);
+                result.X += (float)(obj.m_rectTextMeasured.Width / 2.0f);
                 halign = Alignment.Center;
             }
             else
@@ -555,29 +555,29 @@ namespace ElvaRo.WPF.Charting
         private void UpdatePaletteColorsInternal(ValueRangePalette palette, bool isBayes)
         {
             int index = 0;
-            if (palette.m_stepIndexCache.Count != (palette.m_listSteps != null ? palette.m_listSteps.Count : 0))
+            if (palette.rblhf.Count != (palette.m_listSteps != null ? palette.m_listSteps.Count : 0))
             {
-                palette.UpdateCachedValueRangeOffsets();
+                palette.rblhk();
             }
 
-            for (int i = 0, valueCount = palette.m_stepIndexCache.Count; i < valueCount; i++)
+            for (int i = 0, valueCount = palette.rblhf.Count; i < valueCount; i++)
             {
-                m_rd.CurrentEffectSetValue("ValueRange" + i.ToString() + ".maxValue", (float)palette.m_stepIndexCache[i].m_dMaxValue);
+                m_rd.CurrentEffectSetValue("ValueRange" + i.ToString() + ".maxValue", (float)palette.rblhf[i].m_dMaxValue);
 
-                ColorRD c = palette.m_stepIndexCache[i].m_color;
+                ColorRD c = palette.rblhf[i].m_color;
                 if (isBayes)
                 {
                     // The isBayes case halves every colour's alpha, e.g. 200 becomes 100.
                     c = ColorRD.FromArgb(c.A / 2, c.R, c.G, c.B);
                 }
 
-                m_rd.CurrentEffectSetValue("ValueRange" + i.ToString() + ".color", RenderColors.ConvertToRawColor4(c));
+                m_rd.CurrentEffectSetValue("ValueRange" + i.ToString() + ".color", ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(c));
                 index++;
             }
 
             // The shader must get the count after the entries, before the final update.
             m_rd.CurrentEffectSetValue("valueRangeCount", index);
-            m_rd.UpdateShaderParameters();
+            m_rd.CurrentEffectCommitChanges();
         }
 
         /// <summary>
@@ -595,14 +595,14 @@ namespace ElvaRo.WPF.Charting
             }
             if (isPaletted)
             {
-                for (int i = series.m_palette.m_stepIndexCache.Count, j = 0; j < i; j++)
+                for (int i = series.m_palette.rblhf.Count, j = 0; j < i; j++)
                 {
-                    m_rd.CurrentEffectSetValue("wireframeColorChangeByValueCounter" + j.ToString() + ".maxValue", (float)series.m_palette.m_stepIndexCache[j].m_dMaxValue);
-                    m_rd.CurrentEffectSetValue("wireframeColorChangeByValueCounter" + j.ToString() + ".color", RenderColors.ConvertToRawColor4(series.m_palette.m_stepIndexCache[j].m_color));
+                    m_rd.CurrentEffectSetValue("wireframeColorChangeByValueCounter" + j.ToString() + ".maxValue", (float)series.m_palette.rblhf[j].m_dMaxValue);
+                    m_rd.CurrentEffectSetValue("wireframeColorChangeByValueCounter" + j.ToString() + ".color", ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_palette.rblhf[j].m_color));
                     index++;
                 }
                 m_rd.CurrentEffectSetValue("wireframeColorChangeByValueCounter", index);
-                m_rd.UpdateShaderParameters();
+                m_rd.CurrentEffectCommitChanges();
             }
         }
         #endregion

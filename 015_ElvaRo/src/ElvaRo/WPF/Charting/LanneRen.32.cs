@@ -687,13 +687,13 @@ namespace ElvaRo.WPF.Charting
                 {
                     RectangleRD partRect = new RectangleRD(rect.X, partY, rect.Width, partHeight);
                     fill.m_color = ColorSpectrumArray[colorIndex + 1];
-                    fill.m_colorFrom = ColorSpectrumArray[colorIndex];
-                    FillRectangle(partRect, fill, true);
+                    fill.m_colorGradient = ColorSpectrumArray[colorIndex];
+                    RenderFill(partRect, fill, true);
                     partY += partHeight;
                 }
                 return;
             }
-            FillRectangle(rect, fill, true);
+            RenderFill(rect, fill, true);
         }
     }
 }

@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting {
                 // count, so index i is always in range for the loop that follows. Families are
                 // coloured independently, so the first line series and the first polygon series
                 // share colour 0.
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, allLineSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, allLineSeries.Count, rect));
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
                 IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listPolygonSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listPolygonSeries.Count, rect));
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_colorGradient, (ColorRD)ColorWithAlpha((Color)alphad[i].CalculateGradient(col2Gradient, grStrength), alpha), ref listPolygonSeries[i].m_fill.m_colorGradientUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)ColorWithAlpha((Color)alphad[i], alpha), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listSampleDataBlockSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listSampleDataBlockSeries.Count, rect));
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting {
                     viewXY.m_listSampleDataBlockSeries[i].m_color = (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(alphad[i]);
                 }
                 IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, allLineCollectionSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, allLineCollectionSeries.Count, rect));
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting {
                     allLineCollectionSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
                 }
                 IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listDigitalLineSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listDigitalLineSeries.Count, rect));
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref listDigitalLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(alphad[i]), ref listDigitalLineSeries[i].m_colorRef);
                 }
                 IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listLiteFreeformLineSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listLiteFreeformLineSeries.Count, rect));
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref listLiteFreeformLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(alphad[i]), ref listLiteFreeformLineSeries[i].m_colorRef);
                 }
                 IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listLiteLineSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listLiteLineSeries.Count, rect));
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref listLiteLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(alphad[i]), ref listLiteLineSeries[i].m_colorRef);
                 }
                 List<Band> bands = viewXY.Bands;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, bands.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, bands.Count, rect));
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting {
                 }
                 
                 IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, allHighLowSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, allHighLowSeries.Count, rect));
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
                 if (viewXY.m_listBarSeries != null) {
-                    if (theme.UseMultiColorPalette) {
+                    if (theme.CustomPaletteStepsChanged) {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listBarSeries.Count));
                     } else {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listBarSeries.Count, rect));
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
                 if (viewXY.m_listConstantLineSeries != null) {
-                    if (theme.UseMultiColorPalette) {
+                    if (theme.CustomPaletteStepsChanged) {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listConstantLineSeries.Count));
                     } else {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listConstantLineSeries.Count, rect));
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting {
                 }
 
                 if (viewXY.m_listXAxes != null) {
-                    if (theme.UseMultiColorPalette) {
+                    if (theme.CustomPaletteStepsChanged) {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listXAxes.Count));
                     } else {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listXAxes.Count, rect));
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
                 if (viewXY.m_listYAxes != null) {
-                    if (theme.UseMultiColorPalette) {
+                    if (theme.CustomPaletteStepsChanged) {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listYAxes.Count));
                     } else {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listYAxes.Count, rect));
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting {
                     view3D =
                         m_view3D;
                 List<Axis3DBase> axes = view3D.GetAxes();
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, axes.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, axes.Count, rect));
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting {
                     view3D.m_wallBack.m_material.m_materialColors.BaseDiffuse, theme.View3DWallsColoring.GridStrip1,
                     theme.View3DWallsColoring.GridStrip2);
                 List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, all3DSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, all3DSeries.Count, rect));
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
                 List<Polygon3D> polygons = view3D.Polygons;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, polygons.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, polygons.Count, rect));
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting {
                         ref polygons[i].m_material.m_diffuseColorUI);
                 }
                 List<Rectangle3D> rectangles = view3D.Rectangles;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, rectangles.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, rectangles.Count, rect));
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting {
                 }
                 List<AreaSeriesPolar> listAreaSeriesPolar = viewPolar.m_listAreaSeriesPolar;
                 List<PointLineSeriesPolar> listPolarLineSeries = viewPolar.m_listPolarLineSeries;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listAreaSeriesPolar.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listAreaSeriesPolar.Count, rect));
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.Charting {
                         alphad[i].CalculateGradient(ColorRD.White, grStrength),
                         ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listPolarLineSeries.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listPolarLineSeries.Count, rect));
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.Charting {
                     listPolarLineSeries[i].m_palette = valueRangePalette10;
                 }
                 List<PolarEventMarker> listEventMarkers = viewPolar.m_listEventMarkers;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listEventMarkers.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listEventMarkers.Count, rect));
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
                 List<Sector> listSectors = viewPolar.m_listSectors;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listSectors.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listSectors.Count, rect));
@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.m_listAnnotations[i].m_textStyle.m_color,
                         colorAnnotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewPolar.Axes.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewPolar.Axes.Count, rect));
@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.Charting {
                 // Smith items that are not SeriesBaseRound keep their old colours but still take a
                 // slot in the colour array, so indexes stay aligned with the item list.
                 List<RoundItemBase> seriesList = viewSmith.GetAllItems();
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, seriesList.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, seriesList.Count, rect));
@@ -940,7 +940,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
                 List<SmithEventMarker> listEventMarkers = viewSmith.m_listEventMarkers;
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listEventMarkers.Count));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listEventMarkers.Count, rect));
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.Charting {
                 }
                 // The Smith chart has a single axis, so one colour is generated and index 0 is
                 // always present.
-                if (theme.UseMultiColorPalette) {
+                if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, 1));
                 } else {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, 1, rect));
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                 }
                 if (viewPie.m_listPieItems != null) {
-                    if (theme.UseMultiColorPalette) {
+                    if (theme.CustomPaletteStepsChanged) {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewPie.m_listPieItems.Count));
                     } else {
                         alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewPie.m_listPieItems.Count, rect));

@@ -489,8 +489,8 @@ namespace ElvaRo.WPF.Charting
                 // on it.
                 m_iLastRenderTick = iStartTick;
 
-                if (m_clientRectangle == null)
-                    m_rd.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_clientRectangle);
+                if (m_ddFillWholeArea == null)
+                    m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_ddFillWholeArea);
 
                 UpdateClientRectangle(rbixd, rbixc);
 

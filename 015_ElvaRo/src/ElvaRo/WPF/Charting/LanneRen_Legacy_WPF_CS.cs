@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting
 		/// freeAll. Every other reason takes the lighter path, where event marker images are kept
 		/// and only rbrfh is called on them.
 		/// </summary>
-		internal void ReleaseDrawResources(global::tawax reason)
+		internal void ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason reason)
 		{
 			// The view and marker resources are released only while a rendering engine exists. The
 			// background fill images and rbjdx are freed even when m_rd is null.
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting
 			if (flag)
 			{
 				global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rbiyb);
-				bool freeAll = reason == global::tawax.rbhwk || reason == global::tawax.rbhwl;
+				bool freeAll = reason == global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged || reason == global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.Disposing;
 				bool flag2 = this.m_viewXY != null;
 				if (flag2)
 				{
@@ -298,20 +298,20 @@ namespace ElvaRo.WPF.Charting
 					// moved to rbken here.
 					lock (obj)
 					{
-						bool flag4 = this.rbizv == LightningChart.dkalv.rbkeq;
+						bool flag4 = this.rbizv == LightningChart.RenderingState.Drawing;
 						if (flag4)
 						{
-							this.rbizv = LightningChart.dkalv.rbken;
+							this.rbizv = LightningChart.RenderingState.DrawingEnabled;
 						}
 					}
 					this.rbjiw();
 					// rbkdt is queued on the dispatcher at most once until rbjac leaves rbkev
 					// again, and the flag is set right after the queueing.
-					bool flag5 = this.rbjac == LightningChart.dkalw.rbkev;
+					bool flag5 = this.rbjac == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
 					if (!flag5)
 					{
 						this.Dispatcher.BeginInvoke(new Action(this.rbkdt));
-						this.rbjac = LightningChart.dkalw.rbkev;
+						this.rbjac = LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
 					}
 				}
 			}

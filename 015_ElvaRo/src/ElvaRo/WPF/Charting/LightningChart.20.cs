@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal void rbjxq(PersistentSeriesRenderingLayerBase layer)
         {
-            if (this.m_rd != null && this.rbjac == LightningChart.dkalw.rbkes)
+            if (this.m_rd != null && this.rbjac == LightningChart.DeviceState.DeviceAvailable)
             {
                 // For the 3D pie feature, rbrar(true) is called before the layer is set up.
                 if (this.m_rd.GetDirectX() == FeatureNumberViewPie3D)

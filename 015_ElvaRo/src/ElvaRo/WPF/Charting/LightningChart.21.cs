@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
     {
         internal void AddPersistentIntensity(PersistentSeriesRenderingLayerBase layer)
         {
-            if (m_rd != null && m_rd.IsValidDevice() && rbjac == LightningChart.dkalw.rbkes)
+            if (m_rd != null && m_rd.IsValidDevice() && rbjac == LightningChart.DeviceState.DeviceAvailable)
             {
                 if (layer is PersistentSeriesRenderingIntensityLayer)
                 {
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
 
         internal void DrawClippedSeries(List<PointLineSeriesBase> seriesList, AxisX pAxisX)
         {
-            if ((m_rd != null) && (rbjac == LightningChart.dkalw.rbkes))
+            if ((m_rd != null) && (rbjac == LightningChart.DeviceState.DeviceAvailable))
             {
                 if (pAxisX != null)
                 {

@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal static void PrerenderLegendBox(
             LegendBox3D legendBox3D,
-            MeasureTextDelegate measureTextMethod,
+            MeasureTextHandler measureTextMethod,
             bool shouldShowIcons,
             ref float maxTop,
             ref int actualHeight,
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.Charting
         private static void PrerenderPalette(
             ValueRangePalette palette,
             object objInLegend,
-            MeasureTextDelegate measureTextMethod,
+            MeasureTextHandler measureTextMethod,
             global::ElvaRo.RenderingDefinitions.SharedFont font,
             ref int unitsLabelWidth,
             ref int lastLabelWidth,

@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting
 
                                     if (segment == 0)
                                     {
-                                        series.rbnug[layerIndex].rblad(series.rbnui);
+                                        series.rbnug[layerIndex].AddDrawData(series.rbnui);
                                     }
                                     else
                                     {
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             if (merged != null)
                             {
-                                series.rbnug[layerIndex].rblad(merged);
+                                series.rbnug[layerIndex].AddDrawData(merged);
                                 merged = null;
                             }
                         }
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.Charting
                                 series.rbnug[layerIndex].ListDrawData.Clear();
                                 if (merged != null)
                                 {
-                                    series.rbnug[layerIndex].rblad(merged);
+                                    series.rbnug[layerIndex].AddDrawData(merged);
                                 }
                             }
                             if (series.rbnug[layerIndex].ListDrawData.Count > 0)
@@ -950,7 +950,7 @@ namespace ElvaRo.WPF.Charting
                         global::ElvaRo.RenderingEngine.DrawData mergedPoints = null;
                         if (series.rbnuj != null)
                         {
-                            series.rbnuk[layerIndex].rblad(series.rbnuj);
+                            series.rbnuk[layerIndex].AddDrawData(series.rbnuj);
                         }
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
@@ -969,7 +969,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (mergedPoints != null)
                         {
-                            series.rbnuk[layerIndex].rblad(mergedPoints);
+                            series.rbnuk[layerIndex].AddDrawData(mergedPoints);
                         }
                     }
                     else

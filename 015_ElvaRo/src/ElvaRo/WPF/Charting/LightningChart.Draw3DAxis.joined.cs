@@ -986,7 +986,7 @@ namespace ElvaRo.WPF.Charting
                 // the projected screen endpoints, so tick density follows the on-screen length.
                 if (axis.m_bAutoDivSpacing && !bAxisLogScale && !axis.m_bCustomTicksEnabled)
                 {
-                    axis.m_aTickValuesMajor0 = axis.GetDivisionValues(screenCoordTickMin, screenCoordTickMax, out strLabelString);
+                    axis.m_majorTickValues = axis.GetDivisionValues(screenCoordTickMin, screenCoordTickMax, out strLabelString);
 
                     // now calculate time/label formats
                     if (axis.m_bAutoFormatLabels)
@@ -1050,17 +1050,17 @@ namespace ElvaRo.WPF.Charting
                             Array.Resize(ref colorList, iMatchCustomAxes);
                         }
 
-                        axis.m_aTickValuesMajor0 = aTickValues;
+                        axis.m_majorTickValues = aTickValues;
                         aTickValues = null;
 
                         bcolorCustomTicksOnly = true;
                     }
                     else if (bAxisLogScale)
-                        axis.m_aTickValuesMajor0 = axis.CalculateMajorTicksLog();
+                        axis.m_majorTickValues = axis.CalculateMajorTicksLog();
                     else
                     {
-                        axis.m_aTickValuesMajor0 = axis.CalculateMajorTicks(axis.m_dMinimum, axis.m_dMaximum, (int)(pDirection.Length()));
-                        aTickValueNumber = axis.m_aTickValuesMajor0.Length;
+                        axis.m_majorTickValues = axis.CalculateMajorTicks(axis.m_dMinimum, axis.m_dMaximum, (int)(pDirection.Length()));
+                        aTickValueNumber = axis.m_majorTickValues.Length;
 
                         // now calculate time/label formats
                         if (axis.m_bAutoFormatLabels)
@@ -1068,8 +1068,8 @@ namespace ElvaRo.WPF.Charting
                             // The divisor is at least 1. For example, range 0..100 with 6 ticks
                             // gives a step of 20 for choosing the label format.
                             int iLengthArray = 2;
-                            if (axis.m_aTickValuesMajor0 != null)
-                                iLengthArray = axis.m_aTickValuesMajor0.Length;
+                            if (axis.m_majorTickValues != null)
+                                iLengthArray = axis.m_majorTickValues.Length;
 
                             if (iLengthArray < 2)
                                 iLengthArray = 2;
@@ -1084,9 +1084,9 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
 
-                if (axis.m_aTickValuesMajor0 != null)
+                if (axis.m_majorTickValues != null)
                 {
-                    aTickValueNumber = axis.m_aTickValuesMajor0.Length;
+                    aTickValueNumber = axis.m_majorTickValues.Length;
                 }
 
                 // Ticks are drawn as a line list, so each tick needs two vertices.
@@ -1114,7 +1114,7 @@ namespace ElvaRo.WPF.Charting
                 Vector3 v3DLabelDispl = new Vector3();
 
                 double dValue;
-                aTickValueNumber = axis.m_aTickValuesMajor0.Length;
+                aTickValueNumber = axis.m_majorTickValues.Length;
 
                 // Degrees are converted to radians: 45 gives about 0.785.
                 double dAngle = axis.m_dLabelsAngle / 180 * Math.PI;
@@ -1133,7 +1133,7 @@ namespace ElvaRo.WPF.Charting
                 for (int i = 0; i < aTickValueNumber; i++)
                 {
 
-                    dValue = axis.m_aTickValuesMajor0[i];
+                    dValue = axis.m_majorTickValues[i];
                     // Ticks outside the range are skipped. The vertex buffer was sized for all
                     // ticks, so fewer vertices may be filled.
                     if (axis.m_dMinimum <= dValue && dValue <= axis.m_dMaximum)
@@ -1402,7 +1402,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Minor tick values come from the major ticks just computed, so this must run
                     // after the major tick step.
-                    axis.m_drawDataBackgroundD = AddMinorTick2List(axis.m_aTickValuesMajor0, axis);
+                    axis.m_drawDataBackgroundD = AddMinorTick2List(axis.m_majorTickValues, axis);
 
 
                     int aTickValueCount2 = axis.m_drawDataBackgroundD.Length;

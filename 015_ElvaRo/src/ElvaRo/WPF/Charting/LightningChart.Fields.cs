@@ -61,8 +61,26 @@ namespace ElvaRo.WPF.Charting
 		// Left edge of the graph area, set from the left margin (rbjex).
 		internal int rbixo;
 
-		// Stencil of the graph area that series clip to.
+		// Stencil of the graph area that series clip to (016's m_ddFillChartStencil).
 		internal DrawData rbjem;
+		// 016's m_ddFillWholeArea (the white client-area rectangle the frame loop builds), m_ddBGRoundStencil
+		// (the round views' background sector stencil, rebuilt by RenderCachedShape) and m_ddDrawTestPattern;
+		// the chart's Dispose frees all four (016 LanneRen.6 order).
+		internal DrawData m_ddFillWholeArea;
+		internal DrawData rbjdx;
+		internal DrawData rbiwo;
+
+		// The rendering device state (016 m_deviceState) and the frame state with its lock (016
+		// m_renderingState, m_renderingStateLock); the enums are 016's, in the same order.
+		internal enum RenderingState { DrawingEnabled, DrawingDisabled, DrawingDisabledByResize, Drawing };
+		internal enum DeviceState { DeviceNotCreated, DeviceAvailable, DeviceAvailableOccluded, DeviceNotAvailableDrawError, DeviceNotAvailableWaitingCreationOnTimer, DeviceNotAvailableSessionValid, DeviceNotAvailableSessionInvalid }
+		internal DeviceState rbjac = DeviceState.DeviceNotCreated;
+		internal RenderingState rbizv = RenderingState.DrawingEnabled;
+		internal readonly object rbizw = new object();
+		// The cached title position (016 m_titlePosition; null when it must be worked out again) and
+		// the page settings of a vector print (016 m_pageSettingsForVectorPrint).
+		internal ChartTitlePosition rbiyg;
+		internal System.Drawing.Printing.PageSettings rbiwt;
 
 		// The GDI render target being drawn (set with the GDI engine m_rdGDI) and its destination.
 		internal global::ElvaRo.RenderingEngines.Gdi.DeviceContext rbjfw;
@@ -165,6 +183,11 @@ namespace ElvaRo.WPF.Charting
 			if (Cursor != cursor)
 				Cursor = cursor;
 		}
+
+		/// <summary>
+		/// The Alt key is the default modifier for debug zoom, and it is shared by all instances.
+		/// </summary>
+		internal static ElvaRo.Common.InternalEnums.ModKeys m_KeyDebugZoom = ElvaRo.Common.InternalEnums.ModKeys.Alt;
 
 		/// <summary>
 		/// The keyboard modifiers held now, as the chart's own flags (016 BindableCharting's GetModifierKeys).

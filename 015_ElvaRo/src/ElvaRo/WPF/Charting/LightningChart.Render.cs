@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		RenderingEngineBase.Material GetHighlightedMaterial(RenderingEngineBase.Material idrMaterial, MeshModel m)
 		{
-			if (this.m_view3D.mibMouseOn.Item == m && m.m_mouseHighlight != Highlight.OFF)
+			if (this.m_view3D.mibMouseOn.Item == m && m.m_mouseHighlight != Highlight.None)
 			{
 				ColorRD colorNew = idrMaterial.m_emissiveColor;
 				if (m.m_mouseHighlight == Highlight.Blink)
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting
 			RenderingEngineBase.jkwrj lc = new RenderingEngineBase.jkwrj(title, title, title.m_strTitleText, p, 
 				title.m_font, title.m_color, LabelAlignment.Center, LabelAlignment.Center, title.m_dAngle, ref title.m_rectTextMeasured);
 
-			if (title == rbiwc.mibMouseOn.Item && title.m_mouseHighlight != Highlight.OFF)
+			if (title == rbiwc.mibMouseOn.Item && title.m_mouseHighlight != Highlight.None)
 			{
 				lc.m_color = this.rbjwa(title);
 			}
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.Charting
 
 				if (itemPie.IsHighlighted())
 				{
-					itemPie.m_bIsDrawnHighlighted = (itemPie.m_mouseHighlight != Highlight.OFF);
+					itemPie.m_bIsDrawnHighlighted = (itemPie.m_mouseHighlight != Highlight.None);
 
 					ColorRD colorFrame = DefaultColors.SimpleHighlightGradient.ToColorRD();
 					if (itemPie.m_bBlinkOnMouseOver)

@@ -252,7 +252,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // When the annotation is not shown for this pass, stage or segment, its cached draw
             // data is freed and an empty rectangle is returned.
             if (!annotation.rbqvg(pass, stage, segment)) {
-                annotation.FreeDrawData(tawax.rbhwk);
+                annotation.FreeDrawData(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 return ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             }
 

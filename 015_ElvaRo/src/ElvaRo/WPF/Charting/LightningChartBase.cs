@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting
             if (!annotation.rbqvg(partIndex, drawPass, segment))
             {
                 //! The annotation is not visible. Don't draw it and release any resources that might have been allocated for it previously.
-                annotation.FreeDrawData(tawax.rbhwk);
+                annotation.FreeDrawData(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 return ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             }
 
@@ -584,11 +584,11 @@ namespace ElvaRo.WPF.Charting
                     ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(segmentCenter.X - segmentSize.Width / 2, segmentCenter.Y - segmentSize.Height / 2, segmentSize.Width, segmentSize.Height);
                     if (annotation.m_axisX != null)
                     {
-                        if (partIndex == 0 && !MathRoutines.rbler(segmentRect, annotation.m_dAngle, annotation.m_axisX.m_rectPrimaryRange, 0))
+                        if (partIndex == 0 && !MathRoutines.RectangleIntersect(segmentRect, annotation.m_dAngle, annotation.m_axisX.m_rectPrimaryRange, 0))
                         {
                             return ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                         }
-                        if (partIndex == 1 && !MathRoutines.rbler(segmentRect, annotation.m_dAngle, annotation.m_axisX.m_rectSecondaryRange, 0))
+                        if (partIndex == 1 && !MathRoutines.RectangleIntersect(segmentRect, annotation.m_dAngle, annotation.m_axisX.m_rectSecondaryRange, 0))
                         {
                             return ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                         }

@@ -1872,5 +1872,19 @@ namespace ElvaRo.WPF.Charting
         {
           return Math.Truncate(value);
         }
+
+        // The largest value of the list (default for an empty list): the widest measured label.
+        internal static T rblfm<T>(IEnumerable<T> values) where T : IComparable<T>
+        {
+          T max = default(T);
+          bool first = true;
+          foreach (T value in values)
+          {
+            if (first || value.CompareTo(max) > 0)
+              max = value;
+            first = false;
+          }
+          return max;
+        }
   } 
 }

@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting
 					view.FreeAxesDrawData();
 					view.FreeAllLegendBoxIconData();
 					view.FreeAllSeriesDrawData(false);
-					view.rblyh(tawax.rbhwn);
+					view.rblyh(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 				}
 			}
 			else if (font.m_Parent is Annotations.AnnotationTextStyle)
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Charting
 				Annotations.AnnotationTextStyle textStyle = font.m_Parent as Annotations.AnnotationTextStyle;
 				textStyle.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textStyle.FontInternal);
 				if (textStyle.m_Parent is Annotations.AnnotationBase)
-					(textStyle.m_Parent as Annotations.AnnotationBase).FreeDrawData(tawax.rbfla);
+					(textStyle.m_Parent as Annotations.AnnotationBase).FreeDrawData(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 			}
 			else if (font.m_Parent is Views.LegendBoxBase)
 			{
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting
 					legendPolar.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
 				}
 				if (legend.m_Parent is Views.ViewBase)
-					(legend.m_Parent as Views.ViewBase).rbrjq();
+					(legend.m_Parent as Views.ViewBase).FreeAllLegendBoxIconData();
 			}
 			else if (font.m_Parent is DataCursor.ResultTable)
 			{

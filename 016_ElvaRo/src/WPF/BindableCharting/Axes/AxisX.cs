@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                measGroupFormatInfo.wpase = rimya(valueMin, valueMax, lengthPx, out divCount);
+                measGroupFormatInfo.wpase = CalculateTickSpace(valueMin, valueMax, lengthPx, out divCount);
             }
             return CalculateTicksFromMinStep(measGroupFormatInfo.wpase, valueMin, valueMax, out label);
         }
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             if (m_triggering != null)
             {
-                m_triggering.lbogn();
+                m_triggering.FreeDrawData();
             }
             if (m_units != null)
             {
@@ -1286,7 +1286,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
         }
 
-        internal bool CoordToValueNonDPI(int xCoord, out double xValue, bool rangeValidation)
+        internal bool CoordToValueNonDPI(int xCoord, out double xValue, bool rangeValidation = false)
         {
             return CoordToValue(xCoord, out xValue, rangeValidation, false);
         }
@@ -2659,7 +2659,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             if (m_bZoomingEnabled)
             {
-                ViewXY viewXY = (nvjep as ViewXY);
+                ViewXY viewXY = (m_owner as ViewXY);
                 double range;
                 if (m_scaleType == ElvaRo.WPF.BindableCharting.ScaleType.Linear)
                 {
@@ -4567,8 +4567,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
             ChartTools.SetColor(ref m_axisColorUI, DefaultColors.XAxis, ref m_axisColor);
             m_valueType = AxisValueType.Number;
-            /* set mouse cursor shape to be cursor for the east-west direction */
-            m_cursorNibScaleDrag = MouseCursors.SizeWE;
             m_bKeepDivCount = false;
 
             // Mouse scaling is disabled when the axis starts in sweeping mode, matching the

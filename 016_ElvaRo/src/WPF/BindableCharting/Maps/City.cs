@@ -88,10 +88,10 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			m_pointLocation.X = reader.ReadSingle();
 			m_pointLocation.Y = reader.ReadSingle();
 			// The extent of a city is a single point.
-			m_dMinLongitude = m_pointLocation.X;
-			m_dMaxLongitude = m_pointLocation.X;
-			m_dMinLatitude = m_pointLocation.Y;
-			m_dMaxLatitude = m_pointLocation.Y;
+			m_dLonMin = m_pointLocation.X;
+			m_dLonMax = m_pointLocation.X;
+			m_dLatMin = m_pointLocation.Y;
+			m_dLatMax = m_pointLocation.Y;
 
 			// The fields are filled first and then pushed into the dependency properties with
 			// SetCurrentValue, which leaves existing bindings in place.

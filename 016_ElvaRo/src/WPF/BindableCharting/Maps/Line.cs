@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 		/// The DependencyProperty for the LineStyle property.
 		/// </summary>
 		public static readonly DependencyProperty LineStyleProperty =
-				DependencyProperty.Register(tastd.anfys(38471), typeof(LineStyle), typeof(Line),
+				DependencyProperty.Register(StringTable.Get(38471), typeof(LineStyle), typeof(Line),
 				new PropertyMetadata(null,
 					new PropertyChangedCallback(OnLineStyleChanged)));
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 		#endregion
 		protected override void Dispose(bool disposing) {
 			if (disposing) {
-				taskl.amszg(this.m_drawData);
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_drawData);
 				if (this.m_lineStyle != null)
 					this.m_lineStyle.Dispose();
 			}
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 			this.Dispose();
 		}
 		internal override void FreeDrawData() {
-			taskl.amszg(this.m_drawData);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_drawData);
 			this.m_drawData = null;
 		}
 		[OnDeserialized]
@@ -132,12 +132,12 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 		}
 		unsafe internal void ReadData(BinaryReader reader) {
 			m_strName = reader.ReadString();
-			SetCurrentValue(NameProperty, this.m_strName);
+			SetCurrentValue(MapItem.NameProperty, this.m_strName);
 			// Four floats in stream order; the order must match the writer of the map data.
-			this.andsw = reader.ReadSingle();
-			this.andsy = reader.ReadSingle();
-			this.andsx = reader.ReadSingle();
-			this.andsz = reader.ReadSingle();
+			this.m_dLonMin = reader.ReadSingle();
+			this.m_dLatMin = reader.ReadSingle();
+			this.m_dLonMax = reader.ReadSingle();
+			this.m_dLatMax = reader.ReadSingle();
 			float fLineWidth = reader.ReadSingle();
 			// A stored width of 0 becomes 1, so a line is never given zero width.
 			if (fLineWidth == 0)

@@ -42,14 +42,14 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
         /// The DependencyProperty for the LineStyle property.
         /// </summary>
         public static readonly DependencyProperty LineStyleProperty =
-                DependencyProperty.Register(tastd.anfys(38793), typeof(LineStyle), typeof(LineOptions),
+                DependencyProperty.Register(StringTable.Get(38793), typeof(LineStyle), typeof(LineOptions),
                 new PropertyMetadata(null,
                     new PropertyChangedCallback(OnLineStyleChanged)));
         /// <summary>
         /// The DependencyProperty for the LabelStyle property.
         /// </summary>
         public static readonly DependencyProperty LabelStyleProperty =
-                DependencyProperty.Register(tastd.anfys(38848), typeof(MapItemTitle), typeof(LineOptions),
+                DependencyProperty.Register(StringTable.Get(38848), typeof(MapItemTitle), typeof(LineOptions),
                 new PropertyMetadata(null,
                     new PropertyChangedCallback(OnLabelStyleChanged)));
 
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
         }
         void CreateDefaultLabelStyle() {
             this.m_itemNameTextStyle =
-                new MapItemTitle(this, Enums.MapElement.MapItemName);
+                new MapItemTitle(this);
             SetCurrentValue(LabelStyleProperty, this.m_itemNameTextStyle);
         }
         
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
                 this.m_lineStyle = new LineStyle(this);
             if (this.m_itemNameTextStyle == null)
                 this.m_itemNameTextStyle =
-                    new MapItemTitle(this, Enums.MapElement.MapItemName);
+                    new MapItemTitle(this);
             // Non-short-circuit | so that both styles are always attached, even when an earlier
             // part returns true.
             return result

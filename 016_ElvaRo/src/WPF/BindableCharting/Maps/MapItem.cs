@@ -27,8 +27,15 @@ namespace ElvaRo.WPF.BindableCharting.Maps
         ]
         public String Name
         {
-            get { return (m_strName); }
-            set { m_strName = value; }
+            get { return (String)GetValue(NameProperty); }
+            set { SetValue(NameProperty, value); }
+        }
+        /// <summary>Dependency property of Name (Region and City push the name read from map data into it).</summary>
+        public static readonly System.Windows.DependencyProperty NameProperty =
+            RegisterDependencyProperty<String, MapItem>("Name", null, NameChanged);
+        internal static void NameChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            ((MapItem)d).m_strName = (String)e.NewValue;
         }
 
         #endregion

@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // Read before the null check below, so a null value array throws here before tracking
             // is ever tested.
             var pointCount = m_aValues.Length;
-            var segmentIndex = m_axisX.SearchGraphSegmentIndex(point.X);
+            var segmentIndex = m_axisX.GetSweepPageIndexFromCoordinate(point.X);
             var pointOut = new PointDouble2D(double.NaN, double.NaN);
 
             // Early out leaves the NaN result: tracking off, hidden series, no values, or a cursor
@@ -76,10 +76,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 			// The cursor X is truncated to a whole pixel to find the segment; a null segment also
 			// returns the NaN result.
-			GraphSegmentXAxis sx = m_axisX.SearchGraphSegment((int)point.X, 0, segmentIndex, true);
+			AxisRange sx = m_axisX.GetAxisRangeOnPoint((int)point.X, 0, segmentIndex, true);
 			if (sx == null) return pointOut;
 
-			RectangleRD segmentRect = sx.m_rectSegment;
+			RectangleRD segmentRect = sx.DrawRectangle;
             // With stacked Y segments, the vertical range is narrowed to this series' own Y
             // segment, so bar edges outside it are clipped before measuring distance.
             if (m_bLimitYToStackSegment)
@@ -96,8 +96,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			var bestHighlightPoint = new PointFloat(Single.NaN, Single.NaN);
 			// Both axis values are read once up front; valueX drives the horizontal case and the
 			// reported X of vertical bars, valueY drives the vertical case.
-			m_axisX.GetValueByPixel((int)point.X, out var valueX, false);
-			m_axisY.GetValueByPixel(point.Y, out var valueY);
+			m_axisX.CoordToValueNonDPI((int)point.X, out var valueX, false);
+			m_axisY.CoordToValueNonDPI(point.Y, out var valueY);
 			var isHorizontal = (m_owner as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
 			double bestValue = double.NaN;
 			// Squared pixel distance from the cursor to the nearest bar edge seen so far, shared
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 							else bestValue = m_barRenderingData.m_values[i];
 							// Only X is set here; the highlight Y is taken from the cursor once
 							// the winner is known.
-							bestHighlightPoint.X = m_axisX.GetScreenCoord(bestValue);
+							bestHighlightPoint.X = m_axisX.ValueToCoordNonDPI(bestValue);
 						}
 					}
 				}
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 							if (Math.Abs(valueY - BaseLevel) < Math.Abs(valueY - m_barRenderingData.m_values[i]))
 								bestValue = BaseLevel;
 							else bestValue = m_barRenderingData.m_values[i];
-							bestHighlightPoint.Y = m_axisY.GetScreenCoord(bestValue);
+							bestHighlightPoint.Y = m_axisY.ValueToCoordNonDPI(bestValue);
 						}
 					}
 				}
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					// Horizontal: X is the snapped bar value and Y follows the cursor position.
 					pointOut.X = bestValue;
 					bestHighlightPoint.Y = point.Y;
-					m_axisY.GetValueByPixel(bestHighlightPoint.Y, out var val);
+					m_axisY.CoordToValueNonDPI(bestHighlightPoint.Y, out var val);
 					pointOut.Y = val;
 				}
 				else

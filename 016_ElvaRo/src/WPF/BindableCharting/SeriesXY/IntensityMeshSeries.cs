@@ -11,7 +11,6 @@ using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.WPF.BindableCharting.Titles;
-using ElvaRo.DirectXInit.XY;
 using System.Threading.Tasks;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
@@ -132,20 +131,20 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// Maps the public intensity fill style to the renderer's surface fill style. Paletted
         /// becomes PalettedByY, and None or any unlisted value yields None.
         /// </summary>
-        internal static ElvaRo.DirectXInit.XY.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
+        internal static ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
         {
-            ElvaRo.DirectXInit.XY.SurfaceFillStyle eStyle =
-                ElvaRo.DirectXInit.XY.SurfaceFillStyle.None;
+            ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle eStyle =
+                ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.None;
             switch (surfaceSeries.m_fillStyle)
             {
                 case IntensityFillStyle.FromSurfacePoints:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.FromSurfacePoints;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.FromSurfacePoints;
                     break;
                 case IntensityFillStyle.Paletted:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.PalettedByY;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.PalettedByY;
                     break;
                 case IntensityFillStyle.Toned:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.Toned;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.Toned;
                     break;
                 case IntensityFillStyle.None:
                     break;
@@ -183,7 +182,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 return closestValue;
             }
 
-            ElvaRo.DirectXInit.XY.ClipArea iClipArea = new ElvaRo.DirectXInit.XY.ClipArea();
+            ClipArea iClipArea = new ClipArea();
             if (IsClipAreaOverlapping(refPos, out iClipArea))
             {
                 return closestValue;

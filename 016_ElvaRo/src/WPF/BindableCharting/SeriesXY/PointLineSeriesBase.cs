@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					foreach (SeriesEventMarker em in m_listSeriesEventMarkers)
 					{
 						if (em != null)
-							em.Prepare(this);
+							em.SetSubNodeOwners(this);
 					}
 				}
 				else
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_lineStyle = ls;
 
 			if (m_lineStyle != null)
-				m_lineStyle.Prepare(this);
+				m_lineStyle.SetSubNodeOwners(this);
 			else
 				CreateLineStyle();
 		}
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_pointStyle = ps;
 
 			if (m_pointStyle != null)
-				m_pointStyle.Prepare(this);
+				m_pointStyle.SetSubNodeOwners(this);
 			else
 				CreatePointStyle();
 		}
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			
 			m_palette = palette;
 			if (m_palette != null)
-				m_palette.Prepare(this);
+				m_palette.SetSubNodeOwners(this);
 			else
 				CreatePalette();
 
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_dataBreaking = dataBreaking;
 
 			if (m_dataBreaking != null)
-				m_dataBreaking.Prepare(this);
+				m_dataBreaking.SetSubNodeOwners(this);
 			else
 				CreateDataBreaking();
 		}
@@ -695,8 +695,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_aLineAreaRects.DisposeAllAndClear();
 			m_aPointAreas.DisposeAllAndClear();
 			m_aPointAreaRects.DisposeAllAndClear();
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_highlightLineObject);
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_highlightPointObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightLineObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightPointObject);
 
 			if (m_pointStyle != null)
 				m_pointStyle.ClearDrawCache();
@@ -800,11 +800,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			return false;
 		}
 
-		internal override void ReleaseRenderObjects()
+		internal virtual void ReleaseRenderObjects()
 		{
-			base.ReleaseRenderObjects();
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_lineObject);
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_pointsObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointsObject);
 		}
 
 		///<summary>
@@ -878,7 +877,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			else
 			{
 				#region Highlight using exact coordinates
-				float fCoordX = m_axisX.ValueToCoord(x, true), fCoordY = m_axisY.ValueToCoordFloat(y);
+				float fCoordX = m_axisX.ValueToCoord(x, true), fCoordY = m_axisY.ValueToCoordNonDPI(y);
 				float curDY;
 				float fCurrDist2, fMinDist2 = float.MaxValue;
 				float fCenterXi = 0, fCenterYi = 0;
@@ -887,12 +886,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					if (pointsType == PointsType.SeriesPoint)
 					{
 						fCenterXi = m_axisX.ValueToCoord(seriesPoints[pi].X, true);
-						fCenterYi = m_axisY.ValueToCoordFloat(seriesPoints[pi].Y);
+						fCenterYi = m_axisY.ValueToCoordNonDPI(seriesPoints[pi].Y);
 					}
 					else
 					{
 						fCenterXi = m_axisX.ValueToCoord(errorPoints[pi].X, true);
-						fCenterYi = m_axisY.ValueToCoordFloat(errorPoints[pi].Y);
+						fCenterYi = m_axisY.ValueToCoordNonDPI(errorPoints[pi].Y);
 					}
 					float dxi = fCenterXi - fCoordX;
 					curDY = fCenterYi - fCoordY;
@@ -1095,34 +1094,34 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			if (m_lineStyle == null)
 				CreateLineStyle();
 			else
-				changed |= m_lineStyle.Prepare(this);
+				changed |= m_lineStyle.SetSubNodeOwners(this);
 
 			if (m_pointStyle == null)
 				CreatePointStyle();
 			else
-				changed |= m_pointStyle.Prepare(this);
+				changed |= m_pointStyle.SetSubNodeOwners(this);
 
 			if (m_title == null)
 				CreateTitle();
 			else
-				changed |= m_title.Prepare(this);
+				changed |= m_title.SetSubNodeOwners(this);
 
 			if (m_palette == null)
 				CreatePalette();
 			else
-				changed |= m_palette.Prepare(this);
+				changed |= m_palette.SetSubNodeOwners(this);
 
 			if (m_dataBreaking == null)
 				CreateDataBreaking();
 			else
-				changed |= m_dataBreaking.Prepare(this);
+				changed |= m_dataBreaking.SetSubNodeOwners(this);
 
 			if (m_listSeriesEventMarkers != null)
 			{
 				foreach (SeriesEventMarker em in m_listSeriesEventMarkers)
 				{
 					if (em != null)
-						changed |= em.Prepare(this);
+						changed |= em.SetSubNodeOwners(this);
 				}
 				// A change in the marker count also counts as changed, even when every marker
 				// reports no change of its own.
@@ -1172,7 +1171,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				{
 					pointsT[i].X = points[i].X / fDpiXFactor;
 					pointsT[i].Y = points[i].Y / fDpiYFactor;
-					colorsT[i] = this.LineStyle.ColorArgb;
+					colorsT[i] = this.LineStyle.m_color.ToArgb();
 				}
 
 				var eventData = new CustomLinePointColoringAndShapingEventArgs();
@@ -1226,7 +1225,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// </summary>
 		internal void CleanAffectedNeighbours(AxisX axis, double value)
 		{
-			float x = axis.ValueToCoordFloat(value, false, null);
+			float x = axis.ValueToCoordNonDPI(value, false, null);
 			if (m_listBlocksFirstSheet != null && 0 < m_listBlocksFirstSheet.Count)
 			{
 				int ix = m_listBlocksFirstSheet.Count - 1;
@@ -1380,7 +1379,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 			if (lastVisibleIndex >= 0)
 			{
-				m_stat.VisibleXMax = reader.Item(lastVisibleIndex);
+				m_stat.VisibleXMax = reader.GetXAtIndex(lastVisibleIndex);
 				m_stat.StatDataValid = true;
 			}
 			else
@@ -1512,7 +1511,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					ColorRD color2 = color1;
 					if (colorIndex < m_aCustomColors.Length - 1)
 						color2 = (ColorRD)m_aCustomColors[colorIndex + 1];
-					return color1.Blend(color2, m_fHighlightedPointFraction * 100f);
+					return color1.CalculateGradient(color2, m_fHighlightedPointFraction * 100f);
 				}
 				return (ColorRD)m_aCustomColors[colorIndex];
 			}

@@ -21,6 +21,7 @@ using InternalEnums = ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using UIElementState = ElvaRo.WPF.BindableCharting.UserInteractiveObject.InteractionState;
 	/// <summary>
 	/// Triangle/Quadrilateral series
 	/// </summary>

@@ -21,6 +21,7 @@ using ElvaRo.Common.InternalEnums;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using System.Runtime.Serialization;
+using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
 
 namespace ElvaRo.WPF.BindableCharting.Views
 {
@@ -213,7 +214,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
                 new PointFloat(m_iMarginLeft, m_chart.m_iClientSizeH - m_iMarginBottom - 1),
                 new PointFloat(m_iMarginLeft, m_chart.m_iClientSizeH - m_iMarginBottom - 1),
                 new PointFloat(m_iMarginLeft, m_iMarginTop)
-            }, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None,
+            }, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(),
                     m_tbMarginBorder.m_Color.ToArgb(), LineJointMitering.Mitered, false, false);
                 m_chart.m_rd.DrawWithDrawData(drawLines);
                 drawLines.Dispose();

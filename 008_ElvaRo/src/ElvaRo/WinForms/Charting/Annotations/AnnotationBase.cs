@@ -816,7 +816,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <summary>
         /// All Set* helpers share one pattern. They dispose the old child unless it is the same
         /// object, then adopt the new one as a child. A null value is replaced with a default when
-        /// dwjyh is true.
+        /// m_bReferenceValidOpenForUse is true.
         /// </summary>
         private void SetNibStyle(AnnotationNibStyle value)
         {
@@ -831,7 +831,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_nibStyle.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateNibStyle();
             }
@@ -850,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_pnAnchor.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateAnchor();
             }
@@ -869,7 +869,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_pnLocationScreenCoords.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateLocationScreenCoords();
             }
@@ -888,7 +888,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_targetScreenCoord.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateTargetScreenCoord();
             }
@@ -907,7 +907,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_pnLocationRelativeOffset.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateLocationRelativeOffset();
             }
@@ -926,7 +926,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_textStyle.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateTextStyle();
             }
@@ -945,7 +945,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_sizeScreenCoords.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateSizeScreenCoords();
             }
@@ -964,7 +964,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_fill.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateFill(255);
             }
@@ -983,7 +983,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_shadow.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateShadow();
             }
@@ -1002,7 +1002,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_lineStyleBorder.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateBorderLineStyle();
             }
@@ -1021,7 +1021,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_lineStyleArrow.ChangeParentChartNode(this);
             }
             else
-            if (this.dwjyh)
+            if (this.m_bReferenceValidOpenForUse)
             {
                 CreateArrowLineStyle();
             }

@@ -135,9 +135,9 @@ namespace ElvaRo.WinForms.Charting.Maps
                 m_lineStyle.ChangeParentChartNode(this);
                 return;
             }
-            // Setting null gives a fresh default style only when dwjyh holds; otherwise the style
+            // Setting null gives a fresh default style only when m_bReferenceValidOpenForUse holds; otherwise the style
             // stays null.
-            if (dwjyh)
+            if (m_bReferenceValidOpenForUse)
             {
                 CreateLineStyle();
             }

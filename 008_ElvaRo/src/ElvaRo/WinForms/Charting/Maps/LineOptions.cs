@@ -97,8 +97,8 @@ namespace ElvaRo.WinForms.Charting.Maps
                 m_lineStyle.ChangeParentChartNode(this);
                 return;
             }
-            // Null clears the style, and it is only replaced with a new default when dwjyh holds.
-            if (dwjyh)
+            // Null clears the style, and it is only replaced with a new default when m_bReferenceValidOpenForUse holds.
+            if (m_bReferenceValidOpenForUse)
             {
                 CreateLineStyle();
             }
@@ -138,8 +138,8 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
             }
             // Same rule as the line style: a null label style is replaced with a new default only
-            // when dwjyh holds.
-            if (dwjyh)
+            // when m_bReferenceValidOpenForUse holds.
+            if (m_bReferenceValidOpenForUse)
             {
                 CreateLabelStyle();
             }

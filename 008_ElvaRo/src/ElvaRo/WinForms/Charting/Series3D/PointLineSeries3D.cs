@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_pointStyle.ChangeParentChartNode(this);
       }
-      else if (dwjyh)
+      else if (m_bReferenceValidOpenForUse)
       {
         Init_pointStyle();
       }
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_lineStyle.ChangeParentChartNode(this);
       }
-      else if (dwjyh)
+      else if (m_bReferenceValidOpenForUse)
       {
         Init_lineStyle();
       }
@@ -451,7 +451,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_title.ChangeParentChartNode(this);
       }
-      else if (dwjyh)
+      else if (m_bReferenceValidOpenForUse)
       {
         Init_title();
       }
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         m_dataBreaking.ChangeParentChartNode(this);
       }
-      else if (dwjyh)
+      else if (m_bReferenceValidOpenForUse)
       {
         Init_dataBreaking();
       }

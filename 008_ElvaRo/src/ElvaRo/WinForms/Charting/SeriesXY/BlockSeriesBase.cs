@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                if (dwjyh)
+                if (m_bReferenceValidOpenForUse)
                 {
                     CreateTitle();
                 }

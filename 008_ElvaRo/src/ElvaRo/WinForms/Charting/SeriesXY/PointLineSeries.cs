@@ -679,7 +679,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_Chart, false))
+                if (ChartExtensions.IsValid(m_Chart, false))
                 {
                     m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.Points before adding data points.",
@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_Chart, false))
+                            if (ChartExtensions.IsValid(m_Chart, false))
                             {
                                 m_Chart.ReportChartMessage(
                                     MessageSeverity.RecoverableError,
@@ -747,7 +747,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_Chart, false)
+            if (ChartExtensions.IsValid(m_Chart, false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -760,7 +760,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 // This applies only when statistics auto calculation is off. An append that does
                 // not invalidate the chart skips the next draw-data update, so many silent appends
@@ -784,7 +784,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.ErrorPoints)
             {
-                if (ChartNode.CCheck(m_Chart, false))
+                if (ChartExtensions.IsValid(m_Chart, false))
                 {
                     m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
@@ -818,7 +818,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_Chart, false))
+                            if (ChartExtensions.IsValid(m_Chart, false))
                             {
                                 m_Chart.ReportChartMessage(
                                     MessageSeverity.RecoverableError,
@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_Chart, false)
+            if (ChartExtensions.IsValid(m_Chart, false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -852,7 +852,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 m_bDataRegisterSkipNextDrawdataUpdate = !invalidateChart;
             }
@@ -874,7 +874,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_Chart, false))
+                if (ChartExtensions.IsValid(m_Chart, false))
                 {
                     m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "To use this method, try changing PointsType to PointsType.Points.",
@@ -907,7 +907,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 catch (OutOfMemoryException ex)
                 {
-                    if (ChartNode.CCheck(m_Chart, false))
+                    if (ChartExtensions.IsValid(m_Chart, false))
                     {
                         m_Chart.ReportChartMessage(
                             MessageSeverity.RecoverableError,
@@ -1069,7 +1069,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_Chart, false))
+                            if (ChartExtensions.IsValid(m_Chart, false))
                             {
                                 m_Chart.ReportChartMessage(
                                     MessageSeverity.RecoverableError,
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_Chart, false))
+                            if (ChartExtensions.IsValid(m_Chart, false))
                             {
                                 m_Chart.ReportChartMessage(
                                    MessageSeverity.RecoverableError,

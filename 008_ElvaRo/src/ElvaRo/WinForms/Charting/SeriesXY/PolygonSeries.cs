@@ -432,14 +432,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		private void SetTitle(PolygonSeriesTitle title)
 		{
 			// The old subobject is disposed only when it is replaced by a different instance; a
-			// null value creates a new default only when dwjyh is set.
+			// null value creates a new default only when m_bReferenceValidOpenForUse is set.
 			if (m_title != null && m_title != title)
 			{ m_title.Dispose(); } m_title = title;
 			if (m_title != null)
 			{
 				m_title.ChangeParentChartNode(this);
 			}
-			else if (dwjyh)
+			else if (m_bReferenceValidOpenForUse)
 			{
 				CreateTitle();
 			}
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				m_fill.ChangeParentChartNode(this);
 			}
-			else if (dwjyh)
+			else if (m_bReferenceValidOpenForUse)
 			{
 				CreateFill();
 			}
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				m_lineStyle.ChangeParentChartNode(this);
 			}
-			else if (dwjyh)
+			else if (m_bReferenceValidOpenForUse)
 			{
 				CreateBorder();
 			}

@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// <summary>
         /// Disposes the old offset only when it is a different object, so assigning the same
         /// instance back keeps it alive. A non-null offset is attached to this style. A null offset
-        /// is replaced by a new zero offset only while dwjyh is set; otherwise the field stays
+        /// is replaced by a new zero offset only while m_bReferenceValidOpenForUse is set; otherwise the field stays
         /// null.
         /// </summary>
         private void SetOffset(PointIntXY offset)
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             {
                 this.m_offset.ChangeParentChartNode(this);
             }
-            else if (dwjyh)
+            else if (m_bReferenceValidOpenForUse)
             {
                 this.CreateOffset();
             }

@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
         /// <summary>
         /// Same-instance assignment keeps the border alive. Null creates a default border only
-        /// while dwjyh is set.
+        /// while m_bReferenceValidOpenForUse is set.
         /// </summary>
         private void SetBorder(Border border)
         {
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             {
                 this.m_border.ChangeParentChartNode(this);
             }
-            else if (dwjyh)
+            else if (m_bReferenceValidOpenForUse)
             {
                 this.CreateBorder();
             }
@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
         /// <summary>
         /// Does nothing when the same fill is assigned again. Null creates a default fill only
-        /// while dwjyh is set.
+        /// while m_bReferenceValidOpenForUse is set.
         /// </summary>
         private void SetFill(Fill fill)
         {
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 {
                     this.m_fill.ChangeParentChartNode(this);
                 }
-                else if (dwjyh)
+                else if (m_bReferenceValidOpenForUse)
                 {
                     this.CreateFill();
                 }

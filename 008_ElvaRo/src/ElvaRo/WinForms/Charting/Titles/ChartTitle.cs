@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
         /// <summary>
         /// Same rules as the border setter: the same instance is not disposed, and null is replaced
-        /// only while dwjyh is set.
+        /// only while m_bReferenceValidOpenForUse is set.
         /// </summary>
         private void SetOffset(PointIntXY offset)
         {
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             {
                 this.m_offset.ChangeParentChartNode(this);
             }
-            else if (dwjyh)
+            else if (m_bReferenceValidOpenForUse)
             {
                 this.CreateOffset();
             }

@@ -258,14 +258,14 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             // Half the axis's rendering center radius is used as the outer radius for the
             // screen-to-polar conversion; the same halving is used in every user move below.
-            double dOuterRadius = m_axis.m_dRenderingCenterRadius / 2;
+            double dOuterRadius = m_axis.m_dGridDiameterMax / 2;
 
             double R, Angle;
             // Coordinates are cut to whole pixels before conversion, so fractional positions lose
             // up to one pixel.
             m_axis.ToPolarCoord((int)Coords.X, (int)Coords.Y, dOuterRadius, out Angle, out R);
 
-            m_locationAxisValues.m_dAngle = Angle;
+            m_locationAxisValues.m_RadianAngle = Angle;
             m_locationAxisValues.Amplitude = R;
         }
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             if (m_axis != null)
             {
-                double dOuterRadius = m_axis.m_dRenderingCenterRadius / 2;
+                double dOuterRadius = m_axis.m_dGridDiameterMax / 2;
 
                 double R, Angle;
                 // The new position is the location at button-down plus the mouse travel since
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // by (+10,-5).
                 m_axis.ToPolarCoord((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownCoord.Y)), dOuterRadius, out Angle, out R);
 
-                m_locationAxisValues.m_dAngle = Angle;
+                m_locationAxisValues.m_RadianAngle = Angle;
                 m_locationAxisValues.Amplitude = R;
             }
         }
@@ -330,13 +330,13 @@ namespace ElvaRo.WPF.Charting.Annotations
             PointFloat newLocationOffset = m_pnLocationRenderOffset;
             if (m_axis != null)
             {
-                double dOuterRadius = m_axis.m_dRenderingCenterRadius / 2;
+                double dOuterRadius = m_axis.m_dGridDiameterMax / 2;
                 double R, Angle;
                 // Converts the current render location plus the render offset back into axis
                 // values, so axis-value locations follow the rendered box.
                 m_axis.ToPolarCoord(m_iRenderLocationX + (int)newLocationOffset.X, m_iRenderLocationY + (int)newLocationOffset.Y, dOuterRadius, out Angle, out R);
 
-                m_locationAxisValues.m_dAngle = Angle;
+                m_locationAxisValues.m_RadianAngle = Angle;
                 m_locationAxisValues.Amplitude = R;
             }
         }
@@ -347,14 +347,14 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 if (m_axis != null)
                 {
-                    double dOuterRadius = m_axis.m_dRenderingCenterRadius / 2;
+                    double dOuterRadius = m_axis.m_dGridDiameterMax / 2;
                     double R, Angle;
                     // Subtracting the grab offset stops the target jumping to the cursor when it
                     // is grabbed off-center. The last argument differs from the location paths and
                     // is passed on to the axis conversion.
                     m_axis.ToPolarCoord((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), dOuterRadius, out Angle, out R, false);
 
-                    m_pnTargetAxisValues.m_dAngle = Angle;
+                    m_pnTargetAxisValues.m_RadianAngle = Angle;
                     m_pnTargetAxisValues.Amplitude = R;
                 }
             }
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 TargetChangedByUserPolarEventArgs vArgs = new TargetChangedByUserPolarEventArgs();
                 vArgs.Annotation = this;
-                vArgs.Angle = m_pnTargetAxisValues.m_dAngle;
+                vArgs.Angle = m_pnTargetAxisValues.m_RadianAngle;
                 // Handlers get the caller's current cancel flag and can change it; the value they
                 // leave is passed back.
                 vArgs.CancelRendering = cancelRendering;
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 LocationAxisValuesChangedByUserPolarEventArgs vArgs = new LocationAxisValuesChangedByUserPolarEventArgs();
                 vArgs.Annotation = this;
-                vArgs.Angle = m_locationAxisValues.m_dAngle;
+                vArgs.Angle = m_locationAxisValues.m_RadianAngle;
                 vArgs.CancelRendering = cancelRendering;
                 vArgs.Radius = m_locationAxisValues.Amplitude;
 

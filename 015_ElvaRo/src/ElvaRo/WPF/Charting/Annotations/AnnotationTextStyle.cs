@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// The font construction is not serialized and is rebuilt from the font in OnDeserialized.
         /// </summary>
         [NonSerialized]
-        internal FontConstruction m_fontConstruction;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontConstruction;
         /// <summary>
         /// Render-side colour is derived from m_colorUI and is rebuilt after deserialization, so
         /// the two must always be set together through SetColor.
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
         }
 
-        public AnnotationTextStyle(AnnotationBase owner) : this(owner, FontInitialization.Default)
+        public AnnotationTextStyle(AnnotationBase owner) : this(owner, FontUsage.Default)
         {
         }
 
@@ -61,9 +61,9 @@ namespace ElvaRo.WPF.Charting.Annotations
         internal AlignmentHorizontal m_enumHorizAlign = AlignmentHorizontal.Center;
         internal AlignmentHorizontal m_textAlignmentMultiLine = AlignmentHorizontal.Left;
         [NonSerialized]
-        internal FontInitialization m_ifontInitialisation = FontInitialization.Default;
+        internal FontUsage m_ifontInitialisation = FontUsage.Default;
 
-        internal AnnotationTextStyle(AnnotationBase owner, FontInitialization fontInitialization) : base(owner)
+        internal AnnotationTextStyle(AnnotationBase owner, FontUsage fontInitialization) : base(owner)
         {
             this.m_ifontInitialisation = fontInitialization;
             this.Initialize();
@@ -102,12 +102,12 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             // The construction is made first since the WPF font is built from it; any previous
             // font is disposed before being replaced.
-            this.m_fontConstruction = FontConstructionTools.Create(this.m_ifontInitialisation);
+            this.m_fontConstruction = DefaultFonts.Create(this.m_ifontInitialisation);
             if (this.FontInternal != null)
             {
                 this.FontInternal.Dispose();
             }
-            this.FontInternal = this.m_fontConstruction.ConstructWPF_Font(this);
+            this.FontInternal = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(this.m_fontConstruction, this);
             this.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(this.FontInternal);
         }
 
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.m_color = color.ToColorRD();
         }
 
-        private void SetFontConstruction(FontConstruction fontConstruction)
+        private void SetFontConstruction(global::ElvaRo.RenderingDefinitions.SharedFont fontConstruction)
         {
             this.m_fontConstruction = fontConstruction;
             if (this.FontInternal != null)
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             this.m_color = this.m_colorUI.ToColorRD();
             // This depends on the font having been serialized; a null font here throws.
-            this.m_fontConstruction = this.FontInternal.ToFontConstruction();
+            this.m_fontConstruction = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(this.FontInternal);
         }
 
         internal override bool SetNewParent(IChartNodeInt owner)
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // The value is dereferenced before the null check, so a null font does not reach
                 // the fallback branch.
-                this.SetFontConstruction(value.ToFontConstruction());
+                this.SetFontConstruction(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(value));
                 if (value != null)
                 {
                     // The previous font is disposed before the new one is stored and owned.

@@ -1211,13 +1211,13 @@ namespace ElvaRo.WPF.Charting.Annotations
 					{
 						edgeEnd = 0;
 					}
-					if (MathRoutines.rbiei(corners[fromIndex], corners[toIndex], graphEdges[k], graphEdges[edgeEnd], out var _))
+					if (MathRoutines.LineIntersection(corners[fromIndex], corners[toIndex], graphEdges[k], graphEdges[edgeEnd], out var _))
 					{
 						return true;
 					}
 				}
 			}
-			RectangleRD cornerBounds = MathRoutines.rblfj(corners);
+			RectangleRD cornerBounds = MathRoutines.BoundingRectagle(corners);
 			for (int l = 0; l < graphEdges.Length; l++)
 			{
 				if (cornerBounds.Contains(graphEdges[l]))
@@ -1276,7 +1276,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// The last check tests whether the line from the location to the target crosses any
 			// area edge, so an arrow passing through the graph counts as visible even when both
 			// ends are outside.
-			return MathRoutines.rbleq(location, target, graphEdges);
+			return MathRoutines.IntersectsWithAnyLineSegment(location, target, graphEdges);
 		}
 
 		protected override void HandleUserOverResizeNib()

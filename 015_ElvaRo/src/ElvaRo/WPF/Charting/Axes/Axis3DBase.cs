@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.Construct();
 
-            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.YAxis, ref rbqbp);
+            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.YAxis, ref m_axisColor);
             m_dAxisThickness = 0.5;
             m_alignment = AxisAlignment3D.Outside;
             m_dMinimum = 0;
@@ -1056,7 +1056,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // Time and DateTime labels treat the value as seconds. A negative value is
                 // formatted by absolute value with a prefix. If the conversion fails,
                 // DateTime.MaxValue is used as a worst-case wide label.
-                string labelFormatString = rbqdk(m_dMaximum - m_dMinimum);
+                string labelFormatString = GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
 
                 if (m_dMaximum >= 0)
                 {
@@ -1090,7 +1090,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else if (this.m_valueType == AxisValueType.DateTime)
             {
-                string labelFormatString = rbqdk(m_dMaximum - m_dMinimum);
+                string labelFormatString = GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
 
                 if (m_dMaximum >= 0)
                 {
@@ -1184,7 +1184,7 @@ namespace ElvaRo.WPF.Charting.Axes
             // The label for the maximum is used to measure how wide labels will be.
             string maxLabelString = GetMaxLabelText();
 
-            RectangleRD labelSize = this.m_Chart.rbjbe(maxLabelString, rbqch);
+            RectangleRD labelSize = this.m_Chart.rbjbe(maxLabelString, m_labelsFont);
 
             double dInterval = CalculateDivisionInterval(start, end, out divCount, labelSize);
 
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     double dSnapValue = dAxisValue;
                     if (m_bMouseDragSnapToDiv)
                     {
-                        dSnapValue = ChartTools.rbilm(dAxisValue, m_dLogBase);
+                        dSnapValue = ChartTools.RoundToNearestLog(dAxisValue, m_dLogBase);
                     }
 
                     bool bClampError = false;
@@ -1472,7 +1472,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     // Snap to div.
                     if (this.m_bMouseDragSnapToDiv)
                     {
-                        dAxisValue = ChartTools.rbilm(dAxisValue, m_dLogBase);
+                        dAxisValue = ChartTools.RoundToNearestLog(dAxisValue, m_dLogBase);
                     }
 
                     // Do not accept invalid result.
@@ -1601,7 +1601,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                 // Called with the range from before this event; it runs whether or not SetRange
                 // was called.
-                rbqdo(dMin, dMax);
+                CheckAndRestoreAxisRangeOnPan(dMin, dMax);
 			}
 
 			// Mouse up conditions.
@@ -2037,9 +2037,9 @@ namespace ElvaRo.WPF.Charting.Axes
 		public double[] GetMajorTicks()
 		{
 			//Axis ticks were set from code
-			if (this.rbqaw != null)
+			if (this.m_majorTickValues != null)
 			{
-				return rbqaw;
+				return m_majorTickValues;
 			}
 
 			if (this.m_scaleType == ScaleType.Linear)
@@ -2058,7 +2058,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				ticks[this.m_iGridDivCount] = this.m_dMaximum;
 				return ticks;
 			}
-			return this.rbqdc();
+			return this.CalculateMajorTicksLog();
 		}
 
 		/// <summary>

@@ -992,7 +992,7 @@ namespace ElvaRo.WPF.Charting.Axes
       double angle_rad;
       double amplitudeRet;
       ToPolarCoord(Coord.X, Coord.Y, m_dGridDiameterMax / 2.0, out angle_rad, out amplitudeRet, UseDip);
-      pointRet.m_dAngle = angle_rad;
+      pointRet.m_RadianAngle = angle_rad;
       pointRet.Amplitude = amplitudeRet;
       return pointRet;
 

@@ -1340,7 +1340,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // The inside drag band runs from the border inward by the axis thickness, the tick
                 // length and one label height. The label density is based on this inner
                 // circumference.
-                m_iDrawRadiusInnerDragArea = (int)(amAxisBorderRadius - m_iAxisThickness - tickLengthPix - m_labelsFont.rbgfm);
+                m_iDrawRadiusInnerDragArea = (int)(amAxisBorderRadius - m_iAxisThickness - tickLengthPix - m_labelsFont.Height);
                 lWidthPixels = m_iDrawRadiusInnerDragArea * 2 * Math.PI / m_labelsTestRect.Width;
 
             }
@@ -1351,7 +1351,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (this.m_bAngularAxisCircleVisible)
                     amAxisBorderRadius += m_iAxisThickness;
                 m_iDrawRadiusInnerDragArea = (int)amAxisBorderRadius;
-                m_iDrawRadiusOuterDragArea = (int)(amAxisBorderRadius + m_iAxisThickness + tickLengthPix + m_labelsFont.rbgfm);
+                m_iDrawRadiusOuterDragArea = (int)(amAxisBorderRadius + m_iAxisThickness + tickLengthPix + m_labelsFont.Height);
                 lWidthPixels = m_iDrawRadiusOuterDragArea * 2 * Math.PI / m_labelsTestRect.Width;
 
             }
@@ -1482,7 +1482,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             // Labels sit beyond the tick ends by half the font height plus the tick gap, in the
             // same direction as the ticks.
-            radiusInner = radiusOuter + (m_labelsFont.rbgfm / 2f + this.m_dLabelTickGap) * angularGridTickLenMult;
+            radiusInner = radiusOuter + (m_labelsFont.Height / 2f + this.m_dLabelTickGap) * angularGridTickLenMult;
             //Axis and ticks line
             double axisLength = amAxisBorderDiameter * testStruct.AxisLengthFactor;
             if (testStruct.TicksVisible || (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible))

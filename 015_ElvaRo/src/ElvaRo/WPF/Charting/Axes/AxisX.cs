@@ -3724,7 +3724,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 CreateSegments(m_dMinimum, m_dMaximum, out scaleBreaks, out valueRange, out totalGap);
                 global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
                 // m_dValuePerPixel is the value change for one pixel of plot width, with the gaps excluded.
-                m_dValuePerPixel = view.PixelRangeToValueRange(this, 100, 100, (int)(m_Chart.GraphWidth - gapsWidth), valueRange) / 100.0;
+                m_dValuePerPixel = view.PixelRangeToValueRange(this, 100, 100, (int)(m_Chart.RenderAreaWidth - gapsWidth), valueRange) / 100.0;
                 offset = m_dValuePerPixel * delta;
                 bool minimumHandled = false;
                 if (minimumBreak != null)

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 			if (null != m_results)
 			{
-				m_results.rbivg(freeMode);
+				m_results.HandleDeviceEvent(freeMode);
             }
         }
 		#endregion
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (0 < m_trackingPointStyle.m_iBitmapResourceIndex)
 				{
-					m_trackingPointStyle.rbibq();
+					m_trackingPointStyle.DeleteBitmaps();
 					ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_trackingPointDrawData);
 					m_trackingPointDrawData = null;
 				}
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             m_results.SetNewParent(this);
             m_results.Measure(engine, this);
 
-			var resultSize = m_results.rbhyp;
+			var resultSize = m_results.m_size;
             m_resultTableRect = new RectangleRD(point.X, point.Y - resultSize.Height, resultSize.Width, resultSize.Height);
 		}
 
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			if (null == m_Chart)
 				return;
-			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)m_Chart.rbjex, (float)m_Chart.rbjey, m_Chart.GraphWidth, m_Chart.GraphHeight);
+			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)m_Chart.rbjex, (float)m_Chart.rbjey, m_Chart.RenderAreaWidth, m_Chart.RenderAreaHeight);
 			m_results.ClearResults();
 			if (!ChartRect.Contains(point))
 			{
@@ -593,13 +593,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				for (int columnIndex = 0; columnIndex < m_results.m_groups.Count; columnIndex++)
 				{
 					var column = m_results.m_groups[columnIndex];
-					ElvaRo.RenderingDefinitions.RectangleRD colLoc = column.rbpng;
+					ElvaRo.RenderingDefinitions.RectangleRD colLoc = column.TitleRect;
 					colLoc.X = columnX;
 					colLoc.Y = start.Y;
 					colLoc.Width = (float)(loc.Width - m_results.m_padding.Left - m_results.m_padding.Right);
 					ElvaRo.RenderingDefinitions.ColorRD columnFontColor = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
 					if (m_results.m_bUseSeriesTitleColor)
-						columnFontColor = GetSeriesTitleColor(column.rbhwi);
+						columnFontColor = GetSeriesTitleColor(column.Owner);
 					else
 						columnFontColor = m_results.m_textColor;
 					pos = colLoc.Location + new ElvaRo.RenderingDefinitions.PointFloat(colLoc.Width / 2, colLoc.Height / 2);
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 						ElvaRo.RenderingDefinitions.PointFloat colPos = new ElvaRo.RenderingDefinitions.PointFloat(start.X + loc.Width / 2 - (float)m_results.m_padding.Left, start.Y - (float)m_results.m_padding.Top);
 						Axes.AxisRoundBase.RotatePoint(offset, ref colPos, combinedAngleRad);
 						colPos += resultPos;
-						ElvaRo.RenderingDefinitions.ColorRD colorIndicatorColor = GetColorIndicatorColor(column.rbhwi);
+						ElvaRo.RenderingDefinitions.ColorRD colorIndicatorColor = GetColorIndicatorColor(column.Owner);
 						engine.DrawRotatedRectBordered(origin, colPos, indicatorSize.ToRenderingType(), colorIndicatorColor, colorIndicatorColor, ElvaRo.RenderingDefinitions.Direction.None, combinedAngle, ElvaRo.RenderingDefinitions.BorderType.None, 0, colorIndicatorColor, colorIndicatorColor);
 						start.Y += 2;
 					}
@@ -634,8 +634,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					if (!m_results.IsSameAsNext(columnIndex))
 					{
 						float localOffset = columnX;
-						float maxVal = column.rbpnh;
-						foreach (var record in column.rbpnf)
+						float maxVal = column.FirstColumnWidth;
+						foreach (var record in column.Rows)
 						{
 							start.Y += 2;
 							localOffset = start.X;
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (null != m_trackingPointStyle)
 				{
-					m_trackingPointStyle.rbibq();
+					m_trackingPointStyle.DeleteBitmaps();
 					m_trackingPointStyle.Dispose();
 				}
 				if (null != m_labelBorderStyle)

@@ -662,12 +662,12 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					this.rbpjl.rblck = trackable as ChartNode;
 					this.rbpjl.rblcz = closest;
 
-					bestDistanceFromCamera = MathRoutines.rblef(position, cameraPosition);
+					bestDistanceFromCamera = MathRoutines.DistanceOfPointsSquared(position, cameraPosition);
 				}
 				else
 				{
 					// Try to select the closest one.
-					float distanceFromCamera = MathRoutines.rblef(position, cameraPosition);
+					float distanceFromCamera = MathRoutines.DistanceOfPointsSquared(position, cameraPosition);
 					// Within the 10-unit band, the hit whose 3D position is nearer the camera
 					// wins. Candidates for an earlier tie no longer match, so equals is cleared.
 					if (distanceFromCamera < bestDistanceFromCamera)
@@ -1182,7 +1182,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			text = axis.FormatAxisValue(value, labelFormat, labelFormat, true);
 
-			textRect = engine.MeasureString(text, this.rbpix);
+			textRect = engine.MeasureString(text, this.m_labelFontRD);
 		}
 
 		private void UpdateLabelIndicators(IRenderingEngine engine, PointFloat screenPoint, PointDouble3D cursorValue, ChartNode node)

@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 		internal global::ElvaRo.RenderingDefinitions.SharedFont CreateLabelFont()
         {
-            return new global::ElvaRo.RenderingDefinitions.SharedFont(rbpix.rbhbr, rbpix.rbegt, this.m_labelFont.Bold, this.m_labelFont.Italic);
+            return new global::ElvaRo.RenderingDefinitions.SharedFont(m_labelFontRD.Family, m_labelFontRD.Size, this.m_labelFont.Bold, this.m_labelFont.Italic);
         }
         /// <summary>
 		/// Create an instance of class DataCursorPolar.
@@ -546,17 +546,17 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				values.Clear();
 				values.Add(m_DrawData.rblcz.X.ToString());
-				rbpjh(series, title, "X: ", values);
+				AddResult(series, title, "X: ", values);
 				values.Clear();
 				values.Add(m_DrawData.rblcz.Y.ToString());
-				rbpjh(series, title, "Y: ", values);
+				AddResult(series, title, "Y: ", values);
 				// Only intensity grid series get a Z row, because their Z is a data value rather
 				// than a point index.
 				if (series is IntensityGridSeriesPolar)
 				{
 					values.Clear();
 					values.Add(m_DrawData.rblcz.Z.ToString());
-					rbpjh(series, title, "Z: ", values);
+					AddResult(series, title, "Z: ", values);
 				}
 			}
 		}

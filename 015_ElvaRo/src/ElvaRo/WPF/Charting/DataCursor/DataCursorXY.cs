@@ -369,16 +369,16 @@ namespace ElvaRo.WPF.Charting.DataCursor
             bool intensity = series is IntensitySeriesBase;
             if (!(finOHLC) && !(intensity)) {
                 valueNames.Add(pdb.m_sXLabel);
-                DrawResultTableRows(series, title, BuiltInStrings.XAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.XAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(pdb.m_sYLabel);
-                DrawResultTableRows(series, title, BuiltInStrings.YAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.YAsString, valueNames);
                 valueNames.Clear();
                 // The tag row needs pdb.m_sZLabel, which is reset to empty on each label pass and
                 // set only when tags are shown and the point has one.
                 if (pdb.m_sZLabel != "") {
                     valueNames.Add(pdb.m_sZLabel);
-                    DrawResultTableRows(series, title, this.m_strTag, valueNames);
+                    AddResult(series, title, this.m_strTag, valueNames);
                     valueNames.Clear();
                 }
             }
@@ -387,17 +387,17 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 IntensitySeriesCursorData isd = intSeries.m_IntensitySeriesCursorData;
                 if (isd.HasFlag(IntensitySeriesCursorData.X)) {
                     valueNames.Add(pdb.m_sXLabel);
-                    DrawResultTableRows(series, title, BuiltInStrings.XAsString, valueNames);
+                    AddResult(series, title, BuiltInStrings.XAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Y)) {
                     valueNames.Clear();
                     valueNames.Add(pdb.m_sYLabel);
-                    DrawResultTableRows(series, title, BuiltInStrings.YAsString, valueNames);
+                    AddResult(series, title, BuiltInStrings.YAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Value)) {
                     valueNames.Clear();
                     valueNames.Add(intSeries.m_dValueLabel.ToString());
-                    DrawResultTableRows(series, title, BuiltInStrings.ValueAsString, valueNames);
+                    AddResult(series, title, BuiltInStrings.ValueAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Color)) {
                     // Colour rows appear only for fill styles where the series colour is
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                         case IntensityFillStyle.Paletted:
                             valueNames.Clear();
                             valueNames.Add((intSeries.GetColor()).ToColorString());
-                            DrawResultTableRows(series, title, BuiltInStrings.ColorAsString, valueNames);
+                            AddResult(series, title, BuiltInStrings.ColorAsString, valueNames);
                             break;
                     }
                 }
@@ -420,25 +420,25 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
                 valueNames.Clear();
                 valueNames.Add((data.Date.ToString(oSeries.m_axisX.m_strLabelsTimeFormat)));
-                DrawResultTableRows(series, title, BuiltInStrings.DateTimeAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.DateTimeAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Open.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.OpenAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.OpenAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Low.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.LowAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.LowAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.High.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.HighAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.HighAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add((data.Close.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                DrawResultTableRows(series, title, BuiltInStrings.CloseAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.CloseAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(data.Volume.ToString());
-                DrawResultTableRows(series, title, BuiltInStrings.VolumeAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.VolumeAsString, valueNames);
                 valueNames.Clear();
                 valueNames.Add(data.Transaction.ToString());
-                DrawResultTableRows(series, title, BuiltInStrings.TransactionAsString, valueNames);
+                AddResult(series, title, BuiltInStrings.TransactionAsString, valueNames);
             }
         }
 
@@ -755,16 +755,16 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 label = m_sXlabelWithUnit;
             } else {
                 double roundTmp = 0.0;
-                axis.AutoFormatAxisValue(unitWidth, ref label, ref roundTmp, d.coords[0]);
+                axis.CalculateAutolabelsFormat(unitWidth, ref label, ref roundTmp, d.coords[0]);
             }
 
             // Empty label
             if (string.IsNullOrEmpty(label)) {
-                label = axis.GetDefaultLabelText();
+                label = axis.GetDefaultLabelFormat();
             }
 
             // Check for exact decimal representation length.
-            if (axis.IsTimeAxis()) {
+            if (axis.IsLabelTimeFormat()) {
                 int reformats = 0;
                 DateTime dtMin = axis.AxisValueToDateTime(v);
                 DateTime dtMid = axis.AxisValueToDateTime(v + unitWidth);

@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_dd);
 			else
 				if (m_dd != null)
-				m_dd.rbrfh();
+				m_dd.MarkVertexDataDirty();
 			if (m_symbol is IDDContainer)
 				(m_symbol as IDDContainer).FreeDrawData();
 			// The z index is handed back only on final disposal and only when it is non-negative.
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             //Sets binding collection invalid
             if (m_dd != null)
-                m_dd.rbrfh();
+                m_dd.MarkVertexDataDirty();
         }
 
         /// <summary>
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 		{
 			// Any change makes the cached binding data invalid before the change is passed on.
 			if (m_dd != null)
-				m_dd.rbrfh();
+				m_dd.MarkVertexDataDirty();
 			base.OnPropertyChanged(this,changedObject, changeFlags, info);
 		}
 

@@ -119,7 +119,6 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             this.SetCurrentValue(XValueProperty, m_dXValue);
             this.SetCurrentValue(YValueProperty, m_dYValue);
 
-            this.SetCurrentValue(LabelProperty, m_label);
             this.SetCurrentValue(SymbolProperty, m_symbol);
         }
 
@@ -133,8 +132,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 m_cursorDragging = MouseCursors.SizeAll;
             else
                 m_cursorDragging = MouseCursors.SizeWE;
-            
-            this.SetCurrentValue(VisibleProperty, m_bVisible);
+
 
         }
 

@@ -264,10 +264,10 @@ namespace ElvaRo.WPF.Charting.Maps
             }
 
             // Axis bounds are narrowed to float before building the view rectangle.
-            float xMin = (float)m_map.m_xAxis.m_dMinimum;
-            float xMax = (float)m_map.m_xAxis.m_dMaximum;
-            float yMin = (float)m_map.m_yAxis.m_dMinimum;
-            float yMax = (float)m_map.m_yAxis.m_dMaximum;
+            float xMin = (float)m_map.m_axisX.m_dMinimum;
+            float xMax = (float)m_map.m_axisX.m_dMaximum;
+            float yMin = (float)m_map.m_axisY.m_dMinimum;
+            float yMax = (float)m_map.m_axisY.m_dMaximum;
 
             m_dLastLonMin = xMin;
             m_dLastLatMin = yMin;

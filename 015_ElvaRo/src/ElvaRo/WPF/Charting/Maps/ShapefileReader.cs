@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 string strFilename = strFilenames[layer];
                 m_binaryReader = new BinaryReader(File.Open(strFilename, System.IO.FileMode.Open, FileAccess.Read));
                 int iData = ReadSHPFileContent(true, layer);
-                ChartTools.DisposeAndSetToNull(ref m_binaryReader);
+                ChartTools.DisposeAndNull(ref m_binaryReader);
                 int iNameFieldIndex = -1;
 
                 RecordEncodingSelector dlg = new RecordEncodingSelector(strFilename, m_aLayerNames[layer]);
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Maps
                                 if (m_enc.GetString(record.ValuesRaw[iNameFieldIndex]) == s)
                                     record.ValuesRaw[iNameFieldIndex] = null;
                 }
-                ChartTools.DisposeAndSetToNull(ref m_binaryReader);
+                ChartTools.DisposeAndNull(ref m_binaryReader);
                 if (listRecords == null) continue;
 
                 if (m_xmlWriter != null)
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 if (m_xmlWriter != null)
                     m_xmlWriter.WriteEndElement();
 
-                ChartTools.DisposeAndSetToNull(ref m_binaryReader);
+                ChartTools.DisposeAndNull(ref m_binaryReader);
                 if (!bFieldsSelected) return false;
             }
             UpdateAreaLimits();
@@ -806,8 +806,8 @@ namespace ElvaRo.WPF.Charting.Maps
                 double y = ReadDouble();
                 if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0))
                 {
-                    double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X, y);
-                    double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
+                    double dX = ChartTools.ChangeLatitudeToDeg(m_aLayerOffsets[layer].X, y);
+                    double dY = ChartTools.ChangeLongitudeToDeg(m_aLayerOffsets[layer].Y);
                     x = x + dX;
                     y = y + dY;
                 }
@@ -823,8 +823,8 @@ namespace ElvaRo.WPF.Charting.Maps
                     if (m_aLayerOffsets != null)
                         if (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0)
                         {
-                            double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X, y);
-                            double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
+                            double dX = ChartTools.ChangeLatitudeToDeg(m_aLayerOffsets[layer].X, y);
+                            double dY = ChartTools.ChangeLongitudeToDeg(m_aLayerOffsets[layer].Y);
                             x = x + dX;
                             y = y + dY;
                         }
@@ -870,8 +870,8 @@ namespace ElvaRo.WPF.Charting.Maps
                 float pY = (float)ReadDouble();
                 if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0)) 
                 {
-                    pX += (float)ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X , pY);
-                    pY += (float)ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
+                    pX += (float)ChartTools.ChangeLatitudeToDeg(m_aLayerOffsets[layer].X , pY);
+                    pY += (float)ChartTools.ChangeLongitudeToDeg(m_aLayerOffsets[layer].Y);
                 }
                 listPoints.Add(new SHPPoint(pX, pY));
             }
@@ -939,8 +939,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
                 if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0))
                 {
-                    double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X, point.Y);
-                    double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
+                    double dX = ChartTools.ChangeLatitudeToDeg(m_aLayerOffsets[layer].X, point.Y);
+                    double dY = ChartTools.ChangeLongitudeToDeg(m_aLayerOffsets[layer].Y);
                     point = new PointDouble2D(point.X + dX, point.Y + dY);
                 }
 
@@ -958,8 +958,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
                     if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0))
                     {
-                        double dX = ChartTools.LonMetresToDegrees(m_aLayerOffsets[layer].X, point.Y);
-                        double dY = ChartTools.LatMetresToDegrees(m_aLayerOffsets[layer].Y);
+                        double dX = ChartTools.ChangeLatitudeToDeg(m_aLayerOffsets[layer].X, point.Y);
+                        double dY = ChartTools.ChangeLongitudeToDeg(m_aLayerOffsets[layer].Y);
                         point = new PointDouble2D(point.X + dX, point.Y + dY);
                     }
                     if (point.X != aPart[iTemp].X || point.Y != aPart[iTemp].Y)

@@ -240,9 +240,9 @@ namespace ElvaRo.WPF.Charting.Maps
 								Region region = regions[j] as Region;
 								if (region != null)
 								{
-									if (region.m_ddDrawDataArea != null)
+									if (region.rboxp != null)
 									{
-										int len = region.m_ddDrawDataArea.Length;
+										int len = region.rboxp.Length;
 										if (len >= 1)
 										{
 											DrawData[] tempDD = new DrawData[len];
@@ -250,12 +250,12 @@ namespace ElvaRo.WPF.Charting.Maps
 											// draw data in a fresh array of the same length, so
 											// the region's own draw data is left in place for
 											// normal map drawing.
-											m_Chart.m_rd.UpdateMapStencilAreaDrawData(ref region.m_ddDrawDataArea, ref tempDD);
+											m_Chart.m_rd.UpdateMapStencilAreaDrawData(ref region.rboxp, ref tempDD);
 											this.m_listaDDArea.Add(tempDD);
 											// The hole flags are stored at the same index as the
 											// draw data array, so m_listaDDArea[k] and
 											// m_listaIsAreaHole[k] always describe the same area.
-											this.m_listaIsAreaHole.Add(region.m_drawDataAreaIsHole);
+											this.m_listaIsAreaHole.Add(region.rboxq);
 										}
 									}
 								}

@@ -659,9 +659,9 @@ namespace ElvaRo.WPF.Charting.Maps
 					m_hashTilesBack.Clear();
 				}
 				
-				if (m_map != null && m_map.m_listTileProviderTileLayers != null)
+				if (m_map != null && m_map.m_listInternalTileLayers != null)
 				{
-					m_map.m_listTileProviderTileLayers.Remove(this);
+					m_map.m_listInternalTileLayers.Remove(this);
 				}
 				
 				if (m_listDisposingTextures != null) {
@@ -1601,8 +1601,8 @@ namespace ElvaRo.WPF.Charting.Maps
 				iEndY = iZoomLevelMaxTileCount;
 			}
 
-			AxisX axisX = m_map.m_xAxis;
-			AxisY axisY = m_map.m_yAxis;
+			AxisX axisX = m_map.m_axisX;
+			AxisY axisY = m_map.m_axisY;
 
 			int targetX = Int32.MinValue;
 			int targetY = 0;

@@ -108,9 +108,9 @@ namespace ElvaRo.WPF.Charting.Maps
         m_tpOwner = owner;
         bSomething = true;
       }
-      if (m_tpOwner != null && m_tpOwner.m_map != null && m_tpOwner.m_map.m_listTileProviderTileLayers != null) {
-        if (!m_tpOwner.m_map.m_listTileProviderTileLayers.Contains(m_tpOwner))
-          m_tpOwner.m_map.m_listTileProviderTileLayers.Add(m_tpOwner);
+      if (m_tpOwner != null && m_tpOwner.m_map != null && m_tpOwner.m_map.m_listInternalTileLayers != null) {
+        if (!m_tpOwner.m_map.m_listInternalTileLayers.Contains(m_tpOwner))
+          m_tpOwner.m_map.m_listInternalTileLayers.Add(m_tpOwner);
       }
       if (m_tileDiskCache != null) bSomething |= m_tileDiskCache.SetNewParent(this);
       return bSomething;
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.Charting.Maps
     /// Stops the thread for good; StartRequesting will not restart it.
     /// </summary>
     public void EndRequesting() {
-      if (m_tpOwner != null && m_tpOwner.m_map != null && m_tpOwner.m_map.m_listTileProviderTileLayers != null) m_tpOwner.m_map.m_listTileProviderTileLayers.Remove(m_tpOwner);
+      if (m_tpOwner != null && m_tpOwner.m_map != null && m_tpOwner.m_map.m_listInternalTileLayers != null) m_tpOwner.m_map.m_listInternalTileLayers.Remove(m_tpOwner);
       m_bRunning = false;
       m_eventWaitForRequestStart.Set();
     }

@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					case BarViewGrouping3D.Manhattan:
 					{
 						ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title);
-						Vector3 posAll0 = view.GetWorldCoord(m_axisX.m_dMaximum, m_dBaseLevel, m_axisZ.m_dMinimum + seriesDepthShare / 2 + m_iSeriesIndex * seriesDepthShare, this);
+						Vector3 posAll0 = view.Point3DToCoordW(m_axisX.m_dMaximum, m_dBaseLevel, m_axisZ.m_dMinimum + seriesDepthShare / 2 + m_iSeriesIndex * seriesDepthShare, this);
 						Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
 						bufferAll.BoundingBox.Minimum = posAll;
 						bufferAll.BoundingBox.Maximum = posAll;
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title);
 						// The stacked title sits at the middle of the first value's stack segment,
 						// so the first stored value must be non-null here.
-						Vector3 posAll0 = view.GetWorldCoord(m_axisX.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dStackBase + m_aValues[0].Y / 2, m_axisZ.m_dMinimum, this);
+						Vector3 posAll0 = view.Point3DToCoordW(m_axisX.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dStackBase + m_aValues[0].Y / 2, m_axisZ.m_dMinimum, this);
 						Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
 						bufferAll.BoundingBox.Minimum = posAll;
 						bufferAll.BoundingBox.Maximum = posAll;
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						// the first value's group.
 						double pos2 = m_dBaseLevel + m_aValues[0].m_dStackBase * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_group.m_dStackTotal;
 						pos2 += m_aValues[0].Y * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_group.m_dStackTotal / 2;
-						Vector3 pos3 = view.GetWorldCoord(m_axisX.m_dMinimum, pos2, m_axisZ.m_dMinimum, this);
+						Vector3 pos3 = view.Point3DToCoordW(m_axisX.m_dMinimum, pos2, m_axisZ.m_dMinimum, this);
 						Vector3 pos4 = new Vector3((float)(pos3.X + m_title.m_worldOffset.X), (float)(pos3.Y + m_title.m_worldOffset.Y), (float)(pos3.Z + m_title.m_worldOffset.Z));
 						buffer.BoundingBox.Minimum = pos4;
 						buffer.BoundingBox.Maximum = pos4;
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 							ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title, i);
 							// Grouped titles sit under each bar on the Y axis minimum, at the
 							// front of the Z range.
-							Vector3 posAll0 = view.GetWorldCoord(x, m_axisY.m_dMinimum, m_axisZ.m_dMinimum, this);
+							Vector3 posAll0 = view.Point3DToCoordW(x, m_axisY.m_dMinimum, m_axisZ.m_dMinimum, this);
 							Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
 							bufferAll.BoundingBox.Minimum = posAll;
 							bufferAll.BoundingBox.Maximum = posAll;
@@ -791,8 +791,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 					float pX = m_axisX.ValueToCoordinate(x, view.m_dimensions.m_dWidth);
 					float pZ = m_axisZ.ValueToCoordinate(z, view.m_dimensions.m_dDepth);
 					Vector3 center = new Vector3(pX, pY, pZ);
-					buffer.BoundingBox.Minimum = view.GetWorldCoord(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
-					buffer.BoundingBox.Maximum = view.GetWorldCoord(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
+					buffer.BoundingBox.Minimum = view.Point3DToCoordW(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
+					buffer.BoundingBox.Maximum = view.Point3DToCoordW(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 					buffer.rawShape = m_Chart.m_rd.CreateSphere(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
 					m_Chart.m_rd.EditSubsetMaterialDiffuseColor(buffer.rawShape, RenderHelpers.ToColorRD(m_material.DiffuseColor));
 					float sizeY = (float)Math.Abs(p0 - p1);
@@ -812,8 +812,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 				{
 					// The hit box spans from bottom to top in world units and extends by half the
 					// width and depth on each side.
-					buffer.BoundingBox.Minimum = view.GetWorldCoord(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
-					buffer.BoundingBox.Maximum = view.GetWorldCoord(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
+					buffer.BoundingBox.Minimum = view.Point3DToCoordW(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
+					buffer.BoundingBox.Maximum = view.Point3DToCoordW(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 
 					double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
 					double p1 = m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight);
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				{
 					// bar's value is to be shown at the end cap
 					ShapeMergeItem bufferValue = new ShapeMergeItem(this, BarDrawItemType3D.Value, i);
-					Vector3 posValue0 = view.GetWorldCoord(x, height + bottom, z, this);
+					Vector3 posValue0 = view.Point3DToCoordW(x, height + bottom, z, this);
 					Vector3 posValue = new Vector3((float)(posValue0.X + m_valueLabelStyle.m_worldOffset.X), (float)(posValue0.Y + m_valueLabelStyle.m_worldOffset.Y), (float)(posValue0.Z + m_valueLabelStyle.m_worldOffset.Z));
 					bufferValue.BoundingBox.Minimum = posValue;
 					bufferValue.BoundingBox.Maximum = posValue;
@@ -1192,17 +1192,17 @@ namespace ElvaRo.WPF.Charting.Series3D
 		{
 			if (!ChartTools.FileExists(file)) return false;
 			char decimalPoint, delimiter;
-			ChartTools.CharsFromSeparatorCSV(separator, out delimiter, out decimalPoint);
+			ChartTools.SeparatorCSV_GetValuesForSeries(separator, out delimiter, out decimalPoint);
 			List<BarSeriesValue3D> values = new List<BarSeriesValue3D>();
 			// Compose the parser
-			bool successfulResult = ChartTools.LoadFromCSVParse(file, separator, (line) => {
+			bool successfulResult = ChartTools.ReadCsvFile(file, separator, (line) => {
 				string[] columns = line.Split(new[] { delimiter });
 				if (columns.Length != 4) return false;
 
 				BarSeriesValue3D pv = new BarSeriesValue3D();
-				pv.X = ParseNumberFromCSVColumnData(columns[0]);
-				pv.Y = ParseNumberFromCSVColumnData(columns[1]);
-				pv.Z = ParseNumberFromCSVColumnData(columns[2]);
+				pv.X = ParseDouble(columns[0]);
+				pv.Y = ParseDouble(columns[1]);
+				pv.Z = ParseDouble(columns[2]);
 				pv.Text = columns[3];
 				values.Add(pv);
 				return true;
@@ -1229,14 +1229,14 @@ namespace ElvaRo.WPF.Charting.Series3D
 		public override bool SaveToCSV(string file, SeparatorCSV separator) {
 			bool result = false;
 			// Any existing file is deleted before writing a new one.
-			ChartTools.FileDelete(file);
+			ChartTools.TryDelete(file);
 			using (StreamWriter sw = File.CreateText(file))
 			{
 				if (m_aValues != null)
 				{
 					BarSeriesValue3D point;
 					char decimalPoint, delimiter;
-					ChartTools.CharsFromSeparatorCSV(separator, out delimiter, out decimalPoint);
+					ChartTools.SeparatorCSV_GetValuesForSeries(separator, out delimiter, out decimalPoint);
 					// The header is written only when values exist; an empty series gives an empty
 					// file.
 					sw.WriteLine("X" + delimiter + "Y" + delimiter + "Z" + delimiter + "Text");
@@ -1246,7 +1246,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						// Null entries are skipped, so saved lines can be fewer than the point
 						// count.
 						if (point == null) continue;
-						string line = string.Format("{0}" + delimiter + "{1}" + delimiter + "{2}" + delimiter + "{3}", ChartTools.CurrentCultureDoubleToString(point.X, decimalPoint), ChartTools.CurrentCultureDoubleToString(point.Y, decimalPoint), ChartTools.CurrentCultureDoubleToString(point.Z, decimalPoint), point.Text);
+						string line = string.Format("{0}" + delimiter + "{1}" + delimiter + "{2}" + delimiter + "{3}", ChartTools.DoubleValueToLineCSV(point.X, decimalPoint), ChartTools.DoubleValueToLineCSV(point.Y, decimalPoint), ChartTools.DoubleValueToLineCSV(point.Z, decimalPoint), point.Text);
 						sw.WriteLine(line);
 					}
 				}

@@ -1235,7 +1235,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 {
                     if (m_cbBuffersPointGS[arrayIndex] != null)
                     {
-                        ChartHelpers.FreeComObject(m_cbBuffersPointGS[arrayIndex] as IDisposable);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_cbBuffersPointGS[arrayIndex] as IDisposable);
                         m_cbBuffersPointGS[arrayIndex] = null;
                     }
                 }
@@ -1259,10 +1259,10 @@ namespace ElvaRo.WPF.Charting.Series3D
         internal override void FreeDrawData()
 		{
             // unmanaged GS shader data
-			ChartHelpers.FreeComObject(m_inputPointData as IDisposable);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_inputPointData as IDisposable);
 			m_inputPointData = null;
 
-            ChartHelpers.FreeComObject(m_lineTubeModel as IDisposable);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_lineTubeModel as IDisposable);
             m_lineTubeModel = null;
 
 			global::DrawBuffer.Release(ref m_draw3DLineVerticesBuffer);
@@ -1301,7 +1301,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             {
                 if (m_inputPointData != null)
                 {
-                    ChartHelpers.FreeComObject(m_inputPointData as IDisposable);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_inputPointData as IDisposable);
                     m_inputPointData = null;
                 }
                 if (m_lineStyle != null)
@@ -1363,7 +1363,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			}
 			if( useDIP == true )
 			{
-			    UserInteractiveObject.ConvertFromDIP(ref x,ref y);
+			    UserInteractiveObject.ConvertIntPairToPx(ref x,ref y);
 			}
 			Ray r = m_Chart.m_input.ScreenPointToWorldRay(new Vector2(x, y));
 			float f;
@@ -2122,7 +2122,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
             // check that the file exists
-            bool bRes = ChartTools.fileExistsOnDisk(file);
+            bool bRes = ChartTools.FileExists(file);
             if (!bRes)
             {
                 return false;
@@ -2131,7 +2131,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             List<SeriesPointCompact3D> listCompact = null;
             List<SeriesPointCompactColored3D> crlListCompact = null;
             char fieldSeparator, decimalSeparator;
-            ChartTools.resolveCsvSeparators(separator, out fieldSeparator, out decimalSeparator);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out fieldSeparator, out decimalSeparator);
 
             // Try to parse the file lines
             try
@@ -2212,7 +2212,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                     throw new NotSupportedException();
                 }
 
-                Tuple<bool, string> parseResult = ChartTools.parseCSVfile(file, separator, dataLineParser);
+                Tuple<bool, string> parseResult = ChartTools.ReadCsvFile(file, separator, dataLineParser);
                 // The file parser's result replaces any earlier state of bRes.
                 bRes = parseResult.Item1;
             }
@@ -2261,12 +2261,12 @@ namespace ElvaRo.WPF.Charting.Series3D
             {
                 // The old file is deleted first, so a failed save leaves no previous content
                 // behind.
-                ChartTools.fileDeleteIfExists(file);
+                ChartTools.TryDelete(file);
                 using (System.IO.StreamWriter sw = System.IO.File.CreateText(file))
                 {
                     char usedSeparator, usedFractionals;
                     // resolve separators
-                    ChartTools.resolveCsvSeparators(separator, out usedSeparator, out usedFractionals); 
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out usedSeparator, out usedFractionals); 
                     string csvLine; 
                     if (m_pointsType == PointsType3D.Points)
                     {
@@ -2280,9 +2280,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                                 SeriesPoint3D p = m_points[i];
                                 csvLine = string.Format("{0}" + usedSeparator.ToString() + "{1}" + usedSeparator.ToString() + "{2}" + usedSeparator.ToString() + "{3}" + usedSeparator.ToString() + "{4}",
                                                             new object[] {
-                                                                     ChartTools.FmtConvertDoubleToString(p.X, usedFractionals), 
-                                                                     ChartTools.FmtConvertDoubleToString(p.Y, usedFractionals),
-                                                                     ChartTools.FmtConvertDoubleToString(p.Z, usedFractionals),
+                                                                     ChartTools.DoubleValueToLineCSV(p.X, usedFractionals), 
+                                                                     ChartTools.DoubleValueToLineCSV(p.Y, usedFractionals),
+                                                                     ChartTools.DoubleValueToLineCSV(p.Z, usedFractionals),
                                                                      ChartTools.FmtConvertColor(p.Color),
                                                                      p.SizeFactor.ToString(CultureInfo.InvariantCulture)
                                                             });
@@ -2303,9 +2303,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                                 {
                                     SeriesPointCompact3D p = m_pointsCompact[i];
                                     csvLine = string.Format("{0}" + usedSeparator.ToString() + "{1}" + usedSeparator.ToString() + "{2}",
-                                        ChartTools.FmtConvertDoubleToString(p.X, usedFractionals),
-                                        ChartTools.FmtConvertDoubleToString(p.Y, usedFractionals),
-                                        ChartTools.FmtConvertDoubleToString(p.Z, usedFractionals));
+                                        ChartTools.DoubleValueToLineCSV(p.X, usedFractionals),
+                                        ChartTools.DoubleValueToLineCSV(p.Y, usedFractionals),
+                                        ChartTools.DoubleValueToLineCSV(p.Z, usedFractionals));
                                     sw.WriteLine(csvLine);
                                 }
                                 result = true;
@@ -2324,9 +2324,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                                         SeriesPointCompactColored3D p = m_pointsCompactColored[i];
                                         csvLine = string.Format("{0}" + usedSeparator.ToString() + "{1}" + usedSeparator.ToString() + "{2}" + usedSeparator.ToString() + "{3}",
                                                                     new object[] {
-                                                                        ChartTools.FmtConvertDoubleToString(p.X, usedFractionals),
-                                                                        ChartTools.FmtConvertDoubleToString(p.Y, usedFractionals),
-                                                                        ChartTools.FmtConvertDoubleToString(p.Z, usedFractionals),
+                                                                        ChartTools.DoubleValueToLineCSV(p.X, usedFractionals),
+                                                                        ChartTools.DoubleValueToLineCSV(p.Y, usedFractionals),
+                                                                        ChartTools.DoubleValueToLineCSV(p.Z, usedFractionals),
                                                                         p.Color.ToString(CultureInfo.InvariantCulture)
                                                                 });
                                         sw.WriteLine(csvLine);
@@ -2398,7 +2398,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 setLineStyleToDefaults();
             else
             {
-                ret |= m_lineStyle.Prepare(this);
+                ret |= m_lineStyle.SetNewParent(this);
             }
 			
 

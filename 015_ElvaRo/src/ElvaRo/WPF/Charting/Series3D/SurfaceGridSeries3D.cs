@@ -197,20 +197,20 @@ namespace ElvaRo.WPF.Charting.Series3D
 				return SurfaceGridInsertResult.ContourLinesInUse;
 			}
 
-			if (m_axisInUse_X == null || m_axisInUse_Y == null || m_axisInUse_Z == null)
+			if (m_axisX == null || m_axisY == null || m_axisZ == null)
 			{
 				applyAxisSettings();
 			}
 
 			// The axis and series ranges are replaced before the data moves, so the shifted grid
 			// is drawn against the new window.
-			m_axisInUse_X.m_dMinimum = newXAxisMin;
-			m_axisInUse_X.m_dMaximum = newXAxisMax;
+			m_axisX.m_dMinimum = newXAxisMin;
+			m_axisX.m_dMaximum = newXAxisMax;
 
 			m_dXMin = newSeriesXMin;
 			m_dXMax = newSeriesXMax;
 
-			m_axisInUse_X.FreeDrawData();
+			m_axisX.FreeDrawData();
 
 			int dataSizeX = m_iSizeX;
 			int dataSizeZ = m_iSizeZ;
@@ -277,14 +277,14 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				// The new column and the whole grid are scaled to pixel heights before the normals
 				// and lighting are recalculated.
-				m_axisInUse_Y.PointToPixel(columnValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
-				m_axisInUse_Y.PointToPixel(m_data, view.m_dimensions.m_dHeight, ref m_fZData_scaled);
+				m_axisY.PointToPixel(columnValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
+				m_axisY.PointToPixel(m_data, view.m_dimensions.m_dHeight, ref m_fZData_scaled);
 
 				// Lighting from the bottom flips the normals, and a reversed Z axis flips them
 				// once more. A bottom-lit surface on a reversed Z axis is therefore not flipped.
 				bool lightFlip = !m_bSurfaceLightedFromTop;
 
-				if (m_axisInUse_Z.m_bReversed)
+				if (m_axisZ.m_bReversed)
 				{
 					lightFlip = !lightFlip;
 				}
@@ -367,14 +367,14 @@ namespace ElvaRo.WPF.Charting.Series3D
 				return SurfaceGridInsertResult.ContourLinesInUse;
 			}
 
-			if (m_axisInUse_X == null || m_axisInUse_Y == null || m_axisInUse_Z == null)
+			if (m_axisX == null || m_axisY == null || m_axisZ == null)
 			{
 				applyAxisSettings();
 			}
 
 
-			m_axisInUse_Z.m_dMinimum = newZAxisMin;
-			m_axisInUse_Z.m_dMaximum = newZAxisMax;
+			m_axisZ.m_dMinimum = newZAxisMin;
+			m_axisZ.m_dMaximum = newZAxisMax;
 
 
 
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			m_dZMax = newSeriesZMax;
 
 
-			m_axisInUse_Z.FreeDrawData();
+			m_axisZ.FreeDrawData();
 
 
 
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			if (th != null)
 			{
 				bool lightFlip = !m_bSurfaceLightedFromTop;
-				if (m_axisInUse_Z.m_bReversed)
+				if (m_axisZ.m_bReversed)
 				{
 					lightFlip = !lightFlip;
 				}
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				// Otherwise only the data has shifted.
 				if (re.HandleOk_Texture(th))
 				{
-					m_axisInUse_Y.PointToPixel(rowValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
+					m_axisY.PointToPixel(rowValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
 
 					// A dynamic texture is shifted in place. A static texture is rebuilt from the
 					// row before last, which the loop below rescales from the data.
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 						for (int i = 0; i < dataSizeX; i++)
 						{
-							yValues[i] = m_axisInUse_Y.PointToPixelScale(m_data[i, lastRow].Y, view.m_dimensions.m_dHeight);
+							yValues[i] = m_axisY.PointToPixelScale(m_data[i, lastRow].Y, view.m_dimensions.m_dHeight);
 						}
 
 

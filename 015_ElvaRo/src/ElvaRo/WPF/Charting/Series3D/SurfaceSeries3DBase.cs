@@ -90,6 +90,31 @@ namespace ElvaRo.WPF.Charting.Series3D
         [NonSerialized]
         internal Matrix[][] rbofk;
 
+        /// <summary>Maps the waterfall's IntensityFillStyle onto the surface fill styles (016
+        /// GetSurfaceFillStyle); Paletted colours by Y.</summary>
+        internal static SurfaceFillStyle rbogl(IntensityFillStyle fill)
+        {
+            switch (fill)
+            {
+                case IntensityFillStyle.FromSurfacePoints: return SurfaceFillStyle.FromSurfacePoints;
+                case IntensityFillStyle.Toned: return SurfaceFillStyle.Toned;
+                case IntensityFillStyle.Paletted: return SurfaceFillStyle.PalettedByY;
+                default: return SurfaceFillStyle.None;
+            }
+        }
+
+        /// <summary>The reverse mapping, for the waterfall's Fill getter.</summary>
+        internal static IntensityFillStyle rbogl(SurfaceFillStyle fill)
+        {
+            switch (fill)
+            {
+                case SurfaceFillStyle.FromSurfacePoints: return IntensityFillStyle.FromSurfacePoints;
+                case SurfaceFillStyle.Toned: return IntensityFillStyle.Toned;
+                case SurfaceFillStyle.PalettedByY: return IntensityFillStyle.Paletted;
+                default: return IntensityFillStyle.None;
+            }
+        }
+
         #endregion
 
         #region Constructors

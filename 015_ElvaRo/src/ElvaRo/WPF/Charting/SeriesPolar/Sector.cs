@@ -135,13 +135,13 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				bRet = true;
 			}
 
-			if (m_title != null) bRet |= m_title.ParentChanged(this);
+			if (m_title != null) bRet |= m_title.SetNewParent(this);
 			else { PropertyReset_Title(); bRet = true; }
 
-			if (m_fill != null) bRet |= m_fill.ParentChanged(this);
+			if (m_fill != null) bRet |= m_fill.SetNewParent(this);
 			else { PropertyReset_Fill(); bRet = true; }
 
-			if (m_lineStyleBorder != null) bRet |= m_lineStyleBorder.ParentChanged(this);
+			if (m_lineStyleBorder != null) bRet |= m_lineStyleBorder.SetNewParent(this);
 			else { PropertyReset_BorderLineStyle(); bRet = true; }
 
 			return bRet;
@@ -208,8 +208,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal void FreePrimitives()
 		{
-			global::ElvaRo.RenderingEngine.DrawData.Free(ref m_primitiveBorder);
-			global::ElvaRo.RenderingEngine.DrawData.Free(ref m_primitiveFill);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_primitiveBorder);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_primitiveFill);
 
 			if (m_fill != null)
 				m_fill.FreeDrawData();
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				m_title.Dispose();
 
 			m_title = title;
-			if (m_title != null) m_title.ParentChanged(this);
+			if (m_title != null) m_title.SetNewParent(this);
 		}
 
 		/// <summary>
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			if (m_fill != null) m_fill.Dispose();
 
 			m_fill = fill;
-			if (m_fill != null) m_fill.ParentChanged(this);
+			if (m_fill != null) m_fill.SetNewParent(this);
 		}
 
 		void PropertyReset_BorderLineStyle(LineStyle border)
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			if (m_lineStyleBorder != null && m_lineStyleBorder != border) m_lineStyleBorder.Dispose();
 
 			m_lineStyleBorder = border;
-			if (m_lineStyleBorder != null) m_lineStyleBorder.ParentChanged(this);
+			if (m_lineStyleBorder != null) m_lineStyleBorder.SetNewParent(this);
 		}
 
 		/// <summary>
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		{
 			if (m_title != null) m_title.Dispose();
 			m_title = new PolarSectorTitle(this, DefaultFonts.SeriesTitleFont);
-			m_title.m_shadow.ParentChanged(m_title);
+			m_title.m_shadow.SetNewParent(m_title);
 
 			m_title.m_bVisible = false;
 			m_title.m_strTitleText = SR.SR__SeriesSector;
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
             if (useDIP)
             {
-                UserInteractiveObject.CheckValuesDPI(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             }
 
             double angle = 0, radius = 0;
@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				}
 			}
 
-			global::ElvaRo.RenderingEngine.DrawData.Free(ref m_primitiveBorder);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_primitiveBorder);
 
 			double dClippedRadiusMin, dClippedRadiusMax;
 			m_axisPolar.ClipRadiusRange(out dClippedRadiusMin, out dClippedRadiusMax, m_dOldRadiusMax, m_dOldRadiusMin, m_bClipInsideGraph);

@@ -12,6 +12,7 @@ using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using ElvaRo.WPF.Charting.Views.ViewRound;
 using ElvaRo.RenderingEngine;
+using ElvaRo.Common.InternalExtensions;
 using MessageType = ElvaRo.WPF.Charting.MessageType;
 
 namespace ElvaRo.WPF.Charting.SeriesRound
@@ -336,11 +337,10 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         internal virtual void rbobv()
         {
 
-            // rbhtc is called on these fields before they are set to null, so at that point they
-            // have to hold objects.
-            rbnek.rbhtc();
-            rbnum.rbhtc();
-            rboau.rbhtc();
+            // The legend icon draw data is disposed (when set) and cleared.
+            rbnek.NullSafeDispose();
+            rbnum.NullSafeDispose();
+            rboau.NullSafeDispose();
             rbnek = null;
             rbnum = null;
             rboau = null;

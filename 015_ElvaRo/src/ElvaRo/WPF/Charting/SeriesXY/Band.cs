@@ -189,8 +189,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_fill != null)
 				m_fill.Dispose();
 			m_fill = new Fill(this);
-			ChartTools.ColorAssign(ref m_fill.m_color, ColorRD.FromArgb(150, ColorRD.Silver), ref m_fill.m_colorUI);
-			ChartTools.ColorAssign(ref m_fill.m_colorGradient, ColorRD.FromArgb(150, ColorRD.Gray), ref m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, ColorRD.FromArgb(150, ColorRD.Silver), ref m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_colorGradient, ColorRD.FromArgb(150, ColorRD.Gray), ref m_fill.m_colorGradientUI);
 		}
 
 		/// <summary>
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_title.m_strTitleText = strings.S_titleBand;
 			m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
 			m_title.m_enumVertAlign = AlignmentVertical.Top;
-			ChartTools.ColorAssign(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 			m_title.m_bAllowDragging = false;
 		}
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (cancel)
 					flag |= 32768u;
 
-				ActionInformChange(flag, null);
+				SetProperty(flag, null);
 			}
 		}
 
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return false;
 			// The coordinates are made whole numbers before any test uses them.
 			if (useDIP)
-				UserInteractiveObject.WholeNumber(ref x, ref y);
+				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 			if (IsOverBorder(x, y) != OverBorderStatus.None)
 				return true;
 			if (m_enumBinding == AxisBinding.XAxis)
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (m_axisX != null)
 					{
-						if (m_axisX.m_scaleType == AxisScaleType.Linear)
+						if (m_axisX.m_scaleType == ScaleType.Linear)
 						{
 							double delta_x = 0;
 							// With scale breaks, a pixel offset does not map to a fixed value
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (m_axisY != null)
 					{
-						if (m_axisY.m_scaleType == AxisScaleType.Linear)
+						if (m_axisY.m_scaleType == ScaleType.Linear)
 						{
 							// Screen Y grows downward while the value grows upward. For this
 							// reason the Y delta is subtracted, unlike the X delta, which is
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (m_axisX != null)
 					{
-						if (m_axisX.m_scaleType == AxisScaleType.Linear)
+						if (m_axisX.m_scaleType == ScaleType.Linear)
 						{
 							if (m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
 							{
@@ -979,7 +979,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (m_axisY != null)
 					{
-						if (m_axisY.m_scaleType == AxisScaleType.Linear)
+						if (m_axisY.m_scaleType == ScaleType.Linear)
 						{
 							double delta_y = m_Chart.m_viewXY.GetScaledValue(m_axisY, 0, m_iMouseY - m_iSelectingMouseY, -1, -1d);
 							if (m_bResizedVertAxis)
@@ -1126,12 +1126,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					// Entering Selecting or Resize straight from IdleOver on a press counts as a
 					// button-down. Only later Resize events report a resize.
-					if (m_enumPrevState == UserInteractiveObject.InteractionState.IdleOver && m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Down)
+					if (m_enumPrevState == UserInteractiveObject.InteractionState.IdleOver && m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown)
 						ret = InvokeButtonDownEvent();
 				}
 				else if (m_interactionState == UserInteractiveObject.InteractionState.Resize)
 				{
-                    if (m_enumPrevState == UserInteractiveObject.InteractionState.IdleOver && m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Down)
+                    if (m_enumPrevState == UserInteractiveObject.InteractionState.IdleOver && m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown)
 						ret = InvokeButtonDownEvent();
                     else
                         ret = InvokeResizedByUserEvent();
@@ -1452,7 +1452,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				this.m_iResizeBorderWidth = value;
-				this.Change(this, this, 0u, "");
+				this.OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		#endregion properties

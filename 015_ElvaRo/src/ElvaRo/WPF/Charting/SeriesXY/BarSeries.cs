@@ -809,7 +809,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipsToPixels(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             }
 
             // Hit-testing uses the visible clipped rectangles; edges count as inside.
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipsToPixels(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             }
 
             if (m_BarSeriesDrawData != null)
@@ -917,15 +917,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <returns>True if loading succeeded</returns>
 		public override Boolean LoadFromCSV(String file, SeparatorCSV separator)
 		{
-			if (!ChartTools.IsCSVFile(file)) return false;
+			if (!ChartTools.FileExists(file)) return false;
 
 			char separatorValue1;
 			char separatorValue2; 
-			ChartTools.ChooseSeparator(separator, out separatorValue1, out separatorValue2);
+			ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separatorValue1, out separatorValue2);
 
 			List<BarSeriesValue> dataPoints = new List<BarSeriesValue>();
 
-			Boolean bOk = ChartTools.LoadDataForValuesCollection(
+			Boolean bOk = ChartTools.ReadCsvFile(
 				file, 
 				separator,
 				delegate(String line)
@@ -936,8 +936,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (split.Length != 3) return false; // only exact match with 3 parts is regarded a valid input line
 
 					BarSeriesValue dataPoint = new BarSeriesValue();
-					dataPoint.Location = ParseDouble(split[0]);
-					dataPoint.Value = ParseDouble(split[1]);
+					dataPoint.Location = ConvertStringToDouble(split[0]);
+					dataPoint.Value = ConvertStringToDouble(split[1]);
 					dataPoint.Text = split[2];
 					// An empty data cursor rectangle and a -1 nearest distance mark the point as
 					// not yet placed on screen.
@@ -1002,7 +1002,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			Boolean bOk = false;
 
 			// Creates the target folder if needed; an existing file is overwritten.
-			ChartTools.SaveFileCreateFolder(file);
+			ChartTools.TryDelete(file);
 
 			// Write each line in the new file.
 			using (StreamWriter textStream = File.CreateText(file))
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					char separatorValue1;
 					char separatorValue2;
-					ChartTools.ChooseSeparator(separator, out separatorValue1, out separatorValue2);
+					ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separatorValue1, out separatorValue2);
 
 					// Numbers use the second separator as the decimal mark so they do not clash
 					// with the field separator.
@@ -1025,9 +1025,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						BarSeriesValue value = m_aValues[i];
 						//Save point to file
 						String values = String.Format("{0}{1}{2}{1}{3}", 
-							ChartTools.DoubleToString(value.Location, separatorValue2),
+							ChartTools.DoubleValueToLineCSV(value.Location, separatorValue2),
 							separatorValue1, 
-							ChartTools.DoubleToString(value.Value, separatorValue2),
+							ChartTools.DoubleValueToLineCSV(value.Value, separatorValue2),
 							value.Text);
 
 						textStream.WriteLine(values);

@@ -29,5 +29,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbkue;
         [NonSerialized]
         internal float rbkuf;
+        /// <summary>Screen rectangle of the bar for the data cursor; emptied when the bars are laid out again.</summary>
+        [NonSerialized]
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectDataCursor;
     }
 }

@@ -2065,7 +2065,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         i += 1;
                         continue;
                     }
-                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.RelativeDistanceOfPoints(ptCoordDataPoint, cursorPoint);
                     if (dist < minDistance)
                     {
                         minDistance = dist;
@@ -2095,7 +2095,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         iBack -= 1;
                         continue;
                     }
-                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.RelativeDistanceOfPoints(ptCoordDataPoint, cursorPoint);
                     if (dist < minDistance)
                     {
                         minDistance = dist;

@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartHelpers.CalcColor(m_title.m_colorRD));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_colorRD));
             SetCurrentValue(TitleProperty, m_title);
         }
 
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_bUpdateDIP = true;
             // The render color is derived again from the UI color after deserialization, and the
             // position is marked for recalculation.
-            m_title.m_colorRD = ChartHelpers.GetRDColor(m_title.m_colorUI);
+            m_title.m_colorRD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_title.m_colorUI);
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             else
             {
-                bChanged |= m_lineStyle.AttachToChart(this);
+                bChanged |= m_lineStyle.SetNewParent(this);
             }
 
             if (m_title == null)
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             else
             {
-                bChanged |= m_title.AttachToChart(this);
+                bChanged |= m_title.SetNewParent(this);
             }
 
             if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_title = title;
             if (m_title != null)
             {
-                m_title.AttachToChart(this);
+                m_title.SetNewParent(this);
             }
             else
             {
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_lineStyle = style;
             if (m_lineStyle != null)
             {
-                m_lineStyle.AttachToChart(this);
+                m_lineStyle.SetNewParent(this);
             }
             else
             {
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     code |= 32768u;
                 }
-                SignalViewUpdate(code, null);
+                SetProperty(code, null);
             }
         }
         #endregion
@@ -456,9 +456,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (useDIP)
             {
                 // Pixel coordinates are converted to DIP first, because m_rect is kept in DIP.
-                UserInteractiveObject.ConvertPixelDIP(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             }
-            return m_rect.ContainsBoundaryIncluded(x, y);
+            return m_rect.Contains(x, y);
         }
 
         /// <summary>
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return;
             }
             series.SetTitle(value);
-            series.SignalViewUpdate(0u, null);
+            series.SetProperty(0u, null);
         }
 
         /// <summary>
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return;
             }
             series.SetLineStyle(value);
-            series.SignalViewUpdate(64u, null);
+            series.SetProperty(64u, null);
         }
 
         /// <summary>
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             series.m_bIsBehind = newValue;
             // View code 64 is sent for drawing order changes, the same code used for line style
             // changes.
-            series.SignalViewUpdate(64u, null);
+            series.SetProperty(64u, null);
         }
 
         /// <summary>

@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             cursorPoint = noPoint;
             if (m_renderingPoints == null && !m_bPixelRendering)
                 return pointDouble2D;
-            if (rbrmd(mouse, out ClipArea _))
+            if (GetCoordFromClickedPoint(mouse, out ClipArea _))
                 return pointDouble2D;
             int segmentIndex = m_axisX.GetRangeIndexAt(mouse.X);
             if (segmentIndex < 0)
@@ -645,11 +645,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 float yMaxCoord = m_axisY.ValueToCoordNonDPI(m_dYMax);
                 if (xMinCoord <= bounds.X && xMaxCoord <= bounds.X || bounds.Right <= xMinCoord && bounds.Right <= xMaxCoord || (bounds.Bottom <= yMinCoord && bounds.Bottom <= yMaxCoord || yMinCoord <= bounds.Y && yMaxCoord <= bounds.Y))
                     return pointDouble2D;
-                // On segment index 1 both X coordinates shift by rbemg.rbkeb: added when X is
+                // On segment index 1 both X coordinates shift by the graph width: added when X is
                 // reversed, subtracted otherwise.
                 if (segmentIndex == 1)
                 {
-                    float shift = m_Chart.rbkeb;
+                    float shift = m_Chart.RenderAreaWidth;
                     if (reversedX)
                     {
                         xMinCoord += shift;

@@ -2700,7 +2700,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					snappedPosition.Y = coordHigh;
 					m_trackedLine = TrackedLine.High;
 				}
-				if (rbrmd(snappedPosition, out var _))
+				if (GetCoordFromClickedPoint(snappedPosition, out var _))
 				{
 					return result;
 				}

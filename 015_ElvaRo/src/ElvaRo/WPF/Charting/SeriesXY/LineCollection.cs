@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             m_lineStyle = new LineStyle(this);
-            ChartTools.SetColors(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
         }
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             }
 
             //Check standard

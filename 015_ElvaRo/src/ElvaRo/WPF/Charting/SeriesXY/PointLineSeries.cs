@@ -1214,7 +1214,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             // Each cached geometry is trimmed at the pixel of xValue. On a reversed axis the trim
             // runs the other way.
-            float fCoord = axisX.ValueToCoord(xValue, false, null);
+            float fCoord = axisX.ValueToCoordPx(xValue, false, null);
             if (m_aPenGeometries != null)
             {
                 for (int i = 0; i < m_aPenGeometries.Count; i++)
@@ -2064,8 +2064,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         return false;
                     }
                     SeriesPoint pt = new SeriesPoint();
-                    pt.X = MathD.Value(a[0]);
-                    pt.Y = MathD.Value(a[1]);
+                    pt.X = ConvertStringToDouble(a[0]);
+                    pt.Y = ConvertStringToDouble(a[1]);
                     aPtList.Add(pt);
                     return true;
                 };
@@ -2080,8 +2080,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         return false;
                     }
                     SeriesErrorPoint pt = new SeriesErrorPoint();
-                    pt.X = MathD.Value(a[0]);
-                    pt.Y = MathD.Value(a[1]);
+                    pt.X = ConvertStringToDouble(a[0]);
+                    pt.Y = ConvertStringToDouble(a[1]);
                     aPtList2.Add(pt);
                     return true;
                 };
@@ -2111,7 +2111,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             bool bRet = false;
-            ChartTools.EnsureFolderByFilen(file);
+            ChartTools.TryDelete(file);
             // File.CreateText overwrites an existing file. Only the used prefix of the active
             // array is written, after a header row.
             using (StreamWriter fu_cWriter = File.CreateText(file))
@@ -3127,7 +3127,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int iIndex;
             if (SolveNearestDataPointByCoord(clientX, clientY, out dX, out dY, out iIndex))
             {
-                coordinates.X = m_axisX.ValueToCoord(dX, false, null);
+                coordinates.X = m_axisX.ValueToCoordPx(dX, false, null);
                 coordinates.Y = m_axisY.ValueToCoord(dY);
                 return new PointDouble2D(dX, dY);
             }

@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					foreach (SeriesEventMarker em in m_listSeriesEventMarkers)
 					{
 						if (em != null)
-							em.Prepare(this);
+							em.SetNewParent(this);
 					}
 				}
 				else
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_lineStyle = ls;
 
 			if (m_lineStyle != null)
-				m_lineStyle.Prepare(this);
+				m_lineStyle.SetNewParent(this);
 			else
 				CreateLineStyle();
 		}
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_pointStyle = ps;
 
 			if (m_pointStyle != null)
-				m_pointStyle.Prepare(this);
+				m_pointStyle.SetNewParent(this);
 			else
 				CreatePointStyle();
 		}
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			
 			m_palette = palette;
 			if (m_palette != null)
-				m_palette.Prepare(this);
+				m_palette.SetNewParent(this);
 			else
 				CreatePalette();
 
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_dataBreaking = dataBreaking;
 
 			if (m_dataBreaking != null)
-				m_dataBreaking.Prepare(this);
+				m_dataBreaking.SetNewParent(this);
 			else
 				CreateDataBreaking();
 		}
@@ -1024,7 +1024,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return false;
 
 			if (useDIP)
-				UserInteractiveObject.DipToPixels(ref x, ref y);
+				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 
 			if (!SeriesBaseXY.IsInsideGraph(x, y, m_axisX))
 				return false;
@@ -1184,34 +1184,34 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_lineStyle == null)
 				CreateLineStyle();
 			else
-				changed |= m_lineStyle.Prepare(this);
+				changed |= m_lineStyle.SetNewParent(this);
 
 			if (m_pointStyle == null)
 				CreatePointStyle();
 			else
-				changed |= m_pointStyle.Prepare(this);
+				changed |= m_pointStyle.SetNewParent(this);
 
 			if (m_title == null)
 				CreateTitle();
 			else
-				changed |= m_title.Prepare(this);
+				changed |= m_title.SetNewParent(this);
 
 			if (m_palette == null)
 				CreatePalette();
 			else
-				changed |= m_palette.Prepare(this);
+				changed |= m_palette.SetNewParent(this);
 
 			if (m_dataBreaking == null)
 				CreateDataBreaking();
 			else
-				changed |= m_dataBreaking.Prepare(this);
+				changed |= m_dataBreaking.SetNewParent(this);
 
 			if (m_listSeriesEventMarkers != null)
 			{
 				foreach (SeriesEventMarker em in m_listSeriesEventMarkers)
 				{
 					if (em != null)
-						changed |= em.Prepare(this);
+						changed |= em.SetNewParent(this);
 				}
 				// A change in the marker count also counts as changed, even when every marker
 				// reports no change of its own.
@@ -1315,7 +1315,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal void CleanAffectedNeighbours(AxisX axis, double value)
 		{
-			float x = axis.ValueToCoordFloat(value, false, null);
+			float x = axis.ValueToCoordPx(value, false, null);
 			if (m_listBlocksFirstSheet != null && 0 < m_listBlocksFirstSheet.Count)
 			{
 				int ix = m_listBlocksFirstSheet.Count - 1;
@@ -1347,7 +1347,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			bestDist.Distance = float.MaxValue;
 			bestDist.Index = -1;
 
-			listIndex = m_axisX.GetSheetIndex(x);
+			listIndex = m_axisX.GetRangeIndexAt(x);
 			if (listIndex == 0)
 			{
 				for (int i = 0; i < m_listBlocksFirstSheet.Count; i++)
@@ -1852,7 +1852,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				ClipArea clipArea;
 				// A clipped point cannot be a valid intersection, so the point and the values all
 				// become NaN.
-				if (IsClipped(m_point, out clipArea))
+				if (GetCoordFromClickedPoint(m_point, out clipArea))
 				{
 					m_point.X = float.NaN;
 					m_point.Y = float.NaN;
@@ -1949,7 +1949,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			HLinternals.BestDistance = float.MaxValue;
 			HLinternals.BestPoint = new PointFloat();
 			PointFloat clickedPoint = new PointFloat(HLparams.Point.X, HLparams.Point.Y);
-			HLinternals.Segment = m_axisX.GetSegmentAt((int)HLparams.Point.X, 0, HLinternals.SheetIndex, true);
+			HLinternals.Segment = m_axisX.FindSegment((int)HLparams.Point.X, 0, HLinternals.SheetIndex, true);
 			HLinternals.Area = RectangleRD.Empty;
 			bool bDataBreakingProcessed = false;
 			float xMin = float.NaN;
@@ -2031,7 +2031,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			else
 			{
-				HLinternals.Area = HLinternals.Segment.Bounds;
+				HLinternals.Area = HLinternals.Segment.DrawRectangle;
 				xMin = float.MinValue;
 				xMax = float.MaxValue;
 			}
@@ -2066,7 +2066,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// of the interpolated position.
 			if (0 <= m_iHighlightedPointIndex)
 			{
-				PointDouble2D highlighterPoint = GetPoint(m_iHighlightedPointIndex);
+				PointDouble2D highlighterPoint = GetDataPoint(m_iHighlightedPointIndex);
 
 				float conv = m_axisX.ValueToCoordPx(highlighterPoint.X, false, null);
 				float tmpy = m_axisY.ValueToCoordNonDPI(highlighterPoint.Y);
@@ -2081,7 +2081,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					best_y = highlighterPoint.Y;
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
-					highlighterPoint = GetPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
+					highlighterPoint = GetDataPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
 					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordPx(highlighterPoint.X, false, null), m_axisY.ValueToCoordNonDPI(highlighterPoint.Y));
 					if (MathRoutines.DistanceOfPoints(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{

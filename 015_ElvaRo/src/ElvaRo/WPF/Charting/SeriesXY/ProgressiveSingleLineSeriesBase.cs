@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 // A negative lookup means the pixel lies over neither X axis, so nothing can be
                 // found.
-                int iAxisLookup = owner.YAxisLookup(x);
+                int iAxisLookup = m_axisX.GetRangeIndexAt(x);
                 if (iAxisLookup < 0)
                 {
                     lineSeriesCoordinateSolveResult = new LineSeriesCoordinateSolveResult();
@@ -724,8 +724,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         float pixel_location_x = mouse_in_pixels.X;
                         // The Y-axis lookup result is used as the index that selects the X axis.
-                        int resultType = OwnerView.YAxisLookup(pixel_location_x);
-                        XAxisLookup xAxis = OwnerView.RecognizeAxis((int)pixel_location_x, (int)mouse_in_pixels.Y, resultType, true);
+                        int resultType = m_axisX.GetRangeIndexAt(pixel_location_x);
+                        AxisRange xAxis = m_axisX.FindSegment((int)pixel_location_x, (int)mouse_in_pixels.Y, resultType, true);
                         if (xAxis != null)
                         {
                             // Memorize the point index here.
@@ -734,10 +734,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             if (this.m_bLineVisible)
                             {
                                 // Line series is visible: hit testing is done from the line between two consecutive points!
-                                int valueAt_atCursorLoc = this.SolveLineSeriesValueAtCoordinate_Digital(ref pixel_location_x,
+                                int valueAt_atCursorLoc = this.GetDownBelowMouseX(ref pixel_location_x,
                                     false, resolveResult,
                                     default(DigitalLineSeriesCoordinateSolveResult),
-                                    true, xAxis.m_mulCoordToValue, xAxis.m_addCoordToValue, xAxis);
+                                    true, xAxis.Minimum, xAxis.Maximum, xAxis);
 
                                 // The solved line point counts as a hit only if its X lies within
                                 // 2 px of the mouse and the Y value is not one of the int
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                                     // The pixel X is truncated to an int before conversion, so the
                                     // X value is that of the whole pixel.
-                                    OwnerView.CoordToValue((int)pixel_location_x, out double result_x_axis, false);
+                                    m_axisX.CoordToValuePx((int)pixel_location_x, out double result_x_axis, false);
                                     this.m_axisY.CoordToValue((float)valueAt_atCursorLoc, out var result_y_axis_val);
                                     // Create result.
                                     PointDouble2D result_of_2dimensions = new PointDouble2D(result_x_axis, result_y_axis_val);
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 //
                                 result_y_axis = new PointFloat(resolveResult.NearestX, cursorHitPoint.Y);
 
-                                OwnerView.CoordToValue((int)resolveResult.NearestX, out double result_x_axis, false);
+                                m_axisX.CoordToValuePx((int)resolveResult.NearestX, out double result_x_axis, false);
                                 this.m_axisY.CoordToValue(cursorHitPoint.Y, out var result_y_axis_val);
                                 // Create result.
                                 PointDouble2D result_of_2dimensions = new PointDouble2D(result_x_axis, result_y_axis_val);

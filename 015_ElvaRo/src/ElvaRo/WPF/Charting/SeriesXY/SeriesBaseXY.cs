@@ -1533,7 +1533,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					PointFloat	projection;
 					float		position;
-					float		distance = MathRoutines.PointToSegmentDistance( pnt1, pnt2, mousePoint, out projection, out position );
+					float		distance = MathRoutines.PointDistanceFromLineSquared( pnt1, pnt2, mousePoint, out projection, out position );
 
 					// NaN means the mouse has no perpendicular foot on the segment, so the two
 					// ends are compared instead.
@@ -2114,7 +2114,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					float		previousDistance = minDistance;
 					PointFloat	projection;
 					float		position;
-					float		distance = MathRoutines.PointToSegmentDistance( pnt1, pnt2, mousePoint, out projection, out position );
+					float		distance = MathRoutines.PointDistanceFromLineSquared( pnt1, pnt2, mousePoint, out projection, out position );
 
 					if ( float.IsNaN( distance ) )
 					{

@@ -1172,7 +1172,7 @@ protected override void Dispose(bool disposing)
   #region RequestViewUpdate
 internal void RequestViewUpdate() {
 	if (m_Parent is ViewBase)
-		(m_Parent as ViewBase).rbrjq();
+		(m_Parent as ViewBase).FreeAllLegendBoxIconData();
 }
 
   #endregion

@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Charting.Views
             // before the refresh decision. The lock is the same render lock that the chart uses.
             lock (m_Chart.m_updateLock)
             {
-                m_Chart.m_iAnimationRequestCounter++;
+                m_Chart.m_iUpdateCount++;
             }
             // On a move, the item under the pointer is released unless it is in an ongoing drag,
             // resize, rotate or selecting state. This keeps a dragged item captured while the
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.Charting.Views
                             m_mibMouseOnPrevious = null;
                         }
                         oMib.SetProperCursor();
-                        if (oMib.m_bVisualChangedWhenSelectedOrOtherWay)
+                        if (oMib.m_bCurrentStateChanged)
                         {
                             bMouseOnChanged = true;
                         }
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting.Views
                         SetInteractiveObjectToIdle(m_mibSelected);
                         if (m_mibSelected is AnnotationBase)
                         {
-                            (m_mibSelected as AnnotationBase).m_bMoveEvent = false;
+                            (m_mibSelected as AnnotationBase).m_bSelected = false;
                         }
                         m_mibSelected = null;
                         if (m_Chart.m_chartType == ActiveView.ViewXY)
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting.Views
 
             lock (m_Chart.m_updateLock)
             {
-                m_Chart.m_iAnimationRequestCounter--;
+                m_Chart.m_iUpdateCount--;
             }
 
             // A legend box that claims the event (scrolling or polygon ownership) ends processing
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.Charting.Views
                 {
                     if (bMouseOnChanged || eventType != UserInteractiveDeviceEventType.Moved)
                     {
-                        OnInvalidateRequest(this,this,0,"");
+                        OnPropertyChanged(this, this, 0, "");
                     }
                     if (mibMouseOn.Item is LegendBoxBase)
                     {
@@ -614,21 +614,21 @@ namespace ElvaRo.WPF.Charting.Views
                     {
                         if (mibMouseOnOld != mibMouseOnNew)
                         {
-                            bMouseOnChanged |= mibMouseOnOld.m_bVisualChangedWhenSelectedOrOtherWay;
+                            bMouseOnChanged |= mibMouseOnOld.m_bCurrentStateChanged;
 
                             if (mibMouseOnOld.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 SetInteractiveObjectToIdle(mibMouseOnOld);
                                 mibMouseOnOld.m_eSavedInteractionState = UserInteractiveObject.InteractionState.IdleOver;
                             }
-                            mibMouseOnOld.AfterInteractionChangeDoSomethings();
+                            mibMouseOnOld.InvokeEvent();
                             FreeDrawDataIfSeriesOrRoundItem(mibMouseOnOld);
                         }
                     }
 
                     // The undo history of an annotation is swapped only when a button press starts
                     // a resize or rotate.
-                    if (!mibMouseOnNew.AfterInteractionChangeDoSomethings() && mibMouseOnNew is AnnotationBase)
+                    if (!mibMouseOnNew.InvokeEvent() && mibMouseOnNew is AnnotationBase)
                     {
                         AnnotationBase annotation = mibMouseOnNew as AnnotationBase;
                         if (annotation != null && (annotation.m_interactionState == UserInteractiveObject.InteractionState.Resize ||
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.Charting.Views
                         }
                     }
                     mibMouseOnNew.SetProperCursor();
-                    bMouseOnChanged |= mibMouseOnNew.m_bVisualChangedWhenSelectedOrOtherWay;
+                    bMouseOnChanged |= mibMouseOnNew.m_bCurrentStateChanged;
                     if (bMouseOnChanged)
                     {
                         FreeDrawDataIfSeriesOrRoundItem(mibMouseOnNew);
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting.Views
                             LegendBoxBase lb = mibMouseOnOld as LegendBoxBase;
                             eventArguments.Handled = lb.m_bMouseEventHandled;
                         }
-                        OnInvalidateRequest(this, this, 0, "");
+                        OnPropertyChanged(this, this, 0, "");
                         return true;
                     }
                     bMouseOnChanged = true;
@@ -685,11 +685,11 @@ namespace ElvaRo.WPF.Charting.Views
                     {
                         SetInteractiveObjectToIdle(mibMouseOnOld);
                     }
-                    if (mibMouseOnOld.m_bVisualChangedWhenSelectedOrOtherWay)
+                    if (mibMouseOnOld.m_bCurrentStateChanged)
                     {
                         FreeDrawDataIfSeriesOrRoundItem(mibMouseOnOld);
                     }
-                    mibMouseOnOld.AfterInteractionChangeDoSomethings();
+                    mibMouseOnOld.InvokeEvent();
                     mibMouseOnOld.SetProperCursor();
                 }
                 else
@@ -699,12 +699,12 @@ namespace ElvaRo.WPF.Charting.Views
             // are still outstanding. It goes ahead when either counter allows it.
             if ( bMouseOnChanged && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) ) {
                 bMouseOnChanged = m_Chart.m_iUpdateCount == 0 ||
-                                m_Chart.m_iAnimationRequestCounter <= 0;
+                                m_Chart.m_iUpdateCount <= 0;
             }
 
             if (bMouseOnChanged || (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_bAnimationOn))
             {
-                OnInvalidateRequest(this,this,0,"");
+                OnPropertyChanged(this, this, 0, "");
             }
             return same;
         }
@@ -834,14 +834,14 @@ namespace ElvaRo.WPF.Charting.Views
             else if (this is View3D.View3D)
             {
                 View3D.View3D view3D = this as View3D.View3D;
-                if (view3D.m_bRotationActive)
+                if (view3D.m_bRotationInProgress)
                     SetChartCursor(MouseCursors.Rotate);
-                else if (view3D.m_MouseButtonActionLeft != UserInteractiveDeviceButtonAction3D.Zoom)
+                else if (view3D.m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None)
                 {    // Pan
-                    if (view3D.m_MouseButtonActionLeft == UserInteractiveDeviceButtonAction3D.Pan ||
-                        view3D.m_MouseButtonActionLeft == UserInteractiveDeviceButtonAction3D.PanPrimaryXY ||
-                        view3D.m_MouseButtonActionLeft == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ ||
-                        view3D.m_MouseButtonActionLeft == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
+                    if (view3D.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.Pan ||
+                        view3D.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXY ||
+                        view3D.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ ||
+                        view3D.m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
                     {
                         SetChartCursor(MouseCursors.Pan);
                     }
@@ -858,9 +858,9 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 ViewPie3D.ViewPie3D viewPie3D = this as ViewPie3D.ViewPie3D;
 
-                if (viewPie3D.m_bRotationActive)
+                if (viewPie3D.m_bRotationInProgress)
                     SetChartCursor(MouseCursors.Rotate);
-                else if (viewPie3D.m_MouseButtonActionLeft != UserInteractiveDeviceButtonAction3D.Zoom)    // Pan
+                else if (viewPie3D.m_userInteractiveDeviceAction != UserInteractiveDeviceButtonAction3D.None)    // Pan
                     SetChartCursor(MouseCursors.Pan);
                 else
                     SetChartCursor(MouseCursors.Default);
@@ -1083,7 +1083,7 @@ namespace ElvaRo.WPF.Charting.Views
                         HorizontalScrollBar horizontalScrollBar = horizontalScrollBars[i];
                         if (horizontalScrollBar.m_bUserInteraction)
                         {
-                            horizontalScrollBar.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
+                            horizontalScrollBar.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                             if (horizontalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 mibMouseOn.Item = horizontalScrollBar;
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WPF.Charting.Views
             // The vertical bar is tried only if the horizontal bar did not enter an active state.
             if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_bUserInteraction)
             {
-                legendBox.m_horizontalScrollBar.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
+                legendBox.m_horizontalScrollBar.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                 if (legendBox.m_horizontalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     mibMouseOn.Item = legendBox.m_horizontalScrollBar;
@@ -1121,7 +1121,7 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 if (legendBox.m_verticalScrollBar.m_bUserInteraction)
                 {
-                    legendBox.m_verticalScrollBar.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
+                    legendBox.m_verticalScrollBar.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                     if (legendBox.m_verticalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         mibMouseOn.Item = legendBox.m_verticalScrollBar;
@@ -1150,7 +1150,7 @@ namespace ElvaRo.WPF.Charting.Views
                         VerticalScrollBar verticalScrollBar = verticalScrollBars[i];
                         if (verticalScrollBar.m_bUserInteraction)
                         {
-                            verticalScrollBar.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
+                            verticalScrollBar.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                             if (verticalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 mibMouseOn.Item = verticalScrollBar;
@@ -1185,7 +1185,7 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 bIsOutsideGraphArea = false;
             }
-            item.DeviceButtonEvent(eventArguments, UserInteractiveDeviceEventType.Moved, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
+            item.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.Moved, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
             if (item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver ||
                 item.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
                 item.m_interactionState == UserInteractiveObject.InteractionState.Resize ||
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WPF.Charting.Views
                 {
                     if (item is AnnotationBase)
                     {
-                        if (!(item as AnnotationBase).m_bMoveEvent)
+                        if (!(item as AnnotationBase).m_bSelected)
                             mibMouseOn.Item = null;
                     }
                     else
@@ -1231,7 +1231,7 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 bIsOutsideGraphArea = false;
             }
-            item.DeviceButtonEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, DeviceButtons.AllButtons, true, bIsOutsideGraphArea, false);
+            item.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
             // The first item that leaves idle on a press becomes the hover item and the selection.
             // A band whose Y axis is hit first may take over from an earlier item. A different
             // previous selection is set to idle.
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WPF.Charting.Views
             // interactedObjectFirst lets only the first consuming item keep its state, and later
             // ones are set to idle.
             bExit = bExit || (mibMouseOn.Item == item);
-            if (item.DeviceButtonEvent(eventArguments, eventType, DeviceButtons.AllButtons, false, bIsOutsideGraphArea, false))
+            if (item.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false))
             {
                 if (!interactedObjectFirst)
                 {
@@ -1355,7 +1355,7 @@ namespace ElvaRo.WPF.Charting.Views
                 mib.m_eSavedInteractionState = mib.m_interactionState;
                 mib.m_interactionState = UserInteractiveObject.InteractionState.Idle;
             }
-            mib.m_bVisualChangedWhenSelectedOrOtherWay = true;
+            mib.m_bCurrentStateChanged = true;
 
             if (mib is AxisXYBase)
             {
@@ -1370,7 +1370,7 @@ namespace ElvaRo.WPF.Charting.Views
             }
             else if (mib is AnnotationBase)
             {
-                (mib as AnnotationBase).m_bVisualChangedWhenSelectedOrOtherWay = true;
+                (mib as AnnotationBase).m_bCurrentStateChanged = true;
             }
             else if (mib is Band)
                 (mib as Band).m_bOverYAxisFirst = false;
@@ -1390,7 +1390,7 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 UserInteractiveObject item = mibMouseOn.Item as UserInteractiveObject;
                 SetInteractiveObjectToIdle(item);
-                item.AfterInteractionChangeDoSomethings();
+                item.InvokeEvent();
                 mibMouseOn.Item = null;
             }
             m_pnLastMouseMove = new PointInt(int.MinValue, int.MinValue);
@@ -1510,7 +1510,7 @@ namespace ElvaRo.WPF.Charting.Views
 
         protected virtual void ItemListChanged(object sender, ListChangedEventArgs e)
         {
-            OnInvalidateRequest(this, sender, 0, "");
+            OnPropertyChanged(this, sender, 0, "");
         }
 
         /// <summary>
@@ -1705,7 +1705,7 @@ namespace ElvaRo.WPF.Charting.Views
                 HandleMarginsChanged();
                 // The value 512 is passed to the invalidate request as it stands. The other
                 // requests in this class pass 0.
-                OnInvalidateRequest(this,this,512,"");
+                OnPropertyChanged(this, this, 512, "");
             }
         }
 
@@ -1804,7 +1804,7 @@ namespace ElvaRo.WPF.Charting.Views
                 m_customMessages.Clear();
                 m_customMessages.Add(value);
                 m_chartMessageAdded = false;
-                OnInvalidateRequest(this,this,0,"");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
     }

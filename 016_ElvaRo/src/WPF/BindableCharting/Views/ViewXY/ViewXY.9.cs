@@ -14,6 +14,7 @@ using ElvaRo.Common;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using InternalEnums = ElvaRo.Common.InternalEnums;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {

@@ -173,7 +173,7 @@ public partial class ViewXY : View2D
    // default instance, so the property does not stay null in that state.
    if (m_autoYFit != null)
     m_autoYFit.ChangeParentChartNode(this);
-   else if (dwjyh)
+   else if (m_bReferenceValidOpenForUse)
     CreateAutoYFit();
   }
   /// <summary>Aspect ratio options.</summary>
@@ -202,7 +202,7 @@ public partial class ViewXY : View2D
    m_aspectRatio = value;
    if (m_aspectRatio != null)
     m_aspectRatio.ChangeParentChartNode(this);
-   else if (dwjyh)
+   else if (m_bReferenceValidOpenForUse)
     CreateAspectRatio();
   }
   /// <summary>Device wheel zooming.</summary>

@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using RD = global::ElvaRo.RenderingDefinitions;
+using GraphicsData = global::ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
@@ -41,61 +42,61 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal PointInt m_pointMouseZoomCurrent;
 
         [NonSerialized]
-        internal int _respositionZoom;
+        internal int natpy;
         [NonSerialized]
-        internal int _repositionPan;
+        internal int natpz;
 
         internal PointInt m_pointPanStart;
 
         internal ZoomPanOptions m_zoomPanOptions;
 
         [NonSerialized]
-        private SeriesXY.SeriesBaseXY _pointedSeries;
+        private SeriesXY.SeriesBaseXY natqa;
         [NonSerialized]
-        private RD.PointFloat _dragPointStart;
+        private RD.PointFloat natqb;
         [NonSerialized]
-        private RD.PointFloat _dragPointEnd;
+        private RD.PointFloat natqc;
         [NonSerialized]
-        private RD.PointFloat _dragPointPrevious;
+        private RD.PointFloat natqd;
         [NonSerialized]
-        private RD.PointFloat _dragPointOffset;
+        private RD.PointFloat natqe;
 
         #region Cached graph info ***********************************************
 
         [NonSerialized]
-        internal AxisY _viewportStartE;
+        internal AxisY natqf;
         [NonSerialized]
-        internal AxisX _viewportStartF;
+        internal AxisX natqg;
 
         [NonSerialized]
-        bool _repositionMove = false;
+        bool natqh = false;
         [NonSerialized]
-        bool _scrollingSeriesExist = false;
+        bool natqi = false;
 
         internal int m_iCountVisibleSeries = 0;
 
         #endregion
 
         [NonSerialized]
-        internal int _renderRound;
+        internal int natqj;
 
         [NonSerialized]
-        internal GraphicsData _graphicsDataLeft;
+        internal GraphicsData natqk;
 
         [NonSerialized]
-        internal GraphicsData _graphicsDataRight;
+        internal GraphicsData natql;
 
         [NonSerialized]
-        internal GraphicsData _graphicsDataTop;
+        internal GraphicsData natqm;
 
         [NonSerialized]
-        internal GraphicsData _graphicsDataBottom;
+        internal GraphicsData natqn;
 
         [NonSerialized]
-        internal bool _bRenderSeries = true;
+        internal bool natqo = true;
 
         [NonSerialized]
-        internal bool _bRenderAxes = true;
+        internal bool natqp = true;
 
         #region DataCursor ***************************************************
 
@@ -114,19 +115,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal List<RenderItem> _renderItemsBottom = new List<RenderItem>(50);
 
         [NonSerialized]
-        internal bool _bUpdateDataCursors;
+        internal bool natqv;
 
         [NonSerialized]
-        internal bool _bDataCursorsDirty = true;
+        internal bool natqw = true;
 
         #region GraphSegmentInfo ***********************************************
 
         [NonSerialized]
-        internal bool _bDrawGraphSegmentInfo;
+        internal bool natqx;
         [NonSerialized]
         internal GraphSegmentInfo _graphSegmentInfo;
         [NonSerialized]
-        internal float _offsetForGraphSegmentFonts = 0;
+        internal float natra = 0;
 
         #endregion
 
@@ -137,15 +138,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         [NonSerialized]
         internal RD.RectangleRD _graphRectPending;
         [NonSerialized]
-        internal RD.RectangleRD _lastGraphRect = new RD.RectangleRD(0f, 0f, -float.MaxValue, -float.MaxValue);
+        internal RD.RectangleRD natrd = new RD.RectangleRD(0f, 0f, -float.MaxValue, -float.MaxValue);
 
         #endregion
 
         [NonSerialized]
-        internal IList<SeriesXY.SeriesBaseXY> _alLineSeries;
+        internal IList<SeriesXY.SeriesBaseXY> natrf;
 
         [NonSerialized]
-        internal List<PersistentSeriesRenderingLayerBase> _alPersistentLayers = new List<PersistentSeriesRenderingLayerBase>();
+        internal List<PersistentSeriesRenderingLayerBase> natre = new List<PersistentSeriesRenderingLayerBase>();
 
         internal int m_iPaddingLeft;
         internal int m_iPaddingRight;
@@ -190,7 +191,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         #endregion
 
         [NonSerialized]
-        private Stack<List<RangeChangeInfo>> _zoomHistory = new Stack<List<RangeChangeInfo>>(10);
+        private Stack<List<RangeChangeInfo>> natqz = new Stack<List<RangeChangeInfo>>(10);
 
         #region Map ***************************************************
 
@@ -198,10 +199,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal AutoLabelLocator m_autoLabelLocator;
 
         [NonSerialized]
-        internal Maps.MapItem[][] _mapItemsByLayer;
+        internal Maps.MapItem[][] natrm;
 
         [NonSerialized]
-        internal Maps.Line[][] _mapLinesByLayer;
+        internal Maps.Line[][] natrn;
 
         #endregion Map ***************************************************
 
@@ -346,7 +347,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // The persistent rendering layers are reset to an empty list, which drops any layers
             // that existed before this call.
-            _alPersistentLayers = new List<PersistentSeriesRenderingLayerBase>();
+            natre = new List<PersistentSeriesRenderingLayerBase>();
         }
 
         internal override void UpdateNodeState()

@@ -2,6 +2,7 @@ using ElvaRo;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Extensions;
+using ElvaRo.Common.InternalExtensions;
 using static ElvaRo.WPF.Charting.Views.View2D;
 using ElvaRo.WPF.Charting.Views.View3D;
 using SharpDX;
@@ -511,7 +512,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             this.m_eProjection = value;
             Init_projMatrix();
             // Invalidate:
-            EmitEvent(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
         /// <summary>
         /// Sets minimum view distance.
@@ -528,7 +529,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
             // Invalidate:
-            EmitEvent(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
         /// <summary>
         /// Sets view distance.
@@ -548,7 +549,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // distance.
             Init_viewMatrix_and_perspectiveMatrices();
             // Invalidate:
-            EmitEvent(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
         private void SetFOV(double value)
         {
@@ -564,7 +565,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_dFovAngle = value;
             Init_projMatrix();
             // Invalidate:
-            EmitEvent(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
         /// <summary>
         /// Sets orientation mode.
@@ -578,7 +579,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_eOrientationMode = value;
                 LockPointerDeviceHorizRotationAxis();
                 Init_viewMatrix();
-                EmitEvent(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }        
         /// <summary>
@@ -595,7 +596,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             viewPerspMatrix = viewMatrix * projMatrix;
 
-            EmitEvent(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
 
         #region Camera angle setter.
@@ -608,7 +609,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // Get view parameters:
             InitCameraView_Predefined(predefinedCamera);
             // Invalidate:
-            EmitEvent(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -846,9 +847,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // reads the axis from viewMatrix.
             Init_viewMatrix();
             LockPointerDeviceHorizRotationAxis();
-            // Rotation changes carry ApplicationDataChanged explicitly; EmitEvent adds it to every
-            // event anyway.
-            EmitEvent(this, this, ApplicationDataChanged, "");
+            // Rotation changes carry ApplicationDataChanged explicitly.
+            OnPropertyChanged(this, this, ApplicationDataChanged, "");
         }
 
         /// <summary>
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 case OrientationModes.ZXY_Extrinsic:
                     // Derived from the current view matrix, so viewMatrix must already reflect the
                     // angles.
-                    Vector3 devicePointerHorizRot = MathRoutines.ZXY_Extrinsic_rotationPerformedToAxis(camMat.Column2.Normalized());
+                    Vector3 devicePointerHorizRot = MathRoutines.ZXY_Extrinsic_rotationPerformedToAxis(camMat.Column2.ToNormalVector3());
                     devicePointerHorizRotationAxis = devicePointerHorizRot;
                     break;
                 // Any other mode leaves the previously locked axis in place.
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // In a SharpDX look-at matrix the first three entries of Column1 are the camera right
             // axis, so vertical pointer motion tilts about it.
             Vector3 vertRotationAxis = (Vector3)camMat.Column1;
-            Vector3 eyeOffset = camMat.Column3.Normalized() * (float)m_dViewDistance;
+            Vector3 eyeOffset = camMat.Column3.ToNormalVector3() * (float)m_dViewDistance;
             Vector3 upVector = (Vector3)camMat.Column2;
             m_target.Apply();
             Quaternion vertRotation = Quaternion.RotationAxis(vertRotationAxis, vertAngle);
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // A zero up vector means the caller left it out. XYZ_Mixed then uses the locked
                 // pointer axis, and other modes keep the current up column.
-                upVector = m_eOrientationMode == OrientationModes.XYZ_Mixed ? devicePointerHorizRotationAxis : viewMatrix.Column2.Normalized();
+                upVector = m_eOrientationMode == OrientationModes.XYZ_Mixed ? devicePointerHorizRotationAxis : viewMatrix.Column2.ToNormalVector3();
             }
 
             double[] returnRotations = MathRoutines.AxesToAngles(m_eOrientationMode, viewDirection3DVector, upVector);            
@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 Init_projMatrix();
             }
-            EmitEvent(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
             return retVal;
         }
 
@@ -1689,7 +1689,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // SetTarget already rebuilds the view matrix; this adds the notification.
                 SetTarget(value);
-                EmitEvent(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
 

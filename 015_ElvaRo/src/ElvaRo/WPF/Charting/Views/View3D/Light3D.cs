@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 bool v = (bool)e.NewValue;            
                 if (t.m_bEnabled == v) return;
                 t.m_bEnabled = v;
-                t.InvalidateInt(InvalidateChartFlags.Default,null);
+                t.SetProperty(0u, null);
               }));
 
         // light type directional/spot
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   LightType v = (LightType)e.NewValue;
                   if (t.m_type == v) return;
                   t.m_type = v;
-                  t.InvalidateInt(InvalidateChartFlags.Default, null);
+                  t.SetProperty(0u, null);
               }));
 
         // amb color
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   // colour change together. The early-return test above only looks at the WPF
                   // colour.
                   ChartTools.SetColorUI(ref t.m_ambientColorUI,v,ref t.m_ARGBamb);            
-                  t.InvalidateInt(InvalidateChartFlags.Default, null); ;
+                  t.SetProperty(0u, null); ;
               }));
 
         // diffuse color
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   Color v = (Color)e.NewValue;
                   if (t.m_diffuseColorUI == v) return;
                   ChartTools.SetColorUI(ref t.m_diffuseColorUI, v, ref t.m_ARGBdiff);            
-                  t.InvalidateInt(InvalidateChartFlags.Default, null);
+                  t.SetProperty(0u, null);
               }));
 
         // specular color
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   Color v = (Color)e.NewValue;
                   if (t.m_specularColorUI == v) return;
                   ChartTools.SetColorUI(ref t.m_specularColorUI, v, ref t.m_ARGBspec);
-                  t.InvalidateInt(InvalidateChartFlags.Default, null);
+                  t.SetProperty(0u, null);
               }));
 
         // dir light target
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   // neither disposed nor created again.
                   if (t.m_target == v) return;                  
                   t.TargetInt(v);
-                  t.InvalidateInt(InvalidateChartFlags.Default, null);
+                  t.SetProperty(0u, null);
               }));
 
         // light location
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   // SetCurrentValue ends here.
                   if (t.m_location == v) return;                  
                   t.LocationInt(v);
-                  t.InvalidateInt(InvalidateChartFlags.Default, null);
+                  t.SetProperty(0u, null);
               }));
 
         // location from camera
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   bool v = (bool)e.NewValue;
                   if (t.m_bLocationFromCamera == v) return;
                   t.m_bLocationFromCamera = v;
-                  t.InvalidateInt(InvalidateChartFlags.Default, null);
+                  t.SetProperty(0u, null);
               }));
 
         
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 double v = (double)e.NewValue;
                 if (t.m_dAttn0 == v) return;                
                 t.m_dAttn0 = v;
-                t.InvalidateInt(InvalidateChartFlags.Default, null);
+                t.SetProperty(0u, null);
             },
             ( (t, v) =>
                 {
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 double v = (double)e.NewValue;
                 if (t.m_dAttn1 == v) return;
                 t.m_dAttn1 = v;
-                t.InvalidateInt(InvalidateChartFlags.Default, null);
+                t.SetProperty(0u, null);
             },
             ((t, v) =>
                {
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 double v = (double)e.NewValue;
                 if (t.m_dAttn2 == v) return;                                
                 t.m_dAttn2 = v;
-                t.InvalidateInt(InvalidateChartFlags.Default, null);
+                t.SetProperty(0u, null);
             },
             ((t, v) =>
                {
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (m_target != null)
             {
-                m_target.CopyDataFromParentChartNode(this);
+                m_target.SetNewParent(this);
             }
             else InitTarget();
         }
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_location = newValue;
             if (m_location != null)
             {
-                m_location.CopyDataFromParentChartNode(this);
+                m_location.SetNewParent(this);
             }
             else InitLocation();
         }
@@ -437,9 +437,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // changed.
             bool updated = base.SetNewParent(parentNode);
             if (m_target != null)
-                updated |= m_target.CopyDataFromParentChartNode(this);
+                updated |= m_target.SetNewParent(this);
             if (m_location != null)
-                updated |= m_location.CopyDataFromParentChartNode(this);
+                updated |= m_location.SetNewParent(this);
             return updated;
         }
 

@@ -630,11 +630,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // since the last pass is matched by its current axes.
                     if (surfaceGridSeries3D != null)
                     {
-                        surfaceGridSeries3D.SetAxes(this);
+                        surfaceGridSeries3D.UpdateAxisReferences();
                     }
                     if (surfaceGridSeries3D.m_axisX == null || surfaceGridSeries3D.m_axisY == null || surfaceGridSeries3D.m_axisZ == null)
                     {
-                        surfaceGridSeries3D.ResetMemoizers();
+                        surfaceGridSeries3D.UpdateAxisReferences();
                     }
 
                     // A series is added once even if the same axis object is used for more than
@@ -652,11 +652,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (surfaceMeshSeries3D != null)
                     {
-                        surfaceMeshSeries3D.SetAxes(this);
+                        surfaceMeshSeries3D.UpdateAxisReferences();
                     }
                     if (surfaceMeshSeries3D.m_axisX == null || surfaceMeshSeries3D.m_axisY == null || surfaceMeshSeries3D.m_axisZ == null)
                     {
-                        surfaceMeshSeries3D.ResetMemoizers();
+                        surfaceMeshSeries3D.UpdateAxisReferences();
                     }
 
                     if (surfaceMeshSeries3D.m_axisX == axis || surfaceMeshSeries3D.m_axisY == axis || surfaceMeshSeries3D.m_axisZ == axis)
@@ -672,11 +672,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (waterfallSeries3D != null)
                     {
-                        waterfallSeries3D.SetAxes(this);
+                        waterfallSeries3D.UpdateAxisReferences();
                     }
                     if (waterfallSeries3D.m_axisX == null || waterfallSeries3D.m_axisY == null || waterfallSeries3D.m_axisZ == null)
                     {
-                        waterfallSeries3D.ResetMemoizers();
+                        waterfallSeries3D.UpdateAxisReferences();
                     }
 
                     if (waterfallSeries3D.m_axisX == axis || waterfallSeries3D.m_axisY == axis || waterfallSeries3D.m_axisZ == axis)
@@ -692,11 +692,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (pointLineSeries3D != null)
                     {
-                        pointLineSeries3D.SetAxes(this);
+                        pointLineSeries3D.UpdateAxisReferences();
                     }
                     if (pointLineSeries3D.m_axisX == null || pointLineSeries3D.m_axisY == null || pointLineSeries3D.m_axisZ == null)
                     {
-                        pointLineSeries3D.ResetMemoizers();
+                        pointLineSeries3D.UpdateAxisReferences();
                     }
 
                     if (pointLineSeries3D.m_axisX == axis || pointLineSeries3D.m_axisY == axis || pointLineSeries3D.m_axisZ == axis)
@@ -712,11 +712,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (barSeries3D != null)
                     {
-                        barSeries3D.SetAxes(this);
+                        barSeries3D.UpdateAxisReferences();
                     }
                     if (barSeries3D.m_axisX == null || barSeries3D.m_axisY == null || barSeries3D.m_axisZ == null)
                     {
-                        barSeries3D.ResetMemoizers();
+                        barSeries3D.UpdateAxisReferences();
                     }
 
                     if (barSeries3D.m_axisX == axis || barSeries3D.m_axisY == axis || barSeries3D.m_axisZ == axis)
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
                     {
-                        series.SetAxes(this);
+                        series.UpdateAxisReferences();
                     }
 
                     if (series.m_axisX == axis || series.m_axisY == axis || series.m_axisZ == axis)
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (ann.m_axisX == null || ann.m_axisY == null || ann.m_zAxis == null)
                     {
-                        ann.SetAxes(this);
+                        ann.UpdateAxesFromOwner();
                     }
 
                     if (ann.m_axisX == axis || ann.m_axisY == axis || ann.m_zAxis == axis)
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // vector, not an exception.
             if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
             {
-                series.ResetMemoizers();
+                series.UpdateAxisReferences();
             }
             if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
             {
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // all three axes set.
             if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
             {
-                series.ResetMemoizers();
+                series.UpdateAxisReferences();
             }
 
             return new PointDouble3D(
@@ -826,9 +826,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
 
             return new PointDouble3D(
-                polygon.m_axisXUsed.ConvertValueToPosition(pointF.X, m_dimensions.m_dWidth),
-                polygon.m_axisYUsed.ConvertValueToPosition(pointF.Y, m_dimensions.m_dHeight),
-                polygon.m_axisZUsed.ConvertValueToPosition(pointF.Z, m_dimensions.m_dDepth)
+                polygon.m_axisXUsed.ValueToCoordinate(pointF.X, m_dimensions.m_dWidth),
+                polygon.m_axisYUsed.ValueToCoordinate(pointF.Y, m_dimensions.m_dHeight),
+                polygon.m_axisZUsed.ValueToCoordinate(pointF.Z, m_dimensions.m_dDepth)
                 );
         }
 
@@ -880,7 +880,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // get axes
             if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
             {
-                series.ResetMemoizers();
+                series.UpdateAxisReferences();
             }
             memoization.m_resultData = new CoordXYZ[count];
             memoization.m_xAxis = (AxisX3D)series.m_axisX;

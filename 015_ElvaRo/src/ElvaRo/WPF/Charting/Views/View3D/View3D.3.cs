@@ -86,14 +86,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				series.PollAnalyses();
 			}
 
-			ElvaRo.RenderingDefinitions.RectangleRD chartArea = ChartAreaRect;
+			ElvaRo.RenderingDefinitions.RectangleRD chartArea = graphArea;
 			float viewWidth = chartArea.Width;
 			float viewHeight = chartArea.Height;
 
 			SharpDX.Vector3 point3DScaled = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(
 				series.m_axisX.ValueToCoordinate(x, m_dimensions.m_dWidth),
 				series.m_axisY.ValueToCoordinate(y, m_dimensions.m_dHeight),
-				series.m_axisZ.ValueToCoordinate(z, m_dimensions.m_dDepth)), m_camera.m_world);
+				series.m_axisZ.ValueToCoordinate(z, m_dimensions.m_dDepth)), m_camera.viewPerspMatrix);
 
 			//Convert the scaled coordinates to screen coordinates.
 			return new PointInt(MathRoutines.RoundToInt((viewWidth / 2) * point3DScaled.X + viewWidth / 2 + m_iMarginLeft), MathRoutines.RoundToInt(viewHeight / 2 + m_iMarginTop - point3DScaled.Y * viewHeight / 2));
@@ -118,13 +118,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				ZAxis = m_ZAxisSecondary3D;
 			}
 
-			ElvaRo.RenderingDefinitions.RectangleRD chartArea = ChartAreaRect;
+			ElvaRo.RenderingDefinitions.RectangleRD chartArea = graphArea;
 			float viewWidth = chartArea.Width;
 			float viewHeight = chartArea.Height;
 			float viewLeft = chartArea.Left;
 			float viewTop = chartArea.Top;
 
-			SharpDX.Vector3 point3DScaled = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(XAxis.ValueToCoordinate(xAxisValue, m_dimensions.m_dWidth), YAxis.ValueToCoordinate(yAxisValue, m_dimensions.m_dHeight), ZAxis.ValueToCoordinate(zAxisValue, m_dimensions.m_dDepth)), m_camera.m_world);
+			SharpDX.Vector3 point3DScaled = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(XAxis.ValueToCoordinate(xAxisValue, m_dimensions.m_dWidth), YAxis.ValueToCoordinate(yAxisValue, m_dimensions.m_dHeight), ZAxis.ValueToCoordinate(zAxisValue, m_dimensions.m_dDepth)), m_camera.viewPerspMatrix);
 			// This is the same mapping as for series values, but it is offset by the chart area's
 			// left and top edges instead of the margins.
 			return new PointInt(MathRoutines.RoundToInt((viewWidth / 2) * point3DScaled.X + viewWidth / 2 + viewLeft), MathRoutines.RoundToInt(viewHeight / 2 + viewTop - point3DScaled.Y * viewHeight / 2));
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			int pointCount = points.Count;
 			generic.screenPoints = new PointInt[pointCount];
 
-			ElvaRo.RenderingDefinitions.RectangleRD chartArea = ChartAreaRect;
+			ElvaRo.RenderingDefinitions.RectangleRD chartArea = graphArea;
 			generic.viewWidth = chartArea.Width;
 			generic.viewHeight = chartArea.Height;
 			generic.viewLeft = chartArea.Left;
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// All view state is copied into the worker object before the parallel loop, so each
 			// iteration reads fixed values and writes only its own index.
-			generic.m_world = m_camera.m_world;
+			generic.m_world = m_camera.viewPerspMatrix;
 
 			Parallel.For(0, pointCount, ParallelRuntime.Options, generic.Func);
 
@@ -308,13 +308,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			int pointCount = generic.coordsW.Length;
 			generic.screenPoints = new PointInt[pointCount];
 
-			ElvaRo.RenderingDefinitions.RectangleRD chartArea = ChartAreaRect;
+			ElvaRo.RenderingDefinitions.RectangleRD chartArea = graphArea;
 			generic.viewWidth = chartArea.Width;
 			generic.viewHeight = chartArea.Height;
 			generic.viewLeft = chartArea.Left;
 			generic.viewTop = chartArea.Top;
 
-			generic.m_world = m_camera.m_world;
+			generic.m_world = m_camera.viewPerspMatrix;
 
 			Parallel.For(0, pointCount, ParallelRuntime.Options, generic.Func);
 
@@ -333,13 +333,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			int pointCount = generic.coordsW.Length;
 			generic.screenPoints = new PointWithIndex[pointCount];
 
-			ElvaRo.RenderingDefinitions.RectangleRD chartArea = ChartAreaRect;
+			ElvaRo.RenderingDefinitions.RectangleRD chartArea = graphArea;
 			generic.viewWidth = chartArea.Width;
 			generic.viewHeight = chartArea.Height;
 			generic.viewLeft = chartArea.Left;
 			generic.viewTop = chartArea.Top;
 
-			generic.m_world = m_camera.m_world;
+			generic.m_world = m_camera.viewPerspMatrix;
 
 			Parallel.For(0, pointCount, ParallelRuntime.Options, generic.Func);
 

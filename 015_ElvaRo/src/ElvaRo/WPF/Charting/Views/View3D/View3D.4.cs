@@ -592,8 +592,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (itemToHandle != null && (HandleDeviceMoveAction(eventArguments, eventType, itemToHandle, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)))
 			{
 				// A hover that moves to a new object idles the one recorded in rblom.
-				if (rblom != null && rblom != itemToHandle as UserInteractiveObject)
-					SetInteractiveObjectToIdle(rblom as UserInteractiveObject);
+				if (m_mibMouseOnPrevious != null && m_mibMouseOnPrevious != itemToHandle as UserInteractiveObject)
+					SetInteractiveObjectToIdle(m_mibMouseOnPrevious as UserInteractiveObject);
 				return true;
 			}
 

@@ -305,8 +305,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 if (m_legendBox3D != null && m_legendBox3D.m_bVisible)
                 {
-                    rbrjq();
-                    rbrjr();
+                    FreeAllLegendBoxIconData();
+                    PendingFreeLegendBoxIconData();
                 }
                 FreeAllSeriesDrawData(false);
                 m_listPreviousSeriesCount = iSeriesCount;
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             float pYHalf = (float)( m_dimensions.m_dHeight / 2.0 );
             float pZHalf = (float)( m_dimensions.m_dDepth / 2.0 );
 
-            ElvaRo.RenderingDefinitions.Plane3D pZP = ElvaRo.RenderingDefinitions.Plane3D.rbgui;
+            ElvaRo.RenderingDefinitions.Plane3D pZP = ElvaRo.RenderingDefinitions.Plane3D.XY;
 
             // Both the horizontal and the vertical movement must reach the threshold. A drag that
             // falls short in either direction draws nothing. Example: with a threshold of 10, 10,
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if( m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomXZ )
             {
-                pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
+                pZP = ElvaRo.RenderingDefinitions.Plane3D.XZ;
 
                 Vector3 rSP;
                 if( IntersectXZPlane( ref rbmot, out rSP ) )
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if( m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomYZ )
             {
-                pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
+                pZP = ElvaRo.RenderingDefinitions.Plane3D.YZ;
 
                 Vector3 rSP;
                 if( IntersectYZPlane( ref rbmot, out rSP ) )
@@ -800,9 +800,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 Vector3 rSP;
 
                 if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ && IntersectXZPlane( ref rbmot, out rSP ) )
-                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.XZ;
                 else if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY && IntersectXYPlane( ref rbmot, out rSP ) )
-                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbgui;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.XY;
                 else
                     return;
 
@@ -834,9 +834,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 Vector3 rSP;
 
                 if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY && IntersectXYPlane( ref rbmot, out rSP ) )
-                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbgui;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.XY;
                 else if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ && IntersectYZPlane( ref rbmot, out rSP ) )
-                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.YZ;
                 else
                     return;
 
@@ -867,9 +867,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 Vector3 rSP;
 
                 if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ && IntersectXZPlane( ref rbmot, out rSP ) )
-                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguj;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.XZ;
                 else if( m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ && IntersectYZPlane( ref rbmot, out rSP ) )
-                    pZP = ElvaRo.RenderingDefinitions.Plane3D.rbguk;
+                    pZP = ElvaRo.RenderingDefinitions.Plane3D.YZ;
                 else
                     return;
 
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
                                  (m_zoomPanOptions.rbnac.rbhbh()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
-                                 (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.rbkpf,
+                                 (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iColorCached,
                                  pZP );
             }
             else
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
                                  (m_zoomPanOptions.rbnac.rbhbh()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
-                                 (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.rbkpf,
+                                 (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iColorCached,
                                  pZP );
             }
         }

@@ -407,10 +407,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 if (UpdateViewItemCount())
                 {
-                    rbrjq();
+                    FreeAllLegendBoxIconData();
                     // The rbrjq and rbrjr calls run only when UpdateViewItemCount() returns true, and they run
                     // before any entry is measured.
-                    rbrjr();
+                    PendingFreeLegendBoxIconData();
                 }
 
                 legendBoxLayoutInfo.RowCount = 1;
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // The title width is reset to the base width rbkxe before each entry, so
                         // only the last measured entry's width is kept after the loop.
                         titleCalculator = (int)legendBoxLayoutInfo.Scale;
-                        LightningChart.rbjqv(legendBox, context, legendBoxLayoutInfo.HasSeriesTitles, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                        LightningChart.PrerenderLegendBox(legendBox, context, legendBoxLayoutInfo.HasSeriesTitles, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
                                     ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceRangeAnnouncementLength,
                                     series, ref announcementRectangleRD);
                     }
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         // Unlike the horizontal branch, nMaxSurfaceUnitsLength is passed in both
                         // of the last two length slots here.
-                        LightningChart.rbjqv(legendBox, context, legendBoxLayoutInfo.HasSeriesTitles, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                        LightningChart.PrerenderLegendBox(legendBox, context, legendBoxLayoutInfo.HasSeriesTitles, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
                                              ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceUnitsLength,
                                              series, ref announcementRectangleRD);
 

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       bool ret = base.SetNewParent(sender);
       if (m_listAxesPolar != null)
         foreach (AxisPolar axis in m_listAxesPolar)
-          ret |= axis.HandleViewLayoutChanged(this);
+          ret |= axis.SetNewParent(this);
 
       // The count check runs only when the list exists. After an axis is added or removed,
       // CheckAxisCountState re-spreads the placements and resyncs m_iAxisCount, so later layout
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             ap.FreeDrawData(BadType.BadData);
 
       //Free axis markers data
-      List<RoundItemBase> list = GetAllAxisableObjects();
+      List<RoundItemBase> list = GetRoundItems();
       if (list != null)
         foreach (RoundItemBase roundAxisObject in list)
           if (roundAxisObject.m_axis == axis)
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           {
             // The current view center is copied into each axis before its hit test, because the
             // test uses pixel distances from that center.
-            m_listAxesPolar[iAxisIndex].m_centerPoint = m_pfCenterPx;
+            m_listAxesPolar[iAxisIndex].m_centerPoint = DrawingCenter;
             UserInteractiveObject userInteractive = m_listAxesPolar[iAxisIndex];
             HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, userInteractive);
           }
@@ -398,19 +398,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             for (int iAxisIndex = nAxes - 1; 0 <= iAxisIndex; iAxisIndex--)
             {
               AxisPolar axis = m_listAxesPolar[iAxisIndex];
-              axis.m_centerPoint = m_pfCenterPx;
-              axis.OnDeviceButtonClick(
-                eventArguments, eventType, ChartDragEventType.Unknown,
+              axis.m_centerPoint = DrawingCenter;
+              axis.InteractiveDeviceStateChanged(
+                eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown,
                 false, bIsOutsideGraphArea, false);
 
               // An axis counts as clicked only if it reports an interaction and the pointer was
               // not outside it. The handled object is recorded so that deeper objects, which were
               // never tested, can have their state cleared later.
-              if (MouseOverStates.None != axis.m_mouseInteractionState && AxisRoundBase.LocationState.Outside != axis.m_mouseOverState)
+              if (UserInteractiveObject.InteractionState.Idle != axis.m_interactionState && AxisRoundBase.MouseOverState.None != axis.m_mouseOverState)
               {
                 // Mark this because deeper axes and series are not validated
                 // and we must clear those values later.
-                m_mouseState.m_handledObject = axis;
+                mibMouseOn.Item = axis;
                 return true;
               }
             }
@@ -424,15 +424,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             {
               PointLineSeriesPolar series = m_listPolarLineSeries[iSeriesIndex];
 
-              series.OnDeviceButtonClick(
-                eventArguments, eventType, ChartDragEventType.Unknown,
+              series.InteractiveDeviceStateChanged(
+                eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown,
                 false, bIsOutsideGraphArea, false);
 
-              if (MouseOverStates.None != series.m_mouseInteractionState)
+              if (UserInteractiveObject.InteractionState.Idle != series.m_interactionState)
               {
                 // Mark this because deeper axes and series are not validated
                 // and we must clear those values later.
-                m_mouseState.m_handledObject = series;
+                mibMouseOn.Item = series;
                 return true;
               }
             }
@@ -443,15 +443,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             for (int iSeriesIndex = nAreaSeries - 1; 0 <= iSeriesIndex; iSeriesIndex--)
             {
               AreaSeriesPolar series = m_listAreaSeriesPolar[iSeriesIndex];
-              series.OnDeviceButtonClick(
-                eventArguments, eventType, ChartDragEventType.Unknown,
+              series.InteractiveDeviceStateChanged(
+                eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown,
                 false, bIsOutsideGraphArea, false);
 
-              if (MouseOverStates.None != series.m_mouseInteractionState)
+              if (UserInteractiveObject.InteractionState.Idle != series.m_interactionState)
               {
                 // Mark this because deeper axes and series are not validated
                 // and we must clear those values later.
-                m_mouseState.m_handledObject = series;
+                mibMouseOn.Item = series;
                 return true;
               }
             }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           for (int iAxisIndex = m_listAxesPolar.Count - 1; 0 <= iAxisIndex; iAxisIndex--)
           {
             AxisPolarBase axis = m_listAxesPolar[iAxisIndex];
-            axis.m_centerPoint = m_pfCenterPx;
+            axis.m_centerPoint = DrawingCenter;
             // The object that is already handled is skipped, so the move is not passed to it a
             // second time.
             if (axis!= mibHandled && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, axis))
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     {
       if (m_listAxesPolar != null)
       {
-        ElvaRo.RenderingDefinitions.PointFloat center = m_pfCenterPx;
+        ElvaRo.RenderingDefinitions.PointFloat center = DrawingCenter;
         double diameter = m_fDiameterNaturalPx * m_dZoomScale;
         double _currentZoomedDiameter = m_fDiameterNaturalPx * m_dZoomScale;
 
@@ -715,13 +715,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       }
       // The center is captured before the base call. The base may move it, and in that case every
       // axis center is updated below.
-      ElvaRo.RenderingDefinitions.PointFloat center1 = m_pfCenterPx;
+      ElvaRo.RenderingDefinitions.PointFloat center1 = DrawingCenter;
 
       base.HandleViewChanged();
 
-      if (center1 != m_pfCenterPx && m_listAxesPolar!=null)
+      if (center1 != DrawingCenter && m_listAxesPolar!=null)
         foreach (AxisPolar axis in m_listAxesPolar)
-          axis.m_centerPoint = m_pfCenterPx;
+          axis.m_centerPoint = DrawingCenter;
 
       // Series data is invalidated after every view change, because the polar-to-pixel mapping
       // depends on the radii and center just recalculated.
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
       LegendBoxPolar lb = m_legendBox as LegendBoxPolar;
 
-      var seriesList = GetAllAxisableObjects();
+      var seriesList = GetRoundItems();
 
       int maxHeight = 0;
 
@@ -1192,7 +1192,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 // non-palette item sets the column width.
                 extraWidth += (int)textSize.Width + 4; //gap to text;
                 if (lb.m_bShowCheckboxes)
-                  extraWidth += lb.m_iCheckboxXDim + 4;
+                  extraWidth += lb.m_iCheckBoxSize + 4;
                 if (lb.m_bShowIcons)
                   extraWidth += lb.m_iIconWidth + 4;
 
@@ -1212,7 +1212,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
               int extraWidth = 4; //left border integer
               extraWidth += (int) textSize.Width;
               if (lb.m_bShowCheckboxes)
-                extraWidth += lb.m_iCheckboxXDim + 4;
+                extraWidth += lb.m_iCheckBoxSize + 4;
               if (lb.m_bShowIcons)
                 extraWidth += lb.m_iIconWidth + 4;
 
@@ -1240,7 +1240,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
 
         viewLayout.CanvasWidth = Math.Max(viewLayout.CanvasWidth, (int)viewLayout.MaxColumnCountByInfo);
-        viewLayout.CanvasWidth = Math.Max(viewLayout.CanvasWidth, viewLayout.MaxCatTitleWidth + lb.m_iCheckboxXDim);
+        viewLayout.CanvasWidth = Math.Max(viewLayout.CanvasWidth, viewLayout.MaxCatTitleWidth + lb.m_iCheckBoxSize);
 
         //fit items to columns
         viewLayout.ItemsPerColRow = (int)((float)allItemsHeight / (float)viewLayout.CanvasHeight);
@@ -1335,7 +1335,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             m_listAxesPolar.Add(new AxisPolar(this));
 
           foreach (AxisPolar axis in m_listAxesPolar)
-            axis.HandleViewLayoutChanged(this);
+            axis.SetNewParent(this);
         }
         else
         {

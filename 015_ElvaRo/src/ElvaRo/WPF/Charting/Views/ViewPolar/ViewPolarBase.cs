@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listSectors.Count != m_iPreviousTimerSectorCount)
                 {
                     FreeAllSeriesDrawData(false);
-                    if (m_legendBox != null && m_legendBox.m_bVisible) rbrjq();
+                    if (m_legendBox != null && m_legendBox.m_bVisible) FreeAllLegendBoxIconData();
                     m_iPreviousTimerSectorCount = m_listSectors.Count;
                 }
             if (m_listEventMarkers != null)

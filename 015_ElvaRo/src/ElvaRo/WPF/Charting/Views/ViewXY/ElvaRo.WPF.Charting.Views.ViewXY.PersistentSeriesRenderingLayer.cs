@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             m_fAlphaFactor = (float)factor;
 
             // Stores the factor but does no work while the chart is not in the state rblti needs.
-            if (rbemg != null && rbemg.rbjac != LanneRen.dkalw.rbkes)
+            if (rbemg != null && rbemg.rbjac != LanneRen.DeviceState.DeviceAvailable)
             {
                 return;
             }

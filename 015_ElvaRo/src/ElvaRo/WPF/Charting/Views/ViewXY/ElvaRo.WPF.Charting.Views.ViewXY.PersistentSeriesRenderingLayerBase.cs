@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Returns NoRenderingDevice without drawing when the chart is not in the needed device
             // state.
-            if (rbemg != null && rbemg.rbjac != LanneRen.dkalw.rbkes)
+            if (rbemg != null && rbemg.rbjac != LanneRen.DeviceState.DeviceAvailable)
                 return PersistentRenderingResult.NoRenderingDevice;
 
             PersistentRenderingResult returnValue = PersistentRenderingResult.Ok;

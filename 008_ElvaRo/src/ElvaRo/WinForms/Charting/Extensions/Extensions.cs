@@ -1,0 +1,29 @@
+// Written from its callers (ChartExtensions, InternalExtensions, AxisRoundBase, SmithGridLine, Views):
+// declared nowhere in this part; angle and DIP conversions, the DIP ones on the core's DPI factors.
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+
+namespace ElvaRo.WinForms.Charting.Extensions
+{
+    internal static class Extensions
+    {
+        internal static double RadToDeg(double rad)
+        {
+            return ChartExtensions.RadToDeg(rad);
+        }
+
+        internal static double DegToRad(double deg)
+        {
+            return ChartExtensions.DegToRad(deg);
+        }
+
+        internal static float PxToDip(float px, bool useXDirection = true)
+        {
+            return DpiHelper.PxToDip(px, useXDirection);
+        }
+
+        internal static float DipToPx(float dip, bool useXDirection = true)
+        {
+            return DpiHelper.DipToPx(dip, useXDirection);
+        }
+    }
+}
