@@ -337,17 +337,17 @@ internal class taweo
         }
         // The persistent layer list may be null before the first render; an empty list lets the
         // loops below run without null checks.
-        if (((object)view.rblur) == null)
+        if (((object)view.m_listPersistentRenderingLayers) == null)
         {
-            view.rblur = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>();
+            view.m_listPersistentRenderingLayers = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>();
         }
         // Copies the intensity series and the persistent layers into one list. The same list is
         // handed to the renderer in PositionLegendBox, so both passes must build it in the same
         // order.
         System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase> intensitySeries = new System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase>(view.rblvx(index));
-        System.Collections.Generic.List<object> scaleItems = new System.Collections.Generic.List<object>(intensitySeries.Count + view.rblur.Count);
+        System.Collections.Generic.List<object> scaleItems = new System.Collections.Generic.List<object>(intensitySeries.Count + view.m_listPersistentRenderingLayers.Count);
         scaleItems.AddRange(intensitySeries);
-        scaleItems.AddRange(view.rblur.ToArray());
+        scaleItems.AddRange(view.m_listPersistentRenderingLayers.ToArray());
         int layerCount = 0;
         // The colour scale is drawn only if the box has a visible intensity-scale setting and
         // there is at least one intensity series or persistent layer to show.
@@ -611,14 +611,14 @@ internal class taweo
         global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
         _ = legendBoxXY.m_fontUnitsText;
         _ = legendBoxXY.m_fontValueText;
-        if (((object)view.rblur) == null)
+        if (((object)view.m_listPersistentRenderingLayers) == null)
         {
-            view.rblur = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>();
+            view.m_listPersistentRenderingLayers = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>();
         }
         System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase> intensitySeries = new System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase>(view.rblvx(index));
-        System.Collections.Generic.List<object> scaleItems = new System.Collections.Generic.List<object>(intensitySeries.Count + view.rblur.Count);
+        System.Collections.Generic.List<object> scaleItems = new System.Collections.Generic.List<object>(intensitySeries.Count + view.m_listPersistentRenderingLayers.Count);
         scaleItems.AddRange(intensitySeries);
-        scaleItems.AddRange(view.rblur.ToArray());
+        scaleItems.AddRange(view.m_listPersistentRenderingLayers.ToArray());
         view.m_bApplyZIndex = applyZIndex;
         int x = 0;
         int y = 0;
@@ -944,7 +944,7 @@ internal class taweo
                     }
                 }
             }
-            foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase layerBase in viewXY.rblur)
+            foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase layerBase in viewXY.m_listPersistentRenderingLayers)
             {
                 ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer = layerBase as ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer;
                 if (intensityLayer != null && intensityLayer.m_bShowTextInLegendBox)
@@ -990,7 +990,7 @@ internal class taweo
                     maxWidth = entryWidth;
                 }
             }
-            foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase layerBase in viewXY.rblur)
+            foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase layerBase in viewXY.m_listPersistentRenderingLayers)
             {
                 if (layerBase is ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer && intensityLayer.m_bShowTextInLegendBox)
                 {
@@ -1128,7 +1128,7 @@ internal class taweo
                     maxWidth = entryWidth;
                 }
             }
-            foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase layerBase in viewXY.rblur)
+            foreach (ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase layerBase in viewXY.m_listPersistentRenderingLayers)
             {
                 if (!(layerBase is ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer))
                 {

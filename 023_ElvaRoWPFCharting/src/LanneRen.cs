@@ -67,23 +67,23 @@ namespace ElvaRo.WPF.Charting
             switch (m_chartType)
             {
                 case ActiveView.ViewXY:
-                    m_viewXY.rjxkk(eventArgs, eventArgs.EventType, this);
+                    m_viewXY.HandleDeviceEvent(eventArgs, eventArgs.EventType, this);
                     break;
 
                 case ActiveView.ViewPolar:
-                    m_viewPolar.rjxkk(eventArgs, eventArgs.EventType, this);
+                    m_viewPolar.HandleDeviceEvent(eventArgs, eventArgs.EventType, this);
                     break;
 
                 case ActiveView.ViewSmith:
-                    m_viewSmith.rjxkk(eventArgs, eventArgs.EventType, this);
+                    m_viewSmith.HandleDeviceEvent(eventArgs, eventArgs.EventType, this);
                     break;
                 
                 case ActiveView.View3D:
-                    m_view3D.rjxkk(eventArgs, eventArgs.EventType, this);
+                    m_view3D.HandleDeviceEvent(eventArgs, eventArgs.EventType, this);
                     break;
 
                 case ActiveView.ViewPie3D:
-                    m_viewPie3D.rjxkk(eventArgs, eventArgs.EventType, this);
+                    m_viewPie3D.HandleDeviceEvent(eventArgs, eventArgs.EventType, this);
                     break;
                     
             }

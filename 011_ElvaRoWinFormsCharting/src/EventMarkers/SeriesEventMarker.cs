@@ -1017,12 +1017,12 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 }
                 else
                 {
-                    coordX = (float)xAxis.LogClamp(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
+                    coordX = (float)xAxis.ValueToCoordConversion(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
                 }
             }
             else//not snap to points
             {
-                coordX = (float)xAxis.LogClamp(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
+                coordX = (float)xAxis.ValueToCoordConversion(xMin, rangeStart, rangeEnd, m_dXValue, sweepPosition, sweepPageIndex, graphLeft, graphRight);
             }
 
 			bool isTrackable = xySeries is ITrackable;

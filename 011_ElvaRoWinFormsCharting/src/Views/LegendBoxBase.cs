@@ -1494,8 +1494,8 @@ namespace ElvaRo.WinForms.Charting.Views
                             mouseY = (int)position.Y;
                         }
                         int scrollBarHeight = (int)(m_horizontalScrollBar != null ?
-                        m_horizontalScrollBar.natll.Height : 0);
-                        int scrollBarWidth = (int)(m_verticalScrollBar != null ? m_verticalScrollBar.natll.Width :
+                        m_horizontalScrollBar.m_rdtPlotAreaRect.Height : 0);
+                        int scrollBarWidth = (int)(m_verticalScrollBar != null ? m_verticalScrollBar.m_rdtPlotAreaRect.Width :
                         0);
                         // Bottom-right corner is tested first and widened inward by the scroll bar
                         // size, so a press over the corner where both scroll bars meet starts a
@@ -1771,33 +1771,33 @@ namespace ElvaRo.WinForms.Charting.Views
                 scrollBar.m_scrollThumbOptions.m_buttonShape.m_dHeight = thumbHeight - 2 * thumbBorder;
                 thumbY = top + (height - thumbHeight) / 2;
             }
-            scrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
+            scrollBar.m_rdtPlotAreaRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
             // Button shapes are cached and rebuilt only when cleared. Colours are swapped only for
             // the drawn button and then put back, so the shared style is unchanged.
-            if (scrollBar.natlf == null || scrollBar.natlg == null)
+            if (scrollBar.rdoLabel_Up == null || scrollBar.rdoLabel_Down == null)
             {
                 ElvaRo.RenderingDefinitions.ColorRD color1 = scrollBar.m_buttonOptions.m_buttonShape.m_color1;
                 ElvaRo.RenderingDefinitions.ColorRD color2 = scrollBar.m_buttonOptions.m_buttonShape.m_color2;
-                if (scrollBar.natle == ScrollBarBase.xapax.dtpgo && scrollBar.natld ==
-                ScrollBarBase.xapaw.qamdn)
+                if (scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonUp && scrollBar.m_eScrollType ==
+                ScrollBarBase.ScrollAction.eButtonUpScroll)
                 {
                     scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
                 }
-                engine.MakeShapeListDrawData(ref scrollBar.natlf, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.rdoLabel_Up, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f, buttonY + buttonHeight / 2f)
                 }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
-                if (scrollBar.natle == ScrollBarBase.xapax.xlacr && scrollBar.natld ==
-                ScrollBarBase.xapaw.cahmx)
+                if (scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonDown && scrollBar.m_eScrollType ==
+                ScrollBarBase.ScrollAction.eButtonDownScroll)
                 {
                     scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
                 }
-                engine.MakeShapeListDrawData(ref scrollBar.natlg, new[]
+                engine.MakeShapeListDrawData(ref scrollBar.rdoLabel_Down, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f, buttonY + buttonHeight / 2f)
                 }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false,
@@ -1813,7 +1813,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 scrollBar.m_buttonOptions.m_symbol.m_dAngle += 180;
                 int pressOffsetX = 0;
                 int pressOffsetY = 0;
-                if (scrollBar.natle == ScrollBarBase.xapax.dtpgo)
+                if (scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonUp)
                 {
                     pressOffsetX = 1;
                     pressOffsetY = 1;
@@ -1836,7 +1836,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 scrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
                 pressOffsetX = 0;
                 pressOffsetY = 0;
-                if (scrollBar.natle == ScrollBarBase.xapax.xlacr)
+                if (scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonDown)
                 {
                     pressOffsetX = 1;
                     pressOffsetY = 1;
@@ -1851,9 +1851,9 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
                 ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
-                bool thumbPressed = scrollBar.natle == ScrollBarBase.xapax.dtpgq ||
+                bool thumbPressed = scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverScrollBox ||
                 (scrollBar.m_eInteraction == InteractionState.Selecting &&
-                scrollBar.natld == ScrollBarBase.xapaw.qamdp);
+                scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll);
                 if (thumbPressed)
                 {
                     scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor2;
@@ -1886,8 +1886,8 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 engine.EnableAntiAlias(true);
             }
-            engine.DrawWithDrawData(scrollBar.natlf);
-            engine.DrawWithDrawData(scrollBar.natlg);
+            engine.DrawWithDrawData(scrollBar.rdoLabel_Up);
+            engine.DrawWithDrawData(scrollBar.rdoLabel_Down);
             if (!oval)
             {
                 engine.EnableAntiAlias(true);
@@ -1999,7 +1999,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dHeight = thumbLength - 2 * thumbBorder;
                 thumbX = left;
             }
-            m_verticalScrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
+            m_verticalScrollBar.m_rdtPlotAreaRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, width, height);
             // The outline is drawn only when the flag is set. It is built once and grown by half
             // the line width, and by the border width for Outer borders.
             if (m_verticalScrollBar.natlc)
@@ -2017,29 +2017,29 @@ namespace ElvaRo.WinForms.Charting.Views
                     m_verticalScrollBar.natlk = engine.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::tcwtf)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
                 }
             }
-            if (m_verticalScrollBar.natlf == null || m_verticalScrollBar.natlg == null)
+            if (m_verticalScrollBar.rdoLabel_Up == null || m_verticalScrollBar.rdoLabel_Down == null)
             {
                 ElvaRo.RenderingDefinitions.ColorRD color1 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1;
                 ElvaRo.RenderingDefinitions.ColorRD color2 = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2;
-                if (m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgo && m_verticalScrollBar.natld ==
-                ScrollBarBase.xapaw.qamdn)
+                if (m_verticalScrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonUp && m_verticalScrollBar.m_eScrollType ==
+                ScrollBarBase.ScrollAction.eButtonUpScroll)
                 {
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
                 }
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlf, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.rdoLabel_Up, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, topButtonY + buttonHeight / 2f)
                 }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
-                if (m_verticalScrollBar.natle == ScrollBarBase.xapax.xlacr && m_verticalScrollBar.natld ==
-                ScrollBarBase.xapaw.cahmx)
+                if (m_verticalScrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonDown && m_verticalScrollBar.m_eScrollType ==
+                ScrollBarBase.ScrollAction.eButtonDownScroll)
                 {
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
                 }
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlg, new[]
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.rdoLabel_Down, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, bottomButtonY + buttonHeight / 2f)
                 }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
@@ -2052,7 +2052,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle += 180;
                 int pressOffsetX = 0;
                 int pressOffsetY = 0;
-                if (m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgo)
+                if (m_verticalScrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonUp)
                 {
                     pressOffsetX = 1;
                     pressOffsetY = 1;
@@ -2071,7 +2071,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
                 pressOffsetX = 0;
                 pressOffsetY = 0;
-                if (m_verticalScrollBar.natle == ScrollBarBase.xapax.xlacr)
+                if (m_verticalScrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonDown)
                 {
                     pressOffsetX = 1;
                     pressOffsetY = 1;
@@ -2085,7 +2085,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 ElvaRo.RenderingDefinitions.ColorRD thumbColor1 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
                 ElvaRo.RenderingDefinitions.ColorRD thumbColor2 = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
-                bool thumbPressed = m_verticalScrollBar.natle == ScrollBarBase.xapax.dtpgq || m_verticalScrollBar.m_eInteraction == InteractionState.Selecting && m_verticalScrollBar.natld == ScrollBarBase.xapaw.qamdp;
+                bool thumbPressed = m_verticalScrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverScrollBox || m_verticalScrollBar.m_eInteraction == InteractionState.Selecting && m_verticalScrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll;
                 if (thumbPressed)
                 {
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor2;
@@ -2117,8 +2117,8 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 engine.EnableAntiAlias(true);
             }
-            engine.DrawWithDrawData(m_verticalScrollBar.natlf);
-            engine.DrawWithDrawData(m_verticalScrollBar.natlg);
+            engine.DrawWithDrawData(m_verticalScrollBar.rdoLabel_Up);
+            engine.DrawWithDrawData(m_verticalScrollBar.rdoLabel_Down);
             if (!oval)
             {
                 engine.EnableAntiAlias(true);

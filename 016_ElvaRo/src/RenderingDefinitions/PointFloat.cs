@@ -28,6 +28,14 @@ namespace ElvaRo.RenderingDefinitions
             this.Y = y;
         }
 
+        /// <summary>
+        /// True when either coordinate is NaN (a point that is not set).
+        /// </summary>
+        public bool IsNaN
+        {
+            get { return float.IsNaN(X) || float.IsNaN(Y); }
+        }
+
         public static bool operator ==(PointFloat a, PointFloat b)
         {
             return a.X == b.X && a.Y == b.Y;

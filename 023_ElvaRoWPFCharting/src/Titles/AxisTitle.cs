@@ -51,8 +51,8 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             InitializeState();
         }
-        internal AxisTitle(IChartNode owner, DeserializationContextController context)
-            : base(owner, context)
+        internal AxisTitle(IChartNode owner, FontUsage fontUsage)
+            : base(owner, fontUsage)
         {
             InitializeState();
         }

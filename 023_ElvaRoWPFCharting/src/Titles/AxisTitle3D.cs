@@ -56,8 +56,8 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             InitializeState();
         }
-        internal AxisTitle3D(IChartNode owner, DeserializationContextController context)
-            : base(owner, context)
+        internal AxisTitle3D(IChartNode owner, FontUsage fontUsage)
+            : base(owner, fontUsage)
         {
             InitializeState();
         }

@@ -7,6 +7,7 @@ namespace ElvaRo.Common.InternalEnums
         IsOver,
         NotOver,
         Unknown,
+        Over = IsOver,
     }
 
     /// <summary>
@@ -48,6 +49,7 @@ namespace ElvaRo.Common.InternalEnums
         AxisPropertyChanged,// Axis property changed
         MouseEvent,         // Mouse down/move/up event
         Resize,             // Size size changed
+        NeedsUpdateData,    // Data must be rebuilt
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using static ElvaRo.RenderingDefinitions.MediaColorExtensions;
 namespace ElvaRo.WPF.BindableCharting
 {
 

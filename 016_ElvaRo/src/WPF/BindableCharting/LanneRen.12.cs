@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.BindableCharting
                             // The old line draw data is disposed before it is replaced, so the
                             // native resources behind it are not leaked when the icon is rebuilt.
                             DrawData.DisposeAndNull(ref series.m_ddLegendIconLine);
-                            series.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }, false, (float)series.m_lineStyle.m_dWidth, (LinePattern)series.m_lineStyle.m_enumPattern, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.m_color.ToArgb(), LineJointMitering.Mitered, true, false);
+                            series.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iconWidth, (new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }).ToRenderingType(), false, (float)series.m_lineStyle.m_dWidth, ((LinePattern)series.m_lineStyle.m_enumPattern).ToRenderingType(), ((LineAntialias)series.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), series.m_lineStyle.m_color.ToArgb(), LineJointMitering.Mitered, true, false);
                         }
 
                         RectangleRD scissorRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.BindableCharting
             PointFloat[] data = new PointFloat[] { pfa, pfb };
             // Temporary draw data is created for every call and disposed right after drawing.
             // Nothing is cached, so frequent calls pay the full build cost every time.
-            DrawData ddLines = m_rd.MakeLineDrawData(data, false, 5, LinePattern.Solid, 1, LineAntialias.Normal, color.ToArgb(), LineJointMitering.Mitered, false, false);
+            DrawData ddLines = m_rd.MakeLineDrawData(data.ToRenderingType(), false, 5, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.Normal.ToRenderingType(), color.ToArgb(), LineJointMitering.Mitered, false, false);
             m_rd.DrawWithDrawData(ddLines);
             ddLines.Dispose();
         }

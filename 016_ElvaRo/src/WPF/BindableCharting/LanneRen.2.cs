@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (this.m_ddDrawTestPattern == null)
             {
                 // The draw data for the test square is built once and reused on later calls.
-                this.m_ddDrawTestPattern = m_rd.MakeLineDrawData(points, false, 1f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), ColorRD.Purple.ToArgb(), LineJointMitering.Mitered, true, false);
+                this.m_ddDrawTestPattern = m_rd.MakeLineDrawData(points.ToRenderingType(), false, 1f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), ColorRD.Purple.ToArgb(), LineJointMitering.Mitered, true, false);
             }
 
             this.m_rd.DrawWithDrawData(this.m_ddDrawTestPattern);

@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// Width - 1). On a false return the rectangle may already be partly changed, so callers
         /// should not reuse it.
         /// </summary>
-        private static bool CheckRectangleAgainstLegendBoxClientArea(ElvaRo.WPF.BindableCharting.Views.LegendBoxBase legendBoxBase, ref ElvaRo.RenderingDefinitions.RectangleRD rectangle, bool isGdi = false)
+        private bool CheckRectangleAgainstLegendBoxClientArea(ElvaRo.WPF.BindableCharting.Views.LegendBoxBase legendBoxBase, ref ElvaRo.RenderingDefinitions.RectangleRD rectangle, bool isGdi = false)
 		{
 			RectangleRD legendBoxClientRectangle = CalculateLegendBoxClientAreaRectangle(legendBoxBase, isGdi);
 			if (rectangle.X < legendBoxClientRectangle.X)

@@ -17,6 +17,7 @@ using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using StockSeriesPointCoordinates = ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates;
 using static ElvaRo.WPF.BindableCharting.UserInteractiveObject; // nested InteractionState
+using static ElvaRo.RenderingDefinitions.MediaColorExtensions;
 
 namespace ElvaRo.WPF.BindableCharting {
     /// <summary>

@@ -28,6 +28,7 @@ using SamplerState = ElvaRo.RenderingDefinitions.SamplerState;
 using TextureAddress = ElvaRo.RenderingDefinitions.TextureAddress;
 using TextureFilter = ElvaRo.RenderingDefinitions.TextureFilter;
 using TransformState = ElvaRo.RenderingDefinitions.TransformState;
+using static ElvaRo.RenderingDefinitions.MediaColorExtensions;
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -4,6 +4,7 @@ using System.Windows.Markup;
 using ElvaRo.RenderingEngine;
 using ElvaRo.Common.InternalExtensions;
 using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
+using static ElvaRo.RenderingDefinitions.MediaColorExtensions;
 
 namespace ElvaRo.WPF.BindableCharting
 {

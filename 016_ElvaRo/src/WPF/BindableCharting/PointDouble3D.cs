@@ -35,6 +35,12 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Tag. Freely assignable object.")]
         public object Tag;
         
+        /// <summary> Point with all three coordinates NaN: "no point" (SeriesBase3D's unset value, as PointFloat.NaN). </summary>
+        internal static PointDouble3D NaN
+        {
+            get { return new PointDouble3D(double.NaN, double.NaN, double.NaN); }
+        }
+
         // Constructors:
         public PointDouble3D(double newX, double newY, double newZ)
         {

@@ -29,6 +29,9 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Button has been clicked twice.")]
         ButtonDoubleClicked = 4,        
         [Description("Wheel was scrolled.")]
-        WheelScrolled = 5
+        WheelScrolled = 5,
+        /// <summary> The name that SeriesBase3D and AnnotationBase test a press with (same value). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        MouseDown = ButtonDown
     }
 }

@@ -39,7 +39,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal global::ElvaRo.WPF.Charting.GraphSegmentInfo rblum;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbluo;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rblup;
-        internal global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase> rblur;
         internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> rblus;
         internal int rblut;
         internal int rbluu;

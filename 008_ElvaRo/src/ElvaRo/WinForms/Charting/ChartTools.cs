@@ -1945,6 +1945,24 @@ namespace ElvaRo.WinForms.Charting
 
 
         /// <summary>
+        /// Calculate point between two existing points (joined from 017's ChartTools; the 2D engine-point form AnnotationBase calls).
+        /// </summary>
+        internal static ElvaRo.RenderingDefinitions.PointFloat SolvePointBetweenPoints(
+            ElvaRo.RenderingDefinitions.PointFloat point1, ElvaRo.RenderingDefinitions.PointFloat point2, float fPercentFromP1)
+        {
+            // The fraction is clamped to 0..1, so the result always lies on the segment.
+            if (fPercentFromP1 < 0.0f)
+                fPercentFromP1 = 0.0f;
+            if (fPercentFromP1 > 1.0f)
+                fPercentFromP1 = 1.0f;
+
+            ElvaRo.RenderingDefinitions.PointFloat result;
+            result.X = (1.0f - fPercentFromP1) * point1.X + fPercentFromP1 * point2.X;
+            result.Y = (1.0f - fPercentFromP1) * point1.Y + fPercentFromP1 * point2.Y;
+            return result;
+        }
+
+        /// <summary>
         /// Solves coordinate result between two points according to the given distance from point 1.
         /// </summary>
         /// <param name="point1"></param>

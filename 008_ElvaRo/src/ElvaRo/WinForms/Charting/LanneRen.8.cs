@@ -711,7 +711,7 @@ namespace ElvaRo.WinForms.Charting
                     double axisValue = axisX.navbq.yxkhp.vuomg;
                     for (int i = 0; i < groupCount; i++)
                     {
-                        groups[i].FirstIndex = MathRoutines.RoundToInt(axisX.LogClamp(area.oqoio, axisX.nnmeo(area.oqoio), axisX.nnmeo(area.oqoip), groups[i].Position, axisValue, area.oqoit.Width, area.oqoit.Left, area.oqoit.Right));
+                        groups[i].FirstIndex = MathRoutines.RoundToInt(axisX.ValueToCoordConversion(area.oqoio, axisX.nnmeo(area.oqoio), axisX.nnmeo(area.oqoip), groups[i].Position, axisValue, area.oqoit.Width, area.oqoit.Left, area.oqoit.Right));
                     }
                 }
                 else

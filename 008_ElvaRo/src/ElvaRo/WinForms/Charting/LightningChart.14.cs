@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Charting
 				for (var tickIndex = 0; tickIndex < tickCount; tickIndex++)
 				{
 					var tickValue = tickValues[tickIndex];
-					labelState.txyvt = (float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), tickValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw);
+					labelState.txyvt = (float)state.pwndr.ValueToCoordConversion(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), tickValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw);
 					labelState.txyvv = (int)MathRoutines.RoundToInt(labelState.txyvt);
 					majorTickPoints[pointIndex].X = labelState.txyvv;
 					majorTickPoints[pointIndex].Y = majorTickStart;
@@ -489,12 +489,12 @@ namespace ElvaRo.WinForms.Charting
 								for (var customTickIndex = 0; customTickIndex < customTickCount; customTickIndex++)
 								{
 									var startTick = state.pwndr.nauyg[customTickIndex];
-									var startX = MathRoutines.RoundToInt((float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), startTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+									var startX = MathRoutines.RoundToInt((float)state.pwndr.ValueToCoordConversion(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), startTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 									customTickIndex++;
 									if (customTickIndex < customTickCount)
 									{
 										var endTick = state.pwndr.nauyg[customTickIndex];
-										var endX = MathRoutines.RoundToInt((float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), endTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+										var endX = MathRoutines.RoundToInt((float)state.pwndr.ValueToCoordConversion(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), endTick.m_dValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 										var stripStart = 0f;
 										var stripEnd = 0f;
 										var addStrip = false;
@@ -507,12 +507,12 @@ namespace ElvaRo.WinForms.Charting
 										else if (ChartExtensions.ContainsValue(tickValues, startTick.m_dValue) && !ChartExtensions.ContainsValue(tickValues, endTick.m_dValue))
 										{
 											stripStart = startX;
-											stripEnd = MathRoutines.RoundToInt((float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMaximum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+											stripEnd = MathRoutines.RoundToInt((float)state.pwndr.ValueToCoordConversion(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMaximum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 											addStrip = true;
 										}
 										else if (!ChartExtensions.ContainsValue(tickValues, startTick.m_dValue) && ChartExtensions.ContainsValue(tickValues, endTick.m_dValue))
 										{
-											stripStart = MathRoutines.RoundToInt((float)state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMinimum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
+											stripStart = MathRoutines.RoundToInt((float)state.pwndr.ValueToCoordConversion(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), state.pwndr.m_dMinimum, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw));
 											stripEnd = endX;
 											addStrip = true;
 										}

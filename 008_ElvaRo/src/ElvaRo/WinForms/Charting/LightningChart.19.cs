@@ -809,7 +809,7 @@ namespace ElvaRo.WinForms.Charting
 					if (axx != null)
 					{
 						// Positions are rounded to whole pixels.
-						float x = MathRoutines.RoundToInt((float)axx.LogClamp(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+						float x = MathRoutines.RoundToInt((float)axx.ValueToCoordConversion(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
 						points[count].X = x;
 						points[count].Y = lineStart;
 						points[count + 1].X = x;
@@ -839,7 +839,7 @@ namespace ElvaRo.WinForms.Charting
 				double minorStep = start - step * i;
 				if (axx != null)
 				{
-					float x = MathRoutines.RoundToInt((float)axx.LogClamp(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+					float x = MathRoutines.RoundToInt((float)axx.ValueToCoordConversion(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
 					// Keep only ticks inside the range, flipping the test when the axis is
 					// reversed.
 					if (rangeStart <= x && reversed == false || reversed && x <= rangeStart)
@@ -873,7 +873,7 @@ namespace ElvaRo.WinForms.Charting
 				double minorStep = last + step * i;
 				if (axx != null)
 				{
-					float x = MathRoutines.RoundToInt((float)axx.LogClamp(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
+					float x = MathRoutines.RoundToInt((float)axx.ValueToCoordConversion(position, 0, 0, minorStep, minimum, maximum, originalStart, originalEnd));
 					if (x <= rangeEnd && reversed == false || rangeEnd <= x && reversed)
 					{
 						points[count].X = x;

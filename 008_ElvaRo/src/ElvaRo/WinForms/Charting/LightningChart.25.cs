@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Maps the value to a pixel position between pwndv and pwndw. It is kept as a
                 // float in txyvt and rounded into txyvv.
-                this.txyvt = (float) state.pwndr.LogClamp(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), value, this.txyvu, state.pwndu, state.pwndv, state.pwndw);
+                this.txyvt = (float) state.pwndr.ValueToCoordConversion(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), value, this.txyvu, state.pwndu, state.pwndv, state.pwndw);
                 this.txyvv = MathRoutines.RoundToInt((float) this.txyvt);
                 if (state.pwndx && state.pwndr.m_bLabelsVisible)
                 {

@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting
 			// draw outside the plot margins.
 			RectangleRD rectTemp = m_rd.GetClipRect(); 
 			m_rd.SetClipRect(new RectangleRD(0, 0, lmtct, lmtcs));
-			scrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
+			scrollBar.m_rdtPlotAreaRect = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			// The outline is built once and kept in natlk. It is offset by half the line width,
 			// plus the border width for Outer borders, so the stroke surrounds the bar and its
 			// border.
@@ -128,23 +128,23 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_lineStyle.natja.ToArgb(),
 					scrollBar.m_lineStyle.natjn);
 			}
-			if((scrollBar.natlf == null) || (scrollBar.natlg == null)) {
+			if((scrollBar.rdoLabel_Up == null) || (scrollBar.rdoLabel_Down == null)) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_buttonOptions.m_buttonShape.m_color1;
 				ColorRD lrgbButtonColor2 = scrollBar.m_buttonOptions.m_buttonShape.m_color2;
-				if(scrollBar.natle == ScrollBarBase.xapax.dtpgo && scrollBar.natld == ScrollBarBase.xapaw.qamdn) {
+				if(scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonUp && scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eButtonUpScroll) {
 					// The button shape is shared by both buttons, so its two colors are swapped
 					// only for this draw and restored before the second button is built.
 					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoLabel_Up, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;				
-				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp && scrollBar.natld == ScrollBarBase.xapaw.qamdo) {
+				if(scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonDown && scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eButtonDownScroll) {
 					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoLabel_Down, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth - lbtnWidth / 2f, iButtonY + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 								
@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Charting
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle += 180d;
 				int offsetX = 0;			
 				int offsetY = 0;			
-				if(scrollBar.natle == ScrollBarBase.xapax.dtpgo) {
+				if(scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonUp) {
 					// In the dtpgo state the symbol is moved one pixel right and one pixel down.
 					offsetX = 1;
 					offsetY = 1;
@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Charting
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
 				offsetY = 0;
-				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp) {
+				if(scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonDown) {
 					offsetX = 1;
 					offsetY = 1;
 				}
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting
 			if(scrollBar.natlj == null) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
 				ColorRD lrgbButtonColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
-				bool highlightThumb = ((scrollBar.natle == ScrollBarBase.xapax.dtpgq) || (scrollBar.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && scrollBar.natld == ScrollBarBase.xapaw.qamdp));
+				bool highlightThumb = ((scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverScrollBox) || (scrollBar.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll));
 				if(highlightThumb) {
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
@@ -209,8 +209,8 @@ namespace ElvaRo.WinForms.Charting
 			// only the symbols. It is always reset to false before the thumb.
 			if(ltIndependentButtonsEnabled)
 				m_rd.EnableAntiAlias(true);
-			m_rd.DrawWithDrawData(scrollBar.natlf);
-			m_rd.DrawWithDrawData(scrollBar.natlg);
+			m_rd.DrawWithDrawData(scrollBar.rdoLabel_Up);
+			m_rd.DrawWithDrawData(scrollBar.rdoLabel_Down);
 			if(!ltIndependentButtonsEnabled)
 				m_rd.EnableAntiAlias(true);
 			m_rd.DrawWithDrawData(scrollBar.natlh);
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			RectangleRD rectTemp = m_rd.GetClipRect(); 
 			m_rd.SetClipRect(new RectangleRD(0, 0, lmtct, lmtcs));
-			scrollBar.natll = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
+			scrollBar.m_rdtPlotAreaRect = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			if(scrollBar.natlc && (scrollBar.natlk == null)) {
 				float lfOffset       = (float)(scrollBar.m_lineStyle.m_dWidth / 2);
 				float lfBorderExtent = 0;
@@ -330,21 +330,21 @@ namespace ElvaRo.WinForms.Charting
 					scrollBar.m_lineStyle.natja.ToArgb(),
 					scrollBar.m_lineStyle.natjn);
 			}
-			if((scrollBar.natlf == null) || (scrollBar.natlg == null)) {
+			if((scrollBar.rdoLabel_Up == null) || (scrollBar.rdoLabel_Down == null)) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_buttonOptions.m_buttonShape.m_color1;
 				ColorRD lrgbButtonColor2 = scrollBar.m_buttonOptions.m_buttonShape.m_color2;	
-				if(scrollBar.natle == ScrollBarBase.xapax.dtpgo && scrollBar.natld == ScrollBarBase.xapaw.qamdn) {
+				if(scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonUp && scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eButtonUpScroll) {
 					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlf, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH1 + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoLabel_Up, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH1 + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;				
-				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp && scrollBar.natld == ScrollBarBase.xapaw.qamdo) {
+				if(scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonDown && scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eButtonDownScroll) {
 					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
 					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.natlg, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH2 + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.rdoLabel_Down, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f, iButtonH2 + lbtnHeight / 2f)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = lrgbButtonColor1;
 				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = lrgbButtonColor2;
 			}
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle += 180d;
 				int offsetX = 0;			
 				int offsetY = 0;			
-				if(scrollBar.natle == ScrollBarBase.xapax.dtpgo) {
+				if(scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonUp) {
 					offsetX = 1;
 					offsetY = 1;
 				}
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
 				offsetY = 0;
-				if(scrollBar.natle == ScrollBarBase.xapax.dtpgp) {
+				if(scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverButtonDown) {
 					offsetX = 1;
 					offsetY = 1;
 				}
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting
 			if(scrollBar.natlj == null) {
 				ColorRD lrgbButtonColor1 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
 				ColorRD lrgbButtonColor2 = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
-				bool highlightThumb = ((scrollBar.natle == ScrollBarBase.xapax.dtpgq) || (scrollBar.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && scrollBar.natld == ScrollBarBase.xapaw.qamdp));
+				bool highlightThumb = ((scrollBar.m_eMouseOverItem == ScrollBarBase.MouseOverItem.eMouseOverScrollBox) || (scrollBar.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && scrollBar.m_eScrollType == ScrollBarBase.ScrollAction.eScrollBoxScroll));
 				if(highlightThumb) {
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = lrgbButtonColor2;
 					scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = lrgbButtonColor1;
@@ -399,8 +399,8 @@ namespace ElvaRo.WinForms.Charting
 				ltIndependentButtonsEnabled = true;
 			if(ltIndependentButtonsEnabled)
 				m_rd.EnableAntiAlias(true);
-			m_rd.DrawWithDrawData(scrollBar.natlf);
-			m_rd.DrawWithDrawData(scrollBar.natlg);
+			m_rd.DrawWithDrawData(scrollBar.rdoLabel_Up);
+			m_rd.DrawWithDrawData(scrollBar.rdoLabel_Down);
 			if(!ltIndependentButtonsEnabled)
 				m_rd.EnableAntiAlias(true);
 			m_rd.DrawWithDrawData(scrollBar.natlh);

@@ -309,13 +309,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		float bandLeft;
 		if (axisX.m_bReversed ^ (band.m_dValueEnd < band.m_dValueBegin))
 		{
-			bandLeft = (float)axisX.LogClamp(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueEnd, axisScale, width, left, right);
-			bandRight = (float)axisX.LogClamp(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueBegin, axisScale, width, left, right);
+			bandLeft = (float)axisX.ValueToCoordConversion(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueEnd, axisScale, width, left, right);
+			bandRight = (float)axisX.ValueToCoordConversion(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueBegin, axisScale, width, left, right);
 		}
 		else
 		{
-			bandLeft = (float)axisX.LogClamp(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueBegin, axisScale, width, left, right);
-			bandRight = (float)axisX.LogClamp(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueEnd, axisScale, width, left, right);
+			bandLeft = (float)axisX.ValueToCoordConversion(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueBegin, axisScale, width, left, right);
+			bandRight = (float)axisX.ValueToCoordConversion(minimum, axisX.nnmeo(minimum), axisX.nnmeo(maximum), band.m_dValueEnd, axisScale, width, left, right);
 		}
 		bandLeft = MathRoutines.RoundToInt(bandLeft);
 		bandRight = MathRoutines.RoundToInt(bandRight);

@@ -598,11 +598,11 @@ namespace ElvaRo.WPF.Charting
 					global::ElvaRo.RenderingDefinitions.SizeFloat amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.rbqfg.Width, axis.rbqfg.Height);
 					global::ElvaRo.RenderingDefinitions.ColorRD axisColor;
 					// The White argument is used while the axis is the active element, or while
-					// hovered and rbldj is rblde with scrolling allowed. Otherwise Black is used,
+					// hovered and m_mouseDragState is None with scrolling allowed. Otherwise Black is used,
 					// and it is also used when interaction or highlighting is off.
 					if (axis.m_bUserInteraction && axis.m_mouseHighlight != Highlight.Off)
 					{
-						if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqge || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqah && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde && axis.m_bAllowMouseScrolling))
+						if (axis.m_mouseDragState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseDragState.AxisDrag || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axis.m_mouseDragState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseDragState.None && axis.m_bAllowMouseScrolling))
 						{
 							if (axis.m_mouseHighlight == Highlight.Simple)
 							{
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.Charting
 						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.m_scaleNibRect1.Size.Width, axis.m_scaleNibRect1.Size.Height);
 						if (axis.m_bUserInteraction)
 						{
-							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgg || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgj && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
+							if (axis.m_mouseDragState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseDragState.ScaleNibFirst || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseOverState.BottomOrLeft && axis.m_mouseDragState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseDragState.None))
 							{
 								axisColor = axis.m_scaleNib.m_colorRD.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
 							}
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting
 						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.m_scaleNibRect2.Left, axis.m_scaleNibRect2.Top);
 						if (axis.m_bUserInteraction)
 						{
-							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgh || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgk && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
+							if (axis.m_mouseDragState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseDragState.ScaleNibSecond || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseOverState.TopOrRight && axis.m_mouseDragState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseDragState.None))
 							{
 								axisColor = axis.m_scaleNib.m_colorRD.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
 							}

@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.Charting
                 // Clipping to the circle is needed only when the circle is not wholly inside the
                 // control rectangle, as rbldt tests for the four corners; otherwise the fill is
                 // drawn unclipped.
-                bool clip = !MathRoutines.PointsInsideCircle(new PointFloat[] { new PointFloat(0.0f, 0.0f), new PointFloat((float)this.rbixd, 0.0f), new PointFloat((float)this.rbixd, (float)this.rbixc), new PointFloat(0.0f, (float)this.rbixc) }, center, diameter / 2f);
+                bool clip = !MathRoutines.PointsInsideCircle(new PointFloat[] { new PointFloat(0.0f, 0.0f), new PointFloat((float)this.rbixd, 0.0f), new PointFloat((float)this.rbixd, (float)this.rbixc), new PointFloat(0.0f, (float)this.rbixc) }.ToRenderingType(), center.ToRenderingType(), diameter / 2f);
                 if (clip)
                 {
                     // 6.2831853071795862 is 2π, a full circle from angle 0.

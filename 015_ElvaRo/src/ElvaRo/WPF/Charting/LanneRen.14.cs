@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingDefinitions.ColorRD nibColor = axis.m_axisColor;
                 // The amplitude handle is lightened by 50 percent toward white when hovered or
                 // being dragged with highlighting on, and darkened toward black otherwise.
-                if (axis.m_bUserInteraction && axis.m_mouseHighlight != 0 && (axis.rbldj == AxisRoundBase.ifbvz.rbqge || axis.m_mouseOverState == AxisRoundBase.ifbwa.rbqah && axis.rbldj == 0 && axis.m_bAllowMouseScaling))
+                if (axis.m_bUserInteraction && axis.m_mouseHighlight != 0 && (axis.m_mouseDragState == AxisRoundBase.MouseDragState.AxisDrag || axis.m_mouseOverState == AxisRoundBase.MouseOverState.Axis && axis.m_mouseDragState == 0 && axis.m_bAllowMouseScaling))
                 {
                     if (axis.m_mouseHighlight == Highlight.Simple)
                     {
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     position = new ElvaRo.RenderingDefinitions.PointFloat(axis.m_scaleNibRect2.Left, axis.m_scaleNibRect2.Top);
                     origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                    if (axis.m_bUserInteraction && (axis.rbldj == AxisRoundBase.ifbvz.rbqgh || axis.m_mouseOverState == AxisRoundBase.ifbwa.rbqgk && axis.rbldj == 0))
+                    if (axis.m_bUserInteraction && (axis.m_mouseDragState == AxisRoundBase.MouseDragState.ScaleNibSecond || axis.m_mouseOverState == AxisRoundBase.MouseOverState.TopOrRight && axis.m_mouseDragState == 0))
                     {
                         nibColor = axis.m_scaleNib.m_colorRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
                     }

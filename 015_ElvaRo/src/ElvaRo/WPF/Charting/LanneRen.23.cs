@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting
 	        // Persistent rendering layers are not filtered by index here. Only intensity layers
 	        // that have m_bShowTextInLegendBox set add an entry, and they use their title item's
 	        // text.
-	        foreach (PersistentSeriesRenderingLayerBase entry in m_viewXY.rblur)
+	        foreach (PersistentSeriesRenderingLayerBase entry in m_viewXY.m_listPersistentRenderingLayers)
 	        {
 	            if (entry is PersistentSeriesRenderingIntensityLayer)
 	            {

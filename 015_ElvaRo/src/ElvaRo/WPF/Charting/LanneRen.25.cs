@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.Charting
 			RectangleRD top = this.m_title.m_rectTextMeasured;
 			this.m_title.m_rectTextMeasured = this.rbjbe(this.m_title.m_strTitleText, this.m_title.rbgjr);
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem
-				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.Location, this.m_title.m_font, this.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.TextHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.TextVertAlign, this.m_title.m_dAngle, ref this.m_title.m_rectTextMeasured);
+				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.Location.ToRenderingType(), this.m_title.m_font, this.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.TextHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.TextVertAlign, this.m_title.m_dAngle, ref this.m_title.m_rectTextMeasured);
 			titleText.m_rectFTextMeasured = this.m_title.m_rectTextMeasured;
 			PointFloat top2 = this.rbjol(titleText, this.rbjbe).ToChartType();
 			// The background box is centered on the computed title position.

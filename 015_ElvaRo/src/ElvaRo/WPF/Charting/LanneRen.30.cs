@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // Intensity layers are appended after all axes, so they always come last in
                     // this mode.
-                    foreach (PersistentSeriesRenderingLayerBase layerBase in m_viewXY.rblur)
+                    foreach (PersistentSeriesRenderingLayerBase layerBase in m_viewXY.m_listPersistentRenderingLayers)
                     {
                         if (layerBase is PersistentSeriesRenderingIntensityLayer)
                         {
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
                     // Add persistent intensity layers.
-                    foreach (PersistentSeriesRenderingLayerBase layerBase in m_viewXY.rblur)
+                    foreach (PersistentSeriesRenderingLayerBase layerBase in m_viewXY.m_listPersistentRenderingLayers)
                     {
                         if (layerBase is PersistentSeriesRenderingIntensityLayer)
                         {

@@ -447,13 +447,13 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD savedRect = m_viewXY.rblup;
                 m_viewXY.rblup = new RectangleRD((int)clipRect.X,
                     (int)clipRect.Y, (int)clipRect.Width, (int)clipRect.Height);
-                FillScaleRectangle(fillStyle, segmentRect, segmentFill, segmentRect);
+                DrawLegendBoxHorizontalScaleFillGDI(fillStyle, segmentRect, segmentFill, segmentRect);
                 m_viewXY.rblup = savedRect;
                 // The clip is saved, narrowed to the visible part of the band for the grid, and
                 // restored afterwards. The same pattern is used for every band.
                 RectangleRD savedClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(clipRect);
-                DrawSurfaceWireframeToScale(item, scaleX, scaleY,
+                DrawWireframeLegendBoxHorizontalGDI(item, scaleX, scaleY,
                     gridWidth, gridHeight,
                     scaleLength, scaleThickness,
                     steps, 0);
@@ -549,11 +549,11 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD savedRect = m_viewXY.rblup;
                     m_viewXY.rblup = new RectangleRD((int)clipRect.X,
                         (int)clipRect.Y, (int)clipRect.Width, (int)clipRect.Height);
-                    FillScaleRectangle(fillStyle, segmentRect, segmentFill, segmentRect);
+                    DrawLegendBoxHorizontalScaleFillGDI(fillStyle, segmentRect, segmentFill, segmentRect);
                     m_viewXY.rblup = savedRect;
                     RectangleRD savedClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(clipRect);
-                    DrawSurfaceWireframeToScale(item, segmentX, scaleY,
+                    DrawWireframeLegendBoxHorizontalGDI(item, segmentX, scaleY,
                         gridWidth, gridHeight,
                         segmentWidth, scaleThickness,
                         steps, stepIndex);

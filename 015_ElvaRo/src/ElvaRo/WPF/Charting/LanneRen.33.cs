@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
                         var aPointsLegendItemPath = m_rdGDI.MakeShapeListDrawData(new[]
                         {
                             new PointFloat(pointIconX + iIconWidth/2, pointIconY)
-                        }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(pls.m_pointStyle),
+                        }.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(pls.m_pointStyle),
                             PointColoringTarget.Off, null);
 
                         // The original marker size and border are restored before rendering, so
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting
                             var aPointsLegendItemPath = m_rdGDI.MakeShapeListDrawData(new[]
                             {
                                 new PointFloat(pointIconX + iIconWidth/2, pointIconY+iIconHeight/2)
-                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(iHighLow.m_pointStyleLow),
+                            }.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(iHighLow.m_pointStyleLow),
                                 PointColoringTarget.Off, null);
 
                             iHighLow.m_pointStyleLow.m_dWidth = width;
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting
                             var aPointsLegendItemPath = m_rdGDI.MakeShapeListDrawData(new[]
                             {
                                 new PointFloat(pointIconX + iIconWidth/2, pointIconY-iIconHeight/2)
-                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(iHighLow.m_pointStyleHigh),
+                            }.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(iHighLow.m_pointStyleHigh),
                                 PointColoringTarget.Off, null);
 
                             iHighLow.m_pointStyleHigh.m_dWidth = width;

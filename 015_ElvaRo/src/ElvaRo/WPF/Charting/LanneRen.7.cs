@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting {
                         }
                     }
                 }
-                List<PersistentSeriesRenderingLayerBase> allPersistentSeries = viewXY.m_listPersistentLayers;
+                List<PersistentSeriesRenderingLayerBase> allPersistentSeries = viewXY.m_listPersistentRenderingLayers;
                 for (int i = 0; i < allPersistentSeries.Count; i++) {
                     // Only intensity layers have a palette. Other persistent layer types are left
                     // unchanged.

@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 m_rd.SetClipRect(clipRect);
-                m_rd.ClearStencil(rbjad, 0.0f);
+                m_rd.ClearStencil(rbjad, 0);
 
                 m_rd.SetRenderState(T105.rbglp, T703.rbfla);
 

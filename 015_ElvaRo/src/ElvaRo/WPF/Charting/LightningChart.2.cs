@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (useRenderer)
                 {
-                    FillScaleRectangle(fillStyle, rect, fill, clipRect);
+                    DrawLegendBoxHorizontalScaleFillGDI(fillStyle, rect, fill, clipRect);
                 }
                 else
                 {
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (useRenderer)
                     {
-                        FillScaleRectangle(fillStyle, rect, fill, clipRect);
+                        DrawLegendBoxHorizontalScaleFillGDI(fillStyle, rect, fill, clipRect);
                     }
                     else
                     {

@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // Intensity layers come after all axis groups, so they are listed last and
                     // never under an axis heading.
-                    foreach (PersistentSeriesRenderingLayerBase layer in this.m_viewXY.rblur)
+                    foreach (PersistentSeriesRenderingLayerBase layer in this.m_viewXY.m_listPersistentRenderingLayers)
                     {
                         if (layer is PersistentSeriesRenderingIntensityLayer)
                         {
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting
                             items.Add(series);
                         }
                     }
-                    foreach (PersistentSeriesRenderingLayerBase layer in this.m_viewXY.rblur)
+                    foreach (PersistentSeriesRenderingLayerBase layer in this.m_viewXY.m_listPersistentRenderingLayers)
                     {
                         if (layer is PersistentSeriesRenderingIntensityLayer)
                         {

@@ -829,8 +829,8 @@ namespace ElvaRo.WPF.Charting
 
                 // The endpoints are nudged 0.25 toward the camera so the axis line does not
                 // z-fight with the box edges. Ticks use 0.5 so they sit in front of the axis line.
-                vAxisLeft = rbiwc.ShiftTowardsCameraRemoveZFight(vAxisLeft, 0.25f);
-                vAxisRight = rbiwc.ShiftTowardsCameraRemoveZFight(vAxisRight, 0.25f);
+                vAxisLeft = rbiwc.MoveTowardsCamera(vAxisLeft, 0.25f);
+                vAxisRight = rbiwc.MoveTowardsCamera(vAxisRight, 0.25f);
 
 
 
@@ -1125,8 +1125,8 @@ namespace ElvaRo.WPF.Charting
                 // same values are set again after the loop.
                 if (0 < aTickValueNumber)
                 {
-                    m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
-                    m_view3D.UpdateAspectRatio();
+                    m_rd.SetViewPort(m_view3D.graphArea);
+                    m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.viewPerspMatrix);
                 }
 
@@ -1176,12 +1176,12 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.m_dimension == AxisDimension3D.X)
                                 {
-                                    vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                         vTitleParallel.X + fCoordAxisLeftX,
                                         vTitleParallel.Y + fCoordAxisTopLeftY + fTickLabelOffsetLocal - tempTick.m_iLength,
                                         vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                    vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                         vUnitsParallel.X + fCoordAxisLeftX,
                                         vUnitsParallel.Y + fCoordAxisTopLeftY,
                                         vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
@@ -1189,24 +1189,24 @@ namespace ElvaRo.WPF.Charting
                                 else if (axis.m_dimension == AxisDimension3D.Y)
                                 {
 
-                                    vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                         vTitleParallel.X + fCoordAxisLeftX + fTickLabelOffsetLocal - tempTick.m_iLength,
                                         vTitleParallel.Y + fCoordAxisTopLeftY,
                                         vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                    vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                         vUnitsParallel.X + fCoordAxisLeftX,
                                         vUnitsParallel.Y + fCoordAxisTopLeftY,
                                         vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
                                 }
                                 else
                                 {
-                                    vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                        vTitleParallel.X + fCoordAxisLeftX,
                                        vTitleParallel.Y + fCoordAxisTopLeftY,
                                        vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                    vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                         vUnitsParallel.X + fCoordAxisLeftX - fTickLabelOffsetLocal + tempTick.m_iLength,
                                         vUnitsParallel.Y + fCoordAxisTopLeftY,
                                         vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
@@ -1224,12 +1224,12 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.m_dimension == AxisDimension3D.X)
                                 {
-                                    vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                         vTitleParallel.X + fCoordAxisLeftX,
                                         vTitleParallel.Y + fCoordAxisTopLeftY,
                                         vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                    vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                         vUnitsParallel.X + fCoordAxisLeftX,
                                         vUnitsParallel.Y + fCoordAxisTopLeftY,
                                         vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
@@ -1238,24 +1238,24 @@ namespace ElvaRo.WPF.Charting
                                 else if (axis.m_dimension == AxisDimension3D.Y)
                                 {
 
-                                    vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                         vTitleParallel.X + fCoordAxisLeftX,
                                         vTitleParallel.Y + fCoordAxisTopLeftY,
                                         vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                    vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                         vUnitsParallel.X + fCoordAxisLeftX,
                                         vUnitsParallel.Y + fCoordAxisTopLeftY,
                                         vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
                                 }
                                 else
                                 {
-                                    vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                        vTitleParallel.X + fCoordAxisLeftX,
                                        vTitleParallel.Y + fCoordAxisTopLeftY,
                                        vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                    vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                    vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                         vUnitsParallel.X + fCoordAxisLeftX,
                                         vUnitsParallel.Y + fCoordAxisTopLeftY,
                                         vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
@@ -1266,12 +1266,12 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (axis.m_dimension == AxisDimension3D.X)
                             {
-                                vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                     vTitleParallel.X + fCoordAxisLeftX,
                                     vTitleParallel.Y + fCoordAxisTopLeftY,
                                     vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                     vUnitsParallel.X + fCoordAxisLeftX,
                                     vUnitsParallel.Y + fCoordAxisTopLeftY,
                                     vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
@@ -1279,24 +1279,24 @@ namespace ElvaRo.WPF.Charting
                             else if (axis.m_dimension == AxisDimension3D.Y)
                             {
 
-                                vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                     vTitleParallel.X + fCoordAxisLeftX,
                                     vTitleParallel.Y + fCoordAxisTopLeftY,
                                     vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                     vUnitsParallel.X + fCoordAxisLeftX,
                                     vUnitsParallel.Y + fCoordAxisTopLeftY,
                                     vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
                             }
                             else
                             {
-                                vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                    vTitleParallel.X + fCoordAxisLeftX,
                                    vTitleParallel.Y + fCoordAxisTopLeftY,
                                    vTitleParallel.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                                vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                                vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                     vUnitsParallel.X + fCoordAxisLeftX,
                                     vUnitsParallel.Y + fCoordAxisTopLeftY,
                                     vUnitsParallel.Z + fCoordAxisTopLeftZ), 0.5f);
@@ -1373,8 +1373,8 @@ namespace ElvaRo.WPF.Charting
                 if (0 < aTickValueNumber)
                 {
                     // Updating view port back to original
-                    m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
-                    m_view3D.UpdateAspectRatio();
+                    m_rd.SetViewPort(m_view3D.graphArea);
+                    m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.viewPerspMatrix);
                 }
 
@@ -1427,12 +1427,12 @@ namespace ElvaRo.WPF.Charting
                                 fCoordAxisTopLeftZ = fPosInMap;
 
                             // Tick min/max position
-                            vDrawTickMin = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                            vDrawTickMin = rbiwc.MoveTowardsCamera(new Vector3(
                                vMinorTickStart.X + fCoordAxisLeftX,
                                vMinorTickStart.Y + fCoordAxisTopLeftY,
                                 vMinorTickStart.Z + fCoordAxisTopLeftZ), 0.5f);
 
-                            vDrawTickMax = rbiwc.ShiftTowardsCameraRemoveZFight(new Vector3(
+                            vDrawTickMax = rbiwc.MoveTowardsCamera(new Vector3(
                                 vMinorTickEnd.X + fCoordAxisLeftX,
                                 vMinorTickEnd.Y + fCoordAxisTopLeftY,
                                 vMinorTickEnd.Z + fCoordAxisTopLeftZ), 0.5f);

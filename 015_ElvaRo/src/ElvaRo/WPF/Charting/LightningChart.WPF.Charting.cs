@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59520), rbjdq ? 1 : 0);
 					this.m_rd.CurrentEffectCommitChanges();
 					// Feed lights' parameters
-					this.rbjqh(m_view3D);
+					this.SetupShaderLights(m_view3D);
 				}
 			}
 			else
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 
-			this.rbjqm();
+			this.DrawTargets();
 
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTempPointLineLegendsGLOES;
 			this.rbjqp(out listTempPointLineLegendsGLOES);
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting
 				// value.
 				m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
 				float fDistance2 = float.MaxValue;
-				Vector3[] vertices3 = rbjqj();
+				Vector3[] vertices3 = GetWorldCubeBoundingBoxPoints();
 
 				// Find min distance between each vertex and Camera position
 				int iLength = vertices3.Length;
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting
 			
 
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-			this.rbjqn(false);
+			this.DrawWalls(false);
 
 			if (rbjdq)
 			{
@@ -361,8 +361,8 @@ namespace ElvaRo.WPF.Charting
 			if (_featureNumbers[10] > 0)
 			{
 				this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-				this.rbjqc();
-				this.rbjqe();
+				this.DrawRectangles3D();
+				this.DrawPolygons3D();
 			}
 			// Clipping is switched off after series and mesh passes, so the second pass and the
 			// draw modes that follow are not cut at the axis ranges.
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting
 				this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
 			}
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-			this.rbjqn(true);
+			this.DrawWalls(true);
 			if (_featureNumbers[10] > 0)
 			{
 				this.RenderPointLineDrawModes();

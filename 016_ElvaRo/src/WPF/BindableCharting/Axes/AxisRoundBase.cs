@@ -1019,6 +1019,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			DragCircumference,
 			DragScaleMin,
 			DragScaleMax,
+			/// <summary> The name the chart's smith/polar draw code compares against for "not dragging" (same value as Idle). </summary>
+			None = Idle,
 		}
 
 		/// <summary>
@@ -1554,7 +1556,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				double thickness = m_iAxisThickness;
 				// The arc radius is radius + thickness, so the circle line sits just outside the
 				// plotting diameter.
-				m_chart.m_rd.CreateArcBuffer(m_drawCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_ddOuterCircle);
+				m_chart.m_rd.MakeCircleSectorDrawData(m_drawCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_ddOuterCircle);
 				m_bIsAngularAxisDrawDataDirty = false;
 			}
 		}
@@ -1835,7 +1837,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			int divMajorThickness = settings.TickLength;
 			// Half the horizontal slack between the view width and the circle. AllowAngularLabelRepositioning uses
 			// it to let labels extend past the view rectangle into that slack.
-			float dFromBorderOrigin = (float)(((m_ViewBase?.ViewWidth ?? 0) - m_diameter) / 2);
+			float dFromBorderOrigin = (float)(((m_ViewBase != null ? m_ViewBase.ViewSize.X : 0) - m_diameter) / 2);
 
 			double magicScaler = 1;
 			SharedFont labelsFont = m_labelsFont;
@@ -2008,7 +2010,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// hidden, no labels are produced either, even if AngularLabelsVisible is true.
 			if (settings.TicksVisible || (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible))
 			{
-				RectangleRD rectDisplayed = m_ViewBase.m_rectViewLocation;
+				RectangleRD rectDisplayed = new RectangleRD(0, 0, m_ViewBase.ViewSize.X, m_ViewBase.ViewSize.Y);
 				bool correctSize = true;
 
 				for (int i = 0; i < magicScaler; i++)
@@ -2098,7 +2100,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 						RectangleRD size = m_chart.m_measureString(tickText, labelsFont);
 						SizeFloat sizeTextSize = size.Size;
-						RectangleRD rect2 = m_chart.m_rd.GetRotatedTextBounds(
+						RectangleRD rect2 = m_chart.m_rd.CalcRotatedRectBoundsRect(
 							sizeTextSize,
 							tickTextAngle,
 							new PointFloatRD(0.5f, 0.5f),
@@ -2108,10 +2110,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 						double tickTextC = labelRadius;
 						if (customFormat)
 						{
-							PointFloatRD requestedSize = RenderTools.SizeAsPoint(size);
-							double height = requestedSize.Length() / 2;
+							PointFloatRD requestedSize = new PointFloatRD(size.Width, size.Height);
+							double height = System.Math.Sqrt(requestedSize.X * requestedSize.X + requestedSize.Y * requestedSize.Y) / 2;
 							// rotate the rect to match tickTextAngle
-							double rotation = ((sectionBaseAngle % global::System.Math.PI) - System.Math.Abs(tickTextAngle.DegToRad()) - requestedSize.Angle);
+							double rotation = ((sectionBaseAngle % global::System.Math.PI) - System.Math.Abs(tickTextAngle.DegToRad()) - System.Math.Atan2(requestedSize.Y, requestedSize.X));
 							double tgDiff = height * System.Math.Abs(System.Math.Cos(rotation));
 							tickTextC = diamDiffCounterDivs + (tgDiff + m_dLabelTickGap) * m;
 						}
@@ -2121,7 +2123,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 						// Check boundaries, don't draw outside axisrect
 						if (settings.AllowAngularLabelRepositioning)
 						{
-							RectangleRD rectAutoHide = RenderTools.Inflate(rectDisplayed, (double)dFromBorderOrigin);
+							RectangleRD rectAutoHide = new RectangleRD(rectDisplayed.X - dFromBorderOrigin, rectDisplayed.Y - dFromBorderOrigin, rectDisplayed.Width + 2 * dFromBorderOrigin, rectDisplayed.Height + 2 * dFromBorderOrigin);
 							if (!rectAutoHide.Contains(rect2))
 							{
 								rectAutoHide = new RectangleRD(
@@ -2131,16 +2133,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 									rectAutoHide.Height - rect2.Height);
 								if (!rectAutoHide.Contains(diamEndDivs))
 								{
-									diamEndDivs = RenderTools.IntersectionOrPoint(
-										RenderTools.IntersectWithRect(rectAutoHide, m_drawCenter, diamEndDivs),
-										diamEndDivs);
+									diamEndDivs = IntersectWithRect(rectAutoHide, m_drawCenter, diamEndDivs);
 
-									correctSize = (diamEndDivs.DistanceSquared(m_drawCenter) > System.Math.Pow(minMaxMarginedChainRadius, 2));
+									correctSize = ((System.Math.Pow(diamEndDivs.X - m_drawCenter.X, 2) + System.Math.Pow(diamEndDivs.Y - m_drawCenter.Y, 2)) > System.Math.Pow(minMaxMarginedChainRadius, 2));
 								}
 							}
 						}
-						// Labels take the angular grid's visual color rather than the axis color.
-						ColorRD gridcol = m_gridOptionsAngular.VisualColor;
+						// Labels take the angular grid's labels color rather than the axis color.
+						ColorRD gridcol = m_gridOptionsAngular.m_colLabelColor;
 						if (correctSize)
 						{
 							BatchTextDrawItem textData = new BatchTextDrawItem(
@@ -2150,8 +2150,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 								diamEndDivs,
 								labelsFont,
 								gridcol,
-								Alignment.Center,
-								Alignment.Center,
+								ElvaRo.RenderingDefinitions.Alignment.Center,
+								ElvaRo.RenderingDefinitions.Alignment.Center,
 								tickTextAngle,
 								ref size);
 							m_listAngleTexts.Add(textData);
@@ -2164,36 +2164,46 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			if (settings.TicksVisible)
 			{
-				VertexBuffer buff = m_chart.m_rd.CreateLineListBuffer(
+				m_ddAngularTicks = m_chart.m_rd.MakeLineDrawData(
 				pointArr,
 				true,
 				settings.TickMarkWidth,
-				LinePatternRD.Solid,
+				ElvaRo.RenderingDefinitions.LinePattern.Solid,
 				1,
-				VertBufElementSnap.Near,
+				ElvaRo.RenderingDefinitions.LineAntialias.None,
 				settings.TickColor,
-				MouseInteraction.Transparent,
-				true,
-				false);
-				m_ddAngularTicks = buff;
+				ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 			}
 			if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
 			{
-				m_ddGridAngular = m_chart.m_rd.CreateLineListBuffer(
+				m_ddGridAngular = m_chart.m_rd.MakeLineDrawData(
 				pointLinesArr,
 				true,
 				(float)m_gridOptionsAngular.m_dLineWidth,
-				(LinePatternRD)m_gridOptionsAngular.m_enumPattern,
+				(ElvaRo.RenderingDefinitions.LinePattern)m_gridOptionsAngular.m_enumPattern,
 				m_gridOptionsAngular.m_iPatternScale,
-				VertBufElementSnap.Near,
+				ElvaRo.RenderingDefinitions.LineAntialias.None,
 				m_gridOptionsAngular.m_color.ToArgb(),
-				MouseInteraction.Transparent,
-				true,
-				false);
+				ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 			}
 
 			// Update flags
 			m_bIsGridDrawDataDirty = false;
+		}
+
+		/// <summary>
+		/// Where the line from 'from' (inside the rectangle) to 'to' leaves the rectangle; 'to' itself when it does not.
+		/// </summary>
+		private static PointFloatRD IntersectWithRect(RectangleRD rect, PointFloatRD from, PointFloatRD to)
+		{
+			double dx = to.X - from.X, dy = to.Y - from.Y;
+			double t = 1.0;
+			if (dx > 0) t = System.Math.Min(t, (rect.X + rect.Width - from.X) / dx);
+			else if (dx < 0) t = System.Math.Min(t, (rect.X - from.X) / dx);
+			if (dy > 0) t = System.Math.Min(t, (rect.Y + rect.Height - from.Y) / dy);
+			else if (dy < 0) t = System.Math.Min(t, (rect.Y - from.Y) / dy);
+			if (t < 0 || t >= 1.0) return to;
+			return new PointFloatRD((float)(from.X + dx * t), (float)(from.Y + dy * t));
 		}
 		#endregion
 	}

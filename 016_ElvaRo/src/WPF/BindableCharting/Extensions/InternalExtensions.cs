@@ -781,6 +781,11 @@ namespace ElvaRo.Common.InternalExtensions
             return a.m_X == b.m_X && a.m_Y == b.m_Y;
         }
 
+        static internal bool EqualPosition(this RDPoint a, RDPoint b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
         static internal double SqSum(this SeriesPoint a, SeriesPoint b)
         {
             // This returns the squared distance, not the distance itself.
@@ -980,6 +985,31 @@ namespace ElvaRo.Common.InternalExtensions
         internal static PointIntXY ToPointInt(this CoordXY point)
         {
             return new PointIntXY((int)point.X, (int)point.Y);
+        }
+
+        // Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (the polar, round
+        // and 3D views turn their Double2 event positions into points with it).
+        /// <summary>
+        /// Only Closest and Direct are supported, and any other rounding type throws.
+        /// </summary>
+        internal static PointInt ToPointInt(this Double2 src, RoundingType roundType)
+        {
+            switch (roundType)
+            {
+                case RoundingType.Closest:
+                    // Math.Round uses banker's rounding by default, so 2.5 becomes 2 and 3.5
+                    // becomes 4. Direct truncates toward zero instead.
+                    return new PointInt((int)Math.Round(src.X), (int)Math.Round(src.Y));
+                case RoundingType.Direct:
+                    return new PointInt((int)src.X, (int)src.Y);
+                default:
+                    throw new NotImplementedException("Double2.ToPointInt Does not support requested RoundingType.");
+            }
+        }
+
+        internal static Vector2 ToVector2(this Double2 src)
+        {
+            return new Vector2((float)src.X, (float)src.Y);
         }
 
         internal static Vector3 ToVector3(this PointFloatXYZ src)

@@ -1266,7 +1266,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		#endregion
 
 		#region --- Data ---
-		internal BarSeriesValue[] m_aValues = new BarSeriesValue[0];
+		internal BarSeriesValueList m_aValues = new BarSeriesValue[0];
 
         /// <summary>
         /// Guards replacement of m_aValues; the element setters and the sort do not all use it.

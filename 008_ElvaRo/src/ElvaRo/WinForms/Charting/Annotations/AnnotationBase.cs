@@ -3106,7 +3106,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                  previousY = navhc.Y;
             pabmy(rangeMin, rangeMax, sweepPageIndex, out target, out location, out size, out renderSize, true);
             if (!this.bmtbz()
-            && m_locationCoordSystem == CoordinateSystem.ScreenAbsolute
+            && m_locationCoordSystem == CoordinateSystem.ScreenCoordinates
             && natkp != null
             && natkq != null)
             {
@@ -4715,7 +4715,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                 MoveValueLocationByUser(x, y, ConvertTools.PointRDToPoint(locationOnButtonDown));
                             }
                             else
-                            if (m_locationCoordSystem == CoordinateSystem.ScreenAbsolute)
+                            if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                             {
                                 m_pnLocationScreenCoords.m_dX = navhe.X + (x - navfu.X);
                                 m_pnLocationScreenCoords.m_dY = navhe.Y + (y - navfu.Y);
@@ -4859,7 +4859,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                     ywnjx(ref cancelRendering);
                                 }
                                 else
-                                if (m_locationCoordSystem == CoordinateSystem.ScreenAbsolute)
+                                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                                 {
                                     m_pnLocationScreenCoords.m_dX = m_iMouseMoveOffsetFromDownX + navhe.X;
                                     m_pnLocationScreenCoords.m_dY = m_iMouseMoveOffsetFromDownY + navhe.Y;

@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 pnAnchor.Y = (float)(m_pnAnchor.m_dY * deltaBottom - (1.0 - m_pnAnchor.m_dY) * deltaTop);
                 SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)(Math.PI * m_dAngle / 180));
                 pnAnchor = SharpDX.Vector2.TransformCoordinate(pnAnchor, rotation);
-                if (m_locationCoordSystem == CoordinateSystem.Relative)
+                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     m_pnLocationScreenCoords.m_dX = screenLocation.X + pnAnchor.X;
                     m_pnLocationScreenCoords.m_dY = screenLocation.Y + pnAnchor.Y;
@@ -580,8 +580,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         d4 = natkp.navbu.amzoa;
                         d5 = natkp.navbu.amzob;
                     }
-                    float c0 = (float)natkp.LogClamp(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
-                    float c1 = (float)natkp.LogClamp(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
+                    float c0 = (float)natkp.ValueToCoordConversion(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
+                    float c1 = (float)natkp.ValueToCoordConversion(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
                     float c2 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMax);
                     float c3 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMin);
 
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     anfxe = (minimum <= m_locationAxisValues.m_dX && m_locationAxisValues.m_dX <= maximum);
                 }
             }
-            else if (m_locationCoordSystem == CoordinateSystem.Relative)
+            else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
             {
                 tmp.X = (float)m_pnLocationScreenCoords.m_dX;
                 tmp.Y = (float)m_pnLocationScreenCoords.m_dY;
@@ -745,7 +745,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // A value inside a block maps directly, but only when it is not in a scale break.
                 if (atSB == null && e.oqoio <= value && value <= e.oqoip)
                 {
-                    return (float)natkp.LogClamp(minimum, e.amzoa, e.amzob, value, range,
+                    return (float)natkp.ValueToCoordConversion(minimum, e.amzoa, e.amzob, value, range,
                         e.oqoit.Width, e.oqoit.Left, e.oqoit.Right);
                 }
                 if (eAtMin == null)
@@ -767,7 +767,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)natkp.LogClamp(eAtMin.oqoio, eAtMin.amzoa, eAtMin.amzob,
+                    return (float)natkp.ValueToCoordConversion(eAtMin.oqoio, eAtMin.amzoa, eAtMin.amzob,
                         value, range, eAtMin.oqoit.Width, eAtMin.oqoit.Left, eAtMin.oqoit.Right);
                 }
                 else if (visibleAtSB)
@@ -783,7 +783,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)natkp.LogClamp(eAtMax.oqoio, eAtMax.amzoa, eAtMax.amzob,
+                    return (float)natkp.ValueToCoordConversion(eAtMax.oqoio, eAtMax.amzoa, eAtMax.amzob,
                         value, range, eAtMax.oqoit.Width, eAtMax.oqoit.Left, eAtMax.oqoit.Right);
                 }
                 else if (visibleAtSB)
@@ -1302,15 +1302,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
             double range = natkp.anfif.vuomg;
             float xMin = 0;
             if (blockAtMin != null)
-                xMin = (float)natkp.LogClamp(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMin, range,
+                xMin = (float)natkp.ValueToCoordConversion(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMin, range,
                     blockAtMin.oqoit.Width, blockAtMin.oqoit.Left, blockAtMin.oqoit.Right);
             else if (breakAtMin == null)
             {
                 if (blockAtMax != null)
-                    xMin = (float)natkp.LogClamp(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMin, range,
+                    xMin = (float)natkp.ValueToCoordConversion(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMin, range,
                         blockAtMax.oqoit.Width, blockAtMax.oqoit.Left, blockAtMax.oqoit.Right);
                 else
-                    xMin = (float)natkp.LogClamp(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMin, range,
+                    xMin = (float)natkp.ValueToCoordConversion(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMin, range,
                         block.oqoit.Width, block.oqoit.Left, block.oqoit.Right);
             }
             else
@@ -1318,15 +1318,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             float xMax = 0;
             if (blockAtMax != null)
-                xMax = (float)natkp.LogClamp(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMax, range,
+                xMax = (float)natkp.ValueToCoordConversion(blockAtMax.oqoio, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMax, range,
                     blockAtMax.oqoit.Width, blockAtMax.oqoit.Left, blockAtMax.oqoit.Right);
             else if (breakAtMax == null)
             {
                 if (blockAtMin != null)
-                    xMax = (float)natkp.LogClamp(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMax, range,
+                    xMax = (float)natkp.ValueToCoordConversion(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMax, range,
                         blockAtMin.oqoit.Width, blockAtMin.oqoit.Left, blockAtMin.oqoit.Right);
                 else
-                    xMax = (float)natkp.LogClamp(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMax, range,
+                    xMax = (float)natkp.ValueToCoordConversion(block.oqoio, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMax, range,
                         block.oqoit.Width, block.oqoit.Left, block.oqoit.Right);
             }
             else
@@ -1415,7 +1415,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (!restore)
             {
                 double x, y;
-                if (m_locationCoordSystem == CoordinateSystem.Relative)
+                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     natkp.anfjc((int)location.X, out x, false);
                     amzcq.anfjc((float)location.Y, out y);
@@ -1432,7 +1432,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else
             {
-                if (m_locationCoordSystem == CoordinateSystem.Relative)
+                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     location.X = natkp.anapc(anftd.X, false, null);
                     location.Y = amzcq.anapc(anftd.Y);

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// stay as they were, and the axis-value conversions need them to be non-null. An owner
         /// that is not a View3D causes a null dereference.
         /// </summary>
-        protected virtual void UpdateAxesFromOwner()
+        protected internal virtual void UpdateAxesFromOwner()
         {
             if (this.m_Parent == null)
                 return;

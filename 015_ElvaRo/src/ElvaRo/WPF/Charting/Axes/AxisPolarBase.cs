@@ -24,10 +24,8 @@ namespace ElvaRo.WPF.Charting.Axes
 
       // Fields that this class reads and writes and that none of its files declared.
       internal bool m_fDrawDataGridChanged;
-      internal bool m_bToNotifyAxisRangeChanged = true;
       internal bool m_fIsInnerMarginChanged;
       internal bool m_fMouseRelatedPntrStateChanged;
-      internal global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseOverState m_previousMouseOverState;
       internal global::ElvaRo.RenderingDefinitions.RectangleRD m_renderedWorkingAreaRect1;
       internal double mrenderedAmpltAxisAngleRad;
       internal double mrenderedAngleOffsetRad;
@@ -416,7 +414,7 @@ namespace ElvaRo.WPF.Charting.Axes
     {
 
       // if changed and process data automatically
-      if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_bToNotifyAxisRangeChanged && mRangeChanged != null)
+      if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_bAllowRangeChangedEvent && mRangeChanged != null)
       {
         // info
         RangeChangedPolarEventArgs rangeArgs = new RangeChangedPolarEventArgs();
@@ -649,7 +647,7 @@ namespace ElvaRo.WPF.Charting.Axes
         , pfIsDiameterInteractionAllowed);
 
       // save previous mouse state
-      m_previousMouseOverState = m_mouseOverState;
+      m_activeMouseOverState = m_mouseOverState;
 
       // init mouse over state
       m_mouseOverState = MouseOverState.None;
@@ -692,7 +690,7 @@ namespace ElvaRo.WPF.Charting.Axes
       {
         m_interactionState = InteractionState.IdleOver;
       }
-      if (m_previousMouseOverState != m_mouseOverState)
+      if (m_activeMouseOverState != m_mouseOverState)
       {
         m_fMouseRelatedPntrStateChanged = true;
       }

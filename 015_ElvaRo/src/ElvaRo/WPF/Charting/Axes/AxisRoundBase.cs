@@ -966,6 +966,9 @@ namespace ElvaRo.WPF.Charting.Axes
         internal MouseOverState m_activeMouseOverState;
 
         [NonSerialized]
+        internal bool m_bAllowRangeChangedEvent = true;
+
+        [NonSerialized]
         internal int m_iLabelsHeight = 10;
         
         [NonSerialized]

@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			var testSize = m_Chart.rbjbe.Invoke("M555M", this.m_labelsFont);
 			var constraint = this.m_View.ViewSize;
-			var vr = this.m_ViewBase.m_rectfMarginArea;
+			var vr = this.m_ViewBase.graphArea;
 
 			// Below one pixel nothing is built, but the dirty flags stay set so a later call
 			// rebuilds.
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				double iLineWidth = this.m_iAxisThickness;
 				// The outer circle radius adds the line width so the stroke lies outside the
 				// content area.
-				this.m_Chart.m_rd.MakeCircleSectorDrawData(this.m_centerPoint, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_ddOuterCircle);
+				this.m_Chart.m_rd.MakeCircleSectorDrawData(this.m_centerPoint, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_amplitudeAxisGraphics);
 			}
 			double[] CircleRadiusesImg, CircleRadiusesReal;
 			PointFloatRD[] CircleCenterPointsImg, CircleCenterPointsReal;
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			m_rectAxisLine = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, (float)m_iAxisThickness);
 			PointFloatRD lineStart = new PointFloatRD(m_rectAxisLine.X, m_rectAxisLine.Y);
 			// The rotation distance is always 0 here, so the rotation leaves the point unchanged.
-			AxisRoundBase.RotateAround(m_centerPoint, ref lineStart, fDiagonalDistance);
+			AxisRoundBase.RotatePoint(m_centerPoint, ref lineStart, fDiagonalDistance);
 			m_rectAxisLine.Location = new PointFloatRD(lineStart.X, lineStart.Y);
 			float fScaleNibWidth = (float)m_scaleNib.m_size.m_dWidth;
 			float fScaleNibHeight = (float)m_scaleNib.m_size.m_dHeight;
@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// The scale nib is centered on the right end of the axis, 2 pixels off vertical
 			// center.
 			PointFloatRD scaleNibPoint = new PointFloatRD(pointsWhole[1].X - fScaleNibWidth / 2, pointsWhole[1].Y + fScaleNibHeight / 2 - 2);
-			AxisRoundBase.RotateAround(m_centerPoint, ref scaleNibPoint, fDiagonalDistance);
+			AxisRoundBase.RotatePoint(m_centerPoint, ref scaleNibPoint, fDiagonalDistance);
 			m_scaleNibRect2 = new RectangleRD(scaleNibPoint.X, scaleNibPoint.Y, fScaleNibWidth, fScaleNibHeight);
 			this.m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(fDiagonalDistance);
 

@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// This override sets its own over-state below.
 			base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, true, bIsOutsideGraphArea, isCursorInsideResizingMargin);
 
-			m_prevMouseOverState = m_mouseOverState;
+			m_activeMouseOverState = m_mouseOverState;
 			m_mouseOverState = MouseOverState.None;
 			if (!bIsOutsideGraphArea)
 			{
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				// the circumference, so overlapping hit areas resolve to a single state.
 				if (m_bAllowMouseScaling && IsOverScaleNib(m_scaleNibRect2, eventArgs))
 					m_mouseOverState = MouseOverState.TopOrRight;
-				else if (m_bDiamAxisLineVisible && PositionOverlapAxis(m_iMouseX, m_iMouseY))
+				else if (m_bDiamAxisLineVisible && IsOverAxisLabelTitle(m_iMouseX, m_iMouseY))
 					m_mouseOverState = MouseOverState.Axis;
 				else if (m_bAngularAxisCircleVisible && IsOverDragArea(m_iMouseX, m_iMouseY))
 					m_mouseOverState = MouseOverState.Circle;
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			if (m_mouseOverState != MouseOverState.None && m_interactionState == UserInteractiveObject.InteractionState.Idle)
 				m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
 
-			if (m_prevMouseOverState != m_mouseOverState)
+			if (m_activeMouseOverState != m_mouseOverState)
 				m_bCurrentStateChanged = true;
 
 			if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			if (smithPoint != null)
 				return ValueToCoord(new PointSmith(smithPoint.RealValue, smithPoint.ImgValue, null), useDIP);
 
-			return PointFloat.NaNPoint;
+			return PointFloat.NaN;
 		}
 
 		public PointFloat ValueToCoord(PointSmith value, bool useDIP = true)
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			PointFloat coord;
 			// Values are divided by the reference value before mapping, then the unit-circle point
 			// is scaled to the view.
-			using (PointSmith normalized = value.Normalized(m_dRefValue))
+			using (PointSmith normalized = value.GetNormalized_Internal(m_dRefValue))
 			{
 				coord = NormValueToUCValue(normalized);
 				m_View.UCValueToCoord(ref coord, useDIP);
@@ -749,15 +749,15 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			m_View.CoordsToUCValue(ref coord, useDIP);
 			PointSmith value = UCValueToNormedValue(coord);
-			value.UnNormalize(m_dRefValue);
+			value.Denormalize_Internal(m_dRefValue);
 			return value;
 		}
 
 		public void CoordToValue(float x, float y, out double real, out double imaginary, bool useDIP = true)
 		{
 			PointSmith value = CoordToValue(new PointFloat(x, y), useDIP);
-			real = value.m_Real;
-			imaginary = value.m_Img;
+			real = value.RealValue_Internal;
+			imaginary = value.ImgValue_Internal;
 		}
 
 		#region Major Calculating
@@ -837,19 +837,19 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				value = point as PointSmith;
 				if (value.m_bNormalized)
-					value = value.Normalized(m_dRefValue);
+					value = value.GetNormalized_Internal(m_dRefValue);
 			}
 			else
 			{
 				value = new PointSmith(point);
-				value.Normalize(m_dRefValue);
+				value.Normalize_Internal(m_dRefValue);
 			}
 			return NormValueToUCValue(value);
 		}
 
 		internal PointFloat NormValueToUCValue(PointSmith point)
 		{
-			return NormValueToUCValue(new PointDouble(point.m_Real, point.m_Img));
+			return NormValueToUCValue(new PointDouble(point.RealValue_Internal, point.ImgValue_Internal));
 		}
 
 		internal PointFloat NormValueToUCValue(PointDouble point)
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 		#endregion
 
-		internal override ElvaRo.RenderingDefinitions.PointFloat CalculateDraggedTitlePositionRound(Titles.BorderedFilledTitle title)
+		internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(Titles.BorderedFilledTitle title)
 		{
 			return ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.m_X, title.m_pointMouseMoveValuePosition.m_Y), false).RDConv();
 		}
@@ -913,16 +913,16 @@ namespace ElvaRo.WPF.Charting.Axes
 			return new AngularGridSettings
 			               	{
 			               		TicksVisible = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
-			               		TickMarkWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
+			               		TickWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
 			               		TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.m_color.ToArgb() : 0,
 			               		TickLength = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
-			               		InnerCircleRadiusFactor = 0,
-			               		AllowAngularLabelRepositioning = false,
+			               		AxisLengthFactor = 0,
+			               		KeepLabelsInView = false,
 			               		TickAlignment = m_AngularTickStyle != null ? m_AngularTickStyle.m_enumAlignment : Alignment.Near
 			               	};
 		}
 
-		internal override int GetTickLineLengthPx()
+		internal override int GetOuterLabelsExtraSpace()
 		{
 			if (m_AngularTickStyle == null)
 				return 0;
@@ -1109,7 +1109,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// Redraws only for a positive count. Zero or negative counts are stored without
 		/// invalidating.
 		/// </summary>
-		protected override void SetGridDivCount(int iNew)
+		protected void SetGridDivCount(int iNew)
 		{
 			m_iGridDivCount = iNew;
 			if (m_iGridDivCount > 0)

@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             #endregion
             #region AxisLineImg
-            RectangleRD rectangleRD = m_Chart.m_viewSmith.m_rectfMarginArea;
+            RectangleRD rectangleRD = m_Chart.m_viewSmith.graphArea;
             BatchTextDrawItem batchTextDrawItem = null;
             double rotationAngle = 0;
 

@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                         catch (OutOfMemoryException e)
                         {
                             // Post an error message
-                            if (m_Chart.rbhtb(false))
+                            if (m_Chart.IsValidRef(false))
                                 m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                                     tawgm.rbqwg(65507), e.StackTrace, false, e);
 
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                             PointFloat ptFoundTemp;
                             // Distance to the segment; NaN comes back when rblek finds no valid
                             // result, and the code then falls back to the end points.
-                            fPixelDistance = MathRoutines.rblek(pt2, ptNext, pt, out ptFoundTemp, out fTemp);
+                            fPixelDistance = MathRoutines.PointDistanceFromLineSquared(pt2, ptNext, pt, out ptFoundTemp, out fTemp);
                             if (!float.IsNaN(fPixelDistance) && fPixelDistance < distancePixels)
                             {
                                 if (fPixelDistance < distancePixels)

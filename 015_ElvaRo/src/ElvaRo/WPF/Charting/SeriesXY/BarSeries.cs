@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Read before the null check below, so a null value array throws here before tracking
             // is ever tested.
             var pointCount = m_aValues.Length;
-            var segmentIndex = m_axisX.SearchGraphSegmentIndex(point.X);
+            var segmentIndex = m_axisX.GetRangeIndexAt(point.X);
             var pointOut = new PointDouble2D(double.NaN, double.NaN);
 
             // Early out leaves the NaN result: tracking off, hidden series, no values, or a cursor
@@ -78,10 +78,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			// The cursor X is truncated to a whole pixel to find the segment; a null segment also
 			// returns the NaN result.
-			GraphSegmentXAxis sx = m_axisX.SearchGraphSegment((int)point.X, 0, segmentIndex, true);
+			AxisRange sx = m_axisX.FindSegment((int)point.X, 0, segmentIndex, true);
 			if (sx == null) return pointOut;
 
-			RectangleRD segmentRect = sx.m_rectSegment;
+			RectangleRD segmentRect = sx.DrawRectangle;
             // With stacked Y segments, the vertical range is narrowed to this series' own Y
             // segment, so bar edges outside it are clipped before measuring distance.
             if (m_bLimitYToStackSegment)
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var bestHighlightPoint = new PointFloat(Single.NaN, Single.NaN);
 			// Both axis values are read once up front; valueX drives the horizontal case and the
 			// reported X of vertical bars, valueY drives the vertical case.
-			m_axisX.GetValueByPixel((int)point.X, out var valueX, false);
+			m_axisX.CoordToValuePx((int)point.X, out var valueX, false);
 			m_axisY.CoordToValueNonDPI(point.Y, out var valueY);
 			var isHorizontal = (m_Parent as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
 			double bestValue = double.NaN;
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							else bestValue = m_BarSeriesDrawData.m_values[i];
 							// Only X is set here; the highlight Y is taken from the cursor once
 							// the winner is known.
-							bestHighlightPoint.X = m_axisX.GetScreenCoord(bestValue);
+							bestHighlightPoint.X = m_axisX.ValueToCoordPx(bestValue);
 						}
 					}
 				}
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							if (Math.Abs(valueY - BaseLevel) < Math.Abs(valueY - m_BarSeriesDrawData.m_values[i]))
 								bestValue = BaseLevel;
 							else bestValue = m_BarSeriesDrawData.m_values[i];
-							bestHighlightPoint.Y = m_axisY.GetScreenCoord(bestValue);
+							bestHighlightPoint.Y = m_axisY.ValueToCoordNonDPI(bestValue);
 						}
 					}
 				}
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// series.
 			m_BarSeriesDrawData = new XYBarRenderingData(this);
 			
-			m_colorBorderUI = ColorTools.ToColor(m_colorBorderRD);
+			m_colorBorderUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorBorderRD);
 
 			CreateFill();
 			CreateShadow();
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         private void SetBorderColor(Color color)
 		{
 			m_colorBorderUI = color;
-			m_colorBorderRD = ColorTools.ToColorRD(m_colorBorderUI);
+			m_colorBorderRD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorBorderUI);
         }
 
         #region Multiple value management

@@ -1300,7 +1300,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			foreach (var item in list)
 			{
-				if (m_Chart.m_rd.rbrdp(item, out value))
+				if (m_Chart.m_rd.GetFirstXCoord(item, out value))
 				{
 					if (findMinimum && value < min)
 					{

@@ -4,6 +4,7 @@
 // PointLineSeries and SampleDataBlockSeries: Y samples at even X steps of 1 / SamplingFrequency,
 // starting at FirstSampleTimeStamp, kept as double or float by SampleFormat.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using ElvaRo.WPF.Charting.Axes;
@@ -537,6 +538,62 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
             }
             return false;
+        }
+
+        #endregion
+
+        #region Scroll drop of draw data
+
+        /// <summary>
+        /// Gets the first drawn X coordinate (the smallest, or the largest on a reversed axis) of
+        /// the line and point draw data. AxisX trims the series when it has scrolled past the
+        /// offscreen limit. Returns false when no draw data gave a coordinate.
+        /// </summary>
+        internal bool rbnlk(AxisX axisX, out float coord)
+        {
+            bool findMinimum = !axisX.m_bReversed;
+            float min = float.MaxValue;
+            float max = float.MinValue;
+            float value;
+            List<global::ElvaRo.RenderingEngine.DrawData> list = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            // Only the first entry of the page-0 line and point lists is examined.
+            if (rbnug != null && 0 < rbnug.Count && rbnug[0].ListDrawData != null) list.AddRange(rbnug[0].ListDrawData);
+            if (rbnuh != null) list.AddRange(rbnuh);
+            if (rbnuk != null && 0 < rbnuk.Count && rbnuk[0].ListDrawData != null) list.AddRange(rbnuk[0].ListDrawData);
+            if (rbnul != null) list.AddRange(rbnul);
+            foreach (var item in list)
+            {
+                if (m_Chart.m_rd.GetFirstXCoord(item, out value))
+                {
+                    if (findMinimum && value < min) min = value;
+                    else if (!findMinimum && value > max) max = value;
+                }
+            }
+            if (findMinimum)
+            {
+                coord = min;
+                return coord < float.MaxValue;
+            }
+            coord = max;
+            return coord > float.MinValue;
+        }
+
+        /// <summary>
+        /// Deletes the line and point rendering data older than xValue (after it on a reversed axis).
+        /// </summary>
+        internal void rbnfi(AxisX axisX, double xValue)
+        {
+            float coord = axisX.ValueToCoordPx(xValue, false, null);
+            List<global::ElvaRo.RenderingEngine.DrawData> list = new List<global::ElvaRo.RenderingEngine.DrawData>();
+            if (rbnug != null) foreach (var paged in rbnug) list.AddRange(paged.ListDrawData);
+            if (rbnuh != null) list.AddRange(rbnuh);
+            if (rbnuk != null) foreach (var paged in rbnuk) list.AddRange(paged.ListDrawData);
+            if (rbnul != null) list.AddRange(rbnul);
+            foreach (var item in list)
+            {
+                if (axisX.m_bReversed) m_Chart.m_rd.DeleteRenderingDataAfterX(item, coord);
+                else m_Chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
+            }
         }
 
         #endregion

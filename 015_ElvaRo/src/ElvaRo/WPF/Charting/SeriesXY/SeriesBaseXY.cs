@@ -605,8 +605,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( coordinate == null )
 			{
-				int	segmentIndex = m_axisX.GetSegmentIndex( mouseX );
-				coordinate = m_axisX.GetCoordinateReferenceExactly( (int) mouseX, 0, segmentIndex, true );
+				int	segmentIndex = m_axisX.GetRangeIndexAt( mouseX );
+				coordinate = m_axisX.FindSegment( (int) mouseX, 0, segmentIndex, true );
 			}
 			
 			if ( coordinate != null )
@@ -1036,7 +1036,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return false;
 
 			if ( useDIP )
-				UserInteractiveObject.ConvertDIPtoPixel( ref x, ref y );
+				UserInteractiveObject.ConvertIntPairToPx( ref x, ref y );
 
 			if( m_bLimitYToStackSegment && m_axisY != null )
 			{
@@ -1461,8 +1461,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			// These series types are highlighted by vertical distance at mouse X.
 			bool	isSingleLine = this is ProgressiveSingleLineSeriesBase || this is LiteLineSeries || this is SampleDataBlockSeries || this is DigitalLineSeries;
-			int		segmentIndex = m_axisX.GetSegmentIndex( mousePoint.X );
-			m_axisX.GetCoordinateReferenceExactly( (int) mousePoint.X, 0, segmentIndex, true );
+			int		segmentIndex = m_axisX.GetRangeIndexAt( mousePoint.X );
+			m_axisX.FindSegment( (int) mousePoint.X, 0, segmentIndex, true );
 
 			for ( int p = 0; p < points.Count; p += 2 )
 			{
@@ -2092,7 +2092,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				clipRect.Height = segmentHeight;
 			}
 
-			int					segmentIndex = m_axisX.GetSegmentIndex( mousePoint.X );
+			int					segmentIndex = m_axisX.GetRangeIndexAt( mousePoint.X );
 			List< PointFloat >	lines = ClipLineToVisibleAreas( pnt1, pnt2, clipRect, coordinate, segmentIndex );
 
 			if ( lines == null || lines.Count < 1 )
@@ -2394,7 +2394,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal bool CoordinateInRangeExactly( float mouseX, int	pointCount, out AxisRange coordinate )
 		{
-			coordinate = m_axisX.GetCoordinateReferenceExactly( (int) mouseX, 0, pointCount, true );
+			coordinate = m_axisX.FindSegment( (int) mouseX, 0, pointCount, true );
 
 			return	coordinate != null;
 		}

@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			AxisYCollection oldCollection = e.OldValue as AxisYCollection;
 			// The collection change is handled before the equality check, so internal lists follow
 			// the new collection. Series and annotations are then rebound to the axes that exist.
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listYAxes);
+			HandleCollectionChange<AxisYCollection, AxisY>(view, newCollection, oldCollection, ref view.m_listYAxes);
 			
 			if (oldCollection != newCollection)
 			{
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			AxisXCollection newCollection = e.NewValue as AxisXCollection;
 			AxisXCollection oldCollection = e.OldValue as AxisXCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listXAxes);
+			HandleCollectionChange<AxisXCollection, AxisX>(view, newCollection, oldCollection, ref view.m_listXAxes);
 			
 			if (oldCollection != newCollection)
 			{
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			AnnotationXYCollection newCollection = e.NewValue as AnnotationXYCollection;
 			AnnotationXYCollection oldCollection = e.OldValue as AnnotationXYCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listAnnotations, true);
+			HandleCollectionChange<AnnotationXYCollection, AnnotationXY>(view, newCollection, oldCollection, ref view.m_listAnnotations, true);
 		}
 		
 		internal static void PointLineSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			PointLineSeriesCollection newCollection = e.NewValue as PointLineSeriesCollection;
 			PointLineSeriesCollection oldCollection = e.OldValue as PointLineSeriesCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listPointLineSeries, true);
+			HandleCollectionChange<PointLineSeriesCollection, PointLineSeries>(view, newCollection, oldCollection, ref view.m_listPointLineSeries, true);
 		}
 		
 		internal static void FreeformPointLineSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			FreeformPointLineSeriesCollection newCollection = e.NewValue as FreeformPointLineSeriesCollection;
 			FreeformPointLineSeriesCollection oldCollection = e.OldValue as FreeformPointLineSeriesCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listFreeformPointLineSeries, true);
+			HandleCollectionChange<FreeformPointLineSeriesCollection, FreeformPointLineSeries>(view, newCollection, oldCollection, ref view.m_listFreeformPointLineSeries, true);
 		}
 
 		internal static void AxisLayoutChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			SampleDataSeriesCollection newCollection = e.NewValue as SampleDataSeriesCollection;
 			SampleDataSeriesCollection oldCollection = e.OldValue as SampleDataSeriesCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listSampleDataSeries, true);
+			HandleCollectionChange<SampleDataSeriesCollection, SampleDataSeries>(view, newCollection, oldCollection, ref view.m_listSampleDataSeries, true);
 		}
 		
 		internal static void SampleDataBlockSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			SampleDataBlockSeriesCollection newCollection = e.NewValue as SampleDataBlockSeriesCollection;
 			SampleDataBlockSeriesCollection oldCollection = e.OldValue as SampleDataBlockSeriesCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listSampleDataBlockSeries, true);
+			HandleCollectionChange<SampleDataBlockSeriesCollection, SampleDataBlockSeries>(view, newCollection, oldCollection, ref view.m_listSampleDataBlockSeries, true);
 		}
 		
 		internal static void LiteLineSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			LiteLineSeriesCollection newCollection = e.NewValue as LiteLineSeriesCollection;
 			LiteLineSeriesCollection oldCollection = e.OldValue as LiteLineSeriesCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listLiteLineSeries, true);
+			HandleCollectionChange<LiteLineSeriesCollection, LiteLineSeries>(view, newCollection, oldCollection, ref view.m_listLiteLineSeries, true);
 		}
 		
 		internal static void LiteFreeformLineSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			LiteFreeformLineSeriesCollection newCollection = e.NewValue as LiteFreeformLineSeriesCollection;
 			LiteFreeformLineSeriesCollection oldCollection = e.OldValue as LiteFreeformLineSeriesCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listLiteFreeformLineSeries, true);
+			HandleCollectionChange<LiteFreeformLineSeriesCollection, LiteFreeformLineSeries>(view, newCollection, oldCollection, ref view.m_listLiteFreeformLineSeries, true);
 		}
 		
 		internal static void DigitalLineSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			ViewXY view = d as ViewXY;
 			DigitalLineSeriesCollection newCollection = e.NewValue as DigitalLineSeriesCollection;
 			DigitalLineSeriesCollection oldCollection = e.OldValue as DigitalLineSeriesCollection;
-			HandleCollectionChange(view, newCollection, oldCollection, ref view.m_listDigitalLineSeries, true);
+			HandleCollectionChange<DigitalLineSeriesCollection, DigitalLineSeries>(view, newCollection, oldCollection, ref view.m_listDigitalLineSeries, true);
 		}
 
 		#endregion

@@ -324,7 +324,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
                 {
                     // Cross-section samples grow with rounding; 0.5 gives 0.5 * 4 + 2 = 4.
                     int pieArcTotalSamplingPoints2 = (int)(roundingRadius * 4f) + 2;
-                    m_drawData.m_mesh = m_Chart.m_rd.MakePieSegment(innerRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
+                    m_drawData.m_mesh = m_Chart.m_rd.MakePieSliceDrawData3D(innerRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
                     break;
                 }
             case PieStyle3D.Donut:
@@ -332,7 +332,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
                     // Make sure we don't fill the inside black hole.
                     roundingRadius = Math.Min(roundingRadius, donutSpacing);
                     int pieArcTotalSamplingPoints2 = (int)(roundingRadius * 4f) + 2;
-                    m_drawData.m_mesh = m_Chart.m_rd.MakeDonutPieSegment(innerRadius, donutRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
+                    m_drawData.m_mesh = m_Chart.m_rd.MakePieSliceDrawData3DTorus(innerRadius, donutRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
                     break;
                 }
         }
@@ -370,7 +370,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         float mouseCollisionDistance = 0f;
         if (useDIP)
         {
-            UserInteractiveObject.DipToPixels(ref x, ref y);
+            UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
         }
 
         // Coordinates are in pixels at this point, since the DIP case has been converted above.
@@ -447,7 +447,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         }
         else
         {
-            if (m_title != null) bChanged |= m_title.SetResourceSubnodes(this);
+            if (m_title != null) bChanged |= m_title.SetNewParent(this);
             // Any subnode change forces the mesh to be rebuilt.
             m_bUpdateMesh |= bChanged;
             return bChanged;
@@ -460,7 +460,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         m_title = title;
         if (m_title != null)
         {
-            m_title.SetResourceSubnodes(this);
+            m_title.SetNewParent(this);
         }
         else
         {

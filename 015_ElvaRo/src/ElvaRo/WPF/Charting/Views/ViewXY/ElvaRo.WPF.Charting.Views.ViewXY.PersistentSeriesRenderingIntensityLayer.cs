@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 m_palette.Dispose();
             m_palette = value;
             if (m_palette != null)
-                m_palette.rbrjb(this);
+                m_palette.SetNewParent(this);
             else
                 CreatePalette();
             // Runs for either branch, so the palette in use is always refreshed.
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (m_titleItem == null)
                 CreateTitle();
             else
-                m_titleItem.rbrjb(this);
+                m_titleItem.SetNewParent(this);
         }
 
         /// <summary>
@@ -157,27 +157,27 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public void Clear()
         {
             // Touches the engine only when the view, chart and engine exist.
-            if (rbltd != null && global::tawak.rbhtb(rbltd.rbemg, false) && rbltd.rbemg.m_rd != null)
+            if (rbltd != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(rbltd.m_Chart, false) && rbltd.m_Chart.m_rd != null)
             {
-                LanneRen chart = rbltd.rbemg;
+                LightningChart chart = rbltd.m_Chart;
                 IRenderingEngine engine = chart.m_rd;
-                if (engine.rbqxi())
+                if (engine.IsValidDevice())
                 {
                     // Saves the current target so it can be restored after clearing this layer's
                     // texture.
-                    int oldLayerID = engine.rbrbv();
+                    int oldLayerID = engine.GetRenderTarget();
 
                     // Creates the texture at chart size on first use; a negative handle means none
                     // exists yet.
-                    if (rbfbk < 0) rbfbk = engine.rbray(chart.rbixd, chart.rbixc);
-                    engine.rbgaf(0, ref rbfbk, false);
+                    if (rbfbk < 0) rbfbk = engine.CreateRenderTargetTexture(chart.rbixd, chart.rbixc);
+                    engine.SetRenderTarget(0, ref rbfbk, false);
 
-                    engine.rbhak(rbltf, 1.0f, 0);
+                    engine.Clear(rbltf, 1.0f, 0);
 
                     // Restores the earlier target so later drawing does not go into this layer.
-                    engine.rbgaf(0, ref oldLayerID, true);
+                    engine.SetRenderTarget(0, ref oldLayerID, true);
                 }
-                else { global::tawak.rbhtj(rbemg, ref rbfbk); }
+                else { ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rbfbk); }
             }
             if (rblta)
             {
@@ -215,11 +215,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             m_palette.rblhj();
             m_palette.m_dMinValue = 0;
             // Steps run from 0 to 100: transparent at 0, blue at 30, yellow at 60, red at 100.
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, global::tawak.rbhuy(ColorRD.FromArgb(0, 0, 0, 0)), 0));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, global::tawak.rbhuy(ColorRD.FromArgb(255, 0, 0, 255)), 30));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, global::tawak.rbhuy(ColorRD.FromArgb(255, 255, 255, 0)), 60));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, global::tawak.rbhuy(ColorRD.FromArgb(255, 255, 0, 0)), 100));
-            m_palette.rbrjb(this);
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(0, 0, 0, 0)), 0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(255, 0, 0, 255)), 30));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(255, 255, 255, 0)), 60));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(255, 255, 0, 0)), 100));
+            m_palette.SetNewParent(this);
         }
 
         private void CreateTitle()
@@ -235,22 +235,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // more.
             if (0 <= rblsz)
             {
-                global::tawak.rbhtj(rbemg, ref rblsz);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rblsz);
             }
             if (0 <= rblsy)
             {
-                global::tawak.rbhtj(rbemg, ref rblsy);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rblsy);
             }
         }
 
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
             // Only recreates a missing title; owners are not reset and no change is ever reported.
             if (m_titleItem == null)
                 CreateTitle();
             return false;
         }
-        internal override void rbriz(object sender, object origin, uint referenceLayerLevel, string changedPropertyName)
+        internal override void OnPropertyChanged(object sender, object origin, uint referenceLayerLevel, string changedPropertyName)
         {
             // Bit 4096 asks for the palette to refresh its derived data before forwarding.
             if ((referenceLayerLevel & 4096u) == 4096u)
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             referenceLayerLevel = referenceLayerLevel | 32u | 64u;
             if (rbltd != null)
             {
-                rbltd.rbriz(this, origin, referenceLayerLevel, changedPropertyName);
+                rbltd.OnPropertyChanged(this, origin, referenceLayerLevel, changedPropertyName);
             }
         }
 
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public ValueRangePalette ValueRangePalette
         {
             get { return m_palette; }
-            set { SetPalette(value); rbriz(this, this, 32u, ""); }
+            set { SetPalette(value); OnPropertyChanged(this, this, 32u, ""); }
         }
 
         /// <summary>
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public string LegendBoxValueFormat
         {
             get { return m_strLegendBoxValuesFormat; }
-            set { m_strLegendBoxValuesFormat = value; rbriz(this, this, 0u, ""); }
+            set { m_strLegendBoxValuesFormat = value; OnPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// Units text.
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public string UnitsText
         {
             get { return m_strUnitsText; }
-            set { m_strUnitsText = value; rbriz(this, this, 0u, ""); }
+            set { m_strUnitsText = value; OnPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// Value type: time, numeric or coordinates. Affects legend box value formatting.
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public AxisValueType LegendBoxValueType
         {
             get { return m_valueType; }
-            set { m_valueType = value; rbriz(this, this, 0u, ""); }
+            set { m_valueType = value; OnPropertyChanged(this, this, 0u, ""); }
         }
 
         /// <summary>
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public LegendBoxItemTitle Title
         {
             get { return m_titleItem; }
-            set { SetTitle(value); rbriz(this, this, 16u, ""); }
+            set { SetTitle(value); OnPropertyChanged(this, this, 16u, ""); }
         }
         /// <summary>
         /// Show text in legend box.
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public bool ShowTextInLegendBox
         {
             get { return m_bShowTextInLegendBox; }
-            set { m_bShowTextInLegendBox = value; rbriz(this, this, 0u, ""); }
+            set { m_bShowTextInLegendBox = value; OnPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// New trace intensity.

@@ -26,12 +26,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         public void Clear()
         {
-            Clear(global::tawak.rbhuy(ColorRD.Transparent));
+            Clear(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Transparent));
         }
 
         public void Clear(System.Windows.Media.Color color)
         {
-            rbrjx(global::tawak.ToColorRD(color));
+            rbrjx(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(color));
         }
 
         internal override void rbrjw()
@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             if (0 <= m_oldTexture)
             {
-                global::tawak.rbhtj(rbemg, ref m_oldTexture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldTexture);
             }
         }
 
@@ -61,12 +61,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             m_fAlphaFactor = (float)factor;
 
             // Stores the factor but does no work while the chart is not in the state rblti needs.
-            if (rbemg != null && rbemg.rbjac != LanneRen.DeviceState.DeviceAvailable)
+            if (m_Chart != null && m_Chart.rbjac != LightningChart.DeviceState.DeviceAvailable)
             {
                 return;
             }
 
-            if (0 <= rbfbk && rbltd != null && global::tawak.rbhtb(rbltd.rbemg, false) && rbltd.rbemg.m_rd != null)
+            if (0 <= rbfbk && rbltd != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(rbltd.m_Chart, false) && rbltd.m_Chart.m_rd != null)
             {
                 // copy layer texture
                 m_oldTexture = rbfbk;
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 rbltg();
 
                 // The old texture is freed only after the new one has been made from it.
-                global::tawak.rbhtj(rbemg, ref m_oldTexture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldTexture);
                 // Sets the factor back to 1 so later renders do not apply it again.
                 m_fAlphaFactor = 1f;
             }

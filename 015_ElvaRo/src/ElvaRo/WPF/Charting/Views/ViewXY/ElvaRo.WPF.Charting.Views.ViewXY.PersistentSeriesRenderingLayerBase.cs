@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         [System.NonSerialized]
         internal AxisX rbkqe;
         [System.NonSerialized]
-        internal global::tavws rblte;
+        internal ElvaRo.RenderingDefinitions.IBitmapData rblte;
 
         internal int m_iWidth;
         internal int m_iHeight;
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 rbltd = ownerView;
                 // Registers with the view; Dispose removes the layer again, so each construction
                 // needs a matching Dispose.
-                rbltd.rblur.Add(this);
+                rbltd.m_listPersistentRenderingLayers.Add(this);
                 rbkqe = xAxis;
             }
 
@@ -73,11 +73,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (disposing)
             {
-                // Releases textures before leaving the view, while rbemg can still be reached.
+                // Releases textures before leaving the view, while m_Chart can still be reached.
                 rbrjw();
-                if (rbltd != null && rbltd.rblur != null)
+                if (rbltd != null && rbltd.m_listPersistentRenderingLayers != null)
                 {
-                    rbltd.rblur.Remove(this);
+                    rbltd.m_listPersistentRenderingLayers.Remove(this);
                 }
             }
             rbkqe = null;
@@ -103,21 +103,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Frees any existing texture first so resizing does not leak the earlier one.
             if (0 <= rbfbk)
             {
-                global::tawak.rbhtj(rbemg, ref rbfbk);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rbfbk);
             }
 
 
-            if (global::tawak.rbhtb(rbemg, false))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 // The texture always matches the current chart size.
-                m_iWidth = rbemg.rbixd;
-                m_iHeight = rbemg.rbixc;
+                m_iWidth = m_Chart.rbixd;
+                m_iHeight = m_Chart.rbixc;
 
 
-                IRenderingEngine re = rbiku();
+                IRenderingEngine re = GetRenderingEngine();
                 if (re != null)
                 {
-                    rbfbk = re.rbray(m_iWidth, m_iHeight);
+                    rbfbk = re.CreateRenderTargetTexture(m_iWidth, m_iHeight);
                     // A new texture has not been shown yet, which blocks the clone path in rblti
                     // until it is.
                     m_bTexturePresentedOnBackbufferAtLeastOnce = false;
@@ -128,9 +128,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         }
         internal void rblth()
         {
-            if (0 <= rbfbk && global::tawak.rbhtb(rbemg, false) && rbemg.m_rd != null)
+            if (0 <= rbfbk && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
             {
-                rblte = rbemg.m_rd.rbrbo(rbfbk);
+                rblte = m_Chart.m_rd.CaptureRenderTargetToBitmap(rbfbk);
             }
         }
 
@@ -148,14 +148,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Returns NoRenderingDevice without drawing when the chart is not in the needed device
             // state.
-            if (rbemg != null && rbemg.rbjac != LanneRen.DeviceState.DeviceAvailable)
+            if (m_Chart != null && m_Chart.rbjac != LightningChart.DeviceState.DeviceAvailable)
                 return PersistentRenderingResult.NoRenderingDevice;
 
             PersistentRenderingResult returnValue = PersistentRenderingResult.Ok;
 
             try
             {
-                if (rbltd != null && rbltd.rbiko != null)
+                if (rbltd != null && rbltd.m_Parent != null)
                 {
                     
                     if (this is PersistentSeriesRenderingLayer)
@@ -164,9 +164,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                         // Recreates and clones only when nothing else is pending and the texture
                         // is valid and already shown.
-                        if (!m_bAlphaMultiplyPending && m_bTexturePresentedOnBackbufferAtLeastOnce && !m_bTextureRecreatingCloneFromOldTexture && !m_bClearPending && rbltd.rbemg.m_rd != null && 0 <= rbfbk)
+                        if (!m_bAlphaMultiplyPending && m_bTexturePresentedOnBackbufferAtLeastOnce && !m_bTextureRecreatingCloneFromOldTexture && !m_bClearPending && rbltd.m_Chart.m_rd != null && 0 <= rbfbk)
                         {
-                            if (!rbltd.rbemg.m_rd.rbqxl() && rbltd.rbemg.m_rd.rbqxk() && rbltd.rbemg.m_rd.rbrht() != 0)
+                            if (!rbltd.m_Chart.m_rd.ReusingAATextureAsRenderTargetSupported() && rbltd.m_Chart.m_rd.IsAntiAliasSupported() && rbltd.m_Chart.m_rd.AntiAliasFactor() != 0)
                             {
                                 layer.m_oldTexture = rbfbk;
                                 // Moves the handle aside so rbltg allocates a new texture and the
@@ -176,21 +176,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 m_bTextureRecreatingCloneFromOldTexture = true;
                                 rbltg();
 
-                                global::tawak.rbhtj(rbemg, ref layer.m_oldTexture);
+                                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref layer.m_oldTexture);
                             }
                         }
 
                     }
 
-                    rbltd.rbemg.rbjxq(this);
+                    rbltd.m_Chart.rbjxq(this);
 
                     List<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase> originalPlsOrder = new List<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase>();
                     // With Z-index turned on, series are drawn in ascending m_iZIndex order.
-                    foreach (ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase seriesItem in rbemg.m_viewXY.m_bApplyZIndex ? seriesList.OrderBy(plsb => plsb.m_iZIndex).ToList() : seriesList)
+                    foreach (ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase seriesItem in m_Chart.m_viewXY.m_bApplyZIndex ? seriesList.OrderBy(plsb => plsb.m_iZIndex).ToList() : seriesList)
                     {
                         // Series on another X axis are skipped and reported as InvalidXAxis; the
                         // rest are still drawn.
-                        if (seriesItem.rbkqe == rbkqe) originalPlsOrder.Add(seriesItem);
+                        if (seriesItem.m_axisX == rbkqe) originalPlsOrder.Add(seriesItem);
                         else returnValue = PersistentRenderingResult.InvalidXAxis;
 
                         // Series with a fully transparent colour are changed to white and would
@@ -200,9 +200,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
 
                     // Does not call the series render step for an empty list, as when clearing.
-                    if ( 0 < originalPlsOrder.Count ) rbltd.rbemg.rbjxu(originalPlsOrder, rbkqe);
+                    if ( 0 < originalPlsOrder.Count ) rbltd.m_Chart.DrawClippedSeries(originalPlsOrder, rbkqe);
 
-                    rbltd.rbemg.rbjxt(this);
+                    rbltd.m_Chart.AddPersistentIntensity(this);
 
                     rbltj();
                 }
@@ -217,9 +217,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal void rbltj()
         {
-            if (global::tawak.rbhtb(rbemg, false))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                rbemg.rbjis();
+                m_Chart.rbjis();
             }
         }
 
@@ -227,23 +227,23 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (0 <= rbfbk)
             {
-                global::tawak.rbhtj(rbemg, ref rbfbk);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rbfbk);
             }
             if (0 <= rbeqa)
             {
-                global::tawak.rbhtj(rbemg, ref rbeqa);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rbeqa);
             }
            
             rblte = null;
         }
 
-        internal override bool rbrjb(IChartNodeInt owner)
+        internal override bool SetNewParent(IChartNodeInt owner)
         {
-            base.rbrjb(owner);
+            base.SetNewParent(owner);
 
             return false;
         }
-        internal override void rbriz(object sender, object origin, uint referenceLayerLevel, string changedPropertyName)
+        internal override void OnPropertyChanged(object sender, object origin, uint referenceLayerLevel, string changedPropertyName)
         {
         }
 
@@ -257,9 +257,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set { 
                 m_bAntiAliasing = value; 
                 // Changing this only asks for a redraw; it sends no change notification.
-                if (rbltd != null && global::tawak.rbhtb(rbltd.rbemg, false))
+                if (rbltd != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(rbltd.m_Chart, false))
                 {
-                    rbltd.rbemg.rbjis();
+                    rbltd.m_Chart.rbjis();
                 }
             }
         }

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // The axis index is taken from the owner's list only when the owner has a parent
             // owner. An axis missing from the list, or a missing list, gives -1. Otherwise the
             // index stays at its default of 0.
-            if (owner.m_owner != null)
+            if (owner.m_Parent != null)
             {
                 m_iAssignXAxisIndex = owner.m_listXAxes != null ? owner.m_listXAxes.IndexOf(axisX) : -1;
             }
@@ -191,16 +191,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         void AssignXAxisIndexProxy(int value)
         {
-            if (m_owner != null)
+            if (m_Parent != null)
             {
                 ElvaRo.WPF.Charting.Axes.AxisX oldReferenceXAxis = this.m_axisX;
                 if (value == -1)
                 {
                     this.m_axisX = null;
                 }
-                else if (0 <= value && value < (m_chart.m_viewXY.m_listXAxes != null ? m_chart.m_viewXY.m_listXAxes.Count : 0))
+                else if (0 <= value && value < (m_Chart.m_viewXY.m_listXAxes != null ? m_Chart.m_viewXY.m_listXAxes.Count : 0))
                 {
-                    this.m_axisX = m_chart.m_viewXY.m_listXAxes[value];
+                    this.m_axisX = m_Chart.m_viewXY.m_listXAxes[value];
                 }
                 else
                 {
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_lineStyle = style;
             if (this.m_lineStyle != null)
             {
-                this.m_lineStyle.SetSubNodeOwners(this);
+                this.m_lineStyle.SetNewParent(this);
             }
             else
             {
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 bool proxyCancelRendering = false;
                 // Listeners are raised synchronously, and only while the cursor has an owner. A
                 // cursor without an owner stores the value silently.
-                if (m_owner != null)
+                if (m_Parent != null)
                 {
                     if (this.m_aPositionChangedListeners != null) // If event has subscribers
                     {
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_pointStyle = style;
             if (this.m_pointStyle != null)
             {
-                this.m_pointStyle.SetSubNodeOwners(this);
+                this.m_pointStyle.SetNewParent(this);
             }
             else
             {
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public ViewXY OwnerView
         {
             // This is null when the parent owner is not a ViewXY.
-            get { return this.m_owner as ViewXY; }
+            get { return this.m_Parent as ViewXY; }
         }
 
         #endregion public properties
@@ -336,26 +336,26 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// Set subnode owners.
         /// </summary>
         [DescriptionAttribute("Set subnode owners.")]
-        internal override bool SetSubNodeOwners(IChartNodeInt superiorParentOwner)
+        internal override bool SetNewParent(IChartNodeInt superiorParentOwner)
         {
             // The result is true if the base or any child style reports a change, because the
             // flags are combined with OR.
-            bool flag = base.SetSubNodeOwners(superiorParentOwner);
+            bool flag = base.SetNewParent(superiorParentOwner);
 
             if (m_pointStyle != null)
             {
-                flag |= m_pointStyle.SetSubNodeOwners(this);
+                flag |= m_pointStyle.SetNewParent(this);
             }
 
             if (m_lineStyle != null)
             {
-                flag |= m_lineStyle.SetSubNodeOwners(this);
+                flag |= m_lineStyle.SetNewParent(this);
             }
 
             // Check that the point is on the view and that the axis of this cursor exists in the view.
-            if (m_owner != null && this.m_chart.m_viewXY != null)
+            if (m_Parent != null && this.m_Chart.m_viewXY != null)
             {
-                ViewXY viewXY = this.m_chart.m_viewXY;
+                ViewXY viewXY = this.m_Chart.m_viewXY;
                 // When no axis is bound, the stored index is resolved against the view's current
                 // axis list. An index beyond the list leaves the axis null, with no exception
                 // here.
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            if (m_chart == null || m_chart.m_viewXY == null || m_axisX == null || !m_bUserInteraction || !m_bVisible)
+            if (m_Chart == null || m_Chart.m_viewXY == null || m_axisX == null || !m_bUserInteraction || !m_bVisible)
             {
                 return;
             }
