@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             scaleX += offsetX;
             scaleY += offsetY;
 
-            xAxis.CoordToValueNonDPI(scaleX, out yAxis.m_miniScale.anajh, false);
+            xAxis.muddw(scaleX, out yAxis.m_miniScale.anajh, false);
             yAxis.CoordToValueNonDPI(scaleY, out yAxis.m_miniScale.anaji);
 
             int lineWidth = 1;   /* line width: 1 */
@@ -806,24 +806,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (xAxis.m_bReversed)
                         {
-                            xAxis.anfhx.X = rctdata.X - 1;
-                            xAxis.anfhx.Width = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(gapStart, false, null) - m_viewXY.m_iMarginLeft);
+                            xAxis.mudcp.X = rctdata.X - 1;
+                            xAxis.mudcp.Width = MathRoutines.RoundToInt(xAxis.mtyav(gapStart, false, null) - m_viewXY.m_iMarginLeft);
                         }
                         else
                         {
-                            xAxis.anfhx.X = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(gapStart, false, null));
-                            xAxis.anfhx.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - xAxis.anfhx.X + 1;
+                            xAxis.mudcp.X = MathRoutines.RoundToInt(xAxis.mtyav(gapStart, false, null));
+                            xAxis.mudcp.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - xAxis.mudcp.X + 1;
                         }
 
                         // A non-positive width means nothing of the older sweep is visible, so the
                         // window is skipped.
-                        if (xAxis.anfhx.Width > 0)
+                        if (xAxis.mudcp.Width > 0)
                         {
-                            xAxis.anfhx.Y = 0;
-                            xAxis.anfhx.Height = m_iClientSizeH;
+                            xAxis.mudcp.Y = 0;
+                            xAxis.mudcp.Height = m_iClientSizeH;
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-                            m_rd.SetClipRect(xAxis.anfhx);
+                            m_rd.SetClipRect(xAxis.mudcp);
                             amxxk(
                                 xAxis,
                                 0,
@@ -844,22 +844,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // The clip is widened into the margin on the outer side so labels
                                 // and the axis line past the data area are not cut. It is then
                                 // restored, so anfhx keeps the data-area extent for later use.
-                                int width = (int)xAxis.anfhx.Width;
-                                int x = (int)xAxis.anfhx.X;
+                                int width = (int)xAxis.mudcp.Width;
+                                int x = (int)xAxis.mudcp.X;
                                 if (xAxis.m_bReversed)
                                 {
-                                    xAxis.anfhx.Width = m_viewXY.m_iMarginLeft + width;
-                                    xAxis.anfhx.X = 0;
+                                    xAxis.mudcp.Width = m_viewXY.m_iMarginLeft + width;
+                                    xAxis.mudcp.X = 0;
                                 }
                                 else
                                 {
-                                    xAxis.anfhx.Width = m_iClientSizeW - x;
+                                    xAxis.mudcp.Width = m_iClientSizeW - x;
                                 }
-                                m_rd.SetClipRect(xAxis.anfhx);
+                                m_rd.SetClipRect(xAxis.mudcp);
                                 m_rd.DrawRotatedStringBatch(lst, false);
 
-                                xAxis.anfhx.X = x;
-                                xAxis.anfhx.Width = width;
+                                xAxis.mudcp.X = x;
+                                xAxis.mudcp.Width = width;
                             }
                             if (0 < firstLabelItems.Count)
                             {
@@ -876,42 +876,42 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (xAxis.m_bReversed)
                         {
-                            int gapEnd = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(xAxis.m_dScrollPos - range, false, null));
-                            xAxis.anfhy.X = gapEnd;
+                            int gapEnd = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - range, false, null));
+                            xAxis.mudcq.X = gapEnd;
                             if (gapEnd - gapWidth < rctdata.Left)
                             {
-                                xAxis.anfhy.Width = rctdata.Right - rctdata.Left - gapWidth;
+                                xAxis.mudcq.Width = rctdata.Right - rctdata.Left - gapWidth;
                                 gapClipped = true;
                             }
                             else
                             {
-                                xAxis.anfhy.Width = rctdata.Right - gapEnd;
+                                xAxis.mudcq.Width = rctdata.Right - gapEnd;
                             }
                         }
                         else
                         {
-                            int gapEnd = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(xAxis.m_dScrollPos - range, false, null));
+                            int gapEnd = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - range, false, null));
                             if (gapEnd + gapWidth > m_iClientSizeW - m_viewXY.m_iMarginRight)
                             {
-                                xAxis.anfhy.Width = m_iClientSizeW - gapWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
+                                xAxis.mudcq.Width = m_iClientSizeW - gapWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
                                 gapClipped = true;
                             }
                             else
                             {
-                                xAxis.anfhy.X = rctdata.X - 1;
-                                xAxis.anfhy.Width = gapEnd - xAxis.anfhy.X;
+                                xAxis.mudcq.X = rctdata.X - 1;
+                                xAxis.mudcq.Width = gapEnd - xAxis.mudcq.X;
                             }
                         }
 
-                        if (xAxis.anfhy.Width > 0)
+                        if (xAxis.mudcq.Width > 0)
                         {
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-                            xAxis.anfhy.Y = 0;
-                            xAxis.anfhy.Height = m_iClientSizeH;
+                            xAxis.mudcq.Y = 0;
+                            xAxis.mudcq.Height = m_iClientSizeH;
                             xAxis.anfia = 0;
 
-                            m_rd.SetClipRect(xAxis.anfhy);
+                            m_rd.SetClipRect(xAxis.mudcq);
                             amxxk(
                                 xAxis,
                                 1,
@@ -932,30 +932,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // Same widen-draw-restore pattern as the first window, so anfhy
                                 // keeps its unwidened extent.
-                                int width = (int)xAxis.anfhy.Width;
-                                int x = (int)xAxis.anfhy.X;
+                                int width = (int)xAxis.mudcq.Width;
+                                int x = (int)xAxis.mudcq.X;
 
                                 if (xAxis.m_bReversed)
                                 {
                                     if (!gapClipped)
                                     {
-                                        xAxis.anfhy.Width = m_iClientSizeW - x;
+                                        xAxis.mudcq.Width = m_iClientSizeW - x;
                                     }
                                 }
                                 else
                                 {
                                     if (!gapClipped)
                                     {
-                                        xAxis.anfhy.X = 0;
-                                        xAxis.anfhy.Width = m_viewXY.m_iMarginLeft + width;
+                                        xAxis.mudcq.X = 0;
+                                        xAxis.mudcq.Width = m_viewXY.m_iMarginLeft + width;
                                     }
                                 }
 
-                                m_rd.SetClipRect(xAxis.anfhy);
+                                m_rd.SetClipRect(xAxis.mudcq);
                                 m_rd.DrawRotatedStringBatch(lst, false);
 
-                                xAxis.anfhy.X = x;
-                                xAxis.anfhy.Width = width;
+                                xAxis.mudcq.X = x;
+                                xAxis.mudcq.Width = width;
                             }
                             if (0 < labelItems.Count)
                             {
@@ -971,7 +971,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else
                 {
                     // A non-sweeping axis uses analy as its clip region.
-                    xAxis.anfhx = m_viewXY.m_drawRoundGraphRectInside;
+                    xAxis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
 
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 

@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Pixel distance between the last stored xMax and the new one, e.g.
                             // 320 and 300 give 20; the existing bars are moved by it before new
                             // ones are added.
-                            float xOffset = axisX.ValueToCoordNonDPI(pointLineSeries.ancrn, false) - axisX.ValueToCoordNonDPI(xMax, false);
+                            float xOffset = axisX.mtyav(pointLineSeries.ancrn, false) - axisX.mtyav(xMax, false);
                             // The list is copied before Clear so angdb still gets every piece;
                             // afterwards the list holds only the single object it returns.
                             global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), xOffset);
@@ -286,12 +286,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Without a data update the bars follow the line's last xMax when the line
 						// is shown, otherwise the points' last xMax.
 						xValue = series.ancte;
-						errorBarOffset = axisX.ValueToCoordNonDPI(series.ancsm, false) - axisX.ValueToCoordNonDPI(xMax, false);
+						errorBarOffset = axisX.mtyav(series.ancsm, false) - axisX.mtyav(xMax, false);
 					}
 					else
 					{
 						xValue = series.ancsl;
-						errorBarOffset = axisX.ValueToCoordNonDPI(series.ancsn, false) - axisX.ValueToCoordNonDPI(xMax, false);
+						errorBarOffset = axisX.mtyav(series.ancsn, false) - axisX.mtyav(xMax, false);
 					}
 
 					if ( axisX.anfib && xValue != double.MinValue )
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ( axisX.anfib && xValue != double.MinValue &&
 							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							pixelOffset = axisX.ValueToCoordNonDPI(xValue, false) - lastPixelX;
+							pixelOffset = axisX.mtyav(xValue, false) - lastPixelX;
 
 							if ( series.m_bScrollModeShiftPixelRounding )
 							{
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											float joinOffset = 0;
 											if ( axisX.anfib && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
 											{
-												joinOffset = axisX.ValueToCoordNonDPI(series.ancsm, false) - axisX.ValueToCoordNonDPI(xMax, false);
+												joinOffset = axisX.mtyav(series.ancsm, false) - axisX.mtyav(xMax, false);
 												if ( series.m_bScrollModeShiftPixelRounding )
 												{
 													float unrounded = joinOffset + shiftRemainder;
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // angbd returns sets amyna, so the next call frees the draw
                                     // data before rebuilding and one list never mixes render
                                     // types.
-                                    if ( (int)m_rd.MakeLineDrawData( renderType, ref series.ancsy, simpleLine ? points : tasra.amzsf( points ), appendMode, lineWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)series.m_lineStyle.m_enumPattern, (int)series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.amyyx, !simpleLine, continueFromFirst, simpleLine ? segmentMap : tasra.amzsi( segmentMap ) ) != (int)renderType && (int)renderType != 0 )
+                                    if ( (int)m_rd.MakeLineDrawData( renderType, ref series.ancsy, simpleLine ? points : tasra.amzsf( points ), appendMode, lineWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)series.m_lineStyle.m_enumPattern, (int)series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.m_lineState, !simpleLine, continueFromFirst, simpleLine ? segmentMap : tasra.amzsi( segmentMap ) ) != (int)renderType && (int)renderType != 0 )
                                     {
                                         series.amyna = true;
                                     }
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Compute offset based on internal Visible range
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							pixelOffset = axisX.ValueToCoordNonDPI(previousXMin, false) - axisX.ValueToCoordNonDPI(xMin, false);
+							pixelOffset = axisX.mtyav(previousXMin, false) - axisX.mtyav(xMin, false);
 
 							if ( series.m_bScrollModeShiftPixelRounding )
 							{
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// Replaces any earlier offset: the shift is measured between the xMax of the
 					// last line draw and the new xMax, e.g. pixels 320 and 300 give 20.
-					pixelOffset = axisX.ValueToCoordNonDPI(series.ancsm, false) - axisX.ValueToCoordNonDPI(xMax, false);
+					pixelOffset = axisX.mtyav(series.ancsm, false) - axisX.mtyav(xMax, false);
 					series.anctg = shiftRemainder;
 
 					if ( series.m_bScrollModeShiftPixelRounding )
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								// Thick lines of style amvim pass the data-breaking state on;
 								// every other line passes true.
-								if (series.m_lineStyle.amyyx == global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
+								if (series.m_lineStyle.m_lineState == global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
 								{
 									shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
 								}
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ( axisX.anfib && xValue != double.MinValue && !series.m_bLineVisible &&
 							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							pixelOffset = axisX.ValueToCoordNonDPI(xValue, false) - lastPointsX;
+							pixelOffset = axisX.mtyav(xValue, false) - lastPointsX;
 
 							if ( series.m_bScrollModeShiftPixelRounding )
 							{
@@ -864,11 +864,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									RectangleRD bounds;
 									if ( dataIndex == 0 )
 									{
-										bounds = RectangleRD.amvlm( axisX.anfhx, m_viewXY.m_drawRoundGraphRectInside );
+										bounds = RectangleRD.amvlm( axisX.mudcp, m_viewXY.m_drawRoundGraphRectInside );
 									}
 									else
 									{
-										bounds = RectangleRD.amvlm( axisX.anfhy, m_viewXY.m_drawRoundGraphRectInside );
+										bounds = RectangleRD.amvlm( axisX.mudcq, m_viewXY.m_drawRoundGraphRectInside );
 									}
 									// Grows the area by one pixel each way, e.g. 400x300 becomes
 									// 401x301.
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Compute offset based on internal Visible range
 						if ( !series.m_bLineVisible && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							pixelOffset = axisX.ValueToCoordNonDPI(series.m_stat.VisibleXMin, false) - axisX.ValueToCoordNonDPI(xMin, false);
+							pixelOffset = axisX.mtyav(series.m_stat.VisibleXMin, false) - axisX.mtyav(xMin, false);
 							// anctf moves by the unrounded offset; rounding is applied to
 							// pixelOffset only afterwards.
 							series.anctf += pixelOffset;
@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if ( shiftRequired && axisX.anfib && !series.m_bLineVisible &&
 					axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 				{
-					pixelOffset = axisX.ValueToCoordNonDPI(series.ancsn, false) - axisX.ValueToCoordNonDPI(xMax, false);
+					pixelOffset = axisX.mtyav(series.ancsn, false) - axisX.mtyav(xMax, false);
 					if ( pointsShifted )
 					{
 						series.anctg = shiftRemainder;

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							continue;
 						}
 
-						fX = xAxis.ValueToCoordNonDPI(marker.m_dXValue, startValue, endValue);
+						fX = xAxis.mtyav(marker.m_dXValue, startValue, endValue);
 					}
 					else
 					{
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (marker.m_bBindToXAxis)
 						{
-							fX = xAxis.ValueToCoordNonDPI(marker.m_pointMouseMoveValuePosition.X, false, (global::tasqq)null) + (float)-marker.m_offset.m_iX;
+							fX = xAxis.mtyav(marker.m_pointMouseMoveValuePosition.X, false, (global::tasqq)null) + (float)-marker.m_offset.m_iX;
 						}
 						else
 						{
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							axisY = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[0] : null;
 						}
 
-						axisX.CoordToValueNonDPI((int)fX + marker.anbyn, out double dX, marker.m_bClipInsideGraph);
+						axisX.muddw((int)fX + marker.anbyn, out double dX, marker.m_bClipInsideGraph);
 						axisY.CoordToValueNonDPI(fY, out double dY);
 						marker.m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
 					}

@@ -61,8 +61,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // restored right after, so the series' own drawing keeps its setting.
                             // The restore must follow amwck, because amwck reads the switched
                             // value.
-                            global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = pointLineSeriesBase.m_lineStyle.amyyx;
-                            pointLineSeriesBase.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                            global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = pointLineSeriesBase.m_lineStyle.m_lineState;
+                            pointLineSeriesBase.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                             // The old shape is passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by ref before the assignment,
                             // since the assignment overwrites the only reference held here.
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeriesBase.ancde);
@@ -70,8 +70,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                            }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.m_color.amvqd(), pointLineSeriesBase.m_lineStyle.amyyx, true, false);
-                            pointLineSeriesBase.m_lineStyle.amyyx = savedMode;
+                            }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.m_color.amvqd(), pointLineSeriesBase.m_lineStyle.m_lineState, true, false);
+                            pointLineSeriesBase.m_lineStyle.m_lineState = savedMode;
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                         // Nothing is drawn when the clip has no area; the cached shape is still
@@ -196,15 +196,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection lineCollection = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection;
                     if (lineCollection.ancqj == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                     {
-                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = lineCollection.m_lineStyle.amyyx;
-                        lineCollection.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = lineCollection.m_lineStyle.m_lineState;
+                        lineCollection.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.ancqj);
                         lineCollection.ancqj = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                        }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)lineCollection.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.m_color.amvqd(), lineCollection.m_lineStyle.amyyx, true, false);
-                        lineCollection.m_lineStyle.amyyx = savedMode;
+                        }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)lineCollection.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.m_color.amvqd(), lineCollection.m_lineStyle.m_lineState, true, false);
+                        lineCollection.m_lineStyle.m_lineState = savedMode;
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                     if (clipRect.Width > 0f && clipRect.Height > 0f)
@@ -220,20 +220,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine constantLine = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine;
                     if (constantLine.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                     {
-                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = constantLine.m_lineStyle.amyyx;
+                        global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = constantLine.m_lineStyle.m_lineState;
                         float savedWidth = (float)constantLine.m_lineStyle.m_dWidth;
                         // A constant line's icon stroke is a quarter of the icon height, using
                         // integer division. Example: iconHeight 12 or 14 both give 3. The real
                         // width is restored afterwards.
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
-                        constantLine.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                        constantLine.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                         global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.ancde);
                         constantLine.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                        }, false, (float)constantLine.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)constantLine.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing, constantLine.m_lineStyle.m_color.amvqd(), constantLine.m_lineStyle.amyyx, true, false);
-                        constantLine.m_lineStyle.amyyx = savedMode;
+                        }, false, (float)constantLine.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)constantLine.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing, constantLine.m_lineStyle.m_color.amvqd(), constantLine.m_lineStyle.m_lineState, true, false);
+                        constantLine.m_lineStyle.m_lineState = savedMode;
                         constantLine.m_lineStyle.m_dWidth = savedWidth;
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
@@ -510,8 +510,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (highLowSeriesBase.anciz == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
-                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyleLow.amyyx;
-                                highLowSeriesBase.m_lineStyleLow.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyleLow.m_lineState;
+                                highLowSeriesBase.m_lineStyleLow.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 float savedWidth = (float)highLowSeriesBase.m_lineStyleLow.m_dWidth;
                                 // The line width is capped at 2 only for building the icon and
                                 // restored afterwards, so thick series lines don't swamp the small
@@ -526,8 +526,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, lowerQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter)
-                                }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.m_color.amvqd(), highLowSeriesBase.m_lineStyleLow.amyyx, true, false);
-                                highLowSeriesBase.m_lineStyleLow.amyyx = savedMode;
+                                }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.m_color.amvqd(), highLowSeriesBase.m_lineStyleLow.m_lineState, true, false);
+                                highLowSeriesBase.m_lineStyleLow.m_lineState = savedMode;
                                 highLowSeriesBase.m_lineStyleLow.m_dWidth = (double)savedWidth;
                             }
                             m_rd.DrawWithDrawData(highLowSeriesBase.anciz);
@@ -536,21 +536,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (highLowSeriesBase.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
-                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyle.amyyx;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyle.m_lineState;
                                 float savedWidth = (float)highLowSeriesBase.m_lineStyle.m_dWidth;
                                 if (2f < savedWidth)
                                 {
                                     highLowSeriesBase.m_lineStyle.m_dWidth = 2.0;
                                 }
-                                highLowSeriesBase.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                                highLowSeriesBase.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.ancde);
                                 highLowSeriesBase.ancde = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, top),
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, center)
-                                }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.m_color.amvqd(), highLowSeriesBase.m_lineStyle.amyyx, true, false);
-                                highLowSeriesBase.m_lineStyle.amyyx = savedMode;
+                                }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.m_color.amvqd(), highLowSeriesBase.m_lineStyle.m_lineState, true, false);
+                                highLowSeriesBase.m_lineStyle.m_lineState = savedMode;
                                 highLowSeriesBase.m_lineStyle.m_dWidth = (double)savedWidth;
                             }
                             m_rd.DrawWithDrawData(highLowSeriesBase.ancde);
@@ -719,8 +719,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (polygonSeries.ancqk == null || legendBox.m_bDraggedByUser)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.ancqk);
-                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = polygonSeries.m_lineStyle.amyyx;
-                                polygonSeries.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                                global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = polygonSeries.m_lineStyle.m_lineState;
+                                polygonSeries.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 float savedWidth = (float)polygonSeries.m_lineStyle.m_dWidth;
                                 if (savedWidth > 2f)
                                 {
@@ -737,8 +737,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom)
-                                }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.m_color.amvqd(), polygonSeries.m_lineStyle.amyyx, true, false);
-                                polygonSeries.m_lineStyle.amyyx = savedMode;
+                                }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.m_color.amvqd(), polygonSeries.m_lineStyle.m_lineState, true, false);
+                                polygonSeries.m_lineStyle.m_lineState = savedMode;
                                 polygonSeries.m_lineStyle.m_dWidth = (double)savedWidth;
                             }
                             // With the default anti-aliasing value the outline is drawn with the

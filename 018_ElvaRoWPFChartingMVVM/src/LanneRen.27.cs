@@ -79,11 +79,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (plSeries.m_pointsType == PointsType.XY) {
 						fCoordTop = fCoordBottom = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_points[iIndex].Y);
-						solveResult.NearestX = (int)plSeries.m_axisX.ValueToCoordNonDPI(plSeries.m_points[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
+						solveResult.NearestX = (int)plSeries.m_axisX.mtyav(plSeries.m_points[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
 					}
 					else {
 						fCoordTop = fCoordBottom = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_pointsWithErrors[iIndex].Y);
-						solveResult.NearestX = (int)plSeries.m_axisX.ValueToCoordNonDPI(plSeries.m_pointsWithErrors[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
+						solveResult.NearestX = (int)plSeries.m_axisX.mtyav(plSeries.m_pointsWithErrors[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
 					}
 
 					// CoordTop, CoordBottom and PointCount are replaced only when the scan moved
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // or lies outside the sample count.
                     if (solveResult.MinIndex != iIndex && 0 <= iIndex && iIndex < fastSampleDataSeries.amuan) {
                         solveResult.NearestX = (float)Math.Round(
-									    axisX.ValueToCoordNonDPI(iIndex / fastSampleDataSeries.m_dSamplingFrequency +
+									    axisX.mtyav(iIndex / fastSampleDataSeries.m_dSamplingFrequency +
 												    fastSampleDataSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         solveResult.MinIndex = iIndex;
 
@@ -154,10 +154,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 <= index && index < digiSeries.ancen) {
                         //nearest x on left/right:
                         float leftX = (float)Math.Round(
-                                axisX.ValueToCoordNonDPI(index / digiSeries.m_dSamplingFrequency +
+                                axisX.mtyav(index / digiSeries.m_dSamplingFrequency +
                                             digiSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         float rightX = (float)Math.Round(
-                                axisX.ValueToCoordNonDPI((index + 1) / digiSeries.m_dSamplingFrequency +
+                                axisX.mtyav((index + 1) / digiSeries.m_dSamplingFrequency +
                                             digiSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         // Compares the pixel X of both neighbours to the solver's NearestX. Strict
                         // less-than sends a tie to the right sample, index + 1.
@@ -191,10 +191,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 <= iIndex && iIndex < fastSampleDataBlockSeries.amuan) {
                         //nearest x on left/right:
                         float leftX = (float)Math.Round(
-                                axisX.ValueToCoordNonDPI(iIndex / fastSampleDataBlockSeries.m_dSamplingFrequency +
+                                axisX.mtyav(iIndex / fastSampleDataBlockSeries.m_dSamplingFrequency +
                                             fastSampleDataBlockSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         float rightX = (float)Math.Round(
-                                axisX.ValueToCoordNonDPI((iIndex + 1) / fastSampleDataBlockSeries.m_dSamplingFrequency +
+                                axisX.mtyav((iIndex + 1) / fastSampleDataBlockSeries.m_dSamplingFrequency +
                                             fastSampleDataBlockSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         // This is the same left/right choice as for digital series, so a tie picks
                         // iIndex + 1.

@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+			lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			// Only WireframePalettedByY takes the step colour, and only for an index that exists
 			// in steps.
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+			lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			if (wireframeType == WaterfallWireframeType.WireframePalettedByY && stepIndex < steps.Count)
 			{
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+			lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			// Unlike the vertical version, this one keeps the series line colour for
 			// WireframePalettedByY.

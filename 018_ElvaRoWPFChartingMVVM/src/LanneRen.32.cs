@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     borderLine.m_dWidth = borderWidth;
                     borderLine.m_enumPattern = LinePattern.Solid;
                     borderLine.m_enumAntiAliasing = LineAntialias.None;
-                    borderLine.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                    borderLine.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                     // The border clip grows by half the border width on every side plus one pixel,
                     // so the stroke is not cut off at the edges.
                     RectangleRD borderClip = new RectangleRD(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f, gradientRect.Right + borderWidth / 2f - (gradientRect.Left - borderWidth / 2f) + 1f, gradientRect.Bottom + borderWidth / 2f - (gradientRect.Top - borderWidth / 2f) + 1f);
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 borderLine.m_dWidth = borderWidth;
                 borderLine.m_enumPattern = LinePattern.Solid;
                 borderLine.m_enumAntiAliasing = LineAntialias.None;
-                borderLine.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                borderLine.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                 RectangleRD oldClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(clipRect);
                 m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(new PointFloat[]{new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop)}, true, borderLine, false), true);

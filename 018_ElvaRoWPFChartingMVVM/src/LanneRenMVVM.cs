@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // point, converted through the series' X and Y axes into
                                         // this segment and truncated to whole pixels. They are
                                         // centered on that point both ways.
-                                        position.X = (int)currentSeries.m_axisX.ValueToCoordNonDPI(currentTitleToDraw.anbyp.amsyz);
+                                        position.X = (int)currentSeries.m_axisX.mtyav(currentTitleToDraw.anbyp.amsyz);
                                         position.Y = (int)currentSeries.m_axisY.anfco(currentTitleToDraw.anbyp.amsza, top, height);
 
                                         horizAlignment = Alignment.Center;

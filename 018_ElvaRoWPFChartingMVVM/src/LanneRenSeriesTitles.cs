@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // stored in anbyp. They are mapped through the series' X and Y
                                     // axes, truncated to whole pixels, and the text is centred on
                                     // that point.
-                                    position.X = (int)series.m_axisX.ValueToCoordNonDPI(title.anbyp.amsyz, false, (tasqq)null);
+                                    position.X = (int)series.m_axisX.mtyav(title.anbyp.amsyz, false, (tasqq)null);
                                     position.Y = (int)series.m_axisY.anfco(title.anbyp.amsza, segmentTop, segmentHeight);
                                     horizAlign = Alignment.Center;
                                     vertAlign = Alignment.Center;

@@ -713,14 +713,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {//Begin on left and end on right screen
                     // A single sweep part uses the whole series area, grown back by one pixel on
                     // each side when the margin border is shown.
-                    x.anfhx = this.m_viewXY.m_drawRoundGraphRectInside;
+                    x.mudcp = this.m_viewXY.m_drawRoundGraphRectInside;
 
                     if (this.m_viewXY.m_tbMarginBorder.anglv() == true)
                     {
-                        x.anfhx.X -= 1;
-                        x.anfhx.Y -= 1;
-                        x.anfhx.Width += 2;
-                        x.anfhx.Height += 2;
+                        x.mudcp.X -= 1;
+                        x.mudcp.Y -= 1;
+                        x.mudcp.Width += 2;
+                        x.mudcp.Height += 2;
                     }
 
                     {//Possible Segmentation.
@@ -730,12 +730,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // the whole rectangle.
                         if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.m_drawRoundGsdi.SegmentCount)
                         {
-                            RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
+                            RectangleRD bounds = new RectangleRD(x.mudcp.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.mudcp.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                             this.m_rd.SetClipRect(bounds);
                         }
                         else
                         {
-                            this.m_rd.SetClipRect(x.anfhx);
+                            this.m_rd.SetClipRect(x.mudcp);
                         }
                     }
 
@@ -754,26 +754,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // m_dScrollPos 9, n 10 and o 2, p is 1. The rounded result of x.anapc(p)
                     // becomes the left edge of the first part.
                     double p = x.m_dScrollPos - n + o;
-                    x.anfhx.X = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(p));
-                    x.anfhx.Y = this.m_viewXY.m_drawRoundGraphRectInside.Y; x.anfhx.Height = this.m_viewXY.m_drawRoundGraphRectInside.Height;
-                    x.anfhx.Width = m_iClientSizeW - this.m_viewXY.m_iMarginRight - x.anfhx.X - 1;
+                    x.mudcp.X = MathRoutines.RoundToInt(x.mtyav(p));
+                    x.mudcp.Y = this.m_viewXY.m_drawRoundGraphRectInside.Y; x.mudcp.Height = this.m_viewXY.m_drawRoundGraphRectInside.Height;
+                    x.mudcp.Width = m_iClientSizeW - this.m_viewXY.m_iMarginRight - x.mudcp.X - 1;
                     //Clamp to chart area.
                     if (x.m_bReversed == true)
                     {
                         float newXrx = this.m_viewXY.m_drawRoundGraphRectInside.X;
-                        x.anfhx.X = newXrx;
-                        x.anfhx.Width = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(p)) - newXrx - 1;
+                        x.mudcp.X = newXrx;
+                        x.mudcp.Width = MathRoutines.RoundToInt(x.mtyav(p)) - newXrx - 1;
                     }
 
-                    x.anfhx.Y = this.m_viewXY.m_drawRoundGraphRectInside.Y; x.anfhx.Height = this.m_viewXY.m_drawRoundGraphRectInside.Height;
+                    x.mudcp.Y = this.m_viewXY.m_drawRoundGraphRectInside.Y; x.mudcp.Height = this.m_viewXY.m_drawRoundGraphRectInside.Height;
 
                     if (this.m_viewXY.m_tbMarginBorder.anglv() == true)
                     {
-                        x.anfhx.Y -= 1;
-                        x.anfhx.Height += 2;
+                        x.mudcp.Y -= 1;
+                        x.mudcp.Height += 2;
                         // Only the width grows by one, so the left edge keeps its computed
                         // position.
-                        x.anfhx.Width += 1; //Width, erode previous area painted
+                        x.mudcp.Width += 1; //Width, erode previous area painted
                     }
 
                     RectangleRD MarginsRD = this.m_viewXY.m_drawRoundGraphRectInside;
@@ -786,60 +786,60 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (x.m_bReversed == true)
                     {
                         // n1 is the mapped position one full span behind the scroll position.
-                        int n1 = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(x.m_dScrollPos - n));
-                        x.anfhy.X = n1;
+                        int n1 = MathRoutines.RoundToInt(x.mtyav(x.m_dScrollPos - n));
+                        x.mudcq.X = n1;
 
                         if (n1 - iGap < MarginsRD.Left)
                         {
-                            x.anfhy.Width = MarginsRD.Right - MarginsRD.Left - iGap;
+                            x.mudcq.Width = MarginsRD.Right - MarginsRD.Left - iGap;
                         }
                         else
                         {
-                            x.anfhy.Width = MarginsRD.Right - n1;
+                            x.mudcq.Width = MarginsRD.Right - n1;
                         }
                     }
                     else
                     { //Normal = Begin on right screen
-                        int n2 = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(x.m_dScrollPos - n));
-                        x.anfhy.X = MarginsRD.X;
+                        int n2 = MathRoutines.RoundToInt(x.mtyav(x.m_dScrollPos - n));
+                        x.mudcq.X = MarginsRD.X;
                         // If the gap after n2 would pass the right margin edge, the second part's
                         // left edge moves right by the overflow so that the gap stays free. With
                         // amwza 1000, right margin 40, n2 900 and iGap 180, the edge moves right
                         // by 900 + 180 - 960 = 120.
                         if (n2 + iGap > m_iClientSizeW - this.m_viewXY.m_iMarginRight)
                         {
-                            x.anfhy.X += n2 + iGap - (m_iClientSizeW - this.m_viewXY.m_iMarginRight);
+                            x.mudcq.X += n2 + iGap - (m_iClientSizeW - this.m_viewXY.m_iMarginRight);
                         }
 
-                        x.anfhy.Width = n2 - x.anfhy.X;
+                        x.mudcq.Width = n2 - x.mudcq.X;
                     }
-                    x.anfhy.Y = MarginsRD.Y; x.anfhy.Height = MarginsRD.Height;
+                    x.mudcq.Y = MarginsRD.Y; x.mudcq.Height = MarginsRD.Height;
 
                     if (this.m_viewXY.m_tbMarginBorder.anglv() == true)
                     {
-                        x.anfhy.X -= 1;
-                        x.anfhy.Y -= 1;
-                        x.anfhy.Height += 2;
-                        x.anfhy.Width += 1;
+                        x.mudcq.X -= 1;
+                        x.mudcq.Y -= 1;
+                        x.mudcq.Height += 2;
+                        x.mudcq.Width += 1;
                     }
 
                     {//Possible Segmentation.
                         int segmentIndex = x.m_iGridSegmentIndex;
                         if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.m_drawRoundGsdi.SegmentCount)
                         {
-                            RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
+                            RectangleRD bounds = new RectangleRD(x.mudcp.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.mudcp.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                             this.m_rd.SetClipRect(bounds);
                         }
                         else
                         {
-                            this.m_rd.SetClipRect(x.anfhx);
+                            this.m_rd.SetClipRect(x.mudcp);
                         }
                     }
 
                     x.anfhz = 0;
                     // An empty or negative first part goes through amxux with its last argument
                     // true instead of amxva.
-                    if (glow == true || x.anfhx.Width <= 0)
+                    if (glow == true || x.mudcp.Width <= 0)
                     {
                         this.amxux(x, 0, 2, x.m_drawingSettings.ListVisibleRangePage0, false, !glow);//Glow
                     }
@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // After the first part is drawn, its rectangle is reset to the full height
                     // from 0 to amwyz.
-                    x.anfhx.Y = 0; x.anfhx.Height = m_iClientSizeH;
+                    x.mudcp.Y = 0; x.mudcp.Height = m_iClientSizeH;
 
                     this.m_rd.SetClipRect(RectangleRD.Empty);//Be sure to disable clipping
 
@@ -860,48 +860,48 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int segmentIndex = x.m_iGridSegmentIndex;
                         if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.m_drawRoundGsdi.SegmentCount)
                         {
-                            RectangleRD bounds = new RectangleRD(x.anfhy.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.anfhy.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
+                            RectangleRD bounds = new RectangleRD(x.mudcq.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.mudcq.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                             this.m_rd.SetClipRect(bounds);
                         }
                         else
                         {
                             // With no segment, the clip is set only for a positive width.
                             // Otherwise clipping stays off from the call above.
-                            if (0 < x.anfhy.Width)
+                            if (0 < x.mudcq.Width)
                             {
-                                this.m_rd.SetClipRect(x.anfhy);
+                                this.m_rd.SetClipRect(x.mudcq);
                             }
                         }
                     }
 
-                    if (glow == true || x.anfhy.Width <= 0)
+                    if (glow == true || x.mudcq.Width <= 0)
                     {
                         this.amxux(x, 1, 2, x.m_drawingSettings.amzno, false, !glow);//Glow
                     }
-                    else if (x.anfhy.Width > 0)
+                    else if (x.mudcq.Width > 0)
                     {
                         this.amxva(1, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.amzno);
                     }
 
-                    x.anfhy.Height = m_iClientSizeH;
+                    x.mudcq.Height = m_iClientSizeH;
 
                     this.m_rd.SetClipRect(RectangleRD.Empty);//Be sure to disable clipping
                 }
             }
             else
             {
-                x.anfhx = this.amxvh(x);
+                x.mudcp = this.amxvh(x);
 
                 {//Possible Segmentation.
                     int segmentIndex = x.m_iGridSegmentIndex;
                     if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.m_drawRoundGsdi.SegmentCount)
                     {
-                        RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
+                        RectangleRD bounds = new RectangleRD(x.mudcp.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.mudcp.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                         this.m_rd.SetClipRect(bounds);
                     }
                     else
                     {
-                        this.m_rd.SetClipRect(x.anfhx);
+                        this.m_rd.SetClipRect(x.mudcp);
                     }
                 }
 

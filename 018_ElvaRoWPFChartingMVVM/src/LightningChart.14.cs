@@ -658,11 +658,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (axisIndex == 0)
             {
-                axisX_graphics_clientarea = axisX.anfhx;
+                axisX_graphics_clientarea = axisX.mudcp;
             }
             else
             {
-                axisX_graphics_clientarea = axisX.anfhy;
+                axisX_graphics_clientarea = axisX.mudcq;
             }
 
             bool isInverted = axisX.anfiy(axisIndex);
@@ -870,11 +870,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The back-fill move is the pixel distance from the previous xMax (ancsm)
                         // to the current xMax.
-                        fMove = axisX.ValueToCoordNonDPI(series.ancsm, false, null) - axisX.ValueToCoordNonDPI(xMax, false, null);
+                        fMove = axisX.mtyav(series.ancsm, false, null) - axisX.mtyav(xMax, false, null);
                     }
                     else
                     {
-                        fMove = axisX.ValueToCoordNonDPI(origin_position, false, null) - axisX.ValueToCoordNonDPI(originPositionForFix, false, null);
+                        fMove = axisX.mtyav(origin_position, false, null) - axisX.mtyav(originPositionForFix, false, null);
                     }
                 }
 
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Pixel distance from the previous xMax to the new one, rounded with carry.
                     // Example: 500.0 to 497.6 gives -2.4, which becomes -2 with -0.4 carried.
-                    fMove = axisX.ValueToCoordNonDPI(series.ancsm, false, null) - axisX.ValueToCoordNonDPI(xMax, false, null);
+                    fMove = axisX.mtyav(series.ancsm, false, null) - axisX.mtyav(xMax, false, null);
 
                     fMove = amxyr(series, fMove);
                 }

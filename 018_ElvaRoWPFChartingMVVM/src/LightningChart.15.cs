@@ -256,8 +256,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					gap = (float)axisX.anfio[axisX.m_activeAxisRange.amzoc].m_dGap;
 				}
-				float left = ((areaIndex == 0) ? line.m_axisX.anfhx.Left : line.m_axisX.anfhy.Left);
-				float right = ((areaIndex == 0) ? line.m_axisX.anfhx.Right : line.m_axisX.anfhy.Right);
+				float left = ((areaIndex == 0) ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left);
+				float right = ((areaIndex == 0) ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right);
 				bool rebuild;
 				// The non-short-circuit '|' makes sure anfiy runs and 'rebuild' is assigned even
 				// when no cached geometry exists yet, because 'rebuild' is read again further
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - amxgi, lineY)
-						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50.0).amvqd(), line.m_lineStyle.amyyx, true, false);
+						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50.0).amvqd(), line.m_lineStyle.m_lineState, true, false);
 					}
 					else
 					{
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - amxgi, lineY)
-						}, bContinuous: false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.amyyx, true, false);
+						}, bContinuous: false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.m_lineState, true, false);
 					}
 				}
 				RectangleRD rectangle = clipRect;

@@ -263,9 +263,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // The +1 counts both edge rows: top 10 and bottom 20 give a height of 11.
                       float fHeight = bottomY - topY + 1f;
                       float fBandPosition = viewIndex == 0 ?
-                          axisX.anfhx.Left : axisX.anfhy.Left;
+                          axisX.mudcp.Left : axisX.mudcq.Left;
                       float fBandEnd = viewIndex == 0 ?
-                          axisX.anfhx.Right : axisX.anfhy.Right;
+                          axisX.mudcp.Right : axisX.mudcq.Right;
                       bool bReversed = axisX.m_bReversed;
                       float rectExtensionByLineWidth = (int)oBand.m_dBorderWidth + 1f;
 
@@ -312,13 +312,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (viewIndex == 0)
                         {
-                          fBandPosition = axisX.anfhx.Left;
-                          fBandEnd = axisX.anfhx.Right;
+                          fBandPosition = axisX.mudcp.Left;
+                          fBandEnd = axisX.mudcp.Right;
                         }
                         else
                         {
-                          fBandPosition = axisX.anfhy.Left;
-                          fBandEnd = axisX.anfhy.Right;
+                          fBandPosition = axisX.mudcq.Left;
+                          fBandEnd = axisX.mudcq.Right;
                         }
 
                         // ancab keeps the left edge when reversed and the right edge otherwise,
@@ -517,9 +517,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       }
 
-                      float dPixelXBegin = (float)axisX.ValueToCoordNonDPId(dMin, axisX.LogClamp(dMin), axisX.LogClamp(dMax), oBand.m_dValueBegin,
+                      float dPixelXBegin = (float)axisX.muddv(dMin, axisX.LogClamp(dMin), axisX.LogClamp(dMax), oBand.m_dValueBegin,
                               dMaxValue, nPlotWidth, fMoveBegin, fMoveEnd);
-                      float dPixelXEnd = (float)axisX.ValueToCoordNonDPId(dMin, axisX.LogClamp(dMin), axisX.LogClamp(dMax), oBand.m_dValueEnd,
+                      float dPixelXEnd = (float)axisX.muddv(dMin, axisX.LogClamp(dMin), axisX.LogClamp(dMax), oBand.m_dValueEnd,
                               dMaxValue, nPlotWidth, fMoveBegin, fMoveEnd);
 
                       // Rounded before sorting, so the left and right edges fall on whole pixels.

@@ -53,10 +53,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // size 40x20 gives the rectangle (80, 40, 40, 20).
                     RectangleRD rectPasted = new RectangleRD(ptPasted.X - sizePasted.Width / 2f, ptPasted.Y - sizePasted.Height / 2f, sizePasted.Width, sizePasted.Height);
                     if (annotation.m_axisX != null) {
-                        if (iSideIndex == 0 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.m_axisX.anfhx, 0d)) {
+                        if (iSideIndex == 0 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcp, 0d)) {
                             return RectangleRD.Empty;
                         }
-                        if (iSideIndex == 1 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.m_axisX.anfhy, 0d)) {
+                        if (iSideIndex == 1 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcq, 0d)) {
                             return RectangleRD.Empty;
                         }
                     }
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // stays null. The other branch may also leave rgnBase null when no clip rectangles are
             // collected.
             if (axisX != null && (enumScrollMode == XAxisScrollMode.None || enumScrollMode == XAxisScrollMode.Scrolling) && !bClipRegion && annotation.m_bLimitInsideGraphMargins) {
-                areaXGraphMargins = axisX.anfhx;
+                areaXGraphMargins = axisX.mudcp;
                 areaGraphMargin = areaXGraphMargins;
             } else {
                 rgnBase = CreateAnnotationClipRegion(iSideIndex, iPassIndex, annotation, pasting, bClipRegion, ref areaXGraphMargins, ref areaGraphMargin, true);
@@ -388,24 +388,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                     areaXGraphMargins.Width = m_iClientSizeW;
                 } else if (annotation.m_bClipWhenXAxisSweeping) {
                     // Left
-                    if (annotation.m_axisX.anfhx.Width <= 0) {
-                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.anfhy.Left - m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Height);
-                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.anfhy.Right, clipAreaLeft.Top, m_viewXY.m_drawRoundGraphRectInside.Right - annotation.m_axisX.anfhy.Right, clipAreaLeft.Height);
+                    if (annotation.m_axisX.mudcp.Width <= 0) {
+                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.mudcq.Left - m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Height);
+                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.mudcq.Right, clipAreaLeft.Top, m_viewXY.m_drawRoundGraphRectInside.Right - annotation.m_axisX.mudcq.Right, clipAreaLeft.Height);
                         listRegions.Add(clipAreaLeft);
                         listRegions.Add(clipAreaRight);
                     }
                     // Right
-                    else if (annotation.m_axisX.anfhy.Width <= 0) {
-                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.anfhx.Left - m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Height);
-                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.anfhx.Right, clipAreaLeft.Top, m_viewXY.m_drawRoundGraphRectInside.Right - annotation.m_axisX.anfhx.Right, clipAreaLeft.Height);
+                    else if (annotation.m_axisX.mudcq.Width <= 0) {
+                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.mudcp.Left - m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Height);
+                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.mudcp.Right, clipAreaLeft.Top, m_viewXY.m_drawRoundGraphRectInside.Right - annotation.m_axisX.mudcp.Right, clipAreaLeft.Height);
                         listRegions.Add(clipAreaLeft);
                         listRegions.Add(clipAreaRight);
                     } else { // Both.
                         if (annotation.m_axisX.m_bReversed) { // Remove area in the middle.
-                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.anfhx.Right, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.anfhy.Left - annotation.m_axisX.anfhx.Right, m_viewXY.m_drawRoundGraphRectInside.Height);
+                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.mudcp.Right, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.mudcq.Left - annotation.m_axisX.mudcp.Right, m_viewXY.m_drawRoundGraphRectInside.Height);
                             listRegions.Add(clipAreaMiddle);
                         } else { // Keep area in the middle.
-                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.anfhy.Right, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.anfhx.Left - annotation.m_axisX.anfhy.Right, m_viewXY.m_drawRoundGraphRectInside.Height);
+                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.mudcq.Right, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.mudcp.Left - annotation.m_axisX.mudcq.Right, m_viewXY.m_drawRoundGraphRectInside.Height);
                             listRegions.Add(clipAreaMiddle);
                         }
                     }
@@ -417,16 +417,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool bReversed = annotation.m_axisX.m_bReversed;
                     if (iSideIndex == 0) {
                         if (bReversed) { // Left to Right.
-                            if (0 < annotation.m_axisX.anfhx.Width) {
+                            if (0 < annotation.m_axisX.mudcp.Width) {
                                 areaXGraphMargins.X = 0;
-                                areaXGraphMargins.Width = annotation.m_axisX.anfhy.Left; // From left to the break starting point.
+                                areaXGraphMargins.Width = annotation.m_axisX.mudcq.Left; // From left to the break starting point.
                             } else { // Not breaked
                                 // When there is no break, the whole client area is used.
                                 areaXGraphMargins = new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH);
                             }
                         } else { // Right to Left.
-                            if (0 < annotation.m_axisX.anfhx.Width && 0 < annotation.m_axisX.anfhy.Width) {
-                                areaXGraphMargins.X = annotation.m_axisX.anfhy.Right; // From break to the right.
+                            if (0 < annotation.m_axisX.mudcp.Width && 0 < annotation.m_axisX.mudcq.Width) {
+                                areaXGraphMargins.X = annotation.m_axisX.mudcq.Right; // From break to the right.
                                 // For example, a client width of 800 and anfhy.Right of 300 give X
                                 // = 300 and width = 500.
                                 areaXGraphMargins.Width = m_iClientSizeW - areaXGraphMargins.X;
@@ -437,11 +437,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     } else {
                         if (bReversed) { // Left to Right.
-                            areaXGraphMargins.X = annotation.m_axisX.anfhy.Right; // From break to the right.
+                            areaXGraphMargins.X = annotation.m_axisX.mudcq.Right; // From break to the right.
                             areaXGraphMargins.Width = m_iClientSizeW - areaXGraphMargins.X;
                         } else {// Right to Left.
                             areaXGraphMargins.X = 0; // From left to the break starting point.
-                            areaXGraphMargins.Width = annotation.m_axisX.anfhy.Right; // From left to the break starting point.
+                            areaXGraphMargins.Width = annotation.m_axisX.mudcq.Right; // From left to the break starting point.
                         }
                     }
                     areaXGraphMargins.Y = 0;

@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							cur.m_lineStyle.m_iPatternScale,
 							(AntialiasingMode)cur.m_lineStyle.m_enumAntiAliasing,
 							chooseColor.amvqd(),
-							cur.m_lineStyle.amyyx
+							cur.m_lineStyle.m_lineState
 						);
 
 						m_rd.DrawPath2DFromCache(cur.m_pathHighlight);
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							cur.m_lineStyle.m_iPatternScale,
 							(AntialiasingMode)cur.m_lineStyle.m_enumAntiAliasing,
 							cur.m_lineStyle.LineColor.amvqd(),
-							cur.m_lineStyle.amyyx
+							cur.m_lineStyle.m_lineState
 						);
 
 						m_rd.DrawPath2DFromCache(cur.m_pathHighlight);

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
-            ElvaRo.RenderingDefinitions.RectangleRD graphRect = pass == 0 ? axisX.anfhx : axisX.anfhy;
+            ElvaRo.RenderingDefinitions.RectangleRD graphRect = pass == 0 ? axisX.mudcp : axisX.mudcq;
             m_rdGDI.SetClipRect(amxhk);
             // This flag sets the order of state changes for every draw below. When amxhf.amvzh is
             // not tasnm.amwks, the clip rectangle is set before the mask is pushed; otherwise it
@@ -371,11 +371,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.RenderingDefinitions.RectangleRD graphRect;
             if (pass == 0)
             {
-                graphRect = axisX.anfhx;
+                graphRect = axisX.mudcp;
             }
             else
             {
-                graphRect = axisX.anfhy;
+                graphRect = axisX.mudcq;
             }
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if ((object)m_viewXY.m_axisLayout != null)

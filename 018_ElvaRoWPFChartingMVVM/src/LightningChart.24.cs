@@ -36,11 +36,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.RenderingDefinitions.RectangleRD graphRect;
             if (rectangleIndex == 0)
             {
-                graphRect = axisX.anfhx;
+                graphRect = axisX.mudcp;
             }
             else
             {
-                graphRect = axisX.anfhy;
+                graphRect = axisX.mudcq;
             }
             YAxesLayout layout = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)

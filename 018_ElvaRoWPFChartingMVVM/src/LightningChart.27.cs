@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (0 <= xAxis.m_activeAxisRange.amzoc) {
 										gap = (float) xAxis.anfio[xAxis.m_activeAxisRange.amzoc].m_dGap;
 									}
-									float left = partIndex == 0 ? line.m_axisX.anfhx.Left : line.m_axisX.anfhy.Left, right = partIndex == 0 ? line.m_axisX.anfhx.Right : line.m_axisX.anfhy.Right;
+									float left = partIndex == 0 ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left, right = partIndex == 0 ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right;
 									bool hasScaleBreak = xAxis.anfiy(partIndex);
 									RenderPrimitive path = null;
 									lineY = yAxis.anfco(line.m_dValue, segmentTop, segmentHeight);
@@ -101,10 +101,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// The path always spans from amxgg to amwza - amxgi. Only
 										// the clip rectangle built from left and right limits its
 										// visible horizontal extent.
-										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).amvqd(), line.m_lineStyle.amyyx, true, false);
+										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).amvqd(), line.m_lineStyle.m_lineState, true, false);
 									} else {
 										line.amyys = false;
-										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.amyyx, true, false);
+										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.m_lineState, true, false);
 									}
 									ElvaRo.RenderingDefinitions.RectangleRD lineRect = graphArea;
 									lineRect.X = left;
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										}
 										bandTop = MathRoutines.RoundToInt(bandTop);
 										bandBottom = MathRoutines.RoundToInt(bandBottom);
-										float left = partIndex == 0 ? xAxis.anfhx.Left : xAxis.anfhy.Left, right = partIndex == 0 ? xAxis.anfhx.Right : xAxis.anfhy.Right;
+										float left = partIndex == 0 ? xAxis.mudcp.Left : xAxis.mudcq.Left, right = partIndex == 0 ? xAxis.mudcp.Right : xAxis.mudcq.Right;
 										bool reversed = xAxis.m_bReversed;
 										// Example: a border width of 2.7 gives a margin of 3.
 										float borderMargin = (int) band.m_dBorderWidth + 1, gap = -1;
@@ -356,8 +356,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											rightX = (int) (rightX < section.DrawRectangle.Right ? rightX : section.DrawRectangle.Right + .5f);
 											widthPixels = (int) (rightX - leftX);
 										}
-										float beginX = (float) xAxis.ValueToCoordNonDPId(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum), band.m_dValueBegin, scaleValue, widthPixels, leftX, rightX);
-										float endX = (float) xAxis.ValueToCoordNonDPId(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum), band.m_dValueEnd, scaleValue, widthPixels, leftX, rightX);
+										float beginX = (float) xAxis.muddv(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum), band.m_dValueBegin, scaleValue, widthPixels, leftX, rightX);
+										float endX = (float) xAxis.muddv(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum), band.m_dValueEnd, scaleValue, widthPixels, leftX, rightX);
 										beginX = MathRoutines.RoundToInt(beginX);
 										endX = MathRoutines.RoundToInt(endX);
 										if (endX > beginX) {
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// geometry is built, so clipGeometry stays null.
 				if (scrollMode == XAxisScrollMode.None || scrollMode == XAxisScrollMode.Scrolling) {
 					if (!clipOnScaleBreak && annotation.m_bLimitInsideGraphMargins) {
-						clipRect = xAxis.anfhx;
+						clipRect = xAxis.mudcp;
 						fillClipRect = clipRect;
 						limitedToGraph = true;
 					}

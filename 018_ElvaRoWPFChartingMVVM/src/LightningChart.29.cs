@@ -60,13 +60,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (axisX.m_bReversed)
                 {
                     xEnd = this.m_viewXY.m_drawRoundGraphRect.Right - 1;
-                    width = (float)(xEnd - axisX.ValueToCoordNonDPI(breakRange.m_dEnd, false, null));
+                    width = (float)(xEnd - axisX.mtyav(breakRange.m_dEnd, false, null));
                     xStart = xEnd - width;
                 }
                 else
                 {
                     xStart = this.m_viewXY.m_drawRoundGraphRect.X;
-                    width = (float)(axisX.ValueToCoordNonDPI(breakRange.m_dEnd, false, null) - xStart);
+                    width = (float)(axisX.mtyav(breakRange.m_dEnd, false, null) - xStart);
                     xEnd = xStart + width;
                 }
             }
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RenderPrimitive e = this.m_rdGDI.CreateLine(lineGeometry, true,
                     (float)breakRange.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)breakRange.m_lineStyle.m_enumPattern,
                     breakRange.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)breakRange.m_lineStyle.m_enumAntiAliasing,
-                    breakRange.m_lineStyle.amyyw, breakRange.m_lineStyle.amyyx, false, false);
+                    breakRange.m_lineStyle.amyyw, breakRange.m_lineStyle.m_lineState, false, false);
 
                 // Right edge over graph.
                 if (this.m_viewXY.m_drawRoundGraphRect.Right < xEnd)

@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 				    // The title is centred on the data X. With the axis at 400 and a width of 80,
 				    // X is 360.
-				    position = new PointFloat(axisX.ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2, positionY);
+				    position = new PointFloat(axisX.mtyav(title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2, positionY);
 				}
 				else if (title.amzcc)
 				{
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				    {
 				        positionY = m_viewXY.m_listYAxes[0].ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.Y);
 				    }
-				    position = new PointFloat(axisX.ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2, positionY);
+				    position = new PointFloat(axisX.mtyav(title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2, positionY);
 
 				}
 			}
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The pixel length of a step is the distance between the screen positions of the step
 			// value and zero. For example, if 0 maps to 300 and 10 maps to 250, the height is 50.
 			// The sign depends on axis direction, so only the magnitude is kept.
-			int scaleWidth = (int)(axisX.ValueToCoordNonDPI(axisY.m_miniScale.anajd, false, null) - axisX.ValueToCoordNonDPI(0, false, null));
+			int scaleWidth = (int)(axisX.mtyav(axisY.m_miniScale.anajd, false, null) - axisX.mtyav(0, false, null));
 			int scaleHeight = (int)(axisY.ValueToCoordNonDPI(axisY.m_miniScale.anaje) - axisY.ValueToCoordNonDPI(0));
 
             if (scaleWidth < 0)
@@ -311,13 +311,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					scaleX = (int)axisX.ValueToCoordNonDPI(axisY.m_miniScale.anajh, false, null);
+					scaleX = (int)axisX.mtyav(axisY.m_miniScale.anajh, false, null);
 				}
 				scaleX += offsetX;
 			}
 			else
 			{
-				scaleX = (int)axisX.ValueToCoordNonDPI(axisY.m_miniScale.anajh, false, null);
+				scaleX = (int)axisX.mtyav(axisY.m_miniScale.anajh, false, null);
 			}
 			if (ChartTools.IsNaN(axisY.m_miniScale.anaji))
 			{
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			lineStyle.m_dWidth = 1; 
 			lineStyle.m_enumPattern = LinePattern.Solid;
 			lineStyle.m_enumAntiAliasing = LineAntialias.None;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+			lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			
 			// Points form pairs for the top, bottom, left and right edges. Right - 1 and Bottom -
 			// 1 keep the lines on the last pixel column and row inside the area.

@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 lineStyle.m_dWidth = borderWidth;
                 lineStyle.m_enumPattern = LinePattern.Solid;
                 lineStyle.m_enumAntiAliasing = LineAntialias.None;
-                lineStyle.amyyx = MapRenderingPattern.Line;
+                lineStyle.m_lineState = MapRenderingPattern.Line;
 
                 // The four edges are given as point pairs. The horizontal edges run half a border
                 // width past left and right, so the corners are filled where the vertical and
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LineStyle lineStyle = new LineStyle(null);
             lineStyle.m_color = wireframeLineStyle.m_color;
             lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
-            lineStyle.amyyx = MapRenderingPattern.Line;
+            lineStyle.m_lineState = MapRenderingPattern.Line;
             lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
             // PalettedByY takes the colour of the band's own step. When stepIndex is out of range,
             // the copied colour stays.
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LineStyle lineStyle = new LineStyle(null);
             lineStyle.m_color = wireframeLineStyle.m_color;
             lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
-            lineStyle.amyyx = MapRenderingPattern.Line;
+            lineStyle.m_lineState = MapRenderingPattern.Line;
             lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
             if (wireframeType == WaterfallWireframeType.WireframePalettedByY)
             {
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 LineStyle lineStyle = new LineStyle(null);
                 lineStyle.m_color = startColor.CalculateGradient(endColor, percent);
                 lineStyle.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
-                lineStyle.amyyx = wireframeLineStyle.amyyx;
+                lineStyle.m_lineState = wireframeLineStyle.m_lineState;
                 lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
                 lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
                 lineStyle.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     LineStyle lineStyle2 = new LineStyle(null);
                     lineStyle2.m_color = startColor.CalculateGradient(endColor, segmentPercent);
                     lineStyle2.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
-                    lineStyle2.amyyx = wireframeLineStyle.amyyx;
+                    lineStyle2.m_lineState = wireframeLineStyle.m_lineState;
                     lineStyle2.m_enumPattern = wireframeLineStyle.m_enumPattern;
                     lineStyle2.m_dWidth = wireframeLineStyle.m_dWidth;
                     lineStyle2.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         LineStyle lineStyle = new LineStyle(null);
                         lineStyle.m_color = bottomColor.CalculateGradient(topColor, percent);
                         lineStyle.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
-                        lineStyle.amyyx = wireframeLineStyle.amyyx;
+                        lineStyle.m_lineState = wireframeLineStyle.m_lineState;
                         lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
                         lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
                         lineStyle.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 LineStyle lineStyle2 = new LineStyle(null);
                 lineStyle2.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
-                lineStyle2.amyyx = wireframeLineStyle.amyyx;
+                lineStyle2.m_lineState = wireframeLineStyle.m_lineState;
                 lineStyle2.m_enumPattern = wireframeLineStyle.m_enumPattern;
                 lineStyle2.m_dWidth = wireframeLineStyle.m_dWidth;
                 lineStyle2.m_iPatternScale = wireframeLineStyle.m_iPatternScale;

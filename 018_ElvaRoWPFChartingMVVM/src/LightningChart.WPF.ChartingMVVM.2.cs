@@ -97,8 +97,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD rectForClip = m_rd.GetClipRect();
                 // The overlay is clipped to the same graph rectangle the series used: anfhy for
                 // graph 1, anfhx otherwise.
-                if (graphIndex == 1) { m_rd.SetClipRect(axisX.anfhy); }
-                else { m_rd.SetClipRect(axisX.anfhx); }
+                if (graphIndex == 1) { m_rd.SetClipRect(axisX.mudcq); }
+                else { m_rd.SetClipRect(axisX.mudcp); }
                 m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));         // add blur effect
                 // If angge reports false after the blur effect is added, the method returns
                 // without drawing the overlay.
@@ -219,11 +219,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD graphRect;
             if (graphIndex == 0)
             {
-                graphRect = axisX.anfhx;
+                graphRect = axisX.mudcp;
             }
             else
             {
-                graphRect = axisX.anfhy;
+                graphRect = axisX.mudcq;
             }
 
             int pnMax = 0;
@@ -488,11 +488,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD rdYAxe;
                                         if (graphIndex == 0)
                                         {
-                                            rdYAxe = RectangleRD.amvlm(axisX.anfhx, m_viewXY.m_drawRoundGraphRectInside);
+                                            rdYAxe = RectangleRD.amvlm(axisX.mudcp, m_viewXY.m_drawRoundGraphRectInside);
                                         }
                                         else
                                         {
-                                            rdYAxe = RectangleRD.amvlm(axisX.anfhy, m_viewXY.m_drawRoundGraphRectInside);
+                                            rdYAxe = RectangleRD.amvlm(axisX.mudcq, m_viewXY.m_drawRoundGraphRectInside);
                                         }
 
                                         series.ancti = new PointFloat(rdYAxe.X, rdYAxe.Y);

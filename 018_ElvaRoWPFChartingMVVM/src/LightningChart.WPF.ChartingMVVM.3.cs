@@ -106,8 +106,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					}
 					if (sweepPart == 1)
 					{
-						axis.anfhx = m_viewXY.m_drawRoundGraphRectInside;
-						m_rdGDI.SetClipRect(axis.anfhx);
+						axis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
+						m_rdGDI.SetClipRect(axis.mudcp);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, renderOption);
 						m_rdGDI.SetClipRect(amxhk);
 						continue;
@@ -115,23 +115,23 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					// This is where the current sweep begins. With the numbers above it is 95 -
 					// 100 + 10 = 5.
 					double sweepStart = axis.m_dScrollPos - range + gap;
-					axis.anfhx.X = MathRoutines.RoundToInt(axis.ValueToCoord(sweepStart, bCheckVertical: true));
-					axis.anfhx.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
-					axis.anfhx.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
-					axis.anfhx.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.anfhx.X - 1f;
-					if (axis.anfhx.Width > 0f)
+					axis.mudcp.X = MathRoutines.RoundToInt(axis.ValueToCoord(sweepStart, bCheckVertical: true));
+					axis.mudcp.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+					axis.mudcp.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+					axis.mudcp.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.mudcp.X - 1f;
+					if (axis.mudcp.Width > 0f)
 					{
-						m_rdGDI.SetClipRect(axis.anfhx);
+						m_rdGDI.SetClipRect(axis.mudcp);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, sweepStart, sweepPart, renderOption);
-						axis.anfhx.Y = 0f;
-						axis.anfhx.Height = m_iClientSizeH;
-						axis.anfhx.Width = m_iClientSizeW - axis.anfhx.X;
+						axis.mudcp.Y = 0f;
+						axis.mudcp.Height = m_iClientSizeH;
+						axis.mudcp.Width = m_iClientSizeW - axis.mudcp.X;
 						m_rdGDI.SetClipRect(amxhk);
 					}
 					ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.m_drawRoundGraphRectInside;
-					axis.anfhy.X = graphArea.X;
-					axis.anfhy.Y = graphArea.Y;
-					axis.anfhy.Height = graphArea.Height;
+					axis.mudcq.X = graphArea.X;
+					axis.mudcq.Y = graphArea.Y;
+					axis.mudcq.Height = graphArea.Height;
 					// The older region ends at the pixel of the scroll position one range back. If
 					// that pixel plus the gap would pass the right margin, the left edge moves
 					// right by the overflow so the gap stays clear.
@@ -139,23 +139,23 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					int gapPixels = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
 					if (sweepCoord + gapPixels > m_iClientSizeW - m_viewXY.m_iMarginRight)
 					{
-						axis.anfhy.X += sweepCoord + gapPixels - (m_iClientSizeW - m_viewXY.m_iMarginRight);
+						axis.mudcq.X += sweepCoord + gapPixels - (m_iClientSizeW - m_viewXY.m_iMarginRight);
 					}
-					axis.anfhy.Width = sweepCoord - axis.anfhy.X;
-					if (axis.anfhy.Width > 0f)
+					axis.mudcq.Width = sweepCoord - axis.mudcq.X;
+					if (axis.mudcq.Width > 0f)
 					{
-						m_rdGDI.SetClipRect(axis.anfhy);
+						m_rdGDI.SetClipRect(axis.mudcq);
 						// Values are shifted up by one range to draw the previous sweep into the
 						// older region.
 						amydt(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, renderOption);
-						axis.anfhy.Height = m_iClientSizeH;
+						axis.mudcq.Height = m_iClientSizeH;
 						m_rdGDI.SetClipRect(amxhk);
 					}
 				}
 				else
 				{
-					axis.anfhx = m_viewXY.m_drawRoundGraphRectInside;
-					m_rdGDI.SetClipRect(axis.anfhx);
+					axis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
+					m_rdGDI.SetClipRect(axis.mudcp);
 					amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, renderOption);
 					m_rdGDI.SetClipRect(amxhk);
 				}

@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			LineStyle lineStyle = new LineStyle((IChartNode)null);
 			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+			lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			List<RenderPrimitive> shapes = null;
 			switch (wireframeType)
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				LineStyle rowLineStyle = new LineStyle((IChartNode)null);
 				rowLineStyle.m_color = fromColor.CalculateGradient(toColor, percent);
 				rowLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
-				rowLineStyle.amyyx = lineStyle.amyyx;
+				rowLineStyle.m_lineState = lineStyle.m_lineState;
 				rowLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 				rowLineStyle.m_dWidth = lineStyle.m_dWidth;
 				rowLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					LineStyle segmentLineStyle = new LineStyle((IChartNode)null);
 					segmentLineStyle.m_color = fromColor.CalculateGradient(toColor, segmentPercent);
 					segmentLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
-					segmentLineStyle.amyyx = lineStyle.amyyx;
+					segmentLineStyle.m_lineState = lineStyle.m_lineState;
 					segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 					segmentLineStyle.m_dWidth = lineStyle.m_dWidth;
 					segmentLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						LineStyle segmentLineStyle = new LineStyle((IChartNode)null);
 						segmentLineStyle.m_color = startColor.CalculateGradient(endColor, percent);
 						segmentLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
-						segmentLineStyle.amyyx = lineStyle.amyyx;
+						segmentLineStyle.m_lineState = lineStyle.m_lineState;
 						segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 						segmentLineStyle.m_dWidth = lineStyle.m_dWidth;
 						segmentLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					LineStyle columnLineStyle = new LineStyle((IChartNode)null);
 					columnLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
-					columnLineStyle.amyyx = lineStyle.amyyx;
+					columnLineStyle.m_lineState = lineStyle.m_lineState;
 					columnLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 					columnLineStyle.m_dWidth = lineStyle.m_dWidth;
 					columnLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;

@@ -83,7 +83,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			if (axisX != null && axisY != null)
 			{
 				// The centre is the placement point plus half the rounded size.
-				axisX.CoordToValueNonDPI((int)(amxab.amwkk.X + m_title.m_rectDraw.Width / 2f), out x, false);
+				axisX.muddw((int)(amxab.amwkk.X + m_title.m_rectDraw.Width / 2f), out x, false);
 				axisY.CoordToValueNonDPI(amxab.amwkk.Y + m_title.m_rectDraw.Height / 2f, out y);
 				m_title.m_pointMouseMoveValuePosition = new PointDouble2D(x, y);
 			}

@@ -226,8 +226,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle;
             m_Rectangle = default(ElvaRo.RenderingDefinitions.RectangleRD);
-            float num2 = axisX.ValueToCoordNonDPI(mapBackground.m_dLongitudeMin);
-            float num3 = axisX.ValueToCoordNonDPI(mapBackground.m_dLongitudeMax);
+            float num2 = axisX.mtyav(mapBackground.m_dLongitudeMin);
+            float num3 = axisX.mtyav(mapBackground.m_dLongitudeMax);
             float num4 = map.m_yAxis.ValueToCoordNonDPI(mapBackground.m_dLatitudeMin);
             float num5 = map.m_yAxis.ValueToCoordNonDPI(mapBackground.m_dLatitudeMax);
             // Normalise so the rectangle has positive width and height whatever the axis

@@ -42,13 +42,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (sender.m_bReversed)
                 {
                     right = (this.m_viewXY.m_drawRoundGraphRect.Right - 1f);
-                    gapWidth = (float)(right - sender.ValueToCoordNonDPI(scaleBreak.m_dEnd, false, null));
+                    gapWidth = (float)(right - sender.mtyav(scaleBreak.m_dEnd, false, null));
                     left = right - gapWidth;
                 }
                 else
                 {
                     left = this.m_viewXY.m_drawRoundGraphRect.X;
-                    gapWidth = (float)(sender.ValueToCoordNonDPI(scaleBreak.m_dEnd, false, null) - (double)left);
+                    gapWidth = (float)(sender.mtyav(scaleBreak.m_dEnd, false, null) - (double)left);
                     right = left + gapWidth;
                 }
             }
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         lineY += spacing;
                     }
-                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.amyyx, false, false);
+                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.m_lineState, false, false);
                     // The gap is clamped to the plot area before it becomes the clip rectangle. If
                     // nothing is left, no lines are drawn, but they are still released below.
                     if (this.m_viewXY.m_drawRoundGraphRect.Right < right)
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Any other horizontal alignment centres the title on the pixel position of
                     // m_dAlignToValue on this axis.
-                    x = (int)axis.ValueToCoordNonDPI(title.m_dAlignToValue, false, null);
+                    x = (int)axis.mtyav(title.m_dAlignToValue, false, null);
                     horizontal = Alignment.Center;
                 }
             }
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueX;
             // The location is converted back into axis values and stored in amzcn. X uses the
             // title's centre, half of anbzg's width in.
-            axisX.CoordToValueNonDPI((int)(location.X + title.m_rectDraw.Width / 2f), out valueX, false);
+            axisX.muddw((int)(location.X + title.m_rectDraw.Width / 2f), out valueX, false);
             double valueY;
             axisY.CoordToValueNonDPI(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             double valueX;
             // Unlike the X axis title, X is converted without a half-width offset.
-            axisX.CoordToValueNonDPI((int)location.X, out valueX, false);
+            axisX.muddw((int)location.X, out valueX, false);
             double valueY;
             axisY.CoordToValueNonDPI(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (boundToSeries)
                 {
-                    pointFloat = new PointFloat(axisX.ValueToCoordNonDPI((double)title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2f, top);
+                    pointFloat = new PointFloat(axisX.mtyav((double)title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2f, top);
                 }
                 else
                 {

@@ -945,7 +945,7 @@ namespace ElvaRo.WPF.Charting
                     IList<PersistentSeriesRenderingLayerBase> list = this.m_viewXY.m_listPersistentRenderingLayers;
                     foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in list ?? System.Linq.Enumerable.Empty<PersistentSeriesRenderingLayerBase>())
                     {
-                        persistentSeriesRenderingLayerBase.rjxla();
+                        persistentSeriesRenderingLayerBase.DisposeWithoutRemoving();
                     }
                 }
             }

@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // The X axis takes an integer pixel and the Y axis a float one, so X is
                     // rounded here. Both write straight into the stored location fields, which
                     // bypasses the dependency property setter, so amymx is called afterwards.
-                    m_axisX.CoordToValueNonDPI(MathRoutines.RoundToInt(tmpX), out m_locationAxisValues.m_dX, true);
+                    m_axisX.muddw(MathRoutines.RoundToInt(tmpX), out m_locationAxisValues.m_dX, true);
                     m_axisY.CoordToValue((float)tmpY, out m_locationAxisValues.m_dY, false);
                     m_locationAxisValues.UpdateDPValues();
                 }
@@ -462,10 +462,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // A side is written back only when it was dragged and the pixel converted to a
                 // value; otherwise the stored value stays as it was, which avoids drift from the
                 // float round trip.
-                if (deltaLeft != 0 && m_axisX.CoordToValueNonDPI((int)tmpXMin, out b2, false))
+                if (deltaLeft != 0 && m_axisX.muddw((int)tmpXMin, out b2, false))
                     m_boundsAxisValues.m_dXMin = b2;
                 double b3;
-                if (deltaRight != 0 && m_axisX.CoordToValueNonDPI((int)tmpXMax, out b3, false))
+                if (deltaRight != 0 && m_axisX.muddw((int)tmpXMax, out b3, false))
                     m_boundsAxisValues.m_dXMax = b3;
                 double b1;
                 // Dragging the top edge changes YMax and dragging the bottom edge changes YMin,
@@ -575,8 +575,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         d4 = m_axisX.m_activeAxisRange.LogMinimum;
                         d5 = m_axisX.m_activeAxisRange.LogMaximum;
                     }
-                    float c0 = (float)m_axisX.ValueToCoordNonDPId(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
-                    float c1 = (float)m_axisX.ValueToCoordNonDPId(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
+                    float c0 = (float)m_axisX.muddv(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
+                    float c1 = (float)m_axisX.muddv(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
                     float c2 = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax);
                     float c3 = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
 
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // A value inside a block maps directly, but only when it is not in a scale break.
                 if (atSB == null && e.Minimum <= value && value <= e.amvfi)
                 {
-                    return (float)m_axisX.ValueToCoordNonDPId(minimum, e.LogMinimum, e.LogMaximum, value, range,
+                    return (float)m_axisX.muddv(minimum, e.LogMinimum, e.LogMaximum, value, range,
                         e.DrawRectangle.Width, e.DrawRectangle.Left, e.DrawRectangle.Right);
                 }
                 if (eAtMin == null)
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)m_axisX.ValueToCoordNonDPId(eAtMin.Minimum, eAtMin.LogMinimum, eAtMin.LogMaximum,
+                    return (float)m_axisX.muddv(eAtMin.Minimum, eAtMin.LogMinimum, eAtMin.LogMaximum,
                         value, range, eAtMin.DrawRectangle.Width, eAtMin.DrawRectangle.Left, eAtMin.DrawRectangle.Right);
                 }
                 else if (visibleAtSB)
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)m_axisX.ValueToCoordNonDPId(eAtMax.Minimum, eAtMax.LogMinimum, eAtMax.LogMaximum,
+                    return (float)m_axisX.muddv(eAtMax.Minimum, eAtMax.LogMinimum, eAtMax.LogMaximum,
                         value, range, eAtMax.DrawRectangle.Width, eAtMax.DrawRectangle.Left, eAtMax.DrawRectangle.Right);
                 }
                 else if (visibleAtSB)
@@ -811,7 +811,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 case AnnotationXYSizing.AxisValuesBoundaries:
                     // Pixel differences can be negative on reversed axes, so their absolute value
                     // is used.
-                    size.Width = m_axisX.ValueToCoordNonDPI(m_boundsAxisValues.m_dXMax, minimum, maximum) - m_axisX.ValueToCoordNonDPI(m_boundsAxisValues.m_dXMin, minimum, maximum);
+                    size.Width = m_axisX.mtyav(m_boundsAxisValues.m_dXMax, minimum, maximum) - m_axisX.mtyav(m_boundsAxisValues.m_dXMin, minimum, maximum);
                     if (size.Width < 0)
                         size.Width = -size.Width;
                     size.Height = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax) - m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
@@ -929,11 +929,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     return false;
                 if (sweepPageIndex == 0)
                 {
-                    a = m_axisX.anfhx.Left; c = m_axisX.anfhx.Right;
+                    a = m_axisX.mudcp.Left; c = m_axisX.mudcp.Right;
                 }
                 else
                 {
-                    a = m_axisX.anfhy.Left; c = m_axisX.anfhy.Right;
+                    a = m_axisX.mudcq.Left; c = m_axisX.mudcq.Right;
                 }
             }
             else if (block != null)
@@ -1091,7 +1091,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     m_locationAxisValues.m_dX = m_axisX.anfjw((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)));
                 else
-                    m_axisX.CoordToValueNonDPI((int)
+                    m_axisX.muddw((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)), out m_locationAxisValues.m_dX, false);
             }
             if (m_axisY != null)
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
                 double d;
-                if (m_axisX != null && m_axisX.CoordToValueNonDPI((int)(x - vButtonDownFromTargetRenderCenter.X), out d, false))
+                if (m_axisX != null && m_axisX.muddw((int)(x - vButtonDownFromTargetRenderCenter.X), out d, false))
                     m_pnTargetAxisValues.m_dX = d;
                 double e;
                 if (m_axisY != null && m_axisY.CoordToValueNonDPI(y - vButtonDownFromTargetRenderCenter.Y, out e))
@@ -1133,7 +1133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 delta = anfrr;
             else if (sweepPageIndex == 1)
                 delta = anfrs;
-            if (m_axisX.CoordToValueNonDPI(m_iMouseMoveOffsetFromDownX + (int)delta.X, out d, false) == true)
+            if (m_axisX.muddw(m_iMouseMoveOffsetFromDownX + (int)delta.X, out d, false) == true)
                 m_locationAxisValues.m_dX = d;
             if (m_axisY.CoordToValueNonDPI(m_iMouseMoveOffsetFromDownY + delta.Y, out d) == true)
                 m_locationAxisValues.m_dY = d;
@@ -1297,15 +1297,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             double range = m_axisX.m_activePageSettings.amznz;
             float xMin = 0;
             if (blockAtMin != null)
-                xMin = (float)m_axisX.ValueToCoordNonDPId(blockAtMin.Minimum, blockAtMin.LogMinimum, blockAtMin.LogMaximum, m_boundsAxisValues.m_dXMin, range,
+                xMin = (float)m_axisX.muddv(blockAtMin.Minimum, blockAtMin.LogMinimum, blockAtMin.LogMaximum, m_boundsAxisValues.m_dXMin, range,
                     blockAtMin.DrawRectangle.Width, blockAtMin.DrawRectangle.Left, blockAtMin.DrawRectangle.Right);
             else if (breakAtMin == null)
             {
                 if (blockAtMax != null)
-                    xMin = (float)m_axisX.ValueToCoordNonDPId(blockAtMax.Minimum, blockAtMax.LogMinimum, blockAtMax.LogMaximum, m_boundsAxisValues.m_dXMin, range,
+                    xMin = (float)m_axisX.muddv(blockAtMax.Minimum, blockAtMax.LogMinimum, blockAtMax.LogMaximum, m_boundsAxisValues.m_dXMin, range,
                         blockAtMax.DrawRectangle.Width, blockAtMax.DrawRectangle.Left, blockAtMax.DrawRectangle.Right);
                 else
-                    xMin = (float)m_axisX.ValueToCoordNonDPId(block.Minimum, block.LogMinimum, block.LogMaximum, m_boundsAxisValues.m_dXMin, range,
+                    xMin = (float)m_axisX.muddv(block.Minimum, block.LogMinimum, block.LogMaximum, m_boundsAxisValues.m_dXMin, range,
                         block.DrawRectangle.Width, block.DrawRectangle.Left, block.DrawRectangle.Right);
             }
             else
@@ -1313,15 +1313,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             float xMax = 0;
             if (blockAtMax != null)
-                xMax = (float)m_axisX.ValueToCoordNonDPId(blockAtMax.Minimum, blockAtMax.LogMinimum, blockAtMax.LogMaximum, m_boundsAxisValues.m_dXMax, range,
+                xMax = (float)m_axisX.muddv(blockAtMax.Minimum, blockAtMax.LogMinimum, blockAtMax.LogMaximum, m_boundsAxisValues.m_dXMax, range,
                     blockAtMax.DrawRectangle.Width, blockAtMax.DrawRectangle.Left, blockAtMax.DrawRectangle.Right);
             else if (breakAtMax == null)
             {
                 if (blockAtMin != null)
-                    xMax = (float)m_axisX.ValueToCoordNonDPId(blockAtMin.Minimum, blockAtMin.LogMinimum, blockAtMin.LogMaximum, m_boundsAxisValues.m_dXMax, range,
+                    xMax = (float)m_axisX.muddv(blockAtMin.Minimum, blockAtMin.LogMinimum, blockAtMin.LogMaximum, m_boundsAxisValues.m_dXMax, range,
                         blockAtMin.DrawRectangle.Width, blockAtMin.DrawRectangle.Left, blockAtMin.DrawRectangle.Right);
                 else
-                    xMax = (float)m_axisX.ValueToCoordNonDPId(block.Minimum, block.LogMinimum, block.LogMaximum, m_boundsAxisValues.m_dXMax, range,
+                    xMax = (float)m_axisX.muddv(block.Minimum, block.LogMinimum, block.LogMaximum, m_boundsAxisValues.m_dXMax, range,
                         block.DrawRectangle.Width, block.DrawRectangle.Left, block.DrawRectangle.Right);
             }
             else
@@ -1412,14 +1412,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 double x, y;
                 if (m_locationCoordSystem == CoordinateSystem.Relative)
                 {
-                    m_axisX.CoordToValueNonDPI((int)location.X, out x, false);
+                    m_axisX.muddw((int)location.X, out x, false);
                     m_axisY.CoordToValueNonDPI((float)location.Y, out y);
                     m_pnLocationAsAxisValueForGDI.X = x;
                     m_pnLocationAsAxisValueForGDI.Y = y;
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
-                    m_axisX.CoordToValueNonDPI((int)target.X, out x, false);
+                    m_axisX.muddw((int)target.X, out x, false);
                     m_pnTargetLocationAsAxisValueForGDI.X = x;
                     m_axisY.CoordToValueNonDPI(target.Y, out y);
                     m_pnTargetLocationAsAxisValueForGDI.Y = y;
@@ -1429,13 +1429,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (m_locationCoordSystem == CoordinateSystem.Relative)
                 {
-                    location.X = m_axisX.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.X, false, null);
+                    location.X = m_axisX.mtyav(m_pnLocationAsAxisValueForGDI.X, false, null);
                     location.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
                     double x;
-                    m_axisX.CoordToValueNonDPI((int)target.X, out x, false);
+                    m_axisX.muddw((int)target.X, out x, false);
                     m_pnTargetLocationAsAxisValueForGDI.X = x;
                     double y;
                     m_axisY.CoordToValueNonDPI(target.Y, out y);
@@ -1443,7 +1443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
-                    target.X = m_axisX.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.X, false, null);
+                    target.X = m_axisX.mtyav(m_pnTargetLocationAsAxisValueForGDI.X, false, null);
                     target.Y = m_axisY.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.Y);
                 }
             }

@@ -4268,7 +4268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (this is AxisX)
             {
                 AxisX x = (this as AxisX);
-                int coord = (int) x.ValueToCoordNonDPI(value);
+                int coord = (int) x.mtyav(value);
                 int[] coordArray = new int[2] { coord, coord + 1 };
                 x.CoordsToValues(coordArray, out result);
             }

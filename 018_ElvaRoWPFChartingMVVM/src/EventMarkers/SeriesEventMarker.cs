@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         anelm(out int x, out int y);
         double dx;
-        m_axisX.CoordToValueNonDPI(x, out dx, m_bClipInsideGraph);
+        m_axisX.muddw(x, out dx, m_bClipInsideGraph);
         double dy;
         m_axisY.CoordToValueNonDPI((float)y, out dy);
         m_pointMouseMoveValuePosition.X = dx;
@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.Y))
         {
-          x = (int)series.m_axisX.ValueToCoordNonDPI(m_pointMouseMoveValuePosition.X, rangeMin, rangeMax);
+          x = (int)series.m_axisX.mtyav(m_pointMouseMoveValuePosition.X, rangeMin, rangeMax);
           y = (int)series.m_axisY.ValueToCoord(m_pointMouseMoveValuePosition.Y, false);
         }
         else
@@ -694,14 +694,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       }
       else
       {
-        x = (int)series.m_axisX.ValueToCoordNonDPI(m_dXValue, rangeMin, rangeMax);
+        x = (int)series.m_axisX.mtyav(m_dXValue, rangeMin, rangeMax);
         y = (int)series.m_axisY.ValueToCoord(m_dYValue, false);
       }
       if (series.ancgs(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
       {
         res.CoordBottom = res.CoordTop = series.m_axisY.ValueToCoord(dyn, false);
         res.MinIndex = nearestIndex;
-        res.NearestX = series.m_axisX.ValueToCoordNonDPI(dxn, rangeMin, rangeMax);
+        res.NearestX = series.m_axisX.mtyav(dxn, rangeMin, rangeMax);
         res.PointCount = 1;
         res.SolveStatus = LineSeriesSolveStatus.OK;
       }
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.Y))
         {
-          x = (int)series.m_axisX.ValueToCoordNonDPI(m_pointMouseMoveValuePosition.X, rangeMin, rangeMax);
+          x = (int)series.m_axisX.mtyav(m_pointMouseMoveValuePosition.X, rangeMin, rangeMax);
           y = (int)series.m_axisY.ValueToCoord(m_pointMouseMoveValuePosition.Y, false);
         }
         else
@@ -741,14 +741,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       }
       else
       {
-        x = (int)series.m_axisX.ValueToCoordNonDPI(m_dXValue, rangeMin, rangeMax);
+        x = (int)series.m_axisX.mtyav(m_dXValue, rangeMin, rangeMax);
         y = (int)series.m_axisY.ValueToCoord(m_dYValue, false);
       }
       if (series.SolveNearestSampleByCoord(x, y, out dxn, out dyn, out nearestIndex))
       {
         res.CoordBottom = res.CoordTop = series.m_axisY.ValueToCoord(dyn, false);
         res.MinIndex = nearestIndex;
-        res.NearestX = series.m_axisX.ValueToCoordNonDPI(dxn, rangeMin, rangeMax);
+        res.NearestX = series.m_axisX.mtyav(dxn, rangeMin, rangeMax);
         res.PointCount = 1;
         res.SolveStatus = LineSeriesSolveStatus.OK;
       }
@@ -770,7 +770,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       }
       else
       {
-        x = (int)m_axisX.ValueToCoordNonDPI(m_dXValue, false, null);
+        x = (int)m_axisX.mtyav(m_dXValue, false, null);
         y = (int)m_axisY.ValueToCoordNonDPI(m_dYValue);
       }
     }
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             double dX;
 
-            xAxis.CoordToValueNonDPI((int)x + anbyn, out dX, m_bClipInsideGraph);
+            xAxis.muddw((int)x + anbyn, out dX, m_bClipInsideGraph);
 
             double dY;
 
@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           if (-1 < index)
           {
             lineSolvingResult.MinIndex = index;
-            lineSolvingResult.NearestX = (float)xAxis.ValueToCoordNonDPI(xValue, xMin, xMax);
+            lineSolvingResult.NearestX = (float)xAxis.mtyav(xValue, xMin, xMax);
             lineSolvingResult.PointCount = 1;
             lineSolvingResult.SolveStatus = LineSeriesSolveStatus.OK;
           }
@@ -989,12 +989,12 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }        
         else
         {
-          markerX = (float)xAxis.ValueToCoordNonDPId(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
+          markerX = (float)xAxis.muddv(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
         }
       }
       else
       {
-        markerX = (float)xAxis.ValueToCoordNonDPId(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
+        markerX = (float)xAxis.muddv(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
       }
 
       var isTrackable = series is ITrackable;
@@ -1160,7 +1160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       else
       {
         double dX;
-        xAxis.CoordToValueNonDPI((int)markerX, out dX, m_bClipInsideGraph);
+        xAxis.muddw((int)markerX, out dX, m_bClipInsideGraph);
         double dY;
         m_axisY.CoordToValueNonDPI(markerY, out dY);
         m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);

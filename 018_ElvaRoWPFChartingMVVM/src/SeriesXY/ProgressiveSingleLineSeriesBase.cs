@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         if (Math.Abs(valueX - refPos.X) <= 2 && int.MinValue < retY && retY < int.MaxValue)
                         {
                             screenCoordinates = new PointFloat(valueX, retY);
-                            m_axisX.CoordToValueNonDPI((int)valueX, out double x);
+                            m_axisX.muddw((int)valueX, out double x);
                             m_axisY.CoordToValueNonDPI(retY, out double y);
 
                             PointDouble2D rtn = new PointDouble2D(x, y);
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // column, whichever is nearer to the cursor's Y.
                         float tmp = Math.Abs(refPos.Y - ret.CoordTop) < Math.Abs(refPos.Y - ret.CoordBottom) ? ret.CoordTop : ret.CoordBottom;
                         screenCoordinates = new PointFloat(ret.NearestX, tmp);
-                        m_axisX.CoordToValueNonDPI((int)ret.NearestX, out double x);
+                        m_axisX.muddw((int)ret.NearestX, out double x);
                         m_axisY.CoordToValueNonDPI(tmp, out double y);
 
                         PointDouble2D rtn = new PointDouble2D(x, y);

@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             bool bAscending = !xAxis.m_bReversed;
             double dValue = m_dFirstSampleTimeStamp + (double)m_iDrawStartIndex / m_dSamplingFrequency;
-            firstX = xAxis.ValueToCoordNonDPI(dValue);
+            firstX = xAxis.mtyav(dValue);
 
             if (bAscending)
                 return firstX < Single.MaxValue;

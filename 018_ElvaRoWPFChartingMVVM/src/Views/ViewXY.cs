@@ -710,9 +710,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     if (rectangleZoomMode != RectangleZoomMode.AboutYAxisZoomOrigin)
                     {
                         float xOrigin = xAxis.GetPixelLocationValue(xAxis.m_dZoomOrigin, false, null);
-                        if (xOrigin < analn.m_ptEnd.X)
+                        if (xOrigin < analn.anarv.X)
                         {
-                            iX2 = (int)analn.m_ptEnd.X;
+                            iX2 = (int)analn.anarv.X;
                         }
                         else
                         {
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         }
                         // The offset is taken as an absolute value, so the result is the same
                         // whichever side of the origin the drag ends on.
-                        int originOffsetX = (int)(xOrigin - analn.m_ptEnd.X);
+                        int originOffsetX = (int)(xOrigin - analn.anarv.X);
                         if (originOffsetX < 0)
                         {
                             originOffsetX = -originOffsetX;
@@ -731,9 +731,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     if (rectangleZoomMode != RectangleZoomMode.AboutXAxisZoomOrigin)
                     {
                         float yOrigin = yAxis.GetPixelLocationValue(yAxis.m_dZoomOrigin);
-                        if (yOrigin < analn.m_ptEnd.Y)
+                        if (yOrigin < analn.anarv.Y)
                         {
-                            iY2 = (int)analn.m_ptEnd.Y;
+                            iY2 = (int)analn.anarv.Y;
                         }
                         else
                         {
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         }
                         // Screen Y grows downward, so the subtraction is the reverse of the X
                         // case; the absolute value that follows makes the order irrelevant.
-                        int originOffsetY = (int)(analn.m_ptEnd.Y - yOrigin);
+                        int originOffsetY = (int)(analn.anarv.Y - yOrigin);
                         if (originOffsetY < 0)
                         {
                             originOffsetY = -originOffsetY;
@@ -785,24 +785,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     case RectangleZoomMode.HorizontalAndVertical:
                         // The rectangle is anchored at the drag start and extends toward the drag
                         // end, so a drag in any direction keeps the start corner fixed.
-                        if (analn.m_ptStart.X < analn.m_ptEnd.X)
+                        if (analn.anaru.X < analn.anarv.X)
                         {
-                            iX1 = (int)analn.m_ptStart.X;
+                            iX1 = (int)analn.anaru.X;
                             iX2 = iX1 + (int)width;
                         }
                         else
                         {
-                            iX2 = (int)analn.m_ptStart.X;
+                            iX2 = (int)analn.anaru.X;
                             iX1 = iX2 - (int)width;
                         }
-                        if (analn.m_ptStart.Y < analn.m_ptEnd.Y)
+                        if (analn.anaru.Y < analn.anarv.Y)
                         {
-                            iY1 = (int)analn.m_ptStart.Y;
+                            iY1 = (int)analn.anaru.Y;
                             iY2 = iY1 + (int)height;
                         }
                         else
                         {
-                            iY2 = (int)analn.m_ptStart.Y;
+                            iY2 = (int)analn.anaru.Y;
                             iY1 = iY2 - (int)height;
                         }
                         break;
@@ -811,14 +811,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         // it stays anchored at the drag start.
                         iX1 = (int)(xAxis.GetPixelLocationValue(xAxis.m_dZoomOrigin, false, null) - width / 2.0);
                         iX2 = iX1 + (int)width;
-                        if (analn.m_ptEnd.Y < analn.m_ptStart.Y)
+                        if (analn.anarv.Y < analn.anaru.Y)
                         {
-                            iY2 = (int)analn.m_ptStart.Y;
+                            iY2 = (int)analn.anaru.Y;
                             iY1 = iY2 - (int)height;
                         }
                         else
                         {
-                            iY1 = (int)analn.m_ptStart.Y;
+                            iY1 = (int)analn.anaru.Y;
                             iY2 = iY1 + (int)height;
                         }
                         break;
@@ -827,14 +827,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         // it stays anchored at the drag start.
                         iY1 = (int)(yAxis.GetPixelLocationValue(yAxis.m_dZoomOrigin) - height / 2.0);
                         iY2 = iY1 + (int)height;
-                        if (analn.m_ptEnd.X < analn.m_ptStart.X)
+                        if (analn.anarv.X < analn.anaru.X)
                         {
-                            iX2 = (int)analn.m_ptStart.X;
+                            iX2 = (int)analn.anaru.X;
                             iX1 = iX2 - (int)width;
                         }
                         else
                         {
-                            iX1 = (int)analn.m_ptStart.X;
+                            iX1 = (int)analn.anaru.X;
                             iX2 = iX1 + (int)width;
                         }
                         break;

@@ -1826,8 +1826,8 @@ namespace ElvaRo.WPF.Charting.Maps
 					foreach(List<ElvaRo.RenderingDefinitions.PointFloat> item in m_aPointLists)
 						item.Clear();
 				
-				if(m_aCities != null) global::xtoyp.rjlbt(m_aCities);
-				global::xtoyp.rjlbt(m_aLayers);
+				if(m_aCities != null) global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllItems(m_aCities);
+				global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllItems(m_aLayers);
                 m_aLayers = new MapLayer[0];
 
 				if(m_cityOptions != null) m_cityOptions.Dispose();
@@ -1856,7 +1856,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				// The registered window procedure is removed through rjleg, which resets the index
 				// to -1.
 				if(m_iWindowProcIndex >= 0 && m_Chart != null)
-					m_Chart.rjokw(ref m_iWindowProcIndex);
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iWindowProcIndex);
 			}
 			m_lakeOptions = null;
 			m_landOptions = null;
@@ -1897,9 +1897,9 @@ namespace ElvaRo.WPF.Charting.Maps
 		{
 			bool closeStreams=m_bCloseStreams;
             if (0 <= m_iWindowProcIndex)
-                m_Chart.rjokw(ref m_iWindowProcIndex);
-            global::xtoyp.rjolc<MapLayer>(m_aLayers);
-			global::xtoyp.rjolc<TileLayer>(m_listTileLayers);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iWindowProcIndex);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.FreeAllDrawData<MapLayer>(m_aLayers);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.FreeAllDrawData<TileLayer>(m_listTileLayers);
 			if (m_landOptions != null) m_landOptions.rbivg();
 			if(m_lakeOptions != null) m_lakeOptions.rbivg();
 			if(m_otherOptions != null) m_otherOptions.rbivg();
@@ -1911,8 +1911,8 @@ namespace ElvaRo.WPF.Charting.Maps
 				foreach(MapBackground mbg in m_listBackground)
 				{
 					if(renderer != null)
-						renderer.rjokw(mbg.rjlth);
-					mbg.rjlth=-1;
+						renderer.DisposeTexture(mbg.iImageRenderObject);
+					mbg.iImageRenderObject=-1;
 				}
 			}
 

@@ -202,6 +202,12 @@ namespace ElvaRo.WPF.BindableCharting
         /// Copies the four fields into the dependency properties without calling amxoy, because
         /// each callback finds its field already equal.
         /// </summary>
+        /// <summary> The name the annotations call this push by (as PointDoubleXY.UpdateDPValues). </summary>
+        internal void UpdateDPValues()
+        {
+            UpdateDependencyProperties();
+        }
+
         internal void UpdateDependencyProperties()
         {
             SetCurrentValue(XMinProperty, m_dXMin);

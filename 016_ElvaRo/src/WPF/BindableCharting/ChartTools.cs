@@ -243,6 +243,20 @@ namespace ElvaRo.WPF.BindableCharting
         }
 
         /// <summary>
+        /// A value as a CSV file holds it, written with the given decimal separator (FormatValueForCSV's
+        /// inverse). A text that is not a number throws (SeriesBase3D.ParseDouble/ParseFloat catch it).
+        /// </summary>
+        internal static void GetValueFromCSV(string value, char decimalSeparator, out double result)
+        {
+            result = double.Parse(decimalSeparator == '.' ? value : value.Replace(decimalSeparator, '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        internal static void GetValueFromCSV(string value, char decimalSeparator, out float result)
+        {
+            result = float.Parse(decimalSeparator == '.' ? value : value.Replace(decimalSeparator, '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// Handles one line of a CSV file; false means the line is not valid.
         /// </summary>
         internal delegate bool CSVLoadHelperMethod(string line);

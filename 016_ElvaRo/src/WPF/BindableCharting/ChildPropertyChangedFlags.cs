@@ -4,18 +4,20 @@ namespace ElvaRo.WPF.BindableCharting
 {
 	/// <summary>
 	/// What a changed child asks of the 3D view (View3D.ChildPropertyChanged): which draw data to
-	/// free, whether annotations are reordered. The bits lie above the ones the XY and Smith views
-	/// and the titles give meaning to, so one flags value can travel up any owner chain.
+	/// free, whether annotations are reordered. The values are the ones 018 declares for this enum
+	/// (FreeSeriesDrawData 0x20, FreeAllSeriesDrawDataOfAxis 0x80, FreeAllSeriesDrawDataOf3DAxis 0x800,
+	/// ChangeAnnotationOrder 0x2000, FreeAllSeriesLegendIcons 0x10, View3DRotationAndOrZoomChanged
+	/// 0x200000) and that 017's View3D tests at the same places (SeriesBase3D sends 32 to free its data).
 	/// </summary>
 	[Flags]
 	internal enum ChildPropertyChangedFlags : uint
 	{
 		None = 0,
-		ShouldFreeSeriesDrawData = 1u << 20,
-		ShouldFreeSeriesDrawDataFull = 1u << 21,
-		ShouldFreeSeriesDataList = 1u << 22,
-		ShouldChangeAnnotationOrder = 1u << 23,
-		ShouldFreeIconData = 1u << 24,
-		View3DRotationAndOrZoomChanged = 1u << 25
+		ShouldFreeIconData = 0x10,
+		ShouldFreeSeriesDataList = 0x20,
+		ShouldFreeSeriesDrawDataFull = 0x80,
+		ShouldFreeSeriesDrawData = 0x800,
+		ShouldChangeAnnotationOrder = 0x2000,
+		View3DRotationAndOrZoomChanged = 0x200000
 	}
 }

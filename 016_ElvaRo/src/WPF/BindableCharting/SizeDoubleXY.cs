@@ -126,6 +126,12 @@ namespace ElvaRo.WPF.BindableCharting
             return toBeCoerced;
         }
         #endregion
+        /// <summary> The name the annotations call this push by (as PointDoubleXY.UpdateDPValues). </summary>
+        internal void UpdateDPValues()
+        {
+            RaiseDependenciesInternally();
+        }
+
         internal void RaiseDependenciesInternally()
         {
             // SetCurrentValue keeps any binding on the property in place instead of replacing it

@@ -145,6 +145,12 @@ namespace ElvaRo.WPF.BindableCharting
             return toBeCoerced;
         }
         #endregion
+        /// <summary> The name ViewPie3D calls this push by (as PointDoubleXY.UpdateDPValues). </summary>
+        internal void UpdateDPValues()
+        {
+            RaiseDependenciesInternally();
+        }
+
         internal void RaiseDependenciesInternally()
         {
             // SetCurrentValue leaves an existing binding on each property in place rather than

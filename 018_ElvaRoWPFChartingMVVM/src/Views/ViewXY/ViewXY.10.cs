@@ -21,6 +21,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         #endregion
 
         #region Class Luxvr
+        // Added: the zoom-rectangle state field and its operation enum, used by ViewXY.cs/.3/.4/.6/.10 and
+        // ViewXY.MouseEvents but declared in no file (016's ZoomingInfo/ZoomState: Idle, ZoomingIn, ZoomingOut).
+        internal luxvr analn = new luxvr();
+        internal enum luxvq { amwmd, anarq, anarr }
         internal class luxvr
         {
             #region Properties

@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_rctRectanglePrevious = RectangleRD.Empty;
 
                 m_internalViewState = trkou.amwmd;
-                analn.ResetMouseButtonPressFlags();
+                analn.anasa();
             }
             else if (m_internalViewState == trkou.anabo) // map drag pan
             {

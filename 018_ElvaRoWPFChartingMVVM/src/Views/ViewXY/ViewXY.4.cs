@@ -41,10 +41,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // The axis lookup runs once per drag. Setting m_bMouseDownAxesFound records the
             // mouse-down point and the chosen axes, and later calls in the same drag reuse them
             // even if the pointer moves into another Y segment.
-            if (m_listXAxes != null && m_listYAxes != null && !analn.m_bMouseDownAxesFound)
+            if (m_listXAxes != null && m_listYAxes != null && !analn.anary)
             {
-                analn.ResetMouseRectangleCoordinates();
-                analn.m_bMouseDownAxesFound = true;
+                analn.anasa();
+                analn.anary = true;
                 AxisY foundYAxis = null;
                 for (int i = 0; i < m_listYAxes.Count; i++)
                 {
@@ -68,92 +68,92 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
                 AxisX xAxis = GetFirstValidXAxisFromUserInteractiveWork();
-                analn.m_MouseDownLocation.X = startX;
-                analn.m_MouseDownLocation.Y = startY;
-                analn.m_FoundXAxis = xAxis;
-                analn.m_FoundYAxis = foundYAxis;
+                analn.anaru.X = startX;
+                analn.anaru.Y = startY;
+                analn.amysn = xAxis;
+                analn.anarw = foundYAxis;
             }
-            analn.GetCurrentYAxisOnWhichZoomingRectangleIsWorking();
+            analn.anarz();
 
-            if (rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin && analn.m_FoundXAxis != null)
+            if (rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin && analn.amysn != null)
             {
                 // A zero-size drag has no side, so the choice stays undetermined.
                 if (startX == stopX && startY == stopY)
                 {
-                    analn.OnlyLeftOrRight = OnlyLeftOrRightHide.whatever;
+                    analn.anarx = luxvq.amwmd;
                 }
                 else
                 {
-                    AxisX xAxis1 = analn.m_FoundXAxis;
+                    AxisX xAxis1 = analn.amysn;
                     float zeroCoord = xAxis1.GetCoord(xAxis1.m_dZoomOrigin, false); // relative to the graph
-                    bool bDownIsBeforeOrigin = analn.m_MouseDownLocation.X < zeroCoord;
+                    bool bDownIsBeforeOrigin = analn.anaru.X < zeroCoord;
                     // m_ZoomMouseUpLocation is overwritten with stopX further down, so here it
                     // still holds the stop point from the previous call. The rectangle is marked
                     // right only when that point and the mouse-down point lie on opposite sides of
                     // the X zoom origin's coordinate.
-                    bool bUpIsBeforeOrigin = analn.m_ZoomMouseUpLocation.X < zeroCoord;
-                    analn.OnlyLeftOrRight = bDownIsBeforeOrigin != bUpIsBeforeOrigin ? OnlyLeftOrRightHide.right : OnlyLeftOrRightHide.left;
+                    bool bUpIsBeforeOrigin = analn.anarv.X < zeroCoord;
+                    analn.anarx = bDownIsBeforeOrigin != bUpIsBeforeOrigin ? luxvq.anarr : luxvq.anarq;
                 }
             }
             else if (rectangleZoomMode == RectangleZoomMode.Vertical)
             {
                 if (startY < stopY)
                 {
-                    analn.OnlyLeftOrRight = OnlyLeftOrRightHide.left;
+                    analn.anarx = luxvq.anarq;
                 }
                 else if (stopY < startY)
                 {
-                    analn.OnlyLeftOrRight = OnlyLeftOrRightHide.right;
+                    analn.anarx = luxvq.anarr;
                 }
                 else
                 {
-                    analn.OnlyLeftOrRight = OnlyLeftOrRightHide.whatever;
+                    analn.anarx = luxvq.amwmd;
                 }
             }
             else if (rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
             {
                 if (startX == stopX && startY == stopY)
                 {
-                    analn.OnlyLeftOrRight = OnlyLeftOrRightHide.whatever;
+                    analn.anarx = luxvq.amwmd;
                 }
                 else
                 {
                     int zeroCoord = startY;
-                    AxisY yAxis = analn.m_FoundYAxis;
+                    AxisY yAxis = analn.anarw;
                     if (yAxis != null) zeroCoord = (int)yAxis.GetCoord(yAxis.m_dZoomOrigin);
                     // The rectangle is marked right only for a leftward drag whose stop point lies
                     // past the Y zoom origin's coordinate. Without a Y axis, startY is used as the
                     // origin.
-                    analn.OnlyLeftOrRight = (stopX < startX && zeroCoord < stopY) ? OnlyLeftOrRightHide.right : OnlyLeftOrRightHide.left;
+                    analn.anarx = (stopX < startX && zeroCoord < stopY) ? luxvq.anarr : luxvq.anarq;
                 }
             }
             else if (startX < stopX)
             {
-                analn.OnlyLeftOrRight = OnlyLeftOrRightHide.left;
+                analn.anarx = luxvq.anarq;
             }
             else if (stopX < startX)
             {
-                analn.OnlyLeftOrRight = OnlyLeftOrRightHide.right;
+                analn.anarx = luxvq.anarr;
             }
             else
             {
-                analn.OnlyLeftOrRight = OnlyLeftOrRightHide.whatever;
+                analn.anarx = luxvq.amwmd;
             }
             // Sorting makes start <= stop in both axes whatever the drag direction. Example: start
             // 300 and stop 120 give 120..300.
-            ChartTools.sort(startX, stopX, out analn.m_iZoomStartX, out analn.m_iZoomStopX);
-            ChartTools.sort(startY, stopY, out analn.m_iZoomStartY, out analn.m_iZoomStopY);
+            ChartTools.SortPair(startX, stopX, out analn.amzjq, out analn.amzjr);
+            ChartTools.SortPair(startY, stopY, out analn.anars, out analn.anart);
 
-            minX = analn.m_iZoomStartX;
-            maxX = analn.m_iZoomStopX;
-            minY = analn.m_iZoomStartY;
-            maxY = analn.m_iZoomStopY;
+            minX = analn.amzjq;
+            maxX = analn.amzjr;
+            minY = analn.anars;
+            maxY = analn.anart;
 
-            analn.m_ZoomMouseUpLocation.X = stopX;
-            analn.m_ZoomMouseUpLocation.Y = stopY;
+            analn.anarv.X = stopX;
+            analn.anarv.Y = stopY;
 
             // Each mode needs the axes it zooms. Returning early here lets the code below use
-            // analn.m_FoundXAxis and analn.m_FoundYAxis without null checks, for example inside
+            // analn.amysn and analn.anarw without null checks, for example inside
             // LimitVerticalZoomRange.
             switch (rectangleZoomMode)
             {
@@ -161,28 +161,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 case RectangleZoomMode.AboutXAxisZoomOrigin:
                 case RectangleZoomMode.AboutYAxisZoomOrigin:
                 case RectangleZoomMode.AboutXYZoomOrigin:
-                    if (analn.m_FoundXAxis == null || analn.m_FoundYAxis == null)
+                    if (analn.amysn == null || analn.anarw == null)
                     {
-                        ClearZoomRectangle();
+                        anarp();
                         return;
                     }
                     break;
                 case RectangleZoomMode.Horizontal:
-                    if (analn.m_FoundXAxis == null)
+                    if (analn.amysn == null)
                     {
-                        ClearZoomRectangle();
+                        anarp();
                         return;
                     }
                     break;
                 case RectangleZoomMode.Vertical:
-                    if (analn.m_FoundYAxis == null)
+                    if (analn.anarw == null)
                     {
-                        ClearZoomRectangle();
+                        anarp();
                         return;
                     }
                     break;
                 default:
-                    ClearZoomRectangle();
+                    anarp();
                     return;
             }
 
@@ -196,14 +196,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         if (!CalculateStartAndStopCoordinatesDependingOnZoomOrigin(stopX, bRectangleZoomLimitInsideGraph, out minX, out maxX)
                             || !CalculateStartAndStopCoordinatesDependingOnYZoomOrigin(stopY, bRectangleZoomLimitInsideGraph, out minY, out maxY))
                         {
-                            ClearZoomRectangle();
+                            anarp();
                             return;
                         }
                         break;
                     case RectangleZoomMode.AboutXAxisZoomOrigin:
                         if (!CalculateStartAndStopCoordinatesDependingOnZoomOrigin(stopX, bRectangleZoomLimitInsideGraph, out minX, out maxX))
                         {
-                            ClearZoomRectangle();
+                            anarp();
                             return;
                         }
                         LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     case RectangleZoomMode.AboutYAxisZoomOrigin:
                         if (!CalculateStartAndStopCoordinatesDependingOnYZoomOrigin(stopY, bRectangleZoomLimitInsideGraph, out minY, out maxY))
                         {
-                            ClearZoomRectangle();
+                            anarp();
                             return;
                         }
                         if (bRectangleZoomLimitInsideGraph)
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
                         break;
                     default:
-                        ClearZoomRectangle();
+                        anarp();
                         return;
                 }
             }
@@ -288,10 +288,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // The result is stored on analn, and callers read the rectangle from those fields.
-            analn.m_iZoomStartX = minX;
-            analn.m_iZoomStartY = minY;
-            analn.m_iZoomStopX = maxX;
-            analn.m_iZoomStopY = maxY;
+            analn.amzjq = minX;
+            analn.anars = minY;
+            analn.amzjr = maxX;
+            analn.anart = maxY;
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // check. In non-layered layouts the range is always clamped to that axis's
                 // segment, whatever the limit flag says. Example: top 100 and height 150 give the
                 // range 100..250.
-                analn.m_FoundYAxis.GetGraphSegmentTopAndHeight(out top, out height);
+                analn.anarw.GetGraphSegmentTopAndHeight(out top, out height);
                 ChartTools.LimitRange((int)top, (int)(top + height), ref minY, ref maxY);
             }
         }
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <returns>True if coordinates were calculated; false if no X axis was found or the zoom origin is outside the axis range.</returns>
         private bool CalculateStartAndStopCoordinatesDependingOnZoomOrigin(int stopX, bool bRectangleZoomLimitInsideGraph, out int minX, out int maxX)
         {
-            AxisX axisX = analn.m_FoundXAxis;
+            AxisX axisX = analn.amysn;
 
             if (axisX == null)
             {
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             maxX = (int)axisX.GetCoord(axisX.m_dZoomOrigin + diff, false);
 
             // Sorting keeps minX <= maxX in pixels whatever direction GetCoord maps values.
-            ChartTools.sort(minX, maxX, out minX, out maxX);
+            ChartTools.SortPair(minX, maxX, out minX, out maxX);
 
             return true;
         }
@@ -386,9 +386,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <returns>True if coordinates were calculated; false if the zoom origin is outside the axis range.</returns>
         private bool CalculateStartAndStopCoordinatesDependingOnYZoomOrigin(int stopY, bool bRectangleZoomLimitInsideGraph, out int minY, out int maxY)
         {
-            // Precondition: analn.m_FoundYAxis is non-null. No check is made here, and the
+            // Precondition: analn.anarw is non-null. No check is made here, and the
             // caller's mode check guarantees it.
-            AxisY axisY = analn.m_FoundYAxis;
+            AxisY axisY = analn.anarw;
 
             double posFresh;
             axisY.GetCoordAsDouble(stopY, out posFresh); // the mouse pixlocation in the system from the axis
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             minY = (int)(axisY.GetCoord(axisMin));
             maxY = (int)(axisY.GetCoord(axisMax));
             // Pixel order is made independent of the direction in which GetCoord maps values.
-            ChartTools.sort(minY, maxY, out minY, out maxY);
+            ChartTools.SortPair(minY, maxY, out minY, out maxY);
           
             return true;
         }
@@ -718,23 +718,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Each mode sets all four outputs. Modes not listed fall back to a plain sort.
             if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.HorizontalAndVertical)
             {
-                ChartTools.sort(startX, stopX, out minX, out maxX);
+                ChartTools.SortPair(startX, stopX, out minX, out maxX);
                 // True also when stopX equals startX. Vertical and origin modes always return
                 // false.
                 bStopBeforeStart = stopX <= startX;
-                ChartTools.sort(startY, stopY, out minY, out maxY);
+                ChartTools.SortPair(startY, stopY, out minY, out maxY);
                 foundYAxis = GetFirstValidYAxisFromUserInteractiveWork(startY);
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Horizontal)
             {
-                ChartTools.sort(startX, stopX, out minX, out maxX);
+                ChartTools.SortPair(startX, stopX, out minX, out maxX);
                 bStopBeforeStart = stopX <= startX;
                 minY = m_iMarginTop;
                 maxY = pnlGraphics.PixelHeight - m_iMarginBottom - 1;
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Vertical)
             {
-                ChartTools.sort(startY, stopY, out minY, out maxY);
+                ChartTools.SortPair(startY, stopY, out minY, out maxY);
                 foundYAxis = GetFirstValidYAxisFromUserInteractiveWork(startY);
                 if (foundYAxis == null)
                 {
@@ -752,17 +752,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXAxisZoomOrigin)
             {
                 sortA_About_B(startX, stopX, out minX, out maxX);
-                ChartTools.sort(startY, stopY, out minY, out maxY);
+                ChartTools.SortPair(startY, stopY, out minY, out maxY);
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
             {
                 sortA_About_B(startY, stopY, out minY, out maxY, out foundYAxis);
-                ChartTools.sort(startX, stopX, out minX, out maxX);
+                ChartTools.SortPair(startX, stopX, out minX, out maxX);
             }
             else
             {
-                ChartTools.sort(startX, stopX, out minX, out maxX);
-                ChartTools.sort(startY, stopY, out minY, out maxY);
+                ChartTools.SortPair(startX, stopX, out minX, out maxX);
+                ChartTools.SortPair(startY, stopY, out minY, out maxY);
             }
 
             // Precondition: m_axisLayout is non-null. In non-layered layouts the Y range is cut to
@@ -811,7 +811,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             else
             {
-                ChartTools.sort(startValue, stopValue, out firstStartValue, out nextStopValue);
+                ChartTools.SortPair(startValue, stopValue, out firstStartValue, out nextStopValue);
             }
         }
 
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             else
             {
-                ChartTools.sort(startValue, stopValue, out firstStartValue, out nextStopValue);
+                ChartTools.SortPair(startValue, stopValue, out firstStartValue, out nextStopValue);
             }
         }
 

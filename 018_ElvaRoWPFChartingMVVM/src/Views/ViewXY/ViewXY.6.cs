@@ -564,16 +564,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             if (x_axis.m_bReversed)
                                             {
                                                 if (!leftBoundOfView)
-                                                    x_axis.CoordToValueNonDPI(Math.Max(rectX1, rectX2), out currentMin, false);
+                                                    x_axis.muddw(Math.Max(rectX1, rectX2), out currentMin, false);
                                                 if (!rightBoundOfView)
-                                                    x_axis.CoordToValueNonDPI(Math.Min(rectX1, rectX2), out currentMax, false);
+                                                    x_axis.muddw(Math.Min(rectX1, rectX2), out currentMax, false);
                                             }
                                             else
                                             {
                                                 if (!leftBoundOfView)
-                                                    x_axis.CoordToValueNonDPI(Math.Min(rectX1, rectX2), out currentMin, false);
+                                                    x_axis.muddw(Math.Min(rectX1, rectX2), out currentMin, false);
                                                 if (!rightBoundOfView)
-                                                x_axis.CoordToValueNonDPI(Math.Max(rectX1, rectX2), out currentMax, false);
+                                                x_axis.muddw(Math.Max(rectX1, rectX2), out currentMax, false);
                                             }
 
 
@@ -783,8 +783,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             AxisY zoomYAxis = this.m_listYAxes[this.m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex];
                             if (zoomXAxis.m_bZoomingEnabled)
                             {
-                                zoomXAxis.CoordToValueNonDPI(rectX1, out xMax, false);
-                                zoomXAxis.CoordToValueNonDPI(rectX2, out xMin, false);
+                                zoomXAxis.muddw(rectX1, out xMax, false);
+                                zoomXAxis.muddw(rectX2, out xMin, false);
                                 if (xMax < xMin)
                                 {
                                     zoomXAxis.anexz = xMax;

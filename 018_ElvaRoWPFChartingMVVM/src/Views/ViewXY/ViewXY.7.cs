@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (axisX.m_scaleType == ScaleType.Linear)
                                 {
                                     double dbMiddleValue = 0.0;
-                                    axisX.CoordToValueNonDPI(point.X, out dbMiddleValue, false);
+                                    axisX.muddw(point.X, out dbMiddleValue, false);
 
                                     if (!double.IsNaN(dbMiddleValue))
                                     {
@@ -155,8 +155,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     double currentRangeRight = 1.0 / zoomFactor * widthAllRight;
 
                                     double ds, de;
-                                    axisX.CoordToValueNonDPI(point.X - (int)currentRangeLeft, out ds, false);
-                                    axisX.CoordToValueNonDPI(point.X + (int)currentRangeRight, out de, false);
+                                    axisX.muddw(point.X - (int)currentRangeLeft, out ds, false);
+                                    axisX.muddw(point.X + (int)currentRangeRight, out de, false);
 
                                     if (!double.IsNaN(ds) && !double.IsNaN(de))
                                     {
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             PointFloat locationPoint = new PointFloat();
             double scale = 0;
-            locationPoint.X = axisX.ValueToCoordNonDPI(x, false);
+            locationPoint.X = axisX.mtyav(x, false);
             if (axisY.m_scaleType == ScaleType.Linear) // Linear scale
             {
                 // A zero Y range leaves the scale at 0, so every point maps to the bottom row (or

@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         [NonSerialized] internal Axis3DBase m_xAxis;
         [NonSerialized] internal Axis3DBase m_yAxis;
         [NonSerialized] internal Axis3DBase m_zAxis;
-        [NonSerialized] internal VolumeModelObject m_vmImage;
+        [NonSerialized] internal ElvaRo.RenderingEngine.VolumeData m_volume;
         [NonSerialized] internal Matrix m_matReal;
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             var largest = width > height ? width : height;
             // Returns 0 when one grid row would not fit under the renderer's maximum texture
             // dimension, so callers must treat 0 as "does not fit" rather than a row count.
-            if (slicesPerRow * largest < m_Chart.m_rd.GetMaximumDimensions())
+            if (slicesPerRow * largest < m_Chart.m_rd.MaxTextureSize())
             {
                 return slicesPerRow;
             }
@@ -565,9 +565,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_samplingRateOptions.Dispose();
                 }
 
-                if (m_vmImage != null)
+                if (m_volume != null)
                 {
-                    m_vmImage.Dispose();
+                    m_volume.Dispose();
                 }
 
                 DeleteModel();
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_threshold = null;
             m_samplingRateOptions = null;
             m_img = null;
-            m_vmImage = null;
+            m_volume = null;
             m_imgData = null;
             m_ColorRangeToClip = null;
             // Marks options dirty so any later draw after a reset pushes all settings again.
@@ -638,10 +638,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         internal void DeleteModel()
         {
-            if (m_vmImage != null)
+            if (m_volume != null)
             {
-                m_vmImage.Dispose();
-                m_vmImage = null;
+                m_volume.Dispose();
+                m_volume = null;
                 m_imgOutOfDate = true;
             }
 
@@ -659,19 +659,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // is still cleared, so the warning is not repeated every frame.
                     if (m_imgOutOfDate)
                     {
-                        int maximumSide = m_Chart.m_rd.GetMaximumDimensions();
+                        int maximumSide = m_Chart.m_rd.MaxTextureSize();
                         if (maximumSide < m_width || maximumSide < m_height)
                         {
                             m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                                 "The Volume Image is too large to be rendered by GPU.", "", false, null);
                         }
-                       else if (m_vmImage != null)
+                       else if (m_volume != null)
                         {
-                            m_Chart.m_rd.UpdateVolume(m_vmImage, m_imgData, m_width, m_height, m_amountOfSlices);
+                            m_Chart.m_rd.UpdateVolume(m_volume, m_imgData, m_width, m_height, m_amountOfSlices);
                         }
                         else
                         {
-                            m_vmImage = m_Chart.m_rd.CreateVolumeModelObject(m_imgData, m_width, m_height, m_amountOfSlices);
+                            m_volume = m_Chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                         }
 
                         m_imgOutOfDate = false;
@@ -680,14 +680,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // Runs after a too-large warning too, and when the GPU object was dropped
                     // without the data flag being set, so an existing byte buffer always gets a
                     // GPU object attempt here.
-                    if (m_vmImage == null)
+                    if (m_volume == null)
                     {
-                        m_vmImage = m_Chart.m_rd.CreateVolumeModelObject(m_imgData, m_width, m_height, m_amountOfSlices);
+                        m_volume = m_Chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                     }
 
                     // Creation can yield null; in that case nothing is drawn, and the model matrix
                     // is not updated either.
-                    if (m_vmImage == null)
+                    if (m_volume == null)
                     {
                         return;
                     }
@@ -695,16 +695,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // All render options are pushed on every draw, not only when the
                     // options-changed flag is set, so the GPU side always mirrors the current
                     // property values.
-                    m_Chart.m_rd.UpdateVolumeSamplingRateOptions(m_vmImage, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.Start, m_samplingRateOptions.SamplingRateRange.End,m_samplingRateOptions.m_inerthness);
-                    m_Chart.m_rd.UpdateVolumeBrtightness(m_vmImage, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
-                    m_Chart.m_rd.UpdateVolumeRayFunction(m_vmImage, m_rayFunction);
-                    m_Chart.m_rd.UpdateVolumeDarkness(m_vmImage, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
-                    m_Chart.m_rd.UpdateVolumeSliceRange(m_vmImage, (float)m_sliceRange.m_min.m_dX, (float)m_sliceRange.m_min.m_dY, (float)m_sliceRange.m_min.m_dZ, (float)m_sliceRange.m_max.m_dX, (float)m_sliceRange.m_max.m_dY, (float)m_sliceRange.m_max.m_dZ);
-                    m_Chart.m_rd.UpdateVolumeThreashold(m_vmImage, (float)m_threshold.m_min.m_dR, (float)m_threshold.m_min.m_dG, (float)m_threshold.m_min.m_dB, (float)m_threshold.m_max.m_dR, (float)m_threshold.m_max.m_dG, (float)m_threshold.m_max.m_dB);
-                    m_Chart.m_rd.UpdateColorToClip(m_vmImage, (float)m_ColorRangeToClip.m_min.m_dR, (float)m_ColorRangeToClip.m_min.m_dG, (float)m_ColorRangeToClip.m_min.m_dB, (float)m_ColorRangeToClip.m_max.m_dR, (float)m_ColorRangeToClip.m_max.m_dG, (float)m_ColorRangeToClip.m_max.m_dB,m_ClipColorRange);
-                    m_Chart.m_rd.UpdateVolumeOpacity(m_vmImage, m_opacity);
-                    m_Chart.m_rd.UpdateVolumeSmoothness(m_vmImage, m_smoothness);
-                    m_Chart.m_rd.UpdateVolumeEmptySpaceSkippingSamplingRate(m_vmImage, m_emptySpaceSkipping);
+                    m_Chart.m_rd.UpdateVolumeSamplingRateOptions(m_volume, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.Start, m_samplingRateOptions.SamplingRateRange.End,m_samplingRateOptions.m_inerthness);
+                    m_Chart.m_rd.UpdateVolumeBrtightness(m_volume, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
+                    m_Chart.m_rd.UpdateVolumeRayFunction(m_volume, m_rayFunction);
+                    m_Chart.m_rd.UpdateVolumeDarkness(m_volume, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
+                    m_Chart.m_rd.UpdateVolumeSliceRange(m_volume, (float)m_sliceRange.m_min.m_dX, (float)m_sliceRange.m_min.m_dY, (float)m_sliceRange.m_min.m_dZ, (float)m_sliceRange.m_max.m_dX, (float)m_sliceRange.m_max.m_dY, (float)m_sliceRange.m_max.m_dZ);
+                    m_Chart.m_rd.UpdateVolumeThreashold(m_volume, (float)m_threshold.m_min.m_dR, (float)m_threshold.m_min.m_dG, (float)m_threshold.m_min.m_dB, (float)m_threshold.m_max.m_dR, (float)m_threshold.m_max.m_dG, (float)m_threshold.m_max.m_dB);
+                    m_Chart.m_rd.UpdateColorToClip(m_volume, (float)m_ColorRangeToClip.m_min.m_dR, (float)m_ColorRangeToClip.m_min.m_dG, (float)m_ColorRangeToClip.m_min.m_dB, (float)m_ColorRangeToClip.m_max.m_dR, (float)m_ColorRangeToClip.m_max.m_dG, (float)m_ColorRangeToClip.m_max.m_dB,m_ClipColorRange);
+                    m_Chart.m_rd.UpdateVolumeOpacity(m_volume, m_opacity);
+                    m_Chart.m_rd.UpdateVolumeSmoothness(m_volume, m_smoothness);
+                    m_Chart.m_rd.UpdateVolumeEmptySpaceSkippingSamplingRate(m_volume, m_emptySpaceSkipping);
                 }
                 catch (Exception e)
                 {
@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // "tested and missed".
             intersectionPointX = -1;
 
-            if (m_vmImage == null)
+            if (m_volume == null)
             {
                 return false;
             }
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             float funcResult = 0;
             Vector3[] noPoints = null;
-            if (m_Chart.m_rd.CheckModelBoxHit(m_vmImage, x, y, localRay, noPoints, noPoints, out funcResult, true))
+            if (m_Chart.m_rd.CheckModelBoxHit(m_volume, x, y, localRay, noPoints, noPoints, out funcResult, true))
             {
                 intersectionPointX = funcResult;
                 return true;

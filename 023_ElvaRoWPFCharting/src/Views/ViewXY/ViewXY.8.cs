@@ -426,9 +426,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        internal void rjqzw(CustomNameplotsRenderingMode mode)
+        internal void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason mode)
         {
-            m_enumCustomNameplotsRenderMode = mode;
+            m_freeDrawDataReason = mode;
             FreeDrawData();
             // An index of -1 marks a layer with no engine resource, so each resource is released
             // once. The second resource is released only in Native mode.
@@ -437,17 +437,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 RenderingEngineBase r = m_Chart.m_rd as RenderingEngineBase;
                 foreach (PersistentSeriesRenderingLayerBase ly in m_listPersistentRenderingLayers)
                 {
-                    if (ly.rjlia >= 0)
+                    if (ly.rbeqa >= 0)
                     {
-                        r.rjokw(ly.rjlia);
-                        ly.rjlia = -1;
+                        r.DisposeTexture(ly.rbeqa);
+                        ly.rbeqa = -1;
                     }
-                    if (mode == CustomNameplotsRenderingMode.Native)
+                    if (mode == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged)
                     {
-                        if (ly.rjlth >= 0)
+                        if (ly.rbfbk >= 0)
                         {
-                            r.rjokw(ly.rjlth);
-                            ly.rjlth = -1;
+                            r.DisposeTexture(ly.rbfbk);
+                            ly.rbfbk = -1;
                         }
                     }
                 }
@@ -459,8 +459,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Bar series are freed first. Native resources are disposed only in Native nameplot
             // mode. The base class is freed last, after everything this view owns.
             rjsin();
-            FreeAllSeriesDrawData(m_enumCustomNameplotsRenderMode == CustomNameplotsRenderingMode.Native);
-            this.rjsio(m_enumCustomNameplotsRenderMode);
+            FreeAllSeriesDrawData(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+            this.FreeAnnotationsDrawData(m_freeDrawDataReason);
             foreach (LegendBoxXY box in m_listLegendBoxes ?? Enumerable.Empty<LegendBoxXY>())
             {
                 if (box != null)
@@ -483,9 +483,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             if (m_dataCursor != null)
             {
-                m_dataCursor.FreeDrawData(m_enumCustomNameplotsRenderMode);
+                m_dataCursor.FreeDrawData(m_freeDrawDataReason);
             }
-            this.rjsjj(m_enumCustomNameplotsRenderMode == CustomNameplotsRenderingMode.Native);
+            this.rjsjj(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
             base.FreeDrawData();
         }
 
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        internal void rjsio(CustomNameplotsRenderingMode mode)
+        internal void FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason mode)
         {
             // Annotations.
             foreach (AnnotationXY ann in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 if (m_listPersistentRenderingLayers != null)
                 {
-                    m_listPersistentRenderingLayers.rjokc();
+                    m_listPersistentRenderingLayers.DisposeAllThroughCopyAndClearInt();
                 }
                 m_listLegendBoxes.DisposeAllAndClear();
                 if (m_autoLabelLocator != null)

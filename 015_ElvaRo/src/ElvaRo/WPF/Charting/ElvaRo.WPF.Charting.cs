@@ -104,6 +104,11 @@ namespace ElvaRo.WPF.Charting
 		internal int rbiyl;
 		internal int rbiym;
 		internal bool rbiyo;
+		// The lock of the licence error levels rbiyl/rbiym (016 _alfErrorLevelLock) and the tick count when the
+		// deployment callback enabled the licence (016 m_iLicenseWaitStarted), as the deployment callback and the
+		// frame loop use them.
+		internal readonly object rbiyn = new object();
+		internal int rbiyq;
 		internal int rbiyu;
 		internal int rbiyv;
 		internal global::System.Windows.Media.Visual rbizh;

@@ -380,12 +380,12 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 
 					// Rebuilding geometry counts as a state change so the render step below is
 					// told to refresh even when the camera did not move.
-					if (m.m_bGeometryModified || m.rbmyt == null)
+					if (m.m_voluneModelOptionsChanged || m.m_volume == null)
 					{
 						bPreDrawerStateChanged = true;
-						m.rbmyw();
+						m.DrawModel();
 					}
-					if (m.rbmyt != null)
+					if (m.m_volume != null)
 						volumeCount++;
 				}
 			}
@@ -414,11 +414,11 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					{
 						// Assigns the mode flag on the render data and keeps it for accumulating
 						// the frame-wide approximation flag.
-						bool bIsApproximationRendering = m.rbmyt.m_bUseOITRendering = m.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
+						bool bIsApproximationRendering = m.m_volume.m_bUseOITRendering = m.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
 						rbixb |= bIsApproximationRendering;
 
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m.rbemh);
-						m_rd.DrawVolume(m.rbmyt, bCameraStateChanged);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m.m_matReal);
+						m_rd.DrawVolume(m.m_volume, bCameraStateChanged);
 					}
 				}
 				// World matrix is put back to identity so later drawing is not affected by the

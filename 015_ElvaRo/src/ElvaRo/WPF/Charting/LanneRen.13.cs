@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
             // though the angle still applies.
             if (title.m_bDraggedByUser)
             {
-                location = axis.rbrnh(title);
+                location = axis.GetTitlePosition(title);
             }
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.m_font, title.m_color, alignSecond, alignFirst, angleDeg, ref title.m_rectTextMeasured);
             // Highlight color applies only while this title is the object under the mouse and has

@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
         	// offset is ignored.
         	if (roundSeriesTitle.m_bDraggedByUser)
             {
-        	    position = axis.rbrnh(roundSeriesTitle);
+        	    position = axis.GetTitlePosition(roundSeriesTitle);
         	}
         	global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.m_font, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.m_rectTextMeasured);
         	if (view.mibMouseOn.Item == roundSeriesTitle && roundSeriesTitle.m_mouseHighlight != 0)

@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
                 bGDIRenderingEnabled = m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering;
 
             int iIdentifyResult;
-            if (IdentifyLicense(out iIdentifyResult))
+            if (StartLicenseCheck(out iIdentifyResult))
             {
                 m_hasIdentifyLicenseWarningEmitted = false;
             }
@@ -133,10 +133,10 @@ namespace ElvaRo.WPF.Charting
                 // failing frame.
                 if (4000 < MSOperation(GetTickCount(), m_iIdentifyLicenseWarningTimestamp))
                 {
-                    lock (m_licenseLock)
+                    lock (rbiyn)
                     {
                         iIdentifyResult = WM_PAINT;
-                        OnChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", m_iLicenseCode), "", false, null);
+                        OnChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", rbiym), "", false, null);
                     }
                 }
                 else
@@ -145,27 +145,27 @@ namespace ElvaRo.WPF.Charting
                     iIdentifyResult = 0;
                 }
             }
-            if (!m_hasIdentifyLicenseFailedPermanently && iIdentifyResult == 0 && m_iLicenseCode != 0)
+            if (!rbiyo && iIdentifyResult == 0 && rbiym != 0)
             {
-                lock (m_licenseLock)
+                lock (rbiyn)
                 {
                     iIdentifyResult = WM_PAINT;
-                    OnChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LC1lic", String.Format("LC1lic3 {0}", m_iLicenseCode), "", false, null);
+                    OnChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LC1lic", String.Format("LC1lic3 {0}", rbiym), "", false, null);
                 }
             }
-            if (m_hasIdentifyLicenseFailedPermanently)
+            if (rbiyo)
             {
-                if (MSOperation(GetTickCount(), m_iIdentifyLicenseFailNotificationTimestamp) > 4000)
+                if (MSOperation(GetTickCount(), rbiyq) > 4000)
                 {
-                    lock (m_licenseLock)
+                    lock (rbiyn)
                     {
                         iIdentifyResult = WM_PAINT;
-                        OnChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", m_iLicenseCode), "", false, null);
+                        OnChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LC1lic", String.Format("LC1lic2 {0}", rbiym), "", false, null);
                     }
                 }
                 // A FeatureNumberTraderPro result is cleared to 0 during the first 4000 ms after
                 // the failure notification timestamp.
-                if (iIdentifyResult == FeatureNumberTraderPro && MSOperation(GetTickCount(), m_iIdentifyLicenseFailNotificationTimestamp) < 4000)
+                if (iIdentifyResult == FeatureNumberTraderPro && MSOperation(GetTickCount(), rbiyq) < 4000)
                 {
                     iIdentifyResult = 0;
                 }

@@ -551,17 +551,17 @@ namespace ElvaRo.WPF.Charting
             if (this._featureNumbers[8] > 0)
             {
                 this.DrawHighLowSeries(axis, min, max, part, origin, partCount, false);
-                this.rbkao(axis, min, max, part, origin, partCount, true);
-                this.rbkap(axis, min, max, part, origin, partCount);
+                this.DrawStockSeriesGDI(axis, min, max, part, origin, partCount, true);
+                this.DrawLineSeriesGDI(axis, min, max, part, origin, partCount);
 
                 // The three lite series lists are wrapped by tawak.rbhsn before they are drawn, in
                 // this fixed order.
-                this.rbkaq(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listSampleDataBlockSeries), axis, min, max, part, partCount);
-                this.rbkaq(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listLiteLineSeries), axis, min, max, part, partCount);
-                this.rbkaq(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listLiteFreeformLineSeries), axis, min, max, part, partCount);
+                this.DrawBlockSeriesGDI(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listSampleDataBlockSeries), axis, min, max, part, partCount);
+                this.DrawBlockSeriesGDI(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listLiteLineSeries), axis, min, max, part, partCount);
+                this.DrawBlockSeriesGDI(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listLiteFreeformLineSeries), axis, min, max, part, partCount);
                 this.rbjub(axis, min, max, part, partCount, true);
 
-                this.rbkao(axis, min, max, part, origin, partCount, false);
+                this.DrawStockSeriesGDI(axis, min, max, part, origin, partCount, false);
 
                 this.rbkbl(axis, min, max, part, area, false, isSplitAreaActive);
 

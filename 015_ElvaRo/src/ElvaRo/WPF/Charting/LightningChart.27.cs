@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_rdGDI.DrawPointShape(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker)
 					{
-						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.m_axisY, xPixel);
+						this.DrawYAxisTicksOnMarkerGDI(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.m_axisY, xPixel);
 					}
 					shapeStyle.m_color1 = savedColor1;
 					shapeStyle.m_color2 = savedColor2;
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_rdGDI.DrawPointShape(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker)
 					{
-						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.m_axisY, xPixel);
+						this.DrawYAxisTicksOnMarkerGDI(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.m_axisY, xPixel);
 					}
 				}
 			}

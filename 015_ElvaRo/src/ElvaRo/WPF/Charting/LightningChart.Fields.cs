@@ -50,6 +50,9 @@ namespace ElvaRo.WPF.Charting
 		// the first with the engine's DirectX version (11).
 		private const int FeatureNumberViewPie3D = 11;
 		private const int FeatureNumberViewSmith = 12;
+		// The error level that the frame loop forces when a licence check fails, which draws the watermark (016
+		// LightningChart.Fields: the Win32 WM_PAINT value).
+		private const int WM_PAINT = 0x000F;
 
 		// The blink fill of map regions and its colour (016's m_fillBlinkOnMap, m_colorFillBlinkOnMap).
 		internal Fill rbiww;

@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting
                 // Enable full usage.
                 rbiyo = true;
 
-                rbiyq = GetLicenseMessageNum();
+                rbiyq = GetTickCount();
                 rbiym = FeatureNumberTraderPro;
             }
             else if (deploymentInfo.Type == DeploymentEventType.DisableLicense)
@@ -626,9 +626,9 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     UndrawLicenseMessage();
-                    int currentMessageNumber = GetLicenseMessageNum();
+                    int currentMessageNumber = GetTickCount();
                     // 43200000 ms is 12 hours. An rbiyu of zero forces the first query.
-                    if ((43200000 < MsBetweenLicenseMessages(currentMessageNumber, rbiyu)) ||
+                    if ((43200000 < MSOperation(currentMessageNumber, rbiyu)) ||
                         rbiyu == 0)
                     {
                         rbiyu = currentMessageNumber;

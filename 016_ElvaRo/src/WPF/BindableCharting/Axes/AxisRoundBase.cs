@@ -1624,7 +1624,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// thickness 4 gives 382. With Outside ticks and a label height of 12 it gives 358. A
 		/// hidden circle adds the thickness back once, giving 362.
 		/// </summary>
-		internal double ApplyMinMaxMargin(double length)
+		internal double GetDiameterInsideOutmostGridLine(double length)
 		{
 			length -= (m_iMarginOuter + m_iAxisThickness) * 2f;
 			if (m_chart == null)

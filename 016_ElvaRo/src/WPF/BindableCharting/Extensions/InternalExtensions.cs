@@ -424,6 +424,30 @@ namespace ElvaRo.Common.InternalExtensions
             return dx * dx + dy * dy;
         }
 
+        // The flavour PointFloat's Length/DistanceTo/AngleToPoint/Rotate (PointTypes.cs) for the engine
+        // points that the Smith and polar code (GridLineTree, MathRoutines, AxisSmith, Sector) holds.
+        static internal float Length(this RDPoint p)
+        {
+            return (float)Math.Sqrt((double)p.X * p.X + (double)p.Y * p.Y);
+        }
+
+        static internal float DistanceTo(this RDPoint a, RDPoint b)
+        {
+            return new PointFloat(a.X, a.Y).DistanceTo(new PointFloat(b.X, b.Y));
+        }
+
+        static internal double AngleToPoint(this RDPoint from, RDPoint to, bool positive)
+        {
+            return new PointFloat(from.X, from.Y).AngleToPoint(new PointFloat(to.X, to.Y), positive);
+        }
+
+        static internal void Rotate(this ref RDPoint p, float sin, float cos)
+        {
+            float x = p.X, y = p.Y;
+            p.X = x * cos - y * sin;
+            p.Y = x * sin + y * cos;
+        }
+
         static internal RDPoint Closest(this List<RDPoint> list, RDPoint Point)
         {
             RDPoint cpt;

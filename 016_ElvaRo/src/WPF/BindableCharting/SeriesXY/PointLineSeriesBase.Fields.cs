@@ -150,6 +150,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [NonSerialized]
         internal int[] m_aCustomColorsFromUser;
 
+        /// <summary> Data point indexes handed back with m_aCustomColorsFromUser (LightningChart.22). </summary>
+        [NonSerialized]
+        internal int[] m_aDataIndexesForColorsFromUser;
+
+        /// <summary> On/off pixels of the point texture, row pitch m_iPitchInTexturePointPixelSurface (LightningChart.22). </summary>
+        [NonSerialized]
+        internal bool[] m_aTexturePointPixels;
+
         [NonSerialized]
         internal int m_texturePointsPixels;
 
@@ -178,7 +186,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 m_ddPointsList0 = new List<PagedDrawData>();
             }
-            if (m_axisX.m_enumScrollMode != Axes.XAxisScrollMode.None)
+            if (m_axisX.m_enumScrollMode != XAxisScrollMode.None)
             {
                 if (m_ddLineList0.Count < 1)
                 {

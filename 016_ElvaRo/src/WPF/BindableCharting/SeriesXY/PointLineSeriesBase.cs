@@ -50,8 +50,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		[NonSerialized]
 		internal int m_iPreviousIndex;
 		[NonSerialized]
-		internal int m_iPointCount;
-		[NonSerialized]
 		internal int m_iVisibleStartIndex;
 		[NonSerialized]
 		internal int m_iVisibleEndIndex;
@@ -288,7 +286,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		{
 			get
 			{
-				return m_iPointCount;
+				return m_iActualPointCount;
 			}
 		}
 		///<Summary>
@@ -354,9 +352,22 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			}
 			set
 			{
-				SetPalette(value);
-				InvalidateChart((uint)ModifyFlags.Draw);
+				SetValue(ValueRangePaletteProperty, value);
 			}
+		}
+
+		/// <summary>
+		/// ValueRangePalette as a dependency property (the chart sets it with SetCurrentValue).
+		/// </summary>
+		public static readonly System.Windows.DependencyProperty ValueRangePaletteProperty =
+			System.Windows.DependencyProperty.Register("ValueRangePalette", typeof(ValueRangePalette), typeof(PointLineSeriesBase),
+				new System.Windows.PropertyMetadata(null, ValueRangePaletteChanged));
+
+		static void ValueRangePaletteChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			var series = (PointLineSeriesBase)d;
+			series.SetPalette((ValueRangePalette)e.NewValue);
+			series.InvalidateChart((uint)ModifyFlags.Draw);
 		}
 		///<summary>
 		/// Use palette for line coloring.
@@ -424,7 +435,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			// with inverted X limits so the first point sets both.
 			base.Construct();
 
-			m_iPointCount = 0;
+			m_iActualPointCount = 0;
 			CreateLineStyle();
 			CreatePointStyle();
 			CreateTitle();
@@ -481,7 +492,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_palette.m_dMinValue = 0f;
 
 			int alpha = 255;
-			m_palette.ClearSteps();
+			m_palette.DisposePaletteSteps();
 			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.Blue)).ToPlatColor(), 0));
 			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.Teal)).ToPlatColor(), 10));
 			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.Green)).ToPlatColor(), 20));
@@ -550,11 +561,19 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		{ }
 
 		/// <summary>
+		/// True once the series holds points (the chart skips empty series when composing pages).
+		/// </summary>
+		internal virtual bool HasPoints()
+		{
+			return 0 < m_iActualPointCount;
+		}
+
+		/// <summary>
 		/// Neighbour cleaning applies only when the series holds points.
 		/// </summary>
 		internal virtual bool IsNeighbourCleaningNeeded()
 		{
-			return m_iPointCount > 0;
+			return m_iActualPointCount > 0;
 		}
 		#endregion
 
@@ -586,7 +605,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		///<inheritdoc/>
 		internal override int GetPointCount()
 		{
-			return m_iPointCount;
+			return m_iActualPointCount;
 		}
 
 		/// <summary>
@@ -626,7 +645,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 		/// <summary>
 		/// The old palette is disposed only when its steps differ from the new palette's and it has
-		/// at least one step. The color table is always rebuilt from the palette now in place.
+		/// at least one step. The sorted, scaled step table is always rebuilt from the palette now in place.
 		/// </summary>
 		void SetPalette(ValueRangePalette palette)
 		{
@@ -639,7 +658,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			else
 				CreatePalette();
 
-			m_palette.ColorTableFromPalette();
+			m_palette.UpdateSortedScaledPalette();
 		}
 
 		/// <summary>
@@ -729,7 +748,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				ChartUtils.ReleaseResource(m_chart, ref m_iRenderResourceId);
 
 			m_fAccumulatedShift = 0f;
-			m_stat.PointCount = m_iPointCount;
+			m_stat.PointCount = m_iActualPointCount;
 			m_stat.VisiblePointCount = 0;
 			m_stat.VisibleXMax = double.MinValue;
 			m_stat.VisibleXMin = double.MaxValue;
@@ -826,7 +845,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			pointIndex = -1;
 			nearestX = 0.0;
 			nearestY = 0.0;
-			int pointCount = m_iPointCount;
+			int pointCount = m_iActualPointCount;
 
 			if (m_axisX == null || m_axisY == null || m_chart == null || m_chart.m_viewXY == null)
 				return false;
@@ -1037,7 +1056,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		protected void OnDeserialized(StreamingContext context)
 		{
 			// The point count is reset to zero after deserialization.
-			m_iPointCount = 0;
+			m_iActualPointCount = 0;
 			m_pointStyle.OnBeforeRebuild();
 			m_lastDrawPoint = new DrawPoint();
 			InitializeNonSerializedFields();
@@ -1136,7 +1155,30 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			return changed;
 		}
 
-		internal bool HasUserDefinedColorShapingHandler()
+		/// <summary>
+		/// Moves the page 0 cursor resolver columns by the same X shift the chart applies to the scrolled line
+		/// draw data (ShiftDataX/CombineDrawData add shiftX to X), so cursor tracking stays on the drawn line.
+		/// The resolver keeps no per-axis-range split, so every page 0 entry moves.
+		/// </summary>
+		internal void ShiftCursorData(int activePageIndex, float shiftX)
+		{
+			lock (m_lockCursorResolverData)
+			{
+				if (m_aCursorResolverDataPage0 == null || shiftX == 0)
+					return;
+				foreach (DrawColumnsOnAxisRange<DrawColumn> range in m_aCursorResolverDataPage0)
+				{
+					range.MinX += shiftX;
+					range.MaxX += shiftX;
+					if (range.DrawColumns == null)
+						continue;
+					for (int i = 0; i < range.DrawColumns.Length; i++)
+						range.DrawColumns[i].iX += shiftX;
+				}
+			}
+		}
+
+		internal bool IsCustomLinePointColorsAndShapingSubscribedTo()
 		{
 			return DoCustomLinePointColoringAndShaping != null;
 		}
@@ -1146,7 +1188,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// pixels afterwards. Each color starts as the line color. Returns null when there are no
 		/// points or no handler.
 		/// </summary>
-		internal int[] NotifyCustomColoringAndShaping(   ref PointFloat[] points, 
+		internal int[] GetCustomLinePointColorsAndShaping(   ref PointFloat[] points, 
 		                                                 int sweepPageIndex, 
 		                                                 bool canModifyCoords, 
 		                                                 bool canModifyColors, 
@@ -1362,7 +1404,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			return newIndex;
 		}
 
-		int IDataReader.ActualPointCount() { return m_iPointCount; }
+		int IDataReader.ActualPointCount() { return m_iActualPointCount; }
 
 		/// <summary>
 		/// Cached visible Y limits are passed on only while the statistics are valid. With no

@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         void SetSampleCount(int count)
         {
             m_iSampleCount = count;
-            m_iPointCount = count;
+            m_iActualPointCount = count;
             m_stat.PointCount = count;
             UpdateStatX();
         }

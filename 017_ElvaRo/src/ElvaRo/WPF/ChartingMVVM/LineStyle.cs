@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iColor;
 
         [NonSerialized]
-        internal jjkna m_lineState;
+        internal global::ElvaRo.RenderingDefinitions.LineJointMitering m_lineState;
 
         /// <summary>
         /// Creates a line style owned by the given node.
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
             SetColor(m_colorUI);
-            m_lineState = jjkna.mtski;
+            m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
         }
 
         /// <summary>

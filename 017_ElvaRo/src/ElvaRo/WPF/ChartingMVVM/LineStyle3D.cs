@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iColor = ExtensionsClass.mtssf(DefaultColors.mtulo[0]);
         
         [NonSerialized]
-        internal jjkna m_lineState;
+        internal global::ElvaRo.RenderingDefinitions.LineJointMitering m_lineState;
 
         /// <summary>
         /// Creates a line style owned by the given node.
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_color = m_colorUI.ToColorRD();
             m_iColor = m_color.Color;
-            m_lineState = jjkna.mtski;
+            m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
         }
 
         private void SetColor(System.Windows.Media.Color color)

@@ -1010,7 +1010,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_lineStyle.m_iPatternScale = 1;
             ChartTools.SetColorRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
-            m_lineStyle.mtwja = global::jjkna.mtski;
+            m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
             m_lineStyle.m_enumPattern = LinePattern.Dot;
             m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(LineStyle.PatternScaleProperty, m_lineStyle.m_iPatternScale);

@@ -211,8 +211,8 @@ namespace ElvaRo.WPF.Charting.Axes
     /// </summary>
     protected override void CreateLabelsFont()
     {
-      m_labelsFont = FontFactory.CreateFont(DefaultFonts.AxisLabels);
-      m_labelsFontRef = GeneralToolkits.CreateFontRef(m_labelsFont, this);
+      m_labelsFont = DefaultFonts.Create(FontUsage.AxisPolarBaseLabels);
+      m_labelsFontRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_labelsFont, this);
     }
 
     private void CreateMajorDivTickStyle()
@@ -278,8 +278,8 @@ namespace ElvaRo.WPF.Charting.Axes
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_minorDivRingApproxTransform);
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_minorDivRadiiApproxTransform);
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_majorDivRingApproxTransform);
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearList(m_majorGriRingDa);
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndClearList(m_minorGriRingDa);
+      global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_majorGriRingDa);
+      global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_minorGriRingDa);
       mrenderedAngularAxisChanged = true;
       m_fDrawDataGridChanged = true;
       m_majorGriRingDa = null;
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.Charting.Axes
         return;
       }
       // Polar series owned by this axis cache scale-dependent data and are told to rebuild it.
-      foreach (RoundItemBase objOwn in m_View.GetAllItemsOwnedByAxis(this as AxisPolar))
+      foreach (RoundItemBase objOwn in m_View.GetSeriesOfAxis(this as AxisPolar))
       {
         var @base = objOwn as SeriesPolar.SeriesBasePolar;
         if (@base != null)
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting.Axes
     protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
     {
       // labels font reference
-      m_labelsFont = GeneralToolkits.FontFromRef(m_labelsFontRef);
+      m_labelsFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_labelsFontRef);
 
       // Non-serialized fields come back null after deserialization, so the transform list is
       // recreated here.
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
           m_mouseOverState = MouseOverState.TopOrRight;
         }
-        else if (m_bDiamAxisLineVisible && IsPointerUnderDiameterAxis(m_iMouseX, m_iMouseY))
+        else if (m_bDiamAxisLineVisible && IsOverAxisLabelTitle(m_iMouseX, m_iMouseY))
         {
           m_mouseOverState = MouseOverState.Axis;
         }
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.Charting.Axes
         // at drag start, so the scale does not drift while dragging; e.g. a 50 px move on a 200 px
         // working width over range 0..10 gives a delta of 2.5.
         double delta = (m_dOrigVectorLen - dist) *
-          (m_dMaxAmplitudeOrig - m_dMinAmplitudeOrig) / mrenderedWorkingAreaR1.Width;
+          (m_dMaxAmplitudeOrig - m_dMinAmplitudeOrig) / m_renderedWorkingAreaRect1.Width;
 
         if (m_bAmplitudeReversed)
         {
@@ -1075,14 +1075,14 @@ namespace ElvaRo.WPF.Charting.Axes
     /// <returns></returns>
     internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle pobjTitle)
     {
-      double fTitlePA = pobjTitle.m_pointFPos1V.m_X;
-      var sec = pobjTitle.m_objBase as SeriesPolar.Sector;
+      double fTitlePA = pobjTitle.m_pointMouseMoveValuePosition.m_X;
+      var sec = pobjTitle.m_Parent as SeriesPolar.Sector;
       if (sec != null)
       {
         // Sector titles are placed relative to the sector's begin angle.
         fTitlePA += sec.m_dBeginAngle;
       }
-      ElvaRo.RenderingDefinitions.PointFloat ptRet = GeneralToolkits.ToRenderingPointNewDpi(ValueToCoord((IPointPolar)new PointPolar(Extensions.Extensions.RadToDeg(fTitlePA), pobjTitle.m_pointFPos1V.m_Y, null), false));
+      ElvaRo.RenderingDefinitions.PointFloat ptRet = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(ValueToCoord((IPointPolar)new PointPolar(Extensions.Extensions.RadToDeg(fTitlePA), pobjTitle.m_pointMouseMoveValuePosition.m_Y, null), false));
       ptRet.X += pobjTitle.m_fShadowOffsetX;
       ptRet.Y += pobjTitle.m_fShadowOffsetY;
       if (sec != null)

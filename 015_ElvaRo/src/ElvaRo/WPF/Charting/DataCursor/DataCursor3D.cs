@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 		/// <summary>
 		/// This draws the tracking point at the winning value, projected through the axes of the
-		/// winning node. The data buffer is rbpiz.
+		/// winning node. The data buffer is m_trackingPointDrawData.
 		/// </summary>
 		internal override void PrepareTrackingPoint(IRenderingEngine engine, PointFloat point)
 		{
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			PointShapeData rendParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(this.m_trackingPointStyle);
 			rendParams.color1 = ExtensionsClass.rbhbh(this.m_trackingPointStyle.m_material.m_diffuseColorUI);
 			engine.rbqzb(
-			  ref this.rbpiz,
+			  ref this.m_trackingPointDrawData,
 			  new SharpDX.Vector3[] { position },
 			  new int[] { rendParams.color1 },
 			  null,
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 
 			engine.SetMaterial(material);
-			engine.DrawWithDrawData(this.rbpiz);
+			engine.DrawWithDrawData(this.m_trackingPointDrawData);
 
 			if (isShader)
 			{
@@ -854,7 +854,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 				// The points go in pairs of line endpoints, so the list length is always a
 				// multiple of 4.
-				engine.rbqyy(ref this.rbpiy, points, true, (float)m_lineStyle.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.rbfjx, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.m_iColorCached, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+				engine.rbqyy(ref this.m_drawData, points, true, (float)m_lineStyle.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.rbfjx, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.m_iColorCached, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 			}
 	}
 
@@ -1259,7 +1259,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			rbpju(engine, false);
 			if (m_configure.m_bXAxisLineVisible || m_configure.m_bYAxisLineVisible || m_configure.m_bZAxisLineVisible)
-				engine.DrawWithDrawData(this.rbpiy);
+				engine.DrawWithDrawData(this.m_drawData);
 			// Revert params to normal.
 			rbpjv(engine);
 		}
@@ -1333,8 +1333,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// rebuilt with the new style.
 			if (e == this.m_lineStyle)
 			{
-				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.rbpiy);
-				this.rbpiy = null;
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawData);
+				this.m_drawData = null;
 			}
 
 			// Send the event upward...

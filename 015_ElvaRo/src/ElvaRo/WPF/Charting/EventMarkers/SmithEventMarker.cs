@@ -45,8 +45,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             // position is computed.
             m_axis = axis;
             Construct();
-            SetupLabel(label);
-            SetupSymbol(symbol);
+            rbpic(label);
+            rbpid(symbol);
             m_offset.m_iX = offset.X;
             m_offset.m_iY = offset.Y;
             // Both flags are forced on so the pixel position is always computed at construction,
@@ -77,14 +77,14 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             // A discarded marker takes no settings and does not rebind to an axis, so it reports
             // false.
-            if (m_bDiscarded) return false; /* no actions if this marker was discarded  */
+            if (IsDisposed) return false; /* no actions if this marker was discarded  */
             bool set = base.SetNewParent(node);
 
             // If the chart's Smith view now has a different axis, the marker moves to that axis
             // and its pixel position is recomputed from the unchanged real and imaginary values.
-            if (m_chartInternal.IsValid(false) && m_chartInternal.m_viewSmith != null && m_axis != m_chartInternal.m_viewSmith.Axis)
+            if (m_Chart.IsValidRef(false) && m_Chart.m_viewSmith != null && m_axis != m_Chart.m_viewSmith.Axis)
             {
-                m_axis = m_chartInternal.m_viewSmith.Axis;   /* Switch to the Smith view's axis */
+                m_axis = m_Chart.m_viewSmith.Axis;   /* Switch to the Smith view's axis */
                 SetPosition(true);
             }
             return set;
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             // The marker is only removed from the Smith view's list after it has been flagged as
             // discarded, and only when the owner, the chart and the list all exist.
-            if (m_bDiscarded && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewSmith.m_listEventMarkers != null)
+            if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewSmith.m_listEventMarkers != null)
                 m_Parent.Chart.m_viewSmith.m_listEventMarkers.Remove((SmithEventMarker)node);
         }
         #endregion
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 // The drag handle offset is added so the marker keeps the same relation to the
                 // pointer that it had when the drag started.
-                PointFloat newPosition = new PointFloat(x + m_nDragHandleOffsetX, y + m_nDragHandleOffsetY);
+                PointFloat newPosition = new PointFloat(x + m_iDraggedOffsetStartX, y + m_iDraggedOffsetStartY);
 
                 //check new position if it is on a data point
                 if(SnapToClosestPoint != MarkerSnapToType.None)
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                         // Snapping to all series searches with the raw pointer position and not
                         // with the offset position; newPosition only changes if a closer point is
                         // found.
-                        m_axis.m_ViewBase.CoordToClosestPoint(new PointFloat(x, y), ref newPosition);
+                        m_axis.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), ref newPosition);
                     }
                     else
                     {
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                             double dist;
                             // A NaN result means no point was found in this series, and the offset
                             // pointer position is kept.
-                            PointFloat pointToSnap = m_axis.m_ViewBase.CoordToClosestPoint(new PointFloat(x, y), snapToSeries,  out dist);
+                            PointFloat pointToSnap = m_axis.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), snapToSeries,  out dist);
                             if (!pointToSnap.IsNaN)
                                 newPosition = pointToSnap;
                         }
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
                 // Any failure during the drag is rethrown as a generic exception carrying a
                 // resource string, so the original exception is not passed on.
-                throw new Exception(StringResources.GetString(56453));
+                throw new Exception(tawgm.rbqwg(56453));
             }
         }
         void SetPosition(double RealValue, double ImgValue, bool updatePixelPosition = false, bool finalPos = true)
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     m_axis.ValueToCoord(RealValue, ImgValue, out valX, out valY, false);
                     m_posPixel = new PointFloat(valX, valY);
                 }
-                RecalcPosition(valChanged);
+                rbpif(valChanged);
                 
             }
         }

@@ -755,12 +755,12 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal double ParseDouble(string text, char decimalSeparator)
         {
-            // NaN is the result whenever ChartTools.rbilt throws. If it returns without writing a
+            // NaN is the result whenever ChartTools.TextToDoubleNumber throws. If it returns without writing a
             // value, x keeps whatever the out argument holds.
             double x = double.NaN;
             try
             {
-                ChartTools.rbilt(text, decimalSeparator, out x);
+                ChartTools.TextToDoubleNumber(text, decimalSeparator, out x);
             }
             catch
             {
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             float f = float.NaN;
             try
             {
-                ChartTools.rbilt(text, decimalSeparator, out f);
+                ChartTools.TextToFloatNumber(text, decimalSeparator, out f);
             }
             catch 
             {

@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				m_bClosedLine = value;
 				// Closing the line changes geometry, so this uses the same change code as a data
 				// change.
-				OnPropertyChanged(this, this, 32u);
+				OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 		[Description("Palette value units texts.")]
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strUnitsText = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		[Description("Palette value LegendBox format string.")]
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				OnPropertyChanged(this, this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 	}

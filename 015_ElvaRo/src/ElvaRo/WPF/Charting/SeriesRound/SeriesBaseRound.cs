@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
 
         private void CreateDefaultTitle()
         {
-            m_title = new RoundSeriesTitle(this, tawcm.rbisz);
+            m_title = new RoundSeriesTitle(this, FontUsage.SeriesBaseRoundTitle);
             m_title.m_bVisible = false;
             m_title.m_strTitleText = tawgm.rbqwg(65411);
             m_title.m_dAngle = 0;

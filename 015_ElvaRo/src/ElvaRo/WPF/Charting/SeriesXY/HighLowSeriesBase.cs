@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				m_title.m_fontRef.Dispose();
 			}
-			m_title.m_font = tawcn.rbibu(tawcm.rbitd);
+			m_title.m_font = DefaultFonts.Create(FontUsage.HighLowSeriesBaseTitle);
 			m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.m_font, m_title);
 			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 		}

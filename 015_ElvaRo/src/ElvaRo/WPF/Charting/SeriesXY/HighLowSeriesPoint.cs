@@ -138,7 +138,7 @@ DependencyProperty.Register("PointColor", typeof(Color), typeof(HighLowSeriesPoi
 
         internal override void Collection_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            (m_ownerWeakReference.Target as HighLowSeries).m_iActualPointCount = Count;
+            (m_ownerWeakReference.Target as HighLowSeries).m_iPointCount = Count;
             base.Collection_CollectionChanged(sender, e);
         }
 

@@ -161,7 +161,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// projected onto the grid's outer edge when the cursor is outside the mesh. Every early
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.rbrkj(
+        // IDataCursor takes the flavour's PointFloat; the search (rbrkjRD) works in the engine's.
+        PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat pos, DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float distance)
+        {
+            PointDouble2D value = rbrkjRD(pos.ToRenderingType(), cursor, out RenderingDefinitions.PointFloat coord, out distance);
+            screenCoordinates = coord.ToChartType();
+            return value;
+        }
+
+        private PointDouble2D rbrkjRD(
             RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;
@@ -193,7 +201,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return closestValue;
             }
 
-            GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(pgAxisRange, ref refPos);
+            PointFloat limitedPos = refPos.ToChartType();
+            GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(pgAxisRange, ref limitedPos);
+            refPos = limitedPos.ToRenderingType();
 
 
             int iCols = m_iSizeX;

@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				if(m_mouseHighlight == Highlight.Blink)
 				{
-					var color = m_Chart.m_colorBlinkGradient;
+					var color = m_Chart.rbiwi;
 				}
 				else
 				{

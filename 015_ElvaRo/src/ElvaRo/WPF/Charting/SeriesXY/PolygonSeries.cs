@@ -9,6 +9,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
   using ElvaRo.WPF.Charting.Views.ViewXY;
   using ElvaRo.WPF.Charting.Titles;
   using ElvaRo.WPF.Charting.DataCursor;
+  using ElvaRo.Common.InternalExtensions;
+  using PointDouble2D = global::ElvaRo.WPF.Charting.PointDouble2D;
 
   /// <summary>
   /// Polygon series
@@ -651,7 +653,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				System.Array.Copy(this.rbnws, aTemp, this.rbnws.Length);
 				// last point = first point
 				aTemp[this.rbnws.Length] = aTemp[0];
-				PointFloat centerGrav = ChartTools.rbilo(aTemp);
+				PointFloat centerGrav = ChartTools.CalcPolygonCenterOfGravity(aTemp);
 				this.rbnwr = new PointFloat(centerGrav.X,
 					centerGrav.Y);
 			}
@@ -969,7 +971,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		worker.m_series = this;
 
 		// Check if we can operate: find cols etc.
-		if (ChartTools.rbimh(file) == false)
+		if (ChartTools.FileExists(file) == false)
 		{
 			return false;
 		}
@@ -978,9 +980,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		worker.m_separator = cola;
 		worker.m_points = new List<PointDouble2D>();
-		ChartTools.ruyit lineProcessingFunc = new ChartTools.ruyit(worker.ParseLine);
+		ChartTools.CsvLineReader lineProcessingFunc = new ChartTools.CsvLineReader(worker.ParseLine);
 
-		var result_load = ChartTools.rbimk(file, separator, lineProcessingFunc);
+		var result_load = ChartTools.ReadCsvFile(file, separator, lineProcessingFunc);
 
 		if (result_load.Item1)
 		{
@@ -1002,7 +1004,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public override bool SaveToCSV(string file, SeparatorCSV separator)
 	{
 		bool rval = false;
-		ChartTools.rbimi(file);
+		ChartTools.TryDelete(file);
 
 		using (System.IO.StreamWriter outputFile = System.IO.File.CreateText(file))
 		{
@@ -1219,10 +1221,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						branchStart.Value, branchEnd.Value, out intersection))
 					{
 						var p = lineStart.Value;
-						if (!p.rbgwn(intersection))
+						if (!p.EqualPosition(intersection))
 						{
 							p = lineEnd.Value;
-							if (!p.rbgwn(intersection))
+							if (!p.EqualPosition(intersection))
 							{
 								// An intersection is inserted only if it is not already an
 								// endpoint, so touching at a vertex does not add duplicates.
@@ -1234,10 +1236,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						}
 
 						p = branchStart.Value;
-						if (!p.rbgwn(intersection))
+						if (!p.EqualPosition(intersection))
 						{
 							p = branchEnd.Value;
-							if (!p.rbgwn(intersection))
+							if (!p.EqualPosition(intersection))
 							{
 								inputLines.AddAfter(branchStart, intersection);
 							}
@@ -1329,7 +1331,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		// The vertex order is reversed for counter-clockwise input, so IsEar always sees the
 		// winding its positive cross product test expects.
-		bool bInitClockwise = ChartTools.rbiln(points) > 0;
+		bool bInitClockwise = ChartTools.CalcPolygonArea(points) > 0;
 		if (bInitClockwise)
 		{
 			bClockwise = true;
@@ -1506,7 +1508,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// <param name="nearestPosition">Screen position of found value</param>
 	/// <param name="distance">Distance to found value</param>
 	/// <returns>Found value, or NaN values if not found</returns>
-	PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat position, DataCursor cursor, out PointFloat nearestPosition, out float distance)
+	// IDataCursor takes the flavour's PointFloat; the search (rbrkjRD) works in the engine's.
+	PointDouble2D IDataCursor<PointDouble2D>.rbrkj(global::ElvaRo.WPF.Charting.PointFloat pos, DataCursor cursor, out global::ElvaRo.WPF.Charting.PointFloat nearestPos, out float distance)
+	{
+		PointDouble2D value = rbrkjRD(pos.ToRenderingType(), cursor, out PointFloat coord, out distance);
+		nearestPos = coord.ToChartType();
+		return value;
+	}
+
+	private PointDouble2D rbrkjRD(PointFloat position, DataCursor cursor, out PointFloat nearestPosition, out float distance)
 	{
 		distance = float.MaxValue;
 		PointFloat nearest = new PointFloat(float.NaN, float.NaN);
@@ -1597,17 +1607,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (int i = 1; i < rbnwt.Length; i++)
 			{
 				PointFloat current = rbnwt[i];
-				List<PointFloat> clippedPoints = rbnye(previous, current, segmentRect, segment, iSegmentIndex);
-				List<PointFloat> candidates = new List<PointFloat>(rbnwt.Length);
+				// The border search helpers of SeriesBaseXY take the flavour's PointFloat.
+				var clippedPoints = ClipLineToVisibleAreas(previous.ToChartType(), current.ToChartType(), segmentRect, segment, iSegmentIndex);
+				var candidates = new List<global::ElvaRo.WPF.Charting.PointFloat>(rbnwt.Length);
 				if (clippedPoints != null && 0 < clippedPoints.Count)
 				{
 					candidates.AddRange(clippedPoints);
 				}
 				line[0] = previous;
 				line[1] = current;
-				List<bool> onLine = rbnyf(candidates, line);
+				List<bool> onLine = MarkOriginalPoints(candidates, line.ToChartType());
 				long lFoundIndex = -1L;
-				rbnyd(candidates, onLine, previous.X, i - 1, 1, current.X, i, 1, position, ref nearest, ref lFoundIndex, ref iFoundIndex, ref minDistance);
+				var nearestChart = nearest.ToChartType();
+				SolveNearestPointOnSegments(candidates, onLine, previous.X, i - 1, 1, current.X, i, 1, position.ToChartType(), ref nearestChart, ref lFoundIndex, ref iFoundIndex, ref minDistance);
+				nearest = nearestChart.ToRenderingType();
 				previous = current;
 			}
 		}

@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     double value = double.MinValue;
                                     if (pointLineSeries != null)
                                     {
-                                        if (pointLineSeries.m_pointsType == DataPointsType.OneArray)
+                                        if (pointLineSeries.m_pointsType == PointsType.Points)
                                         {
                                             value = pointLineSeries.m_points[result.MinIndex].X;
                                         }

@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.Charting.Views
             if (legendBox.m_horizontalScrollBar != null &&
                 HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
             {
-                if (legendBox.m_horizontalScrollBar.m_eOwner == ScrollBarBase.ScrollBarOwner.Chart)
+                if (legendBox.m_horizontalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged)
                 {
                     OwnerChart.m_activeScrollBar = legendBox.m_horizontalScrollBar;
                 }
@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.Charting.Views
             if (legendBox.m_verticalScrollBar != null &&
                 HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
             {
-                if (legendBox.m_verticalScrollBar.m_eOwner == ScrollBarBase.ScrollBarOwner.Chart)
+                if (legendBox.m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged)
                 {
                     OwnerChart.m_activeScrollBar = legendBox.m_verticalScrollBar;
                 }
@@ -969,7 +969,7 @@ namespace ElvaRo.WPF.Charting.Views
                         HorizontalScrollBar horizontalScrollBar = horizontalScrollBars[i];
                         if (mibHandled != horizontalScrollBar && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, horizontalScrollBar))
                         {
-                            if (horizontalScrollBar.m_eOwner == ScrollBarBase.ScrollBarOwner.Chart)
+                            if (horizontalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged)
                             {
                                 OwnerChart.m_activeScrollBar = horizontalScrollBar;
                             }
@@ -994,7 +994,7 @@ namespace ElvaRo.WPF.Charting.Views
                         VerticalScrollBar verticalScrollBar = verticalScrollBars[i];
                         if (mibHandled != verticalScrollBar && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, verticalScrollBar))
                         {
-                            if (verticalScrollBar.m_eOwner == ScrollBarBase.ScrollBarOwner.Chart)
+                            if (verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged)
                             {
                                 OwnerChart.m_activeScrollBar = verticalScrollBar;
                             }
@@ -1254,7 +1254,7 @@ namespace ElvaRo.WPF.Charting.Views
             if (legendBox.m_horizontalScrollBar != null &&
                 HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
             {
-                if (legendBox.m_horizontalScrollBar.m_eOwner == ScrollBarBase.ScrollBarOwner.Chart)
+                if (legendBox.m_horizontalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged)
                 {
                     OwnerChart.m_activeScrollBar = legendBox.m_horizontalScrollBar;
                 }
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.Charting.Views
             if (legendBox.m_verticalScrollBar != null &&
                 HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
             {
-                if (legendBox.m_verticalScrollBar.m_eOwner == ScrollBarBase.ScrollBarOwner.Chart)
+                if (legendBox.m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged)
                 {
                     OwnerChart.m_activeScrollBar = legendBox.m_verticalScrollBar;
                 }
@@ -1285,7 +1285,7 @@ namespace ElvaRo.WPF.Charting.Views
                         HorizontalScrollBar horizontalScrollBar = horizontalScrollBars[i];
                         if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, horizontalScrollBar))
                         {
-                            if (horizontalScrollBar.m_eOwner == ScrollBarBase.ScrollBarOwner.Chart)
+                            if (horizontalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged)
                             {
                                 OwnerChart.m_activeScrollBar = horizontalScrollBar;
                             }
@@ -1309,7 +1309,7 @@ namespace ElvaRo.WPF.Charting.Views
                         VerticalScrollBar verticalScrollBar = verticalScrollBars[i];
                         if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, verticalScrollBar))
                         {
-                            if (verticalScrollBar.m_eOwner == ScrollBarBase.ScrollBarOwner.Chart)
+                            if (verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged)
                             {
                                 OwnerChart.m_activeScrollBar = verticalScrollBar;
                             }

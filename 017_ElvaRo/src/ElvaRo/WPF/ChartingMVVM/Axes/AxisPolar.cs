@@ -282,14 +282,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 }
             }
             mucyg.mttkg();
-            this.mucyg = this.m_chart.m_rd.MakeLineDrawData(rawLinePnts, true, (float)this.m_iAxisThickness, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.mucsd.mtssf(), jjkna.mtskj, true, false, true);
+            this.mucyg = this.m_chart.m_rd.MakeLineDrawData(rawLinePnts, true, (float)this.m_iAxisThickness, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.mucsd.mtssf(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             if (this.m_majorTickStyle != null && this.m_majorTickStyle.m_bVisible) {
                 this.mucwr.mttkg();
-                this.mucwr = this.m_chart.m_rd.MakeLineDrawData(rawTickPnts, true, (float)this.m_majorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_majorTickStyle.m_color.mtssf(), jjkna.mtskj, true, false, true);
+                this.mucwr = this.m_chart.m_rd.MakeLineDrawData(rawTickPnts, true, (float)this.m_majorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_majorTickStyle.m_color.mtssf(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
             if (this.m_minorTickStyle != null && this.m_minorTickStyle.m_bVisible) {
                 this.mucwq.mttkg();
-                this.mucwq = this.m_chart.m_rd.MakeLineDrawData(rawMinorTickPnts, true, (float)this.m_minorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_minorTickStyle.m_color.mtssf(), jjkna.mtskj, true, false, true);
+                this.mucwq = this.m_chart.m_rd.MakeLineDrawData(rawMinorTickPnts, true, (float)this.m_minorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_minorTickStyle.m_color.mtssf(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
             this.mucya = false;
         }

@@ -1329,7 +1329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return (float)m_chart.m_viewXY.m_iMarginLeft + num6;
 		}
 
-		internal bool muddw(int coord, out double value, bool rangeValidation)
+		internal bool muddw(int coord, out double value, bool rangeValidation = false)
 		{
 			return CoordToValue(coord, out value, rangeValidation, UseDIP: false);
 		}

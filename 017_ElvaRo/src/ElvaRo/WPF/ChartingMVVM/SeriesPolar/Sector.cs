@@ -1331,7 +1331,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     if (!mtwmx.m_bAmplitudeReversed || m_dMinAmplitude <= minAmplitude)
                     {
                         muatc = m_chart.m_rd.MakeLineDrawData(ptsBorder, false, (float)width, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern),
-                            m_lineStyleBorder.m_iPatternScale, (LineAntialias)this.m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.mtwja, true, false, true);
+                            m_lineStyleBorder.m_iPatternScale, (LineAntialias)this.m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.m_lineState, true, false, true);
                     }
                     else
                     {

@@ -1319,7 +1319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 highlight.m_dWidth = m_lineStyle.m_dWidth + extraThickness;
                 highlight.m_enumPattern = m_lineStyle.m_enumPattern;
                 highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
-                highlight.mtwja = m_lineStyle.mtwja;
+                highlight.m_lineState = m_lineStyle.m_lineState;
                 highlight.m_color = m_lineStyle.m_color.mtssg(c, 50);
                 highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 

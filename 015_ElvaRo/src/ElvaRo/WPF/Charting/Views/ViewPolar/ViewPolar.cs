@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       if (m_listAnnotations != null)
         foreach (AnnotationPolar ap in m_listAnnotations)
           if (ap.m_axis == axis)
-            ap.FreeDrawData(BadType.BadData);
+            ap.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 
       //Free axis markers data
       List<RoundItemBase> list = GetRoundItems();
@@ -259,14 +259,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       if (m_listSectors != null)
         foreach (Sector sec in m_listSectors)
         {
-          if ((sec.m_axis == axis))
+          if ((sec.m_axisPolar == axis))
             sec.FreePrimitives();
         }
 
       if (m_dataCursor != null)
-        m_dataCursor.FreeDrawData(m_IntlBadType);
+        m_dataCursor.FreeDrawData(m_freeDrawDataReason);
 
-      CleanUpDataCursorDrawData(m_IntlBadType == BadType.BadAtResize);
+      CleanUpDataCursorDrawData(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
     }
 
     /// <summary>
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 // same wheel direction turn a reversed axis the other way. Example: wheel up on a
                 // reversed axis gives true ^ true = false, so -1 degree.
                 axis.m_dAngleOriginUI += bUp ^ axis.m_bReversed ? 1 : -1;
-                axis.P1Radians = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
+                axis.m_dAngleOrigin = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
                 axis.ResetLabelsColorIndices();
                 axis.m_bStyleDepedentParamsValidated = true;
 
@@ -578,12 +578,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           foreach (AxisPolar axis in m_listAxesPolar)
           {
             axis.m_dAngleOriginUI += bUp ^ axis.m_bReversed ? 1 : -1;
-            axis.P1Radians = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
+            axis.m_dAngleOrigin = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
             axis.ResetLabelsColorIndices();
             axis.m_bStyleDepedentParamsValidated = true;
           }
           FreeAxesDrawData();
-          OnViewChanged(false);
+          FreeAllSeriesDrawData(false);
           return true;
         }
         // PanAll and ZoomAll repeat the step on every axis. This also applies the step a second
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             foreach (AxisPolar axis in m_listAxesPolar)
               WheelPanOnAxis(bUp, axis);
             FreeAxesDrawData();
-            OnViewChanged(false);
+            FreeAllSeriesDrawData(false);
             return true;
           }
           else if (m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.ZoomAll)
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             foreach (AxisPolar axis in m_listAxesPolar)
               WheelZoomOnAxis(bUp, axis, iPositionX, iPositionY);
             FreeAxesDrawData();
-            OnViewChanged(false);
+            FreeAllSeriesDrawData(false);
             return true;
           }
         }
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         if (bAxisUnderMouse || bAxisAlreadyHandeled)
         {
           FreeAxesDrawData();
-          OnViewChanged(false);
+          FreeAllSeriesDrawData(false);
           return true;
         }
       }
@@ -624,12 +624,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     internal override void FreeDataCursorDrawData(bool bFreeAllAxes)
     {
       if (m_dataCursor != null)
-        m_dataCursor.FreeDrawData(bFreeAllAxes ? BadType.BadAtResize : BadType.BadNone);
+        m_dataCursor.FreeDrawData(bFreeAllAxes ? ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged : ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
     }
 
-    internal override void OnViewChanged(bool bFreeAll = false)
+    internal override void FreeAllSeriesDrawData(bool bFreeAll = false)
     {
-      base.OnViewChanged(bFreeAll);
+      base.FreeAllSeriesDrawData(bFreeAll);
 
       if (m_listEventMarkers != null)
       {
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       RectangleXYF rect = new RectangleXYF(leftTopCorner.X, leftTopCorner.Y, rightBottomCorner.X - leftTopCorner.X, rightBottomCorner.Y - leftTopCorner.Y);
       FixAspectRatio(ref rect, true);
 
-      InternalZoom(rect);
+      ZoomToCoordRect(rect);
     }
 
     /// <summary>

@@ -227,9 +227,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             m_titleItem = new LegendBoxItemTitle(this);
         }
 
-        internal override void rbrjw()
+        internal override void DisposeWithoutRemoving()
         {
-            base.rbrjw();
+            base.DisposeWithoutRemoving();
 
             // Releases the two extra textures only when their handles are valid, meaning 0 or
             // more.

@@ -31,12 +31,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         public void Clear(System.Windows.Media.Color color)
         {
-            rbrjx(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(color));
+            DoClear(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(color));
         }
 
-        internal override void rbrjw()
+        internal override void DisposeWithoutRemoving()
         {
-            base.rbrjw();
+            base.DisposeWithoutRemoving();
 
             if (0 <= m_oldTexture)
             {

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (disposing)
             {
                 // Releases textures before leaving the view, while m_Chart can still be reached.
-                rbrjw();
+                DisposeWithoutRemoving();
                 if (rbltd != null && rbltd.m_listPersistentRenderingLayers != null)
                 {
                     rbltd.m_listPersistentRenderingLayers.Remove(this);
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             base.Dispose(disposing);
         }
-        internal virtual void rbrjx(ColorRD color)
+        internal virtual void DoClear(ColorRD color)
         {
             rbltf = color;
             m_bClearPending = true;
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
             // Every texture created here is cleared at once to the current clear colour.
-            rbrjx(rbltf);
+            DoClear(rbltf);
         }
         internal void rblth()
         {
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        internal virtual void rbrjw()
+        internal virtual void DisposeWithoutRemoving()
         {
             if (0 <= rbfbk)
             {
