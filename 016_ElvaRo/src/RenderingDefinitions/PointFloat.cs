@@ -29,6 +29,19 @@ namespace ElvaRo.RenderingDefinitions
         }
 
         /// <summary>
+        /// A point that is not set.
+        /// </summary>
+        public static readonly PointFloat NaN = new PointFloat(float.NaN, float.NaN);
+
+        /// <summary>
+        /// Direction of the point from the origin, in radians (Math.Atan2 of Y and X).
+        /// </summary>
+        public double Angle
+        {
+            get { return Math.Atan2(Y, X); }
+        }
+
+        /// <summary>
         /// True when either coordinate is NaN (a point that is not set).
         /// </summary>
         public bool IsNaN
@@ -54,6 +67,21 @@ namespace ElvaRo.RenderingDefinitions
         public static PointFloat operator -(PointFloat a, PointFloat b)
         {
             return new PointFloat(a.X - b.X, a.Y - b.Y);
+        }
+
+        public static PointFloat operator *(PointFloat a, PointFloat b)
+        {
+            return new PointFloat(a.X * b.X, a.Y * b.Y);
+        }
+
+        public static PointFloat operator *(PointFloat point, float factor)
+        {
+            return new PointFloat(point.X * factor, point.Y * factor);
+        }
+
+        public static PointFloat operator /(PointFloat a, PointFloat b)
+        {
+            return new PointFloat(a.X / b.X, a.Y / b.Y);
         }
 
         public static PointFloat operator /(PointFloat point, float divisor)

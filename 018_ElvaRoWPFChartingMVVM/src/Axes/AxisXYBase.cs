@@ -14,5 +14,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
     {
         [NonSerialized]
         internal bool m_bReversed;
+
+        // 016's zoom fields: read by the ViewXY zoom code, m_bZoomingEnabled cleared by ZoomBar.
+        [NonSerialized]
+        internal bool m_bZoomingEnabled = true;
+
+        [NonSerialized]
+        internal double m_dZoomOrigin;
     }
 }

@@ -52,6 +52,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal int m_iPreviousIndex;
 		[NonSerialized]
 		internal int m_iPointCount;
+		// The stored point count of each PointsType, restored to m_iPointCount when the type is switched.
+		[NonSerialized]
+		internal int m_iPointsArrayUsedSizePoints;
+		[NonSerialized]
+		internal int m_iPointsArrayUsedSizeError;
 		[NonSerialized]
 		internal int m_iVisibleStartIndex;
 		[NonSerialized]

@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // A series with no points never reads the resolver data, so it returns the default
             // NoPointsFound result.
-            if (m_iActualPointCount < 1)
+            if (m_iPointCount < 1)
             {
                 return rtn;
             }
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             screenCoordinates = new PointFloat(float.NaN, float.NaN);
             // -1 and the NaN outputs mean no point for the cursor when tracking is off, the series
             // is hidden, or it has no points.
-            if (!m_bEnableCursorTracking || !m_bVisible || m_iActualPointCount < 1)
+            if (!m_bEnableCursorTracking || !m_bVisible || m_iPointCount < 1)
             {
                 return new PointDouble2D(float.NaN, float.NaN);
             }

@@ -16,6 +16,8 @@ using Direction = ElvaRo.WPF.BindableCharting.Direction;
 using GradientFillPoint = ElvaRo.WPF.BindableCharting.GradientFillPoint;
 using InternalEnums = ElvaRo.Common.InternalEnums;
 using LinePattern = ElvaRo.WPF.BindableCharting.LinePattern;
+using BorderType = ElvaRo.RenderingDefinitions.BorderType;
+using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using Shape = ElvaRo.WPF.BindableCharting.Shape;
 

@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             // When the limit flag is set, X is confined between the left margin -
                             // 1 and the panel width - right margin - 1.
-                            ChartTools.LimitRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         break;
                     case RectangleZoomMode.Horizontal:
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         maxY = pnlGraphics.PixelHeight - m_iMarginBottom - 1;
                         if (bRectangleZoomLimitInsideGraph)
                         {
-                            ChartTools.LimitRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         break;
                     case RectangleZoomMode.Vertical:
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 maxY = startY;
                                 minY = maxY - diff;
                             }
-                            ChartTools.LimitRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, pnlGraphics.PixelWidth - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
                         break;
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // the options ask to keep the rectangle inside the graph.
                 if (bRectangleZoomLimitInsideGraph)
                 {
-                    ChartTools.LimitRange(m_iMarginTop + 1, pnlGraphics.PixelHeight - m_iMarginBottom - 1, ref minY, ref maxY);
+                    ChartTools.NarrowRange(m_iMarginTop + 1, pnlGraphics.PixelHeight - m_iMarginBottom - 1, ref minY, ref maxY);
                 }
             }
             else
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // segment, whatever the limit flag says. Example: top 100 and height 150 give the
                 // range 100..250.
                 analn.anarw.GetGraphSegmentTopAndHeight(out top, out height);
-                ChartTools.LimitRange((int)top, (int)(top + height), ref minY, ref maxY);
+                ChartTools.NarrowRange((int)top, (int)(top + height), ref minY, ref maxY);
             }
         }
 

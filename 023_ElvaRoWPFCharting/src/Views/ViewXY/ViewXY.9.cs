@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			this.FreeDrawData();
 			this.FreeAllLegendBoxIconData();
 			this.AdjustMargins(false);
-			this.rjsio(Annotations.AnnotationAxisInvalidationType.Reset);
+			this.FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Resize);
 			this.FreeLegendBoxDrawData();
 		}
 

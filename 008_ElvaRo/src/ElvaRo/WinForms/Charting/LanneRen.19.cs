@@ -83,17 +83,17 @@ namespace ElvaRo.WinForms.Charting
 			// area uses the final values.
 			m_rd.qodov(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
 
-			m_viewXY.m_drawRoundGraphRect = m_viewXY.kdayu();
+			m_viewXY.natrb = m_viewXY.kdayu();
 			// A zero or negative graph area means the margins consume the whole control, and
 			// nothing can be drawn.
-			if (m_viewXY.m_drawRoundGraphRect.Width <= 0f || (m_viewXY.m_drawRoundGraphRect.Height <= 0f))
+			if (m_viewXY.natrb.Width <= 0f || (m_viewXY.natrb.Height <= 0f))
 			{
 				if (_featureNumbers[1] > 0)
 				{
 					ibiqt(false);
 				}
 				// The graph area is read again because the call above may change the layout.
-				m_viewXY.m_drawRoundGraphRect = m_viewXY.kdayu();
+				m_viewXY.natrb = m_viewXY.kdayu();
 				// This error condition policy: 
 				// When resized, auto-margin mode has an auto resize feature. This takes precedence over
 				// error message, just render nothing. 
@@ -112,13 +112,13 @@ namespace ElvaRo.WinForms.Charting
 				// Adjusted margins are too big
 				return;
 			}
-			m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 			// The axis counts are stored for the next frame's comparison. A null list counts as 0.
 			m_viewXY.m_iPreviousTimerRoundYAxisCount = ((m_viewXY.m_listYAxes == null) ? 0 : m_viewXY.m_listYAxes.Count);
 			m_viewXY.m_iPreviousTimerRoundXAxisCount = ((m_viewXY.m_listXAxes == null) ? 0 : m_viewXY.m_listXAxes.Count);
 			// natrc keeps the graph area as computed here; natrb may be changed during drawing and
 			// is restored from bounds near the end of the method.
-			m_viewXY.m_drawRoundGraphRectInside = m_viewXY.m_drawRoundGraphRect;
+			m_viewXY.natrc = m_viewXY.natrb;
 			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
 			{
 				LegendBoxXY obj = m_viewXY.m_listLegendBoxes[i];
@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting
 				obj.tyfol(maxYAxisCount);
 			}
 			ibivm();
-			RectangleRD bounds = m_viewXY.m_drawRoundGraphRect;
+			RectangleRD bounds = m_viewXY.natrb;
 			m_viewXY.m_rectfMarginArea = bounds;
 			m_viewXY.myxmr(m_rd, true);
 			// The same check is repeated later for the map. If it is true here, the frame is ended
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.m_autoLabelLocator.ClearNonMovableItems();
 			// The data area is clipped for the background, grid and series drawing. The clip is
 			// reset to empty after the series pass.
-			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+			m_rd.SetClipRect(m_viewXY.natrc);
 
 			#region Draw feature background
 
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
 			// reused across frames.
 			if (lmtke == null)
 			{
-				m_rd.MakeRectangle(m_viewXY.m_drawRoundGraphRectInside, 0.0, ColorRD.White, ColorRD.White, ref lmtke);
+				m_rd.MakeRectangle(m_viewXY.natrc, 0.0, ColorRD.White, ColorRD.White, ref lmtke);
 			}
 			bool anyXAxisScrollEnabled = false;
 			// These are the same snapshots ibite takes. Here they are refreshed because ibite may
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != 0)
 					{
-						ibivn(m_viewXY.natnz, m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, m_viewXY.m_drawRoundGraphRect, false, false);
+						ibivn(m_viewXY.natnz, m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, m_viewXY.natrb, false, false);
 					}
 					m_rd.DrawWithDrawData(m_viewXY.natob);
 				}
@@ -405,13 +405,13 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != 0)
 					{
-						ibivn(m_viewXY.natoa, m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, m_viewXY.m_drawRoundGraphRect, false, false);
+						ibivn(m_viewXY.natoa, m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, m_viewXY.natrb, false, false);
 					}
 					m_rd.DrawWithDrawData(m_viewXY.natob);
 					m_rd.DrawWithDrawData(m_viewXY.natoc);
 				}
 			}
-			m_viewXY.m_drawRoundGraphRect = bounds;
+			m_viewXY.natrb = bounds;
 			// The redraw-request flags are cleared only when the renderer and all map buffers
 			// exist; otherwise they stay set for the next frame.
 			if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_viewXY != null && m_viewXY.m_listYAxes != null && m_viewXY.m_listXAxes != null && m_viewXY.m_map != null && m_viewXY.m_map.natwa != null && m_viewXY.m_map.natwb != null && m_viewXY.m_map.naupq != null)
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting
 				m_viewXY.m_map.naupz = false;
 			}
 			// The segment info is recomputed after drawing, and the final ibiti pass uses it.
-			m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 			if (m_viewXY.m_listXAxes != null)
 			{
 				for (int l2 = 0; l2 < xAxisCount; l2++)
@@ -697,14 +697,14 @@ namespace ElvaRo.WinForms.Charting
 				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84598));
 			}
 			m_viewXY.nihrw(lmtgt);
-			m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 			int invalidSegmentIndex = m_viewXY.nihrs();
 			if (invalidSegmentIndex >= 0)
 			{
 				// An invalid segment index reached here aborts the frame with an exception.
 				throw new ChartException(this, MessageType.InvalidSegmentForYAxis, global::gtbbp.ljpln(84590) + invalidSegmentIndex.ToString(), false);
 			}
-			m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 			ibitf();
 			ibitl(previousXAxisCount, previousYAxisCount, previousMarginLeft, previousMarginRight, previousMarginTop, previousMarginBottom, marginOption);
 			// Y axes are sized twice. The second pass uses the height after ibitl changed the
@@ -752,7 +752,7 @@ namespace ElvaRo.WinForms.Charting
 			imageLayer.rssno(m_rd);
 			// The clip is applied only for the second call, then reset to empty so later drawing
 			// is not clipped.
-			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+			m_rd.SetClipRect(m_viewXY.natrc);
 			imageLayer.rssnp(m_rd);
 			m_rd.SetClipRect(RectangleRD.Empty);
 		}

@@ -263,9 +263,9 @@ namespace ElvaRo.WinForms.Charting
 				bool bClipped = false;
 				// The grid is clipped to one vertical segment only when the grid segment index is
 				// valid; otherwise it is drawn unclipped.
-				if (iGridSegmentIndex >= 0 && iGridSegmentIndex < m_viewXY.m_drawRoundGsdi.SegmentCount) {
+				if (iGridSegmentIndex >= 0 && iGridSegmentIndex < m_viewXY.natqy.SegmentCount) {
 					axisX.navbl = ibitt(axisX);
-					RectangleRD gridBounds = new RectangleRD(axisX.navbl.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[iGridSegmentIndex], axisX.navbl.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[iGridSegmentIndex] - m_viewXY.m_drawRoundGsdi.SegmentTops[iGridSegmentIndex]);
+					RectangleRD gridBounds = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[iGridSegmentIndex], axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[iGridSegmentIndex] - m_viewXY.natqy.SegmentTops[iGridSegmentIndex]);
 					m_rd.SetClipRect(gridBounds);
 					bClipped = true;
 				}
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="xAxis">Axis (X) </param>
 		/// <returns> Returns rectangle including grid area.</returns>
 		private RectangleRD ibitt(AxisX xAxis) {
-			return m_viewXY.m_drawRoundGraphRectInside;
+			return m_viewXY.natrc;
 		}
 		#endregion
 		#region Method - XSegment
@@ -373,10 +373,10 @@ namespace ElvaRo.WinForms.Charting
 			int yCount = 0;
 			// The graph rectangle is widened by one pixel on each side so the clip quads fully
 			// cover the border pixels.
-			float fGraphTop = m_viewXY.m_drawRoundGraphRect.Top - 1f;
-			float fGraphBottom = m_viewXY.m_drawRoundGraphRect.Bottom + 1f;
-			float fGraphLeft = m_viewXY.m_drawRoundGraphRect.Left - 1f;
-			float fGraphRight = m_viewXY.m_drawRoundGraphRect.Right + 1f;
+			float fGraphTop = m_viewXY.natrb.Top - 1f;
+			float fGraphBottom = m_viewXY.natrb.Bottom + 1f;
+			float fGraphLeft = m_viewXY.natrb.Left - 1f;
+			float fGraphRight = m_viewXY.natrb.Right + 1f;
 			for (int i = 0; i < clipAreaCount; i++) {
 				double dBegin = clipAreas[i].m_Begin;
 				double dEnd = clipAreas[i].m_End;

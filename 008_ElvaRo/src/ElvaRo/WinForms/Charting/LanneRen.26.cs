@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Charting
                 // wuevd runs with xwzic set to natrc, and the previous rectangle is restored
                 // afterwards.
                 RectangleRD rectangleRD = m_rd.GetClipRect();
-                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+                m_rd.SetClipRect(m_viewXY.natrc);
                 this.m_viewXY.m_autoLabelLocator.wuevd();
                 m_rd.SetClipRect(rectangleRD);
             }
@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD rectangleRD3 = new RectangleRD( 0f, 0f, (float)this.lmtct, (float)this.lmtcs );
                 if (m_viewXY != null)
                 {
-                    rectangleRD3 = m_viewXY.m_drawRoundGraphRect;
+                    rectangleRD3 = m_viewXY.natrb;
                 }
                 // When the label is limited to the graph margins, the current rectangle is saved
                 // in rectangleRD2 before the margins are applied.

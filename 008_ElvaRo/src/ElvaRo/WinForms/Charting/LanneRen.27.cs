@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             lmtlq.dycla(lmtlu);
                         }
-                        ibiwl(axisX, 0, visible, axisXScreenMargin, m_viewXY.m_drawRoundGraphRect.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref leftSweepingBackgroundScissorRects, useRenderingEngine, null);
+                        ibiwl(axisX, 0, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref leftSweepingBackgroundScissorRects, useRenderingEngine, null);
                         if (ls_rd_list.Count > 0)
                         {
                             if (useRenderingEngine)
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
                         // Pixel width of the gap across the area between the margins. Example:
                         // width 800, margins 50 and 30, gap 10 percent give 72.
                         int sweepingBackgroundOffsetX = MathRoutines.RoundToInt((double)(lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axisX.m_dSweepingGapPercents / 100.0);
-                        ElvaRo.RenderingDefinitions.RectangleRD axlBackgroundRD = m_viewXY.m_drawRoundGraphRect;
+                        ElvaRo.RenderingDefinitions.RectangleRD axlBackgroundRD = m_viewXY.natrb;
                         if (axisX.m_bReversed)
                         {
                             axisX.navbl.X = axlBackgroundRD.X - 1;
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 lmtlq.dycla(axisX.navbl);
                             }
-                            ibiwl(axisX, 0, visible, axisXScreenMargin, m_viewXY.m_drawRoundGraphRect.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref leftSweepingBackgroundScissorRects, useRenderingEngine, null);
+                            ibiwl(axisX, 0, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref leftSweepingBackgroundScissorRects, useRenderingEngine, null);
                             if (ls_rd_list.Count > 0)
                             {
                                 int width2;
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             // The second range is drawn with index 1 and limits shifted by one
                             // full range. Example: 0..100 becomes 100..200.
-                            ibiwl(axisX, 1, visible, axisXScreenMargin, m_viewXY.m_drawRoundGraphRect.Height, i, axisX.m_dMinimum + timeRange, axisX.m_dMaximum + timeRange, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, null);
+                            ibiwl(axisX, 1, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum + timeRange, axisX.m_dMaximum + timeRange, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, null);
                             if (ls_rd_list.Count > 0)
                             {
                                 int width2;
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     //Normal mode
-                    axisX.navbl = m_viewXY.m_drawRoundGraphRectInside;
+                    axisX.navbl = m_viewXY.natrc;
                     List<BatchTextDrawItem> ls_rd_list = new List<BatchTextDrawItem>();
                     ElvaRo.RenderingDefinitions.RectangleRD rendBound = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                     if (useRenderingEngine)
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting
                         for (int s = 0; s < axisX.navbq.yxkhn.Count; s++)
                         {
                             axisX.navbn = s;
-                            ibiwl(axisX, 0, 1, axisXScreenMargin, m_viewXY.m_drawRoundGraphRect.Height, i, axisX.navbq.yxkhn[s].oqoio, axisX.navbq.yxkhn[s].oqoip, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, axisX.navbq.yxkhn[s]);
+                            ibiwl(axisX, 0, 1, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.navbq.yxkhn[s].oqoio, axisX.navbq.yxkhn[s].oqoip, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, axisX.navbq.yxkhn[s]);
                         }
                         float firstPosition = 0.0f;
                         float secondPosition = 0.0f;
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Without breaks the axis is drawn once over its full minimum-to-maximum
                         // range.
-                        ibiwl(axisX, 0, 1, axisXScreenMargin, m_viewXY.m_drawRoundGraphRect.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, null);
+                        ibiwl(axisX, 0, 1, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, null);
                     }
                     if (useRenderingEngine)
                     {

@@ -56,8 +56,8 @@ namespace ElvaRo.WinForms.Charting
 
 		private void DrawScaleBreakX(AxisX axis, Lcal segment, ScaleBreak scaleBreak)
 		{
-			float top = this.m_viewXY.m_drawRoundGraphRect.Y;
-			float bottom = this.m_viewXY.m_drawRoundGraphRect.Bottom;
+			float top = this.m_viewXY.natrb.Y;
+			float bottom = this.m_viewXY.natrb.Bottom;
 			float left = 0f;
 			float right = 0f;
 			float gap = (float)scaleBreak.m_dGap;
@@ -73,13 +73,13 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (axis.m_bReversed)
 				{
-					right = this.m_viewXY.m_drawRoundGraphRect.Right - 1f;
+					right = this.m_viewXY.natrb.Right - 1f;
 					gap = (float)((double)right - axis.xqrne(scaleBreak.m_dEnd, false, null));
 					left = right - gap;
 				}
 				else
 				{
-					left = this.m_viewXY.m_drawRoundGraphRect.X;
+					left = this.m_viewXY.natrb.X;
 					gap = (float)(axis.xqrne(scaleBreak.m_dEnd, false, null) - (double)left);
 					right = left + gap;
 				}
@@ -103,8 +103,8 @@ namespace ElvaRo.WinForms.Charting
 				RectangleRD fillRect = default(RectangleRD);
 				fillRect.X = left;
 				fillRect.Width = gap;
-				fillRect.Y = this.m_viewXY.m_drawRoundGraphRect.Y;
-				fillRect.Height = this.m_viewXY.m_drawRoundGraphRect.Height - 1f;
+				fillRect.Y = this.m_viewXY.natrb.Y;
+				fillRect.Height = this.m_viewXY.natrb.Height - 1f;
 				if (fillRect.Width > 0f)
 				{
 					this.ibivn(fillRect, scaleBreak.m_fill, true, clip, false, false);
@@ -144,13 +144,13 @@ namespace ElvaRo.WinForms.Charting
 				// Lines span the whole gap, so the clip is narrowed to the part inside the plot
 				// area. Drawing is skipped when nothing is left, but the line is released below in
 				// either case.
-				if (this.m_viewXY.m_drawRoundGraphRect.Right < right)
+				if (this.m_viewXY.natrb.Right < right)
 				{
-					right = this.m_viewXY.m_drawRoundGraphRect.Right;
+					right = this.m_viewXY.natrb.Right;
 				}
-				if (left < this.m_viewXY.m_drawRoundGraphRect.Left)
+				if (left < this.m_viewXY.natrb.Left)
 				{
-					left = this.m_viewXY.m_drawRoundGraphRect.Left;
+					left = this.m_viewXY.natrb.Left;
 				}
 				if (left < right)
 				{

@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting {
 			//We must ALWAYS create this mesh, because it is used as STENCIL DATA ALSO.
 			if (lmtke == null) {
 				// Created once and cached in lmtke, then reused in later calls.
-				this.m_rd.MakeRectangle(m_viewXY.m_drawRoundGraphRectInside, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref lmtke);
+				this.m_rd.MakeRectangle(m_viewXY.natrc, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref lmtke);
 			}
 			foreach (ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase intensityGridSeries in listIntensityGridSeries) {
 				if (!intensityGridSeries.m_intensityGridIsTooBig) {

@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting
                 // otherwise.
                 if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                 {
-                    RectangleRD segmentRect = (m_viewXY.Border.m_RenderBehindSeries ? new RectangleRD(axisX.navbq.yxkhn[axisX.navbn].oqoit.X, segmentTop, axisX.navbq.yxkhn[axisX.navbn].oqoit.Width, segmentHeight) : new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, segmentTop, m_viewXY.m_drawRoundGraphRectInside.Width, segmentHeight));
+                    RectangleRD segmentRect = (m_viewXY.Border.m_RenderBehindSeries ? new RectangleRD(axisX.navbq.yxkhn[axisX.navbn].oqoit.X, segmentTop, axisX.navbq.yxkhn[axisX.navbn].oqoit.Width, segmentHeight) : new RectangleRD(m_viewXY.natrc.Left, segmentTop, m_viewXY.natrc.Width, segmentHeight));
                     segmentRect.Intersect(areaRect);
                     clipRect = segmentRect;
                 }
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting
                     // origin.
                     if (0 <= series.m_iPointsResourceId)
                     {
-                        RectangleRD spriteRect = ((areaIndex != 0) ? RectangleRD.Intersect(axisX.navbm, m_viewXY.m_drawRoundGraphRectInside) : RectangleRD.Intersect(axisX.navbl, m_viewXY.m_drawRoundGraphRectInside));
+                        RectangleRD spriteRect = ((areaIndex != 0) ? RectangleRD.Intersect(axisX.navbm, m_viewXY.natrc) : RectangleRD.Intersect(axisX.navbl, m_viewXY.natrc));
                         series.naujc = new PointFloat(spriteRect.X, spriteRect.Y);
                         lmtfh = !m_rd.IsTextureDisposed(series.m_iPointsResourceId);
                         if (m_iRenderEngine == 9)

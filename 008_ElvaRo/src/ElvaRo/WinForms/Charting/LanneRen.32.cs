@@ -834,7 +834,7 @@ namespace ElvaRo.WinForms.Charting
 											}
 										}
 
-										DrawRectFillRotatedBordered(DrawRect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, serie.m_labelStyle.m_dAngle,
+										DrawRectFillRotatedBordered(DrawRect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
 										serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth, serie.m_labelStyle.m_border.m_color1,
 										serie.m_labelStyle.m_border.m_color2, false, false);
 									}
@@ -949,7 +949,7 @@ namespace ElvaRo.WinForms.Charting
 
 						DrawData.Dispose(serieClipArea);
 
-						DrawRectFillRotatedBordered(rect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, serie.m_labelStyle.m_dAngle,
+						DrawRectFillRotatedBordered(rect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
 						serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth,
 						serie.m_labelStyle.m_border.m_color1, serie.m_labelStyle.m_border.m_color2,
 							AreaClipHolder, false);

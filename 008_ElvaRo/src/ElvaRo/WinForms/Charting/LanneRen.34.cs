@@ -579,10 +579,10 @@ namespace ElvaRo.WinForms.Charting
 		{
 			float lowCoord = series.naues;
 			float highCoord = series.nauer;
-			int left = (int)m_viewXY.m_drawRoundGraphRect.Left;
-			int top = (int)m_viewXY.m_drawRoundGraphRect.Top;
-			int right = (int)m_viewXY.m_drawRoundGraphRect.Right;
-			int bottom = (int)m_viewXY.m_drawRoundGraphRect.Bottom;
+			int left = (int)m_viewXY.natrb.Left;
+			int top = (int)m_viewXY.natrb.Top;
+			int right = (int)m_viewXY.natrb.Right;
+			int bottom = (int)m_viewXY.natrb.Bottom;
 			ColorRD highlightColor = series.m_colorSimpleHighlight;
 			bool highlighted = series.IsHighlighted();
 			if (highlighted)
@@ -614,16 +614,16 @@ namespace ElvaRo.WinForms.Charting
 				// reversed, or reversed was requested. When both or neither hold, the normal fill
 				// is used.
 				if (Convert.ToBoolean(Convert.ToInt32(series.natkq.m_bReversed) ^ Convert.ToInt32(reversed)))
-					ibivn(fillRect, series.m_fillReverse, false, m_viewXY.m_drawRoundGraphRectInside, false, false);
+					ibivn(fillRect, series.m_fillReverse, false, m_viewXY.natrc, false, false);
 				else
-					ibivn(fillRect, series.m_fill, false, m_viewXY.m_drawRoundGraphRectInside, false, false);
+					ibivn(fillRect, series.m_fill, false, m_viewXY.natrc, false, false);
 				if (highlighted)
 				{
 					Fill highlightFill = new Fill((IChartNode)null);
 					highlightFill.m_color = highlightColor;
 					highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 					highlightFill.m_enumGradientFillType = GradientFill.Solid;
-					ibivn(m_viewXY.m_drawRoundGraphRect, highlightFill, false, RectangleRD.Empty, false, false);
+					ibivn(m_viewXY.natrb, highlightFill, false, RectangleRD.Empty, false, false);
 					highlightFill.Dispose();
 				}
 
@@ -645,9 +645,9 @@ namespace ElvaRo.WinForms.Charting
 			{
 				RectangleRD fillRect = new RectangleRD(left, top, right - left, bottom - top);
 				if (Convert.ToBoolean(Convert.ToInt32(series.natkq.m_bReversed) ^ Convert.ToInt32(reversed)))
-					ibivn(fillRect, series.m_fillReverse, false, m_viewXY.m_drawRoundGraphRectInside, false, false);
+					ibivn(fillRect, series.m_fillReverse, false, m_viewXY.natrc, false, false);
 				else
-					ibivn(fillRect, series.m_fill, false, m_viewXY.m_drawRoundGraphRectInside, false, false);
+					ibivn(fillRect, series.m_fill, false, m_viewXY.natrc, false, false);
 			}
 
 			if (highlighted)
@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
 				highlightFill.m_color = highlightColor;
 				highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 				highlightFill.m_enumGradientFillType = GradientFill.Solid;
-				ibivn(m_viewXY.m_drawRoundGraphRect, highlightFill, false, m_viewXY.m_drawRoundGraphRectInside, false, false);
+				ibivn(m_viewXY.natrb, highlightFill, false, m_viewXY.natrc, false, false);
 				highlightFill.Dispose();
 			}
 		}

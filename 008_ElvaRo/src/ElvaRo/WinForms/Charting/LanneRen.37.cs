@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting
 						// this block must restore savedClip, including the continue after the
 						// loops.
 						var savedClip = this.lmtlq.dyckz();
-						this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRect);
+						this.lmtlq.dycla(this.m_viewXY.natrb);
 
 						var nearestFound = false;
 						double nearestValue = 0.0;
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting
 					if (cursor.m_bFullHeight == false)
 					{
 						cursorTop = this.m_viewXY.m_iMarginTop;
-						cursorHeight = (int)this.m_viewXY.m_drawRoundGraphRect.Height;
+						cursorHeight = (int)this.m_viewXY.natrb.Height;
 					}
 
 					// Example: a coordinate of 100.3 with width 3 gives RoundToInt(99.3) = 99, so
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting
 						if (cursor.m_enumStyle == CursorStyle.PointTracking)
 						{
 							var pointClip = this.lmtlq.dyckz();
-							this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRect);
+							this.lmtlq.dycla(this.m_viewXY.natrb);
 
 							// The cursor's own point style is lightened for drawing and must be
 							// restored afterwards. The border is forced to Gray while highlighted.
@@ -431,7 +431,7 @@ namespace ElvaRo.WinForms.Charting
 						if (cursor.m_enumStyle == CursorStyle.PointTracking)
 						{
 							var pointClip = this.lmtlq.dyckz();
-							this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRect);
+							this.lmtlq.dycla(this.m_viewXY.natrb);
 							
 							foreach (var trackPoint in trackPoints)
 							{
@@ -495,7 +495,7 @@ namespace ElvaRo.WinForms.Charting
 			var graphClippedLabels = new System.Collections.Generic.List<BatchTextDrawItem>();
 			var savedClip = this.lmtlq.dyckz();
 			// graphClip is built from natrc and the clip current on entry.
-			var graphClip = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(this.m_viewXY.m_drawRoundGraphRectInside, savedClip);
+			var graphClip = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(this.m_viewXY.natrc, savedClip);
 
 			///
 			/// Event markers

@@ -272,14 +272,14 @@ namespace ElvaRo.WinForms.Charting
                                     fillBody.m_colorGradient = rgndCoordinates[ tick ].CloseAboveOpen ? originalBrushUp : originalBrushDown;
                                     if ( neSeries.m_style == StockStyle.CandleStick )
                                     {
-										DrawRectFillRotatedBorderedGDI(pc.Range, pfBody, fillBody, false, m_viewXY.m_drawRoundGraphRectInside, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
+										DrawRectFillRotatedBorderedGDI(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     else
                                     {
                                         // The optimized candlestick draws its body with a fixed
                                         // border style and zero width, whatever the series border
                                         // settings are.
-                                        DrawRectFillRotatedBorderedGDI(pc.Range, pfBody, fillBody, false, m_viewXY.m_drawRoundGraphRectInside, 0d, BorderType.bvpmd, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
+                                        DrawRectFillRotatedBorderedGDI(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, BorderType.bvpmd, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     fillBody.m_color = fillBodyColor;
                                     fillBody.m_colorGradient = fillBodyBrushColor;
@@ -399,7 +399,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     // The segment band spans the full view width horizontally; it
                                     // is then cut to the current clip so it never grows larger.
-                                    segmentArea = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.m_drawRoundGraphRectInside.Left, maSegmentTop, this.m_viewXY.m_drawRoundGraphRectInside.Width, maSegmentHeight );
+                                    segmentArea = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.natrc.Left, maSegmentTop, this.m_viewXY.natrc.Width, maSegmentHeight );
                                     segmentArea.Intersect( secondaryClipArea );
                                     secondaryClipArea = segmentArea;
                                 }
@@ -845,7 +845,7 @@ namespace ElvaRo.WinForms.Charting
                                         // width.
                                         if ( !m_viewXY.Border.m_RenderBehindSeries )
                                         {
-                                            eqclipShell = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.m_drawRoundGraphRectInside.Left, maSegmentTop, this.m_viewXY.m_drawRoundGraphRectInside.Width, maSegmentHeight );
+                                            eqclipShell = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.natrc.Left, maSegmentTop, this.m_viewXY.natrc.Width, maSegmentHeight );
                                         }
                                         else
                                         {

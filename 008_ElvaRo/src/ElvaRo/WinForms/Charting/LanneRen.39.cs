@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (eventMarkers.Count > 0)
             {
-                RectangleRD graphRect = this.m_viewXY.m_drawRoundGraphRectInside;
+                RectangleRD graphRect = this.m_viewXY.natrc;
                 int yind = this.ibitf();
                 float graphLeft = (float)this.lmtkp;
                 float graphRight = (float)(this.lmtct - this.lmtkr);
@@ -668,10 +668,10 @@ namespace ElvaRo.WinForms.Charting
         {
             float graphSegmentTop = (float)(series.naues);
             float graphSegmentHeight = (float)(series.nauer);
-            int left = (int)this.m_viewXY.m_drawRoundGraphRect.Left;
-            int top = (int)this.m_viewXY.m_drawRoundGraphRect.Top;
-            int right = (int)this.m_viewXY.m_drawRoundGraphRect.Right;
-            int bottom = (int)this.m_viewXY.m_drawRoundGraphRect.Bottom;
+            int left = (int)this.m_viewXY.natrb.Left;
+            int top = (int)this.m_viewXY.natrb.Top;
+            int right = (int)this.m_viewXY.natrb.Right;
+            int bottom = (int)this.m_viewXY.natrb.Bottom;
             // The color stays naudu unless the series is blinking, in which case lmtbz is used and
             // lmtcq is incremented.
             ColorRD highlightColor = series.m_colorSimpleHighlight;
@@ -713,7 +713,7 @@ namespace ElvaRo.WinForms.Charting
                     fill.m_enumGradientFillType = GradientFill.Solid;
                     // When highlighted, the whole natrb area is covered with a solid highlight
                     // fill after the band.
-                    this.ibivn(this.m_viewXY.m_drawRoundGraphRect, fill, false, default(RectangleRD), false, true);
+                    this.ibivn(this.m_viewXY.natrb, fill, false, default(RectangleRD), false, true);
                     fill.Dispose();
                 }
                 // The outer rectangles overlap the band edges by half a pixel and run one pixel

@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
 
             RectangleRD retVal = clipArea;
             if (dely_annotation.m_bLimitInsideGraphMargins) {
-                retVal = RectangleRD.Intersect(retVal, m_viewXY.m_drawRoundGraphRectInside);
+                retVal = RectangleRD.Intersect(retVal, m_viewXY.natrc);
             }
 
             return retVal;
@@ -969,7 +969,7 @@ namespace ElvaRo.WinForms.Charting
                         dghy_gapViewsegId,
                         dgic_depthId,
                         m_viewXY.m_iMarginTop,
-                        m_viewXY.m_drawRoundGraphRect.Height,
+                        m_viewXY.natrb.Height,
                         0,
                         dgjw_minY,
                         dgkq_maxY,
@@ -996,19 +996,19 @@ namespace ElvaRo.WinForms.Charting
             BarRD delq_bar,
             ScaleBreak delr_sb)
         {
-            float margTop = m_viewXY.m_drawRoundGraphRect.Y;
-            float margBottom = m_viewXY.m_drawRoundGraphRect.Bottom;        
+            float margTop = m_viewXY.natrb.Y;
+            float margBottom = m_viewXY.natrb.Bottom;        
             float barLeft = 0;
             float barRight = 0;            
             float barWidth = (float)delr_sb.m_dGap;
             if (delq_bar == null) {
                 if (delp_axis.m_bReversed) {
-					barRight = m_viewXY.m_drawRoundGraphRect.Right - 1f;
+					barRight = m_viewXY.natrb.Right - 1f;
                     barWidth = (float)(barRight - delp_axis.xqrne(delr_sb.m_dEnd, false, null));
                     barLeft = barRight - barWidth;                    
                 }
                 else {
-                    barLeft = m_viewXY.m_drawRoundGraphRect.X;
+                    barLeft = m_viewXY.natrb.X;
                     barWidth = (float)(delp_axis.xqrne(delr_sb.m_dEnd, false, null) - barLeft);
                     barRight = barLeft + barWidth;
                 }
@@ -1030,8 +1030,8 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD rect = new RectangleRD();
                 rect.X = barLeft;
                 rect.Width = barWidth;
-                rect.Y = m_viewXY.m_drawRoundGraphRect.Y;
-                rect.Height = m_viewXY.m_drawRoundGraphRect.Height - 1f;
+                rect.Y = m_viewXY.natrb.Y;
+                rect.Height = m_viewXY.natrb.Height - 1f;
                 // Zero or negative widths are not filled.
                 if (rect.Width > 0) {                    
                     ibivn(
@@ -1079,8 +1079,8 @@ namespace ElvaRo.WinForms.Charting
                     false);
                 // The gap is clamped to the graph area before clipping. If it ends up empty, the
                 // path is only disposed. The caller's clip rectangle is restored after drawing.
-                if (m_viewXY.m_drawRoundGraphRect.Right < barRight) barRight = m_viewXY.m_drawRoundGraphRect.Right;
-                if (barLeft < m_viewXY.m_drawRoundGraphRect.Left) barLeft = m_viewXY.m_drawRoundGraphRect.Left;
+                if (m_viewXY.natrb.Right < barRight) barRight = m_viewXY.natrb.Right;
+                if (barLeft < m_viewXY.natrb.Left) barLeft = m_viewXY.natrb.Left;
                 if (barLeft < barRight) {
                     RectangleRD rr = lmtlq.ClipRegion_GetClipRectangle();
                     lmtlq.ClipRegion_SetClipRectangle(new RectangleRD(barLeft, margTop, barRight - barLeft, margBottom - margTop - 1));

@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting
                 // Save the current clip before narrowing it to the graph area. The restore at the
                 // end of the method depends on this value.
                 rdOrigClip = lmtlq.dyckz();
-                lmtlq.dycla(m_viewXY.m_drawRoundGraphRect);
+                lmtlq.dycla(m_viewXY.natrb);
             }
 
             PointFloat AnchorPoint = new PointFloat((float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY);
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting
                                                   (float)(label.m_pnLocation.m_dY - LabelHeight / 2.0),
                                                   LabelWidth, LabelHeight);
 
-            DrawRectFillRotatedBorderedGDI(rdLabel, AnchorPoint, label.m_fill, label.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside, label.m_dAngle,
+            DrawRectFillRotatedBorderedGDI(rdLabel, AnchorPoint, label.m_fill, label.m_bLimitInsideGraphMargins, m_viewXY.natrc, label.m_dAngle,
                      label.m_border.m_style.PixAlign(), (float)label.m_border.m_dWidth, label.m_border.m_pnColor, label.m_border.m_pnColorHighlight);
 
             //Rotation 
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting
             ColorRD colorRd = new ColorRD(0, 0, 0, 0);
             m_rd.ClearBitmap(colorRd, 0);
 
-            m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+            m_rd.SetClipRect(m_viewXY.natrc);
             // Drop cached draw data so each series rebuilds it for the new target bitmap.
             foreach (Charting.SeriesXY.IntensitySeriesBase _intSeries in _intensitySeriesListOfAxisX)
                 _intSeries.FreeDrawData(false);
@@ -533,8 +533,8 @@ namespace ElvaRo.WinForms.Charting
                 // Graph geometry is computed once at load time, before the active view is set.
                 if (m_viewXY != null)
                 {
-                    m_viewXY.m_drawRoundGraphRect = m_viewXY.kdayu();
-                    m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+                    m_viewXY.natrb = m_viewXY.kdayu();
+                    m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
                 }
 
                 // Errors during setup are ignored, so the control is always marked as loaded.

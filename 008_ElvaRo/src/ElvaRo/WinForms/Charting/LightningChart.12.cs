@@ -603,12 +603,12 @@ namespace ElvaRo.WinForms.Charting
         {
             if (m_viewXY != null)
             {
-                ElvaRo.RenderingDefinitions.RectangleRD rect = m_viewXY.m_drawRoundGraphRect;
+                ElvaRo.RenderingDefinitions.RectangleRD rect = m_viewXY.natrb;
                 Fill chartFill = m_viewXY.m_fillGraph;
                 // The graph fill is clipped to natrc.
                 if ((chartFill != null) && (chartFill.m_enumStyle != RectFillStyle.None))
                 {
-                    ibivn(rect, chartFill, true, m_viewXY.m_drawRoundGraphRectInside, false);
+                    ibivn(rect, chartFill, true, m_viewXY.natrc, false);
                 }
             }
         }
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         //save clipping area
                         clipSubTaskPrev = lmtlq.dyckz();
-                        lmtlq.dycla(m_viewXY.m_drawRoundGraphRectInside);
+                        lmtlq.dycla(m_viewXY.natrc);
                     }
 
                     ElvaRo.RenderingDefinitions.PointFloat bitmapDrawLocation = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);

@@ -761,12 +761,12 @@ namespace ElvaRo.WinForms.Charting
                                     if (side == 0)
                                     {
                                         //left
-                                        area = RectangleRD.Intersect(xAxis.navbl, this.m_viewXY.m_drawRoundGraphRectInside);
+                                        area = RectangleRD.Intersect(xAxis.navbl, this.m_viewXY.natrc);
                                     }
                                     else
                                     {
                                         //bottom
-                                        area = RectangleRD.Intersect(xAxis.navbm, this.m_viewXY.m_drawRoundGraphRectInside);
+                                        area = RectangleRD.Intersect(xAxis.navbm, this.m_viewXY.natrc);
                                     }
                                     // The area is grown by one pixel in each direction so points
                                     // on the far edge fall inside the bitmap.

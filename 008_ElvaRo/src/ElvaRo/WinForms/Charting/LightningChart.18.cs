@@ -669,14 +669,14 @@ public sealed partial class LightningChart : UserControl
 				}
 				// X-bound bands are clipped to clipRect, and Y-bound bands to the whole graph area
 				// natrc.
-				RectangleRD bounds = ((band.m_enumBinding == AxisBinding.XAxis) ? clipRect : m_viewXY.m_drawRoundGraphRectInside);
+				RectangleRD bounds = ((band.m_enumBinding == AxisBinding.XAxis) ? clipRect : m_viewXY.natrc);
 				RectangleRD drawBounds;
 				if (axisY != null && band.m_bLimitYToStackSegment)
 				{
 					axisY.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
 					if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 					{
-						RectangleRD segmentBounds = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, segmentTop, m_viewXY.m_drawRoundGraphRectInside.Width, segmentHeight);
+						RectangleRD segmentBounds = new RectangleRD(m_viewXY.natrc.Left, segmentTop, m_viewXY.natrc.Width, segmentHeight);
 						segmentBounds.Intersect(bounds);
 						drawBounds = segmentBounds;
 					}

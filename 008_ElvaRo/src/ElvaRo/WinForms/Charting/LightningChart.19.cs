@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting
 			List<BatchTextDrawItem> fastItems = new List<BatchTextDrawItem>(9);
 
 			RectangleRD originalVP = m_rd.GetClipRect();
-			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(m_viewXY.m_drawRoundGraphRectInside, originalVP);
+			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(m_viewXY.natrc, originalVP);
 
 			if (m_viewXY.m_listChartEventMarkers != null)
 			{

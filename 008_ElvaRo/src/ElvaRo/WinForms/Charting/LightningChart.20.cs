@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting
                         // Tracking graphics are clipped to the plot rectangle. The previous render
                         // range is restored at the end of this block, except when the continue
                         // further down skips that restore.
-                        m_rd.ApplyClipRect(m_viewXY.m_drawRoundGraphRect);
+                        m_rd.ApplyClipRect(m_viewXY.natrb);
 
                         bool pointFound = false;
                         double minDist = 0;
@@ -901,7 +901,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!cursor.m_bFullHeight)
                     {
                         top = m_viewXY.m_iMarginTop;
-                        btom = (int)m_viewXY.m_drawRoundGraphRect.Height;
+                        btom = (int)m_viewXY.natrb.Height;
                     }
                     // Positions the rectangle so the line's centre falls on tmPosx, rounded to a
                     // whole pixel.
@@ -942,7 +942,7 @@ namespace ElvaRo.WinForms.Charting
                         if (cursor.m_enumStyle == CursorStyle.PointTracking)
                         {
                             RectangleRD recArea = m_rd.GetRenderRange();
-                            m_rd.ApplyClipRect(m_viewXY.m_drawRoundGraphRect);
+                            m_rd.ApplyClipRect(m_viewXY.natrb);
 
                             ColorRD org = cursor.m_pointStyle.m_color1;
                             ColorRD orgIn = cursor.m_pointStyle.m_color2;
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WinForms.Charting
                         if (cursor.m_enumStyle == CursorStyle.PointTracking)
                         {
                             RectangleRD recArea = m_rd.GetRenderRange();
-                            m_rd.ApplyClipRect(m_viewXY.m_drawRoundGraphRect);
+                            m_rd.ApplyClipRect(m_viewXY.natrb);
 
                             bool tmAntialias = m_rd.IsAntialiasingApplied();
                             if (tmAntialias != cursor.m_pointStyle.m_bAntialiasing)

@@ -89,12 +89,12 @@ namespace ElvaRo.WinForms.Charting
             bool bContinue = map.m_mapType != Maps.MapType.Off && map.naupq != null;
             if (bContinue)
             {
-                this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRectInside);
+                this.lmtlq.dycla(this.m_viewXY.natrc);
                 // Map layers below m_iRenderIntensitySeriesBeforeLayerIndex are drawn before the X
                 // axes' contents, and the rest after them. An index of 0 puts every layer after
                 // the axes.
                 this.ibizw(map, 0, iSerieseBeforeLayerIndex - 1);
-                this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRectInside);
+                this.lmtlq.dycla(this.m_viewXY.natrc);
                 // ibiuu runs again below with the flag set. These two values are saved first and
                 // written back afterwards, and natrb and natqy are then rebuilt from the restored
                 // values.
@@ -102,8 +102,8 @@ namespace ElvaRo.WinForms.Charting
 
               this.lmtcu = this.lmtct;
                 this.lmtcv = this.lmtcs;
-              this.m_viewXY.m_drawRoundGraphRect = this.m_viewXY.kdayu();
-              this.m_viewXY.m_drawRoundGsdi = this.m_viewXY.GetGraphSegmentInfo();
+              this.m_viewXY.natrb = this.m_viewXY.kdayu();
+              this.m_viewXY.natqy = this.m_viewXY.GetGraphSegmentInfo();
 
               this.lmtjv = true;
               this.UpdateMapData();
@@ -111,8 +111,8 @@ namespace ElvaRo.WinForms.Charting
               this.lmtcs = jpre;
               this.lmtcu = this.lmtct;
               this.lmtcv = this.lmtcs;
-              this.m_viewXY.m_drawRoundGraphRect = this.m_viewXY.kdayu();
-              this.m_viewXY.m_drawRoundGsdi = this.m_viewXY.GetGraphSegmentInfo();
+              this.m_viewXY.natrb = this.m_viewXY.kdayu();
+              this.m_viewXY.natqy = this.m_viewXY.GetGraphSegmentInfo();
             }
             if (this.m_viewXY.m_listXAxes != null)
             {
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         if (iidx == 1)
                         {
-                            xaxis.navbl = m_viewXY.m_drawRoundGraphRectInside;
+                            xaxis.navbl = m_viewXY.natrc;
                             this.lmtlq.dycla(xaxis.navbl);
                             ibjbw(xaxis, xaxis.m_dMinimum, xaxis.m_dMaximum, 0, xaxis.m_dMinimum, iidx, renderOption);
                             this.lmtlq.dycla(this.lmtlu);
@@ -144,8 +144,8 @@ namespace ElvaRo.WinForms.Charting
                             // and scroll position 95 give d0 = 95 - 100 + 10 = 5.
                             double d0 = xaxis.m_dScrollPos - w + dExtraSweeping;
                             xaxis.navbl.X = MathRoutines.RoundToInt(xaxis.ValueToCoord(d0, true));
-                            xaxis.navbl.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
-                            xaxis.navbl.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+                            xaxis.navbl.Y = m_viewXY.natrc.Y;
+                            xaxis.navbl.Height = m_viewXY.natrc.Height;
 
                             // The area runs from d0 to the right edge of the plot, less the right
                             // margin and one pixel. A width of zero or less skips drawing this
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting
                                 this.lmtlq.dycla(this.lmtlu);
                             }
 
-                            RectangleRD svalue = m_viewXY.m_drawRoundGraphRectInside;
+                            RectangleRD svalue = m_viewXY.natrc;
                             xaxis.navbm.X = svalue.X;
                             xaxis.navbm.Y = svalue.Y;
                             xaxis.navbm.Height = svalue.Height;
@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        xaxis.navbl = m_viewXY.m_drawRoundGraphRectInside;
+                        xaxis.navbl = m_viewXY.natrc;
                         this.lmtlq.dycla(xaxis.navbl);
                         ibjbw(xaxis, xaxis.m_dMinimum, xaxis.m_dMaximum, 0, xaxis.m_dMinimum, 1, renderOption);
                         this.lmtlq.dycla(this.lmtlu);
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting
             // clipping.
             if (bContinue)
             {
-                this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRectInside);
+                this.lmtlq.dycla(this.m_viewXY.natrc);
                 this.lmtjv = true;
                 this.UpdateMapData();
                 this.ibizw(map, iSerieseBeforeLayerIndex, map.naupq.Length - 1);
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting
                     // Labels are clipped to the plot area. The caller's clipping is restored
                     // afterwards.
                     ElvaRo.RenderingDefinitions.RectangleRD oldClipping = this.lmtlq.dyckz();
-                    this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRectInside);
+                    this.lmtlq.dycla(this.m_viewXY.natrc);
 
                     this.m_viewXY.m_autoLabelLocator.wueve();
 

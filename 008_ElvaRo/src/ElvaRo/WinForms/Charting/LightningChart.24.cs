@@ -553,10 +553,10 @@ namespace ElvaRo.WinForms.Charting
 			lineStyle.m_enumAntiAliasing = LineAntialias.None;
 			lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 			float halfWidth = (float)this.m_viewXY.m_tbMarginBorder.m_iWidth * 0.5f;
-			float left = this.m_viewXY.m_drawRoundGraphRect.Left;
-			float right = this.m_viewXY.m_drawRoundGraphRect.Right;
-			float top = this.m_viewXY.m_drawRoundGraphRect.Top;
-			float bottom = this.m_viewXY.m_drawRoundGraphRect.Bottom;
+			float left = this.m_viewXY.natrb.Left;
+			float right = this.m_viewXY.natrb.Right;
+			float top = this.m_viewXY.natrb.Top;
+			float bottom = this.m_viewXY.natrb.Bottom;
 			float innerLeft = left + halfWidth;
 			float innerRight = right - halfWidth;
 			float innerTop = top + halfWidth;
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		private void FillGraphBackground()
 		{
-			this.ibivn(new ElvaRo.RenderingDefinitions.RectangleRD(this.m_viewXY.m_drawRoundGraphRect.X, this.m_viewXY.m_drawRoundGraphRect.Y, this.m_viewXY.m_drawRoundGraphRect.Width, this.m_viewXY.m_drawRoundGraphRect.Height), this.m_viewXY.m_fillGraph, false, default(ElvaRo.RenderingDefinitions.RectangleRD), false, true);
+			this.ibivn(new ElvaRo.RenderingDefinitions.RectangleRD(this.m_viewXY.natrb.X, this.m_viewXY.natrb.Y, this.m_viewXY.natrb.Width, this.m_viewXY.natrb.Height), this.m_viewXY.m_fillGraph, false, default(ElvaRo.RenderingDefinitions.RectangleRD), false, true);
 		}
 		private void FillChartBackground()
 		{
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting
 				// The fill starts one pixel outside the control to cover its edges. A 300 x 200
 				// chart gives (-1,-1,301,201).
 				ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(-1f, -1f, (float)((int)(chartRect.Width + 1f)), (float)((int)(chartRect.Height + 1f)));
-				ElvaRo.RenderingDefinitions.RectangleRD savedRect = new ElvaRo.RenderingDefinitions.RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, this.m_viewXY.m_drawRoundGraphRectInside.Y, this.m_viewXY.m_drawRoundGraphRectInside.Width, this.m_viewXY.m_drawRoundGraphRectInside.Height);
+				ElvaRo.RenderingDefinitions.RectangleRD savedRect = new ElvaRo.RenderingDefinitions.RectangleRD(this.m_viewXY.natrc.X, this.m_viewXY.natrc.Y, this.m_viewXY.natrc.Width, this.m_viewXY.natrc.Height);
 				// In this mode lmtdn is filled without the current transform, and the transform is
 				// put back afterwards.
 				if (this.lmtcg == global::ElvaRo.Common.InternalEnums.Destination.Print)
@@ -617,7 +617,7 @@ namespace ElvaRo.WinForms.Charting
 					this.ibivn(fillRect, this.m_fillBackground, false, default(ElvaRo.RenderingDefinitions.RectangleRD), false, true);
 				}
 				// natrc is restored so the fill leaves it as it was.
-				this.m_viewXY.m_drawRoundGraphRectInside = savedRect;
+				this.m_viewXY.natrc = savedRect;
 			}
 		}
 		private void FillRectangleGradient(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.RenderingDefinitions.PointFloat origin, double angle, Fill fill, bool rotate)

@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = view as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY; 
 			// ViewXY views use natrc as the message area, and other views use natoh.
-			RectangleRD rect = viewXY != null ? viewXY.m_drawRoundGraphRectInside : view.natoh; 
+			RectangleRD rect = viewXY != null ? viewXY.natrc : view.natoh; 
 			RectangleRD rt = m_rd.GetClipRect();
 			try
 			{

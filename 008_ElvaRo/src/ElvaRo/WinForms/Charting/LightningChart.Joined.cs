@@ -1018,7 +1018,7 @@ namespace ElvaRo.WinForms.Charting
             // call still runs any side effect it has in the renderer.
             m_rd.EnableAntiAlias(true);
             m_rd.EnableAntiAlias(false);
-            ibiwl(axisX, pageIndex, pageCount, m_viewXY.m_iMarginTop, m_viewXY.m_drawRoundGraphRect.Height,
+            ibiwl(axisX, pageIndex, pageCount, m_viewXY.m_iMarginTop, m_viewXY.natrb.Height,
                 axisIndex, xAxisMin, xAxisMax, false, false, applyStencilMinor, drawLines,
                 false, ref batchListLabels, ref batchListGuideText, ref batchListScaleBreakText, axisRange);
 
@@ -1079,7 +1079,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Clamp);
                 m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Clamp);
 
-                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+                m_rd.SetClipRect(m_viewXY.natrc);
 
                 int handle = m_rd.LoadEffect(EffectFlags.BlurEffect, null);
 
@@ -1135,7 +1135,7 @@ namespace ElvaRo.WinForms.Charting
 
 		        if(nSweepingPages == 1)
 		        {
-			        axisX.navbl = m_viewXY.m_drawRoundGraphRectInside;
+			        axisX.navbl = m_viewXY.natrc;
 
 			        if(m_viewXY.m_tbMarginBorder.RenderBehindSeriesEnabled())
 			        {
@@ -1148,10 +1148,10 @@ namespace ElvaRo.WinForms.Charting
 			        int nsp = 0;
 
 			        int nXSegActive = axisX.m_iGridSegmentIndex;
-			        if(0 <= nXSegActive && nXSegActive < m_viewXY.m_drawRoundGsdi.SegmentCount)
+			        if(0 <= nXSegActive && nXSegActive < m_viewXY.natqy.SegmentCount)
 			        {
-				        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[nXSegActive],
-                            axisX.navbl.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[nXSegActive] - m_viewXY.m_drawRoundGsdi.SegmentTops[nXSegActive]);
+				        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[nXSegActive],
+                            axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[nXSegActive] - m_viewXY.natqy.SegmentTops[nXSegActive]);
                         m_rd.SetClipRect(rect);
 			        }
 			        else
@@ -1168,8 +1168,8 @@ namespace ElvaRo.WinForms.Charting
 			        double pos = axisX.m_dScrollPos - axisintervallength + intervalgap;
 
 			        axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(pos, false));
-			        axisX.navbl.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
-			        axisX.navbl.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+			        axisX.navbl.Y = m_viewXY.natrc.Y;
+			        axisX.navbl.Height = m_viewXY.natrc.Height;
 			        // The width runs to the right edge of the client area, less the right margin
 			        // and one pixel, so page 0 never extends past the client area.
 			        axisX.navbl.Width  = lmtct - m_viewXY.m_iMarginRight - axisX.navbl.X - 1; //Don't ever go out of client area
@@ -1179,14 +1179,14 @@ namespace ElvaRo.WinForms.Charting
 			        // graph's left edge and ends one pixel before the coordinate of pos.
 			        if(axisX.m_bReversed)
 			        {
-				        float X = m_viewXY.m_drawRoundGraphRectInside.X;
+				        float X = m_viewXY.natrc.X;
 				        axisX.navbl.X = X;
 				        float right = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(pos, false)) - 1;
 				        axisX.navbl.Width = right - X;
 			        }
 
-			        axisX.navbl.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
-			        axisX.navbl.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+			        axisX.navbl.Y = m_viewXY.natrc.Y;
+			        axisX.navbl.Height = m_viewXY.natrc.Height;
 
 			        if(m_viewXY.m_tbMarginBorder.RenderBehindSeriesEnabled())
 			        {
@@ -1195,7 +1195,7 @@ namespace ElvaRo.WinForms.Charting
 				        axisX.navbl.Width += 1;
 			        }
 
-			        RectangleRD graphRectInside = m_viewXY.m_drawRoundGraphRectInside;
+			        RectangleRD graphRectInside = m_viewXY.natrc;
 			        
 			        // The gap in pixels comes from the client width between the margins. For
 			        // example, a client width of 1000, margins of 60 and 40, and a 10% gap give
@@ -1252,10 +1252,10 @@ namespace ElvaRo.WinForms.Charting
 			        }
 
 			        int nXSegActive = axisX.m_iGridSegmentIndex;
-			        if(0 <= nXSegActive && nXSegActive < m_viewXY.m_drawRoundGsdi.SegmentCount)
+			        if(0 <= nXSegActive && nXSegActive < m_viewXY.natqy.SegmentCount)
 			        {
-				        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[nXSegActive],
-                            axisX.navbl.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[nXSegActive] - m_viewXY.m_drawRoundGsdi.SegmentTops[nXSegActive]);
+				        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[nXSegActive],
+                            axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[nXSegActive] - m_viewXY.natqy.SegmentTops[nXSegActive]);
 				        m_rd.SetClipRect(rect);
 			        }
 			        else
@@ -1288,10 +1288,10 @@ namespace ElvaRo.WinForms.Charting
 			        m_rd.SetClipRect(RectangleRD.Empty);
 
 			        int nSeg2 = axisX.m_iGridSegmentIndex;
-			        if(0 <= nSeg2 && nSeg2 < m_viewXY.m_drawRoundGsdi.SegmentCount)
+			        if(0 <= nSeg2 && nSeg2 < m_viewXY.natqy.SegmentCount)
 			        {
-				        RectangleRD rect = new RectangleRD(axisX.navbm.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[nSeg2],
-                            axisX.navbm.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[nSeg2] - m_viewXY.m_drawRoundGsdi.SegmentTops[nSeg2]);
+				        RectangleRD rect = new RectangleRD(axisX.navbm.Left, m_viewXY.natqy.SegmentTops[nSeg2],
+                            axisX.navbm.Width, m_viewXY.natqy.SegmentBottoms[nSeg2] - m_viewXY.natqy.SegmentTops[nSeg2]);
 				        m_rd.SetClipRect(rect);
 			        }
 			        else if(0 < axisX.navbm.Width)
@@ -1324,10 +1324,10 @@ namespace ElvaRo.WinForms.Charting
 		        int nSegInd = axisX.m_iGridSegmentIndex;
 		        // With a valid grid segment index, the clip is narrowed vertically to that
 		        // segment's top and bottom while keeping the page's horizontal extent.
-		        if(0 <= nSegInd && nSegInd < m_viewXY.m_drawRoundGsdi.SegmentCount)
+		        if(0 <= nSegInd && nSegInd < m_viewXY.natqy.SegmentCount)
 		        {
-			        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[nSegInd],
-                        axisX.navbl.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[nSegInd] - m_viewXY.m_drawRoundGsdi.SegmentTops[nSegInd]);
+			        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[nSegInd],
+                        axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[nSegInd] - m_viewXY.natqy.SegmentTops[nSegInd]);
 			        m_rd.SetClipRect(rect);
 		        }
 		        else
@@ -3179,14 +3179,14 @@ namespace ElvaRo.WinForms.Charting
 									// The clip rectangle spans the graph width and only this axis'
 									// segment. It is used only for titles limited to the stack
 									// segment.
-									RectangleRD clipRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num3, this.m_viewXY.m_drawRoundGraphRectInside.Width, num4);
+									RectangleRD clipRect = new RectangleRD(this.m_viewXY.natrc.X, num3, this.m_viewXY.natrc.Width, num4);
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
 										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									else
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{
@@ -3375,7 +3375,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							seriesBaseXY2.m_axisY.GetGraphSegmentTopAndHeight(out num7, out num8);
 						}
-						this.m_rd.SetClipRect(new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num7, this.m_viewXY.m_drawRoundGraphRectInside.Width, num8));
+						this.m_rd.SetClipRect(new RectangleRD(this.m_viewXY.natrc.X, num7, this.m_viewXY.natrc.Width, num8));
 						this.m_rd.DrawRotatedString(batchTextDrawItem2);
 					}
 				}
@@ -3387,7 +3387,7 @@ namespace ElvaRo.WinForms.Charting
 				// The previous clip rectangle is saved and restored around this batch, so later
 				// drawing is not limited to the graph area.
 				RectangleRD clipRect2 = this.m_rd.GetClipRect();
-				this.m_rd.SetClipRect(this.m_viewXY.m_drawRoundGraphRectInside);
+				this.m_rd.SetClipRect(this.m_viewXY.natrc);
 				this.m_rd.DrawRotatedStringBatch(lbtitemsClipped, false);
 				this.m_rd.SetClipRect(clipRect2);
 				lbtitemsClipped.DisposeAllAndClear<BatchTextDrawItem>();
@@ -3467,7 +3467,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (drawMap)
             {
-                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+                m_rd.SetClipRect(m_viewXY.natrc);
 
                 // When exactly one axis is reversed the mirrored triangles change winding, so
                 // culling is switched off or they would disappear; with both or neither reversed
@@ -3507,7 +3507,7 @@ namespace ElvaRo.WinForms.Charting
                         if (iSweepPages == 1)
                         {
                             //Draw one time only
-                            axisX.navbl = m_viewXY.m_drawRoundGraphRectInside;
+                            axisX.navbl = m_viewXY.natrc;
                             m_rd.SetClipRect(axisX.navbl);
 
                             DrawIntensitySeriesOfAxisX(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, iSweepPages, hasOverlappingScaleBreak);
@@ -3519,8 +3519,8 @@ namespace ElvaRo.WinForms.Charting
                             //Draw twice: here 0 is the left page
                             double dScrollPosLeft = axisX.m_dScrollPos - dRange + dGap;
                             axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(dScrollPosLeft, false, null));
-                            axisX.navbl.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
-                            axisX.navbl.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+                            axisX.navbl.Y = m_viewXY.natrc.Y;
+                            axisX.navbl.Height = m_viewXY.natrc.Height;
                             axisX.navbl.Width = lmtct - m_viewXY.m_iMarginRight - axisX.navbl.X;
 
                             // A width of zero or less means the page is off screen, so it is
@@ -3541,7 +3541,7 @@ namespace ElvaRo.WinForms.Charting
                             }
 
                             //Draw twice: here 1 is the right page
-                            RectangleRD rectangleRD = m_viewXY.m_drawRoundGraphRectInside;
+                            RectangleRD rectangleRD = m_viewXY.natrc;
                             axisX.navbm.X = rectangleRD.X;
                             axisX.navbm.Y = rectangleRD.Y;
                             axisX.navbm.Height = rectangleRD.Height;
@@ -3574,7 +3574,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        axisX.navbl = m_viewXY.m_drawRoundGraphRectInside;
+                        axisX.navbl = m_viewXY.natrc;
                         m_rd.SetClipRect(axisX.navbl);
 
                         DrawIntensitySeriesOfAxisX(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, 1, hasOverlappingScaleBreak);
@@ -3586,7 +3586,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (drawMap)
             {
-                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+                m_rd.SetClipRect(m_viewXY.natrc);
 
                 if (map.m_yAxis.m_bReversed ^ map.m_xAxis.m_bReversed)
                 {
@@ -3685,12 +3685,12 @@ namespace ElvaRo.WinForms.Charting
 
             if (map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers)
             {
-                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
+                m_rd.SetClipRect(m_viewXY.natrb);
                 DrawMapAsCached(map, 0, map.m_aLayers.Length - 1);
             }
             else
             {
-                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+                m_rd.SetClipRect(m_viewXY.natrc);
                 DrawMapAsNonOptimized(map);
             }
 
@@ -3801,8 +3801,8 @@ namespace ElvaRo.WinForms.Charting
                     if (!m_viewXY.Border.m_RenderBehindSeries)
                     {
                         rectClipInter = new RectangleRD(
-                            m_viewXY.m_drawRoundGraphRectInside.Left, fSegmentTop,
-                            m_viewXY.m_drawRoundGraphRectInside.Width, fSegmentHeight);
+                            m_viewXY.natrc.Left, fSegmentTop,
+                            m_viewXY.natrc.Width, fSegmentHeight);
                     }
                     else
                     {
@@ -4432,7 +4432,7 @@ namespace ElvaRo.WinForms.Charting
                 this.m_legendBoxLayoutCalculator.CalculateLegendBoxesLayouts(m_viewXY, lmtgt, this.lmtct, this.lmtcs, 5, this.m_fDPIXCoeff);
 
 
-                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+                m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 
 
                 // A non-negative return is the index of a Y axis with an invalid segment, which
@@ -4445,7 +4445,7 @@ namespace ElvaRo.WinForms.Charting
                 if (m_viewXY.m_axisLayout != null)
                     enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
-                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+                m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
                 CalculateAutomaticMarginsForViewXY(m_iVisibleXAxisCount, lmtlb, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, enumYAxesLayout);
 
                 this.lmtbx = true;
@@ -4490,7 +4490,7 @@ namespace ElvaRo.WinForms.Charting
 
                 m_viewXY.UpdateYAxisTopAndHeight();
 
-                m_viewXY.m_drawRoundGraphRect = m_viewXY.GetMarginsRectNonDPI();
+                m_viewXY.natrb = m_viewXY.GetMarginsRectNonDPI();
 
 
                 // The stencil rectangles are remade every frame, because the graph and client
@@ -4498,7 +4498,7 @@ namespace ElvaRo.WinForms.Charting
                 if (m_ddFillChartStencilGDI != null)
                     m_ddFillChartStencilGDI.Dispose();
 
-                m_ddFillChartStencilGDI = lmtlq.MakeRectangle(m_viewXY.m_drawRoundGraphRect, 0.0, ColorRD.White, ColorRD.White, 0.0);
+                m_ddFillChartStencilGDI = lmtlq.MakeRectangle(m_viewXY.natrb, 0.0, ColorRD.White, ColorRD.White, 0.0);
 
                 if (m_ddFillWholeAreaGDI != null)
                     m_ddFillWholeAreaGDI.Dispose();
@@ -4508,12 +4508,12 @@ namespace ElvaRo.WinForms.Charting
                 // A zero or negative graph area cannot be drawn. The legend can still be drawn,
                 // and the message is shown only when margins are not automatic and the control has
                 // a real size.
-                if (m_viewXY.m_drawRoundGraphRect.Width <= 0.0f || m_viewXY.m_drawRoundGraphRect.Height <= 0.0f)
+                if (m_viewXY.natrb.Width <= 0.0f || m_viewXY.natrb.Height <= 0.0f)
                 {
                     if (this._featureNumbers[8] > 0)
                         DrawLegendBoxViewXYGDI();
 
-                    m_viewXY.m_drawRoundGraphRect = m_viewXY.GetMarginsRectNonDPI();
+                    m_viewXY.natrb = m_viewXY.GetMarginsRectNonDPI();
 
                     if (!m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < lmtct && 1 < lmtcs)
                         ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "The margins rectangle size is negative. Can't render ViewXY. Check margins.", "", false, null);
@@ -4522,14 +4522,14 @@ namespace ElvaRo.WinForms.Charting
                     return;
                 }
 
-                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+                m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
                 m_viewXY.m_iPreviousTimerRoundYAxisCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
                 m_viewXY.m_iPreviousTimerRoundXAxisCount = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
 
-                m_viewXY.m_drawRoundGraphRectInside.X = m_viewXY.m_drawRoundGraphRect.X;
-                m_viewXY.m_drawRoundGraphRectInside.Y = m_viewXY.m_drawRoundGraphRect.Y;
-                m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRect.Width;
-                m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRect.Height;
+                m_viewXY.natrc.X = m_viewXY.natrb.X;
+                m_viewXY.natrc.Y = m_viewXY.natrb.Y;
+                m_viewXY.natrc.Width = m_viewXY.natrb.Width;
+                m_viewXY.natrc.Height = m_viewXY.natrb.Height;
 
                 byte[] aFeatureNumbers = this._featureNumbers;
                 FillChartBackground();
@@ -4544,7 +4544,7 @@ namespace ElvaRo.WinForms.Charting
 
                 FillGraphBackground();
 
-                RectangleRD rectRoundGraphRectFrame = m_viewXY.m_drawRoundGraphRect;
+                RectangleRD rectRoundGraphRectFrame = m_viewXY.natrb;
 
                 if (lmtbt.m_tbMarginBorder.ThinBorderVisible())
                     DrawGraphBorderGDI();
@@ -4552,16 +4552,16 @@ namespace ElvaRo.WinForms.Charting
                 // The inside rectangle is inset by one pixel on each side, so series do not cover
                 // the thin frame. The graph rectangle moves by one pixel but shrinks by only one.
                 // The frame copy saved above is put back for print.
-                m_viewXY.m_drawRoundGraphRectInside.X = m_viewXY.m_drawRoundGraphRect.X + 1.0f;
-                m_viewXY.m_drawRoundGraphRectInside.Y = m_viewXY.m_drawRoundGraphRect.Y + 1.0f;
-                m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRect.Width - 2.0f;
-                m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRect.Height - 2.0f;
-                m_viewXY.m_drawRoundGraphRect.X = m_viewXY.m_drawRoundGraphRect.X + 1.0f;
-                m_viewXY.m_drawRoundGraphRect.Y = m_viewXY.m_drawRoundGraphRect.Y + 1.0f;
-                m_viewXY.m_drawRoundGraphRect.Width = m_viewXY.m_drawRoundGraphRect.Width - 1.0f;
-                m_viewXY.m_drawRoundGraphRect.Height = m_viewXY.m_drawRoundGraphRect.Height - 1.0f;
+                m_viewXY.natrc.X = m_viewXY.natrb.X + 1.0f;
+                m_viewXY.natrc.Y = m_viewXY.natrb.Y + 1.0f;
+                m_viewXY.natrc.Width = m_viewXY.natrb.Width - 2.0f;
+                m_viewXY.natrc.Height = m_viewXY.natrb.Height - 2.0f;
+                m_viewXY.natrb.X = m_viewXY.natrb.X + 1.0f;
+                m_viewXY.natrb.Y = m_viewXY.natrb.Y + 1.0f;
+                m_viewXY.natrb.Width = m_viewXY.natrb.Width - 1.0f;
+                m_viewXY.natrb.Height = m_viewXY.natrb.Height - 1.0f;
 
-                lmtlq.dycla(m_viewXY.m_drawRoundGraphRectInside);
+                lmtlq.dycla(m_viewXY.natrc);
 
                 // The transform is saved before the map drawing, which may change it, and is
                 // restored afterwards.
@@ -4630,7 +4630,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                     lmtlq.hjsyz.Transform = matrixGDIOrig;
 
-                lmtlq.dycla(m_viewXY.m_drawRoundGraphRectInside);
+                lmtlq.dycla(m_viewXY.natrc);
 
                 if (m_viewXY.m_listXAxes != null)
                 {
@@ -4738,7 +4738,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (lmtcg == Destination.Print)
                 {
-                    m_viewXY.m_drawRoundGraphRect = rectRoundGraphRectFrame;
+                    m_viewXY.natrb = rectRoundGraphRectFrame;
                     if (lmtbt.m_tbMarginBorder.ThinBorderVisible())
                         DrawGraphBorderGDI();
                 }

@@ -23,10 +23,10 @@ namespace ElvaRo.WinForms.Charting {
             // These four strips cover everything outside the graph area, so the annotation is cut
             // off at the graph margins.
             if (annotation.m_bLimitInsideGraphMargins) {
-                RectangleRD leftRect = new RectangleRD(0f, 0f, this.m_viewXY.m_drawRoundGraphRectInside.Left, (float)this.lmtcs);
-                RectangleRD topRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.Left, 0f, this.m_viewXY.m_drawRoundGraphRectInside.Width, this.m_viewXY.m_drawRoundGraphRectInside.Top);
-                RectangleRD rightRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.Right, 0f, (float)this.lmtct - this.m_viewXY.m_drawRoundGraphRectInside.Right, leftRect.Height);
-                RectangleRD bottomRect = new RectangleRD(0f, this.m_viewXY.m_drawRoundGraphRectInside.Bottom, topRect.Width, (float)this.lmtcs - this.m_viewXY.m_drawRoundGraphRectInside.Bottom);
+                RectangleRD leftRect = new RectangleRD(0f, 0f, this.m_viewXY.natrc.Left, (float)this.lmtcs);
+                RectangleRD topRect = new RectangleRD(this.m_viewXY.natrc.Left, 0f, this.m_viewXY.natrc.Width, this.m_viewXY.natrc.Top);
+                RectangleRD rightRect = new RectangleRD(this.m_viewXY.natrc.Right, 0f, (float)this.lmtct - this.m_viewXY.natrc.Right, leftRect.Height);
+                RectangleRD bottomRect = new RectangleRD(0f, this.m_viewXY.natrc.Bottom, topRect.Width, (float)this.lmtcs - this.m_viewXY.natrc.Bottom);
 
                 clipRects.AddRange(new RectangleRD[] {
                     leftRect,
@@ -48,20 +48,20 @@ namespace ElvaRo.WinForms.Charting {
                     // When one part is empty, everything before and after the other part is
                     // clipped, so only that part shows.
                     if (annotation.natkp.navbl.Width <= 0f) {
-                        RectangleRD beforeRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.Left, this.m_viewXY.m_drawRoundGraphRectInside.Top, annotation.natkp.navbm.Left - this.m_viewXY.m_drawRoundGraphRectInside.Left, this.m_viewXY.m_drawRoundGraphRectInside.Height);
-                        RectangleRD afterRect = new RectangleRD(annotation.natkp.navbm.Right, beforeRect.Top, this.m_viewXY.m_drawRoundGraphRectInside.Right - annotation.natkp.navbm.Right, beforeRect.Height);
+                        RectangleRD beforeRect = new RectangleRD(this.m_viewXY.natrc.Left, this.m_viewXY.natrc.Top, annotation.natkp.navbm.Left - this.m_viewXY.natrc.Left, this.m_viewXY.natrc.Height);
+                        RectangleRD afterRect = new RectangleRD(annotation.natkp.navbm.Right, beforeRect.Top, this.m_viewXY.natrc.Right - annotation.natkp.navbm.Right, beforeRect.Height);
                         clipRects.Add(beforeRect);
                         clipRects.Add(afterRect);
                     } else if (annotation.natkp.navbm.Width <= 0f) {
-                        RectangleRD beforeRect2 = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.Left, this.m_viewXY.m_drawRoundGraphRectInside.Top, annotation.natkp.navbl.Left - this.m_viewXY.m_drawRoundGraphRectInside.Left, this.m_viewXY.m_drawRoundGraphRectInside.Height);
-                        RectangleRD afterRect2 = new RectangleRD(annotation.natkp.navbl.Right, beforeRect2.Top, this.m_viewXY.m_drawRoundGraphRectInside.Right - annotation.natkp.navbl.Right, beforeRect2.Height);
+                        RectangleRD beforeRect2 = new RectangleRD(this.m_viewXY.natrc.Left, this.m_viewXY.natrc.Top, annotation.natkp.navbl.Left - this.m_viewXY.natrc.Left, this.m_viewXY.natrc.Height);
+                        RectangleRD afterRect2 = new RectangleRD(annotation.natkp.navbl.Right, beforeRect2.Top, this.m_viewXY.natrc.Right - annotation.natkp.navbl.Right, beforeRect2.Height);
                         clipRects.Add(beforeRect2);
                         clipRects.Add(afterRect2);
                     } else if (annotation.natkp.m_bReversed) {
-                        RectangleRD gapRect = new RectangleRD(annotation.natkp.navbl.Right, this.m_viewXY.m_drawRoundGraphRectInside.Top, annotation.natkp.navbm.Left - annotation.natkp.navbl.Right, this.m_viewXY.m_drawRoundGraphRectInside.Height);
+                        RectangleRD gapRect = new RectangleRD(annotation.natkp.navbl.Right, this.m_viewXY.natrc.Top, annotation.natkp.navbm.Left - annotation.natkp.navbl.Right, this.m_viewXY.natrc.Height);
                         clipRects.Add(gapRect);
                     } else {
-                        RectangleRD gapRect2 = new RectangleRD(annotation.natkp.navbm.Right, this.m_viewXY.m_drawRoundGraphRectInside.Top, annotation.natkp.navbl.Left - annotation.natkp.navbm.Right, this.m_viewXY.m_drawRoundGraphRectInside.Height);
+                        RectangleRD gapRect2 = new RectangleRD(annotation.natkp.navbm.Right, this.m_viewXY.natrc.Top, annotation.natkp.navbl.Left - annotation.natkp.navbm.Right, this.m_viewXY.natrc.Height);
                         clipRects.Add(gapRect2);
                     }
                 }
@@ -505,12 +505,12 @@ namespace ElvaRo.WinForms.Charting {
                 texts.AddRange(shadowTexts);
                 texts.Add(titleText);
                 if (bDraw) {
-                    this.DrawRectFillRotatedBordered(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
+                    this.DrawRectFillRotatedBordered(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
                     // The renderer clip is saved and set back after drawing, so the title's own
                     // clip does not affect later drawing.
                     RectangleRD previousClip = this.m_rd.GetClipRect();
                     if (m_title.m_bLimitInsideGraphMargins) {
-                        RectangleRD graphArea = this.m_viewXY.m_drawRoundGraphRect;
+                        RectangleRD graphArea = this.m_viewXY.natrb;
                         if (band.m_enumBinding == AxisBinding.YAxis) {
                             this.m_rd.SetClipRect(graphArea);
                         } else {
@@ -528,10 +528,10 @@ namespace ElvaRo.WinForms.Charting {
                     this.m_viewXY.natqu.AddRange(texts);
                     this.m_rd.SetClipRect(previousClip);
                 } else {
-                    this.DrawRectFillRotatedBorderedGDI(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
+                    this.DrawRectFillRotatedBorderedGDI(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
                     RectangleRD previousClip2 = this.lmtlq.dyckz();
                     if (m_title.m_bLimitInsideGraphMargins) {
-                        RectangleRD graphArea2 = this.m_viewXY.m_drawRoundGraphRect;
+                        RectangleRD graphArea2 = this.m_viewXY.natrb;
                         if (band.m_enumBinding == AxisBinding.YAxis) {
                             this.lmtlq.dycla(graphArea2);
                         } else {

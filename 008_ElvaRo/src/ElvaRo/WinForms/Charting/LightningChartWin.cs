@@ -149,7 +149,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		band.nauaa = new RectangleRD(lmtde + 1, bandTop, lmtct - lmtdf - lmtde - 2, bandHeight);
 		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement)
 		{
-			band.nauaa.cqfdg(m_viewXY.m_drawRoundGraphRectInside);
+			band.nauaa.cqfdg(m_viewXY.natrc);
 		}
 		RectangleRD bandRect = default(RectangleRD);
 		bandRect.X = band.nauaa.X;
@@ -159,7 +159,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		// Keeps the unclipped vertical extent. Clipping against the graph area may change only X;
 		// Y and Height are restored from this copy.
 		RectangleRD fullBandRect = bandRect;
-		RectangleRD.Intersect(bandRect, m_viewXY.m_drawRoundGraphRectInside);
+		RectangleRD.Intersect(bandRect, m_viewXY.natrc);
 		bandRect.Y = fullBandRect.Y;
 		bandRect.Height = fullBandRect.Height;
 		// Widens the rectangle by the border width on both sides so the border is drawn outside
@@ -299,8 +299,8 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			right = (int)((right < scaleBreak.oqoit.Right) ? right : (scaleBreak.oqoit.Right + 0.5f));
 			width = (int)(right - left);
 		}
-		float top = m_viewXY.m_drawRoundGraphRectInside.Top;
-		float height = m_viewXY.m_drawRoundGraphRectInside.Height;
+		float top = m_viewXY.natrc.Top;
+		float height = m_viewXY.natrc.Height;
 		if (band.m_bLimitYToStackSegment && !(m_viewXY.AxisLayout.YAxesLayout == YAxesLayout.Layered) && m_viewXY.YAxes != null && m_viewXY.YAxes.Count > 0)
 		{
 			ibjcv(band, ref top, ref height);

@@ -10,11 +10,9 @@ using System.Xml.Schema;
 using System.Runtime.CompilerServices;
 using ElvaRo.WPF.Charting.CoordinateConverters;
 using ElvaRo.WPF.Charting;
-using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Maps;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Charting.Views.View3D;
 
 namespace ElvaRo.WPF.Charting
 {

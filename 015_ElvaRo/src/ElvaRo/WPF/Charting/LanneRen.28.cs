@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
             IList<SeriesEventMarker> markers = new List<SeriesEventMarker>();
             // dataResolver stays null for point line series that are neither high-low nor
             // progressive single line series.
-            LightningChart.dkame dataResolver = null;
+            LightningChart.SolveYCoordAtXCoordDelegate dataResolver = null;
             bool seriesFlag = false;
             if (series is PointLineSeriesBase)
             {
@@ -241,11 +241,11 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (series is HighLowSeriesBase)
                 {
-                    dataResolver = new LightningChart.dkame((series as HighLowSeriesBase).rbnev);
+                    dataResolver = new LightningChart.SolveYCoordAtXCoordDelegate((series as HighLowSeriesBase).rbnev);
                 }
                 else if (series is ProgressiveSingleLineSeriesBase)
                 {
-                    dataResolver = new LightningChart.dkame((series as ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord_Internal);
+                    dataResolver = new LightningChart.SolveYCoordAtXCoordDelegate((series as ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord_Internal);
                 }
                 // StockSeries does not set seriesFlag, so it stays false.
                 seriesFlag = pointLineSeriesBase.rbnen;
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     markers = blockSeriesBase.m_listSeriesEventMarkers;
                 }
-                dataResolver = new LightningChart.dkame(blockSeriesBase.SolveYCoordAtXCoord);
+                dataResolver = new LightningChart.SolveYCoordAtXCoordDelegate(blockSeriesBase.SolveYCoordAtXCoord);
                 seriesFlag = blockSeriesBase.rbnen;
             }
             else if (series is StockSeries)
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     markers = stockSeries.m_listSeriesEventMarkers;
                 }
-                dataResolver = new LightningChart.dkame(stockSeries.rbnev);
+                dataResolver = new LightningChart.SolveYCoordAtXCoordDelegate(stockSeries.rbnev);
             }
             if (markers.Count <= 0)
             {

@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> clippedTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			System.Collections.Generic.IList<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> markers = new List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker>();
-			dkame resolver = null;
+			SolveYCoordAtXCoordDelegate resolver = null;
 			bool seriesFlag = false;
 			if (series is ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase) {
 				ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase pointLineSeries = series as ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase;
@@ -185,9 +185,9 @@ namespace ElvaRo.WPF.Charting
 					markers = pointLineSeries.m_listSeriesEventMarkers;
 				}
 				if (series is ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase) {
-					resolver = new dkame((series as ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase).rbnev);
+					resolver = new SolveYCoordAtXCoordDelegate((series as ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase).rbnev);
 				} else if (series is ElvaRo.WPF.Charting.SeriesXY.ProgressiveSingleLineSeriesBase) {
-					resolver = new dkame((series as ElvaRo.WPF.Charting.SeriesXY.ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord_Internal);
+					resolver = new SolveYCoordAtXCoordDelegate((series as ElvaRo.WPF.Charting.SeriesXY.ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord_Internal);
 				}
 				seriesFlag = pointLineSeries.rbnen;
 			} else if (series is ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase) {
@@ -196,9 +196,9 @@ namespace ElvaRo.WPF.Charting
 					markers = blockSeries.m_listSeriesEventMarkers;
 				}
 				if (blockSeries is ElvaRo.WPF.Charting.SeriesXY.SampleDataBlockSeries || blockSeries is ElvaRo.WPF.Charting.SeriesXY.LiteLineSeries) {
-					resolver = new dkame(blockSeries.SolveYCoordAtXCoord);
+					resolver = new SolveYCoordAtXCoordDelegate(blockSeries.SolveYCoordAtXCoord);
 				} else if (blockSeries is ElvaRo.WPF.Charting.SeriesXY.LiteFreeformLineSeries) {
-					resolver = new dkame(blockSeries.SolveYCoordAtXCoord);
+					resolver = new SolveYCoordAtXCoordDelegate(blockSeries.SolveYCoordAtXCoord);
 				}
 				seriesFlag = blockSeries.rbnen;
 			} else if (series is ElvaRo.WPF.Charting.SeriesXY.StockSeries) {
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
 				if (stockSeries.m_listSeriesEventMarkers != null) {
 					markers = stockSeries.m_listSeriesEventMarkers;
 				}
-				resolver = new dkame((stockSeries as ElvaRo.WPF.Charting.SeriesXY.StockSeries).rbnev);
+				resolver = new SolveYCoordAtXCoordDelegate((stockSeries as ElvaRo.WPF.Charting.SeriesXY.StockSeries).rbnev);
 			}
 			if (markers.Count > 0) {
 				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();

@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting
                         pointMode = 3;
                     }
 
-                    pointData = series.rbnlj(visibleXMin, visibleXMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, segment, auxValue, pointMode, pixelOffset, out colorWork.rbexc);
+                    pointData = series.GetPointCoordinates(visibleXMin, visibleXMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, segment, auxValue, pointMode, pixelOffset, out colorWork.rbexc);
                     // The layer index is read again after building points, since that call may
                     // change it.
                     layerIndex = series.rbnlp();

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting
 
 			// The clip is cleared first so that drawing the preceding series leaves no clip rect
 			// behind.
-			m_rdGDI.SetClipRect(GDIRectFEmpty);
+			m_rdGDI.SetClipRect(RectangleRD.Empty);
 			bool giveBackRange = rbjfw.m_destination != Destination.FileSVG;
 
 			foreach (var ls in linesOfAxis)
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting
 								int[] visibleSampleIndexRange;
 								// Markers are always converted as sweep page 0 starting from
 								// xAxisMin, whatever sweep page this call is for.
-								PointFloat[] points = ls.rbnlj(xAxisMin, xAxisMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, xAxisMin, 1, ls.rbnuq, out visibleSampleIndexRange);
+								PointFloat[] points = ls.GetPointCoordinates(xAxisMin, xAxisMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, xAxisMin, 1, ls.rbnuq, out visibleSampleIndexRange);
 
 								if (giveBackRange)
 									m_rdGDI.SetClipRect(rectY);
@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.Charting
 			// the block series.
 			m_rdGDI.SetClipRect(rectClipSweepPage);
 			m_rdGDI.EnableAntiAlias(false);
-			m_rdGDI.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.CounterClockwise);
+			m_rdGDI.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.CounterClockwise);
 		}
 
 
@@ -608,11 +608,11 @@ namespace ElvaRo.WPF.Charting
                 // point builds the draw data.
                 if (lineColors != null && lineColors.Length == 1)
                 {
-                    drawDataGdi = m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None, lineColors[0], LineJointMitering.Mitered, false, false);
+                    drawDataGdi = m_rdGDI.MakeLineDrawData(pointFloatArray.ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, ElvaRo.RenderingDefinitions.LineAntialias.None, lineColors[0], LineJointMitering.Mitered, false, false);
                 }
                 else
                 {
-                    m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None, lineColors[0], LineJointMitering.Mitered, false, false, lineColors, ref drawDataGdi);
+                    m_rdGDI.MakeLineDrawData(pointFloatArray.ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, ElvaRo.RenderingDefinitions.LineAntialias.None, lineColors[0], LineJointMitering.Mitered, false, false, lineColors, ref drawDataGdi);
                 }
                 var clipRect = m_rdGDI.GetClipRect();
                 // Cursor ticks are clipped to the plot width minus 1 pixel each side, or to the X
@@ -764,11 +764,11 @@ namespace ElvaRo.WPF.Charting
                             fill.m_colorGradient = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorGradient : colorGradientDown;
                             if (stockSeries.m_style == StockStyle.CandleStick)
                             {
-                                this.DrawRectFillRotatedBorderedGDI(stockSeriesPointCoordinate.Range, pointFloat.ToRenderingType(), fill, false, this.m_viewXY.rblup, 0.0, stockSeries.m_border.m_style, (float)stockSeries.m_border.m_dWidth, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
+                                this.RenderBorderedFill(stockSeriesPointCoordinate.Range, pointFloat.ToRenderingType(), fill, false, this.m_viewXY.rblup, 0.0, stockSeries.m_border.m_style, (float)stockSeries.m_border.m_dWidth, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                             }
                             else
                             {
-                                this.DrawRectFillRotatedBorderedGDI(stockSeriesPointCoordinate.Range, pointFloat.ToRenderingType(), fill, false, this.m_viewXY.rblup, 0.0, BorderType.None, 0f, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
+                                this.RenderBorderedFill(stockSeriesPointCoordinate.Range, pointFloat.ToRenderingType(), fill, false, this.m_viewXY.rblup, 0.0, BorderType.None, 0f, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                             }
                             fill.m_color = savedColor;
                             fill.m_colorGradient = savedColorGradient;

@@ -4,7 +4,6 @@
 // PolarLegendBoxCategorization: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WPF.Charting.Annotations;
-using ElvaRo.WPF.Charting.Axes;
 using Microsoft.Win32;
 using PointF = System.Windows.Point;
 using RectangleF = System.Windows.Rect;

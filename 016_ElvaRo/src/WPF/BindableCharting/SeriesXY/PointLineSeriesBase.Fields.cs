@@ -129,6 +129,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [NonSerialized]
         internal int m_iLastPointColor;
 
+        /// <summary> Last drawn point, the first point of the next continuous block (PointLineSeries). </summary>
+        [NonSerialized]
+        internal PointFloat m_lastPointForContinous;
+
         [NonSerialized]
         internal int m_iNextContinuousLinePointIndex;
 

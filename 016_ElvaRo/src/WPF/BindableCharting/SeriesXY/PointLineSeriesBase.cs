@@ -1155,6 +1155,312 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			return changed;
 		}
 
+        /// <summary>
+        /// Sets the nearest data point based on cursor coordinate values from series points arrays /Values.
+        /// Additionally updates listIntersectingPoints receiving value in pixels from the points that intersect the vertical line in case of snapToPoints value is false
+        /// or points where mouse hovers. If listIntersectingPoints is empty, then snapToPoints value is irrelevant.
+        /// </summary>
+        /// <param name="xValue">Cursor x coordinate value.</param>
+        /// <param name="yValue">Cursor y coordinate value.</param>
+        /// <param name="nearestPointXValue">Sets X value of nearest data point.</param>
+        /// <param name="nearestPointYValue">Sets Y value of nearest data point.</param>
+        /// <param name="nearestIndex">Sets index of nearest data point.</param>
+        /// <param name="pointsType">The type of data inside used series.</param> 
+        /// <param name="pointsWpf">array of points inside used series.</param>
+        /// <param name="pointsWithErrors">array of points with error inside used series.</param>
+        /// <param name="snapToPoints">If it should snap to exact points.</param>
+        /// <param name="listIntersectingPoints">Intersection points.</param>
+        /// <returns></returns>
+        internal bool SolveNearestDataPointByValue(double xValue, double yValue, out double nearestPointXValue, out double nearestPointYValue, out int nearestIndex, PointsType pointsType, IList<SeriesPoint> pointsWpf, IList<SeriesErrorPoint> pointsWithErrors, bool snapToPoints = false, IList<PointInt> listIntersectingPoints = null)
+        {
+            nearestIndex = -1;
+            nearestPointXValue = 0;
+            nearestPointYValue = 0;
+            // Only the first m_iActualPointCount entries are searched, in raw array order.
+            int length = m_iActualPointCount;
+
+            if (m_axisX == null || m_axisY == null || m_chart == null || m_chart.m_viewXY == null)
+            {
+                return false;
+            }
+
+            // X and Y axis are Linear --> Break searching optimization enabled
+            if (m_axisX.m_scaleType == ScaleType.Linear && m_axisY.m_scaleType == ScaleType.Linear)
+            {
+                double dY;
+                double dDist = Double.MaxValue;
+                double dDistIntersectingPoints = Double.MaxValue;
+
+                if (!snapToPoints || listIntersectingPoints != null)
+                {
+                    /* returns Y value based on cursor pos interpolated with nearest points.
+                    first estimates point with the smallest y-difference to converted cursor Y
+                    then calculates new cursor Y-value by estimated point and slope to the next point.
+                    finally calculates the Y-difference */
+                    for (int i = 0; i < length - 1; i++)
+                    {
+                        double dThisPointX;
+                        double dNextPointX;
+                        if (pointsType == PointsType.Points)
+                        {
+                            dThisPointX = pointsWpf[i].X;
+                            dNextPointX = pointsWpf[i + 1].X;
+                        }
+                        else
+                        {
+                            dThisPointX = pointsWithErrors[i].X;
+                            dNextPointX = pointsWithErrors[i + 1].X;
+                        }
+
+                        // Only segments whose X span contains the cursor X count, in either
+                        // direction, because freeform points need not be sorted by X. Segments
+                        // with a NaN end are passed over.
+                        if ((!ChartTools.IsNaN(dThisPointX) && !ChartTools.IsNaN(dNextPointX)) &&
+                            ((dThisPointX <= xValue && xValue <= dNextPointX) || (dNextPointX <= xValue && xValue <= dThisPointX)))
+                        {
+                            double dThisPointY;
+                            double dNextPointY;
+                            if (pointsType == PointsType.Points)
+                            {
+                                dThisPointY = pointsWpf[i].Y;
+                                dNextPointY = pointsWpf[i + 1].Y;
+                            }
+                            else
+                            {
+                                dThisPointY = pointsWithErrors[i].Y;
+                                dNextPointY = pointsWithErrors[i + 1].Y;
+                            }
+                            if (!ChartTools.IsNaN(dThisPointY) && !ChartTools.IsNaN(dNextPointY))
+                            {
+                                double dTemp = 0;
+                                double dInterpolatedPointY = dThisPointY;
+                                if (dNextPointY != dThisPointY)
+                                {
+                                    // Linear interpolation along the segment, written as dividing
+                                    // by the run per unit of rise. Example: the segment (0, 0) to
+                                    // (10, 20) at X = 5 gives 0 + 5 / (10 / 20) = 10. A flat
+                                    // segment takes the branch below instead, because its rise
+                                    // would be a zero divisor.
+                                    dInterpolatedPointY = dInterpolatedPointY + ((xValue - dThisPointX) / ((dNextPointX - dThisPointX) / (dNextPointY - dThisPointY)));
+                                    dTemp = yValue - dInterpolatedPointY;
+                                }
+                                else
+                                {
+                                    // Actual distance between cursor and point is calculated only with y-coordinates
+                                    dTemp = yValue - dThisPointY;
+                                }
+                                // Squared vertical distance between the cursor and the line at the
+                                // cursor X. It is only compared, so no root is taken.
+                                dTemp = dTemp * dTemp;
+
+                                if (dTemp < dDist)
+                                {
+                                    dDist = dTemp;
+                                    nearestPointXValue = xValue;
+                                    nearestPointYValue = dInterpolatedPointY;
+                                    // More precise tool tips, the closer point is returned as result
+                                    if ((dThisPointX - xValue) * (dThisPointX - xValue) < (dNextPointX - xValue) * (dNextPointX - xValue))
+                                    {
+                                        // The index goes to whichever end is nearer in X, while
+                                        // the returned value stays interpolated. Ties go to the
+                                        // next point.
+                                        nearestIndex = i;
+                                    }
+                                    else
+                                    {
+                                        nearestIndex = i + 1;
+                                    }
+                                }
+
+                                if (listIntersectingPoints != null)
+                                {
+                                    if (!snapToPoints)
+                                    {
+                                        listIntersectingPoints.Add(new PointInt(m_axisX.ValueToCoordNonDPI(xValue), m_axisY.ValueToCoordNonDPI(dInterpolatedPointY)));
+                                    }
+                                    else
+                                    {
+                                        double dSqDistTh = (dThisPointX - xValue) * (dThisPointX - xValue);
+                                        double dSqDistNp = (dNextPointX - xValue) * (dNextPointX - xValue);
+
+                                        // Snap mode collects the segment end nearest in X. Only
+                                        // the ties at the smallest squared X distance survive: a
+                                        // strictly smaller distance clears the list, and an equal
+                                        // one appends to it.
+                                        if (dSqDistTh < dSqDistNp)
+                                        {
+                                            if (dSqDistTh <= dDistIntersectingPoints)
+                                            {
+                                                if (dSqDistTh < dDistIntersectingPoints)
+                                                {
+                                                    listIntersectingPoints.Clear();
+                                                    dDistIntersectingPoints = dSqDistTh;
+                                                }
+                                                listIntersectingPoints.Add(new PointInt(m_axisX.ValueToCoordNonDPI(dThisPointX), m_axisY.ValueToCoordNonDPI(dThisPointY)));
+                                            }
+                                        }
+                                        else if (dSqDistNp < dSqDistTh)
+                                        {
+                                            if (dSqDistNp <= dDistIntersectingPoints)
+                                            {
+                                                if (dSqDistNp < dDistIntersectingPoints)
+                                                {
+                                                    dDistIntersectingPoints = dSqDistNp;
+                                                    listIntersectingPoints.Clear();
+                                                }
+                                                listIntersectingPoints.Add(new PointInt(m_axisX.ValueToCoordNonDPI(dNextPointX), m_axisY.ValueToCoordNonDPI(dNextPointY)));
+                                            }
+                                        }
+                                        else if (dSqDistTh <= dDistIntersectingPoints)
+                                        {
+                                            // Both ends are equally far from the cursor in X, so
+                                            // both are listed. When the two ends are the same
+                                            // point it is added only once.
+                                            if (dSqDistTh < dDistIntersectingPoints)
+                                            {
+                                                dDistIntersectingPoints = dSqDistTh;
+                                                listIntersectingPoints.Clear();
+                                            }
+                                            if (dThisPointX == dNextPointX && dThisPointY == dNextPointY)
+                                            {
+                                                listIntersectingPoints.Add(new PointInt(m_axisX.ValueToCoordNonDPI(dThisPointX), m_axisY.ValueToCoordNonDPI(dThisPointY)));
+                                            }
+                                            else
+                                            {
+                                                listIntersectingPoints.Add(new PointInt(m_axisX.ValueToCoordNonDPI(dThisPointX), m_axisY.ValueToCoordNonDPI(dThisPointY)));
+                                                listIntersectingPoints.Add(new PointInt(m_axisX.ValueToCoordNonDPI(dNextPointX), m_axisY.ValueToCoordNonDPI(dNextPointY)));
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    // Return function since nearest point searching optimization.  
+                    if (0 <= nearestIndex)
+                    {
+                        // A hit on any segment returns the interpolated result here. Without a hit
+                        // nearestIndex is still -1, and the method ends with false at the bottom.
+                        return true;
+                    }
+                }
+                else
+                {
+                    // Backup solution, returns nearest point. If getting point values took way too long,
+                    // it's better just to do this plain squares prioritization than going through the point lines again.
+                    double dSqCoordX;
+                    double dSqCoordY;
+                    // Converts value offsets into pixels so X and Y distances weigh the same as on
+                    // screen. Example: client width 800, margins 50 and 50, and X axis 0..100 give
+                    // 7 pixels per unit.
+                    double scaleX = (double)(this.m_chart.m_iClientSizeW - this.m_chart.m_viewXY.m_margins.Left - this.m_chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+                    float fTop, fHeight;
+                    m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
+                    double scaleY = fHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
+
+                    for (int i = 0; i < length; i++)
+                    {
+                        if (pointsType == PointsType.Points)
+                        {
+                            dSqCoordX = (pointsWpf[i].X - xValue) * scaleX;
+                            dSqCoordY = (pointsWpf[i].Y - yValue) * scaleY;
+                        }
+                        else
+                        {
+                            dSqCoordX = (pointsWithErrors[i].X - xValue) * scaleX;
+                            dSqCoordY = (pointsWithErrors[i].Y - yValue) * scaleY;
+                        }
+                        dY = dSqCoordX * dSqCoordX + dSqCoordY * dSqCoordY;
+
+                        if (dY < dDist)
+                        {
+                            dDist = dY;
+                            nearestIndex = i;
+                        }
+                    }
+                }
+            }
+            else
+            {
+                // X, Y is a Logarithmic or a value is out of bounds.
+                // This is a lot slower solution but it contain special handling that will make
+                // this method to return closest point on logarithmic axis.
+                float v = m_axisX.ValueToCoord(xValue, true);
+                float w = m_axisY.ValueToCoordNonDPI(yValue);
+                float fDist;
+                float fY = Single.MaxValue;
+                float tempXCoord;
+                float tempYCoord = 0;
+                float tempXDiff = 0;
+                float tempYDiff = 0;
+
+                // On logarithmic axes value differences do not match screen distances, so every
+                // point is mapped to coordinates and the squared pixel distance to the cursor is
+                // compared.
+                for (int i = 0; i < length; i++)
+                {
+                    if (pointsType == PointsType.Points)
+                    {
+                        tempXCoord = m_axisX.ValueToCoord(pointsWpf[i].X, true);
+                        tempYCoord = m_axisY.ValueToCoord(pointsWpf[i].Y, true);
+                    }
+                    else
+                    {
+                        tempXCoord = m_axisX.ValueToCoord(pointsWithErrors[i].X, true);
+                        tempYCoord = m_axisY.ValueToCoordNonDPI(pointsWithErrors[i].Y);
+                    }
+                    tempXDiff = (tempXCoord - v);
+                    tempYDiff = (tempYCoord - w);
+                    fDist = tempXDiff * tempXDiff + tempYDiff * tempYDiff;
+
+                    if (fDist < fY)
+                    {
+                        fY = fDist;
+                        nearestIndex = i;
+                    }
+                }
+            }
+
+            // Set value from nearest point
+            if (nearestIndex >= 0)
+            {
+                // Only the non-interpolating searches reach this point, so the result is always an
+                // exact stored point.
+                if (pointsType == PointsType.Points)
+                {
+                    nearestPointXValue = pointsWpf[nearestIndex].X;
+                    nearestPointYValue = pointsWpf[nearestIndex].Y;
+                }
+                else
+                {
+                    nearestPointXValue = pointsWithErrors[nearestIndex].X;
+                    nearestPointYValue = pointsWithErrors[nearestIndex].Y;
+                }
+                return true;
+            }
+            return false;
+        }
+
+		/// <summary>
+		/// Drops the page 0 cursor resolver ranges that start before xValue's coordinate (HighLowSeriesBase's
+		/// FreeDrawDataBeforeX does the same on its own lists) and clears page 1; PointLineSeries calls it after
+		/// trimming its draw data in scrolling sweep mode.
+		/// </summary>
+		internal void FreeCursorResolverDataBeforeX(AxisX xAxis, double xValue)
+		{
+			float coordX = xAxis.ValueToCoordNonDPI(xValue, false, null);
+			lock (m_lockCursorResolverData)
+			{
+				if (m_aCursorResolverDataPage0 == null)
+					return;
+				int removeCount = m_aCursorResolverDataPage0.FindIndex(range => coordX <= range.MinX);
+				if (0 < removeCount)
+					m_aCursorResolverDataPage0.RemoveRange(0, removeCount);
+				if (m_aCursorResolverDataPage1 != null)
+					m_aCursorResolverDataPage1.Clear();
+			}
+		}
+
 		/// <summary>
 		/// Moves the page 0 cursor resolver columns by the same X shift the chart applies to the scrolled line
 		/// draw data (ShiftDataX/CombineDrawData add shiftX to X), so cursor tracking stays on the drawn line.
@@ -1411,7 +1717,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// visible index the limits are reset to inverted extremes (MaxValue/MinValue) so the
 		/// caller's min/max accumulation starts empty.
 		/// </summary>
-		internal void UpdateVisibleStatistics(IDataReader reader, ref double yMin, ref double yMax, int lastVisibleIndex)
+		internal void UpdateStatsXMinXMaxVisibleXMaxAndVisibleYMinAndYMax(IDataReader reader, ref double yMin, ref double yMax, int lastVisibleIndex)
 		{
 			if (m_stat.StatDataValid)
 			{

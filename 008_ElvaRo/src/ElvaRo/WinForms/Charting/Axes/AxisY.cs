@@ -985,7 +985,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return true;
             }
 
-            var stackInfo = _viewXY.m_drawRoundGsdi;
+            var stackInfo = _viewXY.natqy;
             if (stackInfo == null)
                 return false;
 
@@ -1641,7 +1641,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                     if (marginPixels != 0 && 2f * marginPixels < height)
                     {
-                        PointInt target = new PointInt((this._viewXY.m_drawRoundGraphRect.Left + this._viewXY.m_drawRoundGraphRect.Left + this._viewXY.m_drawRoundGraphRect.Width) / 2f, (float)MathRoutines.RoundToInt(topY + height / 2f));
+                        PointInt target = new PointInt((this._viewXY.natrb.Left + this._viewXY.natrb.Left + this._viewXY.natrb.Width) / 2f, (float)MathRoutines.RoundToInt(topY + height / 2f));
                         double newMax = (height - 2f * marginPixels) / height;
                         _viewXY.nihqo(target, newMax, false, true, true, false);
                         _viewXY.ysdbk();
@@ -1907,7 +1907,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal float ValueToCoordPx(double value)
         {
             // Returns 0 when there is no view or stack information yet.
-            if (_viewXY == null || _viewXY.m_drawRoundGsdi == null)
+            if (_viewXY == null || _viewXY.natqy == null)
                 return 0;
 
             float graphSegmentTop;

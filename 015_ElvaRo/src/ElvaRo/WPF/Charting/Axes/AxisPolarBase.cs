@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting.Axes
       m_fIsInnerMarginChanged = true;
 
       // changing this property affects adjacent axes
-      if (m_ViewBase != null) { m_ViewBase.SetAxisRenderingParamsMightBeChanged(); }
+      if (m_ViewBase != null) { m_ViewBase.MarkSizingDirty(); }
       return true;
     }
 
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.Charting.Axes
       m_bUsePrevAxisDiam = usePreviousAxisDiameter;
 
       // changing this property affects adjacent axes
-      if (m_ViewBase != null) { m_ViewBase.SetAxisRenderingParamsMightBeChanged(); }
+      if (m_ViewBase != null) { m_ViewBase.MarkSizingDirty(); }
       return true;
     }
 
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
       m_bAngularTicksVisible = angularTicksVisible;
 
-      if (m_ViewBase != null) { m_ViewBase.SetAxisRenderingParamsMightBeChanged(); }
+      if (m_ViewBase != null) { m_ViewBase.MarkSizingDirty(); }
       m_fDrawDataGridChanged = true;
 
       return true;

@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			}
 
 			var testSize = m_Chart.rbjbe.Invoke("M555M", this.m_labelsFont);
-			var constraint = this.m_View.ViewSize;
+			var constraint = this.m_View.m_pfViewArea;
 			var vr = this.m_ViewBase.graphArea;
 
 			// Below one pixel nothing is built, but the dirty flags stay set so a later call

@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             // If the chart's Smith view now has a different axis, the marker moves to that axis
             // and its pixel position is recomputed from the unchanged real and imaginary values.
-            if (m_Chart.IsValidRef(false) && m_Chart.m_viewSmith != null && m_axis != m_Chart.m_viewSmith.Axis)
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewSmith != null && m_axis != m_Chart.m_viewSmith.Axis)
             {
                 m_axis = m_Chart.m_viewSmith.Axis;   /* Switch to the Smith view's axis */
                 SetPosition(true);

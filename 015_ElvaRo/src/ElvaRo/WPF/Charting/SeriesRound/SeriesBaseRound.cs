@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                 while (i < m_iPointCount)
                 {
                     if (m_axis != null)
-                        series.m_PreCalculatedPF[i] = (m_axis.ValueToCoord(series.m_aPoints[i], true)).rbhrr();
+                        series.m_PreCalculatedPF[i] = (m_axis.ValueToCoord(series.m_aPoints[i], true)).ToRenderingType();
                     i++;
                 }
                 this.rbmdm = true;
@@ -614,9 +614,9 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         {
             set
             {
-                // OnPropertyChanged is called only when rbmdq reports a change; the stored flag means draw
+                // OnPropertyChanged is called only when SetDrawOutside reports a change; the stored flag means draw
                 // outside, the opposite of the property.
-                if (this.rbmdq(!value))
+                if (this.SetDrawOutside(!value))
                     OnPropertyChanged(this, this, 32u, "");
             }
             get

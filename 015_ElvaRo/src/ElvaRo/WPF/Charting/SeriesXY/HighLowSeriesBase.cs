@@ -773,8 +773,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// Otherwise any resource still held is reported.
 			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
 			{
-				m_Chart.m_rd.rbesq(ref rbnkg);
-				m_Chart.m_rd.rbesq(ref rbnkh);
+				m_Chart.m_rd.DisposeVertexBuffer(ref rbnkg);
+				m_Chart.m_rd.DisposeVertexBuffer(ref rbnkh);
 			}
 			else if (HasUnreleasedResources())
 			{
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			rbntn = -1;
 			// This flag is recomputed from the palette, clip areas and fill styles after all
 			// resources are released, before the base class frees its own data.
-			rbnkw = !m_bUsePalette && ((m_aClipAreas != null && 0 < m_aClipAreas.Count) || (this is AreaSeries && m_fill != null && (m_fill.m_enumStyle != RectFillStyle.ColorOnly || m_fill.m_enumGradientFillType != GradientFillType.Solid)) || (this is HighLowSeries && m_fill != null && (m_fill.m_enumStyle != RectFillStyle.ColorOnly || m_fillReverse.m_enumGradientFillType != GradientFillType.Solid || (m_fill.m_enumGradientFillType != GradientFillType.Solid && m_fillReverse.m_enumStyle != RectFillStyle.ColorOnly))));
+			rbnkw = !m_bUsePalette && ((m_aClipAreas != null && 0 < m_aClipAreas.Count) || (this is AreaSeries && m_fill != null && (m_fill.m_enumStyle != RectFillStyle.ColorOnly || m_fill.m_enumGradientFillType != GradientFill.Solid)) || (this is HighLowSeries && m_fill != null && (m_fill.m_enumStyle != RectFillStyle.ColorOnly || m_fillReverse.m_enumGradientFillType != GradientFill.Solid || (m_fill.m_enumGradientFillType != GradientFill.Solid && m_fillReverse.m_enumStyle != RectFillStyle.ColorOnly))));
 			rbnkx = false;
 			base.FreeDrawData(keepResources);
 		}
@@ -1062,7 +1062,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				var count = 0;
 				var visibleYMin = double.MaxValue;
 				var visibleYMax = double.MinValue;
-				rbnvn(this, ref visibleYMin, ref visibleYMax, m_iPointCount - 1);
+				UpdateVisibleStatistics(this, ref visibleYMin, ref visibleYMax, m_iPointCount - 1);
 				var visiblePointCount = 0;
 				var stopped = false;
 				var xValue = 0.0;
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				var shiftedX = 0.0;
 				var yRange = height - 1.0;
 				var dataBreaking = IsDataBreakingEnabled();
-				var breakOnNaN = dataBreaking && m_dataBreaking.rbipe;
+				var breakOnNaN = dataBreaking && m_dataBreaking.m_bValueIsNaN;
 				for (var i = startIndex; i < m_iPointCount; i++)
 				{
 					visiblePointCount++;

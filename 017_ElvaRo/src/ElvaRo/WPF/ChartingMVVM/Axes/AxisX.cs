@@ -2004,7 +2004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					if (series is PointLineSeries)
 					{
 						PointLineSeries pointLineSeries = series as PointLineSeries;
-						if (pointLineSeries.m_iActualPointCount > 0)
+						if (pointLineSeries.m_iPointCount > 0)
 						{
 							if (pointLineSeries.m_pointsType == PointLineSeriesPointsType.OnlyValues)
 							{
@@ -2046,7 +2046,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					else if (series is HighLowSeriesBase)
 					{
 						HighLowSeriesBase highLowSeriesBase = series as HighLowSeriesBase;
-						if (highLowSeriesBase.m_iActualPointCount > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+						if (highLowSeriesBase.m_iPointCount > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
 						{
 							flag = true;
 							flag2 = true;
@@ -2119,7 +2119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (series is PointLineSeries)
 				{
 					PointLineSeries pointLineSeries2 = series as PointLineSeries;
-					if (pointLineSeries2.m_iActualPointCount > 0)
+					if (pointLineSeries2.m_iPointCount > 0)
 					{
 						if (pointLineSeries2.m_pointsType == PointLineSeriesPointsType.OnlyValues)
 						{
@@ -2155,7 +2155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				else if (series is HighLowSeriesBase)
 				{
 					HighLowSeriesBase highLowSeriesBase2 = series as HighLowSeriesBase;
-					if (highLowSeriesBase2.m_iActualPointCount > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
+					if (highLowSeriesBase2.m_iPointCount > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
 					{
 						flag = true;
 					}

@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			lock (m_lockDataPoints)
 			{
 				m_aPoints = points;
-				m_iActualPointCount = count;
+				m_iPointCount = count;
 				// mtrbu is set before LimitPointCount, which reads it, and set again afterwards
 				// because a shrink can lower the count to the limit.
 				if (m_bPointCountLimitEnabled && count > m_iPointCountLimit)
@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				m_bPointsCreatedByDesignerRandomizer = false;
 				muakl = 0;
 				muakm = 0;
-				m_iActualPointCount = count;
-				muaji = count;
+				m_iPointCount = count;
+				m_iPointsArrayUsedSizePoints = count;
 				m_stat.Reset();
 			}
 		}
@@ -280,9 +280,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// Switching the point type restores the count last saved for that type, so each array
 			// keeps its own length across a switch.
 			if (pointsType == PointsType.ErrorPoints)
-				m_iActualPointCount = muajj;
+				m_iPointCount = m_iPointsArrayUsedSizeError;
 			else if (pointsType == PointsType.Points)
-				m_iActualPointCount = muaji;
+				m_iPointCount = m_iPointsArrayUsedSizePoints;
 			m_stat.Reset();
 		}
 
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			lock (m_lockDataPoints)
 			{
 				m_aPointsWithErrors = points;
-				m_iActualPointCount = count;
+				m_iPointCount = count;
 				if (m_bPointCountLimitEnabled && count > m_iPointCountLimit)
 				{
 					LimitPointCount(true);
@@ -301,8 +301,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				muakl = 0;
 				muakm = 0;
 				m_bPointsCreatedByDesignerRandomizer = false;
-				m_iActualPointCount = count;
-				muajj = count;
+				m_iPointCount = count;
+				m_iPointsArrayUsedSizeError = count;
 				m_stat.Reset();
 			}
 		}
@@ -440,12 +440,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		public SeriesPoint GetLastPoint()
 		{
 			SeriesPoint point = new SeriesPoint();
-			if (m_iActualPointCount > 0)
+			if (m_iPointCount > 0)
 			{
 				if (m_iIndexOfFirstPointInArray == 0)
 				{
-					point.X = m_aPoints[m_iActualPointCount - 1].X;
-					point.Y = m_aPoints[m_iActualPointCount - 1].Y;
+					point.X = m_aPoints[m_iPointCount - 1].X;
+					point.Y = m_aPoints[m_iPointCount - 1].Y;
 				}
 				else
 				{
@@ -463,14 +463,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			xMax = 0;
 
 			// An empty series reports no range and leaves both outputs at 0.
-			if (m_iActualPointCount <= 0) return false;
+			if (m_iPointCount <= 0) return false;
 			double min = double.MaxValue;
 			double max = double.MinValue;
 
 			double x;
 			if (m_pointsType == PointsType.Points)
 			{
-				for (int i = 0; i < m_iActualPointCount; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					x = m_aPoints[i].X;
 					// Points equal to the data breaking value are line breaks, not data, so they
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			else
 			{
-				for (int i = 0; i < m_iActualPointCount; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					x = m_aPointsWithErrors[i].X;
 					if (x > max) max = x;
@@ -563,26 +563,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// The limit was already on and the ring never wrapped, so the points
 							// are in order from slot 0. Up to limit of the newest points, ending
 							// at mtrbu, are kept.
-							if (m_iIndexOfFirstPointInArray == 0 && m_iActualPointCount < existingPointCount)
+							if (m_iIndexOfFirstPointInArray == 0 && m_iPointCount < existingPointCount)
 							{
 								if (m_pointsType == PointsType.Points)
 								{
-									if (m_iActualPointCount > 0)
+									if (m_iPointCount > 0)
 									{
-										if (m_iActualPointCount <= m_iPointCountLimit)
-											Array.Copy(m_aPoints, 0, spArray, 0, m_iActualPointCount);
+										if (m_iPointCount <= m_iPointCountLimit)
+											Array.Copy(m_aPoints, 0, spArray, 0, m_iPointCount);
 										else
-											Array.Copy(m_aPoints, m_iActualPointCount - m_iPointCountLimit, spArray, 0, m_iPointCountLimit);
+											Array.Copy(m_aPoints, m_iPointCount - m_iPointCountLimit, spArray, 0, m_iPointCountLimit);
 									}
 								}
 								else
 								{
-									if (m_iActualPointCount > 0)
+									if (m_iPointCount > 0)
 									{
-										if (m_iActualPointCount <= m_iPointCountLimit)
-											Array.Copy(m_aPointsWithErrors, 0, sepArray, 0, m_iActualPointCount);
+										if (m_iPointCount <= m_iPointCountLimit)
+											Array.Copy(m_aPointsWithErrors, 0, sepArray, 0, m_iPointCount);
 										else
-											Array.Copy(m_aPointsWithErrors, m_iActualPointCount - m_iPointCountLimit, sepArray, 0, m_iPointCountLimit);
+											Array.Copy(m_aPointsWithErrors, m_iPointCount - m_iPointCountLimit, sepArray, 0, m_iPointCountLimit);
 									}
 								}
 							}
@@ -607,9 +607,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								{
 									int iLastCount = m_iPointCountLimit - iPrepend;
 									if (m_pointsType == PointsType.Points)
-										Array.Copy(m_aPoints, m_iActualPointCount - iLastCount, spArray, 0, iLastCount);
+										Array.Copy(m_aPoints, m_iPointCount - iLastCount, spArray, 0, iLastCount);
 									else
-										Array.Copy(m_aPointsWithErrors, m_iActualPointCount - iLastCount, sepArray, 0, iLastCount);
+										Array.Copy(m_aPointsWithErrors, m_iPointCount - iLastCount, sepArray, 0, iLastCount);
 								}
 							}
 
@@ -623,13 +623,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							m_aPoints = spArray;
 							m_aPointsWithErrors = sepArray;
 							if (spArray != null)
-								m_iActualPointCount = spArray.Length;
+								m_iPointCount = spArray.Length;
 							else
-								m_iActualPointCount = sepArray.Length;
+								m_iPointCount = sepArray.Length;
 						}
 
 						// The stored count never exceeds the limit after a shrink.
-						m_iActualPointCount = Math.Min(m_iActualPointCount, m_iPointCountLimit);
+						m_iPointCount = Math.Min(m_iPointCount, m_iPointCountLimit);
 						
 							if (bUpdateValueBinding)
 							{
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 					else if (existingPointCount < m_iPointCountLimit)
 					{
-						if (m_iIndexOfFirstPointInArray == 0 && m_iActualPointCount < existingPointCount)
+						if (m_iIndexOfFirstPointInArray == 0 && m_iPointCount < existingPointCount)
 						{
 							// Points are located at the beginning of array, only the storage capacity changes
 							if (m_pointsType == PointsType.Points)
@@ -689,11 +689,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// Unrolls the ring: points from the oldest index to mtrbu come first,
 							// then slots 0 up to the oldest index. Example: with mtrbu 5 and
 							// oldest index 3, the order becomes slots 3, 4, 0, 1, 2.
-							int iNewAppendCount = m_iActualPointCount - m_iIndexOfFirstPointInArray;
+							int iNewAppendCount = m_iPointCount - m_iIndexOfFirstPointInArray;
 							if (m_pointsType == PointsType.Points)
 							{
 								Array.Copy(m_aPoints, m_iIndexOfFirstPointInArray, spArray, 0, iNewAppendCount);
-								Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, m_iActualPointCount - iNewAppendCount);
+								Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, m_iPointCount - iNewAppendCount);
 
 								m_aPoints = spArray;
 								UpdatePointsBinding();
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							else
 							{
 								Array.Copy(m_aPointsWithErrors, m_iIndexOfFirstPointInArray, sepArray, 0, iNewAppendCount);
-								Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, m_iActualPointCount - iNewAppendCount);
+								Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, m_iPointCount - iNewAppendCount);
 
 								m_aPointsWithErrors = sepArray;
 								UpdatePointsWithErrorsBinding();
@@ -746,11 +746,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 					// Same unroll as the capacity change: oldest through mtrbu first, then the
 					// wrapped front part.
-					int iNewAppendCount = m_iActualPointCount - m_iIndexOfFirstPointInArray;
+					int iNewAppendCount = m_iPointCount - m_iIndexOfFirstPointInArray;
 					if (m_pointsType == PointsType.Points)
 					{
 						Array.Copy(m_aPoints, m_iIndexOfFirstPointInArray, spArray, 0, iNewAppendCount);
-						Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, m_iActualPointCount - iNewAppendCount);
+						Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, m_iPointCount - iNewAppendCount);
 
 						m_aPoints = spArray;
 						UpdatePointsBinding();
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					else
 					{
 						Array.Copy(m_aPointsWithErrors, m_iIndexOfFirstPointInArray, sepArray, 0, iNewAppendCount);
-						Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, m_iActualPointCount - iNewAppendCount);
+						Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, m_iPointCount - iNewAppendCount);
 
 						m_aPointsWithErrors = sepArray;
 						UpdatePointsWithErrorsBinding();
@@ -783,13 +783,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
-				return m_iActualPointCount;
+				return m_iPointCount;
 			}
 			// Empty or null inputs add nothing and return the current count.
 			if (xValues == null || xValues.Length == 0 || yValues == null || yValues.Length == 0)
-				return m_iActualPointCount;
+				return m_iPointCount;
 
-			if (xValues == null || yValues == null) return m_iActualPointCount;
+			if (xValues == null || yValues == null) return m_iPointCount;
 			int xValuesLength = xValues.Length;
 			int yValuesLength = yValues.Length;
 			int newPointCount = xValuesLength;
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-					return m_iActualPointCount;
+					return m_iPointCount;
 				}
 			}
 
@@ -834,10 +834,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints.", "", false, null);
-				return m_iActualPointCount;
+				return m_iPointCount;
 			}
 			if (points == null || points.Length == 0)
-				return m_iActualPointCount;
+				return m_iPointCount;
 			lock (m_lockDataPoints)
 			{
 				if (m_bPointCountLimitEnabled)
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						// Replace all points with new points
 						Array.Copy(points, newPointCount - m_iPointCountLimit, m_aPointsWithErrors, 0, m_iPointCountLimit);
-						m_iActualPointCount = m_iPointCountLimit;
+						m_iPointCount = m_iPointCountLimit;
 						m_iIndexOfFirstPointInArray = 0;
 					}
 					else
@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						int iStartIndex;
 						int iOldAppendCount = newPointCount;
 						bool bAppendToArrayEnd = true;
-						if (m_iActualPointCount == m_iPointCountLimit)
+						if (m_iPointCount == m_iPointCountLimit)
 						{
 							if (m_iPointCountLimit - m_iIndexOfFirstPointInArray < iOldAppendCount)
 							{
@@ -879,13 +879,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// one. Example: with limit 5, count 3 and 4 new points, 2 points fill
 							// slots 3..4 and the count becomes 5. The other 2 points wrap into
 							// slots 0..1, and the oldest index becomes 2.
-							int iTillEnd = m_iPointCountLimit - m_iActualPointCount;
+							int iTillEnd = m_iPointCountLimit - m_iPointCount;
 							if (iTillEnd < iOldAppendCount)
 							{
 								iOldAppendCount = iTillEnd;
 								bAppendToArrayEnd = false;
 							}
-							iStartIndex = m_iActualPointCount;
+							iStartIndex = m_iPointCount;
 						}
 
 						if (m_aPointsWithErrors == null)
@@ -894,8 +894,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							Array.Resize<SeriesErrorPoint>(ref m_aPointsWithErrors, m_iPointCountLimit);
 
 						Array.Copy(points, 0, m_aPointsWithErrors, iStartIndex, iOldAppendCount);
-						m_iActualPointCount += iOldAppendCount;
-						if (m_iActualPointCount > m_iPointCountLimit) m_iActualPointCount = m_iPointCountLimit;
+						m_iPointCount += iOldAppendCount;
+						if (m_iPointCount > m_iPointCountLimit) m_iPointCount = m_iPointCountLimit;
 
 						// The wrapped part of the batch overwrites the oldest slots from 0 upward.
 						// The oldest index moves past the slots just written so the ring order
@@ -913,10 +913,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// No point count limit.
 					if (m_aPointsWithErrors == null)
 						m_aPointsWithErrors = new SeriesErrorPoint[0];
-					if ((m_iActualPointCount + points.Length) > m_aPointsWithErrors.Length)
+					if ((m_iPointCount + points.Length) > m_aPointsWithErrors.Length)
 					{
 						// Resize arrays
-						int newCount = 6 * (m_iActualPointCount + points.Length) / 4;//1.50
+						int newCount = 6 * (m_iPointCount + points.Length) / 4;//1.50
 						SeriesErrorPoint[] newErrorpoints = null;
 						try
 						{
@@ -933,20 +933,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							{
 								if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-								return m_iActualPointCount;
+								return m_iPointCount;
 							}
 						}
 
-						Array.Copy(m_aPointsWithErrors, newErrorpoints, m_iActualPointCount);
+						Array.Copy(m_aPointsWithErrors, newErrorpoints, m_iPointCount);
 						m_aPointsWithErrors = newErrorpoints;
 					}
 
 					// Set new points
-					Array.Copy(points, 0, m_aPointsWithErrors, m_iActualPointCount, points.Length);
-					m_iActualPointCount += points.Length;
-					m_stat.PointCount = m_iActualPointCount;
+					Array.Copy(points, 0, m_aPointsWithErrors, m_iPointCount, points.Length);
+					m_iPointCount += points.Length;
+					m_stat.PointCount = m_iPointCount;
 				}
-				muajj = m_iActualPointCount;
+				m_iPointsArrayUsedSizeError = m_iPointCount;
 			}
 			// In sweeping scroll mode, once the scroll position is past the axis maximum, the main
 			// draw data is not marked as changed. The other draw data always is.
@@ -967,7 +967,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (invalidateChart)
                 ChildPropertyChanged(this, this, 0u, "");
 
-            return m_iActualPointCount;
+            return m_iPointCount;
 		}
 		/// <summary> Adds points to series. </summary>
 		/// <param name="points"> points </param>
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
-				return m_iActualPointCount;
+				return m_iPointCount;
 			}
 			lock (m_lockDataPoints)
 			{
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						// Replace all points with new points
 						Array.Copy(points, newPointCount - m_iPointCountLimit, m_aPoints, 0, m_iPointCountLimit);
-						m_iActualPointCount = m_iPointCountLimit;
+						m_iPointCount = m_iPointCountLimit;
 						m_iIndexOfFirstPointInArray = 0;
 					}
 					else
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						int iStartIndex;
 						int iOldAppendCount = newPointCount;
 						bool bAppendToArrayEnd = true;
-						if (m_iActualPointCount == m_iPointCountLimit)
+						if (m_iPointCount == m_iPointCountLimit)
 						{
 							if (m_iPointCountLimit - m_iIndexOfFirstPointInArray < iOldAppendCount)
 							{
@@ -1017,13 +1017,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							// Free slots left before the ring is full. Points beyond that number
 							// wrap to slot 0 and overwrite the oldest entries.
-							int iTillEnd = m_iPointCountLimit - m_iActualPointCount;
+							int iTillEnd = m_iPointCountLimit - m_iPointCount;
 							if (iTillEnd < iOldAppendCount)
 							{
 								iOldAppendCount = iTillEnd;
 								bAppendToArrayEnd = false;
 							}
-							iStartIndex = m_iActualPointCount;
+							iStartIndex = m_iPointCount;
 						}
 
 						if (m_aPoints == null)
@@ -1032,8 +1032,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							Array.Resize<SeriesPoint>(ref m_aPoints, m_iPointCountLimit);
 
 						Array.Copy(points, 0, m_aPoints, iStartIndex, iOldAppendCount);
-						m_iActualPointCount += iOldAppendCount;
-						if (m_iActualPointCount > m_iPointCountLimit) m_iActualPointCount = m_iPointCountLimit;
+						m_iPointCount += iOldAppendCount;
+						if (m_iPointCount > m_iPointCountLimit) m_iPointCount = m_iPointCountLimit;
 
 						if (bAppendToArrayEnd == false)
 						{
@@ -1045,10 +1045,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				else
 				{
-					if ((m_iActualPointCount + points.Length) > m_aPoints.Length)
+					if ((m_iPointCount + points.Length) > m_aPoints.Length)
 					{
 						// Resize arrays
-						int newCount = 6 * (m_iActualPointCount + points.Length) / 4;//1.50
+						int newCount = 6 * (m_iPointCount + points.Length) / 4;//1.50
 						SeriesPoint[] newPoints = null;
 						try
 						{
@@ -1065,19 +1065,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							{
 								if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-								return m_iActualPointCount;
+								return m_iPointCount;
 							}
 						}
 
-						Array.Copy(m_aPoints, newPoints, m_iActualPointCount);
+						Array.Copy(m_aPoints, newPoints, m_iPointCount);
 						m_aPoints = newPoints;
 					}
 					// Set new points
-					Array.Copy(points, 0, m_aPoints, m_iActualPointCount, points.Length);
-					m_iActualPointCount += points.Length;
-					m_stat.PointCount = m_iActualPointCount;
+					Array.Copy(points, 0, m_aPoints, m_iPointCount, points.Length);
+					m_iPointCount += points.Length;
+					m_stat.PointCount = m_iPointCount;
 				}
-				muaji = m_iActualPointCount;
+				m_iPointsArrayUsedSizePoints = m_iPointCount;
 			}
 			bool bHasScrolled = false;
 			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_axisX != null)
@@ -1089,25 +1089,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			mtzrt = true;
 			// The count and the points are pushed to their properties after the lock is released,
 			// so change callbacks do not run while muano is held.
-			SetValue(PointCountProperty, m_iActualPointCount);
+			SetValue(PointCountProperty, m_iPointCount);
 			SetValue(PointsProperty, m_aPoints);
 
             if (invalidateChart)
                 ChildPropertyChanged(this, this, 0u, "");
 
-            return m_iActualPointCount;
+            return m_iPointCount;
 		}
 
 		public override void InvalidateData()
 		{
 			m_stat.Reset();
-			m_stat.PointCount = m_iActualPointCount;
-			m_stat.VisiblePointCount = m_iActualPointCount;
+			m_stat.PointCount = m_iPointCount;
+			m_stat.VisiblePointCount = m_iPointCount;
 			int length = m_aPoints.Length;
 			if (m_pointsType == ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints)
 				length = m_aPointsWithErrors.Length;
 			// For an empty series the statistics keep the values just set by Reset.
-			if (m_iActualPointCount > 0)
+			if (m_iPointCount > 0)
 			{
 				if (m_pointsType == ElvaRo.WPF.ChartingMVVM.PointsType.Points)
 				{
@@ -1116,7 +1116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					double ymax = double.MinValue;
 					double xmin = double.MaxValue;
 					double xmax = double.MinValue;
-					for (int i = 0; i < m_iActualPointCount; i++)
+					for (int i = 0; i < m_iPointCount; i++)
 					{
 						// Reads in ring order, from the oldest slot, taking the remainder by the
 						// array length so a wrapped buffer is visited oldest to newest.
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					double ymax = double.MinValue;
 					double xmin = double.MaxValue;
 					double xmax = double.MinValue;
-					for (int i = 0; i < m_iActualPointCount; i++)
+					for (int i = 0; i < m_iPointCount; i++)
 					{
 						sp = m_aPointsWithErrors[(m_iIndexOfFirstPointInArray + i) % length];
 						if (xmax < sp.X)
@@ -1173,8 +1173,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			lock (m_lockDataPoints)
 			{
-				double[] xValues = new double[m_iActualPointCount];
-				for (int i = 0; i < m_iActualPointCount; i++)
+				double[] xValues = new double[m_iPointCount];
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					xValues[i] = m_aPoints[i].X;
 				}
@@ -1186,8 +1186,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			lock (m_lockDataPoints)
 			{
-				double[] yValues = new double[m_iActualPointCount];
-				for (int i = 0; i < m_iActualPointCount; i++)
+				double[] yValues = new double[m_iPointCount];
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					yValues[i] = m_aPoints[i].Y;
 				}
@@ -1197,7 +1197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		public void SetXValue(int index, double xValue)
 		{
-			if (index < m_iActualPointCount && index >= 0)
+			if (index < m_iPointCount && index >= 0)
 			{
 				lock (m_lockDataPoints)
 				{
@@ -1208,7 +1208,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		public void SetYValue(int index, double yValue)
 		{
-			if (index < m_iActualPointCount && index >= 0)
+			if (index < m_iPointCount && index >= 0)
 			{
 				lock (m_lockDataPoints)
 				{
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					else
 						m_aPointsWithErrors = new SeriesErrorPoint[0];
 				}
-				m_iActualPointCount = 0;
+				m_iPointCount = 0;
 			}
 			SetCurrentValue(PointsProperty, m_aPoints);
 			SetCurrentValue(PointsWithErrorsProperty, m_aPointsWithErrors);
@@ -1306,7 +1306,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			nearestIndex = -1;
 			nearestPointXValue = 0;
 			nearestPointYValue = 0;
-			int iValuesCount = m_iActualPointCount;
+			int iValuesCount = m_iPointCount;
 			if (m_axisX == null || m_axisY == null || m_chart == null || m_chart.m_viewXY == null)
 				return false;
 			// On linear axes the search works in values. On any log axis it works in screen
@@ -1544,7 +1544,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (useDIP)
 				x = DpiHelper.DipToPx(x, true);
 			// Returns an empty list when the coordinate is outside the area this series can solve.
-			if (!muaol((int)x, m_iActualPointCount, m_dataBreaking, false))
+			if (!muaol((int)x, m_iPointCount, m_dataBreaking, false))
 				return NormalsPointIndexes;
 
 			PointFloat[] PointFloats = null;
@@ -1830,7 +1830,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				m_chart.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
 				return NormalsPointIndexes;
 			}
-			if (m_iActualPointCount < 1)
+			if (m_iPointCount < 1)
 			{
 				m_chart.mtucv(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Series does not contain any points.", "", false, null);
 				return NormalsPointIndexes;
@@ -2046,7 +2046,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal override List<PointFloat[]> GetLineCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
 		{
 			triggerInfo = new int[0]; dataPoints = null;
-			if (m_axisY == null || m_axisX == null || m_chart == null || m_iActualPointCount < 2)
+			if (m_axisY == null || m_axisX == null || m_chart == null || m_iPointCount < 2)
 				return null;
 			float top;
 			float baseHeight;
@@ -2101,7 +2101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// slot, so the previous pass output is cleared.
 			if (m_bPointCountLimitEnabled)
 			{
-				pointCount = m_iActualPointCount;
+				pointCount = m_iPointCount;
 				firstPointIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
@@ -2118,12 +2118,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (passIndex == 0)
 				{
-					pointCount = m_iActualPointCount - m_iLineStartIndexMain;
+					pointCount = m_iPointCount - m_iLineStartIndexMain;
 					firstPointIndex = m_iLineStartIndexMain;
 				}
 				else
 				{
-					pointCount = m_iActualPointCount - m_iLineStartIndexOther;
+					pointCount = m_iPointCount - m_iLineStartIndexOther;
 					firstPointIndex = m_iLineStartIndexOther;
 				}
 			}
@@ -2133,7 +2133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (mustUseManualScrolling)
 			{
 				firstPointIndex = 0;
-				pointCount = m_iActualPointCount;
+				pointCount = m_iPointCount;
 			}
 
 			// Fewer than 3 new points: start one index earlier so the new run shares its first
@@ -2216,7 +2216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				// Ring read with the remainder by mtrbu. With the limit on, firstPointIndex is the
 				// oldest slot, so the line is drawn oldest to newest.
-				orbitIndex = (pointIndex + firstPointIndex) % m_iActualPointCount;
+				orbitIndex = (pointIndex + firstPointIndex) % m_iPointCount;
 				mtzrn = orbitIndex;
 				if (orbitIndex < pointCountInList)
 				{ 
@@ -2388,7 +2388,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 			}
 
-			if (m_iActualPointCount > 0)
+			if (m_iPointCount > 0)
 				m_stat.StatDataValid = true;
 			else
 				m_stat.StatDataValid = false;
@@ -2415,18 +2415,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					mtzrv = (float)(horizontalMin + (xRangeMax - xRangeMin) * xLengthMult);
 			}
 			m_stat.VisiblePointCount += pointCount;
-			m_stat.PointCount = m_iActualPointCount;
+			m_stat.PointCount = m_iPointCount;
 			// Without the limit, the next pass resumes at the last point drawn, not after it, so
 			// the new run shares its first point and the line stays continuous.
 			if (m_bPointCountLimitEnabled == false)
 			{
 				if (passIndex == 0)
 				{
-					m_iLineStartIndexMain = m_iActualPointCount - 1;
+					m_iLineStartIndexMain = m_iPointCount - 1;
 				}
 				else
 				{
-					m_iLineStartIndexOther = m_iActualPointCount - 1;
+					m_iLineStartIndexOther = m_iPointCount - 1;
 				}
 			}
 
@@ -2479,7 +2479,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal override PointFloat[] GetPointCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
 		{
 			pointColors = new int[0];
-			if (m_axisY == null || m_axisX == null || m_chart == null || m_iActualPointCount == 0)
+			if (m_axisY == null || m_axisX == null || m_chart == null || m_iPointCount == 0)
 				return null;
 			int[] colors = pointColors;
 
@@ -2523,7 +2523,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// pass maintains them.
 				if (m_bPointCountLimitEnabled)
 				{
-					pointCount = m_iActualPointCount;
+					pointCount = m_iPointCount;
 					chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 					if (passIndex == 0)
@@ -2542,12 +2542,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					if (passIndex == 0)
 					{
-						pointCount = m_iActualPointCount - m_iPointStartIndexMain;
+						pointCount = m_iPointCount - m_iPointStartIndexMain;
 						chunkStartIndex = m_iPointStartIndexMain;
 					}
 					else
 					{
-						pointCount = m_iActualPointCount - m_iPointStartIndexOther;
+						pointCount = m_iPointCount - m_iPointStartIndexOther;
 						chunkStartIndex = m_iPointStartIndexOther;
 					}
 				}
@@ -2594,7 +2594,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// No line breaking: convert all points in parallel
 					Parallel.For(0, pointCount, global::jjkim.mtpwk, index =>
 					{
-						int orbitIndex = (index + chunkStartIndex) % m_iActualPointCount;
+						int orbitIndex = (index + chunkStartIndex) % m_iPointCount;
 						double xValue, yValue;
 						if (m_pointsType == PointsType.Points)
 						{
@@ -2652,7 +2652,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					int z = 0;
 					for (int index = 0; index < pointCount; index++)
 					{
-						int orbitIndex = (index + chunkStartIndex) % m_iActualPointCount;
+						int orbitIndex = (index + chunkStartIndex) % m_iPointCount;
 						double xValueActual, yValueActual;
 						if (m_pointsType == PointsType.Points)
 						{
@@ -2731,13 +2731,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 				}
 
-				if (m_iActualPointCount > 0)
+				if (m_iPointCount > 0)
 					m_stat.StatDataValid = true;
 				else
 					m_stat.StatDataValid = false;
 
 				m_stat.VisiblePointCount += pointCount;
-				m_stat.PointCount = m_iActualPointCount;
+				m_stat.PointCount = m_iPointCount;
 				// Unless scroll modifiers are active, the next pass converts all points again from
 				// slot 0.
 				if (bScrollModifiersActive == false)
@@ -2766,7 +2766,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (m_axisY == null || m_axisX == null || m_chart == null)
 				return null;
-			if (m_iActualPointCount == 0)
+			if (m_iPointCount == 0)
 				return null;
 			#region Variable initializations -----------------------------------------------------------------------------------------------
 
@@ -2805,7 +2805,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			int chunkStartIndex = 0;
 			if (m_bPointCountLimitEnabled)
 			{
-				pointCount = m_iActualPointCount;
+				pointCount = m_iPointCount;
 				chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
@@ -2830,12 +2830,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (passIndex == 0)
 				{
-					pointCount = m_iActualPointCount - m_iErrorStartIndexMain;
+					pointCount = m_iPointCount - m_iErrorStartIndexMain;
 					chunkStartIndex = m_iErrorStartIndexMain;
 				}
 				else
 				{
-					pointCount = m_iActualPointCount - m_iErrorStartIndexOther;
+					pointCount = m_iPointCount - m_iErrorStartIndexOther;
 					chunkStartIndex = m_iErrorStartIndexOther;
 				}
 			}
@@ -2877,7 +2877,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			for (int i = 0; i < pointCount; i++)
 			{
-				orbitingIndex = (i + chunkStartIndex) % m_iActualPointCount;
+				orbitingIndex = (i + chunkStartIndex) % m_iPointCount;
 				x1 = m_aPointsWithErrors[orbitingIndex].X;
 				if (areaXLogarithmic == true)
 				{
@@ -2959,21 +2959,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				if (y1 > m_stat.VisibleYMax) m_stat.VisibleYMax = y1;
 			}
 
-			if (m_iActualPointCount > 0)
+			if (m_iPointCount > 0)
 				m_stat.StatDataValid = true;
 			else
 				m_stat.StatDataValid = false;
 			m_stat.VisiblePointCount += pointCount;
-			m_stat.PointCount = m_iActualPointCount;
+			m_stat.PointCount = m_iPointCount;
 
 			// The next pass for this pass index starts at mtrbu, after all points converted here.
 			if (passIndex == 0)
 			{
-				m_iErrorStartIndexMain = m_iActualPointCount;
+				m_iErrorStartIndexMain = m_iPointCount;
 			}
 			else
 			{
-				m_iErrorStartIndexOther = m_iActualPointCount;
+				m_iErrorStartIndexOther = m_iPointCount;
 			}
 
 			#endregion
@@ -3188,7 +3188,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					file_writer.WriteLine("X" + charSeparator + " Y");
 
 					string line;
-					for (int i = 0; i < m_iActualPointCount; i++)
+					for (int i = 0; i < m_iPointCount; i++)
 					{
 						sep = m_aPoints[(m_iIndexOfFirstPointInArray + i) % sep_count];
 						line = string.Format("{0}{1}{2}", ChartTools.mtuei(sep.X, charDelimiter), charSeparator, ChartTools.mtuei(sep.Y, charDelimiter));
@@ -3206,7 +3206,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					file_writer.WriteLine("X" + charSeparator + " Y" + charSeparator + "XErrorMinus" + charSeparator + "XErrorPlus" + charSeparator + "YErrorMinus" + charSeparator + "YErrorPlus");
 
 					string line;
-					for (int i = 0; i < m_iActualPointCount; i++)
+					for (int i = 0; i < m_iPointCount; i++)
 					{
 						sep = m_aPointsWithErrors[(m_iIndexOfFirstPointInArray + i) % errorPointCount];
 						line = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}", ChartTools.mtuei(sep.X, charDelimiter), charSeparator,
@@ -3251,7 +3251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < m_iActualPointCount; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					var x = m_aPoints[i].X;
 					// Only points inside the inclusive X range count. With ignoreZeros, Y values
@@ -3274,7 +3274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < m_iActualPointCount; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					var x = m_aPointsWithErrors[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3307,7 +3307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < m_iActualPointCount; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					var x = m_aPoints[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3330,7 +3330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < m_iActualPointCount; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					var x = m_aPointsWithErrors[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3365,7 +3365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			double minY = m_axisY.m_dMinimum;
 			double maxY = m_axisY.m_dMaximum;
 			bool reversedX = m_axisX.m_bReversed;
-			for (int pointIndex = 0; pointIndex < m_iActualPointCount; pointIndex++)
+			for (int pointIndex = 0; pointIndex < m_iPointCount; pointIndex++)
 			{
 				// - Data samples
 				PointDouble2D sep = GetSeriesDataPointFromIndex(pointIndex);
@@ -3397,7 +3397,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			distance = float.MaxValue;
 			// Tracking disabled, a hidden series or an empty series gives NaN results and a
 			// maximum distance.
-			if (!m_bEnableCursorTracking || !m_bVisible || m_iActualPointCount < 1)
+			if (!m_bEnableCursorTracking || !m_bVisible || m_iPointCount < 1)
 			{
 				pxPositionNearestShape = new PointFloat(float.NaN, float.NaN);
 				return new PointDouble2D(double.NaN, double.NaN);
@@ -3436,7 +3436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			double breakingValue = hasVisibleDataBreaking ? m_dataBreaking.m_dValue : 0; // If no visible data-breaking, unused value
 			// Walks consecutive pairs. x1 and y1 always carry the previous point forward,
 			// including on every early continue.
-			for (int pointIndex = 1; pointIndex < m_iActualPointCount; pointIndex++)
+			for (int pointIndex = 1; pointIndex < m_iPointCount; pointIndex++)
 			{
 				// - Data samples
 				PointDouble2D sep = GetSeriesDataPointFromIndex(pointIndex);

@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void CalculateYCoordinate(ref float x, LineSeriesCoordinateSolveResult solveResult, bool interpolate, ref float lowCoord, ref float highCoord, double viewportMin, double viewportMax)
         {
-            int pointCount = m_iActualPointCount;
+            int pointCount = m_iPointCount;
             if (interpolate)
             {
                 float leftX = solveResult.NearestX;
@@ -333,10 +333,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // The X statistics come from the first and last used points, which relies on X order.
             // An empty series keeps the previous values.
-            if (m_iActualPointCount > 0)
+            if (m_iPointCount > 0)
             {
                 m_stat.XMin = m_points[0].X;
-                m_stat.XMax = m_points[m_iActualPointCount - 1].X;
+                m_stat.XMax = m_points[m_iPointCount - 1].X;
             }
 
             base.InvalidateData();
@@ -585,13 +585,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             xMin = 0;
             xMax = 0;
-            if (m_iActualPointCount <= 0)
+            if (m_iPointCount <= 0)
             {
                 return false;
             }
 
             xMin = m_points[0].X;
-            xMax = m_points[m_iActualPointCount - 1].X;
+            xMax = m_points[m_iPointCount - 1].X;
             return true;
         }
 
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double max = double.MinValue;
             double high, low;
             bool found = false;
-            for (int i = startIndex; i < m_iActualPointCount; i++)
+            for (int i = startIndex; i < m_iPointCount; i++)
             {
                 if (m_points[i].X > xRangeMax)
                     break;
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             colors = new int[0];
             lowPoints = null;
-            if (m_axisY == null || m_axisX == null || m_chart == null || m_iActualPointCount < 1)
+            if (m_axisY == null || m_axisX == null || m_chart == null || m_iPointCount < 1)
             {
                 return null;
             }
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 double seekX = Math.Max(minX, startX);
 
-                if (m_points[m_iActualPointCount - 1].X < seekX)
+                if (m_points[m_iPointCount - 1].X < seekX)
                 {
                     return null;
                 }
@@ -786,8 +786,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     muajk = startIndex;
                 }
 
-                m_stat.PointCount = m_iActualPointCount;
-                if (startIndex <= m_iActualPointCount - 1)
+                m_stat.PointCount = m_iPointCount;
+                if (startIndex <= m_iPointCount - 1)
                 {
                     m_stat.VisibleXMin = m_points[startIndex].X;
                 }
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // The capacity is one more than the points left, and the arrays are trimmed to
                 // outIndex after the loop. Skipped and stopped points leave no gaps.
-                int capacity = m_iActualPointCount - startIndex + 1;
+                int capacity = m_iPointCount - startIndex + 1;
 
                 highPoints = new ElvaRo.RenderingDefinitions.PointFloat[capacity];
                 colors = new int[capacity];
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double visibleYMin = double.MaxValue;
                 double visibleYMax = double.MinValue;
 
-                muale(this, ref visibleYMin, ref visibleYMax, m_iActualPointCount - 1);
+                muale(this, ref visibleYMin, ref visibleYMax, m_iPointCount - 1);
                 int visibleCount = 0;
                 bool stoppedAtMax = false;
                 double x = 0;
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double yRange = segmentHeight - 1d;
                 bool useBreaking = mualb();
                 bool breakOnNaN = useBreaking && m_dataBreaking.mtuir;
-                for (int i = startIndex; i < m_iActualPointCount; i++)
+                for (int i = startIndex; i < m_iPointCount; i++)
                 {
                     // Counted before the break checks, so points skipped by data breaking and the
                     // point that ends the loop are included in VisiblePointCount.
@@ -986,11 +986,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // When the loop ran to the last point, the resume state points at the last point
                 // so that the next pass starts after it.
-                if (m_iActualPointCount > 0 && !stoppedAtMax)
+                if (m_iPointCount > 0 && !stoppedAtMax)
                 {
-                    m_dPointsPreviousUpdateLastPointX = m_points[m_iActualPointCount - 1].X;
+                    m_dPointsPreviousUpdateLastPointX = m_points[m_iPointCount - 1].X;
                     muakg = lastCoordX;
-                    m_iPointsPreviousUpdateLastSampleIndex = m_iActualPointCount - 1;
+                    m_iPointsPreviousUpdateLastSampleIndex = m_iPointCount - 1;
                 }
 
                 m_stat.VisibleYMax = visibleYMax;
@@ -1142,12 +1142,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // startXValue, and 0 when no point at or before the value exists.
             int index = 0;
             int knownIndex = currentRangeStartPointIndex;
-            if (m_iActualPointCount == 0)
+            if (m_iPointCount == 0)
             {
                 return -1;
             }
 
-            if (m_points[m_iActualPointCount - 1].X < startXValue)
+            if (m_points[m_iPointCount - 1].X < startXValue)
             {
                 return -1;
             }
@@ -1155,7 +1155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int searchStart = 0;
             bool found = false;
             // A hint at or beyond the point count is ignored and the scan starts at 0.
-            if (knownIndex < m_iActualPointCount)
+            if (knownIndex < m_iPointCount)
             {
                 searchStart = knownIndex;
             }
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                for (int i = searchStart; i < m_iActualPointCount; i++)
+                for (int i = searchStart; i < m_iPointCount; i++)
                 {
                     if (startXValue <= m_points[i].X)
                     {
@@ -1596,7 +1596,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             result.CoordTop = 0;
             result.CoordBottom = 0;
             result.NearestX = 0;
-            if (m_iActualPointCount < 1)
+            if (m_iPointCount < 1)
             {
                 result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
                 return result;
@@ -1828,7 +1828,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // first..last point range.
             LineSeriesValueSolveResult result = default(LineSeriesValueSolveResult);
 
-            if (m_iActualPointCount < 1 || ChartTools.IsNaN(x))
+            if (m_iPointCount < 1 || ChartTools.IsNaN(x))
             {
                 result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
                 return result;
@@ -1836,7 +1836,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             result.SolveStatus = LineSeriesSolveStatus.OK;
             int left = 0;
-            int right = m_iActualPointCount - 1;
+            int right = m_iPointCount - 1;
             double currDataPointX = 0;
             int mid;
 
@@ -1881,7 +1881,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             }
                         }
 
-                        int lastIndex = m_iActualPointCount - 1;
+                        int lastIndex = m_iPointCount - 1;
                         double leftDataPointX = 0;
                         double leftDataPointLow = 0, leftDataPointHigh = 0;
                         double rightDataPointX = 0, rightDataPointLow = 0, rightDataPointHigh = 0;
@@ -2017,7 +2017,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             // go up to right
-            for (int i = index + 1; i < m_iActualPointCount && m_points[i].X == x; i++)
+            for (int i = index + 1; i < m_iPointCount && m_points[i].X == x; i++)
             {
                 if (result.YMax < m_points[i].YHigh)
                 {
@@ -2303,13 +2303,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             lock (m_lockDataPoints)
             {
                 // Nothing is deleted when the value is at or before the first point.
-                if (m_iActualPointCount < 1 || m_points == null || xValue <= m_points[0].X)
+                if (m_iPointCount < 1 || m_points == null || xValue <= m_points[0].X)
                 {
                     return;
                 }
 
                 int low = 0;
-                int high = m_iActualPointCount - 1;
+                int high = m_iPointCount - 1;
 
                 // Finds the last point whose X is at or below xValue. The mid is rounded up so low
                 // always moves and the loop ends. Points exactly at xValue are deleted too. For
@@ -2330,7 +2330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 int deleteCount = low + 1;
                 // The new array keeps half again as much room as the remaining points: 100
                 // remaining points get 150 slots.
-                int newCapacity = 6 * (m_iActualPointCount - deleteCount) / 4;
+                int newCapacity = 6 * (m_iPointCount - deleteCount) / 4;
                 HighLowSeriesPoint[] tmpCopy = null;
                 try
                 {
@@ -2353,14 +2353,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                 }
 
-                Array.Copy(m_points, deleteCount, tmpCopy, 0, m_iActualPointCount - deleteCount);
+                Array.Copy(m_points, deleteCount, tmpCopy, 0, m_iPointCount - deleteCount);
                 m_points = tmpCopy;
-                m_iActualPointCount -= deleteCount;
-                m_stat.PointCount = m_iActualPointCount;
-                if (m_iActualPointCount > 0)
+                m_iPointCount -= deleteCount;
+                m_stat.PointCount = m_iPointCount;
+                if (m_iPointCount > 0)
                 {
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[m_iActualPointCount - 1].X;
+                    m_stat.XMax = m_points[m_iPointCount - 1].X;
                 }
 
                 // mtzrn and muajp are indices into m_points, so they are shifted by the deleted
@@ -2670,7 +2670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // before the first, relative to the X axis direction, gets no value.
                 if (m_axisX.m_bReversed)
                 {
-                    if (cursorX < solveResult.NearestX && solveResult.MinIndex + solveResult.PointCount - 1 == m_iActualPointCount - 1)
+                    if (cursorX < solveResult.NearestX && solveResult.MinIndex + solveResult.PointCount - 1 == m_iPointCount - 1)
                     {
                         return value;
                     }
@@ -2687,7 +2687,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         return value;
                     }
 
-                    if (solveResult.NearestX < cursorX && solveResult.MinIndex + solveResult.PointCount - 1 == m_iActualPointCount - 1)
+                    if (solveResult.NearestX < cursorX && solveResult.MinIndex + solveResult.PointCount - 1 == m_iPointCount - 1)
                     {
                         return value;
                     }

@@ -183,19 +183,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             lock (li.m_lockAxisTransformValues)
             {
                 li.m_pointsWithErrors = aPoints;
-                if (li.m_pointsWithErrors != null) li.m_iPointsArrayUsedSize = li.m_pointsWithErrors.Length;
-                else li.m_iPointsArrayUsedSize = 0;
+                if (li.m_pointsWithErrors != null) li.m_iPointCount = li.m_pointsWithErrors.Length;
+                else li.m_iPointCount = 0;
                 li.m_iLastRealIndexVisibleRangeStart = 0;
                 li.m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
                 li.m_bPointsCreatedByDesignerRandomizer = false;
-                li.m_stat.PointCount = li.m_iPointsArrayUsedSize;
+                li.m_stat.PointCount = li.m_iPointCount;
                 li.m_bRegressionDataMustBeCalculated = true;
-                if (li.m_iPointsArrayUsedSize > 0)
+                if (li.m_iPointCount > 0)
                 {
                     // The X bounds are read from the first and last points, so they are correct
                     // only while the points stay sorted by X.
                     li.m_stat.XMin = li.m_pointsWithErrors[0].X;
-                    li.m_stat.XMax = li.m_pointsWithErrors[li.m_iPointsArrayUsedSize - 1].X;
+                    li.m_stat.XMax = li.m_pointsWithErrors[li.m_iPointCount - 1].X;
                 }
                 li.OnPointsChanged();
             }
@@ -220,20 +220,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             lock (li.m_lockAxisTransformValues)
             {
                 li.m_points = aPoints;
-                if (li.m_points != null) li.m_iPointsArrayUsedSize = li.m_points.Length;
-                else li.m_iPointsArrayUsedSize = 0;
+                if (li.m_points != null) li.m_iPointCount = li.m_points.Length;
+                else li.m_iPointCount = 0;
                 // The plain-points count is stored separately so that switching PointsType can
                 // restore the matching count.
-                li.m_iPointsArrayUsedSizePoints = li.m_iPointsArrayUsedSize;
+                li.m_iPointsArrayUsedSizePoints = li.m_iPointCount;
                 li.m_iLastRealIndexVisibleRangeStart = 0;
                 li.m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
                 li.m_bPointsCreatedByDesignerRandomizer = false;
-                li.m_stat.PointCount = li.m_iPointsArrayUsedSize;
+                li.m_stat.PointCount = li.m_iPointCount;
                 li.m_bRegressionDataMustBeCalculated = true;
-                if (li.m_iPointsArrayUsedSize > 0)
+                if (li.m_iPointCount > 0)
                 {
                     li.m_stat.XMin = li.m_points[0].X;
-                    li.m_stat.XMax = li.m_points[li.m_iPointsArrayUsedSize - 1].X;
+                    li.m_stat.XMax = li.m_points[li.m_iPointCount - 1].X;
                 }
                 li.OnPointsChanged();
             }
@@ -584,11 +584,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_pointsType = pt;
             if (pt == PointsType.ErrorPoints)
             {
-                m_iPointsArrayUsedSize = m_iPointsArrayUsedSizeError;
+                m_iPointCount = m_iPointsArrayUsedSizeError;
             }
             else if (pt == PointsType.Points)
             {
-                m_iPointsArrayUsedSize = m_iPointsArrayUsedSizePoints;
+                m_iPointCount = m_iPointsArrayUsedSizePoints;
             }
             m_stat.Reset();
         }
@@ -606,13 +606,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_bRegressionDataMustBeCalculated = true;
                 m_iLastRealIndexVisibleRangeStart = 0;
                 m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
-                m_iPointsArrayUsedSize = iPtCount;
-                m_iPointsArrayUsedSizePoints = m_iPointsArrayUsedSize;
+                m_iPointCount = iPtCount;
+                m_iPointsArrayUsedSizePoints = m_iPointCount;
                 m_stat.Reset();
                 if (iPtCount > 0)
                 {
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[m_iPointsArrayUsedSize - 1].X;
+                    m_stat.XMax = m_points[m_iPointCount - 1].X;
                 }
             }
         }
@@ -665,22 +665,22 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         "Try assigning the type PointsType.Points before adding data points.",
                         "", false, null);
                 }
-                return m_iPointsArrayUsedSize;
+                return m_iPointCount;
             }
             if (points == null || points.Length == 0)
             {
-                return m_iPointsArrayUsedSize;
+                return m_iPointCount;
             }
             // Realloc array
             lock (m_lockAxisTransformValues)
             {
-                if (m_points == null || m_iPointsArrayUsedSize + points.Length > m_points.Length)
+                if (m_points == null || m_iPointCount + points.Length > m_points.Length)
                 {
                     // The array grows to 1.5 times the needed size, so that later appends fit
                     // without reallocating. For example, 100 used points plus 20 new ones gives 6
                     // * 120 / 4 = 180 slots. The multiply comes before the divide so that integer
                     // division keeps the result exact for sizes divisible by 4.
-                    int iNewSize = 6 * (m_iPointsArrayUsedSize + points.Length) / 4;
+                    int iNewSize = 6 * (m_iPointCount + points.Length) / 4;
                     SeriesPoint[] aNew = null;
                     // The first allocation failure triggers a full collection and one retry. If
                     // the retry also fails, a recoverable error is reported and the series stays
@@ -707,23 +707,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
                             }
-                            return m_iPointsArrayUsedSize;
+                            return m_iPointCount;
                         }
                     }
                     // Only the used prefix is copied. The slack beyond m_iPointsArrayUsedSize
                     // holds no data.
-                    if (m_points != null) Array.Copy(m_points, aNew, m_iPointsArrayUsedSize);
+                    if (m_points != null) Array.Copy(m_points, aNew, m_iPointCount);
                     m_points = aNew;
                 }
                 // The new points go directly after the used prefix. Their order is kept, and the X
                 // order is not checked.
-                Array.Copy(points, 0, this.m_points, this.m_iPointsArrayUsedSize, points.Length);
-                this.m_iPointsArrayUsedSize += points.Length;
-                m_stat.PointCount = m_iPointsArrayUsedSize;
-                if (m_iPointsArrayUsedSize > 0)
+                Array.Copy(points, 0, this.m_points, this.m_iPointCount, points.Length);
+                this.m_iPointCount += points.Length;
+                m_stat.PointCount = m_iPointCount;
+                if (m_iPointCount > 0)
                 {
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[m_iPointsArrayUsedSize - 1].X;
+                    m_stat.XMax = m_points[m_iPointCount - 1].X;
                 }
             }
             bool bVisibilityWorkaround = false;
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 InvalidateSeriesData(this, this, 0, "");
             }
-            return m_iPointsArrayUsedSize;
+            return m_iPointCount;
         }
         /// <summary>
         /// Add points to data set.
@@ -770,20 +770,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
                         "", false, null);
                 }
-                return m_iPointsArrayUsedSize;
+                return m_iPointCount;
             }
             if (points == null || points.Length == 0)
             {
-                return m_iPointsArrayUsedSize;
+                return m_iPointCount;
             }
             // Realloc array
             lock (m_lockAxisTransformValues)
             {
-                if (m_pointsWithErrors == null || m_iPointsArrayUsedSize + points.Length > m_pointsWithErrors.Length)
+                if (m_pointsWithErrors == null || m_iPointCount + points.Length > m_pointsWithErrors.Length)
                 {
                     // The array grows to 1.5 times the needed size, just as for plain points. For
                     // example, 10 used points plus 2 new ones gives 6 * 12 / 4 = 18 slots.
-                    int iNewSize = 6 * (m_iPointsArrayUsedSize + points.Length) / 4;
+                    int iNewSize = 6 * (m_iPointCount + points.Length) / 4;
                     SeriesErrorPoint[] aNew = null;
                     try
                     {
@@ -805,20 +805,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     MessageType.MemoryAllocationError, this, "",
                                     ex.StackTrace, false, ex);
                             }
-                            return m_iPointsArrayUsedSize;
+                            return m_iPointCount;
                         }
                     }
-                    if (m_pointsWithErrors != null) Array.Copy(m_pointsWithErrors, aNew, m_iPointsArrayUsedSize);
-                    else m_iPointsArrayUsedSize = 0;
+                    if (m_pointsWithErrors != null) Array.Copy(m_pointsWithErrors, aNew, m_iPointCount);
+                    else m_iPointCount = 0;
                     m_pointsWithErrors = aNew;
                 }
-                Array.Copy(points, 0, this.m_pointsWithErrors, this.m_iPointsArrayUsedSize, points.Length);
-                this.m_iPointsArrayUsedSize += points.Length;
-                m_stat.PointCount = m_iPointsArrayUsedSize;
-                if (m_iPointsArrayUsedSize > 0)
+                Array.Copy(points, 0, this.m_pointsWithErrors, this.m_iPointCount, points.Length);
+                this.m_iPointCount += points.Length;
+                m_stat.PointCount = m_iPointCount;
+                if (m_iPointCount > 0)
                 {
                     m_stat.XMin = m_pointsWithErrors[0].X;
-                    m_stat.XMax = m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X;
+                    m_stat.XMax = m_pointsWithErrors[m_iPointCount - 1].X;
                 }
             }
             bool bVisibilityWorkaround = false;
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 InvalidateSeriesData(this, this, 0, "");
             }
-            return m_iPointsArrayUsedSize;
+            return m_iPointCount;
         }
         /// <summary>
         /// Add points to data set.
@@ -860,12 +860,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         "To use this method, try changing PointsType to PointsType.Points.",
                         "", false, null);
                 }
-                return m_iPointsArrayUsedSize;
+                return m_iPointCount;
             }
             if (xValues == null || xValues.Length == 0
                 || yValues == null || yValues.Length == 0)
             {
-                return m_iPointsArrayUsedSize;
+                return m_iPointCount;
             }
             int iXLen = xValues.Length;
             int iYLen = yValues.Length;
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             MessageType.MemoryAllocationError, this, "",
                             ex.StackTrace, false, ex);
                     }
-                    return m_iPointsArrayUsedSize;
+                    return m_iPointCount;
                 }
             }
             for (int i = 0; i < iLen; i++)
@@ -912,17 +912,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             lock (m_lockAxisTransformValues)
             {
-                double[] values = new double[m_iPointsArrayUsedSize];
+                double[] values = new double[m_iPointCount];
                 if (m_pointsType == PointsType.Points)
                 {
-                    for (int i = 0; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = 0; i < m_iPointCount; i++)
                     {
                         values[i] = m_points[i].X;
                     }
                 }
                 else
                 {
-                    for (int i = 0; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = 0; i < m_iPointCount; i++)
                     {
                         values[i] = m_pointsWithErrors[i].X;
                     }
@@ -938,17 +938,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             lock (m_lockAxisTransformValues)
             {
-                double[] values = new double[m_iPointsArrayUsedSize];
+                double[] values = new double[m_iPointCount];
                 if (m_pointsType == PointsType.Points)
                 {
-                    for (int i = 0; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = 0; i < m_iPointCount; i++)
                     {
                         values[i] = m_points[i].Y;
                     }
                 }
                 else
                 {
-                    for (int i = 0; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = 0; i < m_iPointCount; i++)
                     {
                         values[i] = m_pointsWithErrors[i].Y;
                     }
@@ -964,7 +964,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public void SetXValue(int index, double xValue)
         {
             // Indices outside 0 to the used count minus 1 are ignored without an error.
-            if (index < m_iPointsArrayUsedSize && index >= 0)
+            if (index < m_iPointCount && index >= 0)
             {
                 lock (m_lockAxisTransformValues)
                 {
@@ -975,12 +975,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public bool CheckDataPointsAreInAscendingOrder()
         {
-            if (m_iPointsArrayUsedSize <= 1) return true;
+            if (m_iPointCount <= 1) return true;
             lock (m_lockAxisTransformValues)
             {
                 if (m_pointsType == PointsType.Points)
                 {
-                    for (int i = 1; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = 1; i < m_iPointCount; i++)
                     {
                         if (m_points[i].X < m_points[i - 1].X)
                         {
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    for (int i = 1; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = 1; i < m_iPointCount; i++)
                     {
                         if (m_pointsWithErrors[i].X < m_pointsWithErrors[i - 1].X)
                         {
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="yValue">Value to set.</param>
         public void SetYValue(int index, double yValue)
         {
-            if (index < m_iPointsArrayUsedSize && index >= 0)
+            if (index < m_iPointCount && index >= 0)
             {
                 lock (m_lockAxisTransformValues)
                 {
@@ -1034,7 +1034,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // follow do not reallocate right away. For example, 200 points with 50 dropped
                     // gives 6 * 150 / 4 = 225 slots. If every point is dropped, the new array has
                     // length 0.
-                    int iNewArraySize = 6 * (m_iPointsArrayUsedSize - iDropLen) / 4;
+                    int iNewArraySize = 6 * (m_iPointCount - iDropLen) / 4;
                     SeriesPoint[] aPoints = null;
                     try
                     {
@@ -1059,24 +1059,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             return;
                         }
                     }
-                    Array.Copy(this.m_points, iDropLen, aPoints, 0, this.m_iPointsArrayUsedSize - iDropLen);
+                    Array.Copy(this.m_points, iDropLen, aPoints, 0, this.m_iPointCount - iDropLen);
                     m_points = aPoints;
-                    m_iPointsArrayUsedSize -= iDropLen;
-                    m_stat.PointCount = m_iPointsArrayUsedSize;
+                    m_iPointCount -= iDropLen;
+                    m_stat.PointCount = m_iPointCount;
                     // The drop length is passed as a negative offset, so the cached draw data is
                     // shifted to match the new array positions.
                     DropFromDrawData(-iDropLen);
-                    if (m_iPointsArrayUsedSize > 0)
+                    if (m_iPointCount > 0)
                     {
                         m_stat.XMin = m_points[0].X;
-                        m_stat.XMax = m_points[m_iPointsArrayUsedSize - 1].X;
+                        m_stat.XMax = m_points[m_iPointCount - 1].X;
                     }
-                    m_iPointsArrayUsedSizePoints = m_iPointsArrayUsedSize;
+                    m_iPointsArrayUsedSizePoints = m_iPointCount;
                 }
                 else
                 {
                     iDropLen = GetDropLength(xValue);
-                    int iNewArraySize = 6 * (m_iPointsArrayUsedSize - iDropLen) / 4;
+                    int iNewArraySize = 6 * (m_iPointCount - iDropLen) / 4;
                     SeriesErrorPoint[] aPoints = null;
                     try
                     {
@@ -1101,17 +1101,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             return;
                         }
                     }
-                    Array.Copy(this.m_pointsWithErrors, iDropLen, aPoints, 0, this.m_iPointsArrayUsedSize - iDropLen);
+                    Array.Copy(this.m_pointsWithErrors, iDropLen, aPoints, 0, this.m_iPointCount - iDropLen);
                     m_pointsWithErrors = aPoints;
-                    m_iPointsArrayUsedSize -= iDropLen;
-                    m_stat.PointCount = m_iPointsArrayUsedSize;
+                    m_iPointCount -= iDropLen;
+                    m_stat.PointCount = m_iPointCount;
                     DropFromDrawData(-iDropLen);
-                    if (m_iPointsArrayUsedSize > 0)
+                    if (m_iPointCount > 0)
                     {
                         m_stat.XMin = m_pointsWithErrors[0].X;
-                        m_stat.XMax = m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X;
+                        m_stat.XMax = m_pointsWithErrors[m_iPointCount - 1].X;
                     }
-                    m_iPointsArrayUsedSizeError = m_iPointsArrayUsedSize;
+                    m_iPointsArrayUsedSizeError = m_iPointCount;
                 }
                 // The draw-state indices refer to positions in the old array, so they shift left
                 // by the dropped count. Each index is clamped to its own sentinel so that it never
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int iLen = 0;
             if (m_pointsType == PointsType.Points)
             {
-                for (int i = 0; i < m_iPointsArrayUsedSize; i++)
+                for (int i = 0; i < m_iPointCount; i++)
                 {
                     if (!(m_points[i].X < xValue))
                     {
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                for (int i = 0; i < m_iPointsArrayUsedSize; i++)
+                for (int i = 0; i < m_iPointCount; i++)
                 {
                     if (!(m_pointsWithErrors[i].X < xValue))
                     {
@@ -1214,17 +1214,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         public override void InvalidateData()
         {
-            if (m_iPointsArrayUsedSize > 0)
+            if (m_iPointCount > 0)
             {
                 if (m_pointsType == PointsType.Points)
                 {
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[m_iPointsArrayUsedSize - 1].X;
+                    m_stat.XMax = m_points[m_iPointCount - 1].X;
                 }
                 else
                 {
                     m_stat.XMin = m_pointsWithErrors[0].X;
-                    m_stat.XMax = m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X;
+                    m_stat.XMax = m_pointsWithErrors[m_iPointCount - 1].X;
                 }
             }
             base.InvalidateData();
@@ -1243,9 +1243,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 // The used count is reset after the property is set, because the property callback
                 // also sets it from the new empty array.
-                m_iPointsArrayUsedSize = 0;
+                m_iPointCount = 0;
                 m_stat.Reset();
-                m_stat.PointCount = m_iPointsArrayUsedSize;
+                m_stat.PointCount = m_iPointCount;
             }
             m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
@@ -1268,20 +1268,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         protected int SeekVisibleRangeStartPointIndex(double startXValue, int currentRangeStartPointIndex)
         {
             int iFoundIndex = 0;
-            if (m_iPointsArrayUsedSize == 0)
+            if (m_iPointCount == 0)
             {
                 return -1;
             }
             bool bFound = false;
             int iSeekStart = 0;
-            if (currentRangeStartPointIndex < m_iPointsArrayUsedSize)
+            if (currentRangeStartPointIndex < m_iPointCount)
             {
                 iSeekStart = currentRangeStartPointIndex;
             }
             if (m_pointsType == PointsType.Points)
             {
                 // If the last point is still below the target, the view is past all data.
-                if (m_points[m_iPointsArrayUsedSize - 1].X < startXValue)
+                if (m_points[m_iPointCount - 1].X < startXValue)
                 {
                     return -1;
                 }
@@ -1310,7 +1310,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     // The hint lies at or before the target, so the search walks forward to the
                     // first point with X >= startXValue.
-                    for (int i = iSeekStart; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = iSeekStart; i < m_iPointCount; i++)
                     {
                         if (m_points[i].X >= startXValue)
                         {
@@ -1323,7 +1323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                if (m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X < startXValue)
+                if (m_pointsWithErrors[m_iPointCount - 1].X < startXValue)
                 {
                     return -1;
                 }
@@ -1341,7 +1341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    for (int i = iSeekStart; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = iSeekStart; i < m_iPointCount; i++)
                     {
                         if (m_pointsWithErrors[i].X >= startXValue)
                         {
@@ -1362,19 +1362,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             xMin = 0;
             xMax = 0;
-            if (m_iPointsArrayUsedSize <= 0)
+            if (m_iPointCount <= 0)
             {
                 return false;
             }
             if (m_pointsType == PointsType.Points)
             {
                 xMin = m_points[0].X;
-                xMax = m_points[m_iPointsArrayUsedSize - 1].X;
+                xMax = m_points[m_iPointCount - 1].X;
             }
             else
             {
                 xMin = m_pointsWithErrors[0].X;
-                xMax = m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X;
+                xMax = m_pointsWithErrors[m_iPointCount - 1].X;
             }
             return true;
         }
@@ -1388,7 +1388,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             trigPosX = 0;
             lock (m_lockAxisTransformValues)
             {
-                for (int i = 1; i < m_iPointsArrayUsedSize; i++)
+                for (int i = 1; i < m_iPointCount; i++)
                 {
                     double dX, dY, dPrevY;
                     if (m_pointsType == PointsType.Points)
@@ -1466,7 +1466,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double yMin0 = double.MaxValue;
             if (m_pointsType == PointsType.Points)
             {
-                for (int i = iStartIndex; i < m_iPointsArrayUsedSize; i++)
+                for (int i = iStartIndex; i < m_iPointCount; i++)
                 {
                     if (m_points[i].X > xRangeMax)
                     {
@@ -1489,7 +1489,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                for (int i = iStartIndex; i < m_iPointsArrayUsedSize; i++)
+                for (int i = iStartIndex; i < m_iPointCount; i++)
                 {
                     if (m_pointsWithErrors[i].X > xRangeMax)
                     {
@@ -1526,7 +1526,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double yMin0 = double.MaxValue;
             if (m_pointsType == PointsType.Points)
             {
-                for (int i = iStartIndex; i < m_iPointsArrayUsedSize; i++)
+                for (int i = iStartIndex; i < m_iPointCount; i++)
                 {
                     if (m_points[i].X > xRangeMax)
                     {
@@ -1549,7 +1549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                for (int i = iStartIndex; i < m_iPointsArrayUsedSize; i++)
+                for (int i = iStartIndex; i < m_iPointCount; i++)
                 {
                     if (m_pointsWithErrors[i].X > xRangeMax)
                     {
@@ -1659,7 +1659,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public override LineSeriesValueSolveResult SolveYValueAtXValue(double x)
         {
             LineSeriesValueSolveResult fuv = new LineSeriesValueSolveResult();
-            if (m_iPointsArrayUsedSize < 1 || double.IsNaN(x))
+            if (m_iPointCount < 1 || double.IsNaN(x))
             {
                 fuv.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
                 return fuv;
@@ -1667,7 +1667,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             fuv.SolveStatus = LineSeriesSolveStatus.OK;
             //
             int iLower = 0;
-            int iUpper = m_iPointsArrayUsedSize - 1;
+            int iUpper = m_iPointCount - 1;
             double xVal = 0;
             int iCurrentIndex;
             lock (m_lockAxisTransformValues)
@@ -1739,7 +1739,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // Past the first or last point there is nothing to interpolate with. The
                         // error-points branch returns that end point. The plain-points branch
                         // reports NoPointsFound with a NaN X.
-                        int iMax = m_iPointsArrayUsedSize - 1;
+                        int iMax = m_iPointCount - 1;
                         if (m_pointsType == PointsType.ErrorPoints)
                         {
                             if (m_pointsWithErrors[iCurrentIndex].X < x)
@@ -1922,7 +1922,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         fuv.YMin = m_pointsWithErrors[i].Y;
                     }
                 }
-                for (i = iIndex + 1; i < m_iPointsArrayUsedSize && m_pointsWithErrors[i].X == dXVal; i++)
+                for (i = iIndex + 1; i < m_iPointCount && m_pointsWithErrors[i].X == dXVal; i++)
                 {
                     if (fuv.YMax < m_pointsWithErrors[i].Y)
                     {
@@ -1950,7 +1950,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         fuv.YMin = m_points[i].Y;
                     }
                 }
-                for (int i = iIndex + 1; i < m_iPointsArrayUsedSize && m_points[i].X == dXVal; i++)
+                for (int i = iIndex + 1; i < m_iPointCount && m_points[i].X == dXVal; i++)
                 {
                     if (fuv.YMax < m_points[i].Y)
                     {
@@ -2072,7 +2072,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (m_points != null)
                     {
                         fu_cWriter.WriteLine("X" + cSep1.ToString() + "Y");
-                        for (int i = 0; i < m_iPointsArrayUsedSize; i++)
+                        for (int i = 0; i < m_iPointCount; i++)
                         {
                             string str = string.Format("{0}" + cSep1.ToString() + "{1}",
                                 ChartTools.FormatDoubleForExport(m_points[i].X, cSep2),
@@ -2094,7 +2094,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         + "X error plus" + cSep1.ToString()
                         + "Y error minus" + cSep1.ToString()
                         + "Y error plus");
-                    for (int i = 0; i < m_iPointsArrayUsedSize; i++)
+                    for (int i = 0; i < m_iPointCount; i++)
                     {
                         fu_pterr = m_pointsWithErrors[i];
                         string str = string.Format("{0}" + cSep1.ToString() 
@@ -2155,7 +2155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // With data breaking on, a point that is a break value is returned as NaN, NaN. A NaN
             // in either coordinate counts as a break in break-in-values mode. Otherwise a match
             // with the break value counts as a break.
-            if (m_pointsType == PointsType.Points && m_points != null && 0 <= index && index < m_iPointsArrayUsedSize)
+            if (m_pointsType == PointsType.Points && m_points != null && 0 <= index && index < m_iPointCount)
             {
                 if (bBreakingEnabled)
                 {
@@ -2173,7 +2173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 return new PointDouble2D(m_points[index].X, m_points[index].Y);
             }
-            if (m_pointsType == PointsType.ErrorPoints && m_pointsWithErrors != null && 0 <= index && index < m_iPointsArrayUsedSize)
+            if (m_pointsType == PointsType.ErrorPoints && m_pointsWithErrors != null && 0 <= index && index < m_iPointCount)
             {
                 if (bBreakingEnabled)
                 {
@@ -2204,7 +2204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_pointsType == PointsType.Points)
             {
                 SeriesPoint[] aPts = m_points;
-                iLen = m_iPointsArrayUsedSize;
+                iLen = m_iPointCount;
                 dTPoints = new double[iLen];
                 dTVoltage = new double[iLen];
                 for (int i = 0; i < iLen; i++)
@@ -2215,7 +2215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                iLen = m_iPointsArrayUsedSize;
+                iLen = m_iPointCount;
                 dTPoints = new double[iLen];
                 dTVoltage = new double[iLen];
                 for (int i = 0; i < iLen; i++)
@@ -2265,7 +2265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal double GetDataRight()
         {
             double fu_dRight = 0.0;
-            if (m_iPointsArrayUsedSize < 1)
+            if (m_iPointCount < 1)
             {
                 return double.MinValue;
             }
@@ -2275,7 +2275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     if (m_dataBreaking.m_bBreakInValues)
                     {
-                        int index = m_iPointsArrayUsedSize - 1;
+                        int index = m_iPointCount - 1;
                         fu_dRight = m_points[index].X;
                         // Trailing break points are skipped. If all points are breaks, the X at
                         // index 0 is returned anyway.
@@ -2287,7 +2287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     else
                     {
                         double fu_dBkValue = m_dataBreaking.m_dValue;
-                        int index = m_iPointsArrayUsedSize - 1;
+                        int index = m_iPointCount - 1;
                         fu_dRight = m_points[index].X;
                         while ((fu_dRight == fu_dBkValue || m_points[index].Y == fu_dBkValue) && 0 < index)
                         {
@@ -2299,7 +2299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     if (m_dataBreaking.m_bBreakInValues)
                     {
-                        int index = m_iPointsArrayUsedSize - 1;
+                        int index = m_iPointCount - 1;
                         fu_dRight = m_pointsWithErrors[index].X;
                         while ((ChartTools.DoubleIsNaN(fu_dRight) || ChartTools.DoubleIsNaN(m_pointsWithErrors[index].Y)) && 0 < index)
                         {
@@ -2309,7 +2309,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     else
                     {
                         double fu_dBkValue = m_dataBreaking.m_dValue;
-                        int index = m_iPointsArrayUsedSize - 1;
+                        int index = m_iPointCount - 1;
                         fu_dRight = m_pointsWithErrors[index].X;
                         while ((fu_dRight == fu_dBkValue || m_pointsWithErrors[index].Y == fu_dBkValue) && 0 < index)
                         {
@@ -2322,11 +2322,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_pointsType == PointsType.Points)
                 {
-                    fu_dRight = m_points[m_iPointsArrayUsedSize - 1].X;
+                    fu_dRight = m_points[m_iPointCount - 1].X;
                 }
                 else
                 {
-                    fu_dRight = m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X;
+                    fu_dRight = m_pointsWithErrors[m_iPointCount - 1].X;
                 }
             }
             return fu_dRight;
@@ -2420,7 +2420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 return null;
             }
-            if (m_iPointsArrayUsedSize < 1)
+            if (m_iPointCount < 1)
             {
                 return null;
             }
@@ -2477,11 +2477,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double dLastX;
                 if (m_pointsType == PointsType.Points)
                 {
-                    dLastX = m_points[m_iPointsArrayUsedSize - 1].X;
+                    dLastX = m_points[m_iPointCount - 1].X;
                 }
                 else
                 {
-                    dLastX = m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X;
+                    dLastX = m_pointsWithErrors[m_iPointCount - 1].X;
                 }
                 double dSeekFrom = beginView;
                 if (drawFromX > dSeekFrom)
@@ -2538,8 +2538,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     m_iVisibleRangeStartIndex = iStartIndex;
                 }
-                m_stat.PointCount = m_iPointsArrayUsedSize;
-                if (iStartIndex <= m_iPointsArrayUsedSize - 1)
+                m_stat.PointCount = m_iPointCount;
+                if (iStartIndex <= m_iPointCount - 1)
                 {
                     if (m_pointsType == PointsType.Points)
                     {
@@ -2555,7 +2555,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // slots per break for the bridging points. For example, 100 used points from index
                 // 40 with 2 breaks gives 100 - 40 + 1 + 4 = 65 slots. The buffer is trimmed to the
                 // real count after the loop.
-                int iArrayLen = m_iPointsArrayUsedSize - iStartIndex + 1;
+                int iArrayLen = m_iPointCount - iStartIndex + 1;
                 if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.m_aScaleBreaks != null && 0 < m_axisX.m_aScaleBreaks.Count)
                 {
                     iArrayLen += m_axisX.m_aScaleBreaks.Count * 2;
@@ -2567,7 +2567,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double dVisibleYMin = double.MaxValue;
                 double dVisibleYMax = double.MinValue;
                 // The visible Y range is seeded through this helper before any points are scanned.
-                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
+                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointCount - 1);
                 double dY = 0;
                 double dX = 0;
                 int iVisibleCount = 0;
@@ -2587,7 +2587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 bool bDataBreakEnabled = IsDataBreakingEnabled();
                 double dBreakValue = m_dataBreaking.m_dValue;
-                for (int i = iStartIndex; i < m_iPointsArrayUsedSize; i++)
+                for (int i = iStartIndex; i < m_iPointCount; i++)
                 {
                     int iColor = 0;
                     if (m_pointsType == PointsType.Points)
@@ -2826,10 +2826,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     fLastXCoord = fXCoord;
                 }
                 // When the loop ran to the end, the next call resumes after the last point.
-                if (m_iPointsArrayUsedSize > 0 && !bStoppedAtViewEnd)
+                if (m_iPointCount > 0 && !bStoppedAtViewEnd)
                 {
                     m_dLastProcessedX = dLastX;
-                    m_iLastProcessedPointIndex = m_iPointsArrayUsedSize - 1;
+                    m_iLastProcessedPointIndex = m_iPointCount - 1;
                     m_fLastProcessedXCoord = fLastXCoord;
                 }
                 m_stat.VisibleYMax = dVisibleYMax;
@@ -2874,7 +2874,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 return null;
             }
-            if (m_iPointsArrayUsedSize < 1)
+            if (m_iPointCount < 1)
             {
                 return null;
             }
@@ -2920,7 +2920,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     dSeekFrom = drawFromX;
                 }
-                if (m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X < dSeekFrom)
+                if (m_pointsWithErrors[m_iPointCount - 1].X < dSeekFrom)
                 {
                     return null;
                 }
@@ -2956,20 +2956,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     m_iShowFromPointIndex_XMinIndex = iStartIndex;
                 }
-                m_stat.PointCount = m_iPointsArrayUsedSize;
-                if (iStartIndex <= m_iPointsArrayUsedSize - 1)
+                m_stat.PointCount = m_iPointCount;
+                if (iStartIndex <= m_iPointCount - 1)
                 {
                     m_stat.VisibleXMin = m_pointsWithErrors[iStartIndex].X;
                 }
-                aResult = new SeriesErrorPoint[m_iPointsArrayUsedSize - iStartIndex + 1];
+                aResult = new SeriesErrorPoint[m_iPointCount - iStartIndex + 1];
                 double dVisibleYMin = double.MaxValue;
                 double dVisibleYMax = double.MinValue;
-                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
+                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointCount - 1);
                 float fXCoord = 0f;
                 int iCount = 0;
                 int iVisibleCount = 0;
                 bool bStoppedAtViewEnd = false;
-                for (int i = iStartIndex; i < m_iPointsArrayUsedSize; i++)
+                for (int i = iStartIndex; i < m_iPointCount; i++)
                 {
                     iVisibleCount++;
                     SeriesErrorPoint pt = m_pointsWithErrors[i];
@@ -3055,10 +3055,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         dVisibleYMax = dY;
                     }
                 }
-                if (m_iPointsArrayUsedSize > 0 && !bStoppedAtViewEnd)
+                if (m_iPointCount > 0 && !bStoppedAtViewEnd)
                 {
-                    m_dDrawFromMinValue = m_pointsWithErrors[m_iPointsArrayUsedSize - 1].X;
-                    m_iShowFromPointIndex = m_iPointsArrayUsedSize - 1;
+                    m_dDrawFromMinValue = m_pointsWithErrors[m_iPointCount - 1].X;
+                    m_iShowFromPointIndex = m_iPointCount - 1;
                 }
                 m_stat.VisibleYMax = dVisibleYMax;
                 m_stat.VisibleYMin = dVisibleYMin;

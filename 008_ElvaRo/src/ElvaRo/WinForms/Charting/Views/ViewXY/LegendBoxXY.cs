@@ -376,14 +376,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						// The box is centered on the graph rectangle. For example, X 100, width
 						// 400 and used width 120 give 100 + 200 - 60 = 240.
-						m_actualPosition.xPixels = (int) (viewXY._graphRect.X + viewXY._graphRect.Width / 2f - m_actualPosition.xPixelsUsed / 2);
+						m_actualPosition.xPixels = (int) (viewXY.natrb.X + viewXY.natrb.Width / 2f - m_actualPosition.xPixelsUsed / 2);
 
 						PositionAboveSegment(this, viewXY, graphSegmentInfo, marginAutoSizeIsOn, segmentIndex, yAxesLayout);
 						break;
 					}
 					case LegendBoxPosition.GraphTopRight:
 					{
-						m_actualPosition.xPixels = (int) (viewXY._graphRect.Right - m_actualPosition.xPixelsUsed);
+						m_actualPosition.xPixels = (int) (viewXY.natrb.Right - m_actualPosition.xPixelsUsed);
 
 						PositionAboveSegment(this, viewXY, graphSegmentInfo, marginAutoSizeIsOn, segmentIndex, yAxesLayout);
 						break;
@@ -418,14 +418,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 					case LegendBoxPosition.GraphBottomCenter:
 					{
-						m_actualPosition.xPixels = (int) (viewXY._graphRect.X + viewXY._graphRect.Width / 2f - m_actualPosition.xPixelsUsed / 2);
+						m_actualPosition.xPixels = (int) (viewXY.natrb.X + viewXY.natrb.Width / 2f - m_actualPosition.xPixelsUsed / 2);
 
 						PositionBelowSegment(this, viewXY, graphSegmentInfo, marginAutoSizeIsOn, segmentIndex, yAxesLayout);
 						break;
 					}
 					case LegendBoxPosition.GraphBottomRight:
 					{
-						m_actualPosition.xPixels = (int) (viewXY._graphRect.Right - m_actualPosition.xPixelsUsed);
+						m_actualPosition.xPixels = (int) (viewXY.natrb.Right - m_actualPosition.xPixelsUsed);
 
 						PositionBelowSegment(this, viewXY, graphSegmentInfo, marginAutoSizeIsOn, segmentIndex, yAxesLayout);
 						break;

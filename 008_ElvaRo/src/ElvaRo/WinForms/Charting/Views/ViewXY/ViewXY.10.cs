@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                     else
                     {
-                        GraphSegmentInfo graphSegmentInfo = m_drawRoundGsdi;
+                        GraphSegmentInfo graphSegmentInfo = natqy;
                         for (int iSegmentIdx = 0; iSegmentIdx < graphSegmentInfo.SegmentCount; ++iSegmentIdx)
                         {
                             float fSegmentTop = graphSegmentInfo.SegmentTops[iSegmentIdx];

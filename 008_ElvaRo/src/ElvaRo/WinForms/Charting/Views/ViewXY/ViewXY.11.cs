@@ -719,7 +719,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			if (disposing)
 			{
-				m_drawRoundGsdi = null;
+				natqy = null;
 
 				if (m_listBands != null) m_listBands.DisposeAndClear();
 				if (m_listAreaSeries != null) m_listAreaSeries.DisposeAndClear();

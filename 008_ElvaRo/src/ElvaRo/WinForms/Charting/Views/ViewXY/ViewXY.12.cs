@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         internal void UpdateGraphSegmentInfo()
         {
-            m_drawRoundGsdi = this.GetGraphSegmentInfo();
+            natqy = this.GetGraphSegmentInfo();
         }
 
         /// <summary>

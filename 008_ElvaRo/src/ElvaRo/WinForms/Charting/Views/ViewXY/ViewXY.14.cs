@@ -303,9 +303,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // The cached segment info and data area are refreshed before the axis steps, which may
             // depend on them. The axis steps follow a fixed order: clear extent caches, find axes,
             // relate content areas, set margins, apply ranges, then update parameters.
-            m_drawRoundGsdi = GetGraphSegmentInfo();
+            natqy = GetGraphSegmentInfo();
 
-            m_drawRoundGraphRect = GetDataArea();
+            natrb = GetDataArea();
 
             SetCallbackListening();
             ResetCachedAxisExtents();

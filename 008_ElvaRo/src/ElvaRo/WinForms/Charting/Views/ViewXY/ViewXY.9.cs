@@ -838,8 +838,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         protected override void HandleMarginsChanged()
         {
             base.HandleMarginsChanged();
-            m_drawRoundGsdi = GetGraphSegmentInfo();
-            m_drawRoundGraphRect = UpdateGraphAreaPixelData();
+            natqy = GetGraphSegmentInfo();
+            natrb = UpdateGraphAreaPixelData();
             this.natqo = true;
         }
         protected virtual void HandlePaddingChange()

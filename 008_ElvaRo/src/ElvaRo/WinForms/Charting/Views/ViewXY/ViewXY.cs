@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         [NonSerialized]
         internal bool natqx;
         [NonSerialized]
-        internal GraphSegmentInfo _graphSegmentInfo;
+        internal GraphSegmentInfo natqy;
         [NonSerialized]
         internal float natra = 0;
 
@@ -134,9 +134,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         #region ScaleSize, Mapping***********************************************
 
         [NonSerialized]
-        internal RD.RectangleRD _graphRect;
+        internal RD.RectangleRD natrb;
         [NonSerialized]
-        internal RD.RectangleRD _graphRectPending;
+        internal RD.RectangleRD natrc;
         [NonSerialized]
         internal RD.RectangleRD natrd = new RD.RectangleRD(0f, 0f, -float.MaxValue, -float.MaxValue);
 

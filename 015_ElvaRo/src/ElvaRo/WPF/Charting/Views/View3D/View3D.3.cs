@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			//If analyses are null, poll them.
 			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
 			{
-				series.PollAnalyses();
+				series.UpdateAxisReferences();
 			}
 			return new PointDouble3D(series.m_axisX.CoordinateToValue(x, m_dimensions.m_dWidth),
 				series.m_axisY.CoordinateToValue(y, m_dimensions.m_dHeight),
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			//If analyses are null, poll them.
 			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
 			{
-				series.PollAnalyses();
+				series.UpdateAxisReferences();
 			}
 
 			ElvaRo.RenderingDefinitions.RectangleRD chartArea = graphArea;
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// iteration reads fixed values and writes only its own index.
 			generic.m_world = m_camera.viewPerspMatrix;
 
-			Parallel.For(0, pointCount, ParallelRuntime.Options, generic.Func);
+			Parallel.For(0, pointCount, global::ElvaRo.LCMultiThreading.Options, generic.Func);
 
 			return generic.screenPoints;
 		}
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			generic.m_world = m_camera.viewPerspMatrix;
 
-			Parallel.For(0, pointCount, ParallelRuntime.Options, generic.Func);
+			Parallel.For(0, pointCount, global::ElvaRo.LCMultiThreading.Options, generic.Func);
 
 			return generic.screenPoints;
 		}
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			generic.m_world = m_camera.viewPerspMatrix;
 
-			Parallel.For(0, pointCount, ParallelRuntime.Options, generic.Func);
+			Parallel.For(0, pointCount, global::ElvaRo.LCMultiThreading.Options, generic.Func);
 
 			return generic.screenPoints;
 		}
@@ -397,11 +397,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// handles Z indices. Both must fill the full returnPoints grid.
 			if (generic.xLength <= generic.zLength)
 			{
-				Parallel.For(0, generic.xLength, ParallelRuntime.Options, generic.Func);
+				Parallel.For(0, generic.xLength, global::ElvaRo.LCMultiThreading.Options, generic.Func);
 			}
 			else
 			{
-				Parallel.For(0, generic.zLength, ParallelRuntime.Options, generic.Func2);
+				Parallel.For(0, generic.zLength, global::ElvaRo.LCMultiThreading.Options, generic.Func2);
 			}
 
 			return generic.returnPoints;
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			//If analyses are null, poll them.
 			if (surface.m_axisX == null || surface.m_axisY == null || surface.m_axisZ == null)
 			{
-				surface.PollAnalyses();
+				surface.UpdateAxisReferences();
 			}
 
 			generic.xAxis = surface.m_axisX;
@@ -493,11 +493,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// includes a non-linear axis.
 			if (generic.isXAxisLinear && generic.isYAxisLinear && generic.isZAxisLinear)
 			{
-				Parallel.For(0, xLength, ParallelRuntime.Options, generic.Func);
+				Parallel.For(0, xLength, global::ElvaRo.LCMultiThreading.Options, generic.Func);
 			}
 			else
 			{
-				Parallel.For(0, xLength, ParallelRuntime.Options, generic.Func2);
+				Parallel.For(0, xLength, global::ElvaRo.LCMultiThreading.Options, generic.Func2);
 			}
 
 			return generic.returnPoints;
@@ -1037,7 +1037,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// coordinates are taken as pixels.
 			if (useDIP)
 			{
-				UserInteractiveObject.ConvertDipToPx(ref x, ref y);
+				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 			}
 			return PositionOverGraph(new CoordXY(x, y));
 		}

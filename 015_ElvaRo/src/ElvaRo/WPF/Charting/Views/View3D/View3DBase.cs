@@ -2006,8 +2006,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_zoomAreaRectangle = new RectangleRD(
                     (float)(m_margins.Left + options.m_ppZoomPadding.Left),
                     (float)(m_margins.Top + options.m_ppZoomPadding.Top),
-                    (float)(m_renderSize.X - m_margins.Right - m_margins.Left - options.m_ppZoomPadding.Left - options.m_ppZoomPadding.Right),
-                    (float)(m_renderSize.Y - m_margins.Bottom - m_margins.Top - options.m_ppZoomPadding.Top - options.m_ppZoomPadding.Bottom));
+                    (float)(m_pfViewArea.X - m_margins.Right - m_margins.Left - options.m_ppZoomPadding.Left - options.m_ppZoomPadding.Right),
+                    (float)(m_pfViewArea.Y - m_margins.Bottom - m_margins.Top - options.m_ppZoomPadding.Top - options.m_ppZoomPadding.Bottom));
             }
         }
 
@@ -2106,7 +2106,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (view3DBase.m_dimensions == newValue)
                 return;
             view3DBase.SetDimensions(newValue);
-            view3DBase.SetDirtySource(1024u, null);
+            view3DBase.SetProperty(1024u, null);
         }
 
         internal static void BorderPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2117,7 +2117,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             view3DBase.SetMarginBorder(newValue);
             // A border change marks the same dirtiness as a dimension change.
-            view3DBase.SetDirtySource(1024u, null);
+            view3DBase.SetProperty(1024u, null);
         }
 
         internal static void CameraPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2127,7 +2127,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (view3DBase.m_camera == newValue)
                 return;
             view3DBase.SetCamera((Camera3D)e.NewValue);
-            view3DBase.SetDirtySource(0u, null);
+            view3DBase.SetProperty(0u, null);
         }
 
         private static void AutoSizeMarginsPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2142,7 +2142,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 view3DBase.HandleMarginsChanged();
                 dirtiness = 1024u;
             }
-            view3DBase.SetDirtySource(dirtiness, null);
+            view3DBase.SetProperty(dirtiness, null);
         }
 
         #endregion

@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				factor=0.001;
 			}
-			RD_DX::PointFloat graphSize=this.mtxoc;
+			RD_DX::PointFloat graphSize=this.m_pfViewArea.ToRenderingType();
 			RD_DX::PointFloat point=new RD_DX::PointFloat(coord.X, coord.Y);
 			RD_DX::PointFloat relative=point / graphSize;
 			RD_DX::PointFloat scaledSize=graphSize / (float)factor;
@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				zoomScale=0.001;
 			}
-			RD_DX::PointFloat graphSize=this.mtxoc;
+			RD_DX::PointFloat graphSize=this.m_pfViewArea.ToRenderingType();
 			RD_DX::PointFloat point=new RD_DX::PointFloat(coord.X, coord.Y);
 			RD_DX::PointFloat relative=point / graphSize;
 			RD_DX::PointFloat scaledSize=graphSize / (float)zoomScale;
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		internal void ZoomToCoordRect(RectangleXYF rect)
 		{
 			MathRoutines.MakeRectPositive(ref rect);
-			RD_DX::PointFloat graphSize=this.mtxoc;
+			RD_DX::PointFloat graphSize=this.m_pfViewArea.ToRenderingType();
 			RD_DX::PointFloat rectSize=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(rect);
 			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.graphArea) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.graphArea) / graphSize * rectSize / 2f;
 			PointUnitCircle pointUnitCircle=this.mtyjr(center, false);
@@ -2024,7 +2024,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		protected void FixAspectRatio(ref RectangleXYF rect, bool center=false)
 		{
-			RD_DX::PointFloat mtoxc=this.mtxoc;
+			RD_DX::PointFloat mtoxc=this.m_pfViewArea.ToRenderingType();
 			float single=mtoxc.X / mtoxc.Y;
 			float width=rect.Width / rect.Height;
 			if (single > System.Math.Abs(width))
