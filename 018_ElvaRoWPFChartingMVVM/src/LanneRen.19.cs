@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// tallest rotated extent.
         /// </summary>
         private int amxxd(ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, double min, double max, string customFormat, string format, double[] values, int valueCount, global::ElvaRo.RenderingDefinitions.SharedFont font,
-            LightningChart.dcndu measureText,
+            LightningChart.TextMeasureHandler measureText,
             float availableSpace, ref int maxTextLength, ref int maxTextHeight)
         {
             int step = 1;
@@ -909,7 +909,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             xAxis.mudcq.Y = 0;
                             xAxis.mudcq.Height = m_iClientSizeH;
-                            xAxis.anfia = 0;
+                            xAxis.mudcs = 0;
 
                             m_rd.SetClipRect(xAxis.mudcq);
                             amxxk(
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // The strip index is stored on the axis before each strip is rendered
                             // with its own value range.
-                            xAxis.anfhz = j;
+                            xAxis.mudcr = j;
                             amxxk(
                                 xAxis,
                                 0, 1,

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A forced refresh only marks the primary data as changed, and only when anfhz is not
             // negative.
-            if ( forceRefresh && dataIndex == 0 && axisX.anfhz >= 0 )
+            if ( forceRefresh && dataIndex == 0 && axisX.mudcr >= 0 )
 			{
 				series.m_aHasPointsChangedSinceLastDrawdataUpdate[ dataIndex ] = true;
 			}
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Fires when xMax has moved since the last draw for the line, the points or, for
             // PointLineSeries only, the error bars; the first term is line-visible AND xMax
             // changed.
-            if (series.m_bLineVisible && xMax != series.ancsm || ((series.m_bPointsVisible && xMax != series.ancsn) || (errorBarsVisible && pointLineSeries != null && xMax != pointLineSeries.ancrn && (series.ancdb < series.amuan - 1) && axisX.anfib)))
+            if (series.m_bLineVisible && xMax != series.ancsm || ((series.m_bPointsVisible && xMax != series.ancsn) || (errorBarsVisible && pointLineSeries != null && xMax != pointLineSeries.ancrn && (series.ancdb < series.amuan - 1) && axisX.mudct)))
             {
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 					// Recompute pixel positions
-					if ( axisX.anfib && xValue != double.MinValue )
+					if ( axisX.mudct && xValue != double.MinValue )
 					{
                         if (pointLineSeries != null)
                         {
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						errorBarOffset = axisX.mtyav(series.ancsn, false) - axisX.mtyav(xMax, false);
 					}
 
-					if ( axisX.anfib && xValue != double.MinValue )
+					if ( axisX.mudct && xValue != double.MinValue )
 					{
                         if (pointLineSeries != null)
                         {
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					segmentsChanged = ( lastSegmentCount != series.ancdb || series is FreeformPointLineSeries );
 					if ( segmentsChanged || ( appendMode && series.ancts ) )
 					{
-						if ( axisX.anfib && xValue != double.MinValue &&
+						if ( axisX.mudct && xValue != double.MinValue &&
 							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
 							pixelOffset = axisX.mtyav(xValue, false) - lastPixelX;
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											|| dataIndex == 1 && series.ancsx != null && 0 < series.ancsx.Count )
 										{
 											float joinOffset = 0;
-											if ( axisX.anfib && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
+											if ( axisX.mudct && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
 											{
 												joinOffset = axisX.mtyav(series.ancsm, false) - axisX.mtyav(xMax, false);
 												if ( series.m_bScrollModeShiftPixelRounding )
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							else
 							{
 								// Preserve old
-								if ( axisX.anfib )
+								if ( axisX.mudct )
 								{
 									// Keeps the counters and last x at their values from entry,
 									// undoing what angof wrote, so an unchanged segment is shifted
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					if ( axisX.anfib )
+					if ( axisX.mudct )
 					{
 						// Compute offset based on internal Visible range
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 
-				if ( shiftRequired && axisX.anfib &&
+				if ( shiftRequired && axisX.mudct &&
 					axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
 				{
 					// Replaces any earlier offset: the shift is measured between the xMax of the
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Points compute their own offset only when the line is hidden, since
 						// otherwise the line path already moved xValue.
-						if ( axisX.anfib && xValue != double.MinValue && !series.m_bLineVisible &&
+						if ( axisX.mudct && xValue != double.MinValue && !series.m_bLineVisible &&
 							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
 							pixelOffset = axisX.mtyav(xValue, false) - lastPointsX;
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						if ( axisX.anfib )
+						if ( axisX.mudct )
 						{
 							series.anctf = lastPointsX;
 						}
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					if ( axisX.anfib )
+					if ( axisX.mudct )
 					{
 						// Compute offset based on internal Visible range
 						if ( !series.m_bLineVisible && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 
-				if ( shiftRequired && axisX.anfib && !series.m_bLineVisible &&
+				if ( shiftRequired && axisX.mudct && !series.m_bLineVisible &&
 					axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 				{
 					pixelOffset = axisX.mtyav(series.ancsn, false) - axisX.mtyav(xMax, false);

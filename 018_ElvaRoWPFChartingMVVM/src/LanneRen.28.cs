@@ -505,16 +505,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (margin == 1)
                 {
-                    xAxis.m_gridAreaFirst = m_viewXY.m_graphAreaInner;
+                    xAxis.mudcp = m_viewXY.m_graphAreaInner;
                     // With a margin border, the area grows back by one pixel on every side. For
                     // example, inner 61,21,698,498 becomes 60,20,700,500, the same as the graph
                     // area before the inset.
                     if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
                     {
-                        xAxis.m_gridAreaFirst.X -= 1.0f;
-                        xAxis.m_gridAreaFirst.Y -= 1.0f;
-                        xAxis.m_gridAreaFirst.Width += 2f;
-                        xAxis.m_gridAreaFirst.Height += 2f;
+                        xAxis.mudcp.X -= 1.0f;
+                        xAxis.mudcp.Y -= 1.0f;
+                        xAxis.mudcp.Width += 2f;
+                        xAxis.mudcp.Height += 2f;
                     }
 
                     // A valid segment index clips to that segment's vertical span but keeps the
@@ -523,15 +523,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int segmentIndex = xAxis.m_iGridSegmentIndex;
                     if (segmentIndex >= 0 && segmentIndex < m_viewXY.m_drawRoundGsdi.SegmentCount)
                     {
-                        RectangleRD segmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
+                        RectangleRD segmentRect = new RectangleRD(xAxis.mudcp.Left,
                                                                   m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex],
-                                                                  xAxis.m_gridAreaFirst.Width,
+                                                                  xAxis.mudcp.Width,
                                                                   m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                         m_renderingJob.SetClip(segmentRect);
                     }
                     else
                     {
-                        m_renderingJob.SetClip(xAxis.m_gridAreaFirst);
+                        m_renderingJob.SetClip(xAxis.mudcp);
                     }
 
                     if (annotationsPass == true)
@@ -548,29 +548,29 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // 100 + 10 = 5, and the first part runs from that value's coordinate to the right
                 // plot edge.
                 double sweepStart = xAxis.m_dScrollPos - total_axis_range + nontransient_part_of_sweep_in_AxisRange;
-                xAxis.m_gridAreaFirst.X = MathRoutines.RoundToInt(xAxis.ValueToCoord(sweepStart, false));
-                xAxis.m_gridAreaFirst.Y = m_viewXY.m_graphAreaInner.Y;
-                xAxis.m_gridAreaFirst.Height = m_viewXY.m_graphAreaInner.Height;
+                xAxis.mudcp.X = MathRoutines.RoundToInt(xAxis.ValueToCoord(sweepStart, false));
+                xAxis.mudcp.Y = m_viewXY.m_graphAreaInner.Y;
+                xAxis.mudcp.Height = m_viewXY.m_graphAreaInner.Height;
                 // The width reaches one pixel short of the right margin. With a chart width of 800
                 // and a right margin of 40, the part ends at x 759.
-                xAxis.m_gridAreaFirst.Width = m_nChartWidth - m_viewXY.m_iMarginRight - xAxis.m_gridAreaFirst.X - 1f;
+                xAxis.mudcp.Width = m_nChartWidth - m_viewXY.m_iMarginRight - xAxis.mudcp.X - 1f;
 
                 // On a reversed axis the first part is mirrored. It starts at the plot's left edge
                 // and ends one pixel before the sweep start coordinate.
                 if (xAxis.m_bReversed)
                 {
                     int wh_Left = (int)m_viewXY.m_graphAreaInner.X;
-                    xAxis.m_gridAreaFirst.X = wh_Left;
-                    xAxis.m_gridAreaFirst.Width = MathRoutines.RoundToInt(xAxis.ValueToCoord(sweepStart, false)) - wh_Left - 1;
+                    xAxis.mudcp.X = wh_Left;
+                    xAxis.mudcp.Width = MathRoutines.RoundToInt(xAxis.ValueToCoord(sweepStart, false)) - wh_Left - 1;
                 }
 
-                xAxis.m_gridAreaFirst.Y = m_viewXY.m_graphAreaInner.Y;
-                xAxis.m_gridAreaFirst.Height = m_viewXY.m_graphAreaInner.Height;
+                xAxis.mudcp.Y = m_viewXY.m_graphAreaInner.Y;
+                xAxis.mudcp.Height = m_viewXY.m_graphAreaInner.Height;
                 if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
                 {
-                    xAxis.m_gridAreaFirst.Y -= 1f;
-                    xAxis.m_gridAreaFirst.Height += 2f;
-                    xAxis.m_gridAreaFirst.Width += 1f;
+                    xAxis.mudcp.Y -= 1f;
+                    xAxis.mudcp.Height += 2f;
+                    xAxis.mudcp.Width += 1f;
                 }
                 RectangleRD wh_gap = m_viewXY.m_graphAreaInner;
 
@@ -580,17 +580,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (xAxis.m_bReversed)
                 {
                     int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordInRange(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
-                    xAxis.m_gridAreaSecond.X = sweepCoord;
+                    xAxis.mudcq.X = sweepCoord;
                     // When the gap would pass the inner left edge, the second part is the inner
                     // width minus the gap. Otherwise it runs from the sweep coordinate to the
                     // inner right edge.
                     if (sweepCoord - gapWidth < wh_gap.Left)
                     {
-                        xAxis.m_gridAreaSecond.Width = wh_gap.Right - wh_gap.Left - gapWidth;
+                        xAxis.mudcq.Width = wh_gap.Right - wh_gap.Left - gapWidth;
                     }
                     else
                     {
-                        xAxis.m_gridAreaSecond.Width = wh_gap.Right - sweepCoord;
+                        xAxis.mudcq.Width = wh_gap.Right - sweepCoord;
                     }
                 }
                 else
@@ -600,42 +600,42 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // overflow. For example, a right edge of 760, a sweep coordinate of 720 and a
                     // 70 px gap give 790, so the start moves 30 px right.
                     int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordInRange(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
-                    xAxis.m_gridAreaSecond.X = wh_gap.X;
+                    xAxis.mudcq.X = wh_gap.X;
                     if (sweepCoord + gapWidth > m_nChartWidth - m_viewXY.m_iMarginRight)
                     {
-                        xAxis.m_gridAreaSecond.X += sweepCoord + gapWidth - (m_nChartWidth - m_viewXY.m_iMarginRight);
+                        xAxis.mudcq.X += sweepCoord + gapWidth - (m_nChartWidth - m_viewXY.m_iMarginRight);
                     }
                     // The width ends at the sweep coordinate, so it shrinks by any shift applied
                     // above.
-                    xAxis.m_gridAreaSecond.Width = sweepCoord - xAxis.m_gridAreaSecond.X;
+                    xAxis.mudcq.Width = sweepCoord - xAxis.mudcq.X;
                 }
 
-                xAxis.m_gridAreaSecond.Y = wh_gap.Y;
-                xAxis.m_gridAreaSecond.Height = wh_gap.Height;
+                xAxis.mudcq.Y = wh_gap.Y;
+                xAxis.mudcq.Height = wh_gap.Height;
                 if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
                 {
-                    xAxis.m_gridAreaSecond.X -= 1f;
-                    xAxis.m_gridAreaSecond.Y -= 1f;
-                    xAxis.m_gridAreaSecond.Height += 2f;
-                    xAxis.m_gridAreaSecond.Width += 1f;
+                    xAxis.mudcq.X -= 1f;
+                    xAxis.mudcq.Y -= 1f;
+                    xAxis.mudcq.Height += 2f;
+                    xAxis.mudcq.Width += 1f;
                 }
                 int wh_index1 = xAxis.m_iGridSegmentIndex;
                 if (wh_index1 >= 0 && wh_index1 < m_viewXY.m_drawRoundGsdi.SegmentCount)
                 {
-                    RectangleRD firstSegmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
+                    RectangleRD firstSegmentRect = new RectangleRD(xAxis.mudcp.Left,
                                                                    m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index1],
-                                                                   xAxis.m_gridAreaFirst.Width,
+                                                                   xAxis.mudcp.Width,
                                                                    m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index1] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index1]);
                     m_renderingJob.SetClip(firstSegmentRect);
                 }
                 else
                 {
-                    m_renderingJob.SetClip(xAxis.m_gridAreaFirst);
+                    m_renderingJob.SetClip(xAxis.mudcp);
                 }
                 xAxis.m_iSweepGridXCounterX = 0;
                 // A first part with no width falls back to annotation drawing. In the grid pass,
                 // !annotationsPass makes this draw annotations flagged to render behind axes.
-                if ((annotationsPass == true) || (xAxis.m_gridAreaFirst.Width <= 0f))
+                if ((annotationsPass == true) || (xAxis.mudcp.Width <= 0f))
                 {
                     DoRenderingJobs_Annotations_Render(xAxis, 0, 2, xAxis.m_seriesRanges.m_timeStampsX, false, !annotationsPass);
                 }
@@ -650,28 +650,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                                           xAxis.m_seriesRanges.m_timeStampsX);
                 }
                 // After part 0, the first area is widened to the full chart height.
-                xAxis.m_gridAreaFirst.Y = 0;
-                xAxis.m_gridAreaFirst.Height = m_nChartHeight;
+                xAxis.mudcp.Y = 0;
+                xAxis.mudcp.Height = m_nChartHeight;
                 m_renderingJob.SetClip(RectangleRD.Empty);
                 // The second part is skipped when it has no width, for example right after a
                 // one-part sweep turns into two.
-                if (xAxis.m_gridAreaSecond.Width > 0f)
+                if (xAxis.mudcq.Width > 0f)
                 {
                     int wh_index2 = xAxis.m_iGridSegmentIndex;
                     if (wh_index2 >= 0 && wh_index2 < m_viewXY.m_drawRoundGsdi.SegmentCount)
                     {
-                        RectangleRD secondSegmentRect = new RectangleRD(xAxis.m_gridAreaSecond.Left,
+                        RectangleRD secondSegmentRect = new RectangleRD(xAxis.mudcq.Left,
                                                                         m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index2],
-                                                                        xAxis.m_gridAreaSecond.Width,
+                                                                        xAxis.mudcq.Width,
                                                                         m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index2] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index2]);
                         m_renderingJob.SetClip(secondSegmentRect);
                     }
                     else
                     {
-                        m_renderingJob.SetClip(xAxis.m_gridAreaSecond);
+                        m_renderingJob.SetClip(xAxis.mudcq);
                     }
 
-                    if (annotationsPass == true || xAxis.m_gridAreaSecond.Width <= 0f)
+                    if (annotationsPass == true || xAxis.mudcq.Width <= 0f)
                     {
                         DoRenderingJobs_Annotations_Render(xAxis, 1, 2, xAxis.m_seriesRanges.m_seriesValuesY, false,
                                                            !annotationsPass);
@@ -686,25 +686,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                                               xAxis,
                                               xAxis.m_seriesRanges.m_seriesValuesY);
                     }
-                    xAxis.m_gridAreaSecond.Height = m_nChartHeight;
+                    xAxis.mudcq.Height = m_nChartHeight;
                     m_renderingJob.SetClip(RectangleRD.Empty);
                 }
             }
             else
             {
-                xAxis.m_gridAreaFirst = CalculateXAxisGridOutLine(xAxis);
+                xAxis.mudcp = CalculateXAxisGridOutLine(xAxis);
                 int wh_index3 = xAxis.m_iGridSegmentIndex;
                 if (wh_index3 >= 0 && wh_index3 < m_viewXY.m_drawRoundGsdi.SegmentCount)
                 {
-                    RectangleRD segmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
+                    RectangleRD segmentRect = new RectangleRD(xAxis.mudcp.Left,
                                                               m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index3],
-                                                              xAxis.m_gridAreaFirst.Width,
+                                                              xAxis.mudcp.Width,
                                                               m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index3] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index3]);
                     m_renderingJob.SetClip(segmentRect);
                 }
                 else
                 {
-                    m_renderingJob.SetClip(xAxis.m_gridAreaFirst);
+                    m_renderingJob.SetClip(xAxis.mudcp);
                 }
                 if (xAxis.m_seriesRanges.m_timeStampsX != null &&
                     0 < xAxis.m_seriesRanges.m_timeStampsX.Count)
@@ -776,13 +776,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // from the range and its Y and height from the first grid area, all
                             // truncated to whole pixels.
                             area = new RectangleRD((float)(int)data.Range.X,
-                                                   (float)(int)xAxis.m_gridAreaFirst.Y,
+                                                   (float)(int)xAxis.mudcp.Y,
                                                    (float)(int)data.Range.Width,
-                                                   (float)(int)xAxis.m_gridAreaFirst.Height);
+                                                   (float)(int)xAxis.mudcp.Height);
                         }
                         else
                         {
-                            area = xAxis.m_gridAreaFirst;
+                            area = xAxis.mudcp;
                         }
                     }
                     else
@@ -791,13 +791,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (samearea)
                         {
                             area = new RectangleRD((float)(int)data.Range.X,
-                                                   (float)(int)xAxis.m_gridAreaFirst.Y,
+                                                   (float)(int)xAxis.mudcp.Y,
                                                    (float)(int)data.Range.Width,
-                                                   (float)(int)xAxis.m_gridAreaFirst.Height);
+                                                   (float)(int)xAxis.mudcp.Height);
                         }
                         else
                         {
-                            area = xAxis.m_gridAreaSecond;
+                            area = xAxis.mudcq;
                         }
                     }
                     // The range's layout data replaces the loop item after the area is computed,
@@ -884,14 +884,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (samearea)
                         {
                             float dX = (int)range.Range.X;
-                            float dY = (int)xAxis.m_gridAreaFirst.Y;
+                            float dY = (int)xAxis.mudcp.Y;
                             float dWidth = (int)range.Range.Width;
-                            float dHeight = (int)xAxis.m_gridAreaFirst.Height;
+                            float dHeight = (int)xAxis.mudcp.Height;
                             area = new RectangleRD(dX, dY, dWidth, dHeight);
                         }
                         else
                         {
-                            area = xAxis.m_gridAreaFirst;
+                            area = xAxis.mudcp;
                         }
                     }
                     else
@@ -900,14 +900,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (samearea)
                         {
                             float dX = (int)range.Range.X;
-                            float dY = (int)xAxis.m_gridAreaFirst.Y;
+                            float dY = (int)xAxis.mudcp.Y;
                             float dWidth = (int)range.Range.Width;
-                            float dHeight = (int)xAxis.m_gridAreaFirst.Height;
+                            float dHeight = (int)xAxis.mudcp.Height;
                             area = new RectangleRD(dX, dY, dWidth, dHeight);
                         }
                         else
                         {
-                            area = xAxis.m_gridAreaSecond;
+                            area = xAxis.mudcq;
                         }
                     }
                     DoRenderingJobs_Conditional_GridDraw_Range(part, partCount, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex,

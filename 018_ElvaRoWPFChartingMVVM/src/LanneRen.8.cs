@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             view.m_wallBottom.SetCurrentValue(Views.View3D.WallXZ.GridStripColorZProperty, secondaryStripColor.ToCurrentPlat());
             view.m_wallBottom.SetCurrentValue(Views.View3D.WallXZ.GridStripColorXProperty, primaryStripColor.ToCurrentPlat());
         }
-        internal ElvaRo.RenderingDefinitions.PointFloat GetLabelPosition(global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label, LightningChart.dcndu measureText)
+        internal ElvaRo.RenderingDefinitions.PointFloat GetLabelPosition(global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label, LightningChart.TextMeasureHandler measureText)
         {
             // The size is measured lazily and cached on the label, so the measureText callback
             // only runs while amvma is still Empty.

@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     foreach (AxisX x in this.m_viewXY.m_listXAxes)
                     {
-                        x.anfib = false;
+                        x.mudct = false;
                     }
                 }
 
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 
-                    x.anfhz = 0;
+                    x.mudcr = 0;
                     // An empty or negative first part goes through amxux with its last argument
                     // true instead of amxva.
                     if (glow == true || x.mudcp.Width <= 0)

@@ -690,10 +690,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (
                         (axisIndex == 0)
                         && isInverted
-                        && (axisX.anfhz >= 0)
-                        && (axisX.anfhz < axisX.m_drawingSettings.ListVisibleRangePage0.Count))
+                        && (axisX.mudcr >= 0)
+                        && (axisX.mudcr < axisX.m_drawingSettings.ListVisibleRangePage0.Count))
                     {
-                        RectangleRD tmp = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz].DrawRectangle;
+                        RectangleRD tmp = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr].DrawRectangle;
                         tmp.amvlm(vecVolumeBars);
                         vecVolumeBars = tmp;
                     }
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             AxisX axisX = series.m_axisX;
 
             // An inverted axis at index 0 with a valid anfhz index always forces a rebuild.
-            if ((axisX.anfiy(axisIndex)) && (axisIndex == 0) && (axisX.anfhz >= 0))
+            if ((axisX.anfiy(axisIndex)) && (axisIndex == 0) && (axisX.mudcr >= 0))
             {
                 series.m_aHasPointsChangedSinceLastDrawdataUpdate[axisIndex] = true;
             }
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool backFillRequired = false;
             // When the last data point lies past the position held in ancyu, the gap is
             // back-filled by rebuilding from ancyu.
-            if ((axisX.anfib) && (series.ancya > 0))
+            if ((axisX.mudct) && (series.ancya > 0))
             {
                 xposx = axisX.DateTimeToAxisValue(series.m_aDataPoints[series.ancya - 1].Date);
 
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     originPositionForFix = series.ancyv;
                 }
 
-                if ((axisX.anfib) && (origin_position != double.MinValue) && (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling))
+                if ((axisX.mudct) && (origin_position != double.MinValue) && (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling))
                 {
                     if (backFillRequired)
                     {
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     series.amzoo(axisIndex, ref coordinates);
                 }
             }
-            else if (axisX.anfib)
+            else if (axisX.mudct)
             {
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {

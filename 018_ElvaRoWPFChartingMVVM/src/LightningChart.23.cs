@@ -109,9 +109,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 int segmentCount = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
                                 // An out-of-range segment index leaves the clip unchanged instead
                                 // of failing.
-                                if (0 <= axisX.anfhz && axisX.anfhz < segmentCount)
+                                if (0 <= axisX.mudcr && axisX.mudcr < segmentCount)
                                 {
-                                    global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                                    global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                                     ElvaRo.RenderingDefinitions.RectangleRD segmentArea = scaleBreakSegment.DrawRectangle;
                                     if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.amzoc)
                                     {
@@ -435,10 +435,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = series.m_axisY;
                         if ((object)axisY != null && (object)series.m_axisX != null)
                         {
-                            global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                            global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                             ElvaRo.RenderingDefinitions.RectangleRD segmentArea = scaleBreakSegment.DrawRectangle;
                             int segmentCount = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
-                            if (0 <= axisX.anfhz && axisX.anfhz < segmentCount)
+                            if (0 <= axisX.mudcr && axisX.mudcr < segmentCount)
                             {
                                 segmentArea.amvlm(graphRect);
                             }
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // In pass 0 the clip is further limited to the current scale-break
                                 // segment, but only when its index is in range.
-                                if (pass == 0 && 0 <= axisX.anfhz && axisX.anfhz < segmentCount)
+                                if (pass == 0 && 0 <= axisX.mudcr && axisX.mudcr < segmentCount)
                                 {
                                     ElvaRo.RenderingDefinitions.RectangleRD clippedArea = scaleBreakSegment.DrawRectangle;
                                     clippedArea.amvlm(seriesClip);

@@ -158,9 +158,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // A scale break takes over from the Y segment clip, but only for rectangle 0 and
                 // only while anfhz indexes a valid entry of amznn.
-                if (rectangleIndex == 0 && axisX.anfiy(rectangleIndex) && 0 <= axisX.anfhz && axisX.anfhz < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
+                if (rectangleIndex == 0 && axisX.anfiy(rectangleIndex) && 0 <= axisX.mudcr && axisX.mudcr < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
-                    global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                    global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                     ElvaRo.RenderingDefinitions.RectangleRD segmentBounds = scaleBreakSegment.DrawRectangle;
                     // A series drawn across the break gets its clip widened by the break gap. With
                     // X=100, Width=200 and gap=10 the clip becomes 100..310; on a reversed X axis

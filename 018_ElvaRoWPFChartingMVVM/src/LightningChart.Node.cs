@@ -91,5 +91,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             requestUpdate();
         }
+
+        // The chart's text measurer (016 m_measureString): bound to the engine in use, or to the GDI
+        // renderer given, after every engine change (016 UpdateEngineDelegates); null without either.
+        internal TextMeasureHandler amxcp;
+
+        internal void setFontMeasurer(GdiRenderer devGDI)
+        {
+            if (devGDI == null && m_rd != null)
+                amxcp = new TextMeasureHandler(m_rd.MeasureString);
+            else if (devGDI != null)
+                amxcp = new TextMeasureHandler(devGDI.MeasureText);
+            else
+                amxcp = null;
+        }
     }
 }

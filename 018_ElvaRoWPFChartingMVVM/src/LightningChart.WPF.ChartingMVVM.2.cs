@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else //StackSegmentBorder is involved
                                     {
-                                        global::tasqq stackSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                                        global::tasqq stackSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                                         rdClinpRect = new RectangleRD(stackSegment.DrawRectangle.X, y,
                                                                 stackSegment.DrawRectangle.Width, height);
                                     }
@@ -345,10 +345,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 int count = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
 
-                                if (axisX.anfhz >= 0 && axisX.anfhz < count)
+                                if (axisX.mudcr >= 0 && axisX.mudcr < count)
                                 {
                                     global::tasqq stackSegment =
-                                        axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                                        axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                                     RectangleRD rdClipRect = stackSegment.DrawRectangle;
 
                                     // A series drawn continuously over a scale break gets a clip

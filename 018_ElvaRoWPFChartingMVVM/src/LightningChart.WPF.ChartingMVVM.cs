@@ -230,7 +230,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 	}
 
-	private global::tasqb CalculateTitlePlacement(ViewBase view, dcndu measureText)
+	private global::tasqb CalculateTitlePlacement(ViewBase view, TextMeasureHandler measureText)
 	{
 		global::tasqb placement = new global::tasqb();
 		// A null view or title yields a default placement.

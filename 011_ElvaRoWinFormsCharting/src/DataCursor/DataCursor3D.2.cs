@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 // The owner must be a DataCursor3D. The view comes from that cursor's owner and is
                 // refreshed by PreSerialize.
-                m_view3D = (m_owner as DataCursor3D).m_owner as Views.View3D.View3D;
+                m_view3D = (m_Parent as DataCursor3D).m_Parent as Views.View3D.View3D;
 
                 // 19 slots cover the constants 0 through 18, so adding a constant means raising
                 // this count.
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 bool bDirty = base.PreSerialize(owner);
 
-                PreSerialize((m_owner as DataCursor3D).m_owner as Views.View3D.View3D);
+                PreSerialize((m_Parent as DataCursor3D).m_Parent as Views.View3D.View3D);
 
                 return bDirty;
             }
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (!m_currentScreenCoordinateStatus[idx])
                 {
-                    DataCursor3D cursor = m_owner as DataCursor3D;
+                    DataCursor3D cursor = m_Parent as DataCursor3D;
                     // Edge vertices are shifted by the indicator length only when labels are shown
                     // inside.
                     double labelOffset = (cursor.m_bLabelIndicatorInside && cursor.m_bShowLabels) ? m_dScreenWidth : 0;
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             private void CalculateVerticesForAxesIndicators(int idx, double dValueX, double dValueY, double dValueZ, double dPlus = 0, double dPlusY = 0, double dPlusZ = 0)
             {
-                DataCursor3D cursor = m_owner as DataCursor3D;
+                DataCursor3D cursor = m_Parent as DataCursor3D;
                 AxisX3D ax;
                 AxisY3D ay;
                 AxisZ3D az;

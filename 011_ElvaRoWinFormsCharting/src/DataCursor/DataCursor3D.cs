@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             // m_view3D is NonSerialized and set only here. Hit testing and drawing need it, so
             // this must run with a View3D owner first.
-            m_view3D = m_owner as Views.View3D.View3D;
+            m_view3D = m_Parent as Views.View3D.View3D;
 
             if (m_results != null)
             {

@@ -250,15 +250,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 bChanged |= m_title.ChangeParentChartNode(this);
             }
-            if (global::ChartExtensions.IsValid(m_owner, false))
+            if (global::ChartExtensions.IsValid(m_Chart, false))
             {
                 if (m_axisX == null && m_iAssignXAxisIndex >= 0)
                 {
-                    m_axisX = (m_owner.m_viewXY.m_listXAxes != null) ? (m_owner.m_viewXY.m_listXAxes[m_iAssignXAxisIndex]) : null;
+                    m_axisX = (m_Chart.m_viewXY.m_listXAxes != null) ? (m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex]) : null;
                 }
                 if (m_axisY == null && m_iAssignYAxisIndex >= 0)
                 {
-                    m_axisY = (m_owner.m_viewXY.m_listYAxes != null) ? (m_owner.m_viewXY.m_listYAxes[m_iAssignYAxisIndex]) : null;
+                    m_axisY = (m_Chart.m_viewXY.m_listYAxes != null) ? (m_Chart.m_viewXY.m_listYAxes[m_iAssignYAxisIndex]) : null;
                 }
             }
             return bChanged;
@@ -531,9 +531,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 cursor = MouseCursors.Default;
             }
 
-            if (global::ChartExtensions.IsValid(m_owner, false) && m_owner.m_viewXY != null)
+            if (global::ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_viewXY != null)
             {
-                m_owner.m_viewXY.SetChartCursor(cursor);
+                m_Chart.m_viewXY.SetChartCursor(cursor);
             }
         }
         #endregion

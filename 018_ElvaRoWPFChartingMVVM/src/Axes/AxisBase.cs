@@ -4553,7 +4553,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             return clen;
         }
 
-        internal static SizeFloat CalculateSizeOfString(string strValue, ElvaRo.RenderingDefinitions.SharedFont font, double angle, LightningChart.delegateMeasureString measureString)
+        internal static SizeFloat CalculateSizeOfString(string strValue, ElvaRo.RenderingDefinitions.SharedFont font, double angle, LightningChart.TextMeasureHandler measureString)
         {
             // Bounding size of a label rotated by angle degrees. Angles are folded into 0 to 90 by
             // swapping the sides per quadrant. Example: a 40 by 10 text gives 40 by 10 at 0° and

@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
 		/// <returns>Array of division values.</returns>
 		internal double[] GetAutoDivisionValues(
-			float labelsBreadth, out string divFormat, global::LightningChart.dcndu measureTextRect)
+			float labelsBreadth, out string divFormat, LightningChart.TextMeasureHandler measureTextRect)
 		{
 			int DivCount = 1;
 			// Get div value and div count
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <returns>Axis division value.</returns>
 		internal double GetDivisionValue(
 			float labelsBreadth, out int totalDivCount,
-			global::LightningChart.dcndu measureTextRect)
+			LightningChart.TextMeasureHandler measureTextRect)
 		{
 			int divCount;
 			double divValue;
@@ -2120,7 +2120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <param name="anchorRatio">Share of the required width that lies before the axis line.</param>
 		/// <returns>Required width of this control.</returns>
 		internal float CalculateRequiredWidth(
-			global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.AxisLayout axisLayout, global::LightningChart.dcndu measureTextRect, out double anchorRatio)
+			global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.AxisLayout axisLayout, LightningChart.TextMeasureHandler measureTextRect, out double anchorRatio)
 		{
 			#region
 
@@ -2394,7 +2394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <param name="ticksWidth">Resulting maximum label width.</param>
 		/// <param name="height">Height available for the axis.</param>
 		/// <param name="measureTextRect">Delegate for axis configuration to substitute.</param>
-		private void CalculateTickLabelsWidth(ref float ticksWidth, float height, LightningChart.dcndu measureTextRect)
+		private void CalculateTickLabelsWidth(ref float ticksWidth, float height, LightningChart.TextMeasureHandler measureTextRect)
 		{
 			#region
 
@@ -2541,7 +2541,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <returns>Array of division values.</returns>
 		internal double[] GetTickValues(float labelsBreadth,
 			ref string strFormat, ref string strTimeFormat, ref string strCSharpFormat,
-			LightningChart.dcndu measureTextRect)
+			LightningChart.TextMeasureHandler measureTextRect)
 		{
 			#region
 
@@ -2776,13 +2776,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						// or under the start (anflv), is kept under the pointer.
 						if (anflu) // choose lower
 						{
-							anexz =
+							m_dBeforeZoomMin =
 								(minY + dDynamicVisualTicks * m_dTouchV2
 									- dragEnd.Y) / dDynamicVisualTicks;
 						}
 						else // choose upper
 						{
-							anexz =
+							m_dBeforeZoomMin =
 								(minY + dDynamicVisualTicks * m_dTouchV1
 									- dragStart.Y) / dDynamicVisualTicks;
 						}
@@ -2793,19 +2793,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						if (maxY == 0) { maxY = segmentTop + workingAreaHeight; }
 						if (anflu) // choose lower
 						{
-							anexz =
+							m_dBeforeZoomMin =
 								(dragEnd.Y - maxY + dDynamicVisualTicks * m_dTouchV2)
 								/ dDynamicVisualTicks;
 						}
 						else // choose upper
 						{
-							anexz =
+							m_dBeforeZoomMin =
 								(dragStart.Y - maxY + dDynamicVisualTicks * m_dTouchV1)
 								/ dDynamicVisualTicks;
 						}
 					}
 
-					aneya = anexz + dValueMultiply;
+					m_dBeforeZoomMax = m_dBeforeZoomMin + dValueMultiply;
 				}
 				else // log
 				{
@@ -2848,21 +2848,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						}
 					}
 
-					anexz = System.Math.Pow(m_dLogBase, dynamicVisualTicks);
-					aneya = System.Math.Pow(m_dLogBase, m_dLogMinimum + dValueMultiply);
+					m_dBeforeZoomMin = System.Math.Pow(m_dLogBase, dynamicVisualTicks);
+					m_dBeforeZoomMax = System.Math.Pow(m_dLogBase, m_dLogMinimum + dValueMultiply);
 				}
 
 				// The new maximum must exceed the new minimum. If adding cdMinRange is lost to
 				// floating precision at large magnitudes, the two stay equal and aneyl separates
 				// them.
-				if (aneya <= anexz)
+				if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
 				{
-					aneya = anexz + cdMinRange;
+					m_dBeforeZoomMax = m_dBeforeZoomMin + cdMinRange;
 				}
 
-				if (aneya == anexz)
+				if (m_dBeforeZoomMax == m_dBeforeZoomMin)
 				{
-					AxisBase.aneyl(ref anexz, ref aneya, true);
+					AxisBase.aneyl(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
 				}
 			}
 		} // UpdateZoom

@@ -1912,7 +1912,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         #region INTERNAL METHODS
 
-        internal static RectangleRD UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(LightningChart.delegateMeasureString measureString, LegendBoxBase legendBox, LegendBoxRenderingSpecsBase specs, string text)
+        internal static RectangleRD UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(LightningChart.TextMeasureHandler measureString, LegendBoxBase legendBox, LegendBoxRenderingSpecsBase specs, string text)
         {
             RectangleRD drawnRect = measureString(text, specs.fontSeriesTitle);
 
@@ -1941,7 +1941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             return drawnRect;
         }
 
-        internal static void UpdateCategoryWidthMax(LightningChart.delegateMeasureString measureString, string text, LegendBoxRenderingSpecsBase specs, ref bool showCategory, ref int iTextCount)
+        internal static void UpdateCategoryWidthMax(LightningChart.TextMeasureHandler measureString, string text, LegendBoxRenderingSpecsBase specs, ref bool showCategory, ref int iTextCount)
         {
             // The counter is incremented for every call, whether or not the width changes.
             iTextCount++;

@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// The axis index is only resolved when the view already belongs to a chart; otherwise
 			// m_iAssignXAxisIndex keeps its field default of 0.
-			if( owner.m_owner != null )
+			if( owner.m_Chart != null )
 			{
 				m_iAssignXAxisIndex = ( owner.m_listXAxes != null ? owner.m_listXAxes.IndexOf( axisX ) : -1 );
 			}
@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			get
 			{
-				return m_owner as ViewXY;
+				return m_Parent as ViewXY;
 			}
 		}
 

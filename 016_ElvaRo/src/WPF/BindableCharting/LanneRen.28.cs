@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.BindableCharting
                                             false, (float)(constantLineSeries.m_lineStyle.m_dWidth + fHighlightWidthExtra),
                                             ((LinePattern)constantLineSeries.m_lineStyle.m_enumPattern).ToRenderingType(),
                                             constantLineSeries.m_lineStyle.m_iPatternScale,
-                                            (LineAntialias)constantLineSeries.m_lineStyle.m_enumAntiAliasing,
+                                            ((LineAntialias)constantLineSeries.m_lineStyle.m_enumAntiAliasing).ToRenderingType(),
                                             constantLineSeries.m_lineStyle.m_color.CalculateGradient(colorRDHighlightEnd, (50.0)).ToArgb(),
                                             constantLineSeries.m_lineStyle.m_enumJointMitering,
                                             true, false);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.BindableCharting
                                             false, (float)constantLineSeries.m_lineStyle.m_dWidth,
                                             ((LinePattern)constantLineSeries.m_lineStyle.m_enumPattern).ToRenderingType(),
                                             constantLineSeries.m_lineStyle.m_iPatternScale,
-                                            (LineAntialias)constantLineSeries.m_lineStyle.m_enumAntiAliasing,
+                                            ((LineAntialias)constantLineSeries.m_lineStyle.m_enumAntiAliasing).ToRenderingType(),
                                             constantLineSeries.m_lineStyle.m_color.ToArgb(),
                                             constantLineSeries.m_lineStyle.m_enumJointMitering,
                                             true, false);

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 DrawDataGdi dd = m_rdGDI.MakeLineDrawData(aLines.ToRenderingType(), true, (float)er.m_lineStyle.m_dWidth,
                     ((LinePattern)er.m_lineStyle.m_enumPattern).ToRenderingType(), er.m_lineStyle.m_iPatternScale,
-                    (LineAntialias)er.m_lineStyle.m_enumAntiAliasing, er.m_lineStyle.m_colorInt,
+                    ((LineAntialias)er.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), er.m_lineStyle.m_colorInt,
                     er.m_lineStyle.m_enumJointMitering, false, false);
                 // The line segments are built with the full gap width, and only the clip rectangle
                 // is narrowed to the graph area, so lines that cross the edge are cut rather than
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.BindableCharting
                 }
             }
 
-            dd.m_points = new List<PointFloat>(v);
+            dd.m_points = new List<ElvaRo.RenderingDefinitions.PointFloat>(v.ToRenderingType());
             dd.m_brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
 
             return dd;

@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.BindableCharting
 			RenderingDefinitions.SizeFloat sizeRotatedBitmap = new RenderingDefinitions.SizeFloat(rect.Width , rect.Height);
 			if(borderType != BorderType.None && 0 < borderWidth)
 			{
-				this.m_rdGDI.DrawRotatedBorder(rect, anchor, angle, borderType, borderWidth, colorBorderStart, colorBorderStop);
+				this.m_rdGDI.DrawRotatedBorder(rect, anchor, angle, borderType.ToRenderingType(), borderWidth, colorBorderStart, colorBorderStop);
 				if(borderType == BorderType.Inner)
 				{
 					// An Inner border needs a bitmap size of at least 1 in each dimension, so any

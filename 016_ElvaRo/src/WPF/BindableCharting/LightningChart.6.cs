@@ -45,6 +45,33 @@ namespace ElvaRo.WPF.BindableCharting {
             };
         }
 
+        /// <summary>
+        /// Gets the render device info: the engine's device details while an engine exists, and the chart's
+        /// anti-aliasing level, device type and DPI settings. Joined from 018 LanneRen.5 GetRenderDeviceInfo (this
+        /// flavour has no engine state or deferred engine start, so an existing engine stands for both).
+        /// </summary>
+        public RenderDeviceInfo GetRenderDeviceInfo()
+        {
+            RenderDeviceInfo info = new RenderDeviceInfo();
+
+            if (m_rd != null)
+            {
+                info = GetRenderDeviceInfoFromEngine();
+            }
+
+            info.MaxAntiAliasLevel = m_maxAntiAliasLevel;
+            info.RendererDeviceType = m_deviceTypeCurrent;
+            info.EngineName = info.RendererDeviceType.ToLongString();
+            info.EngineNameShort = info.RendererDeviceType.ToShortString();
+            info.DpiAware = m_bIsDPIAware;
+            info.DpiXFactor = DpiHelper.DpiXFactor;
+            info.DpiYFactor = DpiHelper.DpiYFactor;
+            info.DpiX = (int)(DpiHelper.SystemDPIReal.X);
+            info.DpiY = (int)(DpiHelper.SystemDPIReal.Y);
+
+            return info;
+        }
+
         #endregion Initialization
 
 

@@ -286,6 +286,9 @@ namespace ElvaRo.WPF.BindableCharting
         // and LightningChart.5 compares the first with the engine's DirectX version (11).
         private const int FeatureNumberViewPie3D = 11;
         private const int FeatureNumberViewSmith = 12;
+        // FeatureNumberTraderPro: the licence result the frame loop waits 4000 ms on. Declared in no copy; its value is the
+        // literal that 015 ThemeBasics and 017 ChartApplicationPalettes have where 018 LightningChart.34 names it (254, 231, 21).
+        private const int FeatureNumberTraderPro = 21;
         /// <summary> True when the current engine is the Direct3D 11 one (GetDirectX() gives 11). </summary>
         internal bool IsDirect3D11Rendering
         {

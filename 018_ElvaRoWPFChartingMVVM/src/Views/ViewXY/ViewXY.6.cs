@@ -473,13 +473,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // the larger value; when both are equal the target is left untouched.
                             if (axis.m_dRangeRevertMinimum > axis.m_dRangeRevertMaximum)
                             {
-                                axis.anexz = axis.m_dRangeRevertMaximum;
-                                axis.aneya = axis.m_dRangeRevertMinimum;
+                                axis.m_dBeforeZoomMin = axis.m_dRangeRevertMaximum;
+                                axis.m_dBeforeZoomMax = axis.m_dRangeRevertMinimum;
                             }
                             else if (axis.m_dRangeRevertMaximum > axis.m_dRangeRevertMinimum)
                             {
-                                axis.anexz = axis.m_dRangeRevertMinimum;
-                                axis.aneya = axis.m_dRangeRevertMaximum;
+                                axis.m_dBeforeZoomMin = axis.m_dRangeRevertMinimum;
+                                axis.m_dBeforeZoomMax = axis.m_dRangeRevertMaximum;
                             }
                         }
                     }
@@ -491,13 +491,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             ListRevertedYAxes.Add(axis);
                             if (axis.m_dRangeRevertMinimum > axis.m_dRangeRevertMaximum)
                             {
-                                axis.anexz = axis.m_dRangeRevertMaximum;
-                                axis.aneya = axis.m_dRangeRevertMinimum;
+                                axis.m_dBeforeZoomMin = axis.m_dRangeRevertMaximum;
+                                axis.m_dBeforeZoomMax = axis.m_dRangeRevertMinimum;
                             }
                             else if (axis.m_dRangeRevertMaximum > axis.m_dRangeRevertMinimum)
                             {
-                                axis.anexz = axis.m_dRangeRevertMinimum;
-                                axis.aneya = axis.m_dRangeRevertMaximum;
+                                axis.m_dBeforeZoomMin = axis.m_dRangeRevertMinimum;
+                                axis.m_dBeforeZoomMax = axis.m_dRangeRevertMaximum;
                             }
                         }
                     }
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             }
                                         }
                                         //crossed over each other...
-                                        ChartTools.amyph<Double>(currentMin, currentMax, out x_axis.anexz, out x_axis.aneya);
+                                        ChartTools.amyph<Double>(currentMin, currentMax, out x_axis.m_dBeforeZoomMin, out x_axis.m_dBeforeZoomMax);
                                     }
                             }
                                     // Y-axes.
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     //-------------------
                                                  
                                                 }
-                                                ChartTools.amyph<Double>(currentMin, currentMax, out y_axis.anexz, out y_axis.aneya);
+                                                ChartTools.amyph<Double>(currentMin, currentMax, out y_axis.m_dBeforeZoomMin, out y_axis.m_dBeforeZoomMax);
                                             }
                                         }
                                     }
@@ -695,8 +695,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     // by units.
                                                     units = mainAxis.m_units.m_strTitleText;
                                                 }
-                                                mainAxis.anexz = min;
-                                                mainAxis.aneya = max;
+                                                mainAxis.m_dBeforeZoomMin = min;
+                                                mainAxis.m_dBeforeZoomMax = max;
                                                 axisYZoomed = true;
                                             }
                                             if (m_zoomPanOptions.m_bRectangleZoomUnitsLinkYAxes || zoomMode == RectangleZoomMode.HorizontalAndVertical)
@@ -712,8 +712,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                         if (m_zoomPanOptions.m_bRectangleZoomUnitsLinkYAxes && y_axis.m_units.m_strTitleText == units)
                                                         {
                                                             axisYZoomed = true;
-                                                            y_axis.anexz = min;
-                                                            y_axis.aneya = max;
+                                                            y_axis.m_dBeforeZoomMin = min;
+                                                            y_axis.m_dBeforeZoomMax = max;
                                                         }
                                                         else
                                                         {
@@ -787,34 +787,34 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 zoomXAxis.muddw(rectX2, out xMin, false);
                                 if (xMax < xMin)
                                 {
-                                    zoomXAxis.anexz = xMax;
-                                    zoomXAxis.aneya = xMin;
+                                    zoomXAxis.m_dBeforeZoomMin = xMax;
+                                    zoomXAxis.m_dBeforeZoomMax = xMin;
                                 }
                                 else
                                 {
-                                    zoomXAxis.anexz = xMin;
-                                    zoomXAxis.aneya = xMax;
+                                    zoomXAxis.m_dBeforeZoomMin = xMin;
+                                    zoomXAxis.m_dBeforeZoomMax = xMax;
                                 }
                                 // About-origin zoom makes the range symmetric around the zoom
                                 // origin; for example origin 0 and xMax 5 give 5 and -5.
                                 if (this.m_zoomPanOptions.m_bRectangleZoomAboutOrigin)
                                 {
-                                    zoomXAxis.anexz = xMax;
-                                    zoomXAxis.aneya = zoomXAxis.m_dZoomOrigin + (zoomXAxis.m_dZoomOrigin - xMax);
+                                    zoomXAxis.m_dBeforeZoomMin = xMax;
+                                    zoomXAxis.m_dBeforeZoomMax = zoomXAxis.m_dZoomOrigin + (zoomXAxis.m_dZoomOrigin - xMax);
                                 }
                                 else
                                 {
                                     // These assignments override the ordered pair written just
                                     // above, so the final bounds follow the rectangle corners
                                     // directly.
-                                    zoomXAxis.anexz = xMax;
-                                    zoomXAxis.aneya = xMin;
+                                    zoomXAxis.m_dBeforeZoomMin = xMax;
+                                    zoomXAxis.m_dBeforeZoomMax = xMin;
                                 }
                             }
                             else
                             {
-                                zoomXAxis.anexz = zoomXAxis.m_dMinimum;
-                                zoomXAxis.aneya = zoomXAxis.m_dMaximum;
+                                zoomXAxis.m_dBeforeZoomMin = zoomXAxis.m_dMinimum;
+                                zoomXAxis.m_dBeforeZoomMax = zoomXAxis.m_dMaximum;
                             }
                             if (zoomYAxis.m_bZoomingEnabled)
                             {
@@ -822,29 +822,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 zoomYAxis.CoordToValueNonDPI(rectY2, out yMin);
                                 if (yMax < yMin)
                                 {
-                                    zoomYAxis.anexz = yMax;
-                                    zoomYAxis.aneya = yMin;
+                                    zoomYAxis.m_dBeforeZoomMin = yMax;
+                                    zoomYAxis.m_dBeforeZoomMax = yMin;
                                 }
                                 else
                                 {
-                                    zoomYAxis.anexz = yMin;
-                                    zoomYAxis.aneya = yMax;
+                                    zoomYAxis.m_dBeforeZoomMin = yMin;
+                                    zoomYAxis.m_dBeforeZoomMax = yMax;
                                 }
                                 if (this.m_zoomPanOptions.m_bRectangleZoomAboutOrigin)
                                 {
-                                    zoomYAxis.anexz = yMax;
-                                    zoomYAxis.aneya = zoomYAxis.m_dZoomOrigin + (zoomYAxis.m_dZoomOrigin - yMax);
+                                    zoomYAxis.m_dBeforeZoomMin = yMax;
+                                    zoomYAxis.m_dBeforeZoomMax = zoomYAxis.m_dZoomOrigin + (zoomYAxis.m_dZoomOrigin - yMax);
                                 }
                                 else
                                 {
-                                    zoomYAxis.anexz = yMax;
-                                    zoomYAxis.aneya = yMin;
+                                    zoomYAxis.m_dBeforeZoomMin = yMax;
+                                    zoomYAxis.m_dBeforeZoomMax = yMin;
                                 }
                             }
                             else
                             {
-                                zoomYAxis.anexz = zoomYAxis.m_dMinimum;
-                                zoomYAxis.aneya = zoomYAxis.m_dMaximum;
+                                zoomYAxis.m_dBeforeZoomMin = zoomYAxis.m_dMinimum;
+                                zoomYAxis.m_dBeforeZoomMax = zoomYAxis.m_dMaximum;
                             }
 
                             xAxisList = this.m_listXAxes;
@@ -854,8 +854,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // only the configured pair changes.
                                 if (x_axis != zoomXAxis && x_axis.m_bZoomingEnabled)
                                 {
-                                    x_axis.anexz = x_axis.m_dMinimum;
-                                    x_axis.aneya = x_axis.m_dMaximum;
+                                    x_axis.m_dBeforeZoomMin = x_axis.m_dMinimum;
+                                    x_axis.m_dBeforeZoomMax = x_axis.m_dMaximum;
                                 }
                             }
                                     yAxisList = this.m_listYAxes;
@@ -863,8 +863,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     {
                                         if (y_axis != zoomYAxis && y_axis.m_bZoomingEnabled)
                                         {
-                                            y_axis.anexz = y_axis.m_dMinimum;
-                                            y_axis.aneya = y_axis.m_dMaximum;
+                                            y_axis.m_dBeforeZoomMin = y_axis.m_dMinimum;
+                                            y_axis.m_dBeforeZoomMax = y_axis.m_dMaximum;
                                         }
                                     }
 
@@ -892,11 +892,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         private static void quickZoomYAxesSeparate(YAxesLayout layout, bool clippedTop, bool clippedBottom, int coord1, int coord2, int segmentIndex, AxisY axis) {
             if (layout == YAxesLayout.Stacked) {
-                axis.anexz = axis.m_dMinimum;
-                axis.aneya = axis.m_dMaximum;
+                axis.m_dBeforeZoomMin = axis.m_dMinimum;
+                axis.m_dBeforeZoomMax = axis.m_dMaximum;
             } else if (axis.m_iSegmentIndex != segmentIndex) {
-                axis.anexz = axis.m_dMinimum;
-                axis.aneya = axis.m_dMaximum;
+                axis.m_dBeforeZoomMin = axis.m_dMinimum;
+                axis.m_dBeforeZoomMax = axis.m_dMaximum;
             } else if (axis.m_iSegmentIndex == segmentIndex) {
                 Double min = axis.m_dMinimum;
                 Double max = axis.m_dMaximum;
@@ -919,8 +919,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     max = min;
                     min = phelper;
                 }
-                axis.anexz = min;
-                axis.aneya = max;
+                axis.m_dBeforeZoomMin = min;
+                axis.m_dBeforeZoomMax = max;
             }
         }
 
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         private void ApplyZoomedRange(AxisXYBase axis) {
             if (axis.m_bZoomingEnabled) {
                 // An unchanged range is skipped, so no draw data is freed and no range is set.
-                if (axis.m_dMinimum == axis.anexz && axis.m_dMaximum == axis.aneya) {
+                if (axis.m_dMinimum == axis.m_dBeforeZoomMin && axis.m_dMaximum == axis.m_dBeforeZoomMax) {
                     return;
                 }
                 axis.FreeDrawData();
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 // The range is set last, after draw data has been freed and the axis-specific
                 // update has run.
-                axis.SetRange(axis.anexz, axis.aneya);
+                axis.SetRange(axis.m_dBeforeZoomMin, axis.m_dBeforeZoomMax);
             }
         }
         #endregion

@@ -67,8 +67,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             // The new range is seeded with the current one, so an axis whose
                             // conversion fails or gives NaN keeps its range.
-                            axisX.anexz = axisX.m_dMinimum;
-                            axisX.aneya = axisX.m_dMaximum;
+                            axisX.m_dBeforeZoomMin = axisX.m_dMinimum;
+                            axisX.m_dBeforeZoomMax = axisX.m_dMaximum;
                             tasqq range = axisX.anfjs(point.X, point.Y, 0, false);
                             if (range != null)
                             {
@@ -107,13 +107,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                 // way the axis maps pixels to values.
                                                 if (ds < de)
                                                 {
-                                                    axisX.anexz = ds;
-                                                    axisX.aneya = de;
+                                                    axisX.m_dBeforeZoomMin = ds;
+                                                    axisX.m_dBeforeZoomMax = de;
                                                 }
                                                 else
                                                 {
-                                                    axisX.anexz = de;
-                                                    axisX.aneya = ds;
+                                                    axisX.m_dBeforeZoomMin = de;
+                                                    axisX.m_dBeforeZoomMax = ds;
                                                 }
                                             }// END --> if (!Double.IsNaN(ds) && !Double.IsNaN(de))
                                         }
@@ -130,16 +130,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                                             if (!axisX.m_bReversed)
                                             {
-                                                axisX.anexz = dbMiddleValue - negCurrentRange * widthAllLeft / totalAllWidth;
-                                                axisX.aneya = dbMiddleValue + negCurrentRange * widthAllRight / totalAllWidth;
+                                                axisX.m_dBeforeZoomMin = dbMiddleValue - negCurrentRange * widthAllLeft / totalAllWidth;
+                                                axisX.m_dBeforeZoomMax = dbMiddleValue + negCurrentRange * widthAllRight / totalAllWidth;
                                             }
                                             else
                                             {
                                                 // On a reversed axis the larger values lie to the
                                                 // left of the cursor, so the left and right pixel
                                                 // shares are swapped.
-                                                axisX.anexz = dbMiddleValue - negCurrentRange * widthAllRight / totalAllWidth;
-                                                axisX.aneya = dbMiddleValue + negCurrentRange * widthAllLeft / totalAllWidth;
+                                                axisX.m_dBeforeZoomMin = dbMiddleValue - negCurrentRange * widthAllRight / totalAllWidth;
+                                                axisX.m_dBeforeZoomMax = dbMiddleValue + negCurrentRange * widthAllLeft / totalAllWidth;
                                             }
                                         }
                                     }// END --> if (!Double.IsNaN(dbMiddleValue))
@@ -165,13 +165,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         // swapped for a reversed axis.
                                         if (!axisX.m_bReversed)
                                         {
-                                            axisX.anexz = ds;
-                                            axisX.aneya = de;
+                                            axisX.m_dBeforeZoomMin = ds;
+                                            axisX.m_dBeforeZoomMax = de;
                                         }
                                         else
                                         {
-                                            axisX.anexz = de;
-                                            axisX.aneya = ds;
+                                            axisX.m_dBeforeZoomMin = de;
+                                            axisX.m_dBeforeZoomMax = ds;
                                         }
                                     }
                                 } // END --> if (axisX.m_scaleType == ScaleType.Logarithmic)
@@ -209,8 +209,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                 // factor 2 gives 2.5..7.5.
                                                 double middle = (axisY.m_dMinimum + axisY.m_dMaximum) / 2.0;
                                                 double halfRange = (axisY.m_dMaximum - axisY.m_dMinimum) / zoomFactor / 2.0;
-                                                axisY.anexz = middle - halfRange;
-                                                axisY.aneya = middle + halfRange;
+                                                axisY.m_dBeforeZoomMin = middle - halfRange;
+                                                axisY.m_dBeforeZoomMax = middle + halfRange;
                                             }
                                             else
                                             {
@@ -237,8 +237,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                 }
                                                 axisY.CoordToValue(startpos, out double start, true);
                                                 axisY.CoordToValue(endpos, out double end, true);
-                                                axisY.anexz = start;
-                                                axisY.aneya = end;
+                                                axisY.m_dBeforeZoomMin = start;
+                                                axisY.m_dBeforeZoomMax = end;
                                             }
                                         }// if (axisY.m_bZoomingEnabled)
                                     } // foreach (AxisY axisY in m_listYAxes)
@@ -283,13 +283,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                 // On a normal Y axis the minimum is at the bottom,
                                                 // so the share below the cursor is taken off the
                                                 // middle value.
-                                                axisY.anexz = dbMiddleValue - negCurrentRange * heightToBottom / (height - TEMP);
-                                                axisY.aneya = dbMiddleValue + negCurrentRange * heightToTop / (height - TEMP);
+                                                axisY.m_dBeforeZoomMin = dbMiddleValue - negCurrentRange * heightToBottom / (height - TEMP);
+                                                axisY.m_dBeforeZoomMax = dbMiddleValue + negCurrentRange * heightToTop / (height - TEMP);
                                             }
                                             else
                                             {
-                                                axisY.anexz = dbMiddleValue - negCurrentRange * heightToTop / (height - TEMP);
-                                                axisY.aneya = dbMiddleValue + negCurrentRange * heightToBottom / (height - TEMP);
+                                                axisY.m_dBeforeZoomMin = dbMiddleValue - negCurrentRange * heightToTop / (height - TEMP);
+                                                axisY.m_dBeforeZoomMax = dbMiddleValue + negCurrentRange * heightToBottom / (height - TEMP);
                                             }
                                         } // END --> if (axisY.m_scaleType == ScaleType.Linear)
                                         else
@@ -310,13 +310,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                                             if (!axisY.m_bReversed)
                                             {
-                                                axisY.anexz = de;
-                                                axisY.aneya = ds;
+                                                axisY.m_dBeforeZoomMin = de;
+                                                axisY.m_dBeforeZoomMax = ds;
                                             }
                                             else
                                             {
-                                                axisY.anexz = ds;
-                                                axisY.aneya = de;
+                                                axisY.m_dBeforeZoomMin = ds;
+                                                axisY.m_dBeforeZoomMax = de;
                                             }
                                         } // END --> if (axisY.m_scaleType == ScaleType.Logarithmic)
                                     }

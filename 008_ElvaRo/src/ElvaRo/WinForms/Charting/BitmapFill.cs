@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			
 			// The clone gets the same owner as the source.
-			bfDst = new BitmapFill(src.m_owner as IChartNode);
+			bfDst = new BitmapFill(src.m_Parent as IChartNode);
 			bfDst.m_enumLayout=src.m_enumLayout;
 
 			bfDst.m_iImageHeight = src.m_iImageHeight;

@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting
 			MapLayer mapLayer = map.Layers[iLayerIndex];
 			AxisX axisXLocal = map.AxisX;
 			ViewAspectRatio viewAspectRatio = ViewAspectRatio.Off;
-			if ((map.m_owner != null) && (map.ViewXY.m_zoomPanOptions != null))
+			if ((map.m_Parent != null) && (map.ViewXY.m_zoomPanOptions != null))
 			{
 				viewAspectRatio = map.ViewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
 			}

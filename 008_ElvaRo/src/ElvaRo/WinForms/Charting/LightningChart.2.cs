@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            var se = ChartUtils.GetUserInteractiveDeviceEventArgsForMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.Moved);
+            var se = ChartExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.Moved);
             // While a context menu is just opening, the move is not fed to the interaction logic.
             if (m_bContextMenuJustOpeningAfter) { performBaseAndCapture(); return; }
 
@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting
             }
             
             LastMouseDown = eventArgs;
-            UserInteractiveDeviceEventArgs se = ChartUtils.GetUserInteractiveDeviceEventArgsForMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDown);
+            UserInteractiveDeviceEventArgs se = ChartExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDown);
             // The down point goes to m_currentMouseDownPosition and leaves the current position
             // used for move comparison unchanged.
             ConvertToMinPointData(se, true);
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
             LastMouseUp = eventArgs;
-            var se = ChartUtils.GetUserInteractiveDeviceEventArgsForMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
+            var se = ChartExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
             Action performBaseAndCapture = delegate { base.OnMouseUp(eventArgs); PerformBasedCapture(ChartSurfaceCaptureState.MouseUp, eventArgs); };
             if (!m_chartOptions.m_bAllowUserInteractionWithInteractionDevice)
             {
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting
                 // message depends on whether the hit index is at most 5.
                 if (m_uxRecorder != null && m_uxRecorder.Status == UXRecorderStatus.Recording)
                 {
-                    metaEvent = ChartUtils.GetUserInteractiveDeviceEventArgsForMouseEventArgs(args, this, UserInteractiveDeviceEventType.ButtonClicked);
+                    metaEvent = ChartExtensions.ToDeviceEventArgs(args, this, UserInteractiveDeviceEventType.ButtonClicked);
                     if (m_tcpHitArea.Contains((float)metaEvent.Position.X, (float)metaEvent.Position.Y))
                     {
                         if (m_iTcpHitIndex <= 5)
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The event args built for recording are reused so the click is converted only once.
             if (metaEvent == null)
-                metaEvent = ChartUtils.GetUserInteractiveDeviceEventArgsForMouseEventArgs(args, this, UserInteractiveDeviceEventType.ButtonClicked);
+                metaEvent = ChartExtensions.ToDeviceEventArgs(args, this, UserInteractiveDeviceEventType.ButtonClicked);
 
             ProcessUserInteractiveDeviceEvent(metaEvent);
 
@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            var se = ChartUtils.GetUserInteractiveDeviceEventArgsForMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
+            var se = ChartExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
             ProcessUserInteractiveDeviceEvent(se);
 
             func();
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting
                 GarbageCollectFreeObjectsAfterARenderPass(false);
                 if (m_chartManager != null) m_chartManager.UnRegisterChart(this);
 
-                ChartUtils.ReleaseRenderHandle(this, ref m_iRenderHandle);
+                ChartExtensions.ReleaseRendererObject(this, ref m_iRenderHandle);
 
                 if (m_renderStopwatch != null) m_renderStopwatch.Stop();
                 #endregion
@@ -340,8 +340,8 @@ namespace ElvaRo.WinForms.Charting
                         m_listWeakItems.Clear();
                     }
                 }
-                if (m_listHorizontalScrollBars != null) ChartUtils.DisposeAllAndClear(m_listHorizontalScrollBars);
-                if (m_listVerticalScrollBars != null) ChartUtils.DisposeAllAndClear(m_listVerticalScrollBars);
+                if (m_listHorizontalScrollBars != null) ChartExtensions.DisposeAndClear(m_listHorizontalScrollBars);
+                if (m_listVerticalScrollBars != null) ChartExtensions.DisposeAndClear(m_listVerticalScrollBars);
                 #endregion
                 if (m_renderOptions != null) m_renderOptions.Dispose();
                 if (m_tmrGDIOptionsChanged != null) m_tmrGDIOptionsChanged.Dispose();
@@ -844,7 +844,7 @@ namespace ElvaRo.WinForms.Charting
                 
                 ResourceUtils.Release(ref m_chartBitmap);
                 ResourceUtils.Release(ref m_clearAreaResource);
-                ChartUtils.ReleaseRenderHandle(this, ref m_iRenderHandle);
+                ChartExtensions.ReleaseRendererObject(this, ref m_iRenderHandle);
 
                 if (m_rd != null)
                 {
@@ -984,7 +984,7 @@ namespace ElvaRo.WinForms.Charting
                 m_title.FreeDrawData();
             // A non-negative handle is a live render handle and is released after every pass.
             if (0 <= m_iRenderHandle)
-                ChartUtils.ReleaseRenderHandle(this, ref m_iRenderHandle);
+                ChartExtensions.ReleaseRendererObject(this, ref m_iRenderHandle);
             // Size-bound bitmaps are released only for a full clear. A per-frame pass keeps them.
             if (clearAllForResize)
             {

@@ -3364,7 +3364,7 @@ namespace ElvaRo.WinForms.Charting
 				foreach (BatchTextDrawItem batchTextDrawItem2 in lbtitemsYed)
 				{
 					SeriesTitle seriesTitle4 = batchTextDrawItem2.m_titleRelated as SeriesTitle;
-					SeriesBaseXY seriesBaseXY2 = seriesTitle4.m_owner as SeriesBaseXY;
+					SeriesBaseXY seriesBaseXY2 = seriesTitle4.m_Parent as SeriesBaseXY;
 					if (seriesBaseXY2 != null)
 					{
 						// If the series has no Y axis, the fallback clip height is the full area
@@ -3929,7 +3929,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 foreach (var scatterSeries in m_view3D.m_listPointLineSeries3D)
                 {
-                    if (scatterSeries.m_owner == null || scatterSeries.m_chart == null)
+                    if (scatterSeries.m_Parent == null || scatterSeries.m_chart == null)
                     {
                         scatterSeries.ChangeParentChartNode(m_view3D);
                     }

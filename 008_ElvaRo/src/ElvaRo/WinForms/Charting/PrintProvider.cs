@@ -120,8 +120,8 @@ namespace ElvaRo.WinForms.Charting
 
             if (disposing)
             {
-                ChartUtils.Dispose(fillBackgroundTemp);
-                ChartUtils.Dispose(fillGraphTemp);
+                ChartExtensions.SafeDispose(fillBackgroundTemp);
+                ChartExtensions.SafeDispose(fillGraphTemp);
                 if (HeadingFont != null)
                 {
                     HeadingFont.Dispose();
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting
                 // saved fill, so the restored fill is never disposed.
                 Fill fillTemp = (m_chart.m_viewXY.m_fillGraph != fillGraphTemp) ? m_chart.m_viewXY.m_fillGraph : null;
                 m_chart.m_viewXY.m_fillGraph = null;
-                ChartUtils.Dispose(fillTemp);
+                ChartExtensions.SafeDispose(fillTemp);
                 m_chart.m_viewXY.m_fillGraph = fillGraphTemp;
                 fillGraphTemp = null;
             }
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting
 
                 Fill fillTemp = (m_chart.m_fillBackground != fillBackgroundTemp) ? m_chart.m_fillBackground : null;
                 m_chart.m_fillBackground = null;
-                ChartUtils.Dispose(fillTemp);
+                ChartExtensions.SafeDispose(fillTemp);
                 m_chart.m_fillBackground = fillBackgroundTemp;
                 fillBackgroundTemp = null;
             }
@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 RectangleRD bounds = get_chart_bounds();
                 GC_Temp.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                GC_Temp.DrawImage(bmp, ChartUtils.ToRectangle(bounds), 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel);
+                GC_Temp.DrawImage(bmp, ChartExtensions.ToRectangle(bounds), 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel);
             }
 
             if (Footer != null && 0 < Footer.Length)

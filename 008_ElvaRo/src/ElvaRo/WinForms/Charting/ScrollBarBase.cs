@@ -533,9 +533,9 @@ namespace ElvaRo.WinForms.Charting
 				// Set new value
 				m_dValue = value;
 				// Update
-				if (m_dValue != dOld && ChartUtils.CalculateIfNeeded(m_owner, false))
+				if (m_dValue != dOld && ChartExtensions.IsValid(m_Chart, false))
 				{
-					m_owner.InvokeEvent(ValueChanged, new Object[] { this, null });
+					m_Chart.InvokeEvent(ValueChanged, new Object[] { this, null });
                     ExecPropertyChanged(this, this, 512u, "");
 				}
 			}
@@ -804,7 +804,7 @@ namespace ElvaRo.WinForms.Charting
                         // If the subtraction produced a value above the current one, the result is
                         // treated as reaching the bottom of the range and Minimum is used instead.
                         if (dValueToScrollTo > m_dValue) dValueToScrollTo = m_dMinimum;
-                        if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                        if (ChartExtensions.IsValid(m_Chart, false) == true)
                         {
                             ScrollEventArgs e2 = new ScrollEventArgs();
                             e2.NewValue = dValueToScrollTo;
@@ -847,7 +847,7 @@ namespace ElvaRo.WinForms.Charting
                         // If the addition produced a value below the current one, the value is
                         // pinned to the last full page.
                         if (dValueToScrollTo < m_dValue) dValueToScrollTo = m_dMaximum - m_dLargeChange + 1;
-                        if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                        if (ChartExtensions.IsValid(m_Chart, false) == true)
                         {
                             ScrollEventArgs e2 = new ScrollEventArgs();
                             e2.NewValue = dValueToScrollTo;
@@ -958,7 +958,7 @@ namespace ElvaRo.WinForms.Charting
                     if (dNewValue > m_dMaximum - m_dLargeChange + 1) dNewValue = m_dMaximum - m_dLargeChange + 1;
 
                     // Check if event is cancelled
-                    if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                    if (ChartExtensions.IsValid(m_Chart, false) == true)
                     {
                         ScrollEventArgs e2 = new ScrollEventArgs();
                         e2.NewValue = dNewValue;
@@ -1043,7 +1043,7 @@ namespace ElvaRo.WinForms.Charting
                             dValueToScrollTo = m_dValue - m_dLargeChange; if (dValueToScrollTo < m_dMinimum) dValueToScrollTo = m_dMinimum; if (dValueToScrollTo > m_dMaximum) dValueToScrollTo = m_dMaximum;
                             if (dValueToScrollTo > m_dValue) dValueToScrollTo = m_dMinimum;
                             // Check if event is cancelled
-                            if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                            if (ChartExtensions.IsValid(m_Chart, false) == true)
                             {
                                 ScrollEventArgs e2 = new ScrollEventArgs();
                                 e2.NewValue = dValueToScrollTo;
@@ -1062,7 +1062,7 @@ namespace ElvaRo.WinForms.Charting
                             if (dValueToScrollTo < m_dValue) dValueToScrollTo = m_dMaximum;
                             if (dValueToScrollTo > m_dMaximum - m_dLargeChange + 1) dValueToScrollTo = m_dMaximum - m_dLargeChange + 1;
                             // Check if event is cancelled
-                            if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                            if (ChartExtensions.IsValid(m_Chart, false) == true)
                             {
                                 ScrollEventArgs e2 = new ScrollEventArgs();
                                 e2.NewValue = dValueToScrollTo;
@@ -1190,13 +1190,13 @@ namespace ElvaRo.WinForms.Charting
                 m_eventArgs.Type = e.Type;
                 // The caller's args object is passed, not the cache, so a handler's edits to it
                 // are never seen here; changes are detected only through Value.
-                m_owner.InvokeEvent(Scroll, new Object[] { this, e });
+                m_Chart.InvokeEvent(Scroll, new Object[] { this, e });
             }
         }
 
         void HandleWheel(UserInteractiveDeviceEventArgs e)
         {
-            if (m_owner == null) return;
+            if (m_Chart == null) return;
             PointInt myP = new PointInt((int)e.Position.X, (int)e.Position.Y);
             // Find if this mouse event is over the scroll bar
             if (IsPositionOver(myP.X, myP.Y, false) && m_interactState != InteractionState.Idle)
@@ -1246,7 +1246,7 @@ namespace ElvaRo.WinForms.Charting
             // eMouseOverNone. The checks below run in priority order: buttons first, then the
             // thumb, then the background rectangle.
             m_eMouseOverItem = MouseOverItem.eMouseOverNone;
-            if (m_owner == null || m_owner.m_rd == null) return false;
+            if (m_Chart == null || m_Chart.m_rd == null) return false;
 
             if (useDIP)
             {
@@ -1254,19 +1254,19 @@ namespace ElvaRo.WinForms.Charting
             }
 
             // Check if mouse is over up button
-            if (m_owner.m_rd.PositionOverRect(this.rdoLabel_Up, x, y))
+            if (m_Chart.m_rd.PositionOverRect(this.rdoLabel_Up, x, y))
             {
                 m_eMouseOverItem = MouseOverItem.eMouseOverButtonUp;
                 return true;
             }
             // Check if mouse is over down button
-            if (m_owner.m_rd.PositionOverRect(this.rdoLabel_Down, x, y))
+            if (m_Chart.m_rd.PositionOverRect(this.rdoLabel_Down, x, y))
             {
                 m_eMouseOverItem = MouseOverItem.eMouseOverButtonDown;
                 return true;
             }
             // Check if mouse is over scroll box
-            if (m_owner.m_rd.PositionOverRect(this.rdoImage_BackgroundFill, x, y))
+            if (m_Chart.m_rd.PositionOverRect(this.rdoImage_BackgroundFill, x, y))
             {
                 m_eMouseOverItem = MouseOverItem.eMouseOverScrollBox;
                 return true;
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WinForms.Charting
                     if (dScrollValue < m_dMinimum) dScrollValue = m_dMinimum;
                     if (dScrollValue > m_dMaximum) dScrollValue = m_dMaximum;
                     if (dScrollValue > m_dValue) dScrollValue = m_dMinimum;
-                    if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                    if (ChartExtensions.IsValid(m_Chart, false) == true)
                     {
                         ScrollEventArgs e = new ScrollEventArgs();
                         e.NewValue = dScrollValue;
@@ -1340,7 +1340,7 @@ namespace ElvaRo.WinForms.Charting
                     if (dScrollValue < m_dValue) dScrollValue = m_dMaximum;
                     if (dScrollValue > m_dMaximum - m_dLargeChange + 1) dScrollValue = m_dMaximum - m_dLargeChange + 1;
                     // Check if event is cancelled
-                    if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                    if (ChartExtensions.IsValid(m_Chart, false) == true)
                     {
                         ScrollEventArgs e = new ScrollEventArgs();
                         e.NewValue = dScrollValue;
@@ -1362,7 +1362,7 @@ namespace ElvaRo.WinForms.Charting
                     // above that cap moves down to it.
                     if (dScrollValue > m_dMaximum - m_dLargeChange + 1) dScrollValue = m_dMaximum - m_dLargeChange + 1;
                     // Check if event is cancelled
-                    if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                    if (ChartExtensions.IsValid(m_Chart, false) == true)
                     {
                         ScrollEventArgs e = new ScrollEventArgs();
                         e.NewValue = dScrollValue;
@@ -1382,7 +1382,7 @@ namespace ElvaRo.WinForms.Charting
                     if (dScrollValue < m_dValue) dScrollValue = m_dMaximum;
                     if (dScrollValue > m_dMaximum - m_dLargeChange + 1) dScrollValue = m_dMaximum - m_dLargeChange + 1;
                     // Check if event is cancelled
-                    if (ChartUtils.CalculateIfNeeded(m_owner, false) == true)
+                    if (ChartExtensions.IsValid(m_Chart, false) == true)
                     {
                         ScrollEventArgs e = new ScrollEventArgs();
                         e.NewValue = dScrollValue;
@@ -1412,14 +1412,14 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (m_dValue != dOld)
 				{
-					ChartUtils.CalculateIfNeeded(m_owner, false);
+					ChartExtensions.IsValid(m_Chart, false);
 				}
 			}
 			else
 			{
-				if (m_dValue != dOld && ChartUtils.CalculateIfNeeded(m_owner, false))
+				if (m_dValue != dOld && ChartExtensions.IsValid(m_Chart, false))
 				{
-					m_owner.InvokeEvent(ValueChanged, new Object[] { this, null });
+					m_Chart.InvokeEvent(ValueChanged, new Object[] { this, null });
 				}
 			}
 		}

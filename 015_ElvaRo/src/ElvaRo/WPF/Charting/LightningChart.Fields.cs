@@ -50,6 +50,9 @@ namespace ElvaRo.WPF.Charting
 		// the first with the engine's DirectX version (11).
 		private const int FeatureNumberViewPie3D = 11;
 		private const int FeatureNumberViewSmith = 12;
+		// FeatureNumberTraderPro: the licence result the frame loop waits 4000 ms on. Declared in no copy; its value is the
+		// literal that 015 ThemeBasics and 017 ChartApplicationPalettes have where 018 LightningChart.34 names it (254, 231, 21).
+		private const int FeatureNumberTraderPro = 21;
 		// The error level that the frame loop forces when a licence check fails, which draws the watermark (016
 		// LightningChart.Fields: the Win32 WM_PAINT value).
 		private const int WM_PAINT = 0x000F;

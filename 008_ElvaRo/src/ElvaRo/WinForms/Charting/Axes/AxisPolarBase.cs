@@ -2168,7 +2168,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// m_X holds a radian angle, since it is converted with RadToDeg. A sector's begin
 			// angle is added to it in the same unit.
 			double angle = title.m_pointMouseMoveValuePosition.m_X;
-			Sector sector = title.m_owner as Sector;
+			Sector sector = title.m_Parent as Sector;
 			if (sector != null)
 			{
 				angle += sector.m_dBeginAngle;

@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         internal override void ImplDispose(ChartNode sender)
         {
-            var viewSmith = m_owner as ViewSmith;
+            var viewSmith = m_Parent as ViewSmith;
             if (!m_bValid && viewSmith != null)
             {
                 if (viewSmith.m_listEventMarkers != null)

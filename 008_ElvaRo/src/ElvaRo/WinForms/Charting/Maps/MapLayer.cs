@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             Boolean bReallocated = base.ChangeParentChartNode( owner );
 
-            m_map = m_owner as Map;
+            m_map = m_Parent as Map;
 
             if( m_aMapItems != null )
             {

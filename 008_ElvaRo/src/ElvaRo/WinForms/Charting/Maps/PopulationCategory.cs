@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             Boolean bReallocated = base.ChangeParentChartNode( owner );
 
-            m_cityOptions = m_owner as CityOptions;
+            m_cityOptions = m_Parent as CityOptions;
 
             if( m_pointStyle != null )
             {

@@ -290,9 +290,9 @@ namespace ElvaRo.WinForms.Charting.Maps
                 AxisX ax = null;
                 AxisY ay = null;
 
-                if (m_owner is ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesStencil)
+                if (m_Parent is ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesStencil)
                 {
-                    var isx = (m_owner as ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesStencil).m_owner as ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY;
+                    var isx = (m_Parent as ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesStencil).m_Parent as ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY;
                     if (isx != null)
                     {
                         ax = isx.m_axisX;

@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// </summary>
         internal override void _onRemoveSeries(ChartNode sender)
         {
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
 
             if (b_attached && view != null)
             {
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 m_ogZValues = true;
             }
 
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
 
             // This returns NoData although the grid has already been shifted. Without a view, the
             // data change stays in place and nothing is rendered.
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 m_bVisibleSurfaceOsb = false;
             }
 
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
 
             // In this version a missing rendering engine also counts as NoData, because the engine
             // is called directly below.

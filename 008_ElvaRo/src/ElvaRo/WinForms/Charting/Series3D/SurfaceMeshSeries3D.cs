@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// </summary>
         internal override void _onRemoveSeries(ChartNode sender)
         {
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
 
             if (b_attached && view != null)
             {

@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		/// </summary>
 		internal override void ImplDispose(ChartNode refNode)
 		{
-			ViewPolar.ViewPolar view = this.m_owner as ViewPolar.ViewPolar;
+			ViewPolar.ViewPolar view = this.m_Parent as ViewPolar.ViewPolar;
 			// Removes the series from the view's area list only once it is marked destroyed. The
 			// cast throws if refNode is not an AreaSeriesPolar.
 			if (this.m_bDestroyed && view != null && view.m_listAreaSeriesPolar != null)

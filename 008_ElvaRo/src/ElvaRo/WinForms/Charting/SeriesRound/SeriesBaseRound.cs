@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		{
 			get
 			{
-				return this.m_owner as ViewRoundBase;
+				return this.m_Parent as ViewRoundBase;
 			}
 		}
 
@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// </summary>
 		internal override void ExecPropertyChanged(object sender, object obj, uint value, string name)
 		{
-			if (m_owner != null)
+			if (m_Parent != null)
 			{
 				if ((obj is PointShapeStyle))
 				{

@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		internal override void ImplDispose(ChartNode AController)
 		{
-			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY owner = this.m_owner as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
+			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY owner = this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
 			// The series removes itself from the owner's list only if it was actually added.
 			if (this.m_dbAdded && owner != null && owner.m_listFreeformPointLineSeries != null) { owner.m_listFreeformPointLineSeries.Remove((FreeformPointLineSeries)AController); }
 		}

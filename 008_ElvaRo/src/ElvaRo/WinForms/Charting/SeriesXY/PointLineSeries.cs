@@ -561,10 +561,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal override void ImplDispose(ChartNode prop)
         {
             if (OwnerAlive
-                && m_owner.Chart != null
-                && m_owner.Chart.m_viewXY.m_listPointLineSeries != null)
+                && m_Parent.Chart != null
+                && m_Parent.Chart.m_viewXY.m_listPointLineSeries != null)
             {
-                m_owner.Chart.m_viewXY.m_listPointLineSeries.Remove((PointLineSeries)prop);
+                m_Parent.Chart.m_viewXY.m_listPointLineSeries.Remove((PointLineSeries)prop);
             }
         }
         protected override void Dispose(bool disposing)

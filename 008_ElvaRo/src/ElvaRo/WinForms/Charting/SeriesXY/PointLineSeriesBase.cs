@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		void ILegendBoxItem.whdex(int nLeft, int nTop, int nWidth, int nHeight, bool bFirstTimeOrResized, IRenderingEngine renderingEngine, LegendBoxBase legendBox)
 		{
-			if (!(this.m_owner is ViewXY))
+			if (!(this.m_Parent is ViewXY))
 				return;
 
 			RectangleRD rectStored = LightningChart.GetLegendSampleTemporarilyAvailableSpace(legendBox, true);
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		void ILegendBoxItem.whdey(int nLeft, int nTop, int nWidth, int nHeight, gtawf graphicsMetafile, LegendBoxBase legendBox)
 		{
-			if (!(this.m_owner is ViewXY))
+			if (!(this.m_Parent is ViewXY))
 				return;
 
 			RectangleRD rectStored = LightningChart.GetLegendSampleTemporarilyAvailableSpace(legendBox, true);

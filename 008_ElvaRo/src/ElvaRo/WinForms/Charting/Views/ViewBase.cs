@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 return false;
 
             bool bDevicehandled = false;
-            if (this.m_owner == null)
+            if (this.m_Chart == null)
                 return bDevicehandled;
 
             bool bOnSeriesUpdate = this.UpdateObjectsOnDeviceMovedAllowed();
@@ -1354,7 +1354,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected virtual bool HandleHorizontalScrollBarsDeviceMove(UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject mibHandled)
         {
-            if (this.m_owner != null && this.m_Chart.m_listHorizontalScrollBars != null)
+            if (this.m_Chart != null && this.m_Chart.m_listHorizontalScrollBars != null)
             {
                 int nCount = this.m_Chart.m_listHorizontalScrollBars.Count;
                 IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_Chart.m_listHorizontalScrollBars;
@@ -1388,7 +1388,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected virtual bool HandleVerticalScrollBarsDeviceMove(UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject mibHandled)
         {
-            if (this.m_owner != null && this.m_Chart.m_listVerticalScrollBars != null)
+            if (this.m_Chart != null && this.m_Chart.m_listVerticalScrollBars != null)
             {
                 int nCount = this.m_Chart.m_listVerticalScrollBars.Count;
                 IList<VerticalScrollBar> listVerticalScrollBars = this.m_Chart.m_listVerticalScrollBars;
@@ -1566,7 +1566,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <param name="exit">exit</param>
         protected void HandleHorizontalScrollBarsDeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool mousedObjectFirst, ref bool exit)
         {
-            if (this.m_owner != null && this.m_Chart.m_listHorizontalScrollBars != null)
+            if (this.m_Chart != null && this.m_Chart.m_listHorizontalScrollBars != null)
             {
                 int nCount = this.m_Chart.m_listHorizontalScrollBars.Count;
                 IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_Chart.m_listHorizontalScrollBars;
@@ -1616,7 +1616,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <param name="exit">exit</param>
         protected void HandleVerticalScrollBarsDeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool mousedObjectFirst, ref bool exit)
         {
-            if (this.m_owner != null && this.m_Chart.m_listVerticalScrollBars != null)
+            if (this.m_Chart != null && this.m_Chart.m_listVerticalScrollBars != null)
             {
                 int nCount = this.m_Chart.m_listVerticalScrollBars.Count;
                 IList<VerticalScrollBar> listVerticalScrollBars = this.m_Chart.m_listVerticalScrollBars;
@@ -1648,7 +1648,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected bool HandleHorizontalScrollBarsDeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.m_owner != null && this.m_Chart.m_listHorizontalScrollBars != null)
+            if (this.m_Chart != null && this.m_Chart.m_listHorizontalScrollBars != null)
             {
                 int nCount = this.m_Chart.m_listHorizontalScrollBars.Count;
                 IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_Chart.m_listHorizontalScrollBars;
@@ -1725,7 +1725,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected bool HandleVerticalScrollBarsDeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.m_owner != null && this.m_Chart.m_listVerticalScrollBars != null)
+            if (this.m_Chart != null && this.m_Chart.m_listVerticalScrollBars != null)
             {
                 int nCount = this.m_Chart.m_listVerticalScrollBars.Count;
                 IList<VerticalScrollBar> listVerticalScrollBars = this.m_Chart.m_listVerticalScrollBars;
@@ -1895,7 +1895,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected bool HandleHorizontalScrollBarsDeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.m_owner != null && this.m_Chart.m_listHorizontalScrollBars != null)
+            if (this.m_Chart != null && this.m_Chart.m_listHorizontalScrollBars != null)
             {
                 int nCount = this.m_Chart.m_listHorizontalScrollBars.Count;
                 IList<HorizontalScrollBar> listHorizontalScrollBars = this.m_Chart.m_listHorizontalScrollBars;
@@ -1922,7 +1922,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <returns>True if event's been handled; otherwise false.</returns>
         protected bool HandleVerticalScrollBarsDeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.m_owner != null && this.m_Chart.m_listVerticalScrollBars != null)
+            if (this.m_Chart != null && this.m_Chart.m_listVerticalScrollBars != null)
             {
                 int nCount = this.m_Chart.m_listVerticalScrollBars.Count;
                 IList<VerticalScrollBar> listVerticalScrollBars = this.m_Chart.m_listVerticalScrollBars;

@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             int divCount = 1;
             string value = FormatMaximumValue();
-            Rectangle labelRect = m_chart.mtuvd(value, m_labelsFont);
+            Rectangle labelRect = m_chart.amxcp(value, m_labelsFont);
             double divSpacing = CalculateDivSpacing(start, end, out divCount, labelRect);
             if (double.IsNaN(divSpacing))
             {

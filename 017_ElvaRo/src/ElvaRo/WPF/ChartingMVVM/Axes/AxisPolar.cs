@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucwq);
             if (CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_View))
                 return;
-            this.mtsnr = m_chart.mtuvd(_prj._0x5294262f2d815d68, this.m_labelsFont);
+            this.mtsnr = m_chart.amxcp(_prj._0x5294262f2d815d68, this.m_labelsFont);
             // Label height is measured from a fixed sample string so the reserved margin does not
             // depend on the actual values.
             this.mucwm((float)this.mtsnr.Height);
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             text = ev.ValueAsString;
                         }
                         global::ElvaRo.RenderingDefinitions.SharedFont font = this.m_labelsFont;
-                        RectangleRD labelRect = this.m_chart.mtuvd(text, font);
+                        RectangleRD labelRect = this.m_chart.amxcp(text, font);
                         ElvaRo.RenderingDefinitions.PointFloat labelLoc = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, (float)(_axLabelY + lenMajorT / 2 + (this.m_dLabelTickGap + labelRect.Height / 2d + lenMajorT / 2) * direction));
                         RotateAround(m_drawCenter, ref labelLoc, angle);
                         labelRect = labelRect.Centered(labelLoc);

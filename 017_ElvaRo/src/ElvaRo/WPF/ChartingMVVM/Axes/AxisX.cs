@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			int num2 = Math.Max(mucri, num);
 			// Labels are sized as a string of zeros, the digit count plus 3, with 8 px padding.
-			mucri = (int)AxisBase.mucuh(new string('0', num2 + 3), m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width + 8;
+			mucri = (int)AxisBase.mucuh(new string('0', num2 + 3), m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width + 8;
 			// Divisions that fit: plot width divided by the padded label width. With 400 px, 40 px
 			// labels and 25% spacing, 400 / 50 gives 8.
 			int num3 = (int)((double)graphWidth / ((double)mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num5++;
 				}
 
-				mucri = (int)AxisBase.mucuh(new string('0', num5 + 3), m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width + 8;
+				mucri = (int)AxisBase.mucuh(new string('0', num5 + 3), m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width + 8;
 				num3 = (int)((double)graphWidth / ((double)mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 				if (num3 <= 1)
 				{
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				val = val2 = new string('0', length);
 			}
 
-			float width = AxisBase.mucuh((length < length2) ? val2 : val, m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width;
+			float width = AxisBase.mucuh((length < length2) ? val2 : val, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width;
 			int num2 = (int)((double)graphWidth / ((double)width * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 			double num3 = 1E+12;
 			double num4;
@@ -523,8 +523,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				val2 = mucub(maximum - num7, text, text, out isValid);
 			}
 
-			width = (float)((double)AxisBase.mucuh(val, m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
-			float num14 = (float)((double)AxisBase.mucuh(val2, m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+			width = (float)((double)AxisBase.mucuh(val, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+			float num14 = (float)((double)AxisBase.mucuh(val2, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
 			width = Math.Max(width, num14);
 			float num15 = Math.Abs(m_iLastGraphWidth - graphWidth);
 			float num16 = Math.Abs(m_fLastLabelMaxWidth - width);
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (!string.IsNullOrEmpty(text))
 			{
-				RectangleRD rectangleRD = m_chart.mtuvd(text, m_labelsFont);
+				RectangleRD rectangleRD = m_chart.amxcp(text, m_labelsFont);
 				float num = jjkvf.mtxdd(rectangleRD, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
 				float num2 = jjkvf.mtxdd(rectangleRD, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
 				return (width: (int)Math.Ceiling(num), height: (int)Math.Ceiling(num2));
@@ -2295,7 +2295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 		}
 
-		internal float muddz(AxisLayout layout, int axisIndex, double minimum, double maximum, LightningChart.wjugf measureText, int graphWidth)
+		internal float muddz(AxisLayout layout, int axisIndex, double minimum, double maximum, LightningChart.TextMeasureHandler measureText, int graphWidth)
 		{
 			// The cached axis height is reused while it is set and the labels are hidden, or while
 			// they are visible with a known height. The segment layout resets both caches to -1 to
@@ -2668,16 +2668,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (m_bReversed)
 				{
 					double num9 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
-					mucsh = ((!mudgo) ? ((currentA.X - num9 + num8 * (double)mudgp) / num8) : ((currentB.X - num9 + num8 * (double)mudgq) / num8));
+					m_dBeforeZoomMin = ((!mudgo) ? ((currentA.X - num9 + num8 * (double)mudgp) / num8) : ((currentB.X - num9 + num8 * (double)mudgq) / num8));
 				}
 				else
 				{
 					double num10 = (double)viewXY.m_iMarginLeft + 1.0;
 					double num11 = (mudgo ? (num10 + num8 * (double)mudgq) : (num10 + num8 * (double)mudgp));
-					mucsh = (mudgo ? ((num11 - currentB.X) / num8) : ((num11 - currentA.X) / num8));
+					m_dBeforeZoomMin = (mudgo ? ((num11 - currentB.X) / num8) : ((num11 - currentA.X) / num8));
 				}
 
-				mucsi = mucsh + num4;
+				m_dBeforeZoomMax = m_dBeforeZoomMin + num4;
 			}
 			else
 			{
@@ -2693,20 +2693,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num13 = (mudgo ? (num4 * ((currentB.X - num14 - num5 * Math.Log(mudgq, m_dLogBase) / num4) / (0.0 - num5))) : (num4 * ((currentA.X - num14 - num5 * Math.Log(mudgp, m_dLogBase) / num4) / (0.0 - num5))));
 				}
 
-				mucsh = Math.Pow(m_dLogBase, num13);
-				mucsi = Math.Pow(m_dLogBase, m_dLogMinimum + num4);
+				m_dBeforeZoomMin = Math.Pow(m_dLogBase, num13);
+				m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + num4);
 			}
 
 			// A collapsed or inverted result is widened by cdMinRange, so the range always keeps a
 			// positive width.
-			if (mucsi <= mucsh)
+			if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
 			{
-				mucsi = mucsh + AxisBase.cdMinRange;
+				m_dBeforeZoomMax = m_dBeforeZoomMin + AxisBase.cdMinRange;
 			}
 
-			if (mucsi == mucsh)
+			if (m_dBeforeZoomMax == m_dBeforeZoomMin)
 			{
-				AxisBase.mucsx(ref mucsh, ref mucsi, true);
+				AxisBase.mucsx(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
 			}
 		}
 
@@ -3034,7 +3034,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					widestSegment.mtwyq = mudea(widestSegment.Minimum, widestSegment.Maximum, (int)widestSegment.DrawRectangle.Width);
 					muddf = -1f;
 					mucsg = -1f;
-					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_chart.mtuvd, (int)widestSegment.DrawRectangle.Width);
+					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_chart.amxcp, (int)widestSegment.DrawRectangle.Width);
 				}
 
 				foreach (global::tasqq item3 in m_drawingSettings.mtwxz)
@@ -3044,7 +3044,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						muddf = -1f;
 						mucsg = -1f;
-						muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), item3.Minimum, item3.Maximum, m_chart.mtuvd, (int)item3.DrawRectangle.Width);
+						muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), item3.Minimum, item3.Maximum, m_chart.amxcp, (int)item3.DrawRectangle.Width);
 						if (!m_bCustomTicksEnabled)
 						{
 							mucri = -1;
@@ -3084,7 +3084,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// keep the user's formats for the single segment.
 				string numberFormat = mucsm;
 				string timeFormat = mucsn;
-				muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.mtuvd, (int)singleSegment.DrawRectangle.Width);
+				muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.amxcp, (int)singleSegment.DrawRectangle.Width);
 				mucsm = numberFormat;
 				mucsn = timeFormat;
 				m_drawingSettings.mtwxz.Add(singleSegment);
@@ -4190,7 +4190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						// without a matching tick add no width.
 						if (m_listSortedCustomTicks[j].AxisValue == values[i])
 						{
-							mudde.Add(m_chart.mtuvd(m_listSortedCustomTicks[j].m_strText, m_labelsFont).Width);
+							mudde.Add(m_chart.amxcp(m_listSortedCustomTicks[j].m_strText, m_labelsFont).Width);
 							break;
 						}
 					}
@@ -4201,7 +4201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				for (int k = 0; k < values.Length; k++)
 				{
 					string text = mucub(values[k], labelInfo.mtwyi, labelInfo.mtwyh, out var _);
-					mudde.Add(m_chart.mtuvd(text, m_labelsFont).Width);
+					mudde.Add(m_chart.amxcp(text, m_labelsFont).Width);
 				}
 			}
 		}
@@ -5014,7 +5014,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		public static readonly DependencyProperty XAxisExplicitAutoPlacementSideProperty = DependencyProperty.Register("ExplicitAutoPlacementSide", typeof(XAxisExplicitAutoPlacementSide), typeof(AxisX), new PropertyMetadata(XAxisExplicitAutoPlacementSide.Bottom, OnExplicitAutoPlacementSideChanged));
 
-		private float MeasureLabel(string text, LightningChart.wjugf measureText, global::ElvaRo.RenderingDefinitions.SharedFont font)
+		private float MeasureLabel(string text, LightningChart.TextMeasureHandler measureText, global::ElvaRo.RenderingDefinitions.SharedFont font)
 		{
 			// At 0 or 180 degrees the height is the label's text height. At ±90 or 270 width and
 			// height swap. Other angles use the rotated bounding size from mucuh.

@@ -1352,7 +1352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             // about (+35, −35) from the centre after the int casts truncate. Y is subtracted
             // because screen Y grows downward.
             double angleText = (begin + (end - begin) / 2) % (Math.PI * 2);
-            RectangleRD titleSize = m_chart.mtuvd(m_title.m_strTitleText, m_title.m_font);
+            RectangleRD titleSize = m_chart.amxcp(m_title.m_strTitleText, m_title.m_font);
             float pointTitleX = m_pointCenter.X + (int)(m_dOuterRadius * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Cos(angleText)); // pointTitle: radial location of title along the sector midline
             float pointTitleY = m_pointCenter.Y - (int)(m_dOuterRadius * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Sin(angleText));
             if (angleText < 0) angleText += 2 * Math.PI;

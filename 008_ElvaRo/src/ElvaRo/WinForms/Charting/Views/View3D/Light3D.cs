@@ -135,10 +135,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		{
 			// The light is taken out of the owner's light list for either a View3D or a ViewPie3D
 			// owner, and only while a removal is in progress.
-			if (this.m_isRemoving && this.m_owner != null && (this.m_owner as View3D) != null && (this.m_owner as View3D).m_listLights != null)
-				(this.m_owner as View3D).m_listLights.Remove((Light3D)nodeToBeRemoved);
-			if (this.m_isRemoving && this.m_owner != null && (this.m_owner as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D) != null && (this.m_owner as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D).m_listLights != null)
-				(this.m_owner as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D).m_listLights.Remove((Light3D)nodeToBeRemoved);
+			if (this.m_isRemoving && this.m_Parent != null && (this.m_Parent as View3D) != null && (this.m_Parent as View3D).m_listLights != null)
+				(this.m_Parent as View3D).m_listLights.Remove((Light3D)nodeToBeRemoved);
+			if (this.m_isRemoving && this.m_Parent != null && (this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D) != null && (this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D).m_listLights != null)
+				(this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D).m_listLights.Remove((Light3D)nodeToBeRemoved);
 		}
 
 		private void this_init()
@@ -147,9 +147,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			this.this_initlocation();
 			// The UI colors start from the rendering defaults: ambient black, diffuse and specular
 			// white.
-			this.m_ambientColorUI = ChartUtils.ToColor(this.m_ambientColorRD);
-			this.m_diffuseColorUI = ChartUtils.ToColor(this.m_diffuseColorRD);
-			this.m_specularColorUI = ChartUtils.ToColor(this.m_specularColorRD);
+			this.m_ambientColorUI = ChartExtensions.ToColor(this.m_ambientColorRD);
+			this.m_diffuseColorUI = ChartExtensions.ToColor(this.m_diffuseColorRD);
+			this.m_specularColorUI = ChartExtensions.ToColor(this.m_specularColorRD);
 		}
 
 		/// <param name="disposing"></param>
@@ -244,9 +244,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		{
 			// The rendering colors are not serialized, so they are rebuilt from the serialized UI
 			// colors.
-			this.m_ambientColorRD = ChartUtils.ToColorRD(m_ambientColorUI);
-			this.m_diffuseColorRD = ChartUtils.ToColorRD(m_diffuseColorUI);
-			this.m_specularColorRD = ChartUtils.ToColorRD(m_specularColorUI);
+			this.m_ambientColorRD = ChartExtensions.ColorToRD(m_ambientColorUI);
+			this.m_diffuseColorRD = ChartExtensions.ColorToRD(m_diffuseColorUI);
+			this.m_specularColorRD = ChartExtensions.ColorToRD(m_specularColorUI);
 		}
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			{
 				// The getter reads the rendering color rather than the UI field, so the value
 				// comes back after conversion.
-				return ChartUtils.ToColor(m_ambientColorRD);
+				return ChartExtensions.ToColor(m_ambientColorRD);
 			}
 			set
 			{
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             get
             {
-                return ChartUtils.ToColor(m_diffuseColorRD);
+                return ChartExtensions.ToColor(m_diffuseColorRD);
             }
             set
             {
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             get
             {
-                return ChartUtils.ToColor(m_specularColorRD);
+                return ChartExtensions.ToColor(m_specularColorRD);
             }
             set
             {

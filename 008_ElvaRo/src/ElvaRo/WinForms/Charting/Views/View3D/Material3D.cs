@@ -78,13 +78,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			// m_3DMaterial is assigned field by field here; it is not serialized and is built
 			// again in This_OnDeserialized.
 			this.m_3DMaterial.m_ambientColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
-			this.m_ambientColorUI = ChartUtils.ToColor(this.m_3DMaterial.m_ambientColor);
+			this.m_ambientColorUI = ChartExtensions.ToColor(this.m_3DMaterial.m_ambientColor);
 			this.m_3DMaterial.m_diffuseColor = ElvaRo.RenderingDefinitions.ColorRD.LightGray;
-			this.m_diffuseColorUI = ChartUtils.ToColor(this.m_3DMaterial.m_diffuseColor);
+			this.m_diffuseColorUI = ChartExtensions.ToColor(this.m_3DMaterial.m_diffuseColor);
 			this.m_3DMaterial.m_emissiveColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
-			this.m_emissiveColorUI = ChartUtils.ToColor(this.m_3DMaterial.m_emissiveColor);
+			this.m_emissiveColorUI = ChartExtensions.ToColor(this.m_3DMaterial.m_emissiveColor);
 			this.m_3DMaterial.m_specularColor = ElvaRo.RenderingDefinitions.ColorRD.Gray;
-			this.m_specularColorUI = ChartUtils.ToColor(this.m_3DMaterial.m_specularColor);
+			this.m_specularColorUI = ChartExtensions.ToColor(this.m_3DMaterial.m_specularColor);
 			this.m_3DMaterial.m_fSpecularPower = 5.0f;
 			this.m_dSpecularPowerUI = m_3DMaterial.m_fSpecularPower;
 			#endregion
@@ -198,21 +198,21 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		internal void SetEmissiveColorSilent(Color cValueNew)
 		{
 			this.m_emissiveColorUI = cValueNew;
-			m_3DMaterial.m_emissiveColor = ChartUtils.ToColorRD(cValueNew);			
+			m_3DMaterial.m_emissiveColor = ChartExtensions.ColorToRD(cValueNew);			
 		}
 
 		/// <param name="cValueNew"></param>
 		internal void SetDiffuseColorSilent(Color cValueNew)
 		{
 			this.m_diffuseColorUI = cValueNew;
-			m_3DMaterial.m_diffuseColor = ChartUtils.ToColorRD(cValueNew);			
+			m_3DMaterial.m_diffuseColor = ChartExtensions.ColorToRD(cValueNew);			
 		}
 
 		/// <param name="cValueNew"></param>
 		internal void SetSpecularColorSilent(Color cValueNew)
 		{
 			this.m_specularColorUI = cValueNew;
-			m_3DMaterial.m_specularColor = ChartUtils.ToColorRD(cValueNew);
+			m_3DMaterial.m_specularColor = ChartExtensions.ColorToRD(cValueNew);
 		}
 
 		#endregion
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		private void SetAmbientColor(Color objIn)
 		{
 			this.m_ambientColorUI = objIn;
-			m_3DMaterial.m_ambientColor = ChartUtils.ToColorRD(this.m_ambientColorUI);
+			m_3DMaterial.m_ambientColor = ChartExtensions.ColorToRD(this.m_ambientColorUI);
             this.NotifyParent(this, this, 0, "");
         }
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetDiffuseColor(Color objIn)
         {
             this.m_diffuseColorUI = objIn;
-            m_3DMaterial.m_diffuseColor = ChartUtils.ToColorRD(this.m_diffuseColorUI);
+            m_3DMaterial.m_diffuseColor = ChartExtensions.ColorToRD(this.m_diffuseColorUI);
             this.NotifyParent(this, this, 0, "");
         }
 
@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetEmissiveColor(Color objIn)
         {
             this.m_emissiveColorUI = objIn;
-            m_3DMaterial.m_emissiveColor = ChartUtils.ToColorRD(this.m_emissiveColorUI);
+            m_3DMaterial.m_emissiveColor = ChartExtensions.ColorToRD(this.m_emissiveColorUI);
             this.NotifyParent(this, this, 0, "");
         }
 
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetSpecularColor(Color objIn)
         {
             this.m_specularColorUI = objIn;
-            m_3DMaterial.m_specularColor = ChartUtils.ToColorRD(this.m_specularColorUI);
+            m_3DMaterial.m_specularColor = ChartExtensions.ColorToRD(this.m_specularColorUI);
             this.NotifyParent(this, this, 0, "");
         }
 
@@ -263,10 +263,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			// The rendering material is not serialized, so it is rebuilt in full from the
 			// serialized UI values.
 			m_3DMaterial = new RenderingEngineBase.Material();
-			this.m_3DMaterial.m_ambientColor = ChartUtils.ToColorRD(this.m_ambientColorUI);
-			this.m_3DMaterial.m_diffuseColor = ChartUtils.ToColorRD(this.m_diffuseColorUI);
-			this.m_3DMaterial.m_emissiveColor = ChartUtils.ToColorRD(this.m_emissiveColorUI);
-			this.m_3DMaterial.m_specularColor = ChartUtils.ToColorRD(this.m_specularColorUI);
+			this.m_3DMaterial.m_ambientColor = ChartExtensions.ColorToRD(this.m_ambientColorUI);
+			this.m_3DMaterial.m_diffuseColor = ChartExtensions.ColorToRD(this.m_diffuseColorUI);
+			this.m_3DMaterial.m_emissiveColor = ChartExtensions.ColorToRD(this.m_emissiveColorUI);
+			this.m_3DMaterial.m_specularColor = ChartExtensions.ColorToRD(this.m_specularColorUI);
 			this.m_3DMaterial.m_fSpecularPower = (float)m_dSpecularPowerUI;
 		}
 

@@ -769,9 +769,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_xAxisBinding = value;
             // Without an owner only the binding is stored. The axes are resolved later in
             // UpdateAxesFromOwner, once SetSubNodeOwners runs.
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D o = m_owner as View3D;
+            View3D o = m_Parent as View3D;
             // Any value other than Primary selects the secondary axis.
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis = o.m_XAxisPrimary3D;
@@ -787,9 +787,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetYAxisBinding(Axis3DBinding value)
         {
             m_yAxisBinding = value;
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D o = m_owner as View3D;
+            View3D o = m_Parent as View3D;
             if (m_yAxisBinding == Axis3DBinding.Primary)
                 m_yAxis = o.m_YAxisPrimary3D;
             else
@@ -806,9 +806,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetZAxisBinding(Axis3DBinding value)
         {
             m_zAxisBinding = value;
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D o = m_owner as View3D;
+            View3D o = m_Parent as View3D;
             if (m_zAxisBinding == Axis3DBinding.Primary)
                 m_zAxis = o.m_ZAxisPrimary3D;
             else
@@ -1168,7 +1168,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal void RebuildDrawData()
         {
-            if (m_owner != null)
+            if (m_Parent != null)
             {
                 // The transform is recalculated before the mesh is touched, so picking and
                 // GeometryConstructed use the current size, rotation and position.
@@ -1478,10 +1478,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // are resolved from the owner first.
             if (m_xAxis == null || m_yAxis == null || m_zAxis == null)
                 UpdateAxesFromOwner();
-            if (m_rotation == null || m_position == null || m_owner == null || m_xAxis == null || m_yAxis == null || m_zAxis == null || m_Chart == null || m_Chart.m_rd == null)
+            if (m_rotation == null || m_position == null || m_Parent == null || m_xAxis == null || m_yAxis == null || m_zAxis == null || m_Chart == null || m_Chart.m_rd == null)
                 return;
             var rotationYawPitchRoll = SharpDX.Matrix.RotationYawPitchRoll((float)(System.Math.PI * m_rotation.m_dY / 180.0), (float)(System.Math.PI * m_rotation.m_dX / 180.0), (float)(System.Math.PI * m_rotation.m_dZ / 180.0));
-            View3D owner = m_owner as View3D;
+            View3D owner = m_Parent as View3D;
             var num1 = (float)m_xAxis.ValueToCoordW(m_position.X, owner.m_dimensions.m_dWidth);
             var num2 = (float)m_yAxis.ValueToCoordW(m_position.Y, owner.m_dimensions.m_dHeight);
             var num3 = (float)m_zAxis.ValueToCoordW(m_position.Z, owner.m_dimensions.m_dDepth);
@@ -1493,9 +1493,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         private void UpdateAxesFromOwner()
         {
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D view3d = m_owner as View3D;
+            View3D view3d = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis = view3d.m_XAxisPrimary3D;
             else
@@ -1519,7 +1519,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (!m_bVisible || !m_bEnableCursorTracking)
                 return PointDouble3D.NaN;
 
-            _ = m_owner;
+            _ = m_Parent;
 
             // The ray starts at the camera and passes through the pointer position of the active
             // 3D view.
@@ -1681,7 +1681,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 var rotationYawPitchRoll = SharpDX.Matrix.RotationYawPitchRoll((float)(System.Math.PI * m_rotation.m_dY / 180.0),
                     (float)(System.Math.PI * m_rotation.m_dX / 180.0),
                     (float)(System.Math.PI * m_rotation.m_dZ / 180.0));
-                var view3D = m_owner as View3D;
+                var view3D = m_Parent as View3D;
                 var vector3 = new SharpDX.Vector3((float)m_xAxis.ValueToCoordW(m_position.m_dX, view3D.m_dimensions.m_dWidth),
                     (float)m_yAxis.ValueToCoordW(m_position.m_dY, view3D.m_dimensions.m_dHeight),
                     (float)m_zAxis.ValueToCoordW(m_position.m_dZ, view3D.m_dimensions.m_dDepth));

@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal override void ImplDispose(ChartNode node)
         {
-            View3D owner = m_owner as View3D;
+            View3D owner = m_Parent as View3D;
             if (m_bRemoveFromOwnerListOnClear && owner != null && owner.m_listRectangles != null)
             {
                 // The node is cast to Rectangle3D, so this throws if a node of another type is
@@ -333,9 +333,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_xAxisBinding = pValue;
             // Without an owner only the binding is stored. The cached axis is resolved later by
             // ResolveAxes when the rectangle is attached.
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis = view.m_XAxisPrimary3D;
             else
@@ -345,9 +345,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetYAxisBinding(Axis3DBinding pValue)
         {
             m_yAxisBinding = pValue;
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
             if (m_yAxisBinding == Axis3DBinding.Primary)
                 m_yAxis = view.m_YAxisPrimary3D;
             else
@@ -357,9 +357,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetZAxisBinding(Axis3DBinding pValue)
         {
             m_zAxisBinding = pValue;
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
             if (m_zAxisBinding == Axis3DBinding.Primary)
                 m_zAxis = view.m_ZAxisPrimary3D;
             else
@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal void CreateGraphics()
         {            
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
             if (view == null || view.m_Chart == null || view.m_Chart.m_rd==null)
                 return;
 
@@ -450,9 +450,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal void ResolveAxes()
         {
-            if (m_owner == null)
+            if (m_Parent == null)
                 return;
-            View3D view = m_owner as View3D;
+            View3D view = m_Parent as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis = view.m_XAxisPrimary3D;
             else
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             }
 
-            if (m_owner == null || m_Chart == null || m_Chart.m_rd == null)
+            if (m_Parent == null || m_Chart == null || m_Chart.m_rd == null)
                 return false;
 
             m_lastMouseEventArgs = mouseEvent;
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Nothing is added when the owner is not a View3D, so the caller's list is left
             // unchanged.
-            if (m_owner is View3D)
+            if (m_Parent is View3D)
             {
                 float halfWidth = (float)(m_size.Width / 2.0);
                 float halfHeight = (float)(m_size.Height / 2.0);
@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 corner2 = SharpDX.Vector3.TransformCoordinate(corner2, rot);
                 corner3 = SharpDX.Vector3.TransformCoordinate(corner3, rot);
                 corner4 = SharpDX.Vector3.TransformCoordinate(corner4, rot);
-                View3D view = m_owner as View3D;
+                View3D view = m_Parent as View3D;
                 SharpDX.Vector3 center = new SharpDX.Vector3(m_xAxis.GetScreen(m_center.m_dX, view.m_dimensions.m_dWidth), m_yAxis.GetScreen(m_center.m_dY, view.m_dimensions.m_dHeight), m_zAxis.GetScreen(m_center.m_dZ, view.m_dimensions.m_dDepth));
                 points.Add(corner1 + center);
                 points.Add(corner2 + center);
@@ -818,9 +818,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="propName">Optional extra information.</param>
         internal override void ExecPropertyChanged(object tag, object sender, uint ec, string propName)
         {
-            if (m_owner != null)
+            if (m_Parent != null)
             {
-                (m_owner as Rectangle3D).m_bDirty |= m_bDirty;
+                (m_Parent as Rectangle3D).m_bDirty |= m_bDirty;
                 base.ExecPropertyChanged(this, sender, ec, propName);
                 m_bDirty = false;
             }

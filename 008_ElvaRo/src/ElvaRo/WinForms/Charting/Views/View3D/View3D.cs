@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_XAxisPrimary3D != null)
             {
-                m_XAxisPrimary3D.m_owner = this;
+                m_XAxisPrimary3D.m_Parent = this;
             }
             else
             {
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_XAxisSecondary3D != null)
             {
-                m_XAxisSecondary3D.m_owner = this;
+                m_XAxisSecondary3D.m_Parent = this;
             }
             else
             {
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_YAxisPrimary3D != null)
             {
-                m_YAxisPrimary3D.m_owner = this;
+                m_YAxisPrimary3D.m_Parent = this;
             }
             else
             {
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_YAxisSecondary3D != null)
             {
-                m_YAxisSecondary3D.m_owner = this;
+                m_YAxisSecondary3D.m_Parent = this;
             }
             else
             {
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_ZAxisPrimary3D != null)
             {
-                m_ZAxisPrimary3D.m_owner = this;
+                m_ZAxisPrimary3D.m_Parent = this;
             }
             else
             {
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_ZAxisSecondary3D != null)
             {
-                m_ZAxisSecondary3D.m_owner = this;
+                m_ZAxisSecondary3D.m_Parent = this;
             }
             else
             {
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_barViewOptions != null)
             {
-                m_barViewOptions.m_owner = this;
+                m_barViewOptions.m_Parent = this;
             }
             else
             {
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_orientationArrowsOptions != null)
             {
-                m_orientationArrowsOptions.m_owner = this;
+                m_orientationArrowsOptions.m_Parent = this;
             }
             else
             {
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_wallBottom != null)
             {
-                m_wallBottom.m_owner = this;
+                m_wallBottom.m_Parent = this;
             }
             else
             {
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_wallTop != null)
             {
-                m_wallTop.m_owner = this;
+                m_wallTop.m_Parent = this;
             }
             else
             {
@@ -419,7 +419,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_wallLeft != null)
             {
-                m_wallLeft.m_owner = this;
+                m_wallLeft.m_Parent = this;
             }
             else
             {
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_wallRight != null)
             {
-                m_wallRight.m_owner = this;
+                m_wallRight.m_Parent = this;
             }
             else
             {
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_wallBack != null)
             {
-                m_wallBack.m_owner = this;
+                m_wallBack.m_Parent = this;
             }
             else
             {
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_wallFront != null)
             {
-                m_wallFront.m_owner = this;
+                m_wallFront.m_Parent = this;
             }
             else
             {
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_legendBox3D != null)
             {
-                m_legendBox3D.m_owner = this;
+                m_legendBox3D.m_Parent = this;
             }
             else
             {
@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.m_owner = this;
+                m_zoomPanOptions.m_Parent = this;
             }
             else
             {

@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The owner is expected to be a View3D; any other owner makes v3d null and the axis
             // lookups below throw.
-            var v3d = m_owner as View3D;
+            var v3d = m_Parent as View3D;
 
             // A GridAxis value other than Primary or Secondary leaves xAxis null, so no X grid is
             // built.

@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The owner must be a View3D; any other owner makes v3d null and the lookups below
             // throw.
-            var v3d = m_owner as View3D;
+            var v3d = m_Parent as View3D;
 
             // A selection that is neither Primary nor Secondary leaves the axis null, and that
             // grid is skipped.

@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		internal void SetPositionRelativeToGraph(int iAxesLayoutInfo)
 		{
-			ViewXY viewXY = this.m_owner as ViewXY;
+			ViewXY viewXY = this.m_Parent as ViewXY;
 
 			if (!m_bVisible || viewXY == null)
 			{
@@ -604,7 +604,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		internal override void PerformMemoryRelease(ChartNode chartNode)
 		{
-			ViewXY viewXY = this.m_owner as ViewXY;
+			ViewXY viewXY = this.m_Parent as ViewXY;
 
 			//if RemoveLegendBox is called after RemoveLegendBoxXY
 			if (this.m_bMemoryEntityInDLL && viewXY != null && viewXY.m_listLegendBoxes != null)

@@ -1,0 +1,94 @@
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/LightningChart.Engine.cs (that flavour's creation of the chart's engine, which
+// follows 018 LanneRen.5 engineInit), adapted to ElvaRo.WPF.BindableCharting: this flavour calls RecreateRenderDevice
+// (InitializeRenderingDevice in LanneRen.8, LanneRen.3) and holds none; its own names are m_deviceTypeCurrent,
+// m_listEngineInitResults (GetLastEngineInitResults), GenEngineInitSettings and HandleChartMessage.
+using System;
+using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    public sealed partial class LightningChart
+    {
+        private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
+        {
+            switch (requested)
+            {
+                case RendererDeviceType.Auto:
+                case RendererDeviceType.AutoPreferD11:
+                    return new[] { RendererDeviceType.HardwareOnlyD11, RendererDeviceType.SoftwareOnlyD11, RendererDeviceType.HardwareOnlyD9, RendererDeviceType.SoftwareOnlyD9 };
+                case RendererDeviceType.AutoPreferD9:
+                    return new[] { RendererDeviceType.HardwareOnlyD9, RendererDeviceType.SoftwareOnlyD9, RendererDeviceType.HardwareOnlyD11, RendererDeviceType.SoftwareOnlyD11 };
+                case RendererDeviceType.None:
+                    return new RendererDeviceType[0];
+                default:
+                    return new[] { requested };
+            }
+        }
+
+        private void RecreateRenderDevice()
+        {
+            if (m_renderOptions == null)
+            {
+                return;
+            }
+            if (m_rd != null)
+            {
+                IRenderingEngine previous = m_rd;
+                m_rd = null;
+                m_OrgEngine = null;
+                previous.Dispose();
+            }
+            m_deviceTypeCurrent = RendererDeviceType.None;
+            m_iRenderEngine = -1;
+            m_listEngineInitResults = new List<EngineInitResult>();
+
+            EngineInitSettings settings = GenEngineInitSettings();
+
+            RendererDeviceType[] candidates = GetDeviceCandidates(m_renderOptions.m_deviceType);
+            foreach (RendererDeviceType candidate in candidates)
+            {
+                bool d11 = candidate == RendererDeviceType.HardwareOnlyD11 || candidate == RendererDeviceType.SoftwareOnlyD11;
+                bool hardware = candidate == RendererDeviceType.HardwareOnlyD11 || candidate == RendererDeviceType.HardwareOnlyD9;
+                IRenderingEngine engine = null;
+                bool inited = false;
+                List<Exception> exceptions = new List<Exception>();
+                try
+                {
+                    engine = d11 ? (IRenderingEngine)new global::ElvaRo.RenderingEngine11.RenderingEngine11() : new global::ElvaRo.RenderingEngine9.RenderingEngine9();
+                    settings.deviceType = hardware ? DeviceType.Hardware : DeviceType.Software;
+                    inited = engine.Initialize(this, settings);
+                }
+                catch (Exception ex)
+                {
+                    exceptions.Add(ex);
+                    inited = false;
+                }
+                if (engine != null && engine.GetInitException() != null)
+                {
+                    exceptions.AddRange(engine.GetInitException());
+                }
+                m_listEngineInitResults.Add(new EngineInitResult(candidate, inited, exceptions, new List<EngineWarning>()));
+                if (inited)
+                {
+                    m_rd = engine;
+                    m_deviceTypeCurrent = candidate;
+                    m_iRenderEngine = d11 ? 11 : 9;
+                    // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
+                    UpdateEngineDelegates(null);
+                    break;
+                }
+                if (engine != null)
+                {
+                    engine.Dispose();
+                }
+            }
+
+            if (m_rd == null && candidates.Length > 0)
+            {
+                HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EngineInitResultsToString(m_listEngineInitResults));
+            }
+        }
+    }
+}
