@@ -2,6 +2,7 @@ using ElvaRo.WinForms.Charting;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
+using Utils = global::StringTable;
 
 internal class MapLayerXmlInfoBase
 {

@@ -259,8 +259,8 @@ internal class SmithGridLine
 		ClipPoint = Kind == tawep.rbmfu ? new PointFloat(-2f * (float)Arc.rbmfx + 1f, 0f) : AxisPoint;
 		if (viewport.Width > 0f && viewport.Height > 0f)
 		{
-			PointFloat center = Owner.Axis.m_View.mtyjs(Arc.rbgsk, false);
-			PointFloat clipPoint = Owner.Axis.m_View.mtyjs(ClipPoint, false);
+			PointFloat center = Owner.Axis.m_View.UCValueToCoord(Arc.rbgsk, false);
+			PointFloat clipPoint = Owner.Axis.m_View.UCValueToCoord(ClipPoint, false);
 			double radius = Math.Abs(Owner.Radius * Arc.rbmfx);
 			// Clipping always restarts from the unclipped base arc, so repeated calls do not
 			// shrink it further.
@@ -268,13 +268,13 @@ internal class SmithGridLine
 			Arc.EndAngle = Arc.rbmfw;
 			ArcStart = BaseArcStart;
 			ArcEnd = BaseArcEnd;
-			PointFloat start = Owner.Axis.m_View.mtyjs(ArcStart, false);
-			PointFloat end = Owner.Axis.m_View.mtyjs(ArcEnd, false);
+			PointFloat start = Owner.Axis.m_View.UCValueToCoord(ArcStart, false);
+			PointFloat end = Owner.Axis.m_View.UCValueToCoord(ArcEnd, false);
 			if (!Owner.ClipToViewport)
 			{
 				if (Kind == tawep.rbmft)
 				{
-					PointFloat rightEdge = Owner.Axis.m_View.mtyjs(new PointFloat(1f, 0f), false);
+					PointFloat rightEdge = Owner.Axis.m_View.UCValueToCoord(new PointFloat(1f, 0f), false);
 					if (Arc.rbgsk.Y > 0f)
 					{
 						start = rightEdge;
@@ -296,8 +296,8 @@ internal class SmithGridLine
 						}
 					}
 				}
-				Owner.Axis.m_View.mtyjr(ref start, false);
-				Owner.Axis.m_View.mtyjr(ref end, false);
+				Owner.Axis.m_View.CoordsToUCValue(ref start, false);
+				Owner.Axis.m_View.CoordsToUCValue(ref end, false);
 				ArcStart = start;
 				ArcEnd = end;
 			}
@@ -352,8 +352,8 @@ internal class SmithGridLine
 								Arc.rbmfu = secondAngle;
 							}
 						}
-						Owner.Axis.m_View.mtyjr(ref start, false);
-						Owner.Axis.m_View.mtyjr(ref end, false);
+						Owner.Axis.m_View.CoordsToUCValue(ref start, false);
+						Owner.Axis.m_View.CoordsToUCValue(ref end, false);
 						ArcStart = start;
 						ArcEnd = end;
 					}

@@ -418,7 +418,7 @@ internal class SmithGridLines
 		// Screen Y grows downward while axis angles grow upward, so the offset's Y is flipped.
 		pt.Y *= -1; //Axis angle is -Y
 		
-		PointFloat pt2 = Axis.m_View.mtyjs(last.AxisPoint, false) + pt;
+		PointFloat pt2 = Axis.m_View.UCValueToCoord(last.AxisPoint, false) + pt;
 		double limit2 = Axis.NormImg(Axis.CoordToValue(global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(pt2), false).ImgValue);
 
 		// The larger of the two limits is used, so a line is at least MinSpacing away both along

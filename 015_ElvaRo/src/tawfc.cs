@@ -305,7 +305,7 @@ internal class tawfc : IDisposable
             }
             this.m_dChartWidth = this.m_chart.ActualWidth;
             this.m_dChartHeight = this.m_chart.ActualHeight;
-            this.m_chart.rbjis();
+            this.m_chart.UpdateChartNow();
             return;
         }
         else
@@ -313,7 +313,7 @@ internal class tawfc : IDisposable
             this.m_dChartWidth = this.m_chart.ActualWidth;
             this.m_dChartHeight = this.m_chart.ActualHeight;
             this.m_chart.rbizz = (!this.rbojo);
-            this.m_chart.rbjis();
+            this.m_chart.UpdateChartNow();
             this.rboil();
         }
     }

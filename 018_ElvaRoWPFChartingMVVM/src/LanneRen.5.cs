@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if(!verifyCanUseScreenCaptureFeatures())
                 return new PointFloat(0, 0);
 
-            ElvaRo.RenderingDefinitions.RectangleRD rect = m_rd.FontMeasureString(text, TypeConverters.ToFontRendering(font));
+            ElvaRo.RenderingDefinitions.RectangleRD rect = m_rd.MeasureString(text, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font));
 
             return new PointFloat((float)(rect.Width), (float)(rect.Height));
         }
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (!verifyCanUseScreenCaptureFeatures())
                 return new PointInt(0, 0);
 
-            ElvaRo.RenderingDefinitions.RectangleRD rect = m_rd.FontMeasureString(text, TypeConverters.ToFontRendering(font));
+            ElvaRo.RenderingDefinitions.RectangleRD rect = m_rd.MeasureString(text, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font));
 
             // Unlike MeasureTextPX, the size is divided by amxbu and amxbv and truncated. Example:
             // width 101.5 with amxbu 1.25 gives 81.2, reported as 81.

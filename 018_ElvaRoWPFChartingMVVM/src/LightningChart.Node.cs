@@ -96,6 +96,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         // renderer given, after every engine change (016 UpdateEngineDelegates); null without either.
         internal TextMeasureHandler amxcp;
 
+        // The DPI coefficients, X and Y (016 m_fDPIXCoeff/m_fDPIYCoeff), set from DpiHelper in the constructor.
+        internal float amxbu = 1f;
+        internal float m_fDPIYCoeff;
+
         internal void setFontMeasurer(GdiRenderer devGDI)
         {
             if (devGDI == null && m_rd != null)

@@ -375,6 +375,123 @@ namespace ElvaRo.WPF.Charting
         {
             get { return new PointFloat(float.NaN, float.NaN); }
         }
+
+        /// <summary>Same as <see cref="NaN"/>.</summary>
+        public static PointFloat NaNPoint
+        {
+            get { return NaN; }
+        }
+
+        // The members below are those the chart's drawing code calls on its points (joined from
+        // 016 PointTypes.cs: ViewSmith, GridLine(Tree), AxisSmith, SmithEventMarker, MathRoutines).
+
+        /// <summary>True when either coordinate is NaN.</summary>
+        public bool IsNaN
+        {
+            get { return float.IsNaN(X) || float.IsNaN(Y); }
+        }
+
+        /// <summary>True when both coordinates are within eps of zero.</summary>
+        public bool IsZero(float eps)
+        {
+            return System.Math.Abs(X) < eps && System.Math.Abs(Y) < eps;
+        }
+
+        /// <summary>Distance to another point.</summary>
+        public float DistanceTo(PointFloat other)
+        {
+            float dx = other.X - X, dy = other.Y - Y;
+            return (float)System.Math.Sqrt(dx * dx + dy * dy);
+        }
+
+        /// <summary>Angle in radians of the direction from this point to another (System.Math.Atan2 of the
+        /// difference). With positive set, the angle is given in [0, 2pi) instead of (-pi, pi].</summary>
+        public double AngleToPoint(PointFloat other, bool positive)
+        {
+            double angle = System.Math.Atan2(other.Y - Y, other.X - X);
+            if (positive && angle < 0)
+            {
+                angle += 2.0 * System.Math.PI;
+            }
+            return angle;
+        }
+
+        /// <summary>As <see cref="AngleToPoint(PointFloat, bool)"/>, for a point the Smith grid lines hold in
+        /// the rendering core's type (GridLine).</summary>
+        internal double AngleToPoint(ElvaRo.RenderingDefinitions.PointFloat other, bool positive)
+        {
+            return AngleToPoint(new PointFloat(other.X, other.Y), positive);
+        }
+
+        /// <summary>Rotates this point about the origin by an angle in radians (x cos - y sin, x sin + y cos).</summary>
+        public void Rotate(float angleRad)
+        {
+            Rotate((float)System.Math.Sin(angleRad), (float)System.Math.Cos(angleRad));
+        }
+
+        /// <summary>Rotates this point about the origin, given the sine and cosine of the angle.</summary>
+        public void Rotate(float sin, float cos)
+        {
+            float x = X, y = Y;
+            X = x * cos - y * sin;
+            Y = x * sin + y * cos;
+        }
+
+        /// <summary>Point at the given angle (radians) and distance from the origin.</summary>
+        public static PointFloat FromAngle(double angleRad, double length)
+        {
+            return new PointFloat((float)(System.Math.Cos(angleRad) * length), (float)(System.Math.Sin(angleRad) * length));
+        }
+
+        public static bool operator ==(PointFloat a, PointFloat b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(PointFloat a, PointFloat b)
+        {
+            return !(a == b);
+        }
+
+        public static PointFloat operator +(PointFloat a, PointFloat b)
+        {
+            return new PointFloat(a.X + b.X, a.Y + b.Y);
+        }
+
+        public static PointFloat operator -(PointFloat a, PointFloat b)
+        {
+            return new PointFloat(a.X - b.X, a.Y - b.Y);
+        }
+
+        public static PointFloat operator *(PointFloat a, PointFloat b)
+        {
+            return new PointFloat(a.X * b.X, a.Y * b.Y);
+        }
+
+        public static PointFloat operator *(PointFloat point, float factor)
+        {
+            return new PointFloat(point.X * factor, point.Y * factor);
+        }
+
+        public static PointFloat operator /(PointFloat a, PointFloat b)
+        {
+            return new PointFloat(a.X / b.X, a.Y / b.Y);
+        }
+
+        public static PointFloat operator /(PointFloat point, float divisor)
+        {
+            return new PointFloat(point.X / divisor, point.Y / divisor);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is PointFloat && this == (PointFloat)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return X.GetHashCode() ^ (Y.GetHashCode() << 1);
+        }
     }
 
     /// <summary>PointDouble (double x, double y) is used to store double coordinates.</summary>

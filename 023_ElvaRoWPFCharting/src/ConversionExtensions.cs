@@ -10,6 +10,13 @@ namespace ElvaRo.WPF.Charting
     /// </summary>
     internal static class ConversionExtensions
     {
+        /// <summary>
+        /// The color as a 32-bit ARGB value, alpha in the top byte (016 ExtensionsClass.ToArgb).
+        /// </summary>
+        internal static int ToArgb(this System.Windows.Media.Color color)
+        {
+            return (color.A << 24) | (color.R << 16) | (color.G << 8) | color.B;
+        }
         internal static PointFloat ToChartType(this ElvaRo.RenderingDefinitions.PointFloat value)
         {
             return new PointFloat(value.X, value.Y);

@@ -1,9 +1,11 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/LightningChart.Engine.cs (that flavour's creation of the chart's engine, which
 // follows 018 LanneRen.5 engineInit), adapted to ElvaRo.WPF.BindableCharting: this flavour calls RecreateRenderDevice
 // (InitializeRenderingDevice in LanneRen.8, LanneRen.3) and holds none; its own names are m_deviceTypeCurrent,
-// m_listEngineInitResults (GetLastEngineInitResults), GenEngineInitSettings and HandleChartMessage.
+// m_listEngineInitResults (GetLastEngineInitResults), GenEngineInitSettings and HandleChartMessage. ControlLoadedWPF (the Loaded
+// handler LanneRen.cs registers) is joined from 017 LanneRen.38 mtvxv / 018 LanneRen.34 OnChartLoaded.
 using System;
 using System.Collections.Generic;
+using System.Windows;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 
@@ -11,6 +13,12 @@ namespace ElvaRo.WPF.BindableCharting
 {
     public sealed partial class LightningChart
     {
+        /// <summary>
+        /// Raised when the chart has created its rendering engine (the round views subscribe to it; the delegate stands in
+        /// LightningChart.46).
+        /// </summary>
+        public event RenderingEngineChangedHandler RenderingEngineChanged;
+
         private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
         {
             switch (requested)
@@ -24,6 +32,41 @@ namespace ElvaRo.WPF.BindableCharting
                     return new RendererDeviceType[0];
                 default:
                     return new[] { requested };
+            }
+        }
+
+        /// <summary>
+        /// Loaded handler: with a size, the engine is created if there is none, and the XY view's graph area is taken.
+        /// 017/018 only flag the engine start here and create it on their next render; this flavour creates it where it
+        /// is asked for (InitializeRenderingDevice). Their two unnamed steps before and after have no counterpart here.
+        /// </summary>
+        private void ControlLoadedWPF(object sender, RoutedEventArgs e)
+        {
+            // With no area only a redraw is requested.
+            if (this.ActualWidth <= 0 || this.ActualHeight <= 0)
+            {
+                RequestRenderingWpf();
+                return;
+            }
+
+            if (this.m_rd == null)
+            {
+                RecreateRenderDevice();
+            }
+
+            if (this.m_rd != null)
+            {
+                this.m_rd.EnableAntiAlias(false);
+            }
+            else
+            {
+                RequestRenderingWpf();
+            }
+
+            if (this.m_viewXY != null)
+            {
+                this.m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+                this.m_viewXY.m_drawRoundGraphRect = m_viewXY.GetMarginsRectNonDPI();
             }
         }
 
@@ -85,6 +128,10 @@ namespace ElvaRo.WPF.BindableCharting
                 }
             }
 
+            if (m_rd != null && RenderingEngineChanged != null)
+            {
+                RenderingEngineChanged(m_deviceTypeCurrent, GetRenderDeviceInfo(), this, DateTime.Now);
+            }
             if (m_rd == null && candidates.Length > 0)
             {
                 HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EngineInitResultsToString(m_listEngineInitResults));

@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting
 		private void Init()
 		{
 			// The UI colour is derived from the render colour, so the default tint is white.
-			m_imageTintColorUI = Utils.FromRdColor(m_imageTintColor);
+			m_imageTintColorUI = ChartExtensions.ToColor(m_imageTintColor);
 		}
 
 
@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if(0 <= m_iImageSurfaceIx)
 				{
-                    Utils.ReleaseImage(m_lc, ref m_iImageSurfaceIx);
+                    ChartExtensions.ReleaseRendererObject(m_lc, ref m_iImageSurfaceIx);
 				}
 			}
 		}
@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting
 					// the image it was built from.
 					if(0 <= m_iImageSurfaceIx)
 					{
-						Utils.ReleaseImage(m_lc, ref m_iImageSurfaceIx);
+						ChartExtensions.ReleaseRendererObject(m_lc, ref m_iImageSurfaceIx);
 					}
 				}
 				m_img = img;
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
 		private void SetImageTint(Color color)
 		{
             this.m_imageTintColorUI = color;
-            this.m_imageTintColor = Utils.ToRdColor(m_imageTintColorUI);
+            this.m_imageTintColor = ChartExtensions.ColorToRD(m_imageTintColorUI);
         }
 		private void SetImageAlpha(int val)
 		{
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if(0 <= m_iImageSurfaceIx)
 					{
-                        Utils.ReleaseImage(m_lc, ref m_iImageSurfaceIx);
+                        ChartExtensions.ReleaseRendererObject(m_lc, ref m_iImageSurfaceIx);
 					}
 				}
 			}

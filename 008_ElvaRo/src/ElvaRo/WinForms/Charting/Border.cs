@@ -52,12 +52,12 @@ namespace ElvaRo.WinForms.Charting
         private void SetColor1(Color color)
         {
             m_color1UI = color;
-            m_color1 = Utils.ToRdColor(m_color1UI);
+            m_color1 = ChartExtensions.ColorToRD(m_color1UI);
         }
         private void SetColor2(Color color)
         {
             m_color2UI = color;
-            m_color2 = Utils.ToRdColor(m_color2UI);
+            m_color2 = ChartExtensions.ColorToRD(m_color2UI);
         }
         private void Init()
         {

@@ -1392,27 +1392,27 @@ namespace ElvaRo.WinForms.Charting
 			{
 				case ActiveView.ViewXY:
 				{
-					m_viewXY.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
+					m_viewXY.HandleDeviceMove(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 				case ActiveView.ViewPolar:
 				{
-					m_viewPolar.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
+					m_viewPolar.HandleDeviceMove(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 				case ActiveView.ViewSmith:
 				{
-					m_viewSmith.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
+					m_viewSmith.HandleDeviceMove(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 				case ActiveView.View3D:
 				{
-					m_view3D.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
+					m_view3D.HandleDeviceMove(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 				case ActiveView.ViewPie3D:
 				{
-					m_viewPie3D.ProcessUserInteraction(deviceArgs, deviceArgs.EventType, this);
+					m_viewPie3D.HandleDeviceMove(deviceArgs, deviceArgs.EventType, this);
 					break;
 				}
 			}

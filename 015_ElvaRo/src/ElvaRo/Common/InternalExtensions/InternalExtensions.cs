@@ -513,6 +513,58 @@ namespace ElvaRo.Common.InternalExtensions
             return MathRoutines.AlignedRectLineIntersections(Rect, StartPoint, EndPoint);
         }
 
+        /// <summary>
+        /// Squared distance between two points (no square root: points 3 and 4 pixels apart give 25),
+        /// what Closest, the round views' hit tests and the nearest-point searches compare.
+        /// </summary>
+        static internal double DistanceCbSquareTo(this RDPoint a, RDPoint b)
+        {
+            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        static internal double DistanceCbSquareTo(this RDPoint a, Double2 b)
+        {
+            double dx = a.X - b.X, dy = a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        static internal double DistanceCbSquareTo(this Double2 a, RDPoint b)
+        {
+            double dx = a.X - b.X, dy = a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        static internal double DistanceCbSquareTo(this PointFloat a, PointFloat b)
+        {
+            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        // The flavour PointFloat's Length/DistanceTo/AngleToPoint/Rotate (023 Common.cs) for the engine
+        // points that the Smith and polar code (GridLineTree, MathRoutines, AxisSmith, Sector) holds.
+        static internal float Length(this RDPoint p)
+        {
+            return (float)Math.Sqrt((double)p.X * p.X + (double)p.Y * p.Y);
+        }
+
+        static internal float DistanceTo(this RDPoint a, RDPoint b)
+        {
+            return new PointFloat(a.X, a.Y).DistanceTo(new PointFloat(b.X, b.Y));
+        }
+
+        static internal double AngleToPoint(this RDPoint from, RDPoint to, bool positive)
+        {
+            return new PointFloat(from.X, from.Y).AngleToPoint(new PointFloat(to.X, to.Y), positive);
+        }
+
+        static internal void Rotate(this ref RDPoint p, float sin, float cos)
+        {
+            float x = p.X, y = p.Y;
+            p.X = x * cos - y * sin;
+            p.Y = x * sin + y * cos;
+        }
+
         static internal RDPoint Closest(this List<RDPoint> list, RDPoint Point)
         {
             RDPoint cpt;
@@ -876,6 +928,11 @@ namespace ElvaRo.Common.InternalExtensions
         }
 
         static internal bool EqualPosition(this PointDouble2D a, PointDouble2D b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        static internal bool EqualPosition(this RDPoint a, RDPoint b)
         {
             return a.X == b.X && a.Y == b.Y;
         }

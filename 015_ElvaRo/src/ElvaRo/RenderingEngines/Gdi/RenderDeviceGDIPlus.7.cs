@@ -299,7 +299,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             if (dd == null) return;
             // Clearing data from the stencil adds its shape to the exclude path that is used later
             // when the stencil is applied.
-            this.AddDrawDataToPath(m_pathExclude, dd as DrawDataGdi);
+            AddDrawDataToPath(m_pathExclude, dd as DrawDataGdi);
         }
         #endregion Stencil clearing
 

@@ -1279,6 +1279,55 @@ namespace ElvaRo.WPF.Charting
             return center;
         }
 
+        /// <summary>
+        /// Area in square pixels of a polygon (PolygonSeries' triangulation tests its sign). Overload of the one
+        /// above on the engine points PolygonSeries holds (016 ChartTools).
+        /// </summary>
+        internal static double CalcPolygonArea(ElvaRo.RenderingDefinitions.PointFloat[] points)
+        {
+            // Shoelace formula. The result is signed, positive for counter-clockwise order with Y
+            // up. Example: the unit square (0,0), (1,0), (1,1), (0,1) gives 1.
+            int N = points.Length;
+            double a = 0.0;
+            for (int p = N - 1, q = 0; q < N; p = q++)
+            {
+                a += points[p].X * points[q].Y - points[q].X * points[p].Y;
+            }
+            return a * 0.5;
+        }
+
+        /// <summary>
+        /// Polygon center of gravity (PolygonSeries passes its coordinates with the first point repeated
+        /// at the end). Engine-point overload (016 ChartTools).
+        /// </summary>
+        internal static ElvaRo.RenderingDefinitions.PointFloat CalcPolygonCenterOfGravity(ElvaRo.RenderingDefinitions.PointFloat[] points)
+        {
+            int points_number = points.Length;
+            ElvaRo.RenderingDefinitions.PointFloat center = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
+            double temp = 0;
+            double re = 0;
+            double im = 0;
+            double cross = 0;
+            // The edge from the last point back to the first is only included when the last point
+            // repeats the first.
+            for (int i = 0; i < points_number - 1; i++)
+            {
+                cross = (double)points[i].X * points[i + 1].Y - (double)points[i + 1].X * points[i].Y;
+                temp += cross;
+                re += ((double)points[i].X + points[i + 1].X) * cross;
+                im += ((double)points[i].Y + points[i + 1].Y) * cross;
+            }
+
+            double area = temp / 2;
+            // A zero-area polygon, including fewer than three distinct points, returns (0, 0).
+            if (area != 0)
+            {
+                center.X = (float)(re / area / 6);
+                center.Y = (float)(im / area / 6);
+            }
+            return center;
+        }
+
         /// <summary>See also "intensity heatmap"</summary>
         public static int[] ConvertDataToColorsByFixedIntervalPalette(double[] dataValues, double[] paletteStepValues, Color[] paletteStepColors)
         {

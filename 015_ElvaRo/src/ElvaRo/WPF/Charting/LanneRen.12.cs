@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting {
                 // and title size used below belong to the current data.
                 if (series.rbmdm) {
                     series?.SetNewParent(this.m_view3D);
-                    series.rbmkd();
+                    series.PrepareShapesForDrawing();
                     series.m_title.m_rectTextMeasured = RectangleRD.Empty;
                 }
                 // set camera matrices
@@ -89,8 +89,8 @@ namespace ElvaRo.WPF.Charting {
                             // shared rbmxu material. Only rbgzs is taken from the series material.
                             if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints) {
                                 // set material color for drawing shapes
-                                this.m_view3D.rbmxu.rbgzs = material.m_specularColor;
-                                m_rd.SetMaterial(m_view3D.rbmxu);
+                                this.m_view3D.m_materialDiffuse.m_specularColor = material.m_specularColor;
+                                m_rd.SetMaterial(m_view3D.m_materialDiffuse);
                             }
                             else {
                                 m_rd.SetMaterial(material);
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                     else {
                         m_rd.SetLighting(CreateLightList(m_view3D), m_view3D.m_camera.cameraLocation);
-                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.rbocv);
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.m_anyAlphas);
                         // remove transformation matrix
                         m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
                         m_rd.SetRenderState<global::ElvaRo.RenderingDefinitions.Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting {
 
                     // set shading mode
                     bool shaded = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
-                    rbjsc(shaded);
+                    SetSpecularEnabled(shaded);
                     m_rd.SetMaterial(m_view3D.m_materialDefault);
 
                     bool hastranspcolor = false;
@@ -239,13 +239,13 @@ namespace ElvaRo.WPF.Charting {
                     // draw line joints
                     if (series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal
                         && series.m_lineStyle.m_enumPattern == LinePattern.Solid
-                        && series.rbode != null && series.rbode.Length > 0) {
+                        && series.m_worldMatricesForLineTubes != null && series.m_worldMatricesForLineTubes.Length > 0) {
                         if (series.m_bMultiColorLine) {
-                            for (int n = 0; n < series.rbode.Length; n++) {
-                                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, series.rbode[n]);
+                            for (int n = 0; n < series.m_worldMatricesForLineTubes.Length; n++) {
+                                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, series.m_worldMatricesForLineTubes[n]);
                                 // rbodh[n].Index maps joint n to its point, so rbodh must hold at
                                 // least as many entries as rbode.
-                                int actualPointIndex = series.rbodh[n].Index;
+                                int actualPointIndex = series.m_closePointBufferForGetClosest[n].Index;
                                 if (effectenabled) {
                                     selectionMaterial.m_diffuseColor = highlightColor;
                                 }
@@ -257,27 +257,27 @@ namespace ElvaRo.WPF.Charting {
                                 }
 
                                 m_rd.SetMaterial(m_view3D.m_materialDefault);
-                                m_rd.ChangeVerticeColors3D(series.rbodc, selectionMaterial.m_diffuseColor);
-                                m_rd.DrawMesh(series.rbodc);
+                                m_rd.ChangeVerticeColors3D(series.m_lineTubeModel, selectionMaterial.m_diffuseColor);
+                                m_rd.DrawMesh(series.m_lineTubeModel);
                             }
                         }
                         else {
                             // With a single-color line, the joint mesh is recolored once before
                             // the loop and restored after it.
                             if (effectenabled) {
-                                m_rd.ChangeVerticeColors3D(series.rbodc, highlightColor);
+                                m_rd.ChangeVerticeColors3D(series.m_lineTubeModel, highlightColor);
                             }
-                            for (int n = 0; n < series.rbode.Length; n++) {
-                                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, series.rbode[n]);
-                                m_rd.DrawMesh(series.rbodc);
+                            for (int n = 0; n < series.m_worldMatricesForLineTubes.Length; n++) {
+                                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, series.m_worldMatricesForLineTubes[n]);
+                                m_rd.DrawMesh(series.m_lineTubeModel);
                             }
                             if (effectenabled) {
-                                m_rd.ChangeVerticeColors3D(series.rbodc, previousColor);
+                                m_rd.ChangeVerticeColors3D(series.m_lineTubeModel, previousColor);
                             }
                         }
                     }
                     // After a line drawn with antialiasing Off, antialiasing is switched back on.
-                    if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Off) {
+                    if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.None) {
                         m_rd.EnableAntiAlias(true);
                     }
 
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting {
             m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
             m_view3D.CalcCameraProjectionScaling();
-            ElvaRo.RenderingDefinitions.RectangleRD viewport = m_view3D.rblof;
+            ElvaRo.RenderingDefinitions.RectangleRD viewport = m_view3D.graphArea;
             m_rd.SetClipRect(viewport);
             foreach (BarDrawItemData3D bar in bars) {
                 ElvaRo.WPF.Charting.Series3D.BarSeries3D series = bar.Series;
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
                     m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
-                    rbjrs(new PointFloat(vector.X, vector.Y), series.m_valueLabelStyle);
+                    RenderTitle3D(new PointFloat(vector.X, vector.Y), series.m_valueLabelStyle);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
                     }
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
                     m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
-                    rbjrs(new PointFloat(vector2.X, vector2.Y), bar.Title);
+                    RenderTitle3D(new PointFloat(vector2.X, vector2.Y), bar.Title);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
                     }
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting {
             return 0;
         }
         private void rbjrq(MeshModelRenderingOrder renderingOrder) {
-            List<MeshModel> models = m_view3D.rbmtk();
+            List<MeshModel> models = m_view3D.GetAllMeshModels();
             int count = 0;
             foreach (MeshModel model in models) {
                 // The first pass skips null entries, rebuilds stale or incomplete models, and
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                     // update effect constants for textured models
                     if (isplotareaeffectenabled) {
-                        if (model.rbikd != null) {
+                        if (model.m_bitmapData != null) {
                             if (!m_rd.CurrentEffectLoaded()) {
                                 m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
                             }
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting {
                         }
                     }
 
-                    m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, model.rbemh);
+                    m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, model.m_worldTransformMatrice);
                     bool hasTransparentColor = false;
                     // The transparency check covers both fill and wireframe data, passing null for
                     // whichever is absent.

@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting
             }
             m_rd.EnableAntiAlias(false);
 
-            m_viewSmith.rbloq();
+            m_viewSmith.OnMarginsChanged();
             rbjne(m_viewSmith);
         }
 

@@ -54,7 +54,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 }
                 // Scale breaks are rebuilt on every pass over the whole double range. The old ones
                 // are disposed first, so each pass starts from an empty set.
-                axisX.m_listScaleBreaks = axisX.rbqke(double.MinValue, double.MaxValue, out var _, out var _, true);
+                axisX.m_listScaleBreaks = axisX.MergeScaleBreaks(double.MinValue, double.MaxValue, out var _, out var _, true);
                 if (axisX.rbqjb != null)
                 {
                     axisX.rbqjb.Clear();
@@ -141,14 +141,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.m_viewXY.rblus = all2DSeries;
         if (this.m_viewXY.rbloj.HasFlag(SmartValueUpdates.SoftwareBitmap) || seriesChanged)
         {
-            this.m_viewXY.rbrjr();
+            this.m_viewXY.PendingFreeLegendBoxIconData();
         }
         this.m_viewXY.rbltn = ((this.m_viewXY.m_listAnnotations != null) ? this.m_viewXY.m_listAnnotations.Count : 0);
         this.m_viewXY.rbluy = ((this.m_viewXY.m_listCursors != null) ? this.m_viewXY.m_listCursors.Count : 0);
         this.m_viewXY.rblux = ((this.m_viewXY.m_listChartEventMarkers != null) ? this.m_viewXY.m_listChartEventMarkers.Count : 0);
         if (this.m_title != null && this.m_title.m_bVisible && !this.m_title.m_bDraggedByUser && this.m_title.rbnbf.Width < 0f)
         {
-            this.m_title.rbnbf = AxisBase.CalculateSizeOfString(this.m_title.m_strTitleText, this.m_title.m_font, this.m_title.m_dAngle, this.rbjbe);
+            this.m_title.rbnbf = AxisBase.CalculateSizeOfString(this.m_title.m_strTitleText, this.m_title.m_font, this.m_title.m_dAngle, this.rbjbe).ToRenderingType();
         }
         bool listsChanged = false;
         int yAxisCount = (this.m_viewXY.m_listYAxes != null) ? this.m_viewXY.m_listYAxes.Count : 0;
@@ -165,7 +165,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             listsChanged = true;
             layoutChanged = true;
         }
-        if (this.m_viewXY.rblza())
+        if (this.m_viewXY.UpdateScaleBreakCounts())
         {
             listsChanged = true;
             layoutChanged = true;
@@ -178,9 +178,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         if (listsChanged)
         {
-            this.rbhtp(false);
+            this.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
         }
-        this.rbjui();
+        this.UpdateZoomPanAspectRatio();
         autoAdjustMargins = false;
         autoAdjustMarginsState = false;
         if (axisLayout != null)
@@ -232,7 +232,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         this.m_viewXY.rblyz(this.rbjbe);
         this.m_viewXY.rblum = this.m_viewXY.GetGraphSegmentInfo();
-        int invalidSegmentIndex = this.m_viewXY.rblyv();
+        int invalidSegmentIndex = this.m_viewXY.AssignYAxisSegments();
         if (invalidSegmentIndex >= 0)
         {
             // A Y axis placed in a segment that does not exist stops rendering with an exception.
@@ -600,8 +600,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         if (xAxis.HasScaleBreaksInRange(pageIndex))
         {
             this.m_viewXY.rbluv = true;
-            this.rbjkh();
-            this.rbjki();
+            this.UpdateViews();
+            this.FreeViewsDrawData();
             this.m_viewXY.rbluv = false;
             segmented = true;
         }
@@ -628,7 +628,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
             // Each segment is drawn with its own range (rbgqo..rbgqp) and the area computed above.
             // The segment index is passed so each segment can be identified.
-            this.rbjtx(pageIndex, pageCount, renderOption1, renderOption2, renderStage, screenwiseAxisSegment.rbgqo, screenwiseAxisSegment.rbgqp, screenwiseAxisSegment.rbgqo, segmentArea, xAxis, i);
+            this.rbjtx(pageIndex, pageCount, renderOption1, renderOption2, renderStage, screenwiseAxisSegment.Minimum, screenwiseAxisSegment.Maximum, screenwiseAxisSegment.Minimum, segmentArea, xAxis, i);
         }
         this.rbjex = savedLeft;
         this.rbjez = savedRight;

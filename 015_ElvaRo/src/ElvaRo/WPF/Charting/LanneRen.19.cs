@@ -543,8 +543,8 @@ namespace ElvaRo.WPF.Charting
             {
                 halign = Alignment.Far;
             }
-            result.X += obj.m_fPadLeft;
-            result.Y += obj.m_fPadTop;
+            result.X += obj.m_iDraggedOffsetStartX;
+            result.Y += obj.m_iDraggedOffsetStartY;
             return result; ;
         }
 

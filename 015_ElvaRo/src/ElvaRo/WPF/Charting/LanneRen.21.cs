@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting {
             if (target == null) {
                 throw new System.ArgumentException(global::tawgm.rbqwg(79386));
             }
-            target.rbqtp(false);
+            target.MeasureAnnotation(false);
             ElvaRo.RenderingDefinitions.RectangleRD textRect = annotation.m_rectTextMeasured;
             // Shifts the text box so the anchor point lands on the location. An anchor of (0.5,
             // 0.5) gives no shift, and an anchor of (0, 0) moves the centre by half the width and

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
 
 				// OrderBy is stable, so series with equal m_iZIndexXY keep their list order.
 				// ToList makes a separate copy for this loop.
-				foreach (var barSeries in m_viewXY.m_bApplyZIndex ? listBarSeriesInAxisPair.OrderBy(x => x.m_iZIndexXY).ToList() : listBarSeriesInAxisPair)
+				foreach (var barSeries in m_viewXY.m_bApplyZIndex ? listBarSeriesInAxisPair.OrderBy(x => x.m_iZIndex).ToList() : listBarSeriesInAxisPair)
 				{
 					barSeries.rbncl(rectGraphBounds);
 					global::ElvaRo.RenderingEngine.DrawData barSeriesRg = null;
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
 				var listRectanglesClippingOfBarSeriesForLabels = new List<RectangleRD>();
 				var listRectanglesSegmentedForLabels = new List<bool>();
 
-				foreach (var barSeries in m_viewXY.m_bApplyZIndex ? listBarSeriesInAxisPair.OrderBy(x => x.m_iZIndexXY).ToList() : listBarSeriesInAxisPair)
+				foreach (var barSeries in m_viewXY.m_bApplyZIndex ? listBarSeriesInAxisPair.OrderBy(x => x.m_iZIndex).ToList() : listBarSeriesInAxisPair)
 				{
 					global::ElvaRo.RenderingEngine.DrawData barSeriesRg = null;
 					Boolean bClippingEnabled = barSeries.m_aClipAreas != null;

@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
                 // m_zIndex keep their order from seriesList. The same ordering is rebuilt for the
                 // bar pass, so shadows and bars follow the same sequence.
                 foreach (ElvaRo.WPF.Charting.SeriesXY.BarSeries seriesShadow in (m_viewXY.m_bApplyZIndex ?
-                     (from s in seriesList orderby s.m_zIndex select s).ToList<ElvaRo.WPF.Charting.SeriesXY.BarSeries>() : seriesList))
+                     (from s in seriesList orderby s.m_iZIndex select s).ToList<ElvaRo.WPF.Charting.SeriesXY.BarSeries>() : seriesList))
                 {
                     global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipGeometry = null;
                     bool hasClipAreas = seriesShadow.m_aClipAreas != null;
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Charting
                 List<RectangleRD> listDrawLabelsAfterRect_clippingRect = new List<RectangleRD>();
                 List<bool> listDrawLabelsAfterRect_b = new List<bool>();
                 foreach (ElvaRo.WPF.Charting.SeriesXY.BarSeries seriesBar in (m_viewXY.m_bApplyZIndex ?
-                     (from s in seriesList orderby s.m_zIndex select s).ToList<ElvaRo.WPF.Charting.SeriesXY.BarSeries>() : seriesList))
+                     (from s in seriesList orderby s.m_iZIndex select s).ToList<ElvaRo.WPF.Charting.SeriesXY.BarSeries>() : seriesList))
                 {
                     global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipGeometry = null;
                     bool hasClipAreas = seriesBar.m_aClipAreas != null;

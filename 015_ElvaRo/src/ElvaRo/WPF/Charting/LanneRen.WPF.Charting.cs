@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting
                     item.m_ddTargetProjection = null;
                 }
 
-                if (item.rbqqp[0])
+                if (item.m_aIsDrawDataDirty[0])
                 {
                     item.rbmkd();
                 }

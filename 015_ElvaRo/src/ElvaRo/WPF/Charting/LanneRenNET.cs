@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         double sampleX = lineResult.MinIndex / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp;
                         double sampleY;
-                        blockSeries.inhwe(lineResult.MinIndex, out sampleY);
+                        blockSeries.GetValueAtIndex(lineResult.MinIndex, out sampleY);
                         lineResult.CoordTop = lineResult.CoordBottom = blockSeries.m_axisY.ValueToCoord(sampleY + blockSeries.m_dOffset, false);
                         lineResult.PointCount = 1;
                         double distance = Math.Abs(cursorValue - sampleX);

@@ -6,11 +6,11 @@ namespace ElvaRo.WPF.Charting
     {
         #region private
 
-        private void rbkbi(ElvaRo.WPF.Charting.Axes.AxisX axisX, global::tawaq layer, double minX, double maxX, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea)
+        private void rbkbi(ElvaRo.WPF.Charting.Axes.AxisX axisX, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double minX, double maxX, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea)
         {
-            if (layer == global::tawaq.rbhwg)
+            if (layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind)
             {
-                // The label list is cleared only on the rbhwg layer, so titles added on the other
+                // The label list is cleared only on the Behind layer, so titles added on the other
                 // layer collect in the same list.
                 m_viewXY.rbluf.Clear();
             }
@@ -56,9 +56,9 @@ namespace ElvaRo.WPF.Charting
                 {
                     continue;
                 }
-                // Each series is drawn on exactly one layer: behind series only on rbhwg, and all
+                // Each series is drawn on exactly one layer: behind series only on Behind, and all
                 // others on the other layer.
-                if (layer == global::tawaq.rbhwg)
+                if (layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind)
                 {
                     if (series.m_bBehind == false)
                     {

@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
             // With clipping on, a marker is skipped when the value derived from its offset
             // position exceeds 1.0. It then adds no shapes, and its stored pixel position is not
             // updated.
-            if (marker.ClipInsideGraph && (double) this.ViewSmith.mtyjr(position, false).rbhtg().rbgwe() > 1.0)
+            if (marker.ClipInsideGraph && (double) this.ViewSmith.CoordsToUCValue(position, false).rbhtg().rbgwe() > 1.0)
                 return;
             this.rbjyx<PointShapeStyle>(position.X, position.Y, marker, 0, ref shapes, false, true, null);
             // The pixel position is truncated to ints, not rounded. For example, 12.8 is stored as
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting
                                 break;
                         }
                     }
-                    RectangleRD rect = this.GetLegendContentRectangle(legendBox, false);
+                    RectangleRD rect = GetLegendContentRectangle(legendBox, false);
                     // Legend shapes are drawn only when the legend rectangle has a positive size.
                     // The shapes are clipped to that rectangle, and the previous clip is restored
                     // afterwards.
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
                                 break;
                         }
                     }
-                    RectangleRD rect = this.GetLegendContentRectangle(legendBox, false);
+                    RectangleRD rect = GetLegendContentRectangle(legendBox, false);
                     if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
                     {
                         RectangleRD rectangleRd = this.m_rd.GetClipRect();

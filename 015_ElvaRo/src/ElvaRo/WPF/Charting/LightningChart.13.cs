@@ -3,11 +3,11 @@ namespace ElvaRo.WPF.Charting
 {
 	public sealed partial class LightningChart : global::System.Windows.Controls.ContentControl, global::System.Windows.IWeakEventListener, global::ElvaRo.WPF.Charting.IChartNode, global::ElvaRo.WPF.Charting.IChartNodeInt, global::System.IDisposable
 	{
-		private void rbjuz(global::ElvaRo.WPF.Charting.Axes.AxisX axisX, global::tawaq layer, double minX, double maxX, int mode, global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool segmented)
+		private void rbjuz(global::ElvaRo.WPF.Charting.Axes.AxisX axisX, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double minX, double maxX, int mode, global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool segmented)
 		{
-			// The label list is cleared only on the rbgii pass. A later pass on the same frame
+			// The label list is cleared only on the Behind pass. A later pass on the same frame
 			// adds to it instead of clearing it.
-			if (layer == global::tawaq.rbgii)
+			if (layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind)
 			{
 				this.m_viewXY.rbluf.Clear();
 			}
@@ -45,10 +45,10 @@ namespace ElvaRo.WPF.Charting
 					}
 					if (series.m_axisX != null && series.m_axisY != null)
 					{
-						// On the rbgii pass only series with m_bBehind set are drawn, and on every
+						// On the Behind pass only series with m_bBehind set are drawn, and on every
 						// other layer only series without it, so each series is drawn once per
 						// frame.
-						if ((layer != global::tawaq.rbgii) ? (!series.m_bBehind) : series.m_bBehind)
+						if ((layer != global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind) ? (!series.m_bBehind) : series.m_bBehind)
 						{
 							// A hidden series still has its title passed to rblrf on the auto
 							// label locator.

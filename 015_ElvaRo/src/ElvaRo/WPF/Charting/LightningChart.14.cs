@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting
                     PointFloat[] cityPoints = new PointFloat[cityAmount];
                     for (int j = 0; j < cityAmount; j++)
                     {
-                        cityPoints[j] = tawak.rbfms(listCities[j].Location);
+                        cityPoints[j] = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloatRD(listCities[j].Location);
                     }
                     // Drawing points are computed in the sorted order so index j matches
                     // listCities[j].
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
                         // Protection against calculations for fills which are not within the
                         // rendering area.
                         if ((min_longitude <= mapPoint0.X && mapPoint0.X <= max_longitude && min_latitude <= mapPoint0.Y && mapPoint0.Y <= max_latitude) ||
-                            this.rbjvi(mapPoints.ToRenderingType(), mapPoint0.ToRenderingType(), min_longitude, max_latitude, max_longitude, min_latitude))
+                            rbjvi(mapPoints.ToRenderingType(), mapPoint0.ToRenderingType(), min_longitude, max_latitude, max_longitude, min_latitude))
                         {
                             PointFloat[] drawingPoints = this.m_viewXY.rblxy(line.rboro[j], y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY);
                             list.Add(drawingPoints);

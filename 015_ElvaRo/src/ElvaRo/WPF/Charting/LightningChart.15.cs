@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (bShowTitle)
             {
-                global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::tawak.rbfms(region.rbobi) };
+                global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloatRD(region.rbobi) };
                 global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.rblxy(centerPoints, renderDimensionX, renderDimensionY, dX1, dX2, map.m_axisX, axisY)[0];
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, titleAngle, ref region.rbkue);
                 // A title flagged by its region forces a new measurement even when the caller

@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting
                     int tmpMarginLeft = this.m_viewXY.m_iMarginLeft;
                     int tmpMarginRight = this.m_viewXY.m_iMarginRight;
 
-                    this.rbjki();
+                    this.FreeViewsDrawData();
 
                     if (annotationsOnly)
                     {
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting
 				int tmpMarginRight = this.m_viewXY.m_iMarginRight;
 				// rbjki and rblyx run once before the loop, not once per segment.
 				var isSplitAreaActive = axis.HasScaleBreaksInRange(part);
-				rbjki();
+				FreeViewsDrawData();
 				this.m_viewXY.rblyx();
 
 				// Scan each segment of X-axis in at least given axis.

@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting
 		#endregion Annotations
 
 		#region Drawing
-		private PointFloat[] CreateAxisYLinePoints(PrecalculatedAreaArrays areaArrays, AxisY axisY, int x, out float graphTop, out float graphHeight, out int[] pointColors)
+		private PointFloat[] CreateAxisYLinePoints(MarkerSymbolData areaArrays, AxisY axisY, int x, out float graphTop, out float graphHeight, out int[] pointColors)
 		{
 			axisY.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
 

@@ -406,8 +406,8 @@ namespace ElvaRo.WPF.Charting
                             // The title is drawn only when the sector's near edge maps inside the
                             // unit circle of the view when clipped, and its amplitude range passes
                             // the same center clipping tests used for series.
-                            bool inRange = !(sector.ClipInsideGraph && !axis.m_bAmplitudeReversed && axis.m_ViewBase.mtyjr(new PointFloat(f1, f2), false).rbhtg().rbgwe() > 1.0d) &&
-                              !(sector.ClipInsideGraph && axis.m_bAmplitudeReversed && axis.m_ViewBase.mtyjr(new PointFloat(f3, f4), false).rbhtg().rbgwe() > 1.0d) &&
+                            bool inRange = !(sector.ClipInsideGraph && !axis.m_bAmplitudeReversed && axis.m_ViewBase.CoordsToUCValue(new PointFloat(f1, f2), false).rbhtg().rbgwe() > 1.0d) &&
+                              !(sector.ClipInsideGraph && axis.m_bAmplitudeReversed && axis.m_ViewBase.CoordsToUCValue(new PointFloat(f3, f4), false).rbhtg().rbgwe() > 1.0d) &&
                                 !(sector.CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dMinAmplitude) &&
                                 !(sector.CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && sector.m_dMinAmplitude > axis.m_dMaxAmplitude) &&
                                 !(sector.CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dGridDiameterMax / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Charting
                 // When clipped, a marker whose offset position falls outside the unit circle of
                 // the view is hidden; amplitude tests follow the same center clipping rules as
                 // series and sectors.
-                bool visible = !(marker.ClipInsideGraph && axis.m_ViewBase.mtyjr(position, false).rbhtg().rbgwe() > 1.0d) &&
+                bool visible = !(marker.ClipInsideGraph && axis.m_ViewBase.CoordsToUCValue(position, false).rbhtg().rbgwe() > 1.0d) &&
                     !(marker.m_CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dMinAmplitude) &&
                     !(marker.m_CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && marker.m_dAmplitude > axis.m_dMaxAmplitude) &&
                     !(marker.m_CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dGridDiameterMax / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&

@@ -1010,7 +1010,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void rbjxn(global::ElvaRo.WPF.Charting.SeriesXY.StockSeries series, int segment, global::ElvaRo.WPF.Charting.Axes.AxisX xAxis, double visibleXMin, double visibleXMax, double auxValue, int pageCount)
         {
-            if (!series.rbnxq(m_viewXY))
+            if (!series.CanHighlight(m_viewXY))
             {
                 series.SetNewParent(m_viewXY);
             }

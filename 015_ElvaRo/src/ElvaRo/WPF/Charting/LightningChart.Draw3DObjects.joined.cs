@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting
 						if (rectangle.rbmdm)
 						{
 							rectangle.SetNewParent(m_view3D);
-							rectangle.rbmkd();
+							rectangle.CreateDrawData();
 						}
 
 						rectCount++;
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting
 				rectangle.RefreshData(m_view3D);
 				bool bOITBlending = false;
 				CheckTransparencyPass(rectangle, ref bOITBlending, new [] { rectangle.rbfid }, true);
-				m_rd.SetTransform(TransformState.World, rectangle.rbemh);
+				m_rd.SetTransform(TransformState.World, rectangle.worldMatrix);
 			
 				var fill = rectangle.m_rectangleFill;
 				int iImageAlpha = 255;
@@ -137,10 +137,10 @@ namespace ElvaRo.WPF.Charting
 					// The texture is created lazily and rebuilt whenever the renderer reports it
 					// disposed, for example after the device has been reset; a negative handle
 					// means none was created yet.
-					if (fill.m_image != null && (fill.rbfbk < 0 || m_rd.IsTextureDisposed(fill.rbfbk)))
-						fill.rbfbk = m_rd.CreateTexture(fill.rbikd, fill.m_iImageAlpha);
+					if (fill.m_image != null && (fill.m_imageId < 0 || m_rd.IsTextureDisposed(fill.m_imageId)))
+						fill.m_imageId = m_rd.CreateTexture(fill.rbikd, fill.m_iImageAlpha);
 
-					m_rd.SetTexture(0, fill.rbfbk);
+					m_rd.SetTexture(0, fill.m_imageId);
 
 					iImageAlpha = fill.m_iImageAlpha;
 				}
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
 						var pt3D_target = new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_target.X, light.m_target.Y, light.m_target.Z);
 						var pt3D_loc = new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_location.X, light.m_location.Y, light.m_location.Z);
 						
-						list.Add(new ElvaRo.RenderingDefinitions.Light3D(light.m_bEnabled, (ElvaRo.RenderingDefinitions.LightType)light.m_type, light.m_ambientColor, light.m_diffuseColor, light.m_specularColor, pt3D_target, light.m_bLocationFromCamera, pt3D_loc, light.m_dSpotlightDistribution, light.m_dSpotlightConeAngle, light.m_dAttn0, light.m_dAttn1, light.m_dAttn2));
+						list.Add(new ElvaRo.RenderingDefinitions.Light3D(light.m_bEnabled, (ElvaRo.RenderingDefinitions.LightType)light.m_type, light.m_ARGBamb, light.m_ARGBdiff, light.m_ARGBspec, pt3D_target, light.m_bLocationFromCamera, pt3D_loc, light.m_dSpotlightDistribution, light.m_dSpotlightConeAngle, light.m_dAttn0, light.m_dAttn1, light.m_dAttn2));
 
 						if (light.m_type == LightType.Directional)
 							view.m_Chart.m_iEnabledDirectionalLightCount++;
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting
 						CheckTransparencyPass(polygon, ref bOITBlending, new [] { polygon.rbfid, polygon.rbmqh }, true);
 
 						polygon.SeriesMatrix_Recalculate(m_view3D);
-						m_rd.SetTransform(TransformState.World, polygon.rbemh);
+						m_rd.SetTransform(TransformState.World, polygon.m_matrixFinalSeries);
 
 						if (polygon.IsHighlighted())
 						{
@@ -379,13 +379,13 @@ namespace ElvaRo.WPF.Charting
 			float dist1 = 0;
 			float dist2 = 0;
 
-			float xw1 = polygon1.rbmou.ValueToCoordW(polygon1.rbmqk.X, m_view3D.m_dimensions.m_dWidth);
-			float yw1 = polygon1.rbmov.ValueToCoordW(polygon1.rbmqk.Y, m_view3D.m_dimensions.m_dHeight);
-			float zw1 = polygon1.rbmow.ValueToCoordW(polygon1.rbmqk.Z, m_view3D.m_dimensions.m_dDepth);
+			float xw1 = polygon1.m_axisXUsed.ValueToCoordW(polygon1.m_shiftBoxToLocalForAxis.X, m_view3D.m_dimensions.m_dWidth);
+			float yw1 = polygon1.m_axisYUsed.ValueToCoordW(polygon1.m_shiftBoxToLocalForAxis.Y, m_view3D.m_dimensions.m_dHeight);
+			float zw1 = polygon1.m_axisZUsed.ValueToCoordW(polygon1.m_shiftBoxToLocalForAxis.Z, m_view3D.m_dimensions.m_dDepth);
 
-			float xw2 = polygon2.rbmou.ValueToCoordW(polygon2.rbmqk.X, m_view3D.m_dimensions.m_dWidth);
-			float yw2 = polygon2.rbmov.ValueToCoordW(polygon2.rbmqk.Y, m_view3D.m_dimensions.m_dHeight);
-			float zw2 = polygon2.rbmow.ValueToCoordW(polygon2.rbmqk.Z, m_view3D.m_dimensions.m_dDepth);
+			float xw2 = polygon2.m_axisXUsed.ValueToCoordW(polygon2.m_shiftBoxToLocalForAxis.X, m_view3D.m_dimensions.m_dWidth);
+			float yw2 = polygon2.m_axisYUsed.ValueToCoordW(polygon2.m_shiftBoxToLocalForAxis.Y, m_view3D.m_dimensions.m_dHeight);
+			float zw2 = polygon2.m_axisZUsed.ValueToCoordW(polygon2.m_shiftBoxToLocalForAxis.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(xw1, yw1, zw1);
 			Vector3 vec2 = new Vector3(xw2, yw2, zw2);
@@ -408,13 +408,13 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private int CompareRectangle3DClosestDistance(Rectangle3D rect1, Rectangle3D rect2)
 		{
-			float xw1 = rect1.rbmou.ValueToCoordW(rect1.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float yw1 = rect1.rbmov.ValueToCoordW(rect1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float zw1 = rect1.rbmow.ValueToCoordW(rect1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float xw1 = rect1.m_XAxis.ValueToCoordW(rect1.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float yw1 = rect1.m_YAxis.ValueToCoordW(rect1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float zw1 = rect1.m_ZAxis.ValueToCoordW(rect1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
 
-			float xw2 = rect2.rbmou.ValueToCoordW(rect2.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float yw2 = rect2.rbmov.ValueToCoordW(rect2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float zw2 = rect2.rbmow.ValueToCoordW(rect2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float xw2 = rect2.m_XAxis.ValueToCoordW(rect2.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float yw2 = rect2.m_YAxis.ValueToCoordW(rect2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float zw2 = rect2.m_ZAxis.ValueToCoordW(rect2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(xw1, yw1, zw1);
 			Vector3 vec2 = new Vector3(xw2, yw2, zw2);
@@ -459,8 +459,8 @@ namespace ElvaRo.WPF.Charting
 							tg.Normalize();
 
 							m_rd.CurrentEffectSetValue("DirectionalLightDirection[" + iDirectionalLightCount + "]", tg);
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("DirectionalLightDiffuseColor[" + iDirectionalLightCount + "]", light.m_diffuseColor.ToRawColor4());
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("DirectionalLightSpecularColor[" + iDirectionalLightCount + "]", light.m_specularColor.ToRawColor4());
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("DirectionalLightDiffuseColor[" + iDirectionalLightCount + "]", light.m_ARGBdiff.ToRawColor4());
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("DirectionalLightSpecularColor[" + iDirectionalLightCount + "]", light.m_ARGBspec.ToRawColor4());
 							++iDirectionalLightCount;
 						}
 						if (light.m_type == LightType.PointOfLight)
@@ -470,8 +470,8 @@ namespace ElvaRo.WPF.Charting
 								pt = view.m_camera.cameraLocation;
 
 							m_rd.CurrentEffectSetValue("PointLightPosition[" + iPointLightCount + "]", pt);
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("PointLightDiffuseColor[" + iPointLightCount + "]", light.m_diffuseColor.ToRawColor4());
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("PointLightSpecularColor[" + iPointLightCount + "]", light.m_specularColor.ToRawColor4());
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("PointLightDiffuseColor[" + iPointLightCount + "]", light.m_ARGBdiff.ToRawColor4());
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("PointLightSpecularColor[" + iPointLightCount + "]", light.m_ARGBspec.ToRawColor4());
 							m_rd.CurrentEffectSetValue("PointLightAttn012[" + iPointLightCount + "]", new Vector3((float)light.m_dAttn0, (float)light.m_dAttn1, (float)light.m_dAttn2));
 							++iPointLightCount;
 						}
@@ -527,8 +527,8 @@ namespace ElvaRo.WPF.Charting
 		{
 			// The marker is a 2x2x2 red box at the camera target; it is built when missing and
 			// disposed at the end, so it is rebuilt on every call and follows the target.
-			if (rbiwc.rbmxl == null)
-				rbiwc.rbmxl = m_rd.MakeBoxDrawData3D(2, 2, 2, new Vector3((float)rbiwc.m_camera.m_target.m_dX, (float)rbiwc.m_camera.m_target.m_dY, (float)rbiwc.m_camera.m_target.m_dZ), ElvaRo.RenderingDefinitions.ColorRD.Red);
+			if (rbiwc.m_ddCamTargetPoint == null)
+				rbiwc.m_ddCamTargetPoint = m_rd.MakeBoxDrawData3D(2, 2, 2, new Vector3((float)rbiwc.m_camera.m_target.m_dX, (float)rbiwc.m_camera.m_target.m_dY, (float)rbiwc.m_camera.m_target.m_dZ), ElvaRo.RenderingDefinitions.ColorRD.Red);
 
 			var Lights = CreateLightList(rbiwc);
 			m_rd.SetLighting(Lights, rbiwc.m_camera.cameraLocation);
@@ -536,12 +536,12 @@ namespace ElvaRo.WPF.Charting
 			m_rd.SetTransform(TransformState.View, rbiwc.m_camera.viewMatrix);
 			m_rd.SetTransform(TransformState.Projection, rbiwc.m_camera.projMatrix);
 
-			m_rd.DrawWith3DDrawData(rbiwc.rbmxl);
+			m_rd.DrawWith3DDrawData(rbiwc.m_ddCamTargetPoint);
 
 			m_rd.DisableLights();
 
-			rbiwc.rbmxl.Dispose();
-			rbiwc.rbmxl = null;
+			rbiwc.m_ddCamTargetPoint.Dispose();
+			rbiwc.m_ddCamTargetPoint = null;
 		}
 
 		private void DrawTargets()
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.Charting
                     item.m_ddTargetProjection = null;
                 }
 
-                if (item.rbqqp[0])
+                if (item.m_aIsDrawDataDirty[0])
                 {
                     item.rbmkd();
                 }
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.Charting
                         // The view's viewport is saved and restored around the crosshair so that
                         // the crosshair is drawn in the view's viewport and the later annotation
                         // drawing uses the given viewport again.
-                        ElvaRo.RenderingDefinitions.RectangleRD savedViewport = view.rblof;
+                        ElvaRo.RenderingDefinitions.RectangleRD savedViewport = view.graphArea;
 
                         view.CalcCameraProjectionScaling();
                         m_rd.PrepareFor3D(false);

@@ -141,6 +141,9 @@ namespace ElvaRo.WPF.Charting
 
 		internal delegate void NoArgumentEventHandler(object sender, System.EventArgs e);
 
+		// The paged Y solver the cursor tracking and marker passes take from a series (016 LightningChart.46).
+		internal delegate LineSeriesCoordinateSolveResult SolveYCoordAtXCoordDelegate(float x, int pageIndex, int resolvePage = -1);
+
 		// The frame loop's state (UpdateChartNow): the device state of the chart, the XY view's render
 		// state, the render lock (016's m_spinLockAllowRendering), the lock of the state, the frame
 		// timing, the no-wait nesting and the forced immediate render. No other copy declares them.

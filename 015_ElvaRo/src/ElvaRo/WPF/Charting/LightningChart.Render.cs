@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.Charting
 
 			if (m_viewPie3D.rbloj.HasFlag(renderviewuserinput.rbhwj))
 			{
-				m_viewPie3D.rbrjr();
+				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
 
 			// Reset scissor
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.Charting
 
 
 			// Determine chart view's rectangle
-			RectangleRD rectChartView = m_viewPie3D.rblof;
+			RectangleRD rectChartView = m_viewPie3D.graphArea;
 
 
 			// Set Scissor
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.Charting
 
 			rbjsg(pointLcOffset);
 
-			m_viewPie3D.rbloq();
+			m_viewPie3D.OnMarginsChanged();
 
 			rbjne(m_viewPie3D);
 		}
@@ -774,20 +774,20 @@ namespace ElvaRo.WPF.Charting
 			// the edges.
 			bool wireFrame = (m_rd.GetDirectX() == FeatureNumberViewPie3D) ? true : false;
 
-			if (m_viewPie3D.rbmkt())
+			if (m_viewPie3D.UpdatePieItemCount())
 			{
-				m_viewPie3D.rbhtp();
+				m_viewPie3D.FreePieDrawData();
 			}
 
 			// update active PieItems
-			m_viewPie3D.rbmkq();
+			m_viewPie3D.CalculateValueSum();
 
 
-			int cItems = m_viewPie3D.rbmke;
+			int cItems = m_viewPie3D.m_iPieItemCount;
 
 			// With no items or a non-positive total there is nothing to divide by, so no slices,
 			// walls or titles are rendered.
-			if ((cItems < 1) || m_viewPie3D.rbmkf <= 0)
+			if ((cItems < 1) || m_viewPie3D.m_dValueSum <= 0)
 			{
 				return;
 			}
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.Charting
 				sum += System.Math.Abs(itemPie.m_dValue);
 
 				// new end angle
-				double angleEnd = (((2 * System.Math.PI) * sum) / m_viewPie3D.rbmkf) + angle;
+				double angleEnd = (((2 * System.Math.PI) * sum) / m_viewPie3D.m_dValueSum) + angle;
 
 				// A NaN end angle, for example when the total is NaN, collapses the slice to zero
 				// width at the previous end.
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.Charting
 				else if (m_viewPie3D.m_titlesStyle == PieTitleStyle.Percents)
 				{
 					double dPercent;
-					dPercent = ((itemPie.m_dValue / m_viewPie3D.rbmkf) * 100);
+					dPercent = ((itemPie.m_dValue / m_viewPie3D.m_dValueSum) * 100);
 					itemPie.m_title.m_strTitleText = dPercent.ToString(m_viewPie3D.m_strTitlesNumberFormat) + "%";
 				}
 

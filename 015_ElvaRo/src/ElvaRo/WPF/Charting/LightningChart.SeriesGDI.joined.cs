@@ -187,8 +187,8 @@ namespace ElvaRo.WPF.Charting
 								int fpLNPCIUI0Cache = 0;
 								if (fpls != null)
 								{
-									fpLNPCIUI0Cache = fpls.m_iLineLastNonPointCountLimitedUpdateIndex0;
-									fpls.m_iLineLastNonPointCountLimitedUpdateIndex0 = 0;
+									fpLNPCIUI0Cache = fpls.m_iLineStartIndexMain;
+									fpls.m_iLineStartIndexMain = 0;
 								}
 								// force static cached values to be forgotten (XFree-1536)
 								ls.rbneh = -1;
@@ -231,10 +231,10 @@ namespace ElvaRo.WPF.Charting
 											if (m_bTriggerGDIRender && points.Length != 0)
 											{
 												//Force minimum lines to be visible
-												float dimmetric = ls.m_fPrintXMax - ls.m_fPrintXMin;
-												if ((ls.m_fPrintYMax - ls.m_fPrintYMin) < dimmetric)
+												float dimmetric = ls.rbnuc - ls.rbnub;
+												if ((ls.rbnue - ls.rbnud) < dimmetric)
 												{
-													dimmetric = ls.m_fPrintYMax - ls.m_fPrintYMin;
+													dimmetric = ls.rbnue - ls.rbnud;
 												}
 
 												// LOD width is the smaller plot extent divided by
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting
 											ls.rbneh = iSamplesLineCache;
 											if (fpls != null)
 											{
-												fpls.m_iLineLastNonPointCountLimitedUpdateIndex0 = fpLNPCIUI0Cache;
+												fpls.m_iLineStartIndexMain = fpLNPCIUI0Cache;
 											}
 										}
 									}
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting
 								ls.rbnty = -1;
 
 								if (ls is SeriesXY.FreeformPointLineSeries)
-									(ls as SeriesXY.FreeformPointLineSeries).m_iPointsLastNonPointCountLimitedUpdateIndex0 = 0;
+									(ls as SeriesXY.FreeformPointLineSeries).m_iPointStartIndexMain = 0;
 
 								int[] visibleSampleIndexRange;
 								// Markers are always converted as sweep page 0 starting from
@@ -407,12 +407,12 @@ namespace ElvaRo.WPF.Charting
 			{
 				// Forces every series to rebuild its draw data from blocks, so no cached GPU-side
 				// data is used for GDI output.
-				listSeries[i].m_bRefreshAllDDFromBlocks = true;
+				listSeries[i].rbnef = true;
 				listSeries[i].RefreshRenderingData(minimum, maximum, sweepPageIndex, sweepPageCount,
 					ref colors, ref fSinglePointsArray, ref blockPolygons, ref vertexBuffers,
 					ref multisamplingIndicesBlocks, ref interpolatedBlocks,
 					iGraphWidth, reversedX, rbjft,
-					true, i);
+					true, i, true);
 				//Segment properties:
 				float segmentTop, segmentHeight;
 				listSeries[i].m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.Charting
 				var bs = listSeries[i];
 
 				if (!bs.m_bVisible || bs.m_iAssignXAxisIndex < 0 || bs.m_iAssignYAxisIndex < 0
-					|| (bs.m_iPointCountToRender < 1 && !bs.IsAtLeastOneSeriesMarkerVisible(minimum, maximum)))
+					|| (bs.rbncy < 1 && !bs.rbjxe(minimum, maximum)))
 					continue;
 
 				Axes.AxisY blockAxisY = bs.m_axisY;
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.Charting
 				RectangleRD cropY = rectClipSweepPage;
 				// Series with fewer than two points to render skip clipping and drawing entirely
 				// here, even if markers are visible.
-				if (1 < bs.m_iPointCountToRender)
+				if (1 < bs.rbncy)
 				{
 					float segmentTop, segmentHeight;
 					blockAxisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting
             bool preventClippingForSVG = rbjfw.m_destination != Destination.FileSVG;
             foreach (var stockSeries in this.m_viewXY.m_listStockStickSeries)
             {
-                if ((!(stockSeries.m_bVisible) || (stockSeries.m_axisX != axisX) || (stockSeries.m_axisY == null) || stockSeries.m_bBehindLineSeries != behind || stockSeries.m_iActualDataCount == 0))
+                if ((!(stockSeries.m_bVisible) || (stockSeries.m_axisX != axisX) || (stockSeries.m_axisY == null) || stockSeries.m_bBehindLineSeries != behind || stockSeries.m_iDataCount == 0))
                 {
                     continue;
                 }
@@ -691,19 +691,19 @@ namespace ElvaRo.WPF.Charting
                     drw.Intersect(clipRect);
                     clipRect = drw;
                 }
-                double dLinePreviousUpdateLastPointX0 = stockSeries.m_dLinePreviousUpdateLastPointX0;
+                double dLinePreviousUpdateLastPointX0 = stockSeries.m_dBuiltToX;
                 // The seek is started from the left edge of this range with no saved end index
                 // (-1), so the whole visible range is converted from scratch.
-                stockSeries.m_dLinePreviousUpdateLastPointX0 = xAxisMin;
-                int iLineLastRangeSeekEndPointIndex0 = stockSeries.m_iLineLastRangeSeekEndPointIndex0;
-                stockSeries.m_iLineLastRangeSeekEndPointIndex0 = -1;
+                stockSeries.m_dBuiltToX = xAxisMin;
+                int iLineLastRangeSeekEndPointIndex0 = stockSeries.m_iFirstCoordinateIndex;
+                stockSeries.m_iFirstCoordinateIndex = -1;
                 // PointsToCoords advances the series' seek state, so the previous last X and seek
                 // index are saved before the call and put back after it; otherwise a later draw
                 // would resume seeking from this draw's position.
-                StockSeriesPointCoordinates[] stockSeriesPointCoordinatesArray = stockSeries.PointsToCoords(xAxisMin, xAxisMax, rbixd, m_viewXY.m_iMarginLeft,
+                StockSeriesPointCoordinates[] stockSeriesPointCoordinatesArray = stockSeries.GetPointCoordinates(xAxisMin, xAxisMax, rbixd, m_viewXY.m_iMarginLeft,
                     m_viewXY.m_iMarginRight, 0, xAxisMin, 0, 0);
-                stockSeries.m_dLinePreviousUpdateLastPointX0 = dLinePreviousUpdateLastPointX0;
-                stockSeries.m_iLineLastRangeSeekEndPointIndex0 = iLineLastRangeSeekEndPointIndex0;
+                stockSeries.m_dBuiltToX = dLinePreviousUpdateLastPointX0;
+                stockSeries.m_iFirstCoordinateIndex = iLineLastRangeSeekEndPointIndex0;
                 if (stockSeriesPointCoordinatesArray != null)
                 {
                     ColorRD colorStickUp = stockSeries.m_colorStickUp;

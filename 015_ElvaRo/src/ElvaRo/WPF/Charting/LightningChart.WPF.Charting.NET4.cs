@@ -16,7 +16,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// <summary>
     ///     Renders the constant lines that are assigned to the given X axis.
     /// </summary>
-    private void RenderConstantLines(ElvaRo.WPF.Charting.Axes.AxisX axisX, tawaq renderPhase, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea) {
+    private void RenderConstantLines(ElvaRo.WPF.Charting.Axes.AxisX axisX, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter renderPhase, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea) {
         // Nothing to draw when the chart has no constant lines; an empty list and a null list are
         // treated the same.
         if (this.m_viewXY.m_listConstantLineSeries == null || this.m_viewXY.m_listConstantLineSeries.Count < 1) {
@@ -58,7 +58,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 
                     // Lines placed behind are drawn in the behind-series phase and the others in
                     // the later phase, so every visible line is drawn exactly once per frame.
-                    if ((constantLine.m_bIsBehind && avwyiIsFirstPhase(renderPhase)) || (!constantLine.m_bIsBehind && renderPhase == tawaq.rbhvn)) {
+                    if ((constantLine.m_bIsBehind && avwyiIsFirstPhase(renderPhase)) || (!constantLine.m_bIsBehind && renderPhase == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront)) {
                         constantLine.m_axisY.GetGraphSegmentTopAndHeight(
                             out segmentTop,
                             out segmentHeight);
@@ -217,8 +217,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// <summary>
     ///     Tells whether the render phase is the one drawn behind the series.
     /// </summary>
-    private static bool avwyiIsFirstPhase(tawaq renderPhase) {
-        return renderPhase == tawaq.rbhvl;
+    private static bool avwyiIsFirstPhase(global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter renderPhase) {
+        return renderPhase == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind;
     }
 
     /// <summary>
@@ -258,17 +258,17 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 
             if (segment != null) {
                 if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries) {
-                    annotation.rbmkd(segment, pass, true);
+                    annotation.RebuildDrawData(segment, pass, true);
                 }
                 else {
-                    annotation.rbnre(segment.Minimum, segment.Maximum, pass);
+                    annotation.RebuildDrawDataGDI(segment.Minimum, segment.Maximum, pass);
                 }
             }
             else {
-                annotation.rbnre(xValue, yValue, pass);
+                annotation.RebuildDrawDataGDI(xValue, yValue, pass);
             }
             // Marks that the layout for this pass has been computed.
-            annotation.rbqqp[pass] = true;
+            annotation.m_aIsDrawDataDirty[pass] = true;
 
             ElvaRo.WPF.Charting.Axes.AxisX axisX = null;
             bool clipOnScaleBreak = false;
@@ -512,7 +512,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         // Position is truncated to whole pixels so text lands on pixel boundaries.
         ElvaRo.RenderingDefinitions.PointFloat location = new ElvaRo.RenderingDefinitions.PointFloat((int)textLocation.X, (int)textLocation.Y);
         global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
-        annotation.rbqtp(true);
+        annotation.MeasureAnnotation(true);
         ElvaRo.RenderingDefinitions.PointFloat rowPosition;
         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
         ElvaRo.RenderingDefinitions.RectangleRD bounds = annotation.m_rectTextMeasured;

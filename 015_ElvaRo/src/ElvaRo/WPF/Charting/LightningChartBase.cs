@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
         /// between two vertical positions. The same routine serves chart drawing (drawToChart true,
         /// through m_rd) and tooltip drawing (through m_rdGDI).
         /// </summary>
-        private void rbjyh(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, tawaq area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.WPF.Charting.Axes.AxisY yAxis, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
+        private void rbjyh(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.WPF.Charting.Axes.AxisY yAxis, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
         {
             float segTop;
             float segHeight;
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting
         /// graph. It returns early, after handing the title to rblrf, when nothing would be
         /// visible.
         /// </summary>
-        private void rbjyi(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, tawaq area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
+        private void rbjyi(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
         {
             var graphScale = xAxis.m_segments.PageSettings0.XFactor;
 
@@ -596,16 +596,16 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
                 {
-                    annotation.rbmkd(segment, partIndex, false);
+                    annotation.RebuildDrawData(segment, partIndex, false);
                 }
                 else
                 {
-                    annotation.rbmkd(segment.Minimum, segment.Maximum, partIndex);
+                    annotation.RebuildDrawData(segment.Minimum, segment.Maximum, partIndex);
                 }
             }
-            else if (annotation.rbqqp[partIndex])
+            else if (annotation.m_aIsDrawDataDirty[partIndex])
             {
-                annotation.rbmkd(xCoord, yCoord, partIndex);
+                annotation.RebuildDrawData(xCoord, yCoord, partIndex);
             }
 
             Axes.AxisX xAxis = null;

@@ -490,19 +490,19 @@ namespace ElvaRo.WPF.Charting
                                         float stripStart = 0f;
                                         float stripEnd = 0f;
                                         bool hasStrip = false;
-                                        if (global::tawak.rbgwp<double>(tickValues, startTick.m_dValue) && global::tawak.rbgwp<double>(tickValues, endTick.m_dValue))
+                                        if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.Contains<double>(tickValues, startTick.m_dValue) && global::ElvaRo.Common.InternalExtensions.InternalExtensions.Contains<double>(tickValues, endTick.m_dValue))
                                         {
                                             stripStart = startX;
                                             stripEnd = endX;
                                             hasStrip = true;
                                         }
-                                        else if (global::tawak.rbgwp<double>(tickValues, startTick.m_dValue) && !global::tawak.rbgwp<double>(tickValues, endTick.m_dValue))
+                                        else if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.Contains<double>(tickValues, startTick.m_dValue) && !global::ElvaRo.Common.InternalExtensions.InternalExtensions.Contains<double>(tickValues, endTick.m_dValue))
                                         {
                                             stripStart = startX;
                                             stripEnd = MathRoutines.RoundToInt((float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), axis.m_dMaximum, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
                                             hasStrip = true;
                                         }
-                                        else if (!global::tawak.rbgwp<double>(tickValues, startTick.m_dValue) && global::tawak.rbgwp<double>(tickValues, endTick.m_dValue))
+                                        else if (!global::ElvaRo.Common.InternalExtensions.InternalExtensions.Contains<double>(tickValues, startTick.m_dValue) && global::ElvaRo.Common.InternalExtensions.InternalExtensions.Contains<double>(tickValues, endTick.m_dValue))
                                         {
                                             stripStart = MathRoutines.RoundToInt((float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), axis.m_dMinimum, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
                                             stripEnd = endX;

@@ -40,6 +40,11 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// X-axis is not valid.
         /// </summary>
-        InvalidXAxis
+        InvalidXAxis,
+
+        /// <summary>
+        /// The chart has no rendering device for the operation.
+        /// </summary>
+        NoRenderingDevice
     }
 }

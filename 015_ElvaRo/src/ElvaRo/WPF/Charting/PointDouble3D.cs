@@ -57,6 +57,23 @@ namespace ElvaRo.WPF.Charting
             this.Z = newZ;
             this.Tag = newTag;
         }
+
+		/// <summary>
+		/// Point with all coordinates NaN: "no point" (the 3D cursors and series return it).
+		/// </summary>
+		public static PointDouble3D NaN
+		{
+			get { return new PointDouble3D(double.NaN, double.NaN, double.NaN); }
+		}
+
+		/// <summary>
+		/// Same as <see cref="NaN"/>.
+		/// </summary>
+		public static PointDouble3D Empty
+		{
+			get { return NaN; }
+		}
+
 		/// <summary>
 		/// Overrides the default ToString() Method.
 		/// </summary>

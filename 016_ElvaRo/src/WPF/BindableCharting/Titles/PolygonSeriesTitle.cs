@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// value.
         /// </summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingDefinitions.SharedFont anbyu;
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontGDIModified;
         #endregion --- [serialized algorithm variables] ---
 
         #region --- [internal MEMBER VARIABLES] ---

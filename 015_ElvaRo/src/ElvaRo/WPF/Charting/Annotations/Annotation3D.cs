@@ -23,6 +23,8 @@ namespace ElvaRo.WPF.Charting.Annotations
         internal bool[] m_invalidProperties;
 
         internal PointDoubleXYZ m_locationAxisValues;
+        // The location when the user grabbed the resize nib (016 Annotation3DBase m_locationAxisValuesOnMouseDown).
+        internal PointDoubleXYZ m_pnLocationAxisValueDownByUser = new PointDoubleXYZ(null, 0, 0, 0);
         internal Axis3DBinding m_xAxisBinding;
         internal Axis3DBinding m_yAxisBinding;
         internal Axis3DBinding m_zAxisBinding;
@@ -137,7 +139,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
 
             // Automatically remove from owner?
-            if (this.m_bActive && this.m_Parent != null && this.m_Parent.Chart != null && this.m_Parent.Chart.m_view3D.m_listAnnotations != null)
+            if (this.m_bIsDisposedByOwner && this.m_Parent != null && this.m_Parent.Chart != null && this.m_Parent.Chart.m_view3D.m_listAnnotations != null)
             {
                 this.m_Parent.Chart.m_view3D.m_listAnnotations.Remove((Annotation3D)sender);
             }

@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal override void rbriy(ChartNode owner)
         {
-            if (m_isAdded && m_Parent != null && m_Chart != null)
+            if (m_bIsDisposedByOwner && m_Parent != null && m_Chart != null)
             {
                 // The cast assumes the node passed in is a pie annotation; a different type would
                 // throw InvalidCastException.
@@ -328,11 +328,11 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // than these two leave the base unchanged.
                 if (m_locationCoordSystem == CoordinateSystem3DPie.ScreenCoordinates)
                 {
-                    base.m_locationCoordSystem = ElvaRo.WPF.Charting.Annotations.CoordinateSystem.ScreenCoordinates;
+                    base.m_locationCoordSystem = ElvaRo.WPF.Charting.CoordinateSystem.ScreenCoordinates;
                 }
                 else if (m_locationCoordSystem == CoordinateSystem3DPie.RelativeCoordinatesToTarget)
                 {
-                    base.m_locationCoordSystem = ElvaRo.WPF.Charting.Annotations.CoordinateSystem.RelativeCoordinatesToTarget;
+                    base.m_locationCoordSystem = ElvaRo.WPF.Charting.CoordinateSystem.RelativeCoordinatesToTarget;
                 }
 
                 // this is nothing but cheap trick for updating rendering :-) 

@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal override void rbriy(ChartNode Sender)
         {
-            if ((m_bAddedToChart) && (m_Parent != null) && (m_Chart != null) && (m_Chart.m_viewPolar.m_listAnnotations != null))
+            if ((m_bIsDisposedByOwner) && (m_Parent != null) && (m_Chart != null) && (m_Chart.m_viewPolar.m_listAnnotations != null))
                 m_Chart.m_viewPolar.m_listAnnotations.Remove((AnnotationPolar)Sender);
         }
 
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         internal override bool SetNewParent(IChartNodeInt Sender)
         {
             // Once the annotation is on the chart, checking again reports no change.
-            if (m_bAddedToChart)
+            if (IsDisposed)
                 return false;
 
             bool b = base.SetNewParent(Sender);
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // The new position is the location at button-down plus the mouse travel since
                 // then. For example, a press at (100,50) and a drag to (110,45) move the location
                 // by (+10,-5).
-                m_axis.ToPolarCoord((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownCoord.Y)), dOuterRadius, out Angle, out R);
+                m_axis.ToPolarCoord((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y)), dOuterRadius, out Angle, out R);
 
                 m_locationAxisValues.m_RadianAngle = Angle;
                 m_locationAxisValues.Amplitude = R;
@@ -327,14 +327,14 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// <param name="sweepPageIndex"></param>
         protected override void AdjustLocationAxisValueByUser(int sweepPageIndex)
         {
-            PointFloat newLocationOffset = m_pnLocationRenderOffset;
+            PointFloat newLocationOffset = m_pnRenderLocationCoordOnMouseDown0;
             if (m_axis != null)
             {
                 double dOuterRadius = m_axis.m_dGridDiameterMax / 2;
                 double R, Angle;
                 // Converts the current render location plus the render offset back into axis
                 // values, so axis-value locations follow the rendered box.
-                m_axis.ToPolarCoord(m_iRenderLocationX + (int)newLocationOffset.X, m_iRenderLocationY + (int)newLocationOffset.Y, dOuterRadius, out Angle, out R);
+                m_axis.ToPolarCoord(m_itemDragOffsetX + (int)newLocationOffset.X, m_itemDragOffsetY + (int)newLocationOffset.Y, dOuterRadius, out Angle, out R);
 
                 m_locationAxisValues.m_RadianAngle = Angle;
                 m_locationAxisValues.Amplitude = R;

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal override void rbriy(ChartNode node)
         {
-            if ((this.m_poolIndexValid && (this.m_Parent != null)) && (this.m_Chart != null) && (this.m_Chart.m_viewSmith.m_listAnnotations != null))
+            if ((this.m_bIsDisposedByOwner && (this.m_Parent != null)) && (this.m_Chart != null) && (this.m_Chart.m_viewSmith.m_listAnnotations != null))
             {
                 this.m_Chart.m_viewSmith.m_listAnnotations.Remove((AnnotationSmith) node);
             }
@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         internal override bool SetNewParent(IChartNodeInt owner)
         {
             // Once the pool index is valid the owner is not reassigned and false is returned.
-            if (this.m_poolIndexValid)
+            if (this.IsDisposed)
             {
                 return false;
             }
@@ -193,22 +193,22 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // Applies the mouse delta since button down to the location captured at button
                 // down, so repeated moves do not accumulate error; a press at 50 and move to 58
                 // shifts the start point by 8.
-                this.m_axisScreenCoordSys.CoordToValue(pnRenderLocationCoordOnButtonDown.X + (x - this.m_pnMouseButtonDown.X), pnRenderLocationCoordOnButtonDown.Y + (y - this.m_pnMouseButtonDown.Y), out realValue, out imgValue, false);
+                this.m_axisScreenCoordSys.CoordToValue(pnRenderLocationCoordOnButtonDown.X + (x - this.m_pnMouseDownCoord.X), pnRenderLocationCoordOnButtonDown.Y + (y - this.m_pnMouseDownCoord.Y), out realValue, out imgValue, false);
                 this.m_locationAxisValues.SetValues(realValue, imgValue);
             }
         }
 
         protected override void AdjustLocationAxisValueByUser(int sweepPageIndex)
         {
-            PointFloat offset = this.m_vLocationRenderOffset;
+            PointFloat offset = this.m_pnRenderLocationCoordOnMouseDown0;
             if (this.m_axisScreenCoordSys != null)
             {
                 double realValue;
                 double imgValue;
                 // The render position is truncated offset-adjusted integers, so the stored axis
-                // values follow whole-pixel placement; with m_renderX 100 and offset.X 3.7 the x
+                // values follow whole-pixel placement; with m_itemDragOffsetX 100 and offset.X 3.7 the x
                 // passed is 103.
-                this.m_axisScreenCoordSys.CoordToValue((float) (this.m_renderX + (int) offset.X), (float) (this.m_renderY + (int) offset.Y), out realValue, out imgValue, false);
+                this.m_axisScreenCoordSys.CoordToValue((float) (this.m_itemDragOffsetX + (int) offset.X), (float) (this.m_itemDragOffsetY + (int) offset.Y), out realValue, out imgValue, false);
                 this.m_locationAxisValues.SetValues(realValue, imgValue);
             }
         }

@@ -278,8 +278,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 				m_bRenderBehindAxes = value;
 				// Both render-order caches are marked dirty, because moving in front of or behind
 				// the axes changes the draw pass.
-				rbqqp[0] = true;
-				rbqqp[1] = true;
+				m_aIsDrawDataDirty[0] = true;
+				m_aIsDrawDataDirty[1] = true;
 				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			PointFloat location = default(PointFloat);
 			location.X = 0f;
 			location.Y = 0f;
-			PointFloat targetLocation = tawak.rbfms(location);
+			PointFloat targetLocation = location;
 			rbquy = false;
 			if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
 			{
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				location = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
 				// The target is captured before the offset is added, so keep-visible clamping can
 				// later turn the final location back into an offset from this target.
-				targetLocation = tawak.rbfms(location);
+				targetLocation = location;
 				location.Y += (float)m_pnLocationRelativeOffset.Y;
 				location.X += (float)m_pnLocationRelativeOffset.X;
 				rbquy = true;
@@ -985,11 +985,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 				// The text is measured lazily, only when needed and a renderer exists.
 				if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_Chart.m_rd != null)
 				{
-					rbqtp(onPrimaryFactory: false);
+					MeasureAnnotation(false);
 				}
 				if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
 				{
-					rbqul(m_rectTextMeasured, ref result);
+					TriangleAnnotationsAuto(m_rectTextMeasured, ref result);
 				}
 				else
 				{
@@ -1047,11 +1047,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				if (m_rectTextMeasured.IsEmpty && m_Chart.m_rdGDI != null)
 				{
-					rbqtp(onPrimaryFactory: true);
+					MeasureAnnotation(true);
 				}
 				if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
 				{
-					rbqul(m_rectTextMeasured, ref result);
+					TriangleAnnotationsAuto(m_rectTextMeasured, ref result);
 				}
 				else
 				{
@@ -1153,7 +1153,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			PointFloat[] corners = new PointFloat[4];
 			PointFloat location = GetLocationCoordinate(minimum, maximum, sweepPageIndex);
 			SizeFloat size = GetSizeInScreenCoordinates(minimum, maximum, sweepPageIndex);
-			rbqtr(location, size, vertices, corners, out var _, out var _, out var _, out var _, out var _);
+			CalculateShapeRenderingParameters(location, size, vertices, corners, out var _, out var _, out var _, out var _, out var _);
 			// Width and height add 1 so that the right and bottom pixel edges count as inside.
 			RectangleRD graphRect = new RectangleRD(left, top, right - left + 1f, bottom - top + 1f);
 			// Edges are stored as pairs: top, right, bottom and left, each given by its two
@@ -1225,7 +1225,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					return true;
 				}
 			}
-			if (!rbqto())
+			if (!IsTargetEnabled())
 			{
 				return false;
 			}
@@ -1316,7 +1316,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					// conversion leaves the previous X value.
 					if (m_axisX.HasEnabledScaleBreaks())
 					{
-						m_locationAxisValues.m_dX = m_axisX.rbqkk((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)));
+						m_locationAxisValues.m_dX = m_axisX.CoordToValueWithBreaks((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)));
 					}
 					else
 					{
@@ -1388,7 +1388,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			int result = -1;
 			if (m_axisX != null)
 			{
-				result = m_axisX.rbqjm(x);
+				result = m_axisX.GetSweepPageIndexFromCoordinate(x);
 				// Outside every sweep page, the first page is still used when not limited to the
 				// graph, so dragging outside the margins keeps working.
 				if (result == -1 && !m_bLimitInsideGraphMargins)
@@ -1489,7 +1489,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			return "";
 		}
 
-		internal void rbmkd(AxisRange segment, int sweepPageIndex, bool onPrimaryFactory = false)
+		internal void RebuildDrawData(AxisRange segment, int sweepPageIndex, bool onPrimaryFactory = false)
 		{
 			if (!onPrimaryFactory)
 			{
@@ -1622,7 +1622,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			segmentMin = segment.Minimum;
 			segmentMax = segment.Maximum;
 			PointFloat target = GetTargetCoordinate(segmentMin, segmentMax, sweepPageIndex);
-			bool targetVisible = rbqto();
+			bool targetVisible = IsTargetEnabled();
 			// A box whose edges are hidden is still drawn when its visible target lies within this
 			// segment, so that the arrow keeps its callout.
 			if (targetVisible && IsInsideSegment(segment, target))
@@ -1640,14 +1640,14 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			bool secondVisible = true;
 			bool firstVisible = true;
-			rbrnw(out firstVisible, out secondVisible, segmentMin, segmentMax, sweepPageIndex);
+			CalculateDrawArrowAndMainBoxFlags(out firstVisible, out secondVisible, segmentMin, segmentMax, sweepPageIndex);
 			if (!onPrimaryFactory)
 			{
-				rbqtq(sweepPageIndex, firstVisible, secondVisible, target, center, size, size);
+				BuildDrawData(sweepPageIndex, firstVisible, secondVisible, target, center, size, size);
 			}
 			else
 			{
-				rbqua(sweepPageIndex, firstVisible, secondVisible, target, center, size, size);
+				BuildDrawDataGDI(sweepPageIndex, firstVisible, secondVisible, target, center, size, size);
 			}
 		}
 

@@ -1083,8 +1083,8 @@ namespace ElvaRo.WPF.Charting.Axes
         fTitlePA += sec.m_dBeginAngle;
       }
       ElvaRo.RenderingDefinitions.PointFloat ptRet = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(ValueToCoord((IPointPolar)new PointPolar(Extensions.Extensions.RadToDeg(fTitlePA), pobjTitle.m_pointMouseMoveValuePosition.m_Y, null), false));
-      ptRet.X += pobjTitle.m_fShadowOffsetX;
-      ptRet.Y += pobjTitle.m_fShadowOffsetY;
+      ptRet.X += pobjTitle.m_iDraggedOffsetStartX;
+      ptRet.Y += pobjTitle.m_iDraggedOffsetStartY;
       if (sec != null)
       {
         ptRet.X += sec.m_title.m_pointOffset.X;

@@ -1488,6 +1488,24 @@ namespace ElvaRo.WPF.Charting.Axes
             return CoordToValue(coord, out value, rangeValidation, false);
         }
 
+        // CoordToValueWithBreaks and GetSweepPageIndexFromCoordinate: joined from the 016 flavour's AxisX
+        // (CoordToValueWithScaleBreaks there); Band and AnnotationXY call them on scale-break and sweeping axes.
+        internal double CoordToValueWithBreaks(int xCoord)
+        {
+            double xValue;
+            CoordToValuePx(xCoord, out xValue);
+            return xValue;
+        }
+
+        internal int GetSweepPageIndexFromCoordinate(double coord)
+        {
+            if (m_segments.ListVisibleRangePage0.Exists(r => r.DrawRectangle.Left <= coord && coord <= r.DrawRectangle.Right))
+                return 0;
+            if (m_segments.ListVisibleRangePage1.Exists(r => r.DrawRectangle.Left <= coord && coord <= r.DrawRectangle.Right))
+                return 1;
+            return -1;
+        }
+
         internal float[] ValuesToCoordsPx(double[] values, double minimum, double maximum)
         {
             return ValuesToCoordsXY(values, minimum, maximum, false);
@@ -2191,7 +2209,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     else if (series is StockSeries)
                     {
                         StockSeries stockSeries = series as StockSeries;
-                        if (0 < stockSeries.rbnyt && stockSeries.rbnyp[0] < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
+                        if (0 < stockSeries.m_iDataCount && DateTimeToAxisValue(stockSeries.m_aDataPoints[0].Date) < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
                         {
                             flag = true;
                             flag2 = true;

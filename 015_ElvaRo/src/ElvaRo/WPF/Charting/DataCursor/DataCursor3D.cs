@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// The winning node is cleared before every search, so a stale winner never survives a
 			// mouse move that hits nothing.
 			this.rbpjl.rblck = null;
-			PointDouble3D closest = PointDouble3D.rbkuq;
+			PointDouble3D closest = PointDouble3D.NaN;
 			List<IDataCursor<PointDouble3D>> equals = new List<IDataCursor<PointDouble3D>>(10);
 
 			float bestDistanceFromCamera = float.MaxValue;

@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         {
             screenPoint = PointFloat.NaN;
             distance = float.MaxValue;
-            return PointDouble3D.rbkuq;
+            return PointDouble3D.NaN;
         }
 
 

@@ -148,6 +148,15 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
         }
 
         /// <summary>
+        /// Called by the owning axis when its scale changes (AxisPolarBase.ScaleChanged): the
+        /// pre-calculated screen points no longer match it until the next UpdateValue.
+        /// </summary>
+        internal void OnAxisScaleChanged()
+        {
+            m_bPreCalculatedPF = false;
+        }
+
+        /// <summary>
         /// Converts the points to screen coordinates and rebuilds the area, line and point
         /// graphics. It also fills m_PreCalculatedPF, which the data cursor reads.
         /// </summary>

@@ -1,6 +1,4 @@
 // BlockSeriesBase: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs (the 016_ElvaRo flavour's WPF copy of the block series base; 015 and 023 hold none), with this flavour's names for its members.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/BlockSeriesBase.cs (the non-generic base; this flavour holds only the generic half), adapted to ElvaRo.WPF.Charting.
-// BlockSeriesBase: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/BlockSeriesBase.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Runtime.CompilerServices;
 using ElvaRo.RenderingEngine;

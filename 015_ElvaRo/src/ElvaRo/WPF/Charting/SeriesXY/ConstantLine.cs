@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // received.
             bool bHandled = base.MouseInteractionSeriesRender(e, enumEvent, enumUpDown, true, showCursorIdle, ignoreThisZOrder);
             // Check if interesting...
-            if (m_enumInteractionState == UserInteractiveObject.InteractionState.None && m_enumInteractionState_VisualizationActualTarget == UserInteractiveObject.InteractionState.None)
+            if (m_enumInteractionState == UserInteractiveObject.InteractionState.Idle && m_enumInteractionState_VisualizationActualTarget == UserInteractiveObject.InteractionState.Idle)
             {
                 // Not interested.
                 return false;
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     m_enumInteractionState = UserInteractiveObject.InteractionState.IdleOver;
                     bHandled = true;
                 }
-                else if (m_enumInteractionState_VisualizationActualTarget != UserInteractiveObject.InteractionState.None && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
+                else if (m_enumInteractionState_VisualizationActualTarget != UserInteractiveObject.InteractionState.Idle && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
                 {
                     m_enumInteractionState = UserInteractiveObject.InteractionState.Release;
                     bHandled = true;
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             System.Windows.Input.Cursor newcursor = MouseCursors.Default;
             // The split cursor is shown in any interaction state, but only when moving by the user
             // is allowed.
-            if (m_bUserInteraction && m_bMouseMove && m_enumInteractionState != UserInteractiveObject.InteractionState.None)
+            if (m_bUserInteraction && m_bMouseMove && m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
             {
                 newcursor = MouseCursors.HSplit;
             }

@@ -296,6 +296,35 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_dRebuildFromX = m_axisX.m_dMinimum;
 		}
 
+		/// <summary>
+		/// The chart's cursor resolver (SolveYCoordAtXCoordDelegate): the item nearest to the X coordinate,
+		/// with its stick's top and bottom. Joined from 008 StockSeries.Rendering.cs (same callers).
+		/// </summary>
+		internal LineSeriesCoordinateSolveResult rbnev(float coordinate, int seriesIndex, int pointIndex = -1)
+		{
+			LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
+			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
+			StockSeriesPointCoordinates[] coordinates = null;
+			if (0 < m_aCoordinates.Count && 0 < m_aCoordinates[0].Count)
+				coordinates = m_aCoordinates[0][0];
+			if (coordinates == null || coordinates.Length < 1)
+				return result;
+			int nearest = 0;
+			for (int i = 1; i < coordinates.Length; i++)
+			{
+				if (Math.Abs(coordinates[i].High.X - coordinate) < Math.Abs(coordinates[nearest].High.X - coordinate))
+					nearest = i;
+			}
+			result.NearestX = coordinates[nearest].High.X;
+			result.CoordTop = Math.Min(coordinates[nearest].High.Y, coordinates[nearest].Low.Y);
+			result.CoordBottom = Math.Max(coordinates[nearest].High.Y, coordinates[nearest].Low.Y);
+			result.MinIndex = coordinates[nearest].Index;
+			result.PointCount = 1;
+			result.SolveStatus = LineSeriesSolveStatus.OK;
+			m_iClosestIndex = coordinates[nearest].Index;
+			return result;
+		}
+
 		/// <summary>Frees the geometry and coordinates; every pass is rebuilt.</summary>
 		internal override void FreeDrawData(bool dispose = false)
 		{

@@ -21,6 +21,12 @@ namespace ElvaRo.WPF.Charting.Titles
         internal float m_fObjectAttachedHorizToViewRatio;
         internal float m_fObjectAttachedVertToViewRatio;
 
+        //Offset of the drag start from the title position, added to the placed position (016 UserInteractiveObject's field; series titles zero it when locked)
+        [NonSerialized]
+        internal int m_iDraggedOffsetStartX;
+        [NonSerialized]
+        internal int m_iDraggedOffsetStartY;
+
         //Label that the automatic title placement (AutoLabelLocator) moves for this title (016's field)
         [NonSerialized]
         internal AutoLabelItem m_autoLabelItem;

@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting.Titles
         }
 
         /// <summary>
-        /// Locking pins the title at the integer centre of anbzg and zeroes anbyn, anbyo, m_itemDragOffsetX and
+        /// Locking pins the title at the integer centre of anbzg and zeroes m_iDraggedOffsetStartX, m_iDraggedOffsetStartY, m_itemDragOffsetX and
         /// m_itemDragOffsetY. Unlocking clears m_bDraggedByUser and sets amzcn to NaN on both axes.
         /// </summary>
         private void SetLockAutoPosition(bool lockPosition)
@@ -327,8 +327,8 @@ namespace ElvaRo.WPF.Charting.Titles
             m_bLockAutoPosition = lockPosition;
             if (m_bLockAutoPosition)
             {
-                anbyn = 0;
-                anbyo = 0;
+                m_iDraggedOffsetStartX = 0;
+                m_iDraggedOffsetStartY = 0;
                 m_itemDragOffsetX = 0;
                 m_itemDragOffsetY = 0;
 

@@ -161,8 +161,8 @@ namespace ElvaRo.WPF.Charting.Titles
                 // anbyp keeps whatever it held before.
                 if (m_rectDraw != RectangleRD.Empty)
                 {
-                    anbyn = 0;
-                    anbyo = 0;
+                    m_iDraggedOffsetStartX = 0;
+                    m_iDraggedOffsetStartY = 0;
                     m_itemDragOffsetX = 0;
                     m_itemDragOffsetY = 0;
                     // The horizontal centre is shifted one pixel right and truncated by the int

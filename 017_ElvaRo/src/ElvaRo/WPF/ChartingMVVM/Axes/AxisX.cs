@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (UseDIP)
 			{
-				xCoord = (int)((float)xCoord * m_chart.mtuui);
+				xCoord = (int)((float)xCoord * m_chart.amxbu);
 			}
 
 			int num = m_chart.m_viewXY.m_iMarginLeft;
@@ -935,10 +935,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The conversion happens in place, so the caller's array is overwritten with rounded
 			// pixel values. Rounding goes away from zero, for example 2.5 px becomes 3 and -2.5 px
 			// becomes -3.
-			if (m_chart.mtuui != 1f && UseDIP)
+			if (m_chart.amxbu != 1f && UseDIP)
 			{
 				int num = coords.Length;
-				float scale = m_chart.mtuui;
+				float scale = m_chart.amxbu;
 				Parallel.For(0, num, jjkim.mtpwk, delegate (int index)
 				{
 					float num2 = scale * (float)coords[index];
@@ -1370,7 +1370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 									break;
 								}
 
-								array[i] /= m_chart.mtuui;
+								array[i] /= m_chart.amxbu;
 								break;
 							}
 
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						if (useDip)
 						{
-							array[j] /= m_chart.mtuui;
+							array[j] /= m_chart.amxbu;
 						}
 					}
 				}
@@ -1426,7 +1426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								break;
 							}
 
-							array[k] /= m_chart.mtuui;
+							array[k] /= m_chart.amxbu;
 							break;
 						}
 
@@ -1452,7 +1452,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					if (useDip)
 					{
-						array[l] /= m_chart.mtuui;
+						array[l] /= m_chart.amxbu;
 					}
 				}
 			}

@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 				if (m_map != null) m_map.Dispose();
 
-				if (natre != null) Utils.DisposeItemsAndClear(natre);
+				if (natre != null) ChartExtensions.DisposeAndClear(natre);
 				m_listLegendBoxes.DisposeAndClear();
 				if (m_autoLabelLocator != null) m_autoLabelLocator.Dispose();
 				if (m_axisLayout != null) m_axisLayout.Dispose();

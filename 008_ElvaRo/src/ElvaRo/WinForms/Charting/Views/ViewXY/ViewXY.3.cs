@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 || m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction.Zoom
                 || m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom);
 
-            if (m_shortcut.Target == null)
+            if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
             {
                 if (eventType == InputEventType.MouseMove || eventType == InputEventType.Scroll)
                 {
@@ -167,13 +167,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             int y = (int) coordOriginal.Y;
 
             //handle the object that holds the interaction first
-            if (m_shortcut.Target != null)
+            if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != null)
             {
-                UserInteractiveObject shortcutInteractionObject = m_shortcut.Target as UserInteractiveObject;
+                UserInteractiveObject shortcutInteractionObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 if (shortcutInteractionObject != null)
                 {
                     shortcutInteractionObject.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
-                    if (shortcutInteractionObject.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                    if (shortcutInteractionObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
                     }
@@ -183,10 +183,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                m_Chart.m_title.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, true, bOverGraph, false);
-                if (m_Chart.m_title.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph, false);
+                if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_shortcut.Target = m_Chart.m_title;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
                     return true;
                 }
             }
@@ -217,15 +217,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // In this front pass the annotations get the event with the over-graph argument false.
             // Their result is ignored, so they never stop dispatch or take the shortcut. The pass
             // is skipped entirely while zooming.
-            int numAnnotations = m_Chart.m_listAnnotations2D.Count;
+            int numAnnotations = m_Chart.m_listDrawedAnnotations.Count;
             if (m_eMouseManipulationState != MouseManipulationState.Zooming && 0 < numAnnotations)
             {
                 for (int i = numAnnotations - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotation = m_Chart.m_listAnnotations2D[i];
+                    AnnotationXY annotation = m_Chart.m_listDrawedAnnotations[i];
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
-                        annotation.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents,
+                        annotation.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit,
                                 false, false, false);
                     }
                 }
@@ -237,9 +237,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 AnnotationXY oAnn = m_Chart.m_oMouseOverAnnotation;
                 oAnn.m_bUserInteraction = true;
-                oAnn.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, true, bOverGraph,
+                oAnn.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph,
                         false);
-                if (oAnn.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                if (oAnn.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_Chart.OnAnnotationInteracted(oAnn, eventArguments);
                 }
@@ -257,10 +257,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (m_listSeriesTitles[i].Title != null)
                     {
                         TitleBase title = m_listSeriesTitles[i].Title as TitleBase;
-                        title.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                        if (title.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_shortcut.Target = title;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;
                             return true;
                         }
                     }
@@ -274,10 +274,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (natqr[i].Title != null)
                     {
                         TitleBase title = natqr[i].Title as TitleBase;
-                        title.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                        if (title.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_shortcut.Target = title;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;
                             return true;
                         }
                     }
@@ -292,10 +292,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (natqu[i].Title != null)
                     {
                         TitleBase title = natqu[i].Title as TitleBase;
-                        title.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                        if (title.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_shortcut.Target = title;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;
                             return true;
                         }
                     }
@@ -314,10 +314,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     TitleBase ab = m_listYAxes[i].m_title;
                     if (ab.m_bVisible && ab.m_bUserInteraction)
                     {
-                        ab.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                        if (ab.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        ab.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        if (ab.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_shortcut.Target = ab;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ab;
                             return true;
                         }
                     }
@@ -331,10 +331,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     TitleBase ab = m_listYAxes[i].m_units;
                     if (ab.m_bVisible && ab.m_bUserInteraction)
                     {
-                        ab.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                        if (ab.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        ab.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        if (ab.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_shortcut.Target = ab;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ab;
                             return true;
                         }
                     }
@@ -350,10 +350,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         TitleBase ab = m_listXAxes[i].m_title;
                         if (ab.m_bVisible && ab.m_bUserInteraction)
                         {
-                            ab.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                            if (ab.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                            ab.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                            if (ab.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
-                                m_shortcut.Target = ab;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ab;
                                 return true;
                             }
                         }
@@ -366,10 +366,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         TitleBase ab = m_listXAxes[i].m_units;
                         if (ab.m_bVisible && ab.m_bUserInteraction)
                         {
-                            ab.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                            if (ab.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                            ab.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                            if (ab.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
-                                m_shortcut.Target = ab;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ab;
                                 return true;
                             }
                         }
@@ -379,18 +379,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             for (int i = numAnnotations - 1; i >= 0; i--)
             {
-                AnnotationXY annotation = m_Chart.m_listAnnotations2D[i];
+                AnnotationXY annotation = m_Chart.m_listDrawedAnnotations[i];
                 // The XOR selects annotations with exactly one of m_bBehind and
                 // m_bRenderBehindAxes set. Annotations with neither flag were handled in the front
                 // pass. Annotations with both flags are handled only after the axes, series and
                 // behind cursors.
                 if (annotation.m_bVisible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes)
                 {
-                    annotation.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false,
+                    annotation.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false,
                                            bOverGraph, false);
-                    if (annotation.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                    if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
-                        m_shortcut.Target = annotation;
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = annotation;
                         // Only one annotation may be in a user-move drag at a time. Any other
                         // annotation still flagged as dragged is released and its draw data is
                         // freed. The diagram is redrawn once, and only if at least one annotation
@@ -435,17 +435,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (!oLineSeriesCursor.m_bBehind)
                 {
                     // The cursor that was already dragging before this event is remembered before
-                    // HandleEvent runs. That way it keeps priority over a cursor that only starts
+                    // ProcessUserInteraction runs. That way it keeps priority over a cursor that only starts
                     // reacting now. If none was dragging, the first cursor that reacts becomes the
                     // dragged one.
-                    if (oLineSeriesCursor.InteractionStatus == UserInteractiveObject.InteractionState.Drag)
+                    if (oLineSeriesCursor.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
                     {
                         oDraggedCursor = oLineSeriesCursor;
                     }
-                    oLineSeriesCursor.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                    if (oLineSeriesCursor.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                    oLineSeriesCursor.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                    if (oLineSeriesCursor.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
-                        m_shortcut.Target = oLineSeriesCursor;
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = oLineSeriesCursor;
                         if (oDraggedCursor == null)
                         {
                             oDraggedCursor = oLineSeriesCursor;
@@ -458,7 +458,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // The dragged cursor is recorded for drawing order only when it differs from the
             // current target. When they are the same cursor, m_oDraggedLineSeriesCursor keeps its
             // previous value.
-            if (oDraggedCursor != null && oDraggedCursor != m_shortcut.Target)
+            if (oDraggedCursor != null && oDraggedCursor != m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
             {
                 //draw below the cursor being positioned by user
                 m_oDraggedLineSeriesCursor = oDraggedCursor;
@@ -476,14 +476,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 //check only the topmost one, even if overlapping
                 ChartEventMarker eventmarker = m_listChartEventMarkers[i];	
-                // This OR-assigns the HandleEvent result, so any marker that reports handling sets
+                // This OR-assigns the ProcessUserInteraction result, so any marker that reports handling sets
                 // bShortCutUsed even while its status stays Idle.
-                bShortCutUsed |= eventmarker.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                if (eventmarker.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                bShortCutUsed |= eventmarker.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                if (eventmarker.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     // A marker that reacted but disallows interaction is put back to Idle. The
                     // event is still consumed by the return below.
-                    if (!eventmarker.m_bAllowUserInteraction)
+                    if (!eventmarker.m_bUserInteraction)
                     {
                         SetInteractiveObjectToIdle(eventmarker);
                     }
@@ -492,15 +492,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         // A cursor that is being dragged and allows interaction takes the event
                         // away from the marker. The marker is reset to Idle and the cursor becomes
                         // the target.
-                        if (oDraggedCursor != null && oDraggedCursor.m_bAllowUserInteraction)
+                        if (oDraggedCursor != null && oDraggedCursor.m_bUserInteraction)
                         {
-                            m_shortcut.Target = oDraggedCursor;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = oDraggedCursor;
                             SetInteractiveObjectToIdle(eventmarker);
                             return true;
                         }
                         else
                         {
-                            m_shortcut.Target = eventmarker;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = eventmarker;
                         }
                     }
                     return true;
@@ -509,16 +509,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (eventmarker.m_label != null && eventmarker.m_label.m_bVisible)
                     {
-                        eventmarker.m_label.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                        if (eventmarker.m_label.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        eventmarker.m_label.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        if (eventmarker.m_label.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            if (!eventmarker.m_label.m_bAllowUserInteraction)
+                            if (!eventmarker.m_label.m_bUserInteraction)
                             {
                                 SetInteractiveObjectToIdle(eventmarker.m_label);
                             }
                             else
                             {
-                                m_shortcut.Target = eventmarker.m_label;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = eventmarker.m_label;
                                 bShortCutUsed = true;
                             }
                         }
@@ -558,28 +558,28 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         SeriesEventMarker eventmarker = eventMarkers[i];
                         if (eventmarker.m_bVisible)
                         {
-                            eventmarker.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                            if (eventmarker.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                            eventmarker.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                            if (eventmarker.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
                                 // This follows the same rules as chart event markers, with one
                                 // difference. A series marker that reacts does not return here; it
                                 // only sets bShortCutUsed, so markers of the remaining series
                                 // still receive the event.
-                                if (!eventmarker.m_bAllowUserInteraction)
+                                if (!eventmarker.m_bUserInteraction)
                                 {
                                     SetInteractiveObjectToIdle(eventmarker);
                                 }
                                 else
                                 {
-                                    if (oDraggedCursor != null && oDraggedCursor.m_bAllowUserInteraction)
+                                    if (oDraggedCursor != null && oDraggedCursor.m_bUserInteraction)
                                     {
-                                        m_shortcut.Target = oDraggedCursor;
+                                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = oDraggedCursor;
                                         SetInteractiveObjectToIdle(eventmarker);
                                         return true;
                                     }
                                     else
                                     {
-                                        m_shortcut.Target = eventmarker;
+                                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = eventmarker;
                                     }
                                 }
                                 bShortCutUsed = true;
@@ -588,16 +588,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             {
                                 if (eventmarker.m_label != null && eventmarker.m_label.m_bVisible)
                                 {
-                                    eventmarker.m_label.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                                    if (eventmarker.m_label.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                                    eventmarker.m_label.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                                    if (eventmarker.m_label.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                                     {
-                                        if (!eventmarker.m_label.m_bAllowUserInteraction)
+                                        if (!eventmarker.m_label.m_bUserInteraction)
                                         {
                                             SetInteractiveObjectToIdle(eventmarker.m_label);
                                         }
                                         else
                                         {
-                                            m_shortcut.Target = eventmarker.m_label;
+                                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = eventmarker.m_label;
                                             bShortCutUsed = true;
                                         }
                                     }
@@ -638,17 +638,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (axis != null && axis.m_bVisible)
                     {
                         //shortcut request from tick/tick label
-                        axis.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, true, bOverGraph, false);
+                        axis.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph, false);
                         if (axis.AxisInteractionStatus != UserInteractiveObject.InteractionState.Idle)
                         {
                             bShortCutUsed = true;
-                            m_shortcut.Target = axis;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
                         }
                     }
                 }
 
                 //third level: Cursors, THESE can not prevent action on the second level, thouh they can hit earlier
-               bool bSetShortCut = m_shortcut.Target == null;
+               bool bSetShortCut = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null;
 
                 bShortCutUsed |= HandleSeriesXYDeviceButtonClicked(eventArguments, eventType, bOverGraph, ref bSetShortCut, series);
 
@@ -666,14 +666,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // dragged-cursor rules are the same as in the front pass.
                     if (oLineSeriesCursor.m_bBehind)
                     {
-                        if (oLineSeriesCursor.InteractionStatus == UserInteractiveObject.InteractionState.Drag)
+                        if (oLineSeriesCursor.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
                         {
                             oDraggedCursor = oLineSeriesCursor;
                         }
-                        oLineSeriesCursor.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                        if (oLineSeriesCursor.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        oLineSeriesCursor.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        if (oLineSeriesCursor.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_shortcut.Target = oLineSeriesCursor;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = oLineSeriesCursor;
                             if (oDraggedCursor == null)
                             {
                                 oDraggedCursor = oLineSeriesCursor;
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                 }
 
-                if (oDraggedCursor != null && oDraggedCursor != m_shortcut.Target)
+                if (oDraggedCursor != null && oDraggedCursor != m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
                 {
                     //draw below the cursor being positioned by user
                     m_oDraggedLineSeriesCursor = oDraggedCursor;
@@ -696,19 +696,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 // The count is read again because handlers run since the first read may have
                 // changed the annotation list.
-                numAnnotations = m_Chart.m_listAnnotations2D.Count;
+                numAnnotations = m_Chart.m_listDrawedAnnotations.Count;
 
                 for (int i = numAnnotations - 1; i >= 0; i--)
                 {
-                    AnnotationXY annotation = m_Chart.m_listAnnotations2D[i];
+                    AnnotationXY annotation = m_Chart.m_listDrawedAnnotations[i];
                     // These are annotations with both behind flags set, so they get the event only
                     // after everything else has passed on it.
                     if (annotation.m_bVisible && annotation.m_bBehind && annotation.m_bRenderBehindAxes)
                     {
-                        annotation.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, false, bOverGraph, false);
-                        if (annotation.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        annotation.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_shortcut.Target = annotation;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = annotation;
                             if (annotation.m_bIsDraggedFromUserMove)
                             {
                                 bool bDiisFoo = false;
@@ -765,8 +765,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             for (int i = 0; i < series.Count; i++)
             {
                 SeriesBaseXY sbxy = series[i];
-                sbxy.HandleEvent(eventArguments, eventType, TranslationState.TranslatedEvents, true, bOverGraph, false);
-                if (sbxy.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                sbxy.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph, false);
+                if (sbxy.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     bfoo = true;
                     if (oBand == null && sbxy is ElvaRo.WinForms.Charting.SeriesXY.Band && (sbxy as ElvaRo.WinForms.Charting.SeriesXY.Band).HasInteractionPriority)
@@ -781,7 +781,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         normal = sbxy;
                     }
-                    else if (sbxy.InteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                    else if (sbxy.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         sbxyRetarded.Add(sbxy);
                     }
@@ -794,15 +794,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // and the Band is idled instead.
                 if (bSetShorCut)
                 {
-                    m_shortcut.Target = oBand;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = oBand;
                     bSetShorCut = false;
                 }
-                else if (m_shortcut.Target != oBand)
+                else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != oBand)
                 {
-                    if (m_shortcut.Target is SeriesBaseXY)
+                    if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY)
                     {
-                        SetInteractiveObjectToIdle(m_shortcut.Target as SeriesBaseXY);
-                        m_shortcut.Target = oBand;
+                        SetInteractiveObjectToIdle(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY);
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = oBand;
                     }
                     else
                     {
@@ -822,38 +822,38 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 if (bSetShorCut)
                 {
-                    m_shortcut.Target = normal;
+                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = normal;
                     bSetShorCut = false;
                 }
-                else if (m_shortcut.Target != normal)
+                else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != normal)
                 {
-                    if (m_shortcut.Target is SeriesBaseXY)
+                    if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY)
                     {
-                        SetInteractiveObjectToIdle(m_shortcut.Target as SeriesBaseXY);
-                        m_shortcut.Target = normal;
+                        SetInteractiveObjectToIdle(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY);
+                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = normal;
                     }
-                    else if (m_shortcut.Target is UserInteractiveObject)
+                    else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
                     {
                         // A non-series holder is handled by its status. An Idle holder yields to
                         // the series, and on ButtonUp the dragged-cursor record is also cleared. A
                         // holder that is dragging keeps the target only if it allows interaction;
                         // otherwise it is idled and the series takes over. Any other status keeps
                         // the holder and idles the series.
-                        UserInteractiveObject gggggg = m_shortcut.Target as UserInteractiveObject;
-                        if (gggggg.InteractionStatus == UserInteractiveObject.InteractionState.Idle)
+                        UserInteractiveObject gggggg = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
+                        if (gggggg.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                         {
                             if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                             {
                                 m_oDraggedLineSeriesCursor = null;
                             }
-                            m_shortcut.Target = normal;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = normal;
                         }
-                        else if (gggggg.InteractionStatus == UserInteractiveObject.InteractionState.Drag)
+                        else if (gggggg.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
                         {
-                            if(!gggggg.m_bAllowUserInteraction)
+                            if(!gggggg.m_bUserInteraction)
                             {
                                 SetInteractiveObjectToIdle(gggggg);
-                                m_shortcut.Target = normal;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = normal;
                             }
                             else
                             {
@@ -880,19 +880,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // No series reacted. On ButtonUp with an idle target, the dragged-cursor record is
                 // cleared. A dragging target that disallows interaction is idled. Otherwise the
                 // recorded dragged cursor is idled when it is not the target itself.
-                UserInteractiveObject aaa = m_shortcut.Target as UserInteractiveObject;
+                UserInteractiveObject aaa = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 if (aaa != null)
                 {
-                    if (aaa.InteractionStatus == UserInteractiveObject.InteractionState.Idle)
+                    if (aaa.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                     {
                         if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                         {
                             m_oDraggedLineSeriesCursor = null;
                         }
                     }
-                    else if (aaa.InteractionStatus == UserInteractiveObject.InteractionState.Drag)
+                    else if (aaa.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
                     {
-                        if(!aaa.m_bAllowUserInteraction)
+                        if(!aaa.m_bUserInteraction)
                         {
                             SetInteractiveObjectToIdle(aaa);
                         }

@@ -98,6 +98,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         [NonSerialized]
         internal int m_iLightCount;
 
+        // Camera target marker drawn by the chart while debugging the 3D camera (016 View3DBase).
+        [NonSerialized]
+        internal DrawData m_ddCamTargetPoint = null;
+
         [NonSerialized]
         internal SortedObjectsCache m_sortedObjectsCache;
 

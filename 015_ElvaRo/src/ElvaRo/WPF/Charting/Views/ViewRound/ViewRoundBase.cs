@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// wide at X offset 0, cursor X 400, factor 2. Relative = 0.5 and scaled = 400, so 400
 			// − 200 + 0 + 800/800·400/2 = 400, which keeps the cursor column fixed.
 			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.graphArea) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.graphArea) / graphSize * scaledSize / 2f;
-			this.ZoomRelative(this.mtyjr(center, false), factor);
+			this.ZoomRelative(this.CoordsToUCValue(center, false), factor);
 		}
 
 		/// <summary>
@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			RD_DX::PointFloat scaledSize=graphSize / (float)zoomScale;
 			RD_DX::PointFloat offset=relative * scaledSize;
 			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.graphArea) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.graphArea) / graphSize * scaledSize / 2f;
-			this.ZoomAbsolute(this.mtyjr(center, false), zoomScale);
+			this.ZoomAbsolute(this.CoordsToUCValue(center, false), zoomScale);
 		}
 		private void ZoomAbsolute(PointUnitCircle center, double zoomScale)
 		{
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			RD_DX::PointFloat graphSize=this.m_pfViewArea.ToRenderingType();
 			RD_DX::PointFloat rectSize=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(rect);
 			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.graphArea) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.graphArea) / graphSize * rectSize / 2f;
-			PointUnitCircle pointUnitCircle=this.mtyjr(center, false);
+			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(center, false);
 			ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this.m_Chart);
 			// The | operator is used so that both the center and the scale are applied, even when
 			// the center does not change.
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / num);
 			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-num));
 		}
-		internal void mtyjr(ref RD_DX::PointFloat coords, bool useDip=true)
+		internal void CoordsToUCValue(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			if (this.m_Chart==null)
 			{
@@ -860,9 +860,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			return new PointUnitCircle((double)screenCoords.X, (double)screenCoords.Y, (IChartNode)null);
 		}
 
-		internal PointUnitCircle mtyjr(RD_DX::PointFloat coords, bool useDip=true)
+		internal PointUnitCircle CoordsToUCValue(RD_DX::PointFloat coords, bool useDip=true)
 		{
-			this.mtyjr(ref coords, useDip);
+			this.CoordsToUCValue(ref coords, useDip);
 			return new PointUnitCircle((double)coords.X, (double)coords.Y, (IChartNode)null);
 		}
 
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.rbjak : (double)1) + (double)center.Y);
 		}
 
-		internal void mtyjs(ref RD_DX::PointFloat coords, bool useDip=true)
+		internal void UCValueToCoord(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
@@ -893,9 +893,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			return ucValue;
 		}
 
-		internal RD_DX::PointFloat mtyjs(RD_DX::PointFloat coords, bool useDip=true)
+		internal RD_DX::PointFloat UCValueToCoord(RD_DX::PointFloat coords, bool useDip=true)
 		{
-			this.mtyjs(ref coords, useDip);
+			this.UCValueToCoord(ref coords, useDip);
 			return coords;
 		}
 

@@ -1690,8 +1690,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			int iPointsPrevLastSampleIndex = plsBase.m_iPointsPreviousUpdateLastSampleIndex;
 			if (freeformSeries != null)
 			{
-				iFreeformUpdateIndex0 = freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0;
-				freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0 = 0;
+				iFreeformUpdateIndex0 = freeformSeries.m_iLineStartIndexMain;
+				freeformSeries.m_iLineStartIndexMain = 0;
 			}
 			if (pointLineSeries != null)
 			{
@@ -1742,7 +1742,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			#region restore the incremental update state
 			if (freeformSeries != null)
 			{
-				freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0 = iFreeformUpdateIndex0;
+				freeformSeries.m_iLineStartIndexMain = iFreeformUpdateIndex0;
 			}
 			if (pointLineSeries != null)
 			{

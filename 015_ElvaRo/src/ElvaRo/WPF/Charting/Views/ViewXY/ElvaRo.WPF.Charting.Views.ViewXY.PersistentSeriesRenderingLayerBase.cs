@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                m_Chart.rbjis();
+                m_Chart.UpdateChartNow();
             }
         }
 
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // Changing this only asks for a redraw; it sends no change notification.
                 if (rbltd != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(rbltd.m_Chart, false))
                 {
-                    rbltd.m_Chart.rbjis();
+                    rbltd.m_Chart.UpdateChartNow();
                 }
             }
         }

@@ -836,8 +836,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_chart.mtuui : (double)1) - (double)center.X) / num);
-			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_chart.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
+			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_chart.amxbu : (double)1) - (double)center.X) / num);
+			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) - (double)center.Y) / (double)(-num));
 		}
 		internal void CoordsToUCValue(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
@@ -847,8 +847,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * (useDip ? this.m_chart.mtuui : (double)1) - (double)center.X) / num);
-			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_chart.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
+			coords.X=(float)(((double)coords.X * (useDip ? this.m_chart.amxbu : (double)1) - (double)center.X) / num);
+			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) - (double)center.Y) / (double)(-num));
 		}
 
 		public PointUnitCircle CoordsToUCValue(PointFloat screenCoords, bool useDip=true)
@@ -872,16 +872,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.m_chart.mtuui : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_chart.mtuuj : (double)1) + (double)center.Y);
+			coords.X=(float)((double)coords.X * num / (useDip ? this.m_chart.amxbu : (double)1) + (double)center.X);
+			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) + (double)center.Y);
 		}
 
 		internal void UCValueToCoord(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.m_chart.mtuui : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_chart.mtuuj : (double)1) + (double)center.Y);
+			coords.X=(float)((double)coords.X * num / (useDip ? this.m_chart.amxbu : (double)1) + (double)center.X);
+			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) + (double)center.Y);
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)
