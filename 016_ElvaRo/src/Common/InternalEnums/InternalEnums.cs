@@ -50,6 +50,7 @@ namespace ElvaRo.Common.InternalEnums
         MouseEvent,         // Mouse down/move/up event
         Resize,             // Size size changed
         NeedsUpdateData,    // Data must be rebuilt
+        RenderingEngineChanged = EngineChanged,
     }
 
     /// <summary>
@@ -218,7 +219,9 @@ namespace ElvaRo.Common.InternalEnums
         /// Draw series that are on front of the data series.
         /// </summary>
         [System.ComponentModel.Description("Draw series that are on front of the data series.")]
-        OnFront
+        OnFront,
+        // The name the GDI pass uses for Behind (its Direct3D twin passes Behind at the same place).
+        OnlyBackgroundObjects = Behind
     }
 
     /// <summary>

@@ -147,6 +147,16 @@ namespace ElvaRo.WPF.BindableCharting
         internal static ColorRD CalcColor(Color color) { return color; }
 
         /// <summary>
+        /// Converts color text (e.g. "#FF00FF00" or a color name) to color.
+        /// </summary>
+        public static Color ConvertFromString(string hex)
+        {
+            // Accepts "#AARRGGBB", "#RRGGBB" and named colours. Unrecognised text throws from
+            // ColorConverter.
+            return (Color)System.Windows.Media.ColorConverter.ConvertFromString(hex);
+        }
+
+        /// <summary>
         /// Converts a rendering colour to the WPF colour.
         /// </summary>
         internal static Color CalcColor(ColorRD color) { return color; }

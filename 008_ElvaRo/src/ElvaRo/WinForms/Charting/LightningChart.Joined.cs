@@ -839,7 +839,7 @@ namespace ElvaRo.WinForms.Charting
 
                     bool bMapZoomOutForce = (map != null && map.m_mapType != AvailableMaps.None && map.m_bZoomOut);
 
-                    if ((m_viewXY.anabi == ZoomPanState2D.Panning || axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis) || bMapZoomOutForce)
+                    if ((m_viewXY.anabi == View2D.trkou.anabj || axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis) || bMapZoomOutForce)
                     {
                         // zoom or pan w/handle : apply aspect ratio to the biggest limit so that the 
                         // view always kind of stays inside the proposed range.

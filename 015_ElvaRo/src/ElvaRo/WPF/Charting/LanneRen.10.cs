@@ -138,7 +138,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			RectangleRD captionChange = RectangleRD.Empty;
 
 			// Set the caption color change to mouse over if needed.
-			if ((src.m_isVisualizedState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle)
+			if ((src.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle)
 				|| src.IsHighlighted())
 			{
 				color = legendBox.m_colorAgentOverMouse;

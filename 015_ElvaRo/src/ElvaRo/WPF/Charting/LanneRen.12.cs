@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Charting {
                 // draw points of the series
                 if (series.m_bPointsVisible && series.m_pointStyle != null) {
                     // if the used effect is PointSprites the shader constants needs to set first.
-                    bool isPointSprite = m_rd.GetDirectX() == (int)global::tavum.PointSprites;
+                    bool isPointSprite = m_rd.GetDirectX() == 9;
                     // The effect is built with the same shaderVariant and light counts that rbjrn
                     // uses, so these arguments must stay in step.
                     if (isPointSprite && !m_rd.CurrentEffectLoaded()) {
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.Charting {
             if (count > 0) {
                 global::ElvaRo.WPF.BindableCharting.RDLight3DList lights = CreateLightList(m_view3D);
                 // enable render effect
-                bool isplotareaeffectenabled = m_rd.GetDirectX() == (int)global::tavum.PointSprites;
+                bool isplotareaeffectenabled = m_rd.GetDirectX() == 9;
                 if (isplotareaeffectenabled) {
                     m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, m_iEnabledDirectionalLightCount, m_iEnabledPointLightCount, 0 }));
                     if (m_rd.CurrentEffectLoaded()) {

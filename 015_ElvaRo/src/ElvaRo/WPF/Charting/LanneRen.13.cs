@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmir, RectangleRD.Empty, true));
                     }
-                    foreach (ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar lineSeries in this.m_viewPolar.m_listPolarLineSeries.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
+                    foreach (ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar lineSeries in this.m_viewPolar.m_listPolarLineSeries.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxOrderIndex))
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(lineSeries.m_title.m_strTitleText, RectangleRD.Empty, false));
                         entryObjects.Add(lineSeries);

@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
 
                         // Each line steps down one height of the first line, so lines with other
                         // heights still use that same spacing.
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, colTi, TextAnchor.Near, TextAnchor.Near, 0, ref texts[texts.Count - 1].Bounds));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, colTi, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].Bounds));
                         iTitleHeight += iCharHgt;
                         // Width is measured on the clipped string, so the stored rectangle matches
                         // what is drawn.
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting
                     texts.Add(new LegendText(sl, RectangleRD.Empty, false));
                     // texts[i] is indexed from the list start, so it matches only while texts was
                     // empty on entry; the horizontal branch uses the last element instead.
-                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X - iCharHgt / 2, y + titleOffset.Y), font, colTi, TextAnchor.Near, TextAnchor.Far, 90, ref texts[i].Bounds));
+                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X - iCharHgt / 2, y + titleOffset.Y), font, colTi, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[i].Bounds));
                     var bounds = rbjbe.Invoke(sl, font);
                     iTitleWidth += (int)bounds.Height;
                     int iTmp = (int)bounds.Width;
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         var sl = subL[i];
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, TextAnchor.Near, TextAnchor.Near, 0, ref texts[texts.Count - 1].Bounds));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].Bounds));
                         subY += lineHeight;
                     }
                 }
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting
                             ClipText(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
 
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, m_colorTitleText, TextAnchor.Near, TextAnchor.Near, 0, ref texts[texts.Count - 1].Bounds));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].Bounds));
                         // Width here comes from the fitted bounds, not a new measurement of the
                         // clipped text as in the full variant.
                         int iTmp = (int)measureBounds.Width;
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     var sl = strLInes[i];
                     texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X, y + titleOffset.Y), font, m_colorTitleText, TextAnchor.Near, TextAnchor.Far, 90, ref texts[i].Bounds));
+                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X, y + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[i].Bounds));
                     var bounds = rbjbe.Invoke(sl, font);
                     iTitleWidth += (int)bounds.Height;
                     int iTmp = (int)bounds.Width;
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         var sl = subL[i];
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, TextAnchor.Near, TextAnchor.Near, 0, ref texts[texts.Count - 1].Bounds));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].Bounds));
                         subY -= lineHeight;
                     }
                 }

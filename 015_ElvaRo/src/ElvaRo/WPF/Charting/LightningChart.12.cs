@@ -827,21 +827,21 @@ namespace ElvaRo.WPF.Charting
 		{
 			if( ( this.m_viewXY != null ) && ( this.m_viewXY.m_map != null ) && ( this.m_viewXY.m_map.m_listTileLayers != null ) && ( 0 < this.m_viewXY.m_map.m_listTileLayers.Count ) )
 			{
-				TextAddressMode originalAddressU = TextAddressMode.Wrap;
-				TextAddressMode originalAddressV = TextAddressMode.Wrap;
+				ElvaRo.RenderingDefinitions.TextureAddress originalAddressU = ElvaRo.RenderingDefinitions.TextureAddress.Wrap;
+				ElvaRo.RenderingDefinitions.TextureAddress originalAddressV = ElvaRo.RenderingDefinitions.TextureAddress.Wrap;
 				bool bSetAddressingMode = false;
 				// Sampler addressing is restored afterwards only when the renderer supports
 				// reading it back.
 				if( m_rd.SupportsCachedCustomSamplerState() )
 				{
-					originalAddressU = (TextAddressMode) m_rd.GetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressU );
-					originalAddressV = (TextAddressMode) m_rd.GetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressV );
+					originalAddressU = (ElvaRo.RenderingDefinitions.TextureAddress) m_rd.GetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressU );
+					originalAddressV = (ElvaRo.RenderingDefinitions.TextureAddress) m_rd.GetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressV );
 					bSetAddressingMode = true;
 				} 
 				// Clamp addressing keeps tile edges from sampling the opposite side of the
 				// texture.
-				m_rd.SetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, TextAddressMode.Clamp );
-				m_rd.SetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, TextAddressMode.Clamp );
+				m_rd.SetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddress.Clamp );
+				m_rd.SetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddress.Clamp );
 				m_rd.SetTextureFiltering( this.m_viewXY.m_mapTextureFiltering );
 				m_rd.PipelineSetAndAutoapplyEffect( m_rd.FetchEffect( ElvaRo.RenderingDefinitions.EffectFlags.BlurEffect, null ) );
 				m_rd.TextureBeginScene( global::tawgm.rbqwg(75216) );

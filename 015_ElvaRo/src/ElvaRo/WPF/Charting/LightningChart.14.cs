@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting
                     PointFloat[] cityPoints = new PointFloat[cityAmount];
                     for (int j = 0; j < cityAmount; j++)
                     {
-                        cityPoints[j] = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloatRD(listCities[j].Location);
+                        cityPoints[j] = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(listCities[j].Location);
                     }
                     // Drawing points are computed in the sorted order so index j matches
                     // listCities[j].

@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting
                             // no such series get no heading.
                             foreach (SeriesBaseXY series in from sxy in ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series
                                                             where sxy.m_bShowInLegendBox
-                                                            orderby sxy.m_iLegendBoxRowIndex
+                                                            orderby sxy.m_iLegendBoxOrderIndex
                                                             select sxy)
                             {
                                 if (series.m_iLegendBoxIndex == index && axisIndex == series.m_iAssignYAxisIndex)
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             foreach (SeriesBaseXY series in from sxy in this.m_viewXY.GetSeriesOfAxisY(axisY)
                                                             where sxy.m_bShowInLegendBox && sxy.m_iLegendBoxIndex == index
-                                                            orderby sxy.m_iLegendBoxRowIndex
+                                                            orderby sxy.m_iLegendBoxOrderIndex
                                                             select sxy)
                             {
                                 // A series is listed only when rbrjy returns true, and its title
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting
                     // In this branch the series list is not filtered by the show-in-legend flag or
                     // the box index. Only the ordering and rbrjy decide what is listed.
                     foreach (SeriesBaseXY series in from sxy in ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series
-                                                    orderby sxy.m_iLegendBoxRowIndex
+                                                    orderby sxy.m_iLegendBoxOrderIndex
                                                     select sxy)
                     {
                         if (series.GetXAxisUnitScaleExtension(out text))

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting
                        foreach(var series in
                            m_view3D.m_listPointLineSeries3D
                            .Where(x => x.m_bVisible)
-                           .OrderBy(x => x.m_iLegendBoxPosition))
+                           .OrderBy(x => x.m_iLegendBoxOrderIndex))
                        {
                           legend3DArea.Add(new LegendItemInfo3D(series.m_title.m_strTitleText,
                              RectangleRD.Empty, false));
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
                     foreach(var series in
                           all3DSeries
                            .Where(x => x.m_bVisible)
-                           .OrderBy(x => x.m_iLegendBoxPosition))
+                           .OrderBy(x => x.m_iLegendBoxOrderIndex))
                     {
                        // In position categorization, all visible series are merged into one list
                        // ordered only by m_iLegendBoxPosition, and no category titles are added.

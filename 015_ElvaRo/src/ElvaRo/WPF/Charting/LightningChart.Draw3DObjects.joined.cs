@@ -379,13 +379,13 @@ namespace ElvaRo.WPF.Charting
 			float dist1 = 0;
 			float dist2 = 0;
 
-			float xw1 = polygon1.m_axisXUsed.ValueToCoordW(polygon1.m_shiftBoxToLocalForAxis.X, m_view3D.m_dimensions.m_dWidth);
-			float yw1 = polygon1.m_axisYUsed.ValueToCoordW(polygon1.m_shiftBoxToLocalForAxis.Y, m_view3D.m_dimensions.m_dHeight);
-			float zw1 = polygon1.m_axisZUsed.ValueToCoordW(polygon1.m_shiftBoxToLocalForAxis.Z, m_view3D.m_dimensions.m_dDepth);
+			float xw1 = polygon1.m_axisXUsed.ValueToCoordinate(polygon1.m_shiftBoxToLocalForAxis.X, m_view3D.m_dimensions.m_dWidth);
+			float yw1 = polygon1.m_axisYUsed.ValueToCoordinate(polygon1.m_shiftBoxToLocalForAxis.Y, m_view3D.m_dimensions.m_dHeight);
+			float zw1 = polygon1.m_axisZUsed.ValueToCoordinate(polygon1.m_shiftBoxToLocalForAxis.Z, m_view3D.m_dimensions.m_dDepth);
 
-			float xw2 = polygon2.m_axisXUsed.ValueToCoordW(polygon2.m_shiftBoxToLocalForAxis.X, m_view3D.m_dimensions.m_dWidth);
-			float yw2 = polygon2.m_axisYUsed.ValueToCoordW(polygon2.m_shiftBoxToLocalForAxis.Y, m_view3D.m_dimensions.m_dHeight);
-			float zw2 = polygon2.m_axisZUsed.ValueToCoordW(polygon2.m_shiftBoxToLocalForAxis.Z, m_view3D.m_dimensions.m_dDepth);
+			float xw2 = polygon2.m_axisXUsed.ValueToCoordinate(polygon2.m_shiftBoxToLocalForAxis.X, m_view3D.m_dimensions.m_dWidth);
+			float yw2 = polygon2.m_axisYUsed.ValueToCoordinate(polygon2.m_shiftBoxToLocalForAxis.Y, m_view3D.m_dimensions.m_dHeight);
+			float zw2 = polygon2.m_axisZUsed.ValueToCoordinate(polygon2.m_shiftBoxToLocalForAxis.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(xw1, yw1, zw1);
 			Vector3 vec2 = new Vector3(xw2, yw2, zw2);
@@ -408,13 +408,13 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private int CompareRectangle3DClosestDistance(Rectangle3D rect1, Rectangle3D rect2)
 		{
-			float xw1 = rect1.m_XAxis.ValueToCoordW(rect1.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float yw1 = rect1.m_YAxis.ValueToCoordW(rect1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float zw1 = rect1.m_ZAxis.ValueToCoordW(rect1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float xw1 = rect1.m_XAxis.ValueToCoordinate(rect1.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float yw1 = rect1.m_YAxis.ValueToCoordinate(rect1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float zw1 = rect1.m_ZAxis.ValueToCoordinate(rect1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
 
-			float xw2 = rect2.m_XAxis.ValueToCoordW(rect2.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float yw2 = rect2.m_YAxis.ValueToCoordW(rect2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float zw2 = rect2.m_ZAxis.ValueToCoordW(rect2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float xw2 = rect2.m_XAxis.ValueToCoordinate(rect2.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float yw2 = rect2.m_YAxis.ValueToCoordinate(rect2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float zw2 = rect2.m_ZAxis.ValueToCoordinate(rect2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(xw1, yw1, zw1);
 			Vector3 vec2 = new Vector3(xw2, yw2, zw2);

@@ -72,12 +72,12 @@ namespace ElvaRo.WPF.Charting
 			if (title.m_rectTextMeasured == RectangleRD.Empty)
 			{ title.m_rectTextMeasured = rbjbe(title.m_strTitleText, title.m_font); }
 
-			List<RenderingEngineBase.jkwrj> rtd = new List<RenderingEngineBase.jkwrj>();
+			List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> rtd = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
 			// move text onto given position
 			RenderingDefinitions.PointFloat p = new RenderingDefinitions.PointFloat(posn.X, posn.Y);
-			RenderingEngineBase.jkwrj lc = new RenderingEngineBase.jkwrj(title, title, title.m_strTitleText, p, 
-				title.m_font, title.m_color, LabelAlignment.Center, LabelAlignment.Center, title.m_dAngle, ref title.m_rectTextMeasured);
+			ElvaRo.RenderingDefinitions.BatchTextDrawItem lc = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, p, 
+				title.m_font, title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle, ref title.m_rectTextMeasured);
 
 			if (title == rbiwc.mibMouseOn.Item && title.m_mouseHighlight != Highlight.None)
 			{
@@ -752,11 +752,11 @@ namespace ElvaRo.WPF.Charting
 
 
 			// Render chart at current ViewPort (on its rectangle)
-			rbjqo(rectCurrent);
+			DrawAnnotations3D(rectCurrent);
 			m_rd.InitializeXYDraw();
 
 
-			rbjsg(pointLcOffset);
+			RenderPie3DLegendBox(pointLcOffset);
 
 			m_viewPie3D.OnMarginsChanged();
 

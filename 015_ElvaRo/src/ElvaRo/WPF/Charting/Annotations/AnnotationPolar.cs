@@ -167,11 +167,11 @@ namespace ElvaRo.WPF.Charting.Annotations
                 float cx, cy;
 
                 double cX, cY;
-                m_axis.GetRenderingCenterCoords(out cX, out cY);
+                m_axis.GetRenderedRadiusInnerInterval(out cX, out cY);
 
                 // The axis converts the target's angle and amplitude to screen pixels around its
                 // rendering center.
-                m_axis.PolarToCartesian(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, cX, cY, out cx, out cy);
+                m_axis.FromPolarCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, cX, cY, out cx, out cy, false);
 
                 vTargetCenterScreenCoord.X = cx;
                 vTargetCenterScreenCoord.Y = cy;
@@ -195,9 +195,9 @@ namespace ElvaRo.WPF.Charting.Annotations
                 float cx, cy;
 
                 double cX, cY;
-                m_axis.GetRenderingCenterCoords(out cX, out cY);
+                m_axis.GetRenderedRadiusInnerInterval(out cX, out cY);
 
-                m_axis.PolarToCartesian(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, cX, cY, out cx, out cy);
+                m_axis.FromPolarCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, cX, cY, out cx, out cy, false);
 
                 vLocationCenterScreenCoord.X = cx;
                 vLocationCenterScreenCoord.Y = cy;

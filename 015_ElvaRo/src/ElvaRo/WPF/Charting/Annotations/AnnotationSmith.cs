@@ -75,9 +75,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             bool flag = base.SetNewParent(owner);
             // The axis is taken from the Smith view only when none was given to the constructor,
             // so an explicit axis wins.
-            if ((this.m_axisScreenCoordSys == null) && ChartExtensions.IsAlive(this.m_views, false))
+            if ((this.m_axisScreenCoordSys == null) && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false))
             {
-                this.m_axisScreenCoordSys = this.m_views.m_viewSmith.Axis;
+                this.m_axisScreenCoordSys = this.m_Chart.m_viewSmith.Axis;
             }
             // Non-short-circuit OR so the target point is always re-owned even when the base call
             // already reported a change.
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // size.
             if (this.m_sizing == AnnotationRoundSizing.Automatic)
             {
-                SizeFloat size = this.GetRenderSize(-1.0, -1.0, 0);
+                SizeFloat size = this.GetSizeInScreenCoordinates(-1.0, -1.0, 0);
                 this.m_sizeScreenCoords.m_dWidth = size.Width;
                 this.m_sizeScreenCoords.m_dHeight = size.Height;
                 this.m_sizing = AnnotationRoundSizing.ScreenCoordinates;

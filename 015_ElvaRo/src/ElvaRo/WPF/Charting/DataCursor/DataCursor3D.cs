@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			this.UpdateLabelIndicators(engine, bestMatch, closest, this.rbpjl.rblck);
 
-			this.rbpjk();
+			this.ClearCustomResults();
 
 			if (this.rbpjl.rblck != null)
 			{

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 	public class DataCursorPolar : DataCursor
     {
 		[NonSerialized]
-		internal tawee m_DrawData;
+		internal DataCursorItemsPolar m_DrawData;
 
 		internal bool m_bShowPolarAxisIndicator;
 
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
         private void Initialize()
         {
-			m_DrawData = new tawee();
+			m_DrawData = new DataCursorItemsPolar();
 			m_bShowPolarAxisIndicator = true;
 			m_Configure = new ConfigurePolar(this);
             // The result table starts hidden. The polar axis indicator starts shown.
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 if (m_DrawData != null)
                 {
-                    m_DrawData.rbgkz();
+                    m_DrawData.Dispose();
                 }
                 if (m_Configure != null)
                 {
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             // When the indicator is off or there is no hit, the cached shapes are released and
             // nulled. rbngi then has nothing stale to draw.
-            if (!m_bShowPolarAxisIndicator || m_DrawData.rblck == null || m_Configure == null)
+            if (!m_bShowPolarAxisIndicator || m_DrawData.ClosestItem == null || m_Configure == null)
             {
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angleLabelArrow);
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_indicatorShape);
@@ -231,8 +231,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 m_angleLine = null;
                 return;
             }
-            SeriesBasePolar seriesBasePolar = m_DrawData.rblck as SeriesBasePolar;
-            IntensityGridSeriesPolar intensityGridSeriesPolar = m_DrawData.rblck as IntensityGridSeriesPolar;
+            SeriesBasePolar seriesBasePolar = m_DrawData.ClosestItem as SeriesBasePolar;
+            IntensityGridSeriesPolar intensityGridSeriesPolar = m_DrawData.ClosestItem as IntensityGridSeriesPolar;
             AxisPolar axis = null;
             if (seriesBasePolar != null)
             {
@@ -243,18 +243,18 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 switch (seriesBasePolar.m_ColorStyle)
                 {
                     case PolarColorStyle.PalettedByAmplitude:
-                        seriesBasePolar.ValueRangePalette.GetColorByValue(m_DrawData.rblcz.Y, out System.Windows.Media.Color amplitudeColor);
+                        seriesBasePolar.ValueRangePalette.GetColorByValue(m_DrawData.ClosestDataPoint.Y, out System.Windows.Media.Color amplitudeColor);
                         m_seriesColor = (ColorRD)amplitudeColor;
                         break;
                     case PolarColorStyle.LineStyle:
                         m_seriesColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(seriesBasePolar.LineStyle.Color);
                         break;
                     case PolarColorStyle.PalettedByAngle:
-                        seriesBasePolar.ValueRangePalette.GetColorByValue(m_DrawData.rblcz.X, out System.Windows.Media.Color angleColor);
+                        seriesBasePolar.ValueRangePalette.GetColorByValue(m_DrawData.ClosestDataPoint.X, out System.Windows.Media.Color angleColor);
                         m_seriesColor = (ColorRD)angleColor;
                         break;
                     case PolarColorStyle.PalettedByValue:
-                        seriesBasePolar.ValueRangePalette.GetColorByValue(m_DrawData.rblcz.Z, out System.Windows.Media.Color valueColor);
+                        seriesBasePolar.ValueRangePalette.GetColorByValue(m_DrawData.ClosestDataPoint.Z, out System.Windows.Media.Color valueColor);
                         m_seriesColor = (ColorRD)valueColor;
                         break;
                 }
@@ -262,13 +262,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
             else if (intensityGridSeriesPolar != null)
             {
                 axis = intensityGridSeriesPolar.m_axis;
-                intensityGridSeriesPolar.m_palette.GetColorByValue(m_DrawData.rblcz.Z, out System.Windows.Media.Color gridColor);
+                intensityGridSeriesPolar.m_palette.GetColorByValue(m_DrawData.ClosestDataPoint.Z, out System.Windows.Media.Color gridColor);
                 m_seriesColor = (ColorRD)gridColor;
             }
 
             double halfSize = axis.m_dGridDiameterMax / 2.0;
-            double angle = m_DrawData.rblcz.X;
-            double amplitude = m_DrawData.rblcz.Y;
+            double angle = m_DrawData.ClosestDataPoint.X;
+            double amplitude = m_DrawData.ClosestDataPoint.Y;
 
             string angleText = angle.ToString(tawgm.rbqwg(56041));
             RectangleRD angleTextBounds = m_Chart.rbjbe.Invoke(angleText, CreateLabelFont());
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             if (m_DrawData == null)
             {
-                m_DrawData = new tawee();
+                m_DrawData = new DataCursorItemsPolar();
             }
 
 			IList<IDataCursor<PointDouble3D>> trackedItems = new List<IDataCursor<PointDouble3D>>();
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // The owner of the previous result is cleared first. If nothing is found this pass,
             // UpdatePolarAxisIndicator then sees no owner and releases its shapes instead of
             // drawing stale ones.
-            m_DrawData.rblck = null;
+            m_DrawData.ClosestItem = null;
             PointDouble3D closestValue = new(double.NaN, double.NaN, double.NaN);
             List<IDataCursor<PointDouble3D>> closestItems = new();
             closestItems.Clear();
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                     }
                 }
 
-                distance = MathRoutines.rbleh(itemPosition, mousePosition);
+                distance = MathRoutines.RelativeDistanceOfPoints(itemPosition, mousePosition);
                 // Ties are accepted only when the data points also coincide. Then several series
                 // sharing one point all get a row in the result table.
                 if (distance <= closestDistance)
@@ -423,15 +423,15 @@ namespace ElvaRo.WPF.Charting.DataCursor
                             closestItems.Add(item);
                             closestDistance = distance;
                             closestPosition = itemPosition;
-                            m_DrawData.rblcz.X = closestDataPoint.X;
-                            m_DrawData.rblcz.Y = closestDataPoint.Y;
+                            m_DrawData.ClosestDataPoint.X = closestDataPoint.X;
+                            m_DrawData.ClosestDataPoint.Y = closestDataPoint.Y;
                             if (!float.IsNaN(pointValue))
                             {
-                                m_DrawData.rblcz.Z = pointValue;
+                                m_DrawData.ClosestDataPoint.Z = pointValue;
                             }
 
-                            m_DrawData.rblcz.Tag = closestDataPoint.Tag;
-                            m_DrawData.rblck = (ChartNode)item;
+                            m_DrawData.ClosestDataPoint.Tag = closestDataPoint.Tag;
+                            m_DrawData.ClosestItem = (ChartNode)item;
                         }
                         else
                         {
@@ -458,15 +458,15 @@ namespace ElvaRo.WPF.Charting.DataCursor
                                 closestItems.Add(item);
                                 closestDistance = distance;
                                 closestPosition = itemPosition;
-                                m_DrawData.rblcz.X = closestDataPoint.X;
-                                m_DrawData.rblcz.Y = closestDataPoint.Y;
+                                m_DrawData.ClosestDataPoint.X = closestDataPoint.X;
+                                m_DrawData.ClosestDataPoint.Y = closestDataPoint.Y;
                                 if (!float.IsNaN(pointValue))
                                 {
-                                    m_DrawData.rblcz.Z = pointValue;
+                                    m_DrawData.ClosestDataPoint.Z = pointValue;
                                 }
 
-                                m_DrawData.rblcz.Tag = closestDataPoint.Tag;
-                                m_DrawData.rblck = (ChartNode)item;
+                                m_DrawData.ClosestDataPoint.Tag = closestDataPoint.Tag;
+                                m_DrawData.ClosestItem = (ChartNode)item;
                             }
                         }
                     }
@@ -479,22 +479,22 @@ namespace ElvaRo.WPF.Charting.DataCursor
                         closestDistance = distance;
                         closestValue = closestDataPoint;
                         closestItems.Add(item);
-                        m_DrawData.rblcz.X = closestValue.X;
-                        m_DrawData.rblcz.Y = closestValue.Y;
+                        m_DrawData.ClosestDataPoint.X = closestValue.X;
+                        m_DrawData.ClosestDataPoint.Y = closestValue.Y;
                         // Z is left unchanged when no point value was found, so it can keep a
                         // value from an earlier match.
                         if (!float.IsNaN(pointValue))
                         {
-                            m_DrawData.rblcz.Z = pointValue;
+                            m_DrawData.ClosestDataPoint.Z = pointValue;
                         }
 
-                        m_DrawData.rblcz.Tag = closestDataPoint.Tag;
-                        m_DrawData.rblck = (ChartNode)item;
+                        m_DrawData.ClosestDataPoint.Tag = closestDataPoint.Tag;
+                        m_DrawData.ClosestItem = (ChartNode)item;
                     }
                 }
             }
 
-            rbpjk();
+            ClearCustomResults();
 
             foreach (IDataCursor<PointDouble3D> closestItem in closestItems)
             {
@@ -545,17 +545,17 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			if (visible)
 			{
 				values.Clear();
-				values.Add(m_DrawData.rblcz.X.ToString());
+				values.Add(m_DrawData.ClosestDataPoint.X.ToString());
 				AddResult(series, title, "X: ", values);
 				values.Clear();
-				values.Add(m_DrawData.rblcz.Y.ToString());
+				values.Add(m_DrawData.ClosestDataPoint.Y.ToString());
 				AddResult(series, title, "Y: ", values);
 				// Only intensity grid series get a Z row, because their Z is a data value rather
 				// than a point index.
 				if (series is IntensityGridSeriesPolar)
 				{
 					values.Clear();
-					values.Add(m_DrawData.rblcz.Z.ToString());
+					values.Add(m_DrawData.ClosestDataPoint.Z.ToString());
 					AddResult(series, title, "Z: ", values);
 				}
 			}
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             // Nothing beyond the base drawing is done without a hit. The label fields would
             // otherwise hold values from an earlier hit.
-            if (!m_bShowPolarAxisIndicator || m_DrawData.rblck == null)
+            if (!m_bShowPolarAxisIndicator || m_DrawData.ClosestItem == null)
                 return;
 
 			ColorRD angleLabelBackground;
@@ -777,10 +777,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// <returns>Tag as Object, for arbitrary use.</returns>
 		public PointDouble3D GetAngleAndAmplitude()
         {
-            return new PointDouble3D(m_DrawData.rblcz.X, 
-                m_DrawData.rblcz.Y, 
-                m_DrawData.rblcz.Z, 
-                m_DrawData.rblcz.Tag);
+            return new PointDouble3D(m_DrawData.ClosestDataPoint.X, 
+                m_DrawData.ClosestDataPoint.Y, 
+                m_DrawData.ClosestDataPoint.Z, 
+                m_DrawData.ClosestDataPoint.Tag);
         }
 	}
 }

@@ -1079,7 +1079,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // through ScreenToUCInternal.
             m_pfPanMCenterDown = m_pfCenter;
             m_bPanStarted = false;
-            m_zoomPanState = View2D.ZoomPanState.Panning;
+            anabi = trkou.anabj;
         }
 
         internal void UpdatePan(float x, float y)
@@ -1512,7 +1512,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     m_piStart = new PointInt(coordX, coordY);
                     SetChartCursor(MouseCursors.Cross);
-                    m_zoomPanState = View2D.ZoomPanState.Zooming;
+                    anabi = trkou.anabl;
                 }
                 // Starts each new drag without a stale preview from the previous one.
                 m_zoomRect = RectangleRD.Empty;
@@ -1529,7 +1529,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     m_pfPanMCenterDown = m_pfCenter;
                 }
-                m_zoomPanState = View2D.ZoomPanState.Panning;
+                anabi = trkou.anabj;
                 return true;
             }
             return false;
@@ -1598,11 +1598,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             DeviceButtonUpCheck(View2D.ObjectType.Series, eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit);
             DeviceButtonUpCheck(View2D.ObjectType.Sectors, eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, false);
             // The state reset on release depends on which drag mode the press started.
-            if (m_zoomPanState == View2D.ZoomPanState.None)
+            if (anabi == trkou.amwmd)
             {
                 m_bPanStarted = false;
             }
-            else if (m_zoomPanState == View2D.ZoomPanState.Zooming)
+            else if (anabi == trkou.anabl)
             {
                 ZoomPanOptionsRound tmpZPO = GetZoomPanOptionsView();
                 // The zoom is applied only if some button is still mapped to Zoom. If the mapping
@@ -1617,11 +1617,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 }
                 m_zoomRect = RectangleRD.Empty;
                 m_zoomOutRect = RectangleRD.Empty;
-                m_zoomPanState = View2D.ZoomPanState.Idle;
+                anabi = trkou.amwmd;
             }
-            else if (m_zoomPanState == View2D.ZoomPanState.Panning)
+            else if (anabi == trkou.anabj)
             {
-                m_zoomPanState = View2D.ZoomPanState.Idle;
+                anabi = trkou.amwmd;
             }
             return bExit;
         }
@@ -1648,7 +1648,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         ff3 = 8.0;
                     }
                     HandleWheelZoom(p, ff3);
-                    m_zoomPanState = View2D.ZoomPanState.Idle;
+                    anabi = trkou.amwmd;
                     // Polar series cache data that depends on zoom. Each must drop that cache
                     // after any wheel zoom, because the scale changed outside SetZoom's normal
                     // redraw path.
@@ -1673,7 +1673,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         ff4 = 0.2;
                     }
                     HandleWheelZoom(p, ff4);
-                    m_zoomPanState = View2D.ZoomPanState.Idle;
+                    anabi = trkou.amwmd;
                     foreach (RoundItemBase item in m_Chart.m_viewPolar.GetAllSeries())
                     {
                         SeriesBasePolar polarSeries = item as SeriesBasePolar;
@@ -1884,7 +1884,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             UserInteractiveObject mibMouse = null;
             // Hover hit tests run only when no zoom or pan is in progress. During a drag the
             // pointer only updates the preview or the pan.
-            if (m_zoomPanState == View2D.ZoomPanState.None)
+            if (anabi == trkou.amwmd)
             {
                 if (m_interaction.ActiveObject is UserInteractiveObject)
                 {
@@ -1973,7 +1973,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     return true;
                 }
             }
-            if (m_zoomPanState == View2D.ZoomPanState.Zooming)
+            if (anabi == trkou.anabl)
             {
                 // The preview is rebuilt on every move: old primitives are freed and new ones are
                 // created from the current drag extents.
@@ -2039,7 +2039,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 ((IChartNodeInt)m_Chart).ExecPropertyChanged(this, this, 0u, "");
                 return true;
             }
-            if (m_zoomPanState == View2D.ZoomPanState.Panning)
+            if (anabi == trkou.anabj)
             {
                 // Drag offset from the press point. The new zoom center comes from the screen
                 // center captured at press time plus this offset, not from the current center.
@@ -2202,12 +2202,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         internal void UpdateCursor(UserInteractiveObject ht)
         {
             bool flg = false;
-            if (m_zoomPanState == View2D.ZoomPanState.Zooming)
+            if (anabi == trkou.anabl)
             {
                 SetChartCursor(MouseCursors.Cross);
                 flg = true;
             }
-            if (!flg && m_zoomPanState == View2D.ZoomPanState.Panning && m_bPanStarted)
+            if (!flg && anabi == trkou.anabj && m_bPanStarted)
             {
                 SetChartCursor(MouseCursors.Pan);
                 flg = true;

@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             // This also reports true during an ongoing zoom drag, even after the keys are
             // released.
-            return (zoomIntent || m_eMouseManipulationState == MouseManipulationState.Zooming);
+            return (zoomIntent || anabi == trkou.anabl);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 this.SetChartCursor(MouseCursors.PanY);
             }
 
-            return (m_eMouseManipulationState == MouseManipulationState.Panning);
+            return (anabi == trkou.anabj);
         }
         #region Mouse Policy
 
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // Their result is ignored, so they never stop dispatch or take the shortcut. The pass
             // is skipped entirely while zooming.
             int numAnnotations = m_Chart.m_listDrawedAnnotations.Count;
-            if (m_eMouseManipulationState != MouseManipulationState.Zooming && 0 < numAnnotations)
+            if (anabi != trkou.anabl && 0 < numAnnotations)
             {
                 for (int i = numAnnotations - 1; 0 <= i; i--)
                 {
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // User interaction is switched on only for the duration of this call. Afterwards the
             // drag flag and move operation are reset, so the annotation under the mouse never
             // stays in a drag between events. This annotation does not become the shortcut target.
-            if (m_eMouseManipulationState != MouseManipulationState.Zooming && m_Chart.m_oMouseOverAnnotation != null)
+            if (anabi != trkou.anabl && m_Chart.m_oMouseOverAnnotation != null)
             {
                 AnnotationXY oAnn = m_Chart.m_oMouseOverAnnotation;
                 oAnn.m_bUserInteraction = true;

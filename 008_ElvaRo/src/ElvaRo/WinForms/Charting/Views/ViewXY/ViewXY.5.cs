@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #region first annotations
             // Annotations are skipped entirely while a zoom is in progress. This pass takes only
             // those drawn neither behind nor behind the axes.
-            if (m_zoomPanMode != View2D.ZoomPanMode.Zooming && numAnnotations > 0)
+            if (anabi != trkou.anabl && numAnnotations > 0)
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region ann over series
-            if (m_zoomPanMode != View2D.ZoomPanMode.Zooming && numAnnotations > 0)
+            if (anabi != trkou.anabl && numAnnotations > 0)
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region annotations under series
-            if (m_zoomPanMode != View2D.ZoomPanMode.Zooming && numAnnotations > 0)
+            if (anabi != trkou.anabl && numAnnotations > 0)
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
@@ -537,7 +537,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                     if (bZoomX || bZoomY)
                     {
-                        m_zoomPanMode = View2D.ZoomPanMode.Zooming;
+                        anabi = trkou.anabl;
                         // From here until release, annotations are no longer offered the press,
                         // because every annotation pass checks for Zooming.
                         OnDeviceZoomChange(m_pnMouseDownCoord, bLeftMB ? m_zoomPanOptions.m_dZoomFactor : 1d / m_zoomPanOptions.m_dZoomFactor,
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (bSetCrossAndenableZoom)
                     {
                         SetChartCursor(MouseCursors.Cross);
-                        m_zoomPanMode = View2D.ZoomPanMode.Zooming;
+                        anabi = trkou.anabl;
                     }
                     m_rctZoomRectangle = RD.RectangleRD.Empty;
                     m_rctCanvasSelectRect = RD.RectangleRD.Empty;
@@ -615,7 +615,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // zoomStart false stores the drag start position rather than the zoom start
                     // position.
                     SetPanStartCoordinates(x, y, false);
-                    m_zoomPanMode = View2D.ZoomPanMode.Panning;
+                    anabi = trkou.anabj;
 
                     if (m_map != null)
                     {

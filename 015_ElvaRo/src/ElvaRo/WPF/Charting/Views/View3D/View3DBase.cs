@@ -1382,7 +1382,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 DebugLog.Write(StringTable.Get(44579));
 
-                AddWarningError(
+                OnChartMessage(
                     MessageSeverity.Warning,
                     MessageType.MissingImplementation,
                     StringTable.Get(44566),
@@ -1410,7 +1410,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     ZoomToFitPerspective();
                     break;
                 default:
-                    AddWarningError(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725), null, false, null, null);
+                    OnChartMessage(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725), null, false, null, null);
                     DebugLog.Write(StringTable.Get(44725));
                     break;
             }
@@ -1458,7 +1458,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             float[] fResult;
             if (!TryCalcHitDistances(directions, out fResult))
             {
-                AddWarningError(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572), null, false, null, null);
+                OnChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572), null, false, null, null);
                 return;
             }
 
@@ -1549,7 +1549,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             float[] result;
             if (!TryCalcHitDistances(new Vector3[] { vNormalLeft, vNormalTop, vNormalRight, vNormalBottom }, out result))
             {
-                AddWarningError(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53417), null, false, null, null);
+                OnChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53417), null, false, null, null);
                 return;
             }
 

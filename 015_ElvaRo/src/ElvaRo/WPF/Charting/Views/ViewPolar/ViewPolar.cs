@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 // same wheel direction turn a reversed axis the other way. Example: wheel up on a
                 // reversed axis gives true ^ true = false, so -1 degree.
                 axis.m_dAngleOriginUI += bUp ^ axis.m_bReversed ? 1 : -1;
-                axis.m_dAngleOrigin = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
+                axis.mangleOriginRad = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
                 axis.ResetLabelsColorIndices();
                 axis.m_bStyleDepedentParamsValidated = true;
 
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           foreach (AxisPolar axis in m_listAxesPolar)
           {
             axis.m_dAngleOriginUI += bUp ^ axis.m_bReversed ? 1 : -1;
-            axis.m_dAngleOrigin = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
+            axis.mangleOriginRad = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
             axis.ResetLabelsColorIndices();
             axis.m_bStyleDepedentParamsValidated = true;
           }
@@ -1345,7 +1345,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         if (m_Chart != null)
           m_Chart.ValidateMousedObjects();
 
-        HandleViewDataChanged(this, this, 0, "");
+        OnPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -1373,7 +1373,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         // Placements change as soon as auto placement is switched. When it is turned off, every
         // axis goes back to placement 0.
         this.UpdateAxesPlacements();
-        HandleViewDataChanged(this, this, 1024, null);
+        OnPropertyChanged(this, this, 1024, null);
       }
     }
 
@@ -1388,7 +1388,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       set 
       {
         HandleDataCursor(value);
-        HandleViewDataChanged(this, this, 0, "");
+        OnPropertyChanged(this, this, 0, "");
       }
     }
 
