@@ -32,5 +32,7 @@ namespace ElvaRo.WPF.BindableCharting
 		/// its Direct3D twin in LanneRen.21 tests None at the same place (same value as None). </summary>
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
 		Jump = None,
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		Empty = None,
 	}
 }

@@ -1,3 +1,4 @@
+using ScaleBreakStyle = ElvaRo.WPF.BindableCharting.AxisRangeGapStyle;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

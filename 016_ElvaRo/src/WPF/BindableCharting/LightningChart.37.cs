@@ -1,3 +1,4 @@
+using ScaleBreakStyle = ElvaRo.WPF.BindableCharting.AxisRangeGapStyle;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -267,7 +268,7 @@ namespace ElvaRo.WPF.BindableCharting
             // Labels are drawn at 90 % of the font size. The same factor is used for the title and
             // units below, so measurements and drawing agree.
             RenderingDefinitions.SharedFont font = new RenderingDefinitions.SharedFont(axisX.m_labelsFont, (0.9f * axisX.m_labelsFont.Size));
-            ChartTools.ColorRD colorLabels = axisX.m_labelsFontColor;
+            RenderingDefinitions.ColorRD colorLabels = axisX.m_labelsFontColor;
             RenderingDefinitions.RectangleRD rectUnknownDim = RenderingDefinitions.RectangleRD.Empty;
 
             int iLenOfLastLabelInChars = 0;
@@ -285,7 +286,7 @@ namespace ElvaRo.WPF.BindableCharting
             // also returns the character and pixel length of a sample label, used to estimate each
             // label's width without measuring it.
             int xLabelSkipFrac = CalculateXAxisLabelDrawProperties(axisX, xAxisMin, xAxisMax, labelValueFormat, timeFormat, tickMajor, numMajorTicks,
-                        font, m_measureString, out iLenOfLastLabelInChars, out iLenOfLastLabelInPixels);
+                        font, m_measureString, ref iLenOfLastLabelInChars, ref iLenOfLastLabelInPixels);
 
             // The overlap bound starts half a label width before the left edge, so the first label
             // is never blocked. On a reversed axis the labels run right to left, and the bound

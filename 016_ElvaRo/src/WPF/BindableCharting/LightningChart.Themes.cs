@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.BindableCharting
             CustomPalette = new ValueRangePalette
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection
+                Steps = new PaletteStepList
                 {
                     new PaletteStep(){ Color=ChartTools.ConvertFromString("#1614cc"), MaxValue = 1 },
                     new PaletteStep(){ Color=ChartTools.ConvertFromString("#8614cc"), MaxValue = 20},
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.BindableCharting
             CustomPalette = new ValueRangePalette
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection
+                Steps = new PaletteStepList
                 {
                     new PaletteStep(){ MaxValue = 1, Color=ChartTools.ColorHSVA(165, 0.3, 0.5,0.5) },
                     new PaletteStep(){ Color=ChartTools.ColorHSVA(186, 0.4, 0.65,0.5),MaxValue = 20},
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.BindableCharting
             CustomPalette = new ValueRangePalette
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection
+                Steps = new PaletteStepList
                 {
                     new PaletteStep(){ Color=ChartTools.ConvertFromString("#6d00da"), MaxValue = 1 },
                     new PaletteStep(){ Color=ChartTools.ConvertFromString("#6d00d0"), MaxValue = 10},
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.BindableCharting
             CustomPalette = new ValueRangePalette
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection
+                Steps = new PaletteStepList
                 {
                   new PaletteStep(){ Color=ChartTools.ConvertFromString("#6d00b6"), MaxValue = 1 },
                     new PaletteStep(){ Color=ChartTools.ConvertFromString("#6d00b0"), MaxValue = 20},
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.BindableCharting
             CustomPalette = new ValueRangePalette
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection
+                Steps = new PaletteStepList
                 {
                     new PaletteStep(){ Color = ChartTools.ConvertFromString("#9d0092"), MaxValue = 1 },
                     new PaletteStep(){ Color=ChartTools.ConvertFromString("#9d0090"),MaxValue = 10},
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.BindableCharting
             CustomPalette = new ValueRangePalette
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection
+                Steps = new PaletteStepList
                 {
                   new PaletteStep(){ Color=ChartTools.ConvertFromString("#b0003a"), MaxValue = 1 },
                     new PaletteStep(){ Color=ChartTools.ConvertFromString("#b00040"), MaxValue = 20},
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.BindableCharting
             CustomPalette = new ValueRangePalette
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection
+                Steps = new PaletteStepList
                 {
                     new PaletteStep
                     {

@@ -22,6 +22,11 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Center (no direction).")]
         Center = 1,
         [Description("Down.")]
-        Down = 2
+        Down = 2,
+        /// <summary> The names that the mini scale's draw code tests where the X bar lies along the bottom of the Y span (same value as Up). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Top = Up,
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        N = Up
     }
 }

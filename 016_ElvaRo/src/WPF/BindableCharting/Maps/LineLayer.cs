@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			set
 			{
 				this.m_bAutoAdjustLineWidth = value;
-				this.OnPropertyChanged(this, this, 16384U, "");
+				this.ChildPropertyChanged(this, this, 16384U, "");
 			}
 		}
 
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			set
 			{
 				this.m_dLineWidthCoeff = value;
-				this.OnPropertyChanged(this, this, 16384U, "");
+				this.ChildPropertyChanged(this, this, 16384U, "");
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			set
 			{
 				this.m_lineDrawStyle = value;
-				this.OnPropertyChanged(this, this, 16384U, "");
+				this.ChildPropertyChanged(this, this, 16384U, "");
 			}
 		}
 

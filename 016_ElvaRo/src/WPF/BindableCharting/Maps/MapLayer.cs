@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             set
             {
                 m_strName = value;
-                NotifyChange( this, this, 0, "" );
+                ChildPropertyChanged( this, this, 0, "" );
             }
         }
 
@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             set
             {
                 m_bVisible = value;
-                NotifyChange( this, this, 0, "" );
+                ChildPropertyChanged( this, this, 0, "" );
             }
         }
 
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             set
             {
                 m_iPriority = value;
-                NotifyChange( this, this, 0, "" );
+                ChildPropertyChanged( this, this, 0, "" );
             }
         }
 
@@ -160,9 +160,9 @@ namespace ElvaRo.WPF.BindableCharting.Maps
         /// Re-parenting cascades to every item. The result is true if the base or any item reports
         /// a reallocation. m_map becomes null when the new owner is not a Map.
         /// </summary>
-        internal override Boolean SetNewParent( IChartNodeInt owner )
+        internal override Boolean SetSubNodeOwners( IChartNodeInt owner )
         {
-            Boolean bReallocated = base.SetNewParent( owner );
+            Boolean bReallocated = base.SetSubNodeOwners( owner );
 
             m_map = m_owner as Map;
 
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                 for( int i = 0; i < m_aMapItems.Length; i++ )
                 {
                     // Assumes that no entry of a non-null item array is null.
-                    bReallocated |= m_aMapItems[ i ].SetNewParent( this );
+                    bReallocated |= m_aMapItems[ i ].SetSubNodeOwners( this );
                 }
             }
 

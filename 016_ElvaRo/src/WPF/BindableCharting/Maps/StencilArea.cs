@@ -6,12 +6,12 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
-    using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
 	/// <summary>
 	/// Stencil area used to mask in/out areas when drawing data.
 	/// </summary>

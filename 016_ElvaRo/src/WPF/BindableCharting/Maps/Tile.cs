@@ -7,6 +7,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Maps;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 using LCIExtensions = ElvaRo.Common.InternalExtensions.InternalExtensions;
 
@@ -391,7 +392,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                     // Without licence data the method returns before any request exists, so the
                     // status stays as it was.
                     if (!m_tileLayer.HasLicenseData()) return;
-                    if (m_tileLayer.m_mapProvider == OnlineMapProvider.ProviderHERE)
+                    if (m_tileLayer.m_mapProvider == TileLayer.MapProvider.HERE)
                     {
                         // For any other provider strUri stays empty. Constructing a Uri from it
                         // then throws, and the catch below marks the tile RequestFailed.

@@ -14,6 +14,7 @@ using System.Runtime.Serialization;
 
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Maps;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
@@ -48,7 +49,15 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			/// <summary>
 			/// Satellite.
 			/// </summary>
-			Satellite
+			Satellite,
+			/// <summary>
+			/// Terrain (cached on disk as Satellite is: TileDiskCache, TileCacheWriter).
+			/// </summary>
+			Terrain,
+			/// <summary>
+			/// Background: the HERE base map (normal.day tiles, Tile.GetHereAPIURI).
+			/// </summary>
+			Background
 		}
 
 		#region TileFetchFailed event stuff

@@ -162,8 +162,8 @@ namespace ElvaRo.WPF.Charting.Axes
 
             // Measures a sample string in the label font, so its height can size the axis area
             // before any labels exist.
-            rbgwz = m_Chart.rbjbe(tawgm.rbqwg(75137), rbqch);
-            rbqdy(rbgwz.Height);
+            m_labelsTestRect = m_Chart.rbjbe(tawgm.rbqwg(75137), m_labelsFont);
+            rbqdy(m_labelsTestRect.Height);
 
             double diameter = m_dGridDiameterMax;
 
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         RectangleRD labelBounds;
 
-                        global::ElvaRo.RenderingDefinitions.SharedFont labelFont = rbqch;
+                        global::ElvaRo.RenderingDefinitions.SharedFont labelFont = m_labelsFont;
                         labelBounds = m_Chart.rbjbe(str, labelFont);
 
                         // dir is -1 unless major ticks are Near-aligned. That puts the label on
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                         // Labels take their color from the major grid, so m_majorGrid must be
                         // non-null whenever labels are visible.
-                        ColorRD labelColor = this.m_majorGrid.rbivk;
+                        ColorRD labelColor = this.m_majorGrid.m_colLabelColor;
                         var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref labelBounds);
                         m_textList.Add(axLab);
                     }
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Axes
             #region ======= distribute bounds ========
 
             ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddAxis);
-            m_ddAxis = m_Chart.m_rd.MakeLineDrawData(pointsAmplitude, true, (float)m_iAxisThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, rbqbp.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+            m_ddAxis = m_Chart.m_rd.MakeLineDrawData(pointsAmplitude, true, (float)m_iAxisThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_axisColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
 
             if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
             {

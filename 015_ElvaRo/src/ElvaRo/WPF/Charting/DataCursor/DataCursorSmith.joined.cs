@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             // Family and size come from the shared label font, while bold and italic come from
             // m_labelFont, so both fonts must be set before labels are measured.
-            return new SharedFont(m_labelFontShared.Family, m_labelFontShared.Size, m_labelFont.Bold, m_labelFont.Italic);
+            return new SharedFont(m_labelFontRD.Family, m_labelFontRD.Size, m_labelFont.Bold, m_labelFont.Italic);
         }
         public DataCursorSmith() :this(null)
         {
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // This is the right edge of the grid on the horizontal line through the center,
             // measured without any label alignment offset.
             PointFloat m_WithoutPAC = new PointFloat(axis.m_centerPoint.X + (float)axis.m_dGridDiameterMax / 2, axis.m_centerPoint.Y); //without preceding alignment correction
-            PointFloat m_PointTest = axis.ValueToCoord(new PointSmith(x, zeroZeroValue.m_Img, null), false).ToPointFloatRD();
+            PointFloat m_PointTest = axis.ValueToCoord(new PointSmith(x, zeroZeroValue.ImgValue_Internal, null), false).ToPointFloatRD();
             // r is the pixel distance from the real value's point to the right grid edge, which is
             // the diameter of the guide circle for that real value.
             double r = CalculateDistance(m_PointTest, m_WithoutPAC);
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // This finds the imaginary-axis value for a point far beyond the right grid edge: 400
             // px plus half the label width. ImgTextSize here still holds the size measured on the
             // previous update, and is zero on the first one.
-            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue((new PointFloat( axis.m_centerPoint.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_centerPoint.Y)).ToChartType(), false).m_Img,  y, null);
+            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue((new PointFloat( axis.m_centerPoint.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_centerPoint.Y)).ToChartType(), false).ImgValue_Internal,  y, null);
             pfImgTextLocation = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
             PointFloat pfImg = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
 
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
             RectangleRD measuredSizeImg = m_Chart.rbjbe(text2, GetFont());
             ImgTextSize = measuredSizeImg.Size;
-            imgTextPosPSmith.Normalize(m_Chart.ViewSmith.m_Axis.m_dRefValue);
+            imgTextPosPSmith.Normalize_Internal(m_Chart.ViewSmith.m_Axis.m_dRefValue);
             // This is the label's angle around the grid center in degrees. Y is negated because
             // screen Y grows downward, so an angle of 90 points up.
             ImgCorrected = ChartExtensions.RadToDeg(Math.Atan2(((float)(-1.0f) * (pfImgTextLocation.Y - axis.m_centerPoint.Y)), (pfImgTextLocation.X - axis.m_centerPoint.X)));
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // The out parameter replaces m_ddSmithAxisLineImg built above, so the imaginary line
             // drawn in Render is the grid arc for the normalised imaginary value. The text item,
             // angle and point outputs are not used.
-            axis.MakeGridDrawDataint(imgTextPosPSmith.m_Img, AxisSmith.AxisDirection.Img, m_Configure.m_ImgLineStyle, new SharedFont("comic saints", 12), (ColorRD)Color.FromArgb(255, 255, 255, 255), rectangleRD, maxDiameter, out m_ddSmithAxisLineImg, out batchTextDrawItem, ref rotationAngle, out PointFloat pftest);
+            axis.MakeGridDrawDataint(imgTextPosPSmith.ImgValue_Internal, AxisSmith.AxisDirection.Img, m_Configure.m_ImgLineStyle, new SharedFont("comic saints", 12), (ColorRD)Color.FromArgb(255, 255, 255, 255), rectangleRD, maxDiameter, out m_ddSmithAxisLineImg, out batchTextDrawItem, ref rotationAngle, out PointFloat pftest);
             #endregion
 
         }
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             Views.ViewSmith.PointLineSeriesSmithCollection collection = m_Chart.ViewSmith.PointLineSeries;
             // The table is cleared on every update so it only ever lists the series at the current
             // nearest point.
-            m_results.ClearData();
+            m_results.ClearResults();
             for ( int i = 0; i < collection.Count; i++)
             {
                 IDataCursor<PointDouble3D> iseries = collection[i];
