@@ -377,7 +377,7 @@ internal class tawfc : IDisposable
             // double resolution was used, the chart is also resized back to the width and height
             // saved before printing.
             this.m_chart.m_rd.rbraq(this.m_chart.rbixd, this.m_chart.rbixc, this.m_chart.rbjae);
-            this.m_chart.rbhtp(false);
+            this.m_chart.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_chart, true);
             if (this.rbojn)
             {

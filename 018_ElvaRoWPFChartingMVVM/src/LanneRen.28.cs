@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Main rendering routine.
         /// </summary>
-        private void DoRenderingJobs(RenderRequest updateRequest)
+        private void DoRenderingJobs(ChartItemBinding updateRequest)
         {
             if (m_viewXY == null)
                 return;
@@ -35,15 +35,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             RenderTarget previousRenderTarget = m_renderTarget;
             try
             {
-                m_renderingJob = new RenderingJob(updateRequest, this);
+                m_rdGDI = new GdiRenderer(updateRequest, this);
+                setFontMeasurer(m_rdGDI);
 
-                DoRenderingJobs_ChartUpdaterInfo_Create_Log(m_renderingJob);
+                DoRenderingJobs_ChartUpdaterInfo_Create_Log(m_rdGDI);
                 m_renderTarget = updateRequest.Target;
 
                 if (m_viewXY.m_autoLabelLocator != null)
                     m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
 
-                m_renderingJob.m_bSaveScreenshot = false;
+                m_rdGDI.m_bSaveScreenshot = false;
                 previousXRectangle = RectangleRD.Empty;
                 DoRenderingJobs_XAxes_Calculate();
                 // A negative relative title size marks the title as not yet measured. Once
@@ -91,27 +92,27 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // On-screen targets are cleared and have both transforms reset.
                 if (m_renderTarget == RenderTarget.Offscreen)
                 {
-                    if (m_renderingJob.m_graphics != null)
+                    if (m_rdGDI.m_graphics != null)
                     {
-                        m_renderingJob.m_graphics.TranslateTransform(m_RenderSizeVector.X, (float)(int)m_RenderSizeVector.Y);
+                        m_rdGDI.m_graphics.TranslateTransform(m_RenderSizeVector.X, (float)(int)m_RenderSizeVector.Y);
                     }
-                    if (m_renderingJob.m_deviceTransform != null)
+                    if (m_rdGDI.m_vectorWriter != null)
                     {
-                        m_renderingJob.m_deviceTransform.SetTranslate((float)(int)m_RenderSizeVector.X, (float)(int)m_RenderSizeVector.Y);
+                        m_rdGDI.m_vectorWriter.SetTranslate((float)(int)m_RenderSizeVector.X, (float)(int)m_RenderSizeVector.Y);
                     }
                 }
                 else
                 {
-                    m_renderingJob.SetClip(previousXRectangle);
-                    m_renderingJob.Clear(m_iColorRenderDeviceClear);
+                    m_rdGDI.SetClipRect(previousXRectangle);
+                    m_rdGDI.Clear(m_iColorRenderDeviceClear);
 
-                    if (m_renderingJob.m_graphics != null)
+                    if (m_rdGDI.m_graphics != null)
                     {
-                        m_renderingJob.m_graphics.ResetTransform();
+                        m_rdGDI.m_graphics.ResetTransform();
                     }
-                    if (m_renderingJob.m_deviceTransform != null)
+                    if (m_rdGDI.m_vectorWriter != null)
                     {
-                        m_renderingJob.m_deviceTransform.Reset();
+                        m_rdGDI.m_vectorWriter.Reset();
                     }
                 }
 
@@ -140,14 +141,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     filledRectLayer.Dispose();
                 }
-                filledRectLayer = m_renderingJob.CreateRectangle(m_viewXY.m_drawRoundGraphRectInside, 0d,
+                filledRectLayer = m_rdGDI.CreateRectangle(m_viewXY.m_drawRoundGraphRectInside, 0d,
                                                                  ColorRD.White, ColorRD.White, 0d);
 
                 if (filledRectWindow != null)
                 {
                     filledRectWindow.Dispose();
                 }
-                filledRectWindow = m_renderingJob.CreateRectangle(new RectangleRD(0f,
+                filledRectWindow = m_rdGDI.CreateRectangle(new RectangleRD(0f,
                                                                                   0f,
                                                                                   (float)m_nChartWidth,
                                                                                   (float)m_nChartHeight),
@@ -218,18 +219,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRectInside.Width - 1f;
                 m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRectInside.Height - 1f;
 
-                m_renderingJob.SetClip(m_viewXY.m_graphAreaInner);
+                m_rdGDI.SetClipRect(m_viewXY.m_graphAreaInner);
 
                 // The transform is saved before the map and intensity layers and put back after
                 // them, so later layers start from the same transform.
                 Matrix savedTransform = null;
                 if (m_currentRenderRequest.Target == RenderTarget.Device)
                 {
-                    savedTransform = m_renderingJob.m_deviceTransform.TransformMatrix;
+                    savedTransform = m_rdGDI.m_vectorWriter.TransformMatrix;
                 }
                 else
                 {
-                    savedTransform = m_renderingJob.m_graphics.Transform;
+                    savedTransform = m_rdGDI.m_graphics.Transform;
                 }
 
                 // A true result means the data is locked, and the frame is abandoned.
@@ -292,13 +293,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_currentRenderRequest.Target == RenderTarget.Device)
                 {
-                    m_renderingJob.m_deviceTransform.TransformMatrix = savedTransform;
+                    m_rdGDI.m_vectorWriter.TransformMatrix = savedTransform;
                 }
                 else
                 {
-                    m_renderingJob.m_graphics.Transform = savedTransform;
+                    m_rdGDI.m_graphics.Transform = savedTransform;
                 }
-                m_renderingJob.SetClip(m_viewXY.m_graphAreaInner);
+                m_rdGDI.SetClipRect(m_viewXY.m_graphAreaInner);
 
                 if (m_viewXY.m_listXAxes != null)
                 {
@@ -414,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                m_renderingJob.ResetClip();
+                m_rdGDI.ResetClip();
 
                 if (m_renderTarget == RenderTarget.Offscreen)
                 {
@@ -425,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                m_renderingJob.SetClip(previousXRectangle);
+                m_rdGDI.SetClipRect(previousXRectangle);
 
                 if (featureNumbers[8] > 0)
                 {
@@ -527,11 +528,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                   m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex],
                                                                   xAxis.mudcp.Width,
                                                                   m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
-                        m_renderingJob.SetClip(segmentRect);
+                        m_rdGDI.SetClipRect(segmentRect);
                     }
                     else
                     {
-                        m_renderingJob.SetClip(xAxis.mudcp);
+                        m_rdGDI.SetClipRect(xAxis.mudcp);
                     }
 
                     if (annotationsPass == true)
@@ -626,11 +627,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                    m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index1],
                                                                    xAxis.mudcp.Width,
                                                                    m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index1] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index1]);
-                    m_renderingJob.SetClip(firstSegmentRect);
+                    m_rdGDI.SetClipRect(firstSegmentRect);
                 }
                 else
                 {
-                    m_renderingJob.SetClip(xAxis.mudcp);
+                    m_rdGDI.SetClipRect(xAxis.mudcp);
                 }
                 xAxis.m_iSweepGridXCounterX = 0;
                 // A first part with no width falls back to annotation drawing. In the grid pass,
@@ -652,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // After part 0, the first area is widened to the full chart height.
                 xAxis.mudcp.Y = 0;
                 xAxis.mudcp.Height = m_nChartHeight;
-                m_renderingJob.SetClip(RectangleRD.Empty);
+                m_rdGDI.SetClipRect(RectangleRD.Empty);
                 // The second part is skipped when it has no width, for example right after a
                 // one-part sweep turns into two.
                 if (xAxis.mudcq.Width > 0f)
@@ -664,11 +665,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                         m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index2],
                                                                         xAxis.mudcq.Width,
                                                                         m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index2] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index2]);
-                        m_renderingJob.SetClip(secondSegmentRect);
+                        m_rdGDI.SetClipRect(secondSegmentRect);
                     }
                     else
                     {
-                        m_renderingJob.SetClip(xAxis.mudcq);
+                        m_rdGDI.SetClipRect(xAxis.mudcq);
                     }
 
                     if (annotationsPass == true || xAxis.mudcq.Width <= 0f)
@@ -687,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                               xAxis.m_seriesRanges.m_seriesValuesY);
                     }
                     xAxis.mudcq.Height = m_nChartHeight;
-                    m_renderingJob.SetClip(RectangleRD.Empty);
+                    m_rdGDI.SetClipRect(RectangleRD.Empty);
                 }
             }
             else
@@ -700,11 +701,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                               m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index3],
                                                               xAxis.mudcp.Width,
                                                               m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index3] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index3]);
-                    m_renderingJob.SetClip(segmentRect);
+                    m_rdGDI.SetClipRect(segmentRect);
                 }
                 else
                 {
-                    m_renderingJob.SetClip(xAxis.mudcp);
+                    m_rdGDI.SetClipRect(xAxis.mudcp);
                 }
                 if (xAxis.m_seriesRanges.m_timeStampsX != null &&
                     0 < xAxis.m_seriesRanges.m_timeStampsX.Count)
@@ -754,7 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int minRightMargin = m_viewXY.m_iMarginRight;
 
                 // ResetClip returns the clip in force, which is set again at the end.
-                RectangleRD previousClip = m_renderingJob.ResetClip();
+                RectangleRD previousClip = m_rdGDI.ResetClip();
                 bool samearea = xAxis.GridIsInsideAxis(part);
 
                 for (int i = 0; i < ranges.Count; i++)
@@ -843,7 +844,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_iMarginRight = marginRightOriginal;
                 m_viewXY.m_iMarginLeft = minLeftMargin;
                 m_viewXY.m_iMarginRight = minRightMargin;
-                m_renderingJob.SetClip(previousClip);
+                m_rdGDI.SetClipRect(previousClip);
             }
         }
 
@@ -942,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (gridRenderedSeparately == false)
             {
                 DoRenderingJobs_XAxis_Grid_Minor_XGrid_Unit_Minor_Draw_Render(xAxis, part, partCount, minimum, maximum, axisIndex, data);
-                m_renderingJob.SetClip(area);
+                m_rdGDI.SetClipRect(area);
             }
 
             DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, true, true, data);
@@ -960,9 +961,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, false, true, data);
             if (_featureNumbers[8] > 0)
             {
-                m_renderingJob.SetClip(area);
+                m_rdGDI.SetClipRect(area);
                 DoRenderingJobs_Rulers_Series(xAxis, minimum, maximum, true, part);
-                m_renderingJob.SetClip(area);
+                m_rdGDI.SetClipRect(area);
                 DoRenderingJobs_YRulers_Draw(xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum, part, area);
                 DoRenderingJobs_XRulers_Render(false, xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum,
                                                part, area, rangeIndex);
@@ -977,7 +978,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            m_renderingJob.SetClip(area);
+            m_rdGDI.SetClipRect(area);
 
             if (renderIntensitySeriesBefore == true)
             {
@@ -993,7 +994,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (part != 1 && partCount != 2)
                 {
-                    m_renderingJob.SetClip(area);
+                    m_rdGDI.SetClipRect(area);
                 }
             }
 
@@ -1015,7 +1016,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Same columns as the area but the full chart height, so axis values and series
                 // rulers outside the plot's vertical span are not cut.
                 RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_nChartHeight);
-                m_renderingJob.SetClip(area);
+                m_rdGDI.SetClipRect(area);
                 DoRenderingJobs_XRulers_Render(false, xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum,
                                                part, area, rangeIndex);
                 DoRenderingJobs_YRulers_Draw(xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum, part, area);
@@ -1023,13 +1024,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     DoRenderingJobs_Overlay_Render(area, overlay);
                 }
-                m_renderingJob.SetClip(fullHeightArea);
+                m_rdGDI.SetClipRect(fullHeightArea);
                 DoRenderingJobs_XAxis_Values_Render(xAxis, minimum, maximum, part);
-                m_renderingJob.SetClip(fullHeightArea);
+                m_rdGDI.SetClipRect(fullHeightArea);
                 DoRenderingJobs_Rulers_Series(xAxis, minimum, maximum, false, part);
                 DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, true, false, data);
             }
-            m_renderingJob.SetClip(RectangleRD.Empty);
+            m_rdGDI.SetClipRect(RectangleRD.Empty);
             m_nChartWidth = previous_width;
             m_iMarginLeft = previous_axis_left;
             m_iMarginRight = previous_axis_right;

@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             CustomPalette = new ValueRangePalette()
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection()
+                Steps = new PaletteStepList()
                 {
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.RedMagma.CustomPaletteStep3point25), MaxValue = 1 },
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.RedMagma.CustomPaletteStep20), MaxValue = 20 },
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             CustomPalette = new ValueRangePalette()
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection()
+                Steps = new PaletteStepList()
                 {
                     new PaletteStep() { MaxValue = 1, Color = ChartTools.ColorHSVA(165,0.3,0.5,0.5) },
                     new PaletteStep() { Color = ChartTools.ColorHSVA(186,0.4,0.65,0.5), MaxValue = 20 },
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             CustomPalette = new ValueRangePalette()
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection()
+                Steps = new PaletteStepList()
                 {
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.Auroras.CustomPaletteStep3point25), MaxValue = 1 },
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.Auroras.CustomPaletteStep20), MaxValue = 10 },
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             CustomPalette = new ValueRangePalette()
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection()
+                Steps = new PaletteStepList()
                 {
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.BrushedMetal.CustomPaletteStep3point25), MaxValue = 1 },
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.BrushedMetal.CustomPaletteStep20), MaxValue = 20 },
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             CustomPalette = new ValueRangePalette()
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection()
+                Steps = new PaletteStepList()
                 {
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.Paper.CustomPaletteStep3point25), MaxValue = 1 },
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.Paper.CustomPaletteStep20), MaxValue = 10 },
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             CustomPalette = new ValueRangePalette()
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection()
+                Steps = new PaletteStepList()
                 {
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.RedCarbon.CustomPaletteStep3point25), MaxValue = 1 },
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.RedCarbon.CustomPaletteStep20), MaxValue = 20 },
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             CustomPalette = new ValueRangePalette()
             {
                 MinValue = 0,
-                Steps = new PaletteStepCollection()
+                Steps = new PaletteStepList()
                 {
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.WorldCyberSpace.CustomPaletteStep3point25), MaxValue = 1 },
                     new PaletteStep() { Color = ChartTools.ConvertFromString(AxesTheme.WorldCyberSpace.CustomPaletteStep20), MaxValue = 20 },

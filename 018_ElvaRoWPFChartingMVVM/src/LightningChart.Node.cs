@@ -27,6 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ViewPolar m_viewPolar;
         internal ViewSmith m_viewSmith;
         internal ViewPie3D m_viewPie3D;
+        internal View3DBase m_activeView3D;
         internal ChartTitle m_title;
         internal Fill m_fillBackground;
         internal RenderOptionsCommon m_renderOptions;
@@ -42,6 +43,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal string m_strDestinationGDIFilename;
         internal bool m_bDisposing;
         internal bool m_bDisposed;
+        // Feature numbers that the partial files compare (016 LightningChart.Fields has the same): 11 is the
+        // engine's DirectX version that LanneRen.xaml compares, 12 the Smith view's feature slot. FeatureNumberTraderPro
+        // is the licence result that the frame loop (LightningChart.3) waits 4000 ms on; its value is the literal that
+        // 015 ThemeBasics and 017 ChartApplicationPalettes have where LightningChart.34 names it (254, 231, 21).
+        private const int FeatureNumberViewPie3D = 11;
+        private const int FeatureNumberViewSmith = 12;
+        private const int FeatureNumberTraderPro = 21;
 
         IChartNodeInt IChartNodeInt.Parent => this;
 

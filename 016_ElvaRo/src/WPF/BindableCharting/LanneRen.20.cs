@@ -577,8 +577,8 @@ namespace ElvaRo.WPF.BindableCharting
                 }
 
                 m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_triggering.m_ddMinorGrid,
-                    MakeGridLinesFromTickCoords(points, true, axisX.m_triggering.m_staticXGridMinorOptions),
-                    true, 1.0f, LinePattern.Solid, 1, LineAntialias.None,
+                    MakeGridLinesFromTickCoords(points, true, axisX.m_triggering.m_staticXGridMinorOptions).ToRenderingType(),
+                    true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(),
                     axisX.m_triggering.m_staticXGridMinorOptions.m_color.ToArgb(), LineJointMitering.Rounded, true, false);
             }
 
@@ -633,8 +633,8 @@ namespace ElvaRo.WPF.BindableCharting
                 }
 
                 m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_triggering.m_ddMajorGrid,
-                    MakeGridLinesFromTickCoords(points, true, axisX.m_triggering.m_staticXGridMajorOptions),
-                    true, 1.0f, LinePattern.Solid, 1, LineAntialias.None,
+                    MakeGridLinesFromTickCoords(points, true, axisX.m_triggering.m_staticXGridMajorOptions).ToRenderingType(),
+                    true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(),
                     axisX.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(), LineJointMitering.Rounded, true, false);
             }
             m_rd.DrawWithDrawData(axisX.m_triggering.m_ddMajorGrid);

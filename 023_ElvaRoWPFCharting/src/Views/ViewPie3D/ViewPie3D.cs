@@ -491,14 +491,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					// Each slice is marked as needing a rebuild and its mesh is released. Slice
 					// entries are assumed to be non-null here.
-					slice.rjsrq = true;
+					slice.m_bUpdateMesh = true;
 
 					DisposeHelper.rjokp(slice.rjsrj);
 					slice.rjsrj = null;
 
-					if (slice.rjsrp != null)
+					if (slice.m_drawData != null)
 					{
-						slice.rjsrp.rjqzw();
+						slice.m_drawData.FreeDrawData();
 					}
 				}
 			}

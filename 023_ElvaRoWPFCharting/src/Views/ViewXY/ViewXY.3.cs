@@ -84,10 +84,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 											if (legendBox.m_seriesVisibleStateChanged != null) {
 												serie.m_bVisible = !serie.m_bVisible;
 											}
-											// A bar series also needs rjsin after its visibility
+											// A bar series also needs FreeAllBarSeriesDrawData after its visibility
 											// toggles.
 											if(serie is BarSeries) {
-												rjsin();
+												FreeAllBarSeriesDrawData();
 											}
 											serie.FreeDrawData(false);
 											// The first series hit ends the whole release; later

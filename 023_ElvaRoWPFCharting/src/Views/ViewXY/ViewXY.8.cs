@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Bar series are freed first. Native resources are disposed only in Native nameplot
             // mode. The base class is freed last, after everything this view owns.
-            rjsin();
+            FreeAllBarSeriesDrawData();
             FreeAllSeriesDrawData(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
             this.FreeAnnotationsDrawData(m_freeDrawDataReason);
             foreach (LegendBoxXY box in m_listLegendBoxes ?? Enumerable.Empty<LegendBoxXY>())
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             base.FreeZoomDrawData();
         }
 
-        internal void rjsin()
+        internal void FreeAllBarSeriesDrawData()
         {
             foreach (BarSeries s in m_listBarSeries ?? Enumerable.Empty<BarSeries>())
             {

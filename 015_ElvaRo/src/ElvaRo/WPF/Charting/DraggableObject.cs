@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting
 		protected int m_iMouseDragDistanceTolerance = 5;                // Avoidance of dragend at mouse up by miniature mouse movement.
 
 		[NonSerialized]
-		internal SeriesXY.PointDouble2D m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(double.NaN, double.NaN);
+		internal PointDouble2D m_pointMouseMoveValuePosition = new PointDouble2D(double.NaN, double.NaN);
 
 		// references
 		[NonSerialized]
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting
             // serialized. Without this reset the tolerance would be 0 and any 1-pixel move would
             // start a drag.
             m_iMouseDragDistanceTolerance = 5;
-		    m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(double.NaN, double.NaN);
+		    m_pointMouseMoveValuePosition = new PointDouble2D(double.NaN, double.NaN);
 		}
 
         internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			// This is stored on every call, including when no conversion took place.
-			m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(valueX, valueY);
+			m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
 		}
 
 

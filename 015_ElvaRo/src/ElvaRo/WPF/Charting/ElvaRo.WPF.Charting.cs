@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.Charting
 			// This runs whether or not drawing failed, so anti-aliasing never stays on for the
 			// next drawing pass.
 			m_rd.EnableAntiAlias(enable: false);
-			m_viewPolar.rbloq();
+			m_viewPolar.OnMarginsChanged();
 			rbjne(m_viewPolar);
 		}
 

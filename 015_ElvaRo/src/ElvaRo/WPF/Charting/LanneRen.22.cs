@@ -111,9 +111,9 @@ namespace ElvaRo.WPF.Charting
 				axisYSecondary.m_barGroupDataLast = null;
 				if (0 < iEffectiveBarSeriesCount)
 				{
-					axisYSecondary.rbqmx = barSeries_new_rectangles;
-					Int32 bars_visible = rbjor(axisXSecondary, iEffectiveBarSeriesCount, barSeries_new_rectangles, segment);
-					rbjon(axisXSecondary, fStackingGraphPartTop, fStackingGraphPartHeight, axisYSecondary, bars_visible, iEffectiveBarSeriesCount, stackBaselinePos, barSeries_new_rectangles);
+					axisYSecondary.m_listBarGroupData = barSeries_new_rectangles;
+					Int32 bars_visible = CalculateBarPositions(axisXSecondary, iEffectiveBarSeriesCount, barSeries_new_rectangles, segment);
+					CalculateBarRectangles(axisXSecondary, fStackingGraphPartTop, fStackingGraphPartHeight, axisYSecondary, bars_visible, iEffectiveBarSeriesCount, stackBaselinePos, barSeries_new_rectangles);
 					// The first and last laid-out rectangles are kept on the axis. The list is not
 					// empty here because the count above is positive.
 					axisYSecondary.m_barGroupDataFirst = barSeries_new_rectangles[0];
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting
 				// ToList makes a separate copy for this loop.
 				foreach (var barSeries in m_viewXY.m_bApplyZIndex ? listBarSeriesInAxisPair.OrderBy(x => x.m_iZIndex).ToList() : listBarSeriesInAxisPair)
 				{
-					barSeries.rbncl(rectGraphBounds);
+					barSeries.UpdateVisibleBars(rectGraphBounds);
 					global::ElvaRo.RenderingEngine.DrawData barSeriesRg = null;
 					Boolean bClippingEnabled = barSeries.m_aClipAreas != null;
 					if (bClippingEnabled)
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						barSeries.rbnxj = null;
+						barSeries.m_aClipAreasInternal = null;
 					}
 					if (barSeries.m_shadow.m_bVisible)
 					{
@@ -157,13 +157,13 @@ namespace ElvaRo.WPF.Charting
 						// This return leaves the whole method, not just this series, so later
 						// series, the fill and label passes and any remaining vertical axes are
 						// skipped for this render.
-						if (barSeries.rbncd == null) 
+						if (barSeries.m_BarSeriesDrawData == null) 
 							return;
 
-						RectangleRD[] sr = new RectangleRD[barSeries.rbncd.m_rectangles.Count];
-						for (int srCount = 0; srCount < barSeries.rbncd.m_rectangles.Count; srCount++)
+						RectangleRD[] sr = new RectangleRD[barSeries.m_BarSeriesDrawData.m_rectangles.Count];
+						for (int srCount = 0; srCount < barSeries.m_BarSeriesDrawData.m_rectangles.Count; srCount++)
 						{
-							RectangleRD rectangle = barSeries.rbncd.m_rectangles[srCount];
+							RectangleRD rectangle = barSeries.m_BarSeriesDrawData.m_rectangles[srCount];
 							// A bar is kept when either the bar itself or its copy shifted by the
 							// shadow offset overlaps the graph bounds. For example, a bar at X
 							// 10..20 with offset X -15 spans -5..20 and is kept when shapeLeft is
@@ -272,52 +272,52 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						barSeries.rbnxj = null;
+						barSeries.m_aClipAreasInternal = null;
 					}
 					// Get rectangles to be filled.
-					int barDataCount = barSeries.rbncd.m_rectangles.Count; 
+					int barDataCount = barSeries.m_BarSeriesDrawData.m_rectangles.Count; 
 					if (0 < barDataCount)
 					{
 						Boolean bHighlighted = barSeries.IsHighlighted();
 						if (bHighlighted)
 						{
-							barSeries.rbkqy.rbhbi(ColorRD.Black, 50d);
+							barSeries.m_colorBorderRD.CalculateGradient(ColorRD.Black, 50d);
 						}
-						barSeries.rbivr = bHighlighted;
+						barSeries.m_bIsDrawnHighlighted = bHighlighted;
 							if ((barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
-							&& barSeries.m_fill.m_bitmapFill.rbijy != null
-							&& !(barSeries.m_fill.m_bitmapFill.rbfbk >= 0 && !m_rd.IsTextureDisposed(barSeries.m_fill.m_bitmapFill.rbfbk)))
+							&& barSeries.m_fill.m_bitmapFill.m_image != null
+							&& !(barSeries.m_fill.m_bitmapFill.m_texture >= 0 && !m_rd.IsTextureDisposed(barSeries.m_fill.m_bitmapFill.m_texture)))
 						{
-							barSeries.m_fill.m_bitmapFill.rbfbk = m_rd.CreateTexture(barSeries.m_fill.m_bitmapFill.rbikd, barSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+							barSeries.m_fill.m_bitmapFill.m_texture = m_rd.CreateTexture(barSeries.m_fill.m_bitmapFill.m_bitmapData, barSeries.m_fill.m_bitmapFill.m_iImageAlpha);
 						}
 
 						// Extend fill color array to bar count - single color is used for all bars.
-						while (barSeries.rbncd.rbkzy.Count < barDataCount)
-							barSeries.rbncd.rbkzy.Add(Fill.rbikj(barSeries.m_fill, true));
+						while (barSeries.m_BarSeriesDrawData.m_fills.Count < barDataCount)
+							barSeries.m_BarSeriesDrawData.m_fills.Add(Fill.HandleFill(barSeries.m_fill, true));
 
 						// Getting PaletteSteps fill should be refreshed
-						foreach (var item in barSeries.rbncd.rbkzy)
+						foreach (var item in barSeries.m_BarSeriesDrawData.m_fills)
 						{
-							if (item.rbivd != null)
+							if (item.m_ddFill != null)
 							{
-								item.rbivd.rbrfh();
+								item.m_ddFill.MarkVertexDataDirty();
 							}
-							if (item.rbivf != null)
+							if (item.m_ddStencil != null)
 							{
-								item.rbivf.rbrfh();
+								item.m_ddStencil.MarkVertexDataDirty();
 							}
 						}
-						if (barSeries.rbncd.rbkzy.Count > barSeries.rbncd.m_rectangles.Count)
+						if (barSeries.m_BarSeriesDrawData.m_fills.Count > barSeries.m_BarSeriesDrawData.m_rectangles.Count)
 						{
-							for (int iCount = barSeries.rbncd.m_rectangles.Count; iCount < barSeries.rbncd.rbkzy.Count; iCount++)
+							for (int iCount = barSeries.m_BarSeriesDrawData.m_rectangles.Count; iCount < barSeries.m_BarSeriesDrawData.m_fills.Count; iCount++)
 							{
-								barSeries.rbncm(barSeries.rbncd.m_rectangles.Count, barSeries.rbncd.rbkzy.Count - barSeries.rbncd.m_rectangles.Count);
+								barSeries.RemoveRectangles(barSeries.m_BarSeriesDrawData.m_rectangles.Count, barSeries.m_BarSeriesDrawData.m_fills.Count - barSeries.m_BarSeriesDrawData.m_rectangles.Count);
 							}
 						}
-						Int32 iFillColorsCount = barSeries.rbncd.rbkzy.Count;
+						Int32 iFillColorsCount = barSeries.m_BarSeriesDrawData.m_fills.Count;
 						ColorRD colorFillBase = barSeries.m_fill.m_color;
-						ColorRD colorFillSecBase = barSeries.m_fill.rbive;
-						ColorRD colorBitmapTint = barSeries.m_fill.m_bitmapFill.rbijz;
+						ColorRD colorFillSecBase = barSeries.m_fill.m_colorGradient;
+						ColorRD colorBitmapTint = barSeries.m_fill.m_bitmapFill.m_imageTintColor;
 						Double dGradDirBase = barSeries.m_fill.m_dGradientDirection;
 						GradientFill gradFillBase = barSeries.m_fill.m_enumGradientFillType;
 						if (0 < iFillColorsCount && bHighlighted)
@@ -333,26 +333,26 @@ namespace ElvaRo.WPF.Charting
 								{
 									// The Blink colours are blended toward rbiwi, while Simple
 									// blends toward DefaultColors.SimpleHighlightGradient, each at 50.
-									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.CalculateGradient(rbiwi, 50d);
-									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.CalculateGradient(rbiwi, 50d);
-									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.CalculateGradient(rbiwi, 50d);
+									barSeries.m_BarSeriesDrawData.m_fills[x8].m_color = colorFillBase.CalculateGradient(rbiwi, 50d);
+									barSeries.m_BarSeriesDrawData.m_fills[x8].m_colorGradient = colorFillSecBase.CalculateGradient(rbiwi, 50d);
+									barSeries.m_BarSeriesDrawData.m_fills[x8].m_bitmapFill.m_imageTintColor = colorBitmapTint.CalculateGradient(rbiwi, 50d);
 
-									barSeries.rbncd.rbkzy[x8].m_enumGradientFillType = gradFillBase;
+									barSeries.m_BarSeriesDrawData.m_fills[x8].m_enumGradientFillType = gradFillBase;
 								}
 							}
 							else if(barSeries.m_mouseHighlight == Highlight.Simple)
 							{
 								for (Int32 x8 = 0; x8 < iFillColorsCount; x8++)
 								{
-									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
-									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
-									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
-									barSeries.rbncd.rbkzy[x8].m_enumGradientFillType = gradFillBase;
+									barSeries.m_BarSeriesDrawData.m_fills[x8].m_color = colorFillBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
+									barSeries.m_BarSeriesDrawData.m_fills[x8].m_colorGradient = colorFillSecBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
+									barSeries.m_BarSeriesDrawData.m_fills[x8].m_bitmapFill.m_imageTintColor = colorBitmapTint.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
+									barSeries.m_BarSeriesDrawData.m_fills[x8].m_enumGradientFillType = gradFillBase;
 								}
 							}
 						}
 						// Getting PaletteSteps direction can be per bar series but needs to be reversed for specific rectangles.
-						int iCount0 = barSeries.rbncd.rbkzy.Count;
+						int iCount0 = barSeries.m_BarSeriesDrawData.m_fills.Count;
 
 						// The per-fill gradient directions are saved here and written back after
 						// drawing, so the mirroring below lasts only for this draw.
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting
 
 							for (int i = 0; i < iCount0; i++)
 							{
-								temp_grads.Add(barSeries.rbncd.rbkzy[i].m_dGradientDirection);
+								temp_grads.Add(barSeries.m_BarSeriesDrawData.m_fills[i].m_dGradientDirection);
 							}
 
 							for (int i1 = 0; i1 < iCount0; i1++)
@@ -371,9 +371,9 @@ namespace ElvaRo.WPF.Charting
 								// Rectangles whose rbkzx entry is negative get the mirrored
 								// gradient direction. A base of 450 gives 450 % 360 = 90, so 270;
 								// a base of 0 gives 360.
-								if (barSeries.rbncd.rbkzx[i1] < 0)
+								if (barSeries.m_BarSeriesDrawData.m_values[i1] < 0)
 								{
-									barSeries.rbncd.rbkzy[i1].m_dGradientDirection = 360 - ( dGradDirBase % 360 );
+									barSeries.m_BarSeriesDrawData.m_fills[i1].m_dGradientDirection = 360 - ( dGradDirBase % 360 );
 								}
 							}
 						}
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting
 								{
 									m_rd.ClearStencil(rbjad, 0);
 									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.MakeRectListDrawData(
-									barSeries.rbncd.m_rectangles.ToArray(),
+									barSeries.m_BarSeriesDrawData.m_rectangles.ToArray(),
 									ColorRD.White, // Not used when fill is disabled
 									ColorRD.White,
 									global::ElvaRo.RenderingDefinitions.Direction.None,
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting
 								{
 									m_rd.ClearStencil(rbjad, 0);
 									global::ElvaRo.RenderingEngine.DrawData rg = m_rd.MakeRectListDrawData(
-									barSeries.rbncd.m_rectangles.ToArray(),
+									barSeries.m_BarSeriesDrawData.m_rectangles.ToArray(),
 									ColorRD.White, // Not used when fill is disabled
 									ColorRD.White,
 									global::ElvaRo.RenderingDefinitions.Direction.None,
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.ClearStencil(rbjad, 0);
 								global::ElvaRo.RenderingEngine.DrawData rg = m_rd.MakeRectListDrawData(
-								barSeries.rbncd.m_rectangles.ToArray(),
+								barSeries.m_BarSeriesDrawData.m_rectangles.ToArray(),
 								ColorRD.White,
 								ColorRD.White,
 								global::ElvaRo.RenderingDefinitions.Direction.None,
@@ -437,8 +437,8 @@ namespace ElvaRo.WPF.Charting
 							}
 						}
 
-						RenderFillRectangles(barSeries.rbncd.m_rectangles, barSeries.rbncd.rbkzy, 0,
-							(float)barSeries.m_dBorderWidth, barSeries.rbkqy, bClippingEnabled);
+						RenderFillRectangles(barSeries.m_BarSeriesDrawData.m_rectangles, barSeries.m_BarSeriesDrawData.m_fills, 0,
+							(float)barSeries.m_dBorderWidth, barSeries.m_colorBorderRD, bClippingEnabled);
 
 						if (bClippingEnabled)
 							m_rd.DisableStencil();
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							for (int i = 0; i < iCount0; i++)
 							{
-								barSeries.rbncd.rbkzy[i].m_dGradientDirection = temp_grads[i];
+								barSeries.m_BarSeriesDrawData.m_fills[i].m_dGradientDirection = temp_grads[i];
 							}
 						}
 
@@ -458,12 +458,12 @@ namespace ElvaRo.WPF.Charting
 						{
 							// Restore original fills.
 							barSeries.m_fill.m_color = colorFillBase;
-							barSeries.m_fill.rbive = colorFillSecBase;
+							barSeries.m_fill.m_colorGradient = colorFillSecBase;
 							for (Int32 x9 = 0; x9 < iFillColorsCount; x9++)
 							{
-								barSeries.rbncd.rbkzy[x9].m_color = colorFillBase;
-								barSeries.rbncd.rbkzy[x9].rbive = colorFillSecBase;
-								barSeries.rbncd.rbkzy[x9].m_bitmapFill.rbijz = colorBitmapTint;
+								barSeries.m_BarSeriesDrawData.m_fills[x9].m_color = colorFillBase;
+								barSeries.m_BarSeriesDrawData.m_fills[x9].m_colorGradient = colorFillSecBase;
+								barSeries.m_BarSeriesDrawData.m_fills[x9].m_bitmapFill.m_imageTintColor = colorBitmapTint;
 							}
 						}
 					}
@@ -475,8 +475,8 @@ namespace ElvaRo.WPF.Charting
 					// Render bar series' labels.
 					for (Int32 iLabelIndex = 0; iLabelIndex < barDataCount; iLabelIndex++)
 					{
-						RectangleRD rBar = barSeries.rbncd.m_rectangles[iLabelIndex];
-						Int32 iValueIndex = barSeries.rbncd.rbkzz[iLabelIndex];
+						RectangleRD rBar = barSeries.m_BarSeriesDrawData.m_rectangles[iLabelIndex];
+						Int32 iValueIndex = barSeries.m_BarSeriesDrawData.m_dataIndexs[iLabelIndex];
 						// A negative index means no mapping was stored, and the label index is
 						// used as the value index.
 						if (iValueIndex < 0)
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting
 
 						if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[iValueIndex].Text != null && barSeries.m_aValues[iValueIndex].Text.Length > 0)
 						{
-							global::ElvaRo.RenderingDefinitions.SharedFont barSeriesLblInfo = barSeries.m_labelStyle.rbgjr;
+							global::ElvaRo.RenderingDefinitions.SharedFont barSeriesLblInfo = barSeries.m_labelStyle.m_font;
 							// 1. Lets check cache holds value for given text and style;
 							// 2. If not calculate value with MeasureString(...)
 							// 3. Cache calculated value for future usage;
@@ -527,14 +527,14 @@ namespace ElvaRo.WPF.Charting
 								iLabelsGraphBottom = MathRoutines.RoundToInt(rBar.Y + rBar.Height / 2);
 								enumLabelsAlignV = Alignment.Center;
 							}
-							else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.Auto
+							else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop
 								|| barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom)
 							{
 								// Force Bottom aligned labels at bottom of bar.
 								Boolean bStackLabelAtBarBottom = false;
 								Int32 iLabelDistance = barSeries.m_labelStyle.m_iDistance;
 								Single iDrawBorderWidth = (Single)barSeries.m_labelStyle.m_border.m_dWidth;
-								if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Default || m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
+								if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None || m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
 								{ // Normal stacking - does not use multiple YAxes per segmented graph.
 
 									// In Default or Stack mode the label sits at rBar.Y when the
@@ -542,21 +542,21 @@ namespace ElvaRo.WPF.Charting
 									// Auto on a normal axis with a value of 0 or more, or
 									// BarBottom on a reversed axis with such a value, goes there;
 									// a negative value flips both cases.
-									if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.Auto && !barSeries.rbkqf.m_bReversed && 0 <= dLabelsHorizOffset
-										|| barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.Auto && barSeries.rbkqf.m_bReversed && dLabelsHorizOffset < 0
-										|| barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.rbkqf.m_bReversed && 0 <= dLabelsHorizOffset
-										|| barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && !barSeries.rbkqf.m_bReversed && dLabelsHorizOffset < 0)
+									if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.m_axisY.m_bReversed && 0 <= dLabelsHorizOffset
+										|| barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && barSeries.m_axisY.m_bReversed && dLabelsHorizOffset < 0
+										|| barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.m_axisY.m_bReversed && 0 <= dLabelsHorizOffset
+										|| barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && !barSeries.m_axisY.m_bReversed && dLabelsHorizOffset < 0)
 										bStackLabelAtBarBottom = true;
 								}
 								else
 								{
 									// In the other stacking modes only the alignment and the axis
 									// reversal choose the edge; the value sign is ignored.
-									bStackLabelAtBarBottom = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.Auto && !barSeries.rbkqf.m_bReversed) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.rbkqf.m_bReversed);
+									bStackLabelAtBarBottom = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.m_axisY.m_bReversed) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.m_axisY.m_bReversed);
 								}
 								// Any stacking mode other than Default sends the label to the
 								// deferred lists, to be drawn after all fills of this axis.
-								stackingTest = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.Default;
+								stackingTest = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.None;
 
 								if (bStackLabelAtBarBottom)
 								{
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.Charting
 								null,
 								barSeries.m_aValues[iValueIndex].Text,
 								new ElvaRo.RenderingDefinitions.PointFloat(iLabelsGraphLeft, (Single)iLabelsGraphBottom),
-								barSeries.m_labelStyle.rbgjr,
+								barSeries.m_labelStyle.m_font,
 								barSeries.m_labelStyle.m_color,
 								(global::ElvaRo.RenderingDefinitions.Alignment)enumLabelsAlignH,
 								(global::ElvaRo.RenderingDefinitions.Alignment)enumLabelsAlignV,
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.Charting
 								// Shadow entries are added before the label itself, so they are
 								// rendered beneath it.
 								if (barSeries.m_labelStyle.m_shadow != null)
-									listRenderDataMap1.AddRange(barSeries.m_labelStyle.m_shadow.rblgf(renderDataValueLabel));
+									listRenderDataMap1.AddRange(barSeries.m_labelStyle.m_shadow.MakeShadowBatchTextDrawItems(renderDataValueLabel));
 								listRenderDataMap1.Add(renderDataValueLabel);
 								if (stackingTest)
 								{

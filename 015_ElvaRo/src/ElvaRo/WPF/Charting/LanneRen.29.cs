@@ -116,9 +116,9 @@ namespace ElvaRo.WPF.Charting
                 // With zero points, no layout is done and rbqmx keeps whatever it held before.
                 if (0 < pointCount)
                 {
-                    axisY.rbqmx = dataPoints;
-                    int startIndex = rbjor(axisX, pointCount, dataPoints, range);
-                    rbjon(axisX, segmentTop, segmentHeight, axisY, startIndex, pointCount, zeroLevel, dataPoints);
+                    axisY.m_listBarGroupData = dataPoints;
+                    int startIndex = CalculateBarPositions(axisX, pointCount, dataPoints, range);
+                    CalculateBarRectangles(axisX, segmentTop, segmentHeight, axisY, startIndex, pointCount, zeroLevel, dataPoints);
                     // rbqik and rbqil get the first and last entries of dataPoints after layout.
                     axisY.m_barGroupDataFirst = dataPoints[0];
                     axisY.m_barGroupDataLast = dataPoints[dataPoints.Count - 1];
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting
                                 // well. BarTop means the edge the bar grows towards: upward for
                                 // positive values on a normal axis, and flipped for negative
                                 // values or a reversed axis.
-                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Overlay
+                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None
                                     || m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
                                 {
                                     if (seriesBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.Charting
                                 // Bar-edge labels are deferred until every bar in this axis is
                                 // drawn, except in overlay mode. Centre and segment labels never
                                 // are.
-                                drawAfterBars = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.Overlay;
+                                drawAfterBars = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.None;
                                 if (labelAtBarTop)
                                 {
                                     labelY = MathRoutines.RoundToInt(rectBar.Y);
@@ -998,7 +998,7 @@ namespace ElvaRo.WPF.Charting
             {
                 RectangleRD rectCurrent = rectArray[index];
                 Fill si = fillArray[index];
-                rbkbs(rectCurrent, centerCorner,
+                RenderBorderedFill(rectCurrent, centerCorner,
                     si, additionalEllipse, rectClip, angle,
                     BorderType.Inner, lineWidth, borderColor, borderColor);
             }

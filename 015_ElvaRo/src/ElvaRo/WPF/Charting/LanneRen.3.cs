@@ -249,15 +249,15 @@ namespace ElvaRo.WPF.Charting
 
             if (series is SeriesXY.SeriesBaseXY)
             {
-                (series as SeriesXY.SeriesBaseXY).m_titleAbsoluteRect.globalRect = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
+                (series as SeriesXY.SeriesBaseXY).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
             }
             else if (series is SeriesBase3D)
             {
-                (series as SeriesBase3D).m_titleAbsoluteRect.globalRect = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
+                (series as SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
             }
             else if (series is RoundItemBase)
             {
-                (series as RoundItemBase).m_titleAbsoluteRect.globalRect = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
+                (series as RoundItemBase).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
             }
 
             if (lbs != null && lbs.m_bVisible)
@@ -386,15 +386,15 @@ namespace ElvaRo.WPF.Charting
 
             if (series is SeriesXY.SeriesBaseXY)
             {
-                (series as SeriesXY.SeriesBaseXY).m_titleAbsoluteRect.globalRect = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
+                (series as SeriesXY.SeriesBaseXY).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
             }
             else if (series is SeriesBase3D)
             {
-                (series as SeriesBase3D).m_titleAbsoluteRect.globalRect = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
+                (series as SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
             }
             else if (series is RoundItemBase)
             {
-                (series as RoundItemBase).m_titleAbsoluteRect.globalRect = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
+                (series as RoundItemBase).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(iTitleLeft, iTitleTop, iTitleWidth, iTitleHeight);
             }
             else
             {

@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.Charting
                         // The view's viewport is saved and restored around the crosshair so that
                         // the crosshair is drawn in the view's viewport and the later annotation
                         // drawing uses the given viewport again.
-                        ElvaRo.RenderingDefinitions.RectangleRD savedViewport = view.rblof;
+                        ElvaRo.RenderingDefinitions.RectangleRD savedViewport = view.graphArea;
 
                         view.CalcCameraProjectionScaling();
                         m_rd.PrepareFor3D(false);

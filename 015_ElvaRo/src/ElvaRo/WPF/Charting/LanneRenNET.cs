@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.rbgjr, m_title.m_dAngle, rbjbe);
                 }
-                rbhtp(true);
+                ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 bool marginsChanged = false;
                 bool firstPass = true;
                 YAxesLayout yAxesLayout;

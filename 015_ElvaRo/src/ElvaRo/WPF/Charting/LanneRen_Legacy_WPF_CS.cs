@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting
 			bool flag2 = this.m_viewPie3D != null;
 			if (flag2)
 			{
-				this.m_viewPie3D.rbhtp();
+				this.m_viewPie3D.FreePieDrawData();
 			}
 			bool flag3 = this.m_viewXY != null;
 			if (flag3)
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
 						// The order is: run rbhtp(false), make the original engine active again,
 						// call rbjid(null), and only then dispose the replaced engine. Disposing
 						// earlier would leave m_rd pointing at a disposed engine.
-						this.rbhtp(false);
+						this.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 						IRenderingEngine rd = this.m_rd;
 						this.m_rd = this.m_OrgEngine;
 						this.m_OrgEngine = null;

@@ -1,6 +1,7 @@
 using ElvaRo.WPF.Charting.Views.View3D;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
+using Light3D = ElvaRo.WPF.Charting.Views.View3D.Light3D;
 
 namespace ElvaRo.WPF.Charting
 {

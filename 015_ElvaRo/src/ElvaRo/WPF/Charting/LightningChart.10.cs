@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting
                 // The graph rectangle is saved here and written back near the end of the frame,
                 // after the zoom rectangles have been drawn.
                 RectangleRD rectangleRd = this.m_viewXY.rbluo;
-                this.m_viewXY.rblof = rectangleRd;
+                this.m_viewXY.graphArea = rectangleRd;
                 this.m_viewXY.RenderMarginBorder(this.m_rd, true);
                 if (this.rbjut())
                 {
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         this.rbjne(this.m_viewXY);
                         this.m_viewXY.m_bResizing = false;
-                        this.m_viewXY.rbloq();
+                        this.m_viewXY.OnMarginsChanged();
                         this.rbiwh = false;
                         if (this.m_viewXY.m_listXAxes != null)
                         {

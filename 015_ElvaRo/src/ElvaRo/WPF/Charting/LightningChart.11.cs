@@ -622,8 +622,8 @@ namespace ElvaRo.WPF.Charting
 						// This is the distance from the axis Position (a percent of the height) to
 						// the bottom; for example height 400 and Position 75 give 100, so only the
 						// part of the axis size beyond 100 needs extra margin.
-						float iExtraMarginBottom = m_viewXY.rblof.Height - (float)axisTmp.Position / 100 * m_viewXY.rblof.Height != 0 ?
-						  m_viewXY.rblof.Height - (float)axisTmp.Position / 100 * m_viewXY.rblof.Height : 0;
+						float iExtraMarginBottom = m_viewXY.graphArea.Height - (float)axisTmp.Position / 100 * m_viewXY.graphArea.Height != 0 ?
+						  m_viewXY.graphArea.Height - (float)axisTmp.Position / 100 * m_viewXY.graphArea.Height : 0;
 						float thisExtraSize = rbjfc[i] - iExtraMarginBottom;
 						fExtraMarginBottom = System.Math.Max(fExtraMarginBottom, thisExtraSize);
 

@@ -684,18 +684,18 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The stored rectangle is snapped to whole pixels.
                         isChecked = (item as ElvaRo.WPF.Charting.Series3D.SeriesBase3D).m_bVisible;
-                        (item as ElvaRo.WPF.Charting.Series3D.SeriesBase3D).m_legendItem.m_checkRect = new ElvaRo.RenderingDefinitions.RectangleRD((int)checkRect.X, (int)checkRect.Y, (int)checkRect.Width, (int)checkRect.Height);
+                        (item as ElvaRo.WPF.Charting.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendCheckBox = new ElvaRo.RenderingDefinitions.RectangleRD((int)checkRect.X, (int)checkRect.Y, (int)checkRect.Width, (int)checkRect.Height);
                     }
                     else if (item is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY)
                     {
                         isChecked = (item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY).m_bVisible;
-                        (item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY).m_legendItem.m_checkRect = new ElvaRo.RenderingDefinitions.RectangleRD((int)checkRect.X, (int)checkRect.Y, (int)checkRect.Width, (int)checkRect.Height);
+                        (item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY).m_legendBoxObject.m_rectLegendCheckBox = new ElvaRo.RenderingDefinitions.RectangleRD((int)checkRect.X, (int)checkRect.Y, (int)checkRect.Width, (int)checkRect.Height);
                     }
                     else if (item is ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase)
                     {
                         RoundItemBase roundObj = item as RoundItemBase;
                         isChecked = roundObj.m_bVisible;
-                        roundObj.m_legendItem.m_checkRect = new ElvaRo.RenderingDefinitions.RectangleRD((int)checkRect.X, (int)checkRect.Y, (int)checkRect.Width, (int)checkRect.Height);
+                        roundObj.m_legendBoxObject.m_rectLegendCheckBox = new ElvaRo.RenderingDefinitions.RectangleRD((int)checkRect.X, (int)checkRect.Y, (int)checkRect.Width, (int)checkRect.Height);
                     }
                     else if (item is ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer)
                     {
@@ -714,16 +714,16 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (item is ElvaRo.WPF.Charting.Series3D.SeriesBase3D)
                     {
-                        (item as ElvaRo.WPF.Charting.Series3D.SeriesBase3D).m_legendItem.m_checkRect = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                        (item as ElvaRo.WPF.Charting.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendCheckBox = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                     }
                     else if (item is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY)
                     {
-                        (item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY).m_legendItem.m_checkRect = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                        (item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY).m_legendBoxObject.m_rectLegendCheckBox = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                     }
                     else if (item is ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase)
                     {
                         RoundItemBase roundObj = item as RoundItemBase;
-                        roundObj.m_legendItem.m_checkRect = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                        roundObj.m_legendBoxObject.m_rectLegendCheckBox = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                     }
                 }
             }

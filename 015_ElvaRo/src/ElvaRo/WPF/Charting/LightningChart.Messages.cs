@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting
 		/// when rethrow is set, or for a critical message when ThrowChartExceptions is on.
 		/// </summary>
 		internal void OnChartMessage(MessageSeverity severity, MessageType type, object source, string details = "",
-			string stackTrace = null, bool rethrow = false, Exception exception = null)
+			string stackTrace = null, bool rethrow = false, Exception exception = null, bool useDispatcher = false)
 		{
 			if (stackTrace == null)
 			{
@@ -39,7 +39,15 @@ namespace ElvaRo.WPF.Charting
 			};
 			if ((m_chartOptions == null || severity >= m_chartOptions.m_eChartMessageMinimumLevel) && ChartMessage != null)
 			{
-				ChartMessage(info);
+				// With useDispatcher the handlers run on the chart's dispatcher thread (AnnotationXY passes it).
+				if (useDispatcher)
+				{
+					Dispatcher.Invoke(ChartMessage, info);
+				}
+				else
+				{
+					ChartMessage(info);
+				}
 			}
 			if (rethrow || (severity >= MessageSeverity.Critical && m_chartOptions != null && m_chartOptions.m_bThrowOnError))
 			{

@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting
 
 			// Apply scene color
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
-			RectangleRD rctScene = m_view3D.rblof;
+			RectangleRD rctScene = m_view3D.graphArea;
 			rctBakViewport = this.m_rd.SetViewPort(rctScene);
 			this.m_rd.SetClipRect(rctScene);
 
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			#endregion
 			m_view3D.CalcCameraProjectionScaling();
-			m_view3D.rbloq();
+			m_view3D.OnMarginsChanged();
 
 			this.rbjne(m_view3D);
 		}

@@ -630,15 +630,15 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// This method is a wrapper for a RD one. 
         /// </summary>
-        public static bool CalcTwoLinesIntersection(SeriesXY.PointDouble2D a1,
-          SeriesXY.PointDouble2D a2, SeriesXY.PointDouble2D b1, SeriesXY.PointDouble2D b2, out SeriesXY.PointDouble2D intersection)
+        public static bool CalcTwoLinesIntersection(PointDouble2D a1,
+          PointDouble2D a2, PointDouble2D b1, PointDouble2D b2, out PointDouble2D intersection)
         {
           PointFloat r1 = new PointFloat((float)a1.m_X, (float)a1.m_Y), r2 = new PointFloat((float)a2.m_X, (float)a2.m_Y);
           PointFloat r3 = new PointFloat((float)b1.m_X, (float)b1.m_Y), r4 = new PointFloat((float)b2.m_X, (float)b2.m_Y);
           RenderingDefinitions.PointDouble2D intersect;
           bool intersects = LineIntersection(a1.RDConv(), a2.RDConv(),
             b1.RDConv(), b2.RDConv(), out intersect);
-          intersection = new SeriesXY.PointDouble2D(intersect.X, intersect.Y, null);
+          intersection = new PointDouble2D(intersect.X, intersect.Y, null);
           return intersects;
         }
 
@@ -718,8 +718,8 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// This method is a wrapper for a RD one. 
         /// </summary>
-        public static bool LineIntersection(SeriesXY.PointDouble2D a1, SeriesXY.PointDouble2D a2, SeriesXY.PointDouble2D b1,
-          SeriesXY.PointDouble2D b2, out SeriesXY.PointDouble2D intersection)
+        public static bool LineIntersection(PointDouble2D a1, PointDouble2D a2, PointDouble2D b1,
+          PointDouble2D b2, out PointDouble2D intersection)
         {
           RenderingDefinitions.PointDouble2D intersect;
           bool intersects = LineIntersection(a1.RDConv(), a2.RDConv(),

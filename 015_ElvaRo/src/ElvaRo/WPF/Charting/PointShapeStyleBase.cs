@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.TypeConverters;
 
 
@@ -75,13 +76,13 @@ namespace ElvaRo.WPF.Charting
             new PropertyMetadata(GradientFillPoint.Edge, OnGradientFillChanged));
 
         /// <summary>Identifies the BorderWidth dependency property.</summary>
-        public static readonly DependencyProperty BorderWidthProperty = amynf<double, PointShapeStyleBase<SHAPE>>(nameof(BorderWidth),
+        public static readonly DependencyProperty BorderWidthProperty = RegisterDependencyProperty<double, PointShapeStyleBase<SHAPE>>(nameof(BorderWidth),
             10.0,
             OnBorderWidthChanged,
             CoerceBorderWidth);
 
         /// <summary>Identifies the BodyThickness dependency property.</summary>
-        public static readonly DependencyProperty BodyThicknessProperty = amynf<double, PointShapeStyleBase<SHAPE>>(nameof(BodyThickness),
+        public static readonly DependencyProperty BodyThicknessProperty = RegisterDependencyProperty<double, PointShapeStyleBase<SHAPE>>(nameof(BodyThickness),
             1.0,
             OnBodyThicknessChanged,
             CoerceBodyThickness);
@@ -392,11 +393,11 @@ namespace ElvaRo.WPF.Charting
 
         private void UpdateUIColors()
         {
-            m_color1UI         = m_color1RD.amwjl();
-            m_color2UI         = m_color2RD.amwjl();
-            m_color3UI         = m_color3RD.amwjl();
-            m_colorBitmapImageTintUI = m_colorBitmapImageTintRD.amwjl();
-            m_colorBorderUI    = m_colorBorderRD.amwjl();
+            m_color1UI         = m_color1RD.ToPlatColor();
+            m_color2UI         = m_color2RD.ToPlatColor();
+            m_color3UI         = m_color3RD.ToPlatColor();
+            m_colorBitmapImageTintUI = m_colorBitmapImageTintRD.ToPlatColor();
+            m_colorBorderUI    = m_colorBorderRD.ToPlatColor();
         }
 
         internal void UpdateRenderingColors()
@@ -713,7 +714,7 @@ namespace ElvaRo.WPF.Charting
 
 
         /// <summary>
-        /// Not attached to ShapeProperty's metadata, so it runs only when called explicitly.
+        /// Attached to ShapeProperty's metadata by PointShapeStyle's static constructor.
         /// </summary>
         internal static void OnShapeChanged(
             DependencyObject d,

@@ -397,6 +397,12 @@ namespace ElvaRo.Common.InternalExtensions
         }
 
         /// <summary>
+        /// MathRoutines.RoundToInt in the method form that LightningChart.31 calls on coordinates.
+        /// </summary>
+        static internal int RoundToInt(this double x) { return MathRoutines.RoundToInt(x); }
+        static internal int RoundToInt(this float x) { return MathRoutines.RoundToInt(x); }
+
+        /// <summary>
         /// Squared distance between two points (no square root: points 3 and 4 pixels apart give 25),
         /// what Closest, the round views' hit tests and the nearest-point searches compare.
         /// </summary>

@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			SeriesBase3D series = node as SeriesBase3D;
 			if (series != null)
 			{
-				color = series.rbrks();
+				color = series.GetHighlightColor();
 			}
 			else
 			{
@@ -312,13 +312,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					MeshModel mesh = node as MeshModel;
 					if (mesh != null)
 					{
-						if (mesh.rbmpa != null && mesh.rbmpa.Length != 0)
+						if (mesh.m_materials != null && mesh.m_materials.Length != 0)
 						{
-							color = mesh.rbmpa[0].rbgzr;
+							color = mesh.m_materials[0].m_diffuseColor;
 						}
 						else if (mesh.m_bRenderWireframe)
 						{
-							color = mesh.rbmny;
+							color = mesh.m_colorWireframe;
 						}
 					}
 				}
@@ -332,14 +332,14 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			SeriesBase3D series = node as SeriesBase3D;
 			if (series != null)
 			{
-				color = series.rbrkp();
+				color = series.GetDefaultColor();
 			}
 			else
 			{
 				BarSeries3D barSeries = node as BarSeries3D;
 				if (barSeries != null)
 				{
-					color = barSeries.rbrkp();
+					color = barSeries.GetDefaultColor();
 				}
 				else
 				{
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			string name = null;
 			if (series != null)
 			{
-				name = series.rbrkr();
+				name = series.GetDescriptionText();
 			}
 			else if (dataCursorContainer is Polygon3D)
 			{

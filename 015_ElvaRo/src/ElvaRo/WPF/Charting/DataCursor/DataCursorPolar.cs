@@ -708,8 +708,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 args.Value = ((series is IntensityGridSeriesPolar) ? value.Z : double.NaN);
                 if (series is IntensityGridSeriesPolar intensityGridSeriesPolar)
                 {
-                    args.PrimaryDataIndex = intensityGridSeriesPolar.rbnnq;
-                    args.SecondaryDataIndex = intensityGridSeriesPolar.rbnnr;
+                    args.PrimaryDataIndex = intensityGridSeriesPolar.m_iCursorAngleIndex;
+                    args.SecondaryDataIndex = intensityGridSeriesPolar.m_iCursorAmplitudeIndex;
                 }
                 else if (series is SeriesBasePolar seriesBasePolar)
                 {

@@ -11,6 +11,7 @@ using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.RenderingDefinitions;
+using RenderHelpers = ElvaRo.Common.InternalExtensions.InternalExtensions;
 
 namespace ElvaRo.WPF.Charting.Series3D
 {
@@ -289,7 +290,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 							}
 							catch (OutOfMemoryException ex)
 							{
-                                if (RenderHelpers.CanReport(m_Chart, false))
+                                if (RenderHelpers.IsValidRef(m_Chart, false))
 								{
 									m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Strings.BarSeries3D_AddPointsFailed, ex.StackTrace, false, ex);
 								}
@@ -625,7 +626,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			// Shapes from the previous pass are released before anything else, so a rebuild or an
 			// early return never keeps stale geometry or stale hit-test items.
-			RenderHelpers.SafeDispose(m_sphereShape as IDisposable);
+			RenderHelpers.NullSafeDispose(m_sphereShape as IDisposable);
 			m_sphereShape = null;
 
 			foreach (var bu in this.CreateValueBuffer)
@@ -970,7 +971,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				m_valueLabelStyle.FreeDrawData();
 			}
 
-			RenderHelpers.SafeDispose(m_sphereShape as IDisposable);
+			RenderHelpers.NullSafeDispose(m_sphereShape as IDisposable);
 			m_sphereShape = null;
         }
 
@@ -997,7 +998,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				}
 				CreateValueBuffer.Clear();
 
-				RenderHelpers.SafeDispose(m_sphereShape as IDisposable);
+				RenderHelpers.NullSafeDispose(m_sphereShape as IDisposable);
 
 				if (m_title != null)
 				{

@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
             // The change is raised outside the lock, so handlers do not run while it is held.
             if(invalidateChart)
-                OnSeriesBaseChanged(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
 
             return m_iPointCount;
         }
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 {
                     // A change notification fires only when the resolved axis reference actually
                     // changed.
-                    polarseries.OnSeriesBaseChanged(96u, null);
+                    polarseries.SetProperty(96u, null);
                 }
             }
             return;
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
         {
             if((d as SeriesBasePolar).SetCenterClipping((CenterClipping)e.NewValue))
             {
-                (d as SeriesBasePolar).OnSeriesBaseChanged(0u, null);
+                (d as SeriesBasePolar).SetProperty(0u, null);
             }
         }
 
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
             }
 
             // The notification is raised outside the data lock.
-            series.OnSeriesBaseChanged(32u, null);
+            series.SetProperty(32u, null);
         }
 
         [Description("Gets point count stored in the Points array. This is a dependency property.")]

@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // the stroke calls below do not pass.
             if (IsHighlighted())
             {
-                ColorRD colorHighlight = DefaultColors.HighlightColor.ToColorRD();
+                ColorRD colorHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
                 float fWidth = 0;
                 if (m_mouseHighlight == Highlight.Blink)
                 {
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 else
                 {
-                    colorHighlight = DefaultColors.HighlightColor.ToColorRD();
+                    colorHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
                     fWidth = 2;
                 }
 
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             if (IsHighlighted())
             {
-                ColorRD colorOuterHighlight = DefaultColors.HighlightColor.ToColorRD();
+                ColorRD colorOuterHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
                 float fWidth = 0;
                 if (m_mouseHighlight == Highlight.Blink)
                 {
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
-                    colorOuterHighlight = DefaultColors.HighlightColor.ToColorRD();
+                    colorOuterHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
                     fWidth = 2;
                 }
                 else

@@ -1584,6 +1584,7 @@ namespace ElvaRo.WPF.Charting.Views
 
         internal virtual void FreeAllLegendBoxIconData()
         {
+            m_enumFreeDrawDataTypeTarget |= ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
         }
 
         internal virtual void PendingFreeLegendBoxIconData()
@@ -1595,6 +1596,8 @@ namespace ElvaRo.WPF.Charting.Views
         }
 
         [NonSerialized] internal ElvaRo.Common.InternalEnums.FreeDrawDataReason m_freeDrawDataReason;
+
+        [NonSerialized] internal ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget m_enumFreeDrawDataTypeTarget;
 
         internal virtual void FreeAllSeriesDrawData(bool engineChanged = false)
         {

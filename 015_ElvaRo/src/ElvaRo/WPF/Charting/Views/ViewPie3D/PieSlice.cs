@@ -19,7 +19,6 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
 {
 	// Fields that this class reads and writes and that none of its files declared.
 	internal bool m_bHighlightStateJustChanged;
-	internal bool rjsrq;
 
     /// <summary>
     /// True if visible in Legend box, false otherwise.
@@ -119,7 +118,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
 
     /// <exclude/>
     [NonSerialized()]
-    internal PieSliceDrawData m_drawData;
+    internal PieDrawData m_drawData;
     /// <exclude/>
     [NonSerialized()]
     internal bool m_bMouseOver;
@@ -172,7 +171,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
             MeshPrimitive.Release(ref m_slicePrimitive);
             // m_drawData is expected to be set here; the constructors and deserialization always
             // create it.
-            m_drawData.ReleasePrimitives();
+            m_drawData.FreeDrawData();
         }
 
         m_pie3d = null;
@@ -200,7 +199,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     private void ConstructorImplementation()
     {
         CreateTitle();
-        m_drawData = new PieSliceDrawData(this);
+        m_drawData = new PieDrawData(this);
         m_legendBoxObject = new LegendBoxObject(this);
     }
 
@@ -317,14 +316,14 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
                 Vector3.TransformCoordinate(ref m_vecPivotPoint, ref rotate, out m_vecPivotPoint);
             }
         }
-        MeshPrimitive.Release(ref m_drawData.m_mesh);
+        m_drawData.FreeDrawData();
         switch (m_pie3d.m_enumPieStyle)
         {
             case PieStyle3D.Solid:
                 {
                     // Cross-section samples grow with rounding; 0.5 gives 0.5 * 4 + 2 = 4.
                     int pieArcTotalSamplingPoints2 = (int)(roundingRadius * 4f) + 2;
-                    m_drawData.m_mesh = m_Chart.m_rd.MakePieSliceDrawData3D(innerRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
+                    m_drawData.m_ddDrawData = m_Chart.m_rd.MakePieSliceDrawData3D(innerRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_pointCenter, out m_drawData.m_directionStart, out m_drawData.m_directionEnd);
                     break;
                 }
             case PieStyle3D.Donut:
@@ -332,7 +331,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
                     // Make sure we don't fill the inside black hole.
                     roundingRadius = Math.Min(roundingRadius, donutSpacing);
                     int pieArcTotalSamplingPoints2 = (int)(roundingRadius * 4f) + 2;
-                    m_drawData.m_mesh = m_Chart.m_rd.MakePieSliceDrawData3DTorus(innerRadius, donutRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_vecCenter, out m_drawData.m_vecBoundsMin, out m_drawData.m_vecBoundsMax);
+                    m_drawData.m_ddDrawData = m_Chart.m_rd.MakePieSliceDrawData3DTorus(innerRadius, donutRadius, height, roundingRadius, pieArcTotalSamplingPoints, pieArcTotalSamplingPoints2, pieAngleStart, pieAngleEnd, new Vector3(0f, 0f, 0f), m_color, out m_drawData.m_pointCenter, out m_drawData.m_directionStart, out m_drawData.m_directionEnd);
                     break;
                 }
         }
@@ -395,7 +394,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         }
 
         float distance;
-        distance = m_Chart.m_rd.FindClosestIntersection(m_bExplode, m_vecFocalCenter, m_drawData.m_mesh, ref ray, m_pie3d.m_camera.focalPoint, out m_outlinePoint, out m_fMouseCollisionDistance);
+        distance = m_Chart.m_rd.IsMouseOver3DPieSlice(m_bExplode, m_vecFocalCenter, m_drawData.m_ddDrawData, ref ray, m_pie3d.m_camera.cameraLocation, out m_outlinePoint, out m_fMouseCollisionDistance);
         // float.MaxValue from the intersection means no hit.
         if (distance < float.MaxValue)
         {
@@ -413,7 +412,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         // All NonSerialized state is rebuilt after load, and the mesh is flagged for regeneration.
         m_legendBoxObject = new LegendBoxObject(this);
         m_bUpdateMesh = true;
-        m_drawData = new PieSliceDrawData(this);
+        m_drawData = new PieDrawData(this);
         m_vecFocalCenter = new Vector3(0, 0, 0);
         m_vecPivotPoint = new Vector3(0, 0, 0);
         m_vecTitlePivotPoint = new Vector3(0, 0, 0);
@@ -436,7 +435,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
 
         bChanged = base.SetNewParent(internalOwner);
 
-        if (m_drawData == null) m_drawData = new PieSliceDrawData(this);
+        if (m_drawData == null) m_drawData = new PieDrawData(this);
 
         // The first call with a foreign owner only records the view and returns true; title
         // propagation happens on a later call.

@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         public void CalculateLocations()
 		{
-			if( ( m_view == null ) || ( m_view.m_viewXY == null ) )
+			if( ( m_chart == null ) || ( m_chart.m_viewXY == null ) )
 			{
 				return;
 			}
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 // Returning from the annotation destination invalidates the positions computed for
                 // it.
-                m_bRecalculate |= ( ( ( m_prevGDIDestination == GDIDestination.ANNOTATIONGFX ) && ( m_view.m_GDIDestination != GDIDestination.ANNOTATIONGFX ) ) );
+                m_bRecalculate |= ( ( ( m_prevGDIDestination == GDIDestination.ANNOTATIONGFX ) && ( m_chart.m_GDIDestination != GDIDestination.ANNOTATIONGFX ) ) );
 
                 if( m_listItems != null )
                 {
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // Must trigger recalculation of title locations if view is changed or first time.
                         bool bVisibilityTest = ( m_bXAxisScrolling )
-                        || ( ( m_prevGDIDestination == GDIDestination.ANNOTATIONGFX ) && ( m_view.m_GDIDestination != GDIDestination.ANNOTATIONGFX ) );
+                        || ( ( m_prevGDIDestination == GDIDestination.ANNOTATIONGFX ) && ( m_chart.m_GDIDestination != GDIDestination.ANNOTATIONGFX ) );
 
                         // Check if need to recalculate title positions.
                         if( false == bVisibilityTest )
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     m_bRecalculate = false;
                 }
 
-                m_prevGDIDestination = m_view.m_GDIDestination;
+                m_prevGDIDestination = m_chart.m_GDIDestination;
             }
         }
 
@@ -513,9 +513,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // With form locations in use on the annotation destination, an existing value location
             // of the first item means the order is already settled, so no reordering is done. This
             // reads item 0 directly, so the list must not be empty whenever this path is taken.
-            if( m_bUseSeriesTitleLocationsFromForm && ( m_view.m_GDIDestination == GDIDestination.ANNOTATIONGFX ) )
+            if( m_bUseSeriesTitleLocationsFromForm && ( m_chart.m_GDIDestination == GDIDestination.ANNOTATIONGFX ) )
             {
-                if( m_view.m_bTriggerGDIRender || m_view.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering )
+                if( m_chart.m_bTriggerGDIRender || m_chart.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering )
                 {
                     if( !Double.IsNaN( m_listItems[ 0 ].m_valueLocation.m_X ) )
                     {
@@ -1129,19 +1129,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             height
                         );
 
-                    if( m_view.m_overlayRenderer != null )
+                    if( m_chart.m_overlayRenderer != null )
                     {
-                        RectangleObject renderedGraphicsObject = m_view.m_overlayRenderer.CreateRectangle( rect, 0d, color, color, 0d );
-                        m_view.m_overlayRenderer.FillRectangle( renderedGraphicsObject, true );
+                        RectangleObject renderedGraphicsObject = m_chart.m_overlayRenderer.CreateRectangle( rect, 0d, color, color, 0d );
+                        m_chart.m_overlayRenderer.FillRectangle( renderedGraphicsObject, true );
                         GraphicsObjectDX.DisposeObject( renderedGraphicsObject );
                     }
                     else
                     {
                         GraphicsObjectDX brush = null;
 
-                        m_view.m_rd.CreateRectangle( rect, 0d, color, color, ref brush );
+                        m_chart.m_rd.CreateRectangle( rect, 0d, color, color, ref brush );
 
-                        m_view.m_rd.FillRectangle( brush );
+                        m_chart.m_rd.FillRectangle( brush );
 
                         GraphicsObjectDX.DisposeObject( brush );
                     }
@@ -1365,9 +1365,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             int width = (int)data.m_renderParams.m_size.Width;
             int height = (int)data.m_renderParams.m_size.Height;
 
-            int right = m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight - width / 2;
-            int top = m_view.m_viewXY.m_iMarginTop + height;
-            int bottom = m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom - height;
+            int right = m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width / 2;
+            int top = m_chart.m_viewXY.m_iMarginTop + height;
+            int bottom = m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height;
 
             // A row above the line is used only if the line's top lies within the vertical range
             // that leaves room for a title. The row below uses its own range shifted by one title
@@ -1380,7 +1380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if( bAbove )
             {
-                for( int x = m_view.m_viewXY.m_iMarginLeft + width / 2; x < right; x += width )
+                for( int x = m_chart.m_viewXY.m_iMarginLeft + width / 2; x < right; x += width )
                 {
                     list.Add( new PointFloat( x, yAbove ) );
                 }
@@ -1388,7 +1388,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if( bBelow )
             {
-                for( int x = m_view.m_viewXY.m_iMarginLeft + width / 2; x < right; x += width )
+                for( int x = m_chart.m_viewXY.m_iMarginLeft + width / 2; x < right; x += width )
                 {
                     list.Add( new PointFloat( x, yBelow ) );
                 }
@@ -1407,10 +1407,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             List< PointFloat > list = new List< PointFloat >( (int)m_uMaxLocationCandidates );
             float width = data.m_renderParams.m_size.Width;
             float height = data.m_renderParams.m_size.Height;
-            float left = m_view.m_viewXY.m_iMarginLeft;
-            float right = m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight - width;
-            float top = m_view.m_viewXY.m_iMarginTop;
-            float bottom = m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom - height;
+            float left = m_chart.m_viewXY.m_iMarginLeft;
+            float right = m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width;
+            float top = m_chart.m_viewXY.m_iMarginTop;
+            float bottom = m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height;
             PointFloat corner = new PointFloat();
             RectangleRD graphRect = series.m_axisX.m_segment.m_graphRect;
 
@@ -1478,11 +1478,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 RectangleRD bar = series.m_renderData.m_listBarRects[ index ];
                 float x = ( bar.Left + bar.Right ) / 2f;
 
-                if( !( x < m_view.m_viewXY.m_iMarginLeft ) && !( m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight < x ) )
+                if( !( x < m_chart.m_viewXY.m_iMarginLeft ) && !( m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight < x ) )
                 {
                     for( float y = bar.Bottom + height / 2f; bar.Top - height < y; y -= height )
                     {
-                        if( !( y < m_view.m_viewXY.m_iMarginTop + height / 2f ) && !( m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom - height / 2f < y ) )
+                        if( !( y < m_chart.m_viewXY.m_iMarginTop + height / 2f ) && !( m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height / 2f < y ) )
                         {
                             list.Add( new PointFloat( x, y ) );
                         }
@@ -1509,10 +1509,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             List< PointFloat > list = new List< PointFloat >( 2000 );
             float height = data.m_renderParams.m_size.Height;
             float width = data.m_renderParams.m_size.Width;
-            float minX = m_view.m_viewXY.m_iMarginLeft + width / 2f;
-            float maxX = m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight - width / 2f;
-            float minY = m_view.m_viewXY.m_iMarginTop + height / 2f;
-            float maxY = m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom - height / 2f;
+            float minX = m_chart.m_viewXY.m_iMarginLeft + width / 2f;
+            float maxX = m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width / 2f;
+            float minY = m_chart.m_viewXY.m_iMarginTop + height / 2f;
+            float maxY = m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height / 2f;
 
             if( ( points != null ) && ( points.Length != 0 ) )
             {
@@ -1550,8 +1550,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         float x = points[ index ].X;
                         float y = points[ index ].Y;
 
-                        if( ( m_view.m_viewXY.m_iMarginLeft < x ) && ( x < m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight - width )
-                            && ( m_view.m_viewXY.m_iMarginTop + height < y ) && ( y < m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom - height ) )
+                        if( ( m_chart.m_viewXY.m_iMarginLeft < x ) && ( x < m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width )
+                            && ( m_chart.m_viewXY.m_iMarginTop + height < y ) && ( y < m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height ) )
                         {
                             list.Add( new PointFloat( x, y ) );
                             break;
@@ -1590,10 +1590,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             List< PointFloat > list = new List< PointFloat >( 2000 );
             float height = data.m_renderParams.m_size.Height;
             float width = data.m_renderParams.m_size.Width;
-            float minX = m_view.m_viewXY.m_iMarginLeft + width / 2f;
-            float maxX = m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight - width / 2f;
-            float minY = m_view.m_viewXY.m_iMarginTop + height / 2f;
-            float maxY = m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom - height / 2f;
+            float minX = m_chart.m_viewXY.m_iMarginLeft + width / 2f;
+            float maxX = m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width / 2f;
+            float minY = m_chart.m_viewXY.m_iMarginTop + height / 2f;
+            float maxY = m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height / 2f;
 
             if( ( points != null ) && ( points.Length != 0 ) )
             {
@@ -1624,8 +1624,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         float x = points[ index ].X;
                         float y = points[ index ].Y;
 
-                        if( ( m_view.m_viewXY.m_iMarginLeft < x ) && ( x < m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight - width )
-                            && ( m_view.m_viewXY.m_iMarginTop + height < y ) && ( y < m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom - height ) )
+                        if( ( m_chart.m_viewXY.m_iMarginLeft < x ) && ( x < m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width )
+                            && ( m_chart.m_viewXY.m_iMarginTop + height < y ) && ( y < m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height ) )
                         {
                             list.Add( new PointFloat( x, y ) );
                             break;
@@ -1715,7 +1715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         // Converts the visible series data to screen coordinates.
         private PointFloat[] m_findPoints( SeriesBaseXY series )
         {
-            if( ( m_view == null ) || ( m_view.m_viewXY == null ) || ( m_view.m_viewXY.m_listYAxes == null ) || ( series.m_axisX == null ) || ( series.m_axisY == null ) )
+            if( ( m_chart == null ) || ( m_chart.m_viewXY == null ) || ( m_chart.m_viewXY.m_listYAxes == null ) || ( series.m_axisX == null ) || ( series.m_axisY == null ) )
             {
                 return null;
             }
@@ -1741,11 +1741,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 lineCollection.m_axisY.GetGraphSegmentTopAndHeight( out graphTop, out graphHeight );
                 coords = null;
-                m_view.m_viewXY.ValuesToCoords( 0, values, graphTop, graphHeight, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref coords );
+                m_chart.m_viewXY.ValuesToCoords( 0, values, graphTop, graphHeight, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref coords );
                 return coords;
             }
 
-            if( m_view.m_viewXY.m_listYAxes.IndexOf( series.m_axisY ) < 0 )
+            if( m_chart.m_viewXY.m_listYAxes.IndexOf( series.m_axisY ) < 0 )
             {
                 return null;
             }
@@ -1803,7 +1803,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 // High and low coordinates are joined into one array, high points first. Crossing
                 // and overlap tests then treat them as one polyline.
-                points = ( pointLineSeries as HighLowSeriesBase ).GetHighLowCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_view.m_iWidth, m_view.m_viewXY.m_iMarginLeft, m_view.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, out lowPoints, 0d, out indices );
+                points = ( pointLineSeries as HighLowSeriesBase ).GetHighLowCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_chart.m_iWidth, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, out lowPoints, 0d, out indices );
 
                 if( lowPoints != null )
                 {
@@ -1816,7 +1816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             else
             {
                 List< int[] > indices = null;
-                List< PointFloat[] > segments = pointLineSeries.GetLineCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_view.m_iWidth, m_view.m_viewXY.m_iMarginLeft, m_view.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, (double)pointLineSeries.m_lineWidth, false, out indices, false );
+                List< PointFloat[] > segments = pointLineSeries.GetLineCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_chart.m_iWidth, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, (double)pointLineSeries.m_lineWidth, false, out indices, false );
                 List< PointFloat > allPoints = new List< PointFloat >();
 
                 if( segments != null )
@@ -2214,19 +2214,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         // Check if the rectangle is at least partly inside the graph area.
         private bool m_IsRenderable( RectangleRD rect )
         {
-            if( rect.Right < m_view.m_viewXY.m_iMarginLeft )
+            if( rect.Right < m_chart.m_viewXY.m_iMarginLeft )
             {
                 return false;
             }
-            if( rect.Bottom < m_view.m_viewXY.m_iMarginTop )
+            if( rect.Bottom < m_chart.m_viewXY.m_iMarginTop )
             {
                 return false;
             }
-            if( m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom < rect.Top )
+            if( m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom < rect.Top )
             {
                 return false;
             }
-            if( m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight < rect.Left )
+            if( m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight < rect.Left )
             {
                 return false;
             }
@@ -2237,19 +2237,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         // Check if the point is inside the graph area.
         private bool m_IsPointRenderable( PointFloat point )
         {
-            if( point.X < m_view.m_viewXY.m_iMarginLeft )
+            if( point.X < m_chart.m_viewXY.m_iMarginLeft )
             {
                 return false;
             }
-            if( point.Y < m_view.m_viewXY.m_iMarginTop )
+            if( point.Y < m_chart.m_viewXY.m_iMarginTop )
             {
                 return false;
             }
-            if( m_view.m_iHeight - m_view.m_viewXY.m_iMarginBottom < point.Y )
+            if( m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom < point.Y )
             {
                 return false;
             }
-            if( m_view.m_iWidth - m_view.m_viewXY.m_iMarginRight < point.X )
+            if( m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight < point.X )
             {
                 return false;
             }
@@ -2329,7 +2329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // A change of render destination invalidates the stored screen candidates, so the item
             // is treated as not positioned.
-            if( m_view.m_GDIDestination != m_prevGDIDestination )
+            if( m_chart.m_GDIDestination != m_prevGDIDestination )
             {
                 return false;
             }
@@ -2389,7 +2389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         internal void m_DrawLabels()
         {
-            if( ( m_view == null ) || ( m_view.m_viewXY == null ) || ( m_view.m_rd == null ) )
+            if( ( m_chart == null ) || ( m_chart.m_viewXY == null ) || ( m_chart.m_rd == null ) )
             {
                 return;
             }
@@ -2401,14 +2401,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             AxisX axisX = null;
             AxisY axisY = null;
 
-            if( m_view.m_viewXY.m_listXAxes != null && m_view.m_viewXY.m_listXAxes.Count > 0 )
+            if( m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0 )
             {
-                axisX = m_view.m_viewXY.m_listXAxes[ 0 ];
+                axisX = m_chart.m_viewXY.m_listXAxes[ 0 ];
             }
 
-            if( m_view.m_viewXY.m_listYAxes != null && m_view.m_viewXY.m_listYAxes.Count > 0 )
+            if( m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0 )
             {
-                axisY = m_view.m_viewXY.m_listYAxes[ 0 ];
+                axisY = m_chart.m_viewXY.m_listYAxes[ 0 ];
             }
 
             AxisX axisXBase = axisX;
@@ -2514,16 +2514,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                                 ( renderParams.m_item2 as TitleBase ).OnPaintBoundsChanged();
 
-                                if( m_view.m_viewXY.m_cursorData.m_item == title )
+                                if( m_chart.m_viewXY.m_cursorData.m_item == title )
                                 {
-                                    temp.m_color = m_view.GetHighlightColor( title );
+                                    temp.m_color = m_chart.GetHighlightColor( title );
                                 }
 
                                 // Default is TRANSPARENT
                                 if( ( title.m_fill != null ) && ( title.m_fill.m_enumStyle != FillStyle.TRANSPARENT ) )
                                 {
-                                    m_view.RenderRectFilledWithOffset( rect,
-                                        new PointFloat( 0.5f, 0.5f ), title.m_fill, true, m_view.m_viewXY.m_backgrounData, title.m_dAngle,
+                                    m_chart.RenderRectFilledWithOffset( rect,
+                                        new PointFloat( 0.5f, 0.5f ), title.m_fill, true, m_chart.m_viewXY.m_backgrounData, title.m_dAngle,
                                         title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_dColorStart, title.m_border.m_dColorEnd, false );
                                 }
                             }
@@ -2534,8 +2534,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // The collected items are also kept in the view's invisible item list before this
             // local list is disposed.
-            m_view.m_rd.SetData( listItems, false );
-            m_view.m_viewXY.m_listUnvisibleItems.AddRange( listItems );
+            m_chart.m_rd.SetData( listItems, false );
+            m_chart.m_viewXY.m_listUnvisibleItems.AddRange( listItems );
 
             ExtensionsClass.DisposeAllAndClear< RenderParams >( listItems );
         }
@@ -2553,14 +2553,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             AxisX axisX = null;
             AxisY axisY = null;
 
-            if( m_view.m_viewXY.m_listXAxes != null && m_view.m_viewXY.m_listXAxes.Count > 0 )
+            if( m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0 )
             {
-                axisX = m_view.m_viewXY.m_listXAxes[ 0 ];
+                axisX = m_chart.m_viewXY.m_listXAxes[ 0 ];
             }
 
-            if( m_view.m_viewXY.m_listYAxes != null && m_view.m_viewXY.m_listYAxes.Count > 0 )
+            if( m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0 )
             {
-                axisY = m_view.m_viewXY.m_listYAxes[ 0 ];
+                axisY = m_chart.m_viewXY.m_listYAxes[ 0 ];
             }
 
             AxisX axisXBase = axisX;
@@ -2633,8 +2633,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // Default is TRANSPARENT
                             if( ( title.m_fill != null ) && ( title.m_fill.m_enumStyle != FillStyle.TRANSPARENT ) )
                             {
-                                m_view.RenderOverlayRectFilledWithOffset( rect,
-                                    new PointFloat( 0.5f, 0.5f ), title.m_fill, true, m_view.m_viewXY.m_backgrounData, title.m_dAngle,
+                                m_chart.RenderOverlayRectFilledWithOffset( rect,
+                                    new PointFloat( 0.5f, 0.5f ), title.m_fill, true, m_chart.m_viewXY.m_backgrounData, title.m_dAngle,
                                     title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_dColorStart, title.m_border.m_dColorEnd );
                             }
                         }
@@ -2642,7 +2642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
 
-            m_view.m_overlayRenderer.SetData( listItems );
+            m_chart.m_overlayRenderer.SetData( listItems );
 
             ExtensionsClass.DisposeAllAndClear<RenderParams>( listItems );
         }
