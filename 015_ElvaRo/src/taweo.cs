@@ -409,7 +409,7 @@ internal class taweo
                         continue;
                     }
                     palette = intensityLayer.m_palette;
-                    title = intensityLayer.m_titleItem.rbnaw;
+                    title = intensityLayer.m_titleItem.m_titleInternal;
                     strUnitsText = intensityLayer.m_strUnitsText;
                 }
                 if (showScale)

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal override bool SetNewParent(IChartNodeInt node)
         {
-            // Start from the previous dirty state so a flag set by NotifyPropertyChange since the
+            // Start from the previous dirty state so a flag set by OnPropertyChanged since the
             // last update is still reported.
             bool bTmConfigRendered = m_bIsGridlineSettingsDirty;
             // Folds the base result into the flag, but the return value is taken from
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting
             if (m_GridSource != value)
             {
                 m_GridSource = value;
-                NotifyPropertyChange(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Charting
             {
                 SetCustomGridVals(value);
                 // ConfigurationChanged is raised even when the same list is assigned again.
-                NotifyPropertyChange(this, this, (uint)NotifyFlags.ConfigurationChanged, "");
+                OnPropertyChanged(this, this, (uint)NotifyFlags.ConfigurationChanged, "");
             }
         }
         
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting
                 SetSource(value);
                 // Raises a second notification even if SetSource found no change and skipped its
                 // own.
-                NotifyPropertyChange(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
         
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
                 m_bLabelsVisible = value;
                 // Notifies with a null property name, unlike most setters here which pass an empty
                 // string.
-                NotifyPropertyChange(this, this, (uint)NotifyFlags.ConfigurationChanged, null);
+                OnPropertyChanged(this, this, (uint)NotifyFlags.ConfigurationChanged, null);
             }
         }
 #endregion

@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // Code-driven changes are reported with the UserSet source.
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                NotifyPropertyChange(this, this, (uint)NotifyFlags.HighlightingChanged, "");
+                OnPropertyChanged(this, this, (uint)NotifyFlags.HighlightingChanged, "");
             }
         }
 
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
             if (IsHighlighted() != tmprev)
             {
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                NotifyPropertyChange(this, this, (uint)NotifyFlags.HighlightingChanged, "");
+                OnPropertyChanged(this, this, (uint)NotifyFlags.HighlightingChanged, "");
             }
         }
 
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
             if (IsHighlighted() != wasHighlighted)
             {
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.LegendBox);
-                NotifyPropertyChange(this, this, (uint)NotifyFlags.HighlightingChanged, "");
+                OnPropertyChanged(this, this, (uint)NotifyFlags.HighlightingChanged, "");
             }
         }
 
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting
                 // Changing the style can change IsHighlighted without raising
                 // HighlightedStateChanged.
                 m_mouseHighlight = value;
-                NotifyPropertyChange(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
     }

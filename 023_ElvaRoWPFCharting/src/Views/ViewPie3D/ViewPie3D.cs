@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			base.CreateCamera();
 
-			m_camera.rjsuh(PredefinedCamera.PiePerspective);
+			m_camera.InitCameraView_Predefined(PredefinedCamera.PiePerspective);
 		}
 
 		protected override void CreateDimensions()

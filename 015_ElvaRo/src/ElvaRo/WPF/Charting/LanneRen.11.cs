@@ -154,13 +154,13 @@ namespace ElvaRo.WPF.Charting
 							BitmapFill3D bitmapFill = series.m_bitmapFill;
 							// A negative handle means no texture yet. The new handle is stored on
 							// the fill so later frames reuse it.
-							if ((bitmapFill.rbfbk < 0) || m_rd.IsTextureDisposed(bitmapFill.rbfbk))
+							if ((bitmapFill.m_resourceIndex < 0) || m_rd.IsTextureDisposed(bitmapFill.m_resourceIndex))
 							{
-								bitmapFill.rbfbk = m_rd.CreateTexture(bitmapFill.rbikd, bitmapFill.m_iImageAlpha);
+								bitmapFill.m_resourceIndex = m_rd.CreateTexture(bitmapFill.m_texture, bitmapFill.m_iImageAlpha);
 							}
 							// Bound only for this draw and unbound with -1 afterwards, so other
 							// fill styles never sample this image.
-							m_rd.CurrentEffectSetTexture(tawgm.rbqwg(51551), bitmapFill.rbfbk);
+							m_rd.CurrentEffectSetTexture(tawgm.rbqwg(51551), bitmapFill.m_resourceIndex);
 							m_rd.CurrentEffectCommitChanges();
 							// The series material replaces the view material for the textured
 							// draw; the view material is restored after it.

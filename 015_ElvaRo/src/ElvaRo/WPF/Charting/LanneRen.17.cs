@@ -694,10 +694,10 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 seriesTitle.m_autoLabelItem.m_drawItem.m_color = seriesTitle.m_color;
                                                 seriesTitle.m_autoLabelItem.m_drawItem.m_dAngle = seriesTitle.m_dAngle;
-                                                seriesTitle.m_autoLabelItem.m_drawItem.rbgjr = titleFont;
-                                                seriesTitle.m_autoLabelItem.m_drawItem.rbgxh = series;
-                                                seriesTitle.m_autoLabelItem.m_drawItem.rbgwy = seriesTitle.m_strTitleText;
-                                                seriesTitle.m_autoLabelItem.m_drawItem.rbgxi = seriesTitle;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.m_font = titleFont;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.m_objectRelated = series;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.m_strText = seriesTitle.m_strTitleText;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.m_titleRelated = seriesTitle;
 
                                                 // An unlocked title has its stored position reset to
                                                 // NaN and its related state cleared. This makes the
@@ -730,10 +730,10 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 constantLineTitle.m_autoLabelItem.m_drawItem.m_color = constantLineTitle.m_color;
                                                 constantLineTitle.m_autoLabelItem.m_drawItem.m_dAngle = constantLineTitle.m_dAngle;
-                                                constantLineTitle.m_autoLabelItem.m_drawItem.rbgjr = titleFont;
-                                                constantLineTitle.m_autoLabelItem.m_drawItem.rbgxh = series;
-                                                constantLineTitle.m_autoLabelItem.m_drawItem.rbgwy = constantLineTitle.m_strTitleText;
-                                                constantLineTitle.m_autoLabelItem.m_drawItem.rbgxi = constantLineTitle;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.m_font = titleFont;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.m_objectRelated = series;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.m_strText = constantLineTitle.m_strTitleText;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.m_titleRelated = constantLineTitle;
 
                                                 if (!constantLineTitle.m_bLockAutoPosition)
                                                 {

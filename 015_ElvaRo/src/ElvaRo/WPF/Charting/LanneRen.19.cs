@@ -62,8 +62,8 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void RenderScaleBreakGapX(AxisX axis, ScaleBreakSegment segment, ScaleBreak scaleBreak)
         {
-            float graphTop = m_viewXY.m_rectGraph.Y;
-            float graphBottom = m_viewXY.m_rectGraph.Bottom;
+            float graphTop = m_viewXY.rbluo.Y;
+            float graphBottom = m_viewXY.rbluo.Bottom;
             float gapLeft = 0f;
             float gapRight = 0f;
             float gapWidth = (float)scaleBreak.m_dGap;
@@ -78,13 +78,13 @@ namespace ElvaRo.WPF.Charting
                 {
                     // On a reversed axis the graph's right edge is the start; the width is
                     // measured leftwards to the end value.
-                    gapRight = m_viewXY.m_rectGraph.Right - 1f;
+                    gapRight = m_viewXY.rbluo.Right - 1f;
                     gapWidth = (float)(gapRight - axis.ValueToCoordPx(scaleBreak.m_dEnd, false, null));
                     gapLeft = gapRight - gapWidth;
                 }
                 else
                 {
-                    gapLeft = m_viewXY.m_rectGraph.X;
+                    gapLeft = m_viewXY.rbluo.X;
                     gapWidth = (float)(axis.ValueToCoordPx(scaleBreak.m_dEnd, false, null) - gapLeft);
                     gapRight = gapLeft + gapWidth;
                 }
@@ -109,8 +109,8 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD fillRect = new RectangleRD();
                 fillRect.X = gapLeft;
                 fillRect.Width = gapWidth;
-                fillRect.Y = m_viewXY.m_rectGraph.Y;
-                fillRect.Height = m_viewXY.m_rectGraph.Height - 1f;
+                fillRect.Y = m_viewXY.rbluo.Y;
+                fillRect.Height = m_viewXY.rbluo.Height - 1f;
                 // Skips zero or negative widths, e.g. when the break end lies at or before the
                 // graph edge.
                 if (0f < fillRect.Width)
@@ -151,13 +151,13 @@ namespace ElvaRo.WPF.Charting
                 LineListRD lines = m_rd.CreateLineList(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, PatternConversion.ToRenderPattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (LineAntialiasingRD)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.m_customPattern, scaleBreak.m_lineStyle.m_customPatternLength, false, false, true);
                 // The lines are built before this clamping, so they keep their full slope; only
                 // the clip below is limited to the graph.
-                if (m_viewXY.m_rectGraph.Right < gapRight)
+                if (m_viewXY.rbluo.Right < gapRight)
                 {
-                    gapRight = m_viewXY.m_rectGraph.Right;
+                    gapRight = m_viewXY.rbluo.Right;
                 }
-                if (gapLeft < m_viewXY.m_rectGraph.Left)
+                if (gapLeft < m_viewXY.rbluo.Left)
                 {
-                    gapLeft = m_viewXY.m_rectGraph.Left;
+                    gapLeft = m_viewXY.rbluo.Left;
                 }
                 // Nothing is drawn when the clamped gap lies wholly outside the graph.
                 if (gapLeft < gapRight)

@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting {
                     m_viewXY.rblui.AddRange(items);
                     m_rd.SetClipRect(previousClip);
                 } else {
-                    rbkbs(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
+                    RenderBorderedFill(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f).ToChartType(), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
                     ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
                     if (title.m_bLimitInsideGraphMargins) {
                         ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.rbluo;

@@ -312,14 +312,14 @@ namespace ElvaRo.WPF.Charting
                     // bitmaps.
                     if (stockSeries.m_fillUpIcon == null)
                     {
-                        stockSeries.m_fillUpIcon = Fill.rbikj(stockSeries.m_fillUp, true);
+                        stockSeries.m_fillUpIcon = Fill.HandleFill(stockSeries.m_fillUp, true);
                         if (stockSeries.m_fillUpIcon.m_enumStyle == RectFillStyle.Bitmap)
                             stockSeries.m_fillUpIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     }
 
                     if (stockSeries.m_fillDownIcon == null)
                     {
-                        stockSeries.m_fillDownIcon = Fill.rbikj(stockSeries.m_fillDown, true);
+                        stockSeries.m_fillDownIcon = Fill.HandleFill(stockSeries.m_fillDown, true);
                         if (stockSeries.m_fillDownIcon.m_enumStyle == RectFillStyle.Bitmap)
                             stockSeries.m_fillDownIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     }

@@ -567,10 +567,10 @@ namespace ElvaRo.WPF.Charting
 										{
 											autoTitle.m_autoLabelItem.m_drawItem.m_color = autoTitle.m_color;
 											autoTitle.m_autoLabelItem.m_drawItem.m_dAngle = autoTitle.m_dAngle;
-											autoTitle.m_autoLabelItem.m_drawItem.rbgjr = titleFont;
-											autoTitle.m_autoLabelItem.m_drawItem.rbgxh = seriesBaseXY;
-											autoTitle.m_autoLabelItem.m_drawItem.rbgwy = autoTitle.m_strTitleText;
-											autoTitle.m_autoLabelItem.m_drawItem.rbgxi = autoTitle;
+											autoTitle.m_autoLabelItem.m_drawItem.m_font = titleFont;
+											autoTitle.m_autoLabelItem.m_drawItem.m_objectRelated = seriesBaseXY;
+											autoTitle.m_autoLabelItem.m_drawItem.m_strText = autoTitle.m_strTitleText;
+											autoTitle.m_autoLabelItem.m_drawItem.m_titleRelated = autoTitle;
 											// A title that isn't locked has its solved position
 											// reset to NaN and its link cleared, so the locator
 											// places it again from scratch. A locked one keeps its
@@ -597,10 +597,10 @@ namespace ElvaRo.WPF.Charting
 										{
 											constantLineTitle.m_autoLabelItem.m_drawItem.m_color = constantLineTitle.m_color;
 											constantLineTitle.m_autoLabelItem.m_drawItem.m_dAngle = constantLineTitle.m_dAngle;
-											constantLineTitle.m_autoLabelItem.m_drawItem.rbgjr = titleFont;
-											constantLineTitle.m_autoLabelItem.m_drawItem.rbgxh = seriesBaseXY;
-											constantLineTitle.m_autoLabelItem.m_drawItem.rbgwy = constantLineTitle.m_strTitleText;
-											constantLineTitle.m_autoLabelItem.m_drawItem.rbgxi = constantLineTitle;
+											constantLineTitle.m_autoLabelItem.m_drawItem.m_font = titleFont;
+											constantLineTitle.m_autoLabelItem.m_drawItem.m_objectRelated = seriesBaseXY;
+											constantLineTitle.m_autoLabelItem.m_drawItem.m_strText = constantLineTitle.m_strTitleText;
+											constantLineTitle.m_autoLabelItem.m_drawItem.m_titleRelated = constantLineTitle;
 											if (!constantLineTitle.m_bLockAutoPosition)
 											{
 												constantLineTitle.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(Double.NaN, Double.NaN);

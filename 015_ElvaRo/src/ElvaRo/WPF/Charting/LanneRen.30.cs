@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting
                                     AddSurfaceTitleCompact(scaleX, scaleY, checkBoxX, checkBoxY, layer,
                                     legendBox.m_layoutInfo.TitleFont, true, layer.m_bShowTextInLegendBox,
                                     0.0, ColorRD.White,
-                                    SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,
+                                    SurfaceFillStyle.PalettedByY, layer.m_titleItem.m_titleInternal, layer.m_palette, layer.m_strUnitsText, 4,
                                     legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox, false);
                                 }
                                 else
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting
                                     PersistentSeriesRenderingIntensityLayer layer = item as PersistentSeriesRenderingIntensityLayer;
                                     rbkck(scaleX, scaleY, layer, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, true, layer.m_bShowTextInLegendBox,
                                         0.0, ColorRD.White,
-                                        SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,
+                                        SurfaceFillStyle.PalettedByY, layer.m_titleItem.m_titleInternal, layer.m_palette, layer.m_strUnitsText, 4,
                                         legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox);
 
                                 }

@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
                     // bar fill.
                     if (iStock.m_fillUpIcon == null)
                     {
-                        iStock.m_fillUpIcon = Fill.rbikj(iStock.m_fillUp, true);
+                        iStock.m_fillUpIcon = Fill.HandleFill(iStock.m_fillUp, true);
                         if (iStock.m_fillUpIcon.m_enumStyle == RectFillStyle.Bitmap)
                         {
                             iStock.m_fillUpIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (iStock.m_fillDownIcon == null)
                     {
-                        iStock.m_fillDownIcon = Fill.rbikj(iStock.m_fillDown, true);
+                        iStock.m_fillDownIcon = Fill.HandleFill(iStock.m_fillDown, true);
                         if (iStock.m_fillDownIcon.m_enumStyle == RectFillStyle.Bitmap)
                         {
                             iStock.m_fillDownIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;

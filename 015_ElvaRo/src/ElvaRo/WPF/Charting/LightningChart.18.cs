@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.Charting
                         // stencil, so contour lines leave a gap where the text goes.
                         for (int labelIndex = 0; labelIndex < labelCount; labelIndex++)
                         {
-                            RectangleRD labelRect = series.rbnox[labelIndex].rbgxg;
+                            RectangleRD labelRect = series.rbnox[labelIndex].m_rectFTextMeasured;
                             labelMask = m_rd.MakeRectangleRotatedDrawData(labelRect, series.rbnox[labelIndex].m_dAngle, ColorRD.White);
                             m_rd.ClearDataFromStencil(labelMask);
 
@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.Charting
 
                         for (int labelIndex = 0; labelIndex < labelCount; labelIndex++)
                         {
-                            RectangleRD labelRect = series.rbnoy[labelIndex].rbgxg;
+                            RectangleRD labelRect = series.rbnoy[labelIndex].m_rectFTextMeasured;
                             // For target 1 the label cut-out keeps only the middle half of the
                             // label's height. For example, Y 10 and height 20 become Y 15 and
                             // height 10.
@@ -891,16 +891,16 @@ namespace ElvaRo.WPF.Charting
 
             for (int areaIndex = 0; areaIndex < areaCount; areaIndex++)
             {
-                if (stencilAreas[areaIndex].rbpae != null)
+                if (stencilAreas[areaIndex].m_listaDDArea != null)
                 {
-                    int polygonCount = stencilAreas[areaIndex].rbpae.Count;
+                    int polygonCount = stencilAreas[areaIndex].m_listaDDArea.Count;
                     bool ignoreHoles = stencilAreas[areaIndex].m_bIgnoreHoles;
 
                     for (int polygonIndex = 0; polygonIndex < polygonCount; polygonIndex++)
                     {
                         // rbpaf[polygonIndex] is read in parallel with rbpae[polygonIndex] and
                         // must hold one flag for each target in the polygon.
-                        global::ElvaRo.RenderingEngine.DrawData[] targets = stencilAreas[areaIndex].rbpae[polygonIndex];
+                        global::ElvaRo.RenderingEngine.DrawData[] targets = stencilAreas[areaIndex].m_listaDDArea[polygonIndex];
 
                         if ((targets == null) || (targets.Length == 0))
                         {
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         anyDrawn = true;
-                        bool[] isHole = stencilAreas[areaIndex].rbpaf[polygonIndex];
+                        bool[] isHole = stencilAreas[areaIndex].m_listaIsAreaHole[polygonIndex];
                         int targetCount = targets.Length;
 
                         // With ignoreHoles every ring is added with rbhmg. Otherwise hole rings
@@ -952,21 +952,21 @@ namespace ElvaRo.WPF.Charting
 
             for (int areaIndex = 0; areaIndex < areaCount; areaIndex++)
             {
-                if (stencilAreas[areaIndex].rbpae != null)
+                if (stencilAreas[areaIndex].m_listaDDArea != null)
                 {
-                    int polygonCount = stencilAreas[areaIndex].rbpae.Count;
+                    int polygonCount = stencilAreas[areaIndex].m_listaDDArea.Count;
                     bool ignoreHoles = stencilAreas[areaIndex].m_bIgnoreHoles;
 
                     for (int polygonIndex = 0; polygonIndex < polygonCount; polygonIndex++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData[] targets = stencilAreas[areaIndex].rbpae[polygonIndex];
+                        global::ElvaRo.RenderingEngine.DrawData[] targets = stencilAreas[areaIndex].m_listaDDArea[polygonIndex];
 
                         if ((targets == null) || (targets.Length == 0))
                         {
                             continue;
                         }
 
-                        bool[] isHole = stencilAreas[areaIndex].rbpaf[polygonIndex];
+                        bool[] isHole = stencilAreas[areaIndex].m_listaIsAreaHole[polygonIndex];
                         int targetCount = targets.Length;
 
                         // With ignoreHoles and no additive mask nothing is drawn, since there is

@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
                                 else if (obj is PersistentSeriesRenderingIntensityLayer)
                                 {
                                     PersistentSeriesRenderingIntensityLayer intensityLayer = obj as PersistentSeriesRenderingIntensityLayer;
-                                    this.AddSurfaceTitleCompact(scaleX, scaleY, titleX, titleY, intensityLayer, legendBoxXY.m_layoutInfo.TitleFont, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.rbnaw, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, drawItems, legendBoxXY, true);
+                                    this.AddSurfaceTitleCompact(scaleX, scaleY, titleX, titleY, intensityLayer, legendBoxXY.m_layoutInfo.TitleFont, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, drawItems, legendBoxXY, true);
                                 }
                                 else
                                 {
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
                             else if (obj is PersistentSeriesRenderingIntensityLayer)
                             {
                                 PersistentSeriesRenderingIntensityLayer intensityLayer = obj as PersistentSeriesRenderingIntensityLayer;
-                                this.rbkck(scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.rbnaw, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
+                                this.rbkck(scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
                             }
                             else
                             {

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.TypeConverters;
 
 
@@ -393,11 +392,11 @@ namespace ElvaRo.WPF.Charting
 
         private void UpdateUIColors()
         {
-            m_color1UI         = m_color1RD.ToPlatColor();
-            m_color2UI         = m_color2RD.ToPlatColor();
-            m_color3UI         = m_color3RD.ToPlatColor();
-            m_colorBitmapImageTintUI = m_colorBitmapImageTintRD.ToPlatColor();
-            m_colorBorderUI    = m_colorBorderRD.ToPlatColor();
+            m_color1UI         = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color1RD);
+            m_color2UI         = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color2RD);
+            m_color3UI         = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color3RD);
+            m_colorBitmapImageTintUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorBitmapImageTintRD);
+            m_colorBorderUI    = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorBorderRD);
         }
 
         internal void UpdateRenderingColors()
@@ -531,12 +530,12 @@ namespace ElvaRo.WPF.Charting
             {
                 if(0 <= m_iBitmapResourceIndex)
                 {
-                    amtbt.amwhv(ref m_iBitmapResourceIndex);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iBitmapResourceIndex);
                 }
 
                 if(0 <= m_iBitmapResourceIndex2)
                 {
-                    amtbt.amwhv(ref m_iBitmapResourceIndex2);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iBitmapResourceIndex2);
                 }
             }
         }
@@ -939,7 +938,7 @@ namespace ElvaRo.WPF.Charting
             // new alpha. The second slot is left as is.
             if(0 <= _this.m_iBitmapResourceIndex)
             {
-                _this.amtbt.amwhv(ref _this.m_iBitmapResourceIndex);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(_this.m_Chart, ref _this.m_iBitmapResourceIndex);
             }
 
             _this.SetProperty(0);

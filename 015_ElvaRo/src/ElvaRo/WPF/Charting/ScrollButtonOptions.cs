@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
             m_symbol = symbol;
             if (m_symbol != null)
             {
-                m_symbol.SetNewParent((IChartNode)this);
+                m_symbol.SetNewParent((IChartNodeInt)this);
             }
             else
             {

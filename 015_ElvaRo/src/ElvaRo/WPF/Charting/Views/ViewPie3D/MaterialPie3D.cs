@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
         /// <exclude/>
         [NonSerialized()]
         /// <exclude/>
-        internal RenderingEngineBase.MaterialRD m_materialRD;
+        internal RenderingEngineBase.Material m_materialRD;
 
         /// <exclude/>
         protected override void Dispose(bool disposing)
@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
             m_power = 5;
             // The renderer struct stores power as float, so the double is narrowed here and in the
             // setter.
-            m_materialRD.m_specularPower = (float)m_power;
+            m_materialRD.m_fSpecularPower = (float)m_power;
         }
 
         private void SetAmbientColorI(ColorRD val)
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
             m_materialRD.m_emissiveColor = m_emissiveColor = ColorRD.Black;
             m_materialRD.m_specularColor = m_specularColor = ColorRD.LightGray;
             m_power = 5;
-            m_materialRD.m_specularPower = (float)m_power;
+            m_materialRD.m_fSpecularPower = (float)m_power;
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
                 m_power = value;
                 // Mirror update must accompany the field write, or the renderer keeps the old
                 // power.
-                m_materialRD.m_specularPower = (float)m_power;
+                m_materialRD.m_fSpecularPower = (float)m_power;
                 OnPropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
             }
         }
