@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using pointf = ElvaRo.RenderingDefinitions.PointFloat;
 using pointdd = ElvaRo.RenderingDefinitions.PointDouble2D;
+using RenderTitleState = ElvaRo.Common.InternalEnums.RenderTitleState;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
@@ -81,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77974));
                                 }
                                 bool isPolygonSeriesTitle = false;
-                                tasnl enumPositioningMethod = tasnl.amwki;
+                                RenderTitleState enumPositioningMethod = RenderTitleState.DoNotRender;
                                 global::ElvaRo.RenderingDefinitions.SharedFont titleFont;
 
                                 #region "Series title"
@@ -143,27 +144,27 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // position is locked and amwkm if not. Every other case gets
                                     // amwkk.
                                     if (seriesTitleBase.m_bDraggedByUser)
-                                        enumPositioningMethod = tasnl.amwkj;
+                                        enumPositioningMethod = RenderTitleState.MovedByUser;
                                     else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
                                         if (seriesTitleBase.m_bAutoPlacement)
                                         {
                                             if (seriesTitleBase.m_bLockAutoPosition)
-                                                enumPositioningMethod = tasnl.amwkl;
+                                                enumPositioningMethod = RenderTitleState.AutolabelLocked;
                                             else
-                                                enumPositioningMethod = tasnl.amwkm;
+                                                enumPositioningMethod = RenderTitleState.AutolabelFree;
                                         }
                                         else
-                                            enumPositioningMethod = tasnl.amwkk;
+                                            enumPositioningMethod = RenderTitleState.Location;
                                     }
                                     else
-                                        enumPositioningMethod = tasnl.amwkk;
+                                        enumPositioningMethod = RenderTitleState.Location;
 
                                     // amwkk is the only method whose position is computed here
                                     // from alignment, border and offset. amwkj and amwkl positions
                                     // are set further down, and amwkm titles are not drawn but
                                     // handed to the locator.
-                                    if (enumPositioningMethod == tasnl.amwkk)
+                                    if (enumPositioningMethod == RenderTitleState.Location)
                                     {
                                         bool bBorderStyleOuter = seriesTitleBase.m_border.m_style == BorderType.Outer;
                                         float borderWidth = (float)seriesTitleBase.m_border.m_dWidth;
@@ -253,27 +254,27 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // isPolygonSeriesTitle later discards their label, so they are
                                     // neither drawn nor added to anacc by this method.
                                     isPolygonSeriesTitle = true;
-                                    enumPositioningMethod = tasnl.amwki;
+                                    enumPositioningMethod = RenderTitleState.DoNotRender;
                                     PolygonSeriesTitle polySeriesTitle = (currentSeries as PolygonSeries).m_title;
                                     if (!polySeriesTitle.m_bVisible) continue;
                                     currentTitleToDraw = polySeriesTitle;
 
                                     if (polySeriesTitle.m_bDraggedByUser)
-                                        enumPositioningMethod = tasnl.amwkj;
+                                        enumPositioningMethod = RenderTitleState.MovedByUser;
                                     else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
                                         if (polySeriesTitle.m_bAutoPlacement)
                                         {
                                             if (polySeriesTitle.m_bLockAutoPosition)
-                                                enumPositioningMethod = tasnl.amwkl;
+                                                enumPositioningMethod = RenderTitleState.AutolabelLocked;
                                             else
-                                                enumPositioningMethod = tasnl.amwkm;
+                                                enumPositioningMethod = RenderTitleState.AutolabelFree;
                                         }
                                         else
-                                            enumPositioningMethod = tasnl.amwkk;
+                                            enumPositioningMethod = RenderTitleState.Location;
                                     }
                                     else
-                                        enumPositioningMethod = tasnl.amwkk;
+                                        enumPositioningMethod = RenderTitleState.Location;
                                 }
                                 #endregion // Polygon series title.
 
@@ -291,23 +292,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     currentTitleToDraw = seriesTitleBase;
                                     limitToMargins = seriesTitleBase.m_bLimitInsideGraphMargins;
 
-                                    if (seriesTitleBase.m_bDraggedByUser) enumPositioningMethod = tasnl.amwkj;
+                                    if (seriesTitleBase.m_bDraggedByUser) enumPositioningMethod = RenderTitleState.MovedByUser;
                                     else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
                                         if (seriesTitleBase.m_bAutoPlacement)
                                         {
                                             if (seriesTitleBase.m_bLockAutoPosition)
-                                                enumPositioningMethod = tasnl.amwkl;
+                                                enumPositioningMethod = RenderTitleState.AutolabelLocked;
                                             else
-                                                enumPositioningMethod = tasnl.amwkm;
+                                                enumPositioningMethod = RenderTitleState.AutolabelFree;
                                         }
                                         else
-                                            enumPositioningMethod = tasnl.amwkk;
+                                            enumPositioningMethod = RenderTitleState.Location;
                                     }
                                     else
-                                        enumPositioningMethod = tasnl.amwkk;
+                                        enumPositioningMethod = RenderTitleState.Location;
 
-                                    if (enumPositioningMethod == tasnl.amwkk)
+                                    if (enumPositioningMethod == RenderTitleState.Location)
                                     {
                                         if (seriesTitleBase.m_enumHorizAlign == AlignmentHorizontal.Left)
                                         {
@@ -395,21 +396,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (!seriesTitleBase.m_bVisible) continue;
                                     currentTitleToDraw = seriesTitleBase;
 
-                                    if (seriesTitleBase.m_bDraggedByUser) enumPositioningMethod = tasnl.amwkj;
+                                    if (seriesTitleBase.m_bDraggedByUser) enumPositioningMethod = RenderTitleState.MovedByUser;
                                     else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
                                         if (seriesTitleBase.m_bAutoPlacement)
                                         {
                                             if (seriesTitleBase.m_bLockAutoPosition)
-                                                enumPositioningMethod = tasnl.amwkl;
+                                                enumPositioningMethod = RenderTitleState.AutolabelLocked;
                                             else
-                                                enumPositioningMethod = tasnl.amwkm;
+                                                enumPositioningMethod = RenderTitleState.AutolabelFree;
                                         }
                                         else
-                                            enumPositioningMethod = tasnl.amwkk;
+                                            enumPositioningMethod = RenderTitleState.Location;
                                     }
                                     else
-                                        enumPositioningMethod = tasnl.amwkk;
+                                        enumPositioningMethod = RenderTitleState.Location;
                                 }
                                 #endregion // Band title.
 
@@ -421,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The title is registered for amwkj, together with point-line,
                                     // line-collection and block series. This happens only while
                                     // auto placement is enabled.
-                                    if (enumPositioningMethod == tasnl.amwkj)
+                                    if (enumPositioningMethod == RenderTitleState.MovedByUser)
                                     {
                                         if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                         {
@@ -452,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         currentTitleToDraw.m_rectDraw = currentTitleToDraw.anbzj;
                                     }
                                     #region "Mouse-sensitive label."
-                                    if (enumPositioningMethod == tasnl.amwkj)
+                                    if (enumPositioningMethod == RenderTitleState.MovedByUser)
                                     {
                                         // amxxp supplies the position and can change both
                                         // alignments through ref. The shadow position is derived
@@ -463,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     #endregion // Mouse-sensitive label.
                                     #region "Mouse-insensitive label."
-                                    else if (enumPositioningMethod == tasnl.amwkl)
+                                    else if (enumPositioningMethod == RenderTitleState.AutolabelLocked)
                                     {
                                         // Locked auto-placed titles return to the stored anbyp
                                         // point, converted through the series' X and Y axes into
@@ -524,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Only non-polygon titles that are not amwkm get a label to
                                     // draw. For the rest s becomes null, so nothing is drawn or
                                     // added to anacc for them here.
-                                    if (!isPolygonSeriesTitle && enumPositioningMethod != tasnl.amwkm)
+                                    if (!isPolygonSeriesTitle && enumPositioningMethod != RenderTitleState.AutolabelFree)
                                     {
                                         RectangleRD memento_ = m_rd.GetClipRect();
                                         graphicsSegmentRect = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, top, m_viewXY.m_drawRoundGraphRectInside.Width, height);
@@ -592,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // place afterwards. Unless the position is locked, anbxv
                                         // is reset to NaN and anbxx cleared, so no placement from
                                         // an earlier pass is kept.
-                                        if (enumPositioningMethod == tasnl.amwkm || enumPositioningMethod == tasnl.amwkl)
+                                        if (enumPositioningMethod == RenderTitleState.AutolabelFree || enumPositioningMethod == RenderTitleState.AutolabelLocked)
                                         {
                                             // Text reference bounds are generated.
                                             if (sT.anbyv == null)
@@ -620,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (currentSeries is ConstantLine)
                                     {
                                         SeriesTitle cLTitle = (currentSeries as ConstantLine).m_title;
-                                        if (enumPositioningMethod == tasnl.amwkm || enumPositioningMethod == tasnl.amwkl)
+                                        if (enumPositioningMethod == RenderTitleState.AutolabelFree || enumPositioningMethod == RenderTitleState.AutolabelLocked)
                                         {
                                             if (cLTitle.anbyv == null)
                                             {
@@ -648,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // amwkm titles reach the locator only through their reference
                                     // bounds and never enter anacc. All other drawn labels are
                                     // registered with the locator and kept in anacc.
-                                    if (enumPositioningMethod == tasnl.amwkm)
+                                    if (enumPositioningMethod == RenderTitleState.AutolabelFree)
                                     {
                                         if (referenceBounds != null)
                                         {

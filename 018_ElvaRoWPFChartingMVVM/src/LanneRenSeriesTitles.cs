@@ -3,6 +3,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 
+using RenderTitleState = ElvaRo.Common.InternalEnums.RenderTitleState;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart
@@ -64,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             bool independentPlacement = false;
-                            tasnl placement = tasnl.amwki;
+                            RenderTitleState placement = RenderTitleState.DoNotRender;
                             global::ElvaRo.RenderingDefinitions.SharedFont font;
                             RenderingDefinitions.RectangleRD savedRect;
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText;
@@ -147,28 +148,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // placement is disabled.
                                 if (seriesTitle.m_bDraggedByUser)
                                 {
-                                    placement = tasnl.amwkj;
+                                    placement = RenderTitleState.MovedByUser;
                                 }
                                 else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                 {
                                     if (seriesTitle.m_bAutoPlacement)
                                     {
-                                        placement = seriesTitle.m_bLockAutoPosition ? tasnl.amwkl : tasnl.amwkm;
+                                        placement = seriesTitle.m_bLockAutoPosition ? RenderTitleState.AutolabelLocked : RenderTitleState.AutolabelFree;
                                     }
                                     else
                                     {
-                                        placement = tasnl.amwkk;
+                                        placement = RenderTitleState.Location;
                                     }
                                 }
                                 else
                                 {
-                                    placement = tasnl.amwkk;
+                                    placement = RenderTitleState.Location;
                                 }
 
                                 // Only amwkk titles compute their anchor here. The other
                                 // placements get their position from amycl, from stored data
                                 // coordinates, or not at all.
-                                if (placement == tasnl.amwkk)
+                                if (placement == RenderTitleState.Location)
                                 {
                                     bool outerBorder = seriesTitle.m_border.m_style == BorderType.Outer;
                                     float borderWidth = (float)seriesTitle.m_border.m_dWidth;
@@ -252,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // the text lists below. Only the amwkj path touches the locator
                                 // for it, through anafp.
                                 independentPlacement = true;
-                                placement = tasnl.amwki;
+                                placement = RenderTitleState.DoNotRender;
                                 PolygonSeriesTitle polygonTitle = ((PolygonSeries)series).m_title;
                                 if (!polygonTitle.m_bVisible)
                                 {
@@ -262,22 +263,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 title = polygonTitle;
                                 if (polygonTitle.m_bDraggedByUser)
                                 {
-                                    placement = tasnl.amwkj;
+                                    placement = RenderTitleState.MovedByUser;
                                 }
                                 else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                 {
                                     if (polygonTitle.m_bAutoPlacement)
                                     {
-                                        placement = polygonTitle.m_bLockAutoPosition ? tasnl.amwkl : tasnl.amwkm;
+                                        placement = polygonTitle.m_bLockAutoPosition ? RenderTitleState.AutolabelLocked : RenderTitleState.AutolabelFree;
                                     }
                                     else
                                     {
-                                        placement = tasnl.amwkk;
+                                        placement = RenderTitleState.Location;
                                     }
                                 }
                                 else
                                 {
-                                    placement = tasnl.amwkk;
+                                    placement = RenderTitleState.Location;
                                 }
                             }
                             else if (series is ConstantLine)
@@ -308,25 +309,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 limitInsideMargins = lineTitle.m_bLimitInsideGraphMargins;
                                 if (lineTitle.m_bDraggedByUser)
                                 {
-                                    placement = tasnl.amwkj;
+                                    placement = RenderTitleState.MovedByUser;
                                 }
                                 else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                 {
                                     if (lineTitle.m_bAutoPlacement)
                                     {
-                                        placement = lineTitle.m_bLockAutoPosition ? tasnl.amwkl : tasnl.amwkm;
+                                        placement = lineTitle.m_bLockAutoPosition ? RenderTitleState.AutolabelLocked : RenderTitleState.AutolabelFree;
                                     }
                                     else
                                     {
-                                        placement = tasnl.amwkk;
+                                        placement = RenderTitleState.Location;
                                     }
                                 }
                                 else
                                 {
-                                    placement = tasnl.amwkk;
+                                    placement = RenderTitleState.Location;
                                 }
 
-                                if (placement == tasnl.amwkk)
+                                if (placement == RenderTitleState.Location)
                                 {
                                     bool outerBorder = lineTitle.m_border.m_style == BorderType.Outer;
                                     float borderWidth = (float)lineTitle.m_border.m_dWidth;
@@ -422,22 +423,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 title = bandTitle;
                                 if (bandTitle.m_bDraggedByUser)
                                 {
-                                    placement = tasnl.amwkj;
+                                    placement = RenderTitleState.MovedByUser;
                                 }
                                 else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                 {
                                     if (bandTitle.m_bAutoPlacement)
                                     {
-                                        placement = bandTitle.m_bLockAutoPosition ? tasnl.amwkl : tasnl.amwkm;
+                                        placement = bandTitle.m_bLockAutoPosition ? RenderTitleState.AutolabelLocked : RenderTitleState.AutolabelFree;
                                     }
                                     else
                                     {
-                                        placement = tasnl.amwkk;
+                                        placement = RenderTitleState.Location;
                                     }
                                 }
                                 else
                                 {
-                                    placement = tasnl.amwkk;
+                                    placement = RenderTitleState.Location;
                                 }
                             }
 
@@ -446,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // While auto placement is enabled, amwkj titles are passed to
                                 // anafp and their series to anaen. The position still comes from
                                 // amycl below in either case.
-                                if (placement == tasnl.amwkj && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+                                if (placement == RenderTitleState.MovedByUser && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                 {
                                     m_viewXY.m_autoLabelLocator.anafp(title);
                                     if (series is PointLineSeriesBase)
@@ -473,11 +474,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 savedRect = title.amvlr;
                                 title.amvlr = amxcp(title.m_strTitleText, font);
 
-                                if (placement == tasnl.amwkj)
+                                if (placement == RenderTitleState.MovedByUser)
                                 {
                                     position = amycl(title, ref vertAlign, ref horizAlign);
                                 }
-                                else if (placement == tasnl.amwkl)
+                                else if (placement == RenderTitleState.AutolabelLocked)
                                 {
                                     // A locked auto position is restored from the data coordinates
                                     // stored in anbyp. They are mapped through the series' X and Y
@@ -502,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Polygon and band titles, and titles left to free auto placement
                                 // (amwkm), get no box and no queued text. titleText is nulled so
                                 // they are not reported to the locator as fixed text further down.
-                                if (!independentPlacement && placement != tasnl.amwkm)
+                                if (!independentPlacement && placement != RenderTitleState.AutolabelFree)
                                 {
                                     // The clip is narrowed to the stack segment only while the box
                                     // is drawn, and restored right after. The text itself is
@@ -568,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         ownTitle = ((BlockSeriesBase)series).m_title;
                                     }
 
-                                    if (placement == tasnl.amwkm || placement == tasnl.amwkl)
+                                    if (placement == RenderTitleState.AutolabelFree || placement == RenderTitleState.AutolabelLocked)
                                     {
                                         // The auto-label object is created once per title and then
                                         // refreshed in place, so its state carries over between
@@ -600,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else if (series is ConstantLine)
                                 {
                                     SeriesTitle lineTitle = ((ConstantLine)series).m_title;
-                                    if (placement == tasnl.amwkm || placement == tasnl.amwkl)
+                                    if (placement == RenderTitleState.AutolabelFree || placement == RenderTitleState.AutolabelLocked)
                                     {
                                         if (lineTitle.anbyv == null)
                                         {
@@ -628,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // every other drawn title is reported as fixed text. Polygon and
                                 // band titles with free placement have no label object and no
                                 // text, so neither call is made for them.
-                                if (placement == tasnl.amwkm)
+                                if (placement == RenderTitleState.AutolabelFree)
                                 {
                                     if (autoLabel != null)
                                     {

@@ -520,7 +520,7 @@ public class RenderOptionsCommon : ChartNode
 
         // Without a chart, a view or a device, the value is only stored. The cleared flag makes
         // ApplyToNode compare it against the device later.
-        if (m_cOwnerChart == null || m_cOwnerChart.m_viewXY == null || m_cOwnerChart.m_rd == null)
+        if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
         {
             m_uiAntiAliasLevel = antiAliasLevel;
             m_bRenderOptionsAlreadySetToDevice = false;
@@ -531,17 +531,17 @@ public class RenderOptionsCommon : ChartNode
         // Anti-aliasing needs the device to be reset. This happens only when the level really
         // changed and the device is allowed to be recreated. Otherwise the new level stays stored
         // and ApplyToNode later finds the mismatch.
-        if (oldAntiAliasLevel != m_uiAntiAliasLevel && Graphics11Device.CanRecreateDevice(m_cOwnerChart, false) && m_cOwnerChart.m_rd != null)
+        if (oldAntiAliasLevel != m_uiAntiAliasLevel && Graphics11Device.CanRecreateDevice(m_chart, false) && m_chart.m_rd != null)
         {
             // Rendering is suspended before the device reset so that no frame is drawn against the
             // device while it is being replaced.
-            m_cOwnerChart.SuspendRendering(false);
-            m_cOwnerChart.ResetDevice(DeviceResetReason.AntiAliasing);
+            m_chart.SuspendRendering(false);
+            m_chart.ResetDevice(DeviceResetReason.AntiAliasing);
             // The level is passed by reference, so the device may adjust it to a value it
             // supports. The property is then written back so it shows the level actually in use.
-            m_cOwnerChart.m_rd.SetAntiAliasLevel(ref m_uiAntiAliasLevel);
+            m_chart.m_rd.SetAntiAliasLevel(ref m_uiAntiAliasLevel);
             SetCurrentValue(AntiAliasLevelProperty, (int)m_uiAntiAliasLevel);
-            m_cOwnerChart.InvalidateVisual();
+            m_chart.InvalidateVisual();
         }
     }
 
@@ -555,7 +555,7 @@ public class RenderOptionsCommon : ChartNode
         if (m_LineAAType2D != lineAAType || force)
         {
             m_LineAAType2D = lineAAType;
-            if (m_cOwnerChart == null || m_cOwnerChart.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 m_bRenderOptionsAlreadySetToDevice = false;
                 return;
@@ -563,10 +563,10 @@ public class RenderOptionsCommon : ChartNode
 
             // The QLAA flag on the DX11 renderer is shared by 2D and 3D. The 2D setting is only
             // pushed while a 2D view is active, so it does not overwrite the 3D choice.
-            if (m_cOwnerChart.ActiveView is View2D && m_cOwnerChart.m_rd != null && m_cOwnerChart.m_rd.GetDirectXVersion() == 11)
+            if (m_chart.ActiveView is View2D && m_chart.m_rd != null && m_chart.m_rd.GetDirectXVersion() == 11)
             {
-                (m_cOwnerChart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
-                m_cOwnerChart.RequestRedraw();
+                (m_chart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
+                m_chart.RequestRedraw();
             }
         }
     }
@@ -581,7 +581,7 @@ public class RenderOptionsCommon : ChartNode
         if (m_LineAAType3D != lineAAType || force)
         {
             m_LineAAType3D = lineAAType;
-            if (m_cOwnerChart == null || m_cOwnerChart.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 m_bRenderOptionsAlreadySetToDevice = false;
                 return;
@@ -589,10 +589,10 @@ public class RenderOptionsCommon : ChartNode
 
             // This mirrors the 2D case. The 3D setting is only pushed while the active view is not
             // 2D.
-            if (!(m_cOwnerChart.ActiveView is View2D) && m_cOwnerChart.m_rd != null && m_cOwnerChart.m_rd.GetDirectXVersion() == 11)
+            if (!(m_chart.ActiveView is View2D) && m_chart.m_rd != null && m_chart.m_rd.GetDirectXVersion() == 11)
             {
-                (m_cOwnerChart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
-                m_cOwnerChart.RequestRedraw();
+                (m_chart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
+                m_chart.RequestRedraw();
             }
         }
     }
@@ -607,18 +607,18 @@ public class RenderOptionsCommon : ChartNode
         if (m_LineOffset != lineOffset || force)
         {
             m_LineOffset = lineOffset;
-            if (m_cOwnerChart == null || m_cOwnerChart.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 m_bRenderOptionsAlreadySetToDevice = false;
                 return;
             }
 
-            if (m_cOwnerChart.m_rd is RendererDX11 renderer)
+            if (m_chart.m_rd is RendererDX11 renderer)
             {
                 // The offset is converted into the renderer's vector form before use. The default
                 // of (0.5, 0.5) is a half-pixel offset on each axis.
                 renderer.LineOffsetVector = Graphics11Device.ConvertLineOffset(m_LineOffset);
-                m_cOwnerChart.RequestRedraw();
+                m_chart.RequestRedraw();
             }
         }
     }
@@ -632,7 +632,7 @@ public class RenderOptionsCommon : ChartNode
         bool oldVSync = m_bVSync;
         m_bVSync = waitForVSync;
 
-        if (m_cOwnerChart == null || m_cOwnerChart.m_viewXY == null || m_cOwnerChart.m_rd == null)
+        if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
         {
             m_bRenderOptionsAlreadySetToDevice = false;
             return;
@@ -642,9 +642,9 @@ public class RenderOptionsCommon : ChartNode
         {
             // Pending rendering is flushed before VSync is switched, so no frame in flight is
             // presented under a mix of the old and new settings.
-            m_cOwnerChart.FlushRendering();
-            m_cOwnerChart.m_rd.SetVSync(m_bVSync);
-            m_cOwnerChart.RequestRedraw();
+            m_chart.FlushRendering();
+            m_chart.m_rd.SetVSync(m_bVSync);
+            m_chart.RequestRedraw();
         }
     }
 
@@ -657,7 +657,7 @@ public class RenderOptionsCommon : ChartNode
         FontsRenderingQuality oldFontsQuality = m_fontsQuality;
         m_fontsQuality = fontsQuality;
 
-        if (m_cOwnerChart == null || m_cOwnerChart.m_viewXY == null || m_cOwnerChart.m_rd == null)
+        if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
         {
             m_bRenderOptionsAlreadySetToDevice = false;
             return;
@@ -666,15 +666,15 @@ public class RenderOptionsCommon : ChartNode
         if (oldFontsQuality != m_fontsQuality)
         {
             // The conflict check runs before the new quality is set on the device.
-            m_cOwnerChart.HighqualityFontConflictCheck();
-            m_cOwnerChart.m_rd.SetFontsRenderQuality((RendererFontsQuality)m_fontsQuality);
+            m_chart.HighqualityFontConflictCheck();
+            m_chart.m_rd.SetFontsRenderQuality((RendererFontsQuality)m_fontsQuality);
 
             // Force all properties to materialize so that texts are recalculated.
             var processedObjs = new List<object>(100000);
-            CollectAllProperties(m_cOwnerChart, processedObjs);
+            CollectAllProperties(m_chart, processedObjs);
             processedObjs.Clear();
 
-            m_cOwnerChart.FullRepaint();
+            m_chart.FullRepaint();
         }
     }
 
@@ -706,7 +706,7 @@ public class RenderOptionsCommon : ChartNode
         bool oldForceDeviceCreateOnResize = m_bForceDeviceCreateOnResize;
         m_bForceDeviceCreateOnResize = forceDeviceCreateOnResize;
 
-        if (m_cOwnerChart == null || m_cOwnerChart.m_viewXY == null || m_cOwnerChart.m_rd == null)
+        if (m_chart == null || m_chart.m_viewXY == null || m_chart.m_rd == null)
         {
             m_bRenderOptionsAlreadySetToDevice = false;
             return;
@@ -715,15 +715,15 @@ public class RenderOptionsCommon : ChartNode
         bool mustRedraw = false;
         // A rebuild is requested when the value differs from what the live device reports, not
         // only when the stored value changed.
-        if (m_bForceDeviceCreateOnResize != m_cOwnerChart.m_rd.IsForcedForResize() || oldForceDeviceCreateOnResize != m_bForceDeviceCreateOnResize)
+        if (m_bForceDeviceCreateOnResize != m_chart.m_rd.IsForcedForResize() || oldForceDeviceCreateOnResize != m_bForceDeviceCreateOnResize)
         {
-            m_cOwnerChart.ChartNeedsToRebuildGraphicsDevice = true;
+            m_chart.ChartNeedsToRebuildGraphicsDevice = true;
             mustRedraw = true;
         }
 
         if (mustRedraw)
         {
-            m_cOwnerChart.RequestRedraw();
+            m_chart.RequestRedraw();
         }
 
         // Unlike the other apply methods, this one marks settings as applied. ApplyToNode will
@@ -824,8 +824,8 @@ public class RenderOptionsCommon : ChartNode
     private bool TryInitRenderingDevice()
     {
         // Headless mode doesn't precreate graphics device because it is typically chart-only for exporting purposes.
-        if (m_bHeadlessMode && m_cOwnerChart != null && m_deviceType != RendererDeviceType.None)
-            return m_cOwnerChart.InitializeRenderingDevice(false);
+        if (m_bHeadlessMode && m_chart != null && m_deviceType != RendererDeviceType.None)
+            return m_chart.InitializeRenderingDevice(false);
         return false;
     }
 
@@ -849,23 +849,23 @@ public class RenderOptionsCommon : ChartNode
         // Update render options to device instance, if engine already exists.
         if (!m_bRenderOptionsAlreadySetToDevice)
         {
-            if (m_cOwnerChart != null && m_cOwnerChart.m_rd != null)
+            if (m_chart != null && m_chart.m_rd != null)
             {
                 bool MustRebuild = false;
 
                 // Checking if device reload is required
-                var IsForcedForResize = m_cOwnerChart.m_rd.IsForcedForResize();
+                var IsForcedForResize = m_chart.m_rd.IsForcedForResize();
                 {
                     // Didn't have this kind of renderer.
-                    if (!Graphics11Device.IsEqual(m_deviceType, m_cOwnerChart.m_CurrentDeviceType))
+                    if (!Graphics11Device.IsEqual(m_deviceType, m_chart.m_CurrentDeviceType))
                     {
                         MustRebuild = true;
                     }
-                    else if (m_cOwnerChart.m_rd.GetAntiAliasLevel() != m_uiAntiAliasLevel)
+                    else if (m_chart.m_rd.GetAntiAliasLevel() != m_uiAntiAliasLevel)
                     { // Anti-alias level is different. Recreate
                         MustRebuild = true;
                     }
-                    else if ((int)m_cOwnerChart.m_rd.GetFontsRenderQuality() != (int)m_fontsQuality)
+                    else if ((int)m_chart.m_rd.GetFontsRenderQuality() != (int)m_fontsQuality)
                     { // Fonts quality is different. Recreate.
                         MustRebuild = true;
                     }
@@ -880,17 +880,17 @@ public class RenderOptionsCommon : ChartNode
                 // are not pushed separately on that path.
                 if (MustRebuild == true)
                 {
-                    m_cOwnerChart.ChartNeedsToRebuildGraphicsDevice = true;
+                    m_chart.ChartNeedsToRebuildGraphicsDevice = true;
                     CheckedAnySubNodeChanged = true;
                 }
                 else
                 {
-                    var isVSyncEnabled = m_cOwnerChart.m_rd.IsVSyncEnabled();
+                    var isVSyncEnabled = m_chart.m_rd.IsVSyncEnabled();
 
                     // Vsync settings may have changed
                     if (isVSyncEnabled != m_bVSync)
                     {
-                        m_cOwnerChart.m_rd.SetVSync(m_bVSync);
+                        m_chart.m_rd.SetVSync(m_bVSync);
 
                         // If not recreating graphics device, must redraw the UI manually here.
                         if (MustRebuild == false)
@@ -911,7 +911,7 @@ public class RenderOptionsCommon : ChartNode
                 m_bRenderOptionsAlreadySetToDevice = true;
             }
             // Attempt to initialize rendering device.
-            else if (m_cOwnerChart != null)
+            else if (m_chart != null)
             {
                 // With no device yet, this only creates one in headless mode. Otherwise the flag
                 // stays false so the settings are applied once a device exists.
@@ -1150,10 +1150,10 @@ public class RenderOptionsCommon : ChartNode
 
         // Device type can only change by building a new device. Without a chart, the cleared flag
         // defers the check to ApplyToNode.
-        if (ro.m_cOwnerChart != null)
+        if (ro.m_chart != null)
         {
-            ro.m_cOwnerChart.ChartNeedsToRebuildGraphicsDevice = true;
-            ro.m_cOwnerChart.FullRepaint();
+            ro.m_chart.ChartNeedsToRebuildGraphicsDevice = true;
+            ro.m_chart.FullRepaint();
         }
         else
         {
@@ -1194,10 +1194,10 @@ public class RenderOptionsCommon : ChartNode
 
         // GPU preference only takes effect on a newly built device. Without a chart, the change is
         // deferred through the flag.
-        if (ro.m_cOwnerChart != null)
+        if (ro.m_chart != null)
         {
-            ro.m_cOwnerChart.ChartNeedsToRebuildGraphicsDevice = true;
-            ro.m_cOwnerChart.FullRepaint();
+            ro.m_chart.ChartNeedsToRebuildGraphicsDevice = true;
+            ro.m_chart.FullRepaint();
         }
         else
         {
@@ -1229,9 +1229,9 @@ public class RenderOptionsCommon : ChartNode
     {
         var node = (RenderOptionsCommon)d;
         bool headlessMode = (bool)e.NewValue;
-        if (node.m_cOwnerChart != null)
+        if (node.m_chart != null)
         {
-            node.m_cOwnerChart.SetHeadlessMode(headlessMode);
+            node.m_chart.SetHeadlessMode(headlessMode);
         }
         // The field is stored after the chart is told. TryInitRenderingDevice then reads this new
         // value when it decides whether to create a device.

@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.DeviceButtonDown(eventArguments, eventType, chart);
 
             // Save "device ray", a "ray" projected from the point where the mouse was clicked downm into the direction of the camera's view direction
-            m_deviceRay = ConvertScreenCoordsToRay(new Vector2((float)m_pnMouseDownCoord.X, (float)m_pnMouseDownCoord.Y));
+            m_rayMouseDown = ConvertScreenCoordsToRay(new Vector2((float)m_pnMouseDownCoord.X, (float)m_pnMouseDownCoord.Y));
 
             bool bMouseOutsideGraph = !m_bUserInteractiveDeviceIsOverGraph;
             Double2 chartMousePos = m_chart.m_dMouseClientPos;
@@ -387,11 +387,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (action == UserInteractiveDeviceButtonAction3D.ZoomXY || action == UserInteractiveDeviceButtonAction3D.PanPrimaryXY)
             {
-                if (ConvertScreenCoordToXY(ref m_deviceRay, out m_vDeviceCoords3D))
+                if (CalcUI3DHoverRayXY(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                 {
                     float dWidth = (float)(m_dimensions.m_dWidth / 2.0);
                     float dHeight = (float)(m_dimensions.m_dHeight / 2.0);
-                    if (-dWidth <= m_vDeviceCoords3D.X && m_vDeviceCoords3D.X <= dWidth && -dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight)
+                    if (-dWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= dWidth && -dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight)
                     {
                         return true;
                     }
@@ -399,11 +399,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if (action == UserInteractiveDeviceButtonAction3D.ZoomXZ || action == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ)
             {
-                if (ConvertScreenCoordToXZ(ref m_deviceRay, out m_vDeviceCoords3D))
+                if (CalcUI3DHoverRayXZ(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                 {
                     float dWidth = (float)(m_dimensions.m_dWidth / 2.0);
                     float dDepth = (float)(m_dimensions.m_dDepth / 2.0);
-                    if (-dWidth <= m_vDeviceCoords3D.X && m_vDeviceCoords3D.X <= dWidth && -dDepth <= m_vDeviceCoords3D.Z && m_vDeviceCoords3D.Z <= dDepth)
+                    if (-dWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= dWidth && -dDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= dDepth)
                     {
                         return true;
                     }
@@ -411,11 +411,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if (action == UserInteractiveDeviceButtonAction3D.ZoomYZ || action == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
             {
-                if (ConvertScreenCoordToYZ(ref m_deviceRay, out m_vDeviceCoords3D))
+                if (CalcUI3DHoverRayYZ(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                 {
                     float dHeight = (float)(m_dimensions.m_dHeight / 2.0);
                     float dDepth = (float)(m_dimensions.m_dDepth / 2.0);
-                    if (-dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight && -dDepth <= m_vDeviceCoords3D.Z && m_vDeviceCoords3D.Z <= dDepth)
+                    if (-dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight && -dDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= dDepth)
                     {
                         return true;
                     }
@@ -426,23 +426,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // A single-axis zoom has no fixed plane. The XZ plane is tried first, and the XY
                 // plane is used if the ray misses XZ or hits it outside the box. The plane last
                 // intersected is recorded, and it stays None when neither plane is intersected.
-                m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.None;
-                if (ConvertScreenCoordToXZ(ref m_deviceRay, out m_vDeviceCoords3D))
+                m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
+                if (CalcUI3DHoverRayXZ(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                 {
-                    m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomXZ;
+                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXZ;
                     float dWidth = (float)(m_dimensions.m_dWidth / 2.0);
                     float dDepth = (float)(m_dimensions.m_dDepth / 2.0);
-                    if (-dWidth <= m_vDeviceCoords3D.X && m_vDeviceCoords3D.X <= dWidth && -dDepth <= m_vDeviceCoords3D.Z && m_vDeviceCoords3D.Z <= dDepth)
+                    if (-dWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= dWidth && -dDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= dDepth)
                     {
                         return true;
                     }
                     else
                     {
-                        if (ConvertScreenCoordToXY(ref m_deviceRay, out m_vDeviceCoords3D))
+                        if (CalcUI3DHoverRayXY(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                         {
-                            m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomXY;
+                            m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
                             float dHeight = (float)(m_dimensions.m_dHeight / 2.0);
-                            if (-dWidth <= m_vDeviceCoords3D.X && m_vDeviceCoords3D.X <= dWidth && -dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight)
+                            if (-dWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= dWidth && -dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight)
                             {
                                 return true;
                             }
@@ -451,12 +451,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    if (ConvertScreenCoordToXY(ref m_deviceRay, out m_vDeviceCoords3D))
+                    if (CalcUI3DHoverRayXY(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                     {
-                        m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomXY;
+                        m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
                         float dWidth = (float)(m_dimensions.m_dWidth / 2.0);
                         float dHeight = (float)(m_dimensions.m_dHeight / 2.0);
-                        if (-dWidth <= m_vDeviceCoords3D.X && m_vDeviceCoords3D.X <= dWidth && -dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight)
+                        if (-dWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= dWidth && -dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight)
                         {
                             return true;
                         }
@@ -467,24 +467,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 // For Y the XY plane is tried first, with the YZ plane as the fallback. The plane
                 // last intersected is recorded.
-                m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.None;
+                m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
 
-                if (ConvertScreenCoordToXY(ref m_deviceRay, out m_vDeviceCoords3D))
+                if (CalcUI3DHoverRayXY(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                 {
-                    m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomXY;
+                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
                     float dWidth = (float)(m_dimensions.m_dWidth / 2.0);
                     float dHeight = (float)(m_dimensions.m_dHeight / 2.0);
-                    if (-dWidth <= m_vDeviceCoords3D.X && m_vDeviceCoords3D.X <= dWidth && -dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight)
+                    if (-dWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= dWidth && -dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight)
                     {
                         return true;
                     }
                     else
                     {
-                        if (ConvertScreenCoordToYZ(ref m_deviceRay, out m_vDeviceCoords3D))
+                        if (CalcUI3DHoverRayYZ(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                         {
-                            m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+                            m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                             float dDepth = (float)(m_dimensions.m_dDepth / 2.0);
-                            if (-dDepth <= m_vDeviceCoords3D.Z && m_vDeviceCoords3D.Z <= dDepth && -dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight)
+                            if (-dDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= dDepth && -dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight)
                             {
                                 return true;
                             }
@@ -493,12 +493,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    if (ConvertScreenCoordToYZ(ref m_deviceRay, out m_vDeviceCoords3D))
+                    if (CalcUI3DHoverRayYZ(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                     {
-                        m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+                        m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                         float dHeight = (float)(m_dimensions.m_dHeight / 2.0);
                         float dDepth = (float)(m_dimensions.m_dDepth / 2.0);
-                        if (-dDepth <= m_vDeviceCoords3D.Z && m_vDeviceCoords3D.Z <= dDepth && -dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight)
+                        if (-dDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= dDepth && -dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight)
                         {
                             return true;
                         }
@@ -509,24 +509,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 // For Z the XZ plane is tried first, with the YZ plane as the fallback. The plane
                 // last intersected is recorded.
-                m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.None;
+                m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
 
-                if (ConvertScreenCoordToXZ(ref m_deviceRay, out m_vDeviceCoords3D))
+                if (CalcUI3DHoverRayXZ(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                 {
-                    m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomXZ;
+                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXZ;
                     float dWidth = (float)(m_dimensions.m_dWidth / 2.0);
                     float dDepth = (float)(m_dimensions.m_dDepth / 2.0);
-                    if (-dWidth <= m_vDeviceCoords3D.X && m_vDeviceCoords3D.X <= dWidth && -dDepth <= m_vDeviceCoords3D.Z && m_vDeviceCoords3D.Z <= dDepth)
+                    if (-dWidth <= m_zoomPointIntersectStartW.X && m_zoomPointIntersectStartW.X <= dWidth && -dDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= dDepth)
                     {
                         return true;
                     }
                     else
                     {
-                        if (ConvertScreenCoordToYZ(ref m_deviceRay, out m_vDeviceCoords3D))
+                        if (CalcUI3DHoverRayYZ(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                         {
-                            m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+                            m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                             float dHeight = (float)(m_dimensions.m_dHeight / 2.0);
-                            if (-dDepth <= m_vDeviceCoords3D.Z && m_vDeviceCoords3D.Z <= dDepth && -dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight)
+                            if (-dDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= dDepth && -dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight)
                             {
                                 return true;
                             }
@@ -535,12 +535,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    if (ConvertScreenCoordToYZ(ref m_deviceRay, out m_vDeviceCoords3D))
+                    if (CalcUI3DHoverRayYZ(ref m_rayMouseDown, out m_zoomPointIntersectStartW))
                     {
-                        m_eDevButtonActionXYZPlane = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+                        m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                         float dHeight = (float)(m_dimensions.m_dHeight / 2.0);
                         float dDepth = (float)(m_dimensions.m_dDepth / 2.0);
-                        if (-dDepth <= m_vDeviceCoords3D.Z && m_vDeviceCoords3D.Z <= dDepth && -dHeight <= m_vDeviceCoords3D.Y && m_vDeviceCoords3D.Y <= dHeight)
+                        if (-dDepth <= m_zoomPointIntersectStartW.Z && m_zoomPointIntersectStartW.Z <= dDepth && -dHeight <= m_zoomPointIntersectStartW.Y && m_zoomPointIntersectStartW.Y <= dHeight)
                         {
                             return true;
                         }

@@ -15,6 +15,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     /// </summary>
     public partial class View3D : View3DBase
     {
+        // Mouse-down ray, its hit point on the zoom/pan plane and the plane picked for a single-axis zoom (016 View3D.cs declares them;
+        // View3D.6 sets them, this file and View3D.7 read them).
+        [NonSerialized]
+        SharpDX.Ray m_rayMouseDown;
+        [NonSerialized]
+        SharpDX.Vector3 m_zoomPointIntersectStartW;
+        [NonSerialized]
+        UserInteractiveDeviceButtonAction3D m_zoomPlaneForSingleAxis;
+
         #region Internal methods
         /// <summary>
         /// Sets UI element location on 3D axes
@@ -37,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     break;
                 case UserInteractiveDeviceButtonAction3D.PanPrimaryXZ:
                     {
-                        if (this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out SharpDX.Vector3 v3DGlobalCurrent))
+                        if (this.CalcUI3DHoverRayXZ(ref m_pickRay, out SharpDX.Vector3 v3DGlobalCurrent))
                         {
                             // X axis
                             if (m_XAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
@@ -108,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         break;
                     }
                 case UserInteractiveDeviceButtonAction3D.PanPrimaryXY:
-                    if (this.CalcUI3DHoverRayXY(ref m_rayUIHover, out SharpDX.Vector3 currentLocationVectorInt))
+                    if (this.CalcUI3DHoverRayXY(ref m_pickRay, out SharpDX.Vector3 currentLocationVectorInt))
                     {
                         // X axis
                         if (m_XAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
@@ -164,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                     break;
                 case UserInteractiveDeviceButtonAction3D.PanPrimaryYZ:
-                    if (this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out SharpDX.Vector3 currentVectorInt))
+                    if (this.CalcUI3DHoverRayYZ(ref m_pickRay, out SharpDX.Vector3 currentVectorInt))
                     {
                         // Y axis
                         if (m_YAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
@@ -259,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXY)
             {
-                if (!this.CalcUI3DHoverRayXY(ref m_rayUIHover, out SharpDX.Vector3 currentLocationVector))
+                if (!this.CalcUI3DHoverRayXY(ref m_pickRay, out SharpDX.Vector3 currentLocationVector))
                 {
                     return;
                 }
@@ -311,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
             {
                 zoomFrameDirection = ZoomFrameDirection.Xz;
-                if (!this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out SharpDX.Vector3 vector3DCurrent))
+                if (!this.CalcUI3DHoverRayXZ(ref m_pickRay, out SharpDX.Vector3 vector3DCurrent))
                 {
                     return;
                 }
@@ -360,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
             {
                 zoomFrameDirection = ZoomFrameDirection.Yz;
-                if (!this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out SharpDX.Vector3 currentLocationVector))
+                if (!this.CalcUI3DHoverRayYZ(ref m_pickRay, out SharpDX.Vector3 currentLocationVector))
                 {
                     return;
                 }
@@ -413,12 +422,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // It bails out when that mode is not a matching two-axis plane or the ray misses.
                 // The matching ZoomFrameDirection is kept for drawing.
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
-                    this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out currentLocationVector))
+                    this.CalcUI3DHoverRayXZ(ref m_pickRay, out currentLocationVector))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Xz;
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY &&
-                    this.CalcUI3DHoverRayXY(ref m_rayUIHover, out currentLocationVector))
+                    this.CalcUI3DHoverRayXY(ref m_pickRay, out currentLocationVector))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Xy;
                 }
@@ -460,12 +469,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 SharpDX.Vector3 currentLocationVector;
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY &&
-                    this.CalcUI3DHoverRayXY(ref m_rayUIHover, out currentLocationVector))
+                    this.CalcUI3DHoverRayXY(ref m_pickRay, out currentLocationVector))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Xy;
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
-                  this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out currentLocationVector))
+                  this.CalcUI3DHoverRayYZ(ref m_pickRay, out currentLocationVector))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Yz;
                 }
@@ -506,12 +515,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 SharpDX.Vector3 vector3DCurrentTag;
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
-                    this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out vector3DCurrentTag))
+                    this.CalcUI3DHoverRayXZ(ref m_pickRay, out vector3DCurrentTag))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Xz;
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
-                    this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out vector3DCurrentTag))
+                    this.CalcUI3DHoverRayYZ(ref m_pickRay, out vector3DCurrentTag))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Yz;
                 }

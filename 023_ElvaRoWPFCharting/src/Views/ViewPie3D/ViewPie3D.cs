@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 							PieSlice series = legendBoxObject.m_obj as PieSlice;
 							if (series != null)
 							{
-								bOldStateForSlice = series.rjrdr;
+								bOldStateForSlice = series.m_bMoveOverTitle;
 								IHighlightingItemInt highlightSlice = series;
 
 								if (!stateIsUpdated && legendBoxObject.HandlePositionMoveTitle(iMouseX, iMouseY, m_legendBox3DPie, this))
@@ -679,9 +679,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 								// A change in a slice's highlight state is mirrored into the
 								// legend box and marks the move as handled, even when the pointer
 								// is not over that entry.
-								if (bOldStateForSlice != series.rjrdr)
+								if (bOldStateForSlice != series.m_bMoveOverTitle)
 								{
-									UpdateLegendBoxHighlight(series.rjrdr, series);
+									UpdateLegendBoxHighlight(series.m_bMoveOverTitle, series);
 
 									bOldStateForSeries = true;
 								}
@@ -1723,7 +1723,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			if (m_cameraViewChanged != null)
 			{
-				m_Chart.RaiseEvent(m_cameraViewChanged, new object[] { this.m_camera, this, m_Parent });
+				m_Chart.RaiseChartEvent(m_cameraViewChanged, new object[] { this.m_camera, this, m_Parent });
 			}
 		}
 
@@ -1731,7 +1731,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			if (m_dimensionsChanged != null)
 			{
-				m_Chart.RaiseEvent(m_dimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Parent });
+				m_Chart.RaiseChartEvent(m_dimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Parent });
 			}
 		}
 

@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // list is empty. With automatic legend spacing, the per-axis legend space array must
             // already exist, or the layout is skipped.
             int iCountAxesY = this.m_listYAxes.Count - 1;
-            if (iCountAxesY < 0 || this.m_bAutoSpaceLegendBoxes && null == this.m_Chart.rjphh.rjrwj)
+            if (iCountAxesY < 0 || this.m_bAutoSpaceLegendBoxes && null == this.m_Chart.rbjct.rblll)
             {
                 return false;
             }
@@ -608,9 +608,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (this.m_bAutoSpaceLegendBoxes)
                 {
-                    hRemaining -= this.m_Chart.rjphh.rjrwj[0];
-                    hRemaining -= this.m_Chart.rjphh.rjrwk[0];
-                    curY += (int)this.m_Chart.rjphh.rjrwj[0];
+                    hRemaining -= this.m_Chart.rbjct.rblll[0];
+                    hRemaining -= this.m_Chart.rbjct.rbllm[0];
+                    curY += (int)this.m_Chart.rbjct.rblll[0];
                 }
 
                 for (int i = 0; i < this.m_listYAxes.Count; i++)
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         bDoUpdate |= this.m_listYAxes[i].m_fCachedHeight != hRemaining;
                         this.m_listYAxes[i].m_fCachedTop = curY;
                         this.m_listYAxes[i].m_fCachedHeight = hRemaining;
-                        this.m_listYAxes[i].rjwhu = true;
+                        this.m_listYAxes[i].m_bCachedTopAndHeight = true;
                     }
                 }
             }
@@ -635,8 +635,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     for (int i = 0; i <= iCountAxesY; i++)
                     {
                         {
-                            hRemaining -= this.m_Chart.rjphh.rjrwj[i];
-                            hRemaining -= this.m_Chart.rjphh.rjrwk[i];
+                            hRemaining -= this.m_Chart.rbjct.rblll[i];
+                            hRemaining -= this.m_Chart.rbjct.rbllm[i];
                         }
                     }
                 }
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (this.m_bAutoSpaceLegendBoxes)
                     {
-                        curY += (int)this.m_Chart.rjphh.rjrwj[i];
+                        curY += (int)this.m_Chart.rbjct.rblll[i];
                     }
 
                     if (1f < ha * i - gap_removed)
@@ -695,13 +695,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     gap_removed += hRemaining + gap;
                     if (this.m_bAutoSpaceLegendBoxes)
                     {
-                        curY += (int)this.m_Chart.rjphh.rjrwk[i];
+                        curY += (int)this.m_Chart.rbjct.rbllm[i];
                     }
                 }
 
                 if (this.m_bAutoSpaceLegendBoxes)
                 {
-                    curY += (int)this.m_Chart.rjphh.rjrwj[iCountAxesY];
+                    curY += (int)this.m_Chart.rbjct.rblll[iCountAxesY];
                 }
 
                 // The last axis fills down to the bottom margin. In the 100 px example it gets 100
@@ -719,14 +719,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     this.m_listYAxes[iCountAxesY].m_fCachedTop = curY;
                     this.m_listYAxes[iCountAxesY].m_fCachedHeight = hCurrent;
-                    this.m_listYAxes[iCountAxesY].rjwhu = true;
+                    this.m_listYAxes[iCountAxesY].m_bCachedTopAndHeight = true;
                 }
 
                 // The last axis's own bottom legend space is taken off its height after it has
                 // been assigned.
                 if (this.m_bAutoSpaceLegendBoxes)
                 {
-                    this.m_listYAxes[iCountAxesY].m_fCachedHeight -= (int)this.m_Chart.rjphh.rjrwk[iCountAxesY];
+                    this.m_listYAxes[iCountAxesY].m_fCachedHeight -= (int)this.m_Chart.rbjct.rbllm[iCountAxesY];
                 }
             }
 
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 this.m_listYAxes[iCountAxesY].m_fCachedHeight = 0;
             }
 
-            this.m_listYAxes[iCountAxesY].rjwhu = true;
+            this.m_listYAxes[iCountAxesY].m_bCachedTopAndHeight = true;
             return bDoUpdate;
         }
 

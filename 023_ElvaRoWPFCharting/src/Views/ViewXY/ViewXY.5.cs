@@ -541,8 +541,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 return false;
 
             var map = m_map;
-            MapItem previousMouseOverShape = map.m_mouseOverMapItem;
-            map.m_mouseOverMapItem = null;
+            MapItem previousMouseOverShape = map.m_mouseOverItem;
+            map.m_mouseOverItem = null;
             Double2 p = m_Chart.FmousePosition;
             int mx = (int)p.X;
             int my = (int)p.Y;
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                             if (m_Chart.m_rd.IsMouseOverDrawData(l.m_lineData[n], x, y)
                                                 && map.m_aLayers[i] != null)
                                             {
-                                                map.m_mouseOverMapItem = l;
+                                                map.m_mouseOverItem = l;
                                                 map.m_iMouseOverMapItemLayer = i;
                                                 map.m_mouseOverLayer = map.m_aLayers[i];
 
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                 if (m_Chart.m_rd.IsMouseOverDrawData(region.m_renderShape, x, y)
                                                     && map.m_aLayers[i] != null)
                                                 {
-                                                    map.m_mouseOverMapItem = region;
+                                                    map.m_mouseOverItem = region;
                                                     map.m_iMouseOverMapItemLayer = i;
                                                     map.m_mouseOverLayer = map.m_aLayers[i];
 
@@ -696,9 +696,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            if (previousMouseOverShape != map.m_mouseOverMapItem)
+            if (previousMouseOverShape != map.m_mouseOverItem)
             {
-                mibMouseOn.Item = map.m_mouseOverMapItem;
+                mibMouseOn.Item = map.m_mouseOverItem;
                 return true;
             }
 

@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting
         protected virtual bool InvokeDraggedEvent()
         {
 	        // Returns false without raising the event when the chart reference is not valid.
-	        return m_Chart.IsValidRef(false) && m_Chart.RaiseEvent(DraggedByUser, this, m_userInteractiveDeviceEventArguments.OriginalMouseEventArgs);
+	        return m_Chart.IsValidRef(false) && m_Chart.RaiseChartEvent(DraggedByUser, this, m_userInteractiveDeviceEventArguments.OriginalMouseEventArgs);
         }
 
         protected virtual bool SetAllowDragging(bool Value)

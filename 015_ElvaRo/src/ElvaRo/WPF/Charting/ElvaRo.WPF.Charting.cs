@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.Charting
 	public sealed partial class LightningChart : ContentControl, global::System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
 	{
 		// Fields that this class reads and writes and that none of its files declared.
-		internal global::ElvaRo.WPF.Charting.Primitives.tawab rbjfz;
+		internal global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbjfz;
 
 		// Fields that this class reads and writes and that none of its files declared.
 		internal int rbixi;

@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting
             }
             m_viewSmith.SetNewParent(this);
             m_viewSmith.MakePreRenderChecks();
-            if (m_viewSmith.rbloj.HasFlag(global::tawaw.rbhwj))
+            if (m_viewSmith.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
             {
                 m_viewSmith.PendingFreeLegendBoxIconData();
             }

@@ -139,7 +139,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
         }
         this.m_viewXY.rblus = all2DSeries;
-        if (this.m_viewXY.rbloj.HasFlag(SmartValueUpdates.SoftwareBitmap) || seriesChanged)
+        if (this.m_viewXY.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon) || seriesChanged)
         {
             this.m_viewXY.PendingFreeLegendBoxIconData();
         }
@@ -607,9 +607,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         else
         {
-            this.m_viewXY.rblyg();
+            this.m_viewXY.FreeAllBarSeriesDrawData();
         }
-        this.m_viewXY.rblyx();
+        this.m_viewXY.UpdateYAxesPositions();
         for (int i = 0; i < segments.Count; i++)
         {
             AxisRange screenwiseAxisSegment = segments[i];

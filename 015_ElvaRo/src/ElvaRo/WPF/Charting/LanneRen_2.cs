@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
             float posY = position.Y;
             global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbnax;
             // The title background and border are drawn first, so the texts lie on top.
-            rbkbs(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
+            RenderBorderedFill(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f).ToChartType(), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
             if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
             {
                 ElvaRo.RenderingDefinitions.PointFloat shadowPos = new ElvaRo.RenderingDefinitions.PointFloat(posX + title.m_shadow.m_offset.m_iX, posY + title.m_shadow.m_offset.m_iY);

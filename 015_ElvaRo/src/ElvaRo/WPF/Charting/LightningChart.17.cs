@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             m_rdGDI.SetClipRect(rbjgb);
                         }
-                        rbjwr(axisX, 0, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
+                        RenderAxisX(axisX, 0, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
                             axisX.m_dMaximum, settingC, axisState, settingA, settingB, true, ref drawItems, ref commonLabels, ref primaryLabels, useRenderingEngine);
                         if (drawItems.Count > 0)
                         {
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 m_rdGDI.SetClipRect(axisX.m_rectPrimaryRange);
                             }
-                            rbjwr(axisX, 0, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
+                            RenderAxisX(axisX, 0, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
                                 axisX.m_dMaximum, settingC, axisState, settingA, settingB, true, ref firstPassItems, ref commonLabels,
                                 ref primaryLabels, useRenderingEngine);
                             if (firstPassItems.Count > 0)
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             // The range is shifted up by one full range, so ticks show the values
                             // of the new sweep rather than repeat the old ones.
-                            rbjwr(axisX, 1, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex,
+                            RenderAxisX(axisX, 1, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex,
                                 axisX.m_dMinimum + range, axisX.m_dMaximum + range, settingC, axisState, settingA, settingB,
                                 true, ref secondPassItems, ref commonLabels, ref secondaryLabels, useRenderingEngine);
                             if (secondPassItems.Count > 0)
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             var segment = axisX.m_segments.ListVisibleRangePage0[segmentIndex];
                             axisX.m_iVisibleRangeIndex0 = segmentIndex;
-                            rbjwr(axisX, 0, 1, axisPosition, m_viewXY.rbluo.Height, axisIndex, segment.Minimum, segment.Maximum,
+                            RenderAxisX(axisX, 0, 1, axisPosition, m_viewXY.rbluo.Height, axisIndex, segment.Minimum, segment.Maximum,
                                 settingC, axisState, settingA, settingB, true, ref items, ref commonLabels, ref secondaryLabels, useRenderingEngine,
                                 segment);
                         }
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        rbjwr(axisX, 0, 1, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
+                        RenderAxisX(axisX, 0, 1, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
                             axisX.m_dMaximum, settingC, axisState, settingA, settingB, true, ref items, ref commonLabels,
                             ref secondaryLabels, useRenderingEngine);
                     }

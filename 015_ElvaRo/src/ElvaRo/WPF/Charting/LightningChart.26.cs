@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting
 				// rbjki and rblyx run once before the loop, not once per segment.
 				var isSplitAreaActive = axis.HasScaleBreaksInRange(part);
 				FreeViewsDrawData();
-				this.m_viewXY.rblyx();
+				this.m_viewXY.UpdateYAxesPositions();
 
 				// Scan each segment of X-axis in at least given axis.
 				for (int i = 0; i < segments.Count; i++)

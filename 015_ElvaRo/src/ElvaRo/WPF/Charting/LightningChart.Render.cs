@@ -18,7 +18,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 
 using SharpDX;
-using TransformType = ElvaRo.RenderingEngine.istatic.TransformType;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -689,7 +688,7 @@ namespace ElvaRo.WPF.Charting
 			m_rd.InitializeXYDraw();
 
 
-			if (m_viewPie3D.rbloj.HasFlag(renderviewuserinput.rbhwj))
+			if (m_viewPie3D.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
 			{
 				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
@@ -794,7 +793,7 @@ namespace ElvaRo.WPF.Charting
 
 
 			// to sort them into back-to-front order
-			List<PieItemAssistData> listDistanceSorter = new List<PieItemAssistData>(cItems);
+			List<PieDrawData> listDistanceSorter = new List<PieDrawData>(cItems);
 
 
 			double width = m_viewPie3D.m_dimensions.m_dWidth;
@@ -832,17 +831,17 @@ namespace ElvaRo.WPF.Charting
 				// width at the previous end.
 				if (double.IsNaN(angleEnd)) { angleEnd = sumAngle; }
 
-				if (itemPie.rbmka)
+				if (itemPie.m_bUpdateMesh)
 				{ itemPie.RecalculatePie(sumAngle, angleEnd, width, height, depth); }
 
-				itemPie.rbmjz.rbmjp(m_viewPie3D.m_camera.cameraLocation);
-				listDistanceSorter.Add(itemPie.rbmjz);
+				itemPie.m_drawData.CalculateDistanceToCamera(m_viewPie3D.m_camera.cameraLocation);
+				listDistanceSorter.Add(itemPie.m_drawData);
 
 				// end angle is new start angle
 				sumAngle = angleEnd;
 			}
 
-			listDistanceSorter.Sort(new Comparison<PieItemAssistData>(CompareBackToFront));
+			listDistanceSorter.Sort(new Comparison<PieDrawData>(CompareBackToFront));
 
 			global::ElvaRo.WPF.BindableCharting.RDLight3DList lights = CreateLightList(m_viewPie3D);
 			m_rd.SetLighting(lights, m_viewPie3D.m_camera.cameraLocation);
@@ -855,17 +854,17 @@ namespace ElvaRo.WPF.Charting
 			// depth order.
 			for (int i = cSorted - 1; 0 <= i; i--)
 			{
-				PieItemAssistData assistData = listDistanceSorter[i];
-				PieSlice itemPie = assistData.rbmjo;
+				PieDrawData assistData = listDistanceSorter[i];
+				PieSlice itemPie = assistData.m_pieSlice;
 
 				if (itemPie.m_bExplode)
-				{ mtxSlice = SharpDX.Matrix.Translation(itemPie.rbmju); }
+				{ mtxSlice = SharpDX.Matrix.Translation(itemPie.m_vecFocalCenter); }
 				else
 				{ mtxSlice = m_mtxIdentity; }
 
 				m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, mtxSlice);
 
-				RenderingEngineBase.Material materialDraw = m_viewPie3D.m_material.rbmjf;
+				RenderingEngineBase.Material materialDraw = m_viewPie3D.m_material.m_materialRD;
 
 				// The view's shared material is tinted in place for a highlighted slice and
 				// restored after the draw, so later slices get the untinted color.
@@ -894,7 +893,7 @@ namespace ElvaRo.WPF.Charting
 
 				m_rd.SetMaterial(materialDraw);
 
-				m_rd.DrawWith3DDrawData(assistData.rbmjj);
+				m_rd.DrawWith3DDrawData(assistData.m_ddDrawData);
 
 				// Undo-Modification
 				materialDraw.m_emissiveColor = colorOld;
@@ -943,13 +942,13 @@ namespace ElvaRo.WPF.Charting
 				{
 					case AlignmentPie3DTitle.Center:
 						{
-							vecTranslation = itemPie.rbmjv;
+							vecTranslation = itemPie.m_vecPivotPoint;
 							break;
 						}
 
 					case AlignmentPie3DTitle.Outside:
 						{
-							vecTranslation = itemPie.rbmjw;
+							vecTranslation = itemPie.m_vecTitlePivotPoint;
 							break;
 						}
 				}
@@ -1006,7 +1005,7 @@ namespace ElvaRo.WPF.Charting
 		/// first. The draw loop walks the sorted list from the end, so the highest score and
 		/// largest distance are drawn first.
 		/// </summary>
-		int CompareBackToFront(PieItemAssistData idrPieItemAD, PieItemAssistData idrPieItemAD2)
+		int CompareBackToFront(PieDrawData idrPieItemAD, PieDrawData idrPieItemAD2)
 		{
 			// scalar product: dot-product
 			float scalar1, scalar2;
@@ -1016,11 +1015,11 @@ namespace ElvaRo.WPF.Charting
 			int iFront1, iFront2 = 0;
 
 
-			scalar1 = Vector3.Dot(idrPieItemAD.m_pointCenterRotated, m_viewPie3D.m_camera.cameraLocation);
-			scalar2 = Vector3.Dot(idrPieItemAD2.m_pointCenterRotated, m_viewPie3D.m_camera.cameraLocation);
+			scalar1 = Vector3.Dot(idrPieItemAD.m_directionStart, m_viewPie3D.m_camera.cameraLocation);
+			scalar2 = Vector3.Dot(idrPieItemAD2.m_directionStart, m_viewPie3D.m_camera.cameraLocation);
 
-			scalar3 = Vector3.Dot(idrPieItemAD.m_pointCenterTop, m_viewPie3D.m_camera.cameraLocation);
-			scalar4 = Vector3.Dot(idrPieItemAD2.m_pointCenterTop, m_viewPie3D.m_camera.cameraLocation);
+			scalar3 = Vector3.Dot(idrPieItemAD.m_directionEnd, m_viewPie3D.m_camera.cameraLocation);
+			scalar4 = Vector3.Dot(idrPieItemAD2.m_directionEnd, m_viewPie3D.m_camera.cameraLocation);
 
 			iBack1 = (0 < scalar1) ? 1 : 0;
 			iBack2 = (0 < scalar2) ? 1 : 0;
@@ -1043,9 +1042,9 @@ namespace ElvaRo.WPF.Charting
 			}
 
 
-			if (idrPieItemAD.m_dDistanceToCameraPlane < idrPieItemAD2.m_dDistanceToCameraPlane)
+			if (idrPieItemAD.m_dDistanceToCamera < idrPieItemAD2.m_dDistanceToCamera)
 			{ return -1; }
-			if (idrPieItemAD2.m_dDistanceToCameraPlane < idrPieItemAD.m_dDistanceToCameraPlane)
+			if (idrPieItemAD2.m_dDistanceToCamera < idrPieItemAD.m_dDistanceToCamera)
 			{ return 1; }
 
 

@@ -649,7 +649,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         // Only the major grid flag is set, so only grid lines are drawn and the label lists stay
         // unused.
-        this.rbjwr(axisX, pass, stage, this.m_viewXY.m_iMarginTop, m_viewXY.rbluo.Height, 0, minimum, maximum, false, false, false, true, false, ref labels, ref minorLabels, ref titleLabels, false, segment);
+        this.RenderAxisX(axisX, pass, stage, this.m_viewXY.m_iMarginTop, m_viewXY.rbluo.Height, 0, minimum, maximum, false, false, false, true, false, ref labels, ref minorLabels, ref titleLabels, false, segment);
     }
 
     /// <summary>

@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting
                 // fills rbklq and rbklr, which are used at 268 to estimate label width as text
                 // length × rbklr / rbklq. Example: rbklr 60 and rbklq 10 give a 4-character label
                 // a width of 24 px.
-                int labelStep = rbjwu(axis, state.rbkld, state.rbkle, valueFormat, state.rbklk, tickValues, tickCount, labelState.rbklt, rbjbe, ref labelState.rbklq, ref labelState.rbklr);
+                int labelStep = CalcLabelInterval(axis, state.rbkld, state.rbkle, valueFormat, state.rbklk, tickValues, tickCount, labelState.rbklt, rbjbe, ref labelState.rbklq, ref labelState.rbklr);
                 // Labels are placed in tick order, and lastLabelEdge tracks the far edge of the
                 // last drawn label. That is the right edge normally and the left edge when
                 // reversed. It starts half of rbqar outside the span, so the first candidate

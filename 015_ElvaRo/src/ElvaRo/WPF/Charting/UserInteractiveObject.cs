@@ -103,6 +103,8 @@ namespace ElvaRo.WPF.Charting
 
         [NonSerialized]
         internal bool m_bMouseIsOver;
+        [NonSerialized]
+        internal bool m_bMoveOverTitle;
         /// <summary>
         /// Set by a click, double click or button release while over the object; cleared only by
         /// button events off the object.

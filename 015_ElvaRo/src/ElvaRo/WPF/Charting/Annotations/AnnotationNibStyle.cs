@@ -1,5 +1,4 @@
 using System;
-using SecondaryAxisStyle = ElvaRo.WPF.Charting.Axes.SecondaryAxisStyle;
 using System.Runtime.Serialization;
 using ElvaRo.WPF.Charting.Axes;
 
@@ -50,7 +49,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             // Runs the default color through the shared setter so the UI color, render color and
             // alpha start in agreement; the default alpha is 200.
-            SetColor(ref m_colorUI, m_color.ToColor(), ref m_color);
+            SetColor(ref m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color), ref m_color);
             m_iAlpha = m_color.A;
         }
 

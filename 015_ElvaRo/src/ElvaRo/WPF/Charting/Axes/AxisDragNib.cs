@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Not serialized; OnDeserialized rebuilds it from m_colorUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorRD = RenderingColors.DarkOrange;
+        internal ColorRD m_colorRD = ColorRD.DarkOrange;
         internal bool m_bReversed;
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.Charting.Axes
             Construct_AxisDragNib_Properties();
             // m_colorRD starts as RenderingColors.DarkOrange, so a new nib takes its colour from
             // the rendering palette.
-            SetColorReferences(m_colorRD.ToColor());
+            SetColorReferences(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorRD));
 
             // SetCurrentValue changes the effective value without replacing any binding or local
             // value set later.
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.Axes
         private void SetColorReferences(System.Windows.Media.Color colorUI)
         {
             m_colorUI = colorUI;
-            m_colorRD = m_colorUI.ToRD();
+            m_colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         /// <summary>

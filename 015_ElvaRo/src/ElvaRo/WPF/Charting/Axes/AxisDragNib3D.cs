@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Not serialized; OnDeserialized rebuilds it from m_colorUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorRD = RenderingColors.DarkOrange;
+        internal ColorRD m_colorRD = ColorRD.DarkOrange;
         internal bool m_bReversed;
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_size = new SizeDoubleXY(this, 2, 1);
             // Colour fields are filled before the Color property is set, so OnColorChanged finds
             // no difference.
-            SetColorReferences(m_colorRD.ToColor());
+            SetColorReferences(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorRD));
             // SetCurrentValue changes the effective value without replacing any binding.
             SetCurrentValue(SizeProperty, m_size);
 
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting.Axes
         private void SetColorReferences(System.Windows.Media.Color colorUI)
         {
             m_colorUI = colorUI;
-            m_colorRD = m_colorUI.ToRD();
+            m_colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         #region --- Construct_AxisDragNib3D_Properties ---

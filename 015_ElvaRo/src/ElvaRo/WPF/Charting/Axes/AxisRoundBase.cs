@@ -1584,7 +1584,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
 
                             PointFloatRD Orurs = ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(textsize);
-                            double innerRadxur = Orurs.rbgks() / 2;
+                            double innerRadxur = ElvaRo.Common.InternalExtensions.InternalExtensions.Length(Orurs) / 2;
                             // This is the projection of the rotated label's half-diagonal onto the
                             // radial direction. It pushes a label with a custom rotation out far
                             // enough to clear the ticks.
@@ -1612,15 +1612,14 @@ namespace ElvaRo.WPF.Charting.Axes
                                 {
                                     curPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.Closest(ElvaRo.Common.InternalExtensions.InternalExtensions.LineIntersections(recView, m_centerPoint, curPoint), curPoint);
                                     // A pulled-back label is drawn only if it still lies outside
-                                    // axisLength. rbgwg is compared with the square of that
-                                    // length, so it is read here as a squared distance.
-                                    drawLabel = curPoint.rbgwg(m_centerPoint) > Math.Pow(axisLength, 2);
+                                    // axisLength (squared distance against the squared length).
+                                    drawLabel = ElvaRo.Common.InternalExtensions.InternalExtensions.DistanceCbSquareTo(curPoint, m_centerPoint) > Math.Pow(axisLength, 2);
                                 }
                             }
                         }
 
 
-                        var lineColor = m_gridOptionsAngular.rbivk;
+                        var lineColor = m_gridOptionsAngular.m_colLabelColor;
 
                         if (drawLabel == true)
                         {

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // Cached geometry depends on location, so it is dropped before the chart is
                 // notified; otherwise the redraw could reuse the old placement.
                 FreeDrawData();
-                PropertyChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // notification.
                 m_orientationPlane = value;
                 FreeDrawData();
-                PropertyChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion

@@ -363,11 +363,11 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			AxisZ3D axisZ;
 			this.GetAxes(this.rbpjl.rblck, out axisX, out axisY, out axisZ);
 
-			SharpDX.Vector3 position = this.m_view.rbmtz(axisX, axisY, axisZ, this.rbpjl.rblcz);
+			SharpDX.Vector3 position = this.m_view.Point3DToCoordW(axisX, axisY, axisZ, this.rbpjl.rblcz);
 
 			PointShapeData rendParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(this.m_trackingPointStyle);
-			rendParams.color1 = ExtensionsClass.rbhbh(this.m_trackingPointStyle.m_material.m_diffuseColorUI);
-			engine.rbqzb(
+			rendParams.color1 = ConversionExtensions.ToArgb(this.m_trackingPointStyle.m_material.m_diffuseColorUI);
+			engine.MakePointDrawData3D(
 			  ref this.m_trackingPointDrawData,
 			  new SharpDX.Vector3[] { position },
 			  new int[] { rendParams.color1 },
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
 
 			// Set viewport - default to window's client area basically.
-			RectangleRD viewport = this.m_view.rblof;
+			RectangleRD viewport = this.m_view.graphArea;
 			engine.SetViewPort(viewport);
 			engine.SetClipRect(viewport);
 
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				engine.CurrentEffectSetValue("World", this.m_view.m_camera.cameraLocation);
 				engine.CurrentEffectSetValue("UseFlatShading", 0);
 				engine.CurrentEffectSetValue("LightingOn", 0);
-				engine.CurrentEffectSetValue("AmbientObjectColor", tavxs.rbhdc(color));
+				engine.CurrentEffectSetValue("AmbientObjectColor", ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(color));
 				engine.CurrentEffectSetValue("VolumeMinX", (float)(-m_view.m_dimensions.m_dWidth / 2));
 				engine.CurrentEffectSetValue("VolumeMinZ", (float)(-m_view.m_dimensions.m_dHeight / 2));
 				engine.CurrentEffectSetValue("VolumeMinY", (float)(-m_view.m_dimensions.m_dDepth / 2));
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				 new CoordXY(point.X, point.Y), 0, UserInteractiveDeviceEventType.Moved);
 			System.Collections.Generic.List<SeriesBase3D> series = m_view.GetAll3DSeries();
 			List<ElvaRo.WPF.Charting.Views.View3D.UserInteractiveObjectHitInfo3D> hits = new List<ElvaRo.WPF.Charting.Views.View3D.UserInteractiveObjectHitInfo3D>();
-			m_view.rbmuq(series, hits, (int)point.X, (int)point.Y, ray, args);
+			m_view.HitTestSeries(series, hits, (int)point.X, (int)point.Y, ray, args);
 			List<IDataCursor<PointDouble3D>> trackables = new List<IDataCursor<PointDouble3D>>();
 
 			foreach (SeriesBase3D sb in series)
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			SharpDX.Vector3 cameraPosition = m_view.m_camera.cameraLocation;
 			foreach (IDataCursor<PointDouble3D> trackable in trackables)
 			{
-				PointDouble3D v = trackable.rbrkj(point.ToChartType(), this, out PointFloat v1, out float distance);
+				PointDouble3D v = trackable.rbrkj(point.ToChartType(), this, out ElvaRo.WPF.Charting.PointFloat v1, out float distance);
 				// A NaN Y value means the trackable found no point near the mouse.
 				if (double.IsNaN(v.Y))
 					continue;
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				if (bestDistanceFromCamera == float.MaxValue || 10f < currentMinDistance - distance)
 				{
 					// Normal situation.
-					bestMatch = v1;
+					bestMatch = v1.ToRenderingType();
 					currentMinDistance = distance;
 					closest = v;
 					this.rbpjl.rblck = trackable as ChartNode;
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					{
 						// This series is closer.
 						equals.Clear();
-						bestMatch = v1;
+						bestMatch = v1.ToRenderingType();
 						currentMinDistance = distance;
 						closest = v;
 						this.rbpjl.rblck = trackable as ChartNode;
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				// The host's ChangeResultContent handler gets the first chance to supply the row.
 				// The default X/Y/Z rows are added only when no handler took it.
-				bool handled = this.rbpke(this.rbpjl.rblck, tawak.rbhtw(closest));
+				bool handled = this.rbpke(this.rbpjl.rblck, closest.ToRenderingType());
 
 				if (!handled)
 				{
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			foreach (IDataCursor<PointDouble3D> equal in equals)
 			{
 				SeriesBase3D series3D = equal as SeriesBase3D;
-				if (series3D != null && !this.rbpke(series3D, tawak.rbhtw(closest)))
+				if (series3D != null && !this.rbpke(series3D, closest.ToRenderingType()))
 				{
 					rbpjw(series3D);
 				}
@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					this.PrepareLabels(engine, bestMatch);
 				if (this.m_bShowTrackingPoint)
 					this.PrepareTrackingPoint(engine, bestMatch);
-				this.rbrnd(engine, bestMatch);
+				this.PrepareResultTable(engine, bestMatch);
 			}
 
 			return bestMatch;
@@ -854,7 +854,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 				// The points go in pairs of line endpoints, so the list length is always a
 				// multiple of 4.
-				engine.rbqyy(ref this.m_drawData, points, true, (float)m_lineStyle.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.rbfjx, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.m_iColorCached, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+				engine.UpdateLineDrawData3D(ref this.m_drawData, points, true, (float)m_lineStyle.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.m_iColorCached, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 			}
 	}
 

@@ -12,6 +12,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
+using SolveYCoordAtXCoordDelegate = ElvaRo.WPF.Charting.LightningChart.SolveYCoordAtXCoordDelegate;
 
 namespace ElvaRo.WPF.Charting.EventMarkers
 {

@@ -136,7 +136,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                         // Snapping to all series searches with the raw pointer position and not
                         // with the offset position; newPosition only changes if a closer point is
                         // found.
-                        m_axis.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), ref newPosition);
+                        var snapPosition = newPosition.ToRenderingType();
+                        m_axis.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y).ToRenderingType(), ref snapPosition);
+                        newPosition = snapPosition.ToChartType();
                     }
                     else
                     {
@@ -146,7 +148,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                             double dist;
                             // A NaN result means no point was found in this series, and the offset
                             // pointer position is kept.
-                            PointFloat pointToSnap = m_axis.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), snapToSeries,  out dist);
+                            PointFloat pointToSnap = m_axis.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y).ToRenderingType(), snapToSeries,  out dist).ToChartType();
                             if (!pointToSnap.IsNaN)
                                 newPosition = pointToSnap;
                         }

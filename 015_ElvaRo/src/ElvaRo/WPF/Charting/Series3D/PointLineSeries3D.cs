@@ -1910,10 +1910,10 @@ namespace ElvaRo.WPF.Charting.Series3D
 			distance = float.MaxValue;
 			if (m_pointCount < 1 || !m_bVisible || (!m_bLineVisible && !m_bPointsVisible) || !m_bEnableCursorTracking)
 			{
-				return PointDouble3D.Invalid;
+				return PointDouble3D.NaN;
 			}
 			Views.View3D.View3D view = m_Parent as Views.View3D.View3D;
-			PointDouble3D result = PointDouble3D.Invalid;
+			PointDouble3D result = PointDouble3D.NaN;
 			bool recalc = m_recalc;
 
 			// In snap mode, or when only points are shown, the cursor jumps to the nearest

@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public bool CursorTrackEnabled
         {
             get { return m_bEnableCursorTracking; }
-            set { if (ChartNode.rbikw(ref m_bEnableCursorTracking, value) == true) { OnPropertyChanged(this, this, 0, ""); } }
+            set { if (ChartNode.UpdateValue(ref m_bEnableCursorTracking, value) == true) { OnPropertyChanged(this, this, 0, ""); } }
         }
 
 

@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 					num8 = num2 - 1;
 					num7 = num8 - 1;
 				}
-				ChartTools.rbinh(num5, num8, num6, num7, (float)num9, (float)num11, (float)num9, (float)num12, (float)num10, (float)num12, (float)num10, (float)num11, (float)dAngularCoordRad, (float)rbkqv, out double weight1, out double weight2, out double weight3, out int angleIndex1, out int angleIndex2, out int angleIndex3, out int amplitudeIndex1, out int amplitudeIndex2, out int amplitudeIndex3);
+				ChartTools.CalculateBarycentricCoordinates(num5, num8, num6, num7, (float)num9, (float)num11, (float)num9, (float)num12, (float)num10, (float)num12, (float)num10, (float)num11, (float)dAngularCoordRad, (float)rbkqv, out double weight1, out double weight2, out double weight3, out int angleIndex1, out int angleIndex2, out int angleIndex3, out int amplitudeIndex1, out int amplitudeIndex2, out int amplitudeIndex3);
 				// A negative index means no interpolation triangle was found, so the result stays
 				// NaN.
 				if (0 <= angleIndex1)

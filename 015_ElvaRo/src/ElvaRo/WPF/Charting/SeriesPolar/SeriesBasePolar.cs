@@ -252,14 +252,14 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 // Center clipping when amplitude is not reversed. Amplitudes below the max
                 // amplitude offset by half the plot margin (converted to data units through the
                 // screen multiplier) are drawn at that boundary amplitude instead.
-                if(m_centerClipping != ElvaRo.WPF.Charting.CenterClipping.Off && !_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude)))
+                if(m_centerClipping != ElvaRo.WPF.Charting.CenterClipping.None && !_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude)))
                 {
                     // The clipped position goes only into the drawing buffer. m_PreCalculatedPF[i]
                     // keeps its earlier value for clipped points, so the cursor does not track
                     // them at the clipped spot.
                     _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, _axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
-                else if(m_centerClipping != ElvaRo.WPF.Charting.CenterClipping.Off && _axisPolar.AmplitudeReversed && currentPoint.Amplitude > (_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude))
+                else if(m_centerClipping != ElvaRo.WPF.Charting.CenterClipping.None && _axisPolar.AmplitudeReversed && currentPoint.Amplitude > (_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude))
                 {
                     _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, _axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                     //check if mouse cursor is over point
                     //(user can see point very close to point itself)
                     int incrementAfterHighlight = 0;
-                    if(m_mouseHighlight != ElvaRo.WPF.Charting.Highlight.Off)
+                    if(m_mouseHighlight != ElvaRo.WPF.Charting.Highlight.None)
                     {
                         // With highlight enabled, the hit box grows by 2 pixels on each side to
                         // match the enlarged marker.
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                         var p1 = m_PreCalculatedPF[i];
                         var p2 = m_PreCalculatedPF[i + 1];
 
-                        float fDistance = MathRoutines.GetDistanceFromLineToPointAndTouchPointOnLine(p1, p2, ptScreenLocationParam, out RenderingDefinitions.PointFloat correctP, out _);
+                        float fDistance = MathRoutines.PointDistanceFromLine(p1.ToChartType(), p2.ToChartType(), ptScreenLocationParam, out ElvaRo.WPF.Charting.PointFloat correctP, out _);
 
                         if(!float.IsNaN(fDistance) && fDistance < fMinTotalDistance)
                         {

@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
             // Create lines
             if (m_bLineVisible)
-                rboas = m_Chart.m_rd.MakeLineDrawData(points, false, (float)m_lineStyle.m_dWidth + fGridWidth,
+                rboas = m_Chart.m_rd.MakeLineDrawData(points.ToRenderingType(), false, (float)m_lineStyle.m_dWidth + fGridWidth,
                     m_lineStyle.m_enumPattern.ToRDLinePattern(), m_lineStyle.m_iPatternScale,
                     (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.m_dashStyle, true, false);
 
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points, pointStyle, !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
                 else
-                    m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points, m_pointStyle.ToPointShapeData(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off.ToRenderingType());
+                    m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points.ToRenderingType(), m_pointStyle.ToPointShapeData(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off.ToRenderingType());
             }
             // Marks the drawing as up to date until points or styles change again.
             rbmdm = false;
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 double rho, real, img;
                 // The index that comes back is stored in rboaw and later used to read the point's
                 // Tag.
-                rboaw = viewIn.GetNearestDataPointIdxCoord(new PointFloat((float)xCoordinate, (float)yCoordinate), this, out rho, out real, out img);
+                rboaw = viewIn.GetNearestDataPointIdxCoord(new PointFloat((float)xCoordinate, (float)yCoordinate).ToRenderingType(), this, out rho, out real, out img);
                 nearestRealComponent = real;
                 nearestImaginaryComponent = img;
 

@@ -323,20 +323,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (m_axisX != null && m_axisY != null && (m_axisX.m_activePageSettings != null && m_axisX.m_activeAxisRange != null))
             {
                 // Edges are rounded to the nearest pixel with floor(x + 0.5), so 12.5 becomes 13
-                // and 12.4 becomes 12. LightningChart.rbjao is then added to the right and bottom edges,
+                // and 12.4 becomes 12. LightningChart.m_fTriangleEdgeInc is then added to the right and bottom edges,
                 // or to the left or top edge when that axis is reversed.
                 float left = (float)Math.Floor(m_axisX.ValueToCoordInSegment(positionX, m_axisX.m_activeAxisRange.LogMinimum, m_axisX.m_activeAxisRange.LogMaximum, m_dXMin, m_axisX.m_activePageSettings.XFactor, m_axisX.m_activeAxisRange.DrawRectangle.Width, m_axisX.m_activeAxisRange.DrawRectangle.Left, m_axisX.m_activeAxisRange.DrawRectangle.Right) + 0.5);
                 float right = (float)Math.Floor(m_axisX.ValueToCoordInSegment(positionX, m_axisX.m_activeAxisRange.LogMinimum, m_axisX.m_activeAxisRange.LogMaximum, m_dXMax, m_axisX.m_activePageSettings.XFactor, m_axisX.m_activeAxisRange.DrawRectangle.Width, m_axisX.m_activeAxisRange.DrawRectangle.Left, m_axisX.m_activeAxisRange.DrawRectangle.Right) + 0.5);
                 float bottom = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(m_dYMin) + 0.5f);
                 float top = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(m_dYMax) + 0.5f);
                 if (m_axisX.m_bReversed)
-                    left += LightningChart.rbjao;
+                    left += LightningChart.m_fTriangleEdgeInc;
                 else
-                    right += LightningChart.rbjao;
+                    right += LightningChart.m_fTriangleEdgeInc;
                 if (m_axisY.m_bReversed)
-                    top += LightningChart.rbjao;
+                    top += LightningChart.m_fTriangleEdgeInc;
                 else
-                    bottom += LightningChart.rbjao;
+                    bottom += LightningChart.m_fTriangleEdgeInc;
                 if (drawIndex == 0)
                     m_Chart.m_rd.MakeRectangleTextureDrawData(ref rbnlu, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
                 else
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 int iy1;
                 int iy2;
                 int iy3;
-                ChartTools.rbinh(x1, y1, x2, y2, 0.0f, 0.0f, 0.0f, cellHeight, cellWidth, cellHeight, cellWidth, 0.0f, offsetX, offsetY, out weight1, out weight2, out weight3, out ix1, out ix2, out ix3, out iy1, out iy2, out iy3);
+                ChartTools.CalculateBarycentricCoordinates(x1, y1, x2, y2, 0.0f, 0.0f, 0.0f, cellHeight, cellWidth, cellHeight, cellWidth, 0.0f, offsetX, offsetY, out weight1, out weight2, out weight3, out ix1, out ix2, out ix3, out iy1, out iy2, out iy3);
                 // A negative first index reports NaN and leaves the colour as it was.
                 if (0 <= ix1)
                 {

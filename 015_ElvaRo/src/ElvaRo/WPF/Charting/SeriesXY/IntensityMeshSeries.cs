@@ -131,20 +131,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Maps the public intensity fill style to the renderer's surface fill style. Paletted
         /// becomes PalettedByY, and None or any unlisted value yields None.
         /// </summary>
-        internal static ElvaRo.DirectXInit.XY.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
+        internal static ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
         {
-            ElvaRo.DirectXInit.XY.SurfaceFillStyle eStyle =
-                ElvaRo.DirectXInit.XY.SurfaceFillStyle.None;
+            ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle eStyle =
+                ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.None;
             switch (surfaceSeries.m_fillStyle)
             {
                 case IntensityFillStyle.FromSurfacePoints:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.FromSurfacePoints;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.FromSurfacePoints;
                     break;
                 case IntensityFillStyle.Paletted:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.PalettedByY;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.PalettedByY;
                     break;
                 case IntensityFillStyle.Toned:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.Toned;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.Toned;
                     break;
                 case IntensityFillStyle.None:
                     break;
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             // The fraction of the way along the edge from p1 gives a linear blend.
                             // For example, 3 px along a 12 px edge gives 0.25, so the value is
                             // 0.75*dVal + 0.25*dVal2.
-                            double dDist = MathRoutines.DistanceOfPoints(p1, closestScreenCoord) / MathRoutines.DistanceOfPoints(p1, p2);
+                            double dDist = MathRoutines.DistanceOfPoints(p1, closestScreenCoord.ToRenderingType()) / MathRoutines.DistanceOfPoints(p1, p2);
                             m_dCursoredValue = (1.0 - dDist) * dVal + dDist * dVal2;
                         }
                     }

@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				float vertSegmentTop, vertSegmentHeight;
 				m_axisY.GetGraphSegmentTopAndHeight(out vertSegmentTop, out vertSegmentHeight);
 				double tmpVertCoordCoef = (vertSegmentHeight) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
-				if (pointsType == PointsType.SeriesPoint)
+				if (pointsType == PointsType.Points)
 				{
 					for (int pi = 0; pi < pointCount; pi++)
 					{
@@ -973,7 +973,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				float fCenterXi = 0, fCenterYi = 0;
 				for (int pi = 0; pi < pointCount; pi++)
 				{
-					if (pointsType == PointsType.SeriesPoint)
+					if (pointsType == PointsType.Points)
 					{
 						fCenterXi = m_axisX.ValueToCoord(seriesPoints[pi].X, true);
 						fCenterYi = m_axisY.ValueToCoordNonDPI(seriesPoints[pi].Y);
@@ -998,7 +998,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (pointIndex >= 0)
 			{
 				#region Fill coords
-				if (pointsType == PointsType.SeriesPoint)
+				if (pointsType == PointsType.Points)
 				{
 					nearestX = seriesPoints[pointIndex].X;
 					nearestY = seriesPoints[pointIndex].Y;
@@ -1979,7 +1979,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						PointFloat tap0Last = new PointFloat(tmptap0[tmptap0.Length - 1].X, tmptap0[tmptap0.Length - 1].YIn);
 						DrawPoint[] tap1 = taps[iIndex + 1].Items;
 						PointFloat tap1First = new PointFloat(tap1[0].X, tap1[0].YOut);
-						if (!float.IsNaN(MathRoutines.ClosestPointOnSegment(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
+						if (!float.IsNaN(MathRoutines.PointDistanceFromLine(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
 						{
 							HLinternals.BestPoint = flpcrsn;
 							bDataBreakingProcessed = true;
@@ -2004,7 +2004,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						PointFloat tap0Last = new PointFloat(tmptap0[tmptap0.Length - 1].X, tmptap0[tmptap0.Length - 1].YIn);
 						DrawPoint[] tap1 = taps[iIndex].Items;
 						PointFloat tap1First = new PointFloat(tap1[0].X, tap1[0].YOut);
-						if (!float.IsNaN(MathRoutines.ClosestPointOnSegment(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
+						if (!float.IsNaN(MathRoutines.PointDistanceFromLine(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
 						{
 							HLinternals.BestPoint = flpcrsn;
 							bDataBreakingProcessed = true;

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using SWF = System.Windows.Forms;
 using System.ComponentModel;
+using ElvaRo.Common.InternalExtensions;
 
 using TD1=ElvaRo.WPF.Charting.TypeConverters;
 using RD1=ElvaRo.RenderingDefinitions;
@@ -109,7 +110,7 @@ namespace ElvaRo.WPF.Charting.Views
 			SetDefaultSizeGrid();
 			// Derives the WPF color from the chart color so the two fields agree before the
 			// dependency property is seeded.
-			m_scaleBorderColorUI = m_scaleBorderColor.ToWMedia();
+			m_scaleBorderColorUI = m_scaleBorderColor.ToPlatColor();
             // SetCurrentValue seeds the value without replacing a local value or binding; the
             // change callback then sees an equal color and returns early.
             SetCurrentValue(ScaleBorderColorProperty, m_scaleBorderColorUI);
@@ -157,7 +158,7 @@ namespace ElvaRo.WPF.Charting.Views
 			// value from triggering a relayout.
 			legend.m_iScaleSizeDim1 = value;
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.SetProperty(0);
 		}
 
 		/// <summary>
@@ -186,7 +187,7 @@ namespace ElvaRo.WPF.Charting.Views
 			if(legend.m_iScaleSizeDim2 == value) return;
 			legend.m_iScaleSizeDim2 = value;
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.SetProperty(0);
 		}
 
 
@@ -211,7 +212,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_scaleBorderColorUI = value;
 			// Every color change goes through here so the WPF color and the chart color never
 			// differ.
-			m_scaleBorderColor = m_scaleBorderColorUI.ToChart();
+			m_scaleBorderColor = m_scaleBorderColorUI.ToColorRD();
 		}
 		[System.Runtime.Serialization.OnDeserialized()]
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
@@ -232,7 +233,7 @@ namespace ElvaRo.WPF.Charting.Views
 			legend.SetColor(value);
 
 			// Only the color changed, so a color notification is sent instead of a size change.
-			legend.Notify(GenericChartPropertyIds.ColorChange);
+			legend.SetProperty(0);
 		}
 
 		/// <summary>
@@ -261,7 +262,7 @@ namespace ElvaRo.WPF.Charting.Views
 			legend.m_iScaleBorderWidth = value;
 
 			// A border width change alters the scale's outer size, so a size change is sent.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.SetProperty(0);
 		}
 
 
@@ -308,7 +309,7 @@ namespace ElvaRo.WPF.Charting.Views
 			if(legend.m_sizeGrid == value) return;
 			legend.SetSizeGrid(value);
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.SetProperty(0);
 		}
 
 		/// <summary>
@@ -339,7 +340,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 			// Moving the title changes the layout, so it is reported as a size change, not a
 			// redraw only.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.SetProperty(0);
 		}
 
 		/// <summary>
@@ -368,7 +369,7 @@ namespace ElvaRo.WPF.Charting.Views
 			legend.m_bVisible = value;
 
 			// Hiding or showing the scale changes the space it takes, so a size change is sent.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.SetProperty(0);
 		}
 		#endregion
         protected override void Dispose(bool disposing)

@@ -1614,7 +1614,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             m_yAxis.World3DCoordToValue(p.Y),
                             m_zAxis.World3DCoordToValue(p.Z));
 
-                        m_Chart.RaiseEvent(TriangleTraced, this, e);
+                        m_Chart.RaiseChartEvent(TriangleTraced, this, e);
                     }
                 }
             }

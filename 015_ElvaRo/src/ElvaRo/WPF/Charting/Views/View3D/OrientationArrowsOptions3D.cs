@@ -228,9 +228,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         public OrientationArrowsOptions3D(IChartNode owner) : base(owner)
         {
-            m_colorArrowXUI = ColorRD.Red.ToWPFColor();
-            m_colorArrowYUI = ColorRD.Green.ToWPFColor();
-            m_colorArrowZUI = ColorRD.Blue.ToWPFColor();
+            m_colorArrowXUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Red);
+            m_colorArrowYUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Green);
+            m_colorArrowZUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Blue);
             SetCurrentValue(ColorArrowXProperty, m_colorArrowXUI);
             SetCurrentValue(ColorArrowYProperty, m_colorArrowYUI);
             SetCurrentValue(ColorArrowZProperty, m_colorArrowZUI);
@@ -259,9 +259,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         protected void OnDeserialized(StreamingContext context)
         {
             // Rebuilds the non-serialized render colors from the serialized WPF colors.
-            this.m_colorArrowX = m_colorArrowXUI.GetColorRD();
-            this.m_colorArrowY = m_colorArrowYUI.GetColorRD();
-            this.m_colorArrowZ = m_colorArrowZUI.GetColorRD();
+            this.m_colorArrowX = m_colorArrowXUI.ToColorRD();
+            this.m_colorArrowY = m_colorArrowYUI.ToColorRD();
+            this.m_colorArrowZ = m_colorArrowZUI.ToColorRD();
         }
         #endregion
 
@@ -290,8 +290,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
-            val.InvalidateParent();
+            ChartTools.SetColorAndUpdateColorRD(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
+            val.SetProperty(0);
         }
         /// <summary>
         /// Same pattern as the x-axis callback, for the y-axis color.
@@ -305,8 +305,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
-            val.InvalidateParent();
+            ChartTools.SetColorAndUpdateColorRD(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
+            val.SetProperty(0);
         }
         /// <summary>
         /// Same pattern as the x-axis callback, for the z-axis color.
@@ -320,8 +320,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
-            val.InvalidateParent();
+            ChartTools.SetColorAndUpdateColorRD(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
+            val.SetProperty(0);
         }
         /// <summary>
         /// Exact double comparison, so only an identical value is skipped. There is no range check,
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
             val.m_dArrowLength = newValue;
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
         /// <summary>
         /// As with the length, any width including zero or negative is stored.
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
             val.m_dArrowWidth = newValue;
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
         internal static void OnVisible(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
             val.m_bArrowVisible = newValue;
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
 
         #endregion callbacks

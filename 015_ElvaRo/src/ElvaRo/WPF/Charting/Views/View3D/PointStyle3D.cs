@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
             val.m_shape = newValue;
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
         internal static void OnShapeType(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
             val.m_shapeType = newValue;
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
         internal static void OnShape2DChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
             val.SetShape2D(newValue);
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
         internal static void OnSize3D(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return; ;
             }
             val.SetSize(newValue);
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
         internal static void OnDetailLevel(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
             val.m_iDetailLevel = newValue;
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
         internal static void OnRotation3D(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return; ;
             }
             val.SetRotation3D(newValue);
-            val.InvalidateParent();
+            val.SetProperty(0);
         }
 
         /// <summary>

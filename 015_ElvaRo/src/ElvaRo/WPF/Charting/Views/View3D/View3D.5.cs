@@ -474,8 +474,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             // m_dZeroLogClamp becomes m_dZeroLogClamp, and an infinite maximum
                             // becomes double.MaxValue, so SetRange never receives an infinity.
                             double dMaxLength = m_dimensions.m_dWidth;
-                            double minPos = m_XAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMin, dMaxLength) + delta.X;
-                            double maxPos = m_XAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMax, dMaxLength) + delta.X;
+                            double minPos = m_XAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartAMin, dMaxLength) + delta.X;
+                            double maxPos = m_XAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartAMax, dMaxLength) + delta.X;
 
                             double localMinRange = m_XAxisPrimary3D.CoordinateToValue(minPos, dMaxLength);
                             double localMaxRange = m_XAxisPrimary3D.CoordinateToValue(maxPos, dMaxLength);
@@ -502,8 +502,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         else
                         {
                             double dLength = m_dimensions.m_dDepth;
-                            double minPos = m_ZAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMin, dLength) + delta.Z;
-                            double maxPos = m_ZAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMax, dLength) + delta.Z;
+                            double minPos = m_ZAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartBMin, dLength) + delta.Z;
+                            double maxPos = m_ZAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartBMax, dLength) + delta.Z;
 
                             double localMinRange = m_ZAxisPrimary3D.CoordinateToValue(minPos, dLength);
                             double localMaxRange = m_ZAxisPrimary3D.CoordinateToValue(maxPos, dLength);
@@ -536,8 +536,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         {
 
                             double dMaxLength = m_dimensions.m_dWidth;
-                            double minPos = m_XAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMin, dMaxLength) + delta.X;
-                            double maxPos = m_XAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMax, dMaxLength) + delta.X;
+                            double minPos = m_XAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartAMin, dMaxLength) + delta.X;
+                            double maxPos = m_XAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartAMax, dMaxLength) + delta.X;
 
                             double localMinRange = m_XAxisPrimary3D.CoordinateToValue(minPos, dMaxLength);
                             double localMaxRange = m_XAxisPrimary3D.CoordinateToValue(maxPos, dMaxLength);
@@ -564,8 +564,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         else
                         {
                             double dLength = m_dimensions.m_dHeight;
-                            double minPos = m_YAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMin, dLength) + delta.Y;
-                            double maxPos = m_YAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMax, dLength) + delta.Y;
+                            double minPos = m_YAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartBMin, dLength) + delta.Y;
+                            double maxPos = m_YAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartBMax, dLength) + delta.Y;
 
                             double localMinRange = m_YAxisPrimary3D.CoordinateToValue(minPos, dLength);
                             double localMaxRange = m_YAxisPrimary3D.CoordinateToValue(maxPos, dLength);
@@ -599,8 +599,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         else
                         {
                             double dLength = m_dimensions.m_dHeight;
-                            double minPos = m_YAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMin, dLength) + delta.Y;
-                            double maxPos = m_YAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMax, dLength) + delta.Y;                           
+                            double minPos = m_YAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartAMin, dLength) + delta.Y;
+                            double maxPos = m_YAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartAMax, dLength) + delta.Y;                           
 
                             double localMinRange = m_YAxisPrimary3D.CoordinateToValue(minPos, dLength);
                             double localMaxRange = m_YAxisPrimary3D.CoordinateToValue(maxPos, dLength);
@@ -627,8 +627,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         else
                         {
                             double dLength = m_dimensions.m_dDepth;
-                            double minPos = m_ZAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMin, dLength) + delta.Z;
-                            double maxPos = m_ZAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMax, dLength) + delta.Z;
+                            double minPos = m_ZAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartBMin, dLength) + delta.Z;
+                            double maxPos = m_ZAxisPrimary3D.ValueToCoordinate(m_rangePanOrZoomStartBMax, dLength) + delta.Z;
 
                             double localMinRange = m_ZAxisPrimary3D.CoordinateToValue(minPos, dLength);
                             double localMaxRange = m_ZAxisPrimary3D.CoordinateToValue(maxPos, dLength);

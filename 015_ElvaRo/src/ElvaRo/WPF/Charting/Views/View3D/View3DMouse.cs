@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // view and its owner.
             if (rbmkj != null)
             {
-                m_Chart.RaiseEvent(rbmkj, new object[] { m_camera, this, m_Parent });
+                m_Chart.RaiseChartEvent(rbmkj, new object[] { m_camera, this, m_Parent });
             }
         }
 
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // The frame's width, height and depth are passed as separate arguments, followed
                 // by the view and its owner.
-                m_Chart.RaiseEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Parent });
+                m_Chart.RaiseChartEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Parent });
             }
         }
 

@@ -1,0 +1,287 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Maps/RegionOptions.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// RegionOptions: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/RegionOptions.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
+// Adapted to this flavour: namespace ElvaRo.WPF.BindableCharting, and the base-class members under the names that 017/018 use (ChildPropertyChanged, SetSubNodeOwners).
+using System;
+using System.ComponentModel;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.BindableCharting.Maps;
+using ElvaRo.RenderingEngine;
+
+
+namespace ElvaRo.WPF.BindableCharting.Maps
+{
+    /// <summary>
+    /// Region Options.
+    /// </summary>
+    [Serializable, Description("Region Options.")]
+    public class RegionOptions : ChartNode, IDDContainer, IChartNode
+    {
+        
+        #region Internal variables.
+        /// <summary>
+        /// Line style of contour line.
+        /// </summary>
+        internal LineStyle m_lineStyle;
+
+        /// <summary>
+        /// Fill.
+        /// </summary>
+        internal Fill m_fill;
+
+        /// <summary>
+        /// Item name text style.
+        /// </summary>
+        internal MapItemTitle m_itemNameTextStyle;
+
+        /// <summary>
+        /// Is the line visible.
+        /// </summary>
+        internal bool m_bShowLine = true;
+
+        /// <summary>
+        /// Is the fill visible.
+        /// </summary>
+        internal bool m_bFillVisible = true;
+
+        /// <summary>
+        /// Enable anti-alias.
+        /// </summary>
+        internal bool m_bAntialiasFill;
+
+        #endregion
+
+        #region Public properties.
+
+        /// <summary>
+        /// Line style.
+        /// </summary>
+        [Description("Line style.")]
+        public LineStyle LineStyle
+        {
+            get
+            { return m_lineStyle; }
+            set
+            { SetLineStyle(value); ChildPropertyChanged(this, this, 16384u, ""); }
+        }
+
+        /// <summary>
+        /// Show line.
+        /// </summary>
+        [Description("Show line.")]
+        public bool LineVisible
+        {
+            get
+            { return m_bShowLine; }
+            set
+            { m_bShowLine = value; ChildPropertyChanged(this, this, 16384u, ""); }
+        }
+
+        /// <summary>
+        /// Fill
+        /// </summary>
+        [Description("Fill")]
+        public Fill Fill
+        {
+            get
+            { return m_fill; }
+            set
+            { SetFill(value); ChildPropertyChanged(this, this, 16384u, ""); }
+        }
+
+        /// <summary>
+        /// Label style.
+        /// </summary>
+        [Description("Label style.")]
+        public MapItemTitle LabelStyle
+        {
+            get
+            { return m_itemNameTextStyle; }
+            set
+            { SetLabelStyle(value); ChildPropertyChanged(this, this, 16384u, ""); }
+        }
+
+        /// <summary>
+        /// Fill visible.
+        /// </summary>
+        [Description("Fill visible.")]
+        public bool FillVisible
+        {
+            get
+            { return m_bFillVisible; }
+            set
+            { m_bFillVisible = value; ChildPropertyChanged(this, this, 16384u, ""); }
+        }
+
+        /// <summary>
+        /// Anti-alias fill.
+        /// </summary>
+        [Description("Anti-alias fill.")]
+        public bool AntialiasFill
+        {
+            get
+            { return m_bAntialiasFill; }
+            set
+            { m_bAntialiasFill = value; ChildPropertyChanged(this, this, 16384u, ""); }
+        }
+
+
+        #endregion  
+
+        #region Constructors
+    
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public RegionOptions()
+        {
+            Construct();
+        }
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="owner">Map instance that owns this object.</param>
+        public RegionOptions(Map owner) : base(owner)
+        {
+            Construct();
+        }
+
+        #endregion
+
+        #region IDD object.
+
+        /// <summary>
+        /// Release resources.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (m_fill != null) m_fill.Dispose();
+                if (m_lineStyle != null) m_lineStyle.Dispose();
+                if (m_itemNameTextStyle != null) m_itemNameTextStyle.Dispose();
+            }
+
+            m_fill = null;
+            m_lineStyle = null;
+            m_itemNameTextStyle = null;
+
+            base.Dispose(disposing);
+        }
+        #endregion
+
+        #region Private methods.
+        
+        /// <summary>
+        /// Construct internals.
+        /// </summary>
+        protected virtual void Construct()
+        {
+            CreateLineStyle();
+            CreateLabelStyle();
+            CreateFill();
+        }
+
+        #endregion
+
+        #region IDDContainer
+
+        void IDDContainer.FreeDrawData()
+        {
+            rbivg();
+        }
+
+        internal void rbivg()
+        {
+            if (m_fill != null)
+                m_fill.FreeDrawData();
+        }
+
+        #endregion
+
+        #region Private methods.
+
+        void SetLineStyle(LineStyle value)
+        {
+            m_lineStyle = value;
+            if (m_lineStyle != null)
+                m_lineStyle.SetSubNodeOwners(this);
+            else CreateLineStyle();
+        }
+
+        /// <summary>
+        /// Unlike Region, a null value is stored as it is here and no default fill is created. The
+        /// next rbrjb call recreates one.
+        /// </summary>
+        void SetFill(Fill value)
+        {
+            if (value == m_fill) return;
+            if (m_fill != null) m_fill.Dispose();
+            m_fill = value;
+            if (m_fill != null) m_fill.SetSubNodeOwners(this);
+        }
+
+        /// <summary>
+        /// The old label style is disposed before the comparison, so assigning the same instance
+        /// leaves a disposed style in place.
+        /// </summary>
+        void SetLabelStyle(MapItemTitle value)
+        {
+            if (m_itemNameTextStyle != null) m_itemNameTextStyle.Dispose();
+            m_itemNameTextStyle = value;
+            if (m_itemNameTextStyle != null)
+                m_itemNameTextStyle.SetSubNodeOwners(this);
+        }
+
+        void CreateLineStyle()
+        {
+            m_lineStyle = new LineStyle(this);
+        }
+
+        void CreateLabelStyle()
+        {
+            m_itemNameTextStyle = new MapItemTitle(this, FontUsage.Default);
+        }
+
+        void CreateFill()
+        {
+            if (m_fill != null) m_fill.Dispose();
+            m_fill = new Fill(this);
+        }
+        #endregion
+
+        public override string ToString()
+        {
+            // Returns an empty string, so nothing is shown for this object wherever ToString is
+            // used.
+            return "";
+        }
+
+
+        #region IChartNode members.
+
+        internal override void ChildPropertyChanged(object sender, object node, uint flags, string propertyName)
+        {
+            // Changes coming from the fill always carry the redraw flag 16384.
+            if (sender == m_fill) flags |= 16384u;
+            base.ChildPropertyChanged(this, node, flags, propertyName);
+        }
+
+        /// <summary>
+        /// Recreates any child that was set to null, then attaches all three. The | operator
+        /// ensures that every child's rbrjb runs.
+        /// </summary>
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
+        {
+            bool bStyleChanged = base.SetSubNodeOwners(owner);
+            if (m_lineStyle == null) m_lineStyle = new LineStyle(this);
+            if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, FontUsage.Default);
+            if (m_fill == null) m_fill = new Fill(this);
+            return bStyleChanged | m_lineStyle.SetSubNodeOwners(this)
+                                  | m_itemNameTextStyle.SetSubNodeOwners(this)
+                                  | m_fill.SetSubNodeOwners(this);
+        }
+
+        #endregion
+    }
+}
