@@ -13,6 +13,7 @@ using System.Windows;
 using System;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+using DeviceMoveContext = ElvaRo.Common.InternalEnums.PositionOverStatus; // 016 View3DBase passes the hit status here
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
