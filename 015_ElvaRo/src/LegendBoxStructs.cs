@@ -146,7 +146,7 @@ internal class LegendBox3DLayout : LegendBoxLayout
 	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.m_fontCategory;
-		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.LegendBoxCategorization.None )
+		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.LegendBox3DCategorization.None )
 		{
 			CategoryTitleHeight = MeasureTextHeight( CategoryFont , measureText );
 			RowHeight = System.Math.Max( RowHeight , CategoryTitleHeight );
@@ -181,7 +181,7 @@ internal class LegendBoxPolarLayout : LegendBoxLayout
 	public LegendBoxPolarLayout( ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.rblru;
-		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.LegendBoxCategorization.None )
+		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.PolarLegendBoxCategorization.None )
 		{
 			CategoryTitleHeight = MeasureTextHeight( CategoryFont , measureText );
 			RowHeight = System.Math.Max( RowHeight , CategoryTitleHeight );

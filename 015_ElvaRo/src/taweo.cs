@@ -344,7 +344,7 @@ internal class taweo
         // Copies the intensity series and the persistent layers into one list. The same list is
         // handed to the renderer in PositionLegendBox, so both passes must build it in the same
         // order.
-        System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase> intensitySeries = new System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase>(view.rblvx(index));
+        System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase> intensitySeries = new System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase>(view.GetAllIntensitySeries_forLegendBox(index));
         System.Collections.Generic.List<object> scaleItems = new System.Collections.Generic.List<object>(intensitySeries.Count + view.m_listPersistentRenderingLayers.Count);
         scaleItems.AddRange(intensitySeries);
         scaleItems.AddRange(view.m_listPersistentRenderingLayers.ToArray());
@@ -355,7 +355,7 @@ internal class taweo
         // Records whether the box lists only intensity series. Icon width is then left out of the
         // scale entries, because rbllx adds icon space only when ordinary series share the box.
         bool onlyIntensitySeries = true;
-        System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList = view.rblvy(index);
+        System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList = view.GetSeriesInLegendBox(index);
         foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series in seriesList)
         {
             if (!(series is ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase) && series.m_bShowInLegendBox)
@@ -606,7 +606,7 @@ internal class taweo
         // Z-index handling is paused while the series lists are fetched and restored right after.
         // The lists are read without changing any draw order.
         view.m_bApplyZIndex = false;
-        System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList = view.rblvy(index);
+        System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList = view.GetSeriesInLegendBox(index);
         global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.m_fontSeriesTitle;
         global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
         _ = legendBoxXY.m_fontUnitsText;
@@ -615,7 +615,7 @@ internal class taweo
         {
             view.m_listPersistentRenderingLayers = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>();
         }
-        System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase> intensitySeries = new System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase>(view.rblvx(index));
+        System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase> intensitySeries = new System.Collections.Generic.List<ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase>(view.GetAllIntensitySeries_forLegendBox(index));
         System.Collections.Generic.List<object> scaleItems = new System.Collections.Generic.List<object>(intensitySeries.Count + view.m_listPersistentRenderingLayers.Count);
         scaleItems.AddRange(intensitySeries);
         scaleItems.AddRange(view.m_listPersistentRenderingLayers.ToArray());
@@ -1036,7 +1036,7 @@ internal class taweo
             // box, as wide as that axis's title.
             if (legendBox.m_enumCategorization == ElvaRo.WPF.Charting.LegendBoxCategorization.YAxes && ((object)viewXY.m_listYAxes) != null && viewXY.m_listYAxes.Count != 0 && viewXY.m_listYAxes != null)
             {
-                System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> axisSeries = viewXY.rblvy(state.LegendBoxIndex);
+                System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> axisSeries = viewXY.GetSeriesInLegendBox(state.LegendBoxIndex);
                 int axisIndex = -1;
                 foreach (ElvaRo.WPF.Charting.Axes.AxisY yAxis in viewXY.m_listYAxes)
                 {
@@ -1226,7 +1226,7 @@ internal class taweo
                 int axisIndex = -1;
                 if (((object)viewXY.m_listYAxes) != null)
                 {
-                    System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> axisSeries = viewXY.rblvy(state.LegendBoxIndex);
+                    System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> axisSeries = viewXY.GetSeriesInLegendBox(state.LegendBoxIndex);
                     foreach (ElvaRo.WPF.Charting.Axes.AxisY yAxis in viewXY.m_listYAxes)
                     {
                         axisIndex++;

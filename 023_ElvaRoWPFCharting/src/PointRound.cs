@@ -17,6 +17,10 @@ namespace ElvaRo.WPF.Charting {
         #endregion
         #region virtual
         public abstract void SetValues(double X, double Y);
+        /// <summary>
+        /// Pushes the stored coordinates to the dependency properties (018 PointRound: updatePropertyValues).
+        /// </summary>
+        internal abstract void SyncDependencyProperties();
         #endregion
         #region Constructor
         /// <summary>
@@ -33,6 +37,8 @@ namespace ElvaRo.WPF.Charting {
         internal PointRound(double x, double y, IChartNode owner = null) : base(owner) {
             m_X = x;
             m_Y = y;
+            // The derived points push these to their properties (018 PointRound does the same here).
+            SyncDependencyProperties();
         }
         #endregion
 

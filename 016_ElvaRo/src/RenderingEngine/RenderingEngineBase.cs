@@ -228,6 +228,14 @@ namespace ElvaRo.RenderingEngine
 		/// </summary>
 		public abstract DrawData MakeRectangleTextureDrawData(ref DrawData drawData, int texture, float xMin, float xMax, float yMin, float yMax, bool xAxisReversed, bool yAxisReversed, bool transponedTexture = false);
 		public abstract DrawData MakeLineDrawData(PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int color, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint);
+		/// <summary>
+		/// The form that lets a patterned hairline be drawn by a pixel shader. No engine here has that
+		/// shader, so the pattern is triangulated as when allowUseOfShaderPattern is false.
+		/// </summary>
+		public DrawData MakeLineDrawData(PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int color, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint, bool allowUseOfShaderPattern)
+		{
+			return MakeLineDrawData(points, separateLines, width, linePattern, patternScale, aa, color, lineJointMetering, allowEndJoint, forceBeginJoint);
+		}
 		public abstract DrawData MakeLegendIconLineDrawData(int iconWidth, PointFloat[] points, bool separateLines, float width, LinePattern linePattern, LineAntialias aa, int color, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint);
 		/// <summary>
 		/// Overload that carries per-point values, for palette colouring by value. The values array

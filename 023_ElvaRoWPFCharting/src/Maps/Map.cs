@@ -1898,8 +1898,8 @@ namespace ElvaRo.WPF.Charting.Maps
 			bool closeStreams=m_bCloseStreams;
             if (0 <= m_iWindowProcIndex)
                 global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_iWindowProcIndex);
-            global::xtoyp.rjolc<MapLayer>(m_aLayers);
-			global::xtoyp.rjolc<TileLayer>(m_listTileLayers);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.FreeAllDrawData<MapLayer>(m_aLayers);
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.FreeAllDrawData<TileLayer>(m_listTileLayers);
 			if (m_landOptions != null) m_landOptions.rbivg();
 			if(m_lakeOptions != null) m_lakeOptions.rbivg();
 			if(m_otherOptions != null) m_otherOptions.rbivg();

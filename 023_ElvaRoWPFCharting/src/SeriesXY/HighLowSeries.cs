@@ -72,10 +72,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_title.m_fontRef.Dispose();
             }
 
-            // The default title size is given in points and converted to pixel height before the
-            // font is fetched.
-            m_title.m_fRenderingFontHeight = ElvaRo.WPF.Charting.FontHeightConverter.ConvertFromPointsToPixels(ChartDefaults.SeriesTitleFontSize);
-			m_title.m_fontRef = RenderTools.FontGet(m_title.m_fRenderingFontHeight, m_title);
+			m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.m_font, m_title);
 			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
 		}
 		protected virtual void CreatePointStyleHigh()
@@ -186,12 +183,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         private void AcceptProperty_LineStyle(LineStyle srcProperty)
         {
-            ChartNode.CopyStyle<LineStyle>(ref m_lineStyleLow, srcProperty, this, CreateLineStyleLow);
+            ChartNode.SetChildVal<LineStyle>(ref m_lineStyleLow, srcProperty, this, CreateLineStyleLow);
         }
 
         private void AcceptProperty_PointStyle(PointShapeStyle srcProperty)
         {
-            ChartNode.CopyStyle<PointShapeStyle>(ref m_pointStyleLow, srcProperty, this, CreatePointStyleLow);
+            ChartNode.SetChildVal<PointShapeStyle>(ref m_pointStyleLow, srcProperty, this, CreatePointStyleLow);
         }
 
         /// <summary>
@@ -339,8 +336,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                         && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
                 }
 
-                m_aHasPointsChangedSinceLastDrawdataUpdate[(int)SeriesPointsFor.SCOPE] = !scopeBufferClear;
-                m_aHasPointsChangedSinceLastDrawdataUpdate[(int)SeriesPointsFor.FIFO] = true;
+                m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !scopeBufferClear;
+                m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
                 m_hasChangedSinceLastDrawdataUpdate = true;
             }
             // The invalidation is raised after the lock is released, so the append and the
@@ -454,7 +451,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
                 // The high edge line style is applied through CopyStyle, with the base style
                 // factory passed in.
-                ChartNode.CopyStyle<LineStyle>(ref m_lineStyle, value, this, CreateBaseLineStyle);
+                ChartNode.SetChildVal<LineStyle>(ref m_lineStyle, value, this, CreateBaseLineStyle);
                 OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
 		}

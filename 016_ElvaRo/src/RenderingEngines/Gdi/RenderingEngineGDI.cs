@@ -1898,6 +1898,12 @@ namespace ElvaRo.RenderingEngines.Gdi
             return m_Device.MakeLineDrawData(points, separateLines, ls, lineJointMetering == LineJointMitering.Rounded);
         }
 
+        // GDI draws patterns with its pens, so the shader flag changes nothing here.
+        public DrawData MakeLineDrawData(PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int color, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint, bool allowUseOfShaderPattern)
+        {
+            return MakeLineDrawData(points, separateLines, width, linePattern, patternScale, aa, color, lineJointMetering, allowEndJoint, forceBeginJoint);
+        }
+
         public void MakeLineSegmentsDrawData(ref DrawData ddRef, PointFloat[] points, float[] angles, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int color)
         {
             // Segments are always drawn as separate rounded lines. The angles are not used here.

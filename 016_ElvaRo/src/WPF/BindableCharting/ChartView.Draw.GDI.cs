@@ -12,8 +12,6 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-using Point = ElvaRo.RenderingDefinitions.Point;
-using Rectangle = ElvaRo.RenderingDefinitions.Rectangle;
 // ReSharper disable PossibleLossOfFraction
 
 namespace ElvaRo.WPF.BindableCharting
@@ -299,8 +297,8 @@ namespace ElvaRo.WPF.BindableCharting
                 }
 
                 bool antialias = ls.m_bAntialias;
-                bool lineAntiAliasingHigh = (ls.m_lineStyle.m_enumAntiAliasing == LineAntialias.NONE) ? false : true;
-                bool lineAntiAliasingLow = (ls.m_lineStyleLow == null || ls.m_lineStyleLow.m_enumAntiAliasing == LineAntialias.NONE) ? false : true;
+                bool lineAntiAliasingHigh = (ls.m_lineStyle.m_enumAntiAliasing == LineAntialias.None) ? false : true;
+                bool lineAntiAliasingLow = (ls.m_lineStyleLow == null || ls.m_lineStyleLow.m_enumAntiAliasing == LineAntialias.None) ? false : true;
 
                 bool bYReversed = ls.m_axisX.m_bReversed;
 

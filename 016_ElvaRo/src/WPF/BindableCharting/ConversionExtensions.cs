@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// same names where they are handed to the engine, and engine points, sizes and enums back. Each enum pair has the same
     /// members with the same values, so a cast carries them across; points and sizes are copied field-wise.
     /// </summary>
-    internal static class ConversionExtensions
+    internal static partial class ConversionExtensions
     {
         internal static ElvaRo.RenderingDefinitions.PointFloat ToRenderingType(this PointFloat value)
         {

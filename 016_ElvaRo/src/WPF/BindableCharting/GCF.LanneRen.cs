@@ -25,12 +25,8 @@ using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalEnums;
 
-using RectangleD = ElvaRo.RenderingDefinitions.RectangleD;
-using PointD = ElvaRo.RenderingDefinitions.PointD;
 using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
 
-using LayoutRounding = ElvaRo.WPF.BindableCharting.Visuals.LayoutRounding;
-using MarginData = ElvaRo.WPF.BindableCharting.Visuals.MarginData;
 
 [assembly: AssemblyFileVersionAttribute("12.0.1.1")]
 

@@ -76,19 +76,19 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// Update gridlines
         /// </summary>
-        internal override bool SetNewParent(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             // Start from the previous dirty state so a flag set by NotifyPropertyChange since the
             // last update is still reported.
             bool bTmConfigRendered = m_bIsGridlineSettingsDirty;
             // Folds the base result into the flag, but the return value is taken from
             // bTmConfigRendered, so a base change alone does not make this call report true.
-            m_bIsGridlineSettingsDirty |= base.SetNewParent(node);
+            m_bIsGridlineSettingsDirty |= base.SetSubNodeOwners(node);
             // Null entries in the list are skipped rather than failing the whole update.
             if (m_CustomGridVals != null)
                 foreach (var b in m_CustomGridVals)
                     if (null != b)
-                        bTmConfigRendered |= b.UpdateSettings(this);
+                        bTmConfigRendered |= b.SetSubNodeOwners(this);
                 
             // The dirty flag is cleared here only when neither the old flag nor any extra line
             // reported a change.
@@ -103,12 +103,12 @@ namespace ElvaRo.WPF.BindableCharting
         /// <param name="prop"></param>
         /// <param name="flags"></param>
         /// <param name="propertyName"></param>
-        internal override void OnPropertyChanged(object sender, object prop, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object prop, uint flags, string propertyName)
         {
             // Any change routed through here, including from an extra line, forces the gridlines
             // to be regenerated; the sender is replaced by this object when passed on.
             m_bIsGridlineSettingsDirty = true;
-            base.OnPropertyChanged(this, prop, flags, propertyName);
+            base.ChildPropertyChanged(this, prop, flags, propertyName);
         }
 
         /// <summary>
@@ -134,40 +134,8 @@ namespace ElvaRo.WPF.BindableCharting
             if (m_GridSource != value)
             {
                 m_GridSource = value;
-                NotifyPropertyChange(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
-        }
-
-        /// <summary>
-        /// Returns list of gridlines for this class of gridoptions
-        /// </summary>
-        internal List<GridLineItem> GenerateGridlines(AxisSmith xaxis, AxisYInternal yaxis, ElvaRo.RenderingDefinitions.RectangleRD viewRect)
-        {
-            // A fresh grid container is built on every call, so the returned list never
-            // accumulates lines from earlier calls.
-            var g = new GridSmith(xaxis, 0);
-            if (m_CustomGridVals != null)
-            {
-                // Grids is sized to the custom line count but left unfilled; the lines are added
-                // to GridsByAxes for the y axis instead.
-                g.Grids = new GridLineItem[m_CustomGridVals.Count];
-                foreach (var extraLine in m_CustomGridVals)
-                {
-                    // The user value is mapped through the X axis, so a value outside the axis
-                    // range or NaN passes straight into the line.
-                    var line = new GridLineItem(g, yaxis, null, xaxis.NormImg(extraLine.Value));
-                    g.GridsByAxes[CC.GetIndex(yaxis)].Add(line);
-                    // The extra line is attached after Initialize, so Initialize cannot see it.
-                    line.Initialize();
-                    line.ExtraLine = extraLine;
-                }
-            }
-            else
-                g.Grids = new GridLineItem[0];
-
-            // Returns only the y-axis bucket; with no custom lines this is whatever GridSmith
-            // created for that axis.
-            return g.GridsByAxes[CC.GetIndex(yaxis)];
         }
 
 #endregion
@@ -199,7 +167,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 SetCustomGridVals(value);
                 // ConfigurationChanged is raised even when the same list is assigned again.
-                NotifyPropertyChange(this, this, (uint)NotifyFlags.ConfigurationChanged, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
         
@@ -216,7 +184,7 @@ namespace ElvaRo.WPF.BindableCharting
                 SetSource(value);
                 // Raises a second notification even if SetSource found no change and skipped its
                 // own.
-                NotifyPropertyChange(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
         
@@ -234,7 +202,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_bLabelsVisible = value;
                 // Notifies with a null property name, unlike most setters here which pass an empty
                 // string.
-                NotifyPropertyChange(this, this, (uint)NotifyFlags.ConfigurationChanged, null);
+                ChildPropertyChanged(this, this, 0, null);
             }
         }
 #endregion

@@ -22,9 +22,6 @@ using ElvaRo.WPF.BindableCharting.Views.ViewPie3D;
 using ElvaRo.WPF.BindableCharting.Titles;
 using SharpDX;
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
-using Range = ElvaRo.Common.Range;
-using AspectRatioIndicator=ElvaRo.WPF.BindableCharting.AspectRatioIndicator;
-using LegendBox=ElvaRo.WPF.BindableCharting.Views.LegendBox;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using System.Linq;
@@ -53,7 +50,7 @@ namespace ElvaRo.WPF.BindableCharting
             // The ellipse slope is -v.X / v.Y; when v.Y is zero this divides by zero and yields an
             // infinite slope. The sign flip picks the half of the ellipse that faces the origin,
             // so the label edge rather than its far side touches the anchor.
-            PointFloat v2 = MathRoutines.CalcEllipseClosestPointToLine(rectText.Width / 2, rectText.Height / 2, -v.X / v.Y) * (v.Y < 0 ? -1 : 1);
+            PointFloat v2 = (MathRoutines.CalcEllipseClosestPointToLine(rectText.Width / 2, rectText.Height / 2, -v.X / v.Y) * (v.Y < 0 ? -1 : 1)).ToChartType();
             if (bAngleTextIsNotZero)
                 v2.Rotate(-(float)angleText);
             return pointLocation - v2;

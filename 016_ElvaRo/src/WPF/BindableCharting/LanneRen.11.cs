@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.BindableCharting
                 axis.ValueToCoord(marker.m_dAngle.RadToDeg(), marker.m_dAmplitude, dFoo1, dFoo2, out gridPoint.X, out gridPoint.Y, false);
                 // The pixel offset is added after the value is converted, so the offset shifts the
                 // marker on screen and does not change its data position.
-                ElvaRo.RenderingDefinitions.PointFloat markerPoint = gridPoint + marker.m_offset.ToPF();
+                ElvaRo.RenderingDefinitions.PointFloat markerPoint = gridPoint.ToRenderingType() + marker.m_offset.ToPF();
                 #region Clipping
                 bool clip = false;
 

@@ -1,4 +1,3 @@
-using ViewBase = ElvaRo.WPF.BindableCharting.Views.ViewBase;
 using MouseHighlight = ElvaRo.WPF.BindableCharting.Highlight; // another name of the item highlight enum
 namespace ElvaRo.WPF.BindableCharting
 {
@@ -7,6 +6,7 @@ namespace ElvaRo.WPF.BindableCharting
     using Common;
     using Common.InternalEnums;
     using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
+    using ViewBase = ElvaRo.WPF.BindableCharting.Views.ViewBase; // Views.ViewBase, not System.Windows.Controls.ViewBase
     using Common.InternalExtensions;
     using RenderingDefinitions;
     using RenderingEngine;
@@ -159,12 +159,12 @@ namespace ElvaRo.WPF.BindableCharting
                 // idle. This forces the cached icons to be rebuilt on every frame while the
                 // content moves.
                 bool bScrolling = false;
-                if (legendBoxBase.m_horizontalScrollBar != null && legendBoxBase.m_horizontalScrollBar.m_eState != ScrollingState.IdleNotScrolling)
+                if (legendBoxBase.m_horizontalScrollBar != null && legendBoxBase.m_horizontalScrollBar.m_eState != ScrollBarBase.ScrollBarState.Idle)
                 {
                     bScrolling = true;
                 }
 
-                if (legendBoxBase.m_verticalScrollBar != null && legendBoxBase.m_verticalScrollBar.m_eState != ScrollingState.IdleNotScrolling)
+                if (legendBoxBase.m_verticalScrollBar != null && legendBoxBase.m_verticalScrollBar.m_eState != ScrollBarBase.ScrollBarState.Idle)
                 {
                     bScrolling = true;
                 }

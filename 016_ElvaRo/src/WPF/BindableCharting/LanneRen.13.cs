@@ -418,13 +418,13 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 if (serTmp.m_mouseHighlight == Highlight.Blink)
                 {
-                    if (serTmp.m_interactionState != SeriesInteractionState.None || serTmp.IsHighlighted())
+                    if (serTmp.m_interactionState != UserInteractiveObject.InteractionState.Idle || serTmp.IsHighlighted())
                         serTmp.FreeDrawData(false);
                 }
             }
             foreach (HighLowSeriesBase serTmp in listHighLowSeries)
             {
-                if (serTmp.m_mouseHighlight == Highlight.Blink && serTmp.m_interactionState != SeriesInteractionState.None || serTmp.IsHighlighted())
+                if (serTmp.m_mouseHighlight == Highlight.Blink && serTmp.m_interactionState != UserInteractiveObject.InteractionState.Idle || serTmp.IsHighlighted())
                     serTmp.FreeDrawData(false);
             }
 
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 if (m_viewXY.m_rectZoom != RectangleRD.Empty)
                 {
-                    if (m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != FillStyle.NoFill)
+                    if (m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.None)
                     {
                         DrawRectFill(m_viewXY.m_rectZoom, m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, m_viewXY.m_drawRoundGraphRect);
                     }
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // draws the zoom rect data plus the cross.
                 if (m_viewXY.m_rectZoomOut != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomAction.NotUsed)
                 {
-                    if (m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != FillStyle.NoFill)
+                    if (m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                     {
                         DrawRectFill(m_viewXY.m_rectZoomOut, m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, m_viewXY.m_drawRoundGraphRect);
                     }

@@ -1,3 +1,4 @@
+using AntiAliasing = ElvaRo.WPF.BindableCharting.LineAntialias; // LineStyle.m_enumAntiAliasing's type
 using System;
 using System.Collections.Generic;
 using System.Security;

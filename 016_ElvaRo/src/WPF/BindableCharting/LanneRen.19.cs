@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap )
             {
-                m_rd.DrawRotatedRectBordered(Anchor, Location, Size, colorFill, colorGradientFill, (ElvaRo.RenderingDefinitions.Direction)gradientFillDir, angle, (ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, colorBorderStart, colorBorderStop);
+                m_rd.DrawRotatedRectBordered(Anchor, new ElvaRo.RenderingDefinitions.PointFloat(Location.X, Location.Y), Size, colorFill, colorGradientFill, (ElvaRo.RenderingDefinitions.Direction)gradientFillDir, angle, (ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, colorBorderStart, colorBorderStop);
             }
 
             if (limitToGraph)
@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.BindableCharting
             // color and border lie on top of it.
             if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
             {
-                m_rd.DrawRotatedRectBordered(Anchor, Location, Size, colorFill, colorGradientFill, (ElvaRo.RenderingDefinitions.Direction)gradientFillDir, angle, (ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, colorBorderStart, colorBorderStop);
+                m_rd.DrawRotatedRectBordered(Anchor, new ElvaRo.RenderingDefinitions.PointFloat(Location.X, Location.Y), Size, colorFill, colorGradientFill, (ElvaRo.RenderingDefinitions.Direction)gradientFillDir, angle, (ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, colorBorderStart, colorBorderStop);
             }
         }
         #endregion Invalidated Render

@@ -16,7 +16,6 @@ using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using Font = ElvaRo.RenderingDefinitions.SharedFont;
 using Matrix = SharpDX.Matrix;
-using FontStyle = ElvaRo.RenderingDefinitions.FontStyle;
 using Alignment = ElvaRo.RenderingDefinitions.Alignment;
 using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
@@ -266,7 +265,7 @@ namespace ElvaRo.WPF.BindableCharting
 
       if (title.m_bDraggedByUser)
       {
-        var pos = CalculateDraggedTitleLocation(title, out verticalAlignment, out horizontalAlignment);
+        var pos = CalculateDraggedTitleLocation(title, ref verticalAlignment, ref horizontalAlignment);
 
         textPosition.X = pos.X;
         textPosition.Y = pos.Y;
@@ -354,7 +353,7 @@ namespace ElvaRo.WPF.BindableCharting
 
       if (title.m_bDraggedByUser)
       {
-        var pos = CalculateDraggedTitleLocation(title, out verticalAlignment, out horizontalAlignment);
+        var pos = CalculateDraggedTitleLocation(title, ref verticalAlignment, ref horizontalAlignment);
 
         textPosition.X = pos.X;
         textPosition.Y = pos.Y;
@@ -389,7 +388,7 @@ namespace ElvaRo.WPF.BindableCharting
       return item;
     }
 
-    private PointFloat CalculateDraggedTitleLocation(BorderedFilledTitle title, out Alignment textVertAlign, out Alignment textHorizAlign)
+    private PointFloat CalculateDraggedTitleLocation(BorderedFilledTitle title, ref Alignment textVertAlign, ref Alignment textHorizAlign)
     {
       textVertAlign = Alignment.Center;
 

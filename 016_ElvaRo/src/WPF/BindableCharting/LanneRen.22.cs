@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.BindableCharting
    
     ElvaRo.WPF.BindableCharting.Axes.AxisX axis = null;
     bool bAxisOverlappingEnabledScaleBreaks = false;
-    ElvaRo.WPF.BindableCharting.Axes.XAxisScrollMode eAxisScrollMode = XAxisScrollMode.None;
+    ElvaRo.WPF.BindableCharting.XAxisScrollMode eAxisScrollMode = XAxisScrollMode.None;
     // Every use of axis below is guarded by this null check. It assumes m_axisX is an AxisX,
     // because the as cast result is dereferenced without a further check.
     if (annotation.m_axisX != null)
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.BindableCharting
         eAxisScrollMode = axis.m_enumScrollMode;
         // Scale-break clipping only applies on page 0 of a non-scrolling axis, and only when the
         // annotation opts in through m_bClipOnScaleBreak.
-        bAxisOverlappingEnabledScaleBreaks = axis.HasOverlappingEnabledScaleBreaks(sweepPageIndex) && annotation.m_bClipOnScaleBreak && sweepPageIndex == 0 && eAxisScrollMode == ElvaRo.WPF.BindableCharting.Axes.XAxisScrollMode.None;
+        bAxisOverlappingEnabledScaleBreaks = axis.HasOverlappingEnabledScaleBreaks(sweepPageIndex) && annotation.m_bClipOnScaleBreak && sweepPageIndex == 0 && eAxisScrollMode == ElvaRo.WPF.BindableCharting.XAxisScrollMode.None;
     }
 
     // The default clip is the whole client area. It stays in effect when the preparation below
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.BindableCharting
     
     // Fast path: a non-sweeping axis with no scale-break clipping only needs the page-0 clip
     // rectangle, so no stencil draw data is built and ddClip stays null.
-    if (axis != null && ((eAxisScrollMode == ElvaRo.WPF.BindableCharting.Axes.XAxisScrollMode.None || eAxisScrollMode == ElvaRo.WPF.BindableCharting.Axes.XAxisScrollMode.Scrolling) && bAxisOverlappingEnabledScaleBreaks == false && annotation.m_bLimitInsideGraphMargins))
+    if (axis != null && ((eAxisScrollMode == ElvaRo.WPF.BindableCharting.XAxisScrollMode.None || eAxisScrollMode == ElvaRo.WPF.BindableCharting.XAxisScrollMode.Scrolling) && bAxisOverlappingEnabledScaleBreaks == false && annotation.m_bLimitInsideGraphMargins))
     {
         rectClipFill = axis.m_rectClipSweepPage0;
         rectClipLine = rectClipFill;
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.BindableCharting
             rectListClip.AddRange(new ElvaRo.RenderingDefinitions.RectangleRD[] {rectLeftMarginClip, rectTopMarginClip, rectRightMarginClip, rectBottomMarginClip });
         }
 
-        if (annotation.m_axisX != null && annotation.m_axisX.m_enumScrollMode == ElvaRo.WPF.BindableCharting.Axes.XAxisScrollMode.Sweeping)
+        if (annotation.m_axisX != null && annotation.m_axisX.m_enumScrollMode == ElvaRo.WPF.BindableCharting.XAxisScrollMode.Sweeping)
         {
             // A sweeping axis with a single page has no gap to mask. Only the clip width is
             // widened to the client width, and the Y range is left as it was.

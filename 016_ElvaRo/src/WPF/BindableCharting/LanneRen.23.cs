@@ -219,9 +219,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// Width - 1). On a false return the rectangle may already be partly changed, so callers
         /// should not reuse it.
         /// </summary>
-        private bool CheckRectangleAgainstLegendBoxClientArea(ElvaRo.WPF.BindableCharting.Views.LegendBoxBase legendBoxBase, ref ElvaRo.RenderingDefinitions.RectangleRD rectangle, bool isGdi = false)
+        private bool CheckRectangleAgainstLegendBoxClientArea(ElvaRo.WPF.BindableCharting.Views.LegendBoxBase legendBoxBase, ref ElvaRo.RenderingDefinitions.RectangleRD rectangle, bool relativeToLegendBoxStart = false)
 		{
-			RectangleRD legendBoxClientRectangle = CalculateLegendBoxClientAreaRectangle(legendBoxBase, isGdi);
+			RectangleRD legendBoxClientRectangle = CalculateLegendBoxClientAreaRectangle(legendBoxBase, relativeToLegendBoxStart);
 			if (rectangle.X < legendBoxClientRectangle.X)
 			{
 				// The rectangle lies wholly left of the client area, so there is nothing to draw.

@@ -49,12 +49,12 @@ namespace ElvaRo.WPF.BindableCharting
                 bool bLegendBoxScrollActive = false;
                 if(legendBoxBase.m_horizontalScrollBar != null)
                 {
-                    if(legendBoxBase.m_horizontalScrollBar.m_eState != ScrollBarXYOptions.ScrollBarState.NoScroll)
+                    if(legendBoxBase.m_horizontalScrollBar.m_eState != ScrollBarBase.ScrollBarState.Idle)
                         bLegendBoxScrollActive = true;
                 }
                 if(legendBoxBase.m_verticalScrollBar != null)
                 {
-                    if(legendBoxBase.m_verticalScrollBar.m_eState != ScrollBarXYOptions.ScrollBarState.NoScroll)
+                    if(legendBoxBase.m_verticalScrollBar.m_eState != ScrollBarBase.ScrollBarState.Idle)
                         bLegendBoxScrollActive = true;
                 }
                 // Area and high-low series also derive from PointLineSeriesBase, so they are

@@ -378,11 +378,11 @@ namespace ElvaRo.WPF.BindableCharting
                 // point builds the draw data.
                 if (lineColors != null && lineColors.Length == 1)
                 {
-                    drawDataGdi = m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None, lineColors[0], LineJointMitering.Mitered, false, false);
+                    drawDataGdi = m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lineColors[0], LineJointMitering.Mitered, false, false);
                 }
                 else
                 {
-                    m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None, lineColors[0], LineJointMitering.Mitered, false, false, lineColors, ref drawDataGdi);
+                    m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lineColors[0], LineJointMitering.Mitered, false, false, lineColors, ref drawDataGdi);
                 }
                 var clipRect = m_rdGDI.GetClipRect();
                 // Cursor ticks are clipped to the plot width minus 1 pixel each side, or to the X

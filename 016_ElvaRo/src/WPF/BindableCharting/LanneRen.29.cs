@@ -1,3 +1,4 @@
+using LineType = ElvaRo.WPF.BindableCharting.WaterfallContourLineType; // the waterfall series' contour type (m_contourLineStyle)
 using SurfaceContourLineType = ElvaRo.WPF.BindableCharting.ContourLineType3D; // the surface series' contour type (None = no lines)
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -1,3 +1,4 @@
+using FPUControl = ElvaRo.RenderingEngine9.FPUControl; // the engine's FPU precision helper (core, RenderingEngine9/FPUControl.cs)
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             DrawRectFillRotatedBordered(
                 rectDest,
-                rotCenter,
+                rotCenter.ToRenderingType(),
                 fill,
                 true,
                 RectangleRD.Empty,
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.BindableCharting
                 BorderType.Inner,
                 borderWidth,
                 colorBorder,
-                colorBorder);
+                colorBorder, false);
 
             // The border rectangle uses the clamped size, not the size the caller asked for. It
             // then becomes the clip, so the legend contents drawn after this stay inside the box.

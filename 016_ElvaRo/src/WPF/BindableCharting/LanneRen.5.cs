@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.BindableCharting
 				fill.m_enumGradientFillType = GradientFill.Solid;
 				// The same fill anchor and angle as the main fill are used, so the shadow rotates
 				// together with the annotation.
-				DrawRectFillRotatedBordered(rcfDest, annotation.m_pnRenderFillAnchor, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
+				DrawRectFillRotatedBordered(rcfDest, annotation.m_pnRenderFillAnchor, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent, true);
 				m_rd.DisableStencil();
 
 				// Restore anti-aliasing status ( = off ).
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.BindableCharting
 			{
 				// The arrow line follows its own line style for anti-aliasing, and that style is
 				// independent of the border style.
-				bool bAlpha = (annotation.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.Disabled);
+				bool bAlpha = (annotation.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None);
 				if(bAlpha) m_rd.EnableAntiAlias(true);
 
 				// If line is within the filled shape, stencil out fill piece that are overlapping.
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.BindableCharting
 				// This is the unshifted counterpart of the shadow rectangle, centred on the render
 				// location. The highlight pass below reuses it, so both cover the same area.
 				RectangleRD rcfDest = new RectangleRD(pnRenderLocationCoord0.X - (renderFillSize0.Width / 2.0f), pnRenderLocationCoord0.Y - (renderFillSize0.Height / 2.0f), renderFillSize0.Width, renderFillSize0.Height);
-				DrawRectFillRotatedBordered(rcfDest, annotation.m_pnRenderFillAnchor, annotation.m_fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
+				DrawRectFillRotatedBordered(rcfDest, annotation.m_pnRenderFillAnchor, annotation.m_fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent, true);
 
 				// Check for mouse highlighting.
 				if ((annotation.m_interactionState != Annotation.InteractionState.None && annotation.m_bSelected) || annotation.m_bForceHighlight)
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.BindableCharting
 						fill.m_enumGradientFillType = GradientFill.Solid;
 						// Do not apply optimization when filling higlighting effect color!
 						// Optimization stretches the color badly, as color doesn't really use the area given to it.
-						DrawRectFillRotatedBordered(rcfDest, annotation.m_pnRenderFillAnchor, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
+						DrawRectFillRotatedBordered(rcfDest, annotation.m_pnRenderFillAnchor, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent, true);
 
 						// Dispose of temporary fill object.
 						fill.Dispose();
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.BindableCharting
 			if (bAnyBorder)
 			{
 				// If necessary, fix line end joints by rendering them as anti-aliased.
-				bool bAlpha =  (annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Disabled);
+				bool bAlpha =  (annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.None);
 				// Anti-aliasing is toggled only when the border line style asks for it, and it is
 				// restored before the text is drawn.
 				if(bAlpha) m_rd.EnableAntiAlias(true);
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.BindableCharting
 				// The anchor is placed at the centre and the angle is 0, so the gradient is not
 				// rotated. The border colour is copied into the border fill on every call, so
 				// later changes to the line colour take effect.
-				DrawRectFillRotatedBordered(rcfBorderGradient, new PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, RectangleRD.Empty, 0, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
+				DrawRectFillRotatedBordered(rcfBorderGradient, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), annotation.m_fillBorder, false, RectangleRD.Empty, 0, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent, true);
 
 				// Restore StencilSweaper to initial state.
 				m_rd.DisableStencil();

@@ -9,7 +9,6 @@ using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    using CDA = ChartDataAccess;
 
     /// <summary>
     /// Chart control.

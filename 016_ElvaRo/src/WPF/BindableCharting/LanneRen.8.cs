@@ -8,7 +8,6 @@ using System.Text;
 using Microsoft.Win32; //Registry
 using System.Threading;
 using System.ComponentModel.Design;
-using ElvaRo.GDILink; // For TextRenderingHint.
 using ElvaRo.WPF.BindableCharting.Nags;
 using ElvaRo.Common.InternalExtensions;
 

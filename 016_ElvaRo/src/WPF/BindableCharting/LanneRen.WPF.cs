@@ -901,7 +901,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (m_title.m_bDraggedByUser)
             {
                 ElvaRo.RenderingDefinitions.PointFloat ptNewLoc = CalculateDraggedTitleLocation(m_title,
-                    ref position.TextVertAlign, ref position.TextHorizAlign);
+                    ref position.TextVertAlign, ref position.TextHorizAlign).ToRenderingType();
                 position.Location.X = ptNewLoc.X;
                 position.Location.Y = ptNewLoc.Y;
             }

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.BindableCharting
 								{
 									if ( pls.m_bVisible && pls.m_bEnableCursorTracking && pls.m_axisX == axisX )
 									{
-										if ( cursor.TrackLineSeries == null || cursor.TrackLineSeries( pls ) )
+										if ( cursor.TrackLineSeries == null || cursor.TrackLineSeries( pls as ITrackable ) )
 										{
 											float xc = xCoordForCursorLine;
 											// Shared default result; it holds NoPointsFound until
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.BindableCharting
 											LineSeriesCoordinateSolveResult ssr = ssrtNoResults;
 
 											//override for specialized line series
-											if ( ( cursor?.SolveYValue?.Invoke( pls ) ) is LineSeriesCoordinateSolveResult result )
+											if ( ( cursor?.SolveYValue?.Invoke( pls as ITrackable ) ) is LineSeriesCoordinateSolveResult result )
 											{
 												ssr = result;
 												if ( ssr.SolveStatus == LineSeriesSolveStatus.OK )
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 									PointShapeData pointShapeData = cursor.m_pointStyle.ToPointShapeData();
 
-									foreach ( PointInt pi in listPointShapes )
+									foreach ( ElvaRo.RenderingDefinitions.PointInt pi in listPointShapes )
 									{
 										m_rd.UpdatePointShapeDrawData( ref dd, pi.X, pi.Y, pointShapeData );
 										m_rd.DrawWithDrawData( dd );
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 									PointShapeData pointShapeData = cursor.m_pointStyle.ToPointShapeData();
 
-									foreach ( PointInt pi in listPointShapes )
+									foreach ( ElvaRo.RenderingDefinitions.PointInt pi in listPointShapes )
 									{
 										m_rd.UpdatePointShapeDrawData( ref dd, pi.X, pi.Y, pointShapeData );
 										m_rd.DrawWithDrawData( dd );
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.BindableCharting
 					cursor.m_listTrackPointRectangles.Clear();
 
 					float fBorderThickness = ( float ) ( cursor.m_pointStyle.m_dBorderWidth );
-					foreach ( PointInt p in listPointShapes )
+					foreach ( ElvaRo.RenderingDefinitions.PointInt p in listPointShapes )
 					{
 						RectangleRD rect;
 						if ( cursor.m_pointStyle.m_enumShape == Shape.Flag || cursor.m_pointStyle.m_enumShape == Shape.FlagLightning )
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.BindableCharting
 		/// Solves the nearest sample of one block series at the cursor and passes the result to
 		/// UpdateAndRenderCursorSeriesShape. Digital series use a separate result type.
 		/// </summary>
-		private void UpdateAndRenderBlockSeriesShapeAtCursor ( AxisX axisX, double xAxisMin, double xAxisMax, LineSeriesCursor cursor, List<PointInt> listPointShapes, float nearestCenterX, ref bool bSendCursorPosChangeEvent, ref double dCursorPositionXNew, double dCursorPositionXOld, ref double dCursorPositionXDiff, BlockSeriesBase ls, bool renderDX = true )
+		private void UpdateAndRenderBlockSeriesShapeAtCursor ( AxisX axisX, double xAxisMin, double xAxisMax, LineSeriesCursor cursor, List<ElvaRo.RenderingDefinitions.PointInt> listPointShapes, float nearestCenterX, ref bool bSendCursorPosChangeEvent, ref double dCursorPositionXNew, double dCursorPositionXOld, ref double dCursorPositionXDiff, BlockSeriesBase ls, bool renderDX = true )
 		{
 			if ( ls.m_bVisible && ls.m_bEnableCursorTracking && ls.m_axisX == axisX )
 			{
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.BindableCharting
 						ssr = ls.SolveYCoordAtXCoordInt ( nearestCenterX, -1 , false );
 
 				}
-				UpdateAndRenderCursorSeriesShape( axisX, xAxisMin, xAxisMax, cursor, listPointShapes, ref bSendCursorPosChangeEvent, ref dCursorPositionXNew, dCursorPositionXOld, ref dCursorPositionXDiff, ls as ITrackable, ls.m_color, ref xc, ref ssr, ref ssrDigital, renderDX );
+				UpdateAndRenderCursorSeriesShape( axisX, xAxisMin, xAxisMax, cursor, listPointShapes, ref bSendCursorPosChangeEvent, ref dCursorPositionXNew, dCursorPositionXOld, ref dCursorPositionXDiff, ls, ls.m_color, ref xc, ref ssr, ref ssrDigital, renderDX );
 
 			}
 

@@ -101,12 +101,12 @@ namespace ElvaRo.WPF.BindableCharting
 
                     // m_dAngle and angle are used as degrees here, and the axis angle is converted
                     // from radians before the two are added.
-                    DrawRectFillRotatedBordered( rr, new PointFloat( 0.5f, 0.5f ),
+                    DrawRectFillRotatedBordered( rr, (new PointFloat( 0.5f, 0.5f )).ToRenderingType(),
                                                 axisItem.m_title.m_fill,
                                                 false, RectangleRD.Empty,
                                                 angle + dRadsAmplitude.RadToDeg(),
                                                 axisItem.m_title.m_border.m_style,
-                                                (float)axisItem.m_title.m_border.m_dWidth, axisItem.m_title.m_border.m_color1, axisItem.m_title.m_border.m_color2 );
+                                                (float)axisItem.m_title.m_border.m_dWidth, axisItem.m_title.m_border.m_color1, axisItem.m_title.m_border.m_color2, false );
 
                     // The angle is stored without the axis rotation. Other code that reads
                     // m_dDrawAngle gets only the user or mirrored part.
@@ -140,12 +140,12 @@ namespace ElvaRo.WPF.BindableCharting
                     if ( axisItem.m_bReversed )
                         angle = -axisItem.m_units.m_dAngle;
 
-                    DrawRectFillRotatedBordered( rr, new PointFloat( 0.5f, 0.5f ),
+                    DrawRectFillRotatedBordered( rr, (new PointFloat( 0.5f, 0.5f )).ToRenderingType(),
                                                 axisItem.m_units.m_fill,
                                                 false, RectangleRD.Empty,
                                                 angle + dRadsAngular.RadToDeg(),
                                                 axisItem.m_units.m_border.m_style,
-                                                (float)axisItem.m_units.m_border.m_dWidth, axisItem.m_units.m_border.m_color1, axisItem.m_units.m_border.m_color2 );
+                                                (float)axisItem.m_units.m_border.m_dWidth, axisItem.m_units.m_border.m_color1, axisItem.m_units.m_border.m_color2, false );
 
                     axisItem.m_units.m_dDrawAngle = angle;
                 }
@@ -779,12 +779,12 @@ namespace ElvaRo.WPF.BindableCharting
 		                                title.m_rectDraw = new RectangleRD( (float)(int)rr.Left, (float)(int)rr.Top, (float)(int)rr.Width, (float)(int)rr.Height );
 		                                title.UpdateDrawRectWPF();
 
-		                                DrawRectFillRotatedBordered( rr, new PointFloat( 0.5f, 0.5f ),
+		                                DrawRectFillRotatedBordered( rr, (new PointFloat( 0.5f, 0.5f )).ToRenderingType(),
 		                                                            title.m_fill,
 		                                                            false, RectangleRD.Empty,
 		                                                            title.m_dAngle,
 		                                                            title.m_border.m_style,
-		                                                            (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2 );
+		                                                            (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false );
 
 		                                // This draws the whole shared series-title list on every
 		                                // visible sector title, not just this sector's items.

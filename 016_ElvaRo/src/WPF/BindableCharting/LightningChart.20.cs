@@ -571,11 +571,11 @@ namespace ElvaRo.WPF.BindableCharting
 									RectangleRD clipRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num3, this.m_viewXY.m_drawRoundGraphRectInside.Width, num4);
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									else
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{

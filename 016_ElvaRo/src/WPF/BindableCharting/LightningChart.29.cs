@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.BindableCharting
               else
               {
                 bool bLeft = false;
-                if (m_viewXY.m_barViewOptions.m_enumStacking == BarStacking.Side)
+                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None)
                 {
                   // With Side stacking, bar side depends on the sign of the value and on axis
                   // reversal. Example: BarLeft on a non-reversed axis with a value of -3 uses the

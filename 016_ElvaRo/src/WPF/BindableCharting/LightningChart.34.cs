@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 // example, BarLeft on a normal axis with a value of -3 attaches to
                                 // the right edge of the rect. With stacking, only the axis
                                 // direction counts.
-                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarStacking.Adjacent)
+                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None)
                                 {
                                     if ((barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && barSeries.m_axisX.m_bReversed == false && 0d <= dTextYValue)
                                                 || (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && barSeries.m_axisX.m_bReversed == true && dTextYValue < 0d)

@@ -1,3 +1,4 @@
+using ChartType = ElvaRo.WPF.BindableCharting.ActiveView; // m_chartType's type
 using ElvaRo.Common.InternalExtensions;
 using System;
 using System.Diagnostics;
@@ -119,11 +120,11 @@ namespace ElvaRo.WPF.BindableCharting
                 this.RenderTransform = System.Windows.Media.Transform.Identity;
                 // Removes the shutdown hook that would otherwise call Dispose a second time.
                 this.Dispatcher.ShutdownStarted -= DisposeWPF;
-                this.Initialized -= LightningChart_Initialized;
-                this.MouseWheel -= LightningChart_MouseWheel;
-                this.MouseEnter -= LightningChart_MouseEnter;
-                this.MouseLeave -= LightningChart_MouseLeave;
-                this.PreviewKeyDown -= LightningChart_PreviewKeyDown;
+                this.Initialized -= LanneRen_Initialized;
+                this.MouseWheel -= LanneRen_MouseWheel;
+                this.MouseEnter -= LanneRen_MouseEnter;
+                this.MouseLeave -= LanneRen_MouseLeave;
+                this.PreviewKeyDown -= LanneRen_PreviewKeyDown;
                 m_iDisposedChartsCount++;
             }
             //Dispose all unmanaged objects

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using MathRD = ElvaRo.WPF.BindableCharting.MathRoutines;
+using BarGroupData = ElvaRo.WPF.BindableCharting.SeriesXY.BarGroupData;
 
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
@@ -452,7 +453,7 @@ namespace ElvaRo.WPF.BindableCharting
 
       if (this.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
       {
-        System.Comparison<BarGroupData> compBar = new System.Comparison<BarGroupData>(this.CompareBarGroupData);
+        System.Comparison<BarGroupData> compBar = new System.Comparison<BarGroupData>(CompareBarGroupData);
         // Location grouping sorts the list in place, so group order changes for the caller.
         listGroups.Sort(compBar);
         if (axisRange != null)

@@ -1,3 +1,7 @@
+using IntensitySeriesXYWireframeType = ElvaRo.RenderingDefinitions.SurfaceWireframeType; // IntensitySeriesBase.m_wireframeType's type
+using WaterfallWireframeType3D = ElvaRo.WPF.BindableCharting.WaterfallWireframeType; // WaterfallSeries3D.m_wireframeStyle's type
+using SurfaceContourLineType3D = ElvaRo.WPF.BindableCharting.ContourLineType3D; // the surface series' contour type (None = no lines)
+using ContourLineStyle3D = ElvaRo.WPF.BindableCharting.WaterfallContourLineType; // WaterfallSeries3D.m_contourLineStyle's type
 using System.ComponentModel;
 using System.Windows.Ink;
 using System;

@@ -1,3 +1,4 @@
+using SolidGradient = ElvaRo.WPF.BindableCharting.RectFillStyle; // Fill.m_enumStyle's type (None = no fill)
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design.Serialization;

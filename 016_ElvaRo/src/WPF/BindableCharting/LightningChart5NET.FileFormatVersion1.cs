@@ -1,3 +1,4 @@
+using ChartType = ElvaRo.WPF.BindableCharting.ActiveView; // m_chartType's type
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -54,14 +54,14 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 firstDigital = true;
 
-                if (lssrDigital.SolveStatus != Movable.SolveStatus.Success)
+                if (lssrDigital.SolveStatus != LineSeriesSolveStatus.OK)
                 {
                     return;
                 }
             }
             else
             {
-                if (lssr.SolveStatus != Movable.SolveStatus.Success)
+                if (lssr.SolveStatus != LineSeriesSolveStatus.OK)
                 {
                     return;
                 }
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     int iOldMinIndex = lssr.MinIndex;
                     int t = iOldMinIndex;
-                    double dDif = (slin.m_pointsType == SeriesPointType.Generic) ?
+                    double dDif = (slin.m_pointsType == PointsType.Points) ?
                                   Math.Abs(slin.m_points[iOldMinIndex].X - cursor.m_dXValue) :
                                   Math.Abs(slin.m_pointsWithErrors[iOldMinIndex].X - cursor.m_dXValue);
 
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // MinIndex onward. With equal X values, the earlier index is kept.
                         for (int iPointIndex = lssr.MinIndex + 1; iPointIndex < slin.m_iActualPointCount; iPointIndex++)
                         {
-                            double d2 = (slin.m_pointsType == SeriesPointType.Generic) ?
+                            double d2 = (slin.m_pointsType == PointsType.Points) ?
                                 Math.Abs(slin.m_points[iPointIndex].X - cursor.m_dXValue) :
                                 Math.Abs(slin.m_pointsWithErrors[iPointIndex].X - cursor.m_dXValue);
                             if (!(d2 < dDif))
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // the solved index for it.
                     lssr.MinIndex = t;
 
-                    if (slin.m_pointsType == SeriesPointType.Generic)
+                    if (slin.m_pointsType == PointsType.Points)
                     {
                         coordTop = coordBottom =
                             slin.m_axisY.ValueToCoordNonDPI(slin.m_points[t].Y);
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.BindableCharting
                     }
 
                     {
-                        double d3 = (slin.m_pointsType == SeriesPointType.Generic) ?
+                        double d3 = (slin.m_pointsType == PointsType.Points) ?
                             slin.m_points[lssr.MinIndex].X : slin.m_pointsWithErrors[lssr.MinIndex].X;
                         double d4 = Math.Abs(dCursorPositionXOld - d3);
 
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     // The guard at the method start returns unless the solve succeeded, so this
                     // branch is always the one taken and the GetIndexBelowOrAtX path does not run.
-                    if (lssr.SolveStatus == Movable.SolveStatus.Success)
+                    if (lssr.SolveStatus == LineSeriesSolveStatus.OK)
                     {
                         iDataBlock = lls.m_iStartBlockIndexForAllData;
                         iActualSample = lls.m_aSampleIndex[iDataBlock];
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     if (0 <= index && index < lls.m_iActualPointCount)
                     {
-                        if (lssr.SolveStatus != Movable.SolveStatus.Success)
+                        if (lssr.SolveStatus != LineSeriesSolveStatus.OK)
                         {
                             lls.GetPointAtIndex(index, ref iDataBlock, ref iActualSample, out v);
                         }

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             // Any double is accepted. No clamping to a colour range is done here.
             point.m_dR = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             point.m_dG = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal double m_dG;
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
 
             point.m_dB = newValue;
-            point.onChanged();
+            point.InvalidateChart();
         }
 
         internal double m_dB;
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting
             updatePropertyValues();
 
             // One notification covers the whole colour.
-            fireChanged(this, this);
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

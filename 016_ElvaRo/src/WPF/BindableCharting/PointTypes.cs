@@ -155,6 +155,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>Integer Y coordinate</summary>
         public int Y;
 
+        /// <summary>The point (0, 0) (LanneRen.10 starts the legend box margins from it).</summary>
+        public static readonly PointInt Empty = new PointInt(0, 0);
+
         /// <summary>Initializes a new instance of the PointInt structure.</summary>
         public PointInt(int x, int y)
         {

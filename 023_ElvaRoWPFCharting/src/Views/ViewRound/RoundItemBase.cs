@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		// Set series title.
 		internal void SetTitle(RoundSeriesTitle title)
 		{
-			ChartNode.SetSubNode<RoundSeriesTitle>(ref this.m_title, title, this, null);
+			ChartNode.SetChildVal<RoundSeriesTitle>(ref this.m_title, title, this, null);
 		}
 
 		/// <summary>

@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         {
             // Mouse-over state is reset before every device check; the handlers that follow set it
             // again when the axis is hit.
-            m_Axis.m_mouseOverState = AxisRoundBase.MouseState.Not; // Set here for all
+            m_Axis.m_mouseOverState = AxisRoundBase.MouseOverState.None; // Set here for all
 
             base.UserDeviceCheckStarting();
         }
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
                         // A click counts as handled only when the axis reports the pointer over
                         // it; the axis then becomes the click highlight.
-                        if (m_Axis.m_mouseOverState != AxisRoundBase.MouseState.Not)
+                        if (m_Axis.m_mouseOverState != AxisRoundBase.MouseOverState.None)
                         {
                             ChartOwner.m_miClickHighlight = m_Axis;
                             return true;

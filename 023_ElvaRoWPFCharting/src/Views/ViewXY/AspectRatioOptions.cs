@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				int iMax = 0;
 
-				if (ChartTools.rjoko(m_Chart, false) && m_Chart.m_viewXY != null)
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
 				{
 					// With an empty axis list iMax becomes -1, so the index ends as -1.
 					iMax = m_Chart.m_viewXY.m_listXAxes.Count - 1;
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				int iMax = 0;
 
-				if (ChartTools.rjoko(m_Chart, false) && m_Chart.m_viewXY != null)
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
 				{
 					// With an empty Y axis list iMax becomes -1, and the index ends as -1.
 					iMax = m_Chart.m_viewXY.m_listYAxes.Count - 1;
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			else
 			{
-				if (viewOwnerXY != null && viewOwnerXY.m_axisLayout != null && ChartTools.rjoko(viewOwnerXY.m_Chart, false))
+				if (viewOwnerXY != null && viewOwnerXY.m_axisLayout != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(viewOwnerXY.m_Chart, false))
 				{
 					// Stacked and segmented Y layouts cannot keep a fixed ratio, so the mode is
 					// forced back to Off with a warning.
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// it.
 			if (m_bUpdatedAspectRatioByPropertySetter == false && m_aspectRatio == ViewAspectRatio.Off)
 			{
-				if (viewOwnerXY != null && ChartTools.rjoko(m_Chart, false) && m_Chart.m_plotPosition.m_x > 0 && m_Chart.m_plotPosition.m_y > 0)
+				if (viewOwnerXY != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_plotPosition.m_x > 0 && m_Chart.m_plotPosition.m_y > 0)
 				{
 					double dAspectRatioRendering = (double) m_Chart.m_plotPosition.m_x / (double) m_Chart.m_plotPosition.m_y;
 

@@ -459,14 +459,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // Example: weights 1 and 3 with 430 px available give the first segment (int)(1/4
                 // * 430 + 0.5) = 108 px.
                 iTempHeight = (int)( m_listYAxisSegments[ c ].m_dHeight / dTotalHeight * (double)dAvailable + 0.5 );
-                bChange |= ( m_listYAxisSegments[ c ].m_iHeight != iTempHeight );
-                m_listYAxisSegments[ c ].m_iHeight = iTempHeight;
+                bChange |= ( m_listYAxisSegments[ c ].m_iPixelHeight != iTempHeight );
+                m_listYAxisSegments[ c ].m_iPixelHeight = iTempHeight;
 
                 // A segment with zero height still gets a top position, but it takes no space and
                 // adds no gap. This matches the gap count used at 375.
-                if ( 0 < m_listYAxisSegments[ c ].m_iHeight )
+                if ( 0 < m_listYAxisSegments[ c ].m_iPixelHeight )
                 {
-                    iTemp += m_listYAxisSegments[ c ].m_iHeight;
+                    iTemp += m_listYAxisSegments[ c ].m_iPixelHeight;
                     iTemp += m_iSegmentsGap;
                 }
 
@@ -496,14 +496,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 iTempHeight -= (int)leg.m_layoutCalculator.AxisGaps[ n ];
             }
 
-            bChange |= ( m_listYAxisSegments[ n ].m_iHeight != iTempHeight );
+            bChange |= ( m_listYAxisSegments[ n ].m_iPixelHeight != iTempHeight );
 
-            m_listYAxisSegments[ n ].m_iHeight = iTempHeight;
+            m_listYAxisSegments[ n ].m_iPixelHeight = iTempHeight;
             // The remainder can be negative when the earlier segments and gaps overrun the area,
             // so it is clamped to 0.
-            if ( m_listYAxisSegments[ n ].m_iHeight < 0 )
+            if ( m_listYAxisSegments[ n ].m_iPixelHeight < 0 )
             {
-                m_listYAxisSegments[ n ].m_iHeight = 0;
+                m_listYAxisSegments[ n ].m_iPixelHeight = 0;
             }
 
             // Callers can use this to skip a relayout when no top or height moved.

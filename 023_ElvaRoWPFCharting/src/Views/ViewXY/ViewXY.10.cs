@@ -268,11 +268,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         var indexY = annotation.m_iAssignYAxisIndex;
                         if (indexY >= 0 && indexY < iCountAxesY)
                         {
-                            annotation.rjrdx = listYAxes[indexY];
+                            annotation.m_axisY = listYAxes[indexY];
                         }
                         else
                         {
-                            annotation.rjrdx = null;
+                            annotation.m_axisY = null;
                         }
                     }
                 }
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     foreach (var annotation in (IList<AnnotationXY>)this.m_listAnnotations ?? new AnnotationXY[0])
                     {
-                        annotation.rjrdx = null;
+                        annotation.m_axisY = null;
                     }
                 }
             }
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 foreach (var annotation in (IList<AnnotationXY>)this.m_listAnnotations ?? new AnnotationXY[0])
                 {
-                    annotation.rjrdx = null;
+                    annotation.m_axisY = null;
                 }
             }
         }

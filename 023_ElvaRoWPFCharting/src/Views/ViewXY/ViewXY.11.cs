@@ -1339,10 +1339,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 	[Description("Y-axis segment.")]
 	public class YAxisSegment : ChartNode
 	{
-		// Fields that this class reads and writes and that none of its files declared.
-		internal int m_iHeight;
-		internal int m_iYTop;
-
 		#region Attributes
 
 		/// <summary>
@@ -1354,7 +1350,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// Not serialized, so after deserialization this holds 0 until it is assigned again.
 		/// </summary>
 		[NonSerialized]
-		internal int m_iPixelY;
+		internal int m_iYTop;
 		/// <summary>
 		/// Not serialized, so after deserialization this holds 0 until it is assigned again.
 		/// </summary>

@@ -34,14 +34,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         /// <param name="modifiers">Modifier keys state</param>
         /// <returns>True, if action specific cursor was set.</returns>
-        internal bool SetZoomCursor(xtoyx modifiers)
+        internal bool SetZoomCursor(ModKeys modifiers)
         {
             // Modifier-based zoom cursors apply only with the Stretch aspect ratio.
             bool c = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatio.Stretch;
             // Each modifier counts only when its own option is enabled. Both together give ZoomXY,
-            // rjond alone gives ZoomX and rjonc alone gives ZoomY.
-            bool q = !c && m_zoomPanOptions.m_bShiftEnabled && (modifiers & xtoyx.rjond) != 0;
-            bool w = !c && m_zoomPanOptions.m_bCtrlEnabled && (modifiers & xtoyx.rjonc) != 0;
+            // Shift alone gives ZoomX and Control alone gives ZoomY.
+            bool q = !c && m_zoomPanOptions.m_bShiftEnabled && (modifiers & ModKeys.Shift) != 0;
+            bool w = !c && m_zoomPanOptions.m_bCtrlEnabled && (modifiers & ModKeys.Control) != 0;
 
             bool e = false;
             if (q && w)
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         /// <param name="modifiers">Modifier keys state</param>
         /// <returns>True, if action specific cursor was set.</returns>
-        internal bool SetPanCursor(xtoyx modifiers)
+        internal bool SetPanCursor(ModKeys modifiers)
         {
             if (m_zoomPanOptions.m_panDirection == PanDirection.Both)
             {
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <param name="eventArgs">Wheel event arguments.</param>
         /// <param name="modifiers">Modifier keys state.</param>
         /// <param name="wheelState">Wheel state.</param>
-        internal void UpdateWheelZoomCursor(xtozd eventArgs, xtoyx modifiers, xtoyu wheelState)
+        internal void UpdateWheelZoomCursor(xtozd eventArgs, ModKeys modifiers, xtoyu wheelState)
         {
             if (m_Parent == null)   // Safety
             {

@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (axis is AxisXYBase axisXYBase && axisXYBase.m_bReversed)
                 directionSign = -directionSign;
 
-            if (axis.m_scaleType == AxisScaleType.Lin)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 double rangespan = axis.m_dMaximum - axis.m_dMinimum;
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             double mouseValue = 0;
             axis.CoordToValue(pMouseCoord, out mouseValue, true, false);
 
-            if (axis.m_scaleType == AxisScaleType.Lin)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 if (!double.IsNaN(mouseValue))
                 {
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             double l = pMouseCoordY - graphSegmentTop;            // mouse -> top of graph area
             double r = graphSegmentTop + graphSegmentHeight - pMouseCoordY; // bottom of graph area -> mouse
 
-            if (axis.m_scaleType == AxisScaleType.Lin)
+            if (axis.m_scaleType == ScaleType.Linear)
             { 
                 double rangespan = axis.m_dMaximum - axis.m_dMinimum;
                 double rangeTmp = pDirection 

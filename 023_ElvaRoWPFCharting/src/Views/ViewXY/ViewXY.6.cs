@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						axisX.m_bMinOverMaxLog = false;
 						double newMin = axisX.m_dMinimum, newMax = axisX.m_dMaximum;
 						double newRange = newMax - newMin;
-						if (axisX.m_scaleType == AxisScaleType.Linear)
+						if (axisX.m_scaleType == ScaleType.Linear)
 						{
 							// A follower pan uses a separate reference position (rjpgg) with rjpgi
 							// passed as both segment bounds, so a pan mirrored from another view
@@ -71,11 +71,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							axisX.CoordToValue((int)maxu + iX, out newMax, false, true);
 							// A logarithmic pan can map past the representable range and give an
 							// infinite value; the offset from the last pan that gave finite
-							// values, kept in rjwgg, is tried instead.
+							// values, kept in m_iLastValidDiff, is tried instead.
 							if (double.IsInfinity(newMax) || double.IsInfinity(newMin))
 							{
-								axisX.CoordToValue((int)minu + axisX.rjwgg, out newMin, false, true);
-								axisX.CoordToValue((int)maxu + axisX.rjwgg, out newMax, false, true);
+								axisX.CoordToValue((int)minu + axisX.m_iLastValidDiff, out newMin, false, true);
+								axisX.CoordToValue((int)maxu + axisX.m_iLastValidDiff, out newMax, false, true);
 
 								// Fall back to the previous range if the last valid offset fails too.
 								if (double.IsInfinity(newMin) || double.IsInfinity(newMax))
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								}
 							}
 							else
-								axisX.rjwgg = iX;
+								axisX.m_iLastValidDiff = iX;
 
 							// The clamp check runs after the infinity fallback, so a fallback
 							// range that is still below the clamp is also pinned here.
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						axisY.m_iDeltaY = 0;
 						axisY.m_bMinOverMaxLog = false;
 
-						if (axisY.m_scaleType == AxisScaleType.Linear)
+						if (axisY.m_scaleType == ScaleType.Linear)
 						{
 							// The linear Y shift is taken as a value delta and added to m_dPanStartMin,
 							// with the current span kept; for a range 0..100 and a delta of 5 the
@@ -167,11 +167,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							{
 								// Unlike the X branch, there is no second fallback, so an infinite
 								// result from the remembered offset is passed on as is.
-								newMinimum = axisY.CoordToValue(((int)posMinimum) - axisY.rjwgg, top, height);
-								newMaximum = axisY.CoordToValue(((int)posMaximum) - axisY.rjwgg, top, height);
+								newMinimum = axisY.CoordToValue(((int)posMinimum) - axisY.m_iLastValidDiff, top, height);
+								newMaximum = axisY.CoordToValue(((int)posMaximum) - axisY.m_iLastValidDiff, top, height);
 							}
 							else
-								axisY.rjwgg = iY;
+								axisY.m_iLastValidDiff = iY;
 
 							if (newMinimum < axisY.m_dZeroLogClamp)
 							{

@@ -149,10 +149,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 gsi.SegmentBottoms = new float[axisCount];
                 for (int i = 0; i < axisCount; i++)
                 {
-                    gsi.SegmentTops[i] = m_axisLayout.m_listYAxisSegments[i].rjruf;
+                    gsi.SegmentTops[i] = m_axisLayout.m_listYAxisSegments[i].m_iYTop;
                     gsi.SegmentBottoms[i] = gsi.SegmentTops[i] + m_axisLayout.m_listYAxisSegments[i].m_iPixelHeight;
                 }
-                gsi.FirstSegmentTop = m_axisLayout.m_listYAxisSegments[0].rjruf;
+                gsi.FirstSegmentTop = m_axisLayout.m_listYAxisSegments[0].m_iYTop;
             }
             // FirstSegmentTop always ends up equal to the first segment top when one exists,
             // overriding the values set earlier.

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
-					m_Chart.rjpdf = null;
+					m_Chart.rbiyg = null;
 				}
 			}
 
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
-							m_Chart.rjpdf = null;
+							m_Chart.rbiyg = null;
 						}
 					}
 				}
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
-							m_Chart.rjpdf = null;
+							m_Chart.rbiyg = null;
 						}
 					}
 				}
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					{
-						m_Chart.rjpdf = null;
+						m_Chart.rbiyg = null;
 					}
 				}
 				else
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
-					m_Chart.rjpdf = null;
+					m_Chart.rbiyg = null;
 				}
 			}
 

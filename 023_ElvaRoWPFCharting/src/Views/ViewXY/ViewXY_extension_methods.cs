@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                             int distanceFromRight = m_Chart.rbixd - m_Chart.rjpco - zoomOutCoord.X - debugOffset;
 
 
-                                            if (ax.rjweb())
+                                            if (ax.HasEnabledScaleBreaks())
                                             {
                                                 // by-segment zooming mode
 
@@ -699,10 +699,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             double yMin = yAxis.m_dMinimum;
 
             // In by-segment mode the limits are replaced after the scale has already been fixed.
-            if (xAxis.rjweb())
+            if (xAxis.HasEnabledScaleBreaks())
             {
-                xMin = xAxis.m_activeAxisRange.rjnij;
-                xMax = xAxis.m_activeAxisRange.rjnik;
+                xMin = xAxis.m_activeAxisRange.Minimum;
+                xMax = xAxis.m_activeAxisRange.Maximum;
             }
 
             if ((xAxis.m_scaleType == ScaleType.Linear) && (yAxis.m_scaleType == ScaleType.Linear))

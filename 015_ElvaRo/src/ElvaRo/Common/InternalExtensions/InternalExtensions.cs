@@ -1796,7 +1796,7 @@ namespace ElvaRo.Common.InternalExtensions
                 font.Weight == SharedFontWeight.Bold,
                 font.Style == SharedFontStyle.Italic);
 
-            if (owner != null) res.SetSubNodeOwners(owner);
+            if (owner != null) res.SetNewParent(owner);
 
             return res;
         }

@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting
                     // A disposed node owner gets no invalidation, and the chart branch is not
                     // tried instead.
                     if ((owner != null) && !owner.IsDisposed) { owner.SetProperty(m_uiFlagsForCollectionChange); }
-                    else if (chart != null) { chart.RequestRenderingWpf(); }
+                    else if (chart != null) { chart.RequestInvalidate(); }
                     break;
                 // Any action outside the five standard ones is rejected.
                 default: throw new NotSupportedException();
@@ -185,14 +185,14 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Items already owned by this owner, and disposed items or owners, are
                     // skipped.
-                    if ((item.m_owner != owner) && !item.IsDisposed && !owner.IsDisposed) { item.SetSubNodeOwners(owner); }
+                    if ((item.m_Parent != owner) && !item.IsDisposed && !owner.IsDisposed) { item.SetNewParent(owner); }
                 }
             }
         }
         protected static void SetSubNodeOwners(IList items, LightningChart owner)
         {
             foreach (ChartNode item in items)
-            { if ((item.m_owner != owner) && !item.IsDisposed) { item.SetSubNodeOwners(owner); } }
+            { if ((item.m_Parent != owner) && !item.IsDisposed) { item.SetNewParent(owner); } }
         }
     }
 }

@@ -374,9 +374,9 @@ namespace ElvaRo.WPF.Charting
                 SetChartCursor(MouseCursors.Default);							
         }
 
-        internal override bool RaiseUserInteractiveDeviceEvent()
+        internal override bool InvokeEvent()
         {
-            bool bInhibit = base.RaiseUserInteractiveDeviceEvent();
+            bool bInhibit = base.InvokeEvent();
 
             // The dragged event is raised only when the base class did not inhibit the event, and
             // its result replaces the return value.
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting
 			m_bDraggedByUser = false;
 			// Raising a property change makes the item redraw from its original, non-dragged
 			// settings.
-			ChildPropertyChanged(this, this, 0, "");
+			OnPropertyChanged(this, this, 0, "");
 		}
 
         #endregion methods

@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			m_viewPolar.SetNewParent(this);
 			m_viewPolar.MakePreRenderChecks();
-			if (((global::System.Enum)m_viewPolar.rbloj).HasFlag((global::System.Enum)global::tawaw.rbhwj))
+			if (m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
 			{
 				m_viewPolar.rbrjr();
 			}

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting
             // The default ColorRD is converted into m_colorUI first. The SetCurrentValue below
             // then finds m_colorUI already equal in ColorPropertyChanged and raises no change
             // notification.
-            ChartTools.ConvertFromNetColor(ref m_color, m_color, ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, m_color, ref m_colorUI);
             SetCurrentValue(GridOptions.ColorProperty, m_colorUI);
 
         }
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting
         void SetColorUI(Color value)
         {
             m_colorUI = value;
-            m_color = Tools.ConvertFromUIColor(m_colorUI);
+            m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         #endregion
@@ -89,9 +89,9 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal override void OnPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
-            if (m_ownerNode != null && m_ownerNode is ElvaRo.WPF.Charting.Axes.AxisPolarBase)
+            if (m_Parent != null && m_Parent is ElvaRo.WPF.Charting.Axes.AxisPolarBase)
             {
-                (m_ownerNode as ElvaRo.WPF.Charting.Axes.AxisPolarBase).mgi = true;
+                (m_Parent as ElvaRo.WPF.Charting.Axes.AxisPolarBase).mgi = true;
             }
 
             base.OnPropertyChanged(this, e, change_type, additionalData);
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             options.m_bVisible = value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.SetProperty(0u, null);
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             options.SetColorUI(newColor);
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.SetProperty(0u, null);
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             options.m_enumPattern = value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.SetProperty(0u, null);
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             options.m_iPatternScale = value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.SetProperty(0u, null);
         }
         /// <summary>
         /// Gets or sets pattern scale. This is a dependency property.

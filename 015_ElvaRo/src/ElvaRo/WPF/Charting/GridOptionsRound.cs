@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting
         {
             // SetLabelColorUI finds the value unchanged when SetCurrentValue calls back, so
             // construction raises no change notification.
-            m_colLabelColorUI = Tools.ConvertFromNetColor(m_colLabelColor);
+            m_colLabelColorUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colLabelColor);
             SetCurrentValue(GridOptionsRound.LabelsColorProperty, this.m_colLabelColorUI);
 
         }
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting
             if (this.m_colLabelColorUI != value)
             {
                 this.m_colLabelColorUI = value;
-                this.m_colLabelColor = Tools.ConvertFromUIColor(m_colLabelColorUI);
+                this.m_colLabelColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colLabelColorUI);
                 return true;
             }
             else
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
         private void DeserializeData(StreamingContext context)
         {
             // Re-derives the rendering label colour, which serialization skips.
-            m_colLabelColor = Tools.ConvertFromUIColor(m_colLabelColorUI);
+            m_colLabelColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colLabelColorUI);
         }
         #endregion
         
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting
 
             // The width is stored after a cast to float.
             options.m_dLineWidth = (float)value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.SetProperty(0u, null);
         }
         /// <summary>
         /// Values below double.Epsilon, including zero and negatives, are raised to double.Epsilon,
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Grid line width dependency property
         /// </summary>
-        public static readonly DependencyProperty LineWidthProperty = RegisterProperty<double, GridOptionsRound>("LineWidth", 1.0, GridOptionsRound.LineWidthPropertyChanged, GridOptionsRound.CoerceLineWidthProperty);
+        public static readonly DependencyProperty LineWidthProperty = RegisterDependencyProperty<double, GridOptionsRound>("LineWidth", 1.0, GridOptionsRound.LineWidthPropertyChanged, GridOptionsRound.CoerceLineWidthProperty);
         #endregion
 
         #region LabelsColor property
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting
             GridOptionsRound options = (GridOptionsRound)d;
             if (options.SetLabelColorUI((System.Windows.Media.Color)e.NewValue))
             {
-                options.DependencyChanged((uint)ChangeType.Change, null);
+                options.SetProperty(0u, null);
             }
         }
 

@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmiq, RectangleRD.Empty, true));
                     }
-                    foreach (ElvaRo.WPF.Charting.SeriesPolar.AreaSeriesPolar item in this.m_viewPolar.m_listAreaSeriesPolar.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
+                    foreach (ElvaRo.WPF.Charting.SeriesPolar.AreaSeriesPolar item in this.m_viewPolar.m_listAreaSeriesPolar.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxOrderIndex))
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(item.m_title.m_strTitleText, RectangleRD.Empty, false));
                         entryObjects.Add(item);
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (this.m_viewPolar.m_listIntensityGridSeries != null)
                     {
-                        foreach (ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar gridSeries in this.m_viewPolar.m_listIntensityGridSeries.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
+                        foreach (ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar gridSeries in this.m_viewPolar.m_listIntensityGridSeries.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxOrderIndex))
                         {
                             entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(gridSeries.m_title.m_strTitleText, RectangleRD.Empty, false));
                             entryObjects.Add(gridSeries);
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
                     foreach (ElvaRo.WPF.Charting.Axes.AxisPolar axis in this.m_viewPolar.m_listAxesPolar)
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axis.m_title.m_strTitleText, RectangleRD.Empty, true));
-                        foreach (ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase axisItem in this.m_viewPolar.GetSeriesOfAxis(axis).Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
+                        foreach (ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase axisItem in this.m_viewPolar.GetSeriesOfAxis(axis).Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxOrderIndex))
                         {
                             entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axisItem.m_title.m_strTitleText, RectangleRD.Empty, false));
                             entryObjects.Add(axisItem);
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
                     // stable, so equal indices keep round items ahead of sectors.
                     IEnumerable<(int, string, object)> roundEntries = from s in source
                                                                       where s.m_bShowInLegendBox
-                                                                      select (s.m_iLegendBoxSortIndex, s.m_title.m_strTitleText, (object)s);
+                                                                      select (s.m_iLegendBoxOrderIndex, s.m_title.m_strTitleText, (object)s);
                     IEnumerable<(int, string, object)> sectorEntries = (this.m_viewPolar != null) && (this.m_viewPolar.m_listSectors != null) ? (from s in this.m_viewPolar.m_listSectors
                                                                                                                                                where s.m_bShowInLegendBox
                                                                                                                                                select (s.m_iLegendBoxOrderIndex, s.m_title.m_strTitleText, (object)s)) : Enumerable.Empty<(int, string, object)>();
@@ -139,10 +139,10 @@ namespace ElvaRo.WPF.Charting
                 // Either flag switches to the GDI path, whose text baseline sits differently,
                 // hence the pixel nudges below.
                 bool gdiRender = this.rbjap || this.m_bTriggerGDIRender;
-                // Auto and HorizontalRowSpan fill left to right then top to bottom; the inner
+                // Horizontal and HorizontalRowSpan fill left to right then top to bottom; the inner
                 // break ends only the current row, so remaining rows are visited but add nothing
                 // once entries run out.
-                if ((polar.m_layout == LegendBoxLayout.Auto) || (polar.m_layout == LegendBoxLayout.HorizontalRowSpan))
+                if ((polar.m_layout == LegendBoxLayout.Horizontal) || (polar.m_layout == LegendBoxLayout.HorizontalRowSpan))
                 {
                     // Scroll offsets are truncated to whole pixels and count as 0 when no scroll
                     // bar exists.
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
                                 // Header cells go to rbjju, which decides through advanceItem
                                 // whether an item slot was used; in this method only the
                                 // non-header branch sets it to true itself.
-                                this.AddLegendEntryLabel(polar, layoutInfo.X, layoutInfo.Y, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.rblrq, entries, entryIndex, out advanceItem, texts);
+                                this.AddLegendEntryLabel(polar, layoutInfo.X, layoutInfo.Y, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.m_colorCategory, entries, entryIndex, out advanceItem, texts);
                             }
                             else
                             {
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Charting
                                     // A line series shows a palette instead of a marker only for a
                                     // non-fixed color style with at least one palette step; an
                                     // empty palette falls back to the plain marker.
-                                    usePalette = ((lineSeries.m_ColorStyle != SurfaceColorStyle.Fixed) && ((lineSeries.m_palette != null) && (0 < lineSeries.m_palette.rblhg.Count)));
+                                    usePalette = ((lineSeries.m_ColorStyle != PolarColorStyle.LineStyle) && ((lineSeries.m_palette != null) && (0 < lineSeries.m_palette.rblhg.Count)));
                                 }
                                 else
                                 {
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
                             bool advanceItem = false;
                             if (entries[entryIndex].m_bCategoryTitle)
                             {
-                                this.AddLegendEntryLabel(polar, layoutInfo.X, layoutInfo.Y, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.rblrq, entries, entryIndex, out advanceItem, texts);
+                                this.AddLegendEntryLabel(polar, layoutInfo.X, layoutInfo.Y, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.m_colorCategory, entries, entryIndex, out advanceItem, texts);
                             }
                             else
                             {
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting
                                 ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar lineSeries = item as ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar;
                                 if ((object)lineSeries != null)
                                 {
-                                    usePalette = ((lineSeries.m_ColorStyle != SurfaceColorStyle.Fixed) && ((lineSeries.m_palette != null) && (0 < lineSeries.m_palette.rblhg.Count)));
+                                    usePalette = ((lineSeries.m_ColorStyle != PolarColorStyle.LineStyle) && ((lineSeries.m_palette != null) && (0 < lineSeries.m_palette.rblhg.Count)));
                                 }
                                 else
                                 {
@@ -345,16 +345,16 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.WPF.Charting.Views.ViewRound.ZoomPanOptionsRound zoomOptions = view.GetZoomPanOptions();
                 if (view.m_rectZoom != RectangleRD.Empty)
                 {
-                    if (zoomOptions.m_zoomRectFill.m_enumStyle != ChartFillStyle.NoColor)
+                    if (zoomOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.None)
                     {
                         this.FillShape(view.m_rectZoom, zoomOptions.m_zoomRectFill, false, RectangleRD.Empty);
                     }
                     // The outline is drawn even when the fill style is NoColor.
                     this.m_rd.DrawWithDrawData(view.m_ddZoomRect);
                 }
-                if ((zoomOptions.m_rightToLeftZoomAction != RoundRightToLeftZoomAction.RightAlwaysZoomOut) && (view.m_rectZoomOut != RectangleRD.Empty))
+                if ((zoomOptions.m_rightToLeftZoomAction != RightToLeftZoomActionRound.Off) && (view.m_rectZoomOut != RectangleRD.Empty))
                 {
-                    if (zoomOptions.m_zoomOutRectFill.m_enumStyle != ChartFillStyle.NoColor)
+                    if (zoomOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                     {
                         this.FillShape(view.m_rectZoomOut, zoomOptions.m_zoomOutRectFill, false, RectangleRD.Empty);
                     }
@@ -366,9 +366,9 @@ namespace ElvaRo.WPF.Charting
         }
         private void RenderGraphFillRound(ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase view)
         {
-            if ((view.m_fillGraph != null) && (view.m_fillGraph.m_enumStyle != ChartFillStyle.NoColor))
+            if ((view.m_fillGraph != null) && (view.m_fillGraph.m_enumStyle != RectFillStyle.None))
             {
-                PointFloat center = view.DrawingCenter;
+                PointFloat center = view.DrawingCenter.ToChartType();
                 float diameter = view.Diameter;
                 // Clipping to the circle is needed only when the circle is not wholly inside the
                 // control rectangle, as rbldt tests for the four corners; otherwise the fill is
@@ -406,10 +406,10 @@ namespace ElvaRo.WPF.Charting
             int radialOffset = 0;
             switch (title.m_enumVertAlign)
             {
-                case ElvaRo.RenderingDefinitions.AlignmentVertical.Top:
+                case AlignmentVertical.Top:
                     y -= (float)(offset + title.m_iDistanceFromAxis);
                     break;
-                case ElvaRo.RenderingDefinitions.AlignmentVertical.Bottom:
+                case AlignmentVertical.Bottom:
                     y += (float)(offset + title.m_iDistanceFromAxis);
                     break;
                 default:
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
             // though the angle still applies.
             if (title.m_bDraggedByUser)
             {
-                location = axis.GetTitlePosition(title);
+                location = axis.GetTitlePosition(title).ToChartType();
             }
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.m_font, title.m_color, alignSecond, alignFirst, angleDeg, ref title.m_rectTextMeasured);
             // Highlight color applies only while this title is the object under the mouse and has

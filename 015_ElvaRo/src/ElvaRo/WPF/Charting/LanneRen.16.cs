@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting
       {
         // Axis drawing is skipped when the caller has already drawn this axis, so a second call
         // for the same range does not draw it twice.
-        this.rbjwm(xAxis, dir, phase, yMinView, yMaxView, xAxisIndex, rangeInfo);
+        this.DrawXGrid(xAxis, dir, phase, yMinView, yMaxView, xAxisIndex, rangeInfo);
         // Drawing after this point is clipped to the render rectangle.
         this.m_rd.SetClipRect(renderRect);
       }
@@ -116,19 +116,19 @@ namespace ElvaRo.WPF.Charting
           // call can replace it.
           this.rbjtz((from x in this.m_viewXY.m_listSampleDataBlockSeries
                       orderby x.m_iZIndex
-                      select x).ToList<SampleDataBlockSeries>().ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.rblty, xAxis, yMinView, yMaxView, dir, phase);
+                      select x).ToList<SampleDataBlockSeries>().ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesSampleDataBlockSeries, xAxis, yMinView, yMaxView, dir, phase);
           this.rbjtz((from x in this.m_viewXY.m_listLiteLineSeries
                       orderby x.m_iZIndex
-                      select x).ToList<LiteLineSeries>().ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.rbltz, xAxis, yMinView, yMaxView, dir, phase);
+                      select x).ToList<LiteLineSeries>().ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
           this.rbjtz((from x in this.m_viewXY.m_listLiteFreeformLineSeries
                       orderby x.m_iZIndex
-                      select x).ToList<LiteFreeformLineSeries>().ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.rblua, xAxis, yMinView, yMaxView, dir, phase);
+                      select x).ToList<LiteFreeformLineSeries>().ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesFreeformLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
         }
         else
         {
-          this.rbjtz(this.m_viewXY.m_listSampleDataBlockSeries.ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.rblty, xAxis, yMinView, yMaxView, dir, phase);
-          this.rbjtz(this.m_viewXY.m_listLiteLineSeries.ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.rbltz, xAxis, yMinView, yMaxView, dir, phase);
-          this.rbjtz(this.m_viewXY.m_listLiteFreeformLineSeries.ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.rblua, xAxis, yMinView, yMaxView, dir, phase);
+          this.rbjtz(this.m_viewXY.m_listSampleDataBlockSeries.ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesSampleDataBlockSeries, xAxis, yMinView, yMaxView, dir, phase);
+          this.rbjtz(this.m_viewXY.m_listLiteLineSeries.ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
+          this.rbjtz(this.m_viewXY.m_listLiteFreeformLineSeries.ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesFreeformLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
         }
         // Digital line series are drawn after the block series, so they appear on top of them.
         this.rbjub(xAxis, yMinView, yMaxView, dir, phase, false);
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
         this.rbjuz(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, yMinView, yMaxView, dir, renderRect, axisFlag);
         // Each layer in the view's layer list is drawn in list order, clipped to the render
         // rectangle.
-        foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem layer in this.m_viewXY.rbluf)
+        foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem layer in this.m_viewXY.m_listPolygonSeriesTitles)
         {
           this.rbjva(renderRect, layer);
         }
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting
         }
       }
       m_rd.UpdateColorOffsetAndFactorConstantBuffers(a_Colors, bb_fpsSegments);
-      m_rd.rbrdy(ref geometry, bb_lfpsYCoords, bb_fpsSegmentsGroupToGPU,
+      m_rd.UpdateMultiSeriesDrawData(ref geometry, bb_lfpsYCoords, bb_fpsSegmentsGroupToGPU,
         bb_lfpsXYWithMinMaxLines, rbjft);
       for (int bc_i = 0; bc_i < bb_Count; bc_i++)
       {
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.Charting
       List<double[,]> bb_fpsYCoordsSegments = new List<double[,]>(bb_Count);
       List<ColorRD> colors = new List<ColorRD>(bb_Count);
       List<double[]> a_parameters = new List<double[]>(bb_Count);
-      List<tavwm[]> segmentInfos = new List<tavwm[]>(bb_Count);
+      List<global::ElvaRo.RenderingDefinitions.RectType[]> segmentInfos = new List<global::ElvaRo.RenderingDefinitions.RectType[]>(bb_Count);
       List<RectangleRD> xRenderingRects = new List<RectangleRD>(bb_Count);
       List<global::ElvaRo.RenderingEngine.DrawData> pg_Geos = new List<global::ElvaRo.RenderingEngine.DrawData>(bb_Count);
       // Rasterizing applies only to selection, when the selection renderer's mode is not the given
@@ -739,7 +739,7 @@ namespace ElvaRo.WPF.Charting
                           };
                       bb_fpsYCoordsSegments.Add(aa_Series.m_aBinPoints);
                       a_parameters.Add(a_parameter);
-                      segmentInfos.Add(aa_Series.rbnrq);
+                      segmentInfos.Add(aa_Series.m_aRectTypes);
                       colors.Add(colorToUse);
 
                       if (render)
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.Charting
                         if (aa_IsSelection)
                         {
                           m_rdGDI.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
-                                    ref m_viewXY.rblub,
+                                    ref m_viewXY.m_ddLiteDigitalLineSeries,
                                     rasterize, si
                                     );
                           m_rdGDI.SetClipRect(yAxisRenderingInfo);
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                           m_rd.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
-                            ref m_viewXY.rblub,
+                            ref m_viewXY.m_ddLiteDigitalLineSeries,
                             si
                             );
                           m_rd.SetClipRect(yAxisRenderingInfo);
@@ -790,14 +790,14 @@ namespace ElvaRo.WPF.Charting
         if (aa_IsSelection)
         {
           m_rdGDI.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
-                    ref m_viewXY.rblub,
+                    ref m_viewXY.m_ddLiteDigitalLineSeries,
                     rasterize, -1
                     );
         }
         else
         {
           m_rd.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
-            ref m_viewXY.rblub,
+            ref m_viewXY.m_ddLiteDigitalLineSeries,
             -1
             );
         }
@@ -842,13 +842,13 @@ namespace ElvaRo.WPF.Charting
           for (int rangeIndex = 0; rangeIndex < xAxis.m_segments.ListVisibleRangePage0.Count; rangeIndex++)
           {
             xAxis.m_iVisibleRangeIndex0 = rangeIndex;
-            this.rbjwm(xAxis, 0, 1, xAxis.m_segments.ListVisibleRangePage0[rangeIndex].Minimum, xAxis.m_segments.ListVisibleRangePage0[rangeIndex].Maximum, axisIndex, xAxis.m_segments.ListVisibleRangePage0[rangeIndex]);
+            this.DrawXGrid(xAxis, 0, 1, xAxis.m_segments.ListVisibleRangePage0[rangeIndex].Minimum, xAxis.m_segments.ListVisibleRangePage0[rangeIndex].Maximum, axisIndex, xAxis.m_segments.ListVisibleRangePage0[rangeIndex]);
           }
         }
         else
         {
           xAxis.m_iVisibleRangeIndex0 = 0;
-          this.rbjwm(xAxis, 0, 1, xAxis.m_dMinimum, xAxis.m_dMaximum, axisIndex, null);
+          this.DrawXGrid(xAxis, 0, 1, xAxis.m_dMinimum, xAxis.m_dMaximum, axisIndex, null);
         }
         if (clipSet)
         {

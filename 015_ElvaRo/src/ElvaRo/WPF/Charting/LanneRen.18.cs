@@ -58,17 +58,17 @@ namespace ElvaRo.WPF.Charting
                     this.rbiyg = this.rbjwd(view, rbjbe);
                 }
   
-                List<TextPaintCommand> listPaintCommands = new List<TextPaintCommand>();
+                List<BatchTextDrawItem> listPaintCommands = new List<BatchTextDrawItem>();
 
-                TextStyleRD vTextStyle = (m_title.m_font);
+                SharedFont vTextStyle = (m_title.m_font);
               
                 // The text size is measured only when it is empty, and the value is passed by ref
                 // into the paint command. Clearing rbgwz elsewhere forces a new measurement.
                 if (m_title.m_rectTextMeasured == RenderingDefinitions.RectangleRD.Empty)
                     m_title.m_rectTextMeasured = rbjbe(m_title.m_strTitleText, vTextStyle);
 
-                TextPaintCommand titleCommand = new TextPaintCommand(m_title, m_title, m_title.m_strTitleText,
-                    rbiyg.Location, vTextStyle, m_title.m_color, (TextAlignmentRD)rbiyg.TextHorizAlign, (TextAlignmentRD)rbiyg.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
+                BatchTextDrawItem titleCommand = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText,
+                    rbiyg.Location, vTextStyle, m_title.m_color, rbiyg.TextHorizAlign.ToRenderingType(), rbiyg.TextVertAlign.ToRenderingType(), m_title.m_dAngle, ref m_title.m_rectTextMeasured);
             
                 // The returned point is used as the centre of the title box. The rectangle below
                 // extends half the measured width and height around it, for example a centre of
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting
 
                 // The shadow commands are added to the list before the title command, so shadows
                 // are painted underneath the text.
-                IEnumerable<TextPaintCommand> shadowCommands = m_title.m_shadow.MakeShadowBatchTextDrawItems(titleCommand);
+                IEnumerable<BatchTextDrawItem> shadowCommands = m_title.m_shadow.MakeShadowBatchTextDrawItems(titleCommand);
                 listPaintCommands.AddRange(shadowCommands);
 
                 // The highlight colour is applied after the shadow commands were built from
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
 
                 // Each paint command is disposed after rendering, because a new list is built on
                 // every call.
-                foreach (TextPaintCommand objPaintCmd in listPaintCommands)
+                foreach (BatchTextDrawItem objPaintCmd in listPaintCommands)
                 {
                     objPaintCmd.Dispose();
                 }
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting
 
                           // The same textBounds value is passed by ref to every text call below.
                           RenderingDefinitions.RectangleRD textBounds = new RenderingDefinitions.RectangleRD();
-                          TextStyleRD textStyle = label.m_textStyle.rbgjr;
+                          SharedFont textStyle = label.m_textStyle.rbgjr;
                           
 
                           // The drop shadow is offset by both the text offset and the shadow
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting
             int axisSpace = 0;
             int tickSpace = 0;
             float halfTitleHeight = 0f;
-            TextStyleRD vTextStyle = this.m_title.m_font;
+            SharedFont vTextStyle = this.m_title.m_font;
             // A zero height counts as not measured, so the title is measured again.
             if (this.m_title.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty || this.m_title.m_rectTextMeasured.Height == 0)
             {
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
                                 // above the graph. The loop breaks after that axis.
                                 if (axisX.m_bVisible && (axisX.m_dPositionInPercents == 0.0))
                                 {
-                                    TextStyleRD labelStyle = axisX.m_labelsFont;
+                                    SharedFont labelStyle = axisX.m_labelsFont;
                                     // The label height is taken from measuring a fixed sample
                                     // string in the axis label style, not the real labels.
                                     RenderingDefinitions.RectangleRD labelRect = measureText(StringTable.rbqwg(81392), labelStyle);
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting
                                 // percent. Here ticks and labels on the far side count.
                                 if (axisX2.m_bVisible && (axisX2.m_dPositionInPercents == 100.0))
                                 {
-                                    TextStyleRD labelStyle2 = axisX2.m_labelsFont;
+                                    SharedFont labelStyle2 = axisX2.m_labelsFont;
                                     RenderingDefinitions.RectangleRD labelRect2 = measureText(StringTable.rbqwg(81392), labelStyle2);
                                     int labelHeight2 = (int)labelRect2.Height;
                                     axisSpace += (int)axisX2.m_dAxisThickness;

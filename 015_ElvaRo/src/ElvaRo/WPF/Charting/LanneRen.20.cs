@@ -1,4 +1,3 @@
-using ElvaRo.Common.InternalExtensions;
 using System;
 using System.Linq;
 using System.Resources;
@@ -399,13 +398,13 @@ namespace ElvaRo.WPF.Charting {
                                         line.rbnfn = m_rd.MakeLineDrawData((new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
-                                        }).ToRenderingType(), false, (float)(line.m_lineStyle.m_dWidth + extraWidth), line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).ToArgb(), line.m_lineStyle.m_dashStyle, true, false);
+                                        }).ToRenderingType(), false, (float)(line.m_lineStyle.m_dWidth + extraWidth), global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).ToArgb(), line.m_lineStyle.m_dashStyle, true, false);
                                     } else {
                                         line.m_bIsDrawnHighlighted = false;
                                         line.rbnfn = m_rd.MakeLineDrawData((new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
-                                        }).ToRenderingType(), false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.m_dashStyle, true, false);
+                                        }).ToRenderingType(), false, (float)line.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(line.m_lineStyle.m_enumPattern), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.m_dashStyle, true, false);
                                     }
                                 }
                                 // The clip rectangle keeps the graph's vertical extent but uses

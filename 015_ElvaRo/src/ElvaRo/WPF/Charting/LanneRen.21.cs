@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
                     m_rd.DrawRotatedStringBatch(items, false);
-                    m_viewXY.rblui.AddRange(items);
+                    m_viewXY.m_listBandTitles.AddRange(items);
                     m_rd.SetClipRect(previousClip);
                 } else {
                     RenderBorderedFill(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f).ToChartType(), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
                     m_rdGDI.DrawRotatedStringBatch(items);
-                    m_viewXY.rblui.AddRange(items);
+                    m_viewXY.m_listBandTitles.AddRange(items);
                     m_rdGDI.SetClipRect(previousClip);
                 }
                 // The text items are disposed after drawing, although the same items were also

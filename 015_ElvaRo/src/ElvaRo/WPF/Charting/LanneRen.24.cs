@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting
                             // The marker is placed at the horizontal centre of the icon on the
                             // icon's middle row.
                             m_rd.MakeShapeListDrawData(ref pointLineSeries.rbnum, (new PointFloat[] { new PointFloat((float)(pointX + iconWidth / 2), (float)pointY) }).ToRenderingType(), global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointLineSeries.m_pointStyle),
-                                true, false, null, PointColoringTarget.Off);                            
+                                true, false, null, PointColoringTarget.Off.ToRenderingType());                            
                             pointLineSeries.m_pointStyle.m_dWidth = savedWidth;
                             pointLineSeries.m_pointStyle.m_dHeight = savedHeight;
                             pointLineSeries.m_pointStyle.m_dBorderWidth = savedBorderWidth;
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 m_rd.MakeShapeListDrawData(ref highLowSeries.rbnum, (new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }).ToRenderingType(), 
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeries.m_pointStyleHigh),
-                                true, false, null, PointColoringTarget.Off);                                    
+                                true, false, null, PointColoringTarget.Off.ToRenderingType());                                    
                                 highLowSeries.m_pointStyleHigh.m_dWidth = savedWidth;
                                 highLowSeries.m_pointStyleHigh.m_dHeight = savedHeight;
                                 highLowSeries.m_pointStyleHigh.m_dBorderWidth = savedBorderWidth;

@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
 								int j5 = line.rboro.Length;
 								for (int k = 0; k < j5; ++k)
 								{
-									PointFloat[] pointFloats = this.m_viewXY.rblxy(line.rboro[k], top,
+									PointFloat[] pointFloats = this.m_viewXY.ValuesToCoordsNonDPI(line.rboro[k], top,
 										height, map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum, map.m_axisX, map.m_axisY);
 									m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(pointFloats.ToRenderingType(), false, lineStyle, true), true);
 								}
@@ -273,8 +273,8 @@ namespace ElvaRo.WPF.Charting
 				// The four white rectangles cover the paper outside the graph margins (top,
 				// bottom, left and right strips), each one pixel into the margin, so a fill cannot
 				// spill past the graph area.
-				float left = -rbixx.Left;
-				float left2 = -rbixx.Top;
+				float left = -m_rectForVectorPrint.Left;
+				float left2 = -m_rectForVectorPrint.Top;
 				float paperWidth = rbixd;
 				float paperHeight = rbixc;
 
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting
 					System.Drawing.Brush gdiBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(region.m_fillArea.m_color));
 					foreach (var surface in fillSurface)
 					{
-						surface.rbhkm = gdiBrush;
+						surface.m_brush = gdiBrush;
 						m_rdGDI.DrawWithDrawData(surface, true);
 					}
 				}
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting
 						map.rbosq.Add(item);
 						list.Add(item2);
 						list2.Add(item3);
-						map.rbosr.AddRange(this.rbjeh[j].rblgf(item));
+						map.rbosr.AddRange(this.rbjeh[j].MakeShadowBatchTextDrawItems(item));
 						index++;
 					}
 				}
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label =
 						this.rbjee[i];
-					shadowLabels.AddRange(this.rbjeh[i].rblgf(label));
+					shadowLabels.AddRange(this.rbjeh[i].MakeShadowBatchTextDrawItems(label));
 				}
 
 				if (0 < shadowLabels.Count)
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.Charting
 				this.rbixe = rbixd;
 				this.rbixf = rbixc;
 
-				this.m_viewXY.rbluo = m_viewXY.rblnt();
+				this.m_viewXY.rbluo = m_viewXY.GetMarginsRectangle();
 				this.m_viewXY.rblum = m_viewXY.GetGraphSegmentInfo();
 				rbjed = true;
 				rbjvd();
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting
 				this.rbixe = rbixd;
 				this.rbixf = rbixc;
 
-				this.m_viewXY.rbluo = m_viewXY.rblnt();
+				this.m_viewXY.rbluo = m_viewXY.GetMarginsRectangle();
 				this.m_viewXY.rblum = m_viewXY.GetGraphSegmentInfo();
 			}
 
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							current.m_rectPrimaryRange = this.m_viewXY.rblup;
 							m_rdGDI.SetClipRect(current.m_rectPrimaryRange);
-							this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, pass, renderOption);
+							this.DrawIntensitySeriesGDI(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, pass, renderOption);
 							this.m_rdGDI.SetClipRect(this.rbjgb);
 						}
 						else
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting
 							if (current.m_rectPrimaryRange.Width > 0f)
 							{
 								this.m_rdGDI.SetClipRect(current.m_rectPrimaryRange);
-								this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, sweepStart, pass, renderOption);
+								this.DrawIntensitySeriesGDI(current, current.m_dMinimum, current.m_dMaximum, 0, sweepStart, pass, renderOption);
 								current.m_rectPrimaryRange.Y = 0f;
 								current.m_rectPrimaryRange.Height = (float)this.rbixc;
 								current.m_rectPrimaryRange.Width = (float)this.rbixd - current.m_rectPrimaryRange.X;
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.Charting
 							if (current.m_rectSecondaryRange.Width > 0f)
 							{
 								this.m_rdGDI.SetClipRect(current.m_rectSecondaryRange);
-								this.rbkcx(current, current.m_dMinimum + range, current.m_dMaximum + range, 1,
+								this.DrawIntensitySeriesGDI(current, current.m_dMinimum + range, current.m_dMaximum + range, 1,
 									current.m_dMinimum + range, pass, renderOption);
 								current.m_rectSecondaryRange.Height = this.rbixc;
 								this.m_rdGDI.SetClipRect(this.rbjgb);
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						current.m_rectPrimaryRange = this.m_viewXY.rblup;
 						m_rdGDI.SetClipRect(current.m_rectPrimaryRange);
-						this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, 1, renderOption);
+						this.DrawIntensitySeriesGDI(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, 1, renderOption);
 						this.m_rdGDI.SetClipRect(this.rbjgb);
 					}
 				}
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.Charting
 			// The title rectangle is replaced by the measured text size while drawing and restored
 			// at the end, so the stored value is unchanged after the call.
 			RectangleRD top = this.m_title.m_rectTextMeasured;
-			this.m_title.m_rectTextMeasured = this.rbjbe(this.m_title.m_strTitleText, this.m_title.rbgjr);
+			this.m_title.m_rectTextMeasured = this.rbjbe(this.m_title.m_strTitleText, this.m_title.m_font);
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem
 				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.Location.ToRenderingType(), this.m_title.m_font, this.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.TextHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.TextVertAlign, this.m_title.m_dAngle, ref this.m_title.m_rectTextMeasured);
 			titleText.m_rectFTextMeasured = this.m_title.m_rectTextMeasured;

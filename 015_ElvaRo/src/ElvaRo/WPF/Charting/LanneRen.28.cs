@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                lineStyle.m_color = lineStyle.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50.0);
+                                lineStyle.m_color = lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                             }
                         }
                         // The style is disposed right after the primitive is built, so the
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                lineStyle2.m_color = lineStyle2.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50.0);
+                                lineStyle2.m_color = lineStyle2.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                             }
                         }
                         yErrorPrimitives.Add(this.m_rdGDI.MakeLineDrawData(yLines.ToRenderingType(), true, lineStyle2, true));
@@ -477,14 +477,14 @@ namespace ElvaRo.WPF.Charting
                                                 // primitives share the same pointIndices.
                                                 PointShapeStyle lowStyle = highLowSeriesBase.m_bPointsVisibleLow ? (highLowSeriesBase is AreaSeries ? null : highLowSeriesBase.m_pointStyleLow) : null;
                                                 PointShapeStyle highStyle = highLowSeriesBase.m_bPointsVisibleHigh ? highLowSeriesBase.m_pointStyleHigh : null;
-                                                PointColoringTarget pointColoringTarget = (highLowSeriesBase != null) ? ((IPerPointColoredSeries)highLowSeriesBase).PointColoringTaget : PointColoringTarget.Opacity;
+                                                PointColoringTarget pointColoringTarget = (highLowSeriesBase != null) ? ((IPerPointColoredSeries)highLowSeriesBase).PointColoringTaget : PointColoringTarget.Off;
                                                 if (lowStyle != null)
                                                 {
-                                                    lowPointPrimitives.Add(this.m_rdGDI.MakeShapeListDrawData(lowPoints, lowStyle.rbhug(), pointColoringTarget, pointIndices));
+                                                    lowPointPrimitives.Add(this.m_rdGDI.MakeShapeListDrawData(lowPoints.ToRenderingType(), lowStyle.ToMarkerSymbolData(), pointColoringTarget, pointIndices));
                                                 }
                                                 if (highStyle != null)
                                                 {
-                                                    highPointPrimitives.Add(this.m_rdGDI.MakeShapeListDrawData(highPoints, highStyle.rbhug(), pointColoringTarget, pointIndices));
+                                                    highPointPrimitives.Add(this.m_rdGDI.MakeShapeListDrawData(highPoints.ToRenderingType(), highStyle.ToMarkerSymbolData(), pointColoringTarget, pointIndices));
                                                 }
                                             }
                                         }
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             // The fill color replaces each primitive's brush
                                             // before the primitives are drawn under the mask.
-                                            fillPrimitive.rbhkm = new System.Drawing.SolidBrush(highLowSeriesBase.m_fill.m_color.ToWinFormsColor());
+                                            fillPrimitive.m_brush = new System.Drawing.SolidBrush(highLowSeriesBase.m_fill.m_color.ToWinFormsColor());
                                         }
                                         this.m_rdGDI.DrawWithDrawData(fillPrimitives);
                                     }
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.Charting
                                         this.m_rdGDI.SetClipRect(clipRect);
                                         foreach (global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi reverseFillPrimitive in reverseFillPrimitives)
                                         {
-                                            reverseFillPrimitive.rbhkm = new System.Drawing.SolidBrush(highLowSeriesBase.m_fillReverse.m_color.ToWinFormsColor());
+                                            reverseFillPrimitive.m_brush = new System.Drawing.SolidBrush(highLowSeriesBase.m_fillReverse.m_color.ToWinFormsColor());
                                         }
                                         this.m_rdGDI.DrawWithDrawData(reverseFillPrimitives);
                                     }

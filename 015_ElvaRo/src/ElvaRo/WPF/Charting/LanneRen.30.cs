@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
                                     AddSurfaceTitleCompact(scaleX, scaleY, checkBoxX, checkBoxY, intensitySeries,
                                         legendBox.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
-                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries),
+                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, (SurfaceFillStyle)IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries),
                                         intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox, false);
                                 }
                                 else if (item is PersistentSeriesRenderingIntensityLayer)
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
 
                                     rbkck(scaleX, scaleY, intensitySeries, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
-                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
+                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, (SurfaceFillStyle)IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
                                         legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox);
 
                                 }

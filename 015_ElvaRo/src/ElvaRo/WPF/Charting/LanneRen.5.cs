@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					// The data cursor's result text is recolored only when both the cursor and its
 					// results exist.
-					viewXY1.m_dataCursor.m_results.rbpmy(dataCursorTextColor.ToPlatColor());
+					viewXY1.m_dataCursor.m_results.SetTextColor(dataCursorTextColor.ToPlatColor());
 				}
 			}
 			if (m_view3D != null)
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorGrid.m_colorUI, polarAnnularMajorGridColor.ToPlatColor(), ref item.m_majorGrid.m_color);
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorGrid.m_colorUI, polarAnnularMinorGridColor.ToPlatColor(), ref item.m_minorGrid.m_color);
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_labelsFontColorUI, annotationArrowColor.ToPlatColor(), ref item.rbqbq);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisDragNib.m_colorUI, polarMinorGridColor.ToPlatColor(), ref item.m_axisDragNib.m_color);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisDragNib.m_colorUI, polarMinorGridColor.ToPlatColor(), ref item.m_axisDragNib.m_colorRD);
 				}
 				// The 3D annotation list and the legend box are used without a null check, so both
 				// must exist whenever the 3D view exists.
@@ -596,11 +596,11 @@ namespace ElvaRo.WPF.Charting
 					// Angular grid lines are polarAxisTextColor passed through rbiox with num3.
 					// Angular labels use annotationArrowColor.
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref item.m_gridOptionsAngular.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.rbivk, annotationArrowColor, ref item.m_gridOptionsAngular.m_colLabelColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_colLabelColor, annotationArrowColor, ref item.m_gridOptionsAngular.m_colLabelColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_colorRD, polarAxisTextColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.rbivk, annotationArrowColor, ref item.m_majorGrid.m_colLabelColorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.rbivk, annotationArrowColor, ref item.m_minorGrid.m_colLabelColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_colLabelColor, annotationArrowColor, ref item.m_majorGrid.m_colLabelColorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_colLabelColor, annotationArrowColor, ref item.m_minorGrid.m_colLabelColorUI);
 					// Ticks and grids run colors that are already alpha-scaled through rbiox once
 					// more, with the halved num values.
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)polarAxisColor, num), ref item.m_majorTickStyle.m_colorUI);
@@ -679,10 +679,10 @@ namespace ElvaRo.WPF.Charting
 				// through rbiox. The grids use num3 and the ticks use the full num.
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsReal.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colLabelColor, axisTextColorUI, ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_AngularTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num), ref viewSmith1.m_Axis.m_AngularTickStyle.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.rbivk, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColor, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColor, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsImg.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_axisColor, annotationArrowColorUI, ref viewSmith1.m_Axis.m_axisColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_units.m_color, annotationArrowColorUI, ref viewSmith1.m_Axis.m_units.m_colorUI);

@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Charting {
                 // The data cursor result table is themed through its own method with only the text
                 // colour, and only when both the cursor and its results exist.
                 if (viewXY.m_dataCursor != null && viewXY.m_dataCursor.m_results != null) {
-                    viewXY.m_dataCursor.m_results.Theme(theme.DataCursorResultTableTextColor);
+                    viewXY.m_dataCursor.m_results.SetTextColor(theme.DataCursorResultTableTextColor);
                 }
                 
                 if (viewXY.m_listAnnotations != null) {
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_labelsFontColorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor2),
                         ref axes[i].m_labelsFontColor);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisDragNib.m_colorUI,
-                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor2.CalculateGradient(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor2.CalculateGradient(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_colorRD);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_majorGrid.m_colorUI,
                         ColorWithAlpha((Color)axisColor, alphaMajorGrid), ref axes[i].m_majorGrid.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorGrid.m_colorUI,
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_gridOptionsAngular.m_color,
                         ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)),
                         ref viewPolar.Axes[i].m_gridOptionsAngular.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColor, axisTitleColor2,
                         ref viewPolar.Axes[i].m_gridOptionsAngular.m_colLabelColorUI);
                     
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_title.m_color, axisLabelsColor2,
@@ -832,9 +832,9 @@ namespace ElvaRo.WPF.Charting {
                         axisLabelsColor2.CalculateGradient(ColorRD.White, 30),
                         ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
                     
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorGrid.m_labelsColor, axisTitleColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorGrid.m_colLabelColor, axisTitleColor2,
                         ref viewPolar.Axes[i].m_majorGrid.m_colLabelColorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_minorGrid.m_labelsColor, axisTitleColor2,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_minorGrid.m_colLabelColor, axisTitleColor2,
                         ref viewPolar.Axes[i].m_minorGrid.m_colLabelColorUI);
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_majorTickStyle.m_color,
                         ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks)),
@@ -974,14 +974,14 @@ namespace ElvaRo.WPF.Charting {
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_gridOptionsAngular.m_color,
                     (ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid),
                     ref viewSmith.m_Axis.m_gridOptionsAngular.m_colorUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_gridOptionsAngular.m_labelsColor, axisTitleColor2,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_AngularTickStyle.m_color,
                     (ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks),
                     ref viewSmith.m_Axis.m_AngularTickStyle.m_colorUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsReal.m_labelsColor, axisTitleColor2,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsImg.m_labelsColor, axisTitleColor2,
+                ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColor, axisTitleColor2,
                     ref viewSmith.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
                 ChartTools.SetColorAndUpdateColorWPF(ref viewSmith.m_Axis.m_GridOptionsImg.m_color,
                     (ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid),

@@ -170,9 +170,9 @@ namespace ElvaRo.WPF.Charting
                             }
                             // Sample-data, lite and digital line series are combined into a single
                             // sequence so they all go through the same block-series solver.
-                            global::tawcr blockSeries = new global::tawcr(this.m_viewXY.m_listSampleDataBlockSeries);
-                            blockSeries.rbgql(this.m_viewXY.m_listLiteLineSeries);
-                            blockSeries.rbgql(this.m_viewXY.m_listDigitalLineSeries);
+                            MultiList blockSeries = new MultiList(this.m_viewXY.m_listSampleDataBlockSeries);
+                            blockSeries.Add(this.m_viewXY.m_listLiteLineSeries);
+                            blockSeries.Add(this.m_viewXY.m_listDigitalLineSeries);
                             foreach (ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase blockSeriesItem in blockSeries)
                             {
                                 this.rbjzm(axisX, minimum, maximum, lineSeriesCursor, trackPoints, lineCoord, ref snapped, ref snappedX, originalX, ref nearestDelta, blockSeriesItem, true);

@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // rbnle receives trackX by reference and may move it. The returned Y is used for
                 // the line position and for the point mark.
-                trackY = series.rbnle(ref trackX, isDigital, lineResult, digitalResult, singlePoint, axisMin, axisMax, null);
+                trackY = series.GetDownBelowMouseX(ref trackX, isDigital, lineResult, digitalResult, singlePoint, axisMin, axisMax, null);
                 if (cursor.m_enumStyle == CursorStyle.HairCrossTracking)
                 {
                     float lineWidth = 1f;
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // Without snapping, rbnle is told that the result is a single point. int.MinValue
                 // means it found no Y, and nothing is drawn.
-                int trackY = series.rbnle(ref trackX, isDigital, lineResult, digitalResult, true, axisMin, axisMax, null);
+                int trackY = series.GetDownBelowMouseX(ref trackX, isDigital, lineResult, digitalResult, true, axisMin, axisMax, null);
                 if (trackY == int.MinValue)
                 {
                     return;
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.Charting
                         m_rdGDI.m_graphicsSVG.rbrge();
                     }
                 }
-                m_viewXY.rbluo = m_viewXY.rblnt();
+                m_viewXY.rbluo = m_viewXY.GetMarginsRectangle();
                 if (rbjfz != null)
                 {
                     rbjfz.Dispose();
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         rbkca();
                     }
-                    m_viewXY.rbluo = m_viewXY.rblnt();
+                    m_viewXY.rbluo = m_viewXY.GetMarginsRectangle();
                     if (!axisLayout.m_bAutoAdjustMargins && 1 < rbixd && 1 < rbixc)
                     {
                         OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(78499), "", false, null);

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // The label list is cleared only on the Behind layer, so titles added on the other
                 // layer collect in the same list.
-                m_viewXY.rbluf.Clear();
+                m_viewXY.m_listPolygonSeriesTitles.Clear();
             }
             // With no polygon series at all, nothing is cleared from the label locator either.
             if ((m_viewXY.m_listPolygonSeries != null ? m_viewXY.m_listPolygonSeries.Count : 0) < 1)
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            m_viewXY.rbluf.Add(titleText);
+                            m_viewXY.m_listPolygonSeriesTitles.Add(titleText);
                         }
                     }
                     else

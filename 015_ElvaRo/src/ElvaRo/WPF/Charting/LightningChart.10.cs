@@ -382,14 +382,14 @@ namespace ElvaRo.WPF.Charting
                     Debugger.Break();
             }
             this.m_rd.SetMargins(this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginTop, this.m_viewXY.m_iMarginRight, this.m_viewXY.m_iMarginBottom);
-            this.m_viewXY.rbluo = this.m_viewXY.rblnt();
+            this.m_viewXY.rbluo = this.m_viewXY.GetMarginsRectangle();
             // A graph area with zero or negative width or height skips all axis and series drawing
             // and goes straight to the closing step.
             if ((double) this.m_viewXY.rbluo.Width <= 0.0 || (double) this.m_viewXY.rbluo.Height <= 0.0)
             {
                 if (this._featureNumbers[8] > (byte) 0)
                     this.rbjyz();
-                this.m_viewXY.rbluo = this.m_viewXY.rblnt();
+                this.m_viewXY.rbluo = this.m_viewXY.GetMarginsRectangle();
                 // The message is raised only when margins are set by hand and the chart is larger
                 // than 1×1. Auto-adjusted margins, and a chart that is not yet sized, stay silent.
                 if (!this.m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < this.rbixd && 1 < this.rbixc)
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Charting
                             if (highLowSeriesBase.m_mouseHighlight == Highlight.Blink && highLowSeriesBase.m_interactionState != ShowInLegendBox.No || highLowSeriesBase.IsHighlighted())
                                 highLowSeriesBase.FreeDrawData(false);
                         }
-                        this.m_viewXY.rblui.Clear();
+                        this.m_viewXY.m_listBandTitles.Clear();
                         if (this.m_viewXY.m_listBands != null)
                         {
                             foreach (Band listBand in this.m_viewXY.m_listBands)

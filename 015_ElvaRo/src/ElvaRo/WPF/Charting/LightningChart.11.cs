@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting
 			rbjfa = iMarginBottomInt;
 			m_viewXY.m_iMarginTop = iMarginTopInt;
 			m_viewXY.m_iMarginBottom = iMarginBottomInt;
-			bool bLayoutChanged = m_viewXY.rblyx();
+			bool bLayoutChanged = m_viewXY.UpdateYAxesPositions();
 			rbjuo(bRelayout);
 
 			ArrangeAxesToTheirPlaces(axisLayout, bAutoAdjustMargins,

@@ -9,7 +9,7 @@ namespace ElvaRo.WPF.Charting
 			// adds to it instead of clearing it.
 			if (layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind)
 			{
-				this.m_viewXY.rbluf.Clear();
+				this.m_viewXY.m_listPolygonSeriesTitles.Clear();
 			}
 			if (((this.m_viewXY.m_listPolygonSeries != null) ? this.m_viewXY.m_listPolygonSeries.Count : 0) < 1)
 			{
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting
 											}
 											else
 											{
-												this.m_viewXY.rbluf.Add(label);
+												this.m_viewXY.m_listPolygonSeriesTitles.Add(label);
 											}
 										}
 										else

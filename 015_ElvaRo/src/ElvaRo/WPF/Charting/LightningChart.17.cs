@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting
             bool settingB = false;
             bool settingC = true;
             // Rebuilt on every call, so labels from an earlier draw never build up.
-            m_viewXY.rbluh.Clear();
+            m_viewXY.m_listMousedXAxisTitles.Clear();
             var commonLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             var primaryLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             var secondaryLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (0 < primaryLabels.Count)
                         {
-                            m_viewXY.rbluh.AddRange(primaryLabels);
+                            m_viewXY.m_listMousedXAxisTitles.AddRange(primaryLabels);
                         }
                         global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(drawItems);
                     }
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (0 < primaryLabels.Count)
                                 {
-                                    m_viewXY.rbluh.AddRange(primaryLabels);
+                                    m_viewXY.m_listMousedXAxisTitles.AddRange(primaryLabels);
                                 }
                                 m_rd.SetClipRect(RectangleRD.Empty);
                             }
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (0 < secondaryLabels.Count)
                                 {
-                                    m_viewXY.rbluh.AddRange(secondaryLabels);
+                                    m_viewXY.m_listMousedXAxisTitles.AddRange(secondaryLabels);
                                 }
                                 m_rd.SetClipRect(RectangleRD.Empty);
                             }
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (0 < secondaryLabels.Count)
                     {
-                        m_viewXY.rbluh.AddRange(secondaryLabels);
+                        m_viewXY.m_listMousedXAxisTitles.AddRange(secondaryLabels);
                     }
                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(items);
                 }

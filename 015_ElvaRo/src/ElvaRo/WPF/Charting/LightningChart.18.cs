@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else if (series.m_fillStyle == IntensityFillStyle.Paletted)
                         {
-                            if (series.m_palette.m_type == PaletteType.ColorsByIndex)
+                            if (series.m_palette.m_type == PaletteType.Uniform)
                             {
                                 renderMode = IntensityEffectShaderIndex.PixelMapPaletted;
                             }
@@ -641,13 +641,13 @@ namespace ElvaRo.WPF.Charting
                 }
                 else if ((series.m_wireframeType == SurfaceWireframeType.WireframePalettedByValue) || (series.m_wireframeType == SurfaceWireframeType.DotsPaletted))
                 {
-                    // Paletted wireframes use shader mode 13 for ColorsByIndex palettes and 16
+                    // Paletted wireframes use shader mode 13 for Uniform (stepped) palettes and 16
                     // otherwise. Without rbrdr they are drawn with no shader set.
                     if (m_rd.CurrentEffectLoaded())
                     {
                         m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(80992));
 
-                        if (series.m_palette.m_type == PaletteType.ColorsByIndex)
+                        if (series.m_palette.m_type == PaletteType.Uniform)
                         {
                             m_rd.CurrentEffectSetValue(tawgm.rbqwg(80840), 13);
                         }
@@ -757,11 +757,11 @@ namespace ElvaRo.WPF.Charting
 
                             if (stencilApplied)
                             {
-                                m_rd.rbrbc(series.rbnox, true);
+                                m_rd.DrawRotatedContourStringBatch(series.rbnox, true);
                             }
                             else
                             {
-                                m_rd.rbrbc(series.rbnox, false);
+                                m_rd.DrawRotatedContourStringBatch(series.rbnox, false);
                             }
                         }
 
@@ -836,11 +836,11 @@ namespace ElvaRo.WPF.Charting
 
                             if (stencilApplied)
                             {
-                                m_rd.rbrbc(series.rbnoy, true);
+                                m_rd.DrawRotatedContourStringBatch(series.rbnoy, true);
                             }
                             else
                             {
-                                m_rd.rbrbc(series.rbnoy, false);
+                                m_rd.DrawRotatedContourStringBatch(series.rbnoy, false);
                             }
                         }
 

@@ -471,19 +471,19 @@ namespace ElvaRo.WPF.Charting
 		private void RenderSeriesMarkerVerticalLine(ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker marker, MarkerSymbolData style, ElvaRo.WPF.Charting.Axes.AxisY yAxis, int x) {
 			// -1000 marks that no vertical line was drawn; it is replaced by the pixel X only when
 			// a line is drawn.
-			marker.rbpij = -1000;
-			if (yAxis != null && marker.rbpil()) {
-				marker.rbpij = x;
+			marker.m_iDrawCenterCursorX = -1000;
+			if (yAxis != null && marker.IsCursoredMarker()) {
+				marker.m_iDrawCenterCursorX = x;
 				float top;
 				float height;
 				int[] segmentLengths;
-				ElvaRo.RenderingDefinitions.PointFloat[] points = CreateAxisYLinePoints(style, yAxis, x, out top, out height, out segmentLengths);
+				ElvaRo.RenderingDefinitions.PointFloat[] points = CreateAxisYLinePoints(style, yAxis, x, out top, out height, out segmentLengths).ToRenderingType();
 				// When there is exactly one segment length, its value goes to the single-length
 				// form of the call; otherwise the whole array is passed.
 				if (segmentLengths != null && segmentLengths.Length == 1) {
-					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.rbpih, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, segmentLengths[0], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
+					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, segmentLengths[0], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
 				} else {
-					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.rbpih, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, segmentLengths, true);
+					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, segmentLengths, true);
 				}
 				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();
 				// By default the line is clipped to the graph width, starting one pixel right of
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting
 					lineClip.Width = marker.m_axisX.m_activeAxisRange.DrawRectangle.Width;
 				}
 				m_rd.SetClipRect(lineClip);
-				m_rd.DrawWithDrawData(marker.rbpih);
+				m_rd.DrawWithDrawData(marker.m_ddCursorTicks);
 				m_rd.SetClipRect(originalClip);
 			}
 		}

@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting
                                 if (obj is IntensityGridSeries || obj is IntensityMeshSeries)
                                 {
                                     IntensitySeriesBase intensitySeries = obj as IntensitySeriesBase;
-                                    this.AddSurfaceTitleCompact(scaleX, scaleY, titleX, titleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, drawItems, legendBoxXY, true);
+                                    this.AddSurfaceTitleCompact(scaleX, scaleY, titleX, titleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, (SurfaceFillStyle)IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, drawItems, legendBoxXY, true);
                                 }
                                 else if (obj is PersistentSeriesRenderingIntensityLayer)
                                 {
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
                             if (obj is IntensityGridSeries || obj is IntensityMeshSeries)
                             {
                                 IntensitySeriesBase intensitySeries = obj as IntensitySeriesBase;
-                                this.rbkck(scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
+                                this.rbkck(scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, (SurfaceFillStyle)IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
                             }
                             else if (obj is PersistentSeriesRenderingIntensityLayer)
                             {

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting
                     // widened by one pixel on each side when the margin border is drawn, so the
                     // border stays inside the clip.
                     axis.m_rectPrimaryRange = this.m_viewXY.rblup;
-                    if (this.m_viewXY.m_tbMarginBorder.rbrjl())
+                    if (this.m_viewXY.m_tbMarginBorder.IsRenderBehindSeriesEnabled())
                     {
                         axis.m_rectPrimaryRange.X -= 1;
                         axis.m_rectPrimaryRange.Y -= 1;
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting
 
                     // Only Y, Height and Width grow here. X stays put so part 1 does not move over
                     // the gap to its left.
-                    if (this.m_viewXY.m_tbMarginBorder.rbrjl())
+                    if (this.m_viewXY.m_tbMarginBorder.IsRenderBehindSeriesEnabled())
                     {
                         axis.m_rectPrimaryRange.Y -= 1;
                         axis.m_rectPrimaryRange.Height += 2;
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting
                     axis.m_rectSecondaryRange.Y = maxRC.Y;
                     axis.m_rectSecondaryRange.Height = maxRC.Height;
 
-                    if (this.m_viewXY.m_tbMarginBorder.rbrjl())
+                    if (this.m_viewXY.m_tbMarginBorder.IsRenderBehindSeriesEnabled())
                     {
                         axis.m_rectSecondaryRange.X -= 1;
                         axis.m_rectSecondaryRange.Y -= 1;
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.Charting
 			{
                 if (this._featureNumbers[8] > 0)
                 {
-                    this.rbkcx(axis, min, max, part, origin, partCount, isSplitAreaActive);
+                    this.DrawIntensitySeriesGDI(axis, min, max, part, origin, partCount, isSplitAreaActive);
                 }
                 if (this._featureNumbers[9] > 0)
                 {
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.Charting
                 this.m_rdGDI.SetClipRect(area);
                 this.DrawBands(false, axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, min, max, part, area, segmentIndex);
                 this.rbkbi(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, min, max, part, area);
-                foreach (var imageDesignBackground in this.m_viewXY.rbluf)
+                foreach (var imageDesignBackground in this.m_viewXY.m_listPolygonSeriesTitles)
                 {
                     this.rbkbk(area, imageDesignBackground);
                 }

@@ -154,9 +154,9 @@ namespace ElvaRo.WPF.Charting
 								// Sample-data block series, lite line series and digital line
 								// series are merged into a single list so that one pass searches
 								// them all.
-								global::tawcr blockSeriesList = new global::tawcr(this.m_viewXY.m_listSampleDataBlockSeries);
-								blockSeriesList.rbgql(this.m_viewXY.m_listLiteLineSeries);
-								blockSeriesList.rbgql(this.m_viewXY.m_listDigitalLineSeries);
+								MultiList blockSeriesList = new MultiList(this.m_viewXY.m_listSampleDataBlockSeries);
+								blockSeriesList.Add(this.m_viewXY.m_listLiteLineSeries);
+								blockSeriesList.Add(this.m_viewXY.m_listDigitalLineSeries);
 								foreach (ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase blockSeriesBase in blockSeriesList)
 								{
 									this.rbjzm(xAxis, coordArgA, coordArgB, lineSeriesCursor, trackPoints, xCoord, ref pointFound, ref nearestDistance, dXValue, ref nearestValue, blockSeriesBase, false);
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
 					// is 12 wide. Flag shapes are shifted right by half the width plus half the
 					// body thickness, and up by half the height, because a flag is drawn beside
 					// its anchor.
-					lineSeriesCursor.rblsc.Clear();
+					lineSeriesCursor.m_listTrackPointRectangles.Clear();
 					float borderWidth = (float)lineSeriesCursor.m_pointStyle.m_dBorderWidth;
 					foreach (ElvaRo.RenderingDefinitions.PointInt point3 in trackPoints)
 					{
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)point3.X - (double)lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)point3.Y - (double)lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth), (float)((double)lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
 						}
-						lineSeriesCursor.rblsc.Add(hitRect);
+						lineSeriesCursor.m_listTrackPointRectangles.Add(hitRect);
 					}
 				}
 			}

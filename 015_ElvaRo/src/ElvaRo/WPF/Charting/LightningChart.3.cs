@@ -320,9 +320,9 @@ namespace ElvaRo.WPF.Charting
 				line[1] = new RenderingDefinitions.PointFloat(h, i_kStart - i_kLength);
 
 				wireframeEntity.Add(m_rd.MakeLineDrawData(line, true, (float)i_lineStyle.m_dWidth,
-				Types.rbhvb(i_lineStyle.m_enumPattern),
+				global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 				i_lineStyle.m_iPatternScale,
-				(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+				(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 				color1.CalculateGradient(color2, colorIndex).ToArgb(),
 				i_lineStyle.m_dashStyle,
 				true, false, true));
@@ -353,9 +353,9 @@ namespace ElvaRo.WPF.Charting
 					line[1] = new RenderingDefinitions.PointFloat(h + i_hScale, k);
 
 					wireframeEntity.Add(m_rd.MakeLineDrawData(line, true, (float)i_lineStyle.m_dWidth,
-					Types.rbhvb(i_lineStyle.m_enumPattern),
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 					i_lineStyle.m_iPatternScale,
-					(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+					(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 					color1.CalculateGradient(color2, colorIndex).ToArgb(),
 					i_lineStyle.m_dashStyle,
 					true, false, true));
@@ -413,9 +413,9 @@ namespace ElvaRo.WPF.Charting
 				line[1] = new RenderingDefinitions.PointFloat(i_hStart + i_hLength, h);
 
 				wireframeEntity.Add(m_rd.MakeLineDrawData(line, true, (float)i_lineStyle.m_dWidth,
-				Types.rbhvb(i_lineStyle.m_enumPattern),
+				global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 				i_lineStyle.m_iPatternScale,
-				(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+				(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 				color1.CalculateGradient(color2, colorIndex).ToArgb(),
 				i_lineStyle.m_dashStyle,
 				true, false, true));
@@ -442,9 +442,9 @@ namespace ElvaRo.WPF.Charting
 					line[1] = new RenderingDefinitions.PointFloat(h, j + i_kScale);
 
 					wireframeEntity.Add(m_rd.MakeLineDrawData(line, true, (float)i_lineStyle.m_dWidth,
-					Types.rbhvb(i_lineStyle.m_enumPattern),
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 					i_lineStyle.m_iPatternScale,
-					(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+					(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 					color1.CalculateGradient(color2, colorIndex).ToArgb(),
 					i_lineStyle.m_dashStyle,
 					true, false, true));
@@ -815,9 +815,9 @@ namespace ElvaRo.WPF.Charting
 
 						frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 							true, (float)i_lineStyle.m_dWidth,
-							Types.rbhvb(i_lineStyle.m_enumPattern),
+							global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 							i_lineStyle.m_iPatternScale,
-							(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+							(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 							color2.CalculateGradient(color1, colorIndex).ToArgb(),
 							i_lineStyle.m_dashStyle,
 							true, false, true));
@@ -831,9 +831,9 @@ namespace ElvaRo.WPF.Charting
 
 					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
-						Types.rbhvb(i_lineStyle.m_enumPattern),
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
-						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+						(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 						i_lineStyle.m_color.ToArgb(),
 						i_lineStyle.m_dashStyle,
 						true, false, true));
@@ -855,9 +855,9 @@ namespace ElvaRo.WPF.Charting
 
 					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
-						Types.rbhvb(i_lineStyle.m_enumPattern),
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
-						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+						(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 						color2.CalculateGradient(color1, colorIndex).ToArgb(),
 						i_lineStyle.m_dashStyle,
 						true, false, true));
@@ -867,9 +867,9 @@ namespace ElvaRo.WPF.Charting
 				{
 					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
-						Types.rbhvb(i_lineStyle.m_enumPattern),
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
-						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+						(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 						i_lineStyle.m_color.ToArgb(),
 						i_lineStyle.m_dashStyle,
 						true, false, true));
@@ -951,9 +951,9 @@ namespace ElvaRo.WPF.Charting
 
 						frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 							true, (float)i_lineStyle.m_dWidth,
-							Types.rbhvb(i_lineStyle.m_enumPattern),
+							global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 							i_lineStyle.m_iPatternScale,
-							(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+							(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 							color2.CalculateGradient(color1, colorIndex).ToArgb(),
 							i_lineStyle.m_dashStyle,
 							true, false, true));
@@ -967,9 +967,9 @@ namespace ElvaRo.WPF.Charting
 
 					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
-						Types.rbhvb(i_lineStyle.m_enumPattern),
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
-						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+						(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 						i_lineStyle.m_color.ToArgb(),
 						i_lineStyle.m_dashStyle,
 						true, false, true));
@@ -991,9 +991,9 @@ namespace ElvaRo.WPF.Charting
 
 					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
-						Types.rbhvb(i_lineStyle.m_enumPattern),
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
-						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+						(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 						color2.CalculateGradient(color1, colorIndex).ToArgb(),
 						i_lineStyle.m_dashStyle,
 						true, false, true));
@@ -1003,9 +1003,9 @@ namespace ElvaRo.WPF.Charting
 				{
 					frontLineEntity.Add(m_rd.MakeLineDrawData(line,
 						true, (float)i_lineStyle.m_dWidth,
-						Types.rbhvb(i_lineStyle.m_enumPattern),
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(i_lineStyle.m_enumPattern),
 						i_lineStyle.m_iPatternScale,
-						(TranslucencyTmp)i_lineStyle.m_enumAntiAliasing,
+						(global::ElvaRo.RenderingDefinitions.LineAntialias)i_lineStyle.m_enumAntiAliasing,
 						i_lineStyle.m_color.ToArgb(),
 						i_lineStyle.m_dashStyle,
 						true, false, true));

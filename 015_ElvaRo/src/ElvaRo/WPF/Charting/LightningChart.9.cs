@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (marker != null)
                         marker.SetNewParent(this.m_viewPolar);
-                    if (marker.rbkqg == axis && marker.m_bVisible)
+                    if (marker.m_axisPolar == axis && marker.m_bVisible)
                     {
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> markerTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                         this.rbjsq(marker, markerTexts);
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.Charting
 
         private void rbjsq(ElvaRo.WPF.Charting.EventMarkers.PolarEventMarker marker, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
-            AxisPolar axis = marker.rbkqg;
+            AxisPolar axis = marker.m_axisPolar;
             if (axis != null)
             {
                 PointFloat location;

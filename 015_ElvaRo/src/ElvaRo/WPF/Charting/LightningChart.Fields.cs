@@ -199,6 +199,11 @@ namespace ElvaRo.WPF.Charting
 		internal static ElvaRo.Common.InternalEnums.ModKeys m_KeyDebugZoom = ElvaRo.Common.InternalEnums.ModKeys.Alt;
 
 		/// <summary>
+		/// Widening of the intensity grid's triangle edges in pixels; static, shared by all charts.
+		/// </summary>
+		internal static float m_fTriangleEdgeInc = 1.0f;
+
+		/// <summary>
 		/// The keyboard modifiers held now, as the chart's own flags (016 BindableCharting's GetModifierKeys).
 		/// </summary>
 		internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()

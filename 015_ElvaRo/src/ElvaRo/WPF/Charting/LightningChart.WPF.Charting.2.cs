@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
             for (int i = 0; i < count; i++)
             {
                 MapBackground background = map.m_listBackground[i];
-                if (background == null || false == background.m_bVisible || background.Bitmap == null)
+                if (background == null || false == background.m_bVisible || background.m_imageV == null)
                 {
                     continue;
                 }
@@ -239,14 +239,14 @@ namespace ElvaRo.WPF.Charting
                 // before it is used.
                 if (rbjed)
                 {
-                    BitmapResourceCheck.CompatibilityCheck(this, ref background.BitmapIndex);
+                    BitmapResourceCheck.CompatibilityCheck(this, ref background.iImageRenderObject);
                 }
 
                 // The native bitmap is created again when it has no index yet or its resource is
                 // waiting to be disposed.
-                if (background.BitmapIndex < 0 || m_rd.IsTextureDisposed(background.BitmapIndex))
+                if (background.iImageRenderObject < 0 || m_rd.IsTextureDisposed(background.iImageRenderObject))
                 {
-                    background.BitmapIndex = m_rd.CreateTexture(background.Bitmap, background.m_iImageAlpha);
+                    background.iImageRenderObject = m_rd.CreateTexture(background.m_imageV, background.m_iImageAlpha);
                 }
 
                 RectangleRD drawBounds = new RectangleRD();
@@ -289,8 +289,8 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
                 }
 
-                rbizs = !m_rd.IsTextureDisposed(background.BitmapIndex);
-                m_rd.DrawBitmap(background.BitmapIndex, (int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
+                rbizs = !m_rd.IsTextureDisposed(background.iImageRenderObject);
+                m_rd.DrawBitmap(background.iImageRenderObject, (int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
             }
         }
 

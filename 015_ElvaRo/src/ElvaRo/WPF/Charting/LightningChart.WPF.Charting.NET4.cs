@@ -731,7 +731,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
                 lineY += lineSpacing;
             }
-            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi linesPath = this.m_rdGDI.MakeLineDrawData(linePoints, true, (float)scaleBreak.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.rbkpf, scaleBreak.m_lineStyle.m_dashStyle, false, false);
+            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi linesPath = this.m_rdGDI.MakeLineDrawData(linePoints, true, (float)scaleBreak.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.m_iColorCached, scaleBreak.m_lineStyle.m_dashStyle, false, false);
             // The clip is limited to the graph area. If the gap lies fully outside it, nothing is
             // drawn.
             if (m_viewXY.rbluo.Right < gapRight) {

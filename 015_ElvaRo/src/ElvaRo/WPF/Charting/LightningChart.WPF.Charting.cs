@@ -48,10 +48,10 @@ namespace ElvaRo.WPF.Charting
 
 			// Prepare cube parameters
 			m_view3D.SetNewParent(this);
-			if ((m_view3D.rbloj & global::tawaw.rbhwj) == global::tawaw.rbhwj)
+			if ((m_view3D.m_enumFreeDrawDataTypeTarget & ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon) == ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon)
 			{
 				m_view3D.rbrjr();
-				m_view3D.rbloj &= ~(global::tawaw.rbhwj);
+				m_view3D.m_enumFreeDrawDataTypeTarget &= ~(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon);
 			}
 
 			// Check background color

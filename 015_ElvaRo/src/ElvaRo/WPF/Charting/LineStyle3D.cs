@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting
 		#region Keeping up to date "cached" forms for better rendering performance
 
 		[NonSerialized()]
-		internal int m_iColorCached = ExtensionsClass.rbhbh(DefaultColors.SeriesForBlackBackground[0]);
+		internal int m_iColorCached = ConversionExtensions.ToArgb(DefaultColors.SeriesForBlackBackground[0]);
 		[NonSerialized()]
 		internal global::ElvaRo.RenderingDefinitions.LineJointMitering m_dashStyle;
 
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting
 		#region Keeping up to date "cached" forms for better rendering performance
 
 		[NonSerialized()]
-		internal int m_iColorCached = ExtensionsClass.rbhbh(DefaultColors.ZoomRectangle);
+		internal int m_iColorCached = ConversionExtensions.ToArgb(DefaultColors.ZoomRectangle);
 
 		#endregion
 

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
             m_dY = y;
 
             UpdateDPValues();
-            ChildPropertyChanged(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>Returns an empty string.</summary>
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             p.m_dX = newV;
-            p.SetProperty();
+            p.SetProperty(0);
         }
         internal static void YChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             p.m_dY = newV;
-            p.SetProperty();
+            p.SetProperty(0);
         }
 
         internal void UpdateDPValues()

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting
 
             // The field is written before onChanged, so handlers that read m_dX see the new value.
             point.m_dX = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_dY = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal double m_dY;
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_dZ = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal double m_dZ;
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting
 
             // This is the single notification for the whole update. The property callbacks stayed
             // silent because the fields already held the new values.
-            fireChanged(this, this);
+            OnPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

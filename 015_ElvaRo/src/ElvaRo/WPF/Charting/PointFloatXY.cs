@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_fX = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_fY = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal float m_fY;
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting
             updatePropertyValues();
 
             // One change event covers both axes.
-            fireChanged(this, this);
+            OnPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

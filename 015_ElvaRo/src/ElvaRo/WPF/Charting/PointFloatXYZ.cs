@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting
             // The value is narrowed to float here, so the field can differ from the property.
             // Setting X = 0.1 stores about 0.100000001 in m_fX while X keeps 0.1.
             point.m_fX = (float)newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_fY = (float)newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal float m_fY;
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_fZ = (float)newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal float m_fZ;
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting
             updatePropertyValues();
 
             // One notification covers the whole update.
-            fireChanged(this, this);
+            OnPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_iX = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_iY = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal int m_iY;
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting
             updatePropertyValues();
 
             // A single change event covers both coordinates.
-            fireChanged(this, this);
+            OnPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

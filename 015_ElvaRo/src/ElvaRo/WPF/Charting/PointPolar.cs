@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
             point.m_dAngleUI = newValue;
             // The radians in m_Y follow every degree change and are written before onChanged runs.
             point.m_Y = MathRoutines.DegreesAsRadians(point.m_dAngleUI);
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal double m_dAngleUI;
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_X = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
         #endregion
 
@@ -176,10 +176,10 @@ namespace ElvaRo.WPF.Charting
             m_X = amplitude;
             m_Y = MathRoutines.DegreesAsRadians(angleUi);
 
-            updatePropertyValues();
+            SyncDependencyProperties();
 
             // One notification covers angle and amplitude.
-            fireChanged(this, this);
+            OnPropertyChanged(this, this, 0, "");
         }
         #endregion
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Updates dependency property values from the stored values.
         /// </summary>
-        internal override void updatePropertyValues()
+        internal override void SyncDependencyProperties()
         {
             // Angle is taken from the degree field and Amplitude from m_X.
             SetCurrentValue(AngleProperty, m_dAngleUI);

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
 
             // Any double is accepted. No clamping to a colour range is done here.
             point.m_dR = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_dG = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal double m_dG;
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
                 return;
 
             point.m_dB = newValue;
-            point.onChanged();
+            point.SetProperty(0);
         }
 
         internal double m_dB;
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting
             updatePropertyValues();
 
             // One notification covers the whole colour.
-            fireChanged(this, this);
+            OnPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting
         /// Full copy, including the normalized flag, so a normalized point stays normalized in the
         /// copy.
         /// </summary>
-        public PointSmith(PointSmith src) : this(src.m_X, src.m_Y, src.m_bNormalized, src.Owner as IChartNode) { }
+        public PointSmith(PointSmith src) : this(src.m_X, src.m_Y, src.m_bNormalized, src.m_Parent as IChartNode) { }
         public PointSmith(double Real, double Img, IChartNode Owner = null) : this(Real, Img, false, Owner) { }
         internal PointSmith(double RealValue_, double ImgValue_, bool IsNormalized_, IChartNode Owner_ = null)
             : base(RealValue_, ImgValue_, Owner_)
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting
             // Fields are written and pushed to the dependency properties before clients are
             // notified, so listeners read the new values.
             Init(RealValue, ImgValue);
-            NotifyChange(this, this, 0u, "");
+            OnPropertyChanged(this, this, 0u, "");
         }
         internal void Init(double RealValue, double ImgValue)
         {
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
             pt.m_X = value;
-            pt.UpdateRender(0u, null);
+            pt.SetProperty(0u, null);
 
         }
 
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
             pt.m_Y = value;
-            pt.UpdateRender(0u, null);
+            pt.SetProperty(0u, null);
         }
 
         /// <summary>

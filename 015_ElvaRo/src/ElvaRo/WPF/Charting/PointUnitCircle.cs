@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
             m_Y = Y;
             m_X = X;
             SyncDependencyProperties();
-            NotifyChange(this, this, 0u, null);
+            OnPropertyChanged(this, this, 0u, null);
         }
         /// <summary>
         /// Copies only the coordinates from src; the owner of this point is kept.
@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
             m_Y = src.m_Y;
             m_X = src.m_X;
             SyncDependencyProperties();
-            NotifyChange(this, this, 0u, null);
+            OnPropertyChanged(this, this, 0u, null);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
             pt.m_X = value;
-            pt.UpdateRender(0u, null);
+            pt.SetProperty(0u, null);
 
         }
 
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
             pt.m_Y = value;
-            pt.UpdateRender(0u, null);
+            pt.SetProperty(0u, null);
         }
 
         internal override void SyncDependencyProperties()

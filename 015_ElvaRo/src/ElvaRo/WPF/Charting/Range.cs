@@ -17,6 +17,12 @@ namespace ElvaRo.WPF.Charting
         #region Internal Fields
 
         /// <summary>
+        /// Read by the owner hand-over below and set by no file, so the ends always get this range as owner
+        /// (016 Range.SetSubNodeOwners does so without a flag).
+        /// </summary>
+        internal bool SuppressOwnerAssignment;
+
+        /// <summary>
         /// Minimim value
         /// </summary>
         internal T m_min;
@@ -90,7 +96,7 @@ namespace ElvaRo.WPF.Charting
 
             // Both bounds are stored before the one notification, so listeners never see a range
             // with only one bound updated.
-            NotifyChange(this, this, 0U, "");
+            OnPropertyChanged(this, this, 0U, "");
         }
 
         /// <summary>
@@ -106,14 +112,14 @@ namespace ElvaRo.WPF.Charting
             if (m_max is ChartNode)
             {
               if (!SuppressOwnerAssignment)
-                    hadOwner = hadOwner | (m_max as ChartNode).SetOwner(this);
+                    hadOwner = hadOwner | (m_max as ChartNode).SetNewParent(this);
             }
 
 
             if (m_min is ChartNode)
             {
               if (!SuppressOwnerAssignment)
-                    hadOwner = hadOwner | (m_min as ChartNode).SetOwner(this);
+                    hadOwner = hadOwner | (m_min as ChartNode).SetNewParent(this);
             }
 
             return hadOwner;
@@ -168,9 +174,9 @@ namespace ElvaRo.WPF.Charting
       // An incoming chart node is given this range as owner before it is stored, unless
       // SuppressOwnerAssignment is set.
       if ((object) newValue is IChartNode && !intRange.SuppressOwnerAssignment)
-            ((object) newValue as ChartNode).SetOwner((IChartNodeInt) intRange);
+            ((object) newValue as ChartNode).SetNewParent((IChartNodeInt) intRange);
       intRange.m_min = newValue;
-      intRange.OnNodeChanged(0U, (object) null);
+      intRange.SetProperty(0U, null);
     }
 
     /// <summary>
@@ -183,9 +189,9 @@ namespace ElvaRo.WPF.Charting
       if ((object) intRange.m_max != null && intRange.m_max.Equals((object) newValue))
             return;
       if ((object) newValue is IChartNode && !intRange.SuppressOwnerAssignment)
-            ((object) newValue as ChartNode).SetOwner((IChartNodeInt) intRange);
+            ((object) newValue as ChartNode).SetNewParent((IChartNodeInt) intRange);
       intRange.m_max = newValue;
-      intRange.OnNodeChanged(0U, (object) null);
+      intRange.SetProperty(0U, null);
     }
     #endregion
 
@@ -195,8 +201,8 @@ namespace ElvaRo.WPF.Charting
     /// Each closed Range&lt;T&gt; has its own static fields, so each registers its own Min and Max
     /// under its own owner type, with default(T) as the default.
     /// </summary>
-    public static readonly DependencyProperty MinProperty = DependencyProperty.Register(Lookup(24577), typeof (T),   typeof (Range<T>), new PropertyMetadata((object) default (T), new PropertyChangedCallback(Range<T>.OnMinChanged)));
-    public static readonly DependencyProperty MaxProperty = DependencyProperty.Register(Lookup(24599), typeof (T),   typeof (Range<T>), new PropertyMetadata((object) default (T), new PropertyChangedCallback(Range<T>.OnMaxChanged)));
+    public static readonly DependencyProperty MinProperty = DependencyProperty.Register(global::tawgm.rbqwg(24577), typeof (T),   typeof (Range<T>), new PropertyMetadata((object) default (T), new PropertyChangedCallback(Range<T>.OnMinChanged)));
+    public static readonly DependencyProperty MaxProperty = DependencyProperty.Register(global::tawgm.rbqwg(24599), typeof (T),   typeof (Range<T>), new PropertyMetadata((object) default (T), new PropertyChangedCallback(Range<T>.OnMaxChanged)));
 
     /// <summary>
     /// Min value

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.SetNewParent((IChartNode)this);
+                m_offset.SetNewParent((IChartNodeInt)this);
             }
             else
             {
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting
             bool flag = base.SetNewParent(owner);
             if (m_offset != null)
             {
-                flag |= m_offset.SetNewParent((IChartNode)this);
+                flag |= m_offset.SetNewParent((IChartNodeInt)this);
             }
             return flag;
         }

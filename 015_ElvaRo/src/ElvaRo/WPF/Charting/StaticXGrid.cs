@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting
             uint newValue = (uint)e.NewValue;
             if (thisIntance.m_uiDivCount == newValue) return;
             thisIntance.m_uiDivCount = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.SetProperty(0, null);
         }
         internal static void BehindPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
             bool newValue = (bool)e.NewValue;
             if (thisIntance.m_bBehind == newValue) return;
             thisIntance.m_bBehind = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.SetProperty(0, null);
         }
         #endregion
         /// <summary>

@@ -256,14 +256,14 @@ namespace ElvaRo.WPF.Charting
         {
             // Without an owner, a parent or the parent's render data nothing is tracked, and the
             // mouse positions and states keep their old values.
-            if (m_Parent == null || base.Parent == null || base.Parent.m_rd == null)
+            if (m_Parent == null || m_Chart == null || m_Chart.m_rd == null)
                 return false;
             m_userInteractiveDeviceEventArgs = userInteractiveDeviceEventArgs;
 
             m_userInteractiveDeviceEventType = userInteractiveDeviceEventType;
             // The pointer position comes from the parent, not from the event args, and the cast
             // drops any fraction.
-            Double2 p = this.Parent.m_position;
+            Double2 p = m_Chart.rjped;
             int x = (int)p.X;
             int y = (int)p.Y;
 
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting
                 // state change on an item that is not highlighted is not reported.
                 if (this is HighlightingItemBase)
                 {
-                    if (((HighlightingItemBase)this).Highlight != HighlightState.None)
+                    if (((HighlightingItemBase)this).Highlight != Highlight.None)
                         return true;
                     else
                         return false;
@@ -500,11 +500,11 @@ namespace ElvaRo.WPF.Charting
         {
             // The cursor is changed only when the parent has a chart control and the chart options
             // allow internal cursor changes.
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                if (Parent.m_chartOptions.m_bAllowInternalMouseCursorChange)
+                if (m_Chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
                 {
-                    this.Parent._SetChartCursor(cursor);
+                    m_Chart.SetCursor(cursor);
                 }
             }
         }
@@ -572,64 +572,64 @@ namespace ElvaRo.WPF.Charting
         protected virtual bool InvokeOverOnEvent()
         {
             // No event is raised when the parent has no chart control; false is returned instead.
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 // A highlighting item is told of the hover change before MouseOverOn is raised.
                 if (this is IHighlightingItemInt)
                 {
                     ((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
                 }
-                return Parent.InvokeHandledEvent(MouseOverOn, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_Chart.RaiseChartEvent(MouseOverOn, new object[] { this, m_userInteractiveDeviceEventArgs.MouseEventArgsOfOriginalDeviceEvent });
             }
             return false;
         }
 
         protected virtual bool InvokeOverOffEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 // A highlighting item is told of the hover change before MouseOverOff is raised.
                 if (this is IHighlightingItemInt)
                 {
                     ((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
                 }
-                return Parent.InvokeHandledEvent(MouseOverOff, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_Chart.RaiseChartEvent(MouseOverOff, new object[] { this, m_userInteractiveDeviceEventArgs.MouseEventArgsOfOriginalDeviceEvent });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonDownEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                return Parent.InvokeHandledEvent(MouseDown, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_Chart.RaiseChartEvent(MouseDown, new object[] { this, m_userInteractiveDeviceEventArgs.MouseEventArgsOfOriginalDeviceEvent });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonClickEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                return Parent.InvokeHandledEvent(MouseClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_Chart.RaiseChartEvent(MouseClick, new object[] { this, m_userInteractiveDeviceEventArgs.MouseEventArgsOfOriginalDeviceEvent });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonUpEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                return Parent.InvokeHandledEvent(MouseUp, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_Chart.RaiseChartEvent(MouseUp, new object[] { this, m_userInteractiveDeviceEventArgs.MouseEventArgsOfOriginalDeviceEvent });
             }
             return false;
         }
 
         protected virtual bool InvokeButtonDoubleClickEvent()
         {
-            if (this.Parent.CheckAndWarnHasChartControl(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                return Parent.InvokeHandledEvent(MouseDoubleClick, new object[] { this, m_userInteractiveDeviceEventArgs._WpfMouseEventArgs });
+                return m_Chart.RaiseChartEvent(MouseDoubleClick, new object[] { this, m_userInteractiveDeviceEventArgs.MouseEventArgsOfOriginalDeviceEvent });
             }
             return false;
         }
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting
         {
             UserInteractiveObject userInteractiveObject = (UserInteractiveObject)d;
             // Keeps the serialized field in step with the cursor tracking value.
-            ElvaRo.WPF.Charting.ChartNode.SetValueIfChanged<bool>(ref userInteractiveObject.m_bEnableCursorTracking, (bool)e.NewValue);
+            ElvaRo.WPF.Charting.ChartNode.SetTargetValueIfDifferentFrom<bool>(ref userInteractiveObject.m_bEnableCursorTracking, (bool)e.NewValue);
         }
 
         internal static void VisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -27,10 +27,10 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (value == m_oItem) return;
 				if (m_oItem is IHighlightingItemInt)
-					(Item as IHighlightingItemInt).SetHighlighting(false);
+					(Item as IHighlightingItemInt).SetHover(false);
 				m_oItem = value;
 				if (m_oItem is IHighlightingItemInt)
-					(Item as IHighlightingItemInt).SetHighlighting(true);
+					(Item as IHighlightingItemInt).SetHover(true);
 			}
 		}
 
@@ -68,6 +68,18 @@ namespace ElvaRo.WPF.Charting
 
 		#endregion Life cycle
 
+
+		/// <summary>
+		/// Raises the item's user interactive device events. Forwards to the hovered item when it is itself a
+		/// wrapper; false when nothing handles it (016 UserInteractiveObjectInt.RaiseUserInteractiveDeviceEvent;
+		/// ViewBase calls it, UserInteractiveObject and DraggableObject override it).
+		/// </summary>
+		internal virtual bool InvokeEvent()
+		{
+			if (Item is UserInteractiveObjectInt)
+				return (Item as UserInteractiveObjectInt).InvokeEvent();
+			return false;
+		}
 
 		internal virtual bool Pickable()
 		{

@@ -787,6 +787,7 @@ namespace ElvaRo.WPF.Charting
 		internal global::ElvaRo.WPF.Charting.Series3D.BarSeries3D m_bseries;
 		internal double m_dXPosition;
 		internal int m_iIndexGroup;
+		internal double m_dPositionBottom;
 
 		#region Fields
 

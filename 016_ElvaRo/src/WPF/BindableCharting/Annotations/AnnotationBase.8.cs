@@ -10,7 +10,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using static ElvaRo.WPF.BindableCharting.Annotations.AnnotationBase;
-using LineStyle = ElvaRo.WPF.BindableCharting.ChartBase.StyleProperties.LineStyle;
+using LineStyle = ElvaRo.WPF.BindableCharting.LineStyle;
 using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
 using InternalEnums = ElvaRo.Common.InternalEnums;
 
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// Represents the method handling the AnchorAdjusted event.
         /// </summary>
         /// <param name="sender"></param>
-        public delegate void AnchorAdjustedByUserEventHandler(AnnotationBase sender);
+        public delegate void AnchorAdjustedByUserEventHandler(object sender, AnchorAdjustedByUserEventArgs e);
 
         #endregion
         #region LocationRelativeOffsetChangedByUser
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// Represents the method handling the LocationRelativeOffsetChanged event.
         /// </summary>
         /// <param name="sender"></param>
-        public delegate void LocationRelativeOffsetChangedByUserEventHandler(AnnotationBase sender);
+        public delegate void LocationRelativeOffsetChangedByUserEventHandler(object sender, LocationRelativeOffsetChangedByUserEventArgs e);
         #endregion
 
         #region LocationScreenCoordinatesChangedByUser
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// Represents the method handling the LocationScreenCoordinatesChanged event.
         /// </summary>
         /// <param name="sender"></param>
-        public delegate void LocationScreenCoordinatesChangedByUserEventHandler(AnnotationBase sender);
+        public delegate void LocationScreenCoordinatesChangedByUserEventHandler(object sender, LocationScreenCoordinatesChangedByUserEventArgs e);
         #endregion
 
         #region RotatedByUser
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// Represents the method handling the Rotated event.
         /// </summary>
         /// <param name="sender"></param>
-        public delegate void RotatedByUserEventHandler(AnnotationBase sender);
+        public delegate void RotatedByUserEventHandler(object sender, RotatedByUserEventArgs e);
         #endregion
 
         #endregion
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// <param name="relayer"></param>
         /// <param name="source"></param>
         /// <param name="flags"></param>
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param = null)
         {
             // A text style change empties the measured text rect and frees draw data, so text is
             // measured again at the next render.

@@ -9,6 +9,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
     using ElvaRo.WPF.BindableCharting.Views;
     using ElvaRo.RenderingEngine;
     using IDDContainer = ElvaRo.WPF.BindableCharting.IDDContainer;
+    using ViewBase = ElvaRo.WPF.BindableCharting.Views.ViewBase;
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.WPF.BindableCharting.TypeConverters;
     using ElvaRo.WPF.BindableCharting.Annotations;

@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 if (m_listCustomAxisTicks != null)
                 {
-                    m_listCustomAxisTicks.DisposeAllAndClear<CustomAxisTick>();
+                    m_listCustomAxisTicks.DisposeAllAndClear();
                 }
                 if (m_listSortedCustomAxisTicks != null)
                 {

@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes {
                     RectangleRD bounds = new RectangleRD();
                     DrawData drawData = null;
                     m_chart.m_rd.MakeArcSectorDrawData(m_drawCenter, 0.0, 2.0 * Math.PI, 0.0, 0.0, ((m_dGridDiameterMax - i * rowDifference) / 2.0), m_majorGrid.m_color, m_majorGrid.m_color,
-                        m_majorGrid.m_dLineWidth, false, m_majorGrid.Pattern.RDConv(), m_majorGrid.m_iPatternScale, out transformedPoints, out bounds, out drawData);
+                        m_majorGrid.m_dLineWidth, false, m_majorGrid.Pattern.RDConv(), m_majorGrid.m_iPatternScale, ref transformedPoints, ref bounds, ref drawData);
                     m_ddMajorGrid.Add(drawData);
 
                     if ((m_minorGrid != null) && (m_minorGrid.m_bVisible)) {
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes {
                             double r = m_dGridDiameterMax - i * rowDifference - u * minorDivYDistancePx;
                             // Minor rings that reach zero or a negative diameter are skipped.
                             if (0.0 < r) {
-                                m_chart.m_rd.MakeArcSectorDrawData(m_drawCenter, 0.0, 2.0 * Math.PI, 0.0, 0.0, r / 2.0, m_minorGrid.m_color, m_minorGrid.m_color, m_minorGrid.m_dLineWidth, false, m_minorGrid.Pattern.RDConv(), m_minorGrid.m_iPatternScale, out transformedPoints, out bounds, out drawData);
+                                drawData = null; m_chart.m_rd.MakeArcSectorDrawData(m_drawCenter, 0.0, 2.0 * Math.PI, 0.0, 0.0, r / 2.0, m_minorGrid.m_color, m_minorGrid.m_color, m_minorGrid.m_dLineWidth, false, m_minorGrid.Pattern.RDConv(), m_minorGrid.m_iPatternScale, ref transformedPoints, ref bounds, ref drawData);
                                 m_ddMinorGrid.Add(drawData);
                             }
                         }

@@ -8,7 +8,6 @@ using System.Drawing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Extensions;
-using DWM = ElvaRo.RenderingDefinitions.DisposableWrapperManager;
 using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
 
 namespace ElvaRo.WPF.BindableCharting.Axes
@@ -548,7 +547,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			PointFloatRD tmpArcCenter;
 			double fRadiusVal;
 			PointFloatRD ptRealCenter;
-			PointFloat ptRealCenter2;
+			ElvaRo.WPF.BindableCharting.PointFloat ptRealCenter2;
 			double fAngleStart = 0.0;
 			double fAngleEnd = 360;
 			GridOptionsSmith gridOptions;

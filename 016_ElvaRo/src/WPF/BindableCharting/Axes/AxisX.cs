@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// validation rejects the coordinate, or when the coordinate falls in a scale-break gap
         /// (value NaN).
         /// </summary>
-        public bool CoordToValue(int xCoord, out double xValue, bool rangeValidation, bool UseDIP = true)
+        public bool CoordToValue(int xCoord, out double xValue, bool rangeValidation = false, bool UseDIP = true)
         {
             xValue = 0D;
             if (m_chart == null || m_chart.m_viewXY == null)
@@ -2008,7 +2008,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     else if (series is StockSeries)
                     {
                         StockSeries stockSeries = series as StockSeries;
-                        if (0 < stockSeries.m_iActualDataCount && stockSeries.nvkef[0] < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
+                        if (0 < stockSeries.m_iActualDataCount && DateTimeToAxisValue(stockSeries.m_aDataPoints[0].Date) < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
                         {
                             dropData = true;
                             shiftData = true;
@@ -2097,7 +2097,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 else if (series is BlockSeriesBase)
                 {
-                    if ((series as BlockSeriesBase).GetXAtIndex(0) < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
+                    if ((series as BlockSeriesBase).GetSeriesXFromIndex(0) < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
                         dropData = true;
                     }
@@ -2155,7 +2155,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     else if (series is LiteLineSeries)
                     {
                         LiteLineSeries liteLineSeries = series as LiteLineSeries;
-                        double firstX = liteLineSeries.GetXAtIndex(0);
+                        double firstX = liteLineSeries.GetSeriesXFromIndex(0);
                         liteLineSeries.DeletePointsBeforeX(minValue, false);
                         liteLineSeries.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
@@ -2520,7 +2520,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double[] result = null;
             // The label font height is refreshed first because the automatic spacing is based on
             // it.
-            m_iLabelFontHeightPlusMargins = CalculateLabelFontHeightPlusMargins(m_chart.lmtik);
+            m_iLabelFontHeightPlusMargins = CalculateLabelFontHeightPlusMargins(m_chart.m_bRenderingDX);
             TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
             if (groupIndex == 0)
             {

@@ -164,14 +164,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 copy.m_fill.Dispose();
             }
 
-            copy.m_fill = global::ElvaRo.WPF.BindableCharting.Fill.__GetCopy(this.m_fill, true);
+            copy.m_fill = global::ElvaRo.WPF.BindableCharting.Fill.Clone(this.m_fill, true);
             if (copy.m_lineStyle != null)
             {
                 copy.m_lineStyle.Dispose();
             }
 
             // Throws if m_lineStyle is null, which the LineStyle setter allows.
-            copy.m_lineStyle = this.m_lineStyle.__GetCopy();
+            copy.m_lineStyle = this.m_lineStyle.Clone();
             copy.m_style = this.m_style;
             copy.m_iGapRenderingIndex = this.m_iGapRenderingIndex;
 

@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.BindableCharting.ChartManager
 
 				// The view argument is replaced by each chart's XY view; charts of any other type
 				// get null and are skipped for axis tests.
-				if (curChart.m_chartType == ChartType.WithChartTypeXY)
+				if (curChart.m_chartType == ActiveView.ViewXY)
 				{
 					view = curChart.m_viewXY;
 				}
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.BindableCharting.ChartManager
 					if (targetViewXY.m_listYAxes != null)
 					{
 						// axis over cursor and has allow to be selected?
-						foreach (var curAxis in targetViewXY.m_listYAxes ?? new List<AxisY>())
+						foreach (var curAxis in (IEnumerable<AxisY>)targetViewXY.m_listYAxes ?? new List<AxisY>())
 						{
 							if (curAxis.m_bAllowSeriesDragDrop)
 							{
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.BindableCharting.ChartManager
 					if (targetViewXY.m_listXAxes != null)
 					{
 						// axis over cursor and has allow to be selected?
-						foreach (var curAxis in targetViewXY.m_listXAxes ?? new List<AxisX>())
+						foreach (var curAxis in (IEnumerable<AxisX>)targetViewXY.m_listXAxes ?? new List<AxisX>())
 						{
 							if (curAxis.m_bAllowSeriesDragDrop)
 							{

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         internal static void RealLabelVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigureSmith self = (ConfigureSmith)d;
-            if(self.UpdateValue(ref self.m_bRealLabelVisible, (bool)e.NewValue))
+            if(UpdateValue(ref self.m_bRealLabelVisible, (bool)e.NewValue))
                 self.InvalidateChart();
         }
         #endregion
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         internal static void ImgLabelVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigureSmith self = (ConfigureSmith)d;
-            if(self.UpdateValue(ref self.m_bImgLabelVisible, (bool)e.NewValue))
+            if(UpdateValue(ref self.m_bImgLabelVisible, (bool)e.NewValue))
                 self.InvalidateChart();
         }
         #endregion
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         internal static void RealLineVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigureSmith self = (ConfigureSmith)d;
-            if (self.UpdateValue(ref self.m_bRealLineVisible, (bool)e.NewValue))
+            if (UpdateValue(ref self.m_bRealLineVisible, (bool)e.NewValue))
                 self.InvalidateChart();
         }
         #endregion
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         internal static void ImgLineVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigureSmith self = (ConfigureSmith)d;
-            if (self.UpdateValue(ref self.m_bImgLineVisible, (bool)e.NewValue))
+            if (UpdateValue(ref self.m_bImgLineVisible, (bool)e.NewValue))
                 self.InvalidateChart();
         }
         #endregion
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         internal static void RealLabelUseSeriesColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigureSmith self = (ConfigureSmith)d;
-            if (self.UpdateValue(ref self.m_bRealLabelUseSeriesColor, (bool)e.NewValue))
+            if (UpdateValue(ref self.m_bRealLabelUseSeriesColor, (bool)e.NewValue))
                 self.InvalidateChart();
         }
         #endregion
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         internal static void ImgLabelUseSeriesColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ConfigureSmith self = (ConfigureSmith)d;
-            if (self.UpdateValue(ref self.m_bImgLabelUseSeriesColor, (bool)e.NewValue))
+            if (UpdateValue(ref self.m_bImgLabelUseSeriesColor, (bool)e.NewValue))
                 self.InvalidateChart();
         }
         #endregion

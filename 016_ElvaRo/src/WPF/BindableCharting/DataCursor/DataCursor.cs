@@ -13,9 +13,12 @@ using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using BorderType = ElvaRo.RenderingDefinitions.BorderType;
 using Direction = ElvaRo.RenderingDefinitions.Direction;
+using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
 
 namespace ElvaRo.WPF.BindableCharting.DataCursor {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     using Alignment = ElvaRo.RenderingDefinitions.Alignment;
   [Serializable]

@@ -3,6 +3,7 @@ using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Axes;
+using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
 using ElvaRo.WPF.BindableCharting.SeriesPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
 using System.Collections.Generic;
@@ -19,6 +20,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using Alignment = ElvaRo.RenderingDefinitions.Alignment;
     using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     using Direction = ElvaRo.RenderingDefinitions.Direction;
     using BorderType = ElvaRo.RenderingDefinitions.BorderType;
     /// <summary>
@@ -321,7 +323,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
 
             // Draw amplitude axis line
             double r = CalculateDistance(axisPolar.m_drawCenter, pointLocation);
-            float[] pPatternED = null;
+            PointFloat[] pPatternED = null;
             RectangleRD rrectEllipticSectorNull = default;
             engine.MakeArcSectorDrawData(
                     axisPolar.m_drawCenter, 0.0f, 2 * Math.PI, 0, 0, r + 0.5, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, (LinePattern)m_Configure.m_AmplitudeLineStyle.m_enumPattern, m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref pPatternED, ref rrectEllipticSectorNull, ref m_ddPolarAxisLineAmplitude);

@@ -79,6 +79,14 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         internal int m_iY;
 
         /// <summary>
+        /// The name the chart's marker drawing (LanneRen.11, LightningChart.30/.SmithView) and
+        /// ChartEventMarker use for the marker's graph coordinates: the same fields as m_iX/m_iY
+        /// (015's chart writes m_iX from m_rectSymbolPage0 at the same place).
+        /// </summary>
+        internal int m_iNonBindXCoordinate { get { return m_iX; } set { m_iX = value; } }
+        internal int m_iNonBindYCoordinate { get { return m_iY; } set { m_iY = value; } }
+
+        /// <summary>
         /// The automatic binding data.
         /// </summary>
         [NonSerialized]
@@ -378,13 +386,13 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             // (4+5, 3+5) = (9, 8).
             if (IsSymbolFlag())
             {
-                rbnat = m_iX - m_iMouseDownX;
-                rbnau = (int)(m_iY - m_iMouseDownY + SymbolHeight());
+                m_iDraggedOffsetStartX = m_iX - m_iMouseDownX;
+                m_iDraggedOffsetStartY = (int)(m_iY - m_iMouseDownY + SymbolHeight());
             }
             else
             {
-                rbnat = (int)(m_iX - m_iMouseDownX + SymbolWidth() / 2);
-                rbnau = (int)(m_iY - m_iMouseDownY + SymbolHeight() / 2);
+                m_iDraggedOffsetStartX = (int)(m_iX - m_iMouseDownX + SymbolWidth() / 2);
+                m_iDraggedOffsetStartY = (int)(m_iY - m_iMouseDownY + SymbolHeight() / 2);
             }
 
             //Sets binding collection invalid
@@ -419,7 +427,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             return changed;
         }
 
-		internal override void ChildPropertyChanged(object sender, object changedObject, uint changeFlags, string info)
+		internal override void ChildPropertyChanged(object sender, object changedObject, uint changeFlags, string info = null)
 		{
 			// Any change makes the cached binding data invalid before the change is passed on.
 			if (m_dd != null)

@@ -85,7 +85,9 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         {
             None,
             Selected,
-            All
+            All,
+            /// <summary> The name SmithEventMarker compares against for "no snapping" (same value as None). </summary>
+            Off = None
         }
         
         internal override Shape GetBasicShape()

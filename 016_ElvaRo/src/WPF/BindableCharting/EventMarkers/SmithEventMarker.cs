@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 		/// The pixel position depends on the axis, so when the owning chart's Smith view exposes a
 		/// different axis, the coordinates are recomputed from the stored values.
 		/// </summary>
-		internal override bool SetSubNodeOwners(ElvaRo.Common.InternalInterfaces.IChartNodeInt ownerNode)
+		internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
 		{
 			if(IsDisposed) return false;
 			bool bDirty = base.SetSubNodeOwners(ownerNode);

@@ -564,12 +564,12 @@ namespace ElvaRo.Common.InternalExtensions
 
         static internal int Int(this GridLineType type)
         {
-            return type == GridLineType.Re ? 0 : 1;
+            return type == GridLineType.Real ? 0 : 1;
         }
 
         static internal GridLineType Inverse(this GridLineType type)
         {
-            return type == GridLineType.Img ? GridLineType.Re : GridLineType.Img;
+            return type == GridLineType.Img ? GridLineType.Real : GridLineType.Img;
         }
         #endregion View Smith Extensions
 
@@ -844,7 +844,7 @@ namespace ElvaRo.Common.InternalExtensions
             // so no locking is needed.
             if (Count > 1000000)
             {                
-                Parallel.For(0, Count, BasicDefinitions.DefaultParallelOptions, i =>
+                Parallel.For(0, Count, SM.DefaultParallelOptions, i =>
                 {
                     // The dynamic round trip allows user-defined conversions that a plain unboxing
                     // cast from object would reject. The price is a runtime binder call per
@@ -867,17 +867,17 @@ namespace ElvaRo.Common.InternalExtensions
         {
             switch (src)
             {
-                // None, Auto and Any all act as wildcards that accept any real device type except
+                // None and the Auto types all act as wildcards that accept any real device type except
                 // None itself. The explicit device types only match themselves.
                 case RendererDeviceType.None:
                 case RendererDeviceType.Auto:
-                case RendererDeviceType.Any:
+                case RendererDeviceType.AutoPreferD9:
+                case RendererDeviceType.AutoPreferD11:
                     return devicetype != RendererDeviceType.None;
-                case RendererDeviceType.OpenGL:
-                case RendererDeviceType.Direct3D9:
-                case RendererDeviceType.Direct3D11:
-                case RendererDeviceType.Direct3D12:
-                case RendererDeviceType.Direct3D11_Unsupported:
+                case RendererDeviceType.HardwareOnlyD9:
+                case RendererDeviceType.SoftwareOnlyD9:
+                case RendererDeviceType.HardwareOnlyD11:
+                case RendererDeviceType.SoftwareOnlyD11:
                     return devicetype == src;
                 // Enum values added later must be listed here, otherwise the check throws instead
                 // of returning false.
@@ -905,7 +905,7 @@ namespace ElvaRo.Common.InternalExtensions
         {
             var res = new EngineInitSettings()
             {
-                antiAliasFactor = renderOptions.AntiAliasLevel,
+                antiAliasFactor = (uint)renderOptions.AntiAliasLevel,
                 D2DEnabled = renderOptions.m_bD2DEnabled,
                 fontQuality = (FontsRenderingQuality)renderOptions.m_fontsQuality,                
                 forceDeviceCreateOnResize = renderOptions.m_bForceDeviceCreateOnResize,
@@ -1642,7 +1642,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new SharedFont(font.FontFamily.Name,
                 font.Size * 72.0f / 96.0f, // converting from points to pixels as E5 does not use DPI aware fonts creation
                 font.Italic ? SharedFontStyle.Italic : SharedFontStyle.Normal,
-                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Regular,
+                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal,
                 font.Height);
         }
 
@@ -1653,7 +1653,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new SharedFont(font.Family.Source,
                 (float)font.Size * 72.0f / 96.0f, // converting from points to pixels as E5 does not use DPI aware fonts creation
                 font.Italic ? SharedFontStyle.Italic : SharedFontStyle.Normal,
-                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Regular, (float)font.Size);
+                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal, (float)font.Size);
         }
 
         internal static WpfFont ToPlatFont(this SharedFont font, IChartNodeInt owner = null)
@@ -1714,23 +1714,6 @@ namespace ElvaRo.Common.InternalExtensions
             return RDLinePattern.Solid;
         }
 
-        /// <summary>
-        /// The dense variant swaps each pattern for a tighter engine pattern, and Dash becomes Dot.
-        /// Solid and SmallDot are unchanged.
-        /// </summary>
-        internal static RDLinePattern ToRDLinePatternDense(this LinePattern linePattern)
-        {
-            switch (linePattern)
-            {
-                case LinePattern.Solid: return RDLinePattern.Solid;
-                case LinePattern.Dash: return RDLinePattern.Dot;
-                case LinePattern.DashDot: return RDLinePattern.DashDotDense;
-                case LinePattern.Dot: return RDLinePattern.DotDense;
-                case LinePattern.SmallDot: return RDLinePattern.SmallDot;
-            }
-
-            return RDLinePattern.Solid;
-        }
 
 
         #endregion

@@ -36,7 +36,10 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			/// <summary>
 			/// All cities.
 			/// </summary>
-			All
+			All,
+			/// <summary> The name the chart's map drawing compares against for "no cities" (same value as Off). </summary>
+			[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+			NoCities = Off
 		};
 
 		/// <summary>

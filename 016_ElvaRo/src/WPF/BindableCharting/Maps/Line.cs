@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 		/// Array of polyline(-s).
 		/// </summary>
 		[NonSerialized]
-		internal PointFloat[][] m_polylines = null;
+		internal PointFloat[][] m_aaLinePoints = null;
 		/// <summary>
 		/// Array of centrolabel of polyline(-s).
 		/// </summary>
@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 		[NonSerialized]
 		internal RectangleRD m_boundingRect;
 		[NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData[] m_drawData = null;
+		internal global::ElvaRo.RenderingEngine.DrawData[] m_ddDrawData = null;
 		[NonSerialized]
 		internal bool m_dataChanged = true;
 		#region Constructors
@@ -104,19 +104,19 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 		#endregion
 		protected override void Dispose(bool disposing) {
 			if (disposing) {
-				global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_drawData);
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_ddDrawData);
 				if (this.m_lineStyle != null)
 					this.m_lineStyle.Dispose();
 			}
 			// Cleared even when not disposing so the released draw data and style are not reached
 			// through this object again.
-			this.m_drawData = null;
+			this.m_ddDrawData = null;
 			this.m_lineStyle = null;
 			this.Dispose();
 		}
 		internal override void FreeDrawData() {
-			global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_drawData);
-			this.m_drawData = null;
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_ddDrawData);
+			this.m_ddDrawData = null;
 		}
 		[OnDeserialized]
 		protected void OnDeserialized(StreamingContext context) {
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 			if (nPolylinECount < 0 || nSrcMapDataCount < 0
 				|| nPolylinECount > RemainingBytes(reader) / sizeof(int))
 				throw new InvalidDataException("Invalid line data.");
-			this.m_polylines = new PointFloat[nPolylinECount][];
+			this.m_aaLinePoints = new PointFloat[nPolylinECount][];
 			this.m_polylineLabelPoints = new PointFloat[nPolylinECount];
 			this.m_polylineLengths = new double[nPolylinECount];
 			float fX = 0.0f;
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 				// A zero-point polyline leaves its array slot null and its label point and length
 				// at default values.
 				if (nCountOfPoints != 0) {
-					this.m_polylines[t] = new PointFloat[nCountOfPoints];
+					this.m_aaLinePoints[t] = new PointFloat[nCountOfPoints];
 					int nBufferLen = nCountOfPoints * nSizeOfFloat * 2;
 					byArrBuffer = reader.ReadBytes(nBufferLen);
 					// ReadBytes returns fewer bytes at end of stream rather than throwing, so the
@@ -194,31 +194,31 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 							fDataY = *(float*)pDataY;
 						}
 						i += nSizeOfFloat;
-						this.m_polylines[t][p].X = fDataX;
-						this.m_polylines[t][p].Y = fDataY;
+						this.m_aaLinePoints[t][p].X = fDataX;
+						this.m_aaLinePoints[t][p].Y = fDataY;
 					}
 					// Label point is the middle vertex. With an odd count such as 5, m = 2 gives
 					// vertex 2. With an even count such as 4, it is the average of vertices 1 and
 					// 2.
 					int m = nCountOfPoints / 2;
 					if ((nCountOfPoints % 2) == 0) {
-						fX = this.m_polylines[t][m].X;
-						fY = this.m_polylines[t][m].Y;
+						fX = this.m_aaLinePoints[t][m].X;
+						fY = this.m_aaLinePoints[t][m].Y;
 						// With an even count m is at least 1 here, since a count of 0 is skipped
 						// above.
 						if (0 < m) {
 							m--;
-							fX += this.m_polylines[t][m].X;
+							fX += this.m_aaLinePoints[t][m].X;
 							fX /= 2.0f;
-							fY += this.m_polylines[t][m].Y;
+							fY += this.m_aaLinePoints[t][m].Y;
 							fY /= 2.0f;
 						}
 					} else {
-						fX = this.m_polylines[t][m].X;
-						fY = this.m_polylines[t][m].Y;
+						fX = this.m_aaLinePoints[t][m].X;
+						fY = this.m_aaLinePoints[t][m].Y;
 					}
 					this.m_polylineLabelPoints[t] = new PointFloat(fX, fY);
-					this.m_polylineLengths[t] = MathRoutines.amyou(this.m_polylines[t], false);
+					this.m_polylineLengths[t] = MathRoutines.amyou(this.m_aaLinePoints[t], false);
 				}
 			}
 			// Attributes are replaced, not merged. Add throws on a duplicate key, so the stream

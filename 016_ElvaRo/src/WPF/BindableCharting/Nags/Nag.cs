@@ -13,6 +13,7 @@ namespace ElvaRo.WPF.BindableCharting.Nags
     using ElvaRo.WPF.BindableCharting;
     using ElvaRo.WPF.BindableCharting.OverlayElements;
     using RenderingDefinitions;
+    using GradientFill = ElvaRo.WPF.BindableCharting.GradientFill; // Fill.m_enumGradientFillType's type
     internal class Nag : IDDContainer, IDisposable
     {
         protected internal OverlayLabel _label;

@@ -4,6 +4,7 @@ namespace ElvaRo.WPF.BindableCharting.Nags
 	using ElvaRo.RenderingDefinitions;
 
 	using WPF.BindableCharting;
+	using PointInt = ElvaRo.WPF.BindableCharting.PointInt; // LightningChart.MeasureText's result
 
 	internal class SubscriptionEndedNag : Nag
 	{

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         {
             // Every new collection starts with this flag value; the base class reads
             // CollectionFlags, so changing it changes collection behavior.
-            CollectionFlags = 2048u;
+            m_uiFlagsForCollectionChange = 2048u;
         }
     }
 }

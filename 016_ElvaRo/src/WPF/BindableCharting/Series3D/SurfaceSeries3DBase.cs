@@ -46,6 +46,8 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         internal bool m_bDisableZTest;
         internal double m_dColorSaturation = 80;
         internal double m_dContourLineWidth = 1;
+        /// <summary> Far-edge fade in percent for the chart's surface drawing (LightningChart.17); 0 = no fade (015/018 declare the same field beside these). </summary>
+        internal double m_dFadeAway;
         internal double m_dFastContourZoneRange = 5;
         [NonSerialized] internal ColorRD m_colorContourLine = ColorRD.Black;
         [NonSerialized] internal ColorRD m_toneColor = ColorRD.Green;

@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
                 // Only the block is handed to the renderer, with its start and the full grid size,
                 // so the whole grid is not rebuilt.
                 m_chart.m_rd.UpdateIntensityPolarPartialDrawData(ref m_ddIntensity, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
-                ChildPropertyChanged(this, this);
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
             m_bIsDrawDataDirty = false;
 
             // Old draw data is released before new draw data is created in its place.
-            m_ddIntensity.DisposeNullSafe();
+            m_ddIntensity.NullSafeDispose();
             m_ddIntensity = null;
 
             m_chart.m_rd.UpdateIntensityPolarDrawData(ref m_ddIntensity, m_data);
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
         {
             base.FreeDrawData(engineChanged);
 
-            m_ddIntensity.DisposeNullSafe();
+            m_ddIntensity.NullSafeDispose();
             m_ddIntensity = null;
             // Makes the next RebuildDrawData recreate the grid from m_data.
             m_bIsDrawDataDirty = true;

@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
             // drawing is marked out of date.
             this.m_lockDataPoints = new object();
             m_lbMouseObject = new LegendBoxObject(this);
-            this.rbmdm = true;
+            this.m_bIsDrawDataDirty = true;
         }
 
         /// <exclude />
@@ -267,10 +267,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
                 while (i < m_iActualPointCount)
                 {
                     if (series.m_axisPolar != null)
-                        series.m_PreCalculatedPF[i] = (series.m_axisPolar.ValueToCoord(series.m_aPoints[i], true)).rbhrr();
+                        series.m_PreCalculatedPF[i] = (series.m_axisPolar.ValueToCoord(series.m_aPoints[i], true)).ToRenderingType();
                     i++;
                 }
-                this.rbmdm = true;
+                this.m_bIsDrawDataDirty = true;
                 FreeDrawData(false);
                 InvalidateChart(0u);
             }
@@ -327,8 +327,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
         internal override void FreeDrawData(bool releaseAll = false)
         {
 
-            // Sets rbmdm so the next draw builds everything again.
-            rbmdm = true;
+            // Sets m_bIsDrawDataDirty so the next draw builds everything again.
+            m_bIsDrawDataDirty = true;
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAreaData);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLineData);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddpointData);
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
             if (m_title != null)
                 changed |= m_title.SetSubNodeOwners(this);
 
-            rbmdm |= changed;
+            m_bIsDrawDataDirty |= changed;
             return changed;
         }
 
@@ -616,9 +616,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
         {
             set
             {
-                // OnPropertyChanged is called only when rbmdq reports a change; the stored flag means draw
+                // OnPropertyChanged is called only when SetDrawOutside reports a change; the stored flag means draw
                 // outside, the opposite of the property.
-                if (this.rbmdq(!value))
+                if (this.SetDrawOutside(!value))
                     InvalidateChart(32u);
             }
             get

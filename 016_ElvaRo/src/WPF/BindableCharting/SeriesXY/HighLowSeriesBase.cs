@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using ElvaRo.WPF.BindableCharting.TypeConverters;
-using HoverIndicator = ElvaRo.WPF.BindableCharting.HoverIndicator;
+using GradientFillType = ElvaRo.WPF.BindableCharting.GradientFill;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 
@@ -2794,7 +2794,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
       // Outside XGrow scroll mode there is only ever one page, index 0. Its lists are created
       // lazily, and line and point pages only when those parts are visible.
-      if (AxisScrollMode.XGrow != m_axisX.m_enumScrollMode)
+      if (XAxisScrollMode.None != m_axisX.m_enumScrollMode)
       {
         if (m_ddAreaList0.Count < 1)
         {

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 	/// Base class for point line series.
 	///</Summary>
 	[Serializable, Description("Base class for point line series.")]
-	public partial class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>
+	public partial class PointLineSeriesBase : SeriesBaseXY, IDataCursor<PointDouble2D>
 	{
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
@@ -288,6 +288,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			{
 				return m_iActualPointCount;
 			}
+		}
+		/// <summary>
+		/// Point count for IDataReader, as BlockSeriesBase.ActualPointCount: PointLineSeries and
+		/// HighLowSeriesBase implement the interface's point reads themselves.
+		/// </summary>
+		public int ActualPointCount()
+		{
+			return m_iActualPointCount;
 		}
 		///<Summary>
 		/// Series title.

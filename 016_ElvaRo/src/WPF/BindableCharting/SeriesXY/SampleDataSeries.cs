@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <summary>
         /// Index of the sample at or just below x, limited to the samples held; -1 when there are none.
         /// </summary>
-        internal int GetSampleIndex(double x)
+        internal int GetIndexAtX(double x)
         {
             if (m_iSampleCount == 0)
             {
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             result.SolveStatus = LineSeriesSolveStatus.OK;
             lock (m_lockPointsChanged)
             {
-                int iLower = GetSampleIndex(x);
+                int iLower = GetIndexAtX(x);
                 double dLowerX = GetSampleX(iLower);
                 if (dLowerX == x || iLower + 1 >= m_iSampleCount || x < dLowerX)
                 {

@@ -98,14 +98,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         internal bool m_bLockAutoPosition = false;
         #endregion --- [internal MEMBER VARIABLES] ---
 
-        #region --- [private MEMBER VARIABLES] ---
-        /// <summary>
-        /// Excluded from serialization, so after deserialization this holds its type's default
-        /// value.
-        /// </summary>
-        [NonSerialized]
-        internal tasrq anbyv;
-        #endregion --- [private MEMBER VARIABLES] ---
+        // 018's auto-label slot (tasrq anbyv) is BorderedFilledTitle.m_autoLabelItem here.
 
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>

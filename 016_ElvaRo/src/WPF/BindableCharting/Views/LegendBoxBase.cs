@@ -44,6 +44,11 @@ namespace ElvaRo.WPF.BindableCharting.Views
         public static readonly DependencyProperty UnitsColorProperty = DependencyProperty.Register("UnitsColor", typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(Colors.White, OnColorChanged));
         public static readonly DependencyProperty ShowCheckboxesProperty = DependencyProperty.Register("ShowCheckboxes", typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, OnShowCheckboxesChanged));
         public static readonly DependencyProperty ShowIconsProperty = DependencyProperty.Register("ShowIcons", typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, OnShowIconsChanged));
+        // AutoSize/Width/Height and their callbacks as 017's LegendBoxBase has them (LegendBoxLayoutCalculator
+        // writes them back with SetCurrentValue after a layout or a mouse resize).
+        public static readonly DependencyProperty AutoSizeProperty = DependencyProperty.Register("AutoSize", typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, OnAutoSizeChanged));
+        public static readonly DependencyProperty WidthProperty = DependencyProperty.Register("Width", typeof(int), typeof(LegendBoxBase), new PropertyMetadata(0, OnWidthChanged));
+        public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(int), typeof(LegendBoxBase), new PropertyMetadata(0, OnHeightChanged));
         #endregion
 
         #region Fields
@@ -231,6 +236,18 @@ namespace ElvaRo.WPF.BindableCharting.Views
             m_verticalScrollBar = new VerticalScrollBar(this);
         }
 
+        /// <summary>
+        /// Frees the legend icon data of the view that owns this box (017 LegendBoxBase's form): the
+        /// layout calls it when the box's size changed.
+        /// </summary>
+        internal void FreeSeriesIconData()
+        {
+            if (m_owner is ViewBase)
+            {
+                (m_owner as ViewBase).FreeAllLegendBoxIconData();
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
@@ -356,6 +373,65 @@ namespace ElvaRo.WPF.BindableCharting.Views
             box.InvalidateChart(0, null);
         }
 
+        /// <summary>
+        /// Manual size builds the scroll bars and turns the spanning layouts into their plain forms;
+        /// automatic size drops the scroll bars.
+        /// </summary>
+        internal static void OnAutoSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LegendBoxBase box = (LegendBoxBase)d;
+            if (box.m_bSkipDependencyPropertyChangedCallback)
+                return;
+            box.m_bAutoSize = (bool)e.NewValue;
+            if (!box.m_bAutoSize)
+            {
+                box.CreateScrollBars();
+                if (box.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                    box.m_layout = LegendBoxLayout.Horizontal;
+                else if (box.m_layout == LegendBoxLayout.VerticalColumnSpan)
+                    box.m_layout = LegendBoxLayout.Vertical;
+                box.SetCurrentValue(LayoutProperty, box.m_layout);
+            }
+            else
+            {
+                if (box.m_horizontalScrollBar != null) box.m_horizontalScrollBar.Dispose();
+                if (box.m_verticalScrollBar != null) box.m_verticalScrollBar.Dispose();
+                box.m_horizontalScrollBar = null;
+                box.m_verticalScrollBar = null;
+            }
+            box.InvalidateChart(16u, null);
+        }
+
+        /// <summary> An explicit width or height switches the box to manual size. </summary>
+        internal static void OnWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LegendBoxBase box = (LegendBoxBase)d;
+            if (box.m_bSkipDependencyPropertyChangedCallback)
+                return;
+            box.m_iWidth = (int)e.NewValue;
+            box.SetManualSize();
+        }
+
+        internal static void OnHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LegendBoxBase box = (LegendBoxBase)d;
+            if (box.m_bSkipDependencyPropertyChangedCallback)
+                return;
+            box.m_iHeight = (int)e.NewValue;
+            box.SetManualSize();
+        }
+
+        private void SetManualSize()
+        {
+            if (m_bAutoSize)
+            {
+                m_bAutoSize = false;
+                SetCurrentValue(AutoSizeProperty, false);
+                CreateScrollBars();
+            }
+            InvalidateChart(16u, null);
+        }
+
         /// <summary> One callback for the colour properties: each keeps its UI and rendering fields in step. </summary>
         internal static void OnColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -392,6 +468,12 @@ namespace ElvaRo.WPF.BindableCharting.Views
         public bool ShowCheckboxes { get { return (bool)GetValue(ShowCheckboxesProperty); } set { SetValue(ShowCheckboxesProperty, value); } }
         [Description("Show series icons. This is a dependency property.")]
         public bool ShowIcons { get { return (bool)GetValue(ShowIconsProperty); } set { SetValue(ShowIconsProperty, value); } }
+        [Description("Gets or sets whether the legend box resizes itself. This is a dependency property.")]
+        public bool AutoSize { get { return (bool)GetValue(AutoSizeProperty); } set { SetValue(AutoSizeProperty, value); } }
+        [Description("Gets or sets the width of the legend box. This is a dependency property.")]
+        public int Width { get { return (int)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
+        [Description("Gets or sets the height of the legend box. This is a dependency property.")]
+        public int Height { get { return (int)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
         /// <summary> Offset of the box from its position. </summary>
         [Description("Offset of the legend box from its position.")]
         public PointIntXY Offset { get { return m_offset; } }

@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			// categories, the row is just the larger of the item text and the category title
 			// heights.
 			int rowItemHeight = itemTextHeight + ciSpace * 2;
-			if (xyBox.m_enumCategorization != LegendBoxCategorization.NoCategories)
+			if (xyBox.m_enumCategorization != LegendBoxCategorization.None)
 			{
 				// Category title height must be included in row height.
 				rowItemHeight = Math.Max(itemTextHeight, rowH);
@@ -1474,7 +1474,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 						{
 							int iWidth = ciSpace;
 							iWidth += (int)sizeTitle.Width;
-							if (legendBox.m_enumCategorization != LegendBoxCategorization.NoCategories)
+							if (legendBox.m_enumCategorization != LegendBoxCategorization.None)
 							{
 								iWidth += ciSpace;
 							}

@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			ChartTools.SetColor( ref This.m_ColorUI, NewValue, ref This.m_Color );
 			// Only the border's appearance changes here, so the chart is invalidated with an empty
 			// view state.
-			This.InvalidateChart( ViewState.Empty );
+			This.InvalidateChart( InvalidateFlags.None );
 		}
 		#endregion
 		#region VisibleChanged
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			if( This.m_Visible == NewValue )
 				return;
 			This.m_Visible = NewValue;
-			This.InvalidateChart( ViewState.Empty );
+			This.InvalidateChart( InvalidateFlags.None );
 		}
 		#endregion
         #endregion

@@ -57,7 +57,9 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			Zoomed,
 			BeforePan,
 			Panning,
-			Panned
+			Panned,
+			/// <summary> Another name ViewXY.4 uses for Idle (no zoom or pan in progress; same value). </summary>
+			None = Idle
 		}
 		#endregion
         #region Properties API

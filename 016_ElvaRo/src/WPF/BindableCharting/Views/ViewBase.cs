@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
                 }
 
                 // Dictates if user interaction in charted data refreshes data view. 
-                if (this.m_chart.m_chartType == View.ViewType.ViewXY)
+                if (this.m_chart.m_chartType == ActiveView.ViewXY)
                 {
                     if (this.m_chart.m_viewXY.ZoomPanState == View2D.ZoomPanState2D.Zooming)
                     {
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 
                         this.m_activeMousedObject = null;
 
-                        if (this.m_chart.m_chartType == View.ViewType.ViewXY)
+                        if (this.m_chart.m_chartType == ActiveView.ViewXY)
                         {
                             if (this.m_chart.m_viewXY.ZoomPanState == View2D.ZoomPanState2D.ZoomByFactor &&
                                 this.m_chart.m_viewXY.m_bAllowRenderingAfterZoomEvent)
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
                 }
 
                 // Dictates if user interaction in charted data refreshes data view.
-                if (this.m_chart.m_chartType == View.ViewType.ViewXY)
+                if (this.m_chart.m_chartType == ActiveView.ViewXY)
                 {
                     var sd = this.m_chart.m_viewXY;
                     // Finishing a zoom redraws only if the view allows rendering after zoom
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
                     // A plain move over the legend redraws only when rendering was already asked
                     // for. Any other event always redraws.
                     if (bDoRender || eventType != UserInteractiveDeviceEventType.Moved)
-                        this.ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest,
+                        this.ChildPropertyChanged(this, this, InvalidateFlags.None,
                                                   "");
 
                     // return old value to support "event capture"
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
                             eventArguments.Handled = legendBox.m_bMouseEventHandled;
                         }
 
-                        ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest, "");
+                        ChildPropertyChanged(this, this, InvalidateFlags.None, "");
 
                         return true;
                     }
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
             // Render
             if (bDoRender || (m_chart.IsValidRef() && m_chart.m_bRenderingPending))
             {
-                ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest, "");
+                ChildPropertyChanged(this, this, InvalidateFlags.None, "");
             }
 
             return bRetVal;
@@ -960,7 +960,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
                     {
                         SetChartCursor(MouseCursors.Pan);
                     }
-                    else if (_view3D.m_eZoomBoxStyle != ZoomBoxStyle3D.Off)
+                    else if (_view3D.m_eZoomBoxStyle != ZoomBoxStyle.None)
                     {
                         SetChartCursor(MouseCursors.Cross);
                     }
@@ -1906,7 +1906,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
                 }
             }
 
-            ChildPropertyChanged(this, sender, (uint)PropertyChangedEventSource.RenderingRequest, "");
+            ChildPropertyChanged(this, sender, InvalidateFlags.None, "");
         }
 
         #region INTERNAL METHODS

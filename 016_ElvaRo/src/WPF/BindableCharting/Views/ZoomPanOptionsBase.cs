@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			}
 
 			m_zoomRectLine = new LineStyle(this);
-			ChartTools.SetColor(ref m_zoomRectLine.m_colorUI, DefaultColors.g_colorDefaultLineColorPen, ref m_zoomRectLine.m_color);
+			ChartTools.SetColor(ref m_zoomRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref m_zoomRectLine.m_color);
 			m_zoomRectLine.m_enumPattern = LinePattern.SmallDot;
 			m_zoomRectLine.m_dWidth = 1.5;
 			m_zoomRectLine.m_iPatternScale = 1;
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			}
 
 			m_zoomRectFill = new Fill(this);
-			ChartTools.SetColor(ref m_zoomRectFill.m_colorUI, DefaultColors.g_colorDefaultViewBackgroundPattern, ref m_zoomRectFill.m_color);
+			ChartTools.SetColor(ref m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomRectFill.m_color);
 			m_zoomRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			}
 
 			m_zoomOutRectFill = new Fill(this);
-			ChartTools.SetColor(ref m_zoomOutRectFill.m_colorUI, DefaultColors.g_colorDefaultViewBackgroundPattern, ref m_zoomOutRectFill.m_color);
+			ChartTools.SetColor(ref m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomOutRectFill.m_color);
 			m_zoomOutRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			}
 
 			m_zoomOutRectLine = new LineStyle(this);
-			ChartTools.SetColor(ref m_zoomOutRectLine.m_colorUI, DefaultColors.g_colorDefaultLineColorPen, ref m_zoomOutRectLine.m_color);
+			ChartTools.SetColor(ref m_zoomOutRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref m_zoomOutRectLine.m_color);
 			m_zoomOutRectLine.m_enumPattern = LinePattern.Solid;
 			m_zoomOutRectLine.m_enumAntiAliasing = LineAntialias.Normal;
 			m_zoomOutRectLine.m_dWidth = 1.5;
@@ -318,17 +318,27 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			base.Dispose(disposing);
 		}
 
-		internal void rjqzw()
+		internal void FreeDrawData()
 		{
 			if (m_zoomOutRectFill != null)
 			{
-				m_zoomOutRectFill.rjqzw();
+				m_zoomOutRectFill.FreeDrawData();
 			}
 
 			if (m_zoomRectFill != null)
 			{
-				m_zoomRectFill.rjqzw();
+				m_zoomRectFill.FreeDrawData();
 			}
+		}
+
+		/// <summary>
+		/// Coerce of ZoomPanOptions.ViewFitYMarginPixels: a negative margin is taken as 0 (as ViewBase.CoerceMargins
+		/// does for the view margins), so AxisY.DoFit never widens the range by a negative margin.
+		/// </summary>
+		internal static object CoerceViewFitYMarginPixels(DependencyObject d, object value)
+		{
+			int marginPixels = (int)value;
+			return marginPixels < 0 ? 0 : marginPixels;
 		}
 
 		private void SetPrimaryButtonAction(UserInteractiveDeviceButtonAction action)
@@ -371,7 +381,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 						// The current value is written back into action so that the final
 						// assignment leaves the field unchanged.
 						action = userInteractiveDeviceButtonAction;
-						m_chart.rjprt(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, LocalizationRuntime.rjwxm(52981), "", true, null);
+						m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, StringTable.Get(52981), "", true, null);
 					}
 				}
 				else

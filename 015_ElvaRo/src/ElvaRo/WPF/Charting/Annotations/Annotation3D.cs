@@ -204,11 +204,11 @@ namespace ElvaRo.WPF.Charting.Annotations
                 Vector3 prevScreenPos = new Vector3(prevX, prevY, prevZ);
 
                 // Ray from camera to the point in the view frustum [to do this, set view rect first]
-                view.HandleCameraAspectRatio();
-                Ray camView = view.GetRayToScreen(new Vector2(x, y));
+                view.CalcCameraProjectionScaling();
+                Ray camView = view.CreatePickRay(new Vector2(x, y));
 
                 // same Ray with reset view rect so that hit point can be returned using screen coordinates that can be used in 3d models
-                view.HandleCameraAspectRatio();
+                view.CalcCameraProjectionScaling();
 
                 m_vTargetRayDirection = new Vector3(camView.Direction.X, camView.Direction.Y, camView.Direction.Z);
 
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             float prevZ = (float)zAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
             // Ray from camera to the point in the view frustum [to do this, set view rect first]
-            Ray camView = view.GetRayToScreen(new Vector2(m_iMouseX, m_iMouseY));
+            Ray camView = view.CreatePickRay(new Vector2(m_iMouseX, m_iMouseY));
 
             m_vTargetRayDirection = new Vector3(camView.Direction.X, camView.Direction.Y, camView.Direction.Z);
 
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// is disposed first so that the GPU resource is not leaked. The view and the axes must be
         /// set before this is called.
         /// </summary>
-        internal override void UpdateLinkLineData()
+        internal override void CreateTargetCrosshairDrawData()
         {
             View3D view = this.m_Parent as View3D;
 
@@ -362,10 +362,10 @@ namespace ElvaRo.WPF.Charting.Annotations
             if (this.m_ddTargetProjection != null)
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            this.m_ddTargetProjection = view.m_sceneRendering.m_rd.CreatePolyline(posLines, true,
-                (float)m_lineStyleTargetCrosshair.m_dWidth, PolylineRenderMode.Default, (RenderLinePattern)m_lineStyleTargetCrosshair.m_enumPattern,
-                m_lineStyleTargetCrosshair.m_iPatternScale, (RenderAntiAliasing)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
-                m_lineStyleTargetCrosshair.m_color, m_lineStyleTargetCrosshair.m_dPatternPhase);
+            this.m_ddTargetProjection = view.m_Chart.m_rd.MakeLineDrawData3D(posLines, true,
+                (float)m_lineStyleTargetCrosshair.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, m_lineStyleTargetCrosshair.m_enumPattern.ToRenderingType(),
+                m_lineStyleTargetCrosshair.m_iPatternScale, m_lineStyleTargetCrosshair.m_enumAntiAliasing.ToRenderingType(),
+                m_lineStyleTargetCrosshair.m_color, m_lineStyleTargetCrosshair.m_dashStyle);
         }
 
 
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
                 float prevZ = (float)zAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
-                Vector2 screenCoords = view.Project_ModelSpace_To_ScreenSpace(new Vector3(prevX, prevY, prevZ), false);
+                Vector2 screenCoords = view.Convert3DWorldCoordToScreenCoordVector(new Vector3(prevX, prevY, prevZ), false);
 
                 return new PointFloat(screenCoords.X, screenCoords.Y);
             }
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                     float y1 = (float)yAxis.ValueToCoordinate(this.m_locationAxisValues.Y, view.m_dimensions.m_dHeight);
                     float z1 = (float)zAxis.ValueToCoordinate(this.m_locationAxisValues.Z, view.m_dimensions.m_dDepth);
 
-                    Vector2 screenCoords = view.Project_ModelSpace_To_ScreenSpace(new Vector3(x1, y1, z1), false);
+                    Vector2 screenCoords = view.Convert3DWorldCoordToScreenCoordVector(new Vector3(x1, y1, z1), false);
 
                     m_pnLocationScreenCoords.m_dX = screenCoords.X;
                     m_pnLocationScreenCoords.m_dY = screenCoords.Y;
@@ -474,14 +474,14 @@ namespace ElvaRo.WPF.Charting.Annotations
         }
 
 
-        internal override void FreeDrawData(Annotation3DPropertyBasic typeInvalidData = Annotation3DPropertyBasic.Invalid)
+        internal override void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
         {
             if (m_ddTargetProjection != null)
             {
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
             }
 
-            base.FreeDrawData(typeInvalidData);
+            base.FreeDrawData(reason);
         }
 
         /// <summary>

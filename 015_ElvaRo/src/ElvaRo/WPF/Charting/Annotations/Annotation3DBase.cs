@@ -53,9 +53,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         void Initialize()
         {
-            // Initialize runs from both constructors; m_dirtyFlags is null on a fresh object, so
+            // Initialize runs from both constructors; m_aIsDrawDataDirty is null on a fresh object, so
             // the flag is only set when the base has already allocated it.
-            if (m_dirtyFlags != null) m_dirtyFlags[0] = true;
+            if (m_aIsDrawDataDirty != null) m_aIsDrawDataDirty[0] = true;
             // Target and crosshair style always start non-null and owned by this annotation, so
             // later code reads m_pnTargetAxisValues without null checks.
             ResetTargetAxisValues(); ResetTargetCrosshairLineStyle();
@@ -132,8 +132,6 @@ namespace ElvaRo.WPF.Charting.Annotations
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData m_ddTargetProjection;
 
-        [NonSerialized]
-        internal DrawDataPolygonScreenCoordEx m_drawDataEx;
 
         [NonSerialized]
         private ResizedByUserEventHandler evResizedByUser;
@@ -388,7 +386,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // The -1 arguments mean no explicit X/Y value is supplied; the crosshair is built
             // afterwards because it needs the target in axis values.
-            UpdateRenderData(-1, -1, 0);
+            RebuildDrawData(-1, -1, 0);
 
             // A crosshair is drawn only for axis-value targets; screen-coordinate targets have no
             // 3D point to extend lines through.
@@ -611,7 +609,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 arg.Annotation = this;
                 arg.CancelRendering = cancel;
                 arg.NewSize = new ElvaRo.WPF.Charting.SizeFloat(fNewWidth, fNewHeight);
-                arg.OldSize = SizeTools.FromSizeFloat( sizeSelectedObject);
+                arg.OldSize = sizeSelectedObject.ToChartType();
                 arg.RadiusValueMax = dRadiusSelectedObjectMax;
                 arg.RadiusValueMin = dRadiusSelectedObjectMin;
 
@@ -662,9 +660,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // The divisor is fixed at 1, so mouse deltas are used directly as pixel offsets from
             // the location at mouse-down.
-            float xdiff = (float)((x - m_pnOldScreenCoordOnMouseDown.X) / dAxisRange);
+            float xdiff = (float)((x - m_pnMouseDownCoord.X) / dAxisRange);
 
-            float ydiff = (float)((y - m_pnOldScreenCoordOnMouseDown.Y) / dAxisRange);
+            float ydiff = (float)((y - m_pnMouseDownCoord.Y) / dAxisRange);
 
             m_pnLocationScreenCoords.m_dX = pnRenderLocationCoordOnMouseDown.X + xdiff;
             m_pnLocationScreenCoords.m_dY = pnRenderLocationCoordOnMouseDown.Y + ydiff;
@@ -698,10 +696,10 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // The dirty flag array is allocated lazily; on first allocation all flags start
                 // false.
-                if (null != m_dirtyFlags)
-                    m_dirtyFlags[0] = true;
+                if (null != m_aIsDrawDataDirty)
+                    m_aIsDrawDataDirty[0] = true;
                 else
-                    m_dirtyFlags = new bool[2];
+                    m_aIsDrawDataDirty = new bool[2];
             }
 
             return bDirty;

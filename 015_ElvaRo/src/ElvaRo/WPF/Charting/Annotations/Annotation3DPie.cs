@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // screen origin.
                 if(null == m_Parent) return new PointFloat(0,0);
 
-                SharpDX.Vector2 vTargetScreenCoord = (m_Parent as ElvaRo.WPF.Charting.Views.View3D.View3DBase).ConvertWorldToScreen(
+                SharpDX.Vector2 vTargetScreenCoord = (m_Parent as ElvaRo.WPF.Charting.Views.View3D.View3DBase).Convert3DWorldCoordToScreenCoordVector(
                     new SharpDX.Vector3((float)m_pnTargetAxisValues.X, (float)m_pnTargetAxisValues.Y, (float)m_pnTargetAxisValues.Z), false);
 
                 return new PointFloat(vTargetScreenCoord.X, vTargetScreenCoord.Y);
@@ -127,14 +127,14 @@ namespace ElvaRo.WPF.Charting.Annotations
             PointFloat[] pnfPolygon = new PointFloat[nCount];
             for (int i = 0; i < nCount; i++)
             {
-                SharpDX.Vector2 vPn = owner.ConvertWorldToScreen(arrVectors[i], false);
+                SharpDX.Vector2 vPn = owner.Convert3DWorldCoordToScreenCoordVector(arrVectors[i], false);
                 pnfPolygon[i] = new PointFloat(vPn.X, vPn.Y);
             }
 
-            m_drawDataEx = owner.m_renderer.m_rd.CreateLineDrawData(pnfPolygon, true,
-                (float)m_lineStyleTargetCrosshair.m_dWidth, m_lineStyleTargetCrosshair.m_enumPattern,
-                m_lineStyleTargetCrosshair.m_iPatternScale, m_lineStyleTargetCrosshair.m_enumAntiAliasing,
-                m_lineStyleTargetCrosshair.m_color.ToUInt(), m_lineStyleTargetCrosshair.m_iLineColorUI,
+            m_ddTargetProjection = owner.m_Chart.m_rd.MakeLineDrawData(pnfPolygon, true,
+                (float)m_lineStyleTargetCrosshair.m_dWidth, m_lineStyleTargetCrosshair.m_enumPattern.ToRenderingType(),
+                m_lineStyleTargetCrosshair.m_iPatternScale, m_lineStyleTargetCrosshair.m_enumAntiAliasing.ToRenderingType(),
+                m_lineStyleTargetCrosshair.m_color.ToArgb(), m_lineStyleTargetCrosshair.m_dashStyle,
                 false, false, true);
         }
 
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
                 // Manipulate annotation in XYZ axis                
                 viewPie3D.m_renderer.m_viewToUseForMouse = viewPie3D.m_renderer.m_viewPie3D;
-                Ray vRay = viewPie3D.GetPickRay(new SharpDX.Vector2(x, y));
+                Ray vRay = viewPie3D.CreatePickRay(new SharpDX.Vector2(x, y));
 
                 m_vVector = new SharpDX.Vector3(vRay.Direction.X, vRay.Direction.Y, vRay.Direction.Z);
                 m_vVector.Normalize();
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // The target moves along the ray under the current mouse position, toward or away from
             // the viewer depending on the sign of m_dWheelChange.
-            Ray vRay = viewPie3D.GetPickRay(new SharpDX.Vector2(m_iMouseX, m_iMouseY));
+            Ray vRay = viewPie3D.CreatePickRay(new SharpDX.Vector2(m_iMouseX, m_iMouseY));
             m_vVector.X = vRay.Direction.X;
             m_vVector.Y = vRay.Direction.Y;
             m_vVector.Z = vRay.Direction.Z;
@@ -259,14 +259,14 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         #region Internal properties
 
-        internal override void FreeDrawData(ObjectDrawData existingdrawData = ObjectDrawData.All)
+        internal override void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.None)
         {
             // The crosshair line data is owned here and released before the base frees its own
             // draw data.
-            if (m_drawDataEx != null)
-                DrawDataPolygonScreenCoordEx.DisposeDrawData(ref m_drawDataEx);
+            if (m_ddTargetProjection != null)
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            base.FreeDrawData(existingdrawData);
+            base.FreeDrawData(reason);
         }
 
         #endregion
@@ -295,8 +295,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             if (bDirty)
             {
-                if (null != m_dirtyFlags) m_dirtyFlags[0] = true;
-                else m_dirtyFlags = new bool[2];
+                if (null != m_aIsDrawDataDirty) m_aIsDrawDataDirty[0] = true;
+                else m_aIsDrawDataDirty = new bool[2];
             }
 
             return bDirty;

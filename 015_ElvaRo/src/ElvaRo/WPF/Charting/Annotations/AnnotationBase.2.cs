@@ -25,6 +25,8 @@ namespace ElvaRo.WPF.Charting.Annotations
     // The engine-side point and size types, as the 016 pieces were written against them.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
 	/// <summary>
 	/// Annotation base class.

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         internal bool IsFilledStyle()
         {
             // The plain Arrow style is never filled, whatever its fill settings are.
-            return m_style != AnnotationStyle.Arrow && m_fill.m_enumStyle != PaintStyle.NoFill;
+            return m_style != AnnotationStyle.Arrow && m_fill.m_enumStyle != RectFillStyle.None;
         }
 
         /// <summary>

@@ -11,6 +11,8 @@ namespace ElvaRo.WPF.Charting.Annotations
     // The engine-side point and size types, as the 016 pieces were written against them.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     using Matrix = SharpDX.Matrix;
     /// <summary>
     /// Annotation base class.
@@ -862,7 +864,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // For axis-positioned boxes, the location is converted to render coordinates here
             // using this page's X range. The axis value is also saved.
-            if (m_locationCoordSystem == CoordinateSystem.AxisCoordinate && m_axisX != null && m_axisY != null)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisX != null && m_axisY != null)
             {
                 pnLocationCoord.X = m_axisX.ValueToCoordPx(m_pnLocationAsAxisValueForGDI.X, xAxisMin, xAxisMax);
                 pnLocationCoord.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
@@ -874,7 +876,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // reapplied afterwards. The saved axis value is written back too.
             CalculateCoordinatesAndSizes(xAxisMin, xAxisMax, sweepPageIndex, out pnRenderTarget, out pnRenderBox, out renderSizeTarget, out renderSizeBox, true);
 
-            if (m_locationCoordSystem == CoordinateSystem.AxisCoordinate && m_axisX != null && m_axisY != null)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisX != null && m_axisY != null)
             {
                 pnRenderBox = pnLocationCoord;
                 m_pnLocationAsAxisValueForGDI.X = pnLocationValue.X;

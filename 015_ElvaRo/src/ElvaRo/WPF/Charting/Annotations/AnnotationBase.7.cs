@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			if (m_Chart == null)
 				return false;
 
-			Double2 dpt = m_Chart.m_d2UserInteractiveDeviceEventCoord;
+			Double2 dpt = m_Chart.rjped;
 			float fMouseX = (float) dpt.X;
 			float fMouseY = (float) dpt.Y;
 
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// Get info about keys is pressed for resize check and when scanning over region
 			bool bShiftPressed = (m_Chart.GetModifierKeys() & InternalEnums.ModKeys.Shift) != 0;
 			bool bPrMPressed = eventArgs.IsButtonPressed(UserInteractiveDeviceButton.Primary);
-			bool bAnyPrMPressed = eventArgs.IsAnyButtonPressed();
+			bool bAnyPrMPressed = eventArgs.AnyButtonPressed();
 
 			// If currently in other UID original_eventArgs phase, then by-pass UID interactivity of this UserInteractiveObject
 			if (m_interactionState == InteractionState.OtherUserInteractiveDeviceButtonOpen ||
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 						{
 							if (m_locationCoordSystem == CoordinateSystem.AxisValues)
 								MoveValueLocationByUser(fMouseX, fMouseY, pnLocCoordOnMouseDown.ToPointFloat());
-							else if (m_locationCoordSystem == CoordinateSystem.Screen)
+							else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 							{
 								m_pnLocationScreenCoords.m_dX = m_pnScreenLocationOnMouseDown.X + (fMouseX - m_pnMouseDownCoord.X);
 								m_pnLocationScreenCoords.m_dY = m_pnScreenLocationOnMouseDown.Y + (fMouseY - m_pnMouseDownCoord.Y);
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
 								RaiseLocationAxisValuesChangedByUserEvent(ref bCanceled);
 							}
-							else if (m_locationCoordSystem == CoordinateSystem.Screen)
+							else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 							{
 								// The total movement since the press is added to the location
 								// captured at mouse-down, so a missed event only delays the move

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 this.SetChartCursor(MouseCursors.SizeAll);
             }
-            else if (m_bSelected && m_interactionState != InteractionState.None)
+            else if (m_bSelected && m_interactionState != InteractionState.Idle)
             {
                 this.SetChartCursor(MouseCursors.Hand);
             }
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// Represents the method handling the AnchorAdjusted event.
         /// </summary>
         /// <param name="sender"></param>
-        public delegate void AnchorAdjustedByUserEventHandler(AnnotationBase sender);
+        public delegate void AnchorAdjustedByUserEventHandler(object sender, AnchorAdjustedByUserEventArgs e);
 
         #endregion
         #region LocationRelativeOffsetChangedByUser
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// Represents the method handling the LocationRelativeOffsetChanged event.
         /// </summary>
         /// <param name="sender"></param>
-        public delegate void LocationRelativeOffsetChangedByUserEventHandler(AnnotationBase sender);
+        public delegate void LocationRelativeOffsetChangedByUserEventHandler(object sender, LocationRelativeOffsetChangedByUserEventArgs e);
         #endregion
 
         #region LocationScreenCoordinatesChangedByUser
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// Represents the method handling the LocationScreenCoordinatesChanged event.
         /// </summary>
         /// <param name="sender"></param>
-        public delegate void LocationScreenCoordinatesChangedByUserEventHandler(AnnotationBase sender);
+        public delegate void LocationScreenCoordinatesChangedByUserEventHandler(object sender, LocationScreenCoordinatesChangedByUserEventArgs e);
         #endregion
 
         #region RotatedByUser
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// Represents the method handling the Rotated event.
         /// </summary>
         /// <param name="sender"></param>
-        public delegate void RotatedByUserEventHandler(AnnotationBase sender);
+        public delegate void RotatedByUserEventHandler(object sender, RotatedByUserEventArgs e);
         #endregion
 
         #endregion
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                         m_iMouseOverResizeNibIndex = i;
                         // The index seen at mouse-down is kept apart from the hover index, so the
                         // nib being dragged stays known as the pointer moves.
-                        if (UserInteractiveDeviceEventType.MouseDown == m_userInteractiveDeviceEventType)
+                        if (UserInteractiveDeviceEventType.ButtonDown == m_userInteractiveDeviceEventType)
                             m_iMouseOverResizeNibIndexMouseDown = i;
                         m_eMouseOverState = MouseOverState.ResizeNib;
                         return;

@@ -6,6 +6,7 @@ namespace ElvaRo.WPF.Charting.Annotations
     // The engine-side point and size types, as the 016 pieces were written against them.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using GradientFill = ElvaRo.WPF.Charting.GradientFill;
     using ViewBase = ElvaRo.WPF.Charting.Views.ViewBase;
     using System;
     using System.Collections.Generic;
@@ -455,7 +456,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             m_lineStyleBorder = new LineStyle(this);
 
-            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleBorder.m_color, DefaultColors.AnnotationBorder.ToColorRD(), ref m_lineStyleBorder.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleBorder.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationBorder), ref m_lineStyleBorder.m_colorUI);
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
             m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleBorder.m_colorUI);
@@ -504,7 +505,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             m_lineStyleArrow = new LineStyle(this);
 
-            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleArrow.m_color, DefaultColors.AnnotationArrow.ToColorRD(), ref m_lineStyleArrow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleArrow.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationArrow), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3.0;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
             m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleArrow.m_colorUI);

@@ -1852,7 +1852,7 @@ namespace ElvaRo.WPF.Charting.Axes
             this.m_dMouseDownMin = min;
             this.m_dMouseDownMax = max;
 
-            Ray ray = this.m_Chart.rbiwc.rbmyd(new Vector2(x, y));
+            Ray ray = this.m_Chart.rbiwc.CreatePickRay(new Vector2(x, y));
             this.GetMouseDragValues(ref ray, this.m_Chart.rbiwc, out mouseDownValue, out mouseValue);
 
             // Restore old values.

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Axes
             // Default nib size is 4 x 4.
             m_size = new SizeDoubleXY(this, 4.0, 4.0);
             // Coercion returns the same object because neither side is negative. OnSizeChanged
-            // then sees it already equal to m_size and only removes its layout dependencies.
+            // then sees it already equal to m_size and only sets this nib as its parent again.
             SetCurrentValue(SizeProperty, m_size);
         }
         #endregion
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Axes
             // Size can be null after disposal. A true from either the base or the size is
             // reported.
             if (m_size != null)
-                result |= m_size.RemoveLayoutDependancies(this);
+                result |= m_size.SetNewParent(this);
             return result;
         }
 
@@ -212,9 +212,9 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else if (thisObject.m_size != null)
             {
-                // The same size assigned again causes no notification, only removal of its layout
-                // dependencies.
-                thisObject.m_size.RemoveLayoutDependancies(thisObject);
+                // The same size assigned again causes no notification, only sets this nib as its
+                // parent again.
+                thisObject.m_size.SetNewParent(thisObject);
             }
         }
 
@@ -282,11 +282,11 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <summary>
         /// Dependency property identifier of Size.
         /// </summary>
-        public static readonly DependencyProperty SizeProperty = ChartNode.Register<SizeDoubleXY, AxisDragNib>(
+        public static readonly DependencyProperty SizeProperty = ChartNode.RegisterDependencyProperty<SizeDoubleXY, AxisDragNib>(
             "Size",
             null,
             new PropertyChangedCallback(OnSizeChanged),
-            new CoerceValueCallback(CoerceSize),
+            new ChartNode.CoerceChartNodeCallback(CoerceSize),
             null);
 
         /// <summary>

@@ -144,8 +144,8 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (m_size.m_dWidth < 0.0)
                     m_size.m_dWidth = 0.0;
 
-                // A non-null size assigned here ends up with its layout dependencies removed.
-                m_size.RemoveLayoutDependancies(this);
+                // A non-null size assigned here gets this nib as its parent.
+                m_size.SetNewParent(this);
             }
             else
                 Construct_AxisDragNib3D_Properties();
@@ -210,9 +210,9 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else if (thisObject.m_size != null)
             {
-                // The same size assigned again causes no notification, only removal of its layout
-                // dependencies.
-                thisObject.m_size.RemoveLayoutDependancies(thisObject);
+                // The same size assigned again causes no notification, only sets this nib as its
+                // parent again.
+                thisObject.m_size.SetNewParent(thisObject);
             }
         }
 
@@ -284,11 +284,11 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Dependency property identifier of Size.
         /// </summary>
         public static readonly DependencyProperty SizeProperty =
-            ChartNode.Register<SizeDoubleXY, AxisDragNib3D>(
+            ChartNode.RegisterDependencyProperty<SizeDoubleXY, AxisDragNib3D>(
             "Size",
             null,
             new PropertyChangedCallback(OnSizeChanged),
-            new CoerceValueCallback(CoerceSize),
+            new ChartNode.CoerceChartNodeCallback(CoerceSize),
             null);
 
         /// <summary>

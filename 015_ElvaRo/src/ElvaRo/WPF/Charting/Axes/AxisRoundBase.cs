@@ -992,6 +992,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal bool m_bReversed;
 
+        /// <summary>Set when the chart creates the axis itself (as on AxisXYBase; 016 AxisRoundBase).</summary>
+        internal bool m_bCreatedInternally;
+
         internal AxisDragNib m_scaleNib;
 
         internal bool m_bAngularAxisCircleVisible = true;

@@ -9,7 +9,6 @@ using System.Drawing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Extensions;
-using DWM = ElvaRo.RenderingDefinitions.DisposableWrapperManager;
 using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
 
 namespace ElvaRo.WPF.Charting.Axes
@@ -212,9 +211,9 @@ namespace ElvaRo.WPF.Charting.Axes
 			CircleRadiusesReal = null;
 			CircleCenterPointsImg = null;
 			CircleCenterPointsReal = null;
-			if (GridType == GridTypeSmith.Normal)
+			if (GridType == GridTypeSmith.Distance)
 			{
-				// In Normal mode Real and Img share one tree update, so a change on either side
+				// In Distance mode Real and Img share one tree update, so a change on either side
 				// rebuilds both.
 				if (m_bUpdateMeshedGrid || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
@@ -549,7 +548,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			PointFloatRD tmpArcCenter;
 			double fRadiusVal;
 			PointFloatRD ptRealCenter;
-			PointFloat ptRealCenter2;
+			ElvaRo.WPF.Charting.PointFloat ptRealCenter2;
 			double fAngleStart = 0.0;
 			double fAngleEnd = 360;
 			GridOptionsSmith gridOptions;
@@ -616,7 +615,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			RectangleRD measures = default(RectangleRD);
 			if (bDrawLabel)
 			{
-				ptRealCenter = ptRealCenter2.ToPointFloatRD() + m_centerPoint;
+				ptRealCenter = ptRealCenter2.ToRenderingType() + m_centerPoint;
 				double fLblBaselineAngle = 0;
 				var color = lineStyle.m_color.ToArgb();
 				labelCenter = ptRealCenter;

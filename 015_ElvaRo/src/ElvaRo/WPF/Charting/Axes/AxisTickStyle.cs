@@ -34,10 +34,10 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// DependencyProperty for the LineLength property.
 		/// </summary>
 		public static readonly DependencyProperty LineLengthProperty =
-			ChartNode.amynf<Int32, AxisTickStyle>("LineLength",
+			ChartNode.RegisterDependencyProperty<Int32, AxisTickStyle>("LineLength",
 			5,
 			new PropertyChangedCallback(OnLineLengthChanged),
-			new ChartNode.eiuij(CoerceLineLength),
+			new ChartNode.CoerceChartNodeCallback(CoerceLineLength),
 			new ValidateValueCallback(ValidateLineLength));
 
 		/// <summary>
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// those calls raise then finds an equal field and returns without calling amxoy.
 			m_iLineLength = 5;
 			m_enumAlignment = Alignment.Near;
-			SetColor(tasnc.amwjl(ElvaRo.RenderingDefinitions.ColorRD.White));
+			SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.White));
 			SetCurrentValue(LineLengthProperty, m_iLineLength);
 			SetCurrentValue(AlignmentProperty, m_enumAlignment);
 			SetCurrentValue(ColorProperty, m_colorUI);
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_color = tasnc.amwga(m_colorUI);
+			m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
 		}
 		#endregion
 

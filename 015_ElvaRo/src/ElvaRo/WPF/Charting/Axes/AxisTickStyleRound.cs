@@ -23,10 +23,10 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// DependencyProperty for the TickMarkWidth property.
 		/// </summary>
 		public static readonly DependencyProperty TickMarkWidthProperty =
-			ChartNode.amynf<Int32, AxisTickStyleRound>("TickMarkWidth",
+			ChartNode.RegisterDependencyProperty<Int32, AxisTickStyleRound>("TickMarkWidth",
 			2,
 			new PropertyChangedCallback(OnTickMarkWidthChanged),
-			new ChartNode.eiuij(CoerceTickMarkWidth),
+			new ChartNode.CoerceChartNodeCallback(CoerceTickMarkWidth),
 			null);
 
 		/// <summary>

@@ -100,6 +100,12 @@ namespace ElvaRo.WPF.Charting.Axes
         internal double m_dPanStartMax;
 
         /// <summary>
+        /// Last pixel shift that gave finite values on a logarithmic pan.
+        /// </summary>
+        [System.NonSerialized]
+        internal int m_iLastValidDiff;
+
+        /// <summary>
         /// Range that a zoom revert returns to.
         /// </summary>
         internal double m_dRangeRevertMinimum;

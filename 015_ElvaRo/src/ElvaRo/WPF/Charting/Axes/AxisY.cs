@@ -1008,7 +1008,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     // then left unmarked, so the lookup is repeated until the index becomes valid.
                     if (index < 0 || segCount <= index)
                         index = segCount - 1;
-                    segmentTop = m_fCachedTop = m_viewXY.m_axisLayout.m_listYAxisSegments[index].m_iTop;
+                    segmentTop = m_fCachedTop = m_viewXY.m_axisLayout.m_listYAxisSegments[index].m_iYTop;
                     segmentHeight = m_fCachedHeight = m_viewXY.m_axisLayout.m_listYAxisSegments[index].m_iPixelHeight;
                     m_bCachedTopAndHeight = index == m_iSegmentIndex;
                     return true;
@@ -2097,7 +2097,7 @@ namespace ElvaRo.WPF.Charting.Axes
         private void UpdateValueLabelMaxSize(ref float valueLabelMaxSize, float graphSegmentHeight, LightningChart.MeasureTextHandler measureString)
         {
             // The labels font must have an owner before it is measured.
-            if (null == m_labelsFontRef.m_owner)
+            if (null == m_labelsFontRef.m_Parent)
                 m_labelsFontRef.SetNewParent(this);
             SharedFont FntLabelsMajor = m_labelsFont;
             string strTickTextFormat = this.m_strLabelsNumberFormat;

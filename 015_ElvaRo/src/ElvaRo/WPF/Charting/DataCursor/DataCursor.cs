@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 
 			var pointStyle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
-			engine.MakeShapeListDrawData(ref m_trackingPointDrawData, (new PointFloat[] { point.ToChartType() }).ToRenderingType(), pointStyle, false, false, null, PointColoringTarget.Off);
+			engine.MakeShapeListDrawData(ref m_trackingPointDrawData, new PointFloat[] { point }, pointStyle, false, false, null, PointColoringTarget.Off.ToRenderingType());
 		}
 
 
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				backgroundUnadjustedPosition.X -= backgroundUnadjustedPosition.Width / 2;
 				backgroundUnadjustedPosition.Y += backgroundUnadjustedPosition.Height / 2;
 				backgroundUnadjustedPosition.Location += resultPos;
-				if (engine is tawag) m_Chart.RenderBorderedFill(backgroundUnadjustedPosition, loc0, m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2);
+				if (engine is tawag) m_Chart.RenderBorderedFill(backgroundUnadjustedPosition, loc0.ToChartType(), m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2);
 				else m_Chart.FillShape(backgroundUnadjustedPosition, loc0.ToChartType(), m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
 
                 // Text starts at the anchored corner plus padding. For example, anchor (0,1) with
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 								textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.Values[valueIndex], pos, m_results.m_dataRowRenderFont, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref size);
 								engine.DrawRotatedString(textData);
 							}
-							start.Y += record.rbpnd;
+							start.Y += record.Height;
 							start.X = localOffset;
 						}
 

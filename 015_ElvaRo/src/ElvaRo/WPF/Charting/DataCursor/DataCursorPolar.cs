@@ -277,11 +277,11 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // px beyond the axis edge (half the axis size from its center) plus half the label
             // width, and converted back to a polar value. The label then sits at that radius along
             // the hit angle.
-            PointPolar labelValue = axis.CoordToValue(new PointFloat((float)(axis.m_centerPoint.X + halfSize + 40.0 + m_angleLabelSize.Width / 2f), axis.m_centerPoint.Y), false);
+            PointPolar labelValue = axis.CoordToValue(new PointFloat((float)(axis.m_centerPoint.X + halfSize + 40.0 + m_angleLabelSize.Width / 2f), axis.m_centerPoint.Y).ToChartType(), false);
             // The rim is the outer amplitude limit, which is the minimum when the amplitude axis
             // is reversed. If the angle cannot be mapped, the method returns, and labels and
             // shapes from the previous pass are kept.
-            PointFloat rimPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(axis.ValueToCoordDouble(angle, axis.m_bAmplitudeReversed ? axis.m_dMinAmplitude : axis.m_dMaxAmplitude, false));
+            PointFloat rimPoint = axis.ValueToCoordDouble(angle, axis.m_bAmplitudeReversed ? axis.m_dMinAmplitude : axis.m_dMaxAmplitude, false).ToRenderingType();
             if (rimPoint.IsNaN)
             {
                 return;
@@ -290,9 +290,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
             PointPolar anglePosition = new PointPolar(angle, labelValue.Amplitude, null);
             PointPolar rimPosition = new PointPolar(angle, axis.m_bAmplitudeReversed ? axis.m_dMinAmplitude : axis.m_dMaxAmplitude, null);
 
-            m_angleLabelPosition = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(axis.ValueToCoord(anglePosition, false));
+            m_angleLabelPosition = axis.ValueToCoord(anglePosition, false).ToRenderingType();
 
-            PointFloat rimLabelPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(axis.ValueToCoord(rimPosition, false));
+            PointFloat rimLabelPoint = axis.ValueToCoord(rimPosition, false).ToRenderingType();
 
             // This gives the label rotation in degrees, including the rendered start angle of the
             // axis. For example, angle 30 with a rendered angle of 0 gives 30, or 330 when the
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             m_amplitudeLabelRotation = (axis.AmplitudeAxisRenderedAngle - 90.0) % 360.0;
             PointPolar amplitudePosition = new PointPolar(axis.AmplitudeAxisAngle, amplitude, null);
-            m_amplitudeLabelPosition = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(axis.ValueToCoord(amplitudePosition, false));
+            m_amplitudeLabelPosition = axis.ValueToCoord(amplitudePosition, false).ToRenderingType();
 
             string amplitudeText = amplitude.ToString(tawgm.rbqwg(56041));
             RectangleRD amplitudeTextBounds = m_Chart.rbjbe.Invoke(amplitudeText, CreateLabelFont());
@@ -387,7 +387,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
             {
                 // The distance returned here is discarded and recomputed below from itemPosition,
                 // so every item is ranked by the same screen-space measure.
-                PointDouble3D closestDataPoint = item.rbrkj(mousePosition.ToChartType(), this, out PointFloat itemPosition, out float distance);
+                PointDouble3D closestDataPoint = item.rbrkj(mousePosition.ToChartType(), this, out ElvaRo.WPF.Charting.PointFloat itemPositionOut, out float distance);
+                PointFloat itemPosition = itemPositionOut.ToRenderingType();
                 if (itemPosition.IsNaN)
                 {
                     continue;

@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 (m_dataCursorItems.ClosestItem as SeriesBaseSmith).ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.Y, out Color);
                 BackGroundColor = Color;
             }
-            else if ((m_dataCursorItems.ClosestItem as SeriesBaseSmith).ColorStyle == PolarColorStyle.Single)
+            else if ((m_dataCursorItems.ClosestItem as SeriesBaseSmith).ColorStyle == PolarColorStyle.LineStyle)
             {
                 BackGroundColor = GetColorIndicatorColor(seriesTest);
             }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // Only series with cursor tracking enabled take part in the nearest-point search.
             IList<IDataCursor<PointDouble3D>> list = new List<IDataCursor<PointDouble3D>>();
 
-            Views.ViewSmith.PointLineSeriesSmithCollection collection = m_Chart.ViewSmith.PointLineSeries;
+            PointLineSeriesSmithList collection = m_Chart.ViewSmith.PointLineSeries;
             // The table is cleared on every update so it only ever lists the series at the current
             // nearest point.
             m_results.ClearResults();
@@ -395,7 +395,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
             foreach (IDataCursor<PointDouble3D> iseries in list)
             {
                 #region testing the closest data point
-                PointDouble3D CurrentDataPoint = iseries.GetNearestDataPoint(location.ToChartType(), this, out PointFloat CurrentPoint, out float Distance);//Keeps the values for the closest items to the mouse
+                PointDouble3D CurrentDataPoint = iseries.rbrkj(location.ToChartType(), this, out ElvaRo.WPF.Charting.PointFloat CurrentPointOut, out float Distance);//Keeps the values for the closest items to the mouse
+                PointFloat CurrentPoint = CurrentPointOut.ToRenderingType();
                 if (!CurrentPoint.IsNaN)
                 {
                     float colorIndex = float.NaN;
@@ -697,7 +698,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         internal static void ShowSmithAxisIndicatorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var box = (DataCursorSmith)d;
-            if (ChartNode.UpdateValue(ref box.m_bShowSmithAxisIndicator, (bool)e.NewValue))
+            if (ChartNode.SetTargetValueIfDifferentFrom(ref box.m_bShowSmithAxisIndicator, (bool)e.NewValue))
                 box.SetProperty(0);
         }
         [Description("Configuration. This is a dependency property.")]

@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             set { SetValue(TrackingPointStyleProperty, value); }
         }
 
-        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterProperty<PointShapeStyle, DataCursorXY>(
+        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterDependencyProperty<PointShapeStyle, DataCursorXY>(
             nameof(TrackingPointStyle),
             null,
             PropertyChanged,
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             set { SetValue(LineStyleProperty, value); }
         }
 
-        public static readonly DependencyProperty LineStyleProperty = ChartNode.RegisterProperty<LineStyle, DataCursorXY>(
+        public static readonly DependencyProperty LineStyleProperty = ChartNode.RegisterDependencyProperty<LineStyle, DataCursorXY>(
             nameof(LineStyle),
             null,
             OnLineStyleChanged);

@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             m_groups = new List<ResultTable.ResultGroup>();
             m_titleRenderFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_titleFont);
             m_dataRowRenderFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_dataRowFont);
-            m_textColor = (ColorRD)ExtensionsClass.ToCurrentPlat(m_textColorUI);
+            m_textColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_textColorUI);
 
             UpdateDefaults();
         }

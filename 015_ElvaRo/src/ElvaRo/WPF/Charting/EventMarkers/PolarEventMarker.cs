@@ -126,10 +126,12 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     case MarkerSnapToType.All:
                         // Snapping to All runs twice. The first search finds the closest series;
                         // the second runs again on that series' axis view.
-                        m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), ref position);
+                        var snapPosition = position.ToRenderingType();
+                        m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y).ToRenderingType(), ref snapPosition);
                         m_iAssignPolarAxisIndex = m_axisPolar.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
                         m_axisPolar = m_axisPolar.m_ViewBase.seriesFound.m_axis;
-                        m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), ref position);
+                        m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y).ToRenderingType(), ref snapPosition);
+                        position = snapPosition.ToChartType();
                         break;
                     default:
                         SeriesBaseRound series = SnapSeries;
@@ -140,7 +142,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                             m_iAssignPolarAxisIndex = series.m_iAssignPolarAxisIndex;
                             m_axisPolar = series.m_axis;
                             double minDist;
-                            position = m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), series, out minDist);
+                            position = m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y).ToRenderingType(), series, out minDist).ToChartType();
                         }
                         break;
                 }

@@ -36,16 +36,16 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             get
             {
                 // While the stored point is in its default state, reading computes it from the
-                // marker's coordinates through rbkqh. It writes the result back to the marker's
+                // marker's pixel position through its axis. It writes the result back to the marker's
                 // real and imaginary values and replaces the stored point. Without a marker or
-                // rbkqh, the point becomes (0, 0).
+                // axis, the point becomes (0, 0).
                 if (base.NewPosition.m_bDefaultState)
                 {
                     double real = 0.0;
                     double imaginary = 0.0;
-                    if (Marker != null && Marker.rbkqh != null)
+                    if (Marker != null && Marker.m_axis != null)
                     {
-                        Marker.rbkqh.CoordToValue(Marker.rbpir.X, Marker.rbpir.Y, out real, out imaginary);
+                        Marker.m_axis.CoordToValue(Marker.m_posPixel.X, Marker.m_posPixel.Y, out real, out imaginary);
                         Marker.m_dReal = real;
                         Marker.m_dImg = imaginary;
                     }

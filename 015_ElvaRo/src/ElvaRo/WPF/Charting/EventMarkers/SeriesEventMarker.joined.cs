@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                             bCancelDisplay = args.CancelRendering;
                         }
 
-                        if (bCancelDisplay == true) uiRefreshDraw |= (uint)DrawCommand.DontDraw;
+                        if (bCancelDisplay == true) uiRefreshDraw |= 32768u;
 
                         m_bCurrentStateChanged |= !bCancelDisplay;
 
@@ -608,20 +608,20 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     {
                         SampleDataSeries sampleDataSeries = (m_Parent as SampleDataSeries);
 
-                        // GetIndexAtX is followed by a comparison with the next sample. It moves
+                        // GetSampleIndex is followed by a comparison with the next sample. It moves
                         // to index + 1 when that sample's X is strictly closer. For example,
                         // pointer 2.6 with samples at 2 and 3 gives 3; a tie at 2.5 keeps the
                         // lower index.
-                        iSolveIndex = sampleDataSeries.GetIndexAtX(m_pointMouseMoveValuePosition.m_X);
+                        iSolveIndex = sampleDataSeries.GetSampleIndex(m_pointMouseMoveValuePosition.m_X);
 
                         // The neighbour check is skipped for the last sample, so index + 1 stays
                         // within m_iActualPointCount.
-                        if (iSolveIndex + 1 < sampleDataSeries.m_iActualPointCount)
+                        if (iSolveIndex + 1 < sampleDataSeries.m_iSampleCount)
                         {
                             double y1, y2;
 
-                            y1 = readerOwner.GetXAtIndex(iSolveIndex + 1);
-                            y2 = readerOwner.GetXAtIndex(iSolveIndex);
+                            y1 = readerOwner.getX(iSolveIndex + 1);
+                            y2 = readerOwner.getX(iSolveIndex);
                             
                             if (Math.Abs(m_pointMouseMoveValuePosition.m_X - y1) < Math.Abs((m_pointMouseMoveValuePosition.m_X - y2)))
                                 iSolveIndex++;
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     }
                     else
                     {
-                        iSolveIndex = SeriesBaseXY.GetNearestIndex(readerOwner, m_pointMouseMoveValuePosition.m_X, readerOwner.ActualPointCount());
+                        iSolveIndex = SeriesBaseXY.GetNearestIndex(readerOwner, m_pointMouseMoveValuePosition.m_X, readerOwner.getPointCount());
                     }
 
                     // A negative index means no point was found. The position then stays at the
@@ -637,10 +637,10 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     if (0 <= iSolveIndex)
                     {
                         if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
-                            m_dXValue = readerOwner.GetXAtIndex(iSolveIndex);
+                            m_dXValue = readerOwner.getX(iSolveIndex);
 
                         if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
-                            m_dYValue = readerOwner.GetYAtIndex(iSolveIndex);
+                            m_dYValue = readerOwner.getY(iSolveIndex);
                     }
                 }
             }
@@ -923,16 +923,16 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                         {
                             SampleDataSeries sampleDataSeries = (m_Parent as SampleDataSeries);
 
-                            iIndex = sampleDataSeries.GetIndexAtX(m_dXValue);
+                            iIndex = sampleDataSeries.GetSampleIndex(m_dXValue);
 
-                            // Picks the closer of the GetIndexAtX sample and the next one, as in
+                            // Picks the closer of the GetSampleIndex sample and the next one, as in
                             // the drag path. The upper bound check keeps index + 1 valid.
-                            if (iIndex + 1 < sampleDataSeries.m_iActualPointCount)
+                            if (iIndex + 1 < sampleDataSeries.m_iSampleCount)
                             {
                                 double y1, y2;
 
-                                y1 = reader.GetXAtIndex(iIndex + 1);
-                                y2 = reader.GetXAtIndex(iIndex);
+                                y1 = reader.getX(iIndex + 1);
+                                y2 = reader.getX(iIndex);
 
                                 if (Math.Abs(m_dXValue - y1) < Math.Abs((m_dXValue - y2)))
                                     iIndex++;
@@ -940,15 +940,15 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                         }
                         else
                         {
-                            iIndex = SeriesBaseXY.GetNearestIndex(reader, m_dXValue, reader.ActualPointCount());
+                            iIndex = SeriesBaseXY.GetNearestIndex(reader, m_dXValue, reader.getPointCount());
                         }
 
                         if (0 <= iIndex)
                         {
-                            nearestPointX = reader.GetXAtIndex(iIndex);
+                            nearestPointX = reader.getX(iIndex);
 
                             //find corresponding Y points
-                            resCoordAtXPos.CoordTop = resCoordAtXPos.CoordBottom = m_axisY.ValueToCoordNonDPI(reader.GetYAtIndex(iIndex));
+                            resCoordAtXPos.CoordTop = resCoordAtXPos.CoordBottom = m_axisY.ValueToCoordNonDPI(reader.getY(iIndex));
                         }
                         else
                         {
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
                                 if (ls is HighLowSeriesBase)
                                 {
-                                    (ls as HighLowSeriesBase).CalculateYCoordinate(
+                                    (ls as HighLowSeriesBase).rbnle(
                                         ref fX2,
                                         resCoordAtXPos,
                                         true,
@@ -1171,7 +1171,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                                 }
                                 else
                                 {
-                                    yLow = ls.CalculateYCoordinate(ref fX2, false, resCoordAtXPos,
+                                    yLow = ls.GetDownBelowMouseX(ref fX2, false, resCoordAtXPos,
                                         new DigitalLineSeriesCoordinateSolveResult(), m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries,
                                     xAxisMin, xAxisMax);
                                 }
@@ -1396,7 +1396,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 bCancelDisplay = args.CancelRendering;
             }
 
-            if (bCancelDisplay == true) uiRefreshDraw |= (uint)DrawCommand.DontDraw;
+            if (bCancelDisplay == true) uiRefreshDraw |= 32768u;
 
             // A handler that sets CancelRendering turns the invalidation into a DontDraw request.
             marker.SetProperty(uiRefreshDraw);
@@ -1440,7 +1440,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 bCancelDisplay = args.CancelRendering;
             }
 
-            if (bCancelDisplay == true) uiRefreshDraw |= (uint)DrawCommand.DontDraw;
+            if (bCancelDisplay == true) uiRefreshDraw |= 32768u;
 
             marker.SetProperty(uiRefreshDraw);
         }

@@ -1,6 +1,7 @@
 // Int32ObservableCollection: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/Int32ObservableCollection.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.Collections.Specialized;
 using System.Windows.Threading;
+using ElvaRo.WPF.Charting.SeriesXY;
 
 namespace ElvaRo.WPF.Charting.Maps
 {
@@ -18,17 +19,17 @@ namespace ElvaRo.WPF.Charting.Maps
 
             // The parent is held weakly, so a collected parent gets no redraw request and the
             // change still notifies listeners through the base call.
-            if (!m_wrParent.IsAlive)
+            if (!m_ownerWeakReference.IsAlive)
             {
                 return;
             }
 
-            StencilArea parent = m_wrParent.Target as StencilArea;
+            StencilArea parent = m_ownerWeakReference.Target as StencilArea;
             if (parent == null)
             {
                 return;
             }
-            parent.Redraw(1 << 14, null);
+            parent.SetProperty(16384u, null);
 
         }
     }

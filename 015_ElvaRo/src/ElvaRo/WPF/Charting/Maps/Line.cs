@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting.Maps
 					}
 
 					this.rborp[i] = new ElvaRo.RenderingDefinitions.PointFloat(x, y);
-					this.rborq[i] = global::ElvaRo.RenderingDefinitions.MathRoutines.rbime(this.rboro[i], false);
+					this.rborq[i] = MathRoutines.LeastSquareApproxLineAngle(this.rboro[i].ToChartType(), false);
 				}
 			}
 

@@ -6,6 +6,7 @@ using System.Windows.Media.Imaging;
 
 namespace ElvaRo.WPF.Charting.Maps
 {
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Background picture of a map chart: a longitude/latitude range, an opacity and a visibility
     /// flag. Every setter reports a change so the owning map redraws.
@@ -15,7 +16,7 @@ namespace ElvaRo.WPF.Charting.Maps
     public class MapBackground : ChartNode
     {
         [NonSerialized]
-        internal TAVWS m_imageV;
+        internal IBitmapData m_imageV;
         [NonSerialized]
         internal int m_iTextureW;
         [NonSerialized]
@@ -66,7 +67,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 // The native object is deleted only when disposing; in every case the handle is
                 // reset so it cannot be deleted twice.
                 if (this.iImageRenderObject >= 0)
-                    XIRWP.XIRWP_DeleteObject(this.chartId, ref this.iImageRenderObject);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.iImageRenderObject);
             }
             this.iImageRenderObject = -1;
             this.m_image = null;
@@ -176,12 +177,12 @@ namespace ElvaRo.WPF.Charting.Maps
                 // The render object is built from the old picture, so it is dropped before the new
                 // one is used.
                 if (this.iImageRenderObject >= 0)
-                    XIRWP.XIRWP_DeleteObject(this.chartId, ref this.iImageRenderObject);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.iImageRenderObject);
                 if (this.m_image != null)
                 {
                     // Texture size is read from the converted image. With a null picture the
                     // previous size and converted image are kept.
-                    this.m_imageV = ChartTools.GetImageFromBitmapFrame(m_image);
+                    this.m_imageV = ChartTools.Make32BitBitmapData(m_image);
                     SizeFloat dimen = this.m_imageV.GetSize();
                     this.m_iTextureW = (int)dimen.Width;
                     this.m_iTextureH = (int)dimen.Height;
@@ -210,7 +211,7 @@ namespace ElvaRo.WPF.Charting.Maps
                     // Drop the render object made with the old alpha so it is rebuilt with the new
                     // one.
                     if (this.iImageRenderObject >= 0)
-                        XIRWP.XIRWP_DeleteObject(this.chartId, ref this.iImageRenderObject);
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.iImageRenderObject);
 
                     OnPropertyChanged(this, this, 16384, "");
                 }

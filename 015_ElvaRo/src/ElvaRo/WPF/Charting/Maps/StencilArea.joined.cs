@@ -12,7 +12,7 @@ using ElvaRo.WPF.Charting.TypeConverters;
 
 namespace ElvaRo.WPF.Charting.Maps
 {
-    using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
+    using PointDouble2D = global::ElvaRo.WPF.Charting.PointDouble2D;
 	/// <summary>
 	/// Stencil area used to mask in/out areas when drawing data.
 	/// </summary>
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting.Maps
 						// Polygon points are axis values; they become screen coordinates using the
 						// current axis range, so they track zoom and pan only when draw data is
 						// rebuilt.
-						lcharts.m_viewXY.ValuesToCoords(0, m_listPolygonData[j].ToArray(), originY, height, ax.m_dMinimum, ax.m_dMaximum, ax, ay, ref tempPoints);
+						lcharts.m_viewXY.rjsih(0, m_listPolygonData[j].ToArray(), originY, height, ax.m_dMinimum, ax.m_dMaximum, ax, ay, ref tempPoints);
 						lcharts.m_rd.MakeTriangleDrawData(ref tempDD[j], tempPoints, ElvaRo.RenderingDefinitions.ColorRD.White, (isHole ^ alLine));
 						isArea[j] = isHole;
 					}
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			bool isHole = false;
 			// Triangulation also reports whether the outline is a hole, and that flag is stored at
 			// the same index as the triangles.
-			converter.TriangulatePolygon(aPoints, list, out isHole);
+			converter.Triangulate(aPoints, list, out isHole);
 			this.m_listPolygonData.Add(list);
 			this.m_listPolygonHoleData.Add(isHole);
 		}
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				list2[i] = new PointDouble2D(aPoints[i].X, aPoints[i].Y, null);
 			}
 
-			converter.TriangulatePolygon(list2, list, out isHole);
+			converter.Triangulate(list2, list, out isHole);
 			this.m_listPolygonData.Add(list);
 			this.m_listPolygonHoleData.Add(isHole);
 		}

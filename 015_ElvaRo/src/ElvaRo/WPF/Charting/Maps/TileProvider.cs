@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting.Maps
     /// </summary>
     public TileProvider(TileLayer owner, int index)
     {
-      SetNewParent(owner);
+      SetOwner(owner);
       m_bRunning = true;
       if (m_tpOwner != null && m_tpOwner.m_map != null) m_tileDiskCache = new TileDiskCache(this, m_tpOwner.m_map.m_strTileDiskCacheFolder);
       else m_tileDiskCache = new TileDiskCache(this, Path.GetTempPath());
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Maps
         if (!m_tpOwner.m_map.m_listInternalTileLayers.Contains(m_tpOwner))
           m_tpOwner.m_map.m_listInternalTileLayers.Add(m_tpOwner);
       }
-      if (m_tileDiskCache != null) bSomething |= m_tileDiskCache.SetNewParent(this);
+      if (m_tileDiskCache != null) bSomething |= m_tileDiskCache.SetOwner(this);
       return bSomething;
     }
 

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.Nags
             this._label = new OverlayLabel();
             this._label.m_dAngle = 0;
             ChartTools.SetColorAndUpdateColorWPF(ref this._label.m_fill.m_color, ColorRD.Transparent, ref this._label.m_fill.m_colorUI);
-            this._label.m_fill.m_enumGradientFillType = GradientFill.Solid;
+            this._label.m_fill.m_enumGradientFillType = ElvaRo.WPF.Charting.GradientFill.Solid;
             // An anchor of 0.5, 0.5 with centre alignment places the notice in the middle.
             this._label.m_pnAnchor.m_dX = 0.5;
             this._label.m_pnAnchor.m_dY = 0.5;

@@ -553,12 +553,12 @@ namespace ElvaRo.WPF.Charting.Series3D
 					// The width left over after all bar series is spread over the gaps between
 					// value groups, one fewer than the largest value count.
 					groupSpacing = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (seriesMaxValueCount - 1);
-					double groupPixels = value.m_group.m_dGroupWidth + (seriesVisibleCount - 1) * barSpacing + (0 < seriesVisibleCount ? groupSpacing : 0);
+					double groupPixels = value.m_barGroup.m_dWidth + (seriesVisibleCount - 1) * barSpacing + (0 < seriesVisibleCount ? groupSpacing : 0);
 					// Groups start at equal fractions of the view width, one per value index, and
 					// the result is turned into axis units with xUnitsPerPixel.
-					double groupStart = value.m_group.m_dGroupIndex * view.m_dimensions.m_dWidth / seriesMaxValueCount;
+					double groupStart = value.m_barGroup.Location * view.m_dimensions.m_dWidth / seriesMaxValueCount;
 					groupWidth = groupPixels * xUnitsPerPixel;
-					barOffsetX = (groupSpacing / 2 + m_dBarWidth / 2 + value.m_dOffsetInGroup + value.m_iBarNumber * barSpacing) * xUnitsPerPixel;
+					barOffsetX = (groupSpacing / 2 + m_dBarWidth / 2 + value.m_dXPosition + value.m_iIndexGroup * barSpacing) * xUnitsPerPixel;
 					x = m_axisX.m_dMinimum + barOffsetX + groupStart * xUnitsPerPixel;
 					barWidth = (float)m_dBarWidth;
 					bottom = m_dBaseLevel;
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					barOffsetX = sideMarginsAxis + barAxisWidth / 2;
 					// In this mode the X position comes from the point index, not from the stored
 					// X value.
-					x = m_axisX.m_dMinimum + barOffsetX + pointIndex * groupWidth + barStep * value.m_iBarNumber;
+					x = m_axisX.m_dMinimum + barOffsetX + pointIndex * groupWidth + barStep * value.m_iIndexGroup;
 					barWidth = (float)barActualWidth;
 					bottom = m_dBaseLevel;
 					break;
@@ -590,9 +590,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 					// The group is centred on the bar's own X value: the shift starts half a group
 					// to the left, then moves by this bar's offset in the group, its gaps, and
 					// half its width.
-					double move = (-(value.m_group.m_dGroupWidth + (seriesVisibleCount - 1d) * barSpacing) / 2
-						+ value.m_dOffsetInGroup
-						+ value.m_iBarNumber * barSpacing + m_dBarWidth / 2) * xUnitsPerPixel;
+					double move = (-(value.m_barGroup.m_dWidth + (seriesVisibleCount - 1d) * barSpacing) / 2
+						+ value.m_dXPosition
+						+ value.m_iIndexGroup * barSpacing + m_dBarWidth / 2) * xUnitsPerPixel;
 					x += move;
 					barWidth = (float)m_dBarWidth;
 					bottom = m_dBaseLevel;
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				case BarViewGrouping3D.StackedIndexed:
 				case BarViewGrouping3D.StackedByXValue:
 				{
-					bottom += value.m_dStackBase;
+					bottom += value.m_dPositionBottom;
 					break;
 				}
 				case BarViewGrouping3D.StackedStretchedToSum:
@@ -609,8 +609,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 					// Each group is scaled so its stack adds up to the configured sum. Example: a
 					// group total of 40, a sum of 100 and Y 10 give a height of 25, and a stack
 					// base of 20 becomes 50.
-					bottom += value.m_dStackBase * view.m_barViewOptions.m_dStackSum / value.m_group.m_dStackTotal;
-					height = value.Y * view.m_barViewOptions.m_dStackSum / value.m_group.m_dStackTotal;
+					bottom += value.m_dPositionBottom * view.m_barViewOptions.m_dStackSum / value.m_barGroup.m_dSumValue;
+					height = value.Y * view.m_barViewOptions.m_dStackSum / value.m_barGroup.m_dSumValue;
 					break;
 				}
 				default:
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title);
 						// The stacked title sits at the middle of the first value's stack segment,
 						// so the first stored value must be non-null here.
-						Vector3 posAll0 = view.Point3DToCoordW(m_axisX.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dStackBase + m_aValues[0].Y / 2, m_axisZ.m_dMinimum, this);
+						Vector3 posAll0 = view.Point3DToCoordW(m_axisX.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dPositionBottom + m_aValues[0].Y / 2, m_axisZ.m_dMinimum, this);
 						Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
 						bufferAll.BoundingBox.Minimum = posAll;
 						bufferAll.BoundingBox.Maximum = posAll;
@@ -703,8 +703,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 						ShapeMergeItem buffer = new ShapeMergeItem(this, BarDrawItemType3D.Title);
 						// Same placement as the stacked case, but scaled by the stretch factor of
 						// the first value's group.
-						double pos2 = m_dBaseLevel + m_aValues[0].m_dStackBase * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_group.m_dStackTotal;
-						pos2 += m_aValues[0].Y * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_group.m_dStackTotal / 2;
+						double pos2 = m_dBaseLevel + m_aValues[0].m_dPositionBottom * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroup.m_dSumValue;
+						pos2 += m_aValues[0].Y * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroup.m_dSumValue / 2;
 						Vector3 pos3 = view.Point3DToCoordW(m_axisX.m_dMinimum, pos2, m_axisZ.m_dMinimum, this);
 						Vector3 pos4 = new Vector3((float)(pos3.X + m_title.m_worldOffset.X), (float)(pos3.Y + m_title.m_worldOffset.Y), (float)(pos3.Z + m_title.m_worldOffset.Z));
 						buffer.BoundingBox.Minimum = pos4;

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         internal Axis3DBase m_axisX, m_axisY, m_axisZ;
 
         [NonSerialized]
-        internal MouseOverObjectLabel m_mouseOverLabel;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIcon;
 
 
         public abstract void Clear();
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         public bool CursorTrackEnabled
         {
             get { return m_bEnableCursorTracking; }
-            set { if (ChartNode.UpdateValue(ref m_bEnableCursorTracking, value) == true) { OnPropertyChanged(this, this, 0, ""); } }
+            set { if (ChartNode.SetTargetValueIfDifferentFrom(ref m_bEnableCursorTracking, value) == true) { OnPropertyChanged(this, this, 0, ""); } }
         }
 
 
@@ -161,11 +161,6 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         [NonSerialized]
         internal LegendBoxObject m_legendBoxObject;
-        /// <summary>
-        /// Legend box icon, built and drawn by the chart (016 SeriesBase3D.m_ddLegendIcon).
-        /// </summary>
-        [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIcon;
         /// <summary>
         /// Set when the draw data must be built again before the next draw (016 m_bIsDrawDataDirty).
         /// </summary>
@@ -607,7 +602,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD();
                 m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD();
             }
-            MouseOverObjectLabel.rbiae(ref m_mouseOverLabel);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendIcon);
         }
 
 
@@ -628,7 +623,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 ConvertIntPairToPx(ref x, ref y);
             }
 
-            return IsPositionOver(x, y, m_Chart.rbiwc.rbmyd(new Vector2(x, y)), out distance);
+            return IsPositionOver(x, y, m_Chart.rbiwc.CreatePickRay(new Vector2(x, y)), out distance);
         }
 
 

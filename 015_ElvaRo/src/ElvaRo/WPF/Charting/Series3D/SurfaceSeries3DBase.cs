@@ -267,6 +267,30 @@ namespace ElvaRo.WPF.Charting.Series3D
         }
 
         /// <summary>
+        /// Releases the static surface vertex/index buffers and the static wireframe vertex buffer
+        /// (016 SurfaceSeries3DBase.DisposeStaticBuffers); the engine frees them while the chart has one.
+        /// </summary>
+        internal void DisposeStaticBuffers(bool surfaceVertices, bool surfaceIndices, bool wireframeVertices)
+        {
+            ElvaRo.RenderingEngine.IRenderingEngine rd = m_Chart != null ? m_Chart.m_rd : null;
+            if (surfaceVertices && rbofl != null)
+            {
+                if (rd != null) rd.DisposeVertexBuffer(ref rbofl);
+                rbofl = null;
+            }
+            if (surfaceIndices && rbofm != null)
+            {
+                if (rd != null) rd.DisposeIndexBuffer(ref rbofm);
+                rbofm = null;
+            }
+            if (wireframeVertices && rbofs != null)
+            {
+                if (rd != null) rd.DisposeVertexBuffer(ref rbofs);
+                rbofs = null;
+            }
+        }
+
+        /// <summary>
         /// Drops the draw data so the chart builds it again.
         /// </summary>
         internal void ResetDrawingData()

@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             // Points are converted with their real Y, keeping the colour values the renderer
             // needs.
-            var surfRaw = me.rbmuh(m_data, this); // has desired color values
+            var surfRaw = me.Convert2DSurfaceTo3DWorldCoords(m_data, this); // has desired color values
           
             // Each source point gets a twin projected onto the base level; the strip between a
             // point and its twin forms the waterfall area.
@@ -200,13 +200,13 @@ namespace ElvaRo.WPF.Charting.Series3D
                     surfRendering[ix, iz].X = pt.X;
                     surfRendering[ix, iz].Y = pt.Y;  //lead point
                     surfRendering[ix, iz].Z = pt.Z;
-                    surfRendering[ix, iz].Color = pt.Color.ToInt();
+                    surfRendering[ix, iz].Color = pt.Color.ToArgb();
                 }
             }
 
             // The flattened copy goes through the same conversion as the raw data so both lie in
             // the same space.
-            var flattened = me.rbmuh(surfFlat, this);
+            var flattened = me.Convert2DSurfaceTo3DWorldCoords(surfFlat, this);
 
             var wireOffsetVec3 = new SharpDX.Vector3(
                 (float)this.m_wireframeOffset.m_dX,
@@ -215,13 +215,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             // The point counts passed are plates and points per row, not the raw row count, so the
             // engine joins each row to the next one.
-            this.m_Chart.m_rd.rbrch(ref this.rbofg, ref this.rbofn, ref this.rbofh,
-                (RenderingEngineBase.jjbmd)m_fillStyle, this.m_wireframeStyle,
+            this.m_Chart.m_rd.MakeWaterfallSeriesDrawData3D(ref this.rbofg, ref this.rbofn, ref this.rbofh,
+                (RenderingEngineBase.SurfaceFillStyle)m_fillStyle, (ElvaRo.RenderingDefinitions.WaterfallWireframeType)this.m_wireframeStyle,
                 this.surfaceHasWireframe(), this.surepeHasWireframeDotSourcePointColored(),
-                 m_lineStyleWireframe.m_color.ToInt(),
-                (float)m_lineStyleWireframe.m_dWidth, m_lineStyleWireframe.m_enumPattern,
+                 m_lineStyleWireframe.m_color.ToArgb(),
+                (float)m_lineStyleWireframe.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleWireframe.m_enumPattern,
                 m_lineStyleWireframe.m_iPatternScale, wireOffsetVec3,
-                 m_lineStyleWireframe.m_enumLineOptimization,
+                 (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyleWireframe.m_enumLineOptimization,
                  numberOfSeries, nbPosBinsZ,
                  ref surfRaw, ref flattened, ref surfRendering, this.m_dBaseLevel, this.rbogb, this.rbofr, this.m_bSuppressLighting,
                  ref this.rbofl, ref this.rbofm, ref this.rbofq);

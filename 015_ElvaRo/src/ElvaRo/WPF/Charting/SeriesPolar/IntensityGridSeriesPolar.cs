@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal void UpdateRenderParameters()
 		{
-			m_centerPoint = m_axis.rbqgb;
+			m_centerPoint = m_axis.CenterPoint.ToChartType();
 			m_dHalfSize = m_axis.m_dGridDiameterMax / 2.0;
 			double num;
 			double num2;
@@ -134,8 +134,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				num2 = m_dEndAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
 			}
 			m_fStartAngleRad = (float)num;
-			m_dMinRadius = m_centerPoint.rbgwf(m_axis.rbqes(num, m_dMinAmplitude, false));
-			m_dMaxRadius = m_centerPoint.rbgwf(m_axis.rbqes(num, m_dMaxAmplitude, false));
+			m_dMinRadius = m_centerPoint.DistanceTo(m_axis.ValueToCoordDouble(num, m_dMinAmplitude, false));
+			m_dMaxRadius = m_centerPoint.DistanceTo(m_axis.ValueToCoordDouble(num, m_dMaxAmplitude, false));
 			if (m_data != null)
 			{
 				int num3 = m_data.GetLength(0) - 1;
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			bool flag = base.SetNewParent(owner);
 			ViewPolar viewPolar = owner as ViewPolar;
 			// Binds to the polar axis by index only once, and only while no axis is assigned yet.
-			if (viewPolar != null && m_axis == null && m_Chart.rbhtb(false) && 0 <= m_iAssignPolarAxisIndex)
+			if (viewPolar != null && m_axis == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && 0 <= m_iAssignPolarAxisIndex)
 			{
 				m_axis = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 				flag = true;
@@ -233,9 +233,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				return result;
 			}
-			PointPolar pointPolar = m_axis.CoordToValue(coord.rbfms(), false);
-			double dAngularCoordRad = pointPolar.rbkqw.DegToRad();
-			double rbkqv = pointPolar.rbkqv;
+			PointPolar pointPolar = m_axis.CoordToValue(coord, false);
+			double dAngularCoordRad = pointPolar.m_dY.DegToRad();
+			double rbkqv = pointPolar.m_dX;
 			if (m_dBeginAngleRad <= dAngularCoordRad && dAngularCoordRad <= m_dEndAngleRad && m_dMinAmplitude <= rbkqv && rbkqv <= m_dMaxAmplitude)
 			{
 				int num = m_data.GetLength(0);
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 					distance = 0f;
 					m_iCursorAngleIndex = num5;
 					m_iCursorAmplitudeIndex = num7;
-					nearestCoord = m_axis.rbqes(dAngularCoordRad, rbkqv, false);
+					nearestCoord = m_axis.ValueToCoordDouble(dAngularCoordRad, rbkqv, false);
 				}
 			}
 			return result;

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// Returns null when there are no points or no subscriber, meaning no per-point colors.
 		/// Otherwise it returns the color array as left by the handlers.
 		/// </summary>
-		internal override int[] MakeCustomLinePointColorAndShaping(ref PointFloat[] points, bool canModifyCoords, bool canModifyColors, ref int[] dataPointIndices)
+		internal override int[] MakeCustomLinePointColorAndShaping(ref RenderingDefinitions.PointFloat[] points, bool canModifyCoords, bool canModifyColors, ref int[] dataPointIndices)
 		{
 			if (points == null || points.Length == 0)
 			{
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 					array2[i].Y = points[i].Y / num3;
 					// Every point starts with the line style color, so handlers only need to
 					// change the points they care about.
-					array[i] = this.LineStyle.rbkpf;
+					array[i] = this.LineStyle.m_iColorCached;
 				}
 				CustomLinePointColoringAndShapingPolarEventArgs customLinePointColoringAndShapingPolarEventArgs = new CustomLinePointColoringAndShapingPolarEventArgs();
 				customLinePointColoringAndShapingPolarEventArgs.CanModifyColors = canModifyColors;
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// the new length.
 				if (num != num4)
 				{
-					points = new PointFloat[num4];
+					points = new RenderingDefinitions.PointFloat[num4];
 				}
 				for (int j = 0; j < num4; j++)
 				{

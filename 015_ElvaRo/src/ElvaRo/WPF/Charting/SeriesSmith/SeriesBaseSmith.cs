@@ -175,19 +175,19 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                         highlightColor = m_Chart.rbiwi;
                     }
                     else
-                        highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                        highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 
                     // The highlighted marker is 2 units larger each way, and every fill color is
                     // blended 50 with the highlight color.
-                    tavxn pointStyle = new tavxn((tavvw)m_pointStyle.m_enumShape,
+                    ElvaRo.RenderingDefinitions.PointShapeData pointStyle = new ElvaRo.RenderingDefinitions.PointShapeData((ElvaRo.RenderingDefinitions.Shape)m_pointStyle.m_enumShape,
                         (float)(m_pointStyle.m_dWidth + 2d), (float)(m_pointStyle.m_dHeight + 2d), m_pointStyle.m_color1RD.CalculateGradient(highlightColor,50).ToArgb(),
                         m_pointStyle.m_color2RD.CalculateGradient(highlightColor,50).ToArgb(), m_pointStyle.m_color3RD.CalculateGradient(highlightColor,50).ToArgb(),
                         m_pointStyle.m_colorBorderRD.ToArgb(), (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle, (float)m_pointStyle.m_dBodyThickness);
-                    pointStyle.rbhar = (tavvv)m_pointStyle.m_enumGradientFill;
-                    pointStyle.rbhas = (ElvaRo.RenderingDefinitions.Direction)m_pointStyle.m_enumLinearGradientDirection;
-                    pointStyle.rbhao = m_pointStyle.m_iBitmapResourceIndex;
-                    pointStyle.rbhav = m_pointStyle.rbkqz.CalculateGradient(highlightColor, 50).ToArgb();
-                    m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points, pointStyle, !this.m_bUserInteraction, false, null, PointColoringTarget.Off);
+                    pointStyle.gradientFillPoint = (ElvaRo.RenderingDefinitions.GradientFillPoint)m_pointStyle.m_enumGradientFill;
+                    pointStyle.gradientDirection = (ElvaRo.RenderingDefinitions.Direction)m_pointStyle.m_enumLinearGradientDirection;
+                    pointStyle.textureID = m_pointStyle.m_iBitmapResourceIndex;
+                    pointStyle.colorBitmapTint = m_pointStyle.rbkqz.CalculateGradient(highlightColor, 50).ToArgb();
+                    m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points.ToRenderingType(), pointStyle, !this.m_bUserInteraction, false, null, PointColoringTarget.Off.ToRenderingType());
                 }
                 else
                     m_Chart.m_rd.MakeShapeListDrawData(ref rboat, points.ToRenderingType(), m_pointStyle.ToPointShapeData(), !this.m_bUserInteraction, false, null, PointColoringTarget.Off.ToRenderingType());
@@ -533,8 +533,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             // the point index, or -1.
             if (distancePixels < float.MaxValue)
             {
-                PointSmith ptInPolar = rbkqh.CoordToValue(ptFound.rbfms(), false);
-                foundPointDouble = new PointDouble3D(ptInPolar.rbkrr, ptInPolar.rbkrq, nearestIndex);
+                PointSmith ptInPolar = rbkqh.CoordToValue(ptFound, false);
+                foundPointDouble = new PointDouble3D(ptInPolar.RealValue_Internal, ptInPolar.ImgValue_Internal, nearestIndex);
                 // rboaw can still be -1 when nothing set it, and then there is no Tag.
                 foundPointDouble.Tag = 0 <= rboaw ? m_aPoints[rboaw].Tag : null;
             }

@@ -1308,8 +1308,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     if (m_mouseHighlight == Highlight.Blink)
                     {
-                        m_Chart.lmtcq++;
-                        colors[seriesIndex] = m_Chart.lmtby;
+                        m_Chart.rbixa++;
+                        colors[seriesIndex] = m_Chart.rbiwi;
                     }
                     else
                     {
@@ -2201,7 +2201,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             x2Value = pair.X;
                             y2Value = pair.Y + m_dOffset;
                         }
-                        if (valueRange.oqoip < x1Value)
+                        if (valueRange.Maximum < x1Value)
                         {
                             break;
                         }

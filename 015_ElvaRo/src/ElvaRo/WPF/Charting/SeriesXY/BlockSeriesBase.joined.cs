@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         rbnen = true;
                         // The flag is only updated when the chart reference is valid and the chart
                         // is not inside a begin/end update.
-                        if (m_Chart.IsValidRef() && m_Chart.m_iBeginEndUpdateCount == 0)
+                        if (m_Chart.IsValidRef() && m_Chart.m_iUpdateCount == 0)
                         {
                             rbneo = !invalidateChart;
                         }

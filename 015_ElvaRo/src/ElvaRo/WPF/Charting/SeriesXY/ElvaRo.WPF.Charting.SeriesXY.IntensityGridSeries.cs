@@ -342,10 +342,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 else
                     m_Chart.m_rd.MakeRectangleTextureDrawData(ref rbnlv, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
             }
-            // Only a texture created during this call is passed to rbhtj. When the cached id was
+            // Only a texture created during this call is disposed here. When the cached id was
             // reused, existingTextureId is non-negative and this is skipped.
             if (0 <= textureId && existingTextureId < 0)
-                rbiku().rbhtj(textureId);
+                GetRenderingEngine().DisposeTexture(textureId);
             // Clears this draw slot's rbnem flag. The RangeMaxX setter sets both flags.
             rbnem[drawIndex] = false;
         }
@@ -627,9 +627,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int segmentIndex = m_axisX.GetRangeIndexAt(mouse.X);
             if (segmentIndex < 0)
                 return pointDouble2D;
-            if (!rbnyh(mouse.X, segmentIndex, out AxisRange segment))
+            if (!CoordinateInRangeExactly(mouse.X, segmentIndex, out AxisRange segment))
                 return pointDouble2D;
-            rbnqc(segment, ref mouse);
+            GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(segment, ref mouse);
             RectangleRD bounds = segment.DrawRectangle;
             int sizeX = m_iSizeX;
             int sizeY = m_iSizeY;

@@ -11,7 +11,6 @@ using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.Titles;
-using ElvaRo.DirectXInit.XY;
 using System.Threading.Tasks;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
@@ -169,6 +168,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return value;
         }
 
+        /// <summary>
+        /// Barycentric weights of point p in the triangle (x1,y1), (x2,y2), (x3,y3): p = w0*P1 + w1*P2 + w2*P3,
+        /// all three non-negative when p lies inside or on the triangle (written from the cursor search below).
+        /// </summary>
+        private static void CalculateBarycentricWeights(RenderingDefinitions.PointFloat p,
+            double x1, double y1, double x2, double y2, double x3, double y3,
+            out double w0, out double w1, out double w2)
+        {
+            double det = (y2 - y3) * (x1 - x3) + (x3 - x2) * (y1 - y3);
+            w0 = ((y2 - y3) * (p.X - x3) + (x3 - x2) * (p.Y - y3)) / det;
+            w1 = ((y3 - y1) * (p.X - x3) + (x1 - x3) * (p.Y - y3)) / det;
+            w2 = 1 - w0 - w1;
+        }
+
         private PointDouble2D rbrkjRD(
             RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
         {
@@ -182,8 +195,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return closestValue;
             }
 
-            ElvaRo.DirectXInit.XY.ClipArea iClipArea = new ElvaRo.DirectXInit.XY.ClipArea();
-            if (IsClipAreaOverlapping(refPos, out iClipArea))
+            ClipArea iClipArea = new ClipArea();
+            if (GetCoordFromClickedPoint(refPos.ToChartType(), out iClipArea))
             {
                 return closestValue;
             }
@@ -196,7 +209,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             AxisRange pgAxisRange;
-            if (!GetAxisRange(refPos.X, iOfPage, out pgAxisRange))
+            if (!CoordinateInRangeExactly(refPos.X, iOfPage, out pgAxisRange))
             {
                 return closestValue;
             }

@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 
 			owner.SetCurrentValue(LiteLineSeries.PointCountProperty, owner.m_iPointCount);
-			owner.InvalidateChart(Events.EvtCmnFlags.IncComputeDataPropAxisMinMax, null);
+			owner.SetProperty(32, null);
 		}
 		/// <summary>
 		/// Sets series points. This is a dependency property.
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return;
 			}
 			series.m_eLimitYToSegment = newValue;
-			series.InvalidateChart(EvtCmnFlags.None, null);
+			series.SetProperty(0, null);
 		}
 		[DescriptionAttribute("Gets or sets line y-axis segment rendering style. This is a dependency property.")]
 		public LimitYToSegment LimitYToStackSegment

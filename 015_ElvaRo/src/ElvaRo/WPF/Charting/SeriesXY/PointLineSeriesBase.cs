@@ -1261,7 +1261,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					pointsT[i].X = points[i].X / fDpiXFactor;
 					pointsT[i].Y = points[i].Y / fDpiYFactor;
-					colorsT[i] = this.LineStyle.ColorArgb;
+					colorsT[i] = this.LineStyle.m_iColorCached;
 				}
 
 				var eventData = new CustomLinePointColoringAndShapingEventArgs();

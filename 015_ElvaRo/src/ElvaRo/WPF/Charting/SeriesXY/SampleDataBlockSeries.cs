@@ -353,11 +353,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (this.m_mouseHighlight == Highlight.Blink)
                 {
-                    ColorRD colorRD = this.m_Chart.m_colorBlinkGradient;
+                    ColorRD colorRD = this.m_Chart.rbiwi;
                 }
                 else
                 {
-                    ColorRD colorRD = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                    ColorRD colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                 }
             }
             else
@@ -1243,21 +1243,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             // A file that cannot be opened returns false before any state changes.
-            if (!ChartTools.FileReadyForAccess(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
 
             char cValueSepar;
             char cfloatPoint;
-            ChartTools.GetCSVSeparatorChars(separator, out cValueSepar, out cfloatPoint);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cValueSepar, out cfloatPoint);
 
             double dFirstX = Double.NegativeInfinity;
             bool bFirstSet = false;
             double dLastX = 0;
 
             var listPointsSingle = new List<float>();
-            ChartTools.CSVLoadHelperMethod helperMethod = (line) =>
+            ChartTools.CsvLineReader helperMethod = (line) =>
             {
                 var parts = line.Split(cValueSepar);
                 // Only lines with exactly two fields are taken. A header or wider line makes the
@@ -1267,8 +1267,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return false;
                 }
 
-                double x = ParseDouble(parts[0]);
-                double y = ParseDouble(parts[1]);
+                double x = ConvertStringToDouble(parts[0]);
+                double y = ConvertStringToDouble(parts[1]);
 
                 dLastX = x;
 
@@ -1282,7 +1282,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return true;
             };
 
-            bool bLoadSuccess = ChartTools.LoadFromCSVHelper(file, separator, helperMethod).Item1;
+            bool bLoadSuccess = ChartTools.ReadCsvFile(file, separator, helperMethod).Item1;
 
             if (bLoadSuccess)
             {
@@ -1318,13 +1318,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             bool bSaveSuccess = false;
             // The file is deleted first so CreateText starts a new file even when data is empty;
             // only the header-less empty file then results.
-            ChartTools.DeleteFile(file);
+            ChartTools.TryDelete(file);
 
             using (System.IO.StreamWriter sw = System.IO.File.CreateText(file))
             {
                 char cValueSepar;
                 char cfloatPoint;
-                ChartTools.GetCSVSeparatorChars(separator, out cValueSepar, out cfloatPoint);
+                ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cValueSepar, out cfloatPoint);
 
                 if (m_iPointCount > 0)
                 {
@@ -1340,8 +1340,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     for (int i=0; i < m_iPointCount; i++)
                     {
                         x = m_dFirstSampleTimeStamp + i / m_dSamplingFrequency;
-                        line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.FormatValueForCSV(x, cfloatPoint),
-                            ChartTools.FormatValueForCSV(data[blockIndex][subIndex], cfloatPoint));
+                        line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.DoubleValueToLineCSV(x, cfloatPoint),
+                            ChartTools.FloatValueToLineCSV(data[blockIndex][subIndex], cfloatPoint));
 
                         subIndex++;
                         if (data[blockIndex].Length <= subIndex)

@@ -2295,7 +2295,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// Disposes the old title only when a different one replaces it. A null title causes a
 		/// default title to be created.
 		/// </summary>
-		internal void	ExchangeTitle( ref SeriesTitle objCurrent, SeriesTitle objNew )
+		internal void	SetTitle( ref SeriesTitle objCurrent, SeriesTitle objNew )
 		{
 			if ( objCurrent != null && objCurrent != objNew )
 			{
@@ -2306,7 +2306,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( objCurrent != null )
 			{
-				objCurrent.CreateGDIOjectFromNewOwner( this );
+				objCurrent.SetNewParent( this );
 			}
 			else
 			{

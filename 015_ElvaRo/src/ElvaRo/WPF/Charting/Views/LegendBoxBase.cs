@@ -500,7 +500,7 @@ public class LegendBoxBase : DraggableObject
 
   void CreateSeriesTitleFont()
     {
-      m_fontSeriesTitle = global::tawcn.rbibu(global::tawcm.rbitq);
+      m_fontSeriesTitle = DefaultFonts.Create(FontUsage.Default);
     m_fontSeriesTitleRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontSeriesTitle, this);
     }
   #endregion
@@ -543,7 +543,7 @@ public class LegendBoxBase : DraggableObject
 
   void CreateValueLabelFont()
   {
-    m_fontValueText = global::tawcn.rbibu(global::tawcm.rbits);
+    m_fontValueText = DefaultFonts.Create(FontUsage.Default);
     m_fontValueTextRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontValueText, this);
   }
   #endregion
@@ -586,7 +586,7 @@ public class LegendBoxBase : DraggableObject
 
   void CreateUnitsFont()
     {
-      m_fontUnitsText = global::tawcn.rbibu(global::tawcm.rbitr);
+      m_fontUnitsText = DefaultFonts.Create(FontUsage.Default);
       m_fontUnitsTextRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontUnitsText, this);
     }
   #endregion
@@ -1115,7 +1115,7 @@ public class LegendBoxBase : DraggableObject
 
   #region HasCustomRendering
 
-  internal virtual bool HasCustomRendering()
+  internal virtual bool IsCategorized()
     {
     return false;
     }

@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Views
 			}
 
 			m_uiAntiAliasLevel = level;
-			if (oldLevel != m_uiAntiAliasLevel && ChartHelpers.IsChartAlive(m_Chart, false) && m_Chart.m_rd != null)
+			if (oldLevel != m_uiAntiAliasLevel && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
 			{
 				// A changed anti-alias level needs the device rebuilt. The rebuild is flagged and
 				// the device marked released before the renderer gets the new level, which it may
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting.Views
 					bool dx11SharedDeviceEnabled = m_Chart.m_rd.IsSharedDeviceEnabled();
 
 					// Check cases where device requires re-construct...
-					if (!ChartHelpers.IsDeviceTypeActive(m_deviceType, m_Chart.ActiveDeviceType))
+					if (!LightningChart.IsDeviceTypeIncluded(m_deviceType, m_Chart.ActiveDeviceType))
 						requireDeviceRebuild = true;
 					else if (m_Chart.m_rd.GetAntiAliasLevel() != m_uiAntiAliasLevel)
 						requireDeviceRebuild = true;
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.Charting.Views
 			set
 			{
 				m_iRemoteDesktopVendorId = value;
-				OnPropertyChanged(this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.Charting.Views
 			{
 				SetViewXYOptions(value);
 
-				OnPropertyChanged(this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 				TryInitializeDevice();
 
-				OnPropertyChanged(this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting.Views
 				if (m_deviceType != value)
 				{
 					m_deviceType = value;
-					if (ChartHelpers.IsChartAlive(m_Chart, false) && this.m_Chart.m_rd != null)
+					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && this.m_Chart.m_rd != null)
 					{
 						this.m_Chart.DeviceRebuildRequired = true;
 						this.m_Chart.FullRepaint();
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting.Views
 				if (m_gpuPreference != value)
 				{
 					m_gpuPreference = value;
-					if (ChartHelpers.IsChartAlive(m_Chart, false) && this.m_Chart.m_rd != null)
+					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && this.m_Chart.m_rd != null)
 					{
 						this.m_Chart.DeviceRebuildRequired = true;
 						this.m_Chart.FullRepaint();

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Views
 			set
 			{
 				m_Visible = value;
-				OnPropertyChanged(this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Views
 			set
 			{
 				m_iWidth = value;
-				OnPropertyChanged(this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Views
 			set
 			{
 				ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, value, ref m_Color);
-				OnPropertyChanged(this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting.Views
 		internal ColorRD m_Color = DefaultColors.GraphBorder.ToColorRD();
 		#endregion
 
-		internal virtual bool IsHighlighted()
+		internal virtual bool IsRenderBehindSeriesEnabled()
 		{
 			return false;
 		}

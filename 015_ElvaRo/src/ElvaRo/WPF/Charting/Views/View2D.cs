@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting.Views
 			marginsRect = new Rect();
 			if (useDIP)
 			{
-				if (ChartHelpers.IsChartAlive(m_Chart, false))
+				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
 					// Margins are stored in device pixels and divided by the DPI scale to get
 					// DIPs, truncated to whole units. For example, a left margin of 60 at scale
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting.Views
 			{
 				marginsRect.X = m_iMarginLeft;
 				marginsRect.Y = m_iMarginTop;
-				if (ChartHelpers.IsChartAlive(m_Chart, false))
+				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
 					marginsRect.Height = Math.Max(m_Chart.rbixc - m_iMarginTop - m_iMarginBottom, 0);
 					marginsRect.Width = Math.Max(m_Chart.rbixd - m_iMarginLeft - m_iMarginRight, 0);
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting.Views
 			rc = new RectangleRD();
 			rc.X = m_iMarginLeft;
 			rc.Y = m_iMarginTop;
-			if (ChartHelpers.IsChartAlive(m_Chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
 				rc.Height = Math.Max(m_Chart.rbixc - m_iMarginTop - m_iMarginBottom, 0);
 				rc.Width = Math.Max(m_Chart.rbixd - m_iMarginLeft - m_iMarginRight, 0);
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting.Views
 			set
 			{
 				SetGraphBackground(value);
-				OnPropertyChanged(this);
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		#endregion

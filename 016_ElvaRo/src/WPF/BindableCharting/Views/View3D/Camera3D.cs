@@ -818,9 +818,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             this.SetCurrentValue(RotationYProperty, this.m_dRotationY);
             this.SetCurrentValue(RotationZProperty, this.m_dRotationZ);
             this.SetCurrentValue(ViewDistanceProperty, this.m_dViewDistance);
-            this.m_target.SetCurrentValue(ElvaRo.WPF.BindableCharting.Views.View3D.PointDoubleXYZ.XProperty, m_target.m_dX);
-            this.m_target.SetCurrentValue(ElvaRo.WPF.BindableCharting.Views.View3D.PointDoubleXYZ.YProperty, m_target.m_dY);
-            this.m_target.SetCurrentValue(ElvaRo.WPF.BindableCharting.Views.View3D.PointDoubleXYZ.ZProperty, m_target.m_dZ);
+            this.m_target.SetCurrentValue(ElvaRo.WPF.BindableCharting.PointDoubleXYZ.XProperty, m_target.m_dX);
+            this.m_target.SetCurrentValue(ElvaRo.WPF.BindableCharting.PointDoubleXYZ.YProperty, m_target.m_dY);
+            this.m_target.SetCurrentValue(ElvaRo.WPF.BindableCharting.PointDoubleXYZ.ZProperty, m_target.m_dZ);
             this.SetCurrentValue(Camera3D.ProjectionProperty, this.m_eProjection);
 
             // The view matrix is rebuilt last, so the combined matrices end up built from both new

@@ -16,6 +16,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
     using ElvaRo.WPF.BindableCharting.TypeConverters;
     using ElvaRo.WPF.BindableCharting.Axes;
     using SharpDX;
+    using PointDouble3D = ElvaRo.WPF.BindableCharting.PointDouble3D; // the flavour's public point (IDataCursor<PointDouble3D>, NaN)
+    using Cull = ElvaRo.WPF.BindableCharting.Cull; // public Cull/ShadeMode properties: the flavour's public enums
+    using ShadeMode = ElvaRo.WPF.BindableCharting.ShadeMode;
 
     /// <summary>
     /// Mesh model.

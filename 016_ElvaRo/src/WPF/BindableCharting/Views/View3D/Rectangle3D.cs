@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 m_size.m_dHeight, 
                 m_rectangleFill.m_iImageAlpha, 
                 m_rectangleFill.m_bUseImage, 
-                m_rectangleFill.m_enumLayout == RectangleFillLayout.Stretch ? BitmapFillLayout.Tiled : BitmapFillLayout.Scaled, 
+                m_rectangleFill.m_enumLayout == FillLayout.Stretch ? ElvaRo.RenderingDefinitions.BitmapFillLayout.Stretch : ElvaRo.RenderingDefinitions.BitmapFillLayout.Tile, 
                 m_rectangleFill.m_iImageWidth, 
                 m_rectangleFill.m_iImageHeight, 
                 m_rectangleFill.m_bitmapData, 
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             Int32 x = (Int32)coord.X;
             Int32 y = (Int32)coord.Y;
             m_bRefreshDraw = false;
-            if (eventType == UserInteractiveDeviceEventType.MouseMove)
+            if (eventType == UserInteractiveDeviceEventType.Moved)
             {
                 m_iLastMouseX = x;
                 m_iLastMouseY = y;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Linq;
 using System.Windows;
 using System.ComponentModel;
-using DpiHelper = ElvaRo.Common.InternalEnums.DpiHelper;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;

@@ -1,3 +1,4 @@
+using AxisScaleType = ElvaRo.WPF.BindableCharting.ScaleType; // m_scaleType's enum under another name
 #region Using
 
 using System;

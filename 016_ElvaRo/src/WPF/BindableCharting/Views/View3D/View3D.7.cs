@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             double startValue = 0.0;
             double endValue = 0.0;
 
-            if (axis.m_scaleType == ElvaRo.RenderingDefinitions.AxisScale.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 double dDiffPitch = dAxisCenter - centerCoord;
                 // This is the signed fraction of the axis length between the cursor and the axis
@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     if (GetXZPlaneIntersectPoint(ref m_pickRay, out vPointXZ) == true)
                     {
                         // Update A axis
-                        if (m_XAxisPrimary3D.m_scaleType == ElvaRo.RenderingDefinitions.AxisScale.Linear)
+                        if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dStartValue = m_XAxisPrimary3D.CoordWToValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                             double dEndValue = m_XAxisPrimary3D.CoordWToValue(vPointXZ.X, m_dimensions.m_dWidth);
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                         }
 
                         // Update B axis
-                        if (m_ZAxisPrimary3D.m_scaleType == ElvaRo.RenderingDefinitions.AxisScale.Linear)
+                        if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dStartValue = m_ZAxisPrimary3D.CoordWToValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                             double dEndValue = m_ZAxisPrimary3D.CoordWToValue(vPointXZ.Z, m_dimensions.m_dDepth);
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     if (GetXYPlaneIntersectPoint(ref m_pickRay, out vPointXY) == true)
                     {
                         // Update A axis
-                        if (m_XAxisPrimary3D.m_scaleType == ElvaRo.RenderingDefinitions.AxisScale.Linear)
+                        if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dStartValue = m_XAxisPrimary3D.CoordWToValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                             double dEndValue = m_XAxisPrimary3D.CoordWToValue(vPointXY.X, m_dimensions.m_dWidth);
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                         }
 
                         // Update B axis
-                        if (m_YAxisPrimary3D.m_scaleType == ElvaRo.RenderingDefinitions.AxisScale.Linear)
+                        if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dStartValue = m_YAxisPrimary3D.CoordWToValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dEndValue = m_YAxisPrimary3D.CoordWToValue(vPointXY.Y, m_dimensions.m_dHeight);
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     if (GetYZPlaneIntersectPoint(ref m_pickRay, out vPointYZ) == true)
                     {
                         // Update A axis
-                        if (m_YAxisPrimary3D.m_scaleType == ElvaRo.RenderingDefinitions.AxisScale.Linear)
+                        if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dStartValue = m_YAxisPrimary3D.CoordWToValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dEndValue = m_YAxisPrimary3D.CoordWToValue(vPointYZ.Y, m_dimensions.m_dHeight);
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                         }
 
                         // Update B axis
-                        if (m_ZAxisPrimary3D.m_scaleType == ElvaRo.RenderingDefinitions.AxisScale.Linear)
+                        if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dStartValue = m_ZAxisPrimary3D.CoordWToValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                             double dEndValue = m_ZAxisPrimary3D.CoordWToValue(vPointYZ.Z, m_dimensions.m_dDepth);

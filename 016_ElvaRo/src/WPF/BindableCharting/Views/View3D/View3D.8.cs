@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             m_eZoomBoxStyle = ZoomBoxStyle.None;
 
             // return for now, whole graph widening makes really no sense, it is base of the graph that need to be kept as it was
-            if ( mouseX < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.Undefined )
+            if ( mouseX < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.Off )
             {
                 return;
             }

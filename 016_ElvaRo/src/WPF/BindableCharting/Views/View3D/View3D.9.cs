@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 			// series from their data instead of reusing stale meshes.
 			view3D.FreeAllSeriesDrawData(false);
 			// AllData asks for a full rebuild of the series data, not just a repaint.
-			view3D.InvalidateChart(SeriesInvalidateDataType.AllData);
+			view3D.InvalidateChart(RefreshEventType.DrawDataRebuilding);
 		}
 
 		/// <summary>
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 			view3D.SetOrientationArrowsOptions(newOrientationArrowsOptions3D);
 
 			view3D.FreeAllSeriesDrawData(false);
-			view3D.InvalidateChart(SeriesInvalidateDataType.AllData);            
+			view3D.InvalidateChart(RefreshEventType.DrawDataRebuilding);            
 		}
 
         /// <summary>

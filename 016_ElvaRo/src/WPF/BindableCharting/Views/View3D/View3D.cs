@@ -17,7 +17,6 @@ using ElvaRo.RenderingDefinitions;
 using GDI = System.Drawing;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using SharpDX;
-using static ElvaRo.RenderingProcess;
 #endregion // Using Directives
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
@@ -622,6 +621,16 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 m_frameBoxInt = new FrameBox();
                 m_frameBoxObject = new FrameBoxObject(this, m_frameBoxInt);
                 SetCurrentValue(FrameBoxProperty, m_frameBoxInt);
+            }
+        }
+        /// <summary>
+        /// Frees the data cursor's item draw data (ViewXY.12 and ViewSmith hold the same helper).
+        /// </summary>
+        private void DisposeDataCursorItemsDD(bool disposing)
+        {
+            if (m_dataCursor != null)
+            {
+                m_dataCursor.DisposeDataCursorItems(disposing);
             }
         }
         /// <summary>

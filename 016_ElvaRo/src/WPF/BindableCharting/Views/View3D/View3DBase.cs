@@ -1280,7 +1280,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             switch (m_camera.m_eProjection)
             {
                 case ProjectionType.OrthographicLegacy:
-                case ProjectionType.OrthographicFieldOfViewScaling:
+                case ProjectionType.Orthographic:
                     ZoomToFitOrthographic();
                     break;
                 case ProjectionType.Perspective:
@@ -1839,7 +1839,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
                 }
             }
-            else if (m_camera.m_eProjection == ProjectionType.OrthographicFieldOfViewScaling ||
+            else if (m_camera.m_eProjection == ProjectionType.Orthographic ||
                      m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
                 // The orthographic pan unprojects straight from pixels over the margin rectangle.

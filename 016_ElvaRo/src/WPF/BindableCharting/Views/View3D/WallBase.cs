@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 					// pair.
 					if (ticks[itick].m_bVisible)
 					{
-						if ((ticks[itick].m_style == CustomTickStyle.Marker) || (ticks[itick].m_style == CustomTickStyle.Grid))
+						if ((ticks[itick].m_style == CustomTickStyle.TickAndGrid) || (ticks[itick].m_style == CustomTickStyle.Grid))
 						{
 							// Check if tick value exceeds axis scale boundaries
 							double d = ticks[itick].m_dValue;
@@ -1746,7 +1746,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 				}
 
 				// Linear scale
-				if (axis.m_scaleType == Axes.ScaleType.Linear)
+				if (axis.m_scaleType == ScaleType.Linear)
 				{
 					if (Math.Abs(dGridRangeActual - d) < dGridRange / 10)
 					{
@@ -1795,7 +1795,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 				bool bReversed = axis.m_bReversed;
 				bool bIsAxisX3D = axis is AxisX3D;
 				// Linear scale
-				if (axis.m_scaleType == Axes.ScaleType.Linear)
+				if (axis.m_scaleType == ScaleType.Linear)
 				{
 					if (bIsAxisX3D)
 					{

@@ -10,7 +10,6 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 using SC = SharpDX;
 
-using BindingCommon = ElvaRo.WPF.BindableCharting.Common;
 using InternalExtensions = ElvaRo.Common.InternalExtensions.InternalExtensions;
 using InternalEnums = ElvaRo.Common.InternalEnums;
 using RenderingDefinitions = ElvaRo.RenderingDefinitions;

@@ -1099,7 +1099,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
             {
                 // The title is fed the click directly; a title that ends up not idle takes the
                 // pointer.
-                m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bIsMouseSimulated, bRendering3D: false);
+                m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bIsMouseSimulated, false);
                 if (m_chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_chart.m_title;
@@ -1158,7 +1158,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
                     return true;
                 }
 
-                m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bIsMouseSimulated, bRendering3D: false);
+                m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bIsMouseSimulated, false);
                 if (m_legendBox3DPie.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_legendBox3DPie;
@@ -1199,7 +1199,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 
                         if (bStateChanged)
                         {
-                            ChildPropertyChanged(this, this, GlobalFlags.None, "");
+                            ChildPropertyChanged(this, this, InvalidateFlags.None, "");
                         }
                     }
 
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
                 foreach (PieSlice pieSlice in m_listPieItems ?? EmptyList<PieSlice>.Value)
                 {
                     ElvaRo.WPF.BindableCharting.Titles.SeriesTitle3D title = pieSlice.m_title;
-                    title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bIsMouseSimulated, bRendering3D: false);
+                    title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bIsMouseSimulated, false);
                     if (title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         m_mousedObject.Item = title;
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.IdleOver
                     && item.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    item.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, PositionOverStatus.Unknown, false, bIsMouseSimulated, bRendering3D: false);
+                    item.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, PositionOverStatus.Unknown, false, bIsMouseSimulated, false);
 
                     if(item.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
@@ -1818,8 +1818,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
                             UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(
                                 measureString: measureString,
                                 legendBox: lb,
-                                lrs: lrs,
-                                strSeriesTitle: t.m_strTitleText);
+                                specs: lrs,
+                                text: t.m_strTitleText);
                         }
                     }
                 }
@@ -1870,8 +1870,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
                             UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(
                                 measureString: measureString,
                                 legendBox: lb,
-                                lrs: lrs,
-                                strSeriesTitle: t.m_strTitleText);
+                                specs: lrs,
+                                text: t.m_strTitleText);
                             // iRowH is read after each title updates the specs, so the sum uses
                             // the row height as it stands after that title.
                             iVisibleSeriesHeight += lrs.iRowH;
@@ -2047,7 +2047,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
             ViewPie3D view = (ViewPie3D)d;
             view.m_titlesStyle = (PieTitleStyle)e.NewValue;
 
-            view.InvalidateChart(GlobalFlags.None, null);
+            view.InvalidateChart(InvalidateFlags.None, null);
         }
 
         internal static void TitlesNumberFormatChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2058,7 +2058,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
             ViewPie3D view = (ViewPie3D)d;
             view.m_strTitlesNumberFormat = (string)e.NewValue;
 
-            view.InvalidateChart(GlobalFlags.None, null);
+            view.InvalidateChart(InvalidateFlags.None, null);
         }
 
         internal static void RoundingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2125,7 +2125,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
                     }
                 }
 
-                view.InvalidateChart(GlobalFlags.None, null);
+                view.InvalidateChart(InvalidateFlags.None, null);
             }
         }
 
@@ -2166,7 +2166,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 
             view.SetZoomPanOptions(newvalue);
 
-            view.InvalidateChart(GlobalFlags.None, null);
+            view.InvalidateChart(InvalidateFlags.None, null);
         }
 
         internal static object CoerceExplodePercents(DependencyObject d, object value)

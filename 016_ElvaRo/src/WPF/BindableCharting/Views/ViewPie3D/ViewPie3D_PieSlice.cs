@@ -9,7 +9,6 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.Common.InternalExtensions;
 using LCI = ElvaRo.Common.InternalEnums;
-using LC = ElvaRo.Common.InternalEnums.CommonEnums;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using InternalEnums = ElvaRo.Common.InternalEnums;
@@ -443,7 +442,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 
 			switch (m_ownerAsViewPie3D.m_enumPieStyle)
 			{
-				case PieStyle3D.Standard :
+				case PieStyle3D.Pie :
 					{
 						// There are at least 2 sides, plus 4 per unit of rounding radius. For
 						// example, radius 0.5 gives 4.

@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                             // An axis is taken as the clicked object only when it is both
                             // interacting and under the pointer. Series only have to be
                             // interacting.
-                            if (item.m_interactionState != UserInteractionChangeType.Free
+                            if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle
                             && item.m_mouseOverState != AxisRoundBase.MouseOverState.Free)
                             {
                                 // Storing the hit object in m_mousedObject lets the later move and
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                         {
                             PointLineSeriesPolar item = m_listPolarLineSeries[ListItemIndex];
                             item.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
-                            if (item.m_interactionState != UserInteractionChangeType.Free)
+                            if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 m_mousedObject.Item = item;
                                 return true;
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                         {
                             AreaSeriesPolar item = m_listAreaSeriesPolar[ListItemIndex];
                             item.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
-                            if (item.m_interactionState != UserInteractionChangeType.Free)
+                            if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 m_mousedObject.Item = item;
                                 return true;
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
             {
                 return false;
             }
-            if (m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.Off)
+            if (m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None)
             {
                 bool bAxisWasCaptured = false;
                 bool bAngleOriginChanged = false;
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                     // The circumference hit is still recorded when the rotate action is neither
                     // Rotate nor RotateOff. That marks the wheel event as used, and the RotateAll
                     // branch below then rotates every axis.
-                    if (m_zoomPanOptions.m_axisRotateAction != PolarAxisRotateAction.RotateOff
+                    if (m_zoomPanOptions.m_axisRotateAction != PolarAxisRotateAction.None
                         && axis.PositionOverlapCircumference(x, y))
                     {
                         if (bAxisRotate)
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
 
                     // Once any axis has been rotated in this event, pan and zoom are not applied
                     // to this or any later axis.
-                    if (!bAngleOriginChanged && m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.Off
+                    if (!bAngleOriginChanged && m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None
                         && axis.PositionOverlapAxis(x, y))
                     {
                         if (bAxisPan)
@@ -1181,7 +1181,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
 
             int numItems = 0;
             // 4a. Calculate lb.Width
-            if (lbPolar.m_enumCategorization == ElvaRo.WPF.BindableCharting.Views.ViewRound.PolarLegendBoxCategorization.SeriesType)
+            if (lbPolar.m_enumCategorization == ElvaRo.WPF.BindableCharting.PolarLegendBoxCategorization.SeriesType)
             {
                 if (m_listAreaSeriesPolar != null)
                 {
@@ -1231,7 +1231,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                     }
                 }
             }
-            else if (lbPolar.m_enumCategorization == ElvaRo.WPF.BindableCharting.Views.ViewRound.PolarLegendBoxCategorization.Axes)
+            else if (lbPolar.m_enumCategorization == ElvaRo.WPF.BindableCharting.PolarLegendBoxCategorization.Axes)
             {
                 // Axes categorization adds one item per axis and widens the category column to the
                 // widest axis title.
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                 #region Add heights for categories' titles
                 int iCategoryTotalHeight = 0;
                 // 4b. Calculate row count
-                if (lbPolar.m_enumCategorization == ElvaRo.WPF.BindableCharting.Views.ViewRound.PolarLegendBoxCategorization.SeriesType)
+                if (lbPolar.m_enumCategorization == ElvaRo.WPF.BindableCharting.PolarLegendBoxCategorization.SeriesType)
                 {
                     if (m_listPolarLineSeries != null && m_listPolarLineSeries.Count > 0)
                     {
@@ -1420,7 +1420,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                         iCategoryTotalHeight += lbPolarSpecs.iRowH;
                     }
                 }
-                else if (lbPolar.m_enumCategorization == ElvaRo.WPF.BindableCharting.Views.ViewRound.PolarLegendBoxCategorization.Axes)
+                else if (lbPolar.m_enumCategorization == ElvaRo.WPF.BindableCharting.PolarLegendBoxCategorization.Axes)
                 {
                     iCategoryTotalHeight += (m_listAxesPolar != null ? m_listAxesPolar.Count * lbPolarSpecs.iRowH : 0);
                 }

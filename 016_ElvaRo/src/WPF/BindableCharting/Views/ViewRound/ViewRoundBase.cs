@@ -8,7 +8,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 	using System.Diagnostics;
 	using System.Runtime.Serialization;
 	using System.Windows;
-	using ElvaRo;
 	using ElvaRo.Common.InternalExtensions;
 	using ElvaRo.WPF.BindableCharting;
 	using ElvaRo.WPF.BindableCharting.Annotations;
@@ -1381,7 +1380,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 				bExit |= ((UserInteractiveObject)m_mousedObject.Item == item);
 				AxisPolarBase axisRound = item as AxisPolarBase;
 				if(axisRound.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false)) {
-					if(axisRound.m_mouseOverState != InteractionStatus.Idle) {
+					if(axisRound.m_mouseOverState != AxisRoundBase.MouseOverState.Free) {
 						if(!bMousedObjectFirst) { ViewBase.SetInteractiveObjectToIdle(axisRound); }
 						bMousedObjectFirst = false;
 						bExit = true;

@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
                     eventArguments, eventType, PositionOverStatus.Unknown,
                     false, bIsOutsideGraphArea, false);
 
-                if (m_Axis.m_interactionState != Enums.AxisInteractionState.None)
+                if (m_Axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_Axis;
                     return true;

@@ -21,6 +21,8 @@ using InternalEnums = ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {
     using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
+    using Point2D = ElvaRo.WPF.BindableCharting.PointDouble; // pnLockedPos holds BorderedFilledTitle.m_pointLockedValuePosition
+    using FillStyle = ElvaRo.WPF.BindableCharting.RectFillStyle; // Fill.m_enumStyle's type
 	/// <summary>
 	///  [Keywords: Serializable]  Class used to add titles within a small bounding box around other graph objects which does not overlap with
 	///  any other objects. If locating the titles is not successful, they are placed in the center of each graph object.

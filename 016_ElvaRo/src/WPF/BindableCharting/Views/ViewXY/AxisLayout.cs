@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             // and the layout is reverted to Layered.
             if ((axes.m_YAxesLayout == YAxesLayout.Stacked) || (axes.m_YAxesLayout == YAxesLayout.Segmented))
             {
-                if (view != null && view.m_zoomPanOptions != null && view.m_zoomPanOptions.m_aspectRatio != null && view.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatioDirection.NotSet)
+                if (view != null && view.m_zoomPanOptions != null && view.m_zoomPanOptions.m_aspectRatio != null && view.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
                 {
                     axes.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, axes, $"Stacked Y-axis layout is not supported for aspect ratio: {view.m_zoomPanOptions.m_aspectRatio.m_aspectRatio}. Setting Layout to Layered.", "", false, null);
                     // The field is set before SetCurrentValue. The callback that SetCurrentValue

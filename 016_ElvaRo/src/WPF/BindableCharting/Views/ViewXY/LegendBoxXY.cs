@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			// updated as a pair.
 			ChartTools.SetColor(ref c.m_colorCategoryUI, v, ref c.m_colorCategory);
 
-			c.InvalidateChart(ValidationPassFlags.fNone);
+			c.InvalidateChart(InvalidateFlags.None);
 		}
 
 		internal static void IntensityScalesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			if(c.m_legendBoxIntensityScale == v) return;
 			c.SetIntensityScales(v);
 
-			c.InvalidateChart(ValidationPassFlags.fNone);
+			c.InvalidateChart(InvalidateFlags.None);
 		}
 
 		internal static void SegmentIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			if (c.m_alignmentInSegmentGap == v) return;
 			c.m_alignmentInSegmentGap = v;
 
-			c.InvalidateChart(ValidationPassFlags.fNone);
+			c.InvalidateChart(InvalidateFlags.None);
 		}
 
 		internal static void AlignmentInVerticalMarginChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                 m_bCancelZooming = true;
                 FreeZoomDrawData();
                 ZoomPanState = ZoomPanState2D.Idle;
-                ChildPropertyChanged(this, this, 0, PropertyNotifiedNotification.STR_AnythingChangedNothingElse);
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                     }
                     if (!m_bCancelZooming && m_bAllowRenderingAfterZoomEvent)
                     {
-                        ChildPropertyChanged(this, this, 0, PropertyNotifiedNotification.STR_AnythingChangedNothingElse);
+                        ChildPropertyChanged(this, this, 0, "");
                     }
                 }
             }

@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         {
             // A locked aspect ratio turns off single-axis zooming from the modifier keys. In that
             // case only the cursor-reset branch below can run.
-            bool bXY = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatio.Unlocked;
+            bool bXY = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             bool bAllowZoomX = !bXY && m_zoomPanOptions.m_bShiftEnabled && ((modifierKeys & ModKeys.Shift) != 0);
             bool bAllowZoomY = !bXY && m_zoomPanOptions.m_bCtrlEnabled && ((modifierKeys & ModKeys.Control) != 0);
 
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                 if (eventType == KeyEventType.Up ||
                     eventType == KeyEventType.Press)
                 {
-                    if (bZoomEnabled || m_zoomPanOptions.m_mouseWheelZooming != MouseWheelZooming.None)
+                    if (bZoomEnabled || m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off)
                     {
                         UpdateZoomKeyCursor(modifiers);
                     }

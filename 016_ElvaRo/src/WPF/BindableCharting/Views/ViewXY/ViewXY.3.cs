@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 					if (resizeableSeries == null &&
 						serCur is ElvaRo.WPF.BindableCharting.SeriesXY.Band &&
 						(serCur as ElvaRo.WPF.BindableCharting.SeriesXY.Band).m_bMouseOverResizeEdge &&
-						serCur.m_interactionState != UserInteractiveObject.InteractionState.MouseOver) {
+						serCur.m_interactionState != UserInteractiveObject.InteractionState.IdleOver) {
 						resizeableSeries = serCur as ElvaRo.WPF.BindableCharting.SeriesXY.Band;
 						break;
 					}
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 			#endregion
 
 			// Check if zoom (of points) should be executed.
-			bool bKeepAspectRatio = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ElvaRo.WPF.BindableCharting.Axes.AxisAspectRatioPreset.None;
+			bool bKeepAspectRatio = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
 			bool bLeftButton = eventArguments.IsButtonPressed(ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButton.Primary);
 			bool bMiddleButton = eventArguments.IsButtonPressed(ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButton.Tertiary);
 			bool bRightButton = eventArguments.IsButtonPressed(ElvaRo.WPF.BindableCharting.UserInteractiveDeviceButton.Secondary);
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY {
 						// The primary button zooms by the factor and the secondary by its
 						// reciprocal. For example, a factor of 2 zooms in with 2 and out with 0.5.
 						// A factor of 0 would divide by zero on the secondary button.
-						DoZoomByFactor(m_pnMouseDownCoord, bLeftButton ? m_zoomPanOptions.m_dZoomFactor : 1 / m_zoomPanOptions.m_dZoomFactor, bX, bY);
+						DoZoomByFactor(m_pnMouseDownCoord, bLeftButton ? m_zoomPanOptions.m_dZoomFactor : 1 / m_zoomPanOptions.m_dZoomFactor, bX, bY, false, false);
 						// Both zoom rectangles are cleared, so no rectangle from an earlier drag
 						// is drawn or applied.
 						m_rectZoom = ElvaRo.RenderingDefinitions.RectangleRD.Empty;

@@ -338,12 +338,12 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
             // Any fixed aspect ratio forces zooming in both directions, so the ratio is kept. This
             // overrides the modifier-key choices below.
-            bool bSquareAspectRatioMode = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AxesAspectRatio.AspectRatio.Auto;
+            bool bSquareAspectRatioMode = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             bool bZoomingHorizontal = m_zoomPanOptions.m_bShiftEnabled && (m_chart.GetModifierKeys() & ModKeys.Shift) != 0;
             bool bZoomingVertical = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.GetModifierKeys() & ModKeys.Control) != 0;
             // No wheel zoom while a scroll bar is dragged, or for a zero delta, which would give a
             // factor of 1.
-            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.None && m_chart.m_scrollBarUnderDragging == null && eventArguments.Delta != 0)
+            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off && m_chart.m_scrollBarUnderDragging == null && eventArguments.Delta != 0)
             {
                 bool bZoomHorizontal = !bSquareAspectRatioMode &&
                     (m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.Horizontal ||
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             int factor = zoomIn ? -1 : 1;
             if (axis is AxisXYBase && (axis as AxisXYBase).m_bReversed)
                 factor = -factor;
-            if (axis.m_scaleType == AxisBase.ScaleType.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 double segmentRange = axis.m_dMaximum - axis.m_dMinimum;
                 double oldMin = axis.m_dMinimum;
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             double dZoomFactor = m_zoomPanOptions.m_dZoomFactor;
             double value = 0;
             axisX.CoordToValue(centerCoord, out value, true, false);
-            if (axisX.m_scaleType == AxisBase.ScaleType.Linear)
+            if (axisX.m_scaleType == ScaleType.Linear)
             {
                 if (!double.IsNaN(value))
                 {
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             // downward, so the bottom distance belongs to values below the cursor.
             double dTop = centerCoord - segmentTop;
             double dBottom = (segmentTop + segmentHeight) - centerCoord;
-            if (axis.m_scaleType == AxisBase.ScaleType.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 double segmentRange = axis.m_dMaximum - axis.m_dMinimum;
                 double length = zoomIn ? (1 / dZoomFactor) * segmentRange : dZoomFactor * segmentRange;

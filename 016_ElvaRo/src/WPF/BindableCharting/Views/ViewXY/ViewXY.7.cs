@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			CalculateZoomingInformation(startX, startY, stopX, stopY);
 
 
-			if (m_zoomingInfo.ZoomState == ZoomState.ZoomingOut && m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.None)
+			if (m_zoomingInfo.ZoomState == ZoomState.ZoomingOut && m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Off)
 			{
 				// Pop from stack.
 				if (m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.PopFromZoomStack)
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 				YAxesLayout yAxesLayout = m_axisLayout.m_YAxesLayout;
 
 				// No aspect ratio constraints.
-				if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == AspectRatioXY.Default)
+				if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off)
 				{
 					bool bChangedX = false,
 						 bChangedY = false;

@@ -330,7 +330,7 @@ public partial class ViewXY : View2D
 		}
 		else
 		{
-			if(m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Free )
+			if(m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off )
 			{		
 				
 				foreach(AxisX itemX in m_listXAxes ?? EmptyList<AxisX>.Value)
@@ -350,7 +350,7 @@ public partial class ViewXY : View2D
 					bool bIgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
 					if(itemY.m_owner==null)
 						itemY.SetSubNodeOwners(this);
-					itemY.DoFit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bFitOK, false, bIgnoreZerosInLogFit);
+					itemY.DoFit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bFitOK, false, bIgnoreZerosInLogFit, false, 0, 0);
 				}
 				
 			}
@@ -371,7 +371,7 @@ public partial class ViewXY : View2D
 				
 				bool bIgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
 				axisX.Fit(out bFitOK, true);
-				axisY.DoFit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bFitOK, true, bIgnoreZerosInLogFit);
+				axisY.DoFit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bFitOK, true, bIgnoreZerosInLogFit, false, 0, 0);
 				
 				// limit aspect ratio to view's width/height ratio
 				double yCenter = (axisY.m_dMaximum+axisY.m_dMinimum) / 2;
@@ -731,7 +731,7 @@ public partial class ViewXY : View2D
 		RectangleZoomMode retval = m_zoomPanOptions.m_rectangleZoomMode;
 		// A fixed aspect ratio needs both directions to zoom together, so any one-direction
 		// rectangle zoom mode is widened to both.
-		if(m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Free && retval != RectangleZoomMode.HorizontalAndVertical)
+		if(m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off && retval != RectangleZoomMode.HorizontalAndVertical)
 		{
 			retval = RectangleZoomMode.HorizontalAndVertical;
 		}

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// Not serialized. It is rebuilt from m_colorCategoryUI in onDeserialized.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorCategory = DefaultColors.LegendBoxCategory.ToLeviathanColor();
+        internal ColorRD m_colorCategory = DefaultColors.LegendBoxCategory.ToColorRD();
 
         /// <summary>
         /// Not serialized. The category texts are reset to empty after deserialization.
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The shadow field is set before SetCurrentValue. This makes the change callback's
             // equality check return early, so no dirty flag is raised during construction.
-            m_colorCategoryUI = m_colorCategory.ToWPF();
+            m_colorCategoryUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorCategory);
             SetCurrentValue(LegendBox3D.CategoryColorProperty, m_colorCategoryUI);
 
         }
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <summary>
         /// Categories are shown for every categorization except None.
         /// </summary>
-        internal override bool showCategories()
+        internal override bool IsCategorized()
         {
             return m_enumCategorization != LegendBox3DCategorization.None;
         }
@@ -112,13 +112,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         [OnDeserialized]
         private void onDeserialized(StreamingContext context)
         {
-            m_colorCategory = m_colorCategoryUI.ToLeviathanColor();
+            m_colorCategory = m_colorCategoryUI.ToColorRD();
             m_categoryText1 = "";
             m_categoryText2 = "";
             m_categoryText3 = "";
             m_categoryText4 = "";
             m_categoryText5 = "";
-            m_fontCategory = m_fontCategoryRef.ToLeviathanFont();
+            m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontCategoryRef);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             source.m_enumCategorization = newValue;
             // A categorization change marks only Render, while colour and surface scale changes
             // mark Data.
-            source.SetDirtyFlags(DirtyFlags.Render, null);
+            source.SetProperty(16);
         }
 
         /// <summary>
@@ -215,8 +215,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The rendering font is always derived from the current WPF font, so the two stay in
             // step.
-            source.m_fontCategory = source.m_fontCategoryRef.ToLeviathanFont();
-            source.SetDirtyFlags(DirtyFlags.Render, null);
+            source.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(source.m_fontCategoryRef);
+            source.SetProperty(16);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
 
             source.handleCategroyColor(newValue);
-            source.SetDirtyFlags(DirtyFlags.Data, null);
+            source.SetProperty(0);
         }
 
         /// <summary>
@@ -262,17 +262,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // A null value is replaced by a fresh default, so SurfaceScales never stays null.
             source.handleSurfaceScaleColors(newValue);
-            source.SetDirtyFlags(DirtyFlags.Data, null);
+            source.SetProperty(0);
         }
 
         private void _initFonts()
         {
             // Works on a clone of the default font, not on the shared instance.
-            m_fontCategory = DefaultFonts.DefaultContentFont.Clone();
+            m_fontCategory = DefaultFonts.Create(FontUsage.LegendBox3DCategory);
             // Any previous WPF font is disposed before being replaced.
             if (m_fontCategoryRef != null)
                 m_fontCategoryRef.Dispose();
-            m_fontCategoryRef = m_fontCategory.ToWPF(this);
+            m_fontCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontCategory, this);
             // The field already holds this instance, so the change callback returns early.
             SetCurrentValue(LegendBox3D.CategoryFontProperty, m_fontCategoryRef);
         }
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void handleCategroyColor(Color color3D)
         {
             m_colorCategoryUI = color3D;
-            m_colorCategory = m_colorCategoryUI.ToLeviathanColor();
+            m_colorCategory = m_colorCategoryUI.ToColorRD();
         }
 
         #endregion

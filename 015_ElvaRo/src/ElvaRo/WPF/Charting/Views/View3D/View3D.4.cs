@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 							SeriesBase3D series_base = item.m_obj as SeriesBase3D;
 							if (series_base != null)
 							{
-								bVisibleUntilUpdate = series_base.rbkpz;
+								bVisibleUntilUpdate = series_base.m_bMoveOverTitle;
 
 								IHighlightingItemInt item_val2 = series_base as IHighlightingItemInt;
 
@@ -503,11 +503,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 									if (item_val2 != null)
 										item_val2.SetLegendbox(false);
 
-									if (bVisibleUntilUpdate != series_base.rbkpz)
+									if (bVisibleUntilUpdate != series_base.m_bMoveOverTitle)
 										stateUpdated = true;
 								}
 
-								bVisibleAfterUpdate = series_base.rbkpz;
+								bVisibleAfterUpdate = series_base.m_bMoveOverTitle;
 							}
 
 							if (bVisibleUntilUpdate != bVisibleAfterUpdate)

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // whole new range size. Example: range 0..100, factor 2, zoom in at the centre gives
             // dVal 50, size 50 and range 25..75. At -length/2 the new range instead starts at
             // dVal.
-            if (axis.m_scaleType == AxisScale.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 // Calculate range relative position
                 double dRelative = ((dLength2) - position) / dLength;
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// rbmri, rbmrj and rbmrk are shared with rbrjb, so whichever of the two runs first
         /// consumes a count change and the other sees none.
         /// </summary>
-        internal bool HaveObjectCountsChanged()
+        internal bool UpdateViewItemCount()
         {
             bool changed = false;
             if (rbmrh != (m_listBarSeries3D != null ? m_listBarSeries3D.Count : 0))
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // value at the current hit point, so the content follows the pointer.
                         // Example: start point value 40, current value 50 and start range 0..100
                         // give -10..90.
-                        if (m_XAxisPrimary3D.m_scaleType == AxisScale.Linear)
+                        if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dZPX = m_XAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                             double dZP = m_XAxisPrimary3D.CoordinateToValue(rSP_XZ.X, m_dimensions.m_dWidth);
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
 
                         // Same scheme as for X, along the depth, using the B values and delta.Z.
-                        if (m_ZAxisPrimary3D.m_scaleType == AxisScale.Linear)
+                        if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dZPZ = m_ZAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                             double dZPTemp2 = m_ZAxisPrimary3D.CoordinateToValue(rSP_XZ.Z, m_dimensions.m_dDepth);
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     Vector3 rSP_XY;
                     if (IntersectXYPlane(ref rbmot, out rSP_XY))
                     {
-                        if (m_XAxisPrimary3D.m_scaleType == AxisScale.Linear)
+                        if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dZPX = m_XAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                             double dZP = m_XAxisPrimary3D.CoordinateToValue(rSP_XY.X, m_dimensions.m_dWidth);
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
 
                         // Same scheme as for X, along the height, using the B values and delta.Y.
-                        if (m_YAxisPrimary3D.m_scaleType == AxisScale.Linear)
+                        if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dZPY = m_YAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dZPTemp2 = m_YAxisPrimary3D.CoordinateToValue(rSP_XY.Y, m_dimensions.m_dHeight);
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     if( IntersectYZPlane( ref rbmot, out rSP_YZ ) )
                     {
                         // In YZ pans the A values hold Y and the B values hold Z, matching rbrkl.
-                        if (m_YAxisPrimary3D.m_scaleType == AxisScale.Linear)
+                        if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dZPY = m_YAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dZP = m_YAxisPrimary3D.CoordinateToValue(rSP_YZ.Y, m_dimensions.m_dHeight);
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         }
 
-                        if (m_ZAxisPrimary3D.m_scaleType == AxisScale.Linear)
+                        if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dZPZ = m_ZAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                             double dZP = m_ZAxisPrimary3D.CoordinateToValue(rSP_YZ.Z, m_dimensions.m_dDepth);
@@ -907,7 +907,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_Chart.m_rd.Create3DBoxTube(ref m_ddZoomBox, ref m_ddZoomBoxEdge, m_eZoomBoxStyle,
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
-                                 (m_zoomPanOptions.rbnac.rbhbh()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
+                                 (m_zoomPanOptions.m_colorZoomBox.ToArgb()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
                                  (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iColorCached,
                                  pZP );
             }
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_Chart.m_rd.Create3DBoxTube( ref m_ddZoomBox, ref m_ddZoomBoxEdge, m_eZoomBoxStyle,
                                  m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut,
                                  rbmro, rbmrp,
-                                 (m_zoomPanOptions.rbnac.rbhbh()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
+                                 (m_zoomPanOptions.m_colorZoomBox.ToArgb()), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
                                  (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iColorCached,
                                  pZP );
             }

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (rectangle.m_rectangleFill != null)
                     {
-                        rectangle.m_rectangleFill.rbhtj();
+                        rectangle.m_rectangleFill.DestroyImage();
                     }
                 }
             }
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (series.m_bitmapFill != null)
                     {
-                        series.m_bitmapFill.rbhtj();
+                        series.m_bitmapFill.ReleaseResource();
                     }
                 }
             }
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (series.m_bitmapFill != null)
                     {
-                        series.m_bitmapFill.rbhtj();
+                        series.m_bitmapFill.ReleaseResource();
                     }
                 }
             }
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             return m_Chart.m_rd.MakeLineDrawData3D(
                 wallVertices,
                 true, 1f,
-                ElvaRo.RenderingDefinitions.LineOptimization.rbfjx,
+                ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                 ElvaRo.RenderingDefinitions.LinePattern.Solid,
                 1,
                 ElvaRo.RenderingDefinitions.LineAntialias.Normal,
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         {
                             if (series.m_bShowInLegendBox)
                             {
-                                ViewBase.MeasureLegendTitle(context, legendBox.rbmnl, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasPointSeries, ref nEntryNo);
+                                ViewBase.MeasureLegendTitle(context, legendBox.m_categoryText3, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasPointSeries, ref nEntryNo);
                                 break;
                             }
                         }
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         {
                             if (series.m_bShowInLegendBox)
                             {
-                                ViewBase.MeasureLegendTitle(context, legendBox.rbmnk, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasBarSeries, ref nEntryNo);
+                                ViewBase.MeasureLegendTitle(context, legendBox.m_categoryText2, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasBarSeries, ref nEntryNo);
                                 break;
                             }
                         }
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.MeasureLegendTitle(context, legendBox.rbmnj, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasWaterfallSeries, ref nEntryNo);
+                            ViewBase.MeasureLegendTitle(context, legendBox.m_categoryText1, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasWaterfallSeries, ref nEntryNo);
                             break;
                         }
                     }
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.MeasureLegendTitle(context, legendBox.rbmnm, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasSurfaceSeries, ref nEntryNo);
+                            ViewBase.MeasureLegendTitle(context, legendBox.m_categoryText4, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasSurfaceSeries, ref nEntryNo);
                             break;
                         }
                     }
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.MeasureLegendTitle(context, legendBox.rbmnn, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasMeshModels, ref nEntryNo);
+                            ViewBase.MeasureLegendTitle(context, legendBox.m_categoryText5, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasMeshModels, ref nEntryNo);
                             break;
                         }
                     }
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // notification through OnPropertyChanged.
             set
             {
-                rbmss(value);
+                SetXAxisPrimary(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmst(value);
+                SetXAxisSecondary(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmsu(value);
+                SetYAxisPrimary(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmsv(value);
+                SetYAxisSecondary(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmsw(value);
+                SetZAxisPrimary(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmsx(value);
+                SetZAxisSecondary(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -856,7 +856,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmsz(value);
+                SetWallLeft(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmta(value);
+                SetWallRight(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmtb(value);
+                SetWallBack(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmtc(value);
+                SetWallFront(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmtd(value);
+                SetWallTop(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             set
             {
-                rbmte(value);
+                SetWallBottom(value);
                 OnPropertyChanged(this, this, 0u, "");
             }
         }

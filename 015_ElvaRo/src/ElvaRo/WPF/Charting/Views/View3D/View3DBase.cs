@@ -1657,7 +1657,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     if (anno.m_interactionState == UserInteractiveObject.InteractionState.IdleOver || anno.m_interactionState == UserInteractiveObject.InteractionState.Selected)
                     {
                         anno.AdjustSelectedAnnotationTargetZ(zChange);
-                        ChildPropertyChanged(anno, anno, 0, "");
+                        OnPropertyChanged(anno, anno, 0, "");
                     }
                 }
             }

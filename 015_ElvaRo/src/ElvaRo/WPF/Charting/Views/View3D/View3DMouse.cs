@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         private void Zoom(Axis3DBase axis, double zoomFactor)
         {
-            if (axis.m_scaleType == AxisScaleType.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 double range = (axis.m_dMaximum - axis.m_dMinimum) / 2;
                 double oldCenter = axis.m_dMinimum + range;

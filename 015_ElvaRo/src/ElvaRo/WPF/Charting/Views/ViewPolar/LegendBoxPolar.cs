@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// </summary>
         private void CreateDefaultCategoryFont()
         {
-            rblru = global::tawcn.rbibu(global::tawcm.rbitu);
+            rblru = DefaultFonts.Create(FontUsage.LegendBoxPolarCategory);
             m_fontCategoryRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(rblru, this);
         }
     }

@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       // Every axis starts each pointer check as Outside. This way a stale inside state from an
       // earlier event cannot mark an axis as clicked.
       foreach (AxisPolar axis in m_listAxesPolar)
-        axis.m_mouseOverState = AxisRoundBase.LocationState.Outside;
+        axis.m_mouseOverState = AxisRoundBase.MouseOverState.None;
     }
 
     /// <summary>
@@ -727,11 +727,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       // depends on the radii and center just recalculated.
       if (m_listPolarLineSeries != null)
       foreach (var polarLineSeries in m_listPolarLineSeries)
-        polarLineSeries.InvalidateSeriesData();
+        polarLineSeries.rboba();
 
       if (m_listAreaSeriesPolar != null)
       foreach (var areaSeriesPolar in m_listAreaSeriesPolar)
-        areaSeriesPolar.InvalidateSeriesData();
+        areaSeriesPolar.rboba();
     }
 
     #endregion
@@ -1297,7 +1297,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         m_dataCursor.Dispose();
       m_dataCursor = enumValue;
       if (m_dataCursor != null)
-        m_dataCursor.HandleViewLayoutChanged(this);
+        m_dataCursor.SetNewParent(this);
     }
 
     #endregion

@@ -9,6 +9,7 @@ using ElvaRo.WPF.Charting.SeriesPolar;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewRound;
 using static ElvaRo.WPF.Charting.Views.View2D;
+using static ElvaRo.Common.InternalExtensions.InternalExtensions;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.DirectX;
@@ -128,7 +129,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             base.Dispose(disposing);
         }
 
-        internal override void rbrjr()
+        internal override void PendingFreeLegendBoxIconData()
         {
             base.PendingFreeLegendBoxIconData();
             if (m_listSectors != null)
@@ -507,7 +508,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         pf = series.m_axis.ValueToCoord(serie, false).ToRenderingType();
                         // A clipped point is skipped before it can set min and max, so only points
                         // inside the graph drive auto-fit.
-                        if (series.ClipInsideGraph && pf.DistanceSquared(pfCenter) > dCoeffSquared) continue;
+                        if (series.ClipInsideGraph && pf.DistanceCbSquareTo(pfCenter) > dCoeffSquared) continue;
                         // The first accepted point seeds both min and max. If no point is
                         // accepted, the result is a zero-size rectangle at the default PointFloat.
                         if (bFirst)
@@ -552,8 +553,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 pfCoordTemp = sbp.m_PreCalculatedPF[i];
                 // Points at or beyond rbmdt from the center are ignored when the series clips
                 // inside the graph. The compare uses squared values.
-                if (clip && pfCenter.DistanceSquared(pfCoordTemp) >= dCoeffSquared) continue;
-                distTemp = from.DistanceSquared(pfCoordTemp);
+                if (clip && pfCenter.DistanceCbSquareTo(pfCoordTemp) >= dCoeffSquared) continue;
+                distTemp = from.DistanceCbSquareTo(pfCoordTemp);
                 // The NaN check lets the first qualifying point become the minimum.
                 if (double.IsNaN(distMin) || distTemp < distMin)
                 {
@@ -586,8 +587,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             for (int i = 0; i < count; i++)
             {
                 PointFloat pf = sbp.m_PreCalculatedPF[i];
-                if (clip && pfCenter.DistanceSquared(pf) >= dCoeffSquared) continue;
-                dTemp = from.DistanceSquared(pf);
+                if (clip && pfCenter.DistanceCbSquareTo(pf) >= dCoeffSquared) continue;
+                dTemp = from.DistanceCbSquareTo(pf);
                 if (dTemp < dMin)
                 {
                     iOut = i; dMin = dTemp;

@@ -949,7 +949,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					{
 						// For Smith series the second axis reference is also checked, so a series
 						// bound to the changed axis through either of its two axes is rebuilt.
-						if (series.m_axis!=sender && !(series is ElvaRo.WPF.Charting.SeriesSmith.SeriesBaseSmith && (series as ElvaRo.WPF.Charting.SeriesSmith.SeriesBaseSmith).mtwmy==sender))
+						if (series.m_axis!=sender && !(series is ElvaRo.WPF.Charting.SeriesSmith.SeriesBaseSmith && (series as ElvaRo.WPF.Charting.SeriesSmith.SeriesBaseSmith).rbkqh==sender))
 						{
 							continue;
 						}
@@ -1381,7 +1381,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						{
 							continue;
 						}
-						seriesBasePolar.muarw();
+						seriesBasePolar.rboba();
 					}
 					return true;
 				}
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						{
 							continue;
 						}
-						seriesBasePolar1.muarw();
+						seriesBasePolar1.rboba();
 					}
 					return true;
 				}
@@ -1425,7 +1425,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				bExit = bExit | this.mibMouseOn.Item==item;
 				AxisPolarBase axisPolarBase=item as AxisPolarBase;
-				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.InteractionState.Idle)
+				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=AxisRoundBase.MouseOverState.None)
 				{
 					if (!bMousedObjectFirst)
 					{
@@ -1706,7 +1706,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 								bool highlightedAfter=false;
 								if (interactiveItem!=null && legendBoxObject!=null)
 								{
-									bool highlightedBefore=interactiveItem.mtwmn;
+									bool highlightedBefore=interactiveItem.m_bMoveOverTitle;
 									if (!itemFound && legendBoxObject.HandlePositionMoveTitle(x, y, this.m_legendBox, this))
 									{
 										if (highlightingItem!=null)
@@ -1720,7 +1720,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 									{
 										highlightingItem.SetLegendbox(false);
 									}
-									highlightedAfter=interactiveItem.mtwmn;
+									highlightedAfter=interactiveItem.m_bMoveOverTitle;
 									if (highlightedBefore!=highlightedAfter)
 									{
 										this.SetLegendHighlight(highlightedAfter, current as HighlightingItemBase);

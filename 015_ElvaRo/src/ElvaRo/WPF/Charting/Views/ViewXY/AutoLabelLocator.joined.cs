@@ -1350,7 +1350,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			float yMax = m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom - fItemHeight;
 			PointFloat candidatePoint = new PointFloat();
 			RectangleRD rectY = polygonSeries.m_axisX.m_activeAxisRange.DrawRectangle;
-			foreach (RectangleRD rect in polygonSeries.m_rectFill0)
+			foreach (RectangleRD rect in polygonSeries.rbnwo)
 			{
 				rect.Intersect(rectY);
 				if (rect.Width < 1 || rect.Height < 1)
@@ -1374,16 +1374,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						candidatePoint.Y = y;
 						// A spot is accepted only when all four corners of the box are inside the
 						// polygon. The stored candidate is the box centre.
-						if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
+						if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.rbnwt.ToChartType()))
 						{
 							candidatePoint.X = x + fItemWidth;
-							if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
+							if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.rbnwt.ToChartType()))
 							{
 								candidatePoint.Y = y + fItemHeight;
-								if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
+								if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.rbnwt.ToChartType()))
 								{
 									candidatePoint.X = x;
-									if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
+									if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.rbnwt.ToChartType()))
 									{
 										listPotentialLocations.Add(new PointFloat(x + fItemWidth / 2, y + fItemHeight / 2));
 									}
@@ -1407,10 +1407,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			float fItemHeight = item.m_drawItem.m_rectFTextMeasured.Height;
 
-			int barCount = barSeries.m_barRenderingData.m_rectangles.Count;
+			int barCount = barSeries.m_BarSeriesDrawData.m_rectangles.Count;
 			for (int k = 0; k < barCount; k++)
 			{
-				RectangleRD rect = barSeries.m_barRenderingData.m_rectangles[k];
+				RectangleRD rect = barSeries.m_BarSeriesDrawData.m_rectangles[k];
 				float middleX = (rect.Left + rect.Right) / 2;
 				if (middleX < m_Chart.m_viewXY.m_iMarginLeft)
 					continue;

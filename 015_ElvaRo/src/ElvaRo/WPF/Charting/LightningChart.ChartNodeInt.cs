@@ -1,0 +1,57 @@
+// The chart's IChartNodeInt side. LightningChart lists IChartNodeInt and every ChartNode's SetProperty/OnPropertyChanged
+// bubbles up to it, but no piece of 015 or 023 implements it. Joined from 016 LightningChart.ChartNodeInt.cs (itself
+// 011 LanneRen.5's ysris/ysrit): the chart is the root node, its own Chart and Parent, and OnPropertyChanged is where
+// every node's change arrives last. 015 names: RequestInvalidate (016 RequestRenderingWpf), ReleaseDrawResources with
+// FreeDrawDataReason.None (016 FreeAllDrawData(false)). 016's title-position branch stays out: 015 holds no
+// ResetTitlePosition / m_bUpdateAutomaticMargins.
+namespace ElvaRo.WPF.Charting
+{
+    public sealed partial class LightningChart
+    {
+        /// <summary> Clearing colour of the render devices (ARGB), taken from the chart background. </summary>
+        internal int m_iColorRenderDeviceClear = DefaultColors.Background.ToArgb();
+
+        IChartNodeInt IChartNodeInt.Parent => this;
+
+        LightningChart IChartNodeInt.Chart => this;
+
+        /// <summary> The chart has no owner to change. </summary>
+        bool IChartNodeInt.SetNewParent(IChartNodeInt newParent)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// A change of the chart or of one of its nodes: a background change updates the clearing colour and
+        /// checks the font quality; bit 1024 frees the draw data; the chart repaints unless bit 32768 is set.
+        /// </summary>
+        void IChartNodeInt.OnPropertyChanged(object sender, object propertyOwner, uint propertyId, string propertyName)
+        {
+            if (m_bDisposing || m_bDisposed)
+                return;
+            if (propertyOwner != null && propertyOwner == (object)m_fillBackground)
+            {
+                m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
+                HighqualityFontConflictCheck();
+            }
+
+            // Bit 1024 releases the frame draw data.
+            if ((propertyId & 1024u) == 1024u)
+            {
+                ReleaseDrawResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
+            }
+
+            // Bit 32768 suppresses the repaint for this notice.
+            if ((propertyId & 32768u) != 32768u)
+            {
+                RequestInvalidate();
+            }
+        }
+
+        /// <summary> Invalidation of the chart itself, in the form that the node collections call. </summary>
+        internal void InvalidateChart(uint flags, string param = null)
+        {
+            ((IChartNodeInt)this).OnPropertyChanged(this, this, flags, param);
+        }
+    }
+}

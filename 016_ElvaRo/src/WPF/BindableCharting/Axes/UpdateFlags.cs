@@ -1,0 +1,20 @@
+namespace ElvaRo.WPF.BindableCharting
+{
+	/// <summary>
+	/// Change flags that the axis tick styles pass to InvalidateChart (written from AxisTickStyle and
+	/// AxisTickStyleRound; no file declares them). The values are the ones the 018 twins of these
+	/// handlers pass: 0 for a tick line length, visibility, alignment or colour change (a redraw), 1024
+	/// for a round tick mark width change (the round views free all draw data on it).
+	/// </summary>
+	internal static class UpdateFlags
+	{
+		/// <summary>
+		/// Tick geometry changed: a plain redraw recalculates it.
+		/// </summary>
+		internal const uint WorldCoordinatesChanged = 0;
+		/// <summary>
+		/// The round view's layout changed: all draw data of the view is rebuilt.
+		/// </summary>
+		internal const uint ViewLayoutCalculation = 1024;
+	}
+}

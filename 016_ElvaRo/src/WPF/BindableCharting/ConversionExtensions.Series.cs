@@ -1,0 +1,22 @@
+// Series list conversions of ConversionExtensions, joined from 015_ElvaRo/src/ConversionExtensions.cs (ToBlockSeriesList, one
+// overload per block series list there; here one generic form for the view's four series collections). Kept apart from
+// ConversionExtensions.cs because the series types are not in the real csproj yet.
+using System.Collections.Generic;
+using ElvaRo.WPF.BindableCharting.SeriesXY;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    internal static partial class ConversionExtensions
+    {
+        // Series list conversions.
+        internal static List<BlockSeriesBase> ToBlockSeriesList<T>(this ICollection<T> list) where T : BlockSeriesBase
+        {
+            List<BlockSeriesBase> ret = new List<BlockSeriesBase>(list.Count);
+            foreach (T series in list)
+            {
+                ret.Add(series);
+            }
+            return ret;
+        }
+    }
+}

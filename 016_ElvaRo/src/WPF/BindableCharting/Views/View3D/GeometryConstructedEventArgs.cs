@@ -1,0 +1,20 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/View3D.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+namespace ElvaRo.WPF.BindableCharting.Views.View3D
+{
+    /// <summary>
+    /// Event data for a built mesh. Mesh stays null until the sender assigns it, and X, Y and Z are
+    /// the coordinate arrays handed over with it.
+    /// </summary>
+    public class GeometryConstructedEventArgs : ChartEventArgs
+    {
+        public MeshModel Mesh;
+        public float[] X;
+        public float[] Y;
+        public float[] Z;
+
+        public GeometryConstructedEventArgs()
+        {
+            Mesh = null;
+        }
+    }
+}

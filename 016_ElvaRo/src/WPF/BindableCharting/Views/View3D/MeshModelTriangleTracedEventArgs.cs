@@ -1,0 +1,32 @@
+// Joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/View3D.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.BindableCharting.Views.View3D
+{
+    public class MeshModelTriangleTracedEventArgs : ChartEventArgs
+    {
+        public MeshModel MeshModel;
+        public int NearestCoordinateIndex;
+        /// <summary>
+        /// Points in world space, measurement unit selected by user
+        /// </summary>
+        public PointFloat3D[] WorldSpaceTriangleCoordinates;
+        /// <summary>
+        /// Points in model space
+        /// </summary>
+        public PointFloat3D[] ModelSpaceTriangleCoordinates;
+        public PointDouble3D IntersectionPointAxisValues;
+
+        /// <summary>
+        /// NearestCoordinateIndex starts at -1 so a handler can tell that no coordinate was
+        /// matched. Both triangle coordinate arrays start null.
+        /// </summary>
+        public MeshModelTriangleTracedEventArgs()
+        {
+            this.MeshModel = null;
+            this.NearestCoordinateIndex = -1;
+            this.WorldSpaceTriangleCoordinates = null;
+            this.ModelSpaceTriangleCoordinates = null;
+        }
+    }
+}
