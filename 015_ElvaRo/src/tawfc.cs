@@ -223,7 +223,7 @@ internal class tawfc : IDisposable
             this.m_chart.rbiwr = this.m_graphics;
             this.m_chart.m_bTriggerGDIRender = true;
             this.m_chart.rbiwq = tawau.rbhwb;
-            this.m_chart.rbixx = this.GetChartRectangle();
+            this.m_chart.m_rectForVectorPrint = this.GetChartRectangle();
             this.m_chart.rbiwt = e.PageSettings;
         }
         else
@@ -287,7 +287,7 @@ internal class tawfc : IDisposable
                     this.m_graphics.ResetTransform();
                     this.m_chart.m_bTriggerGDIRender = true;
                     this.m_chart.rbiwq = tawau.rbhwb;
-                    this.m_chart.rbixx = this.GetChartRectangle();
+                    this.m_chart.m_rectForVectorPrint = this.GetChartRectangle();
                     this.m_chart.rbiwt = e.PageSettings;
                 }
             }

@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting
 		/// Returns null for a null source. With shareImage the copy uses the same frame and the
 		/// same resource handle; otherwise the frame is cloned and the copy gets its own handle.
 		/// </summary>
-		internal static BitmapFill rjqpo(BitmapFill source, bool shareImage)
+		internal static BitmapFill HandleBitmapFill(BitmapFill source, bool shareImage)
 		{
 			if (source == null)
 				return null;

@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting
 				string text = xtpes.rjwxm(9443);
 				// A disposed item is reported as such; every other failure, including a null
 				// array, is reported as a null reference.
-				MessageType msgType = disposedRef ? MessageType.InputReferenceDisposed : MessageType.InputReferenceNull;
+				MessageType msgType = disposedRef ? MessageType.DisposedObjectAction : MessageType.NullReference;
 				OnChartMessage(MessageSeverity.RecoverableError, msgType, text);
 				return true;
 			}
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting
 
 			string text = xtpes.rjwxm(10052);
 			MessageType msgType = invalidRefTestRes == eInvalidReference.DisposedReference ? 
-				MessageType.InputReferenceDisposed : MessageType.InputReferenceNull;
+				MessageType.DisposedObjectAction : MessageType.NullReference;
 
 			OnChartMessage(MessageSeverity.RecoverableError, msgType, text);
 			return true;
@@ -357,17 +357,17 @@ namespace ElvaRo.WPF.Charting
                 // The depth counter is shared by all nodes of the chart, so it is changed only
                 // under the chart's lock. It is raised for the whole bubble so handlers see a
                 // batch in progress, and events fire only after it is lowered again.
-                lock (chart.m_syncPropertiesTransaction) {
-                    ++chart.m_iPropertiesBatchTransactionSpawnDepth;
+                lock (chart.m_updateLock) {
+                    ++chart.m_iUpdateCount;
                 }
                 // inform my parent of the property change, grandparents etc. will be later on informed by the parent
 				OnPropertyChanged(this, this, id, propertyName);
 
-				lock (chart.m_syncPropertiesTransaction) {
-                    --chart.m_iPropertiesBatchTransactionSpawnDepth;
+				lock (chart.m_updateLock) {
+                    --chart.m_iUpdateCount;
                 }
                 
-                chart.FireEventsIfAllowed();
+                chart.RequestInvalidate();
 			}
 		}
 		/// <summary>

@@ -39,6 +39,10 @@ namespace ElvaRo.WPF.Charting
             // same member values in the same meaning.
             return (BorderType)value;
         }
+        internal static ElvaRo.RenderingDefinitions.BorderType ToRenderingType(this BorderType value)
+        {
+            return (ElvaRo.RenderingDefinitions.BorderType)value;
+        }
         internal static PointFloat[] ToChartType(this ElvaRo.RenderingDefinitions.PointFloat[] value)
         {
             PointFloat[] points = new PointFloat[value.Length];

@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Charting
             {
                 SetCustomGridVals(value);
                 // ConfigurationChanged is raised even when the same list is assigned again.
-                OnPropertyChanged(this, this, (uint)NotifyFlags.ConfigurationChanged, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
         
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
                 m_bLabelsVisible = value;
                 // Notifies with a null property name, unlike most setters here which pass an empty
                 // string.
-                OnPropertyChanged(this, this, (uint)NotifyFlags.ConfigurationChanged, null);
+                OnPropertyChanged(this, this, 0, null);
             }
         }
 #endregion

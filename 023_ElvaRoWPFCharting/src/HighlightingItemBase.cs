@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // Code-driven changes are reported with the UserSet source.
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                OnPropertyChanged(this, this, (uint)NotifyFlags.HighlightingChanged, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
         }
 
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
             if (IsHighlighted() != tmprev)
             {
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                OnPropertyChanged(this, this, (uint)NotifyFlags.HighlightingChanged, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
         }
 
@@ -128,10 +128,10 @@ namespace ElvaRo.WPF.Charting
         protected virtual bool InvokeHighlightedStateChangedEvent(HighlightStateSource source)
         {
             // When chart events are disabled nothing is raised and false is returned.
-            if (CC.IsChartEventsEnabled(m_Parent, false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 HighlightedStateEventArgs ea = new HighlightedStateEventArgs(this, source, IsHighlighted());
-                return ((IChartNodeInt)m_Parent).ExecuteChartEvent(HighlightedStateChanged, new object[] { this, ea });
+                return m_Chart.RaiseChartEvent(HighlightedStateChanged, new object[] { this, ea });
             }
             return false;
         }
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
             if (IsHighlighted() != wasHighlighted)
             {
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.LegendBox);
-                OnPropertyChanged(this, this, (uint)NotifyFlags.HighlightingChanged, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
         }
 

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_Visible = value;
-                Changed(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
         public System.Windows.Media.Color Color
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, value, ref m_Color);
-                this.Changed(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
     }

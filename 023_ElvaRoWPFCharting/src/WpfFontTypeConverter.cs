@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Globalization;
+using System.Linq;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -64,7 +65,7 @@ namespace ElvaRo.WPF.Charting
       if ((value as WpfFont) != null && destinationType == typeof(string))
       {
         WpfFont font = (value as WpfFont);
-        double Size = font.m_dSize;
+        double Size = font.SizeInternal;
         // Text form is the family followed by "B" and/or "I", then ";Sz" and the invariant size.
         // Example: a bold 12 font in Arial gives "ArialB;Sz12".
         return font.m_ffWpfFontFamily.ToString() + (font.Bold ? "B" : "") +
@@ -128,11 +129,11 @@ namespace ElvaRo.WPF.Charting
             // Tokens without digits are matched on their first two characters, case-insensitively.
             // Unknown prefixes throw. Tokens shorter than two characters are ignored.
             string sTrimmedStr2 = sTrimmedStr.Substring(0, 2);
-            if (sTrimmedStr2.Equals(LightningChart.CS2VB_STR(58398), StringComparison.InvariantCultureIgnoreCase))
+            if (sTrimmedStr2.Equals(global::tawgm.rbqwg(58398), StringComparison.InvariantCultureIgnoreCase))
               bBold = true;
-            else if (sTrimmedStr2.Equals(LightningChart.CS2VB_STR(58371), StringComparison.InvariantCultureIgnoreCase))
+            else if (sTrimmedStr2.Equals(global::tawgm.rbqwg(58371), StringComparison.InvariantCultureIgnoreCase))
               bItalic = true;
-            else throw new NotSupportedException(LightningChart.CS2VB_STR(58368) + sTrimmedStr2 + LightningChart.CS2VB_STR(58483));
+            else throw new NotSupportedException(global::tawgm.rbqwg(58368) + sTrimmedStr2 + global::tawgm.rbqwg(58483));
           }
         }
 

@@ -14,6 +14,7 @@ namespace ElvaRo.RenderingDefinitions {
        public double X, Y;
        public Double2(double x, double y) {this.X = x; this.Y = y;}
        public static Double2 Zero { get { return new Double2(0, 0); } }
+       public static implicit operator Double2(PointFloat p) { return new Double2(p.X, p.Y); }
 
        public double LengthSq { get {return X * X + Y * Y;} }
        public double LengthCityBlock {get {return Math.Abs(X) + Math.Abs(Y);}}

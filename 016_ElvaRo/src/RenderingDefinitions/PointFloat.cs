@@ -42,6 +42,14 @@ namespace ElvaRo.RenderingDefinitions
         }
 
         /// <summary>
+        /// The point at the given distance from the origin in the given direction (radians).
+        /// </summary>
+        public static PointFloat FromAngle(double angleRad, double length)
+        {
+            return new PointFloat((float)(Math.Cos(angleRad) * length), (float)(Math.Sin(angleRad) * length));
+        }
+
+        /// <summary>
         /// True when either coordinate is NaN (a point that is not set).
         /// </summary>
         public bool IsNaN

@@ -29,6 +29,26 @@ namespace ElvaRo.WPF.BindableCharting
             get { return DpiFactorEffective.Y; }
         }
 
+        /// <summary>
+        /// Reads the system DPI. A DPI-aware chart scales by it; otherwise the effective factor stays 1.
+        /// </summary>
+        public static void UpdateDpiFromSystem()
+        {
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(System.IntPtr.Zero))
+            {
+                SystemDPIReal = new PointFloat(g.DpiX, g.DpiY);
+            }
+            DpiFactorEffective = DpiAware ? DpiFactorReal : new PointFloat(1, 1);
+        }
+
+        [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "IsProcessDPIAware")]
+        private static extern bool IsProcessDPIAware();
+
+        public static bool CheckIsProcessDPIAware()
+        {
+            return IsProcessDPIAware();
+        }
+
         public static float DipToPx(float dip, bool useXDirection)
         {
             return dip * (useXDirection ? DpiXFactor : DpiYFactor);

@@ -89,7 +89,7 @@ namespace ElvaRo.SvgNet
 			m_transform.Rotate(angle);
 		}
 
-		public void TranslateTransform(float dx, float dy, MatrixOrder order)
+		public void TranslateTransform(float dx, float dy, MatrixOrder order = MatrixOrder.Prepend)
 		{
 			m_transform.Translate(dx, dy, order);
 		}

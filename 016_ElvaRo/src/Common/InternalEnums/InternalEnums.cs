@@ -51,6 +51,7 @@ namespace ElvaRo.Common.InternalEnums
         Resize,             // Size size changed
         NeedsUpdateData,    // Data must be rebuilt
         RenderingEngineChanged = EngineChanged,
+        SizeChanged = Resize,
     }
 
     /// <summary>

@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 // A node that is not attached to a chart gives null here and also falls back to
                 // system details only.
-                chart = (obj as ChartNode)._TargetChart;
+                chart = (obj as ChartNode).m_chart;
             }
             if (chart != null)
             {

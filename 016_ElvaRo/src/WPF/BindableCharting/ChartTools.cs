@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.BindableCharting
     /// 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartTools.cs; the others are written from their
     /// callers in this flavour.
     /// </summary>
-    internal static class ChartTools
+    internal static partial class ChartTools
     {
         #region Numbers
 

@@ -1,3 +1,4 @@
+using WaterfallContourLineStyle = ElvaRo.WPF.BindableCharting.WaterfallContourLineType; // WaterfallSeries3D.m_contourLineStyle's type
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -67,7 +68,7 @@ namespace ElvaRo.WPF.BindableCharting
             } else if (series is SurfaceMeshSeries3D) {
                 fContourLineWidth = (((series as SurfaceMeshSeries3D).m_contourLineType != SurfaceContourLineType.None) ? 1f : 0f);
             } else if (series is IntensitySeriesBase) {
-                fContourLineWidth = (((series as IntensitySeriesBase).m_contourLineType != SurfaceContourLineType.None) ? 1f : 0f);
+                fContourLineWidth = (((series as IntensitySeriesBase).m_contourLineType != ElvaRo.RenderingDefinitions.ContourLineTypeXY.None) ? 1f : 0f);
             }
             #endregion
 

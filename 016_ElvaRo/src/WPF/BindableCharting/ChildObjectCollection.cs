@@ -116,6 +116,8 @@ namespace ElvaRo.WPF.BindableCharting
         }
 
         public List<T> ToList() { return new List<T>(this); }
+        /// <summary> The items that match, in order (List.FindAll's semantics; View3D filters its surface series lists with it). </summary>
+        internal List<T> FindAll(Predicate<T> match) { List<T> list = new List<T>(); foreach (T item in this) { if (match(item)) { list.Add(item); } } return list; }
         public void ApplyDelegate(Action<IList<T>> action)
         {
             // Changes made by the delegate are meant to be handled as one batch, followed by a

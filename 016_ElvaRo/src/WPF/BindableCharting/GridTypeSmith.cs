@@ -14,6 +14,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// Set gird line counts.
         /// </summary>
-        DivCount
+        DivCount,
+        /// <summary> The name AxisSmith tests beside DivCount (AxisSmithBase defaults to and tests Distance there). </summary>
+        [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        Normal = Distance
     }
 }

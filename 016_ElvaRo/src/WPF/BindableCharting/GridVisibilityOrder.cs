@@ -18,6 +18,10 @@ namespace ElvaRo.WPF.BindableCharting
         /// Grid lines in front of series.
         /// </summary>
         [Description("Grid lines in front of series.")]
-        FrontOfSeries
+        FrontOfSeries,
+
+        /// <summary> The name LightningChartWPFdotNET4 tests for grid lines behind the series. </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        BackOfSeries = BehindSeries
     }
 }

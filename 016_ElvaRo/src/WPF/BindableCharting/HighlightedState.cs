@@ -30,7 +30,10 @@ namespace ElvaRo.WPF.BindableCharting
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         NoEffect = None,
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
-        Default = None
+        Default = None,
+        /// <summary> The name the polar and Smith series test for "no highlight" (008 SeriesBasePolar tests Highlight.Off there). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Off = None
     }
 
     /// <summary>

@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.BindableCharting
                                     // when it is coloured by a palette and that palette has steps
                                     // to show in the legend. A single palette colour style stays a
                                     // plain item.
-                                    expandItem = (item as PointLineSeriesPolar).m_ColorStyle != PointLineSeriesColorStyle.SinglePaletteColorStyle && (item as PointLineSeriesPolar).m_palette != null && 0 < (item as PointLineSeriesPolar).m_palette.m_listSortedPaletteStepsForLegendBox.Count;
+                                    expandItem = (item as PointLineSeriesPolar).m_ColorStyle != PolarColorStyle.LineStyle && (item as PointLineSeriesPolar).m_palette != null && 0 < (item as PointLineSeriesPolar).m_palette.m_listSortedPaletteStepsForLegendBox.Count;
                                 }
                                 else if (item is IntensityGridSeriesPolar)
                                 {
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                                 if (item is PointLineSeriesPolar)
                                 {
-                                    expandItem = (item as PointLineSeriesPolar).m_ColorStyle != PointLineSeriesColorStyle.SinglePaletteColorStyle && (item as PointLineSeriesPolar).m_palette != null && 0 < (item as PointLineSeriesPolar).m_palette.m_listSortedPaletteStepsForLegendBox.Count;
+                                    expandItem = (item as PointLineSeriesPolar).m_ColorStyle != PolarColorStyle.LineStyle && (item as PointLineSeriesPolar).m_palette != null && 0 < (item as PointLineSeriesPolar).m_palette.m_listSortedPaletteStepsForLegendBox.Count;
                                 }
                                 else if (item is IntensityGridSeriesPolar)
                                 {
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // and the rectangle is not empty.
                 if (view.m_rectZoom != RectangleRD.Empty)
                 {
-                    if (options.m_zoomRectFill.m_enumStyle != SurfaceFillStyle.NoFill) DrawRectFill(view.m_rectZoom, options.m_zoomRectFill, false, RectangleRD.Empty);
+                    if (options.m_zoomRectFill.m_enumStyle != RectFillStyle.None) DrawRectFill(view.m_rectZoom, options.m_zoomRectFill, false, RectangleRD.Empty);
                     m_rd.DrawWithDrawData(view.m_ddZoomRect);
                 }
 
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // cross drawn on top.
                 if (options.m_rightToLeftZoomAction != ZoomPanRightToLeftZoomAction.None && view.m_rectZoomOut != RectangleRD.Empty)
                 {
-                    if (options.m_zoomOutRectFill.m_enumStyle != SurfaceFillStyle.NoFill) DrawRectFill(view.m_rectZoomOut, options.m_zoomOutRectFill, false, RectangleRD.Empty);
+                    if (options.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None) DrawRectFill(view.m_rectZoomOut, options.m_zoomOutRectFill, false, RectangleRD.Empty);
                     m_rd.DrawWithDrawData(view.m_ddZoomRect);
                     m_rd.DrawWithDrawData(view.m_ddZoomRectCross);
                 }
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.BindableCharting
 
         private void DrawRoundBackground(ViewRoundBase view)
         {
-            if (view.m_fillGraph == null || view.m_fillGraph.m_enumStyle == SurfaceFillStyle.NoFill) return;
+            if (view.m_fillGraph == null || view.m_fillGraph.m_enumStyle == RectFillStyle.None) return;
             PointFloat drawingCenter = view.DrawingCenter.ToChartType();
             float diameter = view.Diameter;            
             // The stencil is needed only when some corner of the client area lies outside the

@@ -1,3 +1,4 @@
+using MouseOverHighlightMode = ElvaRo.WPF.BindableCharting.Highlight; // HighlightingItemBase.m_mouseHighlight's type
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.BindableCharting
             m_rd.SetClipRect(rectClipLine);
             // First we handle the annotation.
             // Set preferences.
-            bool bLineAntiAlias = (annotation.m_lineStyleArrow.m_enumAntiAliasing != ElvaRo.RenderingEngine.AntiAliasing.None);
+            bool bLineAntiAlias = (annotation.m_lineStyleArrow.m_enumAntiAliasing != ElvaRo.WPF.BindableCharting.LineAntialias.None);
             // Anti-aliasing is switched on only when the arrow line style asks for it, and it is
             // switched off again at the end of this section.
             if (bLineAntiAlias)
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.BindableCharting
                     #region Border rendering.
                     if (ddBorder != null)
                     {
-                        bool bLineAntiAlias = (annotation.m_lineStyleBorder.m_enumAntiAliasing != ElvaRo.RenderingEngine.AntiAliasing.None);
+                        bool bLineAntiAlias = (annotation.m_lineStyleBorder.m_enumAntiAliasing != ElvaRo.WPF.BindableCharting.LineAntialias.None);
                         m_rd.EnableAntiAlias(bLineAntiAlias);
 
                         DrawAnnotationBorder(sweepPageIndex, annotation, ddBorder, ddClip);

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
             else if (series is IntensitySeriesBase)
             {
-                contourLw = (float)(((IntensitySeriesBase)series).m_contourLineType == SurfaceContourLineType.None ? 0.0 : contourLineWidth);
+                contourLw = (float)(((IntensitySeriesBase)series).m_contourLineType == ElvaRo.RenderingDefinitions.ContourLineTypeXY.None ? 0.0 : contourLineWidth);
             }
 
             // The legend-box step list is rebuilt when the sorted scaled list and the step list
@@ -574,13 +574,13 @@ namespace ElvaRo.WPF.BindableCharting
 
                 case IntensitySeriesBase intensitySeries:
                     if (intensitySeries.m_wireframeType == SurfaceWireframeType.Wireframe
-                        && intensitySeries.m_contourLineType != SurfaceContourLineType.None)
+                        && intensitySeries.m_contourLineType != ElvaRo.RenderingDefinitions.ContourLineTypeXY.None)
                     {
                         contourLw = 2.0f;
                     }
                     else
                     {
-                        contourLw = (float)((intensitySeries.m_contourLineType == SurfaceContourLineType.None) ? 0.0f : 1.0f);
+                        contourLw = (float)((intensitySeries.m_contourLineType == ElvaRo.RenderingDefinitions.ContourLineTypeXY.None) ? 0.0f : 1.0f);
                     }
 
                     IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries);

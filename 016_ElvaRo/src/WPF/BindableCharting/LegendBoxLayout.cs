@@ -32,5 +32,13 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         [Description("Vertical, allow row spanning.")]
         VerticalColumnSpan,
+
+        /// <summary> The names the chart's horizontal-layout branches test beside HorizontalRowSpan (LanneRen.10, LightningChart.SmithView, LightningChart.42 "Horizontal layout"). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        HorizontalFlow = Horizontal,
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        HorizontalWrapping = Horizontal,
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Automatic = Horizontal,
     }
 }

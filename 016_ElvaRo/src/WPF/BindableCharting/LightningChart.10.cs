@@ -1,3 +1,4 @@
+using Matrix = SharpDX.Matrix; // the engine's transform matrix (IRenderingEngine.SetTransform)
 using System;
 using System.Collections.Generic;
 using System.Windows.Interop;

@@ -7,7 +7,6 @@ using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Series3D;
 using ElvaRo.WPF.BindableCharting.Titles;
-using DXWindow = ElvaRo.DirectX.Windows.Forms.Window;
 // Main Namespace
 namespace ElvaRo.WPF.BindableCharting
 {

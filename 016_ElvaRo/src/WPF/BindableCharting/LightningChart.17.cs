@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.BindableCharting {
             // With zero matching models the method leaves all render state untouched, including
             // the current effect.
             if (countInRenderingOrder > 0) {
-                RDLight3DList relightList = this.CreateRELightsList(m_view3D);
+                RDLight3DList relightList = CreateRELightsList(m_view3D);
 
                 // Under DirectX 9 the basic effect is loaded with the enabled directional and
                 // point light counts; other versions clear the current effect and rely on the

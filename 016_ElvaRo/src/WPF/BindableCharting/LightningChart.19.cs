@@ -18,8 +18,7 @@ using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using UserInteractiveDeviceEventArgs = ElvaRo.WPF.BindableCharting.Misc.UserInteractiveDeviceEventArgs;
-using ChartCoordinateTooltip = ElvaRo.WPF.BindableCharting.Misc.ChartCoordinateTooltip;
+using UserInteractiveDeviceEventArgs = ElvaRo.WPF.BindableCharting.UserInteractiveDeviceEventArgs;
 #if !ULTIMATE_LC
 #endif
 using WinForms = System.Windows.Forms;

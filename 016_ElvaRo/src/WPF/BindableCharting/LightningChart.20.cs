@@ -1,3 +1,4 @@
+using MouseHighlightStyle = ElvaRo.WPF.BindableCharting.Highlight; // HighlightingItemBase.m_mouseHighlight's type
 using System;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
@@ -548,7 +549,7 @@ namespace ElvaRo.WPF.BindableCharting
 									stringAlignmentBasedVert = Alignment.Center;
 								}
 								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)).ToRenderingType(), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectTextMeasured);
-								PointFloat pointFloat3 = LightningChart.CalcCenterPointOfBatchTextDrawItem(batchTextDrawItem, this.m_measureString);
+								PointFloat pointFloat3 = CalcCenterPointOfBatchTextDrawItem(batchTextDrawItem, this.m_measureString).ToChartType();
 								// The title rectangle is centred on the point computed from the
 								// alignments and has the measured text size.
 								RectangleRD rectangleRD = new RectangleRD(pointFloat3.X - borderedFilledTitle.m_rectTextMeasured.Width / 2f, pointFloat3.Y - borderedFilledTitle.m_rectTextMeasured.Height / 2f, borderedFilledTitle.m_rectTextMeasured.Width, borderedFilledTitle.m_rectTextMeasured.Height);
@@ -579,7 +580,7 @@ namespace ElvaRo.WPF.BindableCharting
 									}
 									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{
-										batchTextDrawItem.m_color = LightningChart.MouseTitleHighlightColor(borderedFilledTitle);
+										batchTextDrawItem.m_color = MouseTitleHighlightColor(borderedFilledTitle);
 									}
 									// Shadow items are added before the text item, so they are
 									// drawn underneath it.

@@ -16,7 +16,6 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting.Views;
-using S = ElvaRo.WPF.BindableCharting.Strings;
 
 namespace ElvaRo.WPF.BindableCharting
 {

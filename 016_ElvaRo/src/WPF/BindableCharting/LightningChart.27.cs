@@ -9,14 +9,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Brush = System.Windows.Media.Brush;
 using Brushes = System.Windows.Media.Brushes;
-using ColorData = ElvaRo.Common.InternalDefinitions.ColorData;
-using CoordinateEventHandler    = ElvaRo.Common.InternalDefinitions.CoordinateEventHandler;
-using Fill = ElvaRo.Common.InternalDefinitions.Fill;
-using GraphTools = ElvaRo.Framework.GraphTools;
-using MathRoutines = ElvaRo.Framework.MathRoutines;
+using Fill = ElvaRo.WPF.BindableCharting.Fill;
+using MathRoutines = ElvaRo.WPF.BindableCharting.MathRoutines;
 using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
-using SmoothLineFittingType = ElvaRo.Common.Enums.SmoothLineFittingType;
 using SysColor = System.Drawing.Color;
 using System.Windows.Media;
 using System.Linq.Expressions;
@@ -120,10 +116,10 @@ namespace ElvaRo.WPF.BindableCharting
 				List<RectangleRD> listBorder = sweepPageIndex == 0 ? band.m_rectBorderPage0 : band.m_rectBorderPage1;
 				for (int i = 0; i < listBorder.Count; i++)
 				{
-					RectangleRD rectangle = listBorder[i];
-					if (rectDrawBand.Width < rectangle.Width)
+					RectangleRD rectBorder = listBorder[i];
+					if (rectDrawBand.Width < rectBorder.Width)
 					{
-						rectDrawBand = rectangle;
+						rectDrawBand = rectBorder;
 					}
 				}
 			}

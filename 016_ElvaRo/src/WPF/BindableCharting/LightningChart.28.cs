@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.BindableCharting
 									}
 								}
 
-								DrawRectFillRotatedBordered(rect, new PointFloat(0.5f, 0.5f),
+								DrawRectFillRotatedBordered(rect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
 									barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside,
 									m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle,
 									barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2,
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 						// The label background is drawn before the text batch, so the text ends up
 						// on top of it.
-						DrawRectFillRotatedBordered(rectText, new PointFloat(0.5f, 0.5f),
+						DrawRectFillRotatedBordered(rectText, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
 							barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside,
 							m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle,
 							barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2,

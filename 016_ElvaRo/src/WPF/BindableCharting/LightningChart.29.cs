@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.BindableCharting
                   #endregion
 
                   DrawRectFillRotatedBordered(centerRect,
-                    new PointFloat(0.5f, 0.5f),
+                    (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
                     barSeries.m_labelStyle.m_fill,
                     !barSeries.m_labelStyle.m_bOutside,
                     m_viewXY.m_drawRoundGraphRectInside,
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.BindableCharting
             #endregion
 
             DrawRectFillRotatedBordered(centerRect,
-                        new PointFloat(0.5f, 0.5f),
+                        (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
                         barSeries.m_labelStyle.m_fill,
                         !barSeries.m_labelStyle.m_bOutside,
                         m_viewXY.m_drawRoundGraphRectInside,

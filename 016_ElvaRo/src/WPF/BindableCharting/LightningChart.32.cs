@@ -1,3 +1,4 @@
+using MouseOverEffect = ElvaRo.WPF.BindableCharting.Highlight; // HighlightingItemBase.m_mouseHighlight's type
 using Microsoft.Win32;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting;

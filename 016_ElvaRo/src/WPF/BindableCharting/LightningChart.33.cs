@@ -15,7 +15,6 @@ using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 using static ElvaRo.Common.InternalExtensions.InternalExtensions;
 
-using DirectX = ElvaRo.RenderingEngines.Dx;
 using Gdi = ElvaRo.RenderingEngines.Gdi;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.BindableCharting
                                         m_rdGDI.SetClipRect(rectBoundsF);
                                     }
 
-                                    DrawRectFillRotatedBorderedGDI(rectBoundsF, new PointFloat(0.5f, 0.5f),
+                                    DrawRectFillRotatedBorderedGDI(rectBoundsF, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
                                         barSeries.m_labelStyle.m_fill
                                                             , !barSeries.m_labelStyle.m_bOutside
                                                             , m_viewXY.m_drawRoundGraphRectInside
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.BindableCharting
                             m_rdGDI.SetClipRect(rectBoundsF);
                         }
 
-                        DrawRectFillRotatedBorderedGDI(rectBoundsF, new PointFloat(0.5f, 0.5f),
+                        DrawRectFillRotatedBorderedGDI(rectBoundsF, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
                             barSeries.m_labelStyle.m_fill
                                                 , !barSeries.m_labelStyle.m_bOutside
                                                 , m_viewXY.m_drawRoundGraphRectInside

@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 											m_rdGDI.SetClipRect(rectTextClip);
 
-											DrawRectFillRotatedBorderedGDI(rectTextActual, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
+											DrawRectFillRotatedBorderedGDI(rectTextActual, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
 											#endregion
 										}
 
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.BindableCharting
 						// The clip-area data is disposed once it has been used to build the
 						// stencil. The stencil stays active until DisableStencil below.
 						ElvaRo.RenderingEngine.DrawData.Dispose(drawDataClipAreas);
-						DrawRectFillRotatedBorderedGDI(rectTextActualStacked, new PointFloat(0.5f, 0.5f), barSeriesStacked.m_labelStyle.m_fill, !barSeriesStacked.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeriesStacked.m_labelStyle.m_dAngle, barSeriesStacked.m_labelStyle.m_border.m_style, (float)barSeriesStacked.m_labelStyle.m_border.m_dWidth, barSeriesStacked.m_labelStyle.m_border.m_color1, barSeriesStacked.m_labelStyle.m_border.m_color2);
+						DrawRectFillRotatedBorderedGDI(rectTextActualStacked, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), barSeriesStacked.m_labelStyle.m_fill, !barSeriesStacked.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeriesStacked.m_labelStyle.m_dAngle, barSeriesStacked.m_labelStyle.m_border.m_style, (float)barSeriesStacked.m_labelStyle.m_border.m_dWidth, barSeriesStacked.m_labelStyle.m_border.m_color1, barSeriesStacked.m_labelStyle.m_border.m_color2);
 
 						RectangleRD rectStringClipStacked = clipRect;
 						if (barSeriesStacked.m_bLimitYToStackSegment)

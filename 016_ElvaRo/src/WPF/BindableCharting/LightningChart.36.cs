@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.BindableCharting
             Alignment eAlignHoriz;
             Alignment eAlignVert;
             PointFloat pnLocRounded;
-            RectangleRD rectBandReference = GDIRectFEmpty;
+            RectangleRD rectBandReference = this.GDIRectFEmpty;
             if (band.m_enumBinding == AxisBinding.XAxis)
             {
                 // For X-axis bands, the widest border rectangle on page 0 is the reference for
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
             else
             {
-                m_rdGDI.SetClipRect(GDIRectFEmpty);
+                m_rdGDI.SetClipRect(this.GDIRectFEmpty);
             }
             band.m_title.m_rectTextMeasured = rectTextMeasuredBackup;
             m_rdGDI.DrawRotatedStringBatch(arrTextBatch);

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Color = System.Drawing.Color;
-using XYScaleSizerCollection = System.Collections.Generic.List<ElvaRo.WPF.BindableCharting.XAxes.ScaleSizer.XYScaleSizer>;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using System.Windows.Input;
@@ -31,8 +30,6 @@ using ElvaRo.WPF.BindableCharting.Views.ViewPie3D;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
-using Panel = ElvaRo.WPF.BindableCharting.Panels.Panel;
-using Point3D = ElvaRo.WPF.BindableCharting.Views.View3D.Point3D;
 using Rectangle = System.Drawing.Rectangle;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -10,15 +10,11 @@ using ElvaRo.WPF.BindableCharting.Views;
 
 
 using GDI = ElvaRo.RenderingEngines.Gdi;
-using DX = ElvaRo.RenderingEngines.DirectX;
-using RDGDI = ElvaRo.RenderingEngines.Gdi.RenderingDeviceGdi;
-using RDDX = ElvaRo.RenderingEngines.DirectX.RenderingDeviceDirectX2;
 using RE = ElvaRo.RenderingEngine;
 using RD = ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions; // Alignment, MiniScaleElementType, TextStyleEx
 using ElvaRo.RenderingEngine;
-using ElvaRo.WPF.BindableCharting.Collections; // FasterLinkedNode
 namespace ElvaRo.WPF.BindableCharting
 {
   #region class LightningChart

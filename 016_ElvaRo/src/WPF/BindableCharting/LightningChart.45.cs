@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.BindableCharting
                         else
                         {
                             RectangleRD rrdClip = m_rdGDI.GetClipRect();
-                            RectangleRD rrdVerticalScrollBar = this.CalculateLegendBoxClientAreaRectangle(legendBoxBase, false);
+                            RectangleRD rrdVerticalScrollBar = CalculateLegendBoxClientAreaRectangle(legendBoxBase, false);
                             m_rdGDI.SetClipRect(rrdVerticalScrollBar);
                             m_rdGDI.DrawRect(new RectangleRD(iconX + 1, checkBoxY - (iconWidth - checkBoxSize) / 2, 2, iconWidth), ColorRD.Black);
                             m_rdGDI.SetClipRect(rrdClip);

@@ -22,7 +22,6 @@ using SharpDX.Mathematics.Interop;
 using SharpDX.Direct3D11;
 using SharpDX.DXGI;
 using DXGI1 = SharpDX.DXGI;
-using DXGI2 = ElvaRo.RenderingEngineDefinitions.DXGI;
 using Resource = SharpDX.DXGI.Resource;
 
 namespace ElvaRo.WPF.BindableCharting

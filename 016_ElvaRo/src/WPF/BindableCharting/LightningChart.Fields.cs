@@ -19,6 +19,13 @@ namespace ElvaRo.WPF.BindableCharting
         internal bool m_bMapDataDirty;
         internal MultiSeriesCommonProperties m_multiSeriesCommonProperties;
         internal ElvaRo.WPF.BindableCharting.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
+        /// <summary> The chart size when the dragged legend boxes were last placed (LegendBoxLayoutCalculator; double.MinValue until then, as 015 keeps the pair). </summary>
+        internal double m_dChartPreviousHeight = double.MinValue;
+        internal double m_dChartPreviousWidth = double.MinValue;
+        /// <summary> The theme, name and background brush the ColorTheme/ChartName/Background property callbacks store (018 LanneRen.cs keeps the last two with these defaults; ColorTheme's property default is Dark). </summary>
+        internal ColorTheme m_colorTheme = ColorTheme.Dark;
+        internal string m_strChartName = "";
+        internal System.Windows.Media.Brush m_backgroundBrush = System.Windows.Media.Brushes.Black;
         internal DeviceContext m_dcGDI;
         internal EvaluationNag _evaluationNag;
         private ChangedSizeRenderingOldValues m_changedSizeCaptureRestoreValues;
@@ -174,7 +181,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary> Where the GDI engine draws: screen, print or a vector file. </summary>
         internal InternalEnums.Destination m_destinationGDI;
         /// <summary> The empty rectangle that turns the GDI clip off. </summary>
-        internal static readonly RectangleRD GDIRectFEmpty = RectangleRD.Empty;
+        internal RectangleRD GDIRectFEmpty = RectangleRD.Empty;
         internal delegate void ImageDrawnHandler();
         /// <summary> Raised when a captured frame has been drawn; the save, copy and print paths take the image then. </summary>
         internal event ImageDrawnHandler ImageDrawnOnChart;

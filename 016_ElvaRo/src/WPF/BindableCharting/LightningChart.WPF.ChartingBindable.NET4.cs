@@ -44,25 +44,25 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 fScaleElementSpace = (float)
                     (((series as ElvaRo.WPF.BindableCharting.Series3D.WaterfallSeries3D).m_contourLineStyle ==
-                    ElvaRo.WPF.BindableCharting.Series3D.WaterfallSeries3D.ContourLineStyleEnabled.Disabled) ? 0 : contourLineWidth);
+                    ElvaRo.WPF.BindableCharting.WaterfallContourLineType.None) ? 0 : contourLineWidth);
             }
             else if (series is ElvaRo.WPF.BindableCharting.Series3D.SurfaceGridSeries3D)
             {
                 fScaleElementSpace = (float)
                     (((series as ElvaRo.WPF.BindableCharting.Series3D.SurfaceGridSeries3D).m_contourLineType ==
-                    ElvaRo.WPF.BindableCharting.Series3D.SurfaceGridSeries3D.ContourLineTypeEnabled.Disabled) ? 0 : contourLineWidth);
+                    ElvaRo.WPF.BindableCharting.ContourLineType3D.None) ? 0 : contourLineWidth);
             }
             else if (series is ElvaRo.WPF.BindableCharting.Series3D.SurfaceMeshSeries3D)
             {
                 fScaleElementSpace = (float)
                     (((series as ElvaRo.WPF.BindableCharting.Series3D.SurfaceMeshSeries3D).m_contourLineType ==
-                    ElvaRo.WPF.BindableCharting.Series3D.SurfaceMeshSeries3D.ContourLineTypeEnabled.Disabled) ? 0 : contourLineWidth);
+                    ElvaRo.WPF.BindableCharting.ContourLineType3D.None) ? 0 : contourLineWidth);
             }
             else if (series is ElvaRo.WPF.BindableCharting.SeriesXY.IntensitySeriesBase)
             {
                 fScaleElementSpace = (float)
                     (((series as ElvaRo.WPF.BindableCharting.SeriesXY.IntensitySeriesBase).m_contourLineType ==
-                    ElvaRo.WPF.BindableCharting.SeriesXY.IntensitySeriesBase.ContourLineTypeEnabled.Disabled) ? 0 : contourLineWidth);
+                    ElvaRo.RenderingDefinitions.ContourLineTypeXY.None) ? 0 : contourLineWidth);
             }
             else if (series is ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar)
             {

@@ -794,6 +794,60 @@ namespace ElvaRo.WPF.BindableCharting
             chart.m_strChartName = (string)e.NewValue;
         }
 
+        // The callbacks of the ActiveView, Options, ChartRenderOptions, OutputStream and EffectAnimator properties (GCF.LanneRen
+        // registers them; no flavour declares them): each hands the new value to the chart's setter for it (SetActiveView,
+        // SetChartOptions, SetChartRenderOptions, SetOutputSream), which nothing else calls.
+        internal static void ActiveViewChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.NewValue == e.OldValue)
+                return;
+            LightningChart chart = d as LightningChart;
+            chart.SetActiveView((ActiveView)e.NewValue);
+        }
+
+        internal static void OptionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.NewValue == e.OldValue)
+                return;
+            LightningChart chart = d as LightningChart;
+            chart.SetChartOptions((ChartOptions)e.NewValue);
+        }
+
+        internal static void ChartRenderOptionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.NewValue == e.OldValue)
+                return;
+            LightningChart chart = d as LightningChart;
+            chart.SetChartRenderOptions((Views.RenderOptionsCommon)e.NewValue);
+        }
+
+        internal static void OutputStreamChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LightningChart chart = d as LightningChart;
+            chart.SetOutputSream((System.IO.Stream)e.NewValue);
+        }
+
+        /// <summary>
+        /// The given timer takes over the effect ticks (blinking colours) from the chart's own effect timer; null brings
+        /// back a timer of the chart's own.
+        /// </summary>
+        internal static void EffectAnimatorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.NewValue == e.OldValue)
+                return;
+            LightningChart chart = d as LightningChart;
+            DispatcherTimer timer = (DispatcherTimer)e.NewValue;
+            chart.ReleaseTimer(ref chart.m_effectControllerTimer, chart.m_effectControllerTimer_Tick);
+            if (timer == null)
+            {
+                chart.CreateEffectControllerTimer();
+                return;
+            }
+            chart.m_effectControllerTimer = timer;
+            timer.Tick += chart.m_effectControllerTimer_Tick;
+            timer.Start();
+        }
+
         internal static void BackgroundChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue == e.OldValue)

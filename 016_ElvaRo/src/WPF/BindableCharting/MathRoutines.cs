@@ -1763,6 +1763,14 @@ namespace ElvaRo.WPF.BindableCharting
           direction = dirVector;
         }
 
+        /// <summary> The indexes of CameraVectorsToAngles' result: alpha (about X), beta (about Y), gamma (about Z); Camera3D reads them by these names. </summary>
+        internal enum ViewMatrixAngles
+        {
+            LongitudinalAngle = 0,
+            LateralAngle = 1,
+            BankingAngle = 2
+        }
+
         internal static double[] CameraVectorsToAngles(OrientationModes orientationMode, Vector3 direction, Vector3 up)
         {
           double[] res = new double[3];

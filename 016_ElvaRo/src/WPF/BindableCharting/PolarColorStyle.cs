@@ -35,6 +35,10 @@ namespace ElvaRo.WPF.BindableCharting
         /// Paletted by Value, various colors set by the palette, applied over base color.
         /// </summary>
         [Description("Paletted by Value, various colors set by the palette, applied over base color.")]
-        PalettedByValue
+        PalettedByValue,
+
+        /// <summary> The single-colour name DataCursorSmith tests (011 DataCursorSmith takes LineStyle.Color in that branch). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Single = LineStyle
     }
 }

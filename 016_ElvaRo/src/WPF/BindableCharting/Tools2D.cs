@@ -1,6 +1,5 @@
 namespace ElvaRo.WPF.BindableCharting {
     using System;
-    using IMCLightningChartSeriesXY = ElvaRo.WPF.BindableCharting.ChartingSeriesXY.ISeriesXY;
     using LCDefinitions = ElvaRo.RenderingDefinitions;
     using ElvaRo.WPF.BindableCharting.SeriesXY;
 

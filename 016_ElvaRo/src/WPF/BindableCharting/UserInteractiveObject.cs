@@ -261,6 +261,11 @@ namespace ElvaRo.WPF.BindableCharting
             Normal = Idle,
             [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
             Default = Idle,
+            /// <summary> The names SeriesBaseXY's ButtonClicked / ButtonDoubleClicked branch sets (Selected / Open are "clicked once / twice with the primary button"). </summary>
+            [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+            LeftButtonClicked = Selected,
+            [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+            LeftButtonDoubleClicked = Open,
         }
 
         #endregion

@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         Off,
         Manual,
-        AutoLatitude
+        AutoLatitude,
+        /// <summary> The name LightningChart.19 tests for "no aspect ratio constraint". </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Unconstrained = Off
     }
 }

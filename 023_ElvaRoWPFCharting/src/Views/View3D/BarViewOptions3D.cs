@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set 
 			{
 				m_enumViewGrouping = value;
-                NotifyChartPropertyChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // Negative sums are clamped to zero rather than rejected.
                 if (value < 0) value = 0;
                 m_dStackSum = value;
-                NotifyChartPropertyChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // No range check: any value, including negative, is stored as given.
             set { 
                 m_dBarSpacing = value; 
-                NotifyChartPropertyChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             get { return m_dIndexGroupingFitGroupDistance; }
             set { 
                 m_dIndexGroupingFitGroupDistance = value;
-                NotifyChartPropertyChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             get { return m_dIndexGroupingFitGroupSideMargins; }
             set { 
                 m_dIndexGroupingFitGroupSideMargins = value;
-                NotifyChartPropertyChanged(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
 

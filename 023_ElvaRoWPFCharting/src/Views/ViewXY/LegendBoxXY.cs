@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		public delegate void SeriesTitleMouseMoveOverOffEventHandler(object sender, SeriesTitleDeviceMovedEventArgs e);
 		[field: NonSerialized] private SeriesTitleMouseMoveOverOnEventHandler m_seriesTitleMouseMoveOverOn;
 		[field: NonSerialized] private SeriesTitleMouseMoveOverOffEventHandler m_seriesTitleMouseMoveOverOff;
-		[NonSerialized] internal Font m_fontCategory;
+		[NonSerialized] internal SharedFont m_fontCategory;
         /// <summary>
         /// Not serialized; OnDeserialized restores it from m_colorCategoryUI.
         /// </summary>
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			m_position = LegendBoxPosition.BottomRight;
 			// The UI color is taken from the default render color so the getter returns the color
 			// that is actually drawn.
-			m_colorCategoryUI = m_colorCategory.rjomk();
+			m_colorCategoryUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorCategory);
 		}
 		#endregion
 
@@ -90,12 +90,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		#region CreateCategoryFont
 		private void CreateCategoryFont()
 		{
-			m_fontCategory = DefaultFonts.rjotf(DefaultFonts.FontCategory);
+			m_fontCategory = DefaultFonts.Create(FontUsage.LegendBoxXYCategory);
 
 			// Delete old font.
 			if (m_fontCategoryRef != null) m_fontCategoryRef.Dispose();
 
-			m_fontCategoryRef = m_fontCategory.rjlsz(this);
+			m_fontCategoryRef = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontCategory, this);
 		}
 		#endregion
 
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// <summary>
 		/// Are there any categories.
 		/// </summary>
-		internal override bool rjxkm()
+		internal override bool IsCategorized()
 		{
 			// Categories exist for every categorization value except None.
 			return m_enumCategorization == LegendBoxCategorization.None ? false : true;
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				// setting the same font again keeps it alive.
 				if (m_fontCategoryRef != null && m_fontCategoryRef != value) m_fontCategoryRef.Dispose();
 				m_fontCategoryRef = value;
-				m_fontCategory = m_fontCategoryRef.rjoml();
+				m_fontCategory = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontCategoryRef);
 				// If no render font can be derived, the default category font is created. That
 				// call disposes and replaces the reference that was just assigned.
 				if (m_fontCategory == null)
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// Only the UI color and the font reference are serialized, so the render color and the
 			// render font are rebuilt from them here once deserialization finishes.
 			m_colorCategory = m_colorCategoryUI.ToColorRD();
-			m_fontCategory = m_fontCategoryRef.rjoml();
+			m_fontCategory = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontCategoryRef);
 		}
 		#endregion
 

@@ -365,10 +365,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (ax.m_triggering != null)
                 {
-                    ax.m_triggering.rjrry.rjnck();
-                    ax.m_triggering.rjrrx.rjnck();
-                    ax.m_triggering.rjrry = null;
-                    ax.m_triggering.rjrrx = null;
+                    ax.m_triggering.rblgw.Dispose();
+                    ax.m_triggering.rblgv.Dispose();
+                    ax.m_triggering.rblgw = null;
+                    ax.m_triggering.rblgv = null;
                 }
             }
         }
@@ -470,15 +470,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.rjqzw();
+                m_zoomPanOptions.FreeDrawData();
             }
             foreach (LineSeriesCursor lsc in m_listCursors ?? Enumerable.Empty<LineSeriesCursor>())
             {
-                if (lsc.Cursor != null)
+                if (lsc.m_dd != null)
                 {
                     // The cursor is disposed and set to null, so repeated calls skip it.
-                    lsc.Cursor.Dispose();
-                    lsc.Cursor = null;
+                    lsc.m_dd.Dispose();
+                    lsc.m_dd = null;
                 }
             }
             if (m_dataCursor != null)

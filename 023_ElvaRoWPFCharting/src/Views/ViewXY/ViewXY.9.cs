@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (ann.m_axisY == oReporter)
 						{
-							ann.FreeDrawData(Annotations.AnnotationAxisInvalidationType.YAxisDashedRangeBoundsChange);
+							ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.AxisPropertyChanged);
 						}
 					}
 				}
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						if (ann.m_axisX == oReporter)
 						{
-							ann.FreeDrawData(Annotations.AnnotationAxisInvalidationType.YAxisDashedRangeBoundsChange);
+							ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.AxisPropertyChanged);
 						}
 					}
 				}
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					FreeAnnotationDrawData(ann, sMessage, this);
 				else
 				{
-					ann.FreeDrawData(Annotations.AnnotationAxisInvalidationType.CoordinatesChange);
+					ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 				}
 			}
 

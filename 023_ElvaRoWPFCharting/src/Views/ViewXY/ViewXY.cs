@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     // Make sure the axes are reassigned to new objects if they were created after series were created...
                     if (blsobj.m_axisX == null)
-                        blsobj.ReAssignView(this);
+                        blsobj.SetNewParent(this);
                     // Axes are matched by reference. If axisX is null, every series that is still
                     // unattached after reassignment is returned.
                     if (blsobj.m_axisX == axisX)
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     // Make sure the axes are reassigned to new objects if they were created after series were created...
                     if (iseries.m_axisX == null)
-                        iseries.ReAssignView(this);
+                        iseries.SetNewParent(this);
                     if (iseries.m_axisX == axisX)
                         blockseriesList.Add(iseries);
                 }
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     // Make sure the axes are reassigned to new objects if they were created after series were created...
                     if (hlseries.m_axisX == null)
-                        hlseries.ReAssignView(this);
+                        hlseries.SetNewParent(this);
                     if (hlseries.m_axisX == axisX)
                         blockseriesList.Add(hlseries);
                 }
@@ -773,9 +773,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             if (m_axisLayout != null)
             {
-                // ReAssignView binds the incoming object to this view, which matters when it was
+                // SetNewParent binds the incoming object to this view, which matters when it was
                 // created for, or deserialized from, another view.
-                this.m_axisLayout.ReAssignView(this);
+                this.m_axisLayout.SetNewParent(this);
             }
             else
             {
@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_barViewOptions = value;
             if (m_barViewOptions != null)
             {
-                this.m_barViewOptions.ReAssignView(this);
+                this.m_barViewOptions.SetNewParent(this);
             }
             else
             {
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_tbMarginBorder = value;
             if (m_tbMarginBorder != null)
             {
-                this.m_tbMarginBorder.ReAssignView(this);
+                this.m_tbMarginBorder.SetNewParent(this);
             }
             else
             {
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_autoLabelLocator = value;
             if (m_autoLabelLocator != null)
             {
-                this.m_autoLabelLocator.ReAssignView(this);
+                this.m_autoLabelLocator.SetNewParent(this);
             }
             else
             {
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_zoomPanOptions = value;
             if (m_zoomPanOptions != null)
             {
-                this.m_zoomPanOptions.ReAssignView(this);
+                this.m_zoomPanOptions.SetNewParent(this);
             }
             else
             {

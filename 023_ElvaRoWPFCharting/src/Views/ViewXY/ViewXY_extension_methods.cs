@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             return pointFloat;
         }
 
-        internal ElvaRo.RenderingDefinitions.PointFloat[] rjsif(PointFloat[] intArray, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
+        internal ElvaRo.RenderingDefinitions.PointFloat[] ValuesToCoordsNonDPI(PointFloat[] intArray, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
         {
             // Null input gives an empty array here, not null.
             if (intArray == null || m_Chart == null) return new ElvaRo.RenderingDefinitions.PointFloat[0];
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 for (int n = 0; n < count; n++)
                 {
-                    // This path rounds to whole pixels. rjsii keeps fractions.
+                    // This path rounds to whole pixels. ValuesToCoordsNonDPI keeps fractions.
                     outPoints[n].X = MathRoutines.RoundToInt(xStart + ((float)((point[n].X - xMin) * xDiff)));
                     outPoints[n].Y = MathRoutines.RoundToInt(yStart - ((float)((point[n].Y - yMin) * yDiff)));
                 }
@@ -721,9 +721,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        internal ElvaRo.RenderingDefinitions.PointFloat[] rjsii(PointDouble2D[] point, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
+        internal ElvaRo.RenderingDefinitions.PointFloat[] ValuesToCoordsNonDPI(PointDouble2D[] point, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis)
         {
-            // Null input gives null here, unlike rjsif.
+            // Null input gives null here, unlike the PointFloat[] form.
             if (point == null || m_Chart == null) return null;
 
             int count = point.Length;

@@ -906,14 +906,14 @@ namespace ElvaRo.Common.InternalExtensions
         }
 
         static internal void FreeAllDrawData<T>(this IList<T> list)
-            where T:IDDContainer
+            where T:ElvaRo.WPF.Charting.IDDContainer
         {
             if (list == null) return;
 
             // Draw data is freed on each item, while the items themselves stay in the list.
             foreach (T o in list)
             {
-                IDDContainer cont = (IDDContainer)o;
+                ElvaRo.WPF.Charting.IDDContainer cont = (ElvaRo.WPF.Charting.IDDContainer)o;
                 cont.FreeDrawData();
             }
         }
@@ -1030,7 +1030,7 @@ namespace ElvaRo.Common.InternalExtensions
                 D2DEnabled = renderOptions.m_bD2DEnabled,
                 fontQuality = (FontsRenderingQuality)renderOptions.m_fontsQuality,                
                 forceDeviceCreateOnResize = renderOptions.m_bForceDeviceCreateOnResize,
-                gpuPreference = renderOptions.m_gpuPreference,
+                gpuPreference = (global::ElvaRo.WPF.BindableCharting.GPUPreference)renderOptions.m_gpuPreference,
                 HeadlessMode = renderOptions.HeadlessMode,                
                 waitForVSync = renderOptions.m_bVSync,                
             };

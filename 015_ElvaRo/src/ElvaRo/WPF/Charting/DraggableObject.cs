@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
                     // gives 3+3=6 > 5, so dragging starts, while (102,102) gives 4 and stays a
                     // click.
                     if (!isCursorInsideResizingMargin && 
-                        (m_iMouseDragDistanceTolerance < Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY)))	 // NOT simple "CheckCollisionPointRange(m_Point)" to avoid dragend when clicking.
+                        (m_iMouseDragDistanceTolerance < Math.Abs(m_iSelectingMouseX - m_iMouseX) + Math.Abs(m_iSelectingMouseY - m_iMouseY)))	 // NOT simple "CheckCollisionPointRange(m_Point)" to avoid dragend when clicking.
                     {
 					    m_interactionState = InteractionState.Drag;
 					    m_bDraggedByUser = true;
@@ -209,8 +209,8 @@ namespace ElvaRo.WPF.Charting
 		    // Do dragging
 		    if (m_interactionState == InteractionState.Drag)
 		    {
-                m_iMouseMoveOffsetFromDownX = m_iMouseX - m_iMouseDownX;
-	            m_iMouseMoveOffsetFromDownY = m_iMouseY - m_iMouseDownY;
+                m_itemDragOffsetX = m_iMouseX - m_iSelectingMouseX;
+	            m_itemDragOffsetY = m_iMouseY - m_iSelectingMouseY;
 
                 SetItemDragPosition(m_iMouseX, m_iMouseY, false);
 			    bNeedsRedraw = true;
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting
 
             // A button release after any active state counts as a click. Open and Selected are
             // kept so that a click does not clear them.
-            if (m_enumPrevState != InteractionState.Inactive && eventType == UserInteractiveDeviceEventType.ButtonUp)
+            if (m_enumPrevState != InteractionState.Idle && eventType == UserInteractiveDeviceEventType.ButtonUp)
             // No mouse drag & button release => button click
             {
                 if (m_interactionState != InteractionState.Open && m_interactionState != InteractionState.Selected)
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting
             }
 
 
-            m_bRefreshDraw = GetRefreshDrawState();
+            m_bCurrentStateChanged = IsInteractionStateChanged();
 
 		    return bNeedsRedraw;
         }
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting
 					if (m_Parent is AxisPolar)
 						axis = m_Parent as AxisPolar;
 					else if (m_Parent is Views.ViewRound.RoundItemBase)
-						axis = (m_Parent as Views.ViewRound.RoundItemBase).m_axisPolar;
+						axis = (m_Parent as Views.ViewRound.RoundItemBase).m_axis;
 					else if (m_Parent is SeriesPolar.Sector)
 						axis = (m_Parent as SeriesPolar.Sector).m_axisPolar;
 
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting
         protected virtual bool InvokeDraggedEvent()
         {
 	        // Returns false without raising the event when the chart reference is not valid.
-	        return m_Chart.IsValidRef(false) && m_Chart.RaiseChartEvent(DraggedByUser, this, m_userInteractiveDeviceEventArguments.OriginalMouseEventArgs);
+	        return m_Chart.IsValidRef(false) && m_Chart.RaiseChartEvent(DraggedByUser, this, m_userInteractiveDeviceEventArgs.MouseEventArgsOfOriginalDeviceEvent);
         }
 
         protected virtual bool SetAllowDragging(bool Value)

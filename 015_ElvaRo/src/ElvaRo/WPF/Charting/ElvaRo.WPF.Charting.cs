@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					global::ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new global::ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
 					m_viewPolar.m_dataCursor.SetNewParent(m_viewPolar);
-					UpdateDataCursor(m_viewPolar.m_dataCursor, cursorPosition, false);
+					UpdateDataCursor(m_viewPolar.m_dataCursor, cursorPosition.ToChartType(), false);
 				}
 				m_viewPolar.rbfis();
 			}
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (axisPolar.rblgw != null)
 				{
-					global::ElvaRo.RenderingEngine.DrawData[] shapes = axisPolar.rblgw;
+					var shapes = axisPolar.rblgw;
 					foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 					{
 						m_rd.DrawWithDrawData(shape);
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (axisPolar.rblgv != null)
 				{
-					global::ElvaRo.RenderingEngine.DrawData[] shapes = axisPolar.rblgv;
+					var shapes = axisPolar.rblgv;
 					foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 					{
 						m_rd.DrawWithDrawData(shape);
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						axis.m_title.m_rectTextMeasured = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
 					}
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = CreateRoundAxisTitle(view, axis, axis.m_title, center, axis.m_dGridDiameterMax, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = CreateRoundAxisTitle(view, axis, axis.m_title, center.ToChartType(), axis.m_dGridDiameterMax, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.m_listRoundAxisTitles.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = rbjol(titleText, rbjbe);
 					// The box is centred on the text's anchor point. rbnbe keeps it with each edge
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					// The units are placed with the angular axis angle, while the title uses the
 					// amplitude axis angle.
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = CreateRoundAxisTitle(view, axis, axis.m_units, center, axis.m_dGridDiameterMax, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = CreateRoundAxisTitle(view, axis, axis.m_units, center.ToChartType(), axis.m_dGridDiameterMax, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.m_listRoundAxisTitles.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = rbjol(unitsText, rbjbe);
 					global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(unitsCenter.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsCenter.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);

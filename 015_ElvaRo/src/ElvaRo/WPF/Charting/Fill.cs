@@ -71,10 +71,10 @@ namespace ElvaRo.WPF.Charting
             // right after construction.
             InitializeComponent();
 			#region Color field
-		ChartTools.SetNode(ref m_color, m_color, ref	this . m_colorUI);
+		ChartTools.SetColor(ref m_color, m_color, ref	this . m_colorUI);
 		#endregion
 		#region GradientFillColor field
-		ChartTools.SetNode(ref m_colorGradient, m_colorGradient, ref	this . m_colorGradientUI);
+		ChartTools.SetColor(ref m_colorGradient, m_colorGradient, ref	this . m_colorGradientUI);
 		#endregion
         }
 
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
 				return null;
 			}
 
-			Fill returnOb = new Fill(fill.m_internalOwner as IChartNode);
+			Fill returnOb = new Fill(fill.m_Parent as IChartNode);
 			if (null != fill.m_bitmapFill)
 			{
 				// The fresh Fill already owns a default BitmapFill, which is disposed before it is
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting
             this.m_bitmapFill = value;
 			if (this.m_bitmapFill != null) 
 			{
-				this.m_bitmapFill.InvokeChangedNodeEvent(this);	
+				this.m_bitmapFill.SetNewParent(this);	
 			}
 			else 
 			{
@@ -196,12 +196,12 @@ namespace ElvaRo.WPF.Charting
 		private void SetColor(Color color)
         {
             m_colorUI = color;
-            this.m_color = InternalTools.ToColorRD(m_colorUI);
+            this.m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
         private void SetGradientColor(Color color)
         {
             m_colorGradientUI = color;
-            this.m_colorGradient = InternalTools.ToColorRD(m_colorGradientUI);
+            this.m_colorGradient = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorGradientUI);
         }
 		
 
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting
 			} 
 			else 
 			{
-				returnValue |= m_bitmapFill.InvokeChangedNodeEvent(this);
+				returnValue |= m_bitmapFill.SetNewParent(this);
 			}
 			return returnValue;
 		}
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Charting
             set 
 			{ 
 				m_enumStyle = value;
-				this.InvokeChartChangedEvent(this, this , 0, "");
+				this.OnPropertyChanged(this, this , 0, "");
             }
         }
 
@@ -267,8 +267,8 @@ namespace ElvaRo.WPF.Charting
             set
             {
 				// Sets the UI colour and the rendering colour together.
-				ChartTools.SetNode(ref m_colorUI, value, ref m_color);
-                this.InvokeChartChangedEvent(this, this , 0, "");
+				ChartTools.SetColor(ref m_colorUI, value, ref m_color);
+                this.OnPropertyChanged(this, this , 0, "");
             }
         }
         
@@ -281,8 +281,8 @@ namespace ElvaRo.WPF.Charting
             get { return m_colorGradientUI; }
             set 
 			{ 
-				ChartTools.SetNode(ref m_colorGradientUI, value, ref m_colorGradient);
-                this.InvokeChartChangedEvent(this, this , 0, "");
+				ChartTools.SetColor(ref m_colorGradientUI, value, ref m_colorGradient);
+                this.OnPropertyChanged(this, this , 0, "");
             }
         }
 		
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting
 				// Stored as given, with no range limit. For example, 450 is kept as 450, not
 				// reduced to 90.
 				m_dGradientDirection = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.OnPropertyChanged(this, this , 0, "");
             }
 		}
 		/// <summary>
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting
 			get {return m_enumGradientFillType;}
 			set {
 				m_enumGradientFillType = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.OnPropertyChanged(this, this , 0, "");
             }
 		}
 
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 this.InternalSetBitmapFill(value);
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.OnPropertyChanged(this, this , 0, "");
             }
         }
 
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_bitmapSmoothingFilter = value;
-                this.InvokeChartChangedEvent(this, this , 0, "");
+                this.OnPropertyChanged(this, this , 0, "");
             }
         }
         #endregion

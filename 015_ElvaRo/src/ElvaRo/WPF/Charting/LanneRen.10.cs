@@ -37,8 +37,8 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				#region Series icon
 				bool bScrollbarVisible = false;
 				//Do not take scrollbars in count if they're invisible
-				if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_position != ScrollBarPosition.Invisible) bScrollbarVisible = true;
-				if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.m_position != ScrollBarPosition.Invisible)  bScrollbarVisible = true;
+				if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_changedByUser != ScrollBarBase.ChangedByUser.none) bScrollbarVisible = true;
+				if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.m_changedByUser != ScrollBarBase.ChangedByUser.none)  bScrollbarVisible = true;
 
 
 				if (target is ElvaRo.WPF.Charting.Series3D.SeriesBase3D)
@@ -50,7 +50,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					{
 						// Icons are rebuilt when missing, when the series set changed, or whenever
 						// a scrollbar is visible, since scrolling moves the icon position.
-						if (targetSeries.m_ddLegendIcon == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
+						if (targetSeries.m_ddLegendIcon == null || legendBox.m_bDraggedByUser || bScrollbarVisible)
 						{
 							targetSeries.m_ddLegendIcon = m_rd.Make3DBarShape2DDrawData(new ElvaRo.RenderingDefinitions.PointFloat(iIconX + iIconWidth / 2f, iIconY), new ElvaRo.RenderingDefinitions.SizeFloat(iIconWidth, iIconHeight),
 								(global::ElvaRo.RenderingDefinitions.BarShape3D)(target as ElvaRo.WPF.Charting.Series3D.BarSeries3D).m_shape, targetSeries.m_material.m_material.m_diffuseColor);
@@ -75,7 +75,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						#region Point icon
 						if (targetCast.m_bPointsVisible)
 						{
-							if (targetCast.m_ddLegendIconPoint == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
+							if (targetCast.m_ddLegendIconPoint == null || legendBox.m_bDraggedByUser || bScrollbarVisible)
 							{
 								global::ElvaRo.RenderingEngine.DrawData.Dispose(targetCast.m_ddLegendIconPoint);
 								targetCast.m_ddLegendIconPoint = m_rd.MakeShapeDrawData(new ElvaRo.RenderingDefinitions.PointFloat(iIconX + iIconWidth / 2, iIconY), iIconWidth, iIconHeight,
@@ -97,13 +97,13 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						#region Line icon
 						if (targetCast.m_bLineVisible)
 						{
-							if (targetCast.m_ddLegendIconLine == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
+							if (targetCast.m_ddLegendIconLine == null || legendBox.m_bDraggedByUser || bScrollbarVisible)
 							{
 								global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref targetCast.m_ddLegendIconLine);
 								targetCast.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(
-									iIconWidth, new PointFloat[] { new PointFloat(iIconX, iIconY), new PointFloat(iIconX + iIconWidth, iIconY) },
+									iIconWidth, new PointFloat[] { new PointFloat(iIconX, iIconY), new PointFloat(iIconX + iIconWidth, iIconY) }.ToRenderingType(),
 									false, (float)targetCast.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(targetCast.m_lineStyle.m_enumPattern),
-									(ElvaRo.RenderingDefinitions.LineAntialias)targetCast.m_lineStyle.m_enumAntiAliasing, targetCast.m_lineStyle.m_rdColor, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
+									(ElvaRo.RenderingDefinitions.LineAntialias)targetCast.m_lineStyle.m_enumAntiAliasing, targetCast.m_lineStyle.m_iColorCached, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 
 							}
 
@@ -141,7 +141,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			if ((src.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle)
 				|| src.IsHighlighted())
 			{
-				color = legendBox.m_colorAgentOverMouse;
+				color = legendBox.m_colorHighlightSeriesTitle;
 			}
 
 			RectangleRD rcFontExtent = rbjbe(sText, font);
@@ -153,7 +153,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				// Text that is clipped by the legend box is shortened to fit the visible width.
 				if (rcTextRectangle.Width < rcFontExtent.Width)
 				{
-					TruncTextIfRequired(ref sText, font, rbjbe, ref rcTextRectangle, iX);
+					rbjzb(ref sText, font, rbjbe, ref rcTextRectangle, iX);
 				}
 				vecTextCache.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(iX, iY + rcFontExtent.Y / 2), font, color,
 					global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref captionChange));
@@ -184,7 +184,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 
 					RectangleRD rdRectangle = m_rd.GetClipRect();
 					m_rd.SetClipRect(rectangleRD2);
-					m_rd.DrawCheckBox(iCheckBoxIconX, iCheckBoxIconY, iCheckBoxIconSize, legendBox.m_bCheckBoxIcons, bIsVisible, m_view3D.m_legendBox3D.m_colSeriesCheckedMarkColor, m_view3D.m_legendBox3D.m_colSeriesUncheckedMarkColor, m_view3D.m_legendBox3D.m_checkMarkStyle);
+					m_rd.DrawCheckBox(iCheckBoxIconX, iCheckBoxIconY, iCheckBoxIconSize, legendBox.m_iCheckBoxBorderWidth, bIsVisible, m_view3D.m_legendBox3D.m_colorCheckBox, m_view3D.m_legendBox3D.m_colorCheckMark);
 					m_rd.SetClipRect(rdRectangle);
 				}
 				else if ((object)target2 != null)

@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting
 						else
 						{
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
-							if (series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.Off)
+							if (series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.Normal)
 							{
 								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 5);
 							}

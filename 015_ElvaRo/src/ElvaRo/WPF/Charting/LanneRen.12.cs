@@ -2,7 +2,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Series3D;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
 using System;

@@ -235,10 +235,10 @@ namespace ElvaRo.WPF.Charting
 
         private void DrawRoundItemTitle(AxisRoundBase axis, RoundItemBase item)
         {
-        	PointFloat point = item.rbmdo;
+        	PointFloat point = item.m_labelPosition;
         	// A NaN coordinate is the only value not equal to itself, so this returns when the
         	// anchor point holds NaN and no position can be computed.
-        	if (item.rbmdo != item.rbmdo)
+        	if (item.m_labelPosition != item.m_labelPosition)
             {
         		return;
         	}

@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.Charting
                                         // The highlight colour is applied only to the title
                                         // currently held by rblol and only when highlighting is
                                         // enabled. Other titles keep their own colour.
-                                        if(title == this.m_viewXY.mibMouseOn.Item && title.m_mouseHighlight != SeriesTitleMouseHighlight.None)
+                                        if(title == this.m_viewXY.mibMouseOn.Item && title.m_mouseHighlight != Highlight.None)
                                         {
                                             titleObject.m_color = rbjwa(title);
                                         }

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting
                     m_title.m_rectTextMeasured = rbjbe(m_title.m_strTitleText, vTextStyle);
 
                 BatchTextDrawItem titleCommand = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText,
-                    rbiyg.Location, vTextStyle, m_title.m_color, rbiyg.TextHorizAlign.ToRenderingType(), rbiyg.TextVertAlign.ToRenderingType(), m_title.m_dAngle, ref m_title.m_rectTextMeasured);
+                    rbiyg.Location.ToRenderingType(), vTextStyle, m_title.m_color, rbiyg.TextHorizAlign.ToRenderingType(), rbiyg.TextVertAlign.ToRenderingType(), m_title.m_dAngle, ref m_title.m_rectTextMeasured);
             
                 // The returned point is used as the centre of the title box. The rectangle below
                 // extends half the measured width and height around it, for example a centre of
@@ -179,10 +179,10 @@ namespace ElvaRo.WPF.Charting
             }
 
             // Nearly grey colours, where all channels lie within 5 of each other and near
-            // SWP_HIDEWINDOW, would invert to an almost identical grey, so white is used instead.
+            // 128, would invert to an almost identical grey, so white is used instead.
             if (Math.Abs(internalR - internalG) < 5 &&
                 Math.Abs(internalR - internalB) < 5 &&
-                Math.Abs(internalR - SWP_HIDEWINDOW) < 10)
+                Math.Abs(internalR - 128) < 10)
             {
                 return ColorRD.White;
             }
@@ -202,10 +202,10 @@ namespace ElvaRo.WPF.Charting
             if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement  && m_viewXY.m_autoLabelLocator.m_listItems.Count > 0)
 
             {
-                // The cache pad is swapped to rbhwa only for the location calculation and restored
+                // The destination is swapped to Form only for the location calculation and restored
                 // right after, so the other drawing keeps the caller's cache.
-                ObjCachePad objCachePad = this.rbiwq;
-                this.rbiwq = ObjCachePad.rbhwa;
+                global::ElvaRo.Common.InternalEnums.Destination objCachePad = this.rbiwq;
+                this.rbiwq = global::ElvaRo.Common.InternalEnums.Destination.Form;
                 this.m_viewXY.m_autoLabelLocator.m_bXAxisScrolling = xAxisScrolling;
                 this.m_viewXY.m_autoLabelLocator.CalculateLocations();
                 this.rbiwq = objCachePad;
@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.Charting
 
                       PointFloat anchor = new PointFloat((float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY);
 
-                      PointFloat textLocation;
-                      PointFloat rotationPoint;
+                      ElvaRo.RenderingDefinitions.PointFloat textLocation;
+                      ElvaRo.RenderingDefinitions.PointFloat rotationPoint;
 
                       if (label.m_shadow.m_bVisible)
                       {
@@ -298,10 +298,10 @@ namespace ElvaRo.WPF.Charting
                           label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.m_color1,
                           label.m_border.m_color2, false);
 
-                      textLocation = new PointFloat();
-                      rotationPoint = new PointFloat();
+                      textLocation = new ElvaRo.RenderingDefinitions.PointFloat();
+                      rotationPoint = new ElvaRo.RenderingDefinitions.PointFloat();
 
-                      LabelPositionCalculator.rblgi(new RenderingDefinitions.SizeFloat((float)(label.m_size.m_dWidth), (float)(label.m_size.m_dHeight)),
+                      Tools2D.CalcLabelTextLocationForRotatedRect(new RenderingDefinitions.SizeFloat((float)(label.m_size.m_dWidth), (float)(label.m_size.m_dHeight)),
                             new RenderingDefinitions.PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY), 
                             new RenderingDefinitions.PointFloat(anchor.X, anchor.Y),
                           label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign,
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting
         /// Calculates the location and alignment of the chart title.
         /// </summary>
         private ChartTitlePosition rbjwd(Views.ViewBase view,
-            RenderTarget measureText)
+            MeasureTextHandler measureText)
         {
             ChartTitlePosition bounds = new ChartTitlePosition();
             if ((view == null) || (this.m_title == null))
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting
                                     // A visible legend box at a top position pushes the title to
                                     // half the height given by rbnbf, instead of the margin based
                                     // position.
-                                    if (boxY.m_bVisible && ((0 <= boxY.m_position) && (boxY.m_position <= LegendBoxPosition.Top)))
+                                    if (boxY.m_bVisible && ((0 <= boxY.m_position) && (boxY.m_position <= LegendBoxPosition.TopRight)))
                                     {
                                         titleY = (float)(this.m_title.rbnbf.Height / 2f);
                                         topObstacleFound = true;
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 foreach (Views.ViewXY.LegendBoxXY boxY2 in bottomView.m_listLegendBoxes)
                                 {
-                                    if (boxY2.m_bVisible && ((LegendBoxPosition.BottomLeft <= boxY2.m_position) && (boxY2.m_position <= LegendBoxPosition.Bottom)))
+                                    if (boxY2.m_bVisible && ((LegendBoxPosition.BottomLeft <= boxY2.m_position) && (boxY2.m_position <= LegendBoxPosition.BottomRight)))
                                     {
                                         titleY = (float)(rbixc - (this.m_title.rbnbf.Height / 2));
                                         botObstacleFound = true;

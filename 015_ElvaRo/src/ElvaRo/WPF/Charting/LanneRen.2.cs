@@ -123,8 +123,8 @@ namespace ElvaRo.WPF.Charting
 
         private void UpdateRenderingLayout()
 		{
-			rbixd = (int)rbixx.Width;
-			rbixc = (int)rbixx.Height;
+			rbixd = (int)m_rectForVectorPrint.Width;
+			rbixc = (int)m_rectForVectorPrint.Height;
 			// Recording the size here means the next UpdateMarginsLayout sees no change for this
 			// size.
 			rbixe = rbixd;
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         // For this case, circle in the middle
-                        PointFloat[] tmp = null;
+                        ElvaRo.RenderingDefinitions.PointFloat[] tmp = null;
                         RectangleRD tmp2 = new RectangleRD();
                         m_rd.MakeCircleSectorDrawData(cWhiteFill.ToRenderingType(), 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref tmp, ref tmp2, ref fill.m_ddStencil);
                     }
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting
                             else
                             {
                                 // For this case, circle in the middle
-                                PointFloat[] tmp = null;
+                                ElvaRo.RenderingDefinitions.PointFloat[] tmp = null;
                                 RectangleRD tmp2 = new RectangleRD();
                                 m_rd.MakeCircleSectorDrawData(center2.ToRenderingType(), 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.m_ddFill);
                             }
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         // For this case, circle in the middle
-                        PointFloat[] helper30 = null;
+                        ElvaRo.RenderingDefinitions.PointFloat[] helper30 = null;
                         RectangleRD helper31 = new RectangleRD();
                         m_rd.MakeCircleSectorDrawData(cWhiteFill.ToRenderingType(), 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref helper30, ref helper31, ref fill.m_ddStencil);
                     }
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting
                             else
                             {
                                 // For this case, circle in the middle
-                                PointFloat[] helper37 = null;
+                                ElvaRo.RenderingDefinitions.PointFloat[] helper37 = null;
                                 RectangleRD helper38 = new RectangleRD();
                                 m_rd.MakeCircleSectorDrawData(center2.ToRenderingType(), 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref helper37, ref helper38, ref fill.m_ddFill);
                             }

@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting {
                                 // The cached line geometry is discarded whenever the highlight
                                 // state or highlight mode differs from before, so it is rebuilt
                                 // with the right colour and width.
-                                if (line.m_interactionState != Highlight.None && line.m_mouseHighlight != Highlight.None || line.m_interactionState != line.m_enumPrevState || line.IsHighlighted()) global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.rbnfn);
+                                if (line.m_interactionState != UserInteractiveObject.InteractionState.Idle && line.m_mouseHighlight != Highlight.None || line.m_interactionState != line.m_enumPrevState || line.IsHighlighted()) global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.rbnfn);
                                 m_rd.EnableAntiAlias(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                                 float gap = -1;
                                 bool reversed = xAxis.m_bReversed;

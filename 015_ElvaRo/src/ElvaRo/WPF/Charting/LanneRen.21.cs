@@ -197,13 +197,13 @@ namespace ElvaRo.WPF.Charting {
                                         ElvaRo.RenderingDefinitions.PointFloat contrastPosition = new ElvaRo.RenderingDefinitions.PointFloat(rowPosition.X + offsetsX[k], rowPosition.Y + offsetsY[k]);
                                         if (annotation.m_bLayerGrouping) {
                                             // In layer grouping the outline items carry the text
-                                            // colour, while direct drawing uses the shadow's rblgd
+                                            // colour, while direct drawing uses the shadow's contrast
                                             // colour.
                                             textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                             textItem.m_pnAnchor = center;
                                             annotation.m_listBatchTexts.Add(textItem);
                                         } else {
-                                            m_rd.DrawRotatedString(rowText, contrastPosition, center, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
+                                            m_rd.DrawRotatedString(rowText, contrastPosition, center, font, annotation.m_textStyle.m_shadow.m_contrastColor, annotation.m_dAngle, ref contrastRect);
                                         }
                                     }
                                 }
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting {
             items = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.m_rectTextMeasured);
             // Only the title currently highlighted by the mouse gets the highlight colour.
-            if (title == m_viewXY.mibMouseOn.Item && title.m_mouseHighlight != MouseOverHighlight.None) {
+            if (title == m_viewXY.mibMouseOn.Item && title.m_mouseHighlight != Highlight.None) {
                 textItem.m_color = rbjwa(title);
             }
             textCenter = rbjol(textItem, rbjbe);

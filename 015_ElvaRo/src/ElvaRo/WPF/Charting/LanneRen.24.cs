@@ -24,8 +24,8 @@ namespace ElvaRo.WPF.Charting
                 bool recreate = false;
 
                 // Recreate icon if scrollbars are used
-                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_changedByUser != ActivationState.Disabled) recreate = true;
-                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.m_changedByUser != ActivationState.Disabled) recreate = true;
+                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_changedByUser != ScrollBarBase.ChangedByUser.none) recreate = true;
+                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.m_changedByUser != ScrollBarBase.ChangedByUser.none) recreate = true;
 
                 if (series is PointLineSeriesBase && !(series is AreaSeries)
                     && !(series is HighLowSeries))
@@ -174,16 +174,16 @@ namespace ElvaRo.WPF.Charting
                 else if (series is LineCollection)
                 {
                     LineCollection lineCollection = series as LineCollection;
-                    if (lineCollection.rbnga == null || legendBox.m_bDraggedByUser || recreate)
+                    if (lineCollection.m_ddLegendBoxIcon == null || legendBox.m_bDraggedByUser || recreate)
                     {
                         // The collection's drawing direction is set to rbgtu while the horizontal
                         // icon line is built, then restored so the series itself still uses its
                         // own direction.
                         global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = lineCollection.m_lineStyle.m_dashStyle;
                         lineCollection.m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
-                        global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.rbnga);
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.m_ddLegendBoxIcon);
 
-                        lineCollection.rbnga = m_rd.MakeLegendIconLineDrawData((int)iconWidth, (new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) }).ToRenderingType(),
+                        lineCollection.m_ddLegendBoxIcon = m_rd.MakeLegendIconLineDrawData((int)iconWidth, (new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) }).ToRenderingType(),
                             false, (float)lineCollection.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineCollection.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing,
                             lineCollection.m_lineStyle.m_color.ToArgb(), lineCollection.m_lineStyle.m_dashStyle, true, false);
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(collectionClip);
-                        m_rd.DrawWithDrawData(lineCollection.rbnga);
+                        m_rd.DrawWithDrawData(lineCollection.m_ddLegendBoxIcon);
                         m_rd.SetClipRect(previousClip);
                     }
                 }
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.Charting
 
                         barSeries.m_fillLegendIcon = new Fill(barSeries);
                         if (barSeries.m_fillLegendIcon.m_bitmapFill != null) barSeries.m_fillLegendIcon.m_bitmapFill.Dispose();
-                        barSeries.m_fillLegendIcon.m_bitmapFill = BitmapFill.rjqpo(barSeries.m_fill.m_bitmapFill, true);
+                        barSeries.m_fillLegendIcon.m_bitmapFill = BitmapFill.HandleBitmapFill(barSeries.m_fill.m_bitmapFill, true);
 
                         barSeries.m_fillLegendIcon.m_bitmapSmoothingFilter = barSeries.m_fill.m_bitmapSmoothingFilter;
                         barSeries.m_fillLegendIcon.m_color = barSeries.m_fill.m_color;

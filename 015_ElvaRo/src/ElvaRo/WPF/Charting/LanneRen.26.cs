@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.Charting
 									this.RenderBorderedFill(titleBounds, new PointFloat(0.5f, 0.5f), borderedFilledTitle.m_fill, limitInsideMargins, this.m_viewXY.rblup, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2);
 									// The highlight colour changes only the text that is queued,
 									// never the background already drawn.
-									if (borderedFilledTitle == this.m_viewXY.mibMouseOn.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightType.Off)
+									if (borderedFilledTitle == this.m_viewXY.mibMouseOn.Item && borderedFilledTitle.m_mouseHighlight != Highlight.None)
 									{
 										titleRect.m_color = this.rbjwa(borderedFilledTitle);
 									}

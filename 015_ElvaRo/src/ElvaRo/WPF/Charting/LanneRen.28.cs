@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting
                 float centerY;
                 // Markers for which rbpiq returns false are skipped. The two flags passed by
                 // reference only build up across markers and are reported once after the loop.
-                if (seriesEventMarker.rbpiq(dataResolver, this.m_viewXY, series, axisX, minX, maxX, passIndex, 1, clipTopOffset, left, right, top, height, zGraphicsValue, graphicsYShowAreaMinGraphically, graphicsYShowAreaMaxGraphically, seriesFlag, ref invalidResolverData, ref notTrackable, out canReverse, out markerX, out markerY, out centerY))
+                if (seriesEventMarker.CalculateLocation(dataResolver, this.m_viewXY, series, axisX, minX, maxX, passIndex, 1, clipTopOffset, left, right, top, height, zGraphicsValue, graphicsYShowAreaMinGraphically, graphicsYShowAreaMaxGraphically, seriesFlag, ref invalidResolverData, ref notTrackable, out canReverse, out markerX, out markerY, out centerY))
                 {
                     // Markers that are not clipped to the graph are gathered apart from clipped
                     // ones. Each batch is then drawn once under its own clip rectangle, so the

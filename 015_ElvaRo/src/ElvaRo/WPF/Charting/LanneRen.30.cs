@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Sort series by Index.
                     foreach (SeriesBaseXY series in ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Series
-                        .OrderBy(s => s.Index))
+                        .OrderBy(s => s.m_iLegendBoxOrderIndex))
                     {
                         if (series.GetXAxisUnitScaleExtension(out text))
                         {
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
                                     legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox, false);
                                 }
                                 else
-                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.TitleFont, checkBoxX, checkBoxY,
+                                    RenderLegendItem(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.TitleFont, checkBoxX, checkBoxY,
                                     legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.m_iIconWidth, legendBox.m_iIconHeight, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries)
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting
                                 // The title is emitted only when rbjzd accepts the rectangle. When
                                 // rbjzd narrows it below the measured width, the text is shortened
                                 // to fit.
-                                if (rbjzd(legendBox, ref titleRect, false))
+                                if (ClipToLegendContent(legendBox, ref titleRect, false))
                                 {
                                     if (titleRect.Width < textSize.Width)
                                         rbjzb(ref titleText, legendBox.m_layoutInfo.CategoryFont, rbjbe, ref titleRect, titleX);
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting
 
                                 }
                                 else
-                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.TitleFont, checkBoxX, checkBoxY,
+                                    RenderLegendItem(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.TitleFont, checkBoxX, checkBoxY,
                                     legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.m_iIconWidth, legendBox.m_iIconHeight, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries) seriesIndex++;

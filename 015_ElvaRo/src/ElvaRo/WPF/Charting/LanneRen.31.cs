@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.Charting
             clipRect = new RectangleRD(scaleX - borderWidth, scaleY - borderWidth, scaleLength + borderWidth * 2, scaleThickness + borderWidth * 2);
             if (ClipToLegendContent(legendBox, ref clipRect, true))
             {
-                borderLine.m_color = surfaces.rblms;
+                borderLine.m_color = surfaces.m_scaleBorderColor;
                 borderLine.m_dWidth = borderWidth;
                 borderLine.m_enumPattern = LinePattern.Solid;
                 borderLine.m_enumAntiAliasing = LineAntialias.None;

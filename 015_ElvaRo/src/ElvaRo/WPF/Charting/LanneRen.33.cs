@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using Axis = ElvaRo.WPF.Charting.Axes.Axis;
 using Color = ElvaRo.RenderingDefinitions.ColorRD;
 
 namespace ElvaRo.WPF.Charting
@@ -28,7 +27,7 @@ namespace ElvaRo.WPF.Charting
             int iCheckBoxX, int iItemY, int iItemHeight,
             int iIconX, int iIconY, int iIconWidth, int iIconHeight,
             int iTextX, int iTextY, int iTextWidth,
-            bool renderCheckBox, ref List<ChartItem> chartItems)
+            bool renderCheckBox, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> chartItems)
         {
             // Stroking legend item icon
             if (lgnBox.m_bShowIcons)
@@ -348,20 +347,20 @@ namespace ElvaRo.WPF.Charting
                         // Each half of the stock icon is (iIconWidth - 2) / 2 wide, so 20 gives 9.
                         int width = (iIconWidth - 2) / 2;
                         // OHLC style bars
-                        if (iStock.m_style == StockSeriesStyle.Ohlc)
+                        if (iStock.m_style == StockStyle.CandleStick)
                         {
                             // The OHLC sticks sit at one quarter and three quarters of the icon
                             // width, each centred on its stick width.
                             m_rdGDI.DrawRect(
                                 new RectangleRD(iIconX + iIconWidth / 4 - iStock.m_iStickWidth / 2 - 1, iItemY - 2, iStock.m_iStickWidth, iIconHeight - 1),
                                 iStock.m_colorStickUp);
-                            rbkby(
+                            RenderFill(
                                 new RectangleRD(iIconX, iIconY - iIconHeight / 3 - 1, width, 3 * iIconHeight / 4),
                                 iStock.m_fillUpIcon, true);
                             m_rdGDI.DrawRect(
                                 new RectangleRD(iIconX + iIconWidth - iIconWidth / 4 - iStock.m_iStickWidth / 2 - 1, iItemY - 2, iStock.m_iStickWidth, iIconHeight - 1),
                                 iStock.m_colorStickDown);
-                            rbkby(
+                            RenderFill(
                                 new RectangleRD(iIconX + iIconWidth / 2, iIconY - iIconHeight / 3 - 1, width, 3 * iIconHeight / 4),
                                 iStock.m_fillDownIcon, true);
                         }
@@ -662,21 +661,21 @@ namespace ElvaRo.WPF.Charting
             }
             // If rbjzd clips the caption rectangle narrower than the measured text, rbjzb shortens
             // the text through ref to fit.
-            var labelTextSize = MeasureStringMethod(legendItemText, font);
+            var labelTextSize = rbjbe(legendItemText, font);
             var labelRect = new RectangleRD(iTextX, iTextY, labelTextSize.Width, labelTextSize.Height);
             if (ClipToLegendContent(lgnBox, ref labelRect, false))
             {
                 if (labelRect.Width < labelTextSize.Width)
                 {
-                    rbjzb(ref legendItemText, font, MeasureStringMethod, ref labelRect, iTextX);
+                    rbjzb(ref legendItemText, font, rbjbe, ref labelRect, iTextX);
                 }
                 var textBounds = RectangleRD.Empty;
-                var hotSpot = new ChartItem(lgnBox, null, legendItemText,
-                    new PointFloat(iTextX, iTextY + labelTextSize.Y / 2f), font, color, LegendItemTextAlignment.Left, LegendItemTextAlignment.Middle, 0,
+                var hotSpot = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lgnBox, null, legendItemText,
+                    new PointFloat(iTextX, iTextY + labelTextSize.Y / 2f).ToRenderingType(), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0,
                     ref textBounds);
 
                 // The text is measured again because it may have been shortened above.
-                hotSpot.m_contentSize = MeasureStringMethod(legendItemText, font);
+                hotSpot.m_rectFTextMeasured = rbjbe(legendItemText, font);
                 chartItems.Add(hotSpot);
             }
 

@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting
                     new PointFloat(num22, num24),
                     new PointFloat(num22, num21)
                 }, true, iBorderWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-                ElvaRo.RenderingDefinitions.LineAntialias.None, scale.rblms.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                ElvaRo.RenderingDefinitions.LineAntialias.None, scale.m_scaleBorderColor.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             m_rd.DrawWithDrawData(figParam);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(figParam);
             m_rd.SetClipRect(rectangleRd5);

@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Charting
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, cartesianMajorTickColor, ref item.m_minorTickStyle.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, cartesianMajorGridColor, ref item.m_majorGrid.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
-						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_labelsFontColor, annotationArrowColor, ref item.m_labelsFontColorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_axisColor, majorGridColor, ref item.m_axisColorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_colorRD, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
 					}
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, cartesianMajorTickColor, ref item.m_minorTickStyle.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, cartesianMajorGridColor, ref item.m_majorGrid.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
-						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_labelsFontColor, annotationArrowColor, ref item.m_labelsFontColorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_axisColor, majorGridColor, ref item.m_axisColorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_colorRD, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
 					}
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorTickStyle.m_colorUI, polarAnnularTickColor.ToPlatColor(), ref item.m_minorTickStyle.m_color);
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_majorGrid.m_colorUI, polarAnnularMajorGridColor.ToPlatColor(), ref item.m_majorGrid.m_color);
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_minorGrid.m_colorUI, polarAnnularMinorGridColor.ToPlatColor(), ref item.m_minorGrid.m_color);
-					ChartTools.SetColorAndUpdateColorRD(ref item.m_labelsFontColorUI, annotationArrowColor.ToPlatColor(), ref item.rbqbq);
+					ChartTools.SetColorAndUpdateColorRD(ref item.m_labelsFontColorUI, annotationArrowColor.ToPlatColor(), ref item.m_labelsFontColor);
 					ChartTools.SetColorAndUpdateColorRD(ref item.m_axisDragNib.m_colorUI, polarMinorGridColor.ToPlatColor(), ref item.m_axisDragNib.m_colorRD);
 				}
 				// The 3D annotation list and the legend box are used without a null check, so both

@@ -694,11 +694,11 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (m_rdGDI.m_graphics != null)
                     {
-                        m_rdGDI.m_graphics.TranslateTransform(rbixx.X, (float)(int)rbixx.Y);
+                        m_rdGDI.m_graphics.TranslateTransform(m_rectForVectorPrint.X, (float)(int)m_rectForVectorPrint.Y);
                     }
                     if (m_rdGDI.m_graphicsSVG != null)
                     {
-                        m_rdGDI.m_graphicsSVG.rbrgg((float)(int)rbixx.X, (float)(int)rbixx.Y);
+                        m_rdGDI.m_graphicsSVG.TranslateTransform((float)(int)m_rectForVectorPrint.X, (float)(int)m_rectForVectorPrint.Y);
                     }
                 }
                 else

@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (title.m_bDraggedByUser == true)
                         {
-                            position = CalculateTitlePosition(title, ref verticalAlign, ref horizAlign);
+                            position = CalculateTitlePosition(title, ref verticalAlign, ref horizAlign).ToRenderingType();
                         }
                         // The title is drawn at 90% of the font size. For example, a 10 pt font
                         // gives 9 pt, and the size is measured again with that font.
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (collection.IsHighlighted() && collection.m_mouseHighlight == Highlight.Blink)
                 {
-                    collection.FreeDataLineStroke(pass, false);
+                    collection.FreeDrawData(pass, false);
                     // This counts the blinking highlighted collections drawn in this call.
                     this.rbixa++;
                 }
@@ -556,11 +556,11 @@ namespace ElvaRo.WPF.Charting
                 // pass values draw nothing.
                 if (pass == 0)
                 {
-                    collection.rbnre(minX, maxX, rbeve.rbekl);
+                    collection.RebuildDrawDataGDI(minX, maxX, rbeve.rbekl);
                 }
                 else if (pass == 1)
                 {
-                    collection.rbnre(minX, maxX, rbeve.rbekm);
+                    collection.RebuildDrawDataGDI(minX, maxX, rbeve.rbekm);
                 }
                 bool outsideView = false;
                 // The collection is skipped only when valid statistics show its visible range
@@ -575,13 +575,13 @@ namespace ElvaRo.WPF.Charting
                 if (!outsideView)
                 {
                     global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi shape = null;
-                    if (pass == 0 && collection.rbnqu != null)
+                    if (pass == 0 && collection.m_ddLines0GDI != null)
                     {
-                        shape = collection.rbnqu;
+                        shape = collection.m_ddLines0GDI;
                     }
-                    else if (pass == 1 && collection.rbnqv != null)
+                    else if (pass == 1 && collection.m_ddLines1GDI != null)
                     {
-                        shape = collection.rbnqv;
+                        shape = collection.m_ddLines1GDI;
                     }
                     if (shape != null)
                     {
@@ -880,7 +880,7 @@ namespace ElvaRo.WPF.Charting
                 // With rbkqd set, the size is measured first, because rbkbp needs it to compute
                 // the position.
                 title.m_rectTextMeasured = rbjbe(title.m_strTitleText, title.m_font);
-                position = CalculateTitlePosition(title, ref vertAlign, ref horizAlign);
+                position = CalculateTitlePosition(title, ref vertAlign, ref horizAlign).ToRenderingType();
             }
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, position, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.m_rectTextMeasured);
             titleText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, title.m_font);

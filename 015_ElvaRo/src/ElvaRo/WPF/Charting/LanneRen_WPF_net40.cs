@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
 			SizeFloat bitmapSize = new SizeFloat(rect.Width, rect.Height);
 			if (borderType != BorderType.None && 0f < borderWidth)
 			{
-				this.m_rdGDI.DrawRotatedBorder(rect, origin.ToRenderingType(), angle, borderType, borderWidth, borderColor1, borderColor2);
+				this.m_rdGDI.DrawRotatedBorder(rect, origin.ToRenderingType(), angle, borderType.ToRenderingType(), borderWidth, borderColor1, borderColor2);
 				// An inner border draws inside the rectangle, so the bitmap area is kept at least
 				// 1 px in each dimension. This stops a thin rectangle from producing a zero-sized
 				// bitmap.
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting
 					// background covers rbixx in untransformed coordinates, and is then put back.
 					var transform = m_rdGDI.m_graphics.Transform;
 					m_rdGDI.m_graphics.ResetTransform();
-					this.RenderFill(this.rbixx, this.m_fillBackground, false);
+					this.RenderFill(this.m_rectForVectorPrint, this.m_fillBackground, false);
 					m_rdGDI.m_graphics.Transform = transform;
 				}
 				else

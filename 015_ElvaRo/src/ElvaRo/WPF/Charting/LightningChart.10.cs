@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (marker.IsDisposed)
                 return;
-            PointFloat position = marker.rbpir + global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPF(marker.m_offset);
+            PointFloat position = marker.m_posPixel + global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPF(marker.m_offset).ToChartType();
             // With clipping on, a marker is skipped when the value derived from its offset
             // position exceeds 1.0. It then adds no shapes, and its stored pixel position is not
             // updated.
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting
                 // The message is raised only when margins are set by hand and the chart is larger
                 // than 1×1. Auto-adjusted margins, and a chart that is not yet sized, stay silent.
                 if (!this.m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < this.rbixd && 1 < this.rbixc)
-                    this.OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, (object) this, tawgm.rbqwg(76842), "", false, (object) null);
+                    this.OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, (object) this, tawgm.rbqwg(76842), "", false, null);
                 this.rbjtu();
             }
             else

@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting
 										// and the highlight overlay. The title code further down
 										// still reads rbnwo[index] whenever the title is visible.
 										int index = series.rbnlp();
-										this.m_rd.ClearStencil(this.rbjad, 0f);
+										this.m_rd.ClearStencil(this.rbjad, 0);
 										bool highlighted = series.IsHighlighted();
 										global::ElvaRo.RenderingEngine.DrawData clipGeometry;
 										if (series.m_aClipAreas != null)
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting
 											{
 												// When rbkqd is set, rbjwx replaces the computed
 												// position and may change both alignments.
-												titlePosition = this.GetPropagatedTitlePosition(title, ref horizAlign, ref vertAlign);
+												titlePosition = this.GetPropagatedTitlePosition(title, ref horizAlign, ref vertAlign).ToRenderingType();
 											}
 											global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, new global::ElvaRo.RenderingDefinitions.PointFloat(titlePosition.X, titlePosition.Y), font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, title.m_dAngle, ref title.m_rectTextMeasured);
 											global::ElvaRo.RenderingDefinitions.PointFloat position = this.rbjol(label, this.rbjbe);
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting
 								{
 									if (collection.m_mouseHighlight == global::ElvaRo.WPF.Charting.Highlight.Blink)
 									{
-										collection.FreeDataLineStroke(mode, false);
+										collection.FreeDrawData(mode, false);
 										this.rbixa++;
 									}
 									collection.m_bIsDrawnHighlighted = true;
@@ -545,13 +545,13 @@ namespace ElvaRo.WPF.Charting
 								}
 								// Mode 0 rebuilds when rbnqx is set or when the segmented check
 								// above forces it. Mode 1 rebuilds only when rbnqy is set.
-								if ((mode == 0 && collection.rbnqx) || forceUpdate)
+								if ((mode == 0 && collection.m_bDrawDataDirty0) || forceUpdate)
 								{
-									collection.rbmkd(minX, maxX, mode);
+									collection.RebuildDrawData(minX, maxX, mode);
 								}
-								else if (mode == 1 && collection.rbnqy)
+								else if (mode == 1 && collection.m_bDrawDataDirty1)
 								{
-									collection.rbmkd(minX, maxX, mode);
+									collection.RebuildDrawData(minX, maxX, mode);
 								}
 								bool outOfView = false;
 								// A collection is skipped when its visible X range lies entirely
@@ -565,9 +565,9 @@ namespace ElvaRo.WPF.Charting
 								if (!outOfView)
 								{
 									global::ElvaRo.RenderingEngine.DrawData lines = null;
-									if (mode == 0 && collection.rbnqr != null)
+									if (mode == 0 && collection.m_ddLines0 != null)
 									{
-										foreach (global::ElvaRo.WPF.Charting.PagedDrawData segment in collection.rbnqr)
+										foreach (global::ElvaRo.WPF.Charting.PagedDrawData segment in collection.m_ddLines0)
 										{
 											// In segmented drawing, only the first cached segment
 											// matching the axis value rbqiv is drawn. Otherwise
@@ -579,16 +579,16 @@ namespace ElvaRo.WPF.Charting
 											}
 										}
 									}
-									else if (mode == 1 && collection.rbnqt != null)
+									else if (mode == 1 && collection.m_ddLines1 != null)
 									{
-										lines = collection.rbnqt;
+										lines = collection.m_ddLines1;
 									}
 									if (lines != null)
 									{
 										this.m_rd.EnableAntiAlias((uint)collection.m_lineStyle.m_enumAntiAliasing != 0u);
 										if (collection.m_aClipAreas != null)
 										{
-											this.m_rd.ClearStencil(this.rbjad, 0f);
+											this.m_rd.ClearStencil(this.rbjad, 0);
 											this.m_rd.DrawDataAsStencil(this.rbjem);
 											global::ElvaRo.RenderingEngine.DrawData clipGeometry = this.CreateClipAreaData(collection, minX, maxX, offset, size);
 											this.m_rd.ClearDataFromStencil(clipGeometry);

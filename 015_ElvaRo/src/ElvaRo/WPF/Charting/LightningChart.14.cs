@@ -78,9 +78,9 @@ namespace ElvaRo.WPF.Charting
             {
                 map.rboty(true);
             }
-            if (0 <= map.rboru)
+            if (0 <= map.m_iWindowProcIndex)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.rboru);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.m_iWindowProcIndex);
             }
 
             // X bounds are stored maximum first, unlike Y; the assignments cross on purpose as
@@ -216,15 +216,15 @@ namespace ElvaRo.WPF.Charting
                                     city2.m_rectBounds = this.rbjbe(viewNodeText.m_strText, viewNodeText.m_font);
                                     if (mapItemTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
                                     {
-                                        city2.m_rectBounds.Size = new SizeFloat(city2.m_rectBounds.Width + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iX), city2.m_rectBounds.Height + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iY));
+                                        city2.m_rectBounds.Size = new ElvaRo.RenderingDefinitions.SizeFloat(city2.m_rectBounds.Width + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iX), city2.m_rectBounds.Height + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iY));
                                     }
                                     else if (mapItemTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
                                     {
-                                        city2.m_rectBounds.Size = new SizeFloat(city2.m_rectBounds.Width + 2f, city2.m_rectBounds.Height + 2f);
+                                        city2.m_rectBounds.Size = new ElvaRo.RenderingDefinitions.SizeFloat(city2.m_rectBounds.Width + 2f, city2.m_rectBounds.Height + 2f);
                                     }
                                     viewNodeText.m_rectFTextMeasured = city2.m_rectBounds;
                                 }
-                                city2.m_rectBounds.Location = new PointFloat(0f, 0f);
+                                city2.m_rectBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
                                 // The label box is centred horizontally on the city and sits just
                                 // above it.
                                 city2.m_rectBounds.rbgwv(num3 - city2.m_rectBounds.Width / 2f, num4 - city2.m_rectBounds.Height);

@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.Charting
             var p4 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMax, yMin);
             // A segment whose two ends lie beyond the same edge of the visible rectangle cannot
             // cross it, so the four edge intersection tests are skipped for it.
-            global::ElvaRo.RenderingDefinitions.PointFloat cross;
+            global::ElvaRo.WPF.Charting.PointFloat cross;
             // The start point is tested by the caller, so the scan begins at the second point.
             // Each segment runs from prevPoint to the current point.
             for (var i = 1; i < points2D.Length && !intersect; i++)
@@ -896,21 +896,21 @@ namespace ElvaRo.WPF.Charting
                     m_viewXY.rblup.Size);
             // A bitmap already cached is reused. If it cannot be drawn, the cached bitmap is
             // released through the reference, and a new one is built on a later call.
-            if (0 <= map.rboru)
+            if (0 <= map.m_iWindowProcIndex)
             {
-                if (m_rd.DrawMapTexture(map.rboru, 0, 0, rbixd, rbixc, ref graphArea))
+                if (m_rd.DrawMapTexture(map.m_iWindowProcIndex, 0, 0, rbixd, rbixc, ref graphArea))
                 {
                     rbjvo(map);
                     return;
                 }
-                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.rboru);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.m_iWindowProcIndex);
                 return;
             }
             // A new transparent target is created with the control's size, and the previous target
             // is kept so it can be restored.
-            map.rboru = m_rd.rbrax(rbixd, rbixc);
+            map.m_iWindowProcIndex = m_rd.rbrax(rbixd, rbixc);
             var previousTarget = m_rd.GetRenderTarget();
-            m_rd.SetRenderTarget(0, ref map.rboru, false);
+            m_rd.SetRenderTarget(0, ref map.m_iWindowProcIndex, false);
             m_rd.Clear(global::ElvaRo.RenderingDefinitions.ColorRD.Transparent, 0.0f, 0);
             var savedArea = new global::ElvaRo.RenderingDefinitions.RectangleRD(
                     m_viewXY.rbluo.Location,
@@ -936,12 +936,12 @@ namespace ElvaRo.WPF.Charting
             m_rd.EnableAntiAlias(false);
             // The previous target has to be restored before the bitmap is drawn onto it.
             m_rd.SetRenderTarget(0, ref previousTarget, true);
-            if (m_rd.DrawMapTexture(map.rboru, 0, 0, rbixd, rbixc, ref graphArea))
+            if (m_rd.DrawMapTexture(map.m_iWindowProcIndex, 0, 0, rbixd, rbixc, ref graphArea))
             {
                 rbjvo(map);
                 return;
             }
-            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.rboru);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.m_iWindowProcIndex);
         }
 
         /// <summary>

@@ -9,11 +9,10 @@ namespace ElvaRo.WPF.Charting
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.RenderingEngine;
     using ElvaRo.WPF.Charting.Axes;
-    using ElvaRo.WPF.Charting.Tools;
     using ElvaRo.WPF.Charting.Views.ViewXY;
 
-    using T105 = ImageDataRendering;
-    using T703 = Texture2DDescription;
+    using T105 = global::ElvaRo.RenderingDefinitions.RenderState;
+    using T703 = global::ElvaRo.RenderingDefinitions.Cull;
     using T705 = global::ElvaRo.RenderingDefinitions.TextureAddress;
 
     partial class LightningChart
@@ -95,10 +94,10 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         // rbrjb runs for every visible paletted series before the effect is
-                        // created, and rbnqa decides whether any of them needs the effect at all.
+                        // created, and NeedsAnEffect decides whether any of them needs the effect at all.
                         paletteSeries.SetNewParent(m_viewXY);
 
-                        if (paletteSeries.rbnqa())
+                        if (paletteSeries.NeedsAnEffect())
                         {
                             useEffect = true;
                         }
@@ -107,7 +106,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             // The effect is null when no visible paletted series asked for it. Per-series code
-            // below only binds it when that series' rbnqa returns true.
+            // below only binds it when that series' NeedsAnEffect returns true.
             object effect = useEffect ? m_rd.LoadEffect(EffectFlags.IntensityEffect2D, new int[] { maxPaletteSteps }) : null;
             bool skipSeries = false;
             RectangleRD graphArea = m_rd.GetClipRect();
@@ -159,7 +158,7 @@ namespace ElvaRo.WPF.Charting
 
                 // useEffect is reassigned per series, so every shader call below follows this
                 // series' choice and not the earlier any-series result.
-                if (series.rbnqa())
+                if (series.NeedsAnEffect())
                 {
                     useEffect = true;
                     m_rd.CurrentEffectSet(effect);
@@ -229,7 +228,7 @@ namespace ElvaRo.WPF.Charting
                 m_rd.SetClipRect(clipRect);
                 m_rd.ClearStencil(rbjad, 0);
 
-                m_rd.SetRenderState(T105.rbglp, T703.rbfla);
+                m_rd.SetRenderState(T105.CullMode, T703.None);
 
                 // A pending rebuild flag for this target, or a forced update, invalidates the
                 // stencil before the stencil masks are redrawn below.
@@ -344,9 +343,9 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (useEffect)
                     {
-                        // The palette is uploaded per pass, and the flag tells rbjwy whether this
+                        // The palette is uploaded per pass, and the flag tells UpdatePaletteColorsInternal whether this
                         // is the second, cross-triangulated pass.
-                        rbjwy(series.m_palette, pass == 1);
+                        UpdatePaletteColorsInternal(series.m_palette, pass == 1);
                     }
 
                     IntensityEffectShaderIndex renderMode = IntensityEffectShaderIndex.Original;
@@ -656,7 +655,7 @@ namespace ElvaRo.WPF.Charting
                             m_rd.CurrentEffectSetValue(tawgm.rbqwg(80840), 16);
                         }
 
-                        rbjwz(series);
+                        UpdateSurfacePaletteColors(series);
                         m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectBeginPass(0);
 
@@ -873,9 +872,9 @@ namespace ElvaRo.WPF.Charting
                 m_rd.DisableStencil();
             }
 
-            // After all series, the image data setting that was switched to rbfla at the start of
-            // each series is set to rbgph.
-            m_rd.SetRenderState(T105.rbglp, T703.rbgph);
+            // After all series, the cull mode that was switched to None at the start of
+            // each series is set to Counterclockwise.
+            m_rd.SetRenderState(T105.CullMode, T703.Counterclockwise);
         }
 
         /// <summary>

@@ -97,20 +97,20 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
                 List<BarGroup> groups = new List<BarGroup>();
-                int groupCount = rbjov(series, maxValueCount, ref groups);
+                int groupCount = CreateBarGroups(series, maxValueCount, ref groups);
                 // Both group references are cleared first and are set only when groups exist. With
                 // no bar groups they stay null.
-                axisX.rbqik = null;
-                axisX.rbqil = null;
+                axisX.m_barGroupDataFirst = null;
+                axisX.m_barGroupDataLast = null;
                 if (0 < groupCount)
                 {
-                    axisY.rbqmx = groups;
+                    axisY.m_listBarGroupData = groups;
                     // For example, with rbixc at 600 and a bottom margin of 40, plotBottom is 560.
                     int plotBottom = (int)rbixc - m_viewXY.m_iMarginBottom;
                     int limits = ComputeHorizontalBarGroupPositions(axisY, groupCount, groups, plotBottom);
                     ComputeHorizontalBarRectangles(axisX, axisY, groupCount, zeroCoord, groups, limits, zoomArea);
-                    axisX.rbqik = groups[0];
-                    axisX.rbqil = groups[groups.Count - 1];
+                    axisX.m_barGroupDataFirst = groups[0];
+                    axisX.m_barGroupDataLast = groups[groups.Count - 1];
                 }
                 float graphLeft = graphRect.Left;
                 float graphRight = graphRect.Right;

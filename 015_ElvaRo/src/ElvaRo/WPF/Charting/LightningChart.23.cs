@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
 						// rbpiq decides whether the marker is drawn and where. It may return a
 						// second Y position, which draws the same marker a second time in the same
 						// column.
-						if (item.rbpiq(resolver, m_viewXY, series, xAxis, minimum, maximum, renderPass, seriesIndex, graphWidth, graphLeft, graphRight, segmentTop, segmentHeight, xScale, xRangeMin, xRangeMax, seriesFlag, ref invalidResolverData, ref notTrackable, out hasSecondPosition, out markerX, out markerY, out secondMarkerY)) {
+						if (item.CalculateLocation(resolver, m_viewXY, series, xAxis, minimum, maximum, renderPass, seriesIndex, graphWidth, graphLeft, graphRight, segmentTop, segmentHeight, xScale, xRangeMin, xRangeMax, seriesFlag, ref invalidResolverData, ref notTrackable, out hasSecondPosition, out markerX, out markerY, out secondMarkerY)) {
 							if (!item.m_bClipInsideGraph) {
 								m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 								RenderEventMarker<SeriesMarkerPointShapeStyle>(markerX, markerY, item, renderPass, ref unclippedTexts, item.m_bClipInsideGraph, false);

@@ -7,7 +7,6 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting

@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.Charting
                 // same type decides how it is restored.
                 if (this.rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
-                    oldTransform = this.m_rdGDI.m_graphicsSVG.rbhdj;
+                    oldTransform = this.m_rdGDI.m_graphicsSVG.Transform;
                 }
                 else
                 {
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (this.rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                     {
-                        this.m_rdGDI.m_graphicsSVG.rbrge();
+                        this.m_rdGDI.m_graphicsSVG.ResetTransform();
                     }
                     else
                     {
@@ -809,7 +809,7 @@ namespace ElvaRo.WPF.Charting
                 // Restore transform.
                 if (this.rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
-                    this.m_rdGDI.m_graphicsSVG.rbhdj = oldTransform;
+                    this.m_rdGDI.m_graphicsSVG.Transform = oldTransform;
                 }
                 else
                 {
@@ -889,11 +889,11 @@ namespace ElvaRo.WPF.Charting
 						ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(xMax - xMin, yMin - yMax);
 						
 						BitmapFill fill = new BitmapFill(null);
-						System.Drawing.Bitmap originalBitmap = global::tawbh.rbhyo(mb.rbldh);
+						System.Drawing.Bitmap originalBitmap = global::ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(mb.m_imageV);
 						fill.m_enumLayout = BitmapFillLayout.Stretch;
 						fill.m_imageTintColor = ElvaRo.RenderingDefinitions.ColorRD.White;
-						global::tavws image = new global::tawbh(originalBitmap, false);
-						fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(new global::tawbe(image).rbhyo(image));
+						global::ElvaRo.RenderingDefinitions.IBitmapData image = new global::ElvaRo.RenderingEngine.BitmapDataWinForms(originalBitmap, false);
+						fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(new global::ElvaRo.RenderingEngine.BitmapDataWpf(image).GetImage(image));
 
                         // The clip is set to the graph area again for each image, because drawing
                         // may change it.

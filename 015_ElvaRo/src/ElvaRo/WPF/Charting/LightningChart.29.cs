@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting
             if (ClipToLegendContent(legendBox, ref frameRect, true))
             {
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
-                lineStyle.m_color = surfaces.rblms;
+                lineStyle.m_color = surfaces.m_scaleBorderColor;
                 lineStyle.m_dWidth = frameWidth;
                 lineStyle.m_enumPattern = LinePattern.Solid;
                 lineStyle.m_enumAntiAliasing = LineAntialias.None;

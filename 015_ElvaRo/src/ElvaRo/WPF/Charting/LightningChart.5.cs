@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			// Hidden or missing cursors are not updated.
-			if ((object)cursor == null || cursor.rbpji() == false)
+			if ((object)cursor == null || cursor.IsActive() == false)
 			{
 				// Show cursor only if it is visible.
 				return;
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			cursor.SetNewParent(cursor.m_Parent);
-			cursor.rbrlg(this.m_rd, pMouse);
+			cursor.UpdateTracking(this.m_rd, pMouse.ToRenderingType());
 			cursor.Render(this.m_rd);
 		}
 		#endregion Data cursor

@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
                     RoundItemBase item = items[i];
                     if (item != null)
                         item.SetNewParent(this.m_viewPolar);
-                    if (item.m_bVisible && item.rbkqg == axis)
+                    if (item.m_bVisible && item.m_axis == axis)
                     {
                         bool highlighted = false;
 
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting
                                     title.m_rectTextMeasured = rbjbe(title.m_strTitleText, font);
 
                                 if (title.m_bDraggedByUser)
-                                    sector.m_pointTitle = axis.GetTitlePosition(title);
+                                    sector.m_pointTitle = axis.GetTitlePosition(title).ToChartType();
 
 
                                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.m_pointTitle.ToRenderingType(), font, title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle, ref title.m_rectTextMeasured);

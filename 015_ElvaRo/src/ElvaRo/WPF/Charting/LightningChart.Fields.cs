@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwk;
 
 		// The visible Y axes, collected anew in list order for each layout.
-		internal System.Collections.Generic.List<Axes.AxisY> rbjfn = new System.Collections.Generic.List<Axes.AxisY>();
+		internal AxisYList rbjfn = new AxisYList();
 
 		// Left edge of the graph area, set from the left margin (rbjex).
 		internal int rbixo;
@@ -202,6 +202,12 @@ namespace ElvaRo.WPF.Charting
 		/// Widening of the intensity grid's triangle edges in pixels; static, shared by all charts.
 		/// </summary>
 		internal static float m_fTriangleEdgeInc = 1.0f;
+
+		/// <summary>
+		/// The chart's rectangle on the print page for vector (GDI/SVG) printing; drawing is offset by its position
+		/// (016 Fields m_rectForVectorPrint; the printer sets it, the client size is taken from it).
+		/// </summary>
+		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectForVectorPrint;
 
 		/// <summary>
 		/// The keyboard modifiers held now, as the chart's own flags (016 BindableCharting's GetModifierKeys).

@@ -764,11 +764,11 @@ namespace ElvaRo.WPF.Charting
                             fill.m_colorGradient = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorGradient : colorGradientDown;
                             if (stockSeries.m_style == StockStyle.CandleStick)
                             {
-                                this.RenderBorderedFill(stockSeriesPointCoordinate.Range, pointFloat.ToRenderingType(), fill, false, this.m_viewXY.rblup, 0.0, stockSeries.m_border.m_style, (float)stockSeries.m_border.m_dWidth, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
+                                this.RenderBorderedFill(stockSeriesPointCoordinate.Range, pointFloat, fill, false, this.m_viewXY.rblup, 0.0, stockSeries.m_border.m_style, (float)stockSeries.m_border.m_dWidth, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                             }
                             else
                             {
-                                this.RenderBorderedFill(stockSeriesPointCoordinate.Range, pointFloat.ToRenderingType(), fill, false, this.m_viewXY.rblup, 0.0, BorderType.None, 0f, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
+                                this.RenderBorderedFill(stockSeriesPointCoordinate.Range, pointFloat, fill, false, this.m_viewXY.rblup, 0.0, BorderType.None, 0f, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                             }
                             fill.m_color = savedColor;
                             fill.m_colorGradient = savedColorGradient;

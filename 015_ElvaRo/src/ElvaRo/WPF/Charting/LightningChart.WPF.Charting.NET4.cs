@@ -234,7 +234,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         AxisRange segment = null) {
         // Bind the annotation, its text style and both axes before the visibility test, since that
         // test and the later layout read them.
-        if (!annotation.rbqtn(this.m_viewXY))
+        if (!annotation.OwnerAndChartValid(this.m_viewXY))
             {
                 annotation.SetNewParent(this.m_viewXY);
             }

@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				ElvaRo.RenderingDefinitions.PointFloat ptCPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
 				m_view3D.m_dataCursor.rbpjx(0, iDirectionalLightCount, iPointLightCount);
-				this.UpdateDataCursor(m_view3D.m_dataCursor, ptCPosition, false);
+				this.UpdateDataCursor(m_view3D.m_dataCursor, ptCPosition.ToChartType(), false);
 			}
 			#endregion
 			m_view3D.CalcCameraProjectionScaling();

@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private ElvaRo.RenderingDefinitions.RectangleRD rbjyl(double xCoord, double yCoord, int partIndex, int drawPass, ElvaRo.RenderingDefinitions.RectangleRD bounds, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, AxisRange segment = null)
         {
-            if (!annotation.rbqtn(m_viewXY))
+            if (!annotation.OwnerAndChartValid(m_viewXY))
                 annotation.SetNewParent(m_viewXY);
 
             if (annotation.m_textStyle != null)
@@ -679,9 +679,9 @@ namespace ElvaRo.WPF.Charting
                 arrowHead1 = annotation.m_ddArrowBeginTip0;
                 arrowHead2 = annotation.m_ddArrowEndTip0;
 
-                fillArea = annotation.rbnwi;
+                fillArea = annotation.m_ddFillStencil0;
 
-                borderLine = annotation.rbnwk;
+                borderLine = annotation.m_ddBorder0;
 
                 roundedArea = annotation.m_ddBorderFill0;
 
@@ -703,9 +703,9 @@ namespace ElvaRo.WPF.Charting
                 arrowHead1 = annotation.m_ddArrowBeginTip1;
                 arrowHead2 = annotation.m_ddArrowEndTip1;
 
-                fillArea = annotation.rbnwj;
+                fillArea = annotation.m_ddFillStencil1;
 
-                borderLine = annotation.rbnwl;
+                borderLine = annotation.m_ddBorder1;
 
                 roundedArea = annotation.m_ddBorderFill1;
 

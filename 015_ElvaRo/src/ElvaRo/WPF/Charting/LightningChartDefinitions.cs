@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting
                 LightningChart.dkamg labelState = new LightningChart.dkamg();
                 labelState.rbkls = default(PointFloat);
                 labelState.rbklt = axis.m_labelsFont;
-                labelState.rbklu = axis.rbqbq;
+                labelState.rbklu = axis.m_labelsFontColor;
                 labelState.rbklv = RectangleRD.Empty;
                 labelState.rbklq = 0;
                 labelState.rbklr = 0;

@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.Charting
 		public System.Windows.Media.Color DropColor
 		{
 			get { return m_colorUI; }
-			set { SetColor(value); StatusChanged(this, this, 0u, ""); }
+			set { SetColor(value); OnPropertyChanged(this, this, 0u, ""); }
 		}
 		internal System.Windows.Media.Color m_colorUI;
 
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting
 		public System.Windows.Media.Color ContrastColor
 		{
 			get { return m_contrastColorUI; }
-			set { SetContrastColor(value); StatusChanged(this, this, 0u, ""); }
+			set { SetContrastColor(value); OnPropertyChanged(this, this, 0u, ""); }
 		}
 		internal System.Windows.Media.Color m_contrastColorUI;
 
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting
 		public TextShadowStyle Style 
 		{
 			get { return m_style; }
-			set { m_style = value; StatusChanged(this, this, 0u, ""); }
+			set { m_style = value; OnPropertyChanged(this, this, 0u, ""); }
 		}
 		internal TextShadowStyle m_style = TextShadowStyle.DropShadow;
 
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
 		public PointIntXY DropOffset 
 		{
 			get { return m_offset; }
-			set { SetDropOffset(value); StatusChanged(this, this, 0u, ""); }
+			set { SetDropOffset(value); OnPropertyChanged(this, this, 0u, ""); }
 		}
 
 		// The dependency properties that the titles push their shadow defaults through (SetCurrentValue, as
@@ -100,8 +100,8 @@ namespace ElvaRo.WPF.Charting
 		{   
 			// The offset owned by this node starts at (1, 1).
 			InitDropOffset();
-			m_colorUI = m_color.ToMediaColor();
-			m_contrastColorUI = m_contrastColor.ToMediaColor();
+			m_colorUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color);
+			m_contrastColorUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_contrastColor);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Charting
 			if ((object)m_offset != null && (object)m_offset != (object)offset) m_offset.Dispose();
 			m_offset = offset;
 			// The assigned offset is re-parented to this shadow.
-			if ((object)m_offset != null) m_offset.OnAddToOwner(this);
+			if ((object)m_offset != null) m_offset.SetNewParent(this);
 			else InitDropOffset();		
 		}
 
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				// The offset is re-attached together with the shadow, and the changed flags are
 				// combined.
-				bChanged |= m_offset.OnAddToOwner(this);
+				bChanged |= m_offset.SetNewParent(this);
 			}
 			return bChanged;
 		}

@@ -345,10 +345,10 @@ namespace ElvaRo.WPF.Charting
 
         protected virtual void HandleOver()
         {
-            bool leftButtonDown = m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Primary);
-            bool rightButtonDown = m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Secondary);
+            bool leftButtonDown = m_userInteractiveDeviceEventArgs.AreButtons(UserInteractiveDeviceButton.Primary);
+            bool rightButtonDown = m_userInteractiveDeviceEventArgs.AreButtons(UserInteractiveDeviceButton.Secondary);
 
-            bool otherUserInteractiveDeviceButtonDown = m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Tertiary) || m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Other1) || m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.Other2) || m_userInteractiveDeviceEventArgs.IsActiveButton(UserInteractiveDeviceButton.NotRecognized);
+            bool otherUserInteractiveDeviceButtonDown = m_userInteractiveDeviceEventArgs.AreButtons(UserInteractiveDeviceButton.Tertiary) || m_userInteractiveDeviceEventArgs.AreButtons(UserInteractiveDeviceButton.Other1) || m_userInteractiveDeviceEventArgs.AreButtons(UserInteractiveDeviceButton.Other2) || m_userInteractiveDeviceEventArgs.AreButtons(UserInteractiveDeviceButton.NotRecognized);
 
             // Button checks are ordered: primary wins over secondary and secondary over the rest,
             // so only one button group sets the state per event.
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.Charting
             userInteractiveObject.m_bUserInteraction = value;
             // The field is updated before the change is raised, so InteractiveDeviceStateChanged sees the new value
             // from then on.
-            userInteractiveObject.OnPropertyChanged(0, null);
+            userInteractiveObject.SetProperty(0, null);
         }
 
         internal static void EnableCursorTrackingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting
 			else if (font.m_Parent is DataCursor.DataCursor)
 			{
 				DataCursor.DataCursor dataCursor = font.m_Parent as DataCursor.DataCursor;
-				dataCursor.rbpix = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(dataCursor.m_labelFont);
+				dataCursor.m_labelFontRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(dataCursor.m_labelFont);
 			}
 			else if (font.m_Parent is CustomMessageOptions)
 			{

@@ -14,6 +14,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 {
     using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
     using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using LineOptimization = ElvaRo.RenderingDefinitions.LineOptimization;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     [Serializable]
     [TypeConverter(typeof(GeneralTypeConverter))]
     [Description("Annotation for 3D views.")]

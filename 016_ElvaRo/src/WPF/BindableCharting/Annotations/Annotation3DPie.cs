@@ -11,6 +11,9 @@ using SharpDX;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     [System.Serializable()]
     [System.ComponentModel.TypeConverter(typeof(ElvaRo.WPF.BindableCharting.TypeConverters.GeneralTypeConverter))]
     [System.ComponentModel.Description("Annotation for 3DPie view.")]
@@ -186,7 +189,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 // Any non-null hit is cast to PieSlice, so the nearest detected object at the
                 // cursor must always be a slice; the target snaps to the mouse collision point on
                 // that slice.
-                object objectInDetect = ownerView.DetectNearestObjectAtPosition((int)x, (int)y, 0, ray);
+                object objectInDetect = ownerView.DetectNearestObjectAtPosition((int)x, (int)y, default(ButtonState), ray);
                 if (objectInDetect != null)
                 {
                     PieSlice pieSlice = (PieSlice)objectInDetect;

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         internal bool IsFilledStyle()
         {
             // The plain Arrow style is never filled, whatever its fill settings are.
-            return m_style != AnnotationStyle.Arrow && m_fill.m_enumStyle != PaintStyle.NoFill;
+            return m_style != AnnotationStyle.Arrow && m_fill.m_enumStyle != RectFillStyle.None;
         }
 
         /// <summary>

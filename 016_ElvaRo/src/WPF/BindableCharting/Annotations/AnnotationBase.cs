@@ -10,6 +10,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
     using ElvaRo.RenderingEngine;
     using IDDContainer = ElvaRo.WPF.BindableCharting.IDDContainer;
     using ViewBase = ElvaRo.WPF.BindableCharting.Views.ViewBase;
+    using GradientFill = ElvaRo.WPF.BindableCharting.GradientFill;
+    using LineAntialias = ElvaRo.WPF.BindableCharting.LineAntialias;
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.WPF.BindableCharting.TypeConverters;
     using ElvaRo.WPF.BindableCharting.Annotations;

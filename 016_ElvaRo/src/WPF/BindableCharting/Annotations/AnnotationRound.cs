@@ -7,6 +7,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewSmith;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
@@ -222,8 +223,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
-                    m_pnLocationRelativeOffset.m_dX = m_pnTargetScreenCoords.X + (v2.X);
-                    m_pnLocationRelativeOffset.m_dY = m_pnTargetScreenCoords.Y + (v2.Y);
+                    m_pnLocationRelativeOffset.m_dX = m_targetScreenCoord.X + (v2.X);
+                    m_pnLocationRelativeOffset.m_dY = m_targetScreenCoord.Y + (v2.Y);
                 }
             }
             // The angle and radius bounds in the event args are always 0 here.
@@ -237,7 +238,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 vArgs.AngleValueMin = angleMin;
                 vArgs.Annotation = this;
                 vArgs.CancelRendering = bCancel;
-                vArgs.NewSize = new SizeFloat((float)w, (float)h);
+                vArgs.NewSize = new ElvaRo.WPF.BindableCharting.SizeFloat((float)w, (float)h);
                 vArgs.OldSize = sizeAxisValues.ToSizeFloat();
                 vArgs.RadiusValueMax = radiusMax;
                 vArgs.RadiusValueMin = radiusMin;

@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                     a.AngleValueMin = dAngleValueMin;
                     a.Annotation = this;
                     a.CancelRendering = bCancel;
-                    a.NewSize = new SizeFloat(fWidth, fHeight);
+                    a.NewSize = new ElvaRo.WPF.BindableCharting.SizeFloat(fWidth, fHeight);
                     a.OldSize = originalSize.ToSizeFloat();
                     a.RadiusValueMax = dRadiusValueMax;
                     a.RadiusValueMin = dRadiusValueMin;
@@ -1417,7 +1417,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         {
             // Nothing moves unless secondary dragging is allowed. The new position is the render
             // location at button down plus the mouse travel since then.
-            if (m_bAllowSecondaryDragging == false)
+            if (m_bAllowSecondaryDragging == MultipleMouseMoveObjects.None)
                 return;
             {
                 if (m_axisX != null)

@@ -180,6 +180,14 @@ namespace ElvaRo.Common.InternalExtensions
                    (dest.Y - from.Y) * (dest.Y - from.Y);
         }
 
+        /// <summary> The same squared distance to a double-precision point (ViewPolarBase compares against the drawing centre). </summary>
+        static internal double DistanceSquareTo
+        (this RDPoint from, Double2 dest)
+        {
+            return (dest.X - from.X) * (dest.X - from.X) +
+                   (dest.Y - from.Y) * (dest.Y - from.Y);
+        }
+
         /// <summary>
         /// Computes new rectangle that is centered in the original
         /// and input points are now on one of it's corners.
@@ -827,6 +835,15 @@ namespace ElvaRo.Common.InternalExtensions
             return Math.Pow(a.m_X - b.m_X, 2.0) + Math.Pow(a.m_Y - b.m_Y, 2.0);
         }
 
+        /// <summary>
+        /// Squared length of the point as a vector (its squared distance from the origin): the Smith
+        /// views test a unit-circle point against 1 with it.
+        /// </summary>
+        static internal double SqSum(this RDPoint a)
+        {
+            return (double)a.X * a.X + (double)a.Y * a.Y;
+        }
+
 
         #endregion SeriesPoint
 
@@ -952,6 +969,12 @@ namespace ElvaRo.Common.InternalExtensions
         internal static RDPoint3D ToRDPointFloat3D(this CoordXYZ source)
         {
             return new RDPoint3D(source.X, source.Y, source.Z);
+        }
+
+        /// <summary> The flavour's public 3D point (MeshModel's Create arguments) as a SharpDX vector. </summary>
+        internal static Vector3 ToVector3(this ElvaRo.WPF.BindableCharting.PointFloat3D source)
+        {
+            return new Vector3(source.X, source.Y, source.Z);
         }
 
         internal static Vector3 ToVector3(this RDPoint3D source)

@@ -48,6 +48,8 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         internal double m_dContourLineWidth = 1;
         /// <summary> Far-edge fade in percent for the chart's surface drawing (LightningChart.17); 0 = no fade (015/018 declare the same field beside these). </summary>
         internal double m_dFadeAway;
+        /// <summary> Whether View3D draws this surface before or after the point-line series (View3D.2's series order); no setter, so the default. </summary>
+        internal SurfaceRenderingOrder m_renderingOrder = SurfaceRenderingOrder.BeforePointLineSeries;
         internal double m_dFastContourZoneRange = 5;
         [NonSerialized] internal ColorRD m_colorContourLine = ColorRD.Black;
         [NonSerialized] internal ColorRD m_toneColor = ColorRD.Green;

@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 
         internal void UpdatePositionAndDiameter()
         {
-            m_center = m_axisPolar.DrawCenter;
+            m_center = m_axisPolar.DrawCenter.ToPointFloat();
             m_dRadiusAvailable = ((double)m_axisPolar.m_dGridDiameterMax) / 2;
 
             double conv_angleBegin, conv_angleEnd;
@@ -388,8 +388,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
             }
 
             m_fAngleStart = (float)conv_angleBegin;
-            m_dRadiusInnerPX = m_center.DistanceTo(m_axisPolar.ValueToCoord(conv_angleBegin, m_dMinAmplitude));
-            m_dRadiusOuterPX = m_center.DistanceTo(m_axisPolar.ValueToCoord(conv_angleBegin, m_dMaxAmplitude));
+            m_dRadiusInnerPX = m_center.DistanceTo(m_axisPolar.ValueToCoord(conv_angleBegin, m_dMinAmplitude).ToPointFloat());
+            m_dRadiusOuterPX = m_center.DistanceTo(m_axisPolar.ValueToCoord(conv_angleBegin, m_dMaxAmplitude).ToPointFloat());
 
             if (m_data != null)
             {
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
             if (!(m_owner is Views.ViewPolar.ViewPolar)){
                 return result;
             }
-            PointPolar polar = m_axisPolar.CoordToValue(pos.ToPointFloat());
+            PointPolar polar = m_axisPolar.CoordToValue(pos);
             // The axis reports degrees, while begin and end angles are held in radians.
             double angle = polar.m_Angle.DegToRad();
             double amplitude = polar.m_Amplitude;

@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
             return (CustomLinePointColoringAndShaping != null);
         }
 
-        internal override int[] GetCustomLinePointColorsAndShaping(ref PointFloat[] coords, bool canModifyCoords, bool canModifyColors, ref int[] dataPointIndices)
+        internal override int[] GetCustomLinePointColorsAndShaping(ref ElvaRo.RenderingDefinitions.PointFloat[] coords, bool canModifyCoords, bool canModifyColors, ref int[] dataPointIndices)
         {
             if (coords == null || coords.Length == 0)
             {
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
                 int coordLength = customisedSeriesPoints.Length;
                 if (unitCoordLength != coordLength)
                 {
-                    coords = new PointFloat[coordLength];
+                    coords = new ElvaRo.RenderingDefinitions.PointFloat[coordLength];
                 }
                 for (int i = 0; i < coordLength; i++)
                 {

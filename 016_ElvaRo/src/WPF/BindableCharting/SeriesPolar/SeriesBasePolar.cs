@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 
 			// m_iActualPointCount is at least 1 here, so this division cannot be by zero.
 			if (m_title.m_bVisible)
-				m_titleLocation = new PointFloat(fX / m_iActualPointCount, fY / m_iActualPointCount);
+				m_titleLocation = new ElvaRo.WPF.BindableCharting.PointFloat(fX / m_iActualPointCount, fY / m_iActualPointCount);
 
 			// After the loop i equals m_iActualPointCount, which is the extra slot reserved above
 			// for a closed line.
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 					pointShapeData.width += 2;
 					pointShapeData.height += 2;
 				}
-				m_chart.m_rd.MakeShapeListDrawData(ref m_ddpointData, pf, pointShapeData, !m_bUserInteraction);
+				m_chart.m_rd.MakeShapeListDrawData(ref m_ddpointData, pf, pointShapeData, !m_bUserInteraction, false);
 			}
 			// Reached only when every early-return check passed, so a skipped rebuild leaves the
 			// draw data marked dirty.

@@ -306,13 +306,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
                     eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
                     m_interactionState = InteractionState.Idle;
-                    m_bCurrentStateChanged = true;
+                    m_bRefreshDraw = true;
                     return true;
                 }
             }
 
             // Remembers that a drag took place during this interaction.
-            m_bCurrentStateChanged |= m_interactionState == InteractionState.Drag;
+            m_bRefreshDraw |= m_interactionState == InteractionState.Drag;
 
             // True when the state changed from before or a drag is still running.
             return !(m_interactionState == m_enumPrevState) | m_interactionState == InteractionState.Drag;

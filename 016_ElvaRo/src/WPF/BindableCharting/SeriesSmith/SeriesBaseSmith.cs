@@ -318,6 +318,19 @@ namespace ElvaRo.WPF.BindableCharting.SeriesSmith
         #region IDataCursor
 
         /// <summary>
+        /// Finds minimum and maximum values from axis X range (joined from 023 SeriesBaseSmith.cs; 011 and
+        /// 015 have the same body).
+        /// </summary>
+        public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax)
+        {
+            // Smith series report no range for auto-fit. NaN values with false tell the caller to
+            // skip this series.
+            yMin = double.NaN;
+            yMax = double.NaN;
+            return false;
+        }
+
+        /// <summary>
         /// Finds the nearest point for a given loaction.
         /// </summary>
         /// <param name="xCoordinate">The x coordinate.</param>

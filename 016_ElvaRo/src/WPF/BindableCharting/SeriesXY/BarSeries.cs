@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			if (m_fill != null) m_fill.Dispose();
 			m_fill = new Fill(this);
 			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_color, (DefaultColors.DefaultColor).ToColorRD(), ref m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_gradientColor, (DefaultColors.DefaultColor).ToColorRD(), ref m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradient, (DefaultColors.DefaultColor).ToColorRD(), ref m_fill.m_colorGradientUI);
 		}
 
         private void CreateShadow()
@@ -535,7 +535,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 // Background CSV loading is stopped before draw data is disposed, since the worker
                 // could still be using it.
-                if (m_threadLoadValuesFromCSV != null) WorkerThread.ClearThread(ref m_threadLoadValuesFromCSV);
                 if (m_barRenderingData != null) m_barRenderingData.Dispose();
 				if (m_shadow != null) m_shadow.Dispose();
 				if (m_title != null) m_title.Dispose();
@@ -752,23 +751,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				m_barRenderingData.Clear();
 			if (m_rects != null)
 				m_rects.Clear();
-
-            // Pending CSV and pointer load workers are cleared together with draw data, so none of
-            // them write into buffers that are being released.
-            WorkerThread.ClearThread(ref m_threadLoadValuesFromCSV);
-            WorkerThread.ClearThread(ref m_threadLoadValuesFromPointer);
-            if (m_fill != null)
-				m_fill.ClearThreads();
 		}
 
-        internal override void ClearDrawData()
-        {
-            base.ClearDrawData();
-            WorkerThread.ClearThread(ref m_threadLoadValuesFromPointer);
-
-            if (m_fillLegendIcon != null) m_fillLegendIcon.Dispose();
-            m_fillLegendIcon = null;
-        }
         /// <summary>
         /// update m_rects pointer/struct with visible rectangles (m_rectangles)
         /// here to reduce complexity of the function IsPositionOver()
@@ -1290,10 +1274,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		[NonSerialized]
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddBarShadows;
 		internal Fill m_fillLegendIcon;
-		[NonSerialized]
-		internal WorkerThread m_threadLoadValuesFromCSV;
-		[NonSerialized]
-		internal WorkerThread m_threadLoadValuesFromPointer;
 		#endregion
 	}
 }

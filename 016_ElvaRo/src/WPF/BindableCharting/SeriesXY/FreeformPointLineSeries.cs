@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <param name="owner"></param>
         /// <param name="axisX"></param>
         /// <param name="axisY"></param>
-        public FreeformPointLineSeries(ViewXY.ViewXY owner, AxisX axisX, AxisY axisY)
+        public FreeformPointLineSeries(ViewXY owner, AxisX axisX, AxisY axisY)
             : base(owner)
         {
             m_axisY = axisY;

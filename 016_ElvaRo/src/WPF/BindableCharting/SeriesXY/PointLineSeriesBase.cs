@@ -289,14 +289,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				return m_iActualPointCount;
 			}
 		}
-		/// <summary>
-		/// Point count for IDataReader, as BlockSeriesBase.ActualPointCount: PointLineSeries and
-		/// HighLowSeriesBase implement the interface's point reads themselves.
-		/// </summary>
-		public int ActualPointCount()
-		{
-			return m_iActualPointCount;
-		}
 		///<Summary>
 		/// Series title.
 		///</Summary>
@@ -1718,7 +1710,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			return newIndex;
 		}
 
-		int IDataReader.ActualPointCount() { return m_iActualPointCount; }
+		/// <summary> IDataReader's point count; PointLineSeries and HighLowSeriesBase declare the interface and read the points themselves. </summary>
+		public int ActualPointCount() { return m_iActualPointCount; }
 
 		/// <summary>
 		/// Cached visible Y limits are passed on only while the statistics are valid. With no

@@ -31,10 +31,10 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         internal bool m_bAllowUpsideDown;
                
         /// <summary>
-        /// Set during rendering and not serialized; hit testing uses it to undo the title's
-        /// rotation.
+        /// Set during rendering (degrees; the 3D axis drawing writes it) and not serialized; hit
+        /// testing uses it to undo the title's rotation.
         /// </summary>
-        [NonSerialized] internal double m_rotationAngle;
+        [NonSerialized] internal double m_dTitleDrawAngle;
         #endregion
         #region Constructors
         /// <summary>
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             if (useDIP)
                 UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             // If title is rotated, rotate point around title center:
-            if (m_rotationAngle != 0)
+            if (m_dTitleDrawAngle != 0)
             {
                 // The point is rotated about the rectangle centre so that an unrotated rectangle
                 // test works for a rotated title. For a rectangle 0..100 by 0..20 the centre is
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
                 float tempCenterPointY = (m_rectDraw.Top + m_rectDraw.Bottom) / 2.0f;
                 PointFloat relativeRotatedCoords = MathRoutines.Rotate(
                             new PointFloat(x - tempCenterPointX, y - tempCenterPointY),
-                                MathRoutines.DegreesAsRadians(m_rotationAngle));
+                                MathRoutines.DegreesAsRadians(m_dTitleDrawAngle));
                 // Casting to int truncates the rotated point, which can move it by up to one pixel
                 // at the edges.
                 x = (int)(relativeRotatedCoords.X + tempCenterPointX);

@@ -712,12 +712,12 @@ namespace ElvaRo.WPF.BindableCharting.Views
 								|| legendBox.m_position == LegendBoxPosition.TopRight)
 							{
 								// Should also check that alignment is top. (ChartTitle.Align.Get()).
-								if ((int)ChartTitle.Align.Top <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= (int)ChartTitle.Align.RightBottom)
+								if ((int)ChartTitleAlignment.TopLeft <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight)
 								{
 									// A visible chart title at a top alignment pushes top-anchored
 									// boxes down by the title size. The range check relies on the
-									// declared order of the ChartTitle.Align values, from Top
-									// through RightBottom.
+									// declared order of the ChartTitleAlignment values, from TopLeft
+									// through TopRight.
 									positionY += (int)chart.m_title.m_fAxisTitleSize;
 								}
 							}
@@ -726,10 +726,10 @@ namespace ElvaRo.WPF.BindableCharting.Views
 								|| legendBox.m_position == LegendBoxPosition.BottomRight)
 							{
 								// Should also check that alignment is bottom.
-								if ((int)ChartTitle.Align.LeftBottom <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= (int)ChartTitle.Align.Bottom)
+								if ((int)ChartTitleAlignment.BottomLeft <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight)
 								{
 									// Bottom-anchored boxes are moved up by the title size when
-									// the title alignment falls between LeftBottom and Bottom in
+									// the title alignment falls between BottomLeft and BottomRight in
 									// the enum order.
 									positionY -= (int)chart.m_title.m_fAxisTitleSize;
 								}
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 								|| legendBox.m_position == LegendBoxPosition.TopRight)
 							{
 								// Should also check that alignment is top. (ChartTitle.Align.Get()).
-								if ((int)ChartTitle.Align.Top <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= (int)ChartTitle.Align.RightBottom)
+								if ((int)ChartTitleAlignment.TopLeft <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight)
 								{
 									positionY += (int)chart.m_title.m_fAxisTitleSize;
 								}
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 								|| legendBox.m_position == LegendBoxPosition.BottomRight)
 							{
 								// Should also check that alignment is bottom.
-								if ((int)ChartTitle.Align.LeftBottom <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= (int)ChartTitle.Align.Bottom)
+								if ((int)ChartTitleAlignment.BottomLeft <= (int)chart.m_title.m_enumAlign && (int)chart.m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight)
 								{
 									positionY -= (int)chart.m_title.m_fAxisTitleSize;
 								}

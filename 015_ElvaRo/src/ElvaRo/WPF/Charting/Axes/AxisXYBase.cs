@@ -106,6 +106,12 @@ namespace ElvaRo.WPF.Charting.Axes
         internal int m_iLastValidDiff;
 
         /// <summary>
+        /// Set when a logarithmic pan is held at the zero clamp value (016 AxisXYBase m_bDontUpdateOnPan).
+        /// </summary>
+        [System.NonSerialized]
+        internal bool m_bMinOverMaxLog;
+
+        /// <summary>
         /// Range that a zoom revert returns to.
         /// </summary>
         internal double m_dRangeRevertMinimum;

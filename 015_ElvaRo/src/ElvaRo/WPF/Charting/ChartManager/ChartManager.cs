@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                 // The _view parameter is overwritten for each chart. For non-XY charts it becomes
                 // null, so their axes are skipped while they can still count as the chart under
                 // the mouse.
-                _view = otherChart.m_chartType == ChartType.XY ? otherChart.m_viewXY : null;
+                _view = otherChart.m_chartType == ActiveView.ViewXY ? otherChart.m_viewXY : null;
                 if (_view is ElvaRo.WPF.Charting.Views.ViewXY.ViewXY)
                 {
                     ElvaRo.WPF.Charting.Views.ViewXY.ViewXY vOther = (ElvaRo.WPF.Charting.Views.ViewXY.ViewXY)_view;

@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				backgroundUnadjustedPosition.X -= backgroundUnadjustedPosition.Width / 2;
 				backgroundUnadjustedPosition.Y += backgroundUnadjustedPosition.Height / 2;
 				backgroundUnadjustedPosition.Location += resultPos;
-				if (engine is tawag) m_Chart.RenderBorderedFill(backgroundUnadjustedPosition, loc0.ToChartType(), m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2);
+				if (engine is global::ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI) m_Chart.RenderBorderedFill(backgroundUnadjustedPosition, loc0.ToChartType(), m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2);
 				else m_Chart.FillShape(backgroundUnadjustedPosition, loc0.ToChartType(), m_results.m_backGround, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, combinedAngle, m_results.m_border.m_style, brdThick, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
 
                 // Text starts at the anchored corner plus padding. For example, anchor (0,1) with

@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // without need.
             if (dataCursor.m_lineStyle != null && dataCursor.m_lineStyle == newValue) return;
             dataCursor.m_lineStyle = newValue;
-            dataCursor.InvalidateView(0u, null);
+            dataCursor.SetProperty(0u, null);
         }
 
         internal override bool SetNewParent(IChartNodeInt view)
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             m_viewXY = view as ViewXY;
             if (m_results != null) {
-                changed |= m_results.CreateView(this);
+                changed |= m_results.SetNewParent(this);
             }
             return changed;
         }
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             pdb = null;
         }
 
-        internal override void FreeDrawData(DataCursorDrawData drawData)
+        internal override void FreeDrawData(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason drawData)
         {
             base.FreeDrawData(drawData);
         }
@@ -168,10 +168,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;
             if (series != null) {
-                color = series.GetColor();
+                color = series.GetLegendBoxColor();
             }
             // Find better color depending on the series color and background color
-            color = color.BlendColor(m_chartView.m_fillBackground.m_color, 50);
+            color = color.CalculateGradient(m_Chart.m_fillBackground.m_color, 50);
             color = ColorRD.FromArgb(200, color);
             return color;
         }
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;
             if (series != null) {
-                color = series.GetFillColor();
+                color = series.GetTitleColor();
             }
             return color;
         }
@@ -192,17 +192,17 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// </summary>
         internal override void PrepareLabels(IRenderingEngine engine, PointFloat cursorPoint)
         {
-            ViewBase view = m_parentView as ViewBase;
+            ViewBase view = m_Parent as ViewBase;
 
             // The one-pixel inset keeps the lines inside the margins instead of on the border.
             float minX = view.m_iMarginLeft + 1;
             float minY = view.m_iMarginTop + 1;
-            float maxX = m_chartView.m_rectBounds.Width - view.m_iMarginRight - 1;
-            float maxY = m_chartView.m_rectBounds.Height - view.m_iMarginBottom - 1;
+            float maxX = m_Chart.rbixd - view.m_iMarginRight - 1;
+            float maxY = m_Chart.rbixc - view.m_iMarginBottom - 1;
             float tpw = (float)m_trackingPointStyle.m_dWidth / 2;
             float tph = (float)m_trackingPointStyle.m_dHeight / 2;
 
-            engine.WritePrimitive(PrimitiveType.Lines, ref m_haircrossCache, new PointFloat[] {
+            engine.WritePrimitive(PrimitiveType.Lines, ref m_drawData, new PointFloat[] {
             new PointFloat(minX, cursorPoint.Y),
             new PointFloat(cursorPoint.X - tpw, cursorPoint.Y),
             new PointFloat(cursorPoint.X + tpw, cursorPoint.Y),
@@ -270,7 +270,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
                     && !part.m_valueToPaint.Includes(cursorPoint))
                     continue;
 
-                    PointDouble2D pr = dataCursor.SearchDataCursorPointXY(cursorPoint, this, out PointFloat cursorPos, out float squaredDis);
+                    PointDouble2D pr = dataCursor.rbrkj(cursorPoint.ToChartType(), this, out ElvaRo.WPF.Charting.PointFloat cursorPosOut, out float squaredDis);
+                    PointFloat cursorPos = cursorPosOut.ToRenderingType();
                     // Skip if search produced NaNs
                     if (double.IsNaN(pr.Y)) continue;
 
@@ -288,7 +289,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 squaredDis = cursorPos.Y - cursorPoint.Y;
                 squaredDis *= squaredDis;
                 } else {
-                squaredDis = MathRoutines.Dist2(cursorPos, cursorPoint); // Get distance from TP to cursor
+                squaredDis = (float)ElvaRo.Common.InternalExtensions.InternalExtensions.DistanceCbSquareTo(cursorPos, cursorPoint); // Get distance from TP to cursor
                 }
 
                 // Ties are kept instead of skipped, so the overlap check below can decide whether
@@ -346,7 +347,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                     PrepareLabels(engine, bestViewCoords);
                 }
                 if (m_bShowTrackingPoint) {
-                    DrawTrackingPoint(engine, bestViewCoords);
+                    PrepareTrackingPoint(engine, bestViewCoords);
                 }
                 DrawLabelsAndTag(engine, bestViewCoords);
             }
@@ -364,7 +365,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             if (series == null || !m_bShowResultTable) return;
 
             List<string> valueNames = new List<string>();
-            string title = series.GetTitleForDataCursor();
+            string title = series.GetTitleTextParameters();
             bool finOHLC = series is StockSeries;
             bool intensity = series is IntensitySeriesBase;
             if (!(finOHLC) && !(intensity)) {
@@ -465,18 +466,18 @@ namespace ElvaRo.WPF.Charting.DataCursor
             (int) cursorPoint.X,
             (int) cursorPoint.X + 1
         };
-            axisXRef.CoordsToValues(xx, out drawImpl.coords, checkIsDivided: false);
+            axisXRef.CoordsToValues(xx, out drawImpl.coords, false);
             double xvalUnit = (drawImpl.coords[1] - drawImpl.coords[0]) / 2.0;
             if (xvalUnit < 0) xvalUnit = -xvalUnit;
             pdb.m_sXLabel = GetAxisLabelFormatted(axisXRef, pointValue.X, xvalUnit, ref m_sXlabelWithUnit, ref drawImpl);
             axisXRef.m_sLabelWithUnit = m_sXlabelWithUnit;
 
-            int half_viewWidth = (int)(m_viewXY.rectDataArea.X + m_viewXY.rectDataArea.Width / 2f);
+            int half_viewWidth = (int)(m_viewXY.graphArea.X + m_viewXY.graphArea.Width / 2f);
             float[] yy = new float[] {
             cursorPoint.Y,
             cursorPoint.Y + 1
         };
-            axisYRef.CoordsToValues(yy, out drawImpl.coords, checkIsDivided: false);
+            axisYRef.CoordsToValues(yy, out drawImpl.coords, false);
             // For Y the full one-pixel span is used, not half of it as for X.
             double yvalUnit = drawImpl.coords[1] - drawImpl.coords[0];
             if (yvalUnit < 0) yvalUnit = -yvalUnit;
@@ -491,13 +492,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 m_viewXY.m_xLabelReservedHeight = 0;
                 return;
             }
-            pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, labelFont);
+            pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, m_labelFontRD);
             pdb.m_xLabelRect.X = cursorPoint.X;
 
             RectangleRD axisRectX = axisXRef.m_rectLabelFrame;
             // The X axis counts as below when its label frame starts under the vertical middle of
             // the data area. The rotated label then sits below the axis line, otherwise above it.
-            bool axisBelow = (int)(m_viewXY.rectDataArea.Y + m_viewXY.rectDataArea.Height / 2f) < axisRectX.Y;
+            bool axisBelow = (int)(m_viewXY.graphArea.Y + m_viewXY.graphArea.Height / 2f) < axisRectX.Y;
             if (axisBelow) pdb.m_xLabelRect.Y = axisRectX.Y + pdb.m_xLabelRect.Width / 2 + pdb.m_xLabelRect.Height;
             else pdb.m_xLabelRect.Y = axisRectX.Y + axisRectX.Height - pdb.m_xLabelRect.Width / 2 - pdb.m_xLabelRect.Height;
 
@@ -584,7 +585,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             engine.CreateCache(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
 
             // y label
-            pdb.m_yLabelRect = engine.MeasureString(pdb.m_sYLabel, labelFont);
+            pdb.m_yLabelRect = engine.MeasureString(pdb.m_sYLabel, m_labelFontRD);
             pdb.m_yLabelRect.Y = cursorPoint.Y;
 
             RectangleRD axisRectY = axisYRef.m_rectLabelFrame;
@@ -670,7 +671,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// </summary>
         internal override void DrawHaircross(IRenderingEngine engine)
         {
-            engine.DrawWithDrawData(m_haircrossCache);
+            engine.DrawWithDrawData(m_drawData);
         }
 
         /// <summary>
@@ -688,8 +689,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
             if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelFillCache);
             if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelFillCache);
-            if (axisXVisible) engine.DrawRotatedText(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), labelFont, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
-            if (axisYVisible) engine.DrawText(pdb.m_sYLabel, pdb.m_yLabelRect.Location, labelFont, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
+            if (axisXVisible) engine.DrawRotatedText(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), m_labelFontRD, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
+            if (axisYVisible) engine.DrawText(pdb.m_sYLabel, pdb.m_yLabelRect.Location, m_labelFontRD, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
             if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelBorderCache);
             if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelBorderCache);
         }

@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             if (source.m_bitmapFill != null)
             {
-                copy.m_bitmapFill = BitmapFill.rjqpo(source.m_bitmapFill, flag);
+                copy.m_bitmapFill = BitmapFill.HandleBitmapFill(source.m_bitmapFill, flag);
             }
 
             ChartTools.SetColorAndUpdateColorWPF(ref copy.m_color, source.m_color, ref copy.m_colorUI);

@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.Charting.Maps
             // owner references are replaced.
             if (ownerNode is TileLayer && m_tileOwner != ownerNode)
             {
-                ChartNode.PrevOwnerCheck(this, ownerNode);
+                ChartNode.ParentChangedTest(this, ownerNode);
                 m_tileOwner = ownerNode;
                 m_tileLayer = m_tileOwner as TileLayer;
                 return true;

@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 		private void SetupValueSettings()
 		{
-			m_valueLabelStyle= new ValueTitle3DBar(this, TitleKind.Value);
+			m_valueLabelStyle= new ValueTitle3DBar(this, FontUsage.BarSeries3DLabels);
 			m_valueLabelStyle.m_shadow.SetNewParent(m_title);
 
 			m_valueLabelStyle.m_bVisible = false;
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 		private void SetupTitleSettings()
 		{
-			m_title = new SeriesTitle3DBar(this, TitleKind.SeriesTitle);
+			m_title = new SeriesTitle3DBar(this, FontUsage.BarSeries3DTitle);
 
 			m_title.m_bVisible = false;
             m_title.m_dAngle = 0;
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			// series.
 			if (m_axisX == null || m_axisY == null || m_axisZ == null)
 			{
-				UpdateAxes();
+				UpdateAxisReferences();
 			}
 
 			if (!m_bVisible || m_aValues == null)
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				return PointDouble3D.NaN;
 			}
 
-		    SharpDX.Ray userInteractiveDeviceRay = m_Chart.m_userInteractiveDevice.GetUserInteractiveDeviceScreenPointRayCollision(new SharpDX.Vector2(screenPosition.X, screenPosition.Y));
+		    SharpDX.Ray userInteractiveDeviceRay = m_Chart.rbiwc.CreatePickRay(new SharpDX.Vector2(screenPosition.X, screenPosition.Y));
 
 			// Hit testing returns false while user interaction is off, so it is forced on for the
 			// cursor and restored on both paths.

@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// angles at that moment. Drag then adds the difference since this reference to the
 				// stored angles, which keeps the sector turning relative to where it was grabbed
 				// and not snapping to the pointer.
-				m_axisPolar.PixelsPolarToAmplitudeAngular(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out m_dTempOffset, out dAngle0, false);
+				m_axisPolar.ToPolarCoord(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out m_dTempOffset, out dAngle0, false);
 
 				m_dTempBeginAngle = m_dBeginAngle;
 				m_dTempEndAngle = m_dEndAngle;
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				double dAmplitude1 = 0;
 				double dAngle1;
-				m_axisPolar.PixelsPolarToAmplitudeAngular(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out dAmplitude1, out dAngle1, false);
+				m_axisPolar.ToPolarCoord(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out dAmplitude1, out dAngle1, false);
 				// The first out value is used as the turn offset. Both the reference and the
 				// current value come from the same call, so the offset is a difference in the same
 				// units.
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			// The out arguments go in the order named angle then radius here, while the drag code
 			// reads the first out value as the amplitude; whichever the call really returns first
 			// is what is tested against the amplitude range below.
-			m_axisPolar.PixelsPolarToAmplitudeAngular(x, y, m_axisPolar.m_dGridDiameterMax / 2, out angle, out radius, false);
+			m_axisPolar.ToPolarCoord(x, y, m_axisPolar.m_dGridDiameterMax / 2, out angle, out radius, false);
 
 			if ((m_CenterClipping == CenterClipping.InnerCircle) && !m_axisPolar.m_bAmplitudeReversed && (radius < m_axisPolar.m_dMinAmplitude)
 				|| (m_CenterClipping == CenterClipping.InnerCircle) && m_axisPolar.m_bAmplitudeReversed && (radius > m_axisPolar.m_dMaxAmplitude)) return false;

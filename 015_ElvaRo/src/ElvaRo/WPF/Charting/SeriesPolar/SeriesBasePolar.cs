@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
             RenderingDefinitions.PointFloat[] tempPolarPointsF = null;
 
 
-            _axisPolar.GetChartCalculationInfo(out double dXScreenCalcMult, out double dYScreenCalcMult);
+            _axisPolar.GetRenderedRadiusInnerInterval(out double dXScreenCalcMult, out double dYScreenCalcMult);
 
 
             // Check if the line is closed or the series is an area
@@ -252,20 +252,20 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 // Center clipping when amplitude is not reversed. Amplitudes below the max
                 // amplitude offset by half the plot margin (converted to data units through the
                 // screen multiplier) are drawn at that boundary amplitude instead.
-                if(m_centerClipping != ElvaRo.WPF.Charting.CenterClipping.None && !_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude)))
+                if(m_centerClipping != ElvaRo.WPF.Charting.CenterClipping.None && !_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (_axisPolar.m_dGridDiameterMax / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude)))
                 {
                     // The clipped position goes only into the drawing buffer. m_PreCalculatedPF[i]
                     // keeps its earlier value for clipped points, so the cursor does not track
                     // them at the clipped spot.
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, _axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    _axisPolar.FromPolarCoord(currentPoint.Angle, _axisPolar.m_dGridDiameterMax / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
-                else if(m_centerClipping != ElvaRo.WPF.Charting.CenterClipping.None && _axisPolar.AmplitudeReversed && currentPoint.Amplitude > (_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude))
+                else if(m_centerClipping != ElvaRo.WPF.Charting.CenterClipping.None && _axisPolar.AmplitudeReversed && currentPoint.Amplitude > (_axisPolar.m_dGridDiameterMax / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude))
                 {
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, _axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    _axisPolar.FromPolarCoord(currentPoint.Angle, _axisPolar.m_dGridDiameterMax / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
                 else
                 {
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, currentPoint.Amplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    _axisPolar.FromPolarCoord(currentPoint.Angle, currentPoint.Amplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                     m_PreCalculatedPF[i].X = x;
                     m_PreCalculatedPF[i].Y = y;
                 }
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
                 double errAngle;
 
-                m_iNearestIndex = polarView.QueryNearestPolarDataPointIndex(new RenderingDefinitions.PointFloat((float)xCoordinate, (float)yCoordinate), this, out errAmplitude, out errAngle, out nearestAmplitudeValue);
+                m_iNearestIndex = polarView.GetNearestDataPointIdxCoord(new RenderingDefinitions.PointFloat((float)xCoordinate, (float)yCoordinate), this, out errAmplitude, out errAngle, out nearestAmplitudeValue);
 
                 // The view's angle output is returned as the nearest angle value.
                 nearestAngleValue = errAngle;
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
             // The target file is removed first, so a failure during writing leaves no stale old
             // content behind.
-            ChartTools.DeleteFile(file);
+            ChartTools.TryDelete(file);
 
             using(StreamWriter writer = File.CreateText(file))
             {
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                     char separator1, separator2;
                     // separator1 separates the fields and separator2 is the decimal separator.
                     // They are kept distinct so that values such as 1,5 stay unambiguous.
-                    ChartTools.GetCsvSeparators(separator, out separator1, out separator2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separator1, out separator2);
 
                     writer.WriteLine("Angle" + separator1.ToString() + " ah");
 
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                     for(int i = 0; i < m_iPointCount; i++)
                     {
                         p = m_aPoints[i];
-                        string line = string.Format("{0}" + separator1.ToString() + "{1}", p.Angle.ChartToIndependentString(separator2), p.Amplitude.ChartToIndependentString(separator2));
+                        string line = string.Format("{0}" + separator1.ToString() + "{1}", ChartTools.DoubleValueToLineCSV(p.Angle, separator2), ChartTools.DoubleValueToLineCSV(p.Amplitude, separator2));
                         writer.WriteLine(line);
                     }
                 }
@@ -636,13 +636,13 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
         public virtual bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            bool success = ChartTools.CanReadFile(file);
+            bool success = ChartTools.FileExists(file);
             if(success == false)
                 return false;
 
             var pointsList = new List<PolarSeriesPoint>();
             char separator1;
-            ChartTools.GetCsvSeparators(separator, out separator1, out char temp);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separator1, out char temp);
 
             try
             {
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 {
                     string[] lineArray = line.Split(separator1);
                     // Rows that do not have exactly two fields are rejected. The header row is
-                    // handled according to ChartTools.LoadStreamOperation.
+                    // handled according to ChartTools.ReadCsvFile.
                     if(lineArray.Length != 2) return false;
 
                     PolarSeriesPoint point = new PolarSeriesPoint();
@@ -662,13 +662,13 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                     return true;
                 }
 
-                var ret = ChartTools.LoadStreamOperation(file, separator, parseLine);
+                var ret = ChartTools.ReadCsvFile(file, separator, parseLine);
                 if(ret.Item1 == true)
                 {
                     // Assigning Points replaces the whole data set through the property callback,
                     // which resets the point count.
                     Points = pointsList.ToArray();
-                    AdjustPointXLimits();
+                    rboba();
                     return true;
                 }
             }
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
             // the vertex index, or -1 after a segment projection.
             if(fMinTotalDistance < float.MaxValue)
             {
-                var cdc = _axisPolar.CoordToValue(ptNearestPixelLocation.ToPointFloat(), false);
+                var cdc = _axisPolar.CoordToValue(ptNearestPixelLocation, false);
                 xyzNearestData = new PointDouble3D(cdc.Angle, cdc.Amplitude, iPointIndex);
             }
 

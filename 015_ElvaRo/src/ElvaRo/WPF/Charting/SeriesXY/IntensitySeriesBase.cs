@@ -224,5 +224,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_intensitySeriesStencil != null)
 				m_intensitySeriesStencil.Invalidate();
 		}
+
+		/// <summary>
+		/// True when the fill or the contour lines are drawn by the intensity effect: paletted or
+		/// toned fill, or the fast contour zones (016 IntensitySeriesBase.NeedsAnEffect).
+		/// </summary>
+		internal bool NeedsAnEffect()
+		{
+			return m_fillStyle == IntensityFillStyle.Paletted || m_fillStyle == IntensityFillStyle.Toned
+				|| m_contourLineType == ContourLineTypeXY.FastColorZones || m_contourLineType == ContourLineTypeXY.FastPalettedZones;
+		}
 	}
 }

@@ -1452,6 +1452,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return newIndex;
 		}
 
+		// X and Y of point i through GetDataPoint; PointLineSeries and HighLowSeriesBase
+		// implement the reader themselves.
+		double IDataReader.getX(int i) { return GetDataPoint(i).X; }
+		double IDataReader.getY(int i) { return GetDataPoint(i).Y; }
 		int IDataReader.getPointCount() { return m_iPointCount; }
 
 		/// <summary>
@@ -1469,7 +1473,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if (lastVisibleIndex >= 0)
 			{
-				m_stat.VisibleXMax = reader.Item(lastVisibleIndex);
+				m_stat.VisibleXMax = reader.getX(lastVisibleIndex);
 				m_stat.StatDataValid = true;
 			}
 			else

@@ -1576,7 +1576,7 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
   }
 
   // call inherited method
-  internal override void OnPropertyChanged(object sender, object e, uint code, string text) {
+  internal override void OnPropertyChanged(object sender, object e, uint code, string text = null) {
 
     // Without an owner there is nothing to notify, so the scroll bar color sync and position copy
     // are skipped.

@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting.Views
 		{
 			// Free brush resource's in graph fill property.
 			if (m_fillGraph != null)
-				m_fillGraph.FreeBrushes();
+				m_fillGraph.FreeDrawData();
 
 			// Resources are released in the released-device mode when the device has already been
 			// released.

@@ -1364,8 +1364,8 @@ namespace ElvaRo.WPF.Charting.Views
             }
             else if (mib is Axis3DBase)
             {
-                (mib as Axis3DBase).m_eMouseOverArea = Axis3DBase.MouseOverArea.None;
-                (mib as Axis3DBase).m_eDragDropState = Axis3DBase.DragDropState.Normal;
+                (mib as Axis3DBase).m_eInteractionModeX = Axis3DBase.AxisHitArea.None;
+                (mib as Axis3DBase).m_eInteractionModeX2 = Axis3DBase.AxisDragMode.None;
                 (mib as Axis3DBase).m_bMouseOverChanged = true;
             }
             else if (mib is AnnotationBase)

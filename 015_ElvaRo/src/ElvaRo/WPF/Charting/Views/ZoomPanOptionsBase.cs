@@ -152,6 +152,19 @@ namespace ElvaRo.WPF.Charting.Views
 			base.Dispose(disposing);
 		}
 
+		internal void FreeDrawData()
+		{
+			if (m_zoomOutRectFill != null)
+			{
+				m_zoomOutRectFill.FreeDrawData();
+			}
+
+			if (m_zoomRectFill != null)
+			{
+				m_zoomRectFill.FreeDrawData();
+			}
+		}
+
 		/// <summary>
 		/// Handle theme changes on request.
 		/// </summary>

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
+using Material = ElvaRo.RenderingEngine.RenderingEngineBase.Material; // the engine's material (SetMaterial, Make*DrawData take it)
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {

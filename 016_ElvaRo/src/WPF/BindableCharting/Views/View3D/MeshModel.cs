@@ -19,6 +19,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
     using PointDouble3D = ElvaRo.WPF.BindableCharting.PointDouble3D; // the flavour's public point (IDataCursor<PointDouble3D>, NaN)
     using Cull = ElvaRo.WPF.BindableCharting.Cull; // public Cull/ShadeMode properties: the flavour's public enums
     using ShadeMode = ElvaRo.WPF.BindableCharting.ShadeMode;
+    using PointFloat3D = ElvaRo.WPF.BindableCharting.PointFloat3D; // public Create/CreateFromTriangles and TriangleTraced points: the flavour's public type
 
     /// <summary>
     /// Mesh model.
@@ -880,7 +881,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// <param name="textureWrapMode">Texture wrap mode.</param>
         /// <param name="indices">Indices.</param>
         /// <returns>True if the process succeeded, false if failed.</returns>
-        public MeshModel.CreateReturnCode Create(PointFloat3D[] positions, PointFloat3D[] normals, PointFloat[] textureCoordinates, System.Windows.Media.Imaging.BitmapFrame bitmap, TextureWrapMode textureWrapMode, int[] indices = null)
+        public MeshModel.CreateReturnCode Create(PointFloat3D[] positions, PointFloat3D[] normals, ElvaRo.WPF.BindableCharting.PointFloat[] textureCoordinates, System.Windows.Media.Imaging.BitmapFrame bitmap, TextureWrapMode textureWrapMode, int[] indices = null)
         {
             // Stream bytes are cleared before validation, so even a rejected call leaves the model
             // without its stream source.
@@ -943,7 +944,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// <returns>True if the process succeeded, false if failed.</returns>
         public MeshModel.CreateReturnCode Create(
             PointFloat3D[] positions,
-            PointFloat[] textureCoordinates,
+            ElvaRo.WPF.BindableCharting.PointFloat[] textureCoordinates,
             System.Windows.Media.Imaging.BitmapFrame bitmap,
             TextureWrapMode textureWrapMode,
             int[] indices = null)

@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 				// An axis also counts as hit when the ray is over its wheel area, and in that case
 				// the distance comes from the wheel-area test. The overlap state returned by the
 				// position test is not used here.
-				if (item2.m_bVisible && (item2.IsPositionOver(num, num2, pickRay, out distance, out state) || item2.IsMouseOverWheelArea(pickRay, out distance)))
+				if (item2.m_bVisible && (item2.HitTest(num, num2, pickRay, out distance, out state) || item2.IsMouseOverWheelArea(pickRay, out distance)))
 				{
 					UserInteractiveObjectHitInfo3D userInteractiveObjectHitInfo3D4 = GetMouseHitInfo3D(eventArguments, distance, item2);
 					m_listNearestMousedObjects.Add(userInteractiveObjectHitInfo3D4);

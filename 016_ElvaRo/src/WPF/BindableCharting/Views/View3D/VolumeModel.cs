@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             m_threshold.SetSubNodeOwners(this);
             m_samplingRateOptions = new SamplingRateOptions();
             m_samplingRateOptions.Enabled = true;
-            m_samplingRateOptions.Inerthness = 25f;
+            m_samplingRateOptions.Inerthness = 25;
             m_samplingRateOptions.ManualSamplingRate = 512;
             m_samplingRateOptions.TargetFPS = 20;
             m_samplingRateOptions.SamplingRateRange = new RangeInt(128, 512);

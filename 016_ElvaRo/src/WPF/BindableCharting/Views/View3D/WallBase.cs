@@ -1938,7 +1938,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 			// The pick ray is stored here so that IsPositionOver(x, y) can test it later. Calls
 			// must come in that order.
 			m_mouseOverCheckPickRay = pickRay;
-			return base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, true);
+			return base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, true, false);
             
         }
 

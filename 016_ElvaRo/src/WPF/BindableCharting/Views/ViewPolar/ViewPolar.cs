@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
 
             base.HandleViewChanged();
 
-            if (center != DrawingCenter && m_listAxesPolar != null)
+            if (center != DrawingCenter.ToChartType() && m_listAxesPolar != null)
             {
                 foreach (AxisPolar axisPolar in m_listAxesPolar)
                 {
@@ -995,7 +995,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                     {
                         ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar pointLineSeriesPolar = series as ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar;
                         if (pointLineSeriesPolar.m_palette != null
-                        && pointLineSeriesPolar.m_ColorStyle != ElvaRo.WPF.BindableCharting.SeriesPolar.ColorStyle.SingleColor
+                        && pointLineSeriesPolar.m_ColorStyle != PolarColorStyle.LineStyle
                         && pointLineSeriesPolar.m_palette.Steps.Count > 0)
                         {
                             bDrawPaletteScale = true;
@@ -1153,7 +1153,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                     {
                         ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar pointLineSeriesPolar = series as ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar;
                         if (pointLineSeriesPolar.m_palette != null
-                        && pointLineSeriesPolar.m_ColorStyle != ElvaRo.WPF.BindableCharting.SeriesPolar.ColorStyle.SingleColor
+                        && pointLineSeriesPolar.m_ColorStyle != PolarColorStyle.LineStyle
                         && pointLineSeriesPolar.m_palette.Steps.Count > 0)
                         {
                             continue;
@@ -1262,7 +1262,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                             numItems++;
 
                             if (series is ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar
-                            && (series as ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar).m_ColorStyle != ElvaRo.WPF.BindableCharting.SeriesPolar.ColorStyle.SingleColor
+                            && (series as ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar).m_ColorStyle != PolarColorStyle.LineStyle
                             && series.m_palette != null
                             && series.m_palette.Steps.Count > 0)
                             {
@@ -1328,7 +1328,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                             if (series is ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar)
                             {
                                 ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar pointLineSeriesPolar = series as ElvaRo.WPF.BindableCharting.SeriesPolar.PointLineSeriesPolar;
-                                if (pointLineSeriesPolar.m_ColorStyle != ElvaRo.WPF.BindableCharting.SeriesPolar.ColorStyle.SingleColor
+                                if (pointLineSeriesPolar.m_ColorStyle != PolarColorStyle.LineStyle
                                 && pointLineSeriesPolar.m_palette != null
                                 && pointLineSeriesPolar.m_palette.Steps.Count > 0)
                                 {

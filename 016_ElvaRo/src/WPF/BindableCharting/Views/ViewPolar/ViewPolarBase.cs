@@ -19,6 +19,7 @@ using static System.Math;
 namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
 {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using LegendBoxObjectRound = ElvaRo.WPF.BindableCharting.SeriesPolar.Sector; // the loops run over m_listSectors (SectorCollection) and use the sector's legend entry, visibility and draw data
     /// <summary>
     /// Polar chart view's base class.
     /// </summary>
@@ -462,7 +463,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                 for (int iPoint = 0; iPoint < Y; iPoint++)
                 {
                     point = ser.Points[iPoint];
-                    pCurrent = (PointFloat)ser.m_axisPolar.ValueToCoord(point, false);
+                    pCurrent = ser.m_axisPolar.ValueToCoord(point, false).ToRenderingType();
                     if (ser.ClipInsideGraph && pCurrent.DistanceSquareTo(center) > dMaxDist) { continue; }
                     // The first accepted point seeds both min and max. If no point is accepted,
                     // the result is a zero-size rectangle at the origin.

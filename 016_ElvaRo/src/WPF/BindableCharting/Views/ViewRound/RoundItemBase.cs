@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound
 		internal Titles.RoundSeriesTitle m_title = null;
 		internal ValueRangePalette m_palette = null;
 		// For blanking circle in the center
-		internal CenterClipping m_centerClipping = null;
+		internal CenterClipping m_centerClipping = CenterClipping.None;
 
 
 		// Legend box settings

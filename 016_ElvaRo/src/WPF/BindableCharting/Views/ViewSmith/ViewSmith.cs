@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
             {
                 m_chart.BeginUpdateInternal();
                 DeliverZoomCenter(m_pointZoomCenter);
-                m_chart.EndUpdateInternal(resizeGraph: true);
+                m_chart.EndUpdateInternal(true);
             }
 
             base.ChildPropertyChanged(relayer, source, flags, param);

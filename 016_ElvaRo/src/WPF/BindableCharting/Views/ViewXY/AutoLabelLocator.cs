@@ -1656,11 +1656,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 				}
 				float top, height;
 				lineCollection.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
-				PointFloat[] aCoords = null;
+				ElvaRo.RenderingDefinitions.PointFloat[] aCoords = null;
 				// LineCollection values are converted as endpoint pairs. Entries 2k and 2k+1 are
 				// one segment, so consumers step by 2.
 				m_chart.m_viewXY.ValuesToCoords(0, aValues, top, height, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref aCoords);
-				return aCoords;
+				return aCoords.ToChartType();
 			}
 
 			// Series bound to a Y axis that is not in this view get no data and hence no

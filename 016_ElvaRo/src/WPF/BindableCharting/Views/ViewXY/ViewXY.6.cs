@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                 if (m_mousedObject.Item is ConstantLine)
                 {
                     if (m_chart.IsPositionOver(iCoordX, iCoordY))
-                        SetChartCursor(ViewXY.MouseCursors.HSplit);
+                        SetChartCursor(MouseCursors.HSplit);
                 }
                 else if (m_mousedObject.Item is Band)
                 {
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                 if (m_mousedObject.Item is ConstantLine)
                 {
                     if (m_chart.IsPositionOver(iCoordX, iCoordY))
-                        SetChartCursor(ViewXY.MouseCursors.HSplit);
+                        SetChartCursor(MouseCursors.HSplit);
                 }
                 else if (m_mousedObject.Item is Band)
                 {

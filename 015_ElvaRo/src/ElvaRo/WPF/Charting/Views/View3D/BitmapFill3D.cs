@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// The texture is not serialized; it is rebuilt only when Image is set.
         /// </summary>
         [NonSerialized]
-        internal global::tavws m_texture;
+        internal global::ElvaRo.RenderingDefinitions.IBitmapData m_texture;
 
         internal BitmapFrame m_image = null;
 

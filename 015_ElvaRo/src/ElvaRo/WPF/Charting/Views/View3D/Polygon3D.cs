@@ -7,6 +7,7 @@ using static ElvaRo.RenderingEngine.RenderingEngineBase;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
 using SharpDX;
+using Matrix = SharpDX.Matrix;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
@@ -999,7 +1000,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			minSqDist = float.MaxValue;
 			// Hidden, empty or non-tracking polygons report NaN, so the cursor ignores them.
 			if (m_iDataPointCount < 1 || !m_bVisible || !m_bEnableCursorTracking)
-				return PointDouble3D.nan;
+				return PointDouble3D.NaN;
 
 			var view3D = m_Parent as View3D;
 			var ray = m_Chart.m_pickingEvent.MouseRay(EngineUtils.ToVector2(point));

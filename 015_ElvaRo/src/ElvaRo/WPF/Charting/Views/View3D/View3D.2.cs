@@ -761,12 +761,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 if (ann != null)
                 {
-                    if (ann.m_axisX == null || ann.m_axisY == null || ann.m_zAxis == null)
+                    if (ann.xAxis == null || ann.yAxis == null || ann.zAxis == null)
                     {
                         ann.UpdateAxesFromOwner();
                     }
 
-                    if (ann.m_axisX == axis || ann.m_axisY == axis || ann.m_zAxis == axis)
+                    if (ann.xAxis == axis || ann.yAxis == axis || ann.zAxis == axis)
                     {
                         ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
                     }

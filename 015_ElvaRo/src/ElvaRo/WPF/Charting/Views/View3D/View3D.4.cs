@@ -284,11 +284,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			foreach (Axis3DBase axis3DBase in GetAxes())
 			{
-				Axis3DBase.cwmaw value = Axis3DBase.cwmaw.rbhvp;
+				Axis3DBase.AxisHitArea value = Axis3DBase.AxisHitArea.None;
 				// An axis counts when either its own hit test or the rbqad ray test succeeds. The
 				// distance comes from whichever test succeeded last, because the ||
 				// short-circuits.
-				if (axis3DBase.m_bVisible && (axis3DBase.rbmpt(x, y, ray, out distance, out value) || axis3DBase.HitTestAxisLine(ray, out distance)))
+				if (axis3DBase.m_bVisible && (axis3DBase.HitTest(x, y, ray, out distance, out value) || axis3DBase.HitTestAxisLine(ray, out distance)))
 				{
 					UserInteractiveObjectHitInfo3D item4 = CreateHitResult(eventArguments, distance, axis3DBase);
 					m_listNearestMousedObjects.Add(item4);
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				bool flag2 = item.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && item.m_interactionState != UserInteractiveObject.InteractionState.Idle;
 				if (item is Annotation3D)
 				{
-					flag2 = (flag2 || (item as Annotation3D).rbkpl);
+					flag2 = (flag2 || (item as Annotation3D).m_bSelected);
 				}
 				if (flag2)
 				{

@@ -932,7 +932,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         bool IntersectXYPlane( ref Ray ray, out Vector3 intersection )
         {
             Plane zp = new Plane( new Vector3( 0, 0, (float)( -m_dimensions.m_dDepth / 2.0 ) ), new Vector3( 0, 0, -1 ) );
-            double pfResult = tawei.rbiel( -m_rayMouseDown.Direction, zp.Normal );
+            double pfResult = Tools3D.CalcAngleBetweenVectors( -m_rayMouseDown.Direction, zp.Normal );
 
             if( ( 90.0 * Math.PI / 180.0 ) < pfResult )
                 zp = new Plane( new Vector3( 0, 0, (float)( m_dimensions.m_dDepth / 2.0 ) ), new Vector3( 0, 0, 1 ) );
@@ -945,7 +945,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         bool IntersectXZPlane( ref Ray ray, out Vector3 intersection )
         {
             Plane zp = new Plane( new Vector3( 0, (float)( m_dimensions.m_dHeight / 2.0 ), 0 ), new Vector3( 0, 1, 0 ) );
-            double pfResult = tawei.rbiel( -m_rayMouseDown.Direction, zp.Normal );
+            double pfResult = Tools3D.CalcAngleBetweenVectors( -m_rayMouseDown.Direction, zp.Normal );
 
             if( ( 90.0 * Math.PI / 180.0 ) < pfResult )
                 zp = new Plane( new Vector3( 0, (float)( -m_dimensions.m_dHeight / 2.0 ), 0 ), new Vector3( 0, -1, 0 ) );
@@ -957,7 +957,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // For a plane with an X normal only the point's X coordinate matters, so its Z value
             // has no effect.
             Plane zp = new Plane( new Vector3( (float)( -m_dimensions.m_dWidth / 2.0 ), 0, (float)( -m_dimensions.m_dDepth / 2.0 ) ), new Vector3( -1, 0, 0 ) );
-            double pfResult = tawei.rbiel( -m_rayMouseDown.Direction, zp.Normal );
+            double pfResult = Tools3D.CalcAngleBetweenVectors( -m_rayMouseDown.Direction, zp.Normal );
 
             if( ( 90.0 * Math.PI / 180.0 ) < pfResult )
                 zp = new Plane( new Vector3( (float)( m_dimensions.m_dWidth / 2.0 ), 0, (float)( -m_dimensions.m_dDepth / 2.0 ) ), new Vector3( 1, 0, 0 ) );

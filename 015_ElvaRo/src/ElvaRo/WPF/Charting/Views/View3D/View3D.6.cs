@@ -149,11 +149,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, false);
 
-            // The rbjqi flag is set only for the duration of the rbmrz render call. If rbriu
+            // The suppression flag is set only for the duration of the rbmrz render call. If rbriu
             // throws, the flag stays true.
-            m_Chart.rbjqi(true);
+            m_Chart.SuppressLightningFromEffect(true);
             rbmrz.rbriu(renderingEngine);
-            m_Chart.rbjqi(false);
+            m_Chart.SuppressLightningFromEffect(false);
         }
 
         /// <summary>
@@ -166,9 +166,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             CalcCameraProjectionScaling();
             FreeAllSeriesDrawData(false);
-            rbmul();
+            ResetPerfWallLines();
             FreeAxesDrawData();
-            rbmts();
+            FreeMemoryOnlyPolygons();
         }
 
         internal FrameBox FrameBoxInternal

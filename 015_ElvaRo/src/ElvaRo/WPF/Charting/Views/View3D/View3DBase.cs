@@ -1651,7 +1651,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_selectedObject != null && m_selectedObject is Annotation3DBase && this is View3D)
             {
                 Annotation3DBase anno = m_selectedObject as Annotation3DBase;
-                if (anno.m_bShown)
+                if (anno.m_bSelected)
                 {
                     // Only a shown annotation that is hovered or selected is moved in Z.
                     if (anno.m_interactionState == UserInteractiveObject.InteractionState.IdleOver || anno.m_interactionState == UserInteractiveObject.InteractionState.Selected)

@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				bool old = this.m_bAutoFit;
 				this.m_bAutoFit = value;
 				// The change flag is 1 only when the value actually changed, and 0 otherwise.
-				mfIntPropertyChange(this, this, old == this.m_bAutoFit ? 0u : 1u, "");
+				OnPropertyChanged(this, this, old == this.m_bAutoFit ? 0u : 1u, "");
 			}
 		}
 
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				{
 					// Keeps the WPF color and the render color in step.
 					ChartTools.SetColorAndUpdateColorRD(ref m_colorZoomBoxUI, value, ref m_colorZoomBox);
-					mfIntPropertyChange(this, this, 0, "");
+					OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				// A change is raised only when a new non-null style was taken.
 				if(mfIntLineStyleEdgeZoomIn(value))
-					mfIntPropertyChange(this, this, 0, "");
+					OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				if(mfIntLineStyleEdgeZoomOut(value))
-					mfIntPropertyChange(this, this, 0, "");
+					OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				if(m_bDrawFrontCrossWhenZoomingOut != value)
 				{
 					m_bDrawFrontCrossWhenZoomingOut = value;
-					mfIntPropertyChange(this, this, 0, "");
+					OnPropertyChanged(this, this, 0, "");
 				}
 			}
 		}

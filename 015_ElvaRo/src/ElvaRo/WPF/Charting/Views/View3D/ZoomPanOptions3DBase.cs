@@ -83,9 +83,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				m_ppZoomPadding = value;
 				// The performance limit stamp of the parent view is refreshed before the change
 				// notification.
-				if(m_parent is ViewBase)
-					(m_parent as ViewBase).mfPerfLimitStampProxi();
-				mfIntPropertyChange(this, this, 0, null);
+				if(m_Parent is ViewBase)
+					(m_Parent as ViewBase).mfPerfLimitStampProxi();
+				OnPropertyChanged(this, this, 0, null);
 			}
 		}
 

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             m_scale = new LegendBoxSurfaces((LegendBoxBase)this);
         }
 
-        internal override bool rbrji()
+        internal override bool IsCategorized()
         {
             // True when a categorization other than the enum's default value is selected.
             return m_enumCategorization != default(PolarLegendBoxCategorization);

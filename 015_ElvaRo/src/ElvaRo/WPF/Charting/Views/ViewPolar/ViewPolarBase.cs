@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             base.PendingFreeLegendBoxIconData();
             if (m_listSectors != null)
                 foreach (Sector s in m_listSectors)
-                    s.rbobv();
+                    s.FreeDrawDataMembers();
         }
 
         protected override void FreeZoomDrawData()
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 ((dwMsgCode & (uint)ChartMessageCode.Axis_AmpRangeWillChange) == (uint)ChartMessageCode.Axis_AmpRangeWillChange))
                 if (m_listSectors != null)
                     foreach (Sector s in m_listSectors)
-                        s.rbobv();
+                        s.FreeDrawDataMembers();
             if (eventGenerator is Sector &&
                 ((dwMsgCode & (uint)ChartMessageCode.Element_PositionChange) == (uint)ChartMessageCode.Element_PositionChange))
                 ((Sector)eventGenerator).Dispose();

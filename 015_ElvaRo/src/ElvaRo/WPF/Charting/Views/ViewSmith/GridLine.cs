@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 Visible = true;
                 if (Tree.ClipToCircle && (!startInside || !endInside || !labelInside))
                 {
-                    List<RenderingDefinitions.PointFloat> intersections = InternalExtensions.InternalExtensions.CircleIntersections(rectView, center, radPixels, Arc.StartAngle, Arc.EndAngle);
+                    List<RenderingDefinitions.PointFloat> intersections = global::ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(rectView, center, radPixels, Arc.StartAngle, Arc.EndAngle);
 
 
 
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         }
         internal GridLine AddChild(double Value, int Level)
         {
-            var child = new GridLine(Tree, InternalExtensions.InternalExtensions.Inverse(Type) , this, Value, Level);
+            var child = new GridLine(Tree, global::ElvaRo.Common.InternalExtensions.InternalExtensions.Inverse(Type) , this, Value, Level);
             AddChild(child);
             return child;
         }

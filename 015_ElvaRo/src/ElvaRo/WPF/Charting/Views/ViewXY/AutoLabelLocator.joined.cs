@@ -2403,7 +2403,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 
 			m_Chart.m_rd.DrawRotatedStringBatch(listBatchTextDrawItem, false);
-			m_Chart.m_viewXY.m_listSeriesTitles.AddRange(listBatchTextDrawItem);
+			m_Chart.m_viewXY.m_listGraphSurfaces.AddRange(listBatchTextDrawItem);
 			listBatchTextDrawItem.DisposeAllAndClear();
 		}
 

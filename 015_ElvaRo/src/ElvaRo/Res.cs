@@ -1,0 +1,18 @@
+// The chart's message resource class: LanneRen.20 reads these by plain property name when a constant line or band
+// has an invalid axis index, and no part holds the class. Written in its plainest form: the messages are worded as
+// 016's LanneRen.28 throws them at the same spots.
+namespace ElvaRo
+{
+    internal static class Res
+    {
+        internal static string AtLeastOneAssignedAxisIndexOfConstantLineIsInvalid { get { return "Invalid x-axis or index for ConstantLine."; } }
+
+        internal static string ConstantLineIndicesAreInvalid { get { return "Invalid y-axis or index for ConstantLine."; } }
+
+        internal static string AtLeastOneAxisIndexOfXAxisBandIsInvalid { get { return "Invalid x-axis/index for Band."; } }
+
+        internal static string AtLeastOneAxisIndexOfYAxisBandIsInvalid { get { return "Invalid y-axis/index for Band."; } }
+
+        internal static string BandIndicesAreInvalid { get { return "Invalid y-axis/index for Band."; } }
+    }
+}
