@@ -317,7 +317,7 @@ internal class taweo
         ElvaRo.WPF.Charting.PointInt titleLocation = default(ElvaRo.WPF.Charting.PointInt);
         ElvaRo.WPF.Charting.PointInt scaleLocation = default(ElvaRo.WPF.Charting.PointInt);
         ElvaRo.WPF.Charting.PointInt unitsLocation = default(ElvaRo.WPF.Charting.PointInt);
-        global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
+        global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.m_fontCategory;
         global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBoxXY.m_fontUnitsText;
         global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBoxXY.m_fontValueText;
         // The base 4 px gap is scaled by the DPI factor. At scale 1.5 it is 6 px.
@@ -464,7 +464,7 @@ internal class taweo
         else if (legendBoxXY.m_bAllowMouseResize && legendBoxXY.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Resize && legendBoxXY.m_bAutoSize)
         {
             legendBoxXY.m_bAutoSize = false;
-            legendBoxXY.rbljt();
+            legendBoxXY.CreateScrollBars();
             if (legendBoxXY.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.HorizontalRowSpan)
             {
                 legendBoxXY.m_layout = ElvaRo.WPF.Charting.LegendBoxLayout.Horizontal;
@@ -608,7 +608,7 @@ internal class taweo
         view.m_bApplyZIndex = false;
         System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList = view.GetSeriesInLegendBox(index);
         global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.m_fontSeriesTitle;
-        global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
+        global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.m_fontCategory;
         _ = legendBoxXY.m_fontUnitsText;
         _ = legendBoxXY.m_fontValueText;
         if (((object)view.m_listPersistentRenderingLayers) == null)
@@ -667,13 +667,13 @@ internal class taweo
                 // The drop point is stored as a fraction of the plot's right and bottom edges.
                 // Example: X 300 in an 800 px chart with a 100 px right margin gives 300 / 700 ≈
                 // 0.43.
-                legendBoxXY.rbkpt = (float)legendBoxXY.m_rectLegendBox.X / ((float)chartWidth - (float)view.m_iMarginRight);
-                legendBoxXY.rbkpx = (float)legendBoxXY.m_rectLegendBox.Y / ((float)chartHeight - (float)view.m_iMarginBottom);
+                legendBoxXY._itemDragOffsetX0 = (float)legendBoxXY.m_rectLegendBox.X / ((float)chartWidth - (float)view.m_iMarginRight);
+                legendBoxXY._itemDragOffsetY0 = (float)legendBoxXY.m_rectLegendBox.Y / ((float)chartHeight - (float)view.m_iMarginBottom);
                 // These flags record whether the drop landed left of the plot, right of it, or
                 // within its vertical range.
-                legendBoxXY.rbkpu = (legendBoxXY.m_rectLegendBox.X <= view.m_iMarginLeft);
-                legendBoxXY.rbkpv = ((float)(chartWidth - view.m_iMarginRight) <= (float)legendBoxXY.m_rectLegendBox.X);
-                legendBoxXY.rbkpw = ((float)view.m_iMarginTop <= (float)legendBoxXY.m_rectLegendBox.Y && (float)legendBoxXY.m_rectLegendBox.Y <= (float)(chartHeight - view.m_iMarginBottom));
+                legendBoxXY.m_bMouseXAtLeftOfGraph = (legendBoxXY.m_rectLegendBox.X <= view.m_iMarginLeft);
+                legendBoxXY.m_bMouseXAtRightOfGraph = ((float)(chartWidth - view.m_iMarginRight) <= (float)legendBoxXY.m_rectLegendBox.X);
+                legendBoxXY.m_bMouseYInsideGraph = ((float)view.m_iMarginTop <= (float)legendBoxXY.m_rectLegendBox.Y && (float)legendBoxXY.m_rectLegendBox.Y <= (float)(chartHeight - view.m_iMarginBottom));
                 x = dragPosition.X;
                 y = dragPosition.Y;
             }
@@ -707,11 +707,11 @@ internal class taweo
         legendBoxXY.m_iPositionY = y;
         // A size change since the last layout triggers the view's update call. The new size is
         // then stored for the next comparison.
-        if (legendBoxXY.m_layoutInfo.Width != legendBoxXY.rbljg || legendBoxXY.m_layoutInfo.Height != legendBoxXY.rbljh)
+        if (legendBoxXY.m_layoutInfo.Width != legendBoxXY.m_iPreviousLegendBoxWidth || legendBoxXY.m_layoutInfo.Height != legendBoxXY.m_iPreviousLegendBoxHeight)
         {
-            view.rbrjq();
-            legendBoxXY.rbljg = legendBoxXY.m_layoutInfo.Width;
-            legendBoxXY.rbljh = legendBoxXY.m_layoutInfo.Height;
+            view.FreeAllLegendBoxIconData();
+            legendBoxXY.m_iPreviousLegendBoxWidth = legendBoxXY.m_layoutInfo.Width;
+            legendBoxXY.m_iPreviousLegendBoxHeight = legendBoxXY.m_layoutInfo.Height;
         }
         ElvaRo.WPF.Charting.Axes.AxisX axisX = legendBoxXY.m_axisX;
         ElvaRo.WPF.Charting.Axes.AxisY axisY = legendBoxXY.m_axisY;
@@ -1582,7 +1582,7 @@ internal class taweo
             {
                 // A top title rises 1 px when the scale is hidden.
                 titleLocation = new ElvaRo.WPF.Charting.PointInt(8, 8 - (!scaleSettings.m_bVisible ? 1 : 0));
-                if (legendBox.rbrji())
+                if (legendBox.IsCategorized())
                 {
                     titleLocation.X += 8;
                 }
@@ -1678,7 +1678,7 @@ internal class taweo
                     titleLocation.X += legendBox.m_iCheckBoxSize + 4;
                     scaleLocation.X += legendBox.m_iCheckBoxSize + 4;
                 }
-                if (legendBox.rbrji())
+                if (legendBox.IsCategorized())
                 {
                     titleLocation.X += 12;
                     scaleLocation.X += 12;
@@ -1709,7 +1709,7 @@ internal class taweo
                     scaleLocation.Y = labelHeight / 2;
                 }
                 titleLocation.Y = scaleLocation.Y + scaleSizeY;
-                if (legendBox.rbrji())
+                if (legendBox.IsCategorized())
                 {
                     titleLocation.X += 8;
                     unitsLocation.X += 8;
@@ -2043,7 +2043,7 @@ internal class taweo
                     itemWidth = ((unitsWidth >= widestLabel) ? (itemWidth + unitsWidth) : (itemWidth + widestLabel));
                     itemWidth += spacing;
                 }
-                if (legendBox.rbrji())
+                if (legendBox.IsCategorized())
                 {
                     itemWidth += spacing * 2;
                 }
@@ -2289,7 +2289,7 @@ internal class taweo
         else if (legendBox.m_bAllowMouseResize && legendBox.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
         {
             legendBox.m_bAutoSize = false;
-            legendBox.rbljt();
+            legendBox.CreateScrollBars();
             if (legendBox.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.HorizontalRowSpan)
             {
                 legendBox.m_layout = ElvaRo.WPF.Charting.LegendBoxLayout.Horizontal;
@@ -2438,11 +2438,11 @@ internal class taweo
         }
         legendBox.m_iPositionX = x;
         legendBox.m_iPositionY = y;
-        if (width != legendBox.rbljg || height != legendBox.rbljh)
+        if (width != legendBox.m_iPreviousLegendBoxWidth || height != legendBox.m_iPreviousLegendBoxHeight)
         {
-            legendBox.rbljy();
-            legendBox.rbljg = width;
-            legendBox.rbljh = height;
+            legendBox.RequestViewUpdate();
+            legendBox.m_iPreviousLegendBoxWidth = width;
+            legendBox.m_iPreviousLegendBoxHeight = height;
         }
     }
 

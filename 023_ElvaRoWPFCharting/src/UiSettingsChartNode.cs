@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.Charting
 	/// Chart node that tracks whether its appearance settings changed, starting out as changed so
 	/// the first draw always sees fresh settings.
 	/// </summary>
-	internal abstract class UiSettingsChartNode : ChartNode, lnfca, IDDContainer
+	internal abstract class UiSettingsChartNode : ChartNode, xtpai, ElvaRo.WPF.Charting.IDDContainer
 	{
 		private IUiSettings m_uiSettings;
 
@@ -31,12 +31,12 @@ namespace ElvaRo.WPF.Charting
 				// node.
 				if (m_uiSettings != null)
 				{
-					m_uiSettings.wgola(this);
+					m_uiSettings.rjxkf(this);
 				}
 				m_uiSettings = value;
 				if (m_uiSettings != null)
 				{
-					m_uiSettings.wgoky(this);
+					m_uiSettings.rjxkd(this);
 				}
 				// Any real swap, including to null, counts as a settings change.
 				m_settingsChanged = true;
@@ -86,12 +86,12 @@ namespace ElvaRo.WPF.Charting
 			m_settingsChanged = false;
 		}
 
-		void IDDContainer.FreeDrawData()
+		void ElvaRo.WPF.Charting.IDDContainer.FreeDrawData()
 		{
 			FreeDrawData();
 		}
 
-		void lnfca.wgoku(IUiSettings uiSettings)
+		void xtpai.rjxjz(IUiSettings uiSettings)
 		{
 			m_settingsChanged = true;
 			OnSettingsChanged();
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
 
 		protected virtual void OnSettingsChanged()
 		{
-			wgoks(this, this, 0u, null);
+			OnPropertyChanged(this, this, 0u, null);
 		}
 	}
 }

@@ -59,12 +59,12 @@ namespace ElvaRo.WPF.BindableCharting
             return dip * (useXDirection ? DpiXFactor : DpiYFactor);
         }
 
-        public static float PxToDip(float px, bool useXDirection)
+        public static float PxToDip(float px, bool useXDirection = true)
         {
             return px / (useXDirection ? DpiXFactor : DpiYFactor);
         }
 
-        public static double PxToDip(double px, bool useXDirection)
+        public static double PxToDip(double px, bool useXDirection = true)
         {
             return px / (useXDirection ? DpiXFactor : DpiYFactor);
         }

@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.BindableCharting
                              centerPoint.Y - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2f,
                         axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height);
 
-                        DrawRectFillRotatedBordered(rect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty,
+                        DrawRectFillRotatedBordered(rect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty,
                             axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style,
                             (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth,
                             axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2, false);
@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.BindableCharting
                          centerPoint.Y - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2f,
                     axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height);
 
-                    DrawRectFillRotatedBordered(rect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill,
+                    DrawRectFillRotatedBordered(rect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axisY.m_miniScale.m_labelX.m_fill,
                         false, RectangleRD.Empty,
                         axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style,
                         (float) axisY.m_miniScale.m_labelX.m_border.m_dWidth,

@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.BindableCharting
 				DrawRectFillRotatedBordered(rcfDest, annotation.m_pnRenderFillAnchor, annotation.m_fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent, true);
 
 				// Check for mouse highlighting.
-				if ((annotation.m_interactionState != Annotation.InteractionState.None && annotation.m_bSelected) || annotation.m_bForceHighlight)
+				if ((annotation.m_interactionState != UserInteractiveObject.InteractionState.None && annotation.m_bSelected) || annotation.m_bForceHighlight)
 				{
 					// Draw higlighting over the annotation, filling fill area.
 					if (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)

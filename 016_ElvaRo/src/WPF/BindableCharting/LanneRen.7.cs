@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.BindableCharting
             
             // Scroll bars belong to the control, not to a view, so they are recolored whatever
             // views exist. Both scroll bar lists must not be null.
-            foreach (Views.HorizontalScrollBar bar in m_listHorizontalScrollBars)
+            foreach (HorizontalScrollBar bar in m_listHorizontalScrollBars)
             {
                 bar.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ScrollBar_BackgroundColor1.ToPlatColor());
                 bar.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ScrollBar_BackgroundColor2.ToPlatColor());
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.BindableCharting
                 bar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color1Property, ScrollBar_ScrollThumbOptions_Color1.ToPlatColor());
                 bar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color2Property, ScrollBar_ScrollThumbOptions_Color2.ToPlatColor());
             }
-            foreach (Views.VerticalScrollBar bar in m_listVerticalScrollBars)
+            foreach (VerticalScrollBar bar in m_listVerticalScrollBars)
             {
                 bar.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ScrollBar_BackgroundColor1.ToPlatColor());
                 bar.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ScrollBar_BackgroundColor2.ToPlatColor());

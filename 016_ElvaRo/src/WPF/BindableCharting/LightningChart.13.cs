@@ -24,8 +24,8 @@ namespace ElvaRo.WPF.BindableCharting
 				// draw data carries absolute positions, so it is rebuilt in those cases instead of
 				// being reused.
 				bool isScrollbarsVisible = false;
-				if (legendBoxBase.m_horizontalScrollBar != null && legendBoxBase.m_horizontalScrollBar.m_eState != ElvaRo.WPF.BindableCharting.Views.LegendBoxInternalScrollBar.State.NoScroll) isScrollbarsVisible = true;
-				if (legendBoxBase.m_verticalScrollBar != null && legendBoxBase.m_verticalScrollBar.m_eState != ElvaRo.WPF.BindableCharting.Views.LegendBoxInternalScrollBar.State.NoScroll) isScrollbarsVisible = true;
+				if (legendBoxBase.m_horizontalScrollBar != null && legendBoxBase.m_horizontalScrollBar.m_eState != ElvaRo.WPF.BindableCharting.ScrollBarBase.ScrollBarState.Idle) isScrollbarsVisible = true;
+				if (legendBoxBase.m_verticalScrollBar != null && legendBoxBase.m_verticalScrollBar.m_eState != ElvaRo.WPF.BindableCharting.ScrollBarBase.ScrollBarState.Idle) isScrollbarsVisible = true;
 
 				if (sb is ElvaRo.WPF.BindableCharting.Series3D.SeriesBase3D)
 				{

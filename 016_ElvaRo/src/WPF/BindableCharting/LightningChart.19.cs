@@ -1,3 +1,4 @@
+using AxisXScrollMode = ElvaRo.WPF.BindableCharting.XAxisScrollMode; // AxisX.m_enumScrollMode's type
 using AntiAliasing = ElvaRo.WPF.BindableCharting.LineAntialias; // LineStyle.m_enumAntiAliasing's type
 using System;
 using System.ComponentModel;
@@ -43,7 +44,7 @@ namespace ElvaRo.WPF.BindableCharting
             Alignment alignment = Alignment.Center;
             bool bAssignAlignmentForParts = axisY.m_majorTickStyle != null;
 
-            if (axisLayout.m_YAxisAutoPlacement != AxisYAutoPlacement.Manual)
+            if (axisLayout.m_YAxisAutoPlacement != YAxisAutoPlacement.Off)
             {
                 alignment = bRightLoc ? Alignment.Far : Alignment.Near;
                 if (bAssignAlignmentForParts)

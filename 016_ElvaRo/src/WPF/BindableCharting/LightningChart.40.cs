@@ -981,7 +981,7 @@ namespace ElvaRo.WPF.BindableCharting
                   {
                     LineStyle lineStyle = new LineStyle(null);
                     lineStyle.m_enumAntiAliasing =
-                      ElvaRo.RenderingDefinitions.Enums.LineAntialias.None;
+                      ElvaRo.WPF.BindableCharting.LineAntialias.None;
                     lineStyle.m_color = drawItem.axisY.m_minorGrid.m_color;
                     lineStyle.m_enumPattern = drawItem.axisY.m_minorGrid.m_enumPattern;
                     lineStyle.m_iPatternScale = drawItem.axisY.m_minorGrid.m_iPatternScale;
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WPF.BindableCharting
                   {
                     LineStyle lineStyle = new LineStyle(null);
                     lineStyle.m_enumAntiAliasing =
-                      ElvaRo.RenderingDefinitions.Enums.LineAntialias.None;
+                      ElvaRo.WPF.BindableCharting.LineAntialias.None;
                     lineStyle.m_color = drawItem.axisY.m_majorGrid.m_color;
                     lineStyle.m_enumPattern = drawItem.axisY.m_majorGrid.m_enumPattern;
                     lineStyle.m_iPatternScale = drawItem.axisY.m_majorGrid.m_iPatternScale;
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WPF.BindableCharting
                     LineStyle lineStyle =
                       new LineStyle(null);
                     lineStyle.m_enumAntiAliasing =
-                      ElvaRo.RenderingDefinitions.Enums.LineAntialias.None;
+                      ElvaRo.WPF.BindableCharting.LineAntialias.None;
                     lineStyle.m_color =
                       drawItem.axisY.m_minorTickStyle.m_color;
                     lineStyle.m_enumPattern = LinePattern.Solid;
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.BindableCharting
                     LineStyle lineStyle =
                       new LineStyle(null);
                     lineStyle.m_enumAntiAliasing =
-                    ElvaRo.RenderingDefinitions.Enums.LineAntialias.None;
+                    ElvaRo.WPF.BindableCharting.LineAntialias.None;
                     lineStyle.m_color =
                       drawItem.axisY.m_majorTickStyle.m_color;
                     lineStyle.m_enumPattern = LinePattern.Solid;

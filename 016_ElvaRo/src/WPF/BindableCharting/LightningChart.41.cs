@@ -291,8 +291,8 @@ namespace ElvaRo.WPF.BindableCharting
 				{
 					axisY.m_miniScale.m_dYGoalValueRange = -axisY.m_miniScale.m_dYGoalValueRange;
 				}
-				axisY.m_miniScale.m_dValueRangeX = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dXGoalValueRange, out axisY.m_miniScale.m_strXValueFormat);
-				axisY.m_miniScale.m_dValueRangeY = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dYGoalValueRange, out axisY.m_miniScale.m_strYValueFormat);
+				axisY.m_miniScale.m_dValueRangeX = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dXGoalValueRange, out axisY.m_miniScale.m_strXValueFormat, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.Default | ScaleMultipleFlags.AllowFourths);
+				axisY.m_miniScale.m_dValueRangeY = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dYGoalValueRange, out axisY.m_miniScale.m_strYValueFormat, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.Default | ScaleMultipleFlags.AllowFourths);
 			}
 
 			// This is the on-screen length in pixels of the rounded value range, measured from the

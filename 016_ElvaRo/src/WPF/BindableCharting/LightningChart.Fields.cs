@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.BindableCharting
         internal System.Collections.Generic.List<int> m_listXAxisHeight = new System.Collections.Generic.List<int>();
         internal DeviceState m_deviceState = DeviceState.DeviceNotCreated;
         internal RenderingState m_renderingState = RenderingState.DrawingEnabled;
-        internal readonly object m_renderingStateLock = new object();
+        internal object m_renderingStateLock = new object();
         internal SpinLock m_spinLockAllowRendering = new SpinLock(false);
         internal ChartTitlePosition m_titlePosition;
         private System.Windows.Threading.DispatcherTimer m_timerRenderDeviceRecreater;

@@ -26,6 +26,9 @@ namespace ElvaRo.WPF.BindableCharting
         Gradient,
         /// <summary> The name the chart's surface shaders use for Uniform (stepped zones; same value). </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
-        Step = Uniform
+        Step = Uniform,
+        /// <summary> The name ValueRangePalette's colour lookup tests for the clear-step branch (015 and 018 test it at the same place; same value as Uniform). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Default = Uniform
     }
 }

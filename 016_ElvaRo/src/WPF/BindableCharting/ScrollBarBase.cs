@@ -669,11 +669,11 @@ namespace ElvaRo.WPF.BindableCharting
             if (scrollBar.m_bKeyControlEnabled == (bool)e.NewValue)
                 return;
             scrollBar.m_bKeyControlEnabled = (bool)e.NewValue;
-            // Turning key control off also drops key focus. Turning it on leaves m_bHasKeyFocus
+            // Turning key control off also drops key focus. Turning it on leaves m_bFocused
             // false until a click gives focus again.
             if (!scrollBar.m_bKeyControlEnabled)
             {
-                scrollBar.m_bHasKeyFocus = false;
+                scrollBar.m_bFocused = false;
                 scrollBar.InvalidateChart(512, null);
             }
         }
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.BindableCharting
         #region Public fields and properties
 
         /// <summary>
-        /// Smallest thumb length, in the units of m_scrollBarBounds. It is used when deciding which
+        /// Smallest thumb length, in the units of m_rectBar. It is used when deciding which
         /// side of the thumb a track click falls on.
         /// </summary>
         internal const int ScrollThumbMinLength = 10;
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// ignores keys while it is false.
         /// </summary>
         [NonSerialized]
-        internal bool m_bHasKeyFocus;
+        internal bool m_bFocused;
         [NonSerialized]
         internal ScrollBarButtonState m_buttonState;
         [NonSerialized]
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// Outer rectangle of the bar, used for the track hit test and the track length.
         /// </summary>
         [NonSerialized]
-        internal RectangleRD m_scrollBarBounds = RectangleRD.Empty;
+        internal RectangleRD m_rectBar = RectangleRD.Empty;
 
         #endregion
 
@@ -1308,7 +1308,7 @@ namespace ElvaRo.WPF.BindableCharting
                         m_changedByUser = ChangedByUser.buttonUpClicked; // clicked
                         // A click gives the bar key focus, unless key control is off or the owner
                         // is a LegendBoxBase.
-                        m_bHasKeyFocus = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bFocused = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
                         // Small step toward Minimum. Value 5 with SmallChange 1 gives 4. Value 0.5
                         // gives 0.
                         double newValue = m_dValue - m_dSmallChange;
@@ -1353,7 +1353,7 @@ namespace ElvaRo.WPF.BindableCharting
                     if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
                     {
                         m_changedByUser = ChangedByUser.buttonDownClicked; // clicked
-                        m_bHasKeyFocus = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bFocused = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
                         // Small step upward. The upper limit is Maximum - LargeChange + 1: with
                         // Maximum 100 and LargeChange 10, the value stops at 91.
                         double newValue = m_dValue + m_dSmallChange;
@@ -1394,7 +1394,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // at what value.
                     if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
                     {
-                        m_bHasKeyFocus = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bFocused = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
                         mtwlw = UserInteractiveObject.InteractionState.Drag;
                         m_dragStartPosition.X = m_iMouseX;
                         m_dragStartPosition.Y = m_iMouseY;
@@ -1430,12 +1430,12 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         delta = m_iMouseY - (int)m_dragStartPosition.Y;
                         // The track is the bar length minus two button lengths.
-                        trackLength = (int)(m_scrollBarBounds.Height - m_buttonOptions.m_buttonShape.m_dHeight * 2);
+                        trackLength = (int)(m_rectBar.Height - m_buttonOptions.m_buttonShape.m_dHeight * 2);
                     }
                     else
                     {
                         delta = m_iMouseX - (int)m_dragStartPosition.X;
-                        trackLength = (int)(m_scrollBarBounds.Width - m_buttonOptions.m_buttonShape.m_dWidth * 2);
+                        trackLength = (int)(m_rectBar.Width - m_buttonOptions.m_buttonShape.m_dWidth * 2);
                     }
                     // Thumb length is the track share of LargeChange over the range. Track 200,
                     // range 0..100 and LargeChange 10 give 20.
@@ -1511,13 +1511,13 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
                     {
-                        m_bHasKeyFocus = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bFocused = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
                         m_changedByUser = ChangedByUser.scrollAreaClicked; // clicked
                         int trackLength;
                         if (isVertical)
-                            trackLength = (int)(m_scrollBarBounds.Height - m_buttonOptions.m_buttonShape.m_dHeight * 2);
+                            trackLength = (int)(m_rectBar.Height - m_buttonOptions.m_buttonShape.m_dHeight * 2);
                         else
-                            trackLength = (int)(m_scrollBarBounds.Width - m_buttonOptions.m_buttonShape.m_dWidth * 2);
+                            trackLength = (int)(m_rectBar.Width - m_buttonOptions.m_buttonShape.m_dWidth * 2);
                         // Track 200, range 0..100, LargeChange 10 and Value 50 give a thumb length
                         // of 20 and an offset of 100, so the thumb starts 100 units after the
                         // first button.
@@ -1536,12 +1536,12 @@ namespace ElvaRo.WPF.BindableCharting
                         int mousePosition;
                         if (isVertical)
                         {
-                            thumbStart = (int)(m_scrollBarBounds.Y + m_buttonOptions.m_buttonShape.m_dHeight + thumbOffset);
+                            thumbStart = (int)(m_rectBar.Y + m_buttonOptions.m_buttonShape.m_dHeight + thumbOffset);
                             mousePosition = m_iMouseY;
                         }
                         else
                         {
-                            thumbStart = (int)(m_scrollBarBounds.X + m_buttonOptions.m_buttonShape.m_dWidth + thumbOffset);
+                            thumbStart = (int)(m_rectBar.X + m_buttonOptions.m_buttonShape.m_dWidth + thumbOffset);
                             mousePosition = m_iMouseX;
                         }
                         double newValue;
@@ -1619,7 +1619,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_buttonState != ScrollBarButtonState.scrollBox)
                 {
                     // A primary press that falls on neither button nor the thumb drops key focus.
-                    m_bHasKeyFocus = false;
+                    m_bFocused = false;
                     changed = true;
                 }
             }
@@ -1788,8 +1788,8 @@ namespace ElvaRo.WPF.BindableCharting
                 m_buttonState = ScrollBarButtonState.scrollBox;
                 return true;
             }
-            else if (m_scrollBarBounds.X <= x && x <= m_scrollBarBounds.Right &&
-                m_scrollBarBounds.Y <= y && y <= m_scrollBarBounds.Bottom)
+            else if (m_rectBar.X <= x && x <= m_rectBar.Right &&
+                m_rectBar.Y <= y && y <= m_rectBar.Bottom)
             {
                 m_buttonState = ScrollBarButtonState.scrollArea;
                 return true;
@@ -1835,7 +1835,7 @@ namespace ElvaRo.WPF.BindableCharting
             // Keys act only with key control on, the bar visible and enabled, and key focus taken
             // by an earlier click. Keys with modifiers are ignored. A value set by a Scroll
             // handler is kept whatever the owner type.
-            if (!m_bKeyControlEnabled || !m_bVisible || !m_bEnabled || !m_bHasKeyFocus)
+            if (!m_bKeyControlEnabled || !m_bVisible || !m_bEnabled || !m_bFocused)
                 return;
             bool handled = false;
             if (modifiers == InternalEnums.ModKeys.None)

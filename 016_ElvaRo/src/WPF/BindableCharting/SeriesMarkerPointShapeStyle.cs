@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         static SeriesMarkerPointShapeStyle()
         {
-            PointShapeStyleBase<SeriesMarkerPointShape>.ShapeProperty.OverrideMetadata(typeof(SeriesMarkerPointShapeStyle), new PropertyMetadata(SeriesMarkerPointShape.Rectangle, new PropertyChangedCallback(OnShapeChanged)));
+            PointShapeStyleBase<SeriesMarkerPointShape>.ShapeProperty.OverrideMetadata(typeof(SeriesMarkerPointShapeStyle), new PropertyMetadata(SeriesMarkerPointShape.Rectangle, new PropertyChangedCallback(ShapeChanged)));
         }
 
         public SeriesMarkerPointShapeStyle()

@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.BindableCharting
           : base(owner)
         {
             InitializeProperties();
-            Initialize_color(this.m_color.WPFColor);
+            Initialize_color(this.m_color);
             SetCurrentValue(ColorProperty, this.m_colorUI);
         }
 
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.BindableCharting
         private void Initialize_color(System.Windows.Media.Color n)
         {
             this.m_colorUI = n;
-            this.m_color = this.m_colorUI.PlatformColor;
+            this.m_color = this.m_colorUI;
         }
 
         #endregion Private methods

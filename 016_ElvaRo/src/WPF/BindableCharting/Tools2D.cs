@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.BindableCharting {
             float rectHeight = size.Height;
             // The angle is negated here, while CheckIfPointIsInsideRotatedRect rotates by +angle,
             // so the two methods turn in opposite directions for the same angle.
-            float degToRadRotationAngle = (float)LCDefinitions.MathRoutines.DegreesAsRadians(-angle);
+            float degToRadRotationAngle = (float)MathRoutines.DegreesAsRadians(-angle);
             // Rect vertex coord.
             SharpDX.Vector2 rectLocation = new SharpDX.Vector2(location.X, location.Y);
             // Calculate horizontal coordinates.
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.BindableCharting {
             }
             else {
                 // SharpDX needs radians and our angle is degrees
-                double radAngle = LCDefinitions.MathRoutines.DegreesAsRadians(angle);
+                double radAngle = MathRoutines.DegreesAsRadians(angle);
                 transformationMatrix = SharpDX.Matrix.RotationZ((float)radAngle) *
                                       SharpDX.Matrix.Translation(textLocation.X, textLocation.Y, 0f);
             }

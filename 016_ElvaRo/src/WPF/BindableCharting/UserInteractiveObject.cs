@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 if (this is HighlightingItemBase)
                 {
-                    if ((this as HighlightingItemBase).Highlight != HighlightState.NeverHighlight)
+                    if ((this as HighlightingItemBase).Highlight != ElvaRo.WPF.BindableCharting.Highlight.None)
                         return true;
                     else
                         return false;

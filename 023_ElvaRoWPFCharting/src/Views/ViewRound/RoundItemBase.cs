@@ -31,6 +31,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		internal int m_iAssignPolarAxisIndex;
 		// Is the series shown in LegendBox?
 		internal bool m_bShowInLegendBox = true;
+		// Order in the legend box (017 RoundItemBase m_iLegendBoxOrderIndex, -1 = unsorted; the chart's polar legend sorts by it).
+		internal int m_iLegendBoxOrderIndex = -1;
 		// Units text.
 		internal string m_strUnitsText = StringTable.Get(326);
 		// Legend box values format.

@@ -289,8 +289,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 
         internal YAxisSegmentList m_listYAxisSegments = new YAxisSegmentList();
-        internal XYAxisGridStrips m_axisGridStrips = null;
-        internal GridVisibilityOrder m_gridVisibilityOrder = null;
+        internal XYAxisGridStrips m_axisGridStrips = XYAxisGridStrips.None;
+        internal GridVisibilityOrder m_gridVisibilityOrder = GridVisibilityOrder.BehindSeries;
 
         [NonSerialized]
         internal RectangleRD m_rectReservedYAxisArea = new RectangleRD();
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (segment != null)
                     {
-                        bChanged |= segment.SetLegend(this);
+                        bChanged |= segment.SetNewParent(this);
                     }
                 }
             }
@@ -392,10 +392,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             if ( m_Chart == null )
             {
-                this.SetLegend( view );
+                this.SetNewParent( view );
             }
 
-            Legend leg = m_Chart;
+            LightningChart leg = m_Chart;
 
             if ( leg == null ) return false;
 
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (m_bAutoAdjustMargins != bValue)
                 {
-                    m_Chart.SetLayoutRecalculationNeeded(false);
+                    m_Chart.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
                 }
             }
 
@@ -672,8 +672,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // before change listeners are notified.
                 if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
-                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
-                    m_Chart.m_viewXY.DoLogicArrangeAxes(false);
+                    m_Chart.m_viewXY.FreeAxesDrawData();
+                    m_Chart.m_viewXY.FreeAllSeriesDrawData(false);
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -701,8 +701,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // once.
                 if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
-                    m_Chart.m_viewXY.DoLogicArrangeAxes(false);
-                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.FreeAllSeriesDrawData(false);
+                    m_Chart.m_viewXY.FreeAxesDrawData();
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
-                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.FreeAxesDrawData();
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
-                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.FreeAxesDrawData();
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
-                    m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
+                    m_Chart.m_viewXY.FreeAxesDrawData();
                 }
                 OnPropertyChanged(this, this, 0u, "");
             }

@@ -333,11 +333,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (null != series)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rjtup);
-                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rjtuq);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnlu);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnlv);
                         // -1 marks the intensity grid's cached data as invalid after its buffers
                         // are released.
-                        series.rjtxv = -1;
+                        series.m_iLastTexture = -1;
                     }
                 }
             }
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         // -1 forces these series to recreate their bitmaps at the new width. A
                         // change of height alone does not trigger this.
-                        series.rjtmd = -1;
+                        series.rbneq = -1;
                     }
                 }
 
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     foreach (var series in this.m_listLiteLineSeries)
                     {
-                        series.rjtmd = -1;
+                        series.rbneq = -1;
                     }
                 }
 
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     foreach (var series in this.m_listSampleDataBlockSeries)
                     {
-                        series.rjtmd = -1;
+                        series.rbneq = -1;
                     }
                 }
             }

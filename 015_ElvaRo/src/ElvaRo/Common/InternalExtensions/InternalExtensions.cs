@@ -713,7 +713,7 @@ namespace ElvaRo.Common.InternalExtensions
                 // is thrown.
                 if (chart.m_iUpdateCount < 0)
                 {
-                    throw new ChartException(chart, MessageType.BeginUpdateEndUpdateCallCountMismatch,
+                    throw new ElvaRo.WPF.Charting.ChartException(chart, MessageType.BeginUpdateEndUpdateCallCountMismatch,
                         "EndUpdate() called more often than BeginUpdate()", true);
                 }
             }

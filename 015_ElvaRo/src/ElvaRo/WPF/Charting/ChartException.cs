@@ -54,6 +54,13 @@ namespace ElvaRo.WPF.Charting
 				GatherInfo(sender);
 		}
 		/// <summary>
+		/// The form most throw sites call: without the chart and system details (016 ChartException).
+		/// </summary>
+		internal ChartException(object sender, MessageType messageType, string details)
+			: this(sender, messageType, details, false)
+		{
+		}
+		/// <summary>
 		/// Finds the owning chart from either a chart or a chart node. Chart information is
 		/// gathered only when a chart is found; otherwise only system information is gathered.
 		/// </summary>

@@ -1347,6 +1347,23 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
+        /// Deletes a file if it exists; a failing delete is ignored (joined from the MVVM flavour's ChartTools).
+        /// </summary>
+        internal static void DeleteFile(string fileName)
+        {
+            if (File.Exists(fileName))
+            {
+                try
+                {
+                    File.Delete(fileName);
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        /// <summary>
         /// Polygon center of gravity (PolygonSeries passes its coordinates with the first point repeated
         /// at the end). Engine-point overload (016 ChartTools).
         /// </summary>

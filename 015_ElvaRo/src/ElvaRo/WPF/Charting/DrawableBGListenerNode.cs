@@ -1,6 +1,6 @@
 namespace ElvaRo.WPF.Charting
 {
-  internal abstract class DrawableBGListenerNode : BGListenerNode, IDrawable
+  internal abstract class DrawableBGListenerNode : UiSettingsChartNode, IDrawable
   {
     internal abstract void Draw(ElvaRo.RenderingEngine.IRenderingEngine engine);
 
@@ -24,5 +24,14 @@ namespace ElvaRo.WPF.Charting
     internal DrawableBGListenerNode(IChartNode Parent, IUiSettings settings): base(Parent, settings)
     {
     }
+  }
+
+  /// <summary>
+  /// An item that draws itself with the rendering engine (declared in no part; 023 RenderableUiSettingsNode
+  /// implements the same single member as lnfcc.wgokw).
+  /// </summary>
+  internal interface IDrawable
+  {
+    void Draw(ElvaRo.RenderingEngine.IRenderingEngine engine);
   }
 }

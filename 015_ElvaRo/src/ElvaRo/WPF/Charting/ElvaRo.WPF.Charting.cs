@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting
 		internal int rbjez;
 		internal int rbjfa;
 		internal bool rbjfr;
-		internal global::ElvaRo.WPF.Charting.Primitives.tawab rbjga;
+		internal global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbjga;
 		internal global::ElvaRo.WPF.Charting.ColorTheme rbked;
 
 		/// <summary>

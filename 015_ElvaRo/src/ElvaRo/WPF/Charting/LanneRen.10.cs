@@ -329,7 +329,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			{
 				// Depth of each wall from the camera is refreshed first, because the sort below
 				// reads the value written here.
-				m_rd.rbqzm(w.m_meshData, ref vCam, ref w.m_fClosestVertexDistanceSq);
+				m_rd.CalculateWallDistance(w.m_ddWall, ref vCam, ref w.m_fClosestVertexDistanceSq);
 			}
 
 			List<ElvaRo.WPF.Charting.Views.View3D.WallBase> m_loc1 = new List<ElvaRo.WPF.Charting.Views.View3D.WallBase>();
@@ -359,9 +359,13 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			return 1;
 		}
 
+		// Camera matrices of the previous volume draw (016 LightningChart.Fields); VolumeModelPreDraw compares against them.
+		private SharpDX.Matrix m_oldView = SharpDX.Matrix.Identity;
+		private SharpDX.Matrix m_oldProjection = SharpDX.Matrix.Identity;
+
 		private void VolumeModelPreDraw()
 		{
-			List<ElvaRo.WPF.Charting.Views.View3D.VolumeModel> volList = m_view3D.rbmtl();
+			List<ElvaRo.WPF.Charting.Views.View3D.VolumeModel> volList = m_view3D.GetAllVolumeModels();
 			int volumeCount = 0;
 			bool bPreDrawerStateChanged = false;
 			foreach (ElvaRo.WPF.Charting.Views.View3D.VolumeModel m in volList)
@@ -443,7 +447,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				m_wall.RebuildDrawData();
 			}
 			m_rd.SetMaterial(m_wall.m_material.m_material);
-			m_rd.DrawWith3DDrawData(m_wall.m_meshData);
+			m_rd.DrawWith3DDrawData(m_wall.m_ddWall);
 		}
 
 		/// <summary>
@@ -463,14 +467,14 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				m_wall.RebuildDrawData();
 			}
 
-			if (m_wall.m_innerRing != null)
-				m_rd.DrawWith3DDrawData(m_wall.m_innerRing);
-			if (m_wall.m_leftRing != null)
-				m_rd.DrawWith3DDrawData(m_wall.m_leftRing);
-			if (m_wall.m_rightRing != null)
-				m_rd.DrawWith3DDrawData(m_wall.m_rightRing);
-			if (m_wall.m_outerRing != null)
-				m_rd.DrawWith3DDrawData(m_wall.m_outerRing);
+			if (m_wall.m_ddMinorGridDim1 != null)
+				m_rd.DrawWith3DDrawData(m_wall.m_ddMinorGridDim1);
+			if (m_wall.m_ddMinorGridDim2 != null)
+				m_rd.DrawWith3DDrawData(m_wall.m_ddMinorGridDim2);
+			if (m_wall.m_ddMajorGridDim1 != null)
+				m_rd.DrawWith3DDrawData(m_wall.m_ddMajorGridDim1);
+			if (m_wall.m_ddMajorGridDim2 != null)
+				m_rd.DrawWith3DDrawData(m_wall.m_ddMajorGridDim2);
 		}
 
 
@@ -647,11 +651,11 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			}
 
 			//BAR SERIES
-			List<ElvaRo.WPF.Charting.Series3D.BarSeries3D> barlist = m_view3D.rbmtj();
+			List<ElvaRo.WPF.Charting.Series3D.BarSeries3D> barlist = m_view3D.GetAllBarSeries();
 			if (barlist.Count > 0)
 			{
 				if (rbjdq) m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
-				rbjru(barlist);
+				CalculateBarLayout(barlist);
 				rbjro(barlist);
 
 				if (rbjdq) m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);

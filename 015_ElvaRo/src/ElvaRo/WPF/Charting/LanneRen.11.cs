@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							else
 							{
-								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), FeatureNumberNoDebugOrDesignerLimitation);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 18);
 							}
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 1);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							else if (drawContours && !vApproximate)
 							{
-								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), WM_GETTEXT);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 14);
 							}
 							else
 							{
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							else if (drawContours && !vApproximate)
 							{
-								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), WM_GETTEXT);
+								m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 14);
 							}
 							else
 							{

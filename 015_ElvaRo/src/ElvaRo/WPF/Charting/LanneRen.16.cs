@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting
         }
         if (this._featureNumbers[9] > 0)
         {
-          this.rbjvs(xAxis);
+          this.DrawMapXAxisBeforeLayers(xAxis);
         }
         if (dir != 1 && phase != 2)
         {

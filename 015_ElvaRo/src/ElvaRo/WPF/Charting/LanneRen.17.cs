@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting
 
             // This clears the titles registered by the previous pass before the list is rebuilt.
             // Without it, titles would accumulate on every redraw.
-            this.m_viewXY.m_listSeriesTitles.DisposeAllAndClear();
+            this.m_viewXY.m_listGraphSurfaces.DisposeAllAndClear();
 
             if (this.m_viewXY.m_listYAxes != null)
             {
@@ -760,7 +760,7 @@ namespace ElvaRo.WPF.Charting
                                     else if (titleObject != null)
                                     {
                                         this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(titleObject);
-                                        this.m_viewXY.m_listSeriesTitles.Add(titleObject);
+                                        this.m_viewXY.m_listGraphSurfaces.Add(titleObject);
                                     }
                                 }
                             }

@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting
                 // test below.
                 if (view.mibMouseOn == null)
                 {
-                    view.rbhmd();
+                    view.ClearUserInteractiveObjects();
                 }
                 // Placement is recalculated when no bounds are cached, or when this title is the
                 // one referenced by view.rblol.rbgkq. In every other case the cached bounds are

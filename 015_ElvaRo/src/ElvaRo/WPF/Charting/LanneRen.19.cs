@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (useCustomTicks)
                 {
-                    return axis.GetCustomTicksMaxLength();
+                    return axis.GetCustomAxisMaxTickLength();
                 }
             }
             if (tickStyle != null && tickStyle.m_bVisible)
@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws the gap of one scale break on an X axis, clipped to the chart area; the previous
         /// clip rectangle is restored at the end.
         /// </summary>
-        private void RenderScaleBreakGapX(AxisX axis, ScaleBreakSegment segment, ScaleBreak scaleBreak)
+        private void RenderScaleBreakGapX(AxisX axis, AxisRange segment, ScaleBreak scaleBreak)
         {
             float graphTop = m_viewXY.rbluo.Y;
             float graphBottom = m_viewXY.rbluo.Bottom;
@@ -92,12 +92,12 @@ namespace ElvaRo.WPF.Charting
             else if (axis.m_bReversed)
             {
                 // Reversed: the gap lies just left of the segment, keeping the m_dGap width.
-                gapLeft = segment.m_bounds.Left - gapWidth;
-                gapRight = segment.m_bounds.Left;
+                gapLeft = segment.DrawRectangle.Left - gapWidth;
+                gapRight = segment.DrawRectangle.Left;
             }
             else
             {
-                gapLeft = segment.m_bounds.Right;
+                gapLeft = segment.DrawRectangle.Right;
                 // Normal direction: the gap starts at the segment's right edge and is one pixel
                 // narrower than m_dGap; the reversed branch keeps the full width.
                 gapWidth--;
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting
                 // graph edge.
                 if (0f < fillRect.Width)
                 {
-                    RenderRectangleFill(fillRect, scaleBreak.m_fill, true, chartClip);
+                    FillShape(fillRect, scaleBreak.m_fill, true, chartClip);
                 }
             }
             else if (scaleBreak.m_style == AxisRangeGapStyle.DiagonalLineDown || scaleBreak.m_style == AxisRangeGapStyle.DiagonalLineUp)
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     lineY += lineSpacing;
                 }
-                LineListRD lines = m_rd.CreateLineList(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, PatternConversion.ToRenderPattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (LineAntialiasingRD)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.m_customPattern, scaleBreak.m_lineStyle.m_customPatternLength, false, false, true);
+                global::ElvaRo.RenderingEngine.DrawData lines = m_rd.MakeLineDrawData(points.ToRenderingType(), true, (float)scaleBreak.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.m_iColorCached, scaleBreak.m_lineStyle.m_dashStyle, false, false, true);
                 // The lines are built before this clamping, so they keep their full slope; only
                 // the clip below is limited to the graph.
                 if (m_viewXY.rbluo.Right < gapRight)
@@ -164,16 +164,16 @@ namespace ElvaRo.WPF.Charting
                 {
                     RectangleRD savedClip = m_rd.GetClipRect();
                     m_rd.SetClipRect(new RectangleRD(gapLeft, graphTop, gapRight - gapLeft, graphBottom - graphTop - 1f));
-                    m_rd.RenderLineList(lines);
+                    m_rd.DrawWithDrawData(lines);
                     m_rd.SetClipRect(savedClip);
                 }
                 // The line list is released whether or not it was drawn.
-                LineListRD.DisposeAndNull(ref lines);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lines);
             }
-            else if (scaleBreak.m_style != AxisRangeGapStyle.Empty)
+            else if (scaleBreak.m_style != AxisRangeGapStyle.None)
             {
                 // Unknown styles are reported, not thrown; Empty draws nothing on purpose.
-                ReportMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format("Scale break style {0} is not supported.", scaleBreak.m_style), "", false, null);
+                OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format("Scale break style {0} is not supported.", scaleBreak.m_style), "", false, null);
             }
             m_rd.SetClipRect(oldClip);
         }
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
         /// available width; maxLabelLength and maxStringWidth are only raised by labels measured
         /// here, never lowered.
         /// </summary>
-        private int CalcLabelInterval(AxisX axis, double axisMin, double axisMax, string tickLabelFormat, string tickLabelDateTimeFormat, double[] axisTickValues, int axisTickValuesCount, global::ElvaRo.RenderingDefinitions.SharedFont tickLabelFont, MeasureStringDelegate measureString, ref int maxLabelLength, ref int maxStringWidth)
+        private int CalcLabelInterval(AxisX axis, double axisMin, double axisMax, string tickLabelFormat, string tickLabelDateTimeFormat, double[] axisTickValues, int axisTickValuesCount, global::ElvaRo.RenderingDefinitions.SharedFont tickLabelFont, MeasureTextHandler measureString, ref int maxLabelLength, ref int maxStringWidth)
         {
             int interval = 1;
             double axisTickValue;
@@ -197,14 +197,14 @@ namespace ElvaRo.WPF.Charting
                 maxLabelLength = s.Length;
                 // Width is the rotated text projected onto the horizontal axis, rounded up to
                 // whole pixels.
-                maxStringWidth = (int)Math.Ceiling(TextDimensions.CalculateRotatedTextDimensions(measureString(s, tickLabelFont), axis.m_dLabelsAngle, prjVector));
+                maxStringWidth = (int)Math.Ceiling(Tools3D.CalculateRectProjectionOnVector(measureString(s, tickLabelFont), axis.m_dLabelsAngle, prjVector));
                 anyLabelExists = true;
             }
             s = axis.m_bEndPointLabelsVisible ? axis.FormatAxisValue(axisMin, tickLabelDateTimeFormat, tickLabelFormat, true) : string.Empty;
             if (!String.IsNullOrEmpty(s))
             {
                 maxLabelLength = Math.Max(maxLabelLength, s.Length);
-                maxStringWidth = Math.Max(maxStringWidth, (int)Math.Ceiling(TextDimensions.CalculateRotatedTextDimensions(measureString(s, tickLabelFont), axis.m_dLabelsAngle, prjVector)));
+                maxStringWidth = Math.Max(maxStringWidth, (int)Math.Ceiling(Tools3D.CalculateRectProjectionOnVector(measureString(s, tickLabelFont), axis.m_dLabelsAngle, prjVector)));
                 anyLabelExists = true;
             }
             //--- for all labels of axis
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         maxLabelLength = s.Length;
                     }
-                    int labelWidth = (int)Math.Ceiling(TextDimensions.CalculateRotatedTextDimensions(measureString(s, tickLabelFont), axis.m_dLabelsAngle, prjVector));
+                    int labelWidth = (int)Math.Ceiling(Tools3D.CalculateRectProjectionOnVector(measureString(s, tickLabelFont), axis.m_dLabelsAngle, prjVector));
                     if (maxStringWidth < labelWidth)
                     {
                         maxStringWidth = labelWidth;
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // anyLabelExists guarantees at least one measured label, so maxStringWidth is
                 // normally above zero here.
-                var numberOfLabelsToRender = (GetChartAvailableWidth() + 2) / maxStringWidth;
+                var numberOfLabelsToRender = (GetGraphWidth() + 2) / maxStringWidth;
                 // At least one label is always allowed, even when one label is wider than the
                 // chart.
                 if (numberOfLabelsToRender < 1) numberOfLabelsToRender = 1;

@@ -52,9 +52,9 @@ namespace ElvaRo.WPF.Charting
             {
                 m_tbEngineError = new TextBlock();
                 m_tbEngineError.Text = rbivy;
-                if (rbjgd != null)
+                if (m_canvas != null)
                 {
-                    rbjgd.Children.Add(m_tbEngineError);
+                    m_canvas.Children.Add(m_tbEngineError);
                     Canvas.SetLeft(m_tbEngineError, 10);
                     Canvas.SetTop(m_tbEngineError, 10);
                 }
@@ -66,9 +66,9 @@ namespace ElvaRo.WPF.Charting
         {
             if (m_tbEngineError != null)
             {
-                if (rbjgd != null)
+                if (m_canvas != null)
                 {
-                    rbjgd.Children.Remove(m_tbEngineError);
+                    m_canvas.Children.Remove(m_tbEngineError);
                 }
                 // Clearing the field lets a later failure create a fresh notice.
                 m_tbEngineError = null;
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.Charting
 			// left 10, margin 5, column 1, width 100, checkbox 12 and icon 16: checkbox X is 115,
 			// icon X is 131 and text X is 151.
 			checkboxX = left + margin + column * columnWidth - scrollX;
-			if (legendBox.rbrji())
+			if (legendBox.IsCategorized())
 			{
 				checkboxX += 8;
 			}
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					contentOffset = new PointInt(margin, margin);
 				}
-				if (legendBox.rbrji())
+				if (legendBox.IsCategorized())
 				{
 					contentOffset.X += 8;
 				}

@@ -39,9 +39,9 @@ namespace ElvaRo.WPF.Charting
             iconX = checkboxX;
             if (legendBox.m_bShowCheckboxes)
             {
-                // The checkbox slot is sized by SecondaryIconMaxHorizontal plus a 4 pixel gap,
+                // The checkbox slot is sized by m_iCheckBoxSize plus a 4 pixel gap,
                 // e.g. 16 + 4 puts the icon 20 pixels right of the checkbox.
-                iconX += legendBox.SecondaryIconMaxHorizontal + 4;
+                iconX += legendBox.m_iCheckBoxSize + 4;
             }
 
             textX = iconX;
@@ -53,11 +53,11 @@ namespace ElvaRo.WPF.Charting
             // Text vertical position = top border + top margin + (row size * row index) - scroll amount + 1 pixel
             textY = top + margin + rowIndex * rowHeight - scrollY + 1;
             // If checkboxes or icons are present and font is too small for icons, center vertically
-            if ((legendBox.m_bShowCheckboxes || showIcons) && textHeight < legendBox.SecondaryIconMaxHorizontal)
+            if ((legendBox.m_bShowCheckboxes || showIcons) && textHeight < legendBox.m_iCheckBoxSize)
             {
                 // Centres the smaller text inside the icon height, e.g. icon 16 and text 10 gives
                 // 16/2 - 10/2 = 3 pixels down. Integer division drops odd halves.
-                textY += (legendBox.SecondaryIconMaxHorizontal / 2 - textHeight / 2);
+                textY += (legendBox.m_iCheckBoxSize / 2 - textHeight / 2);
             }
             if (isTitle)
             {
@@ -65,9 +65,9 @@ namespace ElvaRo.WPF.Charting
             }
             // The checkbox is centred on the text's vertical middle. Here textY still holds the
             // top of the text, not its centre, so this must run before the final shift.
-            checkboxY = textY + textHeight / 2 - legendBox.SecondaryIconMaxHorizontal / 2;
+            checkboxY = textY + textHeight / 2 - legendBox.m_iCheckBoxSize / 2;
             // The icon Y is the checkbox's vertical centre, not its top.
-            iconY = checkboxY + legendBox.SecondaryIconMaxHorizontal / 2;
+            iconY = checkboxY + legendBox.m_iCheckBoxSize / 2;
             // Cell origin ignores margin and the title shift; it is the raw grid corner.
             cellX = left + columnIndex * columnWidth - scrollX;
             cellY = top + rowIndex * rowHeight - scrollY;
@@ -79,11 +79,11 @@ namespace ElvaRo.WPF.Charting
                 {
                     // When small text was centred against the icon, the vertical offset keeps that
                     // centring distance on top of the margin.
-                    textOffset = new PointInt(textX - checkboxX, textHeight < legendBox.SecondaryIconMaxHorizontal ? textY - checkboxY + margin : margin);
+                    textOffset = new PointInt(textX - checkboxX, textHeight < legendBox.m_iCheckBoxSize ? textY - checkboxY + margin : margin);
                 }
                 else if (legendBox.m_bShowCheckboxes && !showIcons)
                 {
-                    textOffset = new PointInt(textX - checkboxX + 8, textHeight < legendBox.SecondaryIconMaxHorizontal ? textY - checkboxY + margin : margin);
+                    textOffset = new PointInt(textX - checkboxX + 8, textHeight < legendBox.m_iCheckBoxSize ? textY - checkboxY + margin : margin);
                 }
                 else if (!legendBox.m_bShowCheckboxes && showIcons)
                 {
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting
                 // && binds tighter than ||, so a highlighted series always uses the highlight
                 // colour; mouse-over only counts when the box enables it.
                 if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted())
-                    colTi = legendBox.m_colorTitleTextHighlight;
+                    colTi = legendBox.m_colorHighlightSeriesTitle;
 
                 if (!PaletteHelper.HasVisibleSteps(surface.m_palette))
                 {
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting
             {
                 var surface = series as SurfaceSeries3DBase;
                 if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted())
-                    colTi = legendBox.m_colorTitleTextHighlight;
+                    colTi = legendBox.m_colorHighlightSeriesTitle;
 
                 if (!PaletteHelper.HasVisibleSteps(surface.m_palette))
                 {
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Charting
             {
                 var item = series as RoundItemBase;
                 if (item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || item.IsHighlighted())
-                    colTi = legendBox.m_colorTitleTextHighlight;
+                    colTi = legendBox.m_colorHighlightSeriesTitle;
 
                 if (!PaletteHelper.HasVisibleSteps(item.m_palette))
                 {
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
 
                         // Each line steps down one height of the first line, so lines with other
                         // heights still use that same spacing.
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, colTi, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].Bounds));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, colTi, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));
                         iTitleHeight += iCharHgt;
                         // Width is measured on the clipped string, so the stored rectangle matches
                         // what is drawn.
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting
                     texts.Add(new LegendText(sl, RectangleRD.Empty, false));
                     // texts[i] is indexed from the list start, so it matches only while texts was
                     // empty on entry; the horizontal branch uses the last element instead.
-                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X - iCharHgt / 2, y + titleOffset.Y), font, colTi, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[i].Bounds));
+                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X - iCharHgt / 2, y + titleOffset.Y), font, colTi, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[i].m_rectTextMeasured));
                     var bounds = rbjbe.Invoke(sl, font);
                     iTitleWidth += (int)bounds.Height;
                     int iTmp = (int)bounds.Width;
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         var sl = subL[i];
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].Bounds));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));
                         subY += lineHeight;
                     }
                 }
@@ -314,19 +314,19 @@ namespace ElvaRo.WPF.Charting
             {
                 var surface = series as IntensitySeriesBase;
                 if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted())
-                    m_colorTitleText = legendBox.m_colorTitleTextHighlight;
+                    m_colorTitleText = legendBox.m_colorHighlightSeriesTitle;
             }
             else if (series is SurfaceSeries3DBase)
             {
                 var surface = series as SurfaceSeries3DBase;
                 if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted())
-                    m_colorTitleText = legendBox.m_colorTitleTextHighlight;
+                    m_colorTitleText = legendBox.m_colorHighlightSeriesTitle;
             }
             else if (series is RoundItemBase)
             {
                 var item = series as RoundItemBase;
                 if (item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || item.IsHighlighted())
-                    m_colorTitleText = legendBox.m_colorTitleTextHighlight;
+                    m_colorTitleText = legendBox.m_colorHighlightSeriesTitle;
             }
             else
             {
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting
                             ClipText(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
 
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].Bounds));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));
                         // Width here comes from the fitted bounds, not a new measurement of the
                         // clipped text as in the full variant.
                         int iTmp = (int)measureBounds.Width;
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     var sl = strLInes[i];
                     texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X, y + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[i].Bounds));
+                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X, y + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[i].m_rectTextMeasured));
                     var bounds = rbjbe.Invoke(sl, font);
                     iTitleWidth += (int)bounds.Height;
                     int iTmp = (int)bounds.Width;
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         var sl = subL[i];
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].Bounds));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));
                         subY -= lineHeight;
                     }
                 }

@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.Charting
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.m_color, legendBoxBackgroundColor2, ref view3D1.m_legendBox3D.m_fill.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.m_colorGradient, legendBoxTitleColor, ref view3D1.m_legendBox3D.m_fill.m_colorGradientUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorBorder, legendBoxBorderColor, ref view3D1.m_legendBox3D.m_colorBorderUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rblrq, legendBoxCategoryColor, ref view3D1.m_legendBox3D.m_colorCategoryUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorCategory, legendBoxCategoryColor, ref view3D1.m_legendBox3D.m_colorCategoryUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorSeriesTitle, legendBoxShadowColor, ref view3D1.m_legendBox3D.m_colorSeriesTitleUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorCheckBox, legendBoxItemColor, ref view3D1.m_legendBox3D.m_colorCheckBoxUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorCheckMark, legendBoxValueText, ref view3D1.m_legendBox3D.m_colorCheckMarkUI);
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewPolar1.m_legendBox.m_fill.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.m_colorGradient, legendBoxTitleColor, ref viewPolar1.m_legendBox.m_fill.m_colorGradientUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorBorder, legendBoxBorderColor, ref viewPolar1.m_legendBox.m_colorBorderUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewPolar1.m_legendBox.m_colorCategoryUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorCategory, legendBoxCategoryColor, ref viewPolar1.m_legendBox.m_colorCategoryUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorSeriesTitle, legendBoxShadowColor, ref viewPolar1.m_legendBox.m_colorSeriesTitleUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorCheckBox, legendBoxItemColor, ref viewPolar1.m_legendBox.m_colorCheckBoxUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorCheckMark, legendBoxValueText, ref viewPolar1.m_legendBox.m_colorCheckMarkUI);
@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewSmith1.m_legendBox.m_fill.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.m_colorGradient, legendBoxTitleColor, ref viewSmith1.m_legendBox.m_fill.m_colorGradientUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorBorder, legendBoxBorderColor, ref viewSmith1.m_legendBox.m_colorBorderUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewSmith1.m_legendBox.m_colorCategoryUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorCategory, legendBoxCategoryColor, ref viewSmith1.m_legendBox.m_colorCategoryUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorSeriesTitle, legendBoxShadowColor, ref viewSmith1.m_legendBox.m_colorSeriesTitleUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorCheckBox, legendBoxItemColor, ref viewSmith1.m_legendBox.m_colorCheckBoxUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorCheckMark, legendBoxValueText, ref viewSmith1.m_legendBox.m_colorCheckMarkUI);

@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting
       m_bSVGStatusExportInQuestion = false;
       if( !string.IsNullOrEmpty( m_FileNameToRenderEMFToOrNull ) )
       {
-        ChartTools.DeleteFile_DontShowException( m_FileNameToRenderEMFToOrNull );
+        ChartTools.DeleteFile( m_FileNameToRenderEMFToOrNull );
         m_FileNameToRenderEMFToOrNull = null;
       }
       m_ImageExportFinishedEvent.Set();
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.Charting
           else if( imageFormat == TargetImageFormat.Emf )
           {
             // The existing file is deleted first so the metafile render starts without one.
-            ChartTools.DeleteFile_DontShowException( fileName );
+            ChartTools.DeleteFile( fileName );
             SaveToFileRenderEMF( RenderImageFormat.Emf, fileName );
             SaveToFile_EMF_UpdateSavedFileToCorrectBounds( fileName );
             //File has been ok so far, return true
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.Charting
               return false;
             }
 
-            ChartTools.DeleteFile_DontShowException( fileName );
+            ChartTools.DeleteFile( fileName );
             SaveToFileRenderEMF( RenderImageFormat.Svg, fileName );
             return true;
           }
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.Charting
       ClipboardMetafileHelper.PutEnhMetafileOnClipboard( Handle, metafile );
       metafile.Dispose();
       metafile = null;
-      ChartTools.DeleteFile_DontShowException( fileName );
+      ChartTools.DeleteFile( fileName );
       return true;
     }
 
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.Charting
               stream.Write( bytesFromStreaming, 0, (int)fileLen );
 
               fileStream.Dispose();
-              ChartTools.DeleteFile_DontShowException( filename );
+              ChartTools.DeleteFile( filename );
               SaveToFileChartRenderUpdateBackToOrig( updateType );
               return true;
             }

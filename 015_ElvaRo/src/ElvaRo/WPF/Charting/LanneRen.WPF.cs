@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting
                         // this pass, the cursor is moved to the nearer edge of the break that
                         // contains its X. For example, with a break from 10 to 20 and X = 13, it
                         // lands on 10; with X = 15 it lands on 20, because ties go to the end.
-                        if (ChartTools.rbimf(lineCoord) && lineSeriesCursor.m_axisX.HasScaleBreaksInRange(pass))
+                        if (ChartTools.IsNaN(lineCoord) && lineSeriesCursor.m_axisX.HasScaleBreaksInRange(pass))
                         {
                             ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak = lineSeriesCursor.m_axisX.FindScaleBreakAt(lineSeriesCursor.m_dXValue);
                             if (scaleBreak != null)
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting
                         // If the coordinate still fails rbimf after the scale-break adjustment,
                         // the cursor is skipped. Its hit list is also left untouched, because the
                         // Clear further down is never reached.
-                        if (ChartTools.rbimf(lineCoord))
+                        if (ChartTools.IsNaN(lineCoord))
                         {
                             continue;
                         }

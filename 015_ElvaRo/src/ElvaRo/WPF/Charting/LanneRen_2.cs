@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     System.Array.Resize(ref xClip, i_xclip);
                 }
-                xConv = series.m_axisX.rblxy(xClip, minX, maxX);
+                xConv = series.m_axisX.ValuesToCoordsPx(xClip, minX, maxX);
                 float x1, x2;
                 for (int j = 0; j < i_xclip; j += 2)
                 {

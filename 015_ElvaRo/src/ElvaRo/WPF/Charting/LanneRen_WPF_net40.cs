@@ -32,11 +32,11 @@ namespace ElvaRo.WPF.Charting
 		{
 			horizontalAlignment = Alignment.Center;
 			PointFloat alignment = new PointFloat(title.m_itemDragStartX + title.m_itemDragOffsetX, title.m_itemDragStartY + title.m_itemDragOffsetY); // result unit
-			if (!ChartTools.rbimf(title.rbkqc.m_X))
+			if (!ChartTools.IsNaN(title.rbkqc.m_X))
 			{
 
 				// vertical position
-				float axisXPos = (this.rbixc - this.m_viewXY.m_iMarginBottom) * title.rbkpx; // pixels
+				float axisXPos = (this.rbixc - this.m_viewXY.m_iMarginBottom) * title._itemDragOffsetY0; // pixels
 				// get the first axis
                 AxisX axis = null;
                 if (this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_listXAxes.Count > 0)
@@ -88,13 +88,13 @@ namespace ElvaRo.WPF.Charting
 					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.m_rectTextMeasured.Width / 2f, axisXPos);
 				}
 
-				else if (title.rbkpu)
+				else if (title.m_bMouseXAtLeftOfGraph)
 				{
-					alignment = new PointFloat(title.rbkpt * this.m_viewXY.m_iMarginLeft - title.m_rectTextMeasured.Width / 2f, axisXPos);
+					alignment = new PointFloat(title._itemDragOffsetX0 * this.m_viewXY.m_iMarginLeft - title.m_rectTextMeasured.Width / 2f, axisXPos);
 				}
-				else if (title.rbkpv)
+				else if (title.m_bMouseXAtRightOfGraph)
 				{
-					alignment = new PointFloat(this.rbixd - this.m_viewXY.m_iMarginRight + title.rbkpt * this.m_viewXY.m_iMarginRight - title.m_rectTextMeasured.Width / 2f, axisXPos);
+					alignment = new PointFloat(this.rbixd - this.m_viewXY.m_iMarginRight + title._itemDragOffsetX0 * this.m_viewXY.m_iMarginRight - title.m_rectTextMeasured.Width / 2f, axisXPos);
 				}
 				else
 				{
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
 			float scaleY = 0f;
 			// The alignment margins and offsets are used only when rbimf holds for the stored
 			// position. Otherwise the scale is placed at the axis coordinate rblsq or rblsr.
-			if (ChartTools.rbimf(axisY.m_miniScale.rblsq))
+			if (ChartTools.IsNaN(axisY.m_miniScale.rblsq))
 			{
 				if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				scaleX = (int)axisX.ValueToCoordPx(axisY.m_miniScale.rblsq);
 			}
-			if (ChartTools.rbimf(axisY.m_miniScale.rblsr))
+			if (ChartTools.IsNaN(axisY.m_miniScale.rblsr))
 			{
 				if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{

@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 bool flag;
                                 if (items[itemIndex].m_bCategoryTitle)
-                                    this.AddLegendEntryLabel(legendBox, layout.X, layout.Y, column, row, layout.ColumnWidth, layout.ItemHeight, scrollX, scrollY, layout.Padding, layout.TitleFont, legendBox.rblrq, items, itemIndex, out flag, shapes);
+                                    this.AddLegendEntryLabel(legendBox, layout.X, layout.Y, column, row, layout.ColumnWidth, layout.ItemHeight, scrollX, scrollY, layout.Padding, layout.TitleFont, legendBox.m_colorCategory, items, itemIndex, out flag, shapes);
                                 else {
                                     flag = true;
                                     ColorRD textColor = legendBox.m_colorSeriesTitle;
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 bool flag;
                                 if (items[itemIndex].m_bCategoryTitle)
-                                    this.AddLegendEntryLabel(legendBox, layout.X, layout.Y, column, row, layout.ColumnWidth, layout.ItemHeight, scrollX, scrollY, layout.Padding, layout.TitleFont, legendBox.rblrq, items, itemIndex, out flag, shapes);
+                                    this.AddLegendEntryLabel(legendBox, layout.X, layout.Y, column, row, layout.ColumnWidth, layout.ItemHeight, scrollX, scrollY, layout.Padding, layout.TitleFont, legendBox.m_colorCategory, items, itemIndex, out flag, shapes);
                                 else {
                                     flag = true;
                                     ColorRD textColor = legendBox.m_colorSeriesTitle;

@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting
 					Array.Resize(ref aiMarginsX, iNumCritsX);
 				}
 
-				afM0x = series.m_axisX.rblxy(adCritsX, dXMin, dXMax);
+				afM0x = series.m_axisX.ValuesToCoordsPx(adCritsX, dXMin, dXMax);
 
 				for (int bb = 0; bb < iNumCritsX; bb += 2)
 				{

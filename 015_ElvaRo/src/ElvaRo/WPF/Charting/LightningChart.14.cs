@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // Drawing points are computed in the sorted order so index j matches
                     // listCities[j].
-                    PointFloat[] cityDrawingPoints = m_viewXY.rblxy(cityPoints, y0, height, min_longitude_abs, max_longitude_abs, axX, axY);
+                    PointFloat[] cityDrawingPoints = m_viewXY.ValuesToCoordsNonDPI(cityPoints, y0, height, min_longitude_abs, max_longitude_abs, axX, axY).ToChartType();
                     IList<PopulationCategory> categories = map.m_cityOptions.m_listPopulationCategories;
                     map.rbosh = listCities.ToArray();
                     for (int i = 0; i < cityAmount; i++)
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting
                         if ((min_longitude <= mapPoint0.X && mapPoint0.X <= max_longitude && min_latitude <= mapPoint0.Y && mapPoint0.Y <= max_latitude) ||
                             rbjvi(mapPoints.ToRenderingType(), mapPoint0.ToRenderingType(), min_longitude, max_latitude, max_longitude, min_latitude))
                         {
-                            PointFloat[] drawingPoints = this.m_viewXY.rblxy(line.rboro[j], y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY);
+                            PointFloat[] drawingPoints = this.m_viewXY.ValuesToCoordsNonDPI(line.rboro[j].ToChartType(), y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY).ToChartType();
                             list.Add(drawingPoints);
                         }
                         else
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting
                     if ((flag4 && line.Name != null) && (0 < line.Name.Length))
                     {
                         PointFloat[] pts = new PointFloat[] { line.rborp[j].ToChartType() };
-                        PointFloat nodeAbsPosition = this.m_viewXY.rblxy(pts, y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY)[0];
+                        PointFloat nodeAbsPosition = this.m_viewXY.ValuesToCoordsNonDPI(pts, y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY)[0].ToChartType();
                         // Truncated to whole pixels so labels land on pixel boundaries.
                         nodeAbsPosition.X = (int)nodeAbsPosition.X;
                         nodeAbsPosition.Y = (int)nodeAbsPosition.Y;

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting
             if (bShowTitle)
             {
                 global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloatRD(region.rbobi) };
-                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.rblxy(centerPoints, renderDimensionX, renderDimensionY, dX1, dX2, map.m_axisX, axisY)[0];
+                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.ValuesToCoordsNonDPI(centerPoints.ToChartType(), renderDimensionX, renderDimensionY, dX1, dX2, map.m_axisX, axisY)[0];
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, titleAngle, ref region.rbkue);
                 // A title flagged by its region forces a new measurement even when the caller
                 // passed false. The flag is passed back through the ref parameter, so later
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting
                                 // bChanges without adding a renderable.
                                 if (region.rboxo == null)
                                 {
-                                    screenPoints = m_viewXY.rblxy(linePoints, renderDimensionX, renderDimensionY, dX1, dX2, map.m_axisX, axisY);
+                                    screenPoints = m_viewXY.ValuesToCoordsNonDPI(linePoints.ToChartType(), renderDimensionX, renderDimensionY, dX1, dX2, map.m_axisX, axisY);
                                     // The bounds are taken after the renderer adjusts the points,
                                     // so they match what is drawn.
                                     screenPoints = m_rd.RemoveSubsequentDuplicatePoints(screenPoints);
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting
                         minY = global::System.Single.MaxValue;
                         maxX = global::System.Single.MinValue;
                         maxY = global::System.Single.MinValue;
-                        global::ElvaRo.RenderingDefinitions.PointFloat[] screenPolygon = m_viewXY.rblxy(polygon, renderDimensionX, renderDimensionY, dX1, dX2, axisX, axisY);
+                        global::ElvaRo.RenderingDefinitions.PointFloat[] screenPolygon = m_viewXY.ValuesToCoordsNonDPI(polygon.ToChartType(), renderDimensionX, renderDimensionY, dX1, dX2, axisX, axisY);
                         var screenPolygonLength = screenPolygon.Length;
                         for (var pointIndex = 0; pointIndex < screenPolygonLength; pointIndex++)
                         {
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Charting
                             holeFlags.Add(bIsHole);
                             // The border path is taken from the line array with the same index as
                             // the polygon. The two arrays are expected to be parallel.
-                            global::ElvaRo.RenderingDefinitions.PointFloat[] screenBorder = m_viewXY.rblxy(region.rboxn[polygonIndex], renderDimensionX, renderDimensionY, dX1, dX2, axisX, axisY);
+                            global::ElvaRo.RenderingDefinitions.PointFloat[] screenBorder = m_viewXY.ValuesToCoordsNonDPI(region.rboxn[polygonIndex], renderDimensionX, renderDimensionY, dX1, dX2, axisX, axisY);
                             region.rboxs.Add(screenBorder.ToChartType());
                         }
                     }

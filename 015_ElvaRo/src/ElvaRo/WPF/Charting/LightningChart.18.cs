@@ -389,8 +389,8 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (setTextures)
                             {
-                                m_rd.CurrentEffectSetValue(tawgm.rbqwg(80942), gridSeries.rbnly);
-                                m_rd.CurrentEffectSetValue(tawgm.rbqwg(80863), gridSeries.rbnlz);
+                                m_rd.CurrentEffectSetValue(tawgm.rbqwg(80942), gridSeries.m_fPixelMapMinValue);
+                                m_rd.CurrentEffectSetValue(tawgm.rbqwg(80863), gridSeries.m_fPixelMapMaxValue);
                             }
                         }
                     }

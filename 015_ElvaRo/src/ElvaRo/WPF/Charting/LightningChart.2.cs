@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting
             , ValueRangePalette palette
             , LegendBoxBase legend
             , PointInt ptScaleOffset
-            , List<global::LegendLabelEntry> labelEntries
+            , List<global::ElvaRo.RenderingDefinitions.TextWithDimensions> labelEntries
             , List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textLabels
             , bool useRenderer
             )
@@ -258,8 +258,8 @@ namespace ElvaRo.WPF.Charting
                 // so only takes part in overlap tests, when the palette asks for it.
                 if (palette.m_bShowMinValueLegendLabel)
                 {
-                    labelEntries.Add(new global::LegendLabelEntry(szLabel, lblExt, false));
-                    textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
+                    labelEntries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(szLabel, lblExt, false));
+                    textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_rectTextMeasured));
                 }
             }
 
@@ -363,8 +363,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (_steps[i - 1].m_bShowLegendLabel)
                     {
-                        labelEntries.Add(new global::LegendLabelEntry(szLabel, lblExt, false));
-                        textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
+                        labelEntries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(szLabel, lblExt, false));
+                        textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_rectTextMeasured));
                     }
                 }
                 else if (i == cnt - 1)
@@ -376,10 +376,10 @@ namespace ElvaRo.WPF.Charting
                     // dropped, and not the end label, when the two would collide.
                     if (_steps[i - 1].m_bShowLegendLabel && !IntersectsAny(labelEntries, lblExt))
                     {
-                        if (!IntersectsAny(new List<global::LegendLabelEntry> { new global::LegendLabelEntry(szLabel, lblExt, false) }, lastLblExt))
+                        if (!IntersectsAny(new List<global::ElvaRo.RenderingDefinitions.TextWithDimensions> { new global::ElvaRo.RenderingDefinitions.TextWithDimensions(szLabel, lblExt, false) }, lastLblExt))
                         {
-                            labelEntries.Add(new global::LegendLabelEntry(szLabel, lblExt, false));
-                            textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
+                            labelEntries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(szLabel, lblExt, false));
+                            textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_rectTextMeasured));
 
                         }
                     }
@@ -441,10 +441,10 @@ namespace ElvaRo.WPF.Charting
 
                 // The entry starts with an empty rectangle; its area is passed by reference into
                 // the text label created next.
-                labelEntries.Add(new global::LegendLabelEntry(szLabel, RectangleRD.Empty, false));
+                labelEntries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(szLabel, RectangleRD.Empty, false));
                 int ofsL = (int)(offsetX + startPos_x - lblExt.Width / 2.0f);
                 int ofsT = (int)(offsetY + ptScaleOffset.Y + labelOffsetY + sDim2 + labelSpacing);
-                textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(ofsL, ofsT), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_r));
+                textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendSurf, null, szLabel, new ElvaRo.RenderingDefinitions.PointFloat(ofsL, ofsT), font, colTxt, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref labelEntries[labelEntries.Count - 1].m_rectTextMeasured));
                 RectangleRD ext1 = lblExt;
                 ext1.X += ofsL;
                 ext1.Y += ofsT;
@@ -598,11 +598,11 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Returns true when rect overlaps the stored area of any entry. An empty list gives false.
         /// </summary>
-        private bool IntersectsAny(List<global::LegendLabelEntry> entries, RectangleRD rect)
+        private bool IntersectsAny(List<global::ElvaRo.RenderingDefinitions.TextWithDimensions> entries, RectangleRD rect)
         {
-            foreach (global::LegendLabelEntry entry in entries)
+            foreach (global::ElvaRo.RenderingDefinitions.TextWithDimensions entry in entries)
             {
-                if (entry.m_r.IntersectsWith(rect))
+                if (entry.m_rectTextMeasured.IntersectsWith(rect))
                 {
                     return true;
                 }
@@ -734,16 +734,16 @@ namespace ElvaRo.WPF.Charting
         /// offsets. When the legend area clips the text, the text is shortened to the visible
         /// width. A null or empty text leaves truncated false and adds no label.
         /// </summary>
-        private void AddLegendEntryLabel(LegendBoxBase legend, int x, int y, int column, int row, int columnWidth, int rowHeight, int offsetX, int offsetY, int margin, global::ElvaRo.RenderingDefinitions.SharedFont font, ElvaRo.RenderingDefinitions.ColorRD textColor, List<global::LegendLabelEntry> entries, int index, out bool truncated, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textLabels)
+        private void AddLegendEntryLabel(LegendBoxBase legend, int x, int y, int column, int row, int columnWidth, int rowHeight, int offsetX, int offsetY, int margin, global::ElvaRo.RenderingDefinitions.SharedFont font, ElvaRo.RenderingDefinitions.ColorRD textColor, List<global::ElvaRo.RenderingDefinitions.TextWithDimensions> entries, int index, out bool truncated, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textLabels)
         {
             truncated = false;
 
-            if (entries[index].m_sText == null)
+            if (entries[index].m_strText == null)
             {
                 return;
             }
 
-            string sText = entries[index].m_sText ?? "";
+            string sText = entries[index].m_strText ?? "";
             if (string.IsNullOrEmpty(sText))
             {
                 return;
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     TruncateLabelText(ref sText, font, rbjbe, ref newRect, labelX);
                 }
-                textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legend, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref entries[index].m_r));
+                textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legend, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref entries[index].m_rectTextMeasured));
             }
         }
 

@@ -100,8 +100,8 @@ namespace ElvaRo.WPF.Charting
                 int groupCount = CreateBarGroups(series, maxValueCount, ref groups);
                 // Both group references are cleared first and are set only when groups exist. With
                 // no bar groups they stay null.
-                axisX.m_barGroupDataFirst = null;
-                axisX.m_barGroupDataLast = null;
+                axisX.m_barGroupLeft = null;
+                axisX.m_barGroupRight = null;
                 if (0 < groupCount)
                 {
                     axisY.m_listBarGroupData = groups;
@@ -109,8 +109,8 @@ namespace ElvaRo.WPF.Charting
                     int plotBottom = (int)rbixc - m_viewXY.m_iMarginBottom;
                     int limits = ComputeHorizontalBarGroupPositions(axisY, groupCount, groups, plotBottom);
                     ComputeHorizontalBarRectangles(axisX, axisY, groupCount, zeroCoord, groups, limits, zoomArea);
-                    axisX.m_barGroupDataFirst = groups[0];
-                    axisX.m_barGroupDataLast = groups[groups.Count - 1];
+                    axisX.m_barGroupLeft = groups[0];
+                    axisX.m_barGroupRight = groups[groups.Count - 1];
                 }
                 float graphLeft = graphRect.Left;
                 float graphRight = graphRect.Right;

@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (m_view3D != null)
 			{
-				m_view3D.DrawFrameBox();
+				m_view3D.Render3DContext();
 			}
 		}
 

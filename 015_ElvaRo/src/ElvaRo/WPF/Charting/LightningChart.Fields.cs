@@ -209,6 +209,17 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectForVectorPrint;
 
+		/// <summary> The canvas the engine-error notice is put on (016 Fields m_canvas; set by no file here, as in 016). </summary>
+		internal System.Windows.Controls.Canvas m_canvas;
+
+		// CollectVisibleAnnotations (LightningChart.5) sorts the visible XY annotations into these two lists: behind the axes, and
+		// all others; it clears and refills them each frame and reads them nowhere else.
+		internal System.Collections.Generic.List<Annotations.AnnotationXY> rbjeq = new System.Collections.Generic.List<Annotations.AnnotationXY>();
+		internal System.Collections.Generic.List<Annotations.AnnotationXY> rbjes = new System.Collections.Generic.List<Annotations.AnnotationXY>();
+
+		// The X axis alternating-strip rectangles (LightningChartDefinitions fills them per axis and hands them to MakeRectListDrawData).
+		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD> rbjeo = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD>();
+
 		/// <summary>
 		/// The keyboard modifiers held now, as the chart's own flags (016 BindableCharting's GetModifierKeys).
 		/// </summary>

@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting
 
 											listBarSeries[indSeries].m_aValues[j].m_iIndexGroup = barGroup.Values.Count;
 											// parent of current value
-											listBarSeries[indSeries].m_aValues[j].m_bseries = listBarSeries[indSeries];
+											listBarSeries[indSeries].m_aValues[j].m_series = listBarSeries[indSeries];
 
 											barGroup.Values.Add(listBarSeries[indSeries].m_aValues[j]);
 											barGroup.m_dWidth += listBarSeries[indSeries].m_dBarWidth;
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting
 										BarGroup3D barGroup = new BarGroup3D();
 
 										listBarSeries[indSeries].m_aValues[j].m_iIndexGroup = 0;
-										listBarSeries[indSeries].m_aValues[j].m_bseries = listBarSeries[indSeries];
+										listBarSeries[indSeries].m_aValues[j].m_series = listBarSeries[indSeries];
 
 
 										barGroup.Location = listBarSeries[indSeries].m_aValues[j].X;
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.Charting
 							for (j = 0; j < barGroup.Values.Count; j++)
 							{
 								barGroup.Values[j].m_dXPosition = currentX;
-								currentX += barGroup.Values[j].m_bseries.m_dBarWidth;
+								currentX += barGroup.Values[j].m_series.m_dBarWidth;
 							}
 						}
 						break;

@@ -296,10 +296,10 @@ namespace ElvaRo.WPF.Charting
         public PointFloat CalculatePixelAlignmentOffset(bool ReparseParent = true)
         {
             Visual mt0;
-            // rbjgd is used as the measured visual only while it is actually the current Content.
-            if (rbjgd != null && rbjgd == Content)
+            // m_canvas is used as the measured visual only while it is actually the current Content.
+            if (m_canvas != null && m_canvas == Content)
             {
-                mt0 = rbjgd;
+                mt0 = m_canvas;
             }
             else
             {

@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.Charting
                             // rbqlu is replaced by successive tick values for as long as it is 0
                             // or ChartTools.rbimf is true for it. The phase test below therefore
                             // always compares against a real tick value when there is one.
-                            while ((ChartTools.rbimf(axis.rbqlu) || axis.rbqlu == 0d) && valueIndex < valueCount)
+                            while ((ChartTools.IsNaN(axis.rbqlu) || axis.rbqlu == 0d) && valueIndex < valueCount)
                             {
                                 axis.rbqlu = tickValues[valueIndex++];
                             }

@@ -246,8 +246,8 @@ namespace ElvaRo.WPF.Charting
 			// The color exists only as the int in m_iColor, so every read and write goes through
 			// that int form. Because this is a struct, setting PointColor on a copy, such as an
 			// element read from a List, leaves the stored element unchanged.
-			get { return ElvaRo.RenderingDefinitions.ColorRD.FromArgb( m_iColor ).mttmc();  }
-			set { m_iColor = value.mtssf(); }
+			get { return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb( m_iColor ));  }
+			set { m_iColor = value.ToArgb(); }
 		}
 		/// <summary>
 		/// Hands out the stored int as it is, without the conversion PointColor applies on read.
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting
 			m_Amplitude = amplitude;
 			m_Value = value;
 			Tag = null;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 		/// <summary>
 		/// Constructor.
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting
 			m_Amplitude = amplitude;
 			m_Value = value;
 			Tag = tag;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 
 		/// <summary>
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.Charting
 			m_Amplitude = amplitude;
 			m_Value = (float)amplitude;
 			Tag = null;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 		/// <summary>
 		/// Constructor. Constructor uses amplitude as value.
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting
 			m_Amplitude = amplitude;
 			m_Value = (float)amplitude;
 			Tag = tag;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 
 		#endregion Constructors

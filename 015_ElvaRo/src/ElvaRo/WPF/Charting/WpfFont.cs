@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
 			font.CalculateHeight();
 
 			UpdateOwnerFonts(font);
-			font.Modified(0);
+			font.SetProperty(0);
 		}
 
 		/// <summary>Refreshes the cached fonts of the object that owns this font.</summary>
@@ -166,12 +166,12 @@ namespace ElvaRo.WPF.Charting
 				if (font.m_Parent is Views.ViewXY.LegendBoxXY)
 				{
 					Views.ViewXY.LegendBoxXY legendXY = font.m_Parent as Views.ViewXY.LegendBoxXY;
-					legendXY.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendXY.m_fontCategoryRef);
+					legendXY.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendXY.m_fontCategoryRef);
 				}
 				else if (font.m_Parent is Views.View3D.LegendBox3D)
 				{
 					Views.View3D.LegendBox3D legend3D = font.m_Parent as Views.View3D.LegendBox3D;
-					legend3D.rblru = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend3D.m_fontCategoryRef);
+					legend3D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend3D.m_fontCategoryRef);
 				}
 				else if (font.m_Parent is Views.ViewPolar.LegendBoxPolar)
 				{
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting
 
 			UpdateOwnerFonts(font);
 
-			font.Modified(0);
+			font.SetProperty(0);
 		}
 
 		/// <summary>Font size setter for normal users, when DependencyProperty Size is not To/from-Binded.</summary>
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting
 			font.m_bBold = bold;
 			font.CalculateHeight();
 			UpdateOwnerFonts(font);
-			font.Modified(0);
+			font.SetProperty(0);
 		}
 
 		/// <summary>Gets or sets italic.</summary>
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
 			font.m_bItalic = italic;
 			font.CalculateHeight();
 			UpdateOwnerFonts(font);
-			font.Modified(0);
+			font.SetProperty(0);
 		}
 
 		/// <summary>Identifies the HeightProperty dependency property.</summary>

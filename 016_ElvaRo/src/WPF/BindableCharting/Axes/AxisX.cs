@@ -93,6 +93,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         internal XAxisScrollMode m_enumScrollMode;
 
+        /// <summary>
+        /// Screen rectangles of the axis's visible ranges for series mouse hit tests
+        /// (SeriesBaseXY.IsPointInsideVisibleAxisRange); empty = the whole graph counts as inside.
+        /// </summary>
+        [NonSerialized]
+        internal List<RectangleRD> m_listVisibleRectangesForMouseInteraction = new List<RectangleRD>();
+
         internal double m_dScrollPos = 0.0;
 
         internal double m_dScrollingGapPercents = 0.0;

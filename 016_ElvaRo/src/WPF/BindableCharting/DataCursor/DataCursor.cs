@@ -550,8 +550,8 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor {
           PointFloat startLocation = rect.Location;
           startLocation.X -= pfAnchor.X * rect.Width;
           startLocation.Y += (1f - pfAnchor.Y) * rect.Height;
-          startLocation.X += m_results.m_padding.Left;
-          startLocation.Y += m_results.m_padding.Top;
+          startLocation.X += (float)m_results.m_padding.Left;
+          startLocation.Y += (float)m_results.m_padding.Top;
           PointFloat temLoc = startLocation;
           PointFloat temLocStart = startLocation;
           AxisRoundBase.RotateAround(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
@@ -583,14 +583,14 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor {
             temLoc = rectTitle.Location + new PointFloat(rectTitle.Size.Width / 2, rectTitle.Size.Height / 2);
             // The strip is centred horizontally and lifted above the title by the top padding plus
             // half the row height.
-            PointFloat pfRectAnchor = new PointFloat(temLoc.X, temLoc.Y - m_results.m_padding.Top - rectTitle.Size.Height / 2f);
+            PointFloat pfRectAnchor = new PointFloat(temLoc.X, temLoc.Y - (float)m_results.m_padding.Top - rectTitle.Size.Height / 2f);
             AxisRoundBase.RotateAround(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
             temLoc += shift;
             if (m_bShowColorIndicator) {
               ColorRD fillColor = GetLabelFillColor(seriesData.Series);
               AxisRoundBase.RotateAround(pfRotationOrigin, ref pfRectAnchor, rotateAngleAsRads);
               pfRectAnchor += shift;
-              engine.DrawRotatedRectBordered(labelAnchor, pfRectAnchor, colorRectSize, fillColor, fillColor, Direction.None.ToRenderingType(), rotateAngle, BorderType.None, 0f, fillColor, fillColor);
+              engine.DrawRotatedRectBordered(labelAnchor, pfRectAnchor, colorRectSize, fillColor, fillColor, Direction.None.ToRenderingType(), rotateAngle, BorderType.None.ToRenderingType(), 0f, fillColor, fillColor);
             }
             // Draw the series title
             startLocation.X = baseX;

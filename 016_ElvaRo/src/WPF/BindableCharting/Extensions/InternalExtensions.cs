@@ -1045,7 +1045,9 @@ namespace ElvaRo.Common.InternalExtensions
         /// <summary>
         /// Only Closest and Direct are supported, and any other rounding type throws.
         /// </summary>
-        internal static PointInt ToPointInt(this Double2 src, RoundingType roundType)
+        // Direct is the default: every caller that names a rounding for the device event coordinate
+        // (ViewXY.6, View3D.5, ViewPolar) passes Direct; ViewBase's mouse-down/click copies name none.
+        internal static PointInt ToPointInt(this Double2 src, RoundingType roundType = RoundingType.Direct)
         {
             switch (roundType)
             {

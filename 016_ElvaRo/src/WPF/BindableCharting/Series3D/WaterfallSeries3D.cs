@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
             // The field and the dependency property are kept in step. SetCurrentValue changes the
             // value without replacing an existing binding.
             m_palette.m_type = PaletteType.Gradient;
-            m_palette.SetCurrentValue(ElvaRo.WPF.BindableCharting.Palettes.ValueRangePalette.TypeProperty, m_palette.m_type);
+            m_palette.SetCurrentValue(ElvaRo.WPF.BindableCharting.ValueRangePalette.TypeProperty, m_palette.m_type);
         }
 
         /// <summary>

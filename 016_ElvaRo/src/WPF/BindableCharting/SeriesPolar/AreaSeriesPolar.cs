@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Media;
 
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 {
@@ -52,7 +53,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
             base.Construct();
             // Runs after base.Construct so the fill colour is set together with the base defaults.
             // It syncs the UI colour with the default render colour.
-            SetFillColor(m_fillColor.ToColor());
+            SetFillColor(m_fillColor.ToPlatColor());
+            // The field is set before the property, so FillColorPropertyChanged returns early (017's form).
+            SetCurrentValue(FillColorProperty, m_fillColorUI);
         }
 
         /// <summary>
@@ -61,16 +64,28 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
         [Description("Area fill color.")]
         public Color FillColor
         {
-            // Returns the WPF colour, which is the serialized copy of the fill colour.
-            get
-            {
-                return m_fillColorUI;
-            }
-            set
-            {
-                SetFillColor(value);
-                Invalidate(this, this, (uint)(InvalidateType.IT_DATA + InvalidateType.IT_CONSTRUCT));
-            }
+            get { return (Color)GetValue(FillColorProperty); }
+            set { SetValue(FillColorProperty, value); }
+        }
+
+        /// <summary>
+        /// Identifies FillColor dependency property (017 AreaSeriesPolar's bindable form, which the chart's
+        /// polar drawing reads: LanneRen.7, LightningChart.cs).
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty FillColorProperty = System.Windows.DependencyProperty.Register("FillColor", typeof(Color), typeof(AreaSeriesPolar),
+            new System.Windows.PropertyMetadata(Color.FromArgb(120, System.Windows.Media.Colors.SteelBlue.R, System.Windows.Media.Colors.SteelBlue.G,
+                System.Windows.Media.Colors.SteelBlue.B), FillColorPropertyChanged));
+
+        internal static void FillColorPropertyChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            AreaSeriesPolar source = (AreaSeriesPolar)d;
+            Color color = (Color)e.NewValue;
+            if (source.m_fillColorUI == color)
+                return;
+            // The render colour is always derived from the UI colour, so the two never drift
+            // apart; 48 = the flags 017 passes here.
+            source.SetFillColor(color);
+            source.InvalidateChart(48u);
         }
         /// <summary>
         /// Sets fill color.

@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         m_bRefreshAllDDFromBlocks = true;
                         n = GetIndexBelowOrAtX(minX, out m_iStartBlockIndexForReader, out _);
                         nauci = -1;
-                        naubd = naube = n;
+                        m_iLastXIndexOfLow = m_iLastXIndexOfHigh = n;
                         naubg = naubh = minX;
                         m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
                         GetYValueAtIndex(n, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal); dPrevVal2 = dPrevVal;
@@ -1122,7 +1122,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                                 }
                                 m_iBinIndexActive = nComputed;
                                 m_iRemainingPointCountInBin = m_iPointsPerPixel;
-                                naubd = naube = end = begin = nauci;
+                                m_iLastXIndexOfLow = m_iLastXIndexOfHigh = end = begin = nauci;
                                 if (GetYValueAtIndex(nauci, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal))
                                 {
                                     dPrevVal2 = naubh = naubg = dPrevVal;
@@ -1140,15 +1140,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                             {
                                 dPrevVal = naubg;
                                 dPrevVal2 = naubh;
-                                end = naube;
-                                begin = naubd;
+                                end = m_iLastXIndexOfHigh;
+                                begin = m_iLastXIndexOfLow;
                             }
                         }
                     }
                     double dMin = dPrevVal, dMax = dPrevVal2;
                     if (bBegin)
                     {
-                        naubd = naube = n;
+                        m_iLastXIndexOfLow = m_iLastXIndexOfHigh = n;
                         naubg = dMin;
                         naubh = dMax;
                     }
@@ -1158,8 +1158,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     // The per-type worker fills bins up to maxX and returns false to abandon the
                     // pass without saving state.
                     if (!ResampleToBins(maxX, ref n, ref nComputed, ref bKeepIndex, n2, length, ref dMax, ref dMin, ref begin, ref end)) return;
-                    naubd = begin;
-                    naube = end;
+                    m_iLastXIndexOfLow = begin;
+                    m_iLastXIndexOfHigh = end;
                     naubg = dMin;
                     naubh = dMax;
                     naucc = minX;
@@ -1255,7 +1255,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 // Bin width is the integer number of X units per pixel. While it is at most the
                 // threshold the raw samples are drawn directly; above it the data is reduced into
                 // bins of min/max pairs.
-                if (0 < m_iPointsPerPixel && m_iPointsPerPixel <= naubx)
+                if (0 < m_iPointsPerPixel && m_iPointsPerPixel <= m_iMinPointPerPixelCountForColumnPacking)
                 {
                     // Switching between raw and binned mode invalidates the resume index so the
                     // next pass starts over.
@@ -1897,13 +1897,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.NonSerialized]
         internal int m_iPointsPerPixel;
         [System.NonSerialized]
-        internal int naubx = 3;
+        internal int m_iMinPointPerPixelCountForColumnPacking = 3;
         [System.NonSerialized]
         internal bool m_bModifyingDataPoints;
         [System.NonSerialized]
         internal string m_strUsingDataPointLastUpdate;
         [System.NonSerialized]
         internal double m_dPrevUpdateXMin;
+        /// <summary> The generic half's name (BlockSeriesBase.cs, all blocks deleted) for the X minimum of the last packing pass: one field in 015 (rbndy). </summary>
+        internal double m_dColumnPackingXMin { get { return m_dPrevUpdateXMin; } set { m_dPrevUpdateXMin = value; } }
         [System.NonSerialized]
         internal double m_dPrevUpdateXMax;
         [System.NonSerialized]
@@ -1996,9 +1998,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [NonSerialized]
         internal bool naubc;
         [NonSerialized]
-        internal int naubd;
+        internal int m_iLastXIndexOfLow;
         [NonSerialized]
-        internal int naube;
+        internal int m_iLastXIndexOfHigh;
         [NonSerialized]
         internal int m_iRemainingPointCountInBin;
         [NonSerialized]

@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // The low edge is drawn 2.0 wide in red by default, so it differs from the high edge's
             // base style.
             m_lineStyleLow.m_dWidth = 2.0;
-            m_lineStyleLow.m_enumAntiAliasing = ElvaRo.LineAntialias.Normal;
+            m_lineStyleLow.m_enumAntiAliasing = LineAntialias.Normal;
 
             ChartTools.SetColorRD(ref m_lineStyleLow.m_color, ElvaRo.RenderingDefinitions.ColorRD.Red,
                 ref m_lineStyleLow.m_colorUI);
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             LineStyle value = (LineStyle)e.NewValue;
             if (highLowSeries.m_lineStyle == value)
                 return;
-            highLowSeries.SetMember(ref highLowSeries.m_lineStyle, value, highLowSeries, highLowSeries.CreateLineStyleHigh);
+            SetMember(ref highLowSeries.m_lineStyle, value, highLowSeries, highLowSeries.CreateLineStyleHigh);
             highLowSeries.InvalidateChart(32u);
         }
         #endregion

@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
                                         if (pointSeries != null)
                                         {
-                                            if (pointSeries.m_pointsType == DataType.Points)
+                                            if (pointSeries.m_pointsType == PointsType.Points)
                                                 minColumnValue = pointSeries.m_points[newRes.MinIndex].X;
                                             else
                                                 minColumnValue = pointSeries.m_pointsWithErrors[newRes.MinIndex].X;

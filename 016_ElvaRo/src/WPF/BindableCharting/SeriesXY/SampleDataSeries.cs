@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             return new PointDouble2D(GetSampleX(index), GetSampleY(index));
         }
 
-        internal override double GetYValue(int index)
+        internal double GetYValue(int index)
         {
             if (index < 0 || index >= m_iSampleCount)
             {

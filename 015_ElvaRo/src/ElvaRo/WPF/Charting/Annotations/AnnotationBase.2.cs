@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				m_iRowCount = distinctDrawCount = m_sRowStrings.Length;
 			}
 			
-			m_fRowHeight = LegendBoxRenderingSpecsBase.TextHeight(font, m_Chart.rbjbe);
+			m_fRowHeight = global::LegendBoxLayout.MeasureTextHeight(font, m_Chart.rbjbe);
 			if (distinctDrawCount == 1)
 			{
 				m_fRowWidths = new float[] { m_rectTextMeasured.Width };

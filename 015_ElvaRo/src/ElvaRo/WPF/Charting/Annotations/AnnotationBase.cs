@@ -441,11 +441,6 @@ namespace ElvaRo.WPF.Charting.Annotations
             ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, ColorRD.FromArgb(iFillAlpha, 255, 128, 0).ToPlatColor(), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Linear;
 
-            // The fill's own dependency properties are refreshed from its fields so the bound
-            // values match the defaults.
-            m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
-            m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
-            m_fill.SetCurrentValue(Fill.GradientFillProperty, m_fill.m_enumGradientFillType);
             SetCurrentValue(AnnotationBase.FillProperty, m_fill);
         }
 
@@ -459,9 +454,6 @@ namespace ElvaRo.WPF.Charting.Annotations
             ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleBorder.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationBorder), ref m_lineStyleBorder.m_colorUI);
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
-            m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleBorder.m_colorUI);
-            m_lineStyleBorder.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleBorder.m_dWidth);
-            m_lineStyleBorder.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyleBorder.m_enumAntiAliasing);
             SetCurrentValue(AnnotationBase.BorderLineStyleProperty, m_lineStyleBorder);
 
             // m_lsFillBorder is a 1-unit white line kept only in this class; it is [NonSerialized]
@@ -508,10 +500,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleArrow.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationArrow), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3.0;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
-            m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleArrow.m_colorUI);
-            m_lineStyleArrow.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleArrow.m_dWidth);
 
-            m_lineStyleArrow.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyleArrow.m_enumAntiAliasing);
             SetCurrentValue(AnnotationBase.ArrowLineStyleProperty, m_lineStyleArrow);
         }
 
@@ -521,11 +510,9 @@ namespace ElvaRo.WPF.Charting.Annotations
                 m_shadow.Dispose();
 
             m_shadow = new Shadow(this);
-            // Default shadow is offset 3 right and 3 down; UpdateDPValues copies the raw offset
-            // fields into the offset's dependency properties.
+            // Default shadow is offset 3 right and 3 down.
             m_shadow.m_offset.m_iX = 3;
             m_shadow.m_offset.m_iY = 3;
-            m_shadow.m_offset.UpdateDPValues();
             SetCurrentValue(ShadowProperty, m_shadow);
         }
 

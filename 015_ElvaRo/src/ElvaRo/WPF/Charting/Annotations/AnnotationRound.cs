@@ -217,8 +217,8 @@ namespace ElvaRo.WPF.Charting.Annotations
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
-                    m_pnLocationRelativeOffset.m_dX = m_pnTargetScreenCoords.X + (v2.X);
-                    m_pnLocationRelativeOffset.m_dY = m_pnTargetScreenCoords.Y + (v2.Y);
+                    m_pnLocationRelativeOffset.m_dX = m_targetScreenCoord.X + (v2.X);
+                    m_pnLocationRelativeOffset.m_dY = m_targetScreenCoord.Y + (v2.Y);
                 }
             }
             // The angle and radius bounds in the event args are always 0 here.
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 vArgs.Annotation = this;
                 vArgs.CancelRendering = bCancel;
                 vArgs.NewSize = new ElvaRo.WPF.Charting.SizeFloat((float)w, (float)h);
-                vArgs.OldSize = sizeAxisValues.ToSize();
+                vArgs.OldSize = sizeAxisValues.ToChartType();
                 vArgs.RadiusValueMax = radiusMax;
                 vArgs.RadiusValueMin = radiusMin;
 
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // If a handler cancels, the invalidation ignores node changes.
             if (bCancel)
-                vMask |= (uint)ChartInvalidationFlags.IgnoreNodeChanges;
+                vMask |= 32768u;
 
             OnPropertyChanged(this, this, vMask, "");
         }

@@ -544,7 +544,6 @@ namespace ElvaRo.WPF.Charting.Axes
                 m_miniScale.Dispose();
             m_miniScale = new MiniScale(this);
             m_miniScale.m_bVisible = false;
-            m_miniScale.SetCurrentValue(MiniScale.VisibleProperty, m_miniScale.m_bVisible);
             SetCurrentValue(MiniScaleProperty, m_miniScale);
         }
 
@@ -1337,7 +1336,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         double newMin;
                         double newMax;
-                        if (S.GetMinMaxFromXRange(out newMin, out newMax, S.m_axisX.m_dMinimum, S.m_axisX.m_dMaximum, ignoreLogZeros))
+                        if (S.rbnrc(out newMin, out newMax, S.m_axisX.m_dMinimum, S.m_axisX.m_dMaximum, ignoreLogZeros))
                         {
                             aMinMax[i].max = newMax;
                             aMinMax[i].min = newMin;

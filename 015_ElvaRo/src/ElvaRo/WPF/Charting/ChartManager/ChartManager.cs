@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
 
                     // Intensity series get a different follow-up call after moving than area,
                     // high-low and polygon series.
-                    shHiLoS.FreeDrawData();
+                    shHiLoS.FreeLegendBoxIconData();
 
                     return true;
                 }
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                     viewTarget.m_listIntensityMeshSeries.Add(shHiLoS);
                     viewSource.m_listIntensityMeshSeries.Remove(shHiLoS);
 
-                    shHiLoS.Construct();
+                    shHiLoS.FreeLegendBoxIconData();
 
                     return true;
                 }

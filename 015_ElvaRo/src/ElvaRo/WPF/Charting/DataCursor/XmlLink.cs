@@ -1,5 +1,6 @@
-// XmlLink: declared in no part. Written from its only users, the data cursor configurations' XmlLinkResolved(XmlLink)
-// handlers (Configure3D, ConfigurePolar, ConfigureSmith), which take it as a parameter and read no member of it.
+// XmlLink: declared in no part (written here). It is only the parameter type of the four data cursor
+// configurations' XmlLinkResolved(XmlLink) handlers (ConfigureXY, Configure3D, ConfigurePolar, ConfigureSmith):
+// their bodies are empty, nothing calls them and no member of it is read, so the type has no members.
 namespace ElvaRo.WPF.Charting.DataCursor
 {
     /// <summary>

@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                         PositionChanged.Invoke(this, positionChangedChartEventMarkerEventArgs);
                     }
                     uint iDataDirtyFlags = 0u;
-                    rbkqd = false;
+                    m_bDraggedByUser = false;
                     OnPropertyChanged(this, this, iDataDirtyFlags, "");
                 }
             }
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                         }
                     }
                     axisY.CoordToValueNonDPI(num, out double y2);
-                    this.rbkqc = new PointDouble2D(x2, y2);
+                    this.m_pointMouseMoveValuePosition = new PointDouble2D(x2, y2);
                 }
             }
         }

@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             // The server number is mapped into 1..4. For example, 4 gives 1 and 2 gives 3.
             int server = (cacheWriter.m_iServerNumber % 4) + 1;//alternating requests to the provider's servers,1,2,3,4
-            if (layerType == TileLayer.LayerType.Background)
+            if (layerType == TileLayer.LayerType.Street)
             {
                 strUri = String.Format("https://{0}.base.maps.ls.hereapi.com/maptile/2.1/maptile/newest/normal.day/{1}/{2}/{3}/512/png8?apiKey={4}",
                     server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);

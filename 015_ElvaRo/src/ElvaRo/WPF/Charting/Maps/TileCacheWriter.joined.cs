@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             StopWriting();
 
-            if (layerType != TileLayer.LayerType.Satellite && layerType != TileLayer.LayerType.Terrain)
+            if (layerType != TileLayer.LayerType.Satellite && layerType != TileLayer.LayerType.TerrainDay)
                 return false;
 
             // m_strCacheFolder already ends in a backslash, so this path contains a doubled

@@ -49,7 +49,23 @@ namespace ElvaRo.WPF.Charting.Maps
 			/// <summary>
 			/// Satellite.
 			/// </summary>
-			Satellite
+			Satellite,
+			/// <summary>
+			/// Street night mode (015's own TileLayer enum, as TileDiskCache reads it).
+			/// </summary>
+			StreetNight,
+			/// <summary>
+			/// Terrain day mode.
+			/// </summary>
+			TerrainDay,
+			/// <summary>
+			/// Terrain night mode.
+			/// </summary>
+			TerrainNight,
+			/// <summary>
+			/// Satellite image with labels (declared in no part; TileDiskCache keeps it in a provider subfolder as Satellite).
+			/// </summary>
+			SatelliteAndLabels
 		}
 
 		#region TileFetchFailed event stuff

@@ -80,6 +80,8 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// <summary>Contour line colour handed to the surface effect.</summary>
         [NonSerialized]
         internal ColorRD rbogc = ColorRD.Black;
+        [NonSerialized]
+        internal ColorRD rbnnx = ColorRD.Green;	// m_toneColor (016 SurfaceSeries3DBase; the chart's "SolidFillColor", LanneRen.11)
         /// <summary>Contour line meshes, the marker mesh drawn where contour lines cross and its world
         /// matrices per contour line (016 m_ddContourLines, m_meshContourLineIntersectionPoint,
         /// m_aWTMatricesForContourLineIntersectionPoints); the chart draws them when set.</summary>

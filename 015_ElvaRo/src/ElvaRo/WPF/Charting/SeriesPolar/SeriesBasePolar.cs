@@ -25,10 +25,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
     {
             // Fields that this class reads and writes and that none of its files declared.
             internal global::ElvaRo.WPF.Charting.Axes.AxisPolar _axisPolar;
-            internal bool m_bChartNeedsRedraw;
             internal bool m_bPreCalculatedPF;
+            internal IChartNodeInt _xAxisCartesian;	// read only by AssignAxis's re-assign test (never set: that clause stays false, as its comment says)
             internal int m_iNearestIndex;
-            internal global::ElvaRo.WPF.Charting.PointFloat m_tfScreenCenter;
 
         /// <summary>
         /// Backing storage for Points. It is replaced rather than resized in place, and access is
@@ -176,11 +175,11 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 
             // Release previously generated graphics
-            SeriesGraphics.CleanUpSeriesPointGraphics(ref m_aSeriesSurfaceGraphics);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboar);
             // Old native graphics are released before new ones are generated, so repeated redraws
             // do not accumulate them.
-            SeriesGraphics.CleanUpSeriesPointGraphics(ref m_aLineSurfaceGraphicsTransposed);
-            SeriesGraphics.CleanUpSeriesPointGraphics(ref m_aPointGraphicsTransposed);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboas);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboat);
 
 
             // A closed line gets one extra slot that repeats the first point. For example, 4
@@ -297,7 +296,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
             {
                 // The divisor is m_iPointCount, not iPointCountLocal, so the closing duplicate
                 // does not skew the centre. The early return guarantees the count is at least 1.
-                m_tfScreenCenter = new PointFloat(fSumX / m_iPointCount, fSumY / m_iPointCount);
+                m_labelPosition = new PointFloat(fSumX / m_iPointCount, fSumY / m_iPointCount);
             }
 
 
@@ -311,7 +310,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
             if(isArea)
             {
-                m_aSeriesSurfaceGraphics = m_Chart.m_rd.MakeSeriesSurface(_axisPolar.m_fZLineCoord, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, _axisPolar.m_bReversed);
+                rboar = m_Chart.m_rd.MakeCenteredTriangleDrawData(_axisPolar.CenterPoint, tempPolarPointsF, (this as AreaSeriesPolar).m_fillColor, _axisPolar.m_bReversed);
             }
 
 
@@ -360,20 +359,20 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 // Draw line
                 if(m_bLineVisible)
                 {
-                    SeriesGraphics lineGraphics = null;
+                    global::ElvaRo.RenderingEngine.DrawData lineGraphics = null;
 
                     if(unexitigentLine)
-                        m_Chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, false, false, customStyleInfoIndexes, false);
+                        m_Chart.m_rd.MakeLineDrawData(RenderingDefinitions.LineDrawDataType.Undefined, ref lineGraphics, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyle.m_enumPattern), m_lineStyle.m_iPatternScale, (RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.m_dashStyle, false, false, customStyleInfoIndexes);
                     else
                     {
-                        // Both arrays are converted to the renderer's cached format before this
-                        // overload is called with per-vertex styling enabled.
-                        RenderingDefinitions.PointFloat[] temTress = tempPolarPointsF.ToCachedNetFriendly();
-                        int[] netFriendlyIndexes = customStyleInfoIndexes.ToCachedNetFriendly();
-                        m_Chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, temTress, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, netFriendlyIndexes, false);
+                        // The polyline is split into separate segments with matching colours, so
+                        // each segment keeps its own width.
+                        RenderingDefinitions.PointFloat[] temTress = Tools2D.SeparatePolylineSegmentCoordinates(tempPolarPointsF);
+                        int[] netFriendlyIndexes = Tools2D.SeparatePolylineSegmentColors(customStyleInfoIndexes);
+                        m_Chart.m_rd.MakeLineDrawData(RenderingDefinitions.LineDrawDataType.Undefined, ref lineGraphics, temTress, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyle.m_enumPattern), m_lineStyle.m_iPatternScale, (RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.m_dashStyle, true, false, netFriendlyIndexes);
                     }
 
-                    m_aLineSurfaceGraphicsTransposed = lineGraphics;
+                    rboas = lineGraphics;
                 }
             }
             else
@@ -383,7 +382,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 {
                     // In paletted mode, colorMappingInfo holds one amplitude, angle or value per
                     // vertex, and the renderer maps it through the line palette.
-                    m_Chart.m_rd.GenerateIntensityLines(ref m_aLineSurfaceGraphicsTransposed, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, colorMappingInfo);
+                    m_Chart.m_rd.MakeLineDrawData(ref rboas, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyle.m_enumPattern), m_lineStyle.m_iPatternScale, (RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.m_dashStyle, true, false, colorMappingInfo);
                 }
             }
 
@@ -396,26 +395,26 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 {
                     // If the bitmap handle is missing or was disposed by the renderer, it is
                     // reloaded before the point definition is built.
-                    if(m_pointStyle.m_iBitmapResourceIndex < 0 || true == m_Chart.m_rd.IsD2DBitmapDisposed(m_pointStyle.m_iBitmapResourceIndex))
+                    if(m_pointStyle.m_iBitmapResourceIndex < 0 || true == m_Chart.m_rd.IsTextureDisposed(m_pointStyle.m_iBitmapResourceIndex))
                     {
-                        m_pointStyle.m_iBitmapResourceIndex = m_Chart.m_rd.CreateTexture(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                        m_pointStyle.m_iBitmapResourceIndex = m_Chart.m_rd.CreateTexture(m_pointStyle.m_renderingBitmap, m_pointStyle.m_iBitmapAlphaLevel);
                     }
                 }
 
 
-                var info = m_pointStyle.ToLocalPointDefInfo();
+                RenderingDefinitions.PointShapeData info = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_pointStyle);
 
 
                 // This is a second chance when the converted info still lacks an image index. It
                 // can also apply the image's own size.
-                if(m_pointStyle.Shape == Shape.Bitmap && info.imageIndex < 0 && m_pointStyle.m_bmpImage != null)
+                if(m_pointStyle.Shape == Shape.Bitmap && info.textureID < 0 && m_pointStyle.m_renderingBitmap != null)
                 {
-                    info.imageIndex = m_Chart.m_rd.CreateTexture(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                    info.textureID = m_Chart.m_rd.CreateTexture(m_pointStyle.m_renderingBitmap, m_pointStyle.m_iBitmapAlphaLevel);
 
                     if(m_pointStyle.m_bUseImageSize)
                     {
-                        info.width = m_pointStyle.m_iImageWidth;
-                        info.height = m_pointStyle.m_iImageHeight;
+                        info.width = m_pointStyle.m_iBitmapWidth;
+                        info.height = m_pointStyle.m_iBitmapHeight;
                     }
                 }
 
@@ -427,32 +426,32 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                     {
                         // In blink mode, the shared chart counter advances and the shadow colour
                         // changes on every redraw.
-                        m_Chart.m_shadowCounter++;
-                        hColor = m_Chart.m_shadow;
+                        m_Chart.rbixa++;
+                        hColor = m_Chart.rbiwi;
                     }
                     else
                     {
-                        hColor = RenderingDefinitionConverter.ToRDColorFrom24BitColor(DefaultColors.Orange);
+                        hColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                     }
 
                     // All three gradient stops get the same boosted highlight colour, so a
                     // highlighted marker is drawn with a single colour.
-                    info.colorGradient1 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-                    info.colorGradient2 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-                    info.colorGradient3 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-                    info.borderColorGradient = m_pointStyle.m_borderColor.ToColorGradientWithBoost(hColor, 50.0).Color;
+                    info.color1 = m_pointStyle.m_color1RD.CalculateGradient(hColor, 50).ToArgb();
+                    info.color2 = m_pointStyle.m_color1RD.CalculateGradient(hColor, 50).ToArgb();
+                    info.color3 = m_pointStyle.m_color1RD.CalculateGradient(hColor, 50).ToArgb();
+                    info.colorBitmapTint = m_pointStyle.rbkqz.CalculateGradient(hColor, 50).ToArgb();
 
                     // Highlighted markers grow by 2 pixels in each direction.
                     info.width += 2;
                     info.height += 2;
                 }
 
-                m_Chart.m_rd.GeneratePoints(ref m_aPointGraphicsTransposed, tempPolarPointsF, info, !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                m_Chart.m_rd.MakeShapeListDrawData(ref rboat, tempPolarPointsF, info, !m_bUserInteraction, false);
             }
 
             // This is reached only after a full rebuild. Early returns above leave the redraw flag
             // set.
-            m_bChartNeedsRedraw = false;
+            rbmdm = false;
         }
 
         /// <summary>
@@ -590,7 +589,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
             if(ClipValue != m_centerClipping)
             {
                 m_centerClipping = ClipValue;
-                m_bChartNeedsRedraw = true;
+                rbmdm = true;
                 return true;
             }
             return false;
@@ -696,7 +695,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
             lock(m_lockDataPoints)
             {
-                m_bChartNeedsRedraw = true;
+                rbmdm = true;
                 // Growth reallocates at 1.5 times the required size to amortise repeated appends.
                 // For example, 100 existing plus 20 new points give a capacity of 180.
                 if(m_iPointCount + points.Length > m_aPoints.Length)
@@ -737,7 +736,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
                 System.Array.Copy(points, 0, m_aPoints, m_iPointCount, points.Length);
                 m_iPointCount += points.Length;
-                AdjustPointXLimits();
+                rboba();
 
                 // The same array reference is pushed, so OnPointsPropertyChanged returns early and
                 // does not reset the count.

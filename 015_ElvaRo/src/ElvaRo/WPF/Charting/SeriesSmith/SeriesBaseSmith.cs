@@ -24,9 +24,6 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
     [Description("PolarSeries base class.")]
     public abstract class SeriesBaseSmith : SeriesBaseRound, IDisposable, IDataCursor<PointDouble3D>
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.WPF.Charting.PointFloat rbmdo;
-
         #region NativeCode
         ///<summary>Contains the arrays of x-y -values.</summary>
         internal SmithSeriesPoint[] m_aPoints = new SmithSeriesPoint[0];
@@ -147,7 +144,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
             // Create the title point
             if (m_title.m_bVisible)
-                rbmdo = new PointFloat(fTitlePointX / m_iPointCount, fTitlePointY / m_iPointCount);
+                m_labelPosition = new PointFloat(fTitlePointX / m_iPointCount, fTitlePointY / m_iPointCount);
 
             // Create lines
             if (m_bLineVisible)

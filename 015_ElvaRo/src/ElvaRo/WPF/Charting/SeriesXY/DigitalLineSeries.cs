@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #endregion
 
         #region --- [Non Internal] ---
-        [NonSerialized] internal ColorRD m_defaultColor = ColorRD.FromArgb(128, ColorRD.White);
+        [NonSerialized] internal ColorRD rbnjt = ColorRD.FromArgb(128, ColorRD.White);
         [NonSerialized] internal long m_nMMCount = 0;                     // Count of added bits
         [NonSerialized] internal OptimizedRectangleTypeEnum[] m_rectTypes;   // Type of each optimized rectangle
         

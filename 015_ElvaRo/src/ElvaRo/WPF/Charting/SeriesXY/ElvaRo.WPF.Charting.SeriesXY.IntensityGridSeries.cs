@@ -19,9 +19,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     public class IntensityGridSeries : IntensitySeriesBase, IDataCursor<PointDouble2D>
     {
         // Fields that this class reads and writes and that none of its files declared.
-        internal int rjtxv;
-
-        // Fields that this class reads and writes and that none of its files declared.
         internal float rbnnv;
         internal float rbnnw;
 

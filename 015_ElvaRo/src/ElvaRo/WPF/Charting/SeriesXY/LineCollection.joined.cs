@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         private void UpdateTitle(SeriesTitle m)
         {
-            SetMember(ref m_title, m, this);
+            SetChildVal(ref m_title, m, this);
         }
 
         private void UpdateLineStyle(LineStyle o)

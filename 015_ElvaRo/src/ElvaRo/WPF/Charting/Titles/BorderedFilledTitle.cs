@@ -14,6 +14,8 @@ namespace ElvaRo.WPF.Charting.Titles
     [System.ComponentModel.Description("Bordered, filled title. Used for creating titles with borders and fill.")]
     public class BorderedFilledTitle : TitleBase
     {
+        // Axis values of the title centre captured when a series title is locked (016 BorderedFilledTitle; SeriesTitle.SetLockAutoPosition writes it, the label locator reads it). NaN when unset.
+        [NonSerialized] internal PointDouble m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
         // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bColorCached;
         internal bool m_bTouchingLeftPanel;
@@ -251,9 +253,6 @@ namespace ElvaRo.WPF.Charting.Titles
         protected override void SetItemDragStartPosition()
         {
             base.SetItemDragStartPosition();
-
-            m_iMouseStartX = m_iMouseX;
-            m_iMouseStartY = m_iMouseY;
 
             // This is the offset from the pointer to the item center, truncated to int. Example: X
             // = 100, Width = 51 and pointer at 110 give 125 - 110 = 15.

@@ -25,9 +25,6 @@ namespace ElvaRo.WPF.Charting.Titles
         internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectLimitedBounds;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectTitle;
 
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.WPF.Charting.PointDouble anbyp;
-
         #region Members
         internal PointIntXY m_offset;
         internal bool m_bLockAutoPosition;
@@ -158,7 +155,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (m_bLockAutoPosition)
             {
                 // With an empty m_rectDraw, locking only sets the flag. No position is captured, and
-                // anbyp keeps whatever it held before.
+                // m_pointLockedValuePosition keeps whatever it held before.
                 if (m_rectDraw != RectangleRD.Empty)
                 {
                     m_iDraggedOffsetStartX = 0;
@@ -177,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Titles
                     m_iSelectingMouseX = m_itemDragStartX;
                     m_iSelectingMouseY = m_itemDragStartY;
                     // The screen centre is turned into axis values only for XY series. Other
-                    // owners leave anbyp unchanged.
+                    // owners leave m_pointLockedValuePosition unchanged.
                     if (m_Parent is SeriesBaseXY)
                     {
                         SeriesBaseXY series = m_Parent as SeriesBaseXY;
@@ -204,7 +201,7 @@ namespace ElvaRo.WPF.Charting.Titles
                         {
                             m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(m_itemDragStartY, out y2, false);
                         }
-                        anbyp = new PointDouble(x2, y2);
+                        m_pointLockedValuePosition = new PointDouble(x2, y2);
                     }
                 }
             }
@@ -213,7 +210,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 // Unlocking clears m_bDraggedByUser and marks the locked data point as unset with NaN in both
                 // coordinates.
                 m_bDraggedByUser = false;
-                anbyp = new PointDouble(double.NaN, double.NaN);
+                m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
             }
         }
         /// <summary> Set item drag position. </summary>
@@ -374,7 +371,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (o.m_bLockAutoPosition != NewValue)
             {
                 // The lock state is captured or cleared before the refresh, so the refresh sees
-                // the updated anbyp.
+                // the updated m_pointLockedValuePosition.
                 o.SetLockAutoPosition(NewValue);
                 o.SetProperty(0, null);
             }

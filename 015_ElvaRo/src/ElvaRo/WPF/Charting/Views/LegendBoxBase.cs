@@ -247,6 +247,9 @@ public class LegendBoxBase : DraggableObject
   [NonSerialized] internal int m_iPositionX;
   [NonSerialized] internal int m_iContentWidth;
   [NonSerialized] internal int m_iContentHeight;
+  // Box size at the last layout (016 LegendBoxBase m_iPreviousLegendBoxWidth/Height): a change frees the view's legend icon data.
+  [NonSerialized] internal int m_iPreviousLegendBoxWidth;
+  [NonSerialized] internal int m_iPreviousLegendBoxHeight;
   [NonSerialized] internal bool m_bWidthSet;
   [NonSerialized] internal bool m_bHeightSet;
   [NonSerialized] internal ResizeBorder m_resizeBorder;

@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// <param name="source">Object that changed.</param>
         /// <param name="flags">Modification flags.</param>
         /// <param name="param">Modification parameters.</param>
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param = null)
         {
             // Set by any change that moves projected positions. All point-line series then rebuild
             // their 2D points once, at the end.

@@ -48,8 +48,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
         public ZoomPanOptionsPie3D(ViewPie3D owner)
             : base(owner)
         {
-            // Stored after the base constructor has run. GetAutoFitRange reads the series list
-            // through this owner, and the parameterless constructor leaves it unset.
+            // Stored after the base constructor has run; the parameterless constructor leaves it unset.
             this.m_owner = owner;
             this.indprivate_init();
         }
@@ -137,112 +136,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 
         #region Public methods
 
-        /// <summary>
-        /// Gets the combined minimum and maximum values of all series in the view.
-        /// The base level of bar series is included in the Y range.
-        /// </summary>
-        /// <param name="minimum">Minimum auto-fit range point</param>
-        /// <param name="maximum">Maximum auto-fit range point</param>
-        /// <returns>
-        /// <code> True </code> if at least one series returned its minimum and maximum values.
-        /// <code> False </code> otherwise.
-        /// </returns>
-        public bool GetAutoFitRange(out PointDouble3D minimum, out PointDouble3D maximum)
-        {
-            // With this unset, the result is an empty range and the method returns false. The
-            // minimum is double.MaxValue and the maximum is double.MinValue on every axis, so any
-            // later min/max merge replaces both.
-            if (m_isAxisInside == null)
-            {
-                minimum = new PointDouble3D(double.MaxValue, double.MaxValue, double.MaxValue);
-                maximum = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
-                return false;
-            }
-            // All-zero points are what the caller gets when the view has no series.
-            minimum = new PointDouble3D();
-            maximum = new PointDouble3D();
-            List<Series3D.SeriesBase3D> ary = m_owner.GetSeries();
-            if (0 < ary.Count)
-            {
-                double dMinX = double.MaxValue;
-                double dMinY = double.MaxValue;
-                double dMinZ = double.MaxValue;
-                double dMaxX = double.MinValue;
-                double dMaxY = double.MinValue;
-                double dMaxZ = double.MinValue;
-                int nSize = ary.Count;
-                bool bFoundFlg = false;
-                for (int i = 0; i < nSize; i++)
-                {
-                    Series3D.SeriesBase3D objSerie = ary[i];
-                    // The out parameters serve as scratch space for each series. Their final
-                    // values are written back only after the loop.
-                    if (objSerie.GetMinMaxValues(out minimum, out maximum))
-                    {
-                        // Per-axis union. For example, series ranges X 0..5 and X -2..3 give X
-                        // -2..5.
-                        if (minimum.X < dMinX)
-                        {
-                            dMinX = minimum.X;
-                        }
-                        if (minimum.Y < dMinY)
-                        {
-                            dMinY = minimum.Y;
-                        }
-                        if (minimum.Z < dMinZ)
-                        {
-                            dMinZ = minimum.Z;
-                        }
-                        if (dMaxX < maximum.X)
-                        {
-                            dMaxX = maximum.X;
-                        }
-                        if (dMaxY < maximum.Y)
-                        {
-                            dMaxY = maximum.Y;
-                        }
-                        if (dMaxZ < maximum.Z)
-                        {
-                            dMaxZ = maximum.Z;
-                        }
-                        bFoundFlg = true;
-                    }
-                    // Bar series have MinMax values 0, 0, 0 always.
-                    // That should be taken into account when fitting autofit range.
-                    if (objSerie is Series3D.BarSeries3D)
-                    {
-                        // The base level is folded in whether or not GetMinMaxValues succeeded.
-                        // Below the current minimum it lowers only the Y minimum; otherwise it may
-                        // raise the Y maximum. For example, values Y 2..8 with base level 0 give Y
-                        // 0..8, and base level 10 gives Y 2..10.
-                        double dBaseLevel = (objSerie as Series3D.BarSeries3D).m_dBaseLevel;
-                        if (dBaseLevel < dMinY)
-                        {
-                            dMinY = dBaseLevel;
-                        }
-                        else if (dMaxY < dBaseLevel)
-                        {
-                            dMaxY = dBaseLevel;
-                        }
-                    }
-                }
-                // If no series reported values, X and Z still hold double.MaxValue and
-                // double.MinValue here, and Y may hold only bar base levels.
-                minimum.X = dMinX;
-                minimum.Y = dMinY;
-                minimum.Z = dMinZ;
-                maximum.X = dMaxX;
-                maximum.Y = dMaxY;
-                maximum.Z = dMaxZ;
-                // True only if at least one series' GetMinMaxValues succeeded. Bar base levels
-                // alone do not make it true.
-                return bFoundFlg;
-            }
-            else
-            {
-                return false;
-            }
-        }
+        // 017's GetAutoFitRange (a series range over the owner's GetSeries(), which no 016 view has and nothing
+        // here calls) is left out of this join; View3D's ZoomPanOptions3D holds the auto-fit range.
 
         /// <summary>
         /// Returns string that describes current values.
@@ -361,8 +256,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
         /// </param>
         protected override void ClonePrivates(Freezable sourceFreezable)
         {
-            // The owner is shared, not duplicated, so a clone reads the same view's series in
-            // GetAutoFitRange.
+            // The owner is shared, not duplicated.
             base.ClonePrivates(sourceFreezable);
             // Copy private fields here.
             this.m_owner = (sourceFreezable as ZoomPanOptionsPie3D).m_owner;

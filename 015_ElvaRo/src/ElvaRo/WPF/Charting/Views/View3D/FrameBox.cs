@@ -46,16 +46,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// Packed-int copy of LineColor, written only by the colour change callback. An unchanged
         /// value returns early, so the owner is notified only on real changes.
         /// </summary>
-        internal int LineColorIntBinding
+        internal int m_iLineColor
         {
             get { return m_iLineColorInt; }
             private set
             {
-                if (LineColorIntBinding == value)
+                if (m_iLineColor == value)
                     return;
 
                 m_iLineColorInt = value;
-                _updateOwner();
+                rjqpc();
             }
         }
 
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <summary>
         /// Defines how the FrameBox is presented
         /// </summary>
-        internal FrameBoxStyle StyleBinding
+        internal FrameBoxStyle m_frameBoxStyle
         {
             // Shadow of Style, written only by the style change callback. An equal value returns
             // early, so the owner is not updated for no change.
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     return;
 
                 m_eStyleInt = value;
-                _updateOwner();
+                rjqpc();
             }
         }
 
@@ -154,8 +154,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private static void LineColorPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             FrameBox source = d as FrameBox;
-            int _value = ((Color)e.NewValue).ToInt();
-            source.LineColorIntBinding = _value;
+            int _value = ((Color)e.NewValue).ToArgb();
+            source.m_iLineColor = _value;
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             FrameBox source = d as FrameBox;
             FrameBoxStyle _value = (FrameBoxStyle)e.NewValue;
-            source.StyleBinding = _value;
+            source.m_frameBoxStyle = _value;
         }
 
 
@@ -186,8 +186,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // its default.
             return new FrameBox()
             {
-                StyleBinding = this.StyleBinding,
-                LineColorIntBinding = this.LineColorIntBinding,
+                m_frameBoxStyle = this.m_frameBoxStyle,
+                m_iLineColor = this.m_iLineColor,
             };
         }
 
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// White, matching the LineColorProperty default. Change callbacks do not run for defaults,
         /// so the packed value must already agree before any colour is set.
         /// </summary>
-        private int m_iLineColorInt = ElvaRo.RenderingDefinitions.ColorRD.White.ToIntColor();
+        private int m_iLineColorInt = ElvaRo.RenderingDefinitions.ColorRD.White.ToArgb();
 
         private FrameBoxStyle m_eStyleInt = c_eStyleDefault;
         /// <summary>

@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         internal override void Draw(ElvaRo.RenderingEngine.IRenderingEngine engine)
         {
             //Check the DATA and process it if necessary.
-            if (Dirty || m_dd == null) MakeDD(engine);
+            if (SettingsChanged || m_dd == null) MakeDD(engine);
 
             // MakeDD leaves m_dd null when the style is Off, so nothing is drawn then; the check
             // also covers that case.
@@ -74,14 +74,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // The frame box takes its size from the owning View3D, so any other owner cannot be
             // drawn.
-            if (!(m_owner is View3D)) throw new ArgumentException("Bad owner for FrameBox.");
+            if (!(m_Parent is View3D)) throw new ArgumentException("Bad owner for FrameBox.");
 
             // The old draw data is released before anything else, so even an Off style or a thrown
             // settings error leaves no stale data to be drawn.
             if (m_dd != null) m_dd.Dispose();
             m_dd = null;
 
-            FrameBox settings = Settings as FrameBox;
+            FrameBox settings = UiSettings as FrameBox;
             if (settings == null) throw new ArgumentException("No settings defined for the FrameBox.");
 
             switch (settings.Style)
@@ -90,24 +90,24 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // MakeDD again every frame while the style stays Off.
                 case FrameBox.FrameBoxStyle.Off:
                     {
-                        UnDirty();
+                        ClearSettingsChanged();
                         return;
                     }
             }
 
-            View3D view3D = m_owner as View3D;
+            View3D view3D = m_Parent as View3D;
 
             // The box starts at the origin and spans the view dimensions, so for a 100 x 50 x 80
             // view it covers 0..100, 0..50, 0..80 in 3D.
-            PointFloat3D o = new PointFloat3D(0.0f, 0.0f, 0.0f);
+            ElvaRo.RenderingDefinitions.PointFloat3D o = new ElvaRo.RenderingDefinitions.PointFloat3D(0.0f, 0.0f, 0.0f);
             SizeFloat3D size = new SizeFloat3D((float)view3D.m_dimensions.m_dWidth, (float)view3D.m_dimensions.m_dHeight, (float)view3D.m_dimensions.m_dDepth);
-            RectFloat3D rectBox = new RectFloat3D(o, size);
+            ElvaRo.RenderingDefinitions.RectFloat3D rectBox = new ElvaRo.RenderingDefinitions.RectFloat3D(o, size);
 
             ElvaRo.RenderingEngine.DrawData dd = view3D.MakeBoxBordersDrawData(rectBox, settings.m_iLineColor);
 
             m_dd = dd;
 
-            UnDirty();
+            ClearSettingsChanged();
         }
     }
 }

@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   // SetColorUI takes both fields by reference, so the WPF colour and the ColorRD
                   // colour change together. The early-return test above only looks at the WPF
                   // colour.
-                  ChartTools.SetColorUI(ref t.m_ambientColorUI,v,ref t.m_ARGBamb);            
+                  ChartTools.SetColor(ref t.m_ambientColorUI,v,ref t.m_ARGBamb);            
                   t.SetProperty(0u, null); ;
               }));
 
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   Light3D t = (target as Light3D);
                   Color v = (Color)e.NewValue;
                   if (t.m_diffuseColorUI == v) return;
-                  ChartTools.SetColorUI(ref t.m_diffuseColorUI, v, ref t.m_ARGBdiff);            
+                  ChartTools.SetColor(ref t.m_diffuseColorUI, v, ref t.m_ARGBdiff);            
                   t.SetProperty(0u, null);
               }));
 
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                   Light3D t = (target as Light3D);
                   Color v = (Color)e.NewValue;
                   if (t.m_specularColorUI == v) return;
-                  ChartTools.SetColorUI(ref t.m_specularColorUI, v, ref t.m_ARGBspec);
+                  ChartTools.SetColor(ref t.m_specularColorUI, v, ref t.m_ARGBspec);
                   t.SetProperty(0u, null);
               }));
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set { SetValue(AttenuationConstantProperty, value); }
         }
 
-        public static readonly DependencyProperty AttenuationConstantProperty = ChartNode.RegisterDependencyPropertyNumber<double,Light3D>("AttenuationConstant",
+        public static readonly DependencyProperty AttenuationConstantProperty = ChartNode.RegisterDependencyProperty<double,Light3D>("AttenuationConstant",
             0.5,
             (target, e) =>
             {
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set { SetValue(AttenuationLinearProperty, value); }
         }
 
-        public static readonly DependencyProperty AttenuationLinearProperty = ChartNode.RegisterDependencyPropertyNumber<double, Light3D>("AttenuationLinear",
+        public static readonly DependencyProperty AttenuationLinearProperty = ChartNode.RegisterDependencyProperty<double, Light3D>("AttenuationLinear",
             0.1,
             (target, e) =>
             {
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set { SetValue(AttenuationQuadraticProperty, value); }
         }
 
-        public static readonly DependencyProperty AttenuationQuadraticProperty = ChartNode.RegisterDependencyPropertyNumber<double, Light3D>("AttenuationQuadratic",
+        public static readonly DependencyProperty AttenuationQuadraticProperty = ChartNode.RegisterDependencyProperty<double, Light3D>("AttenuationQuadratic",
             0.05,
             (target, e) =>
             {

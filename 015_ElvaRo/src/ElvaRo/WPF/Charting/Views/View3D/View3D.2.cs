@@ -74,14 +74,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 
             SizeFloat3D size;
-            Cuboid3D cube;
+            ElvaRo.RenderingDefinitions.RectFloat3D cube;
             // Only the AllEdges style adds the frame corners. This is a box anchored at the origin
             // with the view's width, height and depth. Every other style adds nothing.
             switch (m_frameBoxInt.m_frameBoxStyle)
             {
                 case FrameBox.FrameBoxStyle.AllEdges:
                     size = new SizeFloat3D((float)m_dimensions.m_dWidth, (float)m_dimensions.m_dHeight, (float)m_dimensions.m_dDepth);
-                    cube = new Cuboid3D(new PointFloat3D(), size);
+                    cube = new ElvaRo.RenderingDefinitions.RectFloat3D(new ElvaRo.RenderingDefinitions.PointFloat3D(), size);
                     for (int i = 0; i < cube.Corners.Length; i++)
                     {
                         pointsBase.Add(new Vector3(cube.Corners[i].X, cube.Corners[i].Y, cube.Corners[i].Z));

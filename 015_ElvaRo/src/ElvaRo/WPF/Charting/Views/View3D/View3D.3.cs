@@ -848,9 +848,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// The objects in these fields are disposed and cleared, so they are rebuilt on next
 			// use. The object in the first field is only freed.
-			if (rbmrz != null)
+			if (_boundingBox != null)
 			{
-				rbmrz.FreeDrawData();
+				_boundingBox.FreeDrawData();
 			}
 			if (m_ddZoomBox != null)
 			{

@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_valueZoomStart = new PointDouble3D();
             m_valueZoomEnd = new PointDouble3D();
 
-            rbmrz = new tawev( this, m_frameBoxInt );
+            _boundingBox = new FrameBoxObject( this, m_frameBoxInt );
 
             // Each cast throws InvalidCastException if a wall is not a WallBase.
             rbmrc.Add( (WallBase)m_wallBottom );
@@ -215,8 +215,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_wallBack != null)
                 changed |= m_wallBack.SetNewParent(this);
 
-            if (rbmrz != null)
-                changed |= rbmrz.SetNewParent(this);
+            if (_boundingBox != null)
+                changed |= _boundingBox.SetNewParent(this);
 
             List<SeriesBase3D> list_series = GetAll3DSeries();
 

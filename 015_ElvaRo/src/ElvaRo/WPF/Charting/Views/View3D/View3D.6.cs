@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 return;
             }
-            if (rbmrz == null)
+            if (_boundingBox == null)
             {
                 throw new Exception(tawgm.rbqwg(47927));
             }
@@ -151,9 +151,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The suppression flag is set only for the duration of the rbmrz render call. If rbriu
             // throws, the flag stays true.
-            m_Chart.SuppressLightningFromEffect(true);
-            rbmrz.rbriu(renderingEngine);
-            m_Chart.SuppressLightningFromEffect(false);
+            m_Chart.SetUseDirectLightOnly(true);
+            _boundingBox.Draw(renderingEngine);
+            m_Chart.SetUseDirectLightOnly(false);
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     return;
 
                 m_frameBoxInt = value;
-                rbmrz.rbgis = value;
+                _boundingBox.UiSettings = value;
             }
         }
 
@@ -194,10 +194,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// two: four front edges from corners 0-3, four back edges from corners 4-7, then four
         /// edges joining corner i to corner i + 4.
         /// </summary>
-        internal global::ElvaRo.RenderingEngine.DrawData CreateFrameBoxLineMesh(tavwz frame, int color)
+        internal global::ElvaRo.RenderingEngine.DrawData MakeBoxBordersDrawData(ElvaRo.RenderingDefinitions.RectFloat3D frame, int color)
         {
             ColorRD borderColor = ColorRD.FromArgb(color);
-            PointFloat3D[] corners = frame.Corners;
+            ElvaRo.RenderingDefinitions.PointFloat3D[] corners = frame.Corners;
 
             Vector3[] vecs = new Vector3[8];
 
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // missing corners stay at the origin.
             for (int i = 0; i < corners.Length; i++)
             {
-                PointFloat3D point = corners[i];
+                ElvaRo.RenderingDefinitions.PointFloat3D point = corners[i];
                 vecs[i] = new SharpDX.Vector3(point.X, point.Y, point.Z);
             }
 
@@ -247,9 +247,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         protected override void SortingDirty()
         {
-            if (rbmrz != null)
+            if (_boundingBox != null)
             {
-                rbmrz.rbijr();
+                _boundingBox.MarkSettingsChanged();
             }
 
             base.SortingDirty();

@@ -576,12 +576,12 @@ Vector3 _mouseDownPointWorld = new Vector3();
             // A new FrameBox is created only together with a new bounding box; an existing
             // bounding box keeps its current frame box.
             if( _boundingBox != null ) {
-                _boundingBox.rbiko = this;
+                _boundingBox.m_Parent = this;
                 return;
             }
 
             m_frameBoxInt = new FrameBox();
-            _boundingBox = new global::tawev(this, m_frameBoxInt);
+            _boundingBox = new FrameBoxObject(this, m_frameBoxInt);
         }
 
         /// <summary>
@@ -918,7 +918,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         [NonSerialized]
         private PointDouble3D m_mouseDownPoint;
         [NonSerialized]
-        global::tawev _boundingBox = null;
+        FrameBoxObject _boundingBox = null;
         [NonSerialized]
         internal PointDouble3D _rangeEndLimits;
         [NonSerialized]

@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             }
             set
             {
-                ChartTools.SetColorAndUpdateColorRD(ref m_colorCategoryUI, value, ref rblrq); 
+                ChartTools.SetColorAndUpdateColorRD(ref m_colorCategoryUI, value, ref m_colorCategory); 
                 OnPropertyChanged(this, this, (uint)0, tawgm.rbqwg(44205)); 
             }
         }

@@ -1654,11 +1654,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				}
 				float top, height;
 				lineCollection.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
-				PointFloat[] aCoords = null;
+				ElvaRo.RenderingDefinitions.PointFloat[] aCoords = null; // the view converts into the engine type (016 ViewXY.ValuesToCoords ref parameter)
 				// LineCollection values are converted as endpoint pairs. Entries 2k and 2k+1 are
 				// one segment, so consumers step by 2.
-				m_Chart.m_viewXY.ValuesToCoords(0, aValues, top, height, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref aCoords);
-				return aCoords;
+				m_Chart.m_viewXY.rjsih(0, aValues, top, height, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref aCoords);
+				return aCoords == null ? null : aCoords.ToChartType();
 			}
 
 			// Series bound to a Y axis that is not in this view get no data and hence no
@@ -1680,7 +1680,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			#region store and reset the incremental update state
 			double dLinePrevLastPointX = plsBase.rbnuo;
-			int iLinePrevLastSampleIndex = plsBase.m_iLinePreviousUpdateLastSampleIndex;
+			int iLinePrevLastSampleIndex = plsBase.rbneh;
 			int iFreeformUpdateIndex0 = 0;
 			int iLineSeekIndex0 = 0;
 			int iLineSeekIndex1 = 0;
@@ -1702,7 +1702,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			// A -1 sample index and the axis minimum as last X make the conversion start from the
 			// beginning of the visible range.
-			plsBase.m_iLinePreviousUpdateLastSampleIndex = -1;
+			plsBase.rbneh = -1;
 			plsBase.rbnuo = plsBase.m_axisX.m_dMinimum;
 			plsBase.m_iPointsPreviousUpdateLastSampleIndex = -1;
 			plsBase.m_dPointsPreviousUpdateLastPointX = plsBase.m_axisX.m_dMinimum;
@@ -1750,7 +1750,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				pointLineSeries.m_iLineLastRangeSeekStartPointIndex1 = iLineSeekIndex1;
 			}
 			plsBase.rbnuo = dLinePrevLastPointX;
-			plsBase.m_iLinePreviousUpdateLastSampleIndex = iLinePrevLastSampleIndex;
+			plsBase.rbneh = iLinePrevLastSampleIndex;
 			plsBase.m_iPointsLastRangeSeekStartPointIndex0 = iPointsSeekIndex0;
 			plsBase.m_iPointsLastRangeSeekStartPointIndex1 = iPointsSeekIndex1;
 			plsBase.m_iPointsPreviousUpdateLastSampleIndex = iPointsPrevLastSampleIndex;
@@ -2217,13 +2217,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			return test == false;
 		}
 
-		static void GetTitleProperties(BatchTextDrawItem btdi, out BorderedFilledTitle titleBase, out bool bLocked, out Point2D pnLockedPos)
+		static void GetTitleProperties(BatchTextDrawItem btdi, out BorderedFilledTitle titleBase, out bool bLocked, out PointDouble pnLockedPos)
 		{
 
 			titleBase = null;
 
 			bLocked = false;
-			pnLockedPos = new Point2D();
+			pnLockedPos = new PointDouble();
 			// PolygonSeries is tested before the general SeriesBaseXY branch so its
 			// PolygonSeriesTitle is used.
 			if (btdi.m_objectRelated is PolygonSeries)
@@ -2235,7 +2235,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			else if (btdi.m_objectRelated is SeriesBaseXY)
 			{
-				SeriesTitle st = (btdi.m_objectRelated as SeriesBaseXY).GetTitle();
+				SeriesTitle st = (btdi.m_objectRelated as SeriesBaseXY).GetLegendBoxText();
 				bLocked = st.m_bLockAutoPosition;
 				titleBase = st;
 			}
@@ -2276,7 +2276,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					BorderedFilledTitle titleBase;
 					bool bLocked;
-					Point2D pnLockedPos;
+					PointDouble pnLockedPos;
 					GetTitleProperties(btdi, out titleBase, out bLocked, out pnLockedPos);
 
 					if (bLocked == false)
@@ -2308,8 +2308,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						if (titleBase.m_bDraggedByUser)
 						{
 							#region title is dragged by user, get position from there
-							pnLocation = new PointFloat(titleBase.m_iDragStartItemPositionX + titleBase.m_iMouseMoveOffsetFromDownX,
-								titleBase.m_iDragStartItemPositionY + titleBase.m_iMouseMoveOffsetFromDownY);
+							pnLocation = new PointFloat(titleBase.m_itemDragStartX + titleBase.m_itemDragOffsetX,
+								titleBase.m_itemDragStartY + titleBase.m_itemDragOffsetY);
 							#endregion
 						}
 						else
@@ -2377,7 +2377,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							#region mouse is on top, change color
 							// The highlight colour is set after the item is in the batch; the
 							// batch holds the same object, so it still applies.
-							if (m_Chart.m_viewXY.m_mousedObject.Item == titleBase)
+							if (m_Chart.m_viewXY.mibMouseOn.Item == titleBase)
 							{
 								btdiTemp.m_color = m_Chart.MouseTitleHighlightColor(titleBase);
 							}
@@ -2436,7 +2436,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					BorderedFilledTitle titleBase;
 					bool bLocked;
-					Point2D pnLockedPos;
+					PointDouble pnLockedPos;
 					GetTitleProperties(btdi, out titleBase, out bLocked, out pnLockedPos);
 
 					if (bLocked == false)
