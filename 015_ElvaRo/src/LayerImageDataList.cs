@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.SeriesXY;
 
 internal class LayerImageDataList

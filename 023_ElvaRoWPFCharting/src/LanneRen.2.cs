@@ -6,7 +6,6 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Markers;
 using System.Windows.Media.Media3D;
 using ElvaRo.WPF.Charting.SeriesPolar;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.SeriesSmith;
 using ElvaRo.WPF.Charting.Views;
 using System.Windows.Markup;

@@ -5,7 +5,6 @@ using System.Windows;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Markers;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.WPF.Charting.SeriesPolar;

@@ -11,7 +11,6 @@ using SharpDX.DirectWrite;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo;
-using ElvaRo.WPF.Charting.Tools;
 using SharpDX.WIC;
 namespace ElvaRo.RenderingEngine11
 {

@@ -27,7 +27,6 @@ using ElvaRo.WPF.Charting.Borders;
 using ElvaRo.WPF.Charting.DevProperties;
 using ElvaRo.WPF.Charting.Legacy;
 using ElvaRo.WPF.Charting.SeriesXY.Surface;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.RenderingEngine;
 using RD = ElvaRo.RenderingDefinitions;
 

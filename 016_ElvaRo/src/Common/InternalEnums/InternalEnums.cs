@@ -8,6 +8,7 @@ namespace ElvaRo.Common.InternalEnums
         NotOver,
         Unknown,
         Over = IsOver,
+        Take = IsOver,
     }
 
     /// <summary>
@@ -222,7 +223,10 @@ namespace ElvaRo.Common.InternalEnums
         [System.ComponentModel.Description("Draw series that are on front of the data series.")]
         OnFront,
         // The name the GDI pass uses for Behind (its Direct3D twin passes Behind at the same place).
-        OnlyBackgroundObjects = Behind
+        OnlyBackgroundObjects = Behind,
+        // Other passes' names for the behind pass (LightningChart.19 / .25 in 016's chart).
+        Default = Behind,
+        DrawFirst = Behind
     }
 
     /// <summary>

@@ -42,7 +42,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         private RectangleRD m_drawRect;
         private InternalEnums.Destination m_destination;
         internal bool m_bExportBitmapsWithSVG = false;
-        private LanneRen m_chart;
+        private LightningChart m_chart;
         private string m_strEmfTempFileForWMF;
         internal bool m_bDisposed = false;
 
@@ -69,7 +69,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
         #region Constructor
 
-        public RenderDeviceGDIPlus(DeviceContext dc, LanneRen chart)
+        public RenderDeviceGDIPlus(DeviceContext dc, LightningChart chart)
         {
             this.m_dc = dc;
             m_chart = chart;

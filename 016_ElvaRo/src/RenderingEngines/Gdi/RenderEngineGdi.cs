@@ -16,16 +16,16 @@ namespace ElvaRo.RenderingEngines.Gdi
 	internal class DeviceContext
 	{
 		internal Destination m_destination;
-		internal WPF.BindableCharting.LanneRen m_chart;
+		internal WPF.BindableCharting.LightningChart m_chart;
 		internal string m_filename;
 
-		public DeviceContext(WPF.BindableCharting.LanneRen parent, Destination destination)
+		public DeviceContext(WPF.BindableCharting.LightningChart parent, Destination destination)
 		{
 			m_destination = destination;
 			m_chart = parent;
 		}
 
-		public DeviceContext(WPF.BindableCharting.LanneRen parent, Destination destination, string fileName)
+		public DeviceContext(WPF.BindableCharting.LightningChart parent, Destination destination, string fileName)
 		{
 			m_destination = destination;
 			m_chart = parent;

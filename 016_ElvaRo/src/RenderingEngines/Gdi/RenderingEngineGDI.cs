@@ -971,6 +971,11 @@ namespace ElvaRo.RenderingEngines.Gdi
             return null;
         }
 
+        public DrawData ShiftDataX(List<DrawData> listDD, float oldShiftX)
+        {
+            return null;
+        }
+
         public void ComputeMeshNormals(object mesh)
         {
         }
@@ -978,7 +983,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// <summary>
         /// Not supported.
         /// </summary>
-        public object ConvertIndexedTriangleListToNonIndexedTriangleList(DrawData ddSrc, bool fastVertexFormat)
+        public DrawData ConvertIndexedTriangleListToNonIndexedTriangleList(DrawData ddSrc, bool fastVertexFormat)
         {
             return null;
         }
@@ -986,7 +991,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// <summary>
         /// Not supported.
         /// </summary>
-        public object ConvertIndexedTriangleListToNonIndexedTriangleList(DrawData drawdata)
+        public DrawData ConvertIndexedTriangleListToNonIndexedTriangleList(DrawData drawdata)
         {
             return null;
         }
@@ -1001,7 +1006,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             return null;
         }
 
-        public object CreateBox(float width, float height, float depth)
+        public DrawData CreateBox(float width, float height, float depth)
         {
             return null;
         }
@@ -1031,7 +1036,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             aZ = null;
         }
 
-        public void UpdateMeshColors(object mesh, int[] aColor)
+        public void UpdateMeshColors(EngineMesh mesh, int[] aColor)
         {
         }
 
@@ -1053,17 +1058,17 @@ namespace ElvaRo.RenderingEngines.Gdi
             return -1;
         }
 
-        public object CreateSphere(float width, int slices, int stacks)
+        public DrawData CreateSphere(float width, int slices, int stacks)
         {
             return null;
         }
 
-        public object CreateCylinder(float radius1, float radius2, float length, int slices, int stacks)
+        public DrawData CreateCylinder(float radius1, float radius2, float length, int slices, int stacks)
         {
             return null;
         }
 
-        public object CreateTorus(float innerRadius, float outerRadius, int sides, int rings)
+        public DrawData CreateTorus(float innerRadius, float outerRadius, int sides, int rings)
         {
             return null;
         }
@@ -1149,7 +1154,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         {
         }
 
-        public void Transform3DDrawDataPositions(object mesh, ref Matrix scaling)
+        public void Transform3DDrawDataPositions(DrawData mesh, ref Matrix scaling)
         {
         }
 
@@ -1181,7 +1186,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         {
             return true;
         }
-        public DrawDataType3D Get3DDDType(DrawData dd)
+        public DrawDataType3D Get3DDDType(object dd)
         {
             return DrawDataType3D.TriangleStripPrimitives;
         }
@@ -1332,7 +1337,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             return false;
         }
 
-        public float IsMouseOver3DPieSlice(bool explode, Vector3 translation, object pieDrawData, ref Ray pickRay, Vector3 vCamera, out Vector3 vMouseCollisionPoint, out float collisionDistance)
+        public float IsMouseOver3DPieSlice(bool explode, Vector3 translation, DrawData pieDrawData, ref Ray pickRay, Vector3 vCamera, out Vector3 vMouseCollisionPoint, out float collisionDistance)
         {
             vMouseCollisionPoint = new Vector3();
             collisionDistance = 0f;
@@ -1367,7 +1372,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             return false;
         }
 
-        public bool IsMouseOverVolumeData(DrawData drawData, float x, float y, Ray pickRay,
+        public bool IsMouseOverVolumeData(VolumeData drawData, float x, float y, Ray pickRay,
              Vector3[] aV3NormalTextured, Vector3[] aV3NormalNonTextured, out float distance, bool returnFirst)
         {
             distance = 0;
@@ -2039,7 +2044,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// <param name="iColor"></param>
         /// <param name="ddClockwise"></param>
         /// <returns></returns>
-        public object MakePolygon3DDrawData(PointDouble3D[] aPointsW, int iColor, RenderingEngineBase.Material material, out DrawData ddClockwise)
+        public DrawData MakePolygon3DDrawData(PointDouble3D[] aPointsW, int iColor, RenderingEngineBase.Material material, out DrawData ddClockwise)
         {
             ddClockwise = null;
             return null;
@@ -2283,7 +2288,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         {
         }
 
-        public object MakeWallDrawDataFromTriangleList(PointFloat3DNormal[] aRegularVerts, PointFloat3DNormal[] aGridWallVerts)
+        public DrawData MakeWallDrawDataFromTriangleList(PointFloat3DNormal[] aRegularVerts, PointFloat3DNormal[] aGridWallVerts)
         {
             return null;
         }
@@ -2454,7 +2459,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         {
         }
 
-        public void UpdateSurfaceGridSeries3DDrawData(ref object sourceData, ref object surface, ref object surfaceCache, ref object vbStaticSurface, ref object ibStaticSurface, ref float[] aCoordsWY, ref DrawDataType3D drawDataType, ref float[,] aSurfaceData, int iColCount, int iRowCount, int iNewDataCopyCount, bool m_bSuppressLighting, bool bOppositeNormals, bool bUseVertexBuffers, bool bUseExistingIndexBuffers)
+        public void UpdateSurfaceGridSeries3DDrawData(ref DrawData sourceData, ref DrawData surface, ref DrawData surfaceCache, ref object vbStaticSurface, ref object ibStaticSurface, ref float[] aCoordsWY, ref DrawDataType3D drawDataType, ref float[,] aSurfaceData, int iColCount, int iRowCount, int iNewDataCopyCount, bool m_bSuppressLighting, bool bOppositeNormals, bool bUseVertexBuffers, bool bUseExistingIndexBuffers)
         {
         }
 
@@ -2470,6 +2475,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         public void UpdateVolumeSmoothness(ElvaRo.RenderingEngine.VolumeData volume, float s) { }
         public void UpdateVolume(ElvaRo.RenderingEngine.VolumeData volume, byte[] bytes, int width, int height, int AmountOfSlices) { }
         public void UpdateVolumeEmptySpaceSkippingSamplingRate(ElvaRo.RenderingEngine.VolumeData volume, int s) { }
+        public void UpdateColorToClip(VolumeData volume, float rmin, float gmin, float bmin, float rmax, float gmax, float bmax, bool skip) { }
         public void UpdateVolumeBrtightness(ElvaRo.RenderingEngine.VolumeData volume, float R, float G, float B) { }
         public void UpdateVolumeDarkness(ElvaRo.RenderingEngine.VolumeData volume, float R, float G, float B) { }
         public void UpdateVolumeSliceRange(ElvaRo.RenderingEngine.VolumeData volume, float xMin, float yMin, float zMin, float xMax, float yMax, float zMax) { }

@@ -14,7 +14,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Controls.Primitives;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.Annotations;
 using System.ComponentModel.Design;
 using System.Linq;

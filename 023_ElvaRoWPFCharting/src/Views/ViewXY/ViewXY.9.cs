@@ -10,7 +10,6 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Titles;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.EventMarkers;
 using System.ComponentModel.Design;
 using ElvaRo.Licensing;
@@ -72,7 +71,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						foreach (AxisY axis in m_listYAxes ?? Enumerable.Empty<AxisY>())
 						{
 							axis.FreeDrawData();
-							FreeSegmentSpan(axis);
+							FreeSeriesDrawDataOfAxisY(axis);
 						}
 					}
 				}
@@ -116,8 +115,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					if (m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
 					{
-						InvalidateCachedMargins();
-						AdjustMargins(false);
+						FreeAxesDrawData();
+						FreeAllSeriesDrawData(false);
 					}
 				}
 
@@ -128,7 +127,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 
 			if ((uCode & 16u) == 16u)
-				rjryy |= ViewXYChanges.VIEWXY_CHANGES_AGGREGATION_RELATED;
+				m_enumFreeDrawDataTypeTarget |= ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
 
 			if (oReporter is SeriesBaseXY)
 			{
@@ -196,7 +195,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if ((uCode & 128u) == 128u)
 				{
-					FreeSegmentSpan((AxisY)oReporter);
+					FreeSeriesDrawDataOfAxisY((AxisY)oReporter);
 				}
 
 				// Flag 131072 resets the draw data of annotations bound to this axis; the same
@@ -216,8 +215,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					if (m_axisLayout.m_bAutoAdjustMargins)
 					{
-						InvalidateCachedMargins();
-						AdjustMargins(false);
+						FreeAxesDrawData();
+						FreeAllSeriesDrawData(false);
 
 						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
@@ -232,12 +231,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					// Flag 128 and flag 262144 both reset the X-axis title span sizes; the bool
 					// argument tells the two cases apart.
-					FreeXAxicesTitleSpanSizes((AxisX)oReporter, false);
+					FreeSeriesDrawDataOfAxisX((AxisX)oReporter, false);
 				}
 
 				if ((uCode & 262144u) == 262144u)
 				{
-					FreeXAxicesTitleSpanSizes((AxisX)oReporter, true);
+					FreeSeriesDrawDataOfAxisX((AxisX)oReporter, true);
 				}
 
 				if ((uCode & 131072u) == 131072u)
@@ -255,7 +254,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					if (m_axisLayout.m_bAutoAdjustMargins)
 					{
-						InvalidateCachedMargins();
+						FreeAxesDrawData();
 
 						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
@@ -276,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				AnnotationXY ann = (AnnotationXY)oReporter;
 				if ((uCode & 8192u) == 8192u)
-					FreeAnnotationDrawData(ann, sMessage, this);
+					ChangeAnnotationOrder(ann, sMessage, this);
 				else
 				{
 					ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
@@ -293,7 +292,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (m_axisLayout != null && m_axisLayout.m_bAutoAdjustMargins)
 				{
-					InvalidateCachedMargins();
+					FreeAxesDrawData();
 
 					if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					{
@@ -307,12 +306,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			else if (oProp is AxisLayout)
 			{
-				InvalidateCachedMargins();
+				FreeAxesDrawData();
 				if (m_axisLayout != null)
 				{
 					if (m_axisLayout.m_bAutoAdjustMargins)
 					{
-						AdjustMargins(false);
+						FreeAllSeriesDrawData(false);
 					}
 				}
 
@@ -390,6 +389,39 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			// The base receives this view as reporter instead of the original one.
 			base.OnPropertyChanged(this, oProp, uCode, sMessage);
+		}
+
+		/// <summary>
+		/// Frees only the series on this Y axis, then asks for a redraw and label recalculation
+		/// (joined from 015's ViewXY.cs, which 023's ViewXY parts replace).
+		/// </summary>
+		private void FreeSeriesDrawDataOfAxisY(AxisY axisY)
+		{
+			IList<SeriesBaseXY> seriesOfAxisY = this.GetSeriesOfAxisY(axisY);
+			for (int index = 0; index < seriesOfAxisY.Count; ++index)
+				seriesOfAxisY[index].FreeDrawData(false);
+			if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
+				m_Chart.rbjed = true;
+			if (m_autoLabelLocator == null)
+				return;
+			m_autoLabelLocator.m_bRecalculate = true;
+		}
+
+		private void FreeSeriesDrawDataOfAxisX(AxisX axisX, bool skipRealtimeShiftable)
+		{
+			IList<SeriesBaseXY> seriesOfAxisX = this.GetSeriesOfAxisX(axisX);
+			for (int index = 0; index < seriesOfAxisX.Count; ++index)
+			{
+				// Realtime-shiftable series keep their draw data only when skipRealtimeShiftable is true.
+				// All other series are always freed.
+				if (!(seriesOfAxisX[index] is IRealtimeShiftable & skipRealtimeShiftable))
+					seriesOfAxisX[index].FreeDrawData(false);
+			}
+			if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
+				m_Chart.rbjed = true;
+			if (m_autoLabelLocator == null)
+				return;
+			m_autoLabelLocator.m_bRecalculate = true;
 		}
 
 		internal void FillSegmentSpans()
@@ -742,9 +774,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// happens once per change.
 			if (yAxCount != m_iPreviousTimerRoundYAxisCount || xAxCount != m_iPreviousTimerRoundXAxisCount)
 			{
-				InvalidateCachedMargins();
+				FreeAxesDrawData();
 				FreeAllLegendBoxIconData();
-				AdjustMargins(false);
+				FreeAllSeriesDrawData(false);
 
 				m_iPreviousTimerRoundYAxisCount = yAxCount;
 				m_iPreviousTimerRoundXAxisCount = xAxCount;
@@ -815,7 +847,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					FreeAllLegendBoxIconData();
 				}
 
-				AdjustMargins(false);
+				FreeAllSeriesDrawData(false);
 				m_iPreviousSeriesCountForLegendBoxes = iCurSersCount;
 				bRes = true;
 			}
@@ -884,11 +916,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			this.m_drawRoundGsdi = GetGraphSegmentInfo();
 			this.m_drawRoundGraphRect = this.rjryj();
 
-			InvalidateCachedMargins();
+			FreeAxesDrawData();
 			this.ResetAxisBarOffsets();
 			this.FreeDrawData();
 			this.FreeAllLegendBoxIconData();
-			this.AdjustMargins(false);
+			this.FreeAllSeriesDrawData(false);
 			this.FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Resize);
 			this.FreeLegendBoxDrawData();
 		}

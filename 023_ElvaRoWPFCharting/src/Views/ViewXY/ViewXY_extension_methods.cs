@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             double xDiff = 0;
             double yDiff = 0;
-            TransformParameters xTransform = xAxis.rjwdh;
+            AxisPageSettings xTransform = xAxis.m_activePageSettings;
             double xDelta = xMin - xMax;
 
             float left = 0;
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // the margin width.
             if (xTransform != null)
             {
-                xDiff = xTransform.rjrng;
+                xDiff = xTransform.XFactor;
             }
             else
             {
@@ -717,7 +717,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 // yHeight - 1 is passed, so rjsij treats its yHeight as the pixel span already.
-                rjsij(point, yHeight - 1, xMin, xMax, xAxis, yAxis, outPoints, xDiff, yDiff, xStart, yStart);
+                PointFloat[] mixedPoints = new PointFloat[count];
+                rjsij(point, yHeight - 1, xMin, xMax, xAxis, yAxis, mixedPoints, xDiff, yDiff, xStart, yStart);
+                outPoints = mixedPoints.ToRenderingType();
             }
         }
 

@@ -6,7 +6,6 @@ namespace ElvaRo.WPF.Charting
     using ElvaRo.WPF.Charting.Axes;
     using ElvaRo.WPF.Charting.Series3D;
     using ElvaRo.WPF.Charting.Titles;
-    using ElvaRo.WPF.Charting.Tools;
     using ElvaRo.WPF.Charting.Views;
     using ElvaRo.WPF.Charting.Views.View3D;
     using SharpDX;

@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting
 				m_rd.SetMargins(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight, m_viewPolar.m_iMarginBottom);
 				UpdateRoundViewCache();
 				global::ElvaRo.RenderingDefinitions.RectangleRD savedRect = m_viewPolar.SetMarginClipping();
-				rbjsu(m_viewPolar);
+				RenderGraphFillRound(m_viewPolar);
 				// This call draws the grids that are not FrontOfSeries, before the series. The
 				// call after the series draws the FrontOfSeries ones, so the order decides which
 				// grids cover the data.
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
 				m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
 				rbjso(true);
 				rbjsm();
-				rbjst(m_viewPolar);
+				RenderZoomRectanglesRound(m_viewPolar);
 				rbjso(false);
 				RenderPolarAxisGrids(bAbovePlotArea: false);
 				RenderPolarAxes();
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting
 					m_viewPolar.m_dataCursor.SetNewParent(m_viewPolar);
 					UpdateDataCursor(m_viewPolar.m_dataCursor, cursorPosition.ToChartType(), false);
 				}
-				m_viewPolar.rbfis();
+				m_viewPolar.mtqyw();
 			}
 			catch (global::System.Exception ex)
 			{

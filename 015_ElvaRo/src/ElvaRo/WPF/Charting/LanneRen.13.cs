@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
                 int entryIndex = 0;
                 // Either flag switches to the GDI path, whose text baseline sits differently,
                 // hence the pixel nudges below.
-                bool gdiRender = this.rbjap || this.m_bTriggerGDIRender;
+                bool gdiRender = this.m_renderEMFOrSVGUsesMetafile || this.m_bTriggerGDIRender;
                 // Horizontal and HorizontalRowSpan fill left to right then top to bottom; the inner
                 // break ends only the current row, so remaining rows are visited but add nothing
                 // once entries run out.
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting
                 if (clip)
                 {
                     // 6.2831853071795862 is 2π, a full circle from angle 0.
-                    this.rbjsj(new PointFloat(center.X, center.Y), diameter / 2f, 0.0, 6.2831853071795862);
+                    this.RenderCachedShape(new PointFloat(center.X, center.Y).ToRenderingType(), diameter / 2f, 0.0, 6.2831853071795862);
                 }
                 // The fill rectangle is the circle's bounding square, for example center (200,
                 // 150) and diameter 100 give (150, 100, 100, 100).

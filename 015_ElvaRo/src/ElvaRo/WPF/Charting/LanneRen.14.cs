@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.Charting
         	// An empty viewport is set so a clip rectangle left by earlier drawing does not cut
         	// the annotation.
         	m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-        	rbjlc(annotation, allElements);
+        	DrawAnnotation(annotation, allElements);
         }
 
         private void RenderViewSmith()
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Charting
             {
                 global::tawdo saveViewMatrix;
                 ElvaRo.RenderingDefinitions.RectangleRD viewBounds;
-                if (rbjap)
+                if (m_renderEMFOrSVGUsesMetafile)
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD sizeRemained = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_viewSmith.m_pfViewArea.X, m_viewSmith.m_pfViewArea.Y);
                     m_rd.SetClipRect(sizeRemained);
@@ -333,14 +333,14 @@ namespace ElvaRo.WPF.Charting
                 m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
                 CacheViewSmithValue();
                 viewBounds = m_viewSmith.SetMarginClipping();
-                rbjsu(m_viewSmith);
+                RenderGraphFillRound(m_viewSmith);
                 // The grid is drawn twice, before and after the series steps; DrawViewSmithGrid
                 // draws it only in the pass that matches the grid's order setting.
                 DrawViewSmithGrid(true);
                 rbjtf();
                 rbjtg();
                 DrawViewSmithGrid(false);
-                rbjst(m_viewSmith);
+                RenderZoomRectanglesRound(m_viewSmith);
                 DrawViewSmithAxis();
                 rbjth();
                 // The view bounds read before the series steps are restored, so steps between them
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting
                     m_viewSmith.m_dataCursor.SetNewParent(m_viewSmith);
                     UpdateDataCursor(m_viewSmith.m_dataCursor, cursorPosition.ToChartType(), false);
                 }
-                m_viewSmith.rbfis();
+                m_viewSmith.mtqyw();
             }
             catch (Exception e)
             {
@@ -409,31 +409,31 @@ namespace ElvaRo.WPF.Charting
         	Boolean drawNow = behindSeries == (axisSmith.GridVisibilityOrder == GridVisibilityOrder.BehindSeries);
         	// Grid data is rebuilt when the flag is set, even in the pass that does not draw, so
         	// it is ready for the drawing pass.
-        	if (axisSmith.rbqia)
+        	if (axisSmith.IsGridDrawDataDirty)
             {
-        	    axisSmith.rbqdx();
+        	    axisSmith.RebuildGridDrawData();
         	}
         	if (!drawNow)
             {
         	    return;
         	}
         	m_rd.EnableAntiAlias(axisSmith.m_bAntialiasing);
-        	if (axisSmith.rbqhg != null)
+        	if (axisSmith.m_ddGridReal != null)
             {
-        	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.rbqhg)
+        	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.m_ddGridReal)
         	    {
         	        m_rd.DrawWithDrawData(gridElement);
         	    }
         	}
-        	if (axisSmith.rbqhh != null)
+        	if (axisSmith.m_ddGridImg != null)
             {
-        	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.rbqhh)
+        	    foreach (global::ElvaRo.RenderingEngine.DrawData gridElement in axisSmith.m_ddGridImg)
                 {
         	        m_rd.DrawWithDrawData(gridElement);
                 }
         	}
-        	m_rd.DrawWithDrawData(axisSmith.rbqhe);
-        	m_rd.DrawWithDrawData(axisSmith.rbqhf);
+        	m_rd.DrawWithDrawData(axisSmith.m_ddIntersection);
+        	m_rd.DrawWithDrawData(axisSmith.m_ddMidIntersection);
         	if (axisSmith.m_amplitudeAxisGraphics != null)
             {
         	    m_rd.DrawWithDrawData(axisSmith.m_amplitudeAxisGraphics);
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting
             // frame.
             if (!axis.Visible)
             {
-                axis.rbqhi.Clear();
+                axis.m_listRealLabels.Clear();
                 return;
             }
             ElvaRo.RenderingDefinitions.PointFloat center = view.DrawingCenter;
@@ -525,9 +525,9 @@ namespace ElvaRo.WPF.Charting
                 FillShape(unitsRect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
                 axis.m_units.m_dDrawAngle = unitsAngle;
             }
-            if (axis.rbqex)
+            if (axis.m_bUpdateGraphicsData)
             {
-                axis.rbrng();
+                axis.RebuildAxisDrawData();
             }
             m_rd.EnableAntiAlias(axis.m_bAntialiasing);
             if (axis.m_bDiamAxisLineVisible)

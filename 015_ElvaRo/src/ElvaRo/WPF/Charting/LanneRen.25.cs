@@ -210,8 +210,8 @@ namespace ElvaRo.WPF.Charting
 								int j5 = line.rboro.Length;
 								for (int k = 0; k < j5; ++k)
 								{
-									PointFloat[] pointFloats = this.m_viewXY.ValuesToCoordsNonDPI(line.rboro[k], top,
-										height, map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum, map.m_axisX, map.m_axisY);
+									PointFloat[] pointFloats = this.m_viewXY.ValuesToCoordsNonDPI(line.rboro[k].ToChartType(), top,
+										height, map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum, map.m_axisX, map.m_axisY).ToChartType();
 									m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(pointFloats.ToRenderingType(), false, lineStyle, true), true);
 								}
 								lineStyle.m_dWidth = orgw;
@@ -399,8 +399,8 @@ namespace ElvaRo.WPF.Charting
 			int col = region.rboxs.Count;
 			for (int i = 0; i < col; ++i)
 			{
-				RegionShape boxes = region.rboxs[i];
-				var outline = m_rdGDI.MakeLineDrawData(boxes, false, lineStyle2, true);
+				PointFloat[] boxes = region.rboxs[i];
+				var outline = m_rdGDI.MakeLineDrawData(boxes.ToRenderingType(), false, lineStyle2, true);
 					m_rdGDI.DrawWithDrawData(outline, true);
 			}
 		}
@@ -409,9 +409,9 @@ namespace ElvaRo.WPF.Charting
 		private void rbkae(AxisX axis)
 		{
 			Map map = this.m_viewXY.m_map;
-			// For world maps, or when only lines are optimized, cities are drawn here only if an
+			// When the map is off or draw optimization is on, cities are drawn here only if an
 			// intensity series layer index is set.
-			if (map.m_mapType == Map.MapType.World || map.m_drawOptimization == Map.DrawOptimization.Lines)
+			if (map.m_mapType == Map.MapType.Off || map.m_drawOptimization != Map.RenderingOptimization.None)
 			{
 				if (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)
 				{
@@ -547,8 +547,8 @@ namespace ElvaRo.WPF.Charting
 				this.rbjed = true;
 				return;
 			}
-			// World maps skip the layer pass entirely.
-			if (map.m_mapType == Map.MapType.World)
+			// With the map off, the layer pass is skipped entirely.
+			if (map.m_mapType == Map.MapType.Off)
 			{
 				return;
 			}
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting
 			// Layers before this position in the drawing order are drawn under the axes and
 			// series; the remaining layers are drawn after them.
 			int layerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-			bool flag2 = map.m_mapType != Map.MapType.World && map.m_aLayers != null;
+			bool flag2 = map.m_mapType != Map.MapType.Off && map.m_aLayers != null;
 			if (flag2)
 			{
 				m_rdGDI.SetClipRect(this.m_viewXY.rblup);

@@ -14,7 +14,6 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using static ElvaRo.WPF.Charting.SeriesXY.PointLineSeries;
 using ElvaRo.WPF.Charting.Titles;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewPie3D;
 using ElvaRo.WPF.Charting.Views.ViewXY;

@@ -9,7 +9,6 @@ using ElvaRo.RenderingDefinitions;
 using System.Windows.Media.Animation;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewRound;
-using ElvaRo.WPF.Charting.Tools;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using ElvaRo.WPF.Charting.SeriesXY;

@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 // The background goes before the text. The fill flag is the
                                 // inverse of m_bOutside.
-                                FillShape(labelRect, new PointFloat(0.5f, 0.5f), series3.m_labelStyle.m_fill, !series3.m_labelStyle.m_bOutside, m_viewXY.rblup, series3.m_labelStyle.m_dAngle, series3.m_labelStyle.m_border.m_style, (float)series3.m_labelStyle.m_border.m_dWidth, series3.m_labelStyle.m_border.m_color1, series3.m_labelStyle.m_border.m_color2);
+                                FillShape(labelRect, new PointFloat(0.5f, 0.5f), series3.m_labelStyle.m_fill, !series3.m_labelStyle.m_bOutside, m_viewXY.rblup, series3.m_labelStyle.m_dAngle, series3.m_labelStyle.m_border.m_style, (float)series3.m_labelStyle.m_border.m_dWidth, series3.m_labelStyle.m_border.m_color1, series3.m_labelStyle.m_border.m_color2, false);
                             }
                             // Shadow copies are added ahead of the text, so the text is drawn on
                             // top of them.
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             m_rd.SetClipRect(deferredRect);
                         }
-                        FillShape(deferredRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.rblup, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
+                        FillShape(deferredRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.rblup, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2, false);
                         if (barSeries.m_bLimitYToStackSegment && (stackingLayout == YAxesLayout.Stacked || stackingLayout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, height);

@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting
 					// The shape is rebuilt only when it is missing, when rbiaf is set on it, or
 					// when its pixel position has changed. Otherwise the cached geometry is drawn
 					// as it is.
-					if (marker.m_dd == null || marker.m_dd.rbiaf || marker.rbpia != pixelX || marker.rbpib != pixelY) {
+					if (marker.m_dd == null || marker.m_dd.VertexDataDirty || marker.rbpia != pixelX || marker.rbpib != pixelY) {
 						ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (global::ElvaRo.RenderingDefinitions.Shape) shape, marker.SymbolTextureID);
 						// When the new parameters pass the rbejs test against the previous ones,
 						// the old pixel position is passed along with rbhbe set, so the renderer
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.Charting
 				if (segmentLengths != null && segmentLengths.Length == 1) {
 					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, segmentLengths[0], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
 				} else {
-					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, segmentLengths, true);
+					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, segmentLengths);
 				}
 				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();
 				// By default the line is clipped to the graph width, starting one pixel right of

@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Charting
                 bool showIntensityScale = hasIntensitySeries && legendBoxXY.m_legendBoxIntensityScale.m_bVisible;
                 // The two branches differ in loop order. Here rbkws is the outer loop and rbkwu
                 // the inner loop; below they are swapped, so items fill the other direction first.
-                if (legendBoxXY.m_layout == LegendBoxLayout.HorizontalColumnSpan || legendBoxXY.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                if (legendBoxXY.m_layout == LegendBoxLayout.Horizontal || legendBoxXY.m_layout == LegendBoxLayout.HorizontalRowSpan)
                 {
                     int scrollX = (legendBoxXY.m_horizontalScrollBar != null) ? ((int)legendBoxXY.m_horizontalScrollBar.Value) : 0;
                     int scrollY = (legendBoxXY.m_verticalScrollBar != null) ? ((int)legendBoxXY.m_verticalScrollBar.Value) : 0;

@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					if(tileLayer.m_bVisible == true && tileLayer.m_bAboveVectorMap == aboveVectorMap)
 					{
-						tileLayer.rbpga(false);
+						tileLayer.Draw(false);
 					}
 				}
 

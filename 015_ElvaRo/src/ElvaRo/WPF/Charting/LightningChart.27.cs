@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_rdGDI.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(x, y), new ElvaRo.RenderingDefinitions.SizeFloat((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight), bitmapFill, (float)shapeStyle.m_dAngle, 0f);
 					bitmapFill.Dispose();
 				}
-				else if (marker.rbkpi != ChartEventMarkerColorShift.None)
+				else if (marker.IsHighlighted())
 				{
 					// A colour shift lightens all five shape colours 50% toward a default colour,
 					// or toward the blink colour with the counter stepped. The colours are

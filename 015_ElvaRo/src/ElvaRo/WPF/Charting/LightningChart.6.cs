@@ -15,7 +15,6 @@ using ElvaRo.WPF.Charting.Axes;
 using System.Windows.Threading;
 using ElvaRo.WPF.Charting.Markers;
 using ElvaRo.WPF.Charting.Annotations;
-using ElvaRo.WPF.Charting.Tools;
 
 using wpfIcon		= System.Windows.Media.Imaging.BitmapSource;
 using wpfColor		= System.Windows.Media.Color;

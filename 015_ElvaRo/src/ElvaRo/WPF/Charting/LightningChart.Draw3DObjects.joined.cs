@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
 
-                rbjlc(item, annotationObjects);
+                DrawAnnotation(item, annotationObjects);
             }
             // All annotation objects are drawn in one call after the loop, then disposed and the
             // list cleared, so none survive to the next frame.

@@ -149,13 +149,13 @@ namespace ElvaRo.WPF.Charting.Annotations
                 SharpDX.Vector3 vTargetScreenCoord = new SharpDX.Vector3((float)m_pnTargetAxisValues.m_dX, (float)m_pnTargetAxisValues.m_dY, (float)m_pnTargetAxisValues.m_dZ);
 
                 // Manipulate annotation in XYZ axis                
-                viewPie3D.m_renderer.m_viewToUseForMouse = viewPie3D.m_renderer.m_viewPie3D;
+                viewPie3D.m_Chart.rbiwc = viewPie3D.m_Chart.m_viewPie3D;
                 Ray vRay = viewPie3D.CreatePickRay(new SharpDX.Vector2(x, y));
 
                 m_vVector = new SharpDX.Vector3(vRay.Direction.X, vRay.Direction.Y, vRay.Direction.Z);
                 m_vVector.Normalize();
 
-                object objectFound = viewPie3D.FindObjectAtMouse((int)x, (int)y, new ButtonState(), vRay, false);
+                object objectFound = viewPie3D.HitTestPieSlices((int)x, (int)y, new ButtonState(), vRay, false);
 
                 //Get the base for the annotation line, based on 3DPie and the collided pieslice
                 if (null != objectFound)
@@ -165,9 +165,9 @@ namespace ElvaRo.WPF.Charting.Annotations
                     PieSlice slice = (PieSlice)objectFound;
                     
                     //The pie slice clicked needs to be dedicated into the annotation holder, AND passed back to pie for visual update
-                    m_pnTargetAxisValues.m_dX = slice.m_vSurfaceIntersection.X;
-                    m_pnTargetAxisValues.m_dY = slice.m_vSurfaceIntersection.Y;
-                    m_pnTargetAxisValues.m_dZ = slice.m_vSurfaceIntersection.Z;
+                    m_pnTargetAxisValues.m_dX = slice.m_outlinePoint.X;
+                    m_pnTargetAxisValues.m_dY = slice.m_outlinePoint.Y;
+                    m_pnTargetAxisValues.m_dZ = slice.m_outlinePoint.Z;
                 }
                 else
                 //When clicked outside the pie, move the target on a plane facing the viewer

@@ -34,12 +34,6 @@ namespace ElvaRo.WPF.Charting.Axes
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfh;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfi;
 
-        // Draw data of the major and minor ticks of the amplitude axis, and the amplitude labels
-        // (016's names): built here, drawn by the chart. The axis line's m_ddAxis is AxisRoundBase's.
-        internal global::ElvaRo.RenderingEngine.DrawData m_ddMajorAxisTicks;
-        internal global::ElvaRo.RenderingEngine.DrawData m_ddMinorTicks;
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_textList = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-
         /// <summary>
         /// Creates new Polar axis.
         /// </summary>

@@ -104,13 +104,13 @@ namespace ElvaRo.WPF.Charting.Axes
     private bool m_bUsePrevAxisDiam = false;
 
     [NonSerialized()]
-    internal List<ApproximationTransform> m_asApproxTransformsU = new List<ApproximationTransform>();
+    internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_textList = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
     [NonSerialized()]
-    internal global::ElvaRo.RenderingEngine.DrawData m_minorDivRingApproxTransform;
+    internal global::ElvaRo.RenderingEngine.DrawData m_ddMinorTicks;
 
     [NonSerialized()]
-    internal global::ElvaRo.RenderingEngine.DrawData m_majorDivRingApproxTransform;
+    internal global::ElvaRo.RenderingEngine.DrawData m_ddMajorAxisTicks;
 
     [NonSerialized()]
     internal List<global::ElvaRo.RenderingEngine.DrawData> m_majorGriRingDa;
@@ -166,9 +166,9 @@ namespace ElvaRo.WPF.Charting.Axes
       if (disposing)
       {
         FreeDrawData();
-        if (m_asApproxTransformsU != null)
+        if (m_textList != null)
         {
-          global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ApproximationTransform>(m_asApproxTransformsU);
+          global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_textList);
         }
 
         if (m_majorTickStyle != null)
@@ -194,11 +194,11 @@ namespace ElvaRo.WPF.Charting.Axes
 
       m_majorGrid = null;
       m_minorGrid = null;
-      m_asApproxTransformsU = null;
+      m_textList = null;
 
       m_View = null;
 
-      m_majorDivRingApproxTransform = null;
+      m_ddMajorAxisTicks = null;
       m_majorTickStyle = null;
       m_minorTickStyle = null;
 
@@ -275,9 +275,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
     internal override void FreeDrawData()
     {
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_minorDivRingApproxTransform);
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_minorDivRadiiApproxTransform);
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_majorDivRingApproxTransform);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorTicks);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_angularGridGraphics);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorAxisTicks);
       global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_majorGriRingDa);
       global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_minorGriRingDa);
       mrenderedAngularAxisChanged = true;
@@ -285,11 +285,11 @@ namespace ElvaRo.WPF.Charting.Axes
       m_majorGriRingDa = null;
       m_minorGriRingDa = null;
       m_renderedWorkingAreaRect1 = new RectangleRD();
-      global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ApproximationTransform>(m_asApproxTransformsU);
+      global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(m_textList);
       // A fresh list replaces the cleared one so later drawing can add to it.
-      m_asApproxTransformsU = new List<ApproximationTransform>();
+      m_textList = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_renderedMouseOverFillerRect);
+      global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis);
 
       base.FreeDrawData();
     }
@@ -501,8 +501,8 @@ namespace ElvaRo.WPF.Charting.Axes
       {
         m_majorTickStyle.SetNewParent(this);
       }
-      GeneralToolkits.DisposeTransform(m_majorDivRadiiApproxTransform);
-      m_majorDivRadiiApproxTransform = null;
+      global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angularTicksGraphics);
+      m_angularTicksGraphics = null;
     }
 
     private void SetMinorDivTickStyle(AxisTickStyleRound minorTickStyle)
@@ -514,8 +514,8 @@ namespace ElvaRo.WPF.Charting.Axes
           m_minorTickStyle.Dispose();
         }
         // Ring transforms depend on the minor tick style and are rebuilt after a change.
-        GeneralToolkits.DisposeTransform(m_minorDivRingApproxTransform);
-        m_minorDivRingApproxTransform = null;
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddMinorTicks);
+        m_ddMinorTicks = null;
       }
       m_minorTickStyle = minorTickStyle;
 
@@ -525,8 +525,8 @@ namespace ElvaRo.WPF.Charting.Axes
       }
       else
       {
-        GeneralToolkits.DisposeTransform(m_minorDivRingApproxTransform);
-        m_minorDivRingApproxTransform = null;
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddMinorTicks);
+        m_ddMinorTicks = null;
       }
     }
 
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
       // Non-serialized fields come back null after deserialization, so the transform list is
       // recreated here.
-      m_asApproxTransformsU = new List<ApproximationTransform>();
+      m_textList = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
     }
 
 

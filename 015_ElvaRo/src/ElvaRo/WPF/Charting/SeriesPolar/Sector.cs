@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		private void PropertyReset_Title()
 		{
 			if (m_title != null) m_title.Dispose();
-			m_title = new PolarSectorTitle(this, DefaultFonts.SeriesTitleFont);
+			m_title = new PolarSectorTitle(this, FontUsage.PolarSectorTitle);
 			m_title.m_shadow.SetNewParent(m_title);
 
 			m_title.m_bVisible = false;
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			if (m_axisPolar.m_dGridDiameterMax < 1.0)
 				return;
 
-			m_pointOldCenter = m_axisPolar.m_pointGraphRectCenter;
+			m_pointOldCenter = m_axisPolar.CenterPoint.ToChartType();
 			m_dOldHalfDiameter = m_axisPolar.m_dGridDiameterMax / 2;
 
 			double dChangedAmplitude0 = 0;
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			if (m_axisPolar != null)
 			{
 				double dEdgeRadiusMin, dEdgeRadiusMax;
-				m_axisPolar.GetAmplitudeRange(out dEdgeRadiusMin, out dEdgeRadiusMax); 
+				m_axisPolar.GetRenderedRadiusInnerInterval(out dEdgeRadiusMin, out dEdgeRadiusMax); 
 
                 // Modify section edge amplitudes by section max and min amplitude definition
 				if (m_axisPolar.m_bAmplitudeReversed)
@@ -610,10 +610,10 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				}
 				
                 // Calculating section edges in graph coordinates
-				m_dOldRadiusMax = m_pointOldCenter.iGetDifference(m_axisPolar.ValueToCoord(m_dBeginAngle, dChangedAmplitude0, false));
+				m_dOldRadiusMax = m_pointOldCenter.DistanceTo(m_axisPolar.FromPolarCoord(m_dBeginAngle, dChangedAmplitude0, false).ToChartType());
 				// The radii are measured at the begin and end angles, but they depend only on the
 				// amplitude, so the angle does not change the distance from the centre.
-				m_dOldRadiusMin = m_pointOldCenter.iGetDifference(m_axisPolar.ValueToCoord(m_dEndAngle, dChangedAmplitude1, false));
+				m_dOldRadiusMin = m_pointOldCenter.DistanceTo(m_axisPolar.FromPolarCoord(m_dEndAngle, dChangedAmplitude1, false).ToChartType());
 
 			}
 			double dCorrection0 = 0.0;
@@ -678,28 +678,28 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			}
 
 			// Create/Update the sample piece/sector data
-			PointFloat[] rdSector = null;
+			ElvaRo.RenderingDefinitions.PointFloat[] rdSector = null;
 
 			ColorRD colSelectFill = m_fill.m_color;
 			if (m_intState != UserInteractiveObject.InteractionState.Idle)
 			{
 				if (this.m_mouseHighlight == Highlight.Simple)
 				{
-                    colSelectFill = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SelectionGreen);
+                    colSelectFill = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 				}
 				else if (this.m_mouseHighlight == Highlight.Blink)
 				{
 					// Blink highlighting advances the chart's shared blink counter on each
 					// recalculation while the sector is not idle.
-					m_Chart.m_iSelectionBlinkIterator++;
-					colSelectFill = m_Chart.m_colorBlinkingColor;
+					m_Chart.rbixa++;
+					colSelectFill = m_Chart.rbiwi;
 				}
 			}
 
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_primitiveBorder);
 
 			double dClippedRadiusMin, dClippedRadiusMax;
-			m_axisPolar.ClipRadiusRange(out dClippedRadiusMin, out dClippedRadiusMax, m_dOldRadiusMax, m_dOldRadiusMin, m_bClipInsideGraph);
+			m_axisPolar.LimitValues(out dClippedRadiusMin, out dClippedRadiusMax, m_dOldRadiusMax, m_dOldRadiusMin, m_bClipInsideGraph);
 			double dThickness = dClippedRadiusMax - dClippedRadiusMin;
 
 			// Allows a thickness just below zero from rounding; any thinner and no fill is built.
@@ -711,14 +711,14 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				if (this.m_bClipInsideGraph && dClippedRadiusMax != m_dOldRadiusMin)
 				{
 					RectangleRD boundingBoxOut = default(RectangleRD);
-					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, m_dOldRadiusMin, colSelectFill, colSelectFill, m_dOldRadiusMin - m_dOldRadiusMax, ref rdSector, ref boundingBoxOut, ref m_primitiveFill);
+					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter.ToRenderingType(), dStart, dEnd, dCorrection0, dCorrection1, m_dOldRadiusMin, colSelectFill, colSelectFill, m_dOldRadiusMin - m_dOldRadiusMax, ref rdSector, ref boundingBoxOut, ref m_primitiveFill);
 
-					PointFloat[] rdSectorOut = null;
-					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSectorOut, ref m_rectBoundingBox, ref m_primitiveFill);
+					ElvaRo.RenderingDefinitions.PointFloat[] rdSectorOut = null;
+					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter.ToRenderingType(), dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSectorOut, ref m_rectBoundingBox, ref m_primitiveFill);
 				}
 				else
 				{
-					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter, dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSector, ref m_rectBoundingBox, ref m_primitiveFill);
+					m_Chart.m_rd.MakeCircleSectorDrawData(m_pointOldCenter.ToRenderingType(), dStart, dEnd, dCorrection0, dCorrection1, dClippedRadiusMax, colSelectFill, colSelectFill, dThickness, ref rdSector, ref m_rectBoundingBox, ref m_primitiveFill);
 				}
 			}
 
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				&& (m_axisPolar.m_bAmplitudeReversed || !(m_dMaxAmplitude < dChangedAmplitude0))
 				&& (!m_axisPolar.m_bAmplitudeReversed || !(m_dMinAmplitude > dChangedAmplitude0)))
 			{
-				m_primitiveBorder = m_Chart.m_rd.Make(rdSector, false, (float)dLineWidth, RenderingConverter.ToLinePatternRD(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (Antialiasing)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_patternOffset, true, false, true);
+				m_primitiveBorder = m_Chart.m_rd.MakeLineDrawData(rdSector, false, (float)dLineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_dashStyle, true, false);
 			}
 			else
 			{
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			dPositionAngle %= 2.0 * Math.PI;
 
 			// Calculate title offsets.
-			RectangleRD rectTitle = m_Chart.MeasureStringDelegate(m_title.m_strTitleText, m_title.m_font);
+			RectangleRD rectTitle = m_Chart.rbjbe(m_title.m_strTitleText, m_title.m_font);
 
 			float x = m_pointOldCenter.X + (int)(m_dOldRadiusMin * (double)m_title.m_iRadialOffsetPercentage / 100.0 * Math.Cos(dPositionAngle));
 			float y = m_pointOldCenter.Y - (int)(m_dOldRadiusMin * (double)m_title.m_iRadialOffsetPercentage / 100.0 * Math.Sin(dPositionAngle));

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
             // Fields that this class reads and writes and that none of its files declared.
             internal global::ElvaRo.WPF.Charting.Axes.AxisPolar _axisPolar;
             internal bool m_bPreCalculatedPF;
-            internal IChartNodeInt _xAxisCartesian;	// read only by AssignAxis's re-assign test (never set: that clause stays false, as its comment says)
+            internal IChartNodeInt _xAxisCartesian;	// read only by SetNewParent's axis re-assign test (never set: that clause stays false, as its comment says)
             internal int m_iNearestIndex;
 
         /// <summary>

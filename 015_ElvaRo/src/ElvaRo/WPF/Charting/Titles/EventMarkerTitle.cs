@@ -1,10 +1,11 @@
-// EventMarkerTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/EventMarkerTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+// EventMarkerTitle: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/EventMarkerTitle.cs (the 016_ElvaRo flavour's copy; 015 and 023 hold none). It replaces an earlier join of 018's copy, written on a font API no file declares (FontRectD, ChartTools.CreateFont/CalcUIFont). 016 ChartTools.CalcUIColor/CalcColor = 015 ChartTools.SetColorRD / InternalExtensions.ToColorRD/ToPlatColor.
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.Charting.Titles
 {
@@ -74,8 +75,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             // Rebuilds the font from m_fontUI and round-trips m_color so that m_colorUI matches
             // it. The public constructor that takes text and styling does not run these steps.
-            m_fontRef = ChartTools.CreateFont(m_fontUI, this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(m_color), ref m_colorUI);
+            ChartTools.SetColorRD(ref m_color, m_color, ref m_colorUI);
         }
 
         //Create shadow
@@ -93,14 +93,14 @@ namespace ElvaRo.WPF.Charting.Titles
             TextShadow shadow)
             : base(owner)
         {
-            // This goes through base(owner), so FontUsage.Default is passed down
+            // This goes through base(owner), so FontUsage.BorderedFilledTitle is passed down
             // and the internal constructor above is skipped.
             m_strTitleText = text;
             m_enumVertAlign = vertAlign;
             m_enumHorizAlign = horizAlign;
 
-            m_fontUI = ChartTools.CalcUIFont(font);
-            m_fontRef = ChartTools.CreateFont(m_fontUI, this);
+            m_fontRef = font;
+            m_font = font.ToSharedFont();
             m_dAngle = angle;
             // The previous shadow is disposed unless it is the one passed in. shadow may be null,
             // which leaves the title without one; otherwise this title becomes its owner after the
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 m_shadow.Dispose();
             m_shadow = shadow;
             m_iDistance = distance;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(color), ref m_colorUI);
+            ChartTools.SetColorRD(ref m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(color), ref m_colorUI);
 
             //Do not remove
             SetCurrentValue(TextProperty, m_strTitleText);
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.Titles
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
 
             SetCurrentValue(FontProperty, m_fontRef);
-            SetCurrentValue(ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_color));
+            SetCurrentValue(ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
             SetCurrentValue(AngleProperty, m_dAngle);
             SetCurrentValue(ShadowProperty, m_shadow);
 
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             _this.m_enumVertAlign = value;
             // Alignment and distance changes report OK without clearing m_bColorCached.
-            _this.SetProperty(0u, null);
+            _this.SetProperty(0, null);
         }
 
         //OnHorizontalAlignPropertyChanged
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (_this.m_enumHorizAlign == value) return;
 
             _this.m_enumHorizAlign = value;
-            _this.SetProperty(0u, null);
+            _this.SetProperty(0, null);
         }
 
         //OnDistancePropertyChanged
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting.Titles
             if (_this.m_iDistance == value) return;
 
             _this.m_iDistance = value;
-            _this.SetProperty(0u, null);
+            _this.SetProperty(0, null);
         }
         #endregion
 

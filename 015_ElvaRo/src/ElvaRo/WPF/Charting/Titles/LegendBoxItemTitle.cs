@@ -1,304 +1,245 @@
-// LegendBoxItemTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/LegendBoxItemTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+// LegendBoxItemTitle: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/LegendBoxItemTitle.cs (the 016_ElvaRo flavour's copy; 015 and 023 hold none). It replaces an earlier join of 018's copy, written on a font API no file declares (FontRectD, ChartTools.CreateFont/CalcUIFont). Its inner title field carries 015's name m_titleInternal (016 m_borderedFilledTitle), which the chart reads.
 using System;
-using System.Linq;
+using System.ComponentModel;
+using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using ElvaRo.WPF.Charting.TypeConverters;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.Charting.TypeConverters;
 
 namespace ElvaRo.WPF.Charting.Titles
 {
-    //LegendBox item title.
-    [Serializable]
-    [System.ComponentModel.TypeConverter(typeof(GeneralTypeConverter))]
-    [System.ComponentModel.Description("LegendBox item title.")]
-    public class LegendBoxItemTitle : ChartNode
-    {
-        #region DP FontProperty
-        public static readonly DependencyProperty FontProperty =
-            DependencyProperty.Register("Font", typeof(WpfFont), typeof(LegendBoxItemTitle),
-            new PropertyMetadata(null,
-            new PropertyChangedCallback(OnFontPropertyChanged)));
-        #endregion
+	[Serializable]
+	[TypeConverter(typeof(GeneralTypeConverter))]
+	[Description("LegendBox item title.")]
+	public class LegendBoxItemTitle : ChartNode
+	{
+		public static readonly DependencyProperty FontProperty = DependencyProperty.Register("Font", typeof(WpfFont), typeof(LegendBoxItemTitle), new PropertyMetadata(null, FontChanged));
 
-        #region DP ColorProperty
-        public static readonly DependencyProperty ColorProperty =
-            DependencyProperty.Register("Color", typeof(Color), typeof(LegendBoxItemTitle),
-            new PropertyMetadata(Colors.White,
-            new PropertyChangedCallback(OnColorPropertyChanged)));
+		public static readonly DependencyProperty ColorProperty = DependencyProperty.Register("Color", typeof(Color), typeof(LegendBoxItemTitle), new PropertyMetadata(Colors.White, ColorChanged));
 
-        /// <summary>
-        /// This is the WPF color exposed through Color, and it is serialized. m_color is the
-        /// rendering color derived from it.
-        /// </summary>
-        internal Color m_colorUI;
-        #endregion
+		public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(LegendBoxItemTitle), new PropertyMetadata("Title", TextChanged));
 
-        #region DP TextProperty
-        public static readonly DependencyProperty TextProperty =
-            DependencyProperty.Register("Text", typeof(string), typeof(LegendBoxItemTitle),
-            new PropertyMetadata("Title",
-            new PropertyChangedCallback(OnTextPropertyChanged)));
+		internal string m_strTitleText = "Title";
 
-        /// <summary>
-        /// Starts equal to the registered default, because the text callback compares new values
-        /// against this field.
-        /// </summary>
-        internal string m_strTitleText = "Title";
-        #endregion
+		[NonSerialized]
+		internal ColorRD m_color = ColorRD.White;
 
-        #region Variables
-        /// <summary>
-        /// Not serialized. Construct builds it, and it mirrors this node's text, font and color.
-        /// </summary>
-        [NonSerialized]
-        internal BorderedFilledTitle m_titleInternal;
+		internal Color m_colorUI;
 
-        //Font
-        [NonSerialized]
-        internal FontRectD m_fontUI;
-        internal WpfFont m_fontRef = null;
+		[NonSerialized]
+		internal BorderedFilledTitle m_titleInternal;
 
-        //Colors
-        [NonSerialized]
-        internal ColorRD m_color = ColorRD.White;
+		[NonSerialized]
+		internal SharedFont m_font;
 
-        //Drawing position
-        [NonSerialized]
-        internal RectangleRD m_drawPosRD = RectangleRD.Empty;
-        #endregion
+		internal WpfFont m_fontRef;
 
-        #region Serialization
-        //LegendBoxItemTitle is serializable.
-        #endregion
+		[NonSerialized]
+		internal RectangleRD m_rectTextMeasured = RectangleRD.Empty;
 
-        #region Constructors, destructor
-        //Constructor. Parameterless
-        public LegendBoxItemTitle()
-            : this(null)
-        {
-        }
+		[Description("Gets or sets title font. This is a dependency property.")]
+		public WpfFont Font
+		{
+			get
+			{
+				return (WpfFont)GetValue(FontProperty);
+			}
+			set
+			{
+				SetValue(FontProperty, value);
+			}
+		}
 
-        //Constructor
-        public LegendBoxItemTitle(IChartNode owner)
-            : base(owner)
-        {
-            Construct();
-        }
+		[Description("Gets or sets color. This is a dependency property..")]
+		public Color Color
+		{
+			get
+			{
+				return (Color)GetValue(ColorProperty);
+			}
+			set
+			{
+				SetValue(ColorProperty, value);
+			}
+		}
 
-        //Destructor
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                if (m_fontRef != null)
-                    m_fontRef.Dispose();
+		[Description("Gets or sets title text. This is a dependency property.")]
+		public string Text
+		{
+			get
+			{
+				return (string)GetValue(TextProperty);
+			}
+			set
+			{
+				SetValue(TextProperty, value);
+			}
+		}
 
-                if (m_titleInternal != null)
-                    m_titleInternal.Dispose();
-            }
+		public LegendBoxItemTitle()
+			: this((IChartNode)null)
+		{
+		}
 
-            m_fontRef = null;
-            m_fontUI = null;
-            m_titleInternal = null;
-            base.Dispose(disposing);
-        }
+		public LegendBoxItemTitle(IChartNode owner)
+			: base(owner)
+		{
+			Construct();
+		}
 
-        //Recreate all underlying elements
-        protected virtual void Construct()
-        {
-            // The font is created first because the internal title copies m_fontUI below.
-            // CreateFont runs while m_titleInternal is still null.
-            CreateFont();
-            // m_colorUI is derived from m_color, which is white by default, so the SetCurrentValue
-            // below matches and the color callback returns early.
-            m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_color);
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				if (m_fontRef != null)
+				{
+					m_fontRef.Dispose();
+				}
+				if (m_titleInternal != null)
+				{
+					m_titleInternal.Dispose();
+				}
+			}
+			// These fields are cleared even when disposing is false, so no references stay held.
+			m_fontRef = null;
+			m_font = null;
+			m_titleInternal = null;
+			base.Dispose(disposing);
+		}
 
-            // The internal title is a plain BorderedFilledTitle owned by this node. Its existing
-            // font is disposed and rebuilt from this node's m_fontUI.
-            m_titleInternal = new BorderedFilledTitle(this);
-            m_titleInternal.m_strTitleText = this.m_strTitleText;
-            m_titleInternal.m_fontUI = m_fontUI;
-            if (m_titleInternal.m_fontRef != null)
-                m_titleInternal.m_fontRef.Dispose();
-            m_titleInternal.m_fontRef = ChartTools.CreateFont(m_fontUI, m_titleInternal);
-            // The internal title takes m_color directly and derives its own m_colorUI from it.
-            ChartTools.SetColorAndUpdateColorWPF(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+		protected virtual void Construct()
+		{
+			CreateFont();
+			m_colorUI = m_color.ToPlatColor();
+			m_titleInternal = new BorderedFilledTitle(this);
+			m_titleInternal.m_strTitleText = m_strTitleText;
+			m_titleInternal.m_font = m_font;
+			// The renderer's previous platform font is disposed before it is replaced.
+			if (m_titleInternal.m_fontRef != null)
+			{
+				m_titleInternal.m_fontRef.Dispose();
+			}
+			// The renderer gets its own platform font built from the shared font, separate from
+			// m_fontRef.
+			m_titleInternal.m_fontRef = m_font.ToPlatFont(m_titleInternal);
+			ChartTools.SetColorRD(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+			// m_colorUI already holds this value, so ColorChanged makes no further change.
+			SetCurrentValue(ColorProperty, m_colorUI);
+		}
 
-            //Do not remove
-            SetCurrentValue(ColorProperty, m_colorUI);
-            //Do not remove
-        }
+		protected virtual void CreateFont()
+		{
+			m_font = DefaultFonts.Create(FontUsage.LegendBoxItemTitle);
+			if (m_fontRef != null)
+			{
+				m_fontRef.Dispose();
+			}
+			m_fontRef = m_font.ToPlatFont(this);
+			SetCurrentValue(FontProperty, m_fontRef);
+		}
 
-        //Create title font
-        protected virtual void CreateFont()
-        {
-            //In order for us to recreate
-            m_fontUI = FontRectD.FromLogFont(PredefinedFonts.LegendBoxTitleFont);
-            // m_fontUI comes from PredefinedFonts.LegendBoxTitleFont. The previous font is
-            // disposed before a new one replaces it.
-            if(m_fontRef != null)
-                m_fontRef.Dispose();//Free memory
+		private void SetColor(Color color)
+		{
+			m_colorUI = color;
+			m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+		}
 
-            // The following SetCurrentValue fires OnFontPropertyChanged. That callback returns
-            // early only because m_fontRef already equals the value, and past that check it uses
-            // m_titleInternal.
-            m_fontRef = ChartTools.CreateFont(m_fontUI, this);
+		/// <summary>
+		/// Returns true when anything was rebuilt or any owner changed.
+		/// </summary>
+		internal override bool SetNewParent(IChartNodeInt ownerNode)
+		{
+			bool flag = base.SetNewParent(ownerNode);
+			// m_font is null after Dispose. Construct then rebuilds the font, colour and renderer,
+			// and the result is reported as changed.
+			if (m_font == (SharedFont)null)
+			{
+				Construct();
+				flag = true;
+			}
+			if (m_fontRef != null)
+			{
+				flag |= m_fontRef.SetNewParent(this);
+			}
+			return flag;
+		}
 
-            //Do not remove
-            SetCurrentValue(FontProperty, m_fontRef);
-            //Do not remove
-        }
+		/// <summary>
+		/// m_color and m_font are not serialized. They are rebuilt from the serialized m_colorUI
+		/// and m_fontRef.
+		/// </summary>
+		[OnDeserialized]
+		protected void OnDeserialized(StreamingContext context)
+		{
+			SetColor(m_colorUI);
+			m_font = m_fontRef.ToSharedFont();
+		}
 
-        //Internal function
-        //Sets color
-        private void SetColorInternal(Color color)
-        {
-            // m_colorUI is the source here, and m_color is recomputed from it.
-            m_colorUI = color;
-            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
-        }
+		internal static void FontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			LegendBoxItemTitle legendBoxItemTitle = (LegendBoxItemTitle)(object)d;
+			WpfFont wpfFont = (WpfFont)e.NewValue;
+			// Construct calls CreateFont before the renderer exists, and CreateFont's
+			// SetCurrentValue passes the same instance just stored in m_fontRef. This early return
+			// keeps that call from reaching the null m_titleInternal.
+			if ((object)legendBoxItemTitle.m_fontRef == wpfFont && wpfFont != null)
+			{
+				return;
+			}
+			legendBoxItemTitle.m_fontRef = wpfFont;
+			legendBoxItemTitle.m_font = legendBoxItemTitle.m_fontRef.ToSharedFont();
+			if (legendBoxItemTitle.m_titleInternal.m_fontRef != null)
+			{
+				legendBoxItemTitle.m_titleInternal.m_fontRef.Dispose();
+			}
+			legendBoxItemTitle.m_titleInternal.m_font = legendBoxItemTitle.m_font;
+			legendBoxItemTitle.m_titleInternal.m_fontRef = legendBoxItemTitle.m_fontRef;
+			// The cached measurement is cleared so the text is measured again with the new font.
+			legendBoxItemTitle.m_rectTextMeasured = RectangleRD.Empty;
+			legendBoxItemTitle.SetProperty(65536u, null);
+		}
 
-        //Query changes
-        internal override bool SetNewParent(IChartNodeInt sender)
-        {
-            bool b = base.SetNewParent(sender);
+		internal static void ColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			LegendBoxItemTitle legendBoxItemTitle = (LegendBoxItemTitle)(object)d;
+			Color color = (Color)e.NewValue;
+			// Equal colours are ignored, so setting m_colorUI first keeps SetCurrentValue from
+			// repeating this work.
+			if (legendBoxItemTitle.m_colorUI != color)
+			{
+				legendBoxItemTitle.SetColor(color);
+				legendBoxItemTitle.m_titleInternal.m_color = legendBoxItemTitle.m_color;
+				legendBoxItemTitle.SetProperty(0u, null);
+			}
+		}
 
-            // A null m_fontUI triggers a full rebuild, including a new m_titleInternal, and forces
-            // a change.
-            if (m_fontUI == null)
-            {
-                Construct();
-                b = true;
-            }
+		internal static void TextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			LegendBoxItemTitle legendBoxItemTitle = (LegendBoxItemTitle)(object)d;
+			string text = (string)e.NewValue;
+			// A null text and a non-null text compare unequal, so either one triggers an update.
+			if (!(legendBoxItemTitle.m_strTitleText == text))
+			{
+				legendBoxItemTitle.m_strTitleText = text;
+				legendBoxItemTitle.m_titleInternal.m_strTitleText = legendBoxItemTitle.m_strTitleText;
+				legendBoxItemTitle.m_rectTextMeasured = RectangleRD.Empty;
+				legendBoxItemTitle.SetProperty(65552u, null);
+			}
+		}
 
-            if (m_fontRef != null)
-                b |= m_fontRef.SetNewParent(this);
+		protected override Freezable CreateInstanceCore()
+		{
+			return new LegendBoxItemTitle();
+		}
 
-            return b;
-        }
-
-        //Called after deserializing color structure
-        [System.Runtime.Serialization.OnDeserialized]
-        protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
-        {
-            // m_color and m_fontUI are not serialized. Both are rebuilt from the serialized
-            // m_colorUI and m_fontRef.
-            SetColorInternal(m_colorUI);
-            m_fontUI = ChartTools.CalcUIFont(m_fontRef);
-        }
-        #endregion
-
-        #region Callbacks
-        //OnFontPropertyChanged
-        //Invoked when Font DP has changed
-        internal static void OnFontPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            LegendBoxItemTitle _this = (LegendBoxItemTitle)d;
-            WpfFont value = (WpfFont)e.NewValue;
-
-            //We need to call this function when value==null because the internal
-            //font may need to be recreated
-            if (_this.m_fontRef == value && value != null) return;
-
-            // From here on the internal title holds the same font object as this node, not one
-            // created separately as in Construct. Its previous font is disposed first.
-            _this.m_fontRef = value;
-            _this.m_fontUI = ChartTools.CalcUIFont(_this.m_fontRef);
-            if (_this.m_titleInternal.m_fontRef != null)
-                _this.m_titleInternal.m_fontRef.Dispose();
-            _this.m_titleInternal.m_fontUI = _this.m_fontUI;
-            _this.m_titleInternal.m_fontRef = _this.m_fontRef;
-
-            // Font and text changes clear the cached draw position. Color changes leave it as is.
-            _this.m_drawPosRD = RectangleRD.Empty;//Redraw
-
-            // A font change reports All, a text change reports Draw and a color change reports OK.
-            _this.SetProperty(65536u, null);
-        }
-
-        //OnColorPropertyChanged
-        //Invoked when Color DP property has changed
-        internal static void OnColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            LegendBoxItemTitle _this = (LegendBoxItemTitle)d;
-            Color value = (Color)e.NewValue;
-
-            if (_this.m_colorUI == value) return;
-
-            _this.SetColorInternal(value);
-            // Only the rendering color is passed on to the internal title.
-            _this.m_titleInternal.m_color = _this.m_color;
-
-            _this.SetProperty(0u, null);
-        }
-
-        //OnTextPropertyChanged
-        //Invoked when Text DP property has changed
-        internal static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            LegendBoxItemTitle _this = (LegendBoxItemTitle)d;
-            string value = (string)e.NewValue;
-
-            // String == compares by value, so reassigning equal text reports nothing.
-            if (_this.m_strTitleText == value) return;
-
-            _this.m_strTitleText = value;
-            _this.m_titleInternal.m_strTitleText = _this.m_strTitleText;
-
-            _this.m_drawPosRD = RectangleRD.Empty;//Redraw
-
-            _this.SetProperty(65552u, null);
-        }
-        #endregion
-
-        #region Properties
-        //Title font. This is a dependency property.
-        [System.ComponentModel.Description("Gets or sets title font. This is a dependency property.")]
-        public WpfFont Font
-        {
-            get { return (WpfFont)GetValue(FontProperty); }
-            set { SetValue(FontProperty, value); }
-        }
-
-        //Title color. This is a dependency property.
-        [System.ComponentModel.Description("Gets or sets color. This is a dependency property..")]
-        [System.ComponentModel.DefaultValue(typeof(Color), "White")]
-        public Color Color
-        {
-            get { return (Color)GetValue(ColorProperty); }
-            set { SetValue(ColorProperty, value); }
-        }
-
-        //Title text. This is a dependency property.
-        [System.ComponentModel.Description("Gets or sets title text. This is a dependency property.")]
-        [System.ComponentModel.DefaultValue("Title")]
-        public string Text
-        {
-            get { return (string)GetValue(TextProperty); }
-            set { SetValue(TextProperty, value); }
-        }
-        #endregion
-
-        #region CreateInstanceCore, ClonePrivates
-        //From Freezable. Must be implemented for all underlying objects.
-        protected override Freezable CreateInstanceCore()
-        {
-            return new LegendBoxItemTitle();
-        }
-
-        //From Freezable.
-        //Freezable.Clone copies DPs and direct references. The non-DPs must be cloned here.
-        protected override void ClonePrivates(Freezable sourceFreezable)
-        {
-            base.ClonePrivates(sourceFreezable);
-            LegendBoxItemTitle source = sourceFreezable as LegendBoxItemTitle;
-
-            // This is a reference assignment, so the clone and its source share one internal
-            // title.
-            this.m_titleInternal = source.m_titleInternal;
-            this.m_drawPosRD = source.m_drawPosRD;
-        }
-        #endregion
-    }
+		protected override void ClonePrivates(Freezable sourceFreezable)
+		{
+			base.ClonePrivates(sourceFreezable);
+			LegendBoxItemTitle legendBoxItemTitle = sourceFreezable as LegendBoxItemTitle;
+			m_titleInternal = legendBoxItemTitle.m_titleInternal;
+			m_rectTextMeasured = legendBoxItemTitle.m_rectTextMeasured;
+		}
+	}
 }

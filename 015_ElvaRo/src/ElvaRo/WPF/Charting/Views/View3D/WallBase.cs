@@ -8,7 +8,6 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 	using ElvaRo.WPF.Charting;
 	using ElvaRo.WPF.Charting.Axes;
-	using ElvaRo.WPF.Charting.Tools;
 	using ElvaRo.WPF.Charting.Annotations;
 
 	using ElvaRo.RenderingDefinitions;
