@@ -181,9 +181,9 @@ internal class SmithGridLine
 	{
 		if (Kind == tawep.rbmfu)
 		{
-			return AxisSmithBase.rbqhv(Value, 1.0);
+			return AxisSmithBase.NormRealToRad(Value, 1.0);
 		}
-		return AxisSmithBase.rbqhu(Value, 1.0);
+		return AxisSmithBase.NormImgToRad(Value, 1.0);
 	}
 
 	internal PointFloat CalculateCenter()

@@ -289,7 +289,7 @@ internal class SmithGridLines
 		// Starting value comes from a minimum-spacing distance of a third of MinSpacing at the
 		// current radius, rounded in absolute units and normalized back, so the first line falls
 		// on a whole impedance value.
-		double value = Axis.NormReal(Math.Round(Axis.AbsReal(AxisSmithBase.rbqhx(m_minSpacing / 3.0, m_radius))));
+		double value = Axis.NormReal(Math.Round(Axis.AbsReal(AxisSmithBase.RadToNormReal(m_minSpacing / 3.0, m_radius))));
 
 		Reset(value);
 		// When MinSpacing exceeds the radius no subdivision fits, so only the three base lines
@@ -409,7 +409,7 @@ internal class SmithGridLines
 	{
 		// Candidate limit is the value one MinSpacing further along from the current value at this
 		// radius.
-		double limit = AxisSmithBase.rbqhx(AxisSmithBase.rbqhv(value, m_radius) + m_minSpacing, m_radius);
+		double limit = AxisSmithBase.RadToNormReal(AxisSmithBase.NormRealToRad(value, m_radius) + m_minSpacing, m_radius);
 
 		SmithGridLine last = Lines[1][Math.Max(Lines[1].Count - 1, 0)];
 
@@ -432,7 +432,7 @@ internal class SmithGridLines
 	{
 		string valueStr = "";
 		double result = double.NaN;
-		double halfLimit = AxisSmithBase.rbqhx(AxisSmithBase.rbqhv(limit, m_radius) + 0.5 * m_minSpacing, m_radius);
+		double halfLimit = AxisSmithBase.RadToNormReal(AxisSmithBase.NormRealToRad(limit, m_radius) + 0.5 * m_minSpacing, m_radius);
 		double current = limit;
 		
 		double half = halfLimit;

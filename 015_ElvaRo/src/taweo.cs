@@ -52,11 +52,11 @@ internal class taweo
 
     internal float rbllh;
 
-    internal float rblli;
+    internal float m_llMaxRightLegendBoxWidth;
 
     internal float rbllj;
 
-    internal float rbllk;
+    internal float m_llMaxLeftLegendBoxWidth;
 
     internal float[] rblll;
 
@@ -142,9 +142,9 @@ internal class taweo
             return;
         }
         rbllh = 0f;
-        rblli = 0f;
+        m_llMaxRightLegendBoxWidth = 0f;
         rbllj = 0f;
-        rbllk = 0f;
+        m_llMaxLeftLegendBoxWidth = 0f;
         bool hasGraphMargins = false;
         // Layered is the default, so with no axis layout object a single graph margin slot would
         // be assumed.
@@ -210,27 +210,27 @@ internal class taweo
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.LeftCenter:
-                if (rbllk < (float)legendBox.m_layoutInfo.Width)
+                if (m_llMaxLeftLegendBoxWidth < (float)legendBox.m_layoutInfo.Width)
                 {
-                    rbllk = legendBox.m_layoutInfo.Width;
+                    m_llMaxLeftLegendBoxWidth = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.GraphLeftMarginCenter:
-                if (hasGraphMargins && rbllk < (float)legendBox.m_layoutInfo.Width)
+                if (hasGraphMargins && m_llMaxLeftLegendBoxWidth < (float)legendBox.m_layoutInfo.Width)
                 {
-                    rbllk = legendBox.m_layoutInfo.Width;
+                    m_llMaxLeftLegendBoxWidth = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.RightCenter:
-                if (rblli < (float)legendBox.m_layoutInfo.Width)
+                if (m_llMaxRightLegendBoxWidth < (float)legendBox.m_layoutInfo.Width)
                 {
-                    rblli = legendBox.m_layoutInfo.Width;
+                    m_llMaxRightLegendBoxWidth = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.GraphRightMarginCenter:
-                if (hasGraphMargins && rblli < (float)legendBox.m_layoutInfo.Width)
+                if (hasGraphMargins && m_llMaxRightLegendBoxWidth < (float)legendBox.m_layoutInfo.Width)
                 {
-                    rblli = legendBox.m_layoutInfo.Width;
+                    m_llMaxRightLegendBoxWidth = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.GraphTopLeft:

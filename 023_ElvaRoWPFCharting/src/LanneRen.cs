@@ -815,7 +815,7 @@ namespace ElvaRo.WPF.Charting
             // A zero width or height skips every engine rebuild. rjpbh then ends false.
             if (width != 0 && height != 0)
             {
-                this.rjqbw();
+                this.ResetTextures();
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_ddFillWholeArea);
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjem);
                 global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rbiyb);
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // If rjwzo fails, the engines are disposed and rjpeq is set, but result
                         // stays false.
-                        if (!this.m_rd.rjwzo(width, height, this.rjpet))
+                        if (!this.m_rd.ResetDevice(width, height, this.m_bIsXP))
                         {
                             this.DisposeRenderingEngines(true);
                             this.rjpeq = true;
@@ -862,10 +862,10 @@ namespace ElvaRo.WPF.Charting
                 if (this.m_reGDI != null)
                 {
                     // The GDI engine is resized even after the main engine failed or was disposed.
-                    this.m_reGDI.rjwzo(width, height, this.rjpet);
+                    this.m_reGDI.ResetDevice(width, height, this.m_bIsXP);
                 }
 
-                this.rjpmt();
+                this.ResetTitlePosition();
 
                 if (this.m_viewXY != null)
                 {
@@ -970,7 +970,7 @@ namespace ElvaRo.WPF.Charting
             this.rjpox();
             this.rjprx();
             this.rjpry();
-            this.rjpmt();
+            this.ResetTitlePosition();
             if (this.m_title != null)
             {
                 this.m_title.FreeDrawData();
@@ -1017,7 +1017,7 @@ namespace ElvaRo.WPF.Charting
                 this.m_viewXY.rjsis();
             }
             this.FreeDrawData(true);
-            this.rjpmt();
+            this.ResetTitlePosition();
             this.RestrictView();
         }
     }

@@ -219,6 +219,14 @@ namespace ElvaRo.SvgNet
 			DrawImage(bitmap, 0, 0, bitmap.Width, bitmap.Height);
 		}
 
+		/// <summary>
+		/// Draws the source pixels of the bitmap into the destination rectangle.
+		/// </summary>
+		public void DrawBitmap(Bitmap bitmap, Rectangle destination, Rectangle source)
+		{
+			DrawImage(bitmap, destination, source, GraphicsUnit.Pixel);
+		}
+
 		public void DrawImage(Image image, float x, float y, float width, float height)
 		{
 			var element = new Node("image");

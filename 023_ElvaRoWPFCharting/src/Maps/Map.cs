@@ -22,11 +22,8 @@ namespace ElvaRo.WPF.Charting.Maps
 		internal bool m_bTooltipMustBeRefreshed;
 		internal bool m_fillSet;
 		internal bool m_lineSet;
-		internal double rbory;
-		internal double rborz;
 		internal bool rbose;
 		internal global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.PointFloat>[] rbosg;
-		internal global::ElvaRo.WPF.Charting.Maps.City[] rbosh;
 		internal bool rbosj;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbosq;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbosr;

@@ -2610,7 +2610,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         color1, color2, color3, colorBorder, (float)pointStyle.m_dBorderWidth, (float)pointStyle.m_dBodyThickness, (RenderingDefinitions.Shape)pointStyle.m_enumShape,
                         (RenderingDefinitions.GradientFillPoint)pointStyle.m_enumGradientFill);
                 }
-                else if (pointStyle.m_enumShape == Shape.Basic)
+                else if (pointStyle.m_enumShape == Shape.Bitmap)
                 {
                     // Note: Not accelerated!
                     CreateBasicActiveCursor(aCenterCoords, pointStyle, drawData);

@@ -577,7 +577,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
         public RectangleRD DrawRotatedBorder(RectangleRD rect, PointFloat anchor, double angle, BorderType borderStyle, float borderW, ColorRD colorBorderStart, ColorRD colorBorderStop)
         {
-            return m_Device.DrawRotatedBorder(rect, anchor, angle, borderStyle.ToChart(), borderW, colorBorderStart, colorBorderStop);
+            return m_Device.DrawRotatedBorder(rect, anchor, angle, borderStyle, borderW, colorBorderStart, colorBorderStop);
         }
 
         /// <summary>

@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.BindableCharting
 		/// Bars are drawn grouped by their X values.
 		/// </summary>
 		[DescriptionAttribute("Bars are drawn grouped by their X values.")]
-		ByLocation
+		ByLocation,
+		/// <summary> The name LightningChart.8's group-width chain tests for evenly spaced index groups (008 tests ByIndexBarsEquidistant there). </summary>
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		ByName = ByIndex
 	}
 }

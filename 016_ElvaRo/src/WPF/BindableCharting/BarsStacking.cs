@@ -24,6 +24,13 @@ namespace ElvaRo.WPF.BindableCharting
 		/// Bars are stacked and stretched to produce certain sum.
 		/// </summary>
 		[DescriptionAttribute("Bars are stacked and stretched to produce certain sum.")]
-		StackStretchToSum
+		StackStretchToSum,
+		/// <summary> Names the chart's bar code tests for the side-by-side mode (LightningChart.8/.35, LightningChartWPF; 011 and 018 test Regular/Normal at the same places). </summary>
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		Overlap = None,
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		Normal = None,
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		Plane = None
 	}
 }

@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.BindableCharting {
 
 									DrawLegendBoxFilledItemHorizontal( textHeightFont, iconWidth, itemX, itemY, intensitySeries, legendBoxXY.m_renderingSpecs.fontSeriesTitle, 
 										intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor,
-										IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette,
+										IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette,
 										intensitySeries.m_strUnitsText, 4, legendBoxXY.m_renderingSpecs.iTitleRowMaxCount, ref legendBoxXY.m_renderingSpecs.pointTitleStartOffset,
 										ref legendBoxXY.m_renderingSpecs.pointScaleBoxStartOffset, ref legendBoxXY.m_renderingSpecs.pointUnitTextStartOffset,
 										listTextItems, listBatchItems,
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.BindableCharting {
 
 									DrawLegendBoxFilledItemVertical(textHeightFont, iconWidth, intensitySeries, legendBoxXY.m_renderingSpecs.fontSeriesTitle, legendBoxXY.m_renderingSpecs.iTitleBoxMinHeight,
 											false, itemX, itemY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor,
-											IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
+											IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
 											legendBoxXY.m_renderingSpecs.iTitleRowMaxCount, ref legendBoxXY.m_renderingSpecs.pointTitleStartOffset, ref legendBoxXY.m_renderingSpecs.pointScaleBoxStartOffset, ref legendBoxXY.m_renderingSpecs.pointUnitTextStartOffset,
 											listTextItems, listBatchItems,
 											legendBoxXY );

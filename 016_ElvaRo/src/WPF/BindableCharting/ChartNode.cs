@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.BindableCharting
             ChildPropertyChanged(relayer, source, flags, param);
         }
 
-        internal virtual void ChildPropertyChanged(object relayer, object source, uint flags, string param = null)
+        internal virtual void ChildPropertyChanged(object relayer, object source, uint flags = 0, string param = null)
         {
             // Changes made after disposal are refused here instead of being passed up to a chart
             // that may already be gone.

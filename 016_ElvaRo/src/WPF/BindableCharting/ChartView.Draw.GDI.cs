@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 // points are visible.
                                 PointShapeStyle ps1 = (ls.m_bPointsVisibleLow) ? ls is AreaSeries ? null : ls.m_pointStyleLow : null;
                                 PointShapeStyle ps2 = (ls.m_bPointsVisibleHigh) ? ls.m_pointStyleHigh : null;
-                                PointColoringTarget pt1 = ls != null ? ((IPerPointColoredSeries)ls).PointColoringTaget : PointColoringTarget.FillColor;
+                                PointColoringTarget pt1 = ls != null ? ((IPerPointColoredSeries)ls).PointColoringTaget : PointColoringTarget.Off;
                                 if (ps1 != null)
                                     listPointDrawDataLow.Add(
                                         m_rdGDI.MakeShapeListDrawData(listPoints.ToRenderingType(),
@@ -677,11 +677,11 @@ namespace ElvaRo.WPF.BindableCharting
                 // again, so reversed data on a reversed axis uses the normal fill.
                 if (hls.m_axisY.m_bReversed ^ reversedData)
                 {
-                    DrawRectFillGDI(srcRectFill, hls.m_fillReverse);
+                    DrawRectFillGDI(srcRectFill, hls.m_fillReverse, false);
                 }
                 else
                 {
-                    DrawRectFillGDI(srcRectFill, hls.m_fill);
+                    DrawRectFillGDI(srcRectFill, hls.m_fill, false);
                 }
 
                 if (bNeedsHighLight)
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.BindableCharting
                     fill.m_enumGradientFillType = GradientFill.Solid;
                     // The highlight covers the whole graph rectangle. The stencil, when applied,
                     // limits it to the series area.
-                    DrawRectFillGDI(m_viewXY.m_drawRoundGraphRect, fill);
+                    DrawRectFillGDI(m_viewXY.m_drawRoundGraphRect, fill, false);
                     fill.Dispose();
                 }
 
@@ -724,11 +724,11 @@ namespace ElvaRo.WPF.BindableCharting
 
                 if (hls.m_axisY.m_bReversed ^ reversedData)
                 {
-                    DrawRectFillGDI(srcRectFill, hls.m_fillReverse);
+                    DrawRectFillGDI(srcRectFill, hls.m_fillReverse, false);
                 }
                 else
                 {
-                    DrawRectFillGDI(srcRectFill, hls.m_fill);
+                    DrawRectFillGDI(srcRectFill, hls.m_fill, false);
                 }
 
             }

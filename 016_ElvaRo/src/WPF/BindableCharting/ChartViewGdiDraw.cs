@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_dWidth = lineStyle.m_dWidth,
                     m_iPatternScale = lineStyle.m_iPatternScale
                 };
-                ldd.Add(m_rdGDI.MakeLineDrawData(points, true, ls));
+                ldd.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, ls, false));
                 ls.Dispose();
             }
             for (float fY = fBottom; fBottom - fScaleH < fY; fY -= fYStep) {
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.BindableCharting
                         m_dWidth = lineStyle.m_dWidth,
                         m_iPatternScale = lineStyle.m_iPatternScale
                     };
-                    ldd.Add(m_rdGDI.MakeLineDrawData(points, true, ls));
+                    ldd.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, ls, false));
                     ls.Dispose();
                 }
             }

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 using static ElvaRo.RenderingDefinitions.MediaColorExtensions;
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -9,6 +9,11 @@ namespace ElvaRo.WPF.BindableCharting
     /// </summary>
     internal static partial class ConversionExtensions
     {
+        // The platform size of a flavour SizeInt (GetLastOutputStreamSize; the WinForms flavour's ToPlatSize gives its Size).
+        internal static System.Windows.Size ToPlatSize(this SizeInt size)
+        {
+            return new System.Windows.Size(size.Width, size.Height);
+        }
         internal static ElvaRo.RenderingDefinitions.PointFloat ToRenderingType(this PointFloat value)
         {
             return new ElvaRo.RenderingDefinitions.PointFloat(value.X, value.Y);
@@ -90,6 +95,10 @@ namespace ElvaRo.WPF.BindableCharting
         internal static LineAntialias ToChartType(this ElvaRo.RenderingDefinitions.LineAntialias value)
         {
             return (LineAntialias)(int)value;
+        }
+        internal static SurfaceFillStyle ToChartType(this ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle value)
+        {
+            return (SurfaceFillStyle)(int)value;
         }
     }
 }

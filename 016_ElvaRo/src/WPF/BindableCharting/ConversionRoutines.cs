@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.BindableCharting
             return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
         }
 
-        internal static System.Drawing.Image FromPublicImage(System.Windows.Media.Imaging.BitmapFrame image)
+        internal static System.Drawing.Image FromPublicImage(this System.Windows.Media.Imaging.BitmapFrame image)
         {
             return ToWinFormsImage(image);
         }

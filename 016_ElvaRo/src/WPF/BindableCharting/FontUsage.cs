@@ -44,6 +44,8 @@ namespace ElvaRo.WPF.BindableCharting
 		RenderingDebugInfo,
 		SeriesBaseRoundTitle,
 		SeriesTitle,
-		SubscriptionEndedNag
+		SubscriptionEndedNag,
+		BarLabel,
+		MiniScaleTitle
 	}
 }

@@ -84,14 +84,14 @@ namespace ElvaRo.WPF.BindableCharting
         #region internal translation
 
         /// <summary>
-        /// When the owner is an AxisPolarBase, its mgi flag is set before the change is forwarded.
+        /// When the owner is an AxisPolarBase, its grid draw data is marked dirty (LanneRen.10 rebuilds it) before the change is forwarded.
         /// The change is forwarded with this object as sender, whoever raised it.
         /// </summary>
         internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
             if (m_owner != null && m_owner is ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase)
             {
-                (m_owner as ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase).mgi = true;
+                (m_owner as ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase).m_bIsGridDrawDataDirty = true;
             }
 
             base.ChildPropertyChanged(this, e, change_type, additionalData);

@@ -31,6 +31,10 @@ namespace ElvaRo.WPF.BindableCharting
         /// Paletted, various colors set by the palette, applied over base color.
         /// </summary>
         [Description("Paletted, various colors set by the palette, applied over base color.")]
-        Paletted
+        Paletted,
+
+        /// <summary> The name the intensity pixel-map pass (LanneRen_.DrawIntensity) tests for "no fill". </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Transparent = None
     }
 }

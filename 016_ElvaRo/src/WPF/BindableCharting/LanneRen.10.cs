@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             m_viewPie3D.UpdateAspectRatio();
 
-            m_rd.PrepareFor3D();
+            m_rd.PrepareFor3D(false);
             m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.m_viewAndProjMtx);
             m_rd.EnableAntiAlias(true);
             DrawPie();
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.BindableCharting
                 var emissive = material.m_emissiveColor;
                 if (slice.IsHighlighted())
                 {
-                    slice.m_bIsDrawnHighlighted = (slice.m_mouseHighlight != PointHighlight.None);
+                    slice.m_bIsDrawnHighlighted = (slice.m_mouseHighlight != Highlight.None);
 
                     ColorRD cHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
                     if (slice.m_bBlinkOnMouseOver)
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.BindableCharting
             // the cached draw data is reused.
             if (m_ddBGRoundStencil == null || m_BGLastCenter != center || m_BGLastRadius != radius || m_BGLastStartAngle != startAngle || m_BGLastEndAngle != endAngle)
             {
-                PointFloat[] ref1 = null;
+                ElvaRo.RenderingDefinitions.PointFloat[] ref1 = null;
                 RectangleRD rect = new RectangleRD();
                 m_rd.MakeCircleSectorDrawData(center.ToRenderingType(), startAngle, endAngle, 0, 0, radius,
                     ColorRD.White, ColorRD.White, radius, ref ref1, ref rect, ref m_ddBGRoundStencil);

@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // The zoom-out rectangle is shown only when a right-to-left zoom action is
                 // configured. It is outlined with the same draw data as the zoom rectangle, with a
                 // cross drawn on top.
-                if (options.m_rightToLeftZoomAction != ZoomPanRightToLeftZoomAction.None && view.m_rectZoomOut != RectangleRD.Empty)
+                if (options.m_rightToLeftZoomAction != RightToLeftZoomActionRound.Off && view.m_rectZoomOut != RectangleRD.Empty)
                 {
                     if (options.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None) DrawRectFill(view.m_rectZoomOut, options.m_zoomOutRectFill, false, RectangleRD.Empty);
                     m_rd.DrawWithDrawData(view.m_ddZoomRect);

@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 // The zoom-out rect is shown only when a right-to-left zoom action is in use. It
                 // draws the zoom rect data plus the cross.
-                if (m_viewXY.m_rectZoomOut != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomAction.NotUsed)
+                if (m_viewXY.m_rectZoomOut != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Off)
                 {
                     if (m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                     {

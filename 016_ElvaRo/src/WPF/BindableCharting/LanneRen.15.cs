@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.BindableCharting
                     DrawXGrid(axisX, 0, 1, 
                         axisX.m_dMinimum, 
                         axisX.m_dMaximum, 
-                        i);
+                        i, null);
                 }
 
 

@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // 40x12 box at (100, 80) it spans x 80 to 120 and y 68 to 80. The text
                         // anchor moves up by half the height so the name sits in that box.
                         map_item.m_rectText.Location = (new PointFloat(0, 0)).ToRenderingType();
-                        map_item.m_rectText.Offset(xF - map_item.m_rectText.Width / 2, yF - map_item.m_rectText.Height);
+                        map_item.m_rectText.Translate(xF - map_item.m_rectText.Width / 2, yF - map_item.m_rectText.Height);
                         b.m_pnLocation.Y -= map_item.m_rectText.Height / 2;
 
                         m_listMapItemNames.Add(b);

@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     // Unlike DrawRectFill, the filter falls back to Point sampling when smoothing
                     // is off. After the draw it is reset only when smoothing was applied.
-                    if (fill.m_bitmapSmoothingFilter != TextureFilter.None && m_renderOptions.m_uiAntiAliasLevel !=0)
+                    if (fill.m_bitmapSmoothingFilter != BitmapSmoothing.None && m_renderOptions.m_uiAntiAliasLevel !=0)
                     {
                         m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, (ElvaRo.RenderingDefinitions.TextureFilter) fill.m_bitmapSmoothingFilter);
                         m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter) fill.m_bitmapSmoothingFilter);
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 
 
-                    if (fill.m_bitmapSmoothingFilter != TextureFilter.None && m_renderOptions.m_uiAntiAliasLevel !=0)
+                    if (fill.m_bitmapSmoothingFilter != BitmapSmoothing.None && m_renderOptions.m_uiAntiAliasLevel !=0)
                     {
                         m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
                         m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);

@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // The original fill style is saved because it may be changed for a moment
                     // below. It is restored on both branches.
                     RectFillStyle eStyle = fill.m_enumStyle;
-                    if (eStyle != RectFillStyle.HollowOnly && annotation.IsFilledStyle())
+                    if (eStyle != RectFillStyle.None && annotation.IsFilledStyle())
                     {
                         if (eStyle == RectFillStyle.Bitmap)
                         {

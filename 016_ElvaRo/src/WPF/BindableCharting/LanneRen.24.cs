@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // Two candles sit side by side, each about half the icon wide, with 2 px
                         // between them. For example, iconWidth 20 gives candles 9 px wide.
                         int iBarWidth = (iconWidth - 2) / 2;
-                        if(ss.m_style == StockStyle.CandleStickHollow || ss.m_style == StockStyle.OptimizedCandleStick)
+                        if(ss.m_style == StockStyle.CandleStick || ss.m_style == StockStyle.OptimizedCandleStick)
                         {
                             // The up stick is centered on the first quarter of the icon width, and
                             // the down stick on the third quarter.

@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.BindableCharting
             // matches this pass are drawn, so the method is called once for each layer.
             for (int i = cursorCount - 1; i >= 0; i--)
             {
-                ViewXY.LineSeriesCursor lineSeriesCursor = m_viewXY.m_listCursors[i];
+                Views.ViewXY.LineSeriesCursor lineSeriesCursor = m_viewXY.m_listCursors[i];
                 if (lineSeriesCursor.m_bBehind != behind)
                 {
                     continue;
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 // A new list of track points is made for each cursor, so hit rectangles hold only
                 // that cursor's points.
-                List<PointInt> pointsInt = new List<PointInt>();
+                List<ElvaRo.RenderingDefinitions.PointInt> pointsInt = new List<ElvaRo.RenderingDefinitions.PointInt>();
 
                 if (lineSeriesCursor.Visible && lineSeriesCursor.m_axisX == axisX)
                 {
@@ -621,11 +621,11 @@ namespace ElvaRo.WPF.BindableCharting
                                         pointY = pointYBottom;
                                     }
 
-                                    pointsInt.Add(new PointInt((int)trackX, (int)pointY));
+                                    pointsInt.Add(new ElvaRo.RenderingDefinitions.PointInt((int)trackX, (int)pointY));
                                 }
 
                                 pointY = singlePoint ? pointYTop : solveResult.CoordTop;
-                                pointsInt.Add(new PointInt((int)trackX, (int)pointY));
+                                pointsInt.Add(new ElvaRo.RenderingDefinitions.PointInt((int)trackX, (int)pointY));
                             }
                         }
 
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.BindableCharting
                         {
                             new PointFloat(highlightLineX, lineSeriesCursor.m_rectVerticalLine.Top),
                             new PointFloat(highlightLineX, lineSeriesCursor.m_rectVerticalLine.Bottom)
-                        }, true, highlightLineStyle, false);
+                        }.ToRenderingType(), true, highlightLineStyle, false);
                         m_rdGDI.DrawWithDrawData(highlightDrawData, true);
                         highlightLineStyle.Dispose();
                         if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.BindableCharting
                             lineSeriesCursor.m_pointStyle.m_color3 = lineSeriesCursor.m_pointStyle.m_color3.CalculateGradient(ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3.A, ColorRD.White), 50.0);
                             lineSeriesCursor.m_pointStyle.m_colorBorder = lineSeriesCursor.m_pointStyle.m_colorBorder.CalculateGradient(ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_colorBorder.A, ColorRD.White), 50.0);
                             lineSeriesCursor.m_pointStyle.m_colorBitmapImageTint = ColorRD.Gray;
-                            foreach (PointInt trackPoint in pointsInt)
+                            foreach (var trackPoint in pointsInt)
                             {
                                 m_rdGDI.DrawPointShape(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lineSeriesCursor.m_pointStyle), trackPoint.X, trackPoint.Y);
                             }
@@ -723,13 +723,13 @@ namespace ElvaRo.WPF.BindableCharting
                         {
                             new PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Top),
                             new PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Bottom)
-                        }, true, lineSeriesCursor.m_lineStyle, false);
+                        }.ToRenderingType(), true, lineSeriesCursor.m_lineStyle, false);
                         m_rdGDI.DrawWithDrawData(lineDrawData, true);
                         if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                         {
                             RectangleRD origClipRect = m_rdGDI.GetClipRect();
                             m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRect);
-                            foreach (PointInt trackPoint in pointsInt)
+                            foreach (var trackPoint in pointsInt)
                             {
                                 m_rdGDI.DrawPointShape(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lineSeriesCursor.m_pointStyle), trackPoint.X, trackPoint.Y);
                             }
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // border width on every side.
                 lineSeriesCursor.m_listTrackPointRectangles.Clear();
                 float borderWidth = (float)lineSeriesCursor.m_pointStyle.m_dBorderWidth;
-                foreach (PointInt trackPoint in pointsInt)
+                foreach (var trackPoint in pointsInt)
                 {
                     RectangleRD trackRect;
                     if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Flag || lineSeriesCursor.m_pointStyle.m_enumShape == Shape.FlagLightning)

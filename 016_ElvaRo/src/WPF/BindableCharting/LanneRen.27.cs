@@ -1,3 +1,4 @@
+using AxisVisibleRange = ElvaRo.WPF.BindableCharting.AxisRange; // the element type of XAxisDrawingSettings.ListVisibleRangePage0/1
 using System;
 using System.Collections;
 using System.Windows;
@@ -220,7 +221,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // between frames.
                     bitmapFill.Dispose();
                 }
-                else if (marker.m_interactionState != StateForSymbolsInMarker.Default)
+                else if (marker.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     ColorRD color1 = symbolData.m_color1;
                     ColorRD color2 = symbolData.m_color2;

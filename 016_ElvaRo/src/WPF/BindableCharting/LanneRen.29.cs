@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.BindableCharting
                 new PointFloat(rectF.Location.X, rectF.Location.Y),
                 new PointFloat(rectF.Right, rectF.Bottom) };
 
-            boxFillDD.AddPoints(arPointsList);
+            boxFillDD.AddPoints(arPointsList.ToRenderingType());
 
             // One blend entry is used per palette step, so Colors and Positions are indexed by
             // step.

@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.BindableCharting
                     ChartTools.Sleep(10);
                     if (m_rd != null)
                     {
-                        if (m_rd.GetDeviceState().Code != DevicestateCode.Ok)
+                        if (m_rd.GetDeviceState().Code != 0)
                         {
                             FinishDrawChartMain();
                             return;
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.BindableCharting
                             m_activeView3D = m_view3D;
                             Draw3DChart();
                             m_rd.SetRenderState(RenderState.ShadeMode, ElvaRo.Common.InternalExtensions
-                                .InternalExtensions.ToEngineShadeMode(ElvaRo.Common.ShadeMode.Gouraud));
+                                .InternalExtensions.ToEngineShadeMode(ElvaRo.WPF.BindableCharting.ShadeMode.Gouraud));
 
                             if (aiLicense[10] < 1)
                             {
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.BindableCharting
                 bEndDrawingNotProcessed = true;
                 EnumEndDrawingFrameResult enumRenderResult = m_rd.EndDrawingFrame(m_bUsedOITBlending || m_bTweakPresentsDisabled, false);
                 if (m_bUsedOITBlending && m_chartType == ActiveView.View3D &&
-                    enumRenderResult == EnumEndDrawingFrameResult.ErrorNone)
+                    enumRenderResult == EnumEndDrawingFrameResult.OK)
                 {
                     m_rd.StartDrawingFrame(true);
 
@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.BindableCharting
                     }
                     RecreateRenderDeviceWithTimer();
                 }
-                else if (EnumEndDrawingFrameResult.ErrorNone != enumRenderResult)
+                else if (EnumEndDrawingFrameResult.OK != enumRenderResult)
                 {
                     throw new Exception("Unknown frame drawing failure. Please contact vendor.");
                 }

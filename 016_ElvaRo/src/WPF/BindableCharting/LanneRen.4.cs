@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.BindableCharting
             // fill. They must be put back after drawing, or the highlight would stay on the box.
             ColorRD backColorHLOld = legendBox.m_fill.m_color;
 
-            if (legendBox.m_interactionState != LegendBoxInteractionState.Normal)
+            if (legendBox.m_interactionState != UserInteractiveObject.InteractionState.Idle)
             {
                 if (legendBox.m_mouseHighlight == Highlight.Blink)
                 {

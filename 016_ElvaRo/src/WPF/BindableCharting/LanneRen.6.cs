@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.BindableCharting
 			eventArgs.Handled = true;
 			foreach (HorizontalScrollBar m_listHorizontalScrollBar in m_listHorizontalScrollBars)
 			{
-				m_listHorizontalScrollBar.InteractiveDeviceStateChanged(userDeviceEventArgs, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
+				m_listHorizontalScrollBar.InteractiveDeviceStateChanged(userDeviceEventArgs, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
 				// Only a bar that took the wheel reports a change (0x200) so the chart can update
 				// what it scrolls.
 				if (m_listHorizontalScrollBar.m_eState == ScrollBarBase.ScrollBarState.ScrollingWithWheel)
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.BindableCharting
 			}
 			foreach (VerticalScrollBar m_listVerticalScrollBar in m_listVerticalScrollBars)
 			{
-				m_listVerticalScrollBar.InteractiveDeviceStateChanged(userDeviceEventArgs, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
+				m_listVerticalScrollBar.InteractiveDeviceStateChanged(userDeviceEventArgs, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
 				if (m_listVerticalScrollBar.m_eState == ScrollBarBase.ScrollBarState.ScrollingWithWheel)
 				{
 					ChildPropertyChanged(this, m_listVerticalScrollBar, 0x200, "");
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.BindableCharting
 				// Device objects and draw data are freed before the views, textures and engines
 				// they came from are disposed.
 				FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Disposing);
-				FreeAllDrawData(timerDisposal: false);
+				FreeAllDrawData(engineChanging: false);
 				if (m_chartManager != null)
 				{
 					m_chartManager.RemoveChart(this);
@@ -866,12 +866,12 @@ namespace ElvaRo.WPF.BindableCharting
 				// engine is restored as current so the next free runs against it.
 				if (m_OrgEngine != null)
 				{
-					FreeAllDrawData(timerDisposal: false);
+					FreeAllDrawData(engineChanging: false);
 					FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
 					m_rd = m_OrgEngine;
 				}
 				FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
-				FreeAllDrawData(timerDisposal: true);
+				FreeAllDrawData(engineChanging: true);
 				DrawData.DisposeAndNull(ref m_ddFillChartStencil);
 				DrawData.DisposeAndNull(ref m_ddFillWholeArea);
 				DrawData.DisposeAndNull(ref m_ddDrawTestPattern);

@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.BindableCharting
                 else
                 {
                     // Contour map.
-                    if (palette.m_type == ValueRangePalette.PaletteType.FillSteps
+                    if (palette.m_type == PaletteType.Uniform
                     || listPalettes.Count < 2 || iPalette == 0)
                     {
                         fill.m_color = listPalettes[iPalette].m_color;

@@ -79,6 +79,17 @@ namespace ElvaRo.WPF.BindableCharting
         #endregion
         #region private ctor
 
+        /// <summary>
+        /// Creates the chart with the given rendering settings (null = defaults). m_bConstructorRunning is set while
+        /// Construct runs, so rendering requests made during construction are skipped.
+        /// </summary>
+        public LightningChart(RenderingSettings renderingSettings)
+        {
+            m_bConstructorRunning = true;
+            Construct(renderingSettings);
+            m_bConstructorRunning = false;
+        }
+
         /// <summary> Common constructor.  </summary>
         private void Construct(RenderingSettings renderingSettings)
         {

@@ -695,14 +695,14 @@ namespace ElvaRo.WPF.BindableCharting
             // The cone model points along +Y, so the X cone is turned -90° about Z and the Z cone
             // +90° about X, then each is moved to its shaft tip. The cone radius is three times
             // the line width, and its height is one fifth of the shaft length.
-            SharpDX.Matrix m1 = SharpDX.Matrix.RotationZ((float)(-Math.HalfMathPI)) *
+            SharpDX.Matrix m1 = SharpDX.Matrix.RotationZ((float)(-Math.PI / 2)) *
                                SharpDX.Matrix.Translation(v3LinePoints[1]);
             DrawData dd1 = m_rd.MakeConeDrawData3D(fArrowWidth * 3, fArrowLenghtMax / 5, 20, m1, this.m_view3D.m_orientationArrowsOptions.m_colorArrowX);
 
             m1 = SharpDX.Matrix.Translation(v3LinePoints2[1]);
             DrawData dd2 = m_rd.MakeConeDrawData3D(fArrowWidth * 3, fArrowLenghtMax / 5, 20, m1, this.m_view3D.m_orientationArrowsOptions.m_colorArrowY);
 
-            m1 = SharpDX.Matrix.RotationX((float)Math.HalfMathPI) * SharpDX.Matrix.Translation(v3LinePoints3[1]);
+            m1 = SharpDX.Matrix.RotationX((float)(Math.PI / 2)) * SharpDX.Matrix.Translation(v3LinePoints3[1]);
             DrawData dd3 = m_rd.MakeConeDrawData3D(fArrowWidth * 3, fArrowLenghtMax / 5, 20, m1, this.m_view3D.m_orientationArrowsOptions.m_colorArrowZ);
 
 
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         private void DrawZoomBox()
         {
-            if (m_view3D == null || m_view3D.m_eZoomBoxStyle == eZoomBoxStyle.None) return;
+            if (m_view3D == null || m_view3D.m_eZoomBoxStyle == ElvaRo.RenderingDefinitions.ZoomBoxStyle.None) return;
 
             if (m_view3D.m_ddZoomBox != null)
             {

@@ -19,6 +19,12 @@ namespace ElvaRo.WPF.BindableCharting
         /// Point of light, like sun.
         /// </summary>
         [Description("Point of light, like sun.")]
-        PointOfLight
+        PointOfLight,
+        /// <summary> Names the chart tests for the directional light: LightningChart.9 counts SunLight lights as directional, LanneRenBack
+        /// passes its PointsLight count in the effect's directional-light slot (LightningChart.13/.16 pass the directional count there). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        SunLight = Directional,
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        PointsLight = Directional
     }
 }

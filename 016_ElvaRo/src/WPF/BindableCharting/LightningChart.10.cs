@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // hovering a selected annotation, dragging, selected, or just released. On
                     // always shows it.
                     if (annot.m_eTargetCrosshair == TargetCrossHair.On ||
-                        (annot.m_eTargetCrosshair == TargetCrossHair.Normal &&
+                        (annot.m_eTargetCrosshair == TargetCrossHair.Auto &&
                         (annot.m_bSelected && annot.m_interactionState == UserInteractiveObject.InteractionState.IdleOver ||
                         annot.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
                         annot.m_interactionState == UserInteractiveObject.InteractionState.Selected ||

@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.BindableCharting
 			minorTickOffset = 0;
 			// For a rule aligned to the negative side, Near puts the whole tick below the line.
 			// For example, with length 6: Near gives -6, Center -3 and Far 0.
-			if (negativeRuleAlign == AxisAlignment3D.Negative)
+			if (negativeRuleAlign == AxisAlignment3D.Inside)
 			{
 				if (axis.m_majorTickStyle != null)
 				{

@@ -1,3 +1,4 @@
+using PluginsPublic = ElvaRo.WPF.BindableCharting; // the namespace the chart's interface list names (IChartNode, IChartNodeInt)
 using System;
 using System.Windows;
 using System.Windows.Controls;

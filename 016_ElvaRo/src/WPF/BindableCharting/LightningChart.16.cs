@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.BindableCharting
 					// Joint meshes are drawn only for non-optimized solid lines that have joint
 					// transforms. This if has no braces, so it controls the whole if/else that
 					// follows.
-					if(series.m_lineStyle.m_enumLineOptimization != LineOptimization.Optimized && series.m_lineStyle.m_enumPattern == LinePattern.Solid &&
+					if(series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && series.m_lineStyle.m_enumPattern == LinePattern.Solid &&
 						series.m_aWorldTransformMatricesForLineIntersectionPoints != null && series.m_aWorldTransformMatricesForLineIntersectionPoints.Length > 0
 					  )
 					if(series.m_bMultiColorLine == true)
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.BindableCharting
 							{
 								material.m_diffuseColor = colorLineHighlight;
 							}
-							else if (series.m_pointsType == PointsType3D.IndividualPointStyles)
+							else if (series.m_pointsType == PointsType3D.Points)
 							{
 								material.m_diffuseColor = series.m_points[iPointIndex].Color.ToColorRD();
 							}

@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.BindableCharting
                             m_rd.DrawWithDrawData( basePolarSeries.m_ddAreaData );
                         }
 
-                        executePalette &= basePolarSeries.ColorStyle != ColorStyle.None;
+                        executePalette &= basePolarSeries.ColorStyle != PolarColorStyle.LineStyle;
                     }
 
                     // Update calc

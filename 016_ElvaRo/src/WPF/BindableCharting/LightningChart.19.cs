@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 
-                int handle = m_rd.LoadEffect(EffectFlags.BlurEffect, null);
+                object handle = m_rd.LoadEffect(EffectFlags.BlurEffect, null);
 
                 m_rd.CurrentEffectSet(handle);
                 m_rd.CurrentEffectSetTechnique("MultiplyAlpha");

@@ -1,3 +1,4 @@
+using TextFont = ElvaRo.RenderingDefinitions.SharedFont; // AxisBase.m_labelsFont's type
 using ScaleBreakStyle = ElvaRo.WPF.BindableCharting.AxisRangeGapStyle;
 using System;
 using System.Collections.Generic;
@@ -23,7 +24,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             m_rd.SetRenderState(RenderState.CullMode, Cull.CounterClockwise);
 
-            ViewXY.AxisLayout axisLayout = m_viewXY.m_axisLayout;
+            Views.ViewXY.AxisLayout axisLayout = m_viewXY.m_axisLayout;
             XAxisAutoPlacement xAxisAutoPlacement = XAxisAutoPlacement.Off;
             if (axisLayout != null)
                 xAxisAutoPlacement = axisLayout.m_XAxisAutoPlacement;

@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                                                                 if (ddType != m_rd.MakeLineDrawData(ddType,
                                                                                                     ref ls.m_ddLineNewData,
-                                                                                                    canSegmentate ? lp : Tools2D.SeparatePolylineSegmentCoordinates(lp.ToRenderingType()),
+                                                                                                    canSegmentate ? lp.ToRenderingType() : Tools2D.SeparatePolylineSegmentCoordinates(lp.ToRenderingType()),
                                                                                                     isDataDetectionEnabled,
                                                                                                     lwidth,
                                                                                                     (ElvaRo.RenderingDefinitions.LinePattern)ls.m_lineStyle.m_enumPattern,

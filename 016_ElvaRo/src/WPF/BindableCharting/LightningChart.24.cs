@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // already the final output.
                 if (bDoEdgeDetection || !bUseDecodeEffect)
                 {
-                    int iSizeCorrection = m_iRenderEngine == (int)RenderEngine.Direct3D11 ? 1 : 0;
+                    int iSizeCorrection = IsDirect3D11Rendering ? 1 : 0;
                     iWidth = m_iClientSizeW - iSizeCorrection;
                     iHeight = m_iClientSizeH - iSizeCorrection;
                     m_rd.DrawTexture(iRenderTargetTexture, 0, 0, iWidth, iHeight);

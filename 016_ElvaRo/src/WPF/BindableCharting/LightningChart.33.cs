@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.BindableCharting
 								if (!giveBackRange)
 									m_rdGDI.SetClipRect(rectY);
 
-								PointColoringTarget pcTarget = ls is SeriesXY.IPerPointColoredSeries ? ((ls as SeriesXY.IPerPointColoredSeries).PointColoringTaget) : PointColoringTarget.PointColor;
+								PointColoringTarget pcTarget = ls is SeriesXY.IPerPointColoredSeries ? ((ls as SeriesXY.IPerPointColoredSeries).PointColoringTaget) : PointColoringTarget.Off;
 								m_rdGDI.DrawWithDrawData(m_rdGDI.MakeShapeListDrawData(points.ToRenderingType(), ls.m_pointStyle.ToMarkerSymbolData(), pcTarget, visibleSampleIndexRange), true);
 
 								// restore static cached values if their updating was halted

@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.BindableCharting
 				// them has to handle null.
 				axisY.m_listBarGroupData = groupDataList;
 
-				float fGroupWidth = CalculateBarSeriesGroupWidthVertical(axisX, iGroupCount, groupDataList, axisRange);
+				int fGroupWidth = CalculateBarSeriesGroupWidthVertical(axisX, iGroupCount, groupDataList, axisRange);
 				CalculateBarSeriesGroupDataVertical(axisX, fGraphSegmentTopLocal, fGraphSegmentHeightLocal, axisY, fGroupWidth, iGroupCount, fYCoordOfZero, groupDataList);
 
 				axisY.m_barGroupDataFirst = null;

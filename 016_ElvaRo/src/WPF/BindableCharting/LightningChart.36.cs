@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (!bClipOnX || annotation.m_bLocationInsideXRange)
             {
                 if (annotation.m_ddGDIFillStencil != null &&
-                        annotation.m_fill.m_enumStyle != GDIPplusFillStyle.None && annotation.IsFilledStyle())
+                        annotation.m_fill.m_enumStyle != RectFillStyle.None && annotation.IsFilledStyle())
                 {
 
                     m_rdGDI.ClearStencil();

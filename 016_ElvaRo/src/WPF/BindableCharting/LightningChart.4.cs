@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.BindableCharting
 		public void UpdatePixelAlignment()
 		{
 			m_bPixelOffsetRequired = true;
-			ChildPropertyChanged(this, this, PerformanceOptimizationMessageData.NoOptimization, null);
+			ChildPropertyChanged(this, this, InvalidateFlags.None, null);
 		}
 		private void UpdatePixelOffset()
 		{

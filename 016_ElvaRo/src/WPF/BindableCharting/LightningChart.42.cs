@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.BindableCharting
 												s.m_bShowInLegendBox,
 												s.m_contourLineStyle.m_dWidth,
 												s.m_toneColor,
-												IntensityMeshSeries.GetSurfaceMeshFillStyle(s), 
+												IntensityMeshSeries.GetSurfaceMeshFillStyle(s).ToChartType(), 
 												s.m_title,
 												s.m_palette,
 												s.m_strLegendBoxValuesFormat,
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.BindableCharting
 											s.m_bShowInLegendBox,
 											s.m_contourLineStyle.m_dWidth,
 											s.m_toneColor,
-											IntensityMeshSeries.GetSurfaceMeshFillStyle(s),
+											IntensityMeshSeries.GetSurfaceMeshFillStyle(s).ToChartType(),
 											s.m_title,
 											s.m_palette,
 

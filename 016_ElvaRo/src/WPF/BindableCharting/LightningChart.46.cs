@@ -222,6 +222,12 @@ namespace ElvaRo.WPF.BindableCharting {
             StepPalettedShaderYAxisReversed,
             StepPalettedShaderYAxisNonReversedLog = 4,
             StepPalettedShaderYAxisReversedLog = 5,
+            // The names InitializeMultiColorPaletteShader (LightningChart.Funcs.Render) uses for the gradient-palette entry points:
+            // the shader's LinearPaletted* entries interpolate the palette and have the Log variants (ShaderEffectMultiColorLine).
+            LinearGradientShaderYAxisNonReversed = LinearPalettedShaderYAxisNonReversed,
+            LinearGradientShaderYAxisReversed = LinearPalettedShaderYAxisReversed,
+            LogGradientShaderYAxisNonReversed = LinearPalettedShaderYAxisNonReversedLog,
+            LogGradientShaderYAxisReversed = LinearPalettedShaderYAxisReversedLog,
         }
         /// <summary>
         /// Implicit consecutive values from 0. Order matters.

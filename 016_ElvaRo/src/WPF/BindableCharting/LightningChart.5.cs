@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         // Out-of-memory is reported as a recoverable error before the device is
                         // rebuilt; every other DirectX failure is recovered silently the same way.
-                        if (ex.ResultCode == SharpDX.ResultCode.OutOfMemory)
+                        if (ex.ResultCode == SharpDX.Result.OutOfMemory)
                         {
                             HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
                         }

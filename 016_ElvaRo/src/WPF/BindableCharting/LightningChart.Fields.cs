@@ -22,6 +22,10 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary> The chart size when the dragged legend boxes were last placed (LegendBoxLayoutCalculator; double.MinValue until then, as 015 keeps the pair). </summary>
         internal double m_dChartPreviousHeight = double.MinValue;
         internal double m_dChartPreviousWidth = double.MinValue;
+        /// <summary> Zero threshold of the label-angle test (CalculateLabelEllipseAlignedCenter); the axes keep the same value as m_cdDIT. </summary>
+        private const double cdDIT = 1e-301;
+        /// <summary> sqrt(2), the scale of the manipulation-delta threshold (LanneRen.30; 008 and 018 keep it as m_dSqrt2 = Math.Sqrt(2d)). </summary>
+        private static readonly double Sqrt2 = System.Math.Sqrt(2d);
         /// <summary> The theme, name and background brush the ColorTheme/ChartName/Background property callbacks store (018 LanneRen.cs keeps the last two with these defaults; ColorTheme's property default is Dark). </summary>
         internal ColorTheme m_colorTheme = ColorTheme.Dark;
         internal string m_strChartName = "";

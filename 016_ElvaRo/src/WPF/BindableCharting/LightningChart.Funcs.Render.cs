@@ -1,3 +1,4 @@
+using AxisScaleType = ElvaRo.WPF.BindableCharting.ScaleType; // m_scaleType's enum under another name
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.RenderingEngine;
@@ -648,7 +649,7 @@ namespace ElvaRo.WPF.BindableCharting
 
         private void InitializeMultiColorPaletteShader(AxisY axisY, ValueRangePalette palette)
         {
-            // A logarithmic axis with a non-gradient palette uses the linear paletted shaders.
+            // A logarithmic axis with a non-gradient palette uses the linear axis' step-palette shaders.
             // Only gradients have logarithmic variants.
             LineSeriesShaderIndex lineSeriesShaderIndex = LineSeriesShaderIndex.LinearPalettedShaderYAxisNonReversed;
             if (axisY.m_scaleType == AxisScaleType.Linear)
@@ -656,14 +657,14 @@ namespace ElvaRo.WPF.BindableCharting
                 if (palette.m_type == PaletteType.Gradient)
                     lineSeriesShaderIndex = axisY.m_bReversed ? LineSeriesShaderIndex.LinearGradientShaderYAxisReversed : LineSeriesShaderIndex.LinearGradientShaderYAxisNonReversed;
                 else
-                    lineSeriesShaderIndex = axisY.m_bReversed ? LineSeriesShaderIndex.LinearPalettedShaderYAxisReversed : LineSeriesShaderIndex.LinearPalettedShaderYAxisNonReversed;
+                    lineSeriesShaderIndex = axisY.m_bReversed ? LineSeriesShaderIndex.StepPalettedShaderYAxisReversed : LineSeriesShaderIndex.StepPalettedShaderYAxisNonReversed;
             }
             else //if logarithmic
             {
                 if (palette.m_type == PaletteType.Gradient)
                     lineSeriesShaderIndex = axisY.m_bReversed ? LineSeriesShaderIndex.LogGradientShaderYAxisReversed : LineSeriesShaderIndex.LogGradientShaderYAxisNonReversed;
                 else
-                    lineSeriesShaderIndex = axisY.m_bReversed ? LineSeriesShaderIndex.LinearPalettedShaderYAxisReversed : LineSeriesShaderIndex.LinearPalettedShaderYAxisNonReversed;
+                    lineSeriesShaderIndex = axisY.m_bReversed ? LineSeriesShaderIndex.StepPalettedShaderYAxisReversed : LineSeriesShaderIndex.StepPalettedShaderYAxisNonReversed;
             }
 
             // With no sorted steps, the shader index and range are not set, so the effect keeps

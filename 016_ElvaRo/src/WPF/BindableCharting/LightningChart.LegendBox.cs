@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.BindableCharting
 			} else if (series is SurfaceMeshSeries3D) {
 				fContourLineWidth = (float)(((SurfaceMeshSeries3D)series).m_contourLineType == SurfaceContourLineType3D.None ? 0 : contourLineWidth);
 			}else if (series is IntensitySeriesBase){
-				fContourLineWidth = (float)(((IntensitySeriesBase)series).m_contourLineType == IntensitySeriesXYContouringMode.None ? 0 : contourLineWidth);
+				fContourLineWidth = (float)(((IntensitySeriesBase)series).m_contourLineType == ElvaRo.RenderingDefinitions.ContourLineTypeXY.None ? 0 : contourLineWidth);
 			}
 
 			// Rounds the separator width to whole pixels so separator rectangles align with the

@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.BindableCharting
                 legend.SetSubNodeOwners(m_viewSmith);
             }
 
-            DrawLegendBoxFrame(legend, specs.iX, specs.iY, specs.iW, specs.iH, specs.iBounds, drawScrollBars: false);
+            DrawLegendBoxFrame(legend, specs.iX, specs.iY, specs.iW, specs.iH, specs.iBounds, false);
 
             int iSeriesIndex = 0;
             List<TextWithDimensions> texts = new List<TextWithDimensions>();

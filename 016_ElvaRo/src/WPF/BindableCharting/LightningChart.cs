@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.BindableCharting
             // Graph-border alignment moves the box down by its border width, so its bottom meets
             // the graph. The extra half-gap applies only to boxes configured for a segment above
             // 0.
-            if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.GraphBorder && yAxesLayout != YAxesLayout.Layered)
+            if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Near && yAxesLayout != YAxesLayout.Layered)
             {
                 legendBox.m_renderingSpecs.iY += legendBox.m_iBorderWidth;
                 if (0 < legendBox.m_iSegmentIndex)
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.BindableCharting
                 legendBox.m_renderingSpecs.iY += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
                 if (yAxesLayout != YAxesLayout.Layered)
                 {
-                    if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.GraphBorder)
+                    if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Near)
                     {
                         // Graph-border alignment cancels that offset, so the box starts at the
                         // segment bottom.

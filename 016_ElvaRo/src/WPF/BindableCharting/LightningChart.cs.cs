@@ -1,3 +1,4 @@
+using CustomPaletteRD2 = ElvaRo.WPF.BindableCharting.ValueRangePalette; // ThemeBasics.CustomPalette's type
 using System;
 using System.Collections;
 using System.Windows;
@@ -145,7 +146,7 @@ namespace ElvaRo.WPF.BindableCharting
 			
 			// With no dynamic image, only the image is cleared. The fill style stays as it was,
 			// and the solid and gradient colors below apply in both cases.
-			if (CDTheme.DynamicBackgroundImage != ImageType.None)
+			if (CDTheme.DynamicBackgroundImage != DynamicBackgroundImage.None)
             {
                 m_fillBackground.m_bitmapFill.SetCurrentValue(BitmapFill.ImageProperty, GetBackgroundImage(CDTheme.DynamicBackgroundImage));
                 m_fillBackground.m_bitmapFill.SetCurrentValue(BitmapFill.ImageFillLayoutProperty, CDTheme.DynamicBackgroundLayout);
@@ -922,7 +923,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         __palette.m_listSteps.Add(GetStep(CDTheme.CustomPalette.m_listSteps[j]));
                     }
-                    polarLineSeries[i].SetCurrentValue(ElvaRo.WPF.BindableCharting.SeriesRound.SeriesBaseRound.PaletteProperty, __palette);
+                    polarLineSeries[i].ValueRangePalette = __palette;
 
                 }
 

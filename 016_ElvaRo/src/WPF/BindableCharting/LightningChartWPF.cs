@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.BindableCharting
             // array.
             if( m_rd is RenderingEngine11.RenderingEngine11 )
             {
-                return ( m_rd as RenderingEngine11.RenderingEngine11 ).GetAndResetMappingMeasData().ToArray();
+                return ( m_rd as RenderingEngine11.RenderingEngine11 ).GetAndResetMappingMeasData().Cast<object>().ToArray();
             }
             return new object[ 0 ];
         }

@@ -316,5 +316,8 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         [Description("Requested operation was not finished.")]
         CantCompleteOperation,
+        /// <summary> The name ChartNode's internal null-reference checks report a non-disposed null under (CheckIfInvalidRef...AndComplain). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        BugInternalChartCode = NullReference,
     }
 }

@@ -31,5 +31,26 @@ namespace ElvaRo.WPF.BindableCharting
             X = x;
             Y = y;
         }
+
+        /// <summary>Coordinate-wise equality (RenderOptionsCommon compares line offsets with it), as PointFloat has.</summary>
+        public static bool operator ==(PointDouble a, PointDouble b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(PointDouble a, PointDouble b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is PointDouble && this == (PointDouble)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return X.GetHashCode() ^ (Y.GetHashCode() << 1);
+        }
     }
 }

@@ -20,6 +20,11 @@ namespace ElvaRo.WPF.BindableCharting
             Y = y;
         }
 
+        /// <summary>Initializes a point from the rendering core's point (ViewPolar/ViewSmith copy ViewBase.ViewSize this way).</summary>
+        internal PointFloat(ElvaRo.RenderingDefinitions.PointFloat p) : this(p.X, p.Y)
+        {
+        }
+
         /// <summary>Point with both coordinates NaN: "no point".</summary>
         public static PointFloat NaN
         {

@@ -1216,7 +1216,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_repeatPosition.Dispose();
                 if (m_size != null)
                     m_size.Dispose();
-                ReleaseRenderResources();
+                FreeDrawData();
             }
 
             // References are cleared on both paths.
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// Drops the cached geometries and the fill's render data. InteractiveDeviceStateChanged calls this whenever an
         /// event changed the bar's state, and Dispose calls it too.
         /// </summary>
-        internal void ReleaseRenderResources()
+        internal void FreeDrawData()
         {
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddButton1);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddButton2);
@@ -1686,7 +1686,7 @@ namespace ElvaRo.WPF.BindableCharting
             // Moving to a different part also counts as a change.
             changed |= !(previousState == m_buttonState);
             if (changed)
-                ReleaseRenderResources();
+                FreeDrawData();
             return m_changedByUser != ChangedByUser.none || released;
         }
 

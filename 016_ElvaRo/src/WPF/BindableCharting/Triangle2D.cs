@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// <param name="x">Point X coordinate.</param>
         /// <param name="y">Point Y coordinate.</param>
         /// <returns>True if the point is inside the triangle.</returns>
-        internal bool Contains(float x, float y)
+        internal bool IsPointInside(float x, float y)
         {
             // Each value's sign tells which side of one edge the point is on; corners (0,0),
             // (4,0), (0,4) with point (1,1) give -4, -8, -4.

@@ -348,9 +348,8 @@ namespace ElvaRo.WPF.BindableCharting
                     if (((IChartNodeInt)(title as Titles.ChartTitle)).Parent is LightningChart)
                     {
                         LightningChart chart = ((IChartNodeInt)(title as Titles.ChartTitle)).Parent as LightningChart;
-                        // Dropping the cached bitmap makes the axes, titles and ticks render again
-                        // with the new font.
-                        chart.m_spBitmapAxesTitlesTicks = null;
+                        // The chart renders its axes, titles and ticks again with the new font.
+                        chart.InvalidateChart();
                     }
                 }
             }
@@ -358,8 +357,8 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 Axes.AxisBase axis = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Axes.AxisBase;
                 axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
-                // -1 marks the scale height as unknown so it is measured again.
-                axis.m_fHeightScale = -1f;
+                // The axis is measured and drawn again with the new labels font.
+                axis.InvalidateChart();
             }
             else if (((IChartNodeInt)x).Parent is Axes.AxisPolarBase)
             {
@@ -369,23 +368,19 @@ namespace ElvaRo.WPF.BindableCharting
                 if (((IChartNodeInt)axis).Parent is Views.ViewPolar.ViewPolar)
                 {
                     Views.ViewPolar.ViewPolar polargraph = ((IChartNodeInt)axis).Parent as ElvaRo.WPF.BindableCharting.Views.ViewPolar.ViewPolar;
-                    // Runs in this order: layout, resize, static redraw, then invalidation from
-                    // the tooltip and cursor stage.
-                    polargraph.CalculateLayout();
-                    polargraph.OnResize();
-                    polargraph.DrawStaticTransparent(false);
-                    polargraph.InvalidateVisual(RenderingStage.stage4_tooltips_and_cursors);
+                    // The view is laid out and drawn again with the new font.
+                    polargraph.InvalidateChart();
                 }
             }
             else if (((IChartNodeInt)x).Parent is Annotations.AnnotationTextStyle)
             {
                 Annotations.AnnotationTextStyle textstyle = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Annotations.AnnotationTextStyle;
-                textstyle.m_fontXREx = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_fontRef);
+                textstyle.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_fontRef);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
                 if (((IChartNodeInt)textstyle).Parent is Annotations.AnnotationBase)
                 {
-                    (((IChartNodeInt)textstyle).Parent as ElvaRo.WPF.BindableCharting.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
+                    (((IChartNodeInt)textstyle).Parent as ElvaRo.WPF.BindableCharting.Annotations.AnnotationBase).FreeDrawData();
                 }
             }
             else if (((IChartNodeInt)x).Parent is Views.LegendBoxBase)
@@ -415,7 +410,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 if (((IChartNodeInt)legend).Parent is Views.ViewBase)
                 {
-                    (((IChartNodeInt)legend).Parent as Views.ViewBase).OnResize();
+                    (((IChartNodeInt)legend).Parent as Views.ViewBase).InvalidateChart();
                 }
             }
             else if (((IChartNodeInt)x).Parent is DataCursor.ResultTable)
@@ -599,7 +594,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// Must match SizeProperty's default of 12.0, or the field and the property disagree until
         /// the first size is set.
         /// </summary>
-        double m_dFontSize = 12.0;	// field Size
+        internal double m_dFontSize = 12.0;	// field Size
         internal FontStyle m_fontStyle = FontStyles.Normal;
         /// <summary>
         /// Stays 1 until Construct reads the family's line spacing; it is not serialized, so
@@ -807,7 +802,7 @@ namespace ElvaRo.WPF.BindableCharting
             DependencyProperty.Register("Height", typeof(double), typeof(WpfFont), new PropertyMetadata(24.0, new PropertyChangedCallback(OnHeightChanged)));
 
         // Font family. For internal use.
-        private FontFamily m_ffWpfFontFamily;
+        internal FontFamily m_ffWpfFontFamily;
         /// <summary>
         /// Mirrors BoldProperty; the callback compares against it to skip unchanged values.
         /// </summary>

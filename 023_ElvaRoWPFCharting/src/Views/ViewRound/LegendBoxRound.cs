@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		[System.Runtime.Serialization.OnDeserialized]
 		private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
 		{
-			this.m_colorCategory = ColorExtensions.ToColorRD(this.m_colorCategoryUI);
+			this.m_colorCategory = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(this.m_colorCategoryUI);
 		}
 
 		#endregion

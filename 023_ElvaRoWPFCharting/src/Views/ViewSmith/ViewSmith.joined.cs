@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             {
                 AxisSmith axis = m_Axis;
                 double reqDiameter = m_fDiameterNaturalPx*m_dZoomScale;
-                double insideDiameater = axis.GetDiameterInsideOutmostGridLine(reqDiameter);
+                double insideDiameater = axis.CalculateAxisDiameter(reqDiameter);
                 m_dContentDiameter = insideDiameater;
                 m_fRadius = (float) (m_dContentDiameter/2);
 
@@ -360,8 +360,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
                 // Axis line draw data needs rebuilding only when the diameter axis line is drawn
                 // at all.
-                m_Axis.m_bIsAxisDrawDataDirty = m_Axis.m_bDiamAxisLineVisible;
-                m_Axis.m_bIsGridDrawDataDirty = true;
+                m_Axis.m_bUpdateGraphicsData = m_Axis.m_bDiamAxisLineVisible;
+                m_Axis.m_bUpdateMeshedGrid = true;
                 m_bContentMaskDirty = true;
             }
 
@@ -370,21 +370,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
             if (m_Axis != null)
             {
-                m_Axis.DrawCenter = DrawingCenter;
+                m_Axis.CenterPoint = DrawingCenter;
             }
 
             if (m_listSmithLineSeries != null)
             {
                 foreach (PointLineSeriesSmith series in m_listSmithLineSeries)
                 {
-                    series.m_bIsDrawDataDirty = true;
+                    series.rbmdm = true;
                 }
             }
         }
 
         protected override void UserDeviceCheckStarting()
         {
-            m_Axis.m_mouseOverState = AxisRoundBase.MouseOverState.Free;
+            m_Axis.m_mouseOverState = AxisRoundBase.MouseOverState.None;
 
             base.UserDeviceCheckStarting();
         }
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             }
 
             var lb = m_legendBox;
-            var series = GetAllSeries();
+            var series = GetChildsList();
             var list = new System.Collections.Generic.List<string>();
 
             int maxHTitle = 0;

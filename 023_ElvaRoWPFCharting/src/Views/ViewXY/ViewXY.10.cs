@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows;
-using LightningChart;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
@@ -320,9 +319,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             //Legend box
             if (this.m_Chart != null)
             {
-                if (this.m_map != null && 0 <= this.m_map.rjuya)
+                if (this.m_map != null && 0 <= this.m_map.m_iWindowProcIndex)
                 {
-                    xtoyp.rjokw(m_Chart, ref m_map.rjuya);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_map.m_iWindowProcIndex);
                 }
             }
 
@@ -519,7 +518,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             base.SetViewSize(width, height);
 
-            if (this.rjsfb.Width != width)
+            if (this.m_rectSize.Width != width)
             {
                 // Set sizes of bitmaps to recreate them ...
                 if (this.m_listLiteFreeformLineSeries != null)
@@ -549,8 +548,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            this.rjsfb.Width = width;
-            this.rjsfb.Height = height;
+            this.m_rectSize.Width = width;
+            this.m_rectSize.Height = height;
         }
 
         internal bool UpdateYAxesPositions()
@@ -757,9 +756,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     axisX = this.m_listXAxes[i1]; if (axisX.m_bVisible == false) { continue; }
                     // Both cached sizes are reset before measuring so that no earlier value leaks
                     // into the measurement.
-                    axisX.rjwdp = -1f; axisX.rjvwo = -1f;
-                    axisX.rjwdp = axisX.rjweh(this.m_axisLayout, i1, axisX.m_dMinimum, axisX.m_dMaximum, device, length, false);
-                    this.rjrwl += axisX.rjwdp;
+                    axisX.m_fCachedAxisSize = -1f; axisX.rbqbs = -1f;
+                    axisX.m_fCachedAxisSize = axisX.rjweh(this.m_axisLayout, i1, axisX.m_dMinimum, axisX.m_dMaximum, device, length, false);
+                    this.rjrwl += axisX.m_fCachedAxisSize;
                 }
             }
         }
@@ -913,7 +912,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        internal override DataCursor GetActiveDataCursor()
+        internal override DataCursor.DataCursor GetActiveDataCursor()
         {
             return this.m_dataCursor;
         }

@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		{
 			if (this.m_dataCursor != null)
 			{
-				this.m_dataCursor.SetActive(active);
+				this.m_dataCursor.SetVisible(active);
 			}
 		}
 

@@ -11,6 +11,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 {
     public partial class ViewXY
     {
+        /// <summary>Frees the data cursor's item draw data (016 ViewXY.12 DisposeDataCursorItemsDD; ViewSmith holds the same helper).</summary>
+        private void DisposeDataCursorItemsDD(bool disposing)
+        {
+            if (m_dataCursor != null)
+            {
+                m_dataCursor.UpdateVisibility(disposing);
+            }
+        }
+
         internal ViewXY.ZoomingInfo m_zoomingInfo;
 
         // Interaction and drawing state joined from 016 ViewXY.cs.
@@ -18,6 +27,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal AxisY m_zoomedYAxis;
         internal AxisX m_zoomedXAxis;
         internal ElvaRo.RenderingDefinitions.RectangleRD m_drawRoundGraphRect;
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.RectangleRD m_drawRoundGraphRectInside;
+        // View size at the last SetViewSize; a width change resets the lite/sample-block series bitmaps.
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_rectSize = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, float.MinValue, float.MinValue);
         internal MapItem[][] m_aaDrawMapAreas;
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddMultiSeriesSampleDataBlockSeries;
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddMultiSeriesLiteLineSeries;

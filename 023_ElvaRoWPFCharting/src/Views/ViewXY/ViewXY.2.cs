@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         {
                             foreach (Charting.SeriesXY.SeriesBaseXY b in a)
                             {
-                                if (b.rjrxe(iX, iY, ls, this))
+                                if (((ILegendBoxObjectContainer)b).getLegendBoxObject().HandleButtonDownOrClickCheckBoxAndTitle(iX, iY, ls, this))
                                 {
                                     return true;
                                 }
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         {
                             foreach (Charting.SeriesXY.SeriesBaseXY b in a)
                             {
-                                if (b.rjrxf(iX, iY, ls, this))
+                                if (((ILegendBoxObjectContainer)b).getLegendBoxObject().HandleButtonDownOrClickTitleText(iX, iY, ls, this))
                                 {
                                     return true;
                                 }
@@ -769,11 +769,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // 8. Map
             MouseOverForMap(eventArguments);
             // The map is notified only on a primary button press over a map item.
-            if (m_map != null && m_map.rjuyr != null) // If map is set and it is visible
+            if (m_map != null && m_map.m_mouseOverItem != null) // If map is set and it is visible
             {
                 if (eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
                 {
-                    m_map.rjvaa(m_map.rjuyr, m_map.m_iMouseOverMapItemLayer);//Map shape was clicked/pressed with a mouse button.
+                    m_map.OnButtonDownOnMapItem(m_map.m_mouseOverItem, m_map.m_iMouseOverMapItemLayer);//Map shape was clicked/pressed with a mouse button.
                 }
             }
 

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 								legendBox.m_seriesVisibleStateChanged = null;
 								if(legendBox.m_bShowCheckboxes) {
 									foreach(SeriesBaseXY serie in listSeries) {
-										if(serie.rjrxg(mouseX, mouseY, legendBox, this)) {
+										if(((ILegendBoxObjectContainer)serie).getLegendBoxObject().HandleButtonUpCheckBoxAndTitle(mouseX, mouseY, legendBox, this)) {
 											// rjruc was set to null just above, so visibility
 											// flips only if rjrxg set rjruc again during this hit
 											// test.
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 									// tested here.
 									if (!legendBox.m_bMoveFromSeriesTitle) {
 										foreach(SeriesBaseXY serie in listSeries) {
-											if(serie.rjrxh(mouseX, mouseY, legendBox, this)) {
+											if(((ILegendBoxObjectContainer)serie).getLegendBoxObject().HandleButtonUpTitle(mouseX, mouseY, legendBox, this)) {
 												return true;
 											}
 										}
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 			else if(ZoomPanStateInternal == ZoomPanState.Panning) {
 				// clear rectangule selection also in map
 				if(m_map != null)
-					m_map.rjvar();
+					m_map.ResetPanning();
 
 				ZoomPanStateInternal = ZoomPanState.None;
 				// rjsfg is a one-shot flag: it is cleared here and forces a true result once.

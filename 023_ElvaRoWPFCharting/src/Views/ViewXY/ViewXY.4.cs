@@ -650,11 +650,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
                 yAxis = GetZoomingYAxis(startY);
             }
-            else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Off)
+            else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Horizontal)
             {
                 ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
                 reversed = (stopX <= startX);
-                // Off mode spans the full height, starting at m_iMarginTop.
+                // Horizontal mode spans the full height, starting at m_iMarginTop.
                 minY = m_iMarginTop;
                 maxY = m_Chart.rbixc - m_iMarginBottom - 1;
             }

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     if (mibMouseOn.Item is SeriesBaseXY)
                     {
                         SeriesBaseXY series = mibMouseOn.Item as SeriesBaseXY;
-                        if (series.FstateMouseOver == UserInteractiveObject.InteractionState.Drag)
+                        if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             // Series is being dragged over the axis.
                             if (axisX.m_bAllowSeriesDragDrop && axisX.FdropZoneState == AxisXYBase.DropZoneState.Over && axisX != series.m_axisX)
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 else
                 {
                     UserInteractiveObject draggedObject = mibMouseOn.Item as UserInteractiveObject;
-                    if (draggedObject != null && draggedObject.FstateMouseOver == UserInteractiveObject.InteractionState.Drag)
+                    if (draggedObject != null && draggedObject.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                     {
                         if (draggedObject is SeriesBaseXY)
                         {
@@ -573,13 +573,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 {
                                     Line l = m_aaLines[i][j];
 
-                                    if (l.m_lineData != null)
+                                    if (l.rbmjj != null)
                                     {
-                                        int nn = l.m_lineData.Length;
+                                        int nn = l.rbmjj.Length;
 
                                         for (int n = 0; n < nn; n++)
                                         {
-                                            if (m_Chart.m_rd.IsMouseOverDrawData(l.m_lineData[n], x, y)
+                                            if (m_Chart.m_rd.IsMouseOverDrawData(l.rbmjj[n], x, y)
                                                 && map.m_aLayers[i] != null)
                                             {
                                                 map.m_mouseOverItem = l;
@@ -638,15 +638,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             {
                                 if (m_aaDrawMapAreas[i][j] is Region region && region.DrawMinX <= x && x <= region.DrawMaxX && region.DrawMinY <= y && y <= region.DrawMaxY)
                                 {
-                                    if (region.m_regionBoundaryData != null)
+                                    if (region.rboxt != null)
                                     {
-                                        for (int n = 0; n < region.m_regionBoundaryData.Length; n++)
+                                        for (int n = 0; n < region.rboxt.Length; n++)
                                         {
-                                            RectangleRD r = region.m_regionBoundaryData[n];
+                                            RectangleRD r = region.rboxt[n];
 
                                             if (r.Left <= x && x <= r.Right && r.Top <= y && y <= r.Bottom)
                                             {
-                                                if (m_Chart.m_rd.IsMouseOverDrawData(region.m_renderShape, x, y)
+                                                if (m_Chart.m_rd.IsMouseOverDrawData(region.rboxr, x, y)
                                                     && map.m_aLayers[i] != null)
                                                 {
                                                     map.m_mouseOverItem = region;

@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (rectRight - 1 <= rectLeft) rectRight = rectLeft + 2;
             if (rectBottom - 1 <= rectTop) rectBottom = rectTop + 2;
 
-            GetGraphSurfaceHitTestRect();
+            GetMarginsRectangle();
 
             RectangleZoomMode mode = m_zoomPanOptions.m_rectangleZoomMode;
 
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             double rectWidth = rectRight - rectLeft;
             double rectHeight = rectBottom - rectTop;
 
-            if (m_zoomPanOptions.RectangleZoomShouldNotBeShown())
+            if (m_zoomPanOptions.IsRectangleZoomAboutOrigin())
             {
                 if (mode != RectangleZoomMode.AboutYAxisZoomOrigin)
                 {
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             base.HandleMarginsChanged();
             m_drawRoundGsdi = GetGraphSegmentInfo();
-            m_drawRoundGraphRect = GetGraphSurfaceHitTestRect();
+            m_drawRoundGraphRect = GetMarginsRectangle();
         }
 
         #endregion

@@ -61,13 +61,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             // A zero margin height means the height is derived from rjpcd minus the top and bottom
             // margins and two more pixels.
-            if (Margins.Height == 0.0f)
+            if (m_drawRoundGraphRectInside.Height == 0.0f)
             {
                 gsi.GraphHeight = m_Chart.rbixc - m_iMarginBottom - m_iMarginTop - 2;
             }
             else
             {
-                gsi.GraphHeight = Margins.Height;
+                gsi.GraphHeight = m_drawRoundGraphRectInside.Height;
             }
             // A visible title border pushes the first segment down by one pixel.
             float view2D_TitleBorderHeight = (float)(m_tbMarginBorder.m_Visible ? 1 : 0);
@@ -178,12 +178,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             FreeAllSeriesDrawData(false);
             // An active map fits to its own bounds and takes precedence over both the aspect-ratio
             // fit and the free fit.
-            if (m_map != null && m_map.m_mapType != MapType.None)
+            if (m_map != null && m_map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
             {
-                double minx = m_map.rjuyg;
-                double miny = m_map.rjuyh;
-                double maxx = m_map.rjuyi;
-                double maxy = m_map.rjuyj;
+                double minx = m_map.m_dMinLongitude;
+                double miny = m_map.m_dMinLatitude;
+                double maxx = m_map.m_dMaxLongitude;
+                double maxy = m_map.m_dMaxLatitude;
                 m_map.rjuyl = true;
                 m_map.Fit(minx, maxx, miny, maxy);
             }
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_dataCursor.FreeDrawData(m_freeDrawDataReason);
             }
-            this.rjsjj(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+            this.DisposeDataCursorItemsDD(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
             base.FreeDrawData();
         }
 
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Looking up series can call rjxjy on a series whose axis reference is unset, so this
             // query may change series state.
-            List<SeriesBaseXY> listSeries = new List<SeriesBaseXY>(rjsdz + 4);
+            List<SeriesBaseXY> listSeries = new List<SeriesBaseXY>(m_iPreviousSeriesCountForLegendBoxes + 4);
             foreach (SeriesBaseXY s in GetAll2DSeries())
             {
                 if (s != null)
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         {
                             foreach (MapItem item in lcolor)
                             {
-                                m_map.rjvau(item);
+                                m_map.FreeMapItemResources(item);
                             }
                         }
                     }
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             // These references are dropped in both cases, so a disposed view holds none of these
             // objects.
-            this.rjsjj(disposing);
+            this.DisposeDataCursorItemsDD(disposing);
             m_listBandTitles = null;
             m_listMousedXAxisTitles = null;
             m_listMousedYAxisTitles = null;

@@ -622,9 +622,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// outside 0..1, or the list is empty. bBlockTrans is set only when a block series reports
 		/// a change for the given shift.
 		/// </summary>
-		internal bool rjsiv<g>(double dSX, double dSY, IDisposable tmpbuffcompat, int iRenderPass, int iRowMax, List<g> lstSer, out bool bBlockTrans) where g : SeriesBaseXY
+		internal bool PrepareSeriesForRendering<g>(double dSX, double dSY, IDisposable tmpbuffcompat, int iRenderPass, int iRowMax, List<g> lstSer, out bool bBlockTrans, out long pointCount) where g : SeriesBaseXY
 		{
 			bBlockTrans = false;
+			pointCount = 0;
 
 			if (tmpbuffcompat == null)
 			{
@@ -651,33 +652,34 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					// Runs an update round on the series first if it needs one, so the axis
 					// references checked next match the current indexes.
-					if (!sobx.rjufe(this))
+					if (!sobx.CanHighlight(this))
 						sobx.SetNewParent(this);
 
-					if (!rjsja(sobx))
+					if (!AssignSeriesXAxis(sobx))
 					{
 						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
 							"Series \"" + sobx.ToString() + "\" has an invalid Y-axis index.", false);
 					}
 
-					if (sobx.rjrdw != null
+					if (sobx.m_axisX != null
 						&& sobx.m_iAssignXAxisIndex >= 0)
 					{
-						if (!rjsjb(sobx))
+						if (!AssignSeriesYAxis(sobx))
 						{
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
 								"Series \"" + sobx.ToString() + "\" has an invalid X-axis index.", false);
 						}
-						else if (sobx.rjrdx != null
+						else if (sobx.m_axisY != null
 							&& sobx.m_iAssignYAxisIndex >= 0)
 						{
 							if (sobx is BlockSeriesBase)
 							{
-								if ((sobx as BlockSeriesBase).rjqbc(dSX, dSY))
+								if ((sobx as BlockSeriesBase).rbjxe(dSX, dSY))
 								{
 									bBlockTrans = true;
 									bres = true;
 								}
+								pointCount += (sobx as BlockSeriesBase).GetPureDataPointCount();
 							}
 							else
 							{
@@ -686,7 +688,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 							// Also true for any visible series whose count from rjxly is above
 							// zero, even when no block transform applied.
-							bres |= (sobx.m_bVisible && 0 < sobx.rjxly());
+							bres |= (sobx.m_bVisible && 0 < sobx.GetPointCount());
 							if (sobx != null)
 								sobx.SetNewParent(this);
 						}
@@ -709,7 +711,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// change.
 			if (m_autoLabelLocator == null)
 			{
-				rjsft();
+				initAutoLabel();
 				bRes = true;
 			}
 
@@ -914,7 +916,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			// Force refresh the whole contents.
 			this.m_drawRoundGsdi = GetGraphSegmentInfo();
-			this.m_drawRoundGraphRect = this.rjryj();
+			this.m_drawRoundGraphRect = this.GetMarginsRectangle();
 
 			FreeAxesDrawData();
 			this.ResetAxisBarOffsets();

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting {
 			set {
 				m_bAllowUserInteractionWithInteractionDevice = value;
 				if(!m_bAllowUserInteractionWithInteractionDevice && m_Chart != null && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_map != null)
-					m_Chart.m_viewXY.m_map.rbosm = null;
+					m_Chart.m_viewXY.m_map.m_mouseOverItem = null;
 				OnPropertyChanged(this, this, NotificationType.UiRepaint);
 			}
 		}

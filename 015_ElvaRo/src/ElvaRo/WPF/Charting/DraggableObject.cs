@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							// A band bound to Y leaves axisX null, so it falls back to the first X
 							// axis below.
-							if ((ser as SeriesXY.Band).m_enumBinding == SeriesXY.Band.BandPairBinding.BandToX)
+							if ((ser as SeriesXY.Band).m_enumBinding == AxisBinding.XAxis)
 								axisX = ser.m_axisX;
 							axisY = ser.m_axisY;
 						}

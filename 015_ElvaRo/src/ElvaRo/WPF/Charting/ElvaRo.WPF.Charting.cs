@@ -284,9 +284,9 @@ namespace ElvaRo.WPF.Charting
 				global::ElvaRo.RenderingDefinitions.RectangleRD checkBoxRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
 				// rbjzd may shrink the rectangle by ref. The stored rectangle is the visible part,
 				// not the full checkbox.
-				if (rbjzd(m_viewPie3D.m_legendBox3DPie, ref checkBoxRect, false))
+				if (ClipToLegendContent(m_viewPie3D.m_legendBox3DPie, ref checkBoxRect, false))
 				{
-					slice.rbmdn.rblmk = checkBoxRect;
+					slice.m_legendBoxObject.m_rectLegendCheckBox = checkBoxRect;
 					global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
 					m_rd.SetClipRect(checkBoxRect);
 					// The checked state shown is the slice's m_bExplode flag.
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					slice.rbmdn.rblmk = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+					slice.m_legendBoxObject.m_rectLegendCheckBox = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 				}
 			}
 			if (m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
@@ -304,12 +304,12 @@ namespace ElvaRo.WPF.Charting
 				// from its first build, so later calls reuse that shape as it is.
 				if (slice.rbmjt == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
 				{
-					m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, slice.rbmjq, slice.rbmjq, ref slice.rbmjt);
+					m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, slice.m_color, slice.m_color, ref slice.rbmjt);
 				}
 				// The icon is centred on iconY. For example, iconY 20 and height 10 give a box
 				// from 15 to 25.
 				global::ElvaRo.RenderingDefinitions.RectangleRD iconRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
-				if (rbjzd(m_viewPie3D.m_legendBox3DPie, ref iconRect, false))
+				if (ClipToLegendContent(m_viewPie3D.m_legendBox3DPie, ref iconRect, false))
 				{
 					m_rd.DrawWithDrawData(slice.rbmjt);
 				}
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting
 			string text = slice.m_title.m_strTitleText;
 			global::ElvaRo.RenderingDefinitions.RectangleRD textSize = rbjbe(text, font);
 			global::ElvaRo.RenderingDefinitions.RectangleRD textRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(textX, textY, textSize.Width, textSize.Height);
-			if (rbjzd(m_viewPie3D.m_legendBox3DPie, ref textRect, false))
+			if (ClipToLegendContent(m_viewPie3D.m_legendBox3DPie, ref textRect, false))
 			{
 				// If clipping made the rectangle narrower than the measured text, the text is
 				// shortened to fit the remaining width.
@@ -333,14 +333,14 @@ namespace ElvaRo.WPF.Charting
 					rbjzb(ref text, font, rbjbe, ref textRect, textX);
 				}
 				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(slice.m_title, slice.m_title, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textBounds));
-				slice.rbmdn.rblml = textRect;
+				slice.m_legendBoxObject.m_rectLegendBoxTitleText = textRect;
 				// The text is anchored at its vertical centre, so the stored rectangle moves up by
 				// half its height. For example, textY 40 and height 16 give top 32.
-				slice.rbmdn.rblml.Y -= textSize.Height / 2f;
+				slice.m_legendBoxObject.m_rectLegendBoxTitleText.Y -= textSize.Height / 2f;
 			}
 			else
 			{
-				slice.rbmdn.rblml = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+				slice.m_legendBoxObject.m_rectLegendBoxTitleText = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			}
 		}
 
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						titleAngle = 0.0 - axis.m_title.m_dAngle;
 					}
-					FillShape(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, bGradientRotation: false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle + Extensions.Extensions.RadToDeg(dAmplitudeAxisRenderedAngleRad), axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, bOscillate: false);
+					FillShape(titleRect, new global::ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle + Extensions.Extensions.RadToDeg(dAmplitudeAxisRenderedAngleRad), axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
 					axis.m_title.m_dDrawAngle = titleAngle;
 				}
 				if (axis.m_units != null && axis.m_units.m_bVisible)
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						unitsAngle = 0.0 - axis.m_units.m_dAngle;
 					}
-					FillShape(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, bGradientRotation: false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle + Extensions.Extensions.RadToDeg(dAngularAxisRenderedAngleRad), axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, bOscillate: false);
+					FillShape(unitsRect, new global::ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle + Extensions.Extensions.RadToDeg(dAngularAxisRenderedAngleRad), axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
 					axis.m_units.m_dDrawAngle = unitsAngle;
 				}
 				if (axis.rbqex || axis.m_bAllowMouseScaling)

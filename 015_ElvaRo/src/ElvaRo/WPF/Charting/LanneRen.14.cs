@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Charting
             // the try block still runs.
             try
             {
-                global::tawdo saveViewMatrix;
+                global::LegendBoxLayout saveViewMatrix;
                 ElvaRo.RenderingDefinitions.RectangleRD viewBounds;
                 if (m_renderEMFOrSVGUsesMetafile)
                 {

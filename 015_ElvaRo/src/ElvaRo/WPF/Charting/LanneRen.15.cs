@@ -55,9 +55,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 // Scale breaks are rebuilt on every pass over the whole double range. The old ones
                 // are disposed first, so each pass starts from an empty set.
                 axisX.m_listScaleBreaks = axisX.MergeScaleBreaks(double.MinValue, double.MaxValue, out var _, out var _, true);
-                if (axisX.rbqjb != null)
+                if (axisX.m_listLabelWidths != null)
                 {
-                    axisX.rbqjb.Clear();
+                    axisX.m_listLabelWidths.Clear();
                 }
                 layoutChanged = (layoutChanged | axisX.rbqci());
             }
@@ -228,7 +228,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         foreach (AxisY yAxis in this.rbjfn)
         {
-            yAxis.rbqof();
+            yAxis.StorePositioningSettings();
         }
         this.m_viewXY.rblyz(this.rbjbe);
         this.m_viewXY.rblum = this.m_viewXY.GetGraphSegmentInfo();
@@ -248,7 +248,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // The axes are laid out again with the graph width after UpdateMargins, because the
         // margins may have changed it.
         this.m_viewXY.rblyy(graphWidth, this.rbjbe, true);
-        this.rbjum((float)this.m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, this.m_viewXY.m_axisLayout.m_XAxisAutoPlacement, this.rbjey, this.rbixc - this.rbjfa);
+        this.PositionXAxes((float)this.m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, this.m_viewXY.m_axisLayout.m_XAxisAutoPlacement, this.rbjey, this.rbixc - this.rbjfa);
         if (0 < this.m_viewXY.XAxes.Count)
         {
             this.m_viewXY.XAxes[0].rbqkp("RenderingSurfaceBase.get_MIRROR_WORLD_READ_TOP_COUNT()");
@@ -557,7 +557,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.rbjfr = false;
         for (int i = 0; i < this.rbjfp; i++)
         {
-            this.rbjfn[i].rbqog();
+            this.rbjfn[i].RestoreStoredPositioningSettings();
         }
     }
 

@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.Charting
       {
         StringBuilder builder = new StringBuilder();
         builder.Append(message);
-        this.rbjkn(builder.ToString());
+        this.DrawTextOverlay(builder.ToString());
       }
       // An empty rectangle clears the clip before the margins are restored.
       this.m_rd.SetClipRect(RectangleRD.Empty);
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
       long processedDataPointsCount;
       // The view decides whether drawing goes ahead and, through its out values, whether series
       // are drawn one by one or together, and how many data points were processed.
-      if (!m_viewXY.rblyo(aa_dYMinView, aa_dYMaxView, m_rd, aa_iDir, aa_iPhase, aa_List, out render,
+      if (!m_viewXY.PrepareSeriesForRendering(aa_dYMinView, aa_dYMaxView, m_rd, aa_iDir, aa_iPhase, aa_List, out render,
         out processedDataPointsCount))
         return;
 
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.Charting
       }
       bool render = false;
       long processedDataPointsCount;
-      if (!m_viewXY.rblyo(aa_dYMinView, aa_dYMaxView, aa_IsSelection ? (IDisposable)m_rdGDI : m_rd, aa_iDir, aa_iPhase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
+      if (!m_viewXY.PrepareSeriesForRendering(aa_dYMinView, aa_dYMaxView, aa_IsSelection ? (IDisposable)m_rdGDI : m_rd, aa_iDir, aa_iPhase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
           out processedDataPointsCount))
         return;
 
@@ -739,7 +739,9 @@ namespace ElvaRo.WPF.Charting
                           };
                       bb_fpsYCoordsSegments.Add(aa_Series.m_aBinPoints);
                       a_parameters.Add(a_parameter);
-                      segmentInfos.Add(aa_Series.m_aRectTypes);
+                      // The series keeps its bin types as OptimizedRectangleTypeEnum and the engine reads RectType: LeftEdge/MinY/MaxY/None
+                      // = Undefined/Low/High/LowHigh (016 DigitalLineSeries line pairs).
+                      segmentInfos.Add(aa_Series.m_rectTypes == null ? null : System.Array.ConvertAll(aa_Series.m_rectTypes, t => t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.LeftEdge ? global::ElvaRo.RenderingDefinitions.RectType.Undefined : t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.MinY ? global::ElvaRo.RenderingDefinitions.RectType.Low : t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.MaxY ? global::ElvaRo.RenderingDefinitions.RectType.High : global::ElvaRo.RenderingDefinitions.RectType.LowHigh));
                       colors.Add(colorToUse);
 
                       if (render)

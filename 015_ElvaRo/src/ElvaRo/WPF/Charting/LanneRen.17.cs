@@ -577,8 +577,8 @@ namespace ElvaRo.WPF.Charting
                                         // location, converted through its own X and Y axes. The
                                         // (int) casts truncate to whole pixels, and the text is
                                         // centred on that point.
-                                        titlePosition.X = (int)series.m_axisX.ValueToCoordPx(title.rbnav.rbejo, false, null);
-                                        titlePosition.Y = (int)series.m_axisY.ValueToCoord(title.rbnav.rbejp, segmentTop, segmentHeight);
+                                        titlePosition.X = (int)series.m_axisX.ValueToCoordPx(title.m_pointLockedValuePosition.X, false, null);
+                                        titlePosition.Y = (int)series.m_axisY.ValueToCoord(title.m_pointLockedValuePosition.Y, segmentTop, segmentHeight);
                                         alignHorizontal = Alignment.Center;
                                         alignVertical = Alignment.Center;
                                     }

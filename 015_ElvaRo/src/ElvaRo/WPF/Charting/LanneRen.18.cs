@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.Charting
                                       offsetsX[i], textLocation.Y + label.m_textStyle.m_offset.m_iY +
                                       offsetsY[i]);
 
-                                  m_rd.DrawRotatedString(label.m_strText, outlineLocation, pivot, textStyle, label.m_textStyle.m_shadow.rblgd, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
+                                  m_rd.DrawRotatedString(label.m_strText, outlineLocation, pivot, textStyle, label.m_textStyle.m_shadow.m_contrastColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
                               }
                           }
                           // The text angle is added to the label angle, so the text rotates

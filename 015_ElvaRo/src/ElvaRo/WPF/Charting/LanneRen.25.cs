@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.Charting
 				return;
 			}
 			m_rdGDI.SetClipRect(this.rbjgb);
-			this.rbiyg = this.rbkcy(view);
+			this.rbiyg = this.CalculateTitlePositionGDI(view);
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			// The title rectangle is replaced by the measured text size while drawing and restored
 			// at the end, so the stored value is unchanged after the call.

@@ -474,8 +474,8 @@ namespace ElvaRo.WPF.Charting
 									// A locked automatic position is stored in axis values and
 									// converted to pixels on each draw, so it follows zooming and
 									// panning. The result is truncated to whole pixels.
-									pointFloat.X = (int)seriesBaseXY.m_axisX.ValueToCoordPx(borderedFilledTitle.rbnav.rbejo, false, (AxisRange)null);
-									pointFloat.Y = (int)seriesBaseXY.m_axisY.ValueToCoord(borderedFilledTitle.rbnav.rbejp, segmentTop, segmentHeight);
+									pointFloat.X = (int)seriesBaseXY.m_axisX.ValueToCoordPx(borderedFilledTitle.m_pointLockedValuePosition.X, false, (AxisRange)null);
+									pointFloat.Y = (int)seriesBaseXY.m_axisY.ValueToCoord(borderedFilledTitle.m_pointLockedValuePosition.Y, segmentTop, segmentHeight);
 									horizAlignment = Alignment.Center;
 									vertAlignment = Alignment.Center;
 								}

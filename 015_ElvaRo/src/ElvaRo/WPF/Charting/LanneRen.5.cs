@@ -733,11 +733,11 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (useLowOpacityLines)
 						{
-							ChartTools.SetColorAndUpdateColorWPF(ref item.rbmjq, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50), ref item.m_colorPieUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_color, custom[i % custom.Length].CalculateGradient(buttonSymbolColor, 50), ref item.m_colorPieUI);
 						}
 						else
 						{
-							ChartTools.SetColorAndUpdateColorWPF(ref item.rbmjq, custom[i % custom.Length], ref item.m_colorPieUI);
+							ChartTools.SetColorAndUpdateColorWPF(ref item.m_color, custom[i % custom.Length], ref item.m_colorPieUI);
 						}
 						i++;
 					}

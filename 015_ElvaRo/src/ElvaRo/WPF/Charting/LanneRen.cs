@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting
                             m_reGDI.RegisterTo(this, gc);
                             // Inside this branch m_reView is always a ViewRoundBase, so this
                             // assigns false.
-                            m_reGDI.IsFullFrame = !(m_reView is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase);
+                            m_reGDI.AllowClipOptimization = !(m_reView is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase);
                         }
                         else
                         {
@@ -290,14 +290,14 @@ namespace ElvaRo.WPF.Charting
                             m_reGDI.ActualRenderMode = eActualRenderMode;
                         }
 
-                        m_reGDI.WorkingColor = m_iColorRenderDeviceClear;
+                        m_reGDI.ClearingColor = m_iColorRenderDeviceClear;
                         m_reGDI.Dimensions = new ElvaRo.RenderingDefinitions.PointFloat(m_physicalSize.X, m_physicalSize.Y);
 
                         if (m_bTriggerGDIRender)
-                            m_reGDI.CheckRenderConstellationChange();
+                            m_reGDI.ReInit();
 
                         // Thrown outside the try below, so it leaves this method.
-                        if (!m_reGDI.OutputAvailable)
+                        if (!m_reGDI.Usable)
                             throw new ChartException(this, MessageType.RenderDeviceCreateFailed, "RD1", true);
 
                         // ViewRound falls through to the Direct3D path with the drawing context
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.Charting
 
                                     if (b1[8] > 0 || b1[9] > 0)
                                     {
-                                        BindViewXYRenderersToDevice();
+                                        rbjtl();
                                         m_viewXY.m_viewMode = ViewXYMode.None;
                                         if (b1[8] < 1)
                                         {
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (b1[13] > 0)
                                     {
-                                        BindViewPolarRenderersToDevice();
+                                        RenderViewPolar();
                                     }
                                     else
                                         a1 = "Source of restriction: polar charts.";
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (b1[FeatureNumberViewSmith] > 0)
                                     {
-                                        BindViewSmithRenderersToDevice();
+                                        RenderViewSmith();
                                     }
                                     else
                                         a1 = "Source of restriction: Smith charts.";
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.Charting
                                     if (b1[FeatureNumberViewPie3D] > 0)
                                     {
                                         rbiwc = m_viewPie3D;
-                                        BindViewPie3DRenderersToDevice();
+                                        RenderPie3D();
                                     }
                                     else
                                         a1 = "Source of restriction: Pie 3D.";
@@ -814,37 +814,37 @@ namespace ElvaRo.WPF.Charting
                 }
             }
 
-            if (m_queuedEvents != null)
+            if (rbixr != null)
             {
-                bool useCond = m_queuedEvents.Count != 0;
+                bool useCond = rbixr.Count != 0;
                 if (useCond)
                 {
                     bool bAccessFlag = Dispatcher.CheckAccess();
 
-                    while (m_queuedEvents.Count != 0)
+                    while (rbixr.Count != 0)
                     {
-                        QueuedChartEvent p01;
-                        lock (m_queuedEvents)
-                            p01 = m_queuedEvents.Dequeue();
+                        ElvaRo.RenderingDefinitions.DelegateListEntry p01;
+                        lock (rbixr)
+                            p01 = rbixr.Dequeue();
 
-                        if (p01.Handler != null)
+                        if (p01.m_deleg != null)
                         {
                             if (bAccessFlag)
                             {
-                                p01.Handler.DynamicInvoke(p01.Args);
+                                p01.m_deleg.DynamicInvoke(p01.m_aParams);
                             }
                             else
                             {
                                 // Off the UI thread, handlers are posted to the dispatcher in
                                 // queue order.
-                                Dispatcher.BeginInvoke(p01.Handler, p01.Args);
+                                Dispatcher.BeginInvoke(p01.m_deleg, p01.m_aParams);
                             }
 
                             // For cursor events, the new X value is applied to the cursor when it
                             // differs. Args[1] must be a PositionChangedEventArgs.
-                            if (p01.Args[0] is ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor)
+                            if (p01.m_aParams[0] is ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor)
                             {
-                                ElvaRo.WPF.Charting.Views.ViewXY.PositionChangedEventArgs pc = p01.Args[1] as ElvaRo.WPF.Charting.Views.ViewXY.PositionChangedEventArgs;
+                                ElvaRo.WPF.Charting.Views.ViewXY.PositionChangedEventArgs pc = p01.m_aParams[1] as ElvaRo.WPF.Charting.Views.ViewXY.PositionChangedEventArgs;
                                 if (pc.Cursor.m_dXValue != pc.NewValue)
                                     pc.Cursor.SetValueInternal(pc.NewValue);
                             }

@@ -733,14 +733,14 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (_featureNumbers[8] > 0)
                     {
-                        rbkca();
+                        RenderLegendBoxes();
                     }
                     m_viewXY.rbluo = m_viewXY.GetMarginsRectangle();
                     if (!axisLayout.m_bAutoAdjustMargins && 1 < rbixd && 1 < rbixc)
                     {
                         OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, tawgm.rbqwg(78499), "", false, null);
                     }
-                    rbjtu();
+                    RefreshYAxes();
                     return;
                 }
                 m_viewXY.rblum = m_viewXY.GetGraphSegmentInfo();
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.Charting
                 if (features[8] <= 0 && features[9] <= 0)
                 {
                     rbjzw(previousRenderType, true);
-                    rbjtu();
+                    RefreshYAxes();
                     return;
                 }
                 rbkbw();
@@ -784,9 +784,9 @@ namespace ElvaRo.WPF.Charting
                 {
                     transform = m_rdGDI.m_graphics.Transform;
                 }
-                if (rbjut())
+                if (UpdateZoomPanAspectRatio())
                 {
-                    rbjtu();
+                    RefreshYAxes();
                     return;
                 }
                 bool hasXAxisData = false;
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (!hasXAxisData)
                 {
-                    rbjtu();
+                    RefreshYAxes();
                     return;
                 }
                 bool intensityRendered = true;
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.Charting
                     rbjfr = false;
                     for (int index = 0; index < rbjfp; index++)
                     {
-                        rbjfn[index].rbqog();
+                        rbjfn[index].RestoreStoredPositioningSettings();
                     }
                 }
                 m_rdGDI.GetClipRect();
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting
                     m_viewXY.rbluo = savedGraphArea;
                     if (rbiwd.m_tbMarginBorder.rbrjm())
                     {
-                        rbkbv();
+                        RenderMarginBorder();
                     }
                 }
                 m_rdGDI.SetClipRect(rbjgb);
@@ -950,7 +950,7 @@ namespace ElvaRo.WPF.Charting
                 // clipped to the graph area.
                 if (features[8] > 0)
                 {
-                    rbkaj();
+                    DrawSeriesTitlesXY();
                     rbkah();
                 }
                 // A second per-axis pass with the last argument true runs after the axes are
@@ -970,7 +970,7 @@ namespace ElvaRo.WPF.Charting
                 if (features[8] > 0)
                 {
                     rbjct.rbllo(m_viewXY, rbjbe, rbixd, rbixc, 5, rbjaj);
-                    rbkca();
+                    RenderLegendBoxes();
                     rbkai(m_viewXY);
                 }
                 if (rbjbz.Status == 1)

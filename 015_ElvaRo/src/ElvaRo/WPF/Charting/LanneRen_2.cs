@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting
                 for (int i = 0; i < 8; i++)
                 {
                     ElvaRo.RenderingDefinitions.PointFloat outlinePos = new ElvaRo.RenderingDefinitions.PointFloat(posX + x[i], posY + y[i]);
-                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem outlineText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, outlinePos, font, title.m_shadow.rblgd, horizAlign, vertAlign, title.m_dAngle, ref outlineRect);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem outlineText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, outlinePos, font, title.m_shadow.m_contrastColor, horizAlign, vertAlign, title.m_dAngle, ref outlineRect);
                     outlineText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, font);
                     texts.Add(outlineText);
                 }

@@ -183,9 +183,9 @@ namespace ElvaRo.WPF.Charting
 				bool flag2 = this.m_viewXY != null;
 				if (flag2)
 				{
-					this.m_viewXY.rbmku();
+					this.m_viewXY.FreeAllBitmapFillTextures();
 					this.m_viewXY.FreeAllSeriesDrawData(freeAll);
-					this.m_viewXY.rbivg(reason);
+					this.m_viewXY.FreeDrawData(reason);
 					bool flag3 = this.m_viewXY.m_listChartEventMarkers != null;
 					if (flag3)
 					{
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting
 								bool flag5 = chartEventMarker.m_dd != null;
 								if (flag5)
 								{
-									chartEventMarker.m_dd.rbrfh();
+									chartEventMarker.m_dd.MarkVertexDataDirty();
 								}
 							}
 						}
@@ -223,18 +223,18 @@ namespace ElvaRo.WPF.Charting
 				bool flag8 = this.m_viewPie3D != null;
 				if (flag8)
 				{
-					this.m_viewPie3D.rbmku();
+					this.m_viewPie3D.FreeAllBitmapFillTextures();
 				}
 				bool flag9 = this.m_viewPolar != null;
 				if (flag9)
 				{
-					this.m_viewPolar.rbmku();
+					this.m_viewPolar.FreeAllBitmapFillTextures();
 					this.m_viewPolar.FreeAllSeriesDrawData(freeAll);
 				}
 				bool flag10 = this.m_viewSmith != null;
 				if (flag10)
 				{
-					this.m_viewSmith.rbmku();
+					this.m_viewSmith.FreeAllBitmapFillTextures();
 					this.m_viewSmith.FreeAllSeriesDrawData(freeAll);
 					this.m_viewSmith.FreeMarkersDrawData(freeAll);
 				}
@@ -243,10 +243,10 @@ namespace ElvaRo.WPF.Charting
 				{
 					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjem);
 				}
-				bool flag12 = this.rbjen != null;
+				bool flag12 = this.m_ddFillWholeArea != null;
 				if (flag12)
 				{
-					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjen);
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_ddFillWholeArea);
 				}
 			}
 			bool flag13 = this.m_fillBackground != null;
@@ -336,10 +336,10 @@ namespace ElvaRo.WPF.Charting
 				bool flag2 = this.m_chartOptions != null && this.m_chartOptions.m_bRaiseEventsAfterDraw && this.rbixr != null;
 				if (flag2)
 				{
-					Queue<global::tawcz> obj = this.rbixr;
+					Queue<ElvaRo.RenderingDefinitions.DelegateListEntry> obj = this.rbixr;
 					lock (obj)
 					{
-						this.rbixr.Enqueue(new global::tawcz(handler, args));
+						this.rbixr.Enqueue(new ElvaRo.RenderingDefinitions.DelegateListEntry(handler, args));
 					}
 				}
 				else
@@ -439,13 +439,13 @@ namespace ElvaRo.WPF.Charting
 			// When rbjoc holds, the bitmap's rbikb and rbika are halved on each call. The halving
 			// acts on the stored bitmap values, so repeated calls keep shrinking them. Example:
 			// 200 becomes 100, then 50.
-			bool flag2 = this.rbjoc();
+			bool flag2 = this.IsDesignMode();
 			if (flag2)
 			{
-				int num = this.rbiyh._label.m_fill.Bitmap.rbikb / 2;
-				this.rbiyh._label.m_fill.Bitmap.rbikb = num;
-				int num2 = this.rbiyh._label.m_fill.Bitmap.rbika / 2;
-				this.rbiyh._label.m_fill.Bitmap.rbika = num2;
+				int num = this.rbiyh._label.m_fill.Bitmap.m_iImageHeight / 2;
+				this.rbiyh._label.m_fill.Bitmap.m_iImageHeight = num;
+				int num2 = this.rbiyh._label.m_fill.Bitmap.m_iImageWidth / 2;
+				this.rbiyh._label.m_fill.Bitmap.m_iImageWidth = num2;
 			}
 			this.rbjwc(this.rbiyh._label);
 		}
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Charting
 			if (flag)
 			{
 				this.rbizj = "";
-				bool flag2 = this.m_chartOptions.m_ShowHints == HintsVisible.Always || (this.m_chartOptions.m_ShowHints == HintsVisible.DesignTime && this.rbjoc());
+				bool flag2 = this.m_chartOptions.m_ShowHints == HintsVisible.Always || (this.m_chartOptions.m_ShowHints == HintsVisible.DesignTime && this.IsDesignMode());
 				if (flag2)
 				{
 					bool flag3 = this.rbiwd is ViewPolar;
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					// When rbjoc holds, an extra line is appended even if no view-specific hint
 					// was set. The hint is then never empty.
-					bool flag12 = this.rbjoc();
+					bool flag12 = this.IsDesignMode();
 					if (flag12)
 					{
 						this.rbizj += global::tawgm.rbqwg(36135);
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.Charting
 						bool flag4 = this.rbizk == null;
 						if (flag4)
 						{
-							this.rbizk = global::tawcn.rbibu(global::tawcm.rbisb);
+							this.rbizk = DefaultFonts.Create(FontUsage.ChartHint);
 						}
 						ElvaRo.RenderingDefinitions.PointFloat point;
 						// Without a centre overlay the hint is centred on the chart. With one, it
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.Charting
 				bool flag2 = this.rbizi == null;
 				if (flag2)
 				{
-					this.rbizi = global::tawcn.rbibu(global::tawcm.rbisc);
+					this.rbizi = DefaultFonts.Create(FontUsage.RenderingDebugInfo);
 				}
 				string arg = global::tawgm.rbqwg(36011);
 				string text = "";
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.Charting
 				this.FillShape(rectangleRD2, annotation.m_pnRenderFillAnchor.ToChartType(), annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 				// The highlight is drawn when rbkpi is non-zero together with rbkpl, or when rbivs
 				// holds. It overlays the body with the highlight colour at alpha 100.
-				bool flag16 = (int)annotation.m_interactionState != 0 && annotation.m_bSelected || annotation.rbivs;
+				bool flag16 = (int)annotation.m_interactionState != 0 && annotation.m_bSelected || annotation.m_bIsHighlightedByCode;
 				if (flag16)
 				{
 					bool flag17 = annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple;
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.Charting
 			if (flag)
 			{
 				global::ElvaRo.RenderingEngine.DrawData highlighted = null;
-				bool flag2 = annotation.m_eSelectedState == AnnotationBase.SelectedState.Rotating || annotation.rbqqu == AnnotationBase.MouseOverState.RotateNib;
+				bool flag2 = annotation.m_eSelectedState == AnnotationBase.SelectedState.Rotating || annotation.m_eMouseOverState == AnnotationBase.MouseOverState.RotateNib;
 				if (flag2)
 				{
 					bool flag3 = annotation.m_mouseHighlight == Highlight.Simple;
@@ -1141,7 +1141,7 @@ namespace ElvaRo.WPF.Charting
 					global::ElvaRo.RenderingEngine.DrawData highlighted2 = null;
 					// A handle in the list is highlighted when all of them are selected (rbquo),
 					// or when its position matches rbqqs while rbqqu is rbqut.
-					bool flag7 = annotation.m_eSelectedState == AnnotationBase.SelectedState.Resizing || (annotation.rbqqs == num && annotation.rbqqu == AnnotationBase.MouseOverState.ResizeNib);
+					bool flag7 = annotation.m_eSelectedState == AnnotationBase.SelectedState.Resizing || (annotation.m_iMouseOverResizeNibIndex == num && annotation.m_eMouseOverState == AnnotationBase.MouseOverState.ResizeNib);
 					if (flag7)
 					{
 						bool flag8 = annotation.m_mouseHighlight == Highlight.Simple;

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			horizontalAlignment = Alignment.Center;
 			PointFloat alignment = new PointFloat(title.m_itemDragStartX + title.m_itemDragOffsetX, title.m_itemDragStartY + title.m_itemDragOffsetY); // result unit
-			if (!ChartTools.IsNaN(title.rbkqc.m_X))
+			if (!ChartTools.IsNaN(title.m_pointLockedValuePosition.X))
 			{
 
 				// vertical position
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
 					//get y axis
 					if (sb.m_axisY != null)
 					{
-						axisXPos = sb.m_axisY.ValueToCoordNonDPI(title.rbkqc.m_Y);
+						axisXPos = sb.m_axisY.ValueToCoordNonDPI(title.m_pointLockedValuePosition.Y);
 					}
 					else
 					{
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Charting
 
 				if (is_axis_locked)
 				{
-					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.m_rectTextMeasured.Width / 2f, axisXPos);
+					alignment = new PointFloat(axis.ValueToCoordPx(title.m_pointLockedValuePosition.X, false,null) - title.m_rectTextMeasured.Width / 2f, axisXPos);
 				}
 
 				else if (title.m_bMouseXAtLeftOfGraph)
@@ -100,9 +100,9 @@ namespace ElvaRo.WPF.Charting
 				{
                     if(this.m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0)
 					{
-                        axisXPos = m_viewXY.m_listYAxes[0].ValueToCoordNonDPI(title.rbkqc.m_Y);
+                        axisXPos = m_viewXY.m_listYAxes[0].ValueToCoordNonDPI(title.m_pointLockedValuePosition.Y);
 					}
-					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.m_rectTextMeasured.Width / 2f, axisXPos);
+					alignment = new PointFloat(axis.ValueToCoordPx(title.m_pointLockedValuePosition.X, false,null) - title.m_rectTextMeasured.Width / 2f, axisXPos);
 
 				}
 			}
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.Charting
             // rbjgb.
             RectangleRD rectangle = new RectangleRD(m_viewXY.rblup.X, m_viewXY.rblup.Y, m_viewXY.rblup.Width, m_viewXY.rblup.Height);
 
-			this.rbjje();
+			this.DoLegendBoxAutoPositioning();
 			// rbkcb is called for every index, including hidden boxes. The visibility check above
 			// only decides whether the pass runs at all.
 			for (int i = 0; i < this.m_viewXY.m_listLegendBoxes.Count; i++)

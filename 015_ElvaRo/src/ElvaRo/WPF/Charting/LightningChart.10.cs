@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting
             // When the axis is hidden, its stored shapes are emptied, so the axis draw pass that
             // follows has nothing to draw for it.
             if (!axis.Visible)
-                axis.rbqhi.Clear();
+                axis.m_listRealLabels.Clear();
             foreach (SeriesBaseSmith smithLineSeries in this.m_viewSmith.m_listSmithLineSeries)
             {
                 // Only visible series bound to this view's axis are drawn. Series attached to
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (smithLineSeries.m_title != null)
                             smithLineSeries.m_title.SetNewParent(smithLineSeries);
-                        this.rbjsx(axis, smithLineSeries);
+                        this.DrawRoundItemTitle(axis, smithLineSeries);
                     }
                     // Restores the colour saved before blending. This must come after every draw
                     // call that reads the line style in this pass, including the title.
@@ -116,11 +116,11 @@ namespace ElvaRo.WPF.Charting
         private void rbjtg()
         {
             AxisSmith axis = this.m_viewSmith.Axis;
-            if (axis.rbqhi != null)
-                this.m_rd.DrawRotatedStringBatch(axis.rbqhi, false);
-            if (axis.rbqhj == null)
+            if (axis.m_listRealLabels != null)
+                this.m_rd.DrawRotatedStringBatch(axis.m_listRealLabels, false);
+            if (axis.m_listImgLabels == null)
                 return;
-            this.m_rd.DrawRotatedStringBatch(axis.rbqhj, false);
+            this.m_rd.DrawRotatedStringBatch(axis.m_listImgLabels, false);
         }
 
         private void rbjth()
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting
             // updated.
             if (marker.ClipInsideGraph && (double) this.ViewSmith.CoordsToUCValue(position, false).rbhtg().rbgwe() > 1.0)
                 return;
-            this.rbjyx<PointShapeStyle>(position.X, position.Y, marker, 0, ref shapes, false, true, null);
+            this.RenderEventMarker<PointShapeStyle>(position.X, position.Y, marker, 0, ref shapes, false, true, null);
             // The pixel position is truncated to ints, not rounded. For example, 12.8 is stored as
             // 12.
             marker.m_iX = (int) marker.m_rectSymbolPage0.X;
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Charting
                 // than 1×1. Auto-adjusted margins, and a chart that is not yet sized, stay silent.
                 if (!this.m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < this.rbixd && 1 < this.rbixc)
                     this.OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, (object) this, tawgm.rbqwg(76842), "", false, null);
-                this.rbjtu();
+                this.RefreshYAxes();
             }
             else
             {
@@ -408,9 +408,9 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD rectangleRd = this.m_viewXY.rbluo;
                 this.m_viewXY.graphArea = rectangleRd;
                 this.m_viewXY.RenderMarginBorder(this.m_rd, true);
-                if (this.rbjut())
+                if (this.UpdateZoomPanAspectRatio())
                 {
-                    this.rbjtu();
+                    this.RefreshYAxes();
                 }
                 else
                 {
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (!hasTicks)
                     {
-                        this.rbjtu();
+                        this.RefreshYAxes();
                     }
                     else
                     {
@@ -437,9 +437,9 @@ namespace ElvaRo.WPF.Charting
                         bool renderSeriesNormally = true;
                         if (this.m_viewXY.m_map != null && this._featureNumbers[9] > (byte) 0)
                         {
-                            if (this.m_viewXY.m_map.m_mapType != MapType.NoMap)
+                            if (this.m_viewXY.m_map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
                             {
-                                this.m_viewXY.m_map.rbose |= this.rbjut();
+                                this.m_viewXY.m_map.rbose |= this.UpdateZoomPanAspectRatio();
                                 this.m_viewXY.m_map.rbouv();
                                 this.rbjvc();
                                 this.rbjvd();
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.Charting
                             // The series step for each X axis runs twice per frame: once here with
                             // the last argument false, and again after the overlays with it true.
                             // Both passes use the same axis order.
-                            this.rbjts(renderSeriesNormally, noSweeping, index, listXAxis, isSweeping, false);
+                            this.RenderXAxisArea(renderSeriesNormally, noSweeping, index, listXAxis, isSweeping, false);
                             if (listXAxis.m_triggering != null && listXAxis.m_triggering.m_staticXGridMajorOptions != null && listXAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
                             {
                                 if (listXAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !listXAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting
                         this.rbjwp(true);
                         this.rbjwf(true, false, true);
                         this.m_rd.SetClipRect(RectangleRD.Empty);
-                        this.rbjtu();
+                        this.RefreshYAxes();
                         if (this.m_viewXY.m_listXAxes != null)
                         {
                             foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.Charting
                             for (int index = 0; index < xAxisCount; ++index)
                             {
                                 AxisX listXAxis = this.m_viewXY.m_listXAxes[index];
-                                this.rbjts(renderSeriesNormally, noSweeping, index, listXAxis, listXAxis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
+                                this.RenderXAxisArea(renderSeriesNormally, noSweeping, index, listXAxis, listXAxis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
                             }
                         }
                         if (this._featureNumbers[8] > (byte) 0)
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.Charting
         {
             foreach (AxisY axisY in yAxes)
             {
-                axisY.rbqof();
+                axisY.StorePositioningSettings();
                 // An axis with a negative value or a missing reference is rebuilt before it is
                 // measured.
                 if ((double) axisY.rbqbs < 0.0 || axisY.rbqaw == null)

@@ -557,18 +557,18 @@ namespace ElvaRo.WPF.Charting
 				{
 					// Sizes are measured again when rbizz is set or nothing is cached yet (≤0);
 					// otherwise the cached rbqjc is reused.
-					if (rbizz || xAxis.rbqjc <= 0)
+					if (rbizz || xAxis.m_fCachedAxisSize <= 0)
 					{
 						// (Make sure axis height is estimated at high precision.)
-						xAxis.rbqjc = -1;
+						xAxis.m_fCachedAxisSize = -1;
 						xAxis.rbqbs = -1;
 
-						rbjfc.Add(xAxis.rbqjw(axisLayout, i, xAxis.m_dMinimum, xAxis.m_dMaximum, rbjbe, GetGraphWidth()));
+						rbjfc.Add(xAxis.MeasureAxisSize(axisLayout, i, xAxis.m_dMinimum, xAxis.m_dMaximum, rbjbe, GetGraphWidth()));
 					}
 					else
 					{
 						// Optimization.
-						rbjfc.Add(xAxis.rbqjc);
+						rbjfc.Add(xAxis.m_fCachedAxisSize);
 					}
 				}
 			} // for( all XAxes )
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.Charting
 						  yAxis.m_strLabelsNumberFormat, out bDummy);
 
 						// Candidate box heights...
-						global::ElvaRo.RenderingDefinitions.SharedFont xAppearance = yAxis.rbqch;
+						global::ElvaRo.RenderingDefinitions.SharedFont xAppearance = yAxis.m_labelsFont;
 
 						float fTestBoxHeight1, fTestBoxHeight2;
 
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				var xAxis = rbjfb[i];
 				// Each margin gets at least half the rbqjb width plus 1, even for hidden axes.
-				int iTestWidthCriticalCurAxes = (int)MathRoutines.rblfm(xAxis.rbqjb);
+				int iTestWidthCriticalCurAxes = (int)MathRoutines.rblfm(xAxis.m_listLabelWidths);
 
 				if (xAxis.m_bVisible)
 				{

@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting
 				for (int i = 0; i < 8; i++)
 				{
 					global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)offsetsX[i], y + (float)offsetsY[i]);
-					list.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.rblgd, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
+					list.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.m_contrastColor, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
 				}
 			}
 			// The highlight colour is used only when the mouse is over this title and the title

@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting
                 map.SetNewParent(m_viewXY);
             }
 
-            if (map == null || map.m_mapType == MapType.Off)
+            if (map == null || map.m_mapType == global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
             {
                 return;
             }
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting
 
             m_viewXY.rbluz = null;
 
-            map.rbosm = null;
+            map.m_mouseOverItem = null;
 
             // Label, shadow and shape lists are parallel: every label adds one entry to each, so
             // they are cleared together and must stay the same length.
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
             axY.GetGraphSegmentTopAndHeight(out y0, out height);
             if (m_viewXY.ZoomPanStateInternal != View2D.ZoomPanState.rbloa)
             {
-                map.rboty(true);
+                map.LoadMap(true);
             }
             if (0 <= map.m_iWindowProcIndex)
             {
@@ -85,10 +85,10 @@ namespace ElvaRo.WPF.Charting
 
             // X bounds are stored maximum first, unlike Y; the assignments cross on purpose as
             // they stand.
-            map.rborx = map.m_axisX.m_dMaximum;
-            map.rborw = map.m_axisX.m_dMinimum;
-            map.rbory = axY.m_dMinimum;
-            map.rborz = axY.m_dMaximum;
+            map.m_dViewMaxLongitude = map.m_axisX.m_dMaximum;
+            map.m_dViewMinLongitude = map.m_axisX.m_dMinimum;
+            map.m_dViewMinLatitude = axY.m_dMinimum;
+            map.m_dViewMaxLatitude = axY.m_dMaximum;
 
             AxisX axX = map.m_axisX;
             double min_longitude_abs = axX.m_dMinimum;
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     City city = mapItem as City;
-                    if (city != null && map.m_cityOptions.m_cityType != CityOptions.CityType.No)
+                    if (city != null && map.m_cityOptions.m_cityType != CityOptions.CityType.Off)
                     {
                         listCities.Add(city);
                         continue;
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
 
                 m_viewXY.rbluz[k] = listRegions.ToArray();
                 m_viewXY.rblva[k] = rbjve(k, map, axY, y0, height, min_longitude_abs, max_longitude_abs, min_latitude_abs, max_latitude_abs, filledLines, ref valid);
-                if (map.m_cityOptions.m_cityType != CityOptions.CityType.No && 0 < listCities.Count)
+                if (map.m_cityOptions.m_cityType != CityOptions.CityType.Off && 0 < listCities.Count)
                 {
                     int cityAmount = listCities.Count;
                     // Sorted by the map's comparer; the Major check below stops at the first city
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting
                     // listCities[j].
                     PointFloat[] cityDrawingPoints = m_viewXY.ValuesToCoordsNonDPI(cityPoints, y0, height, min_longitude_abs, max_longitude_abs, axX, axY).ToChartType();
                     IList<PopulationCategory> categories = map.m_cityOptions.m_listPopulationCategories;
-                    map.rbosh = listCities.ToArray();
+                    map.m_aCities = listCities.ToArray();
                     for (int i = 0; i < cityAmount; i++)
                     {
                         City city2 = listCities[i];
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
                 }
             }
 
-            if (map.m_cityOptions.m_cityType != CityOptions.CityType.No)
+            if (map.m_cityOptions.m_cityType != CityOptions.CityType.Off)
             {
                 m_viewXY.m_map.rbosg = lists_points;
                 // One marker shape per category that holds points; empty categories add nothing.
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting
                 else if (line.rbmjj != null)
                 {
                     // Cached geometry is reused and only moved by the map's stored offsets.
-                    this.rbjvg(line.rbmjj, (float)map.rbosu, (float)map.rbosv);
+                    this.rbjvg(line.rbmjj, (float)map.m_iPanningAmountX, (float)map.m_iPanningAmountY);
                 }
             }
 

@@ -217,8 +217,8 @@ namespace ElvaRo.WPF.Charting
             {
                 // When the cache is reused, the cached lines are moved by the map's pixel shift
                 // instead of being converted again.
-                global::System.Single shiftX = map.rbosu;
-                global::System.Single shiftY = map.rbosv;
+                global::System.Single shiftX = map.m_iPanningAmountX;
+                global::System.Single shiftY = map.m_iPanningAmountY;
                 var lineRenderableCount = region.rboxo.Length;
                 for (var index = 0; index < lineRenderableCount; index++)
                 {
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting
             // A missing fill, combined fill or bounds array forces the fill to be rebuilt, even
             // when nothing else changed.
             bUpdateRegion |= (((region.rboxp == null) || (region.rboxr == null)) || (region.rboxt == null));
-            var bShowFill = (regionLayer != null && (regionLayer.m_drawStyleRegion != global::ElvaRo.WPF.Charting.Maps.Map.DrawStyle.DontShow) && (bUpdateRegion));
+            var bShowFill = (regionLayer != null && (regionLayer.m_drawStyleRegion != global::ElvaRo.WPF.Charting.Maps.Map.DrawStyle.Off) && (bUpdateRegion));
             if (bShowFill)
             {
                 var polygonCount = region.rboxm.Length;
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting
                 // In the shift path, the fills, their bounds and the draw extents are all moved by
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
-                rbjvg(region.rboxp, (global::System.Single)map.rbosu, (global::System.Single)map.rbosv);
+                rbjvg(region.rboxp, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
                 global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.rboxp);
                 region.rboxr = m_rd.CombineDrawData(fillList, false, false);
                 fillList.Clear();
@@ -384,13 +384,13 @@ namespace ElvaRo.WPF.Charting
                     var boundsLength = region.rboxt.Length;
                     for (var index = 0; index < boundsLength; index++)
                     {
-                        region.rboxt[index].Translate(map.rbosu, map.rbosv);
+                        region.rboxt[index].Translate(map.m_iPanningAmountX, map.m_iPanningAmountY);
                     }
                 }
-                region.DrawMaxX = region.DrawMaxX + map.rbosu;
-                region.DrawMaxY = region.DrawMaxY + map.rbosv;
-                region.DrawMinX = region.DrawMinX + map.rbosu;
-                region.DrawMinY = region.DrawMinY + map.rbosv;
+                region.DrawMaxX = region.DrawMaxX + map.m_iPanningAmountX;
+                region.DrawMaxY = region.DrawMaxY + map.m_iPanningAmountY;
+                region.DrawMinX = region.DrawMinX + map.m_iPanningAmountX;
+                region.DrawMinY = region.DrawMinY + map.m_iPanningAmountY;
                 drawnRegions.Add(region);
             }
         }
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Charting
                     case global::ElvaRo.WPF.Charting.Maps.MapLayer.LayerType.River:
                         // Rivers and roads are shown whenever their draw style is anything but
                         // DontShow. The casts assume a LineLayer.
-                        bShowLine = ((global::ElvaRo.WPF.Charting.Maps.LineLayer)(layer)).m_lineDrawStyle != global::ElvaRo.WPF.Charting.Maps.Map.DrawStyle.DontShow;
+                        bShowLine = ((global::ElvaRo.WPF.Charting.Maps.LineLayer)(layer)).m_lineDrawStyle != global::ElvaRo.WPF.Charting.Maps.Map.DrawStyle.Off;
                         {
                             if (((global::ElvaRo.WPF.Charting.Maps.LineLayer)(layer)).m_lineDrawStyle == global::ElvaRo.WPF.Charting.Maps.Map.DrawStyle.Options)
                             {
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         break;
                     case global::ElvaRo.WPF.Charting.Maps.MapLayer.LayerType.Road:
-                        bShowLine = ((global::ElvaRo.WPF.Charting.Maps.LineLayer)(layer)).m_lineDrawStyle != global::ElvaRo.WPF.Charting.Maps.Map.DrawStyle.DontShow;
+                        bShowLine = ((global::ElvaRo.WPF.Charting.Maps.LineLayer)(layer)).m_lineDrawStyle != global::ElvaRo.WPF.Charting.Maps.Map.DrawStyle.Off;
                         {
                             if (((global::ElvaRo.WPF.Charting.Maps.LineLayer)(layer)).m_lineDrawStyle == global::ElvaRo.WPF.Charting.Maps.Map.DrawStyle.Options)
                             {
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.Charting
                 rbjed = true;
                 return;
             }
-            if (map.m_mapType == global::ElvaRo.WPF.Charting.Maps.Map.MapType.None)
+            if (map.m_mapType == global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
             {
                 return;
             }
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.Charting
                 rbjed = true;
                 return;
             }
-            if (map.m_mapType == global::ElvaRo.WPF.Charting.Maps.Map.MapType.None)
+            if (map.m_mapType == global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
             {
                 return;
             }
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.Charting
             // Layers below this index are drawn before the X axes' content, and the rest after it.
             // A value of 0 puts every layer after the content.
             var splitLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-            var flag = map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.None && map.m_aLayers != null;
+            var flag = map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off && map.m_aLayers != null;
             if (flag)
             {
                 m_rd.SetClipRect(m_viewXY.rblup);
@@ -950,10 +950,10 @@ namespace ElvaRo.WPF.Charting
         /// <param name="map">Map whose highlighted item is drawn.</param>
         private void rbjvo(global::ElvaRo.WPF.Charting.Maps.Map map)
         {
-            if (map.rbosm != null)
+            if (map.m_mouseOverItem != null)
             {
                 m_rd.SetClipRect(m_viewXY.rblup);
-                if (map.rbosm is global::ElvaRo.WPF.Charting.Maps.Region)
+                if (map.m_mouseOverItem is global::ElvaRo.WPF.Charting.Maps.Region)
                 {
                     if (map.m_mouseOverHighLight == Highlight.Blink)
                     {
@@ -965,16 +965,16 @@ namespace ElvaRo.WPF.Charting
                     {
                         rbiww.m_color = map.m_colorSimpleHighlight;
                     }
-                    rbjvr(map, map.m_mouseOverLayer, false, map.rbosp, true, (global::ElvaRo.WPF.Charting.Maps.Region)map.rbosm);
+                    rbjvr(map, map.m_mouseOverLayer, false, map.rbosp, true, (global::ElvaRo.WPF.Charting.Maps.Region)map.m_mouseOverItem);
                     return;
                 }
-                if (map.rbosm is global::ElvaRo.WPF.Charting.Maps.Line)
+                if (map.m_mouseOverItem is global::ElvaRo.WPF.Charting.Maps.Line)
                 {
                     if (map.m_mouseOverHighLight == Highlight.Blink)
                     {
                         rbixa++;
                     }
-                    var line2D = (global::ElvaRo.WPF.Charting.Maps.Line)map.rbosm;
+                    var line2D = (global::ElvaRo.WPF.Charting.Maps.Line)map.m_mouseOverItem;
                     // Each line renderable is drawn once in the highlight color, and then its
                     // previous color is restored so the cached line keeps its own color.
                     var highlightColor = rbiww.m_color.ToArgb();

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.SetClipRect(m_viewXY.rbluo);
             }
             ColorRD fillColor = fill.m_color;
-            ColorRD colorEnd = fill.rbive;
+            ColorRD colorEnd = fill.m_colorGradient;
             Direction enumDirection = fill.m_enumGradientDirection;
             // A style of None still draws the border through the same call, with a transparent
             // fill and no gradient.

@@ -343,15 +343,15 @@ namespace ElvaRo.WPF.Charting
                         // Only the first break found gets a break mark, and only if its style
                         // draws something. Rendering engine and device each have their own mark
                         // routine.
-                        if (firstBreak != null && firstBreak.m_style != ScaleBreakStyle.None)
+                        if (firstBreak != null && firstBreak.m_style != AxisRangeGapStyle.None)
                         {
                             if (useRenderingEngine)
                             {
-                                rbjwt(axisX, null, firstBreak);
+                                RenderScaleBreakGapX(axisX, null, firstBreak);
                             }
                             else
                             {
-                                rbkbh(axisX, null, firstBreak);
+                                DrawXAxisGapGDI(axisX, null, firstBreak);
                             }
                         }
                     }
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 double value = tickValues[valueIndex];
-                string text = axis.rbqdr(value);
+                string text = axis.GetAxisEndPointLabelFormat(value);
                 string formatted = axis.FormatAxisValue(value, valueFormat, text);
                 var label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, title, formatted, position.ToRenderingType(), font, color, firstStyle, secondStyle, axis.m_dLabelsAngle, ref bounds);
                 var labelRect = label.m_rectFTextMeasured;

@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting
                                     // The steady highlight blends with a fixed default colour.
                                     // Blink uses rbiwi and advances rbixa, matching the line
                                     // highlight.
-                                    int highlightColor = ExtensionsClass.rbhbh(DefaultColors.SimpleHighlightGradient);
+                                    int highlightColor = ConversionExtensions.ToArgb(DefaultColors.SimpleHighlightGradient);
                                     if (series.m_mouseHighlight == Highlight.Blink)
                                     {
                                         this.rbixa++;
@@ -485,13 +485,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle4 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value, array6.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget.ToRenderingType());
                                             series.rbnkk[segment].AddDrawData(value);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value2 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value2, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value2, array.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget.ToRenderingType());
                                             series.rbnkm[segment].AddDrawData(value2);
                                         }
                                     }
@@ -500,13 +500,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle4 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value3 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value3, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value3, array6.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle4), !series.m_bUserInteraction, false, highlightColors.rbkmk, pointColoringTarget.ToRenderingType());
                                             series.rbnkl.Add(value3);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value4 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value4, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref value4, array.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle3), !series.m_bUserInteraction, false, highlightColors.rbkml, pointColoringTarget.ToRenderingType());
                                             series.rbnkn.Add(value4);
                                         }
                                     }
@@ -778,6 +778,49 @@ namespace ElvaRo.WPF.Charting
                 this.m_rd.StartDrawingFrame(false);
             }
             this.m_rd.Clear(layer.rbltf, 0f, 0);
+        }
+
+        // Closure state of the highlight colour blends in the high-low and point passes (the
+        // lines above and LightningChart.Core name these classes and members; nothing declared
+        // them). Each method is the body of its sequential branch, handed to Parallel.For for
+        // arrays above 100000 colours.
+        internal sealed class dkaml
+        {
+            internal int[] rbkmk;
+            internal int[] rbkml;
+        }
+
+        internal sealed class dkamm
+        {
+            internal dkaml rbewi;
+            internal int rbkmi;
+
+            internal void rbkmm(int i)
+            {
+                rbewi.rbkmk[i] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor(rbewi.rbkmk[i], rbkmi, 50.0);
+            }
+        }
+
+        internal sealed class dkamn
+        {
+            internal dkaml rbewk;
+            internal int rbkmi;
+
+            internal void rbkmn(int i)
+            {
+                rbewk.rbkml[i] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor(rbewk.rbkml[i], rbkmi, 50.0);
+            }
+        }
+
+        internal sealed class dkamk
+        {
+            internal int[] rbexc;
+            internal int rbkmi;
+
+            internal void rbkmj(int i)
+            {
+                rbexc[i] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor(rbexc[i], rbkmi, 50);
+            }
         }
     }
 }

@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.Charting
 			if (!anyVisible) { return; }
 			graphArea = m_viewXY.rblup;
 			m_rd.EnableAntiAlias(false);
-			rbjje();
+			DoLegendBoxAutoPositioning();
 			for (int index = 0; index < m_viewXY.m_listLegendBoxes.Count; index++) {
 				rbjza(index);
 			}

@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
 			engineOptions.rbgvn = rbjah;
 			engineOptions.rbgvl = rbjay;
 			engineOptions.rbgvm = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
-			engineOptions.rbgvk = rbjoc();
+			engineOptions.rbgvk = IsDesignMode();
 			return engineOptions;
 		}
 		#endregion Internal methods

@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting
                     //Legend box categorization by type.
                     if(aParams.m_bTitle1 == true)
                     {
-                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_strTitlePointLine, RectangleRD.Empty, true));
+                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_categoryText3, RectangleRD.Empty, true));
                     }
                     if(m_view3D.m_listPointLineSeries3D != null)
                     {
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting
                     //Bar series per X Axis.
                     if(aParams.m_bTitle2 == true)
                     {
-                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_strTitleBar, RectangleRD.Empty, true));
+                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_categoryText2, RectangleRD.Empty, true));
                     }
                     if(m_view3D.m_listBarSeries3D != null)
                     {
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting
                     //WaterfallSeries3D
                     if(aParams.m_bTitle3 == true)
                     {
-                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_strTitleWaterfall, RectangleRD.Empty, true));
+                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_categoryText1, RectangleRD.Empty, true));
                     }
                     // Unlike the point line and bar lists, the waterfall, surface grid and surface
                     // mesh lists are enumerated without a null check, so they must be non-null
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting
                     //Surface grid series.
                     if(aParams.m_bTitle4 == true)
                     {
-                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_strTitleSurfaceGrid, RectangleRD.Empty, true));
+                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_categoryText4, RectangleRD.Empty, true));
                     }
                     foreach(var series in
                         m_view3D.m_listSurfaceGridSeries3D
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting
                     //Surface Mesh series.
                     if(aParams.m_bTitle5 == true)
                     {
-                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_strTitleSurfaceMesh, RectangleRD.Empty, true));
+                       legend3DArea.Add(new LegendItemInfo3D(legendBox3D.m_categoryText5, RectangleRD.Empty, true));
                     }
                     foreach(var series in
                          m_view3D.m_listSurfaceMeshSeries3D

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
                                 this.m_rd.DrawDataAsStencil(clipGeometry);
                             else
                             {
-                                this.m_rd.DrawDataAsStencil(this.rbjen);
+                                this.m_rd.DrawDataAsStencil(this.m_ddFillWholeArea);
                                 this.m_rd.ClearDataFromStencil(clipGeometry);
                             }
                         }
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting
                         double dMaxAngleRad, dMinAngleRad;
                         item.GetMinMaxFromAngleRange(out dMinAngleRad, out dMaxAngleRad, double.MinValue, double.MaxValue);
                         double dAngleStart, dAngleEnd;
-                        axis.rbqer(out dAngleStart, out dAngleEnd);
+                        axis.GetRenderedRadiusInnerInterval(out dAngleStart, out dAngleEnd);
 
 
                         // An item is skipped when its angle-derived range lies wholly outside the
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting
 
                             if (item.m_title != null)
                                 item.m_title.SetNewParent(item);
-                            rbjsx(axis, item);
+                            DrawRoundItemTitle(axis, item);
                         }
                         // Restores the colour saved before drawing, so the blended highlight
                         // colour is never left on the series and cannot compound on the next
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.Charting
                             PolarSectorTitle title = sector.m_title;
 
                             double dAngleStart, dAngleEnd;
-                            axis.rbqer(out dAngleStart, out dAngleEnd);
+                            axis.GetRenderedRadiusInnerInterval(out dAngleStart, out dAngleEnd);
                             float f1, f2, f3, f4;
                             axis.FromPolarCoord(0.0d, sector.m_dMinAmplitude, dAngleStart, dAngleEnd, out f1, out f2, false);
                             axis.FromPolarCoord(0.0d, sector.m_dMaxAmplitude, dAngleStart, dAngleEnd, out f3, out f4, false);
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.Charting
             {
                 PointFloat location;
                 double dAngleStart, dAngleEnd;
-                axis.rbqer(out dAngleStart, out dAngleEnd);
+                axis.GetRenderedRadiusInnerInterval(out dAngleStart, out dAngleEnd);
                 float f1, f2;
                 axis.FromPolarCoord(marker.m_dAngle.RadToDeg(), marker.m_dAmplitude, dAngleStart, dAngleEnd, out f1, out f2, false);
                 location.X = f1;
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (visible)
                 {
-                    this.rbjyx<PointShapeStyle>(position.X, position.Y, marker, 0, ref texts, false, true, null);
+                    this.RenderEventMarker<PointShapeStyle>(position.X, position.Y, marker, 0, ref texts, false, true, null);
                     // Stores the drawn position truncated to whole pixels.
                     marker.m_iX = (int)marker.m_rectSymbolPage0.X;
                     marker.m_iY = (int)marker.m_rectSymbolPage0.Y;

@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting
             bool wasRebuildRequested = rebuildPrimary;
             if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && xAxis.ScrollPosition != 0.0)
             {
-                m_rd.rbqyz();
+                m_rd.ChangeGeometryShader();
             }
             int layerIndex = series.rbnlp();
             // An empty cache for a visible line or point layer always forces a rebuild, even when
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting
                         pointMode = 3;
                     }
 
-                    pointData = series.GetPointCoordinates(visibleXMin, visibleXMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, segment, auxValue, pointMode, pixelOffset, out colorWork.rbexc);
+                    pointData = series.GetPointCoordinates(visibleXMin, visibleXMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, segment, auxValue, pointMode, pixelOffset, out colorWork.rbexc).ToRenderingType();
                     // The layer index is read again after building points, since that call may
                     // change it.
                     layerIndex = series.rbnlp();
@@ -849,7 +849,7 @@ namespace ElvaRo.WPF.Charting
                                     // smaller arrays are blended in a plain loop.
                                     if (colorWork.rbexc.Length > 100000)
                                     {
-                                        System.Threading.Tasks.Parallel.For(0, colorWork.rbexc.Length, global::tavrp.rbegm, colorWork.rbkmj);
+                                        System.Threading.Tasks.Parallel.For(0, colorWork.rbexc.Length, global::ElvaRo.LCMultiThreading.Options, colorWork.rbkmj);
                                     }
                                     else
                                     {
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.Charting
                                 pointStyle.color2 = color2.ToArgb();
                                 pointStyle.color3 = color3.ToArgb();
 
-                                m_rd.MakeShapeListDrawData(ref series.rbnuj, pointData, pointStyle, !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget);
+                                m_rd.MakeShapeListDrawData(ref series.rbnuj, pointData, pointStyle, !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget.ToRenderingType());
                             }
                             else
                             {
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    m_rd.MakeShapeListDrawData(ref series.rbnuj, pointData, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(series.m_pointStyle), !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget);
+                                    m_rd.MakeShapeListDrawData(ref series.rbnuj, pointData, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(series.m_pointStyle), !series.m_bUserInteraction, drawAsPixels, colorWork.rbexc, coloringTarget.ToRenderingType());
                                 }
                             }
                         }
@@ -1073,7 +1073,7 @@ namespace ElvaRo.WPF.Charting
             series.m_bCancelRendering = false;
             series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
 
-            rbjyd(series, visibleXMin, visibleXMax, segment, auxValue);
+            UpdateStockSeriesGeometry(series, visibleXMin, visibleXMax, segment, auxValue);
         }
 
         #endregion Methods (2)

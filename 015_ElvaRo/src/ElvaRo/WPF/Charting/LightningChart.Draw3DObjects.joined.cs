@@ -573,12 +573,12 @@ namespace ElvaRo.WPF.Charting
 					// Fully transparent walls skip their surface but still get their grids drawn
 					// in the second loop.
 					if (wall.m_fClosestVertexDistanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wall.m_bFullTransparent)
-						DrawWall(wall);
+						RenderWall(wall);
 				}
 				else
 				{
 					if (wall.m_fClosestVertexDistanceSq >= m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wall.m_bFullTransparent)
-						DrawWall(wall);
+						RenderWall(wall);
 				}
 			}
 
@@ -593,12 +593,12 @@ namespace ElvaRo.WPF.Charting
 				if (closerThanSeries)
 				{
 					if (wall.m_fClosestVertexDistanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
-						DrawWallGrids(wall);
+						RenderWallComposite(wall);
 				}
 				else
 				{
 					if (wall.m_fClosestVertexDistanceSq >= m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
-						DrawWallGrids(wall);
+						RenderWallComposite(wall);
 				}
 			}
 
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting
                 view = m_view3D;
             }
 
-            var annotationObjects = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Annotations.Annotation3DRD>();
+            var annotationObjects = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             foreach (ElvaRo.WPF.Charting.Annotations.Annotation3DBase item in annotations)
             {
                 if (item != null)
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (item.m_aIsDrawDataDirty[0])
                 {
-                    item.rbmkd();
+                    item.UpdateRenderData();
                 }
 
                 m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -682,13 +682,13 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (item.m_ddTargetProjection == null)
                     {
-                        item.rbrnm();
+                        item.CreateTargetCrosshairDrawData();
                     }
 
                     // With the Default setting, the crosshair is shown only while the annotation
                     // is hovered with the flag set, dragged, selected or released.
-                    if (item.m_eTargetCrosshair == TargetCrossHair.On || (item.m_eTargetCrosshair == TargetCrossHair.Default &&
-                        ((item.rbkpl && item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver) || item.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
+                    if (item.m_eTargetCrosshair == TargetCrossHair.On || (item.m_eTargetCrosshair == TargetCrossHair.Auto &&
+                        ((item.m_bSelected && item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver) || item.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
                         item.m_interactionState == UserInteractiveObject.InteractionState.Selected || item.m_interactionState == UserInteractiveObject.InteractionState.Release)))
                     {
                         // The view's viewport is saved and restored around the crosshair so that
@@ -718,14 +718,14 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
 
-                DrawAnnotation(item, annotationObjects);
+                DrawAnnotation(item, ref annotationObjects);
             }
             // All annotation objects are drawn in one call after the loop, then disposed and the
             // list cleared, so none survive to the next frame.
             m_rd.DrawRotatedStringBatch(annotationObjects, false);
 
 
-            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ElvaRo.WPF.Charting.Annotations.Annotation3DRD>(annotationObjects);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(annotationObjects);
 
             // Flat color may have been switched on for a crosshair and is switched off in every
             // case.

@@ -31,6 +31,13 @@ namespace ElvaRo.WPF.Charting
 			get { return m_currentDeviceType; }
 		}
 
+		// Design mode (016 LightningChart.6:425, rbjoc here: LC.5:157 hands it to the engine options as 016 LanneRen.8:285 does,
+		// the evaluation nag halves its image and the design-time hints show under it): a call from another thread counts too.
+		internal bool IsDesignMode()
+		{
+			return !Dispatcher.CheckAccess() || System.ComponentModel.DesignerProperties.GetIsInDesignMode(this);
+		}
+
 		private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
 		{
 			switch (requested)
@@ -79,7 +86,7 @@ namespace ElvaRo.WPF.Charting
 			settings.wpfControl = true;
 			settings.HeadlessMode = m_bHeadlessMode;
 			settings.sizeDPIFactor = new ElvaRo.RenderingDefinitions.SizeFloat((float)DpiHelper.DpiXFactor, (float)DpiHelper.DpiYFactor);
-			settings.designMode = System.ComponentModel.DesignerProperties.GetIsInDesignMode(this);
+			settings.designMode = IsDesignMode();
 
 			RendererDeviceType[] candidates = GetDeviceCandidates(m_renderOptions.m_deviceType);
 			foreach (RendererDeviceType candidate in candidates)

@@ -43,6 +43,23 @@ namespace ElvaRo.WPF.Charting
 		// m_colorBlinkGradient) with its counter, which the blink colouring advances.
 		internal ElvaRo.RenderingDefinitions.ColorRD rbjad = new ElvaRo.RenderingDefinitions.ColorRD(0, 0, 0, 0);
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwi;
+		// The blink colour of XY series lines and bars (016 m_colorBlinkOnSeriesXY: half-opaque black/white, set beside
+		// the blink gradient; LanneRen.16:718 and LightningChart.13:92 draw blinking series with it).
+		internal ElvaRo.RenderingDefinitions.ColorRD rbiwn;
+		// The blink colour of polar sectors (016 m_colorFillBlinkOnPolarSector; LightningChart.9:328 = 016 LightningChart.18:635).
+		internal ElvaRo.RenderingDefinitions.ColorRD rbiwl;
+		// The hint text's font and colour and the rendering-info font (016 m_fontHintText, GCF.LanneRen:79 m_colorHintText,
+		// m_fontRenderType (the colour per instance: the hint pass reads this.rbizl); LanneRen_Legacy_WPF_CS:610-627 = 016 LanneRen.4:712-729, :640-753 = 016 :738-853).
+		internal global::ElvaRo.RenderingDefinitions.SharedFont rbizk;
+		private ElvaRo.RenderingDefinitions.ColorRD rbizl = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, (int)247, (int)194, 0);
+		internal global::ElvaRo.RenderingDefinitions.SharedFont rbizi;
+		// The GDI engine of the round views' vector/print output (016 Fields:45; RenderingEngineGDI.joined.cs) and the Windows XP flag
+		// that both engines' ResetDevice take (016 m_bIsXP, set in the constructor; 023 LanneRen.cs:829/865 = 016 LightningChart.5:389/425).
+		internal ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI m_reGDI;
+		internal bool m_bIsXP;
+		// Events raised while drawing with ChartOptions' raise-after-draw on, delivered after the frame (016 m_qDelegateEventsAfterDraw:
+		// RaiseChartEvent enqueues, the frame loop LanneRen.cs:817 dequeues, LanneRen.WPF.cs:191 locks it for the cursor value).
+		internal System.Collections.Generic.Queue<ElvaRo.RenderingDefinitions.DelegateListEntry> rbixr = new System.Collections.Generic.Queue<ElvaRo.RenderingDefinitions.DelegateListEntry>();
 		internal int rbixa;
 
 		// Feature numbers the partial files compare (016 LightningChart.Fields): the function-key mapping
@@ -59,6 +76,10 @@ namespace ElvaRo.WPF.Charting
 
 		// The blink fill of map regions and its colour (016's m_fillBlinkOnMap, m_colorFillBlinkOnMap).
 		internal Fill rbiww;
+		// The highlight fills of polygon series and polar sectors (016's m_fillBlinkOnPolygon, m_fillBlinkOnPolarSector:
+		// LightningChart.13:83-178 = 016 LightningChart.19:429-440, LightningChart.9:328-372 the polar sector pass).
+		internal Fill rbiwy;
+		internal Fill rbiwx;
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwk;
 
 		// The visible Y axes, collected anew in list order for each layout.

@@ -643,6 +643,8 @@ namespace ElvaRo.WPF.Charting
 			}
 			return false;
 		}
+		// Zero threshold of the angle test below: the same value as AxisBase.m_cdDIT (protected there).
+		private const double cdDIT = 1e-301;
         RenderingDefinitions.PointFloat GetLabelEdgePosition(RenderingDefinitions.PointFloat posnMargin, RenderingDefinitions.PointFloat posnInMargin, RectangleRD rect, double angleInRadians)
 		{
 			// Rotation is applied only when the angle modulo a full turn exceeds cdDIT, so
@@ -650,14 +652,14 @@ namespace ElvaRo.WPF.Charting
 			bool b = Math.Abs(angleInRadians % (2 * System.Math.PI)) > cdDIT;
 			RenderingDefinitions.PointFloat p = posnInMargin - posnMargin;
 			if (b)
-			{ p.rbgwc((float)angleInRadians); }
+			{ p = MathRoutines.Rotate(p, (float)angleInRadians); }
 
 			// Finds the offset from the margin point toward the rectangle edge along the direction
 			// to the inner point, using half the width and height. The sign follows the Y
 			// direction.
 			RenderingDefinitions.PointFloat p2 = MathRoutines.CalcEllipseClosestPointToLine(rect.Width / 2, rect.Height / 2, -p.X / p.Y) * (p.Y < 0 ? -1 : 1);
 			if (b)
-			{ p2.rbgwc((float)-angleInRadians); }
+			{ p2 = MathRoutines.Rotate(p2, (float)-angleInRadians); }
 
 			return posnMargin - p2;
 		}

@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting
 		void DrawBlockSeriesGDI(List<SeriesXY.BlockSeriesBase> listSeries, Axes.AxisX axisX, double minimum, double maximum, int sweepPageIndex, int sweepPageCount)
 		{
 			bool isBatched = false;
-			if (!m_viewXY.PrepareSeriesForRendering<SeriesXY.BlockSeriesBase>(minimum, maximum, m_rdGDI, sweepPageIndex, sweepPageCount, listSeries, out isBatched))
+			if (!m_viewXY.PrepareSeriesForRendering<SeriesXY.BlockSeriesBase>(minimum, maximum, m_rdGDI, sweepPageIndex, sweepPageCount, listSeries, out isBatched, out _))
 				return;
 
 			RectangleRD rectClipSweepPage;
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							//We can't use same stencil in two DrawDatas that are cached!:
 							m_rdGDI.ClearStencil(rbjad);
-							m_rdGDI.DrawDataAsStencil(m_ddFillChartStencilGDI);
+							m_rdGDI.DrawDataAsStencil(rbjfz);
 							m_rdGDI.ExcludeDrawDataFromStencil(ddStencil);
 							m_rdGDI.ApplyStencil();
 							object stencilToDispose = ddStencil;
@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.Charting
 						//we have to set additional properties manually:
 						rbjft.ClipRects[i] = cropY;
 						rbjft.ClipAreas[i] = ddStencil;
-						rbjft.Fill = m_ddFillChartStencil;
+						rbjft.Fill = rbjem;
 						rbjft.StencilClearColor = rbjad;
 						//render will be done all together in the end
 					}
@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.Charting
 			// the block series.
 			m_rdGDI.SetClipRect(rectClipSweepPage);
 			m_rdGDI.EnableAntiAlias(false);
-			m_rdGDI.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.CounterClockwise);
+			m_rdGDI.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 		}
 
 
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.Charting
                 // visible range's rectangle; the index is bounds-checked against the list first.
                 if (sweepPageIndex == 0 & hasOverlappingScaleBreaks && 0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < axisX.m_segments.ListVisibleRangePage0.Count)
                 {
-                    AxisVisibleRange visibleRange = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
+                    AxisRange visibleRange = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
                     var drw = visibleRange.DrawRectangle;
                     drw.Intersect(clipRect);
                     clipRect = drw;

@@ -25,6 +25,9 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		public LightningChart()
 		{
+			// Windows XP (5.1) or Server 2003 (5.2), as 016's constructor works it out (LanneRen.cs:103-104).
+			System.OperatingSystem os = System.Environment.OSVersion;
+			m_bIsXP = os.Version.Major == 5 && (os.Version.Minor == 1 || os.Version.Minor == 2);
 			m_viewXY = new Views.ViewXY.ViewXY(this);
 			m_view3D = new View3D(this);
 			m_viewPolar = new ViewPolar(this);
@@ -36,6 +39,10 @@ namespace ElvaRo.WPF.Charting
 			// The blink fill of map regions (016's m_fillBlinkOnMap), solid as 016 creates it.
 			rbiww = new Fill(null);
 			rbiww.m_enumGradientFillType = GradientFill.Solid;
+			// The polygon and polar sector highlight fills, created as 016 creates them (016 LanneRen.cs:160/201-205).
+			rbiwy = new Fill(null);
+			rbiwx = new Fill(null);
+			rbiwx.m_enumGradientFillType = GradientFill.Solid;
 			m_title = new Titles.ChartTitle(this);
 			SetActiveView(m_chartType);
 		}
@@ -54,6 +61,18 @@ namespace ElvaRo.WPF.Charting
 		public VerticalScrollBarList VerticalScrollBars
 		{
 			get { return m_listVerticalScrollBars; }
+		}
+
+		// Makes the chart title be placed and measured again on the next frame (016 LanneRen.2:245 ResetTitlePosition; 023 LanneRen.cs's
+		// resize, free-all and full-repaint paths call it as rjpmt, 016 LightningChart.5:427/553/613 pairs): rbiyg is the cached position.
+		internal void ResetTitlePosition()
+		{
+			rbiyg = null;
+			if (m_title != null)
+			{
+				m_title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+				m_title.m_fAxisTitleSize = -1f;
+			}
 		}
 
 		// The view objects of the chart type (016's SetActiveView): rbiwd the active view, rbiwc the 3D view

@@ -592,7 +592,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             }
                             else {
                                 this.m_rdGDI.DrawRotatedAnchoredString(rowText, contrastPosition, textZoomCenter, 
-                                global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
+                                global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_shadow.m_contrastColor, annotation.m_dAngle, ref contrastRect);
                             }
                         }
                     }

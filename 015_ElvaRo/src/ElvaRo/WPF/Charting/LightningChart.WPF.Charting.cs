@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Charting
 
 			#region Init
 			this.m_rd.InitializeXYDraw();
-			this.rbjrj();
+			this.ResetRenderStates();
 			if (this.m_rd == null || this.m_view3D == null || this.m_view3D.m_camera == null)
 				return;
 
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting
 
 			#region Init
 			// Apply perspective projection
-			global::tawdq projMatrix = m_view3D.rbmip(rbjaj, this.rbjbe);
+			global::LegendBox3DLayout projMatrix = m_view3D.CalculateLegendBoxLayout(rbjaj, this.rbjbe);
 
 			// Apply dynamic margins
 			m_rd.SetMargins(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting
 
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTempPointLineLabels_MMOES = null;
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-			this.rbjrj();
+			this.ResetRenderStates();
 			// Feature slot 10 gates mesh models, series rendering and point-line draw modes
 			// together.
 			if (_featureNumbers[10] > 0)
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
 			// Feature slot 17 gates the legend pass.
 			if (_featureNumbers[17] > 0)
 			{
-				rbjrd();
+				VolumeModelPreDraw();
 			}
 			this.m_rd.SetViewPort(rctBakViewport);
 			rbjdr = rctScene;
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting
 			rbjdu = listTempPointLineLegendsGLOES;
 			rbjdv = projMatrix;
 
-			this.rbjrj();
+			this.ResetRenderStates();
 			#endregion
 
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);

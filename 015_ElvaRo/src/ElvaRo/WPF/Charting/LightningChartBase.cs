@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                rbkaz(rects, fills, 0, borderWidth, band.m_color_BorderRD, false);
+                DrawRectListColorFilledGDI(rects, fills, 0, borderWidth, band.m_color_BorderRD, false);
             }
 
             // The title is drawn while the clip areas are still active, so it is clipped like the
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                rbkaz(rects, fills, 0, (float)band.m_dBorderWidth, band.m_color_BorderRD, false);
+                DrawRectListColorFilledGDI(rects, fills, 0, (float)band.m_dBorderWidth, band.m_color_BorderRD, false);
             }
             // tmp keeps the unclipped rectangle for title placement. The clipped copy is appended
             // to rbnbk for part 0 and to rbnbl otherwise.
@@ -854,11 +854,11 @@ namespace ElvaRo.WPF.Charting
                             ElvaRo.RenderingDefinitions.RectangleRD bitmapArea;
                             if (partIndex == 0)
                             {
-                                bitmapArea = annotation.rbqrz;
+                                bitmapArea = annotation.m_rectMainBox0;
                             }
                             else
                             {
-                                bitmapArea = annotation.rbqsa;
+                                bitmapArea = annotation.m_rectMainBox1;
                             }
                             // The bitmap target is truncated to whole pixels. Its source area
                             // stays fractional.
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.Charting
                         annotationFill.m_enumStyle = fillStyle;
 
 #pragma warning disable 618
-                        if ((((int)annotation.m_interactionState != (int)Highlight.None && annotation.m_bSelected) || annotation.rbivs) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple))
+                        if ((((int)annotation.m_interactionState != (int)Highlight.None && annotation.m_bSelected) || annotation.m_bIsHighlightedByCode) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple))
 #pragma warning restore 618
                         {
                             ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);

@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting
                 // is reused as is.
                 if (axis.rbqbs <= 0f)
                 {
-                    axis.rbqjw(axisLayout, axisIndex, state.rbkld, state.rbkle, rbjbe, state.rbklf);
+                    axis.MeasureAxisSize(axisLayout, axisIndex, state.rbkld, state.rbkle, rbjbe, state.rbklf);
                 }
                 axis.m_rectAxisActiveArea.Height = (int)(axis.m_dAxisThickness + 2d * axis.m_dLabelTickGap + axis.rbqbs);
             }
@@ -283,9 +283,9 @@ namespace ElvaRo.WPF.Charting
                 int pointIndex = 0;
                 // rbqko is rerun whenever its cached list is missing or no longer matches the tick
                 // count.
-                if (axis.rbqjb == null || axis.rbqjb.Count != tickCount)
+                if (axis.m_listLabelWidths == null || axis.m_listLabelWidths.Count != tickCount)
                 {
-                    axis.rbqko(tickValues, segmentInfo);
+                    axis.MeasureLabelWidths(tickValues, segmentInfo);
                 }
                 int halfLabelWidth = 0;
                 for (int tickIndex = 0; tickIndex < tickCount; tickIndex++)
@@ -1094,15 +1094,15 @@ namespace ElvaRo.WPF.Charting
                 if (axis.HasScaleBreaksInRange(layer) && segment != null && 0 <= segment.ScaleBreakIndex)
                 {
                     ScaleBreak scaleBreak = axis.m_listScaleBreaks[segment.ScaleBreakIndex];
-                    if (scaleBreak.m_style != ScaleBreakStyle.Empty)
+                    if (scaleBreak.m_style != AxisRangeGapStyle.None)
                     {
                         if (hardware)
                         {
-                            rbjwt(axis, segment, scaleBreak);
+                            RenderScaleBreakGapX(axis, segment, scaleBreak);
                         }
                         else
                         {
-                            rbkbh(axis, segment, scaleBreak);
+                            DrawXAxisGapGDI(axis, segment, scaleBreak);
                         }
                     }
                 }
@@ -1127,8 +1127,8 @@ namespace ElvaRo.WPF.Charting
                         bool onTop = axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllTop
                             || (axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.TopThenBottom && axisIndex % 2 == 0)
                             || (axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.BottomThenTop && axisIndex % 2 == 1);
-                        int majorTickExtent = rbjws(axis, axis.m_majorTickStyle, onTop, true);
-                        int minorTickExtent = rbjws(axis, axis.m_minorTickStyle, onTop, false);
+                        int majorTickExtent = GetTickLength(axis, axis.m_majorTickStyle, onTop, true);
+                        int minorTickExtent = GetTickLength(axis, axis.m_minorTickStyle, onTop, false);
                         // Title offset is the largest of the thickness, the major extent and the
                         // minor extent + 2, plus rbqiy, the label gap and the label height.
                         // Example: max(3, 8, 6) + 5 = 13, then + 4 + 12 = 29.

@@ -150,41 +150,41 @@ namespace ElvaRo.WPF.Charting
 		/// Generates the master text shadow.
 		/// </summary>
 		/// <param name="t">Master text render target.</param>
-		internal TextRenderer[] Generate(TextRenderer t)
+		internal BatchTextDrawItem[] Generate(BatchTextDrawItem t)
 		{
-			TextRenderer[] trArray;
+			BatchTextDrawItem[] trArray;
 			// DropShadow produces one copy of the text, shifted by DropOffset. HighContrast
 			// produces eight copies in the contrast color, at all eight 1-pixel neighbours. Any
 			// other style produces an empty array.
 			if (m_style == TextShadowStyle.DropShadow)
 			{
-				trArray = new TextRenderer[1];
-				trArray[0] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X + m_offset.m_iX, t.m_pointL.Y + m_offset.m_iY),
-					t.m_font, m_color, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
+				trArray = new BatchTextDrawItem[1];
+				trArray[0] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X + m_offset.m_iX, t.m_pnLocation.Y + m_offset.m_iY),
+					t.m_font, m_color, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
 			}
 			else if (m_style == TextShadowStyle.HighContrast)
 			{
 				// The fixed one-pixel ring ignores DropOffset. For a text at (10, 20), the copies
 				// sit at x 9..11 and y 19..21, skipping the centre.
-				trArray = new TextRenderer[8];
-				trArray[0] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X + 1, t.m_pointL.Y + 1),
-					t.m_font, m_contrastColor, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
-				trArray[1] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X - 1, t.m_pointL.Y + 1),
-					t.m_font, m_contrastColor, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
-				trArray[2] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X + 1, t.m_pointL.Y - 1),
-					t.m_font, m_contrastColor, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
-				trArray[3] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X - 1, t.m_pointL.Y - 1),
-					t.m_font, m_contrastColor, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
-				trArray[4] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X + 1, t.m_pointL.Y),
-					t.m_font, m_contrastColor, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
-				trArray[5] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X - 1, t.m_pointL.Y),
-					t.m_font, m_contrastColor, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
-				trArray[6] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X, t.m_pointL.Y + 1),
-					t.m_font, m_contrastColor, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
-				trArray[7] = new TextRenderer(t, t.m_title as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pointL.X, t.m_pointL.Y - 1),
-					t.m_font, m_contrastColor, t.m_horzAlignment, t.m_vertAlignment, t.m_dAngle, ref t.m_matrix);
+				trArray = new BatchTextDrawItem[8];
+				trArray[0] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X + 1, t.m_pnLocation.Y + 1),
+					t.m_font, m_contrastColor, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
+				trArray[1] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X - 1, t.m_pnLocation.Y + 1),
+					t.m_font, m_contrastColor, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
+				trArray[2] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X + 1, t.m_pnLocation.Y - 1),
+					t.m_font, m_contrastColor, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
+				trArray[3] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X - 1, t.m_pnLocation.Y - 1),
+					t.m_font, m_contrastColor, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
+				trArray[4] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X + 1, t.m_pnLocation.Y),
+					t.m_font, m_contrastColor, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
+				trArray[5] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X - 1, t.m_pnLocation.Y),
+					t.m_font, m_contrastColor, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
+				trArray[6] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X, t.m_pnLocation.Y + 1),
+					t.m_font, m_contrastColor, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
+				trArray[7] = new BatchTextDrawItem(t, t.m_titleRelated as Titles.TitleBase, t.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(t.m_pnLocation.X, t.m_pnLocation.Y - 1),
+					t.m_font, m_contrastColor, t.m_enumHorizontalAlign, t.m_enumVerticalAlign, t.m_dAngle, ref t.m_rectFTextMeasured);
 			} else {
-				trArray = new TextRenderer[0];
+				trArray = new BatchTextDrawItem[0];
 			}
 			return trArray;
 		}
@@ -201,35 +201,12 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// The shadow items of a master text item (016's MakeShadowBatchTextDrawItems): for a drop shadow one
-		/// copy shifted by DropOffset in the shadow colour, for high contrast eight copies one unit around the
-		/// master in the contrast colour; none for any other style.
+		/// The shadow items of a master text item under 016's name (MakeShadowBatchTextDrawItems), which the
+		/// chart's title and label passes call: Generate builds them.
 		/// </summary>
 		internal BatchTextDrawItem[] MakeShadowBatchTextDrawItems(BatchTextDrawItem masterItem)
 		{
-			int[] offsets;
-			ColorRD color;
-			if (m_style == TextShadowStyle.DropShadow)
-			{
-				offsets = new int[] { m_offset.m_iX, m_offset.m_iY };
-				color = m_color;
-			}
-			else if (m_style == TextShadowStyle.HighContrast)
-			{
-				offsets = new int[] { 1, 1, -1, 1, 1, -1, -1, -1, 1, 0, -1, 0, 0, 1, 0, -1 };
-				color = m_contrastColor;
-			}
-			else
-				return new BatchTextDrawItem[0];
-			BatchTextDrawItem[] items = new BatchTextDrawItem[offsets.Length / 2];
-			for (int i = 0; i < items.Length; i++)
-			{
-				items[i] = new BatchTextDrawItem(masterItem, masterItem.m_titleRelated as Titles.TitleBase, masterItem.m_strText,
-					new ElvaRo.RenderingDefinitions.PointFloat(masterItem.m_pnLocation.X + offsets[2 * i], masterItem.m_pnLocation.Y + offsets[2 * i + 1]),
-					masterItem.m_font, color, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
-					masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured);
-			}
-			return items;
+			return Generate(masterItem);
 		}
 
 		internal override bool SetNewParent(IChartNodeInt owner)

@@ -125,6 +125,14 @@ namespace ElvaRo.WPF.Charting
         internal float _itemDragOffsetX0 = float.NaN;
         [NonSerialized]
         internal float _itemDragOffsetY0 = float.NaN;
+        // Where the dragged item's drop point lies against the graph's main viewport (016 UserInteractiveObject:76-80, beside
+        // the two ratios above; the legend box and title drop code sets and reads them).
+        [NonSerialized]
+        internal bool m_bMouseXAtLeftOfGraph;
+        [NonSerialized]
+        internal bool m_bMouseXAtRightOfGraph;
+        [NonSerialized]
+        internal bool m_bMouseYInsideGraph;
 
         /// <summary>
         /// Mouse has been moved over object.
@@ -245,6 +253,12 @@ namespace ElvaRo.WPF.Charting
             // The cast drops any fraction of the converted value, so a result of 13.75 becomes 13.
             x = (int)DpiHelper.DipToPx(x, true);
             y = (int)DpiHelper.DipToPx(y, false);
+        }
+
+        // The change callback of the series' read-only PointCount property (SeriesBasePolar:957 names it here, as 008/017 do):
+        // a read-only count has nothing to apply (017 PointLineSeries3D:348 body).
+        internal static void OnPointCountPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
         }
 
         /// <summary>

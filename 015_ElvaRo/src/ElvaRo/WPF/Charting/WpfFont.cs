@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting
 			else if (font.m_Parent is Axes.AxisPolarBase)
 			{
 				Axes.AxisPolarBase polarAxis = font.m_Parent as Axes.AxisPolarBase;
-				polarAxis.rbqch = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(polarAxis.m_labelsFontRef);
+				polarAxis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(polarAxis.m_labelsFontRef);
 				if (polarAxis.m_Parent is Views.ViewPolar.ViewPolar)
 				{
 					Views.ViewPolar.ViewPolar view = polarAxis.m_Parent as Views.ViewPolar.ViewPolar;

@@ -74,8 +74,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 							pnRenderTargetCoord.Y)
                         },
                     m_lineStyleArrow,
-					this.m_arrowStyleBegin,
-                    this.m_arrowStyleEnd,
+					(ElvaRo.WPF.BindableCharting.ArrowStyle)this.m_arrowStyleBegin,
+                    (ElvaRo.WPF.BindableCharting.ArrowStyle)this.m_arrowStyleEnd,
 					out m_ddGDIArrowLineDrawData,
 					out m_ddGDIArrowBeginTip,
 					out m_ddGDIArrowEndTip);

@@ -122,6 +122,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         internal XAxisExplicitAutoPlacementSide m_eExplicitAutoPlacementSide = XAxisExplicitAutoPlacementSide.Bottom;
 
         internal List<ScaleBreak> m_listScaleBreaksFromUser = new List<ScaleBreak>();
+        /// <summary> User scale-break count at the last ViewXY.XAxisScaleBreakCountChanged test (011 m_iScaleBreakCountAtLastCalc). </summary>
+        [NonSerialized]
+        internal int m_iLastScaleBreakCount;
         #endregion
 
         internal AxisXTitle m_title;
@@ -849,6 +852,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             List<AxisRange> ranges = sweepPageIndex == 0 ? m_drawingSettings.ListVisibleRangePage0 : m_drawingSettings.ListVisibleRangePage1;
             return ranges.Find(r => r.DrawRectangle.Left <= x && x <= r.DrawRectangle.Right && (ignoreY || r.DrawRectangle.Contains(x, y)));
+        }
+
+        /// <summary>
+        /// The visible range of the sweep page drawn at x (DigitalLineSeries and SeriesEventMarker fall back to another
+        /// range on false); the form of SeriesBaseXY.GetAxisRange.
+        /// </summary>
+        internal bool FindAxisRangeAtCoordinate(int x, int sweepPageIndex, out AxisRange range)
+        {
+            range = GetAxisRangeOnPoint(x, 0, sweepPageIndex, true);
+            return range != null;
         }
 
         /// <summary>
@@ -3314,7 +3327,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double begin;
             double end;
 
-            extraScaleBreaks = GetExtraScaleBreaks(axisMinX, axisMaxX, out begin, out end, false);
+            extraScaleBreaks = GetCombinedScaleBreaks(axisMinX, axisMaxX, out begin, out end, false);
             lineOfSight = 0.0;
             divisionGap = 0.0;
             List<AxisRange> list = new List<AxisRange>();
@@ -3425,7 +3438,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// keeping the larger gap. With assignIndices the user breaks get the index of the merged
         /// break that covers them; otherwise the merged copies take the user index.
         /// </summary>
-        internal List<ScaleBreak> GetExtraScaleBreaks(double axisMin, double axisMax, out double coveredBegin, out double coveredEnd, bool assignIndices = false)
+        internal List<ScaleBreak> GetCombinedScaleBreaks(double axisMin, double axisMax, out double coveredBegin, out double coveredEnd, bool assignIndices = false)
         {
             coveredBegin = Double.MaxValue;
             coveredEnd = Double.MinValue;
@@ -4662,7 +4675,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 // The working list is rebuilt from the user list over the whole double range with
                 // index assignment on, so each user break gets the index of the merged break that
                 // covers it.
-                m_listScaleBreaks = GetExtraScaleBreaks(double.MinValue, double.MaxValue, out coveredBegin, out coveredEnd, true);
+                m_listScaleBreaks = GetCombinedScaleBreaks(double.MinValue, double.MaxValue, out coveredBegin, out coveredEnd, true);
                 ChildPropertyChanged(this, this, 128u, "");
             }
         }

@@ -259,6 +259,12 @@ namespace ElvaRo.Common.InternalExtensions
             return new ElvaRo.RenderingDefinitions.PointDouble2D(p.X, p.Y);
         }
 
+        /// <summary> The engine-side double point as the series-side one (015 keeps the pair). </summary>
+        static internal ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D RDConv(this ElvaRo.RenderingDefinitions.PointDouble2D p)
+        {
+            return new ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D(p.X, p.Y);
+        }
+
         static internal RDPoint[] RDConv(this PointFloat[] pf)
         {
             var Dest = new RDPoint[pf.Length];

@@ -188,10 +188,10 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
         void IDDContainer.FreeDrawData()
         {
-            rbivg();
+            FreeDrawData();
         }
 
-        internal void rbivg()
+        internal void FreeDrawData()
         {
             if (m_fill != null)
                 m_fill.FreeDrawData();

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         internal SurfacePointMatrix m_data;
         internal int m_iSizeX;
         internal int m_iSizeZ;
-        internal SeriesTitle m_title;
+        internal SeriesTitle3D m_title;
         internal ValueRangePalette m_palette;
         internal LineStyle3D m_lineStyleWireframe;
         internal PointDoubleXYZ m_wireframeOffset;
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         {
             if (m_title != null)
                 m_title.Dispose();
-            m_title = new SeriesTitle(this);
+            m_title = new SeriesTitle3D(this);
         }
 
         /// <summary> Creates the offset that lifts the wireframe off the surface. </summary>

@@ -16,6 +16,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {

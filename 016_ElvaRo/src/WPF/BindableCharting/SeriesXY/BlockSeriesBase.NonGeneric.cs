@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             m_axisY = axisY;
             m_axisX = axisX;
-            AssignHighlightingToProperAxis(owner);
+            UpdateAxisIndexes(owner);
             Construct();
         }
         protected override void Construct()
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         return false;
                     }
                     nextmin = m_aSampleIndex[min];
-                    float dWidth = (float)m_chart.ibitf();
+                    float dWidth = (float)m_chart.GraphWidth;
                     UpdatePointsPerPixel(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// Maps a global sample index to a block and an offset within it using the start-index
         /// table. Returns false when the index lies outside the stored blocks.
         /// </summary>
-        internal bool inhwf(int index, out int blockIndex, out int indexInBlock)
+        internal bool FindBlockIndexes(int index, out int blockIndex, out int indexInBlock)
         {
             blockIndex = -1;
             indexInBlock = -1;
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     return false;
                 }
-                if (inhwf(index, out var block, out var indexInBlock))
+                if (FindBlockIndexes(index, out var block, out var indexInBlock))
                 {
                     point = GetSeriesDataPointFromBlock(block, indexInBlock);
                     return true;
@@ -1316,8 +1316,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     if (m_mouseHighlight == Highlight.Blink)
                     {
-                        m_chart.lmtcq++;
-                        colors[seriesIndex] = m_chart.lmtby;
+                        m_chart.m_iActiveEffectCount++;
+                        colors[seriesIndex] = m_chart.m_colorBlinkGradient;
                     }
                     else
                     {
@@ -1710,7 +1710,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)m_chart.ibitf() / (float)m_chart.m_iClientSizeW;
+            float widthRatio = (float)m_chart.GraphWidth / (float)m_chart.m_iClientSizeW;
             if (!m_bRenderingDataPacked)
             {
                 scaleX = CalculateXFactorNonPacked(widthRatio, maxX - minX, m_chart.m_iClientSizeW);
@@ -1809,7 +1809,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// is the first pair with prev &lt; level &lt;= current; a negative edge is prev &gt; level
         /// &gt;= current. Returns the X of the crossing sample.
         /// </summary>
-        internal bool inhwm(out double triggerX, int startIndex, int blockIndex,
+        internal bool SeekTriggerPosInt(out double triggerX, int startIndex, int blockIndex,
             double level, double minX, double maxX, TriggeringEdge edge)
         {
             int nLastCA = m_aSampleIndex[blockIndex];
@@ -1860,25 +1860,25 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal PointFloat GetClosestPoint(PointFloat point1, PointFloat point2, AxisRange segment,
             RectangleRD area, int segmentIndex, long index1, long index2, PointFloat cursorPoint, ref float distance, out PointDouble2D value)
         {
-            List<PointFloat> list0 = new List<PointFloat>(2);
-            var list = opjze(point1, point2, area, segment, segmentIndex);
+            List<ElvaRo.RenderingDefinitions.PointFloat> list0 = new List<ElvaRo.RenderingDefinitions.PointFloat>(2);
+            var list = CheckAndModifyLinePointsInsideGraphRectangle(point1.ToRenderingType(), point2.ToRenderingType(), area, segment, segmentIndex);
             if (list != null && 0 < list.Count)
             {
                 list0.AddRange(list);
             }
-            PointFloat[] array = new PointFloat[] { point1, point2 };
-            List<bool> list2 = MarkOriginalPoints(list0, array);
-            PointFloat pointFloat = new PointFloat();
+            ElvaRo.RenderingDefinitions.PointFloat[] array = new ElvaRo.RenderingDefinitions.PointFloat[] { point1.ToRenderingType(), point2.ToRenderingType() };
+            List<bool> list2 = GetOriginalPointStatusOfIntersectingPoints(list0, array);
+            ElvaRo.RenderingDefinitions.PointFloat pointFloat = new ElvaRo.RenderingDefinitions.PointFloat();
             int bestIntersectionIndex = 0;
             long bestCA = -1;
-            this.SolveNearestPointOnSegments(list0, list2, point1.X, index1, 1,
-                point2.X, index2, 1, cursorPoint, ref pointFloat, ref bestCA, ref bestIntersectionIndex, ref distance);
+            this.UpdateIndexesAndDistanceToClosestPoint(list0, list2, point1.X, index1, 1,
+                point2.X, index2, 1, cursorPoint.ToRenderingType(), ref pointFloat, ref bestCA, ref bestIntersectionIndex, ref distance);
             if (0 <= bestCA)
             {
                 m_axisX.CoordToValueNonDPI((int)pointFloat.X, out double nn, false);
                 m_axisY.CoordToValueNonDPI(pointFloat.Y, out double nn2);
                 value = new PointDouble2D(nn, nn2);
-                return pointFloat;
+                return pointFloat.ToChartType();
             }
             value = new PointDouble2D(double.NaN, double.NaN);
             return new PointFloat(float.NaN, float.NaN);
@@ -2053,7 +2053,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             float segmentHeight;
             this.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
             RectangleRD area = this.m_axisX.GetAxisRangeOnPoint((int)x, (int)cursorPoint.Y, segmentIndex, true).DrawRectangle;
-            bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.NoClamping;
+            bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.None;
             if (bClampY)
             {
                 area.Y = segmentTop;
@@ -2070,18 +2070,18 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 while (this.GetPointAtIndex(i, ref minIndex, ref nextminnext, out var pt))
                 {
                     pt.Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.rjsie(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
-                    if (!area.cqfcy(ptCoordDataPoint))
+                    var ptCoordDataPoint = viewXY.ValueToCoordNonDPI(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
+                    if (!area.Contains(ptCoordDataPoint))
                     {
                         i += 1;
                         continue;
                     }
-                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.RelativeDistanceOfPoints(ptCoordDataPoint, cursorPoint.ToRenderingType());
                     if (dist < minDistance)
                     {
                         minDistance = dist;
                         result = pt;
-                        ptClosestSnappedDataPoint = ptCoordDataPoint;
+                        ptClosestSnappedDataPoint = ptCoordDataPoint.ToChartType();
                         continue;
                     }
                     else
@@ -2100,18 +2100,18 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     var pt = this.GetSeriesDataPointFromIndex(iBack);
                     pt.m_Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
-                    if (!area.cqfcy(ptCoordDataPoint))
+                    var ptCoordDataPoint = viewXY.ValueToCoordNonDPI(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
+                    if (!area.Contains(ptCoordDataPoint))
                     {
                         iBack -= 1;
                         continue;
                     }
-                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.RelativeDistanceOfPoints(ptCoordDataPoint, cursorPoint.ToRenderingType());
                     if (dist < minDistance)
                     {
                         minDistance = dist;
                         result = pt;
-                        ptClosestSnappedDataPoint = ptCoordDataPoint;
+                        ptClosestSnappedDataPoint = ptCoordDataPoint.ToChartType();
                         iBack -= 1;
                     }
                     else
@@ -2153,8 +2153,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         x1Value = this.m_aBinPoints[index, BIN_X0];
                         y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
-                        opjzg(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
-                        snappedPoint = ptClosestSnappedDataPoint;
+                        ElvaRo.RenderingDefinitions.PointFloat snappedRD = ptClosestSnappedDataPoint.ToRenderingType();
+                        UpdateClosestDistance(cursorPoint.ToRenderingType(), ref minDistance, ref snappedRD, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
+                        snappedPoint = ptClosestSnappedDataPoint = snappedRD.ToChartType();
                         return new PointDouble2D(x1Value, y1Value);
                     }
                 }
@@ -2214,7 +2215,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                             x2Value = pair.X;
                             y2Value = pair.Y + m_dOffset;
                         }
-                        if (valueRange.oqoip < x1Value)
+                        if (valueRange.Maximum < x1Value)
                         {
                             break;
                         }

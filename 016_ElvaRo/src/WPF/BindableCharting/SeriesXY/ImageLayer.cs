@@ -16,6 +16,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 
 using LRD = ElvaRo.RenderingDefinitions;
 using LRE = ElvaRo.RenderingEngine;
+using static ElvaRo.RenderingDefinitions.MediaColorExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {

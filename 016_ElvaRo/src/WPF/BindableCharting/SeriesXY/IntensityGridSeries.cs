@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
 			// Nothing is drawn when there is no data source at all or when any source present is
 			// empty.
 			if( ( ( m_data == null && m_aFastValuesData == null && m_aFastColorsData == null ) || ( m_data != null && m_data.Length == 0 ) ||
-				( m_aFastValuesData != null && m_aFastValuesData.Length == 0 ) || ( m_aFastColorsData != null && m_aFastColorsData.Length == 0 ) ) )
+				( m_aFastValuesData != null && m_aFastValuesData.Count == 0 ) || ( m_aFastColorsData != null && m_aFastColorsData.Length == 0 ) ) )
 				return;
 
 			if( m_chart == null || m_chart.m_rd == null || m_chart.m_viewXY == null )
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
 			if( m_renderingPoints == null && m_bPixelRendering == false )
 				return ret;
 
-			ClipArea clipArea = null;
+			ClipArea clipArea = default(ClipArea);
 			bool overlapping = IsClipAreaOverlapping( refPos.ToRenderingType(), out clipArea );
 			if( overlapping ) {
 				return ret;
@@ -737,8 +737,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
 			m_bColorInterpolation = !cursor.m_bSnapToNearestDataPoint;
 
 			if( m_bPixelRendering ) {
-				float left = m_axisX.ValueToCoordNonDPI( m_dXMin, axisRangeToUse: axisRange );
-				float right = m_axisX.ValueToCoordNonDPI( m_dXMax, axisRangeToUse: axisRange );
+				float left = m_axisX.ValueToCoordNonDPI( m_dXMin, false, axisRange );
+				float right = m_axisX.ValueToCoordNonDPI( m_dXMax, false, axisRange );
 				float top = m_axisY.ValueToCoordNonDPI( m_dYMin );
 				float bottom = m_axisY.ValueToCoordNonDPI( m_dYMax );
 

@@ -154,6 +154,20 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         #endregion
 
+        /// <summary>
+        /// Barycentric weights of point p in the triangle (x1,y1), (x2,y2), (x3,y3): p = w0*P1 + w1*P2 + w2*P3,
+        /// all three non-negative when p lies inside or on the triangle (joined from 015's IntensityMeshSeries).
+        /// </summary>
+        private static void CalculateBarycentricWeights(RenderingDefinitions.PointFloat p,
+            double x1, double y1, double x2, double y2, double x3, double y3,
+            out double w0, out double w1, out double w2)
+        {
+            double det = (y2 - y3) * (x1 - x3) + (x3 - x2) * (y1 - y3);
+            w0 = ((y2 - y3) * (p.X - x3) + (x3 - x2) * (p.Y - y3)) / det;
+            w1 = ((y3 - y1) * (p.X - x3) + (x1 - x3) * (p.Y - y3)) / det;
+            w2 = 1 - w0 - w1;
+        }
+
         #region IDataCursor<PointDouble2D> Members
         /// <summary>
         /// Finds the cursor value in one of two modes. Snap mode picks the nearest grid vertex on

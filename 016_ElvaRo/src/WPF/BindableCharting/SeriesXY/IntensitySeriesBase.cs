@@ -249,6 +249,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				refPos.Y = segmentTop + segmentHeight;
 		}
 
+		/// <summary> The same limit for IntensityMeshSeries' cursor search, which works on the engine's point type. </summary>
+		internal void GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(AxisRange axisRange, ref ElvaRo.RenderingDefinitions.PointFloat refPos)
+		{
+			PointFloat pos = refPos.ToChartType();
+			GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(axisRange, ref pos);
+			refPos = pos.ToRenderingType();
+		}
+
 		/// <summary>
 		/// Rebuilds the draw data of the additive and subtractive stencil areas.
 		/// </summary>

@@ -16,13 +16,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal int m_iActualPointCount;
 
         [NonSerialized]
-        internal List<PagedDrawData> m_ddLineList0;
+        internal List<PagedDrawData> m_ddLineList0 = new List<PagedDrawData>();
 
         [NonSerialized]
-        internal List<PagedDrawData> m_ddPointsList0;
+        internal List<PagedDrawData> m_ddPointsList0 = new List<PagedDrawData>();
 
         [NonSerialized]
-        internal List<DrawData> m_ddLineList1;
+        internal List<DrawData> m_ddLineList1 = new List<DrawData>();
 
         [NonSerialized]
         internal int m_iLinePreviousUpdateLastSampleIndex;
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal int m_iPointsPreviousUpdateLastSampleIndex;
 
         [NonSerialized]
-        internal List<DrawData> m_ddPointsList1;
+        internal List<DrawData> m_ddPointsList1 = new List<DrawData>();
 
         [NonSerialized]
         internal double m_dPointsPreviousUpdateLastPointX;

@@ -144,14 +144,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		[NonSerialized]
 		internal List<DrawBlock<DrawPoint>> m_listBlocksSecondSheet = new List<DrawBlock<DrawPoint>>();
 		[NonSerialized]
-		internal List<HitTestArea> m_aLineAreas = new List<HitTestArea>();
-		[NonSerialized]
-		internal List<global::ElvaRo.RenderingEngine.DrawData> m_aLineAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
-		[NonSerialized]
-		internal List<HitTestArea> m_aPointAreas = new List<HitTestArea>();
-		[NonSerialized]
-		internal List<global::ElvaRo.RenderingEngine.DrawData> m_aPointAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
-		[NonSerialized]
 		internal int m_iRenderResourceId = -1;
 		[NonSerialized]
 		protected object m_lockCursorResolverData = new object();
@@ -295,15 +287,17 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		[Description("Series title.")]
 		public SeriesTitle Title
 		{
-			get
-			{
-				return m_title;
-			}
-			set
-			{
-				SetTitle(value);
-				InvalidateChart((uint)ModifyFlags.Misc);
-			}
+			get { return m_title; }
+			set { SetValue(TitleProperty, value); }
+		}
+		/// <summary> Title as a dependency property (HighLowSeries(Base) set it with SetCurrentValue; BlockSeriesBase's form). </summary>
+		public static readonly System.Windows.DependencyProperty TitleProperty =
+			System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(PointLineSeriesBase), new System.Windows.PropertyMetadata((SeriesTitle)null, TitleChanged));
+		internal static void TitleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			var series = (PointLineSeriesBase)d;
+			series.SetTitle((SeriesTitle)e.NewValue);
+			series.InvalidateChart((uint)ModifyFlags.Misc);
 		}
 		///<Summary>
 		/// Series event markers.
@@ -521,13 +515,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_drawDataCacheKey != null && m_chart.IsValidRef(false) && m_chart.m_rd != null)
-					m_chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
-
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
-
-				ChartUtils.ReleaseResource(m_chart, ref m_iRenderResourceId);
 
 				if (m_title != null)
 					m_title.Dispose();
@@ -710,15 +699,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			if (m_title != null)
 				m_title.FreeDrawData();
 
-			m_aLineAreas.DisposeAllAndClear();
-			m_aLineAreaRects.DisposeAllAndClear();
-			m_aPointAreas.DisposeAllAndClear();
-			m_aPointAreaRects.DisposeAllAndClear();
+			m_ddLineList0.DisposeAllAndClear();
+			m_ddLineList1.DisposeAllAndClear();
+			m_ddPointsList0.DisposeAllAndClear();
+			m_ddPointsList1.DisposeAllAndClear();
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightLineObject);
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightPointObject);
 
 			if (m_pointStyle != null)
-				m_pointStyle.ClearDrawCache();
+				m_pointStyle.DisposeTextures();
 
 			m_dLastX = double.MinValue;
 			m_fScrollOffsetLine = 0f;
@@ -734,18 +723,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_iPreviousDrawIndex = -1;
 			m_fAccumulatedShift = 0f;
 			m_bIncrementalDrawActive = false;
-			if (m_drawDataCacheKey != null)
-			{
-				if (m_chart.IsValidRef(false) && m_chart.m_rd != null)
-					m_chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
-				m_drawDataCacheKey = null;
-			}
 			if (m_listBlocksFirstSheet != null)
 				m_listBlocksFirstSheet.Clear();
 			if (m_listBlocksSecondSheet != null)
 				m_listBlocksSecondSheet.Clear();
-			if (m_iRenderResourceId >= 0)
-				ChartUtils.ReleaseResource(m_chart, ref m_iRenderResourceId);
 
 			m_fAccumulatedShift = 0f;
 			m_stat.PointCount = m_iActualPointCount;
@@ -859,11 +840,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 				// Pixels per X unit: with plot width 800 and an axis range of 0..100 the factor is
 				// 8, so distances are compared in screen space and not in mixed value units.
-				double tmpHorzCoordCoef = (double)(m_chart.ControlWidth - m_chart.m_viewXY.m_margins.Left - m_chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+				double tmpHorzCoordCoef = (double)(m_chart.m_iClientSizeW - m_chart.m_viewXY.m_margins.Left - m_chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 				float vertSegmentTop, vertSegmentHeight;
 				m_axisY.GetGraphSegmentTopAndHeight(out vertSegmentTop, out vertSegmentHeight);
 				double tmpVertCoordCoef = (vertSegmentHeight) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
-				if (pointsType == PointsType.SeriesPoint)
+				if (pointsType == PointsType.Points)
 				{
 					for (int pi = 0; pi < pointCount; pi++)
 					{
@@ -902,7 +883,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				float fCenterXi = 0, fCenterYi = 0;
 				for (int pi = 0; pi < pointCount; pi++)
 				{
-					if (pointsType == PointsType.SeriesPoint)
+					if (pointsType == PointsType.Points)
 					{
 						fCenterXi = m_axisX.ValueToCoord(seriesPoints[pi].X, true);
 						fCenterYi = m_axisY.ValueToCoordNonDPI(seriesPoints[pi].Y);
@@ -927,7 +908,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			if (pointIndex >= 0)
 			{
 				#region Fill coords
-				if (pointsType == PointsType.SeriesPoint)
+				if (pointsType == PointsType.Points)
 				{
 					nearestX = seriesPoints[pointIndex].X;
 					nearestY = seriesPoints[pointIndex].Y;
@@ -953,22 +934,22 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				return false;
 
 			if (useDIP)
-				UserInteractiveObject.DipToPixels(ref x, ref y);
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
-			if (!SeriesBaseXY.IsInsideGraph(x, y, m_axisX))
+			if (!SeriesBaseXY.IsPointInsideVisibleAxisRange(x, y, m_axisX))
 				return false;
 
 			if (m_bLineVisible)
 			{
-				for (int ai = 0; ai < m_aLineAreas.Count; ai++)
+				for (int ai = 0; ai < m_ddLineList0.Count; ai++)
 				{
-					if (m_aLineAreas[ai].InsideRect(x, y, m_chart.m_rd))
+					if (m_ddLineList0[ai].IsPointInside(x, y, m_chart.m_rd))
 						return true;
 				}
-				for (int ai = 0; ai < m_aLineAreaRects.Count; ai++)
+				for (int ai = 0; ai < m_ddLineList1.Count; ai++)
 				{
-					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aLineAreaRects[ai];
-					if (m_chart.m_rd.IsHit(tmpRect, x, y))
+					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_ddLineList1[ai];
+					if (m_chart.m_rd.IsMouseOverDrawData(tmpRect, x, y))
 						return true;
 				}
 			}
@@ -995,15 +976,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				}
 				else
 				{
-					for (int ai = 0; ai < m_aPointAreas.Count; ai++)
+					for (int ai = 0; ai < m_ddPointsList0.Count; ai++)
 					{
-						if (m_aPointAreas[ai].InsideRect(x, y, m_chart.m_rd))
+						if (m_ddPointsList0[ai].IsPointInside(x, y, m_chart.m_rd))
 							return true;
 					}
-					for (int ai = 0; ai < m_aPointAreaRects.Count; ai++)
+					for (int ai = 0; ai < m_ddPointsList1.Count; ai++)
 					{
-						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aPointAreaRects[ai];
-						if (m_chart.m_rd.IsHit(tmpRect, x, y))
+						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_ddPointsList1[ai];
+						if (m_chart.m_rd.IsMouseOverDrawData(tmpRect, x, y))
 							return true;
 					}
 				}
@@ -1057,7 +1038,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		{
 			// The point count is reset to zero after deserialization.
 			m_iActualPointCount = 0;
-			m_pointStyle.OnBeforeRebuild();
 			m_lastDrawPoint = new DrawPoint();
 			InitializeNonSerializedFields();
 		}
@@ -1079,10 +1059,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_bEnableCursorTracking = true;
 			m_listBlocksFirstSheet = new List<DrawBlock<DrawPoint>>();
 			m_listBlocksSecondSheet = new List<DrawBlock<DrawPoint>>();
-			m_aLineAreas = new List<HitTestArea>();
-			m_aLineAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			m_aPointAreas = new List<HitTestArea>();
-			m_aPointAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			m_ddLineList0 = new List<PagedDrawData>();
+			m_ddLineList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			m_ddPointsList0 = new List<PagedDrawData>();
+			m_ddPointsList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			m_iRenderResourceId = -1;
 			m_pointsHitMapOrigin = new PointFloat();
 			m_lockCursorResolverData = new object();
@@ -1605,7 +1585,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			bestDist.Distance = float.MaxValue;
 			bestDist.Index = -1;
 
-			listIndex = m_axisX.GetSheetIndex(x);
+			listIndex = m_axisX.GetSweepPageIndexFromCoordinate(x);
 			if (listIndex == 0)
 			{
 				for (int i = 0; i < m_listBlocksFirstSheet.Count; i++)
@@ -1648,66 +1628,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				listIndex = -1;
 				return -1;
 			}
-		}
-		///<summary>
-		/// Creates new entry and returns its index in draw data list.
-		///</summary>
-		internal virtual int CreateDrawDataEntry()
-		{
-			if (m_axisX == null)
-				return -1;
-
-			if (m_axisX.m_enumScrollMode != ScrollMode.None)
-			{
-				if (m_bLineVisible && m_aLineAreas.Count < 1) m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-				if (m_bPointsVisible && m_aPointAreas.Count < 1) m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-				return 0;
-			}
-
-			int newIndex = -1;
-			if (0 < m_aLineAreas.Count)
-			{
-				for (int i = 0; i < m_aLineAreas.Count; i++)
-				{
-					if (m_aLineAreas[i].IsReusable(m_axisX.ScrollInfo))
-					{
-						newIndex = i;
-						break;
-					}
-				}
-			}
-			if (newIndex < 0)
-			{
-				for (int i = 0; i < m_aPointAreas.Count; i++)
-				{
-					if (m_aPointAreas[i].IsReusable(m_axisX.ScrollInfo))
-					{
-						newIndex = i;
-						break;
-					}
-				}
-			}
-			
-			// Create new entry.
-			if (newIndex < 0)
-			{
-				m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-				m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-				newIndex = m_aLineAreas.Count - 1;
-			}
-			// Both lists are padded up to the returned index, so later indexing into whichever
-			// layer is visible stays in range.
-			if (m_bLineVisible)
-			{
-				while (m_aLineAreas.Count < newIndex + 1)
-					m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-			}
-			if (m_bPointsVisible)
-			{
-				while (m_aPointAreas.Count < newIndex + 1)
-					m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-			}
-			return newIndex;
 		}
 
 		/// <summary> IDataReader's point count; PointLineSeries and HighLowSeriesBase declare the interface and read the points themselves. </summary>
@@ -1848,13 +1768,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				int colorIndex = m_aCustomColorIndices[0];
 				for (int i = 0; i < m_aCustomColorIndices.Length; i++)
 				{
-					if (m_iHighlightedPointIndex == m_aCustomColorIndices[i])
+					if (m_iIndexToClosestDataPointForDataCursor == m_aCustomColorIndices[i])
 					{
 						colorIndex = i;
 						break;
 					}
 				}
-				if (0 <= m_iHighlightedPointIndex)
+				if (0 <= m_iIndexToClosestDataPointForDataCursor)
 				{
 					ColorRD color1 = (ColorRD)m_aCustomColors[colorIndex];
 					ColorRD color2 = color1;
@@ -1878,18 +1798,18 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		struct SearchParams
 		{
 			public PointLineSeriesBase Series;
-			public PointFloat Point; //checked pointer position
+			public ElvaRo.RenderingDefinitions.PointFloat Point; //checked pointer position
 		}
 		[StructLayout(LayoutKind.Auto)]
 		struct SearchState
 		{
-			public PointFloat[] Coords; //vertices of the rendered line currently checked
+			public ElvaRo.RenderingDefinitions.PointFloat[] Coords; //vertices of the rendered line currently checked
 			public int[] DataIndices;
 			public int[] LineIndices;
 			public RectangleRD Area;
-			public AxisSegment Segment;
+			public AxisRange Segment;
 			public int SheetIndex;
-			public PointFloat BestPoint;
+			public ElvaRo.RenderingDefinitions.PointFloat BestPoint;
 			public int ValidPointCount;
 			public float BestDistance; //best distance squared
 			public bool Progressive;
@@ -1971,25 +1891,25 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			}
 
 
-			List<PointFloat> extraPointsList = new List<PointFloat>(HLinternals.Coords.Length);
+			List<ElvaRo.RenderingDefinitions.PointFloat> extraPointsList = new List<ElvaRo.RenderingDefinitions.PointFloat>(HLinternals.Coords.Length);
 			for (int i = 0; i < pCount; i += 2)
 			{
-				PointFloat flpA = HLinternals.Coords[i + 0], flpB = HLinternals.Coords[i + 1];
-				List<PointFloat> vertHoriSegResults = GetCrossingPoints(flpA, flpB, HLinternals.Area, HLinternals.Segment, HLinternals.SheetIndex);
+				ElvaRo.RenderingDefinitions.PointFloat flpA = HLinternals.Coords[i + 0], flpB = HLinternals.Coords[i + 1];
+				List<ElvaRo.RenderingDefinitions.PointFloat> vertHoriSegResults = CheckAndModifyLinePointsInsideGraphRectangle(flpA, flpB, HLinternals.Area, HLinternals.Segment, HLinternals.SheetIndex);
 				if (vertHoriSegResults != null && 0 < vertHoriSegResults.Count)
 				{
 					extraPointsList.AddRange(vertHoriSegResults);
 				}
 			}
 
-			List<bool> isExtraPointInGraph = GetPointsInsideFlags(extraPointsList, HLinternals.Coords);
+			List<bool> isExtraPointInGraph = GetOriginalPointStatusOfIntersectingPoints(extraPointsList, HLinternals.Coords);
 			long tmpSegmCrossingAt = -1;
 			// FindBestCrossing updates the best point and distance and may report the data index
 			// of a crossing. That index becomes the highlighted point used for snapping.
-			FindBestCrossing(extraPointsList, isExtraPointInGraph, p1.X, p1.DataIndex, p1.LineIndex, p2.X, p2.DataIndex, p2.LineIndex, HLparams.Point, ref HLinternals.BestPoint, ref tmpSegmCrossingAt, ref HLinternals.ValidPointCount, ref HLinternals.BestDistance);
+			UpdateIndexesAndDistanceToClosestPoint(extraPointsList, isExtraPointInGraph, p1.X, p1.DataIndex, p1.LineIndex, p2.X, p2.DataIndex, p2.LineIndex, HLparams.Point, ref HLinternals.BestPoint, ref tmpSegmCrossingAt, ref HLinternals.ValidPointCount, ref HLinternals.BestDistance);
 			if (0L <= tmpSegmCrossingAt)
 			{
-				m_iHighlightedPointIndex = (int)tmpSegmCrossingAt;
+				m_iIndexToClosestDataPointForDataCursor = (int)tmpSegmCrossingAt;
 			}
 			// The X of the last vertex lets the caller measure how far the walk has moved from the
 			// pointer.
@@ -2104,14 +2024,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// coordinate mapping. Example: break 100..200 drawn from X 300 to 310. A point at 305
 		/// gives distFactor 0.5 and best_x 150.
 		/// </summary>
-		internal void CalculateIntersectionValues(bool bDataBreakingProcessed, ref PointFloat m_point, float xMin, float xMax, out double best_x, out double best_y)
+		internal void CalculateIntersectionValues(bool bDataBreakingProcessed, ref ElvaRo.RenderingDefinitions.PointFloat m_point, float xMin, float xMax, out double best_x, out double best_y)
 		{
 			if (bDataBreakingProcessed)
 			{
 				ClipArea clipArea;
 				// A clipped point cannot be a valid intersection, so the point and the values all
 				// become NaN.
-				if (IsClipped(m_point, out clipArea))
+				if (IsClipAreaOverlapping(m_point, out clipArea))
 				{
 					m_point.X = float.NaN;
 					m_point.Y = float.NaN;
@@ -2128,11 +2048,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				// xMinD ≤ xMaxD for the range query.
 				if (m_axisX.m_bReversed)
 				{
-					GeneralTools.Swap(ref xMinD, ref xMaxD);
+					RenderingEngine.Tools.Swap(ref xMinD, ref xMaxD);
 				}
 
 				double xDistDelta, yDistDelta;
-				List<ScaleBreak> tmpScaleBreaks = m_axisX.GetScaleBreaksInRange(xMinD, xMaxD, out xDistDelta, out yDistDelta, false);
+				List<ScaleBreak> tmpScaleBreaks = m_axisX.GetCombinedScaleBreaks(xMinD, xMaxD, out xDistDelta, out yDistDelta, false);
 				if (tmpScaleBreaks != null && 0 < tmpScaleBreaks.Count)
 				{
 					// Only the first break in the range is used for the interpolation.
@@ -2143,13 +2063,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					{
 						float from2ToDist = fCoordFrom - fCoordTo;
 						float distFactor = (fCoordFrom - m_point.X) / from2ToDist;
-						best_x = pb.m_dBegin + distFactor * pb.ValueRange;
+						best_x = pb.m_dBegin + distFactor * pb.m_dRange;
 					}
 					else
 					{
 						float from2ToDist = fCoordTo - fCoordFrom;
 						float distFactor = (m_point.X - fCoordFrom) / from2ToDist;
-						best_x = pb.m_dBegin + distFactor * pb.ValueRange;
+						best_x = pb.m_dBegin + distFactor * pb.m_dRange;
 					}
 					m_axisY.CoordToValue(m_point.Y, out best_y);
 				}
@@ -2185,15 +2105,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		#region Intersecting point
 		///<summary>Returns point nearest to given coordinates, given in DIPs.
 		///If nothing found, (NaN, NaN) is returned and m_point will have NaN coords.</summary>
-		internal PointDouble2D SolveIntersectingPoint(PointFloat wPoint, DataCursor.DataCursor dataCursor, out PointFloat m_point)
+		internal PointDouble2D GetNearestDataPoint(PointFloat wPoint, DataCursor.DataCursor dataCursor, out PointFloat m_point)
 		{
 			SearchState HLinternals = default(SearchState);
 			SearchParams HLparams;
 
 			HLparams.Series = this;
-			HLparams.Point = wPoint;
+			HLparams.Point = wPoint.ToRenderingType();
 
-			m_iHighlightedPointIndex = -1;
+			m_iIndexToClosestDataPointForDataCursor = -1;
 			int iIndex = FindBlockIndex(HLparams.Point.X, out HLinternals.SheetIndex);
 			if (iIndex < 0 || HLinternals.SheetIndex < 0)
 			{
@@ -2206,9 +2126,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			List<DrawBlock<DrawPoint>> taps = HLinternals.SheetIndex == 0 ? m_listBlocksFirstSheet : m_listBlocksSecondSheet;
 
 			HLinternals.BestDistance = float.MaxValue;
-			HLinternals.BestPoint = new PointFloat();
-			PointFloat clickedPoint = new PointFloat(HLparams.Point.X, HLparams.Point.Y);
-			HLinternals.Segment = m_axisX.GetSegmentAt((int)HLparams.Point.X, 0, HLinternals.SheetIndex, true);
+			HLinternals.BestPoint = new ElvaRo.RenderingDefinitions.PointFloat();
+			ElvaRo.RenderingDefinitions.PointFloat clickedPoint = new ElvaRo.RenderingDefinitions.PointFloat(HLparams.Point.X, HLparams.Point.Y);
+			HLinternals.Segment = m_axisX.GetAxisRangeOnPoint((int)HLparams.Point.X, 0, HLinternals.SheetIndex, true);
 			HLinternals.Area = RectangleRD.Empty;
 			bool bDataBreakingProcessed = false;
 			float xMin = float.NaN;
@@ -2238,9 +2158,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 						PointFloat tap0Last = new PointFloat(tmptap0[tmptap0.Length - 1].X, tmptap0[tmptap0.Length - 1].YIn);
 						DrawPoint[] tap1 = taps[iIndex + 1].Items;
 						PointFloat tap1First = new PointFloat(tap1[0].X, tap1[0].YOut);
-						if (!float.IsNaN(MathRoutines.ClosestPointOnSegment(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
+						if (!float.IsNaN(crossingDistance = MathRoutines.PointDistanceSquaredFromLineSegment(tap0Last, tap1First, wPoint, out flpcrsn)))
 						{
-							HLinternals.BestPoint = flpcrsn;
+							HLinternals.BestPoint = flpcrsn.ToRenderingType();
 							bDataBreakingProcessed = true;
 							// The pair xMin/xMax is ordered by screen X, so the reversed axis
 							// takes the earlier block's X as the minimum.
@@ -2263,9 +2183,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 						PointFloat tap0Last = new PointFloat(tmptap0[tmptap0.Length - 1].X, tmptap0[tmptap0.Length - 1].YIn);
 						DrawPoint[] tap1 = taps[iIndex].Items;
 						PointFloat tap1First = new PointFloat(tap1[0].X, tap1[0].YOut);
-						if (!float.IsNaN(MathRoutines.ClosestPointOnSegment(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
+						if (!float.IsNaN(crossingDistance = MathRoutines.PointDistanceSquaredFromLineSegment(tap0Last, tap1First, wPoint, out flpcrsn)))
 						{
-							HLinternals.BestPoint = flpcrsn;
+							HLinternals.BestPoint = flpcrsn.ToRenderingType();
 							bDataBreakingProcessed = true;
 							if (isAscR)
 							{
@@ -2290,14 +2210,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			}
 			else
 			{
-				HLinternals.Area = HLinternals.Segment.Bounds;
+				HLinternals.Area = HLinternals.Segment.DrawRectangle;
 				xMin = float.MinValue;
 				xMax = float.MaxValue;
 			}
 
 			// Twelve slots cover the worst case of CheckSegment: two vertical spans for each
 			// endpoint plus the connecting pair. That is six vertices, with room to spare.
-			HLinternals.Coords = new PointFloat[12];
+			HLinternals.Coords = new ElvaRo.RenderingDefinitions.PointFloat[12];
 			HLinternals.DataIndices = new int[12];
 			HLinternals.LineIndices = new int[12];
 			HLinternals.ValidPointCount = -1;
@@ -2323,26 +2243,26 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			// A crossing was matched to a data point. If the best point lies within 5 pixels of
 			// that marker, or at the same Y, the result snaps to the marker's data values instead
 			// of the interpolated position.
-			if (0 <= m_iHighlightedPointIndex)
+			if (0 <= m_iIndexToClosestDataPointForDataCursor)
 			{
-				PointDouble2D highlighterPoint = GetPoint(m_iHighlightedPointIndex);
+				PointDouble2D highlighterPoint = GetSeriesDataPointFromIndex(m_iIndexToClosestDataPointForDataCursor);
 
 				float conv = m_axisX.ValueToCoordExact(highlighterPoint.X, false, null);
-				float tmpy = m_axisY.ValueToCoordExact(highlighterPoint.Y);
-				if (MathRoutines.Distance(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
+				float tmpy = m_axisY.ValueToCoordNonDPI(highlighterPoint.Y);
+				if (MathRoutines.DistanceOfPoints(new ElvaRo.RenderingDefinitions.PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
 				    || HLinternals.BestPoint.Y == tmpy)
 				{
 					HLinternals.BestPoint.X = wPoint.X;
 					HLinternals.BestPoint.Y = tmpy;
-					float distRefFromWaft = MathRoutines.Distance(HLinternals.BestPoint, clickedPoint);
+					float distRefFromWaft = MathRoutines.DistanceOfPoints(HLinternals.BestPoint, clickedPoint);
 
 					best_x = highlighterPoint.X;
 					best_y = highlighterPoint.Y;
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
-					highlighterPoint = GetPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
-					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.X, false, null), m_axisY.ValueToCoordExact(highlighterPoint.Y));
-					if (MathRoutines.Distance(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
+					highlighterPoint = GetSeriesDataPointFromIndex(m_iIndexToClosestDataPointForDataCursor + HLinternals.ValidPointCount - 1);
+					ElvaRo.RenderingDefinitions.PointFloat secondHighlightedPoint = new ElvaRo.RenderingDefinitions.PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.X, false, null), m_axisY.ValueToCoordNonDPI(highlighterPoint.Y));
+					if (MathRoutines.DistanceOfPoints(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{
 						HLinternals.BestPoint = secondHighlightedPoint;
 						best_x = highlighterPoint.X;
@@ -2364,7 +2284,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			// The cursor Y is kept so that GetCursorColor can pick the palette color at this
 			// value.
 			m_dLastCursorY = best_y;
-			m_point = HLinternals.BestPoint;
+			m_point = HLinternals.BestPoint.ToChartType();
 			return new PointDouble2D(best_x, best_y);
 			#endregion
 		}

@@ -532,5 +532,33 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		}
 
 		#endregion
+
+		// Joined from 015 StockSeries (its old-data-dropped region), for AxisX's scroll handling.
+		#region Old data dropped
+
+		/// <summary>The delegate to use for handlers that receive the OldDataDropped event.</summary>
+		[Description("The delegate to use for handlers that receive the OldDataDropped event.")]
+		public delegate void OldDataDroppedEventHandler(Object sender, OldDataDroppedStockSeriesEventArgs e);
+		/// <summary>Occurs when old data has been dropped by the X axis scrolling.</summary>
+		[Description("Occurs when old data has been dropped by the X axis scrolling.")]
+		[field: NonSerialized]
+		public event OldDataDroppedEventHandler OldDataDropped;
+
+		/// <summary>
+		/// Raises OldDataDropped (AxisX calls it after deleting the data before droppedBeforeX).
+		/// </summary>
+		internal void RaiseOldDataDroppedEvent(double existingMinX, double droppedBeforeX)
+		{
+			if (OldDataDropped != null)
+			{
+				var args = new OldDataDroppedStockSeriesEventArgs();
+				args.DroppedBeforeX = droppedBeforeX;
+				args.ExistingDataPointMinX = existingMinX;
+				args.Series = this;
+				OldDataDropped(this, args);
+			}
+		}
+
+		#endregion
 	}
 }

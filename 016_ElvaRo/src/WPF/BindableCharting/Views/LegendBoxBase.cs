@@ -107,6 +107,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         [NonSerialized] internal bool m_bInitialWidthSet;
         [NonSerialized] internal bool m_bInitialHeightSet;
         [NonSerialized] internal bool m_bRefreshDraw = true;
+        [NonSerialized] internal RectangleXY m_renderedRect;
 
         // Mouse handling state.
         [NonSerialized] internal bool m_bHasInternallyHighlightedTitle;
@@ -444,6 +445,563 @@ namespace ElvaRo.WPF.BindableCharting.Views
             else if (e.Property == ValueLabelColorProperty) ChartTools.SetColor(ref box.m_colorSeriesValueUI, color, ref box.m_colorSeriesValue);
             else if (e.Property == UnitsColorProperty) ChartTools.SetColor(ref box.m_colorUnitsUI, color, ref box.m_colorUnits);
             box.InvalidateChart(0, null);
+        }
+        #endregion
+
+        #region Rendered rectangle and scroll bars
+        /// <summary> Keeps the rectangle the box was drawn at, with the size that was passed in (015 LegendBoxBase). </summary>
+        internal void SetRenderedRect(int x, int y, int width, int height)
+        {
+            m_renderedRect.X = x;
+            m_renderedRect.Y = y;
+            m_renderedRect.Width = width;
+            m_renderedRect.Height = height;
+        }
+        #endregion
+
+        // DrawHorizontalScrollBar / DrawVerticalScrollBar: joined from 015 Views/LegendBoxBase.cs, with the ScrollBarBase
+        // draw-data and state names that the chart's own scroll-bar drawing uses (LightningChart.5 DrawScrollBar).
+        #region DrawHorizontalScrollBar
+        internal void DrawHorizontalScrollBar(global::ElvaRo.RenderingEngine.IRenderingEngine renderEngine)
+        {
+            if (m_horizontalScrollBar == null)
+                return;
+
+            // Cached draw data is freed on every call, so the items are rebuilt below from the current
+            // geometry.
+            m_horizontalScrollBar.FreeDrawData();
+
+            // The bar still exists when hidden; it is just not drawn.
+            if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None || m_scrollBarVisibility == LegendBoxScrollBarVisibility.Vertical)
+                return;
+
+            var hsb= m_horizontalScrollBar;
+            int x, y,
+                width, height,
+                offsetX= 0,
+                offsetY= 0,
+                bX,
+                length= 0,
+                bY1= 0,
+                thX= 0;
+
+            x= (int)(m_borderRect.X + m_iBorderWidth + (int)m_horizontalScrollBar.m_border.m_dWidth);
+            y= (int)(m_borderRect.Y + m_borderRect.Height - m_iBorderWidth - (int)m_horizontalScrollBar.m_size.m_dHeight - (int)m_horizontalScrollBar.m_border.m_dWidth);
+            height= (int)m_horizontalScrollBar.m_size.m_dHeight;
+            // When both bars are shown, the horizontal bar gives up the vertical bar's thickness plus two
+            // more border widths, so it stops short of the corner.
+            if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.Horizontal)
+                width= (int)(m_borderRect.Width - m_iBorderWidth * 2 - (int)m_horizontalScrollBar.m_border.m_dWidth * 2);
+            else
+                width= (int)(m_borderRect.Width - m_iBorderWidth * 2 - m_horizontalScrollBar.m_size.Height - (int)m_horizontalScrollBar.m_border.m_dWidth * 4);
+
+            // scroll thumb
+            bool drawThumb= true;
+
+            // scrollbar buttons
+
+            int iButtonW= 0, iButtonH= 0;
+            int yButton= y;
+
+            iButtonW= (int)hsb.m_buttonOptions.m_dWidth;
+            iButtonH= (int)hsb.m_buttonOptions.m_dHeight;
+            yButton= y + (height - iButtonH) / 2;
+
+            if (hsb.m_buttonOptions.m_bAutoSize)
+            {
+                iButtonW= height;
+                iButtonH= iButtonW;
+                yButton= y;
+            }
+
+            hsb.m_buttonOptions.m_buttonShape.m_dWidth= iButtonW - 2 * hsb.m_buttonOptions.m_buttonShape.m_dBorderWidth;
+            hsb.m_buttonOptions.m_buttonShape.m_dHeight= iButtonH - 2 * hsb.m_buttonOptions.m_buttonShape.m_dBorderWidth;
+
+            // The thumb track is the bar width minus both buttons. For example, a width of 100 with
+            // 8-pixel buttons leaves 84.
+            thX= width - (iButtonW * 2);
+
+
+            // scrollThumb
+            if (hsb.m_dLargeChange > hsb.m_dMaximum- hsb.m_dMinimum)
+                drawThumb= false;  // don't show thumb
+            else
+            {
+                // The thumb length is proportional to page size over range, rounded, with a minimum of 10
+                // pixels. For example, large change 20 over range 100 on an 84-pixel track gives 17.
+                bX= (int) (hsb.m_dLargeChange * thX / (hsb.m_dMaximum- hsb.m_dMinimum) + 0.5);
+
+                if (bX < 1) bX= 1;
+
+                length= bX;
+
+                if (length< 10) length= 10;
+
+                int tickThick= (int)hsb.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth;
+                int x2= (int) ( (hsb.m_dValue - hsb.m_dMinimum) * thX / (hsb.m_dMaximum- hsb.m_dMinimum));
+
+                // Clamped so the lengthened thumb never runs past the end button.
+                if (x2 > thX - length)
+                    x2= thX - length;
+
+                offsetX= x + iButtonW+ x2;
+
+                bY1= (int)hsb.m_scrollThumbOptions.m_dHeight;
+
+                if (hsb.m_scrollThumbOptions.m_bAutoSize)
+                    bY1= height;
+
+                hsb.m_scrollThumbOptions.m_buttonShape.m_dWidth= length - 2 * tickThick;
+                hsb.m_scrollThumbOptions.m_buttonShape.m_dHeight= bY1 - 2 * tickThick;
+                offsetY= y + (height - bY1) / 2;
+            }
+
+
+            // The laid-out rectangle is stored for hit tests and for the resize grip size.
+            hsb.m_rectBar= new RectangleRD(x, y, width, height);
+
+            if (hsb.m_ddButton1 == null || hsb.m_ddButton2 == null)
+            {
+                //---------------- draw scroll button 1,2
+                ColorRD color1= hsb.m_buttonOptions.m_buttonShape.m_color1;
+                ColorRD color2= hsb.m_buttonOptions.m_buttonShape.m_color2;
+
+                // The pressed first button is drawn with its gradient colors swapped; the originals are
+                // restored right after building each button.
+                if (hsb.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked && hsb.m_buttonState == ScrollBarBase.ScrollBarButtonState.upButton)
+                {
+                    hsb.m_buttonOptions.m_buttonShape.m_color1 = color2;
+                    hsb.m_buttonOptions.m_buttonShape.m_color2 = color1;
+                }
+
+                renderEngine.MakeShapeListDrawData(ref hsb.m_ddButton1,
+                    (new PointFloat[] { new PointFloat(x + iButtonW / 2.0f, yButton + iButtonH / 2.0f) }).ToRenderingType(),
+                    hsb.m_buttonOptions.m_buttonShape.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+
+                hsb.m_buttonOptions.m_buttonShape.m_color1 = color1;
+                hsb.m_buttonOptions.m_buttonShape.m_color2 = color2;
+
+                if (hsb.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked && hsb.m_buttonState == ScrollBarBase.ScrollBarButtonState.downButton)
+                {
+                    hsb.m_buttonOptions.m_buttonShape.m_color1 = color2;
+                    hsb.m_buttonOptions.m_buttonShape.m_color2 = color1;
+                }
+
+                renderEngine.MakeShapeListDrawData(ref hsb.m_ddButton2,
+                    (new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f, yButton + iButtonH / 2.0f) }).ToRenderingType(),
+                    hsb.m_buttonOptions.m_buttonShape.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+
+                hsb.m_buttonOptions.m_buttonShape.m_color1 = color1;
+                hsb.m_buttonOptions.m_buttonShape.m_color2 = color2;
+            }
+
+            if (hsb.m_ddButton1Icon == null || hsb.m_ddButton2Icon == null)
+            {
+                //-------------- draw marker 1,2
+                float bt= (float)hsb.m_buttonOptions.m_symbol.m_dAngle;
+                // The first arrow symbol is rotated 180 degrees to point the other way; the angle is
+                // restored after it is built.
+                hsb.m_buttonOptions.m_symbol.m_dAngle+= 180;
+                int o= 0, q= 0;
+
+                // A pressed button shifts its symbol by one pixel in x and y.
+                if (hsb.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked)
+                {
+                    o= 1;
+                    q= 1;
+                }
+
+                if (hsb.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
+                {
+                    if (hsb.m_buttonOptions.m_symbol.m_texture < 0 || renderEngine.IsTextureDisposed(hsb.m_buttonOptions.m_symbol.m_texture))
+                        hsb.m_buttonOptions.m_symbol.m_texture = renderEngine.CreateTexture(hsb.m_buttonOptions.m_symbol.m_bitmapData, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                }
+
+                renderEngine.MakeShapeListDrawData(ref hsb.m_ddButton1Icon,
+                    (new PointFloat[] { new PointFloat(x + iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }).ToRenderingType(),
+                    hsb.m_buttonOptions.m_symbol.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+
+                hsb.m_buttonOptions.m_symbol.m_dAngle = bt;
+                o = 0;
+                q = 0;
+
+                if (hsb.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked)
+                {
+                    o= 1;
+                    q= 1;
+                }
+
+                renderEngine.MakeShapeListDrawData(ref hsb.m_ddButton2Icon,
+                    (new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }).ToRenderingType(),
+                    hsb.m_buttonOptions.m_symbol.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+            }
+
+            // thumb
+            if (hsb.m_ddScrollThumb == null)
+            {
+                ColorRD color1= hsb.m_scrollThumbOptions.m_buttonShape.m_color1;
+                ColorRD color2= hsb.m_scrollThumbOptions.m_buttonShape.m_color2;
+                bool h= hsb.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (hsb.m_interactionState == InteractionState.Selecting && hsb.m_buttonState == ScrollBarBase.ScrollBarButtonState.scrollBox);
+
+                if (h)
+                {
+                    hsb.m_scrollThumbOptions.m_buttonShape.m_color1= color2;
+                    hsb.m_scrollThumbOptions.m_buttonShape.m_color2= color1;
+                }
+
+                renderEngine.MakeShapeListDrawData(ref hsb.m_ddScrollThumb,
+                    (new PointFloat[] { new PointFloat(offsetX + length / 2, offsetY + bY1 / 2) }).ToRenderingType(),
+                    hsb.m_scrollThumbOptions.m_buttonShape.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+
+                if (h)
+                {
+                    hsb.m_scrollThumbOptions.m_buttonShape.m_color1= color1;
+                    hsb.m_scrollThumbOptions.m_buttonShape.m_color2= color2;
+                }
+            }
+
+            // background
+            var   rotationOrigin= new PointFloat(.5f, .5f);
+            var   rect = new RectangleRD(x, y, width, height);
+
+            m_chart.DrawRectFillRotatedBordered(rect, rotationOrigin.ToRenderingType(), hsb.m_backgroundFill, false,
+                RectangleRD.Empty, 0, hsb.m_border.m_style, (float)hsb.m_border.m_dWidth, hsb.m_border.m_color1, hsb.m_border.m_color2, false);
+
+            bool ovalButtons = false;
+
+            if (hsb.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
+            {
+                ovalButtons= true;
+            }
+
+            // disable marker sorting
+            if (ovalButtons)
+                renderEngine.EnableAntiAlias(true);
+            renderEngine.DrawWithDrawData(hsb.m_ddButton1);
+            renderEngine.DrawWithDrawData(hsb.m_ddButton2);
+            if (!ovalButtons)
+                renderEngine.EnableAntiAlias(true);
+            renderEngine.DrawWithDrawData(hsb.m_ddButton1Icon);
+            renderEngine.DrawWithDrawData(hsb.m_ddButton2Icon);
+            renderEngine.EnableAntiAlias(false);
+
+            if (drawThumb)
+            {
+                if (hsb.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
+                {
+                    renderEngine.EnableAntiAlias(true);
+                }
+
+                renderEngine.DrawWithDrawData(hsb.m_ddScrollThumb);
+
+                if (hsb.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
+                {
+                    renderEngine.EnableAntiAlias(false);
+                }
+            }
+
+            // The drawn width is kept for the horizontal scroll bar hit test.
+            m_horizontalScrollBar.m_size.Width= width;
+        }
+        #endregion
+
+        #region DrawVerticalScrollBar
+        internal void DrawVerticalScrollBar(global::ElvaRo.RenderingEngine.IRenderingEngine renderEngine)
+        {
+            if (m_verticalScrollBar == null)
+                return;
+
+            m_verticalScrollBar.FreeDrawData();
+
+            if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None || m_scrollBarVisibility == LegendBoxScrollBarVisibility.Horizontal)
+                return;
+
+            int x, y,
+                width, height;
+
+            x= (int) (m_borderRect.X + m_borderRect.Width - m_iBorderWidth - m_verticalScrollBar.m_size.m_dWidth - (int) m_verticalScrollBar.m_border.m_dWidth);
+            y= (int)(m_borderRect.Y + m_iBorderWidth + (int)m_verticalScrollBar.m_border.m_dWidth);
+            width= (int)m_verticalScrollBar.m_size.m_dWidth;
+            // Same layout as the horizontal bar: when both are shown, the vertical bar leaves room for the
+            // horizontal bar's height at the bottom.
+            if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.Vertical)
+                height= (int) (m_borderRect.Height - m_iBorderWidth * 2 - (int)m_verticalScrollBar.m_border.m_dWidth * 2);
+            else
+                height= (int) (m_borderRect.Height - m_iBorderWidth * 2 - m_verticalScrollBar.m_size.Width - (int) m_verticalScrollBar.m_border.m_dWidth * 4);
+
+            bool drawThumb= true;
+
+            int iButtonW, iButtonH,
+                yThumb= 0,
+                thumbLength= 0,
+                offsetX= 0, offsetY,
+                bY1,
+                thY;
+
+            iButtonW= (int)m_verticalScrollBar.m_buttonOptions.m_dWidth;
+            iButtonH= (int)m_verticalScrollBar.m_buttonOptions.m_dHeight;
+            // The end button sits at the bottom of the track.
+            offsetY= y + height - iButtonH;
+
+            if (m_verticalScrollBar.m_buttonOptions.m_bAutoSize)
+            {
+                iButtonW= width;
+                iButtonH= iButtonW;
+                offsetY= y + height - iButtonH;
+            }
+
+            m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dWidth= iButtonW - 2 * m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth;
+            m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dHeight= iButtonH - 2 * m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth;
+            //-----------
+            if (m_verticalScrollBar.m_dLargeChange > m_verticalScrollBar.m_dMaximum- m_verticalScrollBar.m_dMinimum)
+            {
+                drawThumb= false;  // don't show thumb
+            }
+            else
+            {
+                // The track is the height minus both buttons; the thumb length rule and the 10-pixel minimum
+                // match the horizontal bar.
+                thY= height - (iButtonH * 2);
+
+                bY1= (int) (m_verticalScrollBar.m_dLargeChange * thY / (m_verticalScrollBar.m_dMaximum - m_verticalScrollBar.m_dMinimum) + 0.5);
+
+                if (bY1 < 1) bY1= 1;
+
+                if (bY1 < 10)
+                    thumbLength= 10;
+                else
+                    thumbLength= bY1;
+
+                int y2= (int) ( (m_verticalScrollBar.m_dValue - m_verticalScrollBar.m_dMinimum) * thY / (m_verticalScrollBar.m_dMaximum- m_verticalScrollBar.m_dMinimum));
+
+                if (y2 > thY - thumbLength)
+                    y2= thY - thumbLength;
+
+                yThumb= y + y2 + iButtonH;
+
+                int bX1;
+
+                if (m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize)
+                    bX1= width;
+                else
+                    bX1= (int)m_verticalScrollBar.m_scrollThumbOptions.m_dHeight;
+
+                int tickThick= (int)m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth;
+                m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dWidth= (float)(bX1 - 2 * tickThick);
+                m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dHeight= (float)(thumbLength - 2 * tickThick);
+                offsetX= x;
+            }
+
+            m_verticalScrollBar.m_rectBar= new RectangleRD(x, y, width, height);
+
+            // borders
+            if (m_verticalScrollBar.m_bFocused && m_verticalScrollBar.m_ddFocusRect == null)
+            {
+                float outerOffset= (float)(m_verticalScrollBar.m_lineStyle.m_dWidth / 2);
+                float borderOffset = 0;
+
+                if (m_verticalScrollBar.m_border.m_style == BorderType.Outer)
+                {
+                    outerOffset += (float)m_verticalScrollBar.m_border.m_dWidth;
+                    borderOffset  = (float)m_verticalScrollBar.m_border.m_dWidth;
+                }
+
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.m_ddFocusRect);
+
+                m_verticalScrollBar.m_ddFocusRect = renderEngine.MakeBorderRectDrawData(
+                    new RectangleRD(x - outerOffset, y - outerOffset, (float)(width + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)),
+                    true,
+                    (float)m_verticalScrollBar.m_lineStyle.m_dWidth,
+                    ((LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern).ToRenderingType(),
+                    m_verticalScrollBar.m_lineStyle.m_iPatternScale,
+                    ((LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing).ToRenderingType(),
+                    m_verticalScrollBar.m_lineStyle.m_color.ToArgb(),
+                    m_verticalScrollBar.m_lineStyle.m_enumJointMitering);
+            }
+
+            // start, end value buttons
+            if (m_verticalScrollBar.m_ddButton1 == null || m_verticalScrollBar.m_ddButton2 == null)
+            {
+                // draw scroll button 1,2
+                ColorRD color1= m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1;
+                ColorRD color2= m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2;
+
+                if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.upButton)
+                {
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
+                }
+
+                renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_ddButton1,
+                    (new PointFloat[] { new PointFloat( x + width / 2.0f, y + iButtonH / 2.0f) }).ToRenderingType(),
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
+
+                if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.downButton)
+                {
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
+                }
+
+                renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_ddButton2,
+                    (new PointFloat[] { new PointFloat(x + width / 2.0f, offsetY + iButtonH / 2.0f) }).ToRenderingType(),
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
+            }
+
+            if (m_verticalScrollBar.m_ddButton1Icon == null || m_verticalScrollBar.m_ddButton2Icon == null)
+            {
+                // draw marker 1,2
+                float angle= (float)m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle;
+                m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle+= 180;
+                int	dx= 0, dy= 0;
+
+                if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked)
+                {
+                    dx= 1;
+                    dy= 1;
+                }
+
+                if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
+                {
+                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture < 0 || renderEngine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture))
+                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture = renderEngine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.m_bitmapData, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                }
+
+                renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_ddButton1Icon,
+                    (new PointFloat[1] { new PointFloat(x + width / 2.0f + dx, y + iButtonH / 2.0f + dy) }).ToRenderingType(),
+                    m_verticalScrollBar.m_buttonOptions.m_symbol.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+
+                m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
+                dx = 0;
+                dy = 0;
+
+                if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked)
+                {
+                    dx= 1;
+                    dy= 1;
+                }
+
+                renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_ddButton2Icon,
+                    (new PointFloat[] { new PointFloat(x + width / 2.0f + dx, offsetY + iButtonH / 2.0f + dy) }).ToRenderingType(),
+                    m_verticalScrollBar.m_buttonOptions.m_symbol.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+            }
+
+            // thumb
+            if (m_verticalScrollBar.m_ddScrollThumb == null)
+            {
+                ColorRD color1= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+                ColorRD color2= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
+                bool h= m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (m_verticalScrollBar.m_interactionState == InteractionState.Selecting && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.scrollBox);
+
+                if (h)
+                {
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1= color2;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2= color1;
+                }
+
+                renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_ddScrollThumb,
+                    (new PointFloat[] { new PointFloat(offsetX + width / 2.0f, yThumb + thumbLength / 2) }).ToRenderingType(),
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.ToPointShapeData(),
+                    false,
+                    false,
+                    null,
+                    PointColoringTarget.Off);
+
+                if (h)
+                {
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1= color1;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2= color2;
+                }
+            }
+
+            if (m_verticalScrollBar.m_bFocused)
+                renderEngine.DrawWithDrawData(m_verticalScrollBar.m_ddFocusRect);
+
+            // background
+            var rotationOrigin= new PointFloat(.5f, .5f);
+            var rect = new RectangleRD(x, y, width, height);
+
+            m_chart.DrawRectFillRotatedBordered(rect, rotationOrigin.ToRenderingType(), m_verticalScrollBar.m_backgroundFill, false,
+                RectangleRD.Empty, 0, m_verticalScrollBar.m_border.m_style,
+                (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1,
+                m_verticalScrollBar.m_border.m_color2, false);
+
+            bool ovalButtons = false;
+
+            if (m_verticalScrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
+            {
+                ovalButtons= true;
+            }
+
+            // disable marker sorting
+            if (ovalButtons)
+                renderEngine.EnableAntiAlias(true);
+            renderEngine.DrawWithDrawData(m_verticalScrollBar.m_ddButton1);
+            renderEngine.DrawWithDrawData(m_verticalScrollBar.m_ddButton2);
+            if (!ovalButtons)
+                renderEngine.EnableAntiAlias(true);
+            renderEngine.DrawWithDrawData(m_verticalScrollBar.m_ddButton1Icon);
+            renderEngine.DrawWithDrawData(m_verticalScrollBar.m_ddButton2Icon);
+            renderEngine.EnableAntiAlias(false);
+
+            if (drawThumb)
+            {
+                if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
+                {
+                    renderEngine.EnableAntiAlias(true);
+                }
+
+                renderEngine.DrawWithDrawData(m_verticalScrollBar.m_ddScrollThumb);
+
+                if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
+                {
+                    renderEngine.EnableAntiAlias(false);
+                }
+            }
+
+            // The drawn height is stored back, as the horizontal bar stores its width.
+            m_verticalScrollBar.m_size.Height= height;
         }
         #endregion
 

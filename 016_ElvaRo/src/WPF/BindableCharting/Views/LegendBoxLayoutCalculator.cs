@@ -2095,12 +2095,12 @@ namespace ElvaRo.WPF.BindableCharting.Views
 				}
 			}
 
-			// A polar point-line series with the transparent color style contributes no palette
-			// labels. Every other type shown here does.
+			// A polar point-line series coloured from its line style (not paletted) contributes no
+			// palette labels. Every other type shown here does.
 			bool pointLineSeriesIsOK = true;
 			if (series is PointLineSeriesPolar)
 			{
-				pointLineSeriesIsOK = (series as PointLineSeriesPolar).m_ColorStyle != PointLineSeriesPolar.ColorStyles.ColorTransparent;
+				pointLineSeriesIsOK = (series as PointLineSeriesPolar).m_ColorStyle != PolarColorStyle.LineStyle;
 			}
 			else if (series is IntensityGridSeriesPolar)
 			{

@@ -18,7 +18,6 @@ namespace ElvaRo.WPF.Charting.Annotations
     public class Annotation3D : Annotation3DBase
     {
         // Fields that this class reads and writes and that none of its files declared.
-        internal bool m_bSelected;
         internal double m_dWheelState;
         internal bool[] m_invalidProperties;
 

@@ -2120,13 +2120,13 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <param name="value"></param>
 		internal int GetCustomTickIndex(double value)
 		{
-			if (this.rbqcg != null && 0 < this.rbqcg.Count)
+			if (this.m_listCustomAxisTicks != null && 0 < this.m_listCustomAxisTicks.Count)
 			{
-                for (int i = 0; i < rbqcg.Count; i++)
+                for (int i = 0; i < m_listCustomAxisTicks.Count; i++)
 				{
                     // Exact double comparison: only a tick with the very same value matches.
                     // Returns -1 when none does.
-                    if (rbqcg[i].m_dValue == value) return i;
+                    if (m_listCustomAxisTicks[i].m_dValue == value) return i;
 				}
 			}
 

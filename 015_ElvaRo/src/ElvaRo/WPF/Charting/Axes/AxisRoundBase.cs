@@ -1003,6 +1003,20 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal bool m_bDiamAxisLineVisible = true;
 
+        /// <summary>
+        /// Applies a new value of the diameter axis line visibility (change callback of AxisSmithBase's RealAxisLineVisible
+        /// dependency property; 016 AxisRoundBase's, same body).
+        /// </summary>
+        internal static void DiamAxisLineVisibleChanged(System.Windows.DependencyObject dependencyObject, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            AxisRoundBase axisObj = (AxisRoundBase)dependencyObject;
+            bool diamAxisLineVisible = (bool)e.NewValue;
+            if (axisObj.m_bDiamAxisLineVisible == diamAxisLineVisible)
+                return;
+            axisObj.m_bDiamAxisLineVisible = diamAxisLineVisible;
+            axisObj.SetProperty(1024u, null);
+        }
+
         [NonSerialized]
         internal bool m_bUpdateCalculated = true;
 

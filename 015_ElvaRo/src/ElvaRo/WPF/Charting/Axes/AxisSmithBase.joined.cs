@@ -210,7 +210,6 @@ namespace ElvaRo.WPF.Charting.Axes
 			if (m_labelsFontRef != null)
 				m_labelsFontRef.Dispose();
 			m_labelsFontRef = m_labelsFont.ToPlatFont(this);
-			SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
 		}
 
 

@@ -21,10 +21,7 @@ namespace ElvaRo.WPF.Charting.Axes
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal bool rbqiq;
-        internal int rbqjc;
         internal double rbqlu;
-        internal float rjvwo;
-        internal float rjwdp;
         internal int rjwdr;
 
         // Fields that this class reads and writes and that none of its files declared.

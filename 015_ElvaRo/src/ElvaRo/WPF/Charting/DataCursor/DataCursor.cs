@@ -139,6 +139,20 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				m_trackingPointStyle.Dispose();
 			m_trackingPointStyle = style;
         }
+
+		/// <summary>
+		/// Change callback of the derived cursors' TrackingPointStyle dependency properties (016 DataCursor's, same body):
+		/// the same instance again is ignored while a style exists.
+		/// </summary>
+		internal static void TrackingPointStyleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			DataCursor dataCursor = (DataCursor)d;
+			PointShapeStyle newValue = (PointShapeStyle)e.NewValue;
+			if (dataCursor.m_trackingPointStyle != null && dataCursor.m_trackingPointStyle == newValue)
+				return;
+			dataCursor.m_trackingPointStyle = newValue;
+			dataCursor.SetProperty(0u, null);
+		}
 		#endregion
 
 		#region Label border

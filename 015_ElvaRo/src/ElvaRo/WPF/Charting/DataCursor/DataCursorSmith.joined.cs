@@ -119,7 +119,6 @@ namespace ElvaRo.WPF.Charting.DataCursor
         private void UpdateBindableProperties()
         {
             SetCurrentValue(ShowSmithAxisIndicatorProperty, m_bShowColorIndicator);
-            SetCurrentValue(ShowResultTableProperty, m_bShowResultTable);
             SetCurrentValue(ConfigureProperty, m_Configure);
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
         }

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterDependencyProperty<PointShapeStyle, DataCursorXY>(
             nameof(TrackingPointStyle),
             null,
-            PropertyChanged,
+            TrackingPointStyleChanged,
             null);
 
         /// <summary>
@@ -128,7 +128,6 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
         void InitializeInternals()
         {
-            m_lineStyle.PropertyChanged();
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
             SetCurrentValue(LineStyleProperty, m_lineStyle);
         }
@@ -202,7 +201,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             float tpw = (float)m_trackingPointStyle.m_dWidth / 2;
             float tph = (float)m_trackingPointStyle.m_dHeight / 2;
 
-            engine.WritePrimitive(PrimitiveType.Lines, ref m_drawData, new PointFloat[] {
+            engine.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref m_drawData, new PointFloat[] {
             new PointFloat(minX, cursorPoint.Y),
             new PointFloat(cursorPoint.X - tpw, cursorPoint.Y),
             new PointFloat(cursorPoint.X + tpw, cursorPoint.Y),
@@ -214,13 +213,11 @@ namespace ElvaRo.WPF.Charting.DataCursor
             },
             true,
             (float)m_lineStyle.m_dWidth,
-            m_lineStyle.m_enumPattern,
+            ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyle.m_enumPattern),
             m_lineStyle.m_iPatternScale,
-            m_lineStyle.m_enumAntiAliasing,
-            m_lineStyle.m_color,
-            ThicknessModeEnum.PIXEL,
-            xyInScreen: false,
-            keepFences: false);
+            (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
+            m_lineStyle.m_iColorCached,
+            ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
     }
 
     /// <summary>
@@ -252,22 +249,22 @@ namespace ElvaRo.WPF.Charting.DataCursor
         foreach (IDataCursor<PointDouble2D> dataCursor in tmpCompatibles) {
             SeriesBaseXY series = (SeriesBaseXY)dataCursor;
             AxisX axisX = series.m_axisX;
-            AxisXIntermediate part = null;
+            AxisRange part = null;
 
             // On a divided X axis, the segment under the cursor is looked up. A cursor in a gap
             // (part == null) drops series that are not continuous over the scale break.
-            if (axisX.IsDivided() && axisX.CoordsToValueIntermediate((int)cursorPoint.X, 0, out part)) {
+            if (axisX.HasEnabledScaleBreaks() && axisX.FindSegmentAtCoord((int)cursorPoint.X, 0, out part)) {
                 if (part == null && !series.m_bContinuousOverScaleBreak) {
                     continue;
                 }
             } else {
-                    part = axisX.m_part;
+                    part = axisX.m_primarySegment;
                 }
 
                 // Non-continuous series are also dropped when the cursor is outside the painted
                 // range of their axis segment.
                 if (!series.m_bContinuousOverScaleBreak
-                    && !part.m_valueToPaint.Includes(cursorPoint))
+                    && !part.DrawRectangle.Contains(cursorPoint.X, cursorPoint.Y))
                     continue;
 
                     PointDouble2D pr = dataCursor.rbrkj(cursorPoint.ToChartType(), this, out ElvaRo.WPF.Charting.PointFloat cursorPosOut, out float squaredDis);

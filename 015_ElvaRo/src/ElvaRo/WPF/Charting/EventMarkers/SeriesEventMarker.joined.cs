@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 iy = (int)ls.m_axisY.ValueToCoord(m_dYValue);
             }
 
-            if (ls.SolveNearestDataPointByCoord(ix, iy, out nvalx, out nvaly, out iIndex, false, interpolateY))
+            if (ls.SolveNearestDataPointByCoordInternal(ix, iy, out nvalx, out nvaly, out iIndex, false, interpolateY))
             {
                 // CoordTop and CoordBottom are both set to the single point's Y. A freeform point
                 // has no vertical extent.
@@ -1459,7 +1459,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             if (marker.m_symbol == value)
                 return;
 
-            marker.SetSymbol(value);
+            marker.rbpid(value);
 
             marker.SetProperty(0);
         }

@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting.Maps {
             m_strLastFetchFailedPath = m_strPathWithBackslash; // prevent further writes
 
             if (m_tileLayer != null && m_tileLayer.m_Chart.IsValidRef(false)) {
-              m_tileLayer.m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", e.StackTrace, false, e);
+              m_tileLayer.m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", e.StackTrace, false, e);
             }
           } finally {
             if (fs != null) {

@@ -1984,7 +1984,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			if (lc != null) {
 				if (lc.m_rdGDI != null) {
 					if (bitmapData != null) {
-						Bitmap b = bitmapData.GetImage();
+						Bitmap b = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(bitmapData);
 						if (bXReversed && !bYReversed)
 						{
 							b.RotateFlip(RotateFlipType.RotateNoneFlipX);
@@ -2005,9 +2005,10 @@ namespace ElvaRo.WPF.Charting.Maps
 							b = bm;
 						}
 						
-						if (lc.m_dcGDI.m_destination == Destination.FileSVG) {
+						if (lc.rbjfw.m_destination == Destination.FileSVG) {
 							if (lc.m_bAllowBitmapSaveOnSVG && lc.m_rdGDI.m_graphicsSVG != null) {
-								lc.m_rdGDI.m_graphicsSVG.DrawImage(b, rectTarget.ToRectangle());
+								System.Drawing.Rectangle rectSVG = rectTarget.ToRectangle();
+								lc.m_rdGDI.m_graphicsSVG.DrawImage(b, rectSVG.X, rectSVG.Y, rectSVG.Width, rectSVG.Height);
 							}
 						}
 						else {
@@ -2062,8 +2063,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			if (m_map != null && m_map.m_Parent != null && m_map.m_ownerView.m_Chart.IsValidRef(false)) {
 
-				lock (m_map.m_ownerView.m_Chart.m_renderingStateLock) {
-					if (m_map.m_ownerView.m_Chart.m_renderingState == LightningChart.RenderingState.Drawing)
+				lock (m_map.m_ownerView.m_Chart.rbizw) {
+					if (m_map.m_ownerView.m_Chart.rbizv == LightningChart.RenderingState.Drawing)
 					{
 						lock (m_oIsInCPC) {
 							m_bIsInCPC = false;

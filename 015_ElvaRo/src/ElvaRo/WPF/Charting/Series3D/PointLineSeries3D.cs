@@ -1058,7 +1058,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                     LineOptimization oldLineOptimization = m_lineStyle.m_enumLineOptimization;
                     bool patchForPipes = false;
                     // special case for feature level 9 workaround where width of the line is incorrectly calculated in viewspace.
-                    if (rd.getFeatureLevel() == 9 && m_Chart.m_bPatchFor93 && m_lineStyle.m_enumLineOptimization == LineOptimization.None)
+                    if (rd.getFeatureLevel() == 9 && m_Chart.m_bPatchFor93 && m_lineStyle.m_enumLineOptimization == LineOptimization.Hairline)
                     {
                         patchForPipes = true;
                         // A negative width is passed to the renderer as a marker for this case.
@@ -1066,7 +1066,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         m_lineStyle.m_dWidth = -m_lineStyle.m_dWidth;
                     }
 
-                    if (m_lineStyle.m_enumLineOptimization != LineOptimization.None && m_lineStyle.m_enumPattern == LinePattern.Solid)
+                    if (m_lineStyle.m_enumLineOptimization != LineOptimization.Hairline && m_lineStyle.m_enumPattern == LinePattern.Solid)
                     {
                         global::DrawBuffer.Release(ref m_lineTubeModel);
                         // Tube tessellation grows with line width, with a floor of 3. A width of 1
@@ -1631,9 +1631,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 			float nearestX;
 			float underline = MathRoutines.PointDistanceFromLine(linePnt1, linePnt2, queryline, out worldHit, out nearestX);
 			float lineThickness = (float)this.m_lineStyle.m_dWidth;
-			// Without line optimisation, the hit band is 1 pixel. Otherwise it is ten times the
+			// A hairline (one pixel wide) line has a 1 pixel hit band. Otherwise it is ten times the
 			// line width.
-			if (this.m_lineStyle.m_enumLineOptimization == LineOptimization.None)
+			if (this.m_lineStyle.m_enumLineOptimization == LineOptimization.Hairline)
 			{
 				lineThickness = 1.0f;
 			}
@@ -1964,7 +1964,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			void TestSegment(ref PointFloat coord, ref float dist, int dataIndex)
 			{
 				float ratio;
-				segmentDistance = MathRoutines.PointDistanceFromLineSegment(segmentStart, segmentEnd, inputPoint, out pointOnSegment, out ratio);
+				segmentDistance = MathRoutines.PointDistanceFromLineSquared(segmentStart, segmentEnd, inputPoint, out pointOnSegment, out ratio);
 				if (segmentDistance < toleranceSquared)
 				{
 					coord = pointOnSegment;
@@ -2045,7 +2045,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						segmentEnd.X = next.X;
 						segmentEnd.Y = next.Y;
 						float ratio;
-						segmentDistance = MathRoutines.PointDistanceFromLineSegment(segmentStart, segmentEnd, inputPoint, out pointOnSegment, out ratio);
+						segmentDistance = MathRoutines.PointDistanceFromLineSquared(segmentStart, segmentEnd, inputPoint, out pointOnSegment, out ratio);
 						// Across a data gap there is no segment, so only the two end points are
 						// treated as candidates.
 						if (previousDataIndex + 1 != next.Index)

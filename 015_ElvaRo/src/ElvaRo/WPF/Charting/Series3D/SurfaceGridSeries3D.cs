@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			m_bitmapFill = bf;
 			if (m_bitmapFill != null)
 			{
-				m_bitmapFill.ImageChanged(this);
+				m_bitmapFill.SetNewParent(this);
 			}
 		}
 

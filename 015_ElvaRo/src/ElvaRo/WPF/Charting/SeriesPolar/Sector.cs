@@ -25,10 +25,6 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		// Fields that this class reads and writes and that none of its files declared.
 		internal bool m_bInvalidatedAllSectors;
 
-		// Fields that this class reads and writes and that none of its files declared.
-		internal bool m_bMustRecalculateRects;
-		internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_intState;
-
 
 		#region Definition
 
@@ -381,8 +377,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 		public override void SetProperCursor()
 		{
-			if (m_intState == UserInteractiveObject.InteractionState.Drag) SetChartCursor(MouseCursors.Hand);
-			else if (m_intState == UserInteractiveObject.InteractionState.Resize) SetChartCursor(MouseCursors.HSplit);
+			if (m_interactionState == UserInteractiveObject.InteractionState.Drag) SetChartCursor(MouseCursors.Hand);
+			else if (m_interactionState == UserInteractiveObject.InteractionState.Resize) SetChartCursor(MouseCursors.HSplit);
 			else SetChartCursor(MouseCursors.Default);
 		}
 
@@ -394,21 +390,21 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			get { return m_Parent as ViewPolarBase; }
 		}
 
-		internal override bool ProcessUserInput(UserInteractiveDeviceEventArgs args,
-			UserInteractiveDeviceEventType eArgsType, UserInteractiveDeviceMouseButton m_buttonDown,
+		internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args,
+			UserInteractiveDeviceEventType eArgsType, global::ElvaRo.Common.InternalEnums.PositionOverStatus m_buttonDown,
 			bool bMouseOverIcon, bool bMouseInDesignerWindow, bool bObjPassiveMode)
 		{
 			// With no chart or renderer, or when a clipped sector is over the designer window, the
 			// sector drops to Idle and takes no input.
 			if (m_Chart == null || m_Chart.m_rd == null || (ClipInsideGraph && bMouseInDesignerWindow))
 			{
-				m_intState = UserInteractiveObject.InteractionState.Idle;
+				m_interactionState = UserInteractiveObject.InteractionState.Idle;
 				return false;
 			}
 
-			base.ProcessUserInput(args, eArgsType, m_buttonDown, bMouseOverIcon, bMouseInDesignerWindow, bObjPassiveMode);
+			base.InteractiveDeviceStateChanged(args, eArgsType, m_buttonDown, bMouseOverIcon, bMouseInDesignerWindow, bObjPassiveMode);
 
-			if (m_intState == UserInteractiveObject.InteractionState.Selecting)
+			if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
 			{
 				double dAngle0;
 				// Selecting stores the pointer position as the drag reference together with the
@@ -420,7 +416,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				m_dTempBeginAngle = m_dBeginAngle;
 				m_dTempEndAngle = m_dEndAngle;
 			}
-			else if (m_intState == UserInteractiveObject.InteractionState.Drag)
+			else if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				double dAmplitude1 = 0;
 				double dAngle1;
@@ -436,11 +432,11 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				// BeginAngle and EndAngle getters return the degree fields.
 				m_dBeginAngleUI = MathRoutines.RadiansAsDegrees(m_dBeginAngle);
 				m_dEndAngleUI = MathRoutines.RadiansAsDegrees(m_dEndAngle);
-				m_bMustRecalculateRects = true;
+				m_bCurrentStateChanged = true;
 			}
-			else if (m_intState == UserInteractiveObject.InteractionState.Release && m_bInteractiveJustCreated == false)
+			else if (m_interactionState == UserInteractiveObject.InteractionState.Release && m_bMouseIsOver == false)
 			{
-				m_intState = UserInteractiveObject.InteractionState.Idle;
+				m_interactionState = UserInteractiveObject.InteractionState.Idle;
 			}
 
 			if (!bMouseOverIcon)
@@ -448,14 +444,14 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 
 			// Any change of state forces the rectangles to be recalculated, so the selection
 			// highlight colour appears or disappears.
-			if (m_intStateOld != m_intState) m_bMustRecalculateRects = true;
+			if (m_enumPrevState != m_interactionState) m_bCurrentStateChanged = true;
 
-			return (m_intStateOld != m_intState);
+			return (m_enumPrevState != m_interactionState);
 		}
 
 		internal void UserInstructionsReset()
 		{
-			m_intState = UserInteractiveObject.InteractionState.Idle;
+			m_interactionState = UserInteractiveObject.InteractionState.Idle;
 		}
 
 		public override bool IsPositionOver(int x, int y, bool useDIP = false)
@@ -681,7 +677,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			ElvaRo.RenderingDefinitions.PointFloat[] rdSector = null;
 
 			ColorRD colSelectFill = m_fill.m_color;
-			if (m_intState != UserInteractiveObject.InteractionState.Idle)
+			if (m_interactionState != UserInteractiveObject.InteractionState.Idle)
 			{
 				if (this.m_mouseHighlight == Highlight.Simple)
 				{

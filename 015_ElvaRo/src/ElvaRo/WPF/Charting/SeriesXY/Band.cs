@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal RectangleRD m_rectAll = RectangleRD.Empty;
 
 		[NonSerialized]
-		internal Holder m_draw2d;
+		internal global::ElvaRo.RenderingEngine.DrawData m_draw2d;
 
 		internal Fill m_fillLegendIcon;
 
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if (m_title != null)
 				m_title.Dispose();
-			m_title = new SeriesTitle(this, Series_Defaults.Band_Title_Text);
+			m_title = new SeriesTitle(this, FontUsage.BandTitle);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_strTitleText = strings.S_titleBand;
 			m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		private void SetTitle(SeriesTitle value)
 		{
-			ChartObjectSetProperty(ref m_title, value);
+			SetTitle(ref m_title, value);
 		}
 
 		/// <summary>
@@ -433,18 +433,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_title != null)
 				m_title.FreeDrawData();
 			if (m_fill != null)
-				m_fill.FreeSampledGradientData();
+				m_fill.FreeDrawData();
 			// The drawing data is marked valid again after freeing, which matches the value set in
 			// OnDeserialized.
 			m_bDraw2dDataValid = true;
 		}
 
-		internal override void USERDATA_FREE()
+		internal override void FreeLegendBoxIconData()
 		{
-			base.USERDATA_FREE();
+			base.FreeLegendBoxIconData();
 			// Releasing the drawing holder here also drops the legend icon fill, which is built
 			// again on demand.
-			Holder.Release(ref m_draw2d);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_draw2d);
 			if (m_fillLegendIcon != null)
 			{
 				m_fillLegendIcon.Dispose();
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				bool bBegin = false, bEnd = false;
 				// Without a current device the check uses (-10, -10), a point off the chart, so no
 				// border is reported.
-				if (m_udiCurrent != null)
+				if (m_userInteractiveDeviceEventArgs != null)
 					CheckOverBorderRect(m_iMouseX, m_iMouseY, ref bBegin, ref bEnd);
 				else
 					CheckOverBorderRect(-10, -10, ref bBegin, ref bEnd);
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return OverBorderStatus.None;
 		}
 
-		internal override bool OnUserInteraction(UserInteractiveDeviceEventArgs udargs, UserInteractiveDeviceEventType udet, ViewToMouseChange viewToMouseChange, bool objectMouseOver, bool viewMouseOver, bool allowStartDragNSelect)
+		internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs udargs, UserInteractiveDeviceEventType udet, global::ElvaRo.Common.InternalEnums.PositionOverStatus viewToMouseChange, bool objectMouseOver, bool viewMouseOver, bool allowStartDragNSelect)
 		{
 			// A hidden band, or one with interaction off, resets its whole interaction state. This
 			// stops it from resuming a half-done drag or resize when it is shown again.
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_bResizedVertAxis = false;
 				return false;
 			}
-			bool ret1 = base.OnUserInteraction(udargs, udet, viewToMouseChange, objectMouseOver, viewMouseOver, allowStartDragNSelect);
+			bool ret1 = base.InteractiveDeviceStateChanged(udargs, udet, viewToMouseChange, objectMouseOver, viewMouseOver, allowStartDragNSelect);
 
 			// Events the base class handled while staying Idle are not this band's business, so
 			// they are reported as not consumed.
@@ -1115,9 +1115,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					m_bMouseOverHorizEnd = false;
 			}
 		}
-		internal override bool ReportMouseActivityEvents()
+		internal override bool InvokeEvent()
 		{
-			bool ret = base.ReportMouseActivityEvents();
+			bool ret = base.InvokeEvent();
 			if (!ret)
 			{
 				if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
@@ -1143,7 +1143,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		protected virtual bool InvokeDraggedByUserEvent()
 		{
-			return ChartUtils.IsEventInvokeAllowed(m_Chart, false) && m_Chart.InvokeEvent(DraggedByUser, new object[] { this, m_udiCurrent.udargs });
+			return global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.RaiseChartEvent(DraggedByUser, new object[] { this, m_userInteractiveDeviceEventArgs.MouseEventArgsOfOriginalDeviceEvent });
 		}
 
 		private double m_dTempSavedValueBegin = double.NaN;
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				// When invoking is not allowed, the saved pair is not updated. The change is then
 				// reported at the next chance.
-				if (!ChartUtils.IsEventInvokeAllowed(m_Chart, false))
+				if (!global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					return false;
 				m_dTempSavedValueBegin = m_dValueBegin;
 				m_dTempSavedValueEnd = m_dValueEnd;
@@ -1170,7 +1170,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				args.ValueBegin = m_dValueBegin;
 				args.ValueEnd = m_dValueEnd;
 				args.CancelRendering = false;
-				return m_Chart.InvokeEvent(ResizedByUser, new object[] { this, args });
+				return m_Chart.RaiseChartEvent(ResizedByUser, new object[] { this, args });
 			}
 			return true;
 		}

@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // The mouse Y plus the grab offset, half the line width and one more unit is
                     // converted to an axis value. Example: width 4, mouse 200, offset -3 gives
                     // position 200.
-                    if (m_axisY.CalcCoordInverse(m_iMouseY + m_iOffset + lineThickness + 1, out dValue))
+                    if (m_axisY.CoordToValueNonDPI(m_iMouseY + m_iOffset + lineThickness + 1, out dValue))
                     {
                         Value = dValue;
                     }

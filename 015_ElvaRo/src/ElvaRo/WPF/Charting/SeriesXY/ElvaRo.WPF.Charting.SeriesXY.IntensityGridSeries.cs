@@ -36,9 +36,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData rbnlv;
         [NonSerialized]
-        internal tawab rbnlw;
+        internal global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbnlw;
         [NonSerialized]
-        internal tawab rbnlx;
+        internal global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbnlx;
         [NonSerialized]
         internal float m_fPixelMapMinValue;
         [NonSerialized]

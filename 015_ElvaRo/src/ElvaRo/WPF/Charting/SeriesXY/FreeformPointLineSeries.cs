@@ -1284,10 +1284,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			muajl = 0;
 			m_iLineStartIndexMain = m_iLineStartIndexOther = m_iPointStartIndexMain = m_iPointStartIndexOther = m_iErrorStartIndexMain = m_iErrorStartIndexOther = 0;
 			FreeDrawData(false);
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::jjkuv>(muajx);
-			muajy.Clear();
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::jjkuv>(muakb);
-			muakc.Clear();
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.WPF.Charting.PagedDrawData>(rbnug);
+			rbnuh.Clear();
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.WPF.Charting.PagedDrawData>(rbnuk);
+			rbnul.Clear();
 			if (m_errorDrawDataMain != null) m_errorDrawDataMain.Clear();
 			if (m_errorDrawDataOther != null) m_errorDrawDataOther.Clear();
 			if (m_errorLineDataMain != null) m_errorLineDataMain.Clear();
@@ -2134,10 +2134,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				firstPointIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
-					foreach (global::jjkuv drawInfo in muajx)
-						drawInfo.mtqts();
+					foreach (global::ElvaRo.WPF.Charting.PagedDrawData drawInfo in rbnug)
+						drawInfo.DisposeAndClear();
 				else
-					global::ElvaRo.RenderingEngine.DrawData.Dispose(muajy);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(rbnuh);
 				m_stat.XMax = double.MinValue;
 				m_stat.XMin = double.MaxValue;
 				m_stat.VisibleYMin = double.MaxValue;
@@ -2556,9 +2556,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 					if (passIndex == 0)
-						global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::jjkuv>(muakb);
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.WPF.Charting.PagedDrawData>(rbnuk);
 					else
-						global::ElvaRo.RenderingEngine.DrawData.Dispose(muakc);
+						global::ElvaRo.RenderingEngine.DrawData.Dispose(rbnul);
 					if (m_bLineVisible == false)
 					{
 						m_stat.XMax = double.MinValue;

@@ -60,6 +60,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal LineStyle m_lineStyleWireframe;
 		internal ContourLineTypeXY m_contourLineType = ContourLineTypeXY.None;
 		internal LineStyle m_contourLineStyle;
+		internal ContourLineLabels m_contourLabelsOptions;
 		internal double m_dFastContourZoneRange = 5;
 		internal bool m_bUseCrossTriangulating;
 		internal IntensitySeriesStencil m_intensitySeriesStencil;
@@ -162,6 +163,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_palette = new ValueRangePalette(this);
 			m_lineStyleWireframe = new LineStyle(this);
 			m_contourLineStyle = new LineStyle(this);
+			m_contourLabelsOptions = new ContourLineLabels(this);
 			m_intensitySeriesStencil = new IntensitySeriesStencil(this);
 		}
 

@@ -2619,7 +2619,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 double dVisibleYMin = double.MaxValue;
                 double dVisibleYMax = double.MinValue;
                 // The visible Y range is seeded through this helper before any points are scanned.
-                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
+                UpdateVisibleStatistics(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
                 double dY = 0;
                 double dX = 0;
                 int iVisibleCount = 0;
@@ -3016,7 +3016,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 aResult = new SeriesErrorPoint[m_iPointsArrayUsedSize - iStartIndex + 1];
                 double dVisibleYMin = double.MaxValue;
                 double dVisibleYMax = double.MinValue;
-                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
+                UpdateVisibleStatistics(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
                 float fXCoord = 0f;
                 int iCount = 0;
                 int iVisibleCount = 0;

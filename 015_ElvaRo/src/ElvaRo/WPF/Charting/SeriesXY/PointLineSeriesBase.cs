@@ -63,6 +63,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized] internal int rbnop;	// m_iVertexStrideSize
 		[NonSerialized] internal bool rbnvc;	// m_bAddedNaNPoints
 		[NonSerialized] internal bool rbnen;	// m_bPointsAddedSinceCursorResolverFullUpdate
+		[NonSerialized] internal float m_fHighlightedPointFraction;	// 016 PointLineSeriesBase.Fields:143 (read by the custom-colour highlight blend)
 		[NonSerialized] internal bool m_bCancelRendering;	// set by RaiseBeforeSeriesRenderingEvent: skip the series in this pass
 		[NonSerialized] internal float rbnub, rbnuc, rbnud, rbnue;	// print extents (m_fPrintXMin/XMax/YMin/YMax)
 
@@ -562,7 +563,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_palette.m_dMinValue = 0f;
 
 			int alpha = 255;
-			m_palette.ClearSteps();
+			m_palette.rblhj();
 			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Blue)), 0));
 			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Teal)), 10));
 			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Green)), 20));
@@ -728,7 +729,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			else
 				CreatePalette();
 
-			m_palette.ColorTableFromPalette();
+			m_palette.rblhk();
 		}
 
 		/// <summary>
@@ -1605,7 +1606,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					ColorRD color2 = color1;
 					if (colorIndex < m_aCustomColors.Length - 1)
 						color2 = (ColorRD)m_aCustomColors[colorIndex + 1];
-					return color1.Blend(color2, m_fHighlightedPointFraction * 100f);
+					return color1.CalculateGradient(color2, m_fHighlightedPointFraction * 100f);
 				}
 				return (ColorRD)m_aCustomColors[colorIndex];
 			}
@@ -1877,7 +1878,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 
 				double xDistDelta, yDistDelta;
-				List<ScaleBreak> tmpScaleBreaks = m_axisX.GetScaleBreaksInRange(xMinD, xMaxD, out xDistDelta, out yDistDelta, false);
+				List<ScaleBreak> tmpScaleBreaks = m_axisX.MergeScaleBreaks(xMinD, xMaxD, out xDistDelta, out yDistDelta, false);
 				if (tmpScaleBreaks != null && 0 < tmpScaleBreaks.Count)
 				{
 					// Only the first break in the range is used for the interpolation.
@@ -1888,13 +1889,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						float from2ToDist = fCoordFrom - fCoordTo;
 						float distFactor = (fCoordFrom - m_point.X) / from2ToDist;
-						best_x = pb.m_dBegin + distFactor * pb.ValueRange;
+						best_x = pb.m_dBegin + distFactor * pb.m_dRange;
 					}
 					else
 					{
 						float from2ToDist = fCoordTo - fCoordFrom;
 						float distFactor = (m_point.X - fCoordFrom) / from2ToDist;
-						best_x = pb.m_dBegin + distFactor * pb.ValueRange;
+						best_x = pb.m_dBegin + distFactor * pb.m_dRange;
 					}
 					m_axisY.CoordToValue(m_point.Y, out best_y);
 				}

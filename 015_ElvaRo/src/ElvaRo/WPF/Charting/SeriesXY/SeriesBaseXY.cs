@@ -1067,9 +1067,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal static bool IsPositionInScaleSegment( int x, int y, AxisX axisX )
 		{
-			if ( axisX != null && 0 < axisX.m_listGraphSegmentBounds.Count )
+			if ( axisX != null && 0 < axisX.m_listSegmentRects.Count )
 			{
-				foreach ( RectangleRD	segment in axisX.m_listGraphSegmentBounds )
+				foreach ( RectangleRD	segment in axisX.m_listSegmentRects )
 				{
 					if ( segment.Contains( x, y ) )
 						return	true;

@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-			m_font = DefaultFonts.Create(FontUsage.amyvn);
+			m_font = DefaultFonts.Create(FontUsage.BarLabel);
 			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
 			base.SetCurrentValue(TitleBase.FontProperty, m_fontRef);

@@ -21,6 +21,7 @@ namespace ElvaRo.WPF.Charting
 		Axis3DTitle,
 		Axis3DUnits,
 		BandTitle,
+		BarLabel,
 		BarSeries3DLabels,
 		BarSeries3DTitle,
 		ChartHint,

@@ -73,11 +73,13 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         [NonSerialized]
         internal RectangleRD graphArea;
+        // Margin area less the zoom padding (016 ViewBase m_rectZoomPadArea): the round views' zoom-to-fit centres on it.
+        [NonSerialized] internal RectangleRD m_rectZoomPadArea;
         [NonSerialized]
         internal RectangleRD m_rectangleFullView;
 
         [NonSerialized]
-        internal PointFloat m_pfCenterViewPoint;
+        internal ElvaRo.RenderingDefinitions.PointFloat m_pfCenterViewPoint;
         /// <summary>
         /// Margins stored as a rectangle: left, top, right and bottom.
         /// </summary>
@@ -164,10 +166,6 @@ namespace ElvaRo.WPF.Charting.Views
             base.Dispose(disposing);
         }
 
-        internal abstract void UpdateLayoutMargins();
-
-        internal abstract void ArrangeLayout(bool bForce = false);
-
         /// <summary>
         /// Raises MarginsChanged only when at least one margin differs from the last notified
         /// value. The old values are updated afterwards, so the next call compares against what
@@ -214,14 +212,14 @@ namespace ElvaRo.WPF.Charting.Views
         }
 
         /// <summary>
-        /// Order matters. The layout is arranged and the layout margins updated first, then the
+        /// Order matters. Series and axis draw data are freed first, then the
         /// margins are copied from m_rectangleMargins unless auto sizing is on. The graph area is
         /// recalculated last so it uses the final margins.
         /// </summary>
         protected virtual void HandleMarginsChanged()
         {
-            ArrangeLayout(false);
-            UpdateLayoutMargins();
+            FreeAllSeriesDrawData(false);
+            FreeAxesDrawData();
             if (!m_bAutoSizeMargins)
             {
                 m_margins = new Thickness(m_rectangleMargins.Left, m_rectangleMargins.Top, m_rectangleMargins.Right, m_rectangleMargins.Bottom);
@@ -308,7 +306,7 @@ namespace ElvaRo.WPF.Charting.Views
             h_iSizeOfViewArea = new PointFloat(0, 0);
             graphArea = new RectangleRD();
             m_rectangleFullView = new RectangleRD();
-            m_pfCenterViewPoint = new PointFloat();
+            m_pfCenterViewPoint = new ElvaRo.RenderingDefinitions.PointFloat();
         }
 
         [OnDeserializing()]
@@ -349,7 +347,7 @@ namespace ElvaRo.WPF.Charting.Views
             graphArea = new RectangleRD((float)m_margins.Left, (float)m_margins.Top,
                                         (float)(m_pfViewArea.X - m_margins.Right - m_margins.Left),
                                         (float)(m_pfViewArea.Y - m_margins.Bottom - m_margins.Top));
-            m_pfCenterViewPoint = DrawingEngine.GetRectangleSize(graphArea)/2 + DrawingEngine.GetRectangleLeftTop(graphArea);
+            m_pfCenterViewPoint = global::ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(graphArea)/2 + global::ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(graphArea);
         }
 
         internal virtual DataCursor.DataCursor GetActiveDataCursor()
@@ -1007,7 +1005,7 @@ namespace ElvaRo.WPF.Charting.Views
         }
         protected virtual bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            m_pnMouseDownCoord = DrawingEngine.GetPosition(OwnerChart.m_drawingObject, RelativeTo.ViewPortArea);
+            m_pnMouseDownCoord = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_Chart.rjped, global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
             mibMouseOn.Item = null;
             return false;
         }
@@ -1066,7 +1064,7 @@ namespace ElvaRo.WPF.Charting.Views
         }
         protected virtual bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            m_pnMouseClickedCoord = DrawingEngine.GetPosition(chart.m_drawingObject, RelativeTo.ViewPortArea);
+            m_pnMouseClickedCoord = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(chart.rjped, global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
             return false;
         }
 

@@ -11,6 +11,7 @@ using System.Drawing.Drawing2D;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Series3D;
+using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using InternalEnums = ElvaRo.Common.InternalEnums;
 
@@ -716,6 +717,410 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     }
                     break;
             }
+        }
+
+        /// <summary>
+        /// Lays out the legend box for the 3D series. Returns null when the owner is not a chart.
+        /// Joined from 015 View3D.CalculateLegendBoxLayout, with this flavour's rendering specs and the
+        /// shared legend helpers (LegendBoxLayoutCalculator, ViewBase, LightningChart.UpdateSeriesItemSizeOnLegendBox3D).
+        /// </summary>
+        internal LegendBox3DRenderingSpecs CalculateLegendBoxRenderingSpecs(float dpiCoeff, LightningChart.delegateMeasureString measureString)
+        {
+            LightningChart chart = m_owner as LightningChart;
+
+            if (chart == null)
+            {
+                return null;
+            }
+
+            List<SeriesBase3D> listSeries = GetAll3DSeries();
+
+            int nMaxSeriesTitleLength = 0;
+
+            bool surfaceSeriesUniformEntries = true;
+            bool bIncludeEntries = false;
+
+            // This pass only finds out whether any series is shown in the legend, and whether all
+            // shown series are surface series. A legend with no shown series still counts as
+            // uniform.
+            foreach (SeriesBase3D series in listSeries)
+            {
+                if (!series.m_bShowInLegendBox)
+                {
+                    continue;
+                }
+
+                bIncludeEntries = true;
+
+                if (!(series is SurfaceSeries3DBase))
+                {
+                    surfaceSeriesUniformEntries = false;
+                }
+            }
+
+            if (bIncludeEntries)
+            {
+                // The title height is measured only when at least one series is shown.
+                // Otherwise it stays 0.
+                int nMaxLegendSeriesTitleLength = LegendBoxRenderingSpecsBase.TextHeight(m_legendBox3D.m_fontSeriesTitle, measureString);
+                if (nMaxSeriesTitleLength < nMaxLegendSeriesTitleLength)
+                {
+                    nMaxSeriesTitleLength = nMaxLegendSeriesTitleLength;
+                }
+            }
+
+            LegendBox3DRenderingSpecs lrs = new LegendBox3DRenderingSpecs(m_legendBox3D, measureString, dpiCoeff, nMaxSeriesTitleLength);
+            lrs.bHasOnlySurfaceSeries = surfaceSeriesUniformEntries;
+
+            LegendBox3D legendBox = m_legendBox3D;
+
+            // A category heading needs a row as tall as the category font.
+            if (legendBox.m_enumCategorization != LegendBox3DCategorization.None)
+            {
+                lrs.iRowH = Math.Max(lrs.iRowH, LegendBoxRenderingSpecsBase.TextHeight(lrs.fontCategory, measureString));
+            }
+
+            int nMaxSurfaceTitleLength = 0;
+            int nMaxSurfaceRangeAnnouncementLength = 0;
+            int nMaxSurfacePrefixLength = 0;
+            int nMaxSurfaceSuffixLength = 0;
+            int nMaxSurfaceUnitsLength = 0;
+            int nMaxSurfaceExponentLength = 0;
+
+            // The scale border width is counted twice, once for each side.
+            int nScaleBorderWidth = legendBox.m_legendBoxSurfaceScale.m_iScaleBorderWidth * 2;
+
+            bool surfaceApplyOwnStyles = false;
+
+            List<SurfaceSeries3DBase> listSurfaceSeries3D = GetAll3DSurfaceSeries();
+            // The surface scale is laid out only when at least one surface series exists and the
+            // scale is visible.
+            lrs.bShowSurfaceScales = (0 < listSurfaceSeries3D.Count && legendBox.m_legendBoxSurfaceScale.m_bVisible);
+
+            foreach (SurfaceSeries3DBase surfaceSeries in listSurfaceSeries3D)
+            {
+                // Surface series that are hidden from the legend, or that have no Y axis, add
+                // nothing to the scale layout.
+                if (!surfaceSeries.m_bShowInLegendBox || surfaceSeries.m_yAxis == null)
+                {
+                    continue;
+                }
+
+                BorderedFilledTitle title = surfaceSeries.m_title;
+                ValueRangePalette palette = surfaceSeries.m_palette;
+                string suffix = "";
+                if (surfaceSeries.m_yAxis.m_units != null)
+                {
+                    suffix = surfaceSeries.m_yAxis.m_units.m_strTitleText;
+                }
+
+                if (lrs.bShowSurfaceScales)
+                {
+                    LegendBoxLayoutCalculator.CalculateLegendBoxItemSizesForIntensityAndPersistence(legendBox, legendBox.m_legendBoxSurfaceScale, lrs.bHasOnlySurfaceSeries,
+                        legendBox.m_layout, 4, lrs.fontSeriesTitle, lrs.fontUnitsText, lrs.fontValueText, nScaleBorderWidth, surfaceSeries, palette, title, suffix,
+                        measureString,
+                        ref lrs.iTitleBoxMinWidth, ref lrs.iTitleBoxMinHeight,
+                        ref lrs.iUnitBoxMinWidth, ref lrs.iUnitBoxMinHeight,
+                        ref nMaxSurfaceTitleLength, ref nMaxSurfaceRangeAnnouncementLength, ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength,
+                        ref nMaxSurfaceUnitsLength, ref nMaxSurfaceExponentLength,
+                        ref lrs.fSeriesLBWidth, ref lrs.iSeriesLBHeight, ref lrs.iTitleRowMaxCount);
+
+                    // The styles flag is sticky. It stays set once any palette has visible labels.
+                    surfaceApplyOwnStyles |= LegendBoxLayoutCalculator.VisibleLabelsOnPalette(palette);
+                }
+                else
+                {
+                    // Without the scale, only the line count of the title matters. For example,
+                    // "A\nB" counts as 2 lines.
+                    string[] titleLines = title.m_strTitleText.Split('\n');
+                    if (lrs.iTitleRowMaxCount < titleLines.Length)
+                    {
+                        lrs.iTitleRowMaxCount = titleLines.Length;
+                    }
+                }
+            }
+
+            // Scale sizes are finalized once, after the maximum lengths have been gathered across
+            // all surface series.
+            if (lrs.bShowSurfaceScales)
+            {
+                LegendBoxLayoutCalculator.CalculateLegendBoxOffsetForTitleScaleAndLabels(legendBox, legendBox.m_legendBoxSurfaceScale,
+                    lrs.iTitleBoxMinWidth, lrs.iTitleBoxMinHeight, lrs.iUnitBoxMinWidth, lrs.iUnitBoxMinHeight,
+                    nMaxSurfaceTitleLength, nMaxSurfaceRangeAnnouncementLength, nMaxSurfacePrefixLength, nMaxSurfaceSuffixLength,
+                    nMaxSurfaceUnitsLength, nMaxSurfaceExponentLength, lrs.fSeriesLBWidth, lrs.iSeriesLBHeight,
+                    surfaceApplyOwnStyles, lrs.fontUnitsText, nScaleBorderWidth,
+                    measureString,
+                    ref lrs.pointTitleStartOffset, ref lrs.pointScaleBoxStartOffset, ref lrs.pointUnitTextStartOffset);
+            }
+
+            if (listSeries.Count > 0)
+            {
+                if (UpdateViewItemCount())
+                {
+                    FreeAllLegendBoxIconData();
+                    PendingFreeLegendBoxIconData();
+                }
+
+                lrs.iRowCount = 1;
+                // The row is at least the title height plus 8, at least the icon height plus the
+                // bounds on both sides, and at least the surface scale item height.
+                lrs.iRowH = Math.Max(lrs.iRowH, nMaxSeriesTitleLength + 8);
+                lrs.iRowH = Math.Max(lrs.iRowH, lrs.iLegendBoxIconHeight + lrs.iBounds * 2);
+                lrs.iRowH = Math.Max(lrs.iRowH, lrs.iSeriesLBHeight);
+                // Starting column width; both layout branches below overwrite it with the larger
+                // of the last measured title width and the header width.
+                lrs.iColumnW = (int)lrs.fSeriesLBWidth;
+
+                float titleCalculator = lrs.fSeriesLBWidth;
+
+                int nEntryHeight = 0;
+                int nHeaderWidth = 0;
+                int nExtraWidth = 0;
+                int nExtraHeight = 0;
+                int nEntryNo = 0;
+
+                // SeriesType categorization emits at most one header per series type, which is why
+                // each loop breaks at the first series shown in the legend. nEntryNo counts these
+                // headers.
+                if (legendBox.m_enumCategorization == LegendBox3DCategorization.SeriesType)
+                {
+                    if (m_listPointLineSeries3D != null)
+                    {
+                        foreach (PointLineSeries3D series in m_listPointLineSeries3D)
+                        {
+                            if (series.m_bShowInLegendBox)
+                            {
+                                UpdateCategoryWidthMax(measureString, legendBox.m_strPointLineSeriesCategoryTitle, lrs, ref lrs.bShowLineSeriesCategory, ref nEntryNo);
+                                break;
+                            }
+                        }
+                    }
+                    if (m_listBarSeries3D != null)
+                    {
+                        foreach (BarSeries3D series in m_listBarSeries3D)
+                        {
+                            if (series.m_bShowInLegendBox)
+                            {
+                                UpdateCategoryWidthMax(measureString, legendBox.m_strBarSeriesCategoryTitle, lrs, ref lrs.bShowBarSeriesCategory, ref nEntryNo);
+                                break;
+                            }
+                        }
+                    }
+                    foreach (WaterfallSeries3D series in m_listWaterfallSeries3D)
+                    {
+                        if (series.m_bShowInLegendBox)
+                        {
+                            UpdateCategoryWidthMax(measureString, legendBox.m_strWaterfallSeriesCategoryTitle, lrs, ref lrs.bShowWaterfallSeriesCategory, ref nEntryNo);
+                            break;
+                        }
+                    }
+                    foreach (SurfaceGridSeries3D series in m_listSurfaceGridSeries3D)
+                    {
+                        if (series.m_bShowInLegendBox)
+                        {
+                            UpdateCategoryWidthMax(measureString, legendBox.m_strSurfaceGridSeriesCategoryTitle, lrs, ref lrs.bShowSurfaceGridSeriesCategory, ref nEntryNo);
+                            break;
+                        }
+                    }
+                    foreach (SurfaceMeshSeries3D series in m_listSurfaceMeshSeries3D)
+                    {
+                        if (series.m_bShowInLegendBox)
+                        {
+                            UpdateCategoryWidthMax(measureString, legendBox.m_strSurfaceMeshSeriesCategoryTitle, lrs, ref lrs.bShowSurfaceMeshSeriesCategory, ref nEntryNo);
+                            break;
+                        }
+                    }
+
+                    // A header width of 8 is added only when some header width was recorded.
+                    if (0 < nHeaderWidth)
+                    {
+                        nHeaderWidth += 8;
+                    }
+                }
+
+                if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                {
+                    // Every listed series is expected to be a surface, bar or point-line series.
+                    foreach (SeriesBase3D series in listSeries)
+                    {
+                        TitleBase seriesTitle = null;
+
+                        if (series is SurfaceSeries3DBase)
+                        {
+                            seriesTitle = ((series as SurfaceSeries3DBase).m_title);
+                        }
+                        else if (series is BarSeries3D)
+                        {
+                            seriesTitle = ((series as BarSeries3D).m_title);
+                        }
+                        else if (series is PointLineSeries3D)
+                        {
+                            seriesTitle = ((series as PointLineSeries3D).m_title);
+                        }
+
+                        if (!series.m_bShowInLegendBox)
+                        {
+                            continue;
+                        }
+
+                        // nEntryNo keeps counting on from any SeriesType headers added above, so
+                        // the entry count covers both headers and series entries.
+                        nEntryNo++;
+
+                        ElvaRo.RenderingDefinitions.RectangleRD rectTitle = UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(measureString, legendBox, lrs, seriesTitle.m_strTitleText);
+
+                        // The title width is reset to the series item width before each entry, so
+                        // only the last measured entry's width is kept after the loop.
+                        titleCalculator = (int)lrs.fSeriesLBWidth;
+                        LightningChart.UpdateSeriesItemSizeOnLegendBox3D(legendBox, measureString, lrs.bHasOnlySurfaceSeries, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                            ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceRangeAnnouncementLength,
+                            series, ref rectTitle);
+                    }
+
+                    lrs.iColumnW = Math.Max((int)titleCalculator, nHeaderWidth);
+                    lrs.iColumnCount = nEntryNo;
+                    lrs.iRowCount = 1;
+
+                    // Row-span wrapping applies only in HorizontalRowSpan layout, and only when the
+                    // combined width of all entries exceeds the client width.
+                    if (lrs.iColumnW * nEntryNo > chart.m_iClientSizeW && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                    {
+                        // The row count rounds the width ratio up. For example, 5 entries 100 wide
+                        // in a 300 wide chart give ceil(500 / 300) = 2 rows.
+                        lrs.iRowCount = (int)Math.Ceiling((double)((float)lrs.iColumnW * (float)nEntryNo / chart.m_iClientSizeW));
+
+                        // There can never be more rows than entries.
+                        if (lrs.iRowCount > nEntryNo)
+                        {
+                            lrs.iRowCount = nEntryNo;
+                        }
+
+                        lrs.iColumnCount = (int)Math.Floor((double)((float)nEntryNo / (float)lrs.iRowCount));
+
+                        // Without this guard a zero entries-per-row value would make the loop
+                        // below spin forever.
+                        if (0 < lrs.iColumnCount)
+                        {
+                            while (lrs.iColumnCount * lrs.iRowCount < nEntryNo)
+                            {
+                                lrs.iRowCount++;
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    int noOfEntriesInSeries = 0;
+
+                    foreach (SeriesBase3D series in listSeries)
+                    {
+                        TitleBase seriesTitle = null;
+
+                        if (series is SurfaceSeries3DBase)
+                        {
+                            seriesTitle = ((series as SurfaceSeries3DBase).m_title);
+                        }
+                        else if (series is BarSeries3D)
+                        {
+                            seriesTitle = ((series as BarSeries3D).m_title);
+                        }
+                        else if (series is PointLineSeries3D)
+                        {
+                            seriesTitle = ((series as PointLineSeries3D).m_title);
+                        }
+
+                        if (!series.m_bShowInLegendBox)
+                        {
+                            continue;
+                        }
+
+                        ElvaRo.RenderingDefinitions.RectangleRD rectTitle = UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(measureString, legendBox, lrs, seriesTitle.m_strTitleText);
+
+                        titleCalculator = (int)lrs.fSeriesLBWidth;
+
+                        // Unlike the horizontal branch, nMaxSurfaceUnitsLength is passed in both
+                        // of the last two length slots here.
+                        LightningChart.UpdateSeriesItemSizeOnLegendBox3D(legendBox, measureString, lrs.bHasOnlySurfaceSeries, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                            ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceUnitsLength,
+                            series, ref rectTitle);
+
+                        // Each entry takes at least the row height; a taller measured entry adds
+                        // its own height instead.
+                        if (nEntryHeight < lrs.iRowH)
+                        {
+                            noOfEntriesInSeries += lrs.iRowH;
+                        }
+                        else
+                        {
+                            noOfEntriesInSeries += nEntryHeight;
+                        }
+                    }
+
+                    int nNoOfScaleEntries = 0;
+
+                    // In SeriesType categorization, each series-type header that was laid out adds
+                    // one row height to the stacked height.
+                    if (legendBox.m_enumCategorization == LegendBox3DCategorization.SeriesType)
+                    {
+                        if (m_listPointLineSeries3D != null && m_listPointLineSeries3D.Count > 0 && lrs.bShowLineSeriesCategory)
+                        {
+                            nNoOfScaleEntries += lrs.iRowH;
+                        }
+                        if (m_listBarSeries3D != null && m_listBarSeries3D.Count > 0 && lrs.bShowBarSeriesCategory)
+                        {
+                            nNoOfScaleEntries += lrs.iRowH;
+                        }
+                        if (m_listWaterfallSeries3D.Count > 0 && lrs.bShowWaterfallSeriesCategory)
+                        {
+                            nNoOfScaleEntries += lrs.iRowH;
+                        }
+                        if (m_listSurfaceGridSeries3D.Count > 0 && lrs.bShowSurfaceGridSeriesCategory)
+                        {
+                            nNoOfScaleEntries += lrs.iRowH;
+                        }
+                        if (m_listSurfaceMeshSeries3D.Count > 0 && lrs.bShowSurfaceMeshSeriesCategory)
+                        {
+                            nNoOfScaleEntries += lrs.iRowH;
+                        }
+                    }
+
+                    int nWholeHeight = noOfEntriesInSeries + nNoOfScaleEntries;
+
+                    lrs.iColumnW = Math.Max((int)titleCalculator, nHeaderWidth);
+
+                    // The initial row count is the stacked height divided by the row height,
+                    // truncated to an integer.
+                    lrs.iRowCount = (int)((float)nWholeHeight / (float)lrs.iRowH);
+
+                    // Column spanning applies only in VerticalColumnSpan layout, and only when the
+                    // stacked height exceeds the client height.
+                    if (nWholeHeight > chart.m_iClientSizeH && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
+                    {
+                        // The column count rounds the height ratio up. For example, a stacked
+                        // height of 500 in a 300 high chart gives ceil(500 / 300) = 2 columns.
+                        lrs.iColumnCount = (int)Math.Ceiling((double)((float)nWholeHeight / (float)chart.m_iClientSizeH));
+
+                        lrs.iRowCount = (int)((float)nWholeHeight / (float)lrs.iColumnCount / lrs.iRowH);
+
+                        // A zero row count would make the loop below spin forever.
+                        if (0 < lrs.iRowCount)
+                        {
+                            while (lrs.iColumnCount * lrs.iRowCount < nWholeHeight / lrs.iRowH)
+                            {
+                                lrs.iColumnCount++;
+                            }
+                        }
+                    }
+                }
+            }
+
+            // This runs even when no 3D series exists, using the defaults set by the specs
+            // constructor.
+            LegendBoxLayoutCalculator.CalculateNonViewXYLegendBoxLocationAndSize(chart, legendBox,
+                lrs.iColumnCount, lrs.iColumnW, lrs.iRowCount, lrs.iRowH,
+                out lrs.iX, out lrs.iY, out lrs.iW, out lrs.iH, lrs.iBounds);
+
+            return lrs;
         }
     }
 }

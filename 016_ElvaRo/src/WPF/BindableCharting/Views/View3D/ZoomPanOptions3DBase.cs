@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             // only the field changes.
             if (zoomPanOptions.m_owner is View3DBase)
             {
-                (zoomPanOptions.m_owner as View3DBase).mtxnp();
+                (zoomPanOptions.m_owner as View3DBase).MarginChangeByClipping(); // recomputes the zoom-pad area from the new padding (CalcMarginEffects)
             }
         }
 

@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound
 		}
 
 		// Internal virtual functions common to renderers
-		internal virtual void RebuildDrawData(double ignored)
+		internal virtual void RebuildDrawData(double ignored = 0)
 		{
 		}
 		internal virtual void FreeDrawData(bool engineChanged = false)
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound
 			}
 
 			item.SetValueRangePalette(pal);
-			item.InvalidateChart(NodeInvalidationFlags.ValueRangePalette);
+			item.InvalidateChart(SeriesPolar.RegenFlags.DrawData); // palette colours: the item's draw data is rebuilt (023/011 palette setters pass 32)
 		}
 
 

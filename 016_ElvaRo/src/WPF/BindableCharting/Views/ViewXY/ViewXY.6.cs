@@ -668,9 +668,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             // Only pointers inside the margins of the plot area are hit-tested.
             if (mouseX < m_iMarginLeft || m_chart.m_iClientSizeW - m_iMarginRight < mouseX || mouseY < m_iMarginTop || m_chart.m_iClientSizeH - m_iMarginBottom < mouseY)
                 return false;
-            // Data-visualization maps are not hit-tested here. Lines and areas share the layer
+            // With no map (Off) nothing is hit-tested here. Lines and areas share the layer
             // index i, so m_aaLines is indexed alongside m_aaDrawMapAreas.
-            if (m_map.m_mapType != MapType.DataVisualizationMap && this.m_aaDrawMapAreas != null)
+            if (m_map.m_mapType != Map.MapType.Off && this.m_aaDrawMapAreas != null)
             {
                 float floatX = mouseX;
                 float floatY = mouseY;
@@ -716,10 +716,10 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                                                     // River and road layers have no fill, so only the
                                                     // line visibility is taken from the layer's draw
                                                     // style.
-                                                    bShowLine = (this.m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.NoLines;
+                                                    bShowLine = (this.m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off;
                                                     break;
                                                 case MapLayer.LayerType.Road:
-                                                    bShowLine = (this.m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.NoLines;
+                                                    bShowLine = (this.m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off;
                                                     break;
                                                 case MapLayer.LayerType.Other:
                                                     bShowArea = this.m_map.m_otherOptions.m_bFillVisible;

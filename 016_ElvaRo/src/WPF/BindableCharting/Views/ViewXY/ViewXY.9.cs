@@ -316,7 +316,7 @@ public partial class ViewXY : View2D
 		// rather than reused.
 		FreeAllSeriesDrawData();
 
-		if(m_map!=null && m_map.m_mapType != MapTypeXY.None)
+		if(m_map!=null && m_map.m_mapType != Map.MapType.Off)
 		{
 			double minLon = m_map.m_dMinLongitude ;
 			double maxLon = m_map.m_dMaxLongitude ;

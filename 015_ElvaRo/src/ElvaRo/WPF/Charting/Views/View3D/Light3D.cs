@@ -6,11 +6,9 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Media;
-using ChartControl = ElvaRo.WPF.Charting.Controls.ChartControl;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
-using TextSource = ElvaRo.WPF.Charting.Views.ViewBarChart.TextSource;
 using ElvaRo.WPF.Charting.TypeConverters;
 using System.Drawing.Design;
 

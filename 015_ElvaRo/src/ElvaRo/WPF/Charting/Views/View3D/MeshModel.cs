@@ -18,6 +18,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     using SharpDX;
     using PointFloat = ElvaRo.WPF.Charting.PointFloat;
     using PointFloat3D = ElvaRo.WPF.Charting.PointFloat3D;
+    using PointDouble3D = ElvaRo.WPF.Charting.PointDouble3D;
     using Cull = ElvaRo.WPF.Charting.Cull;
     using ShadeMode = ElvaRo.WPF.Charting.ShadeMode;
 
@@ -640,7 +641,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         public static readonly DependencyProperty CursorTrackEnabledProperty = ChartNode.RegisterDependencyProperty<bool, MeshModel>(
             "CursorTrackEnabled",
             true,
-            new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged),
+            new PropertyChangedCallback(UserInteractiveObject.EnableCursorTrackingChanged),
             null,
             null);
 
@@ -1530,7 +1531,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The ray starts at the camera and passes through the pointer position of the active
             // 3D view.
-            var pickRay = m_Chart.m_activeView3D.ConvertScreenCoordToRayFromCameraLocation(refPos.ToVector2());
+            var pickRay = m_Chart.rbiwc.CreatePickRay(new Vector2(refPos.X, refPos.Y));
 
             var r = this.IsPositionOver(
                 (int)refPos.X,
@@ -1574,7 +1575,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // TriangleTraced fires only on pointer moves while the pointer is over the model and
             // the model is idle-over or selected. The hit data comes from the last IsPositionOver
             // call.
-            if (eventType == UserInteractiveDeviceEventType.Moved && m_bUserInteraction && m_bMouseOver)
+            if (eventType == UserInteractiveDeviceEventType.Moved && m_bUserInteraction && m_bMouseIsOver)
             {
                 if (m_interactionState == InteractionState.IdleOver || m_interactionState == InteractionState.Selected)
                 {
@@ -1667,7 +1668,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 distance = hitDistance;
                 // A highlighted model looks different while hovered, so its draw data has to be
                 // rebuilt.
-                if (m_mouseHighlight != MouseHighlight.None)
+                if (m_mouseHighlight != Highlight.None)
                 {
                     m_bIsDrawDataDirty = true;
                 }
@@ -1727,7 +1728,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_bFillColorsRequiresUpdate = true;
             // m_colorWireframe is not serialized, so it is rebuilt from the serialized UI color.
             // Without this the wireframe would come back with a default color.
-            m_colorWireframe = m_colorWireframeUI.ToColorRD();
+            m_colorWireframe = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorWireframeUI);
         }
 
         /// <summary>

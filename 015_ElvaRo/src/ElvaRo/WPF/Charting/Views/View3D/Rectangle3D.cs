@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			
 			if (useDIP)
 			{
-				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
+				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 			}
 			
 			var ray = m_Chart.view3D.RayAt(new Vector2(x, y));

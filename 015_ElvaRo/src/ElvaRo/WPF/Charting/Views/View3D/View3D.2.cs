@@ -22,7 +22,6 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D m_deviceButtonActionZoomed;
         internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction3D m_prevDeviceButtonActionMode;
         internal global::SharpDX.Ray m_rayPointer;
-        internal global::ElvaRo.WPF.Charting.UserInteractiveObject rblon;
         internal int rbmkg;
         internal global::ElvaRo.WPF.Charting.Views.View3D.View3D.CameraViewChangedHandler rbmkj;
         internal global::ElvaRo.WPF.Charting.Views.View3D.View3D.DimensionsChangedHandler rbmkk;
@@ -207,19 +206,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             return ret;
         }
 
-        internal RevisionList<SeriesBase3D> GetAll3DSeriesWithinRevisionList()
+        internal MultiList<SeriesBase3D> GetAll3DSeriesWithinRevisionList()
         {
-            RevisionList<SeriesBase3D> revi = new RevisionList<SeriesBase3D>();
-            revi.AddAllExceptNull(m_listSurfaceGridSeries3D?.FindAll(ser => ser.BackgroundMesh == true));
+            MultiList<SeriesBase3D> revi = new MultiList<SeriesBase3D>();
+            revi.Add(m_listSurfaceGridSeries3D?.FindAll(ser => ser.BackgroundMesh == true));
             // Both lists are split by the BackgroundMesh flag. The background parts go first and
             // the rest later, so the order here sets the legend order. A null list yields null
             // through ?., and AddAllExceptNull skips it.
-            revi.AddAllExceptNull(m_listSurfaceMeshSeries3D?.FindAll(ser => ser.BackgroundMesh == true)); //add background meshes before normal series (so the legend gets ordered correctly)
-            revi.AddAllExceptNull(m_listWaterfallSeries3D);
-            revi.AddAllExceptNull(m_listPointLineSeries3D);
-            revi.AddAllExceptNull(m_listSurfaceGridSeries3D?.FindAll(ser => ser.BackgroundMesh != true));
-            revi.AddAllExceptNull(m_listSurfaceMeshSeries3D?.FindAll(ser => ser.BackgroundMesh != true));
-            revi.AddAllExceptNull(m_listBarSeries3D);
+            revi.Add(m_listSurfaceMeshSeries3D?.FindAll(ser => ser.BackgroundMesh == true)); //add background meshes before normal series (so the legend gets ordered correctly)
+            revi.Add(m_listWaterfallSeries3D);
+            revi.Add(m_listPointLineSeries3D);
+            revi.Add(m_listSurfaceGridSeries3D?.FindAll(ser => ser.BackgroundMesh != true));
+            revi.Add(m_listSurfaceMeshSeries3D?.FindAll(ser => ser.BackgroundMesh != true));
+            revi.Add(m_listBarSeries3D);
             return revi;
         }
 
@@ -232,7 +231,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // The revision list is disposed once its items have been copied, so the caller gets a
             // plain list that stays valid after disposal.
-            using (RevisionList<SeriesBase3D> ser = GetAll3DSeriesWithinRevisionList())
+            using (MultiList<SeriesBase3D> ser = GetAll3DSeriesWithinRevisionList())
             {
                 List<SeriesBase3D> retVal = new List<SeriesBase3D>();
                 retVal.AddRange(ser);

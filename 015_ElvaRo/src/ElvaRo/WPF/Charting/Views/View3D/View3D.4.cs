@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // Each branch captures the item as the active object (mibMouseOn.Item) only when the press
             // moved it out of Idle and no other object already holds the capture. That way the
-            // first object to react owns the drag. Any previously tracked object in rblon is idled
+            // first object to react owns the drag. Any previously tracked object in m_mibSelected is idled
             // so that two objects are never left in a pressed state.
             if (item is Axis3DBase)
             {
@@ -185,10 +185,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;
-                    if (rblon != item)
-                        SetInteractiveObjectToIdle(rblon);
+                    if (m_mibSelected != item)
+                        SetInteractiveObjectToIdle(m_mibSelected);
 
-                    rblon = item;
+                    m_mibSelected = item;
                     return true;
                 }
                 return false;
@@ -199,10 +199,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;
-                    if (rblon != item)
-                        SetInteractiveObjectToIdle(rblon);
+                    if (m_mibSelected != item)
+                        SetInteractiveObjectToIdle(m_mibSelected);
 
-                    rblon = item;
+                    m_mibSelected = item;
                     return true;
                 }
                 return false;
@@ -213,10 +213,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;
-                    if (rblon != item)
-                        SetInteractiveObjectToIdle(rblon);
+                    if (m_mibSelected != item)
+                        SetInteractiveObjectToIdle(m_mibSelected);
 
-                    rblon = item;
+                    m_mibSelected = item;
                     return true;
                 }
                 return false;
@@ -335,20 +335,25 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         /// <summary>
         /// The series are hit-tested in parallel, one task per series, and all tasks append into
-        /// the shared hits list. The fresh object stored in rbmxf is handed to the worker alongside
+        /// the shared hits list. A fresh lock object guards
         /// that list, since List&lt;T&gt; is not safe for concurrent Add. The order of the hits is
         /// nondeterministic, which is why the caller sorts by distance afterwards.
         /// </summary>
         internal void HitTestSeries(List<SeriesBase3D> seriesList, List<UserInteractiveObjectHitInfo3D> hits, int x, int y, Ray ray, UserInteractiveDeviceEventArgs eventArguments)
 		{
-			ppcxn ppc = new ppcxn();
-			ppc.rbmxc = x;
-			ppc.rbmxd = y;
-			ppc.rbfat = ray;
-			ppc.rbmxe = eventArguments;
-			ppc.rbmxg = hits;
-			ppc.rbmxf = new Object();
-			Parallel.ForEach(seriesList, global::tavrp.rbegm, new Action<SeriesBase3D>(ppc.rbmxh));
+			Object lockObject = new Object();
+			Parallel.ForEach(seriesList, global::ElvaRo.LCMultiThreading.Options, series =>
+			{
+				float distance;
+				if (series.m_bVisible && series.IsPositionOver(x, y, ray, out distance, false))
+				{
+					UserInteractiveObjectHitInfo3D hit = CreateHitResult(eventArguments, distance, series);
+					lock (lockObject)
+					{
+						hits.Add(hit);
+					}
+				}
+			});
 		}
 
         internal static UserInteractiveObjectHitInfo3D CreateHitResult(UserInteractiveDeviceEventArgs eventArguments, float distance, Object target)
@@ -838,16 +843,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				}
 			}
 
-			// The base handler gets the wheel only when no object is tracked in rblon. Otherwise a
+			// The base handler gets the wheel only when no object is tracked in m_mibSelected. Otherwise a
 			// tracked object that is still active takes the wheel, and an idle one defers to the
 			// base handler. Annotations with rbkpl set take the wheel even when idle.
-			if (rblon == null && base.WheelScrolled(eventArguments, chart))
+			if (m_mibSelected == null && base.WheelScrolled(eventArguments, chart))
 				return true;
 
 			// send mouse wheel scrolled event to currently interacted user interactive object
-			if (!rbmxr && rblon != null)
+			if (!m_bRotationInProgress && m_mibSelected != null)
 			{
-				UserInteractiveObject item = rblon;
+				UserInteractiveObject item = m_mibSelected;
 				bool flag2 = item.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && item.m_interactionState != UserInteractiveObject.InteractionState.Idle;
 				if (item is Annotation3D)
 				{
@@ -894,7 +899,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			axis.SetRange(new_min, new_min + range);
 			// rbqdo receives the range as it was before the pan.
-			axis.rbqdo(current_min, current_max);
+			axis.CheckAndRestoreAxisRangeOnPan(current_min, current_max);
 			lock (base.m_Chart.m_updateLock)
 			{
 				base.m_Chart.m_iUpdateCount--;

@@ -192,7 +192,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         protected override void Dispose(bool disposing)
         {
             if( disposing ) {
-                this.rbmti().rbkqn();
+                this.GetAll3DSeriesWithinRevisionList().TryDisposeAndClearLists();
                 if( m_listMeshModels != null ) m_listMeshModels.DisposeAllAndClear();
                 if( m_listVolumeModels != null ) m_listVolumeModels.DisposeAllAndClear();
                 if( m_listAnnotations != null ) m_listAnnotations.DisposeAllAndClear();
@@ -464,7 +464,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             m_wallBottom = new WallXZ(this, WallType.Bottom);
             m_wallBottom.m_bVisible = true;
-            m_wallBottom.m_wallGridStrips = global::tawan.rbgug;
+            m_wallBottom.m_wallGridStrips = global::ElvaRo.Common.InternalEnums.WallGridStrip.Both;
             _walls_2d.Add(m_wallBottom);
         }
 
@@ -477,7 +477,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             m_wallTop = new WallXZ(this, WallType.Top);
             m_wallTop.m_bVisible = false;
-            m_wallTop.m_wallGridStrips = global::tawan.rbgug;
+            m_wallTop.m_wallGridStrips = global::ElvaRo.Common.InternalEnums.WallGridStrip.Both;
             _walls_2d.Add(m_wallTop);
         }
 
@@ -490,7 +490,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             m_wallLeft = new WallYZ(this, WallType.Left);
             m_wallLeft.m_bVisible = true;
-            m_wallLeft.m_wallGridStrips = global::tawan.rbhvk;
+            m_wallLeft.m_wallGridStrips = global::ElvaRo.Common.InternalEnums.WallGridStrip.Dim1;
             _walls_2d.Add(m_wallLeft);
         }
 
@@ -503,7 +503,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             m_wallRight = new WallYZ(this, WallType.Right);
             m_wallRight.m_bVisible = true;
-            m_wallRight.m_wallGridStrips = global::tawan.rbhvk;
+            m_wallRight.m_wallGridStrips = global::ElvaRo.Common.InternalEnums.WallGridStrip.Dim1;
             _walls_2d.Add(m_wallRight);
         }
 
@@ -522,7 +522,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             ColorRD colorWallGridTemp = m_wallBack.m_colorWallGridDim1;
             ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
             ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim2, colorWallGridTemp, ref m_wallBack.m_colorWallGridDim2UI);
-            m_wallBack.m_wallGridStrips = global::tawan.rbhvl;
+            m_wallBack.m_wallGridStrips = global::ElvaRo.Common.InternalEnums.WallGridStrip.Dim2;
             _walls_2d.Add(m_wallBack);
         }
 
@@ -544,7 +544,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
             colorWallGridTemp = m_wallFront.m_colorWallGridDim1;
             ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
             ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim2, colorWallGridTemp, ref m_wallFront.m_colorWallGridDim2UI);
-            m_wallFront.m_wallGridStrips = global::tawan.rbhvl;
+            m_wallFront.m_wallGridStrips = global::ElvaRo.Common.InternalEnums.WallGridStrip.Dim2;
             _walls_2d.Add(m_wallFront);
         }
 
@@ -710,7 +710,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         private void NotifySeriesAxesChanged()
         {
             foreach( SeriesBase3D series3D in this.GetAll3DSeries() ) {
-                series3D.rbmpr();
+                series3D.UpdateAxisReferences();
             }
         }
 
@@ -906,7 +906,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_invertedMatrix;
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ZoomBoxStyle m_viewPortConversion = null;
+        internal ElvaRo.RenderingDefinitions.ZoomBoxStyle m_viewPortConversion;
 
         [NonSerialized]
         Plane _panXZplane = new Plane();

@@ -1648,9 +1648,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         protected void AdjustSelectedAnnotationTargetZ(int zChange)
         {
-            if (m_selectedObject != null && m_selectedObject is Annotation3DBase && this is View3D)
+            if (m_mibSelected != null && m_mibSelected is Annotation3DBase && this is View3D)
             {
-                Annotation3DBase anno = m_selectedObject as Annotation3DBase;
+                Annotation3DBase anno = m_mibSelected as Annotation3DBase;
                 if (anno.m_bSelected)
                 {
                     // Only a shown annotation that is hovered or selected is moved in Z.

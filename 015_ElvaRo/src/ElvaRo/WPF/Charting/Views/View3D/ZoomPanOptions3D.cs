@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// The WPF color is derived from the render color so the serialized UI value matches
 			// the default.
-			this.m_colorZoomBoxUI = this.m_colorZoomBox.ToWPF();
+			this.m_colorZoomBoxUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_colorZoomBox);
 		}
 		private void InitRectangleZoomingThreshold()
 		{
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			// Without a parent both outputs are inverted sentinels, so min is greater than max on
 			// every axis; callers must check the false return before using them.
-			if(m_parent == null)
+			if(m_Parent == null)
 			{
 				minimum = new PointDouble3D(double.MaxValue, double.MaxValue, double.MaxValue);
 				maximum = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			minimum = new PointDouble3D();
 			maximum = new PointDouble3D();
 
-			List<SeriesBase3D> listSeries = this.m_owner.mfGetSeriesList();
+			List<SeriesBase3D> listSeries = this.m_owner.GetAllSeries();
 			int count = listSeries.Count;
 			if(0 < count)
 			{

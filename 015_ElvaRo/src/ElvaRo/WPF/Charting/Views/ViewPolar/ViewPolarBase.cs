@@ -12,7 +12,6 @@ using static ElvaRo.WPF.Charting.Views.View2D;
 using static ElvaRo.Common.InternalExtensions.InternalExtensions;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.DirectX;
 using System.Windows;
 using ElvaRo.WPF.Charting.SeriesRound;
 
@@ -483,10 +482,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             PolarSeriesPoint serie;
             int pointLineSeriesCount = m_listPolarLineSeries.Count;
             int areaSeriesCount = m_listAreaSeriesPolar.Count;
-            PointFloat pfCenter = rbmfa;
+            PointFloat pfCenter = DrawingCenter;
             // rbmds is halved and squared, so points beyond that radius from the center are
             // dropped for clipping series without taking a square root.
-            double dCoeffSquared = Math.Pow((rbmds / 2d), 2);
+            double dCoeffSquared = Math.Pow((m_dContentDiameter / 2d), 2);
             // Point-line series come first in the index range, then area series at i -
             // pointLineSeriesCount. Intensity-grid series are not part of the auto-fit bounds.
             for (int i = 0; i < pointLineSeriesCount + areaSeriesCount; ++i)
@@ -544,9 +543,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             if (sbp == null) throw new ArgumentException("Series is not properly defined! It must be APointLineSeriesPolar");
 
             int count = sbp.Points.Length;
-            PointFloat pfCenter = rbmfa;
+            PointFloat pfCenter = DrawingCenter;
             bool clip = series.ClipInsideGraph;
-            double dCoeffSquared = Math.Pow(rbmdt, 2);
+            double dCoeffSquared = Math.Pow(mtyiw, 2);
 
             for (int i = 0; i < count; i++)
             {
@@ -579,11 +578,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             // The loop runs to rbflq and not Points.Length. It reads the precomputed coordinates,
             // so both arrays must hold at least that many entries.
             int count = sbp.m_iPointCount;
-            PointFloat pfCenter = rbmfa;
+            PointFloat pfCenter = DrawingCenter;
             bool clip = series.ClipInsideGraph;
             int iOut = -1;
             double dTemp, dMin = double.MaxValue;
-            double dCoeffSquared = Math.Pow(rbmdt, 2);
+            double dCoeffSquared = Math.Pow(mtyiw, 2);
             for (int i = 0; i < count; i++)
             {
                 PointFloat pf = sbp.m_PreCalculatedPF[i];

@@ -962,7 +962,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRou=(ElvaRo.WPF.Charting.Annotations.AnnotationRound)sender;
 				if ((flags & 8192) == 8192)
 				{
-					this.mtxnv(annotationRou, propertyName, this);
+					this.ChangeAnnotationOrder(annotationRou, propertyName, this);
 				}
 				else
 				{
@@ -1045,7 +1045,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)coord.X, (float)coord.Y);
 			double num=this.m_dOuterRadSq;
-			return pointFloat.mtsmx(this.DrawingCenter) < num;
+			return global::ElvaRo.Common.InternalExtensions.InternalExtensions.DistanceCbSquareTo(pointFloat, this.DrawingCenter) < num;
 		}
 
 		/// <summary>
@@ -1362,7 +1362,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			double zoomFactor=zoomPanOptions.m_dZoomFactor;
 			if (zoomPanOptions.m_mouseWheelZooming && this.m_Chart.m_activeScrollBar==null && eventArguments.Delta!=0)
 			{
-				PointInt position=ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), jjkrs.mtrvz);
+				PointInt position=ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
 				if (eventArguments.Delta > 0)
 				{
 					double factorIn=1 + zoomFactor * (double)eventArguments.Delta / 1000;
@@ -2388,11 +2388,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			RD_DX::PointFloat padding=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeAsRDPF(this.GetZoomPadding());
 			double zoomScale=(double)System.Math.Min(this.graphArea.Size.Width - padding.X, this.graphArea.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
 			double radius=this.CalcRadius(zoomScale);
-			RD_DX::PointFloat offset=ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.graphArea) - ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.mtxnd);
+			RD_DX::PointFloat offset=ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.graphArea) - ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.m_rectZoomPadArea);
 			offset.Y = offset.Y * -1;
 			RD_DX::PointFloat center=offset / (float)radius;
 			this.SetZoomScale((double)((float)zoomScale), true);
-			this.SetZoomCenter(new PointUnitCircle(jjkrh.mttfb(center)), true);
+			this.SetZoomCenter(new PointUnitCircle(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToChart(center)), true);
 		}
 		/// <summary>
 		/// This is the radius in pixels for a zoom factor. The natural diameter is scaled and

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         internal GridLineTree Tree = null;
         internal GridLine Parent = null;
         internal List<GridLine> Childs = new List<GridLine>();
-        internal ArcDef Arc = null;
+        internal ArcDef Arc;
         internal RenderingDefinitions.PointFloat  StartPoint;
         internal RenderingDefinitions.PointFloat  InitialStartPoint;
         internal RenderingDefinitions.PointFloat  EndPoint;

@@ -1695,10 +1695,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			if (pointLineSeries != null)
 			{
-				iLineSeekIndex0 = pointLineSeries.m_iLineLastRangeSeekStartPointIndex0;
-				iLineSeekIndex1 = pointLineSeries.m_iLineLastRangeSeekStartPointIndex1;
-				pointLineSeries.m_iLineLastRangeSeekStartPointIndex0 = 0;
-				pointLineSeries.m_iLineLastRangeSeekStartPointIndex1 = 0;
+				iLineSeekIndex0 = pointLineSeries.m_iLastRealIndexVisibleRangeStart;
+				iLineSeekIndex1 = pointLineSeries.m_iLastRealIndexVisibleRangeStart_XMinIndex;
+				pointLineSeries.m_iLastRealIndexVisibleRangeStart = 0;
+				pointLineSeries.m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
 			}
 			// A -1 sample index and the axis minimum as last X make the conversion start from the
 			// beginning of the visible range.
@@ -1746,8 +1746,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			if (pointLineSeries != null)
 			{
-				pointLineSeries.m_iLineLastRangeSeekStartPointIndex0 = iLineSeekIndex0;
-				pointLineSeries.m_iLineLastRangeSeekStartPointIndex1 = iLineSeekIndex1;
+				pointLineSeries.m_iLastRealIndexVisibleRangeStart = iLineSeekIndex0;
+				pointLineSeries.m_iLastRealIndexVisibleRangeStart_XMinIndex = iLineSeekIndex1;
 			}
 			plsBase.rbnuo = dLinePrevLastPointX;
 			plsBase.rbneh = iLinePrevLastSampleIndex;
@@ -2389,7 +2389,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							if (titleBase.m_fill != null)
 								if (titleBase.m_fill.m_enumStyle != RectFillStyle.None)
 									m_Chart.FillShape(
-										rectDrawText, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
+										rectDrawText, new PointFloat(0.5f, 0.5f),
 										titleBase.m_fill, true, m_Chart.m_viewXY.m_drawRoundGraphRectInside,
 										titleBase.m_dAngle, titleBase.m_border.m_style, (float)titleBase.m_border.m_dWidth,
 										titleBase.m_border.m_color1, titleBase.m_border.m_color2, false);

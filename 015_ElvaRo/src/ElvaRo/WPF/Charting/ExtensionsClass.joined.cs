@@ -1,0 +1,32 @@
+// ExtensionsClass: joined from 016_ElvaRo/src/WPF/BindableCharting/ExtensionsClass.cs (018 has the same copy), adapted to
+// ElvaRo.WPF.Charting; only the members that 015/023 call outside the excluded files: ToCurrentPlat (LanneRen.7:37) and
+// ToWpfColor (023 Common.cs:617 by class name; RenderEngineGDIExtensions:51, RenderingConversionExtensions:44 and
+// ExtensionsMethodsInternal:72 call it on the System.Drawing color, so here it takes `this`).
+using System.ComponentModel;
+using System.Windows.Media;
+
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// Helpers that the chart's files call by class name.
+	/// </summary>
+	[Description("Helper methods.")]
+	internal static class ExtensionsClass
+	{
+		/// <summary>
+		/// The color in this platform's form: a WPF color stays as it is.
+		/// </summary>
+		internal static Color ToCurrentPlat(this Color color)
+		{
+			return color;
+		}
+
+		/// <summary>
+		/// The System.Drawing color as a WPF color, channel by channel.
+		/// </summary>
+		internal static Color ToWpfColor(this System.Drawing.Color color)
+		{
+			return Color.FromArgb(color.A, color.R, color.G, color.B);
+		}
+	}
+}
