@@ -24,7 +24,6 @@ namespace ElvaRo.WPF.Charting.Maps
 		internal bool m_lineSet;
 		internal bool rbose;
 		internal global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.PointFloat>[] rbosg;
-		internal bool rbosj;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbosq;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbosr;
 		internal bool rjuyk;

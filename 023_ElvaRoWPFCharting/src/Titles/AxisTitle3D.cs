@@ -96,8 +96,6 @@ namespace ElvaRo.WPF.Charting.Titles
             if (disposing && m_fontRef != null) m_fontRef.Dispose();
 
             m_fontRef = null;
-
-            m_textResource = null;
             
             base.Dispose(disposing);
         }
@@ -113,7 +111,7 @@ namespace ElvaRo.WPF.Charting.Titles
 
             // Get transformed DIP coordinates:
             if (useDIP)
-                UserInteractiveObject.TransformDipCoordinates(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             // If title is rotated, rotate point around title center:
             if (m_rotationAngle != 0)
             {

@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             if ((m_viewXY.m_map != null) && _featureNumbers[9] > 0)
             {
-                if (m_viewXY.m_map.m_mapType != MapType.NotDefined)
+                if (m_viewXY.m_map.m_mapType != Maps.Map.MapType.Off)
                 {
                     // A range change from the aspect ratio also forces the map draw data to be
                     // refreshed.

@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
             // Owners are set even when nothing is rebuilt. The rebuild runs only for an actual map
             // whose data is marked dirty.
-            if (map == null || map.m_mapType == MapType.NoMap || m_bMapDataDirty == false)
+            if (map == null || map.m_mapType == Map.MapType.Off || m_bMapDataDirty == false)
             {
                 return;
             }
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         aLocations[cityI] = listCities[cityI].Location.ToPointFloat();
                     }
-                    PointFloat[] aGraphCoordinates = m_viewXY.ValuesToCoordsNonDPI(aLocations, graphSegmentTop, graphSegmentHeight, xMinimum, xMaximum, xAxis, yAxis);
+                    var aGraphCoordinates = m_viewXY.ValuesToCoordsNonDPI(aLocations, graphSegmentTop, graphSegmentHeight, xMinimum, xMaximum, xAxis, yAxis);
 
                     #region Draw Cities
                     // cities are drawn in order (reverse)
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.BindableCharting
                     if (0 < listPCcityLocationsOfLayers[catI].Count)
                     {
                         DrawData ddCities = null;
-                        m_rd.MakeShapeListDrawData(ref ddCities, listPCcityLocationsOfLayers[catI].ToArray(), pointShape.ToPointShapeData(), !map.m_bMouseInteraction, false);
+                        m_rd.MakeShapeListDrawData(ref ddCities, listPCcityLocationsOfLayers[catI].ToRenderingType(), pointShape.ToPointShapeData(), !map.m_bMouseInteraction, false);
                         m_listCityShapeDrawData.Add(ddCities);
                     }
                 }

@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
 
             // A map of type None is not a failure, so the dirty flag is left as it is.
-            if (map.m_mapType == Map.MapType.None)
+            if (map.m_mapType == Map.MapType.Off)
             {
                 return;
             }
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
             }
 
-            if (map.m_mapType == Map.MapType.None)
+            if (map.m_mapType == Map.MapType.Off)
             {
                 return;
             }
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.BindableCharting
             // intensity series, and the rest are drawn straight over it afterwards. With -1 the
             // cached part is empty and every layer goes on top.
             int intensitySeriesBeforeLayer = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-            bool drawMap = map.m_mapType != Map.MapType.None && map.m_aLayers != null;
+            bool drawMap = map.m_mapType != Map.MapType.Off && map.m_aLayers != null;
 
             if (drawMap)
             {
@@ -657,13 +657,13 @@ namespace ElvaRo.WPF.BindableCharting
                             }
                         case MapLayer.LayerType.River:
                             {
-                                bShowLine = (((currentLayer as LineLayer).m_lineDrawStyle) != Map.DrawStyle.None);
+                                bShowLine = (((currentLayer as LineLayer).m_lineDrawStyle) != Map.DrawStyle.Off);
                                 lineStyle = map.m_riverOptions.m_lineStyle;
                                 break;
                             }
                         case MapLayer.LayerType.Road:
                             {
-                                bShowLine = (((currentLayer as LineLayer).m_lineDrawStyle) != Map.DrawStyle.None);
+                                bShowLine = (((currentLayer as LineLayer).m_lineDrawStyle) != Map.DrawStyle.Off);
                                 lineStyle = map.m_roadOptions.m_lineStyle;
                                 break;
                             }

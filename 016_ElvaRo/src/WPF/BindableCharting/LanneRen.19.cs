@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // Tiled-original bitmaps are centered on the anchor point, turned by the
                     // angle, and moved by whole pixels so tiles stay pixel-aligned. With anchor
                     // (0, 0), dir is (0.5 × width, -0.5 × height) before rotation.
-                    if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.TiledOriginal)
+                    if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Tile)
                     {
                         ElvaRo.RenderingDefinitions.PointFloat cs = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
                         ElvaRo.RenderingDefinitions.PointFloat dir = new ElvaRo.RenderingDefinitions.PointFloat((0.5f - anchor.X) * rect.Width, (anchor.Y - 0.5f) * rect.Height);

@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.BindableCharting
                         {
                             bSatelliteTileLayer = true;
                         }
-                        else if (tileLayer.m_layerType == ElvaRo.WPF.BindableCharting.Maps.TileLayer.LayerType.OpenStreetMap)
+                        else if (tileLayer.m_layerType == ElvaRo.WPF.BindableCharting.Maps.TileLayer.LayerType.Street)
                         {
                             bStreetEtcTileLayer = true;
                         }

@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // Map refresh runs only when feature 9 is licensed and no built-in map type is
                 // set. During export, a pending tile fetch aborts the frame, and a failed tile
                 // read marks the capture as failed.
-                if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_map != null && _featureNumbers != null && _featureNumbers[9] > 0 && m_viewXY.m_map.m_mapType == MapType.None)
+                if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_map != null && _featureNumbers != null && _featureNumbers[9] > 0 && m_viewXY.m_map.m_mapType == Maps.Map.MapType.Off)
                 {
                     CheckMapDDFreeingStatus();
                     RefreshMap();
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.BindableCharting
                     else if (ActiveView.ViewXY == m_chartType)
                     {
                         bool bData2DUsed = m_viewXY.GetAll2DSeries().Count > 0;
-                        bool bMapUsed = m_viewXY.m_map.m_mapType != MapType.None || m_viewXY.m_map.m_listTileLayers.Count > 0;
+                        bool bMapUsed = m_viewXY.m_map.m_mapType != Maps.Map.MapType.Off || m_viewXY.m_map.m_listTileLayers.Count > 0;
                         if (m_viewXY.m_map.m_bChartHasFaultySize)
                         {
                             //Do another adjust aspect here to possible remove faults from map drawing

@@ -99,6 +99,16 @@ namespace ElvaRo.WPF.BindableCharting
 
 		#region Private methods
 
+		/// <summary>
+		/// Handler of ManipulationInertiaStarting (registered in the constructor): marks the inertia phase, the only place
+		/// m_bManipulationInertia is set. While it is set OnManipulationDelta keeps processing one-contact inertial deltas and
+		/// OnMouseMove consumes the next move and clears it.
+		/// </summary>
+		private void OnManipulationInertiaStarting(object sender, ManipulationInertiaStartingEventArgs e)
+		{
+			m_bManipulationInertia = true;
+		}
+
 		// Since LanneRen now uses its own coordinate system, that differs from WPF default, manipulation handling needs some overriding.
 		// This overriding of OnManipulationDelta fixes that.
 		/// <summary>

@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     Map map = m_viewXY.m_map;
 
-                    bool bMapZoomOutForce = (map != null && map.m_mapType != AvailableMaps.None && map.m_bZoomOut);
+                    bool bMapZoomOutForce = (map != null && map.m_mapType != Map.MapType.Off && map.m_bZoomOut);
 
                     if ((m_viewXY.ZoomPanState == ZoomPanState2D.Panning || axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis) || bMapZoomOutForce)
                     {

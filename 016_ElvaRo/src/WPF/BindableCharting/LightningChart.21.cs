@@ -420,6 +420,27 @@ namespace ElvaRo.WPF.BindableCharting
             // labels.
             bool draw_end_point_tick = axisX.m_iEndPointMajorTickThreshold > -1 ? iLabelIndex < axisX.m_iEndPointMajorTickThreshold : true;
 
+            // The end-point label step is this pass's local function; its body stands compiled in LightningChart.46 (fn.AddEndPointLabel,
+            // state in LightningChart.fn.cs: this method's locals, labelBaseY as fLabelBaseY). It runs on them and hands back what it wrote.
+            void ApplyMinMaxTickValues(double endPointValue, BatchTextDrawItem nearestVisibleMajorTick, int iNearestVisibleMajorTickIndex,
+                Func<double, double, double, double, bool> doValuesOverlap, ref List<BatchTextDrawItem> listBatchAxisLabels)
+            {
+                fn state = new fn
+                {
+                    axisX = axisX, xAxisMin = xAxisMin, xAxisMax = xAxisMax, dXFactor = dXFactor, iGraphWidth = iGraphWidth,
+                    fLeftEdge = fLeftEdge, fRightEdge = fRightEdge, drawTicksAndAxis = drawTicksAndAxis, strTimeFormat = strTimeFormat,
+                    iLenOfLastLabelInChars = iLenOfLastLabelInChars, iLenOfLastLabelInPixels = iLenOfLastLabelInPixels, fLabelBaseY = labelBaseY,
+                    labelLocation = labelLocation.ToRenderingType(), font = font, colorLabels = colorLabels, rectUnknownDim = rectUnknownDim
+                };
+                state.AddEndPointLabel(endPointValue, nearestVisibleMajorTick, iNearestVisibleMajorTickIndex, doValuesOverlap, ref listBatchAxisLabels);
+                fX = state.fX;
+                iX = state.iX;
+                strValue = state.strValue;
+                iTextW = state.iTextW;
+                labelLocation = state.labelLocation.ToChartType();
+                rectUnknownDim = state.rectUnknownDim;
+            }
+
             if (drawTicksAndAxis && axisX.m_bLabelsVisible && axisX.m_bEndPointLabelsVisible && draw_end_point_tick)
             {
                 
@@ -473,7 +494,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (drawTicksAndAxis && bAxisLogarithmic && minorDivTicks != null && minorDivTicks.Length != 0 && listBatchLabels.Count <= axisX.m_iEndPointMajorTickThreshold && axisX.m_bEndPointLabelsVisible)
             {
                 labelLocation.Y = labelBaseY;
-                AddMinorTickText(strTimeFormat, labelLocation, font, colorLabels, rectUnknownDim, 2, points, minorDivTicks, logMinorTickValueList, listBatchLabels, axisX, axisX.m_title, Alignment.Center, (Alignment)axisX.m_enumLabelsPos);
+                AddMinorTickText(strTimeFormat, labelLocation.ToRenderingType(), font, colorLabels, rectUnknownDim, 2, points.ToRenderingType(), minorDivTicks.ToRenderingType(), logMinorTickValueList, listBatchLabels, axisX, axisX.m_title, Alignment.Center.ToRenderingType(), ((Alignment)axisX.m_enumLabelsPos).ToRenderingType());
             }
 
             int arrayLen = points.Length;

@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.BindableCharting
 									// converted to screen coordinates and drawn on its own.
 									for (int i = line.m_aaLinePoints.Length, j = 0; j < i; j++)
 										{
-										PointFloat[] acp = m_viewXY.ValuesToCoordsNonDPI(line.m_aaLinePoints[j], top, h, map.m_xAxis.m_dMinimum, map.m_xAxis.m_dMaximum, map.m_xAxis, map.m_yAxis);
+										PointFloat[] acp = m_viewXY.ValuesToCoordsNonDPI(line.m_aaLinePoints[j], top, h, map.m_xAxis.m_dMinimum, map.m_xAxis.m_dMaximum, map.m_xAxis, map.m_yAxis).ToChartType();
 
 										m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(acp.ToRenderingType(), false, layerLineStyle, true), true);
 
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.BindableCharting
 			Map map = m_viewXY.m_map;
 			// If the map is off or draw optimization is active, points and labels are drawn only
 			// when an intensity layer split is set.
-			if (map.m_mapType == MapType.NotInUse || map.m_drawOptimization != MapDrawOptimization.Off)
+			if (map.m_mapType == Map.MapType.Off || map.m_drawOptimization != Map.RenderingOptimization.None)
 				{
 				if (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)
 					return;
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 			for (int i = 0; i < iFlags; i++)
 				{
-				DrawDataGdi ddg = m_rdGDI.MakeShapeListDrawData(m_viewXY.m_map.m_listCityShapeLocations[i].ToArray(),
+				DrawDataGdi ddg = m_rdGDI.MakeShapeListDrawData(m_viewXY.m_map.m_listCityShapeLocations[i].ToRenderingType(),
 					m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle.ToMarkerSymbolData(),
 					PointColoringTarget.Off, null);
 				m_rdGDI.DrawWithDrawData(ddg, true);
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.BindableCharting
 				return;
 				}
 
-			if (map.m_mapType == MapType.NotInUse)
+			if (map.m_mapType == Map.MapType.Off)
 				return;
 
 			bool bJustRefreshed = false;
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 			int iGridRenderLayer = map.m_iRenderIntensitySeriesBeforeLayerIndex;
 
-			bool bRenderMap = map.m_mapType != MapType.NotInUse && map.m_aLayers != null;
+			bool bRenderMap = map.m_mapType != Map.MapType.Off && map.m_aLayers != null;
 
 			if (bRenderMap)
 				{

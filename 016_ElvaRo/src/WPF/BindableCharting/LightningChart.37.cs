@@ -479,6 +479,30 @@ namespace ElvaRo.WPF.BindableCharting
             // A threshold of -1 turns the limit off. Otherwise, end-point labels appear only while
             // fewer tick labels than the threshold were placed.
             bool allowEndPointLabels = (axisX.m_iEndPointMajorTickThreshold > -1) ? labelCounter < axisX.m_iEndPointMajorTickThreshold : true;
+
+            // The end-point label step and its two overlap tests are this pass's local functions, as in the Direct3D twin DrawXAxis
+            // (LightningChart.21: ApplyMinMaxTickValues with the tests "v > v0" for the minimum and "v < v0" for the maximum); the
+            // step's body stands compiled in LightningChart.46 (fn.AddEndPointLabel) and runs on this method's locals.
+            bool DeltaFirst(double v, double v0, double v1, double v2) { return v > v0; }
+            bool DeltaLast(double v, double v0, double v1, double v2) { return v < v0; }
+            void AddEndPointLabel(double endPointValue, RenderingDefinitions.BatchTextDrawItem nearestVisibleMajorTick, int iNearestVisibleMajorTickIndex,
+                Func<double, double, double, double, bool> doValuesOverlap, ref List<RenderingDefinitions.BatchTextDrawItem> listBatchAxisLabels)
+            {
+                fn state = new fn
+                {
+                    axisX = axisX, xAxisMin = xAxisMin, xAxisMax = xAxisMax, dXFactor = dXFactor, iGraphWidth = graphWidth,
+                    fLeftEdge = left_edge, fRightEdge = right_edge, drawTicksAndAxis = drawTicksAndAxis, strTimeFormat = timeFormat,
+                    iLenOfLastLabelInChars = iLenOfLastLabelInChars, iLenOfLastLabelInPixels = iLenOfLastLabelInPixels, fLabelBaseY = fLabelBaseY,
+                    labelLocation = labelLocation, font = font, colorLabels = colorLabels, rectUnknownDim = rectUnknownDim
+                };
+                state.AddEndPointLabel(endPointValue, nearestVisibleMajorTick, iNearestVisibleMajorTickIndex, doValuesOverlap, ref listBatchAxisLabels);
+                fX = state.fX;
+                iX = state.iX;
+                strValue = state.strValue;
+                iTextW = state.iTextW;
+                labelLocation = state.labelLocation;
+                rectUnknownDim = state.rectUnknownDim;
+            }
             if (drawTicksAndAxis && axisX.m_bLabelsVisible && axisX.m_bEndPointLabelsVisible && allowEndPointLabels)
             {
                 // The minimum gets an end label when no tick label exists or when the range starts

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		// Series title related.
 		private void CreateDefaultTitle()
 		{
-			this.m_title = new RoundSeriesTitle(this, ChartDefaults.TitleFont);
+			this.m_title = new RoundSeriesTitle(this, FontUsage.SeriesBaseRoundTitle);
 			this.m_title.m_bVisible = false;
 			this.m_title.m_strTitleText = StringTable.Get(416);
 			this.m_title.m_dAngle = 0.0;
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.CreateDefaultPalette();
 			}
-			this.m_palette.Validate();
+			this.m_palette.rblhk();
 		}
 
 		// Set drawing outside the graph area. Returns true if changed.

@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 double reqDiameter = m_fDiameterNaturalPx*m_dZoomScale;
                 double insideDiameater = axis.CalculateAxisDiameter(reqDiameter);
                 m_dContentDiameter = insideDiameater;
-                m_fRadius = (float) (m_dContentDiameter/2);
+                mtyiw = (float) (m_dContentDiameter/2);
 
                 axis.m_dGridDiameterMax = insideDiameater;
 
@@ -478,8 +478,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         {
             if (BeforePanning != null && m_Axis != null)
             {
-                PointSmith ps = m_Axis.UCValueToNormedValue(newCenter.ToPF().RDConv());
-                ps.UnNormalize(m_Axis.m_dRefValue);
+                PointSmith ps = m_Axis.UCValueToNormedValue(newCenter.ToPointFloat_Internal().RDConv());
+                ps.Denormalize_Internal(m_Axis.m_dRefValue);
 
                 BeforePanningSmithEventArgs eventData = new BeforePanningSmithEventArgs
                                                             {
@@ -502,8 +502,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         {
             if (Panned != null && m_Axis != null)
             {
-                PointSmith ps = m_Axis.UCValueToNormedValue(oldCenter.ToPF().RDConv());
-                ps.UnNormalize(m_Axis.m_dRefValue);
+                PointSmith ps = m_Axis.UCValueToNormedValue(oldCenter.ToPointFloat_Internal().RDConv());
+                ps.Denormalize_Internal(m_Axis.m_dRefValue);
 
                 PannedSmithEventArgs eventData = new PannedSmithEventArgs
                                                {
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             {
                 // m_pointZoomCenter is read here, so it must not be null. Construct and
                 // OnDeserialized both create it.
-                value.SetValuesQuiet(m_pointZoomCenter.RealValue, m_pointZoomCenter.ImgValue);
+                value.Init(m_pointZoomCenter.RealValue, m_pointZoomCenter.ImgValue);
             }
             else
             {
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             }
             // 1. normalize
             PointSmith psn = new PointSmith(value);
-            psn.Normalize(m_Axis.m_dRefValue);
+            psn.Normalize_Internal(m_Axis.m_dRefValue);
 
             // 2. to unitcircle
             PointUnitCircle puc = new PointUnitCircle(m_Axis.NormValueToUCValue(psn));
@@ -693,12 +693,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                     "Can not convert zoom center as the view does not have valid axis available.");
             }
 
-            PointSmith pn = m_Axis.UCValueToNormedValue(puc.ToPF().RDConv());
-            pn.UnNormalize(m_Axis.m_dRefValue);
+            PointSmith pn = m_Axis.UCValueToNormedValue(puc.ToPointFloat_Internal().RDConv());
+            pn.Denormalize_Internal(m_Axis.m_dRefValue);
 
             if (pn != ps)
             {
-                ps.SetValuesQuiet(pn.RealValue, pn.ImgValue);
+                ps.Init(pn.RealValue, pn.ImgValue);
             }
         }
 
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 {
                     if (eventMarker.m_symbol != null)
                     {
-                        eventMarker.m_symbol.DisposeTextures();
+                        eventMarker.m_symbol.DeleteBitmaps();
                     }
                 }
             }

@@ -158,12 +158,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			if (rjsah != null)
 			{
-				viewOwnerXY = rjsah.m_viewOwner as ViewXY;
+				viewOwnerXY = rjsah.m_Parent as ViewXY;
 			}
 
 			if (viewOwnerXY != null && viewOwnerXY.m_zoomPanOptions != null)
 			{
-				viewOwnerXY.m_zoomPanOptions.rjslb();
+				viewOwnerXY.m_zoomPanOptions.CheckRectangleZoomMode();
 			}
 
 			// On switching to Manual, the manual ratio is taken from the owner view's aspect
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					// forced back to Off with a warning.
 					if (viewOwnerXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || viewOwnerXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
 					{
-						viewOwnerXY.m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, LocalizationRuntime.rjwxm(51490) + aspectRatioValue.ToString() + LocalizationRuntime.rjwxm(51560), "", false, null);
+						viewOwnerXY.m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, global::tawgm.rbqwg(51490) + aspectRatioValue.ToString() + global::tawgm.rbqwg(51560), "", false, null);
 						m_aspectRatio = ViewAspectRatio.Off;
 					}
 					else
@@ -274,16 +274,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			if (rjsah != null)
 			{
-				viewOwnerXY = rjsah.m_viewOwner as ViewXY;
+				viewOwnerXY = rjsah.m_Parent as ViewXY;
 			}
 
 			// The manual ratio is seeded only while the mode is Off and the user has not yet set
 			// it.
 			if (m_bUpdatedAspectRatioByPropertySetter == false && m_aspectRatio == ViewAspectRatio.Off)
 			{
-				if (viewOwnerXY != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_plotPosition.m_x > 0 && m_Chart.m_plotPosition.m_y > 0)
+				if (viewOwnerXY != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.rbixd > 0 && m_Chart.rbixc > 0)
 				{
-					double dAspectRatioRendering = (double) m_Chart.m_plotPosition.m_x / (double) m_Chart.m_plotPosition.m_y;
+					double dAspectRatioRendering = (double) m_Chart.rbixd / (double) m_Chart.rbixc;
 
 					int iXAxisCount = viewOwnerXY.m_listXAxes != null ? viewOwnerXY.m_listXAxes.Count : 0;
 					int iYAxisCount = viewOwnerXY.m_listYAxes != null ? viewOwnerXY.m_listYAxes.Count : 0;

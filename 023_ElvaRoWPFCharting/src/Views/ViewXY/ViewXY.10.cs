@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     axisX = this.m_listXAxes[i1]; if (axisX.m_bVisible == false) { continue; }
                     // Both cached sizes are reset before measuring so that no earlier value leaks
                     // into the measurement.
-                    axisX.m_fCachedAxisSize = -1f; axisX.rbqbs = -1f;
+                    axisX.m_fCachedAxisSize = -1f; axisX.m_fValueLabelMaxSize = -1f;
                     axisX.m_fCachedAxisSize = axisX.rjweh(this.m_axisLayout, i1, axisX.m_dMinimum, axisX.m_dMaximum, device, length, false);
                     this.rjrwl += axisX.m_fCachedAxisSize;
                 }

@@ -36,8 +36,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <returns>True, if action specific cursor was set.</returns>
         internal bool SetZoomCursor(ModKeys modifiers)
         {
-            // Modifier-based zoom cursors apply only with the Stretch aspect ratio.
-            bool c = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatio.Stretch;
+            // Modifier-based zoom cursors apply only with the aspect ratio off.
+            bool c = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             // Each modifier counts only when its own option is enabled. Both together give ZoomXY,
             // Shift alone gives ZoomX and Control alone gives ZoomY.
             bool q = !c && m_zoomPanOptions.m_bShiftEnabled && (modifiers & ModKeys.Shift) != 0;
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                     acH.m_bUserInteraction = false;
                     acH.m_bSelected = false;
-                    acH.m_eSelectedState = AnnotationBase.SelectedState.rjopa;
+                    acH.m_eSelectedState = AnnotationBase.SelectedState.Idle;
                 }
             }
 
@@ -463,14 +463,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         if (ac.m_bSelected)
                         {
                             bool hasChanged = false;
-                            foreach (AnnotationXY anno in m_listAnnotations ?? Array.Empty<AnnotationXY>())
+                            foreach (AnnotationXY anno in m_listAnnotations ?? System.Linq.Enumerable.Empty<AnnotationXY>())
                             {
                                 if (anno != ac)
                                 {
                                     if (anno.m_bSelected)
                                     {
                                         anno.m_bSelected = false;
-                                        anno.FreeDrawData(xtozc.rjooa);
+                                        anno.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.MouseEvent);
                                         hasChanged = true;
                                     }
                                 }
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     ax.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
                     // All visible axes receive the event. The last axis not in rjsnf state becomes
                     // the stored object.
-                    if (ax.rjwfv != AxisXYBase.mmaib.rjsnf)
+                    if (ax.m_eOverlapState != AxisXYBase.OverlapState.NotOver)
                     {
                         bHandled = true;
                         mibMouseOn.Item = ax;
@@ -742,14 +742,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         if (ac.m_bSelected)
                         {
                             bool hasChanged = false;
-                            foreach (AnnotationXY anno in m_listAnnotations ?? Array.Empty<AnnotationXY>())
+                            foreach (AnnotationXY anno in m_listAnnotations ?? System.Linq.Enumerable.Empty<AnnotationXY>())
                             {
                                 if (anno != ac)
                                 {
                                     if (anno.m_bSelected)
                                     {
                                         anno.m_bSelected = false;
-                                        anno.FreeDrawData(xtozc.rjooa);
+                                        anno.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.MouseEvent);
                                         hasChanged = true;
                                     }
                                 }

@@ -998,7 +998,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				if (m_map != null)
 				{
 					// A map bound to this axis needs a new image for the new range.
-					if (m_map.MapAxisXObject == axis || m_map.MapAxisYObject == axis)
+					if (m_map.m_axisX == axis || m_map.m_axisY == axis)
 						m_map.m_bNewImageRequired = true;
 				}
 

@@ -315,16 +315,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// Active aspect ratio combined with single-axis rectangle zoom only produces an
 			// information message; the mode itself is kept. The About-origin single-axis modes are
 			// not reported.
-			if (this.m_aspectRatio != null && this.m_aspectRatio.m_aspectRatio != AspectRatioMethod.NoAspectRatio)
+			if (this.m_aspectRatio != null && this.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
 			{
 				switch (this.m_rectangleZoomMode)
 				{
 				case RectangleZoomMode.Horizontal:
 				case RectangleZoomMode.Vertical:
 					// Without a parent chart, the mismatch passes silently.
-					if (this.ParentChart != null)
+					if (this.m_Chart != null)
 					{
-						this.ParentChart.ReportMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, StringTable.Get(291), null, false, null);
+						this.m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, StringTable.Get(291), null, false, null);
 					}
 					break;
 				}

@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting
 							entryIndex++;
 						}
 					}
-					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendContentRectangle(legendBox, avwyv: false);
+					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendContentRectangle(legendBox, false);
 					// The texts are drawn only when the clip area has positive size. With a
 					// zero-width or zero-height legend area the gathered texts are dropped.
 					if (clipRect.Height > 0f && clipRect.Width > 0f)
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting
 							entryIndex++;
 						}
 					}
-					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendContentRectangle(legendBox, avwyv: false);
+					global::ElvaRo.RenderingDefinitions.RectangleRD clipRect = GetLegendContentRectangle(legendBox, false);
 					if (clipRect.Height > 0f && clipRect.Width > 0f)
 					{
 						global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				m_viewPolar.m_listRoundSeriesTitles.Clear();
 				DrawBackground();
-				global::tawds layoutInfo = m_viewPolar.rbmip(rbjaj, rbjbe);
+				global::LegendBoxPolarLayout layoutInfo = m_viewPolar.rbmip(rbjaj, rbjbe);
 				m_rd.SetMargins(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight, m_viewPolar.m_iMarginBottom);
 				UpdateRoundViewCache();
 				global::ElvaRo.RenderingDefinitions.RectangleRD savedRect = m_viewPolar.SetMarginClipping();
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting
 				m_viewPolar.SetMarginClipping(savedRect);
 				m_viewPolar.RenderMarginBorder(m_rd, false);
 				rbjsr();
-				rbjss(layoutInfo);
+				RenderLegendBoxPolar(layoutInfo);
 				// The data cursor is drawn last, over everything else, and only when the renderer
 				// check, the cursor's visibility and rbjdj all hold.
 				if (m_rd != null && m_rd.IsValidDevice() && m_viewPolar != null && m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && rbjdj)
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			catch (global::System.Exception ex)
 			{
-				OnChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, ex.ToString(), ex.StackTrace, bIsException: false, ex);
+				OnChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, ex.ToString(), ex.StackTrace, false, ex);
 			}
 			// This runs whether or not drawing failed, so anti-aliasing never stays on for the
 			// next drawing pass.
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting
 					// The White argument is used while the axis is the active element, or while
 					// hovered and m_mouseDragState is None with scrolling allowed. Otherwise Black is used,
 					// and it is also used when interaction or highlighting is off.
-					if (axis.m_bUserInteraction && axis.m_mouseHighlight != Highlight.Off)
+					if (axis.m_bUserInteraction && axis.m_mouseHighlight != Highlight.None)
 					{
 						if (axis.m_mouseDragState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseDragState.AxisDrag || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axis.m_mouseDragState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseDragState.None && axis.m_bAllowMouseScrolling))
 						{

@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    renderPos = GetInitialTitlePosition(obj, ref textAlignVert, ref textAlignHoriz);
+                    renderPos = CalculateTitlePosition(obj, ref textAlignVert, ref textAlignHoriz);
                 }
             }
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting
                     // Measures the text before the initial position is computed, since that
                     // position depends on m_resultDim.
                     obj.m_rectTextMeasured = rbjbe(obj.m_strTitleText, obj.m_font);
-                    renderPos = GetInitialTitlePosition(obj, ref textAlignVert, ref textAlignHoriz);
+                    renderPos = CalculateTitlePosition(obj, ref textAlignVert, ref textAlignHoriz);
                 }
             }
 

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting {
             // When the latest data point lies beyond the value the cache was built for, the cache
             // is behind the data. The build end is then pulled back to that cached value and the
             // shift is measured against the previous maximum rather than the previous value.
-            if (xAxis.rbqiq && 0 < series.m_iDataCount) {
+            if (xAxis.m_bScrolled && 0 < series.m_iDataCount) {
                 lastPointValue = xAxis.DateTimeToAxisValue(series.m_aDataPoints[series.m_iDataCount - 1].Date);
                 if (series.m_dBuiltToX < lastPointValue) {
                     dataBehind = true;
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting {
                 else currentValue = series.m_dBuiltToXSecondIndex;
                 // A shift is only computed for a scrolling axis that has a valid previous value.
                 // double.MinValue marks that no previous value has been recorded yet.
-                if (xAxis.rbqiq && previousValue != double.MinValue && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
+                if (xAxis.m_bScrolled && previousValue != double.MinValue && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                     // The shift is the pixel distance between two axis values. For example, if the
                     // previous value maps to 500 px and the current one to 480 px, the cached
                     // geometry moves by 20 px.
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting {
                 // The new coordinates are handed over by ref, so the series receives this array as
                 // its new cached coordinates.
                 if (newCoordinates != null) series.AddDrawData(viewportIndex, ref newCoordinates);
-            } else if (xAxis.rbqiq) {
+            } else if (xAxis.m_bScrolled) {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                     shift = xAxis.ValueToCoordPx(series.m_dPreviousMaxX, false, null) - xAxis.ValueToCoordPx(maximum, false, null);
                     shift = CorrectMarkerSizeNoVsync(series, shift);

@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting
                     long digitalIndex = (long)((cursor.m_dXValue - digitalSeries.m_dFirstSampleTimeStamp) * digitalSeries.m_dSamplingFrequency);
                     // The check covers only digitalIndex. The next sample, digitalIndex + 1, can
                     // equal the count and may still be chosen below.
-                    if (0L <= digitalIndex && digitalIndex < digitalSeries.rbnrp)
+                    if (0L <= digitalIndex && digitalIndex < digitalSeries.m_nMMCount)
                     {
                         float coordAtIndex = (float)Math.Round(axisX.ValueToCoordPx(digitalIndex / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
                         float coordAtNext = (float)Math.Round(axisX.ValueToCoordPx((digitalIndex + 1L) / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
             {
                 m_renderOptions.UpdateType = updateType;
             }
-            rbjif();
+            ResetTitlePosition();
             ElvaRo.Common.InternalEnums.Destination previousRenderType = rbiwq;
             // The unscaled sizes are saved before they are divided for DPI, so that the finally
             // block can restore them.
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.Charting
                     rbjga.Dispose();
                 }
                 rbjga = m_rdGDI.MakeRectangle(new RectangleRD(0f, 0f, (float)rbixd, (float)rbixc), 0d, ColorRD.White, ColorRD.White, 0d);
-                rbkbx();
+                RenderBackground();
                 // A graph area with no size, for example when the margins fill the control, skips
                 // all series drawing. The message is reported only when margins are not
                 // auto-adjusted and the control is larger than 1×1.
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.Charting
                     RefreshYAxes();
                     return;
                 }
-                rbkbw();
+                DrawGraphBackgroundGDI();
                 RectangleRD savedGraphArea = m_viewXY.rbluo;
                 // The clip is inset by 1 pixel on every side so that series do not overdraw the
                 // graph border. The graph area only moves by 1 and shrinks by 1, so its right and
@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     foreach (AxisX axis in m_viewXY.m_listXAxes)
                     {
-                        axis.rbqjz(m_viewXY, rbixd, rbixc, rbjex, rbjey, rbjez, rbjfa);
+                        axis.LayoutSegments(m_viewXY, rbixd, rbixc, rbjex, rbjey, rbjez, rbjfa);
                         if (axis.m_segments.ListVisibleRangePage0 != null && 0 < axis.m_segments.ListVisibleRangePage0.Count)
                         {
                             hasXAxisData = true;
@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.Charting
                         rbkag(true);
                     }
                     rbjzz(true);
-                    rbjuv(false);
+                    DrawMapFooter(false);
                     rbjed = true;
                 }
                 if (rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG)
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.Charting
                         constantLine.rbnbs = true;
                     }
                 }
-                rbjpl();
+                CollectVisibleAnnotations();
                 rbixo = rbjex;
                 rbixp = rbjez;
                 for (int index = 0; index < xAxisCount; index++)

@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting
                 this.m_viewXY.m_iPreviousTimerRoundYAxisCount = this.m_viewXY.m_listYAxes != null ? this.m_viewXY.m_listYAxes.Count : 0;
                 this.m_viewXY.m_iPreviousTimerRoundXAxisCount = this.m_viewXY.m_listXAxes != null ? this.m_viewXY.m_listXAxes.Count : 0;
                 this.m_viewXY.rblup = this.m_viewXY.rbluo;
-                this.rbjvu();
+                this.DrawGraphBackground();
                 // The graph rectangle is saved here and written back near the end of the frame,
                 // after the zoom rectangles have been drawn.
                 RectangleRD rectangleRd = this.m_viewXY.rbluo;
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
                         {
-                            listXAxis.rbqjz(this.m_viewXY, this.rbixd, this.rbixc, this.rbjex, this.rbjey, this.rbjez, this.rbjfa);
+                            listXAxis.LayoutSegments(this.m_viewXY, this.rbixd, this.rbixc, this.rbjex, this.rbjey, this.rbjez, this.rbjfa);
                             if (listXAxis.m_segments.ListVisibleRangePage0 != null && 0 < listXAxis.m_segments.ListVisibleRangePage0.Count)
                                 hasTicks = true;
                         }
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting
                                 this.rbjvd();
                             }
                             this.m_viewXY.m_map.CreateTiles(this.rbixd, this.rbixc);
-                            this.rbjuu(false);
+                            this.DrawBackgroundTiledMaps(false);
                             // A negative layer index means intensity series are drawn through the
                             // normal path. Otherwise they are drawn with the map layers, and the
                             // normal series drawing is turned off for this frame.
@@ -456,8 +456,8 @@ namespace ElvaRo.WPF.Charting
                                 renderSeriesNormally = false;
                                 this.rbjvl(true);
                             }
-                            this.rbjuu(true);
-                            this.rbjuv(true);
+                            this.DrawBackgroundTiledMaps(true);
+                            this.DrawMapFooter(true);
                         }
                         // Y axes are laid out again only when at least one is hidden.
                         if (0 < this.rbjfn.Count && !this.rbjfn.TrueForAll((Predicate<AxisY>) (v => v.m_bVisible)))
@@ -474,12 +474,12 @@ namespace ElvaRo.WPF.Charting
                                 if (listXAxis.m_enumScrollMode == XAxisScrollMode.Triggering && listXAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
                                 {
                                     if (listXAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && listXAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
-                                        this.rbjwn(listXAxis);
+                                        this.DrawStaticXGridMinor(listXAxis);
                                     if (listXAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
-                                        this.rbjwo(listXAxis);
+                                        this.DrawStaticXGridMajor(listXAxis);
                                 }
                                 if (!renderSeriesNormally && this._featureNumbers[9] > (byte) 0)
-                                    this.rbjvs(listXAxis);
+                                    this.DrawMapXAxisBeforeLayers(listXAxis);
                             }
                         }
                         bool noSweeping = true;
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.Charting
                         // With FrontMost, the grid pass runs before the series; with FrontOfSeries
                         // it runs after them. The step just below skips the first call whenever
                         // any X axis is in sweeping mode.
-                        if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontMost)
+                        if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.BehindSeries)
                         {
                             if (noSweeping)
                                 this.rbjuc(xAxisCount);
@@ -506,14 +506,14 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Blinking line series are freed when shown in the legend, or when
                             // blinking and highlighted.
-                            if (pointLineSeriesBase.m_mouseHighlight == Highlight.Blink && (pointLineSeriesBase.m_interactionState != ShowInLegendBox.No || pointLineSeriesBase.IsHighlighted()))
+                            if (pointLineSeriesBase.m_mouseHighlight == Highlight.Blink && (pointLineSeriesBase.m_interactionState != UserInteractiveObject.InteractionState.Idle || pointLineSeriesBase.IsHighlighted()))
                                 pointLineSeriesBase.FreeDrawData(false);
                         }
                         foreach (HighLowSeriesBase highLowSeriesBase in (IEnumerable<HighLowSeriesBase>) allHighLowSeries)
                         {
                             // `&&` binds tighter than `||`, so a high-low series is freed whenever
                             // it is highlighted, or when it is blinking and shown in the legend.
-                            if (highLowSeriesBase.m_mouseHighlight == Highlight.Blink && highLowSeriesBase.m_interactionState != ShowInLegendBox.No || highLowSeriesBase.IsHighlighted())
+                            if (highLowSeriesBase.m_mouseHighlight == Highlight.Blink && highLowSeriesBase.m_interactionState != UserInteractiveObject.InteractionState.Idle || highLowSeriesBase.IsHighlighted())
                                 highLowSeriesBase.FreeDrawData(false);
                         }
                         this.m_viewXY.m_listBandTitles.Clear();
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting
                             foreach (LineSeriesCursor listCursor in this.m_viewXY.m_listCursors)
                                 listCursor.m_rectVerticalLine = new RectangleRD(-1f, -1f, 0.0f, 0.0f);
                         }
-                        this.rbjpl();
+                        this.CollectVisibleAnnotations();
                         // The white graph-sized resource is created once and then reused on later
                         // frames.
                         if (this.rbjem == null)
@@ -562,9 +562,9 @@ namespace ElvaRo.WPF.Charting
                             if (listXAxis.m_triggering != null && listXAxis.m_triggering.m_staticXGridMajorOptions != null && listXAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
                             {
                                 if (listXAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !listXAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
-                                    this.rbjwn(listXAxis);
+                                    this.DrawStaticXGridMinor(listXAxis);
                                 if (!listXAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
-                                    this.rbjwo(listXAxis);
+                                    this.DrawStaticXGridMajor(listXAxis);
                             }
                         }
                         this.m_viewXY.RenderMarginBorder(this.m_rd, false);
@@ -598,13 +598,13 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (this.m_viewXY.m_rectZoom != RectangleRD.Empty)
                             {
-                                if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.NoFill)
+                                if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.None)
                                     this.FillShape(this.m_viewXY.m_rectZoom, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.rbluo);
                                 this.m_rd.DrawWithDrawData(this.m_viewXY.m_ddZoomRect);
                             }
-                            if (this.m_viewXY.m_rectZoomOut != RectangleRD.Empty && this.m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != ZoomOutActionX.None)
+                            if (this.m_viewXY.m_rectZoomOut != RectangleRD.Empty && this.m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Off)
                             {
-                                if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)
+                                if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                                     this.FillShape(this.m_viewXY.m_rectZoomOut, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.rbluo);
                                 this.m_rd.DrawWithDrawData(this.m_viewXY.m_ddZoomRect);
                                 this.m_rd.DrawWithDrawData(this.m_viewXY.m_ddZoomRectCross);
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.Charting
                 axisY.StorePositioningSettings();
                 // An axis with a negative value or a missing reference is rebuilt before it is
                 // measured.
-                if ((double) axisY.rbqbs < 0.0 || axisY.rbqaw == null)
+                if ((double) axisY.m_fValueLabelMaxSize < 0.0 || axisY.rbqaw == null)
                     axisY.rbqnv(true);
                 axisY.rbqnm = false;
                 float segmentTop;

@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						// (Make sure axis height is estimated at high precision.)
 						xAxis.m_fCachedAxisSize = -1;
-						xAxis.rbqbs = -1;
+						xAxis.m_fValueLabelMaxSize = -1;
 
 						rbjfc.Add(xAxis.MeasureAxisSize(axisLayout, i, xAxis.m_dMinimum, xAxis.m_dMaximum, rbjbe, GetGraphWidth()));
 					}
@@ -587,18 +587,18 @@ namespace ElvaRo.WPF.Charting
 				{
 					m_title.rbnbf =
 					ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText,
-					  m_title.rbgjr, m_title.m_dAngle,
-					  rbjbe);
+					  m_title.m_font, m_title.m_dAngle,
+					  rbjbe).ToRenderingType();
 				}
 
-				if ((int)ChartTitlePosition.TopLeft <= (int)m_title.m_enumAlign &&
-				  (int)m_title.m_enumAlign <= (int)ChartTitlePosition.TopRight)
+				if ((int)ChartTitleAlignment.TopLeft <= (int)m_title.m_enumAlign &&
+				  (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight)
 				{
 					// The top title reserves its height plus 4 pixels.
 					fMarginTop = m_title.rbnbf.Height + 4;
 				} // if( Top )
-				else if ((int)ChartTitlePosition.BottomLeftBelowXAxis <= (int)m_title.m_enumAlign &&
-				  (int)m_title.m_enumAlign <= (int)ChartTitlePosition.BottomRightBelowXAxis)
+				else if ((int)ChartTitleAlignment.BottomLeft <= (int)m_title.m_enumAlign &&
+				  (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight)
 				{
 					fMarginBottom = rbixc - m_title.rbnbf.Height - 4;
 				} // else if( Bottom )
@@ -715,28 +715,28 @@ namespace ElvaRo.WPF.Charting
 					{
 						m_title.rbnbf =
 						ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText,
-						  m_title.rbgjr, m_title.m_dAngle,
-						  rbjbe);
+						  m_title.m_font, m_title.m_dAngle,
+						  rbjbe).ToRenderingType();
 					}
 
 					fHeightTitle = m_title.rbnbf.Height;
 
 					// Title space is reserved only when the title text is not empty.
-					if (((int)ChartTitlePosition.TopLeft <= (int)m_title.m_enumAlign &&
-					  (int)m_title.m_enumAlign <= (int)ChartTitlePosition.TopRight) && m_title.m_strTitleText.Length > 0)
+					if (((int)ChartTitleAlignment.TopLeft <= (int)m_title.m_enumAlign &&
+					  (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight) && m_title.m_strTitleText.Length > 0)
 					{
 						fOldMarginLeft = fHeightTitle + 4;
 					} // if( Top )
-					if (((int)ChartTitlePosition.BottomLeftBelowXAxis <= (int)m_title.m_enumAlign &&
-					  (int)m_title.m_enumAlign <= (int)ChartTitlePosition.BottomRightBelowXAxis) && m_title.m_strTitleText.Length > 0)
+					if (((int)ChartTitleAlignment.BottomLeft <= (int)m_title.m_enumAlign &&
+					  (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight) && m_title.m_strTitleText.Length > 0)
 					{
 						fThisExtraMarginBottom = fHeightTitle + 4;
 					} // if( Bottom )
 				} // if( title )
 
 				fOldMarginLeft += rbjfm;
-				if ((int)ChartTitlePosition.TopLeft <= (int)m_title.m_enumAlign &&
-				  (int)m_title.m_enumAlign <= (int)ChartTitlePosition.TopRight)
+				if ((int)ChartTitleAlignment.TopLeft <= (int)m_title.m_enumAlign &&
+				  (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight)
 				{
 					// Legend boxes can push the top margin beyond the space the title and axes
 					// need.
@@ -758,8 +758,8 @@ namespace ElvaRo.WPF.Charting
 				iMarginTop = (int)fOldMarginLeft;
 
 				fThisExtraMarginBottom += fExtraMarginBottom;
-				if ((int)ChartTitlePosition.BottomLeftBelowXAxis <= (int)m_title.m_enumAlign &&
-				  (int)m_title.m_enumAlign <= (int)ChartTitlePosition.BottomRightBelowXAxis)
+				if ((int)ChartTitleAlignment.BottomLeft <= (int)m_title.m_enumAlign &&
+				  (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight)
 				{
 					if (m_viewXY.m_bAutoSpaceLegendBoxes && rbjct != null &&
 					  fThisExtraMarginBottom < rbjct.rbllj + fExtraMarginBottom + fHeightTitle)

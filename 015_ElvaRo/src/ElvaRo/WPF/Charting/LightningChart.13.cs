@@ -626,12 +626,12 @@ namespace ElvaRo.WPF.Charting
 				return;
 			}
 			global::ElvaRo.WPF.Charting.Maps.Map map = this.m_viewXY.m_map;
-			if (map != null && map.rbosj)
+			if (map != null && map.m_bNeedsUpdate)
 			{
 				// The map is refreshed only when rbosj is set, and the flag is cleared afterwards
 				// so the next frame does not refresh it again.
 				map.rboun();
-				map.rbosj = false;
+				map.m_bNeedsUpdate = false;
 			}
 		}
 	}

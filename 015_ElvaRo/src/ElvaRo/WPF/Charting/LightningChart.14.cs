@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting
                     // Sorted by the map's comparer; the Major check below stops at the first city
                     // under the threshold, which relies on this order putting larger populations
                     // first.
-                    listCities.Sort(map.rbotx);
+                    listCities.Sort(map.CompareCitiesByPopulation);
                     PointFloat[] cityPoints = new PointFloat[cityAmount];
                     for (int j = 0; j < cityAmount; j++)
                     {
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
                 // Geometry is rebuilt when the view changes as a whole, when the line has no
                 // cached geometry yet, or when the previous pass left parts of it outside the
                 // area; otherwise the cached geometry is only shifted.
-                bool mayDraw = (flag1) || (line.rbmjj == null) || line.rbowj;
+                bool mayDraw = (flag1) || (line.rbmjj == null) || line.rjvcn;
                 if (mayDraw)
                 {
                     line.rbmjj = null;
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.Charting
 
                 // Set after all groups are seen so one skipped group is enough to mark the whole
                 // line.
-                line.rbowj = outsideArea;
+                line.rjvcn = outsideArea;
                 if (mayDraw && 0 < list.Count)
                 {
                     line.rbmjj = new global::ElvaRo.RenderingEngine.DrawData[list.Count];

@@ -27,15 +27,15 @@ namespace ElvaRo.WPF.Charting
             global::ElvaRo.WPF.Charting.Maps.MapLayer layer = map.m_aLayers[iLayerIndex];
             global::ElvaRo.WPF.Charting.Axes.AxisX axisX = map.m_axisX;
             global::ElvaRo.WPF.Charting.ViewAspectRatio aspectRatio = global::ElvaRo.WPF.Charting.ViewAspectRatio.Off;
-            if ((map.m_Parent != null) && (map.rbltd.m_zoomPanOptions != null))
+            if ((map.m_Parent != null) && (map.m_ownerView.m_zoomPanOptions != null))
             {
-                aspectRatio = map.rbltd.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
+                aspectRatio = map.m_ownerView.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
             }
             // The cached line and fill renderables are rebuilt when the view state asks for it,
             // while resizing, with GDI rendering, when the region was partly hidden last time or
             // has no cached lines, with AutoLatitude aspect, or when the map sets its flag.
             // Otherwise the cached renderables are only shifted by the map's offset.
-            var bUpdateRegion = ((m_viewXY.ZoomPanStateInternal == global::ElvaRo.WPF.Charting.Views.View2D.ZoomPanState.RectangleZooming) || (m_viewXY.ZoomPanStateInternal == global::ElvaRo.WPF.Charting.Views.View2D.ZoomPanState.Panning) || (m_viewXY.m_bResizing) || (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (m_bTriggerGDIRender) || (region.rbowj) || (region.rboxo == null) || (aspectRatio == global::ElvaRo.WPF.Charting.ViewAspectRatio.AutoLatitude) || (map.rbose));
+            var bUpdateRegion = ((m_viewXY.ZoomPanStateInternal == global::ElvaRo.WPF.Charting.Views.View2D.ZoomPanState.RectangleZooming) || (m_viewXY.ZoomPanStateInternal == global::ElvaRo.WPF.Charting.Views.View2D.ZoomPanState.Panning) || (m_viewXY.m_bResizing) || (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (m_bTriggerGDIRender) || (region.rjvcn) || (region.rboxo == null) || (aspectRatio == global::ElvaRo.WPF.Charting.ViewAspectRatio.AutoLatitude) || (map.rbose));
             global::System.Boolean bChanges = false;
             if (bUpdateRegion)
             {
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
                 }
-                region.rbowj = bPartlyHidden;
+                region.rjvcn = bPartlyHidden;
                 // When no polygon is visible, the previous fill arrays are left unchanged. They
                 // were nulled above only if bUpdateRegion was set at the start.
                 if (0 < fillRenderables.Count)
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
-                rbjvp(map, splitLayerIndex, map.m_aLayers.Length - 1);
+                DrawMap(map, splitLayerIndex, map.m_aLayers.Length - 1);
                 rbjvo(map);
             }
         }
@@ -865,8 +865,8 @@ namespace ElvaRo.WPF.Charting
             }
             // The visible items are prepared first, and the highlight is drawn last so it appears
             // on top of the layers.
-            rbjvq(map);
-            rbjvp(map, 0, map.m_aLayers.Length - 1);
+            DrawMapBackgroundLayers(map);
+            DrawMap(map, 0, map.m_aLayers.Length - 1);
             rbjvo(map);
         }
 
@@ -922,16 +922,16 @@ namespace ElvaRo.WPF.Charting
                     m_viewXY.rbluo.Y - 1.0f,
                     m_viewXY.rbluo.Width,
                     m_viewXY.rbluo.Height);
-            rbjvu();
+            DrawGraphBackground();
             m_viewXY.rbluo = savedArea;
-            rbjvq(map);
+            DrawMapBackgroundLayers(map);
             m_rd.SetClipRect(m_viewXY.rbluo);
-            rbjvp(map, overrideStartLayerIndex, overrideEndLayerIndex);
+            DrawMap(map, overrideStartLayerIndex, overrideEndLayerIndex);
             // Combined layers with a split index of -1 also include the content drawn by rbjvt
             // inside the bitmap.
             if (map.m_drawOptimization == global::ElvaRo.WPF.Charting.Maps.Map.RenderingOptimization.CombinedLayers && map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)
             {
-                rbjvt(map);
+                DrawMapOverlaps(map);
             }
             m_rd.EnableAntiAlias(false);
             // The previous target has to be restored before the bitmap is drawn onto it.
@@ -965,7 +965,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         rbiww.m_color = map.m_colorSimpleHighlight;
                     }
-                    rbjvr(map, map.m_mouseOverLayer, false, map.rbosp, true, (global::ElvaRo.WPF.Charting.Maps.Region)map.m_mouseOverItem);
+                    DrawMapRegion(map, map.m_mouseOverLayer, false, map.rbosp, true, (global::ElvaRo.WPF.Charting.Maps.Region)map.m_mouseOverItem);
                     return;
                 }
                 if (map.m_mouseOverItem is global::ElvaRo.WPF.Charting.Maps.Line)

@@ -355,13 +355,13 @@ namespace ElvaRo.WPF.Charting
                         bool setTextures = true;
 
                         // In pixel rendering, Toned and FromSurfacePoints still draw but skip the
-                        // default shader pass. GridColor does not draw the fill at all.
+                        // default shader pass. None (016 Transparent) does not draw the fill at all.
                         if (series.m_fillStyle == IntensityFillStyle.Toned)
                         {
                             skipDefaultPass = true;
                             setTextures = false;
                         }
-                        else if (series.m_fillStyle == IntensityFillStyle.GridColor)
+                        else if (series.m_fillStyle == IntensityFillStyle.None)
                         {
                             skipDraw = true;
                             setTextures = false;
@@ -465,9 +465,9 @@ namespace ElvaRo.WPF.Charting
                             renderMode = IntensityEffectShaderIndex.SolidFillPalettedContourLine;
                         }
                     }
-                    else if (series.m_fillStyle == IntensityFillStyle.GridColor)
+                    else if (series.m_fillStyle == IntensityFillStyle.None)
                     {
-                        // GridColor fill is drawn only when one of the fast zone contour types
+                        // A None (016 Transparent) fill is drawn only when one of the fast zone contour types
                         // needs it; otherwise skipDraw stays true. skipDraw is never reset inside
                         // the loop, so it then also holds for later passes.
                         renderMode = IntensityEffectShaderIndex.TransparentFillNoContourLine;

@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting
             // A scrolling axis forces a full rebuild when fewer points are shown than available,
             // or when the last drawn xMax differs from the requested one. flag3 also makes every
             // sample list be re-emitted below.
-            if ((series.rbneh < series.m_iPointCount - 1 && axisX.rbqiq) || (series.rbntw != xMax && axisX.rbqiq))
+            if ((series.rbneh < series.m_iPointCount - 1 && axisX.m_bScrolled) || (series.rbntw != xMax && axisX.m_bScrolled))
             {
                 flag = true;
                 flag3 = true;
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting
                 // double.MinValue means no earlier X position was recorded, so there is no
                 // baseline to shift from. Otherwise the shift is the current pixel of the previous
                 // X minus the shift already applied. For example, 250.4 px minus 10.0 gives 240.4.
-                if (axisX.rbqiq && previousX != double.MinValue)
+                if (axisX.m_bScrolled && previousX != double.MinValue)
                 {
                     num2 = axisX.ValueToCoordPx(previousX, false, null) - previousShift;
                     if (series.m_bScrollModeShiftPixelRounding)
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                             }
                         }
-                        else if (axisX.rbqiq)
+                        else if (axisX.m_bScrolled)
                         {
                             // Nothing was re-emitted for this list, so the shift from before rbnlh
                             // is put back.
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting
                             // Point data has its own shift baseline, but it is used only when the
                             // line pass did not already set one (flag5) and the axis is in
                             // Scrolling mode. That way the shift is never taken twice in one call.
-                            if (axisX.rbqiq && previousX != double.MinValue && !flag5 && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                            if (axisX.m_bScrolled && previousX != double.MinValue && !flag5 && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                             {
                                 num2 = axisX.ValueToCoordPx(previousPointX, false, null) - previousPointShift;
                                 if (series.m_bScrollModeShiftPixelRounding)
@@ -559,14 +559,14 @@ namespace ElvaRo.WPF.Charting
                                 }
                             }
                         }
-                        else if (axisX.rbqiq)
+                        else if (axisX.m_bScrolled)
                         {
                             series.rbnup = previousPointShift;
                         }
                     }
                 }
             }
-            else if (axisX.rbqiq)
+            else if (axisX.m_bScrolled)
             {
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {

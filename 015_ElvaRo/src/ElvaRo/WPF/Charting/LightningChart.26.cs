@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.Charting
 			this.m_rdGDI = null;
 			this.rbiwq = graphics;
 			this.m_viewXY.FreeAllSeriesDrawData(false);
-			this.rbjif();
+			this.ResetTitlePosition();
 			// A new graphics can measure text differently, so the cached title sizes are reset.
 			this.rbjzy();
 		}

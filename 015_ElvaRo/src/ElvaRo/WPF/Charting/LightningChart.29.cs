@@ -505,10 +505,10 @@ namespace ElvaRo.WPF.Charting
                     break;
                 case SurfaceWireframeType3D.DotsPalettedByValue:
                 case SurfaceWireframeType3D.DotsPalettedByY:
-                    result = rbkct(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, reversed);
+                    result = MakeWireframeLegendBoxFrameDDDotsGDI(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, reversed);
                     break;
                 case SurfaceWireframeType3D.DotsSourcePointColored:
-                    result = rbkcs(false, x, y - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
+                    result = MakeWireframeLegendBoxDDDotsSourcePointColoredGDI(false, x, y - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
                     break;
                 case SurfaceWireframeType3D.Dots:
                     result = rbkct(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, false, reversed);

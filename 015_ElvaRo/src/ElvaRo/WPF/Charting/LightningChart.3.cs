@@ -1039,7 +1039,7 @@ namespace ElvaRo.WPF.Charting
 				color = series.rbogc;
 				// When this holds, the marker takes the palette step colour, so stepIndex must be
 				// a valid index into stepColors.
-				if (series.rbrmo())
+				if (series.usesPaletteForContourLinesNonFast())
 					color = stepColors[stepIndex].m_color;
 			}
 			else if (i_model is Series3D.SurfaceGridSeries3D)
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.Charting
 				Series3D.SurfaceGridSeries3D series
 					= i_model as Series3D.SurfaceGridSeries3D;
 				color = series.rbogc;
-				if (series.rbrmo())
+				if (series.usesPaletteForContourLinesNonFast())
 					color = stepColors[stepIndex].m_color;
 			}
 			else if (i_model is Series3D.WaterfallSeries3D)

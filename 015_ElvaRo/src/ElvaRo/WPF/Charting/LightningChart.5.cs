@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			axisY.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
 
-			int value = areaArrays.m_color1.rbhbh();
+			int value = areaArrays.m_color1.ToArgb();
 			pointColors = null;
 
 			double[] yTicks = null;

@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting
                         IntensityGridSeriesPolar intensityGrid = item as IntensityGridSeriesPolar;
                         if (intensityGrid != null)
                         {
-                            intensityGrid.rbobp();
+                            intensityGrid.UpdateRenderParameters();
                         }
 
                         if (useMultiColor)
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting
 
                             // Redraw Sector only when there is a reason
                             if (sector.rbmdm || sector.m_bCurrentStateChanged || highlighted)
-                                sector.rbmkd();
+                                sector.CalcRenderingData();
 
                             if (sector.m_primitiveFill != null)
                             {

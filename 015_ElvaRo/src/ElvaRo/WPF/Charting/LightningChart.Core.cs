@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting
             // the range has scrolled or swept.
             if (series.m_bLineVisible && visibleXMax != series.rbntw ||
                 series.m_bPointsVisible && visibleXMax != series.rbntx ||
-                hasErrorBars && pointLineSeries != null && visibleXMax != pointLineSeries.rbntb && series.rbneh < series.m_iPointCount - 1 && xAxis.rbqiq)
+                hasErrorBars && pointLineSeries != null && visibleXMax != pointLineSeries.rbntb && series.rbneh < series.m_iPointCount - 1 && xAxis.m_bScrolled)
             {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
 
-                    if (xAxis.rbqiq && lastValue != double.MinValue)
+                    if (xAxis.m_bScrolled && lastValue != double.MinValue)
                     {
                         if (pointLineSeries != null)
                         {
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
                         shiftDelta = xAxis.ValueToCoordPx(series.rbntx) - xAxis.ValueToCoordPx(visibleXMax);
                     }
 
-                    if (xAxis.rbqiq && lastValue != double.MinValue)
+                    if (xAxis.m_bScrolled && lastValue != double.MinValue)
                     {
                         if (pointLineSeries != null)
                         {
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.Charting
 
                     if (lineChanged || specialLine && series.rbnvc)
                     {
-                        if (xAxis.rbqiq && lastValue != double.MinValue &&
+                        if (xAxis.m_bScrolled && lastValue != double.MinValue &&
                             xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
                             // Shift from the old line offset to the pixel position of the last
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting
                                             0 < series.rbnuh.Count))
                                         {
                                             float offsetX = 0;
-                                            if (xAxis.rbqiq &&
+                                            if (xAxis.m_bScrolled &&
                                                 xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
                                                 lastValue != double.MinValue)
                                             {
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // Skipped parts restore the pre-build line state so the next shift
                                 // is measured from the same place.
-                                if (xAxis.rbqiq)
+                                if (xAxis.m_bScrolled)
                                 {
                                     series.rbnep = previousLineOffset;
                                     series.rbneh = previousLineCount;
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    if (xAxis.rbqiq)
+                    if (xAxis.m_bScrolled)
                     {
                         if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
 
-                if (shifted && xAxis.rbqiq &&
+                if (shifted && xAxis.m_bScrolled &&
                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
                     lastValue != double.MinValue)
                 {
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Point data supplies its own shift only when no line is visible,
                         // otherwise the line's shift is kept.
-                        if (xAxis.rbqiq && lastValue != double.MinValue &&
+                        if (xAxis.m_bScrolled && lastValue != double.MinValue &&
                             !series.m_bLineVisible &&
                             xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
@@ -902,7 +902,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         // With an unchanged point count the pre-build point offset is restored.
-                        if (xAxis.rbqiq)
+                        if (xAxis.m_bScrolled)
                         {
                             series.rbnup = previousPointOffset;
                         }
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    if (xAxis.rbqiq)
+                    if (xAxis.m_bScrolled)
                     {
                         if (!series.m_bLineVisible && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                         {
@@ -929,7 +929,7 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
 
-                if (shifted && xAxis.rbqiq && !series.m_bLineVisible &&
+                if (shifted && xAxis.m_bScrolled && !series.m_bLineVisible &&
                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
                     // The point shift is always rounded here, whatever the rounding setting.

@@ -57,6 +57,9 @@ namespace ElvaRo.WPF.Charting
 		// that both engines' ResetDevice take (016 m_bIsXP, set in the constructor; 023 LanneRen.cs:829/865 = 016 LightningChart.5:389/425).
 		internal ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI m_reGDI;
 		internal bool m_bIsXP;
+		// Whether a bitmap fill was drawn in the frame (016 m_bContainsBitmaps: the bitmap fills and textured rects store their draw
+		// result in it, LC.16:70, LightningChartBase:873, LC.WPF.Charting.2:292/716/872 = 016 LanneRen.18:825, LanneRen.19:555/692/698).
+		internal bool rbizs;
 		// Events raised while drawing with ChartOptions' raise-after-draw on, delivered after the frame (016 m_qDelegateEventsAfterDraw:
 		// RaiseChartEvent enqueues, the frame loop LanneRen.cs:817 dequeues, LanneRen.WPF.cs:191 locks it for the cursor value).
 		internal System.Collections.Generic.Queue<ElvaRo.RenderingDefinitions.DelegateListEntry> rbixr = new System.Collections.Generic.Queue<ElvaRo.RenderingDefinitions.DelegateListEntry>();

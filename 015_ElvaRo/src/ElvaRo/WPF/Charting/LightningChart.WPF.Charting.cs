@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
 							light.SetNewParent(m_view3D);
 						}
 
-						if (light.m_type == LightType.DirectionalLight)
+						if (light.m_type == LightType.Directional)
 						{
 							++iDirectionalLightCount;
 						}
@@ -196,10 +196,10 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, global::ElvaRo.RenderingDefinitions.BlendOperation.Add);
 
 			// Initial check that no cull flags are in place
-			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::tavvf.rbged);
-			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, global::tavvf.rbged);
-			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::tavvf.rbgeh);
-			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, global::tavvf.rbgeh);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.One);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, global::ElvaRo.RenderingDefinitions.BlendOption.One);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
 
 			// Apply default normal transforms
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
@@ -213,8 +213,8 @@ namespace ElvaRo.WPF.Charting
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTempPointLineLegendsGLOES;
 			this.rbjqp(out listTempPointLineLegendsGLOES);
 
-			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::tavvf.rbgeg);
-			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::tavvf.rbgeh);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
 
 			// Check the surrounding boundaries
 			if (m_view3D.rbmym)
@@ -528,12 +528,12 @@ namespace ElvaRo.WPF.Charting
 			#region Fit arrow size to screen
 			// A 10-unit segment is projected along each axis at the tip. The longest projected
 			// length sets the world-to-pixel scale.
-			Vector2 ptXStart = rbiwc.rbmya(new Vector3(tip.X - shaftWidthFitted / 2f, tip.Y, tip.Z), false);
-			Vector2 ptXEnd = rbiwc.rbmya(new Vector3(tip.X + shaftWidthFitted / 2f, tip.Y, tip.Z), false);
-			Vector2 ptYStart = rbiwc.rbmya(new Vector3(tip.X, tip.Y - shaftWidthFitted / 2f, tip.Z), false);
-			Vector2 ptYEnd = rbiwc.rbmya(new Vector3(tip.X, tip.Y + shaftWidthFitted / 2f, tip.Z), false);
-			Vector2 ptZStart = rbiwc.rbmya(new Vector3(tip.X, tip.Y, tip.Z - shaftWidthFitted / 2f), false);
-			Vector2 ptZEnd = rbiwc.rbmya(new Vector3(tip.X, tip.Y, tip.Z + shaftWidthFitted / 2f), false);
+			Vector2 ptXStart = rbiwc.Convert3DWorldCoordToChartCoordVector(new Vector3(tip.X - shaftWidthFitted / 2f, tip.Y, tip.Z), false);
+			Vector2 ptXEnd = rbiwc.Convert3DWorldCoordToChartCoordVector(new Vector3(tip.X + shaftWidthFitted / 2f, tip.Y, tip.Z), false);
+			Vector2 ptYStart = rbiwc.Convert3DWorldCoordToChartCoordVector(new Vector3(tip.X, tip.Y - shaftWidthFitted / 2f, tip.Z), false);
+			Vector2 ptYEnd = rbiwc.Convert3DWorldCoordToChartCoordVector(new Vector3(tip.X, tip.Y + shaftWidthFitted / 2f, tip.Z), false);
+			Vector2 ptZStart = rbiwc.Convert3DWorldCoordToChartCoordVector(new Vector3(tip.X, tip.Y, tip.Z - shaftWidthFitted / 2f), false);
+			Vector2 ptZEnd = rbiwc.Convert3DWorldCoordToChartCoordVector(new Vector3(tip.X, tip.Y, tip.Z + shaftWidthFitted / 2f), false);
 			double dXLengthSq = (ptXEnd.X - ptXStart.X) * (ptXEnd.X - ptXStart.X) + (ptXEnd.Y - ptXStart.Y) * (ptXEnd.Y - ptXStart.Y);
 			double dYLengthSq = (ptYEnd.X - ptYStart.X) * (ptYEnd.X - ptYStart.X) + (ptYEnd.Y - ptYStart.Y) * (ptYEnd.Y - ptYStart.Y);
 			double dZLengthSq = (ptZEnd.X - ptZStart.X) * (ptZEnd.X - ptZStart.X) + (ptZEnd.Y - ptZStart.Y) * (ptZEnd.Y - ptZStart.Y);
@@ -567,9 +567,9 @@ namespace ElvaRo.WPF.Charting
 			Vector3[] dvYCone = new Vector3[2] { tip, tip + new Vector3(0, arrowLength, 0) };
 			Vector3[] dvZCone = new Vector3[2] { tip, tip + new Vector3(0, 0, arrowLength) };
 
-			arrowX = this.m_rd.MakeLineDrawData3D(dvXCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.rbmqa, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
-			arrowY = this.m_rd.MakeLineDrawData3D(dvYCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.rbmqb, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
-			arrowZ = this.m_rd.MakeLineDrawData3D(dvZCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.rbmqc, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+			arrowX = this.m_rd.MakeLineDrawData3D(dvXCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowX, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+			arrowY = this.m_rd.MakeLineDrawData3D(dvYCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowY, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+			arrowZ = this.m_rd.MakeLineDrawData3D(dvZCone, true, arrowWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.m_colorArrowZ, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 			#endregion
 			#region Arrowheads
 			// Cone heads point up +Y by default. Rotating by -90 degrees about Z aligns the head

@@ -106,11 +106,11 @@ namespace ElvaRo.WPF.Charting
             {
                 // The label height is computed only while rbqbs is not positive. A positive value
                 // is reused as is.
-                if (axis.rbqbs <= 0f)
+                if (axis.m_fValueLabelMaxSize <= 0f)
                 {
                     axis.MeasureAxisSize(axisLayout, axisIndex, state.rbkld, state.rbkle, rbjbe, state.rbklf);
                 }
-                axis.m_rectAxisActiveArea.Height = (int)(axis.m_dAxisThickness + 2d * axis.m_dLabelTickGap + axis.rbqbs);
+                axis.m_rectAxisActiveArea.Height = (int)(axis.m_dAxisThickness + 2d * axis.m_dLabelTickGap + axis.m_fValueLabelMaxSize);
             }
             else
             {
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (axis.m_minorGrid != null && axis.m_minorGrid.m_bVisible && !axis.m_bCustomTicksEnabled)
                     {
-                        PointFloat[] minorGridPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
+                        PointFloat[] minorGridPoints = LimitPointsX(minorTickPoints, state.rbklg, state.rbklh);
                         if (layer == 0)
                         {
                             // Layer 0 hardware minor-grid geometry is kept on the axis and rebuilt
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The major grid allows 0.5 px beyond the span so lines rounded onto an
                         // edge are kept.
-                        PointFloat[] majorGridPoints = rbjwj(majorTickPoints, state.rbklg - 0.5f, state.rbklh + 0.5f);
+                        PointFloat[] majorGridPoints = LimitPointsX(majorTickPoints, state.rbklg - 0.5f, state.rbklh + 0.5f);
                         if (layer == 0)
                         {
                             if (hardware)
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (minorTickCache[axisIndex] == null || segment != null)
                         {
-                            PointFloat[] minorPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
+                            PointFloat[] minorPoints = LimitPointsX(minorTickPoints, state.rbklg, state.rbklh);
                             if (minorTickCache[axisIndex] != null)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(minorTickCache[axisIndex]);
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        PointFloat[] minorPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
+                        PointFloat[] minorPoints = LimitPointsX(minorTickPoints, state.rbklg, state.rbklh);
                         global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorTicks = m_rdGDI.MakeLineDrawData(minorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         m_rdGDI.DrawWithDrawData(minorTicks, true);
                         minorTicks.Dispose();
@@ -1138,7 +1138,7 @@ namespace ElvaRo.WPF.Charting
                         float originalY = titleY;
                         if (axis.m_bLabelsVisible)
                         {
-                            offset += (int)axis.rbqbs;
+                            offset += (int)axis.m_fValueLabelMaxSize;
                         }
                         if (axis.m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
                         {
@@ -1202,7 +1202,7 @@ namespace ElvaRo.WPF.Charting
                         int offset = (int)(Math.Max((int)axis.m_dAxisThickness, majorTickLength) + axis.m_dLabelTickGap + axis.rbqiz);
                         if (axis.m_bLabelsVisible)
                         {
-                            offset += (int)axis.rbqbs;
+                            offset += (int)axis.m_fValueLabelMaxSize;
                         }
                         if (axis.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
                         {

@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting {
 					if( m_Parent is SurfaceSeries3DBase ) {
 						SurfaceSeries3DBase surface = m_Parent as SurfaceSeries3DBase;
 						if( surface.m_Parent != null ) {
-							maxValue = (surface.m_Parent as View3D).rbmtx( pt.X, pt.Y, pt.Z, surface).Y;
+							maxValue = (surface.m_Parent as View3D).Point3DToCoordW( pt.X, pt.Y, pt.Z, surface).Y;
 						}
 					}
 					else {
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting {
 					// then shifts up one slot, so each band takes the color of the step below it.
 					if( (surface.m_axisY != null) && surface.m_axisY.m_bReversed) {
 						PointDouble3D pt = new PointDouble3D( 0, this.m_dMinValue, 0);
-						maxValue = (surface.m_Parent as View3D).rbmtx(pt.X, pt.Y, pt.Z, surface).Y;
+						maxValue = (surface.m_Parent as View3D).Point3DToCoordW(pt.X, pt.Y, pt.Z, surface).Y;
 						PaletteStep ps = new PaletteStep(this);
 						ps.m_dMaxValue = maxValue;
 						int iLast = newList.Count;
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting {
 				SurfaceSeries3DBase surface = (m_Parent as SurfaceSeries3DBase);
 				// For surface owners, the value is mapped through the 3D view the same way the
 				// step limits were mapped in rblhk, so both sides are compared in the same space.
-				value = (surface.m_Parent as View3D).rbmtx(0, value, 0, surface).Y;
+				value = (surface.m_Parent as View3D).Point3DToCoordW(0, value, 0, surface).Y;
 			}
 			if( m_type == PaletteType.Gradient ) {
 				for (int i=0; i<count; i++) {

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				Axes.AxisBase axis = font.m_Parent as Axes.AxisBase;
 				axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
-				axis.rbqbs = -1f;
+				axis.m_fValueLabelMaxSize = -1f;
 			}
 			else if (font.m_Parent is Axes.AxisPolarBase)
 			{

@@ -48,6 +48,9 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
         [ NonSerialized ]
         internal Boolean m_bInView = false;
+        /// <summary> Set when the item came into view; Map's view test keeps it until the item data is updated. </summary>
+        [ NonSerialized ]
+        internal Boolean m_bBecameVisible = false;
 
         #endregion
         #region Fields

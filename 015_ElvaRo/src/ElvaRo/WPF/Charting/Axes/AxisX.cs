@@ -29,7 +29,6 @@ namespace ElvaRo.WPF.Charting.Axes
         internal double m_dValuePerPixel;
         internal int rbqar;
         internal string rbqay;
-        internal float rbqbs;
         internal string rbqby;
         internal string rbqbz;
         internal string rbqls;
@@ -2447,7 +2446,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 // The cache is valid only if labels are hidden or a label height has already been
                 // measured.
-                if (!m_bLabelsVisible || m_bLabelsVisible && 0f < rbqbs)
+                if (!m_bLabelsVisible || m_bLabelsVisible && 0f < m_fValueLabelMaxSize)
                 {
                     return m_fCachedAxisSize;
                 }
@@ -2462,7 +2461,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 // Labels are measured again when the label height is unknown or no widths have
                 // been cached yet.
-                if (rbqbs <= 0f || m_listLabelWidths.Count < 1)
+                if (m_fValueLabelMaxSize <= 0f || m_listLabelWidths.Count < 1)
                 {
                     m_aMajorGrid = null;
                     if (m_bAutoFormatLabels)
@@ -2535,10 +2534,10 @@ namespace ElvaRo.WPF.Charting.Axes
                     }
                     else
                     {
-                        rbqbs = 0f;
+                        m_fValueLabelMaxSize = 0f;
                     }
                 }
-                labelsHeight = rbqbs;
+                labelsHeight = m_fValueLabelMaxSize;
             }
             if (m_title != null && m_title.m_bVisible)
             {
@@ -2687,7 +2686,7 @@ namespace ElvaRo.WPF.Charting.Axes
             float MeasureLabel(string text)
             {
                 RectangleRD bounds;
-                // Labels at 0 or 180 degrees add their height to rbqbs and their width to the
+                // Labels at 0 or 180 degrees add their height to m_fValueLabelMaxSize and their width to the
                 // list. At 90 or 270 degrees the two are swapped.
                 if (m_dLabelsAngle == 0.0 || m_dLabelsAngle == 180.0 || m_dLabelsAngle == -180.0)
                 {
@@ -2696,9 +2695,9 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         bounds = measureText.Invoke(text, labelsFont);
                     }
-                    if (rbqbs < bounds.Height)
+                    if (m_fValueLabelMaxSize < bounds.Height)
                     {
-                        rbqbs = bounds.Height;
+                        m_fValueLabelMaxSize = bounds.Height;
                     }
                     return bounds.Width;
                 }
@@ -2710,14 +2709,14 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         rotatedBounds = measureText.Invoke(text, labelsFont);
                     }
-                    if (rbqbs < rotatedBounds.Width)
+                    if (m_fValueLabelMaxSize < rotatedBounds.Width)
                     {
-                        rbqbs = rotatedBounds.Width;
+                        m_fValueLabelMaxSize = rotatedBounds.Width;
                     }
                     return rotatedBounds.Height;
                 }
                 SizeFloat labelSize = AxisBase.CalculateSizeOfString(text, labelsFont, m_dLabelsAngle, measureText);
-                rbqbs = Math.Max(rbqbs, labelSize.Height);
+                m_fValueLabelMaxSize = Math.Max(m_fValueLabelMaxSize, labelSize.Height);
                 return labelSize.Width;
             }
         }
@@ -3219,7 +3218,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     rbqar = -1;
                     widestSegment.MajorTicks = GetMajorDivValues(widestSegment.Minimum, widestSegment.Maximum, (int)widestSegment.DrawRectangle.Width, false);
                     m_fCachedAxisSize = -1f;
-                    rbqbs = -1f;
+                    m_fValueLabelMaxSize = -1f;
                     MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_Chart.rbjbe, (int)widestSegment.DrawRectangle.Width);
                 }
                 foreach (AxisRange segment2 in m_segments.ListVisibleRangePage0)
@@ -3228,7 +3227,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     if (segment2 != widestSegment)
                     {
                         m_fCachedAxisSize = -1f;
-                        rbqbs = -1f;
+                        m_fValueLabelMaxSize = -1f;
                         MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), segment2.Minimum, segment2.Maximum, m_Chart.rbjbe, (int)segment2.DrawRectangle.Width);
                         if (!m_bCustomTicksEnabled)
                         {
@@ -3263,7 +3262,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     singleSegment.MajorTicks = null;
                 }
                 m_fCachedAxisSize = -1f;
-                rbqbs = -1f;
+                m_fValueLabelMaxSize = -1f;
                 string numberFormat = rbqby;
                 string timeFormat = rbqbz;
                 MeasureAxisSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_Chart.rbjbe, (int)singleSegment.DrawRectangle.Width);

@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting.Maps
                             // The layer type decides which block is read: Point reads Columns,
                             // River and Road read Lines, Land and Lake read Polygons. Any other
                             // type uses the name of the next element.
-                            if (MapLayer.LayerType.Point == cXmlLayerDesc.LayerType)
+                            if (MapLayer.LayerType.City == cXmlLayerDesc.LayerType)
                             {
                                 xReaderSubTree.ReadToFollowing("Columns");
                                 if (xReaderSubTree.NodeType == XmlNodeType.Element)

@@ -218,13 +218,13 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
 
             m_bMinMaxCalculated = false;
-            m_bGridRangeChanged = true;
+            rbmdm = true;
 
-            // Painting is attempted only when the OpenGL state is ready. Otherwise the data change
-            // waits for a later paint.
-            if (OpenGLState.IsReadyToPaint(m_openGL, false))
+            // The chart is drawn at once only when it is valid. Otherwise the data change waits
+            // for a later paint.
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                m_openGL.PaintIfNotBusy();
+                m_Chart.UpdateChartNow();
             }
 
             return true;
@@ -270,12 +270,12 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
 
             m_bMinMaxCalculated = false;
-            m_bGridRangeChanged = true;
+            rbmdm = true;
 
 
-            if (OpenGLState.IsReadyToPaint(m_openGL, false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                m_openGL.PaintIfNotBusy();
+                m_Chart.UpdateChartNow();
             }
 
 

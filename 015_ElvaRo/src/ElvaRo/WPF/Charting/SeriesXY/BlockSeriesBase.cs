@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         return false;
                     }
                     nextmin = m_aSampleIndex[min];
-                    float dWidth = (float)m_Chart.ibitf();
+                    float dWidth = (float)m_Chart.GetGraphWidth();
                     UpdatePointsPerPixel(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
@@ -1343,7 +1343,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 bins[seriesIndex] = m_aBinPoints;
                 renderData.IsSingleFloat[seriesIndex] = false;
                 renderData.PointCount[seriesIndex] = m_iBinCountToRender * 2;
-                renderData.npywi[seriesIndex] = false;
+                renderData.IsSingleFloat[seriesIndex] = false;
                 renderData.AllStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
                 renderData.NewStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
                 renderData.NewEndIndex[seriesIndex] = m_iBinIndexActive;
@@ -1357,7 +1357,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 bins[seriesIndex] = null;
                 renderData.IsSingleFloat[seriesIndex] = (this is SampleDataBlockSeries);
                 renderData.PointCount[seriesIndex] = m_iPointCount;
-                renderData.npywi[seriesIndex] = grabVisible;
+                renderData.IsSingleFloat[seriesIndex] = grabVisible;
                 renderData.AllStartIndex[seriesIndex] = rbncv;
                 renderData.NewStartIndex[seriesIndex] = rbnct;
                 renderData.NewEndIndex[seriesIndex] = rbncu;
@@ -1702,7 +1702,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)m_Chart.ibitf() / (float)m_Chart.rbixd;
+            float widthRatio = (float)m_Chart.GetGraphWidth() / (float)m_Chart.rbixd;
             if (!rbneg)
             {
                 scaleX = CalculateXFactorNonPacked(widthRatio, maxX - minX, m_Chart.rbixd);
@@ -2058,7 +2058,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     pt.Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.rjsie(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
-                    if (!area.cqfcy(ptCoordDataPoint))
+                    if (!area.Contains(ptCoordDataPoint.ToRenderingType()))
                     {
                         i += 1;
                         continue;
@@ -2087,8 +2087,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     var pt = this.GetDataPoint(iBack);
                     pt.m_Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
-                    if (!area.cqfcy(ptCoordDataPoint))
+                    var ptCoordDataPoint = viewXY.rjsie(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
+                    if (!area.Contains(ptCoordDataPoint.ToRenderingType()))
                     {
                         iBack -= 1;
                         continue;

@@ -478,8 +478,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (m_Chart == null || m_Chart.m_viewXY == null || (m_axisX == null || m_axisY == null))
                 return;
-            PointFloat minPoint = m_Chart.m_viewXY.rblxx(m_dXMin, m_dYMin, offsetX, offsetY, m_axisX, m_axisY);
-            PointFloat maxPoint = m_Chart.m_viewXY.rblxx(m_dXMax, m_dYMax, offsetX, offsetY, m_axisX, m_axisY);
+            PointFloat minPoint = m_Chart.m_viewXY.rjsie(m_dXMin, m_dYMin, offsetX, offsetY, m_axisX, m_axisY);
+            PointFloat maxPoint = m_Chart.m_viewXY.rjsie(m_dXMax, m_dYMax, offsetX, offsetY, m_axisX, m_axisY);
             float left = minPoint.X;
             if (maxPoint.X < left)
                 left = maxPoint.X;

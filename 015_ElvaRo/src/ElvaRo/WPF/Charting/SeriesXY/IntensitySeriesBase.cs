@@ -187,8 +187,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		/// <summary>
-		/// Gets the X, Y and value ranges of the data; false when the series holds no data.
+		/// Creates a new, empty data array of the given size. The base of IntensityGridSeries' override,
+		/// written from that caller, as SurfaceSeries3DBase.CreateNewDataArray does for the surfaces.
 		/// </summary>
+		public virtual void CreateNewDataArray(int sizeX, int sizeY)
+		{
+			m_data = new IntensityPoint[sizeX, sizeY];
+			m_iSizeX = sizeX;
+			m_iSizeY = sizeY;
+			FreeDrawData(false);
+		}
+
+		/// <summary>
+		/// Gets the X, Y and value ranges of the data; false when the series holds no data.
 		public virtual bool GetMinimumsAndMaximums(out double minX, out double maxX, out double minY, out double maxY,
 			out double minValue, out double maxValue)
 		{

@@ -1645,7 +1645,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// through, and zero hits means nothing is visible.
 			if ( !( nearest.m_bIsMinVisible & nearest.m_bIsMaxVisible ) )
 			{
-				List< PointFloat >	searchResult = MathRoutines.SearchInsectionOfLineInLayout( clipRect, nearest.m_MinimumPoint, nearest.m_MaximumPoint );
+				List< PointFloat >	searchResult = MathRoutines.AlignedRectLineIntersections( clipRect, nearest.m_MinimumPoint.ToRenderingType(), nearest.m_MaximumPoint.ToRenderingType() ).ConvertAll( p => p.ToChartType() );
 
 				switch ( searchResult.Count )
 				{
@@ -2475,7 +2475,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( !( nearest.m_bIsMinVisible & nearest.m_bIsMaxVisible ) )
 			{
-				List< PointFloat >	searchResult = MathRoutines.SearchInsectionOfLineInLayout( clipRect, minimumPoint, maximumPoint );
+				List< PointFloat >	searchResult = MathRoutines.AlignedRectLineIntersections( clipRect, minimumPoint.ToRenderingType(), maximumPoint.ToRenderingType() ).ConvertAll( p => p.ToChartType() );
 
 				switch ( searchResult.Count )
 				{

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Titles
             // default.
             TitleBase.VisibleProperty.OverrideMetadata(
                 typeof(PolygonSeriesTitle),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(TitleBase.anbzl)));
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(TitleBase.OnVisibleChanged)));
         }
 
         /// <summary>
@@ -98,14 +98,7 @@ namespace ElvaRo.WPF.Charting.Titles
         internal bool m_bLockAutoPosition = false;
         #endregion --- [internal MEMBER VARIABLES] ---
 
-        #region --- [private MEMBER VARIABLES] ---
-        /// <summary>
-        /// Excluded from serialization, so after deserialization this holds its type's default
-        /// value.
-        /// </summary>
-        [NonSerialized]
-        internal tasrq anbyv;
-        #endregion --- [private MEMBER VARIABLES] ---
+        // 018's auto-label slot (tasrq anbyv) is BorderedFilledTitle.m_autoLabelItem here (016 PolygonSeriesTitle:101).
 
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting.Titles
         internal bool m_bLockAutoPosition;
         /// <summary> A temporary variable for holding series object. </summary>
         [NonSerialized]
-        internal SeriesBase m_tempSeries;
+        internal SeriesBaseXY m_tempSeries;
         internal AlignmentVertical m_enumVertAlign = AlignmentVertical.Center;
         internal AlignmentHorizontal m_enumHorizAlign = AlignmentHorizontal.Left;
         internal bool m_bLimitInsideGraphMargins = true;

@@ -155,10 +155,9 @@ namespace ElvaRo.WPF.Charting.Views
 			if (m_fillGraph != null)
 				m_fillGraph.FreeDrawData();
 
-			// Resources are released in the released-device mode when the device has already been
-			// released.
-			FreeResources(DeviceState == RenderDeviceState.Released);
-			FreeBuffers();
+			// Series draw data is freed in engine-change mode when the engine is being replaced.
+			FreeAllSeriesDrawData(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+			FreeAxesDrawData();
 			FreeZoomDrawData();
 
 			base.FreeDrawData();
@@ -166,9 +165,9 @@ namespace ElvaRo.WPF.Charting.Views
 
 		protected virtual void FreeZoomDrawData()
 		{
-			ChartHelpers.DisposeObject(m_zoomBitmapOld);
+			ElvaRo.RenderingEngine.DrawData.Dispose(m_zoomBitmapOld);
 			m_zoomBitmapOld = null;
-			ChartHelpers.DisposeObject(m_zoomBitmapNew);
+			ElvaRo.RenderingEngine.DrawData.Dispose(m_zoomBitmapNew);
 			m_zoomBitmapNew = null;
 		}
 
@@ -281,9 +280,9 @@ namespace ElvaRo.WPF.Charting.Views
 		[NonSerialized]
 		internal RectangleRD m_oldGraphRectangle;
 		[NonSerialized]
-		internal GpuBitmap m_zoomBitmapOld;
+		internal ElvaRo.RenderingEngine.DrawData m_zoomBitmapOld;
 		[NonSerialized]
-		internal GpuBitmap m_zoomBitmapNew;
+		internal ElvaRo.RenderingEngine.DrawData m_zoomBitmapNew;
 		protected abstract void CreateZoomPanOptions();
 		#endregion
 	}

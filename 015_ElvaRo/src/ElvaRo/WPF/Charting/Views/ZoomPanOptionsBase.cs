@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_zoomRectLine = new LineStyle(this);
 			// Both the UI brush field and the color field are passed by ref, so SetColor updates
 			// them together.
-			ChartTools.SetColorAndUpdateColorRD(ref m_zoomRectLine.m_colorUI, DefaultColors.GeneralLineBrush, ref m_zoomRectLine.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_zoomRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref m_zoomRectLine.m_color);
 			m_zoomRectLine.m_enumPattern = LinePattern.SmallDot;
 			m_zoomRectLine.m_dWidth = 1.5;
 			m_zoomRectLine.m_iPatternScale = 1;
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.Views
 		{
 			if (m_zoomRectFill != null) { m_zoomRectFill.Dispose(); }
 			m_zoomRectFill = new Fill(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_zoomRectFill.m_colorUI, DefaultColors.GeneralBackBrush, ref m_zoomRectFill.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomRectFill.m_color);
 			m_zoomRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 		/// <summary>
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting.Views
 		{
 			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.Dispose(); }
 			m_zoomOutRectFill = new Fill(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_zoomOutRectFill.m_colorUI, DefaultColors.GeneralBackBrush, ref m_zoomOutRectFill.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomOutRectFill.m_color);
 			m_zoomOutRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 		/// <summary>
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting.Views
 		{
 			if (m_zoomOutRectLine != null) { m_zoomOutRectLine.Dispose(); }
 			m_zoomOutRectLine = new LineStyle(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_zoomOutRectLine.m_colorUI, DefaultColors.GeneralLineBrush, ref m_zoomOutRectLine.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_zoomOutRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref m_zoomOutRectLine.m_color);
 			m_zoomOutRectLine.m_enumPattern = LinePattern.Solid;
 			m_zoomOutRectLine.m_enumAntiAliasing = LineAntialias.Normal;
 			m_zoomOutRectLine.m_dWidth = 1.5;
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting.Views
 			ViewXY.ViewXY viewXY = this.m_Parent as ViewXY.ViewXY;
 			// The sweeping check runs only when the owner is a ViewXY, the chart is available and
 			// the X axis list exists. Otherwise the action is stored without any check.
-			if (viewXY != null && NodeTools.IsChartAvailable(this.m_Chart, false) && viewXY.m_listXAxes != null)
+			if (viewXY != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false) && viewXY.m_listXAxes != null)
 			{
 				// Only Zoom is restricted. Every other action is always stored.
 				if (action == UserInteractiveDeviceButtonAction.Zoom)
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.Charting.Views
 			{
 				SetZoomRectFill(value);
 				// The fill setters notify with dirty level 0.
-				OnValueChanged(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		/// <summary>
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting.Views
 			set
 			{
 				SetZoomOutRectFill(value);
-				OnValueChanged(this, this, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 		/// <summary>

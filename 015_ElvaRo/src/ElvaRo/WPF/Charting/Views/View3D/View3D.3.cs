@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (series is PointLineSeries3D)
 			{
 				PointLineSeries3D pointLineSeries = series as PointLineSeries3D;
-				generic.breaking = pointLineSeries.isBreakingEnabled();
+				generic.breaking = pointLineSeries.DataBreakingIsActive();
 				if (generic.breaking)
 				{
 					generic.breakingVisible = pointLineSeries.m_dataBreaking.isVisible;

@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Axis3DBase yAxis = series.m_axisY;
             Axis3DBase zAxis = series.m_axisZ;
 
-            bool bIsDataBreaking = series.IsDataBreakingEnabled();
+            bool bIsDataBreaking = series.DataBreakingIsActive();
             bool bIsDataBreakingModeNan = false;
             double dDataBreakingValue = 0;
             if (bIsDataBreaking)

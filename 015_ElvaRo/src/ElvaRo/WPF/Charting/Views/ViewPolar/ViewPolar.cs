@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
       foreach (AxisPolar axis in m_listAxesPolar)
       {
-        axis.PlacementRadians = dPlacement;
+        axis.mrenderedAmpltAxisStartAngle = dPlacement;
         // Subtracting the negative step makes the placement grow with each axis in list order, so
         // the first axis always sits at 0 radians.
         dPlacement -= dPos;
@@ -535,8 +535,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         // Pan or Zoom axis...
         foreach (AxisPolar axis in m_listAxesPolar)
         {
-          if (m_zoomPanOptions.m_axisRotateAction != PolarAxisRotateAction.Disabled)
-            if (axis.CheckRotatingRegion(iPositionX, iPositionY))
+          if (m_zoomPanOptions.m_axisRotateAction != PolarAxisRotateAction.None)
+            if (axis.IsOverDragArea(iPositionX, iPositionY))
             {
               if (bRotateAxis)
               {
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 // reversed axis gives true ^ true = false, so -1 degree.
                 axis.m_dAngleOriginUI += bUp ^ axis.m_bReversed ? 1 : -1;
                 axis.mangleOriginRad = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
-                axis.ResetLabelsColorIndices();
+                axis.recomputeRenderedAngles();
                 axis.m_bStyleDepedentParamsValidated = true;
 
                 // Only the rotated axis and the objects bound to it lose their draw data here. The
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           // including axes later in the list.
           if (!bAxisAlreadyHandeled)
           if (m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None)
-          if (axis.CheckPanZoomRegion(iPositionX, iPositionY))
+          if (axis.IsOverAxisLabelTitle(iPositionX, iPositionY))
           {
             if (bPanAxis)
               WheelPanOnAxis(bUp, axis);
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           {
             axis.m_dAngleOriginUI += bUp ^ axis.m_bReversed ? 1 : -1;
             axis.mangleOriginRad = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);
-            axis.ResetLabelsColorIndices();
+            axis.recomputeRenderedAngles();
             axis.m_bStyleDepedentParamsValidated = true;
           }
           FreeAxesDrawData();
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
           // The outer radius from the first axis is stored as the view's round diameter and is
           // halved below, so only the first axis in the list sets the size of the graph circle.
-          outerRadius = axis.ReCalcAxisRadiusPx(diameter);
+          outerRadius = axis.CalculateAxisDiameter(diameter);
           axis.m_dGridDiameterMax = outerRadius;
           if (firstAxis)
           {
@@ -693,13 +693,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           // A fixed sample text is measured to get a representative label height for this axis's
           // font. The height is used to place the label ring.
           var fontHeight =
-            m_Chart.MeasureText("Qwkt_4356678", axis.m_labelsFont).Height;
+            m_Chart.rbjbe("Qwkt_4356678", axis.m_labelsFont).Height;
 
-          axis.CalculateRadiusB(fontHeight);
+          axis.rbqdy(fontHeight);
           // The label radius becomes the amount the next axis's diameter shrinks by. Example: a
           // natural diameter of 400, zoom 1 and a label radius of 20 give the second axis a
           // diameter of 380.
-          prevLabelHeight = axis.m_fLabelRadius;
+          prevLabelHeight = axis.rbqeb;
           axis.m_bInvalidated = true;
           axis.m_bInvalidatedLabel = true;
         }

@@ -1715,7 +1715,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				int[] aIndices = null;
 				// High-low series give a high and a low polyline. The low coordinates are appended
 				// after the high ones, so the result is one array with high points first.
-				aResult = (plsBase as HighLowSeriesBase).PointsToCoords(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_Chart.rbixd, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, out aCoordsLow, 0.0, out aIndices);
+				aResult = (plsBase as HighLowSeriesBase).rbnlj(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_Chart.rbixd, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, out aCoordsLow, 0.0, out aIndices);
 				if (aCoordsLow != null)
 				{
 					PointFloat[] aCombined = new PointFloat[aResult.Length + aCoordsLow.Length];

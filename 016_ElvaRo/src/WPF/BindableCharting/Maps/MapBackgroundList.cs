@@ -1,0 +1,13 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/MapBackgroundList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting.Maps
+{
+	/// <summary>
+	/// Each MapBackground element is serialized along with this list.
+	/// </summary>
+	[System.Serializable]
+	public class MapBackgroundList : List<MapBackground>
+	{
+	}
+}
