@@ -203,6 +203,11 @@ namespace ElvaRo.SvgNet
 			FillPolygon(brush, corners);
 		}
 
+		public void FillRectangle(Brush brush, RectangleF rect)
+		{
+			FillRectangle(brush, new[] { new PointF(rect.Left, rect.Top), new PointF(rect.Right, rect.Top), new PointF(rect.Right, rect.Bottom), new PointF(rect.Left, rect.Bottom) });
+		}
+
 		public void FillPolygon(Brush brush, PointF[] points)
 		{
 			var polygon = new Node("polygon");

@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace ElvaRo.RenderingEngines.Gdi
@@ -105,6 +107,54 @@ namespace ElvaRo.RenderingEngines.Gdi
 				DeleteEnhMetaFile(_hEMF);
 			}
 			return bResult;
+		}
+
+		// Joined from 015's copy of this helper (the chart's WMF export calls it).
+		/// <summary>
+		/// Reads the EMF file, converts it with GDI+ and writes the WMF bytes to outputFilename,
+		/// replacing any existing file. Returns false if there is no handle or either conversion
+		/// call yields zero bytes.
+		/// </summary>
+		public static unsafe bool EMFtoWMF(IntPtr hWnd,string emfFilename, string outputFilename)
+		{
+			Metafile mf = new Metafile(emfFilename);
+			
+			bool result = false;
+
+			IntPtr hEMF = mf.GetHenhmetafile(); // returns a copy of the HENHMETAFILE that the Metafile object encapsulates. 
+			if (!hEMF.Equals(IntPtr.Zero))
+			{
+				// The WMF records are written in this mapping mode.
+				int mm = MM_ANISOTROPIC;
+				// Default flags: no placeable header, no embedded EMF copy.
+				EmfToWmfBitsFlags flags = EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault;
+
+				// With a null buffer and size zero the call only reports how many bytes are
+				// needed.
+				uint bufferSize = GdipEmfToWmfBits(hEMF, 0, null, mm, flags);
+				if (0 < bufferSize)
+				{
+					byte[] buffer = new byte[(int)bufferSize];
+
+					fixed (byte* pBuffer = &buffer[0])
+					{
+
+						// This second call fills the buffer; zero here means the conversion
+						// failed.
+						bufferSize = GdipEmfToWmfBits(hEMF, bufferSize, buffer, mm, flags);
+						if (0 < bufferSize)
+						{
+							BinaryWriter bw = new BinaryWriter(new FileStream(outputFilename, FileMode.Create));
+							bw.Write(buffer);
+							bw.Close();
+							result = true;
+						}
+					}
+				}
+				DeleteEnhMetaFile(hEMF);
+
+			}
+			return result;
 		}
 	}
 }

@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         // -1 forces these series to recreate their bitmaps at the new width. A
                         // change of height alone does not trigger this.
-                        series.rbneq = -1;
+                        series.rbneh = -1;
                     }
                 }
 
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     foreach (var series in this.m_listLiteLineSeries)
                     {
-                        series.rbneq = -1;
+                        series.rbneh = -1;
                     }
                 }
 
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     foreach (var series in this.m_listSampleDataBlockSeries)
                     {
-                        series.rbneq = -1;
+                        series.rbneh = -1;
                     }
                 }
             }

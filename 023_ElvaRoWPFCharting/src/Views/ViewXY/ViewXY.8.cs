@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 //
                 foreach (AxisX ax in m_listXAxes ?? Enumerable.Empty<AxisX>())
                 {
-                    if (ax.chartSafe == null)
+                    if (ax.m_Parent == null)
                     {
                         ax.SetNewParent(this);
                     }
@@ -209,11 +209,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     bool bUpdated;
                     bool igzl = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
 
-                    if (ay.chartSafe == null)
+                    if (ay.m_Parent == null)
                     {
                         ay.SetNewParent(this);
                     }
-                    ay.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, false, igzl, false, 0, 0);
+                    ay.DoFit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, false, igzl, false, 0, 0);
                 }
             }
             else
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // In this path both fits pass true, unlike the free fit. The ranges are then
                 // widened below to keep the ratio.
                 ax.Fit(out bUpdated, true);
-                ay.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, true, igzl, false, 0, 0);
+                ay.DoFit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out bUpdated, true, igzl, false, 0, 0);
 
                 //
                 // Calculate values.
@@ -685,9 +685,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Cleared even when called from a finalizer path. The managed disposal below runs only
             // when disposing.
-            if (rjsfd != null)
+            if (rblus != null)
             {
-                rjsfd.Clear();
+                rblus.Clear();
             }
             if (disposing)
             {
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 if (m_listPersistentRenderingLayers != null)
                 {
-                    m_listPersistentRenderingLayers.DisposeAllThroughCopyAndClearInt();
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllThroughCopyAndClearInt(m_listPersistentRenderingLayers);
                 }
                 m_listLegendBoxes.DisposeAllAndClear();
                 if (m_autoLabelLocator != null)

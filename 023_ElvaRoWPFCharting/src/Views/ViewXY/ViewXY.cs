@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             initMarginBorder();
 
-            InitializeCommonObjects();
+            CreateDataCursor();
 
             // - Renew axes
             AxisY yaxis = initAxisY();
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Base initialization runs first, so annotations and legend boxes are set up on an
             // already initialized view.
             base.ClearUserInteractiveObjects();
-            initAnnotationsAndLegendBoxes();
+            CreateDrawItemLists();
         }
 
         /// <summary>
@@ -780,9 +780,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 // A null value never stays: a fresh default layout is created and the
-                // post-deserialization setup is run for it.
+                // axis draw data of the old layout is freed.
                 this.initAxisLayout();
-                this.InitializeObjectAfterDeserialization();
+                this.FreeAxesDrawData();
             }
         }
 

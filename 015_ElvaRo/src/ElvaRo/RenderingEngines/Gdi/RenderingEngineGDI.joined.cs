@@ -1918,6 +1918,11 @@ namespace ElvaRo.RenderingEngines.Gdi
             return MakeLineDrawData(preferredDDType, ref ddRef, points, separateLines, width, linePattern, patternScale, aa, lineColor, lineJointMetering, allowEndJoint, forceBeginJoint);
         }
 
+        public LineDrawDataType MakeLineDrawData(LineDrawDataType preferredDDType, ref DrawData ddRef, PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int lineColor, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint, int[] colors, bool allowUseOfShaderPattern)
+        {
+            return MakeLineDrawData(preferredDDType, ref ddRef, points, separateLines, width, linePattern, patternScale, aa, lineColor, lineJointMetering, allowEndJoint, forceBeginJoint, colors);
+        }
+
         public void MakeLineSegmentsDrawData(ref DrawData ddRef, PointFloat[] points, float[] angles, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int color)
         {
             // Segments are always drawn as separate rounded lines. The angles are not used here.

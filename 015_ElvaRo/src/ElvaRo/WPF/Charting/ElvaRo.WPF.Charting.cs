@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting
 			// next drawing pass.
 			m_rd.EnableAntiAlias(enable: false);
 			m_viewPolar.OnMarginsChanged();
-			rbjne(m_viewPolar);
+			RenderCustomMessage(m_viewPolar);
 		}
 
 		/// <summary>

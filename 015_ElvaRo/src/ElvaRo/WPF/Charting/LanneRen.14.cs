@@ -26,6 +26,11 @@ namespace ElvaRo.WPF.Charting
 	/// </summary>
 	public sealed partial class LightningChart : System.Windows.Controls.ContentControl,IWeakEventListener,IChartNode,IChartNodeInt, IDisposable
 	{
+        // Whether the mouse is over the chart (016 LanneRen.12:90 m_bMouseIsOver, set by the chart's mouse enter/leave
+        // handlers): the views' data cursors are drawn only while it holds (LanneRen.14:353, LightningChart.10:634 = 016 LanneRen.12:561/LanneRen.13:583).
+        internal bool rbjdj;
+        // The Smith view's outer diameter kept for the frame (016 LanneRen.12:96 m_dSmithAvailableDiameter, written by DrawSmithInit = CacheViewSmithValue).
+        internal double rbjec;
         #region Private methods of render
         private void DrawLegendBoxItem(LegendBoxBase legendBox, Object series, String itemName, ElvaRo.RenderingDefinitions.ColorRD color, global::ElvaRo.RenderingDefinitions.SharedFont font, Int32 checkBoxX, Int32 checkBoxY, Int32 checkBoxSize, Int32 iconX, Int32 iconY, Int32 iconWidth, Int32 iconHeight, Int32 textX, Int32 textY, Boolean drawCheckBox, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allElements)
         {
@@ -365,7 +370,7 @@ namespace ElvaRo.WPF.Charting
             m_rd.EnableAntiAlias(false);
 
             m_viewSmith.OnMarginsChanged();
-            rbjne(m_viewSmith);
+            RenderCustomMessage(m_viewSmith);
         }
 
         private void DrawViewSmithGuides()

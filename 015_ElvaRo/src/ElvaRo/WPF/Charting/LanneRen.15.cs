@@ -216,7 +216,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.rbixp = this.rbjez;
         if (0 < this.m_viewXY.XAxes.Count)
         {
-            this.m_viewXY.XAxes[0].rbqkp("Axis.get_BSKIN_IsXAxes(null)");
+            this.m_viewXY.XAxes[0].UpdateLabelFormat("Axis.get_BSKIN_IsXAxes(null)");
         }
         _ = this.rbjex;
         _ = this.rbjez;
@@ -224,7 +224,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.m_viewXY.rblyy(this.GetGraphWidth(), this.rbjbe, true);
         if (0 < this.m_viewXY.XAxes.Count)
         {
-            this.m_viewXY.XAxes[0].rbqkp("IGridLinesProperties.get_BSXSEL_ShowMinorGridLines()");
+            this.m_viewXY.XAxes[0].UpdateLabelFormat("IGridLinesProperties.get_BSXSEL_ShowMinorGridLines()");
         }
         foreach (AxisY yAxis in this.rbjfn)
         {
@@ -251,7 +251,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.PositionXAxes((float)this.m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, this.m_viewXY.m_axisLayout.m_XAxisAutoPlacement, this.rbjey, this.rbixc - this.rbjfa);
         if (0 < this.m_viewXY.XAxes.Count)
         {
-            this.m_viewXY.XAxes[0].rbqkp("RenderingSurfaceBase.get_MIRROR_WORLD_READ_TOP_COUNT()");
+            this.m_viewXY.XAxes[0].UpdateLabelFormat("RenderingSurfaceBase.get_MIRROR_WORLD_READ_TOP_COUNT()");
         }
     }
 

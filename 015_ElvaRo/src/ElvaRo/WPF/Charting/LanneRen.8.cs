@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting
 		/// <summary>
 		/// Computes the rectangles of horizontal bars for every bar group.
 		/// </summary>
-		private void ComputeHorizontalBarRectangles(AxisX axisX, AxisY axisY, int groupCount, float baseCoord, List<BarGroup> groups, int groupWidth, AxisRangeSegment segment = null)
+		private void ComputeHorizontalBarRectangles(AxisX axisX, AxisY axisY, int groupCount, float baseCoord, List<BarGroup> groups, int groupWidth, AxisRange segment = null)
 		{
 			int fitBarThickness = 0;
 			float barThickness = 0f;
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting
 						// With the base kept at the axis minimum, every bar in the group starts
 						// from the same coordinate, taken from the segment minimum when a segment
 						// is given.
-						baseCoord = axisX.ValueToCoord(axisMinimum, false, null);
+						baseCoord = axisX.ValueToCoordPx(axisMinimum, false, null);
 					}
 					float minimumCoord = baseCoord;
 					for (int i = 0; i < seriesCount; i++)
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						else
 						{
-							baseCoord = axisX.ValueToCoord(series.m_dBaseLevel, false, null);
+							baseCoord = axisX.ValueToCoordPx(series.m_dBaseLevel, false, null);
 						}
 						// Clamping to 50 pixels beyond the chart keeps far off-screen coordinates
 						// finite while the clipped edge stays outside the visible area.
@@ -118,11 +118,11 @@ namespace ElvaRo.WPF.Charting
 						if (segment != null)
 						{
 							valueCoord = (float)axisX.ValueToCoordInRange(axisMinimum, segment.ScaleStart, segment.ScaleEnd, value,
-								axisX.ScaleInfo.ScaleType, segment.Bounds.Width, segment.Bounds.Left, segment.Bounds.Right);
+								axisX.ScaleInfo.ScaleType, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 						}
 						else
 						{
-							valueCoord = axisX.ValueToCoord(value, false, null);
+							valueCoord = axisX.ValueToCoordPx(value, false, null);
 						}
 						valueCoord = MathRoutines.Clamp<float>(valueCoord, -50f, rbixd + 50);
 
@@ -183,18 +183,18 @@ namespace ElvaRo.WPF.Charting
 					float negativeCoord;
 					// Positive and negative stacks both grow outward from the zero coordinate,
 					// each with its own running sum and edge.
-					float positiveCoord = negativeCoord = axisX.ValueToCoord(0d, false, null);
+					float positiveCoord = negativeCoord = axisX.ValueToCoordPx(0d, false, null);
 					// Inside a segment that does not contain zero, the coordinate is NaN, so the
 					// stack starts from the segment end whose value is closer to zero.
 					if (segment != null && float.IsNaN(positiveCoord))
 					{
 						if (Math.Abs(segment.Minimum) < Math.Abs(segment.Maximum))
 						{
-							negativeCoord = positiveCoord = axisX.ValueToCoord(segment.Minimum, false, null);
+							negativeCoord = positiveCoord = axisX.ValueToCoordPx(segment.Minimum, false, null);
 						}
 						else
 						{
-							negativeCoord = positiveCoord = axisX.ValueToCoord(segment.Maximum, false, null);
+							negativeCoord = positiveCoord = axisX.ValueToCoordPx(segment.Maximum, false, null);
 						}
 					}
 					if (fitWidth)
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Charting
 							positiveSum += value;
 							if (!axisX.m_bReversed)
 							{
-								positiveWidth = axisX.ValueToCoord(positiveSum, false, null) - positiveCoord;
+								positiveWidth = axisX.ValueToCoordPx(positiveSum, false, null) - positiveCoord;
 								// NaN means the running sum fell outside the segment. At or below
 								// the minimum the piece collapses to the segment's left edge;
 								// otherwise it runs to the right bound.
@@ -229,11 +229,11 @@ namespace ElvaRo.WPF.Charting
 									if (positiveSum <= segment.Minimum)
 									{
 										positiveWidth = 0f;
-										positiveCoord = (int)segment.Bounds.Left;
+										positiveCoord = (int)segment.DrawRectangle.Left;
 									}
 									else
 									{
-										positiveWidth = segment.Bounds.Right - positiveCoord;
+										positiveWidth = segment.DrawRectangle.Right - positiveCoord;
 									}
 								}
 								// Widths are truncated to whole pixels so consecutive stacked
@@ -246,17 +246,17 @@ namespace ElvaRo.WPF.Charting
 							}
 							else
 							{
-								positiveWidth = positiveCoord - axisX.ValueToCoord(positiveSum, false, null);
+								positiveWidth = positiveCoord - axisX.ValueToCoordPx(positiveSum, false, null);
 								if (segment != null && float.IsNaN(positiveWidth))
 								{
 									if (positiveSum <= segment.Minimum)
 									{
 										positiveWidth = 0f;
-										positiveCoord = segment.Bounds.Right;
+										positiveCoord = segment.DrawRectangle.Right;
 									}
 									else
 									{
-										positiveWidth = positiveCoord - segment.Bounds.Left;
+										positiveWidth = positiveCoord - segment.DrawRectangle.Left;
 									}
 								}
 								positiveWidth = (int)positiveWidth;
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting
 							negativeSum += value;
 							if (!axisX.m_bReversed)
 							{
-								negativeWidth = negativeCoord - axisX.ValueToCoord(negativeSum, false, null);
+								negativeWidth = negativeCoord - axisX.ValueToCoordPx(negativeSum, false, null);
 								if (segment != null)
 								{
 									if (float.IsNaN(negativeWidth))
@@ -281,11 +281,11 @@ namespace ElvaRo.WPF.Charting
 										if (negativeSum <= segment.Minimum)
 										{
 											negativeWidth = 0f;
-											negativeCoord = segment.Bounds.Right;
+											negativeCoord = segment.DrawRectangle.Right;
 										}
 										else
 										{
-											negativeWidth = negativeCoord - segment.Bounds.Right;
+											negativeWidth = negativeCoord - segment.DrawRectangle.Right;
 										}
 									}
 									else if (segment.Maximum <= negativeSum)
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							else
 							{
-								negativeWidth = axisX.ValueToCoord(negativeSum, false, null) - negativeCoord;
+								negativeWidth = axisX.ValueToCoordPx(negativeSum, false, null) - negativeCoord;
 								if (segment != null)
 								{
 									if (float.IsNaN(negativeWidth))
@@ -315,11 +315,11 @@ namespace ElvaRo.WPF.Charting
 										if (negativeSum <= segment.Minimum)
 										{
 											negativeWidth = 0f;
-											negativeCoord = (int)segment.Bounds.Left;
+											negativeCoord = (int)segment.DrawRectangle.Left;
 										}
 										else
 										{
-											negativeWidth = segment.Bounds.Right - negativeCoord;
+											negativeWidth = segment.DrawRectangle.Right - negativeCoord;
 										}
 									}
 									else if (segment.Maximum <= negativeSum)
@@ -387,17 +387,17 @@ namespace ElvaRo.WPF.Charting
 						float width;
 						if (!axisX.m_bReversed)
 						{
-							width = axisX.ValueToCoord(scaledSum, false, null) - coord;
+							width = axisX.ValueToCoordPx(scaledSum, false, null) - coord;
 							if (segment != null && float.IsNaN(width))
 							{
 								if (scaledSum < segment.Minimum)
 								{
 									width = 0f;
-									coord = segment.Bounds.Left;
+									coord = segment.DrawRectangle.Left;
 								}
 								else
 								{
-									width = (int)(segment.Bounds.Right - coord);
+									width = (int)(segment.DrawRectangle.Right - coord);
 								}
 							}
 							RectangleRD rect = new RectangleRD(coord, barY, width, barThickness);
@@ -410,18 +410,18 @@ namespace ElvaRo.WPF.Charting
 							float previousCoord = coord;
 							// On a reversed axis the piece spans from the previous edge back to
 							// the new coordinate, which becomes the next start.
-							coord = axisX.ValueToCoord(scaledSum, false, null);
+							coord = axisX.ValueToCoordPx(scaledSum, false, null);
 							width = previousCoord - coord;
 							if (segment != null && float.IsNaN(coord))
 							{
 								if (scaledSum <= segment.Minimum)
 								{
-									coord = segment.Bounds.Right;
+									coord = segment.DrawRectangle.Right;
 									width = 0f;
 								}
 								else
 								{
-									coord = segment.Bounds.Left;
+									coord = segment.DrawRectangle.Left;
 									width = (int)(previousCoord - coord);
 								}
 							}

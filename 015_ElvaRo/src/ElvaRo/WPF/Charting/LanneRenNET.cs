@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting
         /// this series is closer than the best so far, so the caller can carry them across all
         /// series. Digital series use digitalResult, all other series use lineResult.
         /// </summary>
-        private void DrawCursorTrackingForSeries(AxisX axisX, double axisMin, double axisMax, LineSeriesCursor cursor, List<PointInt> trackPoints, ref bool nearestFound, ref double nearestValue, double cursorValue, ref double nearestDistance, SeriesBaseXY series, ColorRD backgroundColor, ref float trackX, ref LineSeriesCoordinateSolveResult lineResult, ref DigitalLineSeriesCoordinateSolveResult digitalResult, bool drawToChart = true)
+        private void DrawCursorTrackingForSeries(AxisX axisX, double axisMin, double axisMax, LineSeriesCursor cursor, List<ElvaRo.RenderingDefinitions.PointInt> trackPoints, ref bool nearestFound, ref double nearestValue, double cursorValue, ref double nearestDistance, SeriesBaseXY series, ColorRD backgroundColor, ref float trackX, ref LineSeriesCoordinateSolveResult lineResult, ref DigitalLineSeriesCoordinateSolveResult digitalResult, bool drawToChart = true)
         {
             bool isDigital = series is DigitalLineSeries;
             // A failed solve leaves nothing to track, so the method returns without drawing and
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else if (cursor.m_enumStyle == CursorStyle.PointTracking)
                 {
-                    trackPoints.Add(new PointInt((int)trackX, trackY));
+                    trackPoints.Add(new ElvaRo.RenderingDefinitions.PointInt((int)trackX, trackY));
                     return;
                 }
             }
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else if (cursor.m_enumStyle == CursorStyle.PointTracking)
                 {
-                    trackPoints.Add(new PointInt((int)trackX, trackY));
+                    trackPoints.Add(new ElvaRo.RenderingDefinitions.PointInt((int)trackX, trackY));
                 }
             }
         }
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.Charting
                 rbjgb = RectangleRD.Empty;
                 if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser)
                 {
-                    m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.rbgjr, m_title.m_dAngle, rbjbe);
+                    m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, rbjbe).ToRenderingType();
                 }
                 ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 bool marginsChanged = false;
@@ -977,16 +977,16 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (rbjbc)
                     {
-                        rbjla();
+                        RenderCornerOverlay();
                     }
                     else if (rbjbz.IsAcademic)
                     {
-                        rbjky();
+                        RenderInfoOverlay();
                     }
                 }
                 else if (rbjbz.Status == 2)
                 {
-                    rbjkw();
+                    RenderCenterOverlay();
                 }
             }
             finally

@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.Charting
                         if (this.m_viewXY.m_listXAxes != null)
                         {
                             foreach (AxisX listXAxis in this.m_viewXY.m_listXAxes)
-                                listXAxis.rbqiq = false;
+                                listXAxis.m_bScrolled = false;
                         }
                         // Reads back the current clip and sets it again, so the renderer holds it
                         // explicitly before the overlay passes.
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.Charting
                             this.m_viewXY.m_dataCursor.SetNewParent(this.m_viewXY);
                             this.UpdateDataCursor(this.m_viewXY.m_dataCursor, mouse, true);
                         }
-                        this.rbjne(this.m_viewXY);
+                        this.RenderCustomMessage(this.m_viewXY);
                         this.m_viewXY.m_bResizing = false;
                         this.m_viewXY.OnMarginsChanged();
                         this.rbiwh = false;

@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.Charting
 
 			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
-			var pointLcOffset = m_viewPie3D.rbmip(rbjaj, rbjbe);
+			var pointLcOffset = m_viewPie3D.CalculateLegendBoxLayout(rbjaj, rbjbe);
 
 			// Set ViewPort
 			m_rd.SetMargins(m_viewPie3D.m_iMarginLeft, m_viewPie3D.m_iMarginTop, m_viewPie3D.m_iMarginRight, m_viewPie3D.m_iMarginBottom);
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting
 
 			m_viewPie3D.OnMarginsChanged();
 
-			rbjne(m_viewPie3D);
+			RenderCustomMessage(m_viewPie3D);
 		}
 
 		#region 3D Pie

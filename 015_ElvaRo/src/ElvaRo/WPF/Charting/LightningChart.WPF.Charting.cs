@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting
 			m_view3D.CalcCameraProjectionScaling();
 			m_view3D.OnMarginsChanged();
 
-			this.rbjne(m_view3D);
+			this.RenderCustomMessage(m_view3D);
 		}
 
 		/// <summary>
@@ -495,12 +495,12 @@ namespace ElvaRo.WPF.Charting
 			#region Get Camera matrices
 			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 			SharpDX.Matrix orientBak = m_view3D.m_camera.projMatrix;
-			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmlm);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.orthoMinMatrix);
 			SharpDX.Matrix projBak = m_view3D.m_camera.rbmls;
 			// The arrow pass temporarily swaps the camera projection. It is restored at the end of
 			// this method, so an early return in between would leave the wrong projection in
 			// place.
-			m_view3D.m_camera.rbmls = m_view3D.m_camera.rbmln; // <- Temporary change to Projection Matrix
+			m_view3D.m_camera.rbmls = m_view3D.m_camera.viewMinMatrix; // <- Temporary change to Projection Matrix
 			#endregion
 			#region Calc 3D position
 			float arrowSize = (float)m_view3D.m_orientationArrowsOptions.m_dArrowLength;
@@ -578,11 +578,11 @@ namespace ElvaRo.WPF.Charting
 			SharpDX.Matrix XT = SharpDX.Matrix.RotationZ(-(float)Math.PI / 2) * SharpDX.Matrix.Translation(dvXCone[1]);
 			// Each head is three times the shaft width and one fifth of the shaft length, built
 			// with 20 segments.
-			headX = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, XT, m_view3D.m_orientationArrowsOptions.rbmqa);
+			headX = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, XT, m_view3D.m_orientationArrowsOptions.m_colorArrowX);
 			SharpDX.Matrix YT = SharpDX.Matrix.Translation(dvYCone[1]);
-			headY = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, YT, m_view3D.m_orientationArrowsOptions.rbmqb);
+			headY = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, YT, m_view3D.m_orientationArrowsOptions.m_colorArrowY);
 			SharpDX.Matrix ZT = SharpDX.Matrix.RotationX((float)Math.PI / 2) * SharpDX.Matrix.Translation(dvZCone[1]);
-			headZ = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, ZT, m_view3D.m_orientationArrowsOptions.rbmqc);
+			headZ = this.m_rd.MakeConeDrawData3D(arrowWidth * 3, arrowLength / 5.0F, 20, ZT, m_view3D.m_orientationArrowsOptions.m_colorArrowZ);
 			#endregion
 
 			this.m_rd.DrawWith3DDrawData(arrowX);

@@ -285,14 +285,14 @@ namespace ElvaRo.WPF.Charting {
 				// the property. The event is raised between the two assignments, so handlers see
 				// the new minimum with the old maximum still in place.
 				rblgu.m_dMinimum = triggeredXPosition-(m_dTrigXPos/100)*ds;
-				rblgu.m_Chart.rbjkl(TriggeringPositionChanged, new object[]{ true, m_dTrigLevel, triggeredXPosition, rblgx, rblgu.m_Chart });
+				rblgu.m_Chart.RaiseChartEvent(TriggeringPositionChanged, new object[]{ true, m_dTrigLevel, triggeredXPosition, rblgx, rblgu.m_Chart });
 				rblgu.Maximum = rightPos;
 
 				return true;
 			}
 			// Listeners are told about a failed search too, with trigPosFound false and a
 			// triggered position of 0.
-			rblgu.m_Chart.rbjkl(TriggeringPositionChanged, new object[]{ false, m_dTrigLevel, triggeredXPosition, rblgx, rblgu.m_Chart });
+			rblgu.m_Chart.RaiseChartEvent(TriggeringPositionChanged, new object[]{ false, m_dTrigLevel, triggeredXPosition, rblgx, rblgu.m_Chart });
 			return false;
 		}
 

@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			else if (font.m_Parent is CustomMessageOptions)
 			{
-				(font.m_Parent as CustomMessageOptions).rbios = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
+				(font.m_Parent as CustomMessageOptions).m_fontData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
 			}
 		}
 

@@ -927,6 +927,25 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 		internal ViewRoundBase m_ViewBase;
 
+		/// <summary>
+		/// Radii limited to the view circle when limitToView (Sector clips its ring with it); joined from 015 AxisRoundBase.LimitValues
+		/// (017 mucyw), the view's clip radius being ViewRoundBase.m_fRadius (015 mtyiw at the same field position).
+		/// </summary>
+		internal void UpdateRadius(out double first, out double second, double firstValue, double secondValue, bool limitToView)
+		{
+			if (limitToView)
+			{
+				var limit = m_ViewBase.m_fRadius;
+				second = Math.Min(secondValue, limit);
+				first = Math.Min(firstValue, limit);
+			}
+			else
+			{
+				second = secondValue;
+				first = firstValue;
+			}
+		}
+
 		private const string csLabelsTestString = "paTu";
 		protected const double cdMinRange = 1e-300;
 		[NonSerialized]

@@ -1027,7 +1027,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <param name="closestDistance">Set to the maximum float value.</param>
         /// <returns>The data point if found, otherwise structure containing NaNs.</returns>
         /// 
-        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(
+        // IDataCursor takes the flavour's PointFloat; the search below works in the engine's (IntensityMeshSeries' form).
+        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float closestDistance)
+        {
+            PointDouble2D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out RC.PointFloat coord, out closestDistance);
+            screenCoordinates = coord.ToChartType();
+            return value;
+        }
+
+        PointDouble2D GetNearestDataPointRD(
     RC.PointFloat refPos,
     DataCursor.DataCursor cursor,
     out RC.PointFloat screenCoordinates,

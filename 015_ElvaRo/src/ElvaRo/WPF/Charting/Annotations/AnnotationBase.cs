@@ -441,6 +441,10 @@ namespace ElvaRo.WPF.Charting.Annotations
             ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, ColorRD.FromArgb(iFillAlpha, 255, 128, 0).ToPlatColor(), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Linear;
 
+            // The fill's own setters are run with its fields so the change notifications match the defaults.
+            m_fill.Color = m_fill.m_colorUI;
+            m_fill.GradientColor = m_fill.m_colorGradientUI;
+            m_fill.GradientFill = m_fill.m_enumGradientFillType;
             SetCurrentValue(AnnotationBase.FillProperty, m_fill);
         }
 
@@ -454,6 +458,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleBorder.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationBorder), ref m_lineStyleBorder.m_colorUI);
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
+            m_lineStyleBorder.Color = m_lineStyleBorder.m_colorUI;
+            m_lineStyleBorder.Width = m_lineStyleBorder.m_dWidth;
+            m_lineStyleBorder.AntiAliasing = m_lineStyleBorder.m_enumAntiAliasing;
             SetCurrentValue(AnnotationBase.BorderLineStyleProperty, m_lineStyleBorder);
 
             // m_lsFillBorder is a 1-unit white line kept only in this class; it is [NonSerialized]
@@ -500,7 +507,10 @@ namespace ElvaRo.WPF.Charting.Annotations
             ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleArrow.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationArrow), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3.0;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
+            m_lineStyleArrow.Color = m_lineStyleArrow.m_colorUI;
+            m_lineStyleArrow.Width = m_lineStyleArrow.m_dWidth;
 
+            m_lineStyleArrow.AntiAliasing = m_lineStyleArrow.m_enumAntiAliasing;
             SetCurrentValue(AnnotationBase.ArrowLineStyleProperty, m_lineStyleArrow);
         }
 
@@ -510,9 +520,11 @@ namespace ElvaRo.WPF.Charting.Annotations
                 m_shadow.Dispose();
 
             m_shadow = new Shadow(this);
-            // Default shadow is offset 3 right and 3 down.
+            // Default shadow is offset 3 right and 3 down; updatePropertyValues copies the raw offset
+            // fields into the offset's dependency properties.
             m_shadow.m_offset.m_iX = 3;
             m_shadow.m_offset.m_iY = 3;
+            m_shadow.m_offset.updatePropertyValues();
             SetCurrentValue(ShadowProperty, m_shadow);
         }
 

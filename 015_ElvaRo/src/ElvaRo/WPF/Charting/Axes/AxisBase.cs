@@ -931,6 +931,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if ((chart != null) && (chart.m_viewXY != null) && (chart.m_viewXY.m_zoomPanOptions != null) && (chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null) && (chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off))
                 {
                     chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio = ViewAspectRatio.Off;
+                    chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.AspectRatio = ViewAspectRatio.Off;
                 }
                 // The log of a non-positive minimum has no value, so the minimum is lifted to
                 // LogZeroClamp and written back to its property.
@@ -1702,6 +1703,7 @@ namespace ElvaRo.WPF.Charting.Axes
             if (axis.m_bKeepDivCount && axis is AxisXYBase)
             {
                 (axis as AxisXYBase).m_bMouseDragSnapToDiv = false;
+                (axis as AxisXYBase).SetCurrentValue(AxisXYBase.DragSnapToDivProperty, false);
             }
             axis.SetProperty(0u, null);
         }

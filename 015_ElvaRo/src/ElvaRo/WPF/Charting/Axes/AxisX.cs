@@ -20,7 +20,6 @@ namespace ElvaRo.WPF.Charting.Axes
     public class AxisX : AxisXYBase
     {
         // Fields that this class reads and writes and that none of its files declared.
-        internal bool rbqiq;
         internal double rbqlu;
         internal int rjwdr;
 

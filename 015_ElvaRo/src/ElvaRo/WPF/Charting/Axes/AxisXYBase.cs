@@ -63,6 +63,39 @@ namespace ElvaRo.WPF.Charting.Axes
         internal bool m_bMouseDragSnapToDiv;
         internal bool m_bReversed;
 
+        /// <summary>
+        /// Axis scrolling or scaling by user interactive device snaps to divisions. This is a dependency property.
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty DragSnapToDivProperty = System.Windows.DependencyProperty.Register("DragSnapToDiv",
+            typeof(bool), typeof(AxisXYBase), new System.Windows.PropertyMetadata(false, DragSnapToDivChanged));
+
+        /// <summary>Gets or sets if scrolling and scaling snap to divisions. This is a dependency property.</summary>
+        [System.ComponentModel.Description("Gets or sets if axis scrolling or scaling with user interactive device snaps to divisions. This is a dependency property.")]
+        public bool DragSnapToDiv
+        {
+            get { return (bool)GetValue(DragSnapToDivProperty); }
+            set { SetValue(DragSnapToDivProperty, value); }
+        }
+
+        internal static void DragSnapToDivChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bMouseDragSnapToDiv == newValue)
+            {
+                return;
+            }
+            axis.m_bMouseDragSnapToDiv = newValue;
+            // Snapping and KeepDivCountOnRangeChange exclude each other, as AxisBase turns
+            // snapping off when the division count is kept.
+            if (axis.m_bMouseDragSnapToDiv)
+            {
+                axis.m_bKeepDivCount = false;
+                axis.SetCurrentValue(KeepDivCountOnRangeChangeProperty, false);
+            }
+            axis.SetProperty(0u, null);
+        }
+
         // Interaction state that ViewXY keeps on each axis; joined from 016's AxisXYBase.
         internal bool m_bAllowMouseScaling = true;
         internal bool m_bAllowMouseScrolling = true;

@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting.Axes
             // Y-axis nibs are 3 wide and 8 tall. The width feeds into the axis width calculation.
             m_scaleNib.m_size.m_dHeight = 8;
             m_scaleNib.m_size.m_dWidth = 3;
-            m_scaleNib.m_size.UpdateDPValues();
+            m_scaleNib.m_size.SetValues(m_scaleNib.m_size.m_dWidth, m_scaleNib.m_size.m_dHeight);
         }
 
         /// <summary>
@@ -544,6 +544,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 m_miniScale.Dispose();
             m_miniScale = new MiniScale(this);
             m_miniScale.m_bVisible = false;
+            m_miniScale.Visible = m_miniScale.m_bVisible;
             SetCurrentValue(MiniScaleProperty, m_miniScale);
         }
 

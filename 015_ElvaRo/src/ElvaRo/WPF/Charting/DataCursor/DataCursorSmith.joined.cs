@@ -118,6 +118,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         #region Updated properties
         private void UpdateBindableProperties()
         {
+            ShowResultTable = m_bShowResultTable;
             SetCurrentValue(ShowSmithAxisIndicatorProperty, m_bShowColorIndicator);
             SetCurrentValue(ConfigureProperty, m_Configure);
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);

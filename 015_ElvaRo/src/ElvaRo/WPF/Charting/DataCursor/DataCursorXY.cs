@@ -128,6 +128,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
         void InitializeInternals()
         {
+            m_lineStyle.OnPropertyChanged(m_lineStyle, m_lineStyle, 48u, "");
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
             SetCurrentValue(LineStyleProperty, m_lineStyle);
         }

@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			// Triangle sorting is only switched on for the ordering transparency mode.
 			m_bChanged = false;
-			m_bSortTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+			rbmqz = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
         }
 
         private ShapeBufferSlim DrawSimpleBarValue(double height, double bottom, float width, float depth)

@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
             if (m_axisX == null || m_axisY == null || m_axisZ == null)
             {
-                PrepareAxisInternal();
+                UpdateAxisReferences();
             }
 			m_Chart.m_rd.FreePointData(ref m_inputPointData);
 			global::DrawBuffer.Release(ref m_draw3DLineVerticesBuffer);
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			m_worldMatricesForPointGS = null;
 			m_worldMatricesForLineTubes = null;
 			m_pointMarkerBoundingBoxes = null;
-			m_bSortTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+			rbmqz = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
 			// When both the line and the points are hidden, this returns before clearing
 			// m_bNeedsPreparing, so preparation is attempted again on the next draw.
 			if (!m_bLineVisible && !m_bPointsVisible)
@@ -1357,7 +1357,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			overLine = false;
 			overPoint = false;
 			index = -1;
-			if( m_Chart == null || m_Chart.m_input == null )
+			if( m_Chart == null || m_Chart.rbiwc == null )
 			{
 				return false;
 			}
@@ -1365,7 +1365,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 			    UserInteractiveObject.ConvertIntPairToPx(ref x,ref y);
 			}
-			Ray r = m_Chart.m_input.ScreenPointToWorldRay(new Vector2(x, y));
+			Ray r = m_Chart.rbiwc.CreatePickRay(new Vector2(x, y));
 			float f;
 			// The screen-point overload must work even when user interaction is off, so the flag
 			// is forced on for this call and then restored.
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             if (m_axisX == null || m_axisY == null || m_axisZ == null)
             {
-                PrepareAxisInternal();
+                UpdateAxisReferences();
             }
 			distanceFromScreenPoint = float.MaxValue;
 			float minDistanceToRay = float.MaxValue;

@@ -94,6 +94,25 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         /// <summary>Maps the waterfall's IntensityFillStyle onto the surface fill styles (016
         /// GetSurfaceFillStyle); Paletted colours by Y.</summary>
+        /// <summary>
+        /// Refreshes the palette after the Y axis range changed and drops the contour lines built for the old range.
+        /// Joined from 016 SurfaceSeries3DBase.UpdatePaletteRange with its FreeContourLineDrawData (rbofi = m_ddContourLines,
+        /// rbofk = m_aWTMatricesForContourLineIntersectionPoints, rbmdm = m_bIsDrawDataDirty); View3D.2 calls it by this name.
+        /// </summary>
+        internal void UpdateRangeYAxis()
+        {
+            if (m_palette != null)
+                m_palette.rblhk();
+            if (rbofi != null)
+            {
+                foreach (ElvaRo.RenderingEngine.DrawData dd in rbofi)
+                    if (dd != null) dd.Dispose();
+                rbofi = null;
+            }
+            rbofk = null;
+            rbmdm = true;
+        }
+
         internal static SurfaceFillStyle rbogl(IntensityFillStyle fill)
         {
             switch (fill)

@@ -164,9 +164,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override void rbriy(ChartNode node)
 		{
-			// This removes the band from the view's list only when it belongs to a ViewXY and the
+			// This removes the band from the view's list only when its owner disposes it and the
 			// whole chain is present. Otherwise it does nothing.
-			if (m_bIsPartOfViewXY && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listBands != null)
+			if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listBands != null)
 				m_Parent.Chart.m_viewXY.m_listBands.Remove((Band)node);
 		}
 

@@ -1343,7 +1343,7 @@ internal bool RaiseCheckBoxStateChanged() {
 	s.Series= m_checkBoxObject as UserInteractiveObject;
 
 	// Returns what the chart's dispatch returns for the handler list; the chart owner must be set.
-	return m_Chart.rbjkl(m_checkBoxStateChanged, this, s);
+	return m_Chart.RaiseChartEvent(m_checkBoxStateChanged, this, s);
 }
   #endregion
 

@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // Transparent rendering is turned on only for the OrderingTriangles mode. Every
                 // other mode clears the flag.
-                series.m_bTransparent_forRendering = series.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                series.rbmqz = series.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             }
 
             foreach (MeshModel item in m_listMeshModels)
@@ -492,17 +492,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             foreach (Polygon3D item in m_listPolygons)
             {
-                item.m_bTransparent_forRendering = item.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                item.rbmqz = item.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             }
 
             foreach (Rectangle3D item in m_listRectangles)
             {
-                item.m_bTransparent_forRendering = item.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                item.rbmqz = item.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             }
 
             foreach (VolumeModel item in m_listVolumeModels)
             {
-                item.m_bTransparent_forRendering = item.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                item.rbmqz = item.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             }
         }
 
