@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.BindableCharting
                         ElvaRo.RenderingDefinitions.Alignment tickTextAlignment = Alignment.Near.ToRenderingType();
 
                         if (drawItem.axisY.m_majorTickStyle != null)
-                          tickTextAlignment = (Alignment)drawItem.axisY.m_majorTickStyle.m_enumAlignment;
+                          tickTextAlignment = (RD.Alignment)drawItem.axisY.m_majorTickStyle.m_enumAlignment;
 
                         batchAxisLabels.Add(new BatchTextDrawItem(drawItem.labelLocation, null,
                         strValue, drawItem.labelLocation, drawItem.font,
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                       drawItem.axisY.m_aMinorTickPoints =
                         MakeMinorTicksFromMajorTickCoordsLog(
-                          tickPoints, aCustomTickValues, false
+                          tickPoints.ToChartType(), aCustomTickValues, false
                           , drawItem.axisY.m_iMinorDivCount
                           , iYAxisMinorTickStart
                           , iYAxisMinorTickStartNext
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.BindableCharting
                   ElvaRo.RenderingDefinitions.Alignment tickTextAlignment = Alignment.Near.ToRenderingType();
 
                   if (drawItem.axisY.m_majorTickStyle != null)
-                    tickTextAlignment = (Alignment)drawItem.axisY.m_majorTickStyle.m_enumAlignment;
+                    tickTextAlignment = (RD.Alignment)drawItem.axisY.m_majorTickStyle.m_enumAlignment;
 
                   int middleTickIndex = 2;
                   // On a logarithmic axis the end label goes to the middle entry of the minor tick
@@ -696,12 +696,12 @@ namespace ElvaRo.WPF.BindableCharting
                   this.AddMinorTickText(strTimeFormat, drawItem.labelLocation,
                     drawItem.font, drawItem.colorLabels, drawItem.rectUnknownDim,
                     middleTickIndex, tickPoints,
-                    drawItem.axisY.m_aMinorTickPoints, // start and end points of minor tick
+                    drawItem.axisY.m_aMinorTickPoints.ToRenderingType(), // start and end points of minor tick
                     aMinorTickValues, // minor tick values
                     batchAxisLabels, drawItem.axisY,
                     drawItem.axisY.m_title,
                     tickTextAlignment,
-                    Alignment.Center);
+                    Alignment.Center.ToRenderingType());
                 }
 
                 // The segment top is read again here and used for clipping, strips and grid lines.
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.BindableCharting
                       m_rdGDI.MakeLineDrawData(
                       MakeGridLinesFromTickCoordsGDI(
                         drawItem.axisY.m_aMinorTickPoints,
-                        false),
+                        false).ToRenderingType(),
                       true, lineStyle, false);
                     m_rdGDI.DrawWithDrawData(
                       ddMinorGrid
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WPF.BindableCharting
                       // With custom ticks each grid line can have its own colour, which is
                       // computed per tick.
                       colors = drawItem.axisY.CalculateGridColors(
-                        tickPoints,
+                        tickPoints.ToChartType(),
                         aMajorAxisTickPixelWidths,
                         aRemovedValuesCoincideMajorMinorTicks,
                         this.m_viewXY,
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     RD.PointFloat[] minorTickPoints =
                       RemoveTicksOutOfAxisRangeByY(drawItem.axisY.
-                                                   m_aMinorTickPoints, fGraphSegmentTopFloat
+                                                   m_aMinorTickPoints.ToRenderingType(), fGraphSegmentTopFloat
                                                    , fGraphSegmentTopFloat + fGraphSegmentHeight);
 
                     GDI.DrawDataGdi ddMinorTicks =

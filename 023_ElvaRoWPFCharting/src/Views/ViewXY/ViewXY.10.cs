@@ -67,7 +67,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal bool rjseu;
         internal bool rjsev;
         internal bool rjsew;
-        internal global::ElvaRo.WPF.Charting.GraphSegmentInfo m_drawRoundGsdi;
         internal global::System.Collections.Generic.Stack<global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.RangeChangeInfo>> rjsey;
         internal bool rjsfg;
         internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.BeforeZoomingEventHandler rjsfm;

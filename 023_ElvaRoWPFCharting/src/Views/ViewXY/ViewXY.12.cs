@@ -26,8 +26,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         SeriesBaseXY m_seriesDragged;
         internal AxisY m_zoomedYAxis;
         internal AxisX m_zoomedXAxis;
-        internal ElvaRo.RenderingDefinitions.RectangleRD m_drawRoundGraphRect;
-        [NonSerialized] internal ElvaRo.RenderingDefinitions.RectangleRD m_drawRoundGraphRectInside;
+        // Axis label extents of the data cursor pass (016 ViewXY.cs:199-245; the chart's UpdateDataCursor raises the maxima).
+        [NonSerialized] internal int m_iLastXAxisLabelHeight;
+        [NonSerialized] internal int m_iLastYAxisLabelWidth;
+        [NonSerialized] internal int m_iLastXAxisLabelHeightMax = int.MinValue;
+        [NonSerialized] internal int m_iLastYAxisLabelWidthMax = int.MinValue;
+        // The previous frame's copies of the two maxima (the chart compares them for a re-layout; no plain name in any part).
+        [NonSerialized] internal int rblvj;
+        [NonSerialized] internal int rblvk;
         // View size at the last SetViewSize; a width change resets the lite/sample-block series bitmaps.
         internal ElvaRo.RenderingDefinitions.RectangleRD m_rectSize = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, float.MinValue, float.MinValue);
         internal MapItem[][] m_aaDrawMapAreas;

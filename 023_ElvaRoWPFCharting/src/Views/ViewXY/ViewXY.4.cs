@@ -966,7 +966,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         mibMouseOn.Item = axis;
                         handled = true;
                         // m_map.rjuyk is set when the axis has grid lines or is being dragged.
-                        if (axis.rjvuv != ChartGridLineType.Off || axis.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                        if (axis.m_enumMouseActionState != AxisXYBase.AxisAction.Idle || axis.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {                   
                             if (m_map != null)
                             {

@@ -43,9 +43,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             foreach (AxisX axisX in m_listXAxes ?? new())
             {
-                if (FpreviousMouseOverObject != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.Inactive)
+                if (FpreviousMouseOverObject != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    axisX.MouseMoved(eventArguments, eventType, MouseOverDirection.Default, true, calculate, false);
+                    axisX.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, calculate, false);
 
                     if (mibMouseOn.Item is SeriesBaseXY)
                     {
@@ -53,18 +53,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             // Series is being dragged over the axis.
-                            if (axisX.m_bAllowSeriesDragDrop && axisX.FdropZoneState == AxisXYBase.DropZoneState.Over && axisX != series.m_axisX)
+                            if (axisX.m_bAllowSeriesDragDrop && axisX.m_eDragDropState == AxisXYBase.DragDropState.SeriesOver && axisX != series.m_axisX)
                                 dropAllowed = true;
                             else
                                 dropForbidden = true;
                         }
                     }
 
-                    if (axisX.m_interactionState != UserInteractiveObject.InteractionState.Inactive)
+                    if (axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         mibMouseOn.Item = axisX;
                         MouseOverUpdated = true;
-                        if (axisX.FmouseOverPart != AxisMouseOverPart.None || axisX.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                        if (axisX.m_enumMouseActionState != AxisXYBase.AxisAction.Idle || axisX.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             if (m_map != null)
                             {
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             PointInt p = Utility.Convert2Int(m_Chart.MousePointWin2DD(eventArguments, false), RenderDevice.Default);
             m_Chart.FmousePosition = new Double2(p.X, p.Y);
 
-            if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.NoAction)
+            if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
             {
                 bool zooming = m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom;
                 bool panning = m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Pan;
@@ -346,11 +346,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 double min;
                 double max;
 
-                if (axis is AxisX axisX && axisX.IsPixelBasedPanning())
+                if (axis is AxisX axisX && axisX.HasEnabledScaleBreaks())
                 {
                     int diff = directionSign * (m_Chart.rbixd - m_iMarginLeft - m_iMarginRight - 2) / 100;
-                    min = axisX.PixelToValue(m_iMarginLeft + diff);
-                    max = axisX.PixelToValue(m_Chart.rbixd - m_iMarginRight + diff);
+                    min = axisX.CoordToValueWithBreaks(m_iMarginLeft + diff);
+                    max = axisX.CoordToValueWithBreaks(m_Chart.rbixd - m_iMarginRight + diff);
                 }
                 else
                 {
@@ -847,10 +847,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                          axisX.m_dPanStartMin = axisX.m_dMinimum;
                          axisX.m_dPanStartMax = axisX.m_dMaximum;
-                         axisX.FvisiblePanRangeMin = axisX.m_dMinimum;
-                         axisX.FvisiblePanRangeMax = axisX.m_dMaximum;
-                         axisX.FstartMouseX_DD = mouseLimitWidth;
-                         axisX.FstartMouseY_DD = mouseLimitHeight;
+                         axisX.m_dBeforePanMin = axisX.m_dMinimum;
+                         axisX.m_dBeforePanMax = axisX.m_dMaximum;
+                         axisX.m_iMouseDownX = mouseLimitWidth;
+                         axisX.m_iMouseDownY = mouseLimitHeight;
                     }
 
                     if (axisX.m_bPanningEnabled == true)
@@ -864,10 +864,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                          axisY.m_dPanStartMin = axisY.m_dMinimum;
                          axisY.m_dPanStartMax = axisY.m_dMaximum;
-                         axisY.FvisiblePanRangeMin = axisY.m_dMinimum;
-                         axisY.FvisiblePanRangeMax = axisY.m_dMaximum;
-                         axisY.FstartMouseX_DD = mouseLimitWidth;
-                         axisY.FstartMouseY_DD = mouseLimitHeight;
+                         axisY.m_dBeforePanMin = axisY.m_dMinimum;
+                         axisY.m_dBeforePanMax = axisY.m_dMaximum;
+                         axisY.m_iMouseDownX = mouseLimitWidth;
+                         axisY.m_iMouseDownY = mouseLimitHeight;
                     }
 
                     if (axisY.m_bPanningEnabled == true)
@@ -884,8 +884,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                          m_zoomedXAxis.m_dPanStartMin = m_zoomedXAxis.m_dMinimum;
                          m_zoomedXAxis.m_dPanStartMax = m_zoomedXAxis.m_dMaximum;
-                         m_zoomedXAxis.FstartMouseX_DD = mouseLimitWidth;
-                         m_zoomedXAxis.FstartMouseY_DD = mouseLimitHeight;
+                         m_zoomedXAxis.m_iMouseDownX = mouseLimitWidth;
+                         m_zoomedXAxis.m_iMouseDownY = mouseLimitHeight;
                     }
                     pAxesX.Add(m_zoomedXAxis);
                 }
@@ -895,8 +895,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                          m_zoomedYAxis.m_dPanStartMin = m_zoomedYAxis.m_dMinimum;
                          m_zoomedYAxis.m_dPanStartMax = m_zoomedYAxis.m_dMaximum;
-                         m_zoomedYAxis.FstartMouseX_DD = mouseLimitWidth;
-                         m_zoomedYAxis.FstartMouseY_DD = mouseLimitHeight;
+                         m_zoomedYAxis.m_iMouseDownX = mouseLimitWidth;
+                         m_zoomedYAxis.m_iMouseDownY = mouseLimitHeight;
                     }
                     pAxesY.Add(m_zoomedYAxis);
                 }

@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					if (axisY.m_bPanningEnabled)
 					{
-						axisY.m_iDeltaY = 0;
+						axisY.m_fValueLabelMaxSize = 0;
 						axisY.m_bMinOverMaxLog = false;
 
 						if (axisY.m_scaleType == ScaleType.Linear)
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							if (newMinimum < axisY.m_dZeroLogClamp)
 							{
 								newMinimum = axisY.m_dZeroLogClamp;
-								float minPos = axisY.YValueModified(newMinimum);
+								float minPos = axisY.ValueToCoordNonDPI(newMinimum);
 								int maxPos = this.m_Chart.rbixc - m_iMarginBottom - m_iMarginTop;
 
 								// Screen Y grows downwards, so on a normal axis the maximum lies

@@ -872,8 +872,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         protected override void HandleMarginsChanged()
         {
             base.HandleMarginsChanged();
-            m_drawRoundGsdi = GetGraphSegmentInfo();
-            m_drawRoundGraphRect = GetMarginsRectangle();
+            rblum = GetGraphSegmentInfo();
+            rbluo = GetMarginsRectangle();
         }
 
         #endregion

@@ -61,13 +61,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             // A zero margin height means the height is derived from rjpcd minus the top and bottom
             // margins and two more pixels.
-            if (m_drawRoundGraphRectInside.Height == 0.0f)
+            if (rblup.Height == 0.0f)
             {
                 gsi.GraphHeight = m_Chart.rbixc - m_iMarginBottom - m_iMarginTop - 2;
             }
             else
             {
-                gsi.GraphHeight = m_drawRoundGraphRectInside.Height;
+                gsi.GraphHeight = rblup.Height;
             }
             // A visible title border pushes the first segment down by one pixel.
             float view2D_TitleBorderHeight = (float)(m_tbMarginBorder.m_Visible ? 1 : 0);
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             if (disposing)
             {
-                m_drawRoundGsdi = null;
+                rblum = null;
                 if (m_listBands != null)
                 {
                     m_listBands.DisposeAllAndClear();

@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 		internal void FillSegmentSpans()
 		{
-			m_drawRoundGsdi = GetGraphSegmentInfo();
+			rblum = GetGraphSegmentInfo();
 		}
 
 		internal int rjsit()
@@ -915,8 +915,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 
 			// Force refresh the whole contents.
-			this.m_drawRoundGsdi = GetGraphSegmentInfo();
-			this.m_drawRoundGraphRect = this.GetMarginsRectangle();
+			this.rblum = GetGraphSegmentInfo();
+			this.rbluo = this.GetMarginsRectangle();
 
 			FreeAxesDrawData();
 			this.ResetAxisBarOffsets();

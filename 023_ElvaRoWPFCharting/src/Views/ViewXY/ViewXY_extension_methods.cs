@@ -233,11 +233,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         // Only the Y axes in the segment that contains the cursor are zoomed, and
                         // they zoom about the cursor value.
-                        for (int i = 0; i < m_drawRoundGsdi.SegmentCount; ++i)
+                        for (int i = 0; i < rblum.SegmentCount; ++i)
                         {
-                            float top = m_drawRoundGsdi.SegmentTops[i];
-                            float height = m_drawRoundGsdi.SegmentBottoms[i] - top;
-                            if (zoomOutCoord.Y >= top && zoomOutCoord.Y <= m_drawRoundGsdi.SegmentBottoms[i])
+                            float top = rblum.SegmentTops[i];
+                            float height = rblum.SegmentBottoms[i] - top;
+                            if (zoomOutCoord.Y >= top && zoomOutCoord.Y <= rblum.SegmentBottoms[i])
                             {
                                 IList<AxisY> yAxes = GetYAxesInSegment(i);
                                 foreach (AxisY yAx in yAxes ?? Enumerable.Empty<AxisY>())

@@ -300,18 +300,18 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
 			{
-				// The icon shape is built once and cached in slice.rbmjt. It keeps the position
+				// The icon shape is built once and cached in slice.m_ddLegendIcon. It keeps the position
 				// from its first build, so later calls reuse that shape as it is.
-				if (slice.rbmjt == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
+				if (slice.m_ddLegendIcon == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
 				{
-					m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, slice.m_color, slice.m_color, ref slice.rbmjt);
+					m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, slice.m_color, slice.m_color, ref slice.m_ddLegendIcon);
 				}
 				// The icon is centred on iconY. For example, iconY 20 and height 10 give a box
 				// from 15 to 25.
 				global::ElvaRo.RenderingDefinitions.RectangleRD iconRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
 				if (ClipToLegendContent(m_viewPie3D.m_legendBox3DPie, ref iconRect, false))
 				{
-					m_rd.DrawWithDrawData(slice.rbmjt);
+					m_rd.DrawWithDrawData(slice.m_ddLegendIcon);
 				}
 			}
 			global::ElvaRo.RenderingDefinitions.RectangleRD textBounds = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting
 			m_viewPolar.MakePreRenderChecks();
 			if (m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
 			{
-				m_viewPolar.rbrjr();
+				m_viewPolar.PendingFreeLegendBoxIconData();
 			}
 			// Anti-aliasing is on only for levels above 1; levels 0 and 1 both turn it off.
 			m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);

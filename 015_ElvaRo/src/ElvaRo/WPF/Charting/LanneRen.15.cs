@@ -196,7 +196,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
             // With the data cursor shown, the layout is redone whenever the current margins are
             // smaller than the space the cursor reserves.
-            layoutChanged = (layoutChanged || this.m_viewXY.rblvk < this.m_viewXY.rblvi || this.m_viewXY.rblvj < this.m_viewXY.rblvh || this.m_viewXY.m_iMarginBottom < this.m_viewXY.rblvj || this.m_viewXY.m_iMarginLeft < this.m_viewXY.rblvk);
+            layoutChanged = (layoutChanged || this.m_viewXY.rblvk < this.m_viewXY.m_iLastYAxisLabelWidthMax || this.m_viewXY.rblvj < this.m_viewXY.m_iLastXAxisLabelHeightMax || this.m_viewXY.m_iMarginBottom < this.m_viewXY.rblvj || this.m_viewXY.m_iMarginLeft < this.m_viewXY.rblvk);
         }
     }
 
@@ -273,7 +273,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // When z-index is applied, the layers are drawn in ascending m_iRenderingOrder over a
         // sorted copy, and layers with equal order keep their list order. Otherwise list order is
         // used.
-        foreach (ImageLayer layer in this.m_viewXY.m_bApplyZIndex ? this.m_viewXY.m_listImageLayers.OrderBy((ImageLayer imageLayer) => imageLayer.m_iRenderingOrder).ToList() : this.m_viewXY.m_listImageLayers)
+        foreach (ElvaRo.WPF.Charting.SeriesXY.ImageLayer layer in this.m_viewXY.m_bApplyZIndex ? this.m_viewXY.m_listImageLayers.OrderBy((ElvaRo.WPF.Charting.SeriesXY.ImageLayer imageLayer) => imageLayer.m_iRenderingOrder).ToList() : this.m_viewXY.m_listImageLayers)
         {
             if (layer != null && layer.m_bVisible && layer.m_renderingOrder == renderingOrder)
             {
@@ -282,7 +282,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
     }
 
-    private void RenderImageLayer(ImageLayer layer)
+    private void RenderImageLayer(ElvaRo.WPF.Charting.SeriesXY.ImageLayer layer)
     {
         layer.rbmkd(this.m_rd);
         // The layer is clipped to the graph area while it draws. The clip is cleared afterwards,

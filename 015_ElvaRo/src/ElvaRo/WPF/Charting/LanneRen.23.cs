@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78585), RectangleRD.Empty, true));
 	        }
 	        // These kinds get their text from rbrkr() rather than from m_title.
-	        foreach (ImageLayer entry in m_viewXY.m_listImageLayers.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
+	        foreach (ElvaRo.WPF.Charting.SeriesXY.ImageLayer entry in m_viewXY.m_listImageLayers.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
 	            objects.Add(entry);

@@ -685,9 +685,9 @@ namespace ElvaRo.WPF.Charting
                         m_rd.SetClipRect(previousClip);
                     }
                 }
-                else if (series is ImageLayer)
+                else if (series is ElvaRo.WPF.Charting.SeriesXY.ImageLayer)
                 {
-                    ImageLayer imageLayer = series as ImageLayer;
+                    ElvaRo.WPF.Charting.SeriesXY.ImageLayer imageLayer = series as ElvaRo.WPF.Charting.SeriesXY.ImageLayer;
                     // The image layer builds its own icon points and colours, and they are cached
                     // until rbkqd is set.
                     if (imageLayer.rbnga == null || legendBox.m_bDraggedByUser)

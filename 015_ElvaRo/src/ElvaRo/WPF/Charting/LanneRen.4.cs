@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.Charting
                 textRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)num14, (int)num15);
                 // Inner boundary labels are added only when they do not overlap a label already
                 // placed, and only when the step allows it.
-                if (index < count2 - 1 && !rbgwu(labels, textRect))
+                if (index < count2 - 1 && !Intersect(labels, textRect))
                 {
                     if (steps[index - 1].m_bShowLegendLabel)
                     {
@@ -310,8 +310,8 @@ namespace ElvaRo.WPF.Charting
                     var num19 = offsetY + num1 + labelGap;
                     var num20 = reversed ? num19 + rectangleRd3.Height / 2f : num19 - rectangleRd3.Height / 2f;
                     rectangleRd3.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)num14, (int)num20);
-                    if (steps[index - 1].m_bShowLegendLabel && !rbgwu(labels, textRect) &&
-                        !rbgwu(new List<SeriesLabel> { new SeriesLabel(input, textRect, false) }, rectangleRd3))
+                    if (steps[index - 1].m_bShowLegendLabel && !Intersect(labels, textRect) &&
+                        !Intersect(new List<SeriesLabel> { new SeriesLabel(input, textRect, false) }, rectangleRd3))
                     {
                         labels.Add(new SeriesLabel(input, textRect, false));
                         labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,

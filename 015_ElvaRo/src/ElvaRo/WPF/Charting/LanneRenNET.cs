@@ -846,11 +846,11 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (axis.m_triggering.m_staticXGridMinorOptions.m_bVisible && axis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
                             {
-                                rbkbu(axis);
+                                DrawStaticXGridMinorGDI(axis);
                             }
                             if (axis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
                             {
-                                rbkbt(axis);
+                                DrawStaticXGridMajorGDI(axis);
                             }
                         }
                         if (!intensityRendered && _featureNumbers[9] > 0)
@@ -911,11 +911,11 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (axis.m_triggering.m_staticXGridMinorOptions.m_bVisible && axis.m_triggering.m_staticXGridMinorOptions.m_bBehind == false)
                         {
-                            rbkbu(axis);
+                            DrawStaticXGridMinorGDI(axis);
                         }
                         if (axis.m_triggering.m_staticXGridMajorOptions.m_bBehind == false)
                         {
-                            rbkbt(axis);
+                            DrawStaticXGridMajorGDI(axis);
                         }
                     }
                 }

@@ -212,18 +212,18 @@ namespace ElvaRo.WPF.Charting
 				bool flag6 = this.m_view3D != null;
 				if (flag6)
 				{
-					this.m_view3D.rbmto();
-					this.m_view3D.rbmuz();
+					this.m_view3D.FreeMemoryOnlyVolumeModels();
+					this.m_view3D.ReloadFillTextures();
 					bool flag7 = freeAll;
 					if (flag7)
 					{
-						this.m_view3D.rbmtp();
+						this.m_view3D.FreeMemoryOnlyMeshModelsMemory();
 					}
 				}
 				bool flag8 = this.m_viewPie3D != null;
 				if (flag8)
 				{
-					this.m_viewPie3D.FreeAllBitmapFillTextures();
+					this.m_viewPie3D.RefreshAnnotationBitmapFills();
 				}
 				bool flag9 = this.m_viewPolar != null;
 				if (flag9)

@@ -661,8 +661,8 @@ namespace ElvaRo.WPF.Charting
                         this.m_viewXY.rblud = false;
                         // The current values become the previous ones, for comparison on the next
                         // frame.
-                        this.m_viewXY.rblvk = this.m_viewXY.rblvi;
-                        this.m_viewXY.rblvj = this.m_viewXY.rblvh;
+                        this.m_viewXY.rblvk = this.m_viewXY.m_iLastYAxisLabelWidthMax;
+                        this.m_viewXY.rblvj = this.m_viewXY.m_iLastXAxisLabelHeightMax;
                         // Stores this frame's auto-adjust setting, which the next frame compares
                         // against to decide whether to run a full layout.
                         if (axisLayout != null)

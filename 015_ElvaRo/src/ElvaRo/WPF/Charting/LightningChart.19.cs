@@ -20,6 +20,20 @@ namespace ElvaRo.WPF.Charting
     /// </summary>
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
+        // The multi-colour line shader's entry index that SetPaletteEffectParameters (LightningChart.rbhta) hands the effect
+        // (016 LightningChart.46 LineSeriesShaderIndex, set the same way by 016 InitializeMultiColorPaletteShader; the values are the
+        // positions in 015 ShaderEffectMultiColorLine's pixel shader table: linear, linear reversed, log, log reversed, step, step reversed).
+        internal enum dkamd
+        {
+            Undefined = 0,
+            LinearGradient = 0,
+            LinearGradientReversed = 1,
+            LogarithmicGradient = 2,
+            LogarithmicGradientReversed = 3,
+            Steps = 4,
+            StepsReversed = 5
+        }
+
         #region High-low series rendering
 
         /// <summary>

@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
                 labelBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
                 // A boundary label is kept only if it does not overlap any label already placed.
                 // The last band is handled separately.
-                if (i < stepCount - 1 && !rbgwu(labelRects, labelBounds))
+                if (i < stepCount - 1 && !Intersect(labelRects, labelBounds))
                 {
                     if (steps[i - 1].m_bShowLegendLabel)
                     {
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting
                         lastLabelY -= lastLabelBounds.Height / 2f;
                     }
                     lastLabelBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)lastLabelY);
-                    if (steps[stepCount - 1].m_bShowLegendLabel && !rbgwu(labelRects, labelBounds) && !rbgwu(new List<ElvaRo.RenderingDefinitions.TextWithDimensions>
+                    if (steps[stepCount - 1].m_bShowLegendLabel && !Intersect(labelRects, labelBounds) && !Intersect(new List<ElvaRo.RenderingDefinitions.TextWithDimensions>
                     {
                         new ElvaRo.RenderingDefinitions.TextWithDimensions(label, labelBounds, false)
                     }, lastLabelBounds))
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting
                     result = MakeWireframeLegendBoxDDDotsSourcePointColoredGDI(false, x, y - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
                     break;
                 case SurfaceWireframeType3D.Dots:
-                    result = rbkct(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, false, reversed);
+                    result = MakeWireframeLegendBoxFrameDDDotsGDI(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, false, reversed);
                     break;
             }
             lineStyle.Dispose();

@@ -869,14 +869,14 @@ namespace ElvaRo.WPF.Charting
 			if (mouseHover)
 			{
 				// On hover, the second value of each pair is raised to at least the first.
-				if (m_viewXY.rblvh < m_viewXY.rblvf)
+				if (m_viewXY.m_iLastXAxisLabelHeightMax < m_viewXY.m_iLastXAxisLabelHeight)
 				{
-					m_viewXY.rblvh = m_viewXY.rblvf;
+					m_viewXY.m_iLastXAxisLabelHeightMax = m_viewXY.m_iLastXAxisLabelHeight;
 				}
 
-				if (m_viewXY.rblvi < m_viewXY.rblvg)
+				if (m_viewXY.m_iLastYAxisLabelWidthMax < m_viewXY.m_iLastYAxisLabelWidth)
 				{
-					m_viewXY.rblvi = m_viewXY.rblvg;
+					m_viewXY.m_iLastYAxisLabelWidthMax = m_viewXY.m_iLastYAxisLabelWidth;
 				}
 			}
 

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting
            // PrepareLegendBox3D, PrepareLegendBox3DView and the point series renderer all read
            // ScaledCheckboxDimensionBase. For example, a base of 12 with a scale of 1.25 gives 15
            // pixels; the cast truncates, so 1.3 would give 15, not 15.6.
-           legendBox3D.ScaledCheckboxDimensionBase = (int)(legendBox3D.m_iLegendBoxCheckBoxSizeBase * rbjaj);
+           legendBox3D.m_iCheckBoxSize = (int)(legendBox3D.m_iLegendBoxCheckBoxSizeBase * rbjaj);
            // The null-conditional here has no effect, because the line above already dereferences
            // legendBox3D.
            legendBox3D?.PrerenderForSets(m_view3D);
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
                     {
                        // In position categorization, all visible series are merged into one list
                        // ordered only by m_iLegendBoxPosition, and no category titles are added.
-                       legend3DArea.Add(new LegendItemInfo3D(series.GetTitleText(),
+                       legend3DArea.Add(new LegendItemInfo3D(series.GetDescriptionText(),
                           RectangleRD.Empty, false));
                        series3DInView.Add(series);
                     }
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
                              aParams.m_performanceOptimization,
                               viewWidthCrsSpan,
                              viewWidthRowAdd,
-                             legendBox3D.ScaledCheckboxDimensionBase,
+                             legendBox3D.m_iCheckBoxSize,
                              curViewColumnCorrectOffset,
                              curViewRowCorrectOffset,
                              aParams.m_fNewDpiScale_1,
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting
                              aParams.m_performanceOptimization,
                               viewWidthCrsSpan,
                              viewWidthRowAdd,
-                             legendBox3D.ScaledCheckboxDimensionBase,
+                             legendBox3D.m_iCheckBoxSize,
                              curViewColumnCorrectOffset,
                              curViewRowCorrectOffset,
                              aParams.m_fNewDpiScale_1,
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Each checkbox and each icon adds its scaled size plus a 4-pixel gap. For
                         // example, 4 + (15 + 4) + (16 + 4) + 60 of text gives 103.
-                        actualWidth += legendBox3D.ScaledCheckboxDimensionBase + 4;
+                        actualWidth += legendBox3D.m_iCheckBoxSize + 4;
                     }
                     if(legendBox3D.m_bShowIcons)
                     {
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting
                     //Checkbox selection is possible for series.
                     if(legendBox3D.m_bShowCheckboxes)
                     {
-                        actualWidth += legendBox3D.ScaledCheckboxDimensionBase + 4;
+                        actualWidth += legendBox3D.m_iCheckBoxSize + 4;
                     }
                     // In the vertical layout, icon space is added only when shouldShowIcons is
                     // false, the reverse of the horizontal branch.
@@ -691,9 +691,9 @@ namespace ElvaRo.WPF.Charting
                     actualHeight = (int)title.Height;
                     // A vertical row is never shorter than the checkbox, even when checkboxes are
                     // hidden.
-                    if(actualHeight < legendBox3D.ScaledCheckboxDimensionBase)
+                    if(actualHeight < legendBox3D.m_iCheckBoxSize)
                     {
-                        actualHeight = legendBox3D.ScaledCheckboxDimensionBase;
+                        actualHeight = legendBox3D.m_iCheckBoxSize;
                     }
                 }
             }

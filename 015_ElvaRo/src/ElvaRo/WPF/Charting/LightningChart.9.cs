@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting
 
                         if (useMultiColor)
                         {
-                            this.m_rd.rbrcy(true);
+                            this.m_rd.SetPrimitiveVerticesPalettedByValue(true);
                             item.m_palette.rblhk();
                             this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.rblhf.Count }));
                             // Only when rbqxh reports 9 is the intensity-grid shader path used;
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     col = col.CalculateGradient(highlightColor, 50.0d);
                                 }
-                                this.m_rd.CurrentEffectSetValue("rbixu" + step.ToString() + "]", col.rbhdc());
+                                this.m_rd.CurrentEffectSetValue("rbixu" + step.ToString() + "]", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(col));
                             }
                             this.m_rd.CurrentEffectCommitChanges();
                             this.m_rd.CurrentEffectBegin();
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting
                         // any further drawing.
                         if (useMultiColor)
                         {
-                            this.m_rd.rbrcy(false);
+                            this.m_rd.SetPrimitiveVerticesPalettedByValue(false);
                             this.m_rd.CurrentEffectEndPass();
                             this.m_rd.CurrentEffectEnd();
                         }

@@ -3,7 +3,7 @@
 // 015 LightningChart.10:477/479/565/567 call rbjwn/rbjwo); 015 holds no copy outside the excluded LightningChartAPI variant. This
 // flavour's names: Triggering's cached grid draw data rblgv/rblgw (declared minor then major, as 016's m_ddMinorGrid/m_ddMajorGrid),
 // LightningChart.25 rbjzi = 016 MakeGridLinesFromTickCoords (same body, RD points), AxisX.m_segments = 016 m_drawingSettings,
-// client width rbixd.
+// client width rbixd. The empty GDI pair: 016 LightningChart.41.cs.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 
@@ -105,6 +105,16 @@ namespace ElvaRo.WPF.Charting
                     axisX.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
             }
             m_rd.DrawWithDrawData(axisX.m_triggering.rblgw);
+        }
+
+        // The GDI pass' static X grids (016 LightningChart.41.cs:667-673, empty there as well; LanneRenNET:849/853/914/918 call them
+        // where 016 LightningChartWPFdotNET4:306/309/372/375 do).
+        private void DrawStaticXGridMajorGDI(AxisX axisX)
+        {
+        }
+
+        private void DrawStaticXGridMinorGDI(AxisX axisX)
+        {
         }
     }
 }

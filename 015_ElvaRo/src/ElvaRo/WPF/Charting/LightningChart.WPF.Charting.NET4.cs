@@ -35,7 +35,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         // With z-ordering on, lines are drawn in ascending z-index order, so a higher index is
         // painted later and ends up on top. The sorted copy leaves the stored list order
         // unchanged.
-        foreach (ElvaRo.WPF.Charting.SeriesXY.ConstantLine constantLine in this.m_viewXY.m_bApplyZIndex ? this.m_viewXY.m_listConstantLineSeries.OrderBy(p => p.m_zIndex).ToList() : this.m_viewXY.m_listConstantLineSeries) {
+        foreach (ElvaRo.WPF.Charting.SeriesXY.ConstantLine constantLine in this.m_viewXY.m_bApplyZIndex ? this.m_viewXY.m_listConstantLineSeries.OrderBy(p => p.m_iZIndex).ToList() : this.m_viewXY.m_listConstantLineSeries) {
             // Lines with a negative X or Y axis index, or that are hidden, are skipped without any
             // error.
             if (constantLine.m_iAssignXAxisIndex >= 0 && constantLine.m_iAssignYAxisIndex >= 0 && constantLine.m_bVisible) {

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting
 			m_view3D.SetNewParent(this);
 			if ((m_view3D.m_enumFreeDrawDataTypeTarget & ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon) == ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon)
 			{
-				m_view3D.rbrjr();
+				m_view3D.PendingFreeLegendBoxIconData();
 				m_view3D.m_enumFreeDrawDataTypeTarget &= ~(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon);
 			}
 
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting
 			#region Lighting
 			RDLight3DList lightList = CreateLightList(rbiwc);
 			this.m_rd.SetLighting(lightList, rbiwc.m_camera.cameraLocation);
-			this.rbjsc(false);
+			this.SetSpecularEnabled(false);
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 			#endregion
 
@@ -620,10 +620,10 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (m_view3D == null)
 				return;
-			if (m_view3D.rbmrn != PointLineDrawModes.None)
+			if (m_view3D.m_eZoomBoxStyle != global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None)
 			{
 
-				if (m_view3D.rbmrl != null)
+				if (m_view3D.m_ddZoomBox != null)
 				{
 					RDLight3DList lightList = CreateLightList(m_view3D);
 					this.m_rd.SetLighting(lightList, m_view3D.m_camera.cameraLocation);
@@ -635,17 +635,17 @@ namespace ElvaRo.WPF.Charting
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
 					ElvaRo.RenderingEngine.RenderingEngineBase.Material flhVertexBinaryDefLayer = default(ElvaRo.RenderingEngine.RenderingEngineBase.Material);
-					flhVertexBinaryDefLayer.rbgzr = m_view3D.m_zoomPanOptions.rbnac;
+					flhVertexBinaryDefLayer.m_diffuseColor = m_view3D.m_zoomPanOptions.m_colorZoomBox;
 					this.m_rd.SetMaterial(flhVertexBinaryDefLayer);
 
 					// The fill renderable is drawn only when the fill color's alpha is nonzero.
 					// The outline renderable is always drawn.
-					if ((int)m_view3D.m_zoomPanOptions.rbnac.A > 0)
+					if ((int)m_view3D.m_zoomPanOptions.m_colorZoomBox.A > 0)
 					{
-						this.m_rd.DrawWith3DDrawData(m_view3D.rbmrl);
+						this.m_rd.DrawWith3DDrawData(m_view3D.m_ddZoomBox);
 					}
 
-					this.m_rd.DrawWith3DDrawData(m_view3D.rbmrm);
+					this.m_rd.DrawWith3DDrawData(m_view3D.m_ddZoomBoxEdge);
 
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 

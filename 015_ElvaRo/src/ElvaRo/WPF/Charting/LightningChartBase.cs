@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    m_rd.DrawDataAsStencil(rbjen);
+                    m_rd.DrawDataAsStencil(m_ddFillWholeArea);
                 }
                 m_rd.ClearDataFromStencil(clip);
                 return true;
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        m_rd.DrawDataAsStencil(rbjen);
+                        m_rd.DrawDataAsStencil(m_ddFillWholeArea);
                     }
                     m_rd.ClearDataFromStencil(fillArea);
                     if (fillClip != null)
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.Charting
 
                     var annotationFill = annotation.m_fill;
                     var fillStyle = annotationFill.m_enumStyle;
-                    if (fillStyle != RectFillStyle.NoFill && annotation.IsFilledStyle())
+                    if (fillStyle != RectFillStyle.None && annotation.IsFilledStyle())
                     {
                         if (fillStyle == RectFillStyle.Bitmap)
                         {
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Handles are drawn when rbkpl is set or the clip state is anything but Inside.
                 // The draw area is set again before each handle kind.
-                if (annotation.m_bSelected || annotation.m_eMouseOverState != RectangleClipState.Inside)
+                if (annotation.m_bSelected || annotation.m_eMouseOverState != global::ElvaRo.WPF.Charting.Annotations.AnnotationBase.MouseOverState.None)
                 {
                     m_rd.EnableAntiAlias(true);
                     var handlesClipped = rbjyj(annotation, fillClip);

@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			
 			// The axes must be assigned before chart creation and Construct, which may rely on
 			// them.
-			CreateChart(ownerView);
+			UpdateAxisIndexes(ownerView);
             Construct();
         }
 

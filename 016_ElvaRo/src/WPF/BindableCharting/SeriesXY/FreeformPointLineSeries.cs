@@ -3234,7 +3234,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
                 bool bCrossedXRangeBreak;
                 // Distance to the drawn segment itself. bCrossedXRangeBreak is not used here.
-                UpdateClosestDistance(refPos.ToRenderingType(), ref fClosestDistance, ref screenPosClosest, ref closestValue, x0, y0, x1, y1, axisRange, m_bLimitYToStackSegment, out bCrossedXRangeBreak);
+                var screenPosClosestRD = screenPosClosest.ToRenderingType(); UpdateClosestDistance(refPos.ToRenderingType(), ref fClosestDistance, ref screenPosClosestRD, ref closestValue, x0, y0, x1, y1, axisRange, m_bLimitYToStackSegment, out bCrossedXRangeBreak); screenPosClosest = screenPosClosestRD.ToChartType();
 
                 if (fClosestDistance < fClosestDistance_)
                 {

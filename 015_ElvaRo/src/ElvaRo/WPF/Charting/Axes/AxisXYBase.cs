@@ -133,6 +133,12 @@ namespace ElvaRo.WPF.Charting.Axes
         internal double m_dPanStartMax;
 
         /// <summary>
+        /// Device position where the pan started (016 UserInteractiveObject m_iMouseDownX/Y).
+        /// </summary>
+        internal int m_iMouseDownX;
+        internal int m_iMouseDownY;
+
+        /// <summary>
         /// Last pixel shift that gave finite values on a logarithmic pan.
         /// </summary>
         [System.NonSerialized]
@@ -249,7 +255,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// Stores the range where a pan starts.
+        /// Stores the range and the device position where a pan starts.
         /// </summary>
         internal virtual void StartPanning(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int x, int y)
         {
@@ -257,6 +263,9 @@ namespace ElvaRo.WPF.Charting.Axes
             m_dPanStartMax = m_dMaximum;
             m_dBeforePanMin = m_dMinimum;
             m_dBeforePanMax = m_dMaximum;
+            m_iMouseDownX = x;
+            m_iMouseDownY = y;
+            m_iLastValidDiff = 0;
         }
 
         /// <summary>

@@ -1014,7 +1014,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     return true;
                 }
 
-                GraphSegmentInfo gsdi = m_viewXY.m_drawRoundGsdi;
+                GraphSegmentInfo gsdi = m_viewXY.rblum;
                 if (null == gsdi)
                     return false;
                 int index2 = 0;
@@ -1599,7 +1599,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     // gives a factor of 360 / 400 = 0.9.
                     if (0 != marginPixels && 2 * marginPixels < segmentHeight)
                     {
-                        PointInt ptZoomCenter = new PointInt((m_viewXY.m_drawRoundGraphRect.Left + m_viewXY.m_drawRoundGraphRect.Left + m_viewXY.m_drawRoundGraphRect.Width) / 2f, (float)MathRoutines.RoundToInt(segmentTop + segmentHeight / 2));
+                        PointInt ptZoomCenter = new PointInt((m_viewXY.rbluo.Left + m_viewXY.rbluo.Left + m_viewXY.rbluo.Width) / 2f, (float)MathRoutines.RoundToInt(segmentTop + segmentHeight / 2));
 
                         double dFactor = (segmentHeight - 2 * marginPixels) / segmentHeight;
                         m_viewXY.DoZoomByFactor(ptZoomCenter, dFactor, false, true, true,false);
@@ -1822,7 +1822,7 @@ namespace ElvaRo.WPF.Charting.Axes
         internal float ValueToCoordNonDPI(double value)
         {
             // Returns 0 until the view has graph segment info for the current draw round.
-            if (null == m_viewXY || null == m_viewXY.m_drawRoundGsdi)
+            if (null == m_viewXY || null == m_viewXY.rblum)
                 return 0;
             float segmentTop;
             float segmentHeight;

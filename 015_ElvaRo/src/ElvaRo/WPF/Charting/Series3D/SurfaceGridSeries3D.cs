@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			if (m_axisX == null || m_axisY == null || m_axisZ == null)
 			{
-				applyAxisSettings();
+				UpdateAxisReferences();
 			}
 
 			// The axis and series ranges are replaced before the data moves, so the shifted grid
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			if (m_axisX == null || m_axisY == null || m_axisZ == null)
 			{
-				applyAxisSettings();
+				UpdateAxisReferences();
 			}
 
 

@@ -103,6 +103,16 @@ namespace ElvaRo.WPF.Charting.Series3D
         {
             if (m_palette != null)
                 m_palette.rblhk();
+            contourLineSetting_changed();
+            rbmdm = true;
+        }
+
+        /// <summary>
+        /// Drops the contour line meshes after a contour setting changed, so they are rebuilt (016
+        /// SurfaceSeries3DBase.FreeContourLineDrawData, which 016's ContourLineWidth/ContourLineType callbacks call at this spot).
+        /// </summary>
+        internal void contourLineSetting_changed()
+        {
             if (rbofi != null)
             {
                 foreach (ElvaRo.RenderingEngine.DrawData dd in rbofi)
@@ -110,7 +120,6 @@ namespace ElvaRo.WPF.Charting.Series3D
                 rbofi = null;
             }
             rbofk = null;
-            rbmdm = true;
         }
 
         internal static SurfaceFillStyle rbogl(IntensityFillStyle fill)

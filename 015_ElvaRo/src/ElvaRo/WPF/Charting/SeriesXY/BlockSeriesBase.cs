@@ -2140,7 +2140,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         x1Value = this.m_aBinPoints[index, BIN_X0];
                         y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
-                        opjzg(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
+                        SolveNearestPointOnLine(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
                         snappedPoint = ptClosestSnappedDataPoint;
                         return new PointDouble2D(x1Value, y1Value);
                     }

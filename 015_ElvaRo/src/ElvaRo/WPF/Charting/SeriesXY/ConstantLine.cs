@@ -17,8 +17,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [Serializable]
     public class ConstantLine : SeriesBaseXY
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_enumInteractionState;
 
 
         #region Appearances.
@@ -482,7 +480,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <param name="showCursorIdle"></param>
         /// <param name="ignoreThisZOrder"></param>
         /// <returns>True: If event was handled.</returns>
-        internal override bool MouseInteractionSeriesRender(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEvent, KeyPressing enumUpDown, bool forcedEventProcessing, bool showCursorIdle, bool ignoreThisZOrder)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEvent, global::ElvaRo.Common.InternalEnums.PositionOverStatus enumUpDown, bool forcedEventProcessing, bool showCursorIdle, bool ignoreThisZOrder)
         {
             // Hidden lines, or lines with interaction turned off, never handle mouse events.
             if (!m_bVisible || !m_bUserInteraction)
@@ -491,27 +489,27 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             // The base handler is always called with forced processing enabled, whatever this call
             // received.
-            bool bHandled = base.MouseInteractionSeriesRender(e, enumEvent, enumUpDown, true, showCursorIdle, ignoreThisZOrder);
+            bool bHandled = base.InteractiveDeviceStateChanged(e, enumEvent, enumUpDown, true, showCursorIdle, ignoreThisZOrder);
             // Check if interesting...
-            if (m_enumInteractionState == UserInteractiveObject.InteractionState.Idle && m_enumInteractionState_VisualizationActualTarget == UserInteractiveObject.InteractionState.Idle)
+            if (m_interactionState == UserInteractiveObject.InteractionState.Idle && m_enumPrevState == UserInteractiveObject.InteractionState.Idle)
             {
                 // Not interested.
                 return false;
             }
 
             // Mouse is being dragged when intention to drag was noticed?
-            if (m_bMouseMove && m_enumInteractionState == UserInteractiveObject.InteractionState.Selecting)
+            if (m_bMouseMove && m_interactionState == UserInteractiveObject.InteractionState.Selecting)
             {
                 // A drag starts only after the mouse moves more than 5 units from the press point,
                 // measured as the sum of the X and Y distances. Smaller moves stay as selection.
                 if (enumEvent == UserInteractiveDeviceEventType.Moved && (Math.Abs(m_iSelectingMouseX - m_iMouseX) + Math.Abs(m_iSelectingMouseY - m_iMouseY) > 5))
                 {   // Drag it up !!!
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.Drag;
+                    m_interactionState = UserInteractiveObject.InteractionState.Drag;
                     SetItemDragStartPosition();
                     bHandled = true;
                 }
             }
-            if (m_enumInteractionState == UserInteractiveObject.InteractionState.Drag)
+            if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
                 bHandled = true;
                 if (m_axisY != null)
@@ -539,12 +537,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         SetChartCursor(MouseCursors.Default);
                     }
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.IdleOver;
+                    m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
                     bHandled = true;
                 }
-                else if (m_enumInteractionState_VisualizationActualTarget != UserInteractiveObject.InteractionState.Idle && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
+                else if (m_enumPrevState != UserInteractiveObject.InteractionState.Idle && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.Release;
+                    m_interactionState = UserInteractiveObject.InteractionState.Release;
                     bHandled = true;
                 }
             }
@@ -565,7 +563,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             System.Windows.Input.Cursor newcursor = MouseCursors.Default;
             // The split cursor is shown in any interaction state, but only when moving by the user
             // is allowed.
-            if (m_bUserInteraction && m_bMouseMove && m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
+            if (m_bUserInteraction && m_bMouseMove && m_interactionState != UserInteractiveObject.InteractionState.Idle)
             {
                 newcursor = MouseCursors.HSplit;
             }

@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public static readonly DependencyProperty StatisticsProperty =
             DependencyProperty.Register("Statistics", typeof(LineSeriesStat), typeof(LineCollection),
             new PropertyMetadata(default(LineSeriesStat),
-            new PropertyChangedCallback(UserInteractiveObject.ReadOnlyChanged)));
+            new PropertyChangedCallback(UserInteractiveObject.OnPointCountPropertyChanged)));
 
         /// <summary>
         /// Gets statistics of the series. This is a dependency property.

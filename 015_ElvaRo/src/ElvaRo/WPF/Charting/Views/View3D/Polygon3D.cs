@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// On a move the last position takes the new location. For other events it keeps the
 			// previous position, so the delta reflects the prior move.
-			if (eventType == UserInteractiveDeviceEventType.MouseMove)
+			if (eventType == UserInteractiveDeviceEventType.Moved)
 			{
 				m_iLastMouseX = iMouseX;
 				m_iLastMouseY = iMouseY;
@@ -1065,11 +1065,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			if (eventSource == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
 			{
-				m_bMouseOver = true;
+				m_bMouseIsOver = true;
 			}
 			if (eventSource == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
 			{
-				m_bMouseOver = false;
+				m_bMouseIsOver = false;
 			}
 			// Hover is set directly on enter and leave events. Only a move performs an actual ray
 			// hit test.
@@ -1077,10 +1077,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				float dummy = 0f;
 				Vector3 dummyV;
-				m_bMouseOver = TestIntersection(m_iMouseX, m_iMouseY, ray, out dummy, out dummyV);
+				m_bMouseIsOver = TestIntersection(m_iMouseX, m_iMouseY, ray, out dummy, out dummyV);
 			}
 
-			if (m_bMouseOver)
+			if (m_bMouseIsOver)
 			{
 				HandleOver();
 			}

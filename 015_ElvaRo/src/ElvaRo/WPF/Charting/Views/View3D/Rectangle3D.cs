@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		public override bool IsPositionOver(int x, int y, bool useDIP=false)
 		{
-			if (null == m_Chart || !m_bUserInteraction || null == m_Chart.view3D)
+			if (null == m_Chart || !m_bUserInteraction || null == m_Chart.m_view3D)
 			{
 				return false;
 			}
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 			}
 			
-			var ray = m_Chart.view3D.RayAt(new Vector2(x, y));
+			var ray = m_Chart.m_view3D.CreatePickRay(new Vector2(x, y));
 			float tmp = 0;
 			return IsPositionOver(x, y, ray, out tmp);
 		}
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_stateChanged = false;
 			// On mouse down the previous position is set to the current one, so a drag starts with
 			// zero movement.
-			if (deviceEventType == UserInteractiveDeviceEventType.MouseDown)
+			if (deviceEventType == UserInteractiveDeviceEventType.ButtonDown)
 			{
 				m_iLastMouseX = x;
 				m_iLastMouseY = y;

@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 foreach (MeshModel item in m_listMeshModels)
                 {
-                    item.FreeMemory();
+                    item.Reset();
                 }
             }
         }
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 foreach (VolumeModel item in m_listVolumeModels)
                 {
-                    item.FreeMemory();
+                    item.ResetModelDXResources();
                 }
             }
         }

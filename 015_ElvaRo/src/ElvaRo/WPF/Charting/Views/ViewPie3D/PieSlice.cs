@@ -124,6 +124,9 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     internal bool m_bMouseOver;
     /// <exclude/>
     [NonSerialized()]
+    internal ElvaRo.RenderingEngine.DrawData m_ddLegendIcon;
+    /// <exclude/>
+    [NonSerialized()]
     private Ray ray;
 
     /// <summary>
@@ -172,6 +175,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
             // m_drawData is expected to be set here; the constructors and deserialization always
             // create it.
             m_drawData.FreeDrawData();
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendIcon);
         }
 
         m_pie3d = null;

@@ -1285,7 +1285,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     private void CleanUpDataCursorDrawData(bool bFreeAllAxes)
     {
       if (m_dataCursor != null)
-        m_dataCursor.InvalidateDrawData(bFreeAllAxes);
+        m_dataCursor.FreeDrawData((global::ElvaRo.Common.InternalEnums.FreeDrawDataReason)(bFreeAllAxes ? 1 : 0));
     }
 
     internal void HandleDataCursor(DataCursorPolar enumValue)

@@ -1684,10 +1684,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			int iFreeformUpdateIndex0 = 0;
 			int iLineSeekIndex0 = 0;
 			int iLineSeekIndex1 = 0;
-			double dPointsPrevLastPointX = plsBase.m_dPointsPreviousUpdateLastPointX;
-			int iPointsSeekIndex0 = plsBase.m_iPointsLastRangeSeekStartPointIndex0;
-			int iPointsSeekIndex1 = plsBase.m_iPointsLastRangeSeekStartPointIndex1;
-			int iPointsPrevLastSampleIndex = plsBase.m_iPointsPreviousUpdateLastSampleIndex;
+			double dPointsPrevLastPointX = pointLineSeries != null ? pointLineSeries.m_dLastProcessedX : 0.0;
+			int iPointsSeekIndex0 = pointLineSeries != null ? pointLineSeries.m_iVisibleRangeStartIndex : 0;
+			int iPointsSeekIndex1 = pointLineSeries != null ? pointLineSeries.m_iVisibleRangeStartIndexSecond : 0;
+			int iPointsPrevLastSampleIndex = pointLineSeries != null ? pointLineSeries.m_iLastProcessedPointIndex : -1;
 			if (freeformSeries != null)
 			{
 				iFreeformUpdateIndex0 = freeformSeries.m_iLineStartIndexMain;
@@ -1704,8 +1704,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			// beginning of the visible range.
 			plsBase.rbneh = -1;
 			plsBase.rbnuo = plsBase.m_axisX.m_dMinimum;
-			plsBase.m_iPointsPreviousUpdateLastSampleIndex = -1;
-			plsBase.m_dPointsPreviousUpdateLastPointX = plsBase.m_axisX.m_dMinimum;
+			if (pointLineSeries != null) pointLineSeries.m_iLastProcessedPointIndex = -1;
+			if (pointLineSeries != null) pointLineSeries.m_dLastProcessedX = plsBase.m_axisX.m_dMinimum;
 			#endregion
 
 			PointFloat[] aResult = null;
@@ -1751,10 +1751,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			plsBase.rbnuo = dLinePrevLastPointX;
 			plsBase.rbneh = iLinePrevLastSampleIndex;
-			plsBase.m_iPointsLastRangeSeekStartPointIndex0 = iPointsSeekIndex0;
-			plsBase.m_iPointsLastRangeSeekStartPointIndex1 = iPointsSeekIndex1;
-			plsBase.m_iPointsPreviousUpdateLastSampleIndex = iPointsPrevLastSampleIndex;
-			plsBase.m_dPointsPreviousUpdateLastPointX = dPointsPrevLastPointX;
+			if (pointLineSeries != null) pointLineSeries.m_iVisibleRangeStartIndex = iPointsSeekIndex0;
+			if (pointLineSeries != null) pointLineSeries.m_iVisibleRangeStartIndexSecond = iPointsSeekIndex1;
+			if (pointLineSeries != null) pointLineSeries.m_iLastProcessedPointIndex = iPointsPrevLastSampleIndex;
+			if (pointLineSeries != null) pointLineSeries.m_dLastProcessedX = dPointsPrevLastPointX;
 			#endregion
 
 			return aResult;
@@ -2379,7 +2379,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							// batch holds the same object, so it still applies.
 							if (m_Chart.m_viewXY.mibMouseOn.Item == titleBase)
 							{
-								btdiTemp.m_color = m_Chart.MouseTitleHighlightColor(titleBase);
+								btdiTemp.m_color = m_Chart.rbjwa(titleBase);
 							}
 							#endregion
 
@@ -2390,7 +2390,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								if (titleBase.m_fill.m_enumStyle != RectFillStyle.None)
 									m_Chart.FillShape(
 										rectDrawText, new PointFloat(0.5f, 0.5f),
-										titleBase.m_fill, true, m_Chart.m_viewXY.m_drawRoundGraphRectInside,
+										titleBase.m_fill, true, m_Chart.m_viewXY.rblup,
 										titleBase.m_dAngle, titleBase.m_border.m_style, (float)titleBase.m_border.m_dWidth,
 										titleBase.m_border.m_color1, titleBase.m_border.m_color2, false);
 							#endregion
@@ -2519,9 +2519,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						#region draw fill and border
 						if (titleBase.m_fill != null)
 							if (titleBase.m_fill.m_enumStyle != RectFillStyle.None)
-								m_Chart.DrawRectFillRotatedBorderedGDI(
-									rectDrawText, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
-									titleBase.m_fill, true, m_Chart.m_viewXY.m_drawRoundGraphRectInside,
+								m_Chart.RenderBorderedFill(
+									rectDrawText, new PointFloat(0.5f, 0.5f),
+									titleBase.m_fill, true, m_Chart.m_viewXY.rblup,
 									titleBase.m_dAngle, titleBase.m_border.m_style, (float)titleBase.m_border.m_dWidth,
 									titleBase.m_border.m_color1, titleBase.m_border.m_color2);
 						#endregion

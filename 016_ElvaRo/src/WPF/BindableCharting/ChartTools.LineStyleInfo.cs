@@ -1,0 +1,16 @@
+// Written from its caller (SeriesXY/FreeformPointLineSeries.CalcPolyLineStyleDrawDataInfo passes its LineStyle): the
+// line-style form of the engine's RenderingEngineBase.CalcPolyLineStyleDrawDataInfo (core, FastLine region), which
+// takes the style's width, pattern, pattern scale, anti-aliasing and joint mitering; no part holds this overload.
+namespace ElvaRo.WPF.BindableCharting
+{
+    internal static partial class ChartTools
+    {
+        internal static ElvaRo.RenderingDefinitions.LineStyleDrawDataInfo CalcPolyLineStyleDrawDataInfo(LineStyle lineStyle)
+        {
+            return ElvaRo.RenderingEngine.RenderingEngineBase.CalcPolyLineStyleDrawDataInfo((float)lineStyle.m_dWidth,
+                (ElvaRo.RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                (ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                (ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.m_enumJointMitering);
+        }
+    }
+}
