@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.Charting
                 this.m_viewXY.FreeAllBitmapFillTextures();
                 if (this.m_viewXY.m_map != null)
                 {
-                    this.m_viewXY.m_map.rjqzw(true);
+                    this.m_viewXY.m_map.RequestRecreate(true);
                 }
                 this.rjpiq = true;
                 if (this.m_viewXY.m_listPersistentRenderingLayers != null)

@@ -2062,29 +2062,29 @@ namespace ElvaRo.WPF.Charting.Maps
 			{
 				// Sources are deduplicated by name and keep first-seen order. Sources with no name
 				// are skipped.
-				List<global::xtpdw> sources = new List<global::xtpdw>();
+				List<HEREProvider> sources = new List<HEREProvider>();
 				List<string> names = new List<string>();
 				
 				foreach(TileLayer tileLayer in m_listTileLayers)
-					foreach(global::xtpdw source in tileLayer.rjvlq())
-						if(!String.IsNullOrEmpty(source.rjnbp) && !names.Contains(source.rjnbp)) 
+					foreach(HEREProvider source in tileLayer.GetCopyright())
+						if(!String.IsNullOrEmpty(source.Name) && !names.Contains(source.Name)) 
 						{
 							sources.Add(source);
-							names.Add(source.rjnbp);
+							names.Add(source.Name);
 						}
 
 				if(0 < sources.Count)
 				{
 					// The first source starts each text. The others are appended with separators,
 					// and empty attributions are not added.
-					String nameText = global::xtpes.rjwxm(43983) + sources[0].rjnbp;
-					String urlText = sources[0].rjuwk;
-					String attributionText = sources[0].rjuwl;
+					String nameText = global::xtpes.rjwxm(43983) + sources[0].Name;
+					String urlText = sources[0].Link;
+					String attributionText = sources[0].Text;
 					for(int index = 1; index < sources.Count; index++)
 					{
-						nameText = nameText + global::xtpes.rjwxm(43571) + sources[index].rjnbp;
-						urlText = urlText + global::xtpes.rjwxm(43573) + sources[index].rjuwk;
-						if(!String.IsNullOrEmpty(sources[index].rjuwl)) attributionText = attributionText + global::xtpes.rjwxm(43578) + sources[index].rjuwl;
+						nameText = nameText + global::xtpes.rjwxm(43571) + sources[index].Name;
+						urlText = urlText + global::xtpes.rjwxm(43573) + sources[index].Link;
+						if(!String.IsNullOrEmpty(sources[index].Text)) attributionText = attributionText + global::xtpes.rjwxm(43578) + sources[index].Text;
 					}
 					return new Tuple<string, string, string>(nameText, urlText, attributionText);
 				}

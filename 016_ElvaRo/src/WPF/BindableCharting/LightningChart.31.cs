@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 			GetLayerLineStyle(map, region, layer, ref bIndividualLineStyle, ref lineStyle);
 
-			// Border lines are drawn here only when the region has its own line style, and only
+			// Border lines are drawn here only when the layer shows them (GetLayerLineStyle), and only
 			// for region layers.
 			if (bIndividualLineStyle)
 				{

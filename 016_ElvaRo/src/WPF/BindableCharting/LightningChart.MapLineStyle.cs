@@ -1,7 +1,7 @@
-// GetLayerLineStyle, written from its caller DrawRegionGDI (LightningChart.31) after the Direct3D twin DrawRegion (LanneRen.19), which
-// chooses a region border's line style inline: a region layer drawn with DrawStyle.Options takes the shared style of its layer type
-// (lake, land, other options); with DrawStyle.Individual the region's own m_lineStyleBorder, and the GDI pass then draws the region's
-// borders itself.
+// GetLayerLineStyle (DrawRegionGDI's helper, LightningChart.31): joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/LightningChart.15.cs
+// (scrambled there as rbjvh, the same five parameters), which 015's GDI region draw (LanneRen.25:386-400) calls in the same statement
+// sequence as DrawRegionGDI: the flag tells whether border lines are shown (the layer type's options or the line layer's draw style),
+// the style is the options style or, with DrawStyle.Individual, the region's own border style.
 using ElvaRo.WPF.BindableCharting.Maps;
 using Region = ElvaRo.WPF.BindableCharting.Maps.Region;
 
@@ -9,31 +9,86 @@ namespace ElvaRo.WPF.BindableCharting
 {
     public sealed partial class LightningChart
     {
-        private static void GetLayerLineStyle(Map map, Region region, MapLayer layer, ref bool bIndividualLineStyle, ref LineStyle lineStyle)
+        /// <summary>
+        /// Checks if layer type is Region, Land, Lake etc.. Checks also what are the drawing settings of those.
+        /// </summary>
+        /// <param name="map">Map that holds the layer options.</param>
+        /// <param name="region">Region whose own border line is used with individual drawing.</param>
+        /// <param name="layer">Layer of the region.</param>
+        /// <param name="bShowLine">Should we be drawing region border lines?</param>
+        /// <param name="lineStyle">Region border line settings.</param>
+        private static void GetLayerLineStyle(Map map, Region region, MapLayer layer, ref bool bShowLine, ref LineStyle lineStyle)
         {
-            RegionLayer regionLayer = layer as RegionLayer;
-            if (regionLayer == null)
-            {
-                return;
-            }
-            if (regionLayer.m_lineDrawStyle == Map.DrawStyle.Options)
+            if (layer != null)
             {
                 switch (layer.m_layerType)
                 {
                     case MapLayer.LayerType.Lake:
-                        lineStyle = map.m_lakeOptions.m_lineStyle;
+                        // For lakes and lands, showing the line depends on the layer options,
+                        // while the line's style depends on the layer's draw style. The casts
+                        // assume these layer types are always RegionLayer.
+                        bShowLine = map.m_lakeOptions.m_bShowLine;
+                        {
+                            if (((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineStyle = map.m_lakeOptions.m_lineStyle;
+                            }
+                        }
                         break;
                     case MapLayer.LayerType.Land:
-                        lineStyle = map.m_landOptions.m_lineStyle;
+                        bShowLine = map.m_landOptions.m_bShowLine;
+                        {
+                            if (((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineStyle = map.m_landOptions.m_lineStyle;
+                            }
+                        }
+                        break;
+                    case MapLayer.LayerType.River:
+                        // Rivers and roads are shown whenever their draw style is anything but
+                        // Off. The casts assume a LineLayer.
+                        bShowLine = ((LineLayer)(layer)).m_lineDrawStyle != Map.DrawStyle.Off;
+                        {
+                            if (((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineStyle = map.m_riverOptions.m_lineStyle;
+                            }
+                        }
+                        break;
+                    case MapLayer.LayerType.Road:
+                        bShowLine = ((LineLayer)(layer)).m_lineDrawStyle != Map.DrawStyle.Off;
+                        {
+                            if (((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineStyle = map.m_roadOptions.m_lineStyle;
+                            }
+                        }
                         break;
                     case MapLayer.LayerType.Other:
-                        lineStyle = map.m_otherOptions.m_lineStyle;
+                        bShowLine = map.m_otherOptions.m_bShowLine;
+                        if (layer is LineLayer && ((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                        {
+                            lineStyle = map.m_otherOptions.m_lineStyle;
+                        }
+                        else if (layer is RegionLayer && ((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                        {
+                            lineStyle = map.m_otherOptions.m_lineStyle;
+                        }
+                        break;
+                    default:
                         break;
                 }
             }
-            else if (regionLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+            var lineLayer = layer as LineLayer;
+            var regionLayer = layer as RegionLayer;
+            // Individual draw style overrides any style chosen above with the region's own border
+            // style. This applies to every layer type.
+            if (lineLayer != null && lineLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
             {
-                bIndividualLineStyle = true;
+                lineStyle = region.m_lineStyleBorder;
+            }
+            else if (regionLayer != null && regionLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+            {
                 lineStyle = region.m_lineStyleBorder;
             }
         }

@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         internal void ResetModelDXResources()
         {
-            if (ChartTools.IsNotNull(m_Chart, false) && m_Chart.m_rd != null)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
             {
                 DeleteModel();
             }

@@ -135,9 +135,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			CreatePieZoomPanOptions();
 
 			// Any existing lights are disposed before the default light set replaces them.
-			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<Light3D>(m_listLights);
-			m_listLights = new Light3DList();
-			m_listLights.AddRange(View3DBase.CreateDefaultLights());
+			global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllItems<global::ElvaRo.WPF.Charting.Views.View3D.Light3D>(m_listLights);
+			m_listLights = View3DBase.CreateDefaultLights();
 		}
 
 		void CreatePieMaterial()
@@ -493,8 +492,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					// entries are assumed to be non-null here.
 					slice.m_bUpdateMesh = true;
 
-					DisposeHelper.rjokp(slice.rjsrj);
-					slice.rjsrj = null;
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref slice.m_ddLegendIcon);
+					slice.m_ddLegendIcon = null;
 
 					if (slice.m_drawData != null)
 					{
@@ -1765,11 +1764,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		{
 			base.SetViewSize(width, height);
 
-			rjsak();
+			CalcCameraProjectionScaling();
 			FreePieDrawData();
 		}
 
-		internal FindShare CalculateLegendBoxLayout(float scale, LightningChart.FontDescriptor font)
+		internal global::LegendBoxPie3DLayout CalculateLegendBoxLayout(float scale, LightningChart.MeasureTextHandler font)
 		{
 			LightningChart chart = m_Parent as LightningChart;
 			if (chart == null)
@@ -1781,13 +1780,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			// This loop does not check m_listPieItems for null, unlike the loops below it.
 			foreach (PieSlice slice in m_listPieItems)
 			{
-				int width = TextMeasure.rjrlk(m_legendBox3DPie.rjrur, font, slice.m_title.m_strTitleText);
+				int width = global::LegendBoxLayout.MeasureTextHeight(m_legendBox3DPie.m_fontSeriesTitle, font);
 				if (num < width)
 				{
 					num = width;
 				}
 			}
-			FindShare findShare = new FindShare(m_legendBox3DPie, font, scale, num);
+			global::LegendBoxPie3DLayout findShare = new global::LegendBoxPie3DLayout(m_legendBox3DPie, font, scale, num);
 			if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 			{
 				int num2 = 0;
@@ -1801,31 +1800,31 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						if (item.m_bShowInLegendBox)
 						{
 							num2++;
-							ViewBase.rjrzp(font, legendBox, findShare, title.m_strTitleText);
+							ViewBase.MeasureLegendEntry(font, legendBox, findShare, title.m_strTitleText);
 						}
 					}
 				}
 
-				findShare.rjrko = (int)findShare.rjrkx;
-				findShare.rjrkn = num2;
-				findShare.rjrkl = 1;
-				if (findShare.rjrko * num2 > chart.rbixd && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+				findShare.ColumnWidth = (int)findShare.Scale;
+				findShare.ColumnCount = num2;
+				findShare.RowCount = 1;
+				if (findShare.ColumnWidth * num2 > chart.rbixd && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 				{
 					// HorizontalRowSpan wraps entries into enough rows to fit the chart width.
 					// Example: 5 entries 100 wide with a width of 260 give ceil(500/260) = 2 rows.
 					// That gives floor(5/2) = 2 per row, and the loop raises the row count to 3 so
 					// 3 × 2 ≥ 5.
-					findShare.rjrkl = (int)Math.Ceiling((float)findShare.rjrko * (float)num2 / chart.rbixd);
-					if (findShare.rjrkl > num2)
+					findShare.RowCount = (int)Math.Ceiling((float)findShare.ColumnWidth * (float)num2 / chart.rbixd);
+					if (findShare.RowCount > num2)
 					{
-						findShare.rjrkl = num2;
+						findShare.RowCount = num2;
 					}
-					findShare.rjrkn = (int)Math.Floor((float)num2 / (float)findShare.rjrkl);
-					if (0 < findShare.rjrkn)
+					findShare.ColumnCount = (int)Math.Floor((float)num2 / (float)findShare.RowCount);
+					if (0 < findShare.ColumnCount)
 					{
-						while (findShare.rjrkn * findShare.rjrkl < num2)
+						while (findShare.ColumnCount * findShare.RowCount < num2)
 						{
-							findShare.rjrkl++;
+							findShare.RowCount++;
 						}
 					}
 				}
@@ -1842,8 +1841,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 						if (slice2.m_bShowInLegendBox)
 						{
-							ViewBase.rjrzp(font, legendBox, findShare, title2.m_strTitleText);
-							num7 += findShare.rjrkm;
+							ViewBase.MeasureLegendEntry(font, legendBox, findShare, title2.m_strTitleText);
+							num7 += findShare.RowHeight;
 						}
 					}
 				}
@@ -1851,28 +1850,28 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					// Checkboxes widen every entry by the checkbox size plus twice the stored
 					// spacing.
-					findShare.rjrkx += legendBox.rjrup + legendBox.rjrtz * 2;
+					findShare.Scale += legendBox.m_iCheckBoxSize + legendBox.m_iCheckBoxBorderWidth * 2;
 				}
 				int num3 = num7;
-				findShare.rjrko = Math.Max((int)findShare.rjrkx, findShare.rjrla);
-				findShare.rjrkl = (int)((float)num3 / (float)findShare.rjrkm);
+				findShare.ColumnWidth = Math.Max((int)findShare.Scale, findShare.ScrollOffset);
+				findShare.RowCount = (int)((float)num3 / (float)findShare.RowHeight);
 				if (num3 > chart.rbixc && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
 				{
 					// VerticalColumnSpan splits the total entry height into columns that fit the
 					// chart height. The column count then grows until columns times rows cover
 					// every entry.
-					findShare.rjrkn = (int)Math.Ceiling((float)num3 / (float)chart.rbixc);
-					findShare.rjrkl = (int)((float)num3 / (float)findShare.rjrkn / (float)findShare.rjrkm);
-					if (0 < findShare.rjrkl)
+					findShare.ColumnCount = (int)Math.Ceiling((float)num3 / (float)chart.rbixc);
+					findShare.RowCount = (int)((float)num3 / (float)findShare.ColumnCount / (float)findShare.RowHeight);
+					if (0 < findShare.RowCount)
 					{
-						while (findShare.rjrkn * findShare.rjrkl < num3 / findShare.rjrkm)
+						while (findShare.ColumnCount * findShare.RowCount < num3 / findShare.RowHeight)
 						{
-							findShare.rjrkn++;
+							findShare.ColumnCount++;
 						}
 					}
 				}
 			}
-			Iterator.rjrwz(chart, m_legendBox3DPie, findShare.rjrkn, findShare.rjrko, findShare.rjrkl, findShare.rjrkm, out findShare.rjnpb, out findShare.rjrkh, out findShare.rjrki, out findShare.rjrkj, findShare.rjrkk);
+			taweo.rblmb(chart, m_legendBox3DPie, findShare.ColumnCount, findShare.ColumnWidth, findShare.RowCount, findShare.RowHeight, out findShare.X, out findShare.Y, out findShare.Width, out findShare.Height, findShare.Padding);
 			return findShare;
 		}
 

@@ -752,9 +752,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             base.HandleMarginsChanged();
         }
 
-        internal LegendBoxRenderingSpecsBase CalculateLegendBoxRenderingSpecs(float dpiCoeff, LightningChart.delegateMeasureString measureString)
+        internal global::LegendBoxLayout CalculateLegendBoxRenderingSpecs(float dpiCoeff, LightningChart.MeasureTextHandler measureString)
         {
-            LightningChart chart = m_owner as LightningChart;
+            LightningChart chart = m_Parent as LightningChart;
             if (chart == null)
             {
                 return null;
@@ -773,15 +773,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                     continue;
                 }
 
-                int h = LegendBoxRenderingSpecsBase.TextHeight(
-                    m_legendBox.m_fontSeriesTitle, measureString, title.m_title.m_strTitleText);
+                int h = global::LegendBoxLayout.MeasureTextHeight(
+                    m_legendBox.m_fontSeriesTitle, measureString);
                 if (maxHTitle < h)
                     maxHTitle = h;
 
                 list.Add(title.m_title.m_strTitleText);
             }
 
-            var rs = new LegendBoxRenderingSpecsBase(m_legendBox, measureString, dpiCoeff, maxHTitle);
+            var rs = new global::LegendBoxLayout(m_legendBox, measureString, dpiCoeff, maxHTitle);
 
             if (lb.m_layout == LegendBoxLayout.Horizontal
                 || lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
@@ -791,32 +791,32 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 {
                     col++;
 
-                    UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(measureString, lb, rs, item);
+                    MeasureLegendEntry(measureString, lb, rs, item);
                 }
 
-                rs.iColumnW = (int)rs.fSeriesLBWidth + 4;
-                rs.iColumnCount = col;
-                rs.iRowCount = 1;
+                rs.ColumnWidth = (int)rs.Scale + 4;
+                rs.ColumnCount = col;
+                rs.RowCount = 1;
 
-                if (rs.iColumnW * col > chart.rbixd
+                if (rs.ColumnWidth * col > chart.rbixd
                     && lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
                 {
 
                     // When the columns overflow the client width, rows = ceil(total width / client
                     // width), capped at the item count; e.g. 10 items of 120 px in 500 px gives
                     // ceil(1200/500) = 3 rows and floor(10/3) = 3 columns.
-                    rs.iRowCount = (int)Math.Ceiling((float)rs.iColumnW * (float)col / chart.rbixd);
-                    if (rs.iRowCount > col)
-                        rs.iRowCount = col;
-                    rs.iColumnCount = (int)Math.Floor((float)col / (float)rs.iRowCount);
+                    rs.RowCount = (int)Math.Ceiling((float)rs.ColumnWidth * (float)col / chart.rbixd);
+                    if (rs.RowCount > col)
+                        rs.RowCount = col;
+                    rs.ColumnCount = (int)Math.Floor((float)col / (float)rs.RowCount);
 
-                    if (0 < rs.iColumnCount)
+                    if (0 < rs.ColumnCount)
                     {
                         // Rows grow until every item has a cell, so 3 columns by 3 rows becomes 3
                         // by 4 for 10 items. The loop is skipped when the column count is zero,
                         // because it would never end.
-                        while (rs.iColumnCount * rs.iRowCount < col)
-                            rs.iRowCount++;
+                        while (rs.ColumnCount * rs.RowCount < col)
+                            rs.RowCount++;
                     }
                 }
             }
@@ -827,40 +827,40 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 int rows = 0;
                 foreach (string item in list)
                 {
-                    UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(measureString, lb, rs, item);
-                    rows += rs.iRowH;
+                    MeasureLegendEntry(measureString, lb, rs, item);
+                    rows += rs.RowHeight;
                 }
                 const int margin = 0;
                 int bottom = rows + margin;
 
-                rs.iColumnW = (int)rs.fSeriesLBWidth + 4; //NOTE: 4 is magic ;(
-                rs.iColumnCount = 1;
+                rs.ColumnWidth = (int)rs.Scale + 4; //NOTE: 4 is magic ;(
+                rs.ColumnCount = 1;
                 // Here bottom is a sum of iRowH values, so dividing by iRowH gives back the item
                 // count. This assumes iRowH stays the same for every title.
-                rs.iRowCount = (int)(bottom / (float)rs.iRowH);
+                rs.RowCount = (int)(bottom / (float)rs.RowHeight);
                 if (bottom > chart.rbixc
                     && lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
                 {
                     // When the stacked rows are taller than the client height, columns =
                     // ceil(total height / client height); e.g. 600 px of rows in 250 px gives 3
                     // columns.
-                    rs.iColumnCount = (int)Math.Ceiling((float)bottom / (float)chart.rbixc);
-                    rs.iRowCount = (int) (bottom / (float) rs.iColumnCount / rs.iRowH);
-                    if (0 < rs.iRowCount)
+                    rs.ColumnCount = (int)Math.Ceiling((float)bottom / (float)chart.rbixc);
+                    rs.RowCount = (int) (bottom / (float) rs.ColumnCount / rs.RowHeight);
+                    if (0 < rs.RowCount)
                     {
                         // Columns grow until columns times rows covers all rows. The loop is
                         // skipped when the row count is zero, because it would never end.
-                        while (rs.iColumnCount*rs.iRowCount < bottom/rs.iRowH)
-                            rs.iColumnCount++;
+                        while (rs.ColumnCount*rs.RowCount < bottom/rs.RowHeight)
+                            rs.ColumnCount++;
                     }
                 }
             }
 
-            LegendBoxLayoutCalculator.CalculateNonViewXYLegendBoxLocationAndSize(
+            taweo.rblmb(
                 chart,
                 lb,
-                rs.iColumnCount, rs.iColumnW, rs.iRowCount, rs.iRowH,
-                out rs.iX, out rs.iY, out rs.iW, out rs.iH, rs.iBounds);
+                rs.ColumnCount, rs.ColumnWidth, rs.RowCount, rs.RowHeight,
+                out rs.X, out rs.Y, out rs.Width, out rs.Height, rs.Padding);
 
             return rs;
         }

@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // margins, minus one gap for each pair of neighbouring segments that have a positive
             // weight (counted at 372). For example, an area of 500 with margins 20 and 30, two
             // weighted segments and a gap of 20 gives 500 - 50 - 20 = 430.
-            double dAvailable = leg.AxisAreaHeight -
+            double dAvailable = leg.rbixc -
                         view.m_iMarginTop - view.m_iMarginBottom -
                         ( iZeroHeights - 1 ) * m_iSegmentsGap;
 
@@ -430,8 +430,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 for ( int c = 0; c <= n; c++ )
                 {
-                    dAvailable -= leg.m_layoutCalculator.m_fGaps[ c ];
-                    dAvailable -= leg.m_layoutCalculator.AxisGaps[ c ];
+                    dAvailable -= leg.rbjct.rblll[ c ];
+                    dAvailable -= leg.rbjct.rbllm[ c ];
                 }
             }
 
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if ( view.m_bAutoSpaceLegendBoxes )
                 {
-                    iTemp += (int)leg.m_layoutCalculator.m_fGaps[ c ];
+                    iTemp += (int)leg.rbjct.rblll[ c ];
                 }
 
                 bChange |= ( m_listYAxisSegments[ c ].m_iYTop != iTemp );
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 if ( view.m_bAutoSpaceLegendBoxes )
                 {
-                    iTemp += (int)leg.m_layoutCalculator.AxisGaps[ c ];
+                    iTemp += (int)leg.rbjct.rbllm[ c ];
                 }
             }
 
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // the others at 399.
             if ( view.m_bAutoSpaceLegendBoxes )
             {
-                iTemp += (int)leg.m_layoutCalculator.m_fGaps[ n ];
+                iTemp += (int)leg.rbjct.rblll[ n ];
             }
 
             bChange |= ( m_listYAxisSegments[ n ].m_iYTop != iTemp );
@@ -489,11 +489,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // The last segment reaches down to the bottom margin instead of using its own
             // proportional share, so rounding errors in the earlier segments are absorbed here. A
             // last segment whose Height is not positive gets 0.
-            iTempHeight = ( m_listYAxisSegments[ n ].Height > 0 ) ? leg.AxisAreaHeight - view.m_iMarginBottom - iTemp : 0;
+            iTempHeight = ( m_listYAxisSegments[ n ].Height > 0 ) ? leg.rbixc - view.m_iMarginBottom - iTemp : 0;
 
             if ( view.m_bAutoSpaceLegendBoxes )
             {
-                iTempHeight -= (int)leg.m_layoutCalculator.AxisGaps[ n ];
+                iTempHeight -= (int)leg.rbjct.rbllm[ n ];
             }
 
             bChange |= ( m_listYAxisSegments[ n ].m_iPixelHeight != iTempHeight );

@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 									((IChartNodeInt)m_Chart).OnPropertyChanged(this, m_seriesDragged, 1u, "");
 								}
 								if(m_Chart.m_chartManager != null)
-									m_Chart.m_chartManager.rjvts(m_Chart, this, m_seriesDragged);
+									m_Chart.m_chartManager.OnSeriesDrop(m_Chart, this, m_seriesDragged);
 								m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;
 								m_seriesDragged.FreeDrawData(false);
 								m_seriesDragged = null;
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 								HandleAnnotationsDeviceButtonUp(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, countAnnotation, true, true);
 								return true;// for sure
 							}
-							else if(axis.rjvuv != default) {
+							else if(axis.m_enumMouseActionState != default) {
 								HandleAnnotationsDeviceButtonUp(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref ret, countAnnotation, true, true);
 								return true;
 							}
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 					if(m_Chart.m_chartManager != null) {
 						// No axis took the dropped series, so the manager gets it with the release
 						// point; without a manager m_seriesDragged stays set.
-						m_Chart.m_chartManager.rjvtq(m_Chart, this, m_seriesDragged, new PointFloatXY((float)mouseX, (float)mouseY));
+						m_Chart.m_chartManager.OnSeriesDragMove(m_Chart, this, m_seriesDragged, new PointFloatXY((float)mouseX, (float)mouseY));
 						m_seriesDragged = null;
 					}
 

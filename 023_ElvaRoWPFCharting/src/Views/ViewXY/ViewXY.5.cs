@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             foreach (AxisX axisX in m_listXAxes ?? new())
             {
-                if (FpreviousMouseOverObject != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                if (m_mibMouseOnPrevious != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     axisX.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, calculate, false);
 
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     int graphSegmentDeltaLeft = pMouseCoord - m_iMarginLeft;
                     int graphSegmentDeltaRight = m_Chart.rbixd - m_iMarginRight - pMouseCoord;
 
-                    if (axis.IsPolar(0))
+                    if (axis.HasEnabledScaleBreaks())
                     {
                         double rangeTmp = pDirection 
                             ? (1.0 / mZoomFactor) * graphSegmentLength 
@@ -600,10 +600,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                         outline = map.m_landOptions.m_bShowLine;
                                                         break;
                                                     case MapLayer.LayerType.River:
-                                                        outline = (map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Combined;
+                                                        outline = (map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off;
                                                         break;
                                                     case MapLayer.LayerType.Road:
-                                                        outline = (map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Combined;
+                                                        outline = (map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off;
                                                         break;
                                                     case MapLayer.LayerType.Other:
                                                         fill = map.m_otherOptions.m_bFillVisible;

@@ -80,11 +80,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (rjsev)
                 {
-                    m_Chart.Unlock(true);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
                 }
                 else
                 {
-                    m_Chart.m_iLockCount--;
+                    m_Chart.m_iUpdateCount--;
 
                     if (m_Chart.m_lockWaitState == LightningChart.LockWaitState.Waiting)
                     {
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // the end, and handleFreeZoomLock also lowers it once rjsev is false.
             lock (m_Chart.m_updateLock)
             {
-                m_Chart.m_iLockCount++;
+                m_Chart.m_iUpdateCount++;
             }
 
             // Cancel flag cleared and rendering enabled before each step; the before-zoom handler
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             lock (m_Chart.m_updateLock)
             {
-                m_Chart.m_iLockCount--;
+                m_Chart.m_iUpdateCount--;
             }
         }
 
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
-                m_Chart.Lock();
+                ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_Chart);
             }
             if (UseDIP)
             {

@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				int xAxisCount = m_listXAxes.Count;
 				for (int i = 0; i < xAxisCount; i++)
 				{
-					m_listXAxes[i].m_fOffsetWithBar = 0.0f;
+					m_listXAxes[i].m_fValueLabelMaxSize = 0.0f;
 				}
 			}
 		}

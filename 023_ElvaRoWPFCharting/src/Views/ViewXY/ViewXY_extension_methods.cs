@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 bool renderingStarted = false;
                 lock (m_Chart.m_updateLock)
                 {
-                    // The counter is raised for the whole zoom and lowered at the end. rjpmy runs
+                    // The counter is raised for the whole zoom and lowered at the end. RequestInvalidate runs
                     // only when it drops back to zero, so nested calls leave it to the outermost
                     // one.
                     m_Chart.m_iUpdateCount++;
@@ -88,8 +88,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                                 int fullLeft = (int)(zoomOutCoord.X - startSegment * distanceFromLeft / editorWidth);
                                                 int fullRight = (int)(zoomOutCoord.X + startSegment * distanceFromRight / editorWidth);
 
-                                                double newMinimum = ax.rjwey(fullLeft);
-                                                double newMaximum = ax.rjwey(fullRight);
+                                                double newMinimum = ax.CoordToValueWithBreaks(fullLeft);
+                                                double newMaximum = ax.CoordToValueWithBreaks(fullRight);
 
                                                 if (!Double.IsNaN(newMinimum) && !Double.IsNaN(newMaximum))
                                                 {
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // The count is read after the lock is released.
                 if (m_Chart.m_iUpdateCount == 0)
                 {
-                    m_Chart.rjpmy();
+                    m_Chart.RequestInvalidate();
                 }
             }
         }

@@ -194,5 +194,18 @@ namespace ElvaRo.WPF.Charting
             foreach (ChartNode item in items)
             { if ((item.m_Parent != owner) && !item.IsDisposed) { item.SetNewParent(owner); } }
         }
+        /// <summary>
+        /// Disposes the items that are disposable and empties the collection (016 ChildObjectCollection.cs:179-191).
+        /// </summary>
+        internal void DisposeAllAndClear()
+        {
+            foreach (T item in this)
+            {
+                System.IDisposable disposable = item as System.IDisposable;
+                if (disposable != null)
+                    disposable.Dispose();
+            }
+            Clear();
+        }
     }
 }

@@ -463,11 +463,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					continue;
 				}
-				if (axisPolar.rbqey)
+				if (axisPolar.m_bUpdateMeshedGrid)
 				{
 					axisPolar.rbqdx();
 				}
-				axisPolar.rbqft(false);
+				axisPolar.UpdateAmplitudeAxisCircle(false);
 				// Each axis applies its own anti-aliasing flag for its grid shapes.
 				m_rd.EnableAntiAlias(axisPolar.m_bAntialiasing);
 				if (axisPolar.m_gridOptionsAngular != null && axisPolar.m_gridOptionsAngular.m_bVisible && axisPolar.m_angularGridGraphics != null)

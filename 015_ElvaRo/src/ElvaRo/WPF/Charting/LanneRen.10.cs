@@ -376,7 +376,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					// volume gets this call, not only approximation ones.
 					if (m.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation || rbixb)
 					{
-						m.rbivg();
+						m.DeleteModel();
 					}
 
 					if (m.m_Parent != m_view3D)

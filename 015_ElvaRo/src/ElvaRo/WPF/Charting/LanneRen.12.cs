@@ -406,9 +406,9 @@ namespace ElvaRo.WPF.Charting {
                 if (barSeries.m_bVisible) {
                     if (barSeries.rbmdm) {
                         barSeries?.SetNewParent(m_view3D);
-                        barSeries.rbmkd();
+                        barSeries.Draw();
                     }
-                    bars.AddRange(barSeries.rbocb);
+                    bars.AddRange(barSeries.CreateValueBuffer);
                 }
             }
             // Each bar's depth DistanceToCamera is worked out from the current camera matrix here. This has

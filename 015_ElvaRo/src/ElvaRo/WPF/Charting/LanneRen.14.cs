@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 DrawBackground();
                 // The returned view matrix is kept and handed back near the end of the try block.
-                saveViewMatrix = m_viewSmith.rbmip(rbjaj, rbjbe);
+                saveViewMatrix = m_viewSmith.CalculateLegendBoxRenderingSpecs(rbjaj, rbjbe);
                 m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
                 CacheViewSmithValue();
                 viewBounds = m_viewSmith.SetMarginClipping();

@@ -87,7 +87,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         this.rbjfn.Add(yAxis);
                         hasLogarithmicAxis = (hasLogarithmicAxis || yAxis.m_scaleType == ScaleType.Logarithmic);
                         this.rbjfp++;
-                        layoutChanged = (layoutChanged | (yAxis.rbqci() || (yAxis.m_bVisible && yAxis.rbqaw == null)));
+                        layoutChanged = (layoutChanged | (yAxis.rbqci() || (yAxis.m_bVisible && yAxis.m_aCreatedMajorGrid == null)));
                     }
                 }
             }

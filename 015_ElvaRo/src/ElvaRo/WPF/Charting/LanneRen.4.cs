@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting
                 // restores it, so later drawing is not clipped to this band.
                 var rectangleRd2 = m_rd.GetClipRect();
                 m_rd.SetClipRect(rect);
-                rbjjs(series, num6, offsetY + num4 + num11, width, height, scaleSizeDim2, num11 - 1f, steps, 0,
+                DrawWireframeLegendBoxVertical(series, num6, offsetY + num4 + num11, width, height, scaleSizeDim2, num11 - 1f, steps, 0,
                     reversed);
                 m_rd.SetClipRect(rectangleRd2);
             }
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
                     rbjjo(fillStyle, rectangleRd1, fill, rectangleRd2);
                     var rectangleRd3 = m_rd.GetClipRect();
                     m_rd.SetClipRect(rectangleRd2);
-                    rbjjs(series, num6, num15 + num17, width, height, scaleSizeDim2, (float)num17, steps, index, reversed);
+                    DrawWireframeLegendBoxVertical(series, num6, num15 + num17, width, height, scaleSizeDim2, (float)num17, steps, index, reversed);
                     m_rd.SetClipRect(rectangleRd3);
                 }
 
@@ -398,8 +398,8 @@ namespace ElvaRo.WPF.Charting
                     new PointFloat(num23 + iBorderWidth / 2f, num24),
                     new PointFloat(num22, num24),
                     new PointFloat(num22, num21)
-                }, true, iBorderWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-                ElvaRo.RenderingDefinitions.LineAntialias.None, scale.m_scaleBorderColor.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                }.ToRenderingType(), true, iBorderWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+                ElvaRo.RenderingDefinitions.LineAntialias.None, scale.m_scaleBorderColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             m_rd.DrawWithDrawData(figParam);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(figParam);
             m_rd.SetClipRect(rectangleRd5);

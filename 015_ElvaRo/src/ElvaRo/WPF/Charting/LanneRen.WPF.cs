@@ -424,12 +424,12 @@ namespace ElvaRo.WPF.Charting
                                 lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(this.rbiwi, 50.0);
                             }
                             float lineX = (float)(lineSeriesCursor.m_rectVerticalLine.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
-                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref lineSeriesCursor.rbfid, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref lineSeriesCursor.m_dd, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Top), 
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Bottom)
                             }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineColor.ToArgb(), lineSeriesCursor.m_lineStyle.m_dashStyle, false, false, true);
-                            this.m_rd.DrawWithDrawData(lineSeriesCursor.rbfid);
+                            this.m_rd.DrawWithDrawData(lineSeriesCursor.m_dd);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                             {
                                 ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting
                                     this.m_rd.EnableAntiAlias(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData pointMesh = null;
-                                global::tavxn pointSettings = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(lineSeriesCursor.m_pointStyle);
+                                global::ElvaRo.RenderingDefinitions.PointShapeData pointSettings = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(lineSeriesCursor.m_pointStyle);
                                 foreach (ElvaRo.RenderingDefinitions.PointInt trackPoint in trackPoints)
                                 {
                                     // The marker mesh is created on the first point and reused for
@@ -467,9 +467,9 @@ namespace ElvaRo.WPF.Charting
                                     // the loop.
                                     this.m_rd.UpdatePointShapeDrawData(ref pointMesh, trackPoint.X, trackPoint.Y, pointSettings);
                                     this.m_rd.DrawWithDrawData(pointMesh);
-                                    pointSettings.rbhbe = true;
-                                    pointSettings.rbhax.X = (double)trackPoint.X;
-                                    pointSettings.rbhax.Y = (double)trackPoint.Y;
+                                    pointSettings.OnlyPositionChanged = true;
+                                    pointSettings.position2D.X = trackPoint.X;
+                                    pointSettings.position2D.Y = trackPoint.Y;
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(pointMesh);
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)
@@ -487,12 +487,12 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                             float lineX = (float)(lineSeriesCursor.m_rectVerticalLine.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
-                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref lineSeriesCursor.rbfid, new ElvaRo.RenderingDefinitions.PointFloat[]
+                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref lineSeriesCursor.m_dd, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Top), 
                                 new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.m_rectVerticalLine.Bottom)
                             }, true, (float)lineSeriesCursor.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineSeriesCursor.m_lineStyle.m_enumPattern), lineSeriesCursor.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineSeriesCursor.m_lineStyle.m_enumAntiAliasing, lineSeriesCursor.m_lineStyle.m_color.ToArgb(), lineSeriesCursor.m_lineStyle.m_dashStyle, false, false, true);
-                            this.m_rd.DrawWithDrawData(lineSeriesCursor.rbfid);
+                            this.m_rd.DrawWithDrawData(lineSeriesCursor.m_dd);
                             if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
                             {
                                 ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
@@ -503,14 +503,14 @@ namespace ElvaRo.WPF.Charting
                                     this.m_rd.EnableAntiAlias(lineSeriesCursor.m_pointStyle.m_bAntialiasing);
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData pointMesh = null;
-                                global::tavxn pointSettings = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(lineSeriesCursor.m_pointStyle);
+                                global::ElvaRo.RenderingDefinitions.PointShapeData pointSettings = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(lineSeriesCursor.m_pointStyle);
                                 foreach (ElvaRo.RenderingDefinitions.PointInt trackPoint in trackPoints)
                                 {
                                     this.m_rd.UpdatePointShapeDrawData(ref pointMesh, trackPoint.X, trackPoint.Y, pointSettings);
                                     this.m_rd.DrawWithDrawData(pointMesh);
-                                    pointSettings.rbhbe = true;
-                                    pointSettings.rbhax.X = (double)trackPoint.X;
-                                    pointSettings.rbhax.Y = (double)trackPoint.Y;
+                                    pointSettings.OnlyPositionChanged = true;
+                                    pointSettings.position2D.X = trackPoint.X;
+                                    pointSettings.position2D.Y = trackPoint.Y;
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(pointMesh);
                                 if (antialiasing != lineSeriesCursor.m_pointStyle.m_bAntialiasing)

@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			this.rbiyh._label.m_pnLocation.m_dX = this.rbixd / 2.0;
 			this.rbiyh._label.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbkcw(this.rbiyh._label);
+			this.DrawOverlayLabelGDI(this.rbiyh._label);
 		}
 
 		private void RenderTextOverlay(string text)
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.Charting
 			this.rbiyk._label.m_strText = text;
 			this.rbiyk._label.m_pnLocation.m_dX = this.rbixd / 2.0;
 			this.rbiyk._label.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbkcw(this.rbiyk._label);
+			this.DrawOverlayLabelGDI(this.rbiyk._label);
 		}
 
 		private void RenderInfoOverlay()
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			this.rbiyi._label.m_pnLocation.m_dX = this.rbixd / 2.0;
 			this.rbiyi._label.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbkcw(this.rbiyi._label);
+			this.DrawOverlayLabelGDI(this.rbiyi._label);
 		}
 
 		private void RenderStatusOverlay(string text, bool option)
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			this.rbiyt._label.m_pnLocation.m_dX = this.rbixd / 2.0;
 			this.rbiyt._label.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbkcw(this.rbiyt._label);
+			this.DrawOverlayLabelGDI(this.rbiyt._label);
 		}
 
 		private void RenderCornerOverlay()
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			this.rbiyj._label.m_pnLocation.m_dX = this.rbixd - this.rbiyj._label.m_size.m_dWidth / 2.0;
 			this.rbiyj._label.m_pnLocation.m_dY = this.rbixc - this.rbiyj._label.m_size.m_dHeight / 2.0;
-			this.rbkcw(this.rbiyj._label);
+			this.DrawOverlayLabelGDI(this.rbiyj._label);
 		}
 
 		internal ElvaRo.RenderingDefinitions.RectangleRD ChartRectangle
@@ -1030,13 +1030,13 @@ namespace ElvaRo.WPF.Charting
 				bool flag22 = handleStart != null;
 				if (flag22)
 				{
-					this.rbjlf(annotation, ref handleStart, 50.0);
+					this.RenderAnnotationTargetNib(annotation, ref handleStart, 50.0);
 				}
 				this.DrawAnnotationEndHandles(annotation, ref handleEnd, array, 50.0);
 				bool flag23 = handleRotation != null;
 				if (flag23)
 				{
-					this.rbjlg(annotation, ref handleRotation, 50.0);
+					this.RenderAnnotationAnchorNib(annotation, ref handleRotation, 50.0);
 				}
 				this.m_rd.EnableAntiAlias(false);
 			}

@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// An empty fill with no visible border draws nothing, so the method returns before
 			// touching the clip.
-			if (fill.m_enumStyle == RectFillStyle.Empty)
+			if (fill.m_enumStyle == RectFillStyle.None)
 			{
 				if (borderType == BorderType.None || borderWidth <= 0f)
 				{
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.Charting
 				previousClip = this.m_rdGDI.GetClipRect();
 				this.m_rdGDI.SetClipRect(clipRect);
 			}
-			if (fill.m_enumStyle != RectFillStyle.Empty)
+			if (fill.m_enumStyle != RectFillStyle.None)
 			{
 				this.RenderFillBrush(rect, origin, (int)angle, fill, true);
 			}
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.Charting
 		// Renderers: Canvas
 		private void RenderFill(RectangleRD rect, Fill fill, bool clipToGraph)
 		{
-			if (this.m_rdGDI == null || fill == null || fill.m_enumStyle == RectFillStyle.Empty)
+			if (this.m_rdGDI == null || fill == null || fill.m_enumStyle == RectFillStyle.None)
 			{
 				return;
 			}

@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.Charting
                             if (this.m_viewXY.m_map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
                             {
                                 this.m_viewXY.m_map.rbose |= this.UpdateZoomPanAspectRatio();
-                                this.m_viewXY.m_map.rbouv();
+                                this.m_viewXY.m_map.UpdateBackgroundList();
                                 this.rbjvc();
                                 this.rbjvd();
                             }
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (noSweeping)
                                 this.rbjuc(xAxisCount);
-                            this.rbjwf(false, true, true);
+                            this.DrawYAxes(false, true);
                         }
                         IList<PointLineSeriesBase> allLineSeries = this.m_viewXY.GetAllLineSeries();
                         IList<HighLowSeriesBase> allHighLowSeries = this.m_viewXY.GetAllHighLowSeries();
@@ -571,10 +571,10 @@ namespace ElvaRo.WPF.Charting
                         if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                         {
                             this.rbjuc(xAxisCount);
-                            this.rbjwf(false, true, true);
+                            this.DrawYAxes(false, true);
                         }
                         this.rbjwp(true);
-                        this.rbjwf(true, false, true);
+                        this.DrawYAxes(true, false);
                         this.m_rd.SetClipRect(RectangleRD.Empty);
                         this.RefreshYAxes();
                         if (this.m_viewXY.m_listXAxes != null)
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.Charting
                 axisY.StorePositioningSettings();
                 // An axis with a negative value or a missing reference is rebuilt before it is
                 // measured.
-                if ((double) axisY.m_fValueLabelMaxSize < 0.0 || axisY.rbqaw == null)
+                if ((double) axisY.m_fValueLabelMaxSize < 0.0 || axisY.m_aCreatedMajorGrid == null)
                     axisY.rbqnv(true);
                 axisY.rbqnm = false;
                 float segmentTop;

@@ -965,7 +965,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         rbiww.m_color = map.m_colorSimpleHighlight;
                     }
-                    DrawMapRegion(map, map.m_mouseOverLayer, false, map.rbosp, true, (global::ElvaRo.WPF.Charting.Maps.Region)map.m_mouseOverItem);
+                    DrawMapRegion(map, map.m_mouseOverLayer, false, map.m_lineSet, true, (global::ElvaRo.WPF.Charting.Maps.Region)map.m_mouseOverItem);
                     return;
                 }
                 if (map.m_mouseOverItem is global::ElvaRo.WPF.Charting.Maps.Line)

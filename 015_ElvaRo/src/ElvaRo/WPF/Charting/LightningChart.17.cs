@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     axisX.SetNewParent(m_viewXY);
                 }
-                bool axisState = axisX.rbqmj(m_viewXY);
+                bool axisState = axisX.AllowMouseScaling(m_viewXY);
                 // In sweeping mode new data overwrites old data from left to right, leaving a gap
                 // between them. When the gap passes the right end, the axis is drawn twice: the
                 // old sweep on the right and the new sweep on the left.

@@ -657,8 +657,8 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (notify == true)
 			{
-				// The notification goes out before the current graphics is released.
-				this.rbjkx(global::tawgm.rbqwg(78359));
+				// The licence message is drawn (016 DrawLicensingNagGdi) before the current graphics is released.
+				this.RenderTextOverlay(global::tawgm.rbqwg(78359));
 			}
 
 			this.rbjid(null);
@@ -673,6 +673,9 @@ namespace ElvaRo.WPF.Charting
 			// A new graphics can measure text differently, so the cached title sizes are reset.
 			this.rbjzy();
 		}
+
+		// Whether the process is DPI aware (016 LightningChart.Fields m_bIsDPIAware; read by the DPI update in LanneRen.2 and the engine options).
+		internal bool rbjah;
 
 		private ElvaRo.RenderingDefinitions.RectangleRD rbjzx(ElvaRo.RenderingDefinitions.RectangleRD source)
 		{

@@ -287,13 +287,13 @@ namespace ElvaRo.WPF.Charting
 			else
 			{
 				string dummy0 = "", dummy1 = "", dummy2 = "";
-				yTicks = axisY.rbqob(graphHeight, ref dummy0, ref dummy1, ref dummy2, this.rbjbe);
+				yTicks = axisY.CalculateLabelTextFormatAndMajorGridValues(graphHeight, ref dummy0, ref dummy1, ref dummy2, this.rbjbe);
 			}
 
 			// Minor grid points are added only for automatic ticks, and only when minor grid lines
 			// or minor ticks are visible and precomputed grid points exist.
 			bool needsGridLines = ((axisY.m_minorGrid != null && axisY.m_minorGrid.m_bVisible) || (axisY.m_minorTickStyle != null && axisY.m_minorTickStyle.m_bVisible)) &&
-				!axisY.m_bCustomTicksEnabled && axisY.rbqnq != null;
+				!axisY.m_bCustomTicksEnabled && axisY.m_aMinorTickPoints != null;
 
 			PointFloat[] retVal = null;
 			var topIsDraw = false;
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting
 				// Capacity is two points for the axis line, two per tick and one per precomputed
 				// minor grid point. The grid loop writes rbqnq.Length / 2 pairs, which fits this
 				// capacity.
-				retVal = new PointFloat[yTicks.Length * 2 + 2 + (axisY.rbqnq != null ? axisY.rbqnq.Length : 0)];
+				retVal = new PointFloat[yTicks.Length * 2 + 2 + (axisY.m_aMinorTickPoints != null ? axisY.m_aMinorTickPoints.Length : 0)];
 				// Major ticks are drawn centered on the axis, half their length on each side, and
 				// are at least 1 pixel on each side.
 				var ticksPts = axisY.m_majorTickStyle.m_iLineLength / 2;
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			else
 			{
-				retVal = new PointFloat[2 + (axisY.rbqnq != null ? axisY.rbqnq.Length : 0)];
+				retVal = new PointFloat[2 + (axisY.m_aMinorTickPoints != null ? axisY.m_aMinorTickPoints.Length : 0)];
 
 				if (axisY.m_bCustomTicksEnabled)
 				{
@@ -396,13 +396,13 @@ namespace ElvaRo.WPF.Charting
 
 				var gridLevel0s = axisY.m_minorTickStyle.m_iLineLength / 2;
 
-				for (int i = 0; i < axisY.rbqnq.Length / 2; i++)
+				for (int i = 0; i < axisY.m_aMinorTickPoints.Length / 2; i++)
 				{
 					int xf = x - gridLevel0s;
 					int xt = x + gridLevel0s;
 
 					retVal[counter].X = xf;
-					retVal[counter].Y = axisY.rbqnq[i * 2].Y;
+					retVal[counter].Y = axisY.m_aMinorTickPoints[i * 2].Y;
 					if (axisY.m_bCustomTicksEnabled)
 					{
 						pointColors[2 + (counter)] = value;
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting
 					counter++;
 
 					retVal[counter].X = xt;
-					retVal[counter].Y = axisY.rbqnq[i * 2 + 1].Y;
+					retVal[counter].Y = axisY.m_aMinorTickPoints[i * 2 + 1].Y;
 					if (axisY.m_bCustomTicksEnabled)
 					{
 						pointColors[2 + (counter)] = value;

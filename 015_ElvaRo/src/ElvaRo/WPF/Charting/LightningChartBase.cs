@@ -949,13 +949,13 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetClipRect(drawArea);
                     if (firstHandle != null)
                     {
-                        rbjlf(annotation, ref firstHandle, 50);
+                        RenderAnnotationTargetNib(annotation, ref firstHandle, 50);
                     }
                     m_rd.SetClipRect(drawArea);
-                    rbjle(annotation, ref edgeHandle, edgeHandles, 50);
+                    DrawAnnotationEndHandles(annotation, ref edgeHandle, edgeHandles, 50);
                     if (lastHandle != null)
                     {
-                        rbjlg(annotation, ref lastHandle, 50);
+                        RenderAnnotationAnchorNib(annotation, ref lastHandle, 50);
                     }
 
                     if (handlesClipped)

@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.Charting
             SetColor(color);
             this.m_dMaxValue = value;
             // Needs a non-null owner, because it is called through immediately.
-            m_ownerVRP.UpdateSortedScaledPalette();
+            m_ownerVRP.rblhk();
             // Fields are set before the properties, so the change callbacks find equal values and
             // skip InvalidateChart.
             this.SetCurrentValue(PaletteStep.MaxValueProperty, this.m_dMaxValue);
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting
             this.m_dMaxValue = value;
             // Must come before the next line, which calls through m_ownerVRP.
             this.m_ownerVRP = owner;
-            m_ownerVRP.UpdateSortedScaledPalette();
+            m_ownerVRP.rblhk();
             this.SetCurrentValue(PaletteStep.MaxValueProperty, this.m_dMaxValue);
             this.SetCurrentValue(ColorProperty, m_colorUI);
         }

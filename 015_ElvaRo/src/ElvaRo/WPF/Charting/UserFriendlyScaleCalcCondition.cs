@@ -21,6 +21,11 @@ namespace ElvaRo.WPF.Charting
         [Description("Find nearest.")]
         Nearest = 1,
         [Description("Find nearest smaller.")]
-        NearestSmaller = 2
+        NearestSmaller = 2,
+        // Added from the callers: AxisBase.CalculateUserFriendlyScaleRange tests both (its doc: "67.23 gives 100 for Enlarge").
+        [Description("Enlarge to a user-friendly value.")]
+        Enlarge = 3,
+        [Description("Shrink to a user-friendly value.")]
+        Shrink = 4
     }
 }

@@ -127,8 +127,8 @@ namespace ElvaRo.WPF.Charting
 				else if (title is Titles.ChartTitle)
 				{
 					Titles.ChartTitle chartTitle = title as Titles.ChartTitle;
-					if (chartTitle.rbiko is LightningChart)
-						(chartTitle.rbiko as LightningChart).rbiyg = null;
+					if (chartTitle.m_Parent is LightningChart)
+						(chartTitle.m_Parent as LightningChart).rbiyg = null;
 				}
 			}
 			else if (font.m_Parent is Axes.AxisBase)

@@ -355,8 +355,11 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 m_textStyle.m_enumVertAlign,
                 m_dAngle,
                 m_iAutoSizePadding,
-                out pnTextLocation,
-                out pnTextAnchor);
+                out ElvaRo.RenderingDefinitions.PointFloat pnTextLocationRD,
+                out ElvaRo.RenderingDefinitions.PointFloat pnTextAnchorRD);
+            // The engine fills its own point type; the flavour points carry it on.
+            pnTextLocation = new PointFloat(pnTextLocationRD);
+            pnTextAnchor = new PointFloat(pnTextAnchorRD);
 
             if(sweepPageIndex == 0){
                 m_pnTextLocation0 = pnTextLocation.ToRenderingType();

@@ -865,6 +865,21 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         }
 
         /// <summary>
+        /// Written from its callers (event markers bound to the axis): with clipping on, whether the value lies in a
+        /// visible range of the sweep page (scale breaks are left out of those ranges); before the ranges are laid out,
+        /// the axis minimum and maximum. Without clipping every value is valid.
+        /// </summary>
+        internal static bool IsValueValidOnCurrentAxisRange(AxisX axisX, int sweepPageIndex, double value, bool clipInsideRange)
+        {
+            if (!clipInsideRange)
+                return true;
+            List<AxisRange> ranges = sweepPageIndex == 0 ? axisX.m_drawingSettings.ListVisibleRangePage0 : axisX.m_drawingSettings.ListVisibleRangePage1;
+            if (ranges == null || ranges.Count == 0)
+                return Math.Min(axisX.m_dMinimum, axisX.m_dMaximum) <= value && value <= Math.Max(axisX.m_dMinimum, axisX.m_dMaximum);
+            return ranges.Exists(r => Math.Min(r.Minimum, r.Maximum) <= value && value <= Math.Max(r.Minimum, r.Maximum));
+        }
+
+        /// <summary>
         /// The sweep page whose visible ranges are drawn at the coordinate, or -1 when none is.
         /// </summary>
         internal int GetSweepPageIndexFromCoordinate(double coord)

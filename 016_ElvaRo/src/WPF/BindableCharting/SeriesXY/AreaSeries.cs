@@ -142,41 +142,16 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             lock (m_lockDataPoints)
             {
-                // Expand storage size, if needed.
-                if (sendEvent && m_iActualPointCount + val.Length > m_points.Length)
+                // The collection grows itself; an area series creates it on its first points.
+                if (m_points == null)
                 {
-                    int iNewSize = 6 * (m_iActualPointCount + val.Length) / 4;
-                    HighLowSeriesPoint[] newPoints = null;
-                    try
-                    {
-                        newPoints = new HighLowSeriesPoint[iNewSize];
-                    }
-                    catch (System.OutOfMemoryException)
-                    {
-                        System.GC.Collect();
-                        try
-                        {
-                            newPoints = new HighLowSeriesPoint[iNewSize];
-                        }
-                        catch (System.OutOfMemoryException e)
-                        {
-                            if (m_chart != null)
-                            {
-                                m_chart.HandleChartMessage(MessageSeverity.RecoverableError,
-                                    MessageType.MemoryAllocationError, this,
-                                    "Out of memory while copying Points arrays: ", e.StackTrace, false, e);
-                            }
-                            return m_iActualPointCount;
-                        }
-                    }
-                    System.Array.Copy(m_points, newPoints, m_iActualPointCount);
-                    m_points = newPoints;
+                    m_points = new HighLowSeriesPointCollection();
                 }
 
                 // Y is stored as YHigh, the field GetPoint, Points and SaveToCSV read back.
                 for (int i = m_iActualPointCount, n = val.Length; i < m_iActualPointCount + n; i++)
                 {
-                    m_points[i] = HighLowSeriesPoint.FromAreaSeriesPoint(val[i - m_iActualPointCount], 0);
+                    m_points.Add(HighLowSeriesPoint.FromAreaSeriesPoint(val[i - m_iActualPointCount], 0));
                 }
 
                 m_iActualPointCount += val.Length;
@@ -217,7 +192,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             point = new AreaSeriesPoint();
             if (index >= 0 && index < m_iActualPointCount)
             {
-                point = AreaSeriesPoint.xvyfh(m_points[index]);
+                point = HighLowSeriesPoint.FromHighLowPoint(m_points[index]);
                 return true;
             }
             return false;
@@ -374,15 +349,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             set
             {
-                // The array is sized exactly to the new data, so adding never needs to grow it;
-                // null leaves the series empty.
+                // A fresh collection replaces the old points; null leaves the series empty.
                 if (value != null)
                 {
-                    m_points = new HighLowSeriesPoint[value.Length];
+                    m_points = new HighLowSeriesPointCollection();
                 }
                 else
                 {
-                    m_points = new HighLowSeriesPoint[0];
+                    m_points = new HighLowSeriesPointCollection();
                 }
                 // Resetting the count makes the assignment replace the points instead of
                 // appending.

@@ -507,8 +507,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			// not leave the old sub-objects undisposed.
 			if (m_fill != null) m_fill.Dispose();
 			m_fill = new Fill(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_color, (DefaultColors.DefaultColor).ToColorRD(), ref m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradient, (DefaultColors.DefaultColor).ToColorRD(), ref m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_color, (DefaultColors.Bars).ToColorRD(), ref m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradient, (DefaultColors.Bars).ToColorRD(), ref m_fill.m_colorGradientUI);
 		}
 
         private void CreateShadow()
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// <returns>True if loading succeeded</returns>
 		public override Boolean LoadFromCSV(String file, SeparatorCSV separator)
 		{
-			if (!ChartTools.IsCSVFile(file)) return false;
+			if (!ChartTools.FileReadyForAccess(file)) return false;
 
 			char separatorValue1;
 			char separatorValue2; 
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 			List<BarSeriesValue> dataPoints = new List<BarSeriesValue>();
 
-			Boolean bOk = ChartTools.LoadDataForValuesCollection(
+			Boolean bOk = ChartTools.LoadFromCSVHelper(
 				file, 
 				separator,
 				delegate(String line)
@@ -922,10 +922,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					dataPoint.Location = ParseDouble(split[0]);
 					dataPoint.Value = ParseDouble(split[1]);
 					dataPoint.Text = split[2];
-					// An empty data cursor rectangle and a -1 nearest distance mark the point as
-					// not yet placed on screen.
+					// An empty data cursor rectangle marks the point as not yet placed on screen.
 					dataPoint.m_rectDataCursor = RectangleRD.Empty;
-					dataPoint.m_fNearestHighlightPointSq = -1;
 					dataPoints.Add(dataPoint);
 
 					return true;

@@ -622,6 +622,36 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       base.InvalidateData();
     }
 
+    /// <summary>Delete all data points before x value given.</summary>
+    /// <param name="xValue">X value</param>
+    public void DeletePointsBeforeX(double xValue)
+    {
+      // Written from its caller (AxisX scroll drop, as for PointLineSeries): the collection drops
+      // the points, and the incremental resume indexes shift down by the removed count, clamped
+      // at -1 (015 HighLowSeriesBase.DeletePointsBeforeX).
+      lock (m_lockDataPoints)
+      {
+        if (m_iActualPointCount < 1 || m_points == null)
+          return;
+        int countBefore = m_points.Count;
+        m_points.RemoveAllBefore(xValue);
+        m_iActualPointCount = m_points.Count;
+        int removedPointCount = countBefore - m_iActualPointCount;
+        m_stat.PointCount = m_iActualPointCount;
+        if (0 < m_iActualPointCount)
+        {
+          m_stat.XMin = m_points[0].X;
+          m_stat.XMax = m_points[m_iActualPointCount - 1].X;
+        }
+        m_iLinePreviousUpdateLastSampleIndex -= removedPointCount;
+        if (m_iLinePreviousUpdateLastSampleIndex < -1)
+          m_iLinePreviousUpdateLastSampleIndex = -1;
+        m_iPointsPreviousUpdateLastSampleIndex -= removedPointCount;
+        if (m_iPointsPreviousUpdateLastSampleIndex < -1)
+          m_iPointsPreviousUpdateLastSampleIndex = -1;
+      }
+    }
+
     void SetFill(Fill value)
     {
       // The same instance is ignored, so it is never disposed while still in use.

@@ -255,6 +255,14 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
+        /// Scaling by the user interactive device (the axis drag nibs) is allowed (016 AxisXYBase).
+        /// </summary>
+        internal virtual bool AllowMouseScaling(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view)
+        {
+            return m_bAllowMouseScaling;
+        }
+
+        /// <summary>
         /// Stores the range and the device position where a pan starts.
         /// </summary>
         internal virtual void StartPanning(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int x, int y)

@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			fixExtensionsOfXandZ();
 
-			m_bGridRangeChanged = true;
+			rbmdm = true;
 			OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 		}
 
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 
 			View3D view = m_Parent as View3D;
-			if (view == null || m_openGL == null)
+			if (view == null || m_Chart == null)
 			{
 				System.Diagnostics.Debug.Assert(false);
 				return SurfaceGridInsertResult.NoData;
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 				m_normals_format = TextureFormat.NotSet;
 
-				m_openGL.m_rd.RecalculateNormalsAndLightingForNewSurfaceData_oneBackDataColumnUpdate(
+				m_Chart.m_rd.RecalculateNormalsAndLightingForNewSurfaceData_oneBackDataColumnUpdate(
 					ref th,
 					ref m_normalsSource,
 					ref m_normalsSource_oneBack,
@@ -321,10 +321,10 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			// The grid is updated in place here, so the range-changed flag is cleared so that no
 			// full rebuild follows.
-			m_bGridRangeChanged = false;
+			rbmdm = false;
 
 
-			m_openGL.PaintIfNotBusy();
+			m_Chart.UpdateChartNow();
 
 
 			return SurfaceGridInsertResult.OK;
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			///////////////////////////
 
 			View3D view = m_Parent as View3D;
-			if (view == null || m_openGL == null || m_openGL.m_rd == null)
+			if (view == null || m_Chart == null || m_Chart.m_rd == null)
 			{
 				System.Diagnostics.Debug.Assert(false);
 				return SurfaceGridInsertResult.NoData;
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 
 
-			ElvaRo.RenderingEngine.IRenderingEngine re = m_openGL.m_rd;
+			ElvaRo.RenderingEngine.IRenderingEngine re = m_Chart.m_rd;
 
 			TextureHandle th = null;
 
@@ -549,9 +549,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 				}
 			}
 
-			m_bGridRangeChanged = false;
+			rbmdm = false;
 
-			m_openGL.PaintIfNotBusy();
+			m_Chart.UpdateChartNow();
 
 			return SurfaceGridInsertResult.OK;
 		}
@@ -1084,7 +1084,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			if (m_data != null)
 			{
 				fixExtensionsOfXandZ();
-				m_bGridRangeChanged = true;
+				rbmdm = true;
 				OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}

@@ -41,7 +41,6 @@ namespace ElvaRo.WPF.Charting.Series3D
         internal bool m_bSuppressLighting;
         internal bool m_bDisableZTest;
         internal bool m_bBackgroundMesh;
-        internal bool m_bGridRangeChanged;
         internal double m_dColorSaturation = 80;
         internal double m_dContourLineWidth = 1;
         internal double m_dFastContourZoneRange = 5;

@@ -26,8 +26,6 @@ namespace ElvaRo.WPF.Charting.SeriesRound
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal global::ElvaRo.WPF.Charting.Views.LegendBoxObject rbmdn;
-        // Order in the legend box (008 Series.Round.Base m_iLegendBoxOrderIndex; the chart's polar legend sorts by it).
-        internal int m_iLegendBoxOrderIndex = -1;
 
         /// <summary>
         /// Check given X-range if there is Y-values for it.

@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							if (m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
 								delta_x = m_axisX.CoordToValueWithBreaks(m_iMouseX) - m_axisX.CoordToValueWithBreaks(m_iSelectingMouseX);
 							else
-								delta_x = m_Chart.m_viewXY.GetScaledValue(m_axisX, m_iMouseX - m_iSelectingMouseX, 0, -1, -1d);
+								delta_x = m_Chart.m_viewXY.PixelRangeToValueRange(m_axisX, m_iMouseX - m_iSelectingMouseX, 0, -1, -1d);
 							// The length comes from the current values, not the snapshot. When a
 							// limit clamps one side, the other side is placed length away, so the
 							// band keeps its width. For example, begin 2, end 5, MinLimit 0 and a
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							// Screen Y grows downward while the value grows upward. For this
 							// reason the Y delta is subtracted, unlike the X delta, which is
 							// added.
-							double delta_y = m_Chart.m_viewXY.GetScaledValue(m_axisY, 0, m_iMouseY - m_iSelectingMouseY, -1, -1d);
+							double delta_y = m_Chart.m_viewXY.PixelRangeToValueRange(m_axisY, 0, m_iMouseY - m_iSelectingMouseY, -1, -1d);
 							double actualLength = m_dValueEnd - m_dValueBegin;
 							if (m_bUseLimits)
 							{
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								// Note the operand order: start minus current. The result is then
 								// subtracted from the snapshot, so moving the mouse right
 								// increases the value on a normal axis.
-								double delta_x = m_Chart.m_viewXY.GetScaledValue(m_axisX, m_iSelectingMouseX - m_iMouseX, 0, -1, -1d);
+								double delta_x = m_Chart.m_viewXY.PixelRangeToValueRange(m_axisX, m_iSelectingMouseX - m_iMouseX, 0, -1, -1d);
 								if (m_bResizedVertAxis)
 									ValueBegin = (m_dTempValueBegin - delta_x);
 								else if (m_bResizedOnAxis)
@@ -981,7 +981,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (m_axisY.m_scaleType == ScaleType.Linear)
 						{
-							double delta_y = m_Chart.m_viewXY.GetScaledValue(m_axisY, 0, m_iMouseY - m_iSelectingMouseY, -1, -1d);
+							double delta_y = m_Chart.m_viewXY.PixelRangeToValueRange(m_axisY, 0, m_iMouseY - m_iSelectingMouseY, -1, -1d);
 							if (m_bResizedVertAxis)
 								ValueBegin = (m_dTempValueBegin - delta_y);
 							else if (m_bResizedOnAxis)

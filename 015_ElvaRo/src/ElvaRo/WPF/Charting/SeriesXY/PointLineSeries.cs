@@ -1160,10 +1160,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // by the dropped count. Each index is clamped to its own sentinel so that it never
                 // points before the new start. The draw-data start uses -2 and the other two use
                 // -1.
-                m_iDrawDataStartIndex -= iDropLen;
-                if (m_iDrawDataStartIndex < -1)
+                rbneh -= iDropLen;
+                if (rbneh < -1)
                 {
-                    m_iDrawDataStartIndex = -2;
+                    rbneh = -2;
                 }
                 m_iLastProcessedPointIndex -= iDropLen;
                 if (m_iLastProcessedPointIndex < -1)

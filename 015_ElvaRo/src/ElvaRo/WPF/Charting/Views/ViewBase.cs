@@ -1522,7 +1522,7 @@ namespace ElvaRo.WPF.Charting.Views
             int iWidth = 4;
             if (legendBox.m_bShowCheckboxes)
             {
-                iWidth += legendBox.m_iCheckBoxSize + legendBox.m_iCheckBoxMargin * 2 + 4;
+                iWidth += legendBox.m_iCheckBoxSize + legendBox.m_iCheckBoxBorderWidth * 2 + 4;
             }
             if (legendBox.m_bShowIcons)
             {

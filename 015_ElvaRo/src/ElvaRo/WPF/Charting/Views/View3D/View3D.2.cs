@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // Hidden axes and walls are left out, so they do not enlarge the bounds.
                 if (axis.Visible)
                 {
-                    foreach (Vector3 X in axis.WorldCoords.GetCorners())
+                    foreach (Vector3 X in axis.m_axisAreaBB.GetCorners())
                     {
                         pointsBase.Add(X);
                     }

@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_tbMarginBorder.Dispose();
             m_tbMarginBorder = new ThinBorder(this, false);
             SetCurrentValue(BorderProperty, m_tbMarginBorder);
-            m_tbMarginBorder.SetCurrentValue(ThinBorder.VisibleProperty, false);
+            m_tbMarginBorder.Visible = false;
         }
 
         /// <summary>
@@ -957,14 +957,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (!bEnableCreatedLights && OwnerChart != null)
             {
-                object oDrawLock = OwnerChart.DrawLock;
+                object oDrawLock = OwnerChart.m_updateLock;
                 bool bLocked = false;
                 try
                 {
                     // The counter is changed only under the draw lock, so rendering never sees a
                     // half-updated count.
                     Monitor.Enter(oDrawLock, ref bLocked);
-                    OwnerChart.m_iSuspendUpdateCount++;
+                    OwnerChart.m_iUpdateCount++;
                 }
                 finally
                 {
@@ -1176,14 +1176,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (!bEnableCreatedLights && OwnerChart != null)
             {
-                object oDrawLock = OwnerChart.DrawLock;
+                object oDrawLock = OwnerChart.m_updateLock;
                 bool bLocked = false;
                 try
                 {
                     Monitor.Enter(oDrawLock, ref bLocked);
                     // This undoes the increment made before the lights were created. The two must
                     // stay paired.
-                    OwnerChart.m_iSuspendUpdateCount--;
+                    OwnerChart.m_iUpdateCount--;
                 }
                 finally
                 {

@@ -19,12 +19,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         protected override bool PositionOverGraph(CoordXY coord)
         {
-            PointInt gcCoord = Coord.ToGraphics(new Double2(coord.X, coord.Y), CoordConversion.Default);
+            var gcCoord = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new Double2(coord.X, coord.Y), global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
             int x = gcCoord.X;
             int y = gcCoord.Y;
 
             // Check viewport bounds.
-            if(!(m_iMarginLeft <= x && x <= m_Chart.m_iWidthActual - m_iMarginRight && m_iMarginTop <= y && y <= m_Chart.m_iHeightActual - m_iMarginBottom))
+            if(!(m_iMarginLeft <= x && x <= m_Chart.rbixd - m_iMarginRight && m_iMarginTop <= y && y <= m_Chart.rbixc - m_iMarginBottom))
             {
                 return false;
             }
@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The planes are tried in turn and the first hit inside its bounds wins. A ray that
             // misses one plane can still hit another.
-            if (HandleGetMouseOnXZPlane(ref ray, out result))
+            if (GetXYPlaneIntersectPoint(ref ray, out result))
             {
                 if (-width <= result.X && result.X <= width
                     && -height <= result.Y && result.Y <= height)
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     return true;
                 }
             }
-            if (HandleGetMouseOnXYPlane(ref ray, out result))
+            if (GetXZPlaneIntersectPoint(ref ray, out result))
             {
                 if (-width <= result.X && result.X <= width
                     && -depth <= result.Z && result.Z <= depth)
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     return true;
                 }
             }
-            if (HandleGetMouseOnYZPlane(ref ray, out result))
+            if (GetYZPlaneIntersectPoint(ref ray, out result))
             {
                 if (-height <= result.Y && result.Y <= height
                     && -depth <= result.Z && result.Z <= depth)
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
                         if (bFireRepaint)
                         {
-                            OnRepaint(this, this, 0, "");
+                            OnPropertyChanged(this, this, 0, "");
                         }
                     }
 
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
 
             // Axes titles.
-            List<AxisTitle3D> listAxisTitles3D = GetAllAxisTitles3D(null);
+            List<AxisTitle3D> listAxisTitles3D = GetInteractiveAxisTitles(null);
             foreach (AxisTitle3D axisTitle3D in listAxisTitles3D)
             {
                 axisTitle3D.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bToolTipOn, false);
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Ray ray = CreatePickRay(new Vector2(wx, wy));
             m_rayPointer = ray;
 
-            UserInteractiveObject uioNearest = HandleGetNearestUserInteractiveObject(eventArguments, ray) as UserInteractiveObject;
+            UserInteractiveObject uioNearest = FindClosestObjectUnderPointer(eventArguments, ray) as UserInteractiveObject;
             if (uioNearest != null)
             {
                 // Do not call HandleDeviceButtonClicked() on UIO item since it would cause
@@ -254,15 +254,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool bToolTipOn = !m_bUserInteractiveDeviceIsOverGraph;
             bool bStatesIdle = true;
             bool bHandled = false;
-            DeviceButtonActionMode3D deviceButtonActionModeOrigin = m_eZoomBoxStyle;
+            global::ElvaRo.RenderingDefinitions.ZoomBoxStyle deviceButtonActionModeOrigin = m_eZoomBoxStyle;
             // A drag action left over from button down or move (m_eZoomBoxStyle) takes priority on release.
             // It is applied, then cleared, and none of the object hit testing below runs for this
             // release.
-            if (m_eZoomBoxStyle != DeviceButtonActionMode3D.None)
+            if (m_eZoomBoxStyle != global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None)
             {
                 switch (m_eZoomBoxStyle)
                 {
-                    case DeviceButtonActionMode3D.ZoomToSelectedArea:
+                    case global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.In:
                         {
                             #region Zoom to selected area
                             // Min and max of the two drag end points are taken, so the zoom box is
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             #endregion
                         }
                         break;
-                    case DeviceButtonActionMode3D.ZoomInAxises:
+                    case global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.Out:
                         {
                             #region Zooming
                             // m_deviceButtonActionZoomed picks which axes are zoomed. Each primary
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
                         break;
                 }
-                m_eZoomBoxStyle = DeviceButtonActionMode3D.None;
+                m_eZoomBoxStyle = global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
                 // m_eZoomBoxStyle has just been set to None, so this returns true whenever a mode other than
                 // None was active.
                 return deviceButtonActionModeOrigin != m_eZoomBoxStyle;
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                                 }
                                 if (bShouldRepaint)
                                 {
-                                    DoCalculationPhaseStackedBarSeries3D();
+                                    FreeMemoryOnlyBarSeries3D();
                                 }
                                 return true;
                             }
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
 
             // Axes titles.
-            List<AxisTitle3D> listAxisTitles3D = this.GetAllAxisTitles3D(null);
+            List<AxisTitle3D> listAxisTitles3D = this.GetInteractiveAxisTitles(null);
             foreach (AxisTitle3D axisTitle3D in listAxisTitles3D)
             {
                 // A separate flag is used per title so that its repaint request can be ORed into
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 HandleDeviceButtonUpAction(eventArguments, eventType, bToolTipOn, ref bStatesIdle, ref bRepaint, axisTitle3D);
                 // A clicked axis title is forgotten once the pointer is no longer over its click
                 // area.
-                if (mibMouseOn.Item == axisTitle3D && axisTitle3D.m_bMouseIsOverClickArea == false)
+                if (mibMouseOn.Item == axisTitle3D && axisTitle3D.m_bMouseIsOver == false)
                 {
                     mibMouseOn.Item = null;
                 }
@@ -450,9 +450,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // Series, etc.
             Ray ray = CreatePickRay(new Vector2(wx, wy));
             m_rayPointer = ray;
-            UserInteractiveObject uioNearest = HandleGetNearestUserInteractiveObject(eventArguments, ray) as UserInteractiveObject;
+            UserInteractiveObject uioNearest = FindClosestObjectUnderPointer(eventArguments, ray) as UserInteractiveObject;
             // Camera change tracking is reset on every release that reaches this point.
-            m_camera.ResetWorldChangeType();
+            m_camera.EndPointerRotation();
 
             bool bUioHandledErrors = false;
             if (uioNearest != null)
@@ -739,7 +739,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             #region AxisTitles
 
-            List<AxisTitle3D> listAxisTitles3D = this.GetAllAxisTitles3D(null);
+            List<AxisTitle3D> listAxisTitles3D = this.GetInteractiveAxisTitles(null);
             foreach (AxisTitle3D axisTitle3D in listAxisTitles3D)
             {
                 if (HandleDeviceButtonDownAction(eventArguments, bToolTipOn, axisTitle3D))
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // coordinate used for m_rayMouseDown above.
             Ray ray = GetRayFromScreenCoord(Coord.ToVector2(pntMouseDown));
             m_rayPointer = ray;
-            UserInteractiveObject uioNearest = HandleGetNearestUserInteractiveObject(eventArguments, ray) as UserInteractiveObject;
+            UserInteractiveObject uioNearest = FindClosestObjectUnderPointer(eventArguments, ray) as UserInteractiveObject;
 
             if (uioNearest != null)
             {
@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 #region Panning
 
-                StorePreMouseButtonActionState(wx, wy, button);
+                StartPanZoom(wx, wy, button);
 
                 return true;
 
@@ -813,12 +813,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The on-graph check only gates zooming. Panning along a plane starts wherever it is
             // pressed.
-            bool bItsOnGraph = PositionOverGraphForAction(button);
+            bool bItsOnGraph = IsPointerOnZoomPanPlane(button);
             if(button == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ 
                 || button == UserInteractiveDeviceButtonAction3D.PanPrimaryXY
                 || button == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
             {
-                StorePreMouseButtonActionState(wx, wy, button);
+                StartPanZoom(wx, wy, button);
                 return true;
             }
             else if ( button == UserInteractiveDeviceButtonAction3D.ZoomXY 
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 if (!m_zoomPanOptions.m_bLimitZoomInsideGraph
                     || (m_zoomPanOptions.m_bLimitZoomInsideGraph & bItsOnGraph))
                 {
-                    StorePreMouseButtonActionState(wx, wy, button);
+                    StartPanZoom(wx, wy, button);
                     return true;
                 }
                 else

@@ -122,11 +122,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
         {
             get
             {
-                return ColorTools.ColorRD2Color(m_ambientColor);
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ambientColor);
             }
             set
             {
-                SetAmbientColorI(ColorTools.ToColorRD(value));
+                SetAmbientColorI(value.ToColorRD());
                 // ViewReset is raised so the view rebuilds with the new material.
                 OnPropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
             }
@@ -141,11 +141,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
         {
             get
             {
-                return ColorTools.ColorRD2Color(m_emissiveColor);
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_emissiveColor);
             }
             set
             {
-                SetEmissiveColorI(ColorTools.ToColorRD(value));
+                SetEmissiveColorI(value.ToColorRD());
                 OnPropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
             }
         }
@@ -159,11 +159,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
         {
             get
             {
-                return ColorTools.ColorRD2Color(m_specularColor);
+                return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_specularColor);
             }
             set
             {
-                SetSpecularColorI(ColorTools.ToColorRD(value));
+                SetSpecularColorI(value.ToColorRD());
                 OnPropertyChanged(this, this, (uint)GlobalFlags.ViewReset, "");
             }
         }

@@ -138,7 +138,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         ConstructorImplementation();
         // The default constructor has no colour argument, so the UI colour is derived from the
         // green default.
-        m_colorPieUI = ColorTools.ColorRD2Color(m_color);
+        m_colorPieUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color);
     }
 
     /// <summary>
@@ -229,7 +229,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         this.m_title.m_strTitleText = LocalizationManager.GetString(43751);
 
         // Title defaults to white text, visible, with localized placeholder text.
-        ChartTools.SetColorI(ref this.m_title.m_color, ColorRD.White, ref this.m_title.m_colorUI);
+        ChartTools.SetColorAndUpdateColorWPF(ref this.m_title.m_color, ColorRD.White, ref this.m_title.m_colorUI);
         this.m_title.m_bVisible = true;
     }
 
@@ -364,7 +364,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     /// <exclude />
     public override bool IsPositionOver(int x, int y, bool useDIP = false)
     {
-        if (this.m_Chart == null || this.m_Chart.DeviceConverter == null)
+        if (this.m_Chart == null || this.m_Chart.rbiwc == null)
         {
             return false;
         }
@@ -377,7 +377,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         }
 
         // Coordinates are in pixels at this point, since the DIP case has been converted above.
-        Ray sliceRay = this.m_Chart.DeviceConverter.GetMousePickingRay(new Vector2(x, y));
+        Ray sliceRay = this.m_Chart.rbiwc.CreatePickRay(new Vector2(x, y));
 
         return IsPositionOver(x, y, sliceRay, out mouseCollisionDistance);
     }
@@ -421,8 +421,8 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         m_vecPivotPoint = new Vector3(0, 0, 0);
         m_vecTitlePivotPoint = new Vector3(0, 0, 0);
         // Renderer colours are NonSerialized; they are restored from the serialized UI colours.
-        m_color = ColorTools.ToColorRD(m_colorPieUI);
-        m_title.m_color = ColorTools.ToColorRD(m_title.m_colorUI);
+        m_color = m_colorPieUI.ToColorRD();
+        m_title.m_color = m_title.m_colorUI.ToColorRD();
     }
 
 
@@ -481,7 +481,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         {
             // A value change alters every slice's angles, so the owner recomputes all slices, not
             // just this one.
-            m_pie3d.UpdateSlices();
+            m_pie3d.FreePieDrawData();
         }
     }
 

@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             // A line series counts as a palette entry only when it is not single-colored and its
             // palette has steps. isAllPaletteSeries starts false here and is only set to true
             // further down, after the item heights are measured.
-            if (polarLineSeries.m_palette != null && polarLineSeries.m_ColorStyle != PointLineSeriesPolar.ColorStyle.SingleColor
+            if (polarLineSeries.m_palette != null && polarLineSeries.m_ColorStyle != PolarColorStyle.LineStyle
               && polarLineSeries.m_palette.Steps.Count > 0
               )
               isPaletteLegendBox = true;
@@ -1032,7 +1032,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           if (axisObject is PointLineSeriesPolar)
           {
             PointLineSeriesPolar series = axisObject as PointLineSeriesPolar;
-            if (series.m_palette != null && series.m_ColorStyle != PointLineSeriesPolar.ColorStyle.SingleColor
+            if (series.m_palette != null && series.m_ColorStyle != PolarColorStyle.LineStyle
               && series.m_palette.Steps.Count > 0
               )
               continue;
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           {
               allCatItemCount++;
 
-              if (axisObject is PointLineSeriesPolar && ((PointLineSeriesPolar)axisObject).m_ColorStyle != PointLineSeriesPolar.ColorStyle.SingleColor && axisObject.m_palette != null && axisObject.m_palette.Steps.Count > 0)
+              if (axisObject is PointLineSeriesPolar && ((PointLineSeriesPolar)axisObject).m_ColorStyle != PolarColorStyle.LineStyle && axisObject.m_palette != null && axisObject.m_palette.Steps.Count > 0)
               {
                 var textSize = graphics(text, viewLayout.ItemsFont);
                 var series = axisObject as PointLineSeriesPolar;
@@ -1163,7 +1163,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
               if (axisObject is PointLineSeriesPolar)
               {
                 PointLineSeriesPolar series = (axisObject as PointLineSeriesPolar);
-                if (series.m_ColorStyle != PointLineSeriesPolar.ColorStyle.SingleColor && series.m_palette != null && series.m_palette.Steps.Count > 0)
+                if (series.m_ColorStyle != PolarColorStyle.LineStyle && series.m_palette != null && series.m_palette.Steps.Count > 0)
                 {
                   LegendboxPolar_NET4.MeasureItemLengthForSingleValueWiththSeparator(
                   lb, lb.m_scale, viewLayout.IsAllPaletteSeries, 4,

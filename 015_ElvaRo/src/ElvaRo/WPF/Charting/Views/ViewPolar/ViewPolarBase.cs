@@ -179,19 +179,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         {
             // The flags are tested as bit masks, so one message code can carry several of these
             // changes at once.
-            if (eventGenerator is AxisRoundBase && ((dwMsgCode & (uint)ChartMessageCode.Axis_PlacedChanged) == (uint)ChartMessageCode.Axis_PlacedChanged))
+            if (eventGenerator is AxisRoundBase && ((dwMsgCode & 128u) == 128u))
                 if (m_listSectors != null)
                     foreach (Sector s in m_listSectors)
                         if (s.m_axisPolar == eventGenerator)
-                            s.Dispose();
-            if (((dwMsgCode & (uint)ChartMessageCode.Axis_AmpTicksChanged) == (uint)ChartMessageCode.Axis_AmpTicksChanged) ||
-                ((dwMsgCode & (uint)ChartMessageCode.Axis_AmpRangeWillChange) == (uint)ChartMessageCode.Axis_AmpRangeWillChange))
+                            s.FreePrimitives();
+            if (((dwMsgCode & 16u) == 16u) ||
+                ((dwMsgCode & 64u) == 64u))
                 if (m_listSectors != null)
                     foreach (Sector s in m_listSectors)
                         s.FreeDrawDataMembers();
             if (eventGenerator is Sector &&
-                ((dwMsgCode & (uint)ChartMessageCode.Element_PositionChange) == (uint)ChartMessageCode.Element_PositionChange))
-                ((Sector)eventGenerator).Dispose();
+                ((dwMsgCode & 32u) == 32u))
+                ((Sector)eventGenerator).FreePrimitives();
             base.OnPropertyChanged(eventGenerator, caller, dwMsgCode, strDescription);
         }
 

@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			this.m_tbMarginBorder=new ThinBorder((IChartNode)this, false);
 			this.SetCurrentValue(ViewRoundBase.BorderProperty, this.m_tbMarginBorder);
-			this.m_tbMarginBorder.SetCurrentValue(ThinBorder.VisibleProperty, false);
+			this.m_tbMarginBorder.Visible = false;
 		}
 		/// <summary>
 		/// Any previous fill is disposed before the new one is built. The colors are copied into
@@ -2236,7 +2236,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			RectangleXYF rectangleXYF=new RectangleXYF((float)startX, (float)startY, (float)(stopX - startX), (float)(stopY - startY));
 			this.NormalizeZoomRectangle(ref rectangleXYF);
 			RightToLeftZoomActionRound rightToLeftZoomActionRound=zoomPanOptions.m_rightToLeftZoomAction;
-			if (stopX < startX && rightToLeftZoomActionRound!=RightToLeftZoomActionRound.DoNothing)
+			if (stopX < startX && rightToLeftZoomActionRound!=RightToLeftZoomActionRound.Off)
 			{
 				if (rightToLeftZoomActionRound==RightToLeftZoomActionRound.PopFromZoomStack)
 				{
