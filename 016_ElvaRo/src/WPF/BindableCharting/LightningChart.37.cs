@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.BindableCharting
             // visible range supplies it below.
             if (axisX.m_bCustomTicksEnabled)
             {
-                tickMajor = axisX.CalculateTickMajor(xAxisMin, xAxisMax, out hasLabel, out axisTicksPosition, out tickColorIndexes, drawGrid, drawTicksAndAxis, out lineLengthModTick);
+                tickMajor = axisX.CalculateTickMajor(xAxisMin, xAxisMax, ref hasLabel, ref axisTicksPosition, ref tickColorIndexes, drawGrid, drawTicksAndAxis, ref lineLengthModTick);
             }
 
             if (axisX.m_majorTickStyle != null)

@@ -6,6 +6,15 @@
 // pass and the view hit-tests), DrawMiniScale, DrawRectFillRotatedBordered(.., false), MakeGridLinesFromTickCoords; the
 // lines are made as the X pass (LightningChart.21) and 018 make them, into the axis' own draw data m_ddMinorGrid/
 // m_ddMajorGrid/m_ddMinorTicks/m_ddMajorTicks (AxisY.FreeDrawData releases them).
+// Where the two differ, 018's statement stands (mapped to this flavour's names): the skeleton, the tick/label walk,
+// the end-point and log labels, the grid strips and the mini scale grouping are the GDI twin's (018 has the same
+// statements); from 018: the palette-axis effect, the custom-tick re-sort, the scale nibs, hidden major ticks having
+// no length, the axis active area (X and width per tick side), the label size measured for Direct3D only while
+// unknown, stored values kept only without custom ticks, the grid strip list cleared per grid pass, grid lines and
+// minor ticks made once per draw-data life, custom grid colours from the in-range points, the axis line at the
+// segment top, title/units offsets (visible ticks + gap + labels), their cached measured size, hit rectangles
+// (m_rectDraw + UpdateDrawRectWPF), and the label/mini scale/title lists handed to the auto label locator.
+// Left out of 018: the highlighted axis-line inner rect and title highlight colour (their helpers have no twin here).
 using System;
 using System.Collections.Generic;
 
@@ -50,6 +59,10 @@ namespace ElvaRo.WPF.BindableCharting
           this.m_iClientSizeH - this.m_viewXY.m_iMarginBottom - this.m_viewXY.m_iMarginTop
           < 0
         ) return;
+
+        // grid strips of the Y axes are gathered anew in a grid pass
+        if (drawGrid)
+          this.m_listGridFillRectsY.Clear();
 
         string strTimeFormat;
         string strNumberFormat;
@@ -259,6 +272,8 @@ namespace ElvaRo.WPF.BindableCharting
                 else
                   iYAxisTickEnd =
                     drawItem.axisY.m_majorTickStyle.m_iLineLength;
+                if (drawItem.axisY.m_majorTickStyle.m_bVisible == false)
+                  iYAxisTickEnd = 0;
 
                 // Near ticks extend to the left of the axis line. With start 100, thickness 3 and
                 // length 6, the tick runs from 97 to 103, and the label sits the label-tick gap to
@@ -275,6 +290,9 @@ namespace ElvaRo.WPF.BindableCharting
                     - (int)drawItem.axisY.m_dLabelTickGap;
                   iYAxisTickStartNext =
                     iYAxisTickStart + iYAxisTickEnd;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iLabelX;
+                  if (drawItem.axisY.m_bLabelsVisible)
+                    drawItem.axisY.m_rectAxisActiveArea.X -= drawItem.axisY.m_fValueLabelMaxSize;
                 }
                 else if
                   (drawItem.axisY.m_majorTickStyle.m_enumAlignment
@@ -289,6 +307,7 @@ namespace ElvaRo.WPF.BindableCharting
                   iLabelX =
                     iYAxisTickStartNext
                     + (int)drawItem.axisY.m_dLabelTickGap;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 }
                 else
                 {
@@ -300,6 +319,7 @@ namespace ElvaRo.WPF.BindableCharting
                   iYAxisTickStartNext =
                     iYAxisTickStart + iYAxisTickEnd;
                   iLabelX = start;
+                  drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 }
               }
               else
@@ -307,6 +327,7 @@ namespace ElvaRo.WPF.BindableCharting
                 iYAxisTickStart = start;
                 iYAxisTickStartNext = iYAxisTickStart + iYAxisTickEnd;
                 iLabelX = start;
+                drawItem.axisY.m_rectAxisActiveArea.X = iYAxisTickStart;
                 if (drawItem.axisY.m_bLabelsVisible)
                 {
                   // Without a major tick style, labels sit directly at the axis, so the active
@@ -319,6 +340,14 @@ namespace ElvaRo.WPF.BindableCharting
                     );
                 }
               }
+
+              // The active area is as wide as ticks, gap and labels together, or the axis line if that is wider.
+              if (drawItem.axisY.m_bLabelsVisible)
+                drawItem.axisY.m_rectAxisActiveArea.Width = (float)Math.Max(
+                  iYAxisTickEnd + drawItem.axisY.m_dLabelTickGap + drawItem.axisY.m_fValueLabelMaxSize,
+                  drawItem.axisY.m_dAxisThickness);
+              else
+                drawItem.axisY.m_rectAxisActiveArea.Width = (float)Math.Max(iYAxisTickEnd, drawItem.axisY.m_dAxisThickness);
 
               drawItem.labelLocation.X = iLabelX;
 
@@ -371,8 +400,9 @@ namespace ElvaRo.WPF.BindableCharting
               // do not draw if graph area is too small
               if (fGraphSegmentHeight >= 1)
               {
-                drawItem.axisY.m_iLabelsDimensionsOnAxis =
-                  drawItem.axisY.CalculateMaxLabelHeight(false);
+                if (drawItem.axisY.m_fValueLabelMaxSize < 0 || drawItem.axisY.m_iLabelsDimensionsOnAxis < 0)
+                  drawItem.axisY.m_iLabelsDimensionsOnAxis =
+                    drawItem.axisY.CalculateMaxLabelHeight(true);
 
                 // A negative maximum label size means it has not been measured yet. The measured
                 // label dimension along the axis is used instead.
@@ -409,9 +439,6 @@ namespace ElvaRo.WPF.BindableCharting
                     strValueFormat =
                       drawItem.axisY.m_strCreatedLabelFormat;
                   }
-
-                  aCustomTickValues =
-                    drawItem.axisY.m_aCreatedMajorGrid;
                 }
 
                 drawItem.axisY.m_aTickValuesMajor0 =
@@ -980,6 +1007,7 @@ namespace ElvaRo.WPF.BindableCharting
                       && drawItem.axisY.m_minorGrid.m_bVisible
                       && !drawItem.axisY.m_bCustomTicksEnabled)
                   {
+                    if (drawItem.axisY.m_ddMinorGrid == null)
                     m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref drawItem.axisY.m_ddMinorGrid,
                       MakeGridLinesFromTickCoords(drawItem.axisY.m_aMinorTickPoints, false, drawItem.axisY.m_minorGrid).ToRenderingType(),
                       true, 1.0f, RD.LinePattern.Solid, 1, RD.LineAntialias.None, drawItem.axisY.m_minorGrid.m_color.ToArgb(), RD.LineJointMitering.Rounded, true);
@@ -989,13 +1017,16 @@ namespace ElvaRo.WPF.BindableCharting
                   if (drawItem.axisY.m_majorGrid != null
                       && drawItem.axisY.m_majorGrid.m_bVisible)
                   {
+                    // the grid lines are made once and kept until the axis frees its draw data (018 and the X pass do so)
+                    if (drawItem.axisY.m_ddMajorGrid == null)
+                    {
                     if (drawItem.axisY.m_bCustomTicksEnabled)
                     {
                       int[] colors = null;
                       // With custom ticks each grid line can have its own colour, which is
                       // computed per tick.
                       colors = drawItem.axisY.CalculateGridColors(
-                        tickPoints.ToChartType(),
+                        drawPoints.ToChartType(),
                         aMajorAxisTickPixelWidths,
                         aRemovedValuesCoincideMajorMinorTicks,
                         this.m_viewXY,
@@ -1011,6 +1042,7 @@ namespace ElvaRo.WPF.BindableCharting
                       m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref drawItem.axisY.m_ddMajorGrid,
                         MakeGridLinesFromTickCoords(drawPoints.ToChartType(), false, drawItem.axisY.m_majorGrid).ToRenderingType(),
                         true, 1.0f, RD.LinePattern.Solid, 1, RD.LineAntialias.None, drawItem.axisY.m_majorGrid.m_color.ToArgb(), RD.LineJointMitering.Rounded, true);
+                    }
                     }
 
                     m_rd.DrawWithDrawData(drawItem.axisY.m_ddMajorGrid);
@@ -1047,8 +1079,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                   rectAxis.Width = (float)
                   drawItem.axisY.m_dAxisThickness;
-                  // The half-pixel shift lines the filled axis rectangle up with pixel rows.
-                  rectAxis.Y = fGraphSegmentTop - .5f;
+                  rectAxis.Y = fGraphSegmentTop;
                   rectAxis.Height = fGraphSegmentHeight;
 
                   drawItem.axisY.m_rectAxisLine = rectAxis;
@@ -1100,6 +1131,8 @@ namespace ElvaRo.WPF.BindableCharting
                     && !drawItem.axisY.m_bCustomTicksEnabled
                   )
                   {
+                    if (drawItem.axisY.m_ddMinorTicks == null)
+                    {
                     RD.PointFloat[] minorTickPoints =
                       RemoveTicksOutOfAxisRangeByY(drawItem.axisY.
                                                    m_aMinorTickPoints.ToRenderingType(), fGraphSegmentTopFloat
@@ -1108,6 +1141,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref drawItem.axisY.m_ddMinorTicks,
                       minorTickPoints, true, 1.0f, RD.LinePattern.Solid, 1, RD.LineAntialias.None,
                       drawItem.axisY.m_minorTickStyle.m_color.ToArgb(), RD.LineJointMitering.Rounded, true);
+                    }
                     m_rd.DrawWithDrawData(drawItem.axisY.m_ddMinorTicks);
 
                   } // Minor tick drawing
@@ -1191,6 +1225,9 @@ namespace ElvaRo.WPF.BindableCharting
 
                   // axis title
 
+                  if (drawItem.axisY.m_title != null)
+                    drawItem.axisY.m_title.m_rectDraw = RD.RectangleRD.Empty;
+
                   if (drawItem.axisY.m_title != null
                       && drawItem.axisY.m_title.m_bVisible)
                   {
@@ -1204,7 +1241,7 @@ namespace ElvaRo.WPF.BindableCharting
                         drawItem.axisY.m_title.m_enumHorizAlign;
 
                       int majorTickLength = 0;
-                      if (drawItem.axisY.m_majorTickStyle != null)
+                      if (drawItem.axisY.m_majorTickStyle != null && drawItem.axisY.m_majorTickStyle.m_bVisible)
                       {
                         majorTickLength = drawItem.axisY.m_majorTickStyle.m_iLineLength;
                       }
@@ -1216,12 +1253,9 @@ namespace ElvaRo.WPF.BindableCharting
                           majorTickLength = customTickLength;
                       }
 
-                      // The title offset clears the wider of the axis line and the longest tick,
-                      // then the gap, then the labels if visible. For example, thickness 3, tick
-                      // 6, gap 4 and label size 30 give 6 + 4 + 30 = 40 pixels.
-                      int titleDistance = (int)(Math.Max(drawItem.axisY.m_dAxisThickness
-                                 , majorTickLength)
-                                 + drawItem.axisY.m_dLabelTickGap);
+                      // The title offset clears the longest tick, then the gap, then the labels if
+                      // visible. For example, tick 6, gap 4 and label size 30 give 40 pixels.
+                      int titleDistance = (int)(majorTickLength + drawItem.axisY.m_dLabelTickGap);
 
                       if (drawItem.axisY.m_bLabelsVisible)
                       {
@@ -1266,19 +1300,10 @@ namespace ElvaRo.WPF.BindableCharting
                     RD.PointFloat centerPoint = CalcCenterPointOfBatchTextDrawItem(batchItem,
                       this.m_measureString);
 
-                    // The measured rectangle is temporarily replaced by one measured at 90 % of
-                    // the font size to size the title background, and restored after the fill is
-                    // drawn.
-                    RD.RectangleRD oldMeasuredRect = drawItem.axisY.m_title.m_rectTextMeasured;
-
-                    RD.SharedFont titleFont =
-                      new RD.SharedFont(drawItem.axisY.m_title.m_font, drawItem.axisY.m_title.m_font.Size * 0.9f);
-
-                    drawItem.axisY.m_title.m_rectTextMeasured =
-                      m_measureString(
-                        drawItem.axisY.m_title.m_strTitleText
-                        , titleFont
-                      );
+                    // The title size is measured once and kept until the title frees its draw data.
+                    if (drawItem.axisY.m_title.m_rectTextMeasured == RD.RectangleRD.Empty)
+                      drawItem.axisY.m_title.m_rectTextMeasured =
+                        m_measureString(drawItem.axisY.m_title.m_strTitleText, drawItem.axisY.m_title.m_font);
 
                     RD.RectangleRD centeredMeasureRect =
                       new RD.RectangleRD(
@@ -1287,6 +1312,11 @@ namespace ElvaRo.WPF.BindableCharting
                         drawItem.axisY.m_title.m_rectTextMeasured.Width,
                         drawItem.axisY.m_title.m_rectTextMeasured.Height
                       );
+
+                    // the title's bounds (hit test) in whole pixels; the fill uses the unrounded rectangle
+                    drawItem.axisY.m_title.m_rectDraw = new RD.RectangleRD((float)(int)centeredMeasureRect.X,
+                      (float)(int)centeredMeasureRect.Y, (float)(int)centeredMeasureRect.Width, (float)(int)centeredMeasureRect.Height);
+                    drawItem.axisY.m_title.UpdateDrawRectWPF();
 
                     DrawRectFillRotatedBordered
                     (
@@ -1305,8 +1335,6 @@ namespace ElvaRo.WPF.BindableCharting
                       , false
                     );
 
-                    drawItem.axisY.m_title.m_rectTextMeasured =
-                      oldMeasuredRect;
                   } // title
 
                   // units for axis
@@ -1329,18 +1357,17 @@ namespace ElvaRo.WPF.BindableCharting
                         drawItem.axisY.m_units.m_enumHorizAlign;
 
                       int bgTickHeight = 0;
-                      if (drawItem.axisY.m_majorTickStyle != null)
+                      if (drawItem.axisY.m_majorTickStyle != null && drawItem.axisY.m_majorTickStyle.m_bVisible)
                       {
                         bgTickHeight = drawItem.axisY.m_majorTickStyle.m_iLineLength;
                       }
 
                       int titlePosition =
-                        Math.Max((int)drawItem.axisY.m_dAxisThickness, bgTickHeight);
+                        (int)(bgTickHeight + drawItem.axisY.m_dLabelTickGap);
 
                       if (drawItem.axisY.m_bLabelsVisible)
                       {
-                        titlePosition +=
-                          (int)(drawItem.axisY.m_dLabelTickGap + drawItem.axisY.m_fValueLabelMaxSize);
+                        titlePosition += (int)drawItem.axisY.m_fValueLabelMaxSize;
                       }
 
                       if
@@ -1366,9 +1393,6 @@ namespace ElvaRo.WPF.BindableCharting
                       drawItem.axisY.m_units.m_iDistanceFromAxis = 0;
                     }
 
-                    RD.SharedFont titleFont =
-                          new RD.SharedFont(drawItem.axisY.m_units.m_font, drawItem.axisY.m_units.m_font.Size * 0.9f);
-
                     RD.BatchTextDrawItem batchItem =
                     AddYAxisTitleToTextBatch(
                       drawItem.axisY
@@ -1381,20 +1405,13 @@ namespace ElvaRo.WPF.BindableCharting
                     );
                     drawItem.axisY.m_units.m_iDistanceFromAxis = distanceFromAxis;
 
-                    batchItem.m_rectFTextMeasured =
-                      m_measureString(
-                        drawItem.axisY.m_units.m_strTitleText,
-                        titleFont);
+                    if (drawItem.axisY.m_units.m_rectTextMeasured == RD.RectangleRD.Empty)
+                      drawItem.axisY.m_units.m_rectTextMeasured =
+                        m_measureString(drawItem.axisY.m_units.m_strTitleText, drawItem.axisY.m_units.m_font);
+                    batchItem.m_rectFTextMeasured = drawItem.axisY.m_units.m_rectTextMeasured;
                     RD.PointFloat centerPoint = CalcCenterPointOfBatchTextDrawItem(batchItem,
                       this.m_measureString);
 
-                    RD.RectangleRD oldMeasuredRect = drawItem.axisY.m_units.m_rectTextMeasured;
-
-                    drawItem.axisY.m_units.m_rectTextMeasured =
-                      m_measureString(
-                        drawItem.axisY.m_units.m_strTitleText
-                        , titleFont
-                      );
 
                     RD.RectangleRD centeredMeasureRect =
                       new RD.RectangleRD(
@@ -1403,6 +1420,10 @@ namespace ElvaRo.WPF.BindableCharting
                         drawItem.axisY.m_units.m_rectTextMeasured.Width,
                         drawItem.axisY.m_units.m_rectTextMeasured.Height
                       );
+
+                    drawItem.axisY.m_units.m_rectDraw = new RD.RectangleRD((float)(int)centeredMeasureRect.X,
+                      (float)(int)centeredMeasureRect.Y, (float)(int)centeredMeasureRect.Width, (float)(int)centeredMeasureRect.Height);
+                    drawItem.axisY.m_units.UpdateDrawRectWPF();
 
                     DrawRectFillRotatedBordered
                     (
@@ -1421,8 +1442,6 @@ namespace ElvaRo.WPF.BindableCharting
                       , false
                     );
 
-                    drawItem.axisY.m_units.m_rectTextMeasured =
-                      oldMeasuredRect;
 
                   } // units
 
@@ -1535,6 +1554,11 @@ namespace ElvaRo.WPF.BindableCharting
         (
           batchAxisLabels
         );
+        // The labels, mini scale texts and titles of the Y axes are obstacles the automatic label placement
+        // keeps clear of (018's pass registers the three lists here).
+        this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(batchAxisLabels);
+        this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(miniScaleItems);
+        this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(batchAxisTitle);
 
         // Titles and mini scales are drawn unclipped. The earlier clip is restored afterwards.
         RD.RectangleRD oldClipRect2 = m_rd.GetClipRect();

@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.BindableCharting
         internal Annotations.AnnotationXY m_annotationMapPowered;
         internal System.Collections.Generic.List<Axes.AxisX> m_listVisibleXAxes = new System.Collections.Generic.List<Axes.AxisX>();
         internal System.Collections.Generic.List<Axes.AxisY> m_listVisibleYAxes = new System.Collections.Generic.List<Axes.AxisY>();
-        internal System.Collections.Generic.List<int> m_listXAxisHeight = new System.Collections.Generic.List<int>();
+        internal System.Collections.Generic.List<float> m_listXAxisHeight = new System.Collections.Generic.List<float>();
         internal DeviceState m_deviceState = DeviceState.DeviceNotCreated;
         internal RenderingState m_renderingState = RenderingState.DrawingEnabled;
         internal object m_renderingStateLock = new object();

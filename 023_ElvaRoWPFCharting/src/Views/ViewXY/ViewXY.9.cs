@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						rjsek = m_axisLayout.m_listYAxisSegments.Count;
 						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
-							m_Chart.rjolc(false);
+							m_Chart.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
 						}
 					}
 				}
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				bRes = true;
 
 				if (m_Chart != null)
-					m_Chart.rjppi();
+					m_Chart.UpdateHintText();
 			}
 
 			IList<SeriesBaseXY> seralls = this.GetAll2DSeries();
@@ -924,7 +924,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			this.FreeAllLegendBoxIconData();
 			this.FreeAllSeriesDrawData(false);
 			this.FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Resize);
-			this.FreeLegendBoxDrawData();
+			this.FreeStaticXGridDrawData();
 		}
 
 		private void ResetAxisBarOffsets()

@@ -221,7 +221,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         _ = this.rbjex;
         _ = this.rbjez;
         _ = ((this.m_viewXY.m_dataCursor != null && (!this.m_viewXY.m_dataCursor.m_bVisible || !this.m_viewXY.m_dataCursor.m_bShowLabels)) ? true : false) && autoAdjustMargins;
-        this.m_viewXY.rblyy(this.GetGraphWidth(), this.rbjbe, true);
+        this.m_viewXY.MeasureXAxes(this.GetGraphWidth(), this.rbjbe);
         if (0 < this.m_viewXY.XAxes.Count)
         {
             this.m_viewXY.XAxes[0].UpdateLabelFormat("IGridLinesProperties.get_BSXSEL_ShowMinorGridLines()");
@@ -230,7 +230,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
             yAxis.StorePositioningSettings();
         }
-        this.m_viewXY.rblyz(this.rbjbe);
+        this.m_viewXY.MeasureYAxes(this.GetGraphWidth(), this.rbjbe);
         this.m_viewXY.rblum = this.m_viewXY.GetGraphSegmentInfo();
         int invalidSegmentIndex = this.m_viewXY.AssignYAxisSegments();
         if (invalidSegmentIndex >= 0)
@@ -247,7 +247,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         int graphWidth = this.GetGraphWidth();
         // The axes are laid out again with the graph width after UpdateMargins, because the
         // margins may have changed it.
-        this.m_viewXY.rblyy(graphWidth, this.rbjbe, true);
+        this.m_viewXY.MeasureXAxes(graphWidth, this.rbjbe);
         this.PositionXAxes((float)this.m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, this.m_viewXY.m_axisLayout.m_XAxisAutoPlacement, this.rbjey, this.rbixc - this.rbjfa);
         if (0 < this.m_viewXY.XAxes.Count)
         {
@@ -273,7 +273,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // When z-index is applied, the layers are drawn in ascending m_iRenderingOrder over a
         // sorted copy, and layers with equal order keep their list order. Otherwise list order is
         // used.
-        foreach (ElvaRo.WPF.Charting.SeriesXY.ImageLayer layer in this.m_viewXY.m_bApplyZIndex ? this.m_viewXY.m_listImageLayers.OrderBy((ElvaRo.WPF.Charting.SeriesXY.ImageLayer imageLayer) => imageLayer.m_iRenderingOrder).ToList() : this.m_viewXY.m_listImageLayers)
+        foreach (ElvaRo.WPF.Charting.SeriesXY.ImageLayer layer in this.m_viewXY.m_bApplyZIndex ? this.m_viewXY.m_listImageLayers.OrderBy((ElvaRo.WPF.Charting.SeriesXY.ImageLayer imageLayer) => imageLayer.m_iZIndex).ToList() : this.m_viewXY.m_listImageLayers)
         {
             if (layer != null && layer.m_bVisible && layer.m_renderingOrder == renderingOrder)
             {
@@ -284,11 +284,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
     private void RenderImageLayer(ElvaRo.WPF.Charting.SeriesXY.ImageLayer layer)
     {
-        layer.rbmkd(this.m_rd);
+        layer.RebuildDrawData(this.m_rd);
         // The layer is clipped to the graph area while it draws. The clip is cleared afterwards,
         // so later drawing is not cut.
         this.m_rd.SetClipRect(this.m_viewXY.rblup);
-        layer.rbngi(this.m_rd);
+        layer.Render(this.m_rd);
         this.m_rd.SetClipRect(RectangleRD.Empty);
     }
 
@@ -570,7 +570,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
             this.m_viewXY.FreeAxesDrawData();
             this.rbiwh = true;
-            this.m_viewXY.rblyy(this.rbixd - marginLeft - marginRight, this.rbjbe, true);
+            this.m_viewXY.MeasureXAxes(this.rbixd - marginLeft - marginRight, this.rbjbe);
         }
         // When the layout changed (rbiwh set here or earlier), the margins are adjusted a second
         // time between two segment-info refreshes. The first adjustment ran with the old segment

@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting
 	        // These kinds get their text from rbrkr() rather than from m_title.
 	        foreach (ElvaRo.WPF.Charting.SeriesXY.ImageLayer entry in m_viewXY.m_listImageLayers.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.GetTitleText(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkyl)

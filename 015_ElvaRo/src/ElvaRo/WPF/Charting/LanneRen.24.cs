@@ -690,10 +690,10 @@ namespace ElvaRo.WPF.Charting
                     ElvaRo.WPF.Charting.SeriesXY.ImageLayer imageLayer = series as ElvaRo.WPF.Charting.SeriesXY.ImageLayer;
                     // The image layer builds its own icon points and colours, and they are cached
                     // until rbkqd is set.
-                    if (imageLayer.rbnga == null || legendBox.m_bDraggedByUser)
+                    if (imageLayer.m_ddLegendBoxIcon == null || legendBox.m_bDraggedByUser)
                     {
-                        imageLayer.rbngk(iconX, iconY, iconWidth, iconHeight, out var imagePoints, out var imageColors);
-                        m_rd.MakeTriangleDrawData(ref imageLayer.rbnga, imagePoints, imageColors, false);
+                        imageLayer.CreateLegendBoxIconDrawData(iconX, iconY, iconWidth, iconHeight, out var imagePoints, out var imageColors);
+                        m_rd.MakeTriangleDrawData(ref imageLayer.m_ddLegendBoxIcon, imagePoints, imageColors, false);
                     }
 
                     RectangleRD iconRect = new RectangleRD((float)iconX, (float)(iconY - iconHeight / 2), (float)(iconWidth + 2), (float)(iconHeight + 2));
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.Charting
 
                         bool previousAntiAliasing = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
-                        m_rd.DrawWithDrawData(imageLayer.rbnga);
+                        m_rd.DrawWithDrawData(imageLayer.m_ddLegendBoxIcon);
                         m_rd.EnableAntiAlias(previousAntiAliasing);
 
                         m_rd.SetClipRect(previousClip);

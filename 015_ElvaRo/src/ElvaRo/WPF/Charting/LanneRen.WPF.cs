@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.Charting
                     // Hit areas are rebuilt on every pass from the points gathered in this pass. A
                     // cursor that was not drawn on this axis ends up with an empty list, so stale
                     // markers never stay clickable.
-                    lineSeriesCursor.rblsc.Clear();
+                    lineSeriesCursor.m_listTrackPointRectangles.Clear();
                     float borderWidth = (float)lineSeriesCursor.m_pointStyle.m_dBorderWidth;
                     foreach (ElvaRo.RenderingDefinitions.PointInt trackPoint in trackPoints)
                     {
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.Charting
                             // a 10×10 rectangle centred on the point.
                             hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)trackPoint.X - lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)trackPoint.Y - lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
                         }
-                        lineSeriesCursor.rblsc.Add(hitRect);
+                        lineSeriesCursor.m_listTrackPointRectangles.Add(hitRect);
                     }
                 }
             }

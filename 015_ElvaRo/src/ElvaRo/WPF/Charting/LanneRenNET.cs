@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         rbjzv(xAxisCount);
                     }
-                    rbjwf(false, true, false);
+                    DrawYAxesGDI(false, true);
                 }
                 if (m_viewXY.m_listBands != null)
                 {
@@ -923,10 +923,10 @@ namespace ElvaRo.WPF.Charting
                 if (axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
                     rbjzv(xAxisCount);
-                    rbjwf(false, true, false);
+                    DrawYAxesGDI(false, true);
                 }
                 rbjwp(false);
-                rbjwf(true, false, false);
+                DrawYAxesGDI(true, false);
                 // rbjfr is a one-shot flag; it is cleared before rbqog runs on each Y axis.
                 if (rbjfr)
                 {

@@ -44,7 +44,23 @@ namespace ElvaRo.WPF.Charting
 			rbiwx = new Fill(null);
 			rbiwx.m_enumGradientFillType = GradientFill.Solid;
 			m_title = new Titles.ChartTitle(this);
+			// The custom message options (J's field), parented as 008 parents them (008 LanneRen.2:101-102).
+			m_customMessageOptions.SetNewParent(this);
 			SetActiveView(m_chartType);
+		}
+
+		/// <summary>
+		/// Custom message options (008 LanneRen.43:78): the options RenderCustomMessage draws the views' custom messages with.
+		/// </summary>
+		[System.ComponentModel.Category("Chart"), System.ComponentModel.Description("Custom message options.")]
+		public CustomMessageOptions CustomMessageOptions
+		{
+			get { return m_customMessageOptions; }
+			set
+			{
+				m_customMessageOptions = value;
+				InvalidateChart(0u, "");
+			}
 		}
 
 		/// <summary>

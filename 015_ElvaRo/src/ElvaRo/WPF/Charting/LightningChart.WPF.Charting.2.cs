@@ -27,15 +27,15 @@ namespace ElvaRo.WPF.Charting
             }
 
             // Determine rendering layer z order
-            int nLayers = map.m_LayersCollection.Length;
+            int nLayers = map.m_aLayers.Length;
             // Holds the priorities not yet placed. Each pass removes the current minimum and keeps
             // only the higher ones, so the loop ends once every priority has been placed.
             List<int> images = new List<int>(nLayers);
             for (int i = 0; i < nLayers; i++)
             {
-                if (map.m_LayersCollection[i] != null)
+                if (map.m_aLayers[i] != null)
                 {
-                    images.Add(map.m_LayersCollection[i].m_iPriority);
+                    images.Add(map.m_aLayers[i].m_iPriority);
                 }
             }
 
@@ -59,11 +59,11 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 images.Clear();
-                for (int i = 0; i < map.m_LayersCollection.Length; i++)
+                for (int i = 0; i < map.m_aLayers.Length; i++)
                 {
-                    if (map.m_LayersCollection[i] != null)
+                    if (map.m_aLayers[i] != null)
                     {
-                        int priority = map.m_LayersCollection[i].m_iPriority;
+                        int priority = map.m_aLayers[i].m_iPriority;
                         if (priority == minPriority)
                         {
                             // Every layer at the current minimum is placed in this pass, so
@@ -82,16 +82,16 @@ namespace ElvaRo.WPF.Charting
             for (int i = start; i <= end; i++)
             {
                 int n = Layers[i];
-                if (map.m_LayersCollection[n] == null)
+                if (map.m_aLayers[n] == null)
                 {
                     continue;
                 }
-                if (false == map.m_LayersCollection[n].m_bVisible)
+                if (false == map.m_aLayers[n].m_bVisible)
                 {
                     continue;
                 }
 
-                MapLayer layer = map.m_LayersCollection[n];
+                MapLayer layer = map.m_aLayers[n];
 
                 // Layer fill and layer line draw style
                 bool layerFill = false;
@@ -115,14 +115,14 @@ namespace ElvaRo.WPF.Charting
                         {
                             // River and road layers have no fill. Their line shows unless the
                             // layer's draw style is None.
-                            layerLineVisible = (((layer as LineLayer).m_lineDrawStyle == Map.DrawStyle.None) ? false : true);
+                            layerLineVisible = (((layer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Off) ? false : true);
                             layerLineStyle = map.m_riverOptions.m_lineStyle;
                         }
                         break;
 
                     case MapLayer.LayerType.Road:
                         {
-                            layerLineVisible = (((layer as LineLayer).m_lineDrawStyle == Map.DrawStyle.None) ? false : true);
+                            layerLineVisible = (((layer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Off) ? false : true);
                             layerLineStyle = map.m_roadOptions.m_lineStyle;
                         }
                         break;
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void DrawMapRegion(Map map, MapLayer layer, bool layerFill, bool LayerLineVisible, bool mouseOverEvent, Region region)
         {
-            if ((layerFill || map.SelectedItem != null && region == map.SelectedItem))
+            if ((layerFill || map.m_mouseOverItem != null && region == map.m_mouseOverItem))
             {
                 if (region.m_geometry != null)
                 {
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting
 
                     // The rbiww highlight fill is drawn only during a mouse-over draw of the
                     // selected region, and only when highlighting is on.
-                    if (((map.SelectedItem == region) && Highlight.None != map.m_mouseOverHighLight) && mouseOverEvent)
+                    if (((map.m_mouseOverItem == region) && Highlight.None != map.m_mouseOverHighLight) && mouseOverEvent)
                     {
                         FillShape(drawBounds, rbiww, false, RectangleRD.Empty);
                     }
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting
                 // The selected region's outline gets the line colour from its layer options,
                 // falling back to rbiww's colour. Each point list's own colour is put back after
                 // drawing, and only when it differed.
-                if (map.SelectedItem == region && Highlight.None != map.m_mouseOverHighLight)
+                if (map.m_mouseOverItem == region && Highlight.None != map.m_mouseOverHighLight)
                 {
                     int color = rbiww.m_color.ToArgb();
                     if (layer.m_layerType == MapLayer.LayerType.Lake)
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.Charting
             Map map = m_viewXY.m_map;
             if (map != null)
             {
-                if ((Map.MapType.Off == map.m_mapType) || (Map.OptimizationMode.None != map.m_drawOptimization))
+                if ((Map.MapType.Off == map.m_mapType) || (Map.RenderingOptimization.None != map.m_drawOptimization))
                 {
                     if (-1 == map.m_iRenderIntensitySeriesBeforeLayerIndex)
                     {
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.Charting
 
             // Mouseover blinking
             if (m_viewXY.m_map.m_mouseOverHighLight == Highlight.Blink &&
-                null != m_viewXY.m_map.SelectedItem)
+                null != m_viewXY.m_map.m_mouseOverItem)
             {
                 // rbixa counts frames while a selected item blinks.
                 rbixa++;

@@ -186,9 +186,9 @@ namespace ElvaRo.WPF.Charting
             // returns early when none exists.
             AxisX xAxis = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null;
 			//Calculate the lenghts
-			yAxis.m_miniScale.m_scaleLengthX = m_viewXY.CalculateAxisLength(xAxis, (int)yAxis.m_miniScale.m_preferredSize.m_dWidth, 0,
+			yAxis.m_miniScale.m_scaleLengthX = m_viewXY.PixelRangeToValueRange(xAxis, (int)yAxis.m_miniScale.m_preferredSize.m_dWidth, 0,
 				-1, -1);
-			yAxis.m_miniScale.m_scaleLengthY = m_viewXY.CalculateAxisLength(yAxis, 0,
+			yAxis.m_miniScale.m_scaleLengthY = m_viewXY.PixelRangeToValueRange(yAxis, 0,
 				(int)yAxis.m_miniScale.m_preferredSize.m_dHeight, -1, -1);
 			// CalculateAxisLength can come out negative for a Y axis whose values grow downward in
 			// pixels. The absolute value keeps the rounding to a friendly value positive.
@@ -198,10 +198,10 @@ namespace ElvaRo.WPF.Charting
 			//Calculate "pretty" lengths
 			yAxis.m_miniScale.m_scaleLengthUX = AxisBase.CalculateUserFriendlyScaleRange(yAxis.m_miniScale.m_scaleLengthX,
 				out yAxis.m_miniScale.m_unitsX, UserFriendlyScaleCalcCondition.Nearest,
-				ScaleMultipleFlags.One | ScaleMultipleFlags.Two);
+				ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5);
 			yAxis.m_miniScale.m_scaleLengthUY = AxisBase.CalculateUserFriendlyScaleRange(yAxis.m_miniScale.m_scaleLengthY,
 				out yAxis.m_miniScale.m_unitsY, UserFriendlyScaleCalcCondition.Nearest,
-				ScaleMultipleFlags.One | ScaleMultipleFlags.Two);
+				ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5);
 			
 			//Convert prettified lengths to pixels
 			int drawLengthX = (int)Math.Round(yAxis.m_miniScale.m_scaleLengthUX /
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting
                 // has no single unit span there. Only an information message is raised.
                 if (yAxis.m_scaleType == ScaleType.Logarithmic)
                 {
-                    RaiseError(MessageSeverity.Information, MessageType.InvalidLogAxisOperation,
+                    OnChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation,
                                 this, Strings.OPERATION_MINISCALE_LOGAXIS,
                                 "", false, null);
                 }
@@ -311,22 +311,22 @@ namespace ElvaRo.WPF.Charting
                             y = offY + drawLengthY;
                         }
 
-                        TFontNET tmpFont = yAxis.m_miniScale.m_labelY.m_font;
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( yAxis.m_miniScale.m_labelY, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x,y), tmpFont, yAxis.m_miniScale.m_labelY.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelY.m_dAngle, ref yAxis.m_miniScale.m_labelY.m_rectTextMeasured);
+                        global::ElvaRo.RenderingDefinitions.SharedFont tmpFont = yAxis.m_miniScale.m_labelY.m_font;
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( yAxis.m_miniScale.m_labelY, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x,y), tmpFont, yAxis.m_miniScale.m_labelY.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)rotationPoint, (global::ElvaRo.RenderingDefinitions.Alignment)textAlign, yAxis.m_miniScale.m_labelY.m_dAngle, ref yAxis.m_miniScale.m_labelY.m_rectTextMeasured);
 
-                        axesRects.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.CreateShadowTexts(tt));
+                        axesRects.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.MakeShadowBatchTextDrawItems(tt));
                         axesRects.Add(tt);
                         // The label is measured again after the drawing object is created, so the
                         // background is sized from the current text rather than the previous
                         // frame's rectangle.
                         yAxis.m_miniScale.m_labelY.m_rectTextMeasured = this.rbjbe(label, tmpFont);
                         
-                        PointFloat tmt = GetAppropriatePointInPixels(tt, rbjbe);
+                        PointFloat tmt = rbjol(tt, rbjbe).ToChartType();
                         RectangleRD useTMt = new RectangleRD(tmt.X - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width/2,
                             tmt.Y - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height/2, yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width,
                             yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height);
 
-                        DrawTextBackGround(useTMt,
+                        FillShape(useTMt,
                                             new PointFloat(.5f, .5f), yAxis.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty,
                                             yAxis.m_miniScale.m_labelY.m_dAngle, yAxis.m_miniScale.m_labelY.m_border.m_style,
                                             (float)yAxis.m_miniScale.m_labelY.m_border.m_dWidth, yAxis.m_miniScale.m_labelY.m_border.m_color1,
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting
 			{
                 if (xAxis.m_scaleType == ScaleType.Logarithmic)
                 {
-                    RaiseError(MessageSeverity.Information, MessageType.InvalidLogAxisOperation,
+                    OnChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation,
                                 this, Strings.OPERATION_MINISCALE_LOGAXIS,
                                 "", false, null);
                 }
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting
 				        yOffset = offY + drawLengthY / 2 - yAxis.m_miniScale.m_iThickness / 2;
                         drawLeftEndLine = false;
                     }
-                    else if (yAxis.m_miniScale.m_enumDirection == VerticalDirection.Top)
+                    else if (yAxis.m_miniScale.m_enumDirection == VerticalDirection.Up)
                     {
                         yOffset = offY + drawLengthY - yAxis.m_miniScale.m_iThickness;
                     }
@@ -407,19 +407,19 @@ namespace ElvaRo.WPF.Charting
                         }
 
 
-                        TFontNET tmpFont = yAxis.m_miniScale.m_labelX.m_font;
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x, y), tmpFont, yAxis.m_miniScale.m_labelX.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelX.m_dAngle, ref yAxis.m_miniScale.m_labelX.m_rectTextMeasured);
+                        global::ElvaRo.RenderingDefinitions.SharedFont tmpFont = yAxis.m_miniScale.m_labelX.m_font;
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x, y), tmpFont, yAxis.m_miniScale.m_labelX.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)rotationPoint, (global::ElvaRo.RenderingDefinitions.Alignment)textAlign, yAxis.m_miniScale.m_labelX.m_dAngle, ref yAxis.m_miniScale.m_labelX.m_rectTextMeasured);
 
-                        axesRects.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.CreateShadowTexts(tt));
+                        axesRects.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.MakeShadowBatchTextDrawItems(tt));
                         axesRects.Add(tt);
                         yAxis.m_miniScale.m_labelX.m_rectTextMeasured = this.rbjbe(label, tmpFont);
 
-                        PointFloat tmt = GetAppropriatePointInPixels(tt, rbjbe);
+                        PointFloat tmt = rbjol(tt, rbjbe).ToChartType();
                         RectangleRD useTMt = new RectangleRD(tmt.X - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2,
                             tmt.Y - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2, yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width,
                             yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height);
 
-                        DrawTextBackGround(useTMt,
+                        FillShape(useTMt,
                                             new PointFloat(.5f, .5f), yAxis.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty,
                                             yAxis.m_miniScale.m_labelX.m_dAngle, yAxis.m_miniScale.m_labelX.m_border.m_style,
                                             (float)yAxis.m_miniScale.m_labelX.m_border.m_dWidth, yAxis.m_miniScale.m_labelX.m_border.m_color1,

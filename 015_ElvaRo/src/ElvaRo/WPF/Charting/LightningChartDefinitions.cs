@@ -527,31 +527,31 @@ namespace ElvaRo.WPF.Charting
                         {
                             int valueIndex = 0;
                             int valueCount = tickValues.Length;
-                            // rbqlu is replaced by successive tick values for as long as it is 0
+                            // m_dGridFillStartValue is replaced by successive tick values for as long as it is 0
                             // or ChartTools.rbimf is true for it. The phase test below therefore
                             // always compares against a real tick value when there is one.
-                            while ((ChartTools.IsNaN(axis.rbqlu) || axis.rbqlu == 0d) && valueIndex < valueCount)
+                            while ((ChartTools.IsNaN(axis.m_dGridFillStartValue) || axis.m_dGridFillStartValue == 0d) && valueIndex < valueCount)
                             {
-                                axis.rbqlu = tickValues[valueIndex++];
+                                axis.m_dGridFillStartValue = tickValues[valueIndex++];
                             }
                             double stripPeriod = (tickValues[1] - tickValues[0]) * 2d;
                             int startPoint = 0;
                             // Stripe phase check. The stripe period is two tick intervals, and
-                            // axis.rbqlu holds the tick that a shaded stripe starts from, kept on
+                            // axis.m_dGridFillStartValue holds the tick that a shaded stripe starts from, kept on
                             // the axis between calls. If the first tick's remainder within the
-                            // period differs from rbqlu's remainder by more than period/8, the
+                            // period differs from m_dGridFillStartValue's remainder by more than period/8, the
                             // first tick is off phase and striping starts one tick later. Example:
-                            // ticks 20, 30, 40 give a period of 20. With rbqlu = 10 the remainders
-                            // 0 and 10 differ by more than 2.5, so rbqlu becomes 30 and startPoint
+                            // ticks 20, 30, 40 give a period of 20. With m_dGridFillStartValue = 10 the remainders
+                            // 0 and 10 differ by more than 2.5, so m_dGridFillStartValue becomes 30 and startPoint
                             // becomes 2. The period/8 margin absorbs rounding in the % results.
-                            if (stripPeriod / 8d < Math.Abs(Math.Abs(tickValues[0] % stripPeriod) - Math.Abs(axis.rbqlu % stripPeriod)))
+                            if (stripPeriod / 8d < Math.Abs(Math.Abs(tickValues[0] % stripPeriod) - Math.Abs(axis.m_dGridFillStartValue % stripPeriod)))
                             {
-                                axis.rbqlu = tickValues[1];
+                                axis.m_dGridFillStartValue = tickValues[1];
                                 startPoint = 2;
                             }
                             else
                             {
-                                axis.rbqlu = tickValues[0];
+                                axis.m_dGridFillStartValue = tickValues[0];
                             }
                             RectangleRD strip = default(RectangleRD);
                             strip.Y = rbjey;
@@ -715,11 +715,11 @@ namespace ElvaRo.WPF.Charting
                                         int[] gridColors = null;
                                         if (segment != null)
                                         {
-                                            gridColors = axis.rbqmn(majorGridPoints, customTickColors, customTickFlags, rbixc, (int)segment.DrawRectangle.Width, axis.m_majorGrid);
+                                            gridColors = axis.GetGridLineColors(majorGridPoints, customTickColors, customTickFlags, m_viewXY, rbixc, (int)segment.DrawRectangle.Width, axis.m_majorGrid);
                                         }
                                         else
                                         {
-                                            gridColors = axis.rbqmn(majorGridPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
+                                            gridColors = axis.GetGridLineColors(majorGridPoints, customTickColors, customTickFlags, m_viewXY, rbixc, rbixd, axis.m_majorGrid);
                                         }
                                         m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, gridColors);
                                     }
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi majorGrid;
                                 if (axis.m_bCustomTicksEnabled)
                                 {
-                                    int[] gridColors = axis.rbqmn(majorTickPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
+                                    int[] gridColors = axis.GetGridLineColors(majorTickPoints, customTickColors, customTickFlags, m_viewXY, rbixc, rbixd, axis.m_majorGrid);
                                     majorGrid = m_rdGDI.MakeCustomLineDrawData(ExtendLinesToGraphArea(majorGridPoints, true).ToRenderingType(), true, gridLineStyle, false, gridColors);
                                 }
                                 else
@@ -1130,9 +1130,9 @@ namespace ElvaRo.WPF.Charting
                         int majorTickExtent = GetTickLength(axis, axis.m_majorTickStyle, onTop, true);
                         int minorTickExtent = GetTickLength(axis, axis.m_minorTickStyle, onTop, false);
                         // Title offset is the largest of the thickness, the major extent and the
-                        // minor extent + 2, plus rbqiy, the label gap and the label height.
+                        // minor extent + 2, plus m_fTitleHeight, the label gap and the label height.
                         // Example: max(3, 8, 6) + 5 = 13, then + 4 + 12 = 29.
-                        int offset = (int)(Math.Max(Math.Max(axis.m_dAxisThickness, (double)majorTickExtent), (double)(minorTickExtent + 2)) + axis.rbqiy);
+                        int offset = (int)(Math.Max(Math.Max(axis.m_dAxisThickness, (double)majorTickExtent), (double)(minorTickExtent + 2)) + axis.m_fTitleHeight);
                         int tickExtent = offset;
                         offset += (int)axis.m_dLabelTickGap;
                         float originalY = titleY;
@@ -1153,7 +1153,7 @@ namespace ElvaRo.WPF.Charting
                         axis.m_title.m_iDistanceFromAxis = 0;
                         if (onTop && tickExtent < minorTickExtent)
                         {
-                            titleY = originalY - minorTickExtent - axis.rbqiy;
+                            titleY = originalY - minorTickExtent - axis.m_fTitleHeight;
                         }
                         if (!hardware)
                         {

@@ -160,12 +160,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         internal TextMeasureInfo m_measureInfoDynamic = new TextMeasureInfo();
         #endregion
 
-        #region >--- GetClientSize ---
+        #region >--- CalculateAxisHeight ---
 
         [NonSerialized]
         internal List<float> m_listLabelWidths = new List<float>();
+        /// <summary>
+        /// Tick draw data the chart caches per sweep page and axis index (LightningChart.21 pads them with nulls up to
+        /// the axis index and rebuilds a slot when it is null).
+        /// </summary>
         [NonSerialized]
-        internal float m_clientSize = -1f;
+        internal List<ElvaRo.RenderingEngine.DrawData> m_ddMajorTicksList0 = new List<ElvaRo.RenderingEngine.DrawData>(), m_ddMajorTicksList1 = new List<ElvaRo.RenderingEngine.DrawData>();
+        [NonSerialized]
+        internal List<ElvaRo.RenderingEngine.DrawData> m_ddMinorTicksList0 = new List<ElvaRo.RenderingEngine.DrawData>(), m_ddMinorTicksList1 = new List<ElvaRo.RenderingEngine.DrawData>();
         #endregion
 
         public AxisX(ElvaRo.WPF.BindableCharting.Views.ViewXY.ViewXY owner) : base(owner)
@@ -326,6 +332,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             m_listTextBuffers4 = new List<Shape_TextBufferProxy>();
             m_listLabelWidths = new List<float>();
             m_measureInfo = new TextMeasureInfo();
+            m_ddMajorTicksList0 = new List<ElvaRo.RenderingEngine.DrawData>();
+            m_ddMajorTicksList1 = new List<ElvaRo.RenderingEngine.DrawData>();
+            m_ddMinorTicksList0 = new List<ElvaRo.RenderingEngine.DrawData>();
+            m_ddMinorTicksList1 = new List<ElvaRo.RenderingEngine.DrawData>();
             m_listAreaRects = new List<RectangleRD>();
             m_mainAreaRect = new RectangleRD();
             m_splitAreaRect = new RectangleRD();
@@ -334,7 +344,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             m_splitLayerIndex = -1;
             // A negative client size means not measured; GetClientSize recalculates only while
             // this is negative.
-            m_clientSize = -1f;
+            m_fAxisHeight = -1f;
             m_measureInfoDynamic = new TextMeasureInfo();
 
         }
@@ -482,8 +492,17 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             m_textBuffer4 = null;
             m_textBuffer1 = null;
             m_textBuffer3 = null;
-            // Resetting to -1 forces GetClientSize to measure again on the next layout.
-            m_clientSize = -1f;
+            foreach (List<ElvaRo.RenderingEngine.DrawData> list in new[] { m_ddMajorTicksList0, m_ddMajorTicksList1, m_ddMinorTicksList0, m_ddMinorTicksList1 })
+            {
+                if (list == null) continue;
+                foreach (ElvaRo.RenderingEngine.DrawData dd in list)
+                {
+                    if (dd != null) ElvaRo.RenderingEngine.DrawData.Dispose(dd);
+                }
+                list.Clear();
+            }
+            // Resetting to -1 forces CalculateAxisHeight to measure again on the next layout.
+            m_fAxisHeight = -1f;
         }
 
         /// <summary>
@@ -2273,13 +2292,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         /// <summary>
         /// Height the axis needs below or above the graph: ticks, labels, title and units. The
-        /// result is cached until m_clientSize is reset to a negative value.
+        /// result is cached until m_fAxisHeight is reset to a negative value.
         /// </summary>
-        internal float GetClientSize(ElvaRo.WPF.BindableCharting.Views.ViewXY.AxisLayout axisLayout, int axisIndex, double minValue, double maxValue, LightningChart.delegateMeasureString sizeCalculation, int lengthPx, bool recalculate = false)
+        internal float CalculateAxisHeight(ElvaRo.WPF.BindableCharting.Views.ViewXY.AxisLayout axisLayout, int axisIndex, double minValue, double maxValue, LightningChart.delegateMeasureString sizeCalculation, int lengthPx, bool recalculate = false)
         {
-            if (0f <= m_clientSize)
+            if (0f <= m_fAxisHeight)
             {
-                return m_clientSize;
+                return m_fAxisHeight;
             }
             ElvaRo.RenderingDefinitions.SharedFont labelFont = m_labelsFont;
             float labelsSize = 0f;
@@ -2494,8 +2513,96 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double axisSize = (float)m_dAxisThickness;
             axisSize = Math.Max(axisSize, m_scaleNib.m_size.m_dHeight);
             axisSize += size;
-            m_clientSize = (float)axisSize;
-            return m_clientSize;
+            m_fAxisHeight = (float)axisSize;
+            return m_fAxisHeight;
+        }
+
+        /// <summary>
+        /// Custom major ticks (or grid lines) of the X axis inside axisMin..axisMax: AxisY.CalculateTickMajor's body for the
+        /// range that the caller draws (LightningChart.21 passes the visible X range; written from that caller and the Y twin).
+        /// </summary>
+        internal double[] CalculateTickMajor(double axisMin, double axisMax, ref bool[] aVisible, ref double[] aCustomTickLen, ref int[] aCustomTickColor, bool drawGrid, bool drawTicks, ref double iMaxTickLen)
+        {
+            double [] ret = null;
+            // Ticks store two colours per value, one for each end of the tick line. Values outside
+            // the range are dropped and all arrays are trimmed to the kept count.
+            if (m_bCustomTicksEnabled)
+            {
+                int iCountColor = 0;
+                if (drawTicks)
+                {
+                    var tickLines = m_listSortedCustomAxisTicks;
+                    int count = tickLines.Count;
+                    double[] ret2 = new double[count];
+                    aCustomTickLen = new double[count];
+                    int n = 0;
+                    aVisible = new bool[count];
+                    aCustomTickColor = new int[count * 2];
+                    for (int i = 0; i < count; i++)
+                    {
+                        aVisible[i] = tickLines[i].m_bVisible;
+                        if (aVisible[i])
+                        {
+                            if (tickLines[i].m_style == CustomTickStyle.Tick ||
+                                tickLines[i].m_style == CustomTickStyle.Both)
+                            {
+                                aCustomTickLen[n] = tickLines[i].m_iLength;
+                                iMaxTickLen = Math.Max(aCustomTickLen[n], iMaxTickLen);
+                                double value = tickLines[i].m_dValue;
+                                if (axisMin <= value && value <= axisMax)
+                                {
+                                    ret2[n++] = value;
+                                    aCustomTickColor[iCountColor] = tickLines[i].m_color.ToArgb();
+                                    aCustomTickColor[iCountColor + 1] = aCustomTickColor[iCountColor];
+                                    iCountColor += 2;
+                                }
+                            }
+                        }
+                    }
+                    if (n != count)
+                    {
+                        Array.Resize<double>(ref ret2, n);
+                        Array.Resize<double>(ref aCustomTickLen, n);
+                        Array.Resize<int>(ref aCustomTickColor, n * 2);
+                    }
+                    ret = ret2;
+                }
+                else
+                {
+                    // Grids store one colour per kept value. A hidden grid, or one not of Grid or
+                    // Both style, keeps colour 0.
+                    CustomAxisTickCollection custGrids = m_listSortedCustomGrids;
+                    int count = custGrids.Count;
+                    double[] ret2 = new double[count];
+                    aCustomTickLen = new double[count];
+                    int n = 0;
+                    aVisible = new bool[count];
+                    aCustomTickColor = new int[count];
+                    for (int i = 0; i < count; i++)
+                    {
+                        aVisible[i] = custGrids[i].m_bVisible;
+                        double value = custGrids[i].m_dValue;
+                        if (axisMin <= value && value <= axisMax)
+                        {
+                            if (aVisible[i])
+                            {
+                                if (custGrids[i].m_style == CustomTickStyle.Grid ||
+                                    custGrids[i].m_style == CustomTickStyle.Both)
+                                    aCustomTickColor[iCountColor] = custGrids[i].m_color.ToArgb();
+                            }
+
+                            ret2[n++] = custGrids[i].m_dValue;
+                        }
+                    }
+                    if (n != count)
+                    {
+                        Array.Resize<double>(ref ret2, n);
+                        Array.Resize<int>(ref aCustomTickColor, n);
+                    }
+                    ret = ret2;
+                }
+            }
+            return ret;
         }
 
         /// <summary>
@@ -2503,7 +2610,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// degrees, swapping width and height for the odd quadrants. Example: 100 × 20 at 30° gives
         /// ceil(100·0.866 + 20·0.5) = 97.
         /// </summary>
-        internal static float CalculateClientWidth(string string_, ElvaRo.RenderingDefinitions.SharedFont textBoxLook, double angleWanted, LightningChart.delegateMeasureString delegate_)
+        internal static float CalculateWidthOfString(string string_, ElvaRo.RenderingDefinitions.SharedFont textBoxLook, double angleWanted, LightningChart.delegateMeasureString delegate_)
         {
             RectangleRD rectangleRD = RectangleRD.Empty;
             if (delegate_ != null)
@@ -3030,7 +3137,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
                 m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
                 area.MajorTicks = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.DrawRectangle.Width);
-                GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.m_measureString, (int)area.DrawRectangle.Width, true);
+                CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.m_measureString, (int)area.DrawRectangle.Width, true);
                 // The pixel scale uses the width minus one pixel, like the value-to-coordinate
                 // conversions.
                 m_measureInfo.vumtb.wpasf = (width - 1 - marginLeft - marginRight) / range;
@@ -3046,9 +3153,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     m_measureInfo.vumta.Add(splitArea);
                     m_listAreaRects.Add(area.DrawRectangle);
                     splitArea.MajorTicks = GetDivLabelValuesByDivSpacing(splitArea.Minimum, splitArea.Maximum, 1, (int)splitArea.DrawRectangle.Width);
-                    m_clientSize = -1f;
+                    m_fAxisHeight = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.m_measureString, (int)area.DrawRectangle.Width, false);
+                    CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.m_measureString, (int)area.DrawRectangle.Width, false);
                     m_measureInfo.vumtc.wpasc = m_measureInfo.vumtb.wpasc;
                     m_measureInfo.vumtc.wpasd = m_measureInfo.vumtb.wpasd;
                     m_measureInfo.vumtc.wpasf = m_measureInfo.vumtb.wpasf;
@@ -3143,18 +3250,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                     }
                     widestArea.MajorTicks = GetDivLabelValuesByDivSpacing(widestArea.Minimum, widestArea.Maximum, 0, (int)widestArea.DrawRectangle.Width);
-                    m_clientSize = -1f;
+                    m_fAxisHeight = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.Minimum, widestArea.Maximum, m_chart.m_measureString, (int)widestArea.DrawRectangle.Width, true);
+                    CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.Minimum, widestArea.Maximum, m_chart.m_measureString, (int)widestArea.DrawRectangle.Width, true);
                 }
                 foreach (AxisRange otherArea in m_measureInfo.vumsz)
                 {
                     m_listAreaRects.Add(otherArea.DrawRectangle);
                     if (otherArea != widestArea)
                     {
-                        m_clientSize = -1f;
+                        m_fAxisHeight = -1f;
                         m_fCachedExtent = -1f;
-                        GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), otherArea.Minimum, otherArea.Maximum, m_chart.m_measureString, (int)otherArea.DrawRectangle.Width, false);
+                        CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), otherArea.Minimum, otherArea.Maximum, m_chart.m_measureString, (int)otherArea.DrawRectangle.Width, false);
                         if (!m_bCustomTicksEnabled)
                         {
                             otherArea.MajorTicks = GetDivLabelValuesByDivSpacing(otherArea.Minimum, otherArea.Maximum, 0, (int)otherArea.DrawRectangle.Width);
@@ -3186,9 +3293,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     singleArea.MajorTicks = null;
                 }
-                m_clientSize = -1f;
+                m_fAxisHeight = -1f;
                 m_fCachedExtent = -1f;
-                GetClientSize(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.m_measureString, (int)singleArea.DrawRectangle.Width, true);
+                CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.m_measureString, (int)singleArea.DrawRectangle.Width, true);
                 m_measureInfo.vumsz.Add(singleArea);
             }
             if (extraScaleBreaks != null)
@@ -3540,7 +3647,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Like CalculateScaleBreakGaps but over the working list and the current range; it also
         /// returns the breaks cut at each end.
         /// </summary>
-        internal float CalculateExtraScaleBreaks(ref ScaleBreak scaleBreakMin, ref ScaleBreak scaleBreakMax, ref float scaleBreakBeginGap, ref float scaleBreakEndGap)
+        internal float GetOverlapOnAxisMinMax(ref ScaleBreak scaleBreakMin, ref ScaleBreak scaleBreakMax, ref float scaleBreakBeginGap, ref float scaleBreakEndGap)
         {
             if (m_listScaleBreaks == null)
             {
@@ -3642,7 +3749,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 float beginGap = 0f;
                 float endGap = 0f;
-                gaps = CalculateExtraScaleBreaks(ref beginBreak, ref endBreak, ref beginGap, ref endGap);
+                gaps = GetOverlapOnAxisMinMax(ref beginBreak, ref endBreak, ref beginGap, ref endGap);
                 List<ScaleBreak> extraScaleBreaks;
                 double visibleRange;
                 double gapsTotal;
@@ -4749,7 +4856,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 return rectangleRD.Height;
             }
             m_fCachedExtent = Math.Max(m_fCachedExtent, AxisBase.CalculateSizeOfString(text, labelFont, m_dLabelsAngle, sizeCalculation).Height);
-            return AxisX.CalculateClientWidth(text, labelFont, m_dLabelsAngle, sizeCalculation);
+            return AxisX.CalculateWidthOfString(text, labelFont, m_dLabelsAngle, sizeCalculation);
         }
 
 

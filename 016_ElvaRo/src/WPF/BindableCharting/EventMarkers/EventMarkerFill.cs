@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 		/// Returns null for a null source. The copy takes colours, style, fill type and bitmap; the
 		/// gradient direction keeps its default.
 		/// </summary>
-		internal static EventMarkerFill amylz(EventMarkerFill source, bool copyFlag)
+		internal static EventMarkerFill Clone(EventMarkerFill source, bool copyFlag)
 		{
 			if (source == null)
 			{
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 			EventMarkerFill evdFill = new EventMarkerFill(source.m_owner as IChartNode);
 			if (source.m_bitmapFill != null)
 			{
-				evdFill.m_bitmapFill = BitmapFill.amylz(source.m_bitmapFill, copyFlag);
+				evdFill.m_bitmapFill = BitmapFill.Clone(source.m_bitmapFill, copyFlag);
 			}
 			ChartTools.SetColorRD(ref evdFill.m_color, source.m_color, ref evdFill.m_colorUI);
 			// The gradient render colour is rebuilt from the source's UI colour rather than

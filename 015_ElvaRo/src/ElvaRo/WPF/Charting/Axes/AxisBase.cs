@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 if (m_listCustomAxisTicks != null)
                 {
-                    m_listCustomAxisTicks.DisposeAllAndClear<CustomAxisTick>();
+                    m_listCustomAxisTicks.DisposeAllAndClear();
                 }
                 if (m_listSortedCustomAxisTicks != null)
                 {

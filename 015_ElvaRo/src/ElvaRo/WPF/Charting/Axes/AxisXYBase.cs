@@ -139,6 +139,12 @@ namespace ElvaRo.WPF.Charting.Axes
         internal int m_iMouseDownY;
 
         /// <summary>
+        /// Value of the first major tick that the grid fill starts from (016 AxisXYBase).
+        /// </summary>
+        [System.NonSerialized]
+        internal double m_dGridFillStartValue;
+
+        /// <summary>
         /// Last pixel shift that gave finite values on a logarithmic pan.
         /// </summary>
         [System.NonSerialized]

@@ -1390,13 +1390,13 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 #endregion ConstantLine
                 #region ImageLayer
-                else if (series is ImageLayer)
+                else if (series is SeriesXY.ImageLayer)
                 {
                     double xMin;
                     double xMax;
                     double yMin;
                     double yMax;
-                    (series as ImageLayer).GetMinMaxValues(out xMin, out xMax, out yMin, out yMax);
+                    (series as SeriesXY.ImageLayer).GetMinMaxValues(out xMin, out xMax, out yMin, out yMax);
                     aMinMax[i].max = yMax;
                     aMinMax[i].min = yMin;
                     aMinMax[i].isSet = true;

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		}
 
 		[NonSerialized]
-		internal List<ShapeMergeItem> CreateValueBuffer;
+		internal List<BarDrawItemData3D> CreateValueBuffer;
 
 		#endregion
 
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 		private void Constructor()
 		{
-			CreateValueBuffer = new List<ShapeMergeItem>();
+			CreateValueBuffer = new List<BarDrawItemData3D>();
 
 			SetupValueSettings();
 			SetupTitleSettings();
@@ -475,17 +475,17 @@ namespace ElvaRo.WPF.Charting.Series3D
 			float fBestDistance = float.MaxValue;
 			int iBestBarIndex = -1;
 
-			foreach (ShapeMergeItem bu in this.CreateValueBuffer)
+			foreach (BarDrawItemData3D bu in this.CreateValueBuffer)
 			{
-				BoundingBox bb = bu.BoundingBox;
+				BoundingBox bb = bu.Bounds;
 				Vector3 iPos;
 				if (userInteractiveDeviceRay.Intersects(ref bb, out iPos) == true)
 				{
 					float fDistance = Vector3.Distance(userInteractiveDeviceRay.Position, iPos);
-					if (fDistance < fBestDistance && bu.RawInputType == BarDrawItemType3D.Bar)
+					if (fDistance < fBestDistance && bu.ItemType == BarDrawItemType3D.Bar)
 					{
 						fBestDistance = fDistance;
-						iBestBarIndex = bu.ValueIndex;
+						iBestBarIndex = bu.Index;
 					}
 				}
 			}
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			foreach (var bu in this.CreateValueBuffer)
 			{
-				ShapeBufferSlim.Release(bu.rawShape);
+				ShapeBufferSlim.Release(bu.Geometry);
 			}
 			this.CreateValueBuffer.Clear();
 
@@ -675,41 +675,41 @@ namespace ElvaRo.WPF.Charting.Series3D
 				{
 					case BarViewGrouping3D.Manhattan:
 					{
-						ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title);
+						BarDrawItemData3D bufferAll = new BarDrawItemData3D(this, BarDrawItemType3D.Title);
 						Vector3 posAll0 = view.Point3DToCoordW(m_axisX.m_dMaximum, m_dBaseLevel, m_axisZ.m_dMinimum + seriesDepthShare / 2 + m_iSeriesIndex * seriesDepthShare, this);
 						Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
-						bufferAll.BoundingBox.Minimum = posAll;
-						bufferAll.BoundingBox.Maximum = posAll;
-						bufferAll.rawInputData = m_title;
+						bufferAll.Bounds.Minimum = posAll;
+						bufferAll.Bounds.Maximum = posAll;
+						bufferAll.Title = m_title;
 						this.CreateValueBuffer.Add(bufferAll);
 						break;
 					}
 					case BarViewGrouping3D.StackedIndexed:
 					case BarViewGrouping3D.StackedByXValue:
 					{
-						ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title);
+						BarDrawItemData3D bufferAll = new BarDrawItemData3D(this, BarDrawItemType3D.Title);
 						// The stacked title sits at the middle of the first value's stack segment,
 						// so the first stored value must be non-null here.
 						Vector3 posAll0 = view.Point3DToCoordW(m_axisX.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dPositionBottom + m_aValues[0].Y / 2, m_axisZ.m_dMinimum, this);
 						Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
-						bufferAll.BoundingBox.Minimum = posAll;
-						bufferAll.BoundingBox.Maximum = posAll;
-						bufferAll.rawInputData = m_title;
+						bufferAll.Bounds.Minimum = posAll;
+						bufferAll.Bounds.Maximum = posAll;
+						bufferAll.Title = m_title;
 						this.CreateValueBuffer.Add(bufferAll);
 						break;
 					}
 					case BarViewGrouping3D.StackedStretchedToSum:
 					{
-						ShapeMergeItem buffer = new ShapeMergeItem(this, BarDrawItemType3D.Title);
+						BarDrawItemData3D buffer = new BarDrawItemData3D(this, BarDrawItemType3D.Title);
 						// Same placement as the stacked case, but scaled by the stretch factor of
 						// the first value's group.
 						double pos2 = m_dBaseLevel + m_aValues[0].m_dPositionBottom * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroup.m_dSumValue;
 						pos2 += m_aValues[0].Y * view.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroup.m_dSumValue / 2;
 						Vector3 pos3 = view.Point3DToCoordW(m_axisX.m_dMinimum, pos2, m_axisZ.m_dMinimum, this);
 						Vector3 pos4 = new Vector3((float)(pos3.X + m_title.m_worldOffset.X), (float)(pos3.Y + m_title.m_worldOffset.Y), (float)(pos3.Z + m_title.m_worldOffset.Z));
-						buffer.BoundingBox.Minimum = pos4;
-						buffer.BoundingBox.Maximum = pos4;
-						buffer.rawInputData = m_title;
+						buffer.Bounds.Minimum = pos4;
+						buffer.Bounds.Maximum = pos4;
+						buffer.Title = m_title;
 						this.CreateValueBuffer.Add(buffer);
 						break;
 					}
@@ -740,14 +740,14 @@ namespace ElvaRo.WPF.Charting.Series3D
 						case BarViewGrouping3D.GroupedIndexed:
 						case BarViewGrouping3D.GroupedByXValue:
 						{
-							ShapeMergeItem bufferAll = new ShapeMergeItem(this, BarDrawItemType3D.Title, i);
+							BarDrawItemData3D bufferAll = new BarDrawItemData3D(this, BarDrawItemType3D.Title, i);
 							// Grouped titles sit under each bar on the Y axis minimum, at the
 							// front of the Z range.
 							Vector3 posAll0 = view.Point3DToCoordW(x, m_axisY.m_dMinimum, m_axisZ.m_dMinimum, this);
 							Vector3 posAll = new Vector3((float)(posAll0.X + m_title.m_worldOffset.X), (float)(posAll0.Y + m_title.m_worldOffset.Y), (float)(posAll0.Z + m_title.m_worldOffset.Z));
-							bufferAll.BoundingBox.Minimum = posAll;
-							bufferAll.BoundingBox.Maximum = posAll;
-							bufferAll.rawInputData = m_title;
+							bufferAll.Bounds.Minimum = posAll;
+							bufferAll.Bounds.Maximum = posAll;
+							bufferAll.Title = m_title;
 							this.CreateValueBuffer.Add(bufferAll);
 							break;
 						}
@@ -755,32 +755,32 @@ namespace ElvaRo.WPF.Charting.Series3D
 					}
 				}
 
-				ShapeMergeItem buffer = new ShapeMergeItem(this, BarDrawItemType3D.Bar, i);
+				BarDrawItemData3D buffer = new BarDrawItemData3D(this, BarDrawItemType3D.Bar, i);
 				switch (m_shape)
 				{
 				case BarShape3D.Simple:
-					buffer.rawShape = DrawSimpleBarValue(height, bottom, barWidth, barDepth);
+					buffer.Geometry = DrawSimpleBarValue(height, bottom, barWidth, barDepth);
 					break;
 				case BarShape3D.Cone:
-					buffer.rawShape = DrawConeBarValue(height, bottom, barWidth, barDepth, m_iDetailLevel, false);
+					buffer.Geometry = DrawConeBarValue(height, bottom, barWidth, barDepth, m_iDetailLevel, false);
 					break;
 				case BarShape3D.ReversedCone:
-					buffer.rawShape = DrawConeBarValue(height, bottom, barWidth, barDepth, m_iDetailLevel, true);
+					buffer.Geometry = DrawConeBarValue(height, bottom, barWidth, barDepth, m_iDetailLevel, true);
 					break;
 				case BarShape3D.Cylinder:
-					buffer.rawShape = DrawCylinderBarValue(height, bottom, barWidth, barDepth, m_iDetailLevel);
+					buffer.Geometry = DrawCylinderBarValue(height, bottom, barWidth, barDepth, m_iDetailLevel);
 					break;
 				case BarShape3D.Beveled:
-					buffer.rawShape = DrawBeveledBarValue(height, bottom, barWidth, barDepth);
+					buffer.Geometry = DrawBeveledBarValue(height, bottom, barWidth, barDepth);
 					break;
 				case BarShape3D.Pyramid:
-					buffer.rawShape = DrawPyramidBarValue(height, bottom, barWidth, barDepth, false);
+					buffer.Geometry = DrawPyramidBarValue(height, bottom, barWidth, barDepth, false);
 					break;
 				case BarShape3D.ReversedPyramid:
-					buffer.rawShape = DrawPyramidBarValue(height, bottom, barWidth, barDepth, true);
+					buffer.Geometry = DrawPyramidBarValue(height, bottom, barWidth, barDepth, true);
 					break;
 				case BarShape3D.RoundedCylinder:
-					buffer.rawShape = DrawRoundedCylinderBarValue(height, bottom, barWidth, barDepth, m_iDetailLevel, m_iDetailLevel / 4);
+					buffer.Geometry = DrawRoundedCylinderBarValue(height, bottom, barWidth, barDepth, m_iDetailLevel, m_iDetailLevel / 4);
 					break;
 				case BarShape3D.Ellipsoid:
 				{
@@ -792,17 +792,17 @@ namespace ElvaRo.WPF.Charting.Series3D
 					float pX = m_axisX.ValueToCoordinate(x, view.m_dimensions.m_dWidth);
 					float pZ = m_axisZ.ValueToCoordinate(z, view.m_dimensions.m_dDepth);
 					Vector3 center = new Vector3(pX, pY, pZ);
-					buffer.BoundingBox.Minimum = view.Point3DToCoordW(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
-					buffer.BoundingBox.Maximum = view.Point3DToCoordW(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
-					buffer.rawShape = m_Chart.m_rd.CreateSphere(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
-					m_Chart.m_rd.EditSubsetMaterialDiffuseColor(buffer.rawShape, RenderHelpers.ToColorRD(m_material.DiffuseColor));
+					buffer.Bounds.Minimum = view.Point3DToCoordW(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
+					buffer.Bounds.Maximum = view.Point3DToCoordW(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
+					buffer.Geometry = m_Chart.m_rd.CreateSphere(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
+					m_Chart.m_rd.EditSubsetMaterialDiffuseColor(buffer.Geometry, RenderHelpers.ToColorRD(m_material.DiffuseColor));
 					float sizeY = (float)Math.Abs(p0 - p1);
 					// The scaling is stored into the shape itself, and the world matrix is then
 					// reset so the scaling is not applied a second time at render.
-					buffer.rawModeWorldMatrix = Matrix.Scaling(barWidth, sizeY, barDepth);
-					m_Chart.m_rd.EditShapeModeWorldMatrix(buffer.rawShape, ref buffer.rawModeWorldMatrix);
-					buffer.rawModeLocalMatrix = Matrix.Translation(center);
-					buffer.rawModeWorldMatrix = Matrix.Identity;
+					buffer.NormalMatrix = Matrix.Scaling(barWidth, sizeY, barDepth);
+					m_Chart.m_rd.EditShapeModeWorldMatrix(buffer.Geometry, ref buffer.NormalMatrix);
+					buffer.TransformMatrix = Matrix.Translation(center);
+					buffer.NormalMatrix = Matrix.Identity;
 					break;
 				}
 				}
@@ -813,8 +813,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 				{
 					// The hit box spans from bottom to top in world units and extends by half the
 					// width and depth on each side.
-					buffer.BoundingBox.Minimum = view.Point3DToCoordW(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
-					buffer.BoundingBox.Maximum = view.Point3DToCoordW(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
+					buffer.Bounds.Minimum = view.Point3DToCoordW(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
+					buffer.Bounds.Maximum = view.Point3DToCoordW(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 
 					double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
 					double p1 = m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight);
@@ -822,8 +822,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 					float pX = m_axisX.ValueToCoordinate(x, view.m_dimensions.m_dWidth);
 					float pZ = m_axisZ.ValueToCoordinate(z, view.m_dimensions.m_dDepth);
 					Vector3 p = new Vector3(pX, pY, pZ);
-					buffer.rawModeLocalMatrix = Matrix.Translation(p);
-					buffer.rawModeWorldMatrix = Matrix.Identity;
+					buffer.TransformMatrix = Matrix.Translation(p);
+					buffer.NormalMatrix = Matrix.Identity;
 				}
 				this.CreateValueBuffer.Add(buffer);
 
@@ -832,12 +832,12 @@ namespace ElvaRo.WPF.Charting.Series3D
 				if (m_valueLabelStyle.m_bVisible)
 				{
 					// bar's value is to be shown at the end cap
-					ShapeMergeItem bufferValue = new ShapeMergeItem(this, BarDrawItemType3D.Value, i);
+					BarDrawItemData3D bufferValue = new BarDrawItemData3D(this, BarDrawItemType3D.Value, i);
 					Vector3 posValue0 = view.Point3DToCoordW(x, height + bottom, z, this);
 					Vector3 posValue = new Vector3((float)(posValue0.X + m_valueLabelStyle.m_worldOffset.X), (float)(posValue0.Y + m_valueLabelStyle.m_worldOffset.Y), (float)(posValue0.Z + m_valueLabelStyle.m_worldOffset.Z));
-					bufferValue.BoundingBox.Minimum = posValue;
-					bufferValue.BoundingBox.Maximum = posValue;
-					bufferValue.m_bTextShadow = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
+					bufferValue.Bounds.Minimum = posValue;
+					bufferValue.Bounds.Maximum = posValue;
+					bufferValue.Marked = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
 
 					m_valueLabelStyle.m_rectangle = RectangleRD.Empty;
 
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					// culture.
 					ValueToString(this, Params);
 
-					bufferValue.m_text = Params.ValueAsString;
+					bufferValue.TitleText = Params.ValueAsString;
 					this.CreateValueBuffer.Add(bufferValue);
 				}
 			}
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		{
 			// Fields marked NonSerialized are empty after deserialization, so the buffer list and
 			// the lock are rebuilt and the hovered index reset.
-			CreateValueBuffer = new List<ShapeMergeItem>();
+			CreateValueBuffer = new List<BarDrawItemData3D>();
 			m_oBufferLock = new object();
 			m_iBarIndexUnderUserInteractiveDevice = -1;
 		}

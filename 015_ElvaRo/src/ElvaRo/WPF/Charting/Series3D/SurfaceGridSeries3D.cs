@@ -277,8 +277,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				// The new column and the whole grid are scaled to pixel heights before the normals
 				// and lighting are recalculated.
-				m_axisY.PointToPixel(columnValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
-				m_axisY.PointToPixel(m_data, view.m_dimensions.m_dHeight, ref m_fZData_scaled);
+				m_axisY.ValuesToCoordinates(columnValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
+				m_axisY.ValuesToCoordinates(m_data, view.m_dimensions.m_dHeight, ref m_fZData_scaled);
 
 				// Lighting from the bottom flips the normals, and a reversed Z axis flips them
 				// once more. A bottom-lit surface on a reversed Z axis is therefore not flipped.
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				// Otherwise only the data has shifted.
 				if (re.HandleOk_Texture(th))
 				{
-					m_axisY.PointToPixel(rowValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
+					m_axisY.ValuesToCoordinates(rowValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
 
 					// A dynamic texture is shifted in place. A static texture is rebuilt from the
 					// row before last, which the loop below rescales from the data.
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 						for (int i = 0; i < dataSizeX; i++)
 						{
-							yValues[i] = m_axisY.PointToPixelScale(m_data[i, lastRow].Y, view.m_dimensions.m_dHeight);
+							yValues[i] = m_axisY.ValueToCoordinate(m_data[i, lastRow].Y, view.m_dimensions.m_dHeight);
 						}
 
 

@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         internal SurfacePoint[,] m_data;
         internal int m_iSizeX;
         internal int m_iSizeZ;
-        internal SeriesTitle m_title;
+        internal SeriesTitle3D m_title;
         internal ValueRangePalette m_palette;
         internal LineStyle3D m_lineStyleWireframe;
         internal PointDoubleXYZ m_wireframeOffset;
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             {
                 m_title.Dispose();
             }
-            m_title = new SeriesTitle(this);
+            m_title = new SeriesTitle3D(this);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ public class LegendBoxBase : DraggableObject
   {
     // Before the box belongs to a chart there is nowhere to attach routed handlers, so they are
     // parked in the store and attached when the owner is set.
-    add    { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseDownEvent   , value); else m_routedEventStore.rbgql(SeriesTitleMouseDownEvent    , value);}
+    add    { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseDownEvent   , value); else m_routedEventStore.Add(SeriesTitleMouseDownEvent    , value);}
     // With no chart, removing a handler does nothing, so a handler parked before attachment is
     // still attached later.
     remove { if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseDownEvent, value); }
@@ -84,7 +84,7 @@ public class LegendBoxBase : DraggableObject
 
   public event System.Windows.RoutedEventHandler SeriesTitleMouseUp
    {
-    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseUpEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseUpEvent, value);}
+    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseUpEvent, value); else m_routedEventStore.Add(SeriesTitleMouseUpEvent, value);}
     remove{if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseUpEvent, value); }
    }
 
@@ -101,10 +101,10 @@ public class LegendBoxBase : DraggableObject
 
   public event System.Windows.RoutedEventHandler SeriesTitleMouseClick
   {
-    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseClickEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseClickEvent, value);}
+    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseClickEvent, value); else m_routedEventStore.Add(SeriesTitleMouseClickEvent, value);}
     // Unlike the other events, the click handler can also be removed from the parked store before
     // the box is attached.
-    remove { if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseClickEvent, value); else m_routedEventStore.rbkrt(SeriesTitleMouseClickEvent, value);}
+    remove { if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseClickEvent, value); else m_routedEventStore.Remove(SeriesTitleMouseClickEvent, value);}
 
   }
 
@@ -122,7 +122,7 @@ public class LegendBoxBase : DraggableObject
 
   public event System.Windows.RoutedEventHandler SeriesTitleMouseDoubleClick
   {
-    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseDoubleClickEvent, value); else m_routedEventStore.rbgql(SeriesTitleMouseDoubleClickEvent, value); }
+    add { if(m_Chart!=null) m_Chart.AddHandler(SeriesTitleMouseDoubleClickEvent, value); else m_routedEventStore.Add(SeriesTitleMouseDoubleClickEvent, value); }
     remove { if(m_Chart!=null) m_Chart.RemoveHandler(SeriesTitleMouseDoubleClickEvent, value); }
 
   }
@@ -211,7 +211,7 @@ public class LegendBoxBase : DraggableObject
   internal bool m_bAutoSize = true;
   internal bool m_bAllowMouseResize = true;
 
-  [NonSerialized] private global::tawcw m_routedEventStore = new global::tawcw();
+  [NonSerialized] private LegendBoxRoutedEventStore m_routedEventStore = new LegendBoxRoutedEventStore();
 
   [NonSerialized] internal ColorRD m_colorHighlightSeriesTitle                = ColorRD.Yellow;
   internal        System.Windows.Media.Color m_colorHighlightSeriesTitleUI;
@@ -1147,11 +1147,11 @@ protected override void Dispose(bool disposing)
 
 	if (m_routedEventStore != null)
 	{
-   		// Parked routed handlers are handed back to the chart before the store is disposed, but
+   		// Parked routed handlers are removed from the chart before the store is disposed, but
    		// only when a chart is attached.
    		if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
    		{
-     		m_routedEventStore.rbkrv(m_Chart);
+     		m_routedEventStore.RemoveHandlersFrom(m_Chart);
    		}
    		m_routedEventStore.Dispose();
 	}
@@ -1551,7 +1551,7 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
     {
 		if (m_Chart != null)
 		{
-			m_routedEventStore.rbkru(m_Chart);
+			m_routedEventStore.AddHandlersTo(m_Chart);
 		}
     }
 

@@ -1,0 +1,55 @@
+// 015 join (Session 7, A round 3): 016 LightningChart.6.cs CheckDrawingReady (:177) under the name 015's callers use,
+// IsChartReadyForImageCapture (LanneRen.NET4:482/579/867: 015 SaveToStream's `false == IsChartReadyForImageCapture() || null ==
+// stream` = 016 LightningChart.4:329 `!CheckDrawingReady() || stream == null`), and 016 LightningChart.6.cs:394 MeasureText (D9
+// request; Maps/LanneRen.WPF.Charting.NET4, Nags/LanneRen_NAGS, 023 ViewXY.10 call it). 015 names: HandleChartMessage = OnChartMessage,
+// m_measureString = rbjbe, m_fDPIXCoeff/m_fDPIYCoeff = rbjaj/rbjak (016 LanneRen.10:548 / 015 ElvaRo.WPF.Charting.cs:371 pass them to
+// the legend layout the same way; 015 LanneRen.2:108 sets rbjak = DpiYFactor).
+using System.Diagnostics;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.Charting
+{
+    public sealed partial class LightningChart
+    {
+        private bool IsChartReadyForImageCapture()
+        {
+            if (m_renderOptions == null)
+            {
+                OnChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to render image without proper rendering options defined. This is not allowed. Please define RenderingOptions variable properly.", new StackTrace().ToString(), false);
+                return false;
+            }
+
+            if (m_renderOptions.m_deviceType == RendererDeviceType.None)
+            {
+                OnChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to explicitly render image (printing, copying image to clipboard etc.) with device type selection set to \"None\". As no device is selected to be used, no rendering can be done. Please select proper engine type from RenderingOptions.", new StackTrace().ToString(), false);
+                return false;
+            }
+
+            if (m_rd == null)
+            {
+                OnChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to explicitly render image (printing, copying image to clipboard etc.) without valid device. Without valid device no rendering can be done. Device could be currently reinitializing so the problem might subside by retrying later. ChartMessage event should contain other warnings about not being able to initialize the engine or GetLastEngineInitResults() method can be used to find out why engine initialization failed.", new StackTrace().ToString(), false);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Measures text. Works from UI thread.
+        /// </summary>
+        /// <param name="text">Text to be measured</param>
+        /// <param name="font">WpfFont where to measure</param>
+        /// <returns>Resulting PointInt</returns>
+        public PointInt MeasureText(string text, WpfFont font)
+        {
+            if (m_rd == null || rbjbe == null || !IsChartReadyForImageCapture())
+                return new PointInt(0, 0);
+
+            RectangleRD rRes =
+                m_rd.MeasureString(text, font.ToSharedFont());
+            // Divides device pixels by the DPI coefficients to get device-independent units, e.g.
+            // a width of 150 px at a coefficient of 1.5 gives 100; the result is truncated toward
+            // zero.
+            return new PointInt((int)(rRes.Width / rbjaj), (int)(rRes.Height / rbjak));
+        }
+    }
+}
