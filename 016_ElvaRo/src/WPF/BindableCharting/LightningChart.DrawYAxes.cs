@@ -14,7 +14,8 @@
 // minor ticks made once per draw-data life, custom grid colours from the in-range points, the axis line at the
 // segment top, title/units offsets (visible ticks + gap + labels), their cached measured size, hit rectangles
 // (m_rectDraw + UpdateDrawRectWPF), and the label/mini scale/title lists handed to the auto label locator.
-// Left out of 018: the highlighted axis-line inner rect and title highlight colour (their helpers have no twin here).
+// Also from 018: the highlighted axis-line inner rect (the X pass' colours) and the moused title/units colour
+// (MouseTitleHighlightColor, as LanneRen.11 does). Left out: 018's EnableAntiAlias(true)/(false) pair.
 using System;
 using System.Collections.Generic;
 
@@ -461,6 +462,8 @@ namespace ElvaRo.WPF.BindableCharting
 
                 drawItem.rectUnknownDim =
                   RD.RectangleRD.Empty;
+                drawItem.axisY.m_rectAxisActiveArea.Y = fGraphSegmentTop;
+                drawItem.axisY.m_rectAxisActiveArea.Height = fGraphSegmentHeight;
 
                 double value;
 
@@ -1113,6 +1116,19 @@ namespace ElvaRo.WPF.BindableCharting
                       rectAxis
                       , drawItem.axisY.m_axisColor
                     );
+                    // a highlighted axis line gets an inner rectangle one pixel in (018's pass, the X pass' colours)
+                    if (drawItem.axisY.IsHighlighted())
+                    {
+                      if (drawItem.axisY.m_mouseHighlight == Highlight.Simple)
+                        m_rd.DrawRect(new RD.RectangleRD(rectAxis.X + 1, rectAxis.Y + 1, rectAxis.Width - 2, rectAxis.Height - 2),
+                          drawItem.axisY.m_axisColor.CalculateGradient(RD.ColorRD.White, 50));
+                      else if (drawItem.axisY.m_mouseHighlight == Highlight.Blink)
+                      {
+                        m_iActiveEffectCount++;
+                        m_rd.DrawRect(new RD.RectangleRD(rectAxis.X + 1, rectAxis.Y + 1, rectAxis.Width - 2, rectAxis.Height - 2),
+                          drawItem.axisY.m_axisColor.CalculateGradient(m_colorBlinkGradient, 50));
+                      }
+                    }
                     if (usesPalette)
                     {
                       m_rd.CurrentEffectEndPass();
@@ -1335,6 +1351,11 @@ namespace ElvaRo.WPF.BindableCharting
                       , false
                     );
 
+                    // the moused title is drawn in its highlight colour (018's pass, LanneRen.11's statement)
+                    if (this.m_viewXY.m_mousedObject.Item == drawItem.axisY.m_title
+                        && drawItem.axisY.m_title.m_mouseHighlight != Highlight.None)
+                      batchItem.m_color = MouseTitleHighlightColor(drawItem.axisY.m_title);
+
                   } // title
 
                   // units for axis
@@ -1441,6 +1462,11 @@ namespace ElvaRo.WPF.BindableCharting
                       drawItem.axisY.m_units.m_border.m_color2
                       , false
                     );
+
+                    // the moused title is drawn in its highlight colour (018's pass, LanneRen.11's statement)
+                    if (this.m_viewXY.m_mousedObject.Item == drawItem.axisY.m_units
+                        && drawItem.axisY.m_units.m_mouseHighlight != Highlight.None)
+                      batchItem.m_color = MouseTitleHighlightColor(drawItem.axisY.m_units);
 
 
                   } // units

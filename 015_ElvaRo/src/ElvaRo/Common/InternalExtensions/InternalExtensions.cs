@@ -675,12 +675,12 @@ namespace ElvaRo.Common.InternalExtensions
 
         static internal int Int(this GridLineType type)
         {
-            return type == GridLineType.Re ? 0 : 1;
+            return type == GridLineType.Real ? 0 : 1;
         }
 
         static internal GridLineType Inverse(this GridLineType type)
         {
-            return type == GridLineType.Img ? GridLineType.Re : GridLineType.Img;
+            return type == GridLineType.Img ? GridLineType.Real : GridLineType.Img;
         }
         #endregion View Smith Extensions
 

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting
             // Pixel size is the covered width divided by the first image's pixel width. Example:
             // Right - Left = 1000 and width 500 gives 2 units per pixel. This overload recomputes
             // it on every call.
-            float imageWidth = imageData[0].m_bitmapData.GetSize().Width;
+            float imageWidth = imageData[0].m_backBufferIdToBeReleased.GetSize().Width;
             AveragePixelSize = (Right - Left) / imageWidth;
         }
 
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting
 
             if (AveragePixelSize == double.MaxValue)
             {
-                float imageWidth = imageData.m_bitmapData.GetSize().Width;
+                float imageWidth = imageData.m_backBufferIdToBeReleased.GetSize().Width;
                 AveragePixelSize = (Right - Left) / imageWidth;   
             }
         }

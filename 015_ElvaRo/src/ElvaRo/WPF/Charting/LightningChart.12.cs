@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting
 				if( ( _enum == ViewAspectRatio.AutoLatitude ) )
 				{
 					// For maps the ratio is corrected by the latitude at the Y range center.
-					AspectRatioWOverH = ElvaRo.WPF.Charting.Maps.Map.GetCorrectedLatitudeAspectRatio( AspectRatioWOverH, distance_Midpoint );
+					AspectRatioWOverH = ElvaRo.WPF.Charting.Maps.Map.NormalizeByLatitude( AspectRatioWOverH, distance_Midpoint );
 				} 
 			double distance_X = axisX.m_dMaximum - axisX.m_dMinimum;
 			double distance_Y = axisY.m_dMaximum - axisY.m_dMinimum;
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.Charting
 				m_rd.TextureBeginScene( global::tawgm.rbqwg(75216) );
 				foreach( ElvaRo.WPF.Charting.Maps.TileLayer tl in this.m_viewXY.m_map.m_listTileLayers )
 				{
-					if( tl.m_bVisible && ( tl.m_bAboveVectorMap == aboveVectorMap ) && tl.IsPipelineTileAvailable() )
+					if( tl.m_bVisible && ( tl.m_bAboveVectorMap == aboveVectorMap ) && tl.HasLicenseData() )
 					{
 // Set tileset transparency
 						bool bAlpha = ( tl.m_iAlphaLevel < 255 );
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.SetDrawCall( 0 );
 						}
 // Draw current tileset
-						tl.DrawTileSet_June2020( true );
+						tl.Draw( true );
 						// Pops must pair with the pushes made above for the same layer.
 						if( bAlpha )
 						{
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.Charting
 			if( bHaveLogoTilesInMap2 || bHaveLogoTilesForest2 || bHaveLogoTilesPale2 || bHaveLogoTilesNight2 || bHaveLogoTilesDark2 )
 			{
 				string sFooter = "";
-				Tuple<string, string, string> osl = m_viewXY.m_map.GetHyperlInkAndOsmFooter();
+				Tuple<string, string, string> osl = m_viewXY.m_map.GetTileAttributions();
 				if( osl == null )
 				{
 					sFooter = global::tawgm.rbqwg(75210);
@@ -947,15 +947,15 @@ namespace ElvaRo.WPF.Charting
 					float iX = (float) ( this.rbixd - m_viewXY.m_iMarginRight - ( this.m_annotationMapPowered.m_sizeScreenCoords.m_dWidth / 2.0 ) - 5.0 );
 					float iY = this.rbixc - m_viewXY.m_iMarginBottom - ( rd_footerBounds.Height / 2.0F ) - 5.0F;
 					this.m_annotationMapPowered.m_pnLocationScreenCoords = new PointDoubleXY( this.m_annotationMapPowered, iX, iY );
-					this.m_annotationMapPowered.m_bDirty_a[0] = true;
+					this.m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
 					if( bUpdateDrawCall )
 					{
-						SetAnnotationDrawCallData( this.m_annotationMapPowered.m_axisRangeX.m_dMinimum, this.m_annotationMapPowered.m_axisRangeX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
+						SetAnnotationDrawCallData( this.m_annotationMapPowered.m_axisX.m_dMinimum, this.m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
 					}
 					else
 					{
-						GetExistingAnnotationDrawData( this.m_annotationMapPowered.m_axisRangeX.m_dMinimum, this.m_annotationMapPowered.m_axisRangeX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
-						this.m_annotationMapPowered.m_bDirty_a[0] = true;
+						GetExistingAnnotationDrawData( this.m_annotationMapPowered.m_axisX.m_dMinimum, this.m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
+						this.m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
 					}
 				}
 			} 
@@ -984,13 +984,13 @@ namespace ElvaRo.WPF.Charting
 			{
 				foreach( ElvaRo.WPF.Charting.Maps.TileLayer tl in this.m_viewXY.m_map.m_listTileLayers )
 				{
-					if( tl.m_bVisible && tl.IsPipelineTileAvailable() )
+					if( tl.m_bVisible && tl.HasLicenseData() )
 					{
 						if( tl.m_layerType == ElvaRo.WPF.Charting.Maps.TileLayer.LayerType.Satellite )
 						{
 							bHaveLogoTilesInMap2 = true;
 						}
-						else if( tl.m_layerType == ElvaRo.WPF.Charting.Maps.TileLayer.LayerType.StreetDay )
+						else if( tl.m_layerType == ElvaRo.WPF.Charting.Maps.TileLayer.LayerType.Street )
 						{
 							bHaveLogoTilesForest2 = true;
 						}

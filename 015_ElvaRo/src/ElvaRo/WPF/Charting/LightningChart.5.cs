@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting
 
 			if (axisY.m_bCustomTicksEnabled)
 			{
-				yTicks = axisY.GetCustomTickValues(ref isMajor, ref optionalValues, ref elementIds, false, true, ref customMin);
+				yTicks = axisY.CalculateTickMajor(ref isMajor, ref optionalValues, ref elementIds, false, true, ref customMin);
 			}
 			else
 			{

@@ -3,7 +3,8 @@
 // stream` = 016 LightningChart.4:329 `!CheckDrawingReady() || stream == null`), and 016 LightningChart.6.cs:394 MeasureText (D9
 // request; Maps/LanneRen.WPF.Charting.NET4, Nags/LanneRen_NAGS, 023 ViewXY.10 call it). 015 names: HandleChartMessage = OnChartMessage,
 // m_measureString = rbjbe, m_fDPIXCoeff/m_fDPIYCoeff = rbjaj/rbjak (016 LanneRen.10:548 / 015 ElvaRo.WPF.Charting.cs:371 pass them to
-// the legend layout the same way; 015 LanneRen.2:108 sets rbjak = DpiYFactor).
+// the legend layout the same way; 015 LanneRen.2:108 sets rbjak = DpiYFactor), font.ToSharedFont() = InternalExtensions.ToSharedFont(font)
+// (the form WpfFont.cs uses).
 using System.Diagnostics;
 using ElvaRo.RenderingDefinitions;
 
@@ -45,7 +46,7 @@ namespace ElvaRo.WPF.Charting
                 return new PointInt(0, 0);
 
             RectangleRD rRes =
-                m_rd.MeasureString(text, font.ToSharedFont());
+                m_rd.MeasureString(text, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font));
             // Divides device pixels by the DPI coefficients to get device-independent units, e.g.
             // a width of 150 px at a coefficient of 1.5 gives 100; the result is truncated toward
             // zero.

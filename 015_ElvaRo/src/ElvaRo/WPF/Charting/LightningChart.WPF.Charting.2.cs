@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            if (m_viewXY.LayersData == null)
+            if (m_viewXY.rbluz == null)
             {
                 return;
             }
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 // Draw map
-                MapItem[] listDrawRegions = m_viewXY.LayersData[n];
+                MapItem[] listDrawRegions = m_viewXY.rbluz[n];
                 // Only the first item is type-checked. If it is a Region, the whole array is
                 // treated as regions and each item is cast with as.
                 if (listDrawRegions != null && listDrawRegions.Length > 0 && listDrawRegions[0] is Region)
@@ -168,9 +168,9 @@ namespace ElvaRo.WPF.Charting
                 else if (layerLineVisible)
                 {
                     // Look for lines
-                    if (m_viewXY.LineLayersData != null && m_viewXY.LineLayersData[n] != null)
+                    if (m_viewXY.rblva != null && m_viewXY.rblva[n] != null)
                     {
-                        Line[] listDrawLines = m_viewXY.LineLayersData[n];
+                        Line[] listDrawLines = m_viewXY.rblva[n];
                         LineLayer localLayer = layer as LineLayer;
                         if (null != listDrawLines)
                         {
@@ -564,9 +564,9 @@ namespace ElvaRo.WPF.Charting
             {
                 if (rbjed)
                 {
-                    map.RenderedIcons = new List<IconRenderItem>(iconCount);
+                    map.rbosq = new List<BatchTextDrawItem>(iconCount);
                     // Room is reserved for eight shadows per icon.
-                    map.RenderedIconShadows = new List<IconRenderItem>(iconCount * 8);
+                    map.rbosr = new List<BatchTextDrawItem>(iconCount * 8);
 
                     List<RectangleRD> serverFinalValueCache = new List<RectangleRD>(iconCount);
                     List<double> serverFinalAngleCache = new List<double>(iconCount);
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting
                     // decides which overlapping icon stays.
                     for (int i = 0; i < iconCount; i++)
                     {
-                        IconRenderItem element = rbjee[i];
+                        BatchTextDrawItem element = rbjee[i];
                         RectangleRD ele = rbjef[i];
                         double angle = rbjeg[i];
 
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             RectangleRD ele2 = serverFinalValueCache[j];
                             double angle2 = serverFinalAngleCache[j];
-                            if (MathRoutines.AreOverlapping(ele2, angle2, ele, angle))
+                            if (MathRoutines.RectangleIntersect(ele2, angle2, ele, angle))
                             {
                                 isOverlapsWithAnother = true;
                                 break;
@@ -594,40 +594,40 @@ namespace ElvaRo.WPF.Charting
 
                         if (!isOverlapsWithAnother)
                         {
-                            map.RenderedIcons.Add(element);
+                            map.rbosq.Add(element);
                             serverFinalValueCache.Add(ele);
                             serverFinalAngleCache.Add(angle);
 
-                            map.RenderedIconShadows.AddRange(rbjeh[i].GetShadowIcons(element));
+                            map.rbosr.AddRange(rbjeh[i].MakeShadowBatchTextDrawItems(element));
                             currentRenders++;
                         }
                     }
                 }
 
                 // Shadows are drawn before icons so the icons appear on top.
-                if (map.RenderedIconShadows != null)
+                if (map.rbosr != null)
                 {
-                    if (map.RenderedIconShadows.Count > 0)
+                    if (map.rbosr.Count > 0)
                     {
-                        m_rd.FillIcons(map.RenderedIconShadows, false);
+                        m_rd.DrawRotatedStringBatch(map.rbosr, false);
                     }
-                    m_rd.FillIcons(map.RenderedIcons, false);
+                    m_rd.DrawRotatedStringBatch(map.rbosq, false);
                 }
             }
             else
             {
-                List<IconRenderItem> shadows = new List<IconRenderItem>(iconCount * 8);
+                List<BatchTextDrawItem> shadows = new List<BatchTextDrawItem>(iconCount * 8);
                 for (int i = 0; i < iconCount; i++)
                 {
-                    IconRenderItem element = rbjee[i];
-                    shadows.AddRange(rbjeh[i].GetShadowIcons(element));
+                    BatchTextDrawItem element = rbjee[i];
+                    shadows.AddRange(rbjeh[i].MakeShadowBatchTextDrawItems(element));
                 }
 
                 if (0 < shadows.Count)
                 {
-                    m_rd.FillIcons(shadows, false);
+                    m_rd.DrawRotatedStringBatch(shadows, false);
                 }
-                m_rd.FillIcons(rbjee, false);
+                m_rd.DrawRotatedStringBatch(rbjee, false);
             }
 
             // Mouseover blinking

@@ -52,17 +52,17 @@ namespace ElvaRo.WPF.Charting
             double[] customTickLengths = null;
             int[] customTickColors = null;
             double maxCustomTickLength = 0d;
-            // rbqdl runs before rbqjx so that the custom tick values collected next see its
+            // UpdateSortedCustomAxisTickList runs before GetCustomTickValues so that the custom tick values collected next see its
             // result.
-            if (axis.m_bCustomTicksEnabled && axis.rbqbe)
+            if (axis.m_bCustomTicksEnabled && axis.m_bCustomTicksSortPending)
             {
-                axis.rbqdl();
+                axis.UpdateSortedCustomAxisTickList();
             }
             if (axis.m_bCustomTicksEnabled)
             {
                 // Returns tick values and fills flags, lengths and colours in parallel with them,
                 // plus the longest custom length, which becomes majorTickLength.
-                tickValues = axis.rbqjx(state.rbkld, state.rbkle, ref customTickFlags, ref customTickLengths, ref customTickColors, drawGrid, state.rbkli, ref maxCustomTickLength);
+                tickValues = axis.GetCustomTickValues(state.rbkld, state.rbkle, ref customTickFlags, ref customTickLengths, ref customTickColors, drawGrid, state.rbkli, ref maxCustomTickLength);
             }
             if (axis.m_majorTickStyle != null)
             {
@@ -236,15 +236,15 @@ namespace ElvaRo.WPF.Charting
                 {
                     state.rbklk = axis.rbqlt;
                 }
-                // When rbqcw() is true, a missing format is filled into state.rbklk, otherwise
-                // into valueFormat. The divider from rbqdg is not used here.
-                if (axis.rbqcw())
+                // When IsLabelTimeFormat() is true, a missing format is filled into state.rbklk, otherwise
+                // into valueFormat. The divider from CalculateAutolabelsFormat is not used here.
+                if (axis.IsLabelTimeFormat())
                 {
                     if (string.IsNullOrEmpty(state.rbklk))
                     {
                         string format = "";
                         double divider = 1d;
-                        axis.rbqdg(axis.rbqbm, ref format, ref divider, double.NaN);
+                        axis.CalculateAutolabelsFormat(axis.rbqbm, ref format, ref divider, double.NaN);
                         state.rbklk = format;
                     }
                 }
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     string format = "";
                     double divider = 1d;
-                    axis.rbqdg(axis.rbqbm, ref format, ref divider, double.NaN);
+                    axis.CalculateAutolabelsFormat(axis.rbqbm, ref format, ref divider, double.NaN);
                     valueFormat = format;
                 }
                 // Non-custom ticks are labelled only at multiples of labelStep. The call also
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         labelCount++;
                         bool formatted;
-                        state.rbklj = axis.rbqdp(tickValue, state.rbklk, valueFormat, out formatted);
+                        state.rbklj = axis.FormatAxisValue(tickValue, state.rbklk, valueFormat, out formatted);
                         if (!string.IsNullOrEmpty(state.rbklj))
                         {
                             if (0 < labelState.rbklq)
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.Charting
                         // Tick geometry is cached per layer and per axisIndex. The list is padded
                         // with nulls so the index exists. With a segment it is rebuilt on every
                         // call, and the old entry is released first.
-                        List<global::ElvaRo.RenderingEngine.DrawData> minorTickCache = layer == 0 ? axis.rbqic : axis.rbqie;
+                        List<global::ElvaRo.RenderingEngine.DrawData> minorTickCache = layer == 0 ? axis.m_listDrawData1 : axis.m_listDrawData3;
                         while (minorTickCache.Count - 1 < axisIndex)
                         {
                             minorTickCache.Add(null);
@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.Charting
                     if (hardware)
                     {
                         global::ElvaRo.RenderingEngine.DrawData customMajorTicks = null;
-                        List<global::ElvaRo.RenderingEngine.DrawData> majorTickCache = layer == 0 ? axis.rbqid : axis.rbqif;
+                        List<global::ElvaRo.RenderingEngine.DrawData> majorTickCache = layer == 0 ? axis.m_listDrawData2 : axis.m_listDrawData4;
                         while (majorTickCache.Count - 1 < axisIndex)
                         {
                             majorTickCache.Add(null);
@@ -1198,8 +1198,8 @@ namespace ElvaRo.WPF.Charting
                     if (titleAutoPlacement)
                     {
                         // The units offset uses only the thickness and the major tick length,
-                        // ignoring minor ticks, plus the gap and rbqiz.
-                        int offset = (int)(Math.Max((int)axis.m_dAxisThickness, majorTickLength) + axis.m_dLabelTickGap + axis.rbqiz);
+                        // ignoring minor ticks, plus the gap and m_fUnitsHeight.
+                        int offset = (int)(Math.Max((int)axis.m_dAxisThickness, majorTickLength) + axis.m_dLabelTickGap + axis.m_fUnitsHeight);
                         if (axis.m_bLabelsVisible)
                         {
                             offset += (int)axis.m_fValueLabelMaxSize;

@@ -49,9 +49,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <summary>Axis value per pixel of the last pan across scale breaks (break gaps excluded).</summary>
         [NonSerialized]
         internal double m_dValuePerPixel;
-        /// <summary>Label font height plus margins, refreshed before the automatic division spacing uses it.</summary>
-        [NonSerialized]
-        internal int m_iLabelFontHeightPlusMargins;
         /// <summary>Largest measured label extent; -1 or 0 when the labels must be measured again.</summary>
         [NonSerialized]
         internal float m_fCachedExtent = -1f;
@@ -67,8 +64,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         [NonSerialized]
         internal bool m_bScrolled;
 
-        [NonSerialized]
-        internal TextMeasureInfo.MeasGroupFormatInfo m_activeFormatInfo;
         [NonSerialized]
         internal AxisRange m_mainArea;
         [NonSerialized]
@@ -149,8 +144,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         [NonSerialized]
         internal TextMeasureInfo m_measureInfo = new TextMeasureInfo();
-        [NonSerialized]
-        internal List<RectangleRD> m_listAreaRects = new List<RectangleRD>();
 
         #endregion
 
@@ -209,23 +202,23 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             m_strTimeFormat = m_strLabelsTimeFormat;
             if (!string.IsNullOrEmpty(m_strLabelsNumberFormat))
             {
-                m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
-                m_measureInfo.vumtc.wpasc = m_strLabelsNumberFormat;
+                m_drawingSettings.PageSettings0.TickTextFormat = m_strLabelsNumberFormat;
+                m_drawingSettings.PageSettings1.TickTextFormat = m_strLabelsNumberFormat;
             }
             else
             {
-                m_measureInfo.vumtb.wpasc = StringTable.Get(50942);
-                m_measureInfo.vumtc.wpasc = StringTable.Get(50942);
+                m_drawingSettings.PageSettings0.TickTextFormat = StringTable.Get(50942);
+                m_drawingSettings.PageSettings1.TickTextFormat = StringTable.Get(50942);
             }
             if (!string.IsNullOrEmpty(m_strLabelsTimeFormat))
             {
-                m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
-                m_measureInfo.vumtc.wpasd = m_strLabelsTimeFormat;
+                m_drawingSettings.PageSettings0.TimeFormat = m_strLabelsTimeFormat;
+                m_drawingSettings.PageSettings1.TimeFormat = m_strLabelsTimeFormat;
             }
             else
             {
-                m_measureInfo.vumtb.wpasd = StringTable.Get(50930);
-                m_measureInfo.vumtc.wpasd = StringTable.Get(50930);
+                m_drawingSettings.PageSettings0.TimeFormat = StringTable.Get(50930);
+                m_drawingSettings.PageSettings1.TimeFormat = StringTable.Get(50930);
             }
         }
 
@@ -336,7 +329,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             m_ddMajorTicksList1 = new List<ElvaRo.RenderingEngine.DrawData>();
             m_ddMinorTicksList0 = new List<ElvaRo.RenderingEngine.DrawData>();
             m_ddMinorTicksList1 = new List<ElvaRo.RenderingEngine.DrawData>();
-            m_listAreaRects = new List<RectangleRD>();
+            m_listVisibleRectangesForMouseInteraction = new List<RectangleRD>();
             m_mainAreaRect = new RectangleRD();
             m_splitAreaRect = new RectangleRD();
             // -1 marks the layer indexes as not yet assigned.
@@ -408,25 +401,25 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         internal double[] GetDivLabelValues(int lengthPx, int groupIndex, out string label, double valueMin, double valueMax)
         {
-            TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
+            AxisPageSettings measGroupFormatInfo = null;
             if (groupIndex == 0)
             {
-                measGroupFormatInfo = m_measureInfo.vumtb;
+                measGroupFormatInfo = m_drawingSettings.PageSettings0;
             }
             else
             {
-                measGroupFormatInfo = m_measureInfo.vumtc;
+                measGroupFormatInfo = m_drawingSettings.PageSettings1;
             }
             int divCount = 1;
             if (m_bAutoDivSpacing)
             {
-                measGroupFormatInfo.wpase = GetDivSpacingInAxisValue(lengthPx, out divCount, valueMin, valueMax);
+                measGroupFormatInfo.MinStep = GetDivSpacingInAxisValue(lengthPx, out divCount, valueMin, valueMax);
             }
             else
             {
-                measGroupFormatInfo.wpase = CalculateTickSpace(valueMin, valueMax, lengthPx, out divCount);
+                measGroupFormatInfo.MinStep = CalculateTickSpace(valueMin, valueMax, lengthPx, out divCount);
             }
-            return CalculateTicksFromMinStep(measGroupFormatInfo.wpase, valueMin, valueMax, out label);
+            return CalculateTicksFromMinStep(measGroupFormatInfo.MinStep, valueMin, valueMax, out label);
         }
 
         /// <summary>
@@ -437,7 +430,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             // Example: 500 px, a 20 px label box and 25 % extra space give 500 / 25 = 20
             // divisions.
-            int count = (int)(lengthPx / (m_iLabelFontHeightPlusMargins * (100.0 + m_dAutoDivSpacePercent) / 100.0));
+            int count = (int)(lengthPx / (m_iLabelsDimensionsOnAxis * (100.0 + m_dAutoDivSpacePercent) / 100.0));
             double spacing;
             // With one division or fewer, the whole range becomes a single step.
             if (count <= 1)
@@ -509,7 +502,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Measures a sample label built from the axis maximum and returns its extent along the
         /// horizontal direction at the label angle, rounded up.
         /// </summary>
-        internal int CalculateLabelFontHeightPlusMargins(bool useDip)
+        internal int CalculateLabelWidthAtAxisMax(bool useDip)
         {
             string text;
             if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
@@ -785,11 +778,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 // Index 0 uses the main-area segment list; 1 uses the split-area list.
                 if (indexMask == 0)
                 {
-                    lcalDs = m_measureInfo.vumsz;
+                    lcalDs = m_drawingSettings.ListVisibleRangePage0;
                 }
                 else
                 {
-                    lcalDs = m_measureInfo.vumta;
+                    lcalDs = m_drawingSettings.ListVisibleRangePage1;
                 }
                 if ((lcalDs != null) && (0 < lcalDs.Count))
                 {
@@ -1171,17 +1164,17 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (scaleBreakAxisValueLcal != null)
                 {
                     // All broken-axis segments share one pixels-per-value scale computed in
-                    // CalculateAreas.
-                    pixelsPerValue = m_measureInfo.vumtb.wpasf;
+                    // CalculateRenderSettingsAndVisibleStencil.
+                    pixelsPerValue = m_drawingSettings.PageSettings0.XFactor;
                     interval = scaleBreakAxisValueLcal.DrawRectangle.Width;
 
                     return (float)ValueToCoordNonDPId(scaleBreakAxisValueLcal.Minimum, scaleBreakAxisValueLcal.LogMinimum, scaleBreakAxisValueLcal.LogMaximum, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.DrawRectangle.Left, scaleBreakAxisValueLcal.DrawRectangle.Right);
                 }
-                foreach (AxisRange lcal in m_measureInfo.vumsz)
+                foreach (AxisRange lcal in m_drawingSettings.ListVisibleRangePage0)
                 {
                     if (lcal.Minimum <= xValue && xValue <= lcal.Maximum)
                     {
-                        pixelsPerValue = m_measureInfo.vumtb.wpasf;
+                        pixelsPerValue = m_drawingSettings.PageSettings0.XFactor;
                         interval = lcal.DrawRectangle.Width;
                         return (float)ValueToCoordNonDPId(lcal.Minimum, lcal.LogMinimum, lcal.LogMaximum, xValue, pixelsPerValue, interval, lcal.DrawRectangle.Left, lcal.DrawRectangle.Right);
                     }
@@ -1204,9 +1197,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     if (byScale)
                     {
                         int idx = -1;
-                        for (int i = 0; i < m_measureInfo.vumsz.Count; i++)
+                        for (int i = 0; i < m_drawingSettings.ListVisibleRangePage0.Count; i++)
                         {
-                            AxisRange area = m_measureInfo.vumsz[i];
+                            AxisRange area = m_drawingSettings.ListVisibleRangePage0[i];
                             // Looks for the segment that starts right after this break; the
                             // segment before it is the one the break's gap follows.
                             if ((0 <= area.ScaleBreakIndex) && (area.ScaleBreakIndex == scaleBreak.m_iGapRenderingIndex))
@@ -1217,7 +1210,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         if (0 <= idx)
                         {
-                            AxisRange previousArea = m_measureInfo.vumsz[idx];
+                            AxisRange previousArea = m_drawingSettings.ListVisibleRangePage0[idx];
                             ScaleBreak scaleBreak2 = m_listScaleBreaks[previousArea.ScaleBreakIndex];
                             // Places the value inside the gap in proportion to how far it is
                             // through the break. Example: a break 10..20 with a 30 px gap puts
@@ -1231,7 +1224,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         // When no preceding segment exists the value is placed before the first
                         // segment, measured back from its edges.
-                        AxisRange firstArea = m_measureInfo.vumsz[0];
+                        AxisRange firstArea = m_drawingSettings.ListVisibleRangePage0[0];
                         if (m_bReversed)
                         {
                             float offsetReversed = (float)(((firstArea.Maximum - xValue) * scaleBreak.m_dGap) / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
@@ -1247,7 +1240,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 if (scaleBreakAxisValueLcal != null)
                 {
-                    pixelsPerValue = m_measureInfo.vumtb.wpasf;
+                    pixelsPerValue = m_drawingSettings.PageSettings0.XFactor;
                     interval = scaleBreakAxisValueLcal.DrawRectangle.Width;
                     return (float)ValueToCoordNonDPId(scaleBreakAxisValueLcal.Minimum, scaleBreakAxisValueLcal.LogMinimum, scaleBreakAxisValueLcal.LogMaximum, xValue, pixelsPerValue, interval, scaleBreakAxisValueLcal.DrawRectangle.Left, scaleBreakAxisValueLcal.DrawRectangle.Right);
                 }
@@ -1386,13 +1379,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 if (brokenAxis)
                 {
-                    double pixelsPerValue = m_measureInfo.vumtb.wpasf;
+                    double pixelsPerValue = m_drawingSettings.PageSettings0.XFactor;
                     for (int i = 0; i < length; i++)
                     {
                         double value = xValues[i];
                         // Each value is matched to the segment holding it; values in break gaps
                         // stay NaN.
-                        foreach (AxisRange lcal2 in m_measureInfo.vumsz)
+                        foreach (AxisRange lcal2 in m_drawingSettings.ListVisibleRangePage0)
                         {
                             if (lcal2.Minimum <= value && value <= lcal2.Maximum)
                             {
@@ -1444,11 +1437,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 if (brokenAxis)
                 {
-                    double pixelsPerValue = m_measureInfo.vumtb.wpasf;
+                    double pixelsPerValue = m_drawingSettings.PageSettings0.XFactor;
                     for (int k = 0; k < length; k++)
                     {
                         double value = xValues[k];
-                        foreach (AxisRange lcal2 in m_measureInfo.vumsz)
+                        foreach (AxisRange lcal2 in m_drawingSettings.ListVisibleRangePage0)
                         {
                             if (lcal2.Minimum <= value && value <= lcal2.Maximum)
                             {
@@ -2322,7 +2315,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             string text = DoFormatLabelValue(val);
                             if (text == null || text.Length == 0)
                             {
-                                text = FormatAxisValue(val, m_measureInfo.vumtb.wpasd, m_measureInfo.vumtb.wpasc, true);
+                                text = FormatAxisValue(val, m_drawingSettings.PageSettings0.TimeFormat, m_drawingSettings.PageSettings0.TickTextFormat, true);
                             }
                             m_listLabelWidths.Add(CalculateClientWidth(text, labelFont, sizeCalculation));
                         }
@@ -2334,14 +2327,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             if (string.IsNullOrEmpty(text))
                             {
                                 string format = GetAxisEndPointLabelFormat(minValue);
-                                text = FormatAxisValue(minValue, m_measureInfo.vumtb.wpasd, format, true);
+                                text = FormatAxisValue(minValue, m_drawingSettings.PageSettings0.TimeFormat, format, true);
                             }
                             m_listLabelWidths.Insert(0, CalculateClientWidth(text, labelFont, sizeCalculation));
                             text = DoFormatLabelValue(maxValue);
                             if (string.IsNullOrEmpty(text))
                             {
                                 string format2 = GetAxisEndPointLabelFormat(maxValue);
-                                text = FormatAxisValue(maxValue, m_measureInfo.vumtb.wpasd, format2, true);
+                                text = FormatAxisValue(maxValue, m_drawingSettings.PageSettings0.TimeFormat, format2, true);
                             }
                             m_listLabelWidths.Add(CalculateClientWidth(text, labelFont, sizeCalculation));
                         }
@@ -2662,36 +2655,36 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double[] result = null;
             // The label font height is refreshed first because the automatic spacing is based on
             // it.
-            m_iLabelFontHeightPlusMargins = CalculateLabelFontHeightPlusMargins(m_chart.m_bRenderingDX);
-            TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
+            m_iLabelsDimensionsOnAxis = CalculateLabelWidthAtAxisMax(m_chart.m_bRenderingDX);
+            AxisPageSettings measGroupFormatInfo = null;
             if (groupIndex == 0)
             {
-                measGroupFormatInfo = m_measureInfo.vumtb;
+                measGroupFormatInfo = m_drawingSettings.PageSettings0;
             }
             else
             {
-                measGroupFormatInfo = m_measureInfo.vumtc;
+                measGroupFormatInfo = m_drawingSettings.PageSettings1;
             }
-            measGroupFormatInfo.wpasc = m_strLabelsNumberFormat;
-            measGroupFormatInfo.wpasd = m_strLabelsTimeFormat;
+            measGroupFormatInfo.TickTextFormat = m_strLabelsNumberFormat;
+            measGroupFormatInfo.TimeFormat = m_strLabelsTimeFormat;
             if (m_bAutoDivSpacing && !isLogarithmic && !m_bCustomTicksEnabled)
             {
-                result = GetDivLabelValues(lengthPx, groupIndex, out measGroupFormatInfo.wpasb, minValue, maxValue);
+                result = GetDivLabelValues(lengthPx, groupIndex, out measGroupFormatInfo.AutoLabelsFormat, minValue, maxValue);
                 if (m_bAutoFormatLabels)
                 {
                     if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                     {
-                        measGroupFormatInfo.wpasd = measGroupFormatInfo.wpasb;
+                        measGroupFormatInfo.TimeFormat = measGroupFormatInfo.AutoLabelsFormat;
                     }
                     else
                     {
-                        measGroupFormatInfo.wpasc = measGroupFormatInfo.wpasb;
+                        measGroupFormatInfo.TickTextFormat = measGroupFormatInfo.AutoLabelsFormat;
                     }
                 }
                 else
                 {
-                    measGroupFormatInfo.wpasc = m_strLabelsNumberFormat;
-                    measGroupFormatInfo.wpasd = m_strLabelsTimeFormat;
+                    measGroupFormatInfo.TickTextFormat = m_strLabelsNumberFormat;
+                    measGroupFormatInfo.TimeFormat = m_strLabelsTimeFormat;
                 }
             }
             else
@@ -2736,11 +2729,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     {
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                         {
-                            measGroupFormatInfo.wpasd = CalculateAutolabelsFormatForLogAxis();
+                            measGroupFormatInfo.TimeFormat = CalculateAutolabelsFormatForLogAxis();
                         }
                         else
                         {
-                            measGroupFormatInfo.wpasc = CalculateAutolabelsFormatForLogAxis();
+                            measGroupFormatInfo.TickTextFormat = CalculateAutolabelsFormatForLogAxis();
                         }
                     }
                     else
@@ -2757,14 +2750,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             divCount = 2;
                         }
                         double axisMin = 0.0;
-                        CalculateAutolabelsFormat((maxValue - minValue) / (divCount - 1), ref measGroupFormatInfo.wpasb, ref axisMin, double.NaN);
+                        CalculateAutolabelsFormat((maxValue - minValue) / (divCount - 1), ref measGroupFormatInfo.AutoLabelsFormat, ref axisMin, double.NaN);
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                         {
-                            measGroupFormatInfo.wpasd = measGroupFormatInfo.wpasb;
+                            measGroupFormatInfo.TimeFormat = measGroupFormatInfo.AutoLabelsFormat;
                         }
                         else
                         {
-                            measGroupFormatInfo.wpasc = measGroupFormatInfo.wpasb;
+                            measGroupFormatInfo.TickTextFormat = measGroupFormatInfo.AutoLabelsFormat;
                         }
                     }
                 }
@@ -3094,14 +3087,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// segment per piece between scale breaks. It also measures labels and client size for each
         /// segment.
         /// </summary>
-        internal void CalculateAreas(int width, int height, int marginLeft, int marginTop, int marginRight, int marginBottom)
+        internal void CalculateRenderSettingsAndVisibleStencil(int width, int height, int marginLeft, int marginTop, int marginRight, int marginBottom)
         {
             if (m_measureInfo == null)
             {
                 m_measureInfo = new TextMeasureInfo();
             }
-            m_measureInfo.lhcuz();
-            m_listAreaRects.Clear();
+            m_drawingSettings.ListVisibleRangePage0.Clear();
+            m_drawingSettings.ListVisibleRangePage1.Clear();
+            m_listVisibleRectangesForMouseInteraction.Clear();
             m_listLabelWidths.Clear();
             m_mainLayerIndex = -1;
             double range = m_dMaximum - m_dMinimum;
@@ -3125,22 +3119,22 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         layerCount = 2;
                     }
                 }
-                m_measureInfo.vumsz.Clear();
+                m_drawingSettings.ListVisibleRangePage0.Clear();
                 AxisRange area = new AxisRange();
                 area.Minimum = m_dMinimum;
                 area.Maximum = m_dMaximum;
                 area.DrawRectangle = new RectangleRD(marginLeft, marginTop, width - marginLeft - marginRight, height - marginTop - marginBottom);
                 area.LogMinimum = LogClamp(area.Minimum);
                 area.LogMaximum = LogClamp(area.Maximum);
-                m_measureInfo.vumsz.Add(area);
-                m_listAreaRects.Add(area.DrawRectangle);
-                m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
-                m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
+                m_drawingSettings.ListVisibleRangePage0.Add(area);
+                m_listVisibleRectangesForMouseInteraction.Add(area.DrawRectangle);
+                m_drawingSettings.PageSettings0.TickTextFormat = m_strLabelsNumberFormat;
+                m_drawingSettings.PageSettings0.TimeFormat = m_strLabelsTimeFormat;
                 area.MajorTicks = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.DrawRectangle.Width);
                 CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.m_measureString, (int)area.DrawRectangle.Width, true);
                 // The pixel scale uses the width minus one pixel, like the value-to-coordinate
                 // conversions.
-                m_measureInfo.vumtb.wpasf = (width - 1 - marginLeft - marginRight) / range;
+                m_drawingSettings.PageSettings0.XFactor = (width - 1 - marginLeft - marginRight) / range;
                 if (layerCount == 2)
                 {
                     AxisRange splitArea = new AxisRange();
@@ -3150,21 +3144,21 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     splitArea.LogMinimum = LogClamp(splitArea.Minimum);
                     splitArea.LogMaximum = LogClamp(splitArea.Maximum);
                     splitArea.IsLastItem = true;
-                    m_measureInfo.vumta.Add(splitArea);
-                    m_listAreaRects.Add(area.DrawRectangle);
+                    m_drawingSettings.ListVisibleRangePage1.Add(splitArea);
+                    m_listVisibleRectangesForMouseInteraction.Add(area.DrawRectangle);
                     splitArea.MajorTicks = GetDivLabelValuesByDivSpacing(splitArea.Minimum, splitArea.Maximum, 1, (int)splitArea.DrawRectangle.Width);
                     m_fAxisHeight = -1f;
                     m_fCachedExtent = -1f;
                     CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), area.Minimum, area.Maximum, m_chart.m_measureString, (int)area.DrawRectangle.Width, false);
-                    m_measureInfo.vumtc.wpasc = m_measureInfo.vumtb.wpasc;
-                    m_measureInfo.vumtc.wpasd = m_measureInfo.vumtb.wpasd;
-                    m_measureInfo.vumtc.wpasf = m_measureInfo.vumtb.wpasf;
+                    m_drawingSettings.PageSettings1.TickTextFormat = m_drawingSettings.PageSettings0.TickTextFormat;
+                    m_drawingSettings.PageSettings1.TimeFormat = m_drawingSettings.PageSettings0.TimeFormat;
+                    m_drawingSettings.PageSettings1.XFactor = m_drawingSettings.PageSettings0.XFactor;
                 }
                 else
                 {
                     area.IsLastItem = true;
                 }
-                m_activeFormatInfo = m_measureInfo.vumtb;
+                m_activePageSettings = m_drawingSettings.PageSettings0;
                 m_mainArea = area;
                 return;
             }
@@ -3184,8 +3178,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double gapsTotal = 0.0;
             // Splits the range at the breaks; the visible range excludes break spans, and the
             // total gap width comes back out.
-            m_measureInfo.vumsz = GetAreasForYLabelsAndXTicksForBrokenAxis(m_dMinimum, m_dMaximum, out extraScaleBreaks, out visibleRange, out gapsTotal);
-            if (m_measureInfo.vumsz == null || m_measureInfo.vumsz.Count < 1)
+            m_drawingSettings.ListVisibleRangePage0 = GetAreasForYLabelsAndXTicksForBrokenAxis(m_dMinimum, m_dMaximum, out extraScaleBreaks, out visibleRange, out gapsTotal);
+            if (m_drawingSettings.ListVisibleRangePage0 == null || m_drawingSettings.ListVisibleRangePage0.Count < 1)
             {
                 if (extraScaleBreaks != null)
                 {
@@ -3195,14 +3189,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             if (visibleRange != 0.0)
             {
-                m_measureInfo.vumtb.wpasf = (width - 1 - gapsTotal - marginLeft - marginRight) / visibleRange;
+                m_drawingSettings.PageSettings0.XFactor = (width - 1 - gapsTotal - marginLeft - marginRight) / visibleRange;
             }
             else
             {
                 visibleRange = m_dMaximum - m_dMinimum;
                 if (visibleRange != 0.0)
                 {
-                    m_measureInfo.vumtb.wpasf = (width - 1 - marginLeft - marginRight) / visibleRange;
+                    m_drawingSettings.PageSettings0.XFactor = (width - 1 - marginLeft - marginRight) / visibleRange;
                 }
                 if (extraScaleBreaks != null)
                 {
@@ -3210,16 +3204,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 return;
             }
-            if (extraScaleBreaks != null && m_measureInfo.vumsz != null)
+            if (extraScaleBreaks != null && m_drawingSettings.ListVisibleRangePage0 != null)
             {
                 float beginGap = 0.0f;
                 float endGap = 0.0f;
                 float gaps = CalculateScaleBreakGaps(m_dMinimum, m_dMaximum, extraScaleBreaks, out beginGap, out endGap);
-                m_measureInfo.vumtb.wpase = double.MinValue;
-                m_measureInfo.vumtb.wpasf = 0.0;
+                m_drawingSettings.PageSettings0.MinStep = double.MinValue;
+                m_drawingSettings.PageSettings0.XFactor = 0.0;
                 if (visibleRange != 0.0)
                 {
-                    m_measureInfo.vumtb.wpasf = (width - 1 - gaps - marginLeft - marginRight) / visibleRange;
+                    m_drawingSettings.PageSettings0.XFactor = (width - 1 - gaps - marginLeft - marginRight) / visibleRange;
                 }
                 float leftStart = beginGap + marginLeft;
                 float rightEnd = width - endGap - marginRight;
@@ -3229,20 +3223,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 double currentLog = m_dLogMinimum = LogClamp(m_dMinimum);
                 double maxLog = m_dLogMaximum = LogClamp(m_dMaximum);
                 int searchIndex = 0;
-                CalculateAreasForScaleBreaks1(width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, ref currentLog, maxLog, ref searchIndex, m_measureInfo.vumtb.wpasf, m_measureInfo.vumsz);
+                CalculateAreasForScaleBreaks1(width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, ref currentLog, maxLog, ref searchIndex, m_drawingSettings.PageSettings0.XFactor, m_drawingSettings.ListVisibleRangePage0);
                 // The width left after the leading segment is what the remaining segments divide
                 // up.
                 width = (int)(rightEnd - leftStart);
-                CalculateAreasForScaleBreaks2(ref width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, currentLog, maxLog, searchIndex, m_measureInfo.vumtb.wpasf, m_measureInfo.vumsz);
-                TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
-                measGroupFormatInfo = m_measureInfo.vumtb;
+                CalculateAreasForScaleBreaks2(ref width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, currentLog, maxLog, searchIndex, m_drawingSettings.PageSettings0.XFactor, m_drawingSettings.ListVisibleRangePage0);
+                AxisPageSettings measGroupFormatInfo = null;
+                measGroupFormatInfo = m_drawingSettings.PageSettings0;
                 AxisRange widestArea = null;
                 // Labels are measured on the widest segment first so that its spacing sets the
                 // shared format.
                 if (!m_bCustomTicksEnabled)
                 {
-                    measGroupFormatInfo.wpase = double.MinValue;
-                    foreach (AxisRange candidate in m_measureInfo.vumsz)
+                    measGroupFormatInfo.MinStep = double.MinValue;
+                    foreach (AxisRange candidate in m_drawingSettings.ListVisibleRangePage0)
                     {
                         if (widestArea == null || widestArea.DrawRectangle.Width <= candidate.DrawRectangle.Width)
                         {
@@ -3254,9 +3248,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     m_fCachedExtent = -1f;
                     CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.Minimum, widestArea.Maximum, m_chart.m_measureString, (int)widestArea.DrawRectangle.Width, true);
                 }
-                foreach (AxisRange otherArea in m_measureInfo.vumsz)
+                foreach (AxisRange otherArea in m_drawingSettings.ListVisibleRangePage0)
                 {
-                    m_listAreaRects.Add(otherArea.DrawRectangle);
+                    m_listVisibleRectangesForMouseInteraction.Add(otherArea.DrawRectangle);
                     if (otherArea != widestArea)
                     {
                         m_fAxisHeight = -1f;
@@ -3275,7 +3269,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                m_measureInfo.vumsz.Clear();
+                m_drawingSettings.ListVisibleRangePage0.Clear();
                 AxisRange singleArea = new AxisRange();
                 singleArea.Minimum = m_dMinimum;
                 singleArea.Maximum = m_dMaximum;
@@ -3283,7 +3277,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 singleArea.LogMaximum = LogClamp(singleArea.Maximum);
                 // Fallback when no breaks apply: one area, offset by one pixel inside the margins.
                 singleArea.DrawRectangle = new RectangleRD(marginLeft + 1, marginTop + 1, width - marginRight - marginLeft, height - marginTop - marginBottom);
-                m_listAreaRects.Add(singleArea.DrawRectangle);
+                m_listVisibleRectangesForMouseInteraction.Add(singleArea.DrawRectangle);
                 double[] divPositions = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, width - marginLeft - marginRight);
                 if (divPositions != null && divPositions.Length != 0)
                 {
@@ -3296,7 +3290,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 m_fAxisHeight = -1f;
                 m_fCachedExtent = -1f;
                 CalculateAxisHeight(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.m_measureString, (int)singleArea.DrawRectangle.Width, true);
-                m_measureInfo.vumsz.Add(singleArea);
+                m_drawingSettings.ListVisibleRangePage0.Add(singleArea);
             }
             if (extraScaleBreaks != null)
             {
@@ -3688,7 +3682,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             if (m_measureInfo != null)
             {
-                List<AxisRange> list = ((axisValueType != 0) ? m_measureInfo.vumta : m_measureInfo.vumsz);
+                List<AxisRange> list = ((axisValueType != 0) ? m_drawingSettings.ListVisibleRangePage1 : m_drawingSettings.ListVisibleRangePage0);
                 if (list != null)
                 {
                     foreach (AxisRange lcal in list)
@@ -3974,9 +3968,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             if (areaStart <= coord && coord <= areaEnd)
             {
                 AxisRange precedingArea = null;
-                for (int i = 0; i < m_measureInfo.vumsz.Count; i++)
+                for (int i = 0; i < m_drawingSettings.ListVisibleRangePage0.Count; i++)
                 {
-                    AxisRange area = m_measureInfo.vumsz[i];
+                    AxisRange area = m_drawingSettings.ListVisibleRangePage0[i];
                     if (coord < area.DrawRectangle.X)
                     {
                         idx = area.ScaleBreakIndex - 1;
@@ -3984,9 +3978,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
                     if (area.DrawRectangle.X <= coord && coord <= area.DrawRectangle.Right)
                     {
-                        return area.Minimum + (coord - area.DrawRectangle.X) / m_measureInfo.vumtb.wpasf;
+                        return area.Minimum + (coord - area.DrawRectangle.X) / m_drawingSettings.PageSettings0.XFactor;
                     }
-                    if (area.DrawRectangle.Right < coord && (i == m_measureInfo.vumsz.Count - 1 || (i < m_measureInfo.vumsz.Count - 1 && coord < m_measureInfo.vumsz[i + 1].DrawRectangle.X)))
+                    if (area.DrawRectangle.Right < coord && (i == m_drawingSettings.ListVisibleRangePage0.Count - 1 || (i < m_drawingSettings.ListVisibleRangePage0.Count - 1 && coord < m_drawingSettings.ListVisibleRangePage0[i + 1].DrawRectangle.X)))
                     {
                         idx = area.ScaleBreakIndex;
                         precedingArea = area;
@@ -4004,13 +3998,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 // Before the first segment the value runs back through the break that comes before
                 // it.
-                return m_measureInfo.vumsz[0].Minimum - (m_measureInfo.vumsz[0].DrawRectangle.X - coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
+                return m_drawingSettings.ListVisibleRangePage0[0].Minimum - (m_drawingSettings.ListVisibleRangePage0[0].DrawRectangle.X - coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
             }
-            double pixelsPerValue = m_measureInfo.vumtb.wpasf;
+            double pixelsPerValue = m_drawingSettings.PageSettings0.XFactor;
             AxisRange edgeArea = null;
             if (coord < areaStart)
             {
-                edgeArea = m_measureInfo.vumsz[0];
+                edgeArea = m_drawingSettings.ListVisibleRangePage0[0];
                 idx = edgeArea.ScaleBreakIndex - 1;
                 if (idx < 0)
                 {
@@ -4056,7 +4050,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 return scaleBreak.m_dBegin - (position - coord) / pixelsPerValue;
             }
-            edgeArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
+            edgeArea = m_drawingSettings.ListVisibleRangePage0[m_drawingSettings.ListVisibleRangePage0.Count - 1];
             idx = edgeArea.ScaleBreakIndex;
             if (idx < 0)
             {
@@ -4111,14 +4105,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             int areaStart = m_chart.m_iMarginLeft + 1;
             int areaEnd = m_chart.m_iClientSizeW - m_chart.m_iMarginRight - 1;
-            double pixelsPerValue = m_measureInfo.vumtb.wpasf;
+            double pixelsPerValue = m_drawingSettings.PageSettings0.XFactor;
             int idx = -1;
             if (areaStart <= coord && coord <= areaEnd)
             {
                 ScaleBreak scaleBreak;
-                for (int i = 0; i < m_measureInfo.vumsz.Count; i++)
+                for (int i = 0; i < m_drawingSettings.ListVisibleRangePage0.Count; i++)
                 {
-                    AxisRange area = m_measureInfo.vumsz[i];
+                    AxisRange area = m_drawingSettings.ListVisibleRangePage0[i];
                     if (area.DrawRectangle.X <= coord && coord <= area.DrawRectangle.Right)
                     {
                         return area.Minimum + (area.DrawRectangle.Right - coord) / pixelsPerValue;
@@ -4141,11 +4135,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         return scaleBreak.m_dEnd - (coord - area.DrawRectangle.Right) * scaleBreak.m_dRange / scaleBreak.m_dGap;
                     }
                 }
-                AxisRange lastArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
+                AxisRange lastArea = m_drawingSettings.ListVisibleRangePage0[m_drawingSettings.ListVisibleRangePage0.Count - 1];
                 idx = lastArea.ScaleBreakIndex;
                 if (idx < 0)
                 {
-                    return lastArea.Maximum + (coord - lastArea.DrawRectangle.X) / m_measureInfo.vumtb.wpasf;
+                    return lastArea.Maximum + (coord - lastArea.DrawRectangle.X) / m_drawingSettings.PageSettings0.XFactor;
                 }
                 scaleBreak = m_listScaleBreaks[idx];
                 return scaleBreak.m_dBegin + (lastArea.DrawRectangle.Left - coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
@@ -4153,7 +4147,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             AxisRange edgeArea = null;
             if (coord < areaStart)
             {
-                edgeArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
+                edgeArea = m_drawingSettings.ListVisibleRangePage0[m_drawingSettings.ListVisibleRangePage0.Count - 1];
                 idx = edgeArea.ScaleBreakIndex;
                 ScaleBreak scaleBreak2 = null;
                 double position = edgeArea.DrawRectangle.X;
@@ -4200,7 +4194,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 return scaleBreak2.m_dEnd + (position - coord) / pixelsPerValue;
             }
-            edgeArea = m_measureInfo.vumsz[0];
+            edgeArea = m_drawingSettings.ListVisibleRangePage0[0];
             idx = -1;
             if (0 <= edgeArea.ScaleBreakIndex)
             {
@@ -4259,7 +4253,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             if (axis.IsBrokenScale(indexMask))
             {
-                foreach (AxisRange lcal in axis.m_measureInfo.vumsz)
+                foreach (AxisRange lcal in axis.m_drawingSettings.ListVisibleRangePage0)
                     if (lcal != axis.m_mainArea && lcal.Minimum <= value && value <= lcal.Maximum)
                     {
                         return false;

@@ -1328,7 +1328,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     colors[seriesIndex] = m_color;
                 }
-                inhxw(minX, maxX, reversedY, grabVisible, out var offsetX, out var scaleX);
+                CalculateIndexesXFactorAndOffset(minX, maxX, reversedY, out var offsetX, out var scaleX, grabVisible);
                 CalculateYFactorAndOffset(out var offsetY, out var scaleY);
                 transforms[seriesIndex] = new float[]
                 {
@@ -1706,8 +1706,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// Computes the X part of the GPU transform. Raw mode also fixes the visible sample window;
         /// binned mode maps bins across the whole plot width.
         /// </summary>
-        internal virtual void inhxw(double minX, double maxX, bool reversedY,
-            bool grabVisible, out float offsetX, out float scaleX)
+        internal virtual void CalculateIndexesXFactorAndOffset(double minX, double maxX, bool reversedY,
+            out float offsetX, out float scaleX, bool grabVisible)
         {
             offsetX = 0;
             float widthRatio = (float)m_chart.GraphWidth / (float)m_chart.m_iClientSizeW;
