@@ -232,6 +232,11 @@ namespace ElvaRo.SvgNet
 			DrawImage(bitmap, destination, source, GraphicsUnit.Pixel);
 		}
 
+		public void DrawImage(Image image, RectangleF destination)
+		{
+			DrawImage(image, destination.X, destination.Y, destination.Width, destination.Height);
+		}
+
 		public void DrawImage(Image image, float x, float y, float width, float height)
 		{
 			var element = new Node("image");

@@ -53,6 +53,9 @@ namespace ElvaRo.Common.InternalEnums
         NeedsUpdateData,    // Data must be rebuilt
         RenderingEngineChanged = EngineChanged,
         SizeChanged = Resize,
+        // The names 016's ViewSmith passes where 023's ViewSmith passes EngineChanged and None.
+        ControlRecreation = EngineChanged,
+        EngineCountChange = None,
     }
 
     /// <summary>

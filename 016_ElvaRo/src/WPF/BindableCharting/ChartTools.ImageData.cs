@@ -1,6 +1,10 @@
 // Written from its callers (SeriesXY/ImageLayer.AddImageData and the batch add convert each LayerImageData.Image, a
 // BitmapFrame, to the chart's internal format and skip the entry when the result is null): no part holds
 // ConvertImageToIBitmapData; the core's BitmapDataWpf is the IBitmapData made from a BitmapFrame.
+// ConvertToIBitmap, written from its caller too (VolumeModel.LoadFromSliceMap reads width * height * 4 bytes from the result and
+// reports a FileNotFoundException as a wrong path): the image file read as Maps/TileDiskCache reads its tile files, through the
+// engine's BitmapDataWpf(Stream), which always stores 32 bits per pixel.
+using System.IO;
 using System.Windows.Media.Imaging;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -14,6 +18,14 @@ namespace ElvaRo.WPF.BindableCharting
             if (image == null)
                 return null;
             return new BitmapDataWpf(image);
+        }
+
+        internal static IBitmapData ConvertToIBitmap(string filePath)
+        {
+            using (FileStream stream = File.OpenRead(filePath))
+            {
+                return new BitmapDataWpf(stream);
+            }
         }
     }
 }

@@ -44,8 +44,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal bool rbluv;
         internal int rblux;
         internal int rbluy;
-        internal global::ElvaRo.WPF.Charting.Maps.MapItem[][] rbluz;
-        internal global::ElvaRo.WPF.Charting.Maps.Line[][] rblva;
         internal bool rblvl;
         internal float rjrwl;
 
@@ -56,7 +54,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal int m_iPreviousSeriesCountForLegendBoxes;
         internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.ZoomedEventHandler rjryo;
         internal global::ElvaRo.WPF.Charting.Views.ViewXY.ViewXY.PannedEventHandler rjryr;
-        internal global::ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor rjrzb;
         internal global::ElvaRo.WPF.Charting.PointFloat rjsec;
         internal global::ElvaRo.WPF.Charting.PointFloat rjsed;
         internal global::ElvaRo.WPF.Charting.PointFloat rjsee;

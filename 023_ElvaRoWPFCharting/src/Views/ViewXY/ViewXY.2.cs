@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // When the preferred cursor is not the stored active object, it is kept in rjrzb.
             if (csrH != null && csrH != mibMouseOn.Item)
             {
-                rjrzb = csrH;
+                m_mibMouseOnPrevious = csrH;
             }
 
             // 5. Series
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             if (csrH != null && csrH != mibMouseOn.Item)
             {
-                rjrzb = csrH;
+                m_mibMouseOnPrevious = csrH;
             }
             // Cursors in 6.1 are reached only when no marker, axis or series claimed the event.
             if (bHandled)
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         {
                             if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                             {
-                                rjrzb = null;
+                                m_mibMouseOnPrevious = null;
                             }
 
                             mibMouseOn.Item = seriesBaseXY;
@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                     {
-                        rjrzb = null;
+                        m_mibMouseOnPrevious = null;
                     }
                 }
                 else if (userInteractiveObject2.m_interactionState == UserInteractiveObject.InteractionState.Drag)
@@ -931,14 +931,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         SetInteractiveObjectToIdle(userInteractiveObject2);
                     }
-                    else if (userInteractiveObject2 != rjrzb)
+                    else if (userInteractiveObject2 != m_mibMouseOnPrevious)
                     {
-                        SetInteractiveObjectToIdle(rjrzb as UserInteractiveObject);
+                        SetInteractiveObjectToIdle(m_mibMouseOnPrevious as UserInteractiveObject);
                     }
                 }
-                else if (userInteractiveObject2 != rjrzb)
+                else if (userInteractiveObject2 != m_mibMouseOnPrevious)
                 {
-                    SetInteractiveObjectToIdle(rjrzb as UserInteractiveObject);
+                    SetInteractiveObjectToIdle(m_mibMouseOnPrevious as UserInteractiveObject);
                 }
             }
 

@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // rjrzb is never idled here, and idled bands also get rjtjj cleared.
             foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY idleSeries in seriesToIdle)
             {
-                if (idleSeries != rjrzb)
+                if (idleSeries != m_mibMouseOnPrevious)
                 {
                     SetInteractiveObjectToIdle(idleSeries);
                     if (idleSeries is ElvaRo.WPF.Charting.SeriesXY.Band)
@@ -909,7 +909,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             // The given series is idled unless it is the band or rjrzb. Its rjrdb gets state only
             // when it was not Normal.
-            if (series != band && series != rjrzb)
+            if (series != band && series != m_mibMouseOnPrevious)
             {
                 SetInteractiveObjectToIdle(series);
                 if (series.m_enumPrevState != UserInteractiveObject.InteractionState.Idle)
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             foreach (AxisY axis in m_listYAxes ?? Enumerable.Empty<AxisY>())
             {
                 // An axis is skipped only when it is rjrzb and still in Normal state.
-                if (!object.ReferenceEquals(rjrzb, axis) || axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                if (!object.ReferenceEquals(m_mibMouseOnPrevious, axis) || axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     axis.InteractiveDeviceStateChanged(args, eventType, PositionOverStatus.Unknown, true, flag, false);
                     

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			if (m_viewXY.rbluz == null)
+			if (m_viewXY.m_aaDrawMapAreas == null)
 			{
 				return;
 			}
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting
 						}
 					}
 
-					MapItem[] layerItems = m_viewXY.rbluz[fillLayer];
+					MapItem[] layerItems = m_viewXY.m_aaDrawMapAreas[fillLayer];
 					// Only the first item is checked; a layer whose first item is a Region is
 					// treated as all regions, and as casts any other item to null.
 					if (layerItems != null && 0 < layerItems.Length && layerItems[0] is Region)
@@ -151,11 +151,11 @@ namespace ElvaRo.WPF.Charting
 							this.rbkad(map, mapLayer, fillVisible, lineVisible, false, layerItems[j2] as Region);
 						}
 					}
-					else if (lineVisible && m_viewXY.rblva != null && m_viewXY.rblva[fillLayer] != null)
+					else if (lineVisible && m_viewXY.m_aaLines != null && m_viewXY.m_aaLines[fillLayer] != null)
 					{
 						//
 						// draw line geometry..
-						Line[] lines = m_viewXY.rblva[fillLayer];
+						Line[] lines = m_viewXY.m_aaLines[fillLayer];
 						LineLayer lineLayer = mapLayer as LineLayer;
 						if (lines != null)
 						{

@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting
                             // trigger a needless update.
                             if (snapped && snappedX != originalX)
                             {
-                                lineSeriesCursor.rbikw(snappedX);
+                                lineSeriesCursor.UpdateValue(snappedX);
                                 if (this.rbixr != null)
                                 {
                                     // The new X is published while holding rbixr, which guards
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting
                                     // null.
                                     lock (this.rbixr)
                                     {
-                                        lineSeriesCursor.rblsj(this.rbixr, snappedX);
+                                        lineSeriesCursor.AddToEventList(this.rbixr, snappedX);
                                     }
                                 }
                             }

@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 ElvaRo.WPF.Charting.Views.ViewXY.PositionChangedEventArgs pc = p01.m_aParams[1] as ElvaRo.WPF.Charting.Views.ViewXY.PositionChangedEventArgs;
                                 if (pc.Cursor.m_dXValue != pc.NewValue)
-                                    pc.Cursor.SetValueInternal(pc.NewValue);
+                                    pc.Cursor.UpdateValue(pc.NewValue);
                             }
                         }
                         else

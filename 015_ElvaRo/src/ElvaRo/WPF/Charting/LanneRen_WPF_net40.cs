@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
 			return result;
 		}
 
-		private void RenderMiniScale(ElvaRo.WPF.Charting.Axes.AxisY axisY, float top, float bottom, int offsetX, int offsetY, ref List<Label> labels)
+		private void RenderMiniScale(ElvaRo.WPF.Charting.Axes.AxisY axisY, float top, float bottom, int offsetX, int offsetY, ref List<BatchTextDrawItem> labels)
 		{
 			ElvaRo.WPF.Charting.Axes.AxisX axisX = (this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes[0] : null;
 
@@ -334,8 +334,8 @@ namespace ElvaRo.WPF.Charting
 							enumAlign = Alignment.Near;
 							yLabelPosY = scaleY + (float)scaleHeight;
 						}
-						Font fontY = axisY.m_miniScale.m_labelY.m_font;
-						Label item = new Label(axisY.m_miniScale.m_labelY, null, yLabelText, new PointFloat((float)yLabelPosX, yLabelPosY), fontY, axisY.m_miniScale.m_labelY.m_color, enumAlign2, enumAlign, axisY.m_miniScale.m_labelY.m_dAngle, ref axisY.m_miniScale.m_labelY.m_rectTextMeasured);
+						SharedFont fontY = axisY.m_miniScale.m_labelY.m_font;
+						BatchTextDrawItem item = new BatchTextDrawItem(axisY.m_miniScale.m_labelY, null, yLabelText, new PointFloat((float)yLabelPosX, yLabelPosY).ToRenderingType(), fontY, axisY.m_miniScale.m_labelY.m_color, enumAlign2.ToRenderingType(), enumAlign.ToRenderingType(), axisY.m_miniScale.m_labelY.m_dAngle, ref axisY.m_miniScale.m_labelY.m_rectTextMeasured);
 
                         labels.AddRange(axisY.m_miniScale.m_labelY.m_shadow.MakeShadowBatchTextDrawItems(item));
 						labels.Add(item);
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting
 						// label background rectangle below is centred on the aligned label
 						// position, using this new size.
 						axisY.m_miniScale.m_labelY.m_rectTextMeasured = this.rbjbe.Invoke(yLabelText, axisY.m_miniScale.m_labelY.m_font);
-						PointFloat alignmentPosition = this.rbjol(item, this.rbjbe);
+						PointFloat alignmentPosition = this.rbjol(item, this.rbjbe).ToChartType();
 						RectangleRD rectangleRD = new RectangleRD(alignmentPosition.X - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2f, alignmentPosition.Y - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2f, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height);
 						this.RenderBorderedFill(rectangleRD, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth ,axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2);
 					}
@@ -409,13 +409,13 @@ namespace ElvaRo.WPF.Charting
 					{
 						xLabelPosY = barY + (float)axisY.m_miniScale.m_iThickness + (float)axisY.m_miniScale.m_labelX.m_iDistance;
 					}
-					Font fontX = axisY.m_miniScale.m_labelX.m_font;
-					Label item2 = new Label(axisY.m_miniScale.m_labelX, null, xLabelText, new PointFloat((float)xLabelPosX, xLabelPosY), fontX, axisY.m_miniScale.m_labelX.m_color, enumAlign, alignment, axisY.m_miniScale.m_labelX.m_dAngle, ref axisY.m_miniScale.m_labelX.m_rectTextMeasured);
+					SharedFont fontX = axisY.m_miniScale.m_labelX.m_font;
+					BatchTextDrawItem item2 = new BatchTextDrawItem(axisY.m_miniScale.m_labelX, null, xLabelText, new PointFloat((float)xLabelPosX, xLabelPosY).ToRenderingType(), fontX, axisY.m_miniScale.m_labelX.m_color, enumAlign.ToRenderingType(), alignment.ToRenderingType(), axisY.m_miniScale.m_labelX.m_dAngle, ref axisY.m_miniScale.m_labelX.m_rectTextMeasured);
 
                     labels.AddRange(axisY.m_miniScale.m_labelX.m_shadow.MakeShadowBatchTextDrawItems(item2));
 					labels.Add(item2);
 					axisY.m_miniScale.m_labelX.m_rectTextMeasured = this.m_rdGDI.MeasureString(xLabelText, axisY.m_miniScale.m_labelX.m_font);
-					PointFloat alignmentPosition2 = this.rbjol(item2, this.rbjbe);
+					PointFloat alignmentPosition2 = this.rbjol(item2, this.rbjbe).ToChartType();
 					RectangleRD rectangleRD2 = new RectangleRD(alignmentPosition2.X - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2f, alignmentPosition2.Y - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2f, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height);
 					this.RenderBorderedFill(rectangleRD2, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth ,axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);
 				}

@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.Charting{
         /// Not serialized, so it comes back null after deserialization.
         /// </summary>
         [NonSerialized]
-        internal tavws m_backBufferIdToBeReleased;
+        internal IBitmapData m_backBufferIdToBeReleased;
 
         /// <summary>
         /// Not serialized, so after deserialization it holds 0 rather than -1.

@@ -934,13 +934,13 @@ namespace ElvaRo.WPF.Charting
 					this.m_annotationMapPowered.m_shadow.m_bVisible = false;
 					this.m_annotationMapPowered.m_textStyle.m_color = ElvaRo.RenderingDefinitions.ColorRD.Black;
 					this.m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
-					this.m_annotationMapPowered.m_textStyle.m_shadow.m_shadowColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb( 100, 255, 255, 255 );
+					this.m_annotationMapPowered.m_textStyle.m_shadow.m_contrastColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb( 100, 255, 255, 255 );
 					this.m_annotationMapPowered.m_bAllowDragging = false;
 					this.m_annotationMapPowered.m_bUserInteraction = false;
 					this.m_annotationMapPowered.m_fill.m_enumStyle = RectFillStyle.None;
 					this.m_annotationMapPowered.m_bBorderVisible = false;
 					this.m_annotationMapPowered.m_lineStyleArrow.m_color = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
-					ElvaRo.RenderingDefinitions.RectangleRD rd_footerBounds = this.rbjbe( this.m_annotationMapPowered.m_strText, this.m_annotationMapPowered.m_textStyle.m_fontStyle );
+					ElvaRo.RenderingDefinitions.RectangleRD rd_footerBounds = this.rbjbe( this.m_annotationMapPowered.m_strText, this.m_annotationMapPowered.m_textStyle.m_font );
 					this.m_annotationMapPowered.m_sizeScreenCoords = new SizeDoubleXY( this.m_annotationMapPowered, ( rd_footerBounds.Width + 5 ), ( rd_footerBounds.Height + 5 ) );
 					// Anchors the footer to the bottom right corner of the plot with a 5 pixel
 					// inset, using the center of its size.

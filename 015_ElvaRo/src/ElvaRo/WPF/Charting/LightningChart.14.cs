@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            m_viewXY.rbluz = null;
+            m_viewXY.m_aaDrawMapAreas = null;
 
             map.m_mouseOverItem = null;
 
@@ -103,8 +103,8 @@ namespace ElvaRo.WPF.Charting
             }
 
             int iVisibleLayersCount = mapItemsVisible.Length;
-            m_viewXY.rbluz = new MapItem[iVisibleLayersCount][];
-            m_viewXY.rblva = new Line[iVisibleLayersCount][];
+            m_viewXY.m_aaDrawMapAreas = new MapItem[iVisibleLayersCount][];
+            m_viewXY.m_aaLines = new Line[iVisibleLayersCount][];
             City[][] cities = new City[iVisibleLayersCount][];
 
             int iCatCount = map.m_cityOptions.m_listPopulationCategories.Count;
@@ -156,8 +156,8 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
 
-                m_viewXY.rbluz[k] = listRegions.ToArray();
-                m_viewXY.rblva[k] = rbjve(k, map, axY, y0, height, min_longitude_abs, max_longitude_abs, min_latitude_abs, max_latitude_abs, filledLines, ref valid);
+                m_viewXY.m_aaDrawMapAreas[k] = listRegions.ToArray();
+                m_viewXY.m_aaLines[k] = rbjve(k, map, axY, y0, height, min_longitude_abs, max_longitude_abs, min_latitude_abs, max_latitude_abs, filledLines, ref valid);
                 if (map.m_cityOptions.m_cityType != CityOptions.CityType.Off && 0 < listCities.Count)
                 {
                     int cityAmount = listCities.Count;

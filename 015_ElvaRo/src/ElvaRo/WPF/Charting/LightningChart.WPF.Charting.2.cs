@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            if (m_viewXY.rbluz == null)
+            if (m_viewXY.m_aaDrawMapAreas == null)
             {
                 return;
             }
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 // Draw map
-                MapItem[] listDrawRegions = m_viewXY.rbluz[n];
+                MapItem[] listDrawRegions = m_viewXY.m_aaDrawMapAreas[n];
                 // Only the first item is type-checked. If it is a Region, the whole array is
                 // treated as regions and each item is cast with as.
                 if (listDrawRegions != null && listDrawRegions.Length > 0 && listDrawRegions[0] is Region)
@@ -168,9 +168,9 @@ namespace ElvaRo.WPF.Charting
                 else if (layerLineVisible)
                 {
                     // Look for lines
-                    if (m_viewXY.rblva != null && m_viewXY.rblva[n] != null)
+                    if (m_viewXY.m_aaLines != null && m_viewXY.m_aaLines[n] != null)
                     {
-                        Line[] listDrawLines = m_viewXY.rblva[n];
+                        Line[] listDrawLines = m_viewXY.m_aaLines[n];
                         LineLayer localLayer = layer as LineLayer;
                         if (null != listDrawLines)
                         {

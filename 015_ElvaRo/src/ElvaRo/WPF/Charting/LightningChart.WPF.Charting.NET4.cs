@@ -332,7 +332,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - size.Width / 2 + annotation.m_shadow.m_offset.m_iX, center.Y - size.Height / 2 + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
                         this.m_rdGDI.SetClipRect(textArea);
                         this.m_rdGDI.ClearStencil();
-                        this.rbkav(annotation.m_ddGDIShadowFillStencil);
+                        this.DrawMaskShape(annotation.m_ddGDIShadowFillStencil);
 
                         this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
 
@@ -392,7 +392,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     if (annotation.m_fill.m_enumStyle != RectFillStyle.None) {
                         if (annotation.IsFilledStyle()) {
                             this.m_rdGDI.ClearStencil();
-                            this.rbkav(annotation.m_ddGDIFillStencil);
+                            this.DrawMaskShape(annotation.m_ddGDIFillStencil);
 
                             this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
                             this.m_rdGDI.ApplyStencil();

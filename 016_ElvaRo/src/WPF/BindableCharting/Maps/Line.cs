@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 						fY = this.m_aaLinePoints[t][m].Y;
 					}
 					this.m_polylineLabelPoints[t] = new PointFloat(fX, fY);
-					this.m_polylineLengths[t] = MathRoutines.amyou(this.m_aaLinePoints[t], false);
+					this.m_polylineLengths[t] = MathRoutines.LeastSquareApproxLineAngle(this.m_aaLinePoints[t], false);
 				}
 			}
 			// Attributes are replaced, not merged. Add throws on a duplicate key, so the stream

@@ -1976,7 +1976,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			if (lc != null) {
 				if (lc.m_rdGDI != null) {
 					if (bitmapData != null) {
-						Bitmap b = bitmapData.GetImage();
+						Bitmap b = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(bitmapData);
 						if (bXReversed && !bYReversed)
 						{
 							b.RotateFlip(RotateFlipType.RotateNoneFlipX);

@@ -482,7 +482,7 @@ internal class TitleTextItem : global::ElvaRo.WPF.Charting.Nags.Nag
         global::ElvaRo.RenderingDefinitions.SharedFont fontSettings = DefaultFonts.Create(FontUsage.EvaluationNag);
         // The text is measured with the same font it is drawn with, so the stored size fits the
         // rendered title.
-        PointInt size = chart.MeasureText(s, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(fontSettings, null));
+        ElvaRo.WPF.Charting.PointInt size = chart.MeasureText(s, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(fontSettings, null));
         // The size object from the base is disposed before a new measured one replaces it.
         if (_label.m_size != null)
         {

@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			bool isHole = false;
 			// Triangulation also reports whether the outline is a hole, and that flag is stored at
 			// the same index as the triangles.
-			converter.Triangulate(aPoints, list, out isHole);
+			converter.TriangulatePolygon(aPoints, list, out isHole);
 			this.m_listPolygonData.Add(list);
 			this.m_listPolygonHoleData.Add(isHole);
 		}
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting.Maps
 				list2[i] = new PointDouble2D(aPoints[i].X, aPoints[i].Y, null);
 			}
 
-			converter.Triangulate(list2, list, out isHole);
+			converter.TriangulatePolygon(list2, list, out isHole);
 			this.m_listPolygonData.Add(list);
 			this.m_listPolygonHoleData.Add(isHole);
 		}

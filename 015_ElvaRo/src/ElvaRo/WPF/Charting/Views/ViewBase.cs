@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.Charting.Views
                         {
                             if (eventType == UserInteractiveDeviceEventType.ButtonDown)
                             {
-                                annotation.SwapHistoryForUndo();
+                                annotation.InvokeMouseDown();
                             }
                         }
                     }
