@@ -1378,7 +1378,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 					Color = m_chart.ViewXY.DigitalLineSeries[i].Color,
 					Width = m_chart.ViewXY.DigitalLineSeries[i].Width
 				};
-				long nSamples = m_chart.ViewXY.DigitalLineSeries[i].PointCount;
+				long nSamples = m_chart.ViewXY.DigitalLineSeries[i].BitCount;
 				// Bits are packed 32 per uint, least significant bit first. Only full words are
 				// stored, so a trailing remainder is dropped: 70 samples give 2 words, and the
 				// last 6 bits are never written.

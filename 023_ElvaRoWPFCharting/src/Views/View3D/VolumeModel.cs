@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     // A redraw is requested only when a chart is attached; otherwise the data
                     // waits for the first draw.
-                    m_Chart.RenderFrame();
+                    m_Chart.RequestInvalidate();
                 }
             }
             else

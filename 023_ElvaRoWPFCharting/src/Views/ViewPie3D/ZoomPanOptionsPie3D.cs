@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
             minimum = new PointDouble3D();
             maximum = new PointDouble3D();
 
-            List<Series3D.SeriesBase3D> seriesList = rjsdr.rjxlo();
+            List<Series3D.SeriesBase3D> seriesList = rjsdr.GetAllSeries();
             // An empty series list returns false with both points left at their default values.
             if (0 < seriesList.Count)
             {

@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				m_ppZoomPadding=value;
 				if(m_Parent is ViewBase)
 				{
-					(m_Parent as ViewBase).rjrzi();
+					(m_Parent as ViewBase).UpdateMarginEffects();
 				}
 				OnPropertyChanged(this,this,0U,null);
 			}

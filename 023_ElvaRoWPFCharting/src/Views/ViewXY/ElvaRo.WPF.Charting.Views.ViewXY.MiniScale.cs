@@ -24,8 +24,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         // Fields that this class reads and writes and that none of its files declared.
         internal double m_scaleLengthUX;
         internal double m_scaleLengthUY;
-        internal double rblsm;
-        internal double rblsn;
+        // Goal ranges, their rounded steps and formats, and the scale position in axis values (NaN = aligned).
+        internal double m_scaleLengthX = double.NaN, m_scaleLengthY = double.NaN;
+        internal string m_unitsX = "", m_unitsY = "";
+        internal double m_unitsXOnScreen = double.NaN, m_unitsYOnScreen = double.NaN;
 
         // fields
         #region fields

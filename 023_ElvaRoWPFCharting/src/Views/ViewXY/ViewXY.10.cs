@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (null != marker.m_symbol)
                 {
-                    marker.m_symbol.rjotb();
+                    marker.m_symbol.DeleteBitmaps();
                 }
             }
 

@@ -1084,7 +1084,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		private void ResetDragRectangle()
 		{
 			this.m_zoomingInfo.MinX = this.m_zoomingInfo.MinY = this.m_zoomingInfo.MaxX = this.m_zoomingInfo.MaxY = 0;
-			this.m_zoomingInfo.State = DragState.None;
+			this.m_zoomingInfo.ZoomState = ZoomState.Idle;
 		}
 
 		/// <summary>

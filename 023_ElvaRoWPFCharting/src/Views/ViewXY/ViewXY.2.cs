@@ -519,14 +519,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            // When the preferred cursor is not the stored active object, it is kept in rjrzb.
+            // When the preferred cursor is not the stored active object, it is kept in m_mibMouseOnPrevious.
             if (csrH != null && csrH != mibMouseOn.Item)
             {
                 m_mibMouseOnPrevious = csrH;
             }
 
             // 5. Series
-            System.Collections.Generic.List<Charting.SeriesXY.SeriesBaseXY> enumerable = rjsiu();
+            System.Collections.Generic.List<Charting.SeriesXY.SeriesBaseXY> enumerable = GetSeriesTopmostFirst();
 
             // 5.1 Event markers 
             int iEventMarkerCount = m_listChartEventMarkers != null ? m_listChartEventMarkers.Count : 0;

@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 						m_seriesDragged = null;
 				#region point-line series PRE AXES
 
-				List<SeriesBaseXY> pointLineSeries = rjsiu();
+				List<SeriesBaseXY> pointLineSeries = GetSeriesTopmostFirst();
 				#endregion
 				#region x/y axes
 				List<AxisXYBase> axes = new List<AxisXYBase>(20);

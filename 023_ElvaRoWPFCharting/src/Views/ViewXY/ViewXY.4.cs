@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			m_zoomingInfo.ZoomCurrent.Y=currentY;
             // Every cancel path returns before the final store, so the m_zoomingInfo bounds keep the raw
             // values written just above rather than clamped ones.
-            Action cancelZoom = rjsjk;
+            Action cancelZoom = ResetDragRectangle;
             // Modes that need an axis cancel when the axis picked for the drag is null. Rectangle
             // and origin modes need both axes, Horizontal needs X only and Vertical needs Y only.
             // Any other mode, such as Off, always cancels.
@@ -895,7 +895,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 mibMouseOn.Item = band;
             }
-            // rjrzb is never idled here, and idled bands also get rjtjj cleared.
+            // m_mibMouseOnPrevious is never idled here, and idled bands also get rjtjj cleared.
             foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY idleSeries in seriesToIdle)
             {
                 if (idleSeries != m_mibMouseOnPrevious)
@@ -907,7 +907,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                 }
             }
-            // The given series is idled unless it is the band or rjrzb. Its rjrdb gets state only
+            // The given series is idled unless it is the band or m_mibMouseOnPrevious. Its rjrdb gets state only
             // when it was not Normal.
             if (series != band && series != m_mibMouseOnPrevious)
             {
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             bool dropNotAllowed = false;
             foreach (AxisY axis in m_listYAxes ?? Enumerable.Empty<AxisY>())
             {
-                // An axis is skipped only when it is rjrzb and still in Normal state.
+                // An axis is skipped only when it is m_mibMouseOnPrevious and still in Normal state.
                 if (!object.ReferenceEquals(m_mibMouseOnPrevious, axis) || axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     axis.InteractiveDeviceStateChanged(args, eventType, PositionOverStatus.Unknown, true, flag, false);

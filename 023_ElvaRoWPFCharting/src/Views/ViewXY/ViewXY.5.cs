@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 return false;
 
             if (mx < m_iMarginLeft || mx > m_Chart.rbixd - m_iMarginRight
-                || my < m_iMarginTop || my > m_Chart.m_height - m_iMarginBottom)
+                || my < m_iMarginTop || my > m_Chart.rbixc - m_iMarginBottom)
                 return false;
 
             if (map.m_mapType != Map.MapType.Off && m_aaDrawMapAreas != null)

@@ -948,6 +948,15 @@ namespace ElvaRo.Common.InternalExtensions
             return Math.Pow(a.X - b.X, 2.0) + Math.Pow(a.Y - b.Y, 2.0);
         }
 
+        /// <summary>
+        /// Squared length of the point as a vector (its squared distance from the origin): the Smith
+        /// views test a unit-circle point against 1 with it.
+        /// </summary>
+        static internal double SqSum(this RDPoint a)
+        {
+            return (double)a.X * a.X + (double)a.Y * a.Y;
+        }
+
 
         #endregion SeriesPoint
 

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
         /// and a visible title all exist. The drawing area is cleared while the title is drawn and
         /// restored at the end, so the title is never clipped to the graph area.
         /// </summary>
-        private void rbjvz(Views.ViewBase view)
+        private void DrawViewOverlay(Views.ViewBase view)
         {
             if (view != null && m_rd != null && m_title != null && m_title.m_bVisible)
             {
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting
                       // measured text.
                       if (label.m_strText != "")
                       {
-                          rectangleRD  = this.rbjbe(label.m_strText, label.m_textStyle.rbgjr);
+                          rectangleRD  = this.rbjbe(label.m_strText, label.m_textStyle.m_font);
                       }
                       else
                       {
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting
 
                           // The same textBounds value is passed by ref to every text call below.
                           RenderingDefinitions.RectangleRD textBounds = new RenderingDefinitions.RectangleRD();
-                          SharedFont textStyle = label.m_textStyle.rbgjr;
+                          SharedFont textStyle = label.m_textStyle.m_font;
                           
 
                           // The drop shadow is offset by both the text offset and the shadow
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting
                                   label.m_textStyle.m_shadow.m_offset.m_iX, textLocation.Y + label.m_textStyle.m_offset.m_iY +
                                   label.m_textStyle.m_shadow.m_offset.m_iY);
 
-                              m_rd.DrawRotatedString(label.m_strText, shadowLocation, pivot, textStyle, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
+                              m_rd.DrawRotatedString(label.m_strText, shadowLocation.ToRenderingType(), pivot.ToRenderingType(), textStyle, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
   
                           }
                           else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
@@ -366,12 +366,12 @@ namespace ElvaRo.WPF.Charting
                                       offsetsX[i], textLocation.Y + label.m_textStyle.m_offset.m_iY +
                                       offsetsY[i]);
 
-                                  m_rd.DrawRotatedString(label.m_strText, outlineLocation, pivot, textStyle, label.m_textStyle.m_shadow.m_contrastColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
+                                  m_rd.DrawRotatedString(label.m_strText, outlineLocation.ToRenderingType(), pivot.ToRenderingType(), textStyle, label.m_textStyle.m_shadow.m_contrastColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
                               }
                           }
                           // The text angle is added to the label angle, so the text rotates
                           // relative to the box around the same pivot.
-                          m_rd.DrawRotatedString(label.m_strText, new PointFloat(textLocation.X + label.m_textStyle.m_offset.m_iX, textLocation.Y + label.m_textStyle.m_offset.m_iY), pivot, textStyle, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
+                          m_rd.DrawRotatedString(label.m_strText, new PointFloat(textLocation.X + label.m_textStyle.m_offset.m_iX, textLocation.Y + label.m_textStyle.m_offset.m_iY).ToRenderingType(), pivot.ToRenderingType(), textStyle, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref textBounds);
 
 
                       }

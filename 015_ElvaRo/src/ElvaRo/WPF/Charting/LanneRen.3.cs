@@ -195,11 +195,11 @@ namespace ElvaRo.WPF.Charting
                     var bounds = rbjbe.Invoke(sl, font);
                     RectangleRD measureBounds = new RectangleRD(iTitleLeft, iTitleTop, bounds.Width, bounds.Height);
                     // Get total size with affecting legendbox settings.
-                    if (this.FitTitleBounds(legendBox, ref measureBounds, false))
+                    if (ClipToLegendContent(legendBox, ref measureBounds, false))
                     {
                         // Must clip the text
                         if (measureBounds.Width < bounds.Width)
-                            ClipText(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
+                            rbjzb(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
 
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
 
@@ -347,11 +347,11 @@ namespace ElvaRo.WPF.Charting
                     var sl = strLInes[i];
                     var bounds = rbjbe.Invoke(sl, font);
                     RectangleRD measureBounds = new RectangleRD(iTitleLeft, iTitleTop, bounds.Width, bounds.Height);
-                    if (this.FitTitleBounds(legendBox, ref measureBounds, false))
+                    if (ClipToLegendContent(legendBox, ref measureBounds, false))
                     {
                         // Must clip the text
                         if (measureBounds.Width < bounds.Width)
-                            ClipText(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
+                            rbjzb(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
 
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
                         drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));

@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting
 			if (options.m_enumGrouping == BarsGrouping.ByLocation)
 			{
 				// Groups are sorted so that centers follow location order along the Y axis.
-				groups.Sort(new Comparison<BarGroup>(CompareBarGroupsByLocation));
+				groups.Sort(new Comparison<BarGroup>(CompareAscending));
 				for (int i = 0; i < groupCount; i++)
 				{
 					groups[i].CenterCoord = MathRoutines.RoundToInt(axisY.ValueToCoord(groups[i].Location));

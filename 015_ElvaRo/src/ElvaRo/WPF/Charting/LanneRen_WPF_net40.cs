@@ -186,27 +186,27 @@ namespace ElvaRo.WPF.Charting
 			ElvaRo.WPF.Charting.Axes.AxisX axisX = (this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes[0] : null;
 
 			// The step values are worked out only when a format string is still empty. Once both
-			// format strings are set, the stored steps rblsm and rblsn are reused on later calls.
-			if (string.IsNullOrEmpty(axisY.m_miniScale.rblso) || string.IsNullOrEmpty(axisY.m_miniScale.rblsp))
+			// format strings are set, the stored steps m_scaleLengthUX and m_scaleLengthUY are reused on later calls.
+			if (string.IsNullOrEmpty(axisY.m_miniScale.m_unitsX) || string.IsNullOrEmpty(axisY.m_miniScale.m_unitsY))
 			{
 				// Half of the preferred size in pixels is turned into an axis value, and that
 				// value is then rounded to the nearest 1, 2 or 5 multiple. For example, a
 				// preferred width of 100 px starts from the value that covers 50 px.
-				axisY.m_miniScale.rblsk = m_viewXY.PixelRangeToValueRange(axisX, (int)axisY.m_miniScale.m_preferredSize.m_dWidth / 2, 0);
-				axisY.m_miniScale.rblsl = this.m_viewXY.PixelRangeToValueRange(axisY, 0, (int)axisY.m_miniScale.m_preferredSize.m_dHeight / 2);
+				axisY.m_miniScale.m_scaleLengthX = m_viewXY.PixelRangeToValueRange(axisX, (int)axisY.m_miniScale.m_preferredSize.m_dWidth / 2, 0);
+				axisY.m_miniScale.m_scaleLengthY = this.m_viewXY.PixelRangeToValueRange(axisY, 0, (int)axisY.m_miniScale.m_preferredSize.m_dHeight / 2);
 				// The Y axis usually grows upward, so a positive pixel step can map to a negative
 				// value. The sign is dropped here so the rounding works on a positive range.
-				if (axisY.m_miniScale.rblsl < 0.0)
+				if (axisY.m_miniScale.m_scaleLengthY < 0.0)
 				{
-					axisY.m_miniScale.rblsl = -axisY.m_miniScale.rblsl;
+					axisY.m_miniScale.m_scaleLengthY = -axisY.m_miniScale.m_scaleLengthY;
 				}
-				axisY.m_miniScale.rblsm = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.rblsk, out axisY.m_miniScale.rblso, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.F5 | ScaleMultipleFlags.F2 | ScaleMultipleFlags.F1);
-				axisY.m_miniScale.rblsn = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.rblsl, out axisY.m_miniScale.rblsp, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.F5 | ScaleMultipleFlags.F2 | ScaleMultipleFlags.F1);
+				axisY.m_miniScale.m_scaleLengthUX = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_scaleLengthX, out axisY.m_miniScale.m_unitsX, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5);
+				axisY.m_miniScale.m_scaleLengthUY = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_scaleLengthY, out axisY.m_miniScale.m_unitsY, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5);
 			}
 			// The mini scale length in pixels is the pixel distance between value 0 and the chosen
 			// step value. The sign depends on the axis direction, so it is made positive below.
-			int scaleWidth = (int)(axisX.ValueToCoordPx(axisY.m_miniScale.rblsm) - axisX.ValueToCoordPx(0.0));
-			int scaleHeight = (int)(axisY.ValueToCoordNonDPI(axisY.m_miniScale.rblsn) - axisY.ValueToCoordNonDPI(0.0));
+			int scaleWidth = (int)(axisX.ValueToCoordPx(axisY.m_miniScale.m_scaleLengthUX) - axisX.ValueToCoordPx(0.0));
+			int scaleHeight = (int)(axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_scaleLengthUY) - axisY.ValueToCoordNonDPI(0.0));
 			if (scaleWidth < 0)
 			{
 				scaleWidth = -scaleWidth;
@@ -218,8 +218,8 @@ namespace ElvaRo.WPF.Charting
 			int scaleX = 0;
 			float scaleY = 0f;
 			// The alignment margins and offsets are used only when rbimf holds for the stored
-			// position. Otherwise the scale is placed at the axis coordinate rblsq or rblsr.
-			if (ChartTools.IsNaN(axisY.m_miniScale.rblsq))
+			// position. Otherwise the scale is placed at the axis coordinate m_unitsXOnScreen or m_unitsYOnScreen.
+			if (ChartTools.IsNaN(axisY.m_miniScale.m_unitsXOnScreen))
 			{
 				if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
@@ -241,15 +241,15 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					scaleX = (int)axisX.ValueToCoordPx(axisY.m_miniScale.rblsq);
+					scaleX = (int)axisX.ValueToCoordPx(axisY.m_miniScale.m_unitsXOnScreen);
 				}
 				scaleX += offsetX;
 			}
 			else
 			{
-				scaleX = (int)axisX.ValueToCoordPx(axisY.m_miniScale.rblsq);
+				scaleX = (int)axisX.ValueToCoordPx(axisY.m_miniScale.m_unitsXOnScreen);
 			}
-			if (ChartTools.IsNaN(axisY.m_miniScale.rblsr))
+			if (ChartTools.IsNaN(axisY.m_miniScale.m_unitsYOnScreen))
 			{
 				if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
@@ -269,14 +269,14 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.rblsr);
+					scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_unitsYOnScreen);
 				}
 				scaleX += offsetX;
 				scaleY += offsetY;
 			}
 			else
 			{
-				scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.rblsr);
+				scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_unitsYOnScreen);
 			}
 			int lineWidth = 1;
 			int tickGap = 2;
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_rdGDI.DrawRect(new RectangleRD((float)(scaleX - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2), scaleY + (float)scaleHeight - (float)lineWidth, (float)bottomTickWidth, (float)lineWidth), axisY.m_miniScale.m_color);
 					if (axisY.m_miniScale.m_labelY.m_bVisible)
 					{
-						string yLabelText = axisY.m_miniScale.rblsn.ToString(axisY.m_miniScale.rblsp) + " " + axisY.m_units.m_strTitleText;
+						string yLabelText = axisY.m_miniScale.m_scaleLengthUY.ToString(axisY.m_miniScale.m_unitsY) + " " + axisY.m_units.m_strTitleText;
 						Alignment enumAlign = Alignment.Center;
 						Alignment enumAlign2 = Alignment.Near;
 						int yLabelPosX = scaleX - axisY.m_miniScale.m_labelY.m_iDistance;
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting
 				this.m_rdGDI.DrawRect(new RectangleRD((float)(scaleX + scaleWidth - lineWidth), barY - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2, (float)lineWidth, (float)tickLength), axisY.m_miniScale.m_color);
 				if (axisY.m_miniScale.m_labelX.m_bVisible)
 				{
-					string xLabelText = axisY.m_miniScale.rblsm.ToString(axisY.m_miniScale.rblso) + " " + axisX.m_units.m_strTitleText;
+					string xLabelText = axisY.m_miniScale.m_scaleLengthUX.ToString(axisY.m_miniScale.m_unitsX) + " " + axisX.m_units.m_strTitleText;
 					Alignment alignment = axisY.m_miniScale.m_labelX.m_enumAlign;
 					Alignment enumAlign = Alignment.Center;
 					int xLabelPosX = scaleX + scaleWidth / 2;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.EventMarkers;
@@ -128,7 +129,7 @@ namespace ElvaRo.WPF.Charting
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allShapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             PointFloat center = new PointFloat(0.5f, 0.5f);
             if (this.m_viewSmith.EventMarkerPositionsDirty)
-                this.m_viewSmith.rbrjz();
+                this.m_viewSmith.UpdateEventMarkerPositions();
             foreach (RoundEventMarkerBase eventMarker in this.m_viewSmith.m_listEventMarkers)
             {
                 if (eventMarker != null)
@@ -158,7 +159,7 @@ namespace ElvaRo.WPF.Charting
             // With clipping on, a marker is skipped when the value derived from its offset
             // position exceeds 1.0. It then adds no shapes, and its stored pixel position is not
             // updated.
-            if (marker.ClipInsideGraph && (double) this.ViewSmith.CoordsToUCValue(position, false).rbhtg().rbgwe() > 1.0)
+            if (marker.ClipInsideGraph && (double) this.ViewSmith.CoordsToUCValue(position, false).ToPointFloat_Internal().SqSum() > 1.0)
                 return;
             this.RenderEventMarker<PointShapeStyle>(position.X, position.Y, marker, 0, ref shapes, false, true, null);
             // The pixel position is truncated to ints, not rounded. For example, 12.8 is stored as
@@ -199,7 +200,7 @@ namespace ElvaRo.WPF.Charting
             List<ElvaRo.RenderingDefinitions.TextWithDimensions> items = new List<ElvaRo.RenderingDefinitions.TextWithDimensions>();
             List<object> objectList = new List<object>();
             int itemIndex = 0;
-            List<RoundItemBase> list = this.m_viewSmith.rbrke();
+            List<RoundItemBase> list = this.m_viewSmith.GetChildsList();
             if (list.Count > 0)
             {
                 // Only round series appear in the legend, ordered by their Index rather than by

@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				// The map is refreshed only when rbosj is set, and the flag is cleared afterwards
 				// so the next frame does not refresh it again.
-				map.rboun();
+				map.FreeResources();
 				map.m_bNeedsUpdate = false;
 			}
 		}

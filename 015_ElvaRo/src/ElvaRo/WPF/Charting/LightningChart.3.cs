@@ -1116,7 +1116,7 @@ namespace ElvaRo.WPF.Charting
 				i_legendBox.m_fill.m_colorGradient;
 
 			// Mouse highlight blink or simple.
-			if (i_legendBox.m_interactionState != ChartComponentType.None)
+			if (i_legendBox.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 			{
 				if (i_legendBox.m_mouseHighlight == Highlight.Blink)
 				{
@@ -1130,7 +1130,7 @@ namespace ElvaRo.WPF.Charting
 					// Both the fill colour and the gradient colour are changed, so a gradient fill
 					// highlights as a whole.
 					i_legendBox.m_fill.m_color = LegendBoxBase.GetContrastColor(i_legendBox.m_fill.m_color);
-					i_legendBox.m_fill.m_colorGradient = LegendBoxBase.rblkf(i_legendBox.m_fill.m_colorGradient);
+					i_legendBox.m_fill.m_colorGradient = LegendBoxBase.GetContrastColor(i_legendBox.m_fill.m_colorGradient);
 				}
 			}
 
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			else
 			{
-				rbjkg(i_x, i_y, i_w, i_h,
+				DrawBoxOfLegendBox(i_x, i_y, i_w, i_h,
 					i_borderWidthTemp,
 					ref i_legendBox.m_rectLegendBox, i_legendBox.m_shadow,
 					i_legendBox.m_iBorderWidth, i_legendBox.m_colorBorder,

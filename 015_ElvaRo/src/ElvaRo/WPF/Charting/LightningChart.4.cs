@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting
 
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
-                Comparison<BarGroup> comp = rbjyq;
+                Comparison<BarGroup> comp = CompareAscending;
                 // Sorts barGroups in place. The caller's list order changes, and any index into it
                 // afterwards refers to the sorted order.
                 barGroups.Sort(comp);

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Extensions;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.Titles;
@@ -68,7 +69,7 @@ namespace ElvaRo.WPF.Charting
                             else if (item.m_mouseHighlight == Highlight.Simple)
                             {
                                 item.m_bIsDrawnHighlighted = true;
-                                highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                                highlightColor = MediaColorExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
                             else
                             {
@@ -406,8 +407,8 @@ namespace ElvaRo.WPF.Charting
                             // The title is drawn only when the sector's near edge maps inside the
                             // unit circle of the view when clipped, and its amplitude range passes
                             // the same center clipping tests used for series.
-                            bool inRange = !(sector.ClipInsideGraph && !axis.m_bAmplitudeReversed && axis.m_ViewBase.CoordsToUCValue(new PointFloat(f1, f2), false).rbhtg().rbgwe() > 1.0d) &&
-                              !(sector.ClipInsideGraph && axis.m_bAmplitudeReversed && axis.m_ViewBase.CoordsToUCValue(new PointFloat(f3, f4), false).rbhtg().rbgwe() > 1.0d) &&
+                            bool inRange = !(sector.ClipInsideGraph && !axis.m_bAmplitudeReversed && axis.m_ViewBase.CoordsToUCValue(new PointFloat(f1, f2), false).ToPointFloat_Internal().SqSum() > 1.0d) &&
+                              !(sector.ClipInsideGraph && axis.m_bAmplitudeReversed && axis.m_ViewBase.CoordsToUCValue(new PointFloat(f3, f4), false).ToPointFloat_Internal().SqSum() > 1.0d) &&
                                 !(sector.CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dMinAmplitude) &&
                                 !(sector.CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && sector.m_dMinAmplitude > axis.m_dMaxAmplitude) &&
                                 !(sector.CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dGridDiameterMax / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
@@ -509,13 +510,13 @@ namespace ElvaRo.WPF.Charting
                 location.Y = f2;
                 // The marker's pixel offset is added after converting angle and amplitude to
                 // screen coordinates.
-                PointFloat position = location + marker.m_offset.rbhtg();
+                PointFloat position = location + marker.m_offset.ToPF().ToChartType();
 
 
                 // When clipped, a marker whose offset position falls outside the unit circle of
                 // the view is hidden; amplitude tests follow the same center clipping rules as
                 // series and sectors.
-                bool visible = !(marker.ClipInsideGraph && axis.m_ViewBase.CoordsToUCValue(position, false).rbhtg().rbgwe() > 1.0d) &&
+                bool visible = !(marker.ClipInsideGraph && axis.m_ViewBase.CoordsToUCValue(position, false).ToPointFloat_Internal().SqSum() > 1.0d) &&
                     !(marker.m_CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dMinAmplitude) &&
                     !(marker.m_CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && marker.m_dAmplitude > axis.m_dMaxAmplitude) &&
                     !(marker.m_CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dGridDiameterMax / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting
             if (label.m_bVisible == false) return;
 
             // Measure text width and height.
-            RectangleRD measuredRect = rbjbe(label.m_strText, label.m_textStyle.rbgjr);
+            RectangleRD measuredRect = rbjbe(label.m_strText, label.m_textStyle.m_font);
 
             // Save text size.
             label.m_size.m_dWidth = measuredRect.Width;
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting
                         label.m_strText,
                         ptfTextShadowLoc,
                         centerTextLoc,
-                        label.m_textStyle.rbgjr,
+                        label.m_textStyle.m_font,
                         label.m_textStyle.m_shadow.m_color,
                         label.m_textStyle.m_dAngle + label.m_dAngle,
                         ref m_rectShadowTextMeasured
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting
                             label.m_strText,
                             ptfTextShadowLoc,
                             centerTextLoc,
-                            label.m_textStyle.rbgjr,
+                            label.m_textStyle.m_font,
                             label.m_textStyle.m_shadow.m_contrastColor,
                             label.m_textStyle.m_dAngle + label.m_dAngle,
                             ref m_rectShadowTextMeasured
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.Charting
                     label.m_strText,
                     new RenderingDefinitions.PointFloat(stringRectLT.X + label.m_textStyle.m_offset.m_iX, stringRectLT.Y + label.m_textStyle.m_offset.m_iY),
                     centerTextLoc,
-                    label.m_textStyle.rbgjr,
+                    label.m_textStyle.m_font,
                     label.m_textStyle.m_color,
                     label.m_textStyle.m_dAngle + label.m_dAngle,
                     ref label.m_textStyle.m_rectTextMeasured

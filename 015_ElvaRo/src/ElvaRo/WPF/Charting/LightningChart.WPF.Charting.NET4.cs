@@ -533,7 +533,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         float rowY = centerY - bounds.Height / 2f;
         if (0 < annotation.m_iRowCount) {
             rowRect.Height = annotation.m_fRowHeight;
-            if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
+            if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.Off) {
                 // Text shadow needs to be drawn in separate loop, so that
                 // the actual text does not get overwritten
                 for (int row = 0; row < annotation.m_iRowCount; row++) {

@@ -1556,7 +1556,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>
 		/// Rebuilds the angular axis circle when it is visible and out of date, or when forced.
 		/// </summary>
-		internal void UpdateAngularAxisCircle(bool forceUpdate = false)
+		internal void RebuildAngularAxisLine(bool forceUpdate = false)
 		{
 			// Without a view, zoom is treated as dirty, so the circle is rebuilt on every call
 			// while visible.
@@ -1877,7 +1877,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				if (m_bAngularAxisCircleVisible)
 				{
 					// With the circle visible, ticks start at the outer edge of the circle line,
-					// matching the radius + thickness used in UpdateAngularAxisCircle.
+					// matching the radius + thickness used in RebuildAngularAxisLine.
 					renderRadius += m_iAxisThickness;
 				}
 				m_iDrawRadiusInnerDragArea = (int)renderRadius;

@@ -3016,7 +3016,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// segments. Example: a 100 px height with dash scale 1 gives 20 segments, so 40 entries
         /// per line.
         /// </summary>
-        internal int[] GetGridLineColors(PointFloat[] points, int[] lineColors, bool[] visible, ElvaRo.WPF.BindableCharting.Views.ViewXY.ViewXY view, int height, int width, GridOptions gridOptions)
+        internal int[] calculateGridColors(PointFloat[] points, int[] lineColors, bool[] visible, ElvaRo.WPF.BindableCharting.Views.ViewXY.ViewXY view, int height, int width, GridOptions gridOptions)
         {
             int[] result = null;
             if (points == null || width <= 0 || height <= 0)

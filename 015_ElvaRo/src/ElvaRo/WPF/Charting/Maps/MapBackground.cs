@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 // The map is looked up again from the owner on each change, since the owner can be
                 // set after construction.
                 this.m_map = this.m_Parent as Map;
-                this.m_map._NotifyVisualPropertyChanged(false);
+                this.m_map.RequestRecreate(false);
                 base.OnPropertyChanged(this, senderParent, eventId, propName);
             }
         }
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.Maps
                     this.m_iTextureH = (int)dimen.Height;
                 }
 
-                OnPropertiesChanged(0, null);
+                SetProperty(0, null);
 
                 OnPropertyChanged(this, this, 16384, "");
             }

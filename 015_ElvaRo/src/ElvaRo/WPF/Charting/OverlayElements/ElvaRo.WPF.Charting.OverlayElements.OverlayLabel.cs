@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 			{
 				this.m_strText = value;
 				// Clears the cached text bounds so they are measured again for the new text.
-				this.m_textStyle.rbgwz = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+				this.m_textStyle.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 				this.OnPropertyChanged(this, this, 0U, "");
 			}
 		}

@@ -508,8 +508,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// not leave the old sub-objects undisposed.
 			if (m_fill != null) m_fill.Dispose();
 			m_fill = new Fill(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DefaultColor), ref m_fill.m_colorUI);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradient, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DefaultColor), ref m_fill.m_colorGradientUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorUI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradient, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorGradientUI);
 		}
 
         private void CreateShadow()

@@ -141,6 +141,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				null // Validate callback
 			);
 
+		/// <summary> Point count, published after the points change (as SampleDataBlockSeries and LiteFreeformLineSeries do). </summary>
+		public static readonly DependencyProperty PointCountProperty = DependencyProperty.Register("PointCount", typeof(int), typeof(FreeformPointLineSeries), new PropertyMetadata(0));
+
 		/// <summary> Index of oldest point in Points array. </summary>
 		[Description("Index of oldest point in Points array.")]
 		public int OldestPointIndex { get { return (int)this.GetValue(OldestPointIndexProperty); } }

@@ -1351,7 +1351,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( view != null )
 			{
-				view.AttachSeriesToXAxis( this );
+				view.AssignSeriesXAxis( this );
 				index = view.m_listXAxes.IndexOf( m_axisX );
 			}
 
@@ -1365,7 +1365,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( view != null )
 			{
-				view.AttachSeriesToYAxis( this );
+				view.AssignSeriesYAxis( this );
 				index = view.m_listYAxes.IndexOf( m_axisY );
 			}
 

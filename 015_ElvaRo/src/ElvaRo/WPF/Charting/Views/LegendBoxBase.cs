@@ -1817,6 +1817,22 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     }
   #endregion
 
+  #region PositionPropertyChangedCallback
+  // Joined from 016 LegendBoxBase.PositionChanged (the Position callback LegendBox3DBase registers); the 016 skip flag is
+  // LegendBox3DBase.m_setPosIgnoreCache here, and 016 InvalidateChart(0, null) is ChartNode.SetProperty(0, null); 015 has no m_bRefreshDraw.
+  internal static void PositionPropertyChangedCallback(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+    {
+    LegendBoxBase box = (LegendBoxBase)d;
+    if (box is global::ElvaRo.WPF.Charting.Views.View3D.LegendBox3DBase && ((global::ElvaRo.WPF.Charting.Views.View3D.LegendBox3DBase)box).m_setPosIgnoreCache)
+      return;
+    LegendBoxPosition position = (LegendBoxPosition)Enum.ToObject(typeof(LegendBoxPosition), Convert.ToInt32(e.NewValue));
+    if (box.m_position == position)
+      return;
+    box.m_position = position;
+    box.SetProperty(0, null);
+    }
+  #endregion
+
   #region SetPositionValue
 
   internal virtual void SetPositionValue(LegendBoxPosition position)

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             set
             {
                 this.SetImage(value);
-                this.rbjnf(0, null);
+                this.SetProperty(0, null);
                 this.OnPropertyChanged(this, this, 0, "");
             }
         }
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (this.m_image != null)
             {
-                this.m_texture = ChartTools.rbing(this.m_image);
+                this.m_texture = ChartTools.Make32BitBitmapData(this.m_image);
             }
         }
 

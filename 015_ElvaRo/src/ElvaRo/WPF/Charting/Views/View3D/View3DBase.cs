@@ -1977,7 +1977,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_bRotationInProgress = false;
         }
 
-        internal override bool IsUserInteractionInProgress()
+        internal override bool NeedsRefreshOnDeviceEvent()
         {
             // An interaction is in progress while either a pan/zoom action or a rotation is
             // active.

@@ -225,7 +225,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
 
     private void CreateTitle()
     {
-        this.m_title = new SeriesTitle3D(this, Tools3D.DefaultTitleFont);
+        this.m_title = new SeriesTitle3D(this, FontUsage.PieSliceTitle);
         this.m_title.m_strTitleText = LocalizationManager.GetString(43751);
 
         // Title defaults to white text, visible, with localized placeholder text.

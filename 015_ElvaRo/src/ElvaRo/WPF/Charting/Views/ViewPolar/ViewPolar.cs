@@ -841,7 +841,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       if (m_listEventMarkers != null)
         foreach (PolarEventMarker evemarker in m_listEventMarkers)
           if (evemarker.m_symbol != null)
-            evemarker.m_symbol.FreeImageView();
+            evemarker.m_symbol.DeleteBitmaps();
       if (m_listSectors != null)
       foreach (Sector sector in m_listSectors)
       {

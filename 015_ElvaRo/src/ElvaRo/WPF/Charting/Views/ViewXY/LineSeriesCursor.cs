@@ -138,8 +138,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_pointStyle.m_dWidth = 16;
             // Alpha 150 of 255 gives semi-transparent black and white colours for the two parts of
             // the tracking marker.
-            ChartTools.SetColorRD(ref this.m_pointStyle.m_color1, ColorRD.FromArgb(150, ColorRD.Black), ref this.m_pointStyle.m_color1UI);
-            ChartTools.SetColorRD(ref this.m_pointStyle.m_color2, ColorRD.FromArgb(150, ColorRD.White), ref this.m_pointStyle.m_color2UI);
+            ChartTools.SetColorRD(ref this.m_pointStyle.m_color1RD, ColorRD.FromArgb(150, ColorRD.Black), ref this.m_pointStyle.m_color1UI);
+            ChartTools.SetColorRD(ref this.m_pointStyle.m_color2RD, ColorRD.FromArgb(150, ColorRD.White), ref this.m_pointStyle.m_color2UI);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.ShapeProperty, this.m_pointStyle.m_enumShape);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.AngleProperty, this.m_pointStyle.m_dAngle);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, this.m_pointStyle.m_dBorderWidth);
