@@ -119,6 +119,12 @@ internal class LegendBoxXYLayout : LegendBoxLayout
 	public bool HasAnnotations;
 	public bool HasHeatMaps;
 	public bool HasCategories;
+	// Header flags of the series kinds the XY legend measure (taweo) and item pass (LanneRen.23) head with a category title;
+	// no part declares them, named as the flags above.
+	public bool HasSampleDataBlockSeries;
+	public bool HasImageLayers;
+	public bool HasLiteLineSeries;
+	public bool HasLiteFreeformLineSeries;
 	/// <summary>
 	/// The base constructor runs first, so RowHeight already covers the text and any checkbox; the
 	/// category title can only make it larger.

@@ -808,7 +808,7 @@ internal class taweo
                 {
                     if (sampleDataBlockSeries.m_bShowInLegendBox && sampleDataBlockSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(17093), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxx, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(17093), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasSampleDataBlockSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -917,7 +917,7 @@ internal class taweo
                 {
                     if (liteLineSeries.m_bShowInLegendBox && liteLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24171), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyl, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24171), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasLiteLineSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -928,7 +928,7 @@ internal class taweo
                 {
                     if (liteFreeformSeries.m_bShowInLegendBox && liteFreeformSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24078), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkym, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24078), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasLiteFreeformLineSeries, ref state.ItemCount);
                         break;
                     }
                 }

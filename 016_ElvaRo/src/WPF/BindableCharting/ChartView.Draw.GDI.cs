@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.BindableCharting
                     if (columns != null)
                     {
                         // Rendering data to float coordinates
-                        DrawDataGdi[] drawDataArrayAreaStencil;
+                        List<DrawDataGdi> drawDataArrayAreaStencil;
                         // One call yields both area lists. The high area paths are returned, and
                         // the low (reverse) area paths come back through the out array. Both are
                         // collected per column container and drawn after the loop.

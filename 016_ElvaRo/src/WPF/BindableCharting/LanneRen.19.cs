@@ -285,11 +285,11 @@ namespace ElvaRo.WPF.BindableCharting
             ElvaRo.WPF.BindableCharting.Maps.Map map = m_viewXY.m_map;
             if (map != null)
             {
-                // Points are drawn here only for a Spherical map that uses the Speed optimization,
-                // or when an intensity series is set to render before a layer. The value -1 means
-                // no such layer index.
-                if (map.m_mapType != ElvaRo.WPF.BindableCharting.Maps.Map.MapType.Spherical ||
-                        map.m_drawOptimization != ElvaRo.WPF.BindableCharting.Maps.Map.DrawOptimization.Speed)
+                // Points are drawn here only for a map that is on and not draw-optimized, or when
+                // an intensity series is set to render before a layer. The value -1 means no such
+                // layer index.
+                if (map.m_mapType == ElvaRo.WPF.BindableCharting.Maps.Map.MapType.Off ||
+                        map.m_drawOptimization != ElvaRo.WPF.BindableCharting.Maps.Map.RenderingOptimization.None)
                 {
                     if (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)
                     {

@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.BindableCharting
                     RefreshMap();
                     m_viewXY.m_map.m_bRefreshDrawData |= UpdateAspectRatioAxisRanges();
                     bool bSuccess = m_viewXY.m_map.RefreshTileLayers(m_iClientSizeW, m_iClientSizeH);
-                    if (m_viewXY.m_map.IsFetchPending && m_bExporting)
+                    if (m_viewXY.m_map.TileLoadingInProgress && m_bExporting)
                     {
                         FinishDrawChartMain();
                         return;

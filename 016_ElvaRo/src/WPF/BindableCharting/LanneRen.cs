@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// Initialize rendering device on window when it has been created.
         /// </summary>
-        private void LanneRen_HandleCreated(Object sender, System.EventArgs e)
+        private void LanneRen_Initialized(Object sender, System.EventArgs e)
         {
             m_bDeviceCreatePending = true;
 			FullRepaint();

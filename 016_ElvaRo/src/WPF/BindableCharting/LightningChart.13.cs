@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.BindableCharting
 							if ((pointLine.m_ddLegendIconLine == null) || (legendBoxBase.m_bDraggedByUser) || isScrollbarsVisible)
 							{
 								ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLine.m_ddLegendIconLine);
-								pointLine.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }, false, (float)pointLine.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)pointLine.m_lineStyle.m_enumPattern, (ElvaRo.RenderingDefinitions.LineAntialias)pointLine.m_lineStyle.m_enumAntiAliasing, pointLine.m_lineStyle.m_colorInt, LineJointMitering.Mitered, true, false);
+								pointLine.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }.ToRenderingType(), false, (float)pointLine.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)pointLine.m_lineStyle.m_enumPattern, (ElvaRo.RenderingDefinitions.LineAntialias)pointLine.m_lineStyle.m_enumAntiAliasing, pointLine.m_lineStyle.m_colorInt, LineJointMitering.Mitered, true, false);
 							}
 							ElvaRo.RenderingDefinitions.RectangleRD legendIconRectangleLine = new ElvaRo.RenderingDefinitions.RectangleRD(iconX, iconY - iconWidth / 2, iconWidth, iconHeight);
 							if (CheckRectangleAgainstLegendBoxClientArea(legendBoxBase, ref legendIconRectangleLine, false))

@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.BindableCharting
                             m_rd.SetClipRect(axisRange.DrawRectangle);
                         else
                             m_rd.SetClipRect(new RectangleRD(m_iMarginLeft, m_iMarginTop, iGraphWidth, m_iClientSizeH - m_iMarginTop - m_iMarginBottom));
-                        DrawData chartGridDD = m_rd.MakeRectListDrawData(m_listGridFillRectsX.ToArray(), axisX.m_colorGrid, axisX.m_colorGrid, Direction.None, 0, axisX.m_colorGrid);
+                        DrawData chartGridDD = m_rd.MakeRectListDrawData(m_listGridFillRectsX.ToArray(), axisX.m_colorGrid, axisX.m_colorGrid, ElvaRo.RenderingDefinitions.Direction.None, 0, axisX.m_colorGrid);
                         m_rd.DrawWithDrawData(chartGridDD);
                         m_rd.SetClipRect(rect);
                         DrawData.Dispose(chartGridDD);

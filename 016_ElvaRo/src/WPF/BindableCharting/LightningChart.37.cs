@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         // With custom ticks, each major grid line takes its color from its tick's
                         // color index and label flag.
-                        int[] pixelColors = axisX.calculateGridColors(majorTickLocationsBeforeFilter, tickColorIndexes,
+                        int[] pixelColors = axisX.calculateGridColors(majorTickLocationsBeforeFilter.ToChartType(), tickColorIndexes,
                                                                      hasLabel, m_viewXY, m_iClientSizeH, m_iClientSizeW, axisX.m_majorGrid);
 
                         dd = m_rdGDI.MakeCustomLineDrawData(MakeGridLinesFromTickCoordsGDI(ticksWithin.ToChartType(), true).ToRenderingType(), true,

@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.BindableCharting
                         ElvaRo.RenderingEngine.DrawData drawData =
                           m_rd.MakeRectListDrawData(m_listGridFillRectsY.ToArray(),
                           drawItem.axisY.m_colorGrid, drawItem.axisY.m_colorGrid
-                          , Direction.None, 0, drawItem.axisY.m_colorGrid);
+                          , RD.Direction.None, 0, drawItem.axisY.m_colorGrid);
                         m_rd.DrawWithDrawData(drawData);
 
                         DrawData.Dispose(drawData);

@@ -645,15 +645,18 @@ namespace ElvaRo.WPF.BindableCharting
                                     }
                                 }
 
+                                // The outs come as text, check box, icon and item position; the names are
+                                // crossed as at LanneRen.10's call, and each value reaches the matching
+                                // DrawLegendBoxRoundSeriesItem parameter (check box, icon, text).
                                 PrecalculateVerticalItemPositions(legend,
                                     specs.iX, specs.iY,
                                     specs.iBounds,
                                     iHorOffX, iVerOffY, y, x,
                                     specs.iRowH, specs.iColumnW, specs.iItemTextH, false, false,
                                     out int iCheckBoxLeft, out int iCheckBoxTop,
+                                    out int iTextLeft, out int iTextTop,
                                     out int iSignLeft, out int iSignTop,
-                                    out int iTextLeft, out int iTextTop, out int iTextWidth,
-                                    out int iBottomY, out int iItemHorPosCounter, out int iItemWidth, ref pintCurHorItemTopLeftPosClient);
+                                    out int iItemLeft, out int iItemTop, ref pintCurHorItemTopLeftPosClient);
 
                                 DrawLegendBoxRoundSeriesItem(m_viewSmith.m_legendBox,
                                       seriesReferences[iSeriesIndex], texts[index].m_strText, colItem,

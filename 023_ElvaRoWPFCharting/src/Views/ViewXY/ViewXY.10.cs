@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     // Both cached sizes are reset before measuring so that no earlier value leaks
                     // into the measurement.
                     axisX.m_fCachedAxisSize = -1f; axisX.m_fValueLabelMaxSize = -1f;
-                    axisX.m_fCachedAxisSize = axisX.rjweh(this.m_axisLayout, i1, axisX.m_dMinimum, axisX.m_dMaximum, device, length, false);
+                    axisX.m_fCachedAxisSize = axisX.MeasureAxisSize(this.m_axisLayout, i1, axisX.m_dMinimum, axisX.m_dMaximum, device, length);
                     this.rjrwl += axisX.m_fCachedAxisSize;
                 }
             }

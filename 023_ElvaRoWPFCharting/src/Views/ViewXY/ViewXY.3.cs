@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 					}
 					// The zoom rectangle runs from the press coordinates to the release point,
 					// which rjsgy may already have clamped.
-					rjshm(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, mouseX, mouseY, limitedX1, limitedX2, limitedY1, limitedY2);
+					ActionChart(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, mouseX, mouseY, limitedX1, limitedX2, limitedY1, limitedY2);
 					SetInteractiveObjectToIdle(mibMouseOn.Item as UserInteractiveObject);
 
 					ret = true;

@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else if (dropForbidden)   // Sets cursor 'forbidden' if the dragged object can't be dropped here.
             {
-                Double2 mousePosition = m_Chart.FmousePosition;
+                Double2 mousePosition = m_Chart.rjped;
                 int px = (int)mousePosition.X;
                 int py = (int)mousePosition.Y;
 
@@ -133,8 +133,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (m_Chart == null || m_zoomPanOptions == null)
                 return false;
 
-            PointInt p = Utility.Convert2Int(m_Chart.MousePointWin2DD(eventArguments, false), RenderDevice.Default);
-            m_Chart.FmousePosition = new Double2(p.X, p.Y);
+            PointInt p = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_Chart.UpdateMousePosition(eventArguments, false), global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
+            m_Chart.rjped = new Double2(p.X, p.Y);
 
             if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
             {
@@ -243,13 +243,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             base.WheelScrolled(eventArguments, chart);
 
             global::ElvaRo.Common.InternalEnums.ModKeys modifierKeys = m_Chart.GetModifierKeys();
-            SetModifierKeys(modifierKeys);
+            SetZoomCursor(modifierKeys);
             bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             bool shiftNotPlocked = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & global::ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
             bool ctrlNotPlocked = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & global::ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
 
-            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.NoAction &&
-                m_Chart.MouseDraggingObject == null && eventArguments.Delta != 0)
+            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off &&
+                m_Chart.m_activeScrollBar == null && eventArguments.Delta != 0)
             {
                 bool zoomHorizontal = !aspectRatioLocked &&
                     (m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.Horizontal ||
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (!ctrlNotPlocked && shiftNotPlocked)
                     zoomVertical = false;
 
-                PointInt containerPoint = Utility.Convert2Int(m_Chart.FmousePosition, RenderDevice.Default);
+                PointInt containerPoint = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_Chart.rjped, global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
 
                 if (aspectRatioLocked)
                 {
@@ -279,9 +279,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         double zoom = 1.0 + m_zoomPanOptions.m_dZoomFactor * eventArguments.Delta / 1000.0;
                         if (zoom > 8.0) 
                             zoom = 8.0;
-                        ZoomBy(containerPoint, zoom, zoomHorizontal, zoomVertical, false, true);
+                        DoZoomByFactor(containerPoint, zoom, zoomHorizontal, zoomVertical, false, true);
 
-                        this.m_redrawReason = View2D.Redraw.None;
+                        this.ZoomPanStateInternal = View2D.ZoomPanState.None;
 
                         return rjsev;
                     }
@@ -290,9 +290,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         double zoom = 1.0 - m_zoomPanOptions.m_dZoomFactor * (-eventArguments.Delta) / 1000.0;
                         if (zoom < 0.125)
                             zoom = 0.125;
-                        ZoomBy(containerPoint, zoom, zoomHorizontal, zoomVertical, false, true);
+                        DoZoomByFactor(containerPoint, zoom, zoomHorizontal, zoomVertical, false, true);
 
-                        this.m_redrawReason = View2D.Redraw.None;
+                        this.ZoomPanStateInternal = View2D.ZoomPanState.None;
 
                         return rjsev;
                     }
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             var map = m_map;
             MapItem previousMouseOverShape = map.m_mouseOverItem;
             map.m_mouseOverItem = null;
-            Double2 p = m_Chart.FmousePosition;
+            Double2 p = m_Chart.rjped;
             int mx = (int)p.X;
             int my = (int)p.Y;
 
@@ -707,10 +707,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		#endregion
 
         // Methods.
-        #region IsRedrawNeeded
-        internal override bool IsRedrawNeeded()
+        #region NeedsRefreshOnDeviceEvent
+        internal override bool NeedsRefreshOnDeviceEvent()
         {
-            return m_redrawReason != View2D.Redraw.None;
+            return ZoomPanStateInternal != View2D.ZoomPanState.None;
         }
 		#endregion
 
@@ -742,16 +742,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Store current axis ranges and move mouse with origin to (0,0).
             PanStart(pAxesX, pAxesY, false, 0, 0);
 
-            m_redrawReason = View2D.Redraw.Panning;
+            ZoomPanStateInternal = View2D.ZoomPanState.Panning;
 
-            NotifyPanning();
+            UpdatePanStartAxisMinMax();
 
-            m_redrawReason = View2D.Redraw.Redraw;
+            ZoomPanStateInternal = View2D.ZoomPanState.Panning;
 
             // Set the axes according to the mouse movement.
-            PanSetAxes(deltaX, deltaY, pAxesX, pAxesY, false);
+            PanHelper(deltaX, deltaY, pAxesX, pAxesY, false);
 
-            NotifyRangesChanged();
+            fireEvent_fireBeforePanning();
 
             // If the range of any axis was trimmed to match zooming limits the new ranges are not exactly
             // same as delta x and y tell.
@@ -760,12 +760,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 List<AxisX> pAxesXTemp = new List<AxisX>(pAxesX);
                 List<AxisY> pAxesYTemp = new List<AxisY>(pAxesY);
 
-                OnPannedEvent(pAxesXTemp, pAxesYTemp);
-                m_redrawReason = View2D.Redraw.OnPannedEvent;
-                NotifyPanned();
+                KeepInsideGraphCoordinates(pAxesXTemp, pAxesYTemp);
+                ZoomPanStateInternal = View2D.ZoomPanState.Finishing;
+                fireEvent_fireLayoutPanned();
             }
 
-            m_redrawReason = View2D.Redraw.None;
+            ZoomPanStateInternal = View2D.ZoomPanState.None;
         }
         #endregion
 
@@ -787,20 +787,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (deltaX == 0 && deltaY == 0)
                 return;
 
-            if (!IsPositionOverGraphArea((int)(x / m_Chart.FeffectiveZoomHoriz)
-                , (int)(y / m_Chart.FeffectiveZoomHoriz)))
+            if (!IsPositionOverGraphArea((int)(x / m_Chart.rbjaj)
+                , (int)(y / m_Chart.rbjaj)))
             {
                 return;
             }
 
-            m_redrawReason = View2D.Redraw.Panning;
+            ZoomPanStateInternal = View2D.ZoomPanState.Panning;
 
-            m_redrawReason = View2D.Redraw.Redraw;
+            ZoomPanStateInternal = View2D.ZoomPanState.Panning;
 
             // Set the axes according to the mouse movement.
-            PanSetAxes(deltaX, deltaY, pAxesX, pAxesY, true);
+            PanHelper(deltaX, deltaY, pAxesX, pAxesY, true);
 
-            NotifyRangesChanged();
+            fireEvent_fireBeforePanning();
 
             // If the range of any axis was trimmed to match zooming limits the new ranges are not exactly
             // same as delta x and y tell.
@@ -809,12 +809,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 List<AxisX> pAxesXTemp = new List<AxisX>(pAxesX);
                 List<AxisY> pAxesYTemp = new List<AxisY>(pAxesY);
 
-                OnPannedEvent(pAxesXTemp, pAxesYTemp);
-                m_redrawReason = View2D.Redraw.OnPannedEvent;
-                NotifyPanned();
+                KeepInsideGraphCoordinates(pAxesXTemp, pAxesYTemp);
+                ZoomPanStateInternal = View2D.ZoomPanState.Finishing;
+                fireEvent_fireLayoutPanned();
             }
             
-            m_redrawReason = View2D.Redraw.None;
+            ZoomPanStateInternal = View2D.ZoomPanState.None;
         }
         #endregion
 

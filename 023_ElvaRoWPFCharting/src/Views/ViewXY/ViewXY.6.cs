@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							// The linear Y shift is taken as a value delta and added to m_dPanStartMin,
 							// with the current span kept; for a range 0..100 and a delta of 5 the
 							// pending range becomes 5..105 when m_dPanStartMin is 0.
-							double deltaValue = PanHelper_CalculatePanYAxis(axisY, 0, iY, -1, -1);
+							double deltaValue = PixelRangeToValueRange(axisY, 0, iY, -1, -1);
 
 							double min = axisY.m_dMinimum;
 							double range = axisY.m_dMaximum - axisY.m_dMinimum;
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					axisY.m_dBeforePanMax = axisY.m_dMaximum;
 				}
 			}
-			InvalidateAxisLayout(false);
+			FreeAllSeriesDrawData(false);
 
 			//Update Autolabelling
 			if (m_autoLabelLocator != null)
@@ -433,11 +433,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				return;
 
 			// Gets graph segment.
-			GetGraphSegment(iCoordX, iCoordY, iDeltaX, iDeltaY);
+			UpdateZoomRectangle(iCoordX, iCoordY, iDeltaX, iDeltaY);
 
-			if (m_zoomingInfo.m_wnMouseActionMode == MouseActionMode.RectangleZoomOut)
+			if (m_zoomingInfo.ZoomState == ZoomState.ZoomingOut)
 			{
-				if (this.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.NoAction)
+				if (this.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Off)
 				{
 					// Zoom out pop, zoom to fit, rect zoom in, rectangle zoom out,
 					// or revert axis range.
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						// The RectangleZoomIn option turns a reverse drag into a normal rectangle
 						// zoom and then falls through to the rectangle zoom code below.
-						this.m_zoomingInfo.m_wnMouseActionMode = MouseActionMode.RectangleZoom;
+						this.m_zoomingInfo.ZoomState = ZoomState.ZoomingIn;
 					}
 					else if (this.m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.ZoomOut)
 					{
@@ -484,9 +484,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 						// The inverse of the zoom factor is passed so the same factor that zooms
 						// in also zooms out; with a factor of 2 the value is 0.5.
-						this.ZoomOut(this.m_pnMouseDownCoord, 1 / this.m_zoomPanOptions.m_dZoomFactor, bZoomOutX, bZoomOutY, false, false);
-						m_ZoomScrollEventTypeXY = ZoomScrollEventType.Zoomed;
-						fireInterfaceSelectionChanged();
+						this.DoZoomByFactor(this.m_pnMouseDownCoord, 1 / this.m_zoomPanOptions.m_dZoomFactor, bZoomOutX, bZoomOutY, false, false);
+						ZoomPanStateInternal = ZoomPanState.Finishing;
+						handleFreeZoomLock();
 					}
 					else if (this.m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.RevertAxisRanges)
 					{
@@ -531,31 +531,31 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							}
 						}
 						m_Chart.BeginUpdate();
-						this.ZoomTo(xAxes, yAxes, true, false);
+						this.CheckAndHandleValueChangingByDrag(xAxes, yAxes, true, false);
 
 						if (!rjseu)
 						{
 							fireRangeCallbacks(xAxes, yAxes);
-							fireEvent_fireLayoutZoomed();
+							CheckAndHandleValueChanged();
 						}
 
-						fireInterfaceSelectionChanged();
+						handleFreeZoomLock();
 					}
 
 					// Every reverse-drag action except RectangleZoomIn ends here.
-					if (m_zoomingInfo.m_wnMouseActionMode != MouseActionMode.RectangleZoom)
+					if (m_zoomingInfo.ZoomState != ZoomState.ZoomingIn)
 						return;
 				}
 			}
-			if (this.m_zoomingInfo.m_wnMouseActionMode == MouseActionMode.RectangleZoom)
+			if (this.m_zoomingInfo.ZoomState == ZoomState.ZoomingIn)
 			{
 				RectangleZoomMode rectZoomMode = this.m_zoomPanOptions.m_rectangleZoomMode;
 
-				int gsl = this.m_zoomingInfo.m_pnGraphSegmentLowerRightCoord;
-				int gsr = this.m_zoomingInfo.m_pnGraphSegmentLowerRightCoordY;
+				int gsl = this.m_zoomingInfo.MinX;
+				int gsr = this.m_zoomingInfo.MinY;
 
-				int gsll = this.m_zoomingInfo.m_pnGraphSegmentUpperLeftCoord;
-				int gslr = this.m_zoomingInfo.m_pnGraphSegmentUpperLeftCoordY;
+				int gsll = this.m_zoomingInfo.MaxX;
+				int gslr = this.m_zoomingInfo.MaxY;
 
 				// A drag narrower than the threshold on either axis is taken as a click and
 				// ignored, so a tiny rectangle cannot zoom to a nearly empty range.
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				YAxesLayout yLayout = this.m_axisLayout.m_YAxesLayout;
 
 				// AspectRatio
-				if (this.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == AspectRatios.AutomaticFromAxisScaling)
+				if (this.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off)
 				{
 					bool bIsXZoomed = false, bIsYZoomed = false;
 
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 									if (double.IsNaN(minNew) || double.IsNaN(maxNew))
 										continue;
 								}
-								ChartTools.SortMinMaxValues<double>(minNew, maxNew, out axisX.m_dBeforeZoomMin, out axisX.m_dBeforeZoomMax);
+								ChartTools.GetMinAndMaxFromValues(minNew, maxNew, out axisX.m_dBeforeZoomMin, out axisX.m_dBeforeZoomMax);
 							}
 							break;
 						default:
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 											axisY.CoordToValueNonDPI((float)(System.Math.Min(gsr, gslr)), out maxNew);
 									}
 								}
-								ChartTools.SortMinMaxValues<double>(minNew, maxNew, out axisY.m_dBeforeZoomMin, out axisY.m_dBeforeZoomMax);
+								ChartTools.GetMinAndMaxFromValues(minNew, maxNew, out axisY.m_dBeforeZoomMin, out axisY.m_dBeforeZoomMax);
 							}
 						}
 					}
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						m_Chart.BeginUpdate();
 
 						// Rasterize view on next time Invalidate occurs.
-						this.ZoomTo(this.m_listXAxes, this.m_listYAxes, true, false);
+						this.CheckAndHandleValueChangingByDrag(this.m_listXAxes, this.m_listYAxes, true, false);
 
 						// While rjseu is set the new ranges are still applied through ZoomTo, but
 						// range callbacks, layout updates and events are skipped.
@@ -763,16 +763,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								fireRangeCallbacks(null, this.m_listYAxes != null ? new System.Collections.Generic.List<AxisY>(this.m_listYAxes) : null);
 
 							// Wake up auto scrollbar. For example x-axis will wake up its scrollbar when x-axis range changes.
-							InvalidateAxisLayout(false);
+							FreeAllSeriesDrawData(false);
 							// Reperform axis alignment.
-							PerformAxisAlignmentForAxesLayoutedAlongXAxis();
+							FreeAxesDrawData();
 
 							//Update Autolabelling
 							if (m_autoLabelLocator != null)
 								m_autoLabelLocator.FullRecalculatePositions();
 
 							// Fire event for custom zooming.
-							fireEvent_fireLayoutZoomed();
+							CheckAndHandleValueChanged();
 						}
 
 						// Make change in object visible.
@@ -886,15 +886,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					m_Chart.BeginUpdate();
 
 					// Rasterize view on next time Invalidate occurs.
-					this.ZoomTo(this.m_listXAxes, this.m_listYAxes, true, false);
+					this.CheckAndHandleValueChangingByDrag(this.m_listXAxes, this.m_listYAxes, true, false);
 					if (!rjseu)
 					{
 						// Take the marked and changed axes acceptable after an user action with mouse.
 						fireRangeCallbacks(this.m_listXAxes, this.m_listYAxes);
 						// Wake up auto scrollbar. For example x-axis will wake up its scroll bar when x-axis range changes.
-						InvalidateAxisLayout(false);
+						FreeAllSeriesDrawData(false);
 						// Reperform axis alignment.
-						this.PerformAxisAlignmentForAxesLayoutedAlongXAxis();
+						this.FreeAxesDrawData();
 
 						//Update Autolabelling
 						if (m_autoLabelLocator != null)
@@ -902,7 +902,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							m_autoLabelLocator.FullRecalculatePositions();
 						}
 
-						fireEvent_fireLayoutZoomed();
+						CheckAndHandleValueChanged();
 					}
 
 					// Make change in object visible.
@@ -987,11 +987,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 				if (axis is AxisY)
 				{
-					fireZoomedYEvent(axis as AxisY);
+					FreeSeriesDrawDataOfAxisY(axis as AxisY);
 				}
 				else if (axis is AxisX)
 				{
-					fireZoomedXEvent(axis as AxisX, false);
+					FreeSeriesDrawDataOfAxisX(axis as AxisX, false);
 				}
 
 				// Map

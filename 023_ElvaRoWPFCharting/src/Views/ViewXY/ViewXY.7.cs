@@ -64,9 +64,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (a.m_bPanningEnabled)
             {
-                if (a.m_dMinimum != a.AllowedRectangleLowerValue || a.m_dMaximum != a.AllowedRectangleUpperValue)
+                if (a.m_dMinimum != a.m_dBeforePanMin || a.m_dMaximum != a.m_dBeforePanMax)
                 {
-                    a.SetRange(a.AllowedRectangleLowerValue, a.AllowedRectangleUpperValue);
+                    a.SetRange(a.m_dBeforePanMin, a.m_dBeforePanMax);
                 }
             }
         }
@@ -86,9 +86,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     m_Chart.m_iUpdateCount--;
 
-                    if (m_Chart.m_lockWaitState == LightningChart.LockWaitState.Waiting)
+                    if (m_Chart.rbizv == LightningChart.RenderingState.DrawingDisabled)
                     {
-                        m_Chart.m_lockWaitState = LightningChart.LockWaitState.None;
+                        m_Chart.rbizv = LightningChart.RenderingState.DrawingEnabled;
                     }
                 }
             }                
@@ -448,14 +448,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             foreach (AxisX a in m_listXAxes ?? Enumerable.Empty<AxisX>())
             {
                 // The first axis whose segment holds both points wins; later matches are ignored.
-                if (xMode == null && a.IsPositionOverSegment(x1, y1) && a.IsPositionOverSegment(x2, y2))
+                if (xMode == null && a.IsPositionOverActiveArea(x1, y1) && a.IsPositionOverActiveArea(x2, y2))
                 {
                     xMode = a;
                 }
             }
             foreach (AxisY a in m_listYAxes ?? Enumerable.Empty<AxisY>())
             {
-                if (yMode == null && a.IsPositionOverSegment(x1, y1) && a.IsPositionOverSegment(x2, y2))
+                if (yMode == null && a.IsPositionOverActiveArea(x1, y1) && a.IsPositionOverActiveArea(x2, y2))
                 {
                     yMode = a;
                 }
@@ -504,11 +504,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             foreach (AxisX a in m_listXAxes ?? Enumerable.Empty<AxisX>())
             {
-                a.ResetKeepInsideGraph();
+                a.ResetTouchState();
             }
             foreach (AxisY a in m_listYAxes ?? Enumerable.Empty<AxisY>())
             {
-                a.ResetKeepInsideGraph();
+                a.ResetTouchState();
             }
             rjsei = false;
             rjsej = false;
@@ -901,8 +901,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             DoZoomByFactor(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
 
-            // Mouse state is cleared before the zoom lock is released.
-            MouseUsage = MouseUsageInNormalMouseMode.NoStateActive;
+            // The zoom is marked finished before the zoom lock is released.
+            ZoomPanStateInternal = ZoomPanState.Finishing;
             handleFreeZoomLock();
         }
 

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             if (m_Chart == null) return;
 
-            rjshv(m_listXAxes, m_listYAxes);
+            setAxisMinMax(m_listXAxes, m_listYAxes);
 
             if (zoomOutCoord.X > m_iMarginLeft && zoomOutCoord.X < m_Chart.rbixd - m_iMarginRight && zoomOutCoord.Y > m_iMarginTop && zoomOutCoord.Y < m_Chart.rbixc - m_iMarginBottom)
             {
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             ax.m_dBeforeZoomMax = ax.m_dMaximum;
 
 
-                            GraphSegment seg = ax.ConvertIntPairToPx(zoomOutCoord.X, zoomOutCoord.Y);
+                            AxisRange seg = ax.FindSegment(zoomOutCoord.X, zoomOutCoord.Y, 0, false);
                             if (seg != null)
                             {
                                 {

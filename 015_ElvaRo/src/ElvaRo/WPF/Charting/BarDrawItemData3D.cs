@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
         /// away.
         /// </summary>
         internal double DistanceToCamera = double.MaxValue;
-        internal tawbn Geometry;
+        internal global::ElvaRo.RenderingEngine.DrawData Geometry;
         internal BoundingBox Bounds;
         internal bool Marked;
         /// <summary>

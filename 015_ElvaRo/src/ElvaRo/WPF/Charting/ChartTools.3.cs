@@ -318,15 +318,15 @@ namespace ElvaRo.WPF.Charting
             CustomAxisTickCollection copy = new CustomAxisTickCollection();
             copy.AddRange(source);
             // Drops invisible ticks, Grid-only ticks and duplicates of the same value and
-            // visibility whose styles match or are a Tick/None pair. RemoveAt(i--) re-checks the
+            // visibility whose styles match or are a Tick/TickAndGrid pair. RemoveAt(i--) re-checks the
             // item that moved into slot i.
             for (int i = 1; i < copy.Count; i++)
             {
                 if (copy[i].m_dValue == copy[i - 1].m_dValue &&
                     copy[i].m_bVisible == copy[i - 1].m_bVisible &&
                     (copy[i].m_style == copy[i - 1].m_style ||
-                    (copy[i].m_style == CustomTickStyle.Tick && copy[i - 1].m_style == CustomTickStyle.None) ||
-                    (copy[i].m_style == CustomTickStyle.None && copy[i - 1].m_style == CustomTickStyle.Tick)) ||
+                    (copy[i].m_style == CustomTickStyle.Tick && copy[i - 1].m_style == CustomTickStyle.TickAndGrid) ||
+                    (copy[i].m_style == CustomTickStyle.TickAndGrid && copy[i - 1].m_style == CustomTickStyle.Tick)) ||
                     (!copy[i].m_bVisible || copy[i].m_style == CustomTickStyle.Grid))
                 {
                     copy.RemoveAt(i--);
@@ -349,14 +349,14 @@ namespace ElvaRo.WPF.Charting
             CustomAxisTickCollection copy = new CustomAxisTickCollection();
             copy.AddRange(source);
             // Mirror of the tick version with the roles swapped: Tick-only entries are dropped and
-            // a Grid/None pair counts as a duplicate.
+            // a Grid/TickAndGrid pair counts as a duplicate.
             for (int i = 1; i < copy.Count; i++)
             {
                 if (copy[i].m_dValue == copy[i - 1].m_dValue &&
                     copy[i].m_bVisible == copy[i - 1].m_bVisible &&
                     (copy[i].m_style == copy[i - 1].m_style ||
-                    (copy[i].m_style == CustomTickStyle.Grid && copy[i - 1].m_style == CustomTickStyle.None) ||
-                    (copy[i].m_style == CustomTickStyle.None && copy[i - 1].m_style == CustomTickStyle.Grid)) ||
+                    (copy[i].m_style == CustomTickStyle.Grid && copy[i - 1].m_style == CustomTickStyle.TickAndGrid) ||
+                    (copy[i].m_style == CustomTickStyle.TickAndGrid && copy[i - 1].m_style == CustomTickStyle.Grid)) ||
                     (!copy[i].m_bVisible || copy[i].m_style == CustomTickStyle.Tick))
                 {
                     copy.RemoveAt(i--);

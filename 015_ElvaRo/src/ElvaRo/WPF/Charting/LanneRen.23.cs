@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting
 			        items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 			        objects.Add(entry);
 			    }
-	        if (headers.rbkxx)
+	        if (headers.HasSampleDataBlockSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78713), RectangleRD.Empty, true));
 	        }
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting
 	                }
 	            }
 	        }
-	        if (headers.rbkyk)
+	        if (headers.HasImageLayers)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78585), RectangleRD.Empty, true));
 	        }
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.GetTitleText(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
-	        if (headers.rbkyl)
+	        if (headers.HasLiteLineSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78572), RectangleRD.Empty, true));
 	        }
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.GetTitleTextParameters(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
-	        if (headers.rbkym)
+	        if (headers.HasLiteFreeformLineSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78493), RectangleRD.Empty, true));
 	        }

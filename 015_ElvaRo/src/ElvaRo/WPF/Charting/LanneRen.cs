@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting
         internal void UpdateChartNow()
         {
             m_bUpdatePending = true;
-            m_bTweakFlag = false;
+            rbixb = false;
             // A held lock means a frame is already under way, so this call only records the
             // pending update. When the chart is not Running, the lock is released so later calls
             // are not turned away, and a Null status also recreates the device.
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                             }
-                            m_iPendingRenderCount = 0;
+                            rbixa = 0;
                             if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
                                 m_outerChartUpdatedChartCallback();
                             return true;
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                             }
-                            m_iPendingRenderCount = 0;
+                            rbixa = 0;
                             return true;
                         }
                         finally
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting
                             InvalidateVisual();
                         }
                         // A GDI ViewXY frame ends here and never reaches the Direct3D path below.
-                        m_iPendingRenderCount = 1;
+                        rbixa = 1;
                         return true;
                     }
 
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
                         CreateTimer(ref m_deviceRecreateTimer, new NoArgumentEventHandler(OnDeviceRecreateTimerTick), 500, true);
                     if (!ChartTools.IsTimerRunning(m_deviceRecreateTimer))
                         m_deviceRecreateTimer.Start();
-                    m_iPendingRenderCount = 0;
+                    rbixa = 0;
                     OnFrameSkipped();
                     return true;
                 }
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Charting
                     || m_renderOptions.m_deviceType == RendererDeviceType.None
                     || (m_rd != null && m_rd.IsDisposing || 0 < m_iNoWaitCount))
                 {
-                    m_iPendingRenderCount = 0;
+                    rbixa = 0;
                     OnFrameSkipped();
                     return true;
                 }
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting
                     lock (m_renderStateLock)
                     {
                         m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
-                        m_iPendingRenderCount = 0;
+                        rbixa = 0;
                     }
                     if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
                         m_outerChartUpdatedChartCallback();
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                     }
-                    m_iPendingRenderCount = 0;
+                    rbixa = 0;
                     return true;
                 }
 
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (rbixd <= 1 || rbixc <= 1)
                 {
-                    m_iPendingRenderCount = 0;
+                    rbixa = 0;
 
                     lock (m_renderStateLock)
                     {
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.Clear(m_fillBackground.m_color, 1f, 0);
                 else
                     m_rd.Clear(ElvaRo.RenderingDefinitions.ColorRD.White, 1f, 0);
-                m_iPendingRenderCount = 0;
+                rbixa = 0;
 
                 String a1 = null;
                 bool f1 = false;
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting
                         case 3:
                             // Result 0, restricted pacing or the deployment exemption lets the
                             // enabled views bind their renderers. a1 names the source of the
-                            // restriction, and f1 is passed on to RenderContent.
+                            // restriction, and f1 is passed on to DrawError.
                             if (iIdentifyResult == 0 || bRestrictedFrameRate || rbjbz.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
                             {
                                 f1 = true;
@@ -661,16 +661,16 @@ namespace ElvaRo.WPF.Charting
 
                 bool bakZoomRectEnabled;
                 bakZoomRectEnabled = m_rd.ZoomRectEnabled;
-                // With m_bTweakFlag set in 3D, the first pass draws nothing and the SSAA pass
+                // With rbixb set in 3D, the first pass draws nothing and the SSAA pass
                 // below produces the frame.
-                if (!(m_bTweakFlag && m_chartType == ActiveView.View3D))
+                if (!(rbixb && m_chartType == ActiveView.View3D))
                 {
-                    m_rd.BeginRendering();
+                    m_rd.InitializeXYDraw();
 
-                    RenderContent(f1, status, iIdentifyResult, a1, bRestrictedFrameRate);
+                    DrawError(f1, status, iIdentifyResult, a1, bRestrictedFrameRate);
                 }
 
-                if (m_iPendingRenderCount == 0)
+                if (rbixa == 0)
                 {
                     m_effectControllerTimer.Stop();
                 }
@@ -684,53 +684,53 @@ namespace ElvaRo.WPF.Charting
                 m_swMeasureRenderTime.Restart();
 
                 // Presenting is suppressed when either tweak flag is set.
-                ElvaRo.RenderingDefinitions.RESULT ereo = m_rd.EndDrawingFrame(m_bTweakFlag || m_bTweakPresentsDisabled, false);
+                ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult ereo = m_rd.EndDrawingFrame(rbixb || m_bTweakPresentsDisabled, false);
                 m_swMeasureRenderTime.Stop();
                 m_iMeasurePresentTime = m_swMeasureRenderTime.ElapsedTicks;
                 m_swMeasureRenderTime.Restart();
                 m_lMeasureSecondPresentTime = 0L;
 
-                if (m_bTweakFlag && m_chartType == ActiveView.View3D && ereo == ElvaRo.RenderingDefinitions.RESULT.OK)
+                if (rbixb && m_chartType == ActiveView.View3D && ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.OK)
                 {
-                    m_rd.Clear(true);
+                    m_rd.StartDrawingFrame(true);
                     m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
-                    m_rd.SetScissorRect(new ElvaRo.RenderingDefinitions.RectangleRD((float)m_iShiftX, (float)m_iShiftY, (float)(rbixd - m_iShiftX - m_iShiftXRight), (float)(rbixc - m_iShiftY - m_iShiftYTop)));
+                    m_rd.RenderWithBlendOIT(new ElvaRo.RenderingDefinitions.RectangleRD((float)rbjex, (float)rbjey, (float)(rbixd - rbjex - rbjez), (float)(rbixc - rbjey - rbjfa)));
                     m_rd.EnableAntiAlias(false);
 
-                    ApplyPerformSSAATweak();
-                    RenderContent(f1, status, iIdentifyResult, a1, bRestrictedFrameRate);
+                    RenderFinalObjectsForView3D();
+                    DrawError(f1, status, iIdentifyResult, a1, bRestrictedFrameRate);
                     ereo = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false);
                     m_swMeasureRenderTime.Stop();
                     m_lMeasureSecondPresentTime = m_swMeasureRenderTime.ElapsedTicks;
                     m_swMeasureRenderTime.Start();
-                    m_bTweakFlag = false;
+                    rbixb = false;
                 }
 
                 m_rd.ZoomRectEnabled = bakZoomRectEnabled;
 
-                if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_LOST)
+                if (ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.DeviceLost)
                 {
                     m_status = LightningChart.ChartStatus.DeviceLost;
                     RecreateRenderDevice();
                 }
-                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_HUNG)
+                else if (ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.DeviceNotReset)
                 {
                     RecreateRenderDevice();
                 }
-                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DRIVER_INTERNAL_ERROR)
+                else if (ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.InvalidWindowHandle)
                 {
                     RecreateRenderDevice();
                 }
-                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_REMOVED)
+                else if (ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.NoDevice)
                 {
                     m_status = LightningChart.ChartStatus.DeviceReset;
                     RecreateRenderDevice();
                 }
-                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_NOT_RESET)
+                else if (ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.WindowOccluded)
                 {
                     m_status = LightningChart.ChartStatus.DeviceResetPending;
                 }
-                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.TEXTURE_SIZE_LIMITED)
+                else if (ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.PresentModeChanged)
                 {
                     m_status = LightningChart.ChartStatus.RecreatePending;
                     OnChartSizeChanged(ActualWidth, ActualHeight, true);
@@ -739,7 +739,7 @@ namespace ElvaRo.WPF.Charting
                     m_status = LightningChart.ChartStatus.RecreatePending;
                     RecreateRenderDevice();
                 }
-                else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_RESET)
+                else if (ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.OtherError)
                 {
                     if (m_rd == null)
                         m_status = LightningChart.ChartStatus.DeviceReset;
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.Charting
                         m_status = LightningChart.ChartStatus.DeviceLost;
                     RecreateRenderDevice();
                 }
-                else if (ereo != ElvaRo.RenderingDefinitions.RESULT.OK)
+                else if (ereo != ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.OK)
                 {
                     // Any other result is reported as Unknown by the catch below.
                     throw new Exception("ERESULT");

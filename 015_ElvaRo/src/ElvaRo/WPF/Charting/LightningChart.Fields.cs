@@ -18,6 +18,8 @@ namespace ElvaRo.WPF.Charting
 		internal bool m_bDisposing;
 		private SharpDX.Matrix m_mtxIdentity = SharpDX.Matrix.Identity;
 		internal ScrollBarBase m_activeScrollBar;
+		// Frames are rendered but not presented while set (016 LightningChart.Fields m_bTweakPresentsDisabled; the frame loop reads it).
+		internal bool m_bTweakPresentsDisabled;
 
 		// The 3D view being drawn (m_view3D or m_viewPie3D), set when the active view binds its renderers.
 		internal View3DBase rbiwc;

@@ -46,6 +46,10 @@ namespace ElvaRo.WPF.Charting
 			m_title = new Titles.ChartTitle(this);
 			// The custom message options (J's field), parented as 008 parents them (008 LanneRen.2:101-102).
 			m_customMessageOptions.SetNewParent(this);
+			// The blink effect clock and its timer, created as 016's constructor creates them (016 LanneRen.cs:135-136/190).
+			m_effectStopWatch = new System.Diagnostics.Stopwatch();
+			m_effectStopWatch.Start();
+			CreateEffectControllerTimer();
 			SetActiveView(m_chartType);
 		}
 

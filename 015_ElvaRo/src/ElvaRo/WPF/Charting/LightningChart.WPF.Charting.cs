@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting
 			// Update Legends's Y-positions.
 			if (!rbixb)
 			{
-				rbjpv();
+				RenderFinalObjectsForView3D();
 			}
 
 			#region Draw Data Cursor

@@ -44,10 +44,10 @@ namespace ElvaRo.WPF.Charting
     listPLS[i]?.SetNewParent(this.m_viewXY);
    }
    if (plsTobeDrawn.Count < 1) return;
-   // The blur path is taken only when enhanced anti-aliasing is None, or when it is
+   // The blur path is taken only when enhanced anti-aliasing is On, or when it is
    // IfNotSupportedByHardware and rbqxk reports no hardware support. In all other cases the series
    // are drawn directly.
-   if (!((this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.None)
+   if (!((this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.On)
     || (this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware 
     && !m_rd.IsValidDevice())))
    {

@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     m_rd.SetClipRect(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
                                 }
-                                global::ElvaRo.RenderingEngine.DrawData strips = m_rd.MakeRectListDrawData(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axis.rbqlw);
+                                global::ElvaRo.RenderingEngine.DrawData strips = m_rd.MakeRectListDrawData(rbjeo.ToArray(), axis.m_colorGrid, axis.m_colorGrid, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axis.m_colorGrid);
                                 m_rd.DrawWithDrawData(strips);
                                 m_rd.SetClipRect(previousClip);
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(strips);
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     m_rdGDI.SetClipRect(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
                                 }
-                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi strips = m_rdGDI.MakeRectListDrawData(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axis.rbqlw);
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi strips = m_rdGDI.MakeRectListDrawData(rbjeo.ToArray(), axis.m_colorGrid, axis.m_colorGrid, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axis.m_colorGrid);
                                 m_rdGDI.DrawWithDrawData(strips, true);
                                 m_rdGDI.SetClipRect(previousClip);
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(strips);

@@ -79,6 +79,8 @@ namespace ElvaRo.WPF.Charting
         /// properties agree before any change.
         /// </summary>
         internal bool m_bShowLegendLabel = true;
+        // Legend label text of the step; null labels the step with its value (008 PaletteStep m_sCustomLegendLabelText; no WPF surface sets it).
+        internal string m_sCustomLegendLabelText = null;
 
         #region Dependency property accessors
 

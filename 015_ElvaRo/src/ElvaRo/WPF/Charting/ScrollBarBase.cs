@@ -1748,17 +1748,17 @@ namespace ElvaRo.WPF.Charting
 
             // The buttons and the thumb are tested before the bounds rectangle because they lie
             // inside it. The rectangle test includes its edges.
-            if (m_Chart.m_rd.mueay(m_upButtonGeometry, x, y))
+            if (m_Chart.m_rd.IsMouseOverDrawData(m_upButtonGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.upButton;
                 return true;
             }
-            else if (m_Chart.m_rd.mueay(m_downButtonGeometry, x, y))
+            else if (m_Chart.m_rd.IsMouseOverDrawData(m_downButtonGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.downButton;
                 return true;
             }
-            else if (m_Chart.m_rd.mueay(m_thumbGeometry, x, y))
+            else if (m_Chart.m_rd.IsMouseOverDrawData(m_thumbGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.scrollBox;
                 return true;

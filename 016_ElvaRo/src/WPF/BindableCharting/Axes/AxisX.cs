@@ -52,6 +52,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <summary>Largest measured label extent; -1 or 0 when the labels must be measured again.</summary>
         [NonSerialized]
         internal float m_fCachedExtent = -1f;
+        /// <summary>Grid strip fill colour read by the chart's grid fill pass; no property sets it, so the strips draw transparent.</summary>
+        [NonSerialized]
+        internal ColorRD m_colorGrid;
 
         #endregion
 

@@ -23,13 +23,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         internal SampleFormat m_enumSampleFormat = SampleFormat.DoubleFloat;
         /// <summary>
-        /// Samples of the DoubleFloat format; m_iSampleCount of them are used.
+        /// Samples of the DoubleFloat format (the SamplesDouble collection); m_iSampleCount follows its Count.
         /// </summary>
-        internal double[] m_aSamplesDouble = new double[0];
+        internal SampleDoubleCollection m_samplesDouble = new SampleDoubleCollection();
         /// <summary>
-        /// Samples of the SingleFloat format; m_iSampleCount of them are used.
+        /// Samples of the SingleFloat format (the SamplesSingle collection); m_iSampleCount follows its Count.
         /// </summary>
-        internal float[] m_aSamplesSingle = new float[0];
+        internal SampleSingleCollection m_samplesSingle = new SampleSingleCollection();
         internal int m_iSampleCount;
         internal double m_dSamplingFrequency = 1.0;
         internal double m_dFirstSampleTimeStamp;
@@ -106,6 +106,52 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // The keep level is held in the range 1 to 100, as in PointLineSeries.
             return Math.Max(1, Math.Min(100, (int)value));
         }
+        internal static void SamplesDoublePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+        {
+            SampleDataSeries s = (SampleDataSeries)obj;
+            SampleDoubleCollection oldValue = e.OldValue as SampleDoubleCollection;
+            if (oldValue != null)
+            {
+                oldValue.m_ownerWeakReference.Target = null;
+            }
+            lock (s.m_lockPointsChanged)
+            {
+                s.m_samplesDouble = e.NewValue as SampleDoubleCollection ?? new SampleDoubleCollection();
+                s.m_samplesDouble.m_ownerWeakReference.Target = s;
+                if (s.m_enumSampleFormat == SampleFormat.DoubleFloat)
+                {
+                    s.SetSampleCount(s.m_samplesDouble.Count);
+                }
+            }
+            s.SamplesChanged(true);
+        }
+        public static readonly DependencyProperty SamplesDoubleProperty
+               = DependencyProperty.Register("SamplesDouble", typeof(SampleDoubleCollection), typeof(SampleDataSeries),
+                   new PropertyMetadata(null, SamplesDoublePropertyChanged));
+
+        internal static void SamplesSinglePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+        {
+            SampleDataSeries s = (SampleDataSeries)obj;
+            SampleSingleCollection oldValue = e.OldValue as SampleSingleCollection;
+            if (oldValue != null)
+            {
+                oldValue.m_ownerWeakReference.Target = null;
+            }
+            lock (s.m_lockPointsChanged)
+            {
+                s.m_samplesSingle = e.NewValue as SampleSingleCollection ?? new SampleSingleCollection();
+                s.m_samplesSingle.m_ownerWeakReference.Target = s;
+                if (s.m_enumSampleFormat == SampleFormat.SingleFloat)
+                {
+                    s.SetSampleCount(s.m_samplesSingle.Count);
+                }
+            }
+            s.SamplesChanged(true);
+        }
+        public static readonly DependencyProperty SamplesSingleProperty
+               = DependencyProperty.Register("SamplesSingle", typeof(SampleSingleCollection), typeof(SampleDataSeries),
+                   new PropertyMetadata(null, SamplesSinglePropertyChanged));
+
         public static readonly DependencyProperty ScrollModePointsKeepLevelProperty
                = DependencyProperty.Register("ScrollModePointsKeepLevel", typeof(int), typeof(SampleDataSeries),
                    new PropertyMetadata(5, ScrollModePointsKeepLevelPropertyChanged, ScrollModePointsKeepLevelCoerceValue));
@@ -166,41 +212,23 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         }
 
         /// <summary>
-        /// Samples of the DoubleFloat format. Setting replaces all samples and sets the format.
+        /// Samples of the DoubleFloat format. This is a dependency property.
         /// </summary>
-        [Description("Gets or sets the samples, when the sample format is DoubleFloat.")]
-        public double[] SamplesDouble
+        [Description("Gets or sets the samples, when the sample format is DoubleFloat. This is a dependency property.")]
+        public SampleDoubleCollection SamplesDouble
         {
-            get { return m_aSamplesDouble; }
-            set
-            {
-                SetCurrentValue(SampleFormatProperty, SampleFormat.DoubleFloat);
-                lock (m_lockPointsChanged)
-                {
-                    m_aSamplesDouble = value ?? new double[0];
-                    SetSampleCount(m_aSamplesDouble.Length);
-                }
-                SamplesChanged(true);
-            }
+            get { return GetValue(SamplesDoubleProperty) as SampleDoubleCollection; }
+            set { SetValue(SamplesDoubleProperty, value); }
         }
 
         /// <summary>
-        /// Samples of the SingleFloat format. Setting replaces all samples and sets the format.
+        /// Samples of the SingleFloat format. This is a dependency property.
         /// </summary>
-        [Description("Gets or sets the samples, when the sample format is SingleFloat.")]
-        public float[] SamplesSingle
+        [Description("Gets or sets the samples, when the sample format is SingleFloat. This is a dependency property.")]
+        public SampleSingleCollection SamplesSingle
         {
-            get { return m_aSamplesSingle; }
-            set
-            {
-                SetCurrentValue(SampleFormatProperty, SampleFormat.SingleFloat);
-                lock (m_lockPointsChanged)
-                {
-                    m_aSamplesSingle = value ?? new float[0];
-                    SetSampleCount(m_aSamplesSingle.Length);
-                }
-                SamplesChanged(true);
-            }
+            get { return GetValue(SamplesSingleProperty) as SampleSingleCollection; }
+            set { SetValue(SamplesSingleProperty, value); }
         }
 
         protected override Freezable CreateInstanceCore()
@@ -216,6 +244,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             : base()
         {
             Construct();
+        }
+
+        protected override void Construct()
+        {
+            // The collections are pushed through SetCurrentValue, so their changed callbacks attach this series as owner.
+            base.Construct();
+            SetCurrentValue(SamplesDoubleProperty, m_samplesDouble);
+            SetCurrentValue(SamplesSingleProperty, m_samplesSingle);
         }
 
         public SampleDataSeries(ViewXY owner, AxisX axisX, AxisY axisY)
@@ -254,11 +290,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             lock (m_lockPointsChanged)
             {
-                double[] aNew = new double[m_iSampleCount + samples.Length];
-                Array.Copy(m_aSamplesDouble, aNew, m_iSampleCount);
-                Array.Copy(samples, 0, aNew, m_iSampleCount, samples.Length);
-                m_aSamplesDouble = aNew;
-                SetSampleCount(aNew.Length);
+                foreach (double sample in samples)
+                {
+                    m_samplesDouble.Add(sample);
+                }
+                SetSampleCount(m_samplesDouble.Count);
             }
             SamplesChanged(invalidateChart);
             return m_iSampleCount;
@@ -278,11 +314,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             lock (m_lockPointsChanged)
             {
-                float[] aNew = new float[m_iSampleCount + samples.Length];
-                Array.Copy(m_aSamplesSingle, aNew, m_iSampleCount);
-                Array.Copy(samples, 0, aNew, m_iSampleCount, samples.Length);
-                m_aSamplesSingle = aNew;
-                SetSampleCount(aNew.Length);
+                foreach (float sample in samples)
+                {
+                    m_samplesSingle.Add(sample);
+                }
+                SetSampleCount(m_samplesSingle.Count);
             }
             SamplesChanged(invalidateChart);
             return m_iSampleCount;
@@ -306,21 +342,18 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 }
                 iDelete = Math.Min(iDelete, m_iSampleCount);
                 int iKeep = m_iSampleCount - iDelete;
-                if (m_enumSampleFormat == SampleFormat.DoubleFloat)
+                // Each removal from the front moves m_dFirstSampleTimeStamp by one sample interval
+                // (the collection's Remove handler), so the kept samples keep their X values.
+                for (int i = 0; i < iDelete; i++)
                 {
-                    double[] aNew = new double[iKeep];
-                    Array.Copy(m_aSamplesDouble, iDelete, aNew, 0, iKeep);
-                    m_aSamplesDouble = aNew;
-                }
-                else
-                {
-                    float[] aNew = new float[iKeep];
-                    Array.Copy(m_aSamplesSingle, iDelete, aNew, 0, iKeep);
-                    m_aSamplesSingle = aNew;
+                    if (m_enumSampleFormat == SampleFormat.DoubleFloat)
+                        m_samplesDouble.RemoveAt(0);
+                    else
+                        m_samplesSingle.RemoveAt(0);
                 }
                 SetSampleCount(iKeep);
             }
-            SetCurrentValue(FirstSampleTimeStampProperty, m_dFirstSampleTimeStamp + iDelete / m_dSamplingFrequency);
+            SetCurrentValue(FirstSampleTimeStampProperty, m_dFirstSampleTimeStamp);
             SamplesChanged(false);
         }
 
@@ -348,15 +381,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         internal double GetSampleY(int index)
         {
-            return m_enumSampleFormat == SampleFormat.DoubleFloat ? m_aSamplesDouble[index] : m_aSamplesSingle[index];
+            return m_enumSampleFormat == SampleFormat.DoubleFloat ? m_samplesDouble[index] : m_samplesSingle[index];
         }
 
         public override void Clear()
         {
             lock (m_lockPointsChanged)
             {
-                m_aSamplesDouble = new double[0];
-                m_aSamplesSingle = new float[0];
+                SetCurrentValue(SamplesDoubleProperty, new SampleDoubleCollection());
+                SetCurrentValue(SamplesSingleProperty, new SampleSingleCollection());
                 SetSampleCount(0);
                 m_stat.Reset();
             }

@@ -261,6 +261,16 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
+        /// Clears the touch points of the last gesture (016 AxisXYBase.ResetTouchState; ViewXY.ResetKeepInsideGraph calls it).
+        /// </summary>
+        internal void ResetTouchState()
+        {
+            m_dTouchV1 = 0;
+            m_dTouchV2 = 0;
+            m_bReverseTouchMinMax = false;
+        }
+
+        /// <summary>
         /// Scaling by the user interactive device (the axis drag nibs) is allowed (016 AxisXYBase).
         /// </summary>
         internal virtual bool AllowMouseScaling(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view)

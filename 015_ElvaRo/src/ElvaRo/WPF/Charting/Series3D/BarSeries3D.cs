@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			foreach (var bu in this.CreateValueBuffer)
 			{
-				ShapeBufferSlim.Release(bu.Geometry);
+				global::ElvaRo.RenderingEngine.DrawData.Dispose(bu.Geometry);
 			}
 			this.CreateValueBuffer.Clear();
 
@@ -795,12 +795,12 @@ namespace ElvaRo.WPF.Charting.Series3D
 					buffer.Bounds.Minimum = view.Point3DToCoordW(x, bottom, z, this) - new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 					buffer.Bounds.Maximum = view.Point3DToCoordW(x, height + bottom, z, this) + new Vector3(barWidth / 2f, 0f, barDepth / 2f);
 					buffer.Geometry = m_Chart.m_rd.CreateSphere(unitSize / 2, m_iDetailLevel / 2, m_iDetailLevel / 2);
-					m_Chart.m_rd.EditSubsetMaterialDiffuseColor(buffer.Geometry, RenderHelpers.ToColorRD(m_material.DiffuseColor));
+					m_Chart.m_rd.ChangeVerticeColors3D(buffer.Geometry, RenderHelpers.ToColorRD(m_material.DiffuseColor));
 					float sizeY = (float)Math.Abs(p0 - p1);
 					// The scaling is stored into the shape itself, and the world matrix is then
 					// reset so the scaling is not applied a second time at render.
 					buffer.NormalMatrix = Matrix.Scaling(barWidth, sizeY, barDepth);
-					m_Chart.m_rd.EditShapeModeWorldMatrix(buffer.Geometry, ref buffer.NormalMatrix);
+					m_Chart.m_rd.Transform3DDrawDataPositions(buffer.Geometry, ref buffer.NormalMatrix);
 					buffer.TransformMatrix = Matrix.Translation(center);
 					buffer.NormalMatrix = Matrix.Identity;
 					break;
@@ -839,7 +839,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					bufferValue.Bounds.Maximum = posValue;
 					bufferValue.Marked = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
 
-					m_valueLabelStyle.m_rectangle = RectangleRD.Empty;
+					m_valueLabelStyle.m_rectTextMeasured = RectangleRD.Empty;
 
 					SupplyCustomValueStringEventArgs Params = new SupplyCustomValueStringEventArgs();
 					Params.Series = this;
@@ -858,17 +858,17 @@ namespace ElvaRo.WPF.Charting.Series3D
 			rbmqz = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
         }
 
-        private ShapeBufferSlim DrawSimpleBarValue(double height, double bottom, float width, float depth)
+        private global::ElvaRo.RenderingEngine.DrawData DrawSimpleBarValue(double height, double bottom, float width, float depth)
         {
 			View3D view = m_Parent as View3D;
 			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
 		    // All shapes take their height as the absolute world distance between bottom and top,
 		    // so negative bars build upwards from their top end.
-		    return m_Chart.m_rd.CreateBoxOnlyTriangles(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
+		    return m_Chart.m_rd.MakeBoxDrawData3D(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor);
         }
 
-        private ShapeBufferSlim DrawBeveledBarValue(double height, double bottom, float width, float depth)
+        private global::ElvaRo.RenderingEngine.DrawData DrawBeveledBarValue(double height, double bottom, float width, float depth)
         {
 			// The corner size is a percentage of the width. Example: 25 percent of a width of 2
 			// gives 0.5.
@@ -876,42 +876,42 @@ namespace ElvaRo.WPF.Charting.Series3D
 			View3D view = m_Parent as View3D;
 			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
-            return m_Chart.m_rd.CreateBeveledBoxOnlyTriangles(width, yHeight, depth, curvature, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
+            return m_Chart.m_rd.MakeBeveledBoxDrawData3D(width, yHeight, depth, curvature, new Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor);
         }
 
-		private ShapeBufferSlim DrawCylinderBarValue(double height, double bottom, float width, float depth, int detailLevel)
+		private global::ElvaRo.RenderingEngine.DrawData DrawCylinderBarValue(double height, double bottom, float width, float depth, int detailLevel)
 		{
 			View3D view = m_Parent as View3D;
 			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
 			// The cylinder takes half the width as radius and ignores the depth argument.
-			return m_Chart.m_rd.CreateEllipticalCylinderOnlyTriangles(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
+			return m_Chart.m_rd.MakeCylinderDrawData3D(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor);
 		}
 
-		private ShapeBufferSlim DrawConeBarValue(double height, double bottom, float width, float depth, int detailLevel, bool reversed)
+		private global::ElvaRo.RenderingEngine.DrawData DrawConeBarValue(double height, double bottom, float width, float depth, int detailLevel, bool reversed)
 		{
 			View3D view = m_Parent as View3D;
 			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
-			return m_Chart.m_rd.CreateEllipticalConeOnlyTriangles(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize, reversed);
+			return m_Chart.m_rd.MakeConeDrawData3D(width / 2f, yHeight, detailLevel, new Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor, reversed);
 		}
 
-		private ShapeBufferSlim DrawRoundedCylinderBarValue(double height, double bottom, float width, float depth, int detailLevel, int segmentCount)
+		private global::ElvaRo.RenderingEngine.DrawData DrawRoundedCylinderBarValue(double height, double bottom, float width, float depth, int detailLevel, int segmentCount)
 		{
 			// The segment count passed in is a quarter of the detail level; 60 gives 15.
 			View3D view = m_Parent as View3D;
 			float curvature = (float)m_dCornerPercentage * width / 100.0f;
 			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
-			return m_Chart.m_rd.CreateRoundedCylinderOnlyTriangles(width / 2f, yHeight, curvature, detailLevel, segmentCount, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize);
+			return m_Chart.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, yHeight, curvature, detailLevel, segmentCount, new Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor);
 		}
 
-		private ShapeBufferSlim DrawPyramidBarValue(double height, double bottom, float width, float depth, bool reversed)
+		private global::ElvaRo.RenderingEngine.DrawData DrawPyramidBarValue(double height, double bottom, float width, float depth, bool reversed)
 		{
 			View3D view = m_Parent as View3D;
 			double p0 = m_axisY.ValueToCoordinate(bottom, view.m_dimensions.m_dHeight);
 			float yHeight = (float)(Math.Abs(m_axisY.ValueToCoordinate(height + bottom, view.m_dimensions.m_dHeight) - p0));
-			return m_Chart.m_rd.CreateAntiAliasedPyramidOnlyTriangles(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.DiffuseMaterial.m_physicalSize, reversed);
+			return m_Chart.m_rd.MakePyramidDrawData3D(width, yHeight, depth, new Vector3(0f, 0f, 0f), m_material.m_material.m_diffuseColor, reversed);
 		}
 
 		[System.Runtime.Serialization.OnDeserialized]
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			// them.
 			foreach (var bufU in this.CreateValueBuffer)
 			{
-				ShapeBufferSlim.DisposeAndNull(ref bufU.rawShape);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref bufU.Geometry);
 			}
 
 			if (m_title != null)
@@ -975,10 +975,10 @@ namespace ElvaRo.WPF.Charting.Series3D
 			m_sphereShape = null;
         }
 
-		internal override void FreeSharedBuffers()
+		internal override void ResetRenderState()
 		{
-			base.FreeSharedBuffers();
-			ShapeBufferSlim.DisposeAndNull(ref m_sharedShapeBuffer);
+			base.ResetRenderState();
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendIcon);
 		}
 		#endregion
 
@@ -994,7 +994,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				// The whole buffer list is emptied here, unlike in FreeDrawData.
 				foreach (var bufU in this.CreateValueBuffer)
 				{
-					ShapeBufferSlim.DisposeAndNull(ref bufU.rawShape);
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref bufU.Geometry);
 				}
 				CreateValueBuffer.Clear();
 
@@ -1033,7 +1033,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// </summary>
 		/// <param name="index"></param>
 		/// <returns></returns>
-		internal override PointDouble3D GetCoordinate(int index)
+		internal override PointDouble3D GetPoint(int index)
 		{
 			// Out-of-range indexes return a MinValue point rather than throwing.
 			if (m_aValues != null && index < m_iActualPointCount)
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			// Draw data and shared buffers are freed first so the next draw rebuilds from the
 			// changed state.
 			FreeDrawData();
-			FreeSharedBuffers();
+			ResetRenderState();
 			base.OnPropertyChanged(this, anyResource, flags, description);
 		}
 

@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				setLineStyle( value );
 				FreeDrawData();
-				ResetDrawAbility();
+				ResetRenderState();
 				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
@@ -870,11 +870,11 @@ namespace ElvaRo.WPF.Charting.Series3D
             if (DataBreakingIsActive())
             {
                 // Skips every point that marks a break: a NaN coordinate, or any coordinate equal
-                // to the break value, depending on m_bUseNaNstead. The caller's index is advanced
+                // to the break value, depending on m_bValueIsNaN. The caller's index is advanced
                 // past them, so it can end at GetPointCount(). At that index GetPoint
                 // returns a NaN point.
-                while (index < GetPointCount() && ((m_dataBreaking.m_bUseNaNstead && (double.IsNaN(p.X) || double.IsNaN(p.Y) || double.IsNaN(p.Z))) ||
-                    (m_dataBreaking.m_bUseNaNstead == false && (p.X == m_dataBreaking.m_dValue || p.Y == m_dataBreaking.m_dValue || p.Z == m_dataBreaking.m_dValue))))
+                while (index < GetPointCount() && ((m_dataBreaking.m_bValueIsNaN && (double.IsNaN(p.X) || double.IsNaN(p.Y) || double.IsNaN(p.Z))) ||
+                    (m_dataBreaking.m_bValueIsNaN == false && (p.X == m_dataBreaking.m_dValue || p.Y == m_dataBreaking.m_dValue || p.Z == m_dataBreaking.m_dValue))))
                 {
                     p = GetPoint(++index);
                 }
@@ -1242,9 +1242,9 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
         }
 
-        internal override void ResetDrawAbility()
+        internal override void ResetRenderState()
         {
-            base.ResetDrawAbility();
+            base.ResetRenderState();
             global::DrawBuffer.Release(ref m_boxOutlineBuffer);
             global::DrawBuffer.Release(ref m_boxScalingBuffer);
             global::DrawBuffer.Release(ref m_textBuffer);
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             m_ptsColorForLineDrawing = null;
 
-            this.ResetDrawAbility();
+            this.ResetRenderState();
             m_recalc = true;
 			// The per-shape constant buffers are released and their slots are nulled, so a
 			// repeated release is skipped.
@@ -1342,9 +1342,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// <summary>
 		/// OnMouseDown/OnMouseUp and pan/rotate
 		/// </summary>
-		internal override bool FindFirstObjectUnder( UserInteractiveDeviceEventArgs p, UserInteractiveDeviceEventType eventType, Ray p_pointingRay, global::HitTestInfo hitInfo )
+		internal override bool InteractiveObjectStateChanged( UserInteractiveDeviceEventArgs p, UserInteractiveDeviceEventType eventType, Ray p_pointingRay, global::ElvaRo.Common.InternalEnums.PositionOverStatus hitInfo )
 		{
-			return base.FindFirstObjectUnder(p, eventType, p_pointingRay, hitInfo);
+			return base.InteractiveObjectStateChanged(p, eventType, p_pointingRay, hitInfo);
 		}
 
 		/// <summary>
@@ -2136,7 +2136,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             // Try to parse the file lines
             try
             {
-                ChartTools.CsvLineParser dataLineParser = null;
+                ChartTools.CsvLineReader dataLineParser = null;
                 if (m_pointsType == PointsType3D.Points)
                 {
                     listNonCompact = new List<SeriesPoint3D>();
@@ -2153,9 +2153,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                         }
                         SeriesPoint3D pt = new SeriesPoint3D(0, 0, 0);
 
-                        pt.X = strToDouble(str[0], decimalSeparator);
-                        pt.Y = strToDouble(str[1], decimalSeparator);
-                        pt.Z = strToDouble(str[2], decimalSeparator);
+                        pt.X = ParseDouble(str[0], decimalSeparator);
+                        pt.Y = ParseDouble(str[1], decimalSeparator);
+                        pt.Z = ParseDouble(str[2], decimalSeparator);
                         if (typeLength > 3)
                         {
                             // A colour that cannot be parsed throws. The catch below turns that
@@ -2165,7 +2165,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         }
                         if (typeLength > 4)
                         {
-                            pt.SizeFactor = strToFloat(str[4], decimalSeparator);
+                            pt.SizeFactor = ParseFloat(str[4], decimalSeparator);
                         }
                         listNonCompact.Add(pt);
                         return true;
@@ -2178,9 +2178,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                     {
                         string[] str = line.Split(new char[] { fieldSeparator });
                         SeriesPointCompact3D pt = new SeriesPointCompact3D();
-                        pt.X = strToFloat(str[0], decimalSeparator);
-                        pt.Y = strToFloat(str[1], decimalSeparator);
-                        pt.Z = strToFloat(str[2], decimalSeparator);
+                        pt.X = ParseFloat(str[0], decimalSeparator);
+                        pt.Y = ParseFloat(str[1], decimalSeparator);
+                        pt.Z = ParseFloat(str[2], decimalSeparator);
                         listCompact.Add(pt);
                         return true;
                     };
@@ -2192,9 +2192,9 @@ namespace ElvaRo.WPF.Charting.Series3D
                     {
                         string[] str = line.Split(new char[] { fieldSeparator });
                         SeriesPointCompactColored3D pt = new SeriesPointCompactColored3D();
-                        pt.X = strToFloat(str[0], decimalSeparator);
-                        pt.Y = strToFloat(str[1], decimalSeparator);
-                        pt.Z = strToFloat(str[2], decimalSeparator);
+                        pt.X = ParseFloat(str[0], decimalSeparator);
+                        pt.Y = ParseFloat(str[1], decimalSeparator);
+                        pt.Z = ParseFloat(str[2], decimalSeparator);
                         int result = 0;
                         // A missing or unparsable colour fails the whole load.
                         if (Int32.TryParse(str[3], out result) == false)
@@ -2283,7 +2283,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                                                                      ChartTools.DoubleValueToLineCSV(p.X, usedFractionals), 
                                                                      ChartTools.DoubleValueToLineCSV(p.Y, usedFractionals),
                                                                      ChartTools.DoubleValueToLineCSV(p.Z, usedFractionals),
-                                                                     ChartTools.FmtConvertColor(p.Color),
+                                                                     ChartTools.ColorToValueLine(p.Color),
                                                                      p.SizeFactor.ToString(CultureInfo.InvariantCulture)
                                                             });
                                 sw.WriteLine(csvLine);
@@ -2363,13 +2363,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 			if (pObject == m_pointStyle || pProperty == m_dataBreaking || pProperty == m_material )
             {
                 FreeDrawData();
-                ResetDrawAbility();
+                ResetRenderState();
             }
 
 			if (pProperty == m_lineStyle)
 			{
                 FreeDrawData();
-                ResetDrawAbility();
+                ResetRenderState();
 			}
 			if (pProperty == this)
 			{

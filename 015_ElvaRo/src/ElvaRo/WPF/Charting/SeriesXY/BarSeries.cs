@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			
 			// The axes must be assigned before chart creation and Construct, which may rely on
 			// them.
-			CreateChart(ownerView);
+			AssignHighlightingToProperAxis(ownerView);
             Construct();
         }
 
@@ -763,9 +763,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_fill.ClearThreads();
 		}
 
-        internal override void ClearDrawData()
+        internal override void FreeLegendBoxIconData()
         {
-            base.ClearDrawData();
+            base.FreeLegendBoxIconData();
             WorkerThread.ClearThread(ref m_threadLoadValuesFromPointer);
 
             if (m_fillLegendIcon != null) m_fillLegendIcon.Dispose();

@@ -1853,7 +1853,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             RectangleRD area, int segmentIndex, long index1, long index2, PointFloat cursorPoint, ref float distance, out PointDouble2D value)
         {
             List<PointFloat> list0 = new List<PointFloat>(2);
-            var list = opjze(point1, point2, area, segment, segmentIndex);
+            var list = ClipLineToVisibleAreas(point1, point2, area, segment, segmentIndex);
             if (list != null && 0 < list.Count)
             {
                 list0.AddRange(list);

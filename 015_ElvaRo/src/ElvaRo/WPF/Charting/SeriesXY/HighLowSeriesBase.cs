@@ -1223,6 +1223,207 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		/// <summary>
+		/// The chart's column pass of the area fill and the high and low lines (016 PointsToColumns, which the
+		/// Bindable copy wrote from the same callers: LightningChart.20 and the GDI pass in LanneRen.28). It
+		/// converts the samples from the line pass' resume point on (rbneh, less pointsBack) into pixel columns,
+		/// as rbnlj does for the points, and moves the line resume state (rbneh, rbnuo, rbnep) forward. Samples
+		/// that land on the same X pixel merge into one column: first, last, smallest and largest Y of the high
+		/// and of the low, the sample count, the first sample index, and iReverseCount = samples whose low lies
+		/// above their high less the others (ApplySolvedPoint takes a non-negative count as a reversed column).
+		/// A data break ends the current run; the next run is marked as starting after a break. Each run also
+		/// becomes cursor resolver data of its segment (rbnjw/rbnjx, read by rbnev).
+		/// </summary>
+		internal List<yswbj> rbnlh(double minX, double maxX, int width, int marginLeft, int marginRight, int segmentIndex, double minimumX, int pointsBack, double xShift = 0.0)
+		{
+			List<yswbj> runs = new List<yswbj>();
+			if (m_axisY == null || m_axisX == null || m_Chart == null || m_iPointCount < 1)
+			{
+				return runs;
+			}
+			rbntw = maxX;
+			m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
+			var xReversed = m_axisX.m_bReversed;
+			var yReversed = m_axisY.m_bReversed;
+			double left = marginLeft;
+			double right = width - marginRight;
+			if (xReversed)
+			{
+				right -= 1.0;
+			}
+			double graphWidth = width - left - marginRight;
+			var minimum = m_axisY.m_dMinimum;
+			var maximum = m_axisY.m_dMaximum;
+			var yLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+			var xLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
+			double xScale = 1.0;
+			var yScale = 1.0;
+			if (maxX - minX != 0.0)
+			{
+				xScale = (width - 1 - marginLeft - marginRight) / (maxX - minX);
+			}
+			if (maximum - minimum != 0.0)
+			{
+				yScale = (height - 1f) / (maximum - minimum);
+			}
+			if (segmentIndex == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_segments != null)
+			{
+				left = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+				right = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+				xScale = m_axisX.m_segments.PageSettings0.XFactor;
+				graphWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+				minX = m_axisX.m_activeAxisRange.Minimum;
+				maxX = m_axisX.m_activeAxisRange.Maximum;
+			}
+			var logMinX = m_axisX.LogClamp(minX);
+			var logMaxX = m_axisX.LogClamp(maxX);
+			var yRange = height - 1.0;
+			// The Y mapping of rbnlj, for the high and the low alike.
+			Func<double, float> toCoordY = value =>
+			{
+				double offset = yLogarithmic
+					? (m_axisY.LogClamp(value) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)
+					: (value - minimum) * yScale;
+				return yReversed ? top + (float)offset : top + height - 1f - (float)offset;
+			};
+			lock (m_lockPointsChanged)
+			{
+				var startX = Math.Max(minX, minimumX);
+				if (m_points[m_iPointCount - 1].X < startX)
+				{
+					return runs;
+				}
+				int startIndex;
+				if (rbneh < 0)
+				{
+					startX = Math.Max(startX, rbnuo);
+					startIndex = SeekVisibleRangeStartPointIndex(startX, segmentIndex == 1 ? rbnuv : rbnuu);
+				}
+				else
+				{
+					startIndex = rbneh + 1;
+				}
+				startIndex = startIndex < pointsBack ? 0 : startIndex - pointsBack;
+				if (m_axisX.HasScaleBreaksInRange(segmentIndex))
+				{
+					startIndex = SeekVisibleRangeStartPointIndex(minX, (0 < startIndex) ? startIndex - 1 : 0);
+				}
+				if (startIndex < 0)
+				{
+					return runs;
+				}
+				if (segmentIndex == 1)
+				{
+					rbnuv = startIndex;
+				}
+				else
+				{
+					rbnuu = startIndex;
+				}
+				var isHighLow = this is HighLowSeries;
+				double baseValue = isHighLow ? 0.0 : ((AreaSeries)this).m_dBaseValue;
+				var dataBreaking = IsDataBreakingEnabled();
+				var breakOnNaN = dataBreaking && m_dataBreaking.m_bValueIsNaN;
+				List<ElvaRo.RenderingDefinitions.DrawColumnForArea> columns = new List<ElvaRo.RenderingDefinitions.DrawColumnForArea>();
+				var afterBreak = false;
+				var stopped = false;
+				var lastCoordX = 0f;
+				for (var i = startIndex; i < m_iPointCount; i++)
+				{
+					var xValue = m_points[i].X;
+					var yHigh = m_points[i].YHigh;
+					var yLow = isHighLow ? m_points[i].YLow : baseValue;
+					// The break test of rbnlj: X or high (and, for a HighLowSeries, a low other than the base
+					// value) equal to the break value, or NaN while NaN breaking is on.
+					if (dataBreaking &&
+						((breakOnNaN && (ChartTools.IsNaN(xValue) || ChartTools.IsNaN(yHigh) || (isHighLow && ChartTools.IsNaN(yLow)))) ||
+						xValue == m_dataBreaking.m_dValue || yHigh == m_dataBreaking.m_dValue || (yLow == m_dataBreaking.m_dValue && yLow != baseValue)))
+					{
+						if (0 < columns.Count)
+						{
+							runs.Add(new yswbj(columns.ToArray(), afterBreak));
+							columns.Clear();
+						}
+						afterBreak = true;
+						continue;
+					}
+					// As in rbnlj, the first sample at or past maxX is still taken.
+					if (i > 0 && m_points[i - 1].X >= maxX)
+					{
+						rbnuo = m_points[i - 1].X;
+						rbnep = lastCoordX;
+						rbneh = i - 1;
+						stopped = true;
+						break;
+					}
+					double xCoord;
+					if (xLogarithmic)
+					{
+						double offset = (m_axisX.LogClamp(xValue) - logMinX) * (graphWidth - 1.0) / (logMaxX - logMinX);
+						xCoord = xReversed ? right - offset : left + offset;
+					}
+					else
+					{
+						xCoord = xReversed ? right - (xValue - minX) * xScale : left + (xValue - minX) * xScale;
+					}
+					double shiftedX = xCoord + xShift;
+					int iX = shiftedX < 0.0 ? (int)(shiftedX - 0.5) : (int)(shiftedX + 0.5);
+					float highY = toCoordY(yHigh);
+					float lowY = toCoordY(yLow);
+					int reverse = yLow > yHigh ? 1 : -1;
+					int last = columns.Count - 1;
+					if (0 <= last && columns[last].iX == iX)
+					{
+						ElvaRo.RenderingDefinitions.DrawColumnForArea c = columns[last];
+						c.iPointsInColumn++;
+						c.iReverseCount += reverse;
+						c.fLastHighY = highY;
+						c.fLastLowY = lowY;
+						c.fHighMinY = Math.Min(c.fHighMinY, highY);
+						c.fHighMaxY = Math.Max(c.fHighMaxY, highY);
+						c.fLowMinY = Math.Min(c.fLowMinY, lowY);
+						c.fLowMaxY = Math.Max(c.fLowMaxY, lowY);
+						columns[last] = c;
+					}
+					else
+					{
+						ElvaRo.RenderingDefinitions.DrawColumnForArea c = new ElvaRo.RenderingDefinitions.DrawColumnForArea();
+						c.iX = iX;
+						c.iPointsInColumn = 1;
+						c.iMinIndex = i;
+						c.iReverseCount = reverse;
+						c.fFirstHighY = c.fLastHighY = c.fHighMinY = c.fHighMaxY = highY;
+						c.fFirstLowY = c.fLastLowY = c.fLowMinY = c.fLowMaxY = lowY;
+						columns.Add(c);
+					}
+					lastCoordX = (float)xCoord;
+				}
+				if (!stopped)
+				{
+					rbnuo = m_points[m_iPointCount - 1].X;
+					rbnep = lastCoordX;
+					rbneh = m_iPointCount - 1;
+				}
+				if (0 < columns.Count)
+				{
+					runs.Add(new yswbj(columns.ToArray(), afterBreak));
+				}
+			}
+			lock (m_lockCursorResolverData)
+			{
+				List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>> page = segmentIndex == 1 ? rbnjx : rbnjw;
+				foreach (yswbj run in runs)
+				{
+					DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea> range = new DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>();
+					range.DrawColumns = run.rbnlr;
+					range.MinX = Math.Min(run.rbnlr[0].iX, run.rbnlr[run.rbnlr.Length - 1].iX);
+					range.MaxX = Math.Max(run.rbnlr[0].iX, run.rbnlr[run.rbnlr.Length - 1].iX);
+					page.Add(range);
+				}
+			}
+			return runs;
+		}
+
+		/// <summary>
 		/// Collects all draw items from every list and returns the smallest coordinate they report,
 		/// or the largest on a reversed X axis. It returns false when no item reported one, so the
 		/// sentinel float.MaxValue or float.MinValue is left in place.

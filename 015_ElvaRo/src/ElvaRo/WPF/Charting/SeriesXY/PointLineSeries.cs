@@ -1215,27 +1215,27 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Each cached geometry is trimmed at the pixel of xValue. On a reversed axis the trim
             // runs the other way.
             float fCoord = axisX.ValueToCoordPx(xValue, false, null);
-            if (m_aPenGeometries != null)
+            if (rbnug != null)
             {
-                for (int i = 0; i < m_aPenGeometries.Count; i++)
+                for (int i = 0; i < rbnug.Count; i++)
                 {
-                    ClipGeometries(m_aPenGeometries[i].m_aGeometries, axisX.m_bReversed, fCoord);
+                    ClipGeometries(rbnug[i].ListDrawData, axisX.m_bReversed, fCoord);
                 }
             }
-            ClipGeometries(m_aFillGeometries, axisX.m_bReversed, fCoord);
-            if (m_aPenGeometriesSecondIndex != null)
+            ClipGeometries(rbnuh, axisX.m_bReversed, fCoord);
+            if (rbnuk != null)
             {
-                for (int i = 0; i < m_aPenGeometriesSecondIndex.Count; i++)
+                for (int i = 0; i < rbnuk.Count; i++)
                 {
-                    ClipGeometries(m_aPenGeometriesSecondIndex[i].m_aGeometries, axisX.m_bReversed, fCoord);
+                    ClipGeometries(rbnuk[i].ListDrawData, axisX.m_bReversed, fCoord);
                 }
             }
-            ClipGeometries(m_aFillGeometriesSecondIndex, axisX.m_bReversed, fCoord);
+            ClipGeometries(rbnul, axisX.m_bReversed, fCoord);
             ClipGeometries(m_aXMarkerPenGeometries, axisX.m_bReversed, fCoord);
             ClipGeometries(m_aXMarkerFillGeometries, axisX.m_bReversed, fCoord);
             ClipGeometries(m_aXMarkerPenGeometriesSecondIndex, axisX.m_bReversed, fCoord);
             ClipGeometries(m_aXMarkerFillGeometriesSecondIndex, axisX.m_bReversed, fCoord);
-            ClipBaseGeometriesAtX(axisX, xValue);
+            CleanAffectedNeighbours(axisX, xValue);
         }
         private void ClipGeometries(List<global::ElvaRo.RenderingEngine.DrawData> geometries, bool bReversed, float fCoord)
         {
@@ -1247,11 +1247,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (bReversed)
                 {
-                    m_Chart.m_rd.TrimGeometryReversed(geometries[i], fCoord);
+                    m_Chart.m_rd.DeleteRenderingDataAfterX(geometries[i], fCoord);
                 }
                 else
                 {
-                    m_Chart.m_rd.TrimGeometry(geometries[i], fCoord);
+                    m_Chart.m_rd.DeleteRenderingDataBeforeX(geometries[i], fCoord);
                 }
             }
         }
@@ -1635,10 +1635,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             float fMax = float.MinValue;
             float fY;
             List<global::ElvaRo.RenderingEngine.DrawData> geometries = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            if (m_aPenGeometries != null && m_aPenGeometries.Count > 0 && m_aPenGeometries[0].m_aGeometries != null) geometries.AddRange(m_aPenGeometries[0].m_aGeometries);
-            if (m_aFillGeometries != null) geometries.AddRange(m_aFillGeometries);
-            if (m_aPenGeometriesSecondIndex != null && m_aPenGeometriesSecondIndex.Count > 0 && m_aPenGeometriesSecondIndex[0].m_aGeometries != null) geometries.AddRange(m_aPenGeometriesSecondIndex[0].m_aGeometries);
-            if (m_aFillGeometriesSecondIndex != null) geometries.AddRange(m_aFillGeometriesSecondIndex);
+            if (rbnug != null && rbnug.Count > 0 && rbnug[0].ListDrawData != null) geometries.AddRange(rbnug[0].ListDrawData);
+            if (rbnuh != null) geometries.AddRange(rbnuh);
+            if (rbnuk != null && rbnuk.Count > 0 && rbnuk[0].ListDrawData != null) geometries.AddRange(rbnuk[0].ListDrawData);
+            if (rbnul != null) geometries.AddRange(rbnul);
             if (m_aXMarkerPenGeometries != null) geometries.AddRange(m_aXMarkerPenGeometries);
             if (m_aXMarkerFillGeometries != null) geometries.AddRange(m_aXMarkerFillGeometries);
             if (m_aXMarkerPenGeometriesSecondIndex != null) geometries.AddRange(m_aXMarkerPenGeometriesSecondIndex);
@@ -1646,7 +1646,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             for (int i = 0; i < geometries.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData geometry = geometries[i];
-                if (m_Chart.m_rd.GetOldestAndNewestYPixel(geometry, out fY))
+                if (m_Chart.m_rd.GetFirstXCoord(geometry, out fY))
                 {
                     if (bNotReversed && fY < fMin)
                     {
@@ -1699,7 +1699,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public bool SolveNearestDataPointByValue(double xValue, double yValue, out double nearestPointXValue,
             out double nearestPointYValue, out int nearestIndex)
         {
-            return SolveNearestDataPointByValue(xValue, yValue, out nearestPointXValue, out nearestPointYValue,
+            return FindNearestPoint(xValue, yValue, out nearestPointXValue, out nearestPointYValue,
                 out nearestIndex, m_pointsType, m_points, m_pointsWithErrors);
         }
 

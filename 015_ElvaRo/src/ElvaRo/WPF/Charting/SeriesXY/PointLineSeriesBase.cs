@@ -47,10 +47,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int[] rbnvb;
 		// The chart's draw state on the series (LightningChart.Core, LanneRen.24/.27/.28), matched by use to
 		// the Bindable copy's fields (names in the comments). Page 0 lists hold one PagedDrawData per X-axis range.
-		[NonSerialized] internal List<PagedDrawData> rbnug = new List<PagedDrawData>();	// m_ddLineList0
-		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnuh = new List<global::ElvaRo.RenderingEngine.DrawData>();	// m_ddLineList1
-		[NonSerialized] internal List<PagedDrawData> rbnuk = new List<PagedDrawData>();	// m_ddPointsList0
-		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnul = new List<global::ElvaRo.RenderingEngine.DrawData>();	// m_ddPointsList1
+		// The four draw data lists are this class's own hit-test lists under the chart's names (016 IsPositionOver
+		// and FreeDrawData read m_ddLineList0/1, m_ddPointsList0/1 where 015 reads m_aLineAreas/AreaRects, m_aPointAreas/AreaRects).
+		internal List<PagedDrawData> rbnug { get { return m_aLineAreas; } set { m_aLineAreas = value; } }	// m_ddLineList0
+		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnuh { get { return m_aLineAreaRects; } set { m_aLineAreaRects = value; } }	// m_ddLineList1
+		internal List<PagedDrawData> rbnuk { get { return m_aPointAreas; } set { m_aPointAreas = value; } }	// m_ddPointsList0
+		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnul { get { return m_aPointAreaRects; } set { m_aPointAreaRects = value; } }	// m_ddPointsList1
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnui;	// m_ddLineNewData
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnuj;	// m_ddPoints
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnek;	// m_ddLegendIconLine
@@ -68,37 +70,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized] internal float rbnub, rbnuc, rbnud, rbnue;	// print extents (m_fPrintXMin/XMax/YMin/YMax)
 
 		/// <summary>
-		/// Index of the draw data page for the X axis' current range (016 GetActivePageIndex). Outside
-		/// scroll mode there is one page; else a page is added when none holds the range.
+		/// Index of the draw data page for the X axis' current range (016 GetActivePageIndex): the chart's
+		/// name of CreateDrawDataEntry (HighLowSeriesBase overrides it under this name).
 		/// </summary>
 		internal virtual int rbnlp()
 		{
-			if (m_axisX == null)
-			{
-				return -1;
-			}
-			if (m_axisX.m_enumScrollMode != XAxisScrollMode.None)
-			{
-				if (rbnug.Count < 1)
-				{
-					rbnug.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
-				}
-				if (rbnuk.Count < 1)
-				{
-					rbnuk.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
-				}
-				return 0;
-			}
-			for (int i = 0; i < rbnug.Count; i++)
-			{
-				if (rbnug[i].Contains(m_axisX.m_activeAxisRange))
-				{
-					return i;
-				}
-			}
-			rbnug.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
-			rbnuk.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
-			return rbnug.Count - 1;
+			return CreateDrawDataEntry();
 		}
 
 		// Fields that this class reads and writes and that none of its files declared.
@@ -228,11 +205,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized]
 		internal List<DrawBlock<DrawPoint>> m_listBlocksSecondSheet = new List<DrawBlock<DrawPoint>>();
 		[NonSerialized]
-		internal List<HitTestArea> m_aLineAreas = new List<HitTestArea>();
+		internal List<PagedDrawData> m_aLineAreas = new List<PagedDrawData>();
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> m_aLineAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized]
-		internal List<HitTestArea> m_aPointAreas = new List<HitTestArea>();
+		internal List<PagedDrawData> m_aPointAreas = new List<PagedDrawData>();
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> m_aPointAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized]
@@ -789,7 +766,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightPointObject);
 
 			if (m_pointStyle != null)
-				m_pointStyle.ClearDrawCache();
+				m_pointStyle.DeleteBitmaps();
 
 			m_dLastX = double.MinValue;
 			m_fScrollOffsetLine = 0f;
@@ -1027,20 +1004,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (useDIP)
 				UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 
-			if (!SeriesBaseXY.IsInsideGraph(x, y, m_axisX))
+			if (!SeriesBaseXY.IsPositionInScaleSegment(x, y, m_axisX))
 				return false;
 
 			if (m_bLineVisible)
 			{
 				for (int ai = 0; ai < m_aLineAreas.Count; ai++)
 				{
-					if (m_aLineAreas[ai].InsideRect(x, y, m_Chart.m_rd))
+					if (m_aLineAreas[ai].IsPointInside(x, y, m_Chart.m_rd))
 						return true;
 				}
 				for (int ai = 0; ai < m_aLineAreaRects.Count; ai++)
 				{
 					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aLineAreaRects[ai];
-					if (m_Chart.m_rd.IsHit(tmpRect, x, y))
+					if (m_Chart.m_rd.IsMouseOverDrawData(tmpRect, x, y))
 						return true;
 				}
 			}
@@ -1069,13 +1046,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					for (int ai = 0; ai < m_aPointAreas.Count; ai++)
 					{
-						if (m_aPointAreas[ai].InsideRect(x, y, m_Chart.m_rd))
+						if (m_aPointAreas[ai].IsPointInside(x, y, m_Chart.m_rd))
 							return true;
 					}
 					for (int ai = 0; ai < m_aPointAreaRects.Count; ai++)
 					{
 						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aPointAreaRects[ai];
-						if (m_Chart.m_rd.IsHit(tmpRect, x, y))
+						if (m_Chart.m_rd.IsMouseOverDrawData(tmpRect, x, y))
 							return true;
 					}
 				}
@@ -1151,9 +1128,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_bEnableCursorTracking = true;
 			m_listBlocksFirstSheet = new List<DrawBlock<DrawPoint>>();
 			m_listBlocksSecondSheet = new List<DrawBlock<DrawPoint>>();
-			m_aLineAreas = new List<HitTestArea>();
+			m_aLineAreas = new List<PagedDrawData>();
 			m_aLineAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			m_aPointAreas = new List<HitTestArea>();
+			m_aPointAreas = new List<PagedDrawData>();
 			m_aPointAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			m_iRenderResourceId = -1;
 			m_pointsHitMapOrigin = new PointFloat();
@@ -1400,10 +1377,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_axisX == null)
 				return -1;
 
-			if (m_axisX.m_enumScrollMode != ScrollMode.None)
+			if (m_axisX.m_enumScrollMode != XAxisScrollMode.None)
 			{
-				if (m_bLineVisible && m_aLineAreas.Count < 1) m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-				if (m_bPointsVisible && m_aPointAreas.Count < 1) m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
+				if (m_bLineVisible && m_aLineAreas.Count < 1) m_aLineAreas.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+				if (m_bPointsVisible && m_aPointAreas.Count < 1) m_aPointAreas.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				return 0;
 			}
 
@@ -1412,7 +1389,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (int i = 0; i < m_aLineAreas.Count; i++)
 				{
-					if (m_aLineAreas[i].IsReusable(m_axisX.ScrollInfo))
+					if (m_aLineAreas[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						newIndex = i;
 						break;
@@ -1423,7 +1400,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				for (int i = 0; i < m_aPointAreas.Count; i++)
 				{
-					if (m_aPointAreas[i].IsReusable(m_axisX.ScrollInfo))
+					if (m_aPointAreas[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						newIndex = i;
 						break;
@@ -1434,8 +1411,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// Create new entry.
 			if (newIndex < 0)
 			{
-				m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-				m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
+				m_aLineAreas.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+				m_aPointAreas.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				newIndex = m_aLineAreas.Count - 1;
 			}
 			// Both lists are padded up to the returned index, so later indexing into whichever
@@ -1443,12 +1420,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_bLineVisible)
 			{
 				while (m_aLineAreas.Count < newIndex + 1)
-					m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
+					m_aLineAreas.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 			}
 			if (m_bPointsVisible)
 			{
 				while (m_aPointAreas.Count < newIndex + 1)
-					m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
+					m_aPointAreas.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 			}
 			return newIndex;
 		}
@@ -1721,18 +1698,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (int i = 0; i < pCount; i += 2)
 			{
 				PointFloat flpA = HLinternals.Coords[i + 0], flpB = HLinternals.Coords[i + 1];
-				List<PointFloat> vertHoriSegResults = GetCrossingPoints(flpA, flpB, HLinternals.Area, HLinternals.Segment, HLinternals.SheetIndex);
+				List<PointFloat> vertHoriSegResults = ClipLineToVisibleAreas(flpA, flpB, HLinternals.Area, HLinternals.Segment, HLinternals.SheetIndex);
 				if (vertHoriSegResults != null && 0 < vertHoriSegResults.Count)
 				{
 					extraPointsList.AddRange(vertHoriSegResults);
 				}
 			}
 
-			List<bool> isExtraPointInGraph = GetPointsInsideFlags(extraPointsList, HLinternals.Coords);
+			List<bool> isExtraPointInGraph = MarkOriginalPoints(extraPointsList, HLinternals.Coords);
 			long tmpSegmCrossingAt = -1;
 			// FindBestCrossing updates the best point and distance and may report the data index
 			// of a crossing. That index becomes the highlighted point used for snapping.
-			FindBestCrossing(extraPointsList, isExtraPointInGraph, p1.X, p1.DataIndex, p1.LineIndex, p2.X, p2.DataIndex, p2.LineIndex, HLparams.Point, ref HLinternals.BestPoint, ref tmpSegmCrossingAt, ref HLinternals.ValidPointCount, ref HLinternals.BestDistance);
+			SolveNearestPointOnSegments(extraPointsList, isExtraPointInGraph, p1.X, p1.DataIndex, p1.LineIndex, p2.X, p2.DataIndex, p2.LineIndex, HLparams.Point, ref HLinternals.BestPoint, ref tmpSegmCrossingAt, ref HLinternals.ValidPointCount, ref HLinternals.BestDistance);
 			if (0L <= tmpSegmCrossingAt)
 			{
 				m_iHighlightedPointIndex = (int)tmpSegmCrossingAt;
@@ -1874,7 +1851,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// xMinD ≤ xMaxD for the range query.
 				if (m_axisX.m_bReversed)
 				{
-					GeneralTools.Swap(ref xMinD, ref xMaxD);
+					ElvaRo.RenderingEngine.Tools.Swap(ref xMinD, ref xMaxD);
 				}
 
 				double xDistDelta, yDistDelta;

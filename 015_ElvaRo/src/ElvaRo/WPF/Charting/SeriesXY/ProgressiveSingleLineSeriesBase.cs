@@ -22,6 +22,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         // Fields that this class reads and writes and that none of its files declared.
         internal double m_lfLastCursorY_InAxisDataCoordinates;
 
+        // Hook that PointLineSeries overrides (declared nowhere in this flavour; 008's copy of this class has the
+        // same empty virtual); the base does nothing.
+        internal virtual void SetPointsOverridedChanges() { }
+
         // Fields that this class reads and writes and that none of its files declared.
         internal int m_iRealtimeMouseHitIndex;
 
@@ -706,14 +710,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 int mouse_in_pixels_x_scaled = (int)DpiHelper.PxToDip(mouse_in_pixels.X, true);
                 int mouse_in_pixels_y_scaled = (int)DpiHelper.PxToDip(mouse_in_pixels.Y, false);
 
-                return this.ResolveClosestPoint(mouse_in_pixels_x_scaled, mouse_in_pixels_y_scaled, out result_y_axis);
+                return this.GetNearestDataPoint(mouse_in_pixels_x_scaled, mouse_in_pixels_y_scaled, out result_y_axis);
             }
             else
             {
                 // Series drawn in several clip areas are handled by their own resolver.
                 if (this.m_aClipAreas != null)
                 {
-                    return this.ResolveClosestPoint_for_multiple_clip_areas(mouse_in_pixels, hittedCursor, out result_y_axis);
+                    return this.SolveIntersectingPoint(mouse_in_pixels, hittedCursor, out result_y_axis);
                 }
                 else
                 {

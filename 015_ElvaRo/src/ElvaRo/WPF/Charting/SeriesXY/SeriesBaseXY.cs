@@ -451,6 +451,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			FreeLegendBoxIconData();
 		}
 
+		// Base of PointLineSeriesBase.ReleaseRenderObjects (declared on no series base in any flavour; the Bindable copy
+		// makes the PointLineSeriesBase one the virtual): nothing to release here.
+		internal virtual void ReleaseRenderObjects() { }
+
         internal virtual void FreeLegendBoxIconData()
         {
             if( m_legendBoxObject != null )
@@ -945,7 +949,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <summary>
 		/// Handles a user interactive device event and updates the interaction state.
 		/// </summary>
-		internal override bool	OnUserInteractiveDeviceEvent( UserInteractiveDeviceEventArgs deviceArgs, UserInteractiveDeviceEventType deviceEventType, IXAxisInfo xyInfo, 
+		internal override bool	InteractiveDeviceStateChanged( UserInteractiveDeviceEventArgs deviceArgs, UserInteractiveDeviceEventType deviceEventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus xyInfo, 
 			bool inGestureMode, bool mouseLeaveAfterGestures, bool zoomPaning )
 		{
 			// Returns false when hidden or when interaction is off. Only turning interaction off
@@ -960,7 +964,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return	false;
 			}
 
-			bool	repeatRendering = base.OnUserInteractiveDeviceEvent( deviceArgs, deviceEventType, xyInfo, 
+			bool	repeatRendering = base.InteractiveDeviceStateChanged( deviceArgs, deviceEventType, xyInfo, 
 				inGestureMode, mouseLeaveAfterGestures, zoomPaning );
 
             // update interaction state
@@ -981,11 +985,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					// A click selects only when the press moved at most 5 pixels while over the
 					// series.
-					if ( bOverThis && ( Math.Abs( m_iSelectingMouseX - m_iMouseX ) + Math.Abs( m_iSelectingMouseY - m_iMouseY ) ) <= 5 )
+					if ( m_bMouseIsOver && ( Math.Abs( m_iSelectingMouseX - m_iMouseX ) + Math.Abs( m_iSelectingMouseY - m_iMouseY ) ) <= 5 )
 					{
-						this.m_interactionState = ( deviceEventType == UserInteractiveDeviceEventType.ButtonClicked ? InteractionState.Sel_Clicked : InteractionState.Sel_DoubleClicked );
+						this.m_interactionState = ( deviceEventType == UserInteractiveDeviceEventType.ButtonClicked ? InteractionState.Selected : InteractionState.Open );
 					}
-					else if ( !bOverThis )
+					else if ( !m_bMouseIsOver )
 					{
 						this.m_interactionState = InteractionState.Idle;
 					}
@@ -1004,11 +1008,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 				if ( m_enumPrevState != InteractionState.Idle )
 				{
-					if ( bOverThis && ( Math.Abs( m_iSelectingMouseX - m_iMouseX ) + Math.Abs( m_iSelectingMouseY - m_iMouseY ) ) <= 5 )
+					if ( m_bMouseIsOver && ( Math.Abs( m_iSelectingMouseX - m_iMouseX ) + Math.Abs( m_iSelectingMouseY - m_iMouseY ) ) <= 5 )
 					{
 						this.m_interactionState = InteractionState.Release;
 					}
-					else if ( !bOverThis )
+					else if ( !m_bMouseIsOver )
 					{
 						this.m_interactionState = InteractionState.Idle;
 					}
@@ -2426,11 +2430,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return	false;
 			}
 
-			if ( !repeatPointCount && m_axisX.IsDataBreaking() )
+			if ( !repeatPointCount && m_axisX.HasEnabledScaleBreaks() )
 			{
-				double	axisX = m_axisX.GetRulingValueByPoint( MathRoutines.RoundToInt( mouseX ) );
+				double	axisX = m_axisX.CoordToValueWithBreaks( MathRoutines.RoundToInt( mouseX ) );
 				
-				if ( m_axisX.GetCoordinateReferenceByValue( axisX ) != null && !m_bContinuousOverScaleBreak )
+				if ( m_axisX.FindScaleBreakAt( axisX ) != null && !m_bContinuousOverScaleBreak )
 				{
 					return	false;
 				}

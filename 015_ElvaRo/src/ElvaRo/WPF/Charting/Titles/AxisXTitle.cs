@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			base.SetCurrentValue(TitleBase.VisibleProperty, m_bVisible);
 			base.SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
 			base.SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
-			base.SetCurrentValue(AxisTitle.DistanceToAxisProperty, m_iDistanceFromAxis);
+			DistanceToAxis = m_iDistanceFromAxis;
 		}
 
 		/// <summary>

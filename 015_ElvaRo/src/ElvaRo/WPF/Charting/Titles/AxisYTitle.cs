@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
 			m_shadow.m_offset.updatePropertyValues();
-			base.SetCurrentValue(DistanceToAxisProperty, m_iDistanceFromAxis);
+			DistanceToAxis = m_iDistanceFromAxis;
 			base.SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
 			base.SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
 		}

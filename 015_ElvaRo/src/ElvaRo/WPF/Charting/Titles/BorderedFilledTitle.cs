@@ -156,13 +156,13 @@ namespace ElvaRo.WPF.Charting.Titles
             m_fill.m_enumStyle = RectFillStyle.None;
 
             //Do not remove
-            m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_color));
-            // These calls push each field into the matching Fill dependency property, so GetValue
-            // and the internal fields agree.
-            m_fill.SetCurrentValue(Fill.GradientColorProperty,
-                ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorGradient));
-            m_fill.SetCurrentValue(Fill.GradientDirectionProperty, m_fill.m_dGradientDirection);
-            m_fill.SetCurrentValue(Fill.StyleProperty, m_fill.m_enumStyle);
+            m_fill.Color = m_fill.m_colorUI;
+            // These setters store each field again and notify, as the Fill dependency-property callbacks
+            // did (Fill is a plain class in this flavour).
+            m_fill.GradientColor =
+                m_fill.m_colorGradientUI;
+            m_fill.GradientDirection = m_fill.m_dGradientDirection;
+            m_fill.Style = m_fill.m_enumStyle;
 
             // SetCurrentValue keeps any binding or local value source in place.
             // OnFillPropertyChanged then finds m_fill already equal to the value and returns, so
@@ -190,12 +190,12 @@ namespace ElvaRo.WPF.Charting.Titles
                 ref m_border.m_color2UI);
 
             //Do not remove
-            m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);
-            m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
-            m_border.SetCurrentValue(Border.Color1Property,
-                ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_border.m_color1));
-            m_border.SetCurrentValue(Border.Color2Property,
-                ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_border.m_color2));
+            m_border.Style = m_border.m_style;
+            m_border.Width = m_border.m_dWidth;
+            m_border.Color1 =
+                m_border.m_color1UI;
+            m_border.Color2 =
+                m_border.m_color2UI;
 
             // OnBorderPropertyChanged returns early here because m_border already equals the
             // value.

@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.Charting.Views
 			// A null value is never kept; it falls back to a new default 4 by 4 grid, which sets
 			// the property again.
 			if(m_sizeGrid != null)			
-				m_sizeGrid.SetChart(this);
+				m_sizeGrid.SetNewParent(this);
 			else
     			SetDefaultSizeGrid();
 		}

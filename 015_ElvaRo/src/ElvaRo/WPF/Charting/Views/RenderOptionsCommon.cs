@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.Views
 				// adjust through the ref argument.
 				m_Chart.SetRebuildPending(true);
 				m_Chart.SetDeviceState(RenderDeviceState.Released);
-				m_Chart.m_rd.SetAntiAliasLevel(ref m_uiAntiAliasLevel);
+				m_Chart.m_rd.SetAntiAliasFactor(ref m_uiAntiAliasLevel);
 				m_Chart.InvalidateVisual();
 			}
 		}
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Charting.Views
 			bool requireUpdate = false;
 			// A rebuild is also needed when the forced-create flag disagrees with the device's
 			// shared-device mode, even if the flag itself did not change.
-			if (m_bForceDeviceCreateOnResize != m_Chart.m_rd.IsSharedDeviceEnabled() || oldForce != m_bForceDeviceCreateOnResize)
+			if (m_bForceDeviceCreateOnResize != m_Chart.m_rd.ForceRecreateDeviceOnResize() || oldForce != m_bForceDeviceCreateOnResize)
 			{
 				m_Chart.DeviceRebuildRequired = true;
 				requireUpdate = true;
@@ -348,12 +348,12 @@ namespace ElvaRo.WPF.Charting.Views
 				if (m_Chart != null && m_Chart.m_rd != null)
 				{
 					bool requireDeviceRebuild = false;
-					bool dx11SharedDeviceEnabled = m_Chart.m_rd.IsSharedDeviceEnabled();
+					bool dx11SharedDeviceEnabled = m_Chart.m_rd.ForceRecreateDeviceOnResize();
 
 					// Check cases where device requires re-construct...
 					if (!LightningChart.IsDeviceTypeIncluded(m_deviceType, m_Chart.ActiveDeviceType))
 						requireDeviceRebuild = true;
-					else if (m_Chart.m_rd.GetAntiAliasLevel() != m_uiAntiAliasLevel)
+					else if (m_Chart.m_rd.AntiAliasFactor() != m_uiAntiAliasLevel)
 						requireDeviceRebuild = true;
 					else if ((int)m_Chart.m_rd.FontsQuality() != (int)m_fontsQuality)
 						requireDeviceRebuild = true;

@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting.Views
 		internal virtual void InvalidateGraphBitmapFill()
 		{
 			if ((m_fillGraph != null) && (m_fillGraph.m_bitmapFill != null))
-				m_fillGraph.m_bitmapFill.Invalidate();
+				m_fillGraph.m_bitmapFill.DisposeTexture();
 		} 
 		#endregion
 		#endregion

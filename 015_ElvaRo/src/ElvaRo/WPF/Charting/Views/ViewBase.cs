@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         internal virtual bool HandleDeviceEvent(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_eState != LightningChart.ChartState.Active)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.rbjac != LightningChart.DeviceState.DeviceAvailable)
             {
                 return false;
             }
@@ -435,9 +435,9 @@ namespace ElvaRo.WPF.Charting.Views
                     }
                 }
                 if (m_Chart.m_chartType == ActiveView.ViewXY &&
-                    m_Chart.m_viewXY.m_eZoomPanState == View2D.ZoomPanState.Active)
+                    m_Chart.m_viewXY.ZoomPanStateInternal == View2D.ZoomPanState.RectangleZooming)
                 {
-                    bMouseOnChanged |= m_Chart.m_viewXY.m_bZoomPanChanged;
+                    bMouseOnChanged |= m_Chart.m_viewXY.rjsev;
                 }
                 if (HandleDataCursor(GetActiveDataCursor()))
                 {
@@ -473,8 +473,8 @@ namespace ElvaRo.WPF.Charting.Views
                         m_mibSelected = null;
                         if (m_Chart.m_chartType == ActiveView.ViewXY)
                         {
-                            bMouseOnChanged |= m_Chart.m_viewXY.m_eZoomPanState == View2D.ZoomPanState.ButtonDown &&
-                                               m_Chart.m_viewXY.m_bZoomPanChanged;
+                            bMouseOnChanged |= m_Chart.m_viewXY.ZoomPanStateInternal == View2D.ZoomPanState.Finishing &&
+                                               m_Chart.m_viewXY.rjsev;
                         }
                     }
                 }
@@ -501,12 +501,12 @@ namespace ElvaRo.WPF.Charting.Views
                     // something. bIsOutsideGraphArea follows the same flag, so a rectangle that
                     // changed nothing causes no redraw later. The zoom/pan state is reset on every
                     // button up.
-                    if (viewXY.m_eZoomPanState == View2D.ZoomPanState.ZoomRectangle)
+                    if (viewXY.ZoomPanStateInternal == View2D.ZoomPanState.Finishing)
                     {
-                        bMouseOnChanged = viewXY.m_bZoomPanChanged;
+                        bMouseOnChanged = viewXY.rjsev;
                         bIsOutsideGraphArea = bMouseOnChanged;
                     }
-                    viewXY.m_eZoomPanState = View2D.ZoomPanState.None;
+                    viewXY.ZoomPanStateInternal = View2D.ZoomPanState.None;
                 }
                 DeviceButtonUpDoSomething();
                 if (mibMouseOn.Item is UserInteractiveObject)
@@ -812,14 +812,14 @@ namespace ElvaRo.WPF.Charting.Views
                 bool zoomEnabled = (viewXY.m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Zoom) ||
                                     (viewXY.m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom);
                 bool cursorSet = false;
-                MouseButtonCoordinates mouseBoundaries = OwnerChart.LocateArea();
-                if (viewXY.m_eZoomPanState == View2D.ZoomPanState.Active || (zoomEnabled && mibMouseOnNew == null))
+                global::ElvaRo.Common.InternalEnums.ModKeys mouseBoundaries = OwnerChart.GetModifierKeys();
+                if (viewXY.ZoomPanStateInternal == View2D.ZoomPanState.RectangleZooming || (zoomEnabled && mibMouseOnNew == null))
                 {
-                    cursorSet = viewXY.SetZoomPanCursor(mouseBoundaries);
+                    cursorSet = viewXY.SetZoomCursor(mouseBoundaries);
                 }
-                if (!cursorSet && viewXY.m_eZoomPanState == View2D.ZoomPanState.AxisHover && viewXY.m_bOverAxis)
+                if (!cursorSet && viewXY.ZoomPanStateInternal == View2D.ZoomPanState.Panning && viewXY.m_bOverAxis)
                 {
-                    cursorSet = viewXY.SetAxisCursor(mouseBoundaries);
+                    cursorSet = viewXY.SetPanCursor(mouseBoundaries);
                 }
                 if (!cursorSet && mibMouseOnNew == null)
                     SetChartCursor(MouseCursors.Default);
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.Charting.Views
             else if (this is ViewRoundBase)
             {
                 ViewRoundBase viewRound = this as ViewRoundBase;
-                viewRound.SetCursorForNoItem(mibMouseOnNew);
+                viewRound.UpdateCursor(mibMouseOnNew);
             }
             else if (this is View3D.View3D)
             {
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.Charting.Views
                     {
                         SetChartCursor(MouseCursors.Pan);
                     }
-                    else if (view3D.m_eCoordinateOn != View3D.View3D.CoordinateOn.Nowhere)
+                    else if (view3D.m_eZoomBoxStyle != global::ElvaRo.RenderingDefinitions.ZoomBoxStyle.None)
                     {
                         SetChartCursor(MouseCursors.Cross);
                     }

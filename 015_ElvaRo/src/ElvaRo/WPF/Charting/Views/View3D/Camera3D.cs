@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             if (m_target != null)
             {
-                m_target.Init(this);
+                m_target.SetNewParent(this);
             }
             else
             {
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_SnapOptions = value;
             if (m_SnapOptions != null)
             {
-                m_SnapOptions.Init(this);
+                m_SnapOptions.SetNewParent(this);
             }
             else
             {
@@ -944,7 +944,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Vector3 vertRotationAxis = (Vector3)camMat.Column1;
             Vector3 eyeOffset = camMat.Column3.ToNormalVector3() * (float)m_dViewDistance;
             Vector3 upVector = (Vector3)camMat.Column2;
-            m_target.Apply();
+            m_target.ToVector3();
             Quaternion vertRotation = Quaternion.RotationAxis(vertRotationAxis, vertAngle);
             Quaternion rotation = Quaternion.RotationAxis(horizRotationAxis, horizAngle) * vertRotation;
             Vector3 viewDirection = Vector3.Transform(eyeOffset, rotation).Normalized();
@@ -952,7 +952,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             switch (m_eOrientationMode)
             {
                 case OrientationModes.XYZ_Mixed:
-                    double upAngle = newUpVector.AngleDeg(horizRotationAxis);
+                    double upAngle = newUpVector.AngleDegToVector(horizRotationAxis);
                     // The up vector is snapped to the horizontal rotation axis, flipped when the
                     // rotated up points more than 90° away from it. Example: an up angle of 120°
                     // gives the negated axis.
@@ -1023,7 +1023,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         internal bool SetOrientation(Vector3 viewDirection3DVector, Vector3 upVector = default)
         {
-            m_target.Apply();
+            m_target.ToVector3();
 
             // If user did not care to define value, apply defaults:
             if (upVector.IsZero)
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             double zAngleRad = Extensions.Extensions.DegToRad(m_dRotationZ);
             
             // Calculate target point for camera position and up vector:
-            Vector3 targetPoint = m_target.Apply();
+            Vector3 targetPoint = m_target.ToVector3();
             Vector3 cameraUpVector;
             Vector3 cameraViewDirection;
             MathRoutines.AnglesToAxes(m_eOrientationMode, new double[] { xAngleRad, yAngleRad, zAngleRad }, out cameraViewDirection, out cameraUpVector);
@@ -1404,7 +1404,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool retVal = base.SetNewParent(obj);
             if (m_target != null)
             {
-                retVal |= m_target.Init(this);
+                retVal |= m_target.SetNewParent(this);
             }
             return retVal;
         }

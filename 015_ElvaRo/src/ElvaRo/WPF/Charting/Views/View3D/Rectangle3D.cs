@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// An image id of -1 means no renderer image exists for the fill.
 			if (0 <= m_rectangleFill.m_imageId)
 			{
-				InternalChartTools.DestroyImage(m_Chart, ref m_rectangleFill.m_imageId);
+				global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_rectangleFill.m_imageId);
 			}
 		}
 		

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		[NonSerialized]
 		internal int m_iImageHeight;
 		[NonSerialized]
-		internal UnpackedImage m_image4Byte;
+		internal global::ElvaRo.RenderingDefinitions.IBitmapData m_image4Byte;
 		/// <summary>
 		/// A value of -1 means no renderer image has been created; the image is rebuilt by
 		/// Rectangle3D.CreateDrawData.
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				if (m_imageId >= 0)
 				{
-					InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_imageId);
 				}
 				if (null != m_material)
 				{
@@ -109,12 +109,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// be recreated.
 			if (m_imageId >= 0)
 			{
-				InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
+				global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_imageId);
 			}
 			// A null image keeps the old unpacked pixels and dimensions.
 			if (null != m_image)
 			{
-				m_image4Byte = ChartTools.UnpackImage(m_image);
+				m_image4Byte = ChartTools.Make32BitBitmapData(m_image);
 				ElvaRo.RenderingDefinitions.SizeFloat size = m_image4Byte.GetSize();
 				m_iImageWidth = (Int32)size.Width;
 				m_iImageHeight = (Int32)size.Height;
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				m_iImageAlpha = value;
 				if (m_imageId >= 0)
 				{
-					InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_imageId);
 				}
 				shouldUpdate = true;
 				OnPropertyChanged(this, this, 0, "");
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			if (null != m_Chart && m_imageId >= 0)
 			{
-				InternalChartTools.DestroyImage(m_Chart, ref m_imageId);
+				global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_imageId);
 			}
 		}
 		
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				SetImage(value);
-				NotifyPropertyChanged(0, null);
+				SetProperty(0, null);
 				OnPropertyChanged(this, this, 0, "");
 			}
 			get

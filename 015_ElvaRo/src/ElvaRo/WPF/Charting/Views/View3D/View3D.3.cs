@@ -168,8 +168,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// each point, and lists of any other element type leave all four fields null.
 			if (points is IList<SeriesPoint3D>)
 				generic.seriesPoints = points as IList<SeriesPoint3D>;
-			else if (points is IList<PointLineSeries3D.InternalPoint>)
-				generic.internalPoints = points as IList<PointLineSeries3D.InternalPoint>;
+			else if (points is IList<PointLineSeries3D.NearestPointStructMod>)
+				generic.internalPoints = points as IList<PointLineSeries3D.NearestPointStructMod>;
 			else if (points is IList<SeriesPointCompact3D>)
 				generic.seriesPointCompactPoints = points as IList<SeriesPointCompact3D>;
 			else if (points is IList<SeriesPointCompactColored3D>)
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				generic.breaking = pointLineSeries.DataBreakingIsActive();
 				if (generic.breaking)
 				{
-					generic.breakingVisible = pointLineSeries.m_dataBreaking.isVisible;
+					generic.breakingVisible = pointLineSeries.m_dataBreaking.m_bValueIsNaN;
 					generic.breakingDisplayed = pointLineSeries.m_dataBreaking.m_dValue;
 				}
 			}
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			return ConvertPoints(series, points);
 		}
 
-		internal PointInt[] ConvertSeriesPointsToScreenCoords(SeriesBase3D series, List<PointLineSeries3D.InternalPoint> points)
+		internal PointInt[] ConvertSeriesPointsToScreenCoords(SeriesBase3D series, List<PointLineSeries3D.NearestPointStructMod> points)
 		{
 			return ConvertPoints(series, points);
 		}
@@ -668,13 +668,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				if ((UPDATEFLAGMASK & (uint)ChildPropertyChangedFlags.DrawingStructureChanged) == (uint)ChildPropertyChangedFlags.DrawingStructureChanged ||
 					(UPDATEFLAGMASK & (uint)ChildPropertyChangedFlags.View3DCameraMovedAutoInCertainBehaviour) == (uint)ChildPropertyChangedFlags.View3DCameraMovedAutoInCertainBehaviour)
 				{
-					ResetAxisMinMax((ElvaRo.WPF.Charting.Axes.Axis3DBase)sender);
+					FreeMemoryOnlyAnnotations((ElvaRo.WPF.Charting.Axes.Axis3DBase)sender);
 					ResetPerfAxisLines((ElvaRo.WPF.Charting.Axes.Axis3DBase)sender);
 					ResetMeshModels((ElvaRo.WPF.Charting.Axes.Axis3DBase)sender);
 					ResetVolumeModels((ElvaRo.WPF.Charting.Axes.Axis3DBase)sender);
 				}
 
-				ResetAxesTitleAndLabelPositions((ElvaRo.WPF.Charting.Axes.Axis3DBase)sender);
+				FreeMemoryOnlyWalls((ElvaRo.WPF.Charting.Axes.Axis3DBase)sender);
 
 				drawingStructureChanged = true;
 			}
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				// every camera property.
 				if (((ChildPropertyChangedFlags)UPDATEFLAGMASK).HasFlag(ChildPropertyChangedFlags.View3DRotationAndOrZoomChanged))
 				{
-					ResetInternalCalcCachesCamera();
+					UpdateTransparencyForce3D();
 				}
 			}
 
@@ -760,7 +760,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				// Other annotation changes free its drawing data.
 				if ((UPDATEFLAGMASK & (uint)ChildPropertyChangedFlags.Annotation_TextOrPointChanged) == (uint)ChildPropertyChangedFlags.Annotation_TextOrPointChanged)
 				{
-					ResetAnnotationScreenLoc(annotation, UPDATEFLAGEXTRACTION, this);
+					ChangeAnnotationOrder(annotation, UPDATEFLAGEXTRACTION, this);
 				}
 				else
 				{
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 
 
-			if (m_legendBox3D != null && m_legendBox3D.m_bVisible && LegendAboutToUpdate())
+			if (m_legendBox3D != null && m_legendBox3D.m_bVisible && UpdateViewItemCount())
 			{
 				FreeAllLegendBoxIconData();
 			}
@@ -783,12 +783,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// state.
 			if (sender is Camera3D)
 			{
-				m_iCounterPolyhedronS = null;
+				m_ddCamTargetPoint = null;
 				m_bDrawDataNeedUpdate = true;
 
 				if (rbmkj != null)
 				{
-					EventHelper.RaiseEvent(rbmkj, new object[] { m_camera, this, m_Chart });
+					m_Chart.RaiseChartEvent(rbmkj, new object[] { m_camera, this, m_Chart });
 				}
 			}
 
@@ -796,12 +796,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// and depth.
 			if (child == m_dimensions)
 			{
-				m_iCounterPolyhedronS = null;
+				m_ddCamTargetPoint = null;
 				m_bDrawDataNeedUpdate = true;
 
 				if (rbmkk != null)
 				{
-					EventHelper.RaiseEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Chart });
+					m_Chart.RaiseChartEvent(rbmkk, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_Chart });
 				}
 			}
 

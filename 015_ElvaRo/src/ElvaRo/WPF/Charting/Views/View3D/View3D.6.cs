@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (mesh.m_mesh != null)
                     {
-                        // Assumes that a non-null rbmox always has a non-null rbgjc.
-                        mesh.m_mesh.rbgjc.rbibq();
+                        // Assumes that a non-null m_mesh always has a non-null DrawData.
+                        mesh.m_mesh.DrawData.DisposeTextures();
                     }
                 }
             }

@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_camera != null)
                 m_camera.Dispose();
             m_camera = new Camera3D(this);
-            m_camera.ResetToLegacy3DPreset(PredefinedCamera.Default);
+            m_camera.InitCameraView_Predefined(PredefinedCamera.Default);
             SetCurrentValue(CameraProperty, m_camera);
         }
 
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 if (m_dimensions != null)
                     m_dimensions.Dispose();
                 if (m_listLights != null)
-                    Utils.Dispose<Light3D>(m_listLights);
+                    m_listLights.DisposeAllAndClear();
                 if (m_camera != null)
                     m_camera.Dispose();
             }
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         internal void RotateCamera(Double2 delta, uint pointerIntPtr)
         {
-            if (m_camera != null) m_camera.RotateCameraDelta(delta * GetRotationRate(), pointerIntPtr);
+            if (m_camera != null) m_camera.BeginPointerRotation(delta * GetRotationRate(), pointerIntPtr);
             m_bRotationInProgress = true;
         }
 
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 if (m_zoomAreaRectangle.Height > 0f)
                     fGridScreenAspectRatio = m_zoomAreaRectangle.Width / m_zoomAreaRectangle.Height;
 
-                m_camera.CalcCameraProjectionScaling(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
+                m_camera.SetScreenMappingScales(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
             }
         }
 
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // Each iteration writes only result[pointIndex]. The axis factors are computed once
             // before the loop, so the lambda only reads shared state.
-            Parallel.For(0, iMaxCount, ParallelSettings.Options, pointIndex =>
+            Parallel.For(0, iMaxCount, global::ElvaRo.LCMultiThreading.Options, pointIndex =>
             {
                 //X
                 if (xAxis.m_scaleType == ScaleType.Linear)
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             double dDataBreakingValue = 0;
             if (bIsDataBreaking)
             {
-                bIsDataBreakingModeNan = series.m_dataBreaking.IsNaNMode;
+                bIsDataBreakingModeNan = series.m_dataBreaking.m_bValueIsNaN;
                 dDataBreakingValue = series.m_dataBreaking.m_dValue;
             }
 
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // Parallel.For is used only above 100000 points, where the work outweighs thread
             // scheduling. Each index writes only its own slot, so no locking is needed.
             if (100000 < iMaxCount)
-                Parallel.For(0, iMaxCount, ParallelSettings.Options, calcPoint);
+                Parallel.For(0, iMaxCount, global::ElvaRo.LCMultiThreading.Options, calcPoint);
             else
                 for (int i = 0; i < iMaxCount; ++i)
                     calcPoint.Invoke(i);
@@ -948,7 +948,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_listLights == null)
                 return;
 
-            Utils.Dispose<Light3D>(m_listLights);
+            m_listLights.DisposeAllAndClear();
 
             // Lights are enabled at creation only when there is no chart or the chart is
             // initialized. Otherwise chart updates are suspended under the draw lock while the
@@ -973,7 +973,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
             }
 
-            if (scheme == LightingScheme.DirectionalAndPointOfLight)
+            if (scheme == LightingScheme.Default)
             {
                 Light3D dl1 = new Light3D(this, bEnableCreatedLights);
                 dl1.m_type = LightType.Directional;
@@ -1239,7 +1239,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <summary>Mouse wheel scrolled handler.</summary>
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
-            if (ChartReference == null) //Invalid chart ref
+            if (m_Parent == null) //Invalid chart ref
                 return false;
 
             bool bAllowHandling = false;
@@ -1766,7 +1766,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         protected override bool PositionOverGraph(CoordXY coord)
         {
-            if (ChartReference == null)
+            if (m_Parent == null)
                 return false;
             // Bounds are inclusive, so a position on the chart edge counts as over the graph.
             return 0d <= coord.X && coord.X <= OwnerChart.rbixd && 0d <= coord.Y && coord.Y <= OwnerChart.rbixc;
@@ -1800,7 +1800,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
-            Double2 devicePosition = OwnerChart.DevicePosition;
+            Double2 devicePosition = OwnerChart.rjped;
             int x = (int)devicePosition.X;
             int y = (int)devicePosition.Y;
             // A move event at an unchanged coordinate is consumed without doing anything.
@@ -1811,7 +1811,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // following pan starts from the current point.
             if (m_bRotationInProgress)
             {
-                m_camera.RotateCameraFromDevice(chart.DevicePosition * GetRotationRate(), eventArguments.PointerId);
+                m_camera.RotateByPointer(chart.rjped * GetRotationRate(), eventArguments.PointerId);
                 m_userInteractiveDeviceLastPositionForTouch.X = x;
                 m_userInteractiveDeviceLastPositionForTouch.Y = y;
                 return true;

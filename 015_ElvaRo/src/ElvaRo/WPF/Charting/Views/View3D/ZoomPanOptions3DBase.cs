@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				// The performance limit stamp of the parent view is refreshed before the change
 				// notification.
 				if(m_Parent is ViewBase)
-					(m_Parent as ViewBase).mfPerfLimitStampProxi();
+					(m_Parent as ViewBase).UpdateMarginEffects();
 				OnPropertyChanged(this, this, 0, null);
 			}
 		}

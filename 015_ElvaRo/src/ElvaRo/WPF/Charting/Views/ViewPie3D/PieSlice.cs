@@ -100,7 +100,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     internal LegendBoxObject m_legendBoxObject = null;
     /// <exclude/>
     [NonSerialized()]
-    internal MeshPrimitive m_slicePrimitive;
+    internal ElvaRo.RenderingEngine.DrawData m_slicePrimitive;
 
     /// <exclude/>
     [NonSerialized()]
@@ -171,7 +171,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
             // Free primitives.
             if (m_legendBoxObject != null) m_legendBoxObject.Dispose();
             if (m_title != null) m_title.Dispose();
-            MeshPrimitive.Release(ref m_slicePrimitive);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_slicePrimitive);
             // m_drawData is expected to be set here; the constructors and deserialization always
             // create it.
             m_drawData.FreeDrawData();
@@ -252,7 +252,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         m_bUpdateMesh = false;
 
         // Release prims.
-		MeshPrimitive.Release(ref m_slicePrimitive);
+		ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_slicePrimitive);
 
         // Recalculate donut inner radius.
         float innerRadius = (float)pieOuterRadius / 2;
@@ -323,7 +323,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
         m_drawData.FreeDrawData();
         switch (m_pie3d.m_enumPieStyle)
         {
-            case PieStyle3D.Solid:
+            case PieStyle3D.Pie:
                 {
                     // Cross-section samples grow with rounding; 0.5 gives 0.5 * 4 + 2 = 4.
                     int pieArcTotalSamplingPoints2 = (int)(roundingRadius * 4f) + 2;

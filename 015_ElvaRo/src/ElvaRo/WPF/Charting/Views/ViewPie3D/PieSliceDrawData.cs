@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
         /// <exclude/>
         [NonSerialized()]
         /// <exclude/>
-        internal MeshPrimitive m_mesh;
+        internal ElvaRo.RenderingEngine.DrawData m_mesh;
         /// <exclude/>
         [NonSerialized()]
         /// <exclude/>
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
         internal void ReleasePrimitives()
         {
             // Release prims.
-			MeshPrimitive.Release(ref m_mesh);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_mesh);
         }
 
 

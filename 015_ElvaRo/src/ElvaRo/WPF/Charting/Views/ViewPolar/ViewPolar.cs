@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       // Moused objects are revalidated after validation, because axes or series under the pointer
       // may have been removed or replaced.
       if (m_Chart!=null)
-        m_Chart.ValidateMousedObjects();
+        m_Chart.UpdateHintText();
 
       return bChanged;
     }
@@ -206,13 +206,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     private bool CheckAxisCountState()
     {
       if (m_Chart != null)
-        m_Chart.ValidateMousedObjects();
+        m_Chart.UpdateHintText();
 
       // Axis and sector draw data is freed, and the legend box is invalidated, before the
       // placements are recalculated, so nothing is drawn with geometry from the old axis count.
       FreeAxesDrawData();
       if (m_legendBox != null && m_legendBox.m_bVisible)
-        InvalidateLegendBox();
+        FreeAllLegendBoxIconData();
 
       // This is computed before m_iAxisCount is resynced. Once the count has been copied, the
       // comparison would always be equal and the method would never request a redraw.
@@ -521,8 +521,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
       if (m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None)
       {
-        PointInt point = EngineRoutines.ToPointInt(
-          new ElvaRo.RenderingDefinitions.Double2(eventArguments.Position.X, eventArguments.Position.Y), CoordinateScaling.LocalChartSize);
+        PointInt point = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(
+          new ElvaRo.RenderingDefinitions.Double2(eventArguments.Position.X, eventArguments.Position.Y), global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
         int iPositionX = point.X;
         int iPositionY = point.Y;
 
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       leftTopCorner = axis.CoordToValue(new PointFloat(0, 0), false);
       // The corners are the pixel origin (0,0) and the full view size, converted to polar values
       // through the chosen axis.
-      rightBottomCorner = axis.CoordToValue(new PointFloat(m_viewSizePx), false);
+      rightBottomCorner = axis.CoordToValue(m_pfViewArea, false);
     }
 
     /// <summary>
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         throw new ArgumentException("No such axis index");
 
       AxisPolar axis = m_listAxesPolar[AxisIndex];
-      PointFloat positionBottomCorner = EngineRoutines.ToPointFloat(m_viewSizePx);
+      PointFloat positionBottomCorner = m_pfViewArea;
       leftTopCorner = axis.CoordToValue(new PointFloat(0, 0), false);
       rightTopCorner = axis.CoordToValue(new PointFloat(positionBottomCorner.X, 0), false);
       rightBottomCorner = axis.CoordToValue(positionBottomCorner, false);
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           NewValue.SetValues(m_pucZoomCenter);
         PointUnitCircle old = m_pucZoomCenter;
         m_pucZoomCenter = NewValue;
-        m_pucZoomCenter.HandleViewLayoutChanged(this);
+        m_pucZoomCenter.SetNewParent(this);
         // The old zoom-center object is disposed only after the new one is stored and linked to
         // this view.
         old.Dispose();
@@ -1343,7 +1343,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         }
 
         if (m_Chart != null)
-          m_Chart.ValidateMousedObjects();
+          m_Chart.UpdateHintText();
 
         OnPropertyChanged(this, this, 0, "");
       }

@@ -241,10 +241,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
 			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
-			this.m_fillGraph.SetCurrentValue(Fill.ColorProperty, this.m_fillGraph.m_colorUI);
-			this.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, this.m_fillGraph.m_colorGradientUI);
-			this.m_fillGraph.SetCurrentValue(Fill.GradientFillProperty, this.m_fillGraph.m_enumGradientFillType);
-			this.SetCurrentValue(View2D.GraphBackgroundProperty, this.m_fillGraph);
+			this.m_fillGraph.Color = this.m_fillGraph.m_colorUI;
+			this.m_fillGraph.GradientColor = this.m_fillGraph.m_colorGradientUI;
+			this.m_fillGraph.GradientFill = this.m_fillGraph.m_enumGradientFillType;
+			this.GraphBackground = this.m_fillGraph;
 
 		}
 
@@ -1268,7 +1268,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						if (this.m_legendBox.m_seriesVisibleStateChanged!=null)
 						{
 							roundItemBase.m_bVisible=!roundItemBase.m_bVisible;
-							roundItemBase.SetCurrentValue(RoundItemBase.VisibleProperty, roundItemBase.m_bVisible);
+							roundItemBase.Visible = roundItemBase.m_bVisible;
 						}
 						roundItemBase.FreeDrawData(false);
 						return true;

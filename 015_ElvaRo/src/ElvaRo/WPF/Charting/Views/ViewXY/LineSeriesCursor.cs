@@ -121,8 +121,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_lineStyle = new LineStyle(this);
             ChartTools.SetColorRD(ref this.m_lineStyle.m_color, DefaultColors.LineSeriesCursor.ToColorRD(), ref this.m_lineStyle.m_colorUI);
             this.m_lineStyle.m_dWidth = 5;
-            this.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, this.m_lineStyle.m_colorUI);
-            this.m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, this.m_lineStyle.m_dWidth);
+            this.m_lineStyle.Color = this.m_lineStyle.m_colorUI;
+            this.m_lineStyle.Width = this.m_lineStyle.m_dWidth;
             SetCurrentValue(LineStyleProperty, this.m_lineStyle);
         }
 

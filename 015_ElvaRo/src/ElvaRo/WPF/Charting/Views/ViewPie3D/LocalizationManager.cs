@@ -1,0 +1,9 @@
+// Stand-in for the chart's hidden string lookup (LocalizationManager, called by PieSlice.CreateTitle and declared in no
+// part): it decodes nothing and returns a token made from the id, unique per id, wherever the code asks for one of its texts.
+internal static class LocalizationManager
+{
+	internal static string GetString(int id)
+	{
+		return "LocalizationManager#" + id;
+	}
+}
