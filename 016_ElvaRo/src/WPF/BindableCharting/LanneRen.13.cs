@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.BindableCharting
                 PointFloat pointF =
                     new PointFloat((float)m_d2UserInteractiveDeviceEventCoord.X, (float)m_d2UserInteractiveDeviceEventCoord.Y);
                 m_viewXY.m_dataCursor.SetSubNodeOwners(m_viewXY);
-                RenderDataCursor(m_viewXY.m_dataCursor, pointF, true);
+                RenderDataCursor(m_viewXY.m_dataCursor, pointF.ToRenderingType(), true);
             }
 
             // Resizing is cleared and margin change notification is raised only at the end of a

@@ -1203,13 +1203,13 @@ namespace ElvaRo.Common.InternalExtensions
                 color1 = pss.m_color1RD.ToArgb(),
                 color2 = pss.m_color2RD.ToArgb(),
                 color3 = pss.m_color3RD.ToArgb(),
-                colorBitmapTint = pss.m_colorBitmapImageTint.ToArgb(),
+                colorBitmapTint = pss.m_colorBitmapImageTintRD.ToArgb(),
                 colorBorder = pss.m_colorBorderRD.ToArgb(),
                 gradientDirection = (Direction)pss.m_enumLinearGradientDirection,
                 gradientFillPoint = (GradientFillPoint)pss.m_enumGradientFill,
                 height = (float)pss.m_dHeight,
                 shape = (Shape)pss.m_enumShape,
-                textureID = pss.m_texture,
+                textureID = pss.m_iBitmapResourceIndex,
                 width = (float)pss.m_dWidth,
             };
 
@@ -1218,8 +1218,8 @@ namespace ElvaRo.Common.InternalExtensions
             // ID is non-negative.
             if (pss.m_bUseImageSize && 0 <= res.textureID)
             {
-                res.width = pss.m_iBitmapImageWidth;
-                res.height = pss.m_iBitmapImageHeight;
+                res.width = pss.m_iBitmapWidth;
+                res.height = pss.m_iBitmapHeight;
             }
 
             return res;
@@ -1408,7 +1408,7 @@ namespace ElvaRo.Common.InternalExtensions
             if(msd == null) msd = new MarkerSymbolData();
 
             msd.m_bAntialiasing = pss.m_bAntialiasing;
-            msd.m_bitmapImage = pss.m_bitmapData;
+            msd.m_bitmapImage = pss.m_renderingBitmap;
             msd.m_iBitmapAlphaLevel = pss.m_iBitmapAlphaLevel;
             msd.m_bUseImageSize = pss.m_bUseImageSize;
             msd.m_color1 = pss.m_color1RD;
@@ -1417,7 +1417,7 @@ namespace ElvaRo.Common.InternalExtensions
             msd.m_color2UI = pss.m_color2UI;
             msd.m_color3 = pss.m_color3RD;
             msd.m_color3UI = pss.m_color3UI;
-            msd.m_colorBitmapImageTint = pss.m_colorBitmapImageTint;
+            msd.m_colorBitmapImageTint = pss.m_colorBitmapImageTintRD;
             msd.m_colorBitmapImageTintUI = pss.m_colorBitmapImageTintUI;
             msd.m_colorBorder = pss.m_colorBorderRD;
             msd.m_colorBorderUI = pss.m_colorBorderUI;
@@ -1429,8 +1429,8 @@ namespace ElvaRo.Common.InternalExtensions
             msd.m_dBorderWidth = pss.m_dBorderWidth;
             msd.m_dHeight = pss.m_dHeight;
             msd.m_dWidth = pss.m_dWidth;
-            msd.m_iBitmapImageWidth = pss.m_iBitmapImageWidth;
-            msd.m_iBitmapImageHeight = pss.m_iBitmapImageHeight;            
+            msd.m_iBitmapImageWidth = pss.m_iBitmapWidth;
+            msd.m_iBitmapImageHeight = pss.m_iBitmapHeight;            
         }
         #endregion
 

@@ -151,12 +151,12 @@ namespace ElvaRo.RenderingEngines.Gdi
                     // the fifth point repeats the first so edge n runs from clipArea[n] to
                     // clipArea[n + 1].
                     for (int n = 0; n < 4; n++)
-                        if (lp0.LineIntersection(lp1, clipArea[n], clipArea[n + 1], out i))
+                        if (ElvaRo.WPF.Charting.MathRoutines.LineIntersection(lp0, lp1, clipArea[n], clipArea[n + 1], out i))
                             listI.Add(i);
 
                     // Direction of the original segment, used below to order the clipped points so
                     // they keep that direction.
-                    double alpha = lp0.CalcAngleOfLineVectorFloat(lp1);
+                    double alpha = ElvaRo.WPF.Charting.MathRoutines.CalcAngleOfLineVectorFloat(lp0, lp1);
                     // Two hits means both ends lay outside and the segment crosses the area. A hit
                     // exactly on a corner can be counted by two edges, so the count is not always
                     // the number of distinct crossings.
@@ -165,7 +165,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         if (strip)
                         {
                             // C# array order question...
-                            double alpha2 = listI[0].CalcAngleOfLineVectorFloat(listI[1]);
+                            double alpha2 = ElvaRo.WPF.Charting.MathRoutines.CalcAngleOfLineVectorFloat(listI[0], listI[1]);
                             // Compares the direction of the two intersection points with the
                             // original segment; within 0.1 they already run the same way,
                             // otherwise the pair is swapped.
@@ -193,7 +193,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         {
                             // p0 inside area
                             // intersection point must be one end
-                            double alpha2 = lp0.CalcAngleOfLineVectorFloat(listI[0]);
+                            double alpha2 = ElvaRo.WPF.Charting.MathRoutines.CalcAngleOfLineVectorFloat(lp0, listI[0]);
                             if (Math.Abs(alpha - alpha2) < 0.1)
                             {
                                 listResult.Add(p0);
@@ -209,7 +209,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         {
                             // p1 inside area
                             // intersection point must be one end
-                            double alpha2 = lp1.CalcAngleOfLineVectorFloat(listI[0]);
+                            double alpha2 = ElvaRo.WPF.Charting.MathRoutines.CalcAngleOfLineVectorFloat(lp1, listI[0]);
                             if (Math.Abs(alpha - alpha2) < 0.1)
                             {
                                 listResult.Add(p1);
@@ -239,7 +239,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             if (points == null || points.Length < 2)
                 return null;
 
-            DrawDataGdi retVal = new DrawDataGdi(separate ? DrawDataGdi.DDType.Lines : DrawDataGdi.DDType.Polyline);
+            DrawDataGdi retVal = new DrawDataGdi(separate ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip);
             retVal.m_pen = new Pen(lineStyle.m_color.ToWinFormsColor());
             retVal.m_pen.Width = (float)lineStyle.m_dWidth;
             retVal.m_pen.DashStyle = DashStyle.Custom;
@@ -297,7 +297,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             if (points == null || points.Length < 2)
                 return null;
 
-            DrawDataGdi retVal = new DrawDataGdi(separate ? DrawDataGdi.DDType.Lines : DrawDataGdi.DDType.Polyline);
+            DrawDataGdi retVal = new DrawDataGdi(separate ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip);
             retVal.m_pen = new Pen(Color.FromArgb(color));
             retVal.m_pen.Width = width;
             retVal.m_pen.DashStyle = DashStyle.Custom;
@@ -356,7 +356,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             // gives 2, not 2.5.
             double difference = colors.Length / points.Length;
 
-            dd = new DrawDataGdi(separate ? DrawDataGdi.DDType.Lines : DrawDataGdi.DDType.Polyline);
+            dd = new DrawDataGdi(separate ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip);
             dd.m_pen.Width = width;
             dd.m_pen.DashStyle = DashStyle.Custom;
             // Unlike the overload above, round caps depend on allowEndJoint.
@@ -421,7 +421,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             if (points == null || points.Length < 2)
                 return null;
 
-            DrawDataGdi retVal = new DrawDataGdi(separate ? DrawDataGdi.DDType.Lines : DrawDataGdi.DDType.Polyline);
+            DrawDataGdi retVal = new DrawDataGdi(separate ? DrawDataGdi.DDType.LineList : DrawDataGdi.DDType.LineStrip);
             retVal.m_pen.Width = (float)lineStyle.m_dWidth;
             retVal.m_pen.DashStyle = DashStyle.Custom;
             if (roundEnd)
@@ -562,12 +562,12 @@ namespace ElvaRo.RenderingEngines.Gdi
 
                 // Negated so that a positive angle turns the shape in the direction given by the
                 // on-screen y-down coordinates used by Rotate.
-                angleObject = -angleObject.DegreesAsRadians();
+                angleObject = -ElvaRo.WPF.Charting.MathRoutines.DegreesAsRadians(angleObject);
 
-                array[0] = new PointFloat(r1, r2).Rotate(angleObject);
-                array[1] = new PointFloat(r3, r2).Rotate(angleObject);
-                array[2] = new PointFloat(r3, r4).Rotate(angleObject);
-                array[3] = new PointFloat(r1, r4).Rotate(angleObject);
+                array[0] = ElvaRo.WPF.Charting.MathRoutines.Rotate(new PointFloat(r1, r2), angleObject);
+                array[1] = ElvaRo.WPF.Charting.MathRoutines.Rotate(new PointFloat(r3, r2), angleObject);
+                array[2] = ElvaRo.WPF.Charting.MathRoutines.Rotate(new PointFloat(r3, r4), angleObject);
+                array[3] = ElvaRo.WPF.Charting.MathRoutines.Rotate(new PointFloat(r1, r4), angleObject);
                 // back to 'window coordinates'
                 float cx = rectF.Left + (float)rectF.Width / 2;
                 float cy = rectF.Top + (float)rectF.Height / 2;
@@ -607,7 +607,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                     RectangleF newrect = new RectangleF(left, top, width, height);
                     // angleObject now holds negated radians, so the gradient angle is minus the
                     // requested angle in degrees.
-                    float angle = (float)angleObject.RadiansAsDegrees();
+                    float angle = (float)ElvaRo.WPF.Charting.MathRoutines.RadiansAsDegrees(angleObject);
                     LinearGradientBrush lgb = new LinearGradientBrush(newrect,
                         color1.ToWinFormsColor(),
                         color2.ToWinFormsColor(), angle);

@@ -322,7 +322,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                             m_graphicsSVG.Transform = new Matrix();
                             m_graphicsSVG.RotateTransform((float)(-angle));
                             m_graphicsSVG.TranslateTransform(location.X + prevOffsetX, location.Y + prevOffsetY, MatrixOrder.Append);
-                            m_graphicsSVG.DrawImage(ConversionRoutines.FromPublicImage(bitmapFill.m_image), px1, py1, _x1, _y1);
+                            m_graphicsSVG.DrawImage(ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image), px1, py1, _x1, _y1);
                             m_graphicsSVG.Transform = mRememberMatrix;
                         }
                         else
@@ -334,7 +334,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                             m_graphics.Transform = new Matrix();
                             m_graphics.RotateTransform((float)(-angle));
                             m_graphics.TranslateTransform(location.X + prevOffsetX, location.Y + prevOffsetY, MatrixOrder.Append);
-                            m_graphics.DrawImage(ConversionRoutines.FromPublicImage(bitmapFill.m_image), px1, py1, _x1, _y1);
+                            m_graphics.DrawImage(ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image), px1, py1, _x1, _y1);
                             m_graphics.Transform = mRememberMatrix;
                         }
                     }
@@ -362,11 +362,11 @@ namespace ElvaRo.RenderingEngines.Gdi
                             if (fImageHeight < fH || fImageWidth < fW)
                             {
                                 m_graphicsSVG.ScaleTransform(fW / fImageWidth, fH / fImageHeight);
-                                m_graphicsSVG.DrawImage(ConversionRoutines.FromPublicImage(bitmapFill.m_image), _px2, _py2, fImageWidth, fImageHeight);
+                                m_graphicsSVG.DrawImage(ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image), _px2, _py2, fImageWidth, fImageHeight);
                             }
                             else
                             {
-                                m_graphicsSVG.DrawImage(ConversionRoutines.FromPublicImage(bitmapFill.m_image), _px2, _py2, fW, fH);
+                                m_graphicsSVG.DrawImage(ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image), _px2, _py2, fW, fH);
                             }
                             m_graphicsSVG.Transform = mRemmemberMatrix;
                         }
@@ -383,11 +383,11 @@ namespace ElvaRo.RenderingEngines.Gdi
                             if (fImageHeight < fH || fImageWidth < fW)
                             {
                                 m_graphics.ScaleTransform(fW / fImageWidth, fH / fImageHeight);
-                                m_graphics.DrawImage(ConversionRoutines.FromPublicImage(bitmapFill.m_image), _px2, _py2, fImageWidth, fImageHeight);
+                                m_graphics.DrawImage(ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image), _px2, _py2, fImageWidth, fImageHeight);
                             }
                             else
                             {
-                                m_graphics.DrawImage(ConversionRoutines.FromPublicImage(bitmapFill.m_image), _px2, _py2, fW, fH);
+                                m_graphics.DrawImage(ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image), _px2, _py2, fW, fH);
                             }
                             m_graphics.Transform = mRemmemberMatrix;
                         }
@@ -457,7 +457,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                 {
                                     float x1 = tileLocations[i].X;
                                     float y1 = tileLocations[i].Y;
-                                    m_graphicsSVG.DrawImage(ConversionRoutines.FromPublicImage(bitmapFill.m_image), x1, y1, fImageWidth, fImageHeight);
+                                    m_graphicsSVG.DrawImage(ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image), x1, y1, fImageWidth, fImageHeight);
                                 }
                                 m_graphicsSVG.Transform = mRemmemberMatrix;
                             }
@@ -474,7 +474,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                 {
                                     float x1 = tileLocations[i].X;
                                     float y1 = tileLocations[i].Y;
-                                    m_graphics.DrawImage(ConversionRoutines.FromPublicImage(bitmapFill.m_image), x1, y1, fImageWidth, fImageHeight);
+                                    m_graphics.DrawImage(ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image), x1, y1, fImageWidth, fImageHeight);
                                 }
                                 m_graphics.Transform = mRemmemberMatrix;
                             }
@@ -499,7 +499,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
                             RectangleF src = new RectangleF(f_UTL * fImageWidth, f_VTL * fImageHeight, (f_UBR - f_UTL) * fImageWidth,
                                 (f_VBR - f_VTL) * fImageHeight);
-                            Image image = ConversionRoutines.FromPublicImage(bitmapFill.m_image);
+                            Image image = ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.m_image);
 
                             if (m_destination == Destination.FileSVG)
                             {

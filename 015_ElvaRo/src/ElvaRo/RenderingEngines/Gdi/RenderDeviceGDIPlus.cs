@@ -10,6 +10,8 @@ using ElvaRo.Common.InternalExtensions;
 using RD = ElvaRo.RenderingDefinitions;
 namespace ElvaRo.RenderingEngines.Gdi
 {
+    // The global namespace Graphics (015 src/Graphics vertex types) hides System.Drawing.Graphics at file level.
+    using Graphics = System.Drawing.Graphics;
     /// <summary>
     /// Rendering device for GDI+. 
     /// </summary>

@@ -18,6 +18,8 @@ using Color = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.Charting
 {
+    // The global namespace Graphics (015 src/Graphics vertex types) hides System.Drawing.Graphics at file level.
+    using Graphics = System.Drawing.Graphics;
     /// <summary>
     /// Chart tools provides versatile static methods.
     /// </summary>

@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            LegendBoxSurfaces lbs = GetLegendBoxSurfaces(legendBox);
+            LegendBoxSurfaces lbs = rbjjn(legendBox);
 
             // One entry per line; a title with no '\n' gives one line. nTitlePos counts back from
             // titleEndRow so multi-line titles end on the same row.
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
 
             if (legendBox.m_bShowCheckboxes)
             {
-                AddTitleCheckbox(series, checkboxX, checkboxY, scaleTop, legendBox);
+                rbkcf(series, checkboxX, checkboxY, scaleTop, legendBox);
             }
         }
 
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            LegendBoxSurfaces lbs = GetLegendBoxSurfaces(legendBox);
+            LegendBoxSurfaces lbs = rbjjn(legendBox);
 
             string[] strLInes = title.m_strTitleText.Split('\n');
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             if (useCheckbox)
-                AddTitleCheckbox(series, checkboxX, checkboxY, scaleTop, legendBox);
+                rbkcf(series, checkboxX, checkboxY, scaleTop, legendBox);
             else
                 AddTitleIcon(series, checkboxX, checkboxY, scaleTop, legendBox);
         }

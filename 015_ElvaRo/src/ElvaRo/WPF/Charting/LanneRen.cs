@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Charting
                     // status stays RecreatePending.
                     if (m_deviceRecreateTimer == null)
                         CreateTimer(ref m_deviceRecreateTimer, new NoArgumentEventHandler(OnDeviceRecreateTimerTick), 500, true);
-                    if (!ChartTools.IsTimerRunning(m_deviceRecreateTimer))
+                    if (!ChartTools.IsTimerEnabled(m_deviceRecreateTimer))
                         m_deviceRecreateTimer.Start();
                     rbixa = 0;
                     OnFrameSkipped();
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 // Once the device is valid, the recreation timer is no longer needed.
-                if (ChartTools.IsTimerRunning(m_deviceRecreateTimer))
+                if (ChartTools.IsTimerEnabled(m_deviceRecreateTimer))
                     m_deviceRecreateTimer.Stop();
 
                 if (m_presentationTarget == null || !m_rd.IsReadyForDrawing())

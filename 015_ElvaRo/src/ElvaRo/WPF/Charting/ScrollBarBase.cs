@@ -1165,7 +1165,7 @@ namespace ElvaRo.WPF.Charting
         {
             // Owned style objects, the position helpers and the timer are released only on
             // explicit disposal. The timer is stopped and unhooked so no later tick can call
-            // muegv.
+            // InteractiveDeviceStateChanged.
             if (disposing)
             {
                 if (m_backgroundFill != null)
@@ -1215,7 +1215,7 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// Drops the cached geometries and the fill's render data. muegv calls this whenever an
+        /// Drops the cached geometries and the fill's render data. InteractiveDeviceStateChanged calls this whenever an
         /// event changed the bar's state, and Dispose calls it too.
         /// </summary>
         internal void ReleaseRenderResources()
@@ -1238,8 +1238,8 @@ namespace ElvaRo.WPF.Charting
         /// Handles one pointer event. Returns true while a button, thumb, track or wheel gesture is
         /// active, or on the event that released one.
         /// </summary>
-        internal override bool muegv(UserInteractiveDeviceEventArgs args,
-            UserInteractiveDeviceEventType eventType, global::jjkro mode, bool process, bool exclusive, bool forward)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args,
+            UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus mode, bool process, bool exclusive, bool forward)
         {
             // Ignored while interaction is off or the bar is hidden.
             if (!m_bUserInteraction || !m_bVisible)
@@ -1256,7 +1256,7 @@ namespace ElvaRo.WPF.Charting
 
             // Base call can't bail out immediately because this is where all controls 
             // determine state changes generically.
-            bool changed = base.muegv(args, eventType, global::jjkro.mttmw, true, false, forward);
+            bool changed = base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver, true, false, forward);
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool secondaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             // Tertiary and the extra buttons count only when neither primary nor secondary is
@@ -1621,26 +1621,26 @@ namespace ElvaRo.WPF.Charting
                 // _None states. These never change the value.
                 if (eventType == UserInteractiveDeviceEventType.ButtonDown)
                 {
-                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Press_None :
-                        UserInteractiveObject.InteractionState.Context_ScrollBar_Press_Context;
+                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting :
+                        UserInteractiveObject.InteractionState.ContextMenuSelecting;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
                 {
-                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Click_None :
-                        UserInteractiveObject.InteractionState.Context_ScrollBar_Click_Context;
+                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelected :
+                        UserInteractiveObject.InteractionState.ContextMenuSelected;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
                 {
-                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Click2_None :
-                        UserInteractiveObject.InteractionState.Context_ScrollBar_Click2_Context;
+                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonOpen :
+                        UserInteractiveObject.InteractionState.ContextMenuOpen;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Release_None :
-                        UserInteractiveObject.InteractionState.Context_ScrollBar_Release_Context;
+                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonRelease :
+                        UserInteractiveObject.InteractionState.ContextMenuRelease;
                     changed = true;
                 }
             }
@@ -1794,7 +1794,7 @@ namespace ElvaRo.WPF.Charting
             UserInteractiveDeviceEventArgs args = new UserInteractiveDeviceEventArgs(
                 UserInteractiveDeviceButton.Primary, UserInteractiveDeviceButtonState.Pressed,
                 new CoordXY((double)m_repeatPosition.X, (double)m_repeatPosition.Y), 0, UserInteractiveDeviceEventType.ButtonDown);
-            muegv(args, UserInteractiveDeviceEventType.ButtonDown, global::jjkro.mttmw, true, false, false);
+            InteractiveDeviceStateChanged(args, UserInteractiveDeviceEventType.ButtonDown, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver, true, false, false);
             // A change notification is sent only while a gesture is still running.
             if (m_changedByUser != ChangedByUser.none)
                 OnPropertyChanged(this, this, 512, "");
@@ -1805,7 +1805,7 @@ namespace ElvaRo.WPF.Charting
 
         #region Protected methods
 
-        internal void HandleKey(global::jjkrv key, global::jjkrp keyState, global::jjkrm modifiers)
+        internal void HandleKey(global::ElvaRo.Common.InternalEnums.CommonKey key, global::ElvaRo.Common.InternalEnums.KeyEventType keyState, global::ElvaRo.Common.InternalEnums.ModKeys modifiers)
         {
             // Keys act only with key control on, the bar visible and enabled, and key focus taken
             // by an earlier click. Keys with modifiers are ignored. A value set by a Scroll
@@ -1813,9 +1813,9 @@ namespace ElvaRo.WPF.Charting
             if (!m_bKeyControlEnabled || !m_bVisible || !m_bEnabled || !m_bHasKeyFocus)
                 return;
             bool handled = false;
-            if (modifiers == global::jjkrm.none)
+            if (modifiers == global::ElvaRo.Common.InternalEnums.ModKeys.None)
             {
-                if (key == global::jjkrv.mttny)
+                if (key == global::ElvaRo.Common.InternalEnums.CommonKey.PageUp)
                 {
                     // Large step down, to no lower than Minimum.
                     double newValue = m_dValue - m_dLargeChange;
@@ -1838,7 +1838,7 @@ namespace ElvaRo.WPF.Charting
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::jjkrv.mttnz)
+                else if (key == global::ElvaRo.Common.InternalEnums.CommonKey.PageDown)
                 {
                     // Large step up, to no higher than Maximum - LargeChange + 1.
                     double newValue = m_dValue + m_dLargeChange;
@@ -1863,7 +1863,7 @@ namespace ElvaRo.WPF.Charting
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::jjkrv.mtrvs || key == global::jjkrv.mtsiu)
+                else if (key == global::ElvaRo.Common.InternalEnums.CommonKey.Left || key == global::ElvaRo.Common.InternalEnums.CommonKey.Up)
                 {
                     // Small step down; it is also capped at Maximum - LargeChange + 1.
                     double newValue = m_dValue - m_dSmallChange;
@@ -1888,7 +1888,7 @@ namespace ElvaRo.WPF.Charting
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::jjkrv.mtsis || key == global::jjkrv.mtsit)
+                else if (key == global::ElvaRo.Common.InternalEnums.CommonKey.Right || key == global::ElvaRo.Common.InternalEnums.CommonKey.Down)
                 {
                     // Small step up, to no higher than Maximum - LargeChange + 1.
                     double newValue = m_dValue + m_dSmallChange;

@@ -1,7 +1,7 @@
 // DataCursorXY: joined from 017_ElvaRo ChartingMVVM DataCursor/DataCursorXY.cs (this flavour's bindable lineage: the same DataCursor
 // virtuals, ConfigureXY and DataCursorItems2D), names mapped to this flavour's by declaration order and bodies; FormatCursorValue's
 // body (017's auto-format branch kept) and the result-table row names come from 018's copy (BuiltInStrings). Left out: 017's result-content event (nothing in this
-// flavour draws ResultTable custom rows), the view/axis label-size fields (no reader here) and the intensity cursor-data flags (no such
+// flavour draws ResultTable custom rows), the view/axis label-size bookkeeping (no reader here) and the intensity cursor-data flags (no such
 // setting here: all rows are shown).
 using System;
 using System.Collections.Generic;
@@ -787,16 +787,6 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
                 m_dataCursorItems.LabelColor = GetLabelColor(seriesXY);
 
                 PointFloat anchor = new PointFloat(axisLeftOfCenter ? bounds.Right : bounds.X, point.Y);
-                float labelSize = borderWidth * 2.0f + m_dataCursorItems.RectYLabel.Height * 1.0f + m_dataCursorItems.RectYLabel.Width + 4.0f;
-
-                if (m_yLabelWidth < m_yLabelWidthMax * 3 / 4)
-                {
-                    m_yLabelWidthMax = m_yLabelWidth;
-                }
-                if (m_yLabelWidthMax < m_yLabelWidth)
-                {
-                    m_yLabelWidthMax = m_yLabelWidth;
-                }
 
                 if (axisLeftOfCenter)
                 {

@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             else
             {
-                if (dwjyh)
+                if (!IsDisposed && (m_chart == null || !m_chart.m_bDisposing))
                 {
                     CreateTitle();
                 }
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!m_axisX.navbp && !m_bPointsAddedSinceCursorResolverFullUpdate && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.m_bScrollingNow && !m_bPointsAddedSinceCursorResolverFullUpdate && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = GetIndexBelowOrAtX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = GetSeriesXFromIndex(lastIndex);
@@ -1351,7 +1351,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 bins[seriesIndex] = m_aBinPoints;
                 renderData.IsSingleFloat[seriesIndex] = false;
                 renderData.PointCount[seriesIndex] = m_iBinCountToRender * 2;
-                renderData.npywi[seriesIndex] = false;
                 renderData.AllStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
                 renderData.NewStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
                 renderData.NewEndIndex[seriesIndex] = m_iBinIndexActive;
@@ -1365,7 +1364,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 bins[seriesIndex] = null;
                 renderData.IsSingleFloat[seriesIndex] = (this is SampleDataBlockSeries);
                 renderData.PointCount[seriesIndex] = m_iActualPointCount;
-                renderData.npywi[seriesIndex] = grabVisible;
                 renderData.AllStartIndex[seriesIndex] = nauaw;
                 renderData.NewStartIndex[seriesIndex] = m_iFirstNewBlockIndex;
                 renderData.NewEndIndex[seriesIndex] = nauav;

@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			}
 
 			owner.SetCurrentValue(LiteLineSeries.PointCountProperty, owner.m_iActualPointCount);
-			owner.InvalidateChart(Events.EvtCmnFlags.IncComputeDataPropAxisMinMax, null);
+			owner.InvalidateChart(InvalidateFlags.RefreshView, null);
 		}
 		/// <summary>
 		/// Sets series points. This is a dependency property.
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				return;
 			}
 			series.m_eLimitYToSegment = newValue;
-			series.InvalidateChart(EvtCmnFlags.None, null);
+			series.InvalidateChart(InvalidateFlags.None, null);
 		}
 		[DescriptionAttribute("Gets or sets line y-axis segment rendering style. This is a dependency property.")]
 		public LimitYToSegment LimitYToStackSegment

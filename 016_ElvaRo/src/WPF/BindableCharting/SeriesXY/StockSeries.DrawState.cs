@@ -335,5 +335,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			ShiftXData(ref result, offset);
 			return result;
 		}
+
+		// Called by the scroll pass (LightningChart.25); a stock series keeps no mouse data of its own (its hit test reads the candle coordinates that CombineCoordinates already shifts), so there is nothing to move.
+		internal void ShiftMouseData(float shiftX)
+		{
+		}
 	}
 }

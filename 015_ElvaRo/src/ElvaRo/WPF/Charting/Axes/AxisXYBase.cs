@@ -145,6 +145,12 @@ namespace ElvaRo.WPF.Charting.Axes
         internal double m_dGridFillStartValue;
 
         /// <summary>
+        /// Grid strip fill colour read by the chart's grid fill pass (016 AxisX/AxisY); no property sets it, so the strips draw transparent.
+        /// </summary>
+        [System.NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD m_colorGrid;
+
+        /// <summary>
         /// Last pixel shift that gave finite values on a logarithmic pan.
         /// </summary>
         [System.NonSerialized]

@@ -172,10 +172,10 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			// The existing normals are reused only if both the back and front-and textures exist
 			// and the back texture was built for the current grid size.
-			bool doInsertNormals = (m_normalsSource_oneBack != null
-				&& m_normalsSource_oneBackSizeX == m_iSizeX
-				&& m_normalsSource_oneBackSizeZ == m_iSizeZ
-				&& m_normalsSource_oneFrontAnd != null) && insertSmoothed;
+			bool doInsertNormals = (rbofn != null
+				&& m_iCacheSurfaceSizeX == m_iSizeX
+				&& m_iCacheSurfaceSizeZ == m_iSizeZ
+				&& rbofm != null) && insertSmoothed;
 
 			if (m_data == null)
 			{
@@ -259,17 +259,17 @@ namespace ElvaRo.WPF.Charting.Series3D
 			}
 
 
-			TextureHandle th = null;
+			ElvaRo.RenderingEngine.DrawData th = null;
 
 			// The smooth normals texture takes priority over the one-back texture. The same field
 			// is written back after the renderer call, because it may replace the handle.
-			if (m_normalsSource != null)
+			if (rbofg != null)
 			{
-				th = m_normalsSource;
+				th = rbofg;
 			}
-			else if (m_normalsSource_oneBack != null)
+			else if (rbofn != null)
 			{
-				th = m_normalsSource_oneBack;
+				th = rbofn;
 			}
 
 
@@ -289,16 +289,16 @@ namespace ElvaRo.WPF.Charting.Series3D
 					lightFlip = !lightFlip;
 				}
 
-				m_normals_format = TextureFormat.NotSet;
+				rbofq = DrawDataType3D.TriangleListPrimitives;
 
-				m_Chart.m_rd.RecalculateNormalsAndLightingForNewSurfaceData_oneBackDataColumnUpdate(
+				m_Chart.m_rd.UpdateSurfaceGridSeries3DDrawData(
 					ref th,
-					ref m_normalsSource,
-					ref m_normalsSource_oneBack,
-					ref m_normalsSource_oneFront,
-					ref m_normalsSource_oneFrontAnd,
+					ref rbofg,
+					ref rbofn,
+					ref rbofl,
+					ref rbofm,
 					ref m_fYData_scaled,
-					ref m_normals_format,
+					ref rbofq,
 					ref m_fZData_scaled,
 					dataSizeX,
 					dataSizeZ,
@@ -309,13 +309,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 					doInsertNormals);
 
 
-				if (m_normalsSource != null)
+				if (rbofg != null)
 				{
-					m_normalsSource = th;
+					rbofg = th;
 				}
 				else
 				{
-					m_normalsSource_oneBack = th;
+					rbofn = th;
 				}
 			}
 
@@ -344,10 +344,10 @@ namespace ElvaRo.WPF.Charting.Series3D
 			bool insertSmoothed = needDataAdjustOnAxisChange() && CheckSurfaceSizeForGPU(m_iSizeX, m_iSizeZ);
 			bool recalculateSmoothing = insertSmoothed;
 
-			bool doInsertNormals = (m_normalsSource_oneBack != null
-				&& m_normalsSource_oneBackSizeX == m_iSizeX
-				&& m_normalsSource_oneBackSizeZ == m_iSizeZ
-				&& m_normalsSource_oneFrontAnd != null) && insertSmoothed;
+			bool doInsertNormals = (rbofn != null
+				&& m_iCacheSurfaceSizeX == m_iSizeX
+				&& m_iCacheSurfaceSizeZ == m_iSizeZ
+				&& rbofm != null) && insertSmoothed;
 
 			if (m_data == null)
 			{
@@ -434,15 +434,15 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			ElvaRo.RenderingEngine.IRenderingEngine re = m_Chart.m_rd;
 
-			TextureHandle th = null;
+			ElvaRo.RenderingEngine.DrawData th = null;
 
-			if (m_normalsSource != null)
+			if (rbofg != null)
 			{
-				th = m_normalsSource;
+				th = rbofg;
 			}
-			else if (m_normalsSource_oneBack != null)
+			else if (rbofn != null)
 			{
-				th = m_normalsSource_oneBack;
+				th = rbofn;
 			}
 
 
@@ -456,15 +456,15 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 				// The texture is updated only when the renderer still reports a valid handle.
 				// Otherwise only the data has shifted.
-				if (re.HandleOk_Texture(th))
+				if (re.DrawData3DContainsPrimitiveVerticesWithNormals(th))
 				{
 					m_axisY.ValuesToCoordinates(rowValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
 
 					// A dynamic texture is shifted in place. A static texture is rebuilt from the
 					// row before last, which the loop below rescales from the data.
-					if (re.IsDynamicTexture(th))
+					if (re.IsDrawData3DIndexed(th))
 					{
-						re.InsertRowBackAndMoveOneDataLineTowardsHighZ(th,
+						re.InsertRowBackAndScrollToSurfaceGrid3DIndexedDrawData(th,
 																		dataSizeX,
 																		dataSizeZ,
 																		nValuesToActuallyInsert,
@@ -474,13 +474,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 						
 						
 
-						if (m_normalsSource != null)
+						if (rbofg != null)
 						{
-							m_normalsSource = th;
+							rbofg = th;
 						}
-						else if (m_normalsSource_oneBack != null)
+						else if (rbofn != null)
 						{
-							m_normalsSource_oneBack = th;
+							rbofn = th;
 						}
 
 						// After a smoothed insert, the front textures are reset to non-smooth from
@@ -488,26 +488,26 @@ namespace ElvaRo.WPF.Charting.Series3D
 						// one-back texture.
 						if (recalculateSmoothing)
 						{
-							m_normalsSource_oneFront = re.ResetNormalSource_notSmooth(
-								m_normalsSource_oneFront, th, false);
+							rbofl = re.StoreVertexBufferDataFrom3DVertices(
+								rbofl, th, false);
 
 							if (!doInsertNormals)
 							{
-								m_normalsSource_oneFrontAnd = re.ResetNormalSourceAnd_notSmooth(
-									m_normalsSource_oneFrontAnd, th, false);
+								rbofm = re.StoreIndexBufferDataFromIndices(
+									rbofm, th, false);
 							}
 
 							// The normals format follows the texture: X16 is kept and anything
 							// else becomes NotSet.
-							if (re.GetTextureFormat(th) == TextureFormat.X16)
+							if (re.Get3DDDType(th) == DrawDataType3D.TexturedTriangleListPrimitives)
 							{
-								m_normals_format = TextureFormat.X16;
+								rbofq = DrawDataType3D.TexturedTriangleListPrimitives;
 							}
 							else
 							{
-								m_normals_format = TextureFormat.NotSet;
+								rbofq = DrawDataType3D.TriangleListPrimitives;
 							}
-							m_normalsSource = null;
+							rbofg = null;
 						}
 					}
 					else
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 
 						// Static texture insert.
-						re.InsertRowBackAndTextureStatic(th,
+						re.InsertRowBackAndScrollToSurfaceGrid3DTriangleDrawData(th,
 																		dataSizeX,
 																		dataSizeZ,
 																		nValuesToActuallyInsert,
@@ -539,13 +539,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 				// This runs for both texture paths. If the smooth source was cleared above, th
 				// goes into the one-back slot.
-				if (m_normalsSource != null)
+				if (rbofg != null)
 				{
-					m_normalsSource = th;
+					rbofg = th;
 				}
 				else
 				{
-					m_normalsSource_oneBack = th;
+					rbofn = th;
 				}
 			}
 

@@ -90,6 +90,24 @@ namespace ElvaRo.WPF.Charting.Series3D
         internal object rbofj;
         [NonSerialized]
         internal Matrix[][] rbofk;
+        /// <summary>Grid size the cached surface (rbofn) and its static index buffer (rbofm) were built for; the scrolling
+        /// inserts reuse the index buffer only at this size (016 SurfaceSeries3DBase m_iCacheSurfaceSizeX/Z).</summary>
+        [NonSerialized]
+        internal int m_iCacheSurfaceSizeX;
+        [NonSerialized]
+        internal int m_iCacheSurfaceSizeZ;
+
+        /// <summary> The largest vertex count that one static surface buffer takes (16-bit index space). </summary>
+        private const int MaxSurfaceVerticesForGPU = 65536;
+
+        /// <summary>
+        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it
+        /// (the Bindable flavour's SurfaceSeries3DBase.CheckSurfaceSizeForGPU, written from the same callers).
+        /// </summary>
+        internal static bool CheckSurfaceSizeForGPU(int sizeX, int sizeZ)
+        {
+            return (long)sizeX * sizeZ <= MaxSurfaceVerticesForGPU;
+        }
 
         /// <summary>Maps the waterfall's IntensityFillStyle onto the surface fill styles (016
         /// GetSurfaceFillStyle); Paletted colours by Y.</summary>

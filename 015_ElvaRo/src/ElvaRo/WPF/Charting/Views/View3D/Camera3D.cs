@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (value < m_dMinViewDist)
             {
                 value = m_dMinViewDist;
-                LogPropsImpossible(MessageSeverity.Information, MessageType.CameraPositioningFailed, "Requested view distance is less than 'Minimum View Distance' property value. Value is clipped to match the 'Minimum View Distance'.");
+                OnChartMessage(MessageSeverity.Information, MessageType.CameraPositioningFailed, "Requested view distance is less than 'Minimum View Distance' property value. Value is clipped to match the 'Minimum View Distance'.");
             }
             m_dViewDistance = value;
             // Both matrices are rebuilt because the orthographic projection size follows the view
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     Quaternion.RotationAxis(-Vector3.UnitZ, (float)Extensions.Extensions.DegToRad(m_dRotationZ));
                     Vector3 _camXAxis;
                     Vector3 _camYAxis;
-                    MathRoutines.AnglesToAxes(OrientationModes.XYZ_Mixed, new double[] 
+                    MathRoutines.AnglesToCameraVectors(OrientationModes.XYZ_Mixed, new double[] 
                             {
                                 Extensions.Extensions.DegToRad(m_dRotationX), 
                                 Extensions.Extensions.DegToRad(m_dRotationY), 
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 case OrientationModes.ZXY_Extrinsic:
                     // Derived from the current view matrix, so viewMatrix must already reflect the
                     // angles.
-                    Vector3 devicePointerHorizRot = MathRoutines.ZXY_Extrinsic_rotationPerformedToAxis(camMat.Column2.ToNormalVector3());
+                    Vector3 devicePointerHorizRot = MathRoutines.SolveNearestUnitAxis(camMat.Column2.ToNormalVector3());
                     devicePointerHorizRotationAxis = devicePointerHorizRot;
                     break;
                 // Any other mode leaves the previously locked axis in place.
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <param name="pointerId">Pointer identifier.</param>
         internal void BeginPointerRotation(Double2 position, uint pointerId)
         {
-            DebugLog.Write("Pointer rotation start: {0}, {1}", new object[] { position.X, position.Y });
+            global::ElvaRo.WPF.Charting.Diag.DbgOut.LogFormat("Pointer rotation start: {0}, {1}", new object[] { position.X, position.Y });
             rotationLastPosition = position;
             rotationStartPosition = position;
             rotationPointerId = pointerId;
@@ -1002,7 +1002,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // (0,0,50) and distance 50.
             if (viewDistance < m_dMinViewDist)
             {
-                LogPropsImpossible(MessageSeverity.Information, MessageType.CameraPositioningFailed, string.Format("Given view direction is {0}, which is less than 'Minimum View Distance' property value {1}. Distance is clipped to match the 'Minimum View Distance'.", m_dMinViewDist, viewDistance));                
+                OnChartMessage(MessageSeverity.Information, MessageType.CameraPositioningFailed, string.Format("Given view direction is {0}, which is less than 'Minimum View Distance' property value {1}. Distance is clipped to match the 'Minimum View Distance'.", m_dMinViewDist, viewDistance));                
                 viewDistance = (float)m_dMinViewDist;
                 target = eyeLocation + viewDirection.Normalized() * viewDistance;
                 m_target.SetValues(target.X, target.Y, target.Z);
@@ -1033,7 +1033,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 upVector = m_eOrientationMode == OrientationModes.XYZ_Mixed ? devicePointerHorizRotationAxis : viewMatrix.Column2.ToNormalVector3();
             }
 
-            double[] returnRotations = MathRoutines.AxesToAngles(m_eOrientationMode, viewDirection3DVector, upVector);            
+            double[] returnRotations = MathRoutines.CameraVectorsToAngles(m_eOrientationMode, viewDirection3DVector, upVector);            
             
             // AxesToAngles returns radians in X, Y, Z order.
             m_dRotationX = Extensions.Extensions.RadToDeg(returnRotations[0]); // Pitch(theta) Elevation
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Vector3 targetPoint = m_target.ToVector3();
             Vector3 cameraUpVector;
             Vector3 cameraViewDirection;
-            MathRoutines.AnglesToAxes(m_eOrientationMode, new double[] { xAngleRad, yAngleRad, zAngleRad }, out cameraViewDirection, out cameraUpVector);
+            MathRoutines.AnglesToCameraVectors(m_eOrientationMode, new double[] { xAngleRad, yAngleRad, zAngleRad }, out cameraViewDirection, out cameraUpVector);
             // The eye sits behind the target along the view direction. Example: direction (0,0,1),
             // distance 200 and target (0,-10,0) give an eye at (0,-10,-200).
             Vector3 cameraEyePotentialLocation = cameraViewDirection * (float)-m_dViewDistance;
@@ -1232,7 +1232,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (_lastAspectRatio == 0)
             {
                 Check.Fail("Camera3D.Init_projMatrix: _lastScreenContraction == 0");                
-                LogPropsImpossible(MessageSeverity.RecoverableError, MessageType.DrawingOfImageFailed, "Can't draw the image: perspective might be too extreme.");
+                OnChartMessage(MessageSeverity.RecoverableError, MessageType.DrawingOfImageFailed, "Can't draw the image: perspective might be too extreme.");
                 return;
             }
             if (m_eProjection == ProjectionType.Orthographic)

@@ -1380,7 +1380,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 ZoomToDataAndLabels();
             else
             {
-                DebugLog.Write(StringTable.Get(44579));
+                global::ElvaRo.WPF.Charting.Diag.DbgOut.Log(StringTable.Get(44579));
 
                 OnChartMessage(
                     MessageSeverity.Warning,
@@ -1411,7 +1411,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     break;
                 default:
                     OnChartMessage(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725), null, false, null, null);
-                    DebugLog.Write(StringTable.Get(44725));
+                    global::ElvaRo.WPF.Charting.Diag.DbgOut.Log(StringTable.Get(44725));
                     break;
             }
         }
@@ -1429,7 +1429,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return false;
             }
 
-            float[] result = MathRoutines.MaxProjectionDistances(directions, points);
+            float[] result = MathRoutines.GetMaxDistancesToVectors(directions, points);
 
             tHitDistances = result;
             return true;
@@ -1499,7 +1499,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // along the forward axis is replaced by the computed view distance.
             Vector3 newTarget = vOffsetHorizontal + vOffsetVertical + ElvaRo.Common.InternalExtensions.InternalExtensions.ProjectTo(vTarget, vForward);
             Vector3 newPos = newTarget + vForward * -workVDistance;
-            m_camera.SetCameraView(newPos, newTarget, new Vector3());
+            m_camera.SetCameraAsLookingTowardsTarget(newPos, newTarget, new Vector3());
 
             if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
@@ -1582,8 +1582,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
 
             float fHorizontalParam, fVerticalParam;
-            Vector3 vHorizontalIntersection = MathRoutines.IntersectLines(-vDirRight, vPointRight, vNormalLeft, vPointLeft, out fHorizontalParam);
-            Vector3 vVerticalIntersection = MathRoutines.IntersectLines(-vDirTop, vPointTop, vNormalBottom, vPointBottom, out fVerticalParam);
+            Vector3 vHorizontalIntersection = MathRoutines.VectorPlaneIntersection(-vDirRight, vPointRight, vNormalLeft, vPointLeft, out fHorizontalParam);
+            Vector3 vVerticalIntersection = MathRoutines.VectorPlaneIntersection(-vDirTop, vPointTop, vNormalBottom, vPointBottom, out fVerticalParam);
 
             Vector3 vCorrection, vNewPosition;
             // The intersection farther from the origin is the position that fits the extent
@@ -1603,8 +1603,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             float fTargetParam;
             // The new target is where the forward line through the new position meets the forward
             // line through the old target. The view direction is kept unchanged.
-            Vector3 vNewTarget = MathRoutines.IntersectLines(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
-            m_camera.SetCameraView(vNewPosition, vNewTarget, new Vector3());
+            Vector3 vNewTarget = MathRoutines.VectorPlaneIntersection(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
+            m_camera.SetCameraAsLookingTowardsTarget(vNewPosition, vNewTarget, new Vector3());
         }
 
         private Vector3 OffsetPointOnScreen(Vector3 point, Vector3 planeNormal, Vector2 screenOffset)
