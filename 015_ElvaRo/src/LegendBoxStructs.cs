@@ -149,6 +149,8 @@ internal class LegendBox3DLayout : LegendBoxLayout
 	public bool HasWaterfallSeries;
 	public bool HasPolygons;
 	public bool HasSeriesTitles;
+	// All series shown in the legend are surface series (016 LegendBox3DRenderingSpecs.bHasOnlySurfaceSeries; View3D.6 sets it).
+	public bool rbkyi;
 	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.m_fontCategory;

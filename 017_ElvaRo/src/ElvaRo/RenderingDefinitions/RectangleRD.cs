@@ -272,6 +272,21 @@ namespace ElvaRo.RenderingDefinitions {
 		}
 
 		/// <summary>
+		/// Narrows this rectangle to the X span of the segment (016 BarSeries keeps only the bars' visible
+		/// part of a segment); Y and height are kept. Without overlap the width becomes 0.
+		/// </summary>
+		public void GetVisibleXSegment(RectangleRD segment) {
+			if (m_fX < segment.m_fX) {
+				m_fX = segment.m_fX;
+			}
+			if (segment.m_fRight < m_fRight) {
+				m_fRight = segment.m_fRight;
+			}
+			m_fWidth = Math.Max(0, m_fRight - m_fX);
+			m_fRight = m_fX + m_fWidth;
+		}
+
+		/// <summary>
 		/// Returns a value that indicates whether this rectangle is an empty rectangle (X, Y, Width and Height are all 0).
 		/// </summary>
 		public bool IsEmpty {

@@ -39,14 +39,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						double newRange = newMax - newMin;
 						if (axisX.m_scaleType == ScaleType.Linear)
 						{
-							// A follower pan uses a separate reference position (rjpgg) with rjpgi
+							// A follower pan uses a separate reference position (m_fTouchPanStartX) with m_fTouchCenterX
 							// passed as both segment bounds, so a pan mirrored from another view
 							// does not disturb this view's own drag reference in rjpec.
 							if (bIsFollowerPan)
 							{
-								int iX1 = (int)this.m_Chart.rjpgg;
-								axisX.PanLinear(this, iX, ref iX1, (int)this.m_Chart.rjpgi, (int)this.m_Chart.rjpgi, ref newMin, ref newMax, newRange);
-								this.m_Chart.rjpgg = iX1;
+								int iX1 = (int)this.m_Chart.m_fTouchPanStartX;
+								axisX.PanLinear(this, iX, ref iX1, (int)this.m_Chart.m_fTouchCenterX, (int)this.m_Chart.m_fTouchCenterX, ref newMin, ref newMax, newRange);
+								this.m_Chart.m_fTouchPanStartX = iX1;
 							}
 							else
 							{

@@ -72,11 +72,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                         ax.CoordToValuePx(zoomOutCoord.X, out newCoord);
                                         if (!Double.IsNaN(newCoord))
                                         {
-                                            int editorWidth = m_Chart.rbixd - m_Chart.rjpcn - m_Chart.rjpco;
-                                            int distanceFromLeft = zoomOutCoord.X - m_Chart.rjpcn;
+                                            int editorWidth = m_Chart.rbixd - m_Chart.rbixo - m_Chart.rbixp;
+                                            int distanceFromLeft = zoomOutCoord.X - m_Chart.rbixo;
                                             // debugOffset takes one pixel off the right distance,
                                             // so the two distances add up to editorWidth - 1.
-                                            int distanceFromRight = m_Chart.rbixd - m_Chart.rjpco - zoomOutCoord.X - debugOffset;
+                                            int distanceFromRight = m_Chart.rbixd - m_Chart.rbixp - zoomOutCoord.X - debugOffset;
 
 
                                             if (ax.HasEnabledScaleBreaks())
@@ -137,8 +137,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                     }
                                     else
                                     {
-                                        int distanceFromLeft = zoomOutCoord.X - m_Chart.rjpcn;
-                                        int distanceFromRight = m_Chart.rbixd - m_Chart.rjpco - zoomOutCoord.X;
+                                        int distanceFromLeft = zoomOutCoord.X - m_Chart.rbixo;
+                                        int distanceFromRight = m_Chart.rbixd - m_Chart.rbixp - zoomOutCoord.X;
                                         // On a logarithmic axis the pixel distances from the
                                         // cursor are shrunk instead, and both ends are read back
                                         // through rjwee. The zoom is therefore uniform on screen,

@@ -277,6 +277,9 @@ namespace ElvaRo.WPF.Charting
         public static ColorWPF LegendBoxBorderWpf = ColorWPF.FromArgb(40, 255, 255, 255);
         internal static ColorWPF LegendBoxBorder = ColorWPF.FromArgb(40, 255, 255, 255);
 
+        // Legend box surface scale border color (016 LegendBoxSurfaces:38 default).
+        internal static ColorWPF ScaleBorderColor = Colors.Black;
+
         [Description("Legend box text color")]
         public static ColorWPF LegendBoxTextWpf = Colors.White;
         internal static ColorWPF LegendBoxText = Colors.White;

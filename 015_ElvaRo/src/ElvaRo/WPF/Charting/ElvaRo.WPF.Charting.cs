@@ -61,6 +61,19 @@ namespace ElvaRo.WPF.Charting
 		internal bool m_bTimeredErrorPending;
 		internal bool m_bTouchPanBegin;
 		internal bool m_bTouchPanStartPending;
+		// Touch pan/pinch state of LanneRen.8's touch helpers (016 m_fTouchMoveX/Y, m_fTouchDownX/Y, m_translationSum,
+		// m_aCurrentPoints/m_aLastZoomPoints: 016 LightningChartWPF PanOnViewXY/ZoomViewXY pairs; 023 ViewXY.6's follower pan
+		// reads the pan start and centre as 016 ViewXYPrivate.Pan:191-196 reads m_fTouchDownX/m_fTouchMoveX).
+		internal float m_fTouchCenterX;
+		internal float m_fTouchCenterY;
+		internal float m_fTouchPanStartX;
+		internal float m_fTouchPanStartY;
+		internal global::System.Windows.Vector m_touchPanOffset;
+		internal global::ElvaRo.WPF.Charting.PointFloat[] m_currentTouchPoints;
+		internal global::ElvaRo.WPF.Charting.PointFloat[] m_previousTouchPoints;
+		// Set when the render options need the engine recreated; RenderFrameLocked recreates it on the next frame
+		// (016 m_bDeviceCreatePending: LanneRen.3:117 pair, RenderOptionsCommon:387/597 set it).
+		internal bool m_bUpdateRenderOptions;
 		internal bool m_bTriggerGDIRender;
 		internal bool m_bTweakFlag;
 		internal bool m_bUpdatePending;
@@ -368,7 +381,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				m_viewPolar.m_listRoundSeriesTitles.Clear();
 				DrawBackground();
-				global::LegendBoxPolarLayout layoutInfo = m_viewPolar.rbmip(rbjaj, rbjbe);
+				global::LegendBoxPolarLayout layoutInfo = m_viewPolar.CalcLegendBoxLayout(rbjaj, rbjbe);
 				m_rd.SetMargins(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight, m_viewPolar.m_iMarginBottom);
 				UpdateRoundViewCache();
 				global::ElvaRo.RenderingDefinitions.RectangleRD savedRect = m_viewPolar.SetMarginClipping();

@@ -29,9 +29,9 @@ namespace ElvaRo.WPF.Charting
             bool showIcons = legendBox.m_bShowIcons && !hideIcons;
 
             checkboxX = left + margin + columnIndex * columnWidth - scrollX;
-            if (legendBox.IsMetro())
+            if (legendBox.IsCategorized())
             {
-                // Metro styled boxes push the whole row 8 pixels right; textOffset gets the same
+                // Categorized boxes push the whole row 8 pixels right; textOffset gets the same
                 // shift further down so the two stay in step.
                 checkboxX += 8;
             }
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting
             textX = iconX;
             if (showIcons)
             {
-                textX += legendBox.MainIconMaxHorizontal + 4;
+                textX += legendBox.m_iIconWidth + 4;
             }
 
             // Text vertical position = top border + top margin + (row size * row index) - scroll amount + 1 pixel
@@ -89,13 +89,13 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Without a checkbox the offset is measured from the cell, so it includes the
                     // margin and the main icon width instead of a distance from checkboxX.
-                    textOffset = new PointInt(4 + margin + legendBox.MainIconMaxHorizontal, margin);
+                    textOffset = new PointInt(4 + margin + legendBox.m_iIconWidth, margin);
                 }
                 else
                 {
                     textOffset = new PointInt(8, margin);
                 }
-                if (legendBox.IsMetro())
+                if (legendBox.IsCategorized())
                 {
                     textOffset.X += 8;
                 }

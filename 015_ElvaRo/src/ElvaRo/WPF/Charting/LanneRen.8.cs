@@ -871,13 +871,13 @@ namespace ElvaRo.WPF.Charting
 			{
 				// Right-to-left flow mirrors X, so touch positions match the chart's pixel
 				// coordinates after DPI scaling.
-				point.X = rbixd - touchPoint.Position.X * m_dDpiScaleX;
+				point.X = rbixd - touchPoint.Position.X * rbjaj;
 			}
 			else
 			{
-				point.X = touchPoint.Position.X * m_dDpiScaleX;
+				point.X = touchPoint.Position.X * rbjaj;
 			}
-			point.Y = touchPoint.Position.Y * m_dDpiScaleY;
+			point.Y = touchPoint.Position.Y * rbjak;
 			return point;
 		}
 
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (!updateStarted)
 			{
-				BeginUpdateInternal();
+				this.BeginUpdateInternal();
 				updateStarted = true;
 			}
 			if (m_viewXY.m_zoomPanOptions.m_bMultiTouchPanEnabled)
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (!updateStarted)
 			{
-				BeginUpdateInternal();
+				this.BeginUpdateInternal();
 				updateStarted = true;
 			}
 			if (m_bTouchPanBegin)

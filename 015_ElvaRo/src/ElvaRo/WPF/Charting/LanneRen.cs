@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
             m_swMeasureRenderTime.Restart();
             if (m_bUpdateRenderOptions || m_status == LightningChart.ChartStatus.Null)
             {
-                HandleRenderOptionsChange();
+                RecreateRenderDevice();
                 m_bRenderOptionsChanged = true;
             }
 
@@ -181,9 +181,9 @@ namespace ElvaRo.WPF.Charting
                 eActualRenderMode = RenderMode.GDIDraw;
 
             // Black is the clear color unless a background fill supplies one.
-            m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.ToColorRD();
+            m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb();
             if (m_fillBackground != null)
-                m_iColorRenderDeviceClear = m_fillBackground.m_color.ToColorRD();
+                m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
 
             m_bDrawingContextUsedInRendering = false;
 
@@ -527,10 +527,10 @@ namespace ElvaRo.WPF.Charting
 
                 m_rd.SetLinePatternShader(m_renderOptions.m_bUseShaderForLinePattern);
                 m_bState = false;
-                m_rd.SetClearColor();
+                m_rd.DisableStencil();
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, false);
                 m_bFrameInProgress = true;
-                m_rd.Clear(true);
+                m_rd.StartDrawingFrame(true);
                 bSceneClosed = false;
                 if (m_fillBackground != null)
                     m_rd.Clear(m_fillBackground.m_color, 1f, 0);

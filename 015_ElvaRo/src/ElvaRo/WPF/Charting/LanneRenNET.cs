@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (0 < seriesList.Count)
             {
-                rbjxi(seriesList, index, value, pass, axisMin, axisMax);
+                RenderHighLowSeries(seriesList, index, value, pass, axisMin, axisMax);
             }
         }
 

@@ -17,6 +17,12 @@ namespace ElvaRo.WPF.Charting
 	// whether Direct3D is there is the core's Initialize's answer.
 	public sealed partial class LightningChart
 	{
+		/// <summary>
+		/// Raised when the chart has created its rendering engine (the round views subscribe to it; the delegate stands in
+		/// LightningChart.30; 016's copy of this file raises it the same way).
+		/// </summary>
+		public event RenderingEngineChangedHandler RenderingEngineChanged;
+
 		// The device type of the engine in m_rd (016's m_deviceTypeCurrent).
 		internal RendererDeviceType m_currentDeviceType = RendererDeviceType.None;
 
@@ -78,6 +84,8 @@ namespace ElvaRo.WPF.Charting
 				m_OrgEngine = null;
 				previous.Dispose();
 			}
+			// The pending request is served by this creation.
+			m_bUpdateRenderOptions = false;
 			m_currentDeviceType = RendererDeviceType.None;
 			m_iRenderEngine = -1;
 			rbjby = new List<EngineInitResult>();
@@ -125,6 +133,10 @@ namespace ElvaRo.WPF.Charting
 				}
 			}
 
+			if (m_rd != null && RenderingEngineChanged != null)
+			{
+				RenderingEngineChanged(m_currentDeviceType, GetRenderDeviceInfo(), this, DateTime.Now);
+			}
 			if (m_rd == null && candidates.Length > 0)
 			{
 				OnChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EngineInitResultsToString(rbjby));

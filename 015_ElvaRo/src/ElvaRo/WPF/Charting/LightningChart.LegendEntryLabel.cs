@@ -52,9 +52,9 @@ namespace ElvaRo.WPF.Charting
                 // leaves the text as it is.
                 if (newRect.Width < r.Width)
                 {
-                    TruncateLabelText(ref sText, font, rbjbe, ref newRect, labelX);
+                    rbjzb(ref sText, font, rbjbe, ref newRect, labelX);
                 }
-                textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legend, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::TextColorMode.Normal, global::TextColorMode.Normal, 0.0, ref entries[index].m_rectTextMeasured));
+                textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legend, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref entries[index].m_rectTextMeasured));
             }
         }
 

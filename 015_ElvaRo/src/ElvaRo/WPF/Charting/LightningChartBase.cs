@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.Charting
                         var borderAntialiased = (int)annotation.m_lineStyleBorder.m_enumAntiAliasing != (int)LineAntialias.None;
                         m_rd.EnableAntiAlias(borderAntialiased);
 
-                        rbjld(partIndex, annotation, borderLine, fillClip);
+                        DrawAnnotationBorder(partIndex, annotation, borderLine, fillClip);
 
                         if (borderAntialiased)
                             m_rd.EnableAntiAlias(false);

@@ -932,7 +932,7 @@ namespace ElvaRo.WPF.Charting
                         // local each call and released after drawing.
                         if (majorTickCache[axisIndex] == null)
                         {
-                            PointFloat[] majorPoints = rbjwj(majorTickPoints, state.rbklg, state.rbklh);
+                            PointFloat[] majorPoints = LimitPointsX(majorTickPoints, state.rbklg, state.rbklh);
                             if (axis.m_bCustomTicksEnabled)
                             {
                                 m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref customMajorTicks, majorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors);
@@ -962,7 +962,7 @@ namespace ElvaRo.WPF.Charting
                         tickLineStyle.m_iPatternScale = 1;
                         tickLineStyle.m_dWidth = 1d;
                         global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi majorTicks = null;
-                        PointFloat[] majorPoints = rbjwj(majorTickPoints, rbjex, rbixd - rbjez);
+                        PointFloat[] majorPoints = LimitPointsX(majorTickPoints, rbjex, rbixd - rbjez);
                         if (axis.m_bCustomTicksEnabled)
                         {
                             m_rdGDI.MakeLineDrawData(majorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors, ref majorTicks);

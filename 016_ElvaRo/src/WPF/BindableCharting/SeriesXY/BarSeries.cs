@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             foreach (RectangleRD rect in m_barRenderingData.m_rectangles)
             {
                 // update segmentRect
-                if (0 < visibleSegmentRect.Width) rect.Intersect(visibleSegmentRect);
+                if (0 < visibleSegmentRect.Width) rect.GetVisibleXSegment(visibleSegmentRect);
 
                 // Bars clipped down to zero width are left out, so IsPositionOver never matches
                 // them.

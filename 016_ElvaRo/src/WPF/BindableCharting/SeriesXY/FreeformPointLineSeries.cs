@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // both.
             m_stat.XMax = Double.MinValue;
             m_stat.XMin = Double.MaxValue;
-            ChildPropertyChanged(this, this, InvalidateFlags.None, "");
+            ChildPropertyChanged(this, this, (uint)ChangeTypes.PropertyChangedByUser, "");
         }
 
         /// <summary>
@@ -3420,7 +3420,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 return;
             }
             that.m_eColoringSource = newValue;
-            that.InvalidateChart(InvalidateFlags.None, null);
+            that.InvalidateChart(ChangeTypes.PropertyChangedByUser, null);
         }
 
         internal static object CoercePointCountLimit(DependencyObject d, object value)

@@ -7,6 +7,7 @@ using System.Windows;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
+using ElvaRo.WPF.BindableCharting.SeriesXY.Events;
 
 using LCRD = ElvaRo.RenderingDefinitions;
 
@@ -199,7 +200,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			}
 
 			owner.SetCurrentValue(LiteLineSeries.PointCountProperty, owner.m_iActualPointCount);
-			owner.InvalidateChart(InvalidateFlags.RefreshView, null);
+			owner.InvalidateChart(Events.EvtCmnFlags.IncComputeDataPropAxisMinMax, null);
 		}
 		/// <summary>
 		/// Sets series points. This is a dependency property.
@@ -237,7 +238,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				return;
 			}
 			series.m_eLimitYToSegment = newValue;
-			series.InvalidateChart(InvalidateFlags.None, null);
+			series.InvalidateChart(EvtCmnFlags.None, null);
 		}
 		[DescriptionAttribute("Gets or sets line y-axis segment rendering style. This is a dependency property.")]
 		public LimitYToSegment LimitYToStackSegment

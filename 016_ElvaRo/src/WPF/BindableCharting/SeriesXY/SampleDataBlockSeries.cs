@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // 4.995. Zero points give first minus one interval. A zero rate yields an infinite or
             // NaN XMax here, since nothing rejects it.
             sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
-            sds.InvalidateChart((int)InvalidateFlags.RefreshView);
+            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // XMax moves by the same offset as the first time stamp. Example: first 1, 100 points,
             // 10 Hz gives 1 + 99/10 = 10.9.
             sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
-            sds.InvalidateChart((int)InvalidateFlags.RefreshView);
+            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // SetCurrentValue keeps any binding on PointCount in place while publishing the new
             // count.
             sds.SetCurrentValue(PointCountProperty, sds.m_iActualPointCount);
-            sds.InvalidateChart((int)InvalidateFlags.RefreshView);
+            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
         /// <summary>

@@ -141,6 +141,13 @@ namespace ElvaRo.WPF.Charting.Axes
         [NonSerialized]
         internal string m_strLastLabelFormat;
 
+        /// <summary>
+        /// Value format that the XY data cursor last chose for its label on this axis; the next
+        /// cursor label starts from it (DataCursorXY writes and reads it, nothing else does).
+        /// </summary>
+        [NonSerialized]
+        internal string m_sLabelWithUnit;
+
         [NonSerialized]
         private const double dTimeSpanTicksPerSecond = 10000000;
 

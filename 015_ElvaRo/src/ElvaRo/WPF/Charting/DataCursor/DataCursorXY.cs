@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 if (m_bShowTrackingPoint) {
                     PrepareTrackingPoint(engine, bestViewCoords);
                 }
-                DrawLabelsAndTag(engine, bestViewCoords);
+                PrepareResultTable(engine, bestViewCoords);
             }
 
             return bestViewCoords;
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Value)) {
                     valueNames.Clear();
-                    valueNames.Add(intSeries.m_dValueLabel.ToString());
+                    valueNames.Add(intSeries.m_dCursoredValue.ToString());
                     AddResult(series, title, BuiltInStrings.ValueAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Color)) {
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                         case IntensityFillStyle.FromSurfacePoints:
                         case IntensityFillStyle.Paletted:
                             valueNames.Clear();
-                            valueNames.Add((intSeries.GetColor()).ToColorString());
+                            valueNames.Add((intSeries.GetLegendBoxColor()).ToString());
                             AddResult(series, title, BuiltInStrings.ColorAsString, valueNames);
                             break;
                     }
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, m_labelFontRD);
             pdb.m_xLabelRect.X = cursorPoint.X;
 
-            RectangleRD axisRectX = axisXRef.m_rectLabelFrame;
+            RectangleRD axisRectX = axisXRef.m_rectAxisActiveArea;
             // The X axis counts as below when its label frame starts under the vertical middle of
             // the data area. The rotated label then sits below the axis line, otherwise above it.
             bool axisBelow = (int)(m_viewXY.graphArea.Y + m_viewXY.graphArea.Height / 2f) < axisRectX.Y;
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 pdb.xBorder[10].Y = pdb.xBorder[0].Y;
                 pdb.xBorder[11].X = pdb.xBorder[1].X;
                 pdb.xBorder[11].Y = pdb.xBorder[1].Y;
-                engine.CreateCache(ref pdb.xLabelBorderCache, pdb.xBorder, m_labelBorderStyle.m_color.Color);
+                engine.MakeTriangleListDrawData(ref pdb.xLabelBorderCache, pdb.xBorder, m_labelBorderStyle.m_color1.Color);
                 // Three triangles fan out from the tip at xBorder[0] to fill the frame. They reuse
                 // the border vertices, so the border must be computed first.
                 pdb.xFill[0] = pdb.xBorder[0];
@@ -580,13 +580,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
 
             ColorRD fillColor = GetColorIndicatorColor(cursorSeries);
-            engine.CreateCache(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
+            engine.MakeTriangleListDrawData(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
 
             // y label
             pdb.m_yLabelRect = engine.MeasureString(pdb.m_sYLabel, m_labelFontRD);
             pdb.m_yLabelRect.Y = cursorPoint.Y;
 
-            RectangleRD axisRectY = axisYRef.m_rectLabelFrame;
+            RectangleRD axisRectY = axisYRef.m_rectAxisActiveArea;
             // The Y axis counts as left when its label frame starts left of the horizontal middle
             // of the data area. The label then grows leftward from the frame's right edge.
             bool axisLeft = axisRectY.X < half_viewWidth;
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 pdb.yBorder[9].Y = pdb.yBorder[7].Y;
                 pdb.yBorder[10] = pdb.yBorder[0];
                 pdb.yBorder[11] = pdb.yBorder[1];
-                engine.CreateCache(ref pdb.yLabelBorderCache, pdb.yBorder, m_labelBorderStyle.m_color.Color);
+                engine.MakeTriangleListDrawData(ref pdb.yLabelBorderCache, pdb.yBorder, m_labelBorderStyle.m_color1.Color);
                 pdb.yFill[0] = pdb.yBorder[0];
                 pdb.yFill[1] = pdb.yBorder[2];
                 pdb.yFill[2] = pdb.yBorder[4];
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 pdb.yFill[6] = pdb.yBorder[0];
                 pdb.yFill[7] = pdb.yBorder[6];
                 pdb.yFill[8] = pdb.yBorder[8];
-                engine.CreateCache(ref pdb.yLabelFillCache, pdb.yFill, fillColor.Color);
+                engine.MakeTriangleListDrawData(ref pdb.yLabelFillCache, pdb.yFill, fillColor.Color);
             } else {
                 m_viewXY.m_yLabelMaximumWidth = 0;
             }
@@ -687,8 +687,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
             if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelFillCache);
             if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelFillCache);
-            if (axisXVisible) engine.DrawRotatedText(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), m_labelFontRD, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
-            if (axisYVisible) engine.DrawText(pdb.m_sYLabel, pdb.m_yLabelRect.Location, m_labelFontRD, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
+            if (axisXVisible) engine.DrawRotatedString(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), m_labelFontRD, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
+            if (axisYVisible) engine.DrawString(pdb.m_sYLabel, pdb.m_yLabelRect.Location, m_labelFontRD, pdb.m_yLabelColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Center);
             if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelBorderCache);
             if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelBorderCache);
         }

@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         }
 
 
-        internal void AddWorldPoints<TList>(ref TList nativeArray) where TList : IList<Vector3>
+        internal void GetPoints<TList>(ref TList nativeArray) where TList : IList<Vector3>
         {
             for (int i = 0; i < GetPointCount(); i++)
             {

@@ -346,10 +346,59 @@ namespace ElvaRo.WPF.Charting.Series3D
         }
 
         /// <summary>
-        /// Builds the draw data; the subclass that draws itself from buffers overrides it.
+        /// Builds the surface fill (rbofg, with its cache rbofn and static buffers rbofl/rbofm/rbofq) and the
+        /// wireframe (rbofh) from the data through the owning view's world coordinates; the chart calls it when
+        /// rbmdm is set or the fill is missing (LanneRen.11). Same steps as the Bindable flavour's
+        /// SurfaceSeries3DBase.RebuildDrawData (written there from the same callers; no part holds a body);
+        /// the waterfall builds its own.
         /// </summary>
         internal virtual void rbmkd()
         {
+            DisposeStaticBuffers(true, true, true);
+            View3D view = m_Parent as View3D;
+            if (m_Chart == null || view == null || m_data == null || m_data.GetLength(0) < 2 || m_data.GetLength(1) < 2)
+                return;
+            if (m_axisX == null || m_axisY == null || m_axisZ == null)
+                UpdateAxisReferences();
+            // The grid spreads X and Z over its ranges first when they were left stale by a scroll.
+            ApplyXZ();
+            m_bMinMaxCalculated = false;
+
+            int cols = m_data.GetLength(0);
+            int rows = m_data.GetLength(1);
+            m_iSizeX = cols;
+            m_iSizeZ = rows;
+            Vector3[][] coords = view.Convert2DSurfaceTo3DWorldCoords(m_data, this);
+            int[] colors = new int[cols * rows];
+            float[,] values = new float[cols, rows];
+            for (int c = 0; c < cols; c++)
+            {
+                for (int r = 0; r < rows; r++)
+                {
+                    colors[r * cols + c] = ConversionExtensions.ToArgb(m_data[c, r].Color);
+                    values[c, r] = (float)m_data[c, r].Value;
+                }
+            }
+            IBitmapData image = m_bitmapFill != null ? m_bitmapFill.m_texture : null;
+            int alpha = m_bitmapFill != null ? m_bitmapFill.m_iImageAlpha : 255;
+            bool flipH = m_bitmapFill != null && m_bitmapFill.m_bMirrorHorizontal;
+            bool flipV = m_bitmapFill != null && m_bitmapFill.m_bMirrorVertical;
+            bool useGpu = CheckSurfaceSizeForGPU(cols, rows);
+            m_Chart.m_rd.MakeSurfaceSeriesDrawData3D(ref rbofg, ref rbofn, (ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle)m_fillStyle,
+                cols * rows, rbogb, image, alpha, flipH, flipV, cols, rows, ref coords, ref colors, null,
+                (cols - 1) * (rows - 1) * 2, useGpu, ref m_iCacheSurfaceSizeX, ref m_iCacheSurfaceSizeZ, ref m_iSizeX, ref m_iSizeZ,
+                m_bSurfaceLightedFromTop, m_axisZ.m_bReversed, m_bSuppressLighting, useGpu, needDataAdjustOnAxisChange(),
+                ref rbofl, ref rbofm, ref rbofq, values);
+
+            if (m_wireframeType != SurfaceWireframeType3D.None)
+            {
+                Vector3 offset = new Vector3((float)m_wireframeOffset.m_dX, (float)m_wireframeOffset.m_dY, (float)m_wireframeOffset.m_dZ);
+                m_Chart.m_rd.MakeSurfaceSeriesWireFrameDrawData3D(cols, rows, ref rbofh, ref coords, ref colors,
+                    (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyleWireframe.m_enumLineOptimization, m_lineStyleWireframe.m_color.ToArgb(),
+                    (float)m_lineStyleWireframe.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleWireframe.m_enumPattern,
+                    m_lineStyleWireframe.m_iPatternScale, offset, surepeHasWireframeDotSourcePointColored(),
+                    m_wireframeType == SurfaceWireframeType3D.WireframePalettedByValue || m_wireframeType == SurfaceWireframeType3D.DotsPalettedByValue, values);
+            }
             rbmdm = false;
         }
 

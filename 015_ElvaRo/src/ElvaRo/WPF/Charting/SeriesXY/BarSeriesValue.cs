@@ -32,5 +32,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <summary>Screen rectangle of the bar for the data cursor; emptied when the bars are laid out again.</summary>
         [NonSerialized]
         internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectDataCursor;
+        /// <summary>Squared distance of the nearest highlight point; -1 until measured (BarSeries.LoadFromCSV resets it with
+        /// m_rectDataCursor, as 008/017 reset their second per-value cache field to -1 there).</summary>
+        [NonSerialized]
+        internal float m_fNearestHighlightPointSq;
     }
 }

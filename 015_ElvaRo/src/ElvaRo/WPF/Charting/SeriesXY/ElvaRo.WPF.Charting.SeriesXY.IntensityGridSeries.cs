@@ -912,5 +912,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return;
             rbnmf();
         }
+
+        /// <summary>
+        /// A data array given as a whole gets its node X and Y spread over the ranges, as a new array does in CreateNewDataArray.
+        /// </summary>
+        internal override void SetData(IntensityPoint[,] data)
+        {
+            base.SetData(data);
+            if (m_bPixelRendering)
+                return;
+            rbnmf();
+        }
     }
 }

@@ -198,6 +198,70 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			FreeDrawData(false);
 		}
 
+		// The public data surface that the 023 ZoomBar (copies Data, SizeX, SizeY and Fill from series to series, then calls
+		// InvalidateData) and the 021 trading Heatmap (SetSize with the array's dimensions, Data, InvalidateData) use; declared
+		// in no part. Written from those callers over the fields above, keeping size and data in step as CreateNewDataArray does.
+
+		/// <summary>Number of data columns (X).</summary>
+		[Description("Number of data columns (X).")]
+		public int SizeX
+		{
+			get { return m_iSizeX; }
+			set { m_iSizeX = value; }
+		}
+
+		/// <summary>Number of data rows (Y).</summary>
+		[Description("Number of data rows (Y).")]
+		public int SizeY
+		{
+			get { return m_iSizeY; }
+			set { m_iSizeY = value; }
+		}
+
+		/// <summary>
+		/// Sets the data size (columns, rows); Data is then assigned with an array of that size.
+		/// </summary>
+		public void SetSize(int sizeX, int sizeY)
+		{
+			m_iSizeX = sizeX;
+			m_iSizeY = sizeY;
+		}
+
+		/// <summary>Fill style.</summary>
+		[Description("Fill style.")]
+		public IntensityFillStyle Fill
+		{
+			get { return m_fillStyle; }
+			set
+			{
+				m_fillStyle = value;
+				OnPropertyChanged(this, this, 32U, "");
+			}
+		}
+
+		/// <summary>
+		/// The data, indexed [column (X), row (Y)]. InvalidateData makes the chart take new values.
+		/// </summary>
+		[Description("The data, indexed [column (X), row (Y)].")]
+		public IntensityPoint[,] Data
+		{
+			get { return m_data; }
+			set { SetData(value); }
+		}
+
+		/// <summary>
+		/// Stores a data array given as a whole; the size follows its dimensions.
+		/// </summary>
+		internal virtual void SetData(IntensityPoint[,] data)
+		{
+			m_data = data;
+			if (data != null)
+			{
+				m_iSizeX = data.GetLength(0);
+				m_iSizeY = data.GetLength(1);
+			}
+		}
+
 		/// <summary>
 		/// Gets the X, Y and value ranges of the data; false when the series holds no data.
 		public virtual bool GetMinimumsAndMaximums(out double minX, out double maxX, out double minY, out double maxY,

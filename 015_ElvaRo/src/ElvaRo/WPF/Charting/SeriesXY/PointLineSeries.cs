@@ -1108,7 +1108,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     m_stat.PointCount = m_iPointsArrayUsedSize;
                     // The drop length is passed as a negative offset, so the cached draw data is
                     // shifted to match the new array positions.
-                    DropFromDrawData(-iDropLen);
+                    ShiftDataIndices(-iDropLen);
                     if (m_iPointsArrayUsedSize > 0)
                     {
                         m_stat.XMin = m_points[0].X;
@@ -1148,7 +1148,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     m_pointsWithErrors = aPoints;
                     m_iPointsArrayUsedSize -= iDropLen;
                     m_stat.PointCount = m_iPointsArrayUsedSize;
-                    DropFromDrawData(-iDropLen);
+                    ShiftDataIndices(-iDropLen);
                     if (m_iPointsArrayUsedSize > 0)
                     {
                         m_stat.XMin = m_pointsWithErrors[0].X;

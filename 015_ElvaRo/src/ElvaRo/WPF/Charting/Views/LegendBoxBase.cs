@@ -240,8 +240,8 @@ public class LegendBoxBase : DraggableObject
   [NonSerialized]internal RectangleRD m_rectLegendBox;
   internal CheckmarkStyle m_checkMarkStyle;
 
-  [NonSerialized] internal object m_checkBoxObject;
-  [NonSerialized] internal object m_titleObject;
+  // m_checkBoxObject / m_titleObject: the entries whose check box / title the pointer acted on = m_seriesVisibleStateChanged / m_seriesTitleMouseStateChanged (016 names, set by LegendBoxObject)
+
   [NonSerialized] internal RectangleXY m_renderedRect;
   [NonSerialized] internal int m_iPositionY;
   [NonSerialized] internal int m_iPositionX;
@@ -1327,20 +1327,20 @@ void SetShadow(Shadow shadow) {
 internal bool RaiseCheckBoxStateChanged() {
 	bool   isChecked= false;
 
-	if (m_checkBoxObject is SeriesBaseXY)
-		isChecked= (m_checkBoxObject as SeriesBaseXY).m_bVisible;
-	else if (m_checkBoxObject is SeriesBase3D)
-		isChecked= (m_checkBoxObject as SeriesBase3D).m_bVisible;
-	else if (m_checkBoxObject is SeriesBasePolar)
-		isChecked= (m_checkBoxObject as SeriesBasePolar).m_bVisible;
-	else if (m_checkBoxObject is Sector)
-		isChecked= (m_checkBoxObject as Sector).m_bVisible;
-	else if (m_checkBoxObject is PieSlice)
-		isChecked= (m_checkBoxObject as PieSlice).m_bExplode;
+	if (m_seriesVisibleStateChanged is SeriesBaseXY)
+		isChecked= (m_seriesVisibleStateChanged as SeriesBaseXY).m_bVisible;
+	else if (m_seriesVisibleStateChanged is SeriesBase3D)
+		isChecked= (m_seriesVisibleStateChanged as SeriesBase3D).m_bVisible;
+	else if (m_seriesVisibleStateChanged is SeriesBasePolar)
+		isChecked= (m_seriesVisibleStateChanged as SeriesBasePolar).m_bVisible;
+	else if (m_seriesVisibleStateChanged is Sector)
+		isChecked= (m_seriesVisibleStateChanged as Sector).m_bVisible;
+	else if (m_seriesVisibleStateChanged is PieSlice)
+		isChecked= (m_seriesVisibleStateChanged as PieSlice).m_bExplode;
 
 	var   s= new CheckBoxStateChangedEventArgs();
 	s.IsChecked= isChecked;
-	s.Series= m_checkBoxObject as UserInteractiveObject;
+	s.Series= m_seriesVisibleStateChanged as UserInteractiveObject;
 
 	// Returns what the chart's dispatch returns for the handler list; the chart owner must be set.
 	return m_Chart.RaiseChartEvent(m_checkBoxStateChanged, this, s);
@@ -1358,7 +1358,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
 	m_userInteractiveDeviceEventArgs = args;
 	var e= new SeriesTitleUserActionEventArgs();
 	e.UserEventArguments= m_userInteractiveDeviceEventArgs;
-	e.Series= m_titleObject as UserInteractiveObject;
+	e.Series= m_seriesTitleMouseStateChanged as UserInteractiveObject;
 
 	if (eventType == UserInteractiveDeviceEventType.ButtonDown)
 	{
@@ -2208,7 +2208,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.m_focusGeometry);
 
-      m_verticalScrollBar.m_focusGeometry = renderEngine.rbrid(
+      m_verticalScrollBar.m_focusGeometry = renderEngine.MakeBorderRectDrawData(
         new RectangleRD(x - outerOffset, y - outerOffset, (float)(width + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)),
         true,
         (float)m_verticalScrollBar.m_lineStyle.m_dWidth,

@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.Charting.Views
 				// A changed anti-alias level needs the device rebuilt. The rebuild is flagged and
 				// the device marked released before the renderer gets the new level, which it may
 				// adjust through the ref argument.
-				m_Chart.SetRebuildPending(true);
-				m_Chart.SetDeviceState(RenderDeviceState.Released);
+				m_Chart.FreeDrawData(false);
+				m_Chart.ReleaseDrawResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
 				m_Chart.m_rd.SetAntiAliasFactor(ref m_uiAntiAliasLevel);
 				m_Chart.InvalidateVisual();
 			}
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting.Views
 			// shared-device mode, even if the flag itself did not change.
 			if (m_bForceDeviceCreateOnResize != m_Chart.m_rd.ForceRecreateDeviceOnResize() || oldForce != m_bForceDeviceCreateOnResize)
 			{
-				m_Chart.DeviceRebuildRequired = true;
+				m_Chart.m_bUpdateRenderOptions = true;
 				requireUpdate = true;
 			}
 			if (requireUpdate)
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 					if (requireDeviceRebuild)
 					{
-						m_Chart.DeviceRebuildRequired = true;
+						m_Chart.m_bUpdateRenderOptions = true;
 						result = true;
 					}
 					else
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.Charting.Views
 					m_deviceType = value;
 					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && this.m_Chart.m_rd != null)
 					{
-						this.m_Chart.DeviceRebuildRequired = true;
+						this.m_Chart.m_bUpdateRenderOptions = true;
 						this.m_Chart.FullRepaint();
 					}
 				}
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.Charting.Views
 					m_gpuPreference = value;
 					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && this.m_Chart.m_rd != null)
 					{
-						this.m_Chart.DeviceRebuildRequired = true;
+						this.m_Chart.m_bUpdateRenderOptions = true;
 						this.m_Chart.FullRepaint();
 					}
 				}

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting.Views
         internal bool m_bAutoSizeMargins;
         internal ThinBorder m_tbMarginBorder;
         [NonSerialized]
-        private TrianglePrimitive h_rfMarginBorder;
+        private global::ElvaRo.RenderingEngine.DrawData h_rfMarginBorder;
 
         /// <summary>
         /// Area of the view inside the margins.
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 return;
             }
-            if (!m_tbMarginBorder.ShouldRender() || m_tbMarginBorder.IsOnTop() != bOnTop)
+            if (!m_tbMarginBorder.IsRendered() || m_tbMarginBorder.IsRenderBehindSeriesEnabled() != bOnTop)
             {
                 return;
             }
@@ -267,16 +267,16 @@ namespace ElvaRo.WPF.Charting.Views
                 };
                 // h_rfMarginBorder is reused across frames through the ref argument. It is
                 // disposed in FreeDrawData and in Dispose.
-                renderingEngine.UpdateTriangleStrip(ref h_rfMarginBorder, stripPoints, m_tbMarginBorder.m_Color.ToColorRD());
-                renderingEngine.Render(h_rfMarginBorder);
+                renderingEngine.MakeTriangleStripDrawData(ref h_rfMarginBorder, stripPoints.ToRenderingType(), m_tbMarginBorder.m_Color.ToArgb());
+                renderingEngine.DrawWithDrawData(h_rfMarginBorder);
                 return;
             }
 
             // When no engine is given, the ring is built as an explicit triangle list of 8
             // triangles, two per side. This primitive is created and disposed within this call.
-            if (m_Chart != null && m_Chart.m_renderingDevice != null)
+            if (m_Chart != null && m_Chart.m_rd != null)
             {
-                TrianglePrimitive triangles = null;
+                global::ElvaRo.RenderingEngine.DrawData triangles = null;
                 PointFloat[] trianglePoints = new PointFloat[]
                 {
                     new PointFloat(innerLeft, innerTop), new PointFloat(left, top), new PointFloat(innerRight, innerTop),
@@ -288,8 +288,8 @@ namespace ElvaRo.WPF.Charting.Views
                     new PointFloat(innerLeft, innerBottom), new PointFloat(left, bottom), new PointFloat(innerLeft, innerTop),
                     new PointFloat(left, bottom), new PointFloat(left, top), new PointFloat(innerLeft, innerTop)
                 };
-                m_Chart.m_renderingDevice.CreateTriangleList(ref triangles, trianglePoints, m_tbMarginBorder.m_Color.ToColorRD(), true);
-                m_Chart.m_renderingDevice.Render(triangles as global::ElvaRo.RenderingEngine.DrawData, false);
+                m_Chart.m_rd.MakeTriangleListDrawData(ref triangles, trianglePoints.ToRenderingType(), m_tbMarginBorder.m_Color.ToArgb());
+                m_Chart.m_rd.DrawWithDrawData(triangles);
                 triangles.Dispose();
             }
         }
@@ -720,15 +720,15 @@ namespace ElvaRo.WPF.Charting.Views
             if (mibDevice is LegendBoxBase)
             {
                 LegendBoxBase lb = mibDevice as LegendBoxBase;
-                if (lb.m_mibScrollOnTowardList != null)
+                if (lb.m_seriesTitleMouseStateChanged != null)
                 {
-                    lb.HandleDeviceMove(eventType, eventArguments);
+                    lb.RaiseSeriesTitleEvent(eventType, eventArguments);
                     return true;
 
                 }
-                if (lb.m_mibPolygonOwner != null)
+                if (lb.m_seriesVisibleStateChanged != null)
                 {
-                    lb.OwnLegendBoxPolygon();
+                    lb.RaiseCheckBoxStateChanged();
                     return true;
 
                 }
@@ -1696,7 +1696,7 @@ namespace ElvaRo.WPF.Charting.Views
                 m_margins = new Thickness(m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
                 if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                 {
-                    OwnerChart.RedrawGridAndData();
+                    OwnerChart.ResetTitlePosition();
                     // The minimum height divides the vertical margins by the X factor and the
                     // minimum width divides the horizontal margins by the Y factor. Both results
                     // match only while the two DPI factors are equal.

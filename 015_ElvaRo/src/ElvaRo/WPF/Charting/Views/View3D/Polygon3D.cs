@@ -38,9 +38,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		[NonSerialized]
 		internal Axis3DBase m_axisZUsed;
 		[NonSerialized]
-		internal DrawableObject m_drawableObjID;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawableObjID;
 		[NonSerialized]
-		internal DrawableObject m_drawableObjIDForNormalSearch;
+		internal global::ElvaRo.RenderingEngine.DrawData m_drawableObjIDForNormalSearch;
 		[NonSerialized]
 		internal int m_iDataPointCount;
 		//Performance buffers below.
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 		internal override void rbriy(ChartNode objOwner)
 		{
-			if (m_bRegistered && (m_Parent != null) && m_Parent.Chart != null)
+			if (m_bIsDisposedByOwner && (m_Parent != null) && m_Parent.Chart != null)
 			{
 				if (m_Parent.Chart.m_view3D.m_listPolygons != null)
 				{
@@ -475,8 +475,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// </summary>
 		internal void InvalidateDrawableObject()
 		{
-			DrawableObject.Release(ref m_drawableObjID);
-			DrawableObject.Release(ref m_drawableObjIDForNormalSearch);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawableObjID);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawableObjIDForNormalSearch);
 			m_bSeriesMatrix_changed = true;
 			m_aOptimizedTrianglePoints = null;
 		}
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				UpdateUsedAxisReferences();
 			}
-			DrawableObject.Release(ref m_drawableObjID);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawableObjID);
 			// Fewer than three points cannot form a face, so the drawable object stays released
 			// and nothing is drawn.
 			if (m_aPoints == null || m_aPoints.Length < 3)
@@ -699,20 +699,20 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			if (m_viewOwnerAccessor != null && m_viewOwnerAccessor.m_camera != null)
 			{
-				m_vecView = m_viewOwnerAccessor.m_camera.m_vecView;
+				m_vecView = m_viewOwnerAccessor.m_camera.cameraLocation;
 			}
 
 			//get other lightning params
 			int iLightningMode = m_material.m_material.m_diffuseColor.ToArgb();
-			LightningParam lightningParams = new LightningParam();
-			lightningParams.m_ambient = m_material.m_material.m_ambientColor;
-			lightningParams.m_diffuse = m_material.m_material.m_diffuseColor;
-			lightningParams.m_specular = m_material.m_material.m_specularColor;
-			lightningParams.m_emission = m_material.m_material.m_emissiveColor;
-			lightningParams.m_shininess = (float)m_material.SpecularPower;
+			global::ElvaRo.RenderingEngine.RenderingEngineBase.Material lightningParams = new global::ElvaRo.RenderingEngine.RenderingEngineBase.Material();
+			lightningParams.m_ambientColor = m_material.m_material.m_ambientColor;
+			lightningParams.m_diffuseColor = m_material.m_material.m_diffuseColor;
+			lightningParams.m_specularColor = m_material.m_material.m_specularColor;
+			lightningParams.m_emissiveColor = m_material.m_material.m_emissiveColor;
+			lightningParams.m_fSpecularPower = (float)m_material.SpecularPower;
 
 			//get normals from raw points to prevent dimension corruption on 3D display
-			m_drawableObjID = m_Chart.m_rd.DefinePolygonAndGetNormals(aPlaneRawPoints, iLightningMode, lightningParams, out m_drawableObjIDForNormalSearch);
+			m_drawableObjID = m_Chart.m_rd.MakePolygon3DDrawData(aPlaneRawPoints, iLightningMode, lightningParams, out m_drawableObjIDForNormalSearch);
 
 			// This flag is set only when the transparency mode orders triangles.
 			m_bTransparencyDefinition = (m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles);
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			// Only X and Z come from the data. Y is left at zero because height comes from YMin
 			// and YMax.
-			Vector3[] xa = view3DOwner.ConvertValuesToCoords(xz, m_axisXUsed, m_axisYUsed, m_axisZUsed, iDataPointCount);
+			Vector3[] xa = view3DOwner.PointArrayDoubleToCoordW(xz, m_axisXUsed, m_axisYUsed, m_axisZUsed, iDataPointCount);
 
 			//Get haft of bounding box size (relation to Base)
 			float fMinX = float.MaxValue;
@@ -924,7 +924,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				return;
 			}
-			m_Chart.m_rd.UpdateObjectBounds(m_drawableObjID, ref m_matrixFinalSeries, ref m_XBoundsMax, ref m_XBoundsMin);
+			m_Chart.m_rd.UpdatePolygon3DMousePoints(m_drawableObjID, ref m_matrixFinalSeries, ref m_XBoundsMax, ref m_XBoundsMin);
 		}
 
 		internal override void OnPropertyChanged(object sender, object source, uint updateFlags, string propertyName)
@@ -963,12 +963,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				return false;
 
 			if (useDIP)
-				ConvertDIP(ref x, ref y);
+				ConvertIntPairToPx(ref x, ref y);
 
-			if (m_Chart.m_pickingEvent == null)
+			if (m_Chart.rbiwc == null)
 				return false;
 
-			var ray = m_Chart.m_pickingEvent.MouseRay(new Vector2(x, y));
+			var ray = m_Chart.rbiwc.CreatePickRay(new Vector2(x, y));
 
 			float dummy = 0f;
 			Vector3 dummyV;
@@ -988,9 +988,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (!m_bUserInteraction && !m_bEnableCursorTracking)
 				return false;
 
-			return EngineUtils.IsEngineAvailable(m_Chart, false)
+			return global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false)
 				&& m_Chart.m_rd != null
-				&& m_Chart.m_rd.rdPickPointNormalSearch(
+				&& m_Chart.m_rd.IsPositionOverDrawData(
 					m_drawableObjID, x, y, ray, m_XBoundsMax, m_XBoundsMin, out pickDistanceSq, out worldPoint, false);
 		}
 
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				return PointDouble3D.NaN;
 
 			var view3D = m_Parent as View3D;
-			var ray = m_Chart.m_pickingEvent.MouseRay(EngineUtils.ToVector2(point));
+			var ray = m_Chart.rbiwc.CreatePickRay(new Vector2(point.X, point.Y));
 
 			float pickDistanceSq;
 			Vector3 worldPoint;
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				// The pick distance is squared here before being reported as the minimum squared
 				// distance.
 				minSqDist = pickDistanceSq * pickDistanceSq;
-				return view3D.CoordToValues(m_axisXUsed as AxisX3D, m_axisYUsed as AxisY3D, m_axisZUsed as AxisZ3D, worldPoint);
+				return view3D.Convert3DWorldCoordToSeriesValue(m_axisXUsed as AxisX3D, m_axisYUsed as AxisY3D, m_axisZUsed as AxisZ3D, worldPoint);
 			}
 			else
 				return new PointDouble3D(double.NaN, double.NaN, double.NaN);
@@ -1037,7 +1037,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_eventArgs = eventArgs;
 			m_userInteractiveDeviceEventType = eventType;
 
-			Double2 mouseLocation = m_Chart.m_ptMouseLocation;
+			Double2 mouseLocation = m_Chart.rjped;
 
 			int iMouseX = (int)mouseLocation.X;
 			int iMouseY = (int)mouseLocation.Y;

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		[NonSerialized]
 		internal Axis3DBase m_ZAxis;
 		[NonSerialized]
-		internal RectangleID3D m_pointLineSeriesID;
+		internal global::ElvaRo.RenderingEngine.DrawData m_pointLineSeriesID;
 		
 		/// <summary>
 		/// Without an owner the axes stay unresolved until NotifyOwner or CreateDrawData calls
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			// Removes the sender from the view's rectangle list only while the whole owner chain
 			// exists, so disposal during teardown needs no checks by the caller.
-			if (WpfAllocated && null != m_Parent && null != m_Parent.Chart && null != m_Parent.Chart.m_view3D.m_listRectangles)
+			if (m_bIsDisposedByOwner && null != m_Parent && null != m_Parent.Chart && null != m_Parent.Chart.m_view3D.m_listRectangles)
 			{
 				m_Parent.Chart.m_view3D.m_listRectangles.Remove((Rectangle3D)sender);
 			}
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				return;
 			}
-			RectangleID3D.Destroy(ref m_pointLineSeriesID);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointLineSeriesID);
 			shouldUpdate = true;
 			// An image id of -1 means no renderer image exists for the fill.
 			if (0 <= m_rectangleFill.m_imageId)
@@ -310,11 +310,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			// The old handle is destroyed before creating a new one so repeated rebuilds do not
 			// leak renderer rectangles.
-			RectangleID3D.Destroy(ref m_pointLineSeriesID);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointLineSeriesID);
 			
 			// Any layout other than Stretch is drawn as Tile. The renderer may create or replace
 			// the fill's image id through the ref argument.
-			view.m_Chart.m_rd.CreateRectangle(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha, m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Stretch ? ImageFlowStyleFlags.Stretch : ImageFlowStyleFlags.Tile, m_rectangleFill.m_iImageWidth, m_rectangleFill.m_iImageHeight, m_rectangleFill.m_image4Byte, m_rectangleFill.m_iTileCountWidth, m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material3DID, view.m_camera.m_eFillDirection, ref m_rectangleFill.m_imageId, ref m_pointLineSeriesID);
+			view.m_Chart.m_rd.MakeRectangleDrawData3D(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha, m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Stretch ? global::ElvaRo.RenderingDefinitions.BitmapFillLayout.Stretch : global::ElvaRo.RenderingDefinitions.BitmapFillLayout.Tile, m_rectangleFill.m_iImageWidth, m_rectangleFill.m_iImageHeight, m_rectangleFill.m_image4Byte, m_rectangleFill.m_iTileCountWidth, m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material, view.m_camera.cameraLocation, ref m_rectangleFill.m_imageId, ref m_pointLineSeriesID);
 			// Materials are evaluated per frame only in ordering-triangles mode, matching the mode
 			// in effect at creation time.
 			m_transparencyRenderShouldEvaluateMaterials = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				return;
 			}
 			
-			m_Chart.m_rd.RectangleGet3DBbox(m_pointLineSeriesID, ref worldMatrix, ref bboxMinimum, ref bboxMaximum);
+			m_Chart.m_rd.UpdatePolygon3DMousePoints(m_pointLineSeriesID, ref worldMatrix, ref bboxMinimum, ref bboxMaximum);
 		}
 		
 		internal override void OnPropertyChanged(object sender, object value, uint type, string errorInfo)
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			Vector3 position;
 			
-			var r = InternalChartTools.Create3DTransformMatrixFor2DObjects(m_Chart, false) && m_Chart.m_rd != null && m_Chart.m_rd.RectangleIsOver(m_pointLineSeriesID, x, y, ray, bboxMinimum, bboxMaximum, out distance, out position, true);
+			var r = global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null && m_Chart.m_rd.IsPositionOverDrawData(m_pointLineSeriesID, x, y, ray, bboxMinimum, bboxMaximum, out distance, out position, true);
 			return r;
 		}
 		
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 			m_deviceEventArgs = args;
 			m_userInteractiveDeviceEventType = deviceEventType;
-			Double2 r = m_Chart.CurrentMouseLocation;
+			Double2 r = m_Chart.rjped;
 			int x = (int)r.X;
 			int y = (int)r.Y;
 			m_stateChanged = false;

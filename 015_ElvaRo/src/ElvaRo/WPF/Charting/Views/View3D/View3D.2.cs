@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (rect.m_bVisible && !m_bClipDrawingOnAxesRange)
                     {
-                        rect.GetPoints(ref pointsBase);
+                        rect.GetCoordinates(ref pointsBase);
                     }
                 }
             }
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (poly.m_bVisible && !m_bClipDrawingOnAxesRange)
                     {
-                        poly.GetPoints(ref pointsBase);
+                        poly.AppendBoundingCollectionBoxPoints(ref pointsBase);
                     }
                 }
             }
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     if (model.m_bVisible && !m_bClipDrawingOnAxesRange)
                     {
-                        model.GetPoints(ref pointsBase);
+                        model.Get_Outlines(ref pointsBase);
                     }
                 }
             }
@@ -404,11 +404,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             base.HandleMarginsChanged();
 
-            if (m_prop != null)
+            if (m_Chart != null)
             {
                 // Fitting is scheduled only when m_prop is set. Otherwise only the base margin
                 // handling runs.
-                FitThisAfterRendering();
+                CalcCameraProjectionScaling();
             }
         }
 
@@ -964,7 +964,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (series is PointLineSeries3D)
             {
                 line = series as PointLineSeries3D;
-                memoization.m_bBreakedLine = line.IsThereBreakedLine();
+                memoization.m_bBreakedLine = line.DataBreakingIsActive();
                 if (memoization.m_bBreakedLine)
                 {
                     memoization.m_bBreakingLine = line.m_dataBreaking.m_bEnabled;
@@ -975,7 +975,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 
             // calculate coordinates
-            Parallel.For(0, count, ParallelHelper.Options, new Action<int>(memoization.CalculateCoord));
+            Parallel.For(0, count, global::ElvaRo.LCMultiThreading.Options, new Action<int>(memoization.CalculateCoord));
 
 
             return memoization.m_resultData;

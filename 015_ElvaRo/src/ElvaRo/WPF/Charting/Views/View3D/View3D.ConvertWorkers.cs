@@ -221,4 +221,70 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			returnPoints[i] = row;
 		}
 	}
+
+	/// <summary>
+	/// Worker of View3D.GetCoords3D (series points to 3D world coordinates, one Parallel.For item per point); declared in
+	/// no part. Fields are the ones GetCoords3D sets; CalculateCoord is the loop body of the twin 016 View3D.3
+	/// ConvertSeriesPointsTo3DWorldCoordsInternal: a data-breaking gap becomes a NaN point (NaN test when the break value
+	/// is NaN, else exact equality), linear axes map around the view centre, other scales go through the axis log mapping.
+	/// </summary>
+	internal sealed class CoordConversionState<T>
+	{
+		internal CoordXYZ[] m_resultData;
+		internal AxisX3D m_xAxis;
+		internal AxisY3D m_yAxis;
+		internal AxisZ3D m_zAxis;
+		internal double m_fBoundX1, m_fBoundX2, m_fBoundX3;
+		internal double m_xMin, m_yMin, m_zMin;
+		internal double m_fZoomX, m_fZoomY, m_fZoomZ;
+		internal bool m_fReversedX, m_fReversedY, m_fReversedZ;
+		internal bool m_fLinearX, m_fLinearY, m_fLinearZ;
+		internal SeriesPoint3D[] m_Points;
+		internal SeriesPointCompact3D[] m_PointsCompact;
+		internal SeriesPointCompactColored3D[] m_PointsCompactColored;
+		internal bool m_bBreakedLine, m_bBreakingLine;
+		internal double m_dLineBreakingVal;
+
+		internal void CalculateCoord(int i)
+		{
+			double dX = 0, dY = 0, dZ = 0;
+			if (m_Points != null)
+			{
+				dX = m_Points[i].X; dY = m_Points[i].Y; dZ = m_Points[i].Z;
+			}
+			else if (m_PointsCompact != null)
+			{
+				dX = m_PointsCompact[i].X; dY = m_PointsCompact[i].Y; dZ = m_PointsCompact[i].Z;
+			}
+			else if (m_PointsCompactColored != null)
+			{
+				dX = m_PointsCompactColored[i].X; dY = m_PointsCompactColored[i].Y; dZ = m_PointsCompactColored[i].Z;
+			}
+			if (m_bBreakedLine && m_bBreakingLine)
+			{
+				bool gap = double.IsNaN(m_dLineBreakingVal)
+					? (double.IsNaN(dX) || double.IsNaN(dY) || double.IsNaN(dZ))
+					: (dX == m_dLineBreakingVal || dY == m_dLineBreakingVal || dZ == m_dLineBreakingVal);
+				if (gap)
+				{
+					m_resultData[i].X = float.NaN;
+					m_resultData[i].Y = float.NaN;
+					m_resultData[i].Z = float.NaN;
+					return;
+				}
+			}
+			m_resultData[i].X = Map(dX, m_xMin, m_fZoomX, m_fBoundX1, m_fReversedX, m_fLinearX, m_xAxis);
+			m_resultData[i].Y = Map(dY, m_yMin, m_fZoomY, m_fBoundX2, m_fReversedY, m_fLinearY, m_yAxis);
+			m_resultData[i].Z = Map(dZ, m_zMin, m_fZoomZ, m_fBoundX3, m_fReversedZ, m_fLinearZ, m_zAxis);
+		}
+
+		private static float Map(double v, double min, double zoom, double bound, bool reversed, bool linear, Axis3DBase axis)
+		{
+			if (!linear)
+			{
+				return axis.LogValueToCoordinate(v, bound);
+			}
+			return reversed ? (float)(bound / 2 - (v - min) * zoom) : (float)(-bound / 2 + (v - min) * zoom);
+		}
+	}
 }

@@ -1782,7 +1782,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool bHandled = base.DeviceButtonDoubleClicked(eventArguments, eventType, chart);
             // The zoom-to-fit double click applies only when the base handler did not consume the
             // event and the primary button was used.
-            if (!bHandled && eventArguments.IsButton(UserInteractiveDeviceButton.Primary))
+            if (!bHandled && eventArguments.AreButtons(UserInteractiveDeviceButton.Primary))
             {
                 ZoomPanOptions3DBase options = GetZoomPanOptions();
                 if (options != null && options.m_leftDoubleClickAction == DoubleClickAction3D.ZoomToDataAndLabelsArea)

@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // This ray uses the chart's mouse coordinate. That can differ from the press
             // coordinate used for m_rayMouseDown above.
-            Ray ray = GetRayFromScreenCoord(Coord.ToVector2(pntMouseDown));
+            Ray ray = CreatePickRay(new Vector2((float)pntMouseDown.X, (float)pntMouseDown.Y));
             m_rayPointer = ray;
             UserInteractiveObject uioNearest = FindClosestObjectUnderPointer(eventArguments, ray) as UserInteractiveObject;
 
@@ -783,14 +783,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // The pointer is captured so rotation keeps receiving moves outside the control.
                 // The camera's target, location, axes and rotation are then saved as the base for
                 // the drag.
-                CaptureDeviceMouse(pntMouseDown, eventArguments.PointerId); 
+                RotateCamera(pntMouseDown, eventArguments.PointerId); 
                 
-                m_mouseDownPositionOnStartLocation = Coord.ToGraphics(pntMouseDown, CoordConversion.Default);
+                m_userInteractiveDeviceLastPositionForTouch = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(pntMouseDown, global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
 
                 m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
                 m_vPanZoomStartCamLocation = m_camera.cameraLocation;
-                m_camRightOnStart = m_camera.m_camRight;
-                m_camUpOnStart = m_camera.m_camUp;
+                m_matPanZoomStartCamRotation = m_camera.viewMatrix;
+                m_matPanZoomStartProjection = m_camera.projMatrix;
                 
                 m_dCamRotationXOnStart = m_camera.m_dRotationX;
                 m_dCamRotationYOnStart = m_camera.m_dRotationY;

@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       base.HandleMarginsChanged();
     }
 
-    internal LegendBoxViewLayout CalcLegendBoxLayout(float legendBoxScaleSize, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler graphics)
+    internal global::LegendBoxPolarLayout CalcLegendBoxLayout(float legendBoxScaleSize, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler graphics)
     {
       LightningChart lc = m_Parent as LightningChart;
       if (lc == null)
@@ -916,20 +916,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
       if (isShowInLegendBoxSet)
       {
-        int size = LegendBoxRoutines.CalcItemHeight(lb.m_itemFont, graphics);
+        int size = global::LegendBoxLayout.MeasureTextHeight(lb.m_fontSeriesTitle, graphics);
         if (maxHeight < size)
           maxHeight = size;
       }
 
-      var viewLayout = new LegendBoxViewLayout(lb, graphics, legendBoxScaleSize, maxHeight);
-      viewLayout.IsPaletteLegendBox = isPaletteLegendBox;
-      viewLayout.IsAllPaletteSeries = isAllPaletteSeries;
+      var viewLayout = new global::LegendBoxPolarLayout(lb, graphics, legendBoxScaleSize, maxHeight);
+      // Units box size and palette item height: used only inside this measure (016 iUnitBoxMinWidth/Height, iSeriesLBHeight).
+      int unitBoxMinWidth = 0, unitBoxMinHeight = 0, seriesItemHeight = 0;
+      viewLayout.HasAxes = isPaletteLegendBox;
+      viewLayout.ShowSeriesTitles = isAllPaletteSeries;
 
       // A hidden palette scale turns off palette layout, even when some series use palettes.
       if (lb.m_scale != null && !lb.m_scale.m_bVisible)
-        viewLayout.IsPaletteLegendBox = false;
+        viewLayout.HasAxes = false;
 
-      if (viewLayout.IsPaletteLegendBox)
+      if (viewLayout.HasAxes)
       {
         int iValuesMaxWidth = 0;
         int iValuesMaxHeight = 0;
@@ -969,29 +971,29 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           else
             continue;
 
-          LegendboxPolar_NET4.UpdateWidthsAndHeights(
-            lb, lb.m_scale, viewLayout.IsAllPaletteSeries, lb.m_layout, 4,
-            viewLayout.ItemsFont, viewLayout.LegendBoxScaleSize,
-            viewLayout.ValuesFont, scaleWidth, axisObject, palette, title,
-            sLegendBoxTitle, graphics, ref viewLayout.PaletteCanvasWidth,
-            ref viewLayout.PaletteCanvasHeight, ref viewLayout.ActualCanvasHeight,
-            ref viewLayout.CanvasesPerCol,
+          taweo.rbllu(
+            lb, lb.m_scale, viewLayout.ShowSeriesTitles, lb.m_layout, 4,
+            viewLayout.TitleFont, viewLayout.ValueFont,
+            viewLayout.UnitsFont, scaleWidth, axisObject, palette, title,
+            sLegendBoxTitle, graphics, ref viewLayout.IconWidth,
+            ref viewLayout.TitleHeight, ref unitBoxMinWidth,
+            ref unitBoxMinHeight,
             ref iValuesMaxWidth, ref iValuesMaxHeight, ref iUnitsMaxWidth, ref iUnitsMaxHeight,
             ref iTitlesMaxWidth, ref iTitlesMaxHeight,
-            ref viewLayout.MaxColumnCountByInfo, ref viewLayout.NotTitleMaxHeight, ref viewLayout.TitlesMaxLines);
+            ref viewLayout.Scale, ref seriesItemHeight, ref viewLayout.TextWidth);
 
-          paletteLegendBoxShowsTitles = LegendboxPolar_NET4.ShowsLegendBoxValues(palette);
+          paletteLegendBoxShowsTitles = taweo.rbllz(palette);
         }
 
-        LegendboxPolar_NET4.RecalcColumnCounts(
+        taweo.rbllv(
           lb, lb.m_scale,
-          viewLayout.PaletteCanvasWidth, viewLayout.PaletteCanvasHeight,
-          viewLayout.ActualCanvasHeight, viewLayout.CanvasesPerCol,
+          viewLayout.IconWidth, viewLayout.TitleHeight,
+          unitBoxMinWidth, unitBoxMinHeight,
           iValuesMaxWidth, iValuesMaxHeight, iUnitsMaxWidth, iUnitsMaxHeight,
           iTitlesMaxWidth, iTitlesMaxHeight,
-          viewLayout.MaxColumnCountByInfo, viewLayout.NotTitleMaxHeight,
-          paletteLegendBoxShowsTitles, viewLayout.LegendBoxScaleSize, scaleWidth, graphics,
-          ref viewLayout.ColWidth, ref viewLayout.ColHeight, ref viewLayout.PaletteColumnCount);
+          viewLayout.Scale, seriesItemHeight,
+          paletteLegendBoxShowsTitles, viewLayout.ValueFont, scaleWidth, graphics,
+          ref viewLayout.Origin, ref viewLayout.ContentOrigin, ref viewLayout.ItemOrigin);
       }
       else
       {
@@ -1002,29 +1004,29 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             if (!string.IsNullOrEmpty(title))
             {
               string[] split = title.Split('\n');
-              if (viewLayout.TitlesMaxLines < split.Length)
-                viewLayout.TitlesMaxLines = split.Length;
+              if (viewLayout.TextWidth < split.Length)
+                viewLayout.TextWidth = split.Length;
 
               foreach (string str in split)
               {
-                viewLayout.NotTitleMaxHeight = (int)Math.Max(
-                  viewLayout.NotTitleMaxHeight,
-                  5 + graphics(str, viewLayout.ItemsFont).Height);
+                seriesItemHeight = (int)Math.Max(
+                  seriesItemHeight,
+                  5 + graphics(str, viewLayout.TitleFont).Height);
               }
             }
           }
         // The tallest measured title line is multiplied by the largest line count, so the item
         // height fits the title with the most lines.
-        viewLayout.NotTitleMaxHeight = viewLayout.NotTitleMaxHeight * viewLayout.TitlesMaxLines;
+        seriesItemHeight = seriesItemHeight * viewLayout.TextWidth;
       }
 
       // Preparations for presenting category labels
-      viewLayout.CanvasHeight = Math.Max(viewLayout.CanvasHeight, (maxHeight + 8));
-      viewLayout.CanvasHeight = Math.Max(viewLayout.CanvasHeight, (5 + viewLayout.CanvasBorderWidth * 2));
-      viewLayout.CanvasHeight = Math.Max(viewLayout.CanvasHeight, viewLayout.NotTitleMaxHeight);
+      viewLayout.RowHeight = Math.Max(viewLayout.RowHeight, (maxHeight + 8));
+      viewLayout.RowHeight = Math.Max(viewLayout.RowHeight, (5 + viewLayout.Padding * 2));
+      viewLayout.RowHeight = Math.Max(viewLayout.RowHeight, seriesItemHeight);
       // This assumes every series is a palette series. The loop below clears the flag at the first
       // series that is neither a palette line series nor an intensity grid.
-      viewLayout.IsAllPaletteSeries = true;
+      viewLayout.ShowSeriesTitles = true;
 
       if (seriesList != null)
         foreach (RoundItemBase axisObject in seriesList)
@@ -1036,14 +1038,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
               && series.m_palette.Steps.Count > 0
               )
               continue;
-            viewLayout.IsAllPaletteSeries = false;
+            viewLayout.ShowSeriesTitles = false;
             break;
           }
           else if (axisObject is IntensityGridSeriesPolar)
             continue;
           else
           {
-            viewLayout.IsAllPaletteSeries = false;
+            viewLayout.ShowSeriesTitles = false;
             break;
           }
         }
@@ -1057,28 +1059,28 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           foreach (AreaSeriesPolar area in m_listAreaSeriesPolar)
             if (area.m_bShowInLegendBox)
             {
-              ViewBase.CalcMeasuresForSeriesCategory(graphics, lb.m_strCategoryAreaSeriesTitleText, viewLayout, ref viewLayout.NumberOfItemsOfAreaSeriesCategory, ref allCatItemCount);
+              ViewBase.MeasureLegendTitle(graphics, lb.rbmiq, viewLayout, ref viewLayout.HasAreaSeries, ref allCatItemCount);
               break;
             }
         if (m_listPolarLineSeries != null)
           foreach (PointLineSeriesPolar area in m_listPolarLineSeries)
             if (area.m_bShowInLegendBox)
             {
-              ViewBase.CalcMeasuresForSeriesCategory(graphics, lb.m_strCategoryLineSeriesTitleText, viewLayout, ref viewLayout.NumberOfItemsOfLineSeriesCategory, ref allCatItemCount);
+              ViewBase.MeasureLegendTitle(graphics, lb.rbmir, viewLayout, ref viewLayout.HasPointSeries, ref allCatItemCount);
               break;
             }
         if (m_listSectors != null)
           foreach (Sector area in m_listSectors)
             if (area.m_bShowInLegendBox)
             {
-              ViewBase.CalcMeasuresForSeriesCategory(graphics, lb.m_strCategorySectorsTitleText, viewLayout, ref viewLayout.NumberOfItemsOfSectorCategory, ref allCatItemCount);
+              ViewBase.MeasureLegendTitle(graphics, lb.rbmis, viewLayout, ref viewLayout.HasSectors, ref allCatItemCount);
               break;
             }
         if (m_listIntensityGridSeries != null)
           foreach (IntensityGridSeriesPolar area in m_listIntensityGridSeries)
             if (area.m_bShowInLegendBox)
             {
-              ViewBase.CalcMeasuresForSeriesCategory(graphics, lb.m_strCategoryIntensityGridsTitleText, viewLayout, ref viewLayout.NumberOfItemsOfIntensityGridCategory, ref allCatItemCount);
+              ViewBase.MeasureLegendTitle(graphics, lb.rbmit, viewLayout, ref viewLayout.HasMarkers, ref allCatItemCount);
               break;
             }
       }
@@ -1088,32 +1090,32 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         if (m_listAxesPolar != null)
           foreach (AxisPolar axis in m_listAxesPolar)
           {
-            var size = graphics(axis.m_title.m_strTitleText, viewLayout.TitlesFont);
-            if (size.Width > viewLayout.MaxCatTitleWidth)
-              viewLayout.MaxCatTitleWidth = (int) size.Width;
+            var size = graphics(axis.m_title.m_strTitleText, viewLayout.CategoryFont);
+            if (size.Width > viewLayout.ScrollOffset)
+              viewLayout.ScrollOffset = (int) size.Width;
           }
       }
 
-      if (lb.m_layout == LegendBoxLayout.Flow || lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
+      if (lb.m_layout == LegendBoxLayout.Horizontal || lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
       {
         if (seriesList != null)
           foreach (RoundItemBase axisObject in seriesList)
-          if (axisObject.CanDrawToBitmap(out text))
+          if (axisObject.TryGetMessage(out text))
           {
               allCatItemCount++;
 
               if (axisObject is PointLineSeriesPolar && ((PointLineSeriesPolar)axisObject).m_ColorStyle != PolarColorStyle.LineStyle && axisObject.m_palette != null && axisObject.m_palette.Steps.Count > 0)
               {
-                var textSize = graphics(text, viewLayout.ItemsFont);
+                var textSize = graphics(text, viewLayout.TitleFont);
                 var series = axisObject as PointLineSeriesPolar;
-                LegendboxPolar_NET4.MeasureItemLengthForSingleValueWiththSeparator(
-                lb, lb.m_scale, viewLayout.IsAllPaletteSeries, 4,
-                graphics, ref viewLayout.MaxColumnCountByInfo, series,
+                taweo.rbllx(
+                lb, lb.m_scale, viewLayout.ShowSeriesTitles, 4,
+                graphics, ref viewLayout.Scale, series,
                 series.m_palette, series.m_strLegendBoxValuesFormat, ref textSize);
               }
               else
               {
-                ViewBase.MeasureLegendBoxItem(graphics, lb, viewLayout, text);
+                ViewBase.MeasureLegendEntry(graphics, lb, viewLayout, text);
               }
           }
 
@@ -1121,31 +1123,31 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           if (sector.m_title != null && sector.m_bShowInLegendBox)
           {
             allCatItemCount++;
-            ViewBase.MeasureLegendBoxItem(graphics, lb, viewLayout, sector.m_title.m_strTitleText);
+            ViewBase.MeasureLegendEntry(graphics, lb, viewLayout, sector.m_title.m_strTitleText);
           }
 
-        viewLayout.CanvasWidth = Math.Max(viewLayout.CanvasWidth, viewLayout.MaxCatTitleWidth);
-        viewLayout.CanvasWidth = Math.Max(viewLayout.CanvasWidth, (int) viewLayout.MaxColumnCountByInfo);
+        viewLayout.ColumnWidth = Math.Max(viewLayout.ColumnWidth, viewLayout.ScrollOffset);
+        viewLayout.ColumnWidth = Math.Max(viewLayout.ColumnWidth, (int) viewLayout.Scale);
 
-        viewLayout.ColCount = allCatItemCount;
-        viewLayout.ItemsPerColRow = 1;
+        viewLayout.ColumnCount = allCatItemCount;
+        viewLayout.RowCount = 1;
 
-        if (viewLayout.CanvasWidth * allCatItemCount > lc.rbixd && lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
+        if (viewLayout.ColumnWidth * allCatItemCount > lc.rbixd && lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
         { //fit items in multiple rows if necessary
           // This branch runs only for a horizontal row span whose total width exceeds the canvas
           // width. Example: 10 items at 100 px on a 400 px canvas give ceil(1000/400) = 3 rows and
           // floor(10/3) = 3 columns. Rows are then increased until columns × rows is at least 10,
           // here 4, which gives 3 × 4 = 12.
-          viewLayout.ItemsPerColRow = (int) Math.Ceiling(((float)viewLayout.CanvasWidth * (float)allCatItemCount / lc.rbixd));
-          if (viewLayout.ItemsPerColRow > allCatItemCount)
-            viewLayout.ItemsPerColRow = allCatItemCount;
+          viewLayout.RowCount = (int) Math.Ceiling(((float)viewLayout.ColumnWidth * (float)allCatItemCount / lc.rbixd));
+          if (viewLayout.RowCount > allCatItemCount)
+            viewLayout.RowCount = allCatItemCount;
 
-          viewLayout.ColCount = (int) Math.Floor((float) allCatItemCount/(float) viewLayout.ItemsPerColRow);
-          while (viewLayout.ColCount > 0)
+          viewLayout.ColumnCount = (int) Math.Floor((float) allCatItemCount/(float) viewLayout.RowCount);
+          while (viewLayout.ColumnCount > 0)
           {
-            if (viewLayout.ColCount*viewLayout.ItemsPerColRow >= allCatItemCount)
+            if (viewLayout.ColumnCount*viewLayout.RowCount >= allCatItemCount)
               break;
-            viewLayout.ItemsPerColRow++;
+            viewLayout.RowCount++;
           }
         }
       }
@@ -1155,19 +1157,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         if (seriesList != null)
         {
           foreach (RoundItemBase axisObject in seriesList)
-            if (axisObject.CanDrawToBitmap(out text))
+            if (axisObject.TryGetMessage(out text))
             {
-              var textSize = graphics(text, viewLayout.ItemsFont);
-              titleHeight += viewLayout.CanvasHeight;
+              var textSize = graphics(text, viewLayout.TitleFont);
+              titleHeight += viewLayout.RowHeight;
               bool paletteFormat = false;
               if (axisObject is PointLineSeriesPolar)
               {
                 PointLineSeriesPolar series = (axisObject as PointLineSeriesPolar);
                 if (series.m_ColorStyle != PolarColorStyle.LineStyle && series.m_palette != null && series.m_palette.Steps.Count > 0)
                 {
-                  LegendboxPolar_NET4.MeasureItemLengthForSingleValueWiththSeparator(
-                  lb, lb.m_scale, viewLayout.IsAllPaletteSeries, 4,
-                  graphics, ref viewLayout.MaxColumnCountByInfo, series,
+                  taweo.rbllx(
+                  lb, lb.m_scale, viewLayout.ShowSeriesTitles, 4,
+                  graphics, ref viewLayout.Scale, series,
                   series.m_palette, series.m_strLegendBoxValuesFormat, ref textSize);
                   paletteFormat = true;
                 }
@@ -1177,9 +1179,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 IntensityGridSeriesPolar intensitySeries = (axisObject as IntensityGridSeriesPolar);
                 if (intensitySeries.m_palette != null && intensitySeries.m_palette.Steps.Count > 0)
                 {
-                  LegendboxPolar_NET4.MeasureItemLengthForSingleValueWiththSeparator(
-                  lb, lb.m_scale, viewLayout.IsAllPaletteSeries, 4,
-                  graphics, ref viewLayout.MaxColumnCountByInfo, intensitySeries,
+                  taweo.rbllx(
+                  lb, lb.m_scale, viewLayout.ShowSeriesTitles, 4,
+                  graphics, ref viewLayout.Scale, intensitySeries,
                   intensitySeries.m_palette, intensitySeries.m_strLegendBoxValuesFormat, ref textSize);
                   paletteFormat = true;
                 }
@@ -1196,8 +1198,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (lb.m_bShowIcons)
                   extraWidth += lb.m_iIconWidth + 4;
 
-                if (viewLayout.MaxColumnCountByInfo < extraWidth)
-                  viewLayout.MaxColumnCountByInfo = extraWidth;
+                if (viewLayout.Scale < extraWidth)
+                  viewLayout.Scale = extraWidth;
               }
             }
             
@@ -1206,9 +1208,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           foreach (Sector sector in m_listSectors)
             if( sector.m_title != null && sector.m_bShowInLegendBox)
             {
-              titleHeight += viewLayout.CanvasHeight;
+              titleHeight += viewLayout.RowHeight;
               string title = sector.m_title.m_strTitleText;
-              var textSize = graphics(title, viewLayout.ItemsFont);
+              var textSize = graphics(title, viewLayout.TitleFont);
               int extraWidth = 4; //left border integer
               extraWidth += (int) textSize.Width;
               if (lb.m_bShowCheckboxes)
@@ -1216,8 +1218,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
               if (lb.m_bShowIcons)
                 extraWidth += lb.m_iIconWidth + 4;
 
-              if (viewLayout.MaxColumnCountByInfo < extraWidth)
-                viewLayout.MaxColumnCountByInfo = extraWidth;
+              if (viewLayout.Scale < extraWidth)
+                viewLayout.Scale = extraWidth;
             }
 
         int categoryTitlesHeight = 0;
@@ -1225,48 +1227,50 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         if (lb.m_enumCategorization == PolarLegendBoxCategorization.SeriesType)
         {
           if (m_listPolarLineSeries != null && m_listPolarLineSeries.Count > 0)
-            categoryTitlesHeight += viewLayout.CanvasHeight;
+            categoryTitlesHeight += viewLayout.RowHeight;
           if (m_listAreaSeriesPolar != null && m_listAreaSeriesPolar.Count > 0)
-            categoryTitlesHeight += viewLayout.CanvasHeight;
+            categoryTitlesHeight += viewLayout.RowHeight;
           if (m_listSectors != null && m_listSectors.Count > 0)
-            categoryTitlesHeight += viewLayout.CanvasHeight;
+            categoryTitlesHeight += viewLayout.RowHeight;
           if (m_listIntensityGridSeries != null && m_listIntensityGridSeries.Count > 0)
-            categoryTitlesHeight += viewLayout.CanvasHeight;
+            categoryTitlesHeight += viewLayout.RowHeight;
         }
         else if (lb.m_enumCategorization == PolarLegendBoxCategorization.Axes)
-          categoryTitlesHeight += m_listAxesPolar != null ? m_listAxesPolar.Count * viewLayout.CanvasHeight : 0;
+          categoryTitlesHeight += m_listAxesPolar != null ? m_listAxesPolar.Count * viewLayout.RowHeight : 0;
 
         int allItemsHeight = titleHeight + categoryTitlesHeight;
 
 
-        viewLayout.CanvasWidth = Math.Max(viewLayout.CanvasWidth, (int)viewLayout.MaxColumnCountByInfo);
-        viewLayout.CanvasWidth = Math.Max(viewLayout.CanvasWidth, viewLayout.MaxCatTitleWidth + lb.m_iCheckBoxSize);
+        viewLayout.ColumnWidth = Math.Max(viewLayout.ColumnWidth, (int)viewLayout.Scale);
+        viewLayout.ColumnWidth = Math.Max(viewLayout.ColumnWidth, viewLayout.ScrollOffset + lb.m_iCheckBoxSize);
 
         //fit items to columns
-        viewLayout.ItemsPerColRow = (int)((float)allItemsHeight / (float)viewLayout.CanvasHeight);
+        viewLayout.RowCount = (int)((float)allItemsHeight / (float)viewLayout.RowHeight);
         if (allItemsHeight > lc.rbixc && lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
         {
           // A vertical column span that is too tall is split into enough columns to fit the canvas
           // height. Columns are then added until they hold every item. Example: 900 px on a 400 px
           // canvas gives 3 columns.
-          viewLayout.ColCount = (int) Math.Ceiling((float) allItemsHeight/(float) lc.rbixc);
-          viewLayout.ItemsPerColRow = (int) ((float) allItemsHeight/(float) viewLayout.ColCount/viewLayout.CanvasHeight);
-          while (viewLayout.ItemsPerColRow > 0)
+          viewLayout.ColumnCount = (int) Math.Ceiling((float) allItemsHeight/(float) lc.rbixc);
+          viewLayout.RowCount = (int) ((float) allItemsHeight/(float) viewLayout.ColumnCount/viewLayout.RowHeight);
+          while (viewLayout.RowCount > 0)
           {
-            if (viewLayout.ColCount*viewLayout.ItemsPerColRow >= allItemsHeight/viewLayout.CanvasHeight)
+            if (viewLayout.ColumnCount*viewLayout.RowCount >= allItemsHeight/viewLayout.RowHeight)
               break;
-            viewLayout.ColCount++;
+            viewLayout.ColumnCount++;
           }
         }
       }
 
-      LegendboxPolar_NET4.RecalcPositions(
-        lc, lb, viewLayout.ColCount,
-        viewLayout.CanvasWidth, viewLayout.ItemsPerColRow,
-        viewLayout.CanvasHeight,
-        out viewLayout.LegendMaxWidth, out viewLayout.LegendMaxHeight,
-        out viewLayout.HeaderExtraX, out viewLayout.HeaderExtraY,
-        viewLayout.CanvasBorderWidth);
+      taweo.rblmb(
+        lc, lb, viewLayout.ColumnCount,
+        viewLayout.ColumnWidth, viewLayout.RowCount,
+        viewLayout.RowHeight,
+        out viewLayout.X, out viewLayout.Y,
+        out viewLayout.Width, out viewLayout.Height,
+        viewLayout.Padding);
+      // The chart's polar legend pass reads the row height as ItemHeight, as the XY measure pass sets it.
+      viewLayout.ItemHeight = viewLayout.RowHeight;
 
       return viewLayout;
     }

@@ -1,0 +1,43 @@
+// IntensitySeriesCursorData: joined from 018_ElvaRoWPFChartingMVVM/src/IntensitySeriesCursorData.cs (015/023 declare none; DataCursorXY's
+// result-table rows of intensity series test its flags). Internal here: no public member of this flavour carries it.
+using System;
+
+namespace ElvaRo.WPF.Charting
+{
+    /// <summary>
+    /// Intensity series data shown by cursor.
+    /// </summary>
+    [Flags]
+    internal enum IntensitySeriesCursorData
+    {
+        /// <summary>
+        /// No data.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// X value.
+        /// </summary>
+        X = 1,
+
+        /// <summary>
+        /// Y value.
+        /// </summary>
+        Y = 2,
+
+        /// <summary>
+        /// Intensity value.
+        /// </summary>
+        Value = 4,
+
+        /// <summary>
+        /// Color.
+        /// </summary>
+        Color = 8,
+
+        /// <summary>
+        /// X, Y, value and color.
+        /// </summary>
+        Default = 15
+    }
+}

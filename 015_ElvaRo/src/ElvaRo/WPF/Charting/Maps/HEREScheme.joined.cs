@@ -1,0 +1,17 @@
+// HEREScheme: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREScheme.cs (the Bindable flavour's copy, same generation as this chart's TileLayer.joined/FieldSelector.joined); namespace only changed.
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.Charting.Maps
+{
+	internal struct HEREScheme
+	{
+		// Member vars.
+		public string Area;
+		public string ProviderText;
+		/// <summary>
+		/// Plain fields; nothing here keeps ZoomMin at or below ZoomMax.
+		/// </summary>
+		public float ZoomMin;
+		public float ZoomMax;
+	}
+}

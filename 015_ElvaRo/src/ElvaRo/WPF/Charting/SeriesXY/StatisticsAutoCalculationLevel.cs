@@ -1,0 +1,14 @@
+// StatisticsAutoCalculationLevel: declared in no part (015/017/008 PointLineSeries AddPoints compare the chart's
+// m_enumStatAutoCalcLevel with .Off, and nothing sets it in any flavour). Written from those callers: only the member
+// they name; the chart's field keeps its default, Off.
+namespace ElvaRo.WPF.Charting
+{
+	/// <summary>
+	/// How far the chart calculates series statistics by itself when points are added.
+	/// </summary>
+	internal enum StatisticsAutoCalculationLevel
+	{
+		/// <summary>No automatic statistics: an append that does not invalidate the chart skips the next draw-data update.</summary>
+		Off = 0
+	}
+}

@@ -1,0 +1,15 @@
+// ViewXYInvalidationFlags: declared in no part. Written from its caller (SampleDataBlockSeries' SamplingFrequency,
+// FirstSampleTimeStamp and Samples callbacks pass it to SetProperty), as the Bindable flavour writes it from the same
+// callers. The value is the change flag with which this flavour's ViewXY frees a series' draw data (023 ViewXY.9:158
+// `(uCode & 32u) == 32u`, the flag SeriesBaseXY.OnPropertyChanged adds for style changes).
+namespace ElvaRo.WPF.Charting.SeriesXY
+{
+	/// <summary>
+	/// Change flags a sample data block series hands to the chart.
+	/// </summary>
+	internal static class ViewXYInvalidationFlags
+	{
+		/// <summary>The samples or their X mapping changed: the series' drawing is built again.</summary>
+		internal const uint DetailLevel = 32;
+	}
+}
