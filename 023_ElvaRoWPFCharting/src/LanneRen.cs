@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting
             // returns without calling base.OnMouseMove, unlike every other path in this method.
             if (rjpkt || rjpks)
             {
-                global::xtpcr.rjrtj(global::xtpes.rjwxm(58417), new object[] {
+                global::ElvaRo.WPF.Charting.Diag.DbgOut.LogFormat(global::xtpes.rjwxm(58417), new object[] {
                     DateTime.Now.ToString()
                 });
 
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            this.rjpeg = global::xtozf.rjnkc;
+            this.m_eLastMouseEvent = global::ElvaRo.Common.InternalEnums.EnumLastMouseEvent.Down;
             this.rjqhd(eventArgs);
            
             // The press is marked handled before the base handler runs, and before the interaction
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting
             if (m_bDisposed)
                 return;
             
-            this.rjpeg = xtozf.rjnkb;
+            this.m_eLastMouseEvent = global::ElvaRo.Common.InternalEnums.EnumLastMouseEvent.Up;
             
             // First reset auto zooming thingies
             if (this.m_viewXY.m_listXAxes != null)
@@ -247,9 +247,9 @@ namespace ElvaRo.WPF.Charting
 
             UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToUserDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
 
-            // Capture is kept while rjrpp reports true for the release. Otherwise it is released,
+            // Capture is kept while AnyButtonPressed reports true for the release. Otherwise it is released,
             // with the flag guarding the resulting move.
-            if (this.IsMouseCaptured && !userInteractiveDeviceEventArgs.rjrpp())
+            if (this.IsMouseCaptured && !userInteractiveDeviceEventArgs.AnyButtonPressed())
             {
                 this.m_bMouseCaptureChanging = true;
                 this.ReleaseMouseCapture();
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting
                 // has not yet handled it
                 if (!eventArgs.Handled)
                 {
-                    this.RaiseChartEvent(this.MouseClick, new object[] { this, eventArgs });
+                    this.RaiseChartEvent(this.rbjdo, new object[] { this, eventArgs });
                 }
 
                 this.rjpkv = false;
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting
             this.DispatchInteractiveDeviceEvent(userInteractiveDeviceEventArgs);
 
             // Fires the context menu now
-            if (userInteractiveDeviceEventArgs.rjrpq(UserInteractiveDeviceButton.Secondary))
+            if (userInteractiveDeviceEventArgs.AreButtons(UserInteractiveDeviceButton.Secondary))
             {
                 this.OpenContextMenu();
             }
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting
             // is cleared.
             if (this.m_bFireMouseLeaveEvent)
             {
-                this.rjpqx();
+                this.OnMouseLeave();
                 this.m_bFireMouseLeaveEvent = false;
             }
         }
@@ -606,30 +606,30 @@ namespace ElvaRo.WPF.Charting
             if (disposing)
             {
                 this.DataContext = null;
-                base.Loaded -= this.rjqhg;
-                base.KeyDown -= this.rjpqo;
-                base.KeyUp -= this.rjpqq;
+                base.Loaded -= this.ControlLoadedWPF;
+                base.KeyDown -= this.OnKeyDown;
+                base.KeyUp -= this.OnKeyUp;
                 this.LayoutTransform = Transform.Identity;
                 this.RenderTransform = Transform.Identity;
                 this.Dispatcher.ShutdownStarted -= this.OnDispatcherShutdownStarted;
-                base.Initialized -= this.rjqhm;
-                base.MouseWheel -= this.rjpqu;
-                base.MouseEnter -= this.rjpqy;
-                base.MouseLeave -= this.rjpqw;
+                base.Initialized -= this.LanneRen_Initialized;
+                base.MouseWheel -= this.LanneRen_MouseWheel;
+                base.MouseEnter -= this.LanneRen_MouseEnter;
+                base.MouseLeave -= this.LanneRen_MouseLeave;
 
-                base.PreviewKeyDown -= rjqhj;
+                base.PreviewKeyDown -= LanneRen_PreviewKeyDown;
 
-                // rjpga is incremented on every disposing call, including repeated ones.
-                LightningChart.rjpga++;
+                // m_iDisposedChartsCount is incremented on every disposing call, including repeated ones.
+                LightningChart.m_iDisposedChartsCount++;
             }
-            this.rjpkx = null;
+            this.m_cursorStoredByEffectTimer = null;
             this.rjpdr = RectangleRD.Empty;
             this.rjpre(disposing);
-            // The m_bDisposed check makes rjpgc drop only once per instance, even if Dispose is
+            // The m_bDisposed check makes m_iTotalChartCount drop only once per instance, even if Dispose is
             // called more than once.
             if (!this.m_bDisposed)
             {
-                LightningChart.rjplm(--LightningChart.rjpgc, disposing);
+                LightningChart.UpdateTotalChartCount(--LightningChart.m_iTotalChartCount, disposing);
             }
             this.m_bDisposed = true;
         }

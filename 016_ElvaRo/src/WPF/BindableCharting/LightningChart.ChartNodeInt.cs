@@ -59,10 +59,15 @@ namespace ElvaRo.WPF.BindableCharting
                 FreeAllDrawData(false);
             }
 
-            // Bit 32768 suppresses the repaint for this notice.
+            // Bit 32768 suppresses the repaint for this notice. While exporting (Export sets the GDI target and
+            // restores it right after this call; 018 renders its capture frame inside the same call) the frame is
+            // drawn at once; otherwise a repaint is requested.
             if ((transactionCode & 32768u) != 32768u)
             {
-                RequestRenderingWpf();
+                if (m_bExporting)
+                    DrawChart();
+                else
+                    RequestRenderingWpf();
             }
         }
 

@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // the caller.
             try
             {
-                var volume = ChartTools.ReadAvaicuToBitmapImage(filePath);
+                var volume = ChartTools.LoadMap(filePath);
                 WriteVolume(volume, amountOfSlices);
             }
             catch (OutOfMemoryException e)
@@ -361,10 +361,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_img = imgs;
             // The given frames are kept in m_img so a later assignment to Data can compare them
             // against new frames.
-            var slices = ChartTools.ConvertBitmapFramesToAvaicuFrames(m_img, true);
+            var slices = ChartTools.GetBaseProviders(m_img);
             if (slices != null)
             {
-                var volume = ChartTools.StackAvaicuFrames(slices, true);
+                var volume = ChartTools.CreateMapForBaseProvider(slices, true);
                 WriteVolume(volume, slices.Length);
             }
             return slices != null;
@@ -378,10 +378,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             try
             {
-                var slices = ChartTools.ReadAvaicuFramesToBitmapImages(folderPath, true);
+                var slices = ChartTools.GetBaseProvidersFromFolder(folderPath);
                 if (slices != null)
                 {
-                    var volume = ChartTools.StackAvaicuFrames(slices, true);
+                    var volume = ChartTools.CreateMapForBaseProvider(slices, true);
                     WriteVolume(volume, slices.Length);
                 }
                 else
@@ -435,14 +435,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Construct();
         }
 
-        private void WriteVolume(AVAICUMATE.AvaicuData volume, int amountOfSlices)
+        private void WriteVolume(global::ElvaRo.RenderingDefinitions.IBitmapData volume, int amountOfSlices)
         {
             if (volume != null)
             {
                 // Frame dimensions come back as floats and are truncated to whole pixels for the
                 // byte-length check in LoadFromBytes.
-                ElvaRo.RenderingDefinitions.SizeFloat size = volume.GetFrameDimensions();
-                LoadFromBytes(volume.DataInBGRA32(false), (int) size.Width, (int) size.Height, amountOfSlices);
+                ElvaRo.RenderingDefinitions.SizeFloat size = volume.GetSize();
+                LoadFromBytes(volume.GetData(false), (int) size.Width, (int) size.Height, amountOfSlices);
             }
             else
             {
@@ -695,9 +695,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // All render options are pushed on every draw, not only when the
                     // options-changed flag is set, so the GPU side always mirrors the current
                     // property values.
-                    m_Chart.m_rd.UpdateVolumeSamplingRateOptions(m_volume, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.Start, m_samplingRateOptions.SamplingRateRange.End,m_samplingRateOptions.m_inerthness);
+                    m_Chart.m_rd.UpdateVolumeSamplingRateOptions(m_volume, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.m_min, m_samplingRateOptions.SamplingRateRange.m_max,m_samplingRateOptions.m_inerthness);
                     m_Chart.m_rd.UpdateVolumeBrtightness(m_volume, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
-                    m_Chart.m_rd.UpdateVolumeRayFunction(m_volume, m_rayFunction);
+                    m_Chart.m_rd.UpdateVolumeRayFunction(m_volume, (global::ElvaRo.WPF.BindableCharting.RayFunction)m_rayFunction);
                     m_Chart.m_rd.UpdateVolumeDarkness(m_volume, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
                     m_Chart.m_rd.UpdateVolumeSliceRange(m_volume, (float)m_sliceRange.m_min.m_dX, (float)m_sliceRange.m_min.m_dY, (float)m_sliceRange.m_min.m_dZ, (float)m_sliceRange.m_max.m_dX, (float)m_sliceRange.m_max.m_dY, (float)m_sliceRange.m_max.m_dZ);
                     m_Chart.m_rd.UpdateVolumeThreashold(m_volume, (float)m_threshold.m_min.m_dR, (float)m_threshold.m_min.m_dG, (float)m_threshold.m_min.m_dB, (float)m_threshold.m_max.m_dR, (float)m_threshold.m_max.m_dG, (float)m_threshold.m_max.m_dB);
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             float funcResult = 0;
             Vector3[] noPoints = null;
-            if (m_Chart.m_rd.CheckModelBoxHit(m_volume, x, y, localRay, noPoints, noPoints, out funcResult, true))
+            if (m_Chart.m_rd.IsMouseOverVolumeData(m_volume, x, y, localRay, noPoints, noPoints, out funcResult, true))
             {
                 intersectionPointX = funcResult;
                 return true;
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // 0.2..0.6 with a width of 100 gives 40.
                 ElvaRo.RenderingDefinitions.SizeFloat3D boxDims = new ElvaRo.RenderingDefinitions.SizeFloat3D((float)((m_sliceRange.m_max.m_dX - m_sliceRange.m_min.m_dX)*m_size.m_dWidth), (float)((m_sliceRange.m_max.m_dY - m_sliceRange.m_min.m_dY) * m_size.m_dHeight), (float)((m_sliceRange.m_max.m_dZ - m_sliceRange.m_min.m_dZ) * m_size.m_dDepth));
 
-                AABBox3dFloat _box = new AABBox3dFloat(new PointFloat3D(centerX, centerY, centerZ), boxDims);
+                global::ElvaRo.RenderingDefinitions.RectFloat3D _box = new global::ElvaRo.RenderingDefinitions.RectFloat3D(new global::ElvaRo.RenderingDefinitions.PointFloat3D(centerX, centerY, centerZ), boxDims);
                 Matrix matRotation = Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180),
                     (float)(Math.PI * m_rotation.m_dX / 180), (float)(Math.PI * m_rotation.m_dZ / 180));
 

@@ -1094,7 +1094,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		/// </summary>
 		private sealed class IntensityVertexBuilder
 		{
-			public Vertex[][] Vertices;
+			public global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[][] Vertices;
 			public int ColumnCount;
 			public IntensityPoint[,] Data;
 			public float OffsetX;
@@ -1120,14 +1120,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				// Vertices[row], so calls for different rows never write to the same array.
 				if (this.Vertices[row] == null || this.Vertices[row].Length != this.ColumnCount)
 				{
-					this.Vertices[row] = new Vertex[this.ColumnCount];
+					this.Vertices[row] = new global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[this.ColumnCount];
 				}
 
 				// The array is pinned so the pointer can walk it; the walk covers exactly
 				// ColumnCount entries, which matches the length guaranteed just above.
-				fixed (Vertex* pv = this.Vertices[row])
+				fixed (global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint* pv = this.Vertices[row])
 				{
-					Vertex* v = pv;
+					global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint* v = pv;
 
 					for (int i = 0; i < this.ColumnCount; i++, v++)
 					{
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						// the last column when ReverseY is set.
 						if ((false == this.ReverseY && i == 0) || (true == this.ReverseY && i == this.ColumnCount - 1))
 						{
-							v->Y += LightningChart.VertexOffset;
+							v->Y += LightningChart.m_fTriangleEdgeInc;
 						}
 
 						// Per-point data colors take precedence over the fixed color. When neither
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						{
 							// Colors come from Series.m_data rather than Data, so both arrays must
 							// be valid at [row, i].
-							v->Color = this.Series.m_data[row, i].Color.ToColorInt();
+							v->Color = this.Series.m_data[row, i].Color.ToArgb();
 						}
 						else if (this.UseFixedColor)
 						{
@@ -1179,7 +1179,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (this.Vertices[row] == null || this.Vertices[row].Length != this.ColumnCount)
 				{
-					this.Vertices[row] = new Vertex[this.ColumnCount];
+					this.Vertices[row] = new global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[this.ColumnCount];
 				}
 
 				for (int i = 0; i < this.ColumnCount; i++)
@@ -1188,7 +1188,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (this.UseDataColors)
 					{
-						this.Vertices[row][i].Color = this.Series.m_data[row, i].Color.ToColorInt();
+						this.Vertices[row][i].Color = this.Series.m_data[row, i].Color.ToArgb();
 					}
 					else if (this.UseFixedColor)
 					{
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (this.Vertices[row] == null || this.Vertices[row].Length != this.ColumnCount)
 				{
-					this.Vertices[row] = new Vertex[this.ColumnCount];
+					this.Vertices[row] = new global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[this.ColumnCount];
 				}
 
 				for (int i = 0; i < this.ColumnCount; i++)
@@ -1222,7 +1222,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (this.UseDataColors)
 					{
-						this.Vertices[row][i].Color = this.Series.m_data[row, i].Color.ToColorInt();
+						this.Vertices[row][i].Color = this.Series.m_data[row, i].Color.ToArgb();
 					}
 					else if (this.UseFixedColor)
 					{
@@ -1233,7 +1233,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if ((false == this.ReverseY && i == 0) || (true == this.ReverseY && i == this.ColumnCount - 1))
 					{
-						this.Vertices[row][i].Y += LightningChart.VertexOffset;
+						this.Vertices[row][i].Y += LightningChart.m_fTriangleEdgeInc;
 					}
 				}
 			}
@@ -1241,7 +1241,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 		/// <summary>
 		/// Same as IntensityVertexBuilder.BuildXValues, but the X value first passes through the
-		/// axis's ToScaledValue, and the mapping uses AxisMin, Length and Range instead of MinX and
+		/// axis's LogClamp, and the mapping uses AxisMin, Length and Range instead of MinX and
 		/// ScaleX. Shared settings and the target arrays come from Builder.
 		/// </summary>
 		private sealed class ScaledXVertexBuilder
@@ -1255,7 +1255,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (this.Builder.Vertices[row] == null || this.Builder.Vertices[row].Length != this.Builder.ColumnCount)
 				{
-					this.Builder.Vertices[row] = new Vertex[this.Builder.ColumnCount];
+					this.Builder.Vertices[row] = new global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[this.Builder.ColumnCount];
 				}
 
 				for (int i = 0; i < this.Builder.ColumnCount; i++)
@@ -1264,7 +1264,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (this.Builder.UseDataColors)
 					{
-						this.Builder.Vertices[row][i].Color = this.Builder.Series.m_data[row, i].Color.ToColorInt();
+						this.Builder.Vertices[row][i].Color = this.Builder.Series.m_data[row, i].Color.ToArgb();
 					}
 					else if (this.Builder.UseFixedColor)
 					{
@@ -1276,7 +1276,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					// For example, with AxisMin 0, Length 400, Range 2 and a scaled value of 1,
 					// the result is X = OffsetX + (1 - 0) * 400 / 2 = OffsetX + 200. With Range
 					// zero the division yields infinity or NaN before the float cast.
-					this.Builder.Vertices[row][i].X = this.Builder.OffsetX + (float)((this.Builder.AxisX.ToScaledValue(value) - this.AxisMin) * this.Length / this.Range);
+					this.Builder.Vertices[row][i].X = this.Builder.OffsetX + (float)((this.Builder.AxisX.LogClamp(value) - this.AxisMin) * this.Length / this.Range);
 
 					if (row == this.Builder.RowCount - 1)
 					{
@@ -1287,7 +1287,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		}
 
 		/// <summary>
-		/// The Y counterpart of ScaledXVertexBuilder. The Y value goes through AxisY.ToScaledValue
+		/// The Y counterpart of ScaledXVertexBuilder. The Y value goes through AxisY.LogClamp
 		/// before it is mapped with AxisMin, Length and Range.
 		/// </summary>
 		private sealed class ScaledYVertexBuilder
@@ -1301,7 +1301,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (this.Builder.Vertices[row] == null || this.Builder.Vertices[row].Length != this.Builder.ColumnCount)
 				{
-					this.Builder.Vertices[row] = new Vertex[this.Builder.ColumnCount];
+					this.Builder.Vertices[row] = new global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[this.Builder.ColumnCount];
 				}
 
 				for (int i = 0; i < this.Builder.ColumnCount; i++)
@@ -1310,7 +1310,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (this.Builder.UseDataColors)
 					{
-						this.Builder.Vertices[row][i].Color = this.Builder.Series.m_data[row, i].Color.ToColorInt();
+						this.Builder.Vertices[row][i].Color = this.Builder.Series.m_data[row, i].Color.ToArgb();
 					}
 					else if (this.Builder.UseFixedColor)
 					{
@@ -1319,11 +1319,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					// For example, with AxisMin 0, Length 300, Range 3 and a scaled value of 2,
 					// the result is Y = OffsetY + 200.
-					this.Builder.Vertices[row][i].Y = this.Builder.OffsetY + (float)((this.Builder.AxisY.ToScaledValue(value) - this.AxisMin) * this.Length / this.Range);
+					this.Builder.Vertices[row][i].Y = this.Builder.OffsetY + (float)((this.Builder.AxisY.LogClamp(value) - this.AxisMin) * this.Length / this.Range);
 
 					if ((false == this.Builder.ReverseY && i == 0) || (true == this.Builder.ReverseY && i == this.Builder.ColumnCount - 1))
 					{
-						this.Builder.Vertices[row][i].Y += LightningChart.VertexOffset;
+						this.Builder.Vertices[row][i].Y += LightningChart.m_fTriangleEdgeInc;
 					}
 				}
 			}

@@ -500,24 +500,24 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <param name="countAlongX">length of a given row</param>
         /// <param name="xyArray">Output screen coordinate point array to fill</param>
         /// <param name="transparentColor">Whether transparent color is used in the color scheme</param>
-        internal void rjsig(ref xtovn[][] xyArray, IntensitySeriesBase serie, bool useArgb8888, bool transparentColor, IntensityGridValuesDataOrder dataOrder, int countAlongX, IntensityPoint[,] intensityArray, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, int countAlongY, int countAlongX_specified)
+        internal void rjsig(ref global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[][] xyArray, IntensitySeriesBase serie, bool useArgb8888, bool transparentColor, IntensityGridValuesDataOrder dataOrder, int countAlongX, IntensityPoint[,] intensityArray, float yTop, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, int countAlongY, int countAlongX_specified)
         {
-            ViewXY.urvsh AnonObj = new ViewXY.urvsh();
-            AnonObj.rjmxk = countAlongX_specified;
+            ViewXY.IntensityVertexBuilder AnonObj = new ViewXY.IntensityVertexBuilder();
+            AnonObj.ColumnCount = countAlongX_specified;
 
-            AnonObj.rjmye = intensityArray;
+            AnonObj.Data = intensityArray;
 
-            AnonObj.rjqmr = xMin;
-            AnonObj.rjmxj = countAlongY;
+            AnonObj.MinX = xMin;
+            AnonObj.RowCount = countAlongY;
 
-            AnonObj.rjskd = useArgb8888;
-            AnonObj.rjske = serie;
+            AnonObj.UseDataColors = useArgb8888;
+            AnonObj.Series = serie;
 
-            AnonObj.rjmxs = transparentColor;
-            AnonObj.rjskg = xAxis;
-            AnonObj.rjskh = yAxis;
+            AnonObj.UseFixedColor = transparentColor;
+            AnonObj.AxisX = xAxis;
+            AnonObj.AxisY = yAxis;
 
-            if (AnonObj.rjmye == null || m_Chart == null)
+            if (AnonObj.Data == null || m_Chart == null)
             {
                 xyArray = null;
                 return;
@@ -525,112 +525,112 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // The jagged output is reused unless the row count or the first row's length differs.
             // A new outer array has all rows null.
-            if ((xyArray == null) || (xyArray.Length != AnonObj.rjmxj)
-                                          || (xyArray[0].Length != AnonObj.rjmxk))
+            if ((xyArray == null) || (xyArray.Length != AnonObj.RowCount)
+                                          || (xyArray[0].Length != AnonObj.ColumnCount))
             {
-                xyArray = new xtovn[AnonObj.rjmxj][];
+                xyArray = new global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[AnonObj.RowCount][];
             }
 
-            AnonObj.rjsjw = xyArray;
+            AnonObj.Vertices = xyArray;
 
-            AnonObj.rjqmt = 0;
-            AnonObj.rjska = 0;
+            AnonObj.ScaleX = 0;
+            AnonObj.ScaleY = 0;
 
-            if (xMax - AnonObj.rjqmr != 0)
+            if (xMax - AnonObj.MinX != 0)
             {
-                AnonObj.rjqmt = (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - AnonObj.rjqmr);
+                AnonObj.ScaleX = (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / (xMax - AnonObj.MinX);
             }
-            if (AnonObj.rjskh.m_dMaximum - AnonObj.rjskh.m_dMinimum != 0)
+            if (AnonObj.AxisY.m_dMaximum - AnonObj.AxisY.m_dMinimum != 0)
             {
                 // The denominator is minimum minus maximum, so the Y scale is negative on a normal
                 // axis and becomes positive when reversed.
-                AnonObj.rjska = (yHeight - 1) / (AnonObj.rjskh.m_dMinimum - AnonObj.rjskh.m_dMaximum);
+                AnonObj.ScaleY = (yHeight - 1) / (AnonObj.AxisY.m_dMinimum - AnonObj.AxisY.m_dMaximum);
             }
-            ViewXY.urvsh closure = AnonObj;
+            ViewXY.IntensityVertexBuilder closure = AnonObj;
             ElvaRo.RenderingDefinitions.ColorRD white = ElvaRo.RenderingDefinitions.ColorRD.White;
-            closure.rjskf = white.rjnsw();
+            closure.FixedColor = white.ToArgb();
             float left = m_iMarginLeft;
             float right = m_Chart.rbixd - m_iMarginRight;
-            // With countAlongX zero and both rjwdi and rjwde present, the pixel span, scale and X
+            // With countAlongX zero and both m_activeAxisRange and m_segments present, the pixel span, scale and X
             // limits come from the axis instead of the margins. This must happen before the
             // reversal step, which negates whatever scale is set here.
             if ((countAlongX == 0)
-                && (AnonObj.rjskg.rjwdi != null) && (AnonObj.rjskg.rjwde != null))
+                && (AnonObj.AxisX.m_activeAxisRange != null) && (AnonObj.AxisX.m_segments != null))
             {
-                left = ((int)AnonObj.rjskg.rjwdi.rjrnk.Left);
-                right = ((int)AnonObj.rjskg.rjwdi.rjrnk.Right);
-                AnonObj.rjqmt = AnonObj.rjskg.rjwde.rjrmw.rjrng;
-                AnonObj.rjqmr = AnonObj.rjskg.rjwdi.rjnij;
-                xMax = AnonObj.rjskg.rjwdi.rjnik;
+                left = ((int)AnonObj.AxisX.m_activeAxisRange.DrawRectangle.Left);
+                right = ((int)AnonObj.AxisX.m_activeAxisRange.DrawRectangle.Right);
+                AnonObj.ScaleX = AnonObj.AxisX.m_segments.PageSettings0.XFactor;
+                AnonObj.MinX = AnonObj.AxisX.m_activeAxisRange.Minimum;
+                xMax = AnonObj.AxisX.m_activeAxisRange.Maximum;
             }
-            AnonObj.rjsjx = left;
-            AnonObj.rjskb = LightningChart.rjpfd;
-            if (AnonObj.rjskg.m_bReversed)
+            AnonObj.OffsetX = left;
+            AnonObj.LastRowShiftX = LightningChart.m_fTriangleEdgeInc;
+            if (AnonObj.AxisX.m_bReversed)
             {
-                AnonObj.rjsjx = right;
-                AnonObj.rjqmt = -AnonObj.rjqmt;
-                AnonObj.rjskb = -AnonObj.rjskb;
+                AnonObj.OffsetX = right;
+                AnonObj.ScaleX = -AnonObj.ScaleX;
+                AnonObj.LastRowShiftX = -AnonObj.LastRowShiftX;
             }
-            AnonObj.rjskc = AnonObj.rjskh.m_bReversed;
-            AnonObj.rjsjy = (yTop + yHeight) - 1;
-            if (AnonObj.rjskh.m_bReversed)
+            AnonObj.ReverseY = AnonObj.AxisY.m_bReversed;
+            AnonObj.OffsetY = (yTop + yHeight) - 1;
+            if (AnonObj.AxisY.m_bReversed)
             {
-                AnonObj.rjsjy = yTop;
-                AnonObj.rjska = -AnonObj.rjska;
+                AnonObj.OffsetY = yTop;
+                AnonObj.ScaleY = -AnonObj.ScaleY;
             }
-            AnonObj.rjsjz = AnonObj.rjskh.m_dMinimum;
+            AnonObj.MinY = AnonObj.AxisY.m_dMinimum;
 
             // Parallel.For returns only after all rows finish, so the X pass is complete before
             // the Y pass starts below.
-            if ((AnonObj.rjskg.m_scaleType == ScaleType.Linear) && (AnonObj.rjskh.m_scaleType == ScaleType.Linear))
+            if ((AnonObj.AxisX.m_scaleType == ScaleType.Linear) && (AnonObj.AxisY.m_scaleType == ScaleType.Linear))
             {
-                Parallel.For(0, AnonObj.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.rjski));
+                Parallel.For(0, AnonObj.RowCount, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.BuildVertices));
                 return;
             }
-            if (AnonObj.rjskg.m_scaleType == ScaleType.Logarithmic)
+            if (AnonObj.AxisX.m_scaleType == ScaleType.Logarithmic)
             {
-                ViewXY.urvsi AnonObj2 = new ViewXY.urvsi
+                ViewXY.ScaledXVertexBuilder AnonObj2 = new ViewXY.ScaledXVertexBuilder
                 {
-                    rjlof = AnonObj
+                    Builder = AnonObj
                 };
-                AnonObj2.rjskl = AnonObj2.rjlof.rjskg.rjvxv(AnonObj2.rjlof.rjqmr);
-                double rjmxv = AnonObj2.rjlof.rjskg.rjvxv(xMax);
-                AnonObj2.rjskn = rjmxv - AnonObj2.rjskl;
+                AnonObj2.AxisMin = AnonObj2.Builder.AxisX.LogClamp(AnonObj2.Builder.MinX);
+                double rjmxv = AnonObj2.Builder.AxisX.LogClamp(xMax);
+                AnonObj2.Range = rjmxv - AnonObj2.AxisMin;
                 // The logarithmic X pass gets the transformed start, the transformed span and the
                 // pixel width. The span is negated for a reversed axis.
-                AnonObj2.rjskm = m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight;
-                if (AnonObj2.rjlof.rjskg.m_bReversed)
+                AnonObj2.Length = m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight;
+                if (AnonObj2.Builder.AxisX.m_bReversed)
                 {
-                    AnonObj2.rjskn = -AnonObj2.rjskn;
+                    AnonObj2.Range = -AnonObj2.Range;
                 }
-                Parallel.For(0, AnonObj2.rjlof.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj2.rjsko));
+                Parallel.For(0, AnonObj2.Builder.RowCount, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj2.BuildXValues));
             }
             else
             {
-                Parallel.For(0, AnonObj.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.rjskj));
+                Parallel.For(0, AnonObj.RowCount, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.BuildXValues));
             }
 
-            if (AnonObj.rjskh.m_scaleType == ScaleType.Linear)
+            if (AnonObj.AxisY.m_scaleType == ScaleType.Linear)
             {
-                Parallel.For(0, AnonObj.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.rjskk));
+                Parallel.For(0, AnonObj.RowCount, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.BuildYValues));
                 return;
             }
 
-            ViewXY.urvsj AnonObj3 = new ViewXY.urvsj
+            ViewXY.ScaledYVertexBuilder AnonObj3 = new ViewXY.ScaledYVertexBuilder
             {
-                rjloh = AnonObj
+                Builder = AnonObj
             };
-            AnonObj3.rjskp = AnonObj3.rjloh.rjskh.rjvwb;
-            double rjmxw = AnonObj3.rjloh.rjskh.rjvwa;
-            // The Y span is taken as rjvwb minus rjvwa, the opposite sign from the X span, and is
+            AnonObj3.AxisMin = AnonObj3.Builder.AxisY.m_dLogMinimum;
+            double rjmxw = AnonObj3.Builder.AxisY.m_dLogMaximum;
+            // The Y span is taken as m_dLogMinimum minus m_dLogMaximum, the opposite sign from the X span, and is
             // negated again when reversed.
-            AnonObj3.rjskn = AnonObj3.rjskp - rjmxw;
-            AnonObj3.rjskq = (yHeight - 1);
-            if (AnonObj3.rjloh.rjskh.m_bReversed)
+            AnonObj3.Range = AnonObj3.AxisMin - rjmxw;
+            AnonObj3.Length = (yHeight - 1);
+            if (AnonObj3.Builder.AxisY.m_bReversed)
             {
-                AnonObj3.rjskn = -AnonObj3.rjskn;
+                AnonObj3.Range = -AnonObj3.Range;
             }
-            Parallel.For(0, AnonObj3.rjloh.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj3.rjskr));
+            Parallel.For(0, AnonObj3.Builder.RowCount, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj3.BuildYValues));
         }
 
 

@@ -1,5 +1,5 @@
 // ExtensionsClass: joined from 016_ElvaRo/src/WPF/BindableCharting/ExtensionsClass.cs (018 has the same copy), adapted to
-// ElvaRo.WPF.Charting; only the members that 015/023 call outside the excluded files: ToCurrentPlat (LanneRen.7:37) and
+// ElvaRo.WPF.Charting; only the members that 015/023 call outside the excluded files: ToArray (LanneRen.5), ToCurrentPlat (LanneRen.7:37) and
 // ToWpfColor (023 Common.cs:617 by class name; RenderEngineGDIExtensions:51, RenderingConversionExtensions:44 and
 // ExtensionsMethodsInternal:72 call it on the System.Drawing color, so here it takes `this`).
 using System.ComponentModel;
@@ -13,6 +13,18 @@ namespace ElvaRo.WPF.Charting
 	[Description("Helper methods.")]
 	internal static class ExtensionsClass
 	{
+		/// <summary>
+		/// The colors in the rendering form, one for one (the theme code hands them to the engine; LanneRen.5's rbjog
+		/// calls it as rbhtq, 016 LanneRen.7:40 calls it as ToArray at the same line).
+		/// </summary>
+		internal static ElvaRo.RenderingDefinitions.ColorRD[] ToArray(this Color[] colors)
+		{
+			ElvaRo.RenderingDefinitions.ColorRD[] result = new ElvaRo.RenderingDefinitions.ColorRD[colors.Length];
+			for (int i = 0; i < colors.Length; i++)
+				result[i] = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(colors[i].A, colors[i].R, colors[i].G, colors[i].B);
+			return result;
+		}
+
 		/// <summary>
 		/// The color in this platform's form: a WPF color stays as it is.
 		/// </summary>

@@ -124,10 +124,10 @@ namespace ElvaRo.WPF.Charting
             // titleEndRow so multi-line titles end on the same row.
             string[] strLInes = title.m_strTitleText.Split('\n');
 
-            var tiFont = legendBox.m_fontSubTitle;
+            var tiFont = legendBox.m_fontUnitsText;
 
             // Calculate size needed for title + subtitle
-            var bounds2 = rbjbe.Invoke((int.MaxValue - 4096).ToString(), legendBox.m_fontLegendBoxItem);
+            var bounds2 = rbjbe.Invoke((int.MaxValue - 4096).ToString(), legendBox.m_fontValueText);
             int iHeight = (int)bounds2.Height;
 
 
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
             int iCharHgt = (int)tiSize.Height;
             int nTitlePos = titleEndRow - strLInes.Length;
 
-            ColorRD colTi = legendBox.m_bUseSeriesTitlesColors ? GetSeriesTitleColor(series, legendBox.m_colorTitleTextColor) : legendBox.m_colorTitleTextColor;
+            ColorRD colTi = legendBox.m_bUseSeriesTitlesColors ? GetSeriesTitleColor(series, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             if (series is IntensitySeriesBase)
             {
                 var surface = series as IntensitySeriesBase;
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting
                 if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted())
                     colTi = legendBox.m_colorHighlightSeriesTitle;
 
-                if (!PaletteHelper.HasVisibleSteps(surface.m_palette))
+                if (!taweo.rbllz(surface.m_palette))
                 {
                     // With no visible palette steps the scale is not drawn, so the subtitle is not
                     // shifted by the scale label height.
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                 if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted())
                     colTi = legendBox.m_colorHighlightSeriesTitle;
 
-                if (!PaletteHelper.HasVisibleSteps(surface.m_palette))
+                if (!taweo.rbllz(surface.m_palette))
                 {
                     iHeight = 0;
                 }
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting
                 if (item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || item.IsHighlighted())
                     colTi = legendBox.m_colorHighlightSeriesTitle;
 
-                if (!PaletteHelper.HasVisibleSteps(item.m_palette))
+                if (!taweo.rbllz(item.m_palette))
                 {
                     iHeight = 0;
                 }
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
 
             if (lbs != null && lbs.m_bVisible)
             {
-                AddSurfaceScale(x, y, scaleTop, series, scaleFlag, scaleValue, scaleColor, fillStyle, palette, legendBox, scaleOffset, texts, drawItems);
+                rbkcd(x, y, scaleTop, series, scaleFlag, scaleValue, scaleColor, fillStyle, palette, legendBox, scaleOffset, texts, drawItems);
 
                 if (!string.IsNullOrEmpty(subTitle))
                 {
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         var sl = subL[i];
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorUnits, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));
                         subY += lineHeight;
                     }
                 }
@@ -304,12 +304,12 @@ namespace ElvaRo.WPF.Charting
 
             string[] strLInes = title.m_strTitleText.Split('\n');
 
-            var tiFont = legendBox.m_fontSubTitle;
+            var tiFont = legendBox.m_fontUnitsText;
             var tiSize = rbjbe.Invoke(strLInes[0], font);
             int iCharHgt = (int)tiSize.Height;
             int nTitlePos = titleEndRow - strLInes.Length;
 
-            ColorRD m_colorTitleText = legendBox.m_bUseSeriesTitlesColors ? GetSeriesTitleColor(series, legendBox.m_colorTitleTextColor) : legendBox.m_colorTitleTextColor;
+            ColorRD m_colorTitleText = legendBox.m_bUseSeriesTitlesColors ? GetSeriesTitleColor(series, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             if (series is IntensitySeriesBase)
             {
                 var surface = series as IntensitySeriesBase;
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         var sl = subL[i];
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorSubTitleColor, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));
+                        drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (subX), y + subY), tiFont, legendBox.m_colorUnits, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));
                         subY -= lineHeight;
                     }
                 }

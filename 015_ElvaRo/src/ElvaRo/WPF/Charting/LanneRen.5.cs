@@ -71,13 +71,13 @@ namespace ElvaRo.WPF.Charting
 			// Default palette. Any theme other than SkyBlue or LightGray that gets this far keeps
 			// these values. The series color list comes from rbirz; the two named themes swap in
 			// rbhwi.
-			ElvaRo.RenderingDefinitions.ColorRD[] custom = DefaultColors.SeriesForBlackBackground.rbhtq();
-			ElvaRo.RenderingDefinitions.ColorRD backgroundColor = DefaultColors.rbiqs.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD backgroundColor2 = DefaultColors.rbiqt.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD titleColor = DefaultColors.rbiqv.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD borderColor = DefaultColors.rbiqw.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD axisColor = DefaultColors.rbhgm.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD axisTextColor = DefaultColors.rbiqu.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD[] custom = DefaultColors.SeriesForBlackBackground.ToArray();
+			ElvaRo.RenderingDefinitions.ColorRD backgroundColor = DefaultColors.Background.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD backgroundColor2 = DefaultColors.BackgroundGradient.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD titleColor = DefaultColors.GraphBackground.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD borderColor = DefaultColors.GraphBackgroundGradient.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD axisColor = DefaultColors.Title.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD axisTextColor = DefaultColors.GraphBorder.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD borderColor2 = DefaultColors.AxisTitle.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD majorGridColor = DefaultColors.XAxis.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD polarAxisTextColor = DefaultColors.PolarAxis.ToColorRD();
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting
 			ElvaRo.RenderingDefinitions.ColorRD polarMinorGridColor = DefaultColors.AxisNibs3D.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD polarAxisColor = DefaultColors.AxisMajorDivTick.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD annotationLineColor = DefaultColors.AxisMajorDivTick3D.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD annotationArrowColor = DefaultColors.rbiqr.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD annotationArrowColor = DefaultColors.AxisLabels.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack1 = DefaultColors.AnnotationBorder.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack2 = DefaultColors.AnnotationArrow.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack = DefaultColors.AnnotFill.ToColorRD();
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
 
 			if (theme == ColorTheme.SkyBlue)
 			{
-				custom = DefaultColors.Series.rbhtq();
+				custom = DefaultColors.Series.ToArray();
 				backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
 				backgroundColor2 = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
 				// Derived from the two background colors through rbhbi, with 10 and 30. The
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			else if (theme == ColorTheme.LightGray)
 			{
-				custom = DefaultColors.Series.rbhtq();
+				custom = DefaultColors.Series.ToArray();
 				backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
 				backgroundColor2 = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(210, 210, 210);
 				// The rbhbi call runs on White, and backgroundColor is also White. The title color

@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (!updateStarted)
 			{
-				this.BeginUpdateInternal();
+				ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this);
 				updateStarted = true;
 			}
 			if (m_viewXY.m_zoomPanOptions.m_bMultiTouchPanEnabled)
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.Charting
 				if (deltaX != 0f || deltaY != 0f)
 				{
 					// Deltas are truncated to whole pixels, so sub-pixel moves do not pan.
-					m_viewXY.PanAxes((int)m_fTouchPanStartX, (int)m_fTouchPanStartY, (int)deltaX, (int)deltaY, false, xAxes, yAxes);
+					m_viewXY.PanTouch((int)m_fTouchPanStartX, (int)m_fTouchPanStartY, (int)deltaX, (int)deltaY, false, xAxes, yAxes);
 				}
 			}
 		}
@@ -929,7 +929,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (m_bTouchPanBegin)
 			{
-				m_interaction3D.BeginInteraction(position.X, position.Y, UserInteractiveDeviceButtonAction3D.Pan);
+				rbiwc.StartPanZoom(position.X, position.Y, UserInteractiveDeviceButtonAction3D.Pan);
 				m_bTouchPanBegin = false;
 				// The first event only begins the 3D interaction; movement is applied from the
 				// next event on.
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (moved)
 			{
-				m_interaction3D.MoveInteraction(position.X, position.Y);
+				rbiwc.HandlePanZoomMove(position.X, position.Y);
 			}
 		}
 
@@ -959,12 +959,12 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (!updateStarted)
 			{
-				this.BeginUpdateInternal();
+				ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this);
 				updateStarted = true;
 			}
 			if (m_bTouchPanBegin)
 			{
-				view.BeginPan(m_fTouchCenterX, m_fTouchCenterY);
+				view.StartPan(m_fTouchCenterX, m_fTouchCenterY);
 				m_bTouchPanBegin = false;
 			}
 			view.Pan(deltaX, deltaY);
@@ -982,20 +982,20 @@ namespace ElvaRo.WPF.Charting
 				// axes, which keeps a two-finger drag from zooming.
 				if (signX0 != signX1 && signY0 != signY1)
 				{
-					m_viewXY.ZoomByPinch(m_currentTouchPoints[0], m_currentTouchPoints[1], zoomFactor);
-					zoomed = m_viewXY.IsPinchZoomed;
+					m_viewXY.ZoomMultiTouch(m_currentTouchPoints[0], m_currentTouchPoints[1], zoomFactor);
+					zoomed = m_viewXY.rjsev;
 				}
 			}
 			else
 			{
-				m_viewXY.ZoomByPinch(m_currentTouchPoints[0], m_currentTouchPoints[1], zoomFactor);
-				zoomed = m_viewXY.IsPinchZoomed;
+				m_viewXY.ZoomMultiTouch(m_currentTouchPoints[0], m_currentTouchPoints[1], zoomFactor);
+				zoomed = m_viewXY.rjsev;
 			}
 			m_previousTouchPoints[0] = m_currentTouchPoints[0];
 			m_previousTouchPoints[1] = m_currentTouchPoints[1];
 			// Once a pinch locks onto a single axis, the pinch-active flag is cleared.
-			pinchActive &= m_viewXY.PinchAxisX == null && m_viewXY.PinchAxisY == null;
-			m_viewXY.UpdateAfterPinch();
+			pinchActive &= m_viewXY.m_zoomedXAxis == null && m_viewXY.m_zoomedYAxis == null;
+			m_viewXY.UpdatePanStartAxisMinMax();
 		}
 
 		private bool GetMultiTouchOptions(ref bool zoomEnabled, ref bool panEnabled)

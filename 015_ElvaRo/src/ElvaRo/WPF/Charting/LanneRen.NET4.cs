@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
         savedUpdateType = m_renderOptions.UpdateType;
         if( savedUpdateType == ChartUpdateTypes.LimitedFrameRate )
         {
-          minElapsedTime = m_renderOptions.FrameIntervalMs;
+          minElapsedTime = m_renderOptions.TimerMillisecondsBetweenFrame;
         }
         // When the worker reports status 1 and the render thread state 2, the wait is raised to at
         // least m_NormalRenderFrameIntervalMs. For example, a 10 ms limited rate with a 33 ms

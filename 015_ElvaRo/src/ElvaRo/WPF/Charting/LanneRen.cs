@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting
                 int iFrameInterval = 0;
                 FrameWaitMode waitMode = m_frameWaitMode;
                 if (m_renderOptions != null)
-                    iFrameInterval = m_renderOptions.m_iFrameInterval;
+                    iFrameInterval = m_renderOptions.TimerMillisecondsBetweenFrame;
                 // Restricted pacing applies only when status is 1, the result is 2 and the
                 // deployment exemption is off.
                 if (status == 1 && iIdentifyResult == 2 && !rbjbz.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)

@@ -50,6 +50,8 @@ namespace ElvaRo.WPF.Charting
 			m_effectStopWatch = new System.Diagnostics.Stopwatch();
 			m_effectStopWatch.Start();
 			CreateEffectControllerTimer();
+			// The chart count and the control's lifecycle handlers (016 LanneRen.cs:108-110/188-235; LightningChart.Lifecycle.joined.cs).
+			SubscribeLifecycleHandlers();
 			SetActiveView(m_chartType);
 		}
 

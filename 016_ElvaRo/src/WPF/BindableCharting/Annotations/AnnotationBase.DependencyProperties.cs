@@ -1,7 +1,7 @@
 // AnnotationBase dependency properties: declared in no part. The property-changed handlers (AnnotationBase.8.cs), the
 // Construct code that sets them (AnnotationBase.cs SetCurrentValue) and four of the CLR wrappers (AnnotationBase.8.cs) are
 // in the files; the registrations that join them are written here (ArrowStyle as the rendering definitions' type, which the handlers
-// and fields use), one per handler, named as the other flavours' public
+// and fields use), one per handler (with the coerce/validate callbacks of AnnotationBase.8.cs where it holds them), named as the other flavours' public
 // annotation properties (AllowRotate, BorderVisible, CornerRoundRadius ...), with the field defaults of AnnotationBase.cs.
 using System.ComponentModel;
 using System.Windows;
@@ -40,9 +40,9 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         public static readonly DependencyProperty ArrowStyleEndProperty =
             DependencyProperty.Register("ArrowStyleEnd", typeof(ElvaRo.RenderingDefinitions.ArrowStyle), typeof(AnnotationBase), new PropertyMetadata((object)ElvaRo.RenderingDefinitions.ArrowStyle.Arrow, OnArrowStyleEndChanged));
         public static readonly DependencyProperty ArrowEndAspectRatioProperty =
-            DependencyProperty.Register("ArrowEndAspectRatio", typeof(double), typeof(AnnotationBase), new PropertyMetadata((object)1.0, OnArrowEndAspectRatioChanged));
+            DependencyProperty.Register("ArrowEndAspectRatio", typeof(double), typeof(AnnotationBase), new PropertyMetadata((object)1.0, OnArrowEndAspectRatioChanged, CoerceArrowEndAspectRatio), ValidateArrowEndAspectRatio);
         public static readonly DependencyProperty AllowRotateProperty =
-            DependencyProperty.Register("AllowRotate", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, OnAllowRotateChanged));
+            DependencyProperty.Register("AllowRotate", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, OnAllowRotateChanged, CoerceAllowRotate));
         public static readonly DependencyProperty AllowAnchorAdjustProperty =
             DependencyProperty.Register("AllowAnchorAdjust", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, OnAnchorAdjustByMouseChanged));
         public static readonly DependencyProperty AllowResizeProperty =
@@ -62,11 +62,11 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         public static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(string), typeof(AnnotationBase), new PropertyMetadata((object)"Annotation", OnTextChanged));
         public static readonly DependencyProperty AutoSizePaddingProperty =
-            DependencyProperty.Register("AutoSizePadding", typeof(int), typeof(AnnotationBase), new PropertyMetadata((object)12, AutoSizePaddingChanged));
+            DependencyProperty.Register("AutoSizePadding", typeof(int), typeof(AnnotationBase), new PropertyMetadata((object)12, AutoSizePaddingChanged, CoerceAutoSizePadding), ValidateAutoSizePadding);
         public static readonly DependencyProperty RotateAngleProperty =
-            DependencyProperty.Register("RotateAngle", typeof(double), typeof(AnnotationBase), new PropertyMetadata((object)0.0, RotateAngleChanged));
+            DependencyProperty.Register("RotateAngle", typeof(double), typeof(AnnotationBase), new PropertyMetadata((object)0.0, RotateAngleChanged, CoerceRotateAngle));
         public static readonly DependencyProperty CornerRoundRadiusProperty =
-            DependencyProperty.Register("CornerRoundRadius", typeof(int), typeof(AnnotationBase), new PropertyMetadata((object)10, CornerRoundRadiusChanged));
+            DependencyProperty.Register("CornerRoundRadius", typeof(int), typeof(AnnotationBase), new PropertyMetadata((object)10, CornerRoundRadiusChanged, CoerceCornerRoundRadius), ValidateCornerRoundRadius);
         public static readonly DependencyProperty LayerGroupingProperty =
             DependencyProperty.Register("LayerGrouping", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)false, LayerGroupingChanged));
         #endregion

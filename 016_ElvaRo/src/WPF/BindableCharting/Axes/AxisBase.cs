@@ -1236,6 +1236,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         #endregion
 
         #region EndPointLabelsVisible
+        /// <summary>Implementation of EndPointLabelsVisible dependency property (registered for the handler below, the field's default).</summary>
+        public static readonly DependencyProperty EndPointLabelsVisibleProperty =
+            DependencyProperty.Register("EndPointLabelsVisible", typeof(bool), typeof(AxisBase), new PropertyMetadata(false, (PropertyChangedCallback) EndPointLabelsVisibleChanged));
+
+        /// <summary>
+        /// Gets or sets whether the labels of the axis end points are shown. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets whether the labels of the axis end points are shown. This is a dependency property.")]
+        public bool EndPointLabelsVisible
+        {
+            get { return (bool)GetValue(EndPointLabelsVisibleProperty); }
+            set { SetValue(EndPointLabelsVisibleProperty, value); }
+        }
+
         internal static void EndPointLabelsVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var axis = (AxisBase)d;
@@ -1252,6 +1266,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         #endregion
 
         #region PreferEndPointLabelsOverNearbyMajorTick
+        /// <summary>Implementation of PreferEndPointLabelsOverNearbyMajorTick dependency property (registered for the handler below, the field's default).</summary>
+        public static readonly DependencyProperty PreferEndPointLabelsOverNearbyMajorTickProperty =
+            DependencyProperty.Register("PreferEndPointLabelsOverNearbyMajorTick", typeof(bool), typeof(AxisBase), new PropertyMetadata(false, (PropertyChangedCallback) PreferEndPointLabelsOverNearbyMajorTickChanged));
+
+        /// <summary>
+        /// Gets or sets whether an end point label is preferred over a nearby major tick label. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets whether an end point label is preferred over a nearby major tick label. This is a dependency property.")]
+        public bool PreferEndPointLabelsOverNearbyMajorTick
+        {
+            get { return (bool)GetValue(PreferEndPointLabelsOverNearbyMajorTickProperty); }
+            set { SetValue(PreferEndPointLabelsOverNearbyMajorTickProperty, value); }
+        }
+
         internal static void PreferEndPointLabelsOverNearbyMajorTickChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var axis = (AxisBase)d;
@@ -1268,6 +1296,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         #endregion
 
         #region EndPointMajorTickThreshold
+        /// <summary>Implementation of EndPointMajorTickThreshold dependency property (registered for the handler below, the field's default).</summary>
+        public static readonly DependencyProperty EndPointMajorTickThresholdProperty =
+            DependencyProperty.Register("EndPointMajorTickThreshold", typeof(int), typeof(AxisBase), new PropertyMetadata(-1, (PropertyChangedCallback) EndPointMajorTickThresholdChanged));
+
+        /// <summary>
+        /// Gets or sets the end point major tick threshold. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets the end point major tick threshold. This is a dependency property.")]
+        public int EndPointMajorTickThreshold
+        {
+            get { return (int)GetValue(EndPointMajorTickThresholdProperty); }
+            set { SetValue(EndPointMajorTickThresholdProperty, value); }
+        }
+
         internal static void EndPointMajorTickThresholdChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var axis = (AxisBase)d;

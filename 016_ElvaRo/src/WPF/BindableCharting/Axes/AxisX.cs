@@ -74,10 +74,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         [NonSerialized]
         internal double m_panOffsetEnd;
         [NonSerialized]
-        internal float m_titleSize;
-        [NonSerialized]
-        internal float m_unitsSize;
-        [NonSerialized]
         internal float m_extraOffset;
         [NonSerialized]
         internal List<ScaleBreak> m_listScaleBreaks;
@@ -2359,14 +2355,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     m_title.m_fCachedSize = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, sizeCalculation).Height;
                     // The title gets extra padding that grows with the log of its font size.
-                    m_title.m_fLayoutValue = (float)Math.Log(m_title.m_font.Size, 10.0) * 5f;
-                    m_title.m_fCachedSize += m_title.m_fLayoutValue;
+                    m_title.m_fAxisTitleSizeInc = (float)Math.Log(m_title.m_font.Size, 10.0) * 5f;
+                    m_title.m_fCachedSize += m_title.m_fAxisTitleSizeInc;
                 }
-                m_titleSize = m_title.m_fCachedSize;
+                m_fTitleHeight = m_title.m_fCachedSize;
             }
             else
             {
-                m_titleSize = 0f;
+                m_fTitleHeight = 0f;
             }
             if (m_units != null && m_units.m_bVisible)
             {
@@ -2374,11 +2370,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     m_units.m_fCachedSize = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, sizeCalculation).Height;
                 }
-                m_unitsSize = m_units.m_fCachedSize;
+                m_fUnitsHeight = m_units.m_fCachedSize;
             }
             else
             {
-                m_unitsSize = 0f;
+                m_fUnitsHeight = 0f;
             }
             int majorTickLength = 0;
             if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
@@ -2423,7 +2419,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // needs.
             if (axisLayout != null && !axisLayout.m_bXAxisTitleAutoplacement)
             {
-                float titleOrUnitsSize = Math.Max(m_titleSize, m_unitsSize);
+                float titleOrUnitsSize = Math.Max(m_fTitleHeight, m_fUnitsHeight);
                 if (axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllBottom)
                 {
                     size += titleOrUnitsSize;
@@ -2502,7 +2498,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                size += Math.Max(m_titleSize, m_unitsSize);
+                size += Math.Max(m_fTitleHeight, m_fUnitsHeight);
             }
             // The axis line or the scale nib, whichever is thicker, is added under everything
             // else.

@@ -35,12 +35,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesSmith
         /// Gets or sets series points. This is a dependency property.
         /// </summary>
         [Description("Gets or sets series points. This is a dependency property.")]
-        public SmithSeriesPoint[] Points
+        public SmithSeriesPointCollection Points
         {
-            // The getter casts to an array, while the property is registered as
-            // SmithSeriesPointCollection, so reading it fails unless the stored value is also an
-            // array.
-            get { return (SmithSeriesPoint[])GetValue(PointsProperty); }
+            get { return GetValue(PointsProperty) as SmithSeriesPointCollection; }
             set { SetValue(PointsProperty, value); }
         }
 

@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal int m_iNextContinuousPointIndex;
 
         [NonSerialized]
-        internal List<DrawColumnsOnAxisRange<DrawColumn>> m_aCursorResolverDataPage0;
+        internal List<DrawColumnsOnAxisRange<DrawColumn>> m_aCursorResolverDataPage0 = new List<DrawColumnsOnAxisRange<DrawColumn>>();
 
         [NonSerialized]
         internal int m_iPointCountHolder;
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal double m_dPointsXAxisMaxPreviousRound;
 
         [NonSerialized]
-        internal List<DrawColumnsOnAxisRange<DrawColumn>> m_aCursorResolverDataPage1;
+        internal List<DrawColumnsOnAxisRange<DrawColumn>> m_aCursorResolverDataPage1 = new List<DrawColumnsOnAxisRange<DrawColumn>>();
 
         [NonSerialized]
         internal int m_iErrorPointCountHolder;

@@ -727,6 +727,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				m_listBlocksFirstSheet.Clear();
 			if (m_listBlocksSecondSheet != null)
 				m_listBlocksSecondSheet.Clear();
+			// The cursor resolver ranges are rebuilt with the draw data (HighLowSeriesBase.FreeDrawData clears its pair too).
+			if (m_aCursorResolverDataPage0 != null)
+				m_aCursorResolverDataPage0.Clear();
+			if (m_aCursorResolverDataPage1 != null)
+				m_aCursorResolverDataPage1.Clear();
 
 			m_fAccumulatedShift = 0f;
 			m_stat.PointCount = m_iActualPointCount;

@@ -170,8 +170,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 			bool insertSmoothed = needDataAdjustOnAxisChange() && CheckSurfaceSizeForGPU(m_iSizeX, m_iSizeZ);
 			bool recalculateSmoothing = insertSmoothed;
 
-			// The existing normals are reused only if both the back and front-and textures exist
-			// and the back texture was built for the current grid size.
+			// The static index buffer (rbofm) is reused only if it and the cached surface (rbofn) exist
+			// and were built for the current grid size.
 			bool doInsertNormals = (rbofn != null
 				&& m_iCacheSurfaceSizeX == m_iSizeX
 				&& m_iCacheSurfaceSizeZ == m_iSizeZ
@@ -261,8 +261,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 
 			ElvaRo.RenderingEngine.DrawData th = null;
 
-			// The smooth normals texture takes priority over the one-back texture. The same field
-			// is written back after the renderer call, because it may replace the handle.
+			// The surface draw data (rbofg) takes priority over its cache (rbofn). The same field
+			// is written back after the renderer call, because it may replace the draw data.
 			if (rbofg != null)
 			{
 				th = rbofg;
@@ -454,13 +454,13 @@ namespace ElvaRo.WPF.Charting.Series3D
 					lightFlip = !lightFlip;
 				}
 
-				// The texture is updated only when the renderer still reports a valid handle.
+				// The draw data is updated only when it holds vertices with normals.
 				// Otherwise only the data has shifted.
 				if (re.DrawData3DContainsPrimitiveVerticesWithNormals(th))
 				{
 					m_axisY.ValuesToCoordinates(rowValuesY, view.m_dimensions.m_dHeight, ref m_fYData_scaled);
 
-					// A dynamic texture is shifted in place. A static texture is rebuilt from the
+					// Indexed draw data is shifted in place. Triangle draw data is rebuilt from the
 					// row before last, which the loop below rescales from the data.
 					if (re.IsDrawData3DIndexed(th))
 					{
@@ -483,9 +483,9 @@ namespace ElvaRo.WPF.Charting.Series3D
 							rbofn = th;
 						}
 
-						// After a smoothed insert, the front textures are reset to non-smooth from
-						// th. The smooth source is dropped, so the code below stores th as the
-						// one-back texture.
+						// After a smoothed insert, the static vertex and index buffers are stored from
+						// th. The surface slot is dropped, so the code below stores th as the
+						// cached surface.
 						if (recalculateSmoothing)
 						{
 							rbofl = re.StoreVertexBufferDataFrom3DVertices(
@@ -497,8 +497,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 									rbofm, th, false);
 							}
 
-							// The normals format follows the texture: X16 is kept and anything
-							// else becomes NotSet.
+							// The static draw data type follows th: textured is kept and anything
+							// else becomes a plain triangle list.
 							if (re.Get3DDDType(th) == DrawDataType3D.TexturedTriangleListPrimitives)
 							{
 								rbofq = DrawDataType3D.TexturedTriangleListPrimitives;
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						}
 
 
-						// Static texture insert.
+						// Triangle draw data insert.
 						re.InsertRowBackAndScrollToSurfaceGrid3DTriangleDrawData(th,
 																		dataSizeX,
 																		dataSizeZ,
@@ -537,8 +537,8 @@ namespace ElvaRo.WPF.Charting.Series3D
 					}
 				}
 
-				// This runs for both texture paths. If the smooth source was cleared above, th
-				// goes into the one-back slot.
+				// This runs for both draw data paths. If the surface slot was cleared above, th
+				// goes into the cache slot.
 				if (rbofg != null)
 				{
 					rbofg = th;

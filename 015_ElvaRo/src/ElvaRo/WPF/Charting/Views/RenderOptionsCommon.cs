@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting.Views
 				// 3D setting cannot overwrite it.
 				if (m_Chart.ActiveView is View2D && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectX() == 11)
 				{
-					(m_Chart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
+					(m_Chart.m_rd as global::ElvaRo.RenderingEngine11.RenderingEngine11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
 					m_Chart.RequestInvalidate();
 				}
 			}
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting.Views
 				// view is not a View2D.
 				if (!(m_Chart.ActiveView is View2D) && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectX() == 11)
 				{
-					(m_Chart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
+					(m_Chart.m_rd as global::ElvaRo.RenderingEngine11.RenderingEngine11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
 					m_Chart.RequestInvalidate();
 				}
 			}
@@ -176,9 +176,9 @@ namespace ElvaRo.WPF.Charting.Views
 				}
 				// The offset reaches the device only on the DirectX 11 renderer. Other renderers
 				// keep the stored value without using it.
-				if (m_Chart.m_rd is RendererDX11)
+				if (m_Chart.m_rd is global::ElvaRo.RenderingEngine11.RenderingEngine11)
 				{
-					(m_Chart.m_rd as RendererDX11).LineOffset = ChartHelpers.ToDevicePoint(m_LineOffset);
+					(m_Chart.m_rd as global::ElvaRo.RenderingEngine11.RenderingEngine11).LineOffset = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRD(m_LineOffset);
 					m_Chart.RequestInvalidate();
 				}
 			}
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting.Views
 			if (oldQuality != m_fontsQuality)
 			{
 				m_Chart.HighqualityFontConflictCheck();
-				m_Chart.m_rd.SetFontsQuality((DeviceFontsQuality)m_fontsQuality);
+				m_Chart.m_rd.SetFontsQuality((global::ElvaRo.RenderingDefinitions.FontsRenderingQuality)m_fontsQuality);
 				// The visited list is shared across the whole recursive walk so nodes reachable by
 				// several paths, or through cycles, are walked once.
 				List<object> visited = new List<object>(100000);
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting.Views
 				{
 					TitleBase title = value as TitleBase;
 					if (title != null)
-						title.m_renderedRectangle = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+						title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 
 					if (visited.Contains(value))
 						continue;

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				m_transparencyRenderMode = value;
 				if (m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles)
 				{
-					ReportMessage(MessageSeverity.Information, MessageType.PerformanceWarning, LicensingMessageStrings.TransparencyRenderModeOdering, null, false, null, null);
+					OnChartMessage(MessageSeverity.Information, MessageType.PerformanceWarning, LicensingMessageStrings.TransparencyRenderModeOdering, null, false, null, null);
 				}
 				return true;
 			}

@@ -2,7 +2,7 @@
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using ElvaRo.DirectX;
+
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Views.View3D

@@ -15,6 +15,8 @@ using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
+    // The zoom-to-fit passes compute in the engine's PointFloat (InternalExtensions.SizeAsRDPF/SizeToPF and its operators).
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// 3D view base class.
     /// </summary>
@@ -1940,7 +1942,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return base.HandleDeviceMoveAction(eventArguments, false, interactiveObject);
 
             // Dragging, resizing or rotating marks the object as moved by the user. Any listed
-            // state, or an always-handled object, counts as handled.
+            // state, or an object the pointer is over, counts as handled.
             if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.IdleOver
                 || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag
                 || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Resize
@@ -1958,14 +1960,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
                 bHandled = true;
             }
-            else if (interactiveObject.m_bAlwaysHandled)
+            else if (interactiveObject.m_bMouseIsOver)
             {
                 bHandled = true;
             }
 
-            // The first handled object becomes the active one; an existing active object is kept.
-            if (bHandled && m_userInteraction.ActiveObject == null)
-                m_userInteraction.ActiveObject = interactiveObject;
+            // The first handled object becomes the moused object; an existing one is kept.
+            if (bHandled && mibMouseOn.Item == null)
+                mibMouseOn.Item = interactiveObject;
 
             return bHandled;
         }

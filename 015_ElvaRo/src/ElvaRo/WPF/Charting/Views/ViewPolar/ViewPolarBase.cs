@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
                         // The first sector not reported Outside becomes rbgkq and stops the
                         // search.
-                        if (mousedObj.m_interactionState != MouseHitResult.Outside)
+                        if (mousedObj.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
                             mibMouseOn.Item = mousedObj;
                             return true;
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// </summary>
         internal override IEnumerator GetLegedBoxObjectContainersIterator()
         {
-            return new ALStaticFrontToBackEnumerator(new IList[] { m_listPolarLineSeries, m_listAreaSeriesPolar, m_listSectors, m_listIntensityGridSeries }, false);
+            return new MultiListEnumerator(new IList[] { m_listPolarLineSeries, m_listAreaSeriesPolar, m_listSectors, m_listIntensityGridSeries }, false);
         }
 
 
