@@ -644,28 +644,28 @@ namespace ElvaRo.WPF.Charting
             // the resize timer.
             if (this.m_renderOptions != null && this.m_renderOptions.m_bUpdateOnResize)
             {
-                DpiHelper.rjqzm();
+                DpiHelper.UpdateDpiFromSystem();
                 this.FreeDrawData(false);
                 this.ApplySize(width, height, true);
                 // The repaint and invalidate happen only when m_renUpdateThreadState is ResizeEventConsumptionRedepiction or InitialResizeEventConsumptionRedepiction. In any
                 // other state, the size is applied and nothing is redrawn.
                 if (this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
                 {
-                    this.rjpnb();
+                    this.UpdateChartNow();
                     base.InvalidateVisual();
                     return;
                 }
             }
             else
             {
-                // rjpel is also locked by OnResizeTimerTick, so the flags rjpdb and m_resizeState are
+                // m_updateLock is also locked by OnResizeTimerTick, so the flags rjpdb and m_resizeState are
                 // changed consistently between the resize path and the timer.
-                lock (this.rjpel)
+                lock (this.m_updateLock)
                 {
                     if (this.rjpdb)
                     {
                         this.rjpdb = false;
-                        this.rjoku();
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this);
                     }
                     // RefreshRequestWaitFlush is left as it is. Any other state becomes UpdateOnUiThreadWaitFlush while a resize is
                     // pending.
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.Charting
             this.rjpdd.Stop();
             this.FreeDrawData(false);
             this.rjpdb = true;
-            lock (this.rjpel)
+            lock (this.m_updateLock)
             {
                 this.m_iUpdateCount--;
                 // Both pending states, UpdateOnUiThreadWaitFlush and RefreshRequestWaitFlush, become WidthAndHeightUpdate under the lock.
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.Charting
                 // Applying a size after disposal throws, instead of touching released engines.
                 throw new ChartException(this, MessageType.DisposedObjectAction, global::xtpes.rjwxm(58505), true);
             }
-            this.rjpno();
+            this.RenewDpiStatus();
             // A true result means the size was unchanged with no conversion. rjqhl runs and the
             // method returns true without the rest.
             if (this.UpdateStoredSize(width, height, convertToPixels))
@@ -763,9 +763,9 @@ namespace ElvaRo.WPF.Charting
             this.rjpcg = (int)height;
             bool result = false;
 
-            if (!this.rjpep || this.rjpbf || this.rjpfa)
+            if (!this.m_bUpdatePending || this.rjpbf || this.m_bHeadlessMode)
             {
-                if (this.rjpfa && !result)
+                if (this.m_bHeadlessMode && !result)
                 {
                     this.RestrictView();
                     result = true;
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.Charting
                             if (m_rd != null)
                                 this.m_rd.rjxcw(true);
 
-                            rjpno();
+                            RenewDpiStatus();
                         }
                     }
                     catch (SharpDX.SharpDXException exSharpDX)
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.Charting
             // Nothing is drawn without an engine, or outside the two states ResizeEventConsumptionRedepiction and InitialResizeEventConsumptionRedepiction.
             if (this.m_rd != null && (this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction))
             {
-                this.m_rd.rjoei(rectanglRD, 0d, ColorRD.White, ColorRD.White, ref this.rbjem);
+                this.m_rd.MakeRectangle(rectanglRD, 0d, ColorRD.White, ColorRD.White, ref this.rbjem);
             }
         }
 
@@ -967,9 +967,9 @@ namespace ElvaRo.WPF.Charting
                 this.m_viewPie3D.FreeAllLegendBoxIconData();
                 this.m_viewPie3D.PendingFreeLegendBoxIconData();
             }
-            this.rjpox();
-            this.rjprx();
-            this.rjpry();
+            this.FreeViewsDrawData();
+            this.FreeScrollBarDrawData();
+            this.FreeAllFillDrawData();
             this.ResetTitlePosition();
             if (this.m_title != null)
             {

@@ -55,10 +55,10 @@ namespace ElvaRo.WPF.Charting.TypeConverters
     private object From_ByteArray(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
     {
       TreeBinarySerializer serializer = new TreeBinarySerializer();
-      serializer.SerializationSelection = TreeBinarySerializer.SerializationSelectionEnum.AllPublicProperties;
+      serializer.SerializationSelection = TreeBinarySerializer.MemberKind.property;
       MemoryStream bin = new MemoryStream(value as byte[]);
 
-      TreeBinarySerializer.ItemDataSet set = TreeBinarySerializer.ItemDataSet.Serialize(bin);
+      TreeBinarySerializer.ItemDataSet set = TreeBinarySerializer.ItemDataSet.Load(bin);
       object ret = TreeBinarySerializer.Deserialize(set);
 
       bin.Dispose();
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.TypeConverters
     private byte[] To_ByteArray(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
     {
       TreeBinarySerializer serializer = new TreeBinarySerializer();
-      serializer.SerializationSelection = TreeBinarySerializer.SerializationSelectionEnum.AllPublicProperties;
+      serializer.SerializationSelection = TreeBinarySerializer.MemberKind.property;
       TreeBinarySerializer.ItemDataSet itemSet = serializer.Serialize(value);
 
       MemoryStream stream = new MemoryStream();

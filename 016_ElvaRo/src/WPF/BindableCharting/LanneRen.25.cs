@@ -730,8 +730,9 @@ namespace ElvaRo.WPF.BindableCharting
                     }
                 }
 
-                // The text is assigned before the null check that follows, so the check does not
-                // protect this assignment.
+                // The credit annotation is made on first use, as in DrawMapPoweredByText (no part creates it elsewhere).
+                if (m_annotationMapPowered == null)
+                    m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
                 m_annotationMapPowered.m_strText = strPoweredBy;
 
                 // init

@@ -104,12 +104,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         }
 
         /// <summary>
-        /// Update zoom cursor on mouse wheel, if zooming is enabled.
+        /// Updates the zoom cursor on a key release or press, if zooming is enabled (the chart's key handler calls it; 016 ViewXY.KeyStateChanged).
         /// </summary>
-        /// <param name="eventArgs">Wheel event arguments.</param>
+        /// <param name="keyCode">Key.</param>
         /// <param name="modifiers">Modifier keys state.</param>
-        /// <param name="wheelState">Wheel state.</param>
-        internal void UpdateWheelZoomCursor(xtozd eventArgs, ModKeys modifiers, xtoyu wheelState)
+        /// <param name="eventType">Key event type.</param>
+        internal void KeyStateChanged(global::ElvaRo.Common.InternalEnums.CommonKey keyCode, ModKeys modifiers, global::ElvaRo.Common.InternalEnums.KeyEventType eventType)
         {
             if (m_Parent == null)   // Safety
             {
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // The cursor is updated only while no object is stored in mibMouseOn.Item.
             if (mibMouseOn.Item == null)
             {
-                if (wheelState == xtoyu.rjnkb || wheelState == xtoyu.rjnkc)
+                if (eventType == global::ElvaRo.Common.InternalEnums.KeyEventType.Up || eventType == global::ElvaRo.Common.InternalEnums.KeyEventType.Press)
                     if (anyAxisVerticalLimitActionZoom || m_zoomPanOptions.m_mouseWheelZooming != 0)
                         SetZoomCursor(modifiers);
             }

@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (useMarginLimit)
             {
-                SetMouseMarginLimits(mouseLimitWidth, mouseLimitHeight, useMarginLimit);
+                StartPanning(mouseLimitWidth, mouseLimitHeight, useMarginLimit);
             }
 
             if (m_zoomedXAxis == null && m_zoomedYAxis == null)

@@ -1,5 +1,6 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.3.cs (UpdatePanStartAxisMinMax): declared in no 015/023
-// file; ViewXY.5 Pan calls it (016 ViewXY.6 Pan, same order). Namespace ElvaRo.WPF.BindableCharting -> ElvaRo.WPF.Charting.
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.3.cs (UpdatePanStartAxisMinMax, StartPanning): declared in no 015/023
+// file; ViewXY.5 Pan calls the first (016 ViewXY.6 Pan, same order), ViewXY.5 PanStart (= 016 PreparePan) the second. StartPanning's
+// chart fields: touch-down = m_fTouchPanStartX/Y (016 m_fTouchDownX/Y), pointer-down = rjpec (016 m_d2UserInteractiveDeviceDownEventCoord). Namespace ElvaRo.WPF.BindableCharting -> ElvaRo.WPF.Charting.
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting.Axes;
 
@@ -21,6 +22,30 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			foreach (var axCur in m_listYAxes ?? new List<AxisY>()) {
 				axCur.m_dPanStartMin = axCur.m_dMinimum;
 				axCur.m_dPanStartMax = axCur.m_dMaximum;
+			}
+		}
+
+		/// <summary>
+		/// Records the pan start point: on the chart (touch-down or pointer-down pair) and on every axis.
+		/// </summary>
+		internal void StartPanning(int startX, int startY, bool touch = false) {
+			// A touch start is stored in the touch-down fields. A pointer start goes to the device
+			// down coordinate, and the other pair of fields is left unchanged.
+			if (m_Chart != null) {
+				if (touch) {
+					m_Chart.m_fTouchPanStartX = startX;
+					m_Chart.m_fTouchPanStartY = startY;
+				}
+				else {
+					m_Chart.rjpec = new ElvaRo.RenderingDefinitions.Double2(startX, startY);
+				}
+			}
+			// Every X axis and then every Y axis receives the same start point. A null axis list is treated as empty.
+			foreach (var axCur in m_listXAxes ?? new List<AxisX>()) {
+				axCur.StartPanning(this, startX, startY);
+			}
+			foreach (var axCur in m_listYAxes ?? new List<AxisY>()) {
+				axCur.StartPanning(this, startX, startY);
 			}
 		}
 	}

@@ -1715,7 +1715,7 @@ namespace ElvaRo.Common.InternalExtensions
             // the given element.
             CoordXY cxy = source.GetPosition(relative).ToCoordXY(true);
             var res = new UserInteractiveDeviceEventArgs(state, cxy, delta, eventType, 0, source.Handled);
-            res.OriginalMouseEventArgs = source;
+            res.MouseEventArgsOfOriginalDeviceEvent = source;
             return res;
         }
 
@@ -1730,7 +1730,7 @@ namespace ElvaRo.Common.InternalExtensions
 
             CoordXY cxy = source.GetPosition(relative).ToCoordXY(true);
             var res = new UserInteractiveDeviceEventArgs(state, cxy, 0, eventType, 0, source.Handled);
-            res.OriginalMouseEventArgs = source;
+            res.MouseEventArgsOfOriginalDeviceEvent = source;
             return res;
         }
         #endregion
@@ -1781,7 +1781,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new SharedFont(font.FontFamily.Name,
                 font.Size * 72.0f / 96.0f, // converting from points to pixels as E5 does not use DPI aware fonts creation
                 font.Italic ? SharedFontStyle.Italic : SharedFontStyle.Normal,
-                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Regular,
+                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal,
                 font.Height);
         }
 
@@ -1792,7 +1792,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new SharedFont(font.Family.Source,
                 (float)font.Size * 72.0f / 96.0f, // converting from points to pixels as E5 does not use DPI aware fonts creation
                 font.Italic ? SharedFontStyle.Italic : SharedFontStyle.Normal,
-                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Regular, (float)font.Size);
+                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal, (float)font.Size);
         }
 
         internal static WpfFont ToPlatFont(this SharedFont font, IChartNodeInt owner = null)

@@ -7,6 +7,9 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Axes;
 using Color = System.Windows.Media.Color;
+// The image-provider names are the engine's bitmap data classes (as in ChartTools.cs).
+using IBaseProvider = ElvaRo.RenderingDefinitions.IBitmapData;
+using AlignedProviderWPF = ElvaRo.RenderingEngine.BitmapDataWpf;
 
 namespace ElvaRo.WPF.Charting
 {

@@ -20,6 +20,12 @@ namespace ElvaRo.WPF.Charting
 {
     // The global namespace Graphics (015 src/Graphics vertex types) hides System.Drawing.Graphics at file level.
     using Graphics = System.Drawing.Graphics;
+    // The image-provider names are the engine's bitmap data classes (016 ChartTools.VolumeSlices.cs join: IBaseProvider = IBitmapData,
+    // AlignedProviderWPF/AlignedProviderForCS = BitmapDataWpf/BitmapDataWinForms, SimpleProvider = BitmapDataBase).
+    using IBaseProvider = ElvaRo.RenderingDefinitions.IBitmapData;
+    using AlignedProviderWPF = ElvaRo.RenderingEngine.BitmapDataWpf;
+    using AlignedProviderForCS = ElvaRo.RenderingEngine.BitmapDataWinForms;
+    using SimpleProvider = ElvaRo.RenderingEngine.BitmapDataBase;
     /// <summary>
     /// Chart tools provides versatile static methods.
     /// </summary>
@@ -1079,7 +1085,7 @@ namespace ElvaRo.WPF.Charting
             if (imageList != null && imageList.Length > 0)
             {
                 // pixel format bgra, 4 bytes per pixel
-                SizeFloat size = imageList[0].GetSize();
+                ElvaRo.RenderingDefinitions.SizeFloat size = imageList[0].GetSize();
                 int widthOriginal = (int)size.Width;
                 int heightOriginal = (int)size.Height;
                 int colorImagesInRow = (int)Math.Ceiling(Math.Sqrt(imageList.Length));
@@ -1099,7 +1105,7 @@ namespace ElvaRo.WPF.Charting
                 });
 
                 // Stride is the full map width times 4 bytes.
-                return new SimpleProvider(source, new SizeFloat(widthWithMask, heightWithMask), widthWithMask * 4);
+                return new SimpleProvider(source, new ElvaRo.RenderingDefinitions.SizeFloat(widthWithMask, heightWithMask), widthWithMask * 4);
             }
             return null;
         }

@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting
         internal void RenewDpiStatus()
         {
             DpiHelper.DpiAware = rbjah;
-            DpiHelper.rbiuv();
+            DpiHelper.UpdateDpiFromSystem();
             rbjaj = DpiHelper.DpiXFactor;
             rbjak = DpiHelper.DpiYFactor;
 
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
             // here.
             if (m_rd != null)
             {
-                m_rd.rbqxn(rbjaj, rbjak, rbjah);
+                m_rd.SetDpiFactor(rbjaj, rbjak, rbjah);
             }
             else
             {

@@ -899,13 +899,13 @@ namespace ElvaRo.WPF.Charting
 					m_bTouchPanStartPending = false;
 					m_fTouchPanStartX = m_fTouchCenterX;
 					m_fTouchPanStartY = m_fTouchCenterY;
-					m_viewXY.CollectPanAxes(xAxes, yAxes, true, (int)m_fTouchPanStartX, (int)m_fTouchPanStartY);
+					m_viewXY.PanStart(xAxes, yAxes, true, (int)m_fTouchPanStartX, (int)m_fTouchPanStartY);
 					m_touchPanOffset.X = 0f;
 					m_touchPanOffset.Y = 0f;
 				}
 				else
 				{
-					m_viewXY.CollectPanAxes(xAxes, yAxes, false, 0, 0);
+					m_viewXY.PanStart(xAxes, yAxes, false, 0, 0);
 				}
 				if (deltaX != 0f || deltaY != 0f)
 				{

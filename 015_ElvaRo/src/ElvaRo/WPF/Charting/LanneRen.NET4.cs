@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting
       m_renderEMFOrSVGUsesMetafile = false;
       m_bTriggerGDIRender = false;
       m_FileNameToRenderEMFToOrNull = null;
-      m_TargetImageFormat = RenderImageFormat.Bmp;
+      rbiwq = global::ElvaRo.Common.InternalEnums.Destination.Form;
 
       if( format == TargetImageFormat.Svg )
         {
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting
           string filename = System.IO.Path.GetTempFileName();
           m_FileNameToRenderEMFToOrNull = filename;
           }
-        m_TargetImageFormat = RenderImageFormat.Svg;
+        rbiwq = global::ElvaRo.Common.InternalEnums.Destination.FileSVG;
         }
       else if( format == TargetImageFormat.Emf )
         {
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting
           string filename = System.IO.Path.GetTempFileName();
           m_FileNameToRenderEMFToOrNull = filename;
           }
-        m_TargetImageFormat = RenderImageFormat.Emf;
+        rbiwq = global::ElvaRo.Common.InternalEnums.Destination.FileEMF;
         }
 
       // Bitmap formats leave this false; only EMF and SVG set it.
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting
           // formats were written by the render itself, and EMF only needs its header bounds fixed.
           m_renderImageExportFinished = SaveToFile( fileName, antialiasOptions );
           }
-        else if( m_TargetImageFormat == RenderImageFormat.Emf )
+        else if( rbiwq == global::ElvaRo.Common.InternalEnums.Destination.FileEMF )
           {
           SaveToFile_EMF_UpdateSavedFileToCorrectBounds( fileName );
           }
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.Charting
           {
             // The existing file is deleted first so the metafile render starts without one.
             ChartTools.DeleteFile( fileName );
-            SaveToFileRenderEMF( RenderImageFormat.Emf, fileName );
+            SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, fileName );
             SaveToFile_EMF_UpdateSavedFileToCorrectBounds( fileName );
             //File has been ok so far, return true
             return true;
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             ChartTools.DeleteFile( fileName );
-            SaveToFileRenderEMF( RenderImageFormat.Svg, fileName );
+            SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileSVG, fileName );
             return true;
           }
         }
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.Charting
             string filename = System.IO.Path.GetTempFileName();
             if( format == TargetImageFormat.Emf )
             {
-              SaveToFileRenderEMF( RenderImageFormat.Emf, filename );
+              SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, filename );
               SaveToFile_EMF_UpdateSavedFileToCorrectBounds( filename );
             }
             else if( format == TargetImageFormat.Svg )
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.Charting
                 SaveToFileChartRenderUpdateBackToOrig( updateType );
                 return false;
               }
-              SaveToFileRenderEMF( RenderImageFormat.Svg, filename );
+              SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileSVG, filename );
             }
             System.IO.FileStream fileStream = System.IO.File.OpenRead( filename );
             if( fileStream != null )
@@ -1205,7 +1205,7 @@ namespace ElvaRo.WPF.Charting
           GetChartRenderingUpdateStatus( out savedUpdateType );
           
             string filename = System.IO.Path.GetTempFileName();
-            SaveToFileRenderEMF( RenderImageFormat.Emf, filename );
+            SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, filename );
             // 'filename' to clipboard
             bool retStatus = SaveToFileCopyMetafileToClipboard( filename );
 

@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting
             {
                 m_bRenderOptionsChanged = false;
                 DpiHelper.Reset();
-                AdaptChartToDPI();
+                RenewDpiStatus();
                 m_bResized = true;
             }
             if (m_bGetDPIScaleAgain)
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Charting
                 // A size of 1 pixel or less is recomputed once from ActualWidth and ActualHeight.
                 // If it is still too small, the frame is skipped.
                 if (rbixd <= 1 || rbixc <= 1)
-                    AdaptChartToDPI((int)ActualWidth, (int)ActualHeight);
+                    DpiMake((int)ActualWidth, (int)ActualHeight);
 
                 if (rbixd <= 1 || rbixc <= 1)
                 {

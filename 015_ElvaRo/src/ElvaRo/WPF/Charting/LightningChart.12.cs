@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.Charting
 			bool bExceptionalCircumstances = false;
 			if( map != null )
 			{
-				if( ( map.m_mapType != ElvaRo.WPF.Charting.Maps.MapType.None ) && map.m_bApplyMercatorScaleOnFirstDrawAtAnyProjection )
+				if( ( map.m_mapType != ElvaRo.WPF.Charting.Maps.Map.MapType.Off ) && map.m_bApplyMercatorScaleOnFirstDrawAtAnyProjection )
 				{
 					bExceptionalCircumstances = true;
 				} 
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting
 			double newY = distance_Y;
 			// Against view width, a fixed Y axis or the first Mercator draw, the range changes
 			// only when a map is present.
-			if( ( this.m_viewXY.m_zoomPanAspectRatioSolveAgainst == ElvaRo.WPF.Charting.Views.View2D.ZoomPanAspectRatioSolveAgainst.ViewWidth ) || ( ( axisY.m_yAxisStyle == ElvaRo.WPF.Charting.Axes.AxisXYBase.YAxisStyle.Fixed ) || bExceptionalCircumstances ) )
+			if( ( this.m_viewXY.ZoomPanStateInternal == ElvaRo.WPF.Charting.Views.View2D.ZoomPanState.Panning ) || ( ( axisY.m_enumMouseActionState == ElvaRo.WPF.Charting.Axes.AxisXYBase.AxisAction.DraggingAxis ) || bExceptionalCircumstances ) )
 			{
 				if( map != null )
 				{
@@ -814,12 +814,12 @@ namespace ElvaRo.WPF.Charting
 			bool xA = false;
 			if( !no_change )
 			{
-				axisX.FullZoomUpdateAndSynch( ref xA );
+				axisX.RaiseRangeChangedEvent( ref xA );
 			} 
 			bool yA = false;
 			if( !no_change2 )
 			{
-				axisY.FullZoomUpdateAndSynch( ref yA );
+				axisY.RaiseRangeChangedEvent( ref yA );
 			} 
 			return xA | yA;
 		}
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.Charting
 				bool bSetAddressingMode = false;
 				// Sampler addressing is restored afterwards only when the renderer supports
 				// reading it back.
-				if( m_rd.SupportsCachedCustomSamplerState() )
+				if( m_rd.SupportGettingSamplerState() )
 				{
 					originalAddressU = (ElvaRo.RenderingDefinitions.TextureAddress) m_rd.GetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressU );
 					originalAddressV = (ElvaRo.RenderingDefinitions.TextureAddress) m_rd.GetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressV );
@@ -842,9 +842,9 @@ namespace ElvaRo.WPF.Charting
 				// texture.
 				m_rd.SetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddress.Clamp );
 				m_rd.SetSamplerState( 0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddress.Clamp );
-				m_rd.SetTextureFiltering( this.m_viewXY.m_mapTextureFiltering );
-				m_rd.PipelineSetAndAutoapplyEffect( m_rd.FetchEffect( ElvaRo.RenderingDefinitions.EffectFlags.BlurEffect, null ) );
-				m_rd.TextureBeginScene( global::tawgm.rbqwg(75216) );
+				m_rd.SetClipRect( this.m_viewXY.rblup );
+				m_rd.CurrentEffectSet( m_rd.LoadEffect( ElvaRo.RenderingDefinitions.EffectFlags.BlurEffect, null ) );
+				m_rd.CurrentEffectSetTechnique( global::tawgm.rbqwg(75216) );
 				foreach( ElvaRo.WPF.Charting.Maps.TileLayer tl in this.m_viewXY.m_map.m_listTileLayers )
 				{
 					if( tl.m_bVisible && ( tl.m_bAboveVectorMap == aboveVectorMap ) && tl.HasLicenseData() )
@@ -853,20 +853,20 @@ namespace ElvaRo.WPF.Charting
 						bool bAlpha = ( tl.m_iAlphaLevel < 255 );
 						if( bAlpha )
 						{
-							m_rd.PipelinePush();
+							m_rd.CurrentEffectBegin();
 							{
-								m_rd.PipelinePushCurTransparency( global::tawgm.rbqwg(75206), tl.m_iAlphaLevel / 255.0F );
-								m_rd.PipelineApplyUpdateGlobalEffect();
+								m_rd.CurrentEffectSetValue( global::tawgm.rbqwg(75206), tl.m_iAlphaLevel / 255.0F );
+								m_rd.CurrentEffectCommitChanges();
 							} 
-							m_rd.SetDrawCall( 0 );
+							m_rd.CurrentEffectBeginPass( 0 );
 						}
 // Draw current tileset
 						tl.Draw( true );
 						// Pops must pair with the pushes made above for the same layer.
 						if( bAlpha )
 						{
-							m_rd.PipelinePopCurTransparency();
-							m_rd.PipelinePop();
+							m_rd.CurrentEffectEndPass();
+							m_rd.CurrentEffectEnd();
 						}
 					}
 				}
@@ -891,13 +891,13 @@ namespace ElvaRo.WPF.Charting
 			// the end, since drawing the footer can change it.
 			if( !bUpdateDrawCall )
 			{
-				if( this.rbjfw.m_type == BackgroundFillType.Filter )
+				if( this.rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG )
 				{
-					matOld = this.m_rdGDI.m_filter.m_transform;
+					matOld = this.m_rdGDI.m_graphicsSVG.Transform;
 				} 
 				else
 				{
-					matOld = this.m_rdGDI.m_brush.Transform;
+					matOld = this.m_rdGDI.m_graphics.Transform;
 				} 
 			} 
 			if( bHaveLogoTilesInMap2 || bHaveLogoTilesForest2 || bHaveLogoTilesPale2 || bHaveLogoTilesNight2 || bHaveLogoTilesDark2 )
@@ -920,15 +920,15 @@ namespace ElvaRo.WPF.Charting
 				} 
 				if( this.m_annotationMapPowered != null )
 				{
-					this.m_annotationMapPowered.UpdateOnceOnLoad( m_viewXY );
+					this.m_annotationMapPowered.SetNewParent( m_viewXY );
 					this.m_annotationMapPowered.m_strText = sFooter;
-					if( this.m_annotationMapPowered.m_textStyle.m_renderer4_font != null )
+					if( this.m_annotationMapPowered.m_textStyle.FontInternal != null )
 					{
 						// The old font is disposed before being replaced to release it.
-						this.m_annotationMapPowered.m_textStyle.m_renderer4_font.Dispose();
+						this.m_annotationMapPowered.m_textStyle.FontInternal.Dispose();
 					} 
-					this.m_annotationMapPowered.m_textStyle.m_fontStyle = FontTools.CreateFontStyle( global::ElvaRo.WPF.Charting.DefaultFonts._11BoldSegoeUI );
-					this.m_annotationMapPowered.m_textStyle.m_renderer4_font = ChartHelper.CalcFont( this.m_annotationMapPowered.m_textStyle.m_fontStyle, null );
+					this.m_annotationMapPowered.m_textStyle.m_font = global::ElvaRo.WPF.Charting.DefaultFonts.Create( FontUsage.AnnotationMapPowered );
+					this.m_annotationMapPowered.m_textStyle.FontInternal = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont( this.m_annotationMapPowered.m_textStyle.m_font, null );
 					this.m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
 					this.m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
 					this.m_annotationMapPowered.m_shadow.m_bVisible = false;
@@ -950,24 +950,24 @@ namespace ElvaRo.WPF.Charting
 					this.m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
 					if( bUpdateDrawCall )
 					{
-						SetAnnotationDrawCallData( this.m_annotationMapPowered.m_axisX.m_dMinimum, this.m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
+						rbjyl( this.m_annotationMapPowered.m_axisX.m_dMinimum, this.m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
 					}
 					else
 					{
-						GetExistingAnnotationDrawData( this.m_annotationMapPowered.m_axisX.m_dMinimum, this.m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
+						RenderAnnotation( this.m_annotationMapPowered.m_axisX.m_dMinimum, this.m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
 						this.m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
 					}
 				}
 			} 
 			if( !bUpdateDrawCall )
 			{
-				if( this.rbjfw.m_type == BackgroundFillType.Filter )
+				if( this.rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG )
 				{
-					this.m_rdGDI.m_filter.m_transform = matOld;
+					this.m_rdGDI.m_graphicsSVG.Transform = matOld;
 				} 
 				else
 				{
-					this.m_rdGDI.m_brush.Transform = matOld;
+					this.m_rdGDI.m_graphics.Transform = matOld;
 				} 
 			} 
 		}

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting {
             // For ColorOverBitmap the color pass is deferred until after the bitmap, so the color
             // is drawn over the image.
             if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap) {
-                m_rd.DrawRotatedRectBordered(pivotPoint, (PointFloat)location, (SizeFloat)markerSize, fillColor, colorEnd, (global::ElvaRo.RenderingDefinitions.Direction)enumDirection, angle, (global::ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, borderColor, borderColor2);
+                m_rd.DrawRotatedRectBordered(pivotPoint.ToRenderingType(), new ElvaRo.RenderingDefinitions.PointFloat(location.X, location.Y), new ElvaRo.RenderingDefinitions.SizeFloat(markerSize.Width, markerSize.Height), fillColor, colorEnd, (global::ElvaRo.RenderingDefinitions.Direction)enumDirection, angle, (global::ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, borderColor, borderColor2);
             }
             if (clipToGraph) {
                 m_rd.SetClipRect(previousClip);
@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Charting {
                 }
             }
             if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap) {
-                m_rd.DrawRotatedRectBordered(pivotPoint, (PointFloat)location, (SizeFloat)markerSize, fillColor, colorEnd, (global::ElvaRo.RenderingDefinitions.Direction)enumDirection, angle, (global::ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, borderColor, borderColor2);
+                m_rd.DrawRotatedRectBordered(pivotPoint.ToRenderingType(), new ElvaRo.RenderingDefinitions.PointFloat(location.X, location.Y), new ElvaRo.RenderingDefinitions.SizeFloat(markerSize.Width, markerSize.Height), fillColor, colorEnd, (global::ElvaRo.RenderingDefinitions.Direction)enumDirection, angle, (global::ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, borderColor, borderColor2);
             }
         }
     }

@@ -964,7 +964,7 @@ namespace ElvaRo.WPF.Charting
                         ElvaRo.RenderingEngine.DrawData drawData =
                           m_rd.MakeRectListDrawData(m_listGridFillRectsY.ToArray(),
                           drawItem.axisY.m_colorGrid, drawItem.axisY.m_colorGrid
-                          , Direction.None, 0, drawItem.axisY.m_colorGrid);
+                          , global::ElvaRo.RenderingDefinitions.Direction.None, 0, drawItem.axisY.m_colorGrid);
                         m_rd.DrawWithDrawData(drawData);
 
                         DrawData.Dispose(drawData);

@@ -952,7 +952,7 @@ namespace ElvaRo.WPF.Charting
                         GDI.DrawDataGdi drawData =
                           m_rdGDI.MakeRectListDrawData(m_listGridFillRectsY.ToArray(),
                           drawItem.axisY.m_colorGrid, drawItem.axisY.m_colorGrid
-                          , Direction.None, 0, drawItem.axisY.m_colorGrid);
+                          , global::ElvaRo.RenderingDefinitions.Direction.None, 0, drawItem.axisY.m_colorGrid);
                         m_rdGDI.DrawWithDrawData(drawData, true);
 
                         DrawData.Dispose(drawData);

@@ -78,6 +78,11 @@ namespace ElvaRo.WPF.Charting
 		// The error level that the frame loop forces when a licence check fails, which draws the watermark (016
 		// LightningChart.Fields: the Win32 WM_PAINT value).
 		private const int WM_PAINT = 0x000F;
+		// Win32 constants that LanneRen.5/LanneRen.7/LightningChart.WPF.Charting.2 name (window messages and a SetWindowPos flag;
+		// values per the Windows SDK, as 016 LightningChart.Fields declares them).
+		private const int WM_DISPLAYCHANGE = 0x007E;
+		private const int WM_NCMOUSEMOVE = 0x00A0;
+		private const int SWP_HIDEWINDOW = 0x0080;
 
 		// The blink fill of map regions and its colour (016's m_fillBlinkOnMap, m_colorFillBlinkOnMap).
 		internal Fill rbiww;

@@ -117,6 +117,40 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
+        // FreeScrollBarDrawData / FreeAllFillDrawData (016 LightningChart.WpfImage.cs, the Bindable team's from FreeAllDrawData's calls; 023
+        // LanneRen.cs FreeDrawData calls them as rjprx/rjpry after rjpox = FreeViewsDrawData, 016 LightningChart.5:549-551 order): the chart's scroll
+        // bars' draw data (ScrollBarBase.ReleaseRenderResources = 016 ScrollBarBase.FreeDrawData) and the chart-held fills' (m_fillBackground and the
+        // blink fills rbiww/rbiwx/rbiwy = 016 m_fillBlinkOnMap/m_fillBlinkOnPolarSector/m_fillBlinkOnPolygon).
+        internal void FreeScrollBarDrawData()
+        {
+            if (m_listHorizontalScrollBars != null)
+            {
+                foreach (HorizontalScrollBar s in m_listHorizontalScrollBars)
+                {
+                    s.ReleaseRenderResources();
+                }
+            }
+            if (m_listVerticalScrollBars != null)
+            {
+                foreach (VerticalScrollBar s in m_listVerticalScrollBars)
+                {
+                    s.ReleaseRenderResources();
+                }
+            }
+        }
+
+        internal void FreeAllFillDrawData()
+        {
+            Fill[] fills = { m_fillBackground, rbiww, rbiwx, rbiwy };
+            foreach (Fill fill in fills)
+            {
+                if (fill != null)
+                {
+                    fill.FreeDrawData();
+                }
+            }
+        }
+
         /// <summary>
         /// Initialize rendering device on window when it has been created.
         /// </summary>

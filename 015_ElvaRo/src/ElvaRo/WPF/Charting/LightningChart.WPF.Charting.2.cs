@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
                             // The current shape anti-alias setting is saved and restored after the
                             // lines, so a line style's anti-aliasing does not carry over into
                             // later drawing.
-                            bool optionAntiAliased = m_rd.GetShapeAntiAliased();
+                            bool optionAntiAliased = m_rd.AntiAliasActive();
                             if (null != layerLineStyle)
                             {
                                 m_rd.EnableAntiAlias(LineAntialias.Normal == layerLineStyle.m_enumAntiAliasing);
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting
                             for (int j = 0; j < length; j++)
                             {
                                 Line line = listDrawLines[j];
-                                if (null != line.m_arMapPoints)
+                                if (null != line.rbmjj)
                                 {
                                     // With Individual style each line switches the anti-alias
                                     // setting to its own style.
@@ -198,10 +198,10 @@ namespace ElvaRo.WPF.Charting
                                         m_rd.EnableAntiAlias(LineAntialias.Normal == layerLineStyle.m_enumAntiAliasing);
                                     }
 
-                                    int pointCount = line.m_arMapPoints.Length;
+                                    int pointCount = line.rbmjj.Length;
                                     for (int k = 0; k < pointCount; k++)
                                     {
-                                        m_rd.FillShape(line.m_arMapPoints[k]);
+                                        m_rd.DrawWithDrawData(line.rbmjj[k]);
                                     }
                                 }
                             }
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting
                 // before it is used.
                 if (rbjed)
                 {
-                    BitmapResourceCheck.CompatibilityCheck(this, ref background.iImageRenderObject);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref background.iImageRenderObject);
                 }
 
                 // The native bitmap is created again when it has no index yet or its resource is
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 rbizs = !m_rd.IsTextureDisposed(background.iImageRenderObject);
-                m_rd.DrawBitmap(background.iImageRenderObject, (int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
+                m_rd.DrawTexture(background.iImageRenderObject, (int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
             }
         }
 
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting
         {
             if ((layerFill || map.m_mouseOverItem != null && region == map.m_mouseOverItem))
             {
-                if (region.m_geometry != null)
+                if (region.rboxr != null)
                 {
                     Fill coloring = null;
                     bool aaFill = false;
@@ -330,24 +330,24 @@ namespace ElvaRo.WPF.Charting
                     // Enable/disable region antialiasing
                     m_rd.EnableAntiAlias(aaFill);
 
-                    m_rd.SetDepthTest(rbjad, 0);
+                    m_rd.ClearStencil(rbjad, 0);
 
                     // Prepare region geometry data
-                    region.m_geometry.Prepare();
+                    region.rboxr.MarkVertexDataDirty();
 
-                    m_rd.FillRenderedGeometry(region.m_geometry);
+                    m_rd.DrawDataAsStencil(region.rboxr);
 
                     RegionLayer regionLayer = layer as RegionLayer;
 
                     // Detail areas whose toggle is set are blacklisted so the fill skips them. The
                     // blacklist is cleared after the region fill.
-                    if (region.DetailsAreaRenderingToggle != null && region.DetailsAreaRenderingToggle.Length > 0)
+                    if (region.rboxq != null && region.rboxq.Length > 0)
                     {
-                        for (int i = 0; i < region.DetailsAreaRenderingToggle.Length; i++)
+                        for (int i = 0; i < region.rboxq.Length; i++)
                         {
-                            if (region.DetailsAreaRenderingToggle[i])
+                            if (region.rboxq[i])
                             {
-                                m_rd.BlacklistRenderPointList(region.DetailsAreaRendering[i]);
+                                m_rd.ClearDataFromStencil(region.rboxp[i]);
                             }
                         }
                     }
@@ -370,26 +370,26 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (regionLayer.m_drawStyleRegion == Map.DrawStyle.Individual)
                         {
-                            if (null != region.m_fillArea.BitmapResource)
+                            if (null != region.m_fillArea.m_ddFill)
                             {
-                                region.m_fillArea.BitmapResource.Prepare();
+                                region.m_fillArea.m_ddFill.MarkVertexDataDirty();
                             }
-                            if (null != region.m_fillArea.GradientResource)
+                            if (null != region.m_fillArea.m_ddStencil)
                             {
-                                region.m_fillArea.GradientResource.Prepare();
+                                region.m_fillArea.m_ddStencil.MarkVertexDataDirty();
                             }
 
                             FillShape(drawBounds, region.m_fillArea, false, RectangleRD.Empty);
                         }
                         else if (regionLayer.m_drawStyleRegion == Map.DrawStyle.Options)
                         {
-                            if (null != coloring.BitmapResource)
+                            if (null != coloring.m_ddFill)
                             {
-                                coloring.BitmapResource.Prepare();
+                                coloring.m_ddFill.MarkVertexDataDirty();
                             }
-                            if (null != coloring.GradientResource)
+                            if (null != coloring.m_ddStencil)
                             {
-                                coloring.GradientResource.Prepare();
+                                coloring.m_ddStencil.MarkVertexDataDirty();
                             }
 
                             FillShape(drawBounds, coloring, false, RectangleRD.Empty);
@@ -404,13 +404,13 @@ namespace ElvaRo.WPF.Charting
                         rbiww.m_enumGradientFillType = GradientFill.Solid;
                     }
 
-                    if (null != rbiww.BitmapResource)
+                    if (null != rbiww.m_ddFill)
                     {
-                        rbiww.BitmapResource.Prepare();
+                        rbiww.m_ddFill.MarkVertexDataDirty();
                     }
-                    if (null != rbiww.GradientResource)
+                    if (null != rbiww.m_ddStencil)
                     {
-                        rbiww.GradientResource.Prepare();
+                        rbiww.m_ddStencil.MarkVertexDataDirty();
                     }
 
                     // The rbiww highlight fill is drawn only during a mouse-over draw of the
@@ -428,15 +428,15 @@ namespace ElvaRo.WPF.Charting
                     }
 
                     // Clear blacklisting
-                    m_rd.ClearRenderPointBlacklist();
+                    m_rd.DisableStencil();
                 }
             }
 
             // Outlines are drawn only for RegionLayer; other layer types return here, after the
             // blacklist is cleared.
-            if (LayerLineVisible && region.DetailsAreaPoints.Length > 0)
+            if (LayerLineVisible && region.rboxo.Length > 0)
             {
-                m_rd.ClearRenderPointBlacklist();
+                m_rd.DisableStencil();
 
                 if (!(layer is RegionLayer))
                 {
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting
                     LineAntiAliased = region.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal;
                 }
 
-                int countLines = region.DetailsAreaPoints.Length;
+                int countLines = region.rboxo.Length;
 
                 m_rd.EnableAntiAlias(LineAntiAliased);
 
@@ -494,11 +494,11 @@ namespace ElvaRo.WPF.Charting
                     }
                     for (int i = 0; i < countLines; i++)
                     {
-                        int tempColor = m_rd.SetColorARGB(region.DetailsAreaPoints[i], color);
-                        m_rd.FillShape(region.DetailsAreaPoints[i]);
+                        int tempColor = m_rd.ChangeVerticeColors2D(region.rboxo[i], color);
+                        m_rd.DrawWithDrawData(region.rboxo[i]);
                         if (tempColor != color)
                         {
-                            m_rd.SetColorARGB(region.DetailsAreaPoints[i], tempColor);
+                            m_rd.ChangeVerticeColors2D(region.rboxo[i], tempColor);
                         }
                     }
                     return;
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.Charting
 
                 for (int j = 0; j < countLines; j++)
                 {
-                    m_rd.FillShape(region.DetailsAreaPoints[j]);
+                    m_rd.DrawWithDrawData(region.rboxo[j]);
                 }
             }
         }
@@ -541,14 +541,14 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void DrawMapOverlaps(Map map)
         {
-            bool optionAntiAliased = m_rd.GetShapeAntiAliased();
+            bool optionAntiAliased = m_rd.AntiAliasActive();
 
             m_rd.EnableAntiAlias(false);
 
             int matrixCount = rbjej.Count;
             for (int i = 0; i < matrixCount; i++)
             {
-                m_rd.FillShape(rbjej[i]);
+                m_rd.DrawWithDrawData(rbjej[i]);
             }
 
             if (optionAntiAliased)
@@ -645,10 +645,10 @@ namespace ElvaRo.WPF.Charting
         {
             if (m_viewXY != null)
             {
-                RectangleRD fillGraphRect = m_viewXY.FillGraphRect;
+                RectangleRD fillGraphRect = m_viewXY.rbluo;
                 if (m_viewXY.m_fillGraph != null && m_viewXY.m_fillGraph.m_enumStyle != RectFillStyle.None)
                 {
-                    FillShape(fillGraphRect, m_viewXY.m_fillGraph, true, m_viewXY.FillGraphAntialiasRect);
+                    FillShape(fillGraphRect, m_viewXY.m_fillGraph, true, m_viewXY.rblup);
                 }
             }
         }
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting
 
             if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)
             {
-                FillShapeBackground(shape, 0d, fill, true, aa);
+                ApplyGradientFill(shape, 0d, fill, true, aa);
             }
 
             if (aa) // Restore depth test area from antialiased fill
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture))
                 {
-                    fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
+                    fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
                 }
 
                 RectangleRD rect = new RectangleRD((int)shape.Left, (int)shape.Top, (int)shape.Width, (int)shape.Height);
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetSamplerState(0, SamplerState.MagFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
                 }
 
-                rbizs = m_rd.FillBitmap(rect, shape, fill.m_bitmapFill.m_texture, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, 0d, 0f);
+                rbizs = m_rd.DrawRotatedTexturedRect(rect, shape, fill.m_bitmapFill.m_texture, (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0d, 0f);
 
                 // Reset sampler state
                 if (m_renderOptions.m_uiAntiAliasLevel != 0u)
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.Charting
 
             if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
             {
-                FillShapeBackground(shape, 0d, fill, true, aa);
+                ApplyGradientFill(shape, 0d, fill, true, aa);
             }
         }
 
@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // The last argument is inverted, so drawOutsideOrInsideTheLine == true passes
                     // false here.
-                    FillShapeBackground(shape, position, angleDeg, fill, true, !drawOutsideOrInsideTheLine);
+                    ApplyGradientFill(shape, position, angleDeg, fill, true, !drawOutsideOrInsideTheLine);
                 }
             }
 
@@ -827,10 +827,10 @@ namespace ElvaRo.WPF.Charting
 
                     if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture))
                     {
-                        fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
+                        fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
                     }
 
-                    if (fill.m_bitmapSmoothingFilter != BitmapSmoothingFilter.Disabled &&
+                    if (fill.m_bitmapSmoothingFilter != BitmapSmoothing.None &&
                         m_renderOptions.m_uiAntiAliasLevel != 0u)
                     {
                         m_rd.SetSamplerState(
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.Charting
                         fTmpThicknessOffset = borderThickness;
                     }
 
-                    if (fill.m_bitmapFill.m_enumLayout == ImageFillStyle.Stretch)
+                    if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Stretch)
                     {
                         // For Stretch the bitmap is centred at position (0.5, 0.5) and the
                         // requested position turns into an offset from the shape centre instead.
@@ -869,16 +869,16 @@ namespace ElvaRo.WPF.Charting
                         center.X += (int)rotatedBitmapShapeOffset.X;
                         center.Y -= (int)rotatedBitmapShapeOffset.Y;
 
-                        rbizs = m_rd.FillBitmap(new PointFloat(0.5f, 0.5f), center, ReferenceSize, fill.m_bitmapFill.m_texture, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, angleDeg, fTmpThicknessOffset);
+                        rbizs = m_rd.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), center.ToRenderingType(), ReferenceSize.ToRenderingType(), fill.m_bitmapFill.m_texture, (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, angleDeg, fTmpThicknessOffset);
                     }
                     else
                     {
                         var center = new PointFloat(shape.X + shape.Width / 2, shape.Y + shape.Height / 2);
-                        rbizs = m_rd.FillBitmap(new PointFloat(position.X, position.Y), center, ReferenceSize, fill.m_bitmapFill.m_texture, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, angleDeg, fTmpThicknessOffset);
+                        rbizs = m_rd.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(position.X, position.Y), center.ToRenderingType(), ReferenceSize.ToRenderingType(), fill.m_bitmapFill.m_texture, (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, angleDeg, fTmpThicknessOffset);
                     }
 
                     // Reset sampler state
-                    if (fill.m_bitmapSmoothingFilter != BitmapSmoothingFilter.Disabled &&
+                    if (fill.m_bitmapSmoothingFilter != BitmapSmoothing.None &&
                         m_renderOptions.m_uiAntiAliasLevel != 0u)
                     {
                         m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
@@ -894,13 +894,13 @@ namespace ElvaRo.WPF.Charting
 
             if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
             {
-                FillShapeBackground(shape, position, angleDeg, fill, true, !drawOutsideOrInsideTheLine);
+                ApplyGradientFill(shape, position, angleDeg, fill, true, !drawOutsideOrInsideTheLine);
             }
 
             // The border is drawn last, over the fill and bitmap.
             if (borderType != BorderType.None && borderThickness > 0)
             {
-                m_rd.FillShapeBorder(ReferenceShape, new PointFloat(position.X, position.Y), angleDeg, (BorderTypeRD)borderType, borderThickness, borderColor, alternativeColorB);
+                m_rd.DrawRotatedBorder(ReferenceShape, new ElvaRo.RenderingDefinitions.PointFloat(position.X, position.Y), angleDeg, (ElvaRo.RenderingDefinitions.BorderType)borderType, borderThickness, borderColor, alternativeColorB);
             }
         }
     }

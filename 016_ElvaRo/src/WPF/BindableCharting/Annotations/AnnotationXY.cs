@@ -356,9 +356,9 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         /// Press-time and render-pass state, recomputed as needed and not serialized.
         /// </summary>
         [NonSerialized()]
-        internal ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D m_locationAxisValuesOnMouseDown;
+        internal ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D m_locationAxisValuesOnMouseDown = new ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D();
         [NonSerialized()]
-        internal ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D m_pnTargetAxisValuesOnMouseDown;                                          // On mouse down
+        internal ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D m_pnTargetAxisValuesOnMouseDown = new ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D();                                          // On mouse down
         [NonSerialized()]
         internal bool m_bLocationInsideXRange;
         [NonSerialized()]

@@ -100,6 +100,12 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor {
       get { return (bool)GetValue(SnapToNearestDataPointProperty); }
       set { SetValue(SnapToNearestDataPointProperty, value); }
     }
+    [Description("Increases performance in real-time applications by updating the cursor less frequently. This is a dependency property.")]
+    public bool RealTimeTracking
+    {
+      get { return (bool)GetValue(RealTimeTrackingProperty); }
+      set { SetValue(RealTimeTrackingProperty, value); }
+    }
     [Description("Gets and sets if the axis labels are shown. This is a dependency property.")]
     public bool ShowLabels
     {
@@ -749,6 +755,16 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor {
         return;
       }
       dataCursor.m_bSnapToNearestDataPoint = newValue;
+      dataCursor.InvalidateChart();
+    }
+    public static readonly DependencyProperty RealTimeTrackingProperty = RegisterDependencyProperty<bool, DataCursor>("RealTimeTracking", false, RealTimeTrackingChanged);
+    internal static void RealTimeTrackingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+      DataCursor dataCursor = (DataCursor)d;
+      bool newValue = (bool)e.NewValue;
+      if (dataCursor.m_bRealtimeTracking == newValue) {
+        return;
+      }
+      dataCursor.m_bRealtimeTracking = newValue;
       dataCursor.InvalidateChart();
     }
     public static readonly DependencyProperty ShowLabelsProperty = RegisterDependencyProperty<bool, DataCursor>("ShowLabels", true, ShowLabelsChanged);

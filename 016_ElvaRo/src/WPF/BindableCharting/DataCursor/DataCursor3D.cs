@@ -60,6 +60,10 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         /// Style for haircross line.
         /// </summary>
         internal LineStyle m_lineStyle;
+        /// <summary>
+        /// Axis line and axis value indicator settings (017's DataCursor3D holds and reads them).
+        /// </summary>
+        internal Configure3D m_configure;
 
         #region non-serialisable variables
 
@@ -196,12 +200,35 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             }
         }
 
+        /// <summary>
+        /// Gets and sets the axis line and axis value indicator settings. This is a dependency property.
+        /// </summary>
+        [Description("Gets and sets the axis line and axis value indicator settings. This is a dependency property.")]
+        public Configure3D Configuration
+        {
+            get { return (Configure3D)GetValue(ConfigureProperty); }
+            set { SetValue(ConfigureProperty, value); }
+        }
+
+        internal static void OnConfigurationChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            DataCursor3D cursor = (DataCursor3D)sender;
+            Configure3D newValue = (Configure3D)e.NewValue;
+            if (cursor.m_configure != null && cursor.m_configure == newValue)
+            {
+                return;
+            }
+            cursor.m_configure = newValue;
+            cursor.InvalidateChart(0u, null);
+        }
+
         public static readonly DependencyProperty IndicatorLengthProperty = ChartNode.RegisterDependencyProperty<double, DataCursor3D>("IndicatorLength", 5.0, new PropertyChangedCallback(OnIndicatorLengthChanged), null, null);
         public static readonly DependencyProperty IndicatorWidthProperty = ChartNode.RegisterDependencyProperty<double, DataCursor3D>("IndicatorWidth", 2.5, new PropertyChangedCallback(OnIndicatorWidthChanged), null, null);
         public static readonly DependencyProperty TrackSeriesProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor3D>("TrackSeries", true, new PropertyChangedCallback(OnTrackSeriesChanged), null, null);
         public static readonly DependencyProperty TrackSeriesPixelToleranceProperty = ChartNode.RegisterDependencyProperty<double, DataCursor3D>("TrackSeriesPixelTolerance", 20.0, new PropertyChangedCallback(OnTrackSeriesPixelToleranceChanged), null, null);
         public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterDependencyProperty<PointStyleBasic3D, DataCursor3D>("TrackingPointStyle", null, new PropertyChangedCallback(OnTrackingPointStyleChanged), null, null);
         public static readonly DependencyProperty LineStyleProperty = ChartNode.RegisterDependencyProperty<LineStyle, DataCursor>("LineStyle", null, new PropertyChangedCallback(OnLineStyleChanged), null, null);
+        public static readonly DependencyProperty ConfigureProperty = ChartNode.RegisterDependencyProperty<Configure3D, DataCursor3D>("Configuration", null, new PropertyChangedCallback(OnConfigurationChanged), null, null);
 
         #endregion
 
@@ -237,6 +264,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             m_trackingPointStyle.m_iDetailLevel = 20;
             double size = 2.0;
             m_trackingPointStyle.m_size = new SizeDoubleXYZ(size, size, size);
+            m_configure = new Configure3D((IChartNode)this);
             SetInitialPropertyValues();
         }
         #endregion
@@ -271,6 +299,11 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
                 flag |= m_axisTickGrid.SetSubNodeOwners(this);
             }
 
+            if (m_configure != null)
+            {
+                flag |= m_configure.SetSubNodeOwners(this);
+            }
+
             return flag;
         }
 
@@ -287,6 +320,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             m_trackingPointStyle.SetCurrentValue(PointStyleBasic3D.DetailLevelProperty, m_trackingPointStyle.m_iDetailLevel);
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
             SetCurrentValue(LineStyleProperty, m_lineStyle);
+            SetCurrentValue(ConfigureProperty, m_configure);
         }
 
         #endregion
@@ -804,6 +838,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             // cursor down to the Y start, and 2 to 10 runs to the tick at Y start and Z start.
             List<int> list = new List<int>(12);
             AxisXLocation3D location = axisX.m_location;
+            if (m_configure.m_bXAxisLineVisible)
             switch (location)
             {
                 default:
@@ -833,6 +868,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             }
 
             AxisYLocation3D location2 = axisY.m_location;
+            if (m_configure.m_bYAxisLineVisible)
             switch (location2)
             {
                 default:
@@ -862,6 +898,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             }
 
             AxisZLocation3D location3 = axisZ.m_location;
+            if (m_configure.m_bZAxisLineVisible)
             switch (location3)
             {
                 default:
@@ -888,6 +925,15 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
                     list.Add(1);
                     list.Add(15);
                     break;
+            }
+
+            // With every axis line switched off there is nothing to draw; the engine keeps old
+            // draw data on an empty point list, so the lines of the previous position are dropped.
+            if (list.Count == 0)
+            {
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddHaircross);
+                m_ddHaircross = null;
+                return;
             }
 
             SharpDX.Vector3[] array = new SharpDX.Vector3[list.Count];
@@ -1230,10 +1276,11 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             FormatIndicatorLabel(engine, point.X, axisX, value.X, ref m_strIndicatorLabelX, ref m_cursorData.StrXLabel, ref m_cursorData.RectXLabel);
             FormatIndicatorLabel(engine, point.X, axisY, value.Y, ref m_strIndicatorLabelY, ref m_cursorData.StrYLabel, ref m_cursorData.RectYLabel);
             FormatIndicatorLabel(engine, point.X, axisZ, value.Z, ref m_strIndicatorLabelZ, ref m_cursorData.StrZLabel, ref m_cursorData.RectZLabel);
+            // Each indicator takes the series' cursor colour or its own configured background.
             ColorRD color = GetLabelFillColor(node);
-            DrawXAxisValueIndicator(engine, value, node, color);
-            DrawYAxisValueIndicator(engine, value, node, color);
-            DrawZAxisValueIndicator(engine, value, node, color);
+            DrawXAxisValueIndicator(engine, value, node, m_configure.m_bXAxisArrowUseSeriesColor ? color : m_configure.m_XAxisArrowBackground);
+            DrawYAxisValueIndicator(engine, value, node, m_configure.m_bYAxisArrowUseSeriesColor ? color : m_configure.m_YAxisArrowBackground);
+            DrawZAxisValueIndicator(engine, value, node, m_configure.m_bZAxisArrowUseSeriesColor ? color : m_configure.m_ZAxisArrowBackground);
         }
 
         /// <summary>
@@ -1246,9 +1293,18 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             // Draw*AxisValueIndicator methods. Each is drawn only as it currently exists in the
             // cursor data.
             BeginCursorDrawing(engine, false);
-            engine.DrawWithDrawData(m_cursorData.XLabelDD);
-            engine.DrawWithDrawData(m_cursorData.YLabelDD);
-            engine.DrawWithDrawData(m_cursorData.ZLabelDD);
+            if (m_configure.m_bXAxisArrowVisible)
+            {
+                engine.DrawWithDrawData(m_cursorData.XLabelDD);
+            }
+            if (m_configure.m_bYAxisArrowVisible)
+            {
+                engine.DrawWithDrawData(m_cursorData.YLabelDD);
+            }
+            if (m_configure.m_bZAxisArrowVisible)
+            {
+                engine.DrawWithDrawData(m_cursorData.ZLabelDD);
+            }
             EndCursorDrawing(engine);
         }
 
@@ -1272,6 +1328,11 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
                 m_lineStyle.Dispose();
             }
             m_lineStyle = null;
+            if (disposing && m_configure != null)
+            {
+                m_configure.Dispose();
+            }
+            m_configure = null;
             base.Dispose(disposing);
         }
         #endregion

@@ -609,6 +609,8 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             SeriesBaseXY seriesXY = node as SeriesBaseXY;
             if (null == seriesXY)
             {
+                m_view.m_iLastYAxisLabelWidth = 0;
+                m_view.m_iLastXAxisLabelHeight = 0;
                 return;
             }
 
@@ -648,6 +650,8 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             // them.
             if (!m_bShowLabels && false == m_Configure.XAxisLabelVisible && false == m_Configure.YAxisLabelVisible)
             {
+                m_view.m_iLastYAxisLabelWidthMax = 0;
+                m_view.m_iLastXAxisLabelHeightMax = 0;
                 return;
             }
 
@@ -667,6 +671,10 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
 
                 float borderWidth = (float)m_labelBorderStyle.m_dWidth;
                 PointFloat anchor = new PointFloat(point.X, axisBelowCenter ? bounds.Y : bounds.Bottom);
+                // Label size covers both borders, the text width, one and a half times the text
+                // height and 4 pixels of padding; the axis layout keeps room for it (view's running maximum).
+                float labelSize = borderWidth * 2.0f + m_dataCursorItems.RectXLabel.Width + m_dataCursorItems.RectXLabel.Height * 1.5f + 4.0f;
+                m_view.m_iLastXAxisLabelHeight = (int)labelSize;
 
                 // The 12 border points trace the arrow-shaped outline: tip at the anchor on the
                 // axis, widening by half the text height plus 4 pixels, then along the text
@@ -766,6 +774,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             }
             else
             {
+                m_view.m_iLastXAxisLabelHeight = 0;
             }
 
 
@@ -787,6 +796,8 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
                 m_dataCursorItems.LabelColor = GetLabelColor(seriesXY);
 
                 PointFloat anchor = new PointFloat(axisLeftOfCenter ? bounds.Right : bounds.X, point.Y);
+                float labelSize = borderWidth * 2.0f + m_dataCursorItems.RectYLabel.Height * 1.0f + m_dataCursorItems.RectYLabel.Width + 4.0f;
+                m_view.m_iLastYAxisLabelWidth = (int)labelSize;
 
                 if (axisLeftOfCenter)
                 {
@@ -879,6 +890,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             }
             else
             {
+                m_view.m_iLastYAxisLabelWidth = 0;
             }
         }
 

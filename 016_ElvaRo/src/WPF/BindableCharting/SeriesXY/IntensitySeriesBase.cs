@@ -49,6 +49,50 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			series.InvalidateChart((uint)ChartPropertyFlags.OwnerObjPropertyChanged, null);
 		}
 
+		// The data entry (m_data and the size that the grid's hit test and the mesh read): joined from 015's IntensitySeriesBase
+		// (Data / SetData / CreateNewDataArray), in this flavour's dependency property form.
+
+		/// <summary>
+		/// The data, indexed [column (X), row (Y)]; the size follows its dimensions. This is a dependency property.
+		/// </summary>
+		public static readonly DependencyProperty DataProperty =
+			DependencyProperty.Register("Data", typeof(IntensityPoint[,]), typeof(IntensitySeriesBase), new PropertyMetadata(null, DataChanged));
+
+		/// <summary>
+		/// Gets or sets the data, indexed [column (X), row (Y)]. This is a dependency property.
+		/// </summary>
+		[Description("The data, indexed [column (X), row (Y)]. This is a dependency property.")]
+		public IntensityPoint[,] Data
+		{
+			get => (IntensityPoint[,])GetValue(DataProperty);
+			set => SetValue(DataProperty, value);
+		}
+
+		internal static void DataChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			var series = (IntensitySeriesBase)d;
+			var data = (IntensityPoint[,])e.NewValue;
+			series.m_data = data;
+			if (data != null)
+			{
+				series.m_iSizeX = data.GetLength(0);
+				series.m_iSizeY = data.GetLength(1);
+			}
+			series.InvalidateChart(32u, null);
+		}
+
+		/// <summary>
+		/// Creates a new data array of the given size, every point at its defaults, and makes it the series' data.
+		/// </summary>
+		public virtual void CreateNewDataArray(int sizeX, int sizeY)
+		{
+			IntensityPoint[,] data = new IntensityPoint[sizeX, sizeY];
+			for (int x = 0; x < sizeX; x++)
+				for (int y = 0; y < sizeY; y++)
+					data[x, y] = new IntensityPoint();
+			SetCurrentValue(DataProperty, data);
+		}
+
 		#endregion
 
 		#region Settings

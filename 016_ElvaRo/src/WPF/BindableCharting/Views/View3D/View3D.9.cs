@@ -267,6 +267,19 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 		}
 
         /// <summary>
+        /// Every 3D view starts with its own data cursor; DataCursorChanged stores it in m_dataCursor.
+        /// </summary>
+        internal override void CreateDataCursor()
+        {
+            SetCurrentValue(DataCursorProperty, new DataCursor3D(this));
+        }
+
+        internal override ElvaRo.WPF.BindableCharting.DataCursor.DataCursor GetDataCursor()
+        {
+            return m_dataCursor;
+        }
+
+        /// <summary>
         /// Stores the new cursor in m_dataCursor and reports the change to the chart under the
         /// DataCursor category.
         /// </summary>

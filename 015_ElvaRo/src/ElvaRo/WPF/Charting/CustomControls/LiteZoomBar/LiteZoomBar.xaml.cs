@@ -457,8 +457,8 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
             _chart_initWidth = _chart.ActualWidth;
             _chart_initHeight = _chart.ActualHeight;
 
-            _renderScalingX = _chart.m_renderingScaleX;
-            _renderScalingY = _chart.m_renderingScaleY;
+            _renderScalingX = _chart.rbjaj;
+            _renderScalingY = _chart.rbjak;
 
             Rect m = _chart.ViewXY.GetMarginsRect(true);
 

@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     devicePointerHorizRotationAxis = devicePointerHorizRot;
                     break;
                 // Any other mode leaves the previously locked axis in place.
-                default: Check.Fail("This axis mode is not defined, so the old settings have been applied");
+                default: global::ElvaRo.WPF.Charting.Diag.Asserts.AssertDev("This axis mode is not defined, so the old settings have been applied");
                     return;
             }
         }
@@ -1231,7 +1231,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // values.
             if (_lastAspectRatio == 0)
             {
-                Check.Fail("Camera3D.Init_projMatrix: _lastScreenContraction == 0");                
+                global::ElvaRo.WPF.Charting.Diag.Asserts.AssertDev("Camera3D.Init_projMatrix: _lastScreenContraction == 0");                
                 OnChartMessage(MessageSeverity.RecoverableError, MessageType.DrawingOfImageFailed, "Can't draw the image: perspective might be too extreme.");
                 return;
             }

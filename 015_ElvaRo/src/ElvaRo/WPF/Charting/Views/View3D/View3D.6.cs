@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                 if (legendBoxLayoutInfo.HasPolygons)
                 {
-                    taweo.rbllu(legendBox, legendBox.m_legendBoxSurfaceScale, legendBoxLayoutInfo.HasSeriesTitles,
+                    taweo.rbllu(legendBox, legendBox.m_legendBoxSurfaceScale, legendBoxLayoutInfo.rbkyi,
                         legendBox.m_layout, 4, legendBoxLayoutInfo.TitleFont, legendBoxLayoutInfo.ValueFont, legendBoxLayoutInfo.UnitsFont, nScaleBorderWidth, surfaceSeries, palette, title, suffix,
                         context,
                         ref legendBoxLayoutInfo.IconWidth,
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // The title width is reset to the base width rbkxe before each entry, so
                         // only the last measured entry's width is kept after the loop.
                         titleCalculator = (int)legendBoxLayoutInfo.Scale;
-                        LightningChart.PrerenderLegendBox(legendBox, context, legendBoxLayoutInfo.HasSeriesTitles, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                        LightningChart.PrerenderLegendBox(legendBox, context, legendBoxLayoutInfo.rbkyi, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
                                     ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceRangeAnnouncementLength,
                                     series, ref announcementRectangleRD);
                     }
@@ -611,7 +611,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         // Unlike the horizontal branch, nMaxSurfaceUnitsLength is passed in both
                         // of the last two length slots here.
-                        LightningChart.PrerenderLegendBox(legendBox, context, legendBoxLayoutInfo.HasSeriesTitles, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                        LightningChart.PrerenderLegendBox(legendBox, context, legendBoxLayoutInfo.rbkyi, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
                                              ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceUnitsLength,
                                              series, ref announcementRectangleRD);
 

@@ -1464,7 +1464,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             }
 
-            DebugLog.AssertEqual(fResult.Length, 4, StringTable.Get(53249));
+            global::ElvaRo.WPF.Charting.Diag.Asserts.AreEqualDev(fResult.Length, 4, StringTable.Get(53249));
 
             // The view area spans from the farthest point on the left to the farthest on the
             // right, and from top to bottom. Example: distances 10 left and 30 right give a width
@@ -1622,24 +1622,24 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         #endregion
 
         /// <summary>
-        /// Adjusts the Z target of the selected annotation by mouse wheel input.
+        /// Adjusts the Z target of the selected annotation with Shift-Up / Shift-Down (the chart's key handler calls it; 016 View3DBase.KeyStateChanged).
         /// </summary>
-        /// <param name="actionType">Device action type.</param>
-        /// <param name="inputKind">Device input kind.</param>
-        /// <param name="inputState">Device input state.</param>
-        internal void HandleDeviceWheelInput(DeviceActionType actionType, DeviceInputKind inputKind, DeviceInputState inputState)
+        /// <param name="keyCode">Key.</param>
+        /// <param name="modifiers">Modifier keys.</param>
+        /// <param name="eventType">Key event type.</param>
+        internal void KeyStateChanged(global::ElvaRo.Common.InternalEnums.CommonKey keyCode, global::ElvaRo.Common.InternalEnums.ModKeys modifiers, global::ElvaRo.Common.InternalEnums.KeyEventType eventType)
         {
-            // Wheel input adjusting an annotation is ignored while rotating.
+            // Key input adjusting an annotation is ignored while rotating.
             if (m_bRotationInProgress)
                 return;
-            if (inputKind == DeviceInputKind.MouseWheel)
+            if (modifiers == global::ElvaRo.Common.InternalEnums.ModKeys.Shift)
             {
                 #region MouseWheel
-                if (actionType == DeviceActionType.WheelUp)
+                if (keyCode == global::ElvaRo.Common.InternalEnums.CommonKey.Up)
                 {
                     AdjustSelectedAnnotationTargetZ(1);
                 }
-                else if (actionType == DeviceActionType.WheelDown)
+                else if (keyCode == global::ElvaRo.Common.InternalEnums.CommonKey.Down)
                 {
                     AdjustSelectedAnnotationTargetZ(-1);
                 }
