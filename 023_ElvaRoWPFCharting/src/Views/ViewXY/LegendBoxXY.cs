@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     [TypeConverter(typeof(GeneralTypeConverter))]
 	[Description("Legend box shows the series names and line/point styles in a box.")]
 	[Serializable]
-	public class LegendBoxXY
+	public partial class LegendBoxXY
 		: LegendBoxBase
 	{
 		// Fields that this class reads and writes and that none of its files declared.
@@ -38,10 +38,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 		#region Privates
 
-		/// <summary>
-		/// Not serialized; the category data has to be rebuilt after deserialization.
-		/// </summary>
-		[NonSerialized] internal DCategory m_categoryData;
 
 		[Description("The delegate to use for handlers that receive the SeriesTitleMouseMoveOverOn event.")]
 		public delegate void SeriesTitleMouseMoveOverOnEventHandler(object sender, SeriesTitleDeviceMovedEventArgs e);

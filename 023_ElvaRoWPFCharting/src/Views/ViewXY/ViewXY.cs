@@ -101,9 +101,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         [NonSerialized()]
         internal int m_iRenderRound;
 
-        [NonSerialized()]
-        internal xtozs m_xtozs_topborderwidth, m_xtozs_rightborderwidth, m_xtozs_bottomborderwidth, m_xtozs_leftborderwidth;
-
         internal ZoomPanOptions m_zoomPanOptions;
 
 

@@ -103,8 +103,8 @@ namespace ElvaRo.WPF.Charting
       m_bRenderOnce = true;
 
       // Set the chart's width and height back to the original values.
-      UpdateHandleSizeValue();
-      SetChartWidthHeightPublic();
+      ResetTitlePosition();
+      ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this);
 
       // Restore the original update type
       SaveToFileChartRenderUpdateBackToOrig( savedUpdateType );
@@ -155,13 +155,13 @@ namespace ElvaRo.WPF.Charting
       // Call WPF-render engine resize so it gets back its original values.
       WPF_RenderEngineResize( savedWidth, savedHeight, false  );
 
-      RefreshTransform(true);
+      ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this, true);
 
       // Restore the scene after taking the snapshot
-      if( savedHandleChangeIsRunning && null != m_updateTimer )
+      if( savedHandleChangeIsRunning && null != rbiwa )
         {
         // Restarted only when BeginRenderViaDC found it running and stopped it.
-        m_updateTimer.Start();
+        rbiwa.Start();
         }
     }
 
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
       long ms = minElapsedTime - m_sw_rendering_wait_time_for_next_frame.ElapsedMilliseconds;
       if( 0 < ms )
         {
-        ChartTools.WaitABit( (int)ms );
+        ChartTools.Sleep( (int)ms );
         }
     }
 
@@ -246,10 +246,10 @@ namespace ElvaRo.WPF.Charting
       m_bWaitingForFrame = false;
       m_bRenderingViaDC = true;
       // Only a running timer is stopped, and only then does EndRenderViaDC start it again.
-      if( ChartTools.TimerIsRunning( m_updateTimer ) )
+      if( ChartTools.IsTimerEnabled( rbiwa ) )
         {
         savedHandleChangeIsRunning = true;
-        m_updateTimer.Stop();
+        rbiwa.Stop();
         }
 
       // Initialize resources for the waiting loop
@@ -325,8 +325,8 @@ namespace ElvaRo.WPF.Charting
 
       // Tell WPF-engine that we want to render; Render queue enter
       m_RenderOnceAndSaveImage = true;
-      UpdateHandleSizeValue();
-      UpdateGraphicsProperties( false );
+      ResetTitlePosition();
+      FreeDrawData( false );
 
       return savedMargin;
     }
@@ -377,9 +377,9 @@ namespace ElvaRo.WPF.Charting
       m_RenderOnceAndSaveImage = false;
       m_bTriggerGDIRender = false;
       m_RenderEngineImageExported -= WPF_RenderEngineImageExported_2;
-      if( m_renderLock.IsHeld )
+      if( m_lockRender.IsHeld )
       {
-        m_renderLock.Exit();
+        m_lockRender.Exit();
       }
       m_bSVGStatusExportInQuestion = true;
       m_renderImageExportFinished = File.Exists( m_saveToFileString );
@@ -395,9 +395,9 @@ namespace ElvaRo.WPF.Charting
     {
       m_RenderOnceAndSaveImage = false;
       m_RenderEngineImageExported -= WPF_RenderEngineImageExported_3;
-      if( m_renderLock.IsHeld )
+      if( m_lockRender.IsHeld )
       {
-        m_renderLock.Exit();
+        m_lockRender.Exit();
       }
       // Raised while saving from inside the handler, so SaveToFileCheckSVGExport does not show its
       // dialog again.
@@ -420,9 +420,9 @@ namespace ElvaRo.WPF.Charting
     {
       m_RenderOnceAndSaveImage = false;
       m_RenderEngineImageExported -= WPF_RenderEngineImageExported_4;
-      if( m_renderLock.IsHeld )
+      if( m_lockRender.IsHeld )
       {
-        m_renderLock.Exit();
+        m_lockRender.Exit();
       }
       m_renderImageExportFinished = CopyToClipboard( m_renderExportFormatWPF, m_saveImageAntialiasOptions );
       m_ImageExportFinishedEvent.Set();
@@ -482,8 +482,8 @@ namespace ElvaRo.WPF.Charting
       if( false == IsChartReadyForImageCapture() )
         return false;
 
-      int savedWidth = m_visibleWidth;
-      int savedHeight = m_visibleHeight;
+      int savedWidth = rbixd;
+      int savedHeight = rbixc;
 
       if( savedWidth == width && savedHeight == height )
       {
@@ -619,14 +619,14 @@ namespace ElvaRo.WPF.Charting
         {
           // Retries once after forcing a full update; if the DC is still not initialized the
           // export gives up.
-          if( false == m_rd.GetIsDCInitialized() ) // This happens for example if this function is called before the chart is visible in WPF application.
+          if( false == m_rd.IsValidDevice() ) // This happens for example if this function is called before the chart is visible in WPF application.
           {
             m_isDCReinitializationRequired_Or_DCisUnified_Or_DeviceBufferSizeExceedsNativeDCLimits = true;
-            ForceUpdateWholeChart();
+            UpdateChartNow();
             OnChartMessage( MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Engine DC was initialized, tried SaveToFile again.", new System.Diagnostics.StackTrace().ToString(),
               false, null );
 
-            if( false == m_rd.GetIsDCInitialized() )
+            if( false == m_rd.IsValidDevice() )
             {
               OnChartMessage( MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Saving to file failed because of not having the engine DC initialized.", new System.Diagnostics.StackTrace().ToString(),
                 false, null );
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.Charting
           {
             // The existing file is deleted first so the metafile render starts without one.
             ChartTools.DeleteFile( fileName );
-            SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, fileName );
+            Export( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, fileName );
             SaveToFile_EMF_UpdateSavedFileToCorrectBounds( fileName );
             //File has been ok so far, return true
             return true;
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             ChartTools.DeleteFile( fileName );
-            SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileSVG, fileName );
+            Export( global::ElvaRo.Common.InternalEnums.Destination.FileSVG, fileName );
             return true;
           }
         }
@@ -773,8 +773,8 @@ namespace ElvaRo.WPF.Charting
 
       // A pending resize target wins over the on-screen size, so a sized export records the export
       // size, not the control size.
-      int bufferWidth = m_resizeTo_Width > 0 ? m_resizeTo_Width : m_visibleWidth;
-      int bufferHeight = m_resizeTo_Height > 0 ? m_resizeTo_Height : m_visibleHeight;
+      int bufferWidth = m_renderBufferWidth > 0 ? m_renderBufferWidth : rbixd;
+      int bufferHeight = m_renderBufferHeight > 0 ? m_renderBufferHeight : rbixc;
       bytesFromStreaming[index++] = (byte)( ( bufferWidth      ) & 0xff);
       bytesFromStreaming[index++] = (byte)( ( bufferWidth >>  8) & 0xff);
       bytesFromStreaming[index++] = (byte)( ( bufferWidth >> 16) & 0xff);
@@ -874,13 +874,13 @@ namespace ElvaRo.WPF.Charting
 
       if( m_rd != null )
       {
-        if( false == m_rd.GetIsDCInitialized() ) // This happens for example if this function is called before the chart is visible in WPF application.
+        if( false == m_rd.IsValidDevice() ) // This happens for example if this function is called before the chart is visible in WPF application.
         {
           m_isDCReinitializationRequired_Or_DCisUnified_Or_DeviceBufferSizeExceedsNativeDCLimits = true;
-          ForceUpdateWholeChart();
+          UpdateChartNow();
           OnChartMessage( MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Engine DC was initialized, tried SaveToStream again.", new System.Diagnostics.StackTrace().ToString(),
               false, null );
-          if( false == m_rd.GetIsDCInitialized() )
+          if( false == m_rd.IsValidDevice() )
           {
             OnChartMessage( MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Saving to file failed because of not having the engine DC initialized.", new System.Diagnostics.StackTrace().ToString(),
               false, null );
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.Charting
             string filename = System.IO.Path.GetTempFileName();
             if( format == TargetImageFormat.Emf )
             {
-              SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, filename );
+              Export( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, filename );
               SaveToFile_EMF_UpdateSavedFileToCorrectBounds( filename );
             }
             else if( format == TargetImageFormat.Svg )
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.Charting
                 SaveToFileChartRenderUpdateBackToOrig( updateType );
                 return false;
               }
-              SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileSVG, filename );
+              Export( global::ElvaRo.Common.InternalEnums.Destination.FileSVG, filename );
             }
             System.IO.FileStream fileStream = System.IO.File.OpenRead( filename );
             if( fileStream != null )
@@ -1007,8 +1007,8 @@ namespace ElvaRo.WPF.Charting
       }
 
 
-      int savedWidth = m_visibleWidth;
-      int savedHeight = m_visibleHeight;
+      int savedWidth = rbixd;
+      int savedHeight = rbixc;
 
       if( savedWidth == width && savedHeight == height )
       {
@@ -1069,9 +1069,9 @@ namespace ElvaRo.WPF.Charting
     {
       if( IsChartReadyForImageCapture() && m_rd != null )
       {
-        PixelFormat formatOut = PixelFormat.None;
+        ElvaRo.WPF.BindableCharting.PixelFormat formatOut = ElvaRo.WPF.BindableCharting.PixelFormat.None;
         byte[] retVal = m_rd.CaptureToByteArray( out width, out height, out formatOut );
-        format = formatOut;
+        format = (PixelFormat)formatOut;
         return retVal;
       }
       format = PixelFormat.None;
@@ -1090,7 +1090,7 @@ namespace ElvaRo.WPF.Charting
       // Asks only for SVG, when dialogs are enabled and not already inside an export handler. Yes
       // exports in full, No exports reduced, and Cancel or closing the box aborts with false.
       // Other formats always pass.
-      if( imageFormat == TargetImageFormat.Svg && m_bShowSVGExportDialogs == true && m_bSVGStatusExportInQuestion == false )
+      if( imageFormat == TargetImageFormat.Svg && rbizs == true && m_bSVGStatusExportInQuestion == false )
       {
         System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.MessageBox.Show( "Exporting this LightningChart view needs the chart to be resized. Do you want to export with re-sized chart? You may permanently abandon this dialog by turning invalidation testing on or off.", "Confirm export", System.Windows.Forms.MessageBoxButtons.YesNoCancel );
         if( dialogResult == System.Windows.Forms.DialogResult.Yes )
@@ -1205,7 +1205,7 @@ namespace ElvaRo.WPF.Charting
           GetChartRenderingUpdateStatus( out savedUpdateType );
           
             string filename = System.IO.Path.GetTempFileName();
-            SaveToFileRenderEMF( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, filename );
+            Export( global::ElvaRo.Common.InternalEnums.Destination.FileEMF, filename );
             // 'filename' to clipboard
             bool retStatus = SaveToFileCopyMetafileToClipboard( filename );
 
@@ -1240,8 +1240,8 @@ namespace ElvaRo.WPF.Charting
       }
 
 
-      int savedWidth = m_visibleWidth;
-      int savedHeight = m_visibleHeight;
+      int savedWidth = rbixd;
+      int savedHeight = rbixc;
 
       if( savedWidth == width && savedHeight == height )
       {
@@ -1341,13 +1341,13 @@ namespace ElvaRo.WPF.Charting
       // Resizes the export buffer and re-renders under m_lock_SmithIsActive.
       // m_suppressUpdateMarginsEvent is put back to its earlier value, whatever the resize and
       // update did to it.
-      lock (m_lock_SmithIsActive)
+      lock (rbizw)
       {
         int savePrev_suppressUpdateMarginsEvent = m_suppressUpdateMarginsEvent;
 
         WPF_RenderEngineResizeInternal( width, height, true );
 
-        ForceUpdateWholeChart();
+        UpdateChartNow();
 
         m_suppressUpdateMarginsEvent = savePrev_suppressUpdateMarginsEvent;
       }
@@ -1367,24 +1367,79 @@ namespace ElvaRo.WPF.Charting
     {
       if( setDisplayBufferSize )
       {
-        m_rd.SetDisplayBufferSize( (int)width, (int)height );
+        m_rd.PrepareRenderTargetSurfaceForSave( (int)width, (int)height );
       }
       else
       {
-        m_rd.ResizeRenderTarget( (int)width, (int)height );
+        m_rd.EndRenderingForSave( (int)width, (int)height );
       }
       m_renderBufferWidth = (int)width;
       m_renderBufferHeight = (int)height;
-      RefreshViewSizes();
-      RefreshPixelAlignment();
-      UpdateHandleSizeValue();
+      RenewDpiStatus();
+      rbjnb();
+      ResetTitlePosition();
     }
 
     public void UpdatePixelAlignment()
     {
       // The flag is set before the change handling runs.
       m_pixelALignmentNeedsUpdate = true;
-      WPF_RenderEngineResize_Changes( this, this, 0, null );
+      ((IChartNodeInt)this).OnPropertyChanged( this, this, 0, null );
+    }
+
+    // Joined from 016 LightningChart.6 Export (the metafile export the SaveToFile/SaveToStream/CopyToClipboard
+    // paths call; declared in no 015/023 file), with this flavour's names: CheckDrawingReady =
+    // IsChartReadyForImageCapture, m_renderingStateLock/m_renderingState = rbizw/rbizv, m_iBeginEndUpdateCount =
+    // m_suppressUpdateMarginsEvent, m_bExporting = m_bRenderingViaDC, m_destinationGDI = rbiwq,
+    // m_strDestinationGDIFilename = m_FileNameToRenderEMFToOrNull (the BeginRenderViaDC/EndRenderViaDC line pairs).
+    private void Export( global::ElvaRo.Common.InternalEnums.Destination destination, string fileName )
+    {
+      if( !IsChartReadyForImageCapture() )
+        return;
+
+      // The rendering state, update counter and destination are switched under the rendering lock and
+      // restored before it is released.
+      lock( rbizw )
+      {
+        RenderingState stateBackup = rbizv;
+        int iCount = m_suppressUpdateMarginsEvent;
+        rbizv = RenderingState.DrawingEnabled;
+        m_suppressUpdateMarginsEvent = 0;
+        m_bRenderingViaDC = true;
+        rbiwq = destination;
+        string fileNameBackup = m_FileNameToRenderEMFToOrNull;
+        m_FileNameToRenderEMFToOrNull = fileName;
+        m_bTriggerGDIRender = true;
+
+        // Renders synchronously to the export destination.
+        ((IChartNodeInt)this).OnPropertyChanged( this, this, 1024u, "" );
+
+        m_bRenderingViaDC = false;
+        rbizv = stateBackup;
+        m_suppressUpdateMarginsEvent = iCount;
+        m_FileNameToRenderEMFToOrNull = fileNameBackup;
+      }
+    }
+
+    // The export state these paths use and no 015/023 file declares, in 016's shape (016 LightningChart.Fields
+    // ImageDrawnHandler/ImageDrawnOnChart, m_changedSizeCaptureRestoreValues and LanneRen.30 ChangedSizeRenderingOldValues,
+    // whose ten fields the initializers below set in the same order). The frame loop raises the event after a
+    // frame drawn for an export (016 LanneRen.3:978) and finishes an unfinished export from the stored values.
+    internal delegate void ImageDrawnHandler();
+    internal event ImageDrawnHandler m_RenderEngineImageExported;
+    private AsynBitmapCaptureData m_saveImageDataNB;
+
+    private class AsynBitmapCaptureData
+    {
+      public Map.RenderingOptimization m_drawOptimization;
+      public int m_savedWidth, m_savedHeight;
+      public System.Windows.Thickness m_savedMargin;
+      public ChartUpdateTypes m_updateType;
+      public bool m_savedHandleChangeIsRunning;
+      public bool m_bSaveToFile;
+      public bool m_renderEMFOrSVGUsesMetafile;
+      public string m_FileNameToRenderEMFToOrNull;
+      public BitmapAntialiasOptions m_antialiasingOptions;
     }
   }
 }

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				rectangle.RefreshData(m_view3D);
 				bool bOITBlending = false;
-				CheckTransparencyPass(rectangle, ref bOITBlending, new [] { rectangle.rbfid }, true);
+				CheckTransparencyPass(rectangle, ref bOITBlending, new [] { rectangle.m_pointLineSeriesID }, true);
 				m_rd.SetTransform(TransformState.World, rectangle.worldMatrix);
 			
 				var fill = rectangle.m_rectangleFill;
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
 					// disposed, for example after the device has been reset; a negative handle
 					// means none was created yet.
 					if (fill.m_image != null && (fill.m_imageId < 0 || m_rd.IsTextureDisposed(fill.m_imageId)))
-						fill.m_imageId = m_rd.CreateTexture(fill.rbikd, fill.m_iImageAlpha);
+						fill.m_imageId = m_rd.CreateTexture(fill.m_image4Byte, fill.m_iImageAlpha);
 
 					m_rd.SetTexture(0, fill.m_imageId);
 
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
 					fill.m_material.m_material.m_diffuseColor = originalMaterial;
 				}
 
-				m_rd.DrawWith3DDrawData(rectangle.rbfid);
+				m_rd.DrawWith3DDrawData(rectangle.m_pointLineSeriesID);
 
 				if (fill.m_bUseImage)
 				{
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
 			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
 			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableLights();
-			m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+			m_rd.SetRenderState(RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 		}
 
 		/// <summary>
@@ -305,14 +305,14 @@ namespace ElvaRo.WPF.Charting
 				foreach (var polygon in polygons3D)
 				{
 					if (polygon.rbmdm)
-						polygon.rbmkd();
+						polygon.OptimizeTriangleProjection();
 
 					// A polygon whose draw data is still null after a rebuild is skipped, so it
 					// has no material or transform set.
-					if (polygon.rbfid != null)
+					if (polygon.m_drawableObjID != null)
 					{
 						bool bOITBlending = false;
-						CheckTransparencyPass(polygon, ref bOITBlending, new [] { polygon.rbfid, polygon.rbmqh }, true);
+						CheckTransparencyPass(polygon, ref bOITBlending, new [] { polygon.m_drawableObjID, polygon.m_drawableObjIDForNormalSearch }, true);
 
 						polygon.SeriesMatrix_Recalculate(m_view3D);
 						m_rd.SetTransform(TransformState.World, polygon.m_matrixFinalSeries);
@@ -349,16 +349,16 @@ namespace ElvaRo.WPF.Charting
 						// The clockwise mesh is drawn with clockwise culling and the main mesh
 						// with counter-clockwise culling, so each draw shows one winding of the
 						// polygon; the cull mode stays counter-clockwise once the method ends.
-						if (polygon.rbmqh != null)
+						if (polygon.m_drawableObjIDForNormalSearch != null)
 						{
 							m_rd.SetRenderState(RenderState.CullMode, Cull.Clockwise);
-							m_rd.DrawWith3DDrawData(polygon.rbmqh);
+							m_rd.DrawWith3DDrawData(polygon.m_drawableObjIDForNormalSearch);
 						}
 
-						if (polygon.rbfid != null)
+						if (polygon.m_drawableObjID != null)
 						{
-							m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
-							m_rd.DrawWith3DDrawData(polygon.rbfid);
+							m_rd.SetRenderState(RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+							m_rd.DrawWith3DDrawData(polygon.m_drawableObjID);
 						}
 
 						FinishTransparencyPass(bOITBlending);

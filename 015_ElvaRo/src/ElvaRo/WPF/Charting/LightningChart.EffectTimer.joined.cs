@@ -3,8 +3,9 @@
 // constructor LanneRen.cs:135/190), in this flavour's names: blink colours m_colorBlinkGradient/m_colorFillBlinkOnMap/
 // m_colorFillBlinkOnHighLowSeries/m_colorBlinkOnSeriesXY/m_colorFillBlinkOnPolarSector = rbiwi/rbiwk/rbiwj/rbiwn/rbiwl (LightningChart.Fields.cs,
 // LanneRen.28:704 = 016 LightningChartContentControl:695), SetupTimer = CreateTimer, m_renderingState = rbizv, DoDrawChart = RestrictView
-// (LightningChart.cs:245, same body as 016 LanneRen.2:468). 016's m_colorFillBlinkOnPolygonSeries and m_cursorStoredByEffectTimer are
-// written there and read nowhere in any part: left out. The frame loop (LanneRen.cs:673-679) stops the timer when no blink was drawn.
+// (LightningChart.cs:245, same body as 016 LanneRen.2:468). 016's m_colorFillBlinkOnPolygonSeries is
+// written there and read nowhere in any part: left out. m_cursorStoredByEffectTimer is kept (ViewBase's repeated-move cursor restore reads it,
+// 016 ViewBase:1060 pair). The frame loop (LanneRen.cs:673-679) stops the timer when no blink was drawn.
 namespace ElvaRo.WPF.Charting
 {
 	using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
@@ -61,6 +62,16 @@ namespace ElvaRo.WPF.Charting
 			rbiwj = ColorRD.FromArgb(128, rbiwj);
 			rbiwn = ColorRD.FromArgb(128, rbiwn);
 			rbiwl = ColorRD.FromArgb(128, rbiwl);
+
+			// The cursor in use is kept for ViewBase, which puts it back after two mouse moves at one spot (016 LanneRen.cs:723-730).
+			if (Cursor != MouseCursors.Default)
+			{
+				m_cursorStoredByEffectTimer = Cursor;
+			}
+			else
+			{
+				m_cursorStoredByEffectTimer = null;
+			}
 
 			(sender as System.Windows.Threading.DispatcherTimer).Stop();
 			m_effectControllerTimer.Stop();

@@ -36,12 +36,12 @@ namespace ElvaRo.WPF.Charting
             return m_iTotalChartCount;
         }
 
-        internal static int GetCreatedChartsCount()
+        internal static int GetCreatedChartCount()
         {
             return m_iCreatedChartsCount;
         }
 
-        internal static int GetDisposedChartsCount()
+        internal static int GetDisposedChartCount()
         {
             return m_iDisposedChartsCount;
         }

@@ -1,6 +1,7 @@
 // Joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/DataCursor3D.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting:
 // 018 names mapped to this flavour's by declaration order (DataCursor base virtuals), bodies and the 015/017 twins; the cursor
 // state is the flavour's DataCursorItems3D; dependency property names as in 017's twin.
+// Configuration (the flavour's Configure3D) as 017's twin holds it: per-axis haircross lines and value indicators, indicator colours.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -839,92 +840,98 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             List<int> list = new List<int>(12);
             AxisXLocation3D location = axisX.m_location;
             if (m_configure.m_bXAxisLineVisible)
-            switch (location)
             {
-                default:
-                    list.Add(0);
-                    list.Add(2);
-                    list.Add(2);
-                    list.Add(10);
-                    break;
-                case AxisXLocation3D.BottomBack:
-                    list.Add(0);
-                    list.Add(2);
-                    list.Add(2);
-                    list.Add(14);
-                    break;
-                case AxisXLocation3D.TopBack:
-                    list.Add(0);
-                    list.Add(1);
-                    list.Add(1);
-                    list.Add(13);
-                    break;
-                case AxisXLocation3D.TopFront:
-                    list.Add(0);
-                    list.Add(1);
-                    list.Add(1);
-                    list.Add(9);
-                    break;
+                switch (location)
+                {
+                    default:
+                        list.Add(0);
+                        list.Add(2);
+                        list.Add(2);
+                        list.Add(10);
+                        break;
+                    case AxisXLocation3D.BottomBack:
+                        list.Add(0);
+                        list.Add(2);
+                        list.Add(2);
+                        list.Add(14);
+                        break;
+                    case AxisXLocation3D.TopBack:
+                        list.Add(0);
+                        list.Add(1);
+                        list.Add(1);
+                        list.Add(13);
+                        break;
+                    case AxisXLocation3D.TopFront:
+                        list.Add(0);
+                        list.Add(1);
+                        list.Add(1);
+                        list.Add(9);
+                        break;
+                }
             }
 
             AxisYLocation3D location2 = axisY.m_location;
             if (m_configure.m_bYAxisLineVisible)
-            switch (location2)
             {
-                default:
-                    list.Add(0);
-                    list.Add(5);
-                    list.Add(5);
-                    list.Add(7);
-                    break;
-                case AxisYLocation3D.FrontRight:
-                    list.Add(0);
-                    list.Add(6);
-                    list.Add(6);
-                    list.Add(8);
-                    break;
-                case AxisYLocation3D.BackLeft:
-                    list.Add(0);
-                    list.Add(5);
-                    list.Add(5);
-                    list.Add(11);
-                    break;
-                case AxisYLocation3D.BackRight:
-                    list.Add(0);
-                    list.Add(6);
-                    list.Add(6);
-                    list.Add(12);
-                    break;
+                switch (location2)
+                {
+                    default:
+                        list.Add(0);
+                        list.Add(5);
+                        list.Add(5);
+                        list.Add(7);
+                        break;
+                    case AxisYLocation3D.FrontRight:
+                        list.Add(0);
+                        list.Add(6);
+                        list.Add(6);
+                        list.Add(8);
+                        break;
+                    case AxisYLocation3D.BackLeft:
+                        list.Add(0);
+                        list.Add(5);
+                        list.Add(5);
+                        list.Add(11);
+                        break;
+                    case AxisYLocation3D.BackRight:
+                        list.Add(0);
+                        list.Add(6);
+                        list.Add(6);
+                        list.Add(12);
+                        break;
+                }
             }
 
             AxisZLocation3D location3 = axisZ.m_location;
             if (m_configure.m_bZAxisLineVisible)
-            switch (location3)
             {
-                default:
-                    list.Add(0);
-                    list.Add(2);
-                    list.Add(2);
-                    list.Add(18);
-                    break;
-                case AxisZLocation3D.BottomLeft:
-                    list.Add(0);
-                    list.Add(2);
-                    list.Add(2);
-                    list.Add(17);
-                    break;
-                case AxisZLocation3D.TopRight:
-                    list.Add(0);
-                    list.Add(1);
-                    list.Add(1);
-                    list.Add(16);
-                    break;
-                case AxisZLocation3D.TopLeft:
-                    list.Add(0);
-                    list.Add(1);
-                    list.Add(1);
-                    list.Add(15);
-                    break;
+                switch (location3)
+                {
+                    default:
+                        list.Add(0);
+                        list.Add(2);
+                        list.Add(2);
+                        list.Add(18);
+                        break;
+                    case AxisZLocation3D.BottomLeft:
+                        list.Add(0);
+                        list.Add(2);
+                        list.Add(2);
+                        list.Add(17);
+                        break;
+                    case AxisZLocation3D.TopRight:
+                        list.Add(0);
+                        list.Add(1);
+                        list.Add(1);
+                        list.Add(16);
+                        break;
+                    case AxisZLocation3D.TopLeft:
+                        list.Add(0);
+                        list.Add(1);
+                        list.Add(1);
+                        list.Add(15);
+                        break;
+                }
             }
 
             // With every axis line switched off there is nothing to draw; the engine keeps old

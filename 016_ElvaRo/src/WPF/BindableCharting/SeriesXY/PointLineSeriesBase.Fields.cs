@@ -25,19 +25,19 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal List<DrawData> m_ddLineList1 = new List<DrawData>();
 
         [NonSerialized]
-        internal int m_iLinePreviousUpdateLastSampleIndex;
+        internal int m_iLinePreviousUpdateLastSampleIndex = -1;
 
         [NonSerialized]
-        internal int m_iPointsPreviousUpdateLastSampleIndex;
+        internal int m_iPointsPreviousUpdateLastSampleIndex = -1;
 
         [NonSerialized]
         internal List<DrawData> m_ddPointsList1 = new List<DrawData>();
 
         [NonSerialized]
-        internal double m_dPointsPreviousUpdateLastPointX;
+        internal double m_dPointsPreviousUpdateLastPointX = double.MinValue;
 
         [NonSerialized]
-        internal double m_dLinePreviousUpdateLastPointX;
+        internal double m_dLinePreviousUpdateLastPointX = double.MinValue;
 
         [NonSerialized]
         internal float m_fLinePreviousUpdateCoordX;

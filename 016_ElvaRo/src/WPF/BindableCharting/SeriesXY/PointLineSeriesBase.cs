@@ -732,6 +732,16 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				m_aCursorResolverDataPage0.Clear();
 			if (m_aCursorResolverDataPage1 != null)
 				m_aCursorResolverDataPage1.Clear();
+			// The incremental line/points state goes back to "nothing drawn" (-1, double.MinValue, seek from 0), as
+			// PointLineSeries.FreeDrawData resets its error-bar copy, so the rebuilt draw data starts from the first sample.
+			m_iLinePreviousUpdateLastSampleIndex = -1;
+			m_iPointsPreviousUpdateLastSampleIndex = -1;
+			m_dLinePreviousUpdateLastPointX = double.MinValue;
+			m_dPointsPreviousUpdateLastPointX = double.MinValue;
+			m_iLineLastRangeSeekStartPointIndex0 = 0;
+			m_iLineLastRangeSeekStartPointIndex1 = 0;
+			m_iPointsLastRangeSeekStartPointIndex0 = 0;
+			m_iPointsLastRangeSeekStartPointIndex1 = 0;
 
 			m_fAccumulatedShift = 0f;
 			m_stat.PointCount = m_iActualPointCount;

@@ -138,7 +138,13 @@ namespace ElvaRo.WPF.BindableCharting.Views
 		/// </summary>
 		internal bool HandlePositionMoveTitle(int xMouse, int yMouse, LegendBoxBase parElement, ViewBase view)
 		{
-			if (!IsInside(m_rectLegendBoxTitleText, xMouse, yMouse))
+			// The owner's title-hover flag follows the pointer: the views compare it before and
+			// after this call to raise their series title mouse-over on/off events.
+			bool inside = IsInside(m_rectLegendBoxTitleText, xMouse, yMouse);
+			C1.UserInteractiveObject owner = m_lbmoOwner as C1.UserInteractiveObject;
+			if (owner != null)
+				owner.m_bMoveOverTitle = inside;
+			if (!inside)
 				return false;
 			parElement.m_obj = m_lbmoOwner;
 			parElement.m_seriesTitleMouseStateChanged = m_lbmoOwner;

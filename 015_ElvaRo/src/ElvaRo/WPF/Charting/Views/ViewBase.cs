@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.Charting.Views
                                 m_Chart.m_iUpdateCount <= 0;
             }
 
-            if (bMouseOnChanged || (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_bAnimationOn))
+            if (bMouseOnChanged || (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_bUpdatePending))
             {
                 OnPropertyChanged(this, this, 0, "");
             }
@@ -913,8 +913,8 @@ namespace ElvaRo.WPF.Charting.Views
 
                 if (m_iCountOfOnMouseMoveCoordOnSameLocation >= 2)
                 {
-                    if (this.OwnerChart.m_cursor != null)
-                        SetChartCursor(this.OwnerChart.m_cursor);
+                    if (this.OwnerChart.m_cursorStoredByEffectTimer != null)
+                        SetChartCursor(this.OwnerChart.m_cursorStoredByEffectTimer);
                     restartTimer = true;
                 }
             }

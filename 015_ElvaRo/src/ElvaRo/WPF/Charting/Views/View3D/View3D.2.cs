@@ -506,16 +506,6 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
         }
 
-        internal override void FreeMemoryDynamic()
-        {
-            //Series
-            //Free memory only for series. Other objects memory usage are not  part of memory management.
-            foreach (SeriesBase3D series in GetAll3DSeries())
-            {
-                series.FreeMemoryDynamic();
-            }
-        }
-
         internal void FreeMemoryOnlyPolygons()
         {
             if (m_listPolygons != null)

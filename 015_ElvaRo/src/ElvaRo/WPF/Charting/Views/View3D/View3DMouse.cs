@@ -529,17 +529,6 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             return true;
         }
 
-        internal override void OnDrawOperationInprogress()
-        {
-            base.OnDrawOperationInprogress();
-
-            // The stored previous action mode becomes the active zoom action, and then the
-            // previous mode is cleared so it is used only once.
-            m_Chart.m_view3D.m_deviceButtonActionZoomed = m_Chart.m_view3D.m_prevDeviceButtonActionMode;
-            m_Chart.m_view3D.m_prevDeviceButtonActionMode = UserInteractiveDeviceButtonAction3D.None;
-            m_Chart.m_view3D.m_bNoLegendInteraction = false;
-        }
-        
         #region Zooming
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 	/// downward on screen.
 	/// </summary>
 	[Description("Base class for Smith -and Polar views."), Serializable]
-	public abstract class ViewRoundBase : View2D
+	public abstract partial class ViewRoundBase : View2D
 	{
 		// Fields that this class reads and writes and that none of its files declared.
 
@@ -43,17 +43,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			new PropertyMetadata(
 				null,
 				Border_PropertyChanged));
-
-		static ViewRoundBase()
-		{
-			// The default margins given here must match the value assigned in Construct. Otherwise
-			// a freshly built view and a view reset to the metadata default would report different
-			// margins.
-			ViewBase.MarginsProperty.OverrideMetadata(typeof(ViewRoundBase), new PropertyMetadata(
-				new Thickness(10d, 30d, 10d, 10d),
-				new PropertyChangedCallback(ViewBase.mtxnz),
-				new CoerceValueCallback(new ChartNode.CoerceChartNodeCallback(ViewBase.mtxoa).Invoke)));
-		}
 
 		/// <summary>
 		/// This field mirrors ZoomScaleProperty. SetZoomScale writes both, and the property
