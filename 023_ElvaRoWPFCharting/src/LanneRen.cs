@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             this.m_eLastMouseEvent = global::ElvaRo.Common.InternalEnums.EnumLastMouseEvent.Down;
-            this.rjqhd(eventArgs);
+            this.RaiseMouseDownEvent(eventArgs);
            
             // The press is marked handled before the base handler runs, and before the interaction
             // check, so it never bubbles past the chart.
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
                 this.rjpkv = false;
             }
 
-            this.rjqhe(eventArgs);
+            this.RaiseMouseUpEvent(eventArgs);
             eventArgs.Handled = true;
 
             // The view gets the release after the click handling, so click logic sees the state

@@ -41,7 +41,7 @@ using Alignment = ElvaRo.WPF.Charting.Alignment;
 using SurfaceWireframeType3D = ElvaRo.WPF.Charting.SurfaceWireframeType3D;
 using PointDouble3D = ElvaRo.WPF.Charting.PointDouble3D;
 using PointInt = ElvaRo.WPF.Charting.PointInt;
-using RendererDeviceType = ElvaRo.RenderingDefinitions.RendererDeviceType;
+using RendererDeviceType = ElvaRo.WPF.Charting.RendererDeviceType;
 using GridLineType = ElvaRo.WPF.Charting.Views.ViewSmith.GridLineType;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
@@ -974,7 +974,7 @@ namespace ElvaRo.Common.InternalExtensions
             // so no locking is needed.
             if (Count > 1000000)
             {                
-                Parallel.For(0, Count, BasicDefinitions.DefaultParallelOptions, i =>
+                Parallel.For(0, Count, SM.DefaultParallelOptions, i =>
                 {
                     // The dynamic round trip allows user-defined conversions that a plain unboxing
                     // cast from object would reject. The price is a runtime binder call per
@@ -997,17 +997,17 @@ namespace ElvaRo.Common.InternalExtensions
         {
             switch (src)
             {
-                // None, Auto and Any all act as wildcards that accept any real device type except
+                // None and the Auto types all act as wildcards that accept any real device type except
                 // None itself. The explicit device types only match themselves.
                 case RendererDeviceType.None:
                 case RendererDeviceType.Auto:
-                case RendererDeviceType.Any:
+                case RendererDeviceType.AutoPreferD9:
+                case RendererDeviceType.AutoPreferD11:
                     return devicetype != RendererDeviceType.None;
-                case RendererDeviceType.OpenGL:
-                case RendererDeviceType.Direct3D9:
-                case RendererDeviceType.Direct3D11:
-                case RendererDeviceType.Direct3D12:
-                case RendererDeviceType.Direct3D11_Unsupported:
+                case RendererDeviceType.HardwareOnlyD9:
+                case RendererDeviceType.SoftwareOnlyD9:
+                case RendererDeviceType.HardwareOnlyD11:
+                case RendererDeviceType.SoftwareOnlyD11:
                     return devicetype == src;
                 // Enum values added later must be listed here, otherwise the check throws instead
                 // of returning false.

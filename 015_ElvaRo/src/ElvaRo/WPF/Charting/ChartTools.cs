@@ -100,10 +100,10 @@ namespace ElvaRo.WPF.Charting
         internal static IBaseProvider AntiAliasBitmapToProvider(Bitmap bitmapIn, BitmapAntialiasOptions options)
         {
             IBaseProvider provider = BitmapToBaseProvider(bitmapIn);
-            BitmapAntialiasOptions rdOptions = null;
+            ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions rdOptions = null;
             if (options != null)
             {
-                rdOptions = new BitmapAntialiasOptions
+                rdOptions = new ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions
                 {
                     ActualPixelWeight = options.ActualPixelWeight,
                     BlurRadius = options.BlurRadius,
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
                 };
             }
             if (rdOptions != null)
-                provider = RenderingEngineBase.PerformCPUAntialias(provider, rdOptions);
+                provider = RenderingEngineBase.AntiAliasBitmapData(provider, rdOptions);
             return provider;
         }
 
@@ -1418,7 +1418,7 @@ namespace ElvaRo.WPF.Charting
             // converting System.Windows.Media.Color to BGRA integer
             for (int i = 0; i < paletteStepsCount; i++)
             {
-                paletteStepsAlsoNeededColors[i] = paletteStepColors[i].ConvertWpfToFormat32Uint();
+                paletteStepsAlsoNeededColors[i] = paletteStepColors[i].ToArgb();
             }
             int colorBlack = paletteStepsAlsoNeededColors[0];
             int colorWhite = paletteStepsAlsoNeededColors[paletteStepsCount - 1];
@@ -1798,7 +1798,7 @@ namespace ElvaRo.WPF.Charting
 
         internal static string ColorToValueLine(Color color)
         {
-            return (color.ConvertWpfToFormat32Uint()).ToString();
+            return (color.ToArgb()).ToString();
         }
 
         /// <summary>

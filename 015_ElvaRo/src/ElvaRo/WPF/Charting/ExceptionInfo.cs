@@ -529,7 +529,7 @@ FinalizationSurvivors: {this.FinalizationSurvivors}", this);
                 chartHeight = chart.ActualHeight;
                 // The chart origin (0,0) is mapped to screen coordinates to record where the chart
                 // sits on screen.
-                PointFloatXY pos = chart.PointFromChartToScreen(new PointFloatXY(0, 0));
+                PointFloatXY pos = chart.PositionToScreen(new PointFloatXY(0, 0));
                 chartScreenPosition = new PointDouble(pos.X, pos.Y);
                 isPixelAlignmentOn = chart.IsPixelAlignmentOn();
                 isPixelAlignmentOK = chart.IsPixelAlignmentOK();

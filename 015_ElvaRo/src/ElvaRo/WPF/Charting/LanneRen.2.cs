@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting
         internal void ApplyGradientFill(RectangleRD bounds, PointFloat center, double angle, Fill fill, bool forceUseCircularGradient, bool displayWholeDirectXSurface)
         {
             // A null fill or NoFill draws nothing, including the white underlay.
-            if (fill == null || fill.m_enumStyle == FillStyle.NoFill)
+            if (fill == null || fill.m_enumStyle == RectFillStyle.None)
             {
                 return;
             }
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting
 
         internal void ApplyGradientFill(RectangleRD bounds, double angle, Fill fill, bool forceUseCircularGradient, bool displayWholeDirectXSurface)
         {
-            if (fill == null || fill.m_enumStyle == FillStyle.NoFill)
+            if (fill == null || fill.m_enumStyle == RectFillStyle.None)
             {
                 return;
             }
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				legendBox.m_layoutInfo.Y++;
 			}
-			if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.AtTop && yAxesLayout != YAxesLayout.Layered)
+			if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Near && yAxesLayout != YAxesLayout.Layered)
 			{
 				legendBox.m_layoutInfo.Y += legendBox.m_iBorderWidth;
 				// This uses the box's own m_iSegmentIndex, not the clamped segmentIndex.
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting
 				legendBox.m_layoutInfo.Y += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 				if (yAxesLayout != YAxesLayout.Layered)
 				{
-					if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.AtTop)
+					if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Near)
 					{
 						legendBox.m_layoutInfo.Y -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 					}
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else if (!legendBox.m_bShowCheckboxes && legendBox.m_bShowIcons)
 				{
-					if (legendBox.m_layout == LegendBoxLayout.Auto || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+					if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 					{
 						contentOffset = new PointInt(margin, margin);
 					}

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting {
             ColorRD tickLineColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 255);
             ColorRD nibFillColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 200);
             ColorRD negativeTickFillColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 240);
-            ColorRD negativeTickLineColors0 = (ColorRD) SetAlpha((Color) theme.ScrollBarFrontFillColor, WM_DISPLAYCHANGE);
+            ColorRD negativeTickLineColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, WM_DISPLAYCHANGE);
             ColorRD negativeTickShadowColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 100);
             ColorRD nibGripMarkerColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 230);
             ColorRD nibBorderColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 180);
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting {
             // style. Zero clears the image but leaves the previous layout and style values in
             // place.
             if ((int) theme.DynamicBackgroundImage != 0) {
-                m_fillBackground.m_bitmapFill.Image = GetBackgroundImage(theme.DynamicBackgroundImage);
+                m_fillBackground.m_bitmapFill.Image = GetDynamicBackgroundImage(theme.DynamicBackgroundImage);
                 m_fillBackground.m_bitmapFill.m_enumLayout = theme.DynamicBackgroundLayout;
                 m_fillBackground.m_enumStyle = theme.DynamicBackgroundFillStyle;
             }
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting {
                 if (viewXY.m_listCursors != null) {
                     // Cursors always use the cursor colour set, whatever UseMultiColorPalette
                     // says.
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listCursors.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueThemeColors(theme, viewXY.m_listCursors.Count));
                     for (int i = 0; i < viewXY.m_listCursors.Count; i++) {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listCursors[i].m_lineStyle.m_color, alphad[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
                     }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting {
                     // it is off, every marker shares the theme's single marker colour and labels
                     // use the axis label colour.
                     if (theme.MultiColorSeries) {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateCursorColors(theme, viewXY.m_listChartEventMarkers.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueThemeColors(theme, viewXY.m_listChartEventMarkers.Count));
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++) {
                             // SetColor takes the UI field first and the render field last, the
                             // reverse of AssignColor's argument order. Keep each pair matched to
@@ -542,11 +542,11 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorGrid.m_colorUI,
                         ColorWithAlpha((Color)axisColor, alphaMinorGrid), ref axes[i].m_minorGrid.m_color);
                 }
-                // The 3D walls take the theme's material colours. The current back wall base
-                // diffuse is passed back in as it is, so that value is kept rather than themed.
+                // The 3D walls take the theme's material colours. The current back wall
+                // specular power is passed back in as it is, so that value is kept rather than themed.
                 ApplyWallColors(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse,
                     theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular,
-                    view3D.m_wallBack.m_material.m_materialColors.BaseDiffuse, theme.View3DWallsColoring.GridStrip1,
+                    view3D.m_wallBack.m_material.m_material.m_fSpecularPower, theme.View3DWallsColoring.GridStrip1,
                     theme.View3DWallsColoring.GridStrip2);
                 List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
                 if (theme.CustomPaletteStepsChanged) {
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.Charting {
                     if (all3DSeries[i] is BarSeries3D) {
                         ChartTools.SetColorAndUpdateColorRD(ref (all3DSeries[i] as BarSeries3D).m_material.m_diffuseColorUI,
                             (Color)alphad[columnSeriesColorIndex],
-                            ref (all3DSeries[i] as BarSeries3D).m_material.m_materialColors.Diffuse);
+                            ref (all3DSeries[i] as BarSeries3D).m_material.m_material.m_diffuseColor);
                         columnSeriesColorIndex++;
                     } else if (all3DSeries[i] is PointLineSeries3D) {
                         ChartTools.SetColorAndUpdateColorWPF(ref (all3DSeries[i] as PointLineSeries3D).m_lineStyle.m_color,
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting {
                         ChartTools.SetColorAndUpdateColorRD(
                             ref (all3DSeries[i] as PointLineSeries3D).m_material.m_diffuseColorUI,
                             (Color)alphad[lineSeriesColorIndex],
-                            ref (all3DSeries[i] as PointLineSeries3D).m_material.m_materialColors.Diffuse);
+                            ref (all3DSeries[i] as PointLineSeries3D).m_material.m_material.m_diffuseColor);
                         lineSeriesColorIndex++;
                     } else if (all3DSeries[i] is SurfaceGridSeries3D) {
                         // Palette-driven 3D series get independent palette copies, the same as the
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting {
                 for (int i = 0; i < polygons.Count; i++) {
                     // 3D polygons and rectangles set only the material diffuse colour, at
                     // AlphaLevel.
-                    ChartTools.SetColorAndUpdateColorWPF(ref polygons[i].m_material.m_materialColors.Diffuse,
+                    ChartTools.SetColorAndUpdateColorWPF(ref polygons[i].m_material.m_material.m_diffuseColor,
                         (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                         ref polygons[i].m_material.m_diffuseColorUI);
                 }
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.Charting {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, rectangles.Count, rect));
                 }
                 for (int i = 0; i < rectangles.Count; i++) {
-                    ChartTools.SetColorAndUpdateColorWPF(ref rectangles[i].m_rectangleFill.m_material.m_materialColors.Diffuse,
+                    ChartTools.SetColorAndUpdateColorWPF(ref rectangles[i].m_rectangleFill.m_material.m_material.m_diffuseColor,
                         (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                         ref rectangles[i].m_rectangleFill.m_material.m_diffuseColorUI);
                 }
@@ -921,7 +921,7 @@ namespace ElvaRo.WPF.Charting {
                 }
                 // Smith items that are not SeriesBaseRound keep their old colours but still take a
                 // slot in the colour array, so indexes stay aligned with the item list.
-                List<RoundItemBase> seriesList = viewSmith.GetAllItems();
+                List<RoundItemBase> seriesList = viewSmith.GetChildsList();
                 if (theme.CustomPaletteStepsChanged) {
                     alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, seriesList.Count));
                 } else {
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WPF.Charting {
                     }
                     for (int i = 0; i < viewPie.m_listPieItems.Count; i++) {
                         // Pie slices take AlphaLevel over their generated colour.
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_listPieItems[i].m_colorPie,
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewPie.m_listPieItems[i].m_color,
                             (ColorRD)ColorWithAlpha((Color)alphad[i], alpha),
                             ref viewPie.m_listPieItems[i].m_colorPieUI);
                     }

@@ -29,8 +29,8 @@ using ElvaRo.RenderingDefinitions;
 			// The camera view and transform are handed to m_rd before any axis items are built,
 			// and the rendering mode stays DrawFrameBuffer for the whole gathering pass.
 			this.m_rd.DisableLights();
-			this.m_rd.SetTransform(ElvaRo.WPF.Charting.CommonEnums.CameraMatrixTypes.CameraView, this.rbiwc.m_camera.viewMatrix);
-			this.m_rd.SetTransform(ElvaRo.WPF.Charting.CommonEnums.CameraMatrixTypes.CameraTransform, this.rbiwc.m_camera.projMatrix);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, this.rbiwc.m_camera.viewMatrix);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, this.rbiwc.m_camera.projMatrix);
 			this.m_rd.SetRenderState<ElvaRo.WPF.Charting.Renderer.ERenderingMode>(ElvaRo.WPF.Charting.Renderer.ERenderingParameter.RenderingMode, ElvaRo.WPF.Charting.Renderer.ERenderingMode.DrawFrameBuffer);
 			this.m_rd.SetMaterial(this.rbiwc.m_materialDefault);
 

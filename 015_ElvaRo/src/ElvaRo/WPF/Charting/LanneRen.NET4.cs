@@ -340,8 +340,8 @@ namespace ElvaRo.WPF.Charting
     private void GetChartRenderingUpdateStatus( out ChartUpdateTypes savedUpdateType )
     {
       int renderState;
-      GetRenderThreadState( out renderState );
-      int workerStatus = m_renderWorker != null ? m_renderWorker.Status : 0;
+      StartLicenseCheck( out renderState );
+      int workerStatus = rbjbz != null ? rbjbz.Status : 0;
       savedUpdateType = ChartUpdateTypes.Sync;
       long minElapsedTime = 0;
       if( m_renderOptions != null )
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting
         // normal interval waits 33 ms.
         if( workerStatus == 1 && renderState == 2 )
         {
-          minElapsedTime = minElapsedTime < m_NormalRenderFrameIntervalMs ? m_NormalRenderFrameIntervalMs : minElapsedTime;
+          minElapsedTime = minElapsedTime < m_iRestrictedFrameInterval ? m_iRestrictedFrameInterval : minElapsedTime;
         }
       }
       if( 0 < minElapsedTime )
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.Charting
       {
         return false;
       }
-      ClipboardMetafileHelper.PutEnhMetafileOnClipboard( Handle, metafile );
+      ElvaRo.RenderingEngines.Gdi.ClipboardMetafileHelper.PutEnhMetafileOnClipboard( Handle, metafile );
       metafile.Dispose();
       metafile = null;
       ChartTools.DeleteFile( fileName );
@@ -894,25 +894,25 @@ namespace ElvaRo.WPF.Charting
           format == TargetImageFormat.Png ||
           format == TargetImageFormat.Tif )
         {
-          BitmapAntialiasRD bmpOptionsRD = null;
-          BitmapAntialiasOptions bitmapAntialiasOptions = null;
+          global::ElvaRo.RenderingDefinitions.IBitmapData bmpOptionsRD = null;
+          global::ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions bitmapAntialiasOptions = null;
           // The caller's options are copied into a new instance, with only these three properties,
           // before the renderer sees them.
           if( antialiasOptions != null )
           {
             // copy input
-            bitmapAntialiasOptions = new BitmapAntialiasOptions()
+            bitmapAntialiasOptions = new global::ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions()
             {
               ActualPixelWeight = antialiasOptions.ActualPixelWeight,
               BlurRadius = antialiasOptions.BlurRadius,
               ResolutionDivider = antialiasOptions.ResolutionDivider,
             };
           }
-          bmpOptionsRD = m_rd.AntialiasBitmapRD( bitmapAntialiasOptions );
+          bmpOptionsRD = m_rd.CaptureToBitmap( bitmapAntialiasOptions );
           if( bmpOptionsRD != null )
           {
-            EngineUtil eutil = new EngineUtil( bmpOptionsRD );
-            eutil.ExportToStreamCompressed( stream, ColorUtil.TargetImageFormatInToImageFormatOut( format ) );
+            global::ElvaRo.RenderingEngine.BitmapDataWpf eutil = new global::ElvaRo.RenderingEngine.BitmapDataWpf( bmpOptionsRD );
+            eutil.Save( stream, ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmapSaveFormat( format ) );
           }
           SaveToFileChartRenderUpdateBackToOrig( updateType );
           return true;
@@ -1419,6 +1419,51 @@ namespace ElvaRo.WPF.Charting
         m_suppressUpdateMarginsEvent = iCount;
         m_FileNameToRenderEMFToOrNull = fileNameBackup;
       }
+    }
+
+    // Joined from 016 LanneRen.30 CaptureToFile (SaveToFile's bitmap branch; declared in no 015/023 file), under the
+    // caller's name; the caller passes the format it has already resolved from the file name, where 016 resolves it again.
+    private bool SaveToFileUsingWriteableBitmap( string fileName, BitmapAntialiasOptions bao, TargetImageFormat tif )
+    {
+      // If capture returns null, the null frame is still added to the encoder.
+      System.Windows.Media.Imaging.BitmapFrame bitmapFrame = this.CaptureToBitmap( bao );
+
+      System.Windows.Media.Imaging.BitmapEncoder encoder = null;
+      switch( tif )
+      {
+        case TargetImageFormat.Gif:
+          encoder = new System.Windows.Media.Imaging.GifBitmapEncoder();
+          break;
+        case TargetImageFormat.Bmp:
+          encoder = new System.Windows.Media.Imaging.BmpBitmapEncoder();
+          break;
+        case TargetImageFormat.Jpg:
+          encoder = new System.Windows.Media.Imaging.JpegBitmapEncoder();
+          break;
+        case TargetImageFormat.Png:
+          encoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
+          break;
+        case TargetImageFormat.Tif:
+          encoder = new System.Windows.Media.Imaging.TiffBitmapEncoder();
+          break;
+        // Metafile extensions are written with the WMP encoder, not as metafiles.
+        case TargetImageFormat.Emf:
+          encoder = new System.Windows.Media.Imaging.WmpBitmapEncoder();
+          break;
+        default:
+          encoder = new System.Windows.Media.Imaging.BmpBitmapEncoder();
+          break;
+      }
+
+      encoder.Frames.Add( bitmapFrame );
+
+      // FileMode.Create overwrites any existing file; I/O errors propagate to the caller.
+      using( FileStream outputStream = new FileStream( fileName, FileMode.Create ) )
+      {
+        encoder.Save( outputStream );
+      }
+
+      return true;
     }
 
     // The export state these paths use and no 015/023 file declares, in 016's shape (016 LightningChart.Fields

@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting
                 RenewDpiStatus();
                 m_bResized = true;
             }
-            if (m_bGetDPIScaleAgain)
+            if (m_pixelALignmentNeedsUpdate)
                 this.SetDpi();
 
             bool bGDIRenderingEnabled = false;

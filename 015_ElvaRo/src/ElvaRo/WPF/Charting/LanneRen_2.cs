@@ -130,13 +130,13 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (series.rbnwt != null && series.rbnwt.Length > 0)
                     {
-                        if (series.m_fill.Style != LightningChart.efh.rbiqn)
+                        if (series.m_fill.Style != RectFillStyle.None)
                         {
-                            // With the rbiqn fill style, no fill is drawn; the border may still be
+                            // With the None fill style, no fill is drawn; the border may still be
                             // drawn.
-                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillShape = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.hsgym.rbhla);
-                            fillShape.rbhks(series.rbnwt);
-                            fillShape.rbhkm = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(series.m_fill.m_color));
+                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillShape = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.Polygon);
+                            fillShape.AddPoints(series.rbnwt);
+                            fillShape.m_brush = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(series.m_fill.m_color));
                             m_rdGDI.DrawWithDrawData(fillShape, true);
                             // The shape and its brush are made new for each series, so they are
                             // released right after drawing.
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting
             double maxY = series.m_axisY.m_dMaximum;
             // This shape holds two corner points per visible clip area: X areas first, then Y
             // areas.
-            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.hsgym.rbhkz);
+            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.RectList);
             double[] xClip = new double[clipCount * 2];
             double[] yClip = new double[clipCount * 2];
             int i_xclip = 0;
@@ -409,9 +409,9 @@ namespace ElvaRo.WPF.Charting
                     pointList[i_pnt++].Y = y2;
                 }
             }
-            outputFeedbackMode.rbhkh = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat>(pointList);
+            outputFeedbackMode.m_points = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat>(pointList);
             // The strip is filled white.
-            outputFeedbackMode.rbhkm = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+            outputFeedbackMode.m_brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
             return outputFeedbackMode;
         }
 
@@ -620,11 +620,11 @@ namespace ElvaRo.WPF.Charting
             {
                 return null;
             }
-            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.hsgym.rbhla);
+            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.Polygon);
             // The points are trimmed to the graph margins before they become the fill polygon.
             ElvaRo.RenderingDefinitions.PointFloat[] new_pl = rbkbn(points);
-            outputFeedbackMode.rbhks(new_pl);
-            outputFeedbackMode.rbhkm = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(fill.m_color));
+            outputFeedbackMode.AddPoints(new_pl);
+            outputFeedbackMode.m_brush = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(fill.m_color));
             return outputFeedbackMode;
         }
 

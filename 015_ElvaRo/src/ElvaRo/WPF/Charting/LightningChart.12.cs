@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.Charting
 			YAxesLayout ax_layout = YAxesLayout.Layered;
 			if( viewXYAutoplacementSettings != null )
 			{
-				bApplyUnitsX = viewXYAutoplacementSettings.ApplyUnitsSizeInXAutoplacement();
+				bApplyUnitsX = ( viewXYAutoplacementSettings.m_YAxesLayout == YAxesLayout.Segmented && viewXYAutoplacementSettings.m_listYAxisSegments != null && 0 < viewXYAutoplacementSettings.m_listYAxisSegments.Count );
 				yaap = viewXYAutoplacementSettings.m_YAxisAutoPlacement;
 				ax_layout = viewXYAutoplacementSettings.m_YAxesLayout;
 			}
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
 			foreach( ElvaRo.WPF.Charting.Axes.AxisY axY in this.rbjfn )
 			{
 				double fAxisXPosition = 0.0;
-				float fLabelWidth = axY.CalculateNecesarryLabelSpaces( viewXYAutoplacementSettings, this.rbjbe, out fAxisXPosition );
+				float fLabelWidth = axY.CalculateAxisWidth( viewXYAutoplacementSettings, this.rbjbe, out fAxisXPosition );
 				this.rbjfo.Add( fLabelWidth );
 				if( ( ( yaap == YAxisAutoPlacement.Off ) && forceFit ) && ( fLabelWidth < axY.m_fLabelWidthMinimum ) )
 				{
@@ -372,13 +372,13 @@ namespace ElvaRo.WPF.Charting
 				if( ( addMargins && ( this.m_title != null ) && this.m_title.m_bVisible && ( this.m_title.m_enumAlign == ChartTitleAlignment.LeftCenter ) ) || ( addMargins && ( this.m_title != null ) && this.m_title.m_bVisible && ( this.m_title.m_enumAlign == ChartTitleAlignment.RightCenter ) ) )
 				{
 					float fTitleSpace = 0.0F;
-					// The layout width is recalculated only when the angle and font flag is not
-					// set.
-					if( ( ( this.m_title != null ) && this.m_title.m_bVisible ) && !this.m_title.m_b_AngleAndFontChanged )
+					// The title size is measured again only when the user has not dragged the title
+					// (016 LanneRen.16 left/right-centred title margin).
+					if( ( ( this.m_title != null ) && this.m_title.m_bVisible ) && !this.m_title.m_bDraggedByUser )
 					{
-						this.m_title.m_rd_rectangleLayoutWidth.Width = ( ChartTools.CalcRotatedTextWidth( this.m_title.m_strTitleText, this.m_title.m_fontStyle, this.m_title.m_dAngle, this.rbjbe ) );
+						this.m_title.rbnbf = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString( this.m_title.m_strTitleText, this.m_title.m_font, this.m_title.m_dAngle, this.rbjbe ).ToRenderingType();
 					} 
-					fTitleSpace = this.m_title.m_rd_rectangleLayoutWidth.Width;
+					fTitleSpace = this.m_title.rbnbf.Width;
 // Add to margins
 					if( this.m_title.m_enumAlign == ChartTitleAlignment.LeftCenter )
 					{
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
 			if( viewXYAutoplacementSettings != null )
 			{
 				yaap = viewXYAutoplacementSettings.m_YAxisAutoPlacement;
-				bApplyUnitsX = viewXYAutoplacementSettings.ApplyUnitsSizeInXAutoplacement();
+				bApplyUnitsX = ( viewXYAutoplacementSettings.m_YAxesLayout == YAxesLayout.Segmented && viewXYAutoplacementSettings.m_listYAxisSegments != null && 0 < viewXYAutoplacementSettings.m_listYAxisSegments.Count );
 			} 
 			if( ax_layout == YAxesLayout.Segmented )
 			{
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.Charting
 			bool bTickSet = ( axis.m_majorTickStyle != null );
 			if( viewXYAutoplacementSettings.m_YAxisAutoPlacement != YAxisAutoPlacement.Off )
 			{
-				align = isRight ? Alignment.Right : Alignment.Left;
+				align = isRight ? Alignment.Far : Alignment.Near;
 
 				if( bTickSet )
 				{
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.Charting
 
 				// Left alignment gives position 100 percent inverted from the alignment percent,
 				// so the axis sits at the matching chart edge.
-				axis.m_dPositionInPercents = ( 1.0 - ChartHelper.AlignmentToPercents( align ) ) * 100;
+				axis.m_dPositionInPercents = ( 1.0 - ElvaRo.Common.InternalExtensions.InternalExtensions.ToDiv( align ) ) * 100;
 				axis.m_enumAlignment = (AlignmentHorizontal) align;
 				bTickSet = true;
 			}
@@ -687,11 +687,11 @@ namespace ElvaRo.WPF.Charting
 			{
 				if( axis.m_title != null )
 				{
-					axis.m_title.m_enumHorizAlign = ChartHelper.AlignmentToAlignmentHorizontal( align );
+					axis.m_title.m_enumHorizAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.ToYAxisTitleAlignmentHorizontal( align );
 				} 
 				if( axis.m_units != null )
 				{
-					axis.m_units.m_enumHorizAlign = ChartHelper.AlignmentToAlignmentHorizontal( align );
+					axis.m_units.m_enumHorizAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.ToYAxisTitleAlignmentHorizontal( align );
 				} 
 			} 
 		}
@@ -1049,5 +1049,8 @@ namespace ElvaRo.WPF.Charting
 				System.Windows.MessageBox.Show( general.Message );
 			}
 		}
+
+		// Label widths of the visible Y axes in layout order (016's m_listYAxisWidth), filled by ArrangeAxesToTheirPlaces.
+		internal List<float> rbjfo = new List<float>();
 	}
 }

@@ -78,6 +78,9 @@ namespace ElvaRo.WPF.Charting
 		// The error level that the frame loop forces when a licence check fails, which draws the watermark (016
 		// LightningChart.Fields: the Win32 WM_PAINT value).
 		private const int WM_PAINT = 0x000F;
+		// The frame interval used while a licence problem is found (016 GCF.LanneRen.cs:94 m_iLicenseProblemFrameInterval; LanneRen.cs:351 =
+		// 016 LanneRen.3:407, LanneRen.NET4 = 016 LanneRen.5:782; E8r1 request). It only slows frames; the licence check stays as it is.
+		private static readonly int m_iRestrictedFrameInterval = 800;
 		// Win32 constants that LanneRen.5/LanneRen.7/LightningChart.WPF.Charting.2 name (window messages and a SetWindowPos flag;
 		// values per the Windows SDK, as 016 LightningChart.Fields declares them).
 		private const int WM_DISPLAYCHANGE = 0x007E;

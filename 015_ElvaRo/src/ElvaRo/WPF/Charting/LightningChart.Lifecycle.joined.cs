@@ -73,6 +73,7 @@ namespace ElvaRo.WPF.Charting
             this.MouseWheel += new System.Windows.Input.MouseWheelEventHandler(this.LanneRen_MouseWheel);
             KeyDown += new System.Windows.Input.KeyEventHandler(OnKeyDown);
             KeyUp += new System.Windows.Input.KeyEventHandler(OnKeyUp);
+            SubscribeManipulationHandlers();
             this.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.LanneRen_PreviewKeyDown);
             this.PreviewLostKeyboardFocus += new System.Windows.Input.KeyboardFocusChangedEventHandler(this.LanneRen_PreviewLostKeyboardFocus);
             this.PreviewKeyUp += new System.Windows.Input.KeyEventHandler(this.LanneRen_PreviewKeyUp);
@@ -149,6 +150,16 @@ namespace ElvaRo.WPF.Charting
                     fill.FreeDrawData();
                 }
             }
+        }
+
+        // SizeChangedInt (016 LightningChart.5:450; E8r1 request): the pending-resize flag and the active view's size. LanneRen.2:133
+        // UpdateRenderingLayout and LanneRen.NET4's WPF_RenderEngineResizeInternal call it as rbjnb. m_bResizePending = m_bResized (LanneRen.cs:104
+        // = 016 LanneRen.3:129), m_iResizeWidth/Height = rbixe/rbixf, m_activeView = rbiwd, ViewBase.SizeChanged = SetViewSize (same body).
+        private void rbjnb()
+        {
+            m_bResized = true;
+            if (rbiwd != null)
+                rbiwd.SetViewSize(rbixe, rbixf);
         }
 
         /// <summary>

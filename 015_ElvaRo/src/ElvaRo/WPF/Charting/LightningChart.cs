@@ -56,12 +56,12 @@ namespace ElvaRo.WPF.Charting
             // The strip shape is created once and reused on later calls.
             if (rbiwo == null)
             {
-                rbiwo = m_rd.CreateLineStrip(ptfb, false, 1f, ShapeLineStyle.General, 1, ShapeDrawMode.Stroke,
-                    ColorRD.Purple.ConvertToRDColor(), ShapeLayer.Default2D, true,
+                rbiwo = m_rd.MakeLineDrawData(ptfb, false, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                    ColorRD.Purple.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true,
                     false, true);
             }
 
-            m_rd.DrawShape(rbiwo);
+            m_rd.DrawWithDrawData(rbiwo);
             float ox = 110;
             float oy = 100;
             m_rd.DrawRect(new RectangleRD(ox + 0, oy + 0, 5, 5), ColorRD.FromArgb(120, ColorRD.Orange));

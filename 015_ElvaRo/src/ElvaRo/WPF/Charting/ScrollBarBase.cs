@@ -977,16 +977,16 @@ namespace ElvaRo.WPF.Charting
             if (m_backgroundFill != null)
                 m_backgroundFill.Dispose();
             // The fields are set first and then mirrored into the fill's dependency properties, so
-            // the cached values and the properties agree.
+            // the cached values and the properties agree (Fill is a plain class here: its setters store and notify).
             m_backgroundFill = new Fill(this);
             m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
             ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_BackgroundFill_Color), ref m_backgroundFill.m_colorUI);
             ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.m_colorGradient, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor), ref m_backgroundFill.m_colorGradientUI);
             m_backgroundFill.m_dGradientDirection = 90;
-            m_backgroundFill.SetCurrentValue(Fill.StyleProperty, m_backgroundFill.m_enumStyle);
-            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.m_color));
-            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.m_colorGradient));
-            m_backgroundFill.SetCurrentValue(Fill.GradientDirectionProperty, m_backgroundFill.m_dGradientDirection);
+            m_backgroundFill.Style = m_backgroundFill.m_enumStyle;
+            m_backgroundFill.Color = m_backgroundFill.m_colorUI;
+            m_backgroundFill.GradientColor = m_backgroundFill.m_colorGradientUI;
+            m_backgroundFill.GradientDirection = m_backgroundFill.m_dGradientDirection;
             // SetCurrentValue changes the effective value without removing a binding or style on
             // the property.
             SetCurrentValue(BackgroundFillProperty, m_backgroundFill);
@@ -1001,10 +1001,10 @@ namespace ElvaRo.WPF.Charting
             ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_Border_Color2), ref m_border.m_color2UI);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.Outer;
-            m_border.SetCurrentValue(Border.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.m_color1));
-            m_border.SetCurrentValue(Border.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.m_color2));
-            m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
-            m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);
+            m_border.Color1 = m_border.m_color1UI;
+            m_border.Color2 = m_border.m_color2UI;
+            m_border.Width = m_border.m_dWidth;
+            m_border.Style = m_border.m_style;
             SetCurrentValue(BorderProperty, m_border);
         }
 
@@ -1019,11 +1019,11 @@ namespace ElvaRo.WPF.Charting
             m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
             m_lineStyle.m_dashStyle = global::jjkna.mtski;
             m_lineStyle.m_enumPattern = LinePattern.Dot;
-            m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
-            m_lineStyle.SetCurrentValue(LineStyle.PatternScaleProperty, m_lineStyle.m_iPatternScale);
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_lineStyle.m_color));
-            m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
-            m_lineStyle.SetCurrentValue(LineStyle.PatternProperty, m_lineStyle.m_enumPattern);
+            m_lineStyle.Width = m_lineStyle.m_dWidth;
+            m_lineStyle.PatternScale = m_lineStyle.m_iPatternScale;
+            m_lineStyle.Color = m_lineStyle.m_colorUI;
+            m_lineStyle.AntiAliasing = m_lineStyle.m_enumAntiAliasing;
+            m_lineStyle.Pattern = m_lineStyle.m_enumPattern;
             SetCurrentValue(KeyControlFocusProperty, m_lineStyle);
         }
 
@@ -1100,7 +1100,7 @@ namespace ElvaRo.WPF.Charting
             ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
             ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_color1RD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
             ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_color2RD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
-            m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
+            m_scrollThumbOptions.Style = m_scrollThumbOptions.m_style;
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_colorBorderRD));
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color1RD));
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color2RD));

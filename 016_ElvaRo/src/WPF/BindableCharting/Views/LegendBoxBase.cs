@@ -106,13 +106,13 @@ namespace ElvaRo.WPF.BindableCharting.Views
         [NonSerialized] internal int m_iPreviousLegendBoxHeight;
         [NonSerialized] internal bool m_bInitialWidthSet;
         [NonSerialized] internal bool m_bInitialHeightSet;
-        [NonSerialized] internal bool m_bRefreshDraw = true;
         [NonSerialized] internal RectangleXY m_renderedRect;
+        // m_bRefreshDraw and m_enumPrevState are UserInteractiveObject's: the views set them on the
+        // legend box and ViewBase reads them through the base type to decide the redraw.
 
         // Mouse handling state.
         [NonSerialized] internal bool m_bHasInternallyHighlightedTitle;
         [NonSerialized] internal bool m_bSkipDependencyPropertyChangedCallback;
-        [NonSerialized] internal InteractionState m_enumPrevState = InteractionState.Idle;
         [NonSerialized] internal float m_fMouseXRatioOutsideGraph;
         [NonSerialized] internal float m_fMouseYRatioOutsideGraph;
         [NonSerialized] internal bool m_bMouseXAtLeftOfGraph;

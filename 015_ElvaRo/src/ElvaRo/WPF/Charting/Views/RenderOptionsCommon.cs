@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting.Views
 			{
 				// Resources are freed before VSync is switched so they are recreated for the new
 				// presentation mode.
-				m_Chart.FreeResources();
+				m_Chart.FreeViewsDrawData();
 				m_Chart.m_rd.SetVSync(m_bVSync);
 				m_Chart.RequestInvalidate();
 			}

@@ -8,7 +8,7 @@ namespace ElvaRo.WPF.Charting.Views
 	/// </summary>
 	[Serializable]
 	[System.ComponentModel.Description("Zoom, pan options base for ViewXY.")]
-	public class ZoomPanOptionsBase : ChartNode
+	public partial class ZoomPanOptionsBase : ChartNode
 	{
 		/// <summary>
 		/// Default mapping: the left button zooms, the middle and right buttons pan. These fields
@@ -163,16 +163,6 @@ namespace ElvaRo.WPF.Charting.Views
 			{
 				m_zoomRectFill.FreeDrawData();
 			}
-		}
-
-		/// <summary>
-		/// Handle theme changes on request.
-		/// </summary>
-		internal void HandleThemeChange()
-		{
-			// Only the two fills are told about theme changes. The line styles keep their colors.
-			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.HandleThemeChange(); }
-			if (m_zoomRectFill != null) { m_zoomRectFill.HandleThemeChange(); }
 		}
 
 		/// <summary>

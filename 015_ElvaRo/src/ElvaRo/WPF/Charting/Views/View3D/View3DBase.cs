@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     /// 3D view base class.
     /// </summary>
     [Serializable, Description("3D view base class.")]
-    public abstract class View3DBase : ViewBase
+    public abstract partial class View3DBase : ViewBase
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal global::ElvaRo.RenderingDefinitions.RectangleRD m_zoomAreaRectangle;
@@ -830,14 +830,6 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             return point + tVector * distance;
         }
 
-        /// <summary>Returns the point moved towards the camera by the given distance.</summary>
-        internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
-        {
-            Vector3 tVector = m_camera.cameraLocation - ElvaRo.Common.InternalExtensions.InternalExtensions.ToVector3(point);
-            tVector.Normalize();
-            return point + Utils.ToPointFloat3D(tVector * distance);
-        }
-
         /// <summary>Returns the points moved towards the camera by the given distance.</summary>
         internal Vector3[] MoveTowardsCamera(Vector3[] points, float distance)
         {
@@ -1204,7 +1196,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (OwnerChart == null)
                 return;
             // A refresh is requested only when the view has an owner chart.
-            OwnerChart.RequestRefresh();
+            OwnerChart.UpdateChartNow();
         }
 
         /// <summary>
@@ -1506,12 +1498,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
                 // Also zoom it to pixel scale
-                float fMinimumMarginPixels = Utils.GetMinSide(graphArea);
+                float fMinimumMarginPixels = Math.Min(graphArea.Width, graphArea.Height);
                 // The target scale is 200 units multiplied by the smaller side of the back area in
                 // pixels. Legacy orthographic zoom works on the dimensions, so it is applied on
                 // top of the camera move.
                 PointFloat vTargetPixelScale = new PointFloat(200f, 200f);
-                MathRoutines.Scale(ref vTargetPixelScale, fMinimumMarginPixels);
+                vTargetPixelScale *= fMinimumMarginPixels;
 
                 PointFloat zoomRatio = vTargetPixelScale / vViewArea;
                 float fbyScale = Math.Min(zoomRatio.X, zoomRatio.Y);

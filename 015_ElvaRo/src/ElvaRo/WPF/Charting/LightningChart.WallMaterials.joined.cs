@@ -1,0 +1,66 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.8.cs SetWallMaterials (line for line), under the name 015 LanneRen.7's
+// theme pass calls (ApplyWallColors; the same 8 arguments as 016 LightningChart.cs.cs:675, whose 6th is the back wall's current
+// specular power). No 015/023 file declares it. 015's View3D walls (WallXY/WallYZ/WallXZ.joined) and Material3D.joined hold the same DPs.
+using System.Windows.Media;
+using ElvaRo.WPF.Charting.Views.View3D;
+
+namespace ElvaRo.WPF.Charting
+{
+    public sealed partial class LightningChart
+    {
+    /// <summary>
+    /// Applies one material and two strip colours to all six walls. gridStrip1 goes to the first
+    /// axis of each wall's name (X, Y or X) and gridStrip2 to the second (Y, Z or Z).
+    /// </summary>
+    internal void ApplyWallColors(View3D v, Color ambient, Color diffuse, Color emissive, Color specular, float specularPower, Color gridStrip1, Color gridStrip2)
+    {
+      v.m_wallBack.m_material.SetCurrentValue(Material3D.AmbientColorProperty, ambient.ToCurrentPlat());
+      v.m_wallBack.m_material.SetCurrentValue(Material3D.DiffuseColorProperty, diffuse.ToCurrentPlat());
+      v.m_wallBack.m_material.SetCurrentValue(Material3D.EmissiveColorProperty, emissive.ToCurrentPlat());
+      v.m_wallBack.m_material.SetCurrentValue(Material3D.SpecularColorProperty, specular.ToCurrentPlat());
+      v.m_wallBack.m_material.SetCurrentValue(Material3D.SpecularPowerProperty, (double)specularPower);
+      v.m_wallBack.SetCurrentValue(WallXY.GridStripColorYProperty, gridStrip2.ToCurrentPlat());
+      v.m_wallBack.SetCurrentValue(WallXY.GridStripColorXProperty, gridStrip1.ToCurrentPlat());
+
+      v.m_wallFront.m_material.SetCurrentValue(Material3D.AmbientColorProperty, ambient.ToCurrentPlat());
+      v.m_wallFront.m_material.SetCurrentValue(Material3D.DiffuseColorProperty, diffuse.ToCurrentPlat());
+      v.m_wallFront.m_material.SetCurrentValue(Material3D.EmissiveColorProperty, emissive.ToCurrentPlat());
+      v.m_wallFront.m_material.SetCurrentValue(Material3D.SpecularColorProperty, specular.ToCurrentPlat());
+      v.m_wallFront.m_material.SetCurrentValue(Material3D.SpecularPowerProperty, (double)specularPower);
+      v.m_wallFront.SetCurrentValue(WallXY.GridStripColorYProperty, gridStrip2.ToCurrentPlat());
+      v.m_wallFront.SetCurrentValue(WallXY.GridStripColorXProperty, gridStrip1.ToCurrentPlat());
+
+      v.m_wallLeft.m_material.SetCurrentValue(Material3D.AmbientColorProperty, ambient.ToCurrentPlat());
+      v.m_wallLeft.m_material.SetCurrentValue(Material3D.DiffuseColorProperty, diffuse.ToCurrentPlat());
+      v.m_wallLeft.m_material.SetCurrentValue(Material3D.EmissiveColorProperty, emissive.ToCurrentPlat());
+      v.m_wallLeft.m_material.SetCurrentValue(Material3D.SpecularColorProperty, specular.ToCurrentPlat());
+      v.m_wallLeft.m_material.SetCurrentValue(Material3D.SpecularPowerProperty, (double)specularPower);
+      v.m_wallLeft.SetCurrentValue(WallYZ.GridStripColorZProperty, gridStrip2.ToCurrentPlat());
+      v.m_wallLeft.SetCurrentValue(WallYZ.GridStripColorYProperty, gridStrip1.ToCurrentPlat());
+
+      v.m_wallRight.m_material.SetCurrentValue(Material3D.AmbientColorProperty, ambient.ToCurrentPlat());
+      v.m_wallRight.m_material.SetCurrentValue(Material3D.DiffuseColorProperty, diffuse.ToCurrentPlat());
+      v.m_wallRight.m_material.SetCurrentValue(Material3D.EmissiveColorProperty, emissive.ToCurrentPlat());
+      v.m_wallRight.m_material.SetCurrentValue(Material3D.SpecularColorProperty, specular.ToCurrentPlat());
+      v.m_wallRight.m_material.SetCurrentValue(Material3D.SpecularPowerProperty, (double)specularPower);
+      v.m_wallRight.SetCurrentValue(WallYZ.GridStripColorZProperty, gridStrip2.ToCurrentPlat());
+      v.m_wallRight.SetCurrentValue(WallYZ.GridStripColorYProperty, gridStrip1.ToCurrentPlat());
+
+      v.m_wallTop.m_material.SetCurrentValue(Material3D.AmbientColorProperty, ambient.ToCurrentPlat());
+      v.m_wallTop.m_material.SetCurrentValue(Material3D.DiffuseColorProperty, diffuse.ToCurrentPlat());
+      v.m_wallTop.m_material.SetCurrentValue(Material3D.EmissiveColorProperty, emissive.ToCurrentPlat());
+      v.m_wallTop.m_material.SetCurrentValue(Material3D.SpecularColorProperty, specular.ToCurrentPlat());
+      v.m_wallTop.m_material.SetCurrentValue(Material3D.SpecularPowerProperty, (double)specularPower);
+      v.m_wallTop.SetCurrentValue(WallXZ.GridStripColorZProperty, gridStrip2.ToCurrentPlat());
+      v.m_wallTop.SetCurrentValue(WallXZ.GridStripColorXProperty, gridStrip1.ToCurrentPlat());
+
+      v.m_wallBottom.m_material.SetCurrentValue(Material3D.AmbientColorProperty, ambient.ToCurrentPlat());
+      v.m_wallBottom.m_material.SetCurrentValue(Material3D.DiffuseColorProperty, diffuse.ToCurrentPlat());
+      v.m_wallBottom.m_material.SetCurrentValue(Material3D.EmissiveColorProperty, emissive.ToCurrentPlat());
+      v.m_wallBottom.m_material.SetCurrentValue(Material3D.SpecularColorProperty, specular.ToCurrentPlat());
+      v.m_wallBottom.m_material.SetCurrentValue(Material3D.SpecularPowerProperty, (double)specularPower);
+      v.m_wallBottom.SetCurrentValue(WallXZ.GridStripColorZProperty, gridStrip2.ToCurrentPlat());
+      v.m_wallBottom.SetCurrentValue(WallXZ.GridStripColorXProperty, gridStrip1.ToCurrentPlat());
+    }
+    }
+}
