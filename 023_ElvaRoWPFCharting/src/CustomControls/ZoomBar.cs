@@ -1463,7 +1463,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			}
 			if (m_zoomChart.ViewXY.AreaSeries.Count > index)
 			{
-				m_zoomChart.ViewXY.AreaSeries[index].AddValues(data, false);
+				m_zoomChart.ViewXY.AreaSeries[index].m_ioAddPointsToArray(data, false);
 				if (m_zoomBarOptions.AutoScaleForDataAdding)
 				{
 					InvalidateAutoscale();

@@ -70,5 +70,37 @@ namespace ElvaRo.WPF.BindableCharting
             m_fTouchDownX = (int)(xsum / touch.Length);
             m_fTouchDownY = (int)(ysum / touch.Length);
         }
+
+        // The gesture start, joined from 018 LanneRen.34 / 017 LanneRen.38 OnManipulationStarting/Started: the chart is the
+        // manipulation container, and each gesture starts with the state OnManipulationDelta reads reset (018's names by their
+        // reads in 018 LightningChart.34 = LanneRen.30 here): first pan/round-zoom flags set, the round-zoom start distance 0 and
+        // scale 1, handled/inertia cleared, the 20 ms update stopwatch restarted (created stopped, so the delta gate never opened),
+        // scale product 1, translation sum 0, and the gesture not yet running (its start points are taken on the first update).
+        protected override void OnManipulationStarting(ManipulationStartingEventArgs e)
+        {
+            e.ManipulationContainer = this;
+            base.OnManipulationStarting(e);
+        }
+
+        protected override void OnManipulationStarted(ManipulationStartedEventArgs e)
+        {
+            base.OnManipulationStarted(e);
+            m_bFirstPanOnManipulation = true;
+            m_bFirstZoomOnManipulationViewRound = true;
+            m_fFirstZoomOnManipulationViewRoundDistance = 0f;
+            m_fFirstZoomOnManipulationViewRoundScale = 1f;
+            m_bManipulationHandled = false;
+            m_bManipulationInertia = false;
+            m_stopWatchUpdateManipulationDeltaInterval.Restart();
+            m_scaleProduct.X = 1;
+            m_scaleProduct.Y = 1;
+            m_translationSum.X = 0;
+            m_translationSum.Y = 0;
+            m_bManipulationRunning = false;
+            // The XY pinch zoom picks its axes and anchors on the first step of a gesture until ResetTouchState (first commit, no
+            // other caller) clears them: 017 mtyaq / 018 anaox, called here for the active XY view.
+            if (m_chartType == ActiveView.ViewXY)
+                m_viewXY.ResetTouchState();
+        }
     }
 }

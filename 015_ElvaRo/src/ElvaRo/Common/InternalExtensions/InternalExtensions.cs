@@ -39,6 +39,7 @@ using PointShape3D = ElvaRo.RenderingDefinitions.PointShape3D;
 using FontsRenderingQuality = ElvaRo.RenderingDefinitions.FontsRenderingQuality;
 using Alignment = ElvaRo.WPF.Charting.Alignment;
 using SurfaceWireframeType3D = ElvaRo.WPF.Charting.SurfaceWireframeType3D;
+using SurfaceWireframeType = ElvaRo.RenderingDefinitions.SurfaceWireframeType; // the series fields are the RD type (To3DType); kept unambiguous beside a public flavour enum
 using PointDouble3D = ElvaRo.WPF.Charting.PointDouble3D;
 using PointInt = ElvaRo.WPF.Charting.PointInt;
 using RendererDeviceType = ElvaRo.WPF.Charting.RendererDeviceType;

@@ -497,16 +497,16 @@ FinalizationSurvivors: {this.FinalizationSurvivors}", this);
             disposedCount = LightningChart.GetDisposedChartCount();
             undisposedCount = CreatedCount - AliveCount - DisposedCount;
             debuggerAttached = Debugger.IsAttached;
-            isDPIAware = DpiHelper.IsWindowDPIAwarenessEnabled();
-            deploymentKeyChanged = LightningChart.DeploymentKeyChanged();
+            isDPIAware = DpiHelper.CheckIsProcessDPIAware();
+            deploymentKeyChanged = LightningChart.HasDeploymentKeyChanges();
 
             if (chart != null)
             {
                 id = chart.id;
                 string meh;
                 chart.GetVersion(out version, out meh);
-                licenseStatus = chart.GetLicenseStatus();
-                nagText = chart.GetNagText();
+                licenseStatus = chart.GetCustomLicenseStatus();
+                nagText = chart.GetLicenseMessages();
                 
                 // A failure here records a device with Created set to false instead of letting the
                 // report fail.

@@ -717,12 +717,12 @@ namespace ElvaRo.WPF.Charting
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public object[] GetAndResetMappingSpeedResults()
 		{
-			DirectXRenderingEngine engine = m_rd as DirectXRenderingEngine;
+			global::ElvaRo.RenderingEngine11.RenderingEngine11 engine = m_rd as global::ElvaRo.RenderingEngine11.RenderingEngine11;
 			if (engine != null)
 			{
 				// Only the DirectX engine reports mapping speeds; other engines yield an empty
 				// array.
-				return ChartUtils.ToArray<object>(engine.GetAndResetMappingSpeedResults());
+				return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<object>(engine.GetAndResetMappingMeasData());
 			}
 			return new object[0];
 		}
@@ -848,16 +848,16 @@ namespace ElvaRo.WPF.Charting
 		{
 			int width = 0;
 			int height = 0;
-			PixelFormat format = PixelFormat.None;
-			if (IsOutputStreamEnabled() && m_rd != null && m_streamOutput != null && m_streamOutput.CanWrite)
+			global::ElvaRo.WPF.BindableCharting.PixelFormat format = global::ElvaRo.WPF.BindableCharting.PixelFormat.None;
+			if (IsChartReadyForImageCapture() && m_rd != null && m_streamOutput != null && m_streamOutput.CanWrite)
 			{
-				byte[] data = m_rd.GetFrameBytes(out width, out height, out format);
+				byte[] data = m_rd.CaptureToByteArray(out width, out height, out format);
 				m_streamOutput.Write(data, 0, data.Length);
 			}
 			// Size and format are recorded even when nothing was written, which resets them to
 			// zero and None.
 			m_lastOutputStreamSize = new SizeInt(width, height);
-			m_lastOutputStreamFormat = format;
+			m_lastOutputStreamFormat = (PixelFormat)format; // the engine enum has the same members in the same order
 		}
 
 		#endregion

@@ -28,12 +28,12 @@ namespace ElvaRo.WPF.Charting
 				
         if(annotation.m_mouseHighlight == Highlight.Simple)
 					{
-              drawingPath = this.m_rd.PolylineToRenderer(mouseOverPathFinal, ColorUtil.ToColorRD(DefaultColors.EventMarkerHighlightAreaColor), lineWidth);
+              drawingPath = this.m_rd.PolylineToRenderer(mouseOverPathFinal, DefaultColors.SimpleHighlightGradient.ToColorRD(), lineWidth);
 					}// Simple mouseover
         else if(annotation.m_mouseHighlight == Highlight.Blink)
 					{
-              drawingPath = this.m_rd.PolylineToRenderer(mouseOverPathFinal, m_annotationBlinkColor, lineWidth);
-              m_blinkCounter++;
+              drawingPath = this.m_rd.PolylineToRenderer(mouseOverPathFinal, rbiwi, lineWidth);
+              rbixa++;
 					}// Blinking
 				}// Fill or Line
 
@@ -59,12 +59,12 @@ namespace ElvaRo.WPF.Charting
 			{
 				if(annotation.m_mouseHighlight == Highlight.Simple)
 				{
-					drawingPath = this.m_rd.PolylineToRenderer(mouseOverPathFinal, ColorUtil.ToColorRD(DefaultColors.EventMarkerHighlightAreaColor), lineWidth);
+					drawingPath = this.m_rd.PolylineToRenderer(mouseOverPathFinal, DefaultColors.SimpleHighlightGradient.ToColorRD(), lineWidth);
 				}// Simple mouseover
 				else if(annotation.m_mouseHighlight == Highlight.Blink)
 				{
-					drawingPath = this.m_rd.PolylineToRenderer(mouseOverPathFinal, m_annotationBlinkColor, lineWidth);
-					m_blinkCounter++;
+					drawingPath = this.m_rd.PolylineToRenderer(mouseOverPathFinal, rbiwi, lineWidth);
+					rbixa++;
 				}// Blinking
 			}// Fill or Line
 
@@ -120,14 +120,14 @@ namespace ElvaRo.WPF.Charting
             {
             foreach( var axis in m_viewXY.m_listYAxes )
               {
-              axis.m_title.m_iDistanceFromAxis = axis.m_title.m_iDistanceFromAxisBeforeRenderingViaDC;
+              axis.m_title.m_iDistanceFromAxis = axis.m_title.m_actualDistance;
               }
             }
           if( m_viewXY.m_listXAxes != null )
             {
             foreach( var axis in m_viewXY.m_listXAxes )
               {
-              axis.m_title.m_iDistanceFromAxis = axis.m_title.m_iDistanceFromAxisBeforeRenderingViaDC;
+              axis.m_title.m_iDistanceFromAxis = axis.m_title.m_actualDistance;
               }
             }
           break;
@@ -311,14 +311,14 @@ namespace ElvaRo.WPF.Charting
           {
           foreach( var axis in m_viewXY.m_listYAxes )
             {
-            axis.m_title.m_iDistanceFromAxisBeforeRenderingViaDC = axis.m_title.m_iDistanceFromAxis;
+            axis.m_title.m_actualDistance = axis.m_title.m_iDistanceFromAxis;
             }
           }
         if( m_viewXY.m_listXAxes != null )
           {
           foreach( var axis in m_viewXY.m_listXAxes )
             {
-            axis.m_title.m_iDistanceFromAxisBeforeRenderingViaDC = axis.m_title.m_iDistanceFromAxis;
+            axis.m_title.m_actualDistance = axis.m_title.m_iDistanceFromAxis;
             }
           }
         }

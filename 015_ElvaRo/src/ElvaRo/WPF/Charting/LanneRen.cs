@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting
                 // Renders only when the device is usable, no rbjdm handler is
                 // running, and no frame is already rendering. A timer-scheduled frame also blocks
                 // this unless an immediate render was asked for.
-                if (!m_bDeviceLost && m_iNoWaitCount == 0 && (!m_bRenderScheduled || m_bImmediateRender) && m_viewXYRenderState != LightningChart.ViewXYRenderState.Rendering)
+                if (!m_bConstructorRunning && m_iUpdateCount == 0 && (!m_bRenderScheduled || m_bRenderingViaDC) && m_viewXYRenderState != LightningChart.ViewXYRenderState.Rendering)
                 {
                     // A false return comes only after RenderFrameLocked has released the lock and
                     // done its own cleanup, on the capture or failed-immediate-render paths.
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
             if (m_bRenderOptionsChanged)
             {
                 m_bRenderOptionsChanged = false;
-                DpiHelper.Reset();
+                DpiHelper.UpdateDpiFromSystem();
                 RenewDpiStatus();
                 m_bResized = true;
             }
@@ -175,10 +175,10 @@ namespace ElvaRo.WPF.Charting
             m_iTimeToProcessEvents = m_swMeasureRenderTime.ElapsedTicks;
             m_swMeasureRenderTime.Restart();
 
-            RenderMode eActualRenderMode = m_eRenderMode;
+            global::ElvaRo.Common.InternalEnums.Destination eActualRenderMode = rbiwq;
             // The GDI option overrides the configured render mode.
             if (bGDIRenderingEnabled)
-                eActualRenderMode = RenderMode.GDIDraw;
+                eActualRenderMode = global::ElvaRo.Common.InternalEnums.Destination.Form;
 
             // Black is the clear color unless a background fill supplies one.
             m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb();
@@ -189,15 +189,15 @@ namespace ElvaRo.WPF.Charting
 
             if (bGDIRenderingEnabled || m_bTriggerGDIRender)
             {
-                if (rbjbz.Status > 0 && iIdentifyResult <= 2 && m_reView != null)
+                if (rbjbz.Status > 0 && iIdentifyResult <= 2 && rbiwd != null)
                 {
-                    if (m_reView.GraphicsContainer == null)
-                        m_reView.RegisterTo(this);
+                    if (rbiwd.m_Chart == null)
+                        rbiwd.SetNewParent(this);
 
                     if (m_bResized)
-                        ApplyClientAreaSize(m_iClientWidth, m_iClientHeight);
+                        ApplyClientAreaSize(rbixe, rbixf);
 
-                    Invalidate(true);
+                    ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
 
                     if (m_chartType == ActiveView.ViewXY && m_viewXY != null)
                     {
@@ -211,25 +211,25 @@ namespace ElvaRo.WPF.Charting
                                 m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                             }
                             rbixa = 0;
-                            if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
-                                m_outerChartUpdatedChartCallback();
+                            if (m_RenderOnceAndSaveImage && m_RenderEngineImageExported != null)
+                                m_RenderEngineImageExported();
                             return true;
                         }
 
-                        if (eActualRenderMode == RenderMode.GDIDraw09)
+                        if (eActualRenderMode == global::ElvaRo.Common.InternalEnums.Destination.Print)
                         {
-                            PrepareGDISteps();
-                            GDIStepsStart();
+                            UpdatePaintArea();
+                            UpdateRenderingLayout();
                         }
 
                         // The renderer is rebuilt only when the render mode or chart index has
                         // changed, so its state persists between frames.
-                        if (m_viewXYGDIRenderer == null || m_viewXYGDIRenderer.RenderMode != eActualRenderMode || m_viewXYGDIRenderer.ChartIndex != m_iChartIndex)
-                            m_viewXYGDIRenderer = new ViewXYGDIRenderer(this, eActualRenderMode, m_iChartIndex);
+                        if (m_viewXYGDIRenderer == null || m_viewXYGDIRenderer.m_destination != eActualRenderMode || m_viewXYGDIRenderer.m_filename != m_FileNameToRenderEMFToOrNull)
+                            m_viewXYGDIRenderer = new global::ElvaRo.RenderingEngines.Gdi.DeviceContext(this, eActualRenderMode, m_FileNameToRenderEMFToOrNull);
 
                         try
                         {
-                            RenderViewXYWithGDI(m_viewXYGDIRenderer);
+                            RenderViewXY(m_viewXYGDIRenderer);
                         }
                         catch (Exception ex)
                         {
@@ -240,8 +240,8 @@ namespace ElvaRo.WPF.Charting
                             if (chartException == null || chartException.ExceptionInfo.ChartMessageInfo.MessageType != MessageType.CancelSVGRendering)
                                 throw;
 
-                            ReportExportProgress(this, this, 0u, "");
-                            ChartTools.CancelExport(m_iChartIndex);
+                            ((IChartNodeInt)this).OnPropertyChanged(this, this, 0u, "");
+                            ChartTools.DeleteFile(m_FileNameToRenderEMFToOrNull);
                             lock (m_renderStateLock)
                             {
                                 m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
@@ -254,11 +254,11 @@ namespace ElvaRo.WPF.Charting
                             // Runs on success, cancellation and rethrow alike. In every case the
                             // GDI steps are closed, the callback fires and the frame is marked
                             // ready.
-                            if (eActualRenderMode == RenderMode.GDIDraw09)
-                                GDIStepsEnd();
+                            if (eActualRenderMode == global::ElvaRo.Common.InternalEnums.Destination.Print)
+                                UpdateMarginsLayout();
                             m_bTriggerGDIRender = false;
-                            if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
-                                m_outerChartUpdatedChartCallback();
+                            if (m_RenderOnceAndSaveImage && m_RenderEngineImageExported != null)
+                                m_RenderEngineImageExported();
                             m_viewXY.m_bGDIFrameReady = true;
                             InvalidateVisual();
                         }
@@ -269,29 +269,29 @@ namespace ElvaRo.WPF.Charting
 
                     if (m_reView is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase)
                     {
-                        if (eActualRenderMode == RenderMode.GDIDraw09)
+                        if (eActualRenderMode == global::ElvaRo.Common.InternalEnums.Destination.Print)
                         {
-                            PrepareGDISteps();
-                            GDIStepsStart();
+                            UpdatePaintArea();
+                            UpdateRenderingLayout();
                         }
 
                         if (m_reGDI == null)
                         {
-                            m_reGDI = new GDIViewRenderingHelper(this, eActualRenderMode, m_iChartIndex);
-                            GraphicsContainer gc = GetGraphicsContainer();
-                            m_reGDI.RegisterTo(this, gc);
+                            m_reGDI = new RenderingEngineGDI(this, eActualRenderMode, m_FileNameToRenderEMFToOrNull);
+                            ElvaRo.RenderingDefinitions.EngineInitSettings gc = GenEngineInitSettings();
+                            m_reGDI.Initialize(this, gc);
                             // Inside this branch m_reView is always a ViewRoundBase, so this
                             // assigns false.
-                            m_reGDI.AllowClipOptimization = !(m_reView is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase);
+                            m_reGDI.AllowClipOptimization = !(rbiwd is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase);
                         }
                         else
                         {
-                            m_reGDI.ChartToRenderOffscreenIndex = m_iChartIndex;
-                            m_reGDI.ActualRenderMode = eActualRenderMode;
+                            m_reGDI.fileName = m_FileNameToRenderEMFToOrNull;
+                            m_reGDI.destination = eActualRenderMode;
                         }
 
                         m_reGDI.ClearingColor = m_iColorRenderDeviceClear;
-                        m_reGDI.Dimensions = new ElvaRo.RenderingDefinitions.PointFloat(m_physicalSize.X, m_physicalSize.Y);
+                        m_reGDI.PrintOffset = new ElvaRo.RenderingDefinitions.PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
 
                         if (m_bTriggerGDIRender)
                             m_reGDI.ReInit();
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting
                         // flagged.
                         m_bDrawingContextUsedInRendering = true;
                     }
-                    Invalidate(true);
+                    ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 }
             }
 
@@ -335,12 +335,12 @@ namespace ElvaRo.WPF.Charting
                     if (!ChartTools.IsTimerEnabled(m_deviceRecreateTimer))
                         m_deviceRecreateTimer.Start();
                     rbixa = 0;
-                    OnFrameSkipped();
+                    UpdateEngineErrorNotice();
                     return true;
                 }
 
                 int iFrameInterval = 0;
-                FrameWaitMode waitMode = m_frameWaitMode;
+                ElvaRo.Common.InternalEnums.FRLimitTypesInt waitMode = m_frameWaitMode;
                 if (m_renderOptions != null)
                     iFrameInterval = m_renderOptions.TimerMillisecondsBetweenFrame;
                 // Restricted pacing applies only when status is 1, the result is 2 and the
@@ -366,25 +366,25 @@ namespace ElvaRo.WPF.Charting
                 bool bNoWait = iFrameInterval <= 0 || iWait <= 0;
                 // Only a wait that is positive and no longer than one interval is honoured; a
                 // larger value, or an immediate render, draws at once.
-                if (!bNoWait && !m_bImmediateRender && iWait <= iFrameInterval)
+                if (!bNoWait && !m_bRenderingViaDC && iWait <= iFrameInterval)
                 {
-                    if (waitMode == FrameWaitMode.Timer)
+                    if (waitMode == ElvaRo.Common.InternalEnums.FRLimitTypesInt.AsyncTimer)
                     {
                         // Timer mode returns and leaves the frame to DelayedDraw.
                         // m_bRenderScheduled keeps UpdateChartNow from rendering before then
-                        // unless m_bImmediateRender is set.
+                        // unless m_bRenderingViaDC is set.
                         m_bRenderScheduled = true;
                         CreateTimer(ref rbiwa, new NoArgumentEventHandler(DelayedDraw), iWait, false);
                         rbiwa.Start();
-                        OnFrameSkipped();
+                        UpdateEngineErrorNotice();
                         return true;
                     }
-                    if (waitMode == FrameWaitMode.Sleep)
+                    if (waitMode == ElvaRo.Common.InternalEnums.FRLimitTypesInt.Sync)
                         ChartTools.Sleep(iWait);
                 }
 
                 // && binds tighter than ||, so the last term reads (m_rd != null &&
-                // m_rd.IsDisposing) || 0 < m_iNoWaitCount.
+                // m_rd.IsDisposing) || 0 < m_iUpdateCount.
                 if (m_viewXYRenderState == LightningChart.ViewXYRenderState.Stopped
                     || m_viewXYRenderState == LightningChart.ViewXYRenderState.Rendering
                     || m_viewXYRenderState == LightningChart.ViewXYRenderState.Suspended
@@ -392,14 +392,14 @@ namespace ElvaRo.WPF.Charting
                     || m_status == LightningChart.ChartStatus.DeviceLost
                     || m_renderOptions == null
                     || m_renderOptions.m_deviceType == RendererDeviceType.None
-                    || (m_rd != null && m_rd.IsDisposing || 0 < m_iNoWaitCount))
+                    || (m_rd != null && m_rd.IsDisposing || 0 < m_iUpdateCount))
                 {
                     rbixa = 0;
-                    OnFrameSkipped();
+                    UpdateEngineErrorNotice();
                     return true;
                 }
 
-                OnFrameStarted();
+                ResolveEngineStartUpConflict();
                 m_viewXYRenderState = LightningChart.ViewXYRenderState.Rendering;
             }
 
@@ -419,8 +419,8 @@ namespace ElvaRo.WPF.Charting
                         m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
                         rbixa = 0;
                     }
-                    if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
-                        m_outerChartUpdatedChartCallback();
+                    if (m_RenderOnceAndSaveImage && m_RenderEngineImageExported != null)
+                        m_RenderEngineImageExported();
                     return true;
                 }
 
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting
                     return true;
                 }
 
-                if (m_bResized && !ApplyClientAreaSize(m_iClientWidth, m_iClientHeight))
+                if (m_bResized && !ApplyClientAreaSize(rbixe, rbixf))
                 {
                     lock (m_renderStateLock)
                     {
@@ -463,8 +463,8 @@ namespace ElvaRo.WPF.Charting
                     return true;
                 }
 
-                m_iClientWidth = rbixd;
-                m_iClientHeight = rbixc;
+                rbixe = rbixd;
+                rbixf = rbixc;
 
                 // Map tiles are updated only for a 2D map, and only when entry 9 of
                 // _featureNumbers is positive.
@@ -478,10 +478,10 @@ namespace ElvaRo.WPF.Charting
                     bool mapWorkDone = m_viewXY.m_map.UpdateTiles(rbixd, rbixc);
 
                     // Returns before m_iLastRenderTick is set, so frame pacing ignores this call.
-                    if (m_viewXY.m_map.m_bTileUpdateSuspended && m_bImmediateRender)
+                    if (m_viewXY.m_map.m_bTileUpdateSuspended && m_bRenderingViaDC)
                         return true;
 
-                    if (!mapWorkDone && m_bImmediateRender)
+                    if (!mapWorkDone && m_bRenderingViaDC)
                         ok = false;
                 }
 
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     BeforeRenderingEventArgs ev = new BeforeRenderingEventArgs();
                     ev.Chart = this;
-                    m_iNoWaitCount++;
+                    m_iUpdateCount++;
                     try
                     {
                         ev.Height = (int)ActualHeight;
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.Charting
                         rbjdm(this, ev);
                     }
                     catch { }
-                    m_iNoWaitCount--;
+                    m_iUpdateCount--;
                 }
 
                 if (!m_rd.IsRenderLoopRunning())
@@ -887,21 +887,21 @@ namespace ElvaRo.WPF.Charting
 
             if (m_streamOutput != null)
             {
-                BackupStreamingOutput();
+                WriteFrameToOutputStream();
             }
             // Released before the drawing-finished event and the callbacks so that a handler
             // calling UpdateChartNow can take the lock.
             if (m_lockRender.IsHeld)
                 m_lockRender.Exit();
-            InvokeEventHandler(m_chartDrawingFinished, new object[] { this, new AfterRenderingEventArgs { Chart = this } });
+            RaiseChartEvent(rbjdl, new object[] { this, new AfterRenderingEventArgs { Chart = this } });
             m_bTriggerGDIRender = false;
 
-            if (m_bEnableChartUpdatedCallback && m_outerChartUpdatedChartCallback != null)
-                m_outerChartUpdatedChartCallback();
+            if (m_RenderOnceAndSaveImage && m_RenderEngineImageExported != null)
+                m_RenderEngineImageExported();
 
             // This path does the final cleanup of UpdateChartNow itself and returns false so that
             // cleanup is not repeated.
-            if (m_captureRequest != null)
+            if (m_saveImageDataNB != null)
             {
                 if (m_lockRender.IsHeld)
                     m_lockRender.Exit();
@@ -911,34 +911,34 @@ namespace ElvaRo.WPF.Charting
                     m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
 
                 bool bReportedSuccess = true;
-                if (m_captureRequest.SaveFile)
+                if (m_saveImageDataNB.m_bSaveToFile)
                 {
-                    if (!m_captureRequest.UseDeviceCapture)
+                    if (!m_saveImageDataNB.m_renderEMFOrSVGUsesMetafile)
                     {
-                        m_bResultOfSaveToFileCommand = SaveToFile(m_captureRequest.FileName, m_captureRequest.Format);
+                        m_bResultOfSaveToFileCommand = SaveToFile(m_saveImageDataNB.m_FileNameToRenderEMFToOrNull, m_saveImageDataNB.m_antialiasingOptions);
                     }
-                    else if (m_eRenderMode == RenderMode.Direct2DPreliminer)
+                    else if (global::ElvaRo.Common.InternalEnums.Destination.FileEMF == rbiwq)
                     {
-                        SaveToPngInternal(m_captureRequest.FileName);
+                        SaveToFile_EMF_UpdateSavedFileToCorrectBounds(m_saveImageDataNB.m_FileNameToRenderEMFToOrNull);
                     }
                     // Success is judged by the file existing after the save.
-                    bReportedSuccess = global::System.IO.File.Exists(m_captureRequest.FileName);
+                    bReportedSuccess = global::System.IO.File.Exists(m_saveImageDataNB.m_FileNameToRenderEMFToOrNull);
                 }
                 if (m_viewXY != null && m_viewXY.m_map != null)
-                    m_viewXY.m_map.m_drawOptimization = m_captureRequest.MapDrawOptimization;
+                    m_viewXY.m_map.m_drawOptimization = m_saveImageDataNB.m_drawOptimization;
                 string c;
-                c = m_captureRequest.FileName;
-                RestoreAfterCapture(m_captureRequest.Width, m_captureRequest.Height, m_captureRequest.RestoreFlag1, m_captureRequest.RestoreFlag2, m_captureRequest.RestoreFlag3);
+                c = m_saveImageDataNB.m_FileNameToRenderEMFToOrNull;
+                EndRenderViaDC(m_saveImageDataNB.m_savedWidth, m_saveImageDataNB.m_savedHeight, m_saveImageDataNB.m_savedMargin, m_saveImageDataNB.m_updateType, m_saveImageDataNB.m_savedHandleChangeIsRunning);
 
                 // Success is reported only when both the frame and the file check succeeded.
-                m_captureEndEvent?.Invoke(this, new CaptureEventArgs(ok & bReportedSuccess, c, ok ? null : "saving of the file has failed"));
+                rbjdp?.Invoke(this, new CaptureEventArgs(ok & bReportedSuccess, c, ok ? null : "saving of the file has failed"));
                 return false;
             }
             // Asks for another frame because this one did not finish its map work.
             if (!ok)
             {
-                m_captureEndEvent?.Invoke(this, new CaptureEventArgs(ok, null, "not ok"));
-                Invalidate(false);
+                rbjdp?.Invoke(this, new CaptureEventArgs(ok, null, "not ok"));
+                ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
                 InvalidateVisual();
                 return false;
             }

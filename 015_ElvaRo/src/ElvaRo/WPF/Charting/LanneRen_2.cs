@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting
                         graphArea.Intersect(fullArea);
                     }
                 }
-                series.rbmkd(topPix, heightPix, minX, maxX, rbjea.rbibf.rbend, m_viewXY.rblup);
+                series.rbmkd(topPix, heightPix, minX, maxX, 0, m_viewXY.rblup);
                 series.m_bCurrentStateChanged = true;
                 int boundsIndex = series.rbnlp();
                 if (series.rbnwq)
@@ -556,11 +556,11 @@ namespace ElvaRo.WPF.Charting
                 // pass values draw nothing.
                 if (pass == 0)
                 {
-                    collection.RebuildDrawDataGDI(minX, maxX, rbeve.rbekl);
+                    collection.RebuildDrawDataGDI(minX, maxX, 0);
                 }
                 else if (pass == 1)
                 {
-                    collection.RebuildDrawDataGDI(minX, maxX, rbeve.rbekm);
+                    collection.RebuildDrawDataGDI(minX, maxX, 1);
                 }
                 bool outsideView = false;
                 // The collection is skipped only when valid statistics show its visible range

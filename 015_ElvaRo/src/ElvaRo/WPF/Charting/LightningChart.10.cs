@@ -203,10 +203,10 @@ namespace ElvaRo.WPF.Charting
             List<RoundItemBase> list = this.m_viewSmith.GetChildsList();
             if (list.Count > 0)
             {
-                // Only round series appear in the legend, ordered by their Index rather than by
+                // Only round series appear in the legend, ordered by their legend order index rather than by
                 // their list position. The order of items in objectList must match the order of
                 // items in the items list, because both are read by the same counters below.
-                foreach (SeriesBaseRound item in ((IEnumerable<RoundItemBase>) list).Where<RoundItemBase>((Func<RoundItemBase, bool>) (roundItem => roundItem is SeriesBaseRound)).OrderBy<RoundItemBase, int>((Func<RoundItemBase, int>) (roundItem => roundItem.Index)))
+                foreach (SeriesBaseRound item in ((IEnumerable<RoundItemBase>) list).Where<RoundItemBase>((Func<RoundItemBase, bool>) (roundItem => roundItem is SeriesBaseRound)).OrderBy<RoundItemBase, int>((Func<RoundItemBase, int>) (roundItem => roundItem.m_iLegendBoxOrderIndex)))
                 {
                     if (item.IsDisposed)
                         return;

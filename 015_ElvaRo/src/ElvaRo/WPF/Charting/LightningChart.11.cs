@@ -555,9 +555,9 @@ namespace ElvaRo.WPF.Charting
 
 				if (xAxis.m_bVisible)
 				{
-					// Sizes are measured again when rbizz is set or nothing is cached yet (≤0);
+					// Sizes are measured again when m_bRenderingViaDC (export) is set or nothing is cached yet (≤0);
 					// otherwise the cached rbqjc is reused.
-					if (rbizz || xAxis.m_fCachedAxisSize <= 0)
+					if (m_bRenderingViaDC || xAxis.m_fCachedAxisSize <= 0)
 					{
 						// (Make sure axis height is estimated at high precision.)
 						xAxis.m_fCachedAxisSize = -1;
@@ -898,8 +898,8 @@ namespace ElvaRo.WPF.Charting
 
 				if (xAxis.m_bVisible)
 				{
-					(int iTestWidthLabelMin, _) = xAxis.rbqjl(xAxis.m_dMinimum);
-					(int iTestWidthLabelMax, _) = xAxis.rbqjl(xAxis.m_dMaximum);
+					(int iTestWidthLabelMin, _) = xAxis.MeasureMaxWidthLabelSizeInPixel(xAxis.m_dMinimum);
+					(int iTestWidthLabelMax, _) = xAxis.MeasureMaxWidthLabelSizeInPixel(xAxis.m_dMaximum);
 					// On a reversed axis the maximum label sits at the left end, so the two label
 					// ends swap sides.
 					if (xAxis.m_bReversed)

@@ -82,12 +82,12 @@ namespace ElvaRo.WPF.Charting
 			// of 2 or higher means full hardware rendering.
 			isSufficientLevelHardwareAvailableByTierTest = RenderCapability.Tier >> 16 >= 2;
 			isHardwareAvailableByAdapterInfo = DeviceTypeFlags.None;
-			if (Dx11Engine.rbesj(true))
+			if (ElvaRo.RenderingEngine11.RenderingEngine11.IsHardwareRenderingSupported(true))
 			{
 				isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX11;
 			}
 
-			if (Dx9Engine.rbesj(true))
+			if (ElvaRo.RenderingEngine9.RenderingEngine9.IsHardwareRenderingSupported(true))
 			{
 				isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX9;
 			}
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting
 			if (m_streamOutput != stream)
 			{
 				m_streamOutput = stream;
-				rbjpg();
+				WriteFrameToOutputStream();
 			}
 		}
 		#endregion
@@ -920,7 +920,7 @@ namespace ElvaRo.WPF.Charting
 		public void GetVersion(out string version, out string revision)
 		{
 			string ver;
-			ChartTools.rbimj(this, out ver, out version);
+			ChartTools.GetAssemblyInfo(this, out ver, out version);
 			revision = "";
 		}
 		#endregion

@@ -81,6 +81,11 @@ namespace ElvaRo.WPF.Charting
 		// The frame interval used while a licence problem is found (016 GCF.LanneRen.cs:94 m_iLicenseProblemFrameInterval; LanneRen.cs:351 =
 		// 016 LanneRen.3:407, LanneRen.NET4 = 016 LanneRen.5:782; E8r1 request). It only slows frames; the licence check stays as it is.
 		private static readonly int m_iRestrictedFrameInterval = 800;
+		// Frame pacing modes: 016 m_eFpsLimitType (set by nothing: Off) and m_iLicenseProblemLimitType (016 GCF.LanneRen.cs:96);
+		// engine-failure notice limit = 016 m_iEngineInitFailCountLimit (GCF.LanneRen.cs:51).
+		internal ElvaRo.Common.InternalEnums.FRLimitTypesInt m_frameWaitMode;
+		private static readonly ElvaRo.Common.InternalEnums.FRLimitTypesInt m_restrictedFrameWaitMode = ElvaRo.Common.InternalEnums.FRLimitTypesInt.AsyncTimer;
+		private static readonly int m_iEngineInitFailCountLimit = 10;
 		// Win32 constants that LanneRen.5/LanneRen.7/LightningChart.WPF.Charting.2 name (window messages and a SetWindowPos flag;
 		// values per the Windows SDK, as 016 LightningChart.Fields declares them).
 		private const int WM_DISPLAYCHANGE = 0x007E;
@@ -180,7 +185,7 @@ namespace ElvaRo.WPF.Charting
 
 		// The frame loop's state (UpdateChartNow): the device state of the chart, the XY view's render
 		// state, the render lock (016's m_spinLockAllowRendering), the lock of the state, the frame
-		// timing, the no-wait nesting and the forced immediate render. No other copy declares them.
+		// timing. No other copy declares them. (016's begin/end-update count and export flag are m_iUpdateCount / m_bRenderingViaDC.)
 		internal enum ChartStatus { Null, Running, DeviceLost, DeviceResetPending, DeviceReset, RecreatePending, Disposed }
 		internal enum ViewXYRenderState { Idle, Rendering, Suspended, Stopped }
 		internal ChartStatus m_status = ChartStatus.Null;
@@ -188,8 +193,8 @@ namespace ElvaRo.WPF.Charting
 		internal System.Threading.SpinLock m_lockRender = new System.Threading.SpinLock(false);
 		internal readonly object m_renderStateLock = new object();
 		internal System.Diagnostics.Stopwatch m_swMeasureRenderTime = new System.Diagnostics.Stopwatch();
-		internal int m_iNoWaitCount;
-		internal bool m_bImmediateRender;
+		// The XY GDI pass's device context, rebuilt when the destination or file changes (016 m_dcGDI).
+		internal global::ElvaRo.RenderingEngines.Gdi.DeviceContext m_viewXYGDIRenderer;
 
 		// The update type of the render options; Sync without them (016's CurrentChartUpdateType).
 		private ChartUpdateTypes GetUpdateType()

@@ -25,6 +25,8 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		public LightningChart()
 		{
+			// Frames asked for while the constructor runs are skipped (016 LanneRen.cs:88-90).
+			m_bConstructorRunning = true;
 			// Windows XP (5.1) or Server 2003 (5.2), as 016's constructor works it out (LanneRen.cs:103-104).
 			System.OperatingSystem os = System.Environment.OSVersion;
 			m_bIsXP = os.Version.Major == 5 && (os.Version.Minor == 1 || os.Version.Minor == 2);
@@ -53,6 +55,7 @@ namespace ElvaRo.WPF.Charting
 			// The chart count and the control's lifecycle handlers (016 LanneRen.cs:108-110/188-235; LightningChart.Lifecycle.joined.cs).
 			SubscribeLifecycleHandlers();
 			SetActiveView(m_chartType);
+			m_bConstructorRunning = false;
 		}
 
 		/// <summary>

@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                LogError(MessageSeverity.Warning, MessageType.DrawingOfImageFailed,
+                OnChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed,
                     Messages.SpecificFeatureIsNotAvailableInThisLightningChartversion,
                     LightningChartConstants.DocumentationAddress, new StackTrace(1, false).ToString(), false, null);
             }
@@ -343,6 +343,16 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
+        /// Renderer will adapt itself to the pixel alignment offset and center measures to the middle of a pixel.
+        /// (Joined from 016 LanneRen.2.cs IsPixelAlignmentOn; ExceptionInfo's chart report reads it.)
+        /// </summary>
+        internal bool IsPixelAlignmentOn()
+        {
+            // This always returns true, so callers always take the alignment path.
+            return true;
+        }
+
+        /// <summary>
         ///     Converts license error level to message as string.with additional information from AlfErrorLevel.
         /// </summary>
         /// <param name="error"> The type of license error message. </param>
@@ -444,7 +454,7 @@ namespace ElvaRo.WPF.Charting
             // dispatcher instead of running here.
             lock (rbiyn)
                 rbiyl = args.Data1;
-            Dispatcher.BeginInvoke(new Action(ForceAdvancedUpdate), null);
+            Dispatcher.BeginInvoke(new Action(RestrictView), null);
             return true;
         }
 
@@ -538,7 +548,7 @@ namespace ElvaRo.WPF.Charting
             m_rd.ZoomRectEnabled = false;
             if (m_chartOptions.m_bShowDebugData)
             {
-                DrawDebugData();
+                DrawDebugInfo();
             }
 
             // Academic license?

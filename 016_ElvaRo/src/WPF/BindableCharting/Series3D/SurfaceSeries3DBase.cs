@@ -55,8 +55,6 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         [NonSerialized] internal ColorRD m_toneColor = ColorRD.Green;
         [NonSerialized] internal ColorRD m_baseColor = ColorRD.White;
 
-        [NonSerialized] internal bool m_bIsDrawDataDirty = true;
-        [NonSerialized] internal bool m_bMinMaxCalculated;
         [NonSerialized] internal DrawData m_ddSurface;
         [NonSerialized] internal DrawData m_ddSurfaceCache;
         [NonSerialized] internal DrawData m_ddWireframe;

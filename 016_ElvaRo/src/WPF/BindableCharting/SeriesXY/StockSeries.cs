@@ -39,7 +39,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		internal int m_iItemWidth = 9;
 		internal int m_iStickWidth = 1;
 		internal bool m_bBehindLineSeries;
-		internal bool m_bEnableCursorTracking = true;
 		internal SeriesEventMarkerList m_listSeriesEventMarkers = new SeriesEventMarkerList();
 		internal int m_iScrollModePointsKeepLevel = 5;
 		/// <summary>

@@ -202,6 +202,10 @@ namespace ElvaRo.WPF.Charting.Axes
         internal float m_fUnitsWidth;
         [NonSerialized]
         internal float m_fNibTickGap;
+        // Minimum label width that the chart's forced-fit margin pass (ArrangeAxesToTheirPlaces) keeps for the axis; declared
+        // in no part and set by no surface (as the grid-strip colour), so it stays 0 and the measured widths are used.
+        [NonSerialized]
+        internal float m_fLabelWidthMinimum;
         [NonSerialized]
         internal bool m_bCachedTopAndHeight;
         [NonSerialized]
