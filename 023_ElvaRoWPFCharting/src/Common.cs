@@ -509,6 +509,27 @@ namespace ElvaRo.WPF.Charting
             X = x;
             Y = y;
         }
+
+        // Value equality, as 016's PointDouble (016 PointDouble.cs:36-54); RenderOptionsCommon compares line offsets with it.
+        public static bool operator ==(PointDouble a, PointDouble b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(PointDouble a, PointDouble b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is PointDouble && this == (PointDouble)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return X.GetHashCode() ^ (Y.GetHashCode() << 1);
+        }
     }
 
     /// <summary>

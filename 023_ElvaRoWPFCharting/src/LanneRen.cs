@@ -467,12 +467,12 @@ namespace ElvaRo.WPF.Charting
 
         private void DisposeRenderingEngines(bool dispose = true)
         {
-            // m_renUpdateThreadState is set to Idle even when dispose is false.
-            this.m_renUpdateThreadState = RenderingUpdateThreadState.Idle;
+            // m_status is set to Null (no device) even when dispose is false.
+            this.m_status = LightningChart.ChartStatus.Null;
             if (dispose)
             {
                 // Both engines are copied to locals before the fields are cleared below, so their
-                // mwyhc handlers can still be removed and the engines disposed.
+                // EngineMessage handlers can still be removed and the engines disposed.
                 IRenderingEngine renderingEngine = this.m_rd;
                 IRenderingEngine orgEngine = this.m_OrgEngine;
                 // When an original engine exists, draw data is freed against the current engine
@@ -492,9 +492,9 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbjdx);
                 this.rbjbe = null;
                 this.m_rd = (this.m_OrgEngine = null);
-                if (this.rjpkp != null)
+                if (this.m_imageWPF != null)
                 {
-                    this.rjpkp.Source = null;
+                    this.m_imageWPF.Source = null;
                 }
                 if (this.m_reGDI != null)
                 {
@@ -502,12 +502,12 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (renderingEngine != null)
                 {
-                    renderingEngine.mwyhc -= this.rjpme;
+                    renderingEngine.EngineMessage -= this.m_rd_OnEngineMessage;
                     renderingEngine.Dispose();
                 }
                 if (orgEngine != null)
                 {
-                    orgEngine.mwyhc -= this.rjpme;
+                    orgEngine.EngineMessage -= this.m_rd_OnEngineMessage;
                     orgEngine.Dispose();
                 }
             }
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.Charting
             }
             this.m_cursorStoredByEffectTimer = null;
             this.rjpdr = RectangleRD.Empty;
-            this.rjpre(disposing);
+            this.DisposeCommon(disposing);
             // The m_bDisposed check makes m_iTotalChartCount drop only once per instance, even if Dispose is
             // called more than once.
             if (!this.m_bDisposed)
@@ -647,9 +647,9 @@ namespace ElvaRo.WPF.Charting
                 DpiHelper.UpdateDpiFromSystem();
                 this.FreeDrawData(false);
                 this.ApplySize(width, height, true);
-                // The repaint and invalidate happen only when m_renUpdateThreadState is ResizeEventConsumptionRedepiction or InitialResizeEventConsumptionRedepiction. In any
+                // The repaint and invalidate happen only when m_status is Running or DeviceResetPending. In any
                 // other state, the size is applied and nothing is redrawn.
-                if (this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
+                if (this.m_status == LightningChart.ChartStatus.Running || this.m_status == LightningChart.ChartStatus.DeviceResetPending)
                 {
                     this.UpdateChartNow();
                     base.InvalidateVisual();
@@ -743,11 +743,11 @@ namespace ElvaRo.WPF.Charting
                 throw new ChartException(this, MessageType.DisposedObjectAction, global::xtpes.rjwxm(58505), true);
             }
             this.RenewDpiStatus();
-            // A true result means the size was unchanged with no conversion. rjqhl runs and the
+            // A true result means the size was unchanged with no conversion. CreateWpfImageAndSetControlContent runs and the
             // method returns true without the rest.
             if (this.UpdateStoredSize(width, height, convertToPixels))
             {
-                this.rjqhl();
+                this.CreateWpfImageAndSetControlContent();
                 return true;
             }
             // Width and height are converted with different flags to DipToPx, so each uses its own
@@ -759,11 +759,11 @@ namespace ElvaRo.WPF.Charting
                 width = num;
             }
             // The cast truncates. For example, 100.7 px is stored as 100.
-            this.rjpcf = (int)width;
-            this.rjpcg = (int)height;
+            this.rbixe = (int)width;
+            this.rbixf = (int)height;
             bool result = false;
 
-            if (!this.m_bUpdatePending || this.rjpbf || this.m_bHeadlessMode)
+            if (!this.m_bUpdatePending || this.m_RenderOnceAndSaveImage || this.m_bHeadlessMode)
             {
                 if (this.m_bHeadlessMode && !result)
                 {
@@ -790,11 +790,11 @@ namespace ElvaRo.WPF.Charting
                 height = DpiHelper.DipToPx(height, true);
                 width = num;
             }
-            this.rjpcf = (int)width;
-            this.rjpcg = (int)height;
-            // rjpbh is only ever set here, never cleared. It turns true when the new pixel size
+            this.rbixe = (int)width;
+            this.rbixf = (int)height;
+            // m_bResized is only ever set here, never cleared. It turns true when the new pixel size
             // differs from the size last used by ResizeRenderingEngines.
-            this.rjpbh |= (this.rbixd != this.rjpcf || this.rbixc != this.rjpcg);
+            this.m_bResized |= (this.rbixd != this.rbixe || this.rbixc != this.rbixf);
             return false;
         }
 
@@ -806,13 +806,13 @@ namespace ElvaRo.WPF.Charting
             // no rebuild happens.
             this.rbixd = width;
             this.rbixc = height;
-            this.rjqhl();
-            if (this.m_bDisposing || this.rjpeu)
+            this.CreateWpfImageAndSetControlContent();
+            if (this.m_bDisposing || this.m_bConstructorRunning)
             {
                 return false;
             }
             bool result = false;
-            // A zero width or height skips every engine rebuild. rjpbh then ends false.
+            // A zero width or height skips every engine rebuild. m_bResized then ends false.
             if (width != 0 && height != 0)
             {
                 this.ResetTextures();
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                             if (m_rd != null)
-                                this.m_rd.rjxcw(true);
+                                this.m_rd.SetSizeChanged(true);
 
                             RenewDpiStatus();
                         }
@@ -848,13 +848,13 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         this.DisposeRenderingEngines(true);
-                        this.rjpoz();
+                        this.RestoreOriginalEngine();
                         result = true;
                     }
                     catch
                     {
                         this.DisposeRenderingEngines(true);
-                        this.rjpoz();
+                        this.RestoreOriginalEngine();
                         result = true;
                     }
                 }
@@ -876,17 +876,17 @@ namespace ElvaRo.WPF.Charting
                 this.NotifyActiveViewResized();
             }
             // This overwrites the true set by NotifyActiveViewResized with the failure state.
-            this.rjpbh = result;
-            // This is true only when nothing threw and m_renUpdateThreadState is ResizeEventConsumptionRedepiction.
-            return !result && this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
+            this.m_bResized = result;
+            // This is true only when nothing threw and m_status is Running.
+            return !result && this.m_status == LightningChart.ChartStatus.Running;
         }
 
         private void NotifyActiveViewResized()
         {
-            this.rjpbh = true;
-            if (this.rjpbe != null)
+            this.m_bResized = true;
+            if (this.rbiwd != null)
             {
-                this.rjpbe.rjrsr(this.rjpcf, this.rjpcg);
+                this.rbiwd.SetViewSize(this.rbixe, this.rbixf);
             }
         }
 
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.Charting
         {
             RectangleRD rectanglRD = new RectangleRD(0f, 0f, (float)width, (float)height);
             // Nothing is drawn without an engine, or outside the two states ResizeEventConsumptionRedepiction and InitialResizeEventConsumptionRedepiction.
-            if (this.m_rd != null && (this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction))
+            if (this.m_rd != null && (this.m_status == LightningChart.ChartStatus.Running || this.m_status == LightningChart.ChartStatus.DeviceResetPending))
             {
                 this.m_rd.MakeRectangle(rectanglRD, 0d, ColorRD.White, ColorRD.White, ref this.rbjem);
             }
@@ -1014,7 +1014,7 @@ namespace ElvaRo.WPF.Charting
             this.HandleSizeChange(actualWidth, actualHeight);
             if (this.m_viewXY != null)
             {
-                this.m_viewXY.rjsis();
+                this.m_viewXY.UpdateDrawRoundGraphSegmentInfo();
             }
             this.FreeDrawData(true);
             this.ResetTitlePosition();

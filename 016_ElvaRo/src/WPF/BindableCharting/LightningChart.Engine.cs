@@ -118,6 +118,8 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rd = engine;
                     m_deviceTypeCurrent = candidate;
                     m_iRenderEngine = d11 ? 11 : 9;
+                    // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's, as 018 LanneRen.5 keeps it here.
+                    m_maxAntiAliasLevel = engine.MaxAntiAliasLevel();
                     // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
                     UpdateEngineDelegates(null);
                     break;
@@ -132,6 +134,9 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 RenderingEngineChanged(m_deviceTypeCurrent, GetRenderDeviceInfo(), this, DateTime.Now);
             }
+            // The failed-start count that CheckVisualErrorReport (LightningChart.cs) compares with m_iEngineInitFailCountLimit before it
+            // shows the engine error text (the device timer retries every 500 ms); a started engine clears it, so the text goes.
+            m_iEngineInitFailCount = m_rd == null ? m_iEngineInitFailCount + 1 : 0;
             if (m_rd == null && candidates.Length > 0)
             {
                 HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EngineInitResultsToString(m_listEngineInitResults));

@@ -147,7 +147,9 @@ namespace ElvaRo.WPF.BindableCharting
         internal string m_strLastErrorStackTrace;
         internal bool m_bDebugHelpReq;
         internal Double2 m_d2UserInteractiveDeviceDownEventCoord;
-        internal bool m_bIsWpfControl;
+        // This chart is a WPF control: GenEngineInitSettings (LanneRen.8) hands it to the engines as wpfControl, which picks their WPF
+        // presentation (hidden HwndSource, shared surface, D3DImage); 015's engine start sets wpfControl = true. Nothing else sets it.
+        internal bool m_bIsWpfControl = true;
         internal int m_iID;
         internal bool m_bDrawingFirstTime;
         internal bool m_bThrowTimeredError;

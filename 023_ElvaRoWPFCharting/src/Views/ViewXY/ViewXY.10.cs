@@ -36,6 +36,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal bool rbluc;
         internal bool rblud;
         internal global::ElvaRo.WPF.Charting.GraphSegmentInfo rblum;
+        // Joined from 016 ViewXY.10:543 UpdateDrawRoundGraphSegmentInfo (rblum is 016's m_drawRoundGsdi; 023 FullRepaint calls
+        // it at the 016 LightningChart.5:605-607 spot).
+        internal void UpdateDrawRoundGraphSegmentInfo()
+        {
+            rblum = GetGraphSegmentInfo();
+        }
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbluo;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rblup;
         internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> rblus;

@@ -321,18 +321,6 @@ namespace ElvaRo.WPF.Charting
             return linearArray;
         }
 
-        /// <summary>
-        /// Adapter that maps the internal option fields onto the public BitmapAntialiasOptions and
-        /// then calls the public overload.
-        /// </summary>
-        internal static Bitmap AntiAliasBitmap(Bitmap bmp, AntialiasOptions options)
-        {
-            BitmapAntialiasOptions bitmapOptions = new BitmapAntialiasOptions();
-            bitmapOptions.ActualPixelWeight = options.m_nActualPixelWeight;
-            bitmapOptions.BlurRadius = options.m_nBlurRadius;
-            bitmapOptions.ResolutionDivider = options.m_nResolutionDivider;
-            return AntiAliasBitmap(bmp, bitmapOptions);
-        }
 
         /// <summary>
         /// Apply antialias to Bitmap
@@ -2194,23 +2182,6 @@ namespace ElvaRo.WPF.Charting
             return true;
         }
 
-        /// <summary>
-        /// Message Boxes are use full at development phase, especially
-        /// on first try - but slow performance makes situation more complex. Avoid when at all possible
-        /// - C#3 version.
-        /// </summary>
-        /// <param name="chart">Not used (Obsolete)</param>
-        /// <param name="text">Text</param>
-        /// <param name="caption">Caption</param>
-        /// <param name="buttons"><see cref="MessageBoxButtonsMy"/></param>
-        /// <param name="icon"><see cref="MessageBoxIconMy"/></param>
-        /// <returns><see cref="MessageBoxResultMy"/></returns>
-        internal static MessageBoxResultMy MessageBox(System.Windows.Controls.ContentControl chart, string text, string caption = null,
-            MessageBoxButtonsMy buttons = MessageBoxButtonsMy.OK,
-            MessageBoxIconMy icon = MessageBoxIconMy.None)
-        {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons.MessageBox_GetButtonsValue(), icon.MessageBox_GetIconValue()).MessageBox_GetResultValue();
-        }
 
         /// <summary>
         /// Shows assemblies how they are loaded into App Domain.

@@ -17,25 +17,6 @@ namespace ElvaRo.WPF.Charting
 	{
         #region DirectX Rendering Sharpness related control DPI handling
 
-		private void DpiRaiseTextRenderMethodMode(int theOne, int theOther, ref bool redirectToFastMode, ref int redirectFastMode, ref GraphicsTextRenderMethod redirectToHiQualityMode)
-		{
-			if (m_renderOptions != null)
-			{
-				redirectFastMode = m_renderOptions.rblnm;
-			}
-			// Only the pair theOne 2 and theOther 1 changes the outputs. Otherwise only
-			// redirectFastMode may change, and only when render options exist.
-			if (theOther == 1 && theOne == 2)
-			{
-				redirectToHiQualityMode = rbjbk;
-				// This raises redirectFastMode to a minimum and never lowers it.
-				if (redirectFastMode < rbjbj)
-				{
-					redirectFastMode = rbjbj;
-				}
-				redirectToFastMode = true;
-			}
-		}
         
 		private void UpdateEngineErrorNotice()
         {

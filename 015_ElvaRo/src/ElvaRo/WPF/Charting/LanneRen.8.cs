@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.Charting
 						float valueCoord;
 						if (segment != null)
 						{
-							valueCoord = (float)axisX.ValueToCoordInRange(axisMinimum, segment.ScaleStart, segment.ScaleEnd, value,
-								axisX.ScaleInfo.ScaleType, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
+							valueCoord = (float)axisX.ValueToCoordInSegment(axisMinimum, segment.LogMinimum, segment.LogMaximum, value,
+								axisX.m_activePageSettings.XFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 						}
 						else
 						{
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
 						}
 
 						RectangleRD rect = new RectangleRD(left, barY, width, barThickness);
-						AdjustBarRectangle(ref rect);
+						ClipRectangleHorizontally(ref rect);
 						series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 
 						if (axisY.m_bReversed)
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
 								// pieces meet without gaps or overlaps.
 								positiveWidth = (int)positiveWidth;
 								RectangleRD rect = new RectangleRD(positiveCoord, barY, positiveWidth, barThickness);
-								AdjustBarRectangle(ref rect);
+								ClipRectangleHorizontally(ref rect);
 								series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 								positiveCoord += positiveWidth;
 							}
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting
 								// moves before the rectangle is built.
 								positiveCoord -= positiveWidth;
 								RectangleRD rect = new RectangleRD(positiveCoord, barY, positiveWidth, barThickness);
-								AdjustBarRectangle(ref rect);
+								ClipRectangleHorizontally(ref rect);
 								series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 							}
 						}
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting
 									return;
 								}
 								RectangleRD rect = new RectangleRD(negativeCoord, barY, negativeWidth, barThickness);
-								AdjustBarRectangle(ref rect);
+								ClipRectangleHorizontally(ref rect);
 								series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 							}
 							else
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting
 								negativeWidth = (int)negativeWidth;
 								negativeCoord = (int)negativeCoord;
 								RectangleRD rect = new RectangleRD(negativeCoord, barY, negativeWidth, barThickness);
-								AdjustBarRectangle(ref rect);
+								ClipRectangleHorizontally(ref rect);
 								series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 								negativeCoord += negativeWidth;
 							}
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
 								}
 							}
 							RectangleRD rect = new RectangleRD(coord, barY, width, barThickness);
-							AdjustBarRectangle(ref rect);
+							ClipRectangleHorizontally(ref rect);
 							series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 							coord += width;
 						}
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting
 								}
 							}
 							RectangleRD rect = new RectangleRD(coord, barY, width, barThickness);
-							AdjustBarRectangle(ref rect);
+							ClipRectangleHorizontally(ref rect);
 							series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 						}
 						// Stored values here are the absolute offsets from base level, not the
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.Charting
 					return;
 				}
 				// Any property other than Width or Height reaching this handler is rejected.
-				throw new ArgumentException(StringResources.GetString(60557));
+				throw new ArgumentException(global::tawgm.rbqwg(60557));
 			}
 		}
 

@@ -195,9 +195,9 @@ namespace ElvaRo.WPF.Charting
                         rbiwd.SetNewParent(this);
 
                     if (m_bResized)
-                        ApplyClientAreaSize(rbixe, rbixf);
+                        ResizeRenderingEngines(rbixe, rbixf);
 
-                    ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                    FreeDrawData(true);
 
                     if (m_chartType == ActiveView.ViewXY && m_viewXY != null)
                     {
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting
                         return true;
                     }
 
-                    if (m_reView is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase)
+                    if (rbiwd is ElvaRo.WPF.Charting.Views.ViewRound.ViewRoundBase)
                     {
                         if (eActualRenderMode == global::ElvaRo.Common.InternalEnums.Destination.Print)
                         {
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting
 
                         if (m_reGDI == null)
                         {
-                            m_reGDI = new RenderingEngineGDI(this, eActualRenderMode, m_FileNameToRenderEMFToOrNull);
+                            m_reGDI = new ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI(this, eActualRenderMode, m_FileNameToRenderEMFToOrNull);
                             ElvaRo.RenderingDefinitions.EngineInitSettings gc = GenEngineInitSettings();
                             m_reGDI.Initialize(this, gc);
                             // Inside this branch m_reView is always a ViewRoundBase, so this
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting
                         // flagged.
                         m_bDrawingContextUsedInRendering = true;
                     }
-                    ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                    FreeDrawData(true);
                 }
             }
 
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting
                     return true;
                 }
 
-                if (m_bResized && !ApplyClientAreaSize(rbixe, rbixf))
+                if (m_bResized && !ResizeRenderingEngines(rbixe, rbixf))
                 {
                     lock (m_renderStateLock)
                     {
@@ -468,17 +468,17 @@ namespace ElvaRo.WPF.Charting
 
                 // Map tiles are updated only for a 2D map, and only when entry 9 of
                 // _featureNumbers is positive.
-                if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_map != null && _featureNumbers != null && _featureNumbers[9] > 0 && m_viewXY.m_map.m_mapType == MapType.Map2D)
+                if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_map != null && _featureNumbers != null && _featureNumbers[9] > 0 && m_viewXY.m_map.m_mapType == global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
                 {
-                    UpdateMapTileEngine();
-                    UpdateMapTileSourceSize();
+                    rbjvc();
+                    rbjvd();
 
-                    m_viewXY.m_map.m_iSceneRenewedFlags |= GetSceneRenewedFlags();
+                    m_viewXY.m_map.rbose |= UpdateZoomPanAspectRatio();
 
-                    bool mapWorkDone = m_viewXY.m_map.UpdateTiles(rbixd, rbixc);
+                    bool mapWorkDone = m_viewXY.m_map.CreateTiles(rbixd, rbixc);
 
                     // Returns before m_iLastRenderTick is set, so frame pacing ignores this call.
-                    if (m_viewXY.m_map.m_bTileUpdateSuspended && m_bRenderingViaDC)
+                    if (m_viewXY.m_map.TileLoadingInProgress && m_bRenderingViaDC)
                         return true;
 
                     if (!mapWorkDone && m_bRenderingViaDC)
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.Charting
                 if (m_ddFillWholeArea == null)
                     m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_ddFillWholeArea);
 
-                UpdateClientRectangle(rbixd, rbixc);
+                DrawBackgroundRectangle(rbixd, rbixc);
 
                 if (rbjdm != null)
                 {
@@ -509,8 +509,8 @@ namespace ElvaRo.WPF.Charting
                     m_iUpdateCount--;
                 }
 
-                if (!m_rd.IsRenderLoopRunning())
-                    MessageInjection.Record(MessageInjection.Spot.RenderLoopCheck);
+                if (!m_rd.IsFpuPrecisionPreserved())
+                    ElvaRo.RenderingEngine9.FPUControl.SetFPUPrecision(ElvaRo.RenderingEngine9.FPUControl.FPUPrecision.Mantissa53);
 
                 if (m_rd.IsReadyForDrawing())
                 {
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.Charting
                                 byte[] b1 = _featureNumbers;
                                 // m_view3D is read whatever the chart type, so it must not be null
                                 // here; the same holds for m_viewXY.m_map in the ViewXY branch.
-                                bool b21 = m_view3D.GetAll3DSeries().Count > 0 || m_view3D.Get3DVolumes().Count > 0;
+                                bool b21 = m_view3D.GetAll3DSeries().Count > 0 || m_view3D.GetUserInteractiveObject().Count > 0;
                                 bool b31 = m_view3D.m_listVolumeModels.Count > 0;
                                 if (m_chartType == ActiveView.View3D)
                                 {
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.Charting
                                 else if (m_chartType == ActiveView.ViewXY)
                                 {
                                     bool b20 = m_viewXY.GetAll2DSeries().Count > 0;
-                                    bool b30 = m_viewXY.m_map.m_mapType != MapType.Map2D || m_viewXY.m_map.m_listTileLayers.Count > 0;
+                                    bool b30 = m_viewXY.m_map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off || m_viewXY.m_map.m_listTileLayers.Count > 0;
 
                                     if (m_viewXY.m_map.m_bChartHasFaultySize)
                                         m_viewXY.ZoomToFit();
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.Charting
                                     if (b1[8] > 0 || b1[9] > 0)
                                     {
                                         rbjtl();
-                                        m_viewXY.m_viewMode = ViewXYMode.None;
+                                        m_viewXY.m_enumFreeDrawDataTypeTarget = ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.None;
                                         if (b1[8] < 1)
                                         {
                                             if (b20)
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.Charting
                 else if (ereo == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.PresentModeChanged)
                 {
                     m_status = LightningChart.ChartStatus.RecreatePending;
-                    OnChartSizeChanged(ActualWidth, ActualHeight, true);
+                    ApplySize(ActualWidth, ActualHeight, true);
                     // Set again so that RecreateRenderDevice starts from RecreatePending whatever
                     // OnChartSizeChanged left.
                     m_status = LightningChart.ChartStatus.RecreatePending;
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Charting
                         OnChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
                     RecreateRenderDevice();
                 }
-                else if (ex is RenderDeviceException)
+                else if (ex is ElvaRo.RenderingEngine.RenderEngineException)
                 {
                     OnChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
                     RecreateRenderDevice();
@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.Charting
             {
                 try
                 {
-                    m_uMemory = m_rd.ComputeMemoryUsage(out m_iAllocCount, out m_iClosingCount, out m_eGraphicsMemoryUsage);
+                    m_rd.EndRenderWPF();
                     m_swMeasureRenderTime.Stop();
                     m_iMeasureMemoryTime = m_swMeasureRenderTime.ElapsedTicks;
                 }
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.Charting
             if (!ok)
             {
                 rbjdp?.Invoke(this, new CaptureEventArgs(ok, null, "not ok"));
-                ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
+                FreeDrawData(false);
                 InvalidateVisual();
                 return false;
             }

@@ -681,8 +681,8 @@ namespace ElvaRo.WPF.Charting
                 // An axis with a negative value or a missing reference is rebuilt before it is
                 // measured.
                 if ((double) axisY.m_fValueLabelMaxSize < 0.0 || axisY.m_aCreatedMajorGrid == null)
-                    axisY.rbqnv(true);
-                axisY.rbqnm = false;
+                    axisY.CalculateMaxLabelHeight(true);
+                axisY.m_bCachedTopAndHeight = false;
                 float segmentTop;
                 float segmentHeight;
                 axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);

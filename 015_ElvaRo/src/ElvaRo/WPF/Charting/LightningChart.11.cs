@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Charting
 			m_viewXY.m_iMarginBottom = (int)m_viewXY.m_margins.Bottom;
 
 			// X axes are laid out first and the resulting top and bottom margins are stored before
-			// rbjuo and rbjun run, since those steps read them.
+			// SetAllMajorTickOffsets runs, since that step reads them.
 			LayoutXAxes(axisLayout, bAutoAdjustMargins, fAutoAdjustAxisGap,
 			  ref iMarginLeftInt, ref iMarginRightInt, ref iMarginTopInt, ref iMarginBottomInt, bAutoAdjustMarginsNow);
 			rbjey = iMarginTopInt;
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting
 			m_viewXY.m_iMarginTop = iMarginTopInt;
 			m_viewXY.m_iMarginBottom = iMarginBottomInt;
 			bool bLayoutChanged = m_viewXY.UpdateYAxesPositions();
-			rbjuo(bRelayout);
+			SetAllMajorTickOffsets(bRelayout);
 
 			ArrangeAxesToTheirPlaces(axisLayout, bAutoAdjustMargins,
 			  ref iMarginLeftInt, ref iMarginRightInt, bAutoAdjustMarginsNow, false);

@@ -17,10 +17,10 @@ namespace ElvaRo.WPF.Charting
 			int iOriginalMarginLeft = iMarginLeftToAdjust;
 			int iOriginalMarginRight = iMarginRightToAdjust;
 			this.rbjev.Clear();
-// Reset top and bottom tick marks
+// Store each axis's positioning settings before the placement overwrites its alignments (016 LanneRen.16 / 011 LanneRen.19 pair)
 			foreach( ElvaRo.WPF.Charting.Axes.AxisY axY in this.rbjfn )
 			{
-				axY.BurnOffTickTopAndBottom();
+				axY.StorePositioningSettings();
 			}
 // Get axis auto placement settings
 			bool bApplyUnitsX = false;
@@ -346,8 +346,8 @@ namespace ElvaRo.WPF.Charting
 				float fMarginLeft = this.rbjfs;
 				int iMarginLeftTemp = 0;
 				int iMarginRightTemp = 0;
-				// Title and scroll bar widths set a floor for both margins.
-				this.GetMinMaxRequiredTitleAndScrollBarTotalWidths(
+				// Half the edge X axis label widths set a floor for both margins (016 LanneRen.16 pair).
+				this.EstimateXAxisSideMargins(
 									this.rbjfj,
 									ref iMarginLeftTemp, ref iMarginRightTemp );
 				if( fMarginLeft < ( (float) iMarginLeftTemp )
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
 				// Left axes are placed leftward from the left margin, right axes rightward from
 				// the right edge.
 				this.rbjfq[i] = unchecked( (float) ( ( fAxisXPosToChart[i + 2] < 0.40 ) ? iMarginLeftToAdjust - dist : rwMax2 + dist ) );
-				this.rbjfn[i].m_bTickCalcNecessar = false;
+				this.rbjfn[i].m_bCachedTopAndHeight = false;
 			} 
 			if( addMargins )
 			{
@@ -469,64 +469,14 @@ namespace ElvaRo.WPF.Charting
 			} 
 		}
 		/// <summary>
-		/// Resets each axis segment top to -1 and sets its tick label offsets.
+		/// Marks each axis's label size unmeasured (-1) and measures its labels again (008 LanneRen.22 twin; 016 LanneRen.16 measures each Y axis so before its width).
 		/// </summary>
 		private void SetAllMajorTickOffsets( bool vertical )
 		{
 			for( int iAxis = 0; iAxis < this.rbjfp; iAxis++ )
 			{
 				ElvaRo.WPF.Charting.Axes.AxisY axis = this.rbjfn[iAxis];
-				axis.m_fGraphSegTop = -1f; axis.SetMyTickLabelOffsets(vertical);
-			} 
-		}
-		private void UpdateYAxisFormatByRange( ElvaRo.WPF.Charting.Axes.AxisY axis )
-		{
-			// An explicit label format takes priority, so nothing is changed.
-			if( !string.IsNullOrEmpty( axis.m_strFormatLabels ) )
-			{
-				return;
-			} 
-			if( axis.m_bAutoFormatLabels )
-			{
-				string str = global::tawgm.rbqwg(75389);
-				double Min = 0.0;
-				axis.GetGraphSegmentTopAndHeight(out float top, out float height );
-				double percentageOfCanvasVisible = axis.CalculateTickDistanceInDataUnits(
-					height, out int nPixelsTall,
-						this.rbjbe );
-				axis.ApplyVariableAutoFormatter( percentageOfCanvasVisible,
-						ref str, ref Min, double.NaN );
-				// The auto formatter fills the unformatted string, which then becomes the active
-				// format.
-				axis.m_strFormatLabels = axis.m_strFormatLabelsNotAutoFormatted;
-			}
-			else
-			{
-				axis.m_strFormatLabelsNumber = axis.m_strLabelsNumberFormat;
-				axis.m_strFormatLabelsTime = axis.m_strLabelsTimeFormat;
-				switch( axis.m_valueType )
-				{
-					case AxisValueType.Time:
-					case AxisValueType.DateTime:
-					{
-						axis.m_strFormatLabels = axis.m_strLabelsTimeFormat;
-						break;
-					} 
-					// Map coordinate types keep their current format string.
-					case AxisValueType.MapCoordsDegrees:
-					case AxisValueType.MapCoordsDegNESW:
-					case AxisValueType.MapCoordsDegMinSecNESW:
-					case AxisValueType.MapCoordsDegPadMinSecNESW:
-					{
-						break;
-					}
-					case AxisValueType.Number:
-					default:
-					{
-						axis.m_strFormatLabels = axis.m_strLabelsNumberFormat;
-						break;
-					} 
-				} 
+				axis.m_fValueLabelMaxSize = -1f; axis.CalculateMaxLabelHeight(vertical);
 			} 
 		}
 		/// <summary>

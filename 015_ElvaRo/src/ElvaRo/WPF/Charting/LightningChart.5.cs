@@ -142,21 +142,6 @@ namespace ElvaRo.WPF.Charting
 			return retStr.ToString();
 		}
 
-		private GraphWindowOptions CreateEngineOptions()
-		{
-			// The engine options are derived from the render options, so those must exist first.
-			if ((object)m_renderOptions == null)
-			{
-				throw new System.ArgumentException("Unexpected error. render options interface cannot be null.");
-			}
-
-			var engineOptions = GraphWindowOptionsFactory.rbhtt(m_renderOptions);
-			engineOptions.rbgvn = rbjah;
-			engineOptions.rbgvl = rbjay;
-			engineOptions.rbgvm = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
-			engineOptions.rbgvk = IsDesignMode();
-			return engineOptions;
-		}
 		#endregion Internal methods
 
 		#region Annotations

@@ -1,8 +1,8 @@
 // The chart's IChartNodeInt side. LightningChart lists IChartNodeInt and every ChartNode's SetProperty/OnPropertyChanged
 // bubbles up to it, but no piece of 015 or 023 implements it. Joined from 016 LightningChart.ChartNodeInt.cs (itself
 // 011 LanneRen.5's ysris/ysrit): the chart is the root node, its own Chart and Parent, and OnPropertyChanged is where
-// every node's change arrives last. 015 names: RequestInvalidate (016 RequestRenderingWpf), ReleaseDrawResources with
-// FreeDrawDataReason.None (016 FreeAllDrawData(false)). 016's title-position branch stays out: 015 holds no
+// every node's change arrives last. 015 names: RequestInvalidate (016 RequestRenderingWpf), 023 FreeDrawData(false)
+// (016 FreeAllDrawData(false), the same body). 016's title-position branch stays out: 015 holds no
 // ResetTitlePosition / m_bUpdateAutomaticMargins.
 namespace ElvaRo.WPF.Charting
 {
@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting
             // Bit 1024 releases the frame draw data.
             if ((propertyId & 1024u) == 1024u)
             {
-                ReleaseDrawResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
+                FreeDrawData(false);
             }
 
             // Bit 32768 suppresses the repaint for this notice.

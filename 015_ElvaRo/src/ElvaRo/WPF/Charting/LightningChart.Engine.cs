@@ -123,6 +123,8 @@ namespace ElvaRo.WPF.Charting
 				if (inited)
 				{
 					m_rd = engine;
+					// The chart hears the engine's messages (front buffer lost/back, device errors); 023 DisposeRenderingEngines unhooks it.
+					m_rd.EngineMessage += m_rd_OnEngineMessage;
 					m_currentDeviceType = candidate;
 					m_iRenderEngine = d11 ? 11 : 9;
 					break;

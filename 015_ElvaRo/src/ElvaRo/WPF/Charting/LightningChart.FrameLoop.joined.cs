@@ -6,10 +6,20 @@
 // flag of the same name (LanneRen.cs:88-90; read at LanneRen.cs:65 in 016 LanneRen.3:90's slot). DispatcherBarrier holds the
 // end-of-frame dispatcher sync that 016 LanneRen.3:941-947 writes as a lambda over a ManualResetEvent.
 // ConfigureChartDPIAfterRenderingIfNeeded = 016 CheckGDIEngine (LanneRen.2:34; called at LanneRen.3:359/1036 = LanneRen.cs:311/946) and
-// GenEngineInitSettings = 016's (LanneRen.8:276).
+// GenEngineInitSettings = 016's (LanneRen.8:276). CreateWpfImageAndSetControlContent = 016 LightningChart.WpfImage.cs (the Bindable team's,
+// written from its callers; 023 ResizeRenderingEngines calls it as rjqhl, the only size-change path = 016 ResizeOnDrawChartMain): the frames
+// reach the screen through the D3DImage m_presentationTarget (= 016 m_d3dImageWPF; LanneRen.cs:431 = 016 LanneRen.3:511) in an Image on
+// m_canvas, the control's Content. The frame loop's resize (LanneRen.cs:198/441) and client stencil (:495) are 023 LanneRen.cs's
+// ResizeRenderingEngines / DrawBackgroundRectangle (= 016 ResizeOnDrawChartMain / CreateChartFillStencil, same bodies).
+// ConfigureChartDPIBeforeRenderingIfNeeded = 016 CheckRenderingCondition (LanneRen.2:214; LanneRen.3:88 = LanneRen.cs:60) with its
+// m_swRenderingGap / m_bIsRenderGapWarningEmitted / m_iMaxRenderingGap (016 Fields, GCF.LanneRen.cs:119); 016's public BeginUpdate count
+// m_iBeginEndUpdateCountPublic = m_iUpdateCount here (BeginUpdate raises only that count in this flavour).
+// m_rd_OnEngineMessage = 016's (LanneRen.cs:563; 023 DisposeRenderingEngines unhooks it from the engine's EngineMessage as 016 DisposeDevices
+// does; no 016/017/018 line subscribes it, so LightningChart.Engine.cs hooks it where the engine is taken): m_deviceState DeviceAvailable /
+// DeviceNotAvailableSessionInvalid = ChartStatus.Running / Disposed, m_timerRenderDeviceRecreater = m_deviceRecreateTimer.
 // This flavour's names: AutoYFit.m_timerAutoFit = m_timer (023 ConstraintsViewXY.cs), HandleChartMessage = OnChartMessage, m_bUseGDI =
 // m_bDrawingContextUsedInRendering (LanneRen.cs:184/302 = 016 LanneRen.3:224/352), m_activeView = rbiwd, m_renderingState = rbizv,
-// FreeDeviceRecreateDirectXObjects = ReleaseDrawResources (016's FreeAllDrawData(true) after it frees the same draw data here),
+// FreeDeviceRecreateDirectXObjects = ReleaseDrawResources, FreeAllDrawData = 023 FreeDrawData (LanneRen.cs, the same body),
 // UpdateEngineDelegates = rbjid, RestoreRenderingProperties = UpdateMarginsLayout (LanneRen.2), m_bIsDPIAware = rbjah.
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
@@ -19,6 +29,12 @@ namespace ElvaRo.WPF.Charting
     {
         /// <summary> Set while the constructor runs: frames asked for during construction are skipped. </summary>
         internal bool m_bConstructorRunning;
+
+        /// <summary> Frame timing figures in stopwatch ticks, written by the frame loop (LanneRen.cs:175/683/689/799) and read nowhere. </summary>
+        internal long m_iTimeToProcessEvents;
+        internal long m_iComputeDrawDataTime;
+        internal long m_iMeasurePresentTime;
+        internal long m_iMeasureMemoryTime;
 
         /// <summary> Number of completed frames. </summary>
         internal long m_iOutputFrameCount;
@@ -76,6 +92,7 @@ namespace ElvaRo.WPF.Charting
             {
                 RenderingState renderingState = rbizv;
                 ReleaseDrawResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                FreeDrawData(true);
                 m_OrgEngine = m_rd;
                 m_rd = m_reGDI;
                 rbjid(null);
@@ -90,10 +107,171 @@ namespace ElvaRo.WPF.Charting
                     m_reGDI.destination = ElvaRo.Common.InternalEnums.Destination.Form;
                 }
                 ReleaseDrawResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                FreeDrawData(true);
                 m_rd = m_OrgEngine;
                 m_OrgEngine = null;
                 rbjid(null);
             }
+        }
+
+        internal System.Diagnostics.Stopwatch m_swRenderingGap;
+        internal bool m_bIsRenderGapWarningEmitted;
+        private static readonly int m_iMaxRenderingGap = 4000;
+
+        /// <summary>
+        /// Measures how long rendering has been blocked by open BeginUpdate calls and warns once when it exceeds m_iMaxRenderingGap ms.
+        /// </summary>
+        private void ConfigureChartDPIBeforeRenderingIfNeeded()
+        {
+            if (m_swRenderingGap == null)
+                m_swRenderingGap = new System.Diagnostics.Stopwatch();
+            if (m_iUpdateCount == 0)
+            {
+                m_swRenderingGap.Restart();
+                m_bIsRenderGapWarningEmitted = false;
+            }
+            else if (!m_bIsRenderGapWarningEmitted)
+            {
+                long elapsedMS = m_swRenderingGap.ElapsedMilliseconds;
+                if (elapsedMS > m_iMaxRenderingGap)
+                {
+                    OnChartMessage(MessageSeverity.Warning, MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format("Unexpectedly long time ({1} ms) from first BeginUpdate detected. This might indicate problem on BeginUpdate / EndUpdate calls. Each BeginUpdate must be closed by EndUpdate. Currently {0} BeginUpdate calls are open. This report will be sent only on first encounter after starting BeginUpdate call.", m_iUpdateCount, elapsedMS), null, false, null);
+                    m_bIsRenderGapWarningEmitted = true;
+                }
+            }
+        }
+
+        /// <summary> Passes an engine message on as a chart message and follows the front buffer's state (lost / back). </summary>
+        internal void m_rd_OnEngineMessage(ElvaRo.RenderingEngine.RenderingEngineBase.EngineMessageInfo engineMessage)
+        {
+            MessageSeverity severity = MessageSeverity.Information;
+            MessageType type = MessageType.Unknown;
+            switch (engineMessage.MessageType)
+            {
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.RenderDeviceIsLost:
+                    severity = MessageSeverity.Warning;
+                    type = MessageType.RenderDeviceIsLost;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.RenderInvalidCall:
+                    severity = MessageSeverity.Warning;
+                    type = MessageType.RenderInvalidCall;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.TextureCreateError:
+                    severity = MessageSeverity.RecoverableError;
+                    type = MessageType.TextureCreateError;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.PerformanceWarning:
+                    severity = MessageSeverity.Warning;
+                    type = MessageType.PerformanceWarning;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.FrontBufferAvailable:
+                    severity = MessageSeverity.Information;
+                    type = MessageType.FrontBufferAvailable;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.FrontBufferNotAvailable:
+                    severity = MessageSeverity.Information;
+                    type = MessageType.FrontBufferNotAvailable;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.SharpDXBufferCreationError:
+                    severity = MessageSeverity.RecoverableError;
+                    type = MessageType.SharpDXBufferCreationError;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.RequirementsNotMet:
+                    severity = MessageSeverity.Warning;
+                    type = MessageType.RequirementsNotMet;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.ResourceHandlingError:
+                    severity = MessageSeverity.RecoverableError;
+                    type = MessageType.ResourceHandlingError;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.ImagePresentationTimeout:
+                    severity = MessageSeverity.RecoverableError;
+                    type = MessageType.ImagePresentationTimeout;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.RenderingDeviceBlacklisted:
+                    severity = MessageSeverity.Warning;
+                    type = MessageType.RenderingDeviceBlacklisted;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.RenderDeviceCreateFailed:
+                    severity = MessageSeverity.Warning;
+                    type = MessageType.RenderDeviceCreateFailed;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.ShaderLoadingFailed:
+                    severity = MessageSeverity.Information;
+                    type = MessageType.ShaderLoadingFailed;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.MemoryAllocationError:
+                    severity = MessageSeverity.RecoverableError;
+                    type = MessageType.MemoryAllocationError;
+                    break;
+                case ElvaRo.WPF.BindableCharting.EngineMessageType.InvalidSaveFileFormat:
+                    severity = MessageSeverity.Information;
+                    type = MessageType.InvalidSaveFileFormat;
+                    break;
+                default:
+                    severity = MessageSeverity.Warning;
+                    type = MessageType.EngineMessage;
+                    break;
+            }
+            OnChartMessage(severity, type, engineMessage.Source, engineMessage.Details);
+
+            // The front buffer is back, so the WPF image is rebuilt. The device is marked
+            // available only if it is ready to draw.
+            if (engineMessage.MessageType == ElvaRo.WPF.BindableCharting.EngineMessageType.FrontBufferAvailable)
+            {
+                CreateWpfImageAndSetControlContent();
+                if (m_rd.IsReadyForDrawing() == true)
+                {
+                    m_status = ChartStatus.Running;
+                }
+                InvalidateVisual();
+            }
+            else if (engineMessage.MessageType == ElvaRo.WPF.BindableCharting.EngineMessageType.FrontBufferNotAvailable)
+            {
+                // The device is invalidated and retries are stopped only when it is not ready.
+                // Otherwise the state is left as it is.
+                if (!m_rd.IsReadyForDrawing())
+                {
+                    m_status = ChartStatus.Disposed;
+                    if (m_deviceRecreateTimer != null)
+                    {
+                        m_deviceRecreateTimer.Stop();
+                    }
+                }
+                InvalidateVisual();
+            }
+            else if (engineMessage.MessageType == ElvaRo.WPF.BindableCharting.EngineMessageType.MultisamplingQualityLevels)
+            {
+                InvalidateVisual();
+            }
+            else if (engineMessage.MessageType != ElvaRo.WPF.BindableCharting.EngineMessageType.ImagePresentationTimeout
+                && engineMessage.MessageType != ElvaRo.WPF.BindableCharting.EngineMessageType.ShaderLoadingFailed)
+            {
+                RestoreOriginalEngine();
+            }
+        }
+
+        /// <summary> The D3DImage the engine presents its frames into, and the Image showing it on the chart's canvas. </summary>
+        internal System.Windows.Interop.D3DImage m_presentationTarget;
+        internal System.Windows.Controls.Image m_imageWPF;
+
+        internal void CreateWpfImageAndSetControlContent()
+        {
+            if (m_canvas == null)
+                m_canvas = new System.Windows.Controls.Canvas();
+            if (m_imageWPF != null)
+            {
+                m_imageWPF.Source = null;
+                m_canvas.Children.Remove(m_imageWPF);
+            }
+            m_presentationTarget = new ElvaRo.RenderingEngine.D3DImageCopy();
+            m_imageWPF = new System.Windows.Controls.Image();
+            m_imageWPF.Source = m_presentationTarget;
+            m_canvas.Children.Insert(0, m_imageWPF);
+            if (Content != m_canvas)
+                Content = m_canvas;
+            if (m_rd != null)
+                m_rd.SetWPFImage(m_presentationTarget);
         }
 
         /// <summary> The engine settings from the render options, with the DPI state of the chart. </summary>

@@ -67,6 +67,22 @@ namespace ElvaRo.WPF.Charting
             m_touchPanOffset.X = 0.0f; m_touchPanOffset.Y = 0.0f;
         }
 
+        // OnManipulationCompleted, joined from 017 LanneRen.38:976 (= 018 LanneRen.34:636; no 015/016 copy): a gesture that was not handled
+        // (mtvae = rjpks) is cancelled, a handled one goes to the base handler; the chart is then marked changed (017 mtvhi = ChildPropertyChanged
+        // = IChartNodeInt.OnPropertyChanged here). 017's mtvbl() / 018's amxjh() before the test is declared in neither: left out.
+        protected override void OnManipulationCompleted(ManipulationCompletedEventArgs e)
+        {
+            if (!rjpks)
+            {
+                e.Cancel();
+            }
+            else
+            {
+                base.OnManipulationCompleted(e);
+            }
+            ((IChartNodeInt)this).OnPropertyChanged(this, this, 0u, "");
+        }
+
         /// <summary>
         /// Handler of ManipulationInertiaStarting: marks the inertia phase.
         /// </summary>

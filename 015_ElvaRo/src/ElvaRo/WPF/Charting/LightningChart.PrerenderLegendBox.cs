@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting
                 paletteValueRange,
                 objInLegend,
                 measureTextMethod,
-                legendBox3D.TextFont,
+                legendBox3D.m_fontValueText,
                 ref unitsLabelWidth,
                 ref lastLabelWidth,
                 ref maxLabelWidth,
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if(legendBox3D.m_bShowIcons)
                     {
-                        actualWidth += legendBox3D.ScaledIconDimensionBase + 4;
+                        actualWidth += legendBox3D.m_iIconWidth + 4;
                     }
                     actualWidth += maxTextWidth;
                     if(maxTop < actualWidth)
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Charting
                     // false, the reverse of the horizontal branch.
                     if(legendBox3D.m_bShowIcons && !shouldShowIcons)
                     {
-                        actualWidth += legendBox3D.ScaledIconDimensionBase + 4;
+                        actualWidth += legendBox3D.m_iIconWidth + 4;
                     }
                     actualWidth += maxTextWidth;
                     if(maxTop < actualWidth)

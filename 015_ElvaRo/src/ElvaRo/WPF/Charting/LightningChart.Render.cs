@@ -142,21 +142,21 @@ namespace ElvaRo.WPF.Charting
 				if (fadeAway)
 				{
 					// front wall
-					m_rd.CurrentEffectSetValue(((int)1), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.CurrentEffectSetValue(((int)2), 1);
+					m_rd.CurrentEffectSetValue("FadeawayZ1", (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue("FadeawayA1", 1.0f);
 
 					// back wall
-					m_rd.CurrentEffectSetValue(((int)0), (float)(m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.CurrentEffectSetValue(((int)3), fFade);
+					m_rd.CurrentEffectSetValue("FadeawayZ2", (float)(m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue("FadeawayA2", fFade);
 					m_rd.CurrentEffectCommitChanges();
 				}
 				else
 				{
-					m_rd.CurrentEffectSetValue(((int)1), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.CurrentEffectSetValue(((int)2), 1);
+					m_rd.CurrentEffectSetValue("FadeawayZ1", (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue("FadeawayA1", 1.0f);
 
-					m_rd.CurrentEffectSetValue(((int)0), (float)(m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.CurrentEffectSetValue(((int)3), 1);
+					m_rd.CurrentEffectSetValue("FadeawayZ2", (float)(m_view3D.m_dimensions.m_dDepth / 2));
+					m_rd.CurrentEffectSetValue("FadeawayA2", 1.0f);
 
 					m_rd.CurrentEffectCommitChanges();
 				}

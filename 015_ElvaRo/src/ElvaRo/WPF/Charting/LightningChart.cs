@@ -1,4 +1,3 @@
-using LightningChart;
 using ElvaRo.Licensing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -30,7 +29,6 @@ using System.Xml.Serialization;
 using ElvaRo.WPF.Charting;
 using IDataErrorInfo = System.ComponentModel.IDataErrorInfo;
 using Matrix = System.Windows.Media.Matrix;
-using ObjectStateEventArgs = ElvaRo.WPF.Charting.Associations.ObjectStateEventArgs;
 using PointF = System.Drawing.PointF;
 
 namespace ElvaRo.WPF.Charting
@@ -136,7 +134,7 @@ namespace ElvaRo.WPF.Charting
                 // leaves the salt null instead of aborting validation.
                 try
                 {
-                    var assembly = ChartTools.GetAssemblyWithLicenseFile(this, out _, out _);
+                    var assembly = ChartTools.GetAssemblyInfo(this, out _, out _);
                     var nameSpaceName = GetType().Namespace;
 
                     using (var stream = assembly.GetManifestResourceStream(nameSpaceName + ".imge"))
@@ -160,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 // The designer check if evaluation control is enabled.
-                var LicensedInDesigner = IsEvaluationControlIsEnabled();
+                var LicensedInDesigner = IsDesignMode();
 
                 rbjbz = LicenseChecker.Validate(this.GetType(),
                     new LicenseInstance(this, newKey, LicensedInDesigner), salt, out featureNumber,
@@ -169,7 +167,7 @@ namespace ElvaRo.WPF.Charting
                 // The deadline flag is recomputed on every validation. It is set only for an
                 // evaluation control whose expiration date has already passed.
                 rbjbc = false;
-                if (IsEvaluationControlIsEnabled() && expirationDate < DateTime.Now)
+                if (IsDesignMode() && expirationDate < DateTime.Now)
                 {
                     rbjbc = true;
                 }
@@ -558,7 +556,7 @@ namespace ElvaRo.WPF.Charting
             switch (ErrorCode)
             {
                 case (int)LicenseState.NoLicenseAvailable:
-                    LoadEvaluationMessage(ConvertErrorLevelToText(AlfErrorLevel.NoLicenseAvailable));
+                    DrawTextOverlay(ConvertErrorLevelToText(AlfErrorLevel.NoLicenseAvailable));
                     break;
 
                 case (int)LicenseState.Evaluation:
@@ -613,15 +611,15 @@ namespace ElvaRo.WPF.Charting
                     // notice, then the academic notice. If none applies, nothing is loaded.
                     if (sbAllMessageStrings != null)
                     {
-                        LoadEvaluationMessage(sbAllMessageStrings.ToString());
+                        DrawTextOverlay(sbAllMessageStrings.ToString());
                     }
                     else if (rbjbc)
                     {
-                        LoadDeadlineMessage();
+                        DrawCornerOverlay();
                     }
                     else if (academicLicense)
                     {
-                        LoadAcademicMessage();
+                        DrawInfoOverlay();
                     }
 
                     break;
@@ -631,11 +629,11 @@ namespace ElvaRo.WPF.Charting
                     // An assembly error replaces the floating-licence notice in the full state.
                     if (AssemblyTooNewErrorCode > 0)
                     {
-                        LoadEvaluationMessage(ConvertErrorLevelToText((AlfErrorLevel)AssemblyTooNewErrorCode));
+                        DrawTextOverlay(ConvertErrorLevelToText((AlfErrorLevel)AssemblyTooNewErrorCode));
                         break;
                     }
 
-                    UndrawLicenseMessage();
+                    DrawCenterOverlay();
                     int currentMessageNumber = GetTickCount();
                     // 43200000 ms is 12 hours. An rbiyu of zero forces the first query.
                     if ((43200000 < MSOperation(currentMessageNumber, rbiyu)) ||
@@ -651,14 +649,14 @@ namespace ElvaRo.WPF.Charting
                     // passed as true.
                     if (rbiyv <= 5)
                     {
-                        LoadFloatingLicenseMessage(
+                        DrawStatusOverlay(
                             string.Format(
                                 "Maximum license usage duration {0} exceeded. Please request a new quote from our websites http://www.chartvendor.example.\r\n",
                                 rbiyv), true);
                     }
                     else
                     {
-                        LoadFloatingLicenseMessage(
+                        DrawStatusOverlay(
                             string.Format("Floating license session time remaining: {0} days.\r\n",
                                 rbiyv),
                             false);
@@ -667,12 +665,12 @@ namespace ElvaRo.WPF.Charting
                     break;
 
                 default:
-                    UndrawLicenseMessage();
+                    DrawCenterOverlay();
                     break;
             } // E.O. Error.
 
-            // Forcefully dispose the bitmap.
-            DisposeImage();
+            // The hint texts are drawn last (016 LanneRen.2 DrawHintTexts).
+            DrawHintText();
         }
     }
 }

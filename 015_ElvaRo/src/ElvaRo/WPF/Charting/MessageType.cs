@@ -316,5 +316,11 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Requested operation was not finished.")]
         CantCompleteOperation,
+
+        /// <summary>
+        /// Problems initializing D3DImage (017 MessageType.D3DImageInitFailed = 48, the member after CantCompleteOperation).
+        /// </summary>
+        [Description("Problems initializing D3DImage.")]
+        D3DImageInitFailed,
     }
 }

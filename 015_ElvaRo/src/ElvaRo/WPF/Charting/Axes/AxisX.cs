@@ -62,6 +62,10 @@ namespace ElvaRo.WPF.Charting.Axes
         internal RectangleRD m_rectSecondaryRange;
         [NonSerialized()]
         internal bool m_bScrolled;
+        // Minimum label height that the chart's forced-fit X margin pass (LightningChart.11) keeps for the axis: the X twin of
+        // AxisY.m_fLabelWidthMinimum. Declared in no part and set by no surface, so it stays 0 and the measured heights are used.
+        [NonSerialized()]
+        internal float rbqjf;
         [NonSerialized()]
         internal AxisPageSettings m_lastFormatInfo;
         [NonSerialized()]

@@ -947,11 +947,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			get { return m_iLegendBoxOrderIndex; }
 			set
 			{
-				// The legend order is refreshed at once if a chart is attached, and the legend
-				// change flag 16 is raised.
+				// As in the other series' LegendBoxOrderIndex setters, the legend change flag 16 is
+				// raised; the polar legend pass sorts by this index on every frame.
 				m_iLegendBoxOrderIndex = value;
-				if (m_Chart != null)
-					m_Chart.m_viewPolar.m_legendBox.RefreshOrder();
 				OnPropertyChanged(this, this, 16u, "");
 			}
 		}

@@ -535,9 +535,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (disposing == true)
             {
-                // Background CSV loading is stopped before draw data is disposed, since the worker
-                // could still be using it.
-                if (m_threadLoadValuesFromCSV != null) WorkerThread.ClearThread(ref m_threadLoadValuesFromCSV);
                 if (m_BarSeriesDrawData != null) m_BarSeriesDrawData.Dispose();
 				if (m_shadow != null) m_shadow.Dispose();
 				if (m_title != null) m_title.Dispose();
@@ -754,20 +751,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_BarSeriesDrawData.Clear();
 			if (m_rects != null)
 				m_rects.Clear();
-
-            // Pending CSV and pointer load workers are cleared together with draw data, so none of
-            // them write into buffers that are being released.
-            WorkerThread.ClearThread(ref m_threadLoadValuesFromCSV);
-            WorkerThread.ClearThread(ref m_threadLoadValuesFromPointer);
-            if (m_fill != null)
-				m_fill.ClearThreads();
 		}
 
         internal override void FreeLegendBoxIconData()
         {
             base.FreeLegendBoxIconData();
-            WorkerThread.ClearThread(ref m_threadLoadValuesFromPointer);
-
             if (m_fillLegendIcon != null) m_fillLegendIcon.Dispose();
             m_fillLegendIcon = null;
         }
@@ -1291,10 +1279,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized]
 		internal global::ElvaRo.RenderingEngine.DrawData rbncc;	// bar shadows (016 m_ddBarShadows): the chart builds, draws and frees it
 		internal Fill m_fillLegendIcon;
-		[NonSerialized]
-		internal WorkerThread m_threadLoadValuesFromCSV;
-		[NonSerialized]
-		internal WorkerThread m_threadLoadValuesFromPointer;
 		#endregion
 	}
 }

@@ -55,18 +55,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #region Internal states.
 
         /// <summary>
-        /// Title device resources.
-        /// </summary>
-        [NonSerialized]
-        internal BitmapResource m_pTitle;
-
-        /// <summary>
-        /// Shadow of Title device resources.
-        /// </summary>
-        [NonSerialized]
-        internal BitmapResource m_pTitleShadow;
-
-        /// <summary>
         /// Precalced rect of the actual line position in device independent coordinates. Y position will be updated.
         /// </summary>
         [NonSerialized]
@@ -165,21 +153,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <param name="disposing">If false, called from finalizer.</param>
         protected override void Dispose(bool disposing)
         {
-            // Owned title bitmaps, style and title are disposed only on an explicit dispose.
+            // Owned draw data, style and title are disposed only on an explicit dispose.
             // References are cleared in both paths.
             if (disposing)
             {
                 // free managed resources
 
-                BitmapResource.Release(m_pTitle);
-                BitmapResource.Release(m_pTitleShadow);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(rbnfn);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(rbnek);
 
                 m_lineStyle?.Dispose();
                 m_title?.Dispose();
             }
 
-            m_pTitle = null;
-            m_pTitleShadow = null;
+            rbnfn = null;
+            rbnek = null;
             m_lineStyle = null;
             m_title = null;
 
@@ -416,8 +404,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             m_title?.FreeDrawData();
 
-            BitmapResource.ReleaseObj(ref m_pTitle);
-
             // Clearing the half coordinate and setting the update flag forces the line position to
             // be recalculated at the next draw.
             m_yHalf = 0;
@@ -432,15 +418,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             base.FreeLegendBoxIconData();
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnek);
-        }
-
-        /// <summary>
-        /// Used by AllowCache. Typically frees device dependent resources.
-        /// </summary>
-        internal override void FreeCachedResources()
-        {
-            BitmapResource.ReleaseObj(ref m_pTitleShadow);
-            base.FreeCachedResources();
         }
 
         /// <summary>

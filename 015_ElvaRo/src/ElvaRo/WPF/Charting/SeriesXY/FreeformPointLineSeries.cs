@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		[NonSerialized] internal int m_iReservedState;
 		internal PointColoringTarget m_eColoringSource;
-		[NonSerialized] internal global::jjkuf m_linePen;
+		[NonSerialized] internal MultisampleModes m_linePen;
 		#endregion
 
 		#region Constructors

@@ -569,13 +569,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_drawDataCacheKey != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
-					m_Chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
-
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
-
-				ChartUtils.ReleaseResource(m_Chart, ref m_iRenderResourceId);
 
 				if (m_title != null)
 					m_title.Dispose();
@@ -782,18 +777,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_iPreviousDrawIndex = -1;
 			m_fAccumulatedShift = 0f;
 			m_bIncrementalDrawActive = false;
-			if (m_drawDataCacheKey != null)
-			{
-				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
-					m_Chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
-				m_drawDataCacheKey = null;
-			}
 			if (m_listBlocksFirstSheet != null)
 				m_listBlocksFirstSheet.Clear();
 			if (m_listBlocksSecondSheet != null)
 				m_listBlocksSecondSheet.Clear();
-			if (m_iRenderResourceId >= 0)
-				ChartUtils.ReleaseResource(m_Chart, ref m_iRenderResourceId);
 
 			m_fAccumulatedShift = 0f;
 			m_stat.PointCount = m_iPointCount;
@@ -1106,7 +1093,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			// The point count is reset to zero after deserialization.
 			m_iPointCount = 0;
-			m_pointStyle.OnBeforeRebuild();
 			m_lastDrawPoint = new DrawPoint();
 			InitializeNonSerializedFields();
 		}

@@ -1396,7 +1396,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 					if ( this is FreeformPointLineSeries )
 					{
-						( (FreeformPointLineSeries) this ).RefreshLineStyle();
+						( (FreeformPointLineSeries) this ).UpdateLinePen();
 					}
 				}
 				else if ( changedObject is Fill )

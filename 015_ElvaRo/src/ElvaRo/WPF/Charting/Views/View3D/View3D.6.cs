@@ -962,11 +962,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 return m_bClipDrawingOnAxesRange;
             }
-            // Changing the clipping flag calls rbmtu before the change notification is raised.
+            // Changing the clipping flag frees the point-line series draw data before the change notification is raised.
             set
             {
                 m_bClipDrawingOnAxesRange = value;
-                rbmtu();
+                FreeMemoryOnlyPointLineSeries();
                 OnPropertyChanged(this, this, 0u, "");
             }
         }

@@ -1,0 +1,43 @@
+// ChartTools: members that nothing calls (lead's session-8 decision): moved verbatim from ChartTools.cs (MessageBox,
+// AntiAliasBitmap(Bitmap, AntialiasOptions)). No file in 015/023 (nor XAML) calls either (MapConverter calls ShowMessageBox;
+// CaptureToBitmap calls the BitmapAntialiasOptions overload), and MessageBoxResultMy/MessageBoxButtonsMy/MessageBoxIconMy and
+// AntialiasOptions are declared in no part. Kept out of the build (exclude.txt); the README names them as uncalled members on
+// names no part declares.
+using System.Drawing;
+
+namespace ElvaRo.WPF.Charting
+{
+    public partial class ChartTools
+    {
+        /// <summary>
+        /// Adapter that maps the internal option fields onto the public BitmapAntialiasOptions and
+        /// then calls the public overload.
+        /// </summary>
+        internal static Bitmap AntiAliasBitmap(Bitmap bmp, AntialiasOptions options)
+        {
+            BitmapAntialiasOptions bitmapOptions = new BitmapAntialiasOptions();
+            bitmapOptions.ActualPixelWeight = options.m_nActualPixelWeight;
+            bitmapOptions.BlurRadius = options.m_nBlurRadius;
+            bitmapOptions.ResolutionDivider = options.m_nResolutionDivider;
+            return AntiAliasBitmap(bmp, bitmapOptions);
+        }
+
+        /// <summary>
+        /// Message Boxes are use full at development phase, especially
+        /// on first try - but slow performance makes situation more complex. Avoid when at all possible
+        /// - C#3 version.
+        /// </summary>
+        /// <param name="chart">Not used (Obsolete)</param>
+        /// <param name="text">Text</param>
+        /// <param name="caption">Caption</param>
+        /// <param name="buttons"><see cref="MessageBoxButtonsMy"/></param>
+        /// <param name="icon"><see cref="MessageBoxIconMy"/></param>
+        /// <returns><see cref="MessageBoxResultMy"/></returns>
+        internal static MessageBoxResultMy MessageBox(System.Windows.Controls.ContentControl chart, string text, string caption = null,
+            MessageBoxButtonsMy buttons = MessageBoxButtonsMy.OK,
+            MessageBoxIconMy icon = MessageBoxIconMy.None)
+        {
+            return System.Windows.Forms.MessageBox.Show(text, caption, buttons.MessageBox_GetButtonsValue(), icon.MessageBox_GetIconValue()).MessageBox_GetResultValue();
+        }
+    }
+}
