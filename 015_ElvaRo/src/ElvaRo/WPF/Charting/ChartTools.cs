@@ -2182,6 +2182,29 @@ namespace ElvaRo.WPF.Charting
             return true;
         }
 
+        /// <summary>
+        /// Fills a report template: each "{this.Member}" or "{this.Member.Member}" placeholder takes the value of that
+        /// public field or property of obj (read by reflection, empty when a link is null), and each "{0}" becomes a line
+        /// break between entries. Written from its callers (ExceptionInfo's ToString overrides); no part declares it.
+        /// </summary>
+        internal static string Create(string template, object obj)
+        {
+            string text = System.Text.RegularExpressions.Regex.Replace(template, @"\{this\.([A-Za-z0-9_.]+)\}", match =>
+            {
+                object value = obj;
+                foreach (string name in match.Groups[1].Value.Split('.'))
+                {
+                    if (value == null)
+                        break;
+                    PropertyInfo property = value.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+                    FieldInfo field = property == null ? value.GetType().GetField(name, BindingFlags.Public | BindingFlags.Instance) : null;
+                    value = property != null ? property.GetValue(value, null) : field?.GetValue(value);
+                }
+                return Convert.ToString(value);
+            });
+            return text.Replace("{0}", Environment.NewLine);
+        }
+
 
         /// <summary>
         /// Shows assemblies how they are loaded into App Domain.

@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting
 			// size.
 			rbixe = rbixd;
 			rbixf = rbixc;
-            rbjnb();
+            NotifyActiveViewResized();
 		}
 
 		private void UpdatePaintArea()
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting
 		{
             // Once set, the flag stays set here. It becomes true when the size differs from the
             // last recorded one, so the comparison must come before the copy below.
-            rbiwg = rbiwg || rbixe != rbixd || rbixf != rbixc;
+            m_bResized = m_bResized || rbixe != rbixd || rbixf != rbixc;
             rbixe = rbixd;
             rbixf = rbixc;
 			m_viewXY.m_iMarginLeft = (int)rbiwz.Left;
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				m_rdGDI.SetClipRect(RectangleRD.Empty);
 			}
-            rbjnb();
+            NotifyActiveViewResized();
 		}
 
         internal void ApplyGradientFill(RectangleRD bounds, PointFloat center, double angle, Fill fill, bool forceUseCircularGradient, bool displayWholeDirectXSurface)

@@ -27,11 +27,11 @@ using ElvaRo.RenderingDefinitions;
 		private void rbjqp(out List<ItemInfo> items)
 		{
 			// The camera view and transform are handed to m_rd before any axis items are built,
-			// and the rendering mode stays DrawFrameBuffer for the whole gathering pass.
+			// and culling stays off for the whole gathering pass, so lines and planes show from any angle.
 			this.m_rd.DisableLights();
 			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, this.rbiwc.m_camera.viewMatrix);
 			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, this.rbiwc.m_camera.projMatrix);
-			this.m_rd.SetRenderState<ElvaRo.WPF.Charting.Renderer.ERenderingMode>(ElvaRo.WPF.Charting.Renderer.ERenderingParameter.RenderingMode, ElvaRo.WPF.Charting.Renderer.ERenderingMode.DrawFrameBuffer);
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
 			this.m_rd.SetMaterial(this.rbiwc.m_materialDefault);
 
 			// Each rbjqt call overwrites all five out locals, so every result has to be copied
@@ -181,9 +181,9 @@ using ElvaRo.RenderingDefinitions;
 			// The caller receives the gridGraph instance itself, now holding all three groups.
 			items = gridGraph;
 			
-			// No try/finally surrounds the pass, so an exception from rbjqt leaves the mode at
-			// DrawFrameBuffer.
-			this.m_rd.SetRenderState<ElvaRo.WPF.Charting.Renderer.ERenderingMode>(ElvaRo.WPF.Charting.Renderer.ERenderingParameter.RenderingMode, ElvaRo.WPF.Charting.Renderer.ERenderingMode.DrawObject);
+			// No try/finally surrounds the pass, so an exception from rbjqt leaves culling off;
+			// the other 3D drawing is done with counterclockwise culling.
+			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 		}
 
 		#endregion

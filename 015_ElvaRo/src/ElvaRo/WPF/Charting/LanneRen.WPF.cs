@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.Charting
                             int progressiveIndex = digitalLineSeries.m_aSampleIndex[iLowProgressiveSide];
                             // Y is clipped to the segment when either limit mode is active, and
                             // the result is passed to rbnsm.
-                            bool limitY = digitalLineSeries.m_eLimitYToSegment != LimitYToSegmentMode.None || digitalLineSeries.m_bLimitYToStackSegment;
+                            bool limitY = digitalLineSeries.m_eLimitYToSegment != LimitYToSegment.None || digitalLineSeries.m_bLimitYToStackSegment;
                             if (digitalLineSeriesCoordinateSolveResult.MinIndex == digitalValueResult.NearestDataPointIndex)
                             {
                                 PointDouble2D point;

@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (m_rdGDI.m_graphicsSVG != null)
                     {
-                        m_rdGDI.m_graphicsSVG.rbrge();
+                        m_rdGDI.m_graphicsSVG.ResetTransform();
                     }
                 }
                 m_viewXY.rbluo = m_viewXY.GetMarginsRectangle();
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.Charting
                 System.Drawing.Drawing2D.Matrix transform = null;
                 if (rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
-                    transform = m_rdGDI.m_graphicsSVG.rbhdj;
+                    transform = m_rdGDI.m_graphicsSVG.Transform;
                 }
                 else
                 {
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
-                    m_rdGDI.m_graphicsSVG.rbhdj = transform;
+                    m_rdGDI.m_graphicsSVG.Transform = transform;
                 }
                 else
                 {
@@ -940,7 +940,7 @@ namespace ElvaRo.WPF.Charting
                 if (rbiwq == ElvaRo.Common.InternalEnums.Destination.Print)
                 {
                     m_viewXY.rbluo = savedGraphArea;
-                    if (rbiwd.m_tbMarginBorder.rbrjm())
+                    if (rbiwd.m_tbMarginBorder.Visible)
                     {
                         RenderMarginBorder();
                     }

@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				// Anti-aliasing stays on for the body unless the border is visible, its
 				// anti-aliasing is Normal, and the fill uses nearest-neighbour smoothing.
-				bool flag12 = !annotation.m_bBorderVisible || annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Normal || annotation.m_fill.m_bitmapSmoothingFilter != BitmapSmoothingFilter.NearestNeighbor;
+				bool flag12 = !annotation.m_bBorderVisible || annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.Normal || annotation.m_fill.m_bitmapSmoothingFilter != BitmapSmoothing.None;
 				if (flag12)
 				{
 					this.m_rd.EnableAntiAlias(true);
@@ -949,7 +949,7 @@ namespace ElvaRo.WPF.Charting
 						this.m_rd.DrawDataAsStencil(outerLinesImage);
 					}
 				}
-				bool flag15 = !flag || annotation.m_fill.m_bitmapSmoothingFilter == BitmapSmoothingFilter.NearestNeighbor;
+				bool flag15 = !flag || annotation.m_fill.m_bitmapSmoothingFilter == BitmapSmoothing.None;
 				if (flag15)
 				{
 					this.m_rd.EnableAntiAlias(false);

@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting
 			borderPen.m_dWidth = m_viewXY.m_tbMarginBorder.m_iWidth;
 			borderPen.m_enumPattern = LinePattern.Solid;
 			borderPen.m_enumAntiAliasing = LineAntialias.None;
-			borderPen.m_dashStyle = SmartCloneFlags.Full;
+			borderPen.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			
 			// The border lines are drawn along their centre lines, so each edge moves half the
 			// width inward to keep the whole stroke inside rbluo. For example, a width of 3 moves
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.Charting
 				// rblup is saved and written back after the fill, so the background pass leaves
 				// the view's graph rectangle as it was.
 				var tmp = new RectangleRD(m_viewXY.rblup.X, m_viewXY.rblup.Y, m_viewXY.rblup.Width, m_viewXY.rblup.Height);
-				if (this.rbiwq == CanvasType.Matrix)
+				if (global::ElvaRo.Common.InternalEnums.Destination.Print == this.rbiwq)
 				{
 					// A Matrix canvas has its own transform. The transform is cleared so the
 					// background covers rbixx in untransformed coordinates, and is then put back.
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.Charting
 			position.Y = position.Y - (int)rotated.Y;
 
 			PointFloat center = new PointFloat(0.5f, 0.5f);
-			Brush brush = null;
+			ElvaRo.RenderingEngines.Gdi.DrawDataGdi brush = null;
 			double gradientDirection = fill.m_dGradientDirection % 360;
 			double gradientAngle = (angle % 360 + gradientDirection) % 360;
 
@@ -679,16 +679,16 @@ namespace ElvaRo.WPF.Charting
 				{
 					// The ToColor gradient type passes the main colour twice, which gives a solid
 					// fill. Any other type blends from m_color to rbive.
-					brush = this.m_rdGDI.MakeRectangle(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.m_colorGradient, gradientAngle);
+					brush = this.m_rdGDI.MakeRectangle(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFill.Solid) ? fill.m_color : fill.m_colorGradient, gradientAngle);
 				}
 				else
 				{
-					brush = this.m_rdGDI.MakeRectangle(center, position, width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.m_colorGradient);
+					brush = this.m_rdGDI.MakeRectangle(center.ToRenderingType(), position.ToRenderingType(), width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFill.Solid) ? fill.m_color : fill.m_colorGradient);
 				}
 			}
 			else
 			{
-				brush = this.m_rdGDI.MakeRectangle(rect, 0.0,fill.m_color,(fill.m_enumGradientFillType==GradientFillType.ToColor)? fill.m_color : fill.m_colorGradient, gradientAngle);
+				brush = this.m_rdGDI.MakeRectangle(rect, 0.0,fill.m_color,(fill.m_enumGradientFillType==GradientFill.Solid)? fill.m_color : fill.m_colorGradient, gradientAngle);
 			}
 			this.m_rdGDI.DrawWithDrawData(brush, true);
 		}

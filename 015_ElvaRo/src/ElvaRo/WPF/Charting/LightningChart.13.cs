@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting
 									// for update, when the X axis scrolls, or when the cache for
 									// the current mode is empty: mode 0 needs at least one entry
 									// in rbnwi, mode 1 needs rbnwj set.
-									bool recompute = blinking || series.m_bCurrentStateChanged || series.m_axisX.m_enumScrollMode != global::ElvaRo.WPF.Charting.Views.ViewXY.ScrollMode.None || (mode == 0 && series.rbnwi.Count < 1) || (mode == 1 && series.rbnwj == null);
+									bool recompute = blinking || series.m_bCurrentStateChanged || series.m_axisX.m_enumScrollMode != XAxisScrollMode.None || (mode == 0 && series.rbnwi.Count < 1) || (mode == 1 && series.rbnwj == null);
 									// With segmented drawing in mode 0 and a non-negative rbqio on
 									// the X axis, the cached geometry is always rebuilt, even if
 									// nothing else asks for it.

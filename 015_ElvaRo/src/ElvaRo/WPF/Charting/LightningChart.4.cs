@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting
         (
                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem
             circularString,
-               dkalr
+               MeasureTextHandler
             measureString
         )
         {

@@ -86,6 +86,8 @@ namespace ElvaRo.WPF.Charting
 		internal ElvaRo.Common.InternalEnums.FRLimitTypesInt m_frameWaitMode;
 		private static readonly ElvaRo.Common.InternalEnums.FRLimitTypesInt m_restrictedFrameWaitMode = ElvaRo.Common.InternalEnums.FRLimitTypesInt.AsyncTimer;
 		private static readonly int m_iEngineInitFailCountLimit = 10;
+		// Statistics auto-calculation level the point line series read (C8r2; 017/008 read it the same way, declared in no part): Off, no property sets it.
+		internal StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;
 		// Win32 constants that LanneRen.5/LanneRen.7/LightningChart.WPF.Charting.2 name (window messages and a SetWindowPos flag;
 		// values per the Windows SDK, as 016 LightningChart.Fields declares them).
 		private const int WM_DISPLAYCHANGE = 0x007E;

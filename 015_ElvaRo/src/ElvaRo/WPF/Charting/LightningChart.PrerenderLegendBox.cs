@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
                 paletteValueRange = surface.m_palette;
                 // Palette values are read even when the scale is hidden, so PrerenderPalette still
                 // measures the labels.
-                hasPaletteLabels = LegendBox3DHelper.HasPaletteLabels(paletteValueRange);
+                hasPaletteLabels = LegendBoxLayoutCalculator.VisibleLabelsOnPalette(paletteValueRange);
             }
 
             if(seriesTitle != null)
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting
                 if(surfaceScale != null)
                 {
                     //Palette color steps are drawn.
-                    LegendBox3DHelper.ProcessSurfaceScalePiece(legendBox3D, surfaceScale, shouldShowIcons, rightMarginPx, measureTextMethod, ref maxTop, objInLegend, paletteValueRange, paletteValueUnits, ref title);
+                    LegendBoxLayoutCalculator.CalculateLegendBoxItemWidthForIntensityOrSurfaceSeries(legendBox3D, surfaceScale, shouldShowIcons, rightMarginPx, measureTextMethod, ref maxTop, objInLegend, paletteValueRange, paletteValueUnits, ref title);
                 }
                 else
                 {
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                 if(surfaceScale != null)
                 {
                     //Palette color steps are drawn.
-                    LegendBox3DHelper.ProcessSurfaceScalePiece(legendBox3D, surfaceScale, shouldShowIcons, rightMarginPx, measureTextMethod, ref maxTop, objInLegend, paletteValueRange, paletteValueUnits, ref title);
+                    LegendBoxLayoutCalculator.CalculateLegendBoxItemWidthForIntensityOrSurfaceSeries(legendBox3D, surfaceScale, shouldShowIcons, rightMarginPx, measureTextMethod, ref maxTop, objInLegend, paletteValueRange, paletteValueUnits, ref title);
                 }
                 else
                 {
@@ -265,9 +265,9 @@ namespace ElvaRo.WPF.Charting
             ref int maxLabelWidth,
             ref int maxLabelHeight)
         {
-            if(palette != null && palette.LegendSteps.Count > 0)
+            if(palette != null && palette.rblhg.Count > 0)
             {
-                string paletteValueUnits = LegendBox3DHelper.GetPaletteValueUnits(objInLegend, palette, -1);
+                string paletteValueUnits = LegendBoxLayoutCalculator.FormatLegendBoxScaleValue(objInLegend, palette, -1);
                 RectangleRD rectangle = RectangleRD.Empty;
                 if(!string.IsNullOrEmpty(paletteValueUnits))
                 {
@@ -283,10 +283,10 @@ namespace ElvaRo.WPF.Charting
                 }
                 // The last step is measured on its own into lastLabelWidth, which is tracked
                 // separately from the general maximum.
-                int lastIndex = palette.LegendSteps.Count;
+                int lastIndex = palette.rblhg.Count;
                 if(0 < lastIndex)
                 {
-                    paletteValueUnits = LegendBox3DHelper.GetPaletteValueUnits(objInLegend, palette, lastIndex - 1);
+                    paletteValueUnits = LegendBoxLayoutCalculator.FormatLegendBoxScaleValue(objInLegend, palette, lastIndex - 1);
                     rectangle = measureTextMethod(paletteValueUnits, font);
                     if(lastLabelWidth < rectangle.Width)
                     {
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.Charting
 
                     for(int i1 = 0; i1 < lastIndex; i1++)
                     {
-                        paletteValueUnits = LegendBox3DHelper.GetPaletteValueUnits(objInLegend, palette, i1);
+                        paletteValueUnits = LegendBoxLayoutCalculator.FormatLegendBoxScaleValue(objInLegend, palette, i1);
                         rectangle = measureTextMethod(paletteValueUnits, font);
                         if(maxLabelWidth < rectangle.Width)
                         {

@@ -85,10 +85,10 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         public static int GpuUpdateType
         {
-            // This is static and forwards to DirectXEngine, so the setting applies to every chart
+            // This is static and forwards to the DirectX 11 engine, so the setting applies to every chart
             // in the process.
-            get => DirectXEngine.GpuUpdateType;
-            set => DirectXEngine.GpuUpdateType = value;
+            get => ElvaRo.RenderingEngine11.RenderingEngine11.GpuUpdateType;
+            set => ElvaRo.RenderingEngine11.RenderingEngine11.GpuUpdateType = value;
         }
 
         #endregion
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         public PointFloat PixelAlignmentOffset()
         {
-            return rbjan.ConvertToPointF();
+            return rbjan.ToChartType();
         }
 
         /// <summary>

@@ -64,8 +64,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         internal RectangleRD m_mainAreaRect;
         [NonSerialized]
         internal RectangleRD m_splitAreaRect;
-        [NonSerialized]
-        internal bool m_bScrolled;
 
         [NonSerialized]
         internal AxisRange m_mainArea;
@@ -4368,7 +4366,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     default:
                         return;
                     case XAxisScrollMode.None:
-                        m_bScrolled = false;
+                        m_bScrollingNow = false;
                         return;
                     case XAxisScrollMode.Scrolling:
                         {
@@ -4405,7 +4403,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 {
                                     flags |= 262144u;
                                 }
-                                m_bScrolled = true;
+                                m_bScrollingNow = true;
                                 ChildPropertyChanged(this, this, flags, "");
                             }
                             else if (m_dScrollPos < m_dMinimum + scrollingGap)
@@ -4426,14 +4424,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 {
                                     flags |= 262144u;
                                 }
-                                m_bScrolled = true;
+                                m_bScrollingNow = true;
                                 ChildPropertyChanged(this, this, flags, "");
                             }
                             return;
                         }
                     case XAxisScrollMode.Stepping:
                         {
-                            m_bScrolled = false;
+                            m_bScrollingNow = false;
                             uint flags = 131072u;
                             double range = m_dMaximum - m_dMinimum;
                             if (m_dScrollPos > m_dMaximum)
@@ -4480,7 +4478,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                     case XAxisScrollMode.Sweeping:
                         {
-                            m_bScrolled = false;
+                            m_bScrollingNow = false;
                             uint flags = 131072u;
                             double range = m_dMaximum - m_dMinimum;
                             // Sweeping advances only after the position passes two ranges past the
@@ -4506,7 +4504,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                     case XAxisScrollMode.Triggering:
                         {
-                            m_bScrolled = false;
+                            m_bScrollingNow = false;
                             uint flags = 131072u;
                             double width;
                             // When a trigger is found the triggering object places the range

@@ -162,6 +162,11 @@ namespace ElvaRo.WPF.Charting.Axes
         [System.NonSerialized]
         internal bool m_bMinOverMaxLog;
 
+        // 016 AxisXYBase:173-174 (same slot, after m_bDontUpdateOnPan = m_bMinOverMaxLog); read by the block and progressive series'
+        // scroll tests, set by no part (as in 016).
+        [System.NonSerialized]
+        internal bool m_bScrollingNow;
+
         /// <summary>
         /// Range that a zoom revert returns to.
         /// </summary>

@@ -1021,7 +1021,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!m_axisX.m_bScrollingNow && !rbnen && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.m_bScrolled && !rbnen && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = GetIndexBelowOrAtX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = GetSeriesXFromIndex(lastIndex);

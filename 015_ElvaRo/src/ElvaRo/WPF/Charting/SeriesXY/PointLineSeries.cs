@@ -39,7 +39,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		// Fields that this class reads and writes and that none of its files declared.
 		internal bool m_bDataRegisterSkipNextDrawdataUpdate;
-		internal bool m_bHasPointsChangedSinceLastRegress;
 		internal double m_dLastProcessedX;
 		internal float m_fLastProcessedXCoord;
 		internal int m_iDrawDataStartIndex;
@@ -781,7 +780,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // drawn into the sweep before the wrap. The second slot is always flagged.
             m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bVisibilityWorkaround;
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-            m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
             if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
@@ -873,7 +871,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bVisibilityWorkaround;
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-            m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
             if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
@@ -2248,6 +2245,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #endregion
 
         #region Regression
+        // The points changed: the regression coefficients are calculated again when next read.
+        internal void OnPointsChanged()
+        {
+            m_bRegressionDataMustBeCalculated = true;
+        }
         internal void CreateRegressionCoefficients()
         {
             double[] dTPoints;

@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // segments therefore still snaps to a neighbour.
                 if (resultType == ResultTypeNotDefined && iAxisLookup == PrimaryAxis)
                 {
-                    bool bAxisInscrolling = m_axisX.m_bScrollingNow;
+                    bool bAxisInscrolling = m_axisX.m_bScrolled;
                     float lfCurMin = float.MaxValue;
                     for (int i = 0; i < m_lineSegments_XPrimary.Count; i++)
                     {
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 // During scrolling a segment can still reach into a scale-break
                                 // range. A nearest point whose data X lies strictly inside a break
                                 // is dropped, so the next candidate segment can win instead.
-                                if (m_axisX.m_bScrollingNow)
+                                if (m_axisX.m_bScrolled)
                                 {
                                     // double.MinValue lies below any break start, so a series that
                                     // is neither a PointLineSeries nor a SampleDataSeries is never

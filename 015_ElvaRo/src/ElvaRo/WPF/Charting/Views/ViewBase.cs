@@ -198,11 +198,11 @@ namespace ElvaRo.WPF.Charting.Views
         {
             foreach (HorizontalScrollBar horizontalScrollBar in m_Chart.HorizontalScrollBars)
             {
-                horizontalScrollBar.UpdateSize();
+                horizontalScrollBar.ReleaseRenderResources();
             }
             foreach (VerticalScrollBar verticalScrollBar in m_Chart.VerticalScrollBars)
             {
-                verticalScrollBar.UpdateSize();
+                verticalScrollBar.ReleaseRenderResources();
             }
         }
 
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.Charting.Views
                 {
                     cursorSet = viewXY.SetZoomCursor(mouseBoundaries);
                 }
-                if (!cursorSet && viewXY.ZoomPanStateInternal == View2D.ZoomPanState.Panning && viewXY.m_bOverAxis)
+                if (!cursorSet && viewXY.ZoomPanStateInternal == View2D.ZoomPanState.Panning && viewXY.rjsfg)
                 {
                     cursorSet = viewXY.SetPanCursor(mouseBoundaries);
                 }

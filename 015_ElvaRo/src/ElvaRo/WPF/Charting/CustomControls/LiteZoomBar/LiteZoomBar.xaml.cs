@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
                 return;
             }
 
-            var chartRect = _chart.m_rectBounds;
+            var chartRect = new System.Windows.Size(_chart.ActualWidth, _chart.ActualHeight);
 
             double zbWidth = ZoomBarCanvas.ActualWidth;
             double zbHeight = ZoomBarCanvas.ActualHeight;
