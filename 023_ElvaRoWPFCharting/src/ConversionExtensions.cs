@@ -33,6 +33,11 @@ namespace ElvaRo.WPF.Charting
         {
             return new SizeInt(value.Width, value.Height);
         }
+        // The platform size of a chart SizeInt (GetLastOutputStreamSize; 016 ConversionExtensions.ToPlatSize).
+        internal static System.Windows.Size ToPlatSize(this SizeInt size)
+        {
+            return new System.Windows.Size(size.Width, size.Height);
+        }
         internal static BorderType ToChartType(this ElvaRo.RenderingDefinitions.BorderType value)
         {
             // The cast carries the numeric value across unchanged, so both enums must keep the

@@ -39,7 +39,7 @@ using PointShape3D = ElvaRo.RenderingDefinitions.PointShape3D;
 using FontsRenderingQuality = ElvaRo.RenderingDefinitions.FontsRenderingQuality;
 using Alignment = ElvaRo.WPF.Charting.Alignment;
 using SurfaceWireframeType3D = ElvaRo.WPF.Charting.SurfaceWireframeType3D;
-using SurfaceWireframeType = ElvaRo.RenderingDefinitions.SurfaceWireframeType; // the series fields are the RD type (To3DType); kept unambiguous beside a public flavour enum
+using SurfaceWireframeType = ElvaRo.WPF.Charting.SurfaceWireframeType; // the intensity series fields are the public flavour enum (To3DType); kept unambiguous beside the RD enum
 using PointDouble3D = ElvaRo.WPF.Charting.PointDouble3D;
 using PointInt = ElvaRo.WPF.Charting.PointInt;
 using RendererDeviceType = ElvaRo.WPF.Charting.RendererDeviceType;
@@ -56,7 +56,7 @@ using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.Common.InternalExtensions
 {
-    internal static class InternalExtensions
+    internal static partial class InternalExtensions
     {
         internal static ColorRD ToColorRD(this ColorRD color) { return color; }
 
@@ -376,14 +376,6 @@ namespace ElvaRo.Common.InternalExtensions
                                                  src.Y + ReductionAxisY,
                                                  src.Width - 2 * ReductionAxisX,
                                                  src.Height - 2 * ReductionAxisY);
-        }
-
-        static internal RectangleRDD CenteredD(this RectangleRDD src, RDPointDouble2D Center)
-        {
-            RDPointDouble2D LeftTop = Center - SizeToPD(src) / 2.0;
-            src.X = LeftTop.X;
-            src.Y = LeftTop.Y;
-            return src;
         }
 
         static internal PointDouble2D ToChart(this RDPointDouble2D pf)

@@ -37,6 +37,12 @@ namespace ElvaRo.WPF.Charting
         /// Gradient is shaded from color1 to color2 and back to color1..
         /// </summary>
         [Description("Gradient is shaded from color1 to color2 and back to color1..")]
-        Cylindrical
+        Cylindrical,
+
+        /// <summary>
+        /// Gradient is shaded towards area edges, stretched perpendicular to the gradient direction.
+        /// </summary>
+        [Description("Gradient is shaded towards area edges, stretched perpendicular to the gradient direction.")]
+        RadialPerpendicularStretched
     }
 }

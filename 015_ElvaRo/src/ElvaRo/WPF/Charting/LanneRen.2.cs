@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting
                     break;
                 case GradientFill.Cylindrical:
                 case GradientFill.Linear:
-                case GradientFill.RadialCentered:
+                case GradientFill.RadialPerpendicularStretched:
                 case GradientFill.RadialStretched:
                     {
                         PointFloat cGrad = new PointFloat((0.5f - center.X) * w, (center.Y - 0.5f) * h);
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting
                     break;
                 case GradientFill.Cylindrical:
                 case GradientFill.Linear:
-                case GradientFill.RadialCentered:
+                case GradientFill.RadialPerpendicularStretched:
                 case GradientFill.RadialStretched:
                     {
                         PointFloat centerHelp = new PointFloat(0.5f, 0.5f);

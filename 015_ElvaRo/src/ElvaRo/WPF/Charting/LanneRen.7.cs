@@ -1145,8 +1145,8 @@ namespace ElvaRo.WPF.Charting {
                     scrollBarNibGripMarkerLightColor,
                     ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
-            // The applied theme id is recorded only after every view has been recoloured.
-            m_appliedThemeId = theme.ThemeId;
+            // The applied theme is recorded (and ThemeColorChanged raised) only after every view has been recoloured.
+            ActiveColorTheme = theme.colorTheme;
         }
     }
 }

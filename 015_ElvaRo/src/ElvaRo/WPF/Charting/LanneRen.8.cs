@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (e.Property == WidthProperty || e.Property == HeightProperty)
 				{
-					chart.ResizeHeadless(DpiHelper.DipToPx(chart.Width, true), DpiHelper.DipToPx(chart.Height, false), false);
+					chart.ApplySize(DpiHelper.DipToPx(chart.Width, true), DpiHelper.DipToPx(chart.Height, false), false);
 					return;
 				}
 				// Any property other than Width or Height reaching this handler is rejected.

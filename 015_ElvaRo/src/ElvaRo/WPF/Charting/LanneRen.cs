@@ -525,7 +525,6 @@ namespace ElvaRo.WPF.Charting
                     return true;
                 }
 
-                m_rd.SetLinePatternShader(m_renderOptions.m_bUseShaderForLinePattern);
                 m_bState = false;
                 m_rd.DisableStencil();
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, false);
@@ -944,8 +943,8 @@ namespace ElvaRo.WPF.Charting
             }
 
             ConfigureChartDPIAfterRenderingIfNeeded();
-            if (!m_bPendingMessageSent && m_chartMessage != null)
-                RaiseChartMessage(m_pendingMessageSeverity, m_pendingMessageType, m_pendingMessageType.ToString(), m_pendingMessageSource, m_pendingMessageText, this, m_pendingMessageDetails, m_pendingMessageStackTrace, null);
+            if (!m_bLastErrorHandled && ChartMessage != null)
+                RaiseChartMessage(m_messageSeverityLast, m_lastMessageType, m_lastMessageType.ToString(), m_strLastErrorDetails, m_strLastErrorStackTrace, this, m_objLastErrorSource, m_dateTimeLastError, null);
             m_bFrameInProgress = false;
             HighqualityFontConflictCheck();
             // Frame time in milliseconds, measured from the start tick.

@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.Charting
             int layoutCount = rbjfj;
             int yAxisCount = rbjfp;
             ChartUpdateTypes updateType;
-            rbjlk(out updateType);
+            GetChartRenderingUpdateStatus(out updateType);
             if (m_renderOptions != null)
             {
                 m_renderOptions.UpdateType = updateType;

@@ -263,14 +263,14 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// Does nothing once the control is disposed, or when ChartTools.rbinf accepts rbiyd.
+		/// Does nothing once the control is disposed, or while the device-recreate timer runs.
 		/// </summary>
 		internal void RestoreOriginalEngine()
 		{
 			bool m_bDisposed = this.m_bDisposed;
 			if (!m_bDisposed)
 			{
-				bool flag = ChartTools.rbinf(this.rbiyd);
+				bool flag = ChartTools.IsTimerEnabled(this.m_deviceRecreateTimer);
 				if (!flag)
 				{
 					// If the original engine is already the active one, the reference is cleared
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting
 							this.rbizv = LightningChart.RenderingState.DrawingEnabled;
 						}
 					}
-					this.rbjiw();
+					this.UpdateEngineErrorNotice();
 					// rbkdt is queued on the dispatcher at most once until rbjac leaves rbkev
 					// again, and the flag is set right after the queueing.
 					bool flag5 = this.rbjac == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer;

@@ -1,7 +1,8 @@
 // 015 join (Session 7, A round 3): 016 LightningChart.6.cs CheckDrawingReady (:177) under the name 015's callers use,
 // IsChartReadyForImageCapture (LanneRen.NET4:482/579/867: 015 SaveToStream's `false == IsChartReadyForImageCapture() || null ==
 // stream` = 016 LightningChart.4:329 `!CheckDrawingReady() || stream == null`), and 016 LightningChart.6.cs:394 MeasureText (D9
-// request; Maps/LanneRen.WPF.Charting.NET4, Nags/LanneRen_NAGS, 023 ViewXY.10 call it). 015 names: HandleChartMessage = OnChartMessage,
+// request; Maps/LanneRen.WPF.Charting.NET4, Nags/LanneRen_NAGS, 023 ViewXY.10 call it) with MeasureTextPX (:374, 021
+// SegmentIndicator calls it). 015 names: HandleChartMessage = OnChartMessage,
 // m_measureString = rbjbe, m_fDPIXCoeff/m_fDPIYCoeff = rbjaj/rbjak (016 LanneRen.10:548 / 015 ElvaRo.WPF.Charting.cs:371 pass them to
 // the legend layout the same way; 015 LanneRen.2:108 sets rbjak = DpiYFactor), font.ToSharedFont() = InternalExtensions.ToSharedFont(font)
 // (the form WpfFont.cs uses).
@@ -32,6 +33,23 @@ namespace ElvaRo.WPF.Charting
                 return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Measures text (and returns string results in floats without rounding / truncating). Works from UI thread.
+        /// </summary>
+        /// <param name="text">Text to be measured</param>
+        /// <param name="font">WpfFont where to measure</param>
+        /// <returns>Resulting PointFloat</returns>
+        public PointFloat MeasureTextPX(string text, WpfFont font)
+        {
+            if (m_rd == null || rbjbe == null || !IsChartReadyForImageCapture())
+                return new PointFloat(0, 0);
+
+            RectangleRD rRes =
+                m_rd.MeasureString(text, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font));
+            // Unlike MeasureText, the result is raw device pixels with no DPI scaling or truncation.
+            return new PointFloat(rRes.Width, rRes.Height);
         }
 
         /// <summary>

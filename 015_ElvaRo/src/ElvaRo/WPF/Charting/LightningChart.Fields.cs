@@ -88,6 +88,19 @@ namespace ElvaRo.WPF.Charting
 		private static readonly int m_iEngineInitFailCountLimit = 10;
 		// Statistics auto-calculation level the point line series read (C8r2; 017/008 read it the same way, declared in no part): Off, no property sets it.
 		internal StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;
+		// Keyboard-shortcut help wanted in the debug overlay (LanneRen_Legacy DrawDebugInfo = 016 LanneRen.4:747 DrawDebugData's
+		// m_bDebugHelpReq): set by nothing in any part, so the overlay shows the render data, as 016.
+		internal bool rbjcu;
+
+		// Starts the device-recreate timer; queued on the dispatcher by RestoreOriginalEngine (LanneRen_Legacy) so it starts on the
+		// UI thread (016 LanneRen.4:453 queues the same statements as a lambda).
+		private void rbkdt()
+		{
+			if (m_deviceRecreateTimer != null)
+			{
+				m_deviceRecreateTimer.Start();
+			}
+		}
 		// Win32 constants that LanneRen.5/LanneRen.7/LightningChart.WPF.Charting.2 name (window messages and a SetWindowPos flag;
 		// values per the Windows SDK, as 016 LightningChart.Fields declares them).
 		private const int WM_DISPLAYCHANGE = 0x007E;

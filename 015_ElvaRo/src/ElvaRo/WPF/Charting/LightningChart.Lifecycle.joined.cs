@@ -60,9 +60,13 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
+        // The chart's number: the total count when it was created (016 m_iID; ExceptionInfo reports it as chart.id).
+        internal int id;
+
         // The constructor's part of 016 LanneRen.cs: the count and the handler subscriptions.
         private void SubscribeLifecycleHandlers()
         {
+            id = m_iTotalChartCount;
             UpdateTotalChartCount(m_iTotalChartCount = m_iTotalChartCount + 1, false);
             m_iCreatedChartsCount++;
 

@@ -4,13 +4,52 @@ namespace ElvaRo.WPF.Charting
 {
 	// The chart's message handling, which ChartNode.OnChartMessage and the chart's own pieces call
 	// (also under the names rbikp, mtucv, RaiseMessage and ShowMessage, now pointed here) and none of
-	// them declares. Written from those callers, as 016 BindableCharting's HandleChartMessage.
+	// them declares. Written from those callers, as 016 BindableCharting's HandleChartMessage, with its
+	// last-message store (GetLastErrorHandled, read by ExceptionInfo) and RaiseChartMessage (frame end).
 	public sealed partial class LightningChart
 	{
 		/// <summary>
 		/// Chart message: information, warnings and errors that the chart handles itself.
 		/// </summary>
 		public event ChartMessageHandler ChartMessage;
+
+		// The last message, which the frame end (LanneRen.cs) passes on again while no handler has
+		// taken it (016 BindableCharting's store; 008's RaiseChartMessage signature).
+		internal MessageSeverity m_messageSeverityLast;
+		internal object m_objLastErrorSource;
+		internal string m_strLastErrorDetails;
+		internal string m_strLastErrorStackTrace;
+		internal DateTime m_dateTimeLastError;
+		internal bool m_bLastErrorHandled;
+
+		internal bool GetLastErrorHandled()
+		{
+			return m_bLastErrorHandled;
+		}
+
+		/// <summary>
+		/// Raises ChartMessage with the given message and marks the last message handled.
+		/// </summary>
+		private void RaiseChartMessage(MessageSeverity severity, MessageType type, string description, string details,
+			string stackTrace, LightningChart chart, object source, DateTime timeStamp, Exception internalError = null)
+		{
+			if (ChartMessage != null)
+			{
+				ChartMessage(new ChartMessageInfo
+				{
+					Chart = chart,
+					Source = source,
+					MessageSeverity = severity,
+					MessageType = type,
+					Description = description,
+					Details = details,
+					TimeStamp = timeStamp,
+					StackTrace = stackTrace,
+					InternalError = internalError
+				});
+			}
+			m_bLastErrorHandled = true;
+		}
 
 		/// <summary>
 		/// Stores the message type as the last one and passes the message to the ChartMessage
@@ -25,6 +64,12 @@ namespace ElvaRo.WPF.Charting
 				stackTrace = new System.Diagnostics.StackTrace().ToString();
 			}
 			m_lastMessageType = type;
+			m_messageSeverityLast = severity;
+			m_objLastErrorSource = source;
+			m_strLastErrorDetails = details;
+			m_strLastErrorStackTrace = stackTrace;
+			m_dateTimeLastError = DateTime.Now;
+			m_bLastErrorHandled = false;
 			ChartMessageInfo info = new ChartMessageInfo
 			{
 				Chart = this,
@@ -33,21 +78,29 @@ namespace ElvaRo.WPF.Charting
 				MessageType = type,
 				Description = type.ToString(),
 				Details = details,
-				TimeStamp = DateTime.Now,
+				TimeStamp = m_dateTimeLastError,
 				StackTrace = stackTrace,
 				InternalError = exception
 			};
-			if ((m_chartOptions == null || severity >= m_chartOptions.m_eChartMessageMinimumLevel) && ChartMessage != null)
+			if (m_chartOptions == null || severity >= m_chartOptions.m_eChartMessageMinimumLevel)
 			{
-				// With useDispatcher the handlers run on the chart's dispatcher thread (AnnotationXY passes it).
-				if (useDispatcher)
+				if (ChartMessage != null)
 				{
-					Dispatcher.Invoke(ChartMessage, info);
+					// With useDispatcher the handlers run on the chart's dispatcher thread (AnnotationXY passes it).
+					if (useDispatcher)
+					{
+						Dispatcher.Invoke(ChartMessage, info);
+					}
+					else
+					{
+						ChartMessage(info);
+					}
+					m_bLastErrorHandled = true;
 				}
-				else
-				{
-					ChartMessage(info);
-				}
+			}
+			else
+			{
+				m_bLastErrorHandled = true;
 			}
 			if (rethrow || (severity >= MessageSeverity.Critical && m_chartOptions != null && m_chartOptions.m_bThrowOnError))
 			{

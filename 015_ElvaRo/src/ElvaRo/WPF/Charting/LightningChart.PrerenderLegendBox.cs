@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
                 paletteValueRange = surface.m_palette;
                 // Palette values are read even when the scale is hidden, so PrerenderPalette still
                 // measures the labels.
-                hasPaletteLabels = LegendBoxLayoutCalculator.VisibleLabelsOnPalette(paletteValueRange);
+                hasPaletteLabels = global::taweo.rbllz(paletteValueRange);
             }
 
             if(seriesTitle != null)
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting
                 if(surfaceScale != null)
                 {
                     //Palette color steps are drawn.
-                    LegendBoxLayoutCalculator.CalculateLegendBoxItemWidthForIntensityOrSurfaceSeries(legendBox3D, surfaceScale, shouldShowIcons, rightMarginPx, measureTextMethod, ref maxTop, objInLegend, paletteValueRange, paletteValueUnits, ref title);
+                    global::taweo.rbllx(legendBox3D, surfaceScale, shouldShowIcons, rightMarginPx, measureTextMethod, ref maxTop, objInLegend, paletteValueRange, paletteValueUnits, ref title);
                 }
                 else
                 {
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                 if(surfaceScale != null)
                 {
                     //Palette color steps are drawn.
-                    LegendBoxLayoutCalculator.CalculateLegendBoxItemWidthForIntensityOrSurfaceSeries(legendBox3D, surfaceScale, shouldShowIcons, rightMarginPx, measureTextMethod, ref maxTop, objInLegend, paletteValueRange, paletteValueUnits, ref title);
+                    global::taweo.rbllx(legendBox3D, surfaceScale, shouldShowIcons, rightMarginPx, measureTextMethod, ref maxTop, objInLegend, paletteValueRange, paletteValueUnits, ref title);
                 }
                 else
                 {
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting
         {
             if(palette != null && palette.rblhg.Count > 0)
             {
-                string paletteValueUnits = LegendBoxLayoutCalculator.FormatLegendBoxScaleValue(objInLegend, palette, -1);
+                string paletteValueUnits = global::taweo.rblma(objInLegend, palette, -1);
                 RectangleRD rectangle = RectangleRD.Empty;
                 if(!string.IsNullOrEmpty(paletteValueUnits))
                 {
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
                 int lastIndex = palette.rblhg.Count;
                 if(0 < lastIndex)
                 {
-                    paletteValueUnits = LegendBoxLayoutCalculator.FormatLegendBoxScaleValue(objInLegend, palette, lastIndex - 1);
+                    paletteValueUnits = global::taweo.rblma(objInLegend, palette, lastIndex - 1);
                     rectangle = measureTextMethod(paletteValueUnits, font);
                     if(lastLabelWidth < rectangle.Width)
                     {
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.Charting
 
                     for(int i1 = 0; i1 < lastIndex; i1++)
                     {
-                        paletteValueUnits = LegendBoxLayoutCalculator.FormatLegendBoxScaleValue(objInLegend, palette, i1);
+                        paletteValueUnits = global::taweo.rblma(objInLegend, palette, i1);
                         rectangle = measureTextMethod(paletteValueUnits, font);
                         if(maxLabelWidth < rectangle.Width)
                         {

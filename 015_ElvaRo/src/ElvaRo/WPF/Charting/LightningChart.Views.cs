@@ -27,6 +27,8 @@ namespace ElvaRo.WPF.Charting
 		{
 			// Frames asked for while the constructor runs are skipped (016 LanneRen.cs:88-90).
 			m_bConstructorRunning = true;
+			// Whether the process is DPI aware (016 LanneRen.cs:101 m_bIsDPIAware; LanneRen.2 hands it to DpiHelper and the engine).
+			rbjah = ElvaRo.WPF.BindableCharting.DpiHelper.CheckIsProcessDPIAware();
 			// Windows XP (5.1) or Server 2003 (5.2), as 016's constructor works it out (LanneRen.cs:103-104).
 			System.OperatingSystem os = System.Environment.OSVersion;
 			m_bIsXP = os.Version.Major == 5 && (os.Version.Minor == 1 || os.Version.Minor == 2);

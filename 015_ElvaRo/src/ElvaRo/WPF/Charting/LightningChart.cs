@@ -232,8 +232,8 @@ namespace ElvaRo.WPF.Charting
             else
             {
                 OnChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed,
-                    Messages.SpecificFeatureIsNotAvailableInThisLightningChartversion,
-                    LightningChartConstants.DocumentationAddress, new StackTrace(1, false).ToString(), false, null);
+                    "Frame rendering failed",
+                    "No dispatcher available for performing async operation", new StackTrace(1, false).ToString(), false, null);
             }
         }
 
@@ -263,12 +263,6 @@ namespace ElvaRo.WPF.Charting
 
                 UpdateChartNow();
             }
-        }
-
-        internal bool ChartIsUptodate()
-        {
-            // rbjam set means the chart still needs an update.
-            return !rbjam;
         }
 
         internal bool CheckDeploymentRestrictions()

@@ -1017,7 +1017,7 @@ namespace ElvaRo.WPF.Charting
             m_lineStyle.m_iPatternScale = 1;
             ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
-            m_lineStyle.m_dashStyle = global::jjkna.mtski;
+            m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
             m_lineStyle.m_enumPattern = LinePattern.Dot;
             m_lineStyle.Width = m_lineStyle.m_dWidth;
             m_lineStyle.PatternScale = m_lineStyle.m_iPatternScale;

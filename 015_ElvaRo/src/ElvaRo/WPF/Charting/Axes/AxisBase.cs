@@ -1269,6 +1269,19 @@ namespace ElvaRo.WPF.Charting.Axes
         #endregion
 
         #region PreferEndPointLabelsOverNearbyMajorTick
+        /// <summary>Implementation of PreferEndPointLabelsOverNearbyMajorTick dependency property (registered for the handler below, the field's default).</summary>
+        public static readonly DependencyProperty PreferEndPointLabelsOverNearbyMajorTickProperty =
+            DependencyProperty.Register("PreferEndPointLabelsOverNearbyMajorTick", typeof(bool), typeof(AxisBase), new PropertyMetadata(false, (PropertyChangedCallback) PreferEndPointLabelsOverNearbyMajorTickChanged));
+
+        /// <summary>
+        /// Gets or sets whether an end point label is preferred over a nearby major tick label. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets whether an end point label is preferred over a nearby major tick label. This is a dependency property.")]
+        public bool PreferEndPointLabelsOverNearbyMajorTick
+        {
+            get { return (bool)GetValue(PreferEndPointLabelsOverNearbyMajorTickProperty); }
+            set { SetValue(PreferEndPointLabelsOverNearbyMajorTickProperty, value); }
+        }
         internal static void PreferEndPointLabelsOverNearbyMajorTickChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var axis = (AxisBase)d;

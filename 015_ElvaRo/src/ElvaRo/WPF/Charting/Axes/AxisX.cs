@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         /// <param name="xCoord">coordinate</param>
         /// <param name="xValue">value output</param>
-        public bool CoordToValue(int xCoord, out double xValue, bool rangeValidation, bool UseDIP = true)
+        public bool CoordToValue(int xCoord, out double xValue, bool rangeValidation = false, bool UseDIP = true)
         {
             xValue = 0;
             if (m_Chart == null || m_Chart.m_viewXY == null)

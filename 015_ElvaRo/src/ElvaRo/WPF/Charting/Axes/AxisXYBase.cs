@@ -64,6 +64,17 @@ namespace ElvaRo.WPF.Charting.Axes
         internal bool m_bReversed;
 
         /// <summary>
+        /// Allows axis scaling by user interactive device, dragging the scale nibs. This is a dependency property.
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty AllowScalingProperty = System.Windows.DependencyProperty.Register("AllowScaling",
+            typeof(bool), typeof(AxisXYBase), new System.Windows.PropertyMetadata(true, AllowScalingChanged));
+
+        /// <summary>
+        /// Allows axis scrolling by user interactive device, dragging the axis line. This is a dependency property.
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty AllowScrollingProperty = System.Windows.DependencyProperty.Register("AllowScrolling",
+            typeof(bool), typeof(AxisXYBase), new System.Windows.PropertyMetadata(true, AllowScrollingChanged));
+        /// <summary>
         /// Axis scrolling or scaling by user interactive device snaps to divisions. This is a dependency property.
         /// </summary>
         public static readonly System.Windows.DependencyProperty DragSnapToDivProperty = System.Windows.DependencyProperty.Register("DragSnapToDiv",
@@ -77,6 +88,80 @@ namespace ElvaRo.WPF.Charting.Axes
             set { SetValue(DragSnapToDivProperty, value); }
         }
 
+        /// <summary>Gets or sets if the axis can be scaled with the scale nibs. This is a dependency property.</summary>
+        [System.ComponentModel.Description("Gets or sets if the axis can be scaled by user interactive device, dragging the scale nibs. This is a dependency property.")]
+        public bool AllowScaling
+        {
+            get { return (bool)GetValue(AllowScalingProperty); }
+            set { SetValue(AllowScalingProperty, value); }
+        }
+
+        /// <summary>Gets or sets if the axis can be scrolled by dragging it. This is a dependency property.</summary>
+        [System.ComponentModel.Description("Gets or sets if the axis can be scrolled by user interactive device, dragging the axis line. This is a dependency property.")]
+        public bool AllowScrolling
+        {
+            get { return (bool)GetValue(AllowScrollingProperty); }
+            set { SetValue(AllowScrollingProperty, value); }
+        }
+
+        /// <summary>Gets or sets if ViewXY zooming acts on the axis.</summary>
+        public bool ZoomingEnabled
+        {
+            get { return m_bZoomingEnabled; }
+            set { m_bZoomingEnabled = value; }
+        }
+
+        /// <summary>Gets or sets if ViewXY panning acts on the axis.</summary>
+        public bool PanningEnabled
+        {
+            get { return m_bPanningEnabled; }
+            set { m_bPanningEnabled = value; }
+        }
+
+        /// <summary>Gets or sets if a zoom revert returns the axis to RangeRevertMinimum...RangeRevertMaximum.</summary>
+        public bool RangeRevertEnabled
+        {
+            get { return m_bRevertEnabled; }
+            set { m_bRevertEnabled = value; }
+        }
+
+        /// <summary>Gets or sets the minimum that a zoom revert returns to.</summary>
+        public double RangeRevertMinimum
+        {
+            get { return m_dRangeRevertMinimum; }
+            set { m_dRangeRevertMinimum = value; }
+        }
+
+        /// <summary>Gets or sets the maximum that a zoom revert returns to.</summary>
+        public double RangeRevertMaximum
+        {
+            get { return m_dRangeRevertMaximum; }
+            set { m_dRangeRevertMaximum = value; }
+        }
+
+        internal static void AllowScalingChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bAllowMouseScaling == newValue)
+            {
+                return;
+            }
+            axis.m_bAllowMouseScaling = newValue;
+            axis.SetProperty(0u, null);
+        }
+
+        internal static void AllowScrollingChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bAllowMouseScrolling == newValue)
+            {
+                return;
+            }
+            axis.m_bAllowMouseScrolling = newValue;
+            axis.SetProperty(0u, null);
+        }
         internal static void DragSnapToDivChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             AxisXYBase axis = (AxisXYBase)d;
@@ -161,11 +246,6 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         [System.NonSerialized]
         internal bool m_bMinOverMaxLog;
-
-        // 016 AxisXYBase:173-174 (same slot, after m_bDontUpdateOnPan = m_bMinOverMaxLog); read by the block and progressive series'
-        // scroll tests, set by no part (as in 016).
-        [System.NonSerialized]
-        internal bool m_bScrollingNow;
 
         /// <summary>
         /// Range that a zoom revert returns to.

@@ -156,6 +156,12 @@ namespace ElvaRo.WPF.Charting.Axes
 
         [NonSerialized]
         internal Views.ViewXY.ViewXY m_viewXY = null;
+
+        /// <summary>Gets the view that owns the axis.</summary>
+        public Views.ViewXY.ViewXY OwnerView
+        {
+            get { return m_viewXY; }
+        }
         [NonSerialized]
         internal Views.ViewXY.YAxisSegment m_segment = null;
 

@@ -224,7 +224,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		[NonSerialized] internal int m_iReservedState;
 		internal PointColoringTarget m_eColoringSource;
-		[NonSerialized] internal MultisampleModes m_linePen;
 		#endregion
 
 		#region Constructors
@@ -385,7 +384,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// setter logic on its own array.
 			if (fplSeries.m_aPoints == newPoints) return;
 			fplSeries.SetPointsInternal(newPoints);
-			fplSeries.muejy();
+			fplSeries.OnPointsChanged();
 			fplSeries.SetProperty(32u, null);
 		}
 
@@ -397,7 +396,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// series.
 			if (fplSeries.m_aPointsWithErrors == newPoints) return;
 			fplSeries.SetPointsWithErrorsInternal(newPoints);
-			fplSeries.muejy();
+			fplSeries.OnPointsChanged();
 			fplSeries.SetProperty(32u, null);
 		}
 
@@ -669,7 +668,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 							
 							SetCurrentValue(OldestPointIndexProperty, 0);
-							muejy();
+							OnPointsChanged();
 						return;
 					}
 					else if (existingPointCount < m_iPointCountLimit)
@@ -740,7 +739,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 						}
 						m_iIndexOfFirstPointInArray = 0;
-						muejy();
+						OnPointsChanged();
 						SetCurrentValue(OldestPointIndexProperty, 0); return;
 					}
 				}
@@ -795,7 +794,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						m_aPointsWithErrors = sepArray;
 						UpdatePointsWithErrorsBinding();
 					}
-					muejy();
+					OnPointsChanged();
 				}
 			}
 		}
@@ -990,7 +989,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bHasScrolled;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
 			mtzrt = true;
-			muejy();
+			OnPointsChanged();
 
 			// The property is written outside the lock. The equality guard in the change callback
 			// keeps this from rebuilding the series.
@@ -3119,7 +3118,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return yCoordinate;
 		}
 
-		internal void UpdateLinePen() => m_linePen = ChartTools.GetAntialiasModes(m_lineStyle);
+		// The line's multisample modes (m_linePen) are read by nothing: field and writer moved to FreeformPointLineSeries.Uncalled.cs.
+		internal void UpdateLinePen() { }
+
+		// No regression or other point-derived cache in this series; the draw data is invalidated by the SetProperty(32u) that follows.
+		internal void OnPointsChanged() { }
 		
 		/// <summary>
 		/// Resets every incremental start index to 0, so the next draw converts all points again,

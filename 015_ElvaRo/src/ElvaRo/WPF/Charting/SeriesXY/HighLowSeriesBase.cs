@@ -2596,7 +2596,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					m_stat.XMin = m_points[0].X;
 					m_stat.XMax = m_points[m_iPointCount - 1].X;
 				}
-				rbrme();
+				OnPointsChanged();
 				// The stored indices refer to positions in m_points, so they shift down by the
 				// number of removed points. They are clamped to -1, the "no index" value, rather
 				// than going further negative.
@@ -2612,6 +2612,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 			}
 		}
+
+		// No regression or other point-derived cache in this series; the stored indices are shifted by the caller.
+		internal void OnPointsChanged() { }
 
 		/// <summary>
 		/// In scroll mode each list holds a single item. Otherwise a new set of items is added when

@@ -243,6 +243,33 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 		}
 
+		// Set by the 023 ZoomBar (copies them from series to series) and the 021 trading Heatmap; declared in no part.
+		// Written from those callers over the fields above (the public flavour enums), in the form of Fill.
+
+		/// <summary>Wireframe type.</summary>
+		[Description("Wireframe type.")]
+		public SurfaceWireframeType WireframeType
+		{
+			get { return m_wireframeType; }
+			set
+			{
+				m_wireframeType = value;
+				OnPropertyChanged(this, this, 32U, "");
+			}
+		}
+
+		/// <summary>Contour line type.</summary>
+		[Description("Contour line type.")]
+		public ContourLineTypeXY ContourLineType
+		{
+			get { return m_contourLineType; }
+			set
+			{
+				m_contourLineType = value;
+				OnPropertyChanged(this, this, 32U, "");
+			}
+		}
+
 		/// <summary>
 		/// The data, indexed [column (X), row (Y)]. InvalidateData makes the chart take new values.
 		/// </summary>
@@ -251,6 +278,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			get { return m_data; }
 			set { SetData(value); }
+		}
+
+		/// <summary>
+		/// Value of the data point at column (X) i, row (Y) j. Read by the 021 trading data cursor; declared in no part.
+		/// </summary>
+		public double GetDataValue(int i, int j)
+		{
+			return m_data[i, j].Value;
+		}
+
+		/// <summary>
+		/// Series title. Read by the 021 trading Heatmap; declared in no part (the field is created by CreateTitle).
+		/// </summary>
+		[Description("Series title.")]
+		public SeriesTitle Title
+		{
+			get { return m_title; }
 		}
 
 		/// <summary>

@@ -55,6 +55,26 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                = DependencyProperty.Register("SamplingFrequency", typeof(double), typeof(SampleDataSeries),
                    new PropertyMetadata(1.0, SamplingFrequencyPropertyChanged));
 
+        // Set by the 002 program; declared in no part for this series. The form of PointLineSeries.CursorTrackEnabled:
+        // the callback keeps m_bEnableCursorTracking, which ProgressiveSingleLineSeriesBase's cursor tracking reads.
+        public static readonly DependencyProperty CursorTrackEnabledProperty
+               = DependencyProperty.Register("CursorTrackEnabled", typeof(bool), typeof(SampleDataSeries),
+                   new PropertyMetadata(true, UserInteractiveObject.EnableCursorTrackingChanged));
+
+        /// <summary>
+        /// Sets if cursor tracking is enabled.
+        /// </summary>
+        [Description("Gets or sets if cursor tracking is enabled. This is a dependency property.")]
+        [DefaultValue(true)]
+        public bool CursorTrackEnabled
+        {
+            get
+            {
+                return (bool)GetValue(CursorTrackEnabledProperty);
+            }
+            set { SetValue(CursorTrackEnabledProperty, value); }
+        }
+
         internal static void FirstSampleTimeStampPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             SampleDataSeries s = (SampleDataSeries)obj;
@@ -431,6 +451,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
         {
             return GetMinMax(out yMin, out yMax, xRangeMin, xRangeMax, ignoreZeros, false, 0);
+        }
+
+        // The four-argument form the 002 program calls (declared in no XY part): zeros are not ignored.
+        public bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax)
+        {
+            return GetMinMaxFromXRange(out yMin, out yMax, xRangeMin, xRangeMax, false);
         }
 
         public override bool GetMinMaxFromXRangeIgnoreValue(out double yMin, out double yMax, double xRangeMin, double xRangeMax, double dIgnoreValue)
