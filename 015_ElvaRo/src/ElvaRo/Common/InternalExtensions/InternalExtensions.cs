@@ -1848,7 +1848,7 @@ namespace ElvaRo.Common.InternalExtensions
 
         /// <summary>
         /// The dense variant swaps each pattern for a tighter engine pattern, and Dash becomes Dot.
-        /// Solid and SmallDot are unchanged.
+        /// Solid and SmallDot are unchanged. The core's LinePattern holds no DashDotDense/DotDense; 015's own DX11 engine draws them as DashDot/Dot (RenderingEngine11Triangulation.cs:765-771), so those are used.
         /// </summary>
         internal static RDLinePattern ToRDLinePatternDense(this LinePattern linePattern)
         {
@@ -1856,8 +1856,8 @@ namespace ElvaRo.Common.InternalExtensions
             {
                 case LinePattern.Solid: return RDLinePattern.Solid;
                 case LinePattern.Dash: return RDLinePattern.Dot;
-                case LinePattern.DashDot: return RDLinePattern.DashDotDense;
-                case LinePattern.Dot: return RDLinePattern.DotDense;
+                case LinePattern.DashDot: return RDLinePattern.DashDot;
+                case LinePattern.Dot: return RDLinePattern.Dot;
                 case LinePattern.SmallDot: return RDLinePattern.SmallDot;
             }
 

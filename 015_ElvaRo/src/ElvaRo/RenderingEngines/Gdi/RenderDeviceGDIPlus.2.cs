@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
-using FillStyle = ElvaRo.WPF.Charting.FillStyle;
 using ElvaRo.WPF.Charting;
 using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
 using ChartLinePattern = ElvaRo.WPF.Charting.LinePattern;

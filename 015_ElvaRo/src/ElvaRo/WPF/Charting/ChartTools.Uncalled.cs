@@ -1,5 +1,7 @@
 // ChartTools: members that nothing calls (lead's session-8 decision): moved verbatim from ChartTools.cs (MessageBox,
-// AntiAliasBitmap(Bitmap, AntialiasOptions)). No file in 015/023 (nor XAML) calls either (MapConverter calls ShowMessageBox;
+// AntiAliasBitmap(Bitmap, AntialiasOptions), GetAntialiasModes: its only caller FreeformPointLineSeries.UpdateLinePen's writer line
+// is in the excluded FreeformPointLineSeries.Uncalled.cs (lead 22:18 (b)); MultisampleModes/LineStyle.AntiAliasType/AntialiasType
+// are declared in no part). No built file in 015/023 (nor XAML) calls any of them (MapConverter calls ShowMessageBox;
 // CaptureToBitmap calls the BitmapAntialiasOptions overload), and MessageBoxResultMy/MessageBoxButtonsMy/MessageBoxIconMy and
 // AntialiasOptions are declared in no part. Kept out of the build (exclude.txt); the README names them as uncalled members on
 // names no part declares.
@@ -38,6 +40,39 @@ namespace ElvaRo.WPF.Charting
             MessageBoxIconMy icon = MessageBoxIconMy.None)
         {
             return System.Windows.Forms.MessageBox.Show(text, caption, buttons.MessageBox_GetButtonsValue(), icon.MessageBox_GetIconValue()).MessageBox_GetResultValue();
+        }
+
+        internal static MultisampleModes GetAntialiasModes(LineStyle lineStyle)
+        {
+            MultisampleModes antialias;
+
+            antialias = new MultisampleModes();
+            // no multisampling antialias for default output
+            if (lineStyle.m_dWidth == 1.0 && lineStyle.m_enumPattern == LinePattern.Solid)
+            {
+                antialias.nReduction = 1;
+                antialias.nDisplay = 0;
+            }
+            else if (lineStyle.m_enumPattern == LinePattern.Solid)
+            {
+                antialias.nReduction = 6;
+                if (lineStyle.AntiAliasType == AntialiasType.TextureImage)
+                {
+                    // Example: width 2 gives sqrt(4) = 2, so ii = 8 and the display value is 24.
+                    int ii = 4 + 2 * (int)Math.Sqrt(lineStyle.m_dWidth + lineStyle.m_dWidth);
+                    antialias.nDisplay = (ii * 3);
+                }
+                else if (lineStyle.AntiAliasType == AntialiasType.MultisamplingTexture)
+                {
+                    antialias.nDisplay = 3;
+                }
+            }
+            else
+            {
+                antialias.nReduction = 1;
+                antialias.nDisplay = 0;
+            }
+            return antialias;
         }
     }
 }

@@ -2269,39 +2269,6 @@ namespace ElvaRo.WPF.Charting
             return 180d * arctan / Math.PI;
         }
 
-        internal static MultisampleModes GetAntialiasModes(LineStyle lineStyle)
-        {
-            MultisampleModes antialias;
-
-            antialias = new MultisampleModes();
-            // no multisampling antialias for default output
-            if (lineStyle.m_dWidth == 1.0 && lineStyle.m_enumPattern == LinePattern.Solid)
-            {
-                antialias.nReduction = 1;
-                antialias.nDisplay = 0;
-            }
-            else if (lineStyle.m_enumPattern == LinePattern.Solid)
-            {
-                antialias.nReduction = 6;
-                if (lineStyle.AntiAliasType == AntialiasType.TextureImage)
-                {
-                    // Example: width 2 gives sqrt(4) = 2, so ii = 8 and the display value is 24.
-                    int ii = 4 + 2 * (int)Math.Sqrt(lineStyle.m_dWidth + lineStyle.m_dWidth);
-                    antialias.nDisplay = (ii * 3);
-                }
-                else if (lineStyle.AntiAliasType == AntialiasType.MultisamplingTexture)
-                {
-                    antialias.nDisplay = 3;
-                }
-            }
-            else
-            {
-                antialias.nReduction = 1;
-                antialias.nDisplay = 0;
-            }
-            return antialias;
-        }
-
         /// <summary>
         /// Converts System.Drawing color to ARGB integer.
         /// </summary>

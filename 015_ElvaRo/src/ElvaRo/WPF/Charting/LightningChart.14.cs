@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting
                                 city2.m_rectBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
                                 // The label box is centred horizontally on the city and sits just
                                 // above it.
-                                city2.m_rectBounds.rbgwv(num3 - city2.m_rectBounds.Width / 2f, num4 - city2.m_rectBounds.Height);
+                                city2.m_rectBounds.Translate(num3 - city2.m_rectBounds.Width / 2f, num4 - city2.m_rectBounds.Height);
                                 viewNodeText.m_pnLocation.Y -= city2.m_rectBounds.Height / 2f;
                                 this.rbjee.Add(viewNodeText);
                                 this.rbjef.Add(city2.m_rectBounds);

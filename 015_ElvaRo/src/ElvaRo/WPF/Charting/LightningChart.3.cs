@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting
 			LineStyle ls = new LineStyle(null);
 			ls.m_color = i_lineStyle.m_color;
 			ls.m_enumPattern = i_lineStyle.m_enumPattern;
-			ls.m_dashStyle = Axes.tags.rbgtu;
+			ls.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			ls.m_dWidth = i_lineStyle.m_dWidth;
 			// The bounds check lets a palette step at or past the end of the list leave the line
 			// colour as given, so WireframePalettedByY then falls back to the caller's colour.
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting
 			LineStyle ls = new LineStyle(null);
 			ls.m_color = i_lineStyle.m_color;
 			ls.m_enumPattern = i_lineStyle.m_enumPattern;
-			ls.m_dashStyle = Axes.tags.rbgtu;
+			ls.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			ls.m_dWidth = i_lineStyle.m_dWidth;
 			List<global::ElvaRo.RenderingEngine.DrawData>
 			wireframeEntity = null;

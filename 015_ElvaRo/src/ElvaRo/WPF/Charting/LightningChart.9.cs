@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting
                             bool highlighted = false;
                             // The first sector that takes pointer input becomes the mouse-over
                             // object only if nothing else has claimed it this frame.
-                            if (sector.m_interactionState != PointerMode.None && this.m_viewPolar.mibMouseOn.Item == null)
+                            if (sector.m_interactionState != UserInteractiveObject.InteractionState.Idle && this.m_viewPolar.mibMouseOn.Item == null)
                             {
                                 this.m_viewPolar.mibMouseOn.Item = sector;
                             }

@@ -138,7 +138,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 else {
                                     constantLine.m_bIsDrawnHighlighted = true;
                                     highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors
-                                        .rbipu);
+                                        .SimpleHighlightGradient);
                                     extraWidth = 2;
                                 }
                                 // The path spans the full render width between the two margins;

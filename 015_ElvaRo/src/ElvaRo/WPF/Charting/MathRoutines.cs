@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
             startPoint.Y < rect.Y && endPoint.Y < rect.Y ||
             rect.Right < startPoint.X && rect.Right < endPoint.X ||
             rect.Bottom < startPoint.Y && rect.Bottom < endPoint.Y ||
-            rect.IsPointInsideEdges(startPoint) && rect.IsPointInsideEdges(endPoint))
+            rect.Contains(startPoint) && rect.Contains(endPoint))
             return pts;
           RenderingDefinitions.PointFloat intersection;
           RenderingDefinitions.PointFloat ptStart = new RenderingDefinitions.PointFloat(rect.X, rect.Y), ptEnd = new RenderingDefinitions.PointFloat(rect.Right, rect.Y);
@@ -1871,6 +1871,17 @@ namespace ElvaRo.WPF.Charting
         internal static double rblfn(double value)
         {
           return Math.Truncate(value);
+        }
+
+        // The value limited to min..max (declared in no part; written from LightningChart.4's bar pass, which keeps bar ends
+        // within -50..height+50 pixels).
+        internal static T rbgpn<T>(T value, T min, T max) where T : IComparable<T>
+        {
+          if (value.CompareTo(min) < 0)
+            return min;
+          if (value.CompareTo(max) > 0)
+            return max;
+          return value;
         }
 
         // The largest value of the list (default for an empty list): the widest measured label.

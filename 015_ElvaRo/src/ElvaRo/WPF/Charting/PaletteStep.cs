@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting
         {
             bool isSet = base.SetNewParent(ownerNode);
             // Becomes null when the new owner is not a ValueRangePalette.
-            m_ownerVRP = m_owner as ValueRangePalette;
+            m_ownerVRP = m_Parent as ValueRangePalette;
             return isSet;
         }
         #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Resources = ElvaRo.WPF.Charting.Resources;
 using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using ElvaRo.WPF.Charting;

@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting {
 				// false.
 				color = rblhf[count-1].m_colorUI;
 			}
-			else if( m_type == PaletteType.Default ) {
+			else if( m_type == PaletteType.Uniform ) {
 				for (int i=0; i<count; i++) {
 					if(value <= rblhf[i].m_dMaxValue){
 						color = rblhf[i].m_colorUI;

@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting
 					view.FreeAxesDrawData();
 					view.FreeAllLegendBoxIconData();
 					view.FreeAllSeriesDrawData(false);
-					view.rblyh(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
+					view.FreeDrawData(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 				}
 			}
 			else if (font.m_Parent is Annotations.AnnotationTextStyle)

@@ -63,6 +63,7 @@ namespace ElvaRo.WPF.Charting
 		/// Triangle with arrow.
 		/// </summary>
 		[DescriptionAttribute("Triangle with arrow.")]
-		TriangleArrow
+		TriangleArrow,
+		RectangleWithArrow = RectangleArrow // alias for 021 dataCursor.cs:1104 (rectangle with arrow)
 	}
 }

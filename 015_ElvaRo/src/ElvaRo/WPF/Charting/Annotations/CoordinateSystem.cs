@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.Charting
 		/// Use axis values.
 		/// </summary>
 		[DescriptionAttribute("Use axis values.")]
-		AxisValues
+		AxisValues,
+		RelativeCoordinates = RelativeCoordinatesToTarget, // alias for 009 MainWindow_ValuesAndEvents.cs:177
+		Relative = RelativeCoordinatesToTarget, // alias for 021 ValueLabelLine.cs:60 (set with LocationRelativeOffset, the offset from the target)
+		AbsoluteValues = AxisValues // alias for 025 PlotViewModel.cs:729 (annotation placed by its X/Y axes' values; 016 holds AxisCoordinate = AxisValues the same way)
 	}
 }

@@ -67,6 +67,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal string m_strUnitsText = "Units";
 		internal string m_strLegendBoxValuesFormat = "0.0";
 		internal AxisValueType m_valueType = AxisValueType.Number;
+		internal bool m_bFullInterpolation; // set by 023 ZoomBar; no part reads it
+		internal bool m_bShowNodes; // set by 023 ZoomBar; no part reads it
+		internal IntensitySeriesOptimization m_optimization; // set by 023 ZoomBar; no part reads it
 
 		#endregion
 
@@ -266,6 +269,42 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				m_contourLineType = value;
+				OnPropertyChanged(this, this, 32U, "");
+			}
+		}
+
+		/// <summary>Full interpolation.</summary>
+		[Description("Full interpolation.")]
+		public bool FullInterpolation
+		{
+			get { return m_bFullInterpolation; }
+			set
+			{
+				m_bFullInterpolation = value;
+				OnPropertyChanged(this, this, 32U, "");
+			}
+		}
+
+		/// <summary>Show nodes.</summary>
+		[Description("Show nodes.")]
+		public bool ShowNodes
+		{
+			get { return m_bShowNodes; }
+			set
+			{
+				m_bShowNodes = value;
+				OnPropertyChanged(this, this, 32U, "");
+			}
+		}
+
+		/// <summary>Performance optimization.</summary>
+		[Description("Intensity series performance optimization.")]
+		public IntensitySeriesOptimization Optimization
+		{
+			get { return m_optimization; }
+			set
+			{
+				m_optimization = value;
 				OnPropertyChanged(this, this, 32U, "");
 			}
 		}

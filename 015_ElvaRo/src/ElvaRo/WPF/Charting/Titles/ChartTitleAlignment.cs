@@ -69,5 +69,6 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		[DescriptionAttribute("Align bottom-right.")]
 		BottomRight,
+		MiddleRight = RightCenter, // alias for 009 MainWindow.xaml.CS.cs:645 (right edge, vertical middle)
 	}
 }

@@ -31,6 +31,7 @@ namespace ElvaRo.WPF.Charting
         /// Move one step forward.
         /// </summary>
         [Description("Move one step forward.")]
-        MoveFront
+        MoveFront,
+        ToTop = BringToFront // alias for 009 MainWindow.12.xaml.cs:81 (bring the picked item to the top of the order)
     }
 }
