@@ -166,7 +166,7 @@ namespace CyreNia
             }
         }
 
-        private static string GetPropertyName<T>(Expression<Func<T>> propertyExpression)
+        internal static string GetPropertyName<T>(Expression<Func<T>> propertyExpression)
         {
             var member = propertyExpression.Body as MemberExpression;
             if (member == null)

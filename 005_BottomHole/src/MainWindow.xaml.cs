@@ -1540,7 +1540,7 @@ namespace BottomHole
             myPointLineSeries.PointStyle.Color3 = color;
             myPointLineSeries.PointStyle.GradientFill = GradientFillPoint.None;
             myPointLineSeries.PointsVisible = true;
-            myPointLineSeries.MouseHighlight = MouseOverHighlight.None;
+            myPointLineSeries.Highlight = Highlight.None;
             myPointLineSeries.LineStyle.Color = color;
 
             return myPointLineSeries;

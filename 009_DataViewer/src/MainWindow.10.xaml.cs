@@ -18,7 +18,6 @@ using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Markers;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.View3D;
-using ElvaRo.WPF.Charting.Tools;
 using dmslib;
 
 

@@ -11,7 +11,6 @@ using System.Timers;
 using dmslib;
 using ElvaRo;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Tools;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Annotations;

@@ -155,7 +155,7 @@ namespace DataViewer
                 chart.Title.Font.Bold = true;
                 chart.Title.Shadow.Style = TextShadowStyle.None;
 
-                chart.ViewXY.ZoomPanOptions.AxisWheelAction = ElvaRo.WPF.Charting.AxisWheelAction.Scroll;
+                chart.ViewXY.ZoomPanOptions.AxisWheelAction = ElvaRo.WPF.Charting.AxisWheelAction.Pan;
 
                 LegendBoxXY legendBox1 = new LegendBoxXY();
 
@@ -166,7 +166,7 @@ namespace DataViewer
                 legendBox1.ShowCheckboxes = true;
                 legendBox1.ShowIcons = true;
                 legendBox1.AllowDragging = true;
-                legendBox1.Layout = LegendBoxLayout.Grid;
+                legendBox1.Layout = LegendBoxLayout.HorizontalRowSpan;
                 legendBox1.Position = LegendBoxPositionXY.TopLeft;
                 legendBox1.Offset.X = 0;
                 legendBox1.Offset.Y = 25;
@@ -229,7 +229,7 @@ namespace DataViewer
                 chart.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction.Zoom;
                 chart.ViewXY.ZoomPanOptions.DeviceSecondaryButtonAction = ElvaRo.WPF.Charting.UserInteractiveDeviceButtonAction.Pan;
                 chart.ViewXY.ZoomPanOptions.WheelZooming = ElvaRo.WPF.Charting.WheelZooming.HorizontalAndVertical;
-                chart.ViewXY.ZoomPanOptions.RectangleZoomMode = ElvaRo.WPF.Charting.RectangleZoomMode.X;
+                chart.ViewXY.ZoomPanOptions.RectangleZoomMode = ElvaRo.WPF.Charting.RectangleZoomMode.Horizontal;
                 // Wheel zoom is HorizontalAndVertical, but rectangle zoom changes only the X
                 // range.
                 chart.ViewXY.ZoomPanOptions.ZoomFactor = 0.5;
@@ -442,7 +442,7 @@ namespace DataViewer
                 chartYAxis.Title.VerticalAlign = YAxisTitleAlignmentVertical.Center;
                 chartYAxis.Title.Angle = 90;
                 chartYAxis.Title.DistanceToAxis = 10;
-                chartYAxis.Highlight = ElvaRo.WPF.Charting.Highlight.Strong;
+                chartYAxis.Highlight = ElvaRo.WPF.Charting.Highlight.Simple;
                 chartYAxis.PreferEndPointLabelsOverNearbyMajorTick = true;
             }
 
@@ -464,7 +464,7 @@ namespace DataViewer
                     pointLineSeries1.Title.Text = channel.channelNameUser;
 
                 pointLineSeries1.AllowUserInteraction = false;
-                pointLineSeries1.Highlight = ElvaRo.WPF.Charting.Highlight.Strong;
+                pointLineSeries1.Highlight = ElvaRo.WPF.Charting.Highlight.Simple;
 
 
                 chart.ViewXY.PointLineSeries.Add(pointLineSeries1);

@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using dmslib;
 using static dmslib.JobDiscription;
-using static ElvaRo.WPF.Charting.Annotations.Annotation;
 using ElvaRo.WPF.Charting;
 using Xceed.Wpf.Toolkit;
 using System.Media;

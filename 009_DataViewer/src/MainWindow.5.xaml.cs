@@ -79,13 +79,13 @@ namespace DataViewer
                     chart.ColorTheme = ColorTheme.Dark;
                     break;
                 case 1:
-                    chart.ColorTheme = ColorTheme.Light;
+                    chart.ColorTheme = ColorTheme.LightGray;
                     break;
                 case 2:
-                    chart.ColorTheme = ColorTheme.Custom;
+                    chart.ColorTheme = ColorTheme.CustomDynamicTheme;
                     break;
                 default:
-                    chart.ColorTheme = ColorTheme.Light;
+                    chart.ColorTheme = ColorTheme.LightGray;
                     break;
             }
 
@@ -366,7 +366,7 @@ namespace DataViewer
 
             if (cvst.showGridStrips == true)
             {
-                chart.ViewXY.AxisLayout.AxisGridStrips = XYAxisGridStrips.BothAxes;
+                chart.ViewXY.AxisLayout.AxisGridStrips = XYAxisGridStrips.Both;
             }
             else
             {

@@ -11,7 +11,6 @@
  using ElvaRo.WPF.Charting;
  using ElvaRo.WPF.Charting.Axes;
  using ElvaRo.WPF.Charting.SeriesXY; 
- using ElvaRo.WPF.Charting.Tools;
  using ElvaRo.WPF.Charting.Views;
  using ElvaRo.WPF.Charting.Views.ViewXY;
  
@@ -19,7 +18,6 @@
  
  using ElvaRo.WPF.Charting.Annotations;
 
- using ElvaRo.WPF.Charting.Tools;
  using System.Security.Cryptography;
  using dmslib;
  using WindowResizeBar;
@@ -139,10 +137,10 @@ namespace DataViewer
         {
             // BeginUpdate/EndUpdate batch the layout switch into one redraw.
             chart.BeginUpdate();
-            if (chart.ViewXY.LegendBoxes[0].Layout == LegendBoxLayout.Landscape)
-                chart.ViewXY.LegendBoxes[0].Layout = LegendBoxLayout.Layout3x3;
+            if (chart.ViewXY.LegendBoxes[0].Layout == LegendBoxLayout.Horizontal)
+                chart.ViewXY.LegendBoxes[0].Layout = LegendBoxLayout.HorizontalRowSpan;
             else
-                chart.ViewXY.LegendBoxes[0].Layout = LegendBoxLayout.Landscape;
+                chart.ViewXY.LegendBoxes[0].Layout = LegendBoxLayout.Horizontal;
             chart.EndUpdate();
         }
         /// <summary>
@@ -635,7 +633,7 @@ namespace DataViewer
         private ChartTitleAlignment TitlePosition(int i)
         {
             // Value 7 has no case of its own and, like any value above 11, falls through to
-            // InsideBottomLeft.
+            // BottomLeft.
             if (i == 0) return ChartTitleAlignment.TopLeft;
             else if (i == 1) return ChartTitleAlignment.TopCenter;
             else if (i == 2) return ChartTitleAlignment.TopRight;
@@ -643,22 +641,22 @@ namespace DataViewer
             else if (i == 4) return ChartTitleAlignment.BottomCenter;
             else if (i == 5) return ChartTitleAlignment.BottomRight;
             else if (i == 6) return ChartTitleAlignment.MiddleRight;
-            else if (i == 8) return ChartTitleAlignment.InsideTopCenter;
-            else if (i == 9) return ChartTitleAlignment.InsideTopRight;
-            else if (i == 10) return ChartTitleAlignment.InsideBottomRight;
-            else if (i == 11) return ChartTitleAlignment.InsideBottomCenter;
-            else return ChartTitleAlignment.InsideBottomLeft;
+            else if (i == 8) return ChartTitleAlignment.TopCenter;
+            else if (i == 9) return ChartTitleAlignment.TopRight;
+            else if (i == 10) return ChartTitleAlignment.BottomRight;
+            else if (i == 11) return ChartTitleAlignment.BottomCenter;
+            else return ChartTitleAlignment.BottomLeft;
         }
         /// <summary>
         /// LEGEND LAYOUT
         /// </summary>
         private LegendBoxLayout LegendLayout(int i)
         {
-            // Value 1 and any value not listed give Landscape.
+            // Value 1 and any value not listed give Horizontal.
             if (i == 0) return LegendBoxLayout.Automatic;
-            else if (i == 2) return LegendBoxLayout.Portrait;
-            else if (i == 3) return LegendBoxLayout.Layout3x3;
-            else return LegendBoxLayout.Landscape;
+            else if (i == 2) return LegendBoxLayout.Vertical;
+            else if (i == 3) return LegendBoxLayout.HorizontalRowSpan;
+            else return LegendBoxLayout.Horizontal;
         }
         /// <summary>
         /// LEGEND POSITION
@@ -666,15 +664,15 @@ namespace DataViewer
         private LegendBoxPosition LegendPosition(int i)
         {
             // Value 5 has no case of its own and, like any unlisted value, gives
-            // InsideCenterBottom.
-            if (i == 0) return LegendBoxPosition.InsideTopLeft;
-            else if (i == 1) return LegendBoxPosition.InsideTopCenter;
-            else if (i == 2) return LegendBoxPosition.InsideTopRight;
-            else if (i == 3) return LegendBoxPosition.InsideBottomLeft;
-            else if (i == 4) return LegendBoxPosition.InsideBottomCenter;
-            else if (i == 6) return LegendBoxPosition.InsideBottomRight;
-            else if (i == 7) return LegendBoxPosition.InsideCenterTop;
-            else return LegendBoxPosition.InsideCenterBottom;
+            // GraphBottomCenter.
+            if (i == 0) return LegendBoxPosition.GraphTopLeft;
+            else if (i == 1) return LegendBoxPosition.GraphTopCenter;
+            else if (i == 2) return LegendBoxPosition.GraphTopRight;
+            else if (i == 3) return LegendBoxPosition.GraphBottomLeft;
+            else if (i == 4) return LegendBoxPosition.GraphBottomCenter;
+            else if (i == 6) return LegendBoxPosition.GraphBottomRight;
+            else if (i == 7) return LegendBoxPosition.GraphTopCenter;
+            else return LegendBoxPosition.GraphBottomCenter;
         }
      }
  }

@@ -1731,13 +1731,13 @@ namespace UHPC_Plot
                                     }
                                     
                                     var envelope = pvm.CalculateEnvelopeData(dynDataList[cycle], yCenterTrace, GroupStatisticsEnvelope.MIN_MAX);
-                                    yHighTrace = envelope.High;
-                                    yLowTrace = envelope.Low;
+                                    yHighTrace = envelope.maximum;
+                                    yLowTrace = envelope.minimum;
                                     
                                     // Calculate quartiles for Box & Whisker
                                     var quartiles = pvm.CalculateQuartiles(dynDataList[cycle]);
-                                    yQ1Trace = quartiles.Q1;
-                                    yQ3Trace = quartiles.Q3;
+                                    yQ1Trace = quartiles.first;
+                                    yQ3Trace = quartiles.third;
                                 }
                                 else
                                 {
@@ -1751,8 +1751,8 @@ namespace UHPC_Plot
                                     }
                                     
                                     var envelope = pvm.CalculateEnvelopeData(dynDataList[cycle], yCenterTrace, pvm.pVMModel.GroupStatisticsConfig.Envelope);
-                                    yHighTrace = envelope.High;
-                                    yLowTrace = envelope.Low;
+                                    yHighTrace = envelope.maximum;
+                                    yLowTrace = envelope.minimum;
                                 }
 
                                 // Add data points for this cycle

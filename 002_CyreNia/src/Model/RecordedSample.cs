@@ -24,6 +24,9 @@ namespace CyreNia.Model
         [DataMember]
         private bool showTorque;
 
+        [DataMember]
+        private bool show;
+
         public RecordedSample()
         {
             speed = new IntervalSample();
@@ -51,6 +54,17 @@ namespace CyreNia.Model
         {
             get { return showTorque; }
             set { Set(ref showTorque, value); }
+        }
+
+        /// <summary>
+        /// Whether the recorded curve is shown (as FixedIntervalSample.Show for the fixed curve); the
+        /// record and test views read it for their defaults.
+        /// </summary>
+        [Browsable(false)]
+        public bool Show
+        {
+            get { return show; }
+            set { Set(ref show, value); }
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace CyreNia.ViewModel
             foreach (YAxisSegment t in view.AxisLayout.Segments) { t.Dispose(); }
             view.AxisLayout.Segments.Clear();
 
-            view.AxisLayout.YAxesLayout = YAxesLayout.AutoStacking;//This creates a default segment
+            view.AxisLayout.YAxesLayout = YAxesLayout.Segmented;//This creates a default segment
             view.AxisLayout.SegmentsGap = 30;//necessary for constant lines to fit proper and making it possible to show segments.
             view.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.RightThenLeft;
             view.AxisLayout.AutoAdjustMargins = true;
@@ -143,9 +143,9 @@ namespace CyreNia.ViewModel
             LineSeriesCursor cursor = new LineSeriesCursor(chart.ViewXY, xAxis);
             cursor.ValueAtXAxis = 0.1;
             cursor.SnapToPoints = true;
-            cursor.Style = CursorStyle.Marker;
+            cursor.Style = CursorStyle.PointTracking;
             cursor.LineStyle.Color = Color.FromArgb(128, 255, 255, 255);
-            cursor.TrackPoint.Shape = global::ElvaRo.WPF.Charting.Shape.Ring;
+            cursor.TrackPoint.Shape = global::ElvaRo.WPF.Charting.Shape.Circle;
             cursor.TrackPoint.Color1 = Colors.Transparent;
             cursor.TrackPoint.GradientFill = GradientFillPoint.No;
             cursor.TrackPoint.BorderColor = Colors.White;
@@ -323,7 +323,7 @@ namespace CyreNia.ViewModel
 
                 // Add event marker here (for cursor)
                 SeriesEventMarker m = new SeriesEventMarker(s);
-                m.Symbol.Shape = global::ElvaRo.WPF.Charting.SeriesMarkerPointShape.Ring;
+                m.Symbol.Shape = global::ElvaRo.WPF.Charting.SeriesMarkerPointShape.Circle;
                 m.Symbol.GradientFill = GradientFillPoint.No;
                 m.Symbol.Color1 = s.LineStyle.Color;
                 m.Symbol.Width = 10;
@@ -331,8 +331,8 @@ namespace CyreNia.ViewModel
                 m.Symbol.Antialiasing = false;
                 m.Label.Text = s.Title.Text;
                 m.Label.VerticalAlign = AlignmentVertical.Bottom;
-                m.VerticalPosition = SeriesEventMarkerVerticalPosition.AxisFirstSegmentEnd;
-                m.HorizontalPosition = SeriesEventMarkerHorizontalPosition.AxisLabelsOppositeToSeries;
+                m.VerticalPosition = SeriesEventMarkerVerticalPosition.YAxisTop;
+                m.HorizontalPosition = SeriesEventMarkerHorizontalPosition.AtXValue;
                 m.Offset.Y = 10;
                 m.AllowUserInteraction = false;
                 m.ClipInsideGraph = false;
@@ -429,7 +429,7 @@ namespace CyreNia.ViewModel
             Updating = false;
         }
 
-        private int CreateSegment(int height)
+        private int CreateSegment(double height)
         {
             // The returned index is the segment's position in the Segments list, and the Y axes
             // are later bound to it.
@@ -520,7 +520,7 @@ namespace CyreNia.ViewModel
             series.AllowUserInteraction = false;
             series.LineStyle.Color = c;
             series.LineStyle.Width = 2;
-            series.LineStyle.AntiAliasing = LineAntialias.Quality;
+            series.LineStyle.AntiAliasing = LineAntialias.Normal;
 
             //Not using chart title points everywhere for axis and segment titles.
             series.Title.Visible = false;

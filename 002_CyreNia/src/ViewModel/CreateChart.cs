@@ -13,8 +13,6 @@ using CoolMuscle.Constants;
 using GalaSoft.MvvmLight.Messaging;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Legends;
-using ElvaRo.WPF.Charting.PointMarkers;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using log4net;

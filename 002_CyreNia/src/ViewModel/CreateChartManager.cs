@@ -665,4 +665,13 @@ namespace CyreNia.ViewModel
             this.chart.EndUpdate();
         }
     }
+
+    /// <summary>
+    /// The threshold a <see cref="ThresholdPalette"/> follows: its level is the Trigger line, whose
+    /// ValueChanged the palette handles. Written from ThresholdPalette, its only user.
+    /// </summary>
+    public class ThresholdLine
+    {
+        public ElvaRo.WPF.Charting.SeriesXY.ConstantLine Trigger { get; set; }
+    }
 }

@@ -80,5 +80,10 @@ namespace CyreNia.ViewModel
             }
             axisY.Dispose();
         }
+
+        /// <summary>
+        /// Disposes the chart; TestChartManager disposes its three charts this way.
+        /// </summary>
+        public void Dispose() => chart.Dispose();
     }
 }

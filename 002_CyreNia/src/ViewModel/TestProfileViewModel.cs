@@ -144,7 +144,7 @@ namespace CyreNia.ViewModel
         private void Axis_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Recolours all of this profile's series when the axis colour changes.
-            if (e.PropertyName == Utilities.GetPropertyName(() => Profile.Axis.Color))
+            if (e.PropertyName == ObservableObject.GetPropertyName(() => Profile.Axis.Color))
             {
                 UpdateColors();
             }
@@ -438,7 +438,7 @@ namespace CyreNia.ViewModel
         /// <param name="e"></param>
         private void dataService_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == Utilities.GetPropertyName(() => dataService.TestMode))
+            if (e.PropertyName == ObservableObject.GetPropertyName(() => dataService.TestMode))
             {
                 // Only selected, enabled profiles whose position series exists take part in a run.
                 if (isSelected && IsEnabled && runPositionDataSeries != null)
@@ -580,7 +580,7 @@ namespace CyreNia.ViewModel
             runSpeedDataSeries.SamplingFrequency = this.frequency;
             runTorqueDataSeries.FirstSampleTimeStamp = 0;
             runTorqueDataSeries.SamplingFrequency = this.frequency;
-            if (tvm.RunSettings == RunModes.Menu)
+            if (tvm.RunSettings == TestRunSettings.Stream)
             {
                 // *** Use spline sent via data stream. ***
                 if (Object.Equals(Profile.SplineSource, SplineGenerationSource.FixedInterval))
@@ -861,7 +861,7 @@ namespace CyreNia.ViewModel
             sampledataSeries.AllowUserInteraction = false;
             sampledataSeries.FirstSampleTimeStamp = 0;
             // The Limittostack proprty allows the series to move with the y-axis when it's moved
-            sampledataSeries.LimitYToStackSegment = LimitYToSegment.Above;
+            sampledataSeries.LimitYToStackSegment = LimitYToSegment.Clip;
             sampledataSeries.Width = 2;
             sampledataSeries.Color = color;
             sampledataSeries.IncludeInAutoFit = true;

@@ -142,18 +142,18 @@ namespace InteractiveExamples
             _chart.ChartName = "1 Trillion Points";
             
             //anti-aliasing
-            _chart.ChartRenderOptions.DeviceType = ElvaRo.WPF.Charting.RendererDeviceType.WICD3D11;
-            _chart.ChartRenderOptions.LineAAType2D = ElvaRo.WPF.Charting.LineAntiAliasingType.None;
+            _chart.ChartRenderOptions.DeviceType = ElvaRo.WPF.Charting.RendererDeviceType.AutoPreferD11;
+            _chart.ChartRenderOptions.LineAAType2D = ElvaRo.WPF.Charting.LineAntiAliasingType.QLAA;
 
             _chart.Title.Font.Size = 25;
             _chart.Title.Text = "Digital Line Series 1 TRILLION (and more) data points showcase";
-            _chart.Title.Align = ElvaRo.WPF.Charting.ChartTitleAlignment.TitleAreaCenter;
+            _chart.Title.Align = ElvaRo.WPF.Charting.ChartTitleAlignment.TopCenter;
 
             //create xy viewport
             ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view = _chart.ViewXY;
 
             //set x axis settings
-            view.XAxes[0].ScrollMode = ElvaRo.WPF.Charting.XAxisScrollMode.Right;
+            view.XAxes[0].ScrollMode = ElvaRo.WPF.Charting.XAxisScrollMode.Sweeping;
             view.XAxes[0].SweepingGap = 0;
             view.XAxes[0].ValueType = ElvaRo.WPF.Charting.AxisValueType.Number;
             view.XAxes[0].AutoFormatLabels = false;
@@ -165,9 +165,9 @@ namespace InteractiveExamples
 
             //set y axis settings
             view.DropOldSeriesData = true;
-            view.AxisLayout.YAxesLayout = ElvaRo.WPF.Charting.YAxesLayout.Layout1Left;
+            view.AxisLayout.YAxesLayout = ElvaRo.WPF.Charting.YAxesLayout.Stacked;
             view.AxisLayout.SegmentsGap = 2;
-            view.AxisLayout.YAxisAutoPlacement = ElvaRo.WPF.Charting.YAxisAutoPlacement.PlaceOnBothSides1;
+            view.AxisLayout.YAxisAutoPlacement = ElvaRo.WPF.Charting.YAxisAutoPlacement.LeftThenRight;
             view.AxisLayout.YAxisTitleAutoPlacement = true;
             // Margins are fixed by hand, because automatic adjustment would shift the plot area
             // whenever axes are shown or hidden.
@@ -181,7 +181,7 @@ namespace InteractiveExamples
             band1.Fill.GradientColor = Color.FromArgb(0, 0, 0, 0);
             band1.Fill.GradientFill = ElvaRo.WPF.Charting.GradientFill.Linear;
             band1.Fill.GradientDirection = 0;
-            band1.Binding = ElvaRo.WPF.Charting.AxisBinding.OnXAndY;
+            band1.Binding = ElvaRo.WPF.Charting.AxisBinding.XAxis;
             band1.AllowUserInteraction = false;
             view.Bands.Add(band1);
 
@@ -192,7 +192,7 @@ namespace InteractiveExamples
             band2.Fill.GradientColor = Color.FromArgb(150, 255, 255, 255);
             band2.Fill.GradientFill = ElvaRo.WPF.Charting.GradientFill.Linear;
             band2.Fill.GradientDirection = 0;
-            band2.Binding = ElvaRo.WPF.Charting.AxisBinding.OnXAndY;
+            band2.Binding = ElvaRo.WPF.Charting.AxisBinding.XAxis;
             band2.AllowUserInteraction = false;
             view.Bands.Add(band2);
 
@@ -607,7 +607,7 @@ namespace InteractiveExamples
             {
                 if (comboBoxScrollMode.SelectedIndex == 0)
                 {
-                    _chart.ViewXY.XAxes[0].ScrollMode = ElvaRo.WPF.Charting.XAxisScrollMode.Right;
+                    _chart.ViewXY.XAxes[0].ScrollMode = ElvaRo.WPF.Charting.XAxisScrollMode.Sweeping;
                 }
                 else if (comboBoxScrollMode.SelectedIndex == 1)
                 {

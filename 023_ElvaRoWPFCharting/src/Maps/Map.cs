@@ -26,7 +26,6 @@ namespace ElvaRo.WPF.Charting.Maps
 		internal global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.PointFloat>[] rbosg;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbosq;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbosr;
-		internal bool rjuyk;
 		internal bool rjuyl;
 
 		#region  fields

@@ -24,7 +24,7 @@ namespace UHPC_Plot.Model
         private float chartLineSize = 2.0f;
         private float symbolSize = 8.0f;
         private LinePattern lineStyle = LinePattern.Solid;
-        private SeriesMarkerPointShape symbolShape = SeriesMarkerPointShape.Pentagon;
+        private SeriesMarkerPointShape symbolShape = SeriesMarkerPointShape.Rectangle;
         private int axesFontSize = 13;
         private bool showLegend;
         private bool showTitle;

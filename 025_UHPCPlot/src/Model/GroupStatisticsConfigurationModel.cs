@@ -13,6 +13,7 @@ namespace UHPC_Plot.Model
         private GroupStatisticsEnvelope envelope = GroupStatisticsEnvelope.ONE_STD_DEV;
         private int cycleNumber = 1;
         private double singleFileVariabilityPercent = 0.1;
+        private bool showGroupName;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -57,6 +58,15 @@ namespace UHPC_Plot.Model
             set { if (value == singleFileVariabilityPercent) return; singleFileVariabilityPercent = value; NotifyPropertyChanged(); }
         }
 
+        /// <summary>
+        /// Whether a group's envelope polygon shows the group name as its title (PlotViewModel reads it).
+        /// </summary>
+        public bool ShowGroupName
+        {
+            get { return showGroupName; }
+            set { if (value == showGroupName) return; showGroupName = value; NotifyPropertyChanged(); }
+        }
+
         public GroupStatisticsConfigurationModel Copy()
         {
             return new GroupStatisticsConfigurationModel
@@ -65,6 +75,7 @@ namespace UHPC_Plot.Model
                 Trace = Trace,
                 Envelope = Envelope,
                 CycleNumber = CycleNumber,
+                ShowGroupName = ShowGroupName,
                 SingleFileVariabilityPercent = SingleFileVariabilityPercent
             };
         }

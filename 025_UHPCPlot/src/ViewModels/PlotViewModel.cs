@@ -661,13 +661,13 @@ namespace UHPC_Plot.ViewModels
 
         private void LightningChartStyle()
         {
-            PlotModel.ChartRenderOptions.ViewXY.LineSeriesEnhancedAntiAliasing = EnhancedAntiAliasing.HighLevel;
-            PlotModel.ChartRenderOptions.DeviceType = RendererDeviceType.HardwareAccelerated;
+            PlotModel.ChartRenderOptions.ViewXY.LineSeriesEnhancedAntiAliasing = EnhancedAntiAliasing.On;
+            PlotModel.ChartRenderOptions.DeviceType = RendererDeviceType.HardwareOnlyD11;
 
             //high level of anti aliasing produce good looking text but it can be very costful for cpu
             PlotModel.ChartRenderOptions.AntiAliasLevel = 8;
 
-            PlotModel.ColorTheme = ColorTheme.White;
+            PlotModel.ColorTheme = ColorTheme.LightGray;
             PlotModel.ChartBackground.Color = Color.FromArgb(0, 0, 0, 0);
             PlotModel.ChartBackground.GradientFill = GradientFill.Solid;
             PlotModel.ChartBackground.GradientColor = Color.FromArgb(0, 0, 0, 0);
@@ -724,7 +724,7 @@ namespace UHPC_Plot.ViewModels
             if (dialog.DialogResult == true)
             {
                 var relativeAnnotation = new AnnotationXY(PlotModel.ViewXY, PlotModel.ViewXY.XAxes[0], PlotModel.ViewXY.YAxes[0]);
-                relativeAnnotation.Style = AnnotationStyle.OutlineMarkerRightBottom;
+                relativeAnnotation.Style = AnnotationStyle.RectangleArrow;
                 relativeAnnotation.Text = idsName.Text;
                 relativeAnnotation.LocationCoordinateSystem = CoordinateSystem.AbsoluteValues;
 
@@ -809,8 +809,8 @@ namespace UHPC_Plot.ViewModels
                     PlotModel.ViewXY.LegendBoxes.Clear();
                     LegendBoxXY legendBox1 = new LegendBoxXY();
                     legendBox1.ShowCheckboxes = false;
-                    legendBox1.AlignmentInVerticalMargin = ElvaRo.WPF.Charting.AlignmentInVerticalMargin.Top;
-                    legendBox1.Layout = ElvaRo.WPF.Charting.LegendBoxLayout.Grid;
+                    legendBox1.AlignmentInVerticalMargin = ElvaRo.WPF.Charting.AlignmentInVerticalMargin.Center;
+                    legendBox1.Layout = ElvaRo.WPF.Charting.LegendBoxLayout.HorizontalRowSpan;
                     legendBox1.AutoSize = false;
                     legendBox1.Width = 100;
                     legendBox1.Height = 150;
@@ -863,7 +863,7 @@ namespace UHPC_Plot.ViewModels
                 }
                 else
                 {
-                    PlotModel.ViewXY.ZoomPanOptions.RightToLeftZoomAction = RightToLeftZoomActionXY.ShiftViewRange;
+                    PlotModel.ViewXY.ZoomPanOptions.RightToLeftZoomAction = RightToLeftZoomActionXY.ZoomToFit;
                 }
             }
             catch (Exception ex)
@@ -2081,7 +2081,7 @@ namespace UHPC_Plot.ViewModels
 
 
             ls.LineStyle.Pattern = ChartSettings.LoadedSettings.LineStyle;
-            ls.LineStyle.AntiAliasing = LineAntialias.High;
+            ls.LineStyle.AntiAliasing = LineAntialias.Normal;
             // Summary series get one marker per point that carries a hover label. Cell data, with
             // many points per series, uses the series highlight for the cycle instead.
             if (Summary)
@@ -2096,12 +2096,12 @@ namespace UHPC_Plot.ViewModels
                     seriesEventMarker1.Label.Text = title + "\r\nCycle: " + cycleNumber + " (" + data[i].X.ToString("0.00000000").TrimEnd('0').TrimEnd('.') + " , " + data[i].Y.ToString("0.00000000").TrimEnd('0').TrimEnd('.') + ")";
                     seriesEventMarker1.Label.HorizontalAlign = AlignmentHorizontal.Right;
                     seriesEventMarker1.Label.Font = new WpfFont("Segoe UI", 13, true, false);
-                    seriesEventMarker1.Label.Shadow.Style = TextShadowStyle.LightOnDark;
+                    seriesEventMarker1.Label.Shadow.Style = TextShadowStyle.HighContrast;
                     seriesEventMarker1.Label.Shadow.ContrastColor = Colors.White;
                     seriesEventMarker1.Label.VerticalAlign = AlignmentVertical.Top;
                     seriesEventMarker1.Label.Visible = false;
                     seriesEventMarker1.Label.Color = color;
-                    seriesEventMarker1.Symbol.GradientFill = GradientFillPoint.Exact;
+                    seriesEventMarker1.Symbol.GradientFill = GradientFillPoint.Solid;
                     seriesEventMarker1.Symbol.Color1 = color;
                     seriesEventMarker1.Symbol.Color2 = color;
 
@@ -2109,7 +2109,7 @@ namespace UHPC_Plot.ViewModels
                     seriesEventMarker1.Symbol.Height = ChartSettings.LoadedSettings.SymbolSize;
                     seriesEventMarker1.Symbol.Shape = ChartSettings.LoadedSettings.SymbolShape;
 
-                    seriesEventMarker1.VerticalPosition = SeriesEventMarkerVerticalPosition.X_Value;
+                    seriesEventMarker1.VerticalPosition = SeriesEventMarkerVerticalPosition.AtYValue;
 
                     seriesEventMarker1.MouseOverOn += marker_MouseOverOn;
                     seriesEventMarker1.MouseOverOff += marker_MouseOverOff;

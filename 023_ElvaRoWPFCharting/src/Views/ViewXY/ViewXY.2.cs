@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         /// <summary>
         /// Offers the event to every series in list order and picks one winner. The first non-Idle
-        /// Band with rjtjj set beats everything; otherwise the first non-Idle series wins. Every
+        /// Band with m_bMouseOverHorizEnd set beats everything; otherwise the first non-Idle series wins. Every
         /// other series that turned non-Idle is forced back to Idle. Returns true if any series
         /// left Idle. noActiveObject is cleared when the winner is stored in mibMouseOn.Item.
         /// </summary>
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     result = true;
                     // Breaking here means series after the band never see this event, while
                     // non-Idle series before it are set to Idle below.
-                    if (band == null && seriesBaseXY2 is Band && (seriesBaseXY2 as Band).rjtjj)
+                    if (band == null && seriesBaseXY2 is Band && (seriesBaseXY2 as Band).m_bMouseOverHorizEnd)
                     {
                         band = seriesBaseXY2 as Band;
                         break;

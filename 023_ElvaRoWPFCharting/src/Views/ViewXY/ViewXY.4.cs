@@ -882,12 +882,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         }
         /// <summary>
         /// The band becomes the active object when none is active, the band is resizing, or its
-        /// rjtjj flag is set. A previously active series other than the band is added to the
+        /// m_bMouseOverHorizEnd flag is set. A previously active series other than the band is added to the
         /// caller's seriesToIdle list.
         /// </summary>
         private void SetBandActive(List<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesToIdle, ElvaRo.WPF.Charting.SeriesXY.Band band, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, UserInteractiveObject.InteractionState state)
         {
-            if (mibMouseOn.Item == null || band.m_interactionState == UserInteractiveObject.InteractionState.Resize || band.rjtjj)
+            if (mibMouseOn.Item == null || band.m_interactionState == UserInteractiveObject.InteractionState.Resize || band.m_bMouseOverHorizEnd)
             {
                 if (mibMouseOn.Item != band && mibMouseOn.Item is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY && !seriesToIdle.Contains(mibMouseOn.Item as ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY))
                 {
@@ -895,7 +895,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 mibMouseOn.Item = band;
             }
-            // m_mibMouseOnPrevious is never idled here, and idled bands also get rjtjj cleared.
+            // m_mibMouseOnPrevious is never idled here, and idled bands also get m_bMouseOverHorizEnd cleared.
             foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY idleSeries in seriesToIdle)
             {
                 if (idleSeries != m_mibMouseOnPrevious)
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     SetInteractiveObjectToIdle(idleSeries);
                     if (idleSeries is ElvaRo.WPF.Charting.SeriesXY.Band)
                     {
-                        (idleSeries as ElvaRo.WPF.Charting.SeriesXY.Band).rjtjj = false;
+                        (idleSeries as ElvaRo.WPF.Charting.SeriesXY.Band).m_bMouseOverHorizEnd = false;
                     }
                 }
             }
@@ -965,12 +965,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         mibMouseOn.Item = axis;
                         handled = true;
-                        // m_map.rjuyk is set when the axis has grid lines or is being dragged.
+                        // m_map.rbose (the map's draw-data refresh flag) is set when the axis has grid lines or is being dragged.
                         if (axis.m_enumMouseActionState != AxisXYBase.AxisAction.Idle || axis.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {                   
                             if (m_map != null)
                             {
-                                m_map.rjuyk = true;
+                                m_map.rbose = true;
                             }
                         }
                     }

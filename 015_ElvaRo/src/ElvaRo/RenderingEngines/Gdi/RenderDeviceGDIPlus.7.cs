@@ -691,7 +691,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             float fTop = gdiRelatedProperties.SegmentTop[iSeries];
             float fHeight = gdiRelatedProperties.SegmentHeight[iSeries];
             PointFloat[] samples = new PointFloat[aPointsSrc.Length];
-            m_chart.m_viewXY.ValuesToCoords(0, aPointsSrc, fTop, fHeight, gdiRelatedProperties.XAxisMin[iSeries], gdiRelatedProperties.XAxisMax[iSeries], gdiRelatedProperties.XAxis[iSeries], gdiRelatedProperties.YAxis[iSeries], ref samples);
+            m_chart.m_viewXY.rjsih(0, aPointsSrc, fTop, fHeight, gdiRelatedProperties.XAxisMin[iSeries], gdiRelatedProperties.XAxisMax[iSeries], gdiRelatedProperties.XAxis[iSeries], gdiRelatedProperties.YAxis[iSeries], ref samples);
 
             ColorRD[] polyColors = new ColorRD[samples.Length];
             for (int i = 0; i < iSeriesCount && i < samples.Length; i++)

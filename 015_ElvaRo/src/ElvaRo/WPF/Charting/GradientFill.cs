@@ -43,6 +43,8 @@ namespace ElvaRo.WPF.Charting
         /// Gradient is shaded towards area edges, stretched perpendicular to the gradient direction.
         /// </summary>
         [Description("Gradient is shaded towards area edges, stretched perpendicular to the gradient direction.")]
-        RadialPerpendicularStretched
+        RadialPerpendicularStretched,
+        // Names other flavours and the programs use for the same member (016 GradientFill.cs:19).
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] None = Solid,
     }
 }

@@ -25,6 +25,9 @@ namespace ElvaRo.WPF.Charting
         /// Gradient is shaded towards area edges like ellipse.
         /// </summary>
         [Description("Gradient is shaded towards area edges like ellipse.")]
-        Edge
+        Edge,
+        // Names other flavours and the programs use for the same member (core RD GradientFillPoint None = Solid; 016 RenderDeviceGDIPlus tests Solid where RenderDeviceGDIPlus.7 tests None; 002 ChartBase names No).
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] None = Solid,
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] No = Solid,
     }
 }

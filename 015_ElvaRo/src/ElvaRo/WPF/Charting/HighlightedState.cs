@@ -25,7 +25,9 @@ namespace ElvaRo.WPF.Charting
         /// Highlight with blinking color, and possibly thicker object.
         /// </summary>
         [Description("Highlight with blinking color, and possibly thicker object.")]
-        Blink
+        Blink,
+        // Names other flavours and the programs use for the same member (016 HighlightedState.cs:36).
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] Off = None,
     }
 
     /// <summary>

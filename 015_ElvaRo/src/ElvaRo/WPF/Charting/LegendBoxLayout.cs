@@ -32,5 +32,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Vertical, allow row spanning.")]
         VerticalColumnSpan,
+        // Names other flavours and the programs use for the same member (016 LegendBoxLayout.cs:42).
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] Automatic = Horizontal,
     }
 }

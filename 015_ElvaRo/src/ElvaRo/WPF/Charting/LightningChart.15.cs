@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.Charting
             }
             // A new transparent target is created with the control's size, and the previous target
             // is kept so it can be restored.
-            map.m_iWindowProcIndex = m_rd.rbrax(rbixd, rbixc);
+            map.m_iWindowProcIndex = m_rd.CreateNewRenderTarget(rbixd, rbixc);
             var previousTarget = m_rd.GetRenderTarget();
             m_rd.SetRenderTarget(0, ref map.m_iWindowProcIndex, false);
             m_rd.Clear(global::ElvaRo.RenderingDefinitions.ColorRD.Transparent, 0.0f, 0);

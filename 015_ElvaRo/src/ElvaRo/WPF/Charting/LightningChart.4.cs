@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 // limit position of the bar within range
-                baseLevelPos = MathRoutines.rbgpn<float>(baseLevelPos, -50f, rbixc + 50);
+                baseLevelPos = MathRoutines.Clamp<float>(baseLevelPos, -50f, rbixc + 50);
 
                 //calculate height of this bar
                 double barValue = bars.Values[i].Value + bars.SeriesList[i].m_dBaseLevel;
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.Charting
                 float y = yAxis.ValueToCoord(barValue, areaLength, startPos);
 
                 // limit height of the bar within range
-                y = MathRoutines.rbgpn<float>(y, -50f, rbixc + 50);
+                y = MathRoutines.Clamp<float>(y, -50f, rbixc + 50);
 
                 float height;
                 if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)

@@ -908,6 +908,21 @@ namespace ElvaRo.WPF.Charting
 			ChartTools.GetAssemblyInfo(this, out ver, out version);
 			revision = "";
 		}
+
+		// Joined from 016 LanneRen.2.cs:111-121 (008 LanneRen.5:140 and 017 LightningChart.2:536 read the same chart property);
+		// 015's debug-info pass reads it (LanneRen_Legacy_WPF_CS.cs:719).
+		/// <summary>Version information about the product.</summary>
+		[System.ComponentModel.Category("Chart")]
+		[System.ComponentModel.Description("Version information about the product.")]
+		public string Version
+		{
+			get
+			{
+				string title, version;
+				ChartTools.GetAssemblyInfo(this, out title, out version);
+				return string.Format("{0} v.{1} Copyright LanneRen Ltd 2009-2024, \nchartvendor.example", title, version);
+			}
+		}
 		#endregion
 
 		#region Property ChartCountChanged

@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting
 						foreach (global::ElvaRo.RenderingEngine.DrawData pPudds in pudds)
 						{
 							if (pPudds != null)
-								this.m_rd.rbreb(pPudds, this.m_view3D.m_camera.cameraLocation);
+								this.m_rd.Order3DTriangles(pPudds, this.m_view3D.m_camera.cameraLocation);
 						}
 						transRender.rbmqz = false;
 					}
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.Charting
 			vertices[4] = new Vector3(0F, 0F, 0F);
 			vertices[5] = (Vector3)(direction * fLength);
 
-			global::ElvaRo.RenderingEngine.DrawData lineRenderable = m_rd.MakeLineDrawData3D(vertices, true, 1.0f, global::ElvaRo.RenderingDefinitions.LineOptimization.rbfjx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+			global::ElvaRo.RenderingEngine.DrawData lineRenderable = m_rd.MakeLineDrawData3D(vertices, true, 1.0f, global::ElvaRo.RenderingDefinitions.LineOptimization.Hairline, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 
 			this.m_rd.DrawWithDrawData(lineRenderable);
 			global::ElvaRo.RenderingEngine.DrawData.Dispose(lineRenderable);

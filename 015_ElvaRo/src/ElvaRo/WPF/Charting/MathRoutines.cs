@@ -1873,9 +1873,9 @@ namespace ElvaRo.WPF.Charting
           return Math.Truncate(value);
         }
 
-        // The value limited to min..max (declared in no part; written from LightningChart.4's bar pass, which keeps bar ends
-        // within -50..height+50 pixels).
-        internal static T rbgpn<T>(T value, T min, T max) where T : IComparable<T>
+        // The value limited to min..max (declared in no part; written from the bar passes, LightningChart.4 and
+        // LanneRen.8, which keep bar ends within -50..size+50 pixels).
+        internal static T Clamp<T>(T value, T min, T max) where T : IComparable<T>
         {
           if (value.CompareTo(min) < 0)
             return min;

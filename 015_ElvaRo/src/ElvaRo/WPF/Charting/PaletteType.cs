@@ -31,6 +31,8 @@ namespace ElvaRo.WPF.Charting
         /// Gradient palette, smooth steps.
         /// </summary>
         [Description("Gradient palette, smooth steps.")]
-        Gradient
+        Gradient,
+        // Names other flavours and the programs use for the same member (008 LanneRen.29 / 011 LightningChart.21 test Steps with only Uniform/Gradient declared).
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] Steps = Uniform,
     }
 }

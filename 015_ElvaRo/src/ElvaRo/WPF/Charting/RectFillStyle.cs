@@ -45,6 +45,8 @@ namespace ElvaRo.WPF.Charting
         /// Gradient color is drawn on top of the Bitmap.
         /// </summary>
         [Description("Gradient color is drawn on top of the Bitmap.")]
-        ColorOverBitmap
+        ColorOverBitmap,
+        // Names other flavours and the programs use for the same member (008 LanneRen.17 / 018 LightningChart.9 NoFill = 015 LightningChart.10 None).
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] NoFill = None,
     }
 }

@@ -18,6 +18,8 @@ namespace ElvaRo.WPF.Charting
         [Description("Drop shadow with offset control.")]
         DropShadow = 1,
         [Description("High-contrast shading all around the text.")]
-        HighContrast = 2
+        HighContrast = 2,
+        // Names other flavours and the programs use for the same member (016 TextShadowStyle.cs:25).
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] None = Off,
     }
 }

@@ -6,7 +6,7 @@ using SharpDX;
 namespace ElvaRo.WPF.Charting
 {
     [Description("Static tools for 2D handling.")]
-    internal class Tools2D
+    internal partial class Tools2D
     {
         internal const float PI_Per2Float =  (float)Math.PI / 2;
         internal const double PI_Per2Double = Math.PI / 2;
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting
 
             for (int i = 0; i < count; i++)
             {
-                if (triangles[i].IsPointInside(x, y))
+                if (triangles[i].Contains(x, y))
                    return i;
             }
             return -1;
@@ -298,39 +298,6 @@ namespace ElvaRo.WPF.Charting
                 sepCoords[i * 2 + 1] = coords[i + 1];
             }
             return sepCoords;
-        }
-
-        /// <summary>
-        /// This and the next converter differ only in the target point type. Null gives null.
-        /// </summary>
-        internal static PointDouble2D[] ConvertContourPointXYToPointDouble2D(ContourPointXY[] points)
-        {
-            if (points == null)
-                return null;
-
-            int count = points.Length;
-            PointDouble2D[] ret = new PointDouble2D[count];
-            for (int i = 0; i < count; i++)
-            {
-                ret[i] = new PointDouble2D(points[i].X, points[i].Y);
-            }
-
-            return ret;
-        }
-
-        internal static ElvaRo.RenderingDefinitions.PointDouble2D[] ConvertContourPointXYToRDPointDouble2D(ContourPointXY[] points)
-        {
-            if (points == null)
-                return null;
-
-            int count = points.Length;
-            ElvaRo.RenderingDefinitions.PointDouble2D[] ret = new ElvaRo.RenderingDefinitions.PointDouble2D[count];
-            for (int i = 0; i < count; i++)
-            {
-                ret[i] = new ElvaRo.RenderingDefinitions.PointDouble2D(points[i].X, points[i].Y);
-            }
-
-            return ret;
         }
 
         /// <summary>

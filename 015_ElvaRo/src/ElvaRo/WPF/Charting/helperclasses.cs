@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting
         {
             // Listeners are notified only when the flag actually changes.
             set
-            { bool ch = m_bEnabled != value; m_bEnabled = value; if (ch) NotifyPropertyChanged(this, this, visual.ALL, ""); }
+            { bool ch = m_bEnabled != value; m_bEnabled = value; if (ch) OnPropertyChanged(this, this, ElvaRo.WPF.Charting.SeriesXY.ChartNodePropertyEvent.General, ""); }
             get { return m_bEnabled; }
         }
 
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
             // raises a notification. m_bValueIsNaN is updated only here, so writing m_dValue
             // directly leaves it out of step.
             set
-            { bool ch = m_dValue != value; m_dValue = value; m_bValueIsNaN = double.IsNaN(m_dValue); if (ch) NotifyPropertyChanged(this, this, visual.ALL, ""); }
+            { bool ch = m_dValue != value; m_dValue = value; m_bValueIsNaN = double.IsNaN(m_dValue); if (ch) OnPropertyChanged(this, this, ElvaRo.WPF.Charting.SeriesXY.ChartNodePropertyEvent.General, ""); }
             get { return m_dValue; }
         }
 

@@ -185,6 +185,10 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal double m_dZeroLogClamp = 1e-50;
 
+        // Draw data must be rebuilt (016 Axis3DBase m_bIsDrawDataDirty, 008 AxisBase:179-181 at this slot); the chart clears it after a frame.
+        [NonSerialized]
+        internal bool rbmdm = true;
+
         internal double m_dLogBase = 10;
 
         internal const double d_dLabelTicksGapDefault2D = 5.0;

@@ -19,6 +19,7 @@ namespace ElvaRo.WPF.Charting
         /// Double floating point number. Use this for better accuracy.
         /// </summary>
         [Description("Double floating point number. Use this for better accuracy.")]
-        DoubleFloat
+        DoubleFloat,
+        FastDouble = DoubleFloat, // alias: 002 ChartBase:536 sample storage format; the series stores double or float only (SampleDataSeries:271), 002 TestProfileViewModel:845 sets DoubleFloat on its other series
     }
 }

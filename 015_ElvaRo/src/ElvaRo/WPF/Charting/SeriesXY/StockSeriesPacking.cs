@@ -8,6 +8,8 @@ namespace ElvaRo.WPF.Charting
     public enum StockSeriesPacking : int
     {
         On,
-        Off
+        Off,
+        Enabled = On, // alias: 021 TradingChart.6:385 (its comment at :379: false turns packing on)
+        Disabled = Off, // alias: 021 TradingChart.6:381 (true turns packing off)
     }
 }

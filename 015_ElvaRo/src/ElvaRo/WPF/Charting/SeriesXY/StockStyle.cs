@@ -14,6 +14,7 @@ namespace ElvaRo.WPF.Charting
         [Description("OptimizedCandleStick.")]
         OptimizedCandleStick = 1,
         [Description("Bars.")]
-        Bars = 2
+        Bars = 2,
+        Candlestick = CandleStick, // alias: 021 SecondarySymbol:452 (other spelling of CandleStick; the other branch of the same line is Bars)
     }
 }

@@ -252,6 +252,8 @@ public class LegendBoxBase : DraggableObject
   [NonSerialized] internal int m_iPreviousLegendBoxHeight;
   [NonSerialized] internal bool m_bWidthSet;
   [NonSerialized] internal bool m_bHeightSet;
+  // A series title in the box is highlighted by the pointer (016 LegendBoxBase m_bHasInternallyHighlightedTitle; ViewXY's move pass sets and reads it).
+  [NonSerialized] internal bool m_bHasInternallyHighlightedTitle;
   [NonSerialized] internal ResizeBorder m_resizeBorder;
   [NonSerialized] private int m_iResizeLastX;
   [NonSerialized] private int m_iResizeLastY;
