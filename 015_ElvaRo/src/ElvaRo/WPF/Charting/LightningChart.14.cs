@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
             AxisY axY = map.m_axisY;
             float y0, height;
             axY.GetGraphSegmentTopAndHeight(out y0, out height);
-            if (m_viewXY.ZoomPanStateInternal != View2D.ZoomPanState.rbloa)
+            if (m_viewXY.ZoomPanStateInternal != View2D.ZoomPanState.Panning)
             {
                 map.LoadMap(true);
             }

@@ -161,7 +161,8 @@ public class LegendBoxBase : DraggableObject
     /// <summary>
     /// Both horizontal and vertical scroll bars are visible.
     /// </summary>
-    Both
+    Both,
+    DoNotShow = None // alias for 021 dataCursor.cs:98 (no scroll bars shown)
   };
 
   #endregion
