@@ -14,9 +14,9 @@ internal class TextLabel : IDisposable {
     [NonSerialized]
     public ElvaRo.RenderingDefinitions.ColorRD Color;
     [NonSerialized]
-    public oevtj HorizontalAlignment;
+    public ElvaRo.RenderingDefinitions.Alignment HorizontalAlignment;
     [NonSerialized]
-    public oevtj VerticalAlignment;
+    public ElvaRo.RenderingDefinitions.Alignment VerticalAlignment;
     public double Angle;
     [NonSerialized]
     public ElvaRo.RenderingDefinitions.RectangleRD Bounds;
@@ -28,7 +28,7 @@ internal class TextLabel : IDisposable {
     /// <summary>
     /// The bounds are passed by ref but only copied. The caller's rectangle is not written back.
     /// </summary>
-    public TextLabel(object owner, object tag, string text, ElvaRo.RenderingDefinitions.PointFloat position, global::ElvaRo.RenderingDefinitions.SharedFont font, ElvaRo.RenderingDefinitions.ColorRD color, oevtj horizontalAlignment, oevtj verticalAlignment, double angle, ref ElvaRo.RenderingDefinitions.RectangleRD bounds) {
+    public TextLabel(object owner, object tag, string text, ElvaRo.RenderingDefinitions.PointFloat position, global::ElvaRo.RenderingDefinitions.SharedFont font, ElvaRo.RenderingDefinitions.ColorRD color, ElvaRo.RenderingDefinitions.Alignment horizontalAlignment, ElvaRo.RenderingDefinitions.Alignment verticalAlignment, double angle, ref ElvaRo.RenderingDefinitions.RectangleRD bounds) {
         Owner = owner;
         Tag = tag;
         Text = text;

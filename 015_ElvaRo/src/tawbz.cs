@@ -122,7 +122,7 @@ internal class tawbz : System.IDisposable
         // clears it.
         if (sizes[sizeIndex].rbekd < 0)
         {
-            tavws bitmap = new tawbh(sizes[sizeIndex].rbgte, false);
+            ElvaRo.RenderingDefinitions.IBitmapData bitmap = new ElvaRo.RenderingEngine.BitmapDataWinForms(sizes[sizeIndex].rbgte, false);
             sizes[sizeIndex].rbekd = engine.CreateTexture(bitmap, 255);
         }
         if (sizes[sizeIndex].rbiib == null)

@@ -117,36 +117,6 @@ namespace ElvaRo.WPF.Charting
 
 
     #region Miscelaneous
-    public class PersonalizationClass
-    {
-        /// <summary>
-        /// Creates a new PersonalizationClass which carries information regarding customization
-        /// </summary>
-        /// <param name="FullFeatureKey">Name the full feature activation key here. This allows you to use full features in non-licensed version</param>
-        /// <param name="WhiteLabelGUID">White label GUID. This allows you to remove all traces of "LightningChart" from the product.</param>
-        public PersonalizationClass(string FullFeatureKey, string WhiteLabelGUID)
-        {
-            // Null and empty keys are skipped, so an instance created with empty arguments leaves
-            // any previously set key in place.
-            if ((FullFeatureKey != null) && (FullFeatureKey != ""))
-                ElvaRo.WPF.Charting.Customization.FullFeatureKey.Set(FullFeatureKey);
-
-            // As above, only a non-empty GUID replaces the stored one.
-            if ((WhiteLabelGUID != null) && (WhiteLabelGUID != ""))
-                ElvaRo.WPF.Charting.Customization.WhiteLabelGUID.Set(WhiteLabelGUID);
-        }
-
-        /// <summary>
-        /// Clears both values by setting them to empty strings, affecting every chart that reads
-        /// them, not only those tied to this instance.
-        /// </summary>
-        public void Remove()
-        {
-            ElvaRo.WPF.Charting.Customization.FullFeatureKey.Set("");
-            ElvaRo.WPF.Charting.Customization.WhiteLabelGUID.Set("");
-        }
-    }
-
     /// <summary>
     /// PointInt(int x, int y) is used to store integer coordinates.
     /// PointInt can by converted to/from Point and PointF.
@@ -611,9 +581,9 @@ namespace ElvaRo.WPF.Charting
             return new ElvaRo.WPF.Charting.SizeInt(value.Width, value.Height);
         }
 
-        internal static ElvaRo.WPF.Charting.BorderType ToWpfType(this lnewb value)
+        internal static ElvaRo.WPF.Charting.BorderType ToWpfType(this global::ElvaRo.RenderingDefinitions.BorderType value)
         {
-            // Direct numeric cast: each lnewb value maps to the BorderType member with the same
+            // Direct numeric cast: each core BorderType value maps to the BorderType member with the same
             // underlying number, so both enums must keep matching values and order.
             return (ElvaRo.WPF.Charting.BorderType)value;
         }

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Charting
 	[Serializable]
 	[TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
 	[Description("Grid options of Smith view.")]
-	public class GridOptionsSmith : GridOptionsRound
+	public partial class GridOptionsSmith : GridOptionsRound
 	{
         /// <summary>
         /// User-defined gridline values.
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting
             if (m_CustomGridVals != null)
                 foreach (var b in m_CustomGridVals)
                     if (null != b)
-                        bTmConfigRendered |= b.UpdateSettings(this);
+                        bTmConfigRendered |= b.SetNewParent(this);
                 
             // The dirty flag is cleared here only when neither the old flag nor any extra line
             // reported a change.
@@ -135,38 +135,6 @@ namespace ElvaRo.WPF.Charting
                 m_GridSource = value;
                 OnPropertyChanged(this, this, 0, "");
             }
-        }
-
-        /// <summary>
-        /// Returns list of gridlines for this class of gridoptions
-        /// </summary>
-        internal List<GridLineItem> GenerateGridlines(AxisSmith xaxis, AxisYInternal yaxis, ElvaRo.RenderingDefinitions.RectangleRD viewRect)
-        {
-            // A fresh grid container is built on every call, so the returned list never
-            // accumulates lines from earlier calls.
-            var g = new GridSmith(xaxis, 0);
-            if (m_CustomGridVals != null)
-            {
-                // Grids is sized to the custom line count but left unfilled; the lines are added
-                // to GridsByAxes for the y axis instead.
-                g.Grids = new GridLineItem[m_CustomGridVals.Count];
-                foreach (var extraLine in m_CustomGridVals)
-                {
-                    // The user value is mapped through the X axis, so a value outside the axis
-                    // range or NaN passes straight into the line.
-                    var line = new GridLineItem(g, yaxis, null, xaxis.NormImg(extraLine.Value));
-                    g.GridsByAxes[CC.GetIndex(yaxis)].Add(line);
-                    // The extra line is attached after Initialize, so Initialize cannot see it.
-                    line.Initialize();
-                    line.ExtraLine = extraLine;
-                }
-            }
-            else
-                g.Grids = new GridLineItem[0];
-
-            // Returns only the y-axis bucket; with no custom lines this is whatever GridSmith
-            // created for that axis.
-            return g.GridsByAxes[CC.GetIndex(yaxis)];
         }
 
 #endregion

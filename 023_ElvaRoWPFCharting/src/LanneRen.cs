@@ -148,15 +148,9 @@ namespace ElvaRo.WPF.Charting
 
 
 
-        /// <summary>
-        /// This is true only when the lookup for pointId succeeds and the stored point equals the
-        /// given point exactly. A failed lookup gives false whatever the point is.
-        /// </summary>
-        private bool MatchesStoredPoint(PointFloat point, uint pointId)
-        {
-            PointFloat a = default (PointFloat);
-            return this.rjpgk.rjrpu(pointId, ref a) && a == point;
-        }
+        // The engine's maximum antialias level, dropped with the engine (016 LightningChart.Fields:279 m_maxAntiAliasLevel, LanneRen.6:913
+        // pair); the device info reads the engine's MaxAntiAliasLevel() directly (LightningChart.DeviceInfo.joined).
+        internal System.Lazy<uint> rjpfs;
 
         protected override void OnMouseDown(MouseButtonEventArgs eventArgs)
         {
@@ -332,22 +326,22 @@ namespace ElvaRo.WPF.Charting
 
             if (rbiyt != null)
             {
-                // A null rjpgn counts as status 0. The hit test below runs only when rbiyt exists
+                // A null rbjbz counts as status 0. The hit test below runs only when rbiyt exists
                 // and the status is 2.
-                if ((this.rjpgn != null ? (int)this.rjpgn.Status : 0) == 2)
+                if ((this.rbjbz != null ? (int)this.rbjbz.Status : 0) == 2)
                 {
                     userInteractiveDeviceEventArgs = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToUserDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
 
-                    if ((this.rjpdv).rjnoh((float)userInteractiveDeviceEventArgs.Position.X, (float)userInteractiveDeviceEventArgs.Position.Y))
+                    if ((this.rbiyw).Contains((float)userInteractiveDeviceEventArgs.Position.X, (float)userInteractiveDeviceEventArgs.Position.Y))
                     {
-                        // rjpdu selects which of two messages goes to rjpyx.
-                        if (rjpdu <= 5)
+                        // rbiyv selects which of two messages goes to TryStartUrlBrowser.
+                        if (rbiyv <= 5)
                         {
-                            rjpyx(global::xtpes.rjwxm(58478));
+                            TryStartUrlBrowser(global::xtpes.rjwxm(58478));
                         }
                         else
                         {
-                            rjpyx(global::xtpes.rjwxm(58558));
+                            TryStartUrlBrowser(global::xtpes.rjwxm(58558));
                         }
                     }
                 }
@@ -1019,6 +1013,17 @@ namespace ElvaRo.WPF.Charting
             this.FreeDrawData(true);
             this.ResetTitlePosition();
             this.RestrictView();
+        }
+    }
+
+    /// <summary>
+    /// The click handler's exit action (023 OnMouseLeftButtonClicked). No part holds a body for it; the handler's pair,
+    /// 016 LanneRen.6 OnMouseClick, runs nothing at those exits, so it does nothing.
+    /// </summary>
+    internal static class PerformanceCounters
+    {
+        internal static void rjxpn()
+        {
         }
     }
 }

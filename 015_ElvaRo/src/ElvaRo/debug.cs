@@ -14,7 +14,7 @@ namespace ElvaRo
 			// This runs in every build, unlike the Assert32 overloads, and throws a plain
 			// Exception carrying the warning.
 			if (!predicate)
-				throw new Exception(string.Format(Localization.rbqwg(17776), warning));
+				throw new Exception(string.Format(global::tawgm.rbqwg(17776), warning));
 		}
 
 
@@ -30,7 +30,7 @@ namespace ElvaRo
 		{
 			// Null or empty details are replaced with a message built from both values.
 			if (warningDetails == null || warningDetails.Length == 0)
-				warningDetails = string.Format(Localization.rbqwg(17608), expected, actual);
+				warningDetails = string.Format(global::tawgm.rbqwg(17608), expected, actual);
 
 			// This is exact equality, so values that differ only by rounding, such as 0.1 + 0.2
 			// and 0.3, fail.

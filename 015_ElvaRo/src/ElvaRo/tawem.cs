@@ -17,9 +17,9 @@ namespace ElvaRo
 				File.WriteAllText(szFileName, "");
 		}
 
-		public static string szFileName = Localization.rbqwg(16740);
+		public static string szFileName = global::tawgm.rbqwg(16740);
 		public static bool bEnabled = true;
-		public static string szTimeFormat = Localization.rbqwg(16669);
+		public static string szTimeFormat = global::tawgm.rbqwg(16669);
 
 		/// <summary>
 		/// Retries for up to 1000 ms while the file cannot be opened. Every exception is swallowed,
@@ -36,7 +36,7 @@ namespace ElvaRo
 			if (bEnabled)
 			{
 				sb.Append(DateTime.Now.ToString(szTimeFormat));
-				sb.Append(Localization.rbqwg(16760));
+				sb.Append(global::tawgm.rbqwg(16760));
 			}
 			sb.Append(sMessage);
 			sb.Append(System.Environment.NewLine);

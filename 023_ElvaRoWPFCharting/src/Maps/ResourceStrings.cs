@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.Charting.Maps
     {
         public static string Get(int key)
         {
-            return ResourceStrings.Table.Instance.Lookup(key);
+            return qrepn.Get(key); // hidden-string stand-in (qrepn.cs); the resource table is not decoded
         }
 
         public static string DecodeName(int key)

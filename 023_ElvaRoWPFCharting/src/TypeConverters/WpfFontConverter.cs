@@ -83,9 +83,9 @@ namespace ElvaRo.WPF.Charting.TypeConverters
       if ((value is ElvaRo.WPF.Charting.WpfFont) && (destinationType == typeof(string)))
       {
         ElvaRo.WPF.Charting.WpfFont wpffont = value as ElvaRo.WPF.Charting.WpfFont;
-        // Bold is read through its property but italic and size through fields, and the size uses
+        // Bold is read through its property but italic through its field and size through SizeInternal (the m_dFontSize field), and the size uses
         // the invariant culture so the text parses back with ParseFont under any culture.
-        return wpffont.m_ffWpfFontFamily.ToString() + (wpffont.Bold ? "; BOLD" : "") + (wpffont.m_bItalic ? "; ITALIC" : "") + "; " + wpffont.wgitp.ToString(CultureInfo.InvariantCulture);
+        return wpffont.m_ffWpfFontFamily.ToString() + (wpffont.Bold ? "; BOLD" : "") + (wpffont.m_bItalic ? "; ITALIC" : "") + "; " + wpffont.SizeInternal.ToString(CultureInfo.InvariantCulture);
       }
       if ((value is string) && (destinationType == typeof(ElvaRo.WPF.Charting.WpfFont)))
       {

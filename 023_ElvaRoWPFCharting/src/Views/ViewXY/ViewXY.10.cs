@@ -42,6 +42,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             rblum = GetGraphSegmentInfo();
         }
+        // Called in a pair around the GDI frame's static X-grid pass (LanneRenNET:839 true / :922 false); declared in no part, and
+        // 016 LightningChartWPFdotNET4 / 008 LightningChart.Joined (the same frame line for line) hold no statement there: nothing to do.
+        internal void rblot(object owner, bool begin)
+        {
+        }
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbluo;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rblup;
         internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> rblus;

@@ -4,7 +4,7 @@ using System.Drawing;
 using ElvaRo.RenderingDefinitions;
 using System.Diagnostics;
 using ElvaRo.RenderingEngine;
-using ElvaRo.Common.InternalExtensions;
+
 
 namespace ElvaRo.RenderingEngines.Gdi {
 	//--------------------------------

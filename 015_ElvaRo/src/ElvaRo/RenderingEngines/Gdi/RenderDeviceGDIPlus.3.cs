@@ -278,7 +278,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         {
             // A plain fill is built as a rectangle in the same colour for start and stop and drawn
             // through the common draw-data path.
-            Triangles rect = MakeRectangle(rectangleF, 0, color, color, 0);
+            DrawDataGdi rect = MakeRectangle(rectangleF, 0, color, color, 0);
             DrawWithDrawData(rect, true);
         }
 

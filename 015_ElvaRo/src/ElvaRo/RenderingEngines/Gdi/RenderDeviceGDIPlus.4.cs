@@ -587,7 +587,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         drawData.m_ddType = DrawDataGdi.DDType.Texture;
 
                         // Converted to 32bpp ARGB so the texture path keeps transparency.
-                        drawData.m_bitmap = (pointStyle.m_bitmapImage).ToBitmap().ConvertImageToFormat32bppArgb();
+                        drawData.m_bitmap = ElvaRo.WPF.Charting.ChartTools.ConvertImageToFormat32bppArgb((pointStyle.m_bitmapImage).ToBitmap());
                         drawData.m_fBitmapAngle = (float)pointStyle.m_dAngle;
                         drawData.m_fPointWidth = (float)pointStyle.m_dWidth;
                         drawData.m_fPointHeight = (float)pointStyle.m_dHeight;

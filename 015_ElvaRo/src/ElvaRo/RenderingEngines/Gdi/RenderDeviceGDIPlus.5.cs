@@ -785,7 +785,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 }
                 if (m_graphicsSVG != null)
                 {
-                    System.Drawing.SizeF size3 = m_graphicsSVG.MeasureString(str, gdif);
+                    System.Drawing.SizeF size3 = m_graphicsSVG.MeasureString(str, gdif, new System.Drawing.PointF(0, 0), null);
                     return new RectangleRD(0, 0, size3.Width, size3.Height);
                 }
                 return new RectangleRD();
@@ -861,7 +861,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                     int lineAscent = (int)((size * cellAscent) / ((float)emHeight));
                     int lineDescent = (int)((size * cellDescent) / ((float)emHeight));
 
-                    var bounds = m_graphicsSVG.MeasureString(str, sf);
+                    var bounds = m_graphicsSVG.MeasureString(str, sf, new System.Drawing.PointF(0, 0), null);
                     if (stringLines == 1)
                     {
                         rr = new RectangleRD(0, 0, bounds.Width, lineAscent + lineDescent);

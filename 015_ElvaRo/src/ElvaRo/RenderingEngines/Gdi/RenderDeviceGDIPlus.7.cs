@@ -597,7 +597,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         // two values.
                         int cnt = properties.RenderCount[iSeries] / 2;
 
-                        global::ElvaRo.RenderingDefinitions.PointDouble2D[] samples = new global::ElvaRo.RenderingDefinitions.PointDouble2D[cnt];
+                        ElvaRo.WPF.Charting.PointDouble2D[] samples = new ElvaRo.WPF.Charting.PointDouble2D[cnt];
                         for (int i = 0; i < cnt; i++)
                         {
                             samples[i].X = aaData[iSeries][i, 0];
@@ -607,7 +607,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         UpdateRenderingDataArray(properties, gdiRelatedProperties, drawGdi, iSeriesCount, iSeries, ddGDI, samples);
                     } else if (aaaBlockDataDouble[iSeries] != null)
                     {
-                        global::ElvaRo.RenderingDefinitions.PointDouble2D[] samples = new global::ElvaRo.RenderingDefinitions.PointDouble2D[properties.PointCount[iSeries]];
+                        ElvaRo.WPF.Charting.PointDouble2D[] samples = new ElvaRo.WPF.Charting.PointDouble2D[properties.PointCount[iSeries]];
                         int firstNaNIndex = 0;
                         int startIndex = properties.AllStartIndex[iSeries];
                         int countEnd = aaaBlockDataDouble[iSeries].GetLength(0);
@@ -686,7 +686,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// This overload is the same as the float version but converts double samples through
         /// ValuesToCoords into an array it allocates up front.
         /// </summary>
-        private void UpdateRenderingDataArray(MultiSeriesCommonProperties properties, GDIMultiseriesProperties gdiRelatedProperties, DrawDataMultiSeriesGdi ddGdi, int iSeriesCount, int iSeries, DrawDataGdi ddGDIFloat, global::ElvaRo.RenderingDefinitions.PointDouble2D[] aPointsSrc)
+        private void UpdateRenderingDataArray(MultiSeriesCommonProperties properties, GDIMultiseriesProperties gdiRelatedProperties, DrawDataMultiSeriesGdi ddGdi, int iSeriesCount, int iSeries, DrawDataGdi ddGDIFloat, ElvaRo.WPF.Charting.PointDouble2D[] aPointsSrc)
         {
             float fTop = gdiRelatedProperties.SegmentTop[iSeries];
             float fHeight = gdiRelatedProperties.SegmentHeight[iSeries];

@@ -60,15 +60,15 @@ namespace ElvaRo.WPF.Charting {
 			set {
 				m_bFallbackWpfImagePresentation = value;
 
-				// Only the TD3DDrawMgr renderer reacts to this setting; with other renderers only
+				// Only a debug-capable renderer (IDebugRE, as 016 ChartNode FallbackWpfImagePresentation) reacts to this setting; with other renderers only
 				// the flag changes.
-				if (m_Chart != null && m_Chart.m_rd != null && m_Chart.m_rd is TD3DDrawMgr)
+				if (m_Chart != null && m_Chart.m_rd != null && m_Chart.m_rd is global::ElvaRo.RenderingDefinitions.IDebugRE)
 				{
-					// rbkdj is called only when the fallback is turned off, and before the
+					// The WPF image is rebuilt only when the fallback is turned off, and before the
 					// renderer flag is set to the opposite of the fallback.
 					if (!m_bFallbackWpfImagePresentation)
-						m_Chart.rbkdj();
-					((TD3DDrawMgr)m_Chart.m_rd).rbrog = (!m_bFallbackWpfImagePresentation);
+						m_Chart.CreateWpfImageAndSetControlContent();
+					((global::ElvaRo.RenderingDefinitions.IDebugRE)m_Chart.m_rd).UseD3DImage = (!m_bFallbackWpfImagePresentation);
 				}
 			}
 		}
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting {
 			// Only a repaint is requested; the stored flag is read at draw time.
 			set {
 				m_bShowDebugData = value;
-				OnPropertyChanged(this, this, NotificationType.UiRepaint);
+				OnPropertyChanged(this, this, 0, null);
 			}
 		}
 
@@ -118,12 +118,12 @@ namespace ElvaRo.WPF.Charting {
 				return m_ShowHints;
 			}
 			set {
-				// rbjkt on the owning manager runs before the repaint, and only when that manager
+				// UpdateHintText on the owning chart runs before the repaint, and only when that chart
 				// is present.
 				m_ShowHints = value;
 				if (m_Chart != null)
-					m_Chart.rbjkt();
-				OnPropertyChanged(this, this, NotificationType.UiRepaint);
+					m_Chart.UpdateHintText();
+				OnPropertyChanged(this, this, 0, null);
 			}
 		}
 		[Category("Chart")]
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Charting {
 				m_bAllowUserInteractionWithInteractionDevice = value;
 				if(!m_bAllowUserInteractionWithInteractionDevice && m_Chart != null && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_map != null)
 					m_Chart.m_viewXY.m_map.m_mouseOverItem = null;
-				OnPropertyChanged(this, this, NotificationType.UiRepaint);
+				OnPropertyChanged(this, this, 0, null);
 			}
 		}
 
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting {
 			}
 			set {
 				m_bRaiseEventsAfterDraw = value;
-				OnPropertyChanged(this, this, NotificationType.UiRepaint);
+				OnPropertyChanged(this, this, 0, null);
 			}
 		}
 		[Category("Chart")]

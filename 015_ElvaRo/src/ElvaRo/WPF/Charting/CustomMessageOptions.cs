@@ -16,11 +16,11 @@ namespace ElvaRo.WPF.Charting
 		internal WpfFont m_font;
 		/// <summary>
 		/// Neither non-serialized field is restored on deserialization, and field initializers
-		/// don't run then, so m_defaultFontKind is not rbitq afterwards.
+		/// don't run then, so m_defaultFontKind is not FontUsage.Default afterwards.
 		/// </summary>
 		[NonSerialized] internal global::ElvaRo.RenderingDefinitions.SharedFont m_fontData;
 		internal const double DefaultSize = 10;
-		[NonSerialized] internal global::tawcm m_defaultFontKind = global::tawcm.rbitq;
+		[NonSerialized] internal FontUsage m_defaultFontKind = FontUsage.Default;
 		internal bool _SetChartMessageAsCustomMessage;
 		internal MessageSeverity _customMessageSeverity;
 		internal PointDoubleXY m_offset;
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting
 			// Default offset is DefaultSize (10) on both axes, that is, 10 dips from the chart's
 			// top-left corner.
 			m_offset = new PointDoubleXY(this, DefaultSize, DefaultSize);
-			// m_defaultFontKind is already rbitq here because field initializers run before the
+			// m_defaultFontKind is already FontUsage.Default here because field initializers run before the
 			// constructor body.
 			CreateDefaultFont();
 			UpdateInternals();
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting
 
 		private void CreateDefaultFont()
 		{
-			m_fontData = global::tawcn.rbibu(m_defaultFontKind);
+			m_fontData = DefaultFonts.Create(m_defaultFontKind);
 			m_font = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontData, this);
 		}
 

@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
                             y -= title.m_pointOffset.m_iY;
 						}
 
-						axis.CoordToValue(x, y, dGridRadius, out valueX, out valueY, false);
+						axis.ToPolarCoord(x, y, dGridRadius, out valueX, out valueY, false);
 
                         // Sector's BeginAngle fix
                         if (m_Parent is SeriesPolar.Sector)

@@ -7,6 +7,8 @@ using Color = System.Windows.Media.Color;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using System.Runtime.Serialization;
+// 008 Fill.cs:6 alias: the fill's brush resources are the core DrawData (016 Fill holds DrawData m_ddFill/m_ddStencil at this spot).
+using BrushResource = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -38,6 +40,8 @@ namespace ElvaRo.WPF.Charting
 		#region disposables
 		[NonSerialized]internal BrushResource m_brush;
 		[NonSerialized]internal BrushResource m_brushGradient;
+		// Read by InternalSetBitmapFill (as in 008/018 Fill); set in no part, so a null bitmap fill stays null, as in 016 OnBitmapChanged.
+		[NonSerialized]internal bool AddNewProperty;
 		#region Color field
 		/// <summary>
 		/// A separate field.

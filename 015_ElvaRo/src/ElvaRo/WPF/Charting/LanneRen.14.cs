@@ -31,6 +31,8 @@ namespace ElvaRo.WPF.Charting
         internal bool rbjdj;
         // The Smith view's outer diameter kept for the frame (016 LanneRen.12:96 m_dSmithAvailableDiameter, written by DrawSmithInit = CacheViewSmithValue).
         internal double rbjec;
+        // The polar view's diameter kept for the frame (016 LanneRen.10:602-607 DrawPolarInit, LightningChart.Fields:143 m_dPolarAvailableDiameterPx; written by UpdateRoundViewCache).
+        internal double rbjdw;
         #region Private methods of render
         private void DrawLegendBoxItem(LegendBoxBase legendBox, Object series, String itemName, ElvaRo.RenderingDefinitions.ColorRD color, global::ElvaRo.RenderingDefinitions.SharedFont font, Int32 checkBoxX, Int32 checkBoxY, Int32 checkBoxSize, Int32 iconX, Int32 iconY, Int32 iconWidth, Int32 iconHeight, Int32 textX, Int32 textY, Boolean drawCheckBox, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allElements)
         {

@@ -290,8 +290,8 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// Compact variant of AddSurfaceTitle. The scale is drawn through AddSurfaceScaleCompact,
-        /// and useCheckbox picks a checkbox or an icon instead of the legend box setting.
+        /// Compact variant of AddSurfaceTitle. The scale is drawn through rbkcm (016 DrawLegendBoxHorizontalScale),
+        /// and useCheckbox picks the GDI checkbox (rbkcf) or the render-device one (DrawLegendCheckBox = 016 DrawCheckBoxForSurfaceSeriesOnLegendBox).
         /// </summary>
         private void AddSurfaceTitleCompact(int x, int y, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont font, bool scaleFlag, bool visible, double scaleValue, ColorRD scaleColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string subTitle, int scaleTop, int titleEndRow, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt subTitleOffset, List<LegendText> texts, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> drawItems, LegendBoxBase legendBox, bool useCheckbox)
         {
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting
 
             if (lbs != null && lbs.m_bVisible)
             {
-                AddSurfaceScaleCompact(x, y, scaleTop, series, scaleValue, scaleColor, fillStyle, palette, legendBox, scaleOffset, texts, drawItems, useCheckbox);
+                rbkcm(x, y, scaleTop, series, scaleValue, scaleColor, fillStyle, palette, legendBox, scaleOffset, texts, drawItems);
 
                 if (!string.IsNullOrEmpty(subTitle))
                 {
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting
             if (useCheckbox)
                 rbkcf(series, checkboxX, checkboxY, scaleTop, legendBox);
             else
-                AddTitleIcon(series, checkboxX, checkboxY, scaleTop, legendBox);
+                DrawLegendCheckBox(series, checkboxX, checkboxY, scaleTop, legendBox);
         }
 
     }

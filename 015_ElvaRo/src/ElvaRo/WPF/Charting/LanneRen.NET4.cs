@@ -1312,7 +1312,7 @@ namespace ElvaRo.WPF.Charting
       m_renderBufferWidth = (int)width;
       m_renderBufferHeight = (int)height;
       RenewDpiStatus();
-      rbjnb();
+      NotifyActiveViewResized();
       ResetTitlePosition();
     }
 

@@ -714,9 +714,9 @@ namespace ElvaRo.WPF.Charting
 					text13 += global::tawgm.rbqwg(34507);
 					System.Version version = Assembly.GetExecutingAssembly().GetName().Version;
 					text13 = text13 + global::tawgm.rbqwg(34486) + version.ToString();
-					// A marker is appended only when the License version string is longer than one
+					// A marker is appended only when the chart's version string is longer than one
 					// character.
-					bool flag7 = ElvaRo.WPF.Charting.License.Version.Length > 1;
+					bool flag7 = this.Version.Length > 1;
 					if (flag7)
 					{
 						text13 += global::tawgm.rbqwg(34491);

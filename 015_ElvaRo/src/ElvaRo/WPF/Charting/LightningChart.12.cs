@@ -868,6 +868,8 @@ namespace ElvaRo.WPF.Charting
 				{
 					this.m_listMapPoweredLinks.AddRange( osl.Item3.Split( '\n' ) );
 				} 
+				// No part creates the credit annotation elsewhere: it is made on the first frame that shows the footer (016 LightningChart.19:274-276).
+				if( this.m_annotationMapPowered == null ) this.m_annotationMapPowered = new Annotations.AnnotationXY( m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null );
 				if( this.m_annotationMapPowered != null )
 				{
 					this.m_annotationMapPowered.SetNewParent( m_viewXY );

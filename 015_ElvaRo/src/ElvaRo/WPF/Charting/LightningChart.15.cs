@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            m_rd.rbjvg(renderable, dX, dY);
+            m_rd.PanDrawData(renderable, dX, dY);
         }
 
         /// <summary>

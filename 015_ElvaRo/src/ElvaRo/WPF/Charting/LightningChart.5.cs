@@ -910,11 +910,9 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		// Joined from 016 LanneRen.2.cs:111-121 (008 LanneRen.5:140 and 017 LightningChart.2:536 read the same chart property);
-		// 015's debug-info pass reads it (LanneRen_Legacy_WPF_CS.cs:719).
+		// 015's debug-info pass reads it (LanneRen_Legacy_WPF_CS.cs:719); no program reads it, so internal.
 		/// <summary>Version information about the product.</summary>
-		[System.ComponentModel.Category("Chart")]
-		[System.ComponentModel.Description("Version information about the product.")]
-		public string Version
+		internal string Version
 		{
 			get
 			{

@@ -701,9 +701,9 @@ namespace ElvaRo.WPF.Charting
 
                         m_rd.SetViewAndProjectionMatrix(view.m_camera.rbmls);
 
-                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.World, SharpDX.Matrix.Identity);
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
 
-                        m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.UseFlatColor, true);
+                        m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
                         m_rd.SetViewPort(savedViewport);
 
@@ -727,9 +727,9 @@ namespace ElvaRo.WPF.Charting
 
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(annotationObjects);
 
-            // Flat color may have been switched on for a crosshair and is switched off in every
+            // Depth testing (016 LightningChart.10:131/157 pair) may have been switched on for a crosshair and is switched off in every
             // case.
-            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.UseFlatColor, false);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
         }
 	}
 }

@@ -12,6 +12,8 @@ using ElvaRo.WPF.Charting.Primitives;
 
 namespace ElvaRo.WPF.Charting {
 public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
+        // Print target read by the GDI device at Destination.Print (016 LightningChart.Fields.cs:181); no 015/023 printer sets it.
+        internal System.Drawing.Graphics m_destinationGraphicsPrintGDI;
 
     /// <summary>
     ///     Renders the constant lines that are assigned to the given X axis.
@@ -334,7 +336,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         this.m_rdGDI.ClearStencil();
                         this.DrawMaskShape(annotation.m_ddGDIShadowFillStencil);
 
-                        this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+                        this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi);
 
                         this.m_rdGDI.ApplyStencil();
                         Fill shadowFill = new Fill((IChartNode)null);
@@ -367,7 +369,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     }
                     this.m_rdGDI.ExcludeDrawDataFromStencil(annotation.m_ddGDIFillStencil);
 
-                    this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+                    this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi);
 
                     this.m_rdGDI.ApplyStencil();
                 }
@@ -394,7 +396,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             this.m_rdGDI.ClearStencil();
                             this.DrawMaskShape(annotation.m_ddGDIFillStencil);
 
-                            this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+                            this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi);
                             this.m_rdGDI.ApplyStencil();
                             ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - size.Width / 2, center.Y - size.Height / 2, size.Width, size.Height);
 
@@ -447,7 +449,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             if (clipRegion != null) {
                 this.m_rdGDI.ClearStencil(this.rbjad);
                 this.m_rdGDI.DrawDataAsStencil(borderPath);
-                this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+                this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi);
                 this.m_rdGDI.ApplyStencil();
             }
             this.m_rdGDI.DrawWithDrawData(borderPath, true);
@@ -459,7 +461,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             this.m_rdGDI.ClearStencil(this.rbjad);
             this.m_rdGDI.DrawDataAsStencil(borderPath);
             if (clipRegion != null) {
-                this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+                this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi);
             }
             this.m_rdGDI.ApplyStencil();
             ElvaRo.RenderingDefinitions.RectangleRD borderRect;
@@ -498,7 +500,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             else {
                 this.m_rdGDI.DrawDataAsStencil(this.rbjga);
             }
-            this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+            this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi);
             this.m_rdGDI.ApplyStencil();
             return true;
         }

@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
      color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)(color.A / 2), (int)(color.R), (int)(color.G), (int)(color.B));
     this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(
      global_tawgm.rbqwg(80726) + i2 + global_tawgm.rbqwg(80724),
-     global::tavxs.rbhdc(color));
+     global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(color));
    }
    this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80705), n);
   }
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting
    // for different series. A single series runs on the calling thread.
    if (1 < sCount)
    {
-    System.Threading.Tasks.Parallel.For(0, sCount, global::tavrp.rbegm,
+    System.Threading.Tasks.Parallel.For(0, sCount, global::ElvaRo.LCMultiThreading.Options,
      index => this.rbjxm(customTargetSeries[index], mode, y0, y1, graphY, pass, bypassInvisibility));
    }
    else
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.Charting
    {
     // Each high-low series is handed to rbjxp on its own worker; the same rule about concurrent
     // calls applies as for point line series.
-    System.Threading.Tasks.Parallel.For(0, sCount, global::tavrp.rbegm,
+    System.Threading.Tasks.Parallel.For(0, sCount, global::ElvaRo.LCMultiThreading.Options,
      index => this.rbjxp(customTargetSeries[index], mode, y0, y1, graphY, pass));
    }
    else
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting
    {
     // Each stock series is handed to rbjxn on its own worker; the same rule about concurrent calls
     // applies.
-    System.Threading.Tasks.Parallel.For(0, sCount, global::tavrp.rbegm,
+    System.Threading.Tasks.Parallel.For(0, sCount, global::ElvaRo.LCMultiThreading.Options,
      index => this.rbjxn(customTargetSeries[index], mode, axisX, y0, y1, graphY, pass));
    }
    else
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting
         }
         if (lineBuffer != null)
         {
-         if (pls.rbnut != null) this.m_rd.rbesg(pls.rbnut, lineBuffer, pls.rbnop);
+         if (pls.rbnut != null) this.m_rd.DrawWithVertexBufferData(pls.rbnut, lineBuffer, pls.rbnop);
          else m_rd.DrawWithDrawData(lineBuffer);
         }
        }
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting
   private void SetPaletteEffectParameters(ElvaRo.WPF.Charting.Axes.AxisY axisY, ValueRangePalette pPalette)
   {
    LightningChart.dkamd orient = LightningChart.dkamd.Undefined;
-   if (axisY.m_scaleType == AxisScaleType.Linear)
+   if (axisY.m_scaleType == ScaleType.Linear)
    {
     if (pPalette.m_type == PaletteType.Gradient)
      orient = (axisY.m_bReversed) ? LightningChart.dkamd.LinearGradientReversed : LightningChart.dkamd.LinearGradient;

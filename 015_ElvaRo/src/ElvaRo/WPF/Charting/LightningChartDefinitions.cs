@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting
             if (tickCount >= 1)
             {
                 LightningChart.dkamg labelState = new LightningChart.dkamg();
-                labelState.rbkls = default(PointFloat);
+                labelState.rbkls = default(global::ElvaRo.RenderingDefinitions.PointFloat);
                 labelState.rbklt = axis.m_labelsFont;
                 labelState.rbklu = axis.m_labelsFontColor;
                 labelState.rbklv = RectangleRD.Empty;
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         string format = "";
                         double divider = 1d;
-                        axis.CalculateAutolabelsFormat(axis.rbqbm, ref format, ref divider, double.NaN);
+                        axis.CalculateAutolabelsFormat(axis.m_segments.PageSettings0.MinStep, ref format, ref divider, double.NaN);
                         state.rbklk = format;
                     }
                 }
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     string format = "";
                     double divider = 1d;
-                    axis.CalculateAutolabelsFormat(axis.rbqbm, ref format, ref divider, double.NaN);
+                    axis.CalculateAutolabelsFormat(axis.m_segments.PageSettings0.MinStep, ref format, ref divider, double.NaN);
                     valueFormat = format;
                 }
                 // Non-custom ticks are labelled only at multiples of labelStep. The call also
@@ -445,18 +445,18 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (isLogarithmic)
                         {
-                            minorTickPoints = rbjzh(majorTickPoints, tickValues, true, axis.m_iMinorDivCount, (float)minorTickTop, (float)minorTickBottom, state.rbklg, state.rbklh, reversed, axis.m_dLogBase, axis, out logMinorValues);
+                            minorTickPoints = rbjzh(majorTickPoints.ToRenderingType(), tickValues, true, axis.m_iMinorDivCount, (float)minorTickTop, (float)minorTickBottom, state.rbklg, state.rbklh, reversed, axis.m_dLogBase, axis, out logMinorValues).ToChartType();
                         }
                         else
                         {
-                            minorTickPoints = rbjzg(tickValues, axis, state.rbkld, state.rbkle, labelState.rbklo, state.rbklf, (float)minorTickTop, (float)minorTickBottom, state.rbklg, state.rbklh);
+                            minorTickPoints = rbjzg(tickValues, axis, state.rbkld, state.rbkle, labelState.rbklo, state.rbklf, (float)minorTickTop, (float)minorTickBottom, state.rbklg, state.rbklh).ToChartType();
                         }
                     }
                 }
                 if (state.rbkli & isLogarithmic && minorTickPoints != null && minorTickPoints.Length != 0 && labels.Count <= axis.m_iEndPointMajorTickThreshold && axis.m_bEndPointLabelsVisible)
                 {
                     labelState.rbkls.Y = state.rbklm;
-                    rbjwq(state.rbklk, labelState.rbkls, labelState.rbklt, labelState.rbklu, labelState.rbklv, 2, majorTickPoints, minorTickPoints, logMinorValues, labels, axis, axis.m_title, global::ElvaRo.RenderingDefinitions.Alignment.Center, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos);
+                    rbjwq(state.rbklk, labelState.rbkls.ToChartType(), labelState.rbklt, labelState.rbklu, labelState.rbklv, 2, majorTickPoints, minorTickPoints, logMinorValues, labels, axis, axis.m_title, global::ElvaRo.RenderingDefinitions.Alignment.Center, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos);
                 }
 
                 int majorPointCount = majorTickPoints.Length;
@@ -1243,6 +1243,92 @@ namespace ElvaRo.WPF.Charting
                 }
             }
             axis.rbqkp(global::tawgm.rbqwg(81178));
+        }
+
+        // RenderAxisX's label-pass state, declared in no part: the locals its end-point label step (rbkly) reads and writes,
+        // typed as RenderAxisX uses them. 016 holds the same pass as LightningChart.fn (LightningChart.fn.cs fields,
+        // LightningChart.46.cs AddEndPointLabel/EstimateLabelWidth, called from LightningChart.21.cs DrawXAxis); 017's twin
+        // (LightningChart.16.cs XAxisRenderState/XAxisTickLabelsInfo) is undeclared too.
+        internal struct dkamf
+        {
+            internal AxisX rbklc;    // axis
+            internal double rbkld;   // range minimum
+            internal double rbkle;   // range maximum
+            internal int rbklf;      // graph (segment) width
+            internal float rbklg;    // left edge
+            internal float rbklh;    // right edge
+            internal bool rbkli;     // draw ticks and axis
+            internal string rbklj;   // label text
+            internal string rbklk;   // time format
+            internal int rbkll;      // estimated label width
+            internal float rbklm;    // label base Y
+        }
+
+        internal struct dkamg
+        {
+            internal int rbkln;      // label gap
+            internal double rbklo;   // X factor
+            internal int rbklp;      // label X, whole pixel
+            internal float rbgxl;    // label X
+            internal int rbklq;      // length of the last measured label in characters
+            internal int rbklr;      // its width in pixels
+            internal global::ElvaRo.RenderingDefinitions.PointFloat rbkls;   // label location
+            internal global::ElvaRo.RenderingDefinitions.SharedFont rbklt;   // label font
+            internal global::ElvaRo.RenderingDefinitions.ColorRD rbklu;      // label colour
+            internal global::ElvaRo.RenderingDefinitions.RectangleRD rbklv;  // measured rectangle
+
+            // The overlap tests handed to rbkly (016 LightningChart.21 DrawXAxis lambdas): the minimum's label must lie before
+            // the first tick label, the maximum's after the last.
+            internal bool rbklw(double v, double v0, double v1, double v2) { return v > v0; }
+            internal bool rbklx(double v, double v0, double v1, double v2) { return v < v0; }
+
+            // End-point label at endPointValue = 016 LightningChart.46 AddEndPointLabel, on RenderAxisX's names
+            // (its ValueToCoordInSegment for 016's ValueToCoordNonDPId).
+            internal void rbkly(double endPointValue, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem nearestVisibleMajorTick, int iNearestVisibleMajorTickIndex, Func<double, double, double, double, bool> doValuesOverlap, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listBatchAxisLabels, ref dkamf state)
+            {
+                AxisX axis = state.rbklc;
+                rbgxl = (float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), endPointValue, rbklo, state.rbklf, state.rbklg, state.rbklh);
+                rbklp = MathRoutines.RoundToInt(rbgxl);
+                if (state.rbkli && axis.m_bLabelsVisible)
+                {
+                    state.rbklj = axis.DoFormatLabelValue(endPointValue);
+                    if (string.IsNullOrEmpty(state.rbklj))
+                    {
+                        string formatString = axis.GetAxisEndPointLabelFormat(endPointValue);
+                        state.rbklj = axis.FormatAxisValue(endPointValue, state.rbklk, formatString, true);
+                    }
+                    if (!string.IsNullOrEmpty(state.rbklj))
+                    {
+                        if (0 < rbklq)
+                            state.rbkll = (int)((float)state.rbklj.Length * (float)rbklr / (float)rbklq);
+                        else
+                            state.rbkll = 0;
+                        if (0 < state.rbkll && state.rbklg <= ((float)rbklp + 1f) && ((float)rbklp - 1f) <= state.rbklh)
+                        {
+                            rbkls.X = (float)rbklp;
+                            rbkls.Y = MathRoutines.RoundToInt(state.rbklm);
+                            var item = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, axis.m_title, state.rbklj, rbkls, rbklt, rbklu, global::ElvaRo.RenderingDefinitions.Alignment.Center, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos, axis.m_dLabelsAngle, ref rbklv);
+                            if (nearestVisibleMajorTick == null)
+                            {
+                                listBatchAxisLabels.Add(item);
+                            }
+                            else
+                            {
+                                int neighbourWidth = (int)((float)nearestVisibleMajorTick.m_strText.Length * (float)rbklr / (float)rbklq);
+                                if (doValuesOverlap((double)rbklp, (double)state.rbkll, (double)nearestVisibleMajorTick.m_pnLocation.X, (double)neighbourWidth))
+                                {
+                                    if (axis.m_bPreferEndPointLabelsOverNearbyMajorTick)
+                                        listBatchAxisLabels[iNearestVisibleMajorTickIndex] = item;
+                                }
+                                else
+                                {
+                                    listBatchAxisLabels.Insert(0, item);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
         }
     }
 }

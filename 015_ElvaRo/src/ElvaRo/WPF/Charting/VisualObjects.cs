@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.Charting
 		/// Status flags of barSeriesValue3D.
 		/// </summary>
 		[NonSerialized]
-		internal jjkud m_status;
+		internal global::BarGroup3D m_status;
 		/// <summary>
 		/// Series this value belongs to.
 		/// </summary>

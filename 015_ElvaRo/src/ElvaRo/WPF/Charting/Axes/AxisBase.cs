@@ -2849,6 +2849,29 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
+        /// Axis 'layout changed' query that the XY frame ORs into its relayout test (LanneRen.15).
+        /// </summary>
+        // No axis field records a layout-affecting change (no set-never-read flag in any flavour), so it reports none.
+        internal bool rbqci()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Resets the 'layout changed' state after a frame (LightningChart.10, beside rbmdm = false).
+        /// </summary>
+        // Nothing to reset: rbqci keeps no state.
+        internal void rbqcj()
+        {
+        }
+
+        // Render-step marker at entry and exit of RenderAxisX (LightningChartDefinitions:31/:1245; 017 LightningChart.16 MarkRenderStep,
+        // declared in no part): no field or list in any flavour records the steps, so it records nothing.
+        internal void rbqkp(string step)
+        {
+        }
+
+        /// <summary>
         /// Round-trip text of the current range, using a fixed invariant pattern with fractional
         /// ticks and zone offset. If conversion fails, the raw axis numbers are used instead.
         /// </summary>
