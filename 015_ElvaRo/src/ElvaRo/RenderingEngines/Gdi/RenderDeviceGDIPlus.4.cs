@@ -594,10 +594,6 @@ namespace ElvaRo.RenderingEngines.Gdi
                         drawData.AddPoints(aCenterCoords);
                         break;
 
-                    case Shape.Hexagon:
-                        CreateHexagons(aCenterCoords, argbColors1, argbColors2, argbBorderColors, pointStyle, drawData, isColorspecified);
-                        break;
-
 
                     // Unknown shapes fall back to points and return early, skipping the polygon
                     // conversion below.
