@@ -28,9 +28,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal bool m_bGDIFrameReady;
         internal global::ElvaRo.WPF.Charting.Views.View2D.ZoomPanState m_eZoomPanState;
         internal int m_xLabelMaximumHeight;
-        internal int m_xLabelReservedHeight;
         internal int m_yLabelMaximumWidth;
-        internal int m_yLabelReservedWidth;
         internal int rbltm;
         internal int rbltn;
         internal bool rbluc;

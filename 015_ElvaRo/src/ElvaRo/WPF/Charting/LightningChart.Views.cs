@@ -48,6 +48,14 @@ namespace ElvaRo.WPF.Charting
 			rbiwx = new Fill(null);
 			rbiwx.m_enumGradientFillType = GradientFill.Solid;
 			m_title = new Titles.ChartTitle(this);
+			// The X-axis layout lists that ApplyXAxisAutoPlacement clears each XY frame, created as 008 creates them (008 LanneRen.cs:564-578).
+			rbjfb = new AxisXList();
+			rbjfd = new System.Collections.Generic.List<Alignment>();
+			rbjfe = new System.Collections.Generic.List<XAxisTitleAlignmentVertical>();
+			rbjff = new System.Collections.Generic.List<XAxisTitleAlignmentVertical>();
+			rbjfg = new System.Collections.Generic.List<AlignmentVertical>();
+			rbjfh = new System.Collections.Generic.List<Alignment>();
+			rbjfi = new System.Collections.Generic.List<Alignment>();
 			// The custom message options (J's field), parented as 008 parents them (008 LanneRen.2:101-102).
 			m_customMessageOptions.SetNewParent(this);
 			// The blink effect clock and its timer, created as 016's constructor creates them (016 LanneRen.cs:135-136/190).

@@ -486,8 +486,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
 
             if (!m_bShowLabels) {
-                m_viewXY.m_yLabelReservedWidth = 0;
-                m_viewXY.m_xLabelReservedHeight = 0;
+                m_viewXY.m_iLastYAxisLabelWidth = 0;
+                m_viewXY.m_iLastXAxisLabelHeight = 0;
                 return;
             }
             pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, m_labelFontRD);
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 // under 30, which avoids flicker as labels change length.
                 if (m_xLabelHeight < m_xLabelHeightMax * 3 / 4) {
                     m_xLabelHeightMax = m_xLabelHeight;
-                    m_viewXY.m_xLabelReservedHeight = m_viewXY.m_xLabelMaximumHeight;
+                    m_viewXY.m_iLastXAxisLabelHeight = m_viewXY.m_xLabelMaximumHeight;
                 }
                 if (m_xLabelHeightMax < m_xLabelHeight) {
                     m_xLabelHeightMax = m_xLabelHeight;
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 m_viewXY.m_yLabelMaximumWidth = (int)(b_width * 2 + pdb.m_yLabelRect.Height * 1.5f + pdb.m_yLabelRect.Width + 4);
                 if (m_yLabelWidth < m_yLabelWidthMax * 3 / 4) {
                     m_yLabelWidthMax = m_yLabelWidth;
-                    m_viewXY.m_yLabelReservedWidth = m_viewXY.m_yLabelMaximumWidth;
+                    m_viewXY.m_iLastYAxisLabelWidth = m_viewXY.m_yLabelMaximumWidth;
                 }
                 if (m_yLabelWidthMax < m_yLabelWidth) {
                     m_yLabelWidthMax = m_yLabelWidth;

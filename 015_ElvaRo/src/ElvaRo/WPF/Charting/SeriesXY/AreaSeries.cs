@@ -23,7 +23,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal int nvjrc;
-        internal bool nvjwv;
 
         /// <summary>
         /// Base value.
@@ -202,7 +201,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // position past the axis maximum; the second is always set.
                 m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !scrollCorrect;
                 m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-                nvjwv = true;
+                rbnen = true;
             }
             // Send event
             SetProperty(0);
