@@ -1,4 +1,5 @@
-// TreeBinarySerializer: joined from 018_ElvaRoWPFChartingMVVM/src/Serialization/TreeBinarySerializer.cs (no 015/023 copy; GeneralTypeConverter,
+// TreeBinarySerializer: joined from 018_ElvaRoWPFChartingMVVM/src/Serialization/TreeBinarySerializer.cs (015's copy stands in its engine-side
+// RenderingDefinitions/Commands.cs beside classes the core holds, out with that folder; GeneralTypeConverter,
 // beside this file, is its only caller and imports ElvaRo.WPF.Charting.Serialization), namespace adapted. The caller's
 // SerializationSelectionEnum.AllPublicProperties is MemberKind.property here (Properties() serializes GetType().GetProperties(), the
 // public properties) and its ItemDataSet.Serialize(stream) is ItemDataSet.Load (018 GeneralTypeConverter:61, the same line).
