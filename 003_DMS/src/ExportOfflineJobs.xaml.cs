@@ -58,6 +58,7 @@ namespace DMS
           ShowProgress(i, jobsToExport.Count, 0);
           ShowMessage($"{dictionary.Translate("Exporting")} '{jobsToExport[i].Name}' ({jobsToExport[i].Identifier})");
 
+          exportingJobId = jobsToExport[i].Identifier;
           response = await cloudExport.StartExportAsync(jobsToExport[i].Identifier);
 
 
@@ -77,6 +78,7 @@ namespace DMS
             else if (response.ExportState == CloudService.Enums.ExportStates.Completed)
             {
               ShowProgress(i, jobsToExport.Count, 100);
+              exportingJobId = "";
               dmslib.MyLog.Write(mainData, $"Exporting job '{jobsToExport[i].Name}' ({jobsToExport[i].Identifier}) completed");
               ShowMessage($"{dictionary.Translate("Exporting")} '{jobsToExport[i].Name}' ({jobsToExport[i].Identifier}) {dictionary.Translate("exportCompleted")}");
             }

@@ -689,6 +689,7 @@ namespace DataViewer
             dataTableMenu.Items.Add(this.cmDataTableViewSetNewValue);
 
             this.cmDataTableViewSelectAll = new System.Windows.Controls.MenuItem();
+            this.cmDataTableViewSelectAll.Click += new System.Windows.RoutedEventHandler(this.cmDataTableViewSelectAll_Click);
             dataTableMenu.Items.Add(this.cmDataTableViewSelectAll);
 
             this.cmDataTableViewUnselectAll = new System.Windows.Controls.MenuItem();
@@ -696,6 +697,7 @@ namespace DataViewer
             dataTableMenu.Items.Add(this.cmDataTableViewUnselectAll);
 
             this.cmDataTableViewCopy = new System.Windows.Controls.MenuItem();
+            this.cmDataTableViewCopy.Command = System.Windows.Input.ApplicationCommands.Copy;
             dataTableMenu.Items.Add(this.cmDataTableViewCopy);
 
             this.pbDataTableViewLoading = new System.Windows.Controls.ProgressBar();
@@ -773,6 +775,11 @@ namespace DataViewer
             this.cmShowEvents = new System.Windows.Controls.MenuItem();
             this.cmShowEvents.Click += new System.Windows.RoutedEventHandler(this.cmShowEvents_Click);
             this.cmEventLogger.Items.Add(this.cmShowEvents);
+
+            System.Windows.Controls.MenuItem cmShowEventList = new System.Windows.Controls.MenuItem();
+            cmShowEventList.SetResourceReference(System.Windows.Controls.MenuItem.HeaderProperty, "ShowEventList");
+            cmShowEventList.Click += new System.Windows.RoutedEventHandler(this.cmShowEventList_Click);
+            this.cmEventLogger.Items.Add(cmShowEventList);
 
             this.cmShowInfo = new System.Windows.Controls.MenuItem();
             this.cmShowInfo.Click += new System.Windows.RoutedEventHandler(this.cmShowEvents_Click);
@@ -906,6 +913,14 @@ namespace DataViewer
             this.cmSettingsAll = new System.Windows.Controls.MenuItem();
             this.cmSettingsAll.Click += new System.Windows.RoutedEventHandler(this.cmSettingsAll_Click);
             this.cmMenu.Items.Add(this.cmSettingsAll);
+
+            // The event filters are ticked on and off by a click; every menu text is the string
+            // resource named like its item without "cm" (Resources.xaml, or a language file).
+            foreach (System.Windows.Controls.MenuItem item in new[] { cmShowEvents, cmShowInfo, cmShowWarnings, cmShowAlarms, cmShowOnlyActive })
+                item.IsCheckable = true;
+            foreach (System.Reflection.FieldInfo field in typeof(MainWindow).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                if (field.GetValue(this) is System.Windows.Controls.MenuItem item)
+                    item.SetResourceReference(System.Windows.Controls.MenuItem.HeaderProperty, field.Name.Substring(2));
         }
 
         // Event Logger

@@ -193,6 +193,8 @@ namespace DataViewer
             // This is read here on the UI thread, so the background task tests a plain bool
             // instead of the radio button.
             bool rbFilter1IsChecked = rbFilter1.IsChecked.Value;
+            DateTime startTime = dtpStartTime.Value.Value, stopTime = dtpStopTime.Value.Value;
+            int filterIndex = cbFilter.SelectedIndex;
 
             // The rows are built off the UI thread. RunDataTableView waits on createTable before
             // it reports that the table is loaded.
@@ -212,9 +214,7 @@ namespace DataViewer
                     DateTime newDateTime = dmslib.Constants.refDateTime.AddDays(days);
                     List<object> dataTableRow = new List<object>();
 
-                    row = table.Rows.Add();
-
-                    if (dtpStopTime.Value <= dtpStartTime.Value)
+                    if (stopTime <= startTime)
                         continue;
 
                     // Progress has to be shown on the grid's dispatcher thread. Invoke blocks this
@@ -222,9 +222,8 @@ namespace DataViewer
                     if (!dgTable.Dispatcher.CheckAccess())
                         dgTable.Dispatcher.Invoke(new Action(() =>
                         {
-                            // This is integer division: with 40 IDs each step adds 2, so k = 10
-                            // reports 20.
-                            CDataLoad.ShowProgress(k * (100 / idList.Count));
+                            // With 40 IDs, k = 10 reports 25.
+                            CDataLoad.ShowProgress(k * 100 / idList.Count);
                         }));
 
                     // The first record is always kept and gives the time the others are compared
@@ -238,7 +237,7 @@ namespace DataViewer
                             // The selected filter index decides which time field must differ from
                             // the reference time for a record to be kept. Week, month and year
                             // keep every record.
-                            switch (cbFilter.SelectedIndex)
+                            switch (filterIndex)
                             {
                                 case 1://show second
                                     if (newDateTime.Second == previousDateTime.Second)
@@ -280,7 +279,6 @@ namespace DataViewer
                             }
                         }
                     }
-                    else
                     {
                         #region Filter2
                         // The layout depends on how many units the channels span. With 0 units no
@@ -332,7 +330,10 @@ namespace DataViewer
                                 do
                                 {
                                     if (!channelList[l].show)
+                                    {
+                                        l++;
                                         continue;
+                                    }
 
                                     int unitNr = 0;
                                     #region Show first
@@ -378,9 +379,10 @@ namespace DataViewer
 
                     }
 
+                    row = table.Rows.Add(idList[k], newDateTime);
                     for (int m = 0; m < dataTableRow.Count; m++)
                     {
-                        row[m] = dataTableRow[m];
+                        row[m + 2] = dataTableRow[m];
                     }
 
                     #region Exports
@@ -438,6 +440,7 @@ namespace DataViewer
                     #endregion
                     w++;
                 }
+                dgTable.Dispatcher.Invoke(new Action(() => { dgTable.ItemsSource = table.DefaultView; ChangeDataGridStyle(); }));
             });
 
             createTable.Start();

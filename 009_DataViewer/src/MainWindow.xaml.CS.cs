@@ -377,12 +377,14 @@ namespace DataViewer
             if (chart == null) return;
             if (ldData.channelList == null) return;
             if (ldData.chartViewSettings == null) return;
+            ChangeSeriesColor(sender);
         }
         private void rctSerieColor_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (chart == null) return;
             if (ldData.channelList == null) return;
             if (ldData.chartViewSettings == null) return;
+            ChangeSeriesColor(sender);
          }
         /// <summary>
         /// CHANGE THE SERIES COLOR; COMMON FUNCTION

@@ -318,6 +318,7 @@ namespace DataViewer
             #endregion
             #endregion
 
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             InitializeComponent();
 
             // Instance stays null until InitializeComponent returns, so code reached while the

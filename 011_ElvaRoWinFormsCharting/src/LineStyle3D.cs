@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Negative widths clamp to 0, so a zero width is allowed here, unlike LineStyle.
                 if (value < 0) { m_dWidth = 0; } else { m_dWidth = value; }
-                InvalidateObject(this, this, 48u, "");
+                ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_enumPattern = value;
-                InvalidateObject(this, this, 48u, "");
+                ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_iPatternScale = value;
                 if (m_iPatternScale < 1) { m_iPatternScale = 1; }
-                InvalidateObject(this, this, 48u, "");
+                ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_enumAntiAliasing = value;
-                InvalidateObject(this, this, 48u, "");
+                ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 SetColor(value);
-                InvalidateObject(this, this, 48u, "");
+                ExecPropertyChanged(this, this, 48u, "");
             }
         }
 
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
                 m_enumLineOptimization = value;
                 // Optimization changes invalidate with flag 32 rather than the 48 used by other
                 // line properties.
-                InvalidateObject(this, this, 32u, "");
+                ExecPropertyChanged(this, this, 32u, "");
             }
         }
 

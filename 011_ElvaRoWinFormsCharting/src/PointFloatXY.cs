@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Charting
             this.m_fX = x;
             this.m_fY = y;
             // Event is raised only after both axes are updated.
-            SendEvent_Charting_DataChanged(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // The setter notifies even when the value does not change.
                 this.m_fX = value;
-                SendEvent_Charting_DataChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 this.m_fY = value;
-                SendEvent_Charting_DataChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting
             this.m_fZ = z;
             // One event after all three fields are set, so listeners never see a partly updated
             // point.
-            SendEvent_Charting_DataChanged(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
                 // Each single-axis setter raises its own event; setting X, Y and Z one after
                 // another notifies three times, while SetValues notifies once.
                 this.m_fX = value;
-                SendEvent_Charting_DataChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 this.m_fY = value;
-                SendEvent_Charting_DataChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 this.m_fZ = value;
-                SendEvent_Charting_DataChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting
             this.m_iX = x;
             this.m_iY = y;
             // Notify only after both coordinates are stored, so a handler reads a consistent pair.
-            SendEvent_Charting_DataChanged(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Raises data-changed on every assignment, even when the value is unchanged.
                 this.m_iX = value;
-                SendEvent_Charting_DataChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 this.m_iY = value;
-                SendEvent_Charting_DataChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
     }

@@ -137,10 +137,10 @@ namespace ElvaRo.WinForms.Charting
 		{
 			ResetToDefaultSteps();
 			m_listSteps = new List<PaletteStep>();
-			m_listSteps.Add( new PaletteStep( this, ColorConversions.ToColor( ColorRD.Red ), 25.0 ) );
-			m_listSteps.Add( new PaletteStep( this, ColorConversions.ToColor( ColorRD.Blue ), 50.0 ) );
-			m_listSteps.Add( new PaletteStep( this, ColorConversions.ToColor( ColorRD.Lime ), 75.0 ) );
-			m_listSteps.Add( new PaletteStep( this, ColorConversions.ToColor( ColorRD.White ), 100.0 ) );
+			m_listSteps.Add( new PaletteStep( this, ChartExtensions.ToColor( ColorRD.Red ), 25.0 ) );
+			m_listSteps.Add( new PaletteStep( this, ChartExtensions.ToColor( ColorRD.Blue ), 50.0 ) );
+			m_listSteps.Add( new PaletteStep( this, ChartExtensions.ToColor( ColorRD.Lime ), 75.0 ) );
+			m_listSteps.Add( new PaletteStep( this, ChartExtensions.ToColor( ColorRD.White ), 100.0 ) );
 		}
 
 		internal void ResetToDefaultSteps()
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>true - ok, false - fail</returns>
 		public bool GetColorByValue( double value, out Color color )
 		{
-			color = ColorConversions.ToColor( ColorRD.Transparent );
+			color = ChartExtensions.ToColor( ColorRD.Transparent );
 
 			// always call to update in case they have changed.
 			if( m_listStepsActual.Count != (m_listSteps != null ? m_listSteps.Count : 0) )
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Charting
 							// Interpolate. Example: steps at 25 and 50 and value 30 give 20. The
 							// strictly rising order ensures the divisor is never zero.
 							double dUnits = (value-m_listStepsActual[i-1].m_dMaxValue) / (m_listStepsActual[i].m_dMaxValue-m_listStepsActual[i-1].m_dMaxValue) * 100.0;
-							color = ColorConversions.ToColor( m_listStepsActual[i-1].m_colorRD.Interpolate( m_listStepsActual[i].m_colorRD, dUnits ) );
+							color = ChartExtensions.ToColor( m_listStepsActual[i-1].m_colorRD.Interpolate( m_listStepsActual[i].m_colorRD, dUnits ) );
 							return true;
 						}
 						else
@@ -451,10 +451,10 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// These steps have no owner; they are connected when assigned through Steps.
 			List<PaletteStep> steps = new List<PaletteStep>( 4 );
-			steps.Add( new PaletteStep(){ Color = ColorConversions.ToColor( ColorRD.Red ), MaxValue = 25.0 } );
-			steps.Add( new PaletteStep(){ Color = ColorConversions.ToColor( ColorRD.Blue ), MaxValue = 50.0 } );
-			steps.Add( new PaletteStep(){ Color = ColorConversions.ToColor( ColorRD.Lime ), MaxValue = 75.0 } );
-			steps.Add( new PaletteStep(){ Color = ColorConversions.ToColor( ColorRD.White ), MaxValue = 100.0 } );
+			steps.Add( new PaletteStep(){ Color = ChartExtensions.ToColor( ColorRD.Red ), MaxValue = 25.0 } );
+			steps.Add( new PaletteStep(){ Color = ChartExtensions.ToColor( ColorRD.Blue ), MaxValue = 50.0 } );
+			steps.Add( new PaletteStep(){ Color = ChartExtensions.ToColor( ColorRD.Lime ), MaxValue = 75.0 } );
+			steps.Add( new PaletteStep(){ Color = ChartExtensions.ToColor( ColorRD.White ), MaxValue = 100.0 } );
 
 			return steps;
 		}

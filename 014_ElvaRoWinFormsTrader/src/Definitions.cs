@@ -7,7 +7,7 @@ namespace ElvaRo.WinForms.Trader
     /// <summary>
     /// Process-wide settings shared by every chart instance.
     /// </summary>
-    public class Definitions
+    public partial class Definitions
     {
         /// <summary>
         /// Default color for candle fills

@@ -93,7 +93,8 @@ namespace ElvaRo.WinForms.Trader
     {
         Price,
         Percentage,
-        Logarithmic
+        Logarithmic,
+        Linear = Price, // alias: 021 TradingChart.5 ChangeAxisTypeInternal (the linear price axis)
     }
 
     public enum BollingerBandFillType
@@ -109,13 +110,15 @@ namespace ElvaRo.WinForms.Trader
     {
         NewDataAndTimeRange,
         NewData,
-        None
+        None,
+        Yes = NewDataAndTimeRange, // alias: 021 TradingChart.5 range-button click (clears on a new time range)
     }
 
     public enum DataAggregationMode
     {
         None,
         Auto,
+        Fixed = None, // alias: 021 TradingChart.2 GetIntervalSeconds (no aggregation: the data's own interval)
     }
 
     /// <summary>
@@ -247,7 +250,9 @@ namespace ElvaRo.WinForms.Trader
         CandleSticks,
         Bars,
         Line,
-        Mountain
+        Mountain,
+        Candlestick = CandleSticks, // alias: 021 TradingChart.2/.5 (other spelling)
+        Candle = CandleSticks, // alias: 021 TradingChart.3 and TradingChart.cs (other spelling)
     }
 
     public enum ValueLabelType

@@ -105,8 +105,8 @@ internal class tawfc : IDisposable
     /// </summary>
     private void ReleaseResources(bool disposing)
     {
-        tawek.rblhz(this.m_savedBackgroundFill == null, tawgm.rbqwg(58515));
-        tawek.rblhz(this.m_savedGraphFill == null, tawgm.rbqwg(58515));
+        global::ElvaRo.WPF.Charting.Diag.Asserts.IsTrue(this.m_savedBackgroundFill == null, tawgm.rbqwg(58515));
+        global::ElvaRo.WPF.Charting.Diag.Asserts.IsTrue(this.m_savedGraphFill == null, tawgm.rbqwg(58515));
         if (disposing)
         {
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_savedBackgroundFill);
@@ -183,9 +183,9 @@ internal class tawfc : IDisposable
         if (this.m_graphics != null && !object.ReferenceEquals(this.m_graphics, e.Graphics))
         {
             this.m_graphics.Dispose();
-            if (this.m_chart.rbiwr != null)
+            if (this.m_chart.m_destinationGraphicsPrintGDI != null)
             {
-                this.m_chart.rbiwr = null;
+                this.m_chart.m_destinationGraphicsPrintGDI = null;
             }
         }
         this.m_graphics = e.Graphics;
@@ -216,22 +216,22 @@ internal class tawfc : IDisposable
         // straight onto the printer Graphics within the chart rectangle.
         if (!this.rbojo && (this.m_chart.m_chartType == ActiveView.ViewXY || this.m_chart.m_chartType == ActiveView.ViewPolar || this.m_chart.m_chartType == ActiveView.ViewSmith))
         {
-            if (!object.ReferenceEquals(this.m_chart.rbiwr, this.m_graphics) && this.m_chart.rbiwr != null)
+            if (!object.ReferenceEquals(this.m_chart.m_destinationGraphicsPrintGDI, this.m_graphics) && this.m_chart.m_destinationGraphicsPrintGDI != null)
             {
-                this.m_chart.rbiwr.Dispose();
+                this.m_chart.m_destinationGraphicsPrintGDI.Dispose();
             }
-            this.m_chart.rbiwr = this.m_graphics;
+            this.m_chart.m_destinationGraphicsPrintGDI = this.m_graphics;
             this.m_chart.m_bTriggerGDIRender = true;
-            this.m_chart.rbiwq = tawau.rbhwb;
+            this.m_chart.rbiwq = global::ElvaRo.Common.InternalEnums.Destination.Print;
             this.m_chart.m_rectForVectorPrint = this.GetChartRectangle();
             this.m_chart.rbiwt = e.PageSettings;
         }
         else
         {
-            if (!object.ReferenceEquals(this.m_chart.rbiwr, this.m_graphics) && this.m_chart.rbiwr != null)
+            if (!object.ReferenceEquals(this.m_chart.m_destinationGraphicsPrintGDI, this.m_graphics) && this.m_chart.m_destinationGraphicsPrintGDI != null)
             {
-                this.m_chart.rbiwr.Dispose();
-                this.m_chart.rbiwr = null;
+                this.m_chart.m_destinationGraphicsPrintGDI.Dispose();
+                this.m_chart.m_destinationGraphicsPrintGDI = null;
             }
         }
 
@@ -240,8 +240,8 @@ internal class tawfc : IDisposable
         // second swap would overwrite the saved original and it could never be restored.
         if (this.rboji || this.m_bitmap == null)
         {
-            tawek.rblhz(this.m_savedGraphFill == null, tawgm.rbqwg(58385));
-            tawek.rblhz(this.m_savedBackgroundFill == null, tawgm.rbqwg(58385));
+            global::ElvaRo.WPF.Charting.Diag.Asserts.IsTrue(this.m_savedGraphFill == null, tawgm.rbqwg(58385));
+            global::ElvaRo.WPF.Charting.Diag.Asserts.IsTrue(this.m_savedBackgroundFill == null, tawgm.rbqwg(58385));
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this.m_chart);
 
             if (!this.rbojj && this.m_chart.m_fillBackground != null)
@@ -250,10 +250,10 @@ internal class tawfc : IDisposable
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.White;
                 fill.m_enumGradientFillType = GradientFill.Solid;
-                fill.rbive = ElvaRo.RenderingDefinitions.ColorRD.White;
+                fill.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.White;
                 fill.m_dGradientDirection = 0.0;
                 m_savedBackgroundFill = this.m_chart.m_fillBackground;
-                m_savedBackgroundFill.rbivg();
+                m_savedBackgroundFill.FreeDrawData();
                 this.m_chart.m_fillBackground = fill;
             }
             if (!this.rbojk && this.m_chart.m_viewXY.m_fillGraph != null)
@@ -262,10 +262,10 @@ internal class tawfc : IDisposable
                 fill2.m_enumStyle = RectFillStyle.ColorOnly;
                 fill2.m_color = ElvaRo.RenderingDefinitions.ColorRD.White;
                 fill2.m_enumGradientFillType = GradientFill.Solid;
-                fill2.rbive = ElvaRo.RenderingDefinitions.ColorRD.White;
+                fill2.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.White;
                 fill2.m_dGradientDirection = 0.0;
                 m_savedGraphFill = this.m_chart.m_viewXY.m_fillGraph;
-                m_savedGraphFill.rbivg();
+                m_savedGraphFill.FreeDrawData();
                 this.m_chart.m_viewXY.m_fillGraph = fill2;
             }
 
@@ -276,17 +276,17 @@ internal class tawfc : IDisposable
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_chart, true);
             this.m_chart.rbixa = debuglevel;
 
-            this.m_chart.rbiwe = true;
-            this.m_chart.rbizz = true;
+            this.m_chart.m_RenderOnceAndSaveImage = true;
+            this.m_chart.m_bRenderingViaDC = true;
 
             if (!this.rbojo)
             {
                 if (this.m_chart.m_chartType == ActiveView.ViewXY || this.m_chart.m_chartType == ActiveView.ViewPolar || this.m_chart.m_chartType == ActiveView.ViewSmith)
                 {
-                    this.m_chart.rbizz = true;
+                    this.m_chart.m_bRenderingViaDC = true;
                     this.m_graphics.ResetTransform();
                     this.m_chart.m_bTriggerGDIRender = true;
-                    this.m_chart.rbiwq = tawau.rbhwb;
+                    this.m_chart.rbiwq = global::ElvaRo.Common.InternalEnums.Destination.Print;
                     this.m_chart.m_rectForVectorPrint = this.GetChartRectangle();
                     this.m_chart.rbiwt = e.PageSettings;
                 }
@@ -300,7 +300,7 @@ internal class tawfc : IDisposable
                 this.m_dChartWidth = this.m_chart.ActualWidth;
                 this.m_dChartHeight = this.m_chart.ActualHeight;
                 const double scaleFactor = 2.0;
-                this.m_chart.rbjlw(this.m_dChartWidth * scaleFactor, this.m_dChartHeight * scaleFactor, true);
+                this.m_chart.WPF_RenderEngineResize(this.m_dChartWidth * scaleFactor, this.m_dChartHeight * scaleFactor, true);
                 return;
             }
             this.m_dChartWidth = this.m_chart.ActualWidth;
@@ -312,7 +312,7 @@ internal class tawfc : IDisposable
         {
             this.m_dChartWidth = this.m_chart.ActualWidth;
             this.m_dChartHeight = this.m_chart.ActualHeight;
-            this.m_chart.rbizz = (!this.rbojo);
+            this.m_chart.m_bRenderingViaDC = (!this.rbojo);
             this.m_chart.UpdateChartNow();
             this.rboil();
         }
@@ -323,8 +323,8 @@ internal class tawfc : IDisposable
     /// </summary>
     internal void rboil()
     {
-        this.m_chart.rbiwe = false;
-        this.m_chart.rbizz = false;
+        this.m_chart.m_RenderOnceAndSaveImage = false;
+        this.m_chart.m_bRenderingViaDC = false;
         if (this.rboji || this.m_bitmap == null)
         {
             if (this.rbojo)
@@ -339,7 +339,7 @@ internal class tawfc : IDisposable
                 {
                     // The rendered frame is copied into a new Bitmap so that the temporary bitmap
                     // can be disposed without affecting the cache.
-                    renderedBitmap = tawak.rbhuv(this.m_chart.m_rd.rbrbm(null));
+                    renderedBitmap = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmap(this.m_chart.m_rd.CaptureToBitmap(null));
                     this.m_bitmap = new System.Drawing.Bitmap(renderedBitmap);
                     renderedBitmap.Dispose();
                     renderedBitmap = null;
@@ -353,18 +353,18 @@ internal class tawfc : IDisposable
             }
         }
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this.m_chart);
-        if (this.m_savedGraphFill != null && !this.m_savedGraphFill.rbfhb)
+        if (this.m_savedGraphFill != null && !this.m_savedGraphFill.IsDisposed)
         {
-            tawek.rblhz(!object.ReferenceEquals(this.m_chart.m_viewXY.m_fillGraph, this.m_savedGraphFill), tawgm.rbqwg(58322));
+            global::ElvaRo.WPF.Charting.Diag.Asserts.IsTrue(!object.ReferenceEquals(this.m_chart.m_viewXY.m_fillGraph, this.m_savedGraphFill), tawgm.rbqwg(58322));
             Fill value = (!object.ReferenceEquals(this.m_chart.m_viewXY.m_fillGraph, this.m_savedGraphFill) ? this.m_chart.m_viewXY.m_fillGraph : null);
             this.m_chart.m_viewXY.m_fillGraph = null;
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(value);
             this.m_chart.m_viewXY.m_fillGraph = this.m_savedGraphFill;
             this.m_savedGraphFill = null;
         }
-        if (this.m_savedBackgroundFill != null && !this.m_savedBackgroundFill.rbfhb)
+        if (this.m_savedBackgroundFill != null && !this.m_savedBackgroundFill.IsDisposed)
         {
-            tawek.rblhz(!object.ReferenceEquals(this.m_chart.m_fillBackground, this.m_savedBackgroundFill), tawgm.rbqwg(58322));
+            global::ElvaRo.WPF.Charting.Diag.Asserts.IsTrue(!object.ReferenceEquals(this.m_chart.m_fillBackground, this.m_savedBackgroundFill), tawgm.rbqwg(58322));
             Fill value2 = (!object.ReferenceEquals(this.m_chart.m_fillBackground, this.m_savedBackgroundFill) ? this.m_chart.m_fillBackground : null);
             this.m_chart.m_fillBackground = null;
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(value2);
@@ -376,7 +376,7 @@ internal class tawfc : IDisposable
             // After a raster capture the render device is set back to the chart's own size. If
             // double resolution was used, the chart is also resized back to the width and height
             // saved before printing.
-            this.m_chart.m_rd.rbraq(this.m_chart.rbixd, this.m_chart.rbixc, this.m_chart.rbjae);
+            this.m_chart.m_rd.RecreateGraphicsDevice(this.m_chart.rbixd, this.m_chart.rbixc, this.m_chart.m_bIsXP);
             this.m_chart.ReleaseDrawResources(global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_chart, true);
             if (this.rbojn)
@@ -385,24 +385,24 @@ internal class tawfc : IDisposable
                 switch (this.m_chart.m_chartType)
                 {
                     case ActiveView.ViewXY:
-                        this.m_chart.rbjlh((int)this.m_dChartWidth, (int)this.m_dChartHeight, this.m_chart.m_viewXY.Margins, this.m_updateType, this.m_bUpdateOption);
+                        this.m_chart.EndRenderViaDC((int)this.m_dChartWidth, (int)this.m_dChartHeight, this.m_chart.m_viewXY.Margins, this.m_updateType, this.m_bUpdateOption);
                         break;
                     case ActiveView.ViewPolar:
-                        this.m_chart.rbjlh((int)this.m_dChartWidth, (int)this.m_dChartHeight, this.m_chart.m_viewPolar.Margins, this.m_updateType, this.m_bUpdateOption);
+                        this.m_chart.EndRenderViaDC((int)this.m_dChartWidth, (int)this.m_dChartHeight, this.m_chart.m_viewPolar.Margins, this.m_updateType, this.m_bUpdateOption);
                         break;
                     case ActiveView.ViewSmith:
-                        this.m_chart.rbjlh((int)this.m_dChartWidth, (int)this.m_dChartHeight, this.m_chart.m_viewSmith.Margins, this.m_updateType, this.m_bUpdateOption);
+                        this.m_chart.EndRenderViaDC((int)this.m_dChartWidth, (int)this.m_dChartHeight, this.m_chart.m_viewSmith.Margins, this.m_updateType, this.m_bUpdateOption);
                         break;
                     case ActiveView.View3D:
                     case ActiveView.ViewPie3D:
-                        this.m_chart.rbjlh((int)this.m_dChartWidth, (int)this.m_dChartHeight, new Thickness(0.0), this.m_updateType, this.m_bUpdateOption);
+                        this.m_chart.EndRenderViaDC((int)this.m_dChartWidth, (int)this.m_dChartHeight, new Thickness(0.0), this.m_updateType, this.m_bUpdateOption);
                         break;
                 }
             }
         }
         else
         {
-            this.m_chart.rbjmy(this.m_dChartWidth, this.m_dChartHeight, true);
+            this.m_chart.ApplySize(this.m_dChartWidth, this.m_dChartHeight, true);
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_chart, true);
         }
         this.m_graphics.ResetTransform();
@@ -413,7 +413,7 @@ internal class tawfc : IDisposable
         {
             var chartRectangle = this.GetChartRectangle();
             m_graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-            this.m_graphics.DrawImage(this.m_bitmap, tawak.rbhuq(chartRectangle), 0, 0, this.m_bitmap.Width, this.m_bitmap.Height, System.Drawing.GraphicsUnit.Pixel);
+            this.m_graphics.DrawImage(this.m_bitmap, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle(chartRectangle), 0, 0, this.m_bitmap.Width, this.m_bitmap.Height, System.Drawing.GraphicsUnit.Pixel);
         }
         if (this.rbojr != null && 0 < this.rbojr.Length)
         {

@@ -63,12 +63,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (chart != null)
             {
                 var options = ChartTools.GatherDataOptions.GetSystemInfo | ChartTools.GatherDataOptions.GetChartInfo;
-                m_exceptionInfo = ChartTools.amypb(m_exceptionInfo, options, chart);
+                m_exceptionInfo = ChartTools.GatherApplicationInformation(m_exceptionInfo, options, chart);
             }
             else
             {
                 var options = ChartTools.GatherDataOptions.GetSystemInfo;
-                m_exceptionInfo = ChartTools.amypb(m_exceptionInfo, options, null);
+                m_exceptionInfo = ChartTools.GatherApplicationInformation(m_exceptionInfo, options, null);
             }
         }
     }

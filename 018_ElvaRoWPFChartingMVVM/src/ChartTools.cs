@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 };
             }
             if (rdOptions != null)
-                provider = RenderingEngineBase.PerformCPUAntialias(provider, rdOptions);
+                provider = RenderingEngineBase.AntiAliasBitmapData(provider, rdOptions);
             return provider;
         }
 
@@ -279,12 +279,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Adapter that maps the internal option fields onto the public BitmapAntialiasOptions and
         /// then calls the public overload.
         /// </summary>
-        internal static Bitmap AntiAliasBitmap(Bitmap bmp, AntialiasOptions options)
+        internal static Bitmap AntiAliasBitmap(Bitmap bmp, BitmapAntialiasOptions options)
         {
             BitmapAntialiasOptions bitmapOptions = new BitmapAntialiasOptions();
-            bitmapOptions.ActualPixelWeight = options.m_nActualPixelWeight;
-            bitmapOptions.BlurRadius = options.m_nBlurRadius;
-            bitmapOptions.ResolutionDivider = options.m_nResolutionDivider;
+            bitmapOptions.ActualPixelWeight = options.ActualPixelWeight;
+            bitmapOptions.BlurRadius = options.ResolutionDivider;
+            bitmapOptions.ResolutionDivider = options.BlurRadius;
             return AntiAliasBitmap(bmp, bitmapOptions);
         }
 
@@ -1256,7 +1256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // converting System.Windows.Media.Color to BGRA integer
             for (int i = 0; i < paletteStepsCount; i++)
             {
-                paletteStepsAlsoNeededColors[i] = paletteStepColors[i].ConvertWpfToFormat32Uint();
+                paletteStepsAlsoNeededColors[i] = paletteStepColors[i].ToArgb();
             }
             int colorBlack = paletteStepsAlsoNeededColors[0];
             int colorWhite = paletteStepsAlsoNeededColors[paletteStepsCount - 1];
@@ -1636,7 +1636,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         internal static string ColorToValueLine(Color color)
         {
-            return (color.ConvertWpfToFormat32Uint()).ToString();
+            return (color.ToArgb()).ToString();
         }
 
         /// <summary>

@@ -64,10 +64,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // right after construction.
             InitializeComponent();
 			#region Color field
-		ChartTools.SetNode(ref m_color, m_color, ref	this . m_colorUI);
+		ChartTools.SetColor(ref m_color, m_color, ref	this . m_colorUI);
 		#endregion
 		#region GradientFillColor field
-		ChartTools.SetNode(ref m_colorGradient, m_colorGradient, ref	this . m_colorGradientUI);
+		ChartTools.SetColor(ref m_colorGradient, m_colorGradient, ref	this . m_colorGradientUI);
 		#endregion
         }
 
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             set
             {
 				// Sets the UI colour and the rendering colour together.
-				ChartTools.SetNode(ref m_colorUI, value, ref m_color);
+				ChartTools.SetColor(ref m_colorUI, value, ref m_color);
                 this.InvokeChartChangedEvent(this, this , 0, "");
             }
         }
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return m_colorGradientUI; }
             set 
 			{ 
-				ChartTools.SetNode(ref m_colorGradientUI, value, ref m_colorGradient);
+				ChartTools.SetColor(ref m_colorGradientUI, value, ref m_colorGradient);
                 this.InvokeChartChangedEvent(this, this , 0, "");
             }
         }

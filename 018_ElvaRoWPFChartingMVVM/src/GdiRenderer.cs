@@ -342,7 +342,7 @@ internal class GdiRenderer : IDisposable
 
         // By this point the temporary metafile is closed, so it can be converted and then deleted.
         tasms.amvzc(m_settings.Chart.Handle, m_tempFilePath, m_outputPath);
-        ChartTools.amyoy(m_tempFilePath);
+        ChartTools.TryDelete(m_tempFilePath);
         return;
 
       case ElvaRo.Common.InternalEnums.Destination.FileImage:
@@ -1225,10 +1225,10 @@ internal class GdiRenderer : IDisposable
       float right = rect.Width / 2f;
       float bottom = rect.Height / 2f;
       angle = -MathRoutines.DegreesAsRadians(angle);
-      corners[0] = MathRoutines.amvkw(new PointFloat(left, top), angle);
-      corners[1] = MathRoutines.amvkw(new PointFloat(right, top), angle);
-      corners[2] = MathRoutines.amvkw(new PointFloat(right, bottom), angle);
-      corners[3] = MathRoutines.amvkw(new PointFloat(left, bottom), angle);
+      corners[0] = MathRoutines.Rotate(new PointFloat(left, top), angle);
+      corners[1] = MathRoutines.Rotate(new PointFloat(right, top), angle);
+      corners[2] = MathRoutines.Rotate(new PointFloat(right, bottom), angle);
+      corners[3] = MathRoutines.Rotate(new PointFloat(left, bottom), angle);
       float centerX = rect.Left + rect.Width / 2f;
       float centerY = rect.Top + rect.Height / 2f;
       for (int i = 0; i < 4; i++)
@@ -1289,10 +1289,10 @@ internal class GdiRenderer : IDisposable
     foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
     {
       Brush brush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(text.m_color));
-      RectangleRD textBounds = MeasureText(text.amvlq, text.m_font);
+      RectangleRD textBounds = MeasureText(text.m_strText, text.m_font);
       float width = textBounds.Width;
       float height = textBounds.Height;
-      double angle = MathRoutines.DegreesAsRadians(text.amvlz);
+      double angle = MathRoutines.DegreesAsRadians(text.m_dAngle);
       ChartPointFloat[] corners = new ChartPointFloat[]
       {
         MathRoutines.Rotate(new ChartPointFloat(-width / 2f, -height / 2f), angle),
@@ -1332,20 +1332,20 @@ internal class GdiRenderer : IDisposable
       float shiftY = 0f;
       // The alignment shifts the rotated text so that its bounding box ends or starts at the
       // anchor. With the other value it stays centred.
-      if (text.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Near)
+      if (text.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
       {
         shiftX = -maxX;
       }
-      else if (text.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Far)
+      else if (text.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
       {
         shiftX = -minX;
       }
 
-      if (text.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Near)
+      if (text.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
       {
         shiftY = -maxY;
       }
-      else if (text.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Far)
+      else if (text.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
       {
         shiftY = -minY;
       }
@@ -1355,14 +1355,14 @@ internal class GdiRenderer : IDisposable
       {
         Matrix saved = m_vectorWriter.amvsf;
         m_vectorWriter.angin();
-        m_vectorWriter.angir((float)(-text.amvlz));
+        m_vectorWriter.angir((float)(-text.m_dAngle));
         m_vectorWriter.angip(text.m_pnLocation.X + shiftX, text.m_pnLocation.Y + shiftY, MatrixOrder.Append);
         global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
         // Vector output scales the font by the DPI factor and adds the ascent, because the vector
         // writer positions text at the baseline rather than the top of the cell.
         if (DpiHelper.DpiFactorReal.Y != 1f)
         {
-          scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.DpiFactorReal.Y);
+          scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.Size * DpiHelper.DpiFactorReal.Y);
         }
 
         Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(scaledFont);
@@ -1371,7 +1371,7 @@ internal class GdiRenderer : IDisposable
           / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.DpiFactorReal.Y;
         StringFormat format = StringFormat.GenericTypographic;
         format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-        m_vectorWriter.anggn(text.amvlq, gdiFont, brush, new PointF(-width / 2f, -height / 2f + ascent), format);
+        m_vectorWriter.anggn(text.m_strText, gdiFont, brush, new PointF(-width / 2f, -height / 2f + ascent), format);
         m_vectorWriter.amvsf = saved;
         if (gdiFont != null)
         {
@@ -1381,11 +1381,11 @@ internal class GdiRenderer : IDisposable
       else
       {
         Matrix saved = m_graphics.Transform;
-        m_graphics.RotateTransform((float)(-text.amvlz));
+        m_graphics.RotateTransform((float)(-text.m_dAngle));
         m_graphics.TranslateTransform(text.m_pnLocation.X + shiftX, text.m_pnLocation.Y + shiftY, MatrixOrder.Append);
         StringFormat format = StringFormat.GenericTypographic;
         format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-        m_graphics.DrawString(text.amvlq, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(font), brush, new PointF(-width / 2f, -height / 2f), format);
+        m_graphics.DrawString(text.m_strText, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(font), brush, new PointF(-width / 2f, -height / 2f), format);
         m_graphics.Transform = saved;
       }
     }
@@ -1629,7 +1629,7 @@ internal class GdiRenderer : IDisposable
 
         ColorRD firstColor = fillColors[0];
         SharpDX.Vector2[] outline;
-        PointFloat[] borderVertices = tasou.amtgh(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, firstColor.amvqd(), borderWidth, out outline);
+        PointFloat[] borderVertices = tasou.amtgh(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, firstColor.ToArgb(), borderWidth, out outline);
         int vertexCount = borderVertices.Length;
         PointFloat[] triangle = new PointFloat[3];
         // Each marker produces the same number of triangles, so a marker index is triangle index ÷
@@ -1652,7 +1652,7 @@ internal class GdiRenderer : IDisposable
           shapes.AddPoints(triangle, triangleColors);
         }
 
-        tasjr[] fillVertices = tasou.amtgi(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, style.m_color1.amvqd(), style.m_color2.amvqd(), borderWidth, (tasio)style.m_enumGradientFill, outline);
+        tasjr[] fillVertices = tasou.amtgi(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, style.m_color1.ToArgb(), style.m_color2.ToArgb(), borderWidth, (tasio)style.m_enumGradientFill, outline);
         int fillCount = fillVertices.Length;
         trianglesPerPoint = fillCount / pointCount / 3;
         for (int t = 0; t < fillCount / 3; t++)
@@ -1898,10 +1898,10 @@ internal class GdiRenderer : IDisposable
         centers[i] = new PointFloat(points[i].X, points[i].Y);
       }
 
-      global::ElvaRo.RenderingDefinitions.ArgbColorArray color1 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color1.amvqd();
-      global::ElvaRo.RenderingDefinitions.ArgbColorArray color2 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color2.amvqd();
-      global::ElvaRo.RenderingDefinitions.ArgbColorArray color3 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color3.amvqd();
-      global::ElvaRo.RenderingDefinitions.ArgbColorArray borderColor = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_colorBorder.amvqd();
+      global::ElvaRo.RenderingDefinitions.ArgbColorArray color1 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color1.ToArgb();
+      global::ElvaRo.RenderingDefinitions.ArgbColorArray color2 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color2.ToArgb();
+      global::ElvaRo.RenderingDefinitions.ArgbColorArray color3 = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_color3.ToArgb();
+      global::ElvaRo.RenderingDefinitions.ArgbColorArray borderColor = (global::ElvaRo.RenderingDefinitions.ArgbColorArray)style.m_colorBorder.ToArgb();
       if (usePointColors)
       {
         switch (coloringTarget)
@@ -1933,7 +1933,7 @@ internal class GdiRenderer : IDisposable
       }
       else if (style.m_enumShape == Shape.Flag || style.m_enumShape == Shape.FlagLightning)
       {
-        vertices = tasou.amwrx(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, color3, borderColor, (float)style.m_dBorderWidth, (float)style.amzpg, (tasip)style.m_enumShape, (tasio)style.m_enumGradientFill);
+        vertices = tasou.amwrx(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, color3, borderColor, (float)style.m_dBorderWidth, (float)style.m_dBodyThickness, (tasip)style.m_enumShape, (tasio)style.m_enumGradientFill);
       }
       else if (style.m_enumShape == default(Shape))
       {
@@ -2080,7 +2080,7 @@ internal class GdiRenderer : IDisposable
       global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
       if (DpiHelper.DpiFactorReal.Y != 1f)
       {
-        scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.DpiFactorReal.Y);
+        scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.Size * DpiHelper.DpiFactorReal.Y);
       }
 
       Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(scaledFont);
@@ -2546,7 +2546,7 @@ internal class GdiRenderer : IDisposable
       m_graphics.Transform = new Matrix();
       m_graphics.RotateTransform((float)(-style.m_dAngle));
       m_graphics.TranslateTransform(x + offsetX, y + offsetY, MatrixOrder.Append);
-      m_graphics.DrawImage(tasnz.amwnc(style.m_bitmapImage), 0, 0, style.amzdu, style.amzdv);
+      m_graphics.DrawImage(tasnz.amwnc(style.m_bitmapImage), 0, 0, style.m_iBitmapImageWidth, style.m_iBitmapImageHeight);
       m_graphics.Transform = saved;
       return;
     }
@@ -2558,19 +2558,19 @@ internal class GdiRenderer : IDisposable
   private static global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData CreateSolidMarker(ColorRD color, Shape shape, double angle, double height, double width)
   {
     global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData marker = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
-    marker.amzpf = false;
+    marker.m_bAntialiasing = false;
     marker.m_bitmapImage = null;
-    marker.amzpc = 255;
-    marker.amzpe = false;
+    marker.m_iBitmapAlphaLevel = 255;
+    marker.m_bUseImageSize = false;
     marker.m_color1 = color;
     marker.m_color2 = color;
     marker.m_color3 = color;
     marker.m_colorBorder = color;
     marker.m_enumGradientFill = GradientFillPoint.Solid;
-    marker.amzow = Direction.None;
+    marker.m_enumLinearGradientDirection = Direction.None;
     marker.m_enumShape = shape;
     marker.m_dAngle = angle;
-    marker.amzpg = 1d;
+    marker.m_dBodyThickness = 1d;
     marker.m_dBorderWidth = 0d;
     marker.m_dHeight = height;
     marker.m_dWidth = width;
@@ -3007,14 +3007,14 @@ internal class GdiRenderer : IDisposable
     corners[3].Y = -halfHeight;
     for (int i = 0; i < cornerCount; i++)
     {
-      corners[i] = MathRoutines.amvkw(corners[i], -style.m_dAngle);
+      corners[i] = MathRoutines.Rotate(corners[i], -style.m_dAngle);
     }
 
     // A linear gradient, the default gradient or a single colour uses two triangles per marker.
     // Other fills use a four-triangle fan from the centre.
     if (style.m_enumGradientFill == GradientFillPoint.Linear
       || style.m_enumGradientFill == default(GradientFillPoint)
-      || style.m_color1 == style.m_color2)
+      || style.m_color1RD == style.m_color2RD)
     {
       vertices = new PointFloat[points.Length * 2 * 3];
       int index = 0;

@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // No range check: NaN or values outside the axis are stored as given.
                 m_Value = value;
                 // The owner reacts to this by marking its gridlines dirty.
-                NotifyPropertyChange(this, this, 0, null);
+                ChildPropertyChanged(this, this, 0, null);
             }
         }
 

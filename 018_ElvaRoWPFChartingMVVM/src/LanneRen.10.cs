@@ -143,11 +143,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // An annotation without an axis reference is re-bound by its assigned index
                     // before it is classified, so the range test that follows sees the current
                     // axis.
-                    if (ann.m_xAxis == null)
+                    if (ann.m_axisX == null)
                     {
                         ann.UpdateXAxisReference(ann.m_iAssignXAxisIndex);
                     }
-                    if (ann.m_yAxis == null)
+                    if (ann.m_axisY == null)
                     {
                         ann.UpdateYAxisReference(ann.m_iAssignYAxisIndex);
                     }
@@ -190,9 +190,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private bool IsAnnotationInRange(AnnotationXY ann)
         {
-            if (ann.m_xAxis != null && ann.m_xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping)
+            if (ann.m_axisX != null && ann.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
             {
-                AxisX xAxis = (AxisX)ann.m_xAxis;
+                AxisX xAxis = (AxisX)ann.m_axisX;
                 double viewRange = xAxis.m_dMaximum - xAxis.m_dMinimum;
                 // The gap is a percentage of the visible span. For example, minimum 0, maximum 100
                 // and 5 percent give a gap of 5, so a scroll position above 95 sets runFlag to 2.
@@ -204,17 +204,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // Iterate through all feasible intervals
 
-                for (int i = 0; i < xAxis.m_axisGraphSegment.m_intervalsOf0.Count; i++)
+                for (int i = 0; i < xAxis.m_drawingSettings.m_intervalsOf0.Count; i++)
                 {
-                    SegmentIntervalXAxis interval = xAxis.m_axisGraphSegment.m_intervalsOf0[i];
+                    SegmentIntervalXAxis interval = xAxis.m_drawingSettings.m_intervalsOf0[i];
                     if (ann.IsInDisplayRange(0, runFlag, interval))
                     {
                         return true;
                     }
                 }
-                for (int i = 0; runFlag > 1 && i < xAxis.m_axisGraphSegment.m_intervalsOf1.Count; i++)
+                for (int i = 0; runFlag > 1 && i < xAxis.m_drawingSettings.m_intervalsOf1.Count; i++)
                 {
-                    SegmentIntervalXAxis interval = xAxis.m_axisGraphSegment.m_intervalsOf1[i];
+                    SegmentIntervalXAxis interval = xAxis.m_drawingSettings.m_intervalsOf1[i];
                     if (ann.IsInDisplayRange(1, runFlag, interval))
                     {
                         return true;
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal static void PrepareXAxisMeasurementParameters(SeriesBaseXY series, double xStart, double xEnd, int runFlag, ref int width, ref float left, ref float right, out AxisX xAxis, ref double log2start, ref double log2end, out double xAxisPosValue)
         {
-            xAxis = series.m_xAxis;
+            xAxis = series.m_axisX;
             // The log values are written only for logarithmic axes; otherwise the ref arguments
             // keep their incoming values.
             if (xAxis.m_scaleType == ScaleType.Logarithmic)
@@ -417,11 +417,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the second.
             if (runFlag == 0)
             {
-                measurements = xAxis.m_axisGraphSegment.m_axisOfInterest0;
+                measurements = xAxis.m_drawingSettings.m_axisOfInterest0;
             }
             else
             {
-                measurements = xAxis.m_axisGraphSegment.m_axisOfInterest1;
+                measurements = xAxis.m_drawingSettings.m_axisOfInterest1;
             }
             // If no current value range is set, left, right and width are returned as passed in.
             if (xAxis.currentValueRange != null)
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get
             {
                 // Total height minus two margins. For example, 600 - 40 - 20 gives 540.
-                return m_iClientSizeW - m_iMarginLeft - amxgi;
+                return m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
             }
         }
 
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get
             {
                 // Total width minus two margins, computed the same way as the height.
-                return m_iClientSizeH - amxgh - amxgj;
+                return m_iClientSizeH - m_iMarginTop - m_iMarginBottom;
             }
         }
 
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_viewXY.m_iCurrentMouseMoveY = m_viewXY.m_iGraphsMinY;
                 }
             }
-            if (cursor == null || !cursor.GetVisibleToRender())
+            if (cursor == null || !cursor.IsActive())
             {
                 return;
             }
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // positions.
             cursor.PrepareArray(cursor.SeriesIndices);
             cursor.UpdatePositionsForCursors(m_rd, offset);
-            cursor.UpdateRenderingValuesForCursor(m_rd);
+            cursor.Render(m_rd);
         }
 
         /// <summary>
@@ -699,18 +699,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void RenderContent()
         {
-            m_view3D.RunAnimations();
+            m_view3D.DrawMarginEdge();
             m_view3D.RenderBackgroundAndSeries();
 
-            m_rd.RenderRectangleWithoutBorders(amxfa);
+            m_rd.SetClipRect(amxfa);
             if (amxfc != null)
             {
-                m_rd.RenderText(amxfc, false);
+                m_rd.DrawRotatedStringBatch(amxfc, false);
             }
-            m_rd.RenderText(amxfd, false);
+            m_rd.DrawRotatedStringBatch(amxfd, false);
             amxfc.DisposeAllAndClear();
             m_view3D.RenderBackgroundAndSeries();
-            m_rd.RenderRectangleWithoutBorders(RectangleRD.Empty);
+            m_rd.SetClipRect(RectangleRD.Empty);
             RenderAnnotations(amxfb);
             m_view3D.RenderBackgroundAndSeries();
             // Entry 10 of the feature numbers gates this step; zero or a negative value skips it.
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The data cursor is refreshed only when the output goes to the screen and amxet is
             // set; other outputs leave the cursor state as it is.
-            if (m_rd != null && m_rd.IsRenderingToScreen() && m_viewXY != null && amxet)
+            if (m_rd != null && m_rd.IsValidDevice() && m_viewXY != null && amxet)
             {
                 PointFloat pt = new PointFloat((float)amxaz.X, (float)amxaz.Y);
                 UpdateDataCursor(m_view3D.m_dataCursor, pt, true);

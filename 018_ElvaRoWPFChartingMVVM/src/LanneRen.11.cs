@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.m_view3D.anabw &= ~global::tasno.amwkx;
       }
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfp);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Gouraud));
 
       RectangleRD windowViewRD = RectangleRD.Empty;
@@ -77,8 +77,8 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetMargins(this.m_view3D.m_iMarginLeft, this.m_view3D.m_iMarginTop, this.m_view3D.m_iMarginRight,
         this.m_view3D.m_iMarginBottom);
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfq);
-      RectangleRD chartRectRD = this.m_view3D.anabs;
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);
+      RectangleRD chartRectRD = this.m_view3D.m_rectfMarginArea;
       windowViewRD = rd.SetViewPort(chartRectRD);
       rd.SetClipRect(chartRectRD);
       this.m_view3D.anady();
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // Cached for the whole frame so the shader flag, the clip-plane setup and the later reset at
       // 347 all use the same value.
-      this.amxez = this.m_view3D.m_bClipDrawingOnAxesRange;
+      this.m_bClipDrawingOnAxesRange = this.m_view3D.m_bClipDrawingOnAxesRange;
       {
         // Auto-fit changes the axis ranges before any series is prepared or drawn, so this frame
         // already uses the fitted ranges.
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             rd.CurrentEffectSetValue(global::tastd.anfys(46581), (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
             rd.CurrentEffectSetValue(global::tastd.anfys(46578), (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
             // The clip flag is passed as an integer, 1 or 0.
-            rd.CurrentEffectSetValue(global::tastd.anfys(46591), this.amxez ? 1 : 0);
+            rd.CurrentEffectSetValue(global::tastd.anfys(46591), this.m_bClipDrawingOnAxesRange ? 1 : 0);
 
             rd.CurrentEffectCommitChanges();
 
@@ -307,11 +307,11 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
 
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
 
       this.amxrx(false);
 
-      if (this.amxez)
+      if (this.m_bClipDrawingOnAxesRange)
       {
         // The six planes bound a box of half width, half depth and half height around the origin.
         // For example, a width of 200 puts both x planes at distance 100.
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       
       System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> dle = null;
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
       // Feature 10 gates mesh models, the series pass, rectangles and highlights. Without it dle
       // stays null and is kept as null at 387.
       if (this._featureNumbers[10] > 0)
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.amxss(out dle, i_max, nClassicLights, nDotLights);
 
         this.amxta(MeshModelRenderingOrder.AfterSeries);
-        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfq);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);
       }
 
       if (rd.CurrentEffectLoaded())
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       if (this._featureNumbers[10] > 0)
       {
-        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, true);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
 
         this.amxrm();
 
@@ -374,12 +374,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // Clipping is switched off here, so the second amxrx pass and the highlights are drawn
       // outside the axis box as well.
-      if (this.amxez)
+      if (this.m_bClipDrawingOnAxesRange)
       {
         rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbx, 0);
       }
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
       this.amxrx(true);
 
       if (this._featureNumbers[10] > 0)
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.amxrk();
       }
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfp);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
 
 
 
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetClipRect(chartRectRD);
       this.m_view3D.anady();
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amvea);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.amvea);
       if (this._featureNumbers[17] > 0)
       {
         this.amxsn();
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetLighting(listDynamic, this.m_activeView3D.m_camera.anbdn);
 
       this.amxtm(false);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
       // Ten-unit segments along each axis are projected, and the longest on-screen one sets the
       // world-to-pixel scale.
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.DisableLights();
       rd.SetTransform(global::tashx.amvek, savedCameraWorldTransform);
       this.m_view3D.m_camera.anbdv = savedCameraViewTransform;
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, false);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
     }
 
     private void amxrk()
@@ -605,12 +605,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.m_rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
         this.m_rd.SetTransform(global::tashx.amvet, global::SharpDX.Matrix.Identity);
 
-        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, true);
-        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.None);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.None);
 
-        var chyData = new RenderingEngineBase.smchy();
+        var chyData = new RenderingEngineBase.Material();
         // highlight color
-        chyData.amvok = this.m_view3D.m_zoomPanOptions.anbwt;
+        chyData.m_diffuseColor = this.m_view3D.m_zoomPanOptions.anbwt;
         this.m_rd.SetMaterial(chyData);
 
         // anbme is drawn only when the highlight color has nonzero alpha. anbmf is always drawn.
@@ -620,17 +620,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         this.m_rd.DrawWith3DDrawData(this.m_view3D.anbmf);
 
-        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, false);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 
         // The ambient color and the anbtm material are set back so that later draws do not inherit
         // the highlight material.
-        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, RenderingDefinitions.ColorRD.Black.ToArgb());
 
-        this.m_rd.SetMaterial(this.m_view3D.anbtm);
+        this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
 
         this.m_rd.DisableLights();
 
-        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amvea);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.amvea);
       }
     }
 
@@ -713,8 +713,8 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.anbdl);
       rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, true);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.None);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.None);
 
       rd.SetSamplerState(0, SamplerState.AddressU, global::tashw.amvee);
       rd.SetSamplerState(0, SamplerState.AddressV, global::tashw.amvee);
@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         if (rectFill.m_bUseImage)
         {
-          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvam, true);
+          rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 
           rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdt, global::tashy.amusq);
           rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvdu, global::tashy.amusr);
@@ -788,22 +788,22 @@ namespace ElvaRo.WPF.ChartingMVVM
           }
           else if (rect.m_mouseHighlight == Highlight.Simple)
           {
-            color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+            color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
           }
 
-          var hiData = new RenderingEngineBase.smchy();
+          var hiData = new RenderingEngineBase.Material();
           hiData.amvoj = chyData.amvoj;
-          hiData.amvok = chyData.amvok;
-          hiData.amwvw = hiData.amwvw.CalculateGradient(color, 50);
-          hiData.amwvx = chyData.amwvx;
-          hiData.amvol = chyData.amvol;
+          hiData.m_diffuseColor = chyData.amvok;
+          hiData.m_emissiveColor = hiData.m_emissiveColor.CalculateGradient(color, 50);
+          hiData.m_fSpecularPower = chyData.amwvx;
+          hiData.m_specularColor = chyData.amvol;
 
           // The image alpha replaces the alpha of amvok, so an image rectangle's material follows
           // the image transparency.
           if (visibility < 255)
           {
-            hiData.amvok = RenderingDefinitions.ColorRD.FromArgb(visibility,
-              hiData.amvok);
+            hiData.m_diffuseColor = RenderingDefinitions.ColorRD.FromArgb(visibility,
+              hiData.m_diffuseColor);
           }
 
           this.m_rd.SetMaterial(hiData);
@@ -841,14 +841,14 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetTexture(0, -1);
 
       rd.SetTransform(global::tashx.amvet, this.m_mtxIdentity);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, false);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, RenderingDefinitions.ColorRD.Black.amvqd());
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, RenderingDefinitions.ColorRD.Black.ToArgb());
 
-      this.m_rd.SetMaterial(this.m_view3D.anbtm);
+      this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
 
       rd.DisableLights();
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amvea);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.amvea);
     }
 
     internal static System.Collections.Generic.List<global::taskd> amxrn(View3DBase view)

@@ -64,8 +64,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			List<taskd> listLightPOLs = amxrn(m_view3D);
 			m_rd.SetLighting(listLightPOLs, m_view3D.m_camera.m_vecEye);
 
-			m_rd.SetTransform(tashx.m_mtxView, m_view3D.m_camera.m_mtxView);
-			m_rd.SetTransform(tashx.m_mtxProjection, m_view3D.m_camera.m_mtxProjection);
+			m_rd.SetTransform(TransformState.m_mtxView, m_view3D.m_camera.m_mtxView);
+			m_rd.SetTransform(TransformState.m_mtxProjection, m_view3D.m_camera.m_mtxProjection);
 
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, true);
 			m_rd.SetSamplerState(0, SamplerState.AddressU, tashw.m_texaddrMirror);
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						p.anbli(m_view3D);
 
 
-						m_rd.SetTransform(tashx.m_mtxWorld, p.m_mtxWorldFinal);
+						m_rd.SetTransform(TransformState.World, p.m_mtxWorldFinal);
 						if (p.IsHighlighted())
 						{
 							var temp2 = p.m_material.matMat;
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else if (p.m_mouseHighlight == Highlight.Simple)
 							{
-								eColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+								eColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 							}
 
 							// A separate material is built from the stored one, so the highlight
@@ -148,10 +148,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Restore identity world, back-face culling, fog end and the background material, so
 			// later drawing starts from a known state.
-			m_rd.SetTransform(tashx.m_mtxWorld, m_mtxIdentity);
+			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, false);
 
-			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.amvqd());
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.ToArgb());
 			m_rd.SetMaterial(m_view3D.m_materialBackgound);
             
             m_rd.DisableLights();
@@ -169,12 +169,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Centres are mapped through each polygon's normalisation strategy with the view
 			// dimensions, so the distance is measured in the same space as the camera eye.
-			float p1x = (float)p1.StrategyNormalizedX.ValueToCoordW(p1.m_vecCenter.X, m_view3D.m_dimensions.m_dWidth);
-			float p1y = (float)p1.StrategyNormalizedY.ValueToCoordW(p1.m_vecCenter.Y, m_view3D.m_dimensions.m_dHeight);
-			float p1z = (float)p1.StrategyNormalizedZ.ValueToCoordW(p1.m_vecCenter.Z, m_view3D.m_dimensions.m_dDepth);
-			float p2x = (float)p2.StrategyNormalizedX.ValueToCoordW(p2.m_vecCenter.X, m_view3D.m_dimensions.m_dWidth);
-			float p2y = (float)p2.StrategyNormalizedY.ValueToCoordW(p2.m_vecCenter.Y, m_view3D.m_dimensions.m_dHeight);
-			float p2z = (float)p2.StrategyNormalizedZ.ValueToCoordW(p2.m_vecCenter.Z, m_view3D.m_dimensions.m_dDepth);
+			float p1x = (float)p1.m_xAxis.ValueToCoordW(p1.m_centerW.X, m_view3D.m_dimensions.m_dWidth);
+			float p1y = (float)p1.m_yAxis.ValueToCoordW(p1.m_centerW.Y, m_view3D.m_dimensions.m_dHeight);
+			float p1z = (float)p1.m_zAxis.ValueToCoordW(p1.m_centerW.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2x = (float)p2.m_xAxis.ValueToCoordW(p2.m_centerW.X, m_view3D.m_dimensions.m_dWidth);
+			float p2y = (float)p2.m_yAxis.ValueToCoordW(p2.m_centerW.Y, m_view3D.m_dimensions.m_dHeight);
+			float p2z = (float)p2.m_zAxis.ValueToCoordW(p2.m_centerW.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
@@ -193,12 +193,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private int amxrq(Rectangle3D r1, Rectangle3D r2)
 		{
-			float p1x = (float)r1.StrategyNormalizedX.ValueToCoordW(r1.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float p1y = (float)r1.StrategyNormalizedY.ValueToCoordW(r1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float p1z = (float)r1.StrategyNormalizedZ.ValueToCoordW(r1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
-			float p2x = (float)r2.StrategyNormalizedX.ValueToCoordW(r2.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float p2y = (float)r2.StrategyNormalizedY.ValueToCoordW(r2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float p2z = (float)r2.StrategyNormalizedZ.ValueToCoordW(r2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float p1x = (float)r1.m_xAxis.ValueToCoordW(r1.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float p1y = (float)r1.m_yAxis.ValueToCoordW(r1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float p1z = (float)r1.m_zAxis.ValueToCoordW(r1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2x = (float)r2.m_xAxis.ValueToCoordW(r2.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float p2y = (float)r2.m_yAxis.ValueToCoordW(r2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float p2z = (float)r2.m_zAxis.ValueToCoordW(r2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
@@ -343,8 +343,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			List<global::taskd> listPol = amxrn(m_activeView3D);
 			m_rd.SetLighting(listPol, m_activeView3D.m_camera.m_vecEye);
 
-			m_rd.SetTransform(tashx.m_mtxView, m_activeView3D.m_camera.m_mtxView);
-			m_rd.SetTransform(tashx.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
+			m_rd.SetTransform(TransformState.m_mtxView, m_activeView3D.m_camera.m_mtxView);
+			m_rd.SetTransform(TransformState.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
 
 
 			m_rd.DrawWith3DDrawData(m_activeView3D.m_poly3DCamera);
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// transparent wall passes, so amxsp starts from the same state each time.
 			m_rd.SetMaterial(m_view3D.m_materialBackgound);
 			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, false);
-			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.amvqd());
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.ToArgb());
 			#endregion
 
 
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				// Clearing the crosshair material for selected or always-on annotations forces
 				// angpr to rebuild it below each time.
-				if (ann.m_eState == UserInteractiveObject.InteractionState.Selected || ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.On)
+				if (ann.m_interactionState == UserInteractiveObject.InteractionState.Selected || ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.On)
 				{
 					ann.m_materialCrossHair = null;
 				}
@@ -493,19 +493,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// On always shows the crosshair. Auto shows it while dragging, selected or
 					// released, and while idle-over only if m_bShowCrosshairOnIdle is set.
 					if (ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.On
-						|| (ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.Auto && ((ann.m_bShowCrosshairOnIdle && ann.m_eState == UserInteractiveObject.InteractionState.IdleOver)
-							|| ann.m_eState == UserInteractiveObject.InteractionState.Drag
-							|| ann.m_eState == UserInteractiveObject.InteractionState.Selected
-							|| ann.m_eState == ElvaRo.WPF.ChartingMVVM.UserInteractiveObject.InteractionState.Release)))
+						|| (ann.m_eTargetCrosshair == ElvaRo.WPF.ChartingMVVM.TargetCrossHair.Auto && ((ann.m_bShowCrosshairOnIdle && ann.m_interactionState == UserInteractiveObject.InteractionState.IdleOver)
+							|| ann.m_interactionState == UserInteractiveObject.InteractionState.Drag
+							|| ann.m_interactionState == UserInteractiveObject.InteractionState.Selected
+							|| ann.m_interactionState == ElvaRo.WPF.ChartingMVVM.UserInteractiveObject.InteractionState.Release)))
 					{
 						// The crosshair is drawn in the viewport captured before anady. The
 						// caller's viewport is then restored and the view rect recomputed.
-						RectangleRD rdOldViewport = v3d.anabs;
+						RectangleRD rdOldViewport = v3d.m_rectfMarginArea;
 						v3d.anady();
 						m_rd.PrepareFor3D(false);
 						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_tdstViewRect3d);
-						m_rd.SetTransform(tashx.m_mtxWorld, Matrix.Identity);
-						m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bTextureEnabled, true);
+						m_rd.SetTransform(TransformState.World, Matrix.Identity);
+						m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
 						m_rd.SetViewPort(rdOldViewport);
 						m_rd.DrawWithDrawData(ann.m_materialCrossHair);
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Texturing was enabled for crosshairs and is turned off so later drawing is not
             // textured.
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bTextureEnabled, false);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
         }
         #endregion //Draw Dimensions
 
@@ -540,8 +540,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void amxrz(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxes)
         {
             m_rd.DisableLights();
-            m_rd.SetTransform(tashx.m_mtxView, m_activeView3D.m_camera.m_mtxView);
-            m_rd.SetTransform(tashx.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
+            m_rd.SetTransform(TransformState.m_mtxView, m_activeView3D.m_camera.m_mtxView);
+            m_rd.SetTransform(TransformState.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
             // Depth is read-only while axis geometry is gathered and set back on at the end.
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
             m_rd.SetMaterial(m_activeView3D.m_materialBackgound);

@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The highlight and grid colors both start from the nib color and are changed only
                 // by the highlight block.
-                int axisColor = axis.anexv.amvqd();
+                int axisColor = axis.m_axisColor.ToArgb();
                 int axisMouseHighlightColor = axis.m_axisDragNib.m_color.amvqd();
 
                 int linearGridColor = axis.m_axisDragNib.m_color.amvqd();
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 #region Checks for mouse highlight
 
-                if(axis.m_mouseHighlight != Highlight.Off)
+                if(axis.m_mouseHighlight != Highlight.None)
                 {
                     // X and Y highlights are exclusive, and X wins. The Z highlight is checked on
                     // its own. The anexc value of anewa blocks the X and Y overrides, and the
@@ -143,16 +143,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (isXHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexc)
                         {
-                            axisMouseHighlightColor = ExtensionsClass.amvqd(DefaultColors.amysl);
+                            axisMouseHighlightColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
                         }
                         else if (isYHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexc)
                         {
-                            linearGridColor = ExtensionsClass.amvqd(DefaultColors.amysl);
+                            linearGridColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
                         }
 
                         if (isZHighlight && axis.anewa != Axes.Axis3DBase.xxwpn.anexe && axis.anewa != Axes.Axis3DBase.xxwpn.anexd)
                         {
-                            axisColor = ExtensionsClass.amvqd(DefaultColors.amysl);
+                            axisColor = ExtensionsClass.ToArgb(DefaultColors.SimpleHighlightGradient);
                         }
                     }
                     
@@ -885,8 +885,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The line endpoints are passed through amwrw with 0.25. Tick endpoints further
                 // down use 0.5.
-                activePoint = m_activeView3D.m_view(activePoint, 0.25f);
-                perpendicularPointAfter = m_activeView3D.m_view(perpendicularPointAfter, 0.25f);
+                activePoint = m_activeView3D.ShiftTowardsCameraRemoveZFight(activePoint, 0.25f);
+                perpendicularPointAfter = m_activeView3D.ShiftTowardsCameraRemoveZFight(perpendicularPointAfter, 0.25f);
 
                 Vector3 axisVertex1, axisVertex2, axisVertex3, axisVertex4;
                 Vector3 nibAVertex1, nibAVertex2, nibAVertex3, nibAVertex4;
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             double finalSpacing = 0d;
-                            axis.anezf((axis.m_dMaximum - axis.m_dMinimum) / (calced - 1), ref format, ref finalSpacing, double.NaN);
+                            axis.CalculateAutolabelsFormat((axis.m_dMaximum - axis.m_dMinimum) / (calced - 1), ref format, ref finalSpacing, double.NaN);
                             if (axis.m_valueType == AxisValueType.Time || axis.m_valueType == AxisValueType.DateTime)
                                 timeFormat = format;
                             else
@@ -1226,7 +1226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the loop under the same condition.
                 if (0 < _customTicksCount)
                 {
-                    m_rd.SetViewPort(m_view3D.anabs);
+                    m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
                     m_view3D.anady();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.anbdv);
                 }
@@ -1284,18 +1284,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // with the opposite sign.
                                     if (axis.m_dimension == AxisDimension3D.X)
                                     {
-                                        majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     else if (axis.m_dimension == AxisDimension3D.Y)
                                     {
-                                        majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     else
                                     {
-                                        majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX - majorTickBelowLine + customTick.m_iLength, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX - majorTickBelowLine + customTick.m_iLength, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     // v is passed by ref to angbj and then reused to index
                                     // customVertices. This keeps the two vertex stores written in
@@ -1315,25 +1315,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (axis.m_dimension == AxisDimension3D.X)
                                 {
-                                    majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                                 else if (axis.m_dimension == AxisDimension3D.Y)
                                 {
-                                    majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY,  majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY,  majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                                 else
                                 {
-                                    majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                             }
                         }
                         else
                         {
-                            majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                            majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                            majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                            majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
 
                             m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, majorTickColor2);
                             m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, majorTickColor2);
@@ -1399,7 +1399,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (0 < _customTicksCount)
                 {
-                    m_rd.SetViewPort(m_view3D.anabs);
+                    m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
                     m_view3D.anady();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.anbdv);
                 }
@@ -1462,8 +1462,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_dimension == AxisDimension3D.Z)
                                 offsetZ = screenX;
 
-                            majorStart = m_activeView3D.m_view(new Vector3(minorTickEnd.X + offsetX, minorTickEnd.Y + offsetY, minorTickEnd.Z + offsetZ), 0.5f);
-                            majorEnd = m_activeView3D.m_view(new Vector3(minorTickStart.X + offsetX, minorTickStart.Y + offsetY, minorTickStart.Z + offsetZ), 0.5f);
+                            majorStart = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(minorTickEnd.X + offsetX, minorTickEnd.Y + offsetY, minorTickEnd.Z + offsetZ), 0.5f);
+                            majorEnd = m_activeView3D.ShiftTowardsCameraRemoveZFight(new Vector3(minorTickStart.X + offsetX, minorTickStart.Y + offsetY, minorTickStart.Z + offsetZ), 0.5f);
 
                             m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorStart, minorTickColor2);
                             m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorEnd, minorTickColor2);
@@ -1511,26 +1511,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The text size is measured only while amvlr is Empty, and the result is
                     // cached on the title. Anything that changes the text or font must reset amvlr
                     // to Empty, or the old size is reused.
-                    if (axis.m_title.amvlr == RectangleRD.Empty)
+                    if (axis.m_title.m_rectTextMeasured == RectangleRD.Empty)
                     {
                         // recalc
-                        axis.m_title.amvlr = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
+                        axis.m_title.m_rectTextMeasured = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
                     }
 
                     Vector2 titleScreen = m_activeView3D.anbtu(titlePos, false);
                     PointFloat anchor = new PointFloat(titleScreen.X, titleScreen.Y);
 
                     axis.anevi = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, anchor, axis.m_title.m_font,
-                        axis.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_title.amvlr);
+                        axis.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_title.m_rectTextMeasured);
 
                     axis.m_title.anbyg = adjust; //in degree;
                     // The stored rectangle is centred on the anchor, with int casts truncating.
                     // For example, an anchor of (300,150) and a size of 80×20 give
                     // (260,140,80,20).
-                    axis.m_title.m_rectDraw.X = (int)(anchor.X - (axis.m_title.amvlr.Width / 2));
-                    axis.m_title.m_rectDraw.Y = (int)(anchor.Y - (axis.m_title.amvlr.Height / 2));
-                    axis.m_title.m_rectDraw.Width = (int)(axis.m_title.amvlr.Width);
-                    axis.m_title.m_rectDraw.Height = (int)(axis.m_title.amvlr.Height);
+                    axis.m_title.m_rectDraw.X = (int)(anchor.X - (axis.m_title.m_rectTextMeasured.Width / 2));
+                    axis.m_title.m_rectDraw.Y = (int)(anchor.Y - (axis.m_title.m_rectTextMeasured.Height / 2));
+                    axis.m_title.m_rectDraw.Width = (int)(axis.m_title.m_rectTextMeasured.Width);
+                    axis.m_title.m_rectDraw.Height = (int)(axis.m_title.m_rectTextMeasured.Height);
 
                     axis.anevk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // A new shadow list is made on every rebuild from the freshly built title
@@ -1569,16 +1569,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // The units size is cached the same way, so amvlr must be reset to Empty
                     // whenever the units text or font changes.
-                    if (axis.m_units.amvlr == RectangleRD.Empty)
+                    if (axis.m_units.m_rectTextMeasured == RectangleRD.Empty)
                     {
-                        axis.m_units.amvlr = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
+                        axis.m_units.m_rectTextMeasured = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
                         // recalc
                     }
 
                     Vector2 unitScreen = m_activeView3D.anbtu(unitPos, false);
                     PointFloat anchor = new PointFloat(unitScreen.X, unitScreen.Y);
 
-                    axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.m_font, axis.m_units.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_units.amvlr);
+                    axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.m_font, axis.m_units.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_units.m_rectTextMeasured);
 
                     axis.anevl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     axis.anevl.AddRange(axis.m_units.m_shadow.amzru(axis.anevj));
@@ -1606,7 +1606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amxwu color while highlighting is on and the view's anaby.amuyx is this title.
             if (axis != null && axis.m_title != null && axis.anevi != null)
             {
-                if (axis.m_title.m_mouseHighlight != Highlight.Off && this.m_view3D.m_mousedObject.Item == axis.m_title)
+                if (axis.m_title.m_mouseHighlight != Highlight.None && this.m_view3D.m_mousedObject.Item == axis.m_title)
                     axis.anevi.m_color = amxwu(axis.m_title);
                 else
                     axis.anevi.m_color = axis.m_title.m_color;
@@ -1654,8 +1654,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The box is centred on the text anchor using the cached measured size. For
                 // example, an anchor of (300,150) and a size of 80×20 give a top-left of
                 // (260,140).
-                RectangleRD rect = new RectangleRD(axis.anevi.m_pnLocation.X - (axis.m_title.amvlr.Width / 2),
-                    axis.anevi.m_pnLocation.Y - (axis.m_title.amvlr.Height / 2), axis.m_title.amvlr.Width, axis.m_title.amvlr.Height);
+                RectangleRD rect = new RectangleRD(axis.anevi.m_pnLocation.X - (axis.m_title.m_rectTextMeasured.Width / 2),
+                    axis.anevi.m_pnLocation.Y - (axis.m_title.m_rectTextMeasured.Height / 2), axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
                 amxwq(rect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.anevi.amvlz,
                     axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
             }
@@ -1667,18 +1667,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.InitializeXYDraw();
                 }
                 axisTextStarted = true;
-                RectangleRD rect = new RectangleRD(axis.anevj.m_pnLocation.X - (axis.m_units.amvlr.Width / 2),
-                    axis.anevj.m_pnLocation.Y - (axis.m_units.amvlr.Height / 2), axis.m_units.amvlr.Width, axis.m_units.amvlr.Height);
+                RectangleRD rect = new RectangleRD(axis.anevj.m_pnLocation.X - (axis.m_units.m_rectTextMeasured.Width / 2),
+                    axis.anevj.m_pnLocation.Y - (axis.m_units.m_rectTextMeasured.Height / 2), axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
                 amxwq(rect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.anevj.amvlz,
                     axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
             }
             // These states are set only when a title or units box was drawn.
             if (axisTextStarted)
             {
-                m_rd.SetTransform(tashx.amvej, m_view3D.m_camera.anbdl);
-                m_rd.SetTransform(tashx.amvek, m_view3D.m_camera.anbdo);
-                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, tasic.amvfq);
-                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvac, true);
+                m_rd.SetTransform(TransformState.amvej, m_view3D.m_camera.anbdl);
+                m_rd.SetTransform(TransformState.amvek, m_view3D.m_camera.anbdo);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, tasic.amvfq);
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
             }
             amxtm(true);
 

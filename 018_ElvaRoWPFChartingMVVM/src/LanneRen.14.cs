@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			bool useShaderParams = m_rd.CurrentEffectLoaded ();
 			if (series.m_bVisible) {
 				// Any missing reference among anbii, anbij and anbik forces the rebuild below.
-				if (series.m_xAxis == null || series.m_yAxis == null || series.m_zAxis == null) {
+				if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null) {
 					series.m_bIsDrawDataDirty = true;
 				}
 				// Rebuild also happens when andgi is null for a style that fills. Clearing the
@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (series.m_bIsDrawDataDirty || (series.andgi == null && series.m_fillStyle != SurfaceFillStyle.None)) {
 					series?.SetSubNodeOwners (m_view3D);
 					series.RebuildDrawData ();
-					series.m_title.amvlr = RectangleRD.Empty;
+					series.m_title.m_rectTextMeasured = RectangleRD.Empty;
 				}
 
 				//lights
@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					}
 					else {
 						series.amyys = true;
-						colorToSet = DefaultColors.amysl.ToColorRD();
+						colorToSet = DefaultColors.SimpleHighlightGradient.ToColorRD();
 					}
 					// The highlight colour is mixed into amwvw with a factor of 50.
 					matParams.amwvw = matParams.amwvw.CalculateGradient (colorToSet, 50d);
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				}
 				// This is the view's material. The bitmap branch swaps in matParams and restores
 				// this one after drawing.
-				m_rd.SetMaterial (m_view3D.anbtm);
+				m_rd.SetMaterial (m_view3D.m_materialDefault);
 				if (useShaderParams) {
 					m_rd.CurrentEffectSetValue (global::tastd.anfys (85023), matParams.amvok.amvry ());
 					m_rd.CurrentEffectSetValue (global::tastd.anfys (85004), matParams.amwvw.amvry ());
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					m_rd.CurrentEffectSetValue (global::tastd.anfys (85078), (float)(-m_view3D.m_dimensions.m_dWidth / 2));
 					m_rd.CurrentEffectSetValue (global::tastd.anfys (85075), (float)(-m_view3D.m_dimensions.m_dHeight / 2));
 					m_rd.CurrentEffectSetValue (global::tastd.anfys (85080), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
-					m_rd.CurrentEffectSetValue (global::tastd.anfys (85061), (amxez ? 1 : 0));
+					m_rd.CurrentEffectSetValue (global::tastd.anfys (85061), (m_bClipDrawingOnAxesRange ? 1 : 0));
 					m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 0);
 					m_rd.CurrentEffectCommitChanges ();
 				}
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// Worked example: height 100, zone range 10, anbij bounds 0 to 50 gives 100 * 10 /
 				// 50 = 20. With equal bounds the double division gives infinity, or NaN when the
 				// numerator is also zero.
-				double heightScaler = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_yAxis.m_dMaximum - series.m_yAxis.m_dMinimum);
+				double heightScaler = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
 				//alpha if used
 				amxtd (series);
 				// Suppressed lighting passes null instead of the light list.
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							// then the view material is restored.
 							m_rd.CurrentEffectSetTexture (global::tastd.anfys (85417), -1);
 							m_rd.SetTexture (0, -1);
-							m_rd.SetMaterial (m_view3D.anbtm);
+							m_rd.SetMaterial (m_view3D.m_materialDefault);
 						}
 					} else if (series.m_fillStyle == SurfaceFillStyle.Toned) {
 							if (useShaderParams) {
@@ -705,8 +705,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					Vector2 hh = m_view3D.anbtu (new Vector3 ((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
 					var pInt = new PointInt ((int)hh.X, (int)hh.Y);
 					// Measured only when empty, which happens after a rebuild or on first use.
-					if (series.m_title.amvlr.IsEmpty) {
-						series.m_title.amvlr = amxcp (series.m_title.m_strTitleText, series.m_title.m_font);
+					if (series.m_title.m_rectTextMeasured.IsEmpty) {
+						series.m_title.m_rectTextMeasured = amxcp (series.m_title.m_strTitleText, series.m_title.m_font);
 					}
 					FontDrawParamsWPF fontParams = new FontDrawParamsWPF (
 						series.m_title, series.m_title, series.m_title.m_strTitleText,
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						series.m_title.m_color,
 						Alignment.Center,
 						Alignment.Center,
-						series.m_title.m_dAngle, ref series.m_title.amvlr);
+						series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
 
 					// Shadow entries are added to the list ahead of the title's own entry.
 					var sharowParams = series.m_title.m_shadow.amzru (fontParams);
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					listFontParams.Add (fontParams);
 
 					//labelBgParams
-					var mainRect = new RectangleRD (pInt.X - series.m_title.amvlr.Width / 2f, pInt.Y - series.m_title.amvlr.Height / 2f, series.m_title.amvlr.Width, series.m_title.amvlr.Height);
+					var mainRect = new RectangleRD (pInt.X - series.m_title.m_rectTextMeasured.Width / 2f, pInt.Y - series.m_title.m_rectTextMeasured.Height / 2f, series.m_title.m_rectTextMeasured.Width, series.m_title.m_rectTextMeasured.Height);
 					amxwq (mainRect, new PointFloat (0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
 				}
 			}

@@ -98,12 +98,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The icon shape is built once per slice, while anbba is still null, and reused on
                 // later frames; the ref lets the call fill the field. Its centre x uses integer
                 // division: start 20 with width 15 gives 27.
-                if (pieSlice.anbba == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
+                if (pieSlice.m_ddLegendIcon == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
                 {
                     m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f),
                         new PointFloat(iLegendStartX + iLegendItemWidth / 2, iLegendStartY), iLegendItemWidth,
                         iLegendItemHeight,
-                        0f, pieSlice.anbaw, pieSlice.anbaw, ref pieSlice.anbba);
+                        0f, pieSlice.anbaw, pieSlice.anbaw, ref pieSlice.m_ddLegendIcon);
                 }
 
                 // iLegendStartY is the vertical centre, so the top lies half the height above it.
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     iLegendItemWidth, iLegendItemHeight);
                 if (amxzt(m_viewPie3D.m_legendBox3DPie, ref rectBlob, false))
                 {
-                    m_rd.DrawWithDrawData(pieSlice.anbba);
+                    m_rd.DrawWithDrawData(pieSlice.m_ddLegendIcon);
                 }
             }
 
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (m_viewPolar.anbpo())
             {
-                m_viewPolar.anglz();
+                m_viewPolar.FreeAllLegendBoxIconData();
             }
 
 
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ViewPolar viewPolar = m_viewPolar;
             PointFloat pointFloat = viewPolar.anavr;
             // Title and unit texts are collected again on every frame.
-            viewPolar.anaur.Clear();
+            viewPolar.m_listRoundAxisTitles.Clear();
 
             foreach (AxisPolar axisPolar in viewPolar.m_listAxesPolar)
             {
@@ -428,9 +428,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The text size is measured only while amvlr is Empty and is reused after
                         // that.
-                        if (axisPolar.m_title.amvlr == RectangleRD.Empty)
+                        if (axisPolar.m_title.m_rectTextMeasured == RectangleRD.Empty)
                         {
-                            axisPolar.m_title.amvlr = amxcp(axisPolar.m_title.m_strTitleText,
+                            axisPolar.m_title.m_rectTextMeasured = amxcp(axisPolar.m_title.m_strTitleText,
                                 axisPolar.m_title.m_font);
                         }
 
@@ -439,19 +439,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             axisPolar.anfdq,
                             ampAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
 
-                        viewPolar.anaur.AddRange(questionsPiesLegend);
+                        viewPolar.m_listRoundAxisTitles.AddRange(questionsPiesLegend);
                         PointFloat pointFloat1 = amxqe(questionTitle, amxcp);
                         // Centres the measured size on the point returned by amxqe. Point (100,
                         // 50) with size 40 x 12 gives left 80 and top 44.
-                        RectangleRD rectS = new RectangleRD(pointFloat1.X - axisPolar.m_title.amvlr.Width / 2,
-                            pointFloat1.Y - axisPolar.m_title.amvlr.Height / 2,
-                            axisPolar.m_title.amvlr.Width, axisPolar.m_title.amvlr.Height);
+                        RectangleRD rectS = new RectangleRD(pointFloat1.X - axisPolar.m_title.m_rectTextMeasured.Width / 2,
+                            pointFloat1.Y - axisPolar.m_title.m_rectTextMeasured.Height / 2,
+                            axisPolar.m_title.m_rectTextMeasured.Width, axisPolar.m_title.m_rectTextMeasured.Height);
                         // Casting to int truncates toward zero, so 80.7 becomes 80 and -0.5
                         // becomes 0.
                         axisPolar.m_title.m_rectDraw = new RectangleRD((int) rectS.Left, (int) rectS.Top,
                             (int) rectS.Width,
                             (int) rectS.Height);
-                        axisPolar.m_title.anbzm();
+                        axisPolar.m_title.UpdateDrawRectWPF();
 
                         double angle = axisPolar.m_title.m_dAngle;
                         // On a reversed axis the title angle is negated. The axis angle, converted
@@ -479,9 +479,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     //units.
                     if (axisPolar.m_units != null && axisPolar.m_units.m_bVisible)
                     {
-                        if (axisPolar.m_units.amvlr == RectangleRD.Empty)
+                        if (axisPolar.m_units.m_rectTextMeasured == RectangleRD.Empty)
                         {
-                            axisPolar.m_units.amvlr = amxcp(axisPolar.m_units.m_strTitleText,
+                            axisPolar.m_units.m_rectTextMeasured = amxcp(axisPolar.m_units.m_strTitleText,
                                 axisPolar.m_units.m_font);
                         }
 
@@ -490,17 +490,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             axisPolar.anfdq,
                             angAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
 
-                        viewPolar.anaur.AddRange(questionsPiesLegend);
+                        viewPolar.m_listRoundAxisTitles.AddRange(questionsPiesLegend);
 
                         PointFloat pointFloat2 = amxqe(
                             questionUnits, amxcp);
-                        RectangleRD rectS = new RectangleRD(pointFloat2.X - axisPolar.m_units.amvlr.Width / 2,
-                            pointFloat2.Y - axisPolar.m_units.amvlr.Height / 2,
-                            axisPolar.m_units.amvlr.Width, axisPolar.m_units.amvlr.Height);
+                        RectangleRD rectS = new RectangleRD(pointFloat2.X - axisPolar.m_units.m_rectTextMeasured.Width / 2,
+                            pointFloat2.Y - axisPolar.m_units.m_rectTextMeasured.Height / 2,
+                            axisPolar.m_units.m_rectTextMeasured.Width, axisPolar.m_units.m_rectTextMeasured.Height);
                         axisPolar.m_units.m_rectDraw =
                             new RectangleRD((int) rectS.Left, (int) rectS.Top, (int) rectS.Width,
                                 (int) rectS.Height);
-                        axisPolar.m_units.anbzm();
+                        axisPolar.m_units.UpdateDrawRectWPF();
 
                         double angle = axisPolar.m_units.m_dAngle;
                         if (axisPolar.m_bReversed)
@@ -529,15 +529,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_rd.EnableAntiAlias(axisPolar.m_bAntialiasing);
 
-                        if (axisPolar.anfbz != null)
+                        if (axisPolar.m_ddMajorAxisTicks != null)
                         {
-                            m_rd.DrawWithDrawData(axisPolar.anfbz
+                            m_rd.DrawWithDrawData(axisPolar.m_ddMajorAxisTicks
                             );
                         }
 
-                        if (axisPolar.anfby != null)
+                        if (axisPolar.m_ddMinorTicks != null)
                         {
-                            m_rd.DrawWithDrawData(axisPolar.anfby
+                            m_rd.DrawWithDrawData(axisPolar.m_ddMinorTicks
                             );
                         }
 
@@ -563,31 +563,31 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (axisPolar.m_bUserInteraction &&
                             axisPolar.m_mouseHighlight != Highlight.None &&
                             (axisPolar.m_state == AxisRoundBase.mbjve.DragAxis ||
-                             (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anewz &&
+                             (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anewz &&
                               axisPolar.m_state == AxisRoundBase.mbjve.mboum && axisPolar.m_bAllowMouseScrolling)))
                         {
                             if (axisPolar.m_mouseHighlight == Highlight.Simple)
                             {
-                                clrNib = axisPolar.anexv.CalculateGradient(ColorRD.White,
+                                clrNib = axisPolar.m_axisColor.CalculateGradient(ColorRD.White,
                                     50);
                             }
                             else
                             {
                                 amwyx++;
-                                clrNib = axisPolar.anexv.CalculateGradient(amwyf, 50);
+                                clrNib = axisPolar.m_axisColor.CalculateGradient(amwyf, 50);
                             }
                         }
                         else
                         {
-                            clrNib = axisPolar.anexv.CalculateGradient(ColorRD.Black,
+                            clrNib = axisPolar.m_axisColor.CalculateGradient(ColorRD.Black,
                                 50);
                         }
 
                         m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF,
-                            clrNib, clrNib, tasil.None,
+                            clrNib, clrNib, Direction.None,
                             axisPolar.AmplitudeAxisRenderedAngle,
-                            tasix.amvio, 0f, axisPolar.anexv,
-                            axisPolar.anexv
+                            BorderType.amvio, 0f, axisPolar.m_axisColor,
+                            axisPolar.m_axisColor
                         );
 
                         // The two scale nibs are drawn only when mouse scaling is allowed. Each
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (axisPolar.m_bUserInteraction &&
                                 (axisPolar.m_state == AxisPolar.mbjve.anffd ||
-                                 (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anffg &&
+                                 (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffg &&
                                   axisPolar.m_state == AxisRoundBase.mbjve.mboum)))
                             {
                                 clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
@@ -613,8 +613,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
-                                tasil.None,
-                                axisPolar.m_dAngleScaleNib, tasix.amvio, 1f,
+                                Direction.None,
+                                axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
                                 axisPolar.m_scaleNib.m_color,
                                 axisPolar.m_scaleNib.m_color
                             );
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (axisPolar.m_bUserInteraction &&
                                 (axisPolar.m_state == AxisPolar.mbjve.anffe ||
-                                 (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anffh &&
+                                 (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffh &&
                                   axisPolar.m_state == AxisRoundBase.mbjve.mboum)))
                             {
                                 clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
@@ -638,17 +638,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             sizeF = new SizeFloat(axisPolar.anfdu.Size.Width, axisPolar.anfdu.Size.Height);
 
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
-                                tasil.None,
-                                axisPolar.m_dAngleScaleNib, tasix.amvio, 1f,
+                                Direction.None,
+                                axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
                                 axisPolar.m_scaleNib.m_color,
                                 axisPolar.m_scaleNib.m_color
                             );
                         }
                     }
 
-                    if (axisPolar.anfca != null && 0 < axisPolar.anfca.Count)
+                    if (axisPolar.m_textList != null && 0 < axisPolar.m_textList.Count)
                     {
-                        m_rd.DrawRotatedStringBatch(axisPolar.anfca, false);
+                        m_rd.DrawRotatedStringBatch(axisPolar.m_textList, false);
                     }
 
                     if (0 < questionsPiesLegend.Count)
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (series.m_mouseHighlight == Highlight.Simple)
                             {
                                 series.amyys = true;
-                                currentdHighlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+                                currentdHighlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
                             else
                             {
@@ -792,14 +792,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         //value range gradient.
-                        bool bMultiColoring = series.ColorStyle != ColorStyle.Solid &&
+                        bool bMultiColoring = series.ColorStyle != PolarColorStyle.In &&
                                               series.m_palette != null && 0 < series.m_palette.Steps.Count;
 
                         // The palette effect covers the series line only. It is switched on here
                         // and switched off again after the line and before the point markers.
                         if (bMultiColoring)
                         {
-                            m_rd.angfl(true);
+                            m_rd.SetPrimitiveVerticesPalettedByValue(true);
 
                             series.m_palette.amzto();
 
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The full double range is passed as the bounds.
                         series.GetMinMaxFromAngleRange(out double minAngle, out double maxAngle, double.MinValue,
                             double.MaxValue);
-                        ampAxis.anfcn(out double dAmplitudeSin, out double dAmplitudeCos);
+                        ampAxis.GetValueToCoordConversionValues(out double dAmplitudeSin, out double dAmplitudeCos);
 
                         // bDrawStar is false only under InnerCircle or Center clipping, when the
                         // whole range from GetMinMaxFromAngleRange lies past the amplitude limit
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // drawn without it.
                         if (bMultiColoring)
                         {
-                            m_rd.angfl(false);
+                            m_rd.SetPrimitiveVerticesPalettedByValue(false);
                             m_rd.CurrentEffectEndPass();
                             m_rd.CurrentEffectEnd();
                         }

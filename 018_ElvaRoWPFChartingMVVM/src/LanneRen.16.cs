@@ -36,8 +36,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// These are captured before anything is written, so the final comparison sees the
 			// state from before this call.
-			int prevLeft = s_iLeftMargin, prevBottom = s_iBottomMargin, prevTop = s_iTopMargin, prevRight = s_iRightMargin;
-			int newLeft = s_iLeftMargin, newTop = s_iTopMargin, newRight = s_iRightMargin, newBottom = s_iBottomMargin;
+			int prevLeft = m_iMarginLeft, prevBottom = s_iBottomMargin, prevTop = m_iMarginTop, prevRight = s_iRightMargin;
+			int newLeft = m_iMarginLeft, newTop = m_iMarginTop, newRight = s_iRightMargin, newBottom = s_iBottomMargin;
 
 			m_viewXY.m_iMarginLeft = (int)m_viewXY.m_margins.Left;
 			m_viewXY.m_iMarginTop = (int)m_viewXY.m_margins.Top;
@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Update last drawn flags.
 
-				axisLayout.SetLastDrawnProperties( m_viewXY );   // Set last drawn properties
+				axisLayout.SetSubNodeOwners( m_viewXY );   // Set last drawn properties
 			}
 
 			float fSpaceBetweenAxes = 5;
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				bAutoAdjustMargins = axisLayout.m_bAutoAdjustMargins;
 			}
 
-			listXAxes.Clear ();
+			m_listVisibleXAxes.Clear ();
 			listXAxes_Height.Clear ();
 			listXAxes_Align_Labels.Clear ();
 			listXAxes_Align_Title.Clear ();
@@ -77,8 +77,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if ( axx.m_bVisible )
 				{
-					listXAxes.Add( axx );
-					listXAxes_Height.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, l_cachedFont, s_iWidth - s_iLeftMargin - s_iRightMargin, false ) );
+					m_listVisibleXAxes.Add( axx );
+					listXAxes_Height.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, l_cachedFont, m_iClientSizeW - m_iMarginLeft - s_iRightMargin, false ) );
 					listXAxes_Align_Labels.Add( axx.m_enumLabelsPos );
 
 					if ( axx.m_title != null )
@@ -104,31 +104,31 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 
-			iXAxesCount = listXAxes.Count;
+			iXAxesCount = m_listVisibleXAxes.Count;
 			fXAxesVerticalPositions = new float [ iXAxesCount ];
 
 			// Variables to store top and bottom boundaries
 			float fTop, fBottom;
 			fTop = m_viewXY.m_iMarginTop;
-			fBottom = s_iHeight - s_iBottomMargin - 1;
+			fBottom = m_iClientSizeH - s_iBottomMargin - 1;
 
 			// Calculate the space needed for chart title autoplacement
-			if ( axisLayout != null && bAutoAdjustMargins && m_title != null && m_title.m_bVisible && !m_title.m_bTitleAngleChanged )
+			if ( axisLayout != null && bAutoAdjustMargins && m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser )
 			{
-				if ( m_title.m_fTitleRectHeight < 0 )
+				if ( m_title.m_fAxisTitleSize < 0 )
 				{
-					m_title.m_fTitleRectHeight = AxisBase.MeasureStringSize ( m_title.m_strTitleText, m_title.m_titleFont, m_title.m_dAngle, l_cachedFont ).Height;
+					m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, l_cachedFont ).Height;
 				}
 
 				// The range test relies on TopLeft..TopRight, and likewise
 				// BottomLeft..BottomRight, being contiguous in the enum order.
 				if ( (int)m_title.m_enumAlign >= (int)ChartTitleAlignment.TopLeft && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight )
 				{
-					fTop = m_title.m_fTitleRectHeight + 4;
+					fTop = m_title.m_fAxisTitleSize + 4;
 				}
 				else if ( (int)m_title.m_enumAlign >= (int)ChartTitleAlignment.BottomLeft && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.BottomRight )
 				{
-					fBottom = s_iHeight - m_title.m_fTitleRectHeight - 4;
+					fBottom = m_iClientSizeH - m_title.m_fAxisTitleSize - 4;
 				}
 			}
 
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					bXAxesAutoPlacementApplied = bXAxisTitleAutoplacement;
 					for ( int i = 0; i < iXAxesCount; i++ )
 					{
-						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 						if ( bXAxisTitleAutoplacement )
 						{
 							// The title and units go on the side away from the plot: Bottom for an
@@ -183,8 +183,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// below the content area counts. For height 400 and Position 90, the
 						// distance is 40, and an axis 55 tall needs 15. Since the running maximum
 						// starts at 0, axes fully inside never add margin.
-						float SetMaxBottom = m_viewXY.m_rectContentArea.Height - ( float )ax.Position / 100 * m_viewXY.m_rectContentArea.Height != 0 ?
-							m_viewXY.m_rectContentArea.Height - ( float )ax.Position / 100 * m_viewXY.m_rectContentArea.Height : 0;
+						float SetMaxBottom = m_viewXY.m_rectfMarginArea.Height - ( float )ax.Position / 100 * m_viewXY.m_rectfMarginArea.Height != 0 ?
+							m_viewXY.m_rectfMarginArea.Height - ( float )ax.Position / 100 * m_viewXY.m_rectfMarginArea.Height : 0;
 
 						fTotalLength1 = Math.Max ( fTotalLength1, listXAxes_Height [ i ] - SetMaxBottom );
 					}
@@ -202,17 +202,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if ( bXAxisTitleAutoplacement == true )
 						{
-							if ( listXAxes [ i ].m_title != null )
+							if ( m_listVisibleXAxes [ i ].m_title != null )
 							{
-								listXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+								m_listVisibleXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
 							}
-							if ( listXAxes [ i ].m_units != null )
+							if ( m_listVisibleXAxes [ i ].m_units != null )
 							{
-								listXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+								m_listVisibleXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
 							}
 						}
 
-						listXAxes [ i ].m_enumLabelsPos = Alignment.Far;
+						m_listVisibleXAxes [ i ].m_enumLabelsPos = Alignment.Far;
 					}
 
 					// n axes have n - 1 gaps. With no visible axes the sum goes negative, and the
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						fTotalLength2 += listXAxes_Height [ i ];
 
-						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 
 						if ( bXAxisTitleAutoplacement == true )
 						{
@@ -286,17 +286,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							if ( bXAxisTitleAutoplacement == true )
 							{
-								if ( listXAxes [ i ].m_title != null )
+								if ( m_listVisibleXAxes [ i ].m_title != null )
 								{
-									listXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+									m_listVisibleXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
 								}
-								if ( listXAxes [ i ].m_units != null )
+								if ( m_listVisibleXAxes [ i ].m_units != null )
 								{
-									listXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+									m_listVisibleXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
 								}
 							}
 
-							listXAxes [ i ].m_enumLabelsPos = Alignment.Far;
+							m_listVisibleXAxes [ i ].m_enumLabelsPos = Alignment.Far;
 						}
 						else
 						{
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							fTotalLength2 += listXAxes_Height [ i ];
 
-							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 
 							if ( bXAxisTitleAutoplacement )
 							{
@@ -372,17 +372,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							if ( bXAxisTitleAutoplacement == true )
 							{
-								if ( listXAxes [ i ].m_title != null )
+								if ( m_listVisibleXAxes [ i ].m_title != null )
 								{
-									listXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+									m_listVisibleXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
 								}
-								if ( listXAxes [ i ].m_units != null )
+								if ( m_listVisibleXAxes [ i ].m_units != null )
 								{
-									listXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+									m_listVisibleXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
 								}
 							}
 
-							listXAxes [ i ].m_enumLabelsPos = Alignment.Far;
+							m_listVisibleXAxes [ i ].m_enumLabelsPos = Alignment.Far;
 						}
 						else
 						{
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							fTotalLength2 += listXAxes_Height [ i ];
 
-							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 
 							if ( bXAxisTitleAutoplacement == true )
 							{
@@ -445,31 +445,31 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					for ( int i = 0; i < iXAxesCount; i++ )
 					{
-						if ( listXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
+						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
 						{
 							++iCountTop_Explicit;
 							fTotalLength1 += listXAxes_Height [ i ];
 
 							if ( bXAxisTitleAutoplacement == true )
 							{
-								if ( listXAxes [ i ].m_title != null )
+								if ( m_listVisibleXAxes [ i ].m_title != null )
 								{
-									listXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+									m_listVisibleXAxes [ i ].m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
 								}
-								if ( listXAxes [ i ].m_units != null )
+								if ( m_listVisibleXAxes [ i ].m_units != null )
 								{
-									listXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
+									m_listVisibleXAxes [ i ].m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
 								}
 							}
 
-							listXAxes [ i ].m_enumLabelsPos = Alignment.Far;
+							m_listVisibleXAxes [ i ].m_enumLabelsPos = Alignment.Far;
 						}
 						else
 						{
 							++iCountBottom_Explicit;
 							fTotalLength2 += listXAxes_Height [ i ];
 
-							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = listXAxes [ i ];
+							ElvaRo.WPF.ChartingMVVM.Axes.AxisX ax = m_listVisibleXAxes [ i ];
 
 							if ( bXAxisTitleAutoplacement )
 							{
@@ -527,13 +527,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				float fTitleHeight = 0;
 
 				// Check chart title
-				if ( m_title != null && m_title.m_bVisible && !m_title.m_bTitleAngleChanged )
+				if ( m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser )
 				{
-					if ( m_title.m_fTitleRectHeight <= 0 )
+					if ( m_title.m_fAxisTitleSize <= 0 )
 					{
-						m_title.m_fTitleRectHeight = AxisBase.MeasureStringSize ( m_title.m_strTitleText, m_title.m_titleFont, m_title.m_dAngle, l_cachedFont ).Height;
+						m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, l_cachedFont ).Height;
 					}
-					fTitleHeight = m_title.m_fTitleRectHeight;
+					fTitleHeight = m_title.m_fAxisTitleSize;
 
 					if ( (int)m_title.m_enumAlign >= (int)ChartTitleAlignment.TopLeft && (int)m_title.m_enumAlign <= (int)ChartTitleAlignment.TopRight
 						&& m_title.m_strTitleText.Length > 0 )
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					for ( int i = 0; i < iXAxesCount; ++i )
 					{
-						if ( listXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Top )
+						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Top )
 						{
 							fTopMax += listXAxes_Height [ i ];
 						}
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					ElvaRo.WPF.ChartingMVVM.Axes.AxisY ay = m_viewXY.m_listYAxes [ i ];
 					if ( ay.m_bVisible == true )
 					{
-						string strMaximum = ay.CreateAxisYLabel ( ay.m_dMaximum );
+						string strMaximum = ay.DoFormatLabelValue ( ay.m_dMaximum );
 						string strMini;
 
 						// When the axis label is empty, the value is formatted directly. Auto
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if ( ay.m_bAutoFormatLabels )
 							{
-								string strUnits = AxisBase.CalculateBestUnits_General ( ay.m_dMaximum - ay.m_dMinimum );
+								string strUnits = AxisBase.GetTimeFormatByVisibleRange ( ay.m_dMaximum - ay.m_dMinimum );
 								strMaximum = ay.FormatAxisValue ( ay.m_dMaximum, strUnits, ay.m_strLabelsNumberFormat, true );
 							}
 							else
@@ -628,13 +628,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 									ay.m_strLabelsTimeFormat, ay.m_strLabelsNumberFormat, true );
 							}
 						}
-						strMini = ay.CreateAxisYLabel ( ay.m_dMinimum );
+						strMini = ay.DoFormatLabelValue ( ay.m_dMinimum );
 
 						if ( strMini == null || strMini.Length == 0 )
 						{
 							if ( ay.m_bAutoFormatLabels )
 							{
-								string strUnits = AxisBase.CalculateBestUnits_General ( ay.m_dMaximum - ay.m_dMinimum );
+								string strUnits = AxisBase.GetTimeFormatByVisibleRange ( ay.m_dMaximum - ay.m_dMinimum );
 								strMini = ay.FormatAxisValue ( ay.m_dMinimum, strUnits, ay.m_strLabelsNumberFormat, true );
 							}
 							else
@@ -650,18 +650,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ( ay.m_bReversed == true )
 						{
 							fMaxTopLabel = Math.Max ( fMaxTopLabel,
-								AxisBase.MeasureStringSize ( strMini, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
 
 							fMaxBottomLabel = Math.Max ( fMaxBottomLabel,
-								AxisBase.MeasureStringSize ( strMaximum, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
 						}
 						else
 						{
 							fMaxTopLabel = Math.Max ( fMaxTopLabel,
-								AxisBase.MeasureStringSize ( strMaximum, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+								AxisBase.CalculateSizeOfString ( strMaximum, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
 
 							fMaxBottomLabel = Math.Max ( fMaxBottomLabel,
-								AxisBase.MeasureStringSize ( strMini, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
+								AxisBase.CalculateSizeOfString ( strMini, fntt, ay.m_dLabelsAngle, l_cachedFont ).Height );
 						}
 					}
 				}
@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 
-			fBottom = s_iHeight - newBottom;
+			fBottom = m_iClientSizeH - newBottom;
 
 			// Bottom axes start at fBottom and move down, with y increasing. Top axes start at
 			// fTop and move up. Each step is the axis height plus the gap. With fBottom = 500,
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					for ( int i = 0; i < iXAxesCount; ++i )
 					{
-						if ( listXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
+						if ( m_listVisibleXAxes [ i ].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom )
 						{
 							fXAxesVerticalPositions [ i ] = sumLength7;
 							sumLength7 += listXAxes_Height [ i ] + fSpaceBetweenAxes;
@@ -835,14 +835,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Top and bottom are stored, and the graph area refreshed, before the Y axes are
 			// gathered and measured. So the Y pass starts from the new vertical margins.
-			s_iTopMargin = newTop;
+			m_iMarginTop = newTop;
 			s_iBottomMargin = newBottom;
 			m_viewXY.m_iMarginTop = newTop;
 			m_viewXY.m_iMarginBottom = newBottom;
 
 			if ( m_viewXY.IsInitialized () )
 			{
-				m_viewXY.UpdateGraphArea ( false );
+				m_viewXY.FreeAllSeriesDrawData ( false );
 			}
 
 			bool bUseYAxesAsYSegments = false;
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				yAutoPlacement = axisLayout.m_YAxisAutoPlacement;
 			}
 
-			listYAxes.Clear ();
+			m_listVisibleYAxes.Clear ();
 			listYAxes_Length.Clear ();
 
 			fLeftLength = 0;
@@ -866,18 +866,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if ( m_viewXY.m_listYAxes [ i ].m_bVisible )
 					{
-						listYAxes.Add ( m_viewXY.m_listYAxes [ i ] );
+						m_listVisibleYAxes.Add ( m_viewXY.m_listYAxes [ i ] );
 					}
 				}
 			}
 
-			iYAxesCount = listYAxes.Count;
+			iYAxesCount = m_listVisibleYAxes.Count;
 
 			double fPhL1 = 0, fPhL2 = 0;
 
 			axSegmentLists.Clear ();
 
-			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axy in listYAxes )
+			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axy in m_listVisibleYAxes )
 			{
 				axy.ResetValues ();
 			}
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					for ( int i = 0; i < iYAxesCount; ++i )
 					{
-						int iSegmentIndex = listYAxes [ i ].m_iSegmentIndex;
+						int iSegmentIndex = m_listVisibleYAxes [ i ].m_iSegmentIndex;
 
 						if ( !axSegmentLists.ContainsKey ( iSegmentIndex ) )
 						{
@@ -913,7 +913,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					for ( int i = 0; i < cntlt; ++i )
 					{
 						int j = lt [ i ];
-						ElvaRo.WPF.ChartingMVVM.Axes.AxisY ayy = listYAxes [ j ];
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisY ayy = m_listVisibleYAxes [ j ];
 
 						bool bRightAlignment = false;
 
@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				for ( int i = 0; i < iYAxesCount; ++i )
 				{
-					ElvaRo.WPF.ChartingMVVM.Axes.AxisY ayy = listYAxes [ i ];
+					ElvaRo.WPF.ChartingMVVM.Axes.AxisY ayy = m_listVisibleYAxes [ i ];
 
 					bool bRightAlignment = false;
 
@@ -978,9 +978,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					newRight = ( int )m_legendBoxSpace.m_fRightMax;
 			}
 
-			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in listYAxes )
+			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in m_listVisibleYAxes )
 			{
-				axisY.m_fLengthForStringLabel = axisY.CalculateYAxisXAxisLength ( true );
+				axisY.m_iLabelsDimensionsOnAxis = axisY.CalculateYAxisXAxisLength ( true );
 
 				double value = 0;
 
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				#region __OFF case__
 
-				double w = s_iWidth;
+				double w = m_iClientSizeW;
 				double ww = 0;
 				double mini = double.MaxValue;
 				int indMini = -1;
@@ -1061,18 +1061,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 				fYAxesHorizontalPositions = new float [ iYAxesCount ];
 			}
 
-			double[] diffY = new double [ listYAxes.Count ];
+			double[] diffY = new double [ m_listVisibleYAxes.Count ];
 
 			if ( bUseYAxesAsYSegments )
 			{
-				double[] minDiffXs = new double [ listYAxes.Count ];
-				double[] minDiffYs = new double [ listYAxes.Count ];
+				double[] minDiffXs = new double [ m_listVisibleYAxes.Count ];
+				double[] minDiffYs = new double [ m_listVisibleYAxes.Count ];
 
-				double[] maxDiffYs = new double [ listYAxes.Count ];
-				double[] maxDiffXs = new double [ listYAxes.Count ];
+				double[] maxDiffYs = new double [ m_listVisibleYAxes.Count ];
+				double[] maxDiffXs = new double [ m_listVisibleYAxes.Count ];
 
-				double[] diffXCur = new double [ listYAxes.Count ];
-				double[] diffYCur = new double [ listYAxes.Count ];
+				double[] diffXCur = new double [ m_listVisibleYAxes.Count ];
+				double[] diffYCur = new double [ m_listVisibleYAxes.Count ];
 
 				foreach ( int key in keysList )
 				{
@@ -1225,15 +1225,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Outermost X axis labels may need extra space at the sides
 				for ( int i = 0; i < iXAxesCount; i++ )
 				{
-					ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = listXAxes [ i ];
+					ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = m_listVisibleXAxes [ i ];
 					if ( axisX.m_bLabelsVisible )
 					{
 						// The first and last label values are reset, then the labels are measured
 						// again for the width left by the Y axis lengths. The outermost label
 						// lengths decide how far labels hang past the plot sides.
-						axisX.m_labelsCache.m_firstLabel.m_dValue = double.MinValue;
-						axisX.m_labelsCache.m_lastLabel.m_dValue = double.MinValue;
-						axisX.CalculateAxisXVerticalLength ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, l_cachedFont, ( int )( s_iWidth - fLeftAutoMargin - fRightAutoMargin ), true );
+						axisX.m_drawingSettings.m_firstLabel.m_dValue = double.MinValue;
+						axisX.m_drawingSettings.m_lastLabel.m_dValue = double.MinValue;
+						axisX.CalculateAxisXVerticalLength ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, l_cachedFont, ( int )( m_iClientSizeW - fLeftAutoMargin - fRightAutoMargin ), true );
 
 						float fFirstLabel = 0;
 						float fLastLabel = 0;
@@ -1283,15 +1283,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_title.m_enumAlign == ChartTitleAlignment.RightCenter ) )
 				{
 					float maxCurrentHeight = 0;
-					if ( m_title != null && m_title.m_bVisible && !m_title.m_bTitleAngleChanged )
+					if ( m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser )
 					{
 						// Side titles are measured again on every pass unless their angle was
 						// changed. Otherwise the stored height is used.
-						m_title.m_fTitleRectHeight =
-							AxisX.MeasureStringHeight ( m_title.m_strTitleText, m_title.m_titleFont,
+						m_title.m_fAxisTitleSize =
+							AxisX.MeasureStringHeight ( m_title.m_strTitleText, m_title.m_font,
 							m_title.m_dAngle, l_cachedFont );
 					}
-					maxCurrentHeight = m_title.m_fTitleRectHeight;
+					maxCurrentHeight = m_title.m_fAxisTitleSize;
 
 					if ( m_title.m_enumAlign == ChartTitleAlignment.LeftCenter )
 					{
@@ -1349,16 +1349,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// With manual margins the stored last position of each visible axis is cleared,
 				// and the applied flag is turned off once any visible axis exists.
-				for ( int i = 0; i < listYAxes.Count; ++i )
+				for ( int i = 0; i < m_listVisibleYAxes.Count; ++i )
 				{
-					listYAxes [ i ].ClearToBeenObjectLastPosition ();
+					m_listVisibleYAxes [ i ].ClearToBeenObjectLastPosition ();
 
 					bYAxesAutoPlacementApplied = false;
 				}
 			}
 
-			double dRightEdge = s_iWidth - newRight;
-			for ( int i = 0; i < listYAxes.Count; ++i )
+			double dRightEdge = m_iClientSizeW - newRight;
+			for ( int i = 0; i < m_listVisibleYAxes.Count; ++i )
 			{
 				double dOffset = diffY [ i ];
 				// Left axes are drawn at newLeft minus their offset and right axes at the right
@@ -1366,8 +1366,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				fYAxesHorizontalPositions [ i ] = ( float )( listValue [ i + 2 ] < 0.4 ? newLeft - dOffset : dRightEdge + dOffset );
 			}
 
-			s_iLeftMargin = newLeft;
-			s_iTopMargin = newTop;
+			m_iMarginLeft = newLeft;
+			m_iMarginTop = newTop;
 			s_iRightMargin = newRight;
 			s_iBottomMargin = newBottom;
 
@@ -1380,7 +1380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// reports the same condition.
 			if ( prevLeft != newLeft || prevRight != newRight || prevTop != newTop || prevBottom != newBottom )
 			{
-				m_viewXY.UpdateGraphArea ( false ); // New area
+				m_viewXY.FreeAllSeriesDrawData ( false ); // New area
 				return true;
 			}
 

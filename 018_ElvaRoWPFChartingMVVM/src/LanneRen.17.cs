@@ -27,8 +27,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float screenMinY = float.MaxValue;
 			float screenMaxX = float.MinValue;
 			float screenMaxY = float.MinValue;
-			MapLayer mapLayer = map.AreaLayers[layerIndex];
-			AxisX axisX = map.AxisX;
+			MapLayer mapLayer = map.m_aLayers[layerIndex];
+			AxisX axisX = map.m_xAxis;
 			ViewAspectRatio viewAspectRatio = ViewAspectRatio.Off;
 			if (map.MapView != null && map.View.m_zoomPanOptions != null)
 			{
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					RenderRoutines.GetRectangleCentre(region.rectFBoundingBox)
 				};
-				PointFloat titlePoint = m_viewXY.ProjChartCoordinatesToScreenCoordinates(centrePoints, projectionX, projectionY, minX, maxX, map.AxisX, axisY)[0];
+				PointFloat titlePoint = m_viewXY.ProjChartCoordinatesToScreenCoordinates(centrePoints, projectionX, projectionY, minX, maxX, map.m_xAxis, axisY)[0];
 
 				MapItemTooltip tooltip = new MapItemTooltip(region, null, region.m_strName, titlePoint, titleFont, titleColor, EngineColor.Empty, EngineColor.Empty, titleAngle, ref region.toolTipMapDimensions);
 				// reevaluateTooltips is shared by reference. Once one region sets it, it stays set
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								PointFloat[] screenPoints = null;
 								if (region.m_mapItemPolygons_Borders == null)
 								{
-									screenPoints = this.m_viewXY.ProjChartCoordinatesToScreenCoordinates(linePoints, projectionX, projectionY, minX, maxX, map.AxisX, axisY);
+									screenPoints = this.m_viewXY.ProjChartCoordinatesToScreenCoordinates(linePoints, projectionX, projectionY, minX, maxX, map.m_xAxis, axisY);
 									screenPoints = this.m_rd.FillOutliersEntirelyOutOfTheScreen(screenPoints);
 									int pointCount = screenPoints.Length;
 									for (int pointIndex = 0; pointIndex < pointCount; pointIndex++)
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 									}
 								}
-								if ((screenMaxX >= this.m_viewXY.QuantityRectangle.Left) && (screenMinX <= this.m_viewXY.QuantityRectangle.Right) && (screenMaxY >= this.m_viewXY.QuantityRectangle.Top) && (screenMinY <= this.m_viewXY.QuantityRectangle.Bottom))
+								if ((screenMaxX >= this.m_viewXY.m_drawRoundGraphRectInside.Left) && (screenMinX <= this.m_viewXY.m_drawRoundGraphRectInside.Right) && (screenMaxY >= this.m_viewXY.m_drawRoundGraphRectInside.Top) && (screenMinY <= this.m_viewXY.m_drawRoundGraphRectInside.Bottom))
 								{
 									if (screenPoints != null)
 									{
@@ -283,8 +283,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 					}
 
-					if (screenMaxX < m_viewXY.QuantityRectangle.Left || m_viewXY.QuantityRectangle.Right < screenMinX ||
-						screenMaxY < m_viewXY.QuantityRectangle.Top || m_viewXY.QuantityRectangle.Bottom < screenMinY)
+					if (screenMaxX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < screenMinX ||
+						screenMaxY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < screenMinY)
 					{
 						isFullyOutOfView = true;
 
@@ -560,51 +560,51 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			if (map.AreaLayers == null)
+			if (map.m_aLayers == null)
 			{
 				amxfm = true;
 				// Layers are created lazily and checked again, since creation may still leave them
 				// null.
 				CreateMapLayers();
 			}
-			if (map.AreaLayers == null)
+			if (map.m_aLayers == null)
 			{
 				amxfm = true;
 				return;
 			}
-			if (map.AxisX == null)
+			if (map.m_xAxis == null)
 			{
 				amxfm = true;
 				return;
 			}
-			if (map.AxisY == null)
+			if (map.m_yAxis == null)
 			{
 				amxfm = true;
 				return;
 			}
 			// A reversed Y axis renders in inverted screen coordinates. The state is reset to
 			// Screen at the end so later drawing is unaffected.
-			if (map.AxisY.m_bReversed == true)
+			if (map.m_yAxis.m_bReversed == true)
 			{
-				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.ScreenInverted);
+				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.None);
 			}
 			else
 			{
-				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Screen);
+				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
 			}
 			// CombinedLayers draws all layers through the cached back buffer. Otherwise every
 			// layer is drawn directly each time.
 			if (map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers)
 			{
-				m_rd.SetClipRect(m_viewXY.m_rectFQuantityArea);
-				RenderMapToBackBuffer(map, 0, (map.AreaLayers.Length - 1));
+				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
+				RenderMapToBackBuffer(map, 0, (map.m_aLayers.Length - 1));
 			}
 			else
 			{
-				m_rd.SetClipRect(m_viewXY.QuantityRectangle);
+				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				RenderMapLayersDirect(map);
 			}
-			m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Screen);
+			m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
 		}
 
 		/// <summary>
@@ -643,41 +643,41 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			if (map.AreaLayers == null)
+			if (map.m_aLayers == null)
 			{
 				amxfm = true;
 				CreateMapLayers();
 			}
-			if (map.AreaLayers == null)
+			if (map.m_aLayers == null)
 			{
 				amxfm = true;
 				return;
 			}
-			if (map.AxisX == null)
+			if (map.m_xAxis == null)
 			{
 				amxfm = true;
 				return;
 			}
-			if (map.AxisY == null)
+			if (map.m_yAxis == null)
 			{
 				amxfm = true;
 				return;
 			}
 			int seriesLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-			bool renderLayers = (map.m_mapType != MapType.None) && (map.AreaLayers != null);
+			bool renderLayers = (map.m_mapType != MapType.None) && (map.m_aLayers != null);
 			if (renderLayers)
 			{
-				m_rd.SetClipRect(m_viewXY.QuantityRectangle);
-				if (map.AxisY.m_bReversed ^ (map.AxisX.m_bReversed))
+				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.ScreenInverted);
+					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.None);
 				}
 				else
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Screen);
+					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
 				}
 				RenderMapToBackBuffer(map, 0, seriesLayerIndex - 1);
-				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Screen);
+				m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
 			}
 			if (m_viewXY.m_listXAxes != null)
 			{
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						if (sweepPart == 1)
 						{
-							axis.rectFQuantityOld = m_viewXY.QuantityRectangle;
+							axis.rectFQuantityOld = m_viewXY.m_drawRoundGraphRectInside;
 							m_rd.SetClipRect(axis.rectFQuantityOld);
 							RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, redraw);
 							m_rd.SetClipRect(RectangleRD.Empty);
@@ -709,9 +709,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// gap 10% and scroll position 105, old data is drawn from value 15 to
 							// the right edge. New data ends at 5, which leaves a 10-unit gap.
 							double scrollingPos = axis.m_dScrollPos - range + gap;
-							axis.rectFQuantityOld.X = MathRoutines.RoundToInt(axis.AxisValueToPixel(scrollingPos, false, null));
-							axis.rectFQuantityOld.Y = m_viewXY.QuantityRectangle.Y;
-							axis.rectFQuantityOld.Height = m_viewXY.QuantityRectangle.Height;
+							axis.rectFQuantityOld.X = MathRoutines.RoundToInt(axis.ValueToCoordNonDPI(scrollingPos, false, null));
+							axis.rectFQuantityOld.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+							axis.rectFQuantityOld.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
 							axis.rectFQuantityOld.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.rectFQuantityOld.X;
 							if (axis.rectFQuantityOld.Width > 0f)
 							{
@@ -722,13 +722,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 								axis.rectFQuantityOld.Width = m_iClientSizeW - axis.rectFQuantityOld.X;
 								m_rd.SetClipRect(RectangleRD.Empty);
 							}
-							var quantityRectangle = m_viewXY.QuantityRectangle;
+							var quantityRectangle = m_viewXY.m_drawRoundGraphRectInside;
 							axis.rectFQuantityNew.X = quantityRectangle.X;
 							axis.rectFQuantityNew.Y = quantityRectangle.Y;
 							axis.rectFQuantityNew.Height = quantityRectangle.Height;
 							// Pixel where the new data ends, found by wrapping the scroll position
 							// back by one range.
-							int newDataEnd = MathRoutines.RoundToInt(axis.AxisValueToPixel(axis.m_dScrollPos - range, false, null));
+							int newDataEnd = MathRoutines.RoundToInt(axis.ValueToCoordNonDPI(axis.m_dScrollPos - range, false, null));
 							int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
 							// If the new data plus the pixel gap would run past the right plot
 							// edge, the new clip rectangle's start moves right by the overflow so
@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					else
 					{
 						// Non-sweeping axes render once over the whole quantity rectangle.
-						axis.rectFQuantityOld = m_viewXY.QuantityRectangle;
+						axis.rectFQuantityOld = m_viewXY.m_drawRoundGraphRectInside;
 						m_rd.SetClipRect(axis.rectFQuantityOld);
 						RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, redraw);
 						m_rd.SetClipRect(RectangleRD.Empty);
@@ -760,16 +760,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (renderLayers)
 			{
-				m_rd.SetClipRect(m_viewXY.QuantityRectangle);
-				if (map.AxisY.m_bReversed ^ (map.AxisX.m_bReversed))
+				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.ScreenInverted);
+					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.None);
 				}
 				else
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Screen);
+					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Counterclockwise);
 				}
-				RenderMapLayers(map, seriesLayerIndex, (map.AreaLayers.Length - 1));
+				RenderMapLayers(map, seriesLayerIndex, (map.m_aLayers.Length - 1));
 				RenderHighlightedArea(map);
 			}
 		}
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 			PrepareMapShapes(map);
-			RenderMapLayers(map, 0, (map.AreaLayers.Length - 1));
+			RenderMapLayers(map, 0, (map.m_aLayers.Length - 1));
 			RenderHighlightedArea(map);
 		}
 
@@ -795,12 +795,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			RectangleRD targetRectangle = new RectangleRD(m_viewXY.QuantityRectangle.Location, m_viewXY.QuantityRectangle.Size);
+			RectangleRD targetRectangle = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location, m_viewXY.m_drawRoundGraphRectInside.Size);
 			// An existing buffer is only redrawn. If drawing it fails, the buffer is disposed and
 			// nothing is drawn on this call.
 			if ((0 <= map.m_iBackBufferIndex))
 			{
-				if (this.m_rd.DrawBackBuffer(map.m_iBackBufferIndex, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
+				if (this.m_rd.DrawMapTexture(map.m_iBackBufferIndex, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
 				{
 					this.RenderHighlightedArea(map);
 					return;
@@ -808,21 +808,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RenderRoutines.DisposeBackBuffer(this, ref map.m_iBackBufferIndex);
 				return;
 			}
-			map.m_iBackBufferIndex = this.m_rd.CreateBackBuffer(m_iClientSizeW, m_iClientSizeH);
+			map.m_iBackBufferIndex = this.m_rd.CreateNewRenderTarget(m_iClientSizeW, m_iClientSizeH);
 			// The current render target is saved so it can be restored after the layers are drawn
 			// into the buffer.
 			int previousRenderTarget = this.m_rd.GetRenderTarget();
 			this.m_rd.SetRenderTarget(0, ref map.m_iBackBufferIndex, false);
 			// A transparent clear lets uncovered areas show what lies beneath the buffer.
 			this.m_rd.Clear(ColorRD.Transparent, 0f, 0);
-			RectangleRD quantityArea = new RectangleRD(m_viewXY.m_rectFQuantityArea.Location, m_viewXY.m_rectFQuantityArea.Size);
+			RectangleRD quantityArea = new RectangleRD(m_viewXY.m_drawRoundGraphRect.Location, m_viewXY.m_drawRoundGraphRect.Size);
 			// The quantity area is moved by one pixel up and left only while RenderQuantityArea
 			// draws. It is restored before it is used as the clip.
-			m_viewXY.m_rectFQuantityArea = new RectangleRD(m_viewXY.m_rectFQuantityArea.X - 1f, m_viewXY.m_rectFQuantityArea.Y - 1f, m_viewXY.m_rectFQuantityArea.Width, m_viewXY.m_rectFQuantityArea.Height);
-			RenderQuantityArea();
-			m_viewXY.m_rectFQuantityArea = quantityArea;
+			m_viewXY.m_drawRoundGraphRect = new RectangleRD(m_viewXY.m_drawRoundGraphRect.X - 1f, m_viewXY.m_drawRoundGraphRect.Y - 1f, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height);
+			DrawGraphBackground();
+			m_viewXY.m_drawRoundGraphRect = quantityArea;
 			PrepareMapShapes(map);
-			m_rd.SetClipRect(m_viewXY.m_rectFQuantityArea);
+			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
 			RenderMapLayers(map, firstLayerIndex, lastLayerIndex);
 			// Intensity series are drawn into the buffer only in CombinedLayers mode with index
 			// -1.
@@ -831,9 +831,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RenderIntensitySeries(map);
 			}
 			// Queued drawing is flushed before switching targets so it lands in the buffer.
-			m_rd.Flush(false);
+			m_rd.EnableAntiAlias(false);
 			m_rd.SetRenderTarget(0, ref previousRenderTarget, true);
-			if (m_rd.DrawBackBuffer(map.m_iBackBufferIndex, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
+			if (m_rd.DrawMapTexture(map.m_iBackBufferIndex, 0, 0, m_iClientSizeW, m_iClientSizeH, ref targetRectangle))
 			{
 				RenderHighlightedArea(map);
 				return;
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (map.HighlightedArea != null)
 			{
-				m_rd.SetClipRect(m_viewXY.QuantityRectangle);
+				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				if (map.HighlightedArea is Region)
 				{
 					if (map.m_mouseOverHighLight == Highlight.Blink)
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						amwyt.Color = map.m_colorSimpleHighlight;
 					}
-					this.RenderRegion(map, map.HighlightedAreaLayer, false, map.FrameColorArea, true, map.HighlightedArea as Region);
+					this.RenderRegion(map, map.m_mouseOverLayer, false, map.FrameColorArea, true, map.HighlightedArea as Region);
 					return;
 				}
 				if (map.HighlightedArea is Line)
@@ -876,9 +876,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Each shape is recoloured only for this draw. Its original colour is
 						// restored so the cached shape keeps its normal look.
-						int originalColor = m_rd.SetShapeColor(line.Shapes[i], highlightColor);
-						m_rd.DrawShape(line.Shapes[i]);
-						m_rd.SetShapeColor(line.Shapes[i], originalColor);
+						int originalColor = m_rd.ChangeVerticeColors2D(line.Shapes[i], highlightColor);
+						m_rd.DrawWithDrawData(line.Shapes[i]);
+						m_rd.ChangeVerticeColors2D(line.Shapes[i], originalColor);
 					}
 				}
 			}

@@ -515,8 +515,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // axisArea spans the plot horizontally over this axis's segment, and
                             // it is used as the clip for strips and grid lines.
                             RectangleRD axisArea = new RectangleRD((float)m_iMarginLeft, fMainTop,
-                                (float)(m_iClientSizeW - m_iMarginLeft - (amxgi)), fMainHeight);
-                            axisArea.amvlm(m_viewXY.m_drawRoundGraphRectInside);
+                                (float)(m_iClientSizeW - m_iMarginLeft - (m_iMarginRight)), fMainHeight);
+                            axisArea.Intersect(m_viewXY.m_drawRoundGraphRectInside);
                             if (bUpdateAxisGrid)
                             {
                                 if (axisGridStrips == XYAxisGridStrips.Both || axisGridStrips == XYAxisGridStrips.Y)
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                             RectangleRD rrd;
                                                             rrd = new RectangleRD();
                                                             rrd.X = m_iMarginLeft;
-                                                            rrd.Width = (m_iClientSizeW - amxgi - m_iMarginLeft);
+                                                            rrd.Width = (m_iClientSizeW - m_iMarginRight - m_iMarginLeft);
                                                             rrd.Height = Math.Abs(yRectangleStartValue - yRectangleEndValue);
                                                             rrd.Y = Math.Min(yRectangleStartValue, yRectangleEndValue);
                                                             this.amxfy.Add(rrd);
@@ -634,8 +634,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             RectangleRD rect;
                                             rect = new RectangleRD();
                                             rect.X = m_iMarginLeft;
-                                            rect.Y = amxgh;
-                                            rect.Width = (m_iClientSizeW - amxgi - m_iMarginLeft);
+                                            rect.Y = m_iMarginTop;
+                                            rect.Width = (m_iClientSizeW - m_iMarginRight - m_iMarginLeft);
                                             int i = foundTwo; //which one to draw.
                                             // Clearing here leaves only this axis's strips in
                                             // amxfy, even when earlier axes in this call added
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             RectangleRD rectClippingRectState = this.m_rd.GetClipRect();
                                             this.m_rd.SetClipRect(axisArea);
                                             global::ElvaRo.RenderingEngine.DrawData taso = this.m_rd.MakeRectListDrawData(this.amxfy.ToArray(), axisState.amykj.anflq,
-                                                axisState.amykj.anflq, tasil.None, 0, axisState.amykj.anflq); // draw gridlines
+                                                axisState.amykj.anflq, Direction.None, 0, axisState.amykj.anflq); // draw gridlines
                                             this.m_rd.DrawWithDrawData(taso);
                                             global::ElvaRo.RenderingEngine.DrawData.Dispose(taso);
                                             this.m_rd.SetClipRect(rectClippingRectState);

@@ -396,21 +396,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yAxis.m_miniScale.m_labelY.m_color,
                             (global::ElvaRo.RenderingDefinitions.Alignment)yLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)yLabelVertAlign,
                             yAxis.m_miniScale.m_labelY.m_dAngle,
-                            ref yAxis.m_miniScale.m_labelY.amvlr);
+                            ref yAxis.m_miniScale.m_labelY.m_rectTextMeasured);
                         texts.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.amzru(yLabelItem));
                         texts.Add(yLabelItem);
 
                         // The size is measured again after the item is built. The background
                         // rectangle is centred on the item's centre with this size, and it is
                         // rotated about its centre by the label angle.
-                        yAxis.m_miniScale.m_labelY.amvlr = amxcp(yLabelString, yLabelFont);
+                        yAxis.m_miniScale.m_labelY.m_rectTextMeasured = amxcp(yLabelString, yLabelFont);
 
                         PointFloat yLabelCenter = amxqe(yLabelItem, amxcp);
                         ElvaRo.RenderingDefinitions.RectangleRD yLabelRect = new RenderingDefinitions.RectangleRD(
-                            yLabelCenter.X - yAxis.m_miniScale.m_labelY.amvlr.Width / 2,
-                            yLabelCenter.Y - yAxis.m_miniScale.m_labelY.amvlr.Height / 2,
-                            yAxis.m_miniScale.m_labelY.amvlr.Width,
-                            yAxis.m_miniScale.m_labelY.amvlr.Height);
+                            yLabelCenter.X - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2,
+                            yLabelCenter.Y - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2,
+                            yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width,
+                            yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height);
                         amxwq(yLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
                             yAxis.m_miniScale.m_labelY.m_fill,
                             false,
@@ -517,19 +517,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yAxis.m_miniScale.m_labelX.m_color,
                             (global::ElvaRo.RenderingDefinitions.Alignment)xLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)xLabelVertAlign,
                             yAxis.m_miniScale.m_labelX.m_dAngle,
-                            ref yAxis.m_miniScale.m_labelX.amvlr);
+                            ref yAxis.m_miniScale.m_labelX.m_rectTextMeasured);
                         texts.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.amzru
                             (xLabelItem));
                         texts.Add(xLabelItem);
 
-                        yAxis.m_miniScale.m_labelX.amvlr = amxcp(xLabelString, xLabelFont);
+                        yAxis.m_miniScale.m_labelX.m_rectTextMeasured = amxcp(xLabelString, xLabelFont);
 
                         PointFloat xLabelCenter = amxqe(xLabelItem, amxcp);
                         ElvaRo.RenderingDefinitions.RectangleRD xLabelRect = new RenderingDefinitions.RectangleRD(
-                            xLabelCenter.X - yAxis.m_miniScale.m_labelX.amvlr.Width / 2,
-                            xLabelCenter.Y - yAxis.m_miniScale.m_labelX.amvlr.Height / 2,
-                            yAxis.m_miniScale.m_labelX.amvlr.Width,
-                            yAxis.m_miniScale.m_labelX.amvlr.Height);
+                            xLabelCenter.X - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2,
+                            xLabelCenter.Y - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2,
+                            yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width,
+                            yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height);
                         amxwq(xLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
                             yAxis.m_miniScale.m_labelX.m_fill,
                             false,
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzsn, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMinorOptions),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
-                    axis.m_triggering.m_staticXGridMinorOptions.m_color.amvqd(),
+                    axis.m_triggering.m_staticXGridMinorOptions.m_color.ToArgb(),
                     global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
             }
 
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Each strip geometry is released right after it is passed to amwbh. amwbl is
                     // called only if any strip was used.
-                    global::ElvaRo.RenderingEngine.DrawData geometry = m_rd.angcu(strip.DrawRectangle, 0, new ColorRD(255, 255, 255, 255));
+                    global::ElvaRo.RenderingEngine.DrawData geometry = m_rd.MakeRectangleRotatedDrawData(strip.DrawRectangle, 0, new ColorRD(255, 255, 255, 255));
                     m_rd.DrawDataAsStencil(geometry);
                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref geometry);
                 }
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzso, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMajorOptions),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
-                    axis.m_triggering.m_staticXGridMajorOptions.m_color.amvqd(),
+                    axis.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(),
                     global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
             }
 
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amxgk and amxgt are read in parallel by i, so both must hold at least amxgs entries.
             for (int i = 0; i < amxgs; i++)
             {
-                Axes.AxisX xAxis = amxgk[i];
+                Axes.AxisX xAxis = m_listVisibleXAxes[i];
                 float position = amxgt[i];
 
                 if (null != xAxis)

@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         labelRect.Location = new PointFloat((int)labelX, (int)posY);
         // An intermediate label is added only when amvlm does not reject its rectangle against the
         // labels collected so far, and only when that step asks for a label.
-        if (stepIndex < count - 1 && !amvlm(textParts, labelRect)) {
+        if (stepIndex < count - 1 && !Intersect(textParts, labelRect)) {
           if (steps[stepIndex - 1].m_bShowLegendLabel) {
             textParts.Add(new global::taspu(label, labelRect, false));
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
@@ -446,8 +446,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
             lastLabelY -= (lastLabelRect.Height / 2f);
           }
           lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
-          if (steps[stepIndex - 1].m_bShowLegendLabel && !amvlm(textParts, labelRect)) {
-            if (!amvlm(new List<global::taspu> { new global::taspu(label, labelRect, false) }, lastLabelRect)) {
+          if (steps[stepIndex - 1].m_bShowLegendLabel && !Intersect(textParts, labelRect)) {
+            if (!Intersect(new List<global::taspu> { new global::taspu(label, labelRect, false) }, lastLabelRect)) {
               textParts.Add(new global::taspu(label, labelRect, false));
               renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
             }

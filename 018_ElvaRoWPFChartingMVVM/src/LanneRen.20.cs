@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     x = labelPosition.X;
                 }
                 double value = labelValues[valueIndex];
-                string valueText = axis.anezo(value);
+                string valueText = axis.GetAxisEndPointLabelFormat(value);
                 string labelText = axis.FormatAxisValue(value, valueFormat, valueText, true);
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, axisTitle, labelText, labelPosition, font, color, firstLayout, secondLayout, axis.m_dLabelsAngle, ref bounds);
                 RectangleRD labelRect = label.m_rectFTextMeasured;
@@ -51,13 +51,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD existingRect = existing.m_rectFTextMeasured;
                     if (existingRect.IsEmpty)
                     {
-                        existingRect = m_rd.amwcd(existing.amvlq, font);
+                        existingRect = m_rd.MeasureString(existing.m_strText, font);
                     }
                     // Existing labels are placed the same way, so both boxes are compared on one
                     // basis.
                     existingRect.X = existing.m_pnLocation.X - existingRect.Width / 2f;
                     existingRect.Y = existing.m_pnLocation.Y;
-                    if (labelRect.amvll(existingRect))
+                    if (labelRect.IntersectsWith(existingRect))
                     {
                         overlaps = true;
                         break;

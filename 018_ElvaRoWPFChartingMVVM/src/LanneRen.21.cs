@@ -850,13 +850,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Inset by 1 px so the base axis colour stays as a border around the
 						// highlight.
 						m_rd.DrawRect(new RectangleRD(rcAxisLine.X + 1f, rcAxisLine.Y + 1f, rcAxisLine.Width - 2f, rcAxisLine.Height - 2f),
-							xAxis.AxisColor.Blend(ColorRD.White, 50d));
+							xAxis.AxisColor.CalculateGradient(ColorRD.White, 50d));
 					}
 					else if (xAxis.m_mouseHighlight == Highlight.Blink)
 					{
 						m_iBlinkCounter++;
 						m_rd.DrawRect(new RectangleRD(rcAxisLine.X + 1f, rcAxisLine.Y + 1f, rcAxisLine.Width - 2f, rcAxisLine.Height - 2f),
-							xAxis.AxisColor.Blend(m_blinkColor, 50d));
+							xAxis.AxisColor.CalculateGradient(m_blinkColor, 50d));
 					}
 				}
 
@@ -1079,7 +1079,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// Text size is measured once and kept until it is reset to Empty.
 					if (xAxis.m_title.TextSize == RectangleRD.Empty)
 					{
-						xAxis.m_title.TextSize = getFormattedText(xAxis.m_title.m_strTitleText, xAxis.m_title.TextFont);
+						xAxis.m_title.TextSize = getFormattedText(xAxis.m_title.m_strTitleText, xAxis.m_title.SharedFont);
 					}
 
 					LabelDrawInfo oTitleInfo = InitializeAxisTitlePosition(
@@ -1090,7 +1090,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					// mouse highlight
 					if (m_viewXY.m_oHit.m_oCursorPosition == (object)xAxis.m_title
-						&& xAxis.m_title.m_mouseHighlight != Highlight.Off)
+						&& xAxis.m_title.m_mouseHighlight != Highlight.None)
 					{
 						oTitleInfo.Color = fnAssignAxisTextMouseStrokeColor(xAxis.m_title);
 					}
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (xAxis.m_units.TextSize == RectangleRD.Empty)
 					{
 						xAxis.m_units.TextSize = getFormattedText(xAxis.m_units.m_strTitleText,
-						xAxis.m_units.TextFont);
+						xAxis.m_units.SharedFont);
 					}
 					LabelDrawInfo oTitleInfo = InitializeAxisTitlePosition(
 						xAxis, xAxis.m_units, fAxisYPos, ref oOtherLabelList, true);
@@ -1154,7 +1154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					// mouse highlight
 					if (m_viewXY.m_oHit.m_oCursorPosition == (object)xAxis.m_units
-						&& xAxis.m_units.m_mouseHighlight != Highlight.Off)
+						&& xAxis.m_units.m_mouseHighlight != Highlight.None)
 					{
 						oTitleInfo.Color = fnAssignAxisTextMouseStrokeColor(xAxis.m_units);
 					}

@@ -107,7 +107,7 @@ public partial class LightningChart : IWeakEventListener
         // reused on later calls.
         if (amxfv == null)
         {
-            this.m_rd.CreateStencilState(this.m_viewXY.m_rectGraphArea, 0.0, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, ref amxfv);
+            this.m_rd.CreateStencilState(this.m_viewXY.m_drawRoundGraphRectInside, 0.0, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, ref amxfv);
         }
 
         foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries in listIntensitySeries)
@@ -615,13 +615,13 @@ public partial class LightningChart : IWeakEventListener
                                     {
                                         if (0 < intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
                                         {
-                                            m_rd.DrawBuffer(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
+                                            m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
                                         }
                                     }
                                 }
                                 if (iLayer == 1 && intensitySeries.m_trianglesForWireframeVertices2D != null)
                                 {
-                                    m_rd.DrawBuffer(intensitySeries.m_trianglesForWireframeVertices2D);
+                                    m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices2D);
                                 }
                             }
                             else if (intensitySeries.m_wireframeType == SurfaceWireframeType.WireframeSourcePointColored ||
@@ -634,13 +634,13 @@ public partial class LightningChart : IWeakEventListener
                                     {
                                         if (0 < intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
                                         {
-                                            m_rd.DrawBuffer(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
+                                            m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
                                         }
                                     }
                                 }
                                 if (iLayer == 1 && intensitySeries.m_trianglesForWireframeVertices2D != null)
                                 {
-                                    m_rd.DrawBuffer(intensitySeries.m_trianglesForWireframeVertices2D);
+                                    m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices2D);
                                 }
                             }
                             else if (
@@ -673,13 +673,13 @@ public partial class LightningChart : IWeakEventListener
                                         {
                                             if (0 < intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
                                             {
-                                                m_rd.DrawBuffer(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
+                                                m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
                                             }
                                         }
                                     }
                                     if (iLayer == 1 && intensitySeries.m_trianglesForWireframeVertices2D != null)
                                     {
-                                        m_rd.DrawBuffer(intensitySeries.m_trianglesForWireframeVertices2D);
+                                        m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices2D);
                                     }
                                     // The effect and the program binding are released so the
                                     // contour draws below start without them.
@@ -694,13 +694,13 @@ public partial class LightningChart : IWeakEventListener
                                         {
                                             if (0 < intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
                                             {
-                                                m_rd.DrawBuffer(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
+                                                m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
                                             }
                                         }
                                     }
                                     if (iLayer == 1 && intensitySeries.m_trianglesForWireframeVertices2D != null)
                                     {
-                                        m_rd.DrawBuffer(intensitySeries.m_trianglesForWireframeVertices2D);
+                                        m_rd.DrawWithDrawData(intensitySeries.m_trianglesForWireframeVertices2D);
                                     }
                                 }
                             }
@@ -754,7 +754,7 @@ public partial class LightningChart : IWeakEventListener
 
                                     foreach (RenderHandle tricont in intensitySeries.m_trianglesForContours[iSelectedTriangleModifIndex].m_verticeComponents)
                                     {
-                                        m_rd.DrawBuffer(tricont);
+                                        m_rd.DrawWithDrawData(tricont);
                                     }
 
                                     m_rd.UpdateStateConstants();
@@ -839,7 +839,7 @@ public partial class LightningChart : IWeakEventListener
                                 RenderHandle.DestroyHandle(ref hLabelStencil);
                                 foreach (RenderHandle tricont in intensitySeries.m_trianglesForContours2D)
                                 {
-                                    m_rd.DrawBuffer(tricont);
+                                    m_rd.DrawWithDrawData(tricont);
                                 }
 
                                 m_rd.UpdateStateConstants();
@@ -893,14 +893,14 @@ public partial class LightningChart : IWeakEventListener
                                 if (0 < intensitySeries.m_trianglesForAxisVertices[iSelectedTriangleModifIndex].m_verticeComponents.Count)
                                 {
                                     this.m_rd.SetColorMask(true);
-                                    m_rd.DrawBuffer(intensitySeries.m_trianglesForAxisVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
+                                    m_rd.DrawWithDrawData(intensitySeries.m_trianglesForAxisVertices[iSelectedTriangleModifIndex].m_verticeComponents[0]);
                                     this.m_rd.SetColorMask(false);
                                 }
                             }
                             else if (intensitySeries.m_trianglesForAxisVertices2D != null)
                             {
                                 this.m_rd.SetColorMask(true);
-                                m_rd.DrawBuffer(intensitySeries.m_trianglesForAxisVertices2D);
+                                m_rd.DrawWithDrawData(intensitySeries.m_trianglesForAxisVertices2D);
                                 this.m_rd.SetColorMask(false);
                             }
                             m_rd.UpdateStateConstants();
@@ -1075,17 +1075,17 @@ public partial class LightningChart : IWeakEventListener
                         SamplerAddressMode previousAdressVMode = SamplerAddressMode.Wrap;
                         int previousBorderColor = 0;
 
-                        if (this.m_rd.IsRenderingContextCreated())
+                        if (this.m_rd.SupportGettingSamplerState())
                         {
                             previousAddressUMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressU);
                             previousAdressVMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
-                            previousBorderColor = m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
+                            previousBorderColor = m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
                         }                        
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, SamplerAddressMode.Border);
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, 0);
                         
-                        m_rd.DrawBuffer(gridSeries.m_discreteTriangles);
+                        m_rd.DrawWithDrawData(gridSeries.m_discreteTriangles);
                                 
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, previousAddressUMode);
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, previousAdressVMode);
@@ -1101,14 +1101,14 @@ public partial class LightningChart : IWeakEventListener
                     // modification has a buffer.
                     if (intensitySeries.m_renderingDescriptionForVerticesAndIndices3D != null)
                     {
-                        m_rd.WLDrawSignalDataIndices(intensitySeries.m_renderingDescriptionForVerticesAndIndices3D, intensitySeries.m_trianglesForIntensityVerticesIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
+                        m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_renderingDescriptionForVerticesAndIndices3D, intensitySeries.m_trianglesForIntensityVerticesIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
                     }
                     else
                     {
                         int selectedTriangleModifIndex = intensitySeries.GetSelectedTriangleModifIndex();
                         if (intensitySeries.m_trianglesForIntensityVertices[selectedTriangleModifIndex].m_verticeComponents.Count > 0)
                         {
-                            m_rd.DrawBuffer(intensitySeries.m_trianglesForIntensityVertices[selectedTriangleModifIndex].m_verticeComponents[0]);
+                            m_rd.DrawWithDrawData(intensitySeries.m_trianglesForIntensityVertices[selectedTriangleModifIndex].m_verticeComponents[0]);
                         }
                     }
                 }
@@ -1119,14 +1119,14 @@ public partial class LightningChart : IWeakEventListener
                 // index set.
                 if (intensitySeries.m_trianglesForIntensityVerticesOversampledIndices != null)
                 {
-                    m_rd.WLDrawSignalDataIndices(intensitySeries.m_renderingDescriptionForVerticesAndIndices3D, intensitySeries.m_trianglesForIntensityVerticesOversampledIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
+                    m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_renderingDescriptionForVerticesAndIndices3D, intensitySeries.m_trianglesForIntensityVerticesOversampledIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
                 }
                 else
                 {
                     int selectedTriangleModifIndex = intensitySeries.GetSelectedTriangleModifIndex();
                     if (intensitySeries.m_trianglesForIntensityVerticesOversampled[selectedTriangleModifIndex].m_verticeComponents.Count > 0)
                     {
-                        m_rd.DrawBuffer(intensitySeries.m_trianglesForIntensityVerticesOversampled[selectedTriangleModifIndex].m_verticeComponents[0]);
+                        m_rd.DrawWithDrawData(intensitySeries.m_trianglesForIntensityVerticesOversampled[selectedTriangleModifIndex].m_verticeComponents[0]);
                     }
                 }
             }
@@ -1145,17 +1145,17 @@ public partial class LightningChart : IWeakEventListener
                         SamplerAddressMode previousAdressVMode = SamplerAddressMode.Wrap;
                         int previousBorderColor = 0;
 
-                        if (this.m_rd.IsRenderingContextCreated())
+                        if (this.m_rd.SupportGettingSamplerState())
                         {
                             previousAddressUMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressU);
                             previousAdressVMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
-                            previousBorderColor = m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
+                            previousBorderColor = m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
                         }
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, SamplerAddressMode.Border);
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, 0);
 
-                        m_rd.DrawBuffer(gridSeries.m_discreteTriangles2D);
+                        m_rd.DrawWithDrawData(gridSeries.m_discreteTriangles2D);
 
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, previousAddressUMode);
                         m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, previousAdressVMode);
@@ -1169,11 +1169,11 @@ public partial class LightningChart : IWeakEventListener
                 {
                     if (intensitySeries.m_renderingDescriptionForVerticesAndIndices2D != null)
                     {
-                        m_rd.WLDrawSignalDataIndices(intensitySeries.m_renderingDescriptionForVerticesAndIndices2D, intensitySeries.m_trianglesForIntensityVertices2DIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
+                        m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_renderingDescriptionForVerticesAndIndices2D, intensitySeries.m_trianglesForIntensityVertices2DIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
                     }
                     else
                     {
-                        m_rd.DrawBuffer(intensitySeries.m_trianglesForIntensityVertices2D);
+                        m_rd.DrawWithDrawData(intensitySeries.m_trianglesForIntensityVertices2D);
                     }
                 }
             }
@@ -1181,11 +1181,11 @@ public partial class LightningChart : IWeakEventListener
             {
                 if (intensitySeries.m_trianglesForIntensityVertices2DOversampledIndices != null)
                 {                    
-                    m_rd.WLDrawSignalDataIndices(intensitySeries.m_renderingDescriptionForVerticesAndIndices2D, intensitySeries.m_trianglesForIntensityVertices2DOversampledIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
+                    m_rd.DrawWithVertexAndIndexBufferData(intensitySeries.m_renderingDescriptionForVerticesAndIndices2D, intensitySeries.m_trianglesForIntensityVertices2DOversampledIndices, intensitySeries.m_staticSurfaceDrawDataType, intensitySeries.m_renderingCollection);
                 }
                 else
                 {
-                    m_rd.DrawBuffer(intensitySeries.m_trianglesForIntensityVertices2DOversampled);
+                    m_rd.DrawWithDrawData(intensitySeries.m_trianglesForIntensityVertices2DOversampled);
                 }
             }
         }

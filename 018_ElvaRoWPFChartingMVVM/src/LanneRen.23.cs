@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if(axisX.ScrollPosition != 0)
                 {
-                    m_rd.angbm();
+                    m_rd.ChangeGeometryShader();
                 }
             }
             int lineIndex = series.anckg();
@@ -344,8 +344,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// First point is the point to continue from when calling GetLineDataPoints
 				bool continueFromFirst = ( lastSegmentCount > 0 || series.ancdb == -2 );
 
-				bool appendMode = series.ancua();
-				bool trackIndices = series.ancty() && series is FreeformPointLineSeries;
+				bool appendMode = series.IsDataBreakingEnabled();
+				bool trackIndices = series.HasUserDefinedColorShapingHandler() && series is FreeformPointLineSeries;
 
 				List<int[]> pointIndices = null;
 
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						clearMode = 2;
 					}
-					List<PointFloat[]> lineSegments = series.angof( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, trackIndices, out pointIndices, true );
+					List<PointFloat[]> lineSegments = series.GetLineCoordinates( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, trackIndices, out pointIndices, true );
 
 					// Update all
 					segmentsChanged = ( lastSegmentCount != series.ancdb || series is FreeformPointLineSeries );
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         segmentIndices = pointIndices[ i ];
                                     }
-                                    int[] segmentMap = series.anctz( ref points, dataIndex, shiftedLinear, xOffsetable, ref segmentIndices );
+                                    int[] segmentMap = series.NotifyCustomColoringAndShaping( ref points, dataIndex, shiftedLinear, xOffsetable, ref segmentIndices );
 
                                     bool simpleLine = true;
                                     // A segment map from anctz switches lines wider than 1 to the
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         else if ( series.m_mouseHighlight == Highlight.Simple )
                                         {
-                                            lineColor = series.m_lineStyle.m_color.CalculateGradient( ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amysl ), 50 ).amvqd();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient( ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.SimpleHighlightGradient ), 50 ).ToArgb();
                                             lineWidth = ( (float)series.m_lineStyle.m_dWidth + 2.0f );
                                             series.amyys = true;
                                         }
@@ -522,13 +522,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         // Render type of the first stored primary object, or 0
                                         // when there is none.
-                                        renderType = ( 0 < series.ancsw[ lineIndex ].amzoq.Count ? (tasjg)m_rd.anggv( series.ancsw[ lineIndex ].amzoq[ 0 ] ) : 0 );
+                                        renderType = ( 0 < series.ancsw[ lineIndex ].amzoq.Count ? (tasjg)m_rd.GetDDType( series.ancsw[ lineIndex ].amzoq[ 0 ] ) : 0 );
                                     }
                                     else
                                     {
                                         if ( series.ancsx != null && 0 < series.ancsx.Count )
                                         {
-                                            renderType = m_rd.anggv( series.ancsx[ 0 ] );
+                                            renderType = m_rd.GetDDType( series.ancsx[ 0 ] );
                                         }
                                     }
                                     // A non-zero existing render type that differs from the one
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								shiftedLine = m_rd.ShiftDataX(series.ancsw[lineIndex].amzoq, pixelOffset);
 
-								series.ancue( lineIndex, pixelOffset );
+								series.PutRightByDelta( lineIndex, pixelOffset );
 							}
 							else
 							{
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									pixelOffset, true );
 								}
 
-								series.ancue( lineIndex, pixelOffset );
+								series.PutRightByDelta( lineIndex, pixelOffset );
 							}
 							if ( shiftedLine != null )
 							{
@@ -687,18 +687,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 
 							// Don't change color if terminal point
-							if ( updateLineColor && m_rd.angds( firstLine ) )
+							if ( updateLineColor && m_rd.IsDrawDataTooBigForVertexBuffer( firstLine ) )
 							{
 								updateLineColor = false;
 								if ( series.anctj != null )
 								{
-									m_rd.amthp(ref series.anctj);
+									m_rd.DisposeVertexBuffer(ref series.anctj);
 									series.anctj = null;
 								}
 							}
 							if ( updateLineColor && series.ancsw[ lineIndex ].amzoq.Count > 0 )
 							{
-								series.anctj = m_rd.angdt(series.anctj, firstLine, true, out series.ancnf);
+								series.anctj = m_rd.StoreVertexBufferDataFromVertices(series.anctj, firstLine, true, out series.ancnf);
 							}
 						}
 					}
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Secondary points use clear mode 3, where lines and error bars use 2.
 						clearMode = 3;
 					}
-					PointFloat[] points = series.ancka( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, out var pointColors );
+					PointFloat[] points = series.GetPointCoordinates( xMin, xMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, dataIndex, position, clearMode, shiftRemainder, out var pointColors );
 
 					// Re-read after ancka, which may change it.
 					lineIndex = series.anckg();
@@ -812,8 +812,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							if ( series.IsHighlighted() )
 							{
-								ColorRD color = series.m_pointStyle.m_color1;
-								ColorRD gradientColor = series.m_pointStyle.m_color2;
+								ColorRD color = series.m_pointStyle.m_color1RD;
+								ColorRD gradientColor = series.m_pointStyle.m_color2RD;
 								ColorRD borderColor = series.m_pointStyle.amzds;
 								series.amyys = true;
 								ColorRD highlightColor;
@@ -824,34 +824,34 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
-									highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amysl );
+									highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.SimpleHighlightGradient );
 								}
-								color = series.m_pointStyle.m_color1.CalculateGradient( highlightColor, 50 );
-								gradientColor = series.m_pointStyle.m_color2.CalculateGradient( highlightColor, 50 );
+								color = series.m_pointStyle.m_color1RD.CalculateGradient( highlightColor, 50 );
+								gradientColor = series.m_pointStyle.m_color2RD.CalculateGradient( highlightColor, 50 );
 								borderColor = series.m_pointStyle.amzds.CalculateGradient( highlightColor, 50 );
 
 								if ( colorizeArg != PointColoringTarget.Off )
 								{
-									int highlightArgb = highlightColor.amvqd();
+									int highlightArgb = highlightColor.ToArgb();
 									// Above 100000 colours the blend runs in parallel; each index
 									// is written only by its own iteration.
 									if ( 100000 < pointColors.Length )
 									{
-										System.Threading.Tasks.Parallel.For( 0, pointColors.Length, tasei.amsvv, index => pointColors[ index ] = ElvaRo.Common.InternalExtensions.InternalExtensions.amwiw( pointColors[ index ], highlightArgb, 50 ) );
+										System.Threading.Tasks.Parallel.For( 0, pointColors.Length, tasei.amsvv, index => pointColors[ index ] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor( pointColors[ index ], highlightArgb, 50 ) );
 									}
 									else
 									{
 										for ( int i = 0; i < pointColors.Length; i++ )
 										{
-											pointColors[ i ] = ElvaRo.Common.InternalExtensions.InternalExtensions.amwiw( pointColors[ i ], highlightArgb, 50 );
+											pointColors[ i ] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor( pointColors[ i ], highlightArgb, 50 );
 										}
 									}
 								}
 
-								taskg pointStyle = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio( series.m_pointStyle );
-								pointStyle.amvpk = color.amvqd();
-								pointStyle.amvpl = gradientColor.amvqd();
-								pointStyle.amvpm = borderColor.amvqd();
+								taskg pointStyle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData( series.m_pointStyle );
+								pointStyle.amvpk = color.ToArgb();
+								pointStyle.amvpl = gradientColor.ToArgb();
+								pointStyle.amvpm = borderColor.ToArgb();
 
 								m_rd.MakeShapeListDrawData(ref series.ancsz, points, pointStyle, !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
 
@@ -864,11 +864,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									RectangleRD bounds;
 									if ( dataIndex == 0 )
 									{
-										bounds = RectangleRD.amvlm( axisX.mudcp, m_viewXY.m_drawRoundGraphRectInside );
+										bounds = RectangleRD.Intersect( axisX.mudcp, m_viewXY.m_drawRoundGraphRectInside );
 									}
 									else
 									{
-										bounds = RectangleRD.amvlm( axisX.mudcq, m_viewXY.m_drawRoundGraphRectInside );
+										bounds = RectangleRD.Intersect( axisX.mudcq, m_viewXY.m_drawRoundGraphRectInside );
 									}
 									// Grows the area by one pixel each way, e.g. 400x300 becomes
 									// 401x301.
@@ -877,13 +877,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 									series.anctn = m_rd.angke( points, dataIndex, bounds );
 
 									ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture( this, ref series.ancth );
-									series.ancth = m_rd.CreateTexture( series.anctn, series.m_pointStyle.m_color1, bounds );
+									series.ancth = m_rd.CreateTexture( series.anctn, series.m_pointStyle.m_color1RD, bounds );
 									// Bitmap width kept alongside the bitmap in ancth.
 									series.ancto = (int)bounds.Width;
 								}
 								else
 								{
-									m_rd.MakeShapeListDrawData(ref series.ancsz, points, ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(series.m_pointStyle), !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
+									m_rd.MakeShapeListDrawData(ref series.ancsz, points, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(series.m_pointStyle), !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
 								}
 							}
 						}

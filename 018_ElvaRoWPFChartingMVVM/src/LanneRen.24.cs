@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (!m_viewXY.mCheckYAxisId((SeriesBaseXY)series))
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Keys.EXCEPTION_INVALID_Y_AXIS_INDEX_ASSIGNED_TO_SERIES, false);
             // -1 when there is no Y axis list or the series' axis is not in it.
-            int yAxisIndex = null != m_viewXY.m_listYAxes ? m_viewXY.m_listYAxes.IndexOf(series.m_yAxis) : -1;
+            int yAxisIndex = null != m_viewXY.m_listYAxes ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
             YAxesLayout enumYAxesLayout = YAxesLayout.Layered;
             if (null != m_viewXY.m_axisLayout)
             {
@@ -61,16 +61,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A missing X axis is resolved from m_iAssignXAxisIndex when that index is below the
             // axis count. It is written back to the series, so later calls skip the lookup.
-            ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = series.m_xAxis;
+            ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = series.m_axisX;
 
             if (null == axisX)
             {
                 if (series.m_iAssignXAxisIndex < ((null != m_viewXY.m_listXAxes) ? m_viewXY.m_listXAxes.Count : 0))
-                    axisX = series.m_xAxis = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
+                    axisX = series.m_axisX = m_viewXY.m_listXAxes[series.m_iAssignXAxisIndex];
             }
             // Returning here, like the earlier returns, leaves mScrollStepOnPaint,
             // m_fScrollingStepCurrent and m_stat.VisibleXMin as the previous call left them.
-            if (null == axisX || null == series.m_yAxis)
+            if (null == axisX || null == series.m_axisY)
                 return;
 
             // Reset first because the flag is passed by ref. When the check sets it, this method
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool bMustRedrawLowHigh = false;
             bool bMustSortPoints = false;
             // series.m_xAxis and axisX refer to the same axis at this point.
-            bool bReversedValueAxis = series.m_xAxis.m_bReversed;
+            bool bReversedValueAxis = series.m_axisX.m_bReversed;
 
             // While the X axis scrolls with point values and a non-negative scrolling group, data
             // set 0 is marked changed on every call. This forces a rebuild each frame.
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // fires while m_iIndexA has not reached the last point. The second fires when the
             // visible maximum moved since the last draw. Either one forces a full rebuild with
             // sorting.
-            if (series.m_iIndexA < series.m_iTotalPointCount - 1 && axisX.m_bScrolling || series.m_dXMaxPrev != dXMax && axisX.m_bScrolling)
+            if (series.m_iIndexA < series.m_iActualPointCount - 1 && axisX.m_bScrolling || series.m_dXMaxPrev != dXMax && axisX.m_bScrolling)
             {
                 bMustRedrawAll = true;
                 bMustSortPoints = true;
@@ -201,8 +201,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.m_fRenderPixelDelta,
                                     bReversedValueAxis,
                                     series.m_bClosed || series.m_bContinuous,
-                                    series.m_fill.m_colorRD,
-                                    series.m_fillReverse.m_colorRD,
+                                    series.m_fill.m_color,
+                                    series.m_fillReverse.m_color,
                                     ref series.mRdDataSimpleFillOld
                                     );
 
@@ -261,18 +261,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         if (series.m_mouseHighlight == Highlight.Blink)
                                         {
                                             amwyx++;
-                                            lineStyle.m_color = series.m_lineStyle.m_color.Blend(amwyf, 50.0);
+                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(amwyf, 50.0);
                                             if (lineStyleLow != null)
                                             {
-                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.Blend(amwyf, 50.0);
+                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(amwyf, 50.0);
                                             }
                                         }
                                         else
                                         {
-                                            lineStyle.m_color = series.m_lineStyle.m_color.Blend(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
+                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
                                             if (lineStyleLow != null)
                                             {
-                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.Blend(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
+                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.CalculateGradient(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
                                             }
                                         }
 
@@ -483,14 +483,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_bPointsVisibleHigh && series.m_pointStyleHigh != null &&
                                     series.m_pointStyleHigh.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleHigh.m_iTextureNumber < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_iTextureNumber))
-                                        series.m_pointStyleHigh.m_iTextureNumber = m_rd.CreateBitmapTexture(series.m_pointStyleHigh.m_bitmapFrame, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    if (series.m_pointStyleHigh.m_texture < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_texture))
+                                        series.m_pointStyleHigh.m_texture = m_rd.CreateBitmapTexture(series.m_pointStyleHigh.m_bitmapFrame, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null &&
                                     series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleLow.m_iTextureNumber < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.m_iTextureNumber))
-                                        series.m_pointStyleLow.m_iTextureNumber = m_rd.CreateBitmapTexture(series.m_pointStyleLow.m_bitmapFrame, series.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    if (series.m_pointStyleLow.m_texture < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.m_texture))
+                                        series.m_pointStyleLow.m_texture = m_rd.CreateBitmapTexture(series.m_pointStyleLow.m_bitmapFrame, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
 
                                 PointColoringTarget pointColoring = PointColoringTarget.Off;
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         psHighLight = new PointShapeStyle(null,
                                                     psmaxStyle.m_enumShape,
-                                                    ChartUtils.ToMediaColor(psmaxStyle.m_fillColor.Blend((ColorRD)newColorBase, 50.0)),
+                                                    ChartUtils.ToMediaColor(psmaxStyle.m_color.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psmaxStyle.m_gradientFillColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psmaxStyle.m_gradientEndColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     psmaxStyle.BorderColor,
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         psHighLight.m_bitmapImage = psmaxStyle.m_bitmapImage;
                                         psHighLight.m_iBitmapLoadedWidth = psmaxStyle.m_iBitmapLoadedWidth;
                                         psHighLight.m_iBitmapLoadedHeight = psmaxStyle.m_iBitmapLoadedHeight;
-                                        psHighLight.m_iTextureNumber = psmaxStyle.m_iTextureNumber;
+                                        psHighLight.m_texture = psmaxStyle.m_texture;
                                         psHighLight.m_bitmapColor = psmaxStyle.m_bitmapColor.Blend((ColorRD)newColorBase, 50.0);
                                     }
 
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         psHighLightLow = new PointShapeStyle(null,
                                                     psminStyle.m_enumShape,
-                                                    ChartUtils.ToMediaColor(psminStyle.m_fillColor.Blend((ColorRD)newColorBase, 50.0)),
+                                                    ChartUtils.ToMediaColor(psminStyle.m_color.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psminStyle.m_gradientFillColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     ChartUtils.ToMediaColor(psminStyle.m_gradientEndColor.Blend((ColorRD)newColorBase, 50.0)),
                                                     psminStyle.BorderColor,
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         psHighLightLow.m_bitmapImage = psminStyle.m_bitmapImage;
                                         psHighLightLow.m_iBitmapLoadedWidth = psminStyle.m_iBitmapLoadedWidth;
                                         psHighLightLow.m_iBitmapLoadedHeight = psminStyle.m_iBitmapLoadedHeight;
-                                        psHighLightLow.m_iTextureNumber = psminStyle.m_iTextureNumber;
+                                        psHighLightLow.m_texture = psminStyle.m_texture;
                                         psHighLightLow.m_bitmapColor = psminStyle.m_bitmapColor.Blend((ColorRD)newColorBase, 50.0);
                                     }
 
@@ -740,12 +740,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mBeginPersistentLayerRendering(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayerBase layer)
         {
-            if (m_rd != null && amxbn == RenderingState.Ready)
+            if (m_rd != null && m_deviceState == RenderingState.Ready)
             {
                 // Temporarily disable the custom view if 3D pie is used
                 if (m_rd.GetFeatureNumber() == FeatureNumberViewPie3D)
                 {
-                    m_rd.DisableCustomView(true);
+                    m_rd.StartDrawingFrame(true);
                 }
 
                 amxhe = m_rd.GetViewport();
@@ -770,25 +770,25 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mBeginPersistentLayer(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayer layer)
         {
-            if (layer.m_iTextureNumber < 0 || m_rd.IsTextureDisposed(layer.m_iTextureNumber))
+            if (layer.m_texture < 0 || m_rd.IsTextureDisposed(layer.m_texture))
             {
                 layer.RecreateTextures();
             }
 
-            if (m_rd.IsRenderTargetSupported())
+            if (m_rd.IsValidDevice())
             {
                 // The default target is captured once and reused until it is lost or negative. The
                 // end call switches back to it.
-                if (layer.m_iDefaultRenderTarget < 0 || m_rd.IsTextureDisposed(layer.m_iDefaultRenderTarget))
+                if (layer.m_backBufferSurface < 0 || m_rd.IsTextureDisposed(layer.m_backBufferSurface))
                 {
-                    layer.m_iDefaultRenderTarget = m_rd.GetCurrentRenderTarget();
+                    layer.m_backBufferSurface = m_rd.GetRenderTarget();
                 }
 
-                m_rd.SetRenderTarget(0, ref layer.m_iTextureNumber, false);
+                m_rd.SetRenderTarget(0, ref layer.m_texture, false);
                 if (amxck == 9)
                 {
                     // Must call this again to enable custom view again.
-                    m_rd.DisableCustomView(false);
+                    m_rd.StartDrawingFrame(false);
                 }
 
                 // Records whether the target was already cleared this call, so the pending copy
@@ -815,7 +815,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (bUseEffect)
                     {
                         m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));
-                        if (!m_rd.IsEffectReady())
+                        if (!m_rd.CurrentEffectLoaded())
                         {
                             // Returning leaves m_bAlphaMultiplyPending set, so the fade is
                             // attempted again on the next begin. The render target is still the
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Anti-aliasing is off only around the texture copy and is switched back on
                     // right after it.
-                    m_rd.SetRenderState(RenderAntiAliasing.Off, false);
+                    m_rd.SetRenderState(RenderState.Off, false);
                     // When amxck is 9 the copy is drawn to width-1 by height-1. For an 800x600
                     // layer the copy spans 0,0 to 799,599.
                     if (amxck == 9)
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iWidth, iHeight);
                     }
-                    m_rd.SetRenderState(RenderAntiAliasing.Off, true);
+                    m_rd.SetRenderState(RenderState.Off, true);
 
                     if (bUseEffect)
                     {
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!bTexturesAlreadySet)
                         m_rd.Clear(layer.m_clearColor, 0, 0);
 
-                    m_rd.SetRenderState(RenderAntiAliasing.Off, false);
+                    m_rd.SetRenderState(RenderState.Off, false);
                     int iWidth = layer.m_iWidth;
                     int iHeight = layer.m_iHeight;
                     if (amxck == 9)
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iWidth, iHeight);
                     }
-                    m_rd.SetRenderState(RenderAntiAliasing.Off, true);
+                    m_rd.SetRenderState(RenderState.Off, true);
 
                     layer.m_bTextureRecreatingCloneFromOldTexture = false;
                 }
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mBeginPersistentIntensityLayer(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingIntensityLayer layer)
         {
-            if (layer.m_iTextureNumber < 0 || m_rd.IsTextureDisposed(layer.m_iTextureNumber))
+            if (layer.m_texture < 0 || m_rd.IsTextureDisposed(layer.m_texture))
             {
                 // Texture size has changed.
                 layer.m_bNotifyEnabled = false;
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A new-trace texture whose size no longer matches amwza by amwyz is released here and
             // recreated below at the current size.
-            if (0 <= layer.m_iNewTraceTexture && !m_rd.IsTextureDisposed(layer.m_iNewTraceTexture) && !m_rd.IsTextureSizeMatching(layer.m_iNewTraceTexture, m_iClientSizeW, m_iClientSizeH))
+            if (0 <= layer.m_iNewTraceTexture && !m_rd.IsTextureDisposed(layer.m_iNewTraceTexture) && !m_rd.TextureSizeMatch(layer.m_iNewTraceTexture, m_iClientSizeW, m_iClientSizeH))
             {
                 ChartUtils.ReleaseTexture(this, ref layer.m_iNewTraceTexture);
             }
@@ -909,9 +909,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 layer.m_iNewTraceTexture = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
             }
 
-            if (layer.m_iDefaultRenderTarget == -1 || m_rd.IsTextureDisposed(layer.m_iDefaultRenderTarget))
+            if (layer.m_backBufferSurface == -1 || m_rd.IsTextureDisposed(layer.m_backBufferSurface))
             {
-                layer.m_iDefaultRenderTarget = m_rd.GetCurrentRenderTarget();
+                layer.m_backBufferSurface = m_rd.GetRenderTarget();
             }
 
             // Switch to render onto this texture.
@@ -921,7 +921,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             layer.m_bUseBeginSceneEndScene = (amxck == 9);
             if (layer.m_bUseBeginSceneEndScene)
             {
-                m_rd.DisableCustomView(false);
+                m_rd.StartDrawingFrame(false);
             }
 
             // The new-trace texture starts from the clear colour every frame, so only series drawn
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mEndPersistentLayerRendering(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayerBase layer)
         {
-            if (m_rd != null && m_rd.IsRenderTargetSupported() && amxbn == RenderingState.Ready)
+            if (m_rd != null && m_rd.IsValidDevice() && m_deviceState == RenderingState.Ready)
             {
                 if (layer is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingIntensityLayer)
                 {
@@ -948,12 +948,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (intensityLayer.m_bUseBeginSceneEndScene)
                     {
-                        m_rd.RestoreDefaultView();
+                        m_rd.EndScene();
                     }
 
                     // Resizes the encode target the same way as the new-trace texture in the begin
                     // call.
-                    if (0 <= intensityLayer.m_iRenderTargetTexture && !m_rd.IsTextureDisposed(intensityLayer.m_iRenderTargetTexture) && !m_rd.IsTextureSizeMatching(intensityLayer.m_iRenderTargetTexture, m_iClientSizeW, m_iClientSizeH))
+                    if (0 <= intensityLayer.m_iRenderTargetTexture && !m_rd.IsTextureDisposed(intensityLayer.m_iRenderTargetTexture) && !m_rd.TextureSizeMatch(intensityLayer.m_iRenderTargetTexture, m_iClientSizeW, m_iClientSizeH))
                     {
                         ChartUtils.ReleaseTexture(this, ref intensityLayer.m_iRenderTargetTexture);
                     }
@@ -972,11 +972,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // When the effect is not ready, the encode and the swap are skipped, so
                         // the layer keeps the history from the previous frame. The saved viewport
                         // is still restored before leaving.
-                        if (!m_rd.IsEffectReady())
+                        if (!m_rd.CurrentEffectLoaded())
                         {
-                            if (!m_rd.IsDeviceLost() && !m_rd.IsDeviceResetPending() && 0 <= layer.m_iDefaultRenderTarget && amxck == 9)
+                            if (!m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_backBufferSurface && amxck == 9)
                             {
-                                ChartUtils.ReleaseTexture(this, ref layer.m_iDefaultRenderTarget);
+                                ChartUtils.ReleaseTexture(this, ref layer.m_backBufferSurface);
                             }
                             m_rd.SetViewPort(amxhe);
                             return;
@@ -986,16 +986,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (intensityLayer.m_bUseBeginSceneEndScene)
                         {
-                            m_rd.DisableCustomView(false);
+                            m_rd.StartDrawingFrame(false);
                         }
 
                         m_rd.Clear(layer.m_clearColor, 0f, 0);
 
                         // old state history texture (persistent indexes).
-                        m_rd.SetEffectTexture("TraceIndexDataTex", intensityLayer.m_iTextureNumber);
+                        m_rd.CurrentEffectSetTexture("TraceIndexDataTex", intensityLayer.m_texture);
 
                         // new trace index texture.
-                        m_rd.SetEffectTexture("NewTraceIndexDataTex", intensityLayer.m_iNewTraceTexture);
+                        m_rd.CurrentEffectSetTexture("NewTraceIndexDataTex", intensityLayer.m_iNewTraceTexture);
 
                         // Parameter settings of "EncodeConstant" and "EncodeFactor".
                         m_rd.CurrentEffectSetTechnique("EncodeConstant");
@@ -1038,7 +1038,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (intensityLayer.m_bUseBeginSceneEndScene)
                         {
-                            m_rd.DisableCustomView(false);
+                            m_rd.StartDrawingFrame(false);
                         }
 
                         m_rd.Clear(layer.m_clearColor, 0f, 0);
@@ -1046,11 +1046,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (amxck == 9)
                     {
-                        m_rd.DrawTexture(layer.m_iTextureNumber, 0, 0, iWidth - 1, iHeight - 1);
+                        m_rd.DrawTexture(layer.m_texture, 0, 0, iWidth - 1, iHeight - 1);
                     }
                     else
                     {
-                        m_rd.DrawTexture(layer.m_iTextureNumber, 0, 0, iWidth, iHeight);
+                        m_rd.DrawTexture(layer.m_texture, 0, 0, iWidth, iHeight);
                     }
 
                     if (intensityLayer.m_bUseEncodeEffect)
@@ -1063,13 +1063,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (intensityLayer.m_bUseBeginSceneEndScene)
                     {
-                        m_rd.RestoreDefaultView();
+                        m_rd.EndScene();
                     }
                     // Ping-pong swap. The freshly encoded texture becomes the history that the
                     // next frame reads as TraceIndexDataTex. The old history becomes the next
                     // render target.
-                    int iTextureNumberTemp = intensityLayer.m_iTextureNumber;
-                    intensityLayer.m_iTextureNumber = intensityLayer.m_iRenderTargetTexture;
+                    int iTextureNumberTemp = intensityLayer.m_texture;
+                    intensityLayer.m_texture = intensityLayer.m_iRenderTargetTexture;
                     intensityLayer.m_iRenderTargetTexture = iTextureNumberTemp;
                 }
                 else
@@ -1077,17 +1077,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (amxck == 9)
                     {
                         // Back to default view.
-                        m_rd.RestoreDefaultView();
+                        m_rd.EndScene();
                     }
                 }
 
                 // Rendering returns to the target captured in the begin call. When amxck is 9 that
                 // handle is then released, and the begin call fetches the current target again
                 // whenever the handle is negative or lost.
-                m_rd.SetRenderTarget(0, ref layer.m_iDefaultRenderTarget, false);
-                if (amxck == 9 && !m_rd.IsDeviceLost() && !m_rd.IsDeviceResetPending() && 0 <= layer.m_iDefaultRenderTarget)
+                m_rd.SetRenderTarget(0, ref layer.m_backBufferSurface, false);
+                if (amxck == 9 && !m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_backBufferSurface)
                 {
-                    ChartUtils.ReleaseTexture(this, ref layer.m_iDefaultRenderTarget);
+                    ChartUtils.ReleaseTexture(this, ref layer.m_backBufferSurface);
                 }
 
                 // Restores the viewport saved in mBeginPersistentLayerRendering.

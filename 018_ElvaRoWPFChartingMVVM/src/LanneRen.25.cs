@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataClippedYOver = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 
 			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
-			RectangleRD graphRectYOverride = RectangleRD.amvlm(m_viewXY.m_drawRoundGraphRectInside, rectAtmGraphRect);
+			RectangleRD graphRectYOverride = RectangleRD.Intersect(m_viewXY.m_drawRoundGraphRectInside, rectAtmGraphRect);
 			if (m_viewXY.m_listChartEventMarkers != null)
 			{
 				IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker> listMarkers = m_viewXY.m_listChartEventMarkers;
@@ -337,9 +337,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (liSoVi.Count > 0)
 			{
 				RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
-				int iNewHeight = (m_iClientSizeW - m_iMarginLeft - amxgi);
+				int iNewHeight = (m_iClientSizeW - m_iMarginLeft - m_iMarginRight);
 				float fNewTop = m_iMarginLeft;
-				float fNewHeight = (m_iClientSizeW - amxgi);
+				float fNewHeight = (m_iClientSizeW - m_iMarginRight);
 
 				ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = null;
 				double dStartValue = 0.0;
@@ -460,9 +460,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData pointShapeStyle = marker.SymbolData;
-			float fPointSize = (float)pointShapeStyle.amzpg;
+			float fPointSize = (float)pointShapeStyle.m_dBodyThickness;
 
-			m_rd.EnableAntiAlias(pointShapeStyle.amzpf);
+			m_rd.EnableAntiAlias(pointShapeStyle.m_bAntialiasing);
 
 			Shape pst = pointShapeStyle.m_enumShape;
 
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (pointShapeStyle.m_bitmapImage != null)
 						{
-							marker.SymbolTextureID = m_rd.CreateTexture(pointShapeStyle.m_bitmapImage, pointShapeStyle.amzpc);
+							marker.SymbolTextureID = m_rd.CreateTexture(pointShapeStyle.m_bitmapImage, pointShapeStyle.m_iBitmapAlphaLevel);
 						}
 					}
 
@@ -496,9 +496,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					ColorRD colorTempOutliner = pointShapeStyle.m_color2;
 					ColorRD colorTempLabelTextHalo = pointShapeStyle.m_color3;
 					ColorRD colorTempLabelTextColor = pointShapeStyle.m_colorBorder;
-					ColorRD colorTempLabelTextColorGraphAndToBottom = pointShapeStyle.amzdt;
+					ColorRD colorTempLabelTextColorGraphAndToBottom = pointShapeStyle.m_colorBitmapImageTint;
 
-					ColorRD colorToAddTempFinner = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+					ColorRD colorToAddTempFinner = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
@@ -511,9 +511,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointShapeStyle.m_color2 = pointShapeStyle.m_color2.CalculateGradient(colorToAddTempFinner, 50);
 					pointShapeStyle.m_color3 = pointShapeStyle.m_color3.CalculateGradient(colorToAddTempFinner, 50);
 					pointShapeStyle.m_colorBorder = pointShapeStyle.m_colorBorder.CalculateGradient(colorToAddTempFinner, 50);
-					pointShapeStyle.amzdt = pointShapeStyle.amzdt.CalculateGradient(colorToAddTempFinner, 50);
+					pointShapeStyle.m_colorBitmapImageTint = pointShapeStyle.m_colorBitmapImageTint.CalculateGradient(colorToAddTempFinner, 50);
 
-					global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
+					global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
 					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
 
 					marker.aneku = iFX;
@@ -540,12 +540,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointShapeStyle.m_color2 = colorTempOutliner;
 					pointShapeStyle.m_color3 = colorTempLabelTextHalo;
 					pointShapeStyle.m_colorBorder = colorTempLabelTextColor;
-					pointShapeStyle.amzdt = colorTempLabelTextColorGraphAndToBottom;
-					shapeParams.amvpk = colorTempFinner.amvqd();
-					shapeParams.amvpl = colorTempOutliner.amvqd();
-					shapeParams.amvpm = colorTempLabelTextHalo.amvqd();
-					shapeParams.amvpq = colorTempLabelTextColor.amvqd();
-					shapeParams.amvps = colorTempLabelTextColorGraphAndToBottom.amvqd();
+					pointShapeStyle.m_colorBitmapImageTint = colorTempLabelTextColorGraphAndToBottom;
+					shapeParams.amvpk = colorTempFinner.ToArgb();
+					shapeParams.amvpl = colorTempOutliner.ToArgb();
+					shapeParams.amvpm = colorTempLabelTextHalo.ToArgb();
+					shapeParams.amvpq = colorTempLabelTextColor.ToArgb();
+					shapeParams.amvps = colorTempLabelTextColorGraphAndToBottom.ToArgb();
 					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
 				}
 				else
@@ -553,11 +553,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// The shape is rebuilt only when it is missing, amwoo is set, or the rounded
 					// position moved. Moves smaller than half a pixel reuse amtxb.
 					if (marker.m_dd == null ||
-						marker.m_dd.amwoo ||
+						marker.m_dd.VertexDataDirty ||
 						marker.aneku != iFX ||
 						marker.anekv != iFY)
 					{
-						global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
+						global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
 						// When anekt matches and a shape exists, the previous position goes into
 						// amvpu with amvqb set. anekt is then stored with the new position.
 						if (shapeParams.amsze(marker.anekt) && marker.m_dd != null)
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Otherwise the old one stays.
 				if (graphArea != null)
 				{
-					if (rectForSArcLightningMarkerTemp.amvll(graphArea.DrawRectangle))
+					if (rectForSArcLightningMarkerTemp.IntersectsWith(graphArea.DrawRectangle))
 					{
 						marker.m_rectSymbolPage0 = rectForSArcLightningMarkerTemp;
 					}
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 																, (global::ElvaRo.RenderingDefinitions.Alignment)eVA
 																, (global::ElvaRo.RenderingDefinitions.Alignment)eHA
 																, marker.m_label.m_dAngle
-																, ref marker.m_label.amvlr);
+																, ref marker.m_label.m_rectTextMeasured);
 
 				if (marker.m_label.m_shadow != null)
 				{
@@ -723,19 +723,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// amvlr is passed by ref to global::ElvaRo.RenderingDefinitions.BatchTextDrawItem. If it is still Empty afterwards, it is measured
 				// with amxcp.
-				if (marker.m_label.amvlr == RectangleRD.Empty)
+				if (marker.m_label.m_rectTextMeasured == RectangleRD.Empty)
 				{ // was emptied
-					marker.m_label.amvlr = amxcp(marker.m_label.m_strTitleText, marker.m_label.m_font);
+					marker.m_label.m_rectTextMeasured = amxcp(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				}
 
-				objTitle.m_rectFTextMeasured = marker.m_label.amvlr;
+				objTitle.m_rectFTextMeasured = marker.m_label.m_rectTextMeasured;
 
 				PointFloat fVec = amxqe(objTitle, amxcp);
 
-				RectangleRD rectLabel = new RectangleRD(fVec.X - marker.m_label.amvlr.Width / 2
-						, fVec.Y - marker.m_label.amvlr.Height / 2
-						, marker.m_label.amvlr.Width
-						, marker.m_label.amvlr.Height);
+				RectangleRD rectLabel = new RectangleRD(fVec.X - marker.m_label.m_rectTextMeasured.Width / 2
+						, fVec.Y - marker.m_label.m_rectTextMeasured.Height / 2
+						, marker.m_label.m_rectTextMeasured.Width
+						, marker.m_label.m_rectTextMeasured.Height);
 
 				amxwq(rectLabel
 						, new PointFloat(0.5f, 0.5f), marker.m_label.m_fill
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				marker.m_label.m_rectDraw.Width = (int)rectLabel.Width;
 				marker.m_label.m_rectDraw.Height = (int)rectLabel.Height;
 
-				marker.m_label.anbzm();
+				marker.m_label.UpdateDrawRectWPF();
 			}
 		}
 
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
 			// This starts one pixel right of amxgg and is two pixels narrower. When the X axis has
 			// anfig, its X range replaces this one. Top and height come from amxrb.
-			RectangleRD newGraphRect = new RectangleRD((float)(m_iMarginLeft + 1), fTop, (float)(m_iClientSizeW - m_iMarginLeft - amxgi - 2), fHeight);
+			RectangleRD newGraphRect = new RectangleRD((float)(m_iMarginLeft + 1), fTop, (float)(m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2), fHeight);
 			if (marker.m_axisX != null && marker.m_axisX.m_activeAxisRange != null)
 			{
 				newGraphRect.X = marker.m_axisX.m_activeAxisRange.DrawRectangle.Left;

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                            }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.m_color.amvqd(), pointLineSeriesBase.m_lineStyle.m_lineState, true, false);
+                            }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.m_color.ToArgb(), pointLineSeriesBase.m_lineStyle.m_lineState, true, false);
                             pointLineSeriesBase.m_lineStyle.m_lineState = savedMode;
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.MakeShapeListDrawData(ref pointLineSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY)
-                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(pointLineSeriesBase.m_pointStyle), true, false, null, PointColoringTarget.Off);
+                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointLineSeriesBase.m_pointStyle), true, false, null, PointColoringTarget.Off);
                             // Size and border are put back right after the shape is built, so the
                             // series' own points keep their real size. Only the cached anctc
                             // carries the icon-sized values.
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                            }, false, (float)blockSeriesBase.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, blockSeriesBase.m_color.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
+                            }, false, (float)blockSeriesBase.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, blockSeriesBase.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                        }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)lineCollection.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.m_color.amvqd(), lineCollection.m_lineStyle.m_lineState, true, false);
+                        }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)lineCollection.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.m_color.ToArgb(), lineCollection.m_lineStyle.m_lineState, true, false);
                         lineCollection.m_lineStyle.m_lineState = savedMode;
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                        }, false, (float)constantLine.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)constantLine.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing, constantLine.m_lineStyle.m_color.amvqd(), constantLine.m_lineStyle.m_lineState, true, false);
+                        }, false, (float)constantLine.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)constantLine.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing, constantLine.m_lineStyle.m_color.ToArgb(), constantLine.m_lineStyle.m_lineState, true, false);
                         constantLine.m_lineStyle.m_lineState = savedMode;
                         constantLine.m_lineStyle.m_dWidth = savedWidth;
                     }
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // m_fillDown, and their bitmap layouts are forced to Stretch.
                     if (stockSeries.ancyb == null)
                     {
-                        stockSeries.ancyb = ElvaRo.WPF.ChartingMVVM.Fill.amylz(stockSeries.m_fillUp, true);
+                        stockSeries.ancyb = ElvaRo.WPF.ChartingMVVM.Fill.Clone(stockSeries.m_fillUp, true);
                         if (stockSeries.ancyb.m_enumStyle == ElvaRo.WPF.ChartingMVVM.RectFillStyle.Bitmap)
                         {
                             stockSeries.ancyb.m_bitmapFill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (stockSeries.ancyc == null)
                     {
-                        stockSeries.ancyc = ElvaRo.WPF.ChartingMVVM.Fill.amylz(stockSeries.m_fillDown, true);
+                        stockSeries.ancyc = ElvaRo.WPF.ChartingMVVM.Fill.Clone(stockSeries.m_fillDown, true);
                         if (stockSeries.ancyc.m_enumStyle == ElvaRo.WPF.ChartingMVVM.RectFillStyle.Bitmap)
                         {
                             stockSeries.ancyc.m_bitmapFill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, lowerQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter)
-                                }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.m_color.amvqd(), highLowSeriesBase.m_lineStyleLow.m_lineState, true, false);
+                                }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.m_color.ToArgb(), highLowSeriesBase.m_lineStyleLow.m_lineState, true, false);
                                 highLowSeriesBase.m_lineStyleLow.m_lineState = savedMode;
                                 highLowSeriesBase.m_lineStyleLow.m_dWidth = (double)savedWidth;
                             }
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, top),
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, center)
-                                }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.m_color.amvqd(), highLowSeriesBase.m_lineStyle.m_lineState, true, false);
+                                }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.m_color.ToArgb(), highLowSeriesBase.m_lineStyle.m_lineState, true, false);
                                 highLowSeriesBase.m_lineStyle.m_lineState = savedMode;
                                 highLowSeriesBase.m_lineStyle.m_dWidth = (double)savedWidth;
                             }
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.ancja, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2)
-                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(highLowSeriesBase.m_pointStyleLow), true, false, null, PointColoringTarget.Off);
+                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeriesBase.m_pointStyleLow), true, false, null, PointColoringTarget.Off);
                                 highLowSeriesBase.m_pointStyleLow.m_dWidth = savedWidth;
                                 highLowSeriesBase.m_pointStyleLow.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyle.m_dBorderWidth = savedBorderWidth;
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2)
-                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(highLowSeriesBase.m_pointStyleHigh), true, false, null, PointColoringTarget.Off);
+                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeriesBase.m_pointStyleHigh), true, false, null, PointColoringTarget.Off);
                                 highLowSeriesBase.m_pointStyleHigh.m_dWidth = savedWidth;
                                 highLowSeriesBase.m_pointStyleHigh.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyleHigh.m_dBorderWidth = savedBorderWidth;
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom)
-                                }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.m_color.amvqd(), polygonSeries.m_lineStyle.m_lineState, true, false);
+                                }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.m_color.ToArgb(), polygonSeries.m_lineStyle.m_lineState, true, false);
                                 polygonSeries.m_lineStyle.m_lineState = savedMode;
                                 polygonSeries.m_lineStyle.m_dWidth = (double)savedWidth;
                             }

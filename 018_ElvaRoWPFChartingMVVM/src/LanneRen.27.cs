@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     long index = (long)((cursor.m_dXValue -
                         digiSeries.m_dFirstSampleTimeStamp) * digiSeries.m_dSamplingFrequency);//Not +0.5
 
-                    if (0 <= index && index < digiSeries.ancen) {
+                    if (0 <= index && index < digiSeries.m_lActualBitCount) {
                         //nearest x on left/right:
                         float leftX = (float)Math.Round(
                                 axisX.mtyav(index / digiSeries.m_dSamplingFrequency +
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         double dValueX = digitalSolveResult.MinIndex / digiSeries.m_dSamplingFrequency + digiSeries.m_dFirstSampleTimeStamp;
 
-                        double dValueY = digiSeries.angne(digitalSolveResult.MinIndex).Y;
+                        double dValueY = digiSeries.GetSeriesDataPointFromIndex(digitalSolveResult.MinIndex).Y;
                         digitalSolveResult.CoordTop = digitalSolveResult.CoordBottom = digiSeries.m_axisY.ValueToCoord(dValueY + digiSeries.m_dOffset, false);
                         digitalSolveResult.PointCount = 1;
 
@@ -227,10 +227,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     int iFrameIndex, iFrameSampleCount;
                     if(solveResult.SolveStatus == 0) {
-                        iFrameIndex = liteLineSeries.ancbk;
+                        iFrameIndex = liteLineSeries.m_iStartBlockIndexForAllData;
                         // The frame index and its sample count go by ref into ancfk, so the count
                         // is read again after the call.
-                        iFrameSampleCount = liteLineSeries.ancdc[iFrameIndex];
+                        iFrameSampleCount = liteLineSeries.m_aSampleIndex[iFrameIndex];
                         iPointIndex = solveResult.MinIndex;
                         liteLineSeries.ancfk(iPointIndex, ref iFrameIndex, ref iFrameSampleCount, out point);
                     }
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int iFramePointIndex;
                         iPointIndex = liteLineSeries.ancfi(cursor.m_dXValue, out iFrameIndex, out iFramePointIndex);
                     }
-                    iFrameSampleCount = liteLineSeries.ancdc[iFrameIndex];
+                    iFrameSampleCount = liteLineSeries.m_aSampleIndex[iFrameIndex];
 
                     if (0 <= iPointIndex && iPointIndex < liteLineSeries.amuan) {
                         if(solveResult.SolveStatus != 0) {
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // ancjv returns the Y pixel for the tracked point and may change fCoordX through
                 // the ref.
-                int yInnerCoord = series.ancjv(ref fCoordX, isDigitalSeries, solveResult,
+                int yInnerCoord = series.CalculateYCoordinate(ref fCoordX, isDigitalSeries, solveResult,
                     digitalSolveResult, /*bValuesAreCoordinates=*/bOverridePoints, dMinX, dMaxX, null);
                 
                 if (cursor.m_enumStyle == CursorStyle.HairCrossTracking) {
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else {
                 // Without snapping, the solved values are passed as coordinates, and ancjv may
                 // adjust fCoordX through the ref.
-                int yCoord = series.ancjv(ref fCoordX, isDigitalSeries, solveResult,
+                int yCoord = series.CalculateYCoordinate(ref fCoordX, isDigitalSeries, solveResult,
                     digitalSolveResult, /*bValuesAreCoordinates=*/true, dMinX, dMaxX, null);
 
                 // int.MinValue from ancjv means there is no Y position, so nothing is drawn or

@@ -3,6 +3,7 @@ using System.Drawing.Drawing2D;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -16,7 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_viewXY == null)
                 return;
 
-            m_viewXY.RefreshGraphSegmentY(this);
+            m_viewXY.SetSubNodeOwners(this);
 
             // At least one X axis and one Y axis are required. Later code indexes m_listXAxes[0]
             // without checking.
@@ -32,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             DoRenderingJobs_Begin();
             // The finally block restores the back buffer with this target on every exit after this
             // point, including exceptions and early returns. The returns above it need no restore.
-            RenderTarget previousRenderTarget = m_renderTarget;
+            Destination previousRenderTarget = m_renderTarget;
             try
             {
                 m_rdGDI = new GdiRenderer(updateRequest, this);
@@ -49,10 +50,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DoRenderingJobs_XAxes_Calculate();
                 // A negative relative title size marks the title as not yet measured. Once
                 // measured, it is not measured again on later frames.
-                if (m_title != null && m_title.m_bVisible && !m_title.m_bSideWinTitle &&
-                    (m_title.m_fRequiredRelativeSizeOfTitle < 0f))
-                    m_title.m_fRequiredRelativeSizeOfTitle = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.MeasureTextSize(
-                                                               m_title.m_strTitleText, m_title.m_FontForTitle,
+                if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser &&
+                    (m_title.m_fAxisTitleSize < 0f))
+                    m_title.m_fAxisTitleSize = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.CalculateSizeOfString(
+                                                               m_title.m_strTitleText, m_title.m_font,
                                                                m_title.m_dAngle, m_rendererContext).Height;
                 // Margins are truncated to whole pixels and written both to locals and to the
                 // view.
@@ -63,12 +64,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The layout width is the chart width minus both margins. For example, 800 - 60 -
                 // 40 = 700.
-                m_viewXY.YAxesReCalculateLayout(m_nChartWidth - m_iMarginLeft - m_iMarginRight,
+                m_viewXY.YAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
                                                 m_rendererContext);
-                m_viewXY.XAxesReCalculateLayout(m_nChartWidth - m_iMarginLeft - m_iMarginRight,
+                m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
                                                 m_rendererContext);
 
-                m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_nChartWidth, m_nChartHeight, 5, borderThickness);
+                m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
                 // Segment info is fetched again after each layout change: here, after Y layout,
                 // and once the graph area is known.
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
@@ -90,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_timer_Rearmed = true;
                 // Offscreen targets are translated by the render offset and keep their content.
                 // On-screen targets are cleared and have both transforms reset.
-                if (m_renderTarget == RenderTarget.Offscreen)
+                if (m_renderTarget == Destination.Print)
                 {
                     if (m_rdGDI.m_graphics != null)
                     {
@@ -123,13 +124,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Per-frame Y axis state is reset before layout is redone. Custom ticks
                         // are dropped unless custom ticks are enabled.
                         yAxis.LogLabelsComplexity_UserOrdered = false;
-                        yAxis.m_nUserDefinedLogarithm = -1;
+                        yAxis.m_iLabelsDimensionsOnAxis = -1;
                         if (yAxis.m_bCustomTicksEnabled == false)
                             yAxis.m_customTicks = null;
                     }
                 }
 
-                m_viewXY.XAxesReCalculateLayout(m_nChartWidth - m_iMarginLeft - m_iMarginRight,
+                m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
                                                 m_rendererContext);
                 m_viewXY.VisualizeAxisArea();
 
@@ -150,8 +151,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 filledRectWindow = m_rdGDI.CreateRectangle(new RectangleRD(0f,
                                                                                   0f,
-                                                                                  (float)m_nChartWidth,
-                                                                                  (float)m_nChartHeight),
+                                                                                  (float)m_iClientSizeW,
+                                                                                  (float)m_iClientSizeH),
                                                                                   0d,
                                                                                   ColorRD.White,
                                                                                   ColorRD.White,
@@ -165,7 +166,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_viewXY.m_drawRoundGraphRectInside = m_viewXY.CalculateGraphArea();
                     // The message is logged only when margins are fixed and the chart is larger
                     // than 1 x 1 px, so a collapsed control does not log.
-                    if ((!m_viewXY.m_axisLayout.m_bAutoAdjustMargins) && (1 < m_nChartWidth) && (1 < m_nChartHeight))
+                    if ((!m_viewXY.m_axisLayout.m_bAutoAdjustMargins) && (1 < m_iClientSizeW) && (1 < m_iClientSizeH))
                     {
                         LogToErrorFile(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Graph area is too small, enlarge the chart or tweak margins.", "", false, null);
                     }
@@ -179,10 +180,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewXY.m_iPreviousTimerRoundYAxisCount = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.Count : 0;
                 m_viewXY.m_iPreviousTimerRoundXAxisCount = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes.Count : 0;
 
-                m_viewXY.m_graphAreaInner.X = m_viewXY.m_drawRoundGraphRectInside.X;
-                m_viewXY.m_graphAreaInner.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
-                m_viewXY.m_graphAreaInner.Width = m_viewXY.m_drawRoundGraphRectInside.Width;
-                m_viewXY.m_graphAreaInner.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+                m_viewXY.m_drawRoundGraphRectInside.X = m_viewXY.m_drawRoundGraphRectInside.X;
+                m_viewXY.m_drawRoundGraphRectInside.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+                m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRectInside.Width;
+                m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
 
                 byte[] featureNumbers = _featureNumbers;
                 DoRenderingJobs_Log_CalculateSeriesCount();
@@ -209,22 +210,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The inner area is inset by one pixel on every side, while the graph area only
                 // moves by one. For example, 60,20,700,500 gives an inner area of 61,21,698,498
                 // and a graph area of 61,21,699,499.
-                m_viewXY.m_graphAreaInner.X = m_viewXY.m_drawRoundGraphRectInside.X + 1f;
-                m_viewXY.m_graphAreaInner.Y = m_viewXY.m_drawRoundGraphRectInside.Y + 1f;
-                m_viewXY.m_graphAreaInner.Width = m_viewXY.m_drawRoundGraphRectInside.Width - 2f;
-                m_viewXY.m_graphAreaInner.Height = m_viewXY.m_drawRoundGraphRectInside.Height - 2f;
+                m_viewXY.m_drawRoundGraphRectInside.X = m_viewXY.m_drawRoundGraphRectInside.X + 1f;
+                m_viewXY.m_drawRoundGraphRectInside.Y = m_viewXY.m_drawRoundGraphRectInside.Y + 1f;
+                m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRectInside.Width - 2f;
+                m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRectInside.Height - 2f;
 
                 m_viewXY.m_drawRoundGraphRectInside.X = m_viewXY.m_drawRoundGraphRectInside.X + 1f;
                 m_viewXY.m_drawRoundGraphRectInside.Y = m_viewXY.m_drawRoundGraphRectInside.Y + 1f;
                 m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRectInside.Width - 1f;
                 m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRectInside.Height - 1f;
 
-                m_rdGDI.SetClipRect(m_viewXY.m_graphAreaInner);
+                m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 
                 // The transform is saved before the map and intensity layers and put back after
                 // them, so later layers start from the same transform.
                 Matrix savedTransform = null;
-                if (m_currentRenderRequest.Target == RenderTarget.Device)
+                if (m_currentRenderRequest.Target == Destination.FileSVG)
                 {
                     savedTransform = m_rdGDI.m_vectorWriter.TransformMatrix;
                 }
@@ -247,9 +248,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     foreach (var xAxis in m_viewXY.m_listXAxes)
                     {
-                        xAxis.VisualizationArea_Set(m_nChartWidth, m_nChartHeight, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
+                        xAxis.VisualizationArea_Set(m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
 
-                        if (xAxis.m_seriesRanges.m_timeStampsX != null && 0 < xAxis.m_seriesRanges.m_timeStampsX.Count)
+                        if (xAxis.m_drawingSettings.m_timeStampsX != null && 0 < xAxis.m_drawingSettings.m_timeStampsX.Count)
                         {
                             hasValueRangeOfData = true;
                         }
@@ -291,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_bCheckAxesMinMaxBeforeRendering = true;
                 }
 
-                if (m_currentRenderRequest.Target == RenderTarget.Device)
+                if (m_currentRenderRequest.Target == Destination.FileSVG)
                 {
                     m_rdGDI.m_vectorWriter.TransformMatrix = savedTransform;
                 }
@@ -299,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_rdGDI.m_graphics.Transform = savedTransform;
                 }
-                m_rdGDI.SetClipRect(m_viewXY.m_graphAreaInner);
+                m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 
                 if (m_viewXY.m_listXAxes != null)
                 {
@@ -355,14 +356,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     foreach (Band band in m_viewXY.m_listBands)
                     {
-                        band.m_bBussyChecking = true;
+                        band.m_bFirstRender = true;
                     }
                 }
                 if (null != m_viewXY.m_listConstantLineSeries)
                 {
                     foreach (ConstantLine constantLine in m_viewXY.m_listConstantLineSeries)
                     {
-                        constantLine.m_bBussyChecking = true;
+                        constantLine.m_bFirstRender = true;
                     }
                 }
 
@@ -378,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     var xAxis = m_viewXY.m_listXAxes[i];
                     if (xAxis != null)
                     {
-                        xAxis.VisualizationArea_Check(m_viewXY);
+                        xAxis.SetSubNodeOwners(m_viewXY);
                     }
                     bool isSweepingXAxis = xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping;
                     DoRenderingJobs_XAxis_XGridMinor_XGridMajor_Render(renderIntensitySeriesBefore, sweep_nontransient_is_absent, i, xAxis, isSweepingXAxis, false);
@@ -417,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_rdGDI.ResetClip();
 
-                if (m_renderTarget == RenderTarget.Offscreen)
+                if (m_renderTarget == Destination.Print)
                 {
                     m_viewXY.m_drawRoundGraphRectInside = previousGraphAreaRect;
                     if (m_activeView.m_tbMarginBorder.HasThickness())
@@ -454,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The label locator is attached again after everything is drawn, with the same
                     // arguments as during layout, and then updated.
-                    m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_nChartWidth, m_nChartHeight, 5, borderThickness);
+                    m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
                     DoRenderingJobs_LabelLocator_Update();
                     DoRenderingJobs_UserdefinedLogs_Render(m_viewXY);
                 }
@@ -506,7 +507,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (margin == 1)
                 {
-                    xAxis.mudcp = m_viewXY.m_graphAreaInner;
+                    xAxis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
                     // With a margin border, the area grows back by one pixel on every side. For
                     // example, inner 61,21,698,498 becomes 60,20,700,500, the same as the graph
                     // area before the inset.
@@ -537,11 +538,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (annotationsPass == true)
                     {
-                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_seriesRanges.m_timeStampsX, false, false);
+                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_drawingSettings.m_timeStampsX, false, false);
                     }
                     else
                     {
-                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_seriesRanges.m_timeStampsX);
+                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_drawingSettings.m_timeStampsX);
                     }
                     return;
                 }
@@ -550,37 +551,37 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // plot edge.
                 double sweepStart = xAxis.m_dScrollPos - total_axis_range + nontransient_part_of_sweep_in_AxisRange;
                 xAxis.mudcp.X = MathRoutines.RoundToInt(xAxis.ValueToCoord(sweepStart, false));
-                xAxis.mudcp.Y = m_viewXY.m_graphAreaInner.Y;
-                xAxis.mudcp.Height = m_viewXY.m_graphAreaInner.Height;
+                xAxis.mudcp.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+                xAxis.mudcp.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
                 // The width reaches one pixel short of the right margin. With a chart width of 800
                 // and a right margin of 40, the part ends at x 759.
-                xAxis.mudcp.Width = m_nChartWidth - m_viewXY.m_iMarginRight - xAxis.mudcp.X - 1f;
+                xAxis.mudcp.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - xAxis.mudcp.X - 1f;
 
                 // On a reversed axis the first part is mirrored. It starts at the plot's left edge
                 // and ends one pixel before the sweep start coordinate.
                 if (xAxis.m_bReversed)
                 {
-                    int wh_Left = (int)m_viewXY.m_graphAreaInner.X;
+                    int wh_Left = (int)m_viewXY.m_drawRoundGraphRectInside.X;
                     xAxis.mudcp.X = wh_Left;
                     xAxis.mudcp.Width = MathRoutines.RoundToInt(xAxis.ValueToCoord(sweepStart, false)) - wh_Left - 1;
                 }
 
-                xAxis.mudcp.Y = m_viewXY.m_graphAreaInner.Y;
-                xAxis.mudcp.Height = m_viewXY.m_graphAreaInner.Height;
+                xAxis.mudcp.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+                xAxis.mudcp.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
                 if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
                 {
                     xAxis.mudcp.Y -= 1f;
                     xAxis.mudcp.Height += 2f;
                     xAxis.mudcp.Width += 1f;
                 }
-                RectangleRD wh_gap = m_viewXY.m_graphAreaInner;
+                RectangleRD wh_gap = m_viewXY.m_drawRoundGraphRectInside;
 
                 // The gap in pixels is a share of the plot width, not of the inner area. For
                 // example, 800 - 60 - 40 = 700 px at 10 % gives 70 px.
-                int gapWidth = MathRoutines.RoundToInt((m_nChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100.0);
+                int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100.0);
                 if (xAxis.m_bReversed)
                 {
-                    int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordInRange(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
                     xAxis.mudcq.X = sweepCoord;
                     // When the gap would pass the inner left edge, the second part is the inner
                     // width minus the gap. Otherwise it runs from the sweep coordinate to the
@@ -600,11 +601,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // the gap would pass the right plot edge, the start moves right by the
                     // overflow. For example, a right edge of 760, a sweep coordinate of 720 and a
                     // 70 px gap give 790, so the start moves 30 px right.
-                    int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordInRange(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
                     xAxis.mudcq.X = wh_gap.X;
-                    if (sweepCoord + gapWidth > m_nChartWidth - m_viewXY.m_iMarginRight)
+                    if (sweepCoord + gapWidth > m_iClientSizeW - m_viewXY.m_iMarginRight)
                     {
-                        xAxis.mudcq.X += sweepCoord + gapWidth - (m_nChartWidth - m_viewXY.m_iMarginRight);
+                        xAxis.mudcq.X += sweepCoord + gapWidth - (m_iClientSizeW - m_viewXY.m_iMarginRight);
                     }
                     // The width ends at the sweep coordinate, so it shrinks by any shift applied
                     // above.
@@ -638,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // !annotationsPass makes this draw annotations flagged to render behind axes.
                 if ((annotationsPass == true) || (xAxis.mudcp.Width <= 0f))
                 {
-                    DoRenderingJobs_Annotations_Render(xAxis, 0, 2, xAxis.m_seriesRanges.m_timeStampsX, false, !annotationsPass);
+                    DoRenderingJobs_Annotations_Render(xAxis, 0, 2, xAxis.m_drawingSettings.m_timeStampsX, false, !annotationsPass);
                 }
                 else
                 {
@@ -648,11 +649,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                           gridRenderedSeparately,
                                           axisIndex,
                                           xAxis,
-                                          xAxis.m_seriesRanges.m_timeStampsX);
+                                          xAxis.m_drawingSettings.m_timeStampsX);
                 }
                 // After part 0, the first area is widened to the full chart height.
                 xAxis.mudcp.Y = 0;
-                xAxis.mudcp.Height = m_nChartHeight;
+                xAxis.mudcp.Height = m_iClientSizeH;
                 m_rdGDI.SetClipRect(RectangleRD.Empty);
                 // The second part is skipped when it has no width, for example right after a
                 // one-part sweep turns into two.
@@ -674,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (annotationsPass == true || xAxis.mudcq.Width <= 0f)
                     {
-                        DoRenderingJobs_Annotations_Render(xAxis, 1, 2, xAxis.m_seriesRanges.m_seriesValuesY, false,
+                        DoRenderingJobs_Annotations_Render(xAxis, 1, 2, xAxis.m_drawingSettings.m_seriesValuesY, false,
                                                            !annotationsPass);
                     }
                     else
@@ -685,9 +686,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                               gridRenderedSeparately,
                                               axisIndex,
                                               xAxis,
-                                              xAxis.m_seriesRanges.m_seriesValuesY);
+                                              xAxis.m_drawingSettings.m_seriesValuesY);
                     }
-                    xAxis.mudcq.Height = m_nChartHeight;
+                    xAxis.mudcq.Height = m_iClientSizeH;
                     m_rdGDI.SetClipRect(RectangleRD.Empty);
                 }
             }
@@ -707,8 +708,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_rdGDI.SetClipRect(xAxis.mudcp);
                 }
-                if (xAxis.m_seriesRanges.m_timeStampsX != null &&
-                    0 < xAxis.m_seriesRanges.m_timeStampsX.Count)
+                if (xAxis.m_drawingSettings.m_timeStampsX != null &&
+                    0 < xAxis.m_drawingSettings.m_timeStampsX.Count)
                 {
                     // Apply and Calculate change the margins. The originals are put back after
                     // drawing so the next axis starts from the frame's margins.
@@ -717,16 +718,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int viewMarginLeftOriginal = m_viewXY.m_iMarginLeft;
                     int viewMarginRightOriginal = m_viewXY.m_iMarginRight;
 
-                    DoRenderingJobs_Margins_Apply();
-                    DoRenderingJobs_Margins_Calculate();
+                    FreeAllSeriesDrawData();
+                    FreeAxesDrawData();
 
                     if (annotationsPass == true)
                     {
-                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_seriesRanges.m_timeStampsX, false, false);
+                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_drawingSettings.m_timeStampsX, false, false);
                     }
                     else
                     {
-                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_seriesRanges.m_timeStampsX);
+                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_drawingSettings.m_timeStampsX);
                     }
 
                     m_iMarginLeft = marginLeftOriginal;
@@ -765,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // chart width - range right. All four margin fields are restored after the
                     // loop.
                     m_iMarginLeft = m_viewXY.m_iMarginLeft = (int)data.Range.Left;
-                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_nChartWidth - data.Range.Right);
+                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_iClientSizeW - data.Range.Right);
 
                     RectangleRD area;
                     if (part == 0)
@@ -819,12 +820,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 continue;
                             // An axis-bound annotation is drawn only in the call for its own X
                             // axis, and it receives the current range's layout data.
-                            if (null != annotation.m_axis)
+                            if (null != annotation.m_axisPolar)
                             {
-                                if (annotation.m_axis == xAxis)
+                                if (annotation.m_axisPolar == xAxis)
                                 {
-                                    DoRenderingJobs_Conditional_GridDraw_SingleAnnotation(annotation.m_axis.m_dMinimum,
-                                                                                          annotation.m_axis.m_dMaximum, part,
+                                    DoRenderingJobs_Conditional_GridDraw_SingleAnnotation(annotation.m_axisPolar.m_dMinimum,
+                                                                                          annotation.m_axisPolar.m_dMaximum, part,
                                                                                           partCount, area, annotation, data);
                                 }
                             }
@@ -865,8 +866,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 bool samearea = xAxis.GridIsInsideAxis(part);
 
-                DoRenderingJobs_Margins_Calculate();
-                DoRenderingJobs_Margins_Apply();
+                FreeAxesDrawData();
+                FreeAllSeriesDrawData();
                 m_viewXY.VisualizeAxisArea();
 
                 for (int i = 0; i < ranges.Count; i++)
@@ -876,7 +877,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // example, a range from 100 to 500 in an 800 px chart gives a left margin of
                     // 100 and a right margin of 300. They are restored after the loop.
                     m_iMarginLeft = m_viewXY.m_iMarginLeft = (int)range.Range.Left;
-                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_nChartWidth - range.Range.Right);
+                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_iClientSizeW - range.Range.Right);
 
                     RectangleRD area;
                     if (part == 0)
@@ -930,7 +931,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 double minimum, double maximum, double startValue,
                                                                 RectangleRD area, ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, int rangeIndex)
         {
-            int previous_width = m_nChartWidth;
+            int previous_width = m_iClientSizeW;
             int previous_axis_left = m_iMarginLeft;
             int previous_axis_right = m_iMarginRight;
 
@@ -950,7 +951,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A range narrower than one pixel gets only the first annotation layer.
             if (area.Width < 1.0f)
             {
-                m_nChartWidth = previous_width;
+                m_iClientSizeW = previous_width;
                 m_iMarginLeft = previous_axis_left;
                 m_iMarginRight = previous_axis_right;
                 m_viewXY.m_iMarginLeft = m_iMarginLeft;
@@ -1015,7 +1016,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DoRenderingJobs_XRulers_Render_Sweeping_Intervals(xAxis, RenderingLayer_Type.RenderingLayer_Top, part, area);
                 // Same columns as the area but the full chart height, so axis values and series
                 // rulers outside the plot's vertical span are not cut.
-                RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_nChartHeight);
+                RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_iClientSizeH);
                 m_rdGDI.SetClipRect(area);
                 DoRenderingJobs_XRulers_Render(false, xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum,
                                                part, area, rangeIndex);
@@ -1031,7 +1032,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, true, false, data);
             }
             m_rdGDI.SetClipRect(RectangleRD.Empty);
-            m_nChartWidth = previous_width;
+            m_iClientSizeW = previous_width;
             m_iMarginLeft = previous_axis_left;
             m_iMarginRight = previous_axis_right;
 

@@ -37,9 +37,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             // across frames.
             m_viewXY.backgroundLineSeries.Clear();
 
-            List<Graphics3DEntity> graphics3DEntityList = new List<Graphics3DEntity>();
-            List<Graphics3DEntity> backgroundLineSeries = new List<Graphics3DEntity>();
-            List<Graphics3DEntity> backgroundFreehandImageSeries = new List<Graphics3DEntity>();
+            List<BatchTextDrawItem> graphics3DEntityList = new List<BatchTextDrawItem>();
+            List<BatchTextDrawItem> backgroundLineSeries = new List<BatchTextDrawItem>();
+            List<BatchTextDrawItem> backgroundFreehandImageSeries = new List<BatchTextDrawItem>();
 
             // The caller's scissors rectangle is saved so it can be restored at the very end.
             RectangleRD rectPrevious = m_rdGDI.GetClipRect();
@@ -47,13 +47,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Axis drawing
             for (int iAxisIndex = 0; iAxisIndex < amxgs; iAxisIndex++)
             {
-                AxisX axisX = amxgk[iAxisIndex];
+                AxisX axisX = m_listVisibleXAxes[iAxisIndex];
                 float fAxisCoordinate = amxgt[iAxisIndex];
 
                 if (axisX != null)
                 {
                     // Validate scaling rules
-                    axisX.ValidateScalingRule(m_viewXY);
+                    axisX.SetSubNodeOwners(m_viewXY);
                 }
 
                 // Validate ticks
@@ -83,15 +83,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Only one view part
                         // Update scissors' rectangle
                         m_rdGDI.SetClipRect(amxhk);
-                        List<Graphics3DEntity> firstGraphics = new List<Graphics3DEntity>();
+                        List<BatchTextDrawItem> firstGraphics = new List<BatchTextDrawItem>();
                         // Draw one view part
-                        DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
+                        DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                             axisX.m_dMinimum, axisX.m_dMaximum,
                             bCalcEvenPointDistances, bUseSlidingLabels, true, bPreserveUpperGraphics, true, ref firstGraphics, ref graphics3DEntityList, ref backgroundFreehandImageSeries, null);
                         // Add points to image
                         if (firstGraphics.Count > 0)
                         {
-                            m_rdGDI.AddElements(firstGraphics);
+                            m_rdGDI.DrawRotatedStringBatch(firstGraphics);
                         }
                         // Add background shapes
                         if (0 < backgroundLineSeries.Count)
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // is 130 − 100 + 10 = 40. The pixel gap width above is the plot width
                         // times the gap percentage: 1000 px wide with 50 px margins on each side
                         // at 10 % gives 90 px.
-                        RectangleRD rdViewRectangle = m_viewXY.m_rectViewXY;
+                        RectangleRD rdViewRectangle = m_viewXY.m_drawRoundGraphRect;
                         // Update rectangle (left part)
                         if (axisX.m_bReversed)
                         {
@@ -124,13 +124,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // the gap position. The 1 px shift keeps the edge pixel inside the
                             // part.
                             axisX.m_rectViewMeasures.X = rdViewRectangle.X - 1;
-                            axisX.m_rectViewMeasures.Width = MathRoutines.RoundToInt(axisX.Transform(dGapPos, false, null) - m_viewXY.m_iMarginLeft);
+                            axisX.m_rectViewMeasures.Width = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(dGapPos, false, null) - m_viewXY.m_iMarginLeft);
                         }
                         else
                         {
                             // In normal mode, the first part starts at the gap position and runs
                             // to the right plot edge. The +1 includes the last pixel.
-                            axisX.m_rectViewMeasures.X = MathRoutines.RoundToInt(axisX.Transform(dGapPos, false, null));
+                            axisX.m_rectViewMeasures.X = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(dGapPos, false, null));
                             axisX.m_rectViewMeasures.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axisX.m_rectViewMeasures.X + 1;
                         }
                         // A part of zero or negative width is off-screen and is not drawn.
@@ -140,11 +140,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             axisX.m_rectViewMeasures.Y = 0;
                             axisX.m_rectViewMeasures.Height = m_iClientSizeH;
                             // Lower area background image
-                            List<Graphics3DEntity> secondGraphics = new List<Graphics3DEntity>();
+                            List<BatchTextDrawItem> secondGraphics = new List<BatchTextDrawItem>();
 
                             m_rdGDI.SetClipRect(axisX.m_rectViewMeasures);
                             // Draw lower area background
-                            DrawAxisX(axisX, 0, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
+                            DrawAxisX(axisX, 0, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                                 axisX.m_dMinimum, axisX.m_dMaximum,
                                 bCalcEvenPointDistances, bUseSlidingLabels, true,
                                 bPreserveUpperGraphics, true, ref secondGraphics, ref graphics3DEntityList, ref backgroundLineSeries, null);
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
                                 m_rdGDI.SetClipRect(axisX.m_rectViewMeasures);
-                                m_rdGDI.AddElements(secondGraphics);
+                                m_rdGDI.DrawRotatedStringBatch(secondGraphics);
                                 axisX.m_rectViewMeasures.X = iOriginalX;
                                 axisX.m_rectViewMeasures.Width = iOriginalWidth;
                             }
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // where the value (scroll position − interval) maps to on screen.
                         if (axisX.m_bReversed)
                         {
-                            int iLocation = MathRoutines.RoundToInt((float)axisX.Transform(axisX.m_dScrollPos - dInterval, false, null));
+                            int iLocation = MathRoutines.RoundToInt((float)axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - dInterval, false, null));
                             axisX.m_rectViewMeasures2.X = iLocation;
                             // If the second part would reach into the gap, its width is limited to
                             // the view width minus the gap. The flag records this so the margin
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            int iLocation = MathRoutines.RoundToInt((float)axisX.Transform(axisX.m_dScrollPos - dInterval, false, null));
+                            int iLocation = MathRoutines.RoundToInt((float)axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - dInterval, false, null));
                             // The same clamp applies in the non-reversed layout. When it fires,
                             // the part width is the plot width minus the gap, and X keeps its
                             // previous value.
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (axisX.m_rectViewMeasures2.Width > 0.0)
                         {
                             // Lower area background image
-                            List<Graphics3DEntity> graphics3DEntitySecond = new List<Graphics3DEntity>();
+                            List<BatchTextDrawItem> graphics3DEntitySecond = new List<BatchTextDrawItem>();
                             // Update rectangle (height + y)
                             axisX.m_rectViewMeasures2.Y = 0;
                             axisX.m_rectViewMeasures2.Height = m_iClientSizeH;
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // across the gap.
                             m_rdGDI.SetClipRect(axisX.m_rectViewMeasures2);
                             // Draw upper area background
-                            DrawAxisX(axisX, 1, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
+                            DrawAxisX(axisX, 1, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                                 axisX.m_dMinimum + dInterval, axisX.m_dMaximum + dInterval,
                                 bCalcEvenPointDistances, bUseSlidingLabels, true,
                                 bPreserveUpperGraphics, true,
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 m_rdGDI.SetClipRect(axisX.m_rectViewMeasures2);
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
-                                m_rdGDI.AddElements(graphics3DEntitySecond);
+                                m_rdGDI.DrawRotatedStringBatch(graphics3DEntitySecond);
                                 axisX.m_rectViewMeasures2.X = iOriginalX;
                                 axisX.m_rectViewMeasures2.Width = iOriginalWidth;
                             }
@@ -268,20 +268,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Standard mode measures the whole view including the margins and draws
                     // without clipping.
-                    axisX.m_rectViewMeasures = m_viewXY.m_rectViewAll;
+                    axisX.m_rectViewMeasures = m_viewXY.m_drawRoundGraphRectInside;
 
-                    List<Graphics3DEntity> graphics = new List<Graphics3DEntity>();
+                    List<BatchTextDrawItem> graphics = new List<BatchTextDrawItem>();
                     m_rdGDI.SetClipRect(RectangleRD.Empty);
                     // When scale breaks are present, each visible segment is drawn separately with
                     // that break's ends as the range. The zone index is set first so each drawing
                     // call knows which segment it is.
-                    if (axisX.m_scaleBreakSettings?.m_breaksToShowIfShifted != null && 0 < axisX.m_scaleBreakSettings?.m_breaksToShowIfShifted.Count)
+                    if (axisX.m_drawingSettings?.m_breaksToShowIfShifted != null && 0 < axisX.m_drawingSettings?.m_breaksToShowIfShifted.Count)
                     {
-                        for (int iBreakIndex = 0; iBreakIndex < axisX.m_scaleBreakSettings.m_breaksToShowIfShifted.Count; iBreakIndex++)
+                        for (int iBreakIndex = 0; iBreakIndex < axisX.m_drawingSettings.m_breaksToShowIfShifted.Count; iBreakIndex++)
                         {
-                            var scaleBreakConstant = axisX.m_scaleBreakSettings.m_breaksToShowIfShifted[iBreakIndex];
+                            var scaleBreakConstant = axisX.m_drawingSettings.m_breaksToShowIfShifted[iBreakIndex];
                             axisX.m_fScaleBreakZoneCurrentIndex = iBreakIndex;
-                            DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
+                            DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                             scaleBreakConstant.m_dHigherEnd,
                             scaleBreakConstant.m_dLowerEnd,
                             bCalcEvenPointDistances,
@@ -304,12 +304,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0, axisX.m_dMinimum, axisX.m_dMaximum, bCalcEvenPointDistances, bUseSlidingLabels,
+                        DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0, axisX.m_dMinimum, axisX.m_dMaximum, bCalcEvenPointDistances, bUseSlidingLabels,
                             _bBackgroundLineSeriesAdded, bPreserveUpperGraphics, true, ref graphics, ref graphics3DEntityList, ref backgroundFreehandImageSeries, null);
                     }
                     m_rdGDI.SetClipRect(RectangleRD.Empty);
                     if (graphics.Count > 0)
-                        m_rdGDI.AddElements(graphics);
+                        m_rdGDI.DrawRotatedStringBatch(graphics);
                     if (0 < backgroundFreehandImageSeries.Count)
                     {
                         m_viewXY.backgroundLineSeries.AddRange(backgroundFreehandImageSeries);
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // every axis has been drawn.
             if (graphics3DEntityList.Count > 0)
             {
-                m_rdGDI.AddElements(graphics3DEntityList);
+                m_rdGDI.DrawRotatedStringBatch(graphics3DEntityList);
             }
             graphics3DEntityList.DisposeAllAndClear();
             // The caller's clipping is restored so later drawing is unaffected.
@@ -376,30 +376,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (cursor.m_bBehind == behind)
                 {
                     // Validate
-                    cursor.ValidateScalingRule(m_viewXY);
+                    cursor.SetSubNodeOwners(m_viewXY);
                     // The X axis is resolved lazily from the index. An index outside the axis list
                     // leaves m_assignedXAxis null.
-                    if (cursor != null && cursor.m_iAssignXAxisIndex >= 0 && cursor.m_assignedXAxis == null)
+                    if (cursor != null && cursor.m_iAssignXAxisIndex >= 0 && cursor.m_axisX == null)
                     {
                         if (cursor.m_iAssignXAxisIndex < (m_viewXY.m_listXAxes?.Count ?? 0))
                         {
-                            cursor.m_assignedXAxis = m_viewXY.m_listXAxes[cursor.m_iAssignXAxisIndex];
+                            cursor.m_axisX = m_viewXY.m_listXAxes[cursor.m_iAssignXAxisIndex];
                         }
                     }
                     // Is Visible / axis OK
                     List<PointInt> scatterPointPositions = new List<PointInt>();
-                    if (cursor.Visible && cursor.m_assignedXAxis == xAxis)
+                    if (cursor.Visible && cursor.m_axisX == xAxis)
                     {
                         // Main drawing
                         float fCoordForDataAnalysis = 0f;
                         float fCoord = 0F;
-                        if (cursor.m_bUseOwnXAxis)
+                        if (cursor.m_bDraggedByUser)
                         {
-                            fCoord = cursor.m_assignedXAxis.Transform(cursor.m_dXValue, dMin, dMax);
+                            fCoord = cursor.m_axisX.ValueToCoordNonDPI(cursor.m_dXValue, dMin, dMax);
                         }
                         else
                         {
-                            fCoord = xAxis.Transform(cursor.m_dXValue, dMin, dMax);
+                            fCoord = xAxis.ValueToCoordNonDPI(cursor.m_dXValue, dMin, dMax);
                         }
                         // The coordinate taken before any scale-break snapping is kept for the
                         // series solvers, so they work from the cursor's real X value.
@@ -408,26 +408,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // break. When the part is visible, the cursor snaps to the nearer end of
                         // the break. For a break from 10 to 20, a value of 13 snaps to 10 and 17
                         // snaps to 20.
-                        if (ChartTools.IsInvalidCoord(fCoord) && (cursor.m_assignedXAxis.IsViewPartVisible(nViewPartIndex)))
+                        if (ChartTools.IsNaN(fCoord) && (cursor.m_axisX.IsViewPartVisible(nViewPartIndex)))
                         {
                             // X2CPointX is in scalebreak
-                            ScaleBreak breakCoords = cursor.m_assignedXAxis.TransformValueIntoScaleBreakEnd(cursor.m_dXValue);
+                            ScaleBreak breakCoords = cursor.m_axisX.TransformValueIntoScaleBreakEnd(cursor.m_dXValue);
                             if (breakCoords != null)
                             {
                                 if (Math.Abs(breakCoords.m_dBegin - cursor.m_dXValue) < Math.Abs(breakCoords.m_dEnd - cursor.m_dXValue))
                                 {
-                                    fCoord = cursor.m_assignedXAxis.Transform(breakCoords.m_dBegin, false, null);
+                                    fCoord = cursor.m_axisX.ValueToCoordNonDPI(breakCoords.m_dBegin, false, null);
                                 }
                                 else
                                 {
-                                    fCoord = cursor.m_assignedXAxis.Transform(breakCoords.m_dEnd, false, null);
+                                    fCoord = cursor.m_axisX.ValueToCoordNonDPI(breakCoords.m_dEnd, false, null);
                                 }
                             }
                         }
                         // If no position could be found, even at a break end, this cursor is
                         // skipped. That includes the marker hit-area rebuild at the end of the
                         // loop.
-                        if (ChartTools.IsInvalidCoord(fCoord))
+                        if (ChartTools.IsNaN(fCoord))
                             continue;
                         // Series are searched only for tracking styles or when snapping to points.
                         // A plain cursor skips straight to the line drawing.
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Tracking output is clipped to the plot area. The previous scissors
                             // rectangle is restored after the search.
                             RectangleRD prevRectangle = m_rdGDI.GetClipRect();
-                            m_rdGDI.SetClipRect(m_viewXY.m_rectViewXY);
+                            m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRect);
                             bool bHasOverlappingPoint = false;
                             double dBestMatchSqureDistance = 0;
                             double dCursorXValue = cursor.m_dXValue;
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             bool bValidPoints = false;
                             foreach (PointLineSeriesBase currentSeries in allDataSeries)
                             {
-                                if (currentSeries.m_bVisible && currentSeries.m_bEnableCursorTracking && currentSeries.m_assignedXAxis == xAxis)
+                                if (currentSeries.m_bVisible && currentSeries.m_bEnableCursorTracking && currentSeries.m_axisX == xAxis)
                                 {
                                     // A TrackLineSeries callback can exclude a series. When no
                                     // callback is set, every eligible series is tracked.
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             if (res.HasValue)
                                             {
                                                 lineSeriesSolveResult = res.Value;
-                                                if (lineSeriesSolveResult.SolveStatus == LineSeriesSolveStatus.Success)
+                                                if (lineSeriesSolveResult.SolveStatus == LineSeriesSolveStatus.OK)
                                                 {
                                                     currSeriesTargetVaLueCoord = lineSeriesSolveResult.NearestX;
                                                 }
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // This records marker positions and keeps the closest
                                             // match found so far across series.
                                             SelectPointWithManyPointsAgainstCursor(xAxis, dMin, dMax, cursor, scatterPointPositions,
-                                                ref bHasOverlappingPoint, ref dBestMatchSqureDistance, dCursorXValue, ref dBestMatchValue, currentSeries, currentSeries.m_lineStyle.m_colorFill,
+                                                ref bHasOverlappingPoint, ref dBestMatchSqureDistance, dCursorXValue, ref dBestMatchValue, currentSeries, currentSeries.m_lineStyle.m_color,
                                                 ref currSeriesTargetVaLueCoord, ref lineSeriesSolveResult, ref digitalSolveResult, true);
                                         }
                                     }
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             IList<HighLowSeriesBase> allHighLowSeries = m_viewXY.GetAllHighLowSeries();
                             foreach (HighLowSeriesBase currentSeries in allHighLowSeries)
                             {
-                                if (currentSeries.m_bVisible && currentSeries.m_bEnableCursorTracking && currentSeries.m_assignedXAxis == xAxis)
+                                if (currentSeries.m_bVisible && currentSeries.m_bEnableCursorTracking && currentSeries.m_axisX == xAxis)
                                 {
                                     var currSeriesTargetVaLueCoord = fCoord;
                                     var currProgressiveSeriesSolver = currentSeries as ISingleLineSeriesSolveResultReturningSeries;
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         if (res.HasValue)
                                         {
                                             solveRes = res.Value;
-                                            if (solveRes.SolveStatus == LineSeriesSolveStatus.Success)
+                                            if (solveRes.SolveStatus == LineSeriesSolveStatus.OK)
                                             {
                                                 currSeriesTargetVaLueCoord = solveRes.NearestX;
                                             }
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             solveRes = currProgressiveSeriesSolver.SolveYCoordAtXCoord(fCoordForDataAnalysis, false);
                                         }
                                     }
-                                    if (solveRes.SolveStatus == LineSeriesSolveStatus.Success)
+                                    if (solveRes.SolveStatus == LineSeriesSolveStatus.OK)
                                     {
                                         bool bEnableCrosshairCentering = false;
                                         // With snapping, the marker moves to the nearest data X.
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             bValidPoints = true;
                                             LineSeriesCoordinateSolveResult lineSeriesSolveResult = solveRes;
                                             float yHigh = 0f, yLow = 0f;
-                                            currentSeries.SelectClosestHighLowPoints(ref currSeriesTargetVaLueCoord, lineSeriesSolveResult, bEnableCrosshairCentering,
+                                            currentSeries.CalculateYCoordinate(ref currSeriesTargetVaLueCoord, lineSeriesSolveResult, bEnableCrosshairCentering,
                                                 ref yHigh, ref yLow, dMin, dMax);
                                             if (cursor.m_enumStyle == CursorStyle.HairCrossTracking)
                                             {
@@ -573,8 +573,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                     // cursor colour with the series colour at a 40 mix
                                                     // ratio.
                                                     if (cursor.m_bHairCrossColorMixing)
-                                                        hairCrossColorCurr = cursor.m_lineStyle.m_colorFill.ColorsMix(currentSeries.m_lineStyle.m_colorFill, 40);
-                                                    else hairCrossColorCurr = cursor.m_lineStyle.m_colorFill;
+                                                        hairCrossColorCurr = cursor.m_lineStyle.m_color.CalculateGradient(currentSeries.m_lineStyle.m_color, 40);
+                                                    else hairCrossColorCurr = cursor.m_lineStyle.m_color;
                                                     // An area series gets a single horizontal line at
                                                     // its top edge, moved up by half a pixel. When
                                                     // centring, it uses the high value instead.
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (!cursor.m_bFullHeight)
                         {
                             cursorTop = m_viewXY.m_iMarginTop;
-                            cursorHeight = (int)m_viewXY.m_rectViewXY.Height;
+                            cursorHeight = (int)m_viewXY.m_drawRoundGraphRect.Height;
                         }
                         // The line's left pixel is placed so the line is centred on the cursor
                         // coordinate, with +0.5 for rounding. For fCoord 100.3 and width 3: 100.3
@@ -688,63 +688,63 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // highlighted cursor.
                         if (cursor.IsHighlighted())
                         {
-                            ColorRD highLightColor = cursor.m_lineStyle.m_colorFill;
+                            ColorRD highLightColor = cursor.m_lineStyle.m_color;
                             if (cursor.m_mouseHighlight == Highlight.Simple)
                             {
-                                highLightColor = cursor.m_lineStyle.m_colorFill.ColorsMix(
-                                    ColorRD.FromArgb(cursor.m_lineStyle.m_colorFill.A, ColorRD.White), 50);
+                                highLightColor = cursor.m_lineStyle.m_color.CalculateGradient(
+                                    ColorRD.FromArgb(cursor.m_lineStyle.m_color.A, ColorRD.White), 50);
                             }
                             else if (cursor.m_mouseHighlight == Highlight.Blink)
                             {
                                 amwyx++;
-                                highLightColor = cursor.m_lineStyle.m_colorFill.ColorsMix(amwyf, 50);
+                                highLightColor = cursor.m_lineStyle.m_color.CalculateGradient(amwyf, 50);
                             }
                             // A temporary line style carries the highlight colour. The cursor's
                             // own style is left unchanged, and the copy is disposed once the line
                             // entity has been created.
-                            LineStyle highlightCursorLineStyle = new LineStyle(null) { m_colorFill = highLightColor, m_enumAntiAliasing = cursor.m_lineStyle.m_enumAntiAliasing, m_colorEllipseBackground = cursor.m_lineStyle.m_colorEllipseBackground, m_enumPattern = cursor.m_lineStyle.m_enumPattern, m_dWidth = cursor.m_lineStyle.m_dWidth, m_iPatternScale = cursor.m_lineStyle.m_iPatternScale };
+                            LineStyle highlightCursorLineStyle = new LineStyle(null) { m_color = highLightColor, m_enumAntiAliasing = cursor.m_lineStyle.m_enumAntiAliasing, m_colorEllipseBackground = cursor.m_lineStyle.m_colorEllipseBackground, m_enumPattern = cursor.m_lineStyle.m_enumPattern, m_dWidth = cursor.m_lineStyle.m_dWidth, m_iPatternScale = cursor.m_lineStyle.m_iPatternScale };
                             float fLineXCoord = (float)(cursor.m_rdBoundaries.Left + cursor.m_lineStyle.m_dWidth / 2);
-                            Graphics3DEntity drawLine = m_rdGDI.DrawLines(
+                            BatchTextDrawItem drawLine = m_rdGDI.DrawLines(
                                 new PointFloat[] {
                                 new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Top),
                                 new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Bottom)
                                 }
                                 , true, highlightCursorLineStyle, false);
-                            m_rdGDI.AddElement(drawLine, true);
+                            m_rdGDI.DrawWithDrawData(drawLine, true);
                             highlightCursorLineStyle.Dispose();
                             if (cursor.m_enumStyle == CursorStyle.PointTracking)
                             {
                                 RectangleRD _scissorsRectOld = m_rdGDI.GetClipRect();
-                                m_rdGDI.SetClipRect(m_viewXY.m_rectViewXY);
+                                m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRect);
                                 {
                                     // The marker colours are lightened only for this draw. They
                                     // must be restored afterwards because the point style belongs
                                     // to the cursor and is reused on the next frame.
-                                    ColorRD oldPrimary = cursor.m_pointStyle.m_primaryColorFill,
-                                    oldPrimaryOutline = cursor.m_pointStyle.m_primaryColorOutline,
-                                    oldSecondary = cursor.m_pointStyle.m_secondaryColorFill,
-                                    oldSecondaryOutline = cursor.m_pointStyle.m_secondaryColorOutline,
-                                    oldBackground = cursor.m_pointStyle.m_colorBackgroundFill;
-                                    cursor.m_pointStyle.m_primaryColorFill = cursor.m_pointStyle.m_primaryColorFill.ColorsMix(
-                                        ColorRD.FromArgb(cursor.m_pointStyle.m_primaryColorFill.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_primaryColorOutline = cursor.m_pointStyle.m_primaryColorOutline.ColorsMix(
-                                        ColorRD.FromArgb(cursor.m_pointStyle.m_primaryColorOutline.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_secondaryColorFill = cursor.m_pointStyle.m_secondaryColorFill.ColorsMix(
-                                        ColorRD.FromArgb(cursor.m_pointStyle.m_secondaryColorFill.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_secondaryColorOutline = cursor.m_pointStyle.m_secondaryColorOutline.ColorsMix(
-                                        ColorRD.FromArgb(cursor.m_pointStyle.m_secondaryColorOutline.A, ColorRD.White), 50);
+                                    ColorRD oldPrimary = cursor.m_pointStyle.m_color1,
+                                    oldPrimaryOutline = cursor.m_pointStyle.m_color2,
+                                    oldSecondary = cursor.m_pointStyle.m_color3,
+                                    oldSecondaryOutline = cursor.m_pointStyle.m_colorBorder,
+                                    oldBackground = cursor.m_pointStyle.m_colorBitmapImageTint;
+                                    cursor.m_pointStyle.m_color1 = cursor.m_pointStyle.m_color1.ColorsMix(
+                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color1.A, ColorRD.White), 50);
+                                    cursor.m_pointStyle.m_color2 = cursor.m_pointStyle.m_color2.ColorsMix(
+                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color2.A, ColorRD.White), 50);
+                                    cursor.m_pointStyle.m_color3 = cursor.m_pointStyle.m_color3.ColorsMix(
+                                        ColorRD.FromArgb(cursor.m_pointStyle.m_color3.A, ColorRD.White), 50);
+                                    cursor.m_pointStyle.m_colorBorder = cursor.m_pointStyle.m_colorBorder.ColorsMix(
+                                        ColorRD.FromArgb(cursor.m_pointStyle.m_colorBorder.A, ColorRD.White), 50);
                                     // While highlighted, the marker background is always drawn
                                     // gray.
-                                    cursor.m_pointStyle.m_colorBackgroundFill = ColorRD.Gray;
+                                    cursor.m_pointStyle.m_colorBitmapImageTint = ColorRD.Gray;
                                     foreach (PointInt eachPointCoord in scatterPointPositions)
                                     {
                                         m_rdGDI.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
                                     }
-                                    cursor.m_pointStyle.m_primaryColorFill = oldPrimary;
-                                    cursor.m_pointStyle.m_primaryColorOutline = oldPrimaryOutline;
-                                    cursor.m_pointStyle.m_secondaryColorFill = oldSecondary;
-                                    cursor.m_pointStyle.m_secondaryColorOutline = oldSecondaryOutline;
-                                    cursor.m_pointStyle.m_colorBackgroundFill = oldBackground;
+                                    cursor.m_pointStyle.m_color1 = oldPrimary;
+                                    cursor.m_pointStyle.m_color2 = oldPrimaryOutline;
+                                    cursor.m_pointStyle.m_color3 = oldSecondary;
+                                    cursor.m_pointStyle.m_colorBorder = oldSecondaryOutline;
+                                    cursor.m_pointStyle.m_colorBitmapImageTint = oldBackground;
                                 }
                                 m_rdGDI.SetClipRect(_scissorsRectOld);
                             }
@@ -752,17 +752,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             float fLineXCoord = (float)(cursor.m_rdBoundaries.Left + cursor.m_lineStyle.m_dWidth / 2);
-                            Graphics3DEntity drawLine = m_rdGDI.DrawLines(
+                            BatchTextDrawItem drawLine = m_rdGDI.DrawLines(
                                 new PointFloat[] {
                                 new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Top),
                                 new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Bottom)
                                 }
                                 , true, cursor.m_lineStyle, false);
-                            m_rdGDI.AddElement(drawLine, true);
+                            m_rdGDI.DrawWithDrawData(drawLine, true);
                             if (cursor.m_enumStyle == CursorStyle.PointTracking)
                             {
                                 RectangleRD _scissorsRectOld = m_rdGDI.GetClipRect();
-                                m_rdGDI.SetClipRect(m_viewXY.m_rectViewXY);
+                                m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRect);
                                 {
                                     foreach (PointInt eachPointCoord in scatterPointPositions)
                                     {

@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				for (int j = texts.Count - 2; 0 <= j; j--)
 				{
 					RectangleRD otherBounds = texts[j].m_rectFTextMeasured;
-					if (!lastLabelBounds.amvll(otherBounds))
+					if (!lastLabelBounds.IntersectsWith(otherBounds))
 					{
 						break;
 					}
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				IntensitySeriesBase intensitySeries = series as IntensitySeriesBase;
 				if (intensitySeries.m_wireframeType != 0)
 				{
-					lines = CreateHorizontalWireframeSample(x, y, width, height, gridWidth, gridHeight, intensitySeries.m_lineStyleWireframe, ElvaRo.Common.InternalExtensions.InternalExtensions.amwhw(intensitySeries.m_wireframeType), steps, stepIndex, intensitySeries.m_palette.m_type == PaletteType.Gradient);
+					lines = CreateHorizontalWireframeSample(x, y, width, height, gridWidth, gridHeight, intensitySeries.m_lineStyleWireframe, ElvaRo.Common.InternalExtensions.InternalExtensions.To3DType(intensitySeries.m_wireframeType), steps, stepIndex, intensitySeries.m_palette.m_type == PaletteType.Gradient);
 				}
 			}
 			// The lines are batched into one object, drawn and then released.
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				IntensitySeriesBase intensitySeries = series as IntensitySeriesBase;
 				if (intensitySeries.m_wireframeType != 0)
 				{
-					lines = CreateVerticalWireframeSample(x, y, width, height, intensitySeries.m_lineStyleWireframe, ElvaRo.Common.InternalExtensions.InternalExtensions.amwhw(intensitySeries.m_wireframeType), steps, stepIndex, gridWidth, gridHeight, intensitySeries.m_palette.m_type == PaletteType.Gradient, flipped);
+					lines = CreateVerticalWireframeSample(x, y, width, height, intensitySeries.m_lineStyleWireframe, ElvaRo.Common.InternalExtensions.InternalExtensions.To3DType(intensitySeries.m_wireframeType), steps, stepIndex, gridWidth, gridHeight, intensitySeries.m_palette.m_type == PaletteType.Gradient, flipped);
 				}
 			}
 			if (lines != null)

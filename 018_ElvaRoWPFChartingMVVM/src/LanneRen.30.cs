@@ -195,12 +195,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     fill.m_bitmap = pointShapeStyle.m_bitmap;
                     fill.m_enumLayout = BitmapFillLayout.Stretch;
                     fill.m_colorTint = ColorRD.White;
-                    m_rdGDI.PaintBitmap(new PointFloat(0.5f, 0.5f), new PointFloat(X, Y), new SizeFloat((float)pointShapeStyle.m_iPointWidth, (float)pointShapeStyle.m_iPointHeight), fill, (float)pointShapeStyle.m_iPointAngle, 0);
+                    m_rdGDI.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), new PointFloat(X, Y), new SizeFloat((float)pointShapeStyle.m_iPointWidth, (float)pointShapeStyle.m_iPointHeight), fill, (float)pointShapeStyle.m_iPointAngle, 0);
                     // The fill is local to this draw, so it is disposed as soon as the bitmap is
                     // painted.
                     fill.Dispose();
                 }
-                else if (pMarker.m_highlightState != HighlightState.None)
+                else if (pMarker.m_highlightState != Highlight.None)
                 {
                     // The shared style is tinted in place and restored afterwards. The restore
                     // must stay after DrawEventMarkerLine, which draws with the tinted colours.
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // This area is inset one pixel from amxgg on the left and amxgi on the right. For
                 // example, with amwza 800, amxgg 60 and amxgi 40, it gives X = 61 and width 698.
-                RectangleRD NewMarkerLineArea = new RectangleRD(m_iMarginLeft + 1, lowestPoint, m_iClientSizeW - m_iMarginLeft - amxgi - 2, lineLength);
+                RectangleRD NewMarkerLineArea = new RectangleRD(m_iMarginLeft + 1, lowestPoint, m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2, lineLength);
                 // When the X axis has a selected time-stamp label, the line is clipped to that
                 // label's horizontal span only.
                 if (markerEvent.m_axisX != null && markerEvent.m_axisX.m_selectedTimeStampLabel != null)

@@ -66,11 +66,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					global::System.Collections.Generic.IList<Axes.AxisY> yAxes = m_viewXY.m_listYAxes;
 					foreach (Axes.AxisY yAxis in yAxes ?? global::System.Linq.Enumerable.Empty<Axes.AxisY>())
 					{
-						if (yAxis.m_bUsePalette && yAxis.amziy is not null && yAxis.amziy.m_palette is not null)
+						if (yAxis.m_bUsePalette && yAxis.m_series is not null && yAxis.m_series.m_palette is not null)
 						{
-							if ((yAxis.amziy.m_palette.m_listSteps is not null ? yAxis.amziy.m_palette.m_listSteps.Count : 0) > 0)
+							if ((yAxis.m_series.m_palette.m_listSteps is not null ? yAxis.m_series.m_palette.m_listSteps.Count : 0) > 0)
 							{
-								ValueRangePalette palette = yAxis.amziy.m_palette;
+								ValueRangePalette palette = yAxis.m_series.m_palette;
 								// The step list and amztj must have equal counts; any mismatch
 								// rebuilds amztj through amzto.
 								if (palette.m_listSteps.Count != palette.amztj.Count)
@@ -442,8 +442,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								graphTop = 0f;
 								axisContext.amykj.GetGraphSegmentTopAndHeight(out graphTop, out segmentHeight);
-								graphRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(m_iMarginLeft, graphTop, m_iClientSizeW - m_iMarginLeft - amxgi, segmentHeight);
-								graphRect.amvlm(m_viewXY.m_drawRoundGraphRectInside);
+								graphRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(m_iMarginLeft, graphTop, m_iClientSizeW - m_iMarginLeft - m_iMarginRight, segmentHeight);
+								graphRect.Intersect(m_viewXY.m_drawRoundGraphRectInside);
 								tickPointCount = tickPoints.Length;
 								if (drawGrid)
 								{
@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 																global::ElvaRo.RenderingDefinitions.RectangleRD stripRect;
 																stripRect = default;
 																stripRect.X = m_iMarginLeft;
-																stripRect.Width = m_iClientSizeW - amxgi - m_iMarginLeft;
+																stripRect.Width = m_iClientSizeW - m_iMarginRight - m_iMarginLeft;
 																stripRect.Height = global::System.Math.Abs(stripStart - stripEnd);
 																stripRect.Y = global::System.Math.Min(stripStart, stripEnd);
 																amxfy.Add(stripRect);
@@ -540,8 +540,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 												}
 												global::ElvaRo.RenderingDefinitions.RectangleRD strip = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 												strip.X = m_iMarginLeft;
-												strip.Y = amxgh;
-												strip.Width = m_iClientSizeW - amxgi - m_iMarginLeft;
+												strip.Y = m_iMarginTop;
+												strip.Width = m_iClientSizeW - m_iMarginRight - m_iMarginLeft;
 												int stripIndex = startIndex;
 												amxfy.Clear();
 												int pointCount = tickPoints.Length;
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												// earlier clip is restored afterwards.
 												global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
 												m_rdGDI.SetClipRect(graphRect);
-												RenderPrimitive stripShape = m_rdGDI.CreateRectangles(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.None, 0f, axisContext.amykj.anflq);
+												RenderPrimitive stripShape = m_rdGDI.CreateRectangles(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, Direction.None, 0f, axisContext.amykj.anflq);
 												m_rdGDI.DrawPrimitive(stripShape, true);
 												global::ElvaRo.RenderingEngine.DrawData.Dispose(stripShape);
 												m_rdGDI.SetClipRect(previousClip);

@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The label at a step's left edge shows the previous step's maximum, centred on
                 // that edge. It is left out when amvlm reports it against the labels already
                 // placed.
-                if ((step < stepCount - 1) && (!amvlm(labels, labelRect)))
+                if ((step < stepCount - 1) && (!Intersect(labels, labelRect)))
                 {
                     if (steps[step - 1].m_bShowLegendLabel)
                     {
@@ -484,9 +484,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         string lastText = tasrh.amzyy(series, palette, stepCount - 1);
                         RectangleRD lastRect = amxcp.Invoke(lastText, valueFont);
                         lastRect.Location = new PointFloat((int)(labelLeft + stepWidth), (int)(labelTop));
-                        if (steps[stepCount - 1].m_bShowLegendLabel && (!amvlm(labels, labelRect)))
+                        if (steps[stepCount - 1].m_bShowLegendLabel && (!Intersect(labels, labelRect)))
                         {
-                            if (!amvlm(new List<taspu>() { new taspu(labelText, labelRect, false) }, lastRect))
+                            if (!Intersect(new List<taspu>() { new taspu(labelText, labelRect, false) }, lastRect))
                             {
                                 labels.Add(new taspu(labelText, labelRect, false));
                                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);

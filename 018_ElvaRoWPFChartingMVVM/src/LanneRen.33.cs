@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// With margin limiting on, the margin clip set above is combined with the
 					// label area through amvlm. Otherwise the label area alone is used.
 					if( oOveralyLabel.m_bLimitInsideGraphMargins )
-						m_rdGDI.SetClipRect( RectangleRD.amvlm( m_rdGDI.GetClipRect(), rectXYArea ) );
+						m_rdGDI.SetClipRect( RectangleRD.Intersect( m_rdGDI.GetClipRect(), rectXYArea ) );
 					else 
 						m_rdGDI.SetClipRect( rectXYArea );
 				}
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					oOveralyLabel.m_textStyle.m_font,
 					oOveralyLabel.m_textStyle.m_color,
 					oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
-					ref oOveralyLabel.m_textStyle.amvlr );
+					ref oOveralyLabel.m_textStyle.m_rectTextMeasured );
 			}
 
 			if( oOveralyLabel.m_bLimitInsideGraphMargins || bCutText )
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			tasqb oTitleSize = new tasqb();
 			if( m_title.m_bDraggedByUser )
 			{
-				m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.m_font );
+				m_title.m_rectTextMeasured = amxcp.Invoke( m_title.m_strTitleText, m_title.m_font );
 				oTitleSize.amwkk = amycl( m_title, ref oTitleSize.amzke, ref oTitleSize.amzkf );
 				return oTitleSize;
 			}
@@ -381,9 +381,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// interim variable for left center and right center
 			float fInTemp = 0;
 			
-			m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.m_font );
+			m_title.m_rectTextMeasured = amxcp.Invoke( m_title.m_strTitleText, m_title.m_font );
 			// Half the title height is the clamp bound applied at lines 543 to 547.
-			fInTemp = m_title.amvlr.Height / 2;
+			fInTemp = m_title.m_rectTextMeasured.Height / 2;
 
 			if( m_title.m_enumAlign >= ChartTitleAlignment.TopLeftMargin && m_title.m_enumAlign <= ChartTitleAlignment.TopRightMargin )
 			{
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						fGap = fMarginTop / 2 - iXAxisMargin;
 				}
 				else
-					fGap = m_title.amvlr.Height / 2;
+					fGap = m_title.m_rectTextMeasured.Height / 2;
 			}
 			else if( m_title.m_enumAlign >= ChartTitleAlignment.BottomLeftMargin && m_title.m_enumAlign <= ChartTitleAlignment.BottomRightMargin )
 			{
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						fGap = m_iClientSizeH - fMarginBottom / 2 + iXAxisMargin;
 				}
 				else
-					fGap = m_iClientSizeH - m_title.amvlr.Height / 2;
+					fGap = m_iClientSizeH - m_title.m_rectTextMeasured.Height / 2;
 			}
 			else
 				fGap = m_iClientSizeH / 2f;
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Only the XY view gets the extra amxmc step after the title changes.
 			if( oLanneRen.m_chartType == ActiveView.System_XY )
-				oLanneRen.amxmc();
+				oLanneRen.FreeAxesDrawData();
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );// Render chart and refresh screen.
@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( oLanneRen.m_viewPie3D == oViewPie3D && oViewPie3D != null )// Check for identity.
 				return;
 
-			oLanneRen.amxjs( oViewPie3D ); // Set cached valued.
+			oLanneRen.SetViewPie3D( oViewPie3D ); // Set cached valued.
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );

@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Threading;
 using System.Windows.Markup;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -120,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool afl = this.amxor(sizeInfo.NewSize.Width, sizeInfo.NewSize.Height, true);
                 // amxor's result matters only in amygf and amygg: when it returns true, the extra
                 // InvalidateVisual is skipped.
-                if (this.amxbn == dcndz.amygi)
+                if (this.m_deviceState == dcndz.amygi)
                 {
                     if (!this.amwzy.IsEnabled)
                     {
@@ -129,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    if (this.amxbn == dcndz.amygf || this.amxbn == dcndz.amygg)
+                    if (this.m_deviceState == dcndz.amygf || this.m_deviceState == dcndz.amygg)
                     {
                         if (!afl)
                         {
@@ -193,13 +194,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Whenever the state leaves amygi, amwzy is stopped first so it does not keep
                 // running into the new state.
-                if (this.amxbn == dcndz.amygi)
+                if (this.m_deviceState == dcndz.amygi)
                 {
                     this.amwzy.Stop();
                 }
                 // Without a usable m_rd, the method returns here and skips the later amxeu reset,
                 // so amxeu is cleared on this path too.
-                this.amxbn = dcndz.amyge;
+                this.m_deviceState = dcndz.amyge;
                 this.amxeu = false;
                 this.amxbm = true;
                 this.amxkn();
@@ -209,11 +210,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (this.m_rd.IsReadyForDrawing())
                 {
-                    if (this.amxbn == dcndz.amygi)
+                    if (this.m_deviceState == dcndz.amygi)
                     {
                         this.amwzy.Stop();
                     }
-                    this.amxbn = dcndz.amygf;
+                    this.m_deviceState = dcndz.amygf;
                     this.amxkn();
                 }
                 else
@@ -259,11 +260,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             this.amyfe();
             if (this.m_rd == null
-                || this.amxbn == dcndz.amygi)
+                || this.m_deviceState == dcndz.amygi)
             {
                 try
                 {
-                    if (this.amxbn == dcndz.amygi)
+                    if (this.m_deviceState == dcndz.amygi)
                     {
                         this.amwzy.Stop();
                     }
@@ -305,11 +306,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_rd != null)
             {
                 this.m_rd.EnableAntiAlias(false);
-                this.amxbn = dcndz.amygf;
+                this.m_deviceState = dcndz.amygf;
             }
             else
             {
-                this.amxbn = dcndz.amyge;
+                this.m_deviceState = dcndz.amyge;
                 this.amxqt();
             }
             if (this.m_viewXY != null)
@@ -370,19 +371,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         bool IsKeyActive(
             KeyEventArgs e,
-            tasnq key)
+            CommonKey key)
         {
             switch (key)
             {
-                case tasnq.amwke:
+                case CommonKey.amwke:
                     {
                         return (((Enum)Keyboard.Modifiers).HasFlag(ModifierKeys.Alt));
                     }
-                case tasnq.amwkf:
+                case CommonKey.Control:
                     {
                         return (((Enum)Keyboard.Modifiers).HasFlag(ModifierKeys.Control));
                     }
-                case tasnq.amwkg:
+                case CommonKey.Shift:
                     {
                         // Modifier states are read from Keyboard.Modifiers, not from e. Other
                         // values are compared with the key mapped from e.Key.
@@ -478,7 +479,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             EventArgs e)
         {
             // The tick only moves the state to amygf. It does not stop the timer itself.
-            this.amxbn = dcndz.amygf;
+            this.m_deviceState = dcndz.amygf;
         }
 
         PointFloat[] GetTouchPoints(ManipulationStartedEventArgs e)

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalEnums;
 using global::ElvaRo.RenderingDefinitions;
 using global::ElvaRo.RenderingEngine;
 using global::ElvaRo.WPF.ChartingMVVM.Axes;
@@ -35,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// Key-up goes to the active view only for XY, 3D and pie 3D, then to every scroll bar.
 			// Missing scroll bar lists are skipped.
-			ChartKey key = InputUtils.WPFKey2LCKey(e.Key);
+			CommonKey key = InputUtils.WPFKey2LCKey(e.Key);
 			if (m_bDisposed)
 			{
 				return;
@@ -43,28 +44,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 			UserInteractiveDeviceButtons buttonState = GetCurrentButtonStates();
 			if (m_chartType == ActiveView.ViewXY)
 			{
-				m_viewXY.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+				m_viewXY.KeyUp(key, buttonState, KeyEventType.Up);
 			}
 			else if (m_chartType == ActiveView.View3D)
 			{
-				m_view3D.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+				m_view3D.KeyUp(key, buttonState, KeyEventType.Up);
 			}
 			else if (m_chartType == ActiveView.ViewPie3D)
 			{
-				m_viewPie3D.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+				m_viewPie3D.KeyUp(key, buttonState, KeyEventType.Up);
 			}
 			if (m_listHorizontalScrollBars != null)
 			{
 				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
 				{
-					horizontalScrollBar.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+					horizontalScrollBar.KeyUp(key, buttonState, KeyEventType.Up);
 				}
 			}
 			if (m_listVerticalScrollBars != null)
 			{
 				foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
 				{
-					verticalScrollBar.KeyUp(key, buttonState, KeyEventOrigin.Chart);
+					verticalScrollBar.KeyUp(key, buttonState, KeyEventType.Up);
 				}
 			}
 		}
@@ -115,18 +116,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 			eventArgs.Handled = true;
 			foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
 			{
-				horizontalScrollBar.OnMouseMove(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
+				horizontalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
 				if (horizontalScrollBar.m_scrollState == ScrollBarBase.ScrollBarState.FixedScrolling)
 				{
-					FireScrollEvent(this, horizontalScrollBar, 512u, "");
+					ChildPropertyChanged(this, horizontalScrollBar, 512u, "");
 				}
 			}
 			foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
 			{
-				verticalScrollBar.OnMouseMove(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
+				verticalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
 				if (verticalScrollBar.m_scrollState == ScrollBarBase.ScrollBarState.FixedScrolling)
 				{
-					FireScrollEvent(this, verticalScrollBar, 512u, "");
+					ChildPropertyChanged(this, verticalScrollBar, 512u, "");
 				}
 			}
 			bool flag = false;
@@ -161,9 +162,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Resets the last forwarded position to a far-off value so the next move is not taken
 			// as a repeat and is always forwarded.
 			m_reUnfilteredMouse = new Double2(-2147483648.0, -2147483648.0);
-			if (m_interactionMonitor != null)
+			if (m_activeView != null)
 			{
-				m_interactionMonitor.Stop();
+				m_activeView.ResetInteractedObjectState();
 			}
 			RefreshInteractionState();
 		}
@@ -189,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private void OnLostMouse()
 		{
-			m_bMouseWithinChart = false;
+			m_bMouseIsOver = false;
 			m_bMouseHasLeft = true;
 			if (!lastMouseEvent.IsEmpty())
 			{
@@ -202,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			CoordXY coordXY = InputUtils.ChartBoundaryLimitationEnforcer(e.GetPosition(this), true);
 			MouseEventIdentifier mouseEventIdentifier = new MouseEventIdentifier(InputUtils.GetMouseEventArgs(e, this, UserInteractiveDeviceEventType.Moved));
 			new PointFloat((float)coordXY.X, (float)coordXY.Y);
-			m_bMouseWithinChart = true;
+			m_bMouseIsOver = true;
 			// On re-entry after a leave, the state is reset unless the entering event equals the
 			// last recorded one and that one is empty.
 			if (m_bMouseHasLeft)
@@ -567,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			double num;
 			if (base.FlowDirection == FlowDirection.RightToLeft)
 			{
-				num = m_iControlWidth - mouseArgs.Position.X;
+				num = m_iClientSizeW - mouseArgs.Position.X;
 			}
 			else
 			{
@@ -617,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private void UnloadChart(bool reusable = true)
 		{
-			m_renUpdateThreadState = RenderingUpdateThreadState.Idle;
+			m_deviceState = RenderingUpdateThreadState.Idle;
 			if (reusable)
 			{
 				// The engines are kept in locals because the fields are cleared before the engines
@@ -632,10 +633,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.Release);
 				ReleaseAssets(true);
-				RenderingTasks.ReleaseIdColorRD(ref m_ridImageHandle);
-				RenderingTasks.ReleaseIdColorRD(ref m_ridImageGlheHandle);
-				RenderingTasks.ReleaseIdColorRD(ref m_ridImageBorderHandle);
-				RenderingTasks.ReleaseIdColorRD(ref m_idPendingImageBackColorRDH);
+				DrawData.DisposeAndNull(ref m_ridImageHandle);
+				DrawData.DisposeAndNull(ref m_ridImageGlheHandle);
+				DrawData.DisposeAndNull(ref m_ridImageBorderHandle);
+				DrawData.DisposeAndNull(ref m_idPendingImageBackColorRDH);
 				m_bdwAreaActive = null;
 				m_rd = (m_OrgEngine = null);
 				if (m_imImage_StaticDisplay != null)
@@ -650,12 +651,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// cannot call back into this control.
 				if (rd != null)
 				{
-					rd.OnRenderingLoss -= this.OnRenderingLoss;
+					rd.EngineMessage -= this.EngineMessage;
 					rd.Dispose();
 				}
 				if (orgEngine != null)
 				{
-					orgEngine.OnRenderingLoss -= this.OnRenderingLoss;
+					orgEngine.EngineMessage -= this.EngineMessage;
 					orgEngine.Dispose();
 				}
 			}
@@ -706,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					m_tsTextShadows.Clear();
 				}
-				RenderingTasks.FreeReusableDrawData(m_dsTexts11);
+				DrawData.Dispose(m_dsTexts11);
 				if (m_listMapItemTitle != null)
 				{
 					IList<MapItemTitle> listMapItemTitle = m_listMapItemTitle;
@@ -785,10 +786,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (m_renderOptions != null && m_renderOptions.m_bUpdateOnResize)
 			{
-				DpiHelper.RefreshDpiOnUiThread();
+				DpiHelper.UpdateDpiFromSystem();
 				ReleaseAssets(false);
 				OnResizeInternal(wControl, hControl, true);
-				if (m_renUpdateThreadState == RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_renUpdateThreadState == RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
+				if (m_deviceState == RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_deviceState == RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
 				{
 					RefreshInteractionState();
 					InvalidateVisual();
@@ -805,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (m_bNextResizeNoDelay)
 					{
 						m_bNextResizeNoDelay = false;
-						ResizeDoMTWorkNow();
+						BeginUpdateInternal();
 					}
 					if (m_resizeState != ResizeUpdateState.RefreshRequestWaitFlush)
 					{
@@ -890,9 +891,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_iControlViewAreaX = (int)wControl;
 			m_iControlViewAreaY = (int)hControl;
 			bool bRebuildFailed = false;
-			if (!m_bRenderingLossHappened || m_bFitToScreen || m_bAspectRatioPreserved)
+			if (!m_bRenderingLossHappened || m_bFitToScreen || m_bHeadlessMode)
 			{
-				if (m_bAspectRatioPreserved && !bRebuildFailed)
+				if (m_bHeadlessMode && !bRebuildFailed)
 				{
 					InvalidateChart();
 					bRebuildFailed = true;
@@ -923,7 +924,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_iControlViewAreaY = (int)hControl;
 			// The resize flag is OR-ed in, so it stays set until something clears it, even if a
 			// later call brings the size back.
-			m_bChartControlResized |= (m_iControlWidth != m_iControlViewAreaX || m_iControlHeight != m_iControlViewAreaY);
+			m_bChartControlResized |= (m_iClientSizeW != m_iControlViewAreaX || m_iClientSizeH != m_iControlViewAreaY);
 			return false;
 		}
 
@@ -936,8 +937,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			m_bSoftwareSizeChanging = true;
 			ReleaseAssets(false);
-			m_iControlWidth = wControl;
-			m_iControlHeight = hControl;
+			m_iClientSizeW = wControl;
+			m_iClientSizeH = hControl;
 			RaiseChartSizeChanged();
 			if (m_bDisposing || m_bRd_b0_fault)
 			{
@@ -947,8 +948,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (wControl != 0 && hControl != 0)
 			{
 				TitleDrawDataCleanup();
-				RenderingTasks.ReleaseIdColorRD(ref m_ridImageGlheHandle);
-				RenderingTasks.ReleaseIdColorRD(ref m_ridImageHandle);
+				DrawData.DisposeAndNull(ref m_ridImageGlheHandle);
+				DrawData.DisposeAndNull(ref m_ridImageHandle);
 				InputUtils.HookupDpiDetector(this, ref m_idDpiCache);
 				if (m_rd != null)
 				{
@@ -958,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// A false result from Configure unloads the engine without falling back;
 						// thrown errors also switch over to the fallback path and count as a
 						// failed rebuild.
-						if (!m_rd.Configure(wControl, hControl, m_bAntialias))
+						if (!m_rd.ResetDevice(wControl, hControl, m_bAntialias))
 						{
 							UnloadChart(true);
 							m_bRenderingConfigureFailed = true;
@@ -978,7 +979,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// unload and fallback that every other failure gets.
 						if (ex.ResultCode.Code == -2147024882)
 						{
-							LogUnhandList(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
+							HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
 						}
 						UnloadChart(true);
 						CriticalSwitchOverToOld();
@@ -999,22 +1000,22 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (m_viewXY != null)
 				{
 					m_bChartNeedsRepositioning = true;
-					m_viewXY.RefreshMetricValues();
+					m_viewXY.Resize();
 				}
 				NotifySizeChanged();
 			}
 			// Overwrites any earlier resize flag with the failure state. The method returns true
 			// only after a successful rebuild while the update thread is consuming a resize.
 			m_bChartControlResized = flag;
-			return !flag && m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
+			return !flag && m_deviceState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
 		}
 
 		private void NotifySizeChanged()
 		{
 			m_bChartControlResized = true;
-			if (m_interactionMonitor != null)
+			if (m_activeView != null)
 			{
-				m_interactionMonitor.NotifySizeChanged(m_iControlViewAreaX, m_iControlViewAreaY);
+				m_activeView.NotifySizeChanged(m_iControlViewAreaX, m_iControlViewAreaY);
 			}
 		}
 
@@ -1023,7 +1024,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			global::ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new global::ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)wControl, (float)hControl);
 			if (m_rd != null)
 			{
-				if (m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
+				if (m_deviceState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_deviceState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
 				{
 					m_rd.DrawFilledRectangle(rectangleRD, 0.0, ColorRD.White, ColorRD.White, ref m_ridImageHandle);
 				}
@@ -1059,19 +1060,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (m_view3D != null)
 			{
-				m_view3D.ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_view3D.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
 			}
 			if (m_viewXY != null)
 			{
-				m_viewXY.ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewXY.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
 				m_viewXY.AcquireSeriesExtentsChangedFootprintSlow();
-				m_viewXY.AcquireStringsChangedFootprintSlow();
-				m_viewXY.AcquireSeriesEnabledChangedFootprintSlow();
-				m_viewXY.AcquireXYDataPatternDiscoveryFootprint();
+				m_viewXY.FreeAllLegendBoxIconData();
+				m_viewXY.PendingFreeLegendBoxIconData();
+				m_viewXY.FreeAxesDrawData();
 				m_viewXY.AcquireLegendsFootprintSlow();
 				if (m_viewXY.m_map != null)
 				{
-					m_viewXY.m_map.ReleaseAssets(true);
+					m_viewXY.m_map.FreeDrawData(true);
 				}
 				m_bMapDirtyRefreshBanner = true;
 				if (m_viewXY.m_listPersistentRenderingLayers != null)
@@ -1085,24 +1086,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (m_viewPolar != null)
 			{
-				((ViewRoundBase)m_viewPolar).ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
-				m_viewPolar.AcquireStringsChangedFootprintSlow();
-				m_viewPolar.AcquireSeriesEnabledChangedFootprintSlow();
+				((ViewRoundBase)m_viewPolar).FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewPolar.FreeAllLegendBoxIconData();
+				m_viewPolar.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewSmith != null)
 			{
-				m_viewSmith.ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
-				m_viewSmith.AcquireStringsChangedFootprintSlow();
-				m_viewSmith.AcquireSeriesEnabledChangedFootprintSlow();
+				m_viewSmith.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewSmith.FreeAllLegendBoxIconData();
+				m_viewSmith.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewPie3D != null)
 			{
-				m_viewPie3D.ReleaseAssets(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
-				m_viewPie3D.AcquireStringsChangedFootprintSlow();
-				m_viewPie3D.AcquireSeriesEnabledChangedFootprintSlow();
+				m_viewPie3D.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewPie3D.FreeAllLegendBoxIconData();
+				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
-			ReleaseBigItems();
-			OnRenderingPrepareNoCopy();
+			FreeAllSeriesDrawData();
+			FreeScrollBarDrawData();
 			OnRenderingReleaseOldAccess();
 			InitializeRenderingDrawData();
 			if (m_title != null)
@@ -1115,11 +1116,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (bIncludingNonRedrawableStuff)
 			{
-				RenderingTasks.ReleaseIdColorRD(ref m_ridImageGlheHandle);
-				RenderingTasks.ReleaseIdColorRD(ref m_ridImageHandle);
-				RenderingTasks.ReleaseIdColorRD(ref m_ridImageBorderHandle);
+				DrawData.DisposeAndNull(ref m_ridImageGlheHandle);
+				DrawData.DisposeAndNull(ref m_ridImageHandle);
+				DrawData.DisposeAndNull(ref m_ridImageBorderHandle);
 			}
-			RenderingTasks.FreeReusableDrawData(m_dsTexts11);
+			DrawData.Dispose(m_dsTexts11);
 			if (m_legendOverlay != null && m_legendOverlay.m_olBox != null && m_legendOverlay.m_olBox.m_fill != null)
 			{
 				m_legendOverlay.m_olBox.m_fill.ReleaseAssets();
@@ -1130,7 +1131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// Model resources are released only when the engine reports the pie 3D feature number,
 			// which is when it is cast to Engine3D.
-			if (m_rd != null && m_rd.FeatureNumberChecksum() == FeatureNumberViewPie3D)
+			if (m_rd != null && m_rd.GetDirectX() == FeatureNumberViewPie3D)
 			{
 				(m_rd as Engine3D).ReleaseModelResources();
 			}

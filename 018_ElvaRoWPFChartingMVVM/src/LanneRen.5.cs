@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (screensaverRunning != 0)
                     {
-                        MessageOccurred(MessageSeverity.Warning, MessageType.RenderDeviceIsLost, null, EncodedStrings.Decode(48142), "", false, null);
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.RenderDeviceIsLost, null, EncodedStrings.Decode(48142), "", false, null);
                         deviceDispose();
                         return;
                     }
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         amxcl = device.GetRendererDeviceType();
                         amxck = device.multiSampling;
-                        amxbn = EngineState.CpuGpu;
+                        m_deviceState = EngineState.CpuGpu;
                         amxco = renderer.GetSupportedSamplingLevels();
 
                         m_rd = renderer;
@@ -370,11 +370,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (bCPUEngineFailedNoMemory) break;
                     }
 
-                    MessageOccurred(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, null, EncodedStrings.Decode(48254), "", false, null);
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, null, EncodedStrings.Decode(48254), "", false, null);
 
                     if (!bCPUEngineFailedNoMemory)
                     {
-                        MessageOccurred(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, null, EncodedStrings.Decode(48619), "", false, null);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, null, EncodedStrings.Decode(48619), "", false, null);
                     }   
 
                     amxck = -1;
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.RenderDeviceNotification += new ElvaRo.RenderingEngine.RenderingEngineBase.NotificationHandler(rendererDeviceLost);
 
                     m_rd.RenderDeviceInit();
-                    amxbn = EngineState.CpuGpu;
+                    m_deviceState = EngineState.CpuGpu;
                 }
                 else
                 {
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             catch (Exception e)
             {
                 hostElementSetNull(true);
-                MessageOccurred(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EncodedStrings.Decode(48254), "", false, e);
+                HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EncodedStrings.Decode(48254), "", false, e);
 
                 GetLastEngineInitResults();
 
@@ -480,8 +480,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Full device details are read only in the CpuGpu or Gpu state. Otherwise only the
             // fields set below are filled in.
-            if (m_rd != null  && (amxbn == EngineState.CpuGpu
-                || amxbn == EngineState.Gpu))
+            if (m_rd != null  && (m_deviceState == EngineState.CpuGpu
+                || m_deviceState == EngineState.Gpu))
             {
                 info = GetCompleteRenderDeviceInfo();
             }
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_autoYFit != null)
             {
                 bool bOldEn = m_viewXY.m_zoomPanOptions.m_autoYFit.m_bEnabled;
-                bool bOldTimerEn = ChartTools.calculateIfTimerIsRunning(m_viewXY.m_zoomPanOptions.m_autoYFit.calculationTimer);
+                bool bOldTimerEn = ChartTools.IsTimerEnabled(m_viewXY.m_zoomPanOptions.m_autoYFit.calculationTimer);
 
                 // Brings the timer in line with the flag: it is stopped when the flag is off, and
                 // restarted through the Enabled property when the flag is on.
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 
             }
 
-            MessageOccurred(MessageSeverity.Warning, MessageType.Unknown, amwzn, this.amwzv, "", this.m_bThrowTimeredError, null);
+            HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, amwzn, this.amwzv, "", this.m_bThrowTimeredError, null);
             amwzn = null;
             amwzv = "";
         }
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Acts only before initialization or after a failed creation. A zero-size control
                 // returns with the timer still running, so the next tick tries again.
-                if (this.amxbn == EngineState.ReadyToInit || this.amxbn == EngineState.CreationFailed)
+                if (this.m_deviceState == EngineState.ReadyToInit || this.m_deviceState == EngineState.CreationFailed)
                 {
                     if (this.ActualWidth <= 0 || this.ActualHeight <= 0) return;
                     amwzy.Stop();
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // After a failure the state becomes ResizeFailed, which this handler no longer
                 // acts on.
                 hostElementSetNull(true);
-                amxbn = EngineState.ResizeFailed;
+                m_deviceState = EngineState.ResizeFailed;
             }
 
         }
@@ -615,20 +615,20 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the current stack trace and returns false without throwing.
             if (m_renderOptions == null)
             {
-                MessageOccurred(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47954), new StackTrace().ToString(), false, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47954), new StackTrace().ToString(), false, null);
                 return false;
             }
 
             if (m_renderOptions.m_deviceType == RendererDeviceType.None)
             {
-                MessageOccurred(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47323), new StackTrace().ToString(), false, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47323), new StackTrace().ToString(), false, null);
 
                 return false;
             }
 
             if (m_rd == null)
             {
-                MessageOccurred(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47552), new StackTrace().ToString(), false, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47552), new StackTrace().ToString(), false, null);
                 return false;
             }
             return true;
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>True if the timer is enabled, otherwise false.</returns>
         private bool isScreenCaptureTimerEnabled()
         {
-            return ChartTools.calculateIfTimerIsRunning(amwxx);
+            return ChartTools.IsTimerEnabled(amwxx);
         }
 
         private ChartUpdateTypes getUpdateType()

@@ -144,8 +144,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 background2Color = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
                 // Both graph fills are White blended with background2Color. The gradient end uses
                 // the larger amount (30 against 10), so it carries more of background2Color.
-                graphFillColor = ElvaRo.RenderingDefinitions.ColorRD.White.BlendWith(background2Color, 10);
-                graphFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.White.BlendWith(background2Color, 30);
+                graphFillColor = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(background2Color, 10);
+                graphFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(background2Color, 30);
                 titleColor = ElvaRo.RenderingDefinitions.ColorRD.White;
                 borderColor = ElvaRo.RenderingDefinitions.ColorRD.DarkBlue;
                 axisTitleColor = ElvaRo.RenderingDefinitions.ColorRD.RoyalBlue;
@@ -205,8 +205,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 #region Colors
                 backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
                 background2Color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(210, 210, 210);
-                graphFillColor = ElvaRo.RenderingDefinitions.ColorRD.White.BlendWith(backgroundColor, 10);
-                graphFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.White.BlendWith(background2Color, 50);
+                graphFillColor = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(backgroundColor, 10);
+                graphFillGradientColor = ElvaRo.RenderingDefinitions.ColorRD.White.CalculateGradient(background2Color, 50);
                 titleColor = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
                 borderColor = ElvaRo.RenderingDefinitions.ColorRD.DimGray;
                 axisTitleColor = ElvaRo.RenderingDefinitions.ColorRD.DarkGray;
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // makeSeriesTransparent does not touch alpha here. It only selects whether the
                     // palette colour is first blended with seriesBlendColor at 50.
                     if (makeSeriesTransparent)
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50)));
                     else
                         sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     // Advances even when the blend path is taken, so palette positions stay
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (SampleDataBlockSeries sigA in view2D.m_listSampleDataBlockSeries)
                 {
                     if (makeSeriesTransparent)
-                        sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50)));
                     else
                         sigA.SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     iColor += 1;
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection sliA in view2D.GetAllLineCollectionSeries())
                 {
                     if (makeSeriesTransparent)
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50)));
                     else
                         sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     iColor += 1;
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase srsA in view2D.GetAllHighLowSeries())
                 {
                     if (makeSeriesTransparent)
-                        srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50)));
                     else
                         srsA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     // The high-low fill comes from the line style's RenderColor, not from the
@@ -449,13 +449,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // as the high-low fill, applied after the optional series blend. The
                             // blends are chained, so the 50 blend with seriesBlendColor is applied
                             // first.
-                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
-                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
                         }
                         else
                         {
-                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
-                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
+                            sraA.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                            sraA.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 40)));
                         }
                         iColor += 1;
                     }
@@ -468,9 +468,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Constant lines are always blended with black at 20, whichever branch runs.
                     // This keeps them darker than the matching line series colour.
                     if (makeSeriesTransparent)
-                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50).BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
                     else
-                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
+                        sqcA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 20)));
                     iColor += 1;
                 }
 
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     annotation3D.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                     annotation3D.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                     annotation3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                    annotation3D.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                    annotation3D.m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
 
                 //3D- LegendBox3D
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     annotationPolar.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                     annotationPolar.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                     annotationPolar.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                    annotationPolar.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                    annotationPolar.m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
                 #endregion
                 #region //Polar- Angular & Radial Axes
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axisPolar.m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor));
                     // The scale nib is the axis colour blended with white at 30, so it stands out
                     // slightly from the axis line.
-                    axisPolar.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
+                    axisPolar.m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(roundAxisColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
                     axisPolar.m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor));
                     axisPolar.m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, majorTickAlpha)));
                     axisPolar.m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorWithAlpha(roundGridColor, minorTickAlpha)));
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar sliA in viewPolar.PointLineSeries)
                 {
                     if (makeSeriesTransparent)
-                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                        sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50)));
                     else
                         sliA.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                     iColor += 1;
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // MediaColorWithAlpha and ToCurrentPlat convert it for FillColorProperty. The
                     // other assignments go through ColorConversions.ToMediaColor instead.
                     listAreaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(MediaColorWithAlpha((System.Windows.Media.Color)areaColor, areaSeriesAlpha)));
-                    listAreaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(areaColor.BlendWith(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
+                    listAreaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(areaColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));
                 }
                 //Polar- LegendBoxPolar
                 if (viewPolar.m_legendBox != null)
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     annotationSmith.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                     annotationSmith.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                     annotationSmith.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                    annotationSmith.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                    annotationSmith.m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
                 #endregion
                 #region //Smith- LegendBoxSmith
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         annotation.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                         annotation.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                         annotation.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                        annotation.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                        annotation.m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                     }
                 }
                 #endregion
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     foreach (PieSlice pieItem in lsP)
                     {
                         if (makeSeriesTransparent)
-                            pieItem.SetCurrentValue(PieSlice.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].BlendWith(seriesBlendColor, 50)));
+                            pieItem.SetCurrentValue(PieSlice.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length].CalculateGradient(seriesBlendColor, 50)));
                         else
                             pieItem.SetCurrentValue(PieSlice.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorSet[iColor % colorSet.Length]));
                         iColor += 1;

@@ -221,7 +221,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     item.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                     item.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                     item.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                    item.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                    item.m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
             }
             IList<IntensitySeriesBase> allIntensitySeries = viewXY.GetAllIntensitySeries();
@@ -560,7 +560,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 annotations3D[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                 annotations3D[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                 annotations3D[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                annotations3D[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                annotations3D[i].m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
             view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillColor));
             view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillGradientColor));
@@ -654,7 +654,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 viewPolar.m_listAnnotations[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                 viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                 viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                viewPolar.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                viewPolar.m_listAnnotations[i].m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewPolar.Axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewPolar.Axes.Count, paletteBaseColor));
             // This loop runs to palette.Length, not Axes.Count. It relies on the generated palette
@@ -725,7 +725,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 viewSmith.m_listAnnotations[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                 viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                 viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                viewSmith.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                viewSmith.m_listAnnotations[i].m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
             List<SeriesBaseRound> smithSeriesList = viewSmith.angmm();
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithSeriesList.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithSeriesList.Count, paletteBaseColor));
@@ -792,7 +792,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     item.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
                     item.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
                     item.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
-                    item.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
+                    item.m_font.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
             }
             if (viewPie3D.m_listPieItems != null)

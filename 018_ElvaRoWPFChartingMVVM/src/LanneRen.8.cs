@@ -63,27 +63,27 @@ namespace ElvaRo.WPF.ChartingMVVM
             // only runs while amvma is still Empty.
             if (label.m_rectFTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
             {
-                label.m_rectFTextMeasured = measureText(label.amvlq, label.m_font);
+                label.m_rectFTextMeasured = measureText(label.m_strText, label.m_font);
             }
             ElvaRo.RenderingDefinitions.PointFloat position;
-            if (label.amvlz == 0)
+            if (label.m_dAngle == 0)
             {
                 position = new ElvaRo.RenderingDefinitions.PointFloat(label.m_pnLocation.X, label.m_pnLocation.Y);
                 // amutu moves the anchor back by half the size and amutv forward by half. Any
                 // other value leaves the label centered on amvlv.
-                if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Near)
+                if (label.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     position.X -= label.m_rectFTextMeasured.Width / 2;
                 }
-                else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Far)
+                else if (label.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     position.X += label.m_rectFTextMeasured.Width / 2;
                 }
-                if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Near)
+                if (label.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     position.Y -= label.m_rectFTextMeasured.Height / 2;
                 }
-                else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Far)
+                else if (label.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     position.Y += label.m_rectFTextMeasured.Height / 2;
                 }
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float height = label.m_rectFTextMeasured.Height;
             // The angle is in degrees and is negated before conversion to radians. The label is
             // rotated around its own center.
-            SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)(System.Math.PI / 180 * label.amvlz));
+            SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)(System.Math.PI / 180 * label.m_dAngle));
             int cornerCount = 4;
             SharpDX.Vector2[] corners = new SharpDX.Vector2[cornerCount];
             corners[0].X = -width / 2;
@@ -136,19 +136,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The offset places the chosen edge of the rotated bounding box on the anchor. At 0
             // degrees this equals the half-size shift of the unrotated branch. For example, at 90
             // degrees a 100 × 20 label has a box 20 wide, so amutu gives an offsetX of -10.
-            if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Near)
+            if (label.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
             {
                 offsetX = -maxX;
             }
-            else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Far)
+            else if (label.m_enumHorizontalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
             {
                 offsetX = -minX;
             }
-            if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Near)
+            if (label.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Near)
             {
                 offsetY = -maxY;
             }
-            else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Far)
+            else if (label.m_enumVerticalAlign == global::ElvaRo.RenderingDefinitions.Alignment.Far)
             {
                 offsetY = -minY;
             }
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                baseLevelY = yAxis.anfco(group.amzjw[barIndex].m_dBaseLevel, screenMin, screenMax);
+                                baseLevelY = yAxis.ValueToCoord(group.amzjw[barIndex].m_dBaseLevel, screenMin, screenMax);
                             }
                             // In adjacent mode the plotted level is the value plus its base level,
                             // and this shifted value is what gets stored in amzoi.

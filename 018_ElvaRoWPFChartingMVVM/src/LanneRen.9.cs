@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
 					{
-						minX = axisX.normalizedValueToScreenDbl(minimum);
+						minX = axisX.ValueToCoordNonDPI(minimum);
 					}
 
 					// The axis-minimum start is kept here because minX is overwritten for each
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							minX = axisX.normalizedValueToScreenDbl(barData.barPointsWithOrder[k].m_dBaseLevel);
+							minX = axisX.ValueToCoordNonDPI(barData.barPointsWithOrder[k].m_dBaseLevel);
 						}
 
 						if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							currentValX = axisX.normalizedValueToScreenDbl(valX);
+							currentValX = axisX.ValueToCoordNonDPI(valX);
 						}
 
 						if (0 <= valX)
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					// offsetX tracks the end of the positive stack and maxX the end of the
 					// negative stack; both start at the screen position of zero.
-					maxX = offsetX = axisX.normalizedValueToScreenDbl(0);
+					maxX = offsetX = axisX.ValueToCoordNonDPI(0);
 
 					if (tempListRects != null)
 					{
@@ -231,11 +231,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if (Math.Abs(tempListRects.axisMin) < Math.Abs(tempListRects.axisMax))
 							{
-								maxX = offsetX = axisX.normalizedValueToScreenDbl(tempListRects.axisMin);
+								maxX = offsetX = axisX.ValueToCoordNonDPI(tempListRects.axisMin);
 							}
 							else
 							{
-								maxX = offsetX = axisX.normalizedValueToScreenDbl(tempListRects.axisMax);
+								maxX = offsetX = axisX.ValueToCoordNonDPI(tempListRects.axisMax);
 							}
 						}
 					}
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							stackCountPosi += val;
 							if (!axisX.m_bReversed)
 							{
-								offsetY = (axisX.normalizedValueToScreenDbl(stackCountPosi)) - offsetX;
+								offsetY = (axisX.ValueToCoordNonDPI(stackCountPosi)) - offsetX;
 
 
 								if (tempListRects != null)
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else
 							{
-								offsetY = offsetX - axisX.normalizedValueToScreenDbl(stackCountPosi);
+								offsetY = offsetX - axisX.ValueToCoordNonDPI(stackCountPosi);
 
 								if (tempListRects != null)
 								{
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							stackCountNega += val;
 							if (!axisX.m_bReversed)
 							{
-								minSliceY = maxX - axisX.normalizedValueToScreenDbl(stackCountNega);
+								minSliceY = maxX - axisX.ValueToCoordNonDPI(stackCountNega);
 
 
 								if (tempListRects != null)
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else
 							{
-								minSliceY = axisX.normalizedValueToScreenDbl(stackCountNega) - maxX;
+								minSliceY = axisX.ValueToCoordNonDPI(stackCountNega) - maxX;
 
 								if (tempListRects != null)
 								{
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (!axisX.m_bReversed)
 						{
-							offsetY = (axisX.normalizedValueToScreenDbl(stackCountNormalized)) - offsetX;
+							offsetY = (axisX.ValueToCoordNonDPI(stackCountNormalized)) - offsetX;
 							if (tempListRects != null && float.IsNaN(offsetY))
 							{
 								if (stackCountNormalized < tempListRects.axisMin)
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// With a reversed X axis each slice runs from the previous end back to
 							// the new end, so its length is begin minus end.
 							float offsetXBegin = offsetX;
-							offsetX = axisX.normalizedValueToScreenDbl(stackCountNormalized);
+							offsetX = axisX.ValueToCoordNonDPI(stackCountNormalized);
 
 							offsetY = offsetXBegin - offsetX;
 
@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				barDataSorted.Sort(comparison);
 				for (int i = 0; i < nItems; i++)
 				{
-					barDataSorted[i].sortByLocation = MathRoutines.RoundToInt(axisY.normalizedValueToScreenDbl(barDataSorted[i].location2));
+					barDataSorted[i].sortByLocation = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(barDataSorted[i].location2));
 				}
 			}
 			else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndex)
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (m_rd is MappingSpeedRenderingEngine speedEngine)
 			{
-				return ChartHelpers.ToArray<object>(speedEngine.GetAndResetMappingSpeedResults());
+				return m_chart.ToArray<object>(speedEngine.GetAndResetMappingSpeedResults());
 			}
 			// Engines without mapping speed measurement return an empty array.
 			return new object[0];
@@ -872,20 +872,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Right-to-left layout mirrors X inside the window. Example: width 800, scale
 				// 1.25, touch at 100 gives 800 - 125 = 675.
-				normalizedLocation.X = windowWidth - p.Position.X * m_scaleCorrectionX;
+				normalizedLocation.X = m_iClientSizeW - p.Position.X * m_scaleCorrectionX;
 			}
 			else
 			{
 				normalizedLocation.X = p.Position.X * m_scaleCorrectionX;
 			}
-			normalizedLocation.Y = p.Position.Y * m_scaleCorrectionY;
+			normalizedLocation.Y = p.Position.Y * m_fDPIYCoeff;
 			return normalizedLocation;
 		}
 		private void multiTouchZoomView(int touchCount, ref bool _multiTouchZoomOngoing, float distanceScreenDiagonal1, float distanceScreenDiagonal2)
 		{
 			if (_multiTouchZoomOngoing == false)
 			{
-				resetLastKnownMousePosition();
+				BeginUpdateInternal();
 				_multiTouchZoomOngoing = true;
 			}
 
@@ -974,7 +974,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if (_multiTouchDragOngoing == false)
 			{
-				resetLastKnownMousePosition();
+				BeginUpdateInternal();
 				_multiTouchDragOngoing = true;
 			}
 
@@ -986,7 +986,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			#endregion
 
-			rd.onTouchZoomEvent(delta, distanceScreen);
+			rd.Pan(delta, distanceScreen);
 		}
 
 
@@ -1100,7 +1100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			IRenderingEngine rdb = m_rd;
 			// Creation is skipped when the device type forbids it, unless forced.
-			if (force || ChartHelpers.DeviceTypeIsForcingCreation(m_renderOptions.m_deviceType, this.hasRenderingDeviceBeenCreated_2) == false)
+			if (force || m_chart.DeviceTypeIsForcingCreation(m_renderOptions.m_deviceType, this.hasRenderingDeviceBeenCreated_2) == false)
 			{
 				this.setRenderingDevice();
 			}
@@ -1111,11 +1111,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 		internal void onHeadlessModeChange(bool newMode)
 		{
 			// Setting the same mode again does nothing, and the engine is not touched.
-			if (this.isInHeadlessMode == newMode)
+			if (this.m_bHeadlessMode == newMode)
 			{
 				return;
 			}
-			this.isInHeadlessMode = newMode;
+			this.m_bHeadlessMode = newMode;
 			if (m_rd != null)
 			{
 				m_rd.HeadlessMode = newMode;
@@ -1124,7 +1124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private static void onHeadlessSizeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
 		{
-			if (o is LightningChart lc && lc.isInHeadlessMode)
+			if (o is LightningChart lc && lc.m_bHeadlessMode)
 			{
 				// Automatic width or height leaves no pixel size to apply, so the change is
 				// ignored.

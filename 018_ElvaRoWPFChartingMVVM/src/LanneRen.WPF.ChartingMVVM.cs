@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The usable area is the full size minus two offsets on each axis; screenPoint must be
             // relative to that area.
-            float width = this.m_iClientSizeW - this.m_iMarginLeft - this.amxgi;
-            float height = this.m_iClientSizeH - this.amxgh - this.amxgj;
+            float width = this.m_iClientSizeW - this.m_iMarginLeft - this.m_iMarginRight;
+            float height = this.m_iClientSizeH - this.m_iMarginTop - this.m_iMarginBottom;
             // normalized device coordinates
             float scaleX = projection[0, 0];
             float scaleY = projection[1, 1];
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Highlight mode is switched only when amxez is set, and restored after
                     // drawing.
-                    if (amxez)
+                    if (m_bClipDrawingOnAxesRange)
                     {
                         m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
                     }
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     List<SeriesRenderer> seriesRenderers = new List<SeriesRenderer>();
                     amxsw(series as PointLineSeries3D, out seriesRenderers, effectParam1, effectParam2, effectParam3);
                     renderers.AddRange(seriesRenderers);
-                    if (amxez)
+                    if (m_bClipDrawingOnAxesRange)
                     {
                         m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
                     }
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.CurrentEffectSetValue("fDepth", (float)(-m_view3D.m_dimensions.m_dWidth / 2.0));
                             m_rd.CurrentEffectSetValue("fHeight", (float)(-m_view3D.m_dimensions.m_dHeight / 2.0));
                             m_rd.CurrentEffectSetValue("fWidth", (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
-                            m_rd.CurrentEffectSetValue("bOrtho", amxez == true ? 1 : 0);
+                            m_rd.CurrentEffectSetValue("bOrtho", m_bClipDrawingOnAxesRange == true ? 1 : 0);
                             m_rd.CurrentEffectCommitChanges();
                             amxrr(m_view3D);
                         }
@@ -466,13 +466,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<BarSeries3D> barSeries = this.m_view3D.anboc();
             if (barSeries.Count > 0)
             {
-                if (amxez)
+                if (m_bClipDrawingOnAxesRange)
                 {
                     m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.ClassicHighlighting);
                 }
                 amxte(barSeries);
                 amxsy(barSeries);
-                if (amxez)
+                if (m_bClipDrawingOnAxesRange)
                 {
                     m_rd.SetRenderState(EffectParams.HighlightColorMode, HighlightColorMode.AmbientLightPointCloud);
                 }

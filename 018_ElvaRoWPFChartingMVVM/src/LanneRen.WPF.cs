@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 pta[1] = new PointFloat(xgr, z - depth);
                 lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                 (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                (AntiAliasing)lineStyle.m_enumAntiAliasing, c0.BlendWith(c1, dPerc).ToColor(),
+                (LineAntialias)lineStyle.m_enumAntiAliasing, c0.CalculateGradient(c1, dPerc).ToColor(),
                 lineStyle.m_enumReliefEffect, true, false));
             }
             for (float zgr = z; z - depth < zgr; zgr -= zstep)
@@ -126,8 +126,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     pta[1] = new PointFloat(xgr + xstep, zgr);
                     lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                     (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                    (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                    c0.BlendWith(c1, dPerc).ToColor(), lineStyle.m_enumReliefEffect, true, false));
+                    (LineAntialias)lineStyle.m_enumAntiAliasing,
+                    c0.CalculateGradient(c1, dPerc).ToColor(), lineStyle.m_enumReliefEffect, true, false));
                 }
             }
             return lines;
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 pta[1] = new PointFloat(x + width, zgr);
                 lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                 (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                (AntiAliasing)lineStyle.m_enumAntiAliasing, c0.BlendWith(c1, dPerc).ToColor(),
+                (LineAntialias)lineStyle.m_enumAntiAliasing, c0.CalculateGradient(c1, dPerc).ToColor(),
                 lineStyle.m_enumReliefEffect, true, false));
             }
 
@@ -187,8 +187,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     pta[1] = new PointFloat(xgr, zgr + zstep);
                     lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                     (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                    (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                    c0.BlendWith(c1, dPerc).ToColor(), lineStyle.m_enumReliefEffect, true, false));
+                    (LineAntialias)lineStyle.m_enumAntiAliasing,
+                    c0.CalculateGradient(c1, dPerc).ToColor(), lineStyle.m_enumReliefEffect, true, false));
                 }
             }
             return lines;
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // towards this one. With 6 rows, dAlpha is 0, 16.7 ... 83.3, so the last
                         // row never reaches c0 exactly.
                         double dAlpha = 100.0 * dPerc / dTotalCountZ;
-                        dc = c1.BlendWith(c0, dAlpha);
+                        dc = c1.CalculateGradient(c0, dAlpha);
                         dPerc++;
                     }
                     for (float xDepthTemp = 0; xDepthTemp < width; xDepthTemp += xstep)
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (rightLineTrans)
                         {
                             double dAlpha = 100.0 * dPerc / dTotalCountX;
-                            dc = c1.BlendWith(c0, dAlpha);
+                            dc = c1.CalculateGradient(c0, dAlpha);
                             dPerc++;
                         }
                         for (float depthTemp = 0; depthTemp < depth; depthTemp += zstep)
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (rightLineTrans)
                         {
                             double dAlpha = 100.0 * dPerc / dTotalCountX;
-                            dc = c1.BlendWith(c0, dAlpha);
+                            dc = c1.CalculateGradient(c0, dAlpha);
                             dPerc++;
                         }
                         for (float zgr = 0; zgr < depth; zgr += zstep)
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         double dPerc = (depthTemp - dXTemp) / dWStep * 100;
                         c0 = ColorSpectrumArray[k];
                         c1 = ColorSpectrumArray[k + 1];
-                        colorA[c] = c0.BlendWith(c1, dPerc);
+                        colorA[c] = c0.CalculateGradient(c1, dPerc);
                         vPos[c++] = new PointFloat(
                         x + xDepthTemp + zstep / 2, z + depthTemp + xstep / 2);
                     }
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         double dPerc = (xDepthTemp - dXTemp) / dWStep * 100;
                         c0 = ColorSpectrumArray[k];
                         c1 = ColorSpectrumArray[k + 1];
-                        colorA[c] = c0.BlendWith(c1, dPerc);
+                        colorA[c] = c0.CalculateGradient(c1, dPerc);
                         vPos[c++] = new PointFloat(
                         x + xDepthTemp + zstep / 2, z + depthTemp - xstep / 2);
                     }
@@ -445,8 +445,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                        pta, true, (float)lineStyle.m_dWidth,
                                        (DashStyle3D)lineStyle.m_enumPattern,
                                        lineStyle.m_iPatternScale,
-                                       (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                                       c1.BlendWith(c0, dAlpha).ToColor(),
+                                       (LineAntialias)lineStyle.m_enumAntiAliasing,
+                                       c1.CalculateGradient(c0, dAlpha).ToColor(),
                                        lineStyle.m_enumReliefEffect, true, false));
                         dPerc++;
                     }
@@ -458,8 +458,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     pta[1] = new PointFloat(xgr, z - depth);
                     lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                                    (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                                   (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                                   lineStyle.m_color.ToColor(), lineStyle.m_enumReliefEffect, true, false));
+                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   lineStyle.m_color.ToPlatColor(), lineStyle.m_enumReliefEffect, true, false));
                 }
             }
 
@@ -478,8 +478,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                                    (DashStyle3D)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
-                                   (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                                   c1.BlendWith(c0, dAlpha).ToColor(), lineStyle.m_enumReliefEffect,
+                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   c1.CalculateGradient(c0, dAlpha).ToColor(), lineStyle.m_enumReliefEffect,
                                    true, false));
                     dPerc++;
                 }
@@ -489,8 +489,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                    pta, true, (float)lineStyle.m_dWidth,
                                    (DashStyle3D)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
-                                   (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                                   lineStyle.m_color.ToColor(), lineStyle.m_enumReliefEffect,
+                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   lineStyle.m_color.ToPlatColor(), lineStyle.m_enumReliefEffect,
                                    true, false));
                 }
             }
@@ -538,8 +538,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         pta[1] = new PointFloat(xgr + xstep, zgr);
                         lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                                        (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                                       (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                                       c1.BlendWith(c0, dAlpha).ToColor(),
+                                       (LineAntialias)lineStyle.m_enumAntiAliasing,
+                                       c1.CalculateGradient(c0, dAlpha).ToColor(),
                                        lineStyle.m_enumReliefEffect, true, false));
                         dPerc++;
                     }
@@ -550,8 +550,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     pta[1] = new PointFloat(x + width, zgr);
                     lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                                    (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                                   (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                                   lineStyle.m_color.ToColor(), lineStyle.m_enumReliefEffect, true, false));
+                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   lineStyle.m_color.ToPlatColor(), lineStyle.m_enumReliefEffect, true, false));
                 }
             }
 
@@ -566,8 +566,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double dAlpha = 100 * dPerc / alphaX;
                     lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
                                    (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                                   (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                                   c1.BlendWith(c0, dAlpha).ToColor(), lineStyle.m_enumReliefEffect,
+                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   c1.CalculateGradient(c0, dAlpha).ToColor(), lineStyle.m_enumReliefEffect,
                                    true, false));
                     dPerc++;
                 }
@@ -577,8 +577,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                    pta, true, (float)lineStyle.m_dWidth,
                                    (DashStyle3D)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
-                                   (AntiAliasing)lineStyle.m_enumAntiAliasing,
-                                   lineStyle.m_color.ToColor(), lineStyle.m_enumReliefEffect,
+                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   lineStyle.m_color.ToPlatColor(), lineStyle.m_enumReliefEffect,
                                    true, false));
                 }
             }
@@ -669,20 +669,20 @@ namespace ElvaRo.WPF.ChartingMVVM
             // legendBox.m_fill. They must be restored after the box is drawn, or the highlight
             // would stay in the legend box's own settings.
             ColorRD cold = legendBox.m_fill.m_color;
-            ColorRD coldEC = legendBox.m_fill.m_colorEndColor;
-            if (legendBox.m_mouseHighlightStatus != MouseStatus.mouseover_None)
+            ColorRD coldEC = legendBox.m_fill.m_colorGradient;
+            if (legendBox.m_interactionState != UserInteractiveObject.mouseover_None)
             {
                 // Blink changes only the start colour, by a 50% blend. Simple lightens both
                 // gradient ends.
                 if (legendBox.m_mouseHighlight == Highlight.Blink)
                 {
                     amwyx++;
-                    legendBox.m_fill.m_color = legendBox.m_fill.m_color.BlendWith(amwyf, 50);
+                    legendBox.m_fill.m_color = legendBox.m_fill.m_color.CalculateGradient(amwyf, 50);
                 }
                 else if (legendBox.m_mouseHighlight == Highlight.Simple)
                 {
                     legendBox.m_fill.m_color = LegendBoxBase.GetHilightColor(legendBox.m_fill.m_color);
-                    legendBox.m_fill.m_colorEndColor = LegendBoxBase.GetHilightColor(legendBox.m_fill.m_colorEndColor);
+                    legendBox.m_fill.m_colorGradient = LegendBoxBase.GetHilightColor(legendBox.m_fill.m_colorGradient);
                 }
             }
             if (forScreenshot)
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     x, y, iWidth, iHeight, iMinBorderGap,
                     ref legendBox.m_legendBoxRect,
                     legendBox.m_shadow, legendBox.m_iBorderWidth,
-                    legendBox.m_borderColor, legendBox.m_fill);
+                    legendBox.m_colorBorder, legendBox.m_fill);
             }
             else
             {
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     x, y, iWidth, iHeight, iMinBorderGap,
                     ref legendBox.m_legendBoxRect,
                     legendBox.m_shadow, legendBox.m_iBorderWidth,
-                    legendBox.m_borderColor, legendBox.m_fill);
+                    legendBox.m_colorBorder, legendBox.m_fill);
             }
 
 
@@ -707,17 +707,17 @@ namespace ElvaRo.WPF.ChartingMVVM
             // This restores the fill that was saved before the highlight. It has to run after the
             // framed box is drawn and before returning.
             legendBox.m_fill.m_color = cold;
-            legendBox.m_fill.m_colorEndColor = coldEC;
+            legendBox.m_fill.m_colorGradient = coldEC;
             // Screenshot drawing goes to amxhg rather than m_rd, so the clip rectangle is added to
             // the same target as the box.
             if (forScreenshot)
             {
-                m_rdGDI.AddClipRect(new RectangleRD(
+                m_rdGDI.SetClipRect(new RectangleRD(
                     (float)x, (float)y, (float)iWidth, (float)iHeight));
             }
             else
             {
-                m_rd.AddClipRect(new RectangleRD(
+                m_rd.SetClipRect(new RectangleRD(
                     (float)x, (float)y, (float)iWidth, (float)iHeight));
             }
 
@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
             //create clipping frame
-            m_rd.AddClipRect(rr);
+            m_rd.SetClipRect(rr);
 
             // create border, if necessary
             PointFloat alpha = new PointFloat(0.5f, 0.5f);
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The caller's rectangle gets the clamped size without the gap or shadow. The clip is
             // then narrowed to it after the outer rectangle.
             curRect = new RectangleRD(x, y, width, height);
-            m_rd.AddClipRect(curRect);
+            m_rd.SetClipRect(curRect);
         }
 
         private void LinkChartEvents()
@@ -812,19 +812,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Only views that exist are linked. Each view links its own events.
             if (m_viewXY != null)
             {
-                m_viewXY.LinkViewBaseXYEvents();
+                m_viewXY.FreeAxesDrawData();
             }
             if (m_view3D != null)
             {
-                m_view3D.LinkView3DEvents();
+                m_view3D.FreeAxesDrawData();
             }
             if (m_viewPolar != null)
             {
-                m_viewPolar.LinkViewPolarEvents();
+                m_viewPolar.FreeAxesDrawData();
             }
             if (m_viewSmith != null)
             {
-                m_viewSmith.LinkViewSmithEvents();
+                m_viewSmith.FreeAxesDrawData();
             }
         }
 

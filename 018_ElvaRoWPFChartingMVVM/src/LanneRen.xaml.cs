@@ -30,19 +30,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                         series.SetSubNodeOwners(this.m_view3D);
                     }
                     series.RebuildDrawData();
-                    series.m_title.amvlr = RectangleRD.Empty;
+                    series.m_title.m_rectTextMeasured = RectangleRD.Empty;
                 }
                 this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
                 this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
-                this.m_rd.SetMaterial(this.m_view3D.anbtm);
+                this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
                 this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
                 this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amvea);
                 this.amxrs(false);
                 if (series.m_bPointsVisible && series.m_pointStyle != null)
                 {
                     bool isShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
-                    ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = series.m_material.m_material;
-                    ColorRD savedColor = material.amwvw;
+                    ElvaRo.RenderingEngine.RenderingEngineBase.Material material = series.m_material.m_material;
+                    ColorRD savedColor = material.m_emissiveColor;
                     // A feature number of 9 selects the shader path. Material is then passed as
                     // shader variables by amxsx instead of through anbca.
                     bool useEffect = this.m_rd.GetDirectX() == 9;
@@ -59,16 +59,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else if (series.m_mouseHighlight == Highlight.Simple)
                         {
                             series.amyys = true;
-                            rhs = Extensions.ToColorRD(DefaultColors.amysl);
+                            rhs = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                         }
                         else
                         {
                             series.amyys = false;
-                            rhs = material.amwvw;
+                            rhs = material.m_emissiveColor;
                         }
                         // In the fallback branch rhs equals amwvw, so the blend combines the
                         // colour with itself.
-                        material.amwvw = material.amwvw.CalculateGradient(rhs, 50.0);
+                        material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(rhs, 50.0);
                         if (!useEffect)
                         {
                             this.m_rd.SetMaterial(material);
@@ -79,14 +79,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         series.amyys = false;
                         // Non-highlighted points get an all-zero amwvw. On the shader path this
                         // value reaches amvaf through amxsx.
-                        material.amwvw = ColorRD.FromArgb(0, 0, 0, 0);
+                        material.m_emissiveColor = ColorRD.FromArgb(0, 0, 0, 0);
                         if (!useEffect)
                         {
                             // Individual point colours, except for CompactPoints, use the view's
                             // anbto material with only amvol taken from the series.
                             if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints)
                             {
-                                this.m_view3D.anbto.amvol = material.amvol;
+                                this.m_view3D.anbto.amvol = material.m_specularColor;
                                 this.m_rd.SetMaterial(this.m_view3D.anbto);
                             }
                             else
@@ -101,13 +101,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
                         this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amvao, false);
-                        this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
+                        this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.ToArgb());
                         // 2D shapes that are not highlighted switch to the view's default
                         // material. This replaces whatever was set above. Highlighted ones keep
                         // the blended material.
                         if (!series.IsHighlighted())
                         {
-                            this.m_rd.SetMaterial(this.m_view3D.anbtm);
+                            this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
                         }
                         if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
                         {
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else
                     {
                         // The saved colour is put back only in the 3D branch.
-                        material.amwvw = savedColor;
+                        material.m_emissiveColor = savedColor;
                         this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvam, true);
                     }
                     // Clears the effect that amxsx may have installed with angai.
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple)
                         {
-                            lineColor = lineColor.CalculateGradient(Extensions.ToColorRD(DefaultColors.amysl), 50.0);
+                            lineColor = lineColor.CalculateGradient(Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                             highlighted = true;
                         }
                     }
@@ -217,15 +217,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                     // Built field by field so that only amvok carries the line colour. The other
                     // fields come from the series material.
-                    ElvaRo.RenderingEngine.RenderingEngineBase.smchy lineMaterial = default(ElvaRo.RenderingEngine.RenderingEngineBase.smchy);
+                    ElvaRo.RenderingEngine.RenderingEngineBase.Material lineMaterial = default(ElvaRo.RenderingEngine.RenderingEngineBase.Material);
                     lineMaterial.amvoj = series.m_material.m_material.amvoj;
-                    lineMaterial.amvok = lineColor;
-                    lineMaterial.amvol = series.m_material.m_material.amvol;
-                    lineMaterial.amwvw = series.m_material.m_material.amwvw;
-                    lineMaterial.amwvx = series.m_material.m_material.amwvx;
+                    lineMaterial.m_diffuseColor = lineColor;
+                    lineMaterial.m_specularColor = series.m_material.m_material.amvol;
+                    lineMaterial.m_emissiveColor = series.m_material.m_material.amwvw;
+                    lineMaterial.m_fSpecularPower = series.m_material.m_material.amwvx;
                     bool withShading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
                     this.amxtm(withShading);
-                    this.m_rd.SetMaterial(this.m_view3D.anbtm);
+                    this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
                     bool approximateLineTransparency = false;
                     switch (series.m_transparencyRenderMode)
                     {
@@ -271,13 +271,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // A highlighted line ignores per-point colours. Other point types
                                 // keep the previous amvok.
                                 if (highlighted)
-                                    lineMaterial.amvok = lineColor;
+                                    lineMaterial.m_diffuseColor = lineColor;
                                 else if (series.m_pointsType == PointsType3D.XYZ)
-                                    lineMaterial.amvok = Extensions.ToColorRD(series.m_points[pointIndex].Color);
+                                    lineMaterial.m_diffuseColor = Extensions.ToColorRD(series.m_points[pointIndex].Color);
                                 else if (series.m_pointsType == PointsType3D.CompactPointsColor)
-                                    lineMaterial.amvok = ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
-                                this.m_rd.SetMaterial(this.m_view3D.anbtm);
-                                this.m_rd.ChangeVerticeColors3D(series.anddo, lineMaterial.amvok);
+                                    lineMaterial.m_diffuseColor = ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
+                                this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
+                                this.m_rd.ChangeVerticeColors3D(series.anddo, lineMaterial.m_diffuseColor);
                                 this.m_rd.amwer(series.anddo);
                             }
                         }
@@ -309,26 +309,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // in screen space.
                 this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
                 this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amvao, false);
-                this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
-                this.m_rd.SetMaterial(this.m_view3D.anbtm);
+                this.m_rd.SetRenderState(RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.ToArgb());
+                this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
                 if (series.m_title.m_bVisible && !string.IsNullOrEmpty(series.m_title.m_strTitleText))
                 {
                     // Projects the title's world offset to screen coordinates and truncates it to
                     // whole pixels.
                     SharpDX.Vector2 vector2 = this.m_view3D.anbtu(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
                     PointInt pointInt = new PointInt((int)vector2.X, (int)vector2.Y);
-                    if (series.m_title.amvlr.IsEmpty)
+                    if (series.m_title.m_rectTextMeasured.IsEmpty)
                     {
-                        series.m_title.amvlr = this.amxcp(series.m_title.m_strTitleText, series.m_title.m_font);
+                        series.m_title.m_rectTextMeasured = this.amxcp(series.m_title.m_strTitleText, series.m_title.m_font);
                     }
-                    TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.m_font, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.amvlr);
+                    TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.m_font, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
                     // Shadow copies are added before the main text so they precede it in the list.
                     titleTexts.AddRange((IEnumerable<TextCreationParams>)series.m_title.m_shadow.amzru(textCreationParams));
                     titleTexts.Add(textCreationParams);
                     this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
                     // Centres the box on the projected point. For example, an 80 × 20 title at
                     // (200, 100) gives the rectangle (160, 90, 80, 20).
-                    RectangleRD rectangleRd = new RectangleRD((float)pointInt.X - series.m_title.amvlr.Width / 2f, (float)pointInt.Y - series.m_title.amvlr.Height / 2f, series.m_title.amvlr.Width, series.m_title.amvlr.Height);
+                    RectangleRD rectangleRd = new RectangleRD((float)pointInt.X - series.m_title.m_rectTextMeasured.Width / 2f, (float)pointInt.Y - series.m_title.m_rectTextMeasured.Height / 2f, series.m_title.m_rectTextMeasured.Width, series.m_title.m_rectTextMeasured.Height);
                     ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     this.amxwq(rectangleRd, mixPoint, series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
                 }
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        internal void amxsx(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, int effectArg1, int effectArg2, int effectArg3, ElvaRo.RenderingEngine.RenderingEngineBase.smchy material)
+        internal void amxsx(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, int effectArg1, int effectArg2, int effectArg3, ElvaRo.RenderingEngine.RenderingEngineBase.Material material)
         {
             // Creates and installs an effect only when angge is false. The fourth flag argument is
             // always 0. Angge is checked again after this, because if it is still false no shader
@@ -372,13 +372,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 0);
                     this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 0);
-                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amuu, Extensions.amvry(material.amvol));
+                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amuu, Extensions.amvry(material.m_specularColor));
                 }
                 // Negative half-extents of the view box. For example, a width of 200 sends -100.
                 this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvq, (float)(-this.m_view3D.m_dimensions.m_dWidth / 2.0));
                 this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.anb, (float)(-this.m_view3D.m_dimensions.m_dHeight / 2.0));
                 this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amy, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amss, this.amxez ? 1 : 0);
+                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amss, this.m_bClipDrawingOnAxesRange ? 1 : 0);
                 // Reciprocal of the control size in pixels. For example, 800 × 600 gives (0.00125,
                 // 0.001667). Because the ints are cast to float first, a zero size gives Infinity
                 // instead of throwing.
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // set material.amwvw to all-zero in that case.
                 if (series.IsHighlighted())
                 {
-                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaf, Extensions.amvry(material.amwvw));
+                    this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaf, Extensions.amvry(material.m_emissiveColor));
                 }
                 else
                 {
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvek, this.m_view3D.m_camera.anbdo);
                 this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
                 this.m_view3D.anady();
-                RectangleRD viewport = this.m_view3D.anabs;
+                RectangleRD viewport = this.m_view3D.m_rectfMarginArea;
                 this.m_rd.SetClipRect(viewport);
                 foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
                 {
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (item.m_ddDrawData != null)
                     {
                         this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
-                        ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = barSeries.m_material.m_material;
+                        ElvaRo.RenderingEngine.RenderingEngineBase.Material material = barSeries.m_material.m_material;
                         // Any highlight mode other than Blink uses the default highlight colour.
                         if (item.amzog.IsHighlighted())
                         {
@@ -466,9 +466,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                             {
                                 barSeries.amyys = true;
-                                rhs = Extensions.ToColorRD(DefaultColors.amysl);
+                                rhs = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
-                            material.amwvw = material.amwvw.CalculateGradient(rhs, 50.0);
+                            material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(rhs, 50.0);
                         }
                         else
                         {
@@ -542,8 +542,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
                 this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
                 this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
-                this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.amvqd());
-                this.m_rd.SetMaterial(this.m_view3D.anbtm);
+                this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amsxb, ColorRD.Black.ToArgb());
+                this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
                 this.m_rd.DisableLights();
             }
         }
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             emmlDColor = this.amwyf;
                         }
                         else
-                            emmlDColor = Extensions.ToColorRD(DefaultColors.amysl);
+                            emmlDColor = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                         // Meshes blend the highlight at weight 25.0, while point, bar and line
                         // highlights use 50.0. highlightFillColor stays Empty when the mesh is not
                         // highlighted.
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
             this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.None);
-            this.m_rd.SetMaterial(this.m_view3D.anbtm);
+            this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
         }
 
         /// <summary>
@@ -659,24 +659,24 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// highlight enabled. In that case it returns a new material with amwvw blended at 50.0.
         /// Modes other than Blink and Simple blend amwvw with itself.
         /// </summary>
-        private ElvaRo.RenderingEngine.RenderingEngineBase.smchy amxtb(ElvaRo.RenderingEngine.RenderingEngineBase.smchy material, ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel)
+        private ElvaRo.RenderingEngine.RenderingEngineBase.Material amxtb(ElvaRo.RenderingEngine.RenderingEngineBase.Material material, ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel)
         {
-            if (this.m_view3D.m_mousedObject.Item == meshModel && meshModel.m_mouseHighlight != Highlight.Off)
+            if (this.m_view3D.m_mousedObject.Item == meshModel && meshModel.m_mouseHighlight != Highlight.None)
             {
-                ElvaRo.RenderingEngine.RenderingEngineBase.smchy withoutLight = default(ElvaRo.RenderingEngine.RenderingEngineBase.smchy);
+                ElvaRo.RenderingEngine.RenderingEngineBase.Material withoutLight = default(ElvaRo.RenderingEngine.RenderingEngineBase.Material);
                 withoutLight.amvoj = material.amvoj;
-                withoutLight.amvok = material.amvok;
-                ColorRD rhs = material.amwvw;
+                withoutLight.m_diffuseColor = material.m_diffuseColor;
+                ColorRD rhs = material.m_emissiveColor;
                 if (meshModel.m_mouseHighlight == Highlight.Blink)
                 {
                     this.amwyx++;
                     rhs = this.amwyf;
                 }
                 else if (meshModel.m_mouseHighlight == Highlight.Simple)
-                    rhs = Extensions.ToColorRD(DefaultColors.amysl);
-                withoutLight.amwvw = material.amwvw.CalculateGradient(rhs, 50.0);
-                withoutLight.amwvx = material.amwvx;
-                withoutLight.amvol = material.amvol;
+                    rhs = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
+                withoutLight.m_emissiveColor = material.m_emissiveColor.CalculateGradient(rhs, 50.0);
+                withoutLight.m_fSpecularPower = material.m_fSpecularPower;
+                withoutLight.m_specularColor = material.m_specularColor;
                 return withoutLight;
             }
             return material;
@@ -689,14 +689,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void amxtc(PointFloat position, ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3DBase title)
         {
             // Measures the title only when no size is cached yet.
-            if ((title.amvlr == RectangleRD.Empty))
+            if ((title.m_rectTextMeasured == RectangleRD.Empty))
             {
-                title.amvlr = this.amxcp(title.m_strTitleText, title.m_font);
+                title.m_rectTextMeasured = this.amxcp(title.m_strTitleText, title.m_font);
             }
             List<TextCreationParams> textCreationParamsList = new List<TextCreationParams>();
             ElvaRo.RenderingDefinitions.PointFloat pos = new ElvaRo.RenderingDefinitions.PointFloat(position.X, position.Y);
-            TextCreationParams creationParams = new TextCreationParams(title, title, title.m_strTitleText, pos, title.m_font, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.amvlr);
-            if (((object)title == this.m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.Off))
+            TextCreationParams creationParams = new TextCreationParams(title, title, title.m_strTitleText, pos, title.m_font, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.m_rectTextMeasured);
+            if (((object)title == this.m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None))
             {
                 creationParams.m_color = this.amxwu(title);
             }
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The box is centred on the position amxqe returns for the text, not on the requested
             // position.
             ElvaRo.RenderingDefinitions.PointFloat drawnTextPosition = this.amxqe(creationParams, this.amxcp);
-            RectangleRD rectangleRd = new RectangleRD(drawnTextPosition.X - title.amvlr.Width / 2f, drawnTextPosition.Y - title.amvlr.Height / 2f, title.amvlr.Width, title.amvlr.Height);
+            RectangleRD rectangleRd = new RectangleRD(drawnTextPosition.X - title.m_rectTextMeasured.Width / 2f, drawnTextPosition.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
 
             // Truncation toward zero. For example, a rectangle at (130.7, 75.2) sized 40 × 10
             // stores (130, 75, 40, 10), and -3.6 stores -3.
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             title.m_rectDraw.Y = (int)rectangleRd.Location.Y;
             title.m_rectDraw.Width = (int)rectangleRd.Size.Width;
             title.m_rectDraw.Height = (int)rectangleRd.Size.Height;
-            title.anbzm();
+            title.UpdateDrawRectWPF();
 
             if (this.m_rd.GetDirectX() == FeatureNumberViewPie3D)
             {

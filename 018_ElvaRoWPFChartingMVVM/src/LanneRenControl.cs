@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // means the palette is stale. It is rebuilt before its count is read below.
                 int steps = (s.m_palette.m_listSteps != null) ? s.m_palette.m_listSteps.Count : 0;
                 if (s.m_palette.m_paletteStepsArrayList == null || steps != s.m_palette.m_paletteStepsArrayList.Count)
-                    s.m_palette.Update();
+                    s.m_palette.InvalidateChart();
 
                 if (maxColorListCount < s.m_palette.m_paletteStepsArrayList.Count)
                     maxColorListCount = s.m_palette.m_paletteStepsArrayList.Count;
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // off again after the bars, before lines and points.
                                     AxisXY_UpdatePalette(series.m_aYAxis, series.m_palette);
                                     this.m_rd.DarkEnable();
-                                    this.m_rd.SetColor(0);  // set black color
+                                    this.m_rd.SetColorAndUpdateColorRD(0);  // set black color
                                 }
                             }
 

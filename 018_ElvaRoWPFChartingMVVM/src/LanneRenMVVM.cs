@@ -362,11 +362,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // amvlr is measured only while it is Empty and reused
                                             // after that. It has to be reset to Empty before
                                             // changed text or font is measured again.
-                                            if (currentTitleToDraw.amvlr == RectangleRD.Empty)
+                                            if (currentTitleToDraw.m_rectTextMeasured == RectangleRD.Empty)
                                             {
-                                                currentTitleToDraw.amvlr = amxcp(currentTitleToDraw.m_strTitleText, titleFont);
+                                                currentTitleToDraw.m_rectTextMeasured = amxcp(currentTitleToDraw.m_strTitleText, titleFont);
                                             }
-                                            float titleBoundsHalfHeight = currentTitleToDraw.amvlr.Height / 2;
+                                            float titleBoundsHalfHeight = currentTitleToDraw.m_rectTextMeasured.Height / 2;
                                             if (titleY < top - titleBoundsHalfHeight || top + height + titleBoundsHalfHeight < titleY)
                                                 continue;
                                         }
@@ -442,15 +442,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                     }
                                     titleFont = currentTitleToDraw.m_font;
-                                    if (currentTitleToDraw.amvlr == RectangleRD.Empty)
+                                    if (currentTitleToDraw.m_rectTextMeasured == RectangleRD.Empty)
                                     {
-                                        currentTitleToDraw.amvlr = amxcp(currentTitleToDraw.m_strTitleText, titleFont);
+                                        currentTitleToDraw.m_rectTextMeasured = amxcp(currentTitleToDraw.m_strTitleText, titleFont);
                                     }
                                     // Restores last pass's bounds into anbzg, so anbzg holds them
                                     // until it is overwritten below.
-                                    if (currentTitleToDraw.anbzj != RectangleRD.Empty)
+                                    if (currentTitleToDraw.m_rectDraw != RectangleRD.Empty)
                                     {
-                                        currentTitleToDraw.m_rectDraw = currentTitleToDraw.anbzj;
+                                        currentTitleToDraw.m_rectDraw = currentTitleToDraw.m_rectDraw;
                                     }
                                     #region "Mouse-sensitive label."
                                     if (enumPositioningMethod == RenderTitleState.MovedByUser)
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // this segment and truncated to whole pixels. They are
                                         // centered on that point both ways.
                                         position.X = (int)currentSeries.m_axisX.mtyav(currentTitleToDraw.anbyp.amsyz);
-                                        position.Y = (int)currentSeries.m_axisY.anfco(currentTitleToDraw.anbyp.amsza, top, height);
+                                        position.Y = (int)currentSeries.m_axisY.ValueToCoord(currentTitleToDraw.anbyp.amsza, top, height);
 
                                         horizAlignment = Alignment.Center;
                                         alignment = Alignment.Center;
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment,
                                         (global::ElvaRo.RenderingDefinitions.Alignment)alignment,
                                         currentTitleToDraw.m_dAngle,
-                                        ref currentTitleToDraw.amvlr
+                                        ref currentTitleToDraw.m_rectTextMeasured
                                     );
 
                                     #region "Changed 2017-01-13"
@@ -499,10 +499,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // bounds is centered on the position from amxqe and takes the
                                     // cached size. Example: position (200, 100) with size 60 x 20
                                     // gives left 170 and top 90.
-                                    RectangleRD bounds = new RectangleRD(intPosition.X - currentTitleToDraw.amvlr.Width / 2,
-                                        intPosition.Y - currentTitleToDraw.amvlr.Height / 2,
-                                        currentTitleToDraw.amvlr.Width,
-                                        currentTitleToDraw.amvlr.Height);
+                                    RectangleRD bounds = new RectangleRD(intPosition.X - currentTitleToDraw.m_rectTextMeasured.Width / 2,
+                                        intPosition.Y - currentTitleToDraw.m_rectTextMeasured.Height / 2,
+                                        currentTitleToDraw.m_rectTextMeasured.Width,
+                                        currentTitleToDraw.m_rectTextMeasured.Height);
                                     // For non-polygon titles anbzg is replaced by these bounds
                                     // truncated to integers and copied into anbzj, which is read
                                     // back into anbzg on the next pass. Band and polygon titles
@@ -516,8 +516,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             (int)bounds.Height
                                         );
 
-                                        currentTitleToDraw.anbzm();
-                                        currentTitleToDraw.anbzj = currentTitleToDraw.m_rectDraw;
+                                        currentTitleToDraw.UpdateDrawRectWPF();
+                                        currentTitleToDraw.m_rectDraw = currentTitleToDraw.m_rectDraw;
                                     }
                                     #endregion
 
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (referenceBounds != null)
                                         {
-                                            m_viewXY.m_autoLabelLocator.amwny(referenceBounds);
+                                            m_viewXY.m_autoLabelLocator.AddItem(referenceBounds);
                                         }
                                     }
                                     else

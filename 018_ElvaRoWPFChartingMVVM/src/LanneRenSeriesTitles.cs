@@ -393,11 +393,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // The cached rectangle is measured only when it is empty.
                                         // The half height therefore comes from the full title
                                         // font, not from the 90% font used for drawing.
-                                        if (title.amvlr == RenderingDefinitions.RectangleRD.Empty)
+                                        if (title.m_rectTextMeasured == RenderingDefinitions.RectangleRD.Empty)
                                         {
-                                            title.amvlr = amxcp(title.m_strTitleText, titleFont);
+                                            title.m_rectTextMeasured = amxcp(title.m_strTitleText, titleFont);
                                         }
-                                        float halfHeight = title.amvlr.Height / 2f;
+                                        float halfHeight = title.m_rectTextMeasured.Height / 2f;
                                         if (posY < segmentTop - halfHeight || segmentTop + segmentHeight + halfHeight < posY)
                                         {
                                             continue;
@@ -467,12 +467,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // The title is drawn with a copy of its font at 90% of amswc, so a
                                 // size of 10 becomes 9. This same font goes into the auto-label
                                 // text below.
-                                font = new global::ElvaRo.RenderingDefinitions.SharedFont(title.m_font, title.m_font.amswc * 0.9f);
+                                font = new global::ElvaRo.RenderingDefinitions.SharedFont(title.m_font, title.m_font.Size * 0.9f);
                                 // amvlr is replaced by a measurement in the scaled font while the
                                 // text and bounds are built. The saved value is put back once they
                                 // are done, so the stored rectangle ends this pass unchanged.
-                                savedRect = title.amvlr;
-                                title.amvlr = amxcp(title.m_strTitleText, font);
+                                savedRect = title.m_rectTextMeasured;
+                                title.m_rectTextMeasured = amxcp(title.m_strTitleText, font);
 
                                 if (placement == RenderTitleState.MovedByUser)
                                 {
@@ -485,17 +485,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // axes, truncated to whole pixels, and the text is centred on
                                     // that point.
                                     position.X = (int)series.m_axisX.mtyav(title.anbyp.amsyz, false, (tasqq)null);
-                                    position.Y = (int)series.m_axisY.anfco(title.anbyp.amsza, segmentTop, segmentHeight);
+                                    position.Y = (int)series.m_axisY.ValueToCoord(title.anbyp.amsza, segmentTop, segmentHeight);
                                     horizAlign = Alignment.Center;
                                     vertAlign = Alignment.Center;
                                 }
 
-                                titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.amvlr);
+                                titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.m_rectTextMeasured);
                                 titleText.m_rectFTextMeasured = amxcp(title.m_strTitleText, font);
                                 center = amxqe(titleText, amxcp);
                                 // The bounds are centred on the text's computed centre. A centre
                                 // of (100, 50) with a 40×10 rectangle gives left 80 and top 45.
-                                bounds = new RenderingDefinitions.RectangleRD(center.X - title.amvlr.Width / 2f, center.Y - title.amvlr.Height / 2f, title.amvlr.Width, title.amvlr.Height);
+                                bounds = new RenderingDefinitions.RectangleRD(center.X - title.m_rectTextMeasured.Width / 2f, center.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
                                 // The bounds are stored truncated to whole pixels. This rectangle
                                 // sizes the auto-label text created below.
                                 title.m_rectDraw = new RenderingDefinitions.RectangleRD((int)bounds.Left, (int)bounds.Top, (int)bounds.Width, (int)bounds.Height);
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     titleText = null;
                                 }
 
-                                title.amvlr = savedRect;
+                                title.m_rectTextMeasured = savedRect;
 
                                 tasrq autoLabel = null;
                                 RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(title.m_rectDraw.Location, title.m_rectDraw.Size);
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (autoLabel != null)
                                     {
-                                        m_viewXY.m_autoLabelLocator.amwny(autoLabel);
+                                        m_viewXY.m_autoLabelLocator.AddItem(autoLabel);
                                     }
                                 }
                                 else if (titleText != null)
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             owner.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                         }
                         m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, top, m_viewXY.m_drawRoundGraphRectInside.Width, height));
-                        m_rdGDI.DrawText(text.amvlq, text.m_pnLocation, text.amvmd, text.m_font, text.m_color, text.amvlz, ref text.m_rectFTextMeasured);
+                        m_rdGDI.DrawText(text.m_strText, text.m_pnLocation, text.m_pnAnchor, text.m_font, text.m_color, text.m_dAngle, ref text.m_rectFTextMeasured);
                     }
                 }
                 // The caller's clip is restored once, after all segment texts are drawn.

@@ -6,6 +6,8 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using ElvaRo.WPF.ChartingMVVM.Views;
+using ElvaRo.Common.InternalEnums;
+using ElvaRo.RenderingEngine;
 using BitmapAntialiasOptions = ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 
@@ -32,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_bTriggerGDIRender = false;
             vectorOutputFileName = null;
 
-            renderingBackend = RenderTargetFormat.Bitmap;
+            renderingBackend = Destination.Bitmap;
             if (format == TargetImageFormat.Svg)
             {
                 triggerGDIRenderTarget = true;
@@ -46,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     String newTempFile = System.IO.Path.GetTempFileName();
                     this.vectorOutputFileName = newTempFile;
                 }
-                renderingBackend = RenderTargetFormat.Svg;
+                renderingBackend = Destination.FileSVG;
             }
             else if (format == TargetImageFormat.Emf)
             {
@@ -58,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     String newTempFile = System.IO.Path.GetTempFileName();
                     this.vectorOutputFileName = newTempFile;
                 }
-                renderingBackend = RenderTargetFormat.Emf;
+                renderingBackend = Destination.FileEMF;
             }
             else if (format == TargetImageFormat.Wmf)
             {
@@ -72,7 +74,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.vectorOutputFileName = newTempFile;
                 }
 
-                renderingBackend = RenderTargetFormat.Wmf;
+                renderingBackend = Destination.FileWMF;
             }
 
             bUseGDIRenderTarget = this.triggerGDIRenderTarget;
@@ -214,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             catch (Exception ex)
             {
                 restoreRenderOptions(updateType);
-                addMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, "Unknown format (file ending has to be known image format like '.png').", ex.StackTrace, true, ex);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, "Unknown format (file ending has to be known image format like '.png').", ex.StackTrace, true, ex);
                 return false;
             }
 
@@ -237,14 +239,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // A broken engine gets exactly one reinitialization attempt. The return inside
                     // try still runs the finally block, which restores the render options.
-                    if (!m_rd.onCheckRenderingEngineStatus())
+                    if (!m_rd.IsValidDevice())
                     {
                         m_bRequestEngineReinitialization = true;
                         this.fixEngine();
-                        addMessage(MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Rendering engine was corrupted, so trying to restart engine.", new StackTrace().ToString(), false, null);
-                        if (!m_rd.onCheckRenderingEngineStatus())
+                        HandleChartMessage(MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Rendering engine was corrupted, so trying to restart engine.", new StackTrace().ToString(), false, null);
+                        if (!m_rd.IsValidDevice())
                         {
-                            addMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Unable to fix rendering engine, so can't perform operation.", new StackTrace().ToString(), false, null);
+                            HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Unable to fix rendering engine, so can't perform operation.", new StackTrace().ToString(), false, null);
                             return false;
                         }
                     }
@@ -274,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Any existing file is removed first, so a failed vector render cannot
                         // leave the older image looking like fresh output.
                         ChartTools.DeleteFileSafe(fileName);
-                        createVectorFormat(RenderTargetFormat.Emf, fileName);
+                        createVectorFormat(Destination.FileEMF, fileName);
                         // Only EMF gets the pixel size header patch; WMF and SVG files are left as
                         // rendered.
                         ApplyPixelSizeMetadata(fileName);
@@ -283,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else if (format == TargetImageFormat.Wmf)
                     {
                         ChartTools.DeleteFileSafe(fileName);
-                        createVectorFormat(RenderTargetFormat.Wmf, fileName);
+                        createVectorFormat(Destination.FileWMF, fileName);
                         return true;
                     }
                     else if (format == TargetImageFormat.Svg)
@@ -293,14 +295,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (!this.isLoadedForVerification && !notifySaveToFileUsingVectorGraphics(TargetImageFormat.Svg)) return false;
 
                         ChartTools.DeleteFileSafe(fileName);
-                        createVectorFormat(RenderTargetFormat.Svg, fileName);
+                        createVectorFormat(Destination.FileSVG, fileName);
                         return true;
                     }
                 }
             }
             catch (Exception ex)
             {
-                addMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this,
+                HandleChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this,
                            String.Format("Saving chart to file failed, Exception happened: '{0}'.", ex), ex.StackTrace, true, ex);
             }
             finally
@@ -312,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void notifySaveToFileUnsupportedViewType()
         {
-            addMessage(MessageSeverity.RecoverableError, MessageType.InvalidSaveFileFormat, this,
+            HandleChartMessage(MessageSeverity.RecoverableError, MessageType.InvalidSaveFileFormat, this,
                        @"Vector graphics (EMF, WMF and SVG) image types are currently supported by ViewXY, ViewPolar and ViewSmith!",
                        "",
                        true,
@@ -470,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     saveSucceeded = SaveToFile(fileName, antialiasOptions);
                 }
-                else if (renderingBackend == RenderTargetFormat.Emf)
+                else if (renderingBackend == Destination.FileEMF)
                 {
                     ApplyPixelSizeMetadata(fileName);
                 }
@@ -657,14 +659,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             storeRenderOptionsAndStopRendering(out updateType);
             if (m_rd != null)
             {
-                if (!m_rd.onCheckRenderingEngineStatus())
+                if (!m_rd.IsValidDevice())
                 {
                     m_bRequestEngineReinitialization = true;
                     this.fixEngine();
-                    addMessage(MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Rendering engine was corrupted, so trying to restart engine.", new StackTrace().ToString(), false, null);
-                    if (!m_rd.onCheckRenderingEngineStatus())
+                    HandleChartMessage(MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Rendering engine was corrupted, so trying to restart engine.", new StackTrace().ToString(), false, null);
+                    if (!m_rd.IsValidDevice())
                     {
-                        addMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Unable to fix rendering engine, so can't perform operation.", new StackTrace().ToString(), false, null);
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Unable to fix rendering engine, so can't perform operation.", new StackTrace().ToString(), false, null);
                         return false;
                     }
                 }
@@ -674,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     format == TargetImageFormat.Png ||
                     format == TargetImageFormat.Tif)
                 {
-                    ChartBitmap image = null;
+                    IBitmapData image = null;
                     BitmapAntialiasOptions markOptions = null;
                     // The three antialias settings are copied into a separate object for the draw
                     // call.
@@ -686,11 +688,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         markOptions.ResolutionDivider = antialiasOptions.ResolutionDivider;
                     }
 
-                    image = m_rd.drawChart(markOptions);
+                    image = m_rd.CaptureToBitmap(markOptions);
                     if (image != null)
                     {
-                        BitmapResources streamOut = new BitmapResources(image);
-                        streamOut.exportAsStandardBitmap(stream, GraphicsTools.imageFormatTLAToDotNetImageFormat(format));
+                        BitmapDataWpf streamOut = new BitmapDataWpf(image);
+                        streamOut.Save(stream, GraphicsTools.imageFormatTLAToDotNetImageFormat(format));
                     }
 
                     // Restore graphics rendering with old update type.
@@ -706,7 +708,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         String tempFileName = System.IO.Path.GetTempFileName();
                         if (format == TargetImageFormat.Emf)
                         {
-                            createVectorFormat(RenderTargetFormat.Emf, tempFileName);
+                            createVectorFormat(Destination.FileEMF, tempFileName);
                             ApplyPixelSizeMetadata(tempFileName);
                         }
                         else if (format == TargetImageFormat.Svg)
@@ -717,11 +719,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 restoreRenderOptions(updateType);
                                 return false;
                             }
-                            createVectorFormat(RenderTargetFormat.Svg, tempFileName);
+                            createVectorFormat(Destination.FileSVG, tempFileName);
                         }
                         else if (format == TargetImageFormat.Wmf)
                         {
-                            createVectorFormat(RenderTargetFormat.Wmf, tempFileName);
+                            createVectorFormat(Destination.FileWMF, tempFileName);
                         }
 
                         System.IO.FileStream tempFS = System.IO.File.OpenRead(tempFileName);
@@ -897,15 +899,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     System.Windows.Forms.MessageBoxButtons.YesNoCancel);
                 if (result == System.Windows.Forms.DialogResult.Yes)
                 {
-                    m_bSvgAlternativeOutput = false;
+                    m_bAllowBitmapSaveOnSVG = false;
                 }
                 else if (result == System.Windows.Forms.DialogResult.No)
                 {
-                    m_bSvgAlternativeOutput = true;
+                    m_bAllowBitmapSaveOnSVG = true;
                 }
                 else
                 {
-                    m_bSvgAlternativeOutput = false;
+                    m_bAllowBitmapSaveOnSVG = false;
                     return false;
                 }
             }
@@ -1013,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // so no frame draws into the file.
                     storeRenderOptionsAndStopRendering(out oldMode);
                     String tempFileName = System.IO.Path.GetTempFileName();
-                    createVectorFormat(RenderTargetFormat.Emf, tempFileName);
+                    createVectorFormat(Destination.FileEMF, tempFileName);
                     bool success = loadMetafileToClipboard(tempFileName);
                     restoreRenderOptions(oldMode);
                     return success;
@@ -1143,7 +1145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void setViewSize(double width, double height, bool isEngineStarted)
         {
             if (isEngineStarted)
-                m_rd.updateViewSize((int)width, (int)height);
+                m_rd.PrepareRenderTargetSurfaceForSave((int)width, (int)height);
             else m_rd.setViewSize((int)width, (int)height);
 
             virtualRenderView_Width = (int)width;
@@ -1162,7 +1164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public void UpdatePixelAlignment()
         {
             doPixelAlignmentOffset = true;
-            onRenderTargetSizeChanged(this, this, 0u, null);
+            ChildPropertyChanged(this, this, 0u, null);
         }
 
         /// <summary>
@@ -1229,7 +1231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lastPixelAlignment.Y = lastPixelAlignment.X = float.NaN;
                     translate.X = translate.Y = 0;
                     hasAppliedAlignmentOffset = true;
-                    addMessage(MessageSeverity.Warning, MessageType.Unknown, this, "Pixel alignment not stabilized.", new StackTrace().ToString(), false, null);
+                    HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, "Pixel alignment not stabilized.", new StackTrace().ToString(), false, null);
                     m_bWasCorrectOnLastRun = false;
                     wasReset = true;
                     break;
@@ -1243,7 +1245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (doPixelAlignmentOffset && !wasReset)
             {
                 m_bWasCorrectOnLastRun = false;
-                addMessage(MessageSeverity.Warning, MessageType.Unknown, this, "Pixel alignment problem.", new StackTrace().ToString(), false, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, "Pixel alignment problem.", new StackTrace().ToString(), false, null);
             }
         }
 
@@ -1257,7 +1259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void onKeyDown(object sender, KeyEventArgs e)
         {
-            ChartKey key = GraphicsTools.WPFKeyToKey(e.Key);
+            CommonKey key = GraphicsTools.WPFKeyToKey(e.Key);
 
             if (m_bDisposed) return;
             KeyboardModifiers keyboardModifiers = getKeyboardModifiers();
@@ -1289,33 +1291,33 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// F1 to F10 map to 1 to 10, F11 and F12 map to the named feature constants, and any other
         /// key gives 0.
         /// </summary>
-        private int WPFNumberKeyToFeatureNumber(ChartKey key)
+        private int WPFNumberKeyToFeatureNumber(CommonKey key)
         {
             switch (key)
             {
-                case ChartKey.F1:
+                case CommonKey.F1:
                     return 1;
-                case ChartKey.F2:
+                case CommonKey.F2:
                     return 2;
-                case ChartKey.F3:
+                case CommonKey.F3:
                     return 3;
-                case ChartKey.F4:
+                case CommonKey.F4:
                     return 4;
-                case ChartKey.F5:
+                case CommonKey.F5:
                     return 5;
-                case ChartKey.F6:
+                case CommonKey.F6:
                     return 6;
-                case ChartKey.F7:
+                case CommonKey.F7:
                     return 7;
-                case ChartKey.F8:
+                case CommonKey.F8:
                     return 8;
-                case ChartKey.F9:
+                case CommonKey.F9:
                     return 9;
-                case ChartKey.F10:
+                case CommonKey.F10:
                     return 10;
-                case ChartKey.F11:
+                case CommonKey.F11:
                     return FeatureNumberViewPie3D;
-                case ChartKey.F12:
+                case CommonKey.F12:
                     return FeatureNumberViewSmith;
                 default:
                     return 0;

@@ -14,6 +14,7 @@ using System.IO;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using System.Drawing.Imaging;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalEnums;
 
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -36,16 +37,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // previous axis never carries over.
                 m_rdGDI.SetClipRect(amxhk);
                 // An axis whose segment index is out of range keeps the amxhk window.
-                if (0 <= iIndex && iIndex < m_viewXY.m_segmentLayout.SegmentCount)
+                if (0 <= iIndex && iIndex < m_viewXY.m_drawRoundGsdi.SegmentCount)
                 {
                     axisX.m_rdAxisPosition = GetAxisY4Chart(axisX);
                     // The horizontal extent comes from the axis and the vertical extent from its
                     // graph segment.
                     RectangleRD rectangle = new RectangleRD( 
                         axisX.m_rdAxisPosition.Left,
-                        m_viewXY.m_segmentLayout.SegmentTops[iIndex],
+                        m_viewXY.m_drawRoundGsdi.SegmentTops[iIndex],
                         axisX.m_rdAxisPosition.Width,
-                        m_viewXY.m_segmentLayout.SegmentBottoms[iIndex] - m_viewXY.m_segmentLayout.SegmentTops[iIndex]);
+                        m_viewXY.m_drawRoundGsdi.SegmentBottoms[iIndex] - m_viewXY.m_drawRoundGsdi.SegmentTops[iIndex]);
 
                     m_rdGDI.SetClipRect(rectangle);
                     bTransformReset = true;
@@ -53,12 +54,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 
                 // Each break range is written separately with its own begin and end, and
                 // m_iBreakIndex is set to that break before each call.
-                if (axisX.XAxisBreak.m_listBreaks != null)
+                if (axisX.m_drawingSettings.m_listBreaks != null)
                 {
-                    for (int iBreak = 0; iBreak < axisX.XAxisBreak.m_listBreaks.Count; iBreak++)
+                    for (int iBreak = 0; iBreak < axisX.m_drawingSettings.m_listBreaks.Count; iBreak++)
                     {
                         axisX.m_iBreakIndex = iBreak;
-                        WriteXAxisRange(axisX, 0, 1, axisX.XAxisBreak.m_listBreaks[iBreak].m_dBegin, axisX.XAxisBreak.m_listBreaks[iBreak].m_dEnd, iXIndex, axisX.XAxisBreak.m_listBreaks[iBreak]);
+                        WriteXAxisRange(axisX, 0, 1, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dBegin, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dEnd, iXIndex, axisX.m_drawingSettings.m_listBreaks[iBreak]);
                     }
                 }
                 else
@@ -82,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// graph is recalculated for the new render state before proportions and title rotations
         /// are reset.
         /// </summary>
-        private void AdjustPositionAndForceTransformToCurrent(ChartRenderState renderState, bool bStopCaching)
+        private void AdjustPositionAndForceTransformToCurrent(Destination renderState, bool bStopCaching)
         {
             if (bStopCaching)
             {
@@ -93,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             m_rdGDI = null;
             amwyn = renderState;
-            m_viewXY.ForceGraphCalculation(false);
+            m_viewXY.FreeAllSeriesDrawData(false);
             ApplyProportionChange();
             ClearPositionOfTitles();
         }
@@ -113,13 +114,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void WriteAnnotationsOfAxis(AxisX axisX, double dMin, double dMax, int iSegmentIndex, int iXIndex, RectangleRD rdClip, bool bBehindAxes, bool bBehind, AxisBreakRange breakRange = null)
         {
-            List<GraphicPrimitive> listGrouped = new List<GraphicPrimitive>();
+            List<BatchTextDrawItem> listGrouped = new List<BatchTextDrawItem>();
             foreach (AnnotationXY annotation in m_viewXY.m_listAnnotations)
             {
                 if (annotation != null)
                 {
                     // Every non-null annotation is prepared, including those filtered out below.
-                    annotation.PrepareForRendering(m_viewXY);
+                    annotation.SetSubNodeOwners(m_viewXY);
                 }
                 if (annotation != null && annotation.m_bVisible && annotation.m_axisX == axisX && annotation.m_bBehind == bBehind && annotation.m_bRenderBehindAxes == bBehindAxes)
                 {
@@ -133,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            m_rdGDI.RenderMany(listGrouped);
+            m_rdGDI.DrawRotatedStringBatch(listGrouped);
         }
 
 
@@ -177,10 +178,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Both the window and the transform are saved here and restored at the end, so tile
             // drawing leaves the caller's state as it found it.
             RectangleRD rect = m_rdGDI.GetClipRect();
-            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
+            m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 
             System.Drawing.Drawing2D.Matrix matrix;
-            if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+            if (amxhf.m_renderState == Destination.FileSVG)
             {
                 matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
             }
@@ -191,9 +192,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Outside paint-window state the current transform is set aside before tiles draw: it
             // is saved in buffer mode and reset otherwise. In paint-window state it is kept.
-            if (amxhf.m_renderState != ChartRenderState.dx_paint_window)
+            if (amxhf.m_renderState != Destination.Print)
             {
-                if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+                if (amxhf.m_renderState == Destination.FileSVG)
                 {
                     m_rdGDI.m_bufferRenderingMode.SaveTransform();
                 }
@@ -209,11 +210,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // layers.
                 if (layer.m_bVisible && layer.m_bAboveVectorMap == aboveMapLayers)
                 {
-                    layer.RenderInsideMap(false);
+                    layer.Draw(false);
                 }
             }
 
-            if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+            if (amxhf.m_renderState == Destination.FileSVG)
             {
                 m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
             }
@@ -230,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
 
             System.Drawing.Drawing2D.Matrix matrix = null;
-            if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+            if (amxhf.m_renderState == Destination.FileSVG)
             {
                 matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
             }
@@ -326,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // The transform read at the start is put back after the attribution is drawn.
-            if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+            if (amxhf.m_renderState == Destination.FileSVG)
             {
                 m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
             }
@@ -344,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             ElvaRo.WPF.ChartingMVVM.Maps.Map map = m_viewXY.m_map;
 
-            if (map.m_layers == null)
+            if (map.m_aLayers == null)
             {
                 return;
             }
@@ -352,8 +353,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the previous.
             WriteMapBackgrounds(map);
 
-            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
-            WriteMapLayers(map, 0, map.m_layers.Length - 1);
+            m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+            WriteMapLayers(map, 0, map.m_aLayers.Length - 1);
             WriteMapCities(map);
         }
 
@@ -394,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     GraphicsBitmap gb = new GraphicsBitmap(drawingBitmapFill);
                     fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(BitmapFrameConverter.DrawingBitmapToBitmapFrame(gb));
 
-                    m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
+                    m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
                     m_rdGDI.BitBltRect(
                         pnScale,
                         pnPosition,
@@ -424,14 +425,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
-            int iConut = map.m_layers.Length;
+            m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+            int iConut = map.m_aLayers.Length;
             List<int> priorities = new System.Collections.Generic.List<int>(iConut);
             for (int i = 0; i < iConut; i++)
             {
-                if (map.m_layers[i] != null)
+                if (map.m_aLayers[i] != null)
                 {
-                    priorities.Add(map.m_layers[i].m_iPriority);
+                    priorities.Add(map.m_aLayers[i].m_iPriority);
                 }
             }
             // Slots fill from the end backwards. Example: priorities {2, 0, 1} for layers 0..2
@@ -453,11 +454,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
                 priorities.Clear();
-                for (int ii = 0; ii < map.m_layers.Length; ii++)
+                for (int ii = 0; ii < map.m_aLayers.Length; ii++)
                 {
-                    if (map.m_layers[ii] != null)
+                    if (map.m_aLayers[ii] != null)
                     {
-                        int iVal1 = map.m_layers[ii].m_iPriority;
+                        int iVal1 = map.m_aLayers[ii].m_iPriority;
                         if (iVal1 == iVal)
                         {
                             orderedIndexes[iIndex--] = ii;
@@ -473,9 +474,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             for (int i = iFirst; i <= iLast; i++)
             {
                 int iIx = orderedIndexes[i];
-                if (map.m_layers[iIx] != null && map.m_layers[iIx].m_bVisible)
+                if (map.m_aLayers[iIx] != null && map.m_aLayers[iIx].m_bVisible)
                 {
-                    ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer = map.m_layers[iIx];
+                    ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer = map.m_aLayers[iIx];
                     bool bFilled = false;
                     bool bDrawHatching = false;
                     ElvaRo.WPF.ChartingMVVM.LineStyle lineStyle = null;
@@ -599,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         m_viewXY.CalcPoints(line.m_arrayPoints[i2], fTop, fHeight, 
                                                             map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum,
                                                             map.m_axisX, map.m_axisY);
-                                    m_rdGDI.RenderLine(
+                                    m_rdGDI.DrawWithDrawData(
                                         m_rdGDI.MakeLinesFromArray(points, false, lineStyle, true), true);
                                 }
 
@@ -621,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
+            m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
             float fTop = 0;
             float fHeight = 0;
             map.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
@@ -710,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     tempHole = MakeHoleForRegion(region.m_points[iHoleIndex], fillHelper);
 
-                    if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+                    if (amxhf.m_renderState == Destination.FileSVG)
                     {
                         listHolesTmp.Add(tempHole);
                     }
@@ -730,14 +731,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // brush in the region fill colour. The brush is created once and shared by all
                 // rings. In other modes the grouped margin bands and flagged rings are rendered,
                 // the group is closed, and a gradient fill is applied over the region bounds.
-                if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
+                if (amxhf.m_renderState == Destination.FileSVG)
                 {
                     m_rdGDI.EndGroup();
                     System.Drawing.Brush sb = tempHole.m_solidBrush = new SolidBrush(GraphicsConverter.ColorRDToDrawingColor(region.m_fillArea.m_colorPoint));
                     foreach (GraphicElement ge in listHolesTmp)
                     {
                         ge.m_solidBrush = sb;
-                        m_rdGDI.RenderLine(ge, true);
+                        m_rdGDI.DrawWithDrawData(ge, true);
                     }
                 }
                 else
@@ -761,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 fillHelper.Dispose();
 
-                m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
+                m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
             }
 
             bool bHatching = false;
@@ -777,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 for (int iIndex = region.m_points.Count, ii = 0; ii < iIndex; ii++)
                 {
-                    m_rdGDI.RenderLine(
+                    m_rdGDI.DrawWithDrawData(
                         m_rdGDI.MakeLinesFromArray(region.m_points[ii], false, lineHatching, true), true);
                 }
             }
@@ -788,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.WPF.ChartingMVVM.Maps.Map map = m_viewXY.m_map;
             // Cities are skipped when the map is off or uses an optimization other than None,
             // unless m_iRenderIntensitySeriesBeforeLayerIndex holds a value other than -1.
-            if (map.m_mapType == ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.Off || map.m_drawOptimization != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapOptimization.None)
+            if (map.m_mapType == ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.Off || map.m_drawOptimization != ElvaRo.WPF.ChartingMVVM.Maps.Map.RenderingOptimization.None)
             {
                 if (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)
                 {
@@ -804,7 +805,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void WriteMapCities(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
         {
-            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
+            m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
             int iIndex = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
             if (m_viewXY.m_map.m_arrayPopulatedCities == null)
             {
@@ -815,8 +816,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // city points are drawn.
             for (int i = 0; i < iIndex; i++)
             {
-                GraphicElement geCities = m_rdGDI.MakePoints(m_viewXY.m_map.m_arrayPopulatedCities[i].ToArray(), GraphicsConverter.PointStyleToDrawingColor(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), ElvaRo.RenderingDefinitions.PointColoringTarget.Off, null);
-                m_rdGDI.RenderLine(geCities, true);
+                GraphicElement geCities = m_rdGDI.MakeShapeListDrawData(m_viewXY.m_map.m_arrayPopulatedCities[i].ToArray(), GraphicsConverter.PointStyleToDrawingColor(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), ElvaRo.RenderingDefinitions.PointColoringTarget.Off, null);
+                m_rdGDI.DrawWithDrawData(geCities, true);
             }
 
             int iAnnotationCount = amxfn.Count;
@@ -826,8 +827,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // earlier pass are drawn again unchanged.
                 if (amxfm)
                 {
-                    map.m_listCityAnnotations = new List<GraphicPrimitive>(iAnnotationCount);
-                    map.m_listCityAnnotationText = new List<GraphicPrimitive>(iAnnotationCount * 8);
+                    map.m_listCityAnnotations = new List<BatchTextDrawItem>(iAnnotationCount);
+                    map.m_listCityAnnotationText = new List<BatchTextDrawItem>(iAnnotationCount * 8);
                     List<ElvaRo.RenderingDefinitions.RectangleRD> listBounds = new List<ElvaRo.RenderingDefinitions.RectangleRD>(iAnnotationCount);
                     List<double> listAzimut = new List<double>(iAnnotationCount);
                     int iGenerated = 0;
@@ -835,7 +836,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // at least iAnnotationCount entries.
                     for (int i = 0; i < iAnnotationCount; i++)
                     {
-                        GraphicPrimitive element = amxfn[i];
+                        BatchTextDrawItem element = amxfn[i];
                         ElvaRo.RenderingDefinitions.RectangleRD rdBounds = amxfo[i];
                         double dAzimut = amxfp[i];
 
@@ -847,7 +848,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD rdBoundsOther = listBounds[j];
                             double dAzimutOther = listAzimut[j];
-                            if (MathRoutines.RectanglesIntersect(rdBoundsOther, dAzimutOther, rdBounds, dAzimut))
+                            if (MathRoutines.RectangleIntersect(rdBoundsOther, dAzimutOther, rdBounds, dAzimut))
                             {
                                 bIntersects = true;
                                 break;
@@ -871,28 +872,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (map.m_listCityAnnotationText.Count > 0)
                     {
-                        m_rdGDI.RenderMany(map.m_listCityAnnotationText);
+                        m_rdGDI.DrawRotatedStringBatch(map.m_listCityAnnotationText);
                     }
-                    m_rdGDI.RenderMany(map.m_listCityAnnotations);
+                    m_rdGDI.DrawRotatedStringBatch(map.m_listCityAnnotations);
                 }
 
             }
             else
             {
                 // With overlapping allowed, every label is drawn and nothing is stored on the map.
-                List<GraphicPrimitive> listOverlap = new List<GraphicPrimitive>(iAnnotationCount * 8);
+                List<BatchTextDrawItem> listOverlap = new List<BatchTextDrawItem>(iAnnotationCount * 8);
 
                 for (int i = 0; i < iAnnotationCount; i++)
                 {
-                    GraphicPrimitive element = amxfn[i];
+                    BatchTextDrawItem element = amxfn[i];
                     listOverlap.AddRange(amxfq[i].MakeBufferedCopy(element));
                 }
 
                 if (0 < listOverlap.Count)
                 {
-                    m_rdGDI.RenderMany(listOverlap);
+                    m_rdGDI.DrawRotatedStringBatch(listOverlap);
                 }
-                m_rdGDI.RenderMany(amxfn);
+                m_rdGDI.DrawRotatedStringBatch(amxfn);
             }
         }
 

@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				LightningChart chart = null;
 				if (node != null)
 				{
-					chart = node.OwnerChart;
+					chart = node.m_chart;
 				}
 				if (chart == null)
 				{
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if (chart != null)
 				{
-					chart.HandleException(
+					chart.HandleChartMessage(
 						MessageSeverity.Warning,
 						MessageType.InvalidPropertySetting,
 						this,
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (Owner.Target is ChartNode)
 				{
-					((ChartNode)Owner.Target).NotifyChartNode(flags, null);
+					((ChartNode)Owner.Target).InvalidateChart(flags, null);
 				}
 				else if (Owner.Target is LightningChart)
 				{
@@ -371,9 +371,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// A frozen owner node gets no redraw request, while a chart owner is always asked to
 			// redraw.
 			if (axisNodeOwner != null
-				&& !axisNodeOwner.IsNodeFrozen)
+				&& !axisNodeOwner.IsDisposed)
 			{
-				axisNodeOwner.NotifyChartNode(
+				axisNodeOwner.InvalidateChart(
 					m_updateType,
 					null
 				   );
@@ -420,8 +420,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Frozen items or owners keep their current owner.
 				if (item.Owner != owner     // Don't define anything again
-					&& !item.IsNodeFrozen   // nothing changes
-					&& !owner.IsNodeFrozen) // nothing changes
+					&& !item.IsDisposed   // nothing changes
+					&& !owner.IsDisposed) // nothing changes
 				{
 					item.SetOwner(owner);
 				}
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			foreach (ChartNode item in items)
 			{
 				if (item.Owner != owner     // Don't define anything again
-					&& !item.IsNodeFrozen)  // nothing changes
+					&& !item.IsDisposed)  // nothing changes
 				{
 					item.SetOwner(owner);
 				}

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
 	{
-		private void Impl_DrawComponents_LegendBoxRound(LegendBoxBase p_legendBox, object o, string strTitleText, ColorRD backColor, TextFont font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int textX, int textY, bool bBorder, ref List<ItemLinkColl> localItemLinkColl)
+		private void Impl_DrawComponents_LegendBoxRound(LegendBoxBase p_legendBox, object o, string strTitleText, ColorRD backColor, SharedFont font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int textX, int textY, bool bBorder, ref List<BatchTextDrawItem> localItemLinkColl)
 		{
 			// Only round views have round legend entries. Other views return without drawing
 			// anything.
@@ -33,11 +33,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// While either scroll bar is being scrolled, icon positions move every frame, so
 				// the cached icon paths below are rebuilt each time.
 				bool bScrolling = false;
-				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_scrollState != ScrollState.None)
+				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_scrollState != ScrollBarBase.None)
 				{
 					bScrolling = true;
 				}
-				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_scrollState != ScrollState.None)
+				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_scrollState != ScrollBarBase.None)
 				{
 					bScrolling = true;
 				}
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// draw, so later drawing is not clipped to the icon.
 							RectangleRD rectangle = m_rd.GetClipRect();
 							m_rd.SetClipRect(rectangleAreaIcon);
-							m_rd.DrawRawPath(seriesBaseRound.m_areaIconPolygon);
+							m_rd.DrawWithDrawData(seriesBaseRound.m_areaIconPolygon);
 							m_rd.SetClipRect(rectangle);
 						}
 					}
@@ -75,8 +75,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ((seriesBaseRound.m_lineIconPath == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
 						{
 							// Line icon
-							RenderingEngineObject.SafeDispose(ref seriesBaseRound.m_lineIconPath);
-							seriesBaseRound.m_lineIconPath = m_rd.SetPath(new PointFloat[] { new PointFloat(iconX, iconCenterY), new PointFloat(iconX + iconWidth, iconCenterY) }, false, (float)seriesBaseRound.m_lineStyle.m_dWidth, (PatternStyle)seriesBaseRound.m_lineStyle.m_enumPattern, seriesBaseRound.m_lineStyle.m_iPatternScale, (AntiAliasingOption)seriesBaseRound.m_lineStyle.m_enumAntiAliasing, seriesBaseRound.m_lineStyle.m_color.ToArgb(), ArrowStyle.NoAnchor, true, false);
+							DrawData.SafeDispose(ref seriesBaseRound.m_lineIconPath);
+							seriesBaseRound.m_lineIconPath = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(iconX, iconCenterY), new PointFloat(iconX + iconWidth, iconCenterY) }, false, (float)seriesBaseRound.m_lineStyle.m_dWidth, (LinePattern)seriesBaseRound.m_lineStyle.m_enumPattern, seriesBaseRound.m_lineStyle.m_iPatternScale, (LineAntialias)seriesBaseRound.m_lineStyle.m_enumAntiAliasing, seriesBaseRound.m_lineStyle.m_color.ToArgb(), ArrowStyle.Mitered, true, false);
 						}
 						// line icon rectangle:
 						RectangleRD rectangleLineIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							RectangleRD rectangle = m_rd.GetClipRect();
 							m_rd.SetClipRect(rectangleLineIcon);
-							m_rd.DrawRawPath(seriesBaseRound.m_lineIconPath);
+							m_rd.DrawWithDrawData(seriesBaseRound.m_lineIconPath);
 							m_rd.SetClipRect(rectangle);
 						}
 					}
@@ -95,9 +95,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// the index is unset (negative) or the engine reports it invalid.
 						if (seriesBaseRound.m_pointStyle.m_enumShape == Shape.Bitmap)
 						{
-							if (seriesBaseRound.m_pointStyle.m_iBitmapIndex < 0 || m_rd.IsBitmapInvalid(seriesBaseRound.m_pointStyle.m_iBitmapIndex))
+							if (seriesBaseRound.m_pointStyle.m_texture < 0 || m_rd.IsTextureDisposed(seriesBaseRound.m_pointStyle.m_texture))
 							{
-								seriesBaseRound.m_pointStyle.m_iBitmapIndex = m_rd.InternalBitmapCreate(seriesBaseRound.m_pointStyle.m_bitmap, seriesBaseRound.m_pointStyle.m_iBitmapAlphaLevel);
+								seriesBaseRound.m_pointStyle.m_texture = m_rd.CreateTexture(seriesBaseRound.m_pointStyle.m_bitmap, seriesBaseRound.m_pointStyle.m_iBitmapAlphaLevel);
 							}
 						}
 
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							seriesBaseRound.m_pointStyle.m_dWidth = 2d * iconWidth / 3d;
 							seriesBaseRound.m_pointStyle.m_dHeight = 2d * iconHeight / 3d;
 							// Point icon
-							m_rd.CreatePointsPath(ref seriesBaseRound.m_pointIconPath, new PointFloat[1] { new PointFloat(iconX + iconWidth / 2, iconCenterY) }, PointStyleConverter.GetPointStyleParams(seriesBaseRound.m_pointStyle), !seriesBaseRound.m_bUserInteraction, false, null, PointColoringTarget.Off);
+							m_rd.MakeShapeListDrawData(ref seriesBaseRound.m_pointIconPath, new PointFloat[1] { new PointFloat(iconX + iconWidth / 2, iconCenterY) }, PointStyleConverter.GetPointStyleParams(seriesBaseRound.m_pointStyle), !seriesBaseRound.m_bUserInteraction, false, null, PointColoringTarget.Off);
 							seriesBaseRound.m_pointStyle.m_dWidth = fw;
 							seriesBaseRound.m_pointStyle.m_dHeight = fh;
 						}
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// Antialiasing is on only for the point icon and is switched off right
 							// after.
 							m_rd.EnableAntiAlias(true);
-							m_rd.DrawRawPath(seriesBaseRound.m_pointIconPath);
+							m_rd.DrawWithDrawData(seriesBaseRound.m_pointIconPath);
 							m_rd.EnableAntiAlias(false);
 							m_rd.SetClipRect(rectangle);
 						}
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				SeriesBaseRound seriesBaseRound = o as SeriesBaseRound;
 				// && binds tighter than ||, so a highlighted item always takes the highlight
 				// color, even when mouse-over highlighting is switched off.
-				if (seriesBaseRound.MouseState == UserInteractiveObject.InteractionState.IdleOver && p_legendBox.m_bHighlightSeriesWhenMouseOverTitle || seriesBaseRound.IsHighlighted())
+				if (seriesBaseRound.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && p_legendBox.m_bHighlightSeriesWhenMouseOverTitle || seriesBaseRound.IsHighlighted())
 				{
 					backColor = p_legendBox.m_ItemColorOnHighlight;
 				}
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			else if (o is Sector)
 			{
 				Sector sector = o as Sector;
-				if (sector.MouseState == UserInteractiveObject.InteractionState.IdleOver && p_legendBox.m_bHighlightSeriesWhenMouseOverTitle || sector.IsHighlighted())
+				if (sector.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && p_legendBox.m_bHighlightSeriesWhenMouseOverTitle || sector.IsHighlighted())
 				{
 					backColor = p_legendBox.m_ItemColorOnHighlight;
 				}
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					RectangleRD rectangle = m_rd.GetClipRect();
 					m_rd.SetClipRect(rectangleBox);
-					m_rd.DrawSelectionBox(checkBoxX, checkBoxY, checkBoxSize, p_legendBox.m_ActiveColor, bVisible, viewRoundBase.m_legendBox.m_enumCheckBoxStyle, viewRoundBase.m_legendBox.m_SelectionBoxBackColor);
+					m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, p_legendBox.m_ActiveColor, bVisible, viewRoundBase.m_legendBox.m_enumCheckBoxStyle, viewRoundBase.m_legendBox.m_SelectionBoxBackColor);
 					m_rd.SetClipRect(rectangle);
 				}
 			}
@@ -260,20 +260,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RoundSeriesTitle acd = p_seriesBaseRound.m_title;
 			ViewRoundBase viewRoundBase = p_this_axis.m_ViewBase;
 
-			List<ItemLinkColl> localItemLinkColl = new List<ItemLinkColl>();
+			List<BatchTextDrawItem> localItemLinkColl = new List<BatchTextDrawItem>();
 
 			// Check & Extract size measurements
 			// ===============================================================
-			if (acd.m_textSize == RectangleRD.Empty)
+			if (acd.m_rectTextMeasured == RectangleRD.Empty)
 			{
 				// The text size is measured once and cached until it is reset to empty.
-				acd.m_textSize = amxcp(acd.m_strTitleText, acd.m_font);
+				acd.m_rectTextMeasured = amxcp(acd.m_strTitleText, acd.m_font);
 			}
 
 			PointFloat points = new PointFloat(pointFrom.X + acd.m_pointOffset.m_iX, pointFrom.Y + acd.m_pointOffset.m_iY);
 
-			DrawAlignment drawPositionHorAlignment = DrawAlignment.Center;
-			DrawAlignment drawPositionVerAlignment = DrawAlignment.Center;
+			Alignment drawPositionHorAlignment = Alignment.Center;
+			Alignment drawPositionVerAlignment = Alignment.Center;
 			if (acd.m_bLegendBoxText)
 			{
 				// A title placed in the legend box takes the axis's legend position instead of the
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				points = p_this_axis.GetTitlePointForLegend(acd);
 			}
 			ItemLinkColl localItem = new ItemLinkColl(acd, acd, acd.m_strTitleText, points, acd.m_font, acd.m_color, drawPositionHorAlignment, drawPositionVerAlignment, acd.m_dAngle, ref acd.m_textSize);
-			if (ReferenceEquals(viewRoundBase.InteractionInfo.HighlightedObject, acd) && acd.m_mouseHighlight != Highlight.Off)
+			if (ReferenceEquals(viewRoundBase.InteractionInfo.HighlightedObject, acd) && acd.m_mouseHighlight != Highlight.None)
 			{
 				localItem.m_color = GetHighlightColor(acd);
 			}
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			PointFloat pt = GetAlignedTextCenter(localItem, amxcp);
 			// The rectangle is centered on the aligned text center. A 40 x 12 text centered at
 			// (100, 50) gives (80, 44, 40, 12).
-			RectangleRD rFinalTextTotal = new RectangleRD(pt.X - acd.m_textSize.Width / 2f, pt.Y - acd.m_textSize.Height / 2f, acd.m_textSize.Width, acd.m_textSize.Height);
+			RectangleRD rFinalTextTotal = new RectangleRD(pt.X - acd.m_rectTextMeasured.Width / 2f, pt.Y - acd.m_rectTextMeasured.Height / 2f, acd.m_rectTextMeasured.Width, acd.m_rectTextMeasured.Height);
 			// --- Push adjusted coords to title object: ---
 			acd.m_resultRect = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
 			acd.CalculateRect();
@@ -305,17 +305,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 			viewRoundBase.TitleItems.AddRange(localItemLinkColl);
 
 			// String rendering
-			m_rd.DrawTexts(localItemLinkColl, false);
+			m_rd.DrawRotatedStringBatch(localItemLinkColl, false);
 		}
 
-		private void Impl_DrawAnno(AnnotationBase anno, ref List<ItemLinkColl> localItemLinkColl)
+		private void Impl_DrawAnno(AnnotationBase anno, ref List<BatchTextDrawItem> localItemLinkColl)
 		{
 			if (!anno.m_bVisible)
 				return;
 
 			// The position is recomputed only while the first dirty flag is set.
 			if (anno.m_dirtyFlags[0])
-				anno.UpdatePosition(-1d, -1d, 0);
+				anno.RebuildDrawData(-1d, -1d, 0);
 
 			// The clip rectangle is reset to empty before the annotation is drawn.
 			m_rd.SetClipRect(RectangleRD.Empty);
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void m_imagingThread_DoEventsRound()
 		{
 			// This runs before the null check, so it also happens when there is no Smith view.
-			m_rd.DisposeCoordPointer();
+			m_rd.InitializeXYDraw();
 
 			if (m_viewSmith == null)
 				return;
@@ -333,16 +333,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_viewSmith.CalculateRect(this);
 			m_viewSmith.SaveDynamics();
 
-			if (m_viewSmith.OperationMode.HasFlag(SmithChartMode.ShowMarginLines))
+			if (m_viewSmith.m_enumFreeDrawDataTypeTarget.HasFlag(SmithChartMode.ShowMarginLines))
 			{
-				m_viewSmith.ShowMarginLine();
+				m_viewSmith.PendingFreeLegendBoxIconData();
 			}
 			// Antialiasing is enabled only for an antialias level above 1. It is switched off
 			// again after the try block, including after a caught exception.
 			m_rd.EnableAntiAlias(1 < m_renderOptions.m_uiAntiAliasLevel);
 
 			if (m_viewSmith.CheckInputBuffers())
-				m_viewSmith.PrepareInputBuffers();
+				m_viewSmith.FreeAllLegendBoxIconData();
 
 			//Draw Chart Grid and Axis
 			try
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					RectangleRD rectStretch = new RectangleRD(0f, 0f, m_viewSmith.m_canvasSize.X, m_viewSmith.m_canvasSize.Y);
 					m_rd.SetClipRect(rectStretch);
 				}
-				Impl_DrawBackground();
+				DrawBackground();
 
 				// --- Smith part BUFFER 1 ---
 				CircleRD circleMeasureBuffer1 = m_viewSmith.DrawImgBuffers(amxbu, amxcp);
@@ -380,13 +380,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				Impl_DrawUserGraphics();
 				Impl_FinishImgBuffers(circleMeasureBuffer1);
 
-				if (m_rd != null && m_rd.IsDrawViewCreated() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && amxet)
+				if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && amxet)
 				{
 					PointFloat pointMouse = new PointFloat((float)amxaz.X, (float)amxaz.Y);
 					m_viewSmith.m_dataCursor.CalculateRect(m_viewSmith);
-					DataCursorCreateResponse_DataCursor(m_viewSmith.m_dataCursor, pointMouse, false);
+					UpdateDataCursor(m_viewSmith.m_dataCursor, pointMouse, false);
 				}
-				m_viewSmith.UpdateAfterRender();
+				m_viewSmith.mtqyw();
 			}
 			catch (Exception exc)
 			{
@@ -419,9 +419,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			DrawSingleLine(new PointFloat(drawingSize.Right, drawingSize.Top), new PointFloat(drawingSize.Right, drawingSize.Bottom), ColorRD.Red);
 			if (ViewSmith.m_marginLinePaths != null)
 			{
-				foreach (RenderingEngineObject len in ViewSmith.m_marginLinePaths)
+				foreach (DrawData len in ViewSmith.m_marginLinePaths)
 				{
-					m_rd.DrawRawPath(len);
+					m_rd.DrawWithDrawData(len);
 				}
 			}
 		}
@@ -452,39 +452,39 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.EnableAntiAlias(axis.m_bAntialiasing);
 			if (axis.polyMajorGridCircularStraight != null)
 			{
-				foreach (RenderingEngineObject poly in axis.polyMajorGridCircularStraight)
+				foreach (DrawData poly in axis.polyMajorGridCircularStraight)
 				{
-					m_rd.DrawRawPath(poly);
+					m_rd.DrawWithDrawData(poly);
 				}
 			}
 
 			if (axis.polyMinorGridCircularStraight != null)
 			{
-				foreach (RenderingEngineObject poly in axis.polyMinorGridCircularStraight)
+				foreach (DrawData poly in axis.polyMinorGridCircularStraight)
 				{
-					m_rd.DrawRawPath(poly);
+					m_rd.DrawWithDrawData(poly);
 				}
 			}
-			m_rd.DrawRawPath(axis.polyMajorGridCircularStraightBack);
-			m_rd.DrawRawPath(axis.polyMinorGridCircularStraightBack);
+			m_rd.DrawWithDrawData(axis.polyMajorGridCircularStraightBack);
+			m_rd.DrawWithDrawData(axis.polyMinorGridCircularStraightBack);
 
 			// zero point line
 			if (axis.polyZeroPoint != null)
-				m_rd.DrawRawPath(axis.polyZeroPoint);
+				m_rd.DrawWithDrawData(axis.polyZeroPoint);
 			if (axis.m_gridOptionsAngular != null && axis.m_gridOptionsAngular.m_bVisible && axis.polyGridRadialCircularPerpendicular != null)
-				m_rd.DrawRawPath(axis.polyGridRadialCircularPerpendicular);
+				m_rd.DrawWithDrawData(axis.polyGridRadialCircularPerpendicular);
 			if (axis.polyTicksCircularPerpendicular != null)
-				m_rd.DrawRawPath(axis.polyTicksCircularPerpendicular);
+				m_rd.DrawWithDrawData(axis.polyTicksCircularPerpendicular);
 			if (axis.polyTicksCircularGraduationPath != null)
-				m_rd.DrawTexts(axis.polyTicksCircularGraduationPath, false);
+				m_rd.DrawRotatedStringBatch(axis.polyTicksCircularGraduationPath, false);
 		}
 
 		internal void DrawSingleLine(PointFloat minPoint, PointFloat maxPoint, ColorRD color)
 		{
 			PointFloat[] points = new PointFloat[2] { minPoint, maxPoint };
 			// A temporary 5 px line path is built per call and disposed right after drawing.
-			RenderingEngineObject polyLine = m_rd.SetPath(points, false, 5f, PatternStyle.Hardware, 1, AntiAliasingOption.Normal, color.ToArgb(), ArrowStyle.NoAnchor, false, false);
-			m_rd.DrawRawPath(polyLine);
+			DrawData polyLine = m_rd.MakeLineDrawData(points, false, 5f, LinePattern.Hardware, 1, LineAntialias.Normal, color.ToArgb(), ArrowStyle.Mitered, false, false);
+			m_rd.DrawWithDrawData(polyLine);
 			polyLine.Dispose();
 		}
 
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			axis.CalculateRect(viewSmith);
 			viewSmith.ColourTimeAnnotations.Clear();
 
-			List<ItemLinkColl> localItemLinkColl = new List<ItemLinkColl>();
+			List<BatchTextDrawItem> localItemLinkColl = new List<BatchTextDrawItem>();
 			double dPolarRotationAngleCumulative = dPolarAngle;
 			double angleNow = dPolarRotationAngleCumulative + dRollOffAngle;
 
@@ -521,18 +521,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// ===============================================================
 			if (axis.m_title != null && axis.m_title.m_bVisible)
 			{
-				if (axis.m_title.m_textSize == RectangleRD.Empty)
+				if (axis.m_title.m_rectTextMeasured == RectangleRD.Empty)
 				{
-					axis.m_title.m_textSize = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
+					axis.m_title.m_rectTextMeasured = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
 				}
 
-				ItemLinkColl itemTitle = Impl_DrawColour_LegendBoxRound(viewSmith, axis, axis.m_title, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
+				BatchTextDrawItem itemTitle = Impl_DrawColour_LegendBoxRound(viewSmith, axis, axis.m_title, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
 				viewSmith.ColourTimeAnnotations.AddRange(localItemLinkColl);
 
 				PointFloat pointStored = GetAlignedTextCenter(itemTitle, amxcp);
-				RectangleRD rFinalTextTotal = new RectangleRD(pointStored.X - axis.m_title.m_textSize.Width / 2f,
-					pointStored.Y - axis.m_title.m_textSize.Height / 2f,
-					axis.m_title.m_textSize.Width, axis.m_title.m_textSize.Height);
+				RectangleRD rFinalTextTotal = new RectangleRD(pointStored.X - axis.m_title.m_rectTextMeasured.Width / 2f,
+					pointStored.Y - axis.m_title.m_rectTextMeasured.Height / 2f,
+					axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
 				// --- Push adjusted coords to axis object: ---
 				axis.m_title.m_resultRect = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
 				axis.m_title.CalculateRect();
@@ -549,18 +549,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (axis.m_units != null && axis.m_units.m_bVisible)
 			{
-				if (axis.m_units.m_textSize == RectangleRD.Empty)
+				if (axis.m_units.m_rectTextMeasured == RectangleRD.Empty)
 				{
-					axis.m_units.m_textSize = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
+					axis.m_units.m_rectTextMeasured = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
 				}
 
-				ItemLinkColl itemUnits = Impl_DrawColour_LegendBoxRound(viewSmith, axis, axis.m_units, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
+				BatchTextDrawItem itemUnits = Impl_DrawColour_LegendBoxRound(viewSmith, axis, axis.m_units, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
 				viewSmith.ColourTimeAnnotations.AddRange(localItemLinkColl);
 
 				PointFloat pointStoredUnits = GetAlignedTextCenter(itemUnits, amxcp);
-				RectangleRD rFinalTextUnits = new RectangleRD(pointStoredUnits.X - axis.m_units.m_textSize.Width / 2f,
-					pointStoredUnits.Y - axis.m_units.m_textSize.Height / 2f,
-					axis.m_units.m_textSize.Width, axis.m_units.m_textSize.Height);
+				RectangleRD rFinalTextUnits = new RectangleRD(pointStoredUnits.X - axis.m_units.m_rectTextMeasured.Width / 2f,
+					pointStoredUnits.Y - axis.m_units.m_rectTextMeasured.Height / 2f,
+					axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
 				// --- Push adjusted coords to axis object: ---
 				axis.m_units.m_resultRect = new RectangleRD((float)(int)rFinalTextUnits.Left, (float)(int)rFinalTextUnits.Top, (float)(int)rFinalTextUnits.Width, (float)(int)rFinalTextUnits.Height);
 				axis.m_units.CalculateRect();
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The axis line path is drawn only once it has been built.
 				if (axis.lastActivePolyAxisCircular != null)
 				{
-					m_rd.DrawRawPath(axis.lastActivePolyAxisCircular);
+					m_rd.DrawWithDrawData(axis.lastActivePolyAxisCircular);
 				}
 				PointFloat boxPoint = new PointFloat(.5f, .5f);
 				PointFloat boxSize = new PointFloat(axis.rect_polyCircularPartB.X, axis.rect_polyCircularPartB.Y);
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				col2 = axis.ColourAmplitudeAxisLine;
 
 				// Mouse highlight
-				if (axis.m_bUserInteraction && axis.m_mouseHighlight != Highlight.Off)
+				if (axis.m_bUserInteraction && axis.m_mouseHighlight != Highlight.None)
 				{
 					// The line is highlighted when the mouse marks the circular line, or hovers
 					// the scale with no mark active while mouse scaling is allowed.
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				else
 					col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.Black, 50d);
 
-				m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col2, col2, GradientFillType.Disabled,
+				m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col2, col2, GradientFill.Off,
 					axis.AmplitudeAxisRenderedAngle, MovementType.Movable, 0f, axis.ColourAmplitudeAxisLine, axis.ColourAmplitudeAxisLine);
 
 				// --- Scaling grip ---
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
 
 					sizeUsed = new SizeFloat(axis.GripOval.Size.Width, axis.GripOval.Size.Height);
-					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFillType.Disabled,
+					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFill.Off,
 						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
 				}
 			}
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Texts are sent to the renderer only when at least one title or unit item was added.
 			if (0 < iCount)
 			{
-				m_rd.DrawTexts(localItemLinkColl, false);
+				m_rd.DrawRotatedStringBatch(localItemLinkColl, false);
 			}
 		}
 	}

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (sr.m_bVisible && sr.m_axis == theAxis)
                 {
                     if (sr != null)
-                        sr.calcAllTransf(m_viewSmith);
+                        sr.SetSubNodeOwners(m_viewSmith);
 
                     bool bOverlayOverlap = false;
                     ColorRD origColorHighlight = ColorRD.Violet;
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (sr.m_title.m_bVisible)
                     {
                         if (sr.m_title != null)
-                            sr.m_title.calcAllTransf(sr);
+                            sr.m_title.SetSubNodeOwners(sr);
 
                         renderSmithSeriesTitle(theAxis, sr);
                     }
@@ -147,11 +147,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (m_viewSmith.Axis.m_ticksLabelMajorX != null)
             {
-                m_rd.DrawTexts(m_viewSmith.Axis.m_ticksLabelMajorX, false); //without anti_aliasing
+                m_rd.DrawRotatedStringBatch(m_viewSmith.Axis.m_ticksLabelMajorX, false); //without anti_aliasing
             }
             if (m_viewSmith.Axis.m_ticksLabelMajorY != null)
             {
-                m_rd.DrawTexts(m_viewSmith.Axis.m_ticksLabelMajorY, false); //without anti_aliasing
+                m_rd.DrawRotatedStringBatch(m_viewSmith.Axis.m_ticksLabelMajorY, false); //without anti_aliasing
             }
         }
 
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             foreach (RoundEventMarkerBase evtMarker in m_viewSmith.m_listEventMarkers)
             {
                 if (evtMarker != null)
-                    evtMarker.calcAllTransf(m_viewSmith);
+                    evtMarker.SetSubNodeOwners(m_viewSmith);
                 if (evtMarker.m_bVisible)
                 {
                     // Each marker collects its texts in its own list. All texts are then drawn in
@@ -192,13 +192,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void renderSmithEventMarker(SmithEventMarker evt,
             List<DrawTextArgs> arrayTexts, PointFloat prPointMarkerOffset)
         {
-            if (evt.m_bDisposed == true)
+            if (evt.IsDisposed == true)
                 return;
 
 
             // This is the marker's pixel location plus its own offset. Clipping and drawing both
             // use this combined point.
-            PointFloat location_in_graph_pixels = evt.m_evtLocation + evt.m_offset.ToPointFloat();
+            PointFloat location_in_graph_pixels = evt.m_evtLocation + evt.m_offset.ToPointFloat_Internal();
             // When ClipInsideGraph is set, a marker whose inverse graph offset has a distance
             // above 1.0 is not drawn at all. A distance of exactly 1.0 is still drawn.
             if (evt.ClipInsideGraph && ViewSmith.getInverseGraphRectPixelLocationOffset(location_in_graph_pixels,
@@ -223,9 +223,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             foreach (AnnotationBase annotation in m_viewSmith.m_listAnnotations)
             {
                 if (annotation != null)
-                    annotation.calcAllTransf(m_viewSmith);
+                    annotation.SetSubNodeOwners(m_viewSmith);
                 // Annotations with no axis are not drawn.
-                if (annotation.m_bVisible && annotation.m_axis != null)
+                if (annotation.m_bVisible && annotation.m_axisPolar != null)
                     renderAnnotation(annotation, ref arrayTexts);
             }
             // All annotation texts are drawn in a single call without antialiasing.
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.EnableAntiAlias(false);
             LegendBoxRound lb = m_viewSmith.m_legendBox;
             if (lb != null)
-                lb.calcAllTransf(m_viewSmith);
+                lb.SetSubNodeOwners(m_viewSmith);
             renderLegendBox(lb, context.m_position, context.m_size, context.m_borderStyle, context.m_borderWidth, context.m_dpiScale, false);
 
             // Two separate indexes are kept. iLegendEntryIndex walks every cell entry, while
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 foreach (SeriesBaseRound srs in listSeriesLocal)
                 {
-                    if (srs.m_bDisposed)
+                    if (srs.IsDisposed)
                         return;
                     if (srs.m_bShowInLegendBox)
                     {

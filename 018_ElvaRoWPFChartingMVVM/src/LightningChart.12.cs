@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_viewXY.m_iMarginBottom = (int)this.m_viewXY.m_margins.Bottom;
 
             this.amwzj = m_iMarginLeft;
-            this.amwzk = amxgi;
+            this.amwzk = m_iMarginRight;
 
             //Get dimensions of the title so that margin adjust will be correct
             if (this.m_title != null && this.m_title.m_bVisible == true && this.m_title.m_bDraggedByUser == false &&
@@ -200,8 +200,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             //Apply scale breaks before margins.
-            this.m_viewXY.anaqd(m_iClientSizeW - m_iMarginLeft - amxgi, this.amxcp);
-            this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - amxgi, this.amxcp);
+            this.m_viewXY.anaqd(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
+            this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
 
             //Try to fit x labels into fixed margin
             amxed.amzym(this.m_viewXY, this.amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - amxgi, this.amxcp);
+            this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
 
             this.m_viewXY.anaqc();
 
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (AxisX x in this.m_viewXY.m_listXAxes)
                 {
-                    x.anfjl(m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, amxgh, amxgi, amxgj);
+                    x.anfjl(m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
                     if (x.m_drawingSettings.ListVisibleRangePage0 != null && 0 < x.m_drawingSettings.ListVisibleRangePage0.Count)
                     {
                         newDataOk = true;
@@ -515,9 +515,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     b.ancaa = true;
 
-                    if (b.anbzs != null)
+                    if (b.m_rectBorderPage0 != null)
                     {
-                        b.anbzs.Clear();
+                        b.m_rectBorderPage0.Clear();
                     }
 
                     if (b.anbzt != null)
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool anyScrollModeSet = false;
 
                 this.amwzj = m_iMarginLeft;
-                this.amwzk = amxgi;
+                this.amwzk = m_iMarginRight;
 
                 {
                     // First pass over the X axes draws the series. A second pass with glow set
@@ -652,8 +652,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The flags are cleared only when anfzu reports true and all the listed map parts
                 // exist.
                 if (this.m_rd != null && this.m_rd.IsValidDevice() == true && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null &&
-                    this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_xAxis != null &&
-                    this.m_viewXY.m_map.m_yAxis != null && this.m_viewXY.m_map.andsr != null)
+                    this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_axisX != null &&
+                    this.m_viewXY.m_map.m_axisY != null && this.m_viewXY.m_map.m_aLayers != null)
                 {
                     this.amxfm = false;
                     this.m_viewXY.m_map.andta = false;
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Drawing runs only when the axis has data in anfic.amznn.
                 if (x.m_drawingSettings.ListVisibleRangePage0 != null && 0 < x.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
-                    int wGl = m_iMarginLeft; int hGl = amxgi;
+                    int wGl = m_iMarginLeft; int hGl = m_iMarginRight;
                     int wlOld = this.m_viewXY.m_iMarginLeft; int wrOld = this.m_viewXY.m_iMarginRight;
 
                     if (glow == true)
@@ -921,7 +921,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     //Width, height and margins can change while rendering. They must be restored
-                    m_iMarginLeft = wGl; amxgi = hGl;
+                    m_iMarginLeft = wGl; m_iMarginRight = hGl;
                     this.m_viewXY.m_iMarginLeft = wlOld; this.m_viewXY.m_iMarginRight = wrOld;
                 }
             }

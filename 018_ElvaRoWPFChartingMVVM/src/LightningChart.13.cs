@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                     gPoint3DList = lineCollection.ygPointsXYZLine;
                                 }
                                 if (gPoint3DList != null) {
-                                    m_rd.EnableAntiAlias(lineCollection.m_lineStyle.m_enumAntiAliasing != AntiAliasing.None);
+                                    m_rd.EnableAntiAlias(lineCollection.m_lineStyle.m_enumAntiAliasing != LineAntialias.None);
                                     // With a clipping area, the draw call is bracketed by
                                     // amwbi/amwbh before and amwbl after. The temporary rectangle
                                     // goes back through ReturnRD once amwcp has it.
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // it.
             if (0 <= map.m_nOwnXAxieScreenScaleEvHandler)
             {
-                Global.SetAxisScreenScaleChange(this,
+                m_listAxesPolar.SetAxisScreenScaleChange(this,
                                                 ref map.m_nOwnXAxieScreenScaleEvHandler);
             }
 
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                 dYAxisMinimum, dYAxisMaximum, regionVec, ref bDontDrawDueToOutsideVisibleMap,
                                 mapItem as Region);
                         }
-                        else if (mapItem is City && CityOptions.CityType.Disabled != map.m_cityOptions.m_cityType)
+                        else if (mapItem is City && CityOptions.CityType.Off != map.m_cityOptions.m_cityType)
                         {
                             cityVec.Add(mapItem as City);
                         }
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     this.m_viewXY.m_lineRenderingDataVec[mapIdx] = this.TestLines(mapIdx, map, axisYS, graphSegementTop, graphSegmentHeight, dMinimum, dMaximum,
                         dYAxisMinimum, dYAxisMaximum, lineVec, ref bDontDrawDueToOutsideVisibleMap);
 
-                    if (CityOptions.CityType.Disabled != map.m_cityOptions.m_cityType && 0 < cityVec.Count)
+                    if (CityOptions.CityType.Off != map.m_cityOptions.m_cityType && 0 < cityVec.Count)
                     {
                         int nCityCount = cityVec.Count;
                         // Sort cities by their population.
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                         PointFloat[] vecTempPointFloat = new PointFloat[nCityCount];
                         for (int i = 0; i < nCityCount; i++)
-                            vecTempPointFloat[i] = Global.LongTupleToPointFloat(cityVec[i].Location);
+                            vecTempPointFloat[i] = m_listAxesPolar.LongTupleToPointFloat(cityVec[i].Location);
 
                         // This conversion runs after the sort, so cityPointVec[i] belongs to
                         // cityVec[i].
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 }
             }
 
-            if (CityOptions.CityType.Disabled != map.m_cityOptions.m_cityType)
+            if (CityOptions.CityType.Off != map.m_cityOptions.m_cityType)
             {
                 m_viewXY.m_map.m_iCityPointVecs = cityPointFloatVecs;
 
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     if (0 < cityPointFloatVecs[i].Count)
                     {
                         GPoint3DList gPointList = null;
-                        m_rd.MakeShapeListDrawData(ref gPointList, cityPointFloatVecs[i].ToArray(), Global.convt(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
+                        m_rd.MakeShapeListDrawData(ref gPointList, cityPointFloatVecs[i].ToArray(), m_listAxesPolar.convt(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
                         // Only non-empty categories add a list, so amxfs indices do not line up
                         // with category indices.
                         this.amxfs.Add(gPointList);

@@ -8,6 +8,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -20,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void amxym(List<PointLineSeriesBase> seriesList, AxisX axisX)
         {
-            if ((m_rd != null) && (amxbn == dcndz.amygf))
+            if ((m_rd != null) && (m_deviceState == dcndz.amygf))
             {
                 if (axisX != null)
                 {
@@ -323,8 +324,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 SeriesXY.FreeformPointLineSeries fplSerie = series as SeriesXY.FreeformPointLineSeries;
 
                 ErrorBarSettings error_bar_settings = null;
-                List<SurfaceDX> x_bar_list = null;
-                List<SurfaceDX> y_bar_list = null;
+                List<DrawData> x_bar_list = null;
+                List<DrawData> y_bar_list = null;
 
                 bool bCheckErrorBars = false;
                 if (plSerie != null)
@@ -422,11 +423,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     series.amyys = true;
 
-                                    error_color = error_bar_settings.anahg.CalculateGradient(Utils.ToColorRD(DefaultColors.amysl), 50);
+                                    error_color = error_bar_settings.anahg.CalculateGradient(Utils.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                 }
                             }
 
-                            x_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iXThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.amvqd(), Rendering.API.LinePattern.Solid, false, false));
+                            x_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iXThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.ToArgb(), Rendering.API.LinePattern.Solid, false, false));
                         }
 
                         if (error_bar_settings.m_bShowYError && (ser_points != null) && (0 < nPoints))
@@ -496,14 +497,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     series.amyys = true;
 
-                                    error_color = error_color.CalculateGradient(Utils.ToColorRD(DefaultColors.amysl), 50);
+                                    error_color = error_color.CalculateGradient(Utils.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                 }
                             }
                             else
                                 series.amyys = false;
 
 
-                            y_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iYThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.amvqd(), Rendering.API.LinePattern.Solid, false, false));
+                            y_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iYThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.ToArgb(), Rendering.API.LinePattern.Solid, false, false));
 
                         }
                     }
@@ -532,10 +533,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool isSkipDeferEndAllowed = m_rd.AntiAliasActive();
             m_rd.EnableAntiAlias(false);
 
-            SurfaceDX surface_data = null;
+            DrawData surface_data = null;
 
-            List<SurfaceDX> x_bar_list = null;
-            List<SurfaceDX> y_bar_list = null;
+            List<DrawData> x_bar_list = null;
+            List<DrawData> y_bar_list = null;
             ErrorBarSettings error_bar_settings = null;
 
             if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries)
@@ -694,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         && (axisX.mudcr < axisX.m_drawingSettings.ListVisibleRangePage0.Count))
                     {
                         RectangleRD tmp = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr].DrawRectangle;
-                        tmp.amvlm(vecVolumeBars);
+                        tmp.Intersect(vecVolumeBars);
                         vecVolumeBars = tmp;
                     }
 
@@ -705,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if ((yAxesLayout == YAxesLayout.Stacked) || (yAxesLayout == YAxesLayout.Segmented))
                         {
                             segmentRectangle = new RectangleRD(vecVolumeBars.Left, graphics_top, vecVolumeBars.Width, graphics_height);
-                            segmentRectangle.amvlm(vecVolumeBars);
+                            segmentRectangle.Intersect(vecVolumeBars);
 
                             m_rd.SetClipRect(segmentRectangle);
                         }
@@ -725,11 +726,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_rd.ClearStencil(this.amxbo, 0);
                         m_rd.DrawDataAsStencil(this.amxfv);
-                        SurfaceDX transaction = amxvi(stockseries, xMin, xMax, graphics_top, graphics_height);
+                        DrawData transaction = amxvi(stockseries, xMin, xMax, graphics_top, graphics_height);
                         m_rd.ClearDataFromStencil(transaction);
                         // The transaction surface is passed to SurfaceDX.amuzh as soon as it has
                         // been handed to amwcp.
-                        SurfaceDX.amuzh(transaction);
+                        DrawData.amuzh(transaction);
                     }
                     else
                     {
@@ -898,9 +899,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 zeroMove = true;
             }
 
-            SurfaceDX toSend = null;
-            SurfaceDX toSend2 = null;
-            SurfaceDX toSend3 = null;
+            DrawData toSend = null;
+            DrawData toSend2 = null;
+            DrawData toSend3 = null;
             StockSeriesPointCoordinates[] positions = null;
 
             if (axisIndex == 0) //axisnumber == 0

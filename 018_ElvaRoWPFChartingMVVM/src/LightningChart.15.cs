@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
 				{
 					RectangleRD segmentRect = new RectangleRD(clipRect.Left, segmentTop, clipRect.Width, segmentHeight);
-					clipRect.amvlm(segmentRect);
+					clipRect.Intersect(segmentRect);
 					m_rd.SetClipRect(segmentRect);
 				}
 				else
@@ -172,8 +172,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							series.amyys = true;
-							fill.m_color = fill.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-							fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+							fill.m_color = fill.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+							fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
 						}
 					}
 					else
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					continue;
 				}
-				if ((line.m_interactionState != ConstantLine.Selection.None && line.m_mouseHighlight != Highlight.None) || line.m_interactionState != line.amzbr || line.IsHighlighted())
+				if ((line.m_interactionState != ConstantLine.Selection.None && line.m_mouseHighlight != Highlight.None) || line.m_interactionState != line.m_enumPrevState || line.IsHighlighted())
 				{
 					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 				}
@@ -295,10 +295,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					// Centres the band on the rounded line Y. For example, lineY=100 with width 3
 					// gives Y=(int)98.5=98 and height 3.
-					line.m_rectDraw = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
+					line.m_rect = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
 					if (line.IsHighlighted())
 					{
-						ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+						ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 						float extraWidth = 0f;
 						if (line.m_mouseHighlight == Highlight.Blink)
 						{
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							line.amyys = true;
-							highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+							highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 							// A highlighted line is drawn 2 px wider than its style width and
 							// blended 50% with the highlight colour.
 							extraWidth = 2f;
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(m_iMarginLeft, lineY),
-							new PointFloat(m_iClientSizeW - amxgi, lineY)
+							new PointFloat(m_iClientSizeW - m_iMarginRight, lineY)
 						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50.0).amvqd(), line.m_lineStyle.m_lineState, true, false);
 					}
 					else
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(m_iMarginLeft, lineY),
-							new PointFloat(m_iClientSizeW - amxgi, lineY)
+							new PointFloat(m_iClientSizeW - m_iMarginRight, lineY)
 						}, bContinuous: false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.m_lineState, true, false);
 					}
 				}
@@ -340,14 +340,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (line.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
 				{
 					RectangleRD segmentRect = new RectangleRD(rectangle.Left, segmentTop, rectangle.Width, segmentHeight);
-					segmentRect.amvlm(clipRect);
+					segmentRect.Intersect(clipRect);
 					m_rd.SetClipRect(segmentRect);
 				}
 				else
 				{
 					m_rd.SetClipRect(rectangle);
 				}
-				if (line.ancwk != null)
+				if (line.m_aClipAreas != null)
 				{
 					// These calls are made only when ancwk is set, matching the amwbl call after
 					// the line is drawn.
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					line.ancwl = null;
 				}
 				m_rd.DrawWithDrawData(line.ancek);
-				if (line.ancwk != null)
+				if (line.m_aClipAreas != null)
 				{
 					m_rd.DisableStencil();
 				}

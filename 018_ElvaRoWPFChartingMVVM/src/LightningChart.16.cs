@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // every exit, including both throw paths.
       int iWidthBackup = m_iClientSizeW;
       int iMarginLeftBackup = m_iMarginLeft;
-      int iMarginRightBackup = amxgi;
+      int iMarginRightBackup = m_iMarginRight;
       StackedYInfo stackedInfo = null;
 
       if (stackIndex >= 0)
@@ -86,9 +86,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // on entry.
                 m_iClientSizeW = iWidthBackup;
                 m_iMarginLeft = iMarginLeftBackup;
-                amxgi = iMarginRightBackup;
+                m_iMarginRight = iMarginRightBackup;
                 m_viewXY.m_iMarginLeft = m_iMarginLeft;
-                m_viewXY.m_iMarginRight = amxgi;
+                m_viewXY.m_iMarginRight = m_iMarginRight;
 
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid X axis index for SeriesXY", false);
               }
@@ -114,9 +114,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                   m_iClientSizeW = iWidthBackup;
                   m_iMarginLeft = iMarginLeftBackup;
-                  amxgi = iMarginRightBackup;
+                  m_iMarginRight = iMarginRightBackup;
                   m_viewXY.m_iMarginLeft = m_iMarginLeft;
-                  m_viewXY.m_iMarginRight = amxgi;
+                  m_viewXY.m_iMarginRight = m_iMarginRight;
 
                   throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid Y axis index for SeriesXY", false);
                 }
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                       RectangleRD rectangle = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left,
                           fSegmentTop, m_viewXY.m_drawRoundGraphRectInside.Width, segmentHeight);
-                      rectangle.amvlm(rdAxesPlottingBand);
+                      rectangle.Intersect(rdAxesPlottingBand);
                       rdPlottingBand = rectangle;
                     }
                     else
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                   // this call.
                   ColorRD colorRDBeforeHighlight = oBand.m_fill.m_color;
                   ColorRD colorRDVerticalBeforeHighlight = oBand.m_fill.m_colorGradient;
-                  ColorRD colorRDBitmapBeforeHighlight = oBand.m_fill.m_bitmapFill.amylq;
+                  ColorRD colorRDBitmapBeforeHighlight = oBand.m_fill.m_bitmapFill.m_imageTintColor;
 
                   if (oBand.IsHighlighted() == true)
                   {
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       oBand.amyys = true;
                       oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(amwyf, 40d);
                       oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(amwyf, 40d);
-                      oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.CalculateGradient(amwyf, 40d);
+                      oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(amwyf, 40d);
 
                       amwyx++;
                     }
@@ -339,22 +339,22 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       // One pixel is left free on each side. With amwza 800, amwzj 60 and amwzk
                       // 20, this gives X 61 and width 718.
-                      oBand.anbzu = new RectangleRD((float)(amwzj + 1), topY, (float)(m_iClientSizeW - amwzk - amwzj - 2), fHeight);
+                      oBand.m_rectDrawWhenBindToYAxis = new RectangleRD((float)(amwzj + 1), topY, (float)(m_iClientSizeW - amwzk - amwzj - 2), fHeight);
 
                       //update band title position value if auto placement is on
                       if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true && oBand.m_title.m_bAutoPlacement == true)
                       {
-                        oBand.anbzu.amvlm(m_viewXY.m_drawRoundGraphRectInside);
+                        oBand.m_rectDrawWhenBindToYAxis.amvlm(m_viewXY.m_drawRoundGraphRectInside);
                       }
 
                       // A separate copy, so amvlm on it with analy leaves anbzu unchanged.
                       RectangleRD rectBandPosition = new RectangleRD();
 
-                      rectBandPosition.X = oBand.anbzu.X;
+                      rectBandPosition.X = oBand.m_rectDrawWhenBindToYAxis.X;
                       rectBandPosition.Y = topY;
-                      rectBandPosition.Width = oBand.anbzu.Width;
+                      rectBandPosition.Width = oBand.m_rectDrawWhenBindToYAxis.Width;
                       rectBandPosition.Height = fHeight;
-                      rectBandPosition.amvlm(m_viewXY.m_drawRoundGraphRectInside);
+                      rectBandPosition.Intersect(m_viewXY.m_drawRoundGraphRectInside);
 
                       List<RectangleRD> listBandSections = new List<RectangleRD>();
 
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rdGDI.SetClipRect(rdPlottingBand);
                       }
 
-                      bool bBandUsesPlotMatrix = oBand.ancwk != null;
+                      bool bBandUsesPlotMatrix = oBand.m_aClipAreas != null;
 
                       // This is the same open, apply and release sequence as amxyz. The clip
                       // opened here stays active through the fill and title and is closed after
@@ -423,13 +423,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Only direct rendering passes the plot-matrix flag; the callback path
                         // always passes false.
                         amxze(listBandSections,
-                                    listFills, 0d, (float)oBand.m_dBorderWidth, oBand.amzdr, bBandUsesPlotMatrix);
+                                    listFills, 0d, (float)oBand.m_dBorderWidth, oBand.m_colorBorder, bBandUsesPlotMatrix);
 
                       }
                       else
                       {
                         amybq(listBandSections,
-                                     listFills, 0, (float)oBand.m_dBorderWidth, oBand.amzdr, false);
+                                     listFills, 0, (float)oBand.m_dBorderWidth, oBand.m_colorBorder, false);
 
                       }
 
@@ -498,10 +498,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       double dMaxValue = miscParameters.amznz;
 
-                      int nPlotWidth = m_iClientSizeW - m_iMarginLeft - amxgi;
+                      int nPlotWidth = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
 
                       float fMoveBegin = m_iMarginLeft;
-                      float fMoveEnd = m_iClientSizeW - amxgi;
+                      float fMoveEnd = m_iClientSizeW - m_iMarginRight;
 
                       // Inside a stack the mapping uses the stack's span. fMoveEnd is the smaller
                       // of the margin end and the stack right + 0.5, truncated: with margin end
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //revert highlight change
                         oBand.m_fill.m_color = colorRDBeforeHighlight;
                         oBand.m_fill.m_colorGradient = colorRDVerticalBeforeHighlight;
-                        oBand.m_fill.m_bitmapFill.amylq = colorRDBitmapBeforeHighlight;
+                        oBand.m_fill.m_bitmapFill.m_imageTintColor = colorRDBitmapBeforeHighlight;
 
                         continue;
                       }
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       //update band position value if auto placement
                       if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true && oBand.m_title.m_bAutoPlacement == true)
                       {
-                        sectorCoverageRect1.amvlm(rectClip);
+                        sectorCoverageRect1.Intersect(rectClip);
                       }
 
                       // A zero or negative size after clipping means nothing is visible, so the
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //revert highlight change
                         oBand.m_fill.m_color = colorRDBeforeHighlight;
                         oBand.m_fill.m_colorGradient = colorRDVerticalBeforeHighlight;
-                        oBand.m_fill.m_bitmapFill.amylq = colorRDBitmapBeforeHighlight;
+                        oBand.m_fill.m_bitmapFill.m_imageTintColor = colorRDBitmapBeforeHighlight;
 
 
                         continue;
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rdGDI.SetClipRect(rdPlottingBand);
                       }
 
-                      bool bBandUsesPlotMatrix = oBand.ancwk != null;
+                      bool bBandUsesPlotMatrix = oBand.m_aClipAreas != null;
 
                       if (bBandUsesPlotMatrix == true)
                       {
@@ -647,23 +647,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                       if (bRenderDirect == true)
                       {
                         amxze(listBandSections,
-                                    listFills, 0d, (float)oBand.m_dBorderWidth, oBand.amzdr, bBandUsesPlotMatrix);
+                                    listFills, 0d, (float)oBand.m_dBorderWidth, oBand.m_colorBorder, bBandUsesPlotMatrix);
 
                       }
                       else
                       {
                         amybq(listBandSections,
-                                     listFills, 0, (float)oBand.m_dBorderWidth, oBand.amzdr, false);
+                                     listFills, 0, (float)oBand.m_dBorderWidth, oBand.m_colorBorder, false);
                       }
 
                       // The stored boundary is the clipped rectangle. It is appended to the list
                       // for the current view, and the list is not cleared here.
-                      sectorCoverageRect1.amvlm(rectClip);
+                      sectorCoverageRect1.Intersect(rectClip);
 
                       //----------- store band boundaries:
                       if (viewIndex == 0)
                       {
-                        oBand.anbzs.Add(sectorCoverageRect1);
+                        oBand.m_rectBorderPage0.Add(sectorCoverageRect1);
 
                       }
                       else
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                   //revert highlight change
                   oBand.m_fill.m_color = colorRDBeforeHighlight;
                   oBand.m_fill.m_colorGradient = colorRDVerticalBeforeHighlight;
-                  oBand.m_fill.m_bitmapFill.amylq = colorRDBitmapBeforeHighlight;
+                  oBand.m_fill.m_bitmapFill.m_imageTintColor = colorRDBitmapBeforeHighlight;
                 }
               }
             }
@@ -721,10 +721,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       m_iClientSizeW = iWidthBackup;
       m_iMarginLeft = iMarginLeftBackup;
-      amxgi = iMarginRightBackup;
+      m_iMarginRight = iMarginRightBackup;
 
       m_viewXY.m_iMarginLeft = m_iMarginLeft;
-      m_viewXY.m_iMarginRight = amxgi;
+      m_viewXY.m_iMarginRight = m_iMarginRight;
     }
 
     /// <summary>

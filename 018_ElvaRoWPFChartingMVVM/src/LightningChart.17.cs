@@ -17,8 +17,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 annotation.SetSubNodeOwners(m_viewXY);
             }
 
-            if (annotation.m_textStyle != null) {
-                annotation.m_textStyle.SetSubNodeOwners(annotation);
+            if (annotation.m_font != null) {
+                annotation.m_font.SetSubNodeOwners(annotation);
             }
 
             // The axis references are resolved from the assigned indices only while they are still
@@ -53,10 +53,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // size 40x20 gives the rectangle (80, 40, 40, 20).
                     RectangleRD rectPasted = new RectangleRD(ptPasted.X - sizePasted.Width / 2f, ptPasted.Y - sizePasted.Height / 2f, sizePasted.Width, sizePasted.Height);
                     if (annotation.m_axisX != null) {
-                        if (iSideIndex == 0 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcp, 0d)) {
+                        if (iSideIndex == 0 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcp, 0d)) {
                             return RectangleRD.Empty;
                         }
-                        if (iSideIndex == 1 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcq, 0d)) {
+                        if (iSideIndex == 1 && !MathRoutines.RectangleIntersect(rectPasted, annotation.m_dAngle, annotation.m_axisX.mudcq, 0d)) {
                             return RectangleRD.Empty;
                         }
                     }
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.SetClipRect(areaGraphMargin);
                 // Anti-aliasing follows the arrow line style and is switched off again at the end
                 // of this block if it was switched on.
-                bool bUseAntiAliasing = (annotation.m_lineStyleArrow.m_enumAntiAliasing != AntiAliasing.None);
+                bool bUseAntiAliasing = (annotation.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None);
                 if (bUseAntiAliasing) {
                     m_rd.EnableAntiAlias(true);
                 }
@@ -273,19 +273,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (fillArea.m_bitmapFill.m_texture < 0) {
                                 fillArea.m_bitmapFill.m_texture = m_rd.CreateTexture(fillArea.m_bitmapFill.amylu, fillArea.m_bitmapFill.m_iImageAlpha);
                             }
-                            amxbd = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_texture, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.amylr,
-                                fillArea.m_bitmapFill.amyls, fillArea.m_bitmapFill.amylq, annotation.m_dAngle, 0f);
+                            amxbd = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_texture, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
+                                fillArea.m_bitmapFill.m_iImageHeight, fillArea.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
                         }
                         fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.
 
                         // Rectangle area mouse hightlight effect overlay.
                         if ((annotation.m_interactionState != SeriesDragMode.None && annotation.m_bSelected || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
-                            ColorRD aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+                            ColorRD aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             if (annotation.m_mouseHighlight == Highlight.Blink) {
                                 aColor = amwyf;
                                 amwyx++; // Cycles between two different colors.
                             } else if (annotation.m_mouseHighlight == Highlight.Simple) {
-                                aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+                                aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
                             Fill aFillGenerated = new Fill((IChartNode)null);
                             // An alpha of 100 out of 255 lets the fill show through the overlay.
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Draw: annotation border.
                 if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
                     if (rgnLineMouseHighlight != null) {
-                        bool bUseAntiAliasing = (annotation.m_lineStyleBorder.m_enumAntiAliasing != AntiAliasing.None);
+                        bool bUseAntiAliasing = (annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.None);
                         // Anti-aliasing follows the border line style here and is switched off
                         // afterwards only if it was switched on.
                         m_rd.EnableAntiAlias(bUseAntiAliasing);
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Draw: text.
                 if (!bClipRegion || annotation.m_bLocationInsideXRange) { // Annotations are displayed also when using Chart scale break clip feature
-                    if (annotation.m_textStyle.m_bVisible) {
+                    if (annotation.m_font.m_bVisible) {
                         // amxyz reports whether it changed state that amwbl must undo once the
                         // text is drawn.
                         bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// box, and the text is aligned inside that box by ptTextAlignment.
         /// </summary>
         private void DrawAnnotationText(AnnotationBase annotation, PointFloat ptText, PointFloat ptTextAlignment) {
-            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.m_font;
+            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_font.m_font;
             // The anchor is truncated to whole pixels, and rotation is applied around this
             // truncated point.
             PointFloat aBBAABBPixelCoordStatic = new PointFloat((int)ptText.X, (int)ptText.Y);
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             anchor.anfuj(false);
 
-            RectangleRD oBaseBB = annotation.amvlr;
+            RectangleRD oBaseBB = annotation.m_rectTextMeasured;
 
             // An alignment of 0.5 leaves the box centred on the anchor. For example, with width
             // 120, alignment X 0 shifts the centre right by 60, which puts the left edge on the
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 oRectText = new RectangleRD(0, 0, 0, anchor.m_fRowHeight);
 
                 // Shadow drawing in a loop
-                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
+                if (annotation.m_font.m_shadow.m_style != TextShadowStyle.None) {
                     for (int ii = 0; ii < anchor.m_iRowCount; ii++) {
                         string sText = anchor.m_sRowStrings[ii];
                         oRectText.Width = anchor.m_fRowWidths[ii];
@@ -535,11 +535,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         float fX;
-                        if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
+                        if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
                             // With left alignment, a row's centre is the box's left edge plus half
                             // the row width. Right alignment mirrors this.
                             fX = fXLeftAlign + oRectText.Width / 2f;
-                        } else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
+                        } else if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
                             fX = fXRightAlign - oRectText.Width / 2f;
                         } else {
                             fX = fXMiddleAlign;
@@ -556,23 +556,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             // Draw: shadow.
-                            if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) {
-                                TextShadow oShadow = annotation.m_textStyle.m_shadow;
+                            if (annotation.m_font.m_shadow.m_style != TextShadowStyle.None) {
+                                TextShadow oShadow = annotation.m_font.m_shadow;
 
-                                if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow) {
+                                if (annotation.m_font.m_shadow.m_style == TextShadowStyle.DropShadow) {
                                     PointFloat fptDSOriginAdjusted = new PointFloat(oPtTextOriginAdjusted.X + oShadow.m_offset.m_iX, oPtTextOriginAdjusted.Y + oShadow.m_offset.m_iY);
                                     RectangleRD oRectTextDS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                     // With layer grouping, draw items are queued in anfsv instead
                                     // of drawn now. The shadow loop runs first, so its items come
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
-                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
+                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
                                         oTDO.amvmd = ptAlignmentCenter;
                                         annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                                     } else {
-                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref oRectTextDS);
+                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_font.m_shadow.m_color, annotation.m_dAngle, ref oRectTextDS);
                                     }
-                                } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
+                                } else if (annotation.m_font.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                     int[] iaOffsetX = new int[]
                                 {
                             1,
@@ -604,11 +604,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
-                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
+                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
                                             oTDO.amvmd = ptAlignmentCenter;
                                             annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                                         } else {
-                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref oRectTextHCS);
+                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_font.m_shadow.amzrs, annotation.m_dAngle, ref oRectTextHCS);
                                         }
                                     }
                                 }
@@ -627,9 +627,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     float fX;
-                    if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
+                    if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Left) {
                         fX = fXLeftAlign + oRectText.Width / 2f;
-                    } else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
+                    } else if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Right) {
                         fX = fXRightAlign - oRectText.Width / 2f;
                     } else {
                         fX = fXMiddleAlign;
@@ -644,11 +644,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         if (annotation.m_bLayerGrouping) {
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
                             oTDO.amvmd = ptAlignmentCenter;
                             annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                         } else {
-                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_color, annotation.m_dAngle, ref oRectText);
+                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_font.m_color, annotation.m_dAngle, ref oRectText);
                         }
                     }
                 }

@@ -33,8 +33,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         var autoPlace = title.m_bAutoPlacement && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
         var x = 0;
         var y = 0;
-        var verticalAlignment = AlignmentConverter.Convert(AlignmentVertical.Top);
-        var horizontalAlignment = AlignmentConverter.Convert(AlignmentHorizontal.Right);
+        var verticalAlignment = AlignmentHorizontal.Convert(AlignmentVertical.Top);
+        var horizontalAlignment = AlignmentHorizontal.Convert(AlignmentHorizontal.Right);
         PointFloat position;
         var area = RectangleRD.Empty;
         var axisY = band.m_axisY;
@@ -68,7 +68,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
         if (band.m_enumBinding == AxisBinding.XAxis1)
         {
-            var segments = xSegmentIndex == 0 ? band.m_listSegmentsX1 : band.m_listSegmentsX2;
+            var segments = xSegmentIndex == 0 ? band.m_rectBorderPage0 : band.m_rectBorderPage1;
             // The widest segment holds the title. A later segment of equal width does not replace
             // an earlier one. With no segments the area stays Empty.
             for (var index = 0; index < segments.Count; index++)
@@ -80,10 +80,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         else
         {
-            area = band.m_segmentYValues;
+            area = band.m_rectDrawWhenBindToYAxis;
 
             if (band.m_title.m_bLimitInsideGraphMargins)
-                area.Intersect(new RectangleRD(0f, amxgh, m_iClientSizeW, m_iClientSizeH - amxgj - amxgh));
+                area.Intersect(new RectangleRD(0f, m_iMarginTop, m_iClientSizeW, m_iClientSizeH - m_iMarginBottom - m_iMarginTop));
             if (band.m_bLimitYToStackSegment)
             {
                 // The stack segment bounds are fetched here only if the earlier lookup left the -1
@@ -156,8 +156,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     {
                         // Keeps the title between the top and bottom graph margins, inset by the
                         // border offset.
-                        if (y < amxgh + borderOffset) y = MathRoutines.RoundToInt(amxgh + borderOffset);
-                        if (m_iClientSizeH - amxgj - borderOffset < y) y = MathRoutines.RoundToInt(m_iClientSizeH - amxgj - borderOffset);
+                        if (y < m_iMarginTop + borderOffset) y = MathRoutines.RoundToInt(m_iMarginTop + borderOffset);
+                        if (m_iClientSizeH - m_iMarginBottom - borderOffset < y) y = MathRoutines.RoundToInt(m_iClientSizeH - m_iMarginBottom - borderOffset);
                     }
                 }
                 else
@@ -194,8 +194,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     {
                         // Unlike the Top case, this clamp to the graph margins leaves out the
                         // border offset.
-                        if (y < amxgh) y = amxgh;
-                        if (m_iClientSizeH - amxgj < y) y = m_iClientSizeH - amxgj;
+                        if (y < m_iMarginTop) y = m_iMarginTop;
+                        if (m_iClientSizeH - m_iMarginBottom < y) y = m_iClientSizeH - m_iMarginBottom;
                     }
                 }
                 else
@@ -213,9 +213,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         var font = title.m_font;
         // The text is measured only while the cached size is Empty. After that the cached size is
         // reused.
-        if (title.m_rectangleTextSize == RectangleRD.Empty)
-            title.m_rectangleTextSize = amxcp.Invoke(title.m_strTitleText, font);
-        if (title.m_bAllowAutoFit)
+        if (title.m_rectTextMeasured == RectangleRD.Empty)
+            title.m_rectTextMeasured = amxcp.Invoke(title.m_strTitleText, font);
+        if (title.m_bDraggedByUser)
         {
             PointFloat fittedPosition;
             // Auto-fit replaces the computed position and may also change both alignments through
@@ -225,28 +225,28 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             position.Y = fittedPosition.Y;
         }
 
-        var titlePrimitives = new List<TextPrimitive>();
+        var titlePrimitives = new List<BatchTextDrawItem>();
         var titleText = new TextPrimitive(band, title, title.m_strTitleText, position, font, title.m_brush,
             (TextAnchorAlignment)horizontalAlignment, (TextAnchorAlignment)verticalAlignment,
-            title.m_dAngle, ref title.m_rectangleTextSize);
+            title.m_dAngle, ref title.m_rectTextMeasured);
 
         // The highlight brush applies only to the title under the cursor, and only if its
         // highlight mode is not None.
-        if (title == m_viewXY.m_hoverData.m_dataCursorHit && title.m_mouseHighlight != TitleMouseHighlight.None)
+        if (title == m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != TitleMouseHighlight.None)
             titleText.m_brush = GetHighlightedTitleBrush(title);
         var center = GetTextCenterPoint(titleText, amxcp);
-        var textBounds = new RectangleRD(center.X - title.m_rectangleTextSize.Width / 2f,
-            center.Y - title.m_rectangleTextSize.Height / 2f,
-            title.m_rectangleTextSize.Width, title.m_rectangleTextSize.Height);
+        var textBounds = new RectangleRD(center.X - title.m_rectTextMeasured.Width / 2f,
+            center.Y - title.m_rectTextMeasured.Height / 2f,
+            title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
         // The stored dimensions are truncated to whole pixels. The same rectangle is kept as the
         // backup.
-        title.m_rectangleDimensions = new RectangleRD((int)textBounds.Location.X, (int)textBounds.Location.Y,
+        title.m_rectDraw = new RectangleRD((int)textBounds.Location.X, (int)textBounds.Location.Y,
             (int)textBounds.Size.Width, (int)textBounds.Size.Height);
-        title.UpdateRectangle();
-        title.m_rectangleTextSizeBackup = title.m_rectangleDimensions;
+        title.UpdateDrawRectWPF();
+        title.m_rectDrawDX = title.m_rectDraw;
         // Titles that are auto-placed without auto-fit are handed to the label locator and not
         // drawn here. All other titles are drawn now and registered as already placed.
-        if (autoPlace && !title.m_bAllowAutoFit)
+        if (autoPlace && !title.m_bDraggedByUser)
         {
             m_viewXY.m_autoLabelLocator.AddItem(new ItemSeriesTitle(titleText));
         }
@@ -257,15 +257,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             titlePrimitives.AddRange(title.m_shadow.CreateShadowPrimitives(titleText));
             titlePrimitives.Add(titleText);
             RenderTitleBorderFill(textBounds, new PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins,
-                m_viewXY.m_rectGraphArea,
+                m_viewXY.m_drawRoundGraphRectInside,
                 title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color,
-                title.m_border.m_cornerRadius, false);
+                title.m_border.m_color2, false);
             // The previous clip is restored once the title is rendered, so later drawing is not
             // affected.
             var previousClip = m_rd.GetClipRect();
             if (title.m_bLimitInsideGraphMargins)
             {
-                var graphClip = m_viewXY.m_rectGraphClip;
+                var graphClip = m_viewXY.m_drawRoundGraphRect;
                 // X-bound titles are clipped to the horizontal extent of their own X segment.
                 if (band.m_enumBinding == AxisBinding.XAxis1)
                     m_rd.SetClipRect(new RectangleRD(segmentBounds.X, graphClip.Y, segmentBounds.Width, graphClip.Height));
@@ -281,7 +281,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_rd.SetClipRect(RectangleRD.Empty);
             }
 
-            m_rd.RenderPrimitives(titlePrimitives, false);
+            m_rd.DrawRotatedStringBatch(titlePrimitives, false);
             m_viewXY.m_listTitlePrimitives.AddRange(titlePrimitives);
             m_rd.SetClipRect(previousClip);
         }
@@ -311,7 +311,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             return;
         // Only the horizontal stacked-on-Y and vertical orientations render here. Any other
         // orientation draws no bars.
-        if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal_Stacked_Y_Axis)
+        if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal)
         {
             RenderBarSeriesHorizontal(axisX, bounds, renderLabels, measurer);
             return;

@@ -202,11 +202,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         GraphicsPrimitiveSet.ReleasePrimitive(xyBar.m_graphicsPrimitiveSet);
                         xyBar.m_graphicsPrimitiveSet = this.m_rd.GetRectangles(
                             arectShadow,
-                            xyBar.m_shadow.m_colorFill,
-                            xyBar.m_shadow.m_colorFill,
+                            xyBar.m_shadow.m_color,
+                            xyBar.m_shadow.m_color,
                             TRect.Fill,
                             0.0f,
-                            xyBar.m_shadow.m_colorFill);
+                            xyBar.m_shadow.m_color);
                         // Per-segment clipping applies only to Stacked and Segmented layouts. The
                         // segment rectangle is restricted to the dashboard so shadows never leave
                         // it.
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // iteration.
                     RectangleRD rectClippingOfSeries = this.m_rd.GetClipRect();
                     bool bIsHighlightedBarSeries = xyBar.IsHighlighted();
-                    ColorRD colorBorder = xyBar.m_borderColor;
+                    ColorRD colorBorder = xyBar.m_colorBorder;
                     if(bIsHighlightedBarSeries)
                     {
                         // A highlighted series gets its border blended 50 percent toward black.
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if(xyBar.m_fill.m_bitmapFill != null)
                             {
-                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_colorFill;
+                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_color;
 
                                 if(xyBar.m_fill.m_bitmapFill.m_image != null)
                                 {
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         int lnFillList = xyBar.m_barCalculated.m_fillbarPoint.Count;
-                        ColorRD colorFill = xyBar.m_fill.m_colorFill;
+                        ColorRD colorFill = xyBar.m_fill.m_color;
                         ColorRD colorFillSecondary = xyBar.m_fill.m_colorFillSecondary;
                         GradientFill enumGradientFillType = xyBar.m_fill.m_enumGradientFillType;
                         // Highlight colours are written into the per-bar fills only for this draw.
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // own unchanged values back, and every per-bar fill is reset to them.
                         if(bIsHighlightedBarSeries)
                         {
-                            xyBar.m_fill.m_colorFill = colorFill;
+                            xyBar.m_fill.m_color = colorFill;
                             xyBar.m_fill.m_colorFillSecondary = colorFillSecondary;
                             for(int i = 0; i < lnFillList; i++)
                             {
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // value -3 anchors at the bar's left edge, while the same value
                                 // with BarRight anchors at the right edge. Other stacking modes
                                 // look only at reversal.
-                                if(m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Normal)
+                                if(m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Points)
                                 {
                                     if((xyBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft &&
                                         xyBar.m_axisX.m_bReversed == false &&
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             List<GraphicsPrimitiveText> shadowFrame = new List<GraphicsPrimitiveText>();
 
-                            Font font;
+                            HighLowSeriesTitle font;
                             RectangleRD labelDimension;
                             font = xyBar.m_labelStyle.m_font;
                             // The measured text size is cached on the value and measured again
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 xyBar.m_aValues[iIndexPrimitive].Text,
                                 new PointFloat((float)iLabelX, fLabelY),
                                 font,
-                                xyBar.m_labelStyle.m_colorFill,
+                                xyBar.m_labelStyle.m_color,
                                 (AlignmentRD)enumAlignHorizontal,
                                 (AlignmentRD)enumAlignVertical,
                                 xyBar.m_labelStyle.m_dAngle,

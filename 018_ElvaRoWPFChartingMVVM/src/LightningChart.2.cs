@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (deploymentInfo.Type == DeploymentEventType.Success)
             {
                 this.amxaj = true;
-                this.amxal = GetCurrentDateAsNonLeapSeconds();
+                this.amxal = GetTickCount();
                 this.amxah = FeatureNumberTraderPro;
             }
             else if (deploymentInfo.Type == DeploymentEventType.Error)
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                this._SendMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, "MessageCountDeploymentKeyUpdate", "No dispatcher!", new StackTrace(1, false).ToString(), false, null);
+                this.HandleChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, "MessageCountDeploymentKeyUpdate", "No dispatcher!", new StackTrace(1, false).ToString(), false, null);
             }
         }        
         
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     foreach (VerticalScrollBar s in this.m_listVerticalScrollBars)
                         this.HideChild(s);
                 }
-                this.AssignMouseMove(this.m_activeView);
+                this.DrawTitle(this.m_activeView);
             }
             this.m_rd.ZoomRectEnabled = false;
             if (this.m_chartOptions.m_bShowDebugData)
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         this._DrawMessageNoErrors();
 
-                        var trialMinutes = GetCurrentDateAsNonLeapSeconds();
+                        var trialMinutes = GetTickCount();
                         // Remaining days are fetched again only when amxap is 0 or more than
                         // 43,200,000 units, as returned by TimeBetween, have passed.
                         if (this.TimeBetween(trialMinutes, this.amxap) > 43200000

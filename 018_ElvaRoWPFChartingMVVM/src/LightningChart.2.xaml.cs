@@ -108,14 +108,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // An index below zero means the image is not registered yet. A dynamic image
                     // is added again on every paint. The new index is stored back into the fill so
                     // the next call can reuse it.
-                    if ((fill.m_bitmapFill.hWindowsId_index < 0) || (m_rd.IsDynamicImage(fill.m_bitmapFill.hWindowsId_index)))
-                        fill.m_bitmapFill.hWindowsId_index = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
+                    if ((fill.m_bitmapFill.m_texture < 0) || (m_rd.CreateTexture(fill.m_bitmapFill.m_texture)))
+                        fill.m_bitmapFill.m_texture = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
 
 
                     // The smoothing filter applies only while anti-aliasing is on. Otherwise stage
                     // 0 uses point sampling. Only the smoothing branch resets the filters after
                     // drawing.
-                    if ((fill.m_bitmapSmoothingFilter != InterpolationType.None) && (m_renderOptions.m_uiAntiAliasLevel != 0))
+                    if ((fill.m_bitmapSmoothingFilter != BitmapSmoothing.None) && (m_renderOptions.m_uiAntiAliasLevel != 0))
                     {
                         m_rd.SetSamplerState(0, SamplerState.MinFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
                         m_rd.SetSamplerState(0, SamplerState.MagFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         fShadowOffset = fBorderThickness;
                     }
 
-                    if(fill.m_bitmapFill.m_enumLayout == Layout.Tile)
+                    if(fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Tile)
                     {
                         // A tiled bitmap is rotated about its own centre (0.5, 0.5), so the
                         // requested relative rotation point is turned into a pixel shift of that
@@ -145,16 +145,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
 
                         PointFloat pivot = new PointFloat(((0.5f - pntRotationCenter.X) * rcBounds.Width), ((pntRotationCenter.Y - 0.5f) * rcBounds.Height));
-                        PointFloat pivotRotated = MathRoutines.RotateCoordinate(new PointFloat(pivot.X, pivot.Y), MathRoutines.DegreesAsRadians(dCounterclockwiseRotationAngleDegrees));
+                        PointFloat pivotRotated = MathRoutines.Rotate(new PointFloat(pivot.X, pivot.Y), MathRoutines.DegreesAsRadians(dCounterclockwiseRotationAngleDegrees));
                         rotationcenter.X += (int)pivotRotated.X;
                         rotationcenter.Y -= (int)pivotRotated.Y;
 
                     
-                        amxbd=  m_rd.PaintBitmap(new PointFloat(0.5f, 0.5f), rotationcenter,
-                            rcBitmapfillBounds, fill.m_bitmapFill.hWindowsId_index,
+                        amxbd=  m_rd.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), rotationcenter,
+                            rcBitmapfillBounds, fill.m_bitmapFill.m_texture,
                             (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
-                            fill.m_bitmapFill.m_widthRatio, fill.m_bitmapFill.m_heightRatio,
-                            fill.m_bitmapFill.m_fNoDataRectEdgeThicknessPixels,
+                            fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
+                            fill.m_bitmapFill.m_imageTintColor,
                             dCounterclockwiseRotationAngleDegrees, fShadowOffset);
                     }
                     else
@@ -162,16 +162,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Other layouts pass the relative rotation point straight through together
                         // with the rectangle centre.
                         PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
-                       amxbd=  m_rd.PaintBitmap(new PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
-                            rcBitmapfillBounds, fill.m_bitmapFill.hWindowsId_index,
+                       amxbd=  m_rd.DrawRotatedTexturedRect(new PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
+                            rcBitmapfillBounds, fill.m_bitmapFill.m_texture,
                             (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
-                            fill.m_bitmapFill.m_widthRatio, fill.m_bitmapFill.m_heightRatio,
-                            fill.m_bitmapFill.m_fNoDataRectEdgeThicknessPixels,
+                            fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
+                            fill.m_bitmapFill.m_imageTintColor,
                             dCounterclockwiseRotationAngleDegrees, fShadowOffset);
 
                     }
 
-                    if ((fill.m_bitmapSmoothingFilter != InterpolationType.None) && (m_renderOptions.m_uiAntiAliasLevel != 0))
+                    if ((fill.m_bitmapSmoothingFilter != BitmapSmoothing.None) && (m_renderOptions.m_uiAntiAliasLevel != 0))
                     {
                         m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
                         m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The border is drawn last so it lies over both the fill and the bitmap.
             if ((enumBorderType != BorderType.None) && (0 < fBorderThickness))
             {
-                m_rd.PaintBorder(rcBounds,
+                m_rd.DrawRotatedBorder(rcBounds,
                     new PointFloat(pntRotationCenter.X, pntRotationCenter.Y),
                     dCounterclockwiseRotationAngleDegrees, (RenderingEngine.RenderingDefinitions.BorderType)enumBorderType, fBorderThickness,
                     colorBorder, colorShadow);
@@ -275,8 +275,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The image is registered on first use or re-added when it is dynamic, and the
                 // index is cached in the fill.
-                if ((fill.m_bitmapFill.hWindowsId_index < 0) || (m_rd.IsDynamicImage(fill.m_bitmapFill.hWindowsId_index)))
-                    fill.m_bitmapFill.hWindowsId_index = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
+                if ((fill.m_bitmapFill.m_texture < 0) || (m_rd.CreateTexture(fill.m_bitmapFill.m_texture)))
+                    fill.m_bitmapFill.m_texture = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
 
                 float fShadowOffset = 0.0f;
 
@@ -285,13 +285,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     fShadowOffset = borderThickness;
                 }
 
-                amxbd = m_rd.PaintBitmap(rotationCenterF,
+                amxbd = m_rd.DrawRotatedTexturedRect(rotationCenterF,
                     (PointFloat)l_PointBitmapFill,
                     (SizeFloat)s_SizeBitmapFill,
-                    fill.m_bitmapFill.hWindowsId_index,
+                    fill.m_bitmapFill.m_texture,
                     (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
-                    fill.m_bitmapFill.m_widthRatio, fill.m_bitmapFill.m_heightRatio,
-                    fill.m_bitmapFill.m_fNoDataRectEdgeThicknessPixels,
+                    fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
+                    fill.m_bitmapFill.m_imageTintColor,
                     dCounterclockwiseRotationAngleDegrees, fShadowOffset);
 
                 if (bScissor)

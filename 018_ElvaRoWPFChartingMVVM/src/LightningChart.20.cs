@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 
 				// dummy list to store empty lines to create space for intensity
-				List<TextLayoutInfo> listTextLayoutInfoDummy = new List<TextLayoutInfo>();
+				List<TextWithDimensions> listTextLayoutInfoDummy = new List<TextWithDimensions>();
 				// Two parallel lists. listTextLayoutInfoDummy holds every entry, including
 				// category headers (bIsCategory). listRenderedSeriesItem holds only the drawable
 				// items, so the two indexes drift apart after each header.
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								if (i == serie.m_iAssignYAxisIndex && serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 								{
-									listTextLayoutInfoDummy.Add(new TextLayoutInfo(yAxis.m_title.m_strTitleText, RectangleRD.Empty, true));
+									listTextLayoutInfoDummy.Add(new TextWithDimensions(yAxis.m_title.m_strTitleText, RectangleRD.Empty, true));
 									break;
 								}
 							}
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								// under the axis it is assigned to.
 								if (ser.GetTitle(out s) && ser.m_iLegendBoxIndex == iLegendBoxIndex && ser.m_iAssignYAxisIndex == i)
 								{
-									listTextLayoutInfoDummy.Add(new TextLayoutInfo(s, RectangleRD.Empty, false));
+									listTextLayoutInfoDummy.Add(new TextWithDimensions(s, RectangleRD.Empty, false));
 									listRenderedSeriesItem.Add(ser);
 								}
 							}
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							PersistentSeriesRenderingIntensityLayer l = r as PersistentSeriesRenderingIntensityLayer;
 							if (l.m_bShowTextInLegendBox)
 							{
-								listTextLayoutInfoDummy.Add(new TextLayoutInfo(l.m_titleItem.m_strTitleText, RectangleRD.Empty, false));
+								listTextLayoutInfoDummy.Add(new TextWithDimensions(l.m_titleItem.m_strTitleText, RectangleRD.Empty, false));
 								listRenderedSeriesItem.Add(r);
 							}
 						}
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (serie.GetTitle(out str))
 						{
-							listTextLayoutInfoDummy.Add(new TextLayoutInfo(str, RectangleRD.Empty, false));
+							listTextLayoutInfoDummy.Add(new TextWithDimensions(str, RectangleRD.Empty, false));
 							listRenderedSeriesItem.Add(serie);
 						}
 					}
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							PersistentSeriesRenderingIntensityLayer l = r as PersistentSeriesRenderingIntensityLayer;
 							if (l.m_bShowTextInLegendBox)
 							{
-								listTextLayoutInfoDummy.Add(new TextLayoutInfo(l.m_titleItem.m_strTitleText, RectangleRD.Empty, false));
+								listTextLayoutInfoDummy.Add(new TextWithDimensions(l.m_titleItem.m_strTitleText, RectangleRD.Empty, false));
 								listRenderedSeriesItem.Add(r);
 							}
 						}
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									PersistentSeriesRenderingIntensityLayer persistentIntensityStrip = ob as PersistentSeriesRenderingIntensityLayer;
 									DrawIntensitySerieStripLabels(iGapLeft, iGapRight, iGapTop, iGapBottom, persistentIntensityStrip,
 										lb.m_internalOldLayoutPart.palSwatch, true, persistentIntensityStrip.m_bShowTextInLegendBox,
-										0, ColorRD.White, SurfaceFillStyle.PalettedByY, persistentIntensityStrip.m_titleItem.m_colorBackgroundFill,
+										0, ColorRD.White, SurfaceFillStyle.PalettedByY, persistentIntensityStrip.m_titleItem.m_colorBitmapImageTint,
 										persistentIntensityStrip.m_palette, persistentIntensityStrip.m_strUnitsText, 4, lb.m_internalOldLayoutPart.rectSwatch, ref lb.m_internalOldLayoutPart.rectSeries,
 										ref lb.m_internalOldLayoutPart.rectUnits, ref lb.m_internalOldLayoutPart.rectText, listTextLayoutInfoDummy, qlistTitelItem, lb);
 								}
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									DrawIntensitySerieStripLabelsVertical(iGapLeft, iGapRight, persistentIntensityStrip,
 										lb.m_internalOldLayoutPart.palSwatch, lb.m_internalOldLayoutPart.intensityScaleLayout, false, iGapTop, iGapBottom,
 										true, persistentIntensityStrip.m_bShowTextInLegendBox,
-										0, ColorRD.White, SurfaceFillStyle.PalettedByY, persistentIntensityStrip.m_titleItem.m_colorBackgroundFill,
+										0, ColorRD.White, SurfaceFillStyle.PalettedByY, persistentIntensityStrip.m_titleItem.m_colorBitmapImageTint,
 										persistentIntensityStrip.m_palette, persistentIntensityStrip.m_strUnitsText, 4, lb.m_internalOldLayoutPart.rectSwatch, ref lb.m_internalOldLayoutPart.rectSeries,
 										ref lb.m_internalOldLayoutPart.rectUnits, ref lb.m_internalOldLayoutPart.rectText, listTextLayoutInfoDummy, qlistTitelItem, lb);
 								}
@@ -406,12 +406,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// its layoutPart flag is set, whether or not any series of that type passes the filter for
 		/// this box.
 		/// </summary>
-		private void AppendSeriesCategSortText(ref LayoutPartCalculationData layoutPart, List<TextLayoutInfo> textLayoutInfos, List<object> listRenderedSeriesItem, int iLegendBoxIndex)
+		private void AppendSeriesCategSortText(ref LayoutPartCalculationData layoutPart, List<TextWithDimensions> textLayoutInfos, List<object> listRenderedSeriesItem, int iLegendBoxIndex)
 		{
 			if (layoutPart.m_bUseFreeformPointLineSerieses)
 			{
 				// Header texts are fixed labels, not series titles.
-				textLayoutInfos.Add(new TextLayoutInfo("FreeformPointLine", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("FreeformPointLine", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listFreeformPointLineSeries != null)
 			{
@@ -419,14 +419,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUsePointLineSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("PointLine", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("PointLine", RectangleRD.Empty, true));
 			}
 			// This list, and those for ConstantLine, Area, HighLow, IntensityMesh and the
 			// persistent layers, are enumerated without a null check, so they must exist.
@@ -434,13 +434,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 				{
-					textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+					textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 					listRenderedSeriesItem.Add(serie);
 				}
 			}
 			if (layoutPart.m_bUseSampleDataSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("SampleData", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("SampleData", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listSampleDataSeries != null)
 			{
@@ -448,14 +448,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUseSampleDataBlockSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("SampleDataBlockSeries", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("SampleDataBlockSeries", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listSampleDataBlockSeries != null)
 			{
@@ -463,26 +463,26 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUseConstantLineSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("ConstantLine", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("ConstantLine", RectangleRD.Empty, true));
 			}
 			foreach (var serie in m_viewXY.m_listConstantLineSeries)
 			{
 				if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 				{
-					textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+					textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 					listRenderedSeriesItem.Add(serie);
 				}
 			}
 			if (layoutPart.m_bUseBarSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("Bar", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("Bar", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listBarSeries != null)
 			{
@@ -490,14 +490,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUseBands)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("Band", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("Band", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listBands != null)
 			{
@@ -505,38 +505,38 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUseAreaSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("Area", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("Area", RectangleRD.Empty, true));
 			}
 			foreach (var serie in m_viewXY.m_listAreaSeries)
 			{
 				if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 				{
-					textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+					textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 					listRenderedSeriesItem.Add(serie);
 				}
 			}
 			if (layoutPart.m_bUseHighLowSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("HighLow", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("HighLow", RectangleRD.Empty, true));
 			}
 			foreach (var serie in m_viewXY.m_listHighLowSeries)
 			{
 				if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 				{
-					textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+					textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 					listRenderedSeriesItem.Add(serie);
 				}
 			}
 			if (layoutPart.m_bUseIntensityGridSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("IntensityGrid", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("IntensityGrid", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listIntensityGridSeries != null)
 			{
@@ -544,26 +544,26 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUseIntensityMeshSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("IntensityMesh", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("IntensityMesh", RectangleRD.Empty, true));
 			}
 			foreach (var serie in m_viewXY.m_listIntensityMeshSeries)
 			{
 				if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 				{
-					textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+					textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 					listRenderedSeriesItem.Add(serie);
 				}
 			}
 			if (layoutPart.m_bUsePolygonSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("Polygon", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("Polygon", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listPolygonSeries != null)
 			{
@@ -571,14 +571,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUseStockStickSerieses)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("OHLC", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("OHLC", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listStockStickSeries != null)
 			{
@@ -586,14 +586,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUseLineCollections)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("LineCollection", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("LineCollection", RectangleRD.Empty, true));
 			}
 			if (m_viewXY.m_listLineCollections != null)
 			{
@@ -601,14 +601,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(serie.m_title.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(serie);
 					}
 				}
 			}
 			if (layoutPart.m_bUsePersistentLayers)
 			{
-				textLayoutInfos.Add(new TextLayoutInfo("Persistent", RectangleRD.Empty, true));
+				textLayoutInfos.Add(new TextWithDimensions("Persistent", RectangleRD.Empty, true));
 			}
 			// Persistent layers are selected only by m_bShowTextInLegendBox; there is no legend
 			// box index test.
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					PersistentSeriesRenderingIntensityLayer l = r as PersistentSeriesRenderingIntensityLayer;
 					if (l.m_bShowTextInLegendBox)
 					{
-						textLayoutInfos.Add(new TextLayoutInfo(l.m_titleItem.m_strTitleText, RectangleRD.Empty, false));
+						textLayoutInfos.Add(new TextWithDimensions(l.m_titleItem.m_strTitleText, RectangleRD.Empty, false));
 						listRenderedSeriesItem.Add(r);
 					}
 				}

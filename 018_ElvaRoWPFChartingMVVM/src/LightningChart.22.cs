@@ -8,6 +8,7 @@ using System.Windows.Threading;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM;
+using ElvaRo.WPF.ChartingMVVM.DirectX;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -446,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							(PenStyle)cur.m_lineStyle.m_enumPattern,
 							cur.m_lineStyle.m_iPatternScale,
 							(AntialiasingMode)cur.m_lineStyle.m_enumAntiAliasing,
-							chooseColor.amvqd(),
+							chooseColor.ToArgb(),
 							cur.m_lineStyle.m_lineState
 						);
 

@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                                 {
                                     ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, segmentTop, m_viewXY.m_drawRoundGraphRectInside.Width, segmentHeight);
-                                    segmentRect.amvlm(graphRect);
+                                    segmentRect.Intersect(graphRect);
                                     seriesClip = segmentRect;
                                 }
                             }
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             segmentArea.X -= gap;
                                         }
                                     }
-                                    segmentArea.amvlm(seriesClip);
+                                    segmentArea.Intersect(seriesClip);
                                     seriesClip = segmentArea;
                                 }
                             }
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 maskGeometry = null;
                                 // A mask is built only when ancwk is set. It uses the Y segment
                                 // top and height.
-                                if (series.ancwk != null)
+                                if (series.m_aClipAreas != null)
                                 {
                                     maskGeometry = amyce(series, minX, maxX, segmentTop, segmentHeight);
                                 }
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     series.ancdb = -1;
                                     series.ancte = minX;
-                                    bool lineClosed = series.ancua();
+                                    bool lineClosed = series.IsDataBreakingEnabled();
                                     int extraPoints = 0;
                                     // An extra point is requested only in pass 0 and only when
                                     // ancsw is empty.
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     int[] pointIndices = null;
                                     // Points are always extracted as pass 0 with minX as the pass
                                     // start and one extra point, whatever pass this call is for.
-                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.ancka(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.anctg, out pointIndices);
+                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.GetPointCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.anctg, out pointIndices);
                                     // Same clip and mask order as for the lines, so points get the
                                     // same clip and mask.
                                     if (clipBeforeMask)
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Per-point colouring applies only to IPerPointColoredSeries;
                                     // other series pass the default target.
                                     PointColoringTarget coloringTarget = (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries ? ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries).PointColoringTaget : default(PointColoringTarget);
-                                    m_rdGDI.DrawPrimitive(m_rdGDI.CreatePoints(pointCoords, ElvaRo.Common.InternalExtensions.InternalExtensions.amwit(series.m_pointStyle), coloringTarget, pointIndices), true);
+                                    m_rdGDI.DrawPrimitive(m_rdGDI.CreatePoints(pointCoords, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(series.m_pointStyle), coloringTarget, pointIndices), true);
                                     series.ancso = savedPointsIndex;
                                     series.ancsl = savedPointsX;
                                 }
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amwcm is switched from the value amwcl reports and reset to false at the end.
             m_rdGDI.SetMultisampling(!m_rdGDI.UsesDirectX());
             // Width between the margins, for example 1000 - 60 - 20 = 920.
-            int graphWidth = m_iClientSizeW - m_iMarginLeft - amxgi;
+            int graphWidth = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
             bool reversed = axisX.m_bReversed;
             int seriesCount = blockSeries.Count;
             // The shared batch container is reused across calls and rebuilt only when the series
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             int segmentCount = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
                             if (0 <= axisX.mudcr && axisX.mudcr < segmentCount)
                             {
-                                segmentArea.amvlm(graphRect);
+                                segmentArea.Intersect(graphRect);
                             }
                             ElvaRo.RenderingDefinitions.RectangleRD seriesClip = graphRect;
                             // Clip, mask, Y limits and line width are set up only when ancbp is
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                             segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(scaleBreakSegment.DrawRectangle.X, top, scaleBreakSegment.DrawRectangle.Width, height);
                                         }
-                                        segmentRect.amvlm(graphRect);
+                                        segmentRect.Intersect(graphRect);
                                         seriesClip = segmentRect;
                                     }
                                 }
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (pass == 0 && 0 <= axisX.mudcr && axisX.mudcr < segmentCount)
                                 {
                                     ElvaRo.RenderingDefinitions.RectangleRD clippedArea = scaleBreakSegment.DrawRectangle;
-                                    clippedArea.amvlm(seriesClip);
+                                    clippedArea.Intersect(seriesClip);
                                     seriesClip = clippedArea;
                                 }
                                 if (!(seriesClip.Width <= 0f))
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     maskGeometry = null;
                                     object maskObject;
-                                    if (series.ancwk != null)
+                                    if (series.m_aClipAreas != null)
                                     {
                                         maskGeometry = amyce(series, minX, maxX, top, height);
                                         // In per-series mode the mask is pushed at once, and the
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     // Paired with the mask: amwbl runs only when ancwk made a mask
                                     // possible.
-                                    if (series.ancwk != null)
+                                    if (series.m_aClipAreas != null)
                                     {
                                         m_rdGDI.RestoreClipRect();
                                     }
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // draws next.
             m_rdGDI.SetClipRect(graphRect);
             m_rdGDI.SetMultisampling(false);
-            m_rdGDI.SetCulling(global::ElvaRo.RenderingDefinitions.RenderState.amvah, Cull.CounterClockwise);
+            m_rdGDI.SetCulling(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.CounterClockwise);
         }
         /// <summary>
         /// Builds X and Y error bar geometries for the visible range, with X bars first. The list
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50d);
+                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
                                 }
                             }
                             xErrorGeometries.Add(m_rdGDI.CreateLine(xErrorPoints, true, xErrorLineStyle, true));
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50d);
+                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
                                 }
                             }
                             yErrorGeometries.Add(m_rdGDI.CreateLine(yErrorPoints, true, yErrorLineStyle, true));
@@ -820,9 +820,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The current clip is read before the loop, since the loop switches between it and
                 // an empty rectangle.
                 ElvaRo.RenderingDefinitions.RectangleRD graphClip = m_rdGDI.GetClipRect();
-                int graphWidth = m_iClientSizeW - m_iMarginLeft - amxgi;
+                int graphWidth = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
                 float left = m_iMarginLeft;
-                float right = m_iClientSizeW - amxgi;
+                float right = m_iClientSizeW - m_iMarginRight;
                 ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = null;
                 double axisMin = 0d;
                 double axisMax = 0d;

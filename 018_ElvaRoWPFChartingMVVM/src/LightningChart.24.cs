@@ -135,11 +135,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PointColoringTarget coloringTarget = series != null ? (PointColoringTarget)((IPerPointColoredSeries)series).PointColoringTaget : default(PointColoringTarget);
                             if (lowStyle != null)
                             {
-                                lowPoints.Add(m_rdGDI.CreatePoints(lowPositions, ElvaRo.Common.InternalExtensions.InternalExtensions.amwit(lowStyle), coloringTarget, colorIndices));
+                                lowPoints.Add(m_rdGDI.CreatePoints(lowPositions, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lowStyle), coloringTarget, colorIndices));
                             }
                             if (highStyle != null)
                             {
-                                highPoints.Add(m_rdGDI.CreatePoints(highPositions, ElvaRo.Common.InternalExtensions.InternalExtensions.amwit(highStyle), coloringTarget, colorIndices));
+                                highPoints.Add(m_rdGDI.CreatePoints(highPositions, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(highStyle), coloringTarget, colorIndices));
                             }
                         }
                     }
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                    segmentRect.amvlm(graphRect);
+                    segmentRect.Intersect(graphRect);
                     clipRect = segmentRect;
                 }
                 // A scale break takes over from the Y segment clip, but only for rectangle 0 and
@@ -174,11 +174,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             segmentBounds.X -= gap;
                         }
                     }
-                    segmentBounds.amvlm(graphRect);
+                    segmentBounds.Intersect(graphRect);
                     clipRect = segmentBounds;
                 }
                 RenderPrimitive mask = null;
-                if (series.ancwk != null)
+                if (series.m_aClipAreas != null)
                 {
                     mask = amyce(series, minimum, maximum, segmentTop, segmentHeight);
                 }

@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     // A clip mask is built only for series whose ancwk is set.
                     RenderPrimitive clipMask = null;
-                    if (series.ancwk != null)
+                    if (series.m_aClipAreas != null)
                     {
                         clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
                     }
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.m_bLimitYToStackSegment && layout == YAxesLayout.Stacked)
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                            segmentRect.amvlm(graphRect);
+                            segmentRect.Intersect(graphRect);
                             shadowClip = segmentRect;
                         }
                         else
@@ -220,17 +220,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                     float seriesSegmentTop;
                     series.m_axisY.GetGraphSegmentTopAndHeight(out seriesSegmentTop, out segmentHeight);
                     RenderPrimitive clipMask = null;
-                    if (series.ancwk != null)
+                    if (series.m_aClipAreas != null)
                     {
                         clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, seriesSegmentTop, segmentHeight);
                     }
 
                     RectangleRD savedClip = m_rdGDI.GetClipRect();
                     bool highlighted = series.IsHighlighted();
-                    _ = series.amzdr;
+                    _ = series.m_colorBorder;
                     if (highlighted)
                     {
-                        series.amzdr.CalculateGradient(ColorRD.Black, 50.0);
+                        series.m_colorBorder.CalculateGradient(ColorRD.Black, 50.0);
                     }
 
                     // Stores the highlight state that was used for this draw.
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int fillCount = series.m_barRenderingData.amzoj.Count;
                         ColorRD fillColor = series.m_fill.m_color;
                         ColorRD gradientColor = series.m_fill.m_colorGradient;
-                        ColorRD bitmapTint = series.m_fill.m_bitmapFill.amylq;
+                        ColorRD bitmapTint = series.m_fill.m_bitmapFill.m_imageTintColor;
                         GradientFill gradientType = series.m_fill.m_enumGradientFillType;
                         if (highlighted)
                         {
@@ -280,9 +280,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 for (int f = 0; f < fillCount; f++)
                                 {
-                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.m_barRenderingData.amzoj[f].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                            segmentRect.amvlm(graphRect);
+                            segmentRect.Intersect(graphRect);
                             barClip = segmentRect;
                         }
                         else
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(barClip);
                         }
 
-                        amybq(series.m_barRenderingData.amzoh, series.m_barRenderingData.amzoj, 0, (float)series.m_dBorderWidth, series.amzdr, false);
+                        amybq(series.m_barRenderingData.amzoh, series.m_barRenderingData.amzoj, 0, (float)series.m_dBorderWidth, series.m_colorBorder, false);
                         // Writes the saved colours back to both m_fill and every per-bar fill. The
                         // gradient type needs no restore because it was set to its own value.
                         if (highlighted)
@@ -552,18 +552,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(series.m_labelStyle.m_font, series.m_labelStyle.m_font.amswc * 0.9f);
-                            RectangleRD savedLabelRect = series.m_labelStyle.amvlr;
+                            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(series.m_labelStyle.m_font, series.m_labelStyle.m_font.Size * 0.9f);
+                            RectangleRD savedLabelRect = series.m_labelStyle.m_rectTextMeasured;
                             // amvlr is replaced by this label's measured rectangle and passed by
                             // ref into the label; the saved value is put back once the label is
                             // queued or drawn.
-                            series.m_labelStyle.amvlr = amxcp(series.m_aValues[valueIndex].Text, labelFont);
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.amvlr);
+                            series.m_labelStyle.m_rectTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectTextMeasured);
                             label.m_rectFTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
                             PointFloat labelCenter = amxqe(label, amxcp);
                             // Centred on the computed label centre. Example: centre (50, 20), size
                             // 30×10 gives (35, 15, 30, 10).
-                            RectangleRD labelRect = new RectangleRD(labelCenter.X - series.m_labelStyle.amvlr.Width / 2f, labelCenter.Y - series.m_labelStyle.amvlr.Height / 2f, series.m_labelStyle.amvlr.Width, series.m_labelStyle.amvlr.Height);
+                            RectangleRD labelRect = new RectangleRD(labelCenter.X - series.m_labelStyle.m_rectTextMeasured.Width / 2f, labelCenter.Y - series.m_labelStyle.m_rectTextMeasured.Height / 2f, series.m_labelStyle.m_rectTextMeasured.Width, series.m_labelStyle.m_rectTextMeasured.Height);
                             // Horizontal limits are the left margin and amwza, or the viewport's
                             // amzod bounds when a viewport is given.
                             float rightLimit = m_iClientSizeW;
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                                     {
                                         RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                                        segmentRect.amvlm(labelRect);
+                                        segmentRect.Intersect(labelRect);
                                         backgroundClip = segmentRect;
                                     }
                                     else
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                                     {
                                         RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                                        segmentRect.amvlm(graphRect);
+                                        segmentRect.Intersect(graphRect);
                                         textClip = segmentRect;
                                     }
                                     else
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     m_rdGDI.DrawTexts(labelItems);
                                 }
 
-                                series.m_labelStyle.amvlr = savedLabelRect;
+                                series.m_labelStyle.m_rectTextMeasured = savedLabelRect;
                             }
 
                             if (useSegmentClip)
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                            segmentRect.amvlm(labelRect);
+                            segmentRect.Intersect(labelRect);
                             backgroundClip = segmentRect;
                         }
                         else
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                         {
                             RectangleRD segmentRect = new RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                            segmentRect.amvlm(graphRect);
+                            segmentRect.Intersect(graphRect);
                             textClip = segmentRect;
                         }
                         else

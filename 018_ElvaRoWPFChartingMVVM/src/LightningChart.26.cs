@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = axisSeries[shadowSeriesIndex];
                     RenderPrimitive seriesClip = (RenderPrimitive)null;
-                    bool hasClip = barSeries.ancwk != null;
+                    bool hasClip = barSeries.m_aClipAreas != null;
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     if (barSeries.m_shadow.m_bVisible)
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                            segmentRect.amvlm(graphRect);
+                            segmentRect.Intersect(graphRect);
                             if (clipFirst)
                                 m_rdGDI.SetClipRect(segmentRect);
                             if (hasClip)
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = axisSeries[barSeriesIndex];
                     RenderPrimitive seriesClip = (RenderPrimitive)null;
-                    bool hasClip = barSeries.ancwk != null;
+                    bool hasClip = barSeries.m_aClipAreas != null;
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     int barCount = barSeries.m_barRenderingData.amzoh.Count;
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         bool highlighted = barSeries.IsHighlighted();
                         if (highlighted)
-                            barSeries.amzdr.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+                            barSeries.m_colorBorder.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
                         barSeries.amyys = highlighted;
                         // Each bar needs its own fill. Missing fills are appended as copies built
                         // from the series fill.
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // highlight blending so they can be restored after the bars are drawn.
                         ElvaRo.RenderingDefinitions.ColorRD fillColor = barSeries.m_fill.m_color;
                         ElvaRo.RenderingDefinitions.ColorRD gradientColor = barSeries.m_fill.m_colorGradient;
-                        ElvaRo.RenderingDefinitions.ColorRD bitmapTint = barSeries.m_fill.m_bitmapFill.amylq;
+                        ElvaRo.RenderingDefinitions.ColorRD bitmapTint = barSeries.m_fill.m_bitmapFill.m_imageTintColor;
                         double gradientDirection = barSeries.m_fill.m_dGradientDirection;
                         GradientFill gradientType = barSeries.m_fill.m_enumGradientFillType;
                         if (highlighted)
@@ -245,9 +245,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Simple highlight blends halfway toward the default highlight
                                     // colour.
-                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     barSeries.m_barRenderingData.amzoj[k].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                            segmentRect.amvlm(graphRect);
+                            segmentRect.Intersect(graphRect);
                             if (clipFirst)
                                 m_rdGDI.SetClipRect(segmentRect);
                             if (hasClip)
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (!clipFirst)
                                 m_rdGDI.SetClipRect(graphRect);
                         }
-                        amybq(barSeries.m_barRenderingData.amzoh, barSeries.m_barRenderingData.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.amzdr, false);
+                        amybq(barSeries.m_barRenderingData.amzoh, barSeries.m_barRenderingData.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.m_colorBorder, false);
                         if (hasClip)
                             m_rdGDI.RestoreClipRect();
                         if (savedDirections != null)
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             global::ElvaRo.RenderingDefinitions.SharedFont labelFont = barSeries.m_labelStyle.m_font;
                             // The text is re-measured only when no size is cached yet or the font
                             // key has changed since the last measurement.
-                            if (barSeries.m_aValues[valueIndex].amzis == ElvaRo.RenderingDefinitions.RectangleRD.Empty || barSeries.m_aValues[valueIndex].amzit != labelFont.amswc)
+                            if (barSeries.m_aValues[valueIndex].amzis == ElvaRo.RenderingDefinitions.RectangleRD.Empty || barSeries.m_aValues[valueIndex].amzit != labelFont.Size)
                             {
                                 barSeries.m_aValues[valueIndex].amzis = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont);
                                 barSeries.m_aValues[valueIndex].amzit = labelFont.amswc;
@@ -527,11 +527,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rdGDI.SetClipRect(graphRect);
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             ElvaRo.RenderingDefinitions.RectangleRD valueTextRect = barSeries.m_aValues[valueIndex].amzis;
-                            ElvaRo.RenderingDefinitions.RectangleRD savedLabelRect = barSeries.m_labelStyle.amvlr;
+                            ElvaRo.RenderingDefinitions.RectangleRD savedLabelRect = barSeries.m_labelStyle.m_rectTextMeasured;
                             // amvlr is overwritten only so it can be handed by ref to the label
                             // text, and it is put back after the label is handled.
-                            barSeries.m_labelStyle.amvlr = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont);
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(barSeries, null, barSeries.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, barSeries.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.amvlr)
+                            barSeries.m_labelStyle.m_rectTextMeasured = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(barSeries, null, barSeries.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, barSeries.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.m_rectTextMeasured)
                             {
                                 m_rectFTextMeasured = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont)
                             };
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                                     {
                                         ElvaRo.RenderingDefinitions.RectangleRD clippedRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                                        clippedRect.amvlm(labelRect);
+                                        clippedRect.Intersect(labelRect);
                                         m_rdGDI.SetClipRect(clippedRect);
                                     }
                                     else
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                                     {
                                         ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                                        segmentRect.amvlm(graphRect);
+                                        segmentRect.Intersect(graphRect);
                                         m_rdGDI.SetClipRect(segmentRect);
                                     }
                                     else
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     m_rdGDI.DrawTexts(labelTexts);
                                 }
                             }
-                            barSeries.m_labelStyle.amvlr = savedLabelRect;
+                            barSeries.m_labelStyle.m_rectTextMeasured = savedLabelRect;
                             if (segmentAligned)
                                 m_rdGDI.SetClipRect(labelSavedClip);
                         }
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bool restoreClip = deferredRestoreClip[deferredIndex];
                         ElvaRo.RenderingDefinitions.RectangleRD restoredClip = deferredSavedClips[deferredIndex];
                         RenderPrimitive seriesClip = (RenderPrimitive)null;
-                        bool hasClip = labelSeries.ancwk != null;
+                        bool hasClip = labelSeries.m_aClipAreas != null;
                         if (hasClip)
                         {
                             seriesClip = amyce(labelSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD clippedRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                            clippedRect.amvlm(labelRect);
+                            clippedRect.Intersect(labelRect);
                             m_rdGDI.SetClipRect(clippedRect);
                         }
                         else
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
-                            segmentRect.amvlm(graphRect);
+                            segmentRect.Intersect(graphRect);
                             m_rdGDI.SetClipRect(segmentRect);
                         }
                         else

@@ -78,15 +78,15 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (partIndex == 0) {
 										// Example: lineY 200 and width 3 give top (int)198.5 = 198
 										// and height 3. A width below 1 gives height 0.
-										line.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+										line.m_rect = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
 									} else {
-										line.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+										line.m_rect = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
 									}
 									// A highlighted line is drawn 2 px wider, in its own colour
 									// blended with the highlight colour at 50. Blink uses amwyf
 									// instead and counts each such line in amwyx.
 									if (line.IsHighlighted()) {
-										ElvaRo.RenderingDefinitions.ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+										ElvaRo.RenderingDefinitions.ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 										float extraWidth = 0;
 										if (line.m_mouseHighlight == Highlight.Blink) {
 											line.amyys = true;
@@ -95,16 +95,16 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											extraWidth = 2;
 										} else {
 											line.amyys = true;
-											highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+											highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 											extraWidth = 2;
 										}
 										// The path always spans from amxgg to amwza - amxgi. Only
 										// the clip rectangle built from left and right limits its
 										// visible horizontal extent.
-										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).amvqd(), line.m_lineStyle.m_lineState, true, false);
+										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - m_iMarginRight, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).ToArgb(), line.m_lineStyle.m_lineState, true, false);
 									} else {
 										line.amyys = false;
-										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.m_lineState, true, false);
+										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - m_iMarginRight, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.m_lineState, true, false);
 									}
 									ElvaRo.RenderingDefinitions.RectangleRD lineRect = graphArea;
 									lineRect.X = left;
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (line.m_bLimitYToStackSegment) {
 										if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented) {
 											ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(lineRect.Left, segmentTop, lineRect.Width, segmentHeight);
-											segmentRect.amvlm(graphArea);
+											segmentRect.Intersect(graphArea);
 											clipRect = segmentRect;
 										} else {
 											clipRect = lineRect;
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									}
 									// The amwbi/amwbj block before drawing and the amwbl after it
 									// share the same ancwk test, so they always come in pairs.
-									if (line.ancwk != null) {
+									if (line.m_aClipAreas != null) {
 										m_rdGDI.ResetClipPaths();
 										m_rdGDI.SetClipRegion(lineRect);
 										RenderPrimitive mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									}
 									m_rdGDI.SetClipRect(clipRect);
 									m_rdGDI.DrawPrimitive(path, true);
-									if (line.ancwk != null) {
+									if (line.m_aClipAreas != null) {
 										m_rdGDI.RestoreClipRect();
 									}
 									path.Dispose();
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									yAxis.GetGraphSegmentTopAndHeight(out stackTop, out stackHeight);
 									if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented) {
 										ElvaRo.RenderingDefinitions.RectangleRD stackRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, stackTop, m_viewXY.m_drawRoundGraphRectInside.Width, stackHeight);
-										stackRect.amvlm(area);
+										stackRect.Intersect(area);
 										clipArea = stackRect;
 									} else {
 										clipArea = area;
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								// skip path and while the band is in Drag state.
 								ElvaRo.RenderingDefinitions.ColorRD fillColor = band.m_fill.m_color;
 								ElvaRo.RenderingDefinitions.ColorRD gradientColor = band.m_fill.m_colorGradient;
-								ElvaRo.RenderingDefinitions.ColorRD bitmapColor = band.m_fill.m_bitmapFill.amylq;
+								ElvaRo.RenderingDefinitions.ColorRD bitmapColor = band.m_fill.m_bitmapFill.m_imageTintColor;
 								// clipFirst decides whether the clip rectangle is set before or
 								// after the mask block. When amxhf.amvzh equals tasnm.amwks it is
 								// set after.
@@ -288,17 +288,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										band.ancaa = false;
 										// The rectangle is inset 1 px on each side horizontally.
 										// Its height counts both edge rows.
-										band.anbzu = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj + 1, bandTop, m_iClientSizeW - amwzk - amwzj - 2, bandBottom - bandTop + 1);
+										band.m_rectDrawWhenBindToYAxis = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj + 1, bandTop, m_iClientSizeW - amwzk - amwzj - 2, bandBottom - bandTop + 1);
 
 										if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement) {
-											band.anbzu.amvlm(m_viewXY.m_drawRoundGraphRectInside);
+											band.m_rectDrawWhenBindToYAxis.amvlm(m_viewXY.m_drawRoundGraphRectInside);
 										}
 										ElvaRo.RenderingDefinitions.RectangleRD sectionRectangle = default(ElvaRo.RenderingDefinitions.RectangleRD);
-										sectionRectangle.X = band.anbzu.X;
+										sectionRectangle.X = band.m_rectDrawWhenBindToYAxis.X;
 										sectionRectangle.Y = bandTop;
-										sectionRectangle.Width = band.anbzu.Width;
+										sectionRectangle.Width = band.m_rectDrawWhenBindToYAxis.Width;
 										sectionRectangle.Height = bandBottom - bandTop + 1;
-										sectionRectangle.amvlm(m_viewXY.m_drawRoundGraphRectInside);
+										sectionRectangle.Intersect(m_viewXY.m_drawRoundGraphRectInside);
 										List<ElvaRo.RenderingDefinitions.RectangleRD> rectangles = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
 										rectangles.Add(sectionRectangle);
 										List<Fill> fills = new List<Fill>();
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (clipFirst) {
 											m_rdGDI.SetClipRect(clipArea);
 										}
-										bool hasMask = band.ancwk != null;
+										bool hasMask = band.m_aClipAreas != null;
 										if (hasMask) {
 											RenderPrimitive mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
 											// The mask area covers the whole control, from (0,0)
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (!clipFirst) {
 											m_rdGDI.SetClipRect(clipArea);
 										}
-										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.amzdr, false);
+										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.m_colorBorder, false);
 										if (band.m_title.m_bVisible) {
 											amyby(band, graphArea);
 										} else {
@@ -346,8 +346,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											axisScale = xAxis.m_drawingSettings.amznq;
 										}
 										double scaleValue = axisScale.amznz;
-										int widthPixels = m_iClientSizeW - m_iMarginLeft - amxgi;
-										float leftX = m_iMarginLeft, rightX = m_iClientSizeW - amxgi;
+										int widthPixels = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
+										float leftX = m_iMarginLeft, rightX = m_iClientSizeW - m_iMarginRight;
 										if (section != null) {
 											leftX = (int) section.DrawRectangle.Left;
 											// The right edge is held to the section. Example:
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
 											band.m_fill.m_color = fillColor;
 											band.m_fill.m_colorGradient = gradientColor;
-											band.m_fill.m_bitmapFill.amylq = bitmapColor;
+											band.m_fill.m_bitmapFill.m_imageTintColor = bitmapColor;
 											continue;
 										}
 										float borderWidth = (float) band.m_dBorderWidth;
@@ -383,13 +383,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// and border 2 give Y 48 and height 304.
 										ElvaRo.RenderingDefinitions.RectangleRD bandRect = new ElvaRo.RenderingDefinitions.RectangleRD(bandLeft, m_viewXY.m_drawRoundGraphRectInside.Top - borderWidth, bandRight - bandLeft + .5f, m_viewXY.m_drawRoundGraphRectInside.Height + borderWidth * 2);
 										if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement) {
-											bandRect.amvlm(graphArea);
+											bandRect.Intersect(graphArea);
 										}
 										if ((bandRect.Width <= 0) || (bandRect.Height <= 0)) {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
 											band.m_fill.m_color = fillColor;
 											band.m_fill.m_colorGradient = gradientColor;
-											band.m_fill.m_bitmapFill.amylq = bitmapColor;
+											band.m_fill.m_bitmapFill.m_imageTintColor = bitmapColor;
 											continue;
 										}
 										// It is rebuilt from the same values, so the drawn
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (clipFirst) {
 											m_rdGDI.SetClipRect(clipArea);
 										}
-										bool hasMask = band.ancwk != null;
+										bool hasMask = band.m_aClipAreas != null;
 										if (hasMask) {
 											RenderPrimitive mask = amyce(band, minimum, maximum, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
 											RenderPrimitive maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
@@ -415,12 +415,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										if (!clipFirst) {
 											m_rdGDI.SetClipRect(clipArea);
 										}
-										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.amzdr, false);
+										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.m_colorBorder, false);
 										// The rectangle, after amvlm with graphArea, is stored per
 										// part: anbzs for part 0, anbzt otherwise.
-										bandRect.amvlm(graphArea);
+										bandRect.Intersect(graphArea);
 										if (partIndex == 0) {
-											band.anbzs.Add(bandRect);
+											band.m_rectBorderPage0.Add(bandRect);
 										} else {
 											band.anbzt.Add(bandRect);
 										}
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								if (band.m_interactionState == UserInteractiveObject.InteractionState.Drag) {
 									band.m_fill.m_color = fillColor;
 									band.m_fill.m_colorGradient = gradientColor;
-									band.m_fill.m_bitmapFill.amylq = bitmapColor;
+									band.m_fill.m_bitmapFill.m_imageTintColor = bitmapColor;
 								}
 							}
 						}
@@ -454,8 +454,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (!annotation.anfuh(m_viewXY)) {
 				annotation.SetSubNodeOwners(m_viewXY);
 			}
-			if (annotation.m_textStyle != null) {
-				annotation.m_textStyle.SetSubNodeOwners(annotation);
+			if (annotation.m_font != null) {
+				annotation.m_font.SetSubNodeOwners(annotation);
 			}
 			if (annotation.m_axisX == null) {
 				annotation.ancwu(annotation.m_iAssignXAxisIndex);
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			// With scale-break clipping on, fill, border and text are drawn only when anfxe is
 			// set.
 			if (!clipOnScaleBreak || annotation.m_bLocationInsideXRange) {
-				if (annotation.anfrg != null && annotation.m_fill.m_enumStyle != FillType.None && annotation.anfuo()) {
+				if (annotation.anfrg != null && annotation.m_fill.m_enumStyle != RectFillStyle.None && annotation.anfuo()) {
 					m_rdGDI.ResetClipPaths();
 					amybm(annotation.anfrg);
 					m_rdGDI.ExcludeRegion(clipGeometry);
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						amybu(partIndex, annotation, annotation.anfrf, clipGeometry);
 					}
 				}
-				if (annotation.m_textStyle.m_bVisible) {
+				if (annotation.m_font.m_bVisible) {
 					bool clipped = amybw(annotation, clipGeometry);
 					amybx(annotation, textLocation, textOrigin);
 					if (clipped) {
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					}
 				}
 			}
-			annotation.amvlr = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			annotation.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			if (clipGeometry != null) {
 				clipGeometry.Dispose();
 			}

@@ -7,11 +7,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Truncating to whole pixels keeps rows and the one-pixel outline offsets on the pixel
             // grid.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int) location.X, (int) location.Y);
-            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_font.m_font;
             annotation.anfuj(true);
             ElvaRo.RenderingDefinitions.PointFloat rowPoint;
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
-            ElvaRo.RenderingDefinitions.RectangleRD textRect = annotation.amvlr;
+            ElvaRo.RenderingDefinitions.RectangleRD textRect = annotation.m_rectTextMeasured;
             // Alignment (0,0) moves the centre right and down by half the text size, so the text's
             // top-left corner sits at the origin; (1,1) puts its bottom-right corner there.
             // Example: width 100, alignment.X 0 gives offset.X 50, centre origin.X+50, left edge
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Shadows are emitted in their own pass before the text so that the text lands on
                 // top of them, both when drawn directly and when queued in order on the
                 // annotation.
-                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.None) for (int row = 0; row < annotation.m_iRowCount; row++)
+                if (annotation.m_font.m_shadow.m_style != TextShadowStyle.None) for (int row = 0; row < annotation.m_iRowCount; row++)
                     {
                         string rowText = annotation.m_sRowStrings[row];
                         rowRect.Width = annotation.m_fRowWidths[row];
@@ -46,11 +46,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             rowY += rowRect.Height / 2;
                         }
                         float rowX;
-                        if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
+                        if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
                         {
                             rowX = left + (rowRect.Width / 2);
                         }
-                        else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
+                        else if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
                         {
                             rowX = right - (rowRect.Width / 2);
                         }
@@ -69,8 +69,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // skipped.
                             Axes.AxisRoundBase.RotateAround(origin, ref rowPoint, ((double) angleRadians));
                         }
-                        TextShadow shadow = annotation.m_textStyle.m_shadow;
-                        if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                        TextShadow shadow = annotation.m_font.m_shadow;
+                        if (annotation.m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
                         {
                             ElvaRo.RenderingDefinitions.PointFloat shadowPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + shadow.m_offset.m_iX, rowPoint.Y + shadow.m_offset.m_iY);
                             // Each shadow call gets a fresh copy of the row rectangle, so whatever
@@ -78,17 +78,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
-                                textItem.amvmd = pivot;
+                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
+                                textItem.m_pnAnchor = pivot;
                                 annotation.anfsv.Add(textItem);
                             }
                             else
                             {
-                                m_rdGDI.DrawText(rowText, shadowPoint, pivot, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
+                                m_rdGDI.DrawText(rowText, shadowPoint, pivot, font, annotation.m_font.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                             }
 
                         }
-                        else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                        else if (annotation.m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
                         {
                             // One copy per neighbouring pixel in all eight directions, which rings
                             // the glyphs with a one-pixel outline.
@@ -100,13 +100,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.RenderingDefinitions.PointFloat contrastPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[k], rowPoint.Y + offsetsY[k]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
-                                    textItem.amvmd = pivot;
+                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
+                                    textItem.m_pnAnchor = pivot;
                                     annotation.anfsv.Add(textItem);
                                 }
                                 else
                                 {
-                                    m_rdGDI.DrawText(rowText, contrastPoint, pivot, font, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref contrastRect);
+                                    m_rdGDI.DrawText(rowText, contrastPoint, pivot, font, annotation.m_font.m_shadow.amzrs, annotation.m_dAngle, ref contrastRect);
                                 }
 
                             }
@@ -124,11 +124,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         rowY += rowRect.Height / 2;
                     }
                     float rowX;
-                    if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
+                    if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
                     {
                         rowX = left + (rowRect.Width / 2);
                     }
-                    else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
+                    else if (annotation.m_font.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
                     {
                         rowX = right - (rowRect.Width / 2);
                     }
@@ -150,13 +150,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (annotation.m_bLayerGrouping)
                         {
-                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
-                            textItem.amvmd = pivot;
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_font.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
+                            textItem.m_pnAnchor = pivot;
                             annotation.anfsv.Add(textItem);
                         }
                         else
                         {
-                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
+                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_font.m_color, annotation.m_dAngle, ref rowRect);
                         }
 
                     }
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Only a segment wider than the current rectangle replaces it, so the title
                 // follows the widest visible piece of the band and stays on amxhk when no segment
                 // is wider.
-                foreach (ElvaRo.RenderingDefinitions.RectangleRD segment in band.anbzs)
+                foreach (ElvaRo.RenderingDefinitions.RectangleRD segment in band.m_rectBorderPage0)
                 {
                     if (bandRect.Width < segment.Width)
                     {
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                bandRect = band.anbzu;
+                bandRect = band.m_rectDrawWhenBindToYAxis;
             }
 
             if (band.m_title.m_enumHorizAlign == AlignmentHorizontal.Left)
@@ -244,19 +244,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // The title is drawn at 90% of its font size.
-            font = new global::ElvaRo.RenderingDefinitions.SharedFont(band.m_title.m_font, (band.m_title.m_font.amswc * 0.9f));
+            font = new global::ElvaRo.RenderingDefinitions.SharedFont(band.m_title.m_font, (band.m_title.m_font.Size * 0.9f));
             items = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             // The title's rectangle is swapped for the measured size while the items are built,
             // then put back before drawing.
-            savedRect = band.m_title.amvlr;
-            band.m_title.amvlr = amxcp(band.m_title.m_strTitleText, font);
-            titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band.m_title, band.m_title, band.m_title.m_strTitleText, titlePosition, font, band.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) verticalAlignment, band.m_title.m_dAngle, ref band.m_title.amvlr);
+            savedRect = band.m_title.m_rectTextMeasured;
+            band.m_title.m_rectTextMeasured = amxcp(band.m_title.m_strTitleText, font);
+            titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band.m_title, band.m_title, band.m_title.m_strTitleText, titlePosition, font, band.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) verticalAlignment, band.m_title.m_dAngle, ref band.m_title.m_rectTextMeasured);
             titleItem.m_rectFTextMeasured = amxcp(band.m_title.m_strTitleText, font);
             // Shadow items go in ahead of the title so they are drawn beneath it.
             items.AddRange(band.m_title.m_shadow.amzru(titleItem));
             items.Add(titleItem);
             titleCenter = amxqe(titleItem, amxcp);
-            titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(((float) (titleCenter.X - (band.m_title.amvlr.Width / 2))), ((float) (titleCenter.Y - (band.m_title.amvlr.Height / 2))), band.m_title.amvlr.Width, band.m_title.amvlr.Height);
+            titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(((float) (titleCenter.X - (band.m_title.m_rectTextMeasured.Width / 2))), ((float) (titleCenter.Y - (band.m_title.m_rectTextMeasured.Height / 2))), band.m_title.m_rectTextMeasured.Width, band.m_title.m_rectTextMeasured.Height);
             amyco(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
                 band.m_title.m_fill, band.m_title.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside,
                  band.m_title.m_dAngle, band.m_title.m_border.m_style, ((float) band.m_title.m_border.m_dWidth), band.m_title.m_border.m_color1, band.m_title.m_border.m_color2);
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             }
 
-            band.m_title.amvlr = savedRect;
+            band.m_title.m_rectTextMeasured = savedRect;
             m_rdGDI.DrawTexts(items);
             m_rdGDI.SetClipRect(savedClip);
         }

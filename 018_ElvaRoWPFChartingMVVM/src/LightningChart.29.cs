@@ -295,12 +295,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, titlePt,
-                title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
+                title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.m_rectTextMeasured);
 
             // Check for mouse highlight.
             if (title == this.m_viewXY.m_mousedObject.Item)
             {
-                if (title.m_mouseHighlight != Highlight.Off)
+                if (title.m_mouseHighlight != Highlight.None)
                 {
                     // Only the title under the mouse, with highlighting other than Off, gets the
                     // color from amxwu.
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             axisRect = new RectangleRD(rectBkg.Left, (int)segTop,
                                 rectBkg.Width, (int)segmentHeight);
 
-                            axisRect.amvlm(rectBkg);
+                            axisRect.Intersect(rectBkg);
                         }
                     }
 
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             this.m_rdGDI.SetClipRect(axisRect);
                         }
 
-                        if (ser.ancwk != null)
+                        if (ser.m_aClipAreas != null)
                         {
                             RenderPrimitive geom1 = this.CreateClipAreaGeometry(ser, xMin, xMax, segTop, segmentHeight);
 
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // Pairs with the amwbi call made before the clip geometry when clip areas
                         // exist.
-                        if (ser.ancwk != null)
+                        if (ser.m_aClipAreas != null)
                         {
                             this.m_rdGDI.ResetClipPaths();
                         }
@@ -609,11 +609,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The estimate is computed only while amvlr is empty.
                             // Draw2DPolygonTitle resets it after drawing, so it is measured again
                             // each time.
-                            if (title.amvlr == RectangleRD.Empty)
+                            if (title.m_rectTextMeasured == RectangleRD.Empty)
                             {
                                 // Get font rect estimate stored into title object.
                                 // Text cached, no need to check AutoFormat.
-                                title.amvlr =
+                                title.m_rectTextMeasured =
                                     this.amxcp(title.m_strTitleText, titleFont);
                             }
 
@@ -624,13 +624,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             // Auto font size not supported.
-                            global::ElvaRo.RenderingDefinitions.SharedFont fScaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(titleFont, titleFont.amswc * 0.9f);
+                            global::ElvaRo.RenderingDefinitions.SharedFont fScaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(titleFont, titleFont.Size * 0.9f);
                             title.anbyu = fScaledFont;
-                            title.amvlr = this.amxcp(title.m_strTitleText, fScaledFont);
+                            title.m_rectTextMeasured = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Create geometry.
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(ser, title, title.m_strTitleText, titlePt,
-                                fScaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
+                                fScaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.m_rectTextMeasured);
                             titleGeom.m_rectFTextMeasured = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Measure release for drop node.
@@ -639,9 +639,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // A rectangle of amvlr size centered on the point from amxqe. anbzg
                             // keeps it truncated to whole pixels, and Draw2DPolygonTitle draws the
                             // border box from it.
-                            RectangleRD rectCentered = new RectangleRD(rectCenter.X - title.amvlr.Width / 2,
-                                rectCenter.Y - title.amvlr.Height / 2,
-                                title.amvlr.Width, title.amvlr.Height);
+                            RectangleRD rectCentered = new RectangleRD(rectCenter.X - title.m_rectTextMeasured.Width / 2,
+                                rectCenter.Y - title.m_rectTextMeasured.Height / 2,
+                                title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
 
                             // Polygon title does not rotate.
                             title.m_rectDraw =  // info
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (bAutoDrop && !title.m_bDraggedByUser)
                             {
                                 // Add for auto-dropping.
-                                this.m_viewXY.m_autoLabelLocator.amwny(new tasrq(titleGeom));
+                                this.m_viewXY.m_autoLabelLocator.AddItem(new tasrq(titleGeom));
                             }
                             else
                             {
@@ -856,8 +856,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 pt.m_pnLocation;
 
             PolygonSeriesTitle title = series.m_title;
-            global::ElvaRo.RenderingDefinitions.Alignment hAlignment = pt.amvly;
-            global::ElvaRo.RenderingDefinitions.Alignment vAlignment = pt.amvlx;
+            global::ElvaRo.RenderingDefinitions.Alignment hAlignment = pt.m_enumVerticalAlign;
+            global::ElvaRo.RenderingDefinitions.Alignment vAlignment = pt.m_enumHorizontalAlign;
 
             // The border box uses the whole-pixel rectangle stored while the title was laid out.
             // It is drawn before the shadows and text, so they lie on top.
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rdGDI.DrawTexts(shadowGeoms);
 
             // Reset rect info.
-            title.amvlr = RectangleRD.Empty;
+            title.m_rectTextMeasured = RectangleRD.Empty;
         }
 
         /// <summary>
@@ -1059,7 +1059,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             axisRect = new RectangleRD(rectBkg.Left, segTop,
                                 rectBkg.Width, segmentHeight);
 
-                            axisRect.amvlm(rectBkg);
+                            axisRect.Intersect(rectBkg);
                         }
                     }
 
@@ -1124,7 +1124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             // The segment is fetched again from amzcq for the clip areas.
-                            if (col.ancwk != null)
+                            if (col.m_aClipAreas != null)
                             {
                                 // Get unit coordinate region.
                                 col.m_axisY.GetGraphSegmentTopAndHeight(out segTop, out segmentHeight);
@@ -1144,7 +1144,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             this.m_rdGDI.DrawPrimitive(geom, true);
 
                             // Closes with amwbl here, where polygons use amwbi.
-                            if (col.ancwk != null)
+                            if (col.m_aClipAreas != null)
                             {
                                 this.m_rdGDI.RestoreClipRect();
                             }

@@ -30,10 +30,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // rendering continues while the device is lost.
             if (amxbi.IsHeld)
             {
-                if (amxbn != dcndz.amygf)
+                if (m_deviceState != dcndz.amygf)
                 {
                     amxbi.Exit();
-                    if (amxbn == dcndz.amygg)
+                    if (m_deviceState == dcndz.amygg)
                     {
                         amxmf();
                     }
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // amxbm, or state amygg (set when angdg returns amvfl), forces full
                 // reinitialization. amwyd then makes the amxot size check run later in this pass,
                 // and it is cleared at the end.
-                if (amxbm || amxbn == dcndz.amygg)
+                if (amxbm || m_deviceState == dcndz.amygg)
                 {
                     amxpi();
                     amxbt = true;
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (amxbt) //full reinitialization required
                 {
                     amxbt = false;
-                    DpiHelper.amyxl();
+                    DpiHelper.UpdateDpiFromSystem();
                     amxku();
                     amwyd = true;
                 }
@@ -196,8 +196,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     licenseToUse = ElvaRo.Common.InternalEnums.Destination.Form;
                 }
                 // The default clear colour is black; a background fill overrides it.
-                m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd();
-                if (m_fillBackground != null) m_iColorRenderDeviceClear = m_fillBackground.m_color.amvqd();
+                m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb();
+                if (m_fillBackground != null) m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
                 amxca = false; //init
 
                 //Can GDI-drawing be performed
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if ((ex as ChartException).ExceptionInfo.ChartMessageInfo.MessageType == MessageType.CancelSVGRendering)
                                     {
                                         amxpc(this, this, 0, "");
-                                        ChartTools.amyoy(m_strDestinationGDIFilename);
+                                        ChartTools.TryDelete(m_strDestinationGDIFilename);
                                         lock (amxbh)
                                         {
                                             amxbg = dcndy.amyga;
@@ -350,9 +350,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // then keeps the state and ends the pass, while code 0 returns the state to
                     // amygf. With m_rd null the state stays amygg. A break inside this lock still
                     // releases amxbh.
-                    if (amxbn == dcndz.amygg)
+                    if (m_deviceState == dcndz.amygg)
                     {
-                        ChartTools.amyow(10);
+                        ChartTools.Sleep(10);
                         //If the wait elapsed while device loose state, try to create engine again.
                         if (m_rd != null)
                         {
@@ -362,14 +362,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                amxbn = dcndz.amygf;
+                                m_deviceState = dcndz.amygf;
                             }
                         }
                     }
                     // amygi ends every pass here. amwzy is created once with a 500 ms interval and
                     // amxpo, and it keeps ticking until a pass gets past the device checks and
                     // stops it further down.
-                    if (amxbn == dcndz.amygi)
+                    if (m_deviceState == dcndz.amygi)
                     {
                         if (amwzy == null)
                         {
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // later passes stop at the check near the top until amxbk is set.
                                 if (frameWaitMethod == global::tasne.amwjv)
                                 {
-                                    if (!bTooFrequentRenderProhibited) ChartTools.amyow(iTimeToWaitBeforeNextFrameStart);
+                                    if (!bTooFrequentRenderProhibited) ChartTools.Sleep(iTimeToWaitBeforeNextFrameStart);
                                 }
                                 else if (frameWaitMethod == global::tasne.amwju)
                                 {
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Any of these conditions ends the pass without drawing. Otherwise amxbg
                     // becomes amygd under amxbh, which marks the pass as committed.
-                    if (amxbg == dcndy.amygb || amxbg == dcndy.amygd || amxbg == dcndy.amygc || amxbn == dcndz.amygk || amxbn == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < amxcr)
+                    if (amxbg == dcndy.amygb || amxbg == dcndy.amygd || amxbg == dcndy.amygc || m_deviceState == dcndz.amygk || m_deviceState == dcndz.amygh || m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None || (m_rd != null && m_rd.IsDisposing) || 0 < amxcr)
                     {
                         amwyx = 0;
                         ShowEngineErrorIfNeeded();
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     amxbd = false;
                     m_rd.DisableStencil();
-                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, false);
+                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
 
                     amxec = true;
 
@@ -817,9 +817,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.anggs(
                             new ElvaRo.RenderingDefinitions.RectangleRD(
                             m_iMarginLeft,
-                            amxgh,
-                            m_iClientSizeW - m_iMarginLeft - amxgi,
-                            m_iClientSizeH - amxgh - amxgj));
+                            m_iMarginTop,
+                            m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
+                            m_iClientSizeH - m_iMarginTop - m_iMarginBottom));
                         m_rd.EnableAntiAlias(false);
                         m_rd.DisableStencil(); // clear to black before overlay
                         //Draw the missing licence rendering bar
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (eReturn == global::tasib.amtbr)  //There is no device-- should stop rendering  
                     {
-                        amxbn = dcndz.amygh;
+                        m_deviceState = dcndz.amygh;
                         amxmf();
                     }
                     else if (eReturn == global::tasib.amvfk)  //Device created object are lost, should be recreated and continue rendering
@@ -846,20 +846,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else if (eReturn == global::tasib.amvfj) //DRIVER REMOVAL -- try to reinitialize the engines
                     {
-                        amxbn = dcndz.amyge;
+                        m_deviceState = dcndz.amyge;
                         amxmf(); // continue rendering
                     }
                     else if (eReturn == global::tasib.amvfl) //Device lost, Continue rendering
                     {
-                        amxbn = dcndz.amygg;
+                        m_deviceState = dcndz.amygg;
                     }
                     else if (eReturn == global::tasib.amvfm)
                     {
                         // amxbn is set to amygi again after amxor, so the state ends as amygi
                         // whatever amxor assigns.
-                        amxbn = dcndz.amygi;
+                        m_deviceState = dcndz.amygi;
                         amxor(base.ActualWidth, base.ActualHeight, true);
-                        amxbn = dcndz.amygi;
+                        m_deviceState = dcndz.amygi;
                         amxmf(); // continue rendering
                     }
                     else if (eReturn == global::tasib.amvfo)     //Device lost, Continue rendering
@@ -868,11 +868,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // otherwise.
                         if (m_rd == null)
                         {
-                            amxbn = dcndz.amyge;
+                            m_deviceState = dcndz.amyge;
                         }
                         else
                         {
-                            amxbn = dcndz.amygh;
+                            m_deviceState = dcndz.amygh;
                         }
                         amxmf(); // continue rendering
                     }
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            if (amxbn != dcndz.amygi)
+                            if (m_deviceState != dcndz.amygi)
                             {
                                 amxmf();
                             }

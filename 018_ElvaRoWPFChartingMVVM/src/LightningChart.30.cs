@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// centres the title by subtracting half of amvlr.Width.
 			if (title.m_bDraggedByUser)
 			{
-				title.amvlr = amxcp(title.m_strTitleText, title.m_font);
+				title.m_rectTextMeasured = amxcp(title.m_strTitleText, title.m_font);
 				position = CalculateTitlePosition(title, ref alignVertical, ref alignHorizontal);
 			}
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem renderInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText,
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			title.m_font, title.m_color,
 			(global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, 
 			(global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, 
-			title.m_dAngle, ref title.amvlr);
+			title.m_dAngle, ref title.m_rectTextMeasured);
             renderInfo.m_rectFTextMeasured = amxcp(title.m_strTitleText, title.m_font);
 			// Shadow entries are appended before the title entry, so the title always follows its
 			// shadows in the list.
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 			  	// This is a fraction of the height above the bottom margin. With height 600,
 			  	// bottom margin 50 and amzcf 0.5, the value is 275.
-			  	float positionY = (m_iClientSizeH - m_viewXY.m_iMarginBottom) * title.amzcf;
+			  	float positionY = (m_iClientSizeH - m_viewXY.m_iMarginBottom) * title._itemDragOffsetY0;
             	AxisX axisX = null;
 				if (m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0)
 				{
@@ -153,20 +153,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 				    // The title is centred on the data X. With the axis at 400 and a width of 80,
 				    // X is 360.
-				    position = new PointFloat(axisX.mtyav(title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2, positionY);
+				    position = new PointFloat(axisX.mtyav(title.m_pointMouseMoveValuePosition.X, false, null) - title.m_rectTextMeasured.Width / 2, positionY);
 				}
 				else if (title.amzcc)
 				{
 				    // The title sits in the left margin at fraction amzcb of its width. With
 				    // margin 60, amzcb 0.5 and width 40, X is 10.
-				    position = new PointFloat(title.amzcb * m_viewXY.m_iMarginLeft - title.amvlr.Width / 2, positionY);
+				    position = new PointFloat(title._itemDragOffsetX0 * m_viewXY.m_iMarginLeft - title.m_rectTextMeasured.Width / 2, positionY);
 				}
 				else if (title.amzcd)
 				{
 					// The same fraction is measured inside the right margin, starting where that
 					// margin begins.
 					position = new PointFloat(m_iClientSizeW - m_viewXY.m_iMarginRight 
-					                        + title.amzcb * m_viewXY.m_iMarginRight - title.amvlr.Width / 2, 
+					                        + title._itemDragOffsetX0 * m_viewXY.m_iMarginRight - title.m_rectTextMeasured.Width / 2, 
 					                        positionY);
 				}
 				else
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				    {
 				        positionY = m_viewXY.m_listYAxes[0].ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.Y);
 				    }
-				    position = new PointFloat(axisX.mtyav(title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2, positionY);
+				    position = new PointFloat(axisX.mtyav(title.m_pointMouseMoveValuePosition.X, false, null) - title.m_rectTextMeasured.Width / 2, positionY);
 
 				}
 			}
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// counts as unrotated.
 			if (title.m_dAngle % 360 != 0)
 			{
-				position.X += (float)(title.amvlr.Width / 2);
+				position.X += (float)(title.m_rectTextMeasured.Width / 2);
 				alignHorizontal = Alignment.Center;
 			}
 			else
@@ -272,8 +272,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 				    axisY.m_miniScale.anajc = -axisY.m_miniScale.anajc;
 				}
-				axisY.m_miniScale.anajd = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.anajb, out axisY.m_miniScale.anajf, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Scale_1_2 | ScaleMultipleFlags.Scale_1_5));
-				axisY.m_miniScale.anaje = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.anajc, out axisY.m_miniScale.anajg, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Scale_1_2 | ScaleMultipleFlags.Scale_1_5));
+				axisY.m_miniScale.anajd = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.anajb, out axisY.m_miniScale.anajf, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Scale_1_5));
+				axisY.m_miniScale.anaje = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.anajc, out axisY.m_miniScale.anajg, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Scale_1_5));
 			}
 			// The pixel length of a step is the distance between the screen positions of the step
 			// value and zero. For example, if 0 maps to 300 and 10 maps to 250, the height is 50.
@@ -409,14 +409,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 						                                               new PointFloat(labelX, labelY), labelFont,
 						                                               axisY.m_miniScale.m_labelY.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 						                                               axisY.m_miniScale.m_labelY.m_dAngle,
-						                                               ref axisY.m_miniScale.m_labelY.amvlr);
+						                                               ref axisY.m_miniScale.m_labelY.m_rectTextMeasured);
 						renderInfos.AddRange(axisY.m_miniScale.m_labelY.m_shadow.amzru(labelInfo));
 						renderInfos.Add(labelInfo);
 						// The measured label size gives the background rectangle, centred on the
 						// point amxqe returns for the label.
-						axisY.m_miniScale.m_labelY.amvlr = amxcp(labelText, axisY.m_miniScale.m_labelY.m_font);
+						axisY.m_miniScale.m_labelY.m_rectTextMeasured = amxcp(labelText, axisY.m_miniScale.m_labelY.m_font);
                         PointFloat labelCenter = amxqe(labelInfo, amxcp);
-					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelY.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelY.amvlr.Height / 2, axisY.m_miniScale.m_labelY.amvlr.Width, axisY.m_miniScale.m_labelY.amvlr.Height);
+					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth, axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2);
 					}
 				}
@@ -488,12 +488,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			                                                           new PointFloat(labelX, labelY), labelFont,
 			                                                           axisY.m_miniScale.m_labelX.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 			                                                           axisY.m_miniScale.m_labelX.m_dAngle,
-			                                                           ref axisY.m_miniScale.m_labelX.amvlr);
+			                                                           ref axisY.m_miniScale.m_labelX.m_rectTextMeasured);
 			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.amzru(labelInfo));
 			            renderInfos.Add(labelInfo);
-			            axisY.m_miniScale.m_labelX.amvlr = m_rdGDI.MeasureText(labelText, axisY.m_miniScale.m_labelX.m_font);
+			            axisY.m_miniScale.m_labelX.m_rectTextMeasured = m_rdGDI.MeasureText(labelText, axisY.m_miniScale.m_labelX.m_font);
                         PointFloat labelCenter = amxqe(labelInfo, amxcp);
-					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelX.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelX.amvlr.Height / 2, axisY.m_miniScale.m_labelX.amvlr.Width, axisY.m_miniScale.m_labelX.amvlr.Height);
+					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth, axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);
 					}
 				}
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 				    borderInset = borderWidth;
 				}
-				if (fill.m_bitmapFill.m_enumLayout == BitmapTextureLayout.Unchanged)
+				if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Center)
 				{
 					// The centre moves by the rotated offset of the rotation centre from the
 					// middle, truncated to whole pixels. For example, rotationCenter (0, 0.5) with
@@ -729,16 +729,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Other cases get a brush built from the centre and size.
 				if (angle % 90 == 0 && anchor.X == 0.5 && anchor.Y == 0.5)
 				{
-					brush = m_rdGDI.CreateRectangle(rect, angle, fill.m_color, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.m_color : fill.m_colorGradient, totalDirection);
+					brush = m_rdGDI.CreateRectangle(rect, angle, fill.m_color, fill.m_enumGradientFillType == GradientFill.BottomToTop ? fill.m_color : fill.m_colorGradient, totalDirection);
 				}
 				else
 				{
-					brush = m_rdGDI.CreateRectangle(gradientCenter, rectCenter, width, height, (float)angle, fill.m_color, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.m_color : fill.m_colorGradient);
+					brush = m_rdGDI.CreateRectangle(gradientCenter, rectCenter, width, height, (float)angle, fill.m_color, fill.m_enumGradientFillType == GradientFill.BottomToTop ? fill.m_color : fill.m_colorGradient);
 				}
 			}
 			else
 			{
-				brush = m_rdGDI.CreateRectangle(rect, 0, fill.m_color, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.m_color : fill.m_colorGradient, totalDirection);
+				brush = m_rdGDI.CreateRectangle(rect, 0, fill.m_color, fill.m_enumGradientFillType == GradientFill.BottomToTop ? fill.m_color : fill.m_colorGradient, totalDirection);
 			}
 			m_rdGDI.DrawPrimitive(brush, true);
 		}

@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (source is SeriesBaseXY sourceSeries)
                                     {
-                                        baseColor = sourceSeries.angmx();
+                                        baseColor = sourceSeries.GetTitleTextColor();
                                     }
                                     else if (source is PersistentSeriesRenderingIntensityLayer sourceLayer)
                                     {
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // keep the box default, unlike the vertical layout.
                                 if ( legendBoxXY.m_bUseSeriesTitlesColors && source is SeriesBaseXY )
                                 {
-                                    baseColor = ( source as SeriesBaseXY ).angmx();
+                                    baseColor = ( source as SeriesBaseXY ).GetTitleTextColor();
                                 }
 
                                 amxle( legendBoxXY, left, top, inset, horizontalOffsetValue, verticalOffsetValue,

@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelRect.Location = new PointFloat((int)labelX, (int)stepY);
                 // A boundary label is added only when amvlm gives false for it against the labels
                 // already placed and its step allows a legend label.
-                if (i < count - 1 && !amvlm(labelRects, labelRect))
+                if (i < count - 1 && !Intersect(labelRects, labelRect))
                 {
                     if (steps[i - 1].m_bShowLegendLabel)
                     {
@@ -326,11 +326,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         lastLabelY -= lastLabelRect.Height / 2f;
                     }
                     lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
-                    if (steps[count - 1].m_bShowLegendLabel && !amvlm(labelRects, labelRect))
+                    if (steps[count - 1].m_bShowLegendLabel && !Intersect(labelRects, labelRect))
                     {
                         List<XYLabelDrawingInfo> previousLabel = new List<XYLabelDrawingInfo>();
                         previousLabel.Add(new XYLabelDrawingInfo(labelText, labelRect, false));
-                        if (!amvlm(previousLabel, lastLabelRect))
+                        if (!Intersect(previousLabel, lastLabelRect))
                         {
                             labelRects.Add(new XYLabelDrawingInfo(labelText, labelRect, false));
                             XYLabelAssembledInfo labelInfo2 = new XYLabelAssembledInfo(legendBoxSurfaces, null,

@@ -298,13 +298,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // is needed.
                     if (ss.m_fillLegendIconUp is null)
                     {
-                        ss.m_fillLegendIconUp = Fill.CreateCopy(ss.m_fillUp, true);
+                        ss.m_fillLegendIconUp = Fill.Clone(ss.m_fillUp, true);
                         if (ss.m_fillLegendIconUp.m_enumStyle == RectFillStyle.Bitmap)
                             ss.m_fillLegendIconUp.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     }
                     if (ss.m_fillLegendIconDown is null)
                     {
-                        ss.m_fillLegendIconDown = Fill.CreateCopy(ss.m_fillDown, true);
+                        ss.m_fillLegendIconDown = Fill.Clone(ss.m_fillDown, true);
                         if (ss.m_fillLegendIconDown.m_enumStyle == RectFillStyle.Bitmap)
                             ss.m_fillLegendIconDown.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     }

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The summed movement of both points (as measured by amyzw) must reach amxdu times the
             // sensitivity. Below that the previous points stay put, so small moves build up across
             // deltas until they cross the threshold instead of being lost.
-            if (MathRoutines.amyzw(amxdq[0], amxdp[0]) + MathRoutines.amyzw(amxdq[1], amxdp[1]) < amxdu * sensitivity)
+            if (MathRoutines.DistanceOfPoints(amxdq[0], amxdp[0]) + MathRoutines.DistanceOfPoints(amxdq[1], amxdp[1]) < amxdu * sensitivity)
             {
                 base.OnManipulationDelta(e);
                 return;
@@ -168,11 +168,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The zoom factor is raised to 0.7, which shrinks each step when the factor is
                     // above 1. For example, a factor of 2 becomes about 1.62.
-                    m_view3D.anbtw(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), scale < 1d ? -1 : 1);
+                    m_view3D.Zoom(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), scale < 1d ? -1 : 1);
                 }
                 else if (m_chartType == ActiveView.ViewPie3D)
                 {
-                    m_viewPie3D.anbtw(Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7), scale < 1d ? -1 : 1);
+                    m_viewPie3D.Zoom(Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7), scale < 1d ? -1 : 1);
                 }
                 else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)
                 {
@@ -453,10 +453,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 AxisTitleColor = LightningChart.amxhy(254, 231, FeatureNumberTraderPro, 1d);
                 AxisLabelColor = LightningChart.amxhy(254, 231, FeatureNumberTraderPro, 1d);
                 ChartTitleColor = LightningChart.amxhy(255, 165, 0, 1d);
-                LegendTextColor = LightningChart.amxid(LightningChart.amxhy(255, 255, 255, 1d), ChartTools.ColorHSVA(0d, 1d, 1d, 1d), 0.3);
-                AnnotationBorderColor = LightningChart.amxid(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(0d, 1d, 1d, 1d), 0.5);
-                ScrollBarBackgroundFillColor = LightningChart.amxid(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(45d, 1d, 1d, 1d), 0.5);
-                ScrollBarFrontFillColor = LightningChart.amxid(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(330d, 1d, 1d, 1d), 0.5);
+                LegendTextColor = LightningChart.ColorHSVA(LightningChart.amxhy(255, 255, 255, 1d), ChartTools.ColorHSVA(0d, 1d, 1d, 1d), 0.3);
+                AnnotationBorderColor = LightningChart.ColorHSVA(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(0d, 1d, 1d, 1d), 0.5);
+                ScrollBarBackgroundFillColor = LightningChart.ColorHSVA(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(45d, 1d, 1d, 1d), 0.5);
+                ScrollBarFrontFillColor = LightningChart.ColorHSVA(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(330d, 1d, 1d, 1d), 0.5);
                 AnnotationTextColor = LightningChart.amxhy(255, 255, 255, 1d);
                 darkLightBlendColor = LightningChart.amxhy(255, 255, 255, 255d);
                 // The setter marks the steps as changed, so the flag is reset to false afterwards.

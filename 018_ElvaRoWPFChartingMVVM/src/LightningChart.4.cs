@@ -10,6 +10,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
+using BitmapAntialiasOptions = ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -34,7 +35,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_viewXY != null)
                 {
                     m_viewXY.anbcg();
-                    m_viewXY.amxmd(bDeviceLost);
+                    m_viewXY.FreeAllSeriesDrawData(bDeviceLost);
                     m_viewXY.FreeDrawData(cleanupMode);
 
                     if (m_viewXY.m_listChartEventMarkers != null)
@@ -78,12 +79,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_viewPolar != null)
                 {
                     m_viewPolar.anbcg();
-                    m_viewPolar.amxmd(bDeviceLost);
+                    m_viewPolar.FreeAllSeriesDrawData(bDeviceLost);
                 }
                 if (m_viewSmith != null)
                 {
                     m_viewSmith.anbcg();
-                    m_viewSmith.amxmd(bDeviceLost);
+                    m_viewSmith.FreeAllSeriesDrawData(bDeviceLost);
                     m_viewSmith.FreeMarkersDrawData(bDeviceLost);
                 }
                 if (amxfv != null)
@@ -161,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             amxkr();
 
             // Go into data recovery mode.
-            if (amxbn == LightningChart.dcndz.amygi)
+            if (m_deviceState == LightningChart.dcndz.amygi)
             {
                 // Once in amygi mode, no further amyfh callback is queued. A repeated call only
                 // redoes the engine and state steps above.
@@ -171,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // BeginInvoke returns without waiting, so amyfh runs later on the control's
             // dispatcher, not inside this call.
             base.Dispatcher.BeginInvoke(new Action(amyfh), Array.Empty<object>());
-            amxbn = LightningChart.dcndz.amygi;
+            m_deviceState = LightningChart.dcndz.amygi;
         }
 
         /// <summary>
@@ -778,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (an.m_mouseHighlight == Highlight.Blink
                         || an.m_mouseHighlight == Highlight.Simple)
                     {
-                        ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+                        ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                         if (an.m_mouseHighlight == Highlight.Blink)
                         {
                             highlightColor = amwyf;
@@ -788,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (an.m_mouseHighlight == Highlight.Simple)
                         {
-                            highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+                            highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                         }
                         Fill highlightFill = new Fill(null);
                         // The highlight is drawn inside the same fill region at alpha 100 of 255,
@@ -826,7 +827,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            if (an.m_textStyle.m_bVisible)
+            if (an.m_font.m_bVisible)
             {
                 // anfsv is cleared first so items from an earlier frame are not drawn or grouped
                 // again. grouping must be non-null whenever m_bLayerGrouping is set.
@@ -907,11 +908,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (parc != null)
             {
                 global::ElvaRo.RenderingEngine.DrawData prarc = null;
-                if (an.anfrk == AnnotationBase.iidxb.anfwr || an.anfro == AnnotationBase.iidxc.anfww)
+                if (an.anfrk == AnnotationBase.iidxb.anfwr || an.anfro == AnnotationBase.MouseOverState.anfww)
                 {
                     if (an.m_mouseHighlight == Highlight.Simple)
                     {
-                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), highlightTransparency);
+                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), highlightTransparency);
                     }
                     else if (an.m_mouseHighlight == Highlight.Blink)
                     {
@@ -945,11 +946,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The handle index num is matched against anfrm, so with anfwv only the
                     // dragged handle is highlighted. With anfrk equal to anfwq every handle is
                     // highlighted.
-                    if (an.anfrk == AnnotationBase.iidxb.anfwq || (an.anfrm == num && an.anfro == AnnotationBase.iidxc.anfwv))
+                    if (an.anfrk == AnnotationBase.iidxb.anfwq || (an.anfrm == num && an.anfro == AnnotationBase.MouseOverState.anfwv))
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {
-                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), highlightTransparency);
+                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), highlightTransparency);
                         }
                         else if (an.m_mouseHighlight == Highlight.Blink)
                         {
@@ -978,11 +979,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the body path, except that parc is never cleared here.
-            if (an.anfrk == AnnotationBase.iidxb.anfws || an.anfro == AnnotationBase.iidxc.anfwx)
+            if (an.anfrk == AnnotationBase.iidxb.anfws || an.anfro == AnnotationBase.MouseOverState.anfwx)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
-                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), highlightTransparency);
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
@@ -1006,11 +1007,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the start marker: the highlighted copy is released and parc is kept.
-            if (an.anfrk == AnnotationBase.iidxb.anfwp || an.anfro == AnnotationBase.iidxc.anfwu)
+            if (an.anfrk == AnnotationBase.iidxb.anfwp || an.anfro == AnnotationBase.MouseOverState.anfwu)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
-                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), highlightTransparency);
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
@@ -1116,7 +1117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             long remaining = targetMilliseconds - amxei.ElapsedMilliseconds;
             if (0L < remaining)
             {
-                ChartTools.amyow((int)remaining);
+                ChartTools.Sleep((int)remaining);
             }
         }
     }

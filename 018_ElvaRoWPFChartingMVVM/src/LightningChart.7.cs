@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // there.
                                 if (m_legendBox3D.m_bUseSeriesTitlesColors && currentSeries is SeriesBase3D)
                                 {
-                                    colorSeriesTitle = (currentSeries as SeriesBase3D).angmx();
+                                    colorSeriesTitle = (currentSeries as SeriesBase3D).GetTitleTextColor();
                                 }
 
                                 int textX;
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     amxlg(surfaceX, surfaceY, checkBoxX, checkBoxY, surfaceSeries, legendState.amzlx,
                                         surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.ancmn,
                                         surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette,
-                                        (((surfaceSeries.m_yAxis.m_units != null) ? (surfaceSeries.m_yAxis.m_units.m_strTitleText) : null)),
+                                        (((surfaceSeries.m_axisY.m_units != null) ? (surfaceSeries.m_axisY.m_units.m_strTitleText) : null)),
                                         4, legendState.amzll, ref legendState.amzma, ref legendState.amzmb, ref legendState.amzmc, listBoxData, listToolTipAreas, m_legendBox3D);
                                 }
 
@@ -345,12 +345,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     textX, textY, m_legendBox3D.m_bShowCheckboxes,
                                     ref listToolTipAreas);
                                 }
-                                else if (listLegendBoxSeries[iSeries].m_yAxis != null)
+                                else if (listLegendBoxSeries[iSeries].m_axisY != null)
                                 {
                                     SurfaceSeries3DBase surfaceSeries = listLegendBoxSeries[iSeries] as SurfaceSeries3DBase;
-                                    amxlf(surfaceX, surfaceY, surfaceSeries, legendState.amzlx, legendState.amzln, surfaceSeries.m_yAxis.m_bReversed, checkBoxX, checkBoxY,
+                                    amxlf(surfaceX, surfaceY, surfaceSeries, legendState.amzlx, legendState.amzln, surfaceSeries.m_axisY.m_bReversed, checkBoxX, checkBoxY,
                                         surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.ancmn,
-                                        surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette, (((surfaceSeries.m_yAxis.m_units != null) ? (surfaceSeries.m_yAxis.m_units.m_strTitleText) : null))
+                                        surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette, (((surfaceSeries.m_axisY.m_units != null) ? (surfaceSeries.m_axisY.m_units.m_strTitleText) : null))
                                         , 4, legendState.amzll, ref legendState.amzma, ref legendState.amzmb, ref legendState.amzmc, listBoxData, listToolTipAreas, m_legendBox3D);
                                 }
                             }
@@ -809,11 +809,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Icon geometry is cached on the series, in anbba, anctc and ancde, and is
                         // rebuilt only when missing, when amzco is set, or when a scroll bar
                         // changed.
-                        if (seriesForDrawingIcon.anbba == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
+                        if (seriesForDrawingIcon.m_ddLegendIcon == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                         {
                             // The bar icon is centred with float division (width 15 gives +7.5),
                             // while the point icon below uses integer division (+7).
-                            seriesForDrawingIcon.anbba = m_rd.angcq(new PointFloat(x_rect + iRectWidth / 2f, y_rect),
+                            seriesForDrawingIcon.m_ddLegendIcon = m_rd.angcq(new PointFloat(x_rect + iRectWidth / 2f, y_rect),
                                 new ElvaRo.RenderingDefinitions.SizeFloat(iRectWidth, iRectHeight),
                                 (global::tasik)(series3D as ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D).m_shape,
                                 seriesForDrawingIcon.m_material.m_material.amvok);
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             RectangleRD oldRect = m_rd.GetClipRect();
                             m_rd.SetClipRect(rect);
-                            m_rd.DrawWithDrawData(seriesForDrawingIcon.anbba);
+                            m_rd.DrawWithDrawData(seriesForDrawingIcon.m_ddLegendIcon);
                             m_rd.SetClipRect(oldRect);
                         }
                     }

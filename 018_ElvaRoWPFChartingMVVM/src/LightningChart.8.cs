@@ -195,7 +195,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                   // The slot is the number of values already in the group, so slots follow series
                   // order, then point order.
                   barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = (double) group.amzkb.Count;
-                  barSeries[index2].m_aValues[index1].amziy = barSeries[index2];
+                  barSeries[index2].m_aValues[index1].m_series = barSeries[index2];
                   group.amzkb.Add(barSeries[index2].m_aValues[index1]);
                   group.amzkd += barSeries[index2].m_dBarWidth;
                   barSeries[index2].m_aValues[index1].m_barGroupData = group;
@@ -206,7 +206,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
               {
                 global::tasqa group = new global::tasqa();
                 barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = 0.0;
-                barSeries[index2].m_aValues[index1].amziy = barSeries[index2];
+                barSeries[index2].m_aValues[index1].m_series = barSeries[index2];
                 group.amzka = barSeries[index2].m_aValues[index1].X;
                 group.m_dYAbsValuesSum = Math.Abs(barSeries[index2].m_aValues[index1].Y);
                 group.amzkb.Add(barSeries[index2].m_aValues[index1]);
@@ -350,18 +350,18 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     bool flag = Math.Abs(rotation % (2.0 * Math.PI)) > 0.001;
     ElvaRo.RenderingDefinitions.PointFloat direction = point - center;
     if (flag)
-      direction.amvkw((float) rotation);
+      direction.Rotate((float) rotation);
     // The sign follows direction.Y, so both halves of the ellipse can be reached.
     ElvaRo.RenderingDefinitions.PointFloat pointFloat = MathRoutines.amzam((float) ((double) rect.Width / 2.0), (float) ((double) rect.Height / 2.0), -direction.X / direction.Y) * ((double) direction.Y < 0.0 ? -1f : 1f);
     if (flag)
-      pointFloat.amvkw(-(float) rotation);
+      pointFloat.Rotate(-(float) rotation);
     return center - pointFloat;
   }
 
   private void SetExportRenderStates(bool enabled)
   {
-    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, enabled);
-    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, enabled);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, enabled);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, enabled);
     this.amxrs(!enabled);
   }
 
@@ -381,15 +381,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.m_viewPie3D.angma();
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
       this.m_rd.SetClipRect(rectangleRd1);
-      this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfp);
+      this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
       this.amxmw();
-      this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfq);
+      this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);
       // The legend layout is worked out before the margins and pie viewport are applied. The
       // legend is drawn last so it lies over the slices.
       global::tasql viewportClipRect = this.m_viewPie3D.anazk(this.amxbu, this.amxcp);
       this.m_rd.SetMargins(this.m_viewPie3D.m_iMarginLeft, this.m_viewPie3D.m_iMarginTop, this.m_viewPie3D.m_iMarginRight, this.m_viewPie3D.m_iMarginBottom);
       this.m_viewPie3D?.SetSubNodeOwners(this);
-      ElvaRo.RenderingDefinitions.RectangleRD rectangleRd2 = this.m_viewPie3D.anabs;
+      ElvaRo.RenderingDefinitions.RectangleRD rectangleRd2 = this.m_viewPie3D.m_rectfMarginArea;
       // The rectangle returned when switching to the pie viewport is handed to amxry after the
       // slices are drawn.
       rectangleRd1 = this.m_rd.SetViewPort(rectangleRd2);
@@ -452,8 +452,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // geometry, which is still added for sorting.
         if (listPieItem.anbbh)
           listPieItem.RebuildDrawData(num, angle2, m_dWidth, m_dHeight, m_dDepth);
-        listPieItem.anbbg.anbav(this.m_viewPie3D.m_camera.anbdn);
-        slices.Add(listPieItem.anbbg);
+        listPieItem.m_fill.anbav(this.m_viewPie3D.m_camera.anbdn);
+        slices.Add(listPieItem.m_fill);
         num = angle2;
       }
     }
@@ -463,7 +463,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     slices.Sort(new Comparison<global::tasrm>(this.ComparePieSliceDepth));
     List<global::taskd> list = this.amxrn(this.m_viewPie3D);
     this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.anbdn);
-    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, true);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
     int cl = slices.Count;
     for (int index = cl - 1; 0 <= index; --index)
     {
@@ -477,12 +477,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       else
         matrix = this.m_mtxIdentity;
       this.m_rd.SetTransform(global::tashx.amvet, matrix);
-      ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = this.m_viewPie3D.m_material.m_material;
-      ElvaRo.RenderingDefinitions.ColorRD originalColor = material.amwvw;
+      ElvaRo.RenderingEngine.RenderingEngineBase.Material material = this.m_viewPie3D.m_material.m_material;
+      ElvaRo.RenderingDefinitions.ColorRD originalColor = material.m_emissiveColor;
       if (slice.IsHighlighted())
       {
         slice.amyys = slice.m_mouseHighlight != default;
-        ElvaRo.RenderingDefinitions.ColorRD colorRd = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
+        ElvaRo.RenderingDefinitions.ColorRD colorRd = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
         if (slice.m_bBlinkOnMouseOver)
         {
           ++this.amwyx;
@@ -490,7 +490,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         // A highlighted slice is blended 50 toward the highlight color, or toward the blink color
         // when blinking is on. amwyx advances once for each blinking slice drawn.
-        material.amwvw = material.amwvw.CalculateGradient(colorRd, 50.0);
+        material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(colorRd, 50.0);
       }
       else
         slice.amyys = false;
@@ -498,14 +498,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       this.m_rd.DrawWith3DDrawData(sliceGeometry.m_ddDrawData);
       // Restores the base color so the highlight tint applied to this slice does not carry into
       // the next slice's draw.
-      material.amwvw = originalColor;
+      material.m_emissiveColor = originalColor;
     }
     // Resets the world matrix so nothing drawn after the slices is shifted by the last exploded
     // slice.
     this.m_rd.SetTransform(global::tashx.amvet, this.m_mtxIdentity);
-    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, false);
-    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd());
-    this.m_rd.SetMaterial(this.m_viewPie3D.anbtm);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+    this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
+    this.m_rd.SetMaterial(this.m_viewPie3D.m_materialDefault);
     this.m_rd.DisableLights();
     if (flag)
       this.m_rd.InitializeXYDraw();
@@ -538,7 +538,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         string strTitleText = listPieItem.m_title.m_strTitleText;
         // The title text is swapped for the formatted value or percent only while amxtc draws it,
         // then put back, so the title's own text is kept between frames.
-        listPieItem.m_title.amvlr = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+        listPieItem.m_title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
         if (this.m_viewPie3D.m_titlesStyle == PieTitleStyle.Values)
           listPieItem.m_title.m_strTitleText = listPieItem.m_dValue.ToString(this.m_viewPie3D.m_strTitlesNumberFormat);
         else if (this.m_viewPie3D.m_titlesStyle == PieTitleStyle.Percents)

@@ -47,16 +47,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The sector is bound lazily to the axis at m_iAssignPolarAxisIndex, and
                         // only while unbound. An index outside the list leaves it unbound, so it
                         // is never drawn. Once bound, later index changes are not read here.
-                        if (sector.m_RefPolarAxis == null && 0 <= sector.m_iAssignPolarAxisIndex &&
+                        if (sector.m_axisPolar == null && 0 <= sector.m_iAssignPolarAxisIndex &&
                             sector.m_iAssignPolarAxisIndex < m_viewPolar.m_listAxesPolar.Count)
                         {
-                            sector.m_RefPolarAxis = m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
+                            sector.m_axisPolar = m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
                         }
 
                         // Only sectors bound to the axis of this iteration, visible, and on the
                         // requested side (behind flag) are drawn. A skipped sector also skips its
                         // title and highlight bookkeeping.
-                        if (sector.m_RefPolarAxis != null && (sector.m_RefPolarAxis == axPolar) && sector.m_bVisible
+                        if (sector.m_axisPolar != null && (sector.m_axisPolar == axPolar) && sector.m_bVisible
                             && sector.m_bIsBehind == behind)
                         {
                             // bHighLightedNow is stored into m_bWasHighlighted at the end so the
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             bool bHighLightedNow = false;
                             //assign hilight
 
-                            if (sector.m_enumHighlight != PolarSectorHighlight.NoSurfaceHighlight &&
+                            if (sector.m_interactionState != UserInteractiveObject.NoSurfaceHighlight &&
                                 m_viewPolar.MouseController.ObjectUnderMouse == null)
                             {
                                 //set up cursor over this sector
@@ -78,13 +78,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (sector.m_mouseHighlight == Highlight.Blink)
                                 {
                                     sector.m_bHighlighted = true;
-                                    amwyu.m_color = sector.Fill.m_color.Blend(
+                                    amwyu.m_color = sector.Fill.m_color.CalculateGradient(
                                         amwyi, 50.0);
                                 }
                                 else
                                 {
                                     sector.m_bHighlighted = true;
-                                    amwyu.m_color = sector.Fill.m_color.Blend(ColorRD.White,
+                                    amwyu.m_color = sector.Fill.m_color.CalculateGradient(ColorRD.White,
                                         50.0);
                                 }
                             }
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             //generate geomety if some edit has been made to 
-                            if (sector.m_bWasHighlighted || sector.m_bGeometryDirty || bHighLightedNow)
+                            if (sector.m_bWasHighlighted || sector.m_bCurrentStateChanged || bHighLightedNow)
                             {
                                 // Geometry is rebuilt when it is dirty, while the sector is
                                 // highlighted, and once more in the first frame after the
@@ -117,18 +117,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (sector.IsHighlighted())
                                     {
-                                        m_rd.SetGeometryColor(sector.m_fillGeometry, amwyu.m_color.Color);
+                                        m_rd.ChangeVerticeColors2D(sector.m_fillGeometry, amwyu.m_color.Color);
                                     }
                                     else
                                     {
-                                        m_rd.SetGeometryColor(sector.m_fillGeometry, sector.m_fill.m_color.Color);
+                                        m_rd.ChangeVerticeColors2D(sector.m_fillGeometry, sector.m_fill.m_color.Color);
                                     }
-                                    m_rd.DrawGeometry(sector.m_fillGeometry);
+                                    m_rd.DrawWithDrawData(sector.m_fillGeometry);
                                 }
                                 else
                                 {
-                                    m_rd.PrepareClip(amxbo, 0);
-                                    m_rd.SetClipGeometry(sector.m_fillGeometry);
+                                    m_rd.ClearStencil(amxbo, 0);
+                                    m_rd.DrawDataAsStencil(sector.m_fillGeometry);
 
                                     // The int casts truncate the bounds to whole pixels toward
                                     // zero. For example, X 10.7 becomes 10 and width 99.6 becomes
@@ -160,11 +160,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // border is cut to the current graph area.
                                     m_viewPolar.UpdateClipRegion();
                                     RegionD clipRegion = ViewPolar.GetAxisClipRegion(axPolar, true, false);
-                                    m_rd.PrepareClip(amxbo, 0);
-                                    m_rd.SetClipGeometry(clipRegion);
+                                    m_rd.ClearStencil(amxbo, 0);
+                                    m_rd.DrawDataAsStencil(clipRegion);
                                 }
 
-                                m_rd.DrawGeometry(sector.m_borderGeometry);
+                                m_rd.DrawWithDrawData(sector.m_borderGeometry);
 
                                 if (useClip)
                                 {
@@ -197,9 +197,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // give a threshold of 10/2/-5 + 100 = 99.
                                 bool titleClipped =
                                     (sector.ClipInsideGraph && !axPolar.m_bAmplitudeReversed &&
-                                     axPolar.m_ViewBase.ScreenToNormalized(new PointFloat(xp, yp), false).ToPointFloat().GetLength() > 1.0)
+                                     axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp, yp), false).ToPointFloat_Internal().GetLength() > 1.0)
                                     || (sector.ClipInsideGraph && axPolar.m_bAmplitudeReversed &&
-                                     axPolar.m_ViewBase.ScreenToNormalized(new PointFloat(xp2, yp2), false).ToPointFloat().GetLength() > 1.0)
+                                     axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp2, yp2), false).ToPointFloat_Internal().GetLength() > 1.0)
                                     || (sector.CenterClipping == CenterClipping.InnerCircle && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axPolar.m_dMinAmplitude)
                                     || (sector.CenterClipping == CenterClipping.InnerCircle && axPolar.m_bAmplitudeReversed && sector.m_dMinAmplitude > axPolar.m_dMaxAmplitude)
                                     || (sector.CenterClipping == CenterClipping.Center && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < (axPolar.m_dCenterOffset / 2.0 / -rgAngleRange + axPolar.m_dMaxAmplitude))
@@ -208,34 +208,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (!titleClipped)
                                 {
                                     //Ascending header list in order of drawing order priority.
-                                    List<VertexBufferLRD> listVertexBuffers = m_viewPolar.m_listLrd_VertexBuffersForSingleDraw;
-                                    TextStyle titleTextStyle = title.m_textStyle;
+                                    List<BatchTextDrawItem> listVertexBuffers = m_viewPolar.m_listLrd_VertexBuffersForSingleDraw;
+                                    TextStyle titleTextStyle = title.m_font;
                                     // The text size is measured only while the rect is Empty.
                                     // After that the stored size is reused.
-                                    if (title.m_textRect == RectangleRD.Empty)
+                                    if (title.m_rectTextMeasured == RectangleRD.Empty)
                                     {
-                                        title.m_textRect = amxcp(title.m_strTitleText, titleTextStyle);
+                                        title.m_rectTextMeasured = amxcp(title.m_strTitleText, titleTextStyle);
                                     }
 
                                     // Only with m_bPlaceToCache does the axis-cached position
                                     // replace the stored one. Otherwise the last stored position
                                     // is used unchanged.
-                                    if (title.m_bPlaceToCache)
+                                    if (title.m_bDraggedByUser)
                                     {
                                         sector.m_ptAutomaticTitleCacheInitial =
-                                            axPolar.GetCachedTitlePosition(title);
+                                            axPolar.GetTitlePosition(title);
                                     }
 
                                     // m_textRect is passed by ref, so the buffer constructor can
                                     // write the size back to the title.
-                                    VertexBufferLRD vertexBuffer = new VertexBufferLRD(sector, title, title.m_strTitleText,
+                                    BatchTextDrawItem vertexBuffer = new BatchTextDrawItem(sector, title, title.m_strTitleText,
                                                                     sector.m_ptAutomaticTitleCacheInitial,
                                                                     titleTextStyle,
                                                                     title.m_color, TextAlignment.Center,
                                                                     TextAlignment.Center,
-                                                                    title.m_dAngle, ref title.m_textRect);
+                                                                    title.m_dAngle, ref title.m_rectTextMeasured);
 
-                                    if ((m_viewPolar.MouseController.ObjectUnderMouse == (object)title) && (title.m_mouseHighlight != Highlight.NoHighlight))
+                                    if ((m_viewPolar.MouseController.ObjectUnderMouse == (object)title) && (title.m_mouseHighlight != Highlight.None))
                                     {
                                         vertexBuffer.m_color = GetHighlightColor(title);
                                     }
@@ -247,11 +247,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     PointFloat tPos = GetTextPosition(vertexBuffer, amxcp);
                                     // The background rect is centered on the text position. Its
                                     // copy in m_hrtBoundingRect is truncated to whole pixels.
-                                    RectangleRD rec = new RectangleRD(tPos.X - (title.m_textRect.Width / 2),
-                                        tPos.Y - (title.m_textRect.Height / 2),
-                                        title.m_textRect.Width,
-                                        title.m_textRect.Height);
-                                    title.m_hrtBoundingRect =
+                                    RectangleRD rec = new RectangleRD(tPos.X - (title.m_rectTextMeasured.Width / 2),
+                                        tPos.Y - (title.m_rectTextMeasured.Height / 2),
+                                        title.m_rectTextMeasured.Width,
+                                        title.m_rectTextMeasured.Height);
+                                    title.m_rectDraw =
                                         new RectangleRD(
                                         (float)(int)rec.Left,
                                         (float)(int)rec.Top,
@@ -260,11 +260,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                     // The background is rotated about its own center (0.5, 0.5) by
                                     // the title angle.
-                                    RenderRotatedFill(rec, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_colorLight, title.m_border.m_colorDark, false);
+                                    RenderRotatedFill(rec, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 
                                     // The whole shared list is rendered here, not only this
                                     // title's buffers.
-                                    m_rd.RenderVertexBuffers(listVertexBuffers, false);
+                                    m_rd.DrawRotatedStringBatch(listVertexBuffers, false);
                                 }
                             }
 
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            List<VertexBufferLRD> listVertexBuffers = new List<VertexBufferLRD>();
+            List<BatchTextDrawItem> listVertexBuffers = new List<BatchTextDrawItem>();
 
             for (int i = 0; i < m_viewPolar.m_listAxesPolar.Count; i++)
             {
@@ -299,9 +299,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         marker.UpdateByView(m_viewPolar);
                     }
 
-                    if (marker.m_RefPolarAxis == axPolar && marker.m_bVisible)
+                    if (marker.m_axisPolar == axPolar && marker.m_bVisible)
                     {
-                        List<VertexBufferLRD> vertexBuffers = new List<VertexBufferLRD>();
+                        List<BatchTextDrawItem> vertexBuffers = new List<BatchTextDrawItem>();
                         RenderPolarEventMarker(marker, vertexBuffers);
                         listVertexBuffers.AddRange(vertexBuffers);
                     }
@@ -309,11 +309,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             if (listVertexBuffers.Count > 0)
-                m_rd.RenderVertexBuffers(listVertexBuffers, false);
+                m_rd.DrawRotatedStringBatch(listVertexBuffers, false);
 
             // The buffers are disposed after rendering. An empty list renders nothing and disposes
             // nothing.
-            foreach (VertexBufferLRD x in listVertexBuffers)
+            foreach (BatchTextDrawItem x in listVertexBuffers)
                 x.Dispose();
         }
 
@@ -322,9 +322,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// after mapping, so it shifts in screen units. The graph clip tests the shifted point,
         /// while center clipping tests the amplitude only.
         /// </summary>
-        private void RenderPolarEventMarker(PolarEventMarker x, List<VertexBufferLRD> destinationAppendTo)
+        private void RenderPolarEventMarker(PolarEventMarker x, List<BatchTextDrawItem> destinationAppendTo)
         {
-            AxisPolar axPolar = x.m_RefPolarAxis;
+            AxisPolar axPolar = x.m_axisPolar;
 
             if (axPolar != null)
             {
@@ -336,12 +336,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 axPolar.ValueToCoord(Extensions.Extensions.RadToDeg(x.m_dAngle), x.m_dAmplitude, pRadians, rgAngleRange, out newX, out newY, false);
                 newbie.X = newX;
                 newbie.Y = newY;
-                PointFloat interim = newbie + x.m_offset.ToPointFloat();
+                PointFloat interim = newbie + x.m_offset.ToPointFloat_Internal();
 
                 if (x.ClipInsideGraph)
                 {
-                    var p = axPolar.m_ViewBase.ScreenToNormalized(interim, false);
-                    if (p.ToPointFloat().GetLength() > 1.0)
+                    var p = axPolar.m_ViewBase.CoordsToUCValue(interim, false);
+                    if (p.ToPointFloat_Internal().GetLength() > 1.0)
                     {
                         // Any early return leaves the hot spot from the previous draw in place.
                         return;
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            List<VertexBufferLRD> vertexBuffers = new List<VertexBufferLRD>();
+            List<BatchTextDrawItem> vertexBuffers = new List<BatchTextDrawItem>();
             foreach (AnnotationBase ann in m_viewPolar.m_listAnnotations)
             {
                 if (ann != null)
@@ -389,13 +389,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ann.UpdateByView(m_viewPolar);
                 }
 
-                if (ann.m_bVisible && ann.m_RefPolarAxis != null)
+                if (ann.m_bVisible && ann.m_axisPolar != null)
                 {
                     RenderAnnotations(ann, ref vertexBuffers);
                 }
             }
 
-            m_rd.RenderVertexBuffers(vertexBuffers, false);
+            m_rd.DrawRotatedStringBatch(vertexBuffers, false);
         }
 
         private void RenderLegendBoxPolar(LegendBoxLayoutInfo layout)
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             foreach (Sector x in m_viewPolar.m_listSectors ?? Enumerable.Empty<Sector>())
                             {
-                                if (x.m_RefPolarAxis == ax)
+                                if (x.m_axisPolar == ax)
                                 {
                                     listItems.Add(new LegendBoxItemSeries(x.m_title.m_strTitleText, RectangleRD.Empty, false));
                                     listSeriesEtc.Add(x);//for ordering
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     int hori = legend.m_horizontalScrollBar != null ? (int)legend.m_horizontalScrollBar.Value : 0;
                     int vert = legend.m_verticalScrollBar != null ? (int)legend.m_verticalScrollBar.Value : 0;
-                    List<VertexBufferLRD> header = new List<VertexBufferLRD>();
+                    List<BatchTextDrawItem> header = new List<BatchTextDrawItem>();
 
                     // The horizontal layout fills row by row, with columns in the inner loop.
                     for (int j = 0; j < layout.RowCount; j++)
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // RenderLegendBoxHeader reports through nextItem_ whether this
                                 // slot also advances iItemIndex, so the header/item pairing
                                 // depends on that method.
-                                RenderLegendBoxHeader(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_headerTextStyle, listItems, iBoxesAlreadyUsed, out nextItem_, header);
+                                RenderLegendBoxHeader(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_colorCategory, listItems, iBoxesAlreadyUsed, out nextItem_, header);
                             }
                             else
                             {
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         RectangleRD prevBox = m_rd.GetClipRect();
                         m_rd.SetClipRect(boundsRestricted);
-                        m_rd.RenderVertexBuffers(header, false);
+                        m_rd.DrawRotatedStringBatch(header, false);
                         m_rd.SetClipRect(prevBox);
                     }
 
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     int hori = legend.m_horizontalScrollBar != null ? (int)legend.m_horizontalScrollBar.Value : 0;
                     int vert = legend.m_verticalScrollBar != null ? (int)legend.m_verticalScrollBar.Value : 0;
-                    List<VertexBufferLRD> header = new List<VertexBufferLRD>();
+                    List<BatchTextDrawItem> header = new List<BatchTextDrawItem>();
 
                     // The vertical layout fills column by column, with rows in the inner loop.
                     for (int k = 0; k < layout.ColumnCount; k++)
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             bool nextItem_ = false;
                             if (listItems[iBoxesAlreadyUsed].m_bTitle)
                             {
-                                RenderLegendBoxHeader(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_headerTextStyle, listItems, iBoxesAlreadyUsed, out nextItem_, header);
+                                RenderLegendBoxHeader(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_colorCategory, listItems, iBoxesAlreadyUsed, out nextItem_, header);
                             }
                             else
                             {
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         RectangleRD prevBox = m_rd.GetClipRect();
                         m_rd.SetClipRect(boundsRestricted);
-                        m_rd.RenderVertexBuffers(header, false);
+                        m_rd.DrawRotatedStringBatch(header, false);
                         m_rd.SetClipRect(prevBox);
                     }
                 }
@@ -748,28 +748,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ZoomPanOptionsRound options = viewRound.GetZoomPanOptions();
                 if (viewRound.m_zoomRect != RectangleRD.Empty)
                 {
-                    if (options.m_zoomRectFill.m_enumStyle != RectFillStyle.NoFill)
+                    if (options.m_zoomRectFill.m_enumStyle != RectFillStyle.None)
                     {
                         RenderFill(viewRound.m_zoomRect, options.m_zoomRectFill, false, RectangleRD.Empty);
                     }
-                    m_rd.DrawGeometry(viewRound.m_zoomRectGeometry);
+                    m_rd.DrawWithDrawData(viewRound.m_zoomRectGeometry);
                 }
-                if (options.m_rightToLeftZoomAction != ZoomBoxOutAction.None && (viewRound.m_zoomOutRect != RectangleRD.Empty))
+                if (options.m_rightToLeftZoomAction != RightToLeftZoomActionRound.None && (viewRound.m_zoomOutRect != RectangleRD.Empty))
                 {
-                    if (options.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)
+                    if (options.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                     {
                         RenderFill(viewRound.m_zoomOutRect, options.m_zoomOutRectFill,
                                         false, RectangleRD.Empty);
                     }
-                    m_rd.DrawGeometry(viewRound.m_zoomRectGeometry);
-                    m_rd.DrawGeometry(viewRound.m_zoomOutGeometry);
+                    m_rd.DrawWithDrawData(viewRound.m_zoomRectGeometry);
+                    m_rd.DrawWithDrawData(viewRound.m_zoomOutGeometry);
                 }
             }
         }
 
         private void RenderRoundGraphArea(ViewRoundBase viewBase)
         {
-            if (viewBase.m_fillGraph == null || viewBase.m_fillGraph.m_enumStyle == RectFillStyle.NoFill)
+            if (viewBase.m_fillGraph == null || viewBase.m_fillGraph.m_enumStyle == RectFillStyle.None)
             {
                 return;
             }
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        private VertexBufferLRD RenderSingleAxisTitle(ViewRoundBase viewBase, AxisRoundBase axis, RoundAxisTitle title, PointFloat position, double roundDiameter, double angleRad, double centerPercent, ref List<VertexBufferLRD> destinationAppendTo)
+        private BatchTextDrawItem RenderSingleAxisTitle(ViewRoundBase viewBase, AxisRoundBase axis, RoundAxisTitle title, PointFloat position, double roundDiameter, double angleRad, double centerPercent, ref List<BatchTextDrawItem> destinationAppendTo)
         {
             TextAlignment wratiotemp = TextAlignment.Center;
             TextAlignment vratiotemp = TextAlignment.Center;
@@ -872,17 +872,17 @@ namespace ElvaRo.WPF.ChartingMVVM
             PointFloat offsetPoint = new PointFloat(offsetX, offsetY);
 
             // A cached position replaces the computed one entirely.
-            if (title.m_bPlaceToCache)
+            if (title.m_bDraggedByUser)
             {
                 offsetPoint = axis.GetCachedTitlePosition(title);
             }
 
             VertexBufferLRD vertexBuffer = new VertexBufferLRD(title, title, title.m_strTitleText, offsetPoint,
-                                            title.m_textStyle,
+                                            title.m_font,
                                             title.m_color, vratiotemp, wratiotemp,
-                                            titleAngleRad, ref title.m_textRect);
+                                            titleAngleRad, ref title.m_rectTextMeasured);
 
-            if ((viewBase.MouseController.ObjectUnderMouse == (object)title) && (title.m_mouseHighlight != Highlight.NoHighlight))
+            if ((viewBase.MouseController.ObjectUnderMouse == (object)title) && (title.m_mouseHighlight != Highlight.None))
             {
                 vertexBuffer.m_color = GetHighlightColor(title);
             }

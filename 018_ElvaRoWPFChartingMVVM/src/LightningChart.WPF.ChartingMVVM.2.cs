@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // IfNotSupportedByHardware while anfzw returns false. In those two cases they go
             // through the off-screen blur overlay below.
             if (!((m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.None) ||
-                 (m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && (!m_rd.anfzw()))))
+                 (m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && (!m_rd.IsAntiAliasSupported()))))
             {
                 RenderPointLineSeries(validseries, graphIndex, axisX, destWidth, destHeight, false, highlightParam);
             }
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 stackSegment.DrawRectangle.Width, height);
                                     }
 
-                                    rdClinpRect.amvlm(clipRectYLimited);
+                                    rdClinpRect.Intersect(clipRectYLimited);
                                     clipRectYLimited = rdClinpRect;
                                 }
                             }
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                     }
 
-                                    rdClipRect.amvlm(clipRectYLimited);
+                                    rdClipRect.Intersect(clipRectYLimited);
                                     clipRectYLimited = rdClipRect;
 
                                 }
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.SetClipRect(clipRectYLimited);
 
                             // Render series component
-                            if (series.ancwk != null)
+                            if (series.m_aClipAreas != null)
                             {
                                 m_rd.ClearStencil(amxbo, 0);
                                 m_rd.DrawDataAsStencil(amxfv);
@@ -427,8 +427,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 amxyt(series, graphIndex, 0.0f);
                             }
 
-                            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvam, true);
-                            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvcs, series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+                            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AntialiasedLineEnable, series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
                             // dataIndex picks the entry in ancsw and ancta for graph 0. Graph 1
                             // uses ancsx and anctb, which are not indexed by it.
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             {
                                                 if (series.anctj != null)
                                                 {
-                                                    m_rd.amthf(series.anctj, caLineIndex, series.ancnf);
+                                                    m_rd.DrawWithVertexBufferData(series.anctj, caLineIndex, series.ancnf);
                                                 } else
                                                     m_rd.DrawWithDrawData(caLineIndex);
                                             }
@@ -488,11 +488,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD rdYAxe;
                                         if (graphIndex == 0)
                                         {
-                                            rdYAxe = RectangleRD.amvlm(axisX.mudcp, m_viewXY.m_drawRoundGraphRectInside);
+                                            rdYAxe = RectangleRD.Intersect(axisX.mudcp, m_viewXY.m_drawRoundGraphRectInside);
                                         }
                                         else
                                         {
-                                            rdYAxe = RectangleRD.amvlm(axisX.mudcq, m_viewXY.m_drawRoundGraphRectInside);
+                                            rdYAxe = RectangleRD.Intersect(axisX.mudcq, m_viewXY.m_drawRoundGraphRectInside);
                                         }
 
                                         series.ancti = new PointFloat(rdYAxe.X, rdYAxe.Y);
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxzm(destWidth, destHeight, series, graphIndex, highlightParam);
                             // Runs only when ancwk was set, matching the branch at the start of
                             // drawing this series.
-                            if (series.ancwk != null)
+                            if (series.m_aClipAreas != null)
                             {
                                 m_rd.DisableStencil();
                             }
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Step palettes use only the axis direction. Gradient palettes use the log scales for
             // every scale type other than Linear.
             PaletteAxisScale scale = PaletteAxisScale.LinearAscending;
-            if (yAxis.m_scaleType == AxisScaleType.Linear)
+            if (yAxis.m_scaleType == ScaleType.Linear)
             {
                 if (palette.m_type == PaletteType.Gradient)
                 {

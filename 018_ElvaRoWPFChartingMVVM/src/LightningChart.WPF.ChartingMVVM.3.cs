@@ -30,28 +30,28 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			amxfm = true;
 			return;
 		}
-		if (map.m_mapType == ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.NoMap)
+		if (map.m_mapType == ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.Off)
 		{
 			return;
 		}
 		bool mapsRefreshed = false;
-		if (map.andsr == null)
+		if (map.m_aLayers == null)
 		{
 			amxfm = true;
 			mapsRefreshed = true;
 			amxvw();
 		}
-		if (map.andsr == null)
+		if (map.m_aLayers == null)
 		{
 			amxfm = true;
 			return;
 		}
-		if (map.m_xAxis == null)
+		if (map.m_axisX == null)
 		{
 			amxfm = true;
 			return;
 		}
-		if (map.m_yAxis == null)
+		if (map.m_axisY == null)
 		{
 			amxfm = true;
 			return;
@@ -62,7 +62,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			amxvw();
 		}
 		int m_iRenderIntensitySeriesBeforeLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-		bool renderMap = map.m_mapType != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.NoMap && map.andsr != null;
+		bool renderMap = map.m_mapType != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.Off && map.m_aLayers != null;
 		if (renderMap)
 		{
 			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
@@ -166,13 +166,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			amxfm = true;
 			amxvw();
-			amyas(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.andsr.Length - 1);
+			amyas(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.m_aLayers.Length - 1);
 		}
 	}
 
 	private void amyax()
 	{
-		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && m_viewXY.m_autoLabelLocator.anaef.Count > 0)
+		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && m_viewXY.m_autoLabelLocator.m_listItems.Count > 0)
 		{
 			try
 			{
@@ -203,19 +203,19 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			nextPlacement.amzkf = amxab.amzkf;
 			nextPlacement.amzke = amxab.amzke;
 			System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-			global::ElvaRo.RenderingDefinitions.SharedFont font = new global::ElvaRo.RenderingDefinitions.SharedFont(m_title.m_font, m_title.m_font.amswc * 0.9f);
+			global::ElvaRo.RenderingDefinitions.SharedFont font = new global::ElvaRo.RenderingDefinitions.SharedFont(m_title.m_font, m_title.m_font.Size * 0.9f);
 			// amvlr is temporarily set to the measured text size and restored after drawing.
-			RenderingDefinitions.RectangleRD savedRect = m_title.amvlr;
-			m_title.amvlr = amxcp.Invoke(m_title.m_strTitleText, font);
-			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
+			RenderingDefinitions.RectangleRD savedRect = m_title.m_rectTextMeasured;
+			m_title.m_rectTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
+			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
 			titleText.m_rectFTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
 			RenderingDefinitions.PointFloat center = amxqe(titleText, amxcp);
-			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.amvlr.Width / 2f, center.Y - m_title.amvlr.Height / 2f, m_title.amvlr.Width, m_title.amvlr.Height);
+			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.m_rectTextMeasured.Width / 2f, center.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
 			amyco(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, bFillBackgroundEnabled: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
 			textItems.AddRange(m_title.m_shadow.amzru(titleText));
 			textItems.Add(titleText);
 			m_rdGDI.DrawTexts(textItems);
-			m_title.amvlr = savedRect;
+			m_title.m_rectTextMeasured = savedRect;
 			amxab = nextPlacement;
 		}
 	}

@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The rectangle used for the amvlm check is truncated to whole pixels. The label
 				// itself is still placed at the unrounded textX, textY.
 				textRect.Location = new PointFloat((float)((int)textX), (float)((int)textY));
-				if (i < count - 1 && !amvlm(labelAreas, textRect))
+				if (i < count - 1 && !Intersect(labelAreas, textRect))
 				{
 					// The first boundary is governed by the palette's minimum-label flag, and
 					// every other boundary by its own step's flag.
@@ -145,9 +145,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// amvlm to return false twice. One check is against the placed areas, the
 					// other against where the maximum label would sit, one step plus one separator
 					// further right.
-					if ((!steps[count - 1].m_bShowLegendLabel ? false : !amvlm(labelAreas, textRect)))
+					if ((!steps[count - 1].m_bShowLegendLabel ? false : !Intersect(labelAreas, textRect)))
 					{
-						if (!amvlm(new List<taspu>(1)
+						if (!Intersect(new List<taspu>(1)
 						{
 							new taspu(text, textRect, false)
 						}, lastTextRect))
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						IntensitySeriesBase intensitySeries = series as IntensitySeriesBase;
 						if (intensitySeries.m_wireframeType != SurfaceWireframeType.None)
 						{
-							shapes = this.amydl(x, y, width, height, stepX, stepY, intensitySeries.m_lineStyleWireframe, ElvaRo.Common.InternalExtensions.InternalExtensions.amwhw(intensitySeries.m_wireframeType), steps, stepIndex, intensitySeries.m_palette.m_type == PaletteType.Gradient);
+							shapes = this.amydl(x, y, width, height, stepX, stepY, intensitySeries.m_lineStyleWireframe, ElvaRo.Common.InternalExtensions.InternalExtensions.To3DType(intensitySeries.m_wireframeType), steps, stepIndex, intensitySeries.m_palette.m_type == PaletteType.Gradient);
 						}
 					}
 				}

@@ -35,7 +35,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		m_title.m_rectDraw = RectangleRD.Empty;
 		if (view.m_mousedObject == null)
 		{
-			view.amwbe();
+			view.Initialize();
 		}
 		// The placement is cached in amxab. It is recomputed only when none exists or when this
 		// title equals view.anaby.amuyx.
@@ -46,17 +46,17 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.m_font;
 		// The measured size is cached in amvlr and reused while it is not empty.
-		if (m_title.amvlr == RectangleRD.Empty)
+		if (m_title.m_rectTextMeasured == RectangleRD.Empty)
 		{
-			m_title.amvlr = amxcp(m_title.m_strTitleText, font);
+			m_title.m_rectTextMeasured = amxcp(m_title.m_strTitleText, font);
 		}
-		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
+		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
 		PointFloat point = amxqe(titleItem, amxcp);
-		RectangleRD titleRect = new RectangleRD(point.X - m_title.amvlr.Width / 2f, point.Y - m_title.amvlr.Height / 2f, m_title.amvlr.Width, m_title.amvlr.Height);
+		RectangleRD titleRect = new RectangleRD(point.X - m_title.m_rectTextMeasured.Width / 2f, point.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
 		// anbzg keeps a whole-pixel copy of the bounds, while the fill below uses the unrounded
 		// rectangle.
 		m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
-		m_title.anbzm();
+		m_title.UpdateDrawRectWPF();
 		amxwq(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, bitmapForGradientAlphaChannel: false);
 		items.AddRange(m_title.m_shadow.amzru(titleItem));
 		if (view != null && m_title == view.m_mousedObject.Item && m_title.m_mouseHighlight != 0)
@@ -122,7 +122,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
 	private void UpdateSeriesTitleAutoPlacement(bool xAxisScrolling)
 	{
-		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.anaef.Count)
+		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.m_listItems.Count)
 		{
 			// amwyn is switched to amwkn only while locations are computed, then restored.
 			ElvaRo.Common.InternalEnums.Destination previousState = amwyn;
@@ -146,7 +146,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 		// A label with empty text takes its size from the fill bitmap instead of from measured
 		// text.
-		RectangleRD textBounds = ((!(label.m_strText != "")) ? new RectangleRD(0f, 0f, label.m_fill.Bitmap.amylr, label.m_fill.Bitmap.amyls) : amxcp(label.m_strText, label.m_textStyle.m_font));
+		RectangleRD textBounds = ((!(label.m_strText != "")) ? new RectangleRD(0f, 0f, label.m_fill.Bitmap.m_iImageWidth, label.m_fill.Bitmap.m_iImageHeight) : amxcp(label.m_strText, label.m_textStyle.m_font));
 		label.m_size.Width = textBounds.Width;
 		float width = (float)label.m_size.Width;
 		label.m_size.Height = textBounds.Height;
@@ -192,7 +192,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 				if (label.m_bLimitInsideGraphMargins)
 				{
 					// Intersects with the graph-area clip already set, so both limits apply.
-					m_rd.SetClipRect(RectangleRD.amvlm(m_rd.GetClipRect(), labelClip));
+					m_rd.SetClipRect(RectangleRD.Intersect(m_rd.GetClipRect(), labelClip));
 				}
 				else
 				{
@@ -270,12 +270,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		float halfTitleHeight = 0f;
 		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.m_font;
 		// Measures again when the cached size is empty or has zero height.
-		if (m_title.amvlr == RectangleRD.Empty || m_title.amvlr.Height == 0f)
+		if (m_title.m_rectTextMeasured == RectangleRD.Empty || m_title.m_rectTextMeasured.Height == 0f)
 		{
-			m_title.amvlr = measureText(m_title.m_strTitleText, font);
+			m_title.m_rectTextMeasured = measureText(m_title.m_strTitleText, font);
 		}
 		// The height is truncated before halving, so 21.6 gives 10.5.
-		halfTitleHeight = (int)m_title.amvlr.Height / 2f;
+		halfTitleHeight = (int)m_title.m_rectTextMeasured.Height / 2f;
 		// This range test relies on the top alignments being numbered from TopLeft to TopRight
 		// with nothing else between them. The bottom test below relies on the same ordering, so
 		// reordering ChartTitleAlignment changes which branch runs.
@@ -358,7 +358,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			}
 			else
 			{
-				titleY = m_title.amvlr.Height / 2f;
+				titleY = m_title.m_rectTextMeasured.Height / 2f;
 			}
 		}
 		else if (m_title.m_enumAlign >= ChartTitleAlignment.BottomLeft && m_title.m_enumAlign <= ChartTitleAlignment.BottomRight)
@@ -437,7 +437,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			}
 			else
 			{
-				titleY = (float)m_iClientSizeH - m_title.amvlr.Height / 2f;
+				titleY = (float)m_iClientSizeH - m_title.m_rectTextMeasured.Height / 2f;
 			}
 		}
 		else

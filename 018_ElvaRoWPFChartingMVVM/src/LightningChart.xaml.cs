@@ -25,13 +25,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             return;
         }
 
-        int num = map.andsr.Length;
+        int num = map.m_aLayers.Length;
         List<int> list = new List<int>(num);
         for (int i = 0; i < num; i++)
         {
-            if (map.andsr[i] != null)
+            if (map.m_aLayers[i] != null)
             {
-                list.Add(map.andsr[i].m_iPriority);
+                list.Add(map.m_aLayers[i].m_iPriority);
             }
         }
 
@@ -53,11 +53,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
 
             list.Clear();
-            for (int k = 0; k < map.andsr.Length; k++)
+            for (int k = 0; k < map.m_aLayers.Length; k++)
             {
-                if (map.andsr[k] != null)
+                if (map.m_aLayers[k] != null)
                 {
-                    int m_iPriority = map.andsr[k].m_iPriority;
+                    int m_iPriority = map.m_aLayers[k].m_iPriority;
                     if (m_iPriority == num3)
                     {
                         array[num2--] = k;
@@ -78,12 +78,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         for (int l = firstIndex; l <= lastIndex; l++)
         {
             int num4 = array[l];
-            if (map.andsr[num4] == null || !map.andsr[num4].m_bVisible)
+            if (map.m_aLayers[num4] == null || !map.m_aLayers[num4].m_bVisible)
             {
                 continue;
             }
 
-            ElvaRo.WPF.ChartingMVVM.Maps.MapLayer mapLayer = map.andsr[num4];
+            ElvaRo.WPF.ChartingMVVM.Maps.MapLayer mapLayer = map.m_aLayers[num4];
             bool bFill = false;
             bool flag = false;
             LineStyle lineStyle = null;
@@ -100,11 +100,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     lineStyle = map.m_landOptions.m_lineStyle;
                     break;
                 case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.River:
-                    flag = (mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer).m_lineDrawStyle != ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Hidden;
+                    flag = (mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer).m_lineDrawStyle != ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Off;
                     lineStyle = map.m_riverOptions.m_lineStyle;
                     break;
                 case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Road:
-                    flag = (mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer).m_lineDrawStyle != ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Hidden;
+                    flag = (mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer).m_lineDrawStyle != ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Off;
                     lineStyle = map.m_roadOptions.m_lineStyle;
                     break;
                 case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other:
@@ -197,12 +197,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     private void amxwj(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
     {
         // Needs both map axes and at least one background.
-        if (map == null || map.m_xAxis == null || map.m_yAxis == null || map.m_listBackground == null || map.m_listBackground.Count < 1)
+        if (map == null || map.m_axisX == null || map.m_axisY == null || map.m_listBackground == null || map.m_listBackground.Count < 1)
         {
             return;
         }
 
-        ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = map.m_xAxis;
+        ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = map.m_axisX;
         int count = map.m_listBackground.Count;
         for (int num = 0; num < count; num++)
         {
@@ -228,8 +228,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             m_Rectangle = default(ElvaRo.RenderingDefinitions.RectangleRD);
             float num2 = axisX.mtyav(mapBackground.m_dLongitudeMin);
             float num3 = axisX.mtyav(mapBackground.m_dLongitudeMax);
-            float num4 = map.m_yAxis.ValueToCoordNonDPI(mapBackground.m_dLatitudeMin);
-            float num5 = map.m_yAxis.ValueToCoordNonDPI(mapBackground.m_dLatitudeMax);
+            float num4 = map.m_axisY.ValueToCoordNonDPI(mapBackground.m_dLatitudeMin);
+            float num5 = map.m_axisY.ValueToCoordNonDPI(mapBackground.m_dLatitudeMax);
             // Normalise so the rectangle has positive width and height whatever the axis
             // direction. Y swaps the other way because num4 must end as the larger screen value.
             // Example: latitudes 10 and 50 mapped to y 300 and 100 keep num4 = 300 and num5 = 100,
@@ -261,7 +261,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             amxbd = !m_rd.IsTextureDisposed(mapBackground.m_texture);
             // The rectangle is normalised, so axis reversal is passed separately to let the image
             // be flipped.
-            m_rd.DrawTexture(mapBackground.m_texture, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.m_xAxis.m_bReversed, map.m_yAxis.m_bReversed);
+            m_rd.DrawTexture(mapBackground.m_texture, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
         }
     }
 
@@ -272,7 +272,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     {
         // The fill block also runs for the region under the mouse (map.andth) when the fill is
         // hidden, so the highlight can still be painted.
-        if ((fillVisible || (map.andth != null && region == map.andth)) && region.andzm != null)
+        if ((fillVisible || (map.andth != null && region == map.andth)) && region.m_ddDrawDataAreaCombined != null)
         {
             ElvaRo.WPF.ChartingMVVM.Fill fill = null;
             bool b_bAntialiasFill = false;
@@ -294,15 +294,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             m_rd.EnableAntiAlias(b_bAntialiasFill);
             m_rd.ClearStencil(amxbo, 0);
-            region.andzm.MarkVertexDataDirty();
-            m_rd.DrawDataAsStencil(region.andzm);
+            region.m_ddDrawDataAreaCombined.MarkVertexDataDirty();
+            m_rd.DrawDataAsStencil(region.m_ddDrawDataAreaCombined);
             // andzl flags which entries of andzk are passed to amwcp. Both arrays are read with
             // the same index, so andzk must be at least as long as andzl.
-            if (region.andzl != null && region.andzl.Length != 0)
+            if (region.m_drawDataAreaIsHole != null && region.m_drawDataAreaIsHole.Length != 0)
             {
-                for (int m = 0; m < region.andzl.Length; m++)
+                for (int m = 0; m < region.m_drawDataAreaIsHole.Length; m++)
                 {
-                    if (region.andzl[m])
+                    if (region.m_drawDataAreaIsHole[m])
                     {
                         int item = region.andzk[m];
                         m_rd.ClearDataFromStencil(item);
@@ -384,7 +384,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             m_rd.DisableStencil();
         }
 
-        if (!showLine || region.andzj.Length == 0)
+        if (!showLine || region.m_ddDrawDataBorders.Length == 0)
         {
             return;
         }
@@ -421,7 +421,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
         }
 
-        int num6 = region.andzj.Length;
+        int num6 = region.m_ddDrawDataBorders.Length;
         m_rd.EnableAntiAlias(flag);
         // The region under the mouse gets all its borders redrawn in one colour. For Lake, Land
         // and Other it is the layer's option line colour; otherwise it is the highlight colour.
@@ -432,24 +432,24 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             int num7 = amwyt.m_color.amvqd();
             if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake)
             {
-                num7 = map.m_lakeOptions.m_lineStyle.m_color.amvqd();
+                num7 = map.m_lakeOptions.m_lineStyle.m_color.ToArgb();
             }
             else if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land)
             {
-                num7 = map.m_landOptions.m_lineStyle.m_color.amvqd();
+                num7 = map.m_landOptions.m_lineStyle.m_color.ToArgb();
             }
             else if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other)
             {
-                num7 = map.m_otherOptions.m_lineStyle.m_color.amvqd();
+                num7 = map.m_otherOptions.m_lineStyle.m_color.ToArgb();
             }
 
             for (int num8 = 0; num8 < num6; num8++)
             {
-                int previousColor = m_rd.ChangeVerticeColors2D(region.andzj[num8], num7);
-                m_rd.DrawWithDrawData(region.andzj[num8]);
+                int previousColor = m_rd.ChangeVerticeColors2D(region.m_ddDrawDataBorders[num8], num7);
+                m_rd.DrawWithDrawData(region.m_ddDrawDataBorders[num8]);
                 if (previousColor != num7)
                 {
-                    m_rd.ChangeVerticeColors2D(region.andzj[num8], previousColor);
+                    m_rd.ChangeVerticeColors2D(region.m_ddDrawDataBorders[num8], previousColor);
                 }
             }
 
@@ -458,7 +458,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
         for (int num9 = 0; num9 < num6; num9++)
         {
-            m_rd.DrawWithDrawData(region.andzj[num9]);
+            m_rd.DrawWithDrawData(region.m_ddDrawDataBorders[num9]);
         }
     }
 
@@ -468,7 +468,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // Labels are drawn only for the X axis the map is bound to. The map type and optimisation
         // must also match, or m_iRenderIntensitySeriesBeforeLayerIndex must be set to something
         // other than -1.
-        if (m_map != null && ((m_map.m_mapType != 0 && m_map.m_drawOptimization == 0) || m_map.m_iRenderIntensitySeriesBeforeLayerIndex != -1) && m_map.m_xAxis == axisX)
+        if (m_map != null && ((m_map.m_mapType != 0 && m_map.m_drawOptimization == 0) || m_map.m_iRenderIntensitySeriesBeforeLayerIndex != -1) && m_map.m_axisX == axisX)
         {
             amxwm(m_map);
         }
@@ -519,13 +519,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = amxfo[i];
                     double item2 = amxfp[i];
                     int index = amxfr[i];
-                    _ = map.andsr[index];
+                    _ = map.m_aLayers[index];
                     bool flag2 = false;
                     for (int j = 0; j < num; j++)
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD placedRect = list[j];
                         double placedAngle = list2[j];
-                        if (MathRoutines.amzah(placedRect, placedAngle, rectangleRD, item2))
+                        if (MathRoutines.RectangleIntersect(placedRect, placedAngle, rectangleRD, item2))
                         {
                             flag2 = true;
                             break;
@@ -626,7 +626,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         };
         m_rd.EnableAntiAlias(b_smooth: false);
 
-        global::ElvaRo.RenderingEngine.DrawData r = m_rd.MakeLineDrawData(array, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_viewXY.m_tbMarginBorder.anaba.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+        global::ElvaRo.RenderingEngine.DrawData r = m_rd.MakeLineDrawData(array, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_viewXY.m_tbMarginBorder.anaba.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
         m_rd.DrawWithDrawData(r);
         // The line object is built on every call and released right after drawing.
         global::ElvaRo.RenderingEngine.DrawData.Dispose(r);
@@ -692,7 +692,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
             }
 
-            amxbd = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.m_texture, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.amylr, fill.m_bitmapFill.amyls, fill.m_bitmapFill.amylq, 0.0, 0f);
+            amxbd = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.m_texture, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0.0, 0f);
 
             // Filters are reset to None after the bitmap, so later textures are not sampled with
             // this fill's filter.

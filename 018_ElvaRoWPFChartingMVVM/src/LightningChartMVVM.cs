@@ -16,14 +16,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 		internal void amxku()
 		{
 			DpiHelper.DpiAware = amxbs;
-			DpiHelper.amyxl();
+			DpiHelper.UpdateDpiFromSystem();
 			amxbu = DpiHelper.DpiXFactor;
 			m_fDPIYCoeff = DpiHelper.DpiYFactor;
 			// The factors go to the renderer only when it exists; otherwise only amxbt is set and
 			// nothing is passed on.
 			if (m_rd != null)
 			{
-				m_rd.anfzz(amxbu, m_fDPIYCoeff, amxbs);
+				m_rd.SetDpiFactor(amxbu, m_fDPIYCoeff, amxbs);
 				return;
 			}
 			amxbt = true;
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// and angle 0 shift the centre 50 px right. Both shifts are truncated to whole
 				// pixels.
 				PointFloat originOffset = new PointFloat((0.5f - origin.X) * width, (origin.Y - 0.5f) * height);
-				PointFloat rotatedOffset = MathRoutines.amvkw(new PointFloat(originOffset.X, originOffset.Y), MathRoutines.DegreesAsRadians(angle));
+				PointFloat rotatedOffset = MathRoutines.Rotate(new PointFloat(originOffset.X, originOffset.Y), MathRoutines.DegreesAsRadians(angle));
 				maskCenter.X += (int)rotatedOffset.X;
 				maskCenter.Y -= (int)rotatedOffset.Y;
 				PointFloat maskOrigin = new PointFloat(0.5f, 0.5f);
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if ((uint)(gradientType - 1) <= 3u)
 				{
 					PointFloat offset = new PointFloat((0.5f - origin.X) * width, (origin.Y - 0.5f) * height);
-					PointFloat rotated = MathRoutines.amvkw(new PointFloat(offset.X, offset.Y), MathRoutines.DegreesAsRadians(angle));
+					PointFloat rotated = MathRoutines.Rotate(new PointFloat(offset.X, offset.Y), MathRoutines.DegreesAsRadians(angle));
 					center.X += (int)rotated.X;
 					center.Y -= (int)rotated.Y;
 					// The origin shift is already folded into center, so the quad is now drawn

@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 SetDefaultProperties8();
             }
-            m_iColorRenderDeviceClear = DefaultColors.ColorAppBackGround.argb();
+            m_iColorRenderDeviceClear = DefaultColors.Background.argb();
 
             m_DefaultSeriesFillStyle = new Fill(null);
 
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.PreviewKeyDown += OnPreviewKeyDown;
             this.PreviewLostKeyboardFocus += this.OnPreviewLostKeyboardFocus;
             this.PreviewKeyUp += this.OnPreviewKeyUp;
-            initialize_my_dispatchers();
+            UpdateHintText();
             CreateTimer(ref m_scalingTimer, this.OnScalingTimer, 35);
             m_listJobs = new List<JobBridge>();
             m_jobDependencies = new Dictionary<int, List<int>>();
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (axis != null)
                     {
-                        axis.VisibleLogicallyToUI(m_viewXY);
+                        axis.SetSubNodeOwners(m_viewXY);
                     }
                     if (axis != null && axis.m_bVisible && axis.m_scalingContinuation != LogicalScalingContinuationType.None)
                     {
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (axis != null)
                     {
-                        axis.VisibleLogicallyToUI(m_viewXY);
+                        axis.SetSubNodeOwners(m_viewXY);
                     }
                     if (axis != null && axis.m_bVisible && axis.m_scalingContinuation != LogicalScalingContinuationType.None)
                     {
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_renderOptions = new RenderOptionsCommon(this, settings);
             // Headless mode is applied before the options are published on the property.
-            HeadlessModeInternalChange(m_renderOptions.HeadlessMode);
+            HeadlessModeChanged(m_renderOptions.HeadlessMode);
 
 
             SetCurrentValue(ChartRenderOptionsProperty, m_renderOptions);
@@ -366,8 +366,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_fillBackground?.Dispose();
             m_fillBackground = new Fill(this);
             // Each call fills both the UI colour and the RD colour from the same default.
-            ChartTools.CalcColor(ref m_fillBackground.m_colorUI, DefaultColors.ColorAppBackGround, ref m_fillBackground.m_colorRD);
-            ChartTools.CalcColor(ref m_fillBackground.m_colorGradientUI, DefaultColors.ColorAppBackGroundGradient, ref m_fillBackground.m_colorGradientRD);
+            ChartTools.CalcColor(ref m_fillBackground.m_colorUI, DefaultColors.Background, ref m_fillBackground.m_color);
+            ChartTools.CalcColor(ref m_fillBackground.m_colorGradientUI, DefaultColors.BackgroundGradient, ref m_fillBackground.m_colorGradient);
             m_fillBackground.m_dGradientDirection = -45;
             m_fillBackground.m_enumGradientFillType = GradientFill.RadialStretched;
             // The fields are written first, then mirrored to the dependency properties so both
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     e.Reason == SessionSwitchReason.SessionLogoff ||
                     e.Reason == SessionSwitchReason.SessionLock)
                 {
-                    m_iState = DisplayState.DisplayStopped;
+                    m_deviceState = DisplayState.DisplayStopped;
                     m_tmrBackGroundUpdater?.Stop();
                 }
                 else if (e.Reason == SessionSwitchReason.ConsoleConnect ||
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                          e.Reason == SessionSwitchReason.SessionLogon ||
                          e.Reason == SessionSwitchReason.SessionUnlock)
                 {
-                    m_iState = DisplayState.DisplayStarted;
+                    m_deviceState = DisplayState.DisplayStarted;
                     // The engine is resumed before the chart restarts its own rendering.
                     m_rd?.ResumeRendering(0);
                     RestartRendering();
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (this.m_chartType == ActiveView.ViewXY && m_viewXY != null)
             {
-                this.m_viewXY.AddMaxMinIndicators();
+                this.m_viewXY.ResetViewPanAndRotateState();
             }
             else if (this.m_chartType == ActiveView.View3D || this.m_chartType == ActiveView.ViewPie3D)
             {
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public string RTK(string sProvider)
         {
             int _licenseState = -1;
-            QueryLicenseState(out _licenseState);
+            CheckLicense(out _licenseState);
             // Any license state other than 0 returns an empty string without making a request.
             if (_licenseState != 0) { return ""; }
 
@@ -596,17 +596,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ResetRenderTimer();
                 // The display state changes only if the engine confirms the front buffer is
                 // available now. The visual is invalidated either way.
-                if (m_rd.IsFrontBufferAvailable())
+                if (m_rd.IsReadyForDrawing())
                 {
-                    m_iState = DisplayState.DisplayFrontBufferReady;
+                    m_deviceState = DisplayState.DisplayFrontBufferReady;
                 }
                 InvalidateVisual();
             }
             else if (appMessage.m_messageType == RenderingEngine.RenderingEngineBase.EngineMessageType.FrontBufferNotAvailable)
             {
-                if (!m_rd.IsFrontBufferAvailable())
+                if (!m_rd.IsReadyForDrawing())
                 {
-                    m_iState = DisplayState.DisplayStopped;
+                    m_deviceState = DisplayState.DisplayStopped;
                     m_tmrBackGroundUpdater?.Stop();
                 }
                 InvalidateVisual();
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_fillBackground = fillBackground;
             if (m_fillBackground != null)
             {
-                m_fillBackground.VisibleLogicallyToUI(this);
+                m_fillBackground.SetSubNodeOwners(this);
             }
         }
 
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_title = titleStyle;
             if (m_title != null)
             {
-                m_title.VisibleLogicallyToUI(this);
+                m_title.SetSubNodeOwners(this);
             }
             InvalidateTitleLayout();
         }
@@ -776,9 +776,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // runs, so the active view references the new object.
                 try
                 {
-                    m_viewXY.ApplyPendingUpdates();
-                    m_viewXY.VisibleLogicallyToUI(this);
-                    AttachViewToSourcesAndDepList(false);
+                    m_viewXY.Initialize();
+                    m_viewXY.SetSubNodeOwners(this);
+                    FreeDrawData(false);
                 }
                 catch
                 {
@@ -804,9 +804,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 try
                 {
-                    m_viewPolar.ApplyPendingUpdates();
-                    m_viewPolar.VisibleLogicallyToUI(this);
-                    AttachViewToSourcesAndDepList(false);
+                    m_viewPolar.Initialize();
+                    m_viewPolar.SetSubNodeOwners(this);
+                    FreeDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -832,9 +832,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 try
                 {
-                    m_viewSmith.ApplyPendingUpdates();
-                    m_viewSmith.VisibleLogicallyToUI(this);
-                    AttachViewToSourcesAndDepList(false);
+                    m_viewSmith.Initialize();
+                    m_viewSmith.SetSubNodeOwners(this);
+                    FreeDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -860,9 +860,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 try
                 {
-                    m_view3D.ApplyPendingUpdates();
-                    m_view3D.VisibleLogicallyToUI(this);
-                    AttachViewToSourcesAndDepList(false);
+                    m_view3D.Initialize();
+                    m_view3D.SetSubNodeOwners(this);
+                    FreeDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -887,9 +887,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 try
                 {
-                    m_viewPie3D.ApplyPendingUpdates();
-                    m_viewPie3D.VisibleLogicallyToUI(this);
-                    AttachViewToSourcesAndDepList(false);
+                    m_viewPie3D.Initialize();
+                    m_viewPie3D.SetSubNodeOwners(this);
+                    FreeDrawData(false);
                 }
                 catch (Exception)
                 {
@@ -948,9 +948,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     (m_rd as HardwareRenderingEngine).QLAA = (m_activeView is View2D ? m_renderOptions.m_LineAAType2D : m_renderOptions.m_LineAAType3D) == LineAntiAliasingType.QLAA;
                 }
-                initialize_my_dispatchers();
+                UpdateHintText();
                 KickRenderScheduler();
-                if (m_gdiEngineHost != null)
+                if (m_rdGDI != null)
                 {
                     // Clip optimisation is turned off for round views.
                     m_reGDI.AllowClipOptimization = !(m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase);
@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             finally
             {
-                AttachViewToSourcesAndDepList(false);
+                FreeDrawData(false);
                 EndUpdateChange(true);
             }
         }
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                m_chartOptions.VisibleLogicallyToUI(this);
+                m_chartOptions.SetSubNodeOwners(this);
             }
         }
 
@@ -1012,11 +1012,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_renderOptions.HeadlessMode != m_bHeadlessMode)
                 {
-                    HeadlessModeInternalChange(m_renderOptions.HeadlessMode);
+                    HeadlessModeChanged(m_renderOptions.HeadlessMode);
                 }
                 // Clearing this flag makes the new options get applied to the render device again.
                 m_renderOptions.m_bRenderOptionsAlreadySetToDevice = false;
-                m_renderOptions.VisibleLogicallyToUI(this);
+                m_renderOptions.SetSubNodeOwners(this);
             }
             else
             {
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the swap, so the switch leaves it unchanged.
                 var _state = m_updateState;
                 SehDisableRenderTrace(DisplayLockType.Downgrade);
-                AttachViewToSourcesAndDepList(true);
+                FreeDrawData(true);
                 m_OrgEngine = m_rd;
                 m_rd = m_reGDI;
                 UpdateDataBoundaries();
@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     SehDisableRenderTrace(DisplayLockType.Downgrade);
-                    AttachViewToSourcesAndDepList(true);
+                    FreeDrawData(true);
                     m_rd = m_OrgEngine;
                     m_OrgEngine = null;
                     UpdateDataBoundaries();
@@ -1271,8 +1271,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rectTitle = null;
             if (m_title != null)
             {
-                m_title.m_rectTitleArea = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-                m_title.fTitleFontHeight = -1;
+                m_title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                m_title.m_fAxisTitleSize = -1;
             }
         }
     }

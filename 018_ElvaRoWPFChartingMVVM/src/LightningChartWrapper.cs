@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     TransformInfo info = null;
 
                     // Calculate transform for interpolation for border if on device and bans
-                    bool usingOnDeviceRenderingPlatform = currentBarSeries.ancwk != null;
+                    bool usingOnDeviceRenderingPlatform = currentBarSeries.m_aClipAreas != null;
                     if (usingOnDeviceRenderingPlatform)
                     {
                         info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // plot width. For example, plot left 50 and width 400 with
                                 // yGraphTop 120 and height 80 give (50, 120, 400, 80).
                                 RectangleRD tmpRenderRect = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
-                                tmpRenderRect.amvlm(plottingScreenRect);
+                                tmpRenderRect.Intersect(plottingScreenRect);
 
                                 m_rd.SetClipRect(tmpRenderRect);
                                 if (usingOnDeviceRenderingPlatform)
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Calculate transform for interpolation for band fill and border if on device and bars
                     TransformInfo info = null;
-                    bool usingOnDeviceRenderingPlatform = currentBarSeries.ancwk != null;
+                    bool usingOnDeviceRenderingPlatform = currentBarSeries.m_aClipAreas != null;
                     if (usingOnDeviceRenderingPlatform)
                     {
                         info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
@@ -309,9 +309,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 < barsInSeriesCount)
                     {
                         bool highlightChanged = currentBarSeries.IsHighlighted();
-                        _ = currentBarSeries.amzdr;
+                        _ = currentBarSeries.m_colorBorder;
                         if (highlightChanged)
-                            currentBarSeries.amzdr.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+                            currentBarSeries.m_colorBorder.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 
 
                         currentBarSeries.amyys = highlightChanged;
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // drawing.
                         ColorRD color = currentBarSeries.m_fill.m_color;
                         ColorRD Color2 = currentBarSeries.m_fill.m_colorGradient;
-                        ColorRD colorInImageFill = currentBarSeries.m_fill.m_bitmapFill.amylq;
+                        ColorRD colorInImageFill = currentBarSeries.m_fill.m_bitmapFill.m_imageTintColor;
                         double gradientFillAngle = currentBarSeries.m_fill.m_dGradientDirection;
                         GradientFill enumGradientFillType = currentBarSeries.m_fill.m_enumGradientFillType;
 
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (enumAxesLayout == YAxesLayout.Stacked || enumAxesLayout == YAxesLayout.Segmented)
                             {
                                 RectangleRD tmpRenderRect = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
-                                tmpRenderRect.amvlm(plottingScreenRect);
+                                tmpRenderRect.Intersect(plottingScreenRect);
 
                                 m_rd.SetClipRect(tmpRenderRect);
                                 if (usingOnDeviceRenderingPlatform)
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         // Plot bar borders
-                        amxze(currentBarSeries.m_barRenderingData.amzoh, currentBarSeries.m_barRenderingData.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.amzdr, usingOnDeviceRenderingPlatform);
+                        amxze(currentBarSeries.m_barRenderingData.amzoh, currentBarSeries.m_barRenderingData.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.m_colorBorder, usingOnDeviceRenderingPlatform);
 
                         // Finish (reset) rendering transform if used:
                         if (usingOnDeviceRenderingPlatform)
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             continue;
 
                         // Decide label font for bar, during render
-                        Font labelFont = currentBarSeries.m_labelStyle.m_font;
+                        HighLowSeriesTitle labelFont = currentBarSeries.m_labelStyle.m_font;
 
                         // Check what label sizing calc to be used for this bar
                         if (currentBarSeries.m_aValues[valsIndex].amzis == ElvaRo.RenderingDefinitions.RectangleRD.Empty ||
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // and axis reversal. For example, BarTop on a non-reversed axis with
                             // value -3 gives bTop false, so the label is anchored at the bar's
                             // lower screen edge. Other stacking modes look only at axis reversal.
-                            if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Regular ||
+                            if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Points ||
                                 m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
                             {
                                 bTop = currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && ((!currentBarSeries.m_axisY.m_bReversed && 0 <= value) || (currentBarSeries.m_axisY.m_bReversed && value < 0))
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // Every stacking mode except Regular defers these labels to the final
                             // pass after all bars on this Y axis.
-                            bOutOfClippingRectTest = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.Regular;
+                            bOutOfClippingRectTest = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.Points;
 
                             if (bTop)
                             {
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     (enumAxesLayout == YAxesLayout.Stacked || enumAxesLayout == YAxesLayout.Segmented))
                                 {
                                     RectangleRD tmpRenderRectAlsoOnBar = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
-                                    tmpRenderRectAlsoOnBar.amvlm(plottingScreenRect);
+                                    tmpRenderRectAlsoOnBar.Intersect(plottingScreenRect);
                                     m_rd.SetClipRect(tmpRenderRectAlsoOnBar);
                                 }
                                 else
@@ -863,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         var zeroPositionRect = zeroPositionRenderRects[i];
 
                         TransformInfo info = null;
-                        bool usingOnDeviceRenderingPlatform = currentBarSeries.ancwk != null;
+                        bool usingOnDeviceRenderingPlatform = currentBarSeries.m_aClipAreas != null;
                         if (usingOnDeviceRenderingPlatform)
                         {
                             // The transform is rebuilt for each deferred label because the one
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (enumAxesLayout == YAxesLayout.Stacked || enumAxesLayout == YAxesLayout.Segmented)
                             {
                                 RectangleRD tmpRenderRect = new RectangleRD(plottingScreenRect.Left, yGraphTop, plottingScreenRect.Width, yGraphHeight);
-                                tmpRenderRect.amvlm(plottingScreenRect);
+                                tmpRenderRect.Intersect(plottingScreenRect);
 
                                 m_rd.SetClipRect(tmpRenderRect);
                             }

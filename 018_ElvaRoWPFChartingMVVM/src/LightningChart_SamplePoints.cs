@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Example: 602 available pixels and labelMaxHeight 20 give fitCount 30. With
                 // iMajTick 75 the interval is 75 / 30 + 1 = 3.
-                int fitCount = (this.m_iClientSizeW - this.m_iMarginLeft - this.amxgi + 2) / labelMaxHeight;
+                int fitCount = (this.m_iClientSizeW - this.m_iMarginLeft - this.m_iMarginRight + 2) / labelMaxHeight;
                 // At least one label must be assumed to fit.
                 if (fitCount < 1)
                 {
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueY;
             axisY.CoordToValueNonDPI(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
             // The highlight colour replaces amvlw only for the title held in anaby.amuyx, and only
             // when highlighting is enabled.
             if (title == this.m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.TitleMouseHighlight.None)
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueY;
             axisY.CoordToValueNonDPI(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
             // The title goes into both lists. Its shadows go only into list_isoTitles.
             list_yAxisTitles.Add(titleText);
             list_isoTitles.AddRange(title.m_shadow.amzru(titleText));
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     top = axisY.ValueToCoordNonDPI((double)title.m_pointMouseMoveValuePosition.Y);
                 }
-                title.amzcf = top / (float)(this.m_iClientSizeH - this.m_viewXY.m_iMarginBottom);
+                title._itemDragOffsetY0 = top / (float)(this.m_iClientSizeH - this.m_viewXY.m_iMarginBottom);
                 if (axisX == null && this.m_viewXY.m_listXAxes != null && 0 < this.m_viewXY.m_listXAxes.Count)
                 {
                     axisX = this.m_viewXY.m_listXAxes[0];
@@ -441,33 +441,33 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // amzcb is the position as a fraction of the left margin. Example: left 30
                     // with margin 60 gives 0.5, so x = 30 - half the title width.
-                    title.amzcb = left / (float)this.m_viewXY.m_iMarginLeft;
+                    title._itemDragOffsetX0 = left / (float)this.m_viewXY.m_iMarginLeft;
                     title.amzcc = true;
-                    pointFloat = new PointFloat(title.amzcb * (float)this.m_viewXY.m_iMarginLeft - title.amvlr.Width / 2f, top);
+                    pointFloat = new PointFloat(title._itemDragOffsetX0 * (float)this.m_viewXY.m_iMarginLeft - title.m_rectTextMeasured.Width / 2f, top);
                 }
                 else if ((float)(this.m_iClientSizeW - this.m_viewXY.m_iMarginRight) < left)
                 {
                     // Example: amwza 800, right margin 100 and left 750 give offset 50 and amzcb
                     // 0.5, so x = 750 - half the title width.
                     float offset = left - (float)this.m_iClientSizeW + (float)this.m_viewXY.m_iMarginRight;
-                    title.amzcb = offset / (float)this.m_viewXY.m_iMarginRight;
+                    title._itemDragOffsetX0 = offset / (float)this.m_viewXY.m_iMarginRight;
                     title.amzcd = true;
-                    pointFloat = new PointFloat((float)this.m_iClientSizeW - (float)this.m_viewXY.m_iMarginRight + title.amzcb * (float)this.m_viewXY.m_iMarginRight - title.amvlr.Width / 2f, top);
+                    pointFloat = new PointFloat((float)this.m_iClientSizeW - (float)this.m_viewXY.m_iMarginRight + title._itemDragOffsetX0 * (float)this.m_viewXY.m_iMarginRight - title.m_rectTextMeasured.Width / 2f, top);
                 }
                 else if (boundToSeries)
                 {
-                    pointFloat = new PointFloat(axisX.mtyav((double)title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2f, top);
+                    pointFloat = new PointFloat(axisX.mtyav((double)title.m_pointMouseMoveValuePosition.X, false, null) - title.m_rectTextMeasured.Width / 2f, top);
                 }
                 else
                 {
-                    pointFloat = new PointFloat(left - title.amvlr.Width / 2f, top);
+                    pointFloat = new PointFloat(left - title.m_rectTextMeasured.Width / 2f, top);
                 }
             }
             // Any angle that is not a multiple of 360 adds back half the width and centres
             // horizontally.
             if (title.m_dAngle % 360.0 != 0.0)
             {
-                pointFloat.X += title.amvlr.Width / 2f;
+                pointFloat.X += title.m_rectTextMeasured.Width / 2f;
                 horizontal = Alignment.Center;
             }
             else

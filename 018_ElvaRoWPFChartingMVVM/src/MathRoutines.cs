@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             startPoint.Y < rect.Y && endPoint.Y < rect.Y ||
             rect.Right < startPoint.X && rect.Right < endPoint.X ||
             rect.Bottom < startPoint.Y && rect.Bottom < endPoint.Y ||
-            rect.IsPointInsideEdges(startPoint) && rect.IsPointInsideEdges(endPoint))
+            rect.Contains(startPoint) && rect.Contains(endPoint))
             return pts;
           RenderingDefinitions.PointFloat intersection;
           RenderingDefinitions.PointFloat ptStart = new RenderingDefinitions.PointFloat(rect.X, rect.Y), ptEnd = new RenderingDefinitions.PointFloat(rect.Right, rect.Y);

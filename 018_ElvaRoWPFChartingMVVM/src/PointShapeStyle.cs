@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // This overrides the Shape default to Rectangle for PointShapeStyle only. The static
             // constructor runs once, before the first instance is made.
-            ShapeProperty.OverrideMetadata(typeof(PointShapeStyle), new PropertyMetadata(Shape.Rectangle, onPropertyChanged));
+            ShapeProperty.OverrideMetadata(typeof(PointShapeStyle), new PropertyMetadata(Shape.Rectangle, OnShapeChanged));
         }
 
         void onConstruct()

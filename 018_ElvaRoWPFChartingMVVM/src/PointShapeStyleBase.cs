@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Updates the UI and rendering copies of the color together, so the two never diverge.
-            ChartTools.SetColor(ref _this.m_color1UI, newColor, ref _this.m_color1RD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_color1UI, newColor, ref _this.m_color1RD);
             _this.InvalidateChart();
         }
 
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            ChartTools.SetColor(ref _this.m_color2UI, newColor, ref _this.m_color2RD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_color2UI, newColor, ref _this.m_color2RD);
             _this.InvalidateChart();
         }
 
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            ChartTools.SetColor(ref _this.m_color3UI, newColor, ref _this.m_color3RD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_color3UI, newColor, ref _this.m_color3RD);
             _this.InvalidateChart();
         }
 
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            ChartTools.SetColor(ref _this.m_colorBorderUI, newColor, ref _this.m_colorBorderRD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_colorBorderUI, newColor, ref _this.m_colorBorderRD);
             _this.InvalidateChart();
         }
 
@@ -954,7 +954,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            ChartTools.SetColor(ref _this.m_colorBitmapImageTintUI, newColor, ref _this.m_colorBitmapImageTintRD);
+            ChartTools.SetColorAndUpdateColorRD(ref _this.m_colorBitmapImageTintUI, newColor, ref _this.m_colorBitmapImageTintRD);
             _this.InvalidateChart();
         }
 

@@ -363,7 +363,7 @@ internal class PrintAsyncUtil : IDisposable
         m_fillChart = m_chart.m_fillBackground;
         // The original fill is unhashed so that it drops out of change tracking while it is set
         // aside. It is not disposed, because it is put back later.
-        m_fillChart.Unhash();
+        m_fillChart.FreeDrawData();
         m_chart.m_fillBackground = whiteFill;
         m_chart.SetCurrentValue(LightningChart.ChartBackgroundProperty, whiteFill);
       }
@@ -376,7 +376,7 @@ internal class PrintAsyncUtil : IDisposable
         whiteFill.m_colorGradient = ColorRD.White;
         whiteFill.m_dGradientDirection = 0;
         m_fillGraph = m_chart.m_viewXY.m_fillGraph;
-        m_fillGraph.Unhash();
+        m_fillGraph.FreeDrawData();
         m_chart.m_viewXY.m_fillGraph = whiteFill;
         m_chart.m_viewXY.SetCurrentValue(View2D.GraphBackgroundProperty, whiteFill);
       }
@@ -462,7 +462,7 @@ internal class PrintAsyncUtil : IDisposable
     m_chart.UpdateDataStructures();
 
     // set back original backgrounds
-    if(m_fillGraph != null && m_fillGraph.m_bDisposed == false)
+    if(m_fillGraph != null && m_fillGraph.IsDisposed == false)
     {
       DebugTools.Assert(m_chart.m_viewXY.m_fillGraph != m_fillGraph, tastd.anfys(88921));
       Fill fillReplaced = m_chart.m_viewXY.m_fillGraph != m_fillGraph ? m_chart.m_viewXY.m_fillGraph : null;
@@ -472,7 +472,7 @@ internal class PrintAsyncUtil : IDisposable
       m_chart.m_viewXY.SetCurrentValue(View2D.GraphBackgroundProperty, m_fillGraph);
       m_fillGraph = null;
     }
-    if(m_fillChart != null && m_fillChart.m_bDisposed == false)
+    if(m_fillChart != null && m_fillChart.IsDisposed == false)
     {
       DebugTools.Assert(m_chart.m_fillBackground != m_fillChart, tastd.anfys(88921));
       Fill fillReplaced = m_chart.m_fillBackground != m_fillChart ? m_chart.m_fillBackground : null;

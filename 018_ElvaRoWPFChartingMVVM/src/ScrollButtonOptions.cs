@@ -110,8 +110,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             this.m_symbol = new PointShapeStyle(this);
 
-            ChartTools.SetAndFreeze(ref this.m_symbol.m_color1, ColorRD.Orange, ref this.m_symbol.m_color1UI);
-            ChartTools.SetAndFreeze(ref this.m_symbol.m_color2, ColorRD.Black, ref this.m_symbol.m_color2UI);
+            ChartTools.SetAndFreeze(ref this.m_symbol.m_color1RD, ColorRD.Orange, ref this.m_symbol.m_color1UI);
+            ChartTools.SetAndFreeze(ref this.m_symbol.m_color2RD, ColorRD.Black, ref this.m_symbol.m_color2UI);
             ChartTools.SetAndFreeze(ref this.m_symbol.m_color3, ColorRD.White, ref this.m_symbol.m_color3UI);
             this.m_symbol.m_enumLinearGradientDirection = Direction.Right;
             this.m_symbol.m_enumGradientFill = GradientFillPoint.Edge;
@@ -120,8 +120,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_symbol.m_dHeight = 10;
             this.m_symbol.m_dWidth = this.m_dWidth;
 
-            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, this.m_symbol.m_color1.WPFColor);
-            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, this.m_symbol.m_color2.WPFColor);
+            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, this.m_symbol.m_color1RD.WPFColor);
+            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, this.m_symbol.m_color2RD.WPFColor);
             this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color3Property, this.m_symbol.m_color3.WPFColor);
             this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.LinearGradientDirectionProperty, this.m_symbol.m_enumLinearGradientDirection);
             this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.GradientFillProperty, this.m_symbol.m_enumGradientFill);
@@ -297,8 +297,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected void OnDeserialized(StreamingContext context)
         {
 
-            this.m_symbol.m_color1 = ChartTools.GetTranslation(this.m_symbol.m_color1UI);
-            this.m_symbol.m_color2 = ChartTools.GetTranslation(this.m_symbol.m_color2UI);
+            this.m_symbol.m_color1RD = ChartTools.GetTranslation(this.m_symbol.m_color1UI);
+            this.m_symbol.m_color2RD = ChartTools.GetTranslation(this.m_symbol.m_color2UI);
             this.m_symbol.m_color3 = ChartTools.GetTranslation(this.m_symbol.m_color3UI);
 
         }

@@ -276,8 +276,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // with a border width of 1.
             this.m_buttonShape = new PointShapeStyle(this);
 
-            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color1, ColorRD.FromArgb(240, 240, 240), ref this.m_buttonShape.m_color1UI);
-            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color2, ColorRD.FromArgb(100, 100, 100), ref this.m_buttonShape.m_color2UI);
+            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color1RD, ColorRD.FromArgb(240, 240, 240), ref this.m_buttonShape.m_color1UI);
+            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color2RD, ColorRD.FromArgb(100, 100, 100), ref this.m_buttonShape.m_color2UI);
             ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color3, ColorRD.White, ref this.m_buttonShape.m_color3UI);
             this.m_buttonShape.m_enumLinearGradientDirection = Direction.Down;
             this.m_buttonShape.m_enumGradientFill = GradientFillPoint.Linear;
@@ -286,8 +286,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_buttonShape.m_dWidth = 10;
             this.m_buttonShape.m_dBorderWidth = 1;
 
-            SetCurrentValue(ScrollThumbOptions.Color1Property, this.m_buttonShape.m_color1.WPFColor);
-            SetCurrentValue(ScrollThumbOptions.Color2Property, this.m_buttonShape.m_color2.WPFColor);
+            SetCurrentValue(ScrollThumbOptions.Color1Property, this.m_buttonShape.m_color1RD.WPFColor);
+            SetCurrentValue(ScrollThumbOptions.Color2Property, this.m_buttonShape.m_color2RD.WPFColor);
             SetCurrentValue(ScrollThumbOptions.LinearGradientDirectionProperty, this.m_buttonShape.m_enumLinearGradientDirection);
             SetCurrentValue(ScrollThumbOptions.GradientFillProperty, this.m_buttonShape.m_enumGradientFill);
             // m_style is pushed as it stands. OnStyleChanged compares it with itself and returns,
@@ -305,8 +305,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Rebuilds the three ColorRD values from their stored WPF colours after
             // deserialization.
-            this.m_buttonShape.m_color1 = ChartTools.GetTranslation(this.m_buttonShape.m_color1UI);
-            this.m_buttonShape.m_color2 = ChartTools.GetTranslation(this.m_buttonShape.m_color2UI);
+            this.m_buttonShape.m_color1RD = ChartTools.GetTranslation(this.m_buttonShape.m_color1UI);
+            this.m_buttonShape.m_color2RD = ChartTools.GetTranslation(this.m_buttonShape.m_color2UI);
             this.m_buttonShape.m_color3 = ChartTools.GetTranslation(this.m_buttonShape.m_color3UI);
             
         }
@@ -361,22 +361,22 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             ScrollThumbOptions sbtop = (ScrollThumbOptions)o;
             ColorRD newValue = ((System.Windows.Media.Color)e.NewValue).PlatformColor;
-            if (sbtop.m_buttonShape.m_color1 == newValue)
+            if (sbtop.m_buttonShape.m_color1RD == newValue)
             {
                 return;
             }
-            sbtop.m_buttonShape.m_color1 = newValue;
+            sbtop.m_buttonShape.m_color1RD = newValue;
             sbtop.InvalidateChart(0, null);
         }
         internal static void OnColorChanged2(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             ScrollThumbOptions sbtop = (ScrollThumbOptions)o;
             ColorRD newValue = ((System.Windows.Media.Color)e.NewValue).PlatformColor;
-            if (sbtop.m_buttonShape.m_color2 == newValue)
+            if (sbtop.m_buttonShape.m_color2RD == newValue)
             {
                 return;
             }
-            sbtop.m_buttonShape.m_color2 = newValue;
+            sbtop.m_buttonShape.m_color2RD = newValue;
             sbtop.InvalidateChart(0, null);
         }
 
@@ -418,11 +418,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             ScrollThumbOptions sbtop = (ScrollThumbOptions)o;
             ColorRD newValue = ((System.Windows.Media.Color)e.NewValue).PlatformColor;
-            if (sbtop.m_buttonShape.m_color4 == newValue)
+            if (sbtop.m_buttonShape.m_colorBorder == newValue)
             {
                 return;
             }
-            sbtop.m_buttonShape.m_color4 = newValue;
+            sbtop.m_buttonShape.m_colorBorder = newValue;
             sbtop.InvalidateChart(0, null);
         }
 

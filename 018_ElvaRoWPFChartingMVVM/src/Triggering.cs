@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The major grid colour is orange at alpha 160. The minor grid uses alpha 50, so it
 			// draws fainter.
 			ChartTools.CalcGradientColors(
-				ref m_staticXGridMajorOptions.m_colorRD, ColorRD.FromArgb(160, ColorRD.Orange),
+				ref m_staticXGridMajorOptions.m_color, ColorRD.FromArgb(160, ColorRD.Orange),
 				ref m_staticXGridMajorOptions.m_colorUI);
 
 			// SetCurrentValue mirrors the backing fields into the dependency properties without
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.PatternProperty, m_staticXGridMajorOptions.m_enumPattern);
 			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.PatternScaleProperty, m_staticXGridMajorOptions.m_iPatternScale);
 			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.VisibleProperty, m_staticXGridMajorOptions.m_bVisible);
-			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.ColorProperty, ColorConversion.ToColor(m_staticXGridMajorOptions.m_colorRD));
+			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.ColorProperty, ColorConversion.ToColor(m_staticXGridMajorOptions.m_color));
 
 			// Publishing the new grid runs the change callback. That callback returns early
 			// because the field already holds this instance.
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMinorOptions.m_iPatternScale = 1;
 			m_staticXGridMinorOptions.m_bVisible = false;
 			ChartTools.CalcGradientColors(
-				ref m_staticXGridMinorOptions.m_colorRD, ColorRD.FromArgb(50, ColorRD.Orange),
+				ref m_staticXGridMinorOptions.m_color, ColorRD.FromArgb(50, ColorRD.Orange),
 				ref m_staticXGridMinorOptions.m_colorUI);
 
 			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.BehindProperty, m_staticXGridMinorOptions.m_bBehind);
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.PatternProperty, m_staticXGridMinorOptions.m_enumPattern);
 			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.PatternScaleProperty, m_staticXGridMinorOptions.m_iPatternScale);
 			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.VisibleProperty, m_staticXGridMinorOptions.m_bVisible);
-			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.ColorProperty, ColorConversion.ToColor(m_staticXGridMinorOptions.m_colorRD));
+			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.ColorProperty, ColorConversion.ToColor(m_staticXGridMinorOptions.m_color));
 
 			SetCurrentValue(StaticMinorXGridOptionsProperty, m_staticXGridMinorOptions);
 		}
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Only series deriving from SeriesBaseXY can be searched, because the data view check
 			// needs that type.
 			SeriesBaseXY series = m_oTriggerLineSeries as SeriesBaseXY;
-			if (series == null || series.m_oDataView == null)
+			if (series == null || series.m_axisY == null)
 				return false;
 
 			double axisXLen = this.m_oAxisX.m_dMaximum - this.m_oAxisX.m_dMinimum;

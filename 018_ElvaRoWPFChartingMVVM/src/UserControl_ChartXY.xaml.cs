@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     PointFloat[] minorTicks = checkGridValidity(minorTickCoords, axisLeft, axisRight);
                     PointLineShape minorShape = m_pathShape.CreateLineShape(DrawGridLines(minorTicks, true, axis.m_minorGrid), true,
-                        1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_minorGrid.m_color.ToArgb(), GraphicsLayer.Default, true, false);
+                        1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_minorGrid.m_color.ToArgb(), LineDrawDataType.Undefined, true, false);
 
                     // Stencil to the segment rectangle so the minor grid paints only inside it. It
                     // stays active until EndStencil after the draw.
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     PointFloat[] minorStep2 = checkGridValidity(minorTickCoords, m_iMarginLeft, m_iWidth - m_iMarginRight);
 
                     PointLineShape minorShape = m_pathShape.CreateLineShape(minorStep2, true,
-                        1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_minorTickStyle.m_color.ToArgb(), GraphicsLayer.Default, true, false);
+                        1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_minorTickStyle.m_color.ToArgb(), LineDrawDataType.Undefined, true, false);
 
                     m_pathShape.DrawShape(minorShape, true);
                     minorShape.Dispose();
@@ -881,11 +881,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Custom ticks pass per-tick widths and receive the shape through ref. It
                         // can stay null, hence the check before Dispose.
-                        m_pathShape.CreateLineShape(checkedMajorStep2, true, 1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, 0, GraphicsLayer.Default, true, false, customAxisWidths, ref majorShape);
+                        m_pathShape.CreateLineShape(checkedMajorStep2, true, 1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, 0, LineDrawDataType.Undefined, true, false, customAxisWidths, ref majorShape);
                     }
                     else
                     {
-                        majorShape = m_pathShape.CreateLineShape(checkedMajorStep2, true, 1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_majorTickStyle.m_color.ToArgb(), GraphicsLayer.Default, true, false);
+                        majorShape = m_pathShape.CreateLineShape(checkedMajorStep2, true, 1f, LineTriplet.LineListTriplet, 1, LineBlendMode.Alpha, axis.m_majorTickStyle.m_color.ToArgb(), LineDrawDataType.Undefined, true, false);
                     }
 
 
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.m_title.m_rectBounds = m_txtMeasurer.Invoke(axis.m_title.m_strTitleText, font);
 
                     RectangleRD out_rect = new RectangleRD(offset.X - axis.m_title.m_rectBounds.Width / 2, offset.Y - axis.m_title.m_rectBounds.Height / 2, axis.m_title.m_rectBounds.Width, axis.m_title.m_rectBounds.Height);
-                    DrawBackground(out_rect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_title.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_colorLight, axis.m_title.m_border.m_colorDark);
+                    DrawBackground(out_rect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_title.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2);
                     axis.m_title.m_rectBounds = orig;
                 }
 
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.m_units.m_rectBounds = m_txtMeasurer.Invoke(axis.m_units.m_strTitleText, font);
 
                     RectangleRD outRect = new RectangleRD(pos.X - axis.m_units.m_rectBounds.Width / 2, pos.Y - axis.m_units.m_rectBounds.Height / 2, axis.m_units.m_rectBounds.Width, axis.m_units.m_rectBounds.Height);
-                    DrawBackground(outRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_units.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_colorLight, axis.m_units.m_border.m_colorDark);
+                    DrawBackground(outRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_units.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2);
                     axis.m_units.m_rectBounds = orig;               
                 }
             }

@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // state change on an item that is not highlighted is not reported.
                 if (this is HighlightingItemBase)
                 {
-                    if (((HighlightingItemBase)this).Highlight != HighlightState.None)
+                    if (((HighlightingItemBase)this).Highlight != Highlight.None)
                         return true;
                     else
                         return false;

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					SurfaceSeries3DBase surface = rbiko as SurfaceSeries3DBase;
 					// A reversed axis appends an extra step at MinValue. In bands mode every color
 					// then shifts up one slot, so each band takes the color of the step below it.
-					if( (surface.rbmov != null) && surface.rbmov.m_bReversed) {
+					if( (surface.m_axisY != null) && surface.m_axisY.m_bReversed) {
 						PointDouble3D pt = new PointDouble3D( 0, this.m_dMinValue, 0);
 						maxValue = (surface.rbiko as View3D).rbmtx(pt.X, pt.Y, pt.Z, surface).Y;
 						PaletteStep ps = new PaletteStep(this);
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							// Linear blend percentage between the surrounding steps. Example:
 							// steps at 25 and 50 with value 30 give (30-25)/(50-25)*100 = 20.
 							double num = (value-rblhf[i-1].m_dMaxValue)/(rblhf[i].m_dMaxValue-rblhf[i-1].m_dMaxValue) * 100;
-							color = tawak.rbhuy(rblhf[i-1].m_color.rbhbi(rblhf[i].m_color, num));
+							color = tawak.rbhuy(rblhf[i-1].m_color.CalculateGradient(rblhf[i].m_color, num));
 							return true;
 						}
 						else {
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// false.
 				color = rblhf[count-1].m_colorUI;
 			}
-			else if( m_type == PaletteType.Default ) {
+			else if( m_type == PaletteType.Uniform ) {
 				for (int i=0; i<count; i++) {
 					if(value <= rblhf[i].m_dMaxValue){
 						color = rblhf[i].m_colorUI;

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		internal override void muegk(ChartNode node) {
 			// The bar is removed from the chart's vertical scroll bar list only when rbfhb is set
 			// and the owner chain is complete.
-			if( rbfhb && (rbiko != null) && (rbiko.Chart != null) && (rbiko.Chart.m_listVerticalScrollBars != null) ) {
+			if( m_bIsDisposedByOwner && (rbiko != null) && (rbiko.Chart != null) && (rbiko.Chart.m_listVerticalScrollBars != null) ) {
 				rbiko.Chart.m_listVerticalScrollBars.Remove( (VerticalScrollBar)node );
 			}
 		}

@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 font.UpdateHeight();
 
                 UpdateParentFonts(font);
-                font.NotifyChanged(0u, null);
+                font.InvalidateChart(0u, null);
             }
         }
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             x.m_strSizeDescriptor = newsize.ToString("F2");
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -321,12 +321,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (x.Parent is Titles.TitleBase)
             {
                 Titles.TitleBase title = x.Parent as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
-                title.m_fontXREx = RenderFontHelper.CreateRenderFont(title.m_fontRef);
+                title.m_font = RenderFontHelper.CreateRenderFont(title.m_fontRef);
                 // -1 marks the height as unknown so it is measured again.
-                title.m_fHeight = -1f;  // undefined
+                title.m_fCachedSize = -1f;  // undefined
 
                 // An empty rectangle forces the title bounds to be laid out again.
-                title.m_rect = RenderingDefinitions.RectangleRD.Empty;
+                title.m_rectTextMeasured = RenderingDefinitions.RectangleRD.Empty;
 
                 if (title.Parent is SeriesXY.BarSeries)
                 {
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // Every bar label rectangle depends on the font, so all are cleared; a
                             // null value array is skipped.
-                            barseries.m_aValues[iIndx].m_labelRect = RenderingDefinitions.RectangleRD.Empty;
+                            barseries.m_aValues[iIndx].m_rectText = RenderingDefinitions.RectangleRD.Empty;
                         }
                     }
                 }
@@ -371,8 +371,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Views.ViewPolar.ViewPolar polargraph = axis.Parent as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
                     // Runs in this order: layout, resize, static redraw, then invalidation from
                     // the tooltip and cursor stage.
-                    polargraph.CalculateLayout();
-                    polargraph.OnResize();
+                    polargraph.InvalidateChart();
+                    polargraph.InvalidateChart();
                     polargraph.DrawStaticTransparent(false);
                     polargraph.InvalidateVisual(RenderingStage.stage4_tooltips_and_cursors);
                 }
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (x.Parent is Annotations.AnnotationTextStyle)
             {
                 Annotations.AnnotationTextStyle textstyle = x.Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationTextStyle;
-                textstyle.m_fontXREx = RenderFontHelper.CreateRenderFont(textstyle.m_fontRef);
+                textstyle.LegendBoxXYCategory = RenderFontHelper.CreateRenderFont(textstyle.m_fontRef);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
                 if (textstyle.Parent is Annotations.AnnotationBase)
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             x.UpdateHeight();
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             x.UpdateHeight();
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.InvalidateChart(0u, null);
         }
 
         /// <summary>

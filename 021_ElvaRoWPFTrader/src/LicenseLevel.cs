@@ -7,6 +7,10 @@ namespace ElvaRo.WPF.Trader
 		/// </summary>
 		none = 0,
 		basic,
-		pro
+		pro,
+		/// <summary>
+		/// Alias of none, the name that the chart's data paths compare against.
+		/// </summary>
+		None = none
 	}
 }

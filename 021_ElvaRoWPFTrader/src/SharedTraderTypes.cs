@@ -4,3 +4,11 @@
 global using ElvaRo.WinForms.Trader;
 global using ElvaRo.WinForms.Trader.Routines;
 global using ElvaRo.WinForms.Trader.DataProviders;
+// 014's TechnicalAnalysisRoutines (linked in) imports the WinForms chart's namespace for MathRoutines;
+// in this assembly it is the WPF chart's MathRoutines, and the namespace stays empty.
+global using MathRoutines = ElvaRo.WPF.Charting.MathRoutines;
+// Likewise 014's Routines/OhlcDataRoutines.Chart.cs names the WinForms chart's AxisX and StockSeriesData.
+global using AxisX = ElvaRo.WPF.Charting.Axes.AxisX;
+global using StockSeriesData = ElvaRo.WPF.Charting.StockSeriesData;
+namespace ElvaRo.WinForms.Charting { }
+namespace ElvaRo.WinForms.Charting.Axes { }

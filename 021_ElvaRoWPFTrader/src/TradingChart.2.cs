@@ -18,7 +18,7 @@ public sealed partial class TradingChart
 {
     internal void UpdateDrawingTools(List<DrawingTool> tools, DrawingToolsUpdateFlags updateFlags)
     {
-        olqwf.BeginUpdate();
+        LightningChart1.BeginUpdate();
         foreach (DrawingTool item in tools)
         {
             // Only a pure Calculations flag lets tools through; any other flag combination,
@@ -34,7 +34,7 @@ public sealed partial class TradingChart
                 {
                     // Magnetic tools are re-snapped to the current close values; non-magnetic ones
                     // keep their points as drawn.
-                    crossLine.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    crossLine.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -45,14 +45,14 @@ public sealed partial class TradingChart
             }
             if (item is DateRange dateRange)
             {
-                dateRange.olsey(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo), olqwp, OhlcDataRoutines.GetVolumeValuesFromOhlcData(olqwo));
+                dateRange.olsey(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData), dataDates, OhlcDataRoutines.GetVolumeValuesFromOhlcData(loadedData));
                 continue;
             }
             if (item is ElliotWave elliotWave)
             {
                 if (elliotWave.Magnetic)
                 {
-                    elliotWave.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    elliotWave.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -60,7 +60,7 @@ public sealed partial class TradingChart
             {
                 if (fibonacciArc.Magnetic)
                 {
-                    fibonacciArc.olsgv(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    fibonacciArc.olsgv(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 fibonacciArc.olsgw();
                 continue;
@@ -69,7 +69,7 @@ public sealed partial class TradingChart
             {
                 if (fibonacciExtension.Magnetic)
                 {
-                    fibonacciExtension.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    fibonacciExtension.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 fibonacciExtension.olsht();
                 continue;
@@ -78,7 +78,7 @@ public sealed partial class TradingChart
             {
                 if (fibonacciFan.Magnetic)
                 {
-                    fibonacciFan.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    fibonacciFan.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 fibonacciFan.olsht();
                 continue;
@@ -87,7 +87,7 @@ public sealed partial class TradingChart
             {
                 if (fibonacciRetracement.Magnetic)
                 {
-                    fibonacciRetracement.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    fibonacciRetracement.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 fibonacciRetracement.olsht();
                 continue;
@@ -101,7 +101,7 @@ public sealed partial class TradingChart
             {
                 if (flatTopBottom.Magnetic)
                 {
-                    flatTopBottom.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    flatTopBottom.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -109,7 +109,7 @@ public sealed partial class TradingChart
             {
                 if (headAndShoulders.Magnetic)
                 {
-                    headAndShoulders.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    headAndShoulders.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -117,14 +117,14 @@ public sealed partial class TradingChart
             {
                 if (horizontalRay.Magnetic)
                 {
-                    horizontalRay.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    horizontalRay.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
             if (item is LinearRegressionChannel linearRegressionChannel)
             {
-                double[] array = olrbf();
-                double[] closeValuesFromOhlcData = OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo);
+                double[] array = GetXValues();
+                double[] closeValuesFromOhlcData = OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData);
                 // The regression needs one X value per close value; on a length mismatch or a null
                 // array the channel keeps its previous state.
                 if (array != null && closeValuesFromOhlcData != null && array.Length == closeValuesFromOhlcData.Length)
@@ -132,7 +132,7 @@ public sealed partial class TradingChart
                     linearRegressionChannel.olskd(array, closeValuesFromOhlcData);
                     if (linearRegressionChannel.ShowExtensions)
                     {
-                        linearRegressionChannel.olske(olrbf().Max());
+                        linearRegressionChannel.olske(GetXValues().Max());
                     }
                 }
                 continue;
@@ -141,7 +141,7 @@ public sealed partial class TradingChart
             {
                 if (parallelChannel.Magnetic)
                 {
-                    parallelChannel.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    parallelChannel.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -149,20 +149,20 @@ public sealed partial class TradingChart
             {
                 if (pitchfork.Magnetic)
                 {
-                    pitchfork.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    pitchfork.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
             if (item is PriceRange priceRange)
             {
-                priceRange.olsey(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                priceRange.olsey(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 continue;
             }
             if (item is Rectangle rectangle)
             {
                 if (rectangle.Magnetic)
                 {
-                    rectangle.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    rectangle.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -170,7 +170,7 @@ public sealed partial class TradingChart
             {
                 if (sineWave.Magnetic)
                 {
-                    sineWave.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    sineWave.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -178,19 +178,19 @@ public sealed partial class TradingChart
             {
                 if (trendLine.Magnetic)
                 {
-                    trendLine.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    trendLine.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 if (trendLine.ShowExtensions)
                 {
                     // Extensions run across the full X range of the data when it exists, otherwise
                     // across the X axis range.
-                    if (olrbf() != null)
+                    if (GetXValues() != null)
                     {
-                        trendLine.olslq(olrbf().Min(), olrbf().Max());
+                        trendLine.olslq(GetXValues().Min(), GetXValues().Max());
                     }
                     else
                     {
-                        trendLine.olslq(olquz.Minimum, olquz.Maximum);
+                        trendLine.olslq(xAxisMain.Minimum, xAxisMain.Maximum);
                     }
                 }
                 continue;
@@ -199,31 +199,31 @@ public sealed partial class TradingChart
             {
                 if (triangle.Magnetic)
                 {
-                    triangle.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                    triangle.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
             if (item is XABCDPattern xabcdPattern && xabcdPattern.Magnetic)
             {
-                xabcdPattern.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(olqwo));
+                xabcdPattern.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
             }
         }
-        olqwf.EndUpdate();
+        LightningChart1.EndUpdate();
     }
 
     public void BeginUpdate()
     {
-        if (olqwf != null)
+        if (LightningChart1 != null)
         {
-            olqwf.BeginUpdate();
+            LightningChart1.BeginUpdate();
         }
     }
 
     public void EndUpdate()
     {
-        if (olqwf != null)
+        if (LightningChart1 != null)
         {
-            olqwf.EndUpdate();
+            LightningChart1.EndUpdate();
         }
     }
 
@@ -233,9 +233,9 @@ public sealed partial class TradingChart
     /// </summary>
     public bool SaveToFile(string fileName, int width, int height, bool AllowScreenCoordinateChanges = true)
     {
-        if (olqwf != null && olqwf.SaveToFile(fileName, width, height, AllowScreenCoordinateChanges))
+        if (LightningChart1 != null && LightningChart1.SaveToFile(fileName, width, height, AllowScreenCoordinateChanges))
         {
-            olqwf.FullRepaint();
+            LightningChart1.FullRepaint();
             // Setting the first row to 29 and back to 30 forces a layout pass so the chart redraws
             // at its screen size after the export.
             ChartGrid.RowDefinitions[0].Height = new GridLength(29.0);
@@ -247,9 +247,9 @@ public sealed partial class TradingChart
 
     public bool SaveToStream(Stream stream, TargetImageFormat format, int width, int height, bool AllowScreenCoordinateChanges = true)
     {
-        if (olqwf != null && olqwf.SaveToStream(stream, format, width, height, AllowScreenCoordinateChanges))
+        if (LightningChart1 != null && LightningChart1.SaveToStream(stream, format, width, height, AllowScreenCoordinateChanges))
         {
-            olqwf.FullRepaint();
+            LightningChart1.FullRepaint();
             ChartGrid.RowDefinitions[0].Height = new GridLength(29.0);
             ChartGrid.RowDefinitions[0].Height = new GridLength(30.0);
             return true;
@@ -259,9 +259,9 @@ public sealed partial class TradingChart
 
     public bool CopyToClipboard(ClipboardImageFormat format, int width, int height, bool AllowScreenCoordinateChanges = true)
     {
-        if (olqwf != null && olqwf.CopyToClipboard(format, width, height, AllowScreenCoordinateChanges))
+        if (LightningChart1 != null && LightningChart1.CopyToClipboard(format, width, height, AllowScreenCoordinateChanges))
         {
-            olqwf.FullRepaint();
+            LightningChart1.FullRepaint();
             ChartGrid.RowDefinitions[0].Height = new GridLength(29.0);
             ChartGrid.RowDefinitions[0].Height = new GridLength(30.0);
             return true;
@@ -273,17 +273,17 @@ public sealed partial class TradingChart
     {
         // The stock series is drawn fully opaque while the pointer is over the chart and at alpha
         // 150 when it leaves.
-        if (olqwi != null && olqwi.Visible)
+        if (stockSeries != null && stockSeries.Visible)
         {
-            SetStockSeriesAlpha(olqwi, byte.MaxValue);
+            SetStockSeriesAlpha(stockSeries, byte.MaxValue);
         }
     }
 
     private void OnChartMouseLeave(object sender, MouseEventArgs e)
     {
-        if (olqwi != null && olqwi.Visible)
+        if (stockSeries != null && stockSeries.Visible)
         {
-            SetStockSeriesAlpha(olqwi, 150);
+            SetStockSeriesAlpha(stockSeries, 150);
         }
     }
 
@@ -293,7 +293,7 @@ public sealed partial class TradingChart
     /// </summary>
     private void SetStockSeriesAlpha(SeriesBaseXY series, byte alpha)
     {
-        olqwf.BeginUpdate();
+        LightningChart1.BeginUpdate();
         if (series is StockSeries)
         {
             StockSeries stockSeries = (StockSeries)series;
@@ -306,7 +306,7 @@ public sealed partial class TradingChart
             Color colorStickDown = stockSeries.ColorStickDown;
             stockSeries.ColorStickDown = Color.FromArgb(alpha, colorStickDown.R, colorStickDown.G, colorStickDown.B);
         }
-        olqwf.EndUpdate();
+        LightningChart1.EndUpdate();
     }
 
     /// <summary>
@@ -317,18 +317,18 @@ public sealed partial class TradingChart
     {
         if (AggregationMode == DataAggregationMode.Fixed)
         {
-            return olqwx;
+            return historicalFirstIndex;
         }
         if (AggregationMode == DataAggregationMode.Auto)
         {
-            return olqwy;
+            return historicalLastIndex;
         }
         return 0;
     }
 
     private bool TryGetDataRange(int index, out DateTimeRange visibleDataRange, out bool intradayData, SeriesBaseXY series)
     {
-        visibleDataRange = new DateTimeRange { Begin = olqxc, End = olqxc };
+        visibleDataRange = new DateTimeRange { Begin = lastClickedTime, End = lastClickedTime };
         // Anything shorter than 86400 seconds, one day, counts as intraday.
         intradayData = GetIntervalSeconds() < 86400;
         Indicator indicator = series.Tag as Indicator;
@@ -336,18 +336,18 @@ public sealed partial class TradingChart
         {
             // Indicator series may be offset from the price data, so the index is shifted by the
             // indicator's own offset before the lookup.
-            index += indicator.olscr(series);
+            index += indicator.GetFirstPointIndex(series);
         }
-        // Stock and volume series use the aggregated ranges in olqwv when olqws is set; other
-        // series use single bar times from olqwp.
-        if ((series is StockSeries || series.Tag is Volume) && olqws && olqwv != null)
+        // Stock and volume series use the aggregated ranges in historicalDates when hasUnlistedBars is set; other
+        // series use single bar times from dataDates.
+        if ((series is StockSeries || series.Tag is Volume) && hasUnlistedBars && historicalDates != null)
         {
-            // An out-of-range index, or no license, returns false with a range of olqxc to olqxc.
-            if (index < 0 || index >= olqwv.Length || olqwe == LicenseLevel.None)
+            // An out-of-range index, or no license, returns false with a range of lastClickedTime to lastClickedTime.
+            if (index < 0 || index >= historicalDates.Length || licenseLevel == LicenseLevel.None)
             {
                 return false;
             }
-            visibleDataRange = olqwv[index];
+            visibleDataRange = historicalDates[index];
             return true;
         }
         TwoHistogramsAndLine twoHistogramsAndLine = series.Tag as TwoHistogramsAndLine;
@@ -357,11 +357,11 @@ public sealed partial class TradingChart
         }
         else
         {
-            if (index < 0 || olqwp == null || index >= olqwp.Length || olqwe == LicenseLevel.None)
+            if (index < 0 || dataDates == null || index >= dataDates.Length || licenseLevel == LicenseLevel.None)
             {
                 return false;
             }
-            visibleDataRange = new DateTimeRange { Begin = olqwp[index], End = olqwp[index] };
+            visibleDataRange = new DateTimeRange { Begin = dataDates[index], End = dataDates[index] };
         }
         return true;
     }
@@ -372,7 +372,7 @@ public sealed partial class TradingChart
 
     internal StockSeriesData[] CreateStockSeriesData(OhlcData[] data)
     {
-        if (data == null && olqwe > LicenseLevel.None)
+        if (data == null && licenseLevel > LicenseLevel.None)
         {
             return null;
         }
@@ -388,9 +388,9 @@ public sealed partial class TradingChart
             array[i].Close = data[i].Close;
             array[i].Volume = data[i].Volume;
             // Each point carries its source index so later lookups can map it back to the bar.
-            array[i].Tag = new lhjnx
+            array[i].Tag = new ElvaRo.WPF.Charting.Tools.SeriesIndex
             {
-                olqua = i
+                Index = i
             };
         }
         return array;
@@ -398,7 +398,7 @@ public sealed partial class TradingChart
 
     private SeriesPoint[] CreateLinePoints(OhlcData[] data, double[] xValues)
     {
-        if (data == null && olqwe > LicenseLevel.None)
+        if (data == null && licenseLevel > LicenseLevel.None)
         {
             return null;
         }
@@ -414,7 +414,7 @@ public sealed partial class TradingChart
 
     private HighLowSeriesPoint[] CreateMountainPoints(OhlcData[] data, double[] xValues)
     {
-        if (data == null && olqwe > LicenseLevel.None)
+        if (data == null && licenseLevel > LicenseLevel.None)
         {
             return null;
         }
@@ -433,21 +433,21 @@ public sealed partial class TradingChart
 
     internal bool NeedsDataReload(DateTime start, DateTime end)
     {
-        if (olqwr != null && olqwr.Length != 0 && olqwe > LicenseLevel.None)
+        if (tempLoaded != null && tempLoaded.Length != 0 && licenseLevel > LicenseLevel.None)
         {
             // A reload is also needed when the request starts before the first loaded bar, or ends
             // on a later calendar day than both the loaded span end and the last bar.
-            if (start < olqwr[0].DateTime || (end.Date > olqxe.Date && end.Date > olqwr[olqwr.Length - 1].DateTime.Date))
+            if (start < tempLoaded[0].DateTime || (end.Date > lastTimestamp.Date && end.Date > tempLoaded[tempLoaded.Length - 1].DateTime.Date))
             {
                 return true;
             }
-            int num = (int)(olqxe - olqxd).TotalDays;
+            int num = (int)(lastTimestamp - firstTimestamp).TotalDays;
             int num2 = (int)(end - start).TotalDays;
             // The span comparison uses the currently loaded span and its start date against the
             // requested span and its start date; a reload is needed whenever the two fall into
             // different resolution buckets, for example 400 days against 20 days gives Monthly
             // against Intraday.
-            return GetResolutionName(num, olqxd) != GetResolutionName(num2, start);
+            return GetResolutionName(num, firstTimestamp) != GetResolutionName(num2, start);
         }
         // With no loaded data, or without a license, every request is treated as needing a reload.
         return true;
@@ -493,7 +493,7 @@ public sealed partial class TradingChart
         List<OhlcData> list = new List<OhlcData>();
         if (source == null)
         {
-            source = olqwr;
+            source = tempLoaded;
         }
         foreach (OhlcData ohlcData in source)
         {
@@ -507,17 +507,17 @@ public sealed partial class TradingChart
 
     public OhlcData[] GetOhlcDataFromFile(string fileName, char delimiter = ',')
     {
-        return OhlcDataRoutines.olsdh(fileName, delimiter);
+        return OhlcDataRoutines.ReadOhlcDataFromTxtFile(fileName, delimiter);
     }
 
     public OhlcData[] GetOhlcData()
     {
-        return olqwr;
+        return tempLoaded;
     }
 
     public OhlcData[] GetCurrentData()
     {
-        return olqwo;
+        return loadedData;
     }
 
     /// <summary>
@@ -526,26 +526,26 @@ public sealed partial class TradingChart
     /// </summary>
     public void SetData(OhlcData[] data, string currency = " ", string title = " ")
     {
-        if (data != null && data.Length > 0 && olqwe > LicenseLevel.None)
+        if (data != null && data.Length > 0 && licenseLevel > LicenseLevel.None)
         {
-            olqwr = data;
+            tempLoaded = data;
             if (currency != "\0\0\0")
             {
-                olqxo.Currency = currency;
+                SecurityInfo.Currency = currency;
             }
             if (title != "\0\0\0")
             {
-                olqxo.Name = title;
+                SecurityInfo.Name = title;
             }
-            olqxo.ExchangeShort = "";
-            olqxo.ExchangeLong = "";
-            olqxo.Price = 0.0;
-            olqxo.Symbol = "";
-            olqxo.Region = "";
-            olqxo.TimeZone = "";
-            olqxo.Type = "";
-            olqxt = false;
-            olqxu = true;
+            SecurityInfo.ExchangeShort = "";
+            SecurityInfo.ExchangeLong = "";
+            SecurityInfo.Price = 0.0;
+            SecurityInfo.Symbol = "";
+            SecurityInfo.Region = "";
+            SecurityInfo.TimeZone = "";
+            SecurityInfo.Type = "";
+            offlineSymbol = false;
+            chartLoadedOk = true;
             foreach (ToggleButton item in GetAllRangeButtons())
             {
                 item.IsChecked = false;
@@ -554,98 +554,98 @@ public sealed partial class TradingChart
                 item.Background = (SolidColorBrush)Resources["ThemeBackgroundColor"];
             }
             // Records the loaded span that NeedsDataReload later compares against.
-            olqxd = data[0].DateTime;
-            olqxe = data[data.Length - 1].DateTime;
+            firstTimestamp = data[0].DateTime;
+            lastTimestamp = data[data.Length - 1].DateTime;
             SetData(data, dataAppend: false, autoZoomIn: true);
             return;
         }
-        olrac("No data");
+        ShowLicenseError("No data");
     }
 
     private void SetData(OhlcData[] data, bool dataAppend, bool autoZoomIn = false)
     {
-        if (data == null || (data.Length < 1 && olqwe > LicenseLevel.None))
+        if (data == null || (data.Length < 1 && licenseLevel > LicenseLevel.None))
         {
-            olrac("No data");
+            ShowLicenseError("No data");
             return;
         }
         // The date origin is the first bar's calendar day with the time of day dropped.
-        olqwz = new DateTime(data[0].DateTime.Year, data[0].DateTime.Month, data[0].DateTime.Day);
-        olqwx = OhlcDataRoutines.GetMinimumIntervalSeconds(data);
-        olrbs(data);
-        olqwf.BeginUpdate();
+        historicalStartingDate = new DateTime(data[0].DateTime.Year, data[0].DateTime.Month, data[0].DateTime.Day);
+        historicalFirstIndex = OhlcDataRoutines.GetMinimumIntervalSeconds(data);
+        SetupOhlcData(data);
+        LightningChart1.BeginUpdate();
         // Only a fresh load resets the data references, counters and axis origin; an append keeps
         // them.
         if (!dataAppend)
         {
-            olqwn = data;
-            olqyh = true;
+            preLoadedData = data;
+            isUpdating = true;
             TradingData = data;
-            olqwt = 1;
-            olqyq = 0;
-            olquz.SetDateOrigin(olqwz);
+            unlistedBarsStartIndex = 1;
+            selectedInstrument = 0;
+            xAxisMain.SetDateOrigin(historicalStartingDate);
         }
-        // From here on the method works on olqwo, the array prepared by olrbs, not on the data
+        // From here on the method works on loadedData, the array prepared by SetupOhlcData, not on the data
         // that was passed in; the passed data only feeds the origin and interval above.
-        data = olqwo;
-        Definitions.olqto = olqwo;
+        data = loadedData;
+        Definitions.cachedData = loadedData;
         // Only the series for the current chart type gets points. Mountain fills both the area
         // series and the line series drawn on top of it.
         if (PriceChartType == PriceChartType.Candlestick || PriceChartType == PriceChartType.Bars)
         {
-            olqwi.DataPoints = CreateStockSeriesData(data);
+            stockSeries.DataPoints = CreateStockSeriesData(data);
         }
         else if (PriceChartType == PriceChartType.Line)
         {
-            olqwk.Points = CreateLinePoints(data, olqwq);
+            pointLineSeriesNoExchangeData.Points = CreateLinePoints(data, dataValues);
         }
         else if (PriceChartType == PriceChartType.Mountain)
         {
-            olqwj.Points = CreateMountainPoints(data, olqwq);
-            olqwk.Points = CreateLinePoints(data, olqwq);
+            HighLow.Points = CreateMountainPoints(data, dataValues);
+            pointLineSeriesNoExchangeData.Points = CreateLinePoints(data, dataValues);
         }
         if (!dataAppend)
         {
-            olqwf.Title.Text = olqxo.ToString();
-            olqwg.Title.Text = (olqxo.Currency != "") ? string.Format("{0} - {1}", olqxo.Name, olqxo.Currency) : olqxo.Name;
+            LightningChart1.Title.Text = SecurityInfo.ToString();
+            yAxisMain.Title.Text = (SecurityInfo.Currency != "") ? string.Format("{0} - {1}", SecurityInfo.Name, SecurityInfo.Currency) : SecurityInfo.Name;
         }
-        // olqxu is set true by the public load and append paths and cleared at the end, so drawing
+        // chartLoadedOk is set true by the public load and append paths and cleared at the end, so drawing
         // tools are cleared at most once per load.
-        if (AutoClearDrawingTools != ClearDrawingTools.None && olqxu)
+        if (AutoClearDrawingTools != ClearDrawingTools.None && chartLoadedOk)
         {
             DisposeAllDrawingTools();
         }
         // Indicators are recalculated before the zoom and before the drawing tools, which read the
         // same prepared data.
-        olrap(olqyv.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+        AddIndicatorsAndCommitChanges(indicatorCollection.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
         if (autoZoomIn)
         {
             ZoomToFit();
         }
-        olrad(false);
+        UpdateTimeScaleBins(false);
         // Drawing tools are updated after the data and zoom are in place so magnetic tools snap to
         // the new close values.
-        UpdateDrawingTools(olqyw.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
-        if ((PriceChartType == PriceChartType.Candlestick || PriceChartType == PriceChartType.Bars) && !olqws)
+        UpdateDrawingTools(drawingToolCollection.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
+        if ((PriceChartType == PriceChartType.Candlestick || PriceChartType == PriceChartType.Bars) && !hasUnlistedBars)
         {
-            olrbi();
+            UpdateItemWidth();
         }
-        olrac("");
-        olqwl.olqvk(olrbg());
-        olqwl.olqvl(olrbh());
-        olqyt?.Invoke();
+        ShowLicenseError("");
+        gridLines.SetValue(GetLastClosePrice());
+        gridLines.SetValueLabelStyle(GetLastPriceColor());
+        OhlcDataModified?.Invoke();
         // The final EndUpdate pairs with the BeginUpdate above; returning early between them would
         // leave the chart suspended.
-        olqwf.EndUpdate();
-        olqxu = false;
-        olqyh = false;
+        LightningChart1.EndUpdate();
+        chartLoadedOk = false;
+        isUpdating = false;
     }
 
     public void AddData(OhlcData[] data, string currency = " ", string title = " ", bool zoomToFit = true)
     {
         if (data == null || data.Length == 0)
         {
-            olrac("Empty data");
+            ShowLicenseError("Empty data");
             return;
         }
         // The three-NUL string acts as a "leave unchanged" marker for currency and title; the
@@ -654,19 +654,19 @@ public sealed partial class TradingChart
         {
             if (currency != "\0\0\0")
             {
-                olqxo.Currency = currency;
+                SecurityInfo.Currency = currency;
             }
             if (title != "\0\0\0")
             {
-                olqxo.Name = title;
+                SecurityInfo.Name = title;
             }
-            olqxo.ExchangeShort = "";
-            olqxo.ExchangeLong = "";
-            olqxo.Price = 0.0;
-            olqxo.Symbol = "";
-            olqxo.Region = "";
-            olqxo.TimeZone = "";
-            olqxo.Type = "";
+            SecurityInfo.ExchangeShort = "";
+            SecurityInfo.ExchangeLong = "";
+            SecurityInfo.Price = 0.0;
+            SecurityInfo.Symbol = "";
+            SecurityInfo.Region = "";
+            SecurityInfo.TimeZone = "";
+            SecurityInfo.Type = "";
         }
         // Appending clears any selected range button, since the shown range no longer matches a
         // preset.
@@ -682,11 +682,11 @@ public sealed partial class TradingChart
         OhlcData[] allData;
         // With no prior data the new bars become the whole set, and the date origin is taken from
         // the first bar's calendar day.
-        if (olqwr == null || olqwr.Length == 0)
+        if (tempLoaded == null || tempLoaded.Length == 0)
         {
-            olqwr = data;
+            tempLoaded = data;
             allData = data;
-            olqwz = new DateTime(data[0].DateTime.Year, data[0].DateTime.Month, data[0].DateTime.Day);
+            historicalStartingDate = new DateTime(data[0].DateTime.Year, data[0].DateTime.Month, data[0].DateTime.Day);
         }
         else
         {
@@ -695,20 +695,20 @@ public sealed partial class TradingChart
             {
                 // Any appended bar dated before the current last bar marks the data as out of
                 // order, which forces a full sorted reload instead of the append path.
-                if (ohlcData.DateTime < olqwr[olqwr.Length - 1].DateTime)
+                if (ohlcData.DateTime < tempLoaded[tempLoaded.Length - 1].DateTime)
                 {
                     flag = false;
                 }
             }
-            allData = new OhlcData[olqwr.Length + data.Length];
-            Array.Copy(olqwr, allData, olqwr.Length);
-            Array.Copy(data, 0, allData, olqwr.Length, data.Length);
-            olqwr = allData;
+            allData = new OhlcData[tempLoaded.Length + data.Length];
+            Array.Copy(tempLoaded, allData, tempLoaded.Length);
+            Array.Copy(data, 0, allData, tempLoaded.Length, data.Length);
+            tempLoaded = allData;
         }
-        olqxt = false;
-        olqxu = true;
-        olqxd = allData[0].DateTime;
-        olqxe = allData[allData.Length - 1].DateTime;
+        offlineSymbol = false;
+        chartLoadedOk = true;
+        firstTimestamp = allData[0].DateTime;
+        lastTimestamp = allData[allData.Length - 1].DateTime;
         // Out-of-order input is merged, sorted by time and reloaded as fresh data, so the date
         // origin, titles and indicator state are rebuilt from the full set.
         if (!flag)
@@ -722,20 +722,20 @@ public sealed partial class TradingChart
         {
             // The interval is measured on the appended bars only, not the merged array, so a short
             // append can change the aggregation interval for the whole chart.
-            olqwx = OhlcDataRoutines.GetMinimumIntervalSeconds(data);
+            historicalFirstIndex = OhlcDataRoutines.GetMinimumIntervalSeconds(data);
             int num = allData.Length;
-            olqwp = new DateTime[num];
-            olqwo = new OhlcData[num];
-            olqwq = new double[num];
+            dataDates = new DateTime[num];
+            loadedData = new OhlcData[num];
+            dataValues = new double[num];
             // Each index is written by exactly one iteration, so the parallel fill needs no
             // locking; the X value of bar i is its index, not its time.
             System.Threading.Tasks.Parallel.For(0, num, delegate(int i)
             {
-                olqwp[i] = allData[i].DateTime;
-                olqwo[i] = allData[i];
-                olqwq[i] = i;
+                dataDates[i] = allData[i].DateTime;
+                loadedData[i] = allData[i];
+                dataValues[i] = i;
             });
-            olrbe(data, false, zoomToFit);
+            SetChartData(data, false, zoomToFit);
         }
     }
 }

@@ -16,7 +16,7 @@ using ElvaRo.WPF.Trader.DrawingTools;
 
 namespace ElvaRo.WPF.Trader
 {
-    public sealed partial class TradingChart : DataAwareControl, IComponentConnector
+    public sealed partial class TradingChart : DataAwareControl
     {
 
         #region Methods
@@ -33,52 +33,52 @@ namespace ElvaRo.WPF.Trader
 
             if (data == null || data.Length < 1)
             {
-                this.olrac(lhjoe.olsmo(33975));
+                this.ShowLicenseError(lhjoe.olsmo(33975));
                 return;
             }
 
-            olqwf.BeginUpdate();
+            LightningChart1.BeginUpdate();
 
             // A full load resets the stored data and X state and resets the date origin of the X
             // axis.
             if (appendOnly == false)
             {
-                olqwn = olqwr;
-                olqyh = true;
-                this.TradingData = olqwr;
-                olqwt = 1;
-                olqyq = 0;
+                preLoadedData = tempLoaded;
+                isUpdating = true;
+                this.TradingData = tempLoaded;
+                unlistedBarsStartIndex = 1;
+                selectedInstrument = 0;
 
-                olquz.SetDateOrigin(olqwz);
+                xAxisMain.SetDateOrigin(historicalStartingDate);
             }
 
-            Array.Copy(olqwo, olqwo.Length - data.Length, data, 0, data.Length);
+            Array.Copy(loadedData, loadedData.Length - data.Length, data, 0, data.Length);
 
             double[] xValues = new double[data.Length];
             // The X values of the new bars are the last data.Length entries of the stored X array.
-            Array.Copy(olqwq, olqwq.Length - data.Length, xValues, 0, data.Length);
+            Array.Copy(dataValues, dataValues.Length - data.Length, xValues, 0, data.Length);
 
-            Definitions.olqto = olqwo;
+            Definitions.cachedData = loadedData;
 
             if (this.PriceChartType == PriceChartType.Candle || this.PriceChartType == PriceChartType.Bars)
             {
-                olqwi.AddPoints(olrax(data), false);
+                stockSeries.AddPoints(CreateStockSeriesData(data), false);
             }
             else if (this.PriceChartType == PriceChartType.Line)
             {
-                olqwk.AddPoints(olray(data, xValues), false);
+                pointLineSeriesNoExchangeData.AddPoints(CreateLinePoints(data, xValues), false);
             }
             else if (this.PriceChartType == PriceChartType.Mountain)
             {
                 // Mountain mode needs both the filled area and its outline line.
-                olqwj.AddValues(olraz(data, xValues));
-                olqwk.AddPoints(olray(data, xValues), false);
+                HighLow.AddValues(CreateMountainPoints(data, xValues));
+                pointLineSeriesNoExchangeData.AddPoints(CreateLinePoints(data, xValues), false);
             }
 
             if (appendOnly == false)
             {
-                olqwf.Title.Text = this.olqxo.ToString();
-                olqwg.Title.Text = this.olqxo.Currency == "" ? this.olqxo.Name : string.Format(lhjoe.olsmo(34025), this.olqxo.Name, this.olqxo.Currency);
+                LightningChart1.Title.Text = this.SecurityInfo.ToString();
+                yAxisMain.Title.Text = this.SecurityInfo.Currency == "" ? this.SecurityInfo.Name : string.Format(lhjoe.olsmo(34025), this.SecurityInfo.Name, this.SecurityInfo.Currency);
             }
 
             if (AutoClearDrawingTools != ClearDrawingTools.None)
@@ -86,100 +86,100 @@ namespace ElvaRo.WPF.Trader
                 DisposeAllDrawingTools();
             }
 
-            this.olrap(olqyv.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+            this.AddIndicatorsAndCommitChanges(indicatorCollection.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
 
             if (zoomToFit == true)
             {
                 ZoomToFit();
             }
 
-            this.olrad(false);
+            this.UpdateTimeScaleBins(false);
 
-            this.olraq(olqyw.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
+            this.UpdateDrawingTools(drawingToolCollection.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
 
-            // Item width is recalculated only for candle and bar styles, and only when olqws is
+            // Item width is recalculated only for candle and bar styles, and only when hasUnlistedBars is
             // false.
             if (this.PriceChartType == PriceChartType.Candle || this.PriceChartType == PriceChartType.Bars)
             {
-                if (olqws == false)
+                if (hasUnlistedBars == false)
                 {
                     UpdateItemWidth();
                 }
             }
 
             // Clears any earlier status message after a successful load.
-            this.olrac("");
+            this.ShowLicenseError("");
 
-            olqwl.olqvk(GetLastClosePrice());
-            olqwl.olqvl(GetLastPriceColor());
+            gridLines.SetValue(GetLastClosePrice());
+            gridLines.SetValueLabelStyle(GetLastPriceColor());
 
-            if (olqyt != null)
+            if (OhlcDataModified != null)
             {
-                olqyt();
+                OhlcDataModified();
             }
 
-            olqwf.EndUpdate();
+            LightningChart1.EndUpdate();
 
             // These flags are cleared only after EndUpdate, so they stay set during the whole
             // refresh.
-            olqxu = false;
-            olqyh = false;
+            chartLoadedOk = false;
+            isUpdating = false;
         }
 
         public void UpdateLastDataPoint(OhlcData dataPoint)
         {
             // Nothing can be updated before a data set has been loaded, so only a status message
             // is shown.
-            if (olqwr == null || olqwr.Length == 0)
+            if (tempLoaded == null || tempLoaded.Length == 0)
             {
-                this.olrac(lhjoe.olsmo(34080));
+                this.ShowLicenseError(lhjoe.olsmo(34080));
                 return;
             }
 
-            olqwf.BeginUpdate();
+            LightningChart1.BeginUpdate();
 
             // The new point takes the timestamp of the current last bar, so a live update replaces
             // that bar and never adds or moves one in time.
-            dataPoint.DateTime = this.olqwn[this.olqwn.Length - 1].DateTime;
+            dataPoint.DateTime = this.preLoadedData[this.preLoadedData.Length - 1].DateTime;
 
             // All four bar arrays are overwritten so that series, indicators and last-price
             // readouts see the same values.
-            olqwr[olqwr.Length - 1] = dataPoint;
-            olqwn[olqwn.Length - 1] = dataPoint;
-            olqwo[olqwo.Length - 1] = dataPoint;
+            tempLoaded[tempLoaded.Length - 1] = dataPoint;
+            preLoadedData[preLoadedData.Length - 1] = dataPoint;
+            loadedData[loadedData.Length - 1] = dataPoint;
             TradingData[TradingData.Length - 1] = dataPoint;
 
             if (this.PriceChartType == PriceChartType.Candle || this.PriceChartType == PriceChartType.Bars)
             {
-                StockSeriesData stockData = olrax(new OhlcData[] { dataPoint })[0];
+                StockSeriesData stockData = CreateStockSeriesData(new OhlcData[] { dataPoint })[0];
                 // Only the last item is replaced and invalidated; earlier points are not rebuilt.
-                olqwi.DataPoints[olqwi.DataCount - 1] = stockData;
-                olqwi.InvalidateData();
+                stockSeries.DataPoints[stockSeries.DataCount - 1] = stockData;
+                stockSeries.InvalidateData();
             }
             else if (this.PriceChartType == PriceChartType.Line)
             {
-                olqwk.Points[olqwk.PointCount - 1].Y = dataPoint.Close;
-                olqwk.InvalidateData();
+                pointLineSeriesNoExchangeData.Points[pointLineSeriesNoExchangeData.PointCount - 1].Y = dataPoint.Close;
+                pointLineSeriesNoExchangeData.InvalidateData();
             }
             else if (this.PriceChartType == PriceChartType.Mountain)
             {
-                olqwj.Points[olqwj.PointCount - 1].YHigh = dataPoint.Close;
-                olqwk.Points[olqwk.PointCount - 1].Y = dataPoint.Close;
+                HighLow.Points[HighLow.PointCount - 1].YHigh = dataPoint.Close;
+                pointLineSeriesNoExchangeData.Points[pointLineSeriesNoExchangeData.PointCount - 1].Y = dataPoint.Close;
 
-                olqwj.InvalidateData();
-                olqwk.InvalidateData();
+                HighLow.InvalidateData();
+                pointLineSeriesNoExchangeData.InvalidateData();
             }
 
-            this.olrap(olqyv.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
-            this.olraq(olqyw.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
+            this.AddIndicatorsAndCommitChanges(indicatorCollection.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+            this.UpdateDrawingTools(drawingToolCollection.ToList(), DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
 
-            olqwf.EndUpdate();
-            olqwl.olqvk(GetLastClosePrice());
-            olqwl.olqvl(GetLastPriceColor());
+            LightningChart1.EndUpdate();
+            gridLines.SetValue(GetLastClosePrice());
+            gridLines.SetValueLabelStyle(GetLastPriceColor());
 
-            if (olqyt != null)
+            if (OhlcDataModified != null)
             {
-                olqyt();
+                OhlcDataModified();
             }
         }
 
@@ -195,34 +195,34 @@ namespace ElvaRo.WPF.Trader
 
         internal double[] GetXValues()
         {
-            if (olqws)
+            if (hasUnlistedBars)
             {
-                return olqww;
+                return historicalValues;
             }
 
-            return olqwq;
+            return dataValues;
         }
 
         internal double GetLastClosePrice()
         {
-            if (olqwo == null || olqwo.Length < 1)
+            if (loadedData == null || loadedData.Length < 1)
             {
                 return 0.0;
             }
 
-            return olqwo[olqwo.Length - 1].Close;
+            return loadedData[loadedData.Length - 1].Close;
         }
 
         internal Color GetLastPriceColor()
         {
-            if (olqwo == null || olqwo.Length < 1)
+            if (loadedData == null || loadedData.Length < 1)
             {
                 return Definitions.AppearanceSettings.CandleUpColor;
             }
 
             // A bar whose close equals its open counts as an up bar. Without data the up colour is
             // returned.
-            if (olqwo[olqwo.Length - 1].Close >= olqwo[olqwo.Length - 1].Open)
+            if (loadedData[loadedData.Length - 1].Close >= loadedData[loadedData.Length - 1].Open)
             {
                 return Definitions.AppearanceSettings.CandleUpColor;
             }
@@ -240,28 +240,28 @@ namespace ElvaRo.WPF.Trader
         {
             double xValue = 0.0;
 
-            if (dateTime < olqwp.Min())
+            if (dateTime < dataDates.Min())
             {
-                return olqwq.Min();
+                return dataValues.Min();
             }
-            else if (dateTime > olqwp.Max())
+            else if (dateTime > dataDates.Max())
             {
-                return olqwq.Max();
+                return dataValues.Max();
             }
 
-            for (int i = 0; i < olqwp.Length; i++)
+            for (int i = 0; i < dataDates.Length; i++)
             {
-                if (dateTime == olqwp[i])
+                if (dateTime == dataDates[i])
                 {
-                    xValue = olqwq[i];
+                    xValue = dataValues[i];
                     break;
                 }
-                else if (i > 0 && dateTime > olqwp[i - 1] && dateTime < olqwp[i])
+                else if (i > 0 && dateTime > dataDates[i - 1] && dateTime < dataDates[i])
                 {
                     // Linear interpolation by ticks between neighbouring bars. With bars at 10:00
                     // (X 3) and 10:10 (X 4), 10:04 gives a fraction of 0.4 and an X of 3.4.
-                    double fraction = (double)(dateTime.Ticks - olqwp[i - 1].Ticks) / (double)(olqwp[i].Ticks - olqwp[i - 1].Ticks);
-                    xValue = olqwq[i - 1] + ((olqwq[i] - olqwq[i - 1]) * fraction);
+                    double fraction = (double)(dateTime.Ticks - dataDates[i - 1].Ticks) / (double)(dataDates[i].Ticks - dataDates[i - 1].Ticks);
+                    xValue = dataValues[i - 1] + ((dataValues[i] - dataValues[i - 1]) * fraction);
                 }
             }
 
@@ -284,22 +284,22 @@ namespace ElvaRo.WPF.Trader
             // Narrow items below 5 px get a 1 px stick, wider ones 2 px.
             if (itemWidth < 5)
             {
-                olqwi.StickWidth = 1;
+                stockSeries.StickWidth = 1;
             }
             else
             {
-                olqwi.StickWidth = 2;
+                stockSeries.StickWidth = 2;
             }
 
-            olqwi.ItemWidth = itemWidth;
+            stockSeries.ItemWidth = itemWidth;
         }
 
         private int GetPixelsPerItem()
         {
             // The X range is rounded up before dividing. For example, 800 px over a range of 99.2
             // becomes 800 / 100 = 8 px per item.
-            int xRange = (int)Math.Ceiling(olquz.Maximum - olquz.Minimum);
-            return (int)(olquy.GetMarginsRect(true).Width / xRange);
+            int xRange = (int)Math.Ceiling(xAxisMain.Maximum - xAxisMain.Minimum);
+            return (int)(ViewXY1.GetMarginsRect(true).Width / xRange);
         }
         #endregion
     }

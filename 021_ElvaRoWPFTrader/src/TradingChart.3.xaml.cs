@@ -11,10 +11,7 @@ namespace ElvaRo.WPF.Trader
     /// <summary>
     /// TradingChart WPF control.
     /// </summary>
-    [System.Drawing.ToolboxBitmap(typeof(ElvaRo.WPF.Trader.TradingChart), @"TradingChart.bmp")]
-    [DesignTimeVisible(true)]
-    [ToolboxItem(typeof(TradingChart))]
-    public sealed partial class TradingChart : DataAwareControl, IComponentConnector
+    public sealed partial class TradingChart : DataAwareControl
     {
 		/// <summary>
 		/// Handles a click on any indicator menu item by turning the item's header text into a new

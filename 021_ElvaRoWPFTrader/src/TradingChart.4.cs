@@ -22,11 +22,14 @@ namespace ElvaRo.WPF.Trader
     /// <summary>
     /// Interaction logic for TradingChart.xaml
     /// </summary>
-    [global::System.Drawing.ToolboxBitmap(typeof(TradingChart), "TradingChart.bmp")]
-    [global::System.ComponentModel.DesignTimeVisible(true)]
-    [global::System.ComponentModel.ToolboxItem(typeof(TradingChart))]
     public sealed partial class TradingChart : DataAwareControl
     {
+
+        /// <summary>
+        /// Set while SetAppearance assigns a chart ColorTheme, so the call that follows takes the full
+        /// recolouring pass.
+        /// </summary>
+        private bool _isInternalColorChange;
 
         /// <summary>
         /// Set selected appearance for the LanneRen® Trading and re-color all its contents.
@@ -36,7 +39,7 @@ namespace ElvaRo.WPF.Trader
         {
             // Without the graph there is nothing to recolour, so the call is ignored. The active
             // appearance and the menu check state stay unchanged.
-            if (_graph == null)
+            if (ViewXY1 == null)
                 return;
 
             // Values 0 to 7 are the appearances backed by a chart ColorTheme; this relies on the
@@ -51,47 +54,47 @@ namespace ElvaRo.WPF.Trader
                 {
                     case Appearance.TurquoiseHexagon:
 
-                        _chartInstance.ColorTheme = ColorTheme.TurquoiseHexagon;
+                        LightningChart1.ColorTheme = ColorTheme.TurquoiseHexagon;
 
                         break;
                     case Appearance.Magma:
 
-                        _chartInstance.ColorTheme = ColorTheme.Magma;
+                        LightningChart1.ColorTheme = ColorTheme.Magma;
 
                         break;
                     case Appearance.Auroras:
 
-                        _chartInstance.ColorTheme = ColorTheme.Auroras;
+                        LightningChart1.ColorTheme = ColorTheme.Auroras;
 
                         break;
 
                     case Appearance.BrushedMetal:
 
-                        _chartInstance.ColorTheme = ColorTheme.BrushedMetal;
+                        LightningChart1.ColorTheme = ColorTheme.BrushedMetal;
 
                         break;
 
                     case Appearance.RedCarbon:
 
-                        _chartInstance.ColorTheme = ColorTheme.RedCarbon;
+                        LightningChart1.ColorTheme = ColorTheme.RedCarbon;
 
                         break;
 
                     case Appearance.Paper:
 
-                        _chartInstance.ColorTheme = ColorTheme.Paper;
+                        LightningChart1.ColorTheme = ColorTheme.Paper;
 
                         break;
 
                     case Appearance.CyberSpace:
 
-                        _chartInstance.ColorTheme = ColorTheme.CyberSpace;
+                        LightningChart1.ColorTheme = ColorTheme.CyberSpace;
 
                         break;
 
                     case Appearance.Wall:
 
-                        _chartInstance.ColorTheme = ColorTheme.Wall;
+                        LightningChart1.ColorTheme = ColorTheme.Wall;
 
                         break;
                 }
@@ -161,12 +164,12 @@ namespace ElvaRo.WPF.Trader
 
             // Recorded before recolouring so the current appearance is known even if a later step
             // throws.
-            _activeAppearance = appearance;
+            color = appearance;
 
             // Indexes the template list by the enum's numeric value. The list must follow the enum
             // order exactly, or an appearance gets another theme's colours, or the index goes out
             // of range.
-            AppearanceSettings settings = _appearanceTemplates[(int)appearance];
+            AppearanceSettings settings = presets[(int)appearance];
             // Stored globally before anything is recoloured, because the date range and price
             // range tools below read their annotation colours from Definitions.AppearanceSettings
             // rather than from the local settings.
@@ -195,7 +198,7 @@ namespace ElvaRo.WPF.Trader
 
             // Everything up to EndUpdate is applied as one batch on the chart. The WPF brushes set
             // after EndUpdate are outside the chart and don't need it.
-            _chartInstance.BeginUpdate();
+            LightningChart1.BeginUpdate();
 
             Color[] colors = new Color[4];
 
@@ -204,17 +207,17 @@ namespace ElvaRo.WPF.Trader
                 colors[i] = ChartTools.CalcGradient(settings.MovingAverageColors[i], settings.MovingAverageBlendColor, 50.0);
             }
 
-            _graph.Border.Color = settings.GraphBorderColor;
+            ViewXY1.Border.Color = settings.GraphBorderColor;
 
             // Only the flat appearances (values above 7) get solid chart and graph backgrounds
             // here. The ColorTheme based ones keep the backgrounds the theme already set.
             if ((int)appearance > 7)
             {
-                _chartInstance.ChartBackground.Color = settings.BackgroundColor;
-                _chartInstance.ChartBackground.GradientFill = GradientFill.Solid;
+                LightningChart1.ChartBackground.Color = settings.BackgroundColor;
+                LightningChart1.ChartBackground.GradientFill = GradientFill.Solid;
 
-                _graph.GraphBackground.Color = settings.GraphBackgroundColor;
-                _graph.GraphBackground.GradientFill = GradientFill.Solid;
+                ViewXY1.GraphBackground.Color = settings.GraphBackgroundColor;
+                ViewXY1.GraphBackground.GradientFill = GradientFill.Solid;
             }
 
             // Transparent so the chart background colour shows through the time range bar.
@@ -229,64 +232,64 @@ namespace ElvaRo.WPF.Trader
             // The selected text brush is the label colour at 8% opacity, used as a faint highlight
             // rather than as text.
             Resources["ColorTheme_UITextColorSelectedBrush"] = brush;
-            _candlestickSeries.ColorStickUp = settings.CandleUpColor;
-            _candlestickSeries.FillUp.Color = settings.CandleUpColor;
-            _candlestickSeries.ColorStickDown = settings.CandleDownColor;
-            _candlestickSeries.FillDown.Color = settings.CandleDownColor;
+            stockSeries.ColorStickUp = settings.CandleUpColor;
+            stockSeries.FillUp.Color = settings.CandleUpColor;
+            stockSeries.ColorStickDown = settings.CandleDownColor;
+            stockSeries.FillDown.Color = settings.CandleDownColor;
             // The candle border takes the down colour but is given zero width, so it is not drawn.
-            _candlestickSeries.FillBorder.Color1 = settings.CandleDownColor;
-            _candlestickSeries.FillBorder.Width = 0;
+            stockSeries.FillBorder.Color1 = settings.CandleDownColor;
+            stockSeries.FillBorder.Width = 0;
             // Area fill uses the theme colour at alpha 100 of 255, about 39%, so the grid and
             // candles behind it stay visible.
-            _areaSeries.Fill.Color = Color.FromArgb(100, settings.AreaFillColor.R, settings.AreaFillColor.G, settings.AreaFillColor.B);
-            _areaSeries.Fill.GradientFill = GradientFill.Solid;
-            _areaSeries.LineVisibleHigh = false;
-            _lineSeries.LineStyle.Color = settings.LineSeriesColor;
+            HighLow.Fill.Color = Color.FromArgb(100, settings.AreaFillColor.R, settings.AreaFillColor.G, settings.AreaFillColor.B);
+            HighLow.Fill.GradientFill = GradientFill.Solid;
+            HighLow.LineVisibleHigh = false;
+            pointLineSeriesNoExchangeData.LineStyle.Color = settings.LineSeriesColor;
 
-            _cursorManager.SetColors(settings.CursorLabelsFillColor, settings.CursorLabelsTextColor, settings.CursorHairCrossColor, settings.CursorTrackingPointColor);
+            dataCursor.changeObject(settings.CursorLabelsFillColor, settings.CursorLabelsTextColor, settings.CursorHairCrossColor, settings.CursorTrackingPointColor);
 
             // The legend box uses the chart background at alpha 180 of 255, about 71%, so series
             // under the legend still show faintly.
-            _cursorManager.LegendBox.Fill.Color = Color.FromArgb(180, settings.BackgroundColor.R, settings.BackgroundColor.G, settings.BackgroundColor.B);
+            dataCursor.cursorLegendBox.Fill.Color = Color.FromArgb(180, settings.BackgroundColor.R, settings.BackgroundColor.G, settings.BackgroundColor.B);
             // These two appearances only get a gradient colour, at alpha 100. Every other
             // appearance also gets a black shadow at alpha 160 and a stronger gradient at alpha
             // 180.
             if (appearance == Appearance.BrushedMetal || appearance == Appearance.Paper)
             {
-                _cursorManager.LegendBox.Fill.GradientColor = Color.FromArgb(100, settings.GraphBackgroundColor.R, settings.GraphBackgroundColor.G, settings.GraphBackgroundColor.B);
+                dataCursor.cursorLegendBox.Fill.GradientColor = Color.FromArgb(100, settings.GraphBackgroundColor.R, settings.GraphBackgroundColor.G, settings.GraphBackgroundColor.B);
             }
             else
             {
-                _cursorManager.LegendBox.Shadow.Color = Color.FromArgb(160, 0, 0, 0);
-                _cursorManager.LegendBox.Fill.GradientColor = Color.FromArgb(180, settings.GraphBackgroundColor.R, settings.GraphBackgroundColor.G, settings.GraphBackgroundColor.B);
+                dataCursor.cursorLegendBox.Shadow.Color = Color.FromArgb(160, 0, 0, 0);
+                dataCursor.cursorLegendBox.Fill.GradientColor = Color.FromArgb(180, settings.GraphBackgroundColor.R, settings.GraphBackgroundColor.G, settings.GraphBackgroundColor.B);
             }
 
             // Flat appearances take the border from the axis label colour at alpha 40 of 255,
             // about 16%, so it stays faint on a solid background.
             if ((int)appearance > 7)
-                _cursorManager.LegendBox.BorderColor = Color.FromArgb(40, settings.AxisLabelsColor.R, settings.AxisLabelsColor.G, settings.AxisLabelsColor.B);
+                dataCursor.cursorLegendBox.BorderColor = Color.FromArgb(40, settings.AxisLabelsColor.R, settings.AxisLabelsColor.G, settings.AxisLabelsColor.B);
             else
-                _cursorManager.LegendBox.BorderColor = Color.FromArgb(80, _cursorManager.LegendBox.BorderColor.R, _cursorManager.LegendBox.BorderColor.G, _cursorManager.LegendBox.BorderColor.B);
-            _cursorManager.LegendBox.BorderWidth = 1;
-            _cursorManager.LegendBox.SeriesTitleColor = settings.AxisLabelsColor;
+                dataCursor.cursorLegendBox.BorderColor = Color.FromArgb(80, dataCursor.cursorLegendBox.BorderColor.R, dataCursor.cursorLegendBox.BorderColor.G, dataCursor.cursorLegendBox.BorderColor.B);
+            dataCursor.cursorLegendBox.BorderWidth = 1;
+            dataCursor.cursorLegendBox.SeriesTitleColor = settings.AxisLabelsColor;
 
             // This compares references, so only these exact template instances match, not equal
             // copies. Those three templates get a dark, semi-transparent zoom rectangle (alpha 150
             // of 255, about 59%). All others get a mostly opaque white one (alpha 200, about 78%).
-            if (settings == _appearanceTemplates[3] || settings == _appearanceTemplates[5] || settings == _appearanceTemplates[9])
+            if (settings == presets[3] || settings == presets[5] || settings == presets[9])
             {
-                _graph.ZoomPanOptions.ZoomOutRectLine.Color = _graph.ZoomPanOptions.ZoomRectLine.Color = Color.FromArgb(150, 50, 50, 50);
+                ViewXY1.ZoomPanOptions.ZoomOutRectLine.Color = ViewXY1.ZoomPanOptions.ZoomRectLine.Color = Color.FromArgb(150, 50, 50, 50);
             }
             else
             {
-                _graph.ZoomPanOptions.ZoomOutRectLine.Color = _graph.ZoomPanOptions.ZoomRectLine.Color = Color.FromArgb(200, 255, 255, 255);
+                ViewXY1.ZoomPanOptions.ZoomOutRectLine.Color = ViewXY1.ZoomPanOptions.ZoomRectLine.Color = Color.FromArgb(200, 255, 255, 255);
             }
 
             
 
             // Every axis gets a solid major grid in the theme colour, and minor grids are hidden
             // for all themes.
-            foreach (var axis in GetAxis())
+            foreach (var axis in TradingChartAxis())
             {
                 axis.MajorGrid.Pattern = LinePattern.Solid;
                 axis.MajorGrid.Color = settings.GridLineColor;
@@ -305,7 +308,7 @@ namespace ElvaRo.WPF.Trader
 
                     // The right axis keeps its own axis colour; only the other Y axes take the
                     // theme's AxisColor.
-                    if (axis != _rightAxis)
+                    if (axis != yAxisSecond)
                         axis.AxisColor = settings.AxisColor;
                 }
 
@@ -315,12 +318,12 @@ namespace ElvaRo.WPF.Trader
 
             // Custom ticks on the date axis are drawn like grid lines, so they take the grid
             // colour.
-            foreach (CustomAxisTick tick in _dateTimeAxisX.CustomTicks)
+            foreach (CustomAxisTick tick in xAxisMain.CustomTicks)
             {
                 tick.Color = settings.GridLineColor;
             }
 
-            foreach (ConstantLine line in _graph.ConstantLines)
+            foreach (ConstantLine line in ViewXY1.ConstantLines)
             {
                 // The bid line is found only by its title text. A constant line with any other
                 // title, or a renamed one, keeps its old colour.
@@ -330,14 +333,14 @@ namespace ElvaRo.WPF.Trader
                 }
             }
 
-            foreach (SegmentIndicator indicator in _indicatorArray.OfType<SegmentIndicator>())
+            foreach (SegmentIndicator indicator in indicatorCollection.OfType<SegmentIndicator>())
             {
                 indicator.SegmentBox.Fill.Color = settings.UIButtonColor;
                 indicator.SegmentBox.BorderLineStyle.Color = settings.GraphBorderColor;
                 indicator.SegmentBox.TextStyle.Color = settings.UITextColor;
             }
 
-            foreach (MovingAverage average in _indicatorArray.OfType<MovingAverage>())
+            foreach (MovingAverage average in indicatorCollection.OfType<MovingAverage>())
             {
                 // The first matching branch wins. A more specific moving average type must be
                 // tested before any type it derives from, or it takes the broader colour. Types
@@ -367,108 +370,108 @@ namespace ElvaRo.WPF.Trader
                 }
             }
 
-            foreach (AccumulationDistribution accumulationDistribution in _indicatorArray.OfType<AccumulationDistribution>())
+            foreach (AccumulationDistribution accumulationDistribution in indicatorCollection.OfType<AccumulationDistribution>())
             {
                 accumulationDistribution.LineColor = settings.IndicatorOrange;
             }
 
-            foreach (AccumulativeSwingIndex accumulativeSwingIndex in _indicatorArray.OfType<AccumulativeSwingIndex>())
+            foreach (AccumulativeSwingIndex accumulativeSwingIndex in indicatorCollection.OfType<AccumulativeSwingIndex>())
             {
                 accumulativeSwingIndex.LineColor = settings.IndicatorOrange;
             }
 
-            foreach (Aroon aroon in _indicatorArray.OfType<Aroon>())
+            foreach (Aroon aroon in indicatorCollection.OfType<Aroon>())
             {
                 aroon.AroonUpLineColor = settings.IndicatorOrange;
                 aroon.AroonDownLineColor = settings.IndicatorBlue;
             }
 
-            foreach (AroonOscillator aroonOscillator in _indicatorArray.OfType<AroonOscillator>())
+            foreach (AroonOscillator aroonOscillator in indicatorCollection.OfType<AroonOscillator>())
             {
                 aroonOscillator.LineColor = settings.IndicatorPale;
             }
 
-            foreach (AverageDirectionalIndex averageDirectionalIndex in _indicatorArray.OfType<AverageDirectionalIndex>())
+            foreach (AverageDirectionalIndex averageDirectionalIndex in indicatorCollection.OfType<AverageDirectionalIndex>())
             {
                 averageDirectionalIndex.LineColor = settings.IndicatorBlue;
                 averageDirectionalIndex.DiMinusColor = settings.LowerLine;
                 averageDirectionalIndex.DiPlusColor = settings.UpperLine;
             }
 
-            foreach (AverageTrueRange averageTrueRange in _indicatorArray.OfType<AverageTrueRange>())
+            foreach (AverageTrueRange averageTrueRange in indicatorCollection.OfType<AverageTrueRange>())
             {
                 averageTrueRange.LineColor = settings.IndicatorBlue;
             }
 
-            foreach (AwesomeOscillator averageTrueRange in _indicatorArray.OfType<AwesomeOscillator>())
+            foreach (AwesomeOscillator averageTrueRange in indicatorCollection.OfType<AwesomeOscillator>())
             {
                 averageTrueRange.ColorUp = settings.CandleUpColor;
                 averageTrueRange.ColorDown = settings.CandleDownColor;
             }
 
-            foreach (BalanceOfPower balanceOfPower in _indicatorArray.OfType<BalanceOfPower>())
+            foreach (BalanceOfPower balanceOfPower in indicatorCollection.OfType<BalanceOfPower>())
             {
                 balanceOfPower.LineColor = settings.IndicatorRed;
             }
 
-            foreach (CenterOfGravity centerOfGravity in _indicatorArray.OfType<CenterOfGravity>())
+            foreach (CenterOfGravity centerOfGravity in indicatorCollection.OfType<CenterOfGravity>())
             {
                 centerOfGravity.LineColor = settings.IndicatorCyan;
                 centerOfGravity.SignalLineColor = settings.IndicatorSignalLight;
             }
 
-            foreach (ChaikinMoneyFlow chaikinMoneyFlow in _indicatorArray.OfType<ChaikinMoneyFlow>())
+            foreach (ChaikinMoneyFlow chaikinMoneyFlow in indicatorCollection.OfType<ChaikinMoneyFlow>())
             {
                 chaikinMoneyFlow.LineColor = settings.IndicatorBlue;
                 chaikinMoneyFlow.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (ChaikinOscillator chaikinOscillator in _indicatorArray.OfType<ChaikinOscillator>())
+            foreach (ChaikinOscillator chaikinOscillator in indicatorCollection.OfType<ChaikinOscillator>())
             {
                 chaikinOscillator.LineColor = settings.IndicatorBlue;
                 chaikinOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (ChaikinVolatility chaikinVolatility in _indicatorArray.OfType<ChaikinVolatility>())
+            foreach (ChaikinVolatility chaikinVolatility in indicatorCollection.OfType<ChaikinVolatility>())
             {
                 chaikinVolatility.LineColor = settings.IndicatorBlue;
             }
 
-            foreach (ChandeForecastOscillator chandeForecastOscillator in _indicatorArray.OfType<ChandeForecastOscillator>())
+            foreach (ChandeForecastOscillator chandeForecastOscillator in indicatorCollection.OfType<ChandeForecastOscillator>())
             {
                 chandeForecastOscillator.LineColor = settings.IndicatorRed;
                 chandeForecastOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (ChandeMomentumOscillator chandeMomentumOscillator in _indicatorArray.OfType<ChandeMomentumOscillator>())
+            foreach (ChandeMomentumOscillator chandeMomentumOscillator in indicatorCollection.OfType<ChandeMomentumOscillator>())
             {
                 chandeMomentumOscillator.LineColor = settings.IndicatorGreen;
                 chandeMomentumOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (CommodityChannelIndex commodityChannelIndex in _indicatorArray.OfType<CommodityChannelIndex>())
+            foreach (CommodityChannelIndex commodityChannelIndex in indicatorCollection.OfType<CommodityChannelIndex>())
             {
                 commodityChannelIndex.LineColor = settings.IndicatorBlue;
                 // The fill is the line colour at alpha 40 of 255, about 16%.
                 commodityChannelIndex.FillColor = System.Windows.Media.Color.FromArgb(40, settings.IndicatorBlue.R, settings.IndicatorBlue.G, settings.IndicatorBlue.B);
             }
 
-            foreach (CoppockCurve coppockCurve in _indicatorArray.OfType<CoppockCurve>())
+            foreach (CoppockCurve coppockCurve in indicatorCollection.OfType<CoppockCurve>())
             {
                 coppockCurve.LineColor = settings.IndicatorBlue;
             }
 
-            foreach (CorrelationCoefficient correlationCoefficient in _indicatorArray.OfType<CorrelationCoefficient>())
+            foreach (CorrelationCoefficient correlationCoefficient in indicatorCollection.OfType<CorrelationCoefficient>())
             {
                 correlationCoefficient.LineColor = settings.IndicatorBlue;
             }
 
-            foreach (DetrendedPriceOscillator detrendedPriceOscillator in _indicatorArray.OfType<DetrendedPriceOscillator>())
+            foreach (DetrendedPriceOscillator detrendedPriceOscillator in indicatorCollection.OfType<DetrendedPriceOscillator>())
             {
                 detrendedPriceOscillator.LineColor = settings.IndicatorPale;
             }
 
-            foreach (DonchianChannels donchianChannels in _indicatorArray.OfType<DonchianChannels>())
+            foreach (DonchianChannels donchianChannels in indicatorCollection.OfType<DonchianChannels>())
             {
                 donchianChannels.FillColor = settings.BollingerBandFillColor;
                 donchianChannels.UpperLineColor = settings.BollingerBandLineColor;
@@ -476,69 +479,69 @@ namespace ElvaRo.WPF.Trader
                 donchianChannels.MidLineColor = settings.IndicatorOrange;
             }
 
-            foreach (EaseOfMovement easeOfMovement in _indicatorArray.OfType<EaseOfMovement>())
+            foreach (EaseOfMovement easeOfMovement in indicatorCollection.OfType<EaseOfMovement>())
             {
                 easeOfMovement.LineColor = settings.IndicatorPale;
             }
 
-            foreach (EhlerFisherTransform ehlerFisherTransform in _indicatorArray.OfType<EhlerFisherTransform>())
+            foreach (EhlerFisherTransform ehlerFisherTransform in indicatorCollection.OfType<EhlerFisherTransform>())
             {
                 ehlerFisherTransform.LineColor = settings.IndicatorBlue;
                 ehlerFisherTransform.SignalLine.LineStyle.Color = settings.IndicatorSignalDark;
             }
 
-            foreach (ElderRayIndex elderRayIndex in _indicatorArray.OfType<ElderRayIndex>())
+            foreach (ElderRayIndex elderRayIndex in indicatorCollection.OfType<ElderRayIndex>())
             {
                 elderRayIndex.BullLineColor = settings.UpperLine;
                 elderRayIndex.BearLineColor = settings.LowerLine;
             }
 
-            foreach (EldersForceIndex eldersForceIndex in _indicatorArray.OfType<EldersForceIndex>())
+            foreach (EldersForceIndex eldersForceIndex in indicatorCollection.OfType<EldersForceIndex>())
             {
                 eldersForceIndex.LineColor = settings.IndicatorRed;
                 eldersForceIndex.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (ElderThermometerCustom elderThermometerCustom in _indicatorArray.OfType<ElderThermometerCustom>())
+            foreach (ElderThermometerCustom elderThermometerCustom in indicatorCollection.OfType<ElderThermometerCustom>())
             {
                 elderThermometerCustom.BullColor = settings.CandleUpColor;
                 elderThermometerCustom.BearColor = settings.CandleDownColor;
             }
 
-            foreach (FractalChaosBands fractalChaosBands in _indicatorArray.OfType<FractalChaosBands>())
+            foreach (FractalChaosBands fractalChaosBands in indicatorCollection.OfType<FractalChaosBands>())
             {
                 fractalChaosBands.UpperLineColor = settings.UpperLine;
                 fractalChaosBands.LowerLineColor = settings.LowerLine;
                 fractalChaosBands.FillColor = settings.BollingerBandFillColor;
             }
 
-            foreach (FractalChaosOscillator fractalChaosOscillator in _indicatorArray.OfType<FractalChaosOscillator>())
+            foreach (FractalChaosOscillator fractalChaosOscillator in indicatorCollection.OfType<FractalChaosOscillator>())
             {
                 fractalChaosOscillator.LineColor = settings.IndicatorCyan;
             }
 
-            foreach (GopalakrishnanRangeIndex gopalakrishnanRangeIndex in _indicatorArray.OfType<GopalakrishnanRangeIndex>())
+            foreach (GopalakrishnanRangeIndex gopalakrishnanRangeIndex in indicatorCollection.OfType<GopalakrishnanRangeIndex>())
             {
                 gopalakrishnanRangeIndex.LineColor = settings.IndicatorOrange;
             }
 
-            foreach (HighLowBands highLowBands in _indicatorArray.OfType<HighLowBands>())
+            foreach (HighLowBands highLowBands in indicatorCollection.OfType<HighLowBands>())
             {
                 highLowBands.LineColor = settings.BollingerBandLineColor;
                 highLowBands.FillColor = settings.BollingerBandFillColor;
             }
 
-            foreach (HighMinusLow highMinusLow in _indicatorArray.OfType<HighMinusLow>())
+            foreach (HighMinusLow highMinusLow in indicatorCollection.OfType<HighMinusLow>())
             {
                 highMinusLow.LineColor = settings.IndicatorCyan;
             }
 
-            foreach (HistoricalVolatilityIndex historicalVolatilityIndex in _indicatorArray.OfType<HistoricalVolatilityIndex>())
+            foreach (HistoricalVolatilityIndex historicalVolatilityIndex in indicatorCollection.OfType<HistoricalVolatilityIndex>())
             {
                 historicalVolatilityIndex.LineColor = settings.IndicatorBlue;
             }
 
-            foreach (IchimokuCloud ichimokuCloud in _indicatorArray.OfType<IchimokuCloud>())
+            foreach (IchimokuCloud ichimokuCloud in indicatorCollection.OfType<IchimokuCloud>())
             {
                 ichimokuCloud.TenkanSenColor = settings.MovingAverageBlue;
                 ichimokuCloud.KijunSenColor = settings.IndicatorOrange;
@@ -553,7 +556,7 @@ namespace ElvaRo.WPF.Trader
                 
             }
 
-            foreach (IntradayMomentumIndex intradayMomentumIndex in _indicatorArray.OfType<IntradayMomentumIndex>())
+            foreach (IntradayMomentumIndex intradayMomentumIndex in indicatorCollection.OfType<IntradayMomentumIndex>())
             {
                 // The high zone takes the LowerLine colour and the low zone takes UpperLine. Keep
                 // this pairing consistent with how the RSI style zones are coloured.
@@ -566,13 +569,13 @@ namespace ElvaRo.WPF.Trader
                 intradayMomentumIndex.LineSeries.ValueRangePalette = intradayMomentumIndex.GetPalette();
             }
 
-            foreach (KeltnerChannels keltnerChannels in _indicatorArray.OfType<KeltnerChannels>())
+            foreach (KeltnerChannels keltnerChannels in indicatorCollection.OfType<KeltnerChannels>())
             {
                 keltnerChannels.LineColor = settings.BollingerBandLineColor;
                 keltnerChannels.FillColor = settings.BollingerBandFillColor;
             }
 
-            foreach (KlingerVolumeOscillator klingerVolumeOscillator in _indicatorArray.OfType<KlingerVolumeOscillator>())
+            foreach (KlingerVolumeOscillator klingerVolumeOscillator in indicatorCollection.OfType<KlingerVolumeOscillator>())
             {
                 klingerVolumeOscillator.KVOLineColor = settings.IndicatorCyan;
                 klingerVolumeOscillator.SignalLineColor = settings.IndicatorSignalLight;
@@ -580,50 +583,50 @@ namespace ElvaRo.WPF.Trader
                 klingerVolumeOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (Kurtosis kurtosis in _indicatorArray.OfType<Kurtosis>())
+            foreach (Kurtosis kurtosis in indicatorCollection.OfType<Kurtosis>())
             {
                 kurtosis.LineColor = settings.IndicatorPale;
             }
 
-            foreach (var linearRegression in _indicatorArray.OfType<LinearRegression>())
+            foreach (var linearRegression in indicatorCollection.OfType<LinearRegression>())
             {
                 linearRegression.LineColor = settings.IndicatorBlue;
             }
 
-            foreach (LinearRegressionSlope linearRegressionSlope in _indicatorArray.OfType<LinearRegressionSlope>())
+            foreach (LinearRegressionSlope linearRegressionSlope in indicatorCollection.OfType<LinearRegressionSlope>())
             {
                 linearRegressionSlope.LineColor = settings.IndicatorSignalDark;
             }
 
-            foreach (LinearRegressionIF linearRegressionIF in _indicatorArray.OfType<LinearRegressionIF>())
+            foreach (LinearRegressionIF linearRegressionIF in indicatorCollection.OfType<LinearRegressionIF>())
             {
                 linearRegressionIF.LineColorIntercept = settings.IndicatorCyan;
                 linearRegressionIF.LineColorForecast = settings.IndicatorRed;
             }
 
-            foreach (MassIndex massIndex in _indicatorArray.OfType<MassIndex>())
+            foreach (MassIndex massIndex in indicatorCollection.OfType<MassIndex>())
             {
                 massIndex.LineColor = settings.IndicatorBlue;
             }
 
-            foreach (MedianPrice medianPrice in _indicatorArray.OfType<MedianPrice>())
+            foreach (MedianPrice medianPrice in indicatorCollection.OfType<MedianPrice>())
             {
                 medianPrice.LineColor = settings.OverlayPale;
             }
 
-            foreach (MomentumOscillator momentumOscillator in _indicatorArray.OfType<MomentumOscillator>())
+            foreach (MomentumOscillator momentumOscillator in indicatorCollection.OfType<MomentumOscillator>())
             {
                 momentumOscillator.LineColor = settings.OverlayLineColor;
             }
 
-            foreach (MoneyFlowIndex moneyFlowIndex in _indicatorArray.OfType<MoneyFlowIndex>())
+            foreach (MoneyFlowIndex moneyFlowIndex in indicatorCollection.OfType<MoneyFlowIndex>())
             {
                 moneyFlowIndex.Color = settings.IndicatorCyan;
                 moneyFlowIndex.OverboughtColor = settings.RsiHighColor;
                 moneyFlowIndex.OversoldColor = settings.RsiLowColor;
             }
 
-            foreach (MovingAverageConvergenceDivergence macd in _indicatorArray.OfType<MovingAverageConvergenceDivergence>())
+            foreach (MovingAverageConvergenceDivergence macd in indicatorCollection.OfType<MovingAverageConvergenceDivergence>())
             {
                 macd.MacdLineColor = settings.IndicatorCyan;
                 macd.SignalLineColor = settings.IndicatorSignalLight;
@@ -634,7 +637,7 @@ namespace ElvaRo.WPF.Trader
                 macd.BaseLineColor = settings.MacdBaseLineColor;
             }
 
-            foreach (MovingAverageConvergenceDivergenceCustom macdCustom in _indicatorArray.OfType<MovingAverageConvergenceDivergenceCustom>())
+            foreach (MovingAverageConvergenceDivergenceCustom macdCustom in indicatorCollection.OfType<MovingAverageConvergenceDivergenceCustom>())
             {
                 macdCustom.MacdLineColor = settings.IndicatorCyan;
                 macdCustom.SignalLineColor = settings.IndicatorSignalLight;
@@ -645,33 +648,33 @@ namespace ElvaRo.WPF.Trader
                 macdCustom.BaseLineColor = settings.MacdBaseLineColor;
             }
 
-            foreach (MovingAverageEnvelopes mae in _indicatorArray.OfType<MovingAverageEnvelopes>())
+            foreach (MovingAverageEnvelopes mae in indicatorCollection.OfType<MovingAverageEnvelopes>())
             {
                 mae.LineColor = settings.BollingerBandLineColor;
                 mae.FillColor = settings.BollingerBandFillColor;
             }
 
-            foreach (NegativeVolumeIndex negativeVolumeIndex in _indicatorArray.OfType<NegativeVolumeIndex>())
+            foreach (NegativeVolumeIndex negativeVolumeIndex in indicatorCollection.OfType<NegativeVolumeIndex>())
             {
                 negativeVolumeIndex.LineColor = settings.LowerLine;
             }
 
-            foreach (OnBalanceVolume onBalanceVolume in _indicatorArray.OfType<OnBalanceVolume>())
+            foreach (OnBalanceVolume onBalanceVolume in indicatorCollection.OfType<OnBalanceVolume>())
             {
                 onBalanceVolume.LineColor = settings.IndicatorCyan;
             }
 
-            foreach (OpenInterest openInterest in _indicatorArray.OfType<OpenInterest>())
+            foreach (OpenInterest openInterest in indicatorCollection.OfType<OpenInterest>())
             {
                 openInterest.Color = settings.IndicatorPale;
             }
 
-            foreach (ParabolicSAR parabolicSar in _indicatorArray.OfType<ParabolicSAR>())
+            foreach (ParabolicSAR parabolicSar in indicatorCollection.OfType<ParabolicSAR>())
             {
                 parabolicSar.PointColor = settings.IndicatorBlue;
             }
 
-            foreach (PercentagePriceOscillator percentagePriceOscillator in _indicatorArray.OfType<PercentagePriceOscillator>())
+            foreach (PercentagePriceOscillator percentagePriceOscillator in indicatorCollection.OfType<PercentagePriceOscillator>())
             {
                 percentagePriceOscillator.PPOLineColor = settings.IndicatorCyan;
                 percentagePriceOscillator.SignalLineColor = settings.IndicatorSignalLight;
@@ -679,67 +682,67 @@ namespace ElvaRo.WPF.Trader
                 percentagePriceOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (PerformanceIndex performanceIndex in _indicatorArray.OfType<PerformanceIndex>())
+            foreach (PerformanceIndex performanceIndex in indicatorCollection.OfType<PerformanceIndex>())
             {
                 performanceIndex.LineColor = settings.IndicatorSignalLight;
             }
 
-            foreach (PositiveVolumeIndex positiveVolumeIndex in _indicatorArray.OfType<PositiveVolumeIndex>())
+            foreach (PositiveVolumeIndex positiveVolumeIndex in indicatorCollection.OfType<PositiveVolumeIndex>())
             {
                 positiveVolumeIndex.LineColor = settings.UpperLine;
             }
 
-            foreach (PrettyGoodOscillator prettyGoodOscillator in _indicatorArray.OfType<PrettyGoodOscillator>())
+            foreach (PrettyGoodOscillator prettyGoodOscillator in indicatorCollection.OfType<PrettyGoodOscillator>())
             {
                 prettyGoodOscillator.LineColor = settings.IndicatorOrange;
             }
 
-            foreach (PriceVolumeTrend priceVolumeTrend in _indicatorArray.OfType<PriceVolumeTrend>())
+            foreach (PriceVolumeTrend priceVolumeTrend in indicatorCollection.OfType<PriceVolumeTrend>())
             {
                 priceVolumeTrend.LineColor = settings.IndicatorCyan;
             }
 
-            foreach (PrimeNumberBands primeNumberBands in _indicatorArray.OfType<PrimeNumberBands>())
+            foreach (PrimeNumberBands primeNumberBands in indicatorCollection.OfType<PrimeNumberBands>())
             {
                 primeNumberBands.LineColor = settings.MacdHistogramPositiveWeak;
                 primeNumberBands.FillColor = settings.BollingerBandFillColor;
             }
 
-            foreach (PrimeNumberOscillator primeNumberOscillator in _indicatorArray.OfType<PrimeNumberOscillator>())
+            foreach (PrimeNumberOscillator primeNumberOscillator in indicatorCollection.OfType<PrimeNumberOscillator>())
             {
                 primeNumberOscillator.LineColor = settings.MacdHistogramPositiveWeak;
                 primeNumberOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (QStick qStick in _indicatorArray.OfType<QStick>())
+            foreach (QStick qStick in indicatorCollection.OfType<QStick>())
             {
                 qStick.LineColor = settings.IndicatorPale;
             }
 
-            foreach (RainbowOscillator rainbowOscillator in _indicatorArray.OfType<RainbowOscillator>())
+            foreach (RainbowOscillator rainbowOscillator in indicatorCollection.OfType<RainbowOscillator>())
             {
                 rainbowOscillator.PositiveColor = settings.CandleUpColor;
 
                 rainbowOscillator.NegativeColor = settings.CandleDownColor;
             }
 
-            foreach (RandomWalkIndex randomWalkIndex in _indicatorArray.OfType<RandomWalkIndex>())
+            foreach (RandomWalkIndex randomWalkIndex in indicatorCollection.OfType<RandomWalkIndex>())
             {
                 randomWalkIndex.RWIHighColor = settings.CandleUpColor;
                 randomWalkIndex.RWILowColor = settings.CandleDownColor;
             }
 
-            foreach (RangeActionVerificationIndex rangeActionVerificationIndex in _indicatorArray.OfType<RangeActionVerificationIndex>())
+            foreach (RangeActionVerificationIndex rangeActionVerificationIndex in indicatorCollection.OfType<RangeActionVerificationIndex>())
             {
                 rangeActionVerificationIndex.LineColor = settings.IndicatorGreen;
             }
 
-            foreach (RateOfChange rateOfChange in _indicatorArray.OfType<RateOfChange>())
+            foreach (RateOfChange rateOfChange in indicatorCollection.OfType<RateOfChange>())
             {
                 rateOfChange.LineColor = settings.IndicatorCyan;
             }
 
-            foreach (RelativeStrengthIndex relativeStrengthIndex in _indicatorArray.OfType<RelativeStrengthIndex>())
+            foreach (RelativeStrengthIndex relativeStrengthIndex in indicatorCollection.OfType<RelativeStrengthIndex>())
             {
 
                 relativeStrengthIndex.HighColor = settings.RsiHighColor;
@@ -754,27 +757,27 @@ namespace ElvaRo.WPF.Trader
 
             }
 
-            foreach (SchaffTrendCycle schaffTrendCycle in _indicatorArray.OfType<SchaffTrendCycle>())
+            foreach (SchaffTrendCycle schaffTrendCycle in indicatorCollection.OfType<SchaffTrendCycle>())
             {
                 schaffTrendCycle.LineColor = settings.IndicatorPale;
             }
 
-            foreach (SchaffTrendCycleSignal schaffTrendCycleSignal in _indicatorArray.OfType<SchaffTrendCycleSignal>())
+            foreach (SchaffTrendCycleSignal schaffTrendCycleSignal in indicatorCollection.OfType<SchaffTrendCycleSignal>())
             {
                 schaffTrendCycleSignal.LineColor = settings.IndicatorPale;
             }
 
-            foreach (SecondarySymbol secondarySymbol in _indicatorArray.OfType<SecondarySymbol>())
+            foreach (SecondarySymbol secondarySymbol in indicatorCollection.OfType<SecondarySymbol>())
             {
                 secondarySymbol.LineColor = settings.IndicatorOrange;
             }
 
-            foreach (Skewness skewness in _indicatorArray.OfType<Skewness>())
+            foreach (Skewness skewness in indicatorCollection.OfType<Skewness>())
             {
                 skewness.LineColor = settings.IndicatorPale;
             }
 
-            foreach (SQNTrend sqnTrend in _indicatorArray.OfType<SQNTrend>())
+            foreach (SQNTrend sqnTrend in indicatorCollection.OfType<SQNTrend>())
             {
                 sqnTrend.LineColor = settings.IndicatorGreen;
                 sqnTrend.LevelLine1.LineStyle.Color = settings.MacdBaseLineColor;
@@ -783,23 +786,23 @@ namespace ElvaRo.WPF.Trader
                 sqnTrend.LevelLine4.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (StandardDeviation standardDeviation in _indicatorArray.OfType<StandardDeviation>())
+            foreach (StandardDeviation standardDeviation in indicatorCollection.OfType<StandardDeviation>())
             {
                 standardDeviation.LineColor = settings.IndicatorPale;
             }
 
-            foreach (StandardError standardError in _indicatorArray.OfType<StandardError>())
+            foreach (StandardError standardError in indicatorCollection.OfType<StandardError>())
             {
                 standardError.LineColor = settings.IndicatorPale;
             }
 
-            foreach (StandardErrorBands standardErrorBands in _indicatorArray.OfType<StandardErrorBands>())
+            foreach (StandardErrorBands standardErrorBands in indicatorCollection.OfType<StandardErrorBands>())
             {
                 standardErrorBands.LineColor = settings.BollingerBandLineColor;
                 standardErrorBands.FillColor = settings.BollingerBandFillColor;
             }
 
-            foreach (StochasticMomentumIndex stochasticMomentumIndex in _indicatorArray.OfType<StochasticMomentumIndex>())
+            foreach (StochasticMomentumIndex stochasticMomentumIndex in indicatorCollection.OfType<StochasticMomentumIndex>())
             {
                 stochasticMomentumIndex.OscillatorLineColor = settings.IndicatorBlue;
                 stochasticMomentumIndex.MovingAverageLineColor = settings.IndicatorCyan;
@@ -807,7 +810,7 @@ namespace ElvaRo.WPF.Trader
                 stochasticMomentumIndex.OversoldColor = settings.RsiLowColor;
             }
 
-            foreach (StochasticOscillator stochasticOscillator in _indicatorArray.OfType<StochasticOscillator>())
+            foreach (StochasticOscillator stochasticOscillator in indicatorCollection.OfType<StochasticOscillator>())
             {
                 stochasticOscillator.OscillatorLineColor = settings.IndicatorBlue;
                 stochasticOscillator.MovingAverageLineColor = settings.IndicatorCyan;
@@ -815,7 +818,7 @@ namespace ElvaRo.WPF.Trader
                 stochasticOscillator.OversoldColor = settings.RsiLowColor;
             }
 
-            foreach (StochasticOscillatorSmoothed stochasticOscillatorSmoothed in _indicatorArray.OfType<StochasticOscillatorSmoothed>())
+            foreach (StochasticOscillatorSmoothed stochasticOscillatorSmoothed in indicatorCollection.OfType<StochasticOscillatorSmoothed>())
             {
                 stochasticOscillatorSmoothed.OscillatorLineColor = settings.IndicatorBlue;
                 stochasticOscillatorSmoothed.MovingAverageLineColor = settings.IndicatorCyan;
@@ -823,13 +826,13 @@ namespace ElvaRo.WPF.Trader
                 stochasticOscillatorSmoothed.OversoldColor = settings.RsiLowColor;
             }
 
-            foreach (StollerAverageRangeChannel stollerAverageRangeChannel in _indicatorArray.OfType<StollerAverageRangeChannel>())
+            foreach (StollerAverageRangeChannel stollerAverageRangeChannel in indicatorCollection.OfType<StollerAverageRangeChannel>())
             {
                 stollerAverageRangeChannel.LineColor = settings.BollingerBandLineColor;
                 stollerAverageRangeChannel.FillColor = settings.BollingerBandFillColor;
             }
 
-            foreach (SuperTrend superTrend in _indicatorArray.OfType<SuperTrend>())
+            foreach (SuperTrend superTrend in indicatorCollection.OfType<SuperTrend>())
             {
                 // The upper line takes LowerLine and the lower line takes UpperLine, the crossed
                 // pairing also used for the intraday momentum index.
@@ -837,69 +840,69 @@ namespace ElvaRo.WPF.Trader
                 superTrend.LowerLineColor = settings.UpperLine;
             }
 
-            foreach (SwingIndex swingIndex in _indicatorArray.OfType<SwingIndex>())
+            foreach (SwingIndex swingIndex in indicatorCollection.OfType<SwingIndex>())
             {
                 swingIndex.LineColor = settings.IndicatorBlue;
             }
 
-            foreach (TradeVolumeIndex tradeVolumeIndex in _indicatorArray.OfType<TradeVolumeIndex>())
+            foreach (TradeVolumeIndex tradeVolumeIndex in indicatorCollection.OfType<TradeVolumeIndex>())
             {
                 tradeVolumeIndex.LineColor = settings.IndicatorPale;
             }
 
-            foreach (TripleExponentialAverage tripleExponentialAverage in _indicatorArray.OfType<TripleExponentialAverage>())
+            foreach (TripleExponentialAverage tripleExponentialAverage in indicatorCollection.OfType<TripleExponentialAverage>())
             {
                 tripleExponentialAverage.LineColor = settings.IndicatorBlue;
                 tripleExponentialAverage.SignalLine.LineStyle.Color = settings.IndicatorSignalDark;
                 tripleExponentialAverage.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (TrueStrengthIndex trueStrengthIndex in _indicatorArray.OfType<TrueStrengthIndex>())
+            foreach (TrueStrengthIndex trueStrengthIndex in indicatorCollection.OfType<TrueStrengthIndex>())
             {
                 trueStrengthIndex.LineColor = settings.IndicatorCyan;
                 trueStrengthIndex.SignalLineColor = settings.IndicatorSignalLight;
             }
 
-            foreach (TwiggsMoneyFlow twiggsMoneyFlow in _indicatorArray.OfType<TwiggsMoneyFlow>())
+            foreach (TwiggsMoneyFlow twiggsMoneyFlow in indicatorCollection.OfType<TwiggsMoneyFlow>())
             {
                 twiggsMoneyFlow.LineColor = settings.OverlayLineColor;
             }
 
-            foreach (TwoHistogramsAndLine twoHistogramsAndLine in _indicatorArray.OfType<TwoHistogramsAndLine>())
+            foreach (TwoHistogramsAndLine twoHistogramsAndLine in indicatorCollection.OfType<TwoHistogramsAndLine>())
             {
                 twoHistogramsAndLine.LineColor = settings.LineSeriesColor;
                 twoHistogramsAndLine.HistogramColor1 = settings.MacdHistogramPositiveStrong;
                 twoHistogramsAndLine.HistogramColor2 = settings.MacdHistogramNegativeStrong;
             }
 
-            foreach (TypicalPrice typicalPrice in _indicatorArray.OfType<TypicalPrice>())
+            foreach (TypicalPrice typicalPrice in indicatorCollection.OfType<TypicalPrice>())
             {
                 typicalPrice.LineColor = settings.OverlayPale;
             }
 
-            foreach (UltimateOscillator ultimateOscillator in _indicatorArray.OfType<UltimateOscillator>())
+            foreach (UltimateOscillator ultimateOscillator in indicatorCollection.OfType<UltimateOscillator>())
             {
                 ultimateOscillator.LineColor = settings.IndicatorRed;
             }
 
-            foreach (UltimateOscillatorSmoothed ultimateOscillatorSmoothed in _indicatorArray.OfType<UltimateOscillatorSmoothed>())
+            foreach (UltimateOscillatorSmoothed ultimateOscillatorSmoothed in indicatorCollection.OfType<UltimateOscillatorSmoothed>())
             {
                 ultimateOscillatorSmoothed.LineColor = settings.IndicatorRed;
             }
 
-            foreach (VerticalHorizontalFilter verticalHorizontalFilter in _indicatorArray.OfType<VerticalHorizontalFilter>())
+            foreach (VerticalHorizontalFilter verticalHorizontalFilter in indicatorCollection.OfType<VerticalHorizontalFilter>())
             {
                 verticalHorizontalFilter.LineColor = settings.IndicatorGreen;
             }
 
-            foreach (Volume volume in _indicatorArray.OfType<Volume>())
+            foreach (Volume volume in indicatorCollection.OfType<Volume>())
             {
                 // Volume bars use the candle colours at alpha 150 of 255, about 59%, so up and
                 // down volume matches the candles but is lighter.
                 volume.SetColors(System.Windows.Media.Color.FromArgb(150, settings.CandleUpColor.R, settings.CandleUpColor.G, settings.CandleUpColor.B), System.Windows.Media.Color.FromArgb(150, settings.CandleDownColor.R, settings.CandleDownColor.G, settings.CandleDownColor.B));
             }
 
-            foreach (VolumeStudy volumeVa in _indicatorArray.OfType<VolumeStudy>())
+            foreach (VolumeStudy volumeVa in indicatorCollection.OfType<VolumeStudy>())
             {
                 volumeVa.Color = settings.VolumeIndicatorColor;
                 volumeVa._barSeries2.LineStyle.Color = settings.CandleDownColor;
@@ -911,7 +914,7 @@ namespace ElvaRo.WPF.Trader
                 }
             }
 
-            foreach (VolumeOscillator volumeOscillator in _indicatorArray.OfType<VolumeOscillator>())
+            foreach (VolumeOscillator volumeOscillator in indicatorCollection.OfType<VolumeOscillator>())
             {
                 volumeOscillator.VOLineColor = settings.IndicatorCyan;
                 volumeOscillator.SignalLineColor = settings.IndicatorSignalLight;
@@ -919,41 +922,41 @@ namespace ElvaRo.WPF.Trader
                 volumeOscillator.BaseLine.LineStyle.Color = settings.MacdBaseLineColor;
             }
 
-            foreach (VolumeRateOfChange volumeRateOfChange in _indicatorArray.OfType<VolumeRateOfChange>())
+            foreach (VolumeRateOfChange volumeRateOfChange in indicatorCollection.OfType<VolumeRateOfChange>())
             {
                 volumeRateOfChange.LineColor = settings.IndicatorCyan;
             }
 
-            foreach (WeightedClose weightedClose in _indicatorArray.OfType<WeightedClose>())
+            foreach (WeightedClose weightedClose in indicatorCollection.OfType<WeightedClose>())
             {
                 weightedClose.LineColor = settings.OverlayPale;
             }
 
-            foreach (WilliamsAccumulationDistribution williamsAccumulationDistribution in _indicatorArray.OfType<WilliamsAccumulationDistribution>())
+            foreach (WilliamsAccumulationDistribution williamsAccumulationDistribution in indicatorCollection.OfType<WilliamsAccumulationDistribution>())
             {
                 williamsAccumulationDistribution.LineColor = settings.IndicatorGreen;
             }
 
-            foreach (WilliamsPercentRange williamsPercentRange in _indicatorArray.OfType<WilliamsPercentRange>())
+            foreach (WilliamsPercentRange williamsPercentRange in indicatorCollection.OfType<WilliamsPercentRange>())
             {
                 williamsPercentRange.LineColor = settings.IndicatorCyan;
                 williamsPercentRange.OverboughtColor = settings.RsiHighColor;
                 williamsPercentRange.OversoldColor = settings.RsiLowColor;
             }
 
-            foreach (WilliamsVariableAccumulationDistribution williamsVariableAccumulationDistribution in _indicatorArray.OfType<WilliamsVariableAccumulationDistribution>())
+            foreach (WilliamsVariableAccumulationDistribution williamsVariableAccumulationDistribution in indicatorCollection.OfType<WilliamsVariableAccumulationDistribution>())
             {
                 williamsVariableAccumulationDistribution.LineColor = settings.IndicatorCyan;
             }
 
-            foreach (ZValue zValue in _indicatorArray.OfType<ZValue>())
+            foreach (ZValue zValue in indicatorCollection.OfType<ZValue>())
             {
                 zValue.LineColor = settings.IndicatorPale;
             }
 
             //DrawingTools implementation
 
-            foreach (Arrow arrow in _DrawingToolArray.OfType<Arrow>())
+            foreach (Arrow arrow in drawingToolCollection.OfType<Arrow>())
             {
                 // The arrow style is reset before the first point's marker is made fully
                 // transparent, so the reset cannot bring that marker back.
@@ -961,18 +964,18 @@ namespace ElvaRo.WPF.Trader
                 arrow.Points[0].Marker.Symbol.Color1 = Color.FromArgb(0x00, 0x00, 0x00, 0x00);
             }
 
-            foreach (CrossLine crossLine in _DrawingToolArray.OfType<CrossLine>())
+            foreach (CrossLine crossLine in drawingToolCollection.OfType<CrossLine>())
             {
                 crossLine.LineColor = settings.LineSeriesColor;
             }
 
-            foreach (CycleLines cycleLines in _DrawingToolArray.OfType<CycleLines>())
+            foreach (CycleLines cycleLines in drawingToolCollection.OfType<CycleLines>())
             {
                 cycleLines.LineColor = settings.LineSeriesColor;
                 cycleLines.FillColor = settings.DrawingToolFillColor;
             }
 
-            foreach (DateRange dateRange in _DrawingToolArray.OfType<DateRange>())
+            foreach (DateRange dateRange in drawingToolCollection.OfType<DateRange>())
             {
                 dateRange.LineColor = settings.LineSeriesColor;
                 dateRange.AreaColor = settings.DrawingToolFillColor;
@@ -982,19 +985,19 @@ namespace ElvaRo.WPF.Trader
                 dateRange.ResultAnnotation.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
             }
 
-            foreach (ElliotWave elliotWave in _DrawingToolArray.OfType<ElliotWave>())
+            foreach (ElliotWave elliotWave in drawingToolCollection.OfType<ElliotWave>())
             {
                 elliotWave.LineColor = settings.LineSeriesColor;
                 elliotWave.LabelColor = settings.AxisLabelsColor;
             }
 
-            foreach (Ellipse ellipse in _DrawingToolArray.OfType<Ellipse>())
+            foreach (Ellipse ellipse in drawingToolCollection.OfType<Ellipse>())
             {
                 ellipse.FillColor = settings.DrawingToolFillColor;
                 ellipse.LineColor = settings.LineSeriesColor;
             }
 
-            foreach (FibonacciArc fibonacciArc in _DrawingToolArray.OfType<FibonacciArc>())
+            foreach (FibonacciArc fibonacciArc in drawingToolCollection.OfType<FibonacciArc>())
             {
                 fibonacciArc.LineColor = settings.LineSeriesColor;
                 fibonacciArc.LabelColor = settings.AxisLabelsColor;
@@ -1003,88 +1006,88 @@ namespace ElvaRo.WPF.Trader
                 fibonacciArc.ChangeLabelPosition();
             }
 
-            foreach (FibonacciExtension fibonacciExtension in _DrawingToolArray.OfType<FibonacciExtension>())
+            foreach (FibonacciExtension fibonacciExtension in drawingToolCollection.OfType<FibonacciExtension>())
             {
                 fibonacciExtension.LineColor = settings.LineSeriesColor;
                 fibonacciExtension.LabelColor = settings.AxisLabelsColor;
                 fibonacciExtension.ChangeLabelPosition();
             }
 
-            foreach (FibonacciFan fibonacciFan in _DrawingToolArray.OfType<FibonacciFan>())
+            foreach (FibonacciFan fibonacciFan in drawingToolCollection.OfType<FibonacciFan>())
             {
                 fibonacciFan.LineColor = settings.LineSeriesColor;
                 fibonacciFan.LabelColor = settings.AxisLabelsColor;
                 fibonacciFan.ChangeLabelPosition();
             }
 
-            foreach (FibonacciRetracement fibonacciRetracement in _DrawingToolArray.OfType<FibonacciRetracement>())
+            foreach (FibonacciRetracement fibonacciRetracement in drawingToolCollection.OfType<FibonacciRetracement>())
             {
                 fibonacciRetracement.LineColor = settings.LineSeriesColor;
                 fibonacciRetracement.LabelColor = settings.AxisLabelsColor;
                 fibonacciRetracement.ChangeLabelPosition();
             }
 
-            foreach (FibonacciTimeZones fibonacciTimeZones in _DrawingToolArray.OfType<FibonacciTimeZones>())
+            foreach (FibonacciTimeZones fibonacciTimeZones in drawingToolCollection.OfType<FibonacciTimeZones>())
             {
                 fibonacciTimeZones.LineColor = settings.LineSeriesColor;
                 fibonacciTimeZones.FillColor = settings.DrawingToolFillColor;
             }
 
-            foreach (FlatTopBottom flatTopBottom in _DrawingToolArray.OfType<FlatTopBottom>())
+            foreach (FlatTopBottom flatTopBottom in drawingToolCollection.OfType<FlatTopBottom>())
             {
                 flatTopBottom.LineColor = settings.LineSeriesColor;
                 
                 flatTopBottom.FillColor = settings.DrawingToolFillColor;
             }
 
-            foreach (FreehandAnnotation freehandAnnotation in _DrawingToolArray.OfType<FreehandAnnotation>())
+            foreach (FreehandAnnotation freehandAnnotation in drawingToolCollection.OfType<FreehandAnnotation>())
             {
                 freehandAnnotation.BorderColor = settings.LineSeriesColor;
                 freehandAnnotation.FillColor = settings.DrawingToolFillColor;
                 freehandAnnotation.TextColor = settings.AxisTitleColor;
             }
 
-            foreach (HeadAndShoulders headAndShoulders in _DrawingToolArray.OfType<HeadAndShoulders>())
+            foreach (HeadAndShoulders headAndShoulders in drawingToolCollection.OfType<HeadAndShoulders>())
             {
                 headAndShoulders.LineColor = settings.LineSeriesColor;
                 headAndShoulders.FillColor = settings.DrawingToolFillColor;
                 headAndShoulders.LabelColor = settings.AxisLabelsColor;
             }
 
-            foreach (HorizontalLine horizontalLine in _DrawingToolArray.OfType<HorizontalLine>())
+            foreach (HorizontalLine horizontalLine in drawingToolCollection.OfType<HorizontalLine>())
             {
                 horizontalLine.LineColor = settings.LineSeriesColor;
             }
 
-            foreach (HorizontalRay horizontalRay in _DrawingToolArray.OfType<HorizontalRay>())
+            foreach (HorizontalRay horizontalRay in drawingToolCollection.OfType<HorizontalRay>())
             {
                 horizontalRay.LineColor = settings.LineSeriesColor;
             }
 
-            foreach (LinearRegressionChannel linearRegressionChannel in _DrawingToolArray.OfType<LinearRegressionChannel>())
+            foreach (LinearRegressionChannel linearRegressionChannel in drawingToolCollection.OfType<LinearRegressionChannel>())
             {
                 linearRegressionChannel.LineColor = settings.LineSeriesColor;
                 linearRegressionChannel.ChangeLabelPosition();
             }
 
-            foreach (ParallelChannel parallelChannel in _DrawingToolArray.OfType<ParallelChannel>())
+            foreach (ParallelChannel parallelChannel in drawingToolCollection.OfType<ParallelChannel>())
             {
                 parallelChannel.LineColor = settings.LineSeriesColor;
                 parallelChannel.FillColor = settings.DrawingToolFillColor;
             }
 
-            foreach (Pitchfork pitchfork in _DrawingToolArray.OfType<Pitchfork>())
+            foreach (Pitchfork pitchfork in drawingToolCollection.OfType<Pitchfork>())
             {
                 pitchfork.LineColor = settings.LineSeriesColor;
                 pitchfork.FillColor = settings.DrawingToolFillColor;
             }
 
-            foreach (PlainText plainText in _DrawingToolArray.OfType<PlainText>())
+            foreach (PlainText plainText in drawingToolCollection.OfType<PlainText>())
             {
                 plainText.TextColor = settings.AxisTitleColor;
             }
 
-            foreach (PriceRange priceRange in _DrawingToolArray.OfType<PriceRange>())
+            foreach (PriceRange priceRange in drawingToolCollection.OfType<PriceRange>())
             {
                 priceRange.LineColor = settings.LineSeriesColor;
                 priceRange.AreaColor = settings.DrawingToolFillColor;
@@ -1094,36 +1097,36 @@ namespace ElvaRo.WPF.Trader
                 priceRange.ResultAnnotation.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
             }
 
-            foreach (Rectangle rectangle in _DrawingToolArray.OfType<Rectangle>())
+            foreach (Rectangle rectangle in drawingToolCollection.OfType<Rectangle>())
             {
                 rectangle.LineColor = settings.LineSeriesColor;
                 rectangle.FillColor = settings.DrawingToolFillColor;
             }
 
-            foreach (TextBox textBox in _DrawingToolArray.OfType<TextBox>())
+            foreach (TextBox textBox in drawingToolCollection.OfType<TextBox>())
             {
                 textBox.TextColor = settings.AxisTitleColor;
                 textBox.FillColor = settings.DrawingToolFillColor;
                 textBox.BorderColor = settings.AxisTitleColor;
             }
 
-            foreach (SineWave sineWave in _DrawingToolArray.OfType<SineWave>())
+            foreach (SineWave sineWave in drawingToolCollection.OfType<SineWave>())
             {
                 sineWave.LineColor = settings.LineSeriesColor;
             }
 
-            foreach (TrendLine trendLine in _DrawingToolArray.OfType<TrendLine>())
+            foreach (TrendLine trendLine in drawingToolCollection.OfType<TrendLine>())
             {
                 trendLine.LineColor = settings.LineSeriesColor;
             }
 
-            foreach (ElvaRo.WPF.Trader.DrawingTools.Triangle triangle in _DrawingToolArray.OfType<ElvaRo.WPF.Trader.DrawingTools.Triangle>())
+            foreach (ElvaRo.WPF.Trader.DrawingTools.Triangle triangle in drawingToolCollection.OfType<ElvaRo.WPF.Trader.DrawingTools.Triangle>())
             {
                 triangle.LineColor = settings.LineSeriesColor;
                 triangle.FillColor = settings.DrawingToolFillColor;
             }
 
-            foreach (VerticalLine verticalLine in _DrawingToolArray.OfType<VerticalLine>())
+            foreach (VerticalLine verticalLine in drawingToolCollection.OfType<VerticalLine>())
             {
                 verticalLine.LineColor = settings.LineSeriesColor;
                 // The vertical line's own style is made fully transparent, while the tool's
@@ -1131,7 +1134,7 @@ namespace ElvaRo.WPF.Trader
                 verticalLine.Line.LineStyle.Color = Color.FromArgb(0x00, 0x00, 0x00, 0x00);
             }
 
-            foreach (XABCDPattern xabcdPattern in _DrawingToolArray.OfType<XABCDPattern>())
+            foreach (XABCDPattern xabcdPattern in drawingToolCollection.OfType<XABCDPattern>())
             {
                 xabcdPattern.LineColor = settings.LineSeriesColor;
                 xabcdPattern.FillColor = settings.DrawingToolFillColor;
@@ -1142,7 +1145,7 @@ namespace ElvaRo.WPF.Trader
             // of the drawing tools.
             _drawToolManager.SetColors(GetDrawingToolAnnotationUIElements());
 
-            foreach (ChartEventMarker chartEventMarker in _graph.ChartEventMarkers)
+            foreach (ChartEventMarker chartEventMarker in ViewXY1.ChartEventMarkers)
             {
                 // Only event markers whose Tag is a bool are recoloured. Markers tagged any other
                 // way keep their own colours.
@@ -1155,11 +1158,11 @@ namespace ElvaRo.WPF.Trader
 
             // The comparison annotation and the chart title share the title colour so they read as
             // one heading.
-            _comparisonSeriesAnnotation.TextStyle.Color = settings.ChartTitleColor;
-            _chartInstance.Title.Color = settings.ChartTitleColor;
+            infoAnnotation.TextStyle.Color = settings.ChartTitleColor;
+            LightningChart1.Title.Color = settings.ChartTitleColor;
             // Must pair with the BeginUpdate above. A return or exception between the two would
             // leave the chart in update mode.
-            _chartInstance.EndUpdate();
+            LightningChart1.EndUpdate();
 
             // Set after the chart update, because the grid and control foreground are WPF
             // properties outside the chart batch.
@@ -1172,7 +1175,7 @@ namespace ElvaRo.WPF.Trader
             var foreground = (SolidColorBrush)Resources["ColorTheme_UIBackgroundColorBrush"];
             var background = (SolidColorBrush)Resources["ColorTheme_UIWhiteColorBrush"];
 
-            foreach (ToggleButton button in GetToggleButtons())
+            foreach (ToggleButton button in GetAllRangeButtons())
             {
                 button.Foreground = background;
                 button.Background = foreground;
@@ -1180,10 +1183,10 @@ namespace ElvaRo.WPF.Trader
 
             // A checked toolbar-text toggle is redrawn bold on the filled button brush. Otherwise
             // it keeps the plain background it was just given.
-            if (showToolBarText.IsChecked.GetValueOrDefault())
+            if (toggleButton.IsChecked.GetValueOrDefault())
             {
-                showToolBarText.FontWeight = FontWeights.Bold;
-                showToolBarText.Background = (SolidColorBrush)Resources["ColorTheme_UIButtonColorFilledBrush"];
+                toggleButton.FontWeight = FontWeights.Bold;
+                toggleButton.Background = (SolidColorBrush)Resources["ColorTheme_UIButtonColorFilledBrush"];
             }
         }
     }

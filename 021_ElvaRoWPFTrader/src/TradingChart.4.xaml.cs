@@ -8,6 +8,7 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Trader.DrawingTools;
 using ElvaRo.WPF.Trader.TechnicalIndicators;
 using ElvaRo.WPF.Trader.TradingDataCursors;
+using ElvaRo.WinForms.Trader.Localization;
 
 namespace ElvaRo.WPF.Trader
 {
@@ -18,9 +19,9 @@ namespace ElvaRo.WPF.Trader
         private void miAddDrawingTool(object sender, RoutedEventArgs e)
         {
             // Under the basic license the menu item's Name, not its Header, is checked against
-            // DrawingTools_basic_lite. Items not in that list do nothing. The sender must be a
+            // instrumentSymbols. Items not in that list do nothing. The sender must be a
             // MenuItem here and in every branch below.
-            if (m_license == LicenseLevel.basic && !DrawingTools_basic_lite.Contains((sender as MenuItem).Name))return;
+            if (licenseLevel == LicenseLevel.basic && !instrumentSymbols.Contains((sender as MenuItem).Name))return;
             // The tool is chosen by comparing the item's Header text with the Strings menu texts.
             // A header that matches none of them adds nothing.
             if ((sender as MenuItem).Header.ToString() == Strings.menuitem_Arrow)
@@ -242,12 +243,12 @@ namespace ElvaRo.WPF.Trader
                     userControl.IsChecked = true;
             }
 
-            // selectedAppearance holds the Header of the last applied appearance. Choosing it
+            // activeSeriesType holds the Header of the last applied appearance. Choosing it
             // again returns here, so the theme is not applied a second time.
-            if (selected == selectedAppearance) return;
-            selectedAppearance = selected;
+            if (selected == activeSeriesType) return;
+            activeSeriesType = selected;
 
-            // There are two kinds of entries. The first group sets chart.ColorTheme directly from
+            // There are two kinds of entries. The first group sets LightningChart1.ColorTheme directly from
             // an integer. The second group goes through SetAppearance with a named Appearance
             // value.
             switch (selected)
@@ -255,28 +256,28 @@ namespace ElvaRo.WPF.Trader
                 case Strings.appearance_Light:
                     // The integer is cast straight to ColorTheme. Each number used here must be a
                     // value ColorTheme defines.
-                    chart.ColorTheme = (ColorTheme)3;
+                    LightningChart1.ColorTheme = (ColorTheme)3;
                     break;
                 case Strings.appearance_Grey:
-                    chart.ColorTheme = (ColorTheme)4;
+                    LightningChart1.ColorTheme = (ColorTheme)4;
                     break;
                 case Strings.appearance_Dark:
-                    chart.ColorTheme = (ColorTheme)5;
+                    LightningChart1.ColorTheme = (ColorTheme)5;
                     break;
                 case Strings.appearance_Theme6:
-                    chart.ColorTheme = (ColorTheme)6;
+                    LightningChart1.ColorTheme = (ColorTheme)6;
                     break;
                 case Strings.appearance_Theme7:
-                    chart.ColorTheme = (ColorTheme)7;
+                    LightningChart1.ColorTheme = (ColorTheme)7;
                     break;
                 case Strings.appearance_Theme8:
-                    chart.ColorTheme = (ColorTheme)8;
+                    LightningChart1.ColorTheme = (ColorTheme)8;
                     break;
                 case Strings.appearance_Theme9:
-                    chart.ColorTheme = (ColorTheme)9;
+                    LightningChart1.ColorTheme = (ColorTheme)9;
                     break;
                 case Strings.appearance_Theme10:
-                    chart.ColorTheme = (ColorTheme)10;
+                    LightningChart1.ColorTheme = (ColorTheme)10;
                     break;
                 case Strings.appearance_White:
                     SetAppearance(Appearance.White);
@@ -314,39 +315,39 @@ namespace ElvaRo.WPF.Trader
         }
         private void OnEnableSymbolSearch(object sender, RoutedEventArgs e)
         {
-            // This toggles IsSearchEnabled and the symbolSearch visibility together. When turned
+            // This toggles stopAutoScroll and the symbolSearch visibility together. When turned
             // off, Hidden keeps the search box's layout space, where Collapsed would free it.
-            if (!IsSearchEnabled) 
+            if (!stopAutoScroll) 
             {
-                IsSearchEnabled = true;
+                stopAutoScroll = true;
                 symbolSearch.Visibility = Visibility.Visible;
             }
             else
             {
-                IsSearchEnabled = false;
+                stopAutoScroll = false;
                 symbolSearch.Visibility = Visibility.Hidden;
             }
         }
         private void OnEnableTimeBar(object sender, RoutedEventArgs e)
         {
-            // toolRange records whether the time range bar is shown and is flipped together with
+            // yAxisAutoFitBackgroundUpdate records whether the time range bar is shown and is flipped together with
             // its visibility. Hidden keeps the bar's layout space.
-            if (!toolRange)
+            if (!yAxisAutoFitBackgroundUpdate)
             {
-                toolRange = true;
+                yAxisAutoFitBackgroundUpdate = true;
                 TimeRangeBar.Visibility = Visibility.Visible;
             }
             else
             {
-                toolRange = false;
+                yAxisAutoFitBackgroundUpdate = false;
                 TimeRangeBar.Visibility = Visibility.Hidden;
             }
         }
         private void OnToolbarToggle(object sender, RoutedEventArgs e)
         {
-            // The new ShowToolbar value is the inverse of isOpen, not of ShowToolbar's current
+            // The new ShowToolbar value is the inverse of autoScroll, not of ShowToolbar's current
             // value. The two must agree for the toggle to flip the toolbar.
-            ShowToolbar = !isOpen;
+            ShowToolbar = !autoScroll;
         }
 
         #endregion
@@ -363,23 +364,23 @@ namespace ElvaRo.WPF.Trader
         #region Chart Content
 
         /// <summary>
-        /// This is read-only. It returns the cursor held in _dataCursor.
+        /// This is read-only. It returns the cursor held in dataCursor.
         /// </summary>
         public DataCursor DataCursor
         {
-            get { return _dataCursor; }
+            get { return dataCursor; }
         }
 
         public ObservableCollection<Indicator> Indicators
         {
-            get { return _Indicators; }
+            get { return indicatorCollection; }
             // Assigning a new collection refreshes all indicators with both the Appearance and
             // Data flags. A null value fails at ToList. Items added to or removed from the
             // collection afterwards do not pass through this setter.
             set
             {
-                _Indicators = value;
-                OnIndicatorChanged(_Indicators.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+                indicatorCollection = value;
+                AddIndicatorsAndCommitChanges(indicatorCollection.ToList(), IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
             }
         }
 
@@ -387,34 +388,34 @@ namespace ElvaRo.WPF.Trader
         {
             get
             {
-                return _DrawingTools;
+                return drawingToolCollection;
 
             }
             // The field is replaced before the license check. When the check returns early, the
-            // new collection is kept, but OnDrawingToolChanged is not called.
+            // new collection is kept, but UpdateDrawingTools is not called.
             set
             {
-                _DrawingTools = value;
-                if (m_license == LicenseLevel.basic)
+                drawingToolCollection = value;
+                if (licenseLevel == LicenseLevel.basic)
                 {
                     // Under the basic license, the last dot-separated part of the collection's
-                    // ToString() text is looked up in DrawingToolTypes_basic_lite.
-                    string[] arr = _DrawingTools.ToString().Split('.');
-                    if (!DrawingToolTypes_basic_lite.Contains(arr[arr.Length - 1])) return;
+                    // ToString() text is looked up in instrumentExchanges.
+                    string[] arr = drawingToolCollection.ToString().Split('.');
+                    if (!instrumentExchanges.Contains(arr[arr.Length - 1])) return;
                 }
                 // Only the Calculations flag is passed when drawing tools change, unlike
                 // Indicators, which passes Appearance and Data. The tools are copied with ToList,
                 // so the handler gets a snapshot.
-                OnDrawingToolChanged(_DrawingTools.ToList(), DrawingToolsUpdateFlags.Calculations);
+                UpdateDrawingTools(drawingToolCollection.ToList(), DrawingToolsUpdateFlags.Calculations);
             }
         }
 
         public ObservableCollection<SpecialCharts.Heatmap> Heatmaps
         {
-            get { return _Heatmaps; }
+            get { return heatmapCollection; }
             // This setter only stores the collection. It sends no change notification and triggers
             // no redraw.
-            set { _Heatmaps = value; }
+            set { heatmapCollection = value; }
         }
 
         #endregion

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Trader
         /// <param name="color">New color from System.Windows.Media.Color</param>
         public void SetPositiveBodyColor(Color color)
         {
-            olqwi.FillUp.Color = color;
+            stockSeries.FillUp.Color = color;
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Trader
         /// <param name="color">New color from System.Windows.Media.Color</param>
         public void SetPositiveWickColor(Color color)
         {
-            olqwi.ColorStickUp = color; 
+            stockSeries.ColorStickUp = color; 
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Trader
         /// <param name="color">New color from System.Windows.Media.Color</param>
         public void SetNegativeBodyColor(Color color)
         {
-            olqwi.FillDown.Color = color;
+            stockSeries.FillDown.Color = color;
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Trader
         /// <param name="color">New color from System.Windows.Media.Color</param>
         public void SetNegativeWickColor(Color color)
         {
-            olqwi.ColorStickDown = color;
+            stockSeries.ColorStickDown = color;
         }
 
         /// <summary>
@@ -63,15 +63,15 @@ namespace ElvaRo.WPF.Trader
         /// <param name="color">New color from System.Windows.Media.Color</param>
         public void SetLineColor(Color color)
         {
-            olqwk.LineStyle.Color = color;
+            pointLineSeriesNoExchangeData.LineStyle.Color = color;
             // The line and point styles are set together so the markers match the line.
-            olqwk.PointStyle.Color1 = color;
+            pointLineSeriesNoExchangeData.PointStyle.Color1 = color;
 
-            olqwj.LineStyleHigh.Color = color;
-            olqwj.PointStyleHigh.Color1 = color;
+            HighLow.LineStyleHigh.Color = color;
+            HighLow.PointStyleHigh.Color1 = color;
             // The mountain fill reuses the line colour at alpha 100 of 255, about 39% opacity, so
             // the area stays lighter than its outline.
-            olqwj.Fill.Color = System.Windows.Media.Color.FromArgb(100, color.R, color.G, color.B);
+            HighLow.Fill.Color = System.Windows.Media.Color.FromArgb(100, color.R, color.G, color.B);
         }
         #endregion
 
@@ -83,8 +83,8 @@ namespace ElvaRo.WPF.Trader
         private List<AxisBase> TradingChartAxis()
         {
             List<AxisBase> axis = new List<AxisBase>();
-            axis.AddRange(olquy.XAxes);
-            axis.AddRange(olquy.YAxes);
+            axis.AddRange(ViewXY1.XAxes);
+            axis.AddRange(ViewXY1.YAxes);
             return axis;
         }
 
@@ -94,69 +94,69 @@ namespace ElvaRo.WPF.Trader
         internal void ChangeChartTypeInternal(PriceChartType priceChartType)
         {
             // The method does nothing until the chart and the line series exist.
-            if (olqwf == null || olqwk == null)
+            if (LightningChart1 == null || pointLineSeriesNoExchangeData == null)
             {
                 return;
             }
 
             // All visibility and style changes are batched between BeginUpdate and EndUpdate so
             // the chart redraws once.
-            olqwf.BeginUpdate();
+            LightningChart1.BeginUpdate();
 
             // Every price series is hidden first, and each branch then shows only the series it
             // needs.
-            olqwk.Visible = false;
-            olqwj.Visible = false;
-            olqwi.Visible = false;
+            pointLineSeriesNoExchangeData.Visible = false;
+            HighLow.Visible = false;
+            stockSeries.Visible = false;
 
             // Candlestick is the default menu label, so a type that matches no branch still checks
             // the Candlestick entry while all series stay hidden.
             string menuItem = "Candlestick";
             if (priceChartType == PriceChartType.Candlestick)
             {
-                olqwi.Visible = true;
-                olqwi.Style = StockStyle.CandleStick;
+                stockSeries.Visible = true;
+                stockSeries.Style = StockStyle.CandleStick;
 
                 ChartTypeMenu.Style = this.FindResource("ChartTypeMenuPrice") as Style;
             }
             else if (priceChartType == PriceChartType.Bars)
             {
-                olqwi.Visible = true;
-                olqwi.Style = StockStyle.OptimizedBars;
+                stockSeries.Visible = true;
+                stockSeries.Style = StockStyle.OptimizedBars;
 
                 menuItem = "Bar";
                 ChartTypeMenu.Style = this.FindResource("ChartTypeMenuBar") as Style;
             }
             else if (priceChartType == PriceChartType.Line)
             {
-                olqwk.Visible = true;
+                pointLineSeriesNoExchangeData.Visible = true;
                 menuItem = "Line";
 
                 ChartTypeMenu.Style = this.FindResource("ChartTypeMenuLine") as Style;
             }
             else if (priceChartType == PriceChartType.Mountain)
             {
-                olqwj.Visible = true;
+                HighLow.Visible = true;
                 menuItem = "Mountain";
 
                 ChartTypeMenu.Style = this.FindResource("ChartTypeMenuMountain") as Style;
                 // Mountain displays the area series together with the line series drawn over it.
-                olqwk.Visible = true;
+                pointLineSeriesNoExchangeData.Visible = true;
             }
 
-            if (olqwn != null)
+            if (preLoadedData != null)
             {
                 // Data is pushed again so the newly visible series gets the current points.
-                SetData(olqwn, true, false);
+                SetData(preLoadedData, true, false);
             }
 
-            if (olqyu != null)
+            if (dataCursor != null)
             {
                 // The data cursor is refreshed because the visible series changed.
-                olqyu.DataCursorUpdate();
+                dataCursor.updateCursor();
             }
 
-            olqwf.EndUpdate();
+            LightningChart1.EndUpdate();
             // Menu entries are matched by their header text, so the menuItem strings must equal
             // the headers exactly. Exactly one entry ends up checked when a header matches.
             foreach (MenuItem item in ChartTypeItem.Items.OfType<MenuItem>())
@@ -183,19 +183,19 @@ namespace ElvaRo.WPF.Trader
             // ChangeAxisToNormal.
             if (axisType == AxisType.Linear)
             {
-                olqwg.ScaleType = Charting.ScaleType.Linear;
-                ChangeAxisToNormal(false);
+                yAxisMain.ScaleType = Charting.ScaleType.Linear;
+                SetYAxesToPercentage(false);
             }
             else if (axisType == AxisType.Percentage)
             {
-                olqwg.ScaleType= Charting.ScaleType.Linear;
-                ChangeAxisToNormal(true);
+                yAxisMain.ScaleType= Charting.ScaleType.Linear;
+                SetYAxesToPercentage(true);
             }
             else if (axisType == AxisType.Logarithmic)
             {
                 // A logarithmic scale cannot plot zero or negative values.
-                olqwg.ScaleType = Charting.ScaleType.Logarithmic;
-                ChangeAxisToNormal(false);
+                yAxisMain.ScaleType = Charting.ScaleType.Logarithmic;
+                SetYAxesToPercentage(false);
             }
 
             EndUpdate();
@@ -206,8 +206,8 @@ namespace ElvaRo.WPF.Trader
         /// </summary>
         internal void UseSampleData(string symbol, DateTime startTime, DateTime endTime)
         {
-            IndicatorsSymbolStatus("Loading chart symbol data...");
-            LoadHistoricalDataFromInternet(symbol,startTime,endTime, new Action<OhlcData[], int, string>(OnHistoricalDataLoaded));
+            ShowLicenseError("Loading chart symbol data...");
+            GetDataForRangeAsync(symbol,startTime,endTime, new Action<OhlcData[], int, string>(ValidateAndLoadTradingData));
         }
 
         /// <summary>
@@ -218,10 +218,10 @@ namespace ElvaRo.WPF.Trader
             double[] dataarray = null;
             bool check = true;
             string TextStatus = "";
-            IndicatorsSymbolStatus("Sample Data From Internet...");
+            ShowLicenseError("Sample Data From Internet...");
             // The callback runs asynchronously. It turns the bars into a close-only array and
             // clears check, which ends the wait loop below.
-            LoadHistoricalDataFromInternet(symbol, olqxd, olqxe, (data, barsize, settings) => { dataarray = data.Select((k,i) => k.Close).ToArray(); check = false; TextStatus = "Successfully Loaded Changed Symbol."; });
+            GetDataForRangeAsync(symbol, firstTimestamp, lastTimestamp, (data, barsize, settings) => { dataarray = data.Select((k,i) => k.Close).ToArray(); check = false; TextStatus = "Successfully Loaded Changed Symbol."; });
 
             // This blocks the calling thread, polling every 10 ms, until the load callback has
             // run.
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Trader
             {
                 System.Threading.Thread.Sleep(10);
             }
-            IndicatorsSymbolStatus(TextStatus);
+            ShowLicenseError(TextStatus);
 
             return dataarray;
         }
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Trader
         /// <param name="restApiKey"></param>
         public void SetRestApiKey(string restApiKey)
         {
-            Definitions.restApiKeyGlobal = restApiKey;
+            Definitions.sApiKey = restApiKey;
         }
 
         /// <summary>
@@ -249,19 +249,19 @@ namespace ElvaRo.WPF.Trader
         private void SetupOhlcData(OhlcData[] data)
         {
             int dataCount = data.Length;
-            olqwp = new DateTime[dataCount];
-            olqwo = new OhlcData[dataCount];
-            olqwq = new double[dataCount];
+            dataDates = new DateTime[dataCount];
+            loadedData = new OhlcData[dataCount];
+            dataValues = new double[dataCount];
 
             // Each index writes only its own slot in three arrays that were pre-sized to the input
             // length, so the iterations need no locking. An empty input produces empty arrays.
             Parallel.For(0, dataCount, (i)=> 
             {
-                olqwp[i] = data[i].DateTime;
+                dataDates[i] = data[i].DateTime;
                 // Only open, high, low and close are copied into new OhlcData instances. Time and
                 // volume are stored in their own parallel arrays.
-                olqwo[i] = new OhlcData(data[i].Open, data[i].High, data[i].Low, data[i].Close);
-                olqwq[i] = data[i].Volume;
+                loadedData[i] = new OhlcData { Open = data[i].Open, High = data[i].High, Low = data[i].Low, Close = data[i].Close };
+                dataValues[i] = data[i].Volume;
             }); 
         }
         private void buttonRange_Click(object sender, RoutedEventArgs e)
@@ -309,58 +309,58 @@ namespace ElvaRo.WPF.Trader
             //Part.1 drawing tools checks
             if (AutoClearDrawingTools == ClearDrawingTools.Yes)
             {
-                // This must run before olqxn is reassigned below. Drawing tools are kept only when
+                // This must run before toggleButton is reassigned below. Drawing tools are kept only when
                 // the clicked button is the one already selected and it is still checked; any
                 // other range button clears them.
-                if (olqxn != (ToggleButton)AxisRange || olqxn.IsChecked == false)
+                if (toggleButton != (ToggleButton)AxisRange || toggleButton.IsChecked == false)
                 {
                     DisposeAllDrawingTools();
                 }
             }
             //Part.1 Re-load data
-            if (olqxt)
+            if (offlineSymbol)
             {
                 bool isLive = IsLiveTimeRange(EndTime - TimeRange, EndTime);
 
-                olqxd = EndTime - TimeRange;
-                olqxe = EndTime;
+                firstTimestamp = EndTime - TimeRange;
+                lastTimestamp = EndTime;
 
-                // Data is fetched again when olqxu is set or the range reaches the current time.
+                // Data is fetched again when chartLoadedOk is set or the range reaches the current time.
                 // Otherwise the already loaded data is filtered to the new bounds.
-                if (olqxu || isLive)
+                if (chartLoadedOk || isLive)
                 {
                     UseSampleData(SymbolRange, EndTime - TimeRange, EndTime);
                 }
                 else
                 {
-                    SetData(GetRangeData(olqxd, olqxe, null), false, true);
+                    SetData(GetDataInRange(firstTimestamp, lastTimestamp, null), false, true);
                 }
             }
-            else if (olqwr != null && olqwr.Length != 0)
+            else if (tempLoaded != null && tempLoaded.Length != 0)
             {
-                // Without a data source to reload from, the range is cut from the cached olqwr.
+                // Without a data source to reload from, the range is cut from the cached tempLoaded.
                 // The window ends at the last bar's time, not at the current time, and only bars
                 // strictly newer than that time minus the range are kept.
-                DateTime ProcessLastDT = olqwr[olqwr.Length - 1].DateTime - TimeRange;
+                DateTime ProcessLastDT = tempLoaded[tempLoaded.Length - 1].DateTime - TimeRange;
                 List<OhlcData> process = new List<OhlcData>();
 
-                for (int i = 0; i < olqwr.Length; i++)
+                for (int i = 0; i < tempLoaded.Length; i++)
                 {
-                    if (olqwr[i].DateTime > ProcessLastDT)
+                    if (tempLoaded[i].DateTime > ProcessLastDT)
                     {
-                        process.Add(olqwr[i]);
+                        process.Add(tempLoaded[i]);
                     }
                 }
                 // The range bounds are taken from the first and last kept bars, so the axis snaps
                 // to real data rather than to the requested span.
-                olqxd = process[0].DateTime;
-                olqxe = process[process.Count - 1].DateTime;
+                firstTimestamp = process[0].DateTime;
+                lastTimestamp = process[process.Count - 1].DateTime;
                 SetData(process.ToArray(), false, true);
             }
             else
             {
-                olqxd = EndTime - TimeRange;
-                olqxe = EndTime;
+                firstTimestamp = EndTime - TimeRange;
+                lastTimestamp = EndTime;
             }
 
             // All range buttons are reset to the normal look before the clicked one is
@@ -373,11 +373,11 @@ namespace ElvaRo.WPF.Trader
                 obj.Background = (SolidColorBrush)this.Resources["DarkSlate"];
             }
 
-            olqxn = (ToggleButton)AxisRange;
+            toggleButton = (ToggleButton)AxisRange;
 
-            olqxn.FontWeight = FontWeights.Bold;
-            olqxn.Background = (SolidColorBrush)this.Resources["HighlightedButton"];
-            olqxn.IsChecked = true;
+            toggleButton.FontWeight = FontWeights.Bold;
+            toggleButton.Background = (SolidColorBrush)this.Resources["HighlightedButton"];
+            toggleButton.IsChecked = true;
 
             // The drop-down button shows the label of the chosen range.
             TimeRangeButton.Content = (AxisRange as ToggleButton).Content;
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Trader
 
         public LightningChart GetInternalChart()
         {
-            return olqwf;
+            return LightningChart1;
         }
 
         #endregion
@@ -393,13 +393,13 @@ namespace ElvaRo.WPF.Trader
 
         internal void LicenseCheck(string licenseKey)
         {
-            string Software = olqwf.RTK(licenseKey);
+            string Software = LightningChart1.RTK(licenseKey);
 
             // When RTK returns an empty result the key is rejected, and the REST API key is left
             // unchanged.
             if (Software == "")
             {
-                IndicatorsSymbolStatus("Invalid Key!");
+                ShowLicenseError("Invalid Key!");
                 return;
             }
 
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Trader
             // unchanged.
             if (Software == "WelveLioDemor")
             {
-                IndicatorsSymbolStatus("License expired!");
+                ShowLicenseError("License expired!");
                 return;
             }
 
@@ -430,23 +430,23 @@ namespace ElvaRo.WPF.Trader
 
             }
             // This overwrites any key set earlier through SetRestApiKey.
-            Definitions.restApiKeyGlobal = System.Text.Encoding.ASCII.GetString(A);
+            Definitions.sApiKey = System.Text.Encoding.ASCII.GetString(A);
             return;
         }
         #endregion
         #region Explicit Dispose
         public void Dispose()
         {
-            // Tools and indicators are released only when olqwe is positive. The chart itself is
+            // Tools and indicators are released only when licenseLevel is positive. The chart itself is
             // always detached and disposed if it exists.
-            if (olqwe > 0)
+            if (licenseLevel > 0)
             {
                 DisposeAllDrawingTools();
                 List<Indicator> ctsIndicator = new List<Indicator>();
                 // Indicators are copied into a separate list first, because
-                // RemoveAndDisposeIndicator removes them from olqyv, and removing items from a
+                // RemoveAndDisposeIndicator removes them from indicatorCollection, and removing items from a
                 // collection while enumerating it with foreach throws.
-                foreach (var indicator in olqyv)
+                foreach (var indicator in indicatorCollection)
                 {
                     ctsIndicator.Add(indicator);
                 }
@@ -455,37 +455,37 @@ namespace ElvaRo.WPF.Trader
                     RemoveAndDisposeIndicator(indicator);
                 }
             }
-            if (olqwf != null)
+            if (LightningChart1 != null)
             {
                 // The chart is removed from the visual tree before it is disposed, and the field
-                // is nulled so later calls that check olqwf skip their work.
-                ChartGrid.Children.Remove(olqwf);
-                olqwf.Dispose();
-                olqwf = null;
+                // is nulled so later calls that check LightningChart1 skip their work.
+                ChartGrid.Children.Remove(LightningChart1);
+                LightningChart1.Dispose();
+                LightningChart1 = null;
             }
         }
 
         public void RemoveAndDisposeIndicator(Indicator indicator)
         {
-            // After Dispose has run, removal does nothing because olqwf is null.
-            if (olqwf != null)
+            // After Dispose has run, removal does nothing because LightningChart1 is null.
+            if (LightningChart1 != null)
             {
-                olqwf.BeginUpdate();
-                olqyv.Remove(indicator);
+                LightningChart1.BeginUpdate();
+                indicatorCollection.Remove(indicator);
                 indicator = null;
-                olqwf.EndUpdate();
+                LightningChart1.EndUpdate();
             }
         }
         private Indicator IndicatorFromId(string ID)
         {
             // The search returns null both when there is no indicator list and when no ID matches.
             // It returns the first match.
-            if (olqyv == null)
+            if (indicatorCollection == null)
             {
                 return null;
             }
 
-            foreach (var indicator in olqyv)
+            foreach (var indicator in indicatorCollection)
             {
                 if (indicator.ID == ID)
                 {

@@ -4,13 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using Arction.WpfCharts.LCJs;
-using ElvaRo.WPF.Trader.DataObjects;
-using ElvaRo.WPF.Trader.DataObjects.Exchange;
-using ElvaRo.WPF.Trader.Indicators;
-using ElvaRo.WPF.Trader.Indicators.Setting;
-using ElvaRo.WPF.Trader.Menu;
-using ElvaRo.WPF.Trader.Menu.Item;
 
 namespace ElvaRo.WPF.Trader
 {
@@ -230,11 +223,11 @@ namespace ElvaRo.WPF.Trader
             MainGrid.Children.Add(SettingsGrid);
 
             SearchButton = new System.Windows.Controls.Button { Name = "SearchButton" };
-            SearchButton.Click += SearchButton_Click;
+            SearchButton.Click += OnEnableSymbolSearch;
             SettingsGrid.Children.Add(SearchButton);
 
             TimeRangeButton = new System.Windows.Controls.Button { Name = "TimeRangeButton" };
-            TimeRangeButton.Click += TimeRangeButton_Click;
+            TimeRangeButton.Click += OnEnableTimeBar;
             SettingsGrid.Children.Add(TimeRangeButton);
 
             // Indicator menu
@@ -387,7 +380,7 @@ namespace ElvaRo.WPF.Trader
             for (int i = 0; i < 4; i++)
             {
                 MenuItem item = new MenuItem();
-                item.Click += ChartTypeItem_Click;
+                item.Click += OnChartTypeSelect;
                 ChartTypeItem.Items.Add(item);
             }
 
@@ -399,7 +392,7 @@ namespace ElvaRo.WPF.Trader
             for (int i = 0; i < 18; i++)
             {
                 MenuItem item = new MenuItem();
-                item.Click += SettingsItem_Click;
+                item.Click += OnSelectAppearance;
                 settingsItem.Items.Add(item);
             }
 
@@ -410,7 +403,7 @@ namespace ElvaRo.WPF.Trader
             MainGrid.Children.Add(WrongLicense);
 
             ShowToolbarButton = new System.Windows.Controls.Button { Name = "ShowToolbarButton" };
-            ShowToolbarButton.Click += ShowToolbarButton_Click;
+            ShowToolbarButton.Click += OnToolbarToggle;
             MainGrid.Children.Add(ShowToolbarButton);
 
             symbolSearch = new SymbolSearch { Name = "symbolSearch" };
@@ -448,7 +441,7 @@ namespace ElvaRo.WPF.Trader
             // leading underscore keeps names like "_STARC" valid. The shared handler can read Name
             // to see which entry raised the click.
             MenuItem item = new MenuItem { Name = name };
-            item.Click += IndicatorItem_Click;
+            item.Click += OnAddIndicatorClick;
             // Items appear in the order of the calls, so reordering the calls reorders the menu.
             mainIndicatorItem.Items.Add(item);
             return item;
@@ -463,7 +456,7 @@ namespace ElvaRo.WPF.Trader
             // The same naming rule applies here. "_LinearRegressionD" differs from the indicator
             // "_LinearRegression", so each entry keeps a distinct Name.
             MenuItem item = new MenuItem { Name = name };
-            item.Click += DrawingToolItem_Click;
+            item.Click += miAddDrawingTool;
             mainItem.Items.Add(item);
             return item;
         }
@@ -476,7 +469,7 @@ namespace ElvaRo.WPF.Trader
             // A ToggleButton stays checked after a click. Whatever keeps only one range active has
             // to happen in the click handler, because nothing here groups the buttons.
             ToggleButton button = new ToggleButton { Name = name };
-            button.Click += RangeButton_Click;
+            button.Click += buttonRange_Click;
             // Order of the calls equals order in the bar.
             TimeRangeBar.Children.Add(button);
             return button;

@@ -59,23 +59,23 @@ namespace ElvaRo.WPF.Trader
         }
         #endregion
         #region Dependency property handlers
-        private static void olrcd(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ChartNamePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            // Every handler returns early while olqwf is null, so a property set before it is
+            // Every handler returns early while LightningChart1 is null, so a property set before it is
             // assigned only stores the value and changes nothing on screen.
-            if (chart.olqwf == null) return;
-            chart.olqwf.ChartName = e.NewValue.ToString();
+            if (chart.LightningChart1 == null) return;
+            chart.LightningChart1.ChartName = e.NewValue.ToString();
         }
-        private static void olrce(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ShowToolbarPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
-            // olqye keeps the new toolbar state, and olqxj is always set, whichever value arrives.
-            chart.olqxj = true;
-            chart.olqye = (bool)e.NewValue;
+            if (chart.LightningChart1 == null) return;
+            // autoScroll keeps the new toolbar state, and showVolume is always set, whichever value arrives.
+            chart.showVolume = true;
+            chart.autoScroll = (bool)e.NewValue;
 
-            // Showing the toolbar only opens the settings grid and turns olqwh on. Hiding it also
+            // Showing the toolbar only opens the settings grid and turns yAxisSecond on. Hiding it also
             // closes the symbol search and the time range bar and clears their open flags, so
             // neither panel stays visible without its toolbar.
             if ((bool)e.NewValue == true)
@@ -83,24 +83,24 @@ namespace ElvaRo.WPF.Trader
                 chart.SettingsGrid.Visibility = Visibility.Visible;
                 chart.ShowToolbarButton.Margin = new Thickness(4, 0, 0, 60);
                 chart.ShowToolbarButton.Content = '⮜';
-                chart.olqwh.Visible = true;
+                chart.yAxisSecond.Visible = true;
             }
             else
             {
                 chart.SettingsGrid.Visibility = Visibility.Collapsed;
                 chart.ShowToolbarButton.Margin = new Thickness(4, 0, 0, 60);
                 chart.ShowToolbarButton.Content = '⮞';
-                chart.olqwh.Visible = false;
-                chart.olqyf = false;
+                chart.yAxisSecond.Visible = false;
+                chart.stopAutoScroll = false;
                 chart.symbolSearch.Visibility = Visibility.Collapsed;
-                chart.olqyg = false;
+                chart.yAxisAutoFitBackgroundUpdate = false;
                 chart.TimeRangeBar.Visibility = Visibility.Collapsed;
             }
         }
-        private static void olrcf(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ShowSearchButtonPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
 
             // When the search button is shown, each button below it moves down by 32 pixels.
             // Hiding it moves them all up by one step, so the column stays gapless:
@@ -130,52 +130,52 @@ namespace ElvaRo.WPF.Trader
                 chart.TimeRangeBar.Margin = new Thickness(40, 2, 0, 0);
                 // Hiding the search button also closes the symbol search panel and clears its
                 // flag, so the panel cannot be left open with no button to close it.
-                chart.olqyf = false;
+                chart.stopAutoScroll = false;
                 chart.symbolSearch.Visibility = Visibility.Collapsed;
             }
         }
-        private static void olrcg(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ShowWeekNumbersPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
 
             if ((bool)e.NewValue)
             {
-                chart.olqyc = true;
-                chart.olqyj.AllowUserInteraction = true;
+                chart.zoomedTowardsPresent = true;
+                chart.settingTimeAxis.AllowUserInteraction = true;
             }
             else
             {
-                chart.olqyc = false;
-                chart.olqyj.AllowUserInteraction = false;
+                chart.zoomedTowardsPresent = false;
+                chart.settingTimeAxis.AllowUserInteraction = false;
             }
-            // Both interaction handlers store their flag first and then call olrad(true), which
+            // Both interaction handlers store their flag first and then call UpdateTimeScaleBins(true), which
             // runs with the updated value.
-            chart.olrad(true);
+            chart.UpdateTimeScaleBins(true);
         }
-        private static void olrch(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ShowTimeLabelsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
 
             if ((bool)e.NewValue)
             {
-                chart.olqyd = true;
+                chart.dragOnYAxis = true;
             }
             else
             {
-                chart.olqyd = false;
+                chart.dragOnYAxis = false;
             }
-            chart.olrad(true);
+            chart.UpdateTimeScaleBins(true);
         }
-        private static void olrci(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ShowSegmentSplittersPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             chart.BeginUpdate();
             // Only segment indicators are changed. Each one has olsak cleared and its title text
             // reset, in addition to the visibility change.
-            foreach (var indicator in chart.olqyv)
+            foreach (var indicator in chart.indicatorCollection)
             {
                 if (indicator is TechnicalIndicators.SegmentIndicator)
                 { 
@@ -189,33 +189,33 @@ namespace ElvaRo.WPF.Trader
             chart.GetInternalChart().ActiveView = ActiveView.ViewXY;
             chart.EndUpdate();
         }
-        private static void olrcj(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ShowLatestValueLabelsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             chart.BeginUpdate();
-            foreach (var item in chart.olqxp)
+            foreach (var item in chart.volumeGridLines)
             {
-                item.olqvo((bool)e.NewValue);
+                item.SetEnabled((bool)e.NewValue);
             }
             chart.EndUpdate();
         }
-        private static void olrck(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ShowErrorMessagesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             // This reloads only when the text box holds a symbol. With empty text, nothing is
             // requested.
-            if (chart.olqwm.Text != "")
+            if (chart.infoAnnotation.Text != "")
             {
-                chart.olrac(chart.olqwm.Text);
+                chart.ShowLicenseError(chart.infoAnnotation.Text);
             }
         }
-        private static void olrcl(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void AxisOnRightPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
-            chart.olqwf.BeginUpdate();
+            if (chart.LightningChart1 == null) return;
+            chart.LightningChart1.BeginUpdate();
 
             // With true, Y axes are placed right first, and the value label is anchored on its
             // left edge and shifted 10 pixels right. With false, all axes go to the left, and the
@@ -223,21 +223,21 @@ namespace ElvaRo.WPF.Trader
             // label stays on the inner side of the axis.
             if ((bool)e.NewValue)
             {
-                chart.olqwf.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.RightThenLeft;
-                chart.olqwg.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
-                chart.olqwg.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
+                chart.LightningChart1.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.RightThenLeft;
+                chart.yAxisMain.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
+                chart.yAxisMain.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
 
-                chart.olqyu.olred.Anchor.SetValues(0.0, 0.5);
-                chart.olqyu.olred.LocationRelativeOffset.SetValues(10, 0);
+                chart.dataCursor.valueAnn.Anchor.SetValues(0.0, 0.5);
+                chart.dataCursor.valueAnn.LocationRelativeOffset.SetValues(10, 0);
             }
             else
             {
-                chart.olqwf.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.AllLeft;
-                chart.olqwg.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
-                chart.olqwg.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
+                chart.LightningChart1.ViewXY.AxisLayout.YAxisAutoPlacement = YAxisAutoPlacement.AllLeft;
+                chart.yAxisMain.Title.HorizontalAlign = YAxisTitleAlignmentHorizontal.Right;
+                chart.yAxisMain.Units.HorizontalAlign = YAxisTitleAlignmentHorizontal.Left;
 
-                chart.olqyu.olred.Anchor.SetValues(1.0, 0.5);
-                chart.olqyu.olred.LocationRelativeOffset.SetValues(-10, 0);
+                chart.dataCursor.valueAnn.Anchor.SetValues(1.0, 0.5);
+                chart.dataCursor.valueAnn.LocationRelativeOffset.SetValues(-10, 0);
             }
 
             // Segment indicators re-run olsaq after the axis sides change, so their own axes
@@ -249,102 +249,102 @@ namespace ElvaRo.WPF.Trader
                     (indicator as TechnicalIndicators.SegmentIndicator).olsaq();
                 }
             }
-            // The whole relayout sits in one update block of olqwf, so only one redraw happens.
-            chart.olqwf.EndUpdate();
+            // The whole relayout sits in one update block of LightningChart1, so only one redraw happens.
+            chart.LightningChart1.EndUpdate();
         }
-        private static void olrcm(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ZoomPanLeftButtonPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
-            chart.olquy.ZoomPanOptions.DevicePrimaryButtonAction = (UserInteractiveDeviceButtonAction)e.NewValue;
+            if (chart.LightningChart1 == null) return;
+            chart.ViewXY1.ZoomPanOptions.DevicePrimaryButtonAction = (UserInteractiveDeviceButtonAction)e.NewValue;
         }
-        private static void olrcn(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ZoomPanRightButtonPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
-            chart.olquy.ZoomPanOptions.DeviceSecondaryButtonAction = (UserInteractiveDeviceButtonAction)e.NewValue;
+            if (chart.LightningChart1 == null) return;
+            chart.ViewXY1.ZoomPanOptions.DeviceSecondaryButtonAction = (UserInteractiveDeviceButtonAction)e.NewValue;
         }
-        private static void olrco(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ZoomingEnabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
 
             // Turning this off makes the wheel zoom both axes, and a mouse button set to Zoom
             // becomes ZoomAndPan. Turning it on makes the wheel zoom individually and restores
             // plain Zoom. Buttons set to other actions are left as they are.
             if ((bool)e.NewValue == false)
             {
-                chart.olquy.ZoomPanOptions.WheelZooming = WheelZooming.Both;
+                chart.ViewXY1.ZoomPanOptions.WheelZooming = WheelZooming.Both;
                 // Only buttons whose public setting is Zoom are remapped here, so a button the
                 // user set to pan or to no action keeps that setting.
                 if (chart.ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom) 
-                    chart.olquy.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.ZoomAndPan;
+                    chart.ViewXY1.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.ZoomAndPan;
                 if (chart.ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom) 
-                    chart.olquy.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.ZoomAndPan;
+                    chart.ViewXY1.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.ZoomAndPan;
             }
             else
             {
-                chart.olquy.ZoomPanOptions.WheelZooming = WheelZooming.Individual;
+                chart.ViewXY1.ZoomPanOptions.WheelZooming = WheelZooming.Individual;
                 if (chart.ZoomPanLeftButtonAction == ZoomPanMouseButtonAction.Zoom) 
-                    chart.olquy.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
+                    chart.ViewXY1.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
                 if (chart.ZoomPanRightButtonAction == ZoomPanMouseButtonAction.Zoom) 
-                    chart.olquy.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
+                    chart.ViewXY1.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.Zoom;
             }
         }         
-        private static void olrcp(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ZoomToFitVerticalPaddingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             chart.ZoomToFit();
         }
-        private static void olrcq(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void SymbolPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
         }
-        private static void olrcr(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void DataProviderPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
-            // The provider is also written to the static Definitions.olqtl, so it is shared by all
-            // instances. AlphaVantage and TwelveData each pass a setting to olrbu; other providers
+            if (chart.LightningChart1 == null) return;
+            // The provider is also written to the static Definitions.dataProvider, so it is shared by all
+            // instances. AlphaVantage and TwelveData each pass a setting to LicenseCheck; other providers
             // do not.
             chart.SetProvider((DataProvider)e.NewValue, null);
-            Definitions.olqtl = (DataProvider)e.NewValue;
+            Definitions.dataProvider = (DataProvider)e.NewValue;
             if ((DataProvider)e.NewValue == DataProvider.AlphaVantage)
-                chart.olrbu(lhjoe.olsmo(51980));
+                chart.LicenseCheck(lhjoe.olsmo(51980));
             else if ((DataProvider)e.NewValue == DataProvider.TwelveData)
-                chart.olrbu(lhjoe.olsmo(51971));
+                chart.LicenseCheck(lhjoe.olsmo(51971));
         }
-        private static void olrcs(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void DataRequestTypePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             // The request type is stored only in the static Definitions field, with no per-chart
             // copy.
-            Definitions.olqtk = (DataRequestType)e.NewValue;
+            Definitions.dataRequestType = (DataRequestType)e.NewValue;
         }
-        private static void olrct(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void AggregationModePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
         }
-        private static void olrcu(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void PriceChartTypePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
-            chart.olrbo((PriceChartType)e.NewValue);
+            if (chart.LightningChart1 == null) return;
+            chart.ChangeChartTypeInternal((PriceChartType)e.NewValue);
         }
-        private static void olrcv(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void PriceAxisTypePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
-            chart.olrbp((AxisType)e.NewValue);
+            if (chart.LightningChart1 == null) return;
+            chart.ChangeAxisTypeInternal((AxisType)e.NewValue);
         }
-        private static void olrcw(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void LogarithmicBasePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
 
             // Bases of 1 or less are replaced by 1.1, because a logarithm base must be greater
             // than 1. Setting LogarithmicBase re-enters this handler with 1.1, which then passes
@@ -355,76 +355,78 @@ namespace ElvaRo.WPF.Trader
             }
             // This reads the property rather than e.NewValue, so it picks up the 1.1 written above
             // when the incoming base was too small.
-            chart.olqwg.LogBase = chart.LogarithmicBase;
+            chart.yAxisMain.LogBase = chart.LogarithmicBase;
         }
-        private static void olrcx(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void LatestCloseLabelPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             chart.BeginUpdate();
-            chart.olqwl.olqvj((ValueLabelType)e.NewValue);
+            chart.gridLines.ConfigValueLabelType((ValueLabelType)e.NewValue);
             chart.EndUpdate();
         }
-        private static void olrcy(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void AutoClearDrawingToolsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
         }
-        private static void olrcz(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void DataPackingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             if ((bool)e.NewValue)
             {
                 // The flag is inverted: true here turns packing off and false turns it on, so this
                 // must stay in step with whichever property this handler is registered for.
-                chart.olqwi.Packing = StockSeriesPacking.Disabled;
+                chart.stockSeries.Packing = StockSeriesPacking.Disabled;
             }
             else
             {
-                chart.olqwi.Packing = StockSeriesPacking.Enabled;
+                chart.stockSeries.Packing = StockSeriesPacking.Enabled;
             }
         }
-        private static void olrda(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void LimitOhlcDataToStackSegmentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             chart.BeginUpdate();
             // Each series and the value label take the same flag, so OHLC data and the labels
             // drawn from it are clipped to the stack segment together.
-            chart.olqwj.LimitYToStackSegment = chart.olqwk.LimitYToStackSegment = chart.olqwi.LimitYToStackSegment = (bool)e.NewValue;
-            chart.olqwl.olqvm((bool)e.NewValue);
+            chart.HighLow.LimitYToStackSegment = chart.pointLineSeriesNoExchangeData.LimitYToStackSegment = chart.stockSeries.LimitYToStackSegment = (bool)e.NewValue;
+            chart.gridLines.SetHidden((bool)e.NewValue);
             chart.EndUpdate();
         }
-        private static void olrdb(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void TrackOhlcDataPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
             chart.BeginUpdate();
             // Cursor tracking of the OHLC series and the data cursor's own flag are set together,
-            // and olrev is then called with the new setting.
-            chart.olqwk.CursorTrackEnabled = (bool)e.NewValue;
-            chart.DataCursor.olren = (bool)e.NewValue;
-            chart.DataCursor.olrev();
+            // and updateCursor is then called with the new setting.
+            chart.pointLineSeriesNoExchangeData.CursorTrackEnabled = (bool)e.NewValue;
+            chart.DataCursor.SecondaryDataCursorVisible = (bool)e.NewValue;
+            chart.DataCursor.updateCursor();
             chart.EndUpdate();
         }
-        private static void olrdc(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void TradingDataPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TradingChart chart = (TradingChart)d;
-            if (chart.olqwf == null) return;
+            if (chart.LightningChart1 == null) return;
 
-            // Incoming data is loaded only while olqyh is false. When it is true the new array is
+            // Incoming data is loaded only while isUpdating is false. When it is true the new array is
             // stored on the property but not drawn.
-            if (chart.olqyh == false)
+            if (chart.isUpdating == false)
             {
                 chart.BeginUpdate();
                 // Loading runs inside BeginUpdate and EndUpdate, so the chart is redrawn once
                 // after all OHLC points are in.
-                chart.olrbd((OhlcData[])e.NewValue, true, true);
+                chart.SetData((OhlcData[])e.NewValue, true, true);
                 chart.EndUpdate();
             }
         }
         #endregion
+
+        private static string strDeploymentKey = String.Empty;
 
         public static void SetDeploymentKey(string deploymentKey)
         {
@@ -440,7 +442,7 @@ namespace ElvaRo.WPF.Trader
             }
             // The key goes into a static field, so it applies to every TradingChart in the process
             // and not just one instance.
-            olqyy = deploymentKey;
+            strDeploymentKey = deploymentKey;
         }
     }
 }

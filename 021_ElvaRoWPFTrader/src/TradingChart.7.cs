@@ -5,17 +5,13 @@ using System.Windows.Threading;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Instruments;
-using ElvaRo.WPF.Charting.Legends;
-using ElvaRo.WPF.Charting.MarkerTools;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader
 {
-    public sealed partial class TradingChart : DataAwareControl, System.Windows.Markup.IComponentConnector
+    public sealed partial class TradingChart : DataAwareControl
     {
         public delegate void OhlcDataModifiedEventHandler();
 
@@ -31,7 +27,7 @@ namespace ElvaRo.WPF.Trader
             new PropertyMetadata("", ChartNamePropertyChanged));
 
         public static readonly DependencyProperty ShowToolbarProperty = DependencyProperty.Register(
-            nameof(ShowOnChartToolbar),
+            nameof(ShowToolbar),
             typeof(bool),
             typeof(TradingChart),
             new PropertyMetadata(true, ShowToolbarPropertyChanged));
@@ -118,13 +114,13 @@ namespace ElvaRo.WPF.Trader
             nameof(DataProvider),
             typeof(DataProvider),
             typeof(TradingChart),
-            new PropertyMetadata(ElvaRo.WPF.Trader.DataProvider.AlphaVantage,
+            new PropertyMetadata(DataProvider.AlphaVantage,
                 DataProviderPropertyChanged));
         public static readonly DependencyProperty DataRequestTypeProperty = DependencyProperty.Register(
             nameof(DataRequestType),
             typeof(DataRequestType),
             typeof(TradingChart),
-            new PropertyMetadata(ElvaRo.WPF.Trader.DataRequestType.Json,
+            new PropertyMetadata(DataRequestType.Json,
                 DataRequestTypePropertyChanged));
         public static readonly DependencyProperty AggregationModeProperty = DependencyProperty.Register(
             nameof(AggregationMode),
@@ -136,7 +132,7 @@ namespace ElvaRo.WPF.Trader
             nameof(PriceChartType),
             typeof(PriceChartType),
             typeof(TradingChart),
-            new PropertyMetadata(ElvaRo.WPF.Trader.PriceChartType.CandleSticks,
+            new PropertyMetadata(PriceChartType.CandleSticks,
                 PriceChartTypePropertyChanged));
         public static readonly DependencyProperty PriceAxisTypeProperty = DependencyProperty.Register(
             nameof(PriceAxisType),
@@ -197,24 +193,24 @@ namespace ElvaRo.WPF.Trader
                 TradingDataPropertyChanged));
         /// <summary>
         /// Picks the entry whose Symbol equals the current Symbol property; a null array is
-        /// reported as an error and leaves olqxo unchanged.
+        /// reported as an error and leaves SecurityInfo unchanged.
         /// </summary>
         private void OnSecuritiesReceived(SecurityInfo[] securities)
         {
             if (securities != null)
             {
                 // The loop does not stop at the first match, so with duplicate symbols the last
-                // matching entry wins; if nothing matches, olqxo keeps its previous value.
+                // matching entry wins; if nothing matches, SecurityInfo keeps its previous value.
                 for (var n = 0; n < securities.Length; n++)
                 {
                     if (Symbol == securities[n].Symbol)
                     {
-                        olqxo = securities[n];
+                        SecurityInfo = securities[n];
                     }
                 }
                 return;
             }
-            HandleError("OnSecuritiesReceived() failed");
+            ShowLicenseError("OnSecuritiesReceived() failed");
         }
         /// <summary>
         /// Same selection as OnSecuritiesReceived, with a different error text so the caller can be
@@ -229,13 +225,13 @@ namespace ElvaRo.WPF.Trader
                 {
                     if (Symbol == securities[n].Symbol)
                     {
-                        olqxo = securities[n];
+                        SecurityInfo = securities[n];
                     }
                 }
 
                 return;
             }
-            HandleError("OnSymbolsReceived() failed");
+            ShowLicenseError("OnSymbolsReceived() failed");
         }
         /// <summary>
         /// Called with the parsed bars, a count of valid bars and an error text; all work is
@@ -261,18 +257,18 @@ namespace ElvaRo.WPF.Trader
                     // errors, does not stop the data below from being assigned and drawn.
                     if (dataLoadingError == "Error: Your Alpha Vantage API free tier requests do not allow getting intraday data of the 'full' output size. Please upgrade rhttps://www.alphavantage.co/premium/ to get access to intraday data of less than 1 day.")
                     {
-                        HandleError(dataLoadingError);
+                        ShowLicenseError(dataLoadingError);
                     }
-                    OhlcDataReceived = data;
-                    // OhlcDataReceived must be set before this call so the raw data built for the
+                    tempLoaded = data;
+                    // tempLoaded must be set before this call so the raw data built for the
                     // current axis ranges comes from the newly received bars.
-                    SetTradingData(GetRawOhlcData(_xAxisRange, _yAxisRange, null), false, true);
+                    SetData(GetDataInRange(firstTimestamp, lastTimestamp, null), false, true);
                 }
                 else
                 {
                     // Every other non-empty error text is reported without touching
-                    // OhlcDataReceived, so the chart keeps showing the previously loaded bars.
-                    HandleError(dataLoadingError);
+                    // tempLoaded, so the chart keeps showing the previously loaded bars.
+                    ShowLicenseError(dataLoadingError);
                 }
             }));
         }

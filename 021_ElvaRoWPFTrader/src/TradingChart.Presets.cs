@@ -2,13 +2,10 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Indicators;
 using ElvaRo.WPF.Charting.Markers;
 using ElvaRo.WPF.Charting.Primitives;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Charting.Views.Digitizer;
 
 namespace ElvaRo.WPF.Trader
 {
@@ -24,7 +21,7 @@ namespace ElvaRo.WPF.Trader
 		/// <summary>
 		/// Builds every built-in theme and stores them in presets, replacing any earlier array.
 		/// Off, Black and Neon set each colour by hand. The other fifteen are each derived from a
-		/// single base colour through oldValuesToAppearance, with two numeric arguments and a flag
+		/// single base colour through CreateAppearanceSettings, with two numeric arguments and a flag
 		/// per call. Every call creates new AppearanceSettings objects, so a caller that edits one
 		/// preset does not change any other.
 		/// </summary>
@@ -255,28 +252,28 @@ namespace ElvaRo.WPF.Trader
 			// built from, and most pass 30 and 85. CondleUp and marker1 pass 50, basicLine passes
 			// 75 and volume passes 90. Change these numbers one preset at a time, because each
 			// call is independent.
-			AppearanceSettings CondleUp = oldValuesToAppearance(CandleUps, 30, 85, false);
+			AppearanceSettings CondleUp = CreateAppearanceSettings(CandleUps, 30, 85, false);
 			Color CandleDowns = Colors.Red;
-			AppearanceSettings CondleDown = oldValuesToAppearance(CandleDowns, 50, 85, false);
+			AppearanceSettings CondleDown = CreateAppearanceSettings(CandleDowns, 50, 85, false);
 			Color LineSeries = Definitions.DeepYellow;
-			AppearanceSettings LineSer = oldValuesToAppearance(LineSeries, 30, 85, false);
+			AppearanceSettings LineSer = CreateAppearanceSettings(LineSeries, 30, 85, false);
 			Color Bar4 = Colors.CornflowerBlue;
-			AppearanceSettings bar4 = oldValuesToAppearance(Bar4, 30, 85, false);
+			AppearanceSettings bar4 = CreateAppearanceSettings(Bar4, 30, 85, false);
 			Color BasicLine = Colors.LightGray;
-			AppearanceSettings basicLine = oldValuesToAppearance(BasicLine, 30, 75, false);
+			AppearanceSettings basicLine = CreateAppearanceSettings(BasicLine, 30, 75, false);
 			Color Marker1 = Color.FromArgb(255, 80, 220, 100);
-			AppearanceSettings marker1 = oldValuesToAppearance(Marker1, 50, 85, false);
+			AppearanceSettings marker1 = CreateAppearanceSettings(Marker1, 50, 85, false);
 			Color Volume = Colors.Purple;
-			AppearanceSettings volume = oldValuesToAppearance(Volume, 30, 90, false);
+			AppearanceSettings volume = CreateAppearanceSettings(Volume, 30, 90, false);
 			Color OverLine = Colors.Cyan;
-			AppearanceSettings overLine = oldValuesToAppearance(OverLine, 30, 85, false);
+			AppearanceSettings overLine = CreateAppearanceSettings(OverLine, 30, 85, false);
 			Color PaleLine = Colors.DarkGoldenrod;
-			AppearanceSettings paleLine = oldValuesToAppearance(PaleLine, 30, 85, false);
+			AppearanceSettings paleLine = CreateAppearanceSettings(PaleLine, 30, 85, false);
 			Color UpperLine = Colors.Aquamarine;
-			AppearanceSettings upperLine = oldValuesToAppearance(UpperLine, 30, 85, false);
+			AppearanceSettings upperLine = CreateAppearanceSettings(UpperLine, 30, 85, false);
 			Color Bar2 = Colors.Firebrick;
-			AppearanceSettings bar2 = oldValuesToAppearance(Bar2, 30, 85, true);
-			// These assignments come after oldValuesToAppearance, so they replace whatever that
+			AppearanceSettings bar2 = CreateAppearanceSettings(Bar2, 30, 85, true);
+			// These assignments come after CreateAppearanceSettings, so they replace whatever that
 			// call put in the same properties. bar2 and lowerLine are the only presets built with
 			// the flag set to true, and each gets this hand-set trio. The text and axis label
 			// colour is a darkened form of the base colour, for example Firebrick gives 36, 8, 8.
@@ -285,18 +282,18 @@ namespace ElvaRo.WPF.Trader
 			bar2.AxisLabelsColor = Color.FromRgb(36, 8, 8);
 			bar2.CursorHairCrossColor = Color.FromArgb(150, 72, 16, 16);
 			Color Bar3 = Colors.Crimson;
-			AppearanceSettings bar3 = oldValuesToAppearance(Bar3, 30, 85, false);
+			AppearanceSettings bar3 = CreateAppearanceSettings(Bar3, 30, 85, false);
 			Color LowerLine = Colors.Olive;
-			AppearanceSettings lowerLine = oldValuesToAppearance(LowerLine, 30, 85, true);
+			AppearanceSettings lowerLine = CreateAppearanceSettings(LowerLine, 30, 85, true);
 			// Olive base, treated the same way as bar2. Text and labels use 64, 64, 0, and the
 			// hair cross uses 100, 100, 0 at alpha 150.
 			lowerLine.ForegroundColor = Color.FromRgb(64, 64, 0);
 			lowerLine.AxisLabelsColor = Color.FromRgb(64, 64, 0);
 			lowerLine.CursorHairCrossColor = Color.FromArgb(150, 100, 100, 0);
 			Color Marker2 = Colors.DarkOrchid;
-			AppearanceSettings marker2 = oldValuesToAppearance(Marker2, 30, 85, false);
+			AppearanceSettings marker2 = CreateAppearanceSettings(Marker2, 30, 85, false);
 			Color Highlight = Colors.Orange;
-			AppearanceSettings highLight = oldValuesToAppearance(Highlight, 30, 85, false);
+			AppearanceSettings highLight = CreateAppearanceSettings(Highlight, 30, 85, false);
 			
 			// The position in this array is the only thing that tells one preset from another, so
 			// code that picks a preset by index depends on this exact order. From 0 to 17 the

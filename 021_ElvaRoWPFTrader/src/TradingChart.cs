@@ -17,10 +17,10 @@ namespace ElvaRo.WPF.Trader
         {
             // Must be paired with the EndUpdate at the end of the method. An exception thrown by
             // any indicator computation below skips that call, because there is no try/finally.
-            this._chart.BeginUpdate();
+            this.LightningChart1.BeginUpdate();
 
             // This flag is set here and is never cleared anywhere in this method.
-            this._isInUpdateMode = true;
+            this.showVolume = true;
             // Data recomputation is independent of the Appearance pass below. Both run when both
             // flags are set, with data first, so text settings are applied to series that already
             // hold their new values.
@@ -28,13 +28,13 @@ namespace ElvaRo.WPF.Trader
             {
                 // Without loaded OHLC data nothing is recomputed or cleared, and indicators keep
                 // whatever series they had before.
-                if (this._ohlcData != null)
+                if (this.tempLoaded != null)
                 {
 
                     // Every indicator works on the visible bars only, not the full data set. All
                     // result arrays are plotted against _viewXValues, so they are expected to line
                     // up with it one value per bar.
-                    var dataValues = this._viewOHLCs;
+                    var dataValues = this.loadedData;
                     // Close values are extracted once and shared by every indicator in the loop.
                     // High, low, open and volume are extracted per indicator, only where that
                     // indicator uses them.
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Trader
                         {
                             // Each indicator is given a reference back to this chart before its
                             // data is set.
-                            i._chart = this;
+                            i.OwnerChart = this;
                             // The type tests form a single else-if chain, so an indicator matching
                             // an earlier branch never reaches a later one. A subclass must be
                             // tested before its base class for its own branch to run.
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Trader
                                 // on as returned.
                                 if (bMean != null)
                                 {
-                                    bollinger.SetBollingerBandsData(this._viewXValues, bMean, bTop, bBottom);
+                                    bollinger.SetBollingerBandsData(this.dataValues, bMean, bTop, bBottom);
                                 }
                                 else
                                 {
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (middle != null && lower != null && upper != null)
                                 {
-                                    donchian.SetDonchianChannelsData(this._viewXValues, middle, lower, upper);
+                                    donchian.SetDonchianChannelsData(this.dataValues, middle, lower, upper);
                                 }
                                 else
                                 {
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Trader
                                 {
                                     // The same x values are passed once for the high band and once
                                     // for the low band.
-                                    fractalBands.SetFractalChaosBandsData(this._viewXValues, this._viewXValues, highBand, lowBand);
+                                    fractalBands.SetFractalChaosBandsData(this.dataValues, this.dataValues, highBand, lowBand);
                                 }
                                 else
                                 {
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Trader
                                 highLowBands.GetHighLowBands(closeValues, out bMean, out bTop, out bBottom);
                                 if (bMean != null && bTop != null && bBottom != null)
                                 {
-                                    highLowBands.SetHighLowBandsData(this._viewXValues, bMean, bTop, bBottom);
+                                    highLowBands.SetHighLowBandsData(this.dataValues, bMean, bTop, bBottom);
                                 }
                                 else
                                 {
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Trader
                                 {
                                     senkouB = closeValues;
                                 }
-                                ichimoku.SetIchimokuCloudData(tenkan, kijun, chikou, senkouA, senkouB, this._viewXValues);
+                                ichimoku.SetIchimokuCloudData(tenkan, kijun, chikou, senkouA, senkouB, this.dataValues);
                             }
                             else if (i is KeltnerChannels)
                             {
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Trader
                                 keltner.GetKeltnerChannels(closeValues, highValues, lowValues, out bMean, out bTop, out bBottom);
                                 if (bMean != null && bTop != null && bBottom != null)
                                 {
-                                    keltner.SetKeltnerChannelsData(this._viewXValues, bMean, bTop, bBottom);
+                                    keltner.SetKeltnerChannelsData(this.dataValues, bMean, bTop, bBottom);
                                 }
                                 else
                                 {
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] bMean = medianPrice.GetMedianPrice(highValues, lowValues);
                                 if (bMean != null)
                                 {
-                                    medianPrice.SetMedianPriceData(this._viewXValues, bMean);
+                                    medianPrice.SetMedianPriceData(this.dataValues, bMean);
                                 }
                                 else
                                 {
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (maValues != null)
                                 {
-                                    ((MovingAverage)i).SetMovingAverageData(this._viewXValues, maValues);
+                                    ((MovingAverage)i).SetMovingAverageData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Trader
                                 envelopes.GetMovingAverageEnvelopes(closeValues, out envelopeMean, out envelopeTop, out envelopeBottom);
                                 if (envelopeMean != null && envelopeTop != null && envelopeBottom != null)
                                 {
-                                    envelopes.SetMovingAverageEnvelopesData(this._viewXValues, envelopeMean, envelopeTop, envelopeBottom);
+                                    envelopes.SetMovingAverageEnvelopesData(this.dataValues, envelopeMean, envelopeTop, envelopeBottom);
                                 }
                                 else
                                 {
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Trader
                                 // place rather than cleared.
                                 if (sarValues != null)
                                 {
-                                    sar.SetParabolicSARData(this._viewXValues, sarValues);
+                                    sar.SetParabolicSARData(this.dataValues, sarValues);
                                 }
                             }
                             else if (i is PrimeNumberBands)
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Trader
                                 primeBands.GetPrimeNumberBands(closeValues, out top, out bottom);
                                 if (top != null && bottom != null)
                                 {
-                                    primeBands.SetPrimeNumberBandsData(this._viewXValues, top, bottom);
+                                    primeBands.SetPrimeNumberBandsData(this.dataValues, top, bottom);
                                 }
                                 else
                                 {
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Trader
 
                                 if (bMean != null && bTop != null && bBottom != null)
                                 {
-                                    errorBands.SetStandardErrorBandsData(this._viewXValues, bMean, bTop, bBottom);
+                                    errorBands.SetStandardErrorBandsData(this.dataValues, bMean, bTop, bBottom);
                                 }
                                 else
                                 {
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Trader
                                 stoller.GetStollerAverageRangeChannel(closeValues, highValues, lowValues, out middle, out upper, out lower);
                                 if (middle != null && upper != null && lower != null)
                                 {
-                                    stoller.SetStollerAverageRangeChannelData(this._viewXValues, middle, upper, lower);
+                                    stoller.SetStollerAverageRangeChannelData(this.dataValues, middle, upper, lower);
                                 }
                                 else
                                 {
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Trader
                                 // passed on as null.
                                 if (superTrendValues != null)
                                 {
-                                    ((SuperTrend)i).SetSuperTrendData(this._viewXValues, superTrendValues, superTrendLevels);
+                                    ((SuperTrend)i).SetSuperTrendData(this.dataValues, superTrendValues, superTrendLevels);
                                 }
                                 else
                                 {
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] typicalValues = ttype.GetTypicalPrice(highValues, lowValues, closeValues);
                                 if (typicalValues != null)
                                 {
-                                    ttype.SetTypicalPriceData(this._viewXValues, typicalValues);
+                                    ttype.SetTypicalPriceData(this.dataValues, typicalValues);
                                 }
                                 else
                                 {
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] weightedValues = weightedClose.GetWeightedClose(highValues, lowValues, closeValues);
                                 if (weightedValues != null)
                                 {
-                                    weightedClose.SetWeightedCloseData(this._viewXValues, weightedValues);
+                                    weightedClose.SetWeightedCloseData(this.dataValues, weightedValues);
                                 }
                                 else
                                 {
@@ -349,8 +349,8 @@ namespace ElvaRo.WPF.Trader
                             else if (i is Volume)
                             {
                                 double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(dataValues);
-                                double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(this._viewOHLCs);
-                                double[] xValues = this._viewXValues;
+                                double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(this.loadedData);
+                                double[] xValues = this.dataValues;
                                 // One flag per bar, with the open and close arrays assumed to have
                                 // the same length. A bar counts as rising when the close is
                                 // greater than or equal to the open, so unchanged bars are drawn
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Trader
                                 adValues = ((AccumulationDistribution)i).GetAccumulationDistribution(closeValues, highValues, lowValues, volumeValues);
                                 if (adValues != null)
                                 {
-                                    ((AccumulationDistribution)i).SetAccumulationDistributionData(this._viewXValues, adValues);
+                                    ((AccumulationDistribution)i).SetAccumulationDistributionData(this.dataValues, adValues);
                                 }
                                 else
                                 {
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] asiValues = ((AccumulativeSwingIndex)i).GetAccumulativeSwingIndex(openValues, highValues, lowValues, closeValues);
                                 if (asiValues != null)
                                 {
-                                    ((AccumulativeSwingIndex)i).SetAccumulativeSwingIndexData(this._viewXValues, asiValues);
+                                    ((AccumulativeSwingIndex)i).SetAccumulativeSwingIndexData(this.dataValues, asiValues);
                                 }
                                 else
                                 {
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Trader
                                 ((Aroon)i).GetAroon(highValues, lowValues, periodCount, out up, out down);
                                 if (up != null && down != null)
                                 {
-                                    ((Aroon)i).SetAroonData(this._viewXValues, up, down);
+                                    ((Aroon)i).SetAroonData(this.dataValues, up, down);
                                 }
                                 else
                                 {
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] aroonValues = ((AroonOscillator)i).GetAroonOscillator(highValues, lowValues);
                                 if (aroonValues != null)
                                 {
-                                    ((AroonOscillator)i).SetAroonOscillatorData(this._viewXValues, aroonValues);
+                                    ((AroonOscillator)i).SetAroonOscillatorData(this.dataValues, aroonValues);
                                 }
                                 else
                                 {
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Trader
                                 // cleared.
                                 if (top != null)
                                 {
-                                    ((AverageDirectionalIndex)i).SetAverageDirectionalIndexData(this._viewXValues, top, middle, bottom);
+                                    ((AverageDirectionalIndex)i).SetAverageDirectionalIndexData(this.dataValues, top, middle, bottom);
                                 }
                                 else
                                 {
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (maValues != null)
                                 {
-                                    ((AverageTrueRange)i).SetAverageTrueRangeData(this._viewXValues, maValues);
+                                    ((AverageTrueRange)i).SetAverageTrueRangeData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (aoValues != null)
                                 {
-                                    ((AwesomeOscillator)i).SetAwesomeOscillatorData(this._viewXValues, aoValues);
+                                    ((AwesomeOscillator)i).SetAwesomeOscillatorData(this.dataValues, aoValues);
                                 }
                                 else
                                 {
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] bopValues = ((BalanceOfPower)i).GetBalanceOfPower(openValues, highValues, lowValues, closeValues);
                                 if (bopValues != null)
                                 {
-                                    ((BalanceOfPower)i).SetBalanceOfPowerData(this._viewXValues, bopValues);
+                                    ((BalanceOfPower)i).SetBalanceOfPowerData(this.dataValues, bopValues);
                                 }
                                 else
                                 {
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Trader
                                 ((CenterOfGravity)i).GetCenterOfGravity(closeValues, out top, out bottom);
                                 if (top != null && bottom != null)
                                 {
-                                    ((CenterOfGravity)i).SetCenterOfGravityData(this._viewXValues, top, bottom);
+                                    ((CenterOfGravity)i).SetCenterOfGravityData(this.dataValues, top, bottom);
                                 }
                                 else
                                 {
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (cmfValues != null)
                                 {
-                                    ((ChaikinMoneyFlow)i).SetChaikinMoneyFlowData(this._viewXValues, cmfValues);
+                                    ((ChaikinMoneyFlow)i).SetChaikinMoneyFlowData(this.dataValues, cmfValues);
                                 }
                                 else
                                 {
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (cOscillator != null)
                                 {
-                                    ((ChaikinOscillator)i).SetChaikinOscillatorData(this._viewXValues, cOscillator);
+                                    ((ChaikinOscillator)i).SetChaikinOscillatorData(this.dataValues, cOscillator);
                                 }
                                 else
                                 {
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] cVolatility = ((ChaikinVolatility)i).GetChaikinVolatility(highValues, lowValues);
                                 if (cVolatility != null)
                                 {
-                                    ((ChaikinVolatility)i).SetChaikinVolatilityData(this._viewXValues, cVolatility);
+                                    ((ChaikinVolatility)i).SetChaikinVolatilityData(this.dataValues, cVolatility);
                                 }
                                 else
                                 {
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] maValues = ((ChandeForecastOscillator)i).GetChandeForecastOscillator(closeValues);
                                 if (maValues != null)
                                 {
-                                    ((ChandeForecastOscillator)i).SetChandeForecastOscillatorData(this._viewXValues, maValues);
+                                    ((ChandeForecastOscillator)i).SetChandeForecastOscillatorData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] maValues = ((ChandeMomentumOscillator)i).GetMomentumOscillator(closeValues, ((ChandeMomentumOscillator)i).PeriodCount);
                                 if (maValues != null)
                                 {
-                                    ((ChandeMomentumOscillator)i).SetChandeMomentumOscillatorData(this._viewXValues, maValues);
+                                    ((ChandeMomentumOscillator)i).SetChandeMomentumOscillatorData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (aPriceValues != null)
                                 {
-                                    comm.SetCommodityChannelIndexData(this._viewXValues, aPriceValues);
+                                    comm.SetCommodityChannelIndexData(this.dataValues, aPriceValues);
                                 }
                                 else
                                 {
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] maValues = com.GetCoppockCurve(closeValues);
                                 if (maValues != null)
                                 {
-                                    com.SetCoppockCurveData(this._viewXValues, maValues);
+                                    com.SetCoppockCurveData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] maValues = ((CorrelationCoefficient)i).GetCorrelationCoefficient(closeValues, compareValues);
                                 if (maValues != null)
                                 {
-                                    ((CorrelationCoefficient)i).SetCorrelationCoefficientData(this._viewXValues, maValues);
+                                    ((CorrelationCoefficient)i).SetCorrelationCoefficientData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] maValues = ((DetrendedPriceOscillator)i).GetDetrendedPriceOscillator(closeValues);
                                 if (maValues != null)
                                 {
-                                    ((DetrendedPriceOscillator)i).SetDetrendedPriceOscillatorData(this._viewXValues, maValues);
+                                    ((DetrendedPriceOscillator)i).SetDetrendedPriceOscillatorData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] eomValues = ((EaseOfMovement)i).GetEaseOfMovement(highValues, lowValues, volumeValues);
                                 if (eomValues != null)
                                 {
-                                    ((EaseOfMovement)i).SetEaseOfMovementData(this._viewXValues, eomValues);
+                                    ((EaseOfMovement)i).SetEaseOfMovementData(this.dataValues, eomValues);
                                 }
                                 else
                                 {
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Trader
                                 ((EhlerFisherTransform)i).GetEhlerFisherTransform(highValues, lowValues, out fTransform, out trigger);
                                 if (fTransform != null && trigger != null)
                                 {
-                                    ((EhlerFisherTransform)i).SetEhlerFisherTransformData(this._viewXValues, fTransform, trigger);
+                                    ((EhlerFisherTransform)i).SetEhlerFisherTransformData(this.dataValues, fTransform, trigger);
                                 }
                                 else
                                 {
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.Trader
                                 // exists, so a null line can be passed to SetElderRayIndexData.
                                 if (bullPower != null || bearPower != null)
                                 {
-                                    ((ElderRayIndex)i).SetElderRayIndexData(this._viewXValues, bullPower, bearPower);
+                                    ((ElderRayIndex)i).SetElderRayIndexData(this.dataValues, bullPower, bearPower);
                                 }
                                 else
                                 {
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] forceValues = ((EldersForceIndex)i).GetEldersForceIndex(closeValues, volumeValues, ((EldersForceIndex)i).PeriodCount);
                                 if (forceValues != null)
                                 {
-                                    ((EldersForceIndex)i).SetEldersForceIndexData(this._viewXValues, forceValues);
+                                    ((EldersForceIndex)i).SetEldersForceIndexData(this.dataValues, forceValues);
                                 }
                                 else
                                 {
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.Trader
                                 // both operands are plain null tests.
                                 if (us != null & ds != null)
                                 {
-                                    ((ElderThermometerCustom)i).SetElderThermometerIndexData(this._viewXValues, us, ds);
+                                    ((ElderThermometerCustom)i).SetElderThermometerIndexData(this.dataValues, us, ds);
                                 }
                                 else
                                 {
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] fcOscillator = ((FractalChaosOscillator)i).GetFractalChaosOscillator(highValues, lowValues);
                                 if (fcOscillator != null)
                                 {
-                                    ((FractalChaosOscillator)i).SetFractalChaosOscillatorData(this._viewXValues, fcOscillator);
+                                    ((FractalChaosOscillator)i).SetFractalChaosOscillatorData(this.dataValues, fcOscillator);
                                 }
                                 else
                                 {
@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] griValues = ((GopalakrishnanRangeIndex)i).GetGopalakrishnanRangeIndex(highValues, lowValues);
                                 if (griValues != null)
                                 {
-                                    ((GopalakrishnanRangeIndex)i).SetGopalakrishnanRangeIndexData(this._viewXValues, griValues);
+                                    ((GopalakrishnanRangeIndex)i).SetGopalakrishnanRangeIndexData(this.dataValues, griValues);
                                 }
                                 else
                                 {
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] hmlValues = ((HighMinusLow)i).GetHighMinusLow(highValues, lowValues);
                                 if (hmlValues != null)
                                 {
-                                    ((HighMinusLow)i).SetHighMinusLowData(this._viewXValues, hmlValues);
+                                    ((HighMinusLow)i).SetHighMinusLowData(this.dataValues, hmlValues);
                                 }
                                 else
                                 {
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] hvIndexValues = ((HistoricalVolatilityIndex)i).GetHistoricalVolatilityIndex(closeValues);
                                 if (hvIndexValues != null)
                                 {
-                                    ((HistoricalVolatilityIndex)i).SetHistoricalVolatilityIndexData(this._viewXValues, hvIndexValues);
+                                    ((HistoricalVolatilityIndex)i).SetHistoricalVolatilityIndexData(this.dataValues, hvIndexValues);
                                 }
                                 else
                                 {
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] imiValues = ((IntradayMomentumIndex)i).GetIntradayMomentumIndex(openValues, closeValues);
                                 if (imiValues != null)
                                 {
-                                    ((IntradayMomentumIndex)i).SetIntradayMomentumIndexData(this._viewXValues, imiValues);
+                                    ((IntradayMomentumIndex)i).SetIntradayMomentumIndexData(this.dataValues, imiValues);
                                 }
                                 else
                                 {
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.Trader
                                 // multi-line oscillators.
                                 if (kVolumeOscillator != null)
                                 {
-                                    ((KlingerVolumeOscillator)i).SetKlingerVolumeOscillatorData(this._viewXValues, kVolumeOscillator, kvoSignal, kvoHistogram, 1);
+                                    ((KlingerVolumeOscillator)i).SetKlingerVolumeOscillatorData(this.dataValues, kVolumeOscillator, kvoSignal, kvoHistogram, 1);
                                 }
                                 else
                                 {
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] kTosis = ((Kurtosis)i).GetKurtosis(closeValues);
                                 if (kTosis != null)
                                 {
-                                    ((Kurtosis)i).SetKurtosisData(this._viewXValues, kTosis);
+                                    ((Kurtosis)i).SetKurtosisData(this.dataValues, kTosis);
                                 }
                                 else
                                 {
@@ -872,9 +872,9 @@ namespace ElvaRo.WPF.Trader
                                     ((LinearRegression)i).DeviationSeries.StackOrderNumeric = ((LinearRegression)i).StackOrderNumeric;
                                     ((LinearRegression)i).rsquaredSeries.Visibility = ((LinearRegression)i).Visibility;
                                     ((LinearRegression)i).DeviationSeries.Visibility = ((LinearRegression)i).Visibility;
-                                    ((LinearRegression)i).SetLinearRegressionData(this._viewXValues, rsquared);
-                                    ((LinearRegression)i).rsquaredSeries.SetLinearRegressionRsquaredData(this._viewXValues, lrValues);
-                                    ((LinearRegression)i).DeviationSeries.SetLinearRegressionDeviationData(this._viewXValues, ds, us);
+                                    ((LinearRegression)i).SetLinearRegressionData(this.dataValues, rsquared);
+                                    ((LinearRegression)i).rsquaredSeries.SetLinearRegressionRsquaredData(this.dataValues, lrValues);
+                                    ((LinearRegression)i).DeviationSeries.SetLinearRegressionDeviationData(this.dataValues, ds, us);
                                 }
                                 else
                                 {
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.Trader
                                 ((MarketFacilitationIndex)i).GetMarketFacilitationIndex(highValues, lowValues, volumeValues, out mfiValues, out mfiCategories);
                                 if (mfiValues != null && mfiCategories != null)
                                 {
-                                    ((MarketFacilitationIndex)i).SetMarketFacilitationIndexData(this._viewXValues, mfiCategories, mfiValues);
+                                    ((MarketFacilitationIndex)i).SetMarketFacilitationIndexData(this.dataValues, mfiCategories, mfiValues);
                                 }
                                 else
                                 {
@@ -918,7 +918,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (maValues != null)
                                 {
-                                    ((MassIndex)i).SetMassIndexData(this._viewXValues, maValues);
+                                    ((MassIndex)i).SetMassIndexData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] maValues = ((MomentumOscillator)i).GetMomentumOscillator(closeValues);
                                 if (maValues != null)
                                 {
-                                    ((MomentumOscillator)i).SetMomentumOscillatorData(this._viewXValues, maValues);
+                                    ((MomentumOscillator)i).SetMomentumOscillatorData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (maValues != null)
                                 {
-                                    mIndex.SetMoneyFlowIndexData(this._viewXValues, maValues);
+                                    mIndex.SetMoneyFlowIndexData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.Trader
                                 // array counts the same as no result.
                                 if (anyResults && macdValues != null && macdValues.Length > 0)
                                 {
-                                    ((MovingAverageConvergenceDivergence)i).SetMovingAverageConvergenceDivergenceData(this._viewXValues, macdValues, signalValues, histogramValues, 1);
+                                    ((MovingAverageConvergenceDivergence)i).SetMovingAverageConvergenceDivergenceData(this.dataValues, macdValues, signalValues, histogramValues, 1);
                                 }
                                 else
                                 {
@@ -991,7 +991,7 @@ namespace ElvaRo.WPF.Trader
                                 MovingAverageConvergenceDivergenceCustom macdCustom = (MovingAverageConvergenceDivergenceCustom)i;
                                 if (macdCustom.GetMovingAverageConvergenceDivergenceCustom(closeValues, out macdValues, out signalValues, out histogramValues) && macdValues != null && macdValues.Length > 0)
                                 {
-                                    macdCustom.SetMovingAverageConvergenceDivergenceCustomData(this._viewXValues, macdValues, signalValues, histogramValues, 1);
+                                    macdCustom.SetMovingAverageConvergenceDivergenceCustomData(this.dataValues, macdValues, signalValues, histogramValues, 1);
                                 }
                                 else
                                 {
@@ -1004,7 +1004,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] nviValues = ((NegativeVolumeIndex)i).GetNegativeVolumeIndex(closeValues, volumeValues);
                                 if (nviValues != null)
                                 {
-                                    ((NegativeVolumeIndex)i).SetNegativeVolumeIndexData(this._viewXValues, nviValues);
+                                    ((NegativeVolumeIndex)i).SetNegativeVolumeIndexData(this.dataValues, nviValues);
                                 }
                                 else
                                 {
@@ -1017,7 +1017,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] obvValues = ((OnBalanceVolume)i).GetOnBalanceVolume(closeValues, volumeValues);
                                 if (obvValues != null)
                                 {
-                                    ((OnBalanceVolume)i).SetOnBalanceVolumeData(this._viewXValues, obvValues);
+                                    ((OnBalanceVolume)i).SetOnBalanceVolumeData(this.dataValues, obvValues);
                                 }
                                 else
                                 {
@@ -1033,16 +1033,16 @@ namespace ElvaRo.WPF.Trader
                                 // standard tick stream drawn as candles or bars. Otherwise the
                                 // visible OHLC bars are used. If neither is available, both inputs
                                 // stay null.
-                                if (this._stdTradingTickStream && this._viewTicks != null
+                                if (this.hasUnlistedBars && this.historicalBars != null
                                     && (this.PriceChartType == PriceChartType.Candle || this.PriceChartType == PriceChartType.Bars))
                                 {
-                                    dataValuesToUse = this._viewTicks;
-                                    xValuesToUse = this._viewOpenInterests;
+                                    dataValuesToUse = this.historicalBars;
+                                    xValuesToUse = this.historicalValues;
                                 }
-                                else if (this._viewOHLCs != null)
+                                else if (this.loadedData != null)
                                 {
-                                    dataValuesToUse = this._viewOHLCs;
-                                    xValuesToUse = this._viewXValues;
+                                    dataValuesToUse = this.loadedData;
+                                    xValuesToUse = this.dataValues;
                                 }
                                 // This is called even when no data source was chosen, so the
                                 // open-interest helper can receive null.
@@ -1067,7 +1067,7 @@ namespace ElvaRo.WPF.Trader
                                 {
                                     // The line width is fixed at one pixel here.
                                     float width = 1f;
-                                    ((PercentagePriceOscillator)i).SetPercentagePriceOscillatorData(this._viewXValues, ppoValues, ppoSignal, ppoHistogram, width);
+                                    ((PercentagePriceOscillator)i).SetPercentagePriceOscillatorData(this.dataValues, ppoValues, ppoSignal, ppoHistogram, width);
                                 }
                                 else
                                 {
@@ -1079,7 +1079,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] pIndex = ((PerformanceIndex)i).GetPerformanceIndex(closeValues);
                                 if (pIndex != null)
                                 {
-                                    ((PerformanceIndex)i).SetPerformanceIndexData(this._viewXValues, pIndex);
+                                    ((PerformanceIndex)i).SetPerformanceIndexData(this.dataValues, pIndex);
                                 }
                                 else
                                 {
@@ -1092,7 +1092,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] pviValues = ((PositiveVolumeIndex)i).GetPositiveVolumeIndex(closeValues, volumeValues);
                                 if (pviValues != null)
                                 {
-                                    ((PositiveVolumeIndex)i).SetPositiveVolumeIndexData(this._viewXValues, pviValues);
+                                    ((PositiveVolumeIndex)i).SetPositiveVolumeIndexData(this.dataValues, pviValues);
                                 }
                                 else
                                 {
@@ -1106,7 +1106,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] pgoValues = ((PrettyGoodOscillator)i).GetPrettyGoodOscillator(closeValues, highValues, lowValues);
                                 if (pgoValues != null)
                                 {
-                                    ((PrettyGoodOscillator)i).SetPrettyGoodOscillatorData(this._viewXValues, pgoValues);
+                                    ((PrettyGoodOscillator)i).SetPrettyGoodOscillatorData(this.dataValues, pgoValues);
                                 }
                                 else
                                 {
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] pvtValues = ((PriceVolumeTrend)i).GetPriceVolumeTrend(closeValues, volumeValues);
                                 if (pvtValues != null)
                                 {
-                                    ((PriceVolumeTrend)i).SetPriceVolumeTrendData(this._viewXValues, pvtValues);
+                                    ((PriceVolumeTrend)i).SetPriceVolumeTrendData(this.dataValues, pvtValues);
                                 }
                                 else
                                 {
@@ -1131,7 +1131,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] pnoValues = ((PrimeNumberOscillator)i).GetPrimeNumberOscillator(closeValues);
                                 if (pnoValues != null)
                                 {
-                                    ((PrimeNumberOscillator)i).SetPrimeNumberOscillatorData(this._viewXValues, pnoValues);
+                                    ((PrimeNumberOscillator)i).SetPrimeNumberOscillatorData(this.dataValues, pnoValues);
                                 }
                                 else
                                 {
@@ -1144,7 +1144,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] qstickValues = ((QStick)i).GetQStick(openValues, closeValues);
                                 if (qstickValues != null)
                                 {
-                                    ((QStick)i).SetQStickData(this._viewXValues, qstickValues);
+                                    ((QStick)i).SetQStickData(this.dataValues, qstickValues);
                                 }
                                 else
                                 {
@@ -1159,7 +1159,7 @@ namespace ElvaRo.WPF.Trader
                                 ((RainbowOscillator)i).GetRainbowOscillator(closeValues, out up, out middle, out down);
                                 if (up != null && middle != null && down != null)
                                 {
-                                    ((RainbowOscillator)i).SetRainbowOscillatorData(this._viewXValues, up, middle, down);
+                                    ((RainbowOscillator)i).SetRainbowOscillatorData(this.dataValues, up, middle, down);
                                 }
                                 else
                                 {
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WPF.Trader
                                 ((RandomWalkIndex)i).GetRandomWalkIndex(closeValues, highValues, lowValues, out up, out down);
                                 if (up != null && down != null)
                                 {
-                                    ((RandomWalkIndex)i).SetRandomWalkIndexData(this._viewXValues, up, down);
+                                    ((RandomWalkIndex)i).SetRandomWalkIndexData(this.dataValues, up, down);
                                 }
                                 else
                                 {
@@ -1189,7 +1189,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] raviValues = ((RangeActionVerificationIndex)i).GetRangeActionVerificationIndex(closeValues);
                                 if (raviValues != null)
                                 {
-                                    ((RangeActionVerificationIndex)i).SetRangeActionVerificationIndexData(this._viewXValues, raviValues);
+                                    ((RangeActionVerificationIndex)i).SetRangeActionVerificationIndexData(this.dataValues, raviValues);
                                 }
                                 else
                                 {
@@ -1209,7 +1209,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (maValues != null)
                                 {
-                                    rRate.SetRateOfChangeData(this._viewXValues, maValues);
+                                    rRate.SetRateOfChangeData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -1228,7 +1228,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (rsiValues != null)
                                 {
-                                    rsi.SetRelativeStrengthIndexData(this._viewXValues, rsiValues);
+                                    rsi.SetRelativeStrengthIndexData(this.dataValues, rsiValues);
                                 }
                                 else
                                 {
@@ -1242,7 +1242,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] stcValues = ((SchaffTrendCycle)i).GetSchaffTrendCycle(closeValues, highValues, lowValues);
                                 if (stcValues != null)
                                 {
-                                    ((SchaffTrendCycle)i).SetSchaffTrendCycleData(this._viewXValues, stcValues);
+                                    ((SchaffTrendCycle)i).SetSchaffTrendCycleData(this.dataValues, stcValues);
                                 }
                                 else
                                 {
@@ -1256,7 +1256,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] stcsValues = ((SchaffTrendCycleSignal)i).GetSchaffTrendCycleSignal(closeValues, highValues, lowValues);
                                 if (stcsValues != null)
                                 {
-                                    ((SchaffTrendCycleSignal)i).SetSchaffTrendCycleSignalData(this._viewXValues, stcsValues);
+                                    ((SchaffTrendCycleSignal)i).SetSchaffTrendCycleSignalData(this.dataValues, stcsValues);
                                 }
                                 else
                                 {
@@ -1268,7 +1268,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] skewValues = ((Skewness)i).GetSkewness(closeValues);
                                 if (skewValues != null)
                                 {
-                                    ((Skewness)i).SetSkewnessData(this._viewXValues, skewValues);
+                                    ((Skewness)i).SetSkewnessData(this.dataValues, skewValues);
                                 }
                                 else
                                 {
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] sqnValues = ((SQNTrend)i).GetSQNTrend(closeValues);
                                 if (sqnValues != null)
                                 {
-                                    ((SQNTrend)i).SetSQNTrendData(this._viewXValues, sqnValues);
+                                    ((SQNTrend)i).SetSQNTrendData(this.dataValues, sqnValues);
                                 }
                                 else
                                 {
@@ -1313,7 +1313,7 @@ namespace ElvaRo.WPF.Trader
                                     }
                                     if (stdDevValues != null)
                                     {
-                                        stdDev.SetStandardDeviationData(this._viewXValues, stdDevValues);
+                                        stdDev.SetStandardDeviationData(this.dataValues, stdDevValues);
                                     }
                                     else
                                     {
@@ -1326,7 +1326,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] errorValues = ((StandardError)i).GetStandardError(closeValues);
                                 if (errorValues != null)
                                 {
-                                    ((StandardError)i).SetStandardErrorData(this._viewXValues, errorValues);
+                                    ((StandardError)i).SetStandardErrorData(this.dataValues, errorValues);
                                 }
                                 else
                                 {
@@ -1343,7 +1343,7 @@ namespace ElvaRo.WPF.Trader
                                 ((StochasticMomentumIndex)i).GetStochasticMomentumIndex(closeValues, highValues, lowValues, out sMomentum, out smiSignal);
                                 if (sMomentum != null && smiSignal != null)
                                 {
-                                    ((StochasticMomentumIndex)i).SetStochasticMomentumIndexData(this._viewXValues, sMomentum, smiSignal);
+                                    ((StochasticMomentumIndex)i).SetStochasticMomentumIndexData(this.dataValues, sMomentum, smiSignal);
                                 }
                                 else
                                 {
@@ -1366,7 +1366,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (stochOscill != null)
                                 {
-                                    ((StochasticOscillator)i).SetStochasticOscillatorData(this._viewXValues, stochOscill, signalValues);
+                                    ((StochasticOscillator)i).SetStochasticOscillatorData(this.dataValues, stochOscill, signalValues);
                                 }
                                 else
                                 {
@@ -1383,7 +1383,7 @@ namespace ElvaRo.WPF.Trader
                                 ((StochasticOscillatorSmoothed)i).GetStochasticOscillatorSmoothed(closeValues, highValues, lowValues, out stochValues, out stochSignal);
                                 if (stochValues != null && stochSignal != null)
                                 {
-                                    ((StochasticOscillatorSmoothed)i).SetStochasticOscillatorSmoothedData(this._viewXValues, stochValues, stochSignal);
+                                    ((StochasticOscillatorSmoothed)i).SetStochasticOscillatorSmoothedData(this.dataValues, stochValues, stochSignal);
                                 }
                                 else
                                 {
@@ -1398,7 +1398,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] siValues = ((SwingIndex)i).GetSwingIndex(openValues, highValues, lowValues, closeValues);
                                 if (siValues != null)
                                 {
-                                    ((SwingIndex)i).SetSwingIndexData(this._viewXValues, siValues);
+                                    ((SwingIndex)i).SetSwingIndexData(this.dataValues, siValues);
                                 }
                                 else
                                 {
@@ -1411,7 +1411,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] tviValues = ((TradeVolumeIndex)i).GetTradeVolumeIndex(closeValues, volumeValues);
                                 if (tviValues != null)
                                 {
-                                    ((TradeVolumeIndex)i).SetTradeVolumeIndexData(this._viewXValues, tviValues);
+                                    ((TradeVolumeIndex)i).SetTradeVolumeIndexData(this.dataValues, tviValues);
                                 }
                                 else
                                 {
@@ -1430,7 +1430,7 @@ namespace ElvaRo.WPF.Trader
                                 }
                                 if (ds != null)
                                 {
-                                    trix.SetTripleExponentialAverageData(this._viewXValues, ds, us);
+                                    trix.SetTripleExponentialAverageData(this.dataValues, ds, us);
                                 }
                                 else
                                 {
@@ -1444,7 +1444,7 @@ namespace ElvaRo.WPF.Trader
                                 ((TrueStrengthIndex)i).GetTrueStrengthIndex(closeValues, out ds, out us);
                                 if (ds != null && us != null)
                                 {
-                                    ((TrueStrengthIndex)i).SetTrueStrengthIndexData(this._viewXValues, ds, us);
+                                    ((TrueStrengthIndex)i).SetTrueStrengthIndexData(this.dataValues, ds, us);
                                 }
                                 else
                                 {
@@ -1459,7 +1459,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] twIndexValues = ((TwiggsMoneyFlow)i).GetTwiggsMoneyFlow(closeValues, highValues, lowValues, volumeValues);
                                 if (twIndexValues != null)
                                 {
-                                    ((TwiggsMoneyFlow)i).SetTwiggsMoneyFlowData(this._viewXValues, twIndexValues);
+                                    ((TwiggsMoneyFlow)i).SetTwiggsMoneyFlowData(this.dataValues, twIndexValues);
                                 }
                                 else
                                 {
@@ -1473,7 +1473,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] uoValues = ((UltimateOscillator)i).GetUltimateOscillator(closeValues, highValues, lowValues);
                                 if (uoValues != null)
                                 {
-                                    ((UltimateOscillator)i).SetUltimateOscillatorData(this._viewXValues, uoValues);
+                                    ((UltimateOscillator)i).SetUltimateOscillatorData(this.dataValues, uoValues);
                                 }
                                 else
                                 {
@@ -1487,7 +1487,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] uosValues = ((UltimateOscillatorSmoothed)i).GetUltimateOscillatorSmoothed(closeValues, highValues, lowValues);
                                 if (uosValues != null)
                                 {
-                                    ((UltimateOscillatorSmoothed)i).SetUltimateOscillatorSmoothedData(this._viewXValues, uosValues);
+                                    ((UltimateOscillatorSmoothed)i).SetUltimateOscillatorSmoothedData(this.dataValues, uosValues);
                                 }
                                 else
                                 {
@@ -1499,7 +1499,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] vhfValues = ((VerticalHorizontalFilter)i).GetVerticalHorizontalFilter(closeValues);
                                 if (vhfValues != null)
                                 {
-                                    ((VerticalHorizontalFilter)i).SetVerticalHorizontalFilterData(this._viewXValues, vhfValues);
+                                    ((VerticalHorizontalFilter)i).SetVerticalHorizontalFilterData(this.dataValues, vhfValues);
                                 }
                                 else
                                 {
@@ -1517,7 +1517,7 @@ namespace ElvaRo.WPF.Trader
                                 // the computed arrays along with null x values.
                                 if (maValues != null)
                                 {
-                                    ((VolumeOscillator)i).SetVolumeOscillatorData(this._viewXValues, maValues, signalValues, top, 1);
+                                    ((VolumeOscillator)i).SetVolumeOscillatorData(this.dataValues, maValues, signalValues, top, 1);
                                 }
                                 else
                                 {
@@ -1530,7 +1530,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] maValues = ((VolumeRateOfChange)i).GetVolumeRateOfChange(volumeValues);
                                 if (maValues != null)
                                 {
-                                    ((VolumeRateOfChange)i).SetVolumeRateOfChangeData(this._viewXValues, maValues);
+                                    ((VolumeRateOfChange)i).SetVolumeRateOfChangeData(this.dataValues, maValues);
                                 }
                                 else
                                 {
@@ -1542,8 +1542,8 @@ namespace ElvaRo.WPF.Trader
                                 double[] openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(dataValues);
                                 // Same rising/falling rule as the Volume branch: an unchanged
                                 // close counts as rising.
-                                double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(this._viewOHLCs);
-                                double[] xValues = this._viewXValues;
+                                double[] volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(this.loadedData);
+                                double[] xValues = this.dataValues;
                                 bool[] rising = new bool[openValues.Length];
                                 for (int j = 0; j < openValues.Length; j++)
                                 {
@@ -1566,7 +1566,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] widValues = ((WilliamsAccumulationDistribution)i).GetWilliamsAccumulationDistribution(closeValues, highValues, lowValues, volumeValues);
                                 if (widValues != null)
                                 {
-                                    ((WilliamsAccumulationDistribution)i).SetWilliamsAccumulationDistributionData(this._viewXValues, widValues);
+                                    ((WilliamsAccumulationDistribution)i).SetWilliamsAccumulationDistributionData(this.dataValues, widValues);
                                 }
                                 else
                                 {
@@ -1589,7 +1589,7 @@ namespace ElvaRo.WPF.Trader
                                 // than being cleared.
                                 if (wprValues != null)
                                 {
-                                    wpr.SetWilliamsPercentRangeData(this._viewXValues, wprValues);
+                                    wpr.SetWilliamsPercentRangeData(this.dataValues, wprValues);
                                 }
                             }
                             else if (i is WilliamsVariableAccumulationDistribution)
@@ -1601,7 +1601,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] wvList = ((WilliamsVariableAccumulationDistribution)i).GetWilliamsVariableAccumulationDistribution(openValues, closeValues, highValues, lowValues, volumeValues);
                                 if (wvList != null)
                                 {
-                                    ((WilliamsVariableAccumulationDistribution)i).SetWilliamsVariableAccumulationDistributionData(this._viewXValues, wvList);
+                                    ((WilliamsVariableAccumulationDistribution)i).SetWilliamsVariableAccumulationDistributionData(this.dataValues, wvList);
                                 }
                                 else
                                 {
@@ -1613,7 +1613,7 @@ namespace ElvaRo.WPF.Trader
                                 double[] zValues = ((ZValue)i).GetZValue(closeValues);
                                 if (zValues != null)
                                 {
-                                    ((ZValue)i).SetZValueData(this._viewXValues, zValues);
+                                    ((ZValue)i).SetZValueData(this.dataValues, zValues);
                                 }
                                 else
                                 {
@@ -1635,7 +1635,7 @@ namespace ElvaRo.WPF.Trader
                     {
                         // The chart reference is also set here, so an appearance-only update works
                         // on indicators that have not been through the data pass.
-                        i._chart = this;
+                        i.OwnerChart = this;
                         if (i is ITextRenderingOptions)
                         {
                             ITextRenderingOptions textOptions = (ITextRenderingOptions)i;
@@ -1648,7 +1648,7 @@ namespace ElvaRo.WPF.Trader
                 }
             }
             // Releases the hold taken at the start so the chart repaints once with all changes.
-            this._chart.EndUpdate();
+            this.LightningChart1.EndUpdate();
         }
 
     }

@@ -5,7 +5,6 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Markers;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Trader.DetailedControls;
 using ElvaRo.WPF.Trader.DrawingTools;
 using ElvaRo.WPF.Trader.SpecialCharts;
 using ElvaRo.WPF.Trader.TechnicalIndicators;
@@ -26,7 +25,7 @@ namespace ElvaRo.WPF.Trader
     [ToolboxBitmap(typeof(TradingChart), "TradingChart.bmp")]
     [DesignTimeVisible(true)]
     [ToolboxItem(typeof(TradingChart))]
-    public sealed partial class TradingChart : DataAwareControl, IComponentConnector
+    public sealed partial class TradingChart : DataAwareControl
     {
         private LicenseLevel licenseLevel;
 
@@ -46,7 +45,7 @@ namespace ElvaRo.WPF.Trader
 
         private PointLineSeries pointLineSeriesNoExchangeData;
 
-        internal lhjob gridLines;
+        internal ValueLabelLine gridLines;
 
         internal AnnotationXY infoAnnotation;
 
@@ -143,7 +142,7 @@ namespace ElvaRo.WPF.Trader
         /// These lists and the indicator list are null until assigned, so adding to them before
         /// setup throws.
         /// </summary>
-        internal List<lhjob> volumeGridLines;
+        internal List<ValueLabelLine> volumeGridLines;
 
         internal List<Indicator> mainIndicatorSeries;
 
@@ -208,12 +207,6 @@ namespace ElvaRo.WPF.Trader
         private double selectedPointTemp;
 
         private double selectedPoint;
-
-        /// <summary>
-        /// A delegate field is null until a handler is attached, so code that raises it has to
-        /// check for null or use ?.Invoke.
-        /// </summary>
-        private TradingChart.OhlcDataModifiedEventHandler OhlcDataModified;
 
         internal DataCursor dataCursor;
 

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Trader
         internal ValueLabelLine(TradingChart parentForm, AxisX wing, AxisY engine)
         {
             this.parentForm = parentForm;
-            Fuselage = this.parentForm.DemoChart;
+            Fuselage = this.parentForm.ViewXY1;
 
             this.wing = wing;
             this.engine = engine;
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Trader
         /// </summary>
         internal void Close()
         {
-            parentForm.ValueLabelLines.Remove(this);
+            parentForm.volumeGridLines.Remove(this);
             if (TextObject != null)
             {
                 Fuselage.Annotations.Remove(TextObject);
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Trader
             else
             {
                 // On the light themes, the background colour is used for the text on a dark fill.
-                if (parentForm.myAppearance == Appearance.BrushedMetal || parentForm.myAppearance == Appearance.Paper || parentForm.myAppearance == Appearance.White)
+                if (parentForm.color == Appearance.BrushedMetal || parentForm.color == Appearance.Paper || parentForm.color == Appearance.White)
                 {
                     TextObject.TextStyle.Color = Definitions.AppearanceSettings.BackgroundColor;
                 }

@@ -70,8 +70,14 @@ namespace UHPC_Plot
             return names.ToDictionary(name => name, name => name);
         }
 
+        /// <summary>
+        /// No column (null, as a graph's normalisation column is until it is chosen) gives Last,
+        /// which holds no data: GetCycleData looks that column up for every cycle summary point.
+        /// </summary>
         public static Enums.CycleSummaryAxisType getCycleSummaryEnumValueFromString(string description)
         {
+            if (description == null)
+                return Enums.CycleSummaryAxisType.Last;
             return Enums.GetEnumValueFromDescription<Enums.CycleSummaryAxisType>(description);
         }
 

@@ -207,6 +207,7 @@ namespace UHPC_Plot
         {
             if (pvm != null)
             {
+                pvm.Summary = false;
                 pvm?.CellDataInit();
                 UpdateAxisVisibility();
             }
@@ -220,6 +221,7 @@ namespace UHPC_Plot
         {
             if (pvm != null)
             {
+                pvm.Summary = true;
                 pvm?.CycleDataInit();
                 UpdateAxisVisibility();
             }

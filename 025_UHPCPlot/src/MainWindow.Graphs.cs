@@ -27,11 +27,12 @@ namespace UHPC_Plot
         {
             mainGraphView = new MainGraphView();
             MultiGraphHost.Content = mainGraphView;
-            mainGraphView.Loaded += (s, e) =>
+            // The graphs take their view models on their own Loaded, which comes after this one.
+            mainGraphView.Loaded += (s, e) => Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Loaded, new System.Action(() =>
             {
                 if (ChartSettings.LoadedSettings.UserViewsMap.TryGetValue(ChartSettings.LoadedSettings.SelectedUserView, out UserView view) && view != null)
                     ApplyUserView(view);
-            };
+            }));
         }
 
         partial void AddFilesToGraphs(List<UHPCFile> files)
@@ -117,6 +118,32 @@ namespace UHPC_Plot
                 mainGraphView.Graphs[i].SetFromGraphDetails(view.GraphDetailsList[i]);
             initializeLock = false;
             RefreshGraphs();
+        }
+
+        /// <summary>
+        /// The graphs leave out the files of the groups collapsed in the file list, and are drawn
+        /// again when those groups change.
+        /// </summary>
+        partial void ApplyCollapsedGroups()
+        {
+            List<int> collapsed = groupingUtils.GroupCollapsedState.Where(g => g.Value).Select(g => g.Key).OrderBy(id => id).ToList();
+            List<PVMModel> models = AllGraphs.Select(g => ((PlotViewModel)g.DataContext).pVMModel)
+                .Where(m => !m.CollapsedGroups.Where(g => g.Value).Select(g => g.Key).OrderBy(id => id).SequenceEqual(collapsed)).ToList();
+            models.ForEach(m => m.CollapsedGroups = collapsed.ToDictionary(id => id, id => true));
+            if (models.Count > 0)
+                RefreshGraphs();
+        }
+
+        private void HighlightFile(object listItem, bool highlight)
+        {
+            string fileName = ((listItem as FrameworkElement)?.DataContext as UHPCFile)?.getFileName();
+            foreach (GraphControl graph in AllGraphs)
+            {
+                if (highlight)
+                    graph.Highlight(fileName);
+                else
+                    graph.RemoveHighlight(fileName);
+            }
         }
 
         partial void SaveFileListAndPreset()

@@ -185,7 +185,8 @@ namespace UHPC_Plot
             if (view.ShowDialog() == true)
             {
                 ChartSettings.LoadedSettings.UpdateSettings(view.Settings);
-                RefreshGraphs();
+                foreach (GraphControl graph in AllGraphs)
+                    graph.UpdatePlot();
             }
         }
 
@@ -446,6 +447,9 @@ namespace UHPC_Plot
             dialog.ItemList = new ObservableCollection<string>(SelectedFiles.Select(f => f.CycleList.Count == 0
                 ? f.getFileName() + ": no cycles"
                 : $"{f.getFileName()}: {f.CycleList.Count} cycles ({f.CycleList.First().CycleNumber} - {f.CycleList.Last().CycleNumber})"));
+            // ItemList gives no change notice, so the dialog binds again now that it is set.
+            dialog.DataContext = null;
+            dialog.DataContext = dialog;
             new ModernDialog { Title = PlotCommands.ShowCycles.Text, Content = dialog, Owner = this }.ShowDialog();
         }
 
@@ -529,6 +533,10 @@ namespace UHPC_Plot
                 RefreshGraphs();
         }
 
+        // Hovering a file in the list highlights its series on every graph.
+        private void ListViewItem_MouseEnter(object sender, MouseEventArgs e) => HighlightFile(sender, true);
+        private void ListViewItem_MouseLeave(object sender, MouseEventArgs e) => HighlightFile(sender, false);
+
         private void CycleTB_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Enter)
@@ -551,8 +559,8 @@ namespace UHPC_Plot
         private void GroupName_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) => groupingUtils.GroupName_MouseLeftButtonDown(sender, e);
         private void GroupNameEdit_LostFocus(object sender, RoutedEventArgs e) => groupingUtils.GroupNameEdit_LostFocus(sender, e);
         private void GroupNameEdit_KeyDown(object sender, KeyEventArgs e) => groupingUtils.GroupNameEdit_KeyDown(sender, e);
-        private void GroupExpander_Expanded(object sender, RoutedEventArgs e) => groupingUtils.GroupExpander_Expanded(sender, e);
-        private void GroupExpander_Collapsed(object sender, RoutedEventArgs e) => groupingUtils.GroupExpander_Collapsed(sender, e);
+        private void GroupExpander_Expanded(object sender, RoutedEventArgs e) { groupingUtils.GroupExpander_Expanded(sender, e); ApplyCollapsedGroups(); }
+        private void GroupExpander_Collapsed(object sender, RoutedEventArgs e) { groupingUtils.GroupExpander_Collapsed(sender, e); ApplyCollapsedGroups(); }
         #endregion
 
         #region Graphs
@@ -615,6 +623,7 @@ namespace UHPC_Plot
         partial void ApplyUserView(UserView view);
         partial void SaveFileListAndPreset();
         partial void LoadFileListAndPreset();
+        partial void ApplyCollapsedGroups();
         #endregion
     }
 }

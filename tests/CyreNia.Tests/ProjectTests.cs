@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using CyreNia.Model;
@@ -151,8 +153,12 @@ namespace CyreNia.Tests
             Project project = Data.SelectedProject;
             Assert.Equal(new[] { "Show 1", "Show 2", "Show 3" }, project.Shows.Select(s => s.Name));
 
+            var actions = new List<NotifyCollectionChangedAction>();
+            project.Shows.CollectionChanged += (s, e) => actions.Add(e.Action);
             Data.ShowMove(project.Shows[0], project.Shows[2]);
             Assert.Equal(new[] { "Show 3", "Show 1", "Show 2" }, project.Shows.Select(s => s.Name));
+            // The shows tree follows removes and adds only.
+            Assert.Equal(new List<NotifyCollectionChangedAction> { NotifyCollectionChangedAction.Remove, NotifyCollectionChangedAction.Add }, actions);
 
             Data.SelectedShow = project.Shows[1];
             Data.ShowDelete();

@@ -279,8 +279,18 @@ namespace UHPCPlot.Tests
             string[] drop = File.ReadAllLines(folder + @"\" + "cell_VDrop.csv");
             Assert.Equal("Pt,V-drop_Set,V-drop_Actual,Time,Voltage", drop[0]);
             Assert.StartsWith("1,0.1", drop[1]);
-            File.Delete(folder + @"\" + "cell_VQ.csv");
-            File.Delete(folder + @"\" + "cell_VDrop.csv");
+
+            file.WriteVQCycleFile(folder, "_VQ_Cycles.csv", true, true, false, false, false, false, 1000, "(mAh)");
+            string[] cycles = File.ReadAllLines(folder + @"\" + "cell_VQ_Cycles.csv");
+            file.WriteDischargeCapacities(folder, "_DischargeCapacities.csv", 1000);
+            string[] discharge = File.ReadAllLines(folder + @"\" + "cell_DischargeCapacities.csv");
+            // One column pair a cycle, side by side; the discharge capacity counts from the
+            // discharge start.
+            Assert.Equal("Capacity(mAh),Potential(V),Capacity(mAh),Potential(V)", cycles[0]);
+            Assert.Equal("500,3.5,600,3.6", cycles[2]);
+            Assert.Equal("400,3.5,400,3.5", discharge[2]);
+            foreach (string suffix in new[] { "_VQ.csv", "_VDrop.csv", "_VQ_Cycles.csv", "_DischargeCapacities.csv" })
+                File.Delete(folder + @"\" + "cell" + suffix);
         }
 
         [Fact]

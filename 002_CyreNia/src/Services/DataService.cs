@@ -267,7 +267,9 @@ namespace CyreNia.Services
             {
                 return;
             }
-            selectedProject.Shows.Move(from, to);
+            // Taken out and put back, so the shows tree, which follows adds and removes, follows too.
+            selectedProject.Shows.RemoveAt(from);
+            selectedProject.Shows.Insert(to, insert);
         }
 
         public int ShowIndex(Show show) => selectedProject.Shows.IndexOf(show);

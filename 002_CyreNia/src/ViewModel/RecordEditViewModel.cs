@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Messaging;
 using ElvaRo.WPF.Charting;
 using log4net;
 using CyreNia.Localization;
@@ -601,6 +602,7 @@ namespace CyreNia.ViewModel
             // before this runs.
             Cleanup();
             dataService.InEdit = false;
+            Messenger.Default.Send(new RecordEditCompleteMessage());
         }
 
         /// <summary>

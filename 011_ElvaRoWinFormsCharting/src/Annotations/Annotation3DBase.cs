@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 initTarget(value);
-                HandleParameterChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_eTargetCrosshair = value;
-                HandleParameterChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 setLineStyleTargetCrosshair(value);
-                HandleParameterChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_sizing = value;
-                HandleParameterChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -784,7 +784,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     base.m_locationCoordSystem = CoordinateSystem.RelativeCoordinatesToTarget;
                 }
-                HandleParameterChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 

@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				SetLocationAxisValues(value);
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_locationAxisValues; }
 		}
@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				SetTargetAxisValues(value);
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_pnTargetAxisValues; }
 		}

@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				m_bVisible = value;
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_bVisible; }
 		}
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 					}
 					m_ifontRef = value;
 				}
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get
 			{
@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				m_enumVertAlign = value;
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_enumVertAlign; }
 		}
@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				m_enumHorizAlign = value;
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_enumHorizAlign; }
 		}
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				SetColorUI(value);
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_colorUI; }
 		}
@@ -130,7 +130,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				SetShadow(value);
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_shadow; }
 		}
@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				m_textAlignmentMultiLine = value;
-				PropertiesChanged(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 			get { return m_textAlignmentMultiLine; }
 		}

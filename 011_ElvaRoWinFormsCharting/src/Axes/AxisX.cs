@@ -203,11 +203,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             // value types take the number format.
             if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
             {
-                nvkrw = m_strLabelsTimeFormat;
+                m_strTickTextFormat = m_strLabelsTimeFormat;
             }
             else
             {
-                nvkrw = m_strLabelsNumberFormat;
+                m_strTickTextFormat = m_strLabelsNumberFormat;
             }
             m_strTimeFormat = m_strLabelsTimeFormat;
             if (!string.IsNullOrEmpty(m_strLabelsNumberFormat))
@@ -2248,7 +2248,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         for (int i = 0; i < labelCount; i++)
                         {
                             double val = divLabelValues[i];
-                            string text = rimyl(val);
+                            string text = DoFormatLabelValue(val);
                             if (text == null || text.Length == 0)
                             {
                                 text = FormatAxisValue(val, m_measureInfo.vumtb.wpasd, m_measureInfo.vumtb.wpasc, true);
@@ -2259,17 +2259,17 @@ namespace ElvaRo.WinForms.Charting.Axes
                         // their positions on the axis.
                         if (m_bEndPointLabelsVisible)
                         {
-                            string text = rimyl(minValue);
+                            string text = DoFormatLabelValue(minValue);
                             if (string.IsNullOrEmpty(text))
                             {
-                                string format = rimym(minValue);
+                                string format = GetAxisEndPointLabelFormat(minValue);
                                 text = FormatAxisValue(minValue, m_measureInfo.vumtb.wpasd, format, true);
                             }
                             m_listLabelWidths.Insert(0, CalculateClientWidth(text, labelFont, sizeCalculation));
-                            text = rimyl(maxValue);
+                            text = DoFormatLabelValue(maxValue);
                             if (string.IsNullOrEmpty(text))
                             {
-                                string format2 = rimym(maxValue);
+                                string format2 = GetAxisEndPointLabelFormat(maxValue);
                                 text = FormatAxisValue(maxValue, m_measureInfo.vumtb.wpasd, format2, true);
                             }
                             m_listLabelWidths.Add(CalculateClientWidth(text, labelFont, sizeCalculation));
@@ -2577,11 +2577,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                         {
-                            measGroupFormatInfo.wpasd = rimyf();
+                            measGroupFormatInfo.wpasd = CalculateAutolabelsFormatForLogAxis();
                         }
                         else
                         {
-                            measGroupFormatInfo.wpasc = rimyf();
+                            measGroupFormatInfo.wpasc = CalculateAutolabelsFormatForLogAxis();
                         }
                     }
                     else

@@ -927,9 +927,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             SeriesBase3D series = node as SeriesBase3D;
             if (series != null)
             {
-                axisX = series.m_axisX as AxisX3D;
-                axisY = series.m_axisY as AxisY3D;
-                axisZ = series.m_axisZ as AxisZ3D;
+                axisX = series.m_XAxis as AxisX3D;
+                axisY = series.m_YAxis as AxisY3D;
+                axisZ = series.m_ZAxis as AxisZ3D;
                 return;
             }
 
@@ -945,9 +945,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             MeshModel meshModel = node as MeshModel;
             if (meshModel != null)
             {
-                axisX = meshModel.m_axisX as AxisX3D;
-                axisY = meshModel.m_axisY as AxisY3D;
-                axisZ = meshModel.m_axisZ as AxisZ3D;
+                axisX = meshModel.m_xAxis as AxisX3D;
+                axisY = meshModel.m_yAxis as AxisY3D;
+                axisZ = meshModel.m_zAxis as AxisZ3D;
             }
         }
 

@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.Single)
             {
-                m_cPointColor = RenderUtils.ToColorRD(((SeriesBaseSmith)mData.dnoel).LineStyle.Color);
+                m_cPointColor = ChartExtensions.ColorToRD(((SeriesBaseSmith)mData.dnoel).LineStyle.Color);
             }
             else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.PalettedByAngle)
             {
@@ -635,12 +635,12 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 ColorRD realBackground;
                 if (m_Configure.m_bRealLabelDynamicColor)
-                    realBackground = RenderUtils.ToColorRD(Color.FromArgb(100, m_cPointColor.R, m_cPointColor.G, m_cPointColor.B));
+                    realBackground = ChartExtensions.ColorToRD(Color.FromArgb(100, m_cPointColor.R, m_cPointColor.G, m_cPointColor.B));
                 else
                     realBackground = m_Configure.m_RealLabelBackground;
                 ColorRD imgBackground;
                 if (m_Configure.m_bImgLabelDynamicColor)
-                    imgBackground = RenderUtils.ToColorRD(Color.FromArgb(100, m_cPointColor.R, m_cPointColor.G, m_cPointColor.B));
+                    imgBackground = ChartExtensions.ColorToRD(Color.FromArgb(100, m_cPointColor.R, m_cPointColor.G, m_cPointColor.B));
                 else
                     imgBackground = m_Configure.m_ImgLabelBackground;
 
@@ -734,7 +734,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         {
             get { return m_bShowSmithAxisIndicator; }
 
-            set { if (SetValue(ref m_bShowSmithAxisIndicator, value)) ChangeRelabelChart(this, this, 0u, ""); }
+            set { if (SetValue(ref m_bShowSmithAxisIndicator, value)) ExecPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// Gets or sets the component's member variable.
@@ -747,7 +747,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             set
             {
                 m_Configure = value;
-                ChangeRelabelChart(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -761,7 +761,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             set
             {
                 ChangeTrackingPointStyle(value);
-                ChangeRelabelChart(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 

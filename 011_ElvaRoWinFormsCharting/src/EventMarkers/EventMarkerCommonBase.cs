@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // Create object.
             m_label = new EventMarkerTitle(this, tcwyr.hjswa);
             // Defaults the label colour to white and keeps the paired colour field in step.
-            ChartTools.Check(ref m_label.m_colorUI, System.Drawing.Color.White, ref m_label.m_color);
+            ChartTools.AssignColorUI(ref m_label.m_colorUI, System.Drawing.Color.White, ref m_label.m_color);
             m_label.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_label.m_enumVertAlign = AlignmentVertical.Bottom;
             m_label.m_shadow.m_style = TextShadowStyle.Off;
@@ -459,8 +459,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         protected virtual void Construct()
         {
             CreateBitmapFill();
-            ChartTools.Check(ref this.m_colorRD, this.m_colorRD, ref this.m_colorUI);
-            ChartTools.Check(ref this.m_colorGradientRD, this.m_colorGradientRD, ref this.m_colorGradientUI);
+            ChartTools.AssignColor(ref this.m_colorRD, this.m_colorRD, ref this.m_colorUI);
+            ChartTools.AssignColor(ref this.m_colorGradientRD, this.m_colorGradientRD, ref this.m_colorGradientUI);
         }
 
         /// <summary>Disposes the resources taken by this class.</summary>
@@ -494,10 +494,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // one.
             EventMarkerFill fill = new EventMarkerFill(f.m_Parent as IChartNode);
             if (f.m_bitmapFill != null) { fill.m_bitmapFill = BitmapFill.Copy(f.m_bitmapFill, forceInstantiate); }
-            ChartTools.Check(ref fill.m_colorRD, f.m_colorRD, ref fill.m_colorUI);
+            ChartTools.AssignColor(ref fill.m_colorRD, f.m_colorRD, ref fill.m_colorUI);
             // The gradient colour is rebuilt from the source's UI colour, while the main colour is
             // copied from the render colour.
-            ChartTools.Check(ref fill.m_colorGradientRD, ChartExtensions.ColorToRD(f.m_colorGradientUI), ref fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref fill.m_colorGradientRD, ChartExtensions.ColorToRD(f.m_colorGradientUI), ref fill.m_colorGradientUI);
             fill.m_enumGradientFillType = f.m_enumGradientFillType;
             fill.m_enumStyle = f.m_enumStyle;
             return fill;
@@ -547,25 +547,25 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// <summary>Fill style.</summary>
         [DefaultValue(RectFillStyle.ColorOnly)]
         [Description("Fill style.")]
-        public RectFillStyle Style { get { return m_enumStyle; } set { m_enumStyle = value; ExecPropertyChanged(this, this, 0); } }
+        public RectFillStyle Style { get { return m_enumStyle; } set { m_enumStyle = value; ExecPropertyChanged(this, this, 0, null); } }
         /// <summary>Fill color.</summary>
         [DefaultValue(typeof(Color), "White")]
         [Description("Fill color.")]
-        public System.Drawing.Color Color { get { return m_colorRD.ToColor(); } set { setc(value); ExecPropertyChanged(this, this, 0); } }
+        public System.Drawing.Color Color { get { return m_colorRD.ToColor(); } set { setc(value); ExecPropertyChanged(this, this, 0, null); } }
         /// <summary>Gradient color.</summary>
         [Description("Gradient color.")]
-        public System.Drawing.Color GradientColor { get { return m_colorGradientUI; } set { setr(value); ExecPropertyChanged(this, this, 0); } }
+        public System.Drawing.Color GradientColor { get { return m_colorGradientUI; } set { setr(value); ExecPropertyChanged(this, this, 0, null); } }
         /// <summary>Gradient direction.</summary>
         [DefaultValue(Direction.None)]
         [Description("Gradient direction.")]
-        public Direction GradientDirection { get { return m_enumGradientDirection; } set { m_enumGradientDirection = value; ExecPropertyChanged(this, this, 0); } }
+        public Direction GradientDirection { get { return m_enumGradientDirection; } set { m_enumGradientDirection = value; ExecPropertyChanged(this, this, 0, null); } }
         /// <summary>Gradient fill type.</summary>
         [DefaultValue(GradientFill.Linear)]
         [Description("Gradient fill type.")]
-        public GradientFill GradientFill { get { return m_enumGradientFillType; } set { m_enumGradientFillType = value; ExecPropertyChanged(this, this, 0); } }
+        public GradientFill GradientFill { get { return m_enumGradientFillType; } set { m_enumGradientFillType = value; ExecPropertyChanged(this, this, 0, null); } }
         /// <summary>Bitmap fill options.</summary>
         [Description("Bitmap fill options.")]
-        public BitmapFill Bitmap { get { return m_bitmapFill; } set { SetBitmapFill(value); ExecPropertyChanged(this, this, 0); } }
+        public BitmapFill Bitmap { get { return m_bitmapFill; } set { SetBitmapFill(value); ExecPropertyChanged(this, this, 0, null); } }
         #endregion
     }
     #endregion

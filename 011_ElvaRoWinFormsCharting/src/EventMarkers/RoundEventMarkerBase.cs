@@ -68,9 +68,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             if (m_symbol != null) { m_symbol.Dispose(); }
             // Create.
             m_symbol = new PointShapeStyle(this);
-            ChartTools.Check(ref m_symbol.m_color1UI, System.Drawing.Color.Red, ref m_symbol.m_color1);
-            ChartTools.Check(ref m_symbol.m_color2UI, System.Drawing.Color.Black, ref m_symbol.m_color2);
-            ChartTools.Check(ref m_symbol.m_color3UI, System.Drawing.Color.Yellow, ref m_symbol.m_color3);
+            ChartTools.AssignColorUI(ref m_symbol.m_color1UI, System.Drawing.Color.Red, ref m_symbol.m_color1);
+            ChartTools.AssignColorUI(ref m_symbol.m_color2UI, System.Drawing.Color.Black, ref m_symbol.m_color2);
+            ChartTools.AssignColorUI(ref m_symbol.m_color3UI, System.Drawing.Color.Yellow, ref m_symbol.m_color3);
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumShape = Shape.Rectangle;
             m_symbol.m_dHeight = 10;

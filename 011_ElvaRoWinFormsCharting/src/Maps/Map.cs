@@ -1141,7 +1141,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             foreach (var item in m_listTileLayers)
             {
-                string folder = item.nvkld.m_strTileDiskCacheFolder;
+                string folder = item.m_map.m_strTileDiskCacheFolder;
                 if (Directory.Exists(folder))
                     DeleteCacheFolder(folder);
             }
@@ -2450,7 +2450,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             MapConverter mapConverter = new MapConverter(true);
-            MapConverter.ConversionResult result = mapConverter.ftifu(shpFilename, targetLayerIndex);
+            MapConverter.ConversionResult result = mapConverter.ConvertWithUserInterface(shpFilename, targetLayerIndex);
 
             if (result != MapConverter.ConversionResult.OK)
                 return result;
@@ -2471,8 +2471,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             item.LayerIndex = targetLayerIndex;
             // The converter's generated configuration file goes with the queue entry. The
             // converter's flag decides whether it is deleted after the import.
-            item.ConfigFile = mapConverter.xwvmt;
-            item.DeleteConfigFile = mapConverter.xwvmu;
+            item.ConfigFile = mapConverter.mConfigFile;
+            item.DeleteConfigFile = mapConverter.mCleanFile;
             // m_listPendingImports is created only when an owner is attached. Before that, this
             // Add has no list to add to.
             this.m_listPendingImports.Add(item);
@@ -2509,7 +2509,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             MapConverter mapConverter = new MapConverter(true);
             // This overload's conversion result is not checked. Only an empty output is reported.
-            mapConverter.ftifv(shpFilename, configFile);
+            mapConverter.UseConfiguration(shpFilename, configFile);
             using (FileStream streamOut = mapConverter.GetConvertedMap())
             {
                 if (streamOut.Length < 1)
@@ -2557,7 +2557,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             MapConverter mapConverter = new MapConverter(true);
-            mapConverter.ftifv(shpFilename, configFile);
+            mapConverter.UseConfiguration(shpFilename, configFile);
             FileStream streamOut = mapConverter.GetConvertedMap();
             if (streamOut.Length < 1)
             {
@@ -2599,7 +2599,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             MapConverter mapConverter = new MapConverter(true);
-            MapConverter.ConversionResult result = mapConverter.ftifu(shpFilename, targetLayerIndex);
+            MapConverter.ConversionResult result = mapConverter.ConvertWithUserInterface(shpFilename, targetLayerIndex);
             if (result != MapConverter.ConversionResult.OK)
             {
                 return result;
@@ -2630,8 +2630,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             item.Mode = ImportMode.Replace;
             item.ShapeFile = shpFilename;
             item.LayerIndex = targetLayerIndex;
-            item.ConfigFile = mapConverter.xwvmt;
-            item.DeleteConfigFile = mapConverter.xwvmu;
+            item.ConfigFile = mapConverter.mConfigFile;
+            item.DeleteConfigFile = mapConverter.mCleanFile;
             this.m_listPendingImports.Add(item);
 
             return MapConverter.ConversionResult.OK;
@@ -2672,7 +2672,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             // Otherwise the file-based converter runs and its stored result is used.
             if (configFile == null)
             {
-                result = mapConverter.ftifu(shpFilename, targetLayerIndex);
+                result = mapConverter.ConvertWithUserInterface(shpFilename, targetLayerIndex);
             }
             else
             {
@@ -2792,7 +2792,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             MapConverter.ConversionResult result = MapConverter.ConversionResult.OK;
             if (configFile == null)
             {
-                result = mapConverter.ftifu(shpFilename, a);
+                result = mapConverter.ConvertWithUserInterface(shpFilename, a);
             }
             else
             {

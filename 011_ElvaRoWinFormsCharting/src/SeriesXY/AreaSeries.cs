@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 nvjwv = true;
             }
             // Send event
-            ExecPropertyChanged(this, this);
+            ExecPropertyChanged(this, this, 0, null);
 
             return natwq;
         }
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public double BaseValue
         {
             get { return m_dBaseValue; }
-            set { m_dBaseValue = value; ExecPropertyChanged(this, this, 32); }
+            set { m_dBaseValue = value; ExecPropertyChanged(this, this, 32, null); }
         }
         
         /// <summary>
@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool PointsVisible
         {
             get { return m_bPointsVisibleHigh; }
-            set { m_bPointsVisibleHigh = value; ExecPropertyChanged(this, this, 32); }
+            set { m_bPointsVisibleHigh = value; ExecPropertyChanged(this, this, 32, null); }
         }
         
         /// <summary>
@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override PointShapeStyle PointStyle
         {
             get { return m_pointStyleHigh; }
-            set { m_ioSetPointStyle(value); ExecPropertyChanged(this, this, 32); }
+            set { m_ioSetPointStyle(value); ExecPropertyChanged(this, this, 32, null); }
         }
         
         /// <summary>
@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // appending.
                 natwq = 0;
                 m_ioAddPointsToArray(value, false);
-                ExecPropertyChanged(this, this, 32);
+                ExecPropertyChanged(this, this, 32, null);
             }
         }
     }

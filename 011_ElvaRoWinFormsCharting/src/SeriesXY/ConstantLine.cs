@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 SetTitle(value);
-                SeriesInvalidated(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 SetLineStyle(value);
 
-                SeriesInvalidated(this, this, 64u, "");
+                ExecPropertyChanged(this, this, 64u, "");
             }
         }
 
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_title.m_enumVertAlign = AlignmentVertical.Top;
-            ChartTools.SetColorPair(ref m_title.m_colorRD, lcRenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_colorRD, lcRenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
         }
 
         private void ConstructLineStyle()
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 this.m_bIsBehind = value;
-                SeriesInvalidated(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         #endregion Position

@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		{
 			m_iDistanceFromAxisDefault = 10;
 			// The rendering color is rebuilt from the serialized UI color.
-			m_colorRD = ChartTools.ColorToRD(m_colorUI);
+			m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
 		}
 		#endregion
 
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			set
 			{
 				m_dAlignToValue = value;
-				InvalidateAndResetView(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				// Any int is accepted, with no clamping, and the view is redrawn even when the
 				// value did not change.
 				m_iDistanceFromAxis = value;
-				InvalidateAndResetView(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion

@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public AlignmentVertical VerticalAlign
         {
             get { return m_enumVertAlign; }
-            set { m_enumVertAlign = value; Change(this, this, 0u, ""); }
+            set { m_enumVertAlign = value; ExecPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// Horizontal alignment.
@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public AlignmentHorizontal HorizAlign
         {
             get { return m_enumHorizAlign; }
-            set { m_enumHorizAlign = value; Change(this, this, 0u, ""); }
+            set { m_enumHorizAlign = value; ExecPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// Text shift from it's align origin.
@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                     m_offset.ChangeParentChartNode(this);
                 else
                     OverlayDefaultOffset();
-                Change(this, this, 0u, ""); 
+                ExecPropertyChanged(this, this, 0u, ""); 
             }
         }
         /// <summary>
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public int Distance
         {
             get { return m_iDistance; }
-            set { m_iDistance = value; Change(this, this, 0u, ""); }
+            set { m_iDistance = value; ExecPropertyChanged(this, this, 0u, ""); }
         }
 
         [Description("Is the text clipped on element edges.")]
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public bool CutOnEdges
         {
             get { return m_bCutOnEdges; }
-            set { m_bCutOnEdges = value; Change(this, this, 0u, ""); }
+            set { m_bCutOnEdges = value; ExecPropertyChanged(this, this, 0u, ""); }
         }
         #endregion
 

@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public PointIntXY Offset
         {
             get { return m_pointOffset; }
-            set { InternalSetOffset(value); Change(this, this, 0u, ""); }
+            set { InternalSetOffset(value); ExecPropertyChanged(this, this, 0u, ""); }
         }
         /// <summary>
         /// Radial offset of title as percentage. 0 = axis begin, 100 = axis end.
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public int RadialOffsetPercentage
         {
             get { return m_iRadialOffsetPercentage; }
-            set { m_iRadialOffsetPercentage = value; Change(this, this, 0u, ""); }
+            set { m_iRadialOffsetPercentage = value; ExecPropertyChanged(this, this, 0u, ""); }
         }
         #endregion
     }

@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// <summary>
         /// Title color, from base colors.
         /// </summary>
-        [NonSerialized] internal ColorRD m_color = DefaultColors.Title.cwndp();
+        [NonSerialized] internal ColorRD m_color = DefaultColors.Title.ToColorRD();
         /// <summary>
         /// Title color.
         /// </summary>
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         private void m_ioSetColor(Color newColor)
         {
             this.m_colorUI = newColor;
-            m_color = m_colorUI.cwndp();
+            m_color = m_colorUI.ToColorRD();
         }
         #region IDisposable
         /// <summary>
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         {
             get { return m_bVisible; }
             // Visible, Font and Angle pass 65536, Text passes 65552, and Color and Shadow pass 0.
-            set { m_bVisible = value; ExecPropertyChanged(this, this, 65536); }
+            set { m_bVisible = value; ExecPropertyChanged(this, this, 65536, null); }
         }
 
         /// <summary>
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // Force re-layout of title and adjustments if needed
                 m_rectText = RectangleRD.Empty;
                 m_fCachedSize = -1.0f;
-                ExecPropertyChanged(this, this, 65536);
+                ExecPropertyChanged(this, this, 65536, null);
             }
         }
 
@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             set
             {
                 m_ioSetColor(value);
-                ExecPropertyChanged(this, this, 0);
+                ExecPropertyChanged(this, this, 0, null);
             }
         }
 
@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public TextShadow Shadow
         {
             get { return m_shadow; }
-            set { m_ioSetShadow(value); ExecPropertyChanged(this, this, 0); }
+            set { m_ioSetShadow(value); ExecPropertyChanged(this, this, 0, null); }
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 // The angle changes the laid-out size, so the cached size is invalidated.
                 m_dAngle = value;
                 m_fCachedSize = -1.0f;
-                ExecPropertyChanged(this, this, 65536);
+                ExecPropertyChanged(this, this, 65536, null);
             }
         }
 
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 m_strTitleText = value;
                 m_rectText = RectangleRD.Empty;
                 m_fCachedSize = -1.0f;
-                ExecPropertyChanged(this, this, 65552);
+                ExecPropertyChanged(this, this, 65552, null);
             }
         }
     }

@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         public PointDoubleXYZ WorldOffset
         {
             get { return m_worldOffset; }
-            set { m_ioSetWorldOffset(value); ExecPropertyChanged(this, this); }
+            set { m_ioSetWorldOffset(value); ExecPropertyChanged(this, this, 0, null); }
         }
     }
 }

@@ -510,9 +510,9 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_fill.Dispose();
             }
             m_fill = new Fill(this);
-            ChartTools.cyjff(ref m_fill.m_colorUI, Charting.DefaultColors.LegendBox,
+            ChartTools.AssignColorUI(ref m_fill.m_colorUI, Charting.DefaultColors.LegendBox,
             ref m_fill.m_color);
-            ChartTools.cyjff(ref m_fill.m_colorGradientUI,
+            ChartTools.AssignColorUI(ref m_fill.m_colorGradientUI,
             Charting.DefaultColors.LegendBoxGradient, ref m_fill.m_colorGradient);
         }
 
@@ -523,7 +523,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 m_shadow.Dispose();
             }
             m_shadow = new Shadow(this);
-            ChartTools.cyjff(ref m_shadow.m_colorUI, Charting.DefaultColors.LegendBoxShadow, ref m_shadow.color);
+            ChartTools.AssignColorUI(ref m_shadow.m_colorUI, Charting.DefaultColors.LegendBoxShadow, ref m_shadow.color);
             m_shadow.m_offset.m_iX = 2;
             m_shadow.m_offset.m_iY = 2;
             m_shadow.m_bVisible = true;
@@ -817,7 +817,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                ChartTools.cyjff(ref m_colorCheckBoxUI, value, ref nvjhn);
+                ChartTools.AssignColorUI(ref m_colorCheckBoxUI, value, ref nvjhn);
                 ExecPropertyChanged(this, this, 16, "");
             }
         }
@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                ChartTools.cyjff(ref m_colorCheckMarkUI, value, ref nvjho);
+                ChartTools.AssignColorUI(ref m_colorCheckMarkUI, value, ref nvjho);
                 ExecPropertyChanged(this, this, 16, "");
             }
         }
@@ -861,7 +861,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                ChartTools.cyjff(ref m_colorSeriesTitleUI, value, ref nvjhp);
+                ChartTools.AssignColorUI(ref m_colorSeriesTitleUI, value, ref nvjhp);
                 ExecPropertyChanged(this, this, 16, "");
             }
         }
@@ -892,7 +892,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                ChartTools.cyjff(ref m_colorSeriesValueUI, value, ref nvjhq);
+                ChartTools.AssignColorUI(ref m_colorSeriesValueUI, value, ref nvjhq);
                 ExecPropertyChanged(this, this, 16, "");
             }
         }
@@ -923,7 +923,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                ChartTools.cyjff(ref m_colorUnitsUI, value, ref nvjhr);
+                ChartTools.AssignColorUI(ref m_colorUnitsUI, value, ref nvjhr);
                 ExecPropertyChanged(this, this, 16, "");
             }
         }
@@ -994,7 +994,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                ChartTools.cyjff(ref m_colorBorderUI, value, ref natku);
+                ChartTools.AssignColorUI(ref m_colorBorderUI, value, ref natku);
                 ExecPropertyChanged(this, this, 16, "");
             }
         }
@@ -1032,7 +1032,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             set
             {
-                ChartTools.cyjff(ref m_colorHighlightSeriesTitleUI, value,
+                ChartTools.AssignColorUI(ref m_colorHighlightSeriesTitleUI, value,
                 ref nvjhm);
                 ExecPropertyChanged(this, this, 0, "");
             }

@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				this.m_zoomRectFill.Dispose();
 			}
 			this.m_zoomRectFill = new Fill(this);
-			ChartTools.SetSolidFill(ref this.m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref this.m_zoomRectFill.m_renderColor);
+			ChartTools.SetSolidFill(ref this.m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref this.m_zoomRectFill.m_color);
 			this.m_zoomRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				this.m_zoomOutRectFill.Dispose();
 			}
 			this.m_zoomOutRectFill = new Fill(this);
-			ChartTools.SetSolidFill(ref this.m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref this.m_zoomOutRectFill.m_renderColor);
+			ChartTools.SetSolidFill(ref this.m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref this.m_zoomOutRectFill.m_color);
 			this.m_zoomOutRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				this.InternalManageZoomRectFill(value);
 				// A replaced fill calls the recalculation with a zero change flag, after ownership
 				// has been reassigned.
-				CalculateProperty(this, this, 0U, "");
+				ExecPropertyChanged(this, this, 0U, "");
 			}
 			
 		}
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			set
 			{
 				this.InternalManageZoomOutRectFill(value);
-				CalculateProperty(this, this, 0U, "");
+				ExecPropertyChanged(this, this, 0U, "");
 			}
 			
 		}

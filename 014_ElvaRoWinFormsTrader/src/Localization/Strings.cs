@@ -49,5 +49,57 @@ namespace ElvaRo.WinForms.Trader.Localization
         internal static string TitleWilliamsAccumulationDistribution => "Williams Accumulation/Distribution";
         internal static string GetSkewnessTitle() => "Skewness";
         internal static string GetSqnTitle() => "SQN Trend";
+
+        // Menu captions of the WPF trader's menus (constants: its handlers switch on them)
+        internal const string chartType_CandleSticks = "Candle Sticks";
+        internal const string chartType_Bars = "Bars";
+        internal const string chartType_Line = "Line";
+        internal const string chartType_Mountain = "Mountain";
+        internal const string appearance_Theme6 = "Theme 6";
+        internal const string appearance_Theme7 = "Theme 7";
+        internal const string appearance_Theme8 = "Theme 8";
+        internal const string appearance_Theme9 = "Theme 9";
+        internal const string appearance_Theme10 = "Theme 10";
+        internal const string appearance_Light = "Light";
+        internal const string appearance_Grey = "Grey";
+        internal const string appearance_Black = "Black";
+        internal const string appearance_Dark = "Dark";
+        internal const string appearance_White = "White";
+        internal const string appearance_Turquoise = "Turquoise";
+        internal const string appearance_AcidGreen = "Acid Green";
+        internal const string appearance_Red = "Red";
+        internal const string appearance_DeepYellow = "Deep Yellow";
+        internal const string appearance_Blue = "Blue";
+        internal const string appearance_Silver = "Silver";
+        internal const string appearance_Emerald = "Emerald";
+        internal const string appearance_Purple = "Purple";
+        internal const string menuitem_Arrow = "Arrow";
+        internal const string menuitem_CrossLine = "Cross Line";
+        internal const string menuitem_CycleLines = "Cycle Lines";
+        internal const string menuitem_DateRange = "Date Range";
+        internal const string menuitem_ElliotWave = "Elliot Wave";
+        internal const string menuitem_Ellipse = "Ellipse";
+        internal const string menuitem_FibonacciArc = "Fibonacci Arc";
+        internal const string menuitem_FibonacciExtension = "Fibonacci Extension";
+        internal const string menuitem_FibonacciFan = "Fibonacci Fan";
+        internal const string menuitem_FibonacciRetracement = "Fibonacci Retracement";
+        internal const string menuitem_FibonacciTimeZones = "Fibonacci Time Zones";
+        internal const string menuitem_FlatTopBottom = "Flat Top Bottom";
+        internal const string menuitem_FreehandAnnotation = "Freehand Annotation";
+        internal const string menuitem_HeadAndShoulders = "Head And Shoulders";
+        internal const string menuitem_HorizontalLine = "Horizontal Line";
+        internal const string menuitem_HorizontalRay = "Horizontal Ray";
+        internal const string menuitem_LinearRegressionChannel = "Linear Regression Channel";
+        internal const string menuitem_ParallelChannel = "Parallel Channel";
+        internal const string menuitem_Pitchfork = "Pitchfork";
+        internal const string menuitem_PlainText = "Plain Text";
+        internal const string menuitem_PriceRange = "Price Range";
+        internal const string menuitem_Rectangle = "Rectangle";
+        internal const string menuitem_SineWave = "Sine Wave";
+        internal const string menuitem_TextBox = "Text Box";
+        internal const string menuitem_TrendLine = "Trend Line";
+        internal const string menuitem_Triangle = "Triangle";
+        internal const string menuitem_VerticalLine = "Vertical Line";
+        internal const string menuitem_XABCDPattern = "XABCDPattern";
     }
 }

@@ -173,10 +173,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         protected virtual void UpdateAxesFromOwner()
         {
-            if (m_ownerCN == null)
+            if (m_ownerView == null)
                 return;
 
-            View3D ov = m_ownerCN as View3D;
+            View3D ov = m_ownerView as View3D;
 
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis3D = ov.m_XAxisPrimary3D;
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         [Description("Owner view.")]
         public View3D OwnerView
         {
-            get { return m_ownerCN as View3D; }
+            get { return m_ownerView as View3D; }
         }
         #endregion
 
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                View3D ownerView = m_ownerCN as View3D;
+                View3D ownerView = m_ownerView as View3D;
                 if (CheckIfInvalidRefAndComplain(ownerView))
                     return;
 
@@ -227,10 +227,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 var previousLocation = new Vector3(prevLocationX, prevLocationY, prevLocationZ);
 
-                ownerView.UpdateCameraOrientation();
+                ownerView.CalcCameraProjectionScaling();
                 var pickRay = ownerView.Get3DPointFromScreen(new Vector2(x, y));
 
-                ownerView.UpdateCameraOrientation();
+                ownerView.CalcCameraProjectionScaling();
                 camTargetDir = new Vector3(pickRay.Direction.X, pickRay.Direction.Y, pickRay.Direction.Z);
 
                 // camTargetDir is scaled to 1.5 times the camera-to-target distance here but is
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     m_pnTargetAxisValues.m_dY = m_yAxis3D.Get2DLocation(intersectPoint.Y, ownerView.m_dimensions.m_dHeight);
                     m_pnTargetAxisValues.m_dZ = m_zAxis3D.Get2DLocation(intersectPoint.Z, ownerView.m_dimensions.m_dDepth);
 
-                    m_pnTargetAxisValues.FireCoordinateChangedEvent();
+                    m_pnTargetAxisValues.UpdateDPValues();
                 }
             }
             else
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             camTargetDir.Normalize();
 
-            View3D ownerView = m_ownerCN as View3D;
+            View3D ownerView = m_ownerView as View3D;
             if (CheckIfInvalidRefAndComplain(ownerView))
                 return;
 
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_pnTargetAxisValues.m_dY = m_yAxis3D.Get2DLocation(preProductY + dimYMov, ownerView.m_dimensions.m_dHeight);
             m_pnTargetAxisValues.m_dZ = m_zAxis3D.Get2DLocation(preProductZ + dimZMov, ownerView.m_dimensions.m_dDepth);
 
-            m_pnTargetAxisValues.FireCoordinateChangedEvent();          
+            m_pnTargetAxisValues.UpdateDPValues();          
 
             // The modified event is raised here so the view redraws after a wheel move, in
             // addition to the coordinate change event.
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal override void DrawTargetRelated()
         {
-            View3D ownerView = m_ownerCN as View3D;
+            View3D ownerView = m_ownerView as View3D;
 
             var xValMin = m_xAxis3D.Get3DLocation(m_xAxis3D.m_dMinimum, ownerView.m_dimensions.m_dWidth);
             var xValMax = m_xAxis3D.Get3DLocation(m_xAxis3D.m_dMaximum, ownerView.m_dimensions.m_dWidth);
@@ -410,15 +410,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (m_ownerCN == null)
+                if (m_ownerView == null)
                     return new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
-                View3D ownerView = m_ownerCN as View3D;
+                View3D ownerView = m_ownerView as View3D;
                 var targetAxisPosX = m_xAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
                 var targetAxisPosY = m_yAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
                 var targetAxisPosZ = m_zAxis3D.Get3DLocation(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
 
-                var targetScreenCoord = ownerView.Get2DCoordFrom3D(new Vector3(targetAxisPosX, targetAxisPosY, targetAxisPosZ));
+                var targetScreenCoord = ownerView.Convert3DWorldCoordToScreenCoord(new Vector3(targetAxisPosX, targetAxisPosY, targetAxisPosZ));
                 return new ElvaRo.RenderingDefinitions.PointFloat(targetScreenCoord.X, targetScreenCoord.Y);
             }
             else
@@ -437,17 +437,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             ElvaRo.RenderingDefinitions.PointFloat localLocation = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
-            if (m_ownerCN == null)
+            if (m_ownerView == null)
                 return default(ElvaRo.RenderingDefinitions.PointFloat);
 
-            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_ownerCN is View3DBase)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_ownerView is View3DBase)
             {
-                View3DBase ownerView = m_ownerCN as View3DBase;
+                View3DBase ownerView = m_ownerView as View3DBase;
                 var locationXVal = m_xAxis3D.Get3DLocation(m_locationAxisValues.X, ownerView.m_dimensions.m_dWidth);
                 var locationYVal = m_yAxis3D.Get3DLocation(m_locationAxisValues.Y, ownerView.m_dimensions.m_dHeight);
                 var locationZVal = m_zAxis3D.Get3DLocation(m_locationAxisValues.Z, ownerView.m_dimensions.m_dDepth);
 
-                var screenCoord = ownerView.Get2DCoordFrom3D(new Vector3(locationXVal, locationYVal, locationZVal));
+                var screenCoord = ownerView.Convert3DWorldCoordToScreenCoord(new Vector3(locationXVal, locationYVal, locationZVal));
                 m_pnLocationScreenCoords.m_dX = screenCoord.X;
                 m_pnLocationScreenCoords.m_dY = screenCoord.Y;
 
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Raises LocationAxisValuesChangedByUser only when a handler is attached. Handlers may
         /// change CancelRendering, and that value is passed back through shouldCancel.
         /// </summary>
-        internal override void HandleLocationAxisValuesChanged(ref bool shouldCancel)
+        internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool shouldCancel)
         {
             if (m_eventLocationAxisValuesChanged != null)
             {
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return;
 
             annotation.ReplaceLocationAxisValues(evalue);
-            annotation.InvokeModifiedEvent(0, null);
+            annotation.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             Annotation.m_xAxisBinding = evalue;
 
-            View3D ownerView = Annotation.m_ownerCN as View3D;
+            View3D ownerView = Annotation.m_ownerView as View3D;
             if (ownerView != null)
             {
                 if (Annotation.m_xAxisBinding == Axis3DBinding.Primary)
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             // Modification code 96 is the same for all three axis binding changes.
-            Annotation.InvokeModifiedEvent(96, null);
+            Annotation.InvalidateChart(96, null);
         }
 
         internal static void OnYAxisBindingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return;
 
             Annotation.m_yAxisBinding = evalue;
-            View3D ownerView = Annotation.m_ownerCN as View3D;
+            View3D ownerView = Annotation.m_ownerView as View3D;
             if (ownerView != null)
             {
                 if (Annotation.m_yAxisBinding == Axis3DBinding.Primary)
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 else
                     Annotation.m_yAxis3D = ownerView.m_YAxisSecondary3D;
             }
-            Annotation.InvokeModifiedEvent(96, null);
+            Annotation.InvalidateChart(96, null);
         }
 
         internal static void OnZAxisBindingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
 
             annotation3D.m_zAxisBinding = evalue;
-            View3D ownerView = annotation3D.m_ownerCN as View3D;
+            View3D ownerView = annotation3D.m_ownerView as View3D;
             if (ownerView != null)
             {
                 if (annotation3D.m_zAxisBinding == Axis3DBinding.Primary)
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 else
                     annotation3D.m_zAxis3D = ownerView.m_ZAxisSecondary3D;
             }
-            annotation3D.InvokeModifiedEvent(96, null);
+            annotation3D.InvalidateChart(96, null);
         }
         #endregion
 

@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Dispose 3D annotation.
         /// </summary>
         /// <param name="disposing">Disposing.</param>
-        protected override void Dispose ( bool disposing )
+        protected override void DisposeAllAndClear ( bool disposing )
         {
             // Owned child objects are disposed only on explicit disposal. The references are
             // cleared in both paths before base disposal.
@@ -334,29 +334,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // The measured text size is cached in amvlr and measured only while it is
                     // empty. Text is measured only when it is visible and amtbt.m_rd exists.
-                    if( m_textStyle.m_bVisible && amvlr.IsEmpty && m_chart.m_rd != null )
+                    if( m_font.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null )
                     {
-                        amvlr = m_chart.amxcp( m_strText, m_textStyle.m_font );
+                        m_rectTextMeasured = m_chart.amxcp( m_strText, m_font.m_font );
                     }
                     if ( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
-                        TriangleAnnotationsAuto( amvlr, ref ret );
+                        TriangleAnnotationsAuto( m_rectTextMeasured, ref ret );
                     }
                     else
                     {
                         // Padding is added on both sides. For example, text 80 x 20 with padding 5
                         // gives 90 x 30.
-                        ret.Width = amvlr.Width + 2 * m_iAutoSizePadding;
-                        ret.Height = amvlr.Height + 2 * m_iAutoSizePadding;
+                        ret.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                        ret.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                     }
-                    if( m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow )
+                    if( m_font.m_shadow.m_style == TextShadowStyle.DropShadow )
                     {
                         // A drop shadow adds its offset once. With offset (3, 4), 90 x 30 becomes
                         // 93 x 34. A negative offset shrinks the size.
-                        ret.Width += m_textStyle.m_shadow.m_offset.m_iX;
-                        ret.Height += m_textStyle.m_shadow.m_offset.m_iY;
+                        ret.Width += m_font.m_shadow.m_offset.m_iX;
+                        ret.Height += m_font.m_shadow.m_offset.m_iY;
                     }
-                    else if( m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast )
+                    else if( m_font.m_shadow.m_style == TextShadowStyle.HighContrast )
                     {
                         // A high contrast shadow adds 2 pixels to each dimension.
                         ret.Width += 2;
@@ -385,25 +385,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     // Same sizing as angpv, except that amtbt must not be null here, and text is
                     // measured even when the text style is hidden.
-                    if( amvlr.IsEmpty && m_chart.m_rd != null )
+                    if( m_rectTextMeasured.IsEmpty && m_chart.m_rd != null )
                     {
-                        amvlr = m_chart.amxcp( m_strText, m_textStyle.m_font );
+                        m_rectTextMeasured = m_chart.amxcp( m_strText, m_font.m_font );
                     }
                     if( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
-                        TriangleAnnotationsAuto( amvlr, ref ret );
+                        TriangleAnnotationsAuto( m_rectTextMeasured, ref ret );
                     }
                     else
                     {
-                        ret.Width = amvlr.Width + 2 * m_iAutoSizePadding;
-                        ret.Height = amvlr.Height + 2 * m_iAutoSizePadding;
+                        ret.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                        ret.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                     }
-                    if( m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow )
+                    if( m_font.m_shadow.m_style == TextShadowStyle.DropShadow )
                     {
-                        ret.Width += m_textStyle.m_shadow.m_offset.m_iX;
-                        ret.Height += m_textStyle.m_shadow.m_offset.m_iY;
+                        ret.Width += m_font.m_shadow.m_offset.m_iX;
+                        ret.Height += m_font.m_shadow.m_offset.m_iY;
                     }
-                    else if( m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast )
+                    else if( m_font.m_shadow.m_style == TextShadowStyle.HighContrast )
                     {
                         ret.Width += 2;
                         ret.Height += 2;
@@ -581,8 +581,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // The factor is always 1, so the division does not change the offset.
             double renderedFactor = 1;
-            float xw = ( float )(x - anfrv.X) / ( float )renderedFactor;
-            float yw = ( float )(y - anfrv.Y) / ( float )renderedFactor;
+            float xw = ( float )(x - m_pnMouseDownCoord.X) / ( float )renderedFactor;
+            float yw = ( float )(y - m_pnMouseDownCoord.Y) / ( float )renderedFactor;
 
             // New location equals the location at mouse down plus the pointer offset from anfrv.
             // For example, with location (50, 40), anfrv (200, 150) and pointer (210, 145), the

@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <param name="axis">ChartTools polar axis owner.</param>
         public AnnotationPolar(ViewPolar owner, AxisPolar axis) : base(owner)
         {
-            AssignedPolarAxis = axis;
+            m_axisPolar = axis;
             if (owner != null)
             {
                 // IndexOf gives -1 when the axis is not in the view's list, which is the same
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Owned points are disposed only on an explicit dispose, but the references are dropped on
         /// both paths so they are never used afterwards.
         /// </summary>
-        protected override void Dispose(bool disposing)
+        protected override void DisposeAllAndClear(bool disposing)
         {
             if (disposing)
             {
@@ -193,25 +193,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // being set.
             bool result = base.SetSubNodeOwners(owner);
             bool bAxisAssigned = false;
-            if (OwnerChart.m_viewPolar == null || OwnerChart.m_viewPolar.m_listAxesPolar == null)
+            if (m_chart.m_viewPolar == null || m_chart.m_viewPolar.m_listAxesPolar == null)
             {
                 return true;
             }
 
             // Resolves a pending index once the chart is loaded; the index is not range checked
             // here, so an index past the end of the axis list throws.
-            if (AssignedPolarAxis == null && OwnerChart.IsLoaded(false) && m_iAssignPolarAxisIndex >= 0)
+            if (m_axisPolar == null && m_chart.IsLoaded(false) && m_iAssignPolarAxisIndex >= 0)
             {
-                AssignedPolarAxis = OwnerChart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 bAxisAssigned = true;
             }
 
             // When the axis was already held, the stored index is refreshed from its current place
             // in the list, so removing or reordering axes keeps the index accurate; it becomes -1
             // if the axis is gone.
-            if (!bAxisAssigned && AssignedPolarAxis != null && OwnerChart.IsLoaded(false))
+            if (!bAxisAssigned && m_axisPolar != null && m_chart.IsLoaded(false))
             {
-                m_iAssignPolarAxisIndex = OwnerChart.m_viewPolar.m_listAxesPolar.IndexOf(AssignedPolarAxis);
+                m_iAssignPolarAxisIndex = m_chart.m_viewPolar.m_listAxesPolar.IndexOf(m_axisPolar);
             }
             if (m_pnTargetAxisValues != null)
             {
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Without an axis, a target in axis values has no place on screen, so it falls
                 // back to the origin (0, 0).
-                if (AssignedPolarAxis == null)
+                if (m_axisPolar == null)
                 {
                     coord.X = 0;
                     coord.Y = 0;
@@ -240,8 +240,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 // The out values come back in the order height then width, matching the argument
                 // order AxisValuesToCoord expects.
-                AssignedPolarAxis.GetRenderArea(out double height, out double iWidth);
-                AssignedPolarAxis.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetRenderArea(out double height, out double iWidth);
+                m_axisPolar.AxisValuesToCoord(m_pnTargetAxisValues.Angle, m_pnTargetAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -262,10 +262,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             PointFloat coord;
             coord.X = 0;
             coord.Y = 0;
-            if (m_locationCoordSystem == CoordinateSystem.AxisValues && AssignedPolarAxis != null)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisPolar != null)
             {
-                AssignedPolarAxis.GetRenderArea(out double height, out double iWidth);
-                AssignedPolarAxis.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
+                m_axisPolar.GetRenderArea(out double height, out double iWidth);
+                m_axisPolar.AxisValuesToCoord(m_locationAxisValues.Angle, m_locationAxisValues.Amplitude, height, iWidth, out float dX, out float dY, false);
                 coord.X = dX;
                 coord.Y = dY;
             }
@@ -337,13 +337,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         protected override void SetLocationFromAxisValues(PointFloat Coords)
         {
-            double iWidth = AssignedPolarAxis.RenderWidth / 2;
-            AssignedPolarAxis.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
+            double iWidth = m_axisPolar.RenderWidth / 2;
+            m_axisPolar.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
             m_locationAxisValues.m_dAngle = dAngle;
             m_locationAxisValues.Amplitude = dAmplitude;
-            m_locationAxisValues.NotifyValueChanged();
+            m_locationAxisValues.UpdateDPValues();
         }
 
 
@@ -354,16 +354,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         private bool AssignPolarAxis(int index)
         {
-            if (OwnerChart.IsLoaded(false))
+            if (m_chart.IsLoaded(false))
             {
-                AxisPolar previousAxis = AssignedPolarAxis;
+                AxisPolar previousAxis = m_axisPolar;
                 if (index == -1)
                 {
-                    AssignedPolarAxis = null;
+                    m_axisPolar = null;
                 }
-                else if (index >= 0 && index < (OwnerChart.m_viewPolar.m_listAxesPolar).Count)
+                else if (index >= 0 && index < (m_chart.m_viewPolar.m_listAxesPolar).Count)
                 {
-                    AssignedPolarAxis = ((OwnerChart.m_viewPolar.m_listAxesPolar))[index];
+                    m_axisPolar = ((m_chart.m_viewPolar.m_listAxesPolar))[index];
                 }
                 else
                 {
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
 
                 m_iAssignPolarAxisIndex = index;
-                if (AssignedPolarAxis != previousAxis)
+                if (m_axisPolar != previousAxis)
                 {
                     return true;
                 }
@@ -383,16 +383,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         }
         protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnButtonDown)
         {
-            if (AssignedPolarAxis != null)
+            if (m_axisPolar != null)
             {
-                double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                double iWidth = m_axisPolar.RenderWidth / 2;
                 // The new position is the render location at button-down plus the mouse movement
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
-                AssignedPolarAxis.CoordToAxisValues((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToAxisValues((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y)), iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_dAngle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
-                m_locationAxisValues.NotifyValueChanged();
+                m_locationAxisValues.UpdateDPValues();
             }
         }
 
@@ -401,15 +401,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             PointFloat offset;
             offset = m_pnLocationRenderOffset;
 
-            if (AssignedPolarAxis != null)
+            if (m_axisPolar != null)
             {
-                double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                double iWidth = m_axisPolar.RenderWidth / 2;
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
-                AssignedPolarAxis.CoordToAxisValues(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToAxisValues(m_iMouseMoveOffsetFromDownX + (int)offset.X, m_iMouseMoveOffsetFromDownY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_dAngle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
-                m_locationAxisValues.NotifyValueChanged();
+                m_locationAxisValues.UpdateDPValues();
             }
         }
 
@@ -417,15 +417,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (AssignedPolarAxis != null)
+                if (m_axisPolar != null)
                 {
-                    double iWidth = AssignedPolarAxis.RenderWidth / 2;
+                    double iWidth = m_axisPolar.RenderWidth / 2;
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
-                    AssignedPolarAxis.CoordToAxisValues((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
+                    m_axisPolar.CoordToAxisValues((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
                     m_pnTargetAxisValues.m_dAngle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
-                    m_pnTargetAxisValues.NotifyValueChanged();
+                    m_pnTargetAxisValues.UpdateDPValues();
                 }
             }
             else
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             annotation.SetLocationAxisValues(value);
             // Passing 0u requests an update with no extra change flags.
-            annotation.RequestUpdate(0u);
+            annotation.InvalidateChart(0u);
         }
 
         internal static void OnChange_TargetAxisValues(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             annotation.SetTargetAxisValues(value);
-            annotation.RequestUpdate(0u);
+            annotation.InvalidateChart(0u);
         }
 
         internal static void OnChange_AssignPolarAxisIndex(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // requested at that point.
             if (annotation.AssignPolarAxis(index))
             {
-                annotation.RequestUpdate(0u);
+                annotation.InvalidateChart(0u);
             }
 
             return;

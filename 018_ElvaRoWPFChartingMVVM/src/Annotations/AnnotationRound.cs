@@ -110,31 +110,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Text is measured only when the cached size is empty, so any change to the text
                 // or font has to clear m_textSize to get a new measurement.
-                if (m_textStyle.m_bVisible && m_textSize.IsEmpty && OwnerChart.MeasureText != null)
+                if (m_font.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.MeasureText != null)
                 {
-                    m_textSize = OwnerChart.MeasureText(m_strText, m_textStyle.RenderFont);
+                    m_rectTextMeasured = m_chart.MeasureText(m_strText, m_font.RenderFont);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    CalculateTriangleSize(m_textSize, ref size);
+                    CalculateTriangleSize(m_rectTextMeasured, ref size);
                 }
                 else
                 {
                     // Padding is added on both sides. Example: text 80x20 with padding 4 gives
                     // 88x28.
-                    size.Width = m_textSize.Width + 2 * m_iAutoSizePadding;
-                    size.Height = m_textSize.Height + 2 * m_iAutoSizePadding;
+                    size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
-                if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                if (m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
                 {
                     // A drop shadow widens the box by its offset, so a shadow offset of (3, 3)
                     // adds 3 on each axis.
-                    size.Width += m_textStyle.m_shadow.m_offset.m_iX;
-                    size.Height += m_textStyle.m_shadow.m_offset.m_iY;
+                    size.Width += m_font.m_shadow.m_offset.m_iX;
+                    size.Height += m_font.m_shadow.m_offset.m_iY;
                 }
-                else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                else if (m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
                 {
                     // High-contrast text adds 2 pixels on each axis.
                     size.Width += 2;
@@ -161,27 +161,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             else if (m_sizing == AnnotationRoundSizing.Automatic)
             {
                 // This checks m_rd, not MeasureText, before calling MeasureText.
-                if (m_textSize.IsEmpty && OwnerChart.m_rd != null)
+                if (m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
                 {
-                    m_textSize = OwnerChart.MeasureText(m_strText, m_textStyle.RenderFont);
+                    m_rectTextMeasured = m_chart.MeasureText(m_strText, m_font.RenderFont);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    CalculateTriangleSize(m_textSize, ref size);
+                    CalculateTriangleSize(m_rectTextMeasured, ref size);
                 }
                 else
                 {
-                    size.Width = m_textSize.Width + 2 * m_iAutoSizePadding;
-                    size.Height = m_textSize.Height + 2 * m_iAutoSizePadding;
+                    size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
-                if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                if (m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
                 {
-                    size.Width += m_textStyle.m_shadow.m_offset.m_iX;
-                    size.Height += m_textStyle.m_shadow.m_offset.m_iY;
+                    size.Width += m_font.m_shadow.m_offset.m_iX;
+                    size.Height += m_font.m_shadow.m_offset.m_iY;
                 }
-                else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                else if (m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
                 {
                     size.Width += 2;
                     size.Height += 2;
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             annotation.m_sizing = sizing;
-            annotation.RequestUpdate(0u);
+            annotation.InvalidateChart(0u);
         }
     }
 }

@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Actual place for calling all dispose methods that dispose all children and also this instance.
         /// </summary>
         /// <param name="disposing">TRUE if Dispose method was called manually by user and FALSE if called by destructor.</param>
-        protected override void Dispose(bool disposing)
+        protected override void DisposeAllAndClear(bool disposing)
         {
             if (disposing)
             {
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // Applies the mouse travel since button down to the location held at button down.
                 // Example: start (200, 120), mouse moved from (210, 130) to (230, 125), so the new
                 // location is (220, 115).
-                m_axisSmith.CoordToValue(pnRenderLocationCoordOnButtonDown.X + (x - ptLocationCoord.X), pnRenderLocationCoordOnButtonDown.Y + (y - ptLocationCoord.Y), out xval, out yval);
+                m_axisSmith.CoordToValue(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X), pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y), out xval, out yval);
                 m_locationAxisValues.SetValues(xval, yval);
             }
         }
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 double yVal;
                 // The snap offset is truncated to whole pixels before it is added to the last
                 // mouse-down point.
-                m_axisSmith.CoordToValue(lastMouseDownX + (int)ptSnap.X, lastMouseDownY + (int)ptSnap.Y, out xVal, out yVal);
+                m_axisSmith.CoordToValue(m_iMouseMoveOffsetFromDownX + (int)ptSnap.X, m_iMouseMoveOffsetFromDownY + (int)ptSnap.Y, out xVal, out yVal);
                 m_locationAxisValues.SetValues(xVal, yVal);
             }
         }
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             AddThis.SetLocationAxisValues(newValue);
             // Notified only after the point has been swapped and linked.
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             AddThis.SetTargetAxisValues(newValue);
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Creates annotation text style.
         /// </summary>
         /// <param name="owner">Owner object</param>
-        public AnnotationTextStyle(AnnotationBase owner) : this(owner, FontKind.Default)
+        public AnnotationTextStyle(AnnotationBase owner) : this(owner, FontUsage.Default)
         {
 
         }
@@ -78,8 +78,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Not serialized, so it reverts to Default after deserialization.
         /// </summary>
         [NonSerialized]
-        internal FontKind m_fontKind = FontKind.Default;
-        internal AnnotationTextStyle(AnnotationBase owner, FontKind fontKind) : base(owner)
+        internal FontUsage m_fontKind = FontUsage.Default;
+        internal AnnotationTextStyle(AnnotationBase owner, FontUsage fontKind) : base(owner)
         {
             m_fontKind = fontKind;
             Initialize();
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             AddThis.m_bVisible = newValue;
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (newValue != null) newValue.SetSubNodeOwners(AddThis);
             AddThis.FontRef = newValue;
             AddThis.m_fontIndexer = ChartUtils.ToFontIndexer(AddThis.FontRef);
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             AddThis.m_enumVertAlign = newValue;
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             AddThis.m_enumHorizAlign = newValue;
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             AddThis.SetColor(newValue);
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             AddThis.SetShadow(newValue);
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             AddThis.m_textAlignmentMultiLine = newValue;
-            AddThis.NotifyChanged(0, null);
+            AddThis.InvalidateChart(0, null);
         }
 
 

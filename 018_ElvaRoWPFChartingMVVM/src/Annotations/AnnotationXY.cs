@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             CreateAxisValuesBoundaries();
             CreateTargetAxisValues();
         }
-        protected override void Dispose(bool disposing)
+        protected override void DisposeAllAndClear(bool disposing)
         {
             if (disposing)
             {
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnAnchor.Y = (float)(m_pnAnchor.m_dY * deltaBottom - (1.0 - m_pnAnchor.m_dY) * deltaTop);
                 SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)(Math.PI * m_dAngle / 180));
                 pnAnchor = SharpDX.Vector2.TransformCoordinate(pnAnchor, rotation);
-                if (m_locationCoordSystem == CoordinateSystem.Relative)
+                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     m_pnLocationScreenCoords.m_dX = screenLocation.X + pnAnchor.X;
                     m_pnLocationScreenCoords.m_dY = screenLocation.Y + pnAnchor.Y;
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 double b4;
                 if (deltaBottom != 0 && m_axisY.CoordToValueNonDPI(tmpYMax, out b4))
                     m_boundsAxisValues.m_dYMin = b4;
-                m_boundsAxisValues.UpdateDPValues();
+                m_boundsAxisValues.updatePropertyValues();
             }
 
             // The angle and radius fields in the event arguments are always zero here. They are
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     m_bLocationInsideXRange = (minimum <= m_locationAxisValues.m_dX && m_locationAxisValues.m_dX <= maximum);
                 }
             }
-            else if (m_locationCoordSystem == CoordinateSystem.Relative)
+            else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
             {
                 tmp.X = (float)m_pnLocationScreenCoords.m_dX;
                 tmp.Y = (float)m_pnLocationScreenCoords.m_dY;
@@ -821,27 +821,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 case AnnotationXYSizing.Automatic:
                     // The text is measured only once, when the bounds are still empty and a
                     // renderer exists.
-                    if (m_textStyle.m_bVisible && amvlr.IsEmpty && m_chart.m_rd != null)
+                    if (m_font.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
                     {
                         anfuj(false);
                     }
                     if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                     {
-                        TriangleAnnotationsAuto(amvlr, ref size);
+                        TriangleAnnotationsAuto(m_rectTextMeasured, ref size);
                     }
                     else
                     {
-                        size.Width = amvlr.Width + 2 * m_iAutoSizePadding;
-                        size.Height = amvlr.Height + 2 * m_iAutoSizePadding;
+                        size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                        size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                     }
                     // A drop shadow adds its offset on one side. A high-contrast outline adds 2
                     // pixels to each dimension.
-                    if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                    if (m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
                     {
-                        size.Width += m_textStyle.m_shadow.m_offset.m_iX;
-                        size.Height += m_textStyle.m_shadow.m_offset.m_iY;
+                        size.Width += m_font.m_shadow.m_offset.m_iX;
+                        size.Height += m_font.m_shadow.m_offset.m_iY;
                     }
-                    else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                    else if (m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
                     {
                         size.Width += 2;
                         size.Height += 2;
@@ -878,25 +878,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                if (amvlr.IsEmpty && m_chart.m_rdGDI != null)
+                if (m_rectTextMeasured.IsEmpty && m_chart.m_rdGDI != null)
                 {
                     anfuj(true);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    TriangleAnnotationsAuto(amvlr, ref size);
+                    TriangleAnnotationsAuto(m_rectTextMeasured, ref size);
                 }
                 else
                 {
-                    size.Width = amvlr.Width + 2 * m_iAutoSizePadding;
-                    size.Height = amvlr.Height + 2 * m_iAutoSizePadding;
+                    size.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    size.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
-                if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                if (m_font.m_shadow.m_style == TextShadowStyle.DropShadow)
                 {
-                    size.Width += m_textStyle.m_shadow.m_offset.m_iX;
-                    size.Height += m_textStyle.m_shadow.m_offset.m_iY;
+                    size.Width += m_font.m_shadow.m_offset.m_iX;
+                    size.Height += m_font.m_shadow.m_offset.m_iY;
                 }
-                else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                else if (m_font.m_shadow.m_style == TextShadowStyle.HighContrast)
                 {
                     size.Width += 2;
                     size.Height += 2;
@@ -1089,14 +1089,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // Which conversion is used is decided by the X axis through anfiz.
                 if (m_axisX.anfiz())
                     m_locationAxisValues.m_dX = m_axisX.anfjw((int)
-                        (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)));
+                        (pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)));
                 else
                     m_axisX.muddw((int)
-                        (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)), out m_locationAxisValues.m_dX, false);
+                        (pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), out m_locationAxisValues.m_dX, false);
             }
             if (m_axisY != null)
                 m_axisY.CoordToValueNonDPI(pnRenderLocationCoordOnButtonDown.Y +
-                    (y - anfrv.Y), out m_locationAxisValues.m_dY);
+                    (y - m_pnMouseDownCoord.Y), out m_locationAxisValues.m_dY);
             m_locationAxisValues.UpdateDPValues();
         }
         protected override void MoveTargetLocationByUser(float x, float y,
@@ -1171,8 +1171,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (m_pnTargetAxisValues != null)
                 visiBle |= m_pnTargetAxisValues.SetSubNodeOwners(this);
 
-            if (m_textStyle != null)
-                m_textStyle.SetSubNodeOwners(this);
+            if (m_font != null)
+                m_font.SetSubNodeOwners(this);
 
             if (m_axisY == null)
             {
@@ -1410,7 +1410,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (!restore)
             {
                 double x, y;
-                if (m_locationCoordSystem == CoordinateSystem.Relative)
+                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     m_axisX.muddw((int)location.X, out x, false);
                     m_axisY.CoordToValueNonDPI((float)location.Y, out y);
@@ -1427,7 +1427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else
             {
-                if (m_locationCoordSystem == CoordinateSystem.Relative)
+                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     location.X = m_axisX.mtyav(m_pnLocationAsAxisValueForGDI.X, false, null);
                     location.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);

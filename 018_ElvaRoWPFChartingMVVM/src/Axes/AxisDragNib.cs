@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             Construct_AxisDragNib_Properties();
             // m_colorRD starts as RenderingColors.DarkOrange, so a new nib takes its colour from
             // the rendering palette.
-            SetColorReferences(m_colorRD.ToColor());
+            SetColorReferences(m_colorRD.ToPlatColor());
 
             // SetCurrentValue changes the effective value without replacing any binding or local
             // value set later.

@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_size = new SizeDoubleXY(this, 2, 1);
             // Colour fields are filled before the Color property is set, so OnColorChanged finds
             // no difference.
-            SetColorReferences(m_colorRD.ToColor());
+            SetColorReferences(m_colorRD.ToPlatColor());
             // SetCurrentValue changes the effective value without replacing any binding.
             SetCurrentValue(SizeProperty, m_size);
 

@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void CreateMajorTickStyle()
 		{
 			m_majorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 8};
-			ChartTools.SetColor(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_color);
 			m_majorTickStyle.m_enumAlignment = Alignment.Near;
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// Minor ticks use the major tick colour at half alpha.
 			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
-			ChartTools.SetColor(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_color);
 			m_minorTickStyle.m_enumAlignment = Alignment.Near;
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// The major grid uses the major tick colour at quarter alpha.
 			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 4, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
-			ChartTools.SetColor(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
 			m_majorGrid.m_bVisible = true;
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// The minor grid is derived from the minor tick colour, not the major one.
 			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.m_color.A / 4), m_minorTickStyle.m_color.R, m_minorTickStyle.m_color.G, m_minorTickStyle.m_color.B)).ToPlatColor();
-			ChartTools.SetColor(ref m_minorGrid.m_colorUI, halfAlphaColor, ref m_minorGrid.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_minorGrid.m_colorUI, halfAlphaColor, ref m_minorGrid.m_color);
 			m_minorGrid.m_enumPattern = LinePattern.Dot;
 			m_minorGrid.m_iPatternScale = 1;
 			m_minorGrid.m_bVisible = true;
@@ -1797,7 +1797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (m_interactionState == InteractionState.Selecting)
 			{
-				if (eventType == UserInteractiveDeviceEventType.Down)
+				if (eventType == UserInteractiveDeviceEventType.ButtonDown)
 				{
 					double fX = m_iMouseDownX - fCenterX;
 					double fY = fCenterY - m_iMouseDownY;

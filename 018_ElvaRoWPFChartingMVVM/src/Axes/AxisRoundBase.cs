@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// SetMarginOuter returns false on an unchanged value, so no notification is sent.
 			if (axisObj.SetMarginOuter(newMargin))
 			{
-				axisObj.NotifyChanged(1024u, null);
+				axisObj.InvalidateChart(1024u, null);
 			}
 		}
 		private static void OnTickMarkLocationChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			RoundGridTickmarkLocation newValue = (RoundGridTickmarkLocation)e.NewValue;
 			if (axisObj.SetTickMarkLocation(newValue))
 			{
-				axisObj.NotifyChanged(0u, null);
+				axisObj.InvalidateChart(0u, null);
 			}
 		}
 		private static void OnAngularUnitDisplayChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					axisObj.m_units.SetValue(RoundAxisTitle.TextProperty, StringTable.Get(97667));
 					break;
 			}
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnGridAngularChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			axisObj.SetGridOptionsAngular(newValue);
 			axisObj.m_bIsAngularGridDirty = true;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAntiAliasingChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_bAntialiasing = bAntialiasing;
-			axisObj.NotifyChanged(0u, null);
+			axisObj.InvalidateChart(0u, null);
 		}
 		private static void OnVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_bVisible = visible;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAutoFormatLabelsChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_bAutoFormatLabels = autoFormat;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnTitleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.SetTitle(newValue);
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnUnitsChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.SetUnits(newValue);
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAxisColorChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.SetAxisColor(newValue);
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAxisThicknessChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			if (axisObj.SetAxisThickness(newThickness))
 			{
-				axisObj.NotifyChanged(0u, null);
+				axisObj.InvalidateChart(0u, null);
 			}
 		}
 		private static void OnLabelTicksGapChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_dLabelTickGap = newValue;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAngularLabelsVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_bAngularLabelsVisible = newValue;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAllowScalingChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_bAllowMouseScaling = allowScaling;
-			axisObj.NotifyChanged(0u, null);
+			axisObj.InvalidateChart(0u, null);
 		}
 		private static void OnScaleNibsChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.SetScaleNib(newValue);
-			axisObj.NotifyChanged(0u, null);
+			axisObj.InvalidateChart(0u, null);
 		}
 		private static void OnMajorDivCountChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_iAngularAxisMajorDivCount = divCount;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAngularAxisCircleVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_bAngularAxisCircleVisible = visible;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAngularAxisAutoDivSpacingChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_bAngularAxisAutoDivSpacing = autoSpacing;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnLabelsFontChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -864,17 +864,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				axisObj.m_labelsFontRef = null;
 			}
 			axisObj.m_labelsFontRef = newValue;
-			axisObj.m_labelsFont = RenderTools.ToCoreFont(axisObj.m_labelsFontRef);
+			axisObj.m_labelsFont = ChartTools.ToCoreFont(axisObj.m_labelsFontRef);
 			// Tick text height is re-measured only when a renderer and MeasureText are available.
 			// Otherwise the previous height is kept.
-			if (RenderTools.HasRenderer(axisObj.OwnerChart, false) && axisObj.OwnerChart.MeasureText != null && axisObj.m_labelsFont != null)
+			if (ChartTools.HasRenderer(axisObj.m_chart, false) && axisObj.m_chart.MeasureText != null && axisObj.m_labelsFont != null)
 			{
-				axisObj.m_iTicktextHeight = (int)axisObj.OwnerChart.MeasureText(
+				axisObj.m_iTicktextHeight = (int)axisObj.m_chart.MeasureText(
 					StringTable.Get(97708),
 					axisObj.m_labelsFont)
 				.Height;
 			}
-			axisObj.NotifyChanged(2u, null);
+			axisObj.InvalidateChart(2u, null);
 		}
 		private static void OnGridVisibilityOrderChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The getter reads this field, not the dependency property, so the field must be
 			// updated here.
 			axisObj._gridVisibilityOrder = newValue;
-			axisObj.NotifyChanged(0u, null);
+			axisObj.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axisObj.m_bDiamAxisLineVisible = diamAxisLineVisible;
-			axisObj.NotifyChanged(1024u, null);
+			axisObj.InvalidateChart(1024u, null);
 		}
 		#endregion
 
@@ -947,7 +947,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[NonSerialized]
 		internal double m_diameter;
 		[NonSerialized]
-		internal List<TickTextData> m_tickTextDataAngular;
+		internal List<BatchTextDrawItem> m_tickTextDataAngular;
 		internal double m_dAngleScaleNib;
 		internal RoundGridTickmarkLocation m_tickMarkLocation;
 		internal AngularUnits m_angularUnitDisplay;
@@ -968,7 +968,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[NonSerialized]
 		internal bool m_bOwnedByPolarView;
 		internal WpfFont m_labelsFontRef;
-		internal CoreFont m_labelsFont;
+		internal SharedFont m_labelsFont;
 
 		[NonSerialized]
 		internal int m_iTicktextHeight = 10;
@@ -1160,7 +1160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			CreateGridOptionsAngular();
 			// The field is set before the property, so OnAxisColorChanged returns early on the
 			// same value.
-			SetAxisColor(RenderTools.ToColor(m_axisColor));
+			SetAxisColor(ChartTools.ToColor(m_axisColor));
 			// Set current values
 			SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
 			SetCurrentValue(TitleProperty, m_title);
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title.m_color = RenderTools.ToColorRD(m_title.m_colorUI);
 
 			// Labels
-			m_labelsFont = RenderTools.ToCoreFont(m_labelsFontRef);
+			m_labelsFont = ChartTools.ToCoreFont(m_labelsFontRef);
 		}
 
 		/// <summary>
@@ -1274,7 +1274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// dispose
 			VertexBuffer.DisposeAndNull(ref m_vertexBufferAxisLine);
 			VertexBuffer.DisposeAndNull(ref m_vertexBufferAngularGrid);
-			RenderTools.DisposeBuffer(m_vertexBufferTickMarks);
+			ChartTools.DisposeBuffer(m_vertexBufferTickMarks);
 			VertexBuffer.DisposeAndNull(ref m_vertexBufferCircle);
 
 			// reset 'dirty' flags
@@ -1292,9 +1292,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// The owner chart is captured before the base call, so a change of chart can be
 			// detected and all geometry invalidated.
-			LightningChart chart = OwnerChart;
+			LightningChart chart = m_chart;
 			bool updatedAnything = base.SetSubNodeOwners(sender);
-			bool bInvalidateAll = chart != OwnerChart;
+			bool bInvalidateAll = chart != m_chart;
 
 			if (sender != null)
 			{
@@ -1311,7 +1311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				updatedAnything = true;
 				m_ViewBase = sender as ViewRoundBase;
-				PointCenter = m_ViewBase.m_pointViewCenter;
+				PointCenter = m_ViewBase.DrawingCenter;
 			}
 
 			if (bInvalidateAll)
@@ -1338,7 +1338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			ChartTools.AssignColor(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			// The second assignment replaces the default title color with a version blended with
 			// black at 50.
-			Color newColor = RenderTools.ToColor(m_title.m_color.Blend(ColorRD.FromArgb(200, 0, 0, 0), 50));
+			Color newColor = ChartTools.ToColor(m_title.m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0), 50));
 			ChartTools.AssignColor(ref m_title.m_colorUI, newColor, ref m_title.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
@@ -1352,7 +1352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title.SetCurrentValue(RoundAxisTitle.ColorProperty, m_title.m_colorUI);
 			m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
-			m_title.m_shadow.m_offset.ApplyCurrentValues();
+			m_title.m_shadow.m_offset.UpdateDPValues();
 			m_title.SetCurrentValue(RoundAxisTitle.RadialOffsetPercentageProperty, m_title.m_iRadialOffsetPercentage);
 			m_title.SetCurrentValue(RoundAxisTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
 			SetCurrentValue(TitleProperty, m_title);
@@ -1405,11 +1405,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_gridOptionsAngular = new GridOptionsAngular(this);
 			// The grid uses the default grid-line color at one third of its alpha. Example: alpha
 			// 255 becomes 85 with integer division.
-			Color newColor = RenderTools.ToColor(ColorRD.FromArgb(
-				DefaultColors.GridLine.A / 3,
-				DefaultColors.GridLine.R,
-				DefaultColors.GridLine.G,
-				DefaultColors.GridLine.B));
+			Color newColor = ChartTools.ToColor(ColorRD.FromArgb(
+				DefaultColors.m_color.A / 3,
+				DefaultColors.m_color.R,
+				DefaultColors.m_color.G,
+				DefaultColors.m_color.B));
 
 			ChartTools.AssignColor(ref m_gridOptionsAngular.m_colorUI, newColor, ref m_gridOptionsAngular.m_color);
 			m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
@@ -1546,7 +1546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double thickness = m_iAxisThickness;
 				// The arc radius is radius + thickness, so the circle line sits just outside the
 				// plotting diameter.
-				OwnerChart.m_rd.CreateArcBuffer(m_pointCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_vertexBufferCircle);
+				m_chart.m_rd.MakeCircleSectorDrawData(m_pointCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_vertexBufferCircle);
 				m_bIsAngularDirty = false;
 			}
 		}
@@ -1617,7 +1617,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal double ApplyMinMaxMargin(double length)
 		{
 			length -= (m_iMarginOuter + m_iAxisThickness) * 2f;
-			if (OwnerChart == null)
+			if (m_chart == null)
 			{
 				return length;
 			}
@@ -1627,10 +1627,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// Calculate height of ticks
 				if (m_labelsFont != null
-					&& OwnerChart.m_rd != null
-					&& OwnerChart.MeasureText != null)
+					&& m_chart.m_rd != null
+					&& m_chart.MeasureText != null)
 				{
-					m_rectTickText = OwnerChart.MeasureText(
+					m_rectTickText = m_chart.MeasureText(
 					StringTable.Get(97501),
 					m_labelsFont);
 				}
@@ -1695,7 +1695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		internal void MeasureTickTextHeight()
 		{
-			m_iTicktextHeight = (int)OwnerChart.MeasureText(
+			m_iTicktextHeight = (int)m_chart.MeasureText(
 				StringTable.Get(97487),
 				m_labelsFont)
 			.Height;
@@ -1818,9 +1818,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// Old buffers are released before the new ones are built. If a visibility flag is off,
 			// the matching buffer stays null after this method.
-			RenderTools.DisposeBuffer(m_vertexBufferAngularGrid);
+			ChartTools.DisposeBuffer(m_vertexBufferAngularGrid);
 			m_vertexBufferAngularGrid = null;
-			RenderTools.DisposeBuffer(m_vertexBufferTickMarks);
+			ChartTools.DisposeBuffer(m_vertexBufferTickMarks);
 			m_vertexBufferTickMarks = null;
 			double renderDiameter = m_diameter;
 			double renderRadius = renderDiameter / 2;
@@ -1830,8 +1830,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			float dFromBorderOrigin = (float)(((m_ViewBase?.ViewWidth ?? 0) - m_diameter) / 2);
 
 			double magicScaler = 1;
-			CoreFont labelsFont = m_labelsFont;
-			m_rectTickText = OwnerChart.MeasureText(
+			SharedFont labelsFont = m_labelsFont;
+			m_rectTickText = m_chart.MeasureText(
 				StringTable.Get(97507),
 				labelsFont);
 			// The drag ring used for hit-testing lies inside the circle for Inside ticks and
@@ -1956,7 +1956,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				ExtensionsClass.DisposeAllAndClear(m_tickTextDataAngular);
 			}
-			m_tickTextDataAngular = new List<TickTextData>();
+			m_tickTextDataAngular = new List<BatchTextDrawItem>();
 
 			// calculate tick offset
 			double tickOffset = 0;
@@ -2090,7 +2090,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						RectangleRD size = OwnerChart.MeasureText(tickText, labelsFont);
 						SizeFloat sizeTextSize = size.Size;
-						RectangleRD rect2 = OwnerChart.m_rd.GetRotatedTextBounds(
+						RectangleRD rect2 = m_chart.m_rd.CalcRotatedRectBoundsRect(
 							sizeTextSize,
 							tickTextAngle,
 							new PointFloatRD(0.5f, 0.5f),
@@ -2100,7 +2100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						double tickTextC = labelRadius;
 						if (customFormat)
 						{
-							PointFloatRD requestedSize = RenderTools.SizeAsPoint(size);
+							PointFloatRD requestedSize = ChartTools.SizeAsPoint(size);
 							double height = requestedSize.Length() / 2;
 							// rotate the rect to match tickTextAngle
 							double rotation = ((sectionBaseAngle % global::System.Math.PI) - System.Math.Abs(tickTextAngle.DegToRad()) - requestedSize.Angle);
@@ -2123,8 +2123,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 									rectAutoHide.Height - rect2.Height);
 								if (!rectAutoHide.Contains(diamEndDivs))
 								{
-									diamEndDivs = RenderTools.IntersectionOrPoint(
-										RenderTools.IntersectWithRect(rectAutoHide, m_pointCenter, diamEndDivs),
+									diamEndDivs = ChartTools.IntersectionOrPoint(
+										ChartTools.IntersectWithRect(rectAutoHide, m_pointCenter, diamEndDivs),
 										diamEndDivs);
 
 									correctSize = (diamEndDivs.DistanceSquared(m_pointCenter) > System.Math.Pow(minMaxMarginedChainRadius, 2));
@@ -2132,15 +2132,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 						}
 						// Labels take the angular grid's visual color rather than the axis color.
-						ColorRD gridcol = m_gridOptionsAngular.VisualColor;
+						ColorRD gridcol = m_gridOptionsAngular.m_colLabelColor;
 						if (correctSize)
 						{
-							TickTextData textData = new TickTextData(
+							BatchTextDrawItem textData = new BatchTextDrawItem(
 								this,
 								null,
 								tickText,
 								diamEndDivs,
-								RenderTools.ToTextFont(labelsFont),
+								ChartTools.ToTextFont(labelsFont),
 								gridcol,
 								TextAlignmentRD.Center,
 								TextAlignmentRD.Center,
@@ -2156,7 +2156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			if (settings.TicksVisible)
 			{
-				VertexBuffer buff = OwnerChart.m_rd.CreateLineListBuffer(
+				VertexBuffer buff = m_chart.m_rd.MakeLineDrawData(
 				pointArr,
 				true,
 				settings.TickLineWidth,
@@ -2171,7 +2171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
 			{
-				m_vertexBufferAngularGrid = OwnerChart.m_rd.CreateLineListBuffer(
+				m_vertexBufferAngularGrid = m_chart.m_rd.MakeLineDrawData(
 				pointLinesArr,
 				true,
 				(float)m_gridOptionsAngular.m_dLineWidth,

@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         // FUNCTIONS REQUIRED BY OBJECT BASE :
         protected override void CreateLabelsFont()
         {
-            m_labelsFont = DefaultFonts.Create(FontUsage.amyvi);
+            m_labelsFont = DefaultFonts.Create(FontUsage.AxisSmithBaseLabels);
             if (m_labelsFontRef != null) { m_labelsFontRef.Dispose(); }
             m_labelsFontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_labelsFont, this);
             SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
             m_AngularTickStyle = new AxisTickStyleRound(this);
             m_AngularTickStyle.m_iLineLength = 8;
-            ChartTools.SetColor(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_color);
             m_AngularTickStyle.m_enumAlignment = Alignment.Near;
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
@@ -578,24 +578,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             base.InteractiveDeviceStateChanged(e, enumEventType, mp, true, bOutside, bAxis);
 
             anfdh = m_mouseOverState;
-            m_mouseOverState = mbjvf.amtxn;
+            m_mouseOverState = MouseOverState.Free;
 
             if (!bOutside)
             {
                 if ((m_bAllowMouseScaling) && (anfek(anfdu, e)))
                 {
-                    m_mouseOverState = mbjvf.anffh;
+                    m_mouseOverState = MouseOverState.anffh;
                 }
                 else if ((m_bDiamAxisLineVisible) && (anfel(m_iMouseX, m_iMouseY)))
                 {
-                    m_mouseOverState = mbjvf.anewz;
+                    m_mouseOverState = MouseOverState.anewz;
                 }
                 else if ((m_bAngularAxisCircleVisible) && (anfem(m_iMouseX, m_iMouseY)))
                 {
-                    m_mouseOverState = mbjvf.anfff;
+                    m_mouseOverState = MouseOverState.anfff;
                 }
             }
-            if (m_mouseOverState != mbjvf.amtxn)
+            if (m_mouseOverState != MouseOverState.Free)
             {
                 // Being over a handle takes priority in this order: scale nib, diameter line,
                 // angular circle.
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
 
             // paint the visible handles if we're idling over axis
-            if ((m_mouseOverState != mbjvf.amtxn) && (m_interactionState == InteractionState.Idle))
+            if ((m_mouseOverState != MouseOverState.Free) && (m_interactionState == InteractionState.Idle))
             {
                 m_interactionState = InteractionState.IdleOver;
             }
@@ -618,17 +618,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             if (m_interactionState == InteractionState.Selecting)
             {
-                if (enumEventType == UserInteractiveDeviceEventType.Pressed)
+                if (enumEventType == UserInteractiveDeviceEventType.ButtonDown)
                 {
                     // The reference is captured on press. Both drag formulas scale from this
                     // value, so it has to be taken before the state can switch to Drag.
                     m_dRefValueAtDragStart = m_dRefValue;
 
                     switch (m_mouseOverState) {
-                        case mbjvf.anewz:                            
+                        case MouseOverState.anewz:                            
                             if (m_bAllowMouseScaling) { m_state = mbjve.DragAxis; }
                             break;
-                        case mbjvf.anffh:
+                        case MouseOverState.anffh:
                             if (m_bAllowMouseScaling) { m_state = mbjve.anffe; }
                             break;
                         default:
@@ -696,20 +696,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_interactionState != InteractionState.Release)
             {
                 m_state = mbjve.amwmd;
-                if (m_mouseOverState == mbjvf.amtxn)
+                if (m_mouseOverState == MouseOverState.Free)
                 {
                     m_interactionState = InteractionState.Idle;
                 }
             }
             else
             {
-                if (m_mouseOverState == mbjvf.amtxn)
+                if (m_mouseOverState == MouseOverState.Free)
                 {
                     m_interactionState = InteractionState.Idle;
                 }
             }
             // A redraw is reported only if the interaction state differs from amzbr.
-            return (m_interactionState != amzbr);
+            return (m_interactionState != m_enumPrevState);
         }
         
         /// <summary>
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             // The point is converted to normalized form using the current reference and then
             // mapped. The temporary is disposed once its coordinates have been taken.
-            var point = value.amwhh(m_dRefValue);
+            var point = value.Normalized(m_dRefValue);
             var result = NormValueToUCValue(point);
             m_View.UCValueToCoord(ref result, useDIP);
             point.Dispose();
@@ -811,8 +811,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         public void CoordToValue(float x, float y, out double real, out double imaginary, bool useDIP = true)
         {
             var point = CoordToValue(new PointFloat(x, y), useDIP);
-            real = point.amzez;
-            imaginary = point.amzey;
+            real = point.m_Real;
+            imaginary = point.m_Img;
 
             return;
         }
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // of other IPointSmith types are copied and then converted with amzeu.
                 if(p.m_bNormalized) 
                 {
-                    p = p.amwhh(m_dRefValue);
+                    p = p.Normalized(m_dRefValue);
                 }
             }
             else
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         internal PointFloat NormValueToUCValue(PointSmith point)
         {          
-            return NormValueToUCValue(new PointDouble(point.amzez, point.amzey));
+            return NormValueToUCValue(new PointDouble(point.m_Real, point.m_Img));
         }
 
         internal PointFloat NormValueToUCValue(PointDouble point)
@@ -952,17 +952,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             return ElvaRo.Common.InternalExtensions.InternalExtensions.amwgn(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
         }
         
-        internal override mbjvg angpn()
+        internal override AngularGridSettings angpn()
         {
-            return new mbjvg()
+            return new AngularGridSettings()
             {
-                anffi = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
-                anffj = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
-                anffk = m_AngularTickStyle != null ? m_AngularTickStyle.m_color.amvqd() : 0,
-                anffl = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
+                TicksVisible = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
+                TickMarkWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
+                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.m_color.amvqd() : 0,
+                TickLength = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
                 anffm = 0,
                 anffn = false,
-                anffo = m_AngularTickStyle != null ? m_AngularTickStyle.m_enumAlignment : Alignment.Near
+                TickAlignment = m_AngularTickStyle != null ? m_AngularTickStyle.m_enumAlignment : Alignment.Near
             };
         }
 

@@ -381,12 +381,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_units.Dispose();
 			}
 			m_units = new global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle(
-				this, FontUsage.amyvm);
+				this, FontUsage.AxisYUnits);
 			m_units.m_bVisible = false;
 			m_units.m_dAngle = 0;
 			// The units title is configured through its fields first, then each value is mirrored
 			// into its dependency property so both agree.
-			ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.amysr, ref m_units.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
 			m_units.m_shadow.m_style = global::ElvaRo.WPF.ChartingMVVM.TextShadowStyle.Off;
 			m_units.m_enumHorizAlign = global::ElvaRo.WPF.ChartingMVVM.YAxisTitleAlignmentHorizontal.Left;
 			m_units.m_enumVertAlign = global::ElvaRo.WPF.ChartingMVVM.YAxisTitleAlignmentVertical.Top;
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// if properties that affect label width calculation haven't changed
 			if (m_strCachedFontName == m_labelsFont.amvqn && m_iCachedFontStyle == m_labelsFont.amutt
-				&& m_fCachedFontSize == m_labelsFont.amswc && m_cachedFontWeight == m_labelsFont.amvqo
+				&& m_fCachedFontSize == m_labelsFont.Size && m_cachedFontWeight == m_labelsFont.amvqo
 				&& m_cachedValueType == m_valueType && m_dCachedLabelsAngle == m_dLabelsAngle
 				&& 0 < m_fValueLabelMaxSize)
 			{
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			m_strCachedFontName = m_labelsFont.amvqn;
 			m_cachedFontWeight = m_labelsFont.amvqo;
-			m_fCachedFontSize = m_labelsFont.amswc;
+			m_fCachedFontSize = m_labelsFont.Size;
 			m_iCachedFontStyle = (int)m_labelsFont.amutt;
 			// The value type is part of the cache key because number and date formatting give
 			// different label lengths.
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				string strLabelsNumber = "";
 				double valueLabelsNumber = 0;
-				anezf((m_dMaximum - m_dMinimum) / m_iGridDivCount,
+				CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / m_iGridDivCount,
 					ref strLabelsNumber, ref valueLabelsNumber, double.NaN);
 				global::ElvaRo.RenderingDefinitions.RectangleRD rectMax =
 					measureTextRect(m_dMaximum.ToString(m_strLabelsNumberFormat), m_labelsFont);
@@ -2480,7 +2480,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						strTmp = DoFormatLabelValue(m_dMinimum);
 						if (string.IsNullOrEmpty(strTmp))
 						{
-							string strFormatTmp = anezo(m_dMinimum);
+							string strFormatTmp = GetAxisEndPointLabelFormat(m_dMinimum);
 							strTmp = FormatAxisValue(m_dMinimum, strTimeFormat, strFormatTmp, true);
 						}
 
@@ -2510,7 +2510,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						strTmp = DoFormatLabelValue(m_dMaximum);
 						if (string.IsNullOrEmpty(strTmp))
 						{
-							string strFormatTmp = anezo(m_dMaximum);
+							string strFormatTmp = GetAxisEndPointLabelFormat(m_dMaximum);
 							strTmp = FormatAxisValue(m_dMaximum, strTimeFormat, strFormatTmp, true);
 						}
 
@@ -2652,7 +2652,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							divCount = 2;
 						}
 						double valueLabelsNumber = 0;
-						anezf(
+						CalculateAutolabelsFormat(
 							(m_dMaximum - m_dMinimum) / (divCount - 1),
 										 ref strCSharpFormat, ref valueLabelsNumber, double.NaN);
 						if (m_valueType == global::ElvaRo.WPF.ChartingMVVM.AxisValueType.Time
@@ -3195,7 +3195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		private void InitializeDefaults()
 		{
-			ChartTools.SetColor(ref m_axisColorUI, DefaultColors.amyso, ref anexv);
+			ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.YAxis, ref m_axisColor);
 
 			// The value type becomes Number although the label cache starts at DateTime, so the
 			// first width query is always measured.

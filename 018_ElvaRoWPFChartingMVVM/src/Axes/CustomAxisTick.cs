@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			m_strText = labelText;
 			m_dValue = axisValue;
-			SetColor(m_colorUI = m_colorTextGL.GetWPFColor());
+			SetColor(m_colorUI = m_colorTextGL.ToPlatColor());
 
             # region Dependency Property
 
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorTextGL = m_colorUI.GetLCColor();
+			m_colorTextGL = m_colorUI.ToColorRD();
 		}
 
 		#endregion
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             }
             customTick.m_style = newStyle;          
-            customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customTick.InvalidateChart(ChartNodeChangeType.None, null);
         }
 		
 	/// <summary>
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             customtick.m_iLength = newLineLength;
 
-            customtick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customtick.InvalidateChart(ChartNodeChangeType.None, null);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             }
             customTick.m_bVisible = newVisible;
-            customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customTick.InvalidateChart(ChartNodeChangeType.None, null);
         }
 
         public static readonly DependencyProperty ColorProperty =
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             }
             customTick.SetColor(newColor);
-            customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customTick.InvalidateChart(ChartNodeChangeType.None, null);
         }
 
 
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             }
             customTick.m_dValue = newValue;
-            customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customTick.InvalidateChart(ChartNodeChangeType.None, null);
         }
 
 
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			customTick.m_strText = newLabelText;
-			customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+			customTick.InvalidateChart(ChartNodeChangeType.None, null);
 		}
 
 		[System.ComponentModel.Description("Gets or sets label text. This is a dependency property.")]

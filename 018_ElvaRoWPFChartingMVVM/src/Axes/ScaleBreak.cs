@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 // Additions are refused while the axis scrolls or uses a non-linear scale; the
                 // exception is thrown before base handling runs.
-                if (dXAxis.m_enumScrollMode != ScrollMode.None)
+                if (dXAxis.m_enumScrollMode != XAxisScrollMode.None)
                     throw new Exception(global::tastd.anfys(95165));
 
                 if (dXAxis.m_scaleType != ScaleType.Linear)

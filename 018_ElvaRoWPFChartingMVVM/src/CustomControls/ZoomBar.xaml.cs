@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 for (int i = 0; i < zoombar.ViewXY.Annotations.Count; i++)
                 {
-                    zoombar.ViewXY.Annotations[i].Visible = ZoomChartOptions.ShowYAxisRange;
+                    zoombar.ViewXY.Annotations[i].m_bVisible = ZoomChartOptions.ShowYaxis;
                 }
             }
             if (e.PropertyToChange == PropertyToChange.AutoFit)
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             // type is enabled.
             for (int i = 0; i < masterchart.ViewXY.HighLowSeries.Count; i++)
             {
-                if (e.PropertyToChange == PropertyToChange.Line)
+                if (e.PropertyToChange == PropertyToChange.Lines)
                 {
                     zoombar.ViewXY.HighLowSeries[i].LineVisibleHigh = ZoomBarOptions.SeriesToUse.HighlowSeries.LineVisible;
                     zoombar.ViewXY.HighLowSeries[i].LineVisibleLow = ZoomBarOptions.SeriesToUse.HighlowSeries.LineVisible;
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             zoombar.BeginUpdate();
             for (int i = 0; i < masterchart.ViewXY.AreaSeries.Count; i++)
             {
-                if (e.PropertyToChange == PropertyToChange.Line)
+                if (e.PropertyToChange == PropertyToChange.Lines)
                 {
                     zoombar.ViewXY.AreaSeries[i].LineVisible = ZoomBarOptions.SeriesToUse.AreaSeries.LineVisible;
                 }
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             zoombar.BeginUpdate();
             for (int i = 0; i < masterchart.ViewXY.FreeformPointLineSeries.Count; i++)
             {
-                if (e.PropertyToChange == PropertyToChange.Line)
+                if (e.PropertyToChange == PropertyToChange.Lines)
                 {
                     zoombar.ViewXY.FreeformPointLineSeries[i].LineVisible = ZoomBarOptions.SeriesToUse.FreeformPointlineSeries.LineVisible;
                 }
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             zoombar.BeginUpdate();
             for (int i = 0; i < masterchart.ViewXY.PointLineSeries.Count; i++)
             {
-                if (e.PropertyToChange == PropertyToChange.Line)
+                if (e.PropertyToChange == PropertyToChange.Lines)
                 {
                     zoombar.ViewXY.PointLineSeries[i].LineVisible = ZoomBarOptions.SeriesToUse.PointlineSeries.LineVisible;
                 }
@@ -429,8 +429,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             // the bands, markers, annotations and the wheel handler.
             zoombar.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.None;
             zoombar.ViewXY.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.None;
-            zoombar.ViewXY.YAxes[0].ZoomingEnabled = false;
-            zoombar.ViewXY.XAxes[0].ZoomingEnabled = false;
+            zoombar.ViewXY.YAxes[0].m_bZoomingEnabled = false;
+            zoombar.ViewXY.XAxes[0].m_bZoomingEnabled = false;
             zoombar.ViewXY.XAxes[0].ValueType = masterchart.ViewXY.XAxes[0].ValueType;
             zoombar.ViewXY.YAxes[0].PanningEnabled = false;
             zoombar.ViewXY.XAxes[0].PanningEnabled = false;
@@ -483,24 +483,24 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             }
 
             //Subscribe events on Y-Axes
-            if (masterchart.ViewXY.YAxes.Count == 1 && ZoomChartOptions.ShowYAxisRange)
+            if (masterchart.ViewXY.YAxes.Count == 1 && ZoomChartOptions.ShowYaxis)
             {
-                zoombar.ViewXY.Annotations[0].Visible = true;
+                zoombar.ViewXY.Annotations[0].m_bVisible = true;
                 masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
-            else if (masterchart.ViewXY.YAxes.Count > 1 && ZoomChartOptions.ShowYAxisRange)
+            else if (masterchart.ViewXY.YAxes.Count > 1 && ZoomChartOptions.ShowYaxis)
             {
                 for (int i = 0; i < masterchart.ViewXY.YAxes.Count; i++)
                 {
-                    zoombar.ViewXY.Annotations[i].Visible = true;
+                    zoombar.ViewXY.Annotations[i].m_bVisible = true;
                     masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 }
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
             else
             {
-                zoombar.ViewXY.Annotations[0].Visible = false;
+                zoombar.ViewXY.Annotations[0].m_bVisible = false;
             }
             // Each series type is copied only if its options make something visible. Types left
             // off never get zoombar counterparts, and the AddDataTo methods then skip them.
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                         AllowUserInteraction = false,
                         SegmentIndex = masterchart.ViewXY.YAxes[i].SegmentIndex,
                         PanningEnabled = false,
-                        ZoomingEnabled = false,
+                        m_bZoomingEnabled = false,
                         LabelsVisible = false,
                         MajorGrid = new GridOptions()
                         {
@@ -679,23 +679,23 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
 
             // At first construction this runs before any annotation exists, so none of the
             // branches that touch annotations match.
-            if (zoombar.ViewXY.Annotations.Count == 1 && masterchart.ViewXY.YAxes.Count == 1 && ZoomChartOptions.ShowYAxisRange)
+            if (zoombar.ViewXY.Annotations.Count == 1 && masterchart.ViewXY.YAxes.Count == 1 && ZoomChartOptions.ShowYaxis)
             {
-                zoombar.ViewXY.Annotations[0].Visible = true;
+                zoombar.ViewXY.Annotations[0].m_bVisible = true;
                 masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
             else if (zoombar.ViewXY.Annotations.Count == 1)
             {
-                zoombar.ViewXY.Annotations[0].Visible = false;
+                zoombar.ViewXY.Annotations[0].m_bVisible = false;
                 masterchart.ViewXY.YAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
-            else if (zoombar.ViewXY.Annotations.Count > 0 && ZoomChartOptions.ShowYAxisRange)
+            else if (zoombar.ViewXY.Annotations.Count > 0 && ZoomChartOptions.ShowYaxis)
             {
                 for (int i = 0; i < zoombar.ViewXY.Annotations.Count; i++)
                 {
-                    zoombar.ViewXY.Annotations[i].Visible = true;
+                    zoombar.ViewXY.Annotations[i].m_bVisible = true;
                     masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
                 }
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 for (int i = 0; i < zoombar.ViewXY.Annotations.Count; i++)
                 {
-                    zoombar.ViewXY.Annotations[i].Visible = false;
+                    zoombar.ViewXY.Annotations[i].m_bVisible = false;
                     // Unsubscribing uses the annotation count as a master Y axis index. That holds
                     // while both come from the same axis count.
                     masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
@@ -1028,7 +1028,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 dLS.SamplingFrequency = masterchart.ViewXY.DigitalLineSeries[i].SamplingFrequency;
                 dLS.Color = masterchart.ViewXY.DigitalLineSeries[i].Color;
                 dLS.Width = masterchart.ViewXY.DigitalLineSeries[i].Width;
-                long sampleCount = masterchart.ViewXY.DigitalLineSeries[i].SampleCount;
+                long sampleCount = masterchart.ViewXY.DigitalLineSeries[i].BitCount;
                 // Only whole 32-bit words are kept. With 70 samples the array holds 2 words, and
                 // the last 6 bits never reach dataArray. When sampleCount is an exact multiple of
                 // 32, dataArray fills exactly, with no trailing partial word.
@@ -1910,7 +1910,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
 
                 int numberOfsamples = masterchart.ViewXY.SampleDataSeries[i].PointCount;
 
-                if (masterchart.ViewXY.SampleDataSeries[i].SampleFormat == SampleFormat.Single)
+                if (masterchart.ViewXY.SampleDataSeries[i].SampleFormat == SampleFormat.SingleFloat)
                 {
                     float[] point = new float[numberOfsamples];
                     for (int k = 0; k < numberOfsamples; k++)

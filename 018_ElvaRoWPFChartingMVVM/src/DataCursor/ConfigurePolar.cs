@@ -103,12 +103,12 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         private void SetDependencyPropertyDefaultValues()
         {
-            SetCurrentValue(AmplitudeLabelBackgroundProperty, m_AmplitudeLabelBackground.ToWindowsMedia());          
-            SetCurrentValue(AngleLabelBackgroundProperty, m_AngleLabelBackground.ToWindowsMedia());          
-            SetCurrentValue(AmplitudeLabelForegroundProperty, m_AmplitudeLabelForeground.ToWindowsMedia());          
-            SetCurrentValue(AngleLabelForegroundProperty, m_AngleLabelForeground.ToWindowsMedia());          
-            SetCurrentValue(AmplitudeBorderColorProperty, m_AmplitudeBorderColor.ToWindowsMedia());          
-            SetCurrentValue(AngleBorderColorProperty, m_AngleBorderColor.ToWindowsMedia());
+            SetCurrentValue(AmplitudeLabelBackgroundProperty, m_AmplitudeLabelBackground.ToPlatColor());          
+            SetCurrentValue(AngleLabelBackgroundProperty, m_AngleLabelBackground.ToPlatColor());          
+            SetCurrentValue(AmplitudeLabelForegroundProperty, m_AmplitudeLabelForeground.ToPlatColor());          
+            SetCurrentValue(AngleLabelForegroundProperty, m_AngleLabelForeground.ToPlatColor());          
+            SetCurrentValue(AmplitudeBorderColorProperty, m_AmplitudeBorderColor.ToPlatColor());          
+            SetCurrentValue(AngleBorderColorProperty, m_AngleBorderColor.ToPlatColor());
 
             //Style
             SetCurrentValue(AmplitudeLineStyleProperty, m_AmplitudeLineStyle);          
@@ -188,8 +188,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAngleLabelVisibleCallBack(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var x = (ConfigurePolar)d;
-            if (HasValueChanged(ref x.m_bAngleLabelVisible, (bool)e.NewValue))
-                x.OnPropertyValueChanged();
+            if (UpdateValue(ref x.m_bAngleLabelVisible, (bool)e.NewValue))
+                x.InvalidateChart();
         }
         #endregion
         #region AmplitudeLabelVisible
@@ -212,8 +212,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnMagnitudeLabelVisibleCallBack(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var x = (ConfigurePolar)d;
-            if (HasValueChanged(ref x.m_bAmplitudeLabelVisible, (bool)e.NewValue))
-                x.OnPropertyValueChanged();
+            if (UpdateValue(ref x.m_bAmplitudeLabelVisible, (bool)e.NewValue))
+                x.InvalidateChart();
         }
         #endregion
         #region AngleLineVisible
@@ -236,8 +236,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAngleLineVisibleCallBack(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var x = (ConfigurePolar)d;
-            if (HasValueChanged(ref x.m_bAngleLineVisible, (bool)e.NewValue))
-                x.OnPropertyValueChanged();
+            if (UpdateValue(ref x.m_bAngleLineVisible, (bool)e.NewValue))
+                x.InvalidateChart();
         }
         #endregion
         #region AmplitudeLineVisible
@@ -260,8 +260,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAmplitudeLineVisibleCallBack(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var x = (ConfigurePolar)d;
-            if (HasValueChanged(ref x.m_bAmplitudeLineVisible, (bool)e.NewValue))
-                x.OnPropertyValueChanged();
+            if (UpdateValue(ref x.m_bAmplitudeLineVisible, (bool)e.NewValue))
+                x.InvalidateChart();
         }
         #endregion
 
@@ -284,8 +284,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnAngleLabelDynamicColorCallBack(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var x = (ConfigurePolar)d;
-            if (HasValueChanged(ref x.m_bAngleLabelDynamicColor, (bool)e.NewValue))
-                x.OnPropertyValueChanged();
+            if (UpdateValue(ref x.m_bAngleLabelDynamicColor, (bool)e.NewValue))
+                x.InvalidateChart();
         }
         #endregion
         #region AmplitudeLabelDynamicColor
@@ -309,8 +309,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnMagnitudeLabelDynamicColorCallBack(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var x = (ConfigurePolar)d;
-            if (HasValueChanged(ref x.m_bAmplitudeLabelDynamicColor, (bool)e.NewValue))
-                x.OnPropertyValueChanged();
+            if (UpdateValue(ref x.m_bAmplitudeLabelDynamicColor, (bool)e.NewValue))
+                x.InvalidateChart();
         }
         #endregion
 
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 x.m_AmplitudeLineStyle = (LineStyle)e.NewValue;
-                x.OnPropertyValueChanged();
+                x.InvalidateChart();
             }
         }
         #endregion
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 x.m_AngleLineStyle = (LineStyle)e.NewValue;
-                x.OnPropertyValueChanged();
+                x.InvalidateChart();
             }
         }
         #endregion
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var x = (ConfigurePolar)d;
             var arg = (System.Windows.Media.Color)e.NewValue;
             x.m_AmplitudeLabelBackground = arg.ToColorRD();
-            x.OnPropertyValueChanged();
+            x.InvalidateChart();
         }
         #endregion
         #region AmplitudeLabelForeground
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var x = (ConfigurePolar)d;
             System.Windows.Media.Color arg = (System.Windows.Media.Color)e.NewValue;
             x.m_AmplitudeLabelForeground = arg.ToColorRD();
-            x.OnPropertyValueChanged();
+            x.InvalidateChart();
         }
         #endregion
         #region AngleLabelBackground
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var x = (ConfigurePolar)d;
             // Uses an explicit conversion to ColorRD where the sibling callbacks call ToColorRD.
             x.m_AngleLabelBackground = (ColorRD)((System.Windows.Media.Color)e.NewValue);
-            x.OnPropertyValueChanged();
+            x.InvalidateChart();
         }
         #endregion
         #region AngleLabelForeground
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var x = (ConfigurePolar)d;
             System.Windows.Media.Color arg = (System.Windows.Media.Color)e.NewValue;
             x.m_AngleLabelForeground = arg.ToColorRD();
-            x.OnPropertyValueChanged();
+            x.InvalidateChart();
         }
         #endregion
         #region AngleBorderColor
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var x = (ConfigurePolar)d;
             System.Windows.Media.Color arg = (System.Windows.Media.Color)e.NewValue;
             x.m_AngleBorderColor = arg.ToColorRD();
-            x.OnPropertyValueChanged();
+            x.InvalidateChart();
         }
         #endregion
         #region AmplitudeBorderColor
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var x = (ConfigurePolar)d;
             System.Windows.Media.Color arg = (System.Windows.Media.Color)e.NewValue;
             x.m_AmplitudeBorderColor = arg.ToColorRD();
-            x.OnPropertyValueChanged();
+            x.InvalidateChart();
         }
         #endregion
         #endregion

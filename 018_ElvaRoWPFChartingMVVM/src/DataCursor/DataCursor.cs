@@ -6,6 +6,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.WPF.ChartingMVVM;
 
 using EngineFont = global::ElvaRo.RenderingDefinitions.SharedFont;
 using RenderData = global::ElvaRo.RenderingEngine.DrawData;
@@ -179,13 +180,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// </summary>
         void Initialize() {
             m_trackingPointStyle = new PointShapeStyle(
-                this, Shape.Rectangle, DefaultColors.amysa, DefaultColors.amysb, DefaultColors.amysc, DefaultColors.amyrw,
+                this, Shape.Rectangle, DefaultColors.DataCursorFill1, DefaultColors.DataCursorFill2, DefaultColors.DataCursorFill3, DefaultColors.DataCursorBorder,
                 10, 10, 1, 45, 1, GradientFillPoint.Solid, Direction.None,
                 null
             );
             m_labelBorderStyle = new Border(this);
             // amyme is derived from the UI colour, so it must be set after that colour.
-            m_labelBorderStyle.m_color1UI = DefaultColors.amyrw;
+            m_labelBorderStyle.m_color1UI = DefaultColors.DataCursorBorder;
             m_labelBorderStyle.m_color1 = m_labelBorderStyle.m_color1UI.ToColorRD();
             m_labelBorderStyle.m_dWidth = 2;
             // The engine font is created first, and the WPF font is built from it. The two must
@@ -344,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 m_trackingPointDrawData.NullSafeDispose();
                 m_trackingPointDrawData = null;
             }
-            PointDrawOptions aOptions = m_trackingPointStyle.amwio();
+            PointDrawOptions aOptions = m_trackingPointStyle.ToPointShapeData();
             engine.MakeShapeListDrawData(ref m_trackingPointDrawData, new PointFloat[] { point }, aOptions, false, false, null, PointColoringTarget.Off);
         }
 
@@ -372,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// the rectangle. Overrides signal "no value" by returning NaN in X.
         /// </summary>
         internal virtual void TrackPosition(IRenderingEngine engine, PointFloat point) {
-            var rectangleRD = new RectangleRD((float)m_chart.m_iMarginLeft, (float)m_chart.amxgh, m_chart.amyfo, m_chart.amyfp);
+            var rectangleRD = new RectangleRD((float)m_chart.m_iMarginLeft, (float)m_chart.m_iMarginTop, m_chart.amyfo, m_chart.amyfp);
             m_results.anerp();
             if(!rectangleRD.Contains(point)) {
                 m_bTrackingValid = false;
@@ -396,8 +397,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
 
             // The right and bottom bounds sit 2 px inside. The left and top bounds are tested 1 px
             // inside below. Example: amwza 800 and amxgi 20 give aRight 778.
-            float aRight = m_chart.m_iClientSizeW - m_chart.amxgi - 2;
-            float aBottom = m_chart.m_iClientSizeH - m_chart.amxgj - 2;
+            float aRight = m_chart.m_iClientSizeW - m_chart.m_iMarginRight - 2;
+            float aBottom = m_chart.m_iClientSizeH - m_chart.m_iMarginBottom - 2;
 
             // Allocated once and reused. Every entry is overwritten on each call, so nothing
             // carries over between calls.
@@ -469,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 for(int k = 0; k < aMatrix.Length; k++) {
                     // Comparisons are strict, so a point exactly on a bound fails. The loop stops
                     // at the first miss, so kPoint reaches 4 only if every point is inside.
-                    if(m_chart.m_iMarginLeft + 1 < aMatrix[k].X && aMatrix[k].X < aRight && m_chart.amxgh + 1 < aMatrix[k].Y && aMatrix[k].Y < aBottom) {
+                    if(m_chart.m_iMarginLeft + 1 < aMatrix[k].X && aMatrix[k].X < aRight && m_chart.m_iMarginTop + 1 < aMatrix[k].Y && aMatrix[k].Y < aBottom) {
                         kPoint++;
                     } else
                         break;
@@ -599,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     if(m_results.m_bUseSeriesTitleColor) {
                         rkseriesColor = GetTitleColor(rk.amwkw);
                     } else {
-                        rkseriesColor = m_results.anerh;
+                        rkseriesColor = m_results.m_textColor;
                     }
                     var rotatedArrowRndBasePoint = anRenderPosition.Location + new PointFloat(anRenderPosition.Size.Width / 2f, anRenderPosition.Size.Height / 2f);
                     // The indicator sits at the row centre, lifted by padding.Top and by half the
@@ -666,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         foreach(var rowItem in rk.anesb) {
                             colWidth = aCurrentLocation.X;
                             aCurrentLocation.X = colWidth + 4f;
-                            var rowItemAnRenderPosition = engine.amwcd(rowItem.anery, m_results.m_dataRowFontShared);
+                            var rowItemAnRenderPosition = engine.MeasureString(rowItem.anery, m_results.m_dataRowFontShared);
                             rotatedBasePoint = aCurrentLocation + new PointFloat(rowItemAnRenderPosition.Size.Width / 2f, rowItemAnRenderPosition.Size.Height / 2f);
                             AxisRoundBase.RotateAround(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
                             rotatedBasePoint += aRotationPoint;
@@ -687,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                             aCurrentLocation.X += rowKeyWidth;
 
                             for(int valueItrK = 0; valueItrK < rowItem.Values.Count; valueItrK++) {
-                                rowItemAnRenderPosition = engine.amwcd(rowItem.Values[valueItrK], m_results.m_dataRowFontShared);
+                                rowItemAnRenderPosition = engine.MeasureString(rowItem.Values[valueItrK], m_results.m_dataRowFontShared);
                                 aCurrentLocation.X += ResultTable.ValueOffset + 4f;
 
                                 rotatedBasePoint = aCurrentLocation + new PointFloat(rowItemAnRenderPosition.Size.Width / 2f, rowItemAnRenderPosition.Size.Height / 2f);
@@ -727,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         engine.DrawPolyLine(
                             new[] { aColPoint1, aColPoint2 },
                             (float)(w / 2),
-                            SeparatorLineStyle.amvhf,
+                            SeparatorLineStyle.Solid,
                             1,
                             SeparatorLineFill.None,
                             m_results.m_border.m_color1.Color,

@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             DataCursor3D instance = (DataCursor3D)sender;
             // amynh stores the new value and reports whether it differed. A redraw is requested
             // only when the value actually changed.
-            bool redraw = ChartNode.amynh(ref instance.m_dAxisIndicatorLength, (double)e.NewValue);
+            bool redraw = ChartNode.UpdateValue(ref instance.m_dAxisIndicatorLength, (double)e.NewValue);
             if (redraw)
             {
                 instance.InvalidateChart(0u, null);
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnIndicatorWidthChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             DataCursor3D instance = (DataCursor3D)sender;
-            bool redraw = ChartNode.amynh(ref instance.m_dAxisIndicatorWidth, (double)e.NewValue);
+            bool redraw = ChartNode.UpdateValue(ref instance.m_dAxisIndicatorWidth, (double)e.NewValue);
             if (redraw)
             {
                 instance.InvalidateChart(0u, null);
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnTrackSeriesChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             DataCursor3D instance = (DataCursor3D)sender;
-            bool redraw = ChartNode.amynh(ref instance.m_bTrackSeries, (bool)e.NewValue);
+            bool redraw = ChartNode.UpdateValue(ref instance.m_bTrackSeries, (bool)e.NewValue);
             if (redraw)
             {
                 instance.InvalidateChart(0u, null);
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnTrackSeriesPixelToleranceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             DataCursor3D instance = (DataCursor3D)sender;
-            bool redraw = ChartNode.amynh(ref instance.m_dPixelToleranceForTracking, (double)e.NewValue);
+            bool redraw = ChartNode.UpdateValue(ref instance.m_dPixelToleranceForTracking, (double)e.NewValue);
             if (redraw)
             {
                 instance.InvalidateChart(0u, null);
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal static void OnTrackingPointStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             DataCursor3D instance = (DataCursor3D)sender;
-            bool redraw = ChartNode.amynh(ref instance.m_trackingPointStyle, (PointStyleBasic3D)e.NewValue);
+            bool redraw = ChartNode.UpdateValue(ref instance.m_trackingPointStyle, (PointStyleBasic3D)e.NewValue);
             if (redraw)
             {
                 instance.InvalidateChart(0u, null);
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             SeriesBase3D seriesBase3D = node as SeriesBase3D;
             if (seriesBase3D != null)
             {
-                result = seriesBase3D.angna();
+                result = seriesBase3D.GetDataCursorLabelColor();
             }
             else
             {
@@ -351,13 +351,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         // For a mesh model, the first entry's color is preferred. The wireframe
                         // color is used only if there are no entries and wireframe rendering is
                         // on. Otherwise the color stays white.
-                        if (meshModel.anbio != null && meshModel.anbio.Length != 0)
+                        if (meshModel.m_materials != null && meshModel.m_materials.Length != 0)
                         {
-                            result = meshModel.anbio[0].amvok;
+                            result = meshModel.m_materials[0].m_diffuseColor;
                         }
                         else if (meshModel.m_bRenderWireframe)
                         {
-                            result = meshModel.anbhm;
+                            result = meshModel.m_colorWireframe;
                         }
                     }
                 }
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             SeriesBase3D seriesBase3D = node as SeriesBase3D;
             if (seriesBase3D != null)
             {
-                result = seriesBase3D.angmx();
+                result = seriesBase3D.GetTitleTextColor();
             }
             else
             {
@@ -415,10 +415,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // The marker is placed at the 3D position of the stored nearest value, not at the
             // mouse point passed in.
             SharpDX.Vector3 position = m_view.anbos(axisX, axisY, axisZ, m_cursorData.amzrl);
-            global::taskg point3DDrawData = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(m_trackingPointStyle);
-            point3DDrawData.amvpk = ExtensionsClass.amvqd(m_trackingPointStyle.m_material.m_diffuseColorUI);
+            global::taskg point3DDrawData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
+            point3DDrawData.amvpk = ExtensionsClass.ToArgb(m_trackingPointStyle.m_material.m_diffuseColorUI);
             // A single instance: one position, one color and a unit scale.
-            engine.angbo(ref anenb, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.amvpk }, (SharpDX.Vector2[])null, new SharpDX.Vector3[]
+            engine.MakePointDrawData3D(ref anenb, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.amvpk }, (SharpDX.Vector2[])null, new SharpDX.Vector3[]
             {
                 new SharpDX.Vector3(1f, 1f, 1f)
             }, point3DDrawData, false);
@@ -434,16 +434,16 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // The margins and viewport are set before the camera and states so that the cursor
             // draws in the same area as the view.
             engine.SetMargins(m_view.m_iMarginLeft, m_view.m_iMarginTop, m_view.m_iMarginRight, m_view.m_iMarginBottom);
-            engine.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfq);
-            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvac, true);
-            RectangleRD viewport = m_view.anabs;
+            engine.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);
+            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
+            RectangleRD viewport = m_view.m_rectfMarginArea;
             engine.SetViewPort(viewport);
             engine.SetClipRect(viewport);
             m_view.anady();
             engine.PrepareFor3D(m_view.m_bUseFlatShading);
             engine.SetViewAndProjectionMatrix(m_view.m_camera.anbdv);
             engine.EnableAntiAlias(true);
-            engine.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.amvah, Cull.None);
+            engine.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.None);
             // Floor points are set up only for the full setup used by the tracking point. The
             // floor-drawing passes call this with false.
             if (fullSetup)
@@ -455,9 +455,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // amtbt and the two render states depend on the same flag, so the full and partial
             // setups differ only through these and the floor step.
             m_chart.amxrs(!fullSetup);
-            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, fullSetup);
-            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amsxb, ColorRD.Black.Color);
-            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvbn, fullSetup);
+            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, fullSetup);
+            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.Color);
+            engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, fullSetup);
         }
 
         /// <summary>
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             string title = null;
             if (series != null)
             {
-                title = series.angmz();
+                title = series.GetTitleText();
             }
             else
             {
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 engine.CurrentEffectSetValue(global::tastd.anfys(33062), (float)(-m_view.m_dimensions.m_dWidth / 2.0));
                 engine.CurrentEffectSetValue(global::tastd.anfys(33059), (float)(-m_view.m_dimensions.m_dHeight / 2.0));
                 engine.CurrentEffectSetValue(global::tastd.anfys(33066), (float)(-m_view.m_dimensions.m_dDepth / 2.0));
-                engine.CurrentEffectSetValue(global::tastd.anfys(33111), m_chart.amxez ? 1 : 0);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33111), m_chart.m_bClipDrawingOnAxesRange ? 1 : 0);
                 // Passed as reciprocals of the two values from amtbt. Example: 1024 gives about
                 // 0.000977.
                 engine.CurrentEffectSetValue<SharpDX.Vector2>(global::tastd.anfys(33114), new SharpDX.Vector2(1f / m_chart.m_iClientSizeW, 1f / m_chart.m_iClientSizeH));
@@ -592,16 +592,16 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Renders the tracking point into the scene.
         /// </summary>
         /// <param name="engine"></param>
-        internal override void angpj(RenderingEngine.IRenderingEngine engine)
+        internal override void RenderTrackingPoint(RenderingEngine.IRenderingEngine engine)
         {
             BeginCursorDrawing(engine, true);
-            RenderingEngine.RenderingEngineBase.smchy material = m_trackingPointStyle.m_material.m_material;
+            RenderingEngine.RenderingEngineBase.Material material = m_trackingPointStyle.m_material.m_material;
             // The effect path is used only when the engine reports 9. The effect calls and their
             // closing calls are paired under the same condition.
             bool useEffect = engine.GetDirectX() == 9;
             if (useEffect)
             {
-                ApplyTrackingPointEffect(engine, material.amvol);
+                ApplyTrackingPointEffect(engine, material.m_specularColor);
                 engine.CurrentEffectBegin();
                 engine.CurrentEffectBeginPass(0);
             }
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             {
                 PointFloat pixelPoint;
                 float distanceMetric;
-                PointDouble3D candidateValue = candidate.angmr(mousePoint, this, out pixelPoint, out distanceMetric);
+                PointDouble3D candidateValue = candidate.GetNearestDataPoint(mousePoint, this, out pixelPoint, out distanceMetric);
                 // A candidate that yields NaN in Y has nothing under the mouse and is skipped.
                 // Using <= rather than < lets exact ties reach the equal-value and camera-distance
                 // checks.
@@ -713,14 +713,14 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                             nearestValue = candidateValue;
                             m_cursorData.amzqw = candidate as ChartNode;
                             m_cursorData.amzrl = nearestValue;
-                            nearestCameraDistance = MathRoutines.amyzv(position, cameraPosition);
+                            nearestCameraDistance = MathRoutines.DistanceOfPointsSquared(position, cameraPosition);
                         }
                         else
                         {
                             // Only the camera distance decides here, because the screen metrics
                             // differ by 10 or less. This lets the front object win when the cursor
                             // sits over overlapping geometry.
-                            float cameraDistance = MathRoutines.amyzv(position, cameraPosition);
+                            float cameraDistance = MathRoutines.DistanceOfPointsSquared(position, cameraPosition);
                             if (cameraDistance < nearestCameraDistance)
                             {
                                 // The new winner is nearer the camera, so the matches collected
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 array[i] = m_axisTickGrid.GetPoint(list[i]);
             }
 
-            engine.angbl(ref anena, array, true, (float)m_lineStyle.m_dWidth, global::tasiu.amtyv, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.amyyw, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+            engine.UpdateLineDrawData3D(ref anena, array, true, (float)m_lineStyle.m_dWidth, global::tasiu.amtyv, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.amyyw, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
         }
 
         /// <summary>
@@ -931,53 +931,53 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         // cursor X. Points 1 and 2 sit half a width on either side along X and one
                         // length away along Z. Example: with width 2.5 and length 5, they are at X
                         // ± 1.25 and Z + 5 for an inside indicator on a front axis.
-                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         // On front axes the inside of the box is toward positive Z, so an inside
                         // indicator uses +length. Back axes use the opposite sign.
                         float offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         // Subtracting the full width moves from +width/2 to -width/2 around the
                         // base X.
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.TopFront:
                     {
                         SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYEnd, dZStart);
-                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.BottomBack:
                     {
                         SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYStart, dZEnd);
-                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.TopBack:
                     {
                         SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYEnd, dZEnd);
-                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         break;
                     }
             }
@@ -1016,29 +1016,29 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     // As for X, the Y indicator extends along Z into the box for front locations
                     // and away from it for back ones. Only the offset sign differs.
                     vector = m_view.anbos(axisX, axisY, axisZ, dXStart, value.Y, dZStart);
-                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.FrontRight:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, value.Y, dZStart);
-                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.BackLeft:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXStart, value.Y, dZEnd);
-                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.BackRight:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, value.Y, dZEnd);
-                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
             }
 
             vector.Y += (float)(m_dAxisIndicatorWidth / 2.0);
             vector.Z += offset;
-            m_cursorData.amzri[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+            m_cursorData.amzri[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
             // The third corner is built from points 0 and 1 after both have been passed through
             // amwrw and amwii. It takes X from point 0, Y from point 0 lowered by half a width,
             // and Z from point 1.
@@ -1079,22 +1079,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     // The default location uses the X end and Y start. The inside direction there
                     // is negative X, hence the negated length.
                     vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, dYStart, value.Z);
-                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.BottomLeft:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXStart, dYStart, value.Z);
-                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.TopRight:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, dYEnd, value.Z);
-                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.TopLeft:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXStart, dYEnd, value.Z);
-                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
             }
@@ -1103,9 +1103,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Point 1 is at Z - width/2 and point 2 at Z + width/2.
             vector.X += offset;
             vector.Z -= (float)m_dAxisIndicatorWidth / 2f;
-            m_cursorData.amzrq[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+            m_cursorData.amzrq[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
             vector.Z += (float)m_dAxisIndicatorWidth;
-            m_cursorData.amzrq[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
+            m_cursorData.amzrq[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
 
             engine.MakeTriangleStripDrawData(ref m_cursorData.amzrn, m_cursorData.amzrq, color.Color);
         }
@@ -1125,18 +1125,18 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             SeriesBase3D seriesBase3D = node as SeriesBase3D;
             if (seriesBase3D != null)
             {
-                axisX = seriesBase3D.m_xAxis as AxisX3D;
-                axisY = seriesBase3D.m_yAxis as AxisY3D;
-                axisZ = seriesBase3D.m_zAxis as AxisZ3D;
+                axisX = seriesBase3D.m_axisX as AxisX3D;
+                axisY = seriesBase3D.m_axisY as AxisY3D;
+                axisZ = seriesBase3D.m_axisZ as AxisZ3D;
                 return;
             }
 
             Polygon3D polygon3D = node as Polygon3D;
             if (polygon3D != null)
             {
-                axisX = polygon3D.m_xAxis as AxisX3D;
+                axisX = polygon3D.m_axisX as AxisX3D;
                 axisY = polygon3D.m_yAxis as AxisY3D;
-                axisZ = polygon3D.m_zAxis as AxisZ3D;
+                axisZ = polygon3D.m_axisZ as AxisZ3D;
                 return;
             }
 
@@ -1167,7 +1167,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 else
                 {
                     double rounding = 0.0;
-                    axis.anezf(magnitude, ref labelFormat, ref rounding, axis.m_dMinimum);
+                    axis.CalculateAutolabelsFormat(magnitude, ref labelFormat, ref rounding, axis.m_dMinimum);
                 }
             }
             else
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Written back through the reference so the next call can fall back to this format.
             format = labelFormat;
             text = axis.FormatAxisValue(value, labelFormat, labelFormat, true);
-            textBounds = engine.amwcd(text, anemz);
+            textBounds = engine.MeasureString(text, anemz);
         }
 
         /// <summary>
@@ -1236,7 +1236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             EndCursorDrawing(engine);
         }
 
-        internal override void angpi(RenderingEngine.IRenderingEngine engine)
+        internal override void RenderHaircross(RenderingEngine.IRenderingEngine engine)
         {
             BeginCursorDrawing(engine, false);
             engine.DrawWithDrawData(anena);
@@ -1456,7 +1456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 AxisZ3D axisZ;
                 dataCursor3D.GetAxes(dataCursor3D.m_cursorData.amzqw, out axisX, out axisY, out axisZ);
                 SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, x, y, z);
-                vector = m_view.m_view(vector, dataCursor3D.m_fIndicatorStep);
+                vector = m_view.ShiftTowardsCameraRemoveZFight(vector, dataCursor3D.m_fIndicatorStep);
                 vector.X += (float)offsetX;
                 vector.Y += (float)offsetY;
                 vector.Z += (float)offsetZ;

@@ -11,6 +11,7 @@ using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.Windows.Media;
 using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
@@ -172,10 +173,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
         }
 
-        internal override void FreeDrawData(DrawDataScope scope)
+        internal override void FreeDrawData(FreeDrawDataReason scope)
         {
             base.FreeDrawData(scope);
-            if (scope == DrawDataScope.RenderEntities)
+            if (scope == FreeDrawDataReason.EngineChanged)
             {
                 Common.SafeDispose(m_hairCrossLines);
                 Common.SafeDispose(m_amplitudeLineEntity);
@@ -387,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         amplitude = ((series as SeriesBasePolar).Points[(int)resultPoint.Z].m_Value);
 
                     // calculate shortest distance between two target points
-                    tmpDistance = MathRoutines.Distance(tmpScreenPoint, mousePoint);
+                    tmpDistance = MathRoutines.DistanceOfPoints(tmpScreenPoint, mousePoint);
                     // Ties on screen distance (<=) are resolved below; a later series at exactly
                     // the same distance joins the current winners only when its angle and
                     // amplitude match theirs, so the result table can list several coinciding
@@ -696,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Redraws only when the stored flag actually changes.
             if (ChartNode.VerifyMemberChange(ref cursor.m_bShowPolarAxisIndicator, (bool)e.NewValue))
             {
-                cursor.ChartNoteInnerTreeChanged(0, null);
+                cursor.InvalidateChart(0, null);
             }
         }
 
@@ -733,7 +734,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 cursor.m_Configure = (ConfigurePolar)e.NewValue;
-                cursor.ChartNoteInnerTreeChanged(0, null);
+                cursor.InvalidateChart(0, null);
             }
         }
 

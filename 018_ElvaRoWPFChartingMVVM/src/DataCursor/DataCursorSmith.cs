@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		internal override ColorRD GetColorValueAt(ChartNode series)
 		{
 
-			return (series as PointLineSeriesSmith).m_title.m_colorRD;
+			return (series as PointLineSeriesSmith).m_title.m_color;
 		}
 		#endregion
 

@@ -10,6 +10,7 @@ using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
@@ -72,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterProperty<PointShapeStyle, DataCursorXY>(
             nameof(TrackingPointStyle),
             null,
-            PropertyChanged,
+            OnPropertyChanged,
             null);
 
         /// <summary>
@@ -156,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             pdb = null;
         }
 
-        internal override void FreeDrawData(DataCursorDrawData drawData)
+        internal override void FreeDrawData(FreeDrawDataReason drawData)
         {
             base.FreeDrawData(drawData);
         }
@@ -169,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 color = series.GetColor();
             }
             // Find better color depending on the series color and background color
-            color = color.BlendColor(m_chartView.m_fillBackground.m_color, 50);
+            color = color.CalculateGradient(m_chartView.m_fillBackground.m_color, 50);
             color = ColorRD.FromArgb(200, color);
             return color;
         }
@@ -179,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             ColorRD color = ColorRD.White;
             SeriesBaseXY series = activeSeries as SeriesBaseXY;
             if (series != null) {
-                color = series.GetFillColor();
+                color = series.GetTitleColor();
             }
             return color;
         }
@@ -188,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Draws four segments, from each plot margin to the edge of the tracking point. The lines
         /// stop half the point size short of the centre so they do not cover the marker.
         /// </summary>
-        internal override void DrawDCHairCross(IRenderingEngine engine, PointFloat cursorPoint)
+        internal override void PrepareLabels(IRenderingEngine engine, PointFloat cursorPoint)
         {
             ViewBase view = m_parentView as ViewBase;
 
@@ -200,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             float tpw = (float)m_trackingPointStyle.m_dWidth / 2;
             float tph = (float)m_trackingPointStyle.m_dHeight / 2;
 
-            engine.WritePrimitive(PrimitiveType.Lines, ref m_haircrossCache, new PointFloat[] {
+            engine.MakeLineDrawData(PrimitiveType.Lines, ref m_fill, new PointFloat[] {
             new PointFloat(minX, cursorPoint.Y),
             new PointFloat(cursorPoint.X - tpw, cursorPoint.Y),
             new PointFloat(cursorPoint.X + tpw, cursorPoint.Y),
@@ -344,9 +345,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     DrawDCHairCross(engine, bestViewCoords);
                 }
                 if (m_bShowTrackingPoint) {
-                    DrawTrackingPoint(engine, bestViewCoords);
+                    PrepareTrackingPoint(engine, bestViewCoords);
                 }
-                DrawLabelsAndTag(engine, bestViewCoords);
+                PrepareResultTable(engine, bestViewCoords);
             }
 
             return bestViewCoords;
@@ -394,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Value)) {
                     valueNames.Clear();
-                    valueNames.Add(intSeries.m_dValueLabel.ToString());
+                    valueNames.Add(intSeries.m_dCursoredValue.ToString());
                     DrawResultTableRows(series, title, BuiltInStrings.ValueAsString, valueNames);
                 }
                 if (isd.HasFlag(IntensitySeriesCursorData.Color)) {
@@ -562,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 pdb.xBorder[10].Y = pdb.xBorder[0].Y;
                 pdb.xBorder[11].X = pdb.xBorder[1].X;
                 pdb.xBorder[11].Y = pdb.xBorder[1].Y;
-                engine.CreateCache(ref pdb.xLabelBorderCache, pdb.xBorder, m_labelBorderStyle.m_color.Color);
+                engine.MakeTriangleListDrawData(ref pdb.xLabelBorderCache, pdb.xBorder, m_labelBorderStyle.m_color.Color);
                 // Three triangles fan out from the tip at xBorder[0] to fill the frame. They reuse
                 // the border vertices, so the border must be computed first.
                 pdb.xFill[0] = pdb.xBorder[0];
@@ -579,7 +580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
 
             ColorRD fillColor = GetTrackingPointColor(cursorSeries);
-            engine.CreateCache(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
+            engine.MakeTriangleListDrawData(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
 
             // y label
             pdb.m_yLabelRect = engine.MeasureString(pdb.m_sYLabel, labelFont);
@@ -646,7 +647,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 pdb.yBorder[9].Y = pdb.yBorder[7].Y;
                 pdb.yBorder[10] = pdb.yBorder[0];
                 pdb.yBorder[11] = pdb.yBorder[1];
-                engine.CreateCache(ref pdb.yLabelBorderCache, pdb.yBorder, m_labelBorderStyle.m_color.Color);
+                engine.MakeTriangleListDrawData(ref pdb.yLabelBorderCache, pdb.yBorder, m_labelBorderStyle.m_color.Color);
                 pdb.yFill[0] = pdb.yBorder[0];
                 pdb.yFill[1] = pdb.yBorder[2];
                 pdb.yFill[2] = pdb.yBorder[4];
@@ -656,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 pdb.yFill[6] = pdb.yBorder[0];
                 pdb.yFill[7] = pdb.yBorder[6];
                 pdb.yFill[8] = pdb.yBorder[8];
-                engine.CreateCache(ref pdb.yLabelFillCache, pdb.yFill, fillColor.Color);
+                engine.MakeTriangleListDrawData(ref pdb.yLabelFillCache, pdb.yFill, fillColor.Color);
             } else {
                 m_viewXY.m_yLabelMaximumWidth = 0;
             }
@@ -668,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
         {
-            engine.DrawWithDrawData(m_haircrossCache);
+            engine.DrawWithDrawData(m_fill);
         }
 
         /// <summary>
@@ -686,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
             if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelFillCache);
             if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelFillCache);
-            if (axisXVisible) engine.DrawRotatedText(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), labelFont, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
+            if (axisXVisible) engine.DrawRotatedString(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), labelFont, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
             if (axisYVisible) engine.DrawString(pdb.m_sYLabel, pdb.m_yLabelRect.Location, labelFont, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
             if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelBorderCache);
             if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelBorderCache);
@@ -730,17 +731,17 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             string label = axis.m_sLabelWithUnit;
             bool customTickFound = false;
-            if (axis.m_bCustomTicksEnabled && 0 < axis.m_collectionCustomTicks.Count) {
+            if (axis.m_bCustomTicksEnabled && 0 < axis.m_listSortedCustomAxisTicks.Count) {
                 // The scan starts at the tick that GetCustomTick gives for v and stops at the
                 // first tick beyond v. This assumes the ticks are in ascending value order.
-                for (int i = axis.GetCustomTick(v, axis.m_collectionCustomTicks); i < axis.m_collectionCustomTicks.Count; i++) {
-                    if (v - unitWidth <= axis.m_collectionCustomTicks[i].AxisValue && axis.m_collectionCustomTicks[i].AxisValue <= v + unitWidth) {
-                        if (string.IsNullOrEmpty(axis.m_collectionCustomTicks[i].LabelText)) break;
-                        label = axis.m_collectionCustomTicks[i].LabelText;
+                for (int i = axis.GetCustomTickIndexBelowOrAt(v, axis.m_listSortedCustomAxisTicks); i < axis.m_listSortedCustomAxisTicks.Count; i++) {
+                    if (v - unitWidth <= axis.m_listSortedCustomAxisTicks[i].AxisValue && axis.m_listSortedCustomAxisTicks[i].AxisValue <= v + unitWidth) {
+                        if (string.IsNullOrEmpty(axis.m_listSortedCustomAxisTicks[i].LabelText)) break;
+                        label = axis.m_listSortedCustomAxisTicks[i].LabelText;
                         customTickFound = true;
                         break;
                     }
-                    if (v < axis.m_collectionCustomTicks[i].AxisValue) {
+                    if (v < axis.m_listSortedCustomAxisTicks[i].AxisValue) {
                         break;
                     }
                 }
@@ -753,16 +754,16 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 label = m_sXlabelWithUnit;
             } else {
                 double roundTmp = 0.0;
-                axis.AutoFormatAxisValue(unitWidth, ref label, ref roundTmp, d.coords[0]);
+                axis.CalculateAutolabelsFormat(unitWidth, ref label, ref roundTmp, d.coords[0]);
             }
 
             // Empty label
             if (string.IsNullOrEmpty(label)) {
-                label = axis.GetDefaultLabelText();
+                label = axis.GetDefaultLabelFormat();
             }
 
             // Check for exact decimal representation length.
-            if (axis.IsTimeAxis()) {
+            if (axis.IsLabelTimeFormat()) {
                 int reformats = 0;
                 DateTime dtMin = axis.AxisValueToDateTime(v);
                 DateTime dtMid = axis.AxisValueToDateTime(v + unitWidth);

@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         private void init()
         {
             m_backGround = new Fill(this);
-            ChartTools.SetColorRD(ref m_backGround.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyrz), ref m_backGround.m_colorUI);
+            ChartTools.SetColorRD(ref m_backGround.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBack), ref m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
@@ -422,9 +422,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             ChartTools.SetColorRD(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyrx), ref m_border.m_color1UI);
             ChartTools.SetColorRD(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
-            m_titleFontRD = global::DefaultFonts.Create(FontUsage.amyxa);
+            m_titleFontRD = global::DefaultFonts.Create(FontUsage.DataCursorResultTableTitle);
             m_titleFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_titleFontRD, this);
-            m_dataRowFontRD = global::DefaultFonts.Create(FontUsage.amyxb);
+            m_dataRowFontRD = global::DefaultFonts.Create(FontUsage.DataCursorResultTableRow);
             m_dataRowFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
             ChartTools.SetColorRD(ref m_textColor, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyse), ref m_textColorUI);

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Windows.Media;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 {
@@ -42,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          {
             m_iAssignXAxisIndex = -1;
          }
-         m_axisOfMarkerX = axisX;
+         m_axisX = axisX;
          // Clipping follows binding: a marker that is not bound to an axis is not clipped to the X
          // range either.
          m_bClipInsideXRange = bindToXAxis;
@@ -85,9 +86,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          // to it.
          if(m_symbol != null) m_symbol.Dispose();
          m_symbol = new PointShapeStyle(this);
-         ChartTools.CalcColor(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1UIFinal);
-         ChartTools.CalcColor(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2UIFinal);
-         ChartTools.CalcColor(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3UIFinal);
+         ChartTools.CalcColor(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1);
+         ChartTools.CalcColor(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2);
+         ChartTools.CalcColor(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3);
          m_symbol.m_enumLinearGradientDirection = Direction.Right;
          m_symbol.m_enumShape = Shape.Rectangle;
          m_symbol.m_dHeight = 10.0;
@@ -152,9 +153,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       /// <exclude />
       protected override void SetItemDragStartPosition()
       {
-         m_lDragStartMouseXpos = m_lMouseXpos;
-         m_lDragStartMouseYpos = m_lMouseYpos;
-         Axes.AxisX axisX = m_axisOfMarkerX;
+         m_iDragStartItemPositionX = m_iMouseDownX;
+         m_iDragStartItemPositionY = m_iMouseDownY;
+         Axes.AxisX axisX = m_axisX;
          Views.ViewXY.ViewXY viewXY = base.m_chart.m_viewXY;
          if(axisX == null && viewXY.m_listXAxes != null)
          {
@@ -162,8 +163,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          }
          // The offset runs from the mouse to the symbol centre, so dragging keeps the grab point
          // fixed. With a start X of 100, width 10 and a mouse X of 103, the offset is 2.
-         m_lMouseOffsetX = (int)(m_dStartPosX + m_symbol.Width / 2.0) - m_lDragStartMouseXpos;
-         m_lMouseOffsetY = (int)(m_dStartPosY + m_symbol.Height / 2.0) - m_lDragStartMouseYpos;
+         m_lMouseOffsetX = (int)(m_dStartPosX + m_symbol.Width / 2.0) - m_iDragStartItemPositionX;
+         m_lMouseOffsetY = (int)(m_dStartPosY + m_symbol.Height / 2.0) - m_iDragStartItemPositionY;
       }
       /// <exclude />
       protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
@@ -171,8 +172,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(base.m_chart, false))
          {
             if(base.m_chart.m_viewXY == null) return;
-            var axisX = m_axisOfMarkerX;
-            var axisY = m_axisOfMarkerY;
+            var axisX = m_axisX;
+            var axisY = m_axisY;
             Views.ViewXY.ViewXY viewXY = base.m_chart.m_viewXY;
             // An unbound marker, or one with no axis, maps the mouse with the first X axis. The
             // same fallback applies to Y below.
@@ -207,21 +208,21 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                      }
                   }
                   axisY.mouseToValue((float)ytemp, out dDummyY);
-                  m_movingPos = new PointDouble2D(dDummyX, dDummyY);
+                  m_pointMouseMoveValuePosition = new PointDouble2D(dDummyX, dDummyY);
                }
             }
          }
       }
 
       internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType chartEventType,
-         IChart chartInterface, bool bMouseInsideGraph, bool bMouseInsideLegendBox, bool bMouseInsideView3D)
+         PositionOverStatus chartInterface, bool bMouseInsideGraph, bool bMouseInsideLegendBox, bool bMouseInsideView3D)
       {
          // Hidden or non-interactive markers ignore input and ask for no repaint.
          if(m_bVisible == false || m_bUserInteraction == false) return false;
          // The value before the base call, kept so a change made during the drag can be detected.
          double dValue = m_dXValue;
          bool bRepaint = base.InteractiveDeviceStateChanged(e, chartEventType, chartInterface, bMouseInsideGraph, bMouseInsideLegendBox, bMouseInsideView3D);
-         if(m_destinationState == UserInteractiveObject.InteractionState.Drag)
+         if(m_interactionState == UserInteractiveObject.InteractionState.Drag)
          {
             // An unbound marker follows the mouse in pixels through its offset and leaves XValue
             // as it is.
@@ -233,11 +234,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                m_offset.SetCurrentValue(PointIntXY.XProperty, m_iMouseX);
                m_offset.SetCurrentValue(PointIntXY.YProperty, m_iMouseY);
             }
-            else if(m_axisOfMarkerX != null)
+            else if(m_axisX != null)
             {
                // A bound marker turns the mouse position into an axis value and stores it in
                // XValue.
-               m_axisOfMarkerX.mouseToValue(m_lMouseXpos + m_lMouseOffsetX + m_lAttachedAxisStartValue, out m_dXValue, m_bClipInsideGraph);
+               m_axisX.mouseToValue(m_iMouseDownX + m_lMouseOffsetX + m_iMouseMoveOffsetFromDownX, out m_dXValue, m_bClipInsideGraph);
                SetCurrentValue(XValueProperty, m_dXValue);
             }
          }
@@ -273,9 +274,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          bool bRet = base.SetSubNodeOwners(oParent);
          // A marker that only has a stored index is matched to its axis once it is attached to a
          // chart with a view, but only when the index is inside the axis list.
-         if(m_axisOfMarkerX == null && m_bBindToXAxis && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(base.m_chart, false) && base.m_chart.m_viewXY != null && base.m_chart.m_viewXY.m_listXAxes != null && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < base.m_chart.m_viewXY.m_listXAxes.Count)
+         if(m_axisX == null && m_bBindToXAxis && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(base.m_chart, false) && base.m_chart.m_viewXY != null && base.m_chart.m_viewXY.m_listXAxes != null && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < base.m_chart.m_viewXY.m_listXAxes.Count)
          {
-            m_axisOfMarkerX = base.m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+            m_axisX = base.m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
          }
          return bRet;
       }
@@ -467,14 +468,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          int i = (int)args.NewValue;
          if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(attr.m_chart, false))
          {
-            Axes.AxisX axisOld = attr.m_axisOfMarkerX;
+            Axes.AxisX axisOld = attr.m_axisX;
             if(i == -1)
             {
-               attr.m_axisOfMarkerX = null;
+               attr.m_axisX = null;
             }
             else if(i >= 0 && i < (attr.m_chart.m_viewXY.m_listXAxes == null ? 0 : attr.m_chart.m_viewXY.m_listXAxes.Count))
             {
-               attr.m_axisOfMarkerX = attr.m_chart.m_viewXY.m_listXAxes[i];
+               attr.m_axisX = attr.m_chart.m_viewXY.m_listXAxes[i];
             }
             else
             {
@@ -483,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             attr.m_iAssignXAxisIndex = i;
 
             // A redraw is requested only when the axis actually changed.
-            if(attr.m_axisOfMarkerX != axisOld)
+            if(attr.m_axisX != axisOld)
             {
                attr.InvalidateChart(0u, null);
             }

@@ -236,8 +236,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			{
 				m_label.Dispose();
 			}
-			m_label = new EventMarkerTitle(this, FontUsage.amyuz);
-			ChartTools.SetColor(ref m_label.m_colorUI, System.Windows.Media.Colors.White, ref m_label.m_color);
+			m_label = new EventMarkerTitle(this, FontUsage.Default);
+			ChartTools.SetColorAndUpdateColorRD(ref m_label.m_colorUI, System.Windows.Media.Colors.White, ref m_label.m_color);
 			m_label.m_enumHorizAlign = AlignmentHorizontal.Right;
 			m_label.m_enumVertAlign = AlignmentVertical.Bottom;
 			m_label.m_shadow.m_style = TextShadowStyle.Off;

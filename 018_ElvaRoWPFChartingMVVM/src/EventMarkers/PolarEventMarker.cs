@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             EventMarkerTitle label,
             PointInt offset) : base(owner)
         {
-            m_axis = axis;
+            m_axisPolar = axis;
             if (axis != null)
             {
                 if (owner != null)
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             bool bInvalidate = base.SetSubNodeOwners(owner);
             // The axis is restored only when a chart is attached and at least one polar axis
             // exists; otherwise m_axis stays as it was.
-            if (InternalChartTools.CalculateIfNull(m_chart, false))
+            if (m_chart.IsValidRef(m_chart, false))
             {
                 if (m_chart.m_viewPolar.m_listAxesPolar.Count > 0)
                 {
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     }
                     // A negative stored index such as -1 is not caught by the check above, so this
                     // lookup runs with it as it is.
-                    m_axis = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                    m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 }
             }
 
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
             // Without an assigned axis the screen point cannot be mapped, so the drag is ignored.
-            if (m_axis == null)
+            if (m_axisPolar == null)
                 return;
 
             try
@@ -152,10 +152,10 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                         // In All mode the first call finds the closest series in the view, the
                         // marker moves to that series' axis, and the call is repeated so the point
                         // is computed on the new axis.
-                        m_axis.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), ref manipulatedP);
-                        m_iAssignPolarAxisIndex = m_axis.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
-                        m_axis = m_axis.m_ViewBase.seriesFound.m_axis;
-                        m_axis.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), ref manipulatedP);
+                        m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), ref manipulatedP);
+                        m_iAssignPolarAxisIndex = m_axisPolar.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
+                        m_axisPolar = m_axisPolar.m_ViewBase.seriesFound.m_axisPolar;
+                        m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), ref manipulatedP);
                     }
                     else
                     {
@@ -166,11 +166,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                             if (seriesFound != null && seriesFound.AllowMarkerSnapping)
                             {
                                 m_iAssignPolarAxisIndex= seriesFound.m_iAssignPolarAxisIndex;
-                                m_axis = seriesFound.m_axis;
+                                m_axisPolar = seriesFound.m_axisPolar;
                                 
                                 // The snapped point uses the raw cursor position, so the drag
                                 // offset is not applied while snapping.
-                                manipulatedP = m_axis.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), seriesFound, out double dDist2);
+                                manipulatedP = m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), seriesFound, out double dDist2);
                             }
                     }
                 }
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
                 // Half the graph width is used as the radius of the polar area when converting the
                 // point to an angle and amplitude.
-                this.m_axis.ComputePolarPointAbsolute(manipulatedP.X, manipulatedP.Y, m_axis.m_dGraphWidth / 2.0, out angleRad, out nuevoAmplitude, false);
+                this.m_axisPolar.CoordToValue(manipulatedP.X, manipulatedP.Y, m_axisPolar.m_dGraphWidth / 2.0, out angleRad, out nuevoAmplitude, false);
 
                 // invalidate, and with it the PositionChanged event, runs only when the position
                 // actually changes.
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             PolarEventMarker that = (PolarEventMarker)dobj;
             if (that.setCenterClipping((CenterClipping)e.NewValue))
             {
-                that.RecalculateLocations(0, null);
+                that.InvalidateChart(0, null);
             }
         }
         /// <summary>
@@ -329,26 +329,26 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             ViewPolar viewPolar = (ViewPolar)that.m_owner;
             if (viewPolar != null)
             {
-                Axis oldAxis = that.m_axis;
+                Axis oldAxis = that.m_axisPolar;
 
                 if (index == -1)
                 {
-                    that.m_axis = null;
+                    that.m_axisPolar = null;
                 }
                 else if (index >= 0 && index < viewPolar.m_listAxesPolar.Count)
                 {
-                    that.m_axis = viewPolar.m_listAxesPolar[index];
+                    that.m_axisPolar = viewPolar.m_listAxesPolar[index];
                 }
                 else
                 {
                     throw new Exception("Axis index not found from polar axis.");
                 }
                 that.m_iAssignPolarAxisIndex = index;
-                if (that.m_axis != oldAxis)
+                if (that.m_axisPolar != oldAxis)
                 {
                     // Locations are recalculated only when the resolved axis instance differs, so
                     // setting the same index again costs nothing.
-                    that.RecalculateLocations(96, null);
+                    that.InvalidateChart(96, null);
                 }
             }
         }

@@ -38,24 +38,24 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             {
                 if (m_XorGdiBufferFlow == null)
                     m_XorGdiBufferFlow = new FlowUncheckedBufferEx();
-                InternalChartTools.InitUpdateXorFlowBuffer(m_symbol, ref m_XorGdiBufferFlow);
+                m_chart.InitUpdateXorFlowBuffer(m_symbol, ref m_XorGdiBufferFlow);
                 return m_XorGdiBufferFlow;
             }
         }
-        internal override int BitmapFontSize
+        internal override int SymbolTextureID
         {
             get
             {
                 // -1 means there is no symbol; the setter does nothing in that case.
                 if (m_symbol != null)
-                    return m_symbol.m_iBitmapFontSize;
+                    return m_symbol.m_iBitmapResourceIndex;
                 else
                     return -1;
             }
             set
             {
                 if (m_symbol != null)
-                    m_symbol.m_iBitmapFontSize = value;
+                    m_symbol.m_iBitmapResourceIndex = value;
             }
         }
         #region Dependency properties
@@ -105,9 +105,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             m_symbol = new PointShapeStyle(this);
             // The field and its UI color are set together through SetColor and then pushed into
             // the dependency properties below, so both stay in step.
-            ChartTools.SetColor(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1);
-            ChartTools.SetColor(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2);
-            ChartTools.SetColor(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1RD);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2RD);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3);
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumShape = Shape.Rectangle;
             m_symbol.m_dHeight = 10;
@@ -132,16 +132,16 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
 
         
-        internal override bool IsFlag()
+        internal override bool IsSymbolFlag()
         {
             // This throws when m_symbol is null, unlike BitmapShape, which handles a null symbol.
             return m_symbol.m_enumShape == Shape.Flag || m_symbol.m_enumShape == Shape.FlagLightning;
         }
-        internal override float BitmapSymbolWidth()
+        internal override float SymbolWidth()
         {
             return (float)m_symbol.m_dWidth;
         }
-        internal override float BitmapSymbolHeight()
+        internal override float SymbolHeight()
         {
             return (float)m_symbol.m_dHeight;
         }
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             if (that.m_snapMode != e1)
             {
                 that.setSnapToClosestPoint(e1);
-                that.RecalculateLocations(0, null);
+                that.InvalidateChart(0, null);
             }
         }
         private static void OnSymbolPropertyChanged(DependencyObject dobj, DependencyPropertyChangedEventArgs e)
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             if (that.m_symbol != e1)
             {
                 that.setSymbolStyle(e1);
-                that.RecalculateLocations(0, null);
+                that.InvalidateChart(0, null);
             }
         }
         #endregion

@@ -190,29 +190,29 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           m_symbolData = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
         }
 
-        m_symbolData.amzpf = m_symbol.m_bAntialiasing;
+        m_symbolData.m_bAntialiasing = m_symbol.m_bAntialiasing;
         m_symbolData.m_bitmapImage = m_symbol.amylu;
-        m_symbolData.amzpc = m_symbol.m_iBitmapAlphaLevel;
-        m_symbolData.amzpe = m_symbol.m_bUseImageSize;
-        m_symbolData.m_color1 = m_symbol.m_color1;
-        m_symbolData.amzot = m_symbol.m_color1UI;
-        m_symbolData.m_color2 = m_symbol.m_color2;
-        m_symbolData.amzou = m_symbol.m_color2UI;
+        m_symbolData.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
+        m_symbolData.m_bUseImageSize = m_symbol.m_bUseImageSize;
+        m_symbolData.m_color1 = m_symbol.m_color1RD;
+        m_symbolData.m_color1UI = m_symbol.m_color1UI;
+        m_symbolData.m_color2 = m_symbol.m_color2RD;
+        m_symbolData.m_color2UI = m_symbol.m_color2UI;
         m_symbolData.m_color3 = m_symbol.amzds;
-        m_symbolData.amzov = m_symbol.m_color3UI;
-        m_symbolData.amzdt = m_symbol.amzdt;
-        m_symbolData.amzpd = m_symbol.m_colorBitmapImageTintUI;
-        m_symbolData.m_colorBorder = m_symbol.amzdr;
-        m_symbolData.amzoz = m_symbol.m_colorBorderUI;
+        m_symbolData.m_color3UI = m_symbol.m_color3UI;
+        m_symbolData.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTint;
+        m_symbolData.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTintUI;
+        m_symbolData.m_colorBorder = m_symbol.m_colorBorder;
+        m_symbolData.m_colorBorderUI = m_symbol.m_colorBorderUI;
         m_symbolData.m_enumGradientFill = m_symbol.m_enumGradientFill;
-        m_symbolData.amzow = m_symbol.m_enumLinearGradientDirection;
+        m_symbolData.m_enumLinearGradientDirection = m_symbol.m_enumLinearGradientDirection;
         m_symbolData.m_dAngle = m_symbol.m_dAngle;
-        m_symbolData.amzpg = m_symbol.m_dBodyThickness;
+        m_symbolData.m_dBodyThickness = m_symbol.m_dBodyThickness;
         m_symbolData.m_dBorderWidth = m_symbol.m_dBorderWidth;
         m_symbolData.m_dHeight = m_symbol.m_dHeight;
         m_symbolData.m_dWidth = m_symbol.m_dWidth;
-        m_symbolData.amzdu = m_symbol.amzdu;
-        m_symbolData.amzdv = m_symbol.amzdv;
+        m_symbolData.m_iBitmapImageWidth = m_symbol.m_iBitmapImageWidth;
+        m_symbolData.m_iBitmapImageHeight = m_symbol.m_iBitmapImageHeight;
         m_symbolData.m_enumShape = angox();
         return m_symbolData;
       }
@@ -334,9 +334,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
       m_symbol = new SeriesMarkerPointShapeStyle(this);
 
-      ChartTools.SetColor(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1);
-      ChartTools.SetColor(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2);
-      ChartTools.SetColor(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.amzds);
+      ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1RD);
+      ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2RD);
+      ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.amzds);
 
       m_symbol.m_enumLinearGradientDirection = Direction.Right;
       m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// </summary>
     public override bool IsPositionOver(int x,int y,bool useDIP=false)
     {
-      if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.MouseMove)
+      if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Moved)
       {
         anelh = true;
       }
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         return true;
       }
-      if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.MouseMove)
+      if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Moved)
       {
         anelh = false;
       }
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       // marker then jumps to the pointer instead of keeping the offset where it was grabbed. The X
       // offset is cleared only in AtXValue mode, because in SnapToPoints mode X comes from the
       // data.
-      if (amzbr == UserInteractiveObject.InteractionState.Selecting && m_interactionState == UserInteractiveObject.InteractionState.Drag
+      if (m_enumPrevState == UserInteractiveObject.InteractionState.Selecting && m_interactionState == UserInteractiveObject.InteractionState.Drag
         && IsCursoredMarker())
       {
         if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           // When no record lies under the pointer, nothing is snapped and no event fires. The
           // redraw flag is still raised when the interaction state changed (amzbr differs from
           // amzbq), so the chart can show the state change.
-          amzbs |= (amzbr != m_interactionState);
+          amzbs |= (m_enumPrevState != m_interactionState);
           return res;
         }
         SnapToSeriesPoint(rec.Minimum, rec.amvfi);
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
         else
         {
-          amzbs |= (amzbr != m_interactionState);
+          amzbs |= (m_enumPrevState != m_interactionState);
         }
       }
 
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             // Freeform series keep their points either in m_aPoints or in m_aPointsWithErrors,
             // depending on m_pointsType. The index from the solver must be read from the array
             // that matches that type.
-            if (series.m_pointsType == LinearXYPointsType.Normal)
+            if (series.m_pointsType == PointsType.Points)
             {
               if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
               {
@@ -619,8 +619,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             index = sampleseries.ancwg(m_pointMouseMoveValuePosition.X);
             if (index + 1 < sampleseries.amuan)
             {
-              double x1 = series.GetXAtIndex(index + 1);
-              if (Math.Abs(m_pointMouseMoveValuePosition.X - x1) < Math.Abs(m_pointMouseMoveValuePosition.X - series.GetXAtIndex(index)))
+              double x1 = series.GetSeriesXFromIndex(index + 1);
+              if (Math.Abs(m_pointMouseMoveValuePosition.X - x1) < Math.Abs(m_pointMouseMoveValuePosition.X - series.GetSeriesXFromIndex(index)))
               {
                 ++index;
               }
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           }
           else
           {
-            index = SeriesBaseXY.ancxd(series, m_pointMouseMoveValuePosition.X, series.angod());
+            index = SeriesBaseXY.GetNearestIndex(series, m_pointMouseMoveValuePosition.X, series.ActualPointCount());
           }
           // A negative index means no point was found, and the values from the AtXValue or
           // AtYValue step above remain.
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
             {
-              m_dXValue = series.GetXAtIndex(index);
+              m_dXValue = series.GetSeriesXFromIndex(index);
             }
             if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
             {
@@ -917,9 +917,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
               {
                 double x0 = m_dXValue;
 
-                double x1 = dataReader.GetXAtIndex(index + 1);
+                double x1 = dataReader.GetSeriesXFromIndex(index + 1);
 
-                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.GetXAtIndex(index)))
+                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.GetSeriesXFromIndex(index)))
                 {
                   ++index;
                 }
@@ -927,11 +927,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             else
             {
-              index = SeriesBaseXY.ancxd(dataReader, m_dXValue, dataReader.angod());
+              index = SeriesBaseXY.GetNearestIndex(dataReader, m_dXValue, dataReader.ActualPointCount());
             }
             if (0 <= index)
             {              
-              xValue = dataReader.GetXAtIndex(index);
+              xValue = dataReader.GetSeriesXFromIndex(index);
               lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = (float)m_axisY.ValueToCoordNonDPI(dataReader.angob(index));
             }
             else
@@ -972,7 +972,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             if (m_owner is FreeformPointLineSeries)
             {
               FreeformPointLineSeries freeformSeries = m_owner as FreeformPointLineSeries;
-              if (freeformSeries.m_pointsType == LinearXYPointsType.Normal)
+              if (freeformSeries.m_pointsType == PointsType.Points)
               {
                 m_pointMouseMoveValuePosition.X = freeformSeries.m_aPoints[lineSolvingResult.MinIndex].X;
               }
@@ -1100,7 +1100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
               markerX = snappedX;
               if (series is HighLowSeriesBase)
               {
-                (series as HighLowSeriesBase).ancjv(ref snappedX, lineSolvingResult, true, ref markerY, ref markerLowY, xMin, xMax);
+                (series as HighLowSeriesBase).CalculateYCoordinate(ref snappedX, lineSolvingResult, true, ref markerY, ref markerLowY, xMin, xMax);
                 markerY = markerLowY;
                 levelsDiffer = (markerLowY != markerY);
               }
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
               else
               {
                 // The rest.
-                markerY = series.ancjv(ref snappedX, false, lineSolvingResult, new DigitalLineSeriesCoordinateSolveResult(),
+                markerY = series.CalculateYCoordinate(ref snappedX, false, lineSolvingResult, new DigitalLineSeriesCoordinateSolveResult(),
                   m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries, xMin, xMax, null);
               }
             }

@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         {
             // The axis must be assigned before SetPosition at the end, since SetPosition converts
             // values to screen coordinates only when Axis is not null.
-            Axis = axis;
+            m_axisSmith = axis;
             CommonEventMarkerInit();
 
             SetEventMarkerLabel(label);
@@ -192,14 +192,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             // A marker that is being disposed is never added.
-            if (KillingMe)
+            if (IsDisposed)
                 return false;
 
             bool bRet = base.SetSubNodeOwners(node);
 
-            if (m_ParentChart.IsAlive(false) && m_ParentChart.m_viewSmith != null && Axis != m_ParentChart.m_viewSmith.Axis)
+            if (m_chart.IsValidRef(false) && m_chart.m_viewSmith != null && m_axisSmith != m_chart.m_viewSmith.Axis)
             {
-                Axis = m_ParentChart.m_viewSmith.Axis;
+                m_axisSmith = m_chart.m_viewSmith.Axis;
                 SetPosition(true);
             }
             return bRet;
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         /// </summary>
         protected override void SetItemDragPosition(int x, int y, bool finalPosition)
         {
-            if (Axis == null)
+            if (m_axisSmith == null)
                 return;
 
             try
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     case RoundEventMarkerBase.MarkerSnapToType.None: break;
                     //=================================
                     case RoundEventMarkerBase.MarkerSnapToType.All:  //All
-                        Axis.m_ViewBase.AdaptMarkerPositionToClosestPoint(new PointFloat(x, y), ref rD);
+                        m_axisSmith.m_ViewBase.AdaptMarkerPositionToClosestPoint(new PointFloat(x, y), ref rD);
                         break;
                     //====
                     default:
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                             double value;
                             // A NaN result means no data point was found, in which case the
                             // unsnapped drag position is kept.
-                            PointFloat newPos = Axis.m_ViewBase.AdaptMarkerPositionToClosestPoint(new PointFloat(x, y), series, out value);// adapt x&y to closest data point
+                            PointFloat newPos = m_axisSmith.m_ViewBase.AdaptMarkerPositionToClosestPoint(new PointFloat(x, y), series, out value);// adapt x&y to closest data point
                             if (!newPos.IsNaN)
                                 rD = newPos;
                         }
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     {
                         //set number values
                         Double dX, dY;
-                        Axis.CoordToValue(rD.X, rD.Y, out dX, out dY);
+                        m_axisSmith.CoordToValue(rD.X, rD.Y, out dX, out dY);
 
                         // retrieveNewPosition false keeps the snapped or dragged m_pPos instead of
                         // re-deriving it from the converted values.
@@ -310,13 +310,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
             // While dragging, the drag code owns m_pPos, so recomputing it from values here would
             // fight the pointer.
-            if (Axis != null && m_eInteraction != UserInteractiveObject.InteractionState.Drag && ((andSignal || reallyChanged)))
+            if (m_axisSmith != null && m_interactionState != UserInteractiveObject.InteractionState.Drag && ((andSignal || reallyChanged)))
             {
                 // update position from values (e.g.not related to user interaction)
                 if (retrieveNewPosition)
                 {
                     float x, y;
-                    Axis.ValueToCoord(real, img, out x, out y);
+                    m_axisSmith.ValueToCoord(real, img, out x, out y);
                     m_pPos = new PointFloat(x,y);
                 }
 
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         /// </summary>
         internal void UpdateValuesFromPosition()
         {
-            Axis.CoordToValue(m_pPos.X, m_pPos.Y, out m_dReal, out m_dImg);
+            m_axisSmith.CoordToValue(m_pPos.X, m_pPos.Y, out m_dReal, out m_dImg);
             SetValues(m_dReal, m_dImg);
 
             m_bPositionNeedsUpdating = false;

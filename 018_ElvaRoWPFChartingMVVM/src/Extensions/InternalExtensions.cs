@@ -503,12 +503,12 @@ namespace ElvaRo.Common.InternalExtensions
 
         static internal int Int(this GridLineType type)
         {
-            return type == GridLineType.Re ? 0 : 1;
+            return type == GridLineType.Real ? 0 : 1;
         }
 
         static internal GridLineType Inverse(this GridLineType type)
         {
-            return type == GridLineType.Img ? GridLineType.Re : GridLineType.Img;
+            return type == GridLineType.Img ? GridLineType.Real : GridLineType.Img;
         }
         #endregion View Smith Extensions
 
@@ -778,7 +778,7 @@ namespace ElvaRo.Common.InternalExtensions
             // so no locking is needed.
             if (Count > 1000000)
             {                
-                Parallel.For(0, Count, BasicDefinitions.DefaultParallelOptions, i =>
+                Parallel.For(0, Count, SM.DefaultParallelOptions, i =>
                 {
                     // The dynamic round trip allows user-defined conversions that a plain unboxing
                     // cast from object would reject. The price is a runtime binder call per
@@ -807,9 +807,9 @@ namespace ElvaRo.Common.InternalExtensions
                 case RendererDeviceType.Auto:
                 case RendererDeviceType.Any:
                     return devicetype != RendererDeviceType.None;
-                case RendererDeviceType.OpenGL:
-                case RendererDeviceType.Direct3D9:
-                case RendererDeviceType.Direct3D11:
+                case RendererDeviceType.HardwareOnlyD9:
+                case RendererDeviceType.SoftwareOnlyD9:
+                case RendererDeviceType.HardwareOnlyD11:
                 case RendererDeviceType.Direct3D12:
                 case RendererDeviceType.Direct3D11_Unsupported:
                     return devicetype == src;
@@ -979,8 +979,8 @@ namespace ElvaRo.Common.InternalExtensions
                 antialiasing = pss.m_bAntialiasing,
                 bodyThickness = (float)pss.m_dBodyThickness,
                 borderWidth = (float)pss.m_dBorderWidth,                
-                color1 = pss.m_color1.ToArgb(),
-                color2 = pss.m_color2.ToArgb(),
+                color1 = pss.m_color1RD.ToArgb(),
+                color2 = pss.m_color2RD.ToArgb(),
                 color3 = pss.m_color3.ToArgb(),
                 colorBitmapTint = pss.m_colorBitmapImageTint.ToArgb(),
                 colorBorder = pss.m_colorBorder.ToArgb(),
@@ -1186,9 +1186,9 @@ namespace ElvaRo.Common.InternalExtensions
             msd.m_bitmapImage = pss.m_bitmapData;
             msd.m_iBitmapAlphaLevel = pss.m_iBitmapAlphaLevel;
             msd.m_bUseImageSize = pss.m_bUseImageSize;
-            msd.m_color1 = pss.m_color1;
+            msd.m_color1 = pss.m_color1RD;
             msd.m_color1UI = pss.m_color1UI;
-            msd.m_color2 = pss.m_color2;
+            msd.m_color2 = pss.m_color2RD;
             msd.m_color2UI = pss.m_color2UI;
             msd.m_color3 = pss.m_color3;
             msd.m_color3UI = pss.m_color3UI;
@@ -1556,7 +1556,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new SharedFont(font.FontFamily.Name,
                 font.Size * 72.0f / 96.0f, // converting from points to pixels as E5 does not use DPI aware fonts creation
                 font.Italic ? SharedFontStyle.Italic : SharedFontStyle.Normal,
-                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Regular,
+                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal,
                 font.Height);
         }
 
@@ -1567,7 +1567,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new SharedFont(font.Family.Source,
                 (float)font.Size * 72.0f / 96.0f, // converting from points to pixels as E5 does not use DPI aware fonts creation
                 font.Italic ? SharedFontStyle.Italic : SharedFontStyle.Normal,
-                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Regular, (float)font.Size);
+                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal, (float)font.Size);
         }
 
         internal static WpfFont ToPlatFont(this SharedFont font, IChartNodeInt owner = null)
@@ -1638,8 +1638,8 @@ namespace ElvaRo.Common.InternalExtensions
             {
                 case LinePattern.Solid: return RDLinePattern.Solid;
                 case LinePattern.Dash: return RDLinePattern.Dot;
-                case LinePattern.DashDot: return RDLinePattern.DashDotDense;
-                case LinePattern.Dot: return RDLinePattern.DotDense;
+                case LinePattern.DashDot: return RDLinePattern.DashDot;
+                case LinePattern.Dot: return RDLinePattern.Dot;
                 case LinePattern.SmallDot: return RDLinePattern.SmallDot;
             }
 

@@ -133,10 +133,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 			m_strName = reader.ReadString();
 			SetCurrentValue(NameProperty, this.m_strName);
 			// Four floats in stream order; the order must match the writer of the map data.
-			this.andsw = reader.ReadSingle();
-			this.andsy = reader.ReadSingle();
-			this.andsx = reader.ReadSingle();
-			this.andsz = reader.ReadSingle();
+			this.m_dLonMin = reader.ReadSingle();
+			this.m_dLatMin = reader.ReadSingle();
+			this.m_dLonMax = reader.ReadSingle();
+			this.m_dLatMax = reader.ReadSingle();
 			float fLineWidth = reader.ReadSingle();
 			// A stored width of 0 becomes 1, so a line is never given zero width.
 			if (fLineWidth == 0)
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 						fY = this.m_polylines[t][m].Y;
 					}
 					this.m_polylineLabelPoints[t] = new PointFloat(fX, fY);
-					this.m_polylineLengths[t] = MathRoutines.amyou(this.m_polylines[t], false);
+					this.m_polylineLengths[t] = MathRoutines.LeastSquareApproxLineAngle(this.m_polylines[t], false);
 				}
 			}
 			// Attributes are replaced, not merged. Add throws on a duplicate key, so the stream

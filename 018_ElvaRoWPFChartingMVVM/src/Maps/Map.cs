@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				LoadMap(true);
 			}
 			m_bNeedsUpdate = true;
-			rjxjx(this, this, 1024u, "");
+			ChildPropertyChanged(this, this, 1024u, "");
 
 			// MapChanged is raised through rjleg.rjppa even when the name did not change.
 			if(m_mapChanged != null && rjleg.rjoko(false))
@@ -586,14 +586,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			m_landOptions = new RegionOptions(this);
 			m_landOptions.m_fill.m_enumGradientFillType = GradientFill.Linear;
 			ChartTools.rjqsc(ref m_landOptions.m_fill.m_color, ColorLandFill1, ref m_landOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_landOptions.m_fill.rjqzu, ColorLandFill2, ref m_landOptions.m_fill.m_colorGradientUI);
+			ChartTools.rjqsc(ref m_landOptions.m_fill.m_colorGradient, ColorLandFill2, ref m_landOptions.m_fill.m_colorGradientUI);
 
 			// The old font is disposed before the new one is created from the text style, so only
 			// one font per style is held.
 			if(m_landOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_landOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_landOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyt);
-			m_landOptions.m_itemNameTextStyle.m_fontRef = m_landOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_landOptions.m_itemNameTextStyle);
+			m_landOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyt);
+			m_landOptions.m_itemNameTextStyle.m_fontRef = m_landOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_landOptions.m_itemNameTextStyle);
 
 			ChartTools.rjqsc(ref m_landOptions.m_lineStyle.m_color, ColorBorder, ref m_landOptions.m_lineStyle.m_colorUI);
 			m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
@@ -610,12 +610,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			m_lakeOptions = new RegionOptions(this);
 			m_lakeOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
 			ChartTools.rjqsc(ref m_lakeOptions.m_fill.m_color, ColorLakeFill1, ref m_lakeOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_lakeOptions.m_fill.rjqzu, ColorLakeFill2, ref m_lakeOptions.m_fill.m_colorGradientUI);
+			ChartTools.rjqsc(ref m_lakeOptions.m_fill.m_colorGradient, ColorLakeFill2, ref m_lakeOptions.m_fill.m_colorGradientUI);
 
 			if(m_lakeOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_lakeOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyu);
-			m_lakeOptions.m_itemNameTextStyle.m_fontRef = m_lakeOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_lakeOptions.m_itemNameTextStyle);
+			m_lakeOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyu);
+			m_lakeOptions.m_itemNameTextStyle.m_fontRef = m_lakeOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_lakeOptions.m_itemNameTextStyle);
 
 			// Lake outlines are hidden by default, and their line color matches the second fill
 			// color.
@@ -636,8 +636,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			if(m_riverOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_riverOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_riverOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyv);
-			m_riverOptions.m_itemNameTextStyle.m_fontRef = m_riverOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_riverOptions.m_itemNameTextStyle);
+			m_riverOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyv);
+			m_riverOptions.m_itemNameTextStyle.m_fontRef = m_riverOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_riverOptions.m_itemNameTextStyle);
 		}
 
 		/// <summary>
@@ -653,8 +653,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			if(m_roadOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_roadOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_roadOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyw);
-			m_roadOptions.m_itemNameTextStyle.m_fontRef = m_roadOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_roadOptions.m_itemNameTextStyle);
+			m_roadOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyw);
+			m_roadOptions.m_itemNameTextStyle.m_fontRef = m_roadOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_roadOptions.m_itemNameTextStyle);
 
 			// Road labels get a light, semi-transparent shadow and a stronger contrast color.
 			ChartTools.rjqsc(ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(60, 255, 255, 255), ref m_roadOptions.m_itemNameTextStyle.m_shadow.m_colorUI);
@@ -671,11 +671,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			m_otherOptions = new RegionOptions(this);
 			if(m_otherOptions.m_itemNameTextStyle.m_fontRef != null)
 				m_otherOptions.m_itemNameTextStyle.m_fontRef.Dispose();
-			m_otherOptions.m_itemNameTextStyle.rjnbb = global::xtpas.rjotf(global::xtpar.rjqyx);
-			m_otherOptions.m_itemNameTextStyle.m_fontRef = m_otherOptions.m_itemNameTextStyle.rjnbb.rjlsz(m_otherOptions.m_itemNameTextStyle);
+			m_otherOptions.m_itemNameTextStyle.m_font = global::xtpas.rjotf(global::xtpar.rjqyx);
+			m_otherOptions.m_itemNameTextStyle.m_fontRef = m_otherOptions.m_itemNameTextStyle.m_font.ToPlatFont(m_otherOptions.m_itemNameTextStyle);
 			m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
 			ChartTools.rjqsc(ref m_otherOptions.m_fill.m_color, ColorOthersRegion1, ref m_otherOptions.m_fill.m_colorUI);
-			ChartTools.rjqsc(ref m_otherOptions.m_fill.rjqzu, ColorOthersRegion2, ref m_otherOptions.m_fill.m_colorGradientUI);
+			ChartTools.rjqsc(ref m_otherOptions.m_fill.m_colorGradient, ColorOthersRegion2, ref m_otherOptions.m_fill.m_colorGradientUI);
 			ChartTools.rjqsc(ref m_otherOptions.m_lineStyle.m_color, ColorOthersRegion2, ref m_otherOptions.m_lineStyle.m_colorUI);
 		}
 		 
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		if(mapItem==null)return;
 			// The bounding box is passed in (xMin, yMin, xMax, yMax) order. A null item is
 			// ignored.
-			Fit(mapItem.rjuyg, mapItem.rjuyi, mapItem.rjuyh, mapItem.rjuyj);
+			Fit(mapItem.m_dLonMin, mapItem.m_dLatMin, mapItem.m_dLonMax, mapItem.m_dLatMax);
 		}
 
 		/// <summary>
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			m_axisX.m_dMaximum += deltaX; m_axisX.m_dMinimum += deltaX;
 			m_axisY.m_dMaximum += deltaY; m_axisY.m_dMinimum += deltaY;
 
-			rjxjx(this, this, 1024u, "");
+			ChildPropertyChanged(this, this, 1024u, "");
 		}
 
 		/// <summary>
@@ -858,12 +858,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			double centerX = (m_axisX.m_dMaximum + m_axisX.m_dMinimum) / 2;
 			double centerY = (m_axisY.m_dMaximum + m_axisY.m_dMinimum) / 2;
 			// The item's center is the middle of its bounding box in each direction.
-			double deltaX = (mapItem.rjuyh + mapItem.rjuyg) / 2 - centerX;
-			double deltaY = (mapItem.rjuyj + mapItem.rjuyi) / 2 - centerY;
+			double deltaX = (mapItem.m_dLonMax + mapItem.m_dLonMin) / 2 - centerX;
+			double deltaY = (mapItem.m_dLatMax + mapItem.m_dLatMin) / 2 - centerY;
 			m_axisX.m_dMaximum += deltaX; m_axisX.m_dMinimum += deltaX;
 			m_axisY.m_dMaximum += deltaY; m_axisY.m_dMinimum += deltaY;
 
-			rjxjx(this, this, 1024u, "");
+			ChildPropertyChanged(this, this, 1024u, "");
 		}
 
 		/// <summary>
@@ -1037,7 +1037,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			// Only streams opened here are closed. A caller-supplied stream has closeStream false.
 			if(closeStream)
-				stream.rjokp();
+				stream.Close();
 		}
 		}
 
@@ -1062,7 +1062,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				try
 				{
 					if(import.DeleteConfigFile)
-					ChartTools.rjqrl(import.ConfigFile);
+					ChartTools.TryDelete(import.ConfigFile);
 				}
 				catch(Exception)
 				{}
@@ -1632,13 +1632,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			MapLayer.LayerType layerType = (MapLayer.LayerType)reader.ReadInt32();
 			// The shape type selects point, line or region items. Cities are built only for the
 			// point shape type.
-			MapConverter.tlhsu shapeType = (MapConverter.tlhsu)reader.ReadInt32();
+			MapConverter.MapLayerSubtype shapeType = (MapConverter.MapLayerSubtype)reader.ReadInt32();
 			// float.MaxValue means no line was seen. It is later replaced by 1, as is 0, so the
 			// scale 1/minWidth stays finite.
 			float minWidth = float.MaxValue;
 			MapLayer layer = null;
 
-			if(shapeType == MapConverter.tlhsu.rjull)
+			if(shapeType == MapConverter.MapLayerSubtype.Point)
 			{
 				PointLayer pointLayer = new PointLayer(this);
 				layer = pointLayer;
@@ -1652,7 +1652,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				}
 				pointLayer.m_aMapItems = cities;
 			}
-			else if(shapeType == MapConverter.tlhsu.rjosg)
+			else if(shapeType == MapConverter.MapLayerSubtype.Line)
 			{
 				LineLayer lineLayer = new LineLayer(this);
 				layer = lineLayer;
@@ -1669,7 +1669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				}
 				lineLayer.m_aMapItems = lines;
 			}
-			else if(shapeType == MapConverter.tlhsu.rjoct)
+			else if(shapeType == MapConverter.MapLayerSubtype.Area)
 			{
 				RegionLayer regionLayer = new RegionLayer(this);
 				layer = regionLayer;
@@ -1719,7 +1719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// The item counts as visible when its bounding box overlaps the view box. For example,
 			// an item spanning longitudes 170..185 is visible in a view of -180..180. Edges that
 			// only touch count as visible.
-			mapItem.rjvcm = !(mapItem.rjuyh < m_dViewMinLongitude || mapItem.rjuyj < m_dViewMinLatitude || m_dViewMaxLongitude < mapItem.rjuyg || m_dViewMaxLatitude < mapItem.rjuyi);
+			mapItem.rjvcm = !(mapItem.m_dLonMax < m_dViewMinLongitude || mapItem.m_dLatMax < m_dViewMinLatitude || m_dViewMaxLongitude < mapItem.m_dLonMin || m_dViewMaxLatitude < mapItem.m_dLatMin);
 			// rjvcn is sticky. It is set when an item becomes visible and is never cleared here,
 			// and m_bNeedsUpdate picks it up.
 			mapItem.rjvcn |= (mapItem.rjvcm && !wasVisible);
@@ -1885,9 +1885,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 rjleg.rjokw(ref m_iWindowProcIndex);
             global::xtoyp.rjolc<MapLayer>(m_aLayers);
 			global::xtoyp.rjolc<TileLayer>(m_listTileLayers);
-			if (m_landOptions != null) m_landOptions.rjqzw();
-			if(m_lakeOptions != null) m_lakeOptions.rjqzw();
-			if(m_otherOptions != null) m_otherOptions.rjqzw();
+			if (m_landOptions != null) m_landOptions.rbivg();
+			if(m_lakeOptions != null) m_lakeOptions.rbivg();
+			if(m_otherOptions != null) m_otherOptions.rbivg();
 			// Background texture handles are released through the renderer, and each handle is
 			// reset to -1, only when streams are being closed.
 			if(	closeStreams)
@@ -1896,7 +1896,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				foreach(MapBackground mbg in m_listBackground)
 				{
 					if(renderer != null)
-						renderer.rjokw(mbg.rjlth);
+						renderer.DisposeTexture(mbg.rjlth);
 					mbg.rjlth=-1;
 				}
 			}
@@ -1999,7 +1999,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			if(m_aCities != null)
 				for(int count = m_aCities.Length, index = 0; index < count; index++)
-					m_aCities[index].rjusx = true;
+					m_aCities[index].m_bInvalidateNameTextRectangle = true;
 		}
 
 		/// <summary>
@@ -2037,7 +2037,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			foreach(TileLayer tileLayer in m_listTileLayers)
 			{
 				// Each tile layer may use its own cache folder, and each is emptied separately.
-				string folder = tileLayer.rjvjz.m_strTileDiskCacheFolder;
+				string folder = tileLayer.m_map.m_strTileDiskCacheFolder;
 				if(Directory.Exists(folder)) DeleteTileCacheFolder(folder);
 			}
 		}
@@ -2111,7 +2111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				if(graphWidth < 1 || graphHeight < 1 || rangeX <= 0 || rangeY <= 0) return false;
 
 				foreach(TileLayer tileLayer in m_listTileLayers)
-					if(tileLayer.m_bVisible) tileLayer.rjotf(maxY, minX, rangeY, rangeX, graphWidth, graphHeight);
+					if(tileLayer.m_bVisible) tileLayer.Create(maxY, minX, rangeY, rangeX, graphWidth, graphHeight);
 			}
 			return true;
 		}
@@ -2126,7 +2126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				bool loading = false;
 			if(m_listTileLayers!=null)
 				foreach(TileLayer tileLayer in m_listTileLayers)
-					loading |= (tileLayer.rjrfw == TileLayer.mbmls.rjvmq || tileLayer.rjrfw == TileLayer.mbmls.rjvmp || 0 < tileLayer.rjvkz);
+					loading |= (tileLayer.rjrfw == TileLayer.State.rjvmq || tileLayer.rjrfw == TileLayer.State.rjvmp || 0 < tileLayer.rjvkz);
 				return loading;
 			}
 		}
@@ -2155,7 +2155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			{
 				try
 				{
-					ChartTools.rjqrl(file);
+					ChartTools.TryDelete(file);
 				}
 				catch
 				{}
@@ -2164,7 +2164,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			{
 				try
 				{
-					ChartTools.rjqrl(file);
+					ChartTools.TryDelete(file);
 				}
 				catch
 				{}
@@ -2180,7 +2180,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			try
 			{
-				ChartTools.rjqrl(folder + global::xtpes.rjwxm(43615));
+				ChartTools.TryDelete(folder + global::xtpes.rjwxm(43615));
 			}
 			catch
 			{}
@@ -2723,7 +2723,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 						if(background != null) background.SetSubNodeOwners(this);
 				}
 				else m_listBackground = new MapBackgroundList();
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -2744,7 +2744,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 						if(tileLayer != null) tileLayer.SetSubNodeOwners(this);
 				}
 				else m_listTileLayers = new TileLayerList();
-				rjxjx(this, this, 0, "");
+				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -2758,7 +2758,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				m_strTileDiskCacheFolder = value;
-				rjxjx(this, this, 0, "");
+				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -2784,7 +2784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					m_strPath = m_strPath.Substring(0, m_strPath.Length - 1);
 				m_bNeedsUpdate = true;
 				RefreshMapList();
-				rjxjx(this, this, 1024u, "");
+				ChildPropertyChanged(this, this, 1024u, "");
 			}
 		}
 
@@ -2817,7 +2817,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				m_drawOptimization = value;
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -2839,7 +2839,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				string oldName = m_strFileName;
 
 				SetFileName(value);
-				rjxjx(this, this, 1024u, "");
+				ChildPropertyChanged(this, this, 1024u, "");
 
 				if(m_mapChanged != null && rjleg.rjoko(false))
 				{
@@ -2860,7 +2860,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				SetCityOptions(value);
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2873,7 +2873,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				SetLandOptions(value);
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2886,7 +2886,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				SetLakeOptions(value);
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2899,7 +2899,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				SetRiverOptions(value);
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2912,7 +2912,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				SetRoadOptions(value);
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -2925,7 +2925,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				SetOtherOptions(value);
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -2939,7 +2939,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				m_mouseOverHighLight = value;
-				rjxjx(this, this, 0, "");
+				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -2956,7 +2956,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				// Turning interaction off also drops the hovered item, so it is no longer
 				// highlighted.
 				if(!m_bMouseInteraction) m_mouseOverItem = null;
-				rjxjx(this, this, 0, "");
+				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>
@@ -2967,12 +2967,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			get
 			{
-				return m_colorSimpleHighlight.rjomk();
+				return m_colorSimpleHighlight.ToPlatColor();
 			}
 			set
 			{
 				m_colorSimpleHighlight = value.ToColorRD();
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -2985,7 +2985,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		public bool OverlapLabels
 		{
 			get { return m_bOverlapLabels; }
-			set { m_bOverlapLabels = value; rjxjx(this, this, 16384u, ""); }
+			set { m_bOverlapLabels = value; ChildPropertyChanged(this, this, 16384u, ""); }
 		}
 
 		/// <summary>
@@ -3008,7 +3008,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				SetYAxisIndex(value);
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 		/// <summary>
@@ -3021,7 +3021,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				SetXAxisIndex(value);
-				rjxjx(this, this, 16384u, "");
+				ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 
@@ -3041,7 +3041,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				// applies.
 				if(value < -1) value = -1;
 				else if(m_aLayers != null && m_aLayers.Length <= value) value = m_aLayers.Length - 1;
-				m_iRenderIntensitySeriesBeforeLayerIndex = value; m_bNeedsUpdate = true; rjxjx(this, this, 16384u, "");
+				m_iRenderIntensitySeriesBeforeLayerIndex = value; m_bNeedsUpdate = true; ChildPropertyChanged(this, this, 16384u, "");
 			}
 		}
 

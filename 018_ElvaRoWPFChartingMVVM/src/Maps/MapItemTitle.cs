@@ -43,10 +43,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// creates its default title.
         /// </summary>
         public MapItemTitle( IChartNode owner )
-            : this( owner, sealed_namespace.NodeFlags.MA )
+            : this( owner, FontUsage.NodeFlags.MA )
         { }
 
-        internal MapItemTitle( IChartNode owner, sealed_namespace.NodeFlags flags )
+        internal MapItemTitle( IChartNode owner, FontUsage.NodeFlags flags )
             : base( owner, flags )
         {
             initialise( );
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             m_shadow.m_style = TextShadowStyle.HighContrast;
 
-            ChartTools.SetColor( ref m_color, sealed_namespace.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
+            ChartTools.SetColorAndUpdateColorRD( ref m_color, FontUsage.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
         }
 
         #endregion

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
 
             string strXMLURL = null;
-            if (m_tileLayer.m_layerType == TileLayer.LayerType.Normal)
+            if (m_tileLayer.m_layerType == TileLayer.LayerType.Points)
             {
                 strXMLURL = string.Format("https://tile.nlp.nokia.com/maptiler/v2/maptile/newest/normal.day/0/0/0/256/gif?lg=eng&apiKey={0}", m_tileLayer.m_strHEREApiKey);
             }

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xaml;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
@@ -110,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         //{{Internal
         [NonSerialized()]
-        internal List<PointBD[]> m_listStencil;
+        internal List<DrawData[]> m_listStencil;
         [NonSerialized()]
         internal List<bool[]> m_listbClockwise;
 
@@ -172,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_listMapLayers = new Int32ObservableCollection();
             SetCurrentValue(StencilArea.MapLayersProperty, m_listMapLayers);
 
-            m_listStencil = new List<PointBD[]>();
+            m_listStencil = new List<DrawData[]>();
             m_listbClockwise = new List<bool[]>();
 
             m_listPolygons = new List<PointDouble2D[]>();
@@ -186,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_listStencil = new List<PointBD[]>();
+            m_listStencil = new List<DrawData[]>();
             m_listbClockwise = new List<bool[]>();
 
             m_listPolygons = new List<PointDouble2D[]>();
@@ -260,11 +261,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                         if (regionItemPointCount >= 1)
                                         {
                                             //Make copy of array
-                                            PointBD[] points = new PointBD[regionItemPointCount];
+                                            DrawData[] points = new DrawData[regionItemPointCount];
                                             // The region's cached points are copied, so
                                             // ClearStencil can free the stencil arrays without
                                             // touching the region's own cache.
-                                            m_lanneRen.m_rd.CopyArray(ref regionItem.TileCachePoints, ref points);
+                                            m_chart.m_rd.CopyArray(ref regionItem.TileCachePoints, ref points);
 
                                             //Add item
                                             m_listStencil.Add(points);
@@ -306,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     int countMap = m_listPolygons.Count;
 
                     //
-                    var arc = new PointBD[countMap];
+                    var arc = new DrawData[countMap];
                     var arbClockwise = new bool[countMap];
 
                     // When exactly one axis is reversed, the image is mirrored and screen winding
@@ -408,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         internal void ClearStencil()
         {
             //Free
-            PointBD.FreeArrayOfBorderDataArrays(m_listStencil);
+            DrawData.FreeArrayOfBorderDataArrays(m_listStencil);
 
             //Clear
             m_listStencil.Clear();

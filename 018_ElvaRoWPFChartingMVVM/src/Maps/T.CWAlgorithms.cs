@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			string text = T.L(44001);
 
-			FontProperty s = FontHelper.CopyFont( FontDefaults.Normal );
+			SharedFont s = FontHelper.CopyFont( FontDefaults.Normal );
 
 			// The text is measured with the same copied font that is later assigned to the style,
 			// so the stored size matches what is drawn.
@@ -32,8 +32,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if( m_size != null ) m_size.Dispose();
 			m_size = new SizeDoubleXY( (double)size.X, (double)size.Y );
 			m_strText = text;
-			ChartTools.SetColor( ref m_textStyle.Front, ColorRD.Red, ref m_textStyle.m_colorUI );
-			m_textStyle.FontStyle = s;
+			ChartTools.SetColorAndUpdateColorRD( ref m_font.Front, ColorRD.Red, ref m_font.m_colorUI );
+			m_font.FontStyle = s;
 		}
 
 
@@ -63,23 +63,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			string tileText = text;
 
-			FontProperty fst = FontHelper.CopyFont( FontDefaults.Normal );
+			SharedFont fst = FontHelper.CopyFont( FontDefaults.Normal );
 
 			if( m_size != null ) m_size.Dispose();
 
 
 			m_fill.Style = RectFillStyle.ColorOnly;
 
-			m_textStyle.m_shadow.Style = TextShadowStyle.DropShadow;
-			m_textStyle.m_shadow.DropColor = (Color)ColorRD.Black;
+			m_font.m_shadow.Style = TextShadowStyle.DropShadow;
+			m_font.m_shadow.DropColor = (Color)ColorRD.Black;
 			m_strText = tileText;
-			if( errorColors ) ChartTools.SetColor( ref m_textStyle.Front, ColorRD.Red, ref m_textStyle.m_colorUI );
-			else ChartTools.SetColor( ref m_textStyle.Front, ColorRD.FromArgb( 200, 247, 194, 000 ), ref m_textStyle.m_colorUI );
-			m_textStyle.FontStyle = fst;
+			if( errorColors ) ChartTools.SetColorAndUpdateColorRD( ref m_font.Front, ColorRD.Red, ref m_font.m_colorUI );
+			else ChartTools.SetColorAndUpdateColorRD( ref m_font.Front, ColorRD.FromArgb( 200, 247, 194, 000 ), ref m_font.m_colorUI );
+			m_font.FontStyle = fst;
 			// The font reference is resolved before measuring, so measuring and drawing use the
 			// same font.
-			m_textStyle.m_fontRef = T.FindFont( m_textStyle.FontStyle, null );
-			RectangleRD size = chart.m_measureText( m_strText, m_textStyle.FontStyle );
+			m_font.m_fontRef = T.FindFont( m_font.FontStyle, null );
+			RectangleRD size = chart.m_measureText( m_strText, m_font.FontStyle );
 			Size = new SizeDoubleXY( (double)size.Width, (double)size.Height );
 		}
 

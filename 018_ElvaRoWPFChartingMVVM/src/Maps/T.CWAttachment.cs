@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			set
 			{
 				m_strLicenseKey = value;
-				NodePropChanged( this, this, 0, "" );
+				ChildPropertyChanged( this, this, 0, "" );
 			}
 		}
 	}
@@ -169,10 +169,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			m_pointLocation.X = reader.ReadSingle();
 			m_pointLocation.Y = reader.ReadSingle();
 			// A city is a single point, so its bounding box collapses to that location.
-			minx = m_pointLocation.X;
-			maxx = m_pointLocation.X;
-			miny = m_pointLocation.Y;
-			maxy = m_pointLocation.Y;
+			m_dLonMin = m_pointLocation.X;
+			m_dLonMax = m_pointLocation.X;
+			m_dLatMin = m_pointLocation.Y;
+			m_dLatMax = m_pointLocation.Y;
 
 
 			// Update dependency properties
@@ -336,13 +336,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			PopulationCategoryCollection cpc = new PopulationCategoryCollection();
 
-			FontProperty[] fp = new FontProperty[]{
-												new FontProperty(T.L(43158), 8, true, false),
-												new FontProperty(T.L(43158), 8, true, false),
-												new FontProperty(T.L(43158), 9, true, false),
-												new FontProperty(T.L(43158), 10, true, false),
-												new FontProperty(T.L(43158), 11, true, false),
-												new FontProperty(T.L(43158), 12, true, false)
+			SharedFont[] fp = new SharedFont[]{
+												new SharedFont(T.L(43158), 8, true, false),
+												new SharedFont(T.L(43158), 8, true, false),
+												new SharedFont(T.L(43158), 9, true, false),
+												new SharedFont(T.L(43158), 10, true, false),
+												new SharedFont(T.L(43158), 11, true, false),
+												new SharedFont(T.L(43158), 12, true, false)
 												};
 
 			Color white = Colors.White;
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			for( int i = 0; i < 6; i++ )
 			{
 				PopulationCategory pc = new PopulationCategory( null, p[i] );
-				pc.m_cityTitle.FromRaw( fp[i] );
+				pc.m_cityTitle.SetFont( fp[i] );
 				// The default point style made by the category is disposed before the shared
 				// default style replaces it.
 				if( pc.m_pointStyle != null ) pc.m_pointStyle.Dispose();
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					pcColNew.AddToPopulationCategoryList();
 					foreach( PopulationCategory pc in pcColNew ) pc.SetSubNodeOwners( cityOpts );
 				}
-				cityOpts.CityOptPropChangedNodeChanged( 0, null );
+				cityOpts.InvalidateChart( 0, null );
 			}
 		}
 
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if( cityOpts.m_uiMajorCityPopulation == old ) return;
 
 			cityOpts.m_uiMajorCityPopulation = old;
-			cityOpts.CityOptPropChangedNodeChanged( 16384, null );
+			cityOpts.InvalidateChart( 16384, null );
 		}
 
 		internal static void OnPropShowCities( DependencyObject d, DependencyPropertyChangedEventArgs e )
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if( cityOpts.m_cityType == old ) return;
 
 			cityOpts.m_cityType = old;
-			cityOpts.CityOptPropChangedNodeChanged( 16384, null );
+			cityOpts.InvalidateChart( 16384, null );
 		}
 
 		#region Dependency Property definitions.

@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             if (m_bitmapId >= 0)
             {
-                LightningChart rcOwner = m_tileLayer != null ? m_tileLayer.m_lanneRen : null;
+                LightningChart rcOwner = m_tileLayer != null ? m_tileLayer.m_chart : null;
                 if (rcOwner != null)
                     ChartHelper.FreeBitmap(rcOwner, ref m_bitmapId);
             }
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 Map ownerMap = m_tileLayer.m_map;
                 lock (ownerMap)
                 {
-                    if (!m_tileLayer.IsValid())
+                    if (!m_tileLayer.IsValidRef())
                         return;
 
                     if ((int)m_tileLayer.m_mapProvider == 0)

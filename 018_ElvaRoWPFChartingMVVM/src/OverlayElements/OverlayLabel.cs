@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         if (m_textStyle != null && m_textStyle != value)
           m_textStyle.Dispose();
         m_textStyle = value;
-        OnDataChanged(this, this, 0, "");
+        ChildPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -90,8 +90,8 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         m_strText = value;
         // A new text clears the cached text bounds, so the size is measured again on the next
         // draw.
-        m_textStyle.m_rectLastSeenGeometry = RectangleRD.Empty;
-        OnDataChanged(this, this, 0, "");
+        m_textStyle.m_rectTextMeasured = RectangleRD.Empty;
+        ChildPropertyChanged(this, this, 0, "");
       }
     }
 

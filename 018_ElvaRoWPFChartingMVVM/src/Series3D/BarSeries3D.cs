@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             Initialize();
         }
 
-        internal override ColorRD angmx()
+        internal override ColorRD GetTitleTextColor()
         {
             return m_title.m_color;
         }
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         private void CreateValueLabelStyle()
         {
-            m_valueLabelStyle = new ValueTitle3DBar(this, FontUsage.amyvw);
+            m_valueLabelStyle = new ValueTitle3DBar(this, FontUsage.BarSeries3DLabels);
             // The shadow is attached to m_title, which at construction time is still null because
             // CreateTitle runs after this method in Initialize.
             m_valueLabelStyle.m_shadow.SetSubNodeOwners(m_title);
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         private void CreateTitle()
         {
-            m_title = new SeriesTitle3DBar(this, FontUsage.amyvx);
+            m_title = new SeriesTitle3DBar(this, FontUsage.BarSeries3DTitle);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
             ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 {
                     if (values[i] != null)
                     {
-                        values[i].amziy = this;
+                        values[i].m_series = this;
                     }
                 }
                 m_bIsDrawDataDirty = true;
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     // divided by the visible series count, and the bar sits in the middle of lane
                     // andci. With a Z range of 0..10 and 4 series, lane 2 is centred at 0 + 1.25 +
                     // 2*2.5 = 6.25.
-                    z = m_zAxis.m_dMinimum + seriesDepth / 2.0 + andci * seriesDepth;
+                    z = m_axisZ.m_dMinimum + seriesDepth / 2.0 + andci * seriesDepth;
                     baseY = m_dBaseLevel;
                     break;
                 case BarViewGrouping3D.GroupedIndexed:
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         double num7 = m_aValues[valueIndex].m_barGroupData.amzka * view.m_dimensions.m_dWidth / seriesMaxValueCount;
                         groupStep = num6 * worldPerPixel;
                         groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing) * worldPerPixel;
-                        x = m_xAxis.m_dMinimum + groupOffset + num7 * worldPerPixel;
+                        x = m_axisX.m_dMinimum + groupOffset + num7 * worldPerPixel;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;
                         break;
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         groupOffset = num8 + num7 / 2.0;
                         // Here the group is chosen by the value index itself, not by a stored
                         // group index.
-                        x = m_xAxis.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].m_dDrawGroupIndex;
+                        x = m_axisX.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].m_dDrawGroupIndex;
                         barWidth = (float)num4;
                         baseY = m_dBaseLevel;
                         break;
@@ -889,9 +889,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 global::ElvaRo.RenderingEngine.DrawData.Dispose(item2.m_ddDrawData);
             }
             m_listBarItemDrawData.Clear();
-            if (m_xAxis == null || m_yAxis == null || m_zAxis == null)
+            if (m_axisX == null || m_axisY == null || m_axisZ == null)
             {
-                anbjg();
+                UpdateAxesFromOwner();
             }
             if (!m_bVisible || m_aValues == null)
             {
@@ -905,12 +905,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 // direction; each bar below also builds its own.
                 m_mesh = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
             }
-            double num2 = m_xAxis.m_dMaximum - m_xAxis.m_dMinimum;
+            double num2 = m_axisX.m_dMaximum - m_axisX.m_dMinimum;
             float num4 = (float)m_dBarWidth;
             float num5 = (float)m_dBarDepth;
             double num6 = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
             double num7 = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
-            double num8 = (m_zAxis.m_dMaximum - m_zAxis.m_dMinimum) / num6;
+            double num8 = (m_axisZ.m_dMaximum - m_axisZ.m_dMinimum) / num6;
             // World units per pixel along X, used to turn pixel layout values into axis units.
             double num10 = num2 / (double)view3D.m_dimensions.m_dWidth;
             double num11 = view3D.m_barViewOptions.m_dBarSpacing;
@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     case BarViewGrouping3D.Manhattan:
                         {
                             global::BarItemDrawData barDrawData3D4 = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
-                            SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_xAxis.m_dMaximum, m_dBaseLevel, m_zAxis.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
+                            SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_axisX.m_dMaximum, m_dBaseLevel, m_axisZ.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
                             SharpDX.Vector3 position = new SharpDX.Vector3((float)(vector5.X + m_title.m_worldOffset.X), (float)(vector5.Y + m_title.m_worldOffset.Y), (float)(vector5.Z + m_title.m_worldOffset.Z));
                             barDrawData3D4.m_boundingBox.Minimum = position;
                             barDrawData3D4.m_boundingBox.Maximum = position;
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             global::BarItemDrawData barDrawData3D3 = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
                             // Stacked titles are placed at the middle height of the first bar, so
                             // this needs at least one value and a non-null first entry.
-                            SharpDX.Vector3 vector4 = view3D.Point3DToCoordW(m_xAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dDrawStartY + m_aValues[0].Y / 2.0, m_zAxis.m_dMinimum, this);
+                            SharpDX.Vector3 vector4 = view3D.Point3DToCoordW(m_axisX.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dDrawStartY + m_aValues[0].Y / 2.0, m_axisZ.m_dMinimum, this);
                             SharpDX.Vector3 position2 = new SharpDX.Vector3((float)(vector4.X + m_title.m_worldOffset.X), (float)(vector4.Y + m_title.m_worldOffset.Y), (float)(vector4.Z + m_title.m_worldOffset.Z));
                             barDrawData3D3.m_boundingBox.Minimum = position2;
                             barDrawData3D3.m_boundingBox.Maximum = position2;
@@ -949,7 +949,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         {
                             global::BarItemDrawData barDrawData3D = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
                             double num13 = m_dBaseLevel + m_aValues[0].m_dDrawStartY * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroupData.m_dYAbsValuesSum + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroupData.m_dYAbsValuesSum / 2.0;
-                            SharpDX.Vector3 vector3 = view3D.Point3DToCoordW(m_xAxis.m_dMinimum, num13, m_zAxis.m_dMinimum, this);
+                            SharpDX.Vector3 vector3 = view3D.Point3DToCoordW(m_axisX.m_dMinimum, num13, m_axisZ.m_dMinimum, this);
                             SharpDX.Vector3 position3 = new SharpDX.Vector3((float)(vector3.X + m_title.m_worldOffset.X), (float)(vector3.Y + m_title.m_worldOffset.Y), (float)(vector3.Z + m_title.m_worldOffset.Z));
                             barDrawData3D.m_boundingBox.Minimum = position3;
                             barDrawData3D.m_boundingBox.Maximum = position3;
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     if (grouping == BarViewGrouping3D.GroupedByXValue || grouping == BarViewGrouping3D.GroupedIndexed || grouping == BarViewGrouping3D.GroupedIndexedFitWidth)
                     {
                         global::BarItemDrawData barDrawData3D5 = new global::BarItemDrawData(this, BarDrawItemType3D.Title, i);
-                        SharpDX.Vector3 vector6 = view3D.Point3DToCoordW(x, m_yAxis.m_dMinimum, m_zAxis.m_dMinimum, this);
+                        SharpDX.Vector3 vector6 = view3D.Point3DToCoordW(x, m_axisY.m_dMinimum, m_axisZ.m_dMinimum, this);
                         SharpDX.Vector3 position4 = new SharpDX.Vector3((float)(vector6.X + m_title.m_worldOffset.X), (float)(vector6.Y + m_title.m_worldOffset.Y), (float)(vector6.Z + m_title.m_worldOffset.Z));
                         barDrawData3D5.m_boundingBox.Minimum = position4;
                         barDrawData3D5.m_boundingBox.Maximum = position4;
@@ -1016,11 +1016,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             // Ellipsoid height comes from the axis-mapped base and top; the unit
                             // sphere is scaled into width, that height and depth and then moved to
                             // the bar's centre.
-                            double num17 = m_yAxis.ValueToCoordW(baseY, view3D.m_dimensions.m_dHeight);
-                            double num16 = m_yAxis.ValueToCoordW(y + baseY, view3D.m_dimensions.m_dHeight);
+                            double num17 = m_axisY.ValueToCoordW(baseY, view3D.m_dimensions.m_dHeight);
+                            double num16 = m_axisY.ValueToCoordW(y + baseY, view3D.m_dimensions.m_dHeight);
                             float num14 = (float)(num17 + (num16 - num17) / 2.0);
-                            float x1 = m_xAxis.ValueToCoordW(x, view3D.m_dimensions.m_dWidth);
-                            float z1 = m_zAxis.ValueToCoordW(z, view3D.m_dimensions.m_dDepth);
+                            float x1 = m_axisX.ValueToCoordW(x, view3D.m_dimensions.m_dWidth);
+                            float z1 = m_axisZ.ValueToCoordW(z, view3D.m_dimensions.m_dDepth);
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
                             barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
@@ -1044,10 +1044,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     // Z; hit testing uses this box, not the mesh.
                     barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
                     barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    double num18 = m_yAxis.ValueToCoordW(baseY, view3D.m_dimensions.m_dHeight);
-                    float num19 = (float)(num18 + (m_yAxis.ValueToCoordW(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
-                    float x2 = m_xAxis.ValueToCoordW(x, view3D.m_dimensions.m_dWidth);
-                    float z2 = m_zAxis.ValueToCoordW(z, view3D.m_dimensions.m_dDepth);
+                    double num18 = m_axisY.ValueToCoordW(baseY, view3D.m_dimensions.m_dHeight);
+                    float num19 = (float)(num18 + (m_axisY.ValueToCoordW(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
+                    float x2 = m_axisX.ValueToCoordW(x, view3D.m_dimensions.m_dWidth);
+                    float z2 = m_axisZ.ValueToCoordW(z, view3D.m_dimensions.m_dDepth);
                     SharpDX.Vector3 vector8 = new SharpDX.Vector3(x2, (float)num19, z2);
                     barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector8);
                     barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Identity;
@@ -1065,7 +1065,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 barDrawData3D2.anbcy = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
                 // The label's cached rectangle is cleared so its size is remeasured for the new
                 // text.
-                m_valueLabelStyle.amvlr = RectangleRD.Empty;
+                m_valueLabelStyle.m_rectTextMeasured = RectangleRD.Empty;
                 SupplyCustomValueStringEventArgs supplyCustomValueStringEventArgs = new SupplyCustomValueStringEventArgs();
                 supplyCustomValueStringEventArgs.Series = this;
                 supplyCustomValueStringEventArgs.Value = m_aValues[i].Y;
@@ -1082,8 +1082,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private global::ElvaRo.RenderingEngine.DrawData CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
         {
             View3D view3D = m_owner as View3D;
-            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
@@ -1095,8 +1095,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // Bevel size is CornerPercentage of the bar width: 25 percent of width 2 gives 0.5.
             float bevel = (float)m_dCornerPercentage * width / 100f;
             View3D view3D = m_owner as View3D;
-            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             return m_chart.m_rd.MakeBeveledBoxDrawData3D(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
         }
@@ -1104,8 +1104,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private global::ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
         {
             View3D view3D = m_owner as View3D;
-            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
             return m_chart.m_rd.MakeCylinderDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
@@ -1114,8 +1114,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private global::ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
         {
             View3D view3D = m_owner as View3D;
-            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             return m_chart.m_rd.MakeConeDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok, reversed);
         }
@@ -1124,8 +1124,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             View3D view3D = m_owner as View3D;
             float num = (float)m_dCornerPercentage * width / 100f;
-            double num2 = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num3 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num3 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
             return m_chart.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
         }
@@ -1133,8 +1133,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private global::ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
         {
             View3D view3D = m_owner as View3D;
-            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_axisY.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_axisY.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             return m_chart.m_rd.MakePyramidDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok, reversed);
         }
@@ -1198,7 +1198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal override void andbq()
         {
             base.andbq();
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anbba);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendIcon);
         }
 
         protected override void Dispose(bool disposing)
@@ -1257,7 +1257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// <summary>
         /// The cursor color is transparent until the cursor has found a bar.
         /// </summary>
-        internal override ColorRD angna()
+        internal override ColorRD GetHighlightColor()
         {
             if (0 > m_cursorValueIndex)
             {
@@ -1290,8 +1290,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 float num = (float)m_dBarWidth;
                 double m_iBarSeriesVisibleCount = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
                 double m_iBarSeriesMaxValueCount = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
-                double num2 = (m_zAxis.m_dMaximum - m_zAxis.m_dMinimum) / m_iBarSeriesVisibleCount;
-                double num3 = (m_xAxis.m_dMaximum - m_xAxis.m_dMinimum) / (double)view3D.m_dimensions.m_dWidth;
+                double num2 = (m_axisZ.m_dMaximum - m_axisZ.m_dMinimum) / m_iBarSeriesVisibleCount;
+                double num3 = (m_axisX.m_dMaximum - m_axisX.m_dMinimum) / (double)view3D.m_dimensions.m_dWidth;
                 double m_dBarSpacing = view3D.m_barViewOptions.m_dBarSpacing;
                 double groupSpacing = 0.0;
                 double barStep = 0.0;
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 {
                     if (m_aValues[j] != null)
                     {
-                        m_aValues[j].amziy = this;
+                        m_aValues[j].m_series = this;
                     }
                 }
             }
@@ -1380,7 +1380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             bool result = false;
-            ChartTools.amyoy(file);
+            ChartTools.TryDelete(file);
             using (StreamWriter streamWriter = File.CreateText(file))
             {
                 if (m_aValues != null)
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         }
                         // Numbers are written with the decimal point chosen for the separator
                         // setting; the text field is written as it is, without quoting.
-                        string value2 = string.Format("{0}" + separator2 + "{1}" + separator2 + "{2}" + separator2 + "{3}", ChartTools.FormatValueForCSV(barSeriesValue3D.X, separatorDecimalPoint), ChartTools.FormatValueForCSV(barSeriesValue3D.Y, separatorDecimalPoint), ChartTools.FormatValueForCSV(barSeriesValue3D.Z, separatorDecimalPoint), barSeriesValue3D.Text);
+                        string value2 = string.Format("{0}" + separator2 + "{1}" + separator2 + "{2}" + separator2 + "{3}", ChartTools.DoubleValueToLineCSV(barSeriesValue3D.X, separatorDecimalPoint), ChartTools.DoubleValueToLineCSV(barSeriesValue3D.Y, separatorDecimalPoint), ChartTools.DoubleValueToLineCSV(barSeriesValue3D.Z, separatorDecimalPoint), barSeriesValue3D.Text);
                         streamWriter.WriteLine(value2);
                     }
                 }

@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_bitmapFill = value;
             if (m_bitmapFill != null)
             {
-                m_bitmapFill.SetSeries(this);
+                m_bitmapFill.SetSubNodeOwners(this);
             }
         }
 
@@ -119,8 +119,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             if (m_data != null)
             {
                 CalcRange();
-                m_bForceRecreateSeriesBitmap = true;
-                RaisePropertyChangedEvent(RefreshTargets.InvalidateViews, null);
+                m_bIsDrawDataDirty = true;
+                InvalidateChart(RefreshTargets.InvalidateViews, null);
             }
         }
         #endregion
@@ -161,8 +161,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // Calculate X and Z for surface
             CalcRange();
-            m_bForceRecreateSeriesBitmap = true;
-            RaisePropertyChangedEvent(this, this, RefreshTargets.InvalidateViews, "");
+            m_bIsDrawDataDirty = true;
+            InvalidateChart(this, this, RefreshTargets.InvalidateViews, "");
         }
 
 
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return SurfaceGridInsertResult.NoData;
 
             // Update data to renderer - also update draw data...
-            SurfaceMesh mesh = null;
+            DrawData mesh = null;
             // The unlit mesh takes precedence if both meshes exist.
             if (m_surfaceMesh != null)
                 mesh = m_surfaceMesh;
@@ -273,15 +273,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 if (m_axisZ.m_bReversed)
                     reverseWinding = !reverseWinding;
                 
-                m_SurfaceFaceWinding = SurfaceFaceWinding.CounterClockwise;
-                m_renderer2.m_rd.InsertColumnBackAndPrepare(ref mesh, ref m_surfaceMesh, ref m_litSurfaceMesh, ref m_normalData, ref m_lightingData, ref m_floatColumnValuesToRenderY, ref m_SurfaceFaceWinding, ref m_floatDataToRenderY, sizeX, sizeZ, maxZarrayLen, this.m_bSuppressLighting, reverseWinding, suppressOwnLighting, directUpdate);
+                rbofq = DrawDataType3D.CounterClockwise;
+                m_renderer2.m_rd.InsertColumnBackAndPrepare(ref mesh, ref m_surfaceMesh, ref m_litSurfaceMesh, ref m_normalData, ref m_lightingData, ref m_floatColumnValuesToRenderY, ref rbofq, ref m_floatDataToRenderY, sizeX, sizeZ, maxZarrayLen, this.m_bSuppressLighting, reverseWinding, suppressOwnLighting, directUpdate);
 
                 // The engine may replace the mesh, so the result is stored back into whichever
                 // field it came from.
                 if (m_surfaceMesh != null) m_surfaceMesh = mesh; else m_litSurfaceMesh = mesh;
             }
             // The mesh was updated in place, so a full bitmap recreation is not requested.
-            m_bForceRecreateSeriesBitmap = false;
+            m_bIsDrawDataDirty = false;
             m_renderer2.Invalidate();
             return SurfaceGridInsertResult.OK;
         }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // Update data to renderer - also update draw data...
             IRenderingEngine rdEngine = m_renderer2.m_rd;
-            SurfaceMesh mesh = null;
+            DrawData mesh = null;
             if (m_surfaceMesh != null)
                 mesh = m_surfaceMesh;
             else
@@ -384,15 +384,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
                 // If the engine cannot update this mesh, nothing is written to the GPU. The
                 // assignment at the end still runs.
-                if (rdEngine.CanUpdateMesh(mesh))
+                if (rdEngine.DrawData3DContainsPrimitiveVerticesWithNormals(mesh))
                 {
                     // Write new data to GPU array
                     m_axisY.GetInfoAndFloatArrays(rowValuesY, view3D.m_dimensions.m_dHeight, ref m_floatColumnValuesToRenderY);
 
-                    if (rdEngine.CanInsertRowBack(mesh))
+                    if (rdEngine.IsDrawData3DIndexed(mesh))
                     {
                         // So, we could use this kind of update...
-                        rdEngine.InsertRowBackAndPrepare(mesh, sizeX, sizeZ, maxZarrayLen, suppressOwnLighting || m_bSuppressLighting, reverseWinding, ref m_floatColumnValuesToRenderY);
+                        rdEngine.InsertRowBackAndScrollToSurfaceGrid3DIndexedDrawData(mesh, sizeX, sizeZ, maxZarrayLen, suppressOwnLighting || m_bSuppressLighting, reverseWinding, ref m_floatColumnValuesToRenderY);
 
                         if (m_surfaceMesh != null)
                             m_surfaceMesh = mesh;
@@ -409,10 +409,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             
                             if(!directUpdate)
                                 m_lightingData = m_renderer2.m_rd.ClearLightingData(m_lightingData, mesh, false);
-                            if (rdEngine.GetSurfaceFaceWinding(mesh) == SurfaceFaceWinding.Clockwise)
-                                m_SurfaceFaceWinding = SurfaceFaceWinding.Clockwise;
+                            if (rdEngine.Get3DDDType(mesh) == DrawDataType3D.Clockwise)
+                                rbofq = DrawDataType3D.Clockwise;
                             else
-                                m_SurfaceFaceWinding = SurfaceFaceWinding.CounterClockwise;
+                                rbofq = DrawDataType3D.CounterClockwise;
 
                             // The unlit mesh reference is dropped here, so the assignment below
                             // stores the mesh as m_litSurfaceMesh.
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         float[] tempfloatColumnValuesToRenderY = new float[sizeX];
                         for (int i = 0; i < sizeX; i++)
                             tempfloatColumnValuesToRenderY[i] = m_axisY.GetInfoPosition(m_data[i, sizeXm2].Y, view3D.m_dimensions.m_dHeight);
-                        rdEngine.InsertRowsBackAndPrepare(mesh, sizeX, sizeZ, maxZarrayLen, m_bSuppressLighting, reverseWinding, sizeXm2, tempfloatColumnValuesToRenderY, ref m_floatColumnValuesToRenderY);
+                        rdEngine.InsertRowBackAndScrollToSurfaceGrid3DTriangleDrawData(mesh, sizeX, sizeZ, maxZarrayLen, m_bSuppressLighting, reverseWinding, sizeXm2, tempfloatColumnValuesToRenderY, ref m_floatColumnValuesToRenderY);
                     }
                 }
                 // The possibly replaced mesh is written back into the field that is still set.
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
 
             // The mesh was updated in place, so no bitmap rebuild is requested.
-            m_bForceRecreateSeriesBitmap = false;
+            m_bIsDrawDataDirty = false;
             m_renderer2.Invalidate();
             return SurfaceGridInsertResult.OK;
         }
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// <summary>
         /// If range of data is modified, this will recalculate the X-values to match the range!
         /// </summary>
-        internal override void UpdateSeriesRenderingIfNeeded()
+        internal override void RebuildDrawData()
         {
             // Recalculating here covers scrolls, which shift X/Z along with Y, before the base
             // class builds rendering data.
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // Cleared after CalcRange so that GetPointInfo switches back to the stored
             // coordinates.
             m_bRangeChanged = false;
-            base.UpdateSeriesRenderingIfNeeded();
+            base.RebuildDrawData();
         }
 
 
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return false;
         }
 
-        internal override string GetTitle()
+        internal override string GetTitleText()
         {
             return m_title == null ? "" : m_title.m_strTitleText;
         }
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             instance.m_bLightedSurfaceSideTop = newValue;
-            instance.RaisePropertyChangedEvent(RefreshTargets.InvalidateViews, null);
+            instance.InvalidateChart(RefreshTargets.InvalidateViews, null);
         }
         #endregion LightedSurface
 
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             instance.m_dContourLineWidth = newValue;
             // Width changes affect bitmap-filled contour rendering, so that bitmap is invalidated.
             instance.InvalidateBitmapFillRendering();
-            instance.RaisePropertyChangedEvent(RefreshTargets.InvalidateViews, null);
+            instance.InvalidateChart(RefreshTargets.InvalidateViews, null);
         }
         #endregion ContourLineWidth
 
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             instance.InvalidateBitmapFillRendering();
             // The contour type changes which geometry is built, so the data is rebuilt, not just
             // redrawn.
-            instance.RaisePropertyChangedEvent(RefreshTargets.RebuildData, null);
+            instance.InvalidateChart(RefreshTargets.RebuildData, null);
         }
         #endregion ContourLineType
 
@@ -931,7 +931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             instance.m_bDrawWireframeThrough = newValue;
-            instance.RaisePropertyChangedEvent(RefreshTargets.InvalidateViews, null);
+            instance.InvalidateChart(RefreshTargets.InvalidateViews, null);
         }
         #endregion DrawWireframeThrough
 
@@ -963,7 +963,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             instance.m_fillStyle = newValue;
             // Only the field changes here. No view refresh is requested.
-            instance.RaisePropertyChangedEvent(RefreshTargets.None, null);
+            instance.InvalidateChart(RefreshTargets.None, null);
         }
 
         #endregion region
@@ -995,7 +995,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             // ReplaceBitmapFill attaches the new fill to this series.
             instance.ReplaceBitmapFill(newValue);
-            instance.RaisePropertyChangedEvent(RefreshTargets.None, null);
+            instance.InvalidateChart(RefreshTargets.None, null);
         }
         #endregion BitmapFill
 
@@ -1162,8 +1162,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             sgs.m_wireframeType = newValue;
             // Switching to a type other than Wireframe also disables scrolling, which is only
             // allowed for Wireframe.
-            sgs.m_bForceRecreateSeriesBitmap = true;
-            sgs.RaisePropertyChangedEvent(RefreshTargets.RebuildData, null);
+            sgs.m_bIsDrawDataDirty = true;
+            sgs.InvalidateChart(RefreshTargets.RebuildData, null);
         }
         #endregion WireframeType
 
@@ -1197,7 +1197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             sgs.m_bSmoothShading = newValue;
             // Smooth shading toggles lighting availability, so the mesh is rebuilt as well as the
             // views redrawn.
-            sgs.RaisePropertyChangedEvent(RefreshTargets.RebuildData|RefreshTargets.InvalidateViews, null);
+            sgs.InvalidateChart(RefreshTargets.RebuildData|RefreshTargets.InvalidateViews, null);
         }
         #endregion SmoothShading        
         #endregion Series properties   

@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 			return true;
 		}
 
-		internal override string GetDescriptiveString()
+		internal override string GetDescriptionText()
 		{
 			if (m_title == null)
 				return "";

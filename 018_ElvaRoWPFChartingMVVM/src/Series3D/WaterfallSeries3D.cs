@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets boolean indicating weather source point colouring should be used.
         /// </summary>
         /// <returns></returns>
-        internal override bool AreSourcePointsUsed()
+        internal override bool surepeHasWireframeDotSourcePointColored()
         {
             if (m_wireframeStyle == WaterfallWireframeType.WireframeSourcePointColored)
                 return true;
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets boolean indicating weather palette can be used.
         /// </summary>
         /// <returns></returns>
-        internal override bool IsPaletteUsed()
+        internal override bool usesPaletteForContourLinesNonFast()
         {
             return m_contourLineStyle == WaterfallContourLineType.FastPalettedZones;
         }
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_chart.m_rd.UpdateGSSH4StaticPosBuffersWaterfallSeries3D(
                 ref m_staticSurfaceBuffer, ref m_staticWireframeBuffer, ref m_staticBaseBuffer,
                 (RenderingEngineBase.FillStyle)m_fillStyle, (RenderWireframeType)m_wireframeStyle,
-                AreWireframesUsed(), AreSourcePointsUsed(), m_lineStyleWireframe.m_colorFill.ToABGR(),
+                AreWireframesUsed(), AreSourcePointsUsed(), m_lineStyleWireframe.m_color.ToABGR(),
                 (float)m_lineStyleWireframe.m_dWidth, (RenderLinePattern)m_lineStyleWireframe.m_enumPattern, m_lineStyleWireframe.m_iPatternScale,
                 v3WireframeOffset, (MeshLineOptimization)m_lineStyleWireframe.m_enumLineOptimization,
                 iNumberOfStrips, iNumberOfMeshesX, ref _positionsOrg, ref _positionsBL, ref _posColor,
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Gets title of the series.
         /// </summary>
         /// <returns></returns>
-        internal override string GetTitle()
+        internal override string GetTitleText()
         {
             if (m_title == null) return "";
             return m_title.m_strTitleText;

@@ -181,8 +181,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// Default markers are 10 by 10 red circles with a black second color and no gradient.
 			// The series property is set last, so its callback sees an unchanged value.
 			this.m_pointStyle = new PointShapeStyle(this);
-			ChartTools.ConvertColor(ref this.m_pointStyle.m_color1, ColorRD.Red, ref this.m_pointStyle.m_color1UI);
-			ChartTools.ConvertColor(ref this.m_pointStyle.m_color2, ColorRD.Black, ref this.m_pointStyle.m_color2UI);
+			ChartTools.ConvertColor(ref this.m_pointStyle.m_color1RD, ColorRD.Red, ref this.m_pointStyle.m_color1UI);
+			ChartTools.ConvertColor(ref this.m_pointStyle.m_color2RD, ColorRD.Black, ref this.m_pointStyle.m_color2UI);
 
 			this.m_pointStyle.m_enumLinearGradientDirection = Direction.None;
 			this.m_pointStyle.m_enumShape = Shape.Circle;
@@ -190,8 +190,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			this.m_pointStyle.m_dHeight = 10;
 			this.m_pointStyle.m_dWidth = 10;
 
-			this.m_pointStyle.SetCurrentValue(PointShapeStyle.Color1Property, Tools.GetBrush(this.m_pointStyle.m_color1));
-			this.m_pointStyle.SetCurrentValue(PointShapeStyle.Color2Property, Tools.GetBrush(this.m_pointStyle.m_color2));
+			this.m_pointStyle.SetCurrentValue(PointShapeStyle.Color1Property, Tools.GetBrush(this.m_pointStyle.m_color1RD));
+			this.m_pointStyle.SetCurrentValue(PointShapeStyle.Color2Property, Tools.GetBrush(this.m_pointStyle.m_color2RD));
 			this.m_pointStyle.SetCurrentValue(PointShapeStyle.LinearGradientDirectionProperty, this.m_pointStyle.m_enumLinearGradientDirection);
 			this.m_pointStyle.SetCurrentValue(PointShapeStyle.ShapeProperty, this.m_pointStyle.m_enumShape);
 
@@ -366,9 +366,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// with the volatile buffers.
 			this.m_bLegendBoxUpdateNeeded = true;
 
-			DrawData.FreeDrawData(ref this.m_pxBufferAreaSeriesArea);
-			DrawData.FreeDrawData(ref this.m_pxBufferLines);
-			DrawData.FreeDrawData(ref this.m_pxBufferPoints);
+			DrawData.DisposeAndNull(ref this.m_pxBufferAreaSeriesArea);
+			DrawData.DisposeAndNull(ref this.m_pxBufferLines);
+			DrawData.DisposeAndNull(ref this.m_pxBufferPoints);
 			FreeVolatileData();
 		}
 
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// the drawn buffers.
 			if (useDIP)
 			{
-				UserInteractiveObject.ConvertDIPToDrawing(ref x, ref y);
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 			}
 
 			// For polar series clipped at the inner circle, a point inside the hollow centre is
@@ -422,11 +422,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// Points are tested first, then the line, then the area fill, and the first buffer
 			// that contains the point wins. Each part is tested only while it is shown, and the
 			// area buffer only for AreaSeriesPolar.
-			if (this.m_bPointsVisible && this.m_chart.m_rd.HasPointInPolygon(this.m_pxBufferPoints, x, y))
+			if (this.m_bPointsVisible && this.m_chart.m_rd.IsMouseOverDrawData(this.m_pxBufferPoints, x, y))
 				return true;
-			if (this.m_bLineVisible && this.m_chart.m_rd.HasPointInPolygon(this.m_pxBufferLines, x, y))
+			if (this.m_bLineVisible && this.m_chart.m_rd.IsMouseOverDrawData(this.m_pxBufferLines, x, y))
 				return true;
-			if (((this as AreaSeriesPolar) != null) && this.m_chart.m_rd.HasPointInPolygon(this.m_pxBufferAreaSeriesArea, x, y))
+			if (((this as AreaSeriesPolar) != null) && this.m_chart.m_rd.IsMouseOverDrawData(this.m_pxBufferAreaSeriesArea, x, y))
 				return true;
 			return false;
 		}
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		/// </summary>
 		internal override void ChildPropertyChanged(object sender, object subSender, uint invalidateFlags, string strDescription)
 		{
-			if (this.m_ownerView != null)
+			if (this.m_owner != null)
 			{
 				// Point style, line style, color style and palette changes all add 32 and 64; an
 				// axis title adds only 2.
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		{
 			get
 			{
-				return this.m_ownerView as ViewRoundBase;
+				return this.m_owner as ViewRoundBase;
 			}
 		}
 
@@ -907,7 +907,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 
 			// If the new view is already the owner, setOwner runs again to pass ownership on to
 			// the children. Any other value only sends a plain notification.
-			if ((s.m_ownerView == value) && (value != null))
+			if ((s.m_owner == value) && (value != null))
 			{
 				s.SetSubNodeOwners(value);
 			}

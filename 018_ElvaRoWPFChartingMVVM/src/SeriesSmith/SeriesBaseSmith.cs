@@ -9,6 +9,7 @@ using ns2 = ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 using System.ComponentModel;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
 {
@@ -30,13 +31,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
         }
         internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            IChartNodeInt old = m_ownerObject;
+            IChartNodeInt old = m_owner;
             // The old owner is saved before base.Events runs because that call may replace
             // m_ownerObject, and the comparison below detects that change.
             bool bEvents = base.SetSubNodeOwners(owner);
             // The view and axis are taken again when the owner changes or when no axis is known
             // yet, as happens after the parameterless constructor.
-            if (old != m_ownerObject || m_axisSmith == null)
+            if (old != m_owner || m_axisSmith == null)
             {
                 if (m_chart == null)
                 {
@@ -44,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 }
                 if (owner != null)
                 {
-                    ns.ViewSmith view = m_ownerObject as ns.ViewSmith;
+                    ns.ViewSmith view = m_owner as ns.ViewSmith;
                     // Only a ViewSmith can supply the Smith axis, so any other owner type is
                     // rejected and not left with a null axis.
                     if (view == null)
@@ -132,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                     // fill colours 50% toward the highlight colour; the border colour is left
                     // unmixed.
                     PenStyleRD pointHighlight = new PenStyleRD(m_pointStyle.m_enumShape, (float)(m_pointStyle.m_dWidth + 2), (float)(m_pointStyle.m_dHeight + 2),
-                        m_pointStyle.m_colorFill.PrivnMixColorsByPerc(colorTemp, 50).PrivToArgb(),
+                        m_pointStyle.m_color.PrivnMixColorsByPerc(colorTemp, 50).PrivToArgb(),
                         m_pointStyle.m_colorFillSecondary.PrivnMixColorsByPerc(colorTemp, 50).PrivToArgb(),
                         m_pointStyle.m_colorLineSeparator.PrivnMixColorsByPerc(colorTemp, 50).PrivToArgb(), m_pointStyle.m_colorBorder.PrivToArgb(),
                         (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle, (float)m_pointStyle.m_dBodyThickness);
@@ -261,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 else
                 {
                     int highlightDelta = 0;
-                    if (m_mouseHighlight != Highlight.Off)
+                    if (m_mouseHighlight != Highlight.None)
                         highlightDelta = 2;
                     for (int i = 0; i < m_iPointCount; i++)
                     {
@@ -279,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                             result = new PointDouble3D(points[i].m_Img, points[i].m_Real, double.NaN);
                             // The distance is always zero, because nearestCoord was just set to
                             // the mouse position.
-                            distanceMin = MathRoutines.PrivnGetDistance(mouseCoord, nearestCoord);
+                            distanceMin = MathRoutines.RelativeDistanceOfPoints(mouseCoord, nearestCoord);
                             index = i;
                             bNearestSolved = true;
                         }
@@ -296,8 +297,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                     {
                         PointFloat pt0 = m_PreCalculatedPF[i];
                         PointFloat pt1 = m_PreCalculatedPF[i + 1];
-                        float distanceP0 = MathRoutines.PrivnGetDistance(pt0, mouseCoord);
-                        float distanceP1 = MathRoutines.PrivnGetDistance(pt1, mouseCoord);
+                        float distanceP0 = MathRoutines.RelativeDistanceOfPoints(pt0, mouseCoord);
+                        float distanceP1 = MathRoutines.RelativeDistanceOfPoints(pt1, mouseCoord);
                         if (distanceP0 <= distanceMin)
                         {
                             distanceMin = distanceP0;
@@ -335,8 +336,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                                     continue;
                                 }
                             }
-                            var d0 = MathRoutines.PrivnGetDistance(pt0, mouseCoord);
-                            var d1 = MathRoutines.PrivnGetDistance(pt1, mouseCoord);
+                            var d0 = MathRoutines.RelativeDistanceOfPoints(pt0, mouseCoord);
+                            var d1 = MathRoutines.RelativeDistanceOfPoints(pt1, mouseCoord);
                             if (d0 <= distanceMin)
                             {
                                 distanceMin = d0;
@@ -356,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             // the axis, with the point index stored as the third component.
             if (distanceMin < float.MaxValue)
             {
-                PointSmith pointSmith = m_axisSmith.CoordToValue(nearestCoord.PrivTo2DUND(), false);
+                PointSmith pointSmith = m_axisSmith.CoordToValue(nearestCoord.ToPointFloat_Internal(), false);
                 result = new PointDouble3D(pointSmith.RealValue, pointSmith.ImgValue, index);
             }
             return result;

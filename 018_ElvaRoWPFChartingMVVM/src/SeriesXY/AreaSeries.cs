@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_pointStyleHigh = newStyle;
             if (m_pointStyleHigh != null)
             {
-                m_pointStyleHigh.ysrit(this);
+                m_pointStyleHigh.SetSubNodeOwners(this);
             }
             else
             {
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return nvjrc;
             }
 
-            lock (nvkeb)
+            lock (m_lockPointsChanged)
             {
                 // Expand storage size, if needed.
                 if (sendEvent && nvjrc + val.Length > m_points.Length)
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Y is stored as YHigh, the field GetPoint, Points and SaveToCSV read back.
                 for (int i = nvjrc, n = val.Length; i < nvjrc + n; i++)
                 {
-                    m_points[i] = HighLowSeriesPoint.eudvc(val[i - nvjrc], 0);
+                    m_points[i] = HighLowSeriesPoint.FromAreaSeriesPoint(val[i - nvjrc], 0);
                 }
 
                 nvjrc += val.Length;
@@ -191,10 +191,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
 
                 bool scrollCorrect = false;
-                if (nvjeq != null && nvjfz != null)
+                if (nvjeq != null && m_axisX != null)
                 {
-                    scrollCorrect = nvjfz.m_enumScrollMode == XAxisScrollMode.Sweeping
-                               && nvjfz.m_dScrollPos > nvjfz.m_dMaximum;
+                    scrollCorrect = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
+                               && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
                 }
                 // The first change flag is cleared only in sweeping scroll mode with the scroll
                 // position past the axis maximum; the second is always set.
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             point = new AreaSeriesPoint();
             if (index >= 0 && index < nvjrc)
             {
-                point = AreaSeriesPoint.xvyfh(m_points[index]);
+                point = AreaSeriesPoint.FromHighLowPoint(m_points[index]);
                 return true;
             }
             return false;
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             bool bRet = false;
 
-            ChartTools.cyjen(file);
+            ChartTools.TryDelete(file);
             using (StreamWriter fs = File.CreateText(file))
             {
                 if (m_points != null)
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     for (int i = 0; i < nvjrc; i++)
                     {
                         pt = m_points[i];
-                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.cyjds(pt.X, cRest), ChartTools.cyjds(pt.YHigh, cRest));
+                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.DoubleValueToLineCSV(pt.X, cRest), ChartTools.DoubleValueToLineCSV(pt.YHigh, cRest));
                         fs.WriteLine(line);
                     }
                 }

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12447), gtbbp.ljpln(12516));
+                    throw new ObjectDisposedException(StringTable.Get(12447), StringTable.Get(12516));
                 }
                 return m_dOffset;
             }
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12490), (gtbbp.ljpln(12346)));
+                    throw new ObjectDisposedException(StringTable.Get(12490), (StringTable.Get(12346)));
                 }
                 m_dOffset = value;
                 yyekb(this, this, 0u, "");
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12312), gtbbp.ljpln(12402));
+                    throw new ObjectDisposedException(StringTable.Get(12312), StringTable.Get(12402));
                 }
                 return m_listSeriesEventMarkers;
             }
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12383), gtbbp.ljpln(13216));
+                    throw new ObjectDisposedException(StringTable.Get(12383), StringTable.Get(13216));
                 }
                 // The outgoing markers are disposed before replacing the list. A null assignment
                 // is stored as an empty list, so the field is never left null.
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(13303), gtbbp.ljpln(13248));
+                    throw new ObjectDisposedException(StringTable.Get(13303), StringTable.Get(13248));
                 }
                 return m_iScrollModePointsKeepLevel;
             }
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(13076), gtbbp.ljpln(13060));
+                    throw new ObjectDisposedException(StringTable.Get(13076), StringTable.Get(13060));
                 }
                 // Clamps the keep level to 1..100.
                 ChartTools.whyoe<int>(1, 100, ref value, ref value);
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(10736), gtbbp.ljpln(10718));
+                throw new ObjectDisposedException(StringTable.Get(10736), StringTable.Get(10718));
             }
             m_bRefreshAllDDFromBlocks = true;
             base.InvalidateData();
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(10539), gtbbp.ljpln(10502));
+                throw new ObjectDisposedException(StringTable.Get(10539), StringTable.Get(10502));
             }
             if (m_axisX == null || m_axisY == null || m_iActualPointCount < 1)
             {
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     segmentIndex = m_axisX.xqrmz(x);
                 }
-                List<gtayw> listSegmentsX = (segmentIndex == 0) ? m_axisX.navbq.yxkhn : m_axisX.navbq.yxkho;
+                List<gtayw> listSegmentsX = (segmentIndex == 0) ? m_axisX.m_drawingSettings.yxkhn : m_axisX.m_drawingSettings.yxkho;
                 gtayw axisSegmentX = null;
                 for (int nn = 0; nn < listSegmentsX.Count; nn++)
                 {
@@ -297,8 +297,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double dVal2 = ptMax.X;
                 float dX = m_axisX.xqrne(dVal, false, axisSegmentX);
                 float dX2 = m_axisX.xqrne(dVal2, false, axisSegmentX);
-                float dBottom = m_axisY.faozf(ptMin.Y + m_dOffset);
-                float dBottom2 = m_axisY.faozf(ptMax.Y + m_dOffset);
+                float dBottom = m_axisY.ValueToCoordNonDPI(ptMin.Y + m_dOffset);
+                float dBottom2 = m_axisY.ValueToCoordNonDPI(ptMax.Y + m_dOffset);
                 LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
                 result.SolveStatus = LineSeriesSolveStatus.OK;
                 result.PointCount = 1;
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(10294), gtbbp.ljpln(10278));
+                throw new ObjectDisposedException(StringTable.Get(10294), StringTable.Get(10278));
             }
             if (useDIP)
             {
@@ -341,17 +341,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_axisX.CoordToValue(x, out dVal, false, useDIP))
                 {
-                    m_axisX.CoordsToValues(new int[]{ (int)m_axisX.navbu.oqoit.Left,
-                        (int)m_axisX.navbu.oqoit.Right }, out double[] hitVals, false);
+                    m_axisX.CoordsToValues(new int[]{ (int)m_axisX.m_activeAxisRange.DrawRectangle.Left,
+                        (int)m_axisX.m_activeAxisRange.DrawRectangle.Right }, out double[] hitVals, false);
                     // Converts the pixel tolerance to axis units: units per pixel of the axis
                     // times half of (width + 2).
                     double dCompensate = (hitVals[1] - hitVals[0]) /
-                        m_axisX.navbu.oqoit.Width * (m_dLineWidth + 2) / 2;
+                        m_axisX.m_activeAxisRange.DrawRectangle.Width * (m_dLineWidth + 2) / 2;
                     if (dVal < mjlpm() - dCompensate)
                     {
                         return false;
                     }
-                    if (uwnwb(m_iActualPointCount - 1) + dCompensate < dVal)
+                    if (GetSeriesXFromIndex(m_iActualPointCount - 1) + dCompensate < dVal)
                     {
                         return false;
                     }
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(11479), gtbbp.ljpln(11467));
+                    throw new ObjectDisposedException(StringTable.Get(11479), StringTable.Get(11467));
                 }
                 return m_dLineWidth;
             }
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(11307), (gtbbp.ljpln(11291)));
+                    throw new ObjectDisposedException(StringTable.Get(11307), (StringTable.Get(11291)));
                 }
                 // Widths below one pixel are raised to one.
                 if (value < 1)
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(11387), gtbbp.ljpln(12278));
+                    throw new ObjectDisposedException(StringTable.Get(11387), StringTable.Get(12278));
                 }
                 return m_colorRef;
             }
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12246), gtbbp.ljpln(12230));
+                    throw new ObjectDisposedException(StringTable.Get(12246), StringTable.Get(12230));
                 }
                 m_colorRef = value;
                 m_color = gtawl.cwndp(m_colorRef);
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12070), gtbbp.ljpln(12041));
+                    throw new ObjectDisposedException(StringTable.Get(12070), StringTable.Get(12041));
                 }
                 return m_title;
             }
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (dwjyf)
                 {
-                    throw new ObjectDisposedException(gtbbp.ljpln(12137), gtbbp.ljpln(12479));
+                    throw new ObjectDisposedException(StringTable.Get(12137), StringTable.Get(12479));
                 }
                 inhvy(value);
                 yyekb(this, this, 0u, "");
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal override PointDouble2D GetDataPoint(int index)
         {
             PointDouble2D pt;
-            if (0 <= index && index < whdff() && TryGetPoint(index, out pt))
+            if (0 <= index && index < GetPointCount() && TryGetPoint(index, out pt))
             {
                 return pt;
             }
@@ -829,11 +829,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         internal virtual double mjlpm()
         {
-            return uwnwb(0);
+            return GetSeriesXFromIndex(0);
         }
         internal virtual double inhxa()
         {
-            return uwnwb(m_iActualPointCount - 1);
+            return GetSeriesXFromIndex(m_iActualPointCount - 1);
         }
         internal virtual bool TryGetPoint(int index, out PointDouble2D point)
         {
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (nauby)
                 {
-                    throw new Exception(gtbbp.ljpln(11172) + nauct);
+                    throw new Exception(StringTable.Get(11172) + nauct);
                 }
                 if (m_iActualPointCount <= index)
                 {
@@ -859,12 +859,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual int GetBlockLength(int blockIndex)
         {
-            throw new NotSupportedException(gtbbp.ljpln(11058));
+            throw new NotSupportedException(StringTable.Get(11058));
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual double GetBlockY(int blockIndex, int indexInBlock)
         {
-            throw new NotSupportedException(gtbbp.ljpln(11010));
+            throw new NotSupportedException(StringTable.Get(11010));
         }
         /// <summary>
         /// Clip-space scale per X unit: the plot-to-view width ratio over the X range, doubled
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         internal virtual PointDouble2D GetBlockPoint(int blockIndex, int indexInBlock)
         {
-            throw new NotSupportedException(gtbbp.ljpln(11114));
+            throw new NotSupportedException(StringTable.Get(11114));
         }
         public virtual bool GetXMinMax(out double xMin, out double xMax)
         {
@@ -1040,7 +1040,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         int firstIndex = FindBlockForX(minX, out var blockIndex, out var indexInBlock);
                         // If the first visible sample is older than the oldest bin, the bins no
                         // longer cover the view and must be rebuilt.
-                        if (uwnwb(firstIndex) < naubl[m_iBinStartIndexForAllData, BIN_X0])
+                        if (GetSeriesXFromIndex(firstIndex) < naubl[m_iBinStartIndexForAllData, BIN_X0])
                         {
                             bForceRefresh = (refreshLevel == 0);
                         }
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             if (!m_axisX.navbp && !nauco && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = FindBlockForX(maxX, out blockIndex, out indexInBlock);
-                                double dLastX = uwnwb(lastIndex);
+                                double dLastX = GetSeriesXFromIndex(lastIndex);
                                 if (naubl[m_iBinIndexActive, BIN_Y0] < dLastX)
                                 {
                                     bForceRefresh = (refreshLevel == 0);
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             naubu = m_chart.lmtct - m_chart.m_viewXY.m_iMarginRight;
                         }
                     }
-                    uwnwb(n);
+                    GetSeriesXFromIndex(n);
                     int begin = n, end = n, length = m_aBinPoints.GetLength(0) - 1, nComputed = m_iBinIndexActive;
                     // Resuming: if every sample is already binned, nothing is added. If the last
                     // bin was complete, a new bin is opened at the next slot, wrapping to zero and
@@ -1264,7 +1264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (nauby)
                 {
-                    throw new Exception(gtbbp.ljpln(10893) + nauct);
+                    throw new Exception(StringTable.Get(10893) + nauct);
                 }
                 if (refreshLevel == 0)
                 {
@@ -1305,7 +1305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal virtual void uwnvs(double minX, double maxX, int refreshLevel,
             int renderPass, ref ColorRD[] colors, ref float[][] transforms, ref double[][,] bins,
             ref float[][][] data, ref float[][][,] data2, ref double[][][,] data3,
-            int graphWidth, bool reversedY, gtatg renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
+            int graphWidth, bool reversedY, MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
             naubc = false;
             if (m_chart == null || m_chart.m_viewXY == null || m_axisX == null || m_axisY == null)
@@ -1368,30 +1368,30 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (nauch)
             {
                 bins[seriesIndex] = m_aBinPoints;
-                renderData.npywh[seriesIndex] = false;
-                renderData.npyvz[seriesIndex] = m_iBinCountToRender * 2;
-                renderData.npywi[seriesIndex] = false;
-                renderData.npywd[seriesIndex] = m_iBinStartIndexForAllData;
-                renderData.npywe[seriesIndex] = m_iBinStartIndexForAllData;
-                renderData.npywf[seriesIndex] = m_iBinIndexActive;
-                renderData.npyvx[seriesIndex, 0] = ((m_aBinPoints != null) ? m_aBinPoints[m_iBinStartIndexForAllData, 0] : minX);
-                renderData.npywm[seriesIndex] = 0;
-                renderData.npywl[seriesIndex] = renderData.npyvz[seriesIndex];
-                renderData.npywn = true;
+                renderData.IsSingleFloat[seriesIndex] = false;
+                renderData.PointCount[seriesIndex] = m_iBinCountToRender * 2;
+                renderData.IsSingleFloat[seriesIndex] = false;
+                renderData.AllStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.NewStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.NewEndIndex[seriesIndex] = m_iBinIndexActive;
+                renderData.AxisMin[seriesIndex, 0] = ((m_aBinPoints != null) ? m_aBinPoints[m_iBinStartIndexForAllData, 0] : minX);
+                renderData.RenderIndex[seriesIndex] = 0;
+                renderData.RenderCount[seriesIndex] = renderData.PointCount[seriesIndex];
+                renderData.RequireRefresh = true;
             }
             else
             {
                 bins[seriesIndex] = null;
-                renderData.npywh[seriesIndex] = (this is SampleDataBlockSeries);
-                renderData.npyvz[seriesIndex] = m_iActualPointCount;
-                renderData.npywi[seriesIndex] = grabVisible;
-                renderData.npywd[seriesIndex] = nauaw;
-                renderData.npywe[seriesIndex] = m_iFirstNewBlockIndex;
-                renderData.npywf[seriesIndex] = nauav;
-                renderData.npyvx[seriesIndex, 0] = minX;
-                renderData.npywm[seriesIndex] = nauax;
-                renderData.npywl[seriesIndex] = nauaz;
-                renderData.npywn = m_bRefreshAllDDFromBlocks;
+                renderData.IsSingleFloat[seriesIndex] = (this is SampleDataBlockSeries);
+                renderData.PointCount[seriesIndex] = m_iActualPointCount;
+                renderData.IsSingleFloat[seriesIndex] = grabVisible;
+                renderData.AllStartIndex[seriesIndex] = nauaw;
+                renderData.NewStartIndex[seriesIndex] = m_iFirstNewBlockIndex;
+                renderData.NewEndIndex[seriesIndex] = nauav;
+                renderData.AxisMin[seriesIndex, 0] = minX;
+                renderData.RenderIndex[seriesIndex] = nauax;
+                renderData.RenderCount[seriesIndex] = nauaz;
+                renderData.RequireRefresh = m_bRefreshAllDDFromBlocks;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
                 // sends new samples.
@@ -1400,28 +1400,28 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 nauco = false;
                 naubc = true;
             }
-            renderData.npyvx[seriesIndex, 1] = m_axisY.m_dMinimum;
-            renderData.npyvy[seriesIndex, 0] = nauce;
-            renderData.npyvy[seriesIndex, 1] = naucf;
+            renderData.AxisMin[seriesIndex, 1] = m_axisY.m_dMinimum;
+            renderData.AxisFactor[seriesIndex, 0] = nauce;
+            renderData.AxisFactor[seriesIndex, 1] = naucf;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
             // units, otherwise they are scaled to pixels relative to the offset.
             if (m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
             {
-                if (renderData.npywh[seriesIndex])
+                if (renderData.IsSingleFloat[seriesIndex])
                 {
-                    renderData.npyvw[seriesIndex, 0] = m_axisY.m_dMinimum;
-                    renderData.npyvw[seriesIndex, 1] = m_axisY.m_dMaximum;
+                    renderData.YAxisMinMax[seriesIndex, 0] = m_axisY.m_dMinimum;
+                    renderData.YAxisMinMax[seriesIndex, 1] = m_axisY.m_dMaximum;
                     return;
                 }
-                renderData.npyvw[seriesIndex, 0] = -m_dOffset * naucf;
-                renderData.npyvw[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
+                renderData.YAxisMinMax[seriesIndex, 0] = -m_dOffset * naucf;
+                renderData.YAxisMinMax[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
                 return;
             }
             else
             {
                 // Without clamping the limits are the full double range so nothing is cut.
-                renderData.npyvw[seriesIndex, 0] = Double.MinValue;
-                renderData.npyvw[seriesIndex, 1] = Double.MaxValue;
+                renderData.YAxisMinMax[seriesIndex, 0] = Double.MinValue;
+                renderData.YAxisMinMax[seriesIndex, 1] = Double.MaxValue;
             }
         }
         /// <summary>
@@ -1613,7 +1613,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(11732), gtbbp.ljpln(11536));
+                throw new ObjectDisposedException(StringTable.Get(11732), StringTable.Get(11536));
             }
             nearestIndex = -1;
             nearestSampleXValue = 0;
@@ -1638,7 +1638,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (dwjyf)
             {
-                throw new ObjectDisposedException(gtbbp.ljpln(11626), gtbbp.ljpln(11612));
+                throw new ObjectDisposedException(StringTable.Get(11626), StringTable.Get(11612));
             }
             inhxt();
             yyekb(this, this, 0u, "");
@@ -1654,9 +1654,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (nauby)
                 {
-                    throw new Exception(gtbbp.ljpln(11426));
+                    throw new Exception(StringTable.Get(11426));
                 }
-                inhwl(gtbbp.ljpln(11495), true);
+                inhwl(StringTable.Get(11495), true);
                 m_iActualPointCount = 0;
                 m_iBinIndexActive = -1;
                 m_iBinStartIndexForAllData = 0;
@@ -1677,13 +1677,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     CreateBlockStorage();
                 }
-                inhwl(gtbbp.ljpln(11495), false);
+                inhwl(StringTable.Get(11495), false);
             }
             naucn[0] = true;
             naucn[1] = true;
             FreeDrawData(reset);
         }
-        internal override long opkac()
+        internal override long GetPointCountLong()
         {
             return m_iActualPointCount;
         }
@@ -1702,7 +1702,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 heightCoord = 1;
             }
-            scaleY = 2 / m_chart.lmtcs;
+            scaleY = 2 / m_chart.m_iClientSizeH;
             float dBottomStay = coordinateMin;
             if (m_axisY.m_bReversed)
             {
@@ -1712,7 +1712,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / m_chart.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
+            offsetY = 1 - (dBottomStay) / m_chart.m_iClientSizeH * 2 + (float)(m_dOffset * naucf * scaleY);
         }
 
         /// <summary>
@@ -1748,7 +1748,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 if (0 < nauaz)
                 {
-                    double firstX = uwnwb(min);
+                    double firstX = GetSeriesXFromIndex(min);
                     float yReference = m_chart.lmtkp;
                     if (reversedY)
                     {
@@ -1785,11 +1785,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
         #region --- Internal ---
-        internal override ColorRD whdfd()
+        internal override ColorRD GetTitleTextColor()
         {
             if (m_title == null)
             {
-                return base.whdfd();
+                return base.GetTitleTextColor();
             }
             else
             {
@@ -1809,7 +1809,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        internal override ColorRD ycqvl()
+        internal override ColorRD GetDataCursorLabelColor()
         {
             return m_color;
         }
@@ -1828,7 +1828,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int nLastCA = m_aSampleIndex[blockIndex];
             for (int i = startIndex + 1; i < m_iActualPointCount; i++)
             {
-                double dX = uwnwb(i);
+                double dX = GetSeriesXFromIndex(i);
                 if (dX < minX)
                 {
                     continue;
@@ -2123,7 +2123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float segmentHeight;
             this.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
             RectangleRD area = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true).oqoit;
-            bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.NoClamping;
+            bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.None;
             if (bClampY)
             {
                 area.Y = segmentTop;
@@ -2141,12 +2141,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     pt.Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.nihqp(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
-                    if (!area.cqfcy(ptCoordDataPoint))
+                    if (!area.Contains(ptCoordDataPoint))
                     {
                         i += 1;
                         continue;
                     }
-                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.RelativeDistanceOfPoints(ptCoordDataPoint, cursorPoint);
                     if (dist < minDistance)
                     {
                         minDistance = dist;
@@ -2171,12 +2171,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     var pt = this.uqrxl(iBack);
                     pt.m_Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
-                    if (!area.cqfcy(ptCoordDataPoint))
+                    if (!area.Contains(ptCoordDataPoint))
                     {
                         iBack -= 1;
                         continue;
                     }
-                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.RelativeDistanceOfPoints(ptCoordDataPoint, cursorPoint);
                     if (dist < minDistance)
                     {
                         minDistance = dist;
@@ -2252,7 +2252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     y1Value = pair.Y + m_dOffset;
                 }
                 float x1 = this.m_axisX.xqrne(x1Value, false, valueRange);
-                float y1 = m_axisY.faozf(y1Value);
+                float y1 = m_axisY.ValueToCoordNonDPI(y1Value);
                 if (index == lastIndex)
                 {
                     result.X = x1Value;
@@ -2289,7 +2289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             break;
                         }
                         float x2 = this.m_axisX.xqrne(x2Value, false, valueRange);
-                        float y2 = this.m_axisY.faozf(y2Value);
+                        float y2 = this.m_axisY.ValueToCoordNonDPI(y2Value);
                         if (bReversed ? (x2 <= x && x <= x1) : (x1 <= x && x <= x2))
                         {
                             if (x1Value == xValue) // on data point

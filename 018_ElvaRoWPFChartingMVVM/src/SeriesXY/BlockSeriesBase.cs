@@ -5,6 +5,7 @@ using System.Windows;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using ElvaRo.RenderingEngine;
 using RD = ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
@@ -130,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                 }
             }
-            SetLastPointIndexes();
+            UpdatePointCountBindableProperty();
         }
 
         /// <summary>
@@ -158,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Frees allocated resources used in drawing.
         /// </summary>
-        internal override void FreeCachedResources()
+        internal override void FreeLegendBoxIconData()
         {
             if (m_pointHistory != null)
             {
@@ -190,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // The rendering flag is cleared while the last position is read and then restored
                 // to its earlier value, so the caller's rendering state does not change.
                 m_bRenderingActive = false;
-                if (GetDataBlockLastPos(BlockCount() - 1, out pointTemp))
+                if (GetPointAtIndex(GetPointCount() - 1, out pointTemp))
                 {
                     m_stat.XMax = pointTemp.X;
                 }
@@ -250,10 +251,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             m_iStartBlockIndexForAllData = newStartBlock;
             // The last rendered block restarts at the new start block.
-            m_iLastBlock = m_iStartBlockIndexForAllData;
+            m_iFirstNewBlockIndex = m_iStartBlockIndexForAllData;
             m_iActualPointCount -= removedPointCount;
 
-            m_bReset = true;
+            m_bRefreshAllDDFromBlocks = true;
             m_stat.PointCount = m_iActualPointCount;
 
             // The buffer offset moves back by the removed points. If it falls below zero, -1 marks
@@ -274,10 +275,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             // Keep also other indexes synced...
-            m_iLastBlockStopX = m_iStartBlockIndexForAllData;
+            m_iStartBlockIndexForReader = m_iStartBlockIndexForAllData;
             // The X-stop tracking is reset to the new start block and its offset, which is 0 after
             // rebasing.
-            m_iLastBlockStopXindex = m_aSampleIndex[m_iLastBlockStopX];
+            m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
         }
 
         /// <summary>
@@ -290,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal int AddDataBlock(BLOCKDATATYPE block, bool updateAxisRange)
         {
             // Adding is not allowed when disposed.
-            if (m_bDisposed)
+            if (IsDisposed)
             {
                 // Adding is refused after disposal rather than writing into released arrays.
                 throw new ObjectDisposedException("BlockSeriesBase", "Tried to add new points after disposal.");
@@ -302,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Null or empty blocks are ignored, and the point count stays the same.
                 return m_iActualPointCount;
             }
-            lock (m_oPointCountLock)
+            lock (m_lockDataPoints)
             {
                 // Changing data while rendering is active is refused, because it would change
                 // counts that the renderer is reading.
@@ -365,20 +366,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     // The X-stop block is kept in step with the moved blocks in the same way as
                     // the end block.
-                    if (m_iLastBlockStopX < m_iStartBlockIndexForAllData)
+                    if (m_iStartBlockIndexForReader < m_iStartBlockIndexForAllData)
                     {
-                        m_iLastBlockStopX += m_iBlockCapacity - ciSampleBlocksInitCount;
-                        if (m_iBlockCapacity <= m_iLastBlockStopX)
+                        m_iStartBlockIndexForReader += m_iBlockCapacity - ciSampleBlocksInitCount;
+                        if (m_iBlockCapacity <= m_iStartBlockIndexForReader)
                         {
-                            m_iLastBlockStopX %= m_iBlockCapacity;
+                            m_iStartBlockIndexForReader %= m_iBlockCapacity;
                         }
                     }
-                    if ((m_iLastBlock < m_iStartBlockIndexForAllData) && (ciSampleBlocksInitCount < (m_iBlockCapacity - ciSampleBlocksInitCount)))
+                    if ((m_iFirstNewBlockIndex < m_iStartBlockIndexForAllData) && (ciSampleBlocksInitCount < (m_iBlockCapacity - ciSampleBlocksInitCount)))
                     {
-                        m_iLastBlock += m_iBlockCapacity - ciSampleBlocksInitCount;
-                        if (m_iBlockCapacity <= m_iLastBlock)
+                        m_iFirstNewBlockIndex += m_iBlockCapacity - ciSampleBlocksInitCount;
+                        if (m_iBlockCapacity <= m_iFirstNewBlockIndex)
                         {
-                            m_iLastBlock %= m_iBlockCapacity;
+                            m_iFirstNewBlockIndex %= m_iBlockCapacity;
                         }
                     }
                 }
@@ -416,17 +417,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // becomes the draw data maximum.
                 OnXrangeUpdated();
 
-                m_stateMod[0] = true;
-                m_stateMod[1] = true;
+                m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
+                m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
                 m_stateModAny = true;
 
                 // A redraw request is flagged only when the chart's fit view setting is 0, and
                 // only when the caller did not ask for an axis range update.
-                if (ChartHelpers.IsValid(m_chart, false) && m_chart.m_enumFitView == 0)
+                if (m_chart.IsValidRef(m_chart, false) && m_chart.m_enumFitView == 0)
                 {
                     m_bReql = !updateAxisRange;
                 }
-                SetLastPointIndexes();
+                UpdatePointCountBindableProperty();
                 TraceSection("blockadd1", false);
                 m_stat.Reset();
             }
@@ -434,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // The view notification is sent after the lock is released.
             if (updateAxisRange)
             {
-                NotifyViewUpdated(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
             return m_iActualPointCount;
         }
@@ -511,11 +512,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
 
-            if (m_bDisposed)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException("BlockSeriesBase", "Tried to remove points after removal.");
             }
-            lock (m_oPointCountLock)
+            lock (m_lockDataPoints)
             {
                 if (m_bRenderingActive)
                 {
@@ -590,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     OnDataRemoved(block, removedPointCount);
 
                     // Update last data x-stop position.
-                    if (0 <= m_iBufferOffsetStart && !FindPointBlock(m_iBufferOffsetStart, ref m_iLastBlockStopX, ref m_iLastBlockStopXindex, out dataStopX))
+                    if (0 <= m_iBufferOffsetStart && !FindPointBlock(m_iBufferOffsetStart, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dataStopX))
                     {
                         m_iBufferOffsetStart = -1;
                     }
@@ -606,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>Number of points in all blocks.</returns>
         public int ActualPointCount()
         {
-            if (m_bDisposed)
+            if (IsDisposed)
             {
                 throw new ObjectDisposedException("BlockSeriesBase", "Tried to access disposed object BlockSeriesBase.");
             }
@@ -663,13 +664,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Title device resources.
         /// </summary>
         [NonSerialized]
-        internal BitmapResource m_pTitle;
+        internal DrawData m_pTitle;
 
         /// <summary>
         /// Shadow of Title device resources.
         /// </summary>
         [NonSerialized]
-        internal BitmapResource m_pTitleShadow;
+        internal DrawData m_pTitleShadow;
 
         /// <summary>
         /// Precalced rect of the actual line position in device independent coordinates. Y position will be updated.
@@ -766,8 +767,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // free managed resources
 
-                BitmapResource.Release(m_pTitle);
-                BitmapResource.Release(m_pTitleShadow);
+                DrawData.Dispose(m_pTitle);
+                DrawData.Dispose(m_pTitleShadow);
 
                 m_lineStyle?.Dispose();
                 m_title?.Dispose();
@@ -805,17 +806,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_title.Dispose();
             }
-            m_title = new SeriesTitle((IChartNode)this, ChartDefaults.ConstantLineTitle);
+            m_title = new SeriesTitle((IChartNode)this, FontUsage.SeriesTitle);
             // The default title has no shadow, is aligned right and top, and is black. The
             // matching dependency properties are then set so they show the same state.
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_title.m_enumVertAlign = AlignmentVertical.Top;
-            ChartTools.AssignColor(ref m_title.m_colorRD, RD.ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, RD.ColorRD.Black, ref m_title.m_colorUI);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartHelpers.CalcColor(m_title.m_colorRD));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, m_chart.CalcColor(m_title.m_color));
             SetCurrentValue(TitleProperty, m_title);
         }
 
@@ -835,7 +836,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>ColorRD</returns>
         internal override RD.ColorRD GetLegendMarkerColor()
         {
-            return m_title.m_colorRD;
+            return m_title.m_color;
         }
 
         /// <summary>
@@ -857,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_bUpdateDIP = true;
             // The render color is derived again from the UI color after deserialization, and the
             // position is marked for recalculation.
-            m_title.m_colorRD = ChartHelpers.GetRDColor(m_title.m_colorUI);
+            m_title.m_color = m_chart.GetRDColor(m_title.m_colorUI);
         }
 
         /// <summary>
@@ -886,7 +887,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 bChanged |= m_title.SetSubNodeOwners(this);
             }
 
-            if (ChartHelpers.IsValid(m_chart, false))
+            if (m_chart.IsValidRef(m_chart, false))
             { // Attach to a chart.
                 // Axes not set directly are looked up by their stored index once a valid chart is
                 // available. A missing axis list leaves the axis null.
@@ -1011,7 +1012,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             m_title?.FreeDrawData();
 
-            BitmapResource.ReleaseObj(ref m_pTitle);
+            DrawData.DisposeAndNull(ref m_pTitle);
 
             // Clearing the half coordinate and setting the update flag forces the line position to
             // be recalculated at the next draw.
@@ -1023,10 +1024,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Used by AllowCache. Typically frees device dependent resources.
         /// </summary>
-        internal override void FreeCachedResources()
+        internal override void FreeLegendBoxIconData()
         {
-            BitmapResource.ReleaseObj(ref m_pTitleShadow);
-            base.FreeCachedResources();
+            DrawData.DisposeAndNull(ref m_pTitleShadow);
+            base.FreeLegendBoxIconData();
         }
 
         /// <summary>
@@ -1042,7 +1043,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Pixel coordinates are converted to DIP first, because m_rect is kept in DIP.
                 UserInteractiveObject.ConvertPixelDIP(ref x, ref y);
             }
-            return m_rect.ContainsBoundaryIncluded(x, y);
+            return m_rect.Contains(x, y);
         }
 
         /// <summary>
@@ -1075,27 +1076,27 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             // The base handler is always called with forced processing enabled, whatever this call
             // received.
-            bool bHandled = base.MouseInteractionSeriesRender(e, enumEvent, enumUpDown, true, showCursorIdle, ignoreThisZOrder);
+            bool bHandled = base.InteractiveDeviceStateChanged(e, enumEvent, enumUpDown, true, showCursorIdle, ignoreThisZOrder);
             // Check if interesting...
-            if (m_enumInteractionState == UserInteractiveObject.InteractionState.None && m_enumInteractionState_VisualizationActualTarget == UserInteractiveObject.InteractionState.None)
+            if (m_interactionState == UserInteractiveObject.InteractionState.None && m_enumPrevState == UserInteractiveObject.InteractionState.None)
             {
                 // Not interested.
                 return false;
             }
 
             // Mouse is being dragged when intention to drag was noticed?
-            if (m_bMouseMove && m_enumInteractionState == UserInteractiveObject.InteractionState.Selecting)
+            if (m_bMouseMove && m_interactionState == UserInteractiveObject.InteractionState.Selecting)
             {
                 // A drag starts only after the mouse moves more than 5 units from the press point,
                 // measured as the sum of the X and Y distances. Smaller moves stay as selection.
                 if (enumEvent == UserInteractiveDeviceEventType.Moved && (Math.Abs(m_iMouseStartX - m_iMouseX) + Math.Abs(m_iMouseStartY - m_iMouseY) > 5))
                 {   // Drag it up !!!
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.Drag;
+                    m_interactionState = UserInteractiveObject.InteractionState.Drag;
                     SetItemDragStartPosition();
                     bHandled = true;
                 }
             }
-            if (m_enumInteractionState == UserInteractiveObject.InteractionState.Drag)
+            if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
                 bHandled = true;
                 if (m_axisY != null)
@@ -1123,12 +1124,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         SetChartCursor(MouseCursors.Default);
                     }
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.IdleOver;
+                    m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
                     bHandled = true;
                 }
-                else if (m_enumInteractionState_VisualizationActualTarget != UserInteractiveObject.InteractionState.None && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
+                else if (m_enumPrevState != UserInteractiveObject.InteractionState.None && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.Release;
+                    m_interactionState = UserInteractiveObject.InteractionState.Release;
                     bHandled = true;
                 }
             }
@@ -1149,7 +1150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             System.Windows.Input.Cursor newcursor = MouseCursors.Default;
             // The split cursor is shown in any interaction state, but only when moving by the user
             // is allowed.
-            if (m_bUserInteraction && m_bMouseMove && m_enumInteractionState != UserInteractiveObject.InteractionState.None)
+            if (m_bUserInteraction && m_bMouseMove && m_interactionState != UserInteractiveObject.InteractionState.None)
             {
                 newcursor = MouseCursors.HSplit;
             }
@@ -1158,7 +1159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 newcursor = MouseCursors.Default;
             }
 
-            if (ChartHelpers.IsValid(m_chart, false) && m_chart.m_viewXY != null)
+            if (m_chart.IsValidRef(m_chart, false) && m_chart.m_viewXY != null)
             {
                 m_chart.m_viewXY.SetChartCursor(newcursor);    // Sets cursor of chart window.                
             }

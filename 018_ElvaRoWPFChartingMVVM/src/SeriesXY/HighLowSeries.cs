@@ -89,10 +89,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_title.m_fontRef.Dispose();
             }
-            m_title.m_oLockFont = LockFactory.CreateLock(LockKind.Font);
-            m_title.m_fontRef = ChartControl.CreateFontRef(m_title.m_oLockFont, m_title);
+            m_title.m_font = DefaultFonts.Create(FontUsage.HighLowSeriesTitle);
+            m_title.m_fontRef = ChartControl.CreateFontRef(m_title.m_font, m_title);
 
-            ChartTools.SetColorRD(ref m_title.m_colorRD, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 
             // These are changeble.
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
             m_title.SetCurrentValue(TitleBase.FontProperty, m_title.m_fontRef);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_title.m_colorRD));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_title.m_color));
 
             // Published only after all title fields and their dependency values are set.
             SetCurrentValue(TitleProperty, m_title); // Calls dependency object's SetCurrentValue.
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (value != null)
             {
-                value.HandleOwnerPropertyChanged(this);
+                value.SetSubNodeOwners(this);
             }
             else
             {
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (value != null)
             {
-                value.HandleOwnerPropertyChanged(this);
+                value.SetSubNodeOwners(this);
             }
             else
             {
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
 
-            lock (m_oLockPoints)
+            lock (m_lockPointsChanged)
             {
                 bool sweepingPastMaximum;
 
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </returns>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.FileExistsForCSVRead(file))
+            if (!ChartTools.FileExists(file))
                 return false;
 
             List<HighLowSeriesPoint> csvPoints = new List<HighLowSeriesPoint>();
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             Fill value = (Fill)e.NewValue;
             if (Object.ReferenceEquals(obj.m_fillReverse, value)) return;
             obj.SetReverseFill(value);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             LineStyle value = (LineStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_lineStyle, value)) return;
             ChartNode.SetMember(ref obj.m_lineStyle, value, obj, obj.CreateLineStyleHigh);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             LineStyle value = (LineStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_lineStyleLow, value)) return;
             obj.SetLineStyleLow(value);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             PointShapeStyle value = (PointShapeStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_pointStyleLow, value)) return;
             obj.SetPointStyleLow(value);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             PointShapeStyle value = (PointShapeStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_pointStyleHigh, value)) return;
             obj.SetPointStyleHigh(value);
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool value = (bool)e.NewValue;
             if (obj.m_bLineVisible == value) return;
             obj.m_bLineVisible = value;
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool value = (bool)e.NewValue;
             if (obj.m_bLineVisibleLow == value) return;
             obj.m_bLineVisibleLow = value;
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool value = (bool)e.NewValue;
             if (obj.m_bPointsVisibleLow == value) return;
             obj.m_bPointsVisibleLow = value;
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 
         /// <summary>
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool value = (bool)e.NewValue;
             if (obj.m_bPointsVisibleHigh == value) return;
             obj.m_bPointsVisibleHigh = value;
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
         #endregion
 
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 obj.HandlePointsChanged(newValue, false);
             }
             // Report a property change situation; but ensure the DirectX graphics have updated.
-            obj.HandlePropertyChanged(BufferSwapWaitTime, null);
+            obj.InvalidateChart(BufferSwapWaitTime, null);
         }
         #endregion
 
@@ -694,9 +694,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Refreshes the DrawData.
         /// </summary>
-        internal override void UpdateDrawData()
+        internal override void UpdateDPValuesOfData()
         {
-            base.UpdateDrawData();
+            base.UpdateDPValuesOfData();
 
             #region Update Dependency Properties
             // Publishes the internal buffer itself, spare slots included; PointsChanged recognises

@@ -15,6 +15,7 @@ using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
@@ -32,10 +33,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal bool                           m_bPixelRenderingChanged = false;
 
         [NonSerialized]
-        internal OpenGLTessellatorVBOIndices              m_vboIndices;
+        internal DrawData              m_vboIndices;
 
         [NonSerialized]
-        internal OpenGLTessellatorVBOIndices              m_vboIndicesSecondary;
+        internal DrawData              m_vboIndicesSecondary;
 
         [NonSerialized]
         internal OpenGLTessellatorIndexBufferBase              m_indexBuffer;
@@ -128,8 +129,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // remaining draw data and the indices are kept for reuse.
             if (bFreeIndices)
             {
-                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
-                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
+                DrawData.DisposeAndNull(ref m_vboIndices);
+                DrawData.DisposeAndNull(ref m_vboIndicesSecondary);
                 if (m_indexBuffer != null)
                 {
                     m_indexBuffer.Dispose();
@@ -142,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     m_indexBufferSecondary.Dispose();
                 }
-                ancnq = -1;
+                m_iLastTexture = -1;
             }
 
             base.FreeDrawData(bFreeIndices);
@@ -275,16 +276,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // Resetting ancnq to -1 here and in FreeDrawData and Dispose marks the index state
                 // as not built.
-                ancnq = -1;
+                m_iLastTexture = -1;
                 if (viewIndex == 0)
                 {
                     // free volumetric geometry
-                    OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
+                    DrawData.DisposeAndNull(ref m_vboIndices);
                 }
                 else
                 {
                     // free volumetric geometry
-                    OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
+                    DrawData.DisposeAndNull(ref m_vboIndicesSecondary);
                 }
 
                 // Grid point coordinates are not updated while pixel rendering is on, so they are
@@ -308,12 +309,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // cleared in every case.
             if (disposing)
             {
-                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
-                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
+                DrawData.DisposeAndNull(ref m_vboIndices);
+                DrawData.DisposeAndNull(ref m_vboIndicesSecondary);
             }
             m_vboIndices = null;
             m_vboIndicesSecondary = null;
-            ancnq = -1;
+            m_iLastTexture = -1;
 
             base.Dispose(disposing);
         }
@@ -764,7 +765,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // The cursor is moved into the coordinate frame of the chosen view part before any
             // screen comparisons.
-            ancos(viewPart, ref ptCursor);
+            GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(viewPart, ref ptCursor);
 
             RectangleRD     rc = viewPart.DrawRectangle;
 
@@ -774,7 +775,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool            revY = m_axisY.m_bReversed;
             // ancmk records whether the value is to be interpolated inside the cell rather than
             // taken at the grid point.
-            ancmk = !dataCursor.m_bSnapToNearestDataPoint;
+            m_bColorInterpolation = !dataCursor.m_bSnapToNearestDataPoint;
 
             if (m_bPixelRendering)
             {
@@ -887,10 +888,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 //
                 // visible part of the surface
                 //
-                float                   left = revX ? m_renderingPoints[iSizeX - 1][0].amsyz : m_renderingPoints[0][0].amsyz;
-                float                   right = revX ? m_renderingPoints[0][0].amsyz : m_renderingPoints[iSizeX - 1][0].amsyz;
-                float                   bottom = revY ? m_renderingPoints[0][0].amsza : m_renderingPoints[0][iSizeY - 1].amsza;
-                float                   top = revY ? m_renderingPoints[0][iSizeY - 1].amsza : m_renderingPoints[0][0].amsza;
+                float                   left = revX ? m_renderingPoints[iSizeX - 1][0].X : m_renderingPoints[0][0].X;
+                float                   right = revX ? m_renderingPoints[0][0].X : m_renderingPoints[iSizeX - 1][0].X;
+                float                   bottom = revY ? m_renderingPoints[0][0].Y : m_renderingPoints[0][iSizeY - 1].Y;
+                float                   top = revY ? m_renderingPoints[0][iSizeY - 1].Y : m_renderingPoints[0][0].Y;
 
                 // no chance for hits behind the picture
                 if ((left <= rc.X && right <= rc.X) || (rc.Right <= left && rc.Right <= right))
@@ -1114,7 +1115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // The switch flag is read by anbbk on the next rebuild to refresh grid point
             // coordinates.
-            intensitySeries.ancnp = true;
+            intensitySeries.m_bPixelDDNeedUpdate = true;
             intensitySeries.m_bPixelRendering = newValue;
             intensitySeries.m_bPixelRenderingChanged = true;
             intensitySeries.InvalidateChart((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);

@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetLineStyle(value);
-				Modified(this, this, (uint)ModifyFlags.Rebuild, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Rebuild, "");
 			}
 		}
 		///<Summary>
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				m_bPointsVisible = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<summary>
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetPointStyle(value);
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				m_pointsOptimization = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				m_bLineVisible = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<Summary>
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetTitle(value);
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					foreach (SeriesEventMarker em in m_listSeriesEventMarkers)
 					{
 						if (em != null)
-							em.Prepare(this);
+							em.SetSubNodeOwners(this);
 					}
 				}
 				else
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					m_listSeriesEventMarkers = new SeriesEventMarkerList();
 				}
 
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<summary>
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetPalette(value);
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
 		///<summary>
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				m_bUsePalette = value;
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set
 			{
 				SetDataBreaking(value);
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				OnPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
 		///<Summary>
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_lineStyle = ls;
 
 			if (m_lineStyle != null)
-				m_lineStyle.Prepare(this);
+				m_lineStyle.SetSubNodeOwners(this);
 			else
 				CreateLineStyle();
 		}
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_pointStyle = ps;
 
 			if (m_pointStyle != null)
-				m_pointStyle.Prepare(this);
+				m_pointStyle.SetSubNodeOwners(this);
 			else
 				CreatePointStyle();
 		}
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			
 			m_palette = palette;
 			if (m_palette != null)
-				m_palette.Prepare(this);
+				m_palette.SetSubNodeOwners(this);
 			else
 				CreatePalette();
 
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_dataBreaking = dataBreaking;
 
 			if (m_dataBreaking != null)
-				m_dataBreaking.Prepare(this);
+				m_dataBreaking.SetSubNodeOwners(this);
 			else
 				CreateDataBreaking();
 		}
@@ -701,11 +701,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_aLineAreaRects.DisposeAllAndClear();
 			m_aPointAreas.DisposeAllAndClear();
 			m_aPointAreaRects.DisposeAllAndClear();
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_highlightLineObject);
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_highlightPointObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightLineObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightPointObject);
 
 			if (m_pointStyle != null)
-				m_pointStyle.ClearDrawCache();
+				m_pointStyle.DeleteBitmaps();
 
 			m_dLastX = double.MinValue;
 			m_fScrollOffsetLine = 0f;
@@ -809,8 +809,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal override void ReleaseRenderObjects()
 		{
 			base.ReleaseRenderObjects();
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_lineObject);
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_pointsObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointsObject);
 		}
 
 		///<summary>
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				float vertSegmentTop, vertSegmentHeight;
 				m_axisY.GetGraphSegmentTopAndHeight(out vertSegmentTop, out vertSegmentHeight);
 				double tmpVertCoordCoef = (vertSegmentHeight) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
-				if (pointsType == PointsType.SeriesPoint)
+				if (pointsType == PointsType.Points)
 				{
 					for (int pi = 0; pi < pointCount; pi++)
 					{
@@ -884,21 +884,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			else
 			{
 				#region Highlight using exact coordinates
-				float fCoordX = m_axisX.ValueToCoord(x, true), fCoordY = m_axisY.ValueToCoordFloat(y);
+				float fCoordX = m_axisX.ValueToCoord(x, true), fCoordY = m_axisY.ValueToCoordNonDPI(y);
 				float curDY;
 				float fCurrDist2, fMinDist2 = float.MaxValue;
 				float fCenterXi = 0, fCenterYi = 0;
 				for (int pi = 0; pi < pointCount; pi++)
 				{
-					if (pointsType == PointsType.SeriesPoint)
+					if (pointsType == PointsType.Points)
 					{
 						fCenterXi = m_axisX.ValueToCoord(seriesPoints[pi].X, true);
-						fCenterYi = m_axisY.ValueToCoordFloat(seriesPoints[pi].Y);
+						fCenterYi = m_axisY.ValueToCoordNonDPI(seriesPoints[pi].Y);
 					}
 					else
 					{
 						fCenterXi = m_axisX.ValueToCoord(errorPoints[pi].X, true);
-						fCenterYi = m_axisY.ValueToCoordFloat(errorPoints[pi].Y);
+						fCenterYi = m_axisY.ValueToCoordNonDPI(errorPoints[pi].Y);
 					}
 					float dxi = fCenterXi - fCoordX;
 					curDY = fCenterYi - fCoordY;
@@ -915,7 +915,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (pointIndex >= 0)
 			{
 				#region Fill coords
-				if (pointsType == PointsType.SeriesPoint)
+				if (pointsType == PointsType.Points)
 				{
 					nearestX = seriesPoints[pointIndex].X;
 					nearestY = seriesPoints[pointIndex].Y;
@@ -1079,7 +1079,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		protected virtual void ItemListChanged(object sender, ListChangedEventArgs e)
 		{
-			Modified(this, sender, (uint)ModifyFlags.Misc, "");
+			OnPropertyChanged(this, sender, (uint)ModifyFlags.Misc, "");
 		}
 
 		/// <summary>
@@ -1101,34 +1101,34 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_lineStyle == null)
 				CreateLineStyle();
 			else
-				changed |= m_lineStyle.Prepare(this);
+				changed |= m_lineStyle.SetSubNodeOwners(this);
 
 			if (m_pointStyle == null)
 				CreatePointStyle();
 			else
-				changed |= m_pointStyle.Prepare(this);
+				changed |= m_pointStyle.SetSubNodeOwners(this);
 
 			if (m_title == null)
 				CreateTitle();
 			else
-				changed |= m_title.Prepare(this);
+				changed |= m_title.SetSubNodeOwners(this);
 
 			if (m_palette == null)
 				CreatePalette();
 			else
-				changed |= m_palette.Prepare(this);
+				changed |= m_palette.SetSubNodeOwners(this);
 
 			if (m_dataBreaking == null)
 				CreateDataBreaking();
 			else
-				changed |= m_dataBreaking.Prepare(this);
+				changed |= m_dataBreaking.SetSubNodeOwners(this);
 
 			if (m_listSeriesEventMarkers != null)
 			{
 				foreach (SeriesEventMarker em in m_listSeriesEventMarkers)
 				{
 					if (em != null)
-						changed |= em.Prepare(this);
+						changed |= em.SetSubNodeOwners(this);
 				}
 				// A change in the marker count also counts as changed, even when every marker
 				// reports no change of its own.
@@ -1232,7 +1232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		internal void CleanAffectedNeighbours(AxisX axis, double value)
 		{
-			float x = axis.ValueToCoordFloat(value, false, null);
+			float x = axis.ValueToCoordNonDPI(value, false, null);
 			if (m_listBlocksFirstSheet != null && 0 < m_listBlocksFirstSheet.Count)
 			{
 				int ix = m_listBlocksFirstSheet.Count - 1;
@@ -1316,10 +1316,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_axisX == null)
 				return -1;
 
-			if (m_axisX.m_enumScrollMode != ScrollMode.None)
+			if (m_axisX.m_enumScrollMode != XAxisScrollMode.None)
 			{
-				if (m_bLineVisible && m_aLineAreas.Count < 1) m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-				if (m_bPointsVisible && m_aPointAreas.Count < 1) m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
+				if (m_bLineVisible && m_aLineAreas.Count < 1) m_aLineAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
+				if (m_bPointsVisible && m_aPointAreas.Count < 1) m_aPointAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
 				return 0;
 			}
 
@@ -1328,7 +1328,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				for (int i = 0; i < m_aLineAreas.Count; i++)
 				{
-					if (m_aLineAreas[i].IsReusable(m_axisX.ScrollInfo))
+					if (m_aLineAreas[i].IsReusable(m_axisX.m_activeAxisRange))
 					{
 						newIndex = i;
 						break;
@@ -1339,7 +1339,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				for (int i = 0; i < m_aPointAreas.Count; i++)
 				{
-					if (m_aPointAreas[i].IsReusable(m_axisX.ScrollInfo))
+					if (m_aPointAreas[i].IsReusable(m_axisX.m_activeAxisRange))
 					{
 						newIndex = i;
 						break;
@@ -1350,8 +1350,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// Create new entry.
 			if (newIndex < 0)
 			{
-				m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
-				m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
+				m_aLineAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
+				m_aPointAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
 				newIndex = m_aLineAreas.Count - 1;
 			}
 			// Both lists are padded up to the returned index, so later indexing into whichever
@@ -1359,12 +1359,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_bLineVisible)
 			{
 				while (m_aLineAreas.Count < newIndex + 1)
-					m_aLineAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
+					m_aLineAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
 			}
 			if (m_bPointsVisible)
 			{
 				while (m_aPointAreas.Count < newIndex + 1)
-					m_aPointAreas.Add(new HitTestArea(m_axisX.ScrollInfo));
+					m_aPointAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
 			}
 			return newIndex;
 		}
@@ -1386,7 +1386,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			if (lastVisibleIndex >= 0)
 			{
-				m_stat.VisibleXMax = reader.Item(lastVisibleIndex);
+				m_stat.VisibleXMax = reader.getX(lastVisibleIndex);
 				m_stat.StatDataValid = true;
 			}
 			else
@@ -1518,7 +1518,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					ColorRD color2 = color1;
 					if (colorIndex < m_aCustomColors.Length - 1)
 						color2 = (ColorRD)m_aCustomColors[colorIndex + 1];
-					return color1.Blend(color2, m_fHighlightedPointFraction * 100f);
+					return color1.CalculateGradient(color2, m_fHighlightedPointFraction * 100f);
 				}
 				return (ColorRD)m_aCustomColors[colorIndex];
 			}
@@ -1769,7 +1769,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				ClipArea clipArea;
 				// A clipped point cannot be a valid intersection, so the point and the values all
 				// become NaN.
-				if (IsClipped(m_point, out clipArea))
+				if (IsClipAreaOverlapping(m_point, out clipArea))
 				{
 					m_point.X = float.NaN;
 					m_point.Y = float.NaN;
@@ -1896,7 +1896,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						PointFloat tap0Last = new PointFloat(tmptap0[tmptap0.Length - 1].X, tmptap0[tmptap0.Length - 1].YIn);
 						DrawPoint[] tap1 = taps[iIndex + 1].Items;
 						PointFloat tap1First = new PointFloat(tap1[0].X, tap1[0].YOut);
-						if (!float.IsNaN(MathRoutines.ClosestPointOnSegment(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
+						if (!float.IsNaN(MathRoutines.PointDistanceFromLine(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
 						{
 							HLinternals.BestPoint = flpcrsn;
 							bDataBreakingProcessed = true;
@@ -1921,7 +1921,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						PointFloat tap0Last = new PointFloat(tmptap0[tmptap0.Length - 1].X, tmptap0[tmptap0.Length - 1].YIn);
 						DrawPoint[] tap1 = taps[iIndex].Items;
 						PointFloat tap1First = new PointFloat(tap1[0].X, tap1[0].YOut);
-						if (!float.IsNaN(MathRoutines.ClosestPointOnSegment(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
+						if (!float.IsNaN(MathRoutines.PointDistanceFromLine(tap0Last, tap1First, wPoint, out flpcrsn, out crossingDistance)))
 						{
 							HLinternals.BestPoint = flpcrsn;
 							bDataBreakingProcessed = true;
@@ -1983,24 +1983,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// of the interpolated position.
 			if (0 <= m_iHighlightedPointIndex)
 			{
-				PointDouble2D highlighterPoint = GetPoint(m_iHighlightedPointIndex);
+				PointDouble2D highlighterPoint = GetDataPoint(m_iHighlightedPointIndex);
 
 				float conv = m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null);
 				float tmpy = m_axisY.ValueToCoordExact(highlighterPoint.m_Y);
-				if (MathRoutines.Distance(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
+				if (MathRoutines.DistanceOfPoints(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
 				    || HLinternals.BestPoint.Y == tmpy)
 				{
 					HLinternals.BestPoint.X = wPoint.X;
 					HLinternals.BestPoint.Y = tmpy;
-					float distRefFromWaft = MathRoutines.Distance(HLinternals.BestPoint, clickedPoint);
+					float distRefFromWaft = MathRoutines.DistanceOfPoints(HLinternals.BestPoint, clickedPoint);
 
 					best_x = highlighterPoint.m_X;
 					best_y = highlighterPoint.m_Y;
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
-					highlighterPoint = GetPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
+					highlighterPoint = GetDataPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
 					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.m_X, false, null), m_axisY.ValueToCoordExact(highlighterPoint.m_Y));
-					if (MathRoutines.Distance(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
+					if (MathRoutines.DistanceOfPoints(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{
 						HLinternals.BestPoint = secondHighlightedPoint;
 						best_x = highlighterPoint.m_X;

@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                                         if (pointSeries != null)
                                         {
-                                            if (pointSeries.m_pointsType == DataType.Points)
+                                            if (pointSeries.m_pointsType == PointsType.Points)
                                                 minColumnValue = pointSeries.m_points[newRes.MinIndex].X;
                                             else
                                                 minColumnValue = pointSeries.m_pointsWithErrors[newRes.MinIndex].X;

@@ -1335,8 +1335,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     for (int i=0; i < m_iActualPointCount; i++)
                     {
                         x = m_dFirstSampleTimeStamp + i / m_dSamplingFrequency;
-                        line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.FormatValueForCSV(x, cfloatPoint),
-                            ChartTools.FormatValueForCSV(data[blockIndex][subIndex], cfloatPoint));
+                        line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.DoubleValueToLineCSV(x, cfloatPoint),
+                            ChartTools.DoubleValueToLineCSV(data[blockIndex][subIndex], cfloatPoint));
 
                         subIndex++;
                         if (data[blockIndex].Length <= subIndex)

@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			AddDataBlock(data, false);
 			// The limiter runs only when the total goes above the limit. At exactly the limit,
 			// nothing is dropped.
-			if (m_bPointCountLimitEnabled && m_iPointCountLimit < m_iTotalPointCount)
+			if (m_bPointCountLimitEnabled && m_iPointCountLimit < m_iActualPointCount)
 			{
 				ApplyPointCountLimit();
 			}
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				NotifyChanged(this, this, 0u, "");
 			}
-			return m_iTotalPointCount;
+			return m_iActualPointCount;
 		}
 
 		/// <summary>
@@ -208,8 +208,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			get
 			{
-				int block = m_iFirstBlock;
-				int blockStart = m_aiBlockOffsets[block];
+				int block = m_iStartBlockIndexForAllData;
+				int blockStart = m_aSampleIndex[block];
 				if (TryGetPoint(index, ref block, ref blockStart, out PointDouble2D point))
 				{
 					return point;
@@ -242,13 +242,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// The X range is taken from the first X of the first block and the last X of the
 				// last block, so every block is expected to be non-empty and the data to run in X
 				// order for this to match the real extremes.
-				series.m_statistics.XMin = blocks[0][0, 0];
+				series.m_stat.XMin = blocks[0][0, 0];
 				// With blocks of lengths 3 and 5, XMax is read from blocks[1][4, 0].
-				series.m_statistics.XMax = blocks[blocks.GetLength(0) - 1][blocks[blocks.GetLength(0) - 1].GetLength(0) - 1, 0];
+				series.m_stat.XMax = blocks[blocks.GetLength(0) - 1][blocks[blocks.GetLength(0) - 1].GetLength(0) - 1, 0];
 			}
 			// The point count property is kept in step with the new blocks.
-			series.SetCurrentValue(PointCountProperty, series.m_iTotalPointCount);
-			series.MarkDirty(32u, null);
+			series.SetCurrentValue(PointCountProperty, series.m_iActualPointCount);
+			series.InvalidateChart(32u, null);
 		}
 
 		internal static void OnPointCountLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -296,12 +296,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			series.m_eLimitYToSegment = limit;
 			// The Y segment mode changes only how the line is drawn, so the series is marked dirty
 			// without touching the data.
-			series.MarkDirty(0u, null);
+			series.InvalidateChart(0u, null);
 		}
 
-		internal override void UpdatePointCountProperty()
+		internal override void UpdatePointCountBindableProperty()
 		{
-			SetValue(PointCountProperty, m_iTotalPointCount);
+			SetValue(PointCountProperty, m_iActualPointCount);
 		}
 
 		internal override double ComputeRenderStartX(double xMin, double xMax, float width)
@@ -349,9 +349,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_aBlocks = new double[m_iBlockCapacity][,];
 		}
 
-		internal override double GetXAtIndex(int index)
+		internal override double GetSeriesXFromIndex(int index)
 		{
-			return GetPointAt(index).X;
+			return GetSeriesDataPointFromIndex(index).X;
 		}
 
 		internal override void PrepareForRendering(double xMin, double xMax, int segment)
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		internal override int FindBlockForX(double x, out int block, out int index)
 		{
-			block = m_iFirstBlock;
+			block = m_iStartBlockIndexForAllData;
 			index = 0;
 			return 0;
 		}
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
 		{
-			if (m_bDisposed)
+			if (IsDisposed)
 			{
 				throw new ObjectDisposedException("LiteFreeformLineSeries.GetMinMaxFromXRange", "GetMinMaxFromXRange called on disposed object.");
 			}
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			int iNextBlock = 0;
 			int index = 0;
 			int i = 0;
-			while (i < m_iTotalPointCount)
+			while (i < m_iActualPointCount)
 			{
 				PointDouble2D point;
 				if (TryGetPoint(i, ref iNextBlock, ref index, out point))
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			point = new PointDouble2D(double.NaN, double.NaN);
 			// Indices at or past the total count fail at once, without walking the blocks.
-			if (m_iTotalPointCount <= index)
+			if (m_iActualPointCount <= index)
 			{
 				return false;
 			}
@@ -463,12 +463,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// Points are sent to rendering as raw double blocks, not screen coordinates.
 			// FillRenderBuffers reads this flag.
 			m_bRenderFromCoordinates = false;
-			float widthRatio = m_graphArea.GraphWidth / m_graphArea.ViewportWidth;
-			scale = 2f / m_graphArea.ViewportWidth;
-			float left = m_graphArea.MarginLeft;
+			float widthRatio = m_chart.GraphWidth / m_chart.ViewportWidth;
+			scale = 2f / m_chart.ViewportWidth;
+			float left = m_chart.MarginLeft;
 			if (reversed)
 			{
-				left = m_graphArea.ViewportWidth - m_graphArea.MarginRight;
+				left = m_chart.ViewportWidth - m_chart.MarginRight;
 				// For a reversed axis, the scale and width ratio are negated, and the origin moves
 				// to the right edge minus the right margin.
 				scale = 0f - scale;
@@ -476,11 +476,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			// The offset is anchored on the X of the first point in the first block, so that block
 			// must hold at least one point.
-			offset = CalculateDeviceX(m_graphArea.ViewportWidth, widthRatio, left, m_aBlocks[m_iFirstBlock][0, 0], xMin, xMax - xMin, 0f);
+			offset = CalculateDeviceX(m_chart.ViewportWidth, widthRatio, left, m_aBlocks[m_iStartBlockIndexForAllData][0, 0], xMin, xMax - xMin, 0f);
 			m_iRenderFirstIndex = 0;
 			// All points are always rendered, starting from index 0. No visible-range culling is
 			// done here.
-			m_iRenderCount = m_iTotalPointCount;
+			m_iRenderCount = m_iActualPointCount;
 		}
 
 		internal override void FillRenderBuffers(double xMin, double xMax, int firstIndex, int lastIndex, ref ColorRD[] colors, ref float[][] values, ref double[][,] points, ref float[][][] valueBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] doublePointBlocks, int segment, bool reversed, SeriesRenderData renderData, bool highlighted, int slot)
@@ -503,25 +503,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// the renderer where the ring starts.
 				doublePointBlocks[slot] = m_aBlocks;
 			}
-			renderData.FirstBlockIndices[slot] = m_iFirstBlock;
+			renderData.FirstBlockIndices[slot] = m_iStartBlockIndexForAllData;
 			renderData.Offsets[slot, 0] = m_dRenderOffset;
 		}
 
 		public override bool GetXMinMax(out double xMin, out double xMax)
 		{
-			if (0 < m_iTotalPointCount)
+			if (0 < m_iActualPointCount)
 			{
 				// Cached statistics are returned when they are valid. Otherwise one full pass
 				// computes them and marks them valid.
-				if (m_statistics.StatDataValid)
+				if (m_stat.StatDataValid)
 				{
-					xMin = m_statistics.XMin;
-					xMax = m_statistics.XMax;
+					xMin = m_stat.XMin;
+					xMax = m_stat.XMax;
 					return true;
 				}
-				if (0 < m_iTotalPointCount)
+				if (0 < m_iActualPointCount)
 				{
-					int iNextBlock = m_iFirstBlock;
+					int iNextBlock = m_iStartBlockIndexForAllData;
 					int index = 0;
 					PointDouble2D point;
 					TryGetPoint(0, ref iNextBlock, ref index, out point);
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					xMax = point.X;
 					double yMin = point.Y;
 					double yMax = point.Y;
-					for (int i = 1; i < m_iTotalPointCount; i++)
+					for (int i = 1; i < m_iActualPointCount; i++)
 					{
 						if (!TryGetPoint(i, ref iNextBlock, ref index, out point))
 						{
@@ -552,8 +552,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							yMax = point.Y;
 						}
 					}
-					m_statistics.XMin = xMin;
-					m_statistics.XMax = xMax;
+					m_stat.XMin = xMin;
+					m_stat.XMax = xMax;
 					// Visible Y is clamped to the Y axis minimum and maximum before it is stored.
 					if (yMin < m_axisY.m_dMinimum)
 					{
@@ -563,9 +563,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						yMax = m_axisY.m_dMaximum;
 					}
-					m_statistics.VisibleYMin = yMin;
-					m_statistics.VisibleYMax = yMax;
-					m_statistics.StatDataValid = true;
+					m_stat.VisibleYMin = yMin;
+					m_stat.VisibleYMax = yMax;
+					m_stat.StatDataValid = true;
 					return true;
 				}
 			}
@@ -607,20 +607,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <returns></returns>
 		public override LineSeriesValueSolveResult SolveYValueAtXValue(double x)
 		{
-			if (m_bDisposed)
+			if (IsDisposed)
 			{
 				throw new ObjectDisposedException("LiteFreeformLineSeries.SolveYValueAtXValue", "SolveYValueAtXValue called on disposed object.");
 			}
 			LineSeriesValueSolveResult result = default(LineSeriesValueSolveResult);
 			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 			result.NearestX = double.NaN;
-			if (m_axisX == null || m_iTotalPointCount < 1)
+			if (m_axisX == null || m_iActualPointCount < 1)
 			{
 				return result;
 			}
 			// The data lock is held for the whole lookup, so blocks cannot be swapped or dropped
 			// while they are being read.
-			lock (m_dataLock)
+			lock (m_lockDataPoints)
 			{
 				if (m_bCustomDataMode)
 				{
@@ -628,13 +628,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				// X values before the first stored point or after the last stored point give
 				// NoPointsFound.
-				if (x < m_aBlocks[m_iFirstBlock][0, 0])
+				if (x < m_aBlocks[m_iStartBlockIndexForAllData][0, 0])
 				{
 					return result;
 				}
 				// The block storage is a ring. For example, first block 6, count 3 and capacity 8
 				// give 8, which wraps to 0.
-				int lastBlock = m_iFirstBlock + m_iBlockCount - 1;
+				int lastBlock = m_iStartBlockIndexForAllData + m_iBlocksInUseCount - 1;
 				if (m_iBlockCapacity <= lastBlock)
 				{
 					lastBlock -= m_iBlockCapacity;
@@ -659,9 +659,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					result.YMin = (result.YMax = point.Y);
 					return result;
 				}
-				if (index + 1 < m_iTotalPointCount)
+				if (index + 1 < m_iActualPointCount)
 				{
-					PointDouble2D nextPoint = GetPointAt(index + 1);
+					PointDouble2D nextPoint = GetSeriesDataPointFromIndex(index + 1);
 					// A NaN X in the next point is treated as a gap. The current Y is held, with
 					// no interpolation across it.
 					if (double.IsNaN(nextPoint.X))
@@ -703,12 +703,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		public override bool SolveNearestSampleByValue(double xValue, double yValue, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
 		{
-			int iNextBlock = m_iFirstBlock;
-			int index = m_aiBlockOffsets[iNextBlock];
+			int iNextBlock = m_iStartBlockIndexForAllData;
+			int index = m_aSampleIndex[iNextBlock];
 			double nearestDistance = double.MaxValue;
 			nearestSampleXValue = (nearestSampleYValue = double.NaN);
 			nearestIndex = -1;
-			for (int i = 0; i < m_iTotalPointCount; i++)
+			for (int i = 0; i < m_iActualPointCount; i++)
 			{
 				PointDouble2D point;
 				if (!TryGetPoint(i, ref iNextBlock, ref index, out point))
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <returns></returns>
 		public override bool IsPositionOver(int x, int y, bool useDIP = true)
 		{
-			if (m_bDisposed)
+			if (IsDisposed)
 			{
 				throw new ObjectDisposedException("LiteFreeformLineSeries.IsPositionOver", "IsPositionOver called on disposed object.");
 			}
@@ -748,13 +748,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				y = (int)DpiHelper.DipToPx((float)y, useVerticalDpi: false);
 			}
-			if (m_graphArea != null && m_axisX != null && m_axisY != null && m_axisX.CoordToValue(x, out var value, false, useDIP) && 1 < m_iTotalPointCount)
+			if (m_chart != null && m_axisX != null && m_axisY != null && m_axisX.CoordToValue(x, out var value, false, useDIP) && 1 < m_iActualPointCount)
 			{
-				int iNextBlock = m_iFirstBlock;
+				int iNextBlock = m_iStartBlockIndexForAllData;
 				int index = 0;
 				m_axisY.CoordToValue(y, out var value2, useDIP);
 				m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
-				PointFloat mousePoint = RenderHelper.RoundToPixels(m_graphArea.m_viewXY.ValueToCoordinate(value, value2, top, height, m_axisX, m_axisY));
+				PointFloat mousePoint = RenderHelper.RoundToPixels(m_chart.m_viewXY.ValueToCoordNonDPI(value, value2, top, height, m_axisX, m_axisY));
 				m_axisX.CoordToValueRaw(0, out var xAtStart, false);
 				m_axisX.CoordToValueRaw((int)m_dLineWidth + 2, out var xAtLineWidth, false);
 				// The tolerance is the line width plus 2 pixels, converted to X value units. It is
@@ -776,11 +776,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					// The Y offset of the series is added, so hit testing matches the shifted line
 					// that is drawn.
-					PointFloat previousCoord = m_graphArea.m_viewXY.ValueToCoordinate(previous.X, previous.Y + m_dOffset, top, height, m_axisX, m_axisY);
+					PointFloat previousCoord = m_chart.m_viewXY.ValueToCoordNonDPI(previous.X, previous.Y + m_dOffset, top, height, m_axisX, m_axisY);
 					bool previousCoordValid = true;
 					double minX = previous.X;
 					double minY = previous.Y;
-					for (int i = 1; i < m_iTotalPointCount; i++)
+					for (int i = 1; i < m_iActualPointCount; i++)
 					{
 						TryGetPoint(i, ref iNextBlock, ref index, out var current);
 						if (!previousCoordValid)
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// The screen coordinate of the previous point is computed again only
 							// when the last iteration did not already produce it. This avoids a
 							// conversion per segment.
-							previousCoord = m_graphArea.m_viewXY.ValueToCoordinate(previous.X, previous.Y + m_dOffset, top, height, m_axisX, m_axisY);
+							previousCoord = m_chart.m_viewXY.ValueToCoordNonDPI(previous.X, previous.Y + m_dOffset, top, height, m_axisX, m_axisY);
 						}
 						previousCoordValid = false;
 						double maxX = current.X;
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							if (minY - yTolerance + m_dOffset <= value2 && value2 <= maxY + yTolerance + m_dOffset)
 							{
-								PointFloat currentCoord = m_graphArea.m_viewXY.ValueToCoordinate(current.X, current.Y + m_dOffset, top, height, m_axisX, m_axisY);
+								PointFloat currentCoord = m_chart.m_viewXY.ValueToCoordNonDPI(current.X, current.Y + m_dOffset, top, height, m_axisX, m_axisY);
 								// The position is over the line when it lies within half the line
 								// width of the segment, measured in rounded pixels.
 								if (MathRoutines.PointDistanceFromLineSegment(RenderHelper.RoundToPixels(previousCoord), RenderHelper.RoundToPixels(currentCoord), mousePoint) < m_dLineWidth / 2.0)
@@ -834,13 +834,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// The drop count is the overshoot: with 12000 points and a limit of 10000, 2000 old
 			// points are requested for removal. Because data is stored in whole blocks, more
 			// points than the limit may remain.
-			DropOldData(double.NaN, m_iTotalPointCount - m_iPointCountLimit, true);
+			DropOldData(double.NaN, m_iActualPointCount - m_iPointCountLimit, true);
 		}
 
 		PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat mousePosition, DataCursor cursor, out PointFloat nearestCoord, out float distance)
 		{
 			distance = float.MaxValue;
-			if (m_bEnableCursorTracking && m_bVisible && m_iTotalPointCount >= 1)
+			if (m_bEnableCursorTracking && m_bVisible && m_iActualPointCount >= 1)
 			{
 				// A position outside every X graph segment yields a NaN point and a NaN
 				// coordinate.
@@ -863,12 +863,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				if (cursor.m_bSnapToNearestDataPoint)
 				{
 					int pointIndex = 0;
-					int block = m_iFirstBlock;
-					int blockStart = m_aiBlockOffsets[pointIndex];
+					int block = m_iStartBlockIndexForAllData;
+					int blockStart = m_aSampleIndex[pointIndex];
 					while (TryGetPoint(pointIndex, ref block, ref blockStart, out var point))
 					{
-						PointFloat pointCoord = view.ValueToCoordinate(point.X, point.Y, top, height, m_axisX, m_axisY);
-						float pointDistance = MathRoutines.Distance(pointCoord, mousePosition);
+						PointFloat pointCoord = view.ValueToCoordNonDPI(point.X, point.Y, top, height, m_axisX, m_axisY);
+						float pointDistance = MathRoutines.DistanceOfPoints(pointCoord, mousePosition);
 						if (pointDistance < nearestDistance)
 						{
 							nearestDistance = pointDistance;
@@ -881,14 +881,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				else
 				{
 					AxisSegmentArea area = m_axisX.GetSegmentArea((int)mousePosition.X, (int)mousePosition.Y, segmentIndex, pbFullX: false);
-					if (area == null || m_iTotalPointCount < 1)
+					if (area == null || m_iActualPointCount < 1)
 					{
 						nearestCoord = new PointFloat(float.NaN, float.NaN);
 						return new PointDouble2D(double.NaN, double.NaN);
 					}
-					int block = m_iFirstBlock;
-					int blockStart = m_aiBlockOffsets[block];
-					int lastIndex = m_iTotalPointCount - 1;
+					int block = m_iStartBlockIndexForAllData;
+					int blockStart = m_aSampleIndex[block];
+					int lastIndex = m_iActualPointCount - 1;
 					if (TryGetPoint(0, ref block, ref blockStart, out var first))
 					{
 						double pdXValue = first.X;

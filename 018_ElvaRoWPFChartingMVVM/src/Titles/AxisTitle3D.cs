@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			// amypp fills both m_colorUI and amvlw; the property is then pushed from m_colorUI, so
 			// that field must be ready first.
-			ChartTools.SetColor(ref m_colorUI, DefaultColors.amyst, ref m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_colorUI, DefaultColors.AxisTitle, ref m_color);
 
 			// SetCurrentValue changes the effective value without replacing a local value or
 			// binding the user may set later.
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			{
 				float fX_Middle = (m_rectDraw.Left + m_rectDraw.Right) / 2.0F;
 				float fY_Middle = (m_rectDraw.Top + m_rectDraw.Bottom) / 2.0F;
-				PointFloat point = MathRoutines.amvkw(new PointFloat(x - fX_Middle, y - fY_Middle), MathRoutines.DegreesAsRadians(anbyg));
+				PointFloat point = MathRoutines.Rotate(new PointFloat(x - fX_Middle, y - fY_Middle), MathRoutines.DegreesAsRadians(anbyg));
 
 				// The casts truncate toward zero, so a rotated coordinate of 12.9 becomes 12.
 				x = (int)(point.X + fX_Middle);

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			// The shadow colour is derived from black with alpha 200 through CalculateGradient and amwjl.
 			// amypp stores it in both m_shadow.m_colorUI and m_shadow.amvlw.
-			ChartTools.SetColor(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			// The offset fields are set directly here, and amymx is called later after the other
 			// shadow values have been pushed.
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			base.SetCurrentValue(TitleBase.ColorProperty, m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
-			m_shadow.m_offset.UpdateDPValues();
+			m_shadow.m_offset.updatePropertyValues();
 			base.SetCurrentValue(TitleBase.VisibleProperty, m_bVisible);
 			base.SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
 			base.SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			// This is the same shadow colour derivation as the X title: black with alpha 200,
 			// passed through CalculateGradient with 90.
-			ChartTools.SetColor(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_shadow.m_offset.m_iX = 1;
 			m_shadow.m_offset.m_iY = 1;
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			base.SetCurrentValue(TitleBase.ColorProperty, m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
-			m_shadow.m_offset.UpdateDPValues();
+			m_shadow.m_offset.updatePropertyValues();
 			base.SetCurrentValue(DistanceToAxisProperty, m_iDistanceFromAxis);
 			base.SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
 			base.SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);

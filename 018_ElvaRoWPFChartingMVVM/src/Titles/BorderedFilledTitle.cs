@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
         //Drawing start position
         [NonSerialized]
-        internal PointRD m_drawStartPositionRD = new PointRD(double.NaN, double.NaN);
+        internal PointDouble2D m_drawStartPositionRD = new PointDouble2D(double.NaN, double.NaN);
         #endregion
 
         #region Serialization
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // Field initializers do not run during deserialization and this field is not
             // serialized, so NaN is restored here. Without this line the start position would read
             // as (0, 0).
-            m_drawStartPositionRD = new PointRD(double.NaN, double.NaN);
+            m_drawStartPositionRD = new PointDouble2D(double.NaN, double.NaN);
             // After loading, the UI colors are the source and the rendering colors are rebuilt
             // from them. This requires m_border and m_fill to have been deserialized non-null.
             m_border.m_color1 = ChartTools.CalcColor(m_border.m_color1UI);
@@ -76,12 +76,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
         //Constructor
         public BorderedFilledTitle(IChartNode owner)
-            : this(owner, FreezableType.BorderedFilledTitle)
+            : this(owner, FontUsage.Default)
         {
         }
 
         //Internal constructor
-        internal BorderedFilledTitle(IChartNode _owner, FreezableType _type)
+        internal BorderedFilledTitle(IChartNode _owner, FontUsage _type)
             : base(_owner, _type)
         {
             // CreateFill and CreateBorder are virtual, so a subclass override runs here, before
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             m_border = border;
             if (m_border != null)
-                m_border.ChangeOwner(this);
+                m_border.SetSubNodeOwners(this);
             else
                 CreateBorder();
         }
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             m_fill = fill;
             if (m_fill != null)
-                m_fill.ChangeOwner(this);
+                m_fill.SetSubNodeOwners(this);
             else
                 CreateFill();
         }
@@ -239,8 +239,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             // This is the offset from the pointer to the item center, truncated to int. Example: X
             // = 100, Width = 51 and pointer at 110 give 125 - 110 = 15.
-            m_iMouseFromItemCenterX = (int)(m_itemDrawPos.X + m_itemDrawPos.Width / 2) - m_iMouseX;
-            m_iMouseFromItemCenterY = (int)(m_itemDrawPos.Y + m_itemDrawPos.Height / 2) - m_iMouseY;
+            m_iMouseFromItemCenterX = (int)(m_rectDraw.X + m_rectDraw.Width / 2) - m_iMouseX;
+            m_iMouseFromItemCenterY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2) - m_iMouseY;
         }
 
         //Query changes

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             // The title color defaults to DefaultColors.ChartTitleText. It is round-tripped so
             // m_color and m_colorUI agree.
-            ChartTools.CalcUIColor(ref m_color, ChartTools.CalcColor(DefaultColors.ChartTitleText), ref m_colorUI);
+            ChartTools.CalcUIColor(ref m_color, ChartTools.CalcColor(DefaultColors.Title), ref m_colorUI);
             m_dAngle = 0;
             CreateOffset();
 
@@ -107,10 +107,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 m_fontRef.Dispose();//Free memory
 
             //Chart title font
-            m_fontUI = FontRectD.FromLogFont(PredefinedFonts.ChartTitleFont);
+            m_font = DefaultFonts.Create(FontUsage.ChartTitle);
             // The previous font is disposed before this one replaces it, so a rebuild frees the
             // old font.
-            m_fontRef = ChartTools.CreateFont(m_fontUI, this);
+            m_fontRef = ChartTools.ToPlatFont(m_font, this);
 
             //Do not remove
             SetCurrentValue(FontProperty, m_fontRef);
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             // This runs after base.CreateShadow and replaces its settings with a drop shadow at
             // offset (1, 1) in DefaultColors.TitleShadowColor.
-            ChartTools.CalcUIColor(ref m_shadow.m_color, ChartTools.CalcColor(DefaultColors.TitleShadowColor), ref m_shadow.m_colorUI);
+            ChartTools.CalcUIColor(ref m_shadow.m_color, ChartTools.CalcColor(DefaultColors.TitleShadow), ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
             m_shadow.m_offset.m_iY = 1;
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             m_offset = offset;
             if (m_offset != null)
-                m_offset.ChangeOwner(this);
+                m_offset.SetSubNodeOwners(this);
             else
                 CreateOffset();
         }

@@ -57,23 +57,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         #region Constructors, destructor
         //Constructor. Parameterless version.
         public EventMarkerTitle()
-            : this(null, FreezableType.EventMarkerTitle)
+            : this(null, FontUsage.Default)
         {
         }
 
         //Constructor
         public EventMarkerTitle(IChartNode owner)
-            : this(owner, FreezableType.EventMarkerTitle)
+            : this(owner, FontUsage.Default)
         {
         }
 
         //Internal constructor.
-        internal EventMarkerTitle(IChartNode _owner, FreezableType _type)
+        internal EventMarkerTitle(IChartNode _owner, FontUsage _type)
             : base(_owner, _type)
         {
             // Rebuilds the font from m_fontUI and round-trips m_color so that m_colorUI matches
             // it. The public constructor that takes text and styling does not run these steps.
-            m_fontRef = ChartTools.CreateFont(m_fontUI, this);
+            m_fontRef = ChartTools.ToPlatFont(m_font, this);
             ChartTools.CalcUIColor(ref m_color, ChartTools.CalcColor(m_color), ref m_colorUI);
         }
 
@@ -98,8 +98,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_enumVertAlign = vertAlign;
             m_enumHorizAlign = horizAlign;
 
-            m_fontUI = ChartTools.CalcUIFont(font);
-            m_fontRef = ChartTools.CreateFont(m_fontUI, this);
+            m_font = ChartTools.ToSharedFont(font);
+            m_fontRef = ChartTools.ToPlatFont(m_font, this);
             m_dAngle = angle;
             // The previous shadow is disposed unless it is the one passed in. shadow may be null,
             // which leaves the title without one; otherwise this title becomes its owner after the
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             //Do not remove
 
             if (m_shadow != null)
-                m_shadow.ChangeOwner(this);
+                m_shadow.SetSubNodeOwners(this);
         }
         #endregion
 

@@ -117,10 +117,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // font is disposed and rebuilt from this node's m_fontUI.
             m_titleInternal = new BorderedFilledTitle(this);
             m_titleInternal.m_strTitleText = this.m_strTitleText;
-            m_titleInternal.m_fontUI = m_fontUI;
+            m_titleInternal.m_font = m_fontUI;
             if (m_titleInternal.m_fontRef != null)
                 m_titleInternal.m_fontRef.Dispose();
-            m_titleInternal.m_fontRef = ChartTools.CreateFont(m_fontUI, m_titleInternal);
+            m_titleInternal.m_fontRef = ChartTools.ToPlatFont(m_fontUI, m_titleInternal);
             // The internal title takes m_color directly and derives its own m_colorUI from it.
             ChartTools.CalcUIColor(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
 
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         protected virtual void CreateFont()
         {
             //In order for us to recreate
-            m_fontUI = FontRectD.FromLogFont(PredefinedFonts.LegendBoxTitleFont);
+            m_fontUI = DefaultFonts.Create(FontUsage.LegendBoxItemTitle);
             // m_fontUI comes from PredefinedFonts.LegendBoxTitleFont. The previous font is
             // disposed before a new one replaces it.
             if(m_fontRef != null)
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // The following SetCurrentValue fires OnFontPropertyChanged. That callback returns
             // early only because m_fontRef already equals the value, and past that check it uses
             // m_titleInternal.
-            m_fontRef = ChartTools.CreateFont(m_fontUI, this);
+            m_fontRef = ChartTools.ToPlatFont(m_fontUI, this);
 
             //Do not remove
             SetCurrentValue(FontProperty, m_fontRef);
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // m_color and m_fontUI are not serialized. Both are rebuilt from the serialized
             // m_colorUI and m_fontRef.
             SetColorInternal(m_colorUI);
-            m_fontUI = ChartTools.CalcUIFont(m_fontRef);
+            m_fontUI = ChartTools.ToSharedFont(m_fontRef);
         }
         #endregion
 
@@ -203,10 +203,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // From here on the internal title holds the same font object as this node, not one
             // created separately as in Construct. Its previous font is disposed first.
             _this.m_fontRef = value;
-            _this.m_fontUI = ChartTools.CalcUIFont(_this.m_fontRef);
+            _this.m_fontUI = ChartTools.ToSharedFont(_this.m_fontRef);
             if (_this.m_titleInternal.m_fontRef != null)
                 _this.m_titleInternal.m_fontRef.Dispose();
-            _this.m_titleInternal.m_fontUI = _this.m_fontUI;
+            _this.m_titleInternal.m_font = _this.m_fontUI;
             _this.m_titleInternal.m_fontRef = _this.m_fontRef;
 
             // Font and text changes clear the cached draw position. Color changes leave it as is.

@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
         //Constructor
         public MiniScaleTitle(IChartNode owner)
-            : base(owner, FreezableType.MiniScaleTitle)
+            : base(owner, FontUsage.MiniScaleTitle)
         {
             // Both public constructors pass FreezableType.MiniScaleTitle. The parameterless
             // constructor reaches this one with a null owner.
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
 
         //Internal constructor.
-        internal MiniScaleTitle(IChartNode _owner, FreezableType _type)
+        internal MiniScaleTitle(IChartNode _owner, FontUsage _type)
             : base(_owner, _type)
         {
             ConstructInternal();

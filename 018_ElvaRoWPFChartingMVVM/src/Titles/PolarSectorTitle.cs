@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// Create sector title with given owner.
         /// </summary>
         /// <param name="owner">Title owner.</param>
-        public PolarSectorTitle(IChartNode owner) : this(owner, FontUsage.amyvp) { }
+        public PolarSectorTitle(IChartNode owner) : this(owner, FontUsage.PolarSectorTitle) { }
         #endregion --- [public MEMBER VARIABLES] ---
 
         #region --- [internal MEMBER VARIABLES] ---

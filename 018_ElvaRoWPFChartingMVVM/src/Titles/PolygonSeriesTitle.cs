@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // default.
             TitleBase.VisibleProperty.OverrideMetadata(
                 typeof(PolygonSeriesTitle),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(TitleBase.anbzl)));
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(TitleBase.OnVisibleChanged)));
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// <summary>
         /// Uses taspf.amyvy, the same font info that CreateFont passes to taspg.amwqd.
         /// </summary>
-        public PolygonSeriesTitle(IChartNode owner) : base(owner, FontUsage.amyvy)
+        public PolygonSeriesTitle(IChartNode owner) : base(owner, FontUsage.PolygonSeriesTitle)
         {
             InitializeClass();
         }
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             if (m_fontRef != null)
                 m_fontRef.Dispose();
-            m_font = DefaultFonts.Create(FontUsage.amyvy);
+            m_font = DefaultFonts.Create(FontUsage.PolygonSeriesTitle);
             m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
             SetCurrentValue(TitleBase.FontProperty, m_fontRef);
         }

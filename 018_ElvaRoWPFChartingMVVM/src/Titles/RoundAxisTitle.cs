@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 // The centre is kept as a float. For example, Left 0 and Right 101 give 50.5.
                 float cx = (m_rectDraw.Left + m_rectDraw.Right) / 2f, cy = (m_rectDraw.Top + m_rectDraw.Bottom) / 2f;
-                PointFloat p = MathRoutines.amvkw(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dDrawAngle));
+                PointFloat p = MathRoutines.Rotate(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dDrawAngle));
                 // The casts truncate toward zero, so a rotated coordinate of 12.9 is tested as 12.
                 x = (int)(p.X + cx);
                 y = (int)(p.Y + cy);

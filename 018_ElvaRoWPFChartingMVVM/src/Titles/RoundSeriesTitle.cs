@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// Create series title with given owner.
         /// </summary>
         /// <param name="owner">Title owner.</param>
-        public RoundSeriesTitle(IChartNode owner) : this(owner, FontUsage.amyvq) { }
+        public RoundSeriesTitle(IChartNode owner) : this(owner, FontUsage.SeriesBaseRoundTitle) { }
         #endregion --- [public MEMBER VARIABLES] ---
 
         #region --- [internal MEMBER VARIABLES] ---

@@ -33,16 +33,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         #region Construction
         /// <summary> Constructor. </summary>
         public SeriesTitle()
-            : this(null, ConstructionArgs.SeriesTitle)
+            : this(null, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle(IChartNode owner)
-            : this(owner, ConstructionArgs.SeriesTitle)
+            : this(owner, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 // With an empty anbzj, locking only sets the flag. No position is captured, and
                 // anbyp keeps whatever it held before.
-                if (anbzj != RectangleRD.Empty)
+                if (m_rectDraw != RectangleRD.Empty)
                 {
                     anbyn = 0;
                     anbyo = 0;
@@ -158,9 +158,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                     m_iMouseMoveOffsetFromDownY = 0;
                     // The horizontal centre is shifted one pixel right and truncated by the int
                     // cast. For X 100 and Width 50 this gives 100 + 1 + 25 = 126.
-                    m_iMouseDownX = (int)(anbzj.X + 1 + anbzj.Width / 2);
-                    amzbw = (int)(anbzj.Y + anbzj.Height / 2);
-                    double y = anbzj.Y + anbzj.Height / 2;
+                    m_iMouseDownX = (int)(m_rectDraw.X + 1 + m_rectDraw.Width / 2);
+                    amzbw = (int)(m_rectDraw.Y + m_rectDraw.Height / 2);
+                    double y = m_rectDraw.Y + m_rectDraw.Height / 2;
                     // This replaces the truncated value from the line above with a rounded one, so
                     // amzbw, and amzby copied from it, hold the rounded centre. For X 100, Width
                     // 50, Y 20 and Height 16 the locked point is (126, 28).
@@ -494,11 +494,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle3D(IChartNode owner)
-            : this(owner, ConstructionArgs.SeriesTitle)
+            : this(owner, FontUsage.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3D(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3D(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -634,11 +634,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle3DBar(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvx)
+            : this(owner, FontUsage.BarSeries3DTitle)
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3DBar(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3DBar(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
             InitializeMembers();
@@ -772,7 +772,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
         }
         /// <summary> Constructor. </summary>
-        internal SeriesTitle3DBase(IChartNode owner, ConstructionArgs args)
+        internal SeriesTitle3DBase(IChartNode owner, FontUsage args)
             : base(owner, args)
         {
         }

@@ -43,12 +43,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// <summary>
         /// Constructor with owner information.
         /// </summary>
-        public ValueTitle3DBar(IChartNode owner) : this(owner, ComponentFont.PointValue) { }
+        public ValueTitle3DBar(IChartNode owner) : this(owner, FontUsage.BarSeries3DLabels) { }
 
         /// <summary>
         /// Constructor with owner and component font information.
         /// </summary>
-        internal ValueTitle3DBar(IChartNode owner, ComponentFont fontUsage) : base(owner, fontUsage)
+        internal ValueTitle3DBar(IChartNode owner, FontUsage fontUsage) : base(owner, fontUsage)
         {
             // Runs after the base constructor, so m_worldOffset exists when construction ends.
             m_construct();
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_worldOffset = newOffset;
             if (m_worldOffset != null)
             {
-                m_worldOffset.ysrit(this);
+                m_worldOffset.SetSubNodeOwners(this);
             }
             else
             {

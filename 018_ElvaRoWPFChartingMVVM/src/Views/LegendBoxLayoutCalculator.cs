@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     // The null check covers only this call. A null entry still throws on the next
                     // line when the checkbox size is read.
-                    this.m_viewXY.m_listLegendBoxes[i].InitializeMinMaxValues(viewXY);
+                    this.m_viewXY.m_listLegendBoxes[i].SetSubNodeOwners(viewXY);
                 }
                 // The base checkbox size is scaled by the DPI or zoom factor and truncated. For
                 // example, a base of 13 and a factor of 1.5 give 19.
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             continue;
                         }
                         palette = persistenceLayer.m_palette;
-                        titleItem = persistenceLayer.m_titleItem.m_title;
+                        titleItem = persistenceLayer.m_titleItem.m_titleRelated;
                         strUnitText = persistenceLayer.m_strUnitsText;
                     }
                     else
@@ -519,11 +519,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // auto-size and turns a spanning layout into its plain form, so the user's size is
             // kept. The layout property is set under the internal-update flag so the property
             // change does not start another layout.
-            if (legendBox.m_enumMouseActiveState == UserInteractiveObject.InteractionState.Drag)
+            if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
                 legendBox.ChangePositionIfMouseMoved(LegendBoxPosition.Manual);
             }
-            else if (legendBox.m_bAllowMouseResize && legendBox.m_enumMouseActiveState == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+            else if (legendBox.m_bAllowMouseResize && legendBox.m_interactionState == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
             {
                 legendBox.m_bAutoSize = false;
                 legendBox.InvalidateBackground();
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // boxes take the branches below.
             if (m_dViewXYLastActualHeight != dGraphHeight || m_dViewXYLastActualWidth != dGraphWidth)
             {
-                if (legendBox.m_bCustomPosition)
+                if (legendBox.m_bDraggedByUser)
                 {
                     iLegendBoxX = legendBox.m_iLastXPos;
                     iLegendBoxY = legendBox.m_iLastYPos;
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     PointInt outputOffset = LegendBoxLayoutUtils.CalculateOffsetBasedPosition(legendBox.m_position, this.m_viewXY, 0, 0, 0, legendBox.m_shadow, legendBox.m_layoutResult.Width, legendBox.m_layoutResult.Height, m_iGraphWidth, m_iGraphHeight);
                     iLegendBoxX = outputOffset.X;
                     iLegendBoxY = outputOffset.Y;
-                    LightningChart chart = this.m_viewXY.m_objParent as LightningChart;
+                    LightningChart chart = this.m_viewXY.m_owner as LightningChart;
                     if (chart != null && chart.m_title != null && chart.m_title.m_bVisible)
                     {
                         if (legendBox.m_position == LegendBoxPosition.TopLeft || legendBox.m_position == LegendBoxPosition.TopCenter || legendBox.m_position == LegendBoxPosition.TopRight)
@@ -730,14 +730,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             // title height.
                             if (Titles.TitlesAligned.Alignment.TopLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= Titles.TitlesAligned.Alignment.TopRight)
                             {
-                                iLegendBoxY += (int)chart.m_title.m_fActualHeight;
+                                iLegendBoxY += (int)chart.m_title.m_fAxisTitleSize;
                             }
                         }
                         else if (legendBox.m_position == LegendBoxPosition.BottomLeft || legendBox.m_position == LegendBoxPosition.BottomCenter || legendBox.m_position == LegendBoxPosition.BottomRight)
                         {
                             if (Titles.TitlesAligned.Alignment.BottomLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= Titles.TitlesAligned.Alignment.BottomRight)
                             {
-                                iLegendBoxY -= (int)chart.m_title.m_fActualHeight;
+                                iLegendBoxY -= (int)chart.m_title.m_fAxisTitleSize;
                             }
                         }
                     }
@@ -745,11 +745,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_dViewXYLastActualHeight = dGraphHeight;
                 m_dViewXYLastActualWidth = dGraphWidth;
             }
-            else if (legendBox.m_bCustomPosition == true)
+            else if (legendBox.m_bDraggedByUser == true)
             {
-                if (legendBox.m_enumMouseActiveState == UserInteractiveObject.InteractionState.Drag)
+                if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                 {
-                    PointInt positionAfterMouseDrag = new PointInt(legendBox.m_iDragStartX + legendBox.m_iDragOffsetX, legendBox.m_iDragStartY + legendBox.m_iDragOffsetY);
+                    PointInt positionAfterMouseDrag = new PointInt(legendBox.m_iDragStartItemPositionX + legendBox.m_iDragOffsetX, legendBox.m_iDragStartItemPositionY + legendBox.m_iDragOffsetY);
                     // The mouse position is stored relative to the plot's right and bottom
                     // margins. A zero-width or zero-height plot area would divide by zero and give
                     // infinity.
@@ -779,24 +779,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // This branch passes the legend box's parent as the view, while the resize branch
                 // passes the ViewXY. Both feed only the Graph* cases, which return 0,0 for a
                 // ViewXY.
-                PointInt outputOffset = LegendBoxLayoutUtils.CalculateOffsetBasedPosition(legendBox.m_position, legendBox.m_objParent as ViewBase, 0, 0, 0, legendBox.m_shadow, legendBox.m_layoutResult.Width, legendBox.m_layoutResult.Height, m_iGraphWidth, m_iGraphHeight);
+                PointInt outputOffset = LegendBoxLayoutUtils.CalculateOffsetBasedPosition(legendBox.m_position, legendBox.m_owner as ViewBase, 0, 0, 0, legendBox.m_shadow, legendBox.m_layoutResult.Width, legendBox.m_layoutResult.Height, m_iGraphWidth, m_iGraphHeight);
                 iLegendBoxX = outputOffset.X;
                 iLegendBoxY = outputOffset.Y;
-                LightningChart chart = this.m_viewXY.m_objParent as LightningChart;
+                LightningChart chart = this.m_viewXY.m_owner as LightningChart;
                 if (chart != null && chart.m_title != null && chart.m_title.m_bVisible)
                 {
                     if (legendBox.m_position == LegendBoxPosition.TopLeft || legendBox.m_position == LegendBoxPosition.TopCenter || legendBox.m_position == LegendBoxPosition.TopRight)
                     {
                         if (Titles.TitlesAligned.Alignment.TopLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= Titles.TitlesAligned.Alignment.TopRight)
                         {
-                            iLegendBoxY += (int)chart.m_title.m_fActualHeight;
+                            iLegendBoxY += (int)chart.m_title.m_fAxisTitleSize;
                         }
                     }
                     else if (legendBox.m_position == LegendBoxPosition.BottomLeft || legendBox.m_position == LegendBoxPosition.BottomCenter || legendBox.m_position == LegendBoxPosition.BottomRight)
                     {
                         if (Titles.TitlesAligned.Alignment.BottomLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= Titles.TitlesAligned.Alignment.BottomRight)
                         {
-                            iLegendBoxY -= (int)chart.m_title.m_fActualHeight;
+                            iLegendBoxY -= (int)chart.m_title.m_fAxisTitleSize;
                         }
                     }
                 }
@@ -807,13 +807,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // avoids relayout work on every frame.
             if (legendBox.m_layoutResult.Width != legendBox.m_iLastWidth || legendBox.m_layoutResult.Height != legendBox.m_iLastHeight)
             {
-                this.m_viewXY.CalculateMarginsAutomatically();
+                this.m_viewXY.FreeAllLegendBoxIconData();
                 legendBox.m_iLastWidth = legendBox.m_layoutResult.Width;
                 legendBox.m_iLastHeight = legendBox.m_layoutResult.Height;
             }
 
-            AxisX dockingXAxis = legendBox.m_dockingXAxis;
-            AxisY dockingYAxis = legendBox.m_dockingYAxis;
+            AxisX dockingXAxis = legendBox.m_axisX;
+            AxisY dockingYAxis = legendBox.m_axisY;
             if (dockingXAxis == null)
             {
                 // Falls back to the first X and Y axis. An empty axis list throws, and a null list
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // docked in data coordinates.
             dockingXAxis.CoordToValueInternal(iLegendBoxX, out dDockingX, false);
             dockingYAxis.CoordToValueInternal((float)iLegendBoxY, out dDockingY);
-            legendBox.m_dockingPosition = new PointDouble2D(dDockingX, dDockingY);
+            legendBox.m_pointMouseMoveValuePosition = new PointDouble2D(dDockingX, dDockingY);
 
             legendBox.m_layoutResult.m_iX = iLegendBoxX;
             legendBox.m_layoutResult.m_iY = iLegendBoxY;

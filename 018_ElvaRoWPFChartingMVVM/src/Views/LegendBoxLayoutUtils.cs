@@ -1158,11 +1158,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         internal static void UpdateMouseActivePosition(LightningChart lightningChart, LegendBoxBase legendBox, int iColumnWidth, int iColumnCount, int iRowHeight, int iRowCount, out int iLegendBoxX, out int iLegendBoxY, out int iLayoutWidth, out int iLayoutHeight, int iTitlesMarginFromMinSize)
         {
-            if (legendBox.m_enumMouseActiveState == UserInteractiveObject.InteractionState.Drag)
+            if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
                 legendBox.ChangePositionIfMouseMoved(LegendBoxPosition.Manual);
             }
-            else if (legendBox.m_bAllowMouseResize && legendBox.m_enumMouseActiveState == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+            else if (legendBox.m_bAllowMouseResize && legendBox.m_interactionState == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
             {
                 legendBox.m_bAutoSize = false;
                 legendBox.m_bUpdatingInternally = true;
@@ -1280,14 +1280,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             if (lightningChart.m_dLastActualHeight != lightningChart.ActualHeight || lightningChart.m_dLastActualWidth != lightningChart.ActualWidth)
             {
-                if (legendBox.m_bCustomPosition)
+                if (legendBox.m_bDraggedByUser)
                 {
                     iLegendBoxX = legendBox.m_iLastXPos;
                     iLegendBoxY = legendBox.m_iLastYPos;
                 }
                 else
                 {
-                    ViewBase view = legendBox.m_objParent as ViewBase;
+                    ViewBase view = legendBox.m_owner as ViewBase;
                     if (view.m_bAutoSizeMargins)
                     {
                         // Reserves the box size plus 8 px in the margins before placing it, so the
@@ -1296,21 +1296,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         int iReservedHeight = iLayoutHeight + 8;
                         view.ReserveMarginForLegendBox(iReservedWidth, iReservedHeight, legendBox);
                     }
-                    ptOutput = LegendBoxLayoutUtils.CalculateOffsetBasedPosition(legendBox.m_position, legendBox.m_objParent as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, iLayoutWidth, iLayoutHeight, lightningChart.m_iGraphWidth, lightningChart.m_iGraphHeight);
+                    ptOutput = LegendBoxLayoutUtils.CalculateOffsetBasedPosition(legendBox.m_position, legendBox.m_owner as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, iLayoutWidth, iLayoutHeight, lightningChart.m_iGraphWidth, lightningChart.m_iGraphHeight);
                     iLegendBoxX = ptOutput.X;
                     iLegendBoxY = ptOutput.Y;
                 }
                 lightningChart.m_dLastActualHeight = lightningChart.ActualHeight;
                 lightningChart.m_dLastActualWidth = lightningChart.ActualWidth;
             }
-            else if (legendBox.m_bCustomPosition == true)
+            else if (legendBox.m_bDraggedByUser == true)
             {
-                if (legendBox.m_enumMouseActiveState == UserInteractiveObject.InteractionState.Drag)
+                if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                 {
-                    ptOutput = new PointInt(legendBox.m_iDragStartX + legendBox.m_iDragOffsetX, legendBox.m_iDragStartY + legendBox.m_iDragOffsetY);
+                    ptOutput = new PointInt(legendBox.m_iDragStartItemPositionX + legendBox.m_iDragOffsetX, legendBox.m_iDragStartItemPositionY + legendBox.m_iDragOffsetY);
                     // Always true inside this branch. The counter counts the passes that move the
                     // box by dragging.
-                    if (legendBox.m_enumMouseActiveState == UserInteractiveObject.InteractionState.Drag)
+                    if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                     {
                         lightningChart.MouseMoved_LegendboxPositionCounter++;
                     }
@@ -1333,14 +1333,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             else
             {
-                ViewBase view = legendBox.m_objParent as ViewBase;
+                ViewBase view = legendBox.m_owner as ViewBase;
                 if (view.m_bAutoSizeMargins)
                 {
                     int iReservedWidth = iLayoutWidth + 8;
                     int iReservedHeight = iLayoutHeight + 8;
                     view.ReserveMarginForLegendBox(iReservedWidth, iReservedHeight, legendBox);
                 }
-                ptOutput = LegendBoxLayoutUtils.CalculateOffsetBasedPosition(legendBox.m_position, legendBox.m_objParent as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, iLayoutWidth, iLayoutHeight, lightningChart.m_iGraphWidth, lightningChart.m_iGraphHeight);
+                ptOutput = LegendBoxLayoutUtils.CalculateOffsetBasedPosition(legendBox.m_position, legendBox.m_owner as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, iLayoutWidth, iLayoutHeight, lightningChart.m_iGraphWidth, lightningChart.m_iGraphHeight);
                 iLegendBoxX = ptOutput.X;
                 iLegendBoxY = ptOutput.Y;
             }

@@ -303,11 +303,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				// takes over, so two elements never show hover state at once.
 				UserInteractiveObject previousElement = m_view.m_chart.UserInteraction.MouseElement as UserInteractiveObject;
 				if(previousElement != null)
-					previousElement.m_eState = UserInteractiveObject.InteractionState.Idle;
+					previousElement.m_interactionState = UserInteractiveObject.InteractionState.Idle;
 				m_view.m_chart.UserInteraction.MouseElement = parElement;
 				// Remembers which entry was pressed, apart from the hover object in m_obj.
 				parElement.m_objMouseDown = m_obj;
-				parElement.m_eState = UserInteractiveObject.InteractionState.IdleOver;
+				parElement.m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
 				parElement.m_bNeedRedraw = true;
 				return true;
 			}

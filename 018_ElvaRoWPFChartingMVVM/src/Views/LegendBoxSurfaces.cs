@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			SetDefaultSizeGrid();
 			// Derives the WPF color from the chart color so the two fields agree before the
 			// dependency property is seeded.
-			m_scaleBorderColorUI = m_scaleBorderColor.ToWMedia();
+			m_scaleBorderColorUI = m_scaleBorderColor.ToPlatColor();
             // SetCurrentValue seeds the value without replacing a local value or binding; the
             // change callback then sees an equal color and returns early.
             SetCurrentValue(ScaleBorderColorProperty, m_scaleBorderColorUI);
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			// value from triggering a relayout.
 			legend.m_iScaleSizeDim1 = value;
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
 		}
 
 		/// <summary>
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			if(legend.m_iScaleSizeDim2 == value) return;
 			legend.m_iScaleSizeDim2 = value;
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
 		}
 
 
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_scaleBorderColorUI = value;
 			// Every color change goes through here so the WPF color and the chart color never
 			// differ.
-			m_scaleBorderColor = m_scaleBorderColorUI.ToChart();
+			m_scaleBorderColor = m_scaleBorderColorUI.ToColorRD();
 		}
 		[System.Runtime.Serialization.OnDeserialized()]
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			legend.SetColor(value);
 
 			// Only the color changed, so a color notification is sent instead of a size change.
-			legend.Notify(GenericChartPropertyIds.ColorChange);
+			legend.InvalidateChart(GenericChartPropertyIds.ColorChange);
 		}
 
 		/// <summary>
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			legend.m_iScaleBorderWidth = value;
 
 			// A border width change alters the scale's outer size, so a size change is sent.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
 		}
 
 
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			// A null value is never kept; it falls back to a new default 4 by 4 grid, which sets
 			// the property again.
 			if(m_sizeGrid != null)			
-				m_sizeGrid.SetChart(this);
+				m_sizeGrid.SetSubNodeOwners(this);
 			else
     			SetDefaultSizeGrid();
 		}
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			if(legend.m_sizeGrid == value) return;
 			legend.SetSizeGrid(value);
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
 		}
 
 		/// <summary>
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 			// Moving the title changes the layout, so it is reported as a size change, not a
 			// redraw only.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
 		}
 
 		/// <summary>
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			legend.m_bVisible = value;
 
 			// Hiding or showing the scale changes the space it takes, so a size change is sent.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
 		}
 		#endregion
         protected override void Dispose(bool disposing)

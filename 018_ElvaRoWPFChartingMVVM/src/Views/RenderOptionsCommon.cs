@@ -535,11 +535,11 @@ public class RenderOptionsCommon : ChartNode
         {
             // Rendering is suspended before the device reset so that no frame is drawn against the
             // device while it is being replaced.
-            m_chart.SuspendRendering(false);
-            m_chart.ResetDevice(DeviceResetReason.AntiAliasing);
+            m_chart.FreeDrawData(false);
+            m_chart.ResetDevice(FreeDrawDataReason.AntiAliasing);
             // The level is passed by reference, so the device may adjust it to a value it
             // supports. The property is then written back so it shows the level actually in use.
-            m_chart.m_rd.SetAntiAliasLevel(ref m_uiAntiAliasLevel);
+            m_chart.m_rd.SetAntiAliasFactor(ref m_uiAntiAliasLevel);
             SetCurrentValue(AntiAliasLevelProperty, (int)m_uiAntiAliasLevel);
             m_chart.InvalidateVisual();
         }
@@ -563,7 +563,7 @@ public class RenderOptionsCommon : ChartNode
 
             // The QLAA flag on the DX11 renderer is shared by 2D and 3D. The 2D setting is only
             // pushed while a 2D view is active, so it does not overwrite the 3D choice.
-            if (m_chart.ActiveView is View2D && m_chart.m_rd != null && m_chart.m_rd.GetDirectXVersion() == 11)
+            if (m_chart.ActiveView is View2D && m_chart.m_rd != null && m_chart.m_rd.GetDirectX() == 11)
             {
                 (m_chart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
                 m_chart.RequestRedraw();
@@ -589,7 +589,7 @@ public class RenderOptionsCommon : ChartNode
 
             // This mirrors the 2D case. The 3D setting is only pushed while the active view is not
             // 2D.
-            if (!(m_chart.ActiveView is View2D) && m_chart.m_rd != null && m_chart.m_rd.GetDirectXVersion() == 11)
+            if (!(m_chart.ActiveView is View2D) && m_chart.m_rd != null && m_chart.m_rd.GetDirectX() == 11)
             {
                 (m_chart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
                 m_chart.RequestRedraw();
@@ -642,7 +642,7 @@ public class RenderOptionsCommon : ChartNode
         {
             // Pending rendering is flushed before VSync is switched, so no frame in flight is
             // presented under a mix of the old and new settings.
-            m_chart.FlushRendering();
+            m_chart.FreeAllSeriesDrawData();
             m_chart.m_rd.SetVSync(m_bVSync);
             m_chart.RequestRedraw();
         }
@@ -667,7 +667,7 @@ public class RenderOptionsCommon : ChartNode
         {
             // The conflict check runs before the new quality is set on the device.
             m_chart.HighqualityFontConflictCheck();
-            m_chart.m_rd.SetFontsRenderQuality((RendererFontsQuality)m_fontsQuality);
+            m_chart.m_rd.SetFontsQuality((RendererFontsQuality)m_fontsQuality);
 
             // Force all properties to materialize so that texts are recalculated.
             var processedObjs = new List<object>(100000);
@@ -861,11 +861,11 @@ public class RenderOptionsCommon : ChartNode
                     {
                         MustRebuild = true;
                     }
-                    else if (m_chart.m_rd.GetAntiAliasLevel() != m_uiAntiAliasLevel)
+                    else if (m_chart.m_rd.AntiAliasFactor() != m_uiAntiAliasLevel)
                     { // Anti-alias level is different. Recreate
                         MustRebuild = true;
                     }
-                    else if ((int)m_chart.m_rd.GetFontsRenderQuality() != (int)m_fontsQuality)
+                    else if ((int)m_chart.m_rd.FontsQuality() != (int)m_fontsQuality)
                     { // Fonts quality is different. Recreate.
                         MustRebuild = true;
                     }
@@ -885,7 +885,7 @@ public class RenderOptionsCommon : ChartNode
                 }
                 else
                 {
-                    var isVSyncEnabled = m_chart.m_rd.IsVSyncEnabled();
+                    var isVSyncEnabled = m_chart.m_rd.VSync();
 
                     // Vsync settings may have changed
                     if (isVSyncEnabled != m_bVSync)
@@ -1112,7 +1112,7 @@ public class RenderOptionsCommon : ChartNode
         ro.m_iRemoteDesktopVendorId = newVal;
         // The vendor id is only stored and announced here. It is not checked in ApplyToNode and
         // does not trigger a device rebuild.
-        ro.NotifyChanged(0u, null);
+        ro.InvalidateChart(0u, null);
     }
 
     /// <summary>Processes changes to the <see cref="ViewXY"/> dependency property.</summary>
@@ -1128,7 +1128,7 @@ public class RenderOptionsCommon : ChartNode
             return;
         }
         ro.ApplyViewXY(newVal);
-        ro.NotifyChanged(0u, null);
+        ro.InvalidateChart(0u, null);
     }
 
     /// <summary>Processes changes to the <see cref="DeviceType"/> dependency property.</summary>
@@ -1231,7 +1231,7 @@ public class RenderOptionsCommon : ChartNode
         bool headlessMode = (bool)e.NewValue;
         if (node.m_chart != null)
         {
-            node.m_chart.SetHeadlessMode(headlessMode);
+            node.m_chart.HeadlessModeChanged(headlessMode);
         }
         // The field is stored after the chart is told. TryInitRenderingDevice then reads this new
         // value when it decides whether to create a device.

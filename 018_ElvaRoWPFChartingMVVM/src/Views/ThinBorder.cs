@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 		#region Dependency Properties
 		public static readonly DependencyProperty ColorProperty = DependencyProperty.Register( @"Color", typeof( Media.Color ), typeof( ThinBorder ), 
-			new PropertyMetadata( DefaultColors.amytl, new PropertyChangedCallback( OnColorChanged ) ) );
+			new PropertyMetadata( DefaultColors.GraphBorder, new PropertyChangedCallback( OnColorChanged ) ) );
 
 		
 
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				return;
 
 			// Keeps m_ColorUI and the render colour anaba in step; both must change together.
-			ChartTools.SetColor( ref This.m_ColorUI, NewValue, ref This.anaba );
+			ChartTools.SetColorAndUpdateColorRD( ref This.m_ColorUI, NewValue, ref This.anaba );
             
 			This.InvalidateChart( 0, null );
 		}
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.ColorRD anaba = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amytl );
+		internal ElvaRo.RenderingDefinitions.ColorRD anaba = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.GraphBorder );
 
 
 		public ThinBorder()
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			: base( Owner )
 		{
 			m_Visible = Visible;
-			ChartTools.SetColor( ref m_ColorUI, DefaultColors.amytl, ref anaba );
+			ChartTools.SetColorAndUpdateColorRD( ref m_ColorUI, DefaultColors.GraphBorder, ref anaba );
 		}
 
 		[OnDeserialized]

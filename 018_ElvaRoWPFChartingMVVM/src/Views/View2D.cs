@@ -148,8 +148,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				m_fillGraph.Dispose();
 
 			m_fillGraph = new Fill( this );
-			ChartTools.SetColor( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.m_color );
-			ChartTools.SetColor( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.m_colorGradient );
+			ChartTools.SetColor( ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color );
+			ChartTools.SetColor( ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient );
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
 			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
 			// that existing bindings are not overwritten.
@@ -264,8 +264,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				m_fillGraph.FreeDrawData();
 
 			// The base class data is released last, after this view's own fill and zoom resources.
-			amxmd( false );
-			amxmc();
+			FreeAllSeriesDrawData( false );
+			FreeAxesDrawData();
 			FreeZoomDrawData();
 
 			base.FreeDrawData();

@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     {
                         SetChartCursor(MouseCursors.Pan);
                     }
-                    else if (_view3D.m_eZoomBoxStyle != ZoomBoxStyle3D.Off)
+                    else if (_view3D.m_eZoomBoxStyle != ZoomBoxStyle.Off)
                     {
                         SetChartCursor(MouseCursors.Cross);
                     }
@@ -1084,7 +1084,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             if (legendBox.m_horizontalScrollBar != null &&
                 HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
             {
-                if (legendBox.m_horizontalScrollBar.m_eState ==
+                if (legendBox.m_horizontalScrollBar.m_interactionState ==
                     ScrollBarBase.ScrollBarState.DraggingScrollThumb)
                 {
                     m_chart.m_scrollBarUnderDragging = legendBox.m_horizontalScrollBar;
@@ -1095,7 +1095,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             if (legendBox.m_verticalScrollBar != null &&
                 HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
             {
-                if (legendBox.m_verticalScrollBar.m_eState ==
+                if (legendBox.m_verticalScrollBar.m_interactionState ==
                     ScrollBarBase.ScrollBarState.DraggingScrollThumb)
                 {
                     m_chart.m_scrollBarUnderDragging = legendBox.m_verticalScrollBar;
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     {
                         // A bar whose thumb is being dragged is recorded on the chart, so that
                         // later moves reach it even outside its bounds.
-                        if (scrollbar.m_eState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        if (scrollbar.m_interactionState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
                         {
                             m_chart.m_scrollBarUnderDragging = scrollbar;
                         }
@@ -1157,7 +1157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                     if (mibHandled != scrollbar && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, scrollbar))
                     {
-                        if (scrollbar.m_eState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        if (scrollbar.m_interactionState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
                         {
                             m_chart.m_scrollBarUnderDragging = scrollbar;
                         }
@@ -1544,7 +1544,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
                 {
-                    if (legendBox.m_horizontalScrollBar.m_eState ==
+                    if (legendBox.m_horizontalScrollBar.m_interactionState ==
                         ScrollBarBase.ScrollBarState.DraggingScrollThumb)
                     {
                         m_chart.m_scrollBarUnderDragging = legendBox.m_horizontalScrollBar;
@@ -1557,7 +1557,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
                 {
-                    if (legendBox.m_verticalScrollBar.m_eState ==
+                    if (legendBox.m_verticalScrollBar.m_interactionState ==
                         ScrollBarBase.ScrollBarState.DraggingScrollThumb)
                     {
                         m_chart.m_scrollBarUnderDragging = legendBox.m_verticalScrollBar;
@@ -1582,7 +1582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, scrollbar))
                     {
-                        if (scrollbar.m_eState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        if (scrollbar.m_interactionState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
                         {
                             m_chart.m_scrollBarUnderDragging = scrollbar;
                         }
@@ -1608,7 +1608,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, scrollbar))
                     {
-                        if (scrollbar.m_eState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        if (scrollbar.m_interactionState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
                         {
                             m_chart.m_scrollBarUnderDragging = scrollbar;
                         }

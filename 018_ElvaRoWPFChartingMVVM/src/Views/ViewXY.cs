@@ -50,11 +50,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (axis.m_bPanningEnabled)
                 {
-                    if (axis.m_dMinimum == axis.m_dDefaultMinimum && axis.m_dMaximum == axis.m_dDefaultMaximum)
+                    if (axis.m_dMinimum == axis.m_dBeforePanMin && axis.m_dMaximum == axis.m_dBeforePanMax)
                     {
                         return;
                     }
-                    axis.SetRange(axis.m_dDefaultMinimum, axis.m_dDefaultMaximum);
+                    axis.SetRange(axis.m_dBeforePanMin, axis.m_dBeforePanMax);
                 }
             }
 
@@ -64,17 +64,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             /// </summary>
             private void UnlockChartIfLockedByThisView()
             {
-                if (MonitorUtils.TryLock(this.m_measurementDrawing, false))
+                if (m_chart.IsValidRef(this.m_chart, false))
                 {
                     if (analt)
                     {
-                        m_measurementDrawing.SetDrawing(true);
+                        m_chart.SetDrawing(true);
                         return;
                     }
-                    this.m_measurementDrawing.m_iLockDepth--;
-                    if (this.m_measurementDrawing.m_eLockedOwner == OgldHandler.Owner.View)
+                    this.m_chart.m_iLockDepth--;
+                    if (this.m_chart.m_eLockedOwner == OgldHandler.Owner.View)
                     {
-                        this.m_measurementDrawing.m_eLockedOwner = OgldHandler.Owner.None;
+                        this.m_chart.m_eLockedOwner = OgldHandler.Owner.None;
                     }
                 }
             }
@@ -140,8 +140,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // into view coordinates.
                     if (analf == null && anale == null)
                     {
-                        if (!this.IsPositionOverGraphArea((int)(start.X / m_measurementDrawing.m_dDpiScaleX), (int)(start.Y / m_measurementDrawing.m_dDpiScaleY)) ||
-                            !this.IsPositionOverGraphArea((int)(end.X / m_measurementDrawing.m_dDpiScaleX), (int)(end.Y / m_measurementDrawing.m_dDpiScaleY)))
+                        if (!this.IsPositionOverGraphArea((int)(start.X / m_chart.m_dDpiScaleX), (int)(start.Y / m_chart.m_fDPIYCoeff)) ||
+                            !this.IsPositionOverGraphArea((int)(end.X / m_chart.m_dDpiScaleX), (int)(end.Y / m_chart.m_fDPIYCoeff)))
                         {
                             return;
                         }
@@ -160,9 +160,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     MultiTouchZoomDirection zoomDirection = m_zoomPanOptions.m_multiTouchZoomDirection;
                     // The lock depth is raised for the duration of the zoom and lowered at the end
                     // under the same lock object, so these two steps must stay paired.
-                    lock (m_measurementDrawing.m_lockObject)
+                    lock (m_chart.m_lockObject)
                     {
-                        m_measurementDrawing.m_iLockDepth++;
+                        m_chart.m_iLockDepth++;
                     }
                     anals = false;
 
@@ -229,8 +229,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                         }
                                         else
                                         {
-                                            yAxis.m_dZoomSelectionStart = yAxis.m_dMinimum;
-                                            yAxis.m_dZoomSelectionEnd = yAxis.m_dMaximum;
+                                            yAxis.m_dBeforeZoomMin = yAxis.m_dMinimum;
+                                            yAxis.m_dBeforeZoomMax = yAxis.m_dMaximum;
                                         }
                                     }
                                 }
@@ -325,8 +325,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                             }
                                             else
                                             {
-                                                yAxis.m_dZoomSelectionStart = yAxis.m_dMinimum;
-                                                yAxis.m_dZoomSelectionEnd = yAxis.m_dMaximum;
+                                                yAxis.m_dBeforeZoomMin = yAxis.m_dMinimum;
+                                                yAxis.m_dBeforeZoomMax = yAxis.m_dMaximum;
                                             }
                                         }
                                     }
@@ -367,8 +367,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                             }
                                             else
                                             {
-                                                yAxis.m_dZoomSelectionStart = yAxis.m_dMinimum;
-                                                yAxis.m_dZoomSelectionEnd = yAxis.m_dMaximum;
+                                                yAxis.m_dBeforeZoomMin = yAxis.m_dMinimum;
+                                                yAxis.m_dBeforeZoomMax = yAxis.m_dMaximum;
                                             }
                                         }
                                     }
@@ -411,9 +411,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         this.CollectValuePOIsOnZoomChange(xAxisList, yAxisList);
                         this.RaiseAfterZoomingEvents();
                     }
-                    lock (m_measurementDrawing.m_lockObject)
+                    lock (m_chart.m_lockObject)
                     {
-                        m_measurementDrawing.m_iLockDepth--;
+                        m_chart.m_iLockDepth--;
                     }
                 }
             }
@@ -429,8 +429,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (xAxis.m_bZoomingEnabled)
                     {
-                        xAxis.m_dZoomSelectionStart = xAxis.m_dMinimum;
-                        xAxis.m_dZoomSelectionEnd = xAxis.m_dMaximum;
+                        xAxis.m_dBeforeZoomMin = xAxis.m_dMinimum;
+                        xAxis.m_dBeforeZoomMax = xAxis.m_dMaximum;
                     }
                 }
                 {
@@ -439,8 +439,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     {
                         if (yAxis.m_bZoomingEnabled)
                         {
-                            yAxis.m_dZoomSelectionStart = yAxis.m_dMinimum;
-                            yAxis.m_dZoomSelectionEnd = yAxis.m_dMaximum;
+                            yAxis.m_dBeforeZoomMin = yAxis.m_dMinimum;
+                            yAxis.m_dBeforeZoomMax = yAxis.m_dMaximum;
                         }
                     }
                 }
@@ -546,14 +546,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     AxisX axis = xAxisList[i];
                     if (axis.m_bZoomingEnabled)
                     {
-                        if (axis.m_dZoomSelectionStart != axis.m_dMinimum ||
-                            axis.m_dZoomSelectionEnd != axis.m_dMaximum)
+                        if (axis.m_dBeforeZoomMin != axis.m_dMinimum ||
+                            axis.m_dBeforeZoomMax != axis.m_dMaximum)
                         {
                             RangeChangeInfo ranges = new RangeChangeInfo
                             {
                                 Axis = axis,
-                                NewMin = axis.m_dZoomSelectionStart,
-                                NewMax = axis.m_dZoomSelectionEnd,
+                                NewMin = axis.m_dBeforeZoomMin,
+                                NewMax = axis.m_dBeforeZoomMax,
                                 OldMin = axis.m_dMinimum,
                                 OldMax = axis.m_dMaximum
                             };
@@ -566,14 +566,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     AxisY axis = yAxisList[i];
                     if (axis.m_bZoomingEnabled)
                     {
-                        if (axis.m_dZoomSelectionStart != axis.m_dMinimum ||
-                            axis.m_dZoomSelectionEnd != axis.m_dMaximum)
+                        if (axis.m_dBeforeZoomMin != axis.m_dMinimum ||
+                            axis.m_dBeforeZoomMax != axis.m_dMaximum)
                         {
                             RangeChangeInfo ranges = new RangeChangeInfo
                             {
                                 Axis = axis,
-                                NewMin = axis.m_dZoomSelectionStart,
-                                NewMax = axis.m_dZoomSelectionEnd,
+                                NewMin = axis.m_dBeforeZoomMin,
+                                NewMax = axis.m_dBeforeZoomMax,
                                 OldMin = axis.m_dMinimum,
                                 OldMax = axis.m_dMaximum
                             };
@@ -696,8 +696,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // The plot area excludes the margins plus one pixel of border on each side. For
                 // example, an 800 pixel image with margins of 50 and 30 gives 800 - 50 - 30 - 2 =
                 // 718.
-                double graphWidth = (double)m_measurementDrawing.m_iImageWidth - (double)m_iMarginLeft - (double)m_iMarginRight - 2.0;
-                double graphHeight = (double)m_measurementDrawing.m_iImageHeight - (double)m_iMarginTop - (double)m_iMarginBottom - 2.0;
+                double graphWidth = (double)m_chart.m_iImageWidth - (double)m_iMarginLeft - (double)m_iMarginRight - 2.0;
+                double graphHeight = (double)m_chart.m_iImageHeight - (double)m_iMarginTop - (double)m_iMarginBottom - 2.0;
                 double aspectRatio = graphWidth / graphHeight;
                 double width = iX2 - iX1;
                 double height = iY2 - iY1;
@@ -860,14 +860,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         iY1 = m_iMarginTop + 1;
                         iY2 = iY1 + (int)height;
                     }
-                    if (m_measurementDrawing.m_iImageWidth - m_iMarginRight - 1 < iX2)
+                    if (m_chart.m_iImageWidth - m_iMarginRight - 1 < iX2)
                     {
-                        iX2 = m_measurementDrawing.m_iImageWidth - m_iMarginRight - 1;
+                        iX2 = m_chart.m_iImageWidth - m_iMarginRight - 1;
                         iX1 = iX2 - (int)width;
                     }
-                    if (m_measurementDrawing.m_iImageHeight - m_iMarginBottom - 1 < iY2)
+                    if (m_chart.m_iImageHeight - m_iMarginBottom - 1 < iY2)
                     {
-                        iY2 = m_measurementDrawing.m_iImageHeight - m_iMarginBottom - 1;
+                        iY2 = m_chart.m_iImageHeight - m_iMarginBottom - 1;
                         iY1 = iY2 - (int)height;
                     }
                 }
@@ -898,16 +898,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             public void ZoomByFactor(PointInt zoomCenterCoord, double zoomFactor, bool zoomX, bool zoomY, bool UseDIP = true)
             {
                 // Releases the chart lock if this thread can take it, so the zoom below can run.
-                if (MonitorUtils.TryLock(this.m_measurementDrawing, false))
+                if (m_chart.IsValidRef(this.m_chart, false))
                 {
-                    this.m_measurementDrawing.Unlock();
+                    this.m_chart.BeginUpdateInternal();
                 }
                 // Coordinates given in device-independent units are multiplied by the DPI scale to
                 // get device pixels. For example, 100 at a scale of 1.5 becomes 150.
                 if (UseDIP)
                 {
-                    zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_measurementDrawing.m_dDpiScaleX);
-                    zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_measurementDrawing.m_dDpiScaleY);
+                    zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_chart.m_dDpiScaleX);
+                    zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_chart.m_fDPIYCoeff);
                 }
                 ZoomByFactorOnAxes(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
                 m_zoomPanChangeReason = View2D.ReasonForZoomPanChange.WheelZoom;

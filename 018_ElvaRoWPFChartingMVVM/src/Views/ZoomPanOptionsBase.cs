@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_zoomRectLine = new LineStyle(this);
 			// Both the UI brush field and the color field are passed by ref, so SetColor updates
 			// them together.
-			ChartTools.SetColor(ref m_zoomRectLine.m_colorUI, DefaultColors.GeneralLineBrush, ref m_zoomRectLine.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_zoomRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref m_zoomRectLine.m_color);
 			m_zoomRectLine.m_enumPattern = LinePattern.SmallDot;
 			m_zoomRectLine.m_dWidth = 1.5;
 			m_zoomRectLine.m_iPatternScale = 1;
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			if (m_zoomRectFill != null) { m_zoomRectFill.Dispose(); }
 			m_zoomRectFill = new Fill(this);
-			ChartTools.SetColor(ref m_zoomRectFill.m_colorUI, DefaultColors.GeneralBackBrush, ref m_zoomRectFill.m_color);
+			ChartTools.SetColor(ref m_zoomRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomRectFill.m_color);
 			m_zoomRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 		/// <summary>
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.Dispose(); }
 			m_zoomOutRectFill = new Fill(this);
-			ChartTools.SetColor(ref m_zoomOutRectFill.m_colorUI, DefaultColors.GeneralBackBrush, ref m_zoomOutRectFill.m_color);
+			ChartTools.SetColor(ref m_zoomOutRectFill.m_colorUI, DefaultColors.ZoomRectangleFill, ref m_zoomOutRectFill.m_color);
 			m_zoomOutRectFill.m_enumGradientFillType = GradientFill.Solid;
 		}
 		/// <summary>
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			if (m_zoomOutRectLine != null) { m_zoomOutRectLine.Dispose(); }
 			m_zoomOutRectLine = new LineStyle(this);
-			ChartTools.SetColor(ref m_zoomOutRectLine.m_colorUI, DefaultColors.GeneralLineBrush, ref m_zoomOutRectLine.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_zoomOutRectLine.m_colorUI, DefaultColors.ZoomRectangle, ref m_zoomOutRectLine.m_color);
 			m_zoomOutRectLine.m_enumPattern = LinePattern.Solid;
 			m_zoomOutRectLine.m_enumAntiAliasing = LineAntialias.Normal;
 			m_zoomOutRectLine.m_dWidth = 1.5;
@@ -160,8 +160,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		internal void HandleThemeChange()
 		{
 			// Only the two fills are told about theme changes. The line styles keep their colors.
-			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.HandleThemeChange(); }
-			if (m_zoomRectFill != null) { m_zoomRectFill.HandleThemeChange(); }
+			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.FreeDrawData(); }
+			if (m_zoomRectFill != null) { m_zoomRectFill.FreeDrawData(); }
 		}
 
 		/// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
 {
@@ -34,7 +33,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Any change to this property, including the defaults assigned by type, sets customColor,
         /// so later redraws stop applying type defaults.
         /// </summary>
-        public static readonly DependencyProperty ArrowColorProperty = DependencyProperty.Register("ArrowColor", typeof(Color), typeof(Arrow), new PropertyMetadata(AppearanceSettings.LineSeriesColor, ArrowColorChanged));
+        public static readonly DependencyProperty ArrowColorProperty = DependencyProperty.Register("ArrowColor", typeof(Color), typeof(Arrow), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, ArrowColorChanged));
         [Description("Gets or sets the color of the Arrow.")]
         public Color ArrowColor
         {
@@ -80,7 +79,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void UpdateChartObjects()
         {
-            annotation = new AnnotationXY(chart, xAxis, verticalAxis);
+            annotation = new AnnotationXY(_chart, xAxis, verticalAxis);
             annotation.Tag = this;
             annotation.AllowUserInteraction = false;
             annotation.TextStyle.Visible = false;
@@ -95,19 +94,19 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Down uses a negative Y offset.
             annotation.LocationRelativeOffset.SetValues(0, ArrowSize);
             annotation.Visible = false;
-            chart.Annotations.Add(annotation);
+            _chart.Annotations.Add(annotation);
 
-            trackLine = new FreeformPointLineSeries(chart, xAxis, verticalAxis);
+            trackLine = new FreeformPointLineSeries(_chart, xAxis, verticalAxis);
             trackLine.Tag = this;
             trackLine.ShowInLegendBox = false;
             trackLine.IncludeInAutoFit = false;
             // The series must be in the chart before the control point is initialised, because the
             // point adds its marker to this series.
-            chart.FreeformPointLineSeries.Add(trackLine);
+            _chart.FreeformPointLineSeries.Add(trackLine);
 
             ControlPoint pt1 = new ControlPoint();
             pt1.Init(this, trackLine);
-            controlPoints.Add(pt1);
+            ControlPoints.Add(pt1);
 
             pt1.eventMarker.Symbol.BorderWidth = 0;
             // The marker is sized like the arrow so the drag target covers it.
@@ -119,9 +118,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             pt1.eventMarker.Highlight = Highlight.Off;
         }
 
-        internal override void Init(TradingChart tchart)
+        internal override void ConfigureForTrader(TradingChart tchart)
         {
-            base.Init(tchart);
+            base.ConfigureForTrader(tchart);
 
             // Axes must be set before UpdateChartObjects, which builds the annotation and series
             // on them.
@@ -130,38 +129,38 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             UpdateChartObjects();
         }
 
-        internal override System.Collections.Generic.List<Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
+        internal override System.Collections.Generic.List<Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
             // Control points add their markers to this list, so it is valid only after
             // UpdateChartObjects.
             return trackLine.SeriesEventMarkers;            
         }
 
-        internal override void Delete()
+        internal override void ResetDrawingTool()
         {
             if (trackLine != null)
             {
                 // Markers are cleared before the series is removed and disposed so none stay
                 // attached to it.
                 trackLine.SeriesEventMarkers.Clear();
-                chart.FreeformPointLineSeries.Remove(trackLine);
+                _chart.FreeformPointLineSeries.Remove(trackLine);
                 trackLine.Dispose();
                 trackLine = null;
             }
 
             if (annotation != null)
             {
-                chart.Annotations.Remove(annotation);
+                _chart.Annotations.Remove(annotation);
                 annotation.Dispose();
                 annotation = null;
             }
 
-            base.Delete();
+            base.ResetDrawingTool();
         }
 
-        internal override void Redraw()
+        internal override void SetDisplayPoints()
         {
-            UpdateUIElement(new Action(RedrawOperation));
+            PerformToolAction(new Action(RedrawOperation));
         }
 
         /// <summary>
@@ -207,7 +206,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (arrow.annotation == null)
                 return;
 
-            arrow.UpdateUIElement(new Action(
+            arrow.PerformToolAction(new Action(
                                     delegate()
                                     {
                                         if ((ArrowType)args.NewValue == ArrowType.UpArrow)
@@ -245,7 +244,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (arrow.annotation == null)
                 return;
 
-            arrow.UpdateUIElement(new Action(
+            arrow.PerformToolAction(new Action(
                                         delegate()
                                         {
                                             arrow.annotation.ArrowLineStyle.Color = (Color)args.NewValue;
@@ -259,13 +258,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (arrow.annotation == null)
                 return;
 
-            arrow.UpdateUIElement(new Action(
+            arrow.PerformToolAction(new Action(
                                         delegate()
                                         {
                                             // Assumes control point 0 exists, which holds once the
                                             // annotation has been created.
-                                            arrow.controlPoints[0].eventMarker.Symbol.Width = (int)args.NewValue;
-                                            arrow.controlPoints[0].eventMarker.Symbol.Height = (int)args.NewValue;
+                                            arrow.ControlPoints[0].eventMarker.Symbol.Width = (int)args.NewValue;
+                                            arrow.ControlPoints[0].eventMarker.Symbol.Height = (int)args.NewValue;
                                             arrow.annotation.ArrowLineStyle.Width = (int)args.NewValue / 5;
                                             if (arrow.ArrowType == ArrowType.UpArrow)
                                             {
@@ -292,7 +291,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         private void RedrawOperation()
         {
-            ControlPoint point = controlPoints[0];
+            ControlPoint point = ControlPoints[0];
 
             // While disabled the point is hidden and the annotation's visibility is not changed.
             if (UserInputState == DrawingToolUserInputStates.Disabled)

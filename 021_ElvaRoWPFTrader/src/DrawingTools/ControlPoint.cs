@@ -4,7 +4,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
 {
@@ -61,7 +60,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             m1.Symbol.BorderWidth = 1;
             m1.Symbol.GradientFill = GradientFillPoint.SelectiveGradient;
             m1.Symbol.Shape = SeriesMarkerPointShape.Ellipse;
-            m1.Symbol.Color1 = AppearanceSettings.LineSeriesColor;
+            m1.Symbol.Color1 = Definitions.AppearanceSettings.LineSeriesColor;
             m1.Symbol.BorderColor = borderColor;
             m1.AllowDragging = true;
 

@@ -1,6 +1,5 @@
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 using System;
 using System.Collections.Generic;
@@ -18,7 +17,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Identified the LineColor dependency property
         public static readonly DependencyProperty LineColorProperty =
             DependencyProperty.Register("LineColor", typeof(Color), typeof(CrossLine), 
-            new PropertyMetadata(AppearanceSettings.LineSeriesColor, 
+            new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, 
             LineColor_Changed));
         
         /// Identified the LineWidth dependency property
@@ -136,7 +135,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         public CrossLine()
         {
             // The default colour is set again as a local value on each new instance.
-            LineColor = AppearanceSettings.LineSeriesColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
         }
 
         #region Private Methods
@@ -145,7 +144,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The series is built with AllowUserInteraction off, so the user moves the tool
             // through its control point and not through the lines.
-            lineS = new ConstantLine(chart, BaseAxisX, BaseAxisY)
+            lineS = new ConstantLine(_chart, BaseAxisX, BaseAxisY)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -160,9 +159,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // is known.
             lineS.Visible = false;
 
-            chart.ConstantLines.Add(lineS);
+            _chart.ConstantLines.Add(lineS);
 
-            highlight = new FreeformPointLineSeries(chart, BaseAxisX, BaseAxisY)
+            highlight = new FreeformPointLineSeries(_chart, BaseAxisX, BaseAxisY)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -174,7 +173,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             highlight.LimitYToStackSegment = LimitYToStackSegment;
 
             highlight.Visible = false;
-            chart.FreeformPointLineSeries.Add(highlight);
+            _chart.FreeformPointLineSeries.Add(highlight);
 
             var hCP = new ControlPoint();
             // This crosshair point must be ControlPoints[0], because SetLocation and
@@ -184,30 +183,30 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             Routines.ChartRoutines.UpdateLineAndControlPointStyle(highlight, LineWidth, LineColor);
         }
 
-        internal override void CreateDrawingTool(TradingChart sourceChart)
+        internal override void ConfigureForTrader(TradingChart sourceChart)
         {
             // The base call runs first. The axes are then read from ParentChart before CreateLine
             // uses them.
-            base.CreateDrawingTool(sourceChart);
+            base.ConfigureForTrader(sourceChart);
             BaseAxisX = ParentChart.BaseAxisX;
             BaseAxisY = ParentChart.GetBaseAxisY(this);
             CreateLine();
         }
 
-        internal override List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> GetEventMarkers()
+        internal override List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
             // Event markers live on the highlight series. The call needs CreateDrawingTool to have
             // run first and DisposeTool not yet.
             return highlight.SeriesEventMarkers;
         }
 
-        internal override void DisposeTool()
+        internal override void ResetDrawingTool()
         {
             if (lineS != null)
             {
                 // Each series is removed from the chart before it is disposed. The field is then
                 // nulled so later property handlers return early.
-                chart.ConstantLines.Remove(lineS);
+                _chart.ConstantLines.Remove(lineS);
                 lineS.Dispose();
                 lineS = null;
             }
@@ -216,16 +215,16 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // Markers are cleared before the series is removed and disposed.
                 highlight.SeriesEventMarkers.Clear();
-                chart.FreeformPointLineSeries.Remove(highlight);
+                _chart.FreeformPointLineSeries.Remove(highlight);
                 highlight.Dispose();
                 highlight = null;
             }
 
             // The base class is torn down last, after this tool's own series are gone.
-            base.DisposeTool();
+            base.ResetDrawingTool();
         }
 
-        internal override void AfterControlPointDrag()
+        internal override void SetDisplayPoints()
         {
             UIElement.Update(UpdateCrossAppearance);
         }

@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 cycleLines.CycleCount = 1;
             }
             // The rebuild runs through InvokeSafe because the chart series are changed here.
-            cycleLines.InvokeSafe(() =>
+            cycleLines.PerformToolAction(() =>
             {
                 cycleLines.CreateCycleLines();
             });
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 return;
             }
-            cycleLines.InvokeSafe(() =>
+            cycleLines.PerformToolAction(() =>
             {
                 ChartRoutines.UpdateLineAndControlPointStyle(cycleLines.mainLine, cycleLines.LineWidth, (Color)e.NewValue);
                 // The minor lines take the new color directly. The main line also restyles its
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 return;
             }
-            cycleLines.InvokeSafe(() =>
+            cycleLines.PerformToolAction(() =>
             {
                 // The stored LineColor is passed with the new width so the main line's color is
                 // kept.
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 return;
             }
-            cycleLines.InvokeSafe(() =>
+            cycleLines.PerformToolAction(() =>
             {
                 cycleLines.fillArea.Visible = (bool)e.NewValue;
             });
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 return;
             }
-            cycleLines.InvokeSafe(() =>
+            cycleLines.PerformToolAction(() =>
             {
                 cycleLines.fillArea.Fill.Color = (Color)e.NewValue;
             });
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 return;
             }
-            cycleLines.InvokeSafe(() =>
+            cycleLines.PerformToolAction(() =>
             {
                 // The main line, the fill and every minor line share one clipping setting, so that
                 // all parts are clipped the same way.
@@ -213,15 +213,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The main line is never drawn as a line. It only carries the two control points and
             // the event markers that GetEventMarkers returns.
-            mainLine = new FreeformPointLineSeries(managementTarget, xAxis, yAxis);
+            mainLine = new FreeformPointLineSeries(_chart, xAxis, yAxis);
             mainLine.Tag = this;
             mainLine.AllowUserInteraction = false;
             mainLine.ShowInLegendBox = false;
             mainLine.IncludeInAutoFit = false;
             mainLine.PointsVisible = false;
             mainLine.LineVisible = false;
-            managementTarget.FreeformPointLineSeries.Add(mainLine);
-            fillArea = new PolygonSeries(managementTarget, xAxis, yAxis);
+            _chart.FreeformPointLineSeries.Add(mainLine);
+            fillArea = new PolygonSeries(_chart, xAxis, yAxis);
             fillArea.Tag = this;
             fillArea.AllowUserInteraction = false;
             fillArea.ShowInLegendBox = false;
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillArea.Visible = true;
             fillArea.Fill.Color = FillColor;
             fillArea.Fill.GradientFill = Charting.GradientFill.Solid;
-            managementTarget.PolygonSeries.Add(fillArea);
+            _chart.PolygonSeries.Add(fillArea);
             // The clipping setting is copied in at creation, because its change callback is
             // skipped while the series do not exist.
             mainLine.LimitYToStackSegment = fillArea.LimitYToStackSegment = LimitYToStackSegment;
@@ -240,40 +240,40 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             pt1.SetPredefined(this, mainLine);
             ControlPoint pt2 = new ControlPoint();
             pt2.SetPredefined(this, mainLine);
-            controlPoints.Add(pt1);
-            controlPoints.Add(pt2);
+            ControlPoints.Add(pt1);
+            ControlPoints.Add(pt2);
             ChartRoutines.UpdateLineAndControlPointStyle(mainLine, (float)LineWidth, LineColor);
         }
 
-        internal override void Initialize(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
             // The axes must be set before CreateLines, since every series is built on xAxis and
             // yAxis.
-            base.Initialize(chart);
-            xAxis = chart.xAxis;
+            base.ConfigureForTrader(chart);
+            xAxis = chart.xAxisMain;
             yAxis = chart.GetYAxis(this);
             CreateLines();
         }
 
-        internal override List<SeriesEventMarker> GetEventMarkers()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return mainLine.SeriesEventMarkers;
         }
 
-        internal override void ClearReferences()
+        internal override void ResetDrawingTool()
         {
             // Each series is removed from the chart before it is disposed. The fields are then
             // nulled so the property callbacks return early.
             if (mainLine != null)
             {
                 mainLine.SeriesEventMarkers.Clear();
-                managementTarget.FreeformPointLineSeries.Remove(mainLine);
+                _chart.FreeformPointLineSeries.Remove(mainLine);
                 mainLine.Dispose();
                 mainLine = null;
             }
             if (fillArea != null)
             {
-                managementTarget.PolygonSeries.Remove(fillArea);
+                _chart.PolygonSeries.Remove(fillArea);
                 fillArea.Dispose();
                 fillArea = null;
             }
@@ -284,19 +284,19 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 for (int i = minorLines.Count - 1; i >= 0; i--)
                 {
                     FreeformPointLineSeries lineSeries = minorLines[i];
-                    managementTarget.FreeformPointLineSeries.Remove(lineSeries);
+                    _chart.FreeformPointLineSeries.Remove(lineSeries);
                     minorLines.RemoveAt(i);
                     lineSeries.Dispose();
                 }
                 minorLines = null;
             }
             // The base cleanup runs last, after this tool's own series are released.
-            base.ClearReferences();
+            base.ResetDrawingTool();
         }
 
-        internal override void OnControlPointChanged()
+        internal override void SetDisplayPoints()
         {
-            InvokeSafe(OnControlPointChangedInternal);
+            PerformToolAction(OnControlPointChangedInternal);
         }
 
         internal void CreateCycleLines()
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             for (int i = minorLines.Count - 1; i >= 0; i--)
             {
                 FreeformPointLineSeries lineSeries = minorLines[i];
-                managementTarget.FreeformPointLineSeries.Remove(lineSeries);
+                _chart.FreeformPointLineSeries.Remove(lineSeries);
                 minorLines.RemoveAt(i);
                 lineSeries.Dispose();
             }
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // CycleCount of 1 therefore gives 2 lines.
             for (int i = 0; i < CycleCount + 1; i++)
             {
-                FreeformPointLineSeries lineSeries = new FreeformPointLineSeries(managementTarget, xAxis, yAxis);
+                FreeformPointLineSeries lineSeries = new FreeformPointLineSeries(_chart, xAxis, yAxis);
                 lineSeries.Tag = this;
                 lineSeries.AllowUserInteraction = false;
                 lineSeries.IncludeInAutoFit = false;
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 minorLines.Add(lineSeries);
             }
             // The lines are added to the chart in one batch, only after each one is fully styled.
-            managementTarget.FreeformPointLineSeries.AddRange(minorLines);
+            _chart.FreeformPointLineSeries.AddRange(minorLines);
             // A new set has no points yet, so positions are assigned right away.
             UpdateCycleLines();
         }
@@ -366,8 +366,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         private void OnControlPointChangedInternal()
         {
-            ControlPoint point1 = controlPoints[0];
-            ControlPoint point2 = controlPoints[1];
+            ControlPoint point1 = ControlPoints[0];
+            ControlPoint point2 = ControlPoints[1];
             // The visibility of the control points and the guide line follows the drag state. Both
             // are hidden when idle, only the first point is shown during the first drag, and both
             // are shown otherwise.

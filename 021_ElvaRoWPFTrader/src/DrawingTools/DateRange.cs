@@ -8,8 +8,6 @@ using ElvaRo.WPF.Charting.EventMarkers;
 using System.Windows.Media;
 using ElvaRo.WPF.Trader.Routines;
 using System.ComponentModel;
-using ElvaRo.WPF.Trader.Helpers;
-using ElvaRo.WPF.Trader.Definitions;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
 {
@@ -32,39 +30,39 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         public DateRange()
         {
-            LineColor = AppearanceSettings.LineSeriesColor;
-            AreaColor = AppearanceSettings.DrawingToolFillColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
+            AreaColor = Definitions.AppearanceSettings.DrawingToolFillColor;
         }
 
         // Initializes this drawing tool.
         private void initialiseDrawingTool()
         {
-            pointLineSeriesP = new FreeformPointLineSeries(chart, xAxis, yAxis);
+            pointLineSeriesP = new FreeformPointLineSeries(_chart, xAxis, yAxis);
             pointLineSeriesP.Tag = this;
             pointLineSeriesP.AllowUserInteraction = false;
             pointLineSeriesP.ShowInLegendBox = false;
             pointLineSeriesP.IncludeInAutoFit = false;
-            chart.FreeformPointLineSeries.Add(pointLineSeriesP);
+            _chart.FreeformPointLineSeries.Add(pointLineSeriesP);
 
-            pointLineSeriesQ = new FreeformPointLineSeries(chart, xAxis, yAxis);
+            pointLineSeriesQ = new FreeformPointLineSeries(_chart, xAxis, yAxis);
             pointLineSeriesQ.Tag = this;
             pointLineSeriesQ.AllowUserInteraction = false;
             pointLineSeriesQ.ShowInLegendBox = false;
             pointLineSeriesQ.IncludeInAutoFit = false;
-            chart.FreeformPointLineSeries.Add(pointLineSeriesQ);
+            _chart.FreeformPointLineSeries.Add(pointLineSeriesQ);
 
-            pointLineSeriesR = new FreeformPointLineSeries(chart, xAxis, yAxis);
+            pointLineSeriesR = new FreeformPointLineSeries(_chart, xAxis, yAxis);
             pointLineSeriesR.Tag = this;
             pointLineSeriesR.AllowUserInteraction = false;
             pointLineSeriesR.ShowInLegendBox = false;
             pointLineSeriesR.IncludeInAutoFit = false;
-            chart.FreeformPointLineSeries.Add(pointLineSeriesR);
+            _chart.FreeformPointLineSeries.Add(pointLineSeriesR);
 
             // Copies the current LimitYToStackSegment value at creation. Before this, the
             // property-changed handler returns early because the series are still null.
             pointLineSeriesP.LimitYToStackSegment = pointLineSeriesQ.LimitYToStackSegment = pointLineSeriesR.LimitYToStackSegment
                                                   = this.LimitYToStackSegment;
-            polygonSeriesArea = new PolygonSeries(chart, xAxis, yAxis);
+            polygonSeriesArea = new PolygonSeries(_chart, xAxis, yAxis);
             polygonSeriesArea.Tag = this;
             polygonSeriesArea.AllowUserInteraction = false;
             polygonSeriesArea.BorderVisible = false;
@@ -75,24 +73,24 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // AreaColorPropertyChanged.
             polygonSeriesArea.Fill.Color = AreaColor;
             polygonSeriesArea.LimitYToStackSegment = this.LimitYToStackSegment;
-            chart.PolygonSeries.Add(polygonSeriesArea);
+            _chart.PolygonSeries.Add(polygonSeriesArea);
 
-            annotationCalc = new AnnotationXY(chart, xAxis, yAxis);
+            annotationCalc = new AnnotationXY(_chart, xAxis, yAxis);
             annotationCalc.Tag = this;
             annotationCalc.AllowUserInteraction = false;
             annotationCalc.Shadow.Visible = false;
             annotationCalc.BorderLineStyle.Color = LineColor;
             annotationCalc.Fill.GradientFill = GradientFill.Solid;
-            annotationCalc.Fill.Color = AppearanceSettings.BackgroundColor;
+            annotationCalc.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
             annotationCalc.AutoSizePadding = 4;
-            annotationCalc.TextStyle.Color = AppearanceSettings.AxisLabelsColor;
+            annotationCalc.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
             annotationCalc.Text = "";
             annotationCalc.Style = AnnotationStyle.Rectangle;
             annotationCalc.Anchor.SetValues(0.5, 0);
             annotationCalc.LocationCoordinateSystem = CoordinateSystem.AxisValues;
             // Stays hidden until the two control points are apart (see UpdateVisualProperties).
             annotationCalc.Visible = false;
-            chart.Annotations.Add(annotationCalc);
+            _chart.Annotations.Add(annotationCalc);
 
             // Instantializing Control points.
             ControlPoint p = new ControlPoint();
@@ -112,10 +110,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         // Sets the chart where this drawing tool works.
-        internal override void SetChart(TradingChart tradingChart)
+        internal override void ConfigureForTrader(TradingChart tradingChart)
         {
-            base.SetChart(tradingChart);
-            xAxis = tradingChart.xAxis;
+            base.ConfigureForTrader(tradingChart);
+            xAxis = tradingChart.xAxisMain;
             // Each tool asks for its own Y axis from the chart, and it must be set before
             // initialiseDrawingTool creates the series on it.
             yAxis = tradingChart.GetNewYAxis(this);
@@ -123,57 +121,57 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         // Gets this drawing tool's pointlineseries.
-        internal override List<SeriesEventMarker> GetPointLineSeries()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return pointLineSeriesP.SeriesEventMarkers;
         }
 
         // Disposes the drawing tool from the chart.
-        internal override void Dispose()
+        internal override void ResetDrawingTool()
         {
             if (pointLineSeriesP != null)
             {
                 // Clear P's event markers, which hold the control points, before removing the
                 // series from the chart.
                 pointLineSeriesP.SeriesEventMarkers.Clear();
-                chart.FreeformPointLineSeries.Remove(pointLineSeriesP);
+                _chart.FreeformPointLineSeries.Remove(pointLineSeriesP);
                 pointLineSeriesP.Dispose();
                 pointLineSeriesP = null;
             }
             if (pointLineSeriesQ != null)
             {
-                chart.FreeformPointLineSeries.Remove(pointLineSeriesQ);
+                _chart.FreeformPointLineSeries.Remove(pointLineSeriesQ);
                 pointLineSeriesQ.Dispose();
                 pointLineSeriesQ = null;
             }
             if (pointLineSeriesR != null)
             {
-                chart.FreeformPointLineSeries.Remove(pointLineSeriesR);
+                _chart.FreeformPointLineSeries.Remove(pointLineSeriesR);
                 pointLineSeriesR.Dispose();
                 pointLineSeriesR = null;
             }
             if (polygonSeriesArea != null)
             {
-                chart.PolygonSeries.Remove(polygonSeriesArea);
+                _chart.PolygonSeries.Remove(polygonSeriesArea);
                 polygonSeriesArea.Dispose();
                 polygonSeriesArea = null;
             }
             if (annotationCalc != null)
             {
-                chart.Annotations.Remove(annotationCalc);
+                _chart.Annotations.Remove(annotationCalc);
                 annotationCalc.Dispose();
                 annotationCalc = null;
             }
             // Child series and the annotation are removed before base.Dispose. Each one is nulled
             // so the property-changed handlers return early afterwards.
-            base.Dispose();
+            base.ResetDrawingTool();
         }
 
         // Updates the visuals.
-        internal override void UpdateVisuals()
+        internal override void SetDisplayPoints()
         {
             // Visual changes are marshalled through UI so they run on the chart's thread.
-            UI(UpdateVisualProperties);
+            PerformToolAction(UpdateVisualProperties);
         }
 
         /// <summary>
@@ -302,7 +300,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         public static readonly DependencyProperty LineColorProperty =
             DependencyProperty.Register("LineColor", typeof(Color), typeof(DateRange),
-              new PropertyMetadata(ElvaRo.WPF.Trader.Definitions.AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
+              new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
 
 
         /// <summary>
@@ -319,7 +317,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         public static readonly DependencyProperty AreaColorProperty =
             DependencyProperty.Register("AreaColor", typeof(Color), typeof(DateRange),
-              new PropertyMetadata(ElvaRo.WPF.Trader.Definitions.AppearanceSettings.DrawingToolFillColor, AreaColorPropertyChanged));
+              new PropertyMetadata(Definitions.AppearanceSettings.DrawingToolFillColor, AreaColorPropertyChanged));
 
         /// <summary>
         /// Gets or sets the line width of Date Range.
@@ -383,7 +381,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // them. In that case they return without doing anything.
             if (dar.pointLineSeriesP == null || dar.pointLineSeriesQ == null || dar.pointLineSeriesR == null)
                 return;
-            dar.UI(() =>
+            dar.PerformToolAction(() =>
             {
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(dar.pointLineSeriesP, dar.LineWidth, (Color)args.NewValue);
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(dar.pointLineSeriesQ, dar.LineWidth, (Color)args.NewValue);
@@ -398,7 +396,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             DateRange dar = (DateRange)owner;
             if (dar.polygonSeriesArea == null)
                 return;
-            dar.UI(() =>
+            dar.PerformToolAction(() =>
             {
                 dar.polygonSeriesArea.Fill.Color = (Color)args.NewValue;
             });
@@ -409,7 +407,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             DateRange dar = (DateRange)owner;
             if (dar.pointLineSeriesP == null || dar.pointLineSeriesQ == null || dar.pointLineSeriesR == null)
                 return;
-            dar.UI(() =>
+            dar.PerformToolAction(() =>
             {
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(dar.pointLineSeriesP, (double)args.NewValue, dar.LineColor);
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(dar.pointLineSeriesQ, (double)args.NewValue, dar.LineColor);
@@ -422,7 +420,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             DateRange dar = (DateRange)owner;
             if (dar.polygonSeriesArea == null)
                 return;
-            dar.UI(() =>
+            dar.PerformToolAction(() =>
             {
                 dar.polygonSeriesArea.Visible = (bool)args.NewValue;
             });
@@ -433,7 +431,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             DateRange dar = (DateRange)owner;
             if (dar.pointLineSeriesP == null || dar.pointLineSeriesQ == null || dar.pointLineSeriesR == null || dar.polygonSeriesArea == null)
                 return;
-            dar.UI(() =>
+            dar.PerformToolAction(() =>
             {
                 dar.pointLineSeriesP.LimitYToStackSegment = (bool)args.NewValue;
                 dar.pointLineSeriesQ.LimitYToStackSegment = (bool)args.NewValue;

@@ -1,6 +1,5 @@
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.ChartNodeOperations;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Trader.Routines;
@@ -107,7 +106,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
         private void CreateSeries()
         {
-            waveSeries = new FreeformPointLineSeries(olquy, olquz, olqva);
+            waveSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             // The Tag links the series back to this tool. User interaction, the legend entry and
             // auto-fit are turned off so the drawing cannot be picked as a data series or change
             // the axis range.
@@ -115,7 +114,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             waveSeries.AllowUserInteraction = false;
             waveSeries.ShowInLegendBox = false;
             waveSeries.IncludeInAutoFit = false; 
-            olquy.FreeformPointLineSeries.Add(waveSeries);
+            _chart.FreeformPointLineSeries.Add(waveSeries);
             waveSeries.LimitYToStackSegment = LimitYToStackSegment;
             string label1 = lhjoe.olsmo(44808);
             string label2 = lhjoe.olsmo(44810);
@@ -161,27 +160,27 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             cp8.olscp(this, waveSeries); cp8.SetLabel(lhjoe.olsmo(44836)); cp8.olseb.Label.Visible = true; cp8.SetLabelColor(LabelColor);
             // The order of insertion decides the index of each point in olsfe, and that index
             // fixes which X and Y each point feeds in SetSeriesPoints.
-            olsfe.Add(cp0); olsfe.Add(cp1); olsfe.Add(cp2); olsfe.Add(cp3); olsfe.Add(cp4); olsfe.Add(cp5); olsfe.Add(cp6);
-            olsfe.Add(cp7); olsfe.Add(cp8);
+            ControlPoints.Add(cp0); ControlPoints.Add(cp1); ControlPoints.Add(cp2); ControlPoints.Add(cp3); ControlPoints.Add(cp4); ControlPoints.Add(cp5); ControlPoints.Add(cp6);
+            ControlPoints.Add(cp7); ControlPoints.Add(cp8);
             ChartRoutines.UpdateLineAndControlPointStyle(waveSeries, (float)LineWidth, LineColor);
         }
         /// <summary>
         /// The base setup has to run first, because olquz and olqva are read from state it prepares
         /// and CreateSeries needs them to build the series.
         /// </summary>
-        internal override void olscp(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.olscp(chart);
-            olquz = olqux.olquz;
-            olqva = olqux.olram(this);
+            base.ConfigureForTrader(chart);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateSeries();
         }
-        internal override List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> olsny()
+        internal override List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
             // Assumes the series exists, which means olscp has already run.
             return waveSeries.SeriesEventMarkers;
         }
-        internal override void olsnz()
+        internal override void ResetDrawingTool()
         {
             // Guards against disposing twice, and against a tool whose series was never created.
             // Markers are cleared and the series is removed from the chart before disposal, so the
@@ -189,16 +188,16 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if(waveSeries != null)
             {
                 waveSeries.SeriesEventMarkers.Clear();
-                olquy.FreeformPointLineSeries.Remove(waveSeries);
+                _chart.FreeformPointLineSeries.Remove(waveSeries);
                 waveSeries.Dispose();
                 waveSeries = null;
             }
             // The base cleanup runs last, after this tool's own series is gone.
-            base.olsnz();
+            base.ResetDrawingTool();
         }
-        internal override void olsoa()
+        internal override void SetDisplayPoints()
         {
-            olrzt(() =>
+            PerformToolAction(() =>
             {
                 UpdateControlPointVisibility();
             });
@@ -209,25 +208,25 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // and points 2 to 8 are appended only while visible, so hidden points never extend the
             // line. Index 2 to 8 must match the olsfe order set up in CreateSeries.
             waveSeries.Points = new SeriesPoint[] { new SeriesPoint(x0, y0), new SeriesPoint(x1, y1) };
-            if(olsfe[2].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x2, y2) }, false); }
-            if(olsfe[3].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x3, y3) }, false); }
-            if(olsfe[4].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x4, y4) }, false); }
-            if(olsfe[5].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x5, y5) }, false); }
-            if(olsfe[6].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x6, y6) }, false); }
-            if(olsfe[7].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x7, y7) }, false); }
-            if(olsfe[8].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x8, y8) }, false); }
+            if(ControlPoints[2].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x2, y2) }, false); }
+            if(ControlPoints[3].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x3, y3) }, false); }
+            if(ControlPoints[4].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x4, y4) }, false); }
+            if(ControlPoints[5].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x5, y5) }, false); }
+            if(ControlPoints[6].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x6, y6) }, false); }
+            if(ControlPoints[7].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x7, y7) }, false); }
+            if(ControlPoints[8].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x8, y8) }, false); }
         }
         internal void olsfj(double[] values)
         {
-            ControlPoint cp0 = olsfe[0];
-            ControlPoint cp1 = olsfe[1];
-            ControlPoint cp2 = olsfe[2];
-            ControlPoint cp3 = olsfe[3];
-            ControlPoint cp4 = olsfe[4];
-            ControlPoint cp5 = olsfe[5];
-            ControlPoint cp6 = olsfe[6];
-            ControlPoint cp7 = olsfe[7];
-            ControlPoint cp8 = olsfe[8];
+            ControlPoint cp0 = ControlPoints[0];
+            ControlPoint cp1 = ControlPoints[1];
+            ControlPoint cp2 = ControlPoints[2];
+            ControlPoint cp3 = ControlPoints[3];
+            ControlPoint cp4 = ControlPoints[4];
+            ControlPoint cp5 = ControlPoints[5];
+            ControlPoint cp6 = ControlPoints[6];
+            ControlPoint cp7 = ControlPoints[7];
+            ControlPoint cp8 = ControlPoints[8];
             double y0 = cp0.Y;
             double y1 = cp1.Y;
             double y2 = cp2.Y;
@@ -258,15 +257,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
         internal void olsfk(ElliotWaveType waveType)
         {
-            ControlPoint cp0 = olsfe[0];
-            ControlPoint cp1 = olsfe[1];
-            ControlPoint cp2 = olsfe[2];
-            ControlPoint cp3 = olsfe[3];
-            ControlPoint cp4 = olsfe[4];
-            ControlPoint cp5 = olsfe[5];
-            ControlPoint cp6 = olsfe[6];
-            ControlPoint cp7 = olsfe[7];
-            ControlPoint cp8 = olsfe[8];
+            ControlPoint cp0 = ControlPoints[0];
+            ControlPoint cp1 = ControlPoints[1];
+            ControlPoint cp2 = ControlPoints[2];
+            ControlPoint cp3 = ControlPoints[3];
+            ControlPoint cp4 = ControlPoints[4];
+            ControlPoint cp5 = ControlPoints[5];
+            ControlPoint cp6 = ControlPoints[6];
+            ControlPoint cp7 = ControlPoints[7];
+            ControlPoint cp8 = ControlPoints[8];
             // Each wave type relabels points 1 to 8 and sets which of points 4 to 8 are shown.
             // Points 0 to 3 are never hidden here, so every type draws at least four points. Types
             // that hide points leave their old labels in place.
@@ -312,7 +311,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Property changes before the tool is attached to a chart only store the value.
             // CreateSeries reads the current values later, so nothing is lost.
             if(context.Wave.waveSeries == null) return;
-            context.Wave.olrzt(() =>
+            context.Wave.PerformToolAction(() =>
             {
                 // Relabels the points and sets their visibility first, then olsoa recomputes
                 // visibility and redraws with the new set of points.
@@ -324,7 +323,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var context = new { Wave = (ElliotWave)d, Args = e };
             if(context.Wave.waveSeries == null) return;
-            context.Wave.olrzt(() =>
+            context.Wave.PerformToolAction(() =>
             {
                 // The new colour comes from the event args because the style needs the incoming
                 // value together with the current width.
@@ -335,7 +334,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var context = new { Wave = (ElliotWave)d, Args = e };
             if(context.Wave.waveSeries == null) return;
-            context.Wave.olrzt(() =>
+            context.Wave.PerformToolAction(() =>
             {
                 ChartRoutines.UpdateLineAndControlPointStyle(context.Wave.waveSeries, (double)context.Args.NewValue, context.Wave.LineColor);
             });
@@ -344,7 +343,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var context = new { Wave = (ElliotWave)d, Args = e };
             if(context.Wave.waveSeries == null) return;
-            context.Wave.olrzt(() =>
+            context.Wave.PerformToolAction(() =>
             {
                 // Applies the colour to all nine points, including hidden ones and point 0, so
                 // points shown later already have it.
@@ -363,7 +362,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var context = new { Wave = (ElliotWave)d };
             if(context.Wave.waveSeries == null) return;
-            context.Wave.olrzt(() =>
+            context.Wave.PerformToolAction(() =>
             {
                 context.Wave.olsoa();
             });
@@ -372,7 +371,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var context = new { Wave = (ElliotWave)d, Args = e };
             if(context.Wave.waveSeries == null) return;
-            context.Wave.olrzt(() =>
+            context.Wave.PerformToolAction(() =>
             {
                 // Only the series setting changes; no redraw is requested here.
                 context.Wave.waveSeries.LimitYToStackSegment = (bool)context.Args.NewValue;
@@ -380,31 +379,31 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
         private void UpdateControlPointVisibility()
         {
-            ControlPoint cp0 = olsfe[0];
-            ControlPoint cp1 = olsfe[1];
-            ControlPoint cp2 = olsfe[2];
-            ControlPoint cp3 = olsfe[3];
-            ControlPoint cp4 = olsfe[4];
-            ControlPoint cp5 = olsfe[5];
-            ControlPoint cp6 = olsfe[6];
-            ControlPoint cp7 = olsfe[7];
-            ControlPoint cp8 = olsfe[8];
+            ControlPoint cp0 = ControlPoints[0];
+            ControlPoint cp1 = ControlPoints[1];
+            ControlPoint cp2 = ControlPoints[2];
+            ControlPoint cp3 = ControlPoints[3];
+            ControlPoint cp4 = ControlPoints[4];
+            ControlPoint cp5 = ControlPoints[5];
+            ControlPoint cp6 = ControlPoints[6];
+            ControlPoint cp7 = ControlPoints[7];
+            ControlPoint cp8 = ControlPoints[8];
             // An olsfd of zero hides all nine points. Every other matched value only turns one
             // point on (the first turns on two), so points become visible one step at a time and
             // stay visible.
-            if(olsfd == 0)
+            if(_drawinPhase == 0)
             {
                 cp0.Visible = false; cp1.Visible = false; cp2.Visible = false; cp3.Visible = false; cp4.Visible = false;
                 cp5.Visible = false; cp6.Visible = false; cp7.Visible = false; cp8.Visible = false;
             }
-            else if(olsfd == lhjnw.olqtq) { cp0.Visible = true; cp1.Visible = true; }
-            else if(olsfd == lhjnw.olqtr) { cp2.Visible = true; }
-            else if(olsfd == lhjnw.olqts) { cp3.Visible = true; }
-            else if(olsfd == lhjnw.olqtt) { cp4.Visible = true; }
-            else if(olsfd == lhjnw.olqtu) { cp5.Visible = true; }
-            else if(olsfd == lhjnw.olqtv) { cp6.Visible = true; }
-            else if(olsfd == lhjnw.olqtw) { cp7.Visible = true; }
-            else if(olsfd == lhjnw.olqtx) { cp8.Visible = true; }
+            else if(_drawinPhase == UserInputState.SENT_TWO_POINTS) { cp0.Visible = true; cp1.Visible = true; }
+            else if(_drawinPhase == UserInputState.SENT_THREE_POINTS) { cp2.Visible = true; }
+            else if(_drawinPhase == UserInputState.SENT_FOUR_POINTS) { cp3.Visible = true; }
+            else if(_drawinPhase == UserInputState.SENT_FIVE_POINTS) { cp4.Visible = true; }
+            else if(_drawinPhase == UserInputState.SENT_SIX_POINTS) { cp5.Visible = true; }
+            else if(_drawinPhase == UserInputState.SENT_SEVEN_POINTS) { cp6.Visible = true; }
+            else if(_drawinPhase == UserInputState.SENT_EIGHT_POINTS) { cp7.Visible = true; }
+            else if(_drawinPhase == UserInputState.SENT_NINE_POINTS) { cp8.Visible = true; }
             // Same rule as in olsfk: with Magnetic on, the line is left for olsfj so that snapped
             // Y values are not overwritten by the raw control point Y values.
             if(!(Magnetic)) { SetSeriesPoints(cp0.X, cp1.X, cp2.X, cp3.X, cp4.X, cp5.X, cp6.X, cp7.X, cp8.X, cp0.Y, cp1.Y, cp2.Y, cp3.Y, cp4.Y, cp5.Y, cp6.Y, cp7.Y, cp8.Y); }

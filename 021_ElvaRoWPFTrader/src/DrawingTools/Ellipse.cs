@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             "FillColor",
             typeof(Color),
             typeof(Ellipse),
-            new PropertyMetadata(ElvaRo.WPF.Trader.Definitions.AppearanceSettings.DrawingToolFillColor, FillColorPropertyChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.DrawingToolFillColor, FillColorPropertyChanged));
 
         /// <summary>
         /// The fill enabled property.
@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             "LineColor",
             typeof(Color),
             typeof(Ellipse),
-            new PropertyMetadata(ElvaRo.WPF.Trader.Definitions.AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
 
         /// <summary>
         /// The line width property.
@@ -92,8 +92,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Assigning explicitly makes these values local values on the instance, on top of the
             // registered defaults.
-            FillColor = ElvaRo.WPF.Trader.Definitions.AppearanceSettings.DrawingToolFillColor;
-            LineColor = ElvaRo.WPF.Trader.Definitions.AppearanceSettings.LineSeriesColor;
+            FillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Requires series, positionX and positionY to be set first; DrawTool sets the
             // positions just before calling this.
-            this.ellipse = new AnnotationXY(this.series, this.positionX, this.positionY);
+            this.ellipse = new AnnotationXY(this._chart, this.positionX, this.positionY);
             // Tag links the annotation back to this tool.
             this.ellipse.Tag = this;
             this.ellipse.AllowUserInteraction = true;
@@ -259,16 +259,16 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             this.ellipse.ResizedByUser += this.OnEllipseResizedByUser;
             
             // The annotation is added to the series only after it is fully configured.
-            this.series.Annotations.Add(this.ellipse);
+            this._chart.Annotations.Add(this.ellipse);
         }
 
         /// <summary>
         /// Draws the ellipse.
         /// </summary>
         /// <param name="engine">The indicator engine.</param>
-        internal override void DrawTool(TradingChart engine)
+        internal override void ConfigureForTrader(TradingChart engine)
         {
-            base.DrawTool(engine);
+            base.ConfigureForTrader(engine);
 
             // Start X comes from the engine's drawing start and Y from the engine's event marker
             // conversion; both must be set before CreateEllipse builds the annotation.
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </note>
         /// </summary>
         /// <returns>List of series event markers.</returns>
-        internal override List<SeriesEventMarker> SetEventMarkers()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             // This tool uses an annotation rather than event markers, so it supplies none.
             return null;
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <summary>
         /// Removes the annotation from the chart and releases allocated resources.
         /// </summary>
-        internal override void DestroyTool()
+        internal override void ResetDrawingTool()
         {
             // Guarded so repeated destroy calls, or a destroy before drawing, do nothing here;
             // base cleanup still runs.
@@ -305,19 +305,19 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 this.ellipse.ResizedByUser -= this.OnEllipseResizedByUser;
                 // Removed from the series before Dispose so the chart never holds a disposed
                 // annotation.
-                this.series.Annotations.Remove(this.ellipse);
+                this._chart.Annotations.Remove(this.ellipse);
                 this.ellipse.Dispose();
                 // Cleared so property handlers see null and skip updates afterwards.
                 this.ellipse = null;
             }
 
-            base.DestroyTool();
+            base.ResetDrawingTool();
         }
 
         /// <summary>
         /// Applies the visibility.
         /// </summary>
-        internal override void ApplyVisibility()
+        internal override void SetDisplayPoints()
         {
             // Visibility is changed through RunUiCommand, the same way the property handlers apply
             // their changes.

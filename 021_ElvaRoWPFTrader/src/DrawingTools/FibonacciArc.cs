@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void CreateSeries()
         {
-            arc382 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(olquy, olquz, olqva);
+            arc382 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             arc382.Tag = this;
             arc382.AllowUserInteraction = false;
             arc382.PointsVisible = true;
@@ -119,8 +119,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             arc382.PointStyle.BorderColor = this.LineColor;
             arc382.PointStyle.BorderWidth = (float)this.LineWidth;
             arc382.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
-            olquy.FreeformPointLineSeries.Add(arc382);
-            fillBand382 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(olquy, olquz, olqva);
+            _chart.FreeformPointLineSeries.Add(arc382);
+            fillBand382 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             fillBand382.Tag = this;
             // Fill bands get no line colour or width of their own. They show only while fills are
             // enabled, and their coloured borders are sized in olsgw.
@@ -133,8 +133,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillBand382.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
             fillBand382.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)100, (byte)250, (byte)50);
             fillBand382.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
-            olquy.FreeformPointLineSeries.Add(fillBand382);
-            fillBand500 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(olquy, olquz, olqva);
+            _chart.FreeformPointLineSeries.Add(fillBand382);
+            fillBand500 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             fillBand500.Tag = this;
             fillBand500.Visible = this.FillEnabled;
             fillBand500.AllowUserInteraction = false;
@@ -145,8 +145,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillBand500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
             fillBand500.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)50, (byte)250, (byte)250);
             fillBand500.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
-            olquy.FreeformPointLineSeries.Add(fillBand500);
-            fillBand618 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(olquy, olquz, olqva);
+            _chart.FreeformPointLineSeries.Add(fillBand500);
+            fillBand618 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             fillBand618.Tag = this;
             fillBand618.Visible = this.FillEnabled;
             fillBand618.AllowUserInteraction = false;
@@ -157,8 +157,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillBand618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
             fillBand618.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)50, (byte)100, (byte)250);
             fillBand618.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
-            olquy.FreeformPointLineSeries.Add(fillBand618);
-            arc500 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(olquy, olquz, olqva);
+            _chart.FreeformPointLineSeries.Add(fillBand618);
+            arc500 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             arc500.Tag = this;
             arc500.AllowUserInteraction = false;
             arc500.PointsVisible = true;
@@ -169,8 +169,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             arc500.PointStyle.BorderColor = this.LineColor;
             arc500.PointStyle.BorderWidth = (float)this.LineWidth;
             arc500.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
-            olquy.FreeformPointLineSeries.Add(arc500);
-            arc618 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(olquy, olquz, olqva);
+            _chart.FreeformPointLineSeries.Add(arc500);
+            arc618 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             arc618.Tag = this;
             arc618.AllowUserInteraction = false;
             arc618.PointsVisible = true;
@@ -181,8 +181,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             arc618.PointStyle.BorderColor = this.LineColor;
             arc618.PointStyle.BorderWidth = (float)this.LineWidth;
             arc618.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
-            olquy.FreeformPointLineSeries.Add(arc618);
-            arc1000 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(olquy, olquz, olqva);
+            _chart.FreeformPointLineSeries.Add(arc618);
+            arc1000 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             arc1000.Tag = this;
             arc1000.AllowUserInteraction = false;
             arc1000.PointsVisible = true;
@@ -193,20 +193,20 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             arc1000.PointStyle.BorderColor = this.LineColor;
             arc1000.PointStyle.BorderWidth = (float)this.LineWidth;
             arc1000.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
-            olquy.FreeformPointLineSeries.Add(arc1000);
+            _chart.FreeformPointLineSeries.Add(arc1000);
             // The trend line is added after all the arcs, so it draws above them. It is the only
             // series that takes mouse interaction, so the arcs and bands cannot be picked.
-            trendLine = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(olquy, olquz, olqva);
+            trendLine = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             trendLine.Tag = this;
             trendLine.AllowUserInteraction = true;
             trendLine.Highlight = ElvaRo.WPF.Charting.Highlight.Simple;
             trendLine.ShowInLegendBox = false;
             trendLine.IncludeInAutoFit = false;
-            olquy.FreeformPointLineSeries.Add(trendLine);
-            labelSeries = new ElvaRo.WPF.Charting.SeriesXY.StockSeries(olquy, olquz, olqva);
+            _chart.FreeformPointLineSeries.Add(trendLine);
+            labelSeries = new ElvaRo.WPF.Charting.SeriesXY.StockSeries(_chart, _axisX, _axisY);
             labelSeries.Tag = this;
             labelSeries.ShowInLegendBox = false;
-            olquy.StockSeries.Add(labelSeries);
+            _chart.StockSeries.Add(labelSeries);
             // Every series takes this setting from the one property, so a series added to the tool
             // must also be set here and in OnLimitYToStackSegmentChanged.
             trendLine.LimitYToStackSegment = labelSeries.LimitYToStackSegment = arc382.LimitYToStackSegment = fillBand382.LimitYToStackSegment = fillBand500.LimitYToStackSegment = fillBand618.LimitYToStackSegment = arc500.LimitYToStackSegment = arc618.LimitYToStackSegment = arc1000.LimitYToStackSegment = this.LimitYToStackSegment;
@@ -217,8 +217,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             startPoint.olscp(this, trendLine);
             ControlPoint endPoint = new ControlPoint();
             endPoint.olscp(this, trendLine);
-            this.olsfe.Add(startPoint);
-            this.olsfe.Add(endPoint);
+            this.ControlPoints.Add(startPoint);
+            this.ControlPoints.Add(endPoint);
             ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(trendLine, (float)this.LineWidth, this.LineColor);
             // The labels are kept on a separate stock series rather than on the trend line, so
             // olsny, which returns the trend line's markers, does not include them.
@@ -267,17 +267,17 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <param name="chart">
         /// The chart the drawing tool belongs to.
         /// </param>
-        internal override void olscp(ElvaRo.WPF.Trader.TradingChart chart)
+        internal override void ConfigureForTrader(ElvaRo.WPF.Trader.TradingChart chart)
         {
             // Without the chart's X axis nothing is attached and no series are created, so
             // HasArcSeries stays false and the property callbacks do nothing.
-            if (chart.olquz == null)
+            if (chart.xAxisMain == null)
                 return;
-            base.olscp(chart);
+            base.ConfigureForTrader(chart);
             // The X axis and the Y axis must be set before CreateSeries, because every series is
             // built on them.
-            olquz = olqux.olquz;
-            olqva = this.olqux.olram(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = this._trader.TraderYAxisFromDrawingTool(this);
             CreateSeries();
         }
         /// <summary>
@@ -286,14 +286,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <returns>
         /// The list of series event markers.
         /// </returns>
-        internal override System.Collections.Generic.List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> olsny()
+        internal override System.Collections.Generic.List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
             return trendLine.SeriesEventMarkers;
         }
         /// <summary>
         /// Disposes the drawing tool.
         /// </summary>
-        internal override void olsnz()
+        internal override void ResetDrawingTool()
         {
             // Markers are removed from their series before the series are disposed. Each field is
             // set to null so a second call does nothing.
@@ -324,68 +324,68 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (this.trendLine != null)
             {
                 this.trendLine.SeriesEventMarkers.Clear();
-                olquy.FreeformPointLineSeries.Remove(this.trendLine);
+                _chart.FreeformPointLineSeries.Remove(this.trendLine);
                 this.trendLine.Dispose();
                 this.trendLine = null;
             }
             if (this.arc382 != null)
             {
-                olquy.FreeformPointLineSeries.Remove(this.arc382);
+                _chart.FreeformPointLineSeries.Remove(this.arc382);
                 this.arc382.Dispose();
                 this.arc382 = null;
             }
             if (this.fillBand382 != null)
             {
-                olquy.FreeformPointLineSeries.Remove(this.fillBand382);
+                _chart.FreeformPointLineSeries.Remove(this.fillBand382);
                 this.fillBand382.Dispose();
                 this.fillBand382 = null;
             }
             if (this.fillBand500 != null)
             {
-                olquy.FreeformPointLineSeries.Remove(this.fillBand500);
+                _chart.FreeformPointLineSeries.Remove(this.fillBand500);
                 this.fillBand500.Dispose();
                 this.fillBand500 = null;
             }
             if (this.fillBand618 != null)
             {
-                olquy.FreeformPointLineSeries.Remove(this.fillBand618);
+                _chart.FreeformPointLineSeries.Remove(this.fillBand618);
                 this.fillBand618.Dispose();
                 this.fillBand618 = null;
             }
             if (this.arc500 != null)
             {
-                olquy.FreeformPointLineSeries.Remove(this.arc500);
+                _chart.FreeformPointLineSeries.Remove(this.arc500);
                 this.arc500.Dispose();
                 this.arc500 = null;
             }
             if (this.arc618 != null)
             {
-                olquy.FreeformPointLineSeries.Remove(this.arc618);
+                _chart.FreeformPointLineSeries.Remove(this.arc618);
                 this.arc618.Dispose();
                 this.arc618 = null;
             }
             if (this.arc1000 != null)
             {
-                olquy.FreeformPointLineSeries.Remove(this.arc1000);
+                _chart.FreeformPointLineSeries.Remove(this.arc1000);
                 this.arc1000.Dispose();
                 this.arc1000 = null;
             }
             if (this.labelSeries != null)
             {
-                olquy.StockSeries.Remove(this.labelSeries);
+                _chart.StockSeries.Remove(this.labelSeries);
                 this.labelSeries.Dispose();
                 this.labelSeries = null;
             }
             // The base clean-up runs last, after all the series owned by this tool have been taken
             // off the chart.
-            base.olsnz();
+            base.ResetDrawingTool();
         }
         /// <summary>
         /// Updates the style and/or settings of this drawing tool, and adjusts the chart to reflect these changes.
         /// </summary>
-        internal override void olsoa()
+        internal override void SetDisplayPoints()
         {
-            this.olrzt(this.UpdateStyle);
+            this.PerformToolAction(this.UpdateStyle);
         }
         /// <summary>
         /// Updates the trend line from the positions of the control points.
@@ -397,8 +397,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // This assumes CreateSeries has already added the two control points, with the start
             // at index 0 and the end at index 1.
-            ControlPoint start = olsfe[0];
-            ControlPoint end = olsfe[1];
+            ControlPoint start = ControlPoints[0];
+            ControlPoint end = ControlPoints[1];
             this.startY = start.Y;
             this.endY = end.Y;
             if (values != null)
@@ -413,8 +413,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             }
             // The X values are always taken from the control points. Only the Y values snap to the
             // data.
-            this.startX = this.olsfe[0].X;
-            this.endX = this.olsfe[1].X; ;
+            this.startX = this.ControlPoints[0].X;
+            this.endX = this.ControlPoints[1].X; ;
             this.trendLine.Points = new ElvaRo.WPF.Charting.SeriesPoint[] { new ElvaRo.WPF.Charting.SeriesPoint(startX, startY), new ElvaRo.WPF.Charting.SeriesPoint(this.endX, this.endY) };
             olsgw();
         }
@@ -426,11 +426,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // The update calls are paired so that all arc and label changes are drawn in one
             // refresh. BeginUpdate and EndUpdate must stay balanced, so an early return added
             // between them would leave the chart suspended.
-            this.olqux.BeginUpdate();
-            this.startCoordX = olquz.ValueToCoord(this.startX, false);
-            this.startCoordY = olqva.ValueToCoord(this.startY, false);
-            this.endCoordX = olquz.ValueToCoord(this.endX, false);
-            this.endCoordY = olqva.ValueToCoord(this.endY, false);
+            this._trader.BeginUpdate();
+            this.startCoordX = _axisX.ValueToCoord(this.startX, false);
+            this.startCoordY = _axisY.ValueToCoord(this.startY, false);
+            this.endCoordX = _axisX.ValueToCoord(this.endX, false);
+            this.endCoordY = _axisY.ValueToCoord(this.endY, false);
             // The length is measured in screen coordinates, not axis values, so the arcs stay
             // round whatever the axis scales are. A zoom or pan that leaves the values unchanged
             // still alters the pixel sizes, so this method has to run again after one.
@@ -486,20 +486,20 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // The label height is first worked out in pixels and then turned back into an axis
                 // value. This is needed because the markers are placed by YValue, while the radius
                 // is a pixel distance.
-                olqva.CoordToValue((float)(this.endCoordY + length * 0.382 * direction), out double value, false);
+                _axisY.CoordToValue((float)(this.endCoordY + length * 0.382 * direction), out double value, false);
                 label382.YValue = value;
-                olqva.CoordToValue((float)(this.endCoordY + length * 0.5 * direction), out value, false);
+                _axisY.CoordToValue((float)(this.endCoordY + length * 0.5 * direction), out value, false);
                 label500.YValue = value;
-                olqva.CoordToValue((float)(this.endCoordY + length * 0.618 * direction), out value, false);
+                _axisY.CoordToValue((float)(this.endCoordY + length * 0.618 * direction), out value, false);
                 label618.YValue = value;
-                olqva.CoordToValue((float)(this.endCoordY + length * direction), out value, false);
+                _axisY.CoordToValue((float)(this.endCoordY + length * direction), out value, false);
                 this.label1000.YValue = value;
                 // The markers are created hidden. They are first shown here, once a real length
                 // exists, and after that they are not hidden again.
                 if (!label382.Visible)
                     label618.Visible = label1000.Visible = label500.Visible = label382.Visible = true;
             }
-            olqux.EndUpdate();
+            _trader.EndUpdate();
         }
         /// <summary>
         /// Clips the specified arc to a half circle unless full circles are shown.
@@ -517,8 +517,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // The marker height in pixels, plus the line width, is turned into a Y-axis span
                 // by measuring it against coordinate 0. The difference can be negative when the
                 // axis runs opposite to the screen, which is why both signs are handled below.
-                olqva.CoordToValue((float)(arc.PointStyle.Height + this.LineWidth), out double heightValue, true);
-                olqva.CoordToValue(0, out double zeroValue, true);
+                _axisY.CoordToValue((float)(arc.PointStyle.Height + this.LineWidth), out double heightValue, true);
+                _axisY.CoordToValue(0, out double zeroValue, true);
                 // The clip band is one arc diameter tall, on one side of endY. Which side is
                 // chosen from the screen direction of the trend line, so the half circle kept is
                 // the one facing the start point.
@@ -673,15 +673,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void UpdateStyle()
         {
-            ControlPoint start = olsfe[0];
-            ControlPoint end = olsfe[1];
-            if (olsfd == DrawingToolSelectedStates.None)
+            ControlPoint start = ControlPoints[0];
+            ControlPoint end = ControlPoints[1];
+            if (_drawinPhase == DrawingToolSelectedStates.None)
             {
                 start.Visible = false;
                 end.Visible = false;
                 trendLine.Visible = false;
             }
-            else if (olsfd == lhjnw.olqtq)
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 start.Visible = true;
                 end.Visible = false;
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
             // Only the border colour of the four arcs changes. The fill bands keep their fixed
             // colours.
-            arc.olrzt(() =>
+            arc.PerformToolAction(() =>
             {
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(arc.trendLine, arc.LineWidth, (System.Windows.Media.Color)e.NewValue);
                 arc.arc382.PointStyle.BorderColor = arc.arc500.PointStyle.BorderColor = arc.arc618.PointStyle.BorderColor = arc.arc1000.PointStyle.BorderColor = (System.Windows.Media.Color)e.NewValue;
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.olrzt(() =>
+            arc.PerformToolAction(() =>
             {
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(arc.trendLine, (double)e.NewValue, arc.LineColor);
                 // The fill bands have no line width of their own, so they are not updated here.
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.olrzt(() =>
+            arc.PerformToolAction(() =>
             {
                 arc.arc382.PointStyle.Color1 = (bool)e.NewValue ? System.Windows.Media.Color.FromArgb((byte)40, (byte)250, (byte)200, (byte)50) : System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
                 arc.fillBand382.Visible = arc.fillBand500.Visible = arc.fillBand618.Visible = (bool)e.NewValue;
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.olrzt(() =>
+            arc.PerformToolAction(() =>
             {
                 arc.label382.Label.Color = arc.label500.Label.Color = arc.label618.Label.Color = arc.label1000.Label.Color = (System.Windows.Media.Color)e.NewValue;
             });
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.olrzt(() =>
+            arc.PerformToolAction(() =>
             {
                 arc.label382.Offset.Y = arc.label500.Offset.Y = arc.label618.Offset.Y = arc.label1000.Offset.Y = -(int)e.NewValue;
                 // The offset is in pixels, but the label Y values depend on the geometry, so a
@@ -787,21 +787,21 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.olrzt(() => arc.olsoa());
+            arc.PerformToolAction(() => arc.olsoa());
         }
         private static void OnMagneticChanged(System.Windows.DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.olrzt(() => arc.olsoa());
+            arc.PerformToolAction(() => arc.olsoa());
         }
         private static void OnLimitYToStackSegmentChanged(System.Windows.DependencyObject sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             FibonacciArc arc = (FibonacciArc)sender;
             if (!arc.HasArcSeries())
                 return;
-            arc.olrzt(() =>
+            arc.PerformToolAction(() =>
             {
                 arc.trendLine.LimitYToStackSegment = arc.labelSeries.LimitYToStackSegment = (bool)e.NewValue;
                 arc.arc382.LimitYToStackSegment = (bool)e.NewValue;

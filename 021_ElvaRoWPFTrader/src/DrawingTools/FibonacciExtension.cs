@@ -31,8 +31,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         public FibonacciExtension() : base()
         {
-            this.LineColor = ElvaRo.WPF.Trader.Definitions.AppearanceSettings.LineSeriesColor;
-            this.LabelColor = ElvaRo.WPF.Trader.Definitions.AppearanceSettings.AxisLabelsColor;
+            this.LineColor = Definitions.AppearanceSettings.LineSeriesColor;
+            this.LabelColor = Definitions.AppearanceSettings.AxisLabelsColor;
         }
 
         /// <summary>
@@ -48,35 +48,35 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             line1.LineStyleLow.Color = this.LineColor;
             line1.LineStyleLow.Width = (float)this.LineWidth;
             line1.LineVisibleLow = true;
-            this.chart.HighLowSeries.Add(line1);
+            this._chart.HighLowSeries.Add(line1);
             line2 = createHighLowSeries(System.Windows.Media.Color.FromArgb(40, 250, 200, 50));
-            this.chart.HighLowSeries.Add(line2);
+            this._chart.HighLowSeries.Add(line2);
             line3 = createHighLowSeries(System.Windows.Media.Color.FromArgb(40, 100, 250, 50));
-            this.chart.HighLowSeries.Add(line3);
+            this._chart.HighLowSeries.Add(line3);
             line4 = createHighLowSeries(System.Windows.Media.Color.FromArgb(40, 50, 250, 250));
-            this.chart.HighLowSeries.Add(line4);
+            this._chart.HighLowSeries.Add(line4);
             line5 = createHighLowSeries(System.Windows.Media.Color.FromArgb(40, 50, 100, 250));
-            this.chart.HighLowSeries.Add(line5);
+            this._chart.HighLowSeries.Add(line5);
             line6 = createHighLowSeries(System.Windows.Media.Color.FromArgb(40, 50, 10, 100));
-            this.chart.HighLowSeries.Add(line6);
+            this._chart.HighLowSeries.Add(line6);
             line7 = createHighLowSeries(System.Windows.Media.Color.FromArgb(40, 150, 10, 150));
-            this.chart.HighLowSeries.Add(line7);
+            this._chart.HighLowSeries.Add(line7);
             line8 = createHighLowSeries(System.Windows.Media.Color.FromArgb(40, 250, 50, 10));
-            this.chart.HighLowSeries.Add(line8);
+            this._chart.HighLowSeries.Add(line8);
 
-            middleSeries = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(this.chart, this.xAxis, this.yAxis);
+            middleSeries = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(this._chart, this.xAxis, this.yAxis);
             middleSeries.Tag = this;
             middleSeries.AllowUserInteraction = true;
             middleSeries.Highlight = ElvaRo.WPF.Charting.Highlight.Simple;
             middleSeries.ShowInLegendBox = false;
             middleSeries.IncludeInAutoFit = false;
-            this.chart.FreeformPointLineSeries.Add(middleSeries);
+            this._chart.FreeformPointLineSeries.Add(middleSeries);
 
-            eventMarkerSeries = new ElvaRo.WPF.Charting.SeriesXY.StockSeries(this.chart, this.xAxis, this.yAxis);
+            eventMarkerSeries = new ElvaRo.WPF.Charting.SeriesXY.StockSeries(this._chart, this.xAxis, this.yAxis);
             eventMarkerSeries.Tag = this;
             eventMarkerSeries.ShowInLegendBox = false;
 
-            this.chart.StockSeries.Add(eventMarkerSeries);
+            this._chart.StockSeries.Add(eventMarkerSeries);
             // middleSeries and the marker series are built directly, not through
             // createHighLowSeries, so they get the clipping setting here.
             middleSeries.LimitYToStackSegment = eventMarkerSeries.LimitYToStackSegment = this.LimitYToStackSegment;
@@ -89,9 +89,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             controlPointMiddle.initialize(this, middleSeries);
             ControlPoint controlPointEnd = new ControlPoint();
             controlPointEnd.initialize(this, middleSeries);
-            this.pointLineControlPoints.Add(controlPointStart);
-            this.pointLineControlPoints.Add(controlPointMiddle);
-            this.pointLineControlPoints.Add(controlPointEnd);
+            this.ControlPoints.Add(controlPointStart);
+            this.ControlPoints.Add(controlPointMiddle);
+            this.ControlPoints.Add(controlPointEnd);
 
             ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndControlPointStyle(middleSeries, (float)this.LineWidth, this.LineColor);
 
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private ElvaRo.WPF.Charting.SeriesXY.HighLowSeries createHighLowSeries(System.Windows.Media.Color color)
         {
-            ElvaRo.WPF.Charting.SeriesXY.HighLowSeries series = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeries(this.chart, this.xAxis, this.yAxis);
+            ElvaRo.WPF.Charting.SeriesXY.HighLowSeries series = new ElvaRo.WPF.Charting.SeriesXY.HighLowSeries(this._chart, this.xAxis, this.yAxis);
             series.AllowUserInteraction = false;
             series.ShowInLegendBox = false;
             // The fill style is read from FillEnabled when the band is created; later changes go
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         //When Calculations or position-related parameter changes, updates the series display. 
-        internal override void updateCalculationBasedProperties()
+        internal override void SetDisplayPoints()
         {
             // The refresh is passed to UpdateXAxisCursor as a callback rather than run directly.
             this.UpdateXAxisCursor(new System.Action(updateControlPointsAndSeries));
@@ -255,9 +255,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal void updatePointLineSeriesValues(double[] dataArray)
         {
-            ControlPoint controlPointStart = this.pointLineControlPoints[0];
-            ControlPoint controlPointMiddle = this.pointLineControlPoints[1];
-            ControlPoint controlPointEnd = this.pointLineControlPoints[2];
+            ControlPoint controlPointStart = this.ControlPoints[0];
+            ControlPoint controlPointMiddle = this.ControlPoints[1];
+            ControlPoint controlPointEnd = this.ControlPoints[2];
             double startY = controlPointStart.Y;
             double middleY = controlPointMiddle.Y;
             double endY = controlPointEnd.Y;
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         public static readonly System.Windows.DependencyProperty LineColorProperty =
      System.Windows.DependencyProperty.Register(Res.LineColorPropertyName, typeof(System.Windows.Media.Color), typeof(FibonacciExtension),
-     new System.Windows.PropertyMetadata(ElvaRo.WPF.Trader.Definitions.AppearanceSettings.LineSeriesColor, lineColorChangedCallback));
+     new System.Windows.PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, lineColorChangedCallback));
 
         private static void lineColorChangedCallback(System.Windows.DependencyObject d,
             System.Windows.DependencyPropertyChangedEventArgs e)
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         public static readonly System.Windows.DependencyProperty LabelColorProperty =
             System.Windows.DependencyProperty.Register(Res.LabelColorPropertyName, typeof(System.Windows.Media.Color), typeof(FibonacciExtension),
-        new System.Windows.PropertyMetadata(ElvaRo.WPF.Trader.Definitions.AppearanceSettings.AxisLabelsColor, labelColorChangedCallback));
+        new System.Windows.PropertyMetadata(Definitions.AppearanceSettings.AxisLabelsColor, labelColorChangedCallback));
 
         private static void labelColorChangedCallback(System.Windows.DependencyObject d,
             System.Windows.DependencyPropertyChangedEventArgs e)
@@ -838,16 +838,16 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// The base must initialise before the axes are taken, and createSeries needs both axes, so
         /// this order must stay. Each tool gets its own Y axis from the axis storage.
         /// </summary>
-        internal override void initialize(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.initialize(chart);
+            base.ConfigureForTrader(chart);
 
             this.xAxis = this.axisStorage.xAxis;
             this.yAxis = this.axisStorage.AddYAxis(this);
             this.createSeries();
         }
 
-        internal override System.Collections.Generic.List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> getAssetsToShow()
+        internal override System.Collections.Generic.List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
             return this.middleSeries.SeriesEventMarkers;
         }
@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Every member is set to null afterwards, which makes the property callbacks stop at their
         /// null check.
         /// </summary>
-        internal override void dispose()
+        internal override void ResetDrawingTool()
         {
             if (this.marker1 != null)
             {
@@ -932,83 +932,83 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (this.middleSeries != null)
             {
                 this.middleSeries.SeriesEventMarkers.Clear();
-                this.chart.FreeformPointLineSeries.Remove(this.middleSeries);
+                this._chart.FreeformPointLineSeries.Remove(this.middleSeries);
                 this.middleSeries.Dispose();
                 this.middleSeries = null;
             }
 
             if (this.line1 != null)
             {
-                this.chart.HighLowSeries.Remove(this.line1);
+                this._chart.HighLowSeries.Remove(this.line1);
                 this.line1.Dispose();
                 this.line1 = null;
             }
 
             if (this.line2 != null)
             {
-                this.chart.HighLowSeries.Remove(this.line2);
+                this._chart.HighLowSeries.Remove(this.line2);
                 this.line2.Dispose();
                 this.line2 = null;
             }
 
             if (this.line3 != null)
             {
-                this.chart.HighLowSeries.Remove(this.line3);
+                this._chart.HighLowSeries.Remove(this.line3);
                 this.line3.Dispose();
                 this.line3 = null;
             }
 
             if (this.line4 != null)
             {
-                this.chart.HighLowSeries.Remove(this.line4);
+                this._chart.HighLowSeries.Remove(this.line4);
                 this.line4.Dispose();
                 this.line4 = null;
             }
 
             if (this.line5 != null)
             {
-                this.chart.HighLowSeries.Remove(this.line5);
+                this._chart.HighLowSeries.Remove(this.line5);
                 this.line5.Dispose();
                 this.line5 = null;
             }
 
             if (this.line6 != null)
             {
-                this.chart.HighLowSeries.Remove(this.line6);
+                this._chart.HighLowSeries.Remove(this.line6);
                 this.line6.Dispose();
                 this.line6 = null;
             }
 
             if (this.line7 != null)
             {
-                this.chart.HighLowSeries.Remove(this.line7);
+                this._chart.HighLowSeries.Remove(this.line7);
                 this.line7.Dispose();
                 this.line7 = null;
             }
 
             if (this.line8 != null)
             {
-                this.chart.HighLowSeries.Remove(this.line8);
+                this._chart.HighLowSeries.Remove(this.line8);
                 this.line8.Dispose();
                 this.line8 = null;
             }
 
             if (this.eventMarkerSeries != null)
             {
-                this.chart.StockSeries.Remove(this.eventMarkerSeries);
+                this._chart.StockSeries.Remove(this.eventMarkerSeries);
                 this.eventMarkerSeries.Dispose();
                 this.eventMarkerSeries = null;
             }
 
-            base.dispose();
+            base.ResetDrawingTool();
         }
 
         //Updates control point visibility and the trend line according to the drawing state.
         private void updateControlPointsAndSeries()
         {
-            ControlPoint controlPointStart = this.pointLineControlPoints[0];
-            ControlPoint controlPointMiddle = this.pointLineControlPoints[1];
-            ControlPoint controlPointEnd = this.pointLineControlPoints[2];
+            ControlPoint controlPointStart = this.ControlPoints[0];
+            ControlPoint controlPointMiddle = this.ControlPoints[1];
+            ControlPoint controlPointEnd = this.ControlPoints[2];
 
             if (this.toolState == DrawingToolState.None)
             {

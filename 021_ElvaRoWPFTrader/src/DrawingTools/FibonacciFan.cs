@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // before CreateSeries has run from olscp.
             FibonacciFan obj = (FibonacciFan)d;
             if ((obj.mainLine == null) || (obj.line618 == null) || (obj.line500 == null) || (obj.line382 == null)) return;
-            obj.olrzt(delegate {
+            obj.PerformToolAction(delegate {
                 ChartRoutines.UpdateLineAndControlPointStyle(obj.mainLine, obj.LineWidth, (System.Windows.Media.Color)e.NewValue);
                 // The main line's style goes through ChartRoutines so its control points get the
                 // same colour. The three level lines are set directly.
@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             FibonacciFan obj = (FibonacciFan)d;
             if ((obj.mainLine == null) || (obj.line618 == null) || (obj.line500 == null) || (obj.line382 == null)) return;
-            obj.olrzt(delegate {
+            obj.PerformToolAction(delegate {
                 ChartRoutines.UpdateLineAndControlPointStyle(obj.mainLine, (double)e.NewValue, obj.LineColor);
                 // LineStyle.Width is a float, so the double is cast.
                 obj.line618.LineStyle.Width = obj.line500.LineStyle.Width = obj.line382.LineStyle.Width = (float)(double)e.NewValue;
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FibonacciFan obj = (FibonacciFan)d;
             // The fills are checked here because these handlers touch only the fills.
             if ((obj.fill100To618 == null) || (obj.fill618To500 == null) || (obj.fill500To382 == null) || (obj.fill382ToStart == null)) return;
-            obj.olrzt(delegate {
+            obj.PerformToolAction(delegate {
                 obj.fill100To618.Visible = obj.fill618To500.Visible = obj.fill500To382.Visible = obj.fill382ToStart.Visible = (bool)e.NewValue;
             });
         }
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             FibonacciFan obj = (FibonacciFan)d;
             if ((obj.label100 == null) || (obj.label618 == null) || (obj.label500 == null) || (obj.label382 == null)) return;
-            obj.olrzt(delegate {
+            obj.PerformToolAction(delegate {
                 obj.label500.Label.Color = obj.label382.Label.Color = obj.label100.Label.Color = obj.label618.Label.Color = (System.Windows.Media.Color)e.NewValue;
             });        
         }
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             FibonacciFan obj = (FibonacciFan)d;
             if ((obj.label100 == null) || (obj.label618 == null) || (obj.label500 == null) || (obj.label382 == null)) return;
-            obj.olrzt(delegate {
+            obj.PerformToolAction(delegate {
                 // The distance is stored negated, so the default of 10 becomes an Offset.Y of -10.
                 // This matches CreateLabelMarker, so both paths must use the same sign.
                 obj.label500.Offset.Y = obj.label382.Offset.Y = -(int)e.NewValue;
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if ((obj.mainLine == null) || (obj.line618 == null) || (obj.line500 == null) || (obj.line382 == null)) return;
             // Switching Magnetic only triggers an update, and UpdateTool then chooses whether to
             // set raw points.
-            obj.olrzt(delegate { obj.olsoa(); });
+            obj.PerformToolAction(delegate { obj.olsoa(); });
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Only the lines are checked, yet the label series and fills are also changed. This
             // relies on CreateSeries creating all of them together.
             if ((obj.mainLine == null) || (obj.line618 == null) || (obj.line500 == null) || (obj.line382 == null)) return;
-            obj.olrzt(delegate {
+            obj.PerformToolAction(delegate {
                 obj.labelSeries.LimitYToStackSegment = (bool)e.NewValue;
                 obj.mainLine.LimitYToStackSegment = obj.line618.LimitYToStackSegment = obj.line500.LimitYToStackSegment = obj.line382.LimitYToStackSegment = (bool)e.NewValue;
                 obj.fill100To618.LimitYToStackSegment = obj.fill618To500.LimitYToStackSegment = obj.fill500To382.LimitYToStackSegment = obj.fill382ToStart.LimitYToStackSegment = (bool)e.NewValue;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private void CreateSeries()
         {
             //Create line series
-            mainLine = new FreeformPointLineSeries(olquy, olquz, olqva);
+            mainLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             // Tag points back to this tool on every series, so chart-level events on any part can
             // be traced to the fan.
             mainLine.Tag = this;
@@ -242,9 +242,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             mainLine.ShowInLegendBox = false;
             // Fan series are kept out of auto fit, so drawing a fan does not rescale the axes.
             mainLine.IncludeInAutoFit = false;
-            olquy.FreeformPointLineSeries.Add(mainLine);
+            _chart.FreeformPointLineSeries.Add(mainLine);
 
-            line618 = new FreeformPointLineSeries(olquy, olquz, olqva);
+            line618 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             line618.Tag = this;
             line618.AllowUserInteraction = true;
             line618.Highlight = Highlight.Off;
@@ -252,9 +252,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             line618.IncludeInAutoFit = false;
             line618.LineStyle.Color = LineColor;
             line618.LineStyle.Width = (float)LineWidth;
-            olquy.FreeformPointLineSeries.Add(line618);
+            _chart.FreeformPointLineSeries.Add(line618);
 
-            line500 = new FreeformPointLineSeries(olquy, olquz, olqva);
+            line500 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             line500.Tag = this;
             line500.AllowUserInteraction = true;
             line500.Highlight = Highlight.Off;
@@ -262,9 +262,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             line500.IncludeInAutoFit = false;
             line500.LineStyle.Color = LineColor;
             line500.LineStyle.Width = (float)LineWidth;
-            olquy.FreeformPointLineSeries.Add(line500);
+            _chart.FreeformPointLineSeries.Add(line500);
 
-            line382 = new FreeformPointLineSeries(olquy, olquz, olqva);
+            line382 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             line382.Tag = this;
             line382.AllowUserInteraction = true;
             line382.Highlight = Highlight.Off;
@@ -272,10 +272,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             line382.IncludeInAutoFit = false;
             line382.LineStyle.Color = LineColor;
             line382.LineStyle.Width = (float)LineWidth;
-            olquy.FreeformPointLineSeries.Add(line382);
+            _chart.FreeformPointLineSeries.Add(line382);
 
             //Create polygon series
-            fill100To618 = new PolygonSeries(olquy, olquz, olqva);
+            fill100To618 = new PolygonSeries(_chart, _axisX, _axisY);
             fill100To618.Tag = this;
             // Fills do not take user interaction, so clicks reach the lines and control points
             // instead.
@@ -290,10 +290,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fill100To618.Visible = FillEnabled;
             fill100To618.LimitYToStackSegment = LimitYToStackSegment;
 
-            olquy.PolygonSeries.Add(fill100To618);
+            _chart.PolygonSeries.Add(fill100To618);
 
             //Create polygon series
-            fill618To500 = new PolygonSeries(olquy, olquz, olqva);
+            fill618To500 = new PolygonSeries(_chart, _axisX, _axisY);
             fill618To500.Tag = this;
             fill618To500.AllowUserInteraction = false;
             fill618To500.BorderVisible = false;
@@ -305,10 +305,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fill618To500.Visible = FillEnabled;
             fill618To500.LimitYToStackSegment = LimitYToStackSegment;
 
-            olquy.PolygonSeries.Add(fill618To500);
+            _chart.PolygonSeries.Add(fill618To500);
 
             //Create polygon series
-            fill500To382 = new PolygonSeries(olquy, olquz, olqva);
+            fill500To382 = new PolygonSeries(_chart, _axisX, _axisY);
             fill500To382.Tag = this;
             fill500To382.AllowUserInteraction = false;
             fill500To382.BorderVisible = false;
@@ -320,10 +320,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fill500To382.Visible = FillEnabled;
             fill500To382.LimitYToStackSegment = LimitYToStackSegment;
 
-            olquy.PolygonSeries.Add(fill500To382);
+            _chart.PolygonSeries.Add(fill500To382);
 
             //Create polygon series
-            fill382ToStart = new PolygonSeries(olquy, olquz, olqva);
+            fill382ToStart = new PolygonSeries(_chart, _axisX, _axisY);
             fill382ToStart.Tag = this;
             fill382ToStart.AllowUserInteraction = false;
             fill382ToStart.BorderVisible = false;
@@ -335,14 +335,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fill382ToStart.Visible = FillEnabled;
             fill382ToStart.LimitYToStackSegment = LimitYToStackSegment;
 
-            olquy.PolygonSeries.Add(fill382ToStart);
+            _chart.PolygonSeries.Add(fill382ToStart);
 
             // This series only hosts the four label markers. It is given no price data here.
-            labelSeries = new StockSeries(olquy, olquz, olqva);
+            labelSeries = new StockSeries(_chart, _axisX, _axisY);
             labelSeries.Tag = this;
             labelSeries.ShowInLegendBox = false;
             labelSeries.LimitYToStackSegment = LimitYToStackSegment;
-            olquy.StockSeries.Add(labelSeries);
+            _chart.StockSeries.Add(labelSeries);
 
             mainLine.LimitYToStackSegment = line618.LimitYToStackSegment = line500.LimitYToStackSegment = line382.LimitYToStackSegment = LimitYToStackSegment;
 
@@ -350,8 +350,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // read them by index 0 and 1.
             ControlPoint startPoint = new ControlPoint(); startPoint.olscp(this, mainLine);
             ControlPoint endPoint = new ControlPoint(); endPoint.olscp(this, mainLine);
-            olsfe.Add(startPoint);
-            olsfe.Add(endPoint);
+            ControlPoints.Add(startPoint);
+            ControlPoints.Add(endPoint);
 
             // The main line's style is applied after the control points exist, so they are styled
             // along with it.
@@ -382,23 +382,23 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         }
 
         //Must override
-        internal override void olscp(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.olscp(chart);
+            base.ConfigureForTrader(chart);
             // olquz and olqva must be set before CreateSeries, because every series constructor
             // takes them.
-            olquz = olqux.olquz;
-            olqva = olqux.olram(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateSeries();
         }
 
-        internal override List<SeriesEventMarker> olsny()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             // This requires mainLine to exist, which is only true between olscp and olsnz.
             return mainLine.SeriesEventMarkers;
         }
 
-        internal override void olsnz()
+        internal override void ResetDrawingTool()
         {
             // Labels are removed from labelSeries before labelSeries itself is disposed, further
             // down.
@@ -407,22 +407,22 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (label500 != null) { labelSeries.SeriesEventMarkers.Remove(label500); label500.Dispose(); label500 = null; }
             if (label382 != null) { labelSeries.SeriesEventMarkers.Remove(label382); label382.Dispose(); label382 = null; }
             // The main line's markers are cleared before the series is removed and disposed.
-            if (mainLine != null) { mainLine.SeriesEventMarkers.Clear(); olquy.FreeformPointLineSeries.Remove(mainLine); mainLine.Dispose(); mainLine = null; }
-            if (line618 != null) { olquy.FreeformPointLineSeries.Remove(line618); line618.Dispose(); line618 = null; }
-            if (line500 != null) { olquy.FreeformPointLineSeries.Remove(line500); line500.Dispose(); line500 = null; }
-            if (line382 != null) { olquy.FreeformPointLineSeries.Remove(line382); line382.Dispose(); line382 = null; }
-            if (fill100To618 != null) { olquy.PolygonSeries.Remove(fill100To618); fill100To618.Dispose(); fill100To618 = null; }
-            if (fill618To500 != null) { olquy.PolygonSeries.Remove(fill618To500); fill618To500.Dispose(); fill618To500 = null; }
-            if (fill500To382 != null) { olquy.PolygonSeries.Remove(fill500To382); fill500To382.Dispose(); fill500To382 = null; }
-            if (fill382ToStart != null) { olquy.PolygonSeries.Remove(fill382ToStart); fill382ToStart.Dispose(); fill382ToStart = null; }
-            if (labelSeries != null) { olquy.StockSeries.Remove(labelSeries); labelSeries.Dispose(); labelSeries = null; }
+            if (mainLine != null) { mainLine.SeriesEventMarkers.Clear(); _chart.FreeformPointLineSeries.Remove(mainLine); mainLine.Dispose(); mainLine = null; }
+            if (line618 != null) { _chart.FreeformPointLineSeries.Remove(line618); line618.Dispose(); line618 = null; }
+            if (line500 != null) { _chart.FreeformPointLineSeries.Remove(line500); line500.Dispose(); line500 = null; }
+            if (line382 != null) { _chart.FreeformPointLineSeries.Remove(line382); line382.Dispose(); line382 = null; }
+            if (fill100To618 != null) { _chart.PolygonSeries.Remove(fill100To618); fill100To618.Dispose(); fill100To618 = null; }
+            if (fill618To500 != null) { _chart.PolygonSeries.Remove(fill618To500); fill618To500.Dispose(); fill618To500 = null; }
+            if (fill500To382 != null) { _chart.PolygonSeries.Remove(fill500To382); fill500To382.Dispose(); fill500To382 = null; }
+            if (fill382ToStart != null) { _chart.PolygonSeries.Remove(fill382ToStart); fill382ToStart.Dispose(); fill382ToStart = null; }
+            if (labelSeries != null) { _chart.StockSeries.Remove(labelSeries); labelSeries.Dispose(); labelSeries = null; }
             // The base cleanup runs last, after this tool's own series are gone.
-            base.olsnz();
+            base.ResetDrawingTool();
         }
 
-        internal override void olsoa()
+        internal override void SetDisplayPoints()
         {
-            olrzt(UpdateTool);
+            PerformToolAction(UpdateTool);
         }
 
         /// <summary>
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal void olsej(double[] values)
         {
-            ControlPoint startPoint = olsfe[0]; ControlPoint endPoint = olsfe[1];
+            ControlPoint startPoint = ControlPoints[0]; ControlPoint endPoint = ControlPoints[1];
             List<double> rangeValues = new List<double>();
             // X values of the control points are used directly as indexes into values, so the
             // snapping assumes one value per integer X. Only indexes between the smaller and
@@ -514,11 +514,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void UpdateTool()
         {
-            ControlPoint startPoint = olsfe[0]; ControlPoint endPoint = olsfe[1];
+            ControlPoint startPoint = ControlPoints[0]; ControlPoint endPoint = ControlPoints[1];
             // Nothing is shown before the first click. After the first click only the start point
             // and the main line are shown. In any later step everything is shown.
-            if (olsfd == ToolStep.AddClick1) { startPoint.Visible = false; endPoint.Visible = false; mainLine.Visible = false; }
-            else if (olsfd == ToolStep.AddClick2) { startPoint.Visible = true; endPoint.Visible = false; mainLine.Visible = true; }
+            if (_drawinPhase == ToolStep.AddClick1) { startPoint.Visible = false; endPoint.Visible = false; mainLine.Visible = false; }
+            else if (_drawinPhase == ToolStep.AddClick2) { startPoint.Visible = true; endPoint.Visible = false; mainLine.Visible = true; }
             else { startPoint.Visible = true; endPoint.Visible = true; mainLine.Visible = true; }
             // If the two points coincide, the fan is not rebuilt, which avoids a zero-size fan.
             if ((startPoint.X != endPoint.X) || (startPoint.Y != endPoint.Y))

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private void CreateNewFibonacciRetracement()
         {
             // Fibonacci lines 0.0 - 38.2%
-            _polygon1 = new PolygonSeries(_Owner, _axisX, _axisY);
+            _polygon1 = new PolygonSeries(_chart, _axisX, _axisY);
             _polygon1.Tag = this;
             _polygon1.AllowUserInteraction = false;
             _polygon1.BorderVisible = false;
@@ -107,10 +107,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _polygon1.IncludeInAutoFit = false;
             _polygon1.Visible = FillEnabled;
             _polygon1.LimitYToStackSegment = LimitYToStackSegment;
-            _Owner.PolygonSeries.Add(_polygon1);
+            _chart.PolygonSeries.Add(_polygon1);
 
             // Fibonacci lines 38.2 - 50%
-            _polygon2 = new PolygonSeries(_Owner, _axisX, _axisY);
+            _polygon2 = new PolygonSeries(_chart, _axisX, _axisY);
             _polygon2.Tag = this;
             _polygon2.AllowUserInteraction = false;
             _polygon2.BorderVisible = false;
@@ -120,10 +120,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _polygon2.IncludeInAutoFit = false;
             _polygon2.Visible = FillEnabled;
             _polygon2.LimitYToStackSegment = LimitYToStackSegment;
-            _Owner.PolygonSeries.Add(_polygon2);
+            _chart.PolygonSeries.Add(_polygon2);
 
             // Fibonacci lines 50 - 61.8%
-            _polygon3 = new PolygonSeries(_Owner, _axisX, _axisY);
+            _polygon3 = new PolygonSeries(_chart, _axisX, _axisY);
             _polygon3.Tag = this;
             _polygon3.AllowUserInteraction = false;
             _polygon3.BorderVisible = false;
@@ -133,10 +133,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _polygon3.IncludeInAutoFit = false;
             _polygon3.Visible = FillEnabled;
             _polygon3.LimitYToStackSegment = LimitYToStackSegment;
-            _Owner.PolygonSeries.Add(_polygon3);
+            _chart.PolygonSeries.Add(_polygon3);
 
             // Fibonacci lines 61.8 - 100%
-            _polygon4 = new PolygonSeries(_Owner, _axisX, _axisY);
+            _polygon4 = new PolygonSeries(_chart, _axisX, _axisY);
             _polygon4.Tag = this;
             _polygon4.AllowUserInteraction = false;
             _polygon4.BorderVisible = false;
@@ -146,18 +146,18 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _polygon4.IncludeInAutoFit = false;
             _polygon4.Visible = FillEnabled;
             _polygon4.LimitYToStackSegment = LimitYToStackSegment;
-            _Owner.PolygonSeries.Add(_polygon4);
+            _chart.PolygonSeries.Add(_polygon4);
 
             // Trend line
-            _trendLine = new FreeformPointLineSeries(_Owner, _axisX, _axisY);
+            _trendLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             _trendLine.Tag = this;
             _trendLine.AllowUserInteraction = true;
             _trendLine.Highlight = Charting.Highlight.Simple;
             _trendLine.ShowInLegendBox = false;
             _trendLine.IncludeInAutoFit = false;
-            _Owner.FreeformPointLineSeries.Add(_trendLine);
+            _chart.FreeformPointLineSeries.Add(_trendLine);
 
-            _fiboLine1 = new FreeformPointLineSeries(_Owner, _axisX, _axisY);
+            _fiboLine1 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             _fiboLine1.Tag = this;
             _fiboLine1.AllowUserInteraction = true;
             _fiboLine1.Highlight = Charting.Highlight.Simple;
@@ -165,9 +165,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _fiboLine1.IncludeInAutoFit = false;
             _fiboLine1.LineStyle.Color = LineColor;
             _fiboLine1.LineStyle.Width = (float)LineWidth;
-            _Owner.FreeformPointLineSeries.Add(_fiboLine1);
+            _chart.FreeformPointLineSeries.Add(_fiboLine1);
 
-            _fiboLine2 = new FreeformPointLineSeries(_Owner, _axisX, _axisY);
+            _fiboLine2 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             _fiboLine2.Tag = this;
             _fiboLine2.AllowUserInteraction = true;
             _fiboLine2.Highlight = Charting.Highlight.Simple;
@@ -175,9 +175,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _fiboLine2.IncludeInAutoFit = false;
             _fiboLine2.LineStyle.Color = LineColor;
             _fiboLine2.LineStyle.Width = (float)LineWidth;
-            _Owner.FreeformPointLineSeries.Add(_fiboLine2);
+            _chart.FreeformPointLineSeries.Add(_fiboLine2);
 
-            _fiboLine3 = new FreeformPointLineSeries(_Owner, _axisX, _axisY);
+            _fiboLine3 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             _fiboLine3.Tag = this;
             _fiboLine3.AllowUserInteraction = true;
             _fiboLine3.Highlight = Charting.Highlight.Simple;
@@ -185,9 +185,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _fiboLine3.IncludeInAutoFit = false;
             _fiboLine3.LineStyle.Color = LineColor;
             _fiboLine3.LineStyle.Width = (float)LineWidth;
-            _Owner.FreeformPointLineSeries.Add(_fiboLine3);
+            _chart.FreeformPointLineSeries.Add(_fiboLine3);
 
-            _fiboLine4 = new FreeformPointLineSeries(_Owner, _axisX, _axisY);
+            _fiboLine4 = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             _fiboLine4.Tag = this;
             _fiboLine4.AllowUserInteraction = true;
             _fiboLine4.Highlight = Charting.Highlight.Simple;
@@ -195,13 +195,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _fiboLine4.IncludeInAutoFit = false;
             _fiboLine4.LineStyle.Color = LineColor;
             _fiboLine4.LineStyle.Width = (float)LineWidth;
-            _Owner.FreeformPointLineSeries.Add(_fiboLine4);
+            _chart.FreeformPointLineSeries.Add(_fiboLine4);
 
             // Series which holds the markers
-            _visualizationSeries = new StockSeries(_Owner, _axisX, _axisY);
+            _visualizationSeries = new StockSeries(_chart, _axisX, _axisY);
             _visualizationSeries.Tag = this;
             _visualizationSeries.ShowInLegendBox = false;
-            _Owner.StockSeries.Add(_visualizationSeries);
+            _chart.StockSeries.Add(_visualizationSeries);
 
             // Every series takes the tool's current LimitYToStackSegment, so all parts are clipped
             // the same way until the property changes.
@@ -215,8 +215,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint m_selectedControlPoint2 = new ControlPoint();
             m_selectedControlPoint2.Init(this, _trendLine);
 
-            _controlPoints.Add(m_selectedControlPoint);
-            _controlPoints.Add(m_selectedControlPoint2);
+            ControlPoints.Add(m_selectedControlPoint);
+            ControlPoints.Add(m_selectedControlPoint2);
 
             // The trend line and its handles get their style through the shared routine, while the
             // level lines set LineStyle directly above.
@@ -274,9 +274,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// The axes have to be set before CreateNewFibonacciRetracement, because every series is
         /// built on _axisX and _axisY.
         /// </summary>
-        internal override void Init(TradingChart owner)
+        internal override void ConfigureForTrader(TradingChart owner)
         {
-            base.Init(owner);
+            base.ConfigureForTrader(owner);
 
             _axisX = _chartRoutines._axisX;
             _axisY = _chartRoutines.GetAxisYForTool(this);
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Returns the trend line's markers, not the four level labels, which belong to
         /// _visualizationSeries.
         /// </summary>
-        internal override List<SeriesEventMarker> GetEventMarkers()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return _trendLine.SeriesEventMarkers;
         }
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// disposed at the end. Every field is set to null so that the property change handlers see
         /// no visuals and return early.
         /// </summary>
-        internal override void DisposeVisuals()
+        internal override void ResetDrawingTool()
         {
             if (_eventMarker0pc != null)
             {
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // Only the trend line and the first level line have their own marker lists cleared
                 // before disposal.
                 _trendLine.SeriesEventMarkers.Clear();
-                _Owner.FreeformPointLineSeries.Remove(_trendLine);
+                _chart.FreeformPointLineSeries.Remove(_trendLine);
                 _trendLine.Dispose();
                 _trendLine = null;
             }
@@ -341,73 +341,73 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (_fiboLine1 != null)
             {
                 _fiboLine1.SeriesEventMarkers.Clear();
-                _Owner.FreeformPointLineSeries.Remove(_fiboLine1);
+                _chart.FreeformPointLineSeries.Remove(_fiboLine1);
                 _fiboLine1.Dispose();
                 _fiboLine1 = null;
             }
 
             if (_fiboLine2 != null)
             {
-                _Owner.FreeformPointLineSeries.Remove(_fiboLine2);
+                _chart.FreeformPointLineSeries.Remove(_fiboLine2);
                 _fiboLine2.Dispose();
                 _fiboLine2 = null;
             }
 
             if (_fiboLine3 != null)
             {
-                _Owner.FreeformPointLineSeries.Remove(_fiboLine3);
+                _chart.FreeformPointLineSeries.Remove(_fiboLine3);
                 _fiboLine3.Dispose();
                 _fiboLine3 = null;
             }
 
             if (_fiboLine4 != null)
             {
-                _Owner.FreeformPointLineSeries.Remove(_fiboLine4);
+                _chart.FreeformPointLineSeries.Remove(_fiboLine4);
                 _fiboLine4.Dispose();
                 _fiboLine4 = null;
             }
 
             if (_polygon1 != null)
             {
-                _Owner.PolygonSeries.Remove(_polygon1);
+                _chart.PolygonSeries.Remove(_polygon1);
                 _polygon1.Dispose();
                 _polygon1 = null;
             }
 
             if (_polygon2 != null)
             {
-                _Owner.PolygonSeries.Remove(_polygon2);
+                _chart.PolygonSeries.Remove(_polygon2);
                 _polygon2.Dispose();
                 _polygon2 = null;
             }
 
             if (_polygon3 != null)
             {
-                _Owner.PolygonSeries.Remove(_polygon3);
+                _chart.PolygonSeries.Remove(_polygon3);
                 _polygon3.Dispose();
                 _polygon3 = null;
             }
 
             if (_polygon4 != null)
             {
-                _Owner.PolygonSeries.Remove(_polygon4);
+                _chart.PolygonSeries.Remove(_polygon4);
                 _polygon4.Dispose();
                 _polygon4 = null;
             }
 
             if (_visualizationSeries != null)
             {
-                _Owner.StockSeries.Remove(_visualizationSeries);
+                _chart.StockSeries.Remove(_visualizationSeries);
                 _visualizationSeries.Dispose();
                 _visualizationSeries = null;
             }
 
-            base.DisposeVisuals();
+            base.ResetDrawingTool();
         }
 
-        internal override void Calculate()
+        internal override void SetDisplayPoints()
         {
-            SetSelectedControlPointsValue(new Action(DrawFibonacciRetracement));
+            PerformToolAction(new Action(DrawFibonacciRetracement));
         }
 
         private void SetFibonacciLines(double x1, double x2, double y1, double y2)
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // Ten times the first X axis maximum is used as a right edge that stays past the
                 // visible range. With a maximum of 500, the lines run to 5000. If the maximum is
                 // zero or negative, this value is not to the right of the data.
-                x2 = _Owner.XAxes[0].Maximum * 10;
+                x2 = _chart.XAxes[0].Maximum * 10;
             }
 
             _fiboLine1.Points = new SeriesPoint[] { new SeriesPoint(x1, y2), new SeriesPoint(x2, y2) };
@@ -451,8 +451,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal void SetAutoValues(double[] low)
         {
-            ControlPoint m_selectedControlPoint1 = _controlPoints[0];
-            ControlPoint m_selectedControlPoint2 = _controlPoints[1];
+            ControlPoint m_selectedControlPoint1 = ControlPoints[0];
+            ControlPoint m_selectedControlPoint2 = ControlPoints[1];
 
             List<double> datapointsBetweenX = new List<double>();
             // side is true when the first control point is left of, or at the same X as, the
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return; // this can be called in user created template, but visuals are created only later in Init 
             // The visuals are only built in Init. Before that, the check above returns without
             // doing anything, so the value set earlier is picked up when the series are created.
-            frightExtended.SetSelectedControlPointsValue(() => frightExtended.Calculate());
+            frightExtended.PerformToolAction(() => frightExtended.Calculate());
         }
 
         private static void OnLineColorChanged(DependencyObject s, DependencyPropertyChangedEventArgs e)
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                frightExtended._fiboLine3 == null || frightExtended._fiboLine4 == null ||
                frightExtended._trendLine == null)
                 return; // this can be called in user created template, but visuals are created only later in Init 
-            frightExtended.SetSelectedControlPointsValue(() =>
+            frightExtended.PerformToolAction(() =>
             {
                 // The new value comes from e.NewValue, and the other style value is read from the
                 // property, so the trend line and the level lines change together.
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                frightExtended._fiboLine3 == null || frightExtended._fiboLine4 == null ||
                frightExtended._trendLine == null)
                 return; // this can be called in user created template, but visuals are created only later in Init 
-            frightExtended.SetSelectedControlPointsValue(() =>
+            frightExtended.PerformToolAction(() =>
             {
                 ChartRoutines.UpdateLineAndControlPointStyle(frightExtended._trendLine, (double)e.NewValue, frightExtended.LineColor);
                 frightExtended._fiboLine1.LineStyle.Width = frightExtended._fiboLine2.LineStyle.Width = frightExtended._fiboLine3.LineStyle.Width = frightExtended._fiboLine4.LineStyle.Width = (float)(double)e.NewValue;
@@ -700,8 +700,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         private void DrawFibonacciRetracement()
         {
-            ControlPoint m_selectedControlPoint1 = _controlPoints[0];
-            ControlPoint m_selectedControlPoint2 = _controlPoints[1];
+            ControlPoint m_selectedControlPoint1 = ControlPoints[0];
+            ControlPoint m_selectedControlPoint2 = ControlPoints[1];
 
             // Visibility follows the placement state: nothing before the first click, the first
             // handle and the trend line after it, both handles once placing is done.
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (frightExtended._polygon1 == null || frightExtended._polygon2 == null ||
                frightExtended._polygon3 == null || frightExtended._polygon4 == null)
                 return;
-            frightExtended.SetSelectedControlPointsValue(() =>
+            frightExtended.PerformToolAction(() =>
             {
                 frightExtended._polygon4.Visible = frightExtended._polygon3.Visible = frightExtended._polygon2.Visible = frightExtended._polygon1.Visible = (bool)e.NewValue;
             });
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (frightExtended._eventMarker0pc == null || frightExtended._eventMarker38pc == null ||
                frightExtended._eventMarker50pc == null || frightExtended._eventMarker62pc == null)
                 return;
-            frightExtended.SetSelectedControlPointsValue(() =>
+            frightExtended.PerformToolAction(() =>
             {
                 frightExtended._eventMarker62pc.Label.Color = frightExtended._eventMarker50pc.Label.Color = frightExtended._eventMarker38pc.Label.Color = frightExtended._eventMarker0pc.Label.Color = (Color)e.NewValue;
             });
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (frightExtended._eventMarker0pc == null || frightExtended._eventMarker38pc == null ||
                frightExtended._eventMarker50pc == null || frightExtended._eventMarker62pc == null)
                 return;
-            frightExtended.SetSelectedControlPointsValue(() =>
+            frightExtended.PerformToolAction(() =>
             {
                 frightExtended._eventMarker62pc.Offset.Y = frightExtended._eventMarker50pc.Offset.Y = frightExtended._eventMarker38pc.Offset.Y = frightExtended._eventMarker0pc.Offset.Y = -(int)e.NewValue;
                 // The offset only moves the labels on screen. Update is called to redraw them at
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (frightExtended._fiboLine1 == null || frightExtended._fiboLine2 == null ||
                frightExtended._fiboLine3 == null || frightExtended._fiboLine4 == null)
                 return; // this can be called in user created template, but visuals are created only later in Init 
-            frightExtended.SetSelectedControlPointsValue(() => frightExtended.Calculate());
+            frightExtended.PerformToolAction(() => frightExtended.Calculate());
         }
 
         private static void OnLimitYToStackSegmentChanged(DependencyObject s, DependencyPropertyChangedEventArgs e)
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                frightExtended._fiboLine3 == null || frightExtended._fiboLine4 == null)
                 return; // this can be called in user created template, but visuals are created only later in Init 
 
-            frightExtended.SetSelectedControlPointsValue(() =>
+            frightExtended.PerformToolAction(() =>
             {
                 // All parts take the same value so that bands, lines, labels and the trend line
                 // are clipped alike.

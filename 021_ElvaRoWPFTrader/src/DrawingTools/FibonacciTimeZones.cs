@@ -10,7 +10,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     using ElvaRo.WPF.Charting.EventMarkers;
     using ElvaRo.WPF.Charting.SeriesXY;
 
-    using ChartResources = ElvaRo.WPF.Charting.Resources;
+    using ChartResources = global::lhjoe;
 
     /// <summary>
     /// Allows for drawing lines cycling a specific period.
@@ -340,9 +340,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// The X axis and Y axis must be assigned before CreateSeries, because every series is
         /// constructed on them.
         /// </summary>
-        internal override void AttachToChart(TradingChart tradingChart)
+        internal override void ConfigureForTrader(TradingChart tradingChart)
         {
-            base.AttachToChart(tradingChart);
+            base.ConfigureForTrader(tradingChart);
             ChartX = ParentChart.ChartX;
             AxisY = ParentChart.GetYAxis(this);
             CreateSeries();
@@ -352,26 +352,26 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// The control points are attached to lineSeries, so its event markers are the tool's
         /// markers.
         /// </summary>
-        internal override List<SeriesEventMarker> GetEventMarkers()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return lineSeries.SeriesEventMarkers;
         }
 
-        internal override void RemoveFromChart()
+        internal override void ResetDrawingTool()
         {
             // Each series is removed from the chart before it is disposed. The fields are then set
             // to null so the property handlers above return early afterwards.
             if (lineSeries != null)
             {
                 lineSeries.SeriesEventMarkers.Clear();
-                Chart.FreeformPointLineSeries.Remove(lineSeries);
+                _chart.FreeformPointLineSeries.Remove(lineSeries);
                 lineSeries.Dispose();
                 lineSeries = null;
             }
 
             if (fillSeries != null)
             {
-                Chart.PolygonSeries.Remove(fillSeries);
+                _chart.PolygonSeries.Remove(fillSeries);
                 fillSeries.Dispose();
                 fillSeries = null;
             }
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 for (int i = timeZones.Count - 1; i >= 0; i--)
                 {
                     FreeformPointLineSeries series = timeZones[i];
-                    Chart.FreeformPointLineSeries.Remove(series);
+                    _chart.FreeformPointLineSeries.Remove(series);
                     timeZones.RemoveAt(i);
                     series.Dispose();
                 }
@@ -391,10 +391,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 timeZones = null;
             }
 
-            base.RemoveFromChart();
+            base.ResetDrawingTool();
         }
 
-        internal override void UpdateDrawing()
+        internal override void SetDisplayPoints()
         {
             ExecuteChartUpdate(Draw);
         }
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void CreateSeries()
         {
-            lineSeries = new FreeformPointLineSeries(Chart, ChartX, AxisY);
+            lineSeries = new FreeformPointLineSeries(_chart, ChartX, AxisY);
             lineSeries.Tag = this;
             lineSeries.AllowUserInteraction = false;
             lineSeries.ShowInLegendBox = false;
@@ -417,9 +417,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // zones are drawn by separate series.
             lineSeries.LineVisible = false;
 
-            Chart.FreeformPointLineSeries.Add(lineSeries);
+            _chart.FreeformPointLineSeries.Add(lineSeries);
 
-            fillSeries = new PolygonSeries(Chart, ChartX, AxisY);
+            fillSeries = new PolygonSeries(_chart, ChartX, AxisY);
             fillSeries.Tag = this;
             fillSeries.AllowUserInteraction = false;
             fillSeries.ShowInLegendBox = false;
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillSeries.Fill.Color = FillColor;
             fillSeries.Fill.GradientFill = GradientFill.Solid;
 
-            Chart.PolygonSeries.Add(fillSeries);
+            _chart.PolygonSeries.Add(fillSeries);
 
             // Clipping is set here for these two series. The zone series take the same setting
             // when they are built.
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // so a rebuild never leaves stale lines behind.
             foreach (FreeformPointLineSeries item in timeZones)
             {
-                Chart.FreeformPointLineSeries.Remove(item);
+                _chart.FreeformPointLineSeries.Remove(item);
                 item.Dispose();
             }
             timeZones.Clear();
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // in total.
             for (int i = 0; i < TimeZoneCount + 1; i++)
             {
-                FreeformPointLineSeries series = new FreeformPointLineSeries(Chart, ChartX, AxisY);
+                FreeformPointLineSeries series = new FreeformPointLineSeries(_chart, ChartX, AxisY);
                 series.Tag = this;
                 series.AllowUserInteraction = false;
                 series.IncludeInAutoFit = false;
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             }
 
             // The series are added to the chart in one call after they are all configured.
-            Chart.FreeformPointLineSeries.AddRange(timeZones);
+            _chart.FreeformPointLineSeries.AddRange(timeZones);
             UpdateTimeZones();
         }
 

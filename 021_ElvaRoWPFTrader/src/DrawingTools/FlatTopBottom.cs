@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // reads it later.
             if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
                 return;
-            theFlatTopBottom.olrzt(
+            theFlatTopBottom.PerformToolAction(
                delegate()
                {
                      // Handles use the line's RGB with the alpha from Definitions.olqtm, not the
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
             if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
                 return;
-            theFlatTopBottom.olrzt(
+            theFlatTopBottom.PerformToolAction(
                delegate()
                {
                      // Handles are kept 2 larger than the line width, so a width of 2 gives 4 by 4
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
             if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
                 return;
-            theFlatTopBottom.olrzt(
+            theFlatTopBottom.PerformToolAction(
                delegate()
                {
                      theFlatTopBottom.olsit.Fill.Color = (Color)e.NewValue;
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
             if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
                 return;
-            theFlatTopBottom.olrzt(
+            theFlatTopBottom.PerformToolAction(
                delegate()
                {
                      theFlatTopBottom.olsit.Visible = (bool)e.NewValue;
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
             if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
                 return;
-            theFlatTopBottom.olrzt(
+            theFlatTopBottom.PerformToolAction(
                delegate()
                {
                     theFlatTopBottom.olsiv.LimitYToStackSegment = theFlatTopBottom.olsiu.LimitYToStackSegment = theFlatTopBottom.olsit.LimitYToStackSegment = (bool)e.NewValue;
@@ -235,25 +235,25 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             //===============
             // initialize lines
             //===============
-            olsiu = new FreeformPointLineSeries(olquy, olquz, olqva);
+            olsiu = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             olsiu.Tag = this;
             olsiu.AllowUserInteraction = false;
             olsiu.ShowInLegendBox = false;
             olsiu.IncludeInAutoFit = false;
             olsiu.Visible = false;
-            olquy.FreeformPointLineSeries.Add(olsiu);
+            _chart.FreeformPointLineSeries.Add(olsiu);
 
-            olsiv = new FreeformPointLineSeries(olquy, olquz, olqva);
+            olsiv = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             olsiv.Tag = this;
             olsiv.AllowUserInteraction = false;
             olsiv.ShowInLegendBox = false;
             olsiv.IncludeInAutoFit = false;
             olsiv.Visible = false;
-            olquy.FreeformPointLineSeries.Add(olsiv);
+            _chart.FreeformPointLineSeries.Add(olsiv);
             // Set here because the LimitYToStackSegment callback returns early while the series
             // are still null.
             olsiu.LimitYToStackSegment = olsiv.LimitYToStackSegment = LimitYToStackSegment;
-            olsit = new PolygonSeries(olquy, olquz, olqva);
+            olsit = new PolygonSeries(_chart, _axisX, _axisY);
             olsit.Tag = this;
             olsit.AllowUserInteraction = false;
             olsit.BorderVisible = false;
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             olsit.IncludeInAutoFit = false;
             olsit.Visible = false;
             olsit.LimitYToStackSegment = LimitYToStackSegment;
-            olquy.PolygonSeries.Add(olsit);
+            _chart.PolygonSeries.Add(olsit);
             //===============
             // initialize control points
             //===============
@@ -280,10 +280,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             cp2.olscp(this, olsiu);
             ControlPoint cp3 = new ControlPoint();
             cp3.olscp(this, olsiu);
-            olsfe.Add(cp);
-            olsfe.Add(cp1);
-            olsfe.Add(cp2);
-            olsfe.Add(cp3);
+            ControlPoints.Add(cp);
+            ControlPoints.Add(cp1);
+            ControlPoints.Add(cp2);
+            ControlPoints.Add(cp3);
             {
                 ChartRoutines.UpdateLineAndControlPointStyle(
                     olsiu,
@@ -298,15 +298,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// The series need the axes taken from the chart, so they can only be created after the
         /// tool is attached.
         /// </summary>
-        internal override void olscp(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.olscp(chart);
-            olquz = olqux.olquz;
-            olqva = olqux.olram(this);
+            base.ConfigureForTrader(chart);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateSeries();
         }
 
-        internal override List<SeriesEventMarker> olsny()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return olsiu.SeriesEventMarkers;
         }
@@ -315,11 +315,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
        /// Removes the series from the chart and disposes them before the base cleanup; each field
        /// is nulled so the property callbacks stop touching them.
        /// </summary>
-       internal override void olsnz()
+       internal override void ResetDrawingTool()
        {
           if (olsit != null)
           {
-             olquy.PolygonSeries.Remove(olsit);
+             _chart.PolygonSeries.Remove(olsit);
              olsit.Dispose();
              olsit = null;
           }
@@ -328,41 +328,41 @@ namespace ElvaRo.WPF.Trader.DrawingTools
           {
              // Markers live on the upper line series only, so only it is cleared.
              olsiu.SeriesEventMarkers.Clear();
-             olquy.FreeformPointLineSeries.Remove(olsiu);
+             _chart.FreeformPointLineSeries.Remove(olsiu);
              olsiu.Dispose();
              olsiu = null;
           }
 
           if (olsiv != null)
           {
-             olquy.FreeformPointLineSeries.Remove(olsiv);
+             _chart.FreeformPointLineSeries.Remove(olsiv);
              olsiv.Dispose();
              olsiv = null;
           }
 
-          base.olsnz();
+          base.ResetDrawingTool();
        }
         /// <summary>
         /// Sets handle visibility by state, then rebuilds the geometry from the handles, all inside
         /// olrzt.
         /// </summary>
-        internal override void olsoa()
+        internal override void SetDisplayPoints()
         {
-            olrzt(delegate()
+            PerformToolAction(delegate()
             {
-                ControlPoint firstCp = olsfe[0];
-                ControlPoint secondCp = olsfe[1];
-                ControlPoint thirdCp = olsfe[2];
-                ControlPoint fourthCp = olsfe[3];
+                ControlPoint firstCp = ControlPoints[0];
+                ControlPoint secondCp = ControlPoints[1];
+                ControlPoint thirdCp = ControlPoints[2];
+                ControlPoint fourthCp = ControlPoints[3];
                 // In this state nothing is shown yet; the lines keep whatever visibility they had.
-                if (olsfd == DrawingToolStates.olqtp)
+                if (_drawinPhase == UserInputState.FIRST_LEFT_MOUSE)
                 {
                     firstCp.Visible = false;
                     secondCp.Visible = false;
                     thirdCp.Visible = false;
                     fourthCp.Visible = false;
                 }
-                else if (olsfd == DrawingToolStates.olqtq)
+                else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
                 {
                     firstCp.Visible = true;
                     secondCp.Visible = true;
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             double lowerEndY = levelY;
             // In this state only the first two handles are visible, so the lower line copies the
             // upper one and the fill polygon has no height.
-            if (olsfd == DrawingToolStates.olqtq)
+            if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 lowerStartY = startY;
                 lowerEndY = endY;
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // The extra 100 places the extended end past the axis maximum, so the line reaches
                 // the edge of the chart whatever the scroll position.
-                double extendedX = olquz.Maximum + 100;
+                double extendedX = _axisX.Maximum + 100;
                 // Both lines always run from the handle with the smaller X toward the extended
                 // edge; the later handle's Y is lost when extending.
                 if (startX < endX)
@@ -450,21 +450,21 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 olsiu.Points = new SeriesPoint[] { new SeriesPoint(startX, startY), new SeriesPoint(endX, endY) };
                 olsiv.Points = new SeriesPoint[] { new SeriesPoint(startX, lowerStartY), new SeriesPoint(endX, lowerEndY) };               
             }
-            if (olsfd != DrawingToolStates.olqtp && olsfd != DrawingToolStates.olqtq)
+            if (_drawinPhase != UserInputState.FIRST_LEFT_MOUSE && _drawinPhase != UserInputState.SENT_TWO_POINTS)
             {
                 // A zero-width range is hidden even when FillEnabled is true.
                 olsit.Visible = FillEnabled && !(startX == endX);              
             }
             // Handles are written back after the series, so in the magnetic case they take the
             // snapped Y values; the third and fourth always share levelY.
-            olsfe[0].X = startX;
-            olsfe[0].Y = startY;
-            olsfe[1].X = endX;
-            olsfe[1].Y = endY;
-            olsfe[2].X = startX;
-            olsfe[2].Y = levelY;
-            olsfe[3].X = endX;
-            olsfe[3].Y = levelY;
+            ControlPoints[0].X = startX;
+            ControlPoints[0].Y = startY;
+            ControlPoints[1].X = endX;
+            ControlPoints[1].Y = endY;
+            ControlPoints[2].X = startX;
+            ControlPoints[2].Y = levelY;
+            ControlPoints[3].X = endX;
+            ControlPoints[3].Y = levelY;
         }
         /// <summary>
         /// Places the upper line using Y values snapped from values, indexed by the rounded X of
@@ -472,8 +472,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal void olsfj(double[] values)
         {
-            ControlPoint cp1 = olsfe[0];
-            ControlPoint cp2 = olsfe[1];
+            ControlPoint cp1 = ControlPoints[0];
+            ControlPoint cp2 = ControlPoints[1];
             double y1 = cp1.Y;
             double y2 = cp2.Y;
             if (values != null)

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// appears in every callback below.
 			if (obj._pointLineSeries == null || obj._polygonSeries == null) return;
 			// The library takes the border width as a float, so the double is narrowed here.
-			obj.ChartEx(() => obj._polygonSeries.Border.Width = (float)(double)e.NewValue);
+			obj.PerformToolAction(() => obj._polygonSeries.Border.Width = (float)(double)e.NewValue);
 		})));
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		{
 			FreehandAnnotation obj = (FreehandAnnotation)d;
 			if (obj._pointLineSeries == null || obj._polygonSeries == null) return;
-			obj.ChartEx(() =>
+			obj.PerformToolAction(() =>
 			{
 				if ((bool)e.NewValue == false)
 				{
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		{
 			FreehandAnnotation obj = (FreehandAnnotation)d;
 			if (obj._pointLineSeries == null || obj._polygonSeries == null) return;
-			obj.ChartEx(() => obj._polygonSeries.Title.Visible = (bool)e.NewValue);
+			obj.PerformToolAction(() => obj._polygonSeries.Title.Visible = (bool)e.NewValue);
 		})));
 
 		/// <summary>
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		{
 			FreehandAnnotation obj = (FreehandAnnotation)d;
 			if (obj._pointLineSeries == null || obj._polygonSeries == null) return;
-			obj.ChartEx(() => obj._polygonSeries.Title.Text = (string)e.NewValue);
+			obj.PerformToolAction(() => obj._polygonSeries.Title.Text = (string)e.NewValue);
 		})));
 
 		/// <summary>
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		{
 			FreehandAnnotation obj = (FreehandAnnotation)d;
 			if (obj._pointLineSeries == null || obj._polygonSeries == null) return;
-			obj.ChartEx(() => obj._polygonSeries.Title.Color = (Color)e.NewValue);
+			obj.PerformToolAction(() => obj._polygonSeries.Title.Color = (Color)e.NewValue);
 		})));
 
 		/// <summary>
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		{
 			FreehandAnnotation obj = (FreehandAnnotation)d;
 			if (obj._pointLineSeries == null || obj._polygonSeries == null) return;
-			obj.ChartEx(() => obj._polygonSeries.Title.Font.Size = (double)e.NewValue);
+			obj.PerformToolAction(() => obj._polygonSeries.Title.Font.Size = (double)e.NewValue);
 		})));
 
 		/// <summary>
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		{
 			FreehandAnnotation obj = (FreehandAnnotation)d;
 			if (obj._pointLineSeries == null || obj._polygonSeries == null) return;
-			obj.ChartEx(() =>
+			obj.PerformToolAction(() =>
 			{
 				// Both series are set together, so the outline while drawing and the finished
 				// polygon clip the same way.
@@ -196,22 +196,22 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		{
 			var freehand = (FreehandAnnotation)obj;
 			if (freehand._pointLineSeries == null || freehand._polygonSeries == null) return;
-			freehand.ChartEx(() => freehand._polygonSeries.Fill.Color = (Color)e.NewValue);
+			freehand.PerformToolAction(() => freehand._polygonSeries.Fill.Color = (Color)e.NewValue);
 		}
 
 		static void OnBorderColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			var freehand = (FreehandAnnotation)obj;
 			if (freehand._pointLineSeries == null || freehand._polygonSeries == null) return;
-			freehand.ChartEx(() => freehand._polygonSeries.Border.Color = (Color)e.NewValue);
+			freehand.PerformToolAction(() => freehand._polygonSeries.Border.Color = (Color)e.NewValue);
 		}
 
 		void FreeAnn_OnChartExecutorStateChanged()
 		{
 			// Index 0 and 1 exist only after InitializeChart has added both control points, so
 			// this must not run before Initialize.
-			ControlPoint cp = ControlPointArray[0];
-			ControlPoint cpEnd = ControlPointArray[1];
+			ControlPoint cp = ControlPoints[0];
+			ControlPoint cpEnd = ControlPoints[1];
 
 			if (_executionStatus == DtExecutionStatus.Empty)
 			{
@@ -261,15 +261,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// The point-line series shows the outline while it is being drawn. The polygon series
 			// shows the finished shape. Both are tagged with this tool so chart events can be
 			// mapped back to it.
-			_pointLineSeries = new FreeformPointLineSeries(Chart, AxisX, AxisY);
+			_pointLineSeries = new FreeformPointLineSeries(_chart, AxisX, AxisY);
 			_pointLineSeries.Tag = this;
 			_pointLineSeries.AllowUserInteraction = true;
 			_pointLineSeries.Highlight = Highlight.Simple;
 			_pointLineSeries.ShowInLegendBox = false;
 			_pointLineSeries.IncludeInAutoFit = false;
 			_pointLineSeries.LineStyle.Color = this.BorderColor;
-			Chart.FreeformPointLineSeries.Add(_pointLineSeries);
-			_polygonSeries = new PolygonSeries(Chart, AxisX, AxisY);
+			_chart.FreeformPointLineSeries.Add(_pointLineSeries);
+			_polygonSeries = new PolygonSeries(_chart, AxisX, AxisY);
 			_polygonSeries.Tag = this;
 			_polygonSeries.AllowUserInteraction = true;
 			_polygonSeries.Highlight = Highlight.Simple;
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			_polygonSeries.Title.Text = AnnotationText;
 			_polygonSeries.Title.Color = TextColor;
 			_polygonSeries.Title.Font.Size = FontSize;
-			Chart.PolygonSeries.Add(_polygonSeries);
+			_chart.PolygonSeries.Add(_polygonSeries);
 
 			// Both control points are bound to the point-line series. The first is shown while
 			// drawing, and the second supplies each new vertex position.
@@ -299,13 +299,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			var clp2 = new ControlPoint();
 			clp2.Initialize(this, _pointLineSeries);
 
-			ControlPointArray.Add(clp1);
-			ControlPointArray.Add(clp2);
+			ControlPoints.Add(clp1);
+			ControlPoints.Add(clp2);
 		}
 		#endregion
-		internal override void Initialize(TradingChart Chart)
+		internal override void ConfigureForTrader(TradingChart Chart)
 		{
-			base.Initialize(Chart);
+			base.ConfigureForTrader(Chart);
 			AxisX = TraderController.AxisX;
 			// The controller chooses the Y axis per tool. Both axes must be set before
 			// InitializeChart builds series on them.
@@ -320,34 +320,34 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		/// This returns the live marker list of the point-line series, not a copy. DisposeSeries
 		/// clears it.
 		/// </summary>
-		internal override List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> GetMarkers()
+		internal override List<ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
 		{
 			return _pointLineSeries.SeriesEventMarkers;
 		}
 
-		internal override void DisposeSeries()
+		internal override void ResetDrawingTool()
 		{
 			// After disposal the fields are set to null. That turns a repeated call into a no-op
 			// and makes the property callbacks return early.
 			if (_pointLineSeries != null)
 			{
 				_pointLineSeries.SeriesEventMarkers.Clear();
-				Chart.FreeformPointLineSeries.Remove(_pointLineSeries);
+				_chart.FreeformPointLineSeries.Remove(_pointLineSeries);
 				_pointLineSeries.Dispose();
 				_pointLineSeries = null;
 			}
 
 			if (_polygonSeries != null)
 			{
-				Chart.PolygonSeries.Remove(_polygonSeries);
+				_chart.PolygonSeries.Remove(_polygonSeries);
 				_polygonSeries.Dispose();
 				_polygonSeries = null;
 			}
 		}
 
-		internal override void SubscribeEvents()
+		internal override void SetDisplayPoints()
 		{
-			ChartEx(() => FreeAnn_OnChartExecutorStateChanged());
+			PerformToolAction(() => FreeAnn_OnChartExecutorStateChanged());
 		}
 		#endregion
 

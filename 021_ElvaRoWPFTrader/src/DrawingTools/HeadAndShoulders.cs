@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			if (headAndShoulders.m_lineSeries == null || headAndShoulders.m_patternStyleHeadToNeckLineSeries == null)
 				return;
 
-			headAndShoulders.ExecuteChartAction(() =>
+			headAndShoulders.PerformToolAction(() =>
 			{
 				//set main line series color
 				Routines.ChartRoutines.UpdateLineAndControlPointStyle(headAndShoulders.m_lineSeries, headAndShoulders.LineWidth, (Color)e.NewValue);
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			if (headAndShoulders.m_lineSeries == null)
 				return;
 
-			headAndShoulders.ExecuteChartAction(() =>
+			headAndShoulders.PerformToolAction(() =>
 			{
 				Routines.ChartRoutines.UpdateLineAndControlPointStyle(headAndShoulders.m_lineSeries, (double)e.NewValue, headAndShoulders.LineColor);
 			});
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			if (headAndShoulders.m_lineSeries == null || headAndShoulders.m_patternStyleHeadToNeckLineSeries == null)
 				return;
 
-			headAndShoulders.ExecuteChartAction(() =>
+			headAndShoulders.PerformToolAction(() =>
 			{
 				// The null check above does not cover the three polygon series. It relies on all
 				// series being created together in CreatePointLineSeries.
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			if (headAndShoulders.m_lineSeries == null)
 				return;
 
-			headAndShoulders.ExecuteChartAction(() =>
+			headAndShoulders.PerformToolAction(() =>
 			{
 				//shoulders' and head's points labels
 				headAndShoulders.DefaultPoints[1].SetLabelColor((Color)e.NewValue);
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			if (headAndShoulders.m_lineSeries == null || headAndShoulders.m_patternStyleHeadToNeckLineSeries == null)
 				return;
 
-			headAndShoulders.ExecuteChartAction(() =>
+			headAndShoulders.PerformToolAction(() =>
 			{
 				// A Magnetic change reruns the full update so the geometry is rebuilt with or
 				// without snapping.
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				return;
 			}
 
-			headAndShoulders.ExecuteChartAction(() =>
+			headAndShoulders.PerformToolAction(() =>
 			{
 				headAndShoulders.m_patternStyleSmallSeries.LimitYToStackSegment = headAndShoulders.m_patternStylePeak2Series.LimitYToStackSegment =
 					headAndShoulders.m_patternStylePeak1Series.LimitYToStackSegment = headAndShoulders.m_patternStyleHeadToNeckLineSeries.LimitYToStackSegment =
@@ -292,15 +292,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		/// </summary>
 		private void CreatePointLineSeries() //overload
 		{
-			m_lineSeries = new FreeformPointLineSeries(View, XAxis, YAxis);
+			m_lineSeries = new FreeformPointLineSeries(_chart, XAxis, YAxis);
 			m_lineSeries.Tag = this;
 			m_lineSeries.AllowUserInteraction = false;
 			m_lineSeries.ShowInLegendBox = false;
 			m_lineSeries.IncludeInAutoFit = false;
-			View.FreeformPointLineSeries.Add(m_lineSeries);
+			_chart.FreeformPointLineSeries.Add(m_lineSeries);
 
 			//head to neck line
-			m_patternStyleHeadToNeckLineSeries = new FreeformPointLineSeries(View, XAxis, YAxis);
+			m_patternStyleHeadToNeckLineSeries = new FreeformPointLineSeries(_chart, XAxis, YAxis);
 			m_patternStyleHeadToNeckLineSeries.Tag = this;
 			m_patternStyleHeadToNeckLineSeries.LineStyle.Color = LineColor;
 			m_patternStyleHeadToNeckLineSeries.LineStyle.Pattern = LinePattern.Dot;
@@ -311,10 +311,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// The helper series start hidden and are revealed as creation advances (see
 			// OnControlPointsVisibilityChanged).
 			m_patternStyleHeadToNeckLineSeries.Visible = false;
-			View.FreeformPointLineSeries.Add(m_patternStyleHeadToNeckLineSeries);
+			_chart.FreeformPointLineSeries.Add(m_patternStyleHeadToNeckLineSeries);
 
 			//left peak area
-			m_patternStylePeak1Series = new PolygonSeries(View, XAxis, YAxis);
+			m_patternStylePeak1Series = new PolygonSeries(_chart, XAxis, YAxis);
 			m_patternStylePeak1Series.Tag = this;
 			m_patternStylePeak1Series.Border.Width = 0;
 			m_patternStylePeak1Series.Border.Color = Color.FromArgb(0, 0, 0, 0);
@@ -327,10 +327,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// The areas are drawn behind the other series so the fill does not cover the pattern
 			// lines.
 			m_patternStylePeak1Series.Behind = true;
-			View.PolygonSeries.Add(m_patternStylePeak1Series);
+			_chart.PolygonSeries.Add(m_patternStylePeak1Series);
 
 			//right peak area
-			m_patternStylePeak2Series = new PolygonSeries(View, XAxis, YAxis);
+			m_patternStylePeak2Series = new PolygonSeries(_chart, XAxis, YAxis);
 			m_patternStylePeak2Series.Tag = this;
 			m_patternStylePeak2Series.Border.Width = 0;
 			m_patternStylePeak2Series.Border.Color = Color.FromArgb(0, 0, 0, 0);
@@ -341,10 +341,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			m_patternStylePeak2Series.IncludeInAutoFit = false;
 			m_patternStylePeak2Series.Visible = false;
 			m_patternStylePeak2Series.Behind = true;
-			View.PolygonSeries.Add(m_patternStylePeak2Series);
+			_chart.PolygonSeries.Add(m_patternStylePeak2Series);
 
 			//small area
-			m_patternStyleSmallSeries = new PolygonSeries(View, XAxis, YAxis);
+			m_patternStyleSmallSeries = new PolygonSeries(_chart, XAxis, YAxis);
 			m_patternStyleSmallSeries.Tag = this;
 			m_patternStyleSmallSeries.Border.Width = 0;
 			m_patternStyleSmallSeries.Border.Color = Color.FromArgb(0, 0, 0, 0);
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			m_patternStyleSmallSeries.IncludeInAutoFit = false;
 			m_patternStyleSmallSeries.Visible = false;
 			m_patternStyleSmallSeries.Behind = true;
-			View.PolygonSeries.Add(m_patternStyleSmallSeries);
+			_chart.PolygonSeries.Add(m_patternStyleSmallSeries);
 
 			//group
 			var childSeries = m_lineSeries;
@@ -395,21 +395,21 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			var controlPoint6 = new ControlPoint();
 			controlPoint6.Initialize_stack(this, m_lineSeries);
 
-			DefaultPoints.Add(controlPoint0);
-			DefaultPoints.Add(controlPoint1);
-			DefaultPoints.Add(controlpoint2);
-			DefaultPoints.Add(controlPoint3);
-			DefaultPoints.Add(controlPoint4);
-			DefaultPoints.Add(controlPoint5);
-			DefaultPoints.Add(controlPoint6);
+			ControlPoints.Add(controlPoint0);
+			ControlPoints.Add(controlPoint1);
+			ControlPoints.Add(controlpoint2);
+			ControlPoints.Add(controlPoint3);
+			ControlPoints.Add(controlPoint4);
+			ControlPoints.Add(controlPoint5);
+			ControlPoints.Add(controlPoint6);
 
 			Routines.ChartRoutines.UpdateLineAndControlPointStyle(m_lineSeries, (float)LineWidth, LineColor);
 		}
 
-		internal override void Initialize_stack(TradingChart chart) //stack
+		internal override void ConfigureForTrader(TradingChart chart) //stack
 		{
 			// The base call must run first, because Chart and View are used immediately after it.
-			base.Initialize_stack(chart); //do not remove
+			base.ConfigureForTrader(chart); //do not remove
 
 			XAxis = Chart.XAxis;
 
@@ -418,62 +418,62 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			CreatePointLineSeries();
 		}
 
-		internal override List<SeriesEventMarker> GetSeries_stack()
+		internal override List<SeriesEventMarker> GenerateMarkers()
 		{
 			// Only the main line carries the control point markers.
 			return m_lineSeries.SeriesEventMarkers;
 		}
 
-		internal override void Delete_stack()
+		internal override void ResetDrawingTool()
 		{
 			if (m_lineSeries != null)
 			{
 				// Markers are cleared before the series is disposed. The base cleanup runs last,
 				// after all owned series are removed.
 				m_lineSeries.SeriesEventMarkers.Clear();
-				View.FreeformPointLineSeries.Remove(m_lineSeries);
+				_chart.FreeformPointLineSeries.Remove(m_lineSeries);
 				m_lineSeries.Dispose();
 				m_lineSeries = null;
 			}
 
 			if (m_patternStyleHeadToNeckLineSeries != null)
 			{
-				View.FreeformPointLineSeries.Remove(m_patternStyleHeadToNeckLineSeries);
+				_chart.FreeformPointLineSeries.Remove(m_patternStyleHeadToNeckLineSeries);
 				m_patternStyleHeadToNeckLineSeries.Dispose();
 				m_patternStyleHeadToNeckLineSeries = null;
 			}
 
 			if (m_patternStylePeak1Series != null)
 			{
-				View.PolygonSeries.Remove(m_patternStylePeak1Series);
+				_chart.PolygonSeries.Remove(m_patternStylePeak1Series);
 				m_patternStylePeak1Series.Dispose();
 				m_patternStylePeak1Series = null;
 			}
 
 			if (m_patternStylePeak2Series != null)
 			{
-				View.PolygonSeries.Remove(m_patternStylePeak2Series);
+				_chart.PolygonSeries.Remove(m_patternStylePeak2Series);
 				m_patternStylePeak2Series.Dispose();
 				m_patternStylePeak2Series = null;
 			}
 
 			if (m_patternStyleSmallSeries != null)
 			{
-				View.PolygonSeries.Remove(m_patternStyleSmallSeries);
+				_chart.PolygonSeries.Remove(m_patternStyleSmallSeries);
 				m_patternStyleSmallSeries.Dispose();
 				m_patternStyleSmallSeries = null;
 			}
 
-			base.Delete_stack();
+			base.ResetDrawingTool();
 		}
 
 		/// <summary>
 		/// Master update.
 		/// </summary>
-		internal override void PreUpdate_stack()
+		internal override void SetDisplayPoints()
 		{
 			//execute changes in button visibility from render thread
-			ExecuteChartAction(OnControlPointsVisibilityChanged);
+			PerformToolAction(OnControlPointsVisibilityChanged);
 		}
 
 		private void InternalDatapointAdd(double x0, double x1, double x2, double x3, double x4, double x5, double x6,
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				new SeriesPoint(x0, y0), new SeriesPoint(x1, y1)
 			};
 
-			if (DefaultPoints[2].Visible)
+			if (ControlPoints[2].Visible)
 			{
 				m_lineSeries.AddPoints(new SeriesPoint[]
 				{
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				}, false);
 			}
 
-			if (DefaultPoints[3].Visible)
+			if (ControlPoints[3].Visible)
 			{
 				m_lineSeries.AddPoints(new SeriesPoint[]
 				{
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				}, false);
 			}
 
-			if (DefaultPoints[4].Visible)
+			if (ControlPoints[4].Visible)
 			{
 				m_lineSeries.AddPoints(new SeriesPoint[]
 				{
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// Every point after the first two is added only when it is visible. Visibility grows
 			// as the creation states advance, so the line grows one vertex at a time as the
 			// pattern is placed.
-			if (DefaultPoints[5].Visible)
+			if (ControlPoints[5].Visible)
 			{
 				m_lineSeries.AddPoints(new SeriesPoint[]
 				{
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				}, false);
 			}
 
-			if (DefaultPoints[6].Visible)
+			if (ControlPoints[6].Visible)
 			{
 				m_lineSeries.AddPoints(new SeriesPoint[]
 				{
@@ -636,13 +636,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		/// </summary>
 		internal void Changes_EndEdit(double[] intermediateYPoints)
 		{
-			var startPoint = DefaultPoints[0];
-			var leftShoulderPoint = DefaultPoints[1];
-			var firstTrough = DefaultPoints[2];
-			var headPoint = DefaultPoints[3];
-			var secondTrough = DefaultPoints[4];
-			var rightShoulderPoint = DefaultPoints[5];
-			var finalPoint = DefaultPoints[6];
+			var startPoint = ControlPoints[0];
+			var leftShoulderPoint = ControlPoints[1];
+			var firstTrough = ControlPoints[2];
+			var headPoint = ControlPoints[3];
+			var secondTrough = ControlPoints[4];
+			var rightShoulderPoint = ControlPoints[5];
+			var finalPoint = ControlPoints[6];
 
 			double startY = startPoint.Y;
 			double leftShoulderY = leftShoulderPoint.Y;
@@ -689,13 +689,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 		private void OnControlPointsVisibilityChanged()
 		{
-			var startPoint = DefaultPoints[0];
-			var leftShoulderPoint = DefaultPoints[1];
-			var firstTrough = DefaultPoints[2];
-			var headPoint = DefaultPoints[3];
-			var secondTrough = DefaultPoints[4];
-			var rightShoulderPoint = DefaultPoints[5];
-			var finalPoint = DefaultPoints[6];
+			var startPoint = ControlPoints[0];
+			var leftShoulderPoint = ControlPoints[1];
+			var firstTrough = ControlPoints[2];
+			var headPoint = ControlPoints[3];
+			var secondTrough = ControlPoints[4];
+			var rightShoulderPoint = ControlPoints[5];
+			var finalPoint = ControlPoints[6];
 
 			// The state decides which control points are shown. Each creation state adds the next
 			// point and keeps the earlier ones visible. Ready hides all seven.

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
 {
@@ -36,7 +35,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Assigned in code as well as by the metadata default so every instance starts with
             // the appearance colour.
-            this.LineColor = AppearanceSettings.LineSeriesColor;
+            this.LineColor = Definitions.AppearanceSettings.LineSeriesColor;
         }
 
         #endregion Constructors
@@ -84,7 +83,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The axis fields passed here must be assigned before this call; olscp sets them just
             // before it.
-            this.olqvc = new ConstantLine(this.olquy, olquz, olqva);
+            this.olqvc = new ConstantLine(this._chart, _axisX, _axisY);
             // Tag points back to this tool so chart events on the line can be mapped to the owning
             // tool.
             this.olqvc.Tag = this;
@@ -100,46 +99,46 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             this.olqvc.IncludeInAutoFit = false;
             // Starts hidden; olsoa sets the real visibility once the tool state is known.
             this.olqvc.Visible = false;
-            this.olquy.ConstantLines.Add(this.olqvc);
+            this._chart.ConstantLines.Add(this.olqvc);
         }
 
 
-        internal override void olscp(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.olscp(chart);
+            base.ConfigureForTrader(chart);
             // The order matters: base setup first, then the axis fields, then the line that uses
             // them.
-            this.olquz = this.olqux.olquz;
-            this.olqva = this.olqux.olram(this);
+            this._axisX = this._trader.xAxisMain;
+            this._axisY = this._trader.TraderYAxisFromDrawingTool(this);
 
             this.CreateLine();
         }
 
-        internal override System.Collections.Generic.List<Charting.EventMarkers.SeriesEventMarker> olsny()
+        internal override System.Collections.Generic.List<Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
             // A horizontal line has no event markers, so callers receive null rather than an empty
             // list.
             return null;
         }
 
-        internal override void olsnz()
+        internal override void ResetDrawingTool()
         {
             // The null check makes a second call harmless; the line is removed from the chart
             // before it is disposed so the chart never holds a disposed object.
             if (this.olqvc != null)
             {
-                this.olquy.ConstantLines.Remove(this.olqvc);
+                this._chart.ConstantLines.Remove(this.olqvc);
                 this.olqvc.Dispose();
                 this.olqvc = null;
             }
             // Base cleanup runs last, after the line no longer references the chart.
-            base.olsnz();
+            base.ResetDrawingTool();
         }
-        internal override void olsoa()
+        internal override void SetDisplayPoints()
         {
-            olrzt(() =>
+            PerformToolAction(() =>
             {
-                if (olsfd == Visibility.Visible)
+                if (_drawinPhase == Visibility.Visible)
                 {
                     this.olqvc.Visible = true;
                 }
@@ -171,7 +170,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (instance.olqvc == null)
                 return;
 
-            instance.olrzt(() =>
+            instance.PerformToolAction(() =>
             {
                 instance.olqvc.LineStyle.Color = (Color)e.NewValue;
             });
@@ -183,7 +182,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (instance.olqvc == null)
                 return;
 
-            instance.olrzt(() =>
+            instance.PerformToolAction(() =>
             {
                 instance.olqvc.LineStyle.Width = (double)e.NewValue;
             });
@@ -195,7 +194,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (instance.olqvc == null)
                 return;
 
-            instance.olrzt(() =>
+            instance.PerformToolAction(() =>
             {
                 instance.olqvc.LimitYToStackSegment = (bool)e.NewValue;
             });
@@ -206,7 +205,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         // Using a DependencyProperty as the backing store for LineColor.  This enables styling and binding, etc.
         public static readonly DependencyProperty LineColorProperty =
-DependencyProperty.Register("LineColor", typeof(Color), typeof(HorizontalLine), new PropertyMetadata(AppearanceSettings.LineSeriesColor, new PropertyChangedCallback(OnLineColorChanged)));
+DependencyProperty.Register("LineColor", typeof(Color), typeof(HorizontalLine), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, new PropertyChangedCallback(OnLineColorChanged)));
 
         // Using a DependencyProperty as the backing store for LineWidth.  This enables styling and binding, etc.
         public static readonly DependencyProperty LineWidthProperty =

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
@@ -38,7 +37,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Assigned in code as well as by the metadata default so every instance starts with
             // the appearance colour.
-            this.LineColor = AppearanceSettings.LineSeriesColor;
+            this.LineColor = Definitions.AppearanceSettings.LineSeriesColor;
         }
 
         #endregion Constructors
@@ -94,7 +93,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         private void CreateRay()
         {
-            this.raySeries = new PointLineSeries(this.olquy, olquz, olqva);
+            this.raySeries = new PointLineSeries(this._chart, _axisX, _axisY);
             this.raySeries.Tag = this;
             this.raySeries.AllowUserInteraction = true;
             this.raySeries.Highlight = Charting.Highlight.None;
@@ -103,54 +102,54 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Cursor tracking is off so the cursor ignores the ray's artificial far-right point.
             this.raySeries.CursorTrackEnabled = false;
             this.raySeries.LimitYToStackSegment = LimitYToStackSegment;
-            this.olquy.PointLineSeries.Add(this.raySeries);
+            this._chart.PointLineSeries.Add(this.raySeries);
 
             // This control point becomes olsfe[0], which olsoa and olsej index directly, so it
             // must be added before either of them runs.
             ControlPoint point = new ControlPoint();
             point.olscp(this, this.raySeries);
-            this.olsfe.Add(point);
+            this.ControlPoints.Add(point);
             // Width and colour are applied together after the series is added to the chart.
             ChartRoutines.UpdateLineAndControlPointStyle(this.raySeries, (float)LineWidth, LineColor);
         }
 
 
-        internal override void olscp(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.olscp(chart);
-            this.olquz = this.olqux.olquz;
-            this.olqva = this.olqux.olram(this);
+            base.ConfigureForTrader(chart);
+            this._axisX = this._trader.xAxisMain;
+            this._axisY = this._trader.TraderYAxisFromDrawingTool(this);
 
             this.CreateRay();
         }
 
-        internal override System.Collections.Generic.List<Charting.EventMarkers.SeriesEventMarker> olsny()
+        internal override System.Collections.Generic.List<Charting.EventMarkers.SeriesEventMarker> GenerateMarkers()
         {
             // Markers live on the ray series, so they stop existing once olsnz disposes it.
             return this.raySeries.SeriesEventMarkers;
         }
 
-        internal override void olsnz()
+        internal override void ResetDrawingTool()
         {
             if (this.raySeries != null)
             {
                 // Markers are cleared before the series is removed and disposed, so no marker
                 // outlives its series.
                 this.raySeries.SeriesEventMarkers.Clear();
-                this.olquy.PointLineSeries.Remove(this.raySeries);
+                this._chart.PointLineSeries.Remove(this.raySeries);
                 this.raySeries.Dispose();
                 this.raySeries = null;
             }
-            base.olsnz();
+            base.ResetDrawingTool();
         }
 
-        internal override void olsoa()
+        internal override void SetDisplayPoints()
         {
-            olrzt(() =>
+            PerformToolAction(() =>
             {
-                ControlPoint point = this.olsfe[0];
+                ControlPoint point = this.ControlPoints[0];
 
-                if (olsfd == Visibility.Visible)
+                if (_drawinPhase == Visibility.Visible)
                 {
                     point.Visible = true;
                     this.raySeries.Visible = true;
@@ -169,7 +168,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     // edge. For example, a maximum of 500 puts the end at 5000.
                     this.raySeries.Points = new Charting.SeriesPoint[] {
 					                                                    new Charting.SeriesPoint(point.X, point.Y), //this one may be replaced with closest price if magnetic mode
-					                                                    new Charting.SeriesPoint(this.olquy.XAxes[0].Maximum * 10d, point.Y)
+					                                                    new Charting.SeriesPoint(this._chart.XAxes[0].Maximum * 10d, point.Y)
 				                                                    };
                 }
 
@@ -184,7 +183,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal void olsej(double[] closestValues)
         {
-            ControlPoint controlPoint = this.olsfe[0];
+            ControlPoint controlPoint = this.ControlPoints[0];
             double yValue = controlPoint.Y;
             if (closestValues != null)
             {
@@ -198,7 +197,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             }
             this.raySeries.Points = new Charting.SeriesPoint[] {
 				                                                    new Charting.SeriesPoint(controlPoint.X, yValue),
-				                                                    new Charting.SeriesPoint(this.olquy.XAxes[0].Maximum * 10d, yValue)
+				                                                    new Charting.SeriesPoint(this._chart.XAxes[0].Maximum * 10d, yValue)
 			                                                    };
         }
 
@@ -210,7 +209,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (instance.raySeries == null)
                 return;
 
-            instance.olrzt(() =>
+            instance.PerformToolAction(() =>
             {
                 // The routine sets width and colour together, so the unchanged current width is
                 // passed alongside the new colour.
@@ -224,7 +223,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (instance.raySeries == null)
                 return;
 
-            instance.olrzt(() =>
+            instance.PerformToolAction(() =>
             {
                 // Passes the current colour so only the width changes.
                 ChartRoutines.UpdateLineAndControlPointStyle(instance.raySeries, (double)e.NewValue, instance.LineColor);
@@ -237,7 +236,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (instance.raySeries == null)
                 return;
 
-            instance.olrzt(() =>
+            instance.PerformToolAction(() =>
             {
                 // Rerunning olsoa rebuilds the points for the new mode; while magnetic it leaves
                 // them for olsej to set.
@@ -251,7 +250,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (instance.raySeries == null)
                 return;
 
-            instance.olrzt(() =>
+            instance.PerformToolAction(() =>
             {
                 instance.raySeries.LimitYToStackSegment = (bool)e.NewValue;
             });
@@ -262,7 +261,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         // Using a DependencyProperty as the backing store for LineColor.  This enables styling and binding, etc.
         public static readonly DependencyProperty LineColorProperty =
-DependencyProperty.Register("LineColor", typeof(Color), typeof(HorizontalRay), new PropertyMetadata(AppearanceSettings.LineSeriesColor, new PropertyChangedCallback(OnLineColorChanged)));
+DependencyProperty.Register("LineColor", typeof(Color), typeof(HorizontalRay), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, new PropertyChangedCallback(OnLineColorChanged)));
 
         // Using a DependencyProperty as the backing store for LineWidth.  This enables styling and binding, etc.
         public static readonly DependencyProperty LineWidthProperty =

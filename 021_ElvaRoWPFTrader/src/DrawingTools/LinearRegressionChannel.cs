@@ -5,11 +5,8 @@ using System.Windows.Media;
 
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Series;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Trader.Definitions;
-using ElvaRo.WPF.Trader.Helpers;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
@@ -38,7 +35,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     {
       // Matches the LineColor property default, so a newly created tool starts with the same
       // colour either way.
-      this.LineColor = AppearanceSettings.LineSeriesColor;
+      this.LineColor = Definitions.AppearanceSettings.LineSeriesColor;
     }
     
     #region Creation and disposing
@@ -53,7 +50,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     /// </summary>
     private void _Create()
     {
-      _MainLine = new FreeformPointLineSeries(_TradingChart, _XAxis, _YAxis);
+      _MainLine = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
       _MainLine.Tag = this;
       _MainLine.AllowUserInteraction = true;
       _MainLine.Highlight = Highlight.Simple;
@@ -62,9 +59,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _MainLine.LimitYToStackSegment = LimitYToStackSegment;
       // The main line carries the control points, and its style is set through ChartRoutines at
       // the end instead of here.
-      _TradingChart.FreeformPointLineSeries.Add(_MainLine);    
+      _chart.FreeformPointLineSeries.Add(_MainLine);    
 
-      _UpperBoundLine = new FreeformPointLineSeries(_TradingChart, _XAxis, _YAxis);
+      _UpperBoundLine = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
       _UpperBoundLine.Tag = this;
       _UpperBoundLine.AllowUserInteraction = true;
       _UpperBoundLine.Highlight = Highlight.Simple;
@@ -74,9 +71,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _UpperBoundLine.LineStyle.Width = (float) this.LineWidth;
       
       _UpperBoundLine.LimitYToStackSegment = LimitYToStackSegment;
-      _TradingChart.FreeformPointLineSeries.Add(_UpperBoundLine);
+      _chart.FreeformPointLineSeries.Add(_UpperBoundLine);
 
-      _LowerBoundLine = new FreeformPointLineSeries(_TradingChart, _XAxis, _YAxis);
+      _LowerBoundLine = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
       _LowerBoundLine.Tag = this;
       _LowerBoundLine.AllowUserInteraction = true;
       _LowerBoundLine.Highlight = Highlight.Simple;
@@ -86,9 +83,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _LowerBoundLine.LineStyle.Width = (float) this.LineWidth;
       
       _LowerBoundLine.LimitYToStackSegment = LimitYToStackSegment;
-      _TradingChart.FreeformPointLineSeries.Add(_LowerBoundLine);
+      _chart.FreeformPointLineSeries.Add(_LowerBoundLine);
       
-      _MainLineExtension = new FreeformPointLineSeries(_TradingChart, _XAxis, _YAxis);
+      _MainLineExtension = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
       _MainLineExtension.Tag = this;
       _MainLineExtension.AllowUserInteraction = true;
       _MainLineExtension.Highlight = Highlight.Simple;
@@ -101,9 +98,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       // Extensions and fills start in the current visibility state, because their callbacks return
       // early before creation.
       _MainLineExtension.Visible = this.ShowExtensions;
-      _TradingChart.FreeformPointLineSeries.Add(_MainLineExtension);    
+      _chart.FreeformPointLineSeries.Add(_MainLineExtension);    
 
-      _UpperBoundLineExtension = new FreeformPointLineSeries(_TradingChart, _XAxis, _YAxis);
+      _UpperBoundLineExtension = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
       _UpperBoundLineExtension.Tag = this;
       _UpperBoundLineExtension.AllowUserInteraction = true;
       _UpperBoundLineExtension.Highlight = Highlight.Simple;
@@ -114,9 +111,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _UpperBoundLineExtension.LineStyle.Pattern = LinePattern.Solid;      
       _UpperBoundLineExtension.LimitYToStackSegment = LimitYToStackSegment;
       _UpperBoundLineExtension.Visible = this.ShowExtensions;
-      _TradingChart.FreeformPointLineSeries.Add(_UpperBoundLineExtension);
+      _chart.FreeformPointLineSeries.Add(_UpperBoundLineExtension);
 
-      _LowerBoundLineExtension = new FreeformPointLineSeries(_TradingChart, _XAxis, _YAxis);
+      _LowerBoundLineExtension = new FreeformPointLineSeries(_chart, _XAxis, _YAxis);
       _LowerBoundLineExtension.Tag = this;
       _LowerBoundLineExtension.AllowUserInteraction = true;
       _LowerBoundLineExtension.Highlight = Highlight.Simple;
@@ -127,9 +124,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _LowerBoundLineExtension.LineStyle.Pattern = LinePattern.Solid;      
       _LowerBoundLineExtension.LimitYToStackSegment = LimitYToStackSegment;
       _LowerBoundLineExtension.Visible = this.ShowExtensions;
-      _TradingChart.FreeformPointLineSeries.Add(_LowerBoundLineExtension);
+      _chart.FreeformPointLineSeries.Add(_LowerBoundLineExtension);
 
-      _TopPolygonSeries = new PolygonSeries(_TradingChart, _XAxis, _YAxis);
+      _TopPolygonSeries = new PolygonSeries(_chart, _XAxis, _YAxis);
       _TopPolygonSeries.Tag = this;
       _TopPolygonSeries.AllowUserInteraction = false;
       _TopPolygonSeries.BorderVisible = false;
@@ -141,9 +138,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _TopPolygonSeries.IncludeInAutoFit = false;
       _TopPolygonSeries.Visible = this.FillEnabled;
       _TopPolygonSeries.LimitYToStackSegment = LimitYToStackSegment;
-      _TradingChart.PolygonSeries.Add(_TopPolygonSeries);
+      _chart.PolygonSeries.Add(_TopPolygonSeries);
 
-      _BottomPolygonSeries = new PolygonSeries(_TradingChart, _XAxis, _YAxis);
+      _BottomPolygonSeries = new PolygonSeries(_chart, _XAxis, _YAxis);
       _BottomPolygonSeries.Tag = this;
       _BottomPolygonSeries.AllowUserInteraction = false;
       _BottomPolygonSeries.BorderVisible = false;
@@ -153,26 +150,26 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _BottomPolygonSeries.IncludeInAutoFit = false;
       _BottomPolygonSeries.Visible = this.FillEnabled;
       _BottomPolygonSeries.LimitYToStackSegment = LimitYToStackSegment;
-      _TradingChart.PolygonSeries.Add(_BottomPolygonSeries);
+      _chart.PolygonSeries.Add(_BottomPolygonSeries);
 
       // Exactly two control points are created. Other methods rely on them being at index 0 and 1.
       ControlPoint cp1 = new ControlPoint();
       cp1._Create(this, _MainLine);
       ControlPoint cp2 = new ControlPoint();
       cp2._Create(this, _MainLine);
-      _ControlPoints.Add(cp1);
-      _ControlPoints.Add(cp2);
+      ControlPoints.Add(cp1);
+      ControlPoints.Add(cp2);
       ChartRoutines.UpdateLineAndControlPointStyle(_MainLine, (float) this.LineWidth, this.LineColor);
     }
 
     #endregion
 
-    internal override void _Create(TradingChart parent)
+    internal override void ConfigureForTrader(TradingChart parent)
     {
       // Without an X axis nothing is created and every series field stays null. The property
       // callbacks check for that before touching the series.
       if (parent._XAxis == null) return;
-      base._Create(parent);
+      base.ConfigureForTrader(parent);
       // The Y axis is chosen per tool by the chart, so each series of this tool is bound to the
       // same segment axis.
       _XAxis = _Chart._XAxis;
@@ -180,76 +177,76 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       _Create();
     }
 
-    internal override System.Collections.Generic.List<SeriesEventMarker> _GetSeriesEventMarkers()
+    internal override System.Collections.Generic.List<SeriesEventMarker> GenerateMarkers()
     {
       // Event markers live on the main line only, which is why only it has its markers cleared on
       // dispose.
       return this._MainLine.SeriesEventMarkers;
     }
 
-    internal override void _Dispose()
+    internal override void ResetDrawingTool()
     {
       if (_MainLine != null)
       {
         // Markers are cleared before the series is removed and disposed.
         _MainLine.SeriesEventMarkers.Clear();
-        _TradingChart.FreeformPointLineSeries.Remove(_MainLine);
+        _chart.FreeformPointLineSeries.Remove(_MainLine);
         _MainLine.Dispose();
         _MainLine = null;
       }
       if (_UpperBoundLine != null)
       {
-        _TradingChart.FreeformPointLineSeries.Remove(_UpperBoundLine);
+        _chart.FreeformPointLineSeries.Remove(_UpperBoundLine);
         _UpperBoundLine.Dispose();
         _UpperBoundLine = null;
       }
       if (_LowerBoundLine != null)
       {
-        _TradingChart.FreeformPointLineSeries.Remove(_LowerBoundLine);
+        _chart.FreeformPointLineSeries.Remove(_LowerBoundLine);
         _LowerBoundLine.Dispose();
         _LowerBoundLine = null;
       }
       if (_MainLineExtension != null)
       {
-        _TradingChart.FreeformPointLineSeries.Remove(_MainLineExtension);
+        _chart.FreeformPointLineSeries.Remove(_MainLineExtension);
         _MainLineExtension.Dispose();
         _MainLineExtension = null;
       }
       if (_UpperBoundLineExtension != null)
       {
-        _TradingChart.FreeformPointLineSeries.Remove(_UpperBoundLineExtension);
+        _chart.FreeformPointLineSeries.Remove(_UpperBoundLineExtension);
         _UpperBoundLineExtension.Dispose();
         _UpperBoundLineExtension = null;
       }
       if (_LowerBoundLineExtension != null)
       {
-        _TradingChart.FreeformPointLineSeries.Remove(_LowerBoundLineExtension);
+        _chart.FreeformPointLineSeries.Remove(_LowerBoundLineExtension);
         _LowerBoundLineExtension.Dispose();
         _LowerBoundLineExtension = null;
       }
       if (_TopPolygonSeries != null)
       {
-        _TradingChart.PolygonSeries.Remove(_TopPolygonSeries);
+        _chart.PolygonSeries.Remove(_TopPolygonSeries);
         _TopPolygonSeries.Dispose();
         _TopPolygonSeries = null;
       }
       if (_BottomPolygonSeries != null)
       {
-        _TradingChart.PolygonSeries.Remove(_BottomPolygonSeries);
+        _chart.PolygonSeries.Remove(_BottomPolygonSeries);
         _BottomPolygonSeries.Dispose();
         _BottomPolygonSeries = null;
       }
       // The base is disposed last, after this tool has removed its own series from the chart.
-      base._Dispose();
+      base.ResetDrawingTool();
     }
 
     #endregion
 
-    internal override void _Update()
+    internal override void SetDisplayPoints()
     {
       // The rebuild goes through the dispatcher so series are changed on the thread that owns the
       // chart.
-      this._InvokeMethodInDispatcher(_ChartWidthBasedUpdateReal);
+      this.PerformToolAction(_ChartWidthBasedUpdateReal);
     }
     
     /// <summary>
@@ -259,8 +256,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     /// <param name="allSamplesY">All sample value Y</param>
     internal void _SampleRelatedUpdate(double[] allSamples, double[] allSamplesY)
     {
-      ControlPoint cp1 = _ControlPoints[0];
-      ControlPoint cp2 = _ControlPoints[1];
+      ControlPoint cp1 = ControlPoints[0];
+      ControlPoint cp2 = ControlPoints[1];
 
       System.Collections.Generic.List<double> samples = new System.Collections.Generic.List<double>();
       System.Collections.Generic.List<double> samplesY = new System.Collections.Generic.List<double>();
@@ -378,7 +375,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         // extension runs past the visible right edge. The value is read at update time, so zooming
         // or scrolling far right can bring the end into view until the next update. The variable
         // name does not reflect that this is a far right X.
-        double minX = _TradingChart.XAxes[0].Maximum*10;
+        double minX = _chart.XAxes[0].Maximum*10;
         // Slope of the main line. This needs two points with different X. Example: main points (0,
         // 10) and (10, 20) give a slope of 1.
         double factor = (_MainLine.Points[1].Y - _MainLine.Points[0].Y)/(_MainLine.Points[1].X - _MainLine.Points[0].X);
@@ -432,7 +429,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     /// DependencyProperty for LineColor property.
     /// </summary>
     public static readonly DependencyProperty LineColorProperty =
-        DependencyProperty.Register("LineColor", typeof(Color), typeof(LinearRegressionChannel), new PropertyMetadata(AppearanceSettings.LineSeriesColor, _OnLineColorPropertyChanged));
+        DependencyProperty.Register("LineColor", typeof(Color), typeof(LinearRegressionChannel), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, _OnLineColorPropertyChanged));
 
     /// <summary>
     /// DependencyProperty for LineWidth property.
@@ -500,7 +497,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       // cases are ignored.
       if (c._MainLine == null || c._UpperBoundLine == null || c._LowerBoundLine == null || c._MainLineExtension == null || c._UpperBoundLineExtension == null || c._LowerBoundLineExtension == null) return;
 
-      c._InvokeMethodInDispatcher(() =>
+      c.PerformToolAction(() =>
         {
           // The main line style goes through ChartRoutines so its control points follow the new
           // colour as well.
@@ -537,7 +534,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
       if (c._MainLine == null || c._UpperBoundLine == null || c._LowerBoundLine == null || c._MainLineExtension == null || c._UpperBoundLineExtension == null || c._LowerBoundLineExtension == null) return;
 
-      c._InvokeMethodInDispatcher(() =>
+      c.PerformToolAction(() =>
       {
         ChartRoutines.UpdateLineAndControlPointStyle(c._MainLine, (double)e.NewValue, c.LineColor);
         c._UpperBoundLine.LineStyle.Width = c._LowerBoundLine.LineStyle.Width = (float)(double)e.NewValue;
@@ -572,7 +569,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       
       if (c._MainLine == null || c._UpperBoundLine == null || c._LowerBoundLine == null || c._MainLineExtension == null || c._UpperBoundLineExtension == null || c._LowerBoundLineExtension == null) return;
 
-      c._InvokeMethodInDispatcher(() =>
+      c.PerformToolAction(() =>
       {
         // Visibility alone is not enough. The fills change shape with this flag, so the whole tool
         // is rebuilt.
@@ -609,7 +606,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       // Only the fills are touched here, so only they are checked.
       if (c._TopPolygonSeries == null || c._BottomPolygonSeries == null) return;
 
-      c._InvokeMethodInDispatcher(() =>
+      c.PerformToolAction(() =>
       {
         c._TopPolygonSeries.Visible = c._BottomPolygonSeries.Visible = (bool)e.NewValue;
       });
@@ -642,7 +639,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
       if (c._MainLine == null || c._UpperBoundLine == null || c._LowerBoundLine == null || c._MainLineExtension == null || c._UpperBoundLineExtension == null || c._LowerBoundLineExtension == null) return;
 
-      c._InvokeMethodInDispatcher(() =>
+      c.PerformToolAction(() =>
       {
         // A change of type changes which bounds exist, so all geometry is rebuilt.
         c._Update();
@@ -677,7 +674,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
       if (c._MainLine == null || c._UpperBoundLine == null || c._LowerBoundLine == null || c._MainLineExtension == null || c._UpperBoundLineExtension == null || c._LowerBoundLineExtension == null) return;
 
-      c._InvokeMethodInDispatcher(() =>
+      c.PerformToolAction(() =>
       {
         // The bound offsets depend on this value, so the geometry is recomputed.
         c._Update();
@@ -711,7 +708,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
       if (c._MainLine == null || c._UpperBoundLine == null || c._LowerBoundLine == null || c._MainLineExtension == null || c._UpperBoundLineExtension == null || c._LowerBoundLineExtension == null) return;
 
-      c._InvokeMethodInDispatcher(() =>
+      c.PerformToolAction(() =>
       {
         c._MainLine.LimitYToStackSegment = c._UpperBoundLine.LimitYToStackSegment = c._LowerBoundLine.LimitYToStackSegment = (bool)e.NewValue;
         c._MainLineExtension.LimitYToStackSegment = c._UpperBoundLineExtension.LimitYToStackSegment = c._LowerBoundLineExtension.LimitYToStackSegment = (bool)e.NewValue;
@@ -728,8 +725,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
     private void _ChartWidthBasedUpdateReal()
     {
-      ControlPoint cp1 = _ControlPoints[0];
-      ControlPoint cp2 = _ControlPoints[1];
+      ControlPoint cp1 = ControlPoints[0];
+      ControlPoint cp2 = ControlPoints[1];
       // At design time nothing is shown. Once the left point is placed, both control points and
       // the line become visible while the second point is dragged.
       if (_DrawingState == DrawingState.DesignTime)

@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void CreateSeries()
         {
-            olskl = new FreeformPointLineSeries(olquy, olquz, olqva)
+            olskl = new FreeformPointLineSeries(_chart, _axisX, _axisY)
             {
                 Tag = this
             };
@@ -113,9 +113,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             olskl.ShowInLegendBox = false;
             olskl.IncludeInAutoFit = false;
             olskl.Visible = false;
-            olquy.FreeformPointLineSeries.Add(olskl);
+            _chart.FreeformPointLineSeries.Add(olskl);
 
-            olsev = new FreeformPointLineSeries(olquy, olquz, olqva)
+            olsev = new FreeformPointLineSeries(_chart, _axisX, _axisY)
             {
                 Tag = this,
                 LineStyle = {Pattern = LinePattern.Solid},
@@ -124,9 +124,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 IncludeInAutoFit = false,
                 Visible = false
             };
-            olquy.FreeformPointLineSeries.Add(olsev);
+            _chart.FreeformPointLineSeries.Add(olsev);
 
-            olskm = new FreeformPointLineSeries(olquy, olquz, olqva)
+            olskm = new FreeformPointLineSeries(_chart, _axisX, _axisY)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -134,13 +134,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 IncludeInAutoFit = false,
                 Visible = false
             };
-            olquy.FreeformPointLineSeries.Add(olskm);
+            _chart.FreeformPointLineSeries.Add(olskm);
 
             // All three lines and the polygon must share the same clipping setting, or the fill
             // could be drawn where the lines are clipped.
             olskl.LimitYToStackSegment = olsev.LimitYToStackSegment = olskm.LimitYToStackSegment = LimitYToStackSegment;
 
-            olsit = new PolygonSeries(olquy, olquz, olqva)
+            olsit = new PolygonSeries(_chart, _axisX, _axisY)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 Visible = false,
                 LimitYToStackSegment = LimitYToStackSegment
             };
-            olquy.PolygonSeries.Add(olsit);
+            _chart.PolygonSeries.Add(olsit);
 
             // All four handles are attached to the centre line series, so olsny returns markers
             // from that series.
@@ -164,10 +164,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint controlPoint4 = new ControlPoint();
             controlPoint4.olscp(this, olsev);
 
-            olsfe.Add(controlPoint1);
-            olsfe.Add(controlPoint2);
-            olsfe.Add(controlPoint3);
-            olsfe.Add(controlPoint4);
+            ControlPoints.Add(controlPoint1);
+            ControlPoints.Add(controlPoint2);
+            ControlPoints.Add(controlPoint3);
+            ControlPoints.Add(controlPoint4);
 
             ChartRoutines.UpdateLineAndControlPointStyle(olskl, (float) LineWidth, LineColor);
             // The centre line is drawn at half the main line width. Every restyle keeps this
@@ -180,15 +180,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// olquz and olqva must be set before CreateSeries, because every series is built with
         /// them.
         /// </summary>
-        internal override void olscp(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.olscp(chart);
-            olquz = olqux.olquz;
-            olqva = olqux.olram(this);
+            base.ConfigureForTrader(chart);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateSeries();
         }
 
-        internal override List<SeriesEventMarker> olsny()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return olsev.SeriesEventMarkers;
         }
@@ -197,17 +197,17 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Each series is removed from its chart collection before disposal, and the field is
         /// nulled, so repeated calls do nothing.
         /// </summary>
-        internal override void olsnz()
+        internal override void ResetDrawingTool()
         {
             if (olsit != null)
             {
-                olquy.PolygonSeries.Remove(olsit);
+                _chart.PolygonSeries.Remove(olsit);
                 olsit.Dispose();
                 olsit = null;
             }
             if (olskl != null)
             {
-                olquy.FreeformPointLineSeries.Remove(olskl);
+                _chart.FreeformPointLineSeries.Remove(olskl);
                 olskl.Dispose();
                 olskl = null;
             }
@@ -216,25 +216,25 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // Markers are cleared before removal because olsny exposes this series' marker
                 // list.
                 olsev.SeriesEventMarkers.Clear();
-                olquy.FreeformPointLineSeries.Remove(olsev);
+                _chart.FreeformPointLineSeries.Remove(olsev);
                 olsev.Dispose();
                 olsev = null;
             }
             if (olskm != null)
             {
-                olquy.FreeformPointLineSeries.Remove(olskm);
+                _chart.FreeformPointLineSeries.Remove(olskm);
                 olskm.Dispose();
                 olskm = null;
             }
-            base.olsnz();
+            base.ResetDrawingTool();
         }
 
         /// <summary>
         /// Geometry is recalculated through olrzt rather than directly.
         /// </summary>
-        internal override void olsoa()
+        internal override void SetDisplayPoints()
         {
-            olrzt(UpdateFromControlPoints);
+            PerformToolAction(UpdateFromControlPoints);
         }
 
         private void SetChannelPoints(double x1, double x2, double y1, double y2, double channelWidth)
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // When extended, lines run from the leftmost handle to 100 units past the X axis
                 // maximum, so their ends fall beyond the visible right edge. They never extend to
                 // the left.
-                double x = olquz.Maximum + 100;
+                double x = _axisX.Maximum + 100;
                 // Start from whichever handle has the smaller X, so the extension always goes
                 // rightward regardless of the order the handles were placed in.
                 if (x1 < x2)
@@ -324,14 +324,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Control point order is fixed everywhere: 0 upper start, 1 upper end, 2 lower start,
             // 3 lower end. The lower handles sit channelWidth below the upper ones at the same X
             // values.
-            olsfe[0].X = x1;
-            olsfe[0].Y = y1;
-            olsfe[1].X = x2;
-            olsfe[1].Y = y2;
-            olsfe[2].X = x1;
-            olsfe[2].Y = y1 - channelWidth;
-            olsfe[3].X = x2;
-            olsfe[3].Y = y2 - channelWidth;
+            ControlPoints[0].X = x1;
+            ControlPoints[0].Y = y1;
+            ControlPoints[1].X = x2;
+            ControlPoints[1].Y = y2;
+            ControlPoints[2].X = x1;
+            ControlPoints[2].Y = y1 - channelWidth;
+            ControlPoints[3].X = x2;
+            ControlPoints[3].Y = y2 - channelWidth;
         }
 
         /// <summary>
@@ -341,8 +341,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal void olsfj(double[] values)
         {
-            ControlPoint item = olsfe[0];
-            ControlPoint item1 = olsfe[1];
+            ControlPoint item = ControlPoints[0];
+            ControlPoint item1 = ControlPoints[1];
             double lowOhlcY = item.Y;
             double highOhlcY = item1.Y;
             if (values != null)
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             }
             // Width is measured from the snapped upper end to the current lower end handle, so the
             // lower line stays where it was while the upper line snaps.
-            SetChannelPoints(olsix, olsiy, lowOhlcY, highOhlcY, highOhlcY - olsfe[3].Y);
+            SetChannelPoints(olsix, olsiy, lowOhlcY, highOhlcY, highOhlcY - ControlPoints[3].Y);
         }
 
         /// <summary>
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Property changes that arrive before the chart is attached only store the value.
             // CreateSeries reads the stored values later.
             if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
-            pc.olrzt(() =>
+            pc.PerformToolAction(() =>
             {
                 // Restyling goes through olrzt, with the centre line again at half width.
                 ChartRoutines.UpdateLineAndControlPointStyle(pc.olskl, pc.LineWidth, (Color) e.NewValue);
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             ParallelChannel pc = (ParallelChannel) d;
             if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
-            pc.olrzt(() =>
+            pc.PerformToolAction(() =>
             {
                 ChartRoutines.UpdateLineAndControlPointStyle(pc.olskl, (double) e.NewValue, pc.LineColor);
                 ChartRoutines.UpdateLineAndControlPointStyle(pc.olsev, (double) e.NewValue/2, pc.LineColor);
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ParallelChannel pc = (ParallelChannel) d;
             if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
             // Only the polygon colour changes here. The gradient stays Solid as set at creation.
-            pc.olrzt(() => pc.olsit.Fill.Color = (Color) e.NewValue);
+            pc.PerformToolAction(() => pc.olsit.Fill.Color = (Color) e.NewValue);
         }
 
         private static void FillEnabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
             // This shows the fill even when the channel width is zero. The next geometry update
             // applies the zero-width rule again.
-            pc.olrzt(() => pc.olsit.Visible = (bool) e.NewValue);
+            pc.PerformToolAction(() => pc.olsit.Visible = (bool) e.NewValue);
         }
 
         private static void ExtendLinesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             ParallelChannel pc = (ParallelChannel) d;
             if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
-            pc.olrzt(() =>
+            pc.PerformToolAction(() =>
             {
                 // The polygon and all three lines receive the same value, keeping the rule set in
                 // CreateSeries.
@@ -517,22 +517,22 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void UpdateFromControlPoints()
         {
-            ControlPoint upperStart = olsfe[0];
-            ControlPoint upperEnd = olsfe[1];
-            ControlPoint lowerStart = olsfe[2];
-            ControlPoint lowerEnd = olsfe[3];
+            ControlPoint upperStart = ControlPoints[0];
+            ControlPoint upperEnd = ControlPoints[1];
+            ControlPoint lowerStart = ControlPoints[2];
+            ControlPoint lowerEnd = ControlPoints[3];
 
             // Handle visibility depends on olsfd. The default value hides all four handles. olqtq
             // shows only the upper pair and makes the three lines visible. Any other value shows
             // all four handles.
-            if (olsfd == default(lhjnw))
+            if (_drawinPhase == default(UserInputState))
             {
                 upperStart.Visible = false;
                 upperEnd.Visible = false;
                 lowerStart.Visible = false;
                 lowerEnd.Visible = false;
             }
-            else if (olsfd == lhjnw.olqtq)
+            else if (_drawinPhase == UserInputState.SENT_TWO_POINTS)
             {
                 upperStart.Visible = true;
                 upperEnd.Visible = true;

@@ -6,8 +6,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
-using ElvaRo.WPF.Trader.Helper;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
@@ -35,8 +33,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <summary>Initializes a new instance of the <see cref="Pitchfork"/> class.</summary>
         public Pitchfork()
         {
-            LineColor = AppearanceSettings.LineSeriesColor;
-            FillColor = AppearanceSettings.DrawingToolFillColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
+            FillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
         }
 
         #endregion
@@ -59,7 +57,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             nameof(LineColor),
             typeof(Color),
             typeof(Pitchfork),
-            new PropertyMetadata(AppearanceSettings.LineSeriesColor,
+            new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor,
             LineColorPropertyChanged));
 
         /// <summary> Callback, called when the color is set via dependency property. </summary>
@@ -78,7 +76,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 || instance._pitchforkRegionSeries == null)
             { return; }
 
-            instance.ApplyPropertyChangesToChart(() =>
+            instance.PerformToolAction(() =>
             {
                 //Update LineStyle and ControlPointStyle properties.
                 ChartRoutines.UpdateLineAndControlPointStyle(
@@ -131,7 +129,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 || instance._pitchforkRegionSeries == null)
             { return; }
 
-            instance.ApplyPropertyChangesToChart(() =>
+            instance.PerformToolAction(() =>
             {
                 //Update Line and Control point styles.
                 ChartRoutines.UpdateLineAndControlPointStyle(
@@ -163,7 +161,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             nameof(FillColor),
             typeof(Color),
             typeof(Pitchfork),
-            new PropertyMetadata(AppearanceSettings.DrawingToolFillColor,
+            new PropertyMetadata(Definitions.AppearanceSettings.DrawingToolFillColor,
             FillColorPropertyChanged));
 
         /// <summary> Callback, called when the fill color is set via dependency property. </summary>
@@ -178,7 +176,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (instance._pitchforkRegionSeries == null)
             { return; }
 
-            instance.ApplyPropertyChangesToChart(() =>
+            instance.PerformToolAction(() =>
             {
                 //Update fill region series.
                 instance._pitchforkRegionSeries.Fill.Color = (Color)e.NewValue;
@@ -220,7 +218,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 || instance._pitchforkRegionSeries == null)
             { return; }
 
-            instance.ApplyPropertyChangesToChart(() =>
+            instance.PerformToolAction(() =>
             {
                 // Toggling magnetic mode recomputes positions so that points snap, or unsnap, at
                 // once.
@@ -262,7 +260,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                             || instance._pitchforkRegionSeries == null)
             { return; }
 
-            instance.ApplyPropertyChangesToChart(() =>
+            instance.PerformToolAction(() =>
             {
                 instance._pitchforkSeries.LimitYToStackSegment = instance._pitchforkMedianHighSeries.LimitYToStackSegment =
                 instance._pitchforkMedianLowSeries.LimitYToStackSegment = instance._pitchforkRegionSeries.LimitYToStackSegment =
@@ -278,16 +276,16 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private void InitializePitchforkSeries()
         {
             //Main line
-            _pitchforkSeries = new FreeformPointLineSeries(_theChart, _xAxis, _yAxis);
+            _pitchforkSeries = new FreeformPointLineSeries(_chart, _xAxis, _yAxis);
             _pitchforkSeries.Tag = this;
             _pitchforkSeries.AllowUserInteraction = false;
             _pitchforkSeries.ShowInLegendBox = false;
             _pitchforkSeries.IncludeInAutoFit = false;
             //Add to chart.
-            _theChart.FreeformPointLineSeries.Add(_pitchforkSeries);
+            _chart.FreeformPointLineSeries.Add(_pitchforkSeries);
 
             //Median high line
-            _pitchforkMedianHighSeries = new FreeformPointLineSeries(_theChart, _xAxis, _yAxis);
+            _pitchforkMedianHighSeries = new FreeformPointLineSeries(_chart, _xAxis, _yAxis);
             _pitchforkMedianHighSeries.Tag = this;
             _pitchforkMedianHighSeries.LineStyle.Color = LineColor;
             _pitchforkMedianHighSeries.LineStyle.Width = LineWidth;
@@ -295,10 +293,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _pitchforkMedianHighSeries.ShowInLegendBox = false;
             _pitchforkMedianHighSeries.IncludeInAutoFit = false;
             //Add to chart.
-            _theChart.FreeformPointLineSeries.Add(_pitchforkMedianHighSeries);
+            _chart.FreeformPointLineSeries.Add(_pitchforkMedianHighSeries);
 
             //Median low line
-            _pitchforkMedianLowSeries = new FreeformPointLineSeries(_theChart, _xAxis, _yAxis);
+            _pitchforkMedianLowSeries = new FreeformPointLineSeries(_chart, _xAxis, _yAxis);
             _pitchforkMedianLowSeries.Tag = this;
             _pitchforkMedianLowSeries.LineStyle.Color = LineColor;
             _pitchforkMedianLowSeries.LineStyle.Width = LineWidth;
@@ -306,10 +304,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             _pitchforkMedianLowSeries.ShowInLegendBox = false;
             _pitchforkMedianLowSeries.IncludeInAutoFit = false;
             //Add to chart.
-            _theChart.FreeformPointLineSeries.Add(_pitchforkMedianLowSeries);
+            _chart.FreeformPointLineSeries.Add(_pitchforkMedianLowSeries);
 
             //Fill region line
-            _pitchforkRegionSeries = new HighLowSeries(_theChart, _xAxis, _yAxis);
+            _pitchforkRegionSeries = new HighLowSeries(_chart, _xAxis, _yAxis);
             _pitchforkRegionSeries.Tag = this;
             _pitchforkRegionSeries.LineStyleHigh.Color = LineColor;
             _pitchforkRegionSeries.LineStyleLow.Color = LineColor;
@@ -327,7 +325,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Hidden until the third control point is placed. See OnChartChanged.
             _pitchforkRegionSeries.Visible = false;
             //Add to chart.
-            _theChart.HighLowSeries.Add(_pitchforkRegionSeries);
+            _chart.HighLowSeries.Add(_pitchforkRegionSeries);
 
             // All four series share the same clipping so the lines and the band stay consistent.
             _pitchforkSeries.LimitYToStackSegment = _pitchforkMedianHighSeries.LimitYToStackSegment =
@@ -344,9 +342,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint controlPoint3 = new ControlPoint();
             controlPoint3.InitControlPoint(this, _pitchforkSeries);
             //Add points to list.
-            _controlPoints.Add(controlPoint1);
-            _controlPoints.Add(controlPoint2);
-            _controlPoints.Add(controlPoint3);
+            ControlPoints.Add(controlPoint1);
+            ControlPoints.Add(controlPoint2);
+            ControlPoints.Add(controlPoint3);
 
             //Update line and control point styles.
             ChartRoutines.UpdateLineAndControlPointStyle(_pitchforkSeries, (float)LineWidth, LineColor);
@@ -357,9 +355,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Chart is passsed as parameter.
         /// </summary>
         /// <param name="chart">The chart.</param>
-        internal override void OnLoadedToChart(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.OnLoadedToChart(chart);
+            base.ConfigureForTrader(chart);
 
             // The axes must be assigned before InitializePitchforkSeries, because every series is
             // built on them.
@@ -372,13 +370,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <summary> Method is called when chart is requested to return interactive markers, for axis
         ///           and search functions. </summary>
         /// <returns> All interactive markers as list </returns>
-        internal override List<SeriesEventMarker> GetSeriesEventMarkers()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return _pitchforkSeries.SeriesEventMarkers;
         }
 
         /// <summary> Removes the objects from chart. Called when Pitchfork is being removed from chart. </summary>
-        internal override void OnRemovedFromChart()
+        internal override void ResetDrawingTool()
         {
             // Each series is null-checked so removal also works when the tool was never loaded, or
             // is removed twice.
@@ -387,43 +385,43 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // Markers are cleared before the series is disposed, since they were created on
                 // it.
                 _pitchforkSeries.SeriesEventMarkers.Clear();
-                _theChart.FreeformPointLineSeries.Remove(_pitchforkSeries);
+                _chart.FreeformPointLineSeries.Remove(_pitchforkSeries);
                 _pitchforkSeries.Dispose();
                 _pitchforkSeries = null;
             }
 
             if (_pitchforkMedianHighSeries != null)
             {
-                _theChart.FreeformPointLineSeries.Remove(_pitchforkMedianHighSeries);
+                _chart.FreeformPointLineSeries.Remove(_pitchforkMedianHighSeries);
                 _pitchforkMedianHighSeries.Dispose();
                 _pitchforkMedianHighSeries = null;
             }
 
             if (_pitchforkMedianLowSeries != null)
             {
-                _theChart.FreeformPointLineSeries.Remove(_pitchforkMedianLowSeries);
+                _chart.FreeformPointLineSeries.Remove(_pitchforkMedianLowSeries);
                 _pitchforkMedianLowSeries.Dispose();
                 _pitchforkMedianLowSeries = null;
             }
 
             if (_pitchforkRegionSeries != null)
             {
-                _theChart.HighLowSeries.Remove(_pitchforkRegionSeries);
+                _chart.HighLowSeries.Remove(_pitchforkRegionSeries);
                 _pitchforkRegionSeries.Dispose();
                 _pitchforkRegionSeries = null;
             }
 
             // Base removal runs last, after the tool's own series have left the chart.
-            base.OnRemovedFromChart();
+            base.ResetDrawingTool();
         }
 
         /// <summary>
         /// Method is called when magnetic mode should be checked again. For example when OHLC data
         /// changes on chart.
         /// </summary>
-        internal override void OnRecoveryChanged()
+        internal override void SetDisplayPoints()
         {
-            ApplyPropertyChangesToChart(OnChartChanged);
+            PerformToolAction(OnChartChanged);
         }
 
         /// <summary>
@@ -581,9 +579,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // Expects exactly three control points, which InitializePitchforkSeries adds. Calling
             // this before the tool is loaded fails on the list index.
-            ControlPoint c1 = _controlPoints[0];
-            ControlPoint c2 = _controlPoints[1];
-            ControlPoint c3 = _controlPoints[2];
+            ControlPoint c1 = ControlPoints[0];
+            ControlPoint c2 = ControlPoints[1];
+            ControlPoint c3 = ControlPoints[2];
 
             double trueYPos1 = c1.Y;
             double trueYPos2 = c2.Y;
@@ -617,9 +615,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void OnChartChanged()
         {
-            ControlPoint c1 = _controlPoints[0];
-            ControlPoint c2 = _controlPoints[1];
-            ControlPoint c3 = _controlPoints[2];
+            ControlPoint c1 = ControlPoints[0];
+            ControlPoint c2 = ControlPoints[1];
+            ControlPoint c3 = ControlPoints[2];
 
             // Visibility follows placement progress: none while hidden, two points after the first
             // is fixed, and all three after that.

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // nothing reaches the chart.
             if (dt.textAnnotation == null)
                 return;
-			dt.PerformDrawingToolEvent(() =>
+			dt.PerformToolAction(() =>
 			{
 				dt.textAnnotation.Text = (string)e.NewValue;
 			});
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			var dt = (PlainText)d;
             if (dt.textAnnotation == null)
                 return;
-			dt.PerformDrawingToolEvent(() =>
+			dt.PerformToolAction(() =>
 			{
 				dt.textAnnotation.TextStyle.Color = (Color)e.NewValue;
 			});
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			var dt = (PlainText)d;
             if (dt.textAnnotation == null)
                 return;
-			dt.PerformDrawingToolEvent(() =>
+			dt.PerformToolAction(() =>
 			{
 				dt.textAnnotation.TextStyle.Font.Size = (double)e.NewValue;
 			});
@@ -104,9 +104,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             }
 		}
 
-		internal override void AttachToChart(TradingChart chart)
+		internal override void ConfigureForTrader(TradingChart chart)
 		{
-			base.AttachToChart(chart);
+			base.ConfigureForTrader(chart);
 
 			// These two values are the annotation's starting location, so they must be set before
 			// CreateTextAnnotation runs.
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 		private void CreateTextAnnotation()
 		{
-			textAnnotation = new AnnotationXY(Chart, DrawingToolValue, OriginYValue);
+			textAnnotation = new AnnotationXY(_chart, DrawingToolValue, OriginYValue);
 			// Links the annotation back to the tool that owns it.
 			textAnnotation.Tag = this;
 			textAnnotation.AllowUserInteraction = true;
@@ -143,30 +143,30 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// Stays hidden until a drawing state change runs UpdateVisibility.
 			textAnnotation.Visible = false;
 
-			Chart.Annotations.Add(textAnnotation);
+			_chart.Annotations.Add(textAnnotation);
 		}
-		internal override List<SeriesEventMarker> GetEventMarkers()
+		internal override List<SeriesEventMarker> GenerateMarkers()
 		{
 			// This tool adds no event markers; callers get null rather than an empty list.
 			return null;
 		}
 
-		internal override void RemoveFromChart()
+		internal override void ResetDrawingTool()
 		{
 			if (textAnnotation != null)
 			{
 				// The annotation leaves the chart before it is disposed. Setting the field to null
 				// makes later property callbacks skip it and a repeated call do nothing.
-				Chart.Annotations.Remove(textAnnotation);
+				_chart.Annotations.Remove(textAnnotation);
 				textAnnotation.Dispose();
 				textAnnotation = null;
 			}
-			base.RemoveFromChart();
+			base.ResetDrawingTool();
 		}
 
-		internal override void OnDrawingStateChanged()
+		internal override void SetDisplayPoints()
 		{
-			PerformDrawingToolEvent(() =>
+			PerformToolAction(() =>
 			{
 				UpdateVisibility();
 			});

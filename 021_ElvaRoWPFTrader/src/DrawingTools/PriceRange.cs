@@ -9,11 +9,8 @@ using System.Windows.Markup;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Editors;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.Highlight;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
@@ -32,8 +29,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // These are set locally with the same values as the property defaults. Configure()
             // reads LineColor and AreaColor when it builds the series.
-            LineColor = AppearanceSettings.LineSeriesColor;
-            AreaColor = AppearanceSettings.DrawingToolFillColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
+            AreaColor = Definitions.AppearanceSettings.DrawingToolFillColor;
         }
 
         #endregion
@@ -52,33 +49,33 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         void Configure()
         {
             // Left horizontal
-            extensionL = new FreeformPointLineSeries(ParentChart.ViewXY, AxisX, AxisY);
+            extensionL = new FreeformPointLineSeries(_trader.ViewXY1, AxisX, AxisY);
             extensionL.Tag = this;
             extensionL.AllowUserInteraction = false;
             extensionL.ShowInLegendBox = false;
             extensionL.IncludeInAutoFit = false;
 
-            this.ParentChart.ViewXY.FreeformPointLineSeries.Add(extensionL);
+            this._trader.ViewXY1.FreeformPointLineSeries.Add(extensionL);
 
 
             // Right horizontal
-            extensionR = new FreeformPointLineSeries(ParentChart.ViewXY, AxisX, AxisY);
+            extensionR = new FreeformPointLineSeries(_trader.ViewXY1, AxisX, AxisY);
             extensionR.Tag = this;
             extensionR.AllowUserInteraction = false;
             extensionR.ShowInLegendBox = false;
             extensionR.IncludeInAutoFit = false;
 
-            this.ParentChart.ViewXY.FreeformPointLineSeries.Add(extensionR);
+            this._trader.ViewXY1.FreeformPointLineSeries.Add(extensionR);
 
 
             // Middle vertical
-            extensionM = new FreeformPointLineSeries(ParentChart.ViewXY, AxisX, AxisY);
+            extensionM = new FreeformPointLineSeries(_trader.ViewXY1, AxisX, AxisY);
             extensionM.Tag = this;
             extensionM.AllowUserInteraction = false;
             extensionM.ShowInLegendBox = false;
             extensionM.IncludeInAutoFit = false;
 
-            this.ParentChart.ViewXY.FreeformPointLineSeries.Add(extensionM);
+            this._trader.ViewXY1.FreeformPointLineSeries.Add(extensionM);
 
             // The chained assignment copies the tool's current LimitYToStackSegment value to all
             // three lines. Later changes arrive through OnLimitYToStackSegmentChanged.
@@ -87,7 +84,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 
             // Area between the lines
-            area = new PolygonSeries(ParentChart.ViewXY, AxisX, AxisY);
+            area = new PolygonSeries(_trader.ViewXY1, AxisX, AxisY);
             area.Tag = this;
             area.AllowUserInteraction = false;
             area.BorderVisible = false;
@@ -99,20 +96,20 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // leave its fill drawn on other segments.
             area.LimitYToStackSegment = LimitYToStackSegment;
 
-            this.ParentChart.ViewXY.PolygonSeries.Add(area);
+            this._trader.ViewXY1.PolygonSeries.Add(area);
 
 
 
             // Text
-            txt = new AnnotationXY(ParentChart.ViewXY, AxisX, AxisY);
+            txt = new AnnotationXY(_trader.ViewXY1, AxisX, AxisY);
             txt.Tag = this;
             txt.AllowUserInteraction = false;
             txt.Shadow.Visible = false;
             txt.BorderLineStyle.Color = this.LineColor;
             txt.Fill.GradientFill = GradientFill.Solid;
-            txt.Fill.Color = AppearanceSettings.BackgroundColor;
+            txt.Fill.Color = Definitions.AppearanceSettings.BackgroundColor;
             txt.AutoSizePadding = 4;
-            txt.TextStyle.Color = AppearanceSettings.AxisLabelsColor;
+            txt.TextStyle.Color = Definitions.AppearanceSettings.AxisLabelsColor;
             txt.Text = "";
             txt.Style = AnnotationStyle.RoundedRectangle;
             // Sets the initial anchor. Update(double[]) overrides Anchor.Y on every recalculation.
@@ -125,7 +122,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             txt.Visible = false;
 
 
-            this.ParentChart.ViewXY.Annotations.Add(txt);
+            this._trader.ViewXY1.Annotations.Add(txt);
 
 
             // Both control points are configured against extensionL.
@@ -153,64 +150,64 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// The axes must be assigned before Configure(), because every series and the annotation is
         /// created with AxisX and AxisY.
         /// </summary>
-        internal override void Configure(TradingChart parent)
+        internal override void ConfigureForTrader(TradingChart parent)
         {
-            base.Configure(parent);
+            base.ConfigureForTrader(parent);
 
-            AxisX = this.ParentChart.AxisX;
-            AxisY = this.ParentChart.GetAttachedAxis(this);
+            AxisX = this._trader.xAxisMain;
+            AxisY = this._trader.GetAttachedAxis(this);
             Configure();
         }
 
-        internal override List<SeriesEventMarker> GetEventMarkerList()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             // Event markers belong to extensionL, the series both control points are configured
             // with.
             return this.extensionL.SeriesEventMarkers;
         }
 
-        internal override void Dispose()
+        internal override void ResetDrawingTool()
         {
             if (extensionL != null)
             {
                 (extensionL.SeriesEventMarkers as List<SeriesEventMarker>).Clear();
-                this.ParentChart.ViewXY.FreeformPointLineSeries.Remove(extensionL);
+                this._trader.ViewXY1.FreeformPointLineSeries.Remove(extensionL);
                 extensionL.Dispose();
                 extensionL = null;
             }
             if (extensionR != null)
             {
-                this.ParentChart.ViewXY.FreeformPointLineSeries.Remove(extensionR);
+                this._trader.ViewXY1.FreeformPointLineSeries.Remove(extensionR);
                 extensionR.Dispose();
                 extensionR = null;
             }
             if (extensionM != null)
             {
-                this.ParentChart.ViewXY.FreeformPointLineSeries.Remove(extensionM);
+                this._trader.ViewXY1.FreeformPointLineSeries.Remove(extensionM);
                 extensionM.Dispose();
                 extensionM = null;
             }
 
             if (area != null)
             {
-                this.ParentChart.ViewXY.PolygonSeries.Remove(area);
+                this._trader.ViewXY1.PolygonSeries.Remove(area);
                 area.Dispose();
                 area = null;
             }
 
             if (txt != null)
             {
-                this.ParentChart.ViewXY.Annotations.Remove(txt);
+                this._trader.ViewXY1.Annotations.Remove(txt);
                 txt.Dispose();
                 txt = null;
             }
 
             // Base disposal runs last, after this tool's own series and annotation have been
             // removed from the chart.
-            base.Dispose();
+            base.ResetDrawingTool();
         }
 
-        internal override void Update()
+        internal override void SetDisplayPoints()
         {
             // The drawing update runs through Dispatcher, so the chart objects are changed on the
             // thread that owns them.
@@ -381,7 +378,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register
         ("LineColor",
          typeof(System.Windows.Media.Color), typeof(PriceRange),
-         new PropertyMetadata(AppearanceSettings.LineSeriesColor,
+         new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor,
              new PropertyChangedCallback(PriceRange.OnLineColorChanged)));
 
         static void OnLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -417,7 +414,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         public static readonly DependencyProperty AreaColorProperty = DependencyProperty.Register
         ("AreaColor",
          typeof(System.Windows.Media.Color), typeof(PriceRange),
-         new PropertyMetadata(AppearanceSettings.DrawingToolFillColor,
+         new PropertyMetadata(Definitions.AppearanceSettings.DrawingToolFillColor,
              new PropertyChangedCallback(PriceRange.OnAreaColorChanged)));
 
         static void OnAreaColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -5,9 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.Labels;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Core;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
@@ -45,7 +43,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void CreateRectangle ()
         {
-            polygonSeries = new PolygonSeries(chart, xAxis, yAxis);
+            polygonSeries = new PolygonSeries(_chart, _axisX, _axisY);
             polygonSeries.Tag = this;
             polygonSeries.AllowUserInteraction = false;
             polygonSeries.Border.Width = (float)LineWidth;
@@ -56,28 +54,28 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             polygonSeries.ShowInLegendBox = false;
             polygonSeries.IncludeInAutoFit = false;
             polygonSeries.LimitYToStackSegment = LimitYToStackSegment;
-            chart.PolygonSeries.Add(polygonSeries);
+            _chart.PolygonSeries.Add(polygonSeries);
 
-            highLowSeries = new HighLowSeries(chart, xAxis, yAxis);
+            highLowSeries = new HighLowSeries(_chart, _axisX, _axisY);
             highLowSeries.Tag = this;
             highLowSeries.ShowInLegendBox = false;
             highLowSeries.IncludeInAutoFit = false;
-            chart.HighLowSeries.Add(highLowSeries);
+            _chart.HighLowSeries.Add(highLowSeries);
 
             ControlPoint c1 = new ControlPoint();
             c1.SetParentDrawingTool(this, highLowSeries);
             ControlPoint c2 = new ControlPoint();
             c2.SetParentDrawingTool(this, highLowSeries);
-            controlPoints.Add(c1);
-            controlPoints.Add(c2);
+            ControlPoints.Add(c1);
+            ControlPoints.Add(c2);
 
             // Init line and control point style
             ChartRoutines.UpdateLineAndControlPointStyle(highLowSeries, (float)LineWidth, LineColor);
         }
 
-        internal override void SetParent (TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.SetParent(chart);
+            base.ConfigureForTrader(chart);
 
             // Axes must be set before CreateRectangle, because both series are constructed on
             // them.
@@ -86,30 +84,30 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             CreateRectangle();
         }
 
-        internal override List<SeriesEventMarker> GetSeriesEventMarkersList ()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return highLowSeries.SeriesEventMarkers;
         }
 
-        internal override void Destroy ()
+        internal override void ResetDrawingTool()
         {
             // Each series is removed from the chart before it is disposed. The field is nulled so
             // that a repeated Destroy skips it.
             if (polygonSeries != null)
             {
-                chart.PolygonSeries.Remove(polygonSeries);
+                _chart.PolygonSeries.Remove(polygonSeries);
                 polygonSeries.Dispose();
                 polygonSeries = null;
             }
             if (highLowSeries != null)
             {
                 highLowSeries.SeriesEventMarkers.Clear();
-                chart.HighLowSeries.Remove(highLowSeries);
+                _chart.HighLowSeries.Remove(highLowSeries);
                 highLowSeries.Dispose();
                 highLowSeries = null;
             }
 
-            base.Destroy();
+            base.ResetDrawingTool();
         }
 
         #endregion
@@ -133,7 +131,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     // Before SetParent there are no series. The value is only stored here, and
                     // CreateRectangle reads it when the series are built.
                     if (dt.polygonSeries == null) return;
-                    dt.DispatcherInvoke(delegate ()
+                    dt.PerformToolAction(delegate ()
                     {
                         dt.polygonSeries.Border.Color = (System.Windows.Media.Color)e.NewValue;
                         ChartRoutines.UpdateLineAndControlPointStyle(dt.highLowSeries, (float)dt.LineWidth, (System.Windows.Media.Color)e.NewValue);
@@ -158,7 +156,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 {
                     var dt = (Rectangle)o;
                     if (dt.polygonSeries == null) return;
-                    dt.DispatcherInvoke(delegate ()
+                    dt.PerformToolAction(delegate ()
                     {
                         dt.polygonSeries.Border.Width = (float)(double)e.NewValue;
                         ChartRoutines.UpdateLineAndControlPointStyle(dt.highLowSeries, (float)(double)e.NewValue, dt.LineColor);
@@ -181,7 +179,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 delegate (DependencyObject o, DependencyPropertyChangedEventArgs e) {
                     var dt = (Rectangle)o;
                     if (dt.polygonSeries == null) return;
-                    dt.DispatcherInvoke(delegate() 
+                    dt.PerformToolAction(delegate() 
                     {
                         dt.polygonSeries.Fill.Color = (System.Windows.Media.Color)e.NewValue;
                     });
@@ -205,7 +203,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 {
                     var dt = (Rectangle)o;
                     if (dt.polygonSeries == null) return;
-                    dt.DispatcherInvoke(delegate ()
+                    dt.PerformToolAction(delegate ()
                     {
                         dt.ReCalculate();
                     });
@@ -228,7 +226,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 delegate(DependencyObject o, DependencyPropertyChangedEventArgs e) {
                     var dt = (Rectangle)o;
                     if (dt.polygonSeries == null) return;
-                    dt.DispatcherInvoke(delegate()
+                    dt.PerformToolAction(delegate()
                     {
                         dt.polygonSeries.LimitYToStackSegment = (bool)e.NewValue;
                     });
@@ -240,9 +238,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         #region Internal Calculations and Flow
 
-        internal override void ReCalculate ()
+        internal override void SetDisplayPoints()
         {
-            DispatcherInvoke(ReCalculateAndVisualizePoints);
+            PerformToolAction(ReCalculateAndVisualizePoints);
         }
 
         /// <summary>
@@ -254,22 +252,22 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Apply the visibility setting 
             if(VisibilityMode == DrawingToolsVisibilityMode.AllHidden)
             {
-                controlPoints[0].Visible = false;
-                controlPoints[1].Visible = false;
+                ControlPoints[0].Visible = false;
+                ControlPoints[1].Visible = false;
             }
             else if(VisibilityMode == DrawingToolsVisibilityMode.StartPointOnly)
             { 
-                controlPoints[0].Visible = true;
-                controlPoints[1].Visible = false;
+                ControlPoints[0].Visible = true;
+                ControlPoints[1].Visible = false;
             }
             else
             {
-                controlPoints[0].Visible = true;
-                controlPoints[1].Visible = true;
+                ControlPoints[0].Visible = true;
+                ControlPoints[1].Visible = true;
             }
 
-            ControlPoint c1 = controlPoints[0];
-            ControlPoint c2 = controlPoints[1];
+            ControlPoint c1 = ControlPoints[0];
+            ControlPoint c2 = ControlPoints[1];
 
             // Coincident control points give no area. The polygon keeps its previous points and
             // Update is not called.
@@ -295,8 +293,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal void PerformMagneticCalculations (double[] middleValues)
         {
-            ControlPoint control1 = controlPoints[0];
-            ControlPoint control2 = controlPoints[1];
+            ControlPoint control1 = ControlPoints[0];
+            ControlPoint control2 = ControlPoints[1];
             double c1Y = control1.Y;
             double c2Y = control2.Y;
 

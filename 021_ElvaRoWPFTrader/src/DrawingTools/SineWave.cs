@@ -5,9 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.Labels;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Core;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.DrawingTools
@@ -36,29 +34,29 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         private void CreateLineSeries ()
         {
-            lineSeries = new FreeformPointLineSeries(chart, xAxis, yAxis);
+            lineSeries = new FreeformPointLineSeries(_chart, _axisX, _axisY);
             lineSeries.Tag = this;
             lineSeries.AllowUserInteraction = true;
             lineSeries.Highlight = Highlight.Simple;
             lineSeries.LimitYToStackSegment = LimitYToStackSegment;
             lineSeries.ShowInLegendBox = false;
             lineSeries.IncludeInAutoFit = false;
-            chart.FreeformPointLineSeries.Add(lineSeries);
+            _chart.FreeformPointLineSeries.Add(lineSeries);
 
             ControlPoint c1 = new ControlPoint();
             c1.SetParentDrawingTool(this, lineSeries);
             ControlPoint c2 = new ControlPoint();
             c2.SetParentDrawingTool(this, lineSeries);
-            controlPoints.Add(c1);
-            controlPoints.Add(c2);
+            ControlPoints.Add(c1);
+            ControlPoints.Add(c2);
 
             // Init line and control point style
             ChartRoutines.UpdateLineAndControlPointStyle(lineSeries, (float)LineWidth, LineColor);
         }
 
-        internal override void SetParent (TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.SetParent(chart);
+            base.ConfigureForTrader(chart);
 
             // Axes must be set before CreateLineSeries, because the series is constructed on them.
             this.xAxis = baseclass.xAxis;
@@ -66,24 +64,24 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             CreateLineSeries();
         }
 
-        internal override List<SeriesEventMarker> GetSeriesEventMarkersList ()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return lineSeries.SeriesEventMarkers;
         }
 
-        internal override void Destroy ()
+        internal override void ResetDrawingTool()
         {
             // The series is removed from the chart before it is disposed. The field is nulled so
             // that a repeated Destroy skips it.
             if (lineSeries != null)
             {
                 lineSeries.SeriesEventMarkers.Clear();
-                chart.FreeformPointLineSeries.Remove(lineSeries);
+                _chart.FreeformPointLineSeries.Remove(lineSeries);
                 lineSeries.Dispose();
                 lineSeries = null;
             }
 
-            base.Destroy();
+            base.ResetDrawingTool();
         }
 
         #endregion
@@ -136,7 +134,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     // Before SetParent there is no series. The value is only stored here, and
                     // CreateLineSeries applies it when the series is built.
                     if (dt.lineSeries == null) return;
-                    dt.DispatcherInvoke(delegate () { ChartRoutines.UpdateLineAndControlPointStyle(dt.lineSeries, dt.LineWidth, (Color)e.NewValue); });
+                    dt.PerformToolAction(delegate () { ChartRoutines.UpdateLineAndControlPointStyle(dt.lineSeries, dt.LineWidth, (Color)e.NewValue); });
                 }
             )
         );
@@ -157,7 +155,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
               {
                   var dt = (SineWave)o;
                   if (dt.lineSeries == null) return;
-                  dt.DispatcherInvoke(delegate () { ChartRoutines.UpdateLineAndControlPointStyle(dt.lineSeries, (double)e.NewValue, dt.LineColor); });
+                  dt.PerformToolAction(delegate () { ChartRoutines.UpdateLineAndControlPointStyle(dt.lineSeries, (double)e.NewValue, dt.LineColor); });
               }
             )
         );
@@ -178,7 +176,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 {
                     var dt = (SineWave)o;
                     if (dt.lineSeries == null) return;
-                    dt.DispatcherInvoke(delegate ()
+                    dt.PerformToolAction(delegate ()
                     {
                         dt.ReCalculate();
                     });
@@ -202,7 +200,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 {
                     var dt = (SineWave)o;
                     if (dt.lineSeries == null) return;
-                    dt.DispatcherInvoke(delegate ()
+                    dt.PerformToolAction(delegate ()
                     {
                         dt.lineSeries.LimitYToStackSegment = (bool)e.NewValue;
                     });
@@ -214,9 +212,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         #region Internal Calculations and Flow
 
-        internal override void ReCalculate ()
+        internal override void SetDisplayPoints()
         {
-            DispatcherInvoke(ReCalculateAndVisualizePoints);
+            PerformToolAction(ReCalculateAndVisualizePoints);
         }
 
         /// <summary>
@@ -228,25 +226,25 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // Apply the visibility setting 
             if (VisibilityMode == DrawingToolsVisibilityMode.AllHidden)
             {
-                controlPoints[0].Visible = false;
-                controlPoints[1].Visible = false;
+                ControlPoints[0].Visible = false;
+                ControlPoints[1].Visible = false;
                 lineSeries.Visible = false;
             }
             else if (VisibilityMode == DrawingToolsVisibilityMode.StartPointOnly)
             {
-                controlPoints[0].Visible = true;
-                controlPoints[1].Visible = false;
+                ControlPoints[0].Visible = true;
+                ControlPoints[1].Visible = false;
                 lineSeries.Visible = true;
             }
             else
             {
-                controlPoints[0].Visible = true;
-                controlPoints[1].Visible = true;
+                ControlPoints[0].Visible = true;
+                ControlPoints[1].Visible = true;
                 lineSeries.Visible = true;
             }
 
-            ControlPoint c1 = controlPoints[0];
-            ControlPoint c2 = controlPoints[1];
+            ControlPoint c1 = ControlPoints[0];
+            ControlPoint c2 = ControlPoints[1];
 
             // Coincident control points leave the previous curve as it is, and Update is not
             // called.
@@ -294,12 +292,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
                 // Drawing starts at least 10 units left of both 0 and the axis minimum, so the
                 // wave reaches past the left edge, not just between the control points.
-                double xPos = Math.Min(0, chart.XAxes[0].Minimum) - 10;
+                double xPos = Math.Min(0, _chart.XAxes[0].Minimum) - 10;
 
-                double xPosTo = chart.XAxes[0].Maximum + 10;
+                double xPosTo = _chart.XAxes[0].Maximum + 10;
                 // The end is 10 units past the axis maximum or past the data length, whichever is
                 // larger.
-                if (baseclass.GetMiddleValues() != null && baseclass.GetMiddleValues().Length > 0) xPosTo = Math.Max(baseclass.GetMiddleValues().Length, chart.XAxes[0].Maximum) + 10;
+                if (baseclass.GetMiddleValues() != null && baseclass.GetMiddleValues().Length > 0) xPosTo = Math.Max(baseclass.GetMiddleValues().Length, _chart.XAxes[0].Maximum) + 10;
 
                 // Start drawing from the point where both controlpoints are infinitely devisable wir period. 
                 double actualXPos = Math.Min(c1X, c2X);
@@ -334,8 +332,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal void PerformMagneticCalculations (double[] middleValues)
         {
-            ControlPoint control1 = controlPoints[0];
-            ControlPoint control2 = controlPoints[1];
+            ControlPoint control1 = ControlPoints[0];
+            ControlPoint control2 = ControlPoints[1];
             double c1Y = control1.Y;
             double c2Y = control2.Y;
 

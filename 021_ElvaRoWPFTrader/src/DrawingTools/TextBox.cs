@@ -6,7 +6,6 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Trader;
-using ElvaRo.WPF.Trader.Definitions;
 using System.Windows;
 using System.Windows.Media;
 
@@ -56,7 +55,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             get { return (System.Windows.Media.Color)GetValue(TextColorProperty); }
             set { SetValue(TextColorProperty, value); }
         }
-        public static readonly DependencyProperty TextColorProperty = DependencyProperty.Register("TextColor", typeof(System.Windows.Media.Color), typeof(TextBox), new PropertyMetadata(AppearanceSettings.AxisTitleColor, new PropertyChangedCallback(TextColorPropertyChanged)));
+        public static readonly DependencyProperty TextColorProperty = DependencyProperty.Register("TextColor", typeof(System.Windows.Media.Color), typeof(TextBox), new PropertyMetadata(Definitions.AppearanceSettings.AxisTitleColor, new PropertyChangedCallback(TextColorPropertyChanged)));
 
         /// <summary>
         /// Gets or sets the fill color of the Text Box.
@@ -67,7 +66,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             get { return (System.Windows.Media.Color)GetValue(FillColorProperty); }
             set { SetValue(FillColorProperty, value); }
         }
-        public static readonly DependencyProperty FillColorProperty = DependencyProperty.Register("FillColor", typeof(System.Windows.Media.Color), typeof(TextBox), new PropertyMetadata(AppearanceSettings.DrawingToolFillColor, new PropertyChangedCallback(FillColorPropertyChanged)));
+        public static readonly DependencyProperty FillColorProperty = DependencyProperty.Register("FillColor", typeof(System.Windows.Media.Color), typeof(TextBox), new PropertyMetadata(Definitions.AppearanceSettings.DrawingToolFillColor, new PropertyChangedCallback(FillColorPropertyChanged)));
 
         /// <summary>
         /// Gets or sets the border color of the Text Box.
@@ -78,7 +77,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             get { return (System.Windows.Media.Color)GetValue(BorderColorProperty); }
             set { SetValue(BorderColorProperty, value); }
         }
-        public static readonly DependencyProperty BorderColorProperty = DependencyProperty.Register("BorderColor", typeof(System.Windows.Media.Color), typeof(TextBox), new PropertyMetadata(AppearanceSettings.AxisTitleColor, new PropertyChangedCallback(BorderColorPropertyChanged)));
+        public static readonly DependencyProperty BorderColorProperty = DependencyProperty.Register("BorderColor", typeof(System.Windows.Media.Color), typeof(TextBox), new PropertyMetadata(Definitions.AppearanceSettings.AxisTitleColor, new PropertyChangedCallback(BorderColorPropertyChanged)));
 
         /// <summary>
         /// Gets or sets the font size of the text.
@@ -113,9 +112,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // textField is still null here, so the change callbacks return early.
             // InitializeAnnotation later copies these colours to the annotation.
-            this.TextColor = AppearanceSettings.AxisTitleColor;
-            this.FillColor = AppearanceSettings.DrawingToolFillColor;
-            this.BorderColor = AppearanceSettings.AxisTitleColor;
+            this.TextColor = Definitions.AppearanceSettings.AxisTitleColor;
+            this.FillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
+            this.BorderColor = Definitions.AppearanceSettings.AxisTitleColor;
         }
         #endregion
 
@@ -127,7 +126,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             #region Initialize annotation
 
 
-            textField = new AnnotationXY(this.olquy, this.olquz, this.olqva);
+            textField = new AnnotationXY(this._chart, this._axisX, this._axisY);
             // Tag links the annotation back to this tool.
             textField.Tag = this;
             textField.AllowUserInteraction = true;
@@ -158,7 +157,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // The annotation starts hidden and is only shown by UpdateVisibility when olsfd is
             // true.
             textField.Visible = false;
-            this.olquy.Annotations.Add(this.textField);
+            this._chart.Annotations.Add(this.textField);
             #endregion
         }
 
@@ -166,14 +165,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Connects drawing tool to chart. Calls base implementation.
         /// </summary>
         /// <param name="chart"></param>
-        internal override void olscp(TradingChart chart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.olscp(chart);
+            base.ConfigureForTrader(chart);
 
             // These are assigned before InitializeAnnotation because the AnnotationXY constructor
             // takes them.
-            olquz = olqux.olquz;
-            olqva = olqux.olram(this);
+            _axisX = _trader.xAxisMain;
+            _axisY = _trader.TraderYAxisFromDrawingTool(this);
 
             InitializeAnnotation();
         }
@@ -183,7 +182,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// of this drawing tool on the time axis.
         /// </summary>
         /// <returns>Returns null.</returns>
-        internal override List<SeriesEventMarker> olsny()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             // This tool has no marker on the time axis, so callers get null, not an empty list.
             return null;
@@ -192,25 +191,25 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <summary>
         /// Destroys all graph objects. Calls the base class implementation.
         /// </summary>
-        internal override void olsnz()
+        internal override void ResetDrawingTool()
         {
             // The null check makes a repeated call harmless. The annotation is removed from the
             // collection before it is disposed. Nulling the field also stops later property
             // callbacks from touching it.
             if (this.textField != null)
             {
-                this.olquy.Annotations.Remove(this.textField);
+                this._chart.Annotations.Remove(this.textField);
                 this.textField.Dispose();
                 this.textField = null;
             }
             // The base cleanup runs only after this tool's own annotation is gone.
-            base.olsnz();
+            base.ResetDrawingTool();
         }
 
-        internal override void olsoa()
+        internal override void SetDisplayPoints()
         {
             // Visibility changes go through olrzt, the same way as the property callbacks.
-            olrzt(new Action(UpdateVisibility));
+            PerformToolAction(new Action(UpdateVisibility));
         }
 
         /// <summary>
@@ -234,7 +233,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // changes. InitializeAnnotation reads the current property values when it runs, so
             // those changes still take effect.
             if (textBox.textField == null) return;
-            textBox.olrzt(
+            textBox.PerformToolAction(
                 delegate
                 {
                     textBox.textField.Text = (string)e.NewValue;
@@ -245,7 +244,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             TextBox textBox = (TextBox)d;
             if (textBox.textField == null) return;
-            textBox.olrzt(
+            textBox.PerformToolAction(
                 delegate
                 {
                     textBox.textField.TextStyle.Color = (System.Windows.Media.Color)e.NewValue;
@@ -256,7 +255,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             TextBox textBox = (TextBox)d;
             if (textBox.textField == null) return;
-            textBox.olrzt(
+            textBox.PerformToolAction(
                 delegate
                 {
                     textBox.textField.Fill.Color = (System.Windows.Media.Color)e.NewValue;
@@ -267,7 +266,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             TextBox textBox = (TextBox)d;
             if (textBox.textField == null) return;
-            textBox.olrzt(
+            textBox.PerformToolAction(
                 delegate
                 {
                     textBox.textField.BorderLineStyle.Color = (System.Windows.Media.Color)e.NewValue;
@@ -278,7 +277,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             TextBox textBox = (TextBox)d;
             if (textBox.textField == null) return;
-            textBox.olrzt(
+            textBox.PerformToolAction(
                 delegate
                 {
                     textBox.textField.TextStyle.Font.Size = (double)e.NewValue;
@@ -289,7 +288,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             TextBox textBox = (TextBox)d;
             if (textBox.textField == null) return;
-            textBox.olrzt(
+            textBox.PerformToolAction(
                 delegate
                 {
                     textBox.textField.BorderLineStyle.Width = (double)e.NewValue;
@@ -305,7 +304,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void UpdateVisibility()
         {
-            if (this.olsfd == false)
+            if (this._drawinPhase == false)
             {
                 this.textField.Visible = false;
                 return;

@@ -8,7 +8,6 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     using ElvaRo.WPF.Charting.EventMarkers;
     using ElvaRo.WPF.Charting.SeriesXY;
 
-    using ElvaRo.WPF.Trader.Definitions;
     using ElvaRo.WPF.Trader.Routines;
     using System;
 
@@ -33,7 +32,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             : base()
         {
             // Update defaults to current settings
-            LineColor = AppearanceSettings.LineSeriesColor;
+            LineColor = Definitions.AppearanceSettings.LineSeriesColor;
         }
 
         /// <summary>
@@ -41,7 +40,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void InitInstance()
         {
-            CtrlSeries = new FreeformPointLineSeries(FChart, SeriesXAxis, SeriesYAxis);
+            CtrlSeries = new FreeformPointLineSeries(_chart, SeriesXAxis, SeriesYAxis);
             CtrlSeries.Tag = this;
             CtrlSeries.AllowUserInteraction = false;
             CtrlSeries.ShowInLegendBox = false;
@@ -50,18 +49,18 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // The extension series start out visible or hidden according to the current
             // ShowExtensions value. Their points are set later through UpdateLeftExtensionLine.
             CtrlSeries.Visible = ShowExtensions;
-            FChart.FreeformPointLineSeries.Add(CtrlSeries);
+            _chart.FreeformPointLineSeries.Add(CtrlSeries);
 
-            CtrlSeries2 = new FreeformPointLineSeries(FChart, SeriesXAxis, SeriesYAxis);
+            CtrlSeries2 = new FreeformPointLineSeries(_chart, SeriesXAxis, SeriesYAxis);
             CtrlSeries2.Tag = this;
             CtrlSeries2.AllowUserInteraction = false;
             CtrlSeries2.ShowInLegendBox = false;
             CtrlSeries2.IncludeInAutoFit = false;
             CtrlSeries2.LineStyle.Pattern = LinePattern.Solid;
             CtrlSeries2.Visible = ShowExtensions;
-            FChart.FreeformPointLineSeries.Add(CtrlSeries2);
+            _chart.FreeformPointLineSeries.Add(CtrlSeries2);
 
-            CtrlSeries3 = new FreeformPointLineSeries(FChart, SeriesXAxis, SeriesYAxis);
+            CtrlSeries3 = new FreeformPointLineSeries(_chart, SeriesXAxis, SeriesYAxis);
             CtrlSeries3.Tag = this;
             // Only the main line series accepts user interaction. The extensions stay
             // non-interactive so they cannot be picked or dragged.
@@ -69,7 +68,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             CtrlSeries3.Highlight = ElvaRo.WPF.Charting.Highlight.Simple;
             CtrlSeries3.ShowInLegendBox = false;
             CtrlSeries3.IncludeInAutoFit = false;
-            FChart.FreeformPointLineSeries.Add(CtrlSeries3);
+            _chart.FreeformPointLineSeries.Add(CtrlSeries3);
 
             // Create line edges
             ControlPoint cp1 = new ControlPoint();
@@ -96,10 +95,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// this code is also being used during initializing concrete drawing tool after deserializing
         /// </summary>
         /// <param name="chartBase"></param>
-        internal override void Init(TradingChart chartBase)
+        internal override void ConfigureForTrader(TradingChart chartBase)
         {
             // Base initialization runs first because FStack is read just after it.
-            base.Init(chartBase);
+            base.ConfigureForTrader(chartBase);
 
             // The axes must be assigned before InitInstance, because every series is constructed
             // with SeriesXAxis and SeriesYAxis.
@@ -111,7 +110,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         #endregion
 
-        internal override System.Collections.Generic.List<SeriesEventMarker> GetDefaultMarkers()
+        internal override System.Collections.Generic.List<SeriesEventMarker> GenerateMarkers()
         {
             // Default markers are those of the main line series. They are cleared together with
             // that series on removal.
@@ -121,7 +120,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <summary>
         /// Removes drawable object from chart.
         /// </summary>
-        internal override void RemoveFromChartCore()
+        internal override void ResetDrawingTool()
         {
             // Each series is released only once and its field is then set to null, so repeated
             // calls do nothing for series already removed. Markers are cleared before the series
@@ -129,7 +128,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (CtrlSeries3 != null)
             {
                 CtrlSeries3.SeriesEventMarkers.Clear();
-                FChart.FreeformPointLineSeries.Remove(CtrlSeries3);
+                _chart.FreeformPointLineSeries.Remove(CtrlSeries3);
                 CtrlSeries3.Dispose();
                 CtrlSeries3 = null;
             }
@@ -137,7 +136,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (CtrlSeries != null)
             {
                 CtrlSeries.SeriesEventMarkers.Clear();
-                FChart.FreeformPointLineSeries.Remove(CtrlSeries);
+                _chart.FreeformPointLineSeries.Remove(CtrlSeries);
                 CtrlSeries.Dispose();
                 CtrlSeries = null;
             }
@@ -145,23 +144,23 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (CtrlSeries2 != null)
             {
                 CtrlSeries2.SeriesEventMarkers.Clear();
-                FChart.FreeformPointLineSeries.Remove(CtrlSeries2);
+                _chart.FreeformPointLineSeries.Remove(CtrlSeries2);
                 CtrlSeries2.Dispose();
                 CtrlSeries2 = null;
             }
 
             // The base removal runs last, after this tool's own series are gone.
-            base.RemoveFromChartCore();
+            base.ResetDrawingTool();
         }
 
         /// <summary>
         /// Sync view and controlpoint their values.
         /// </summary>
-        internal override void SyncPosAndControlPts()
+        internal override void SetDisplayPoints()
         {
             // Synchronization is queued rather than run immediately, like the property change
             // handlers.
-            EnqueueAction(SyncPosAndControlPtsCore);
+            PerformToolAction(SyncPosAndControlPtsCore);
         }
 
         internal void UpdateRightControlPt(double[] fdata)
@@ -282,7 +281,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         #region --- DependencyProperty Methods---
 
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(TrendLine), new PropertyMetadata(AppearanceSettings.LineSeriesColor, (d, e) =>
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(TrendLine), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, (d, e) =>
         {
             TrendLine _this = (TrendLine)d;
             // Property callbacks can fire before Init has created the series, for example when
@@ -293,7 +292,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // The style change is queued through EnqueueAction instead of being applied inside the
             // callback.
-            _this.EnqueueAction(() =>
+            _this.PerformToolAction(() =>
             {
                 // line color changed
                 ChartRoutines.UpdateLineAndControlPointStyle(_this.CtrlSeries3, _this.LineWidth, (Color)e.NewValue);
@@ -308,7 +307,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (_this.CtrlSeries3 == null || _this.CtrlSeries == null || _this.CtrlSeries2 == null)
                 return;
 
-            _this.EnqueueAction(() =>
+            _this.PerformToolAction(() =>
             {
                 // line width changed
                 ChartRoutines.UpdateLineAndControlPointStyle(_this.CtrlSeries3, (double)e.NewValue, _this.LineColor);
@@ -322,14 +321,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (_this.CtrlSeries3 == null || _this.CtrlSeries == null || _this.CtrlSeries2 == null)
                 return;
 
-            _this.EnqueueAction(() =>
+            _this.PerformToolAction(() =>
             {
                 // extensions changed
                 _this.CtrlSeries.Visible = (bool)e.NewValue;
                 _this.CtrlSeries2.Visible = (bool)e.NewValue;
                 // Toggling extensions resyncs the tool so the extension lines get points for the
                 // current position.
-                _this.SyncPosAndControlPts();
+                _this.SetDisplayPoints();
             });
         }));
         public static readonly DependencyProperty MagneticProperty = DependencyProperty.Register("Magnetic", typeof(bool), typeof(TrendLine), new PropertyMetadata(false, (d, e) =>
@@ -338,9 +337,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (_this.CtrlSeries3 == null || _this.CtrlSeries == null || _this.CtrlSeries2 == null)
                 return;
 
-            _this.EnqueueAction(() =>
+            _this.PerformToolAction(() =>
             {
-                _this.SyncPosAndControlPts();
+                _this.SetDisplayPoints();
             });
         }));
         public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register("LimitYToStackSegment", typeof(bool), typeof(TrendLine), new PropertyMetadata(false, (d, e) =>
@@ -350,7 +349,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (_this.CtrlSeries3 == null || _this.CtrlSeries == null || _this.CtrlSeries2 == null)
                 return;
 
-            _this.EnqueueAction(() =>
+            _this.PerformToolAction(() =>
             {
                 _this.CtrlSeries3.LimitYToStackSegment = (bool)e.NewValue;
                 _this.CtrlSeries.LimitYToStackSegment = (bool)e.NewValue;

@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         void ini()
         {
-            mobjline = new PolygonSeries(mobjchart, xaxisref, yaxisref);
+            mobjline = new PolygonSeries(_chart, xaxisref, yaxisref);
             ((UserInteractiveObjectInt)mobjline).Tag = this;
             mobjline.AllowUserInteraction = false;
             mobjline.Border.Width = (float)this.LineWidth;
@@ -68,13 +68,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             mobjline.ShowInLegendBox = false;
             mobjline.IncludeInAutoFit = false;
             mobjline.LimitYToStackSegment = this.LimitYToStackSegment;
-            mobjchart.PolygonSeries.Add(mobjline);
+            _chart.PolygonSeries.Add(mobjline);
 
-            mobjhighlow = new HighLowSeries(mobjchart, xaxisref, yaxisref);
+            mobjhighlow = new HighLowSeries(_chart, xaxisref, yaxisref);
             ((UserInteractiveObjectInt)mobjhighlow).Tag = this;
             mobjhighlow.ShowInLegendBox = false;
             mobjhighlow.IncludeInAutoFit = false;
-            mobjchart.HighLowSeries.Add(mobjhighlow);
+            _chart.HighLowSeries.Add(mobjhighlow);
 
             ControlPoint objcontrolpoint1 = new ControlPoint();
             objcontrolpoint1.ini(this, mobjhighlow);
@@ -85,9 +85,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint objcontrolpoint3 = new ControlPoint();
             objcontrolpoint3.ini(this, mobjhighlow);
 
-            mobjcontrolpoints.Add(objcontrolpoint1);
-            mobjcontrolpoints.Add(objcontrolpoint2);
-            mobjcontrolpoints.Add(objcontrolpoint3);
+            ControlPoints.Add(objcontrolpoint1);
+            ControlPoints.Add(objcontrolpoint2);
+            ControlPoints.Add(objcontrolpoint3);
 
             // Control points take their look from the current width and color. OnColor and
             // OnLineWidth repeat this call so the points follow later changes.
@@ -98,15 +98,15 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// The axes must be taken from the parent before ini() runs, because both series are built
         /// on xaxisref and yaxisref.
         /// </summary>
-        internal override void ini(TradingChart objchart)
+        internal override void ConfigureForTrader(TradingChart objchart)
         {
-            base.ini(objchart);
+            base.ConfigureForTrader(objchart);
             xaxisref = parentref.xaxisref;
             yaxisref = parentref.GetYAxis(this);
             ini();
         }
 
-        internal override List<SeriesEventMarker> GetEventMarkers()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return mobjhighlow.SeriesEventMarkers;
         }
@@ -115,11 +115,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Markers are cleared before the high-low series is removed, so the control points do not
         /// stay attached to a disposed series.
         /// </summary>
-        internal override void Dispose()
+        internal override void ResetDrawingTool()
         {
             if (this.mobjline != null)
             {
-                this.mobjchart.PolygonSeries.Remove(this.mobjline);
+                this._chart.PolygonSeries.Remove(this.mobjline);
                 this.mobjline.Dispose();
                 this.mobjline = null;
             }
@@ -127,17 +127,17 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (this.mobjhighlow != null)
             {
                 this.mobjhighlow.SeriesEventMarkers.Clear();
-                this.mobjchart.HighLowSeries.Remove(this.mobjhighlow);
+                this._chart.HighLowSeries.Remove(this.mobjhighlow);
                 this.mobjhighlow.Dispose();
                 this.mobjhighlow = null;
             }
 
-            base.Dispose();
+            base.ResetDrawingTool();
         }
 
-        internal override void Redraw()
+        internal override void SetDisplayPoints()
         {
-            ExecuteOnUpdateThread(new Action(redraw));
+            PerformToolAction(new Action(redraw));
         }
 
         /// <summary>
@@ -146,9 +146,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void redraw()
         {
-            var objcontrolpoint1 = mobjcontrolpoints[0];
-            var objcontrolpoint2 = mobjcontrolpoints[1];
-            var objcontrolpoint3 = mobjcontrolpoints[2];
+            var objcontrolpoint1 = ControlPoints[0];
+            var objcontrolpoint2 = ControlPoints[1];
+            var objcontrolpoint3 = ControlPoints[2];
 
             if (mstate == DrawingToolState.None)
             {
@@ -191,9 +191,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal void calccoordstop(double[] objdblprices)
         {
-            var objcontrolpoint1 = mobjcontrolpoints[0];
-            var objcontrolpoint2 = mobjcontrolpoints[1];
-            var objcontrolpoint3 = mobjcontrolpoints[2];
+            var objcontrolpoint1 = ControlPoints[0];
+            var objcontrolpoint2 = ControlPoints[1];
+            var objcontrolpoint3 = ControlPoints[2];
             double dblprice1 = objcontrolpoint1.Y;
             double dblprice2 = objcontrolpoint2.Y;
             double dblprice3 = objcontrolpoint3.Y;
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var obj = (Triangle)d;
             if (obj.mobjline == null) return;
-            obj.ExecuteOnUpdateThread(() => {
+            obj.PerformToolAction(() => {
                 obj.mobjline.Border.Color = (Color)e.NewValue;
                 ChartRoutines.UpdateLineAndControlPointStyle(obj.mobjhighlow, (float)obj.LineWidth, (Color)e.NewValue);
             });
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var obj = (Triangle)d;
             if (obj.mobjline == null) return;
-            obj.ExecuteOnUpdateThread(() => {
+            obj.PerformToolAction(() => {
                 obj.mobjline.Border.Width = (float)((double)e.NewValue);
                 ChartRoutines.UpdateLineAndControlPointStyle(obj.mobjhighlow, (float)((double)e.NewValue), obj.LineColor);
             });
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var obj = (Triangle)d;
             if (obj.mobjline == null) return;
-            obj.ExecuteOnUpdateThread(() => {
+            obj.PerformToolAction(() => {
                 obj.mobjline.Fill.Color = (Color)e.NewValue;
             });
         }
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var obj = (Triangle)d;
             if (obj.mobjline == null) return;
-            obj.ExecuteOnUpdateThread(() => {
+            obj.PerformToolAction(() => {
                 obj.Redraw();
             });
         }
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var obj = (Triangle)d;
             if (obj.mobjline == null) return;
-            obj.ExecuteOnUpdateThread(() => {
+            obj.PerformToolAction(() => {
                 obj.mobjline.LimitYToStackSegment = (bool)e.NewValue;
             });
         }

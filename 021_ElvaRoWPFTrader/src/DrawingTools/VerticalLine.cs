@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         void ini()
         {
-            mobjverticalline = new FreeformPointLineSeries(mobjchart, xaxisref, yaxisref);
+            mobjverticalline = new FreeformPointLineSeries(_chart, xaxisref, yaxisref);
             ((UserInteractiveObjectInt)mobjverticalline).Tag = this;
             mobjverticalline.IncludeInAutoFit = false;
             mobjverticalline.ShowInLegendBox = false;
@@ -53,24 +53,24 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             mobjverticalline.LineStyle.Color = this.LineColor;
             mobjverticalline.LimitYToStackSegment = this.LimitYToStackSegment;
             mobjverticalline.Visible = false;
-            mobjchart.FreeformPointLineSeries.Add(mobjverticalline);
+            _chart.FreeformPointLineSeries.Add(mobjverticalline);
 
             // The cursor line is fully transparent (alpha 0), so only the freeform series is seen.
             // The cursor still takes its width from LineWidth, which gives the drag a hit area as
             // wide as the drawn line.
-            mobjpointcursor = new LineSeriesCursor(mobjchart, xaxisref);
+            mobjpointcursor = new LineSeriesCursor(_chart, xaxisref);
             ((UserInteractiveObjectInt)mobjpointcursor).Tag = this;
             mobjpointcursor.Visible = false;
             mobjpointcursor.LineStyle.Width = LineWidth;
             mobjpointcursor.LineStyle.Color = Color.FromArgb(0, 0, 0, 0);
             mobjpointcursor.Style = CursorStyle.PointTracking;
             mobjpointcursor.DraggedByUser += new MouseEventHandler(On_LinePointDraggedByUser);
-            mobjchart.LineSeriesCursors.Add(mobjpointcursor);
+            _chart.LineSeriesCursors.Add(mobjpointcursor);
         }
 
-        internal override void ini(TradingChart objchart)
+        internal override void ConfigureForTrader(TradingChart objchart)
         {
-            base.ini(objchart);
+            base.ConfigureForTrader(objchart);
             xaxisref = parentref.xaxisref;
             yaxisref = parentref.GetYAxis(this);
             ini();
@@ -79,31 +79,31 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <summary>
         /// This tool has no event markers and returns null, so callers must allow for null.
         /// </summary>
-        internal override List<SeriesEventMarker> GetEventMarkers()
+        internal override List<SeriesEventMarker> GenerateMarkers()
         {
             return null;
         }
 
-        internal override void Dispose()
+        internal override void ResetDrawingTool()
         {
             if (this.mobjverticalline != null)
             {
-                this.mobjchart.FreeformPointLineSeries.Remove(this.mobjverticalline);
+                this._chart.FreeformPointLineSeries.Remove(this.mobjverticalline);
                 this.mobjverticalline.Dispose();
                 this.mobjverticalline = null;
             }
             if (this.mobjpointcursor != null)
             {
-                this.mobjchart.LineSeriesCursors.Remove(this.mobjpointcursor);
+                this._chart.LineSeriesCursors.Remove(this.mobjpointcursor);
                 this.mobjpointcursor.Dispose();
                 this.mobjpointcursor = null;
             }
-            base.Dispose();
+            base.ResetDrawingTool();
         }
 
-        internal override void Redraw()
+        internal override void SetDisplayPoints()
         {
-            ExecuteOnUpdateThread(new Action(redraw));
+            PerformToolAction(new Action(redraw));
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             var obj = (VerticalLine)d;
             // Color goes only to the line. The cursor stays transparent.
             if (obj.mobjverticalline == null || obj.mobjpointcursor == null) return;
-            obj.ExecuteOnUpdateThread(() => {
+            obj.PerformToolAction(() => {
                 obj.mobjverticalline.LineStyle.Color = (Color)e.NewValue;
             });
         }
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var obj = (VerticalLine)d;
             if (obj.mobjverticalline == null || obj.mobjpointcursor == null) return;
-            obj.ExecuteOnUpdateThread(() => {
+            obj.PerformToolAction(() => {
                 obj.mobjverticalline.LineStyle.Width = (double)e.NewValue;
                 // The cursor width follows the line width so the drag area matches what is shown.
                 obj.mobjpointcursor.LineStyle.Width = (double)e.NewValue;
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             var obj = (VerticalLine)d;
             if (obj.mobjverticalline == null || obj.mobjpointcursor == null) return;
-            obj.ExecuteOnUpdateThread(() => {
+            obj.PerformToolAction(() => {
                 obj.mobjverticalline.LimitYToStackSegment = (bool)e.NewValue;
             });
         }

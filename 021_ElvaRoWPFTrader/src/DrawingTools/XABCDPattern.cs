@@ -1,11 +1,8 @@
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.EventMarkers;
-using ElvaRo.WPF.Charting.Pointers;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views;
-using ElvaRo.WPF.Trader.Definitions;
-using ElvaRo.WPF.Trader.Interfaces;
 using ElvaRo.WPF.Trader.Routines;
 using System;
 using System.Collections.Generic;
@@ -38,8 +35,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		{
 			// User defined properties
 
-			LineColor = AppearanceSettings.LineSeriesColor;
-			FillColor = AppearanceSettings.DrawingToolFillColor;
+			LineColor = Definitions.AppearanceSettings.LineSeriesColor;
+			FillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
 		}
 
 		/// <summary>
@@ -49,16 +46,16 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		private void LocalInit()
 		{
 			// Init the main series, which connects the X, A, B, C and D control points
-			fpls = new FreeformPointLineSeries(chart, localAxisX, localAxisY);
+			fpls = new FreeformPointLineSeries(_chart, _axisX, _axisY);
 			fpls.Tag = this;
 			fpls.AllowUserInteraction = false;
 			fpls.ShowInLegendBox = false;
 			fpls.IncludeInAutoFit = false;
-			chart.FreeformPointLineSeries.Add(fpls);
+			_chart.FreeformPointLineSeries.Add(fpls);
 
 
 			// Init XB-series
-			fpls_XB = new FreeformPointLineSeries(chart, localAxisX, localAxisY);
+			fpls_XB = new FreeformPointLineSeries(_chart, _axisX, _axisY);
 			fpls_XB.Tag = this;
 			fpls_XB.LineStyle.Color = LineColor;
 			fpls_XB.LineStyle.Pattern = LinePattern.Dot;
@@ -67,10 +64,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			fpls_XB.ShowInLegendBox = false;
 			fpls_XB.IncludeInAutoFit = false;
 			fpls_XB.Visible = false;
-			chart.FreeformPointLineSeries.Add(fpls_XB);
+			_chart.FreeformPointLineSeries.Add(fpls_XB);
 
 			// Init BC-series
-			fpls_BC = new FreeformPointLineSeries(chart, localAxisX, localAxisY);
+			fpls_BC = new FreeformPointLineSeries(_chart, _axisX, _axisY);
 			fpls_BC.Tag = this;
 			fpls_BC.LineStyle.Color = LineColor;
 			fpls_BC.LineStyle.Pattern = LinePattern.Dot;
@@ -79,10 +76,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			fpls_BC.ShowInLegendBox = false;
 			fpls_BC.IncludeInAutoFit = false;
 			fpls_BC.Visible = false;
-			chart.FreeformPointLineSeries.Add(fpls_BC);
+			_chart.FreeformPointLineSeries.Add(fpls_BC);
 
 			// Init the BCD polygon
-			pgs = new PolygonSeries(chart, localAxisX, localAxisY);
+			pgs = new PolygonSeries(_chart, _axisX, _axisY);
 			pgs.Tag = this;
 			pgs.Border.Width = 0;
 			// A transparent, zero-width border leaves only the fill visible.
@@ -93,10 +90,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			pgs.ShowInLegendBox = false;
 			pgs.IncludeInAutoFit = false;
 			pgs.Visible = false;
-			chart.PolygonSeries.Add(pgs);
+			_chart.PolygonSeries.Add(pgs);
 
 			// Init XAB polygon
-			pgs_XAD = new PolygonSeries(chart, localAxisX, localAxisY);
+			pgs_XAD = new PolygonSeries(_chart, _axisX, _axisY);
 			pgs_XAD.Tag = this;
 			pgs_XAD.Border.Width = 0;
 			pgs_XAD.Border.Color = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
@@ -106,7 +103,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			pgs_XAD.ShowInLegendBox = false;
 			pgs_XAD.IncludeInAutoFit = false;
 			pgs_XAD.Visible = false;
-			chart.PolygonSeries.Add(pgs_XAD);
+			_chart.PolygonSeries.Add(pgs_XAD);
 
 			// Limit
 			fpls.LimitYToStackSegment = fpls_XB.LimitYToStackSegment = fpls_BC.LimitYToStackSegment = pgs.LimitYToStackSegment = pgs_XAD.LimitYToStackSegment = LimitYToStackSegment;
@@ -147,11 +144,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 			// The order of this list defines the indexes 0..4 = X, A, B, C, D that SetLineData,
 			// SetDataMagnetic and HandleVisibilities_Private rely on.
-			this.controlPoints.Add(cptStart);
-			this.controlPoints.Add(cptEnd);
-			this.controlPoints.Add(cpt_B);
-			this.controlPoints.Add(cpt_C);
-			this.controlPoints.Add(cpt_D);
+			this.ControlPoints.Add(cptStart);
+			this.ControlPoints.Add(cptEnd);
+			this.ControlPoints.Add(cpt_B);
+			this.ControlPoints.Add(cpt_C);
+			this.ControlPoints.Add(cpt_D);
 
 			// Inital appearance
 			ChartRoutines.UpdateLineAndControlPointStyle(fpls, LineWidth, LineColor);
@@ -185,9 +182,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		// DrawingTool-specific
 		// *********************************************************
 
-		internal override void Init(TradingChart _chart)
+		internal override void ConfigureForTrader(TradingChart _chart)
 		{
-			base.Init(_chart);
+			base.ConfigureForTrader(_chart);
 			this.localAxisX = this.drawingToolSynchronization.axisX;
 			// Each tool gets its own Y axis but shares the synchronized X axis.
 			this.localAxisY = this.drawingToolSynchronization.CreateAxisY(this);
@@ -195,7 +192,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			LocalInit();
 		}
 
-		internal override List<SeriesEventMarker> GetSeriesEventMarkersSignals()
+		internal override List<SeriesEventMarker> GenerateMarkers()
 		{
 			return fpls.SeriesEventMarkers;
 		}
@@ -204,7 +201,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		/// Labels are detached from fpls before fpls itself is cleared and disposed, since they
 		/// live in its marker list.
 		/// </summary>
-		internal override void RemoveChartNodes()
+		internal override void ResetDrawingTool()
 		{
 			if (this.label_XA != null)
 			{
@@ -235,44 +232,44 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			if (this.fpls != null)
 			{
 				fpls.SeriesEventMarkers.Clear();
-				chart.FreeformPointLineSeries.Remove(this.fpls);
+				_chart.FreeformPointLineSeries.Remove(this.fpls);
 				this.fpls.Dispose();
 				this.fpls = null;
 			}
 			if (this.fpls_XB != null)
 			{
-				chart.FreeformPointLineSeries.Remove(this.fpls_XB);
+				_chart.FreeformPointLineSeries.Remove(this.fpls_XB);
 				this.fpls_XB.Dispose();
 				this.fpls_XB = null;
 			}
 			if (this.fpls_BC != null)
 			{
-				chart.FreeformPointLineSeries.Remove(this.fpls_BC);
+				_chart.FreeformPointLineSeries.Remove(this.fpls_BC);
 				this.fpls_BC.Dispose();
 				this.fpls_BC = null;
 			}
 			if (this.pgs != null)
 			{
-				chart.PolygonSeries.Remove(this.pgs);
+				_chart.PolygonSeries.Remove(this.pgs);
 				this.pgs.Dispose();
 				this.pgs = null;
 			}
 			if (this.pgs_XAD != null)
 			{
-				chart.PolygonSeries.Remove(this.pgs_XAD);
+				_chart.PolygonSeries.Remove(this.pgs_XAD);
 				this.pgs_XAD.Dispose();
 				this.pgs_XAD = null;
 			}
 
 			// The base call runs last, after this tool's own series are gone.
-			base.RemoveChartNodes();
+			base.ResetDrawingTool();
 		}
 
-		internal override void HandleVisibilities()
+		internal override void SetDisplayPoints()
 		{
 			// Visibility and data changes touch chart objects, so they are marshalled to the UI
 			// thread.
-			drawOnUiThread(HandleVisibilities_Private);
+			PerformToolAction(HandleVisibilities_Private);
 		}
 		private void SetLineData(double XValue, double AValue, double BValue, double CValue, double DValue, double XPriceValue, double APriceValue, double BPriceValue, double CPriceValue, double DPriceValue)
 		{
@@ -281,7 +278,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			// to points not yet set.
 			fpls.Points = new SeriesPoint[] { new SeriesPoint(XValue, XPriceValue), new SeriesPoint(AValue, APriceValue) };
 
-			if (controlPoints[2].Visible)
+			if (ControlPoints[2].Visible)
 			{
 				fpls.AddPoints(new SeriesPoint[] { new SeriesPoint(BValue, BPriceValue) }, false);
 				pgs_XAD.Points = new PointDouble2D[] { new PointDouble2D(XValue, XPriceValue), new PointDouble2D(AValue, APriceValue), new PointDouble2D(BValue, BPriceValue) };
@@ -295,7 +292,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				// so the text becomes Infinity or NaN rather than an exception.
 				label_XA.Label.Text = (Math.Abs(BPriceValue - APriceValue) / Math.Abs(APriceValue - XPriceValue)).ToString("f3");
 			}
-			if (controlPoints[3].Visible)
+			if (ControlPoints[3].Visible)
 			{
 				fpls.AddPoints(new SeriesPoint[] { new SeriesPoint(CValue, CPriceValue) }, false);
 
@@ -307,7 +304,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 				// Shows the ratio |C-B| / |B-A|, e.g. A=110, B=104, C=108 gives 4/6 = "0.667".
 				label_XB.Label.Text = (Math.Abs(CPriceValue - BPriceValue) / Math.Abs(BPriceValue - APriceValue)).ToString("f3");
 			}
-			if (controlPoints[4].Visible)
+			if (ControlPoints[4].Visible)
 			{
 				fpls.AddPoints(new SeriesPoint[] { new SeriesPoint(DValue, DPriceValue) }, false);
 				// This dotted helper line runs from X to D.
@@ -331,11 +328,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		internal void SetDataMagnetic(double[] values)
 		{
 			// Update add control points according to magnetic prices.
-			ControlPoint cX = controlPoints[0];
-			ControlPoint cA = controlPoints[1];
-			ControlPoint cB = controlPoints[2];
-			ControlPoint cC = controlPoints[3];
-			ControlPoint cD = controlPoints[4];
+			ControlPoint cX = ControlPoints[0];
+			ControlPoint cA = ControlPoints[1];
+			ControlPoint cB = ControlPoints[2];
+			ControlPoint cC = ControlPoints[3];
+			ControlPoint cD = ControlPoints[4];
 
 			double price_X = cX.Y;
 			double price_A = cA.Y;
@@ -381,7 +378,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		// User-defined properties
 		// *********************************************************
 
-		public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(System.Windows.Media.Color), typeof(XABCDPattern), new PropertyMetadata(AppearanceSettings.LineSeriesColor, OnLineColorPropertyChanged));
+		public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(System.Windows.Media.Color), typeof(XABCDPattern), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, OnLineColorPropertyChanged));
 		private static void OnLineColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			XABCDPattern obj = (XABCDPattern)d;
@@ -391,7 +388,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				return;
 			}
-			obj.drawOnUiThread(delegate
+			obj.PerformToolAction(delegate
 			{
 				ChartRoutines.UpdateLineAndControlPointStyle(obj.fpls, obj.LineWidth, (System.Windows.Media.Color)e.NewValue);
 				// Helper lines keep a fixed width of 1 and only follow the color.
@@ -415,7 +412,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				return;
 			}
-			obj.drawOnUiThread(delegate
+			obj.PerformToolAction(delegate
 			{
 				// Only the main line follows LineWidth. The dotted helpers stay at width 1.
 				ChartRoutines.UpdateLineAndControlPointStyle(obj.fpls, (double)e.NewValue, obj.LineColor);
@@ -430,7 +427,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		}
 
 
-		public static readonly DependencyProperty FillColorProperty = DependencyProperty.Register("FillColor", typeof(System.Windows.Media.Color), typeof(XABCDPattern), new PropertyMetadata(AppearanceSettings.DrawingToolFillColor, OnFillColorPropertyChanged));
+		public static readonly DependencyProperty FillColorProperty = DependencyProperty.Register("FillColor", typeof(System.Windows.Media.Color), typeof(XABCDPattern), new PropertyMetadata(Definitions.AppearanceSettings.DrawingToolFillColor, OnFillColorPropertyChanged));
 		private static void OnFillColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			XABCDPattern obj = (XABCDPattern)d;
@@ -438,7 +435,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				return;
 			}
-			obj.drawOnUiThread(delegate
+			obj.PerformToolAction(delegate
 			{
 				obj.pgs.Fill.Color = (System.Windows.Media.Color)e.NewValue;
 				obj.pgs_XAD.Fill.Color = (System.Windows.Media.Color)e.NewValue;
@@ -452,7 +449,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 		}
 
 
-		public static readonly DependencyProperty LabelColorProperty = DependencyProperty.Register("LabelColor", typeof(System.Windows.Media.Color), typeof(XABCDPattern), new PropertyMetadata(AppearanceSettings.AxisLabelsColor, OnLabelColorPropertyChanged));
+		public static readonly DependencyProperty LabelColorProperty = DependencyProperty.Register("LabelColor", typeof(System.Windows.Media.Color), typeof(XABCDPattern), new PropertyMetadata(Definitions.AppearanceSettings.AxisLabelsColor, OnLabelColorPropertyChanged));
 		private static void OnLabelColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			XABCDPattern obj = (XABCDPattern)d;
@@ -460,7 +457,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				return;
 			}
-			obj.drawOnUiThread(delegate
+			obj.PerformToolAction(delegate
 			{
 				obj.label_XA.Label.Color = (System.Windows.Media.Color)e.NewValue;
 				obj.label_XB.Label.Color = (System.Windows.Media.Color)e.NewValue;
@@ -490,7 +487,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				return;
 			}
-			obj.drawOnUiThread(delegate
+			obj.PerformToolAction(delegate
 			{
 				obj.label_XA.Label.Visible = (bool)e.NewValue;
 				obj.label_XB.Label.Visible = (bool)e.NewValue;
@@ -515,7 +512,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				return;
 			}
-			obj.drawOnUiThread(delegate
+			obj.PerformToolAction(delegate
 			{
 				// Switching magnetic mode redraws through the same visibility pass, which decides
 				// whether unsnapped data is written.
@@ -539,7 +536,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			{
 				return;
 			}
-			obj.drawOnUiThread(delegate
+			obj.PerformToolAction(delegate
 			{
 				obj.fpls.LimitYToStackSegment = obj.fpls_XB.LimitYToStackSegment = obj.fpls_BC.LimitYToStackSegment = obj.pgs.LimitYToStackSegment = obj.pgs_XAD.LimitYToStackSegment = (bool)e.NewValue;
 			});
@@ -554,11 +551,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 		private void HandleVisibilities_Private()
 		{
-			ControlPoint cX = controlPoints[0];
-			ControlPoint cA = controlPoints[1];
-			ControlPoint cB = controlPoints[2];
-			ControlPoint cC = controlPoints[3];
-			ControlPoint cD = controlPoints[4];
+			ControlPoint cX = ControlPoints[0];
+			ControlPoint cA = ControlPoints[1];
+			ControlPoint cB = ControlPoints[2];
+			ControlPoint cC = ControlPoints[3];
+			ControlPoint cD = ControlPoints[4];
 
 			// Each draw state shows one more control point than the points already placed, so the
 			// next point follows the cursor. Helpers and labels only turn visible and are never

@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.Trader.Routines
     /// <summary>
     /// Stateless helpers; every member is static.
     /// </summary>
-    public class ChartRoutines
+    public static class ChartRoutines
     {
         /// <summary>
         /// This method disposes all items in the list and clears the list.
@@ -100,8 +100,8 @@ namespace ElvaRo.WPF.Trader.Routines
             series.PointStyle.Width = (float)pointSize;
             series.PointStyle.Height = (float)pointSize;
             // The point fill keeps the line's RGB but takes its alpha from
-            // Definitions.pointLineTransparency.
-            series.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(Definitions.pointLineTransparency, lineColor.R, lineColor.G, lineColor.B);
+            // Definitions.defaultAlpha.
+            series.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, lineColor.R, lineColor.G, lineColor.B);
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Trader.Routines
                 {
                     em.Symbol.Width = (float)pointSize;
                     em.Symbol.Height = (float)pointSize;
-                    em.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.pointLineTransparency, lineColor.R, lineColor.G, lineColor.B);
+                    em.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, lineColor.R, lineColor.G, lineColor.B);
                     em.Symbol.BorderColor = Color.FromArgb(250, 0, 0, 0);
                 }
             }
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Trader.Routines
         /// </summary>
         /// <param name="value">value to be converted.</param>
         /// <returns>Returns converted string.</returns>
-        public static string ToKMB(double value)
+        public static string ToKMB(this double value)
         {
             // Each ',' right before the decimal point divides by 1000, and the invariant culture
             // always writes '.' as the separator. 1234567 gives 1.23M, 1500 gives 1.50K, 999.5

@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Trader.SpecialCharts
         internal void InitObject(TradingChart tradingChart)
         {
             this.tradingChart = tradingChart;
-            this.viewXY = tradingChart.viewXY;
+            this.viewXY = tradingChart.ViewXY1;
             this.InitIntensityGridSeries();
         }
 

@@ -5,12 +5,9 @@ using System.Windows;
 using System.Windows.Media;
 
 // Definitions namespace is used to access Controls namespace
-using ElvaRo.WPF.Trader.Definitions;
 
 // Controls namespace
-using ElvaRo.WPF.Trader.Controls;
 
-using ElvaRo.WPF.Trader._Internal;
 using ElvaRo.WPF.Trader.Routines;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Axes;
@@ -20,7 +17,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// AccumulationDistributionIndicator class
     /// </summary>
-    public class AccumulationDistribution : SegmentIndicator, IHeightLimitIndicator
+    public class AccumulationDistribution : SegmentIndicator
     {
         //
         // Member variables
@@ -33,7 +30,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// bar 1.
         /// </summary>
         internal AxisX m_zMasterAxisX = null;
-        internal HeightLimitLabels m_heightLimitLabels = null;
+        internal ValueLabelLine m_heightLimitLabels = null;
         internal int m_currentDataBaseIndexOffset = 0;
 
         // Constant(s)
@@ -64,32 +61,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series uses the segment's master X axis, so Construct must run only after
             // AttachToStackSegment has copied that axis.
-            m_mySeries = new PointLineSeries(m_modifierChart, m_zMasterAxisX, m_zValueAxis);
+            m_mySeries = new PointLineSeries(OwnerView, m_zMasterAxisX, yAxisSeg);
             m_mySeries.LineStyle.Width = this.LineWidth;
             m_mySeries.Title.Text = this.Title;
             m_mySeries.Tag = this;
-            m_modifierChart.PointLineSeries.Add(m_mySeries);
+            OwnerView.PointLineSeries.Add(m_mySeries);
             ((SeriesBaseXY)m_mySeries).LimitYToStackSegment = this.LimitYToStackSegment;
 
             // Update Point & line style
             Routines.ChartRoutines.UpdateLineAndPointStyle(m_mySeries, this.LineWidth, this.LineColor);
 
             // Apply the title properties to Y axis
-            m_zValueAxis.Title.Text = this.Title;
+            yAxisSeg.Title.Text = this.Title;
 
             // Label format is set by ValueAxis_RangeChanged instead of the axis itself.
-            m_zValueAxis.AutoFormatLabels = false;
-            ((AxisBase)m_zValueAxis).RangeChanged += ValueAxis_RangeChanged;
+            yAxisSeg.AutoFormatLabels = false;
+            ((AxisBase)yAxisSeg).RangeChanged += ValueAxis_RangeChanged;
 
             // Apply properties
-            m_heightLimitLabels = new HeightLimitLabels(m_stackSegment, m_zMasterAxisX, m_zValueAxis);
+            m_heightLimitLabels = new ValueLabelLine(OwnerChart, m_zMasterAxisX, yAxisSeg);
             // The labels repeat the line's color and clipping, so the property callbacks must
             // update both the series and the labels.
-            m_heightLimitLabels.SetLineColor(this.LineColor);
-            m_heightLimitLabels.SetLimitYToStackSegment(this.LimitYToStackSegment);
+            m_heightLimitLabels.SetValueLabelStyle(this.LineColor);
+            m_heightLimitLabels.SetHidden(this.LimitYToStackSegment);
             // Registering with the segment lets it use the last value in its height calculations.
             // DisposeObjects disposes these labels.
-            m_stackSegment.m_heightLimitLabels.Add(m_heightLimitLabels);
+            OwnerChart.volumeGridLines.Add(m_heightLimitLabels);
 
             // Set last so the indicator counts as constructed only once every object exists.
             m_isConstructed = true;
@@ -98,12 +95,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         #region AttachToStackSegment
-        internal override void AttachToStackSegment(TradingChart zStackSegment)
+        internal override void CompleteWithChart(TradingChart zStackSegment)
         {
             // The base call must come first: it sets m_stackSegment, which the next line and
             // Construct read.
-            base.AttachToStackSegment(zStackSegment);
-            m_zMasterAxisX = m_stackSegment.m_zMasterAxisX;
+            base.CompleteWithChart(zStackSegment);
+            m_zMasterAxisX = OwnerChart.xAxisMain;
             Construct();
         }
         #endregion AttachToStackSegment
@@ -114,18 +111,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Undoes Construct: unhooks the range handler, removes the series from the chart, then
         /// disposes the labels before the base cleanup.
         /// </summary>
-        internal override void DisposeObjects()
+        internal override void OnRemove()
         {
-            ((AxisBase)m_zValueAxis).RangeChanged -= ValueAxis_RangeChanged;
+            ((AxisBase)yAxisSeg).RangeChanged -= ValueAxis_RangeChanged;
             if (m_mySeries != null)
             {
-                m_modifierChart.PointLineSeries.Remove(m_mySeries);
+                OwnerView.PointLineSeries.Remove(m_mySeries);
                 m_mySeries.Dispose();
             }
             // No null check here, so this assumes Construct has run.
-            m_heightLimitLabels.Dispose();
+            m_heightLimitLabels.Close();
             // Call base class method
-            base.DisposeObjects();
+            base.OnRemove();
         }
         #endregion DisposeObjects
 
@@ -146,7 +143,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Returns the offset found by the last CalculateOutputData, which is 0 when that
         /// calculation gave null.
         /// </summary>
-        internal override int GetDataIndexOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return m_currentDataBaseIndexOffset;
         }
@@ -176,7 +173,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void ValueAxis_RangeChanged(object sender, RangeChangedEventArgs e)
         {
             // Create a custom format
-            string customFormat = Routines.ChartRoutines.GetCustomNumberFormat(e.Axis);
+            string customFormat = Routines.ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
 
             // Axis labels need to be changed? (optimized)
             if (e.Axis.GetLabelsFormat() != customFormat)
@@ -209,32 +206,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // is measured against this count even when another source supplies prices1.
             int priceDataSize = prices1.Length;
             // Reset on every run so an offset from an earlier input indicator is not kept.
-            m_overrideIndexOffset = 0;
+            indicatorOffset = 0;
             double[] output = null;
             // Input source priority: an input indicator wins over an OHLC field, and the passed-in
             // prices are the fallback.
-            if (m_inputIndicator != null)
+            if (_source != null)
             {
-                Double[][] inputIndicatorOutput = m_inputIndicator.GetIndicatorValues();
+                Double[][] inputIndicatorOutput = _source.GetIndicatorValues();
                 // Check if the output index is with a valid range
-                if (m_outputIndicatorIndex < 0 || (m_outputIndicatorIndex + 1) > inputIndicatorOutput.Length)
+                if (_seriesIndex < 0 || (_seriesIndex + 1) > inputIndicatorOutput.Length)
                 {
                     // An out-of-range output index is permanently reset to the first output, not
                     // just for this run.
-                    m_outputIndicatorIndex = 0;
+                    _seriesIndex = 0;
                 }
                 // Get the selected data in the input indicator
-                prices1 = inputIndicatorOutput[m_outputIndicatorIndex];
+                prices1 = inputIndicatorOutput[_seriesIndex];
                 // Inherit the input indicator's own shift so this output is positioned under the
                 // same bars.
-                m_overrideIndexOffset = m_inputIndicator.m_overrideIndexOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
                 // prices is through OhlcSeriesInt
                 if (m_inputOhlcField.HasValue)
                 {
                     // get same data after info update   
-                    OhlcData[] cData = m_stackSegment.GetCurrentData();
+                    OhlcData[] cData = OwnerChart.GetCurrentData();
                     // An unlisted field leaves prices1 as the passed-in prices.
                     switch (m_inputOhlcField.Value)
                     {
@@ -299,25 +296,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 for (int i = 0; i < yArray.Length; i++)
                 {
                     // Example: x 0, base offset 2, override offset 3 puts the point at 5.
-                    adjustedXArray[i] = xArray[i] + m_currentDataBaseIndexOffset + m_overrideIndexOffset;
+                    adjustedXArray[i] = xArray[i] + m_currentDataBaseIndexOffset + indicatorOffset;
                 }
 
                 // Update the indicator
                 m_mySeries.AddPoints(adjustedXArray, yArray, false);
                 // Save last point value for stack segments and their height calculations.
-                m_heightLimitLabels.SetLastValue(yArray[yArray.Length - 1]);
+                m_heightLimitLabels.SetValue(yArray[yArray.Length - 1]);
             }
             else
             {
                 // Without data the label gets Double.MaxValue in place of a real last value.
-                m_heightLimitLabels.SetLastValue(Double.MaxValue);
+                m_heightLimitLabels.SetValue(Double.MaxValue);
             }
             //update depending sinks
-            foreach (Indicator indi in m_stackSegment.Indicators)
+            foreach (Indicator indi in OwnerChart.Indicators)
             {
                 // Runs only after the series holds the new points, so dependants see current
                 // values.
-                indi.AddDependingSinkWork(this);
+                indi.SignalDataChange(this);
             }
             // Signals completion only after the series, the labels and the dependants have been
             // updated.
@@ -327,10 +324,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         #region ApplyValueLabelType
-        internal override void ApplyValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
             // Only the labels show the value, so the label type is passed to them alone.
-            m_heightLimitLabels.SetValueLabelType(valueLabelType);
+            m_heightLimitLabels.ConfigValueLabelType(valueLabelType);
         }
         #endregion ApplyValueLabelType
 
@@ -367,12 +364,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Trigger update
-            zObject.InvokeChartUpdate(new Action(() =>
+            zObject.Begin_InternalChange(new Action(() =>
             {
                 // Apply the new value
                 Routines.ChartRoutines.UpdateLineAndPointStyle(zObject.m_mySeries, zObject.LineWidth, (Color)e.NewValue);
                 // Labels follow the line color so the last-value label matches the line.
-                zObject.m_heightLimitLabels.SetLineColor((Color)e.NewValue);
+                zObject.m_heightLimitLabels.SetValueLabelStyle((Color)e.NewValue);
                 // Trigger update
                 zObject.Update(IndicatorUpdateFlags.Appearance);
 
@@ -414,7 +411,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Trigger update
-            zObject.InvokeChartUpdate(new Action(() =>
+            zObject.Begin_InternalChange(new Action(() =>
             {
                 // Apply the new value
                 ChartRoutines.UpdateLineAndPointStyle(zObject.m_mySeries, (double)e.NewValue, zObject.LineColor);
@@ -459,12 +456,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Trigger update
-            zObject.InvokeChartUpdate(new Action(() =>
+            zObject.Begin_InternalChange(new Action(() =>
             {
                 // Apply the new value
                 ((SeriesBaseXY)zObject.m_mySeries).LimitYToStackSegment = (bool)e.NewValue;
                 // Labels are clipped the same way as the line.
-                zObject.m_heightLimitLabels.SetLimitYToStackSegment((bool)e.NewValue);
+                zObject.m_heightLimitLabels.SetHidden((bool)e.NewValue);
                 // Trigger update
                 zObject.Update(IndicatorUpdateFlags.Appearance);
 

@@ -5,12 +5,9 @@ using System.Windows;
 using System.Windows.Media;
 
 // Definitions namespace is used to access Controls namespace
-using ElvaRo.WPF.Trader.Definitions;
 
 // Controls namespace
-using ElvaRo.WPF.Trader.Controls;
 
-using ElvaRo.WPF.Trader._Internal;
 using ElvaRo.WPF.Trader.Routines;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Axes;
@@ -21,7 +18,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Accumulative swing index drawn as one line. It also owns a SwingIndex indicator in the same
     /// segment, which ShowSwingIndex can hide or show.
     /// </summary>
-    public class AccumulativeSwingIndex : SegmentIndicator, IHeightLimitIndicator
+    public class AccumulativeSwingIndex : SegmentIndicator
     {
         //
         // Member variables
@@ -35,7 +32,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Registered with the segment in Construct and disposed in DisposeObjects.
         /// </summary>
-        internal HeightLimitLabels m_heightLimitLabels = null;
+        internal ValueLabelLine m_heightLimitLabels = null;
         /// <summary>
         /// Created in Construct and added to the segment's indicators. DisposeObjects removes and
         /// disposes it through the segment.
@@ -76,30 +73,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void Construct()
         {
             // Needs m_zMasterAxisX, which is only set by AttachToStackSegment.
-            m_mySeries = new PointLineSeries(m_modifierChart, m_zMasterAxisX, m_zValueAxis);
+            m_mySeries = new PointLineSeries(OwnerView, m_zMasterAxisX, yAxisSeg);
             m_mySeries.LineStyle.Width = this.LineWidth;
             m_mySeries.Title.Text = this.Title;
             m_mySeries.Tag = this;
-            m_modifierChart.PointLineSeries.Add(m_mySeries);
+            OwnerView.PointLineSeries.Add(m_mySeries);
             ((SeriesBaseXY)m_mySeries).LimitYToStackSegment = this.LimitYToStackSegment;
 
             // Update Point & line style
             Routines.ChartRoutines.UpdateLineAndPointStyle(m_mySeries, this.LineWidth, this.LineColor);
 
             // Apply the title properties to Y axis
-            m_zValueAxis.Title.Text = this.Title;
+            yAxisSeg.Title.Text = this.Title;
 
             // The swing index gets its own entry in the segment's indicator list. Unlike the A/D
             // indicator, this one does not hook the value axis range event.
             m_swingIndexIndicator = new SwingIndex();
-            m_stackSegment.Indicators.Add(m_swingIndexIndicator);
+            OwnerChart.Indicators.Add(m_swingIndexIndicator);
 
             // Apply properties
-            m_heightLimitLabels = new HeightLimitLabels(m_stackSegment, m_zMasterAxisX, m_zValueAxis);
-            m_heightLimitLabels.SetLineColor(this.LineColor);
-            m_heightLimitLabels.SetLimitYToStackSegment(this.LimitYToStackSegment);
+            m_heightLimitLabels = new ValueLabelLine(OwnerChart, m_zMasterAxisX, yAxisSeg);
+            m_heightLimitLabels.SetValueLabelStyle(this.LineColor);
+            m_heightLimitLabels.SetHidden(this.LimitYToStackSegment);
             // The segment reads the last value from these labels for its height calculations.
-            m_stackSegment.m_heightLimitLabels.Add(m_heightLimitLabels);
+            OwnerChart.volumeGridLines.Add(m_heightLimitLabels);
 
             // Set last, after the swing index and the labels exist.
             m_isConstructed = true;
@@ -108,11 +105,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         #region AttachToStackSegment
-        internal override void AttachToStackSegment(TradingChart zStackSegment)
+        internal override void CompleteWithChart(TradingChart zStackSegment)
         {
             // The base call must come first: it sets m_stackSegment, which Construct uses.
-            base.AttachToStackSegment(zStackSegment);
-            m_zMasterAxisX = m_stackSegment.m_zMasterAxisX;
+            base.CompleteWithChart(zStackSegment);
+            m_zMasterAxisX = OwnerChart.xAxisMain;
             // Construct runs on every attach.
             Construct();
         }
@@ -123,23 +120,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Both the owned series and the owned swing index are released before the base cleanup.
         /// </summary>
-        internal override void DisposeObjects()
+        internal override void OnRemove()
         {
             if (m_mySeries != null)
             {
-                m_modifierChart.PointLineSeries.Remove(m_mySeries);
+                OwnerView.PointLineSeries.Remove(m_mySeries);
                 m_mySeries.Dispose();
             }
             // The segment removes and disposes the swing index, keeping its indicator list in
             // step.
             if (m_swingIndexIndicator != null)
             {
-                m_stackSegment.RemoveAndDisposeIndicator(m_swingIndexIndicator);
+                OwnerChart.RemoveAndDisposeIndicator(m_swingIndexIndicator);
             }
             // No null check here, so this assumes Construct has run.
-            m_heightLimitLabels.Dispose();
+            m_heightLimitLabels.Close();
             // Call base class method
-            base.DisposeObjects();
+            base.OnRemove();
         }
         #endregion DisposeObjects
 
@@ -156,7 +153,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         #region GetDataIndexOffset
-        internal override int GetDataIndexOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             // 0 when the last calculation gave no output.
             return m_currentDataBaseIndexOffset;
@@ -194,30 +191,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Measured on the close array that was passed in, even if prices1 is replaced below.
             int priceDataSize = prices1.Length;
             // Cleared every run so an old input indicator's shift is not kept.
-            m_overrideIndexOffset = 0;
+            indicatorOffset = 0;
             double[] output = null;
             // An input indicator takes priority over an OHLC field. Only the close input is
             // replaced; open, high and low stay as passed.
-            if (m_inputIndicator != null)
+            if (_source != null)
             {
-                Double[][] inputIndicatorOutput = m_inputIndicator.GetIndicatorValues();
+                Double[][] inputIndicatorOutput = _source.GetIndicatorValues();
                 // Check if the output index is with a valid range
-                if (m_outputIndicatorIndex < 0 || (m_outputIndicatorIndex + 1) > inputIndicatorOutput.Length)
+                if (_seriesIndex < 0 || (_seriesIndex + 1) > inputIndicatorOutput.Length)
                 {
                     // A bad output index is permanently reset to the first output.
-                    m_outputIndicatorIndex = 0;
+                    _seriesIndex = 0;
                 }
                 // Get the selected data in the input indicator
-                prices1 = inputIndicatorOutput[m_outputIndicatorIndex];
+                prices1 = inputIndicatorOutput[_seriesIndex];
                 // Inherit the input's shift so the output lines up with the same bars.
-                m_overrideIndexOffset = m_inputIndicator.m_overrideIndexOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
                 // prices is through OhlcSeriesInt
                 if (m_inputOhlcField.HasValue)
                 {
                     // get same data after info update   
-                    OhlcData[] cData = m_stackSegment.GetCurrentData();
+                    OhlcData[] cData = OwnerChart.GetCurrentData();
                     // An unlisted field keeps the passed-in close values.
                     switch (m_inputOhlcField.Value)
                     {
@@ -280,24 +277,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 for (int i = 0; i < yArray.Length; i++)
                 {
                     // Example: x 10, base offset 1, override offset 0 puts the point at 11.
-                    adjustedXArray[i] = xArray[i] + m_currentDataBaseIndexOffset + m_overrideIndexOffset;
+                    adjustedXArray[i] = xArray[i] + m_currentDataBaseIndexOffset + indicatorOffset;
                 }
 
                 // Update the indicator
                 m_mySeries.AddPoints(adjustedXArray, yArray, false);
                 // Save last point value for stack segments and their height calculations.
-                m_heightLimitLabels.SetLastValue(yArray[yArray.Length - 1]);
+                m_heightLimitLabels.SetValue(yArray[yArray.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is stored in place of a real last value when there is no data.
-                m_heightLimitLabels.SetLastValue(Double.MaxValue);
+                m_heightLimitLabels.SetValue(Double.MaxValue);
             }
             //update depending sinks
-            foreach (Indicator indi in m_stackSegment.Indicators)
+            foreach (Indicator indi in OwnerChart.Indicators)
             {
                 // Dependants are queued only after the series has its new points.
-                indi.AddDependingSinkWork(this);
+                indi.SignalDataChange(this);
             }
             // Signals completion after the series, the labels and the dependants are updated.
             OnIndicatorUpdateComplete();
@@ -306,10 +303,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         #region ApplyValueLabelType
-        internal override void ApplyValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
             // Only the labels show the value.
-            m_heightLimitLabels.SetValueLabelType(valueLabelType);
+            m_heightLimitLabels.ConfigValueLabelType(valueLabelType);
         }
         #endregion ApplyValueLabelType
 
@@ -347,7 +344,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Trigger update
-            zObject.InvokeChartUpdate(new Action(() =>
+            zObject.Begin_InternalChange(new Action(() =>
             {
                 // Trigger update
                 zObject.Update(IndicatorUpdateFlags.Data);
@@ -388,12 +385,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Trigger update
-            zObject.InvokeChartUpdate(new Action(() =>
+            zObject.Begin_InternalChange(new Action(() =>
             {
                 // Apply the new value
                 Routines.ChartRoutines.UpdateLineAndPointStyle(zObject.m_mySeries, zObject.LineWidth, (Color)e.NewValue);
                 // Labels follow the line color.
-                zObject.m_heightLimitLabels.SetLineColor((Color)e.NewValue);
+                zObject.m_heightLimitLabels.SetValueLabelStyle((Color)e.NewValue);
                 // Trigger update
                 zObject.Update(IndicatorUpdateFlags.Appearance);
 
@@ -435,7 +432,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Trigger update
-            zObject.InvokeChartUpdate(new Action(() =>
+            zObject.Begin_InternalChange(new Action(() =>
             {
                 // Apply the new value
                 ChartRoutines.UpdateLineAndPointStyle(zObject.m_mySeries, (double)e.NewValue, zObject.LineColor);
@@ -482,7 +479,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Trigger update
-            zObject.InvokeChartUpdate(new Action(() =>
+            zObject.Begin_InternalChange(new Action(() =>
             {
                 // Apply the new value
                 if ((bool)e.NewValue)
@@ -546,12 +543,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Trigger update
-            zObject.InvokeChartUpdate(new Action(() =>
+            zObject.Begin_InternalChange(new Action(() =>
             {
                 // Apply the new value
                 ((SeriesBaseXY)zObject.m_mySeries).LimitYToStackSegment = (bool)e.NewValue;
                 // Labels are clipped the same way as the line.
-                zObject.m_heightLimitLabels.SetLimitYToStackSegment((bool)e.NewValue);
+                zObject.m_heightLimitLabels.SetHidden((bool)e.NewValue);
                 // Trigger update
                 zObject.Update(IndicatorUpdateFlags.Appearance);
 

@@ -22,8 +22,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries aroonUp;
         internal PointLineSeries aroonDown;
         internal AxisX axisX;
-        internal ZeroLineSeries aroonUpZeroLineSeries;
-        internal ZeroLineSeries aroonDownZeroLineSeries;
+        internal ValueLabelLine aroonUpZeroLineSeries;
+        internal ValueLabelLine aroonDownZeroLineSeries;
         /// <summary>
         /// Number of leading input samples with no Aroon output, derived as input count minus
         /// output length. Example: 100 input values and 76 outputs give an offset of 24.
@@ -49,17 +49,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void CreateRendering()
         {
-            aroonUp = new PointLineSeries(viewXY, axisX, axisY);
+            aroonUp = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             aroonUp.LineStyle.Width = LineWidth;
             aroonUp.Title.Text = "Aroon Up";
             aroonUp.Tag = this;
-            viewXY.PointLineSeries.Add(aroonUp);
+            OwnerView.PointLineSeries.Add(aroonUp);
 
-            aroonDown = new PointLineSeries(viewXY, axisX, axisY);
+            aroonDown = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             aroonDown.LineStyle.Width = LineWidth;
             aroonDown.Title.Text = "Aroon Down";
             aroonDown.Tag = this;
-            viewXY.PointLineSeries.Add(aroonDown);
+            OwnerView.PointLineSeries.Add(aroonDown);
 
             // The clipping flag is copied from the dependency property here because changes made
             // before this point return early from the callback and would otherwise be lost.
@@ -69,53 +69,53 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Aroon Up and Down are percentages, so the segment axis is fixed to 0..100 instead of
             // following the data.
-            axisY.SetRange(0, 100);
-            axisY.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
-            aroonUpZeroLineSeries = new ZeroLineSeries(ownerChart, axisX, axisY);
-            aroonUpZeroLineSeries.Update(AroonUpLineColor);
-            aroonUpZeroLineSeries.Update(LimitYToStackSegment);
-            ownerChart.zeroLineSeries.Add(aroonUpZeroLineSeries);
+            aroonUpZeroLineSeries = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            aroonUpZeroLineSeries.SetValueLabelStyle(AroonUpLineColor);
+            aroonUpZeroLineSeries.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(aroonUpZeroLineSeries);
 
-            aroonDownZeroLineSeries = new ZeroLineSeries(ownerChart, axisX, axisY);
-            aroonDownZeroLineSeries.Update(AroonDownLineColor);
-            aroonDownZeroLineSeries.Update(LimitYToStackSegment);
-            ownerChart.zeroLineSeries.Add(aroonDownZeroLineSeries);
+            aroonDownZeroLineSeries = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            aroonDownZeroLineSeries.SetValueLabelStyle(AroonDownLineColor);
+            aroonDownZeroLineSeries.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(aroonDownZeroLineSeries);
 
             // Marks the indicator as drawable; set last so nothing renders while the series are
             // half built.
             hasRenderingReady = true;
         }
 
-        internal override void OnAddToChart(TradingChart owner)
+        internal override void CompleteWithChart(TradingChart owner)
         {
-            base.OnAddToChart(owner);
+            base.CompleteWithChart(owner);
 
             // axisX must be taken before CreateRendering, which passes it to every new series.
-            axisX = ownerChart.AxisX;
+            axisX = OwnerChart.xAxisMain;
 
             CreateRendering();
         }
 
-        internal override void OnRemoveFromChart()
+        internal override void OnRemove()
         {
             // Each series is removed from the view before being disposed so the chart never holds
             // a disposed series.
-            viewXY.PointLineSeries.Remove(aroonUp);
+            OwnerView.PointLineSeries.Remove(aroonUp);
             aroonUp.Dispose();
 
-            viewXY.PointLineSeries.Remove(aroonDown);
+            OwnerView.PointLineSeries.Remove(aroonDown);
             aroonDown.Dispose();
 
             // The marker series are only cleared here, not removed from ownerChart.zeroLineSeries.
-            aroonUpZeroLineSeries.Clear();
-            aroonDownZeroLineSeries.Clear();
+            aroonUpZeroLineSeries.Close();
+            aroonDownZeroLineSeries.Close();
 
             // Base cleanup runs last because the removals above still use viewXY and ownerChart.
-            base.OnRemoveFromChart();
+            base.OnRemove();
         }
 
-        internal override string GetTitle(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             if (series == aroonUp)
             {
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return Title;
         }
 
-        internal override int GetIvOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return indexOffset;
         }
@@ -156,29 +156,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Reset every run; only a dependency on another indicator carries that indicator's own
             // shift forward.
-            timePeriodsOffset = 0;
+            indicatorOffset = 0;
 
-            if (dependingOnIndicator != null)
+            if (_source != null)
             {
-                double[][] tempValues = dependingOnIndicator.GetIndicatorValues();
+                double[][] tempValues = _source.GetIndicatorValues();
 
                 // An out-of-range output index is reset to 0, so a source indicator with fewer
                 // outputs still supplies its first series instead of throwing.
-                if (dependingOnIndicatorOutputIndex < 0 || dependingOnIndicatorOutputIndex + 1 > tempValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > tempValues.Length)
                 {
-                    dependingOnIndicatorOutputIndex = 0;
+                    _seriesIndex = 0;
                 }
 
-                values = tempValues[dependingOnIndicatorOutputIndex];
+                values = tempValues[_seriesIndex];
                 // Inherits the source indicator's time shift so this output lines up with the bars
                 // the source values belong to.
-                timePeriodsOffset = dependingOnIndicator.timePeriodsOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
             {
                 if (dataSerieIndex != null)
                 {
-                    OhlcData[] data = ownerChart.GetCurrentData();
+                    OhlcData[] data = OwnerChart.GetCurrentData();
 
                     if (dataSerieIndex != null)
                     {
@@ -242,37 +242,37 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Shifts each point right by the warm-up length plus any inherited shift.
                     // Example: xValues[0] = 0, indexOffset 24, timePeriodsOffset 0 gives X = 24.
-                    aroonUpXValues[i] = xValues[i] + indexOffset + timePeriodsOffset;
+                    aroonUpXValues[i] = xValues[i] + indexOffset + indicatorOffset;
                 }
 
                 aroonUp.AddPoints(aroonUpXValues, aroonUpYValues, false);
                 // Down reuses Up's X positions, so both outputs must be the same length.
                 aroonDown.AddPoints(aroonUpXValues, aroonDownYValues, false);
                 // A non-null but empty output array would make this index -1 and throw.
-                aroonUpZeroLineSeries.Update(aroonUpYValues[aroonUpYValues.Length - 1]);
-                aroonDownZeroLineSeries.Update(aroonDownYValues[aroonDownYValues.Length - 1]);
+                aroonUpZeroLineSeries.SetValue(aroonUpYValues[aroonUpYValues.Length - 1]);
+                aroonDownZeroLineSeries.SetValue(aroonDownYValues[aroonDownYValues.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is passed when there is no data, in place of a real last value.
-                aroonUpZeroLineSeries.Update(Double.MaxValue);
-                aroonDownZeroLineSeries.Update(Double.MaxValue);
+                aroonUpZeroLineSeries.SetValue(Double.MaxValue);
+                aroonDownZeroLineSeries.SetValue(Double.MaxValue);
             }
 
             // Every indicator is asked to rebuild its value labels for this one, since others may
             // depend on these values.
-            foreach (Indicator indicator in ownerChart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.CreateValueLabels(this);
+                indicator.SignalDataChange(this);
             }
 
             UpdateDirectionListClientSide();
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            aroonUpZeroLineSeries.SetValueLabelType(valueLabelType);
-            aroonDownZeroLineSeries.SetValueLabelType(valueLabelType);
+            aroonUpZeroLineSeries.ConfigValueLabelType(valueLabelType);
+            aroonDownZeroLineSeries.ConfigValueLabelType(valueLabelType);
         }
         /// <summary>
         /// Used to set indicator's periods for.
@@ -353,12 +353,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // Style changes are batched through DeferRendering so each one causes a single redraw.
-            aroon.DeferRendering(() =>
+            aroon.Begin_InternalChange(() =>
            {
                // Line width is read from the property, so a colour change never resets a custom
                // width.
                ChartRoutines.UpdateLineAndPointStyle(aroon.aroonUp, aroon.LineWidth, (Color)args.NewValue);
-               aroon.aroonUpZeroLineSeries.Update((Color)args.NewValue);
+               aroon.aroonUpZeroLineSeries.SetValueLabelStyle((Color)args.NewValue);
 
                aroon.Update(IndicatorUpdateFlags.Appearance);
            });
@@ -375,10 +375,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            aroon.DeferRendering(() =>
+            aroon.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(aroon.aroonDown, aroon.LineWidth, (Color)args.NewValue);
-                aroon.aroonDownZeroLineSeries.Update((Color)args.NewValue);
+                aroon.aroonDownZeroLineSeries.SetValueLabelStyle((Color)args.NewValue);
 
                 aroon.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            aroon.DeferRendering(() =>
+            aroon.Begin_InternalChange(() =>
             {
                 // The new width comes from args because the callback runs inside the deferred
                 // action; each line keeps its own colour.
@@ -417,13 +417,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            aroon.DeferRendering(() =>
+            aroon.Begin_InternalChange(() =>
             {
                 aroon.aroonUp.LimitYToStackSegment = (bool)args.NewValue;
                 aroon.aroonDown.LimitYToStackSegment = (bool)args.NewValue;
 
-                aroon.aroonUpZeroLineSeries.Update((bool)args.NewValue);
-                aroon.aroonDownZeroLineSeries.Update((bool)args.NewValue);
+                aroon.aroonUpZeroLineSeries.SetHidden((bool)args.NewValue);
+                aroon.aroonDownZeroLineSeries.SetHidden((bool)args.NewValue);
 
                 aroon.Update(IndicatorUpdateFlags.Appearance);
             });

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal PointLineSeries aroonOsc;
         internal AxisX axisX;
-        internal ZeroLineSeries aroonOscZeroLineSeries;
+        internal ValueLabelLine aroonOscZeroLineSeries;
         /// <summary>
         /// Number of leading input samples with no oscillator output. Example: 100 inputs and 75
         /// outputs give 25.
@@ -47,56 +47,56 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void CreateRendering()
         {
-            aroonOsc = new PointLineSeries(viewXY, axisX, axisY);
+            aroonOsc = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             aroonOsc.LineStyle.Width = LineWidth;
             aroonOsc.Title.Text = Title;
             aroonOsc.Tag = this;
-            viewXY.PointLineSeries.Add(aroonOsc);
+            OwnerView.PointLineSeries.Add(aroonOsc);
 
             aroonOsc.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(aroonOsc, LineWidth, LineColor);
 
             // The oscillator is Up minus Down, two 0..100 values, so its range is fixed to
             // -100..100.
-            axisY.SetRange(-100, 100);
-            axisY.Title.Text = Title;
+            yAxisSeg.SetRange(-100, 100);
+            yAxisSeg.Title.Text = Title;
 
-            aroonOscZeroLineSeries = new ZeroLineSeries(ownerChart, axisX, axisY);
-            aroonOscZeroLineSeries.Update(LineColor);
-            aroonOscZeroLineSeries.Update(LimitYToStackSegment);
-            ownerChart.zeroLineSeries.Add(aroonOscZeroLineSeries);
+            aroonOscZeroLineSeries = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            aroonOscZeroLineSeries.SetValueLabelStyle(LineColor);
+            aroonOscZeroLineSeries.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(aroonOscZeroLineSeries);
 
             // Set last so the indicator is never drawn with partly created series.
             hasRenderingReady = true;
         }
 
-        internal override void OnAddToChart(TradingChart owner)
+        internal override void CompleteWithChart(TradingChart owner)
         {
-            base.OnAddToChart(owner);
+            base.CompleteWithChart(owner);
 
             // Must be set before CreateRendering, which gives axisX to the new series.
-            axisX = ownerChart.AxisX;
+            axisX = OwnerChart.xAxisMain;
 
             CreateRendering();
         }
 
-        internal override void OnRemoveFromChart()
+        internal override void OnRemove()
         {
             // Removed from the view before Dispose so the chart keeps no disposed series.
-            viewXY.PointLineSeries.Remove(aroonOsc);
+            OwnerView.PointLineSeries.Remove(aroonOsc);
             aroonOsc.Dispose();
 
-            aroonOscZeroLineSeries.Clear();
+            aroonOscZeroLineSeries.Close();
 
-            base.OnRemoveFromChart();
+            base.OnRemove();
         }
 
-        internal override string GetTitle(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetIvOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return indexOffset;
         }
@@ -118,29 +118,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int valueCount = values.Length;
 
             // Cleared each run; set again only when values come from another indicator.
-            timePeriodsOffset = 0;
+            indicatorOffset = 0;
 
-            if (dependingOnIndicator != null)
+            if (_source != null)
             {
-                double[][] tempValues = dependingOnIndicator.GetIndicatorValues();
+                double[][] tempValues = _source.GetIndicatorValues();
 
                 // An invalid output index falls back to 0 rather than indexing past the source's
                 // outputs.
-                if (dependingOnIndicatorOutputIndex < 0 || dependingOnIndicatorOutputIndex + 1 > tempValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > tempValues.Length)
                 {
-                    dependingOnIndicatorOutputIndex = 0;
+                    _seriesIndex = 0;
                 }
 
-                values = tempValues[dependingOnIndicatorOutputIndex];
+                values = tempValues[_seriesIndex];
                 // Keeps the source indicator's shift so the oscillator lines up with its input
                 // bars.
-                timePeriodsOffset = dependingOnIndicator.timePeriodsOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
             {
                 if (dataSerieIndex != null)
                 {
-                    OhlcData[] data = ownerChart.GetCurrentData();
+                    OhlcData[] data = OwnerChart.GetCurrentData();
 
                     if (dataSerieIndex != null)
                     {
@@ -199,32 +199,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Points are shifted by the warm-up gap plus inherited offset. Example:
                     // xValues[0] = 0, indexOffset 25 gives X = 25.
-                    tempx[i] = xValues[i] + indexOffset + timePeriodsOffset;
+                    tempx[i] = xValues[i] + indexOffset + indicatorOffset;
                 }
 
                 aroonOsc.AddPoints(tempx, yValues, false);
 
                 // The marker shows the last value; an empty non-null array would throw here.
-                aroonOscZeroLineSeries.Update(yValues[yValues.Length - 1]);
+                aroonOscZeroLineSeries.SetValue(yValues[yValues.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is passed when there is nothing to draw.
-                aroonOscZeroLineSeries.Update(Double.MaxValue);
+                aroonOscZeroLineSeries.SetValue(Double.MaxValue);
             }
 
             // Value labels of all indicators are rebuilt, since dependents read this output.
-            foreach (Indicator indicator in ownerChart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.CreateValueLabels(this);
+                indicator.SignalDataChange(this);
             }
 
             UpdateDirectionListClientSide();
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            aroonOscZeroLineSeries.SetValueLabelType(valueLabelType);
+            aroonOscZeroLineSeries.ConfigValueLabelType(valueLabelType);
         }
         /// <summary>
         /// Used to set the number of time periods used to calculate Aroon-Up and Aroon-Down values.
@@ -298,10 +298,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Batched so the line and marker colour change in one redraw.
-            aroonoscillator.DeferRendering(() =>
+            aroonoscillator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(aroonoscillator.aroonOsc, aroonoscillator.LineWidth, (Color)args.NewValue);
-                aroonoscillator.aroonOscZeroLineSeries.Update((Color)args.NewValue);
+                aroonoscillator.aroonOscZeroLineSeries.SetValueLabelStyle((Color)args.NewValue);
 
                 aroonoscillator.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            aroonoscillator.DeferRendering(() =>
+            aroonoscillator.Begin_InternalChange(() =>
             {
                 // Uses the current LineColor so a width change keeps the chosen colour.
                 ChartRoutines.UpdateLineAndPointStyle(aroonoscillator.aroonOsc, (double)args.NewValue, aroonoscillator.LineColor);
@@ -338,11 +338,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            aroonoscillator.DeferRendering(() =>
+            aroonoscillator.Begin_InternalChange(() =>
             {
                 aroonoscillator.aroonOsc.LimitYToStackSegment = (bool)args.NewValue;
 
-                aroonoscillator.aroonOscZeroLineSeries.Update((bool)args.NewValue);
+                aroonoscillator.aroonOscZeroLineSeries.SetHidden((bool)args.NewValue);
 
                 aroonoscillator.Update(IndicatorUpdateFlags.Appearance);
             });

@@ -4,10 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
-using static ElvaRo.WPF.Trader.Definitions.AppearanceSettings;
-using Color = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
@@ -18,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// ADX combines positive (+DI) and negative (-DI) directional indicators 
     /// to express the trend direction and a moving average to evaluate the trend strength. 
     /// </summary>
-    public class AverageDirectionalIndex : SegmentIndicator, IValueLabelIndicator
+    public class AverageDirectionalIndex : SegmentIndicator
     {
         #region Public members
 
@@ -127,9 +124,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The colours set here replace the registered defaults through the property callbacks.
             // Those callbacks return early, because no series exists before Attach.
             this.Title = "ADX";
-            this.LineColor = AppearanceSettings.IndicatorBlue;
-            this.DiMinusColor = AppearanceSettings.LowerLine;
-            this.DiPlusColor = AppearanceSettings.UpperLine;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorBlue;
+            this.DiMinusColor = Definitions.AppearanceSettings.LowerLine;
+            this.DiPlusColor = Definitions.AppearanceSettings.UpperLine;
         }
 
         #endregion
@@ -140,9 +137,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries diMinusSeries;
         internal PointLineSeries diPlusSeries;
         internal AxisX xAxis;
-        internal LabelBoxWithIndicatorValue adxLabel;
-        internal LabelBoxWithIndicatorValue diPlusLabel;
-        internal LabelBoxWithIndicatorValue diMinusLabel;
+        internal ValueLabelLine adxLabel;
+        internal ValueLabelLine diPlusLabel;
+        internal ValueLabelLine diMinusLabel;
         internal int adxIndexOffset;
         private const string DefaultTitle = "ADX";
 
@@ -153,28 +150,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series are added in the order -DI, +DI, ADX. They share one X and Y axis, so
             // they are drawn in the same segment.
-            this.diMinusSeries = new PointLineSeries(this.viewXY, this.xAxis, this.yAxis)
+            this.diMinusSeries = new PointLineSeries(this.OwnerView, this.xAxis, this.yAxisSeg)
             {
                 Title = { Text = "-DX" },
                 Tag = this
             };
-            this.viewXY.PointLineSeries.Add(this.diMinusSeries);
+            this.OwnerView.PointLineSeries.Add(this.diMinusSeries);
 
             // PointLineSeries 2: +DI
-            this.diPlusSeries = new PointLineSeries(this.viewXY, this.xAxis, this.yAxis)
+            this.diPlusSeries = new PointLineSeries(this.OwnerView, this.xAxis, this.yAxisSeg)
             {
                 Title = { Text = "+DX" },
                 Tag = this
             };
-            this.viewXY.PointLineSeries.Add(this.diPlusSeries);
+            this.OwnerView.PointLineSeries.Add(this.diPlusSeries);
 
             // PointLineSeries 3: ADX
-            this.adxSeries = new PointLineSeries(this.viewXY, this.xAxis, this.yAxis)
+            this.adxSeries = new PointLineSeries(this.OwnerView, this.xAxis, this.yAxisSeg)
             {
                 Title = { Text = Title },
                 Tag = this
             };
-            this.viewXY.PointLineSeries.Add(this.adxSeries);
+            this.OwnerView.PointLineSeries.Add(this.adxSeries);
 
             // The three series and all three labels share one clipping setting. The
             // LimitYToStackSegment callback keeps this rule when the setting changes.
@@ -187,23 +184,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(this.diPlusSeries, this.LineWidth, this.DiPlusColor);
 
             // graph Y axis
-            this.yAxis.SetRange(0, 100.0);
-            this.yAxis.Title.Text = Title;
+            this.yAxisSeg.SetRange(0, 100.0);
+            this.yAxisSeg.Title.Text = Title;
 
             // create value box
-            this.adxLabel = new LabelBoxWithIndicatorValue(this.tradingChart, this.xAxis, this.yAxis);
-            this.adxLabel.SetColor(this.LineColor);
-            this.adxLabel.SetLimitYToStackSegment(this.LimitYToStackSegment);
+            this.adxLabel = new ValueLabelLine(this.tradingChart, this.xAxis, this.yAxisSeg);
+            this.adxLabel.SetValueLabelStyle(this.LineColor);
+            this.adxLabel.SetHidden(this.LimitYToStackSegment);
             this.tradingChart.valueLabels.Add(this.adxLabel);
 
-            this.diPlusLabel = new LabelBoxWithIndicatorValue(this.tradingChart, this.xAxis, this.yAxis);
-            this.diPlusLabel.SetColor(this.DiPlusColor);
-            this.diPlusLabel.SetLimitYToStackSegment(this.LimitYToStackSegment);
+            this.diPlusLabel = new ValueLabelLine(this.tradingChart, this.xAxis, this.yAxisSeg);
+            this.diPlusLabel.SetValueLabelStyle(this.DiPlusColor);
+            this.diPlusLabel.SetHidden(this.LimitYToStackSegment);
             this.tradingChart.valueLabels.Add(this.diPlusLabel);
 
-            this.diMinusLabel = new LabelBoxWithIndicatorValue(this.tradingChart, this.xAxis, this.yAxis);
-            this.diMinusLabel.SetColor(this.DiMinusColor);
-            this.diMinusLabel.SetLimitYToStackSegment(this.LimitYToStackSegment);
+            this.diMinusLabel = new ValueLabelLine(this.tradingChart, this.xAxis, this.yAxisSeg);
+            this.diMinusLabel.SetValueLabelStyle(this.DiMinusColor);
+            this.diMinusLabel.SetHidden(this.LimitYToStackSegment);
             this.tradingChart.valueLabels.Add(this.diMinusLabel);
 
             // Set last, after every series and label exists, so code that checks isCreated never
@@ -219,9 +216,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Triggers the indicator creation.
         /// </summary>
         /// <param name="chart"> The main TradingChart. </param>
-        internal override void Attach(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.Attach(chart);
+            base.CompleteWithChart(chart);
 
             // find X axis
             this.xAxis = this.tradingChart.xAxis;
@@ -233,20 +230,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Removes any links created for this indicator.
         /// </summary>
-        internal override void Detach()
+        internal override void OnRemove()
         {
             // Each series is removed from the view before it is disposed, so the view never keeps
             // a disposed series. base.Detach runs last because the removals above use viewXY.
-            this.viewXY.PointLineSeries.Remove(this.adxSeries);
+            this.OwnerView.PointLineSeries.Remove(this.adxSeries);
             this.adxSeries.Dispose();
-            this.viewXY.PointLineSeries.Remove(this.diMinusSeries);
+            this.OwnerView.PointLineSeries.Remove(this.diMinusSeries);
             this.diMinusSeries.Dispose();
-            this.viewXY.PointLineSeries.Remove(this.diPlusSeries);
+            this.OwnerView.PointLineSeries.Remove(this.diPlusSeries);
             this.diPlusSeries.Dispose();
-            this.adxLabel.Remove();
-            this.diPlusLabel.Remove();
-            this.diMinusLabel.Remove();
-            base.Detach();
+            this.adxLabel.Close();
+            this.diPlusLabel.Close();
+            this.diMinusLabel.Close();
+            base.OnRemove();
         }
 
         internal override string GetSeriesTitle(SeriesBaseXY series)
@@ -261,7 +258,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return this.Title;
         }
 
-        internal override int GetSeriesIndexOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             // The DI series start PeriodCount points into the data, and the ADX series starts at
             // the computed offset. Any other series, including null, gets the ADX offset.
@@ -310,27 +307,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int valueCount = values.Length;
             // The offset is reset on every calculation, so a removed source indicator does not
             // leave a stale shift behind.
-            this.sourceIndexOffset = 0;
-            if (this.sourceIndicator != null)
+            this.indicatorOffset = 0;
+            if (this._source != null)
             {
-                double[][] sourceIndicatorValues = this.sourceIndicator.GetIndicatorValues();
+                double[][] sourceIndicatorValues = this._source.GetIndicatorValues();
                 // A stored index outside the source indicator's result arrays falls back to the
                 // first array instead of throwing. The fallback is written back, so the choice
                 // stays at 0 afterwards.
-                if (this.sourceValueIndex < 0
-                 || this.sourceValueIndex + 1 > sourceIndicatorValues.Length)
-                    this.sourceValueIndex = 0;
-                values = sourceIndicatorValues[this.sourceValueIndex];
+                if (this._seriesIndex < 0
+                 || this._seriesIndex + 1 > sourceIndicatorValues.Length)
+                    this._seriesIndex = 0;
+                values = sourceIndicatorValues[this._seriesIndex];
                 // The source indicator's own offset is carried over so that this indicator's
                 // points stay aligned with the candles when it is chained after another indicator.
                 // Without a source indicator the offset is reset to 0 above.
-                this.sourceIndexOffset = this.sourceIndicator.sourceIndexOffset;
+                this.indicatorOffset = this._source.indicatorOffset;
             }
-            else if (this.sourceField != null)
+            else if (this._ohlcField != null)
             {
-                OhlcData[] ohlcData = tradingChart.GetCurrentData();
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
                 // An OhlcField value not listed here leaves values as the caller's sourceValues.
-                switch (this.sourceField)
+                switch (this._ohlcField)
                 {
                     case OhlcField.Open:
                         values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -398,7 +395,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // lines up with the candles it belongs to. indexValues must hold at least
                 // adxValues.Length entries.
                 for (var i = 0; i < adxValues.Length; ++i)
-                    adxXValues[i] = indexValues[i] + this.adxIndexOffset + this.sourceIndexOffset;
+                    adxXValues[i] = indexValues[i] + this.adxIndexOffset + this.indicatorOffset;
                 // The -DI and +DI arrays are PeriodCount - 1 points longer than the ADX array, so
                 // their X values extend the ADX X values backwards. The first PeriodCount - 1
                 // entries are consecutive indexes ending just before adxXValues[0], and the rest
@@ -419,32 +416,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 // Each label shows the last value of its line, which is the most recent bar. This
                 // needs non-empty arrays, otherwise the index is -1 and throws.
-                this.adxLabel.UpdateValue(adxValues[adxValues.Length - 1]);
-                this.diPlusLabel.UpdateValue(diPlusValues[diPlusValues.Length - 1]);
-                this.diMinusLabel.UpdateValue(diMinusValues[diMinusValues.Length - 1]);
+                this.adxLabel.SetValue(adxValues[adxValues.Length - 1]);
+                this.diPlusLabel.SetValue(diPlusValues[diPlusValues.Length - 1]);
+                this.diMinusLabel.SetValue(diMinusValues[diMinusValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there are no results, so the labels do not show a
                 // value from an earlier calculation.
-                this.adxLabel.UpdateValue(double.MaxValue);
-                this.diPlusLabel.UpdateValue(double.MaxValue);
-                this.diMinusLabel.UpdateValue(double.MaxValue);
+                this.adxLabel.SetValue(double.MaxValue);
+                this.diPlusLabel.SetValue(double.MaxValue);
+                this.diMinusLabel.SetValue(double.MaxValue);
             }
 
             // refresh other dependent indicators 
-            foreach (var indicator in tradingChart.Indicators)
-                indicator.OnIndicatorUpdated(this);
+            foreach (var indicator in OwnerChart.Indicators)
+                indicator.SignalDataChange(this);
 
             // invalidate (refresh) chart
             this.InvalidateChart();
         }
 
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            this.adxLabel.SetLabelType(labelType);
-            this.diPlusLabel.SetLabelType(labelType);
-            this.diMinusLabel.SetLabelType(labelType);
+            this.adxLabel.ConfigValueLabelType(labelType);
+            this.diPlusLabel.ConfigValueLabelType(labelType);
+            this.diMinusLabel.ConfigValueLabelType(labelType);
         }
 
         #endregion
@@ -499,13 +496,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                         // The label is recoloured together with its line, so each label keeps the
                         // colour of the line it belongs to.
-                        indicator.RunUpdate(() =>
+                        indicator.Begin_InternalChange(() =>
                                 {
                                     ChartRoutines.UpdateLineAndPointStyle(
                                         indicator.adxSeries,
                                         indicator.LineWidth,
                                         (Color)e.NewValue);
-                                    indicator.adxLabel.SetColor((Color)e.NewValue);
+                                    indicator.adxLabel.SetValueLabelStyle((Color)e.NewValue);
 
                                     indicator.Update(IndicatorUpdateFlags.Appearance);
                                 });
@@ -529,13 +526,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         if (indicator.diMinusSeries == null)
                             return;
 
-                        indicator.RunUpdate(() =>
+                        indicator.Begin_InternalChange(() =>
                                 {
                                     ChartRoutines.UpdateLineAndPointStyle(
                                         indicator.diMinusSeries,
                                         indicator.LineWidth,
                                         (Color)e.NewValue);
-                                    indicator.diMinusLabel.SetColor((Color)e.NewValue);
+                                    indicator.diMinusLabel.SetValueLabelStyle((Color)e.NewValue);
                                     indicator.Update(IndicatorUpdateFlags.Appearance);
                                 });
                     }));
@@ -555,13 +552,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                             if (indicator.diPlusSeries == null)
                                 return;
 
-                            indicator.RunUpdate(() =>
+                            indicator.Begin_InternalChange(() =>
                                 {
                                     ChartRoutines.UpdateLineAndPointStyle(
                                         indicator.diPlusSeries,
                                         indicator.LineWidth,
                                         (Color)e.NewValue);
-                                    indicator.diPlusLabel.SetColor((Color)e.NewValue);
+                                    indicator.diPlusLabel.SetValueLabelStyle((Color)e.NewValue);
                                     indicator.Update(IndicatorUpdateFlags.Appearance);
                                 });
                         }));
@@ -581,7 +578,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                              || indicator.diPlusSeries == null)
                                 return;
 
-                            indicator.RunUpdate(() =>
+                            indicator.Begin_InternalChange(() =>
                                 {
                                     ChartRoutines.UpdateLineAndPointStyle(
                                         indicator.adxSeries,
@@ -615,13 +612,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         if (indicator.diMinusSeries == null
                          || indicator.diPlusSeries == null)
                             return;
-                        indicator.RunUpdate(() =>
+                        indicator.Begin_InternalChange(() =>
                         {
                             // The DI labels are hidden or shown together with their lines. The ADX
                             // line and its label are always left visible.
                             indicator.diMinusSeries.Visible = indicator.diPlusSeries.Visible = (bool)e.NewValue;
-                            indicator.diPlusLabel.SetVisible((bool)e.NewValue);
-                            indicator.diMinusLabel.SetVisible((bool)e.NewValue);
+                            indicator.diPlusLabel.SetEnabled((bool)e.NewValue);
+                            indicator.diMinusLabel.SetEnabled((bool)e.NewValue);
                             indicator.Update(IndicatorUpdateFlags.Appearance);
                         });
                     }));
@@ -643,14 +640,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                          || indicator.diMinusSeries == null
                          || indicator.diPlusSeries == null)
                             return;
-                        indicator.RunUpdate(() =>
+                        indicator.Begin_InternalChange(() =>
                         {
                             indicator.diPlusSeries.LimitYToStackSegment =
                                 indicator.diMinusSeries.LimitYToStackSegment =
                                 indicator.adxSeries.LimitYToStackSegment = (bool)e.NewValue;
-                            indicator.adxLabel.SetLimitYToStackSegment((bool)e.NewValue);
-                            indicator.diPlusLabel.SetLimitYToStackSegment((bool)e.NewValue);
-                            indicator.diMinusLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                            indicator.adxLabel.SetHidden((bool)e.NewValue);
+                            indicator.diPlusLabel.SetHidden((bool)e.NewValue);
+                            indicator.diMinusLabel.SetHidden((bool)e.NewValue);
                             indicator.Update(IndicatorUpdateFlags.Appearance);
                         });
                     }));

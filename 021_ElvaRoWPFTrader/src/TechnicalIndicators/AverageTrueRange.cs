@@ -2,7 +2,6 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 using System;
 using System.Collections.Generic;
@@ -16,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Class that represents the Average True Range.
     /// The Average True Range technical indicator is used to measure volatility. It does not indicate the price direction, instead it measures how much something usually moves.
     /// </summary>
-    public class AverageTrueRange : SegmentIndicator, ILineIndicator
+    public class AverageTrueRange : SegmentIndicator
     {
         /// <summary>
         /// Dependency property for PeriodCount.
@@ -64,7 +63,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Change event handler is OnLineColorChanged
         /// </summary>
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(AverageTrueRange),
-                new PropertyMetadata(AppearanceSettings.IndicatorBlue, new PropertyChangedCallback(OnLineColorChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, new PropertyChangedCallback(OnLineColorChanged)));
 
         /// <summary>
         /// Gets or sets the color of the Average True Range line.
@@ -86,10 +85,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The series and the tracker are recolored together, so the marker always matches the
             // line.
-            indicator.InvokeUpdate(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator._lineSeries, indicator.LineWidth, (Color)e.NewValue);
-                indicator._tracker.SetColor((Color)e.NewValue);
+                indicator._tracker.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -121,7 +120,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.InvokeUpdate(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator._lineSeries, (double)e.NewValue, indicator.LineColor);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -154,10 +153,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.InvokeUpdate(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator._lineSeries.LimitYToStackSegment = (bool)e.NewValue;
-                indicator._tracker.SetLimitYToStackSegment((bool)e.NewValue);
+                indicator._tracker.SetHidden((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -173,7 +172,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = "ATR"; //initialization also used in Trading Manager
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         /// <summary>
@@ -182,23 +181,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void InitializeVisuals()   //Initialize.
         {
             //AverageTrueRange line
-            _lineSeries = new PointLineSeries(View, _xAxis, YAxis);
+            _lineSeries = new PointLineSeries(OwnerView, _xAxis, yAxisSeg);
             _lineSeries.LineStyle.Width = LineWidth;
             _lineSeries.Title.Text = Title;
             _lineSeries.Tag = this;
-            View.PointLineSeries.Add(_lineSeries); //very important
+            OwnerView.PointLineSeries.Add(_lineSeries); //very important
             _lineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
 
             // The axis starts at 0 to 100 until data arrives.
-            YAxis.SetRange(0, 100);
-            YAxis.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
             //tracker
-            _tracker = new ValueTracker(Chart, _xAxis, YAxis);
-            _tracker.SetColor(LineColor);
-            _tracker.SetLimitYToStackSegment(LimitYToStackSegment);
-            Chart.ValueTrackers.Add(_tracker);
+            _tracker = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            _tracker.SetValueLabelStyle(LineColor);
+            _tracker.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_tracker);
 
             // This flag is set only after the series and the tracker exist and are registered.
             IsInitialized = true;
@@ -213,29 +212,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal AxisX _xAxis;
 
-        internal ValueTracker _tracker;
+        internal ValueLabelLine _tracker;
 
 
-        internal override void AttachToChart(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base attachment runs first so Chart, View and YAxis are set before the visuals
             // are built.
-            base.AttachToChart(chart);
-            _xAxis = Chart.XAxis;
+            base.CompleteWithChart(chart);
+            _xAxis = OwnerChart.xAxisMain;
             InitializeVisuals();
         }
 
-        internal override void RemoveFromChart()
+        internal override void OnRemove()
         {
             // The series is removed from the view before it is disposed, and the base removal runs
             // last.
-            View.PointLineSeries.Remove(_lineSeries);
+            OwnerView.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
 
             //tracker
-            _tracker.Remove();
+            _tracker.Close();
 
-            base.RemoveFromChart();
+            base.OnRemove();
         }
 
         #endregion
@@ -249,7 +248,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal int _offset;
 
-        internal override int GetOffset(SeriesBaseXY series = null) { return _offset; }
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null) { return _offset; }
 
         #endregion
 
@@ -274,23 +273,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal double[] Calculate(double[] highValues, double[] lowValues, double[] closeValues, int periodCount)
         {
             double[] sourceValues = highValues;
-            SourceOffset = 0;
+            indicatorOffset = 0;
 
-            if (SourceIndicator != null)
+            if (_source != null)
             {
-                double[][] array = SourceIndicator.GetIndicatorValues();
+                double[][] array = _source.GetIndicatorValues();
                 // An index outside the source indicator's arrays is reset to 0 and stored back, so
                 // the first array is used.
-                if (SourceValueIndex < 0 || (SourceValueIndex + 1) > array.Length) { SourceValueIndex = 0; }
-                sourceValues = array[SourceValueIndex];
+                if (_seriesIndex < 0 || (_seriesIndex + 1) > array.Length) { _seriesIndex = 0; }
+                sourceValues = array[_seriesIndex];
                 // The source indicator's offset is inherited so x positions stay aligned across
                 // chained indicators.
-                SourceOffset = SourceIndicator.SourceOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (SourceField != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] currentData = Chart.GetCurrentData();
-                switch (SourceField)
+                OhlcData[] currentData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData);
@@ -362,31 +361,31 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // The calculation offset and the inherited source offset are added so each
                     // value sits at its bar.
-                    xValues[ind] = indices[ind] + _offset + SourceOffset;
+                    xValues[ind] = indices[ind] + _offset + indicatorOffset;
                 }
 
                 _lineSeries.AddPoints(xValues, values, false);
-                _tracker.UpdateValue(values[values.Length - 1]);
+                _tracker.SetValue(values[values.Length - 1]);
             }
             else //unable to get valid results
             {
                 // double.MaxValue is passed instead of a real value when there is no result.
-                _tracker.UpdateValue(double.MaxValue);
+                _tracker.SetValue(double.MaxValue);
             }
 
-            foreach (Indicator indicator in Chart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
                 // Every indicator on the chart is notified, and each one decides whether this
                 // change affects it.
-                indicator.OnIndicatorUpdated(this); //notifies dependent indicators
+                indicator.SignalDataChange(this); //notifies dependent indicators
             }
 
             FinishUpdate(); //important to notify indicator groups, reset update flag
         }
 
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            _tracker.SetLabelType(labelType);
+            _tracker.ConfigValueLabelType(labelType);
         }
 
         #endregion

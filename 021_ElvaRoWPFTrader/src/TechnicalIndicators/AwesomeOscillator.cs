@@ -2,8 +2,6 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using ElvaRo.WPF.Trader.Definitions;
-using ElvaRo.WPF.Trader.InterfaceDefinitions;
 using ElvaRo.WPF.Trader.Routines;
 using System;
 using System.Collections.Generic;
@@ -19,7 +17,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// The Awesome Oscillator technical indicator calculates the difference between two moving averages - one based on a lesser and one based on a higher number of periods.
     /// The main goal of using the Awesome Oscillator is to confirm trends or to anticipate possible trend reversals.
     /// </summary>
-    public class AwesomeOscillator : SegmentIndicator, IVerticalBarsIndicator
+    public class AwesomeOscillator : SegmentIndicator, ILineSettings
     {
         /// <summary>
         /// Dependency property for PeriodCountShort.
@@ -102,7 +100,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Change event handler is OnColorUpChanged
         /// </summary>
         public static readonly DependencyProperty ColorUpProperty = DependencyProperty.Register("ColorUp", typeof(Color), typeof(AwesomeOscillator),
-                new PropertyMetadata(AppearanceSettings.CandleUpColor, new PropertyChangedCallback(OnColorUpChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.CandleUpColor, new PropertyChangedCallback(OnColorUpChanged)));
 
         /// <summary>
         /// Gets or sets the color of the bar, when its value is higher that the previous bar.
@@ -122,14 +120,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.InvokeUpdate(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // The tracker takes the new up color unless it currently shows ColorDown. This
                 // keeps a marker that reflects a falling last bar from being switched to the up
                 // color.
-                if (indicator.olrfh != null && indicator.olrfh.MarkerLine.LineStyle.Color != indicator.ColorDown)
+                if (indicator.olrfh != null && indicator.olrfh.LineObject.LineStyle.Color != indicator.ColorDown)
                 {
-                    indicator.olrfh.SetColor((Color)e.NewValue);
+                    indicator.olrfh.SetValueLabelStyle((Color)e.NewValue);
                 }
                 indicator._barSeries.LineStyle.Color = (Color)e.NewValue;
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -141,7 +139,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Change event handler is OnColorDownChanged
         /// </summary>
         public static readonly DependencyProperty ColorDownProperty = DependencyProperty.Register("ColorDown", typeof(Color), typeof(AwesomeOscillator),
-                new PropertyMetadata(AppearanceSettings.CandleDownColor, new PropertyChangedCallback(OnColorDownChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.CandleDownColor, new PropertyChangedCallback(OnColorDownChanged)));
 
         /// <summary>
         /// Gets or sets the color of the bar, when its value is lower that the previous bar.
@@ -161,13 +159,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.InvokeUpdate(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // This mirrors the up-color handler. The tracker takes the new down color unless
                 // it currently shows ColorUp, so a marker for a rising last bar keeps its color.
-                if (indicator.olrfh != null && indicator.olrfh.MarkerLine.LineStyle.Color != indicator.ColorUp)
+                if (indicator.olrfh != null && indicator.olrfh.LineObject.LineStyle.Color != indicator.ColorUp)
                 {
-                    indicator.olrfh.SetColor((Color)e.NewValue);
+                    indicator.olrfh.SetValueLabelStyle((Color)e.NewValue);
                 }
                 indicator._barSeries2.LineStyle.Color = (Color)e.NewValue;
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -201,12 +199,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.InvokeUpdate(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator._barSeries.LimitYToStackSegment = indicator._barSeries2.LimitYToStackSegment = (bool)e.NewValue;
                 // Both collections and the tracker share the same clipping setting. The tracker is
                 // created in the same step as the collections, so it exists here.
-                indicator.olrfh.SetLimitYToStackSegment((bool)e.NewValue);
+                indicator.olrfh.SetHidden((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -221,12 +219,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         //bars
         internal LineCollection _barSeries, _barSeries2;
         internal VerticalBarsStat _barsStat;
-        internal VerticalBarsData _barsData;
+        internal ambjx _barsData;
 
         //histogram
         private BarSeries _histogram;
 
-        internal ValueTracker olrfh; //marker
+        internal ValueLabelLine olrfh; //marker
         internal double[] _values;
 
         #endregion //members
@@ -242,8 +240,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = "Awesome Oscillator";//initialization also used in Trading Manager
-            ColorUp = AppearanceSettings.CandleUpColor;
-            ColorDown = AppearanceSettings.CandleDownColor;
+            ColorUp = Definitions.AppearanceSettings.CandleUpColor;
+            ColorDown = Definitions.AppearanceSettings.CandleDownColor;
         }
 
         /// <summary>
@@ -252,7 +250,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void InitializeVisuals()   //Initialize.
         {
             //bars
-            _barSeries = new LineCollection(View, _xAxis, YAxis);
+            _barSeries = new LineCollection(OwnerView, _xAxis, yAxisSeg);
             _barSeries.Tag = this;
             // Bars run from a bottom value to a top value, which is why highlighting is turned
             // off.
@@ -263,31 +261,31 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _barSeries.LimitYToStackSegment = LimitYToStackSegment;
             // The collection must be in the view's collection to be drawn. RemoveFromChart removes
             // it from the same collection.
-            View.LineCollections.Add(_barSeries); //very important
+            OwnerView.LineCollections.Add(_barSeries); //very important
 
-            _barSeries2 = new LineCollection(View, _xAxis, YAxis);
+            _barSeries2 = new LineCollection(OwnerView, _xAxis, yAxisSeg);
             _barSeries2.Tag = this;
             _barSeries2.Highlight = Highlight.Off; //signal data can be bottom and top value, highlighting causes conflicts
             _barSeries2.LineStyle.Color = ColorDown;
             _barSeries2.Title.Text = Title;
             _barSeries2.AllowUserInteraction = false; //otherwise trading data series might receive these mouse/keyboard events
             _barSeries2.LimitYToStackSegment = LimitYToStackSegment;
-            View.LineCollections.Add(_barSeries2); //very important
+            OwnerView.LineCollections.Add(_barSeries2); //very important
 
-            YAxis.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
 
             //histogram
-            _histogram = new BarSeries(View, _xAxis, YAxis);
+            _histogram = new BarSeries(OwnerView, _xAxis, yAxisSeg);
             _histogram.Fill.Style = RectFillStyle.ColorOnly;
             _histogram.Fill.GradientFill = GradientFill.Solid;
             _histogram.AllowUserInteraction = false; //otherwise trading data series might receive these mouse/keyboard events
-            View.BarSeries.Add(_histogram); //very important
+            OwnerView.BarSeries.Add(_histogram); //very important
 
             //tracker
-            olrfh = new ValueTracker(Chart, _xAxis, YAxis);
-            olrfh.SetColor(ColorUp);
-            olrfh.SetLimitYToStackSegment(LimitYToStackSegment);
-            Chart.ValueTrackers.Add(olrfh);
+            olrfh = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            olrfh.SetValueLabelStyle(ColorUp);
+            olrfh.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(olrfh);
 
             IsInitialized = true;
         }
@@ -300,28 +298,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Each visual is removed from its view collection before it is disposed, and the base
         /// removal runs last, after the indicator's own visuals are gone.
         /// </summary>
-        internal override void RemoveFromChart()
+        internal override void OnRemove()
         {
-            View.LineCollections.Remove(_barSeries);
+            OwnerView.LineCollections.Remove(_barSeries);
             _barSeries.Dispose();
-            View.LineCollections.Remove(_barSeries2);
+            OwnerView.LineCollections.Remove(_barSeries2);
             _barSeries2.Dispose();
 
-            View.BarSeries.Remove(_histogram);
+            OwnerView.BarSeries.Remove(_histogram);
             _histogram.Dispose();
 
             //tracker
-            olrfh.Remove();
+            olrfh.Close();
 
-            base.RemoveFromChart();
+            base.OnRemove();
         }
 
-        internal override void AttachToChart(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base attachment runs first so Chart, View and YAxis are available when the
             // visuals are built.
-            base.AttachToChart(chart);
-            _xAxis = Chart.XAxis;
+            base.CompleteWithChart(chart);
+            _xAxis = OwnerChart.xAxisMain;
             InitializeVisuals();
         }
 
@@ -337,7 +335,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal int _offset;
 
-        internal override int GetOffset(SeriesBaseXY series = null) { return _offset; }
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null) { return _offset; }
 
         #endregion
 
@@ -362,23 +360,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal double[] Calculate(double[] highValues, double[] lowValues)
         {
             double[] sourceValues = highValues;
-            SourceOffset = 0;
+            indicatorOffset = 0;
 
-            if (SourceIndicator != null)
+            if (_source != null)
             {
-                double[][] array = SourceIndicator.GetIndicatorValues();
+                double[][] array = _source.GetIndicatorValues();
                 // An index outside the source indicator's value arrays is reset to 0 and written
                 // back to SourceValueIndex, so the first array is used.
-                if (SourceValueIndex < 0 || (SourceValueIndex + 1) > array.Length) { SourceValueIndex = 0; }
-                sourceValues = array[SourceValueIndex];
+                if (_seriesIndex < 0 || (_seriesIndex + 1) > array.Length) { _seriesIndex = 0; }
+                sourceValues = array[_seriesIndex];
                 // The source indicator's own offset is inherited, so x positions stay aligned with
                 // the chart bars through a chain of indicators.
-                SourceOffset = SourceIndicator.SourceOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (SourceField != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] currentData = Chart.GetCurrentData();
-                switch (SourceField)
+                OhlcData[] currentData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData);
@@ -453,7 +451,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Each x value is shifted by the calculation offset plus the inherited source
                     // offset, so a result lines up with the bar it belongs to.
-                    xValues[ind] = indices[ind] + _offset + SourceOffset;
+                    xValues[ind] = indices[ind] + _offset + indicatorOffset;
                 }
 
                 int n = xValues.Length;
@@ -463,19 +461,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _barsStat.LastX = xValues[n - 1];
                 _barsStat.Count = n;
 
-                _barsData = new VerticalBarsData();
-                _barsData.XValues = xValues;
-                _barsData.YValues = values;
+                _barsData = new ambjx();
+                _barsData.bbiil = xValues;
+                _barsData.bbiim = values;
 
                 // BarCollections holds one entry per bar, recording which of the two collections
                 // drew it, in step with XValues and YValues.
-                _barsData.BarCollections = new LineCollection[values.Length];
+                _barsData.bbiin = new LineCollection[values.Length];
                 Charting.SegmentLine[] bars = ChartRoutines.MakeLineCollectionVerticalBars(0, xValues, values);
                 System.Collections.Generic.List<Charting.SegmentLine> bars1 = new System.Collections.Generic.List<Charting.SegmentLine>();
                 // The first bar has no predecessor, so it always goes to the up collection and is
                 // recorded against _barSeries.
                 bars1.Add(bars[0]);
-                _barsData.BarCollections[0] = _barSeries;
+                _barsData.bbiin[0] = _barSeries;
                 System.Collections.Generic.List<Charting.SegmentLine> bars2 = new System.Collections.Generic.List<Charting.SegmentLine>();
                 for (int ind = 1; ind < xValues.Length; ind++)
                 {
@@ -485,12 +483,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (values[ind] >= values[ind - 1])
                     {
                         bars1.Add(bars[ind]);
-                        _barsData.BarCollections[ind] = _barSeries;
+                        _barsData.bbiin[ind] = _barSeries;
                     }
                     else
                     {
                         bars2.Add(bars[ind]);
-                        _barsData.BarCollections[ind] = _barSeries2;
+                        _barsData.bbiin[ind] = _barSeries2;
                     }
 
                     // Only the last bar decides the tracker color, using the same greater-or-equal
@@ -499,11 +497,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     {
                         if (values[ind] >= values[ind - 1])
                         {
-                            olrfh.SetColor(ColorUp);
+                            olrfh.SetValueLabelStyle(ColorUp);
                         }
                         else
                         {
-                            olrfh.SetColor(ColorDown);
+                            olrfh.SetValueLabelStyle(ColorDown);
                         }
                     }
 
@@ -511,7 +509,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 _barSeries.Lines = bars1.ToArray();
                 _barSeries2.Lines = bars2.ToArray();
-                olrfh.UpdateValue(values[values.Length - 1]);
+                olrfh.SetValue(values[values.Length - 1]);
                 // This is an appearance update so the new bars get their styling. It is not a data
                 // update, which would start the calculation again.
                 Update(IndicatorUpdateFlags.Appearance);
@@ -520,23 +518,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // double.MaxValue is passed instead of a real value when there is no result to
                 // show.
-                olrfh.UpdateValue(double.MaxValue);
+                olrfh.SetValue(double.MaxValue);
             }
 
-            foreach (Indicator indicator in Chart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.OnIndicatorUpdated(this); //notifies dependent indicators
+                indicator.SignalDataChange(this); //notifies dependent indicators
             }
 
             bool updateLastArea = false;
             // The Y axis is refit after each data set because oscillator values are not limited to
             // a fixed range.
-            YAxis.Fit(0, out updateLastArea, false, false);
+            yAxisSeg.Fit(0, out updateLastArea, false, false);
         }
 
         #endregion
 
-        float IVerticalBarsIndicator.GetMaxBarWidth()
+        float ILineSettings.GetWidth()
         {
             // With zero or one bar there is no spacing to measure, so the 10-pixel default is
             // used, which becomes 9.5 after the gap reduction below.
@@ -567,7 +565,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return bars_max_width;
         }
 
-        void IVerticalBarsIndicator.SetBarWidth(float width)
+        void ILineSettings.SetWidth(float width)
         {
             // The width is rounded down and 0.5 is taken off. For example, 4.7 gives 3.5, so both
             // up and down bars get the same width.
@@ -575,26 +573,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _barSeries2.LineStyle.Width = Math.Floor(width) - 0.5;
         }
 
-        void IVerticalBarsIndicator.SetHistogramStyle(Color color, string title)
+        void ILineSettings.SetColor(Color color, string title)
         {
             _histogram.Fill.Color = color;
             _histogram.Title.Text = title;
         }
 
-        bool IVerticalBarsIndicator.HasBars()
+        bool ILineSettings.IsVisible()
         {
             return true;
         }
 
-        VerticalBarsData IVerticalBarsIndicator.GetBarsData()
+        ambjx ILineSettings.GetOwner()
         {
             // This is null until SetData has received valid data at least once.
             return _barsData;
         }
 
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            olrfh.SetLabelType(labelType);
+            olrfh.ConfigValueLabelType(labelType);
         }
     }
 }

@@ -1,7 +1,6 @@
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 using System.ComponentModel;
 using System.Windows;
@@ -22,7 +21,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Movements above and below the neutral reference line of 0.00 illustrate buyer and seller strength.
     /// </para>
     /// </summary>
-    public class BalanceOfPower : SegmentIndicator, IOhlcBasedIndicator
+    public class BalanceOfPower : SegmentIndicator
     {
         #region public dependency properties
 
@@ -47,7 +46,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", 
                                                                                                 typeof(Color),
                                                                                                 typeof(BalanceOfPower),
-                                                                                                new PropertyMetadata(AppearanceSettings.IndicatorRed, 
+                                                                                                new PropertyMetadata(Definitions.AppearanceSettings.IndicatorRed, 
                                                                                                         OnLineColorChanged));
 
         /// <summary>
@@ -135,7 +134,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal PointLineSeries bopSeries;
         internal AxisX bopAxisX;
-        internal ValueSeparatorIndicator bopValueSeparatorIndicator;
+        internal ValueLabelLine bopValueSeparatorIndicator;
 
         internal int startIndex = 0;
         private const MovingAverageType DEFAULT_MOVING_AVERAGE_TYPE = MovingAverageType.SimpleMovingAverage;
@@ -153,7 +152,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             this.Title = "Balance of power";
             // LineColor is set again here even though it equals the default.
-            this.LineColor = AppearanceSettings.IndicatorRed;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorRed;
         }
 
         #endregion constructor
@@ -164,23 +163,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series uses the segment's y axis so the line is drawn in this indicator's own
             // chart section.
-            bopSeries = new PointLineSeries(bopAxisY, bopAxisX, segmentAxisY);
+            bopSeries = new PointLineSeries(OwnerView, bopAxisX, yAxisSeg);
             bopSeries.LineStyle.Width = this.LineWidth;
             bopSeries.Title.Text = Title;
             bopSeries.Tag = this;
-            bopAxisY.PointLineSeries.Add(bopSeries);
+            OwnerView.PointLineSeries.Add(bopSeries);
             bopSeries.LimitYToStackSegment = this.LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(bopSeries, LineWidth, LineColor);
             // The segment axis starts out at 0 to 100.
-            segmentAxisY.SetRange(0, 100);
-            segmentAxisY.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
             // The latest-value marker uses the same x axis and segment axis as the line and takes
             // its colour from LineColor.
-            bopValueSeparatorIndicator = new ValueSeparatorIndicator(bopChart, bopAxisX, segmentAxisY);
-            bopValueSeparatorIndicator.SetDisplayType(LineColor);
-            bopValueSeparatorIndicator.SetIndicatorLimited(LimitYToStackSegment);
-            bopChart.valueSeparatorIndicators.Add(bopValueSeparatorIndicator);
+            bopValueSeparatorIndicator = new ValueLabelLine(OwnerChart, bopAxisX, yAxisSeg);
+            bopValueSeparatorIndicator.SetValueLabelStyle(LineColor);
+            bopValueSeparatorIndicator.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(bopValueSeparatorIndicator);
 
             // Set only after the series and the marker both exist, because the other methods use
             // them without null checks.
@@ -190,33 +189,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region internal methods
 
-        internal override void Initialize(TradingChart chartAdvanced)
+        internal override void CompleteWithChart(TradingChart chartAdvanced)
         {
             // The base class must run first; it sets up bopChart and the y axes that
             // CreateBOPSeries uses.
-            base.Initialize(chartAdvanced);
+            base.CompleteWithChart(chartAdvanced);
 
-            bopAxisX = bopChart.bopAxisX;
+            bopAxisX = OwnerChart.xAxisMain;
             CreateBOPSeries();
         }
 
-        internal override void DeleteIndicator()
+        internal override void OnRemove()
         {
             // The series is removed from its axis before it is disposed, so the axis no longer
             // refers to a disposed series.
-            bopAxisY.PointLineSeries.Remove(bopSeries);
+            OwnerView.PointLineSeries.Remove(bopSeries);
             bopSeries.Dispose();
-            bopValueSeparatorIndicator.RemoveValueSeparatorIndicator();
+            bopValueSeparatorIndicator.Close();
             
-            base.DeleteIndicator();
+            base.OnRemove();
         }
 
-        internal override string GetIndicatorName(SeriesBaseXY thisSeries)
+        internal override string GetSeriesTitle(SeriesBaseXY thisSeries)
         {
             return Title;
         }
         
-        internal override int GetSeriesDataStartIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return this.startIndex;
         }
@@ -266,26 +265,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // used. Open, high and low always come from the arguments; only the fourth input can
             // be replaced.
             double[] dataToBeUsed = closeValues;
-            sourceDataOffset = 0;
+            indicatorOffset = 0;
 
-            if (SourceIndicator != null)
+            if (_source != null)
             {
-                double[][] sourceValues = SourceIndicator.GetIndicatorValues();
+                double[][] sourceValues = _source.GetIndicatorValues();
                 // An index outside the source's series is reset to 0 instead of failing, which
                 // also changes the stored property. A source indicator with no series at all still
                 // fails on the next line.
-                if (this.SourceSeriesIndex < 0 || this.SourceSeriesIndex + 1 > sourceValues.Length)
-                    this.SourceSeriesIndex = 0;
+                if (this._seriesIndex < 0 || this._seriesIndex + 1 > sourceValues.Length)
+                    this._seriesIndex = 0;
 
-                dataToBeUsed = sourceValues[SourceSeriesIndex];
+                dataToBeUsed = sourceValues[_seriesIndex];
                 // The offset is taken from the source so that this indicator's output is shifted
                 // by the same number of bars as the data it was computed from.
-                sourceDataOffset = SourceIndicator.sourceDataOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (this.SourceOhlcField != null)
+            else if (this._ohlcField != null)
             {
-                OhlcData[] data = bopChart.GetCurrentData();
-                switch (this.SourceOhlcField)
+                OhlcData[] data = OwnerChart.GetCurrentData();
+                switch (this._ohlcField)
                 {
                     case OhlcField.Open:
                         dataToBeUsed = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -341,35 +340,35 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // indicator, so a series computed from another indicator's shorter output
                     // still lines up with the bars it belongs to. xValues must hold at least as
                     // many items as yValues.
-                    xValuesWithOffset[i] = xValues[i] + startIndex + sourceDataOffset;
+                    xValuesWithOffset[i] = xValues[i] + startIndex + indicatorOffset;
                 }
 
                 bopSeries.AddPoints(xValuesWithOffset, yValues, false);
 
                 // The marker shows the last computed value. An empty yValues array fails here, so
                 // the calculation must return either null or at least one value.
-                bopValueSeparatorIndicator.SetLatestValue(yValues[(yValues.Length - 1)]);
+                bopValueSeparatorIndicator.SetValue(yValues[(yValues.Length - 1)]);
             }
             else
             {
                 // With no data, double.MaxValue is passed as the latest value in place of a real
                 // reading.
-                bopValueSeparatorIndicator.SetLatestValue(double.MaxValue);
+                bopValueSeparatorIndicator.SetValue(double.MaxValue);
             }
 
             // Every indicator on the chart is notified after the points are replaced, so
             // indicators that use this one as their source can recompute from the new values.
-            foreach (Indicator ind in bopChart.Indicators)
+            foreach (Indicator ind in OwnerChart.Indicators)
             {
-                ind.UpdateAppearanceOnObserver(this);
+                ind.SignalDataChange(this);
             }
 
             UpdateIndicatorLimitedFlag();
         }
 
-        internal override void UpdateAppearance(ValueLabelType newLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType newLabelType)
         {
-            bopValueSeparatorIndicator.SetDisplayType(newLabelType);
+            bopValueSeparatorIndicator.ConfigValueLabelType(newLabelType);
         }
 
         #endregion
@@ -415,10 +414,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Style changes are queued to the GUI thread because the property can be set from
             // another thread. The value is read from the event arguments because the delegate runs
             // later.
-            balanceOfPower.BeginInvokeOnGui(delegate
+            balanceOfPower.Begin_InternalChange(delegate
             {
                 ChartRoutines.UpdateLineAndPointStyle(balanceOfPower.bopSeries, balanceOfPower.LineWidth, (Color)e.NewValue);
-                balanceOfPower.bopValueSeparatorIndicator.SetDisplayType((Color)e.NewValue);
+                balanceOfPower.bopValueSeparatorIndicator.SetValueLabelStyle((Color)e.NewValue);
                 balanceOfPower.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -430,7 +429,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (balanceOfPower.bopSeries == null)
                 return;
 
-            balanceOfPower.BeginInvokeOnGui(delegate
+            balanceOfPower.Begin_InternalChange(delegate
             {
                 // The new width comes from the event arguments and the current colour is kept,
                 // because the style routine sets both at once.
@@ -445,12 +444,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (balanceOfPower.bopSeries == null)
                 return;
 
-            balanceOfPower.BeginInvokeOnGui(delegate
+            balanceOfPower.Begin_InternalChange(delegate
             {
                 // The series and the latest-value marker are kept in step so that the line and its
                 // marker are clipped the same way.
                 balanceOfPower.bopSeries.LimitYToStackSegment = (bool)e.NewValue;
-                balanceOfPower.bopValueSeparatorIndicator.SetIndicatorLimited((bool)e.NewValue);
+                balanceOfPower.bopValueSeparatorIndicator.SetHidden((bool)e.NewValue);
                 balanceOfPower.Update(IndicatorUpdateFlags.Appearance);
             });
         }

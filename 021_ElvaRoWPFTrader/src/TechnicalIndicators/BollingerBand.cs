@@ -15,8 +15,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     {
         // SeriesXY objects
         internal HighLowSeries _highLowSeries = null;
-        internal PolylineFigure2 _upperBandFigure = null;
-        internal PolylineFigure2 _lowerBandFigure = null;
+        internal ValueLabelLine _upperBandFigure = null;
+        internal ValueLabelLine _lowerBandFigure = null;
 
         // Default value definitions
         const double DefaultNumberOfStandardDeviations = 2.0;
@@ -44,9 +44,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             Title = "Bollinger Band";
         }
 
-        internal override void InternalInitialize(TradingChart parentTradingChart)
+        internal override void CompleteWithChart(TradingChart parentTradingChart)
         {
-            base.InternalInitialize(parentTradingChart);
+            base.CompleteWithChart(parentTradingChart);
             // The series need the chart and axes set up by the base initialization, so they are
             // created after it.
             CreateSeriesXYObjects();
@@ -56,18 +56,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         void CreateSeriesXYObjects()
         {
             // Without a parent chart nothing is created and _seriesCreated is left unchanged.
-            if (parentChart == null)
+            if (OwnerView == null)
                 return;
 
             // Create SeriesXY objects
-            _highLowSeries = new HighLowSeries(parentChart, _xAxis, _yAxis);
+            _highLowSeries = new HighLowSeries(OwnerView, _xAxis, _yAxis);
             // The Tag links the chart series back to this indicator.
             _highLowSeries.Tag = this;
             _highLowSeries.AllowUserInteraction = true;
             _highLowSeries.Highlight = Highlight.None;
             // Only the band area receives the right-click handler that offers removal.
             _highLowSeries.MouseDown += new MouseEventHandler(OnHighLowSeriesMouseDown);
-            parentChart.HighLowSeries.Add(_highLowSeries);
+            OwnerView.HighLowSeries.Add(_highLowSeries);
             _highLowSeries.Fill.Color = FillColor;
             _highLowSeries.Fill.GradientFill = GradientFill.Solid;
             // Solid maps to RectFillStyle.None, and every other fill type maps to ColorOnly;
@@ -87,22 +87,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The middle level figure uses the indicator's own Color, while the two band figures
             // use BorderLineColor.
-            _valueFigure = new PolylineFigure2(parentTradingChart, _xAxis, _yAxis);
-            _valueFigure.SetColor(Color);
-            _valueFigure.SetLimitYToStackSegment(LimitYToStackSegment);
-            parentTradingChart._extraSeries.Add(_valueFigure);
+            valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            valueLine.SetValueLabelStyle(Color);
+            valueLine.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLine);
 
-            _upperBandFigure = new PolylineFigure2(parentTradingChart, _xAxis, _yAxis);
-            _upperBandFigure.SetColor(BorderLineColor);
-            _upperBandFigure.SetLimitYToStackSegment(LimitYToStackSegment);
-            parentTradingChart._extraSeries.Add(_upperBandFigure);
+            _upperBandFigure = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _upperBandFigure.SetValueLabelStyle(BorderLineColor);
+            _upperBandFigure.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_upperBandFigure);
 
-            _lowerBandFigure = new PolylineFigure2(parentTradingChart, _xAxis, _yAxis);
-            _lowerBandFigure.SetColor(BorderLineColor);
-            _lowerBandFigure.SetLimitYToStackSegment(LimitYToStackSegment);
-            parentTradingChart._extraSeries.Add(_lowerBandFigure);
+            _lowerBandFigure = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _lowerBandFigure.SetValueLabelStyle(BorderLineColor);
+            _lowerBandFigure.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_lowerBandFigure);
 
-            _seriesCreated = true;
+            IsInitialized = true;
         }
 
         /// <summary>
@@ -117,20 +117,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 if (MessageBox.Show("Remove " + Title + "?", Title, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
                     // Remove the indicator from GUI
-                    RemoveFromChart();
+                    OnRemove();
                 }
             }
         }
 
-        internal override void RemoveFromChart()
+        internal override void OnRemove()
         {
             // The high/low series is removed from the chart before it is disposed. The level
             // figures are then removed, and the base class is left to handle its own series.
-            parentChart.HighLowSeries.Remove(_highLowSeries);
+            OwnerView.HighLowSeries.Remove(_highLowSeries);
             _highLowSeries.Dispose();
-            _upperBandFigure.Remove();
-            _lowerBandFigure.Remove();
-            base.RemoveFromChart();
+            _upperBandFigure.Close();
+            _lowerBandFigure.Close();
+            base.OnRemove();
         }
 
 
@@ -170,46 +170,46 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Every calculation starts on y-axis 0, so an axis taken from an earlier segment
             // source does not linger after the source changes.
             _highLowSeries.AssignYAxisIndex = 0;
-            _valueFigure.SetYAxisIndex(0);
-            _upperBandFigure.SetYAxisIndex(0);
-            _lowerBandFigure.SetYAxisIndex(0);
-            _xShift = 0;
+            valueLine.SetSelectedYAxis(0);
+            _upperBandFigure.SetSelectedYAxis(0);
+            _lowerBandFigure.SetSelectedYAxis(0);
+            indicatorOffset = 0;
 
 
-            if (SourceIndicator != null)
+            if (_source != null)
             {
                 // Use the values of the source indicator.
-                double[][] indicatorValues = SourceIndicator.GetIndicatorValues();
+                double[][] indicatorValues = _source.GetIndicatorValues();
                 // An index below 0 or at or past the number of value arrays falls back to 0. For
                 // example, with 3 arrays, index 3 becomes 0.
-                if (SourceIndicatorValueIndex < 0 || SourceIndicatorValueIndex + 1 > indicatorValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
-                    SourceIndicatorValueIndex = 0;
+                    _seriesIndex = 0;
                 }
-                sourceVals = indicatorValues[SourceIndicatorValueIndex];
+                sourceVals = indicatorValues[_seriesIndex];
 
                 // A segment source draws on its own y-axis, so all five drawn objects follow that
                 // axis.
-                if (SourceIndicator is SegmentIndicator)
+                if (_source is SegmentIndicator)
                 {
-                    _lineSeries.AssignYAxisIndex = SourceIndicator.GetYAxisIndex();
-                    _highLowSeries.AssignYAxisIndex = SourceIndicator.GetYAxisIndex();
-                    _valueFigure.SetYAxisIndex(SourceIndicator.GetYAxisIndex());
-                    _upperBandFigure.SetYAxisIndex(SourceIndicator.GetYAxisIndex());
-                    _lowerBandFigure.SetYAxisIndex(SourceIndicator.GetYAxisIndex());
+                    _lineSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    _highLowSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    valueLine.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    _upperBandFigure.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    _lowerBandFigure.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
                 }
 
                 // The source's x shift is inherited so the band lines up with the values it was
                 // computed from.
-                _xShift = SourceIndicator._xShift;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (SourceDataType.HasValue)
+            else if (_ohlcField.HasValue)
             {
                 // Read data from OHLC.
-                OhlcData[] prices = parentTradingChart.GetCurrentData();
+                OhlcData[] prices = OwnerChart.GetCurrentData();
                 // If neither a source indicator nor a data type is set, sourceVals remains
                 // safe_xvals.
-                switch (SourceDataType)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         sourceVals = OhlcDataRoutines.GetOpenValuesFromOhlcData(prices);
@@ -250,11 +250,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // measured from safe_xvals even when the values came from an indicator or an OHLC
                 // field. For example, 100 source points and 81 results give an offset of 19. It is
                 // reset to 0 when the routine returns no x values.
-                _indexOffset = sourceLength - xValuesWithIndicator.Length;
+                firstIndicatorPointIndex = sourceLength - xValuesWithIndicator.Length;
             }
             else
             {
-                _indexOffset = 0;
+                firstIndicatorPointIndex = 0;
             }
         }
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // This shifts each result's x by the leading points it lacks and by any shift
                     // inherited from the source indicator. For example, xValues[0] = 0 with an
                     // offset of 19 and a shift of 0 plots at 19.
-                    xLC[i] = xValues[i] + _indexOffset + _xShift;
+                    xLC[i] = xValues[i] + firstIndicatorPointIndex + indicatorOffset;
                 }
 
                 _lineSeries.AddPoints(xLC, yValuesSMA, false);
@@ -297,33 +297,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 // Each level figure shows only the last value of its array, so all three arrays
                 // must be non-empty here.
-                _upperBandFigure.SetValues(yValuesHigh[yValuesHigh.Length - 1]);
-                _valueFigure.SetValues(yValuesSMA[yValuesSMA.Length - 1]);
-                _lowerBandFigure.SetValues(yValuesLow[yValuesLow.Length - 1]);
+                _upperBandFigure.SetValue(yValuesHigh[yValuesHigh.Length - 1]);
+                valueLine.SetValue(yValuesSMA[yValuesSMA.Length - 1]);
+                _lowerBandFigure.SetValue(yValuesLow[yValuesLow.Length - 1]);
             }
             else
             {
                 // double.MaxValue is written to all three figures whenever any input array is
                 // null.
-                _upperBandFigure.SetValues(double.MaxValue);
-                _valueFigure.SetValues(double.MaxValue);
-                _lowerBandFigure.SetValues(double.MaxValue);
+                _upperBandFigure.SetValue(double.MaxValue);
+                valueLine.SetValue(double.MaxValue);
+                _lowerBandFigure.SetValue(double.MaxValue);
             }
 
             // Every indicator on the chart is told that this one's values changed, so any that
             // depend on its range can remap their min/max.
-            foreach (Indicator inner in parentTradingChart.Indicators)
+            foreach (Indicator inner in OwnerChart.Indicators)
             {
-                inner.Update_DirectXRemappedMinMaxVals(this);
+                inner.SignalDataChange(this);
             }
         }
 
 
-        internal override void UpdatePriceLabelType(ValueLabelType priceLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType priceLabelType)
         {
-            _upperBandFigure.SetLabelType(priceLabelType);
-            _valueFigure.SetLabelType(priceLabelType);
-            _lowerBandFigure.SetLabelType(priceLabelType);
+            _upperBandFigure.ConfigValueLabelType(priceLabelType);
+            valueLine.ConfigValueLabelType(priceLabelType);
+            _lowerBandFigure.ConfigValueLabelType(priceLabelType);
         }
 
 
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // current property values instead.
             if (bb._highLowSeries == null)
                 return;
-            bb.InternalRunOnSubIndicator(() =>
+            bb.Begin_InternalChange(() =>
             {
                 if ((BollingerBandFillType)args.NewValue == BollingerBandFillType.Solid)
                 {
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             BollingerBand bb = (BollingerBand)sender;
             if (bb._highLowSeries == null)
                 return;
-            bb.InternalRunOnSubIndicator(() =>
+            bb.Begin_InternalChange(() =>
             {
                 bb._highLowSeries.Fill.Color = (WpfColor)args.NewValue;
                 bb._highLowSeries.ReverseFill.Color = (WpfColor)args.NewValue;
@@ -468,12 +468,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             BollingerBand bb = (BollingerBand)sender;
             if (bb._highLowSeries == null)
                 return;
-            bb.InternalRunOnSubIndicator(() =>
+            bb.Begin_InternalChange(() =>
             {
                 bb._highLowSeries.LineStyleHigh.Color = (WpfColor)args.NewValue;
                 bb._highLowSeries.LineStyleLow.Color = (WpfColor)args.NewValue;
-                bb._upperBandFigure.SetColor((WpfColor)args.NewValue);
-                bb._lowerBandFigure.SetColor((WpfColor)args.NewValue);
+                bb._upperBandFigure.SetValueLabelStyle((WpfColor)args.NewValue);
+                bb._lowerBandFigure.SetValueLabelStyle((WpfColor)args.NewValue);
                 bb.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             BollingerBand bb = (BollingerBand)sender;
             if (bb._highLowSeries == null)
                 return;
-            bb.InternalRunOnSubIndicator(() =>
+            bb.Begin_InternalChange(() =>
             {
                 // The width is stored as double but the line style takes a float.
                 bb._highLowSeries.LineStyleHigh.Width = (float)(double)args.NewValue;
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             BollingerBand bb = (BollingerBand)sender;
             if (bb._highLowSeries == null)
                 return;
-            bb.InternalRunOnSubIndicator(() =>
+            bb.Begin_InternalChange(() =>
             {
                 if ((double)args.NewValue < 0)
                 {

@@ -9,8 +9,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     {
         internal Charting.SeriesXY.PointLineSeries olrim;
         internal Charting.SeriesXY.PointLineSeries olrin;
-        internal Styles.LineIndicatorStyle olrfh;
-        internal Styles.LineIndicatorStyle olrio;
+        internal ValueLabelLine olrfh;
+        internal ValueLabelLine olrio;
 
         internal new Charting.Axes.AxisX olquz;
         internal int olrfi;
@@ -69,10 +69,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.olrim == null || indicator.olrin == null)
                 return;
 
-            indicator.olrzt(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.olrim, indicator.LineWidth, (Color)e.NewValue);
-                indicator.olrfh.olqvl((Color)e.NewValue);
+                indicator.olrfh.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -83,10 +83,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.olrim == null || indicator.olrin == null)
                 return;
 
-            indicator.olrzt(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.olrin, indicator.LineWidth, (Color)e.NewValue);
-                indicator.olrio.olqvl((Color)e.NewValue);
+                indicator.olrio.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.olrim == null || indicator.olrin == null)
                 return;
 
-            indicator.olrzt(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.olrim, (double)e.NewValue, indicator.LineColor);
                 // The signal line keeps the fixed blend color here rather than SignalLineColor.
@@ -113,11 +113,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.olrim == null || indicator.olrin == null)
                 return;
 
-            indicator.olrzt(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // Hides the signal series and its value label together, so the two never disagree.
                 indicator.olrin.Visible = (bool)e.NewValue;
-                indicator.olrio.olqvo((bool)e.NewValue);
+                indicator.olrio.SetEnabled((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -128,13 +128,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.olrim == null || indicator.olrin == null)
                 return;
 
-            indicator.olrzt(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.olrim.LimitYToStackSegment = (bool)e.NewValue;
                 indicator.olrin.LimitYToStackSegment = (bool)e.NewValue;
 
-                indicator.olrfh.olqvm((bool)e.NewValue);
-                indicator.olrio.olqvm((bool)e.NewValue);
+                indicator.olrfh.SetHidden((bool)e.NewValue);
+                indicator.olrio.SetHidden((bool)e.NewValue);
 
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -214,17 +214,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void CreateSeries()
         {
-            olrim = new Charting.SeriesXY.PointLineSeries(olquy, olquz, olqva);
+            olrim = new Charting.SeriesXY.PointLineSeries(OwnerView, olquz, yAxisSeg);
             olrim.LineStyle.Width = LineWidth;
             olrim.Title.Text = Title;
             olrim.Tag = this;
-            olquy.PointLineSeries.Add(olrim);
+            OwnerView.PointLineSeries.Add(olrim);
 
-            olrin = new Charting.SeriesXY.PointLineSeries(olquy, olquz, olqva);
+            olrin = new Charting.SeriesXY.PointLineSeries(OwnerView, olquz, yAxisSeg);
             olrin.LineStyle.Width = LineWidth;
             olrin.Title.Text = Definitions.StringsSettings.SIGTitle;
             olrin.Tag = this;
-            olquy.PointLineSeries.Add(olrin);
+            OwnerView.PointLineSeries.Add(olrin);
 
             // Both series share the clipping setting, and the label styles below receive the same
             // value.
@@ -233,22 +233,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             Routines.ChartRoutines.UpdateLineAndPointStyle(olrim, LineWidth, LineColor);
             Routines.ChartRoutines.UpdateLineAndPointStyle(olrin, LineWidth, Definitions.AppearanceSettings.MovingAverageBlendColor);
             // The Y axis is fixed to the range 0 to 100.
-            olqva.SetRange(0, 100);
-            olqva.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
-            olrfh = new Styles.LineIndicatorStyle(olqux, olquz, olqva);
-            olrfh.olqvl(LineColor);
-            olrfh.olqvm(LimitYToStackSegment);
-            olqux.olqxp.Add(olrfh);
+            olrfh = new ValueLabelLine(OwnerChart, olquz, yAxisSeg);
+            olrfh.SetValueLabelStyle(LineColor);
+            olrfh.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(olrfh);
 
-            olrio = new Styles.LineIndicatorStyle(olqux, olquz, olqva);
-            olrio.olqvl(SignalLineColor);
-            olrio.olqvm(LimitYToStackSegment);
-            olqux.olqxp.Add(olrio);
+            olrio = new ValueLabelLine(OwnerChart, olquz, yAxisSeg);
+            olrio.SetValueLabelStyle(SignalLineColor);
+            olrio.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(olrio);
 
             // Marks the series as created. It is set last, after both series and both label styles
             // exist.
-            olrzn = true;
+            IsInitialized = true;
         }
 
 
@@ -256,11 +256,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Runs when the indicator is attached to a chart. The X axis must be taken from the chart
         /// before CreateSeries, which passes it to every series and label style.
         /// </summary>
-        internal override void olscp(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.olscp(chart);
+            base.CompleteWithChart(chart);
 
-            olquz = olqux.olquz;
+            olquz = OwnerChart.xAxisMain;
 
 
             CreateSeries();
@@ -270,18 +270,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Removes and disposes both series, then the label styles, before the base cleanup. After
         /// this the fields point to disposed objects.
         /// </summary>
-        internal override void olsnk()
+        internal override void OnRemove()
         {
-            olquy.PointLineSeries.Remove(olrim);
+            OwnerView.PointLineSeries.Remove(olrim);
             olrim.Dispose();
 
-            olquy.PointLineSeries.Remove(olrin);
+            OwnerView.PointLineSeries.Remove(olrin);
             olrin.Dispose();
 
-            olrfh.olqvh();
-            olrio.olqvh();
+            olrfh.Close();
+            olrio.Close();
 
-            base.olsnk();
+            base.OnRemove();
         }
 
 
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The signal series is labelled with the periods title and every other series with the
         /// indicator title.
         /// </summary>
-        internal override string olscs(Charting.SeriesXY.SeriesBaseXY series)
+        internal override string GetSeriesTitle(Charting.SeriesXY.SeriesBaseXY series)
         {
             if (series == olrin)
                 return Definitions.StringsSettings.PeriodsTitle;
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// the main line by SignalPeriodCount - 1 more bars, matching the X shift applied when the
         /// series are filled.
         /// </summary>
-        internal override int olscr(Charting.SeriesXY.SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(Charting.SeriesXY.SeriesBaseXY series = null)
         {
             if (series == olrin)
             {
@@ -343,26 +343,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal void olrfl(double[] values, out double[] cogValues, out double[] signalValues)
         {
             int count = values.Length;
-            olrzr = 0;
+            indicatorOffset = 0;
 
-            if (olrzo != null)
+            if (_source != null)
             {
-                var sourceValues = olrzo.GetIndicatorValues();
+                var sourceValues = _source.GetIndicatorValues();
 
                 // An out-of-range output index falls back to the first output array, so a stale
                 // index never throws here.
-                if (olrzq < 0 || olrzq + 1 > sourceValues.Length)
-                    olrzq = 0;
+                if (_seriesIndex < 0 || _seriesIndex + 1 > sourceValues.Length)
+                    _seriesIndex = 0;
 
-                values = sourceValues[olrzq];
+                values = sourceValues[_seriesIndex];
                 // The source indicator's own leading offset is carried over, so this line stays
                 // aligned with the bars the source was drawn against.
-                olrzr = olrzo.olrzr;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (olrzp != null)
+            else if (_ohlcField != null)
             {
-                var data = olqux.GetCurrentData();
-                switch (olrzp)
+                var data = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         values = Routines.OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 double[] shiftedX = new double[cogValues.Length];
                 for (int i = 0; i < cogValues.Length; i++)
-                    shiftedX[i] = xValues[i] + olrfi + olrzr;
+                    shiftedX[i] = xValues[i] + olrfi + indicatorOffset;
 
                 olrim.AddPoints(shiftedX, cogValues, false);
 
@@ -427,33 +427,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     var signalX = new double[shiftedX.Length - SignalPeriodCount + 1];
                     Array.Copy(shiftedX, SignalPeriodCount - 1, signalX, 0, signalX.Length);
                     olrin.AddPoints(signalX, signalValues, false);
-                    olrio.olqvk(signalValues[signalValues.Length - 1]);
+                    olrio.SetValue(signalValues[signalValues.Length - 1]);
                 }
                 else
-                    olrio.olqvk(double.MaxValue);
+                    olrio.SetValue(double.MaxValue);
 
-                olrfh.olqvk(cogValues[cogValues.Length - 1]);
+                olrfh.SetValue(cogValues[cogValues.Length - 1]);
             }
             else
             {
-                olrfh.olqvk(double.MaxValue);
-                olrio.olqvk(double.MaxValue);
+                olrfh.SetValue(double.MaxValue);
+                olrio.SetValue(double.MaxValue);
             }
 
             // Every indicator in the chart is told that this one changed, so indicators built on
             // its output can recompute.
-            foreach (Indicator indicator in olqux.Indicators)
-                indicator.olrzu(this);
+            foreach (Indicator indicator in OwnerChart.Indicators)
+                indicator.SignalDataChange(this);
 
             // Called after the series are filled, so anything done afterwards sees the new points.
             olsnx();
         }
 
 
-        internal override void olsnl(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            olrfh.olqvj(labelType);
-            olrio.olqvj(labelType);
+            olrfh.ConfigValueLabelType(labelType);
+            olrio.ConfigValueLabelType(labelType);
         }
     }
 }

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -13,7 +12,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Segment indicator that draws Chaikin Money Flow as a single line over a zero baseline, on a
     /// y-axis preset to the range -1 to 1.
     /// </summary>
-    public class ChaikinMoneyFlow : SegmentIndicator, ISegmentIndicator
+    public class ChaikinMoneyFlow : SegmentIndicator
     {
         #region helpers
 
@@ -23,7 +22,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal Charting.SeriesXY.ConstantLine separator;
 
         internal Charting.Axes.AxisX xAxis;
-        internal IndicatorValueLabel valueLabel;
+        internal ValueLabelLine valueLabel;
         internal int cmfStart;
 
         private const string Acronym = "CMF";
@@ -37,19 +36,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public ChaikinMoneyFlow() : base(null, null)
         {
             Title = "TITLE_PLACEHOLDER";
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         /// <summary>
         /// Construct must run before any data update. UpdateIndicatorValues, Disable and the
         /// property callbacks all use the series, baseline and label that are created here.
         /// </summary>
-        internal override void Construct(TradingChart view)
+        internal override void CompleteWithChart(TradingChart view)
         {
 
-            base.Construct(view);
+            base.CompleteWithChart(view);
 
-            xAxis = seriesOwner.XAxis;
+            xAxis = OwnerChart.xAxisMain;
 
             CreateLinesAndAreas();
         }
@@ -60,33 +59,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The series is tagged with this indicator so chart code holding only the series can
             // find its owner.
-            cmf = new Charting.SeriesXY.PointLineSeries(view, xAxis, yAxis);
+            cmf = new Charting.SeriesXY.PointLineSeries(OwnerView, xAxis, yAxisSeg);
             cmf.Title.Text = Title;
             cmf.Tag = this;
-            view.PointLineSeries.Add(cmf);
+            OwnerView.PointLineSeries.Add(cmf);
             cmf.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(cmf, LineWidth, LineColor);
 
 
             // The zero baseline is not interactive and stays out of the legend, so only the
             // money-flow line is listed.
-            separator = new Charting.SeriesXY.ConstantLine(view, xAxis, yAxis)
+            separator = new Charting.SeriesXY.ConstantLine(OwnerView, xAxis, yAxisSeg)
             {
-                LineStyle = {Width = 1.5, Color = AppearanceSettings.MacdBaseLineColor},
+                LineStyle = {Width = 1.5, Color = Definitions.AppearanceSettings.MacdBaseLineColor},
                 AllowUserInteraction = false,
                 Value = 0D,
                 ShowInLegendBox = false
             };
-            view.ConstantLines.Add(separator);
+            OwnerView.ConstantLines.Add(separator);
 
             // Money flow is a ratio that stays within -1 and 1, so the axis gets a fixed range
             // instead of formatting driven by range changes.
-            yAxis.SetRange(-1, 1);
-            yAxis.Title.Text = Title;
-            valueLabel = new IndicatorValueLabel(this, xAxis, yAxis);
-            valueLabel.UpdateStyle(LineColor);
-            valueLabel.SetLimitYToNeighborSegment(LimitYToStackSegment);
-            seriesOwner.indicatorValueLabels.Add(valueLabel);
+            yAxisSeg.SetRange(-1, 1);
+            yAxisSeg.Title.Text = Title;
+            valueLabel = new ValueLabelLine(this, xAxis, yAxisSeg);
+            valueLabel.SetValueLabelStyle(LineColor);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
             // Only set after every visual element exists, so code that checks it never meets a
             // partly built indicator.
             _initialized = true;
@@ -96,24 +95,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Each visual is removed from the view before it is disposed, so the chart never keeps a
         /// disposed element. The base is disabled last.
         /// </summary>
-        internal override void Disable()
+        internal override void OnRemove()
         {
 
-            view.PointLineSeries.Remove(cmf);
+            OwnerView.PointLineSeries.Remove(cmf);
             cmf.Dispose();
-            view.ConstantLines.Remove(separator);
+            OwnerView.ConstantLines.Remove(separator);
             separator.Dispose();
 
-            valueLabel.RemoveSelf();
-            base.Disable();
+            valueLabel.Close();
+            base.OnRemove();
         }
 
-        internal override string GetLegendBoxText(Charting.SeriesXY.SeriesBaseXY series)
+        internal override string GetSeriesTitle(Charting.SeriesXY.SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetStartIndex(Charting.SeriesXY.SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(Charting.SeriesXY.SeriesBaseXY series = null)
         {
             return cmfStart;
         }
@@ -140,10 +139,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // parent.
             var srcCount = srcData.Length;
 
-            parentStartIndex = 0;
-            if (parentIndicator != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                var multiResults = parentIndicator.GetIndicatorValues();
+                var multiResults = _source.GetIndicatorValues();
                 // An index outside the parent's output arrays falls back to the first output
                 // instead of throwing.
                 if (multiOutputIndex < 0 || (multiOutputIndex + 1) > (multiResults.Length))
@@ -153,12 +152,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 srcData = multiResults[multiOutputIndex];
                 // The parent's own offset is inherited, so chained indicators stay aligned with
                 // the price bars.
-                parentStartIndex = parentIndicator.parentStartIndex;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (dataSelector != null)
+            else if (_ohlcField != null)
             {
-                var curData = seriesOwner.GetCurrentData();
-                switch (dataSelector)
+                var curData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: srcData = OhlcDataRoutines.GetOpenValuesFromOhlcData(curData); break;
                     case OhlcField.High: srcData = OhlcDataRoutines.GetHighValuesFromOhlcData(curData); break;
@@ -198,32 +197,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var xVals = new double[CmfYValues.Length];
                 for (var i = 0; i < CmfYValues.Length; i++)
                 {
-                    xVals[i] = CmfXValues[i] + cmfStart + parentStartIndex;
+                    xVals[i] = CmfXValues[i] + cmfStart + indicatorOffset;
                 }
                 cmf.AddPoints(xVals, CmfYValues, false);
                 // The label shows the most recent value. This assumes at least one value; an empty
                 // array would index at -1.
-                valueLabel.UpdateSelf(CmfYValues[CmfYValues.Length - 1]);
+                valueLabel.SetValue(CmfYValues[CmfYValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is no data, in place of a real value.
-                valueLabel.UpdateSelf(double.MaxValue);
+                valueLabel.SetValue(double.MaxValue);
             }
 
             // Every indicator on the owner is notified, so indicators computed from this one can
             // recalculate.
-            foreach (var drawing in seriesOwner.Indicators)
+            foreach (var drawing in OwnerChart.Indicators)
             {
-                drawing.ParentIndicatorUpdate(this);
+                drawing.SignalDataChange(this);
             }
 
             UpdateLabels();
         }
 
-        internal override void ArenaChanged(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            valueLabel.ArenaChanged(type);
+            valueLabel.ConfigValueLabelType(type);
         }
         #endregion
 
@@ -262,7 +261,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Gets or sets the color of the Chaikin Money Flow line.
         /// </summary>
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(ChaikinMoneyFlow), new PropertyMetadata(AppearanceSettings.IndicatorBlue, LineColorChanged));
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(ChaikinMoneyFlow), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, LineColorChanged));
 
         [Description("Gets or sets the color of the Chaikin Money Flow line.")]
         public Color LineColor
@@ -280,10 +279,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             // Style changes can come from any thread, but the chart objects are touched only on
             // the view thread.
-            indicator.RunOnViewThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.cmf, indicator.LineWidth, (Color)e.NewValue);
-                indicator.valueLabel.UpdateStyle((Color)e.NewValue);
+                indicator.valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -312,7 +311,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            indicator.RunOnViewThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.cmf, (double)e.NewValue, indicator.LineColor);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -343,10 +342,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            indicator.RunOnViewThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.cmf.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.valueLabel.SetLimitYToNeighborSegment((bool)e.NewValue);
+                indicator.valueLabel.SetHidden((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }

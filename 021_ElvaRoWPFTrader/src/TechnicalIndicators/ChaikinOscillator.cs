@@ -4,7 +4,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -16,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// line over a zero baseline. Its y-axis scales freely, and the label format is chosen from the
     /// visible range.
     /// </summary>
-    public class ChaikinOscillator : SegmentIndicator, ISegmentIndicator
+    public class ChaikinOscillator : SegmentIndicator
     {
         #region helpers
 
@@ -26,7 +25,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal ConstantLine separator;
 
         internal AxisX xAxis;
-        internal IndicatorValueLabel valueLabel;
+        internal ValueLabelLine valueLabel;
         internal int cmfStart;
 
         private const string Acronym = "CO";
@@ -40,18 +39,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public ChaikinOscillator() : base(null, null)
         {
             Title = "TITLE_PLACEHOLDER";
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         /// <summary>
         /// Construct must run before any data update. UpdateIndicatorValues, Disable and the
         /// property callbacks all use the series, baseline and label created here.
         /// </summary>
-        internal override void Construct(TradingChart view)
+        internal override void CompleteWithChart(TradingChart view)
         {
-            base.Construct(view);
+            base.CompleteWithChart(view);
 
-            xAxis = seriesOwner.XAxis;
+            xAxis = OwnerChart.xAxisMain;
 
             CreateLinesAndAreas();
         }
@@ -61,59 +60,59 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The series is tagged with this indicator so chart code holding only the series can
             // find its owner.
-            co = new PointLineSeries(view, xAxis, yAxis);
+            co = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
             co.Title.Text = Title;
             co.Tag = this;
-            view.PointLineSeries.Add(co);
+            OwnerView.PointLineSeries.Add(co);
             co.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(co, LineWidth, LineColor);
 
 
             // The zero baseline is not interactive and stays out of the legend, so only the
             // oscillator line is listed.
-            separator = new ConstantLine(view, xAxis, yAxis)
+            separator = new ConstantLine(OwnerView, xAxis, yAxisSeg)
             {
-                LineStyle = {Width = 1.5, Color = AppearanceSettings.MacdBaseLineColor},
+                LineStyle = {Width = 1.5, Color = Definitions.AppearanceSettings.MacdBaseLineColor},
                 AllowUserInteraction = false,
                 Value = 0D,
                 ShowInLegendBox = false
             };
-            view.ConstantLines.Add(separator);
+            OwnerView.ConstantLines.Add(separator);
 
-            yAxis.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
             // Automatic formatting is turned off because yAxis_RangeChanged sets the label format
             // itself for each new range.
-            yAxis.AutoFormatLabels = false;
-            yAxis.RangeChanged += yAxis_RangeChanged;
-            valueLabel = new IndicatorValueLabel(this, xAxis, yAxis);
-            valueLabel.UpdateStyle(LineColor);
-            valueLabel.SetLimitYToNeighborSegment(LimitYToStackSegment);
-            seriesOwner.indicatorValueLabels.Add(valueLabel);
+            yAxisSeg.AutoFormatLabels = false;
+            yAxisSeg.RangeChanged += yAxis_RangeChanged;
+            valueLabel = new ValueLabelLine(this, xAxis, yAxisSeg);
+            valueLabel.SetValueLabelStyle(LineColor);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
             // Only set after every visual element exists, so code that checks it never meets a
             // partly built indicator.
             _initialized = true;
         }
 
-        internal override void Disable()
+        internal override void OnRemove()
         {
             // The handler is unhooked first so that a range change during teardown cannot reach a
             // disposed indicator. Each visual is removed from the view before it is disposed.
-            yAxis.RangeChanged -= yAxis_RangeChanged;
-            view.PointLineSeries.Remove(co);
+            yAxisSeg.RangeChanged -= yAxis_RangeChanged;
+            OwnerView.PointLineSeries.Remove(co);
             co.Dispose();
-            view.ConstantLines.Remove(separator);
+            OwnerView.ConstantLines.Remove(separator);
             separator.Dispose();
 
-            valueLabel.RemoveSelf();
-            base.Disable();
+            valueLabel.Close();
+            base.OnRemove();
         }
 
-        internal override string GetLegendBoxText(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetStartIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return cmfStart;
         }
@@ -134,7 +133,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void yAxis_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            var str = ChartRoutines.GetAxisLabelFormat(e.Axis);
+            var str = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
             if (e.Axis.GetLabelsFormat() != str)
             {
                 e.CancelRendering = true;
@@ -154,11 +153,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // therefore measured against the original series length even when the source comes
             // from a parent.
             var srcCount = srcData.Length;
-            parentStartIndex = 0;
+            indicatorOffset = 0;
 
-            if (parentIndicator != null)
+            if (_source != null)
             {
-                var multiResults = parentIndicator.GetIndicatorValues();
+                var multiResults = _source.GetIndicatorValues();
                 // An index outside the parent's output arrays falls back to the first output
                 // instead of throwing.
                 if (multiOutputIndex < 0 || (multiOutputIndex + 1) > (multiResults.Length))
@@ -168,12 +167,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 srcData = multiResults[multiOutputIndex];
                 // The parent's own offset is inherited, so chained indicators stay aligned with
                 // the price bars.
-                parentStartIndex = parentIndicator.parentStartIndex;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (dataSelector != null)
+            else if (_ohlcField != null)
             {
-                var curData = seriesOwner.GetCurrentData();
-                switch (dataSelector)
+                var curData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: srcData = OhlcDataRoutines.GetOpenValuesFromOhlcData(curData); break;
                     case OhlcField.High: srcData = OhlcDataRoutines.GetHighValuesFromOhlcData(curData); break;
@@ -213,32 +212,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var xVals = new double[CmfYValues.Length];
                 for (var i = 0; i < CmfYValues.Length; i++)
                 {
-                    xVals[i] = CmfXValues[i] + cmfStart + parentStartIndex;
+                    xVals[i] = CmfXValues[i] + cmfStart + indicatorOffset;
                 }
                 co.AddPoints(xVals, CmfYValues, false);
                 // The label shows the most recent value. This assumes at least one value; an empty
                 // array would index at -1.
-                valueLabel.UpdateSelf(CmfYValues[CmfYValues.Length - 1]);
+                valueLabel.SetValue(CmfYValues[CmfYValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is no data, in place of a real value.
-                valueLabel.UpdateSelf(double.MaxValue);
+                valueLabel.SetValue(double.MaxValue);
             }
 
             // Every indicator on the owner is notified, so indicators computed from this one can
             // recalculate.
-            foreach (var drawing in seriesOwner.Indicators)
+            foreach (var drawing in OwnerChart.Indicators)
             {
-                drawing.ParentIndicatorUpdate(this);
+                drawing.SignalDataChange(this);
             }
 
             UpdateLabels();
         }
 
-        internal override void ArenaChanged(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            valueLabel.ArenaChanged(type);
+            valueLabel.ConfigValueLabelType(type);
         }
         #endregion
         
@@ -305,7 +304,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Gets or sets the color of the Chaikin Oscillator line.
         /// </summary>
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(ChaikinOscillator), new PropertyMetadata(AppearanceSettings.IndicatorBlue, LineColorChanged));
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(ChaikinOscillator), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, LineColorChanged));
 
         [Description("Gets or sets the color of the Chaikin Oscillator line.")]
         public Color LineColor
@@ -323,10 +322,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             // Style changes can come from any thread, but the chart objects are touched only on
             // the view thread.
-            indicator.RunOnViewThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.co, indicator.LineWidth, (Color) e.NewValue);
-                indicator.valueLabel.UpdateStyle((Color)e.NewValue);
+                indicator.valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -355,7 +354,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            indicator.RunOnViewThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.co, (double)e.NewValue, indicator.LineColor);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -385,10 +384,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            indicator.RunOnViewThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.co.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.valueLabel.SetLimitYToNeighborSegment((bool)e.NewValue);
+                indicator.valueLabel.SetHidden((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }

@@ -16,13 +16,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Segment indicator that draws one line with an axis value label. The calculation takes high
     /// and low arrays, and the high input can be replaced by a source indicator or an OHLC field.
     /// </summary>
-    public class ChaikinVolatility : SegmentIndicator, IIndicatorHost
+    public class ChaikinVolatility : SegmentIndicator
     {
         #region Fields
 
         internal PointLineSeries pointLineSeriesIndicator;
         internal AxisX axisXIndicator;
-        internal AxisLabel stackedAxisLabel;
+        internal ValueLabelLine stackedAxisLabel;
         internal int lastInvalidDatapointCount;
 
         #endregion
@@ -51,14 +51,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series shares the segment's Y axis and the chart's AxisX2, so indicator points
             // line up with the source chart's X positions.
-            this.pointLineSeriesIndicator = new PointLineSeries(this.StackSegment, this.axisXIndicator, this.SegmentAxisY);
+            this.pointLineSeriesIndicator = new PointLineSeries(this.OwnerView, this.axisXIndicator, this.yAxisSeg);
             this.pointLineSeriesIndicator.LineStyle.Width = LineWidth;
             this.pointLineSeriesIndicator.Title.Text = Title;
             this.pointLineSeriesIndicator.Tag = this;
 
             // Order matters: the series must be in the segment before clipping and style are
             // applied, and before RemoveHostComponents can remove it.
-            this.StackSegment.PointLineSeries.Add(this.pointLineSeriesIndicator);
+            this.OwnerView.PointLineSeries.Add(this.pointLineSeriesIndicator);
 
             // Initialize clipping
             pointLineSeriesIndicator.LimitYToStackSegment = LimitYToStackSegment;
@@ -66,15 +66,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeriesIndicator, LineWidth, LineColor);
 
             // Fixed starting range 0 to 100 for the segment axis.
-            this.SegmentAxisY.SetRange(0.0, 100.0);
-            this.SegmentAxisY.Title.Text = Title;
+            this.yAxisSeg.SetRange(0.0, 100.0);
+            this.yAxisSeg.Title.Text = Title;
 
             // The label uses the same axes as the series, so its value lines up with the line's
             // last point.
-            stackedAxisLabel = new AxisLabel(ParentChart, axisXIndicator, SegmentAxisY);
-            stackedAxisLabel.SetLabelColor(this.LineColor);
-            stackedAxisLabel.SetLimitToStackSegment(LimitYToStackSegment);
-            ParentChart.IndicatorAxisLabels.Add(stackedAxisLabel);
+            stackedAxisLabel = new ValueLabelLine(OwnerChart, axisXIndicator, yAxisSeg);
+            stackedAxisLabel.SetValueLabelStyle(this.LineColor);
+            stackedAxisLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(stackedAxisLabel);
 
             // Set last, so PerformOnChartThreadIfInitialized runs property changes only once every
             // component exists.
@@ -89,14 +89,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Called when this indicator is assigned to a source chart. The method will instantiate and initialize all the
         /// necessary containers and components for this indicator.
         /// </summary>
-        internal override void InitializeHost(TradingChart _ownerChart)
+        internal override void CompleteWithChart(TradingChart _ownerChart)
         {
             // Base call first, because ParentChart is read right after it and is null until the
             // host is assigned.
-            base.InitializeHost(_ownerChart);
+            base.CompleteWithChart(_ownerChart);
 
             // The axisX used in indicator calculations is the same as source charts axisX2
-            this.axisXIndicator = ParentChart.AxisX2;
+            this.axisXIndicator = OwnerChart.xAxisMain;
 
             // Must follow the axisXIndicator assignment, or the series and label would be built
             // with a null X axis.
@@ -107,22 +107,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Removes all the child components of this indicator from the hosting chart. This method will
         /// be called automatically by internal program events and there's no need to call this manually.
         /// </summary>
-        internal override void RemoveHostComponents()
+        internal override void OnRemove()
         {
             // Remove from the segment before Dispose, so the chart never holds a disposed series.
-            this.StackSegment.PointLineSeries.Remove(this.pointLineSeriesIndicator);
+            this.OwnerView.PointLineSeries.Remove(this.pointLineSeriesIndicator);
             this.pointLineSeriesIndicator.Dispose();
 
-            stackedAxisLabel.Remove();
+            stackedAxisLabel.Close();
 
             // Base teardown runs last, because the calls above still need StackSegment.
-            base.RemoveHostComponents();
+            base.OnRemove();
         }
 
         /// <summary>
         /// Gets the description of the indicator.
         /// </summary>
-        internal override string GetDescription(SeriesBaseXY _seriesSource)
+        internal override string GetSeriesTitle(SeriesBaseXY _seriesSource)
         {
             return this.Title;
         }
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="_seriesSource">Source series the indicator is receiving data from</param>
         /// <returns>Required amount of datapoints</returns>
-        internal override int GetRequiredAveragePointCount(SeriesBaseXY _seriesSource = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY _seriesSource = null)
         {
             // This is the count of leading source points with no result, set by the last
             // CalculateValues. It is 0 before the first calculation and after a null result.
@@ -164,27 +164,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // source of a different length would shift lastInvalidDatapointCount.
             double[] sourceValues = _highValues;
             int sourceCount = sourceValues.Length;
-            this.sourceDataOffset = 0;
+            this.indicatorOffset = 0;
             double[] result;
 
-            if (this.sourceIndicator != null)
+            if (this._source != null)
             {
-                double[][] indicatorValues = this.sourceIndicator.GetIndicatorValues();
+                double[][] indicatorValues = this._source.GetIndicatorValues();
                 // An out-of-range value index falls back to the first output array instead of
                 // throwing.
-                if (this.sourceIndicatorValueIndex < 0 || this.sourceIndicatorValueIndex + 1 > indicatorValues.Length)
+                if (this._seriesIndex < 0 || this._seriesIndex + 1 > indicatorValues.Length)
                 {
-                    this.sourceIndicatorValueIndex = 0;
+                    this._seriesIndex = 0;
                 }
-                sourceValues = indicatorValues[this.sourceIndicatorValueIndex];
+                sourceValues = indicatorValues[this._seriesIndex];
                 // The source indicator's own offset is inherited, so chained indicators accumulate
                 // their X shift.
-                this.sourceDataOffset = this.sourceIndicator.sourceDataOffset;
+                this.indicatorOffset = this._source.indicatorOffset;
             }
-            else if (this.sourceOhlcField.HasValue)
+            else if (this._ohlcField.HasValue)
             {
-                OhlcData[] data = ParentChart.GetCurrentData();
-                switch (this.sourceOhlcField.Value)
+                OhlcData[] data = OwnerChart.GetCurrentData();
+                switch (this._ohlcField.Value)
                 {
                     case OhlcField.Open:
                         sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // Shift each X right by the warm-up points plus the inherited offset. Example:
                     // X 0, 19 invalid points and offset 5 give 24. The caller's X array must have
                     // at least as many entries as the Y array.
-                    xValues[i] = _xValues[i] + this.lastInvalidDatapointCount + this.sourceDataOffset;
+                    xValues[i] = _xValues[i] + this.lastInvalidDatapointCount + this.indicatorOffset;
                 }
                 this.pointLineSeriesIndicator.AddPoints(xValues, _yValues, false);
                 // Label shows the newest value. An empty non-null Y array would index -1 here.
@@ -251,16 +251,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Every indicator on the chart is notified, including this one. Each decides whether
             // it uses this one as its source.
-            foreach (Indicator indicator in ParentChart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.OnSourceIndicatorUpdated(this);
+                indicator.SignalDataChange(this);
             }
             this.OnIndicatorUpdated();
         }
 
-        internal override void SetValueLabelType(ValueLabelType _valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType _valueLabelType)
         {
-            this.stackedAxisLabel.SetValueLabelType(_valueLabelType);
+            this.stackedAxisLabel.ConfigValueLabelType(_valueLabelType);
         }
 
         #endregion
@@ -394,12 +394,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Execute change on chart thread
-            indicator.PerformOnChartThreadIfInitialized(delegate()
+            indicator.Begin_InternalChange(delegate()
             {
                 // The new value is read from the event args, because inside the delegate the
                 // property could have changed again.
                 ChartRoutines.UpdateLineAndPointStyle(indicator.pointLineSeriesIndicator, indicator.LineWidth, (Color)_e.NewValue);
-                indicator.stackedAxisLabel.SetLabelColor((Color)_e.NewValue);
+                indicator.stackedAxisLabel.SetValueLabelStyle((Color)_e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });                       
         }
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Execute change on chart thread
-            indicator.PerformOnChartThreadIfInitialized(delegate()
+            indicator.Begin_InternalChange(delegate()
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.pointLineSeriesIndicator, (double)_e.NewValue, indicator.LineColor);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -427,10 +427,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Execute change on chart thread
-            indicator.PerformOnChartThreadIfInitialized(delegate()
+            indicator.Begin_InternalChange(delegate()
             {
                 indicator.pointLineSeriesIndicator.LimitYToStackSegment = (bool)_e.NewValue;
-                indicator.stackedAxisLabel.SetLimitToStackSegment((bool)_e.NewValue);
+                indicator.stackedAxisLabel.SetHidden((bool)_e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             }); 
         }

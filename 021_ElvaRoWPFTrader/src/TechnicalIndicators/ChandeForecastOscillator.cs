@@ -16,14 +16,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Segment oscillator with a horizontal base line at zero. It takes one input array, which can
     /// be replaced by a source indicator or an OHLC field.
     /// </summary>
-    public class ChandeForecastOscillator : SegmentIndicator, IIndicatorHost
+    public class ChandeForecastOscillator : SegmentIndicator
     {
         #region Fields
 
         internal PointLineSeries pointLineSeriesIndicator;
         internal ConstantLine stackedBaseLine;
         internal AxisX axisXIndicator;
-        internal AxisLabel stackedAxisLabel;
+        internal ValueLabelLine stackedAxisLabel;
         internal int lastInvalidDatapointCount;
 
         #endregion
@@ -50,15 +50,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitializeIndicator()
         {
-            this.pointLineSeriesIndicator = new PointLineSeries(this.StackSegment, this.axisXIndicator, this.SegmentAxisY);
+            this.pointLineSeriesIndicator = new PointLineSeries(this.OwnerView, this.axisXIndicator, this.yAxisSeg);
             this.pointLineSeriesIndicator.LineStyle.Width = LineWidth;
             this.pointLineSeriesIndicator.Title.Text = Title;
             this.pointLineSeriesIndicator.Tag = this;
 
-            this.StackSegment.PointLineSeries.Add(this.pointLineSeriesIndicator);
+            this.OwnerView.PointLineSeries.Add(this.pointLineSeriesIndicator);
 
             // ConstantLine for base center
-            this.stackedBaseLine = new ConstantLine(this.StackSegment, this.axisXIndicator, this.SegmentAxisY);
+            this.stackedBaseLine = new ConstantLine(this.OwnerView, this.axisXIndicator, this.yAxisSeg);
             this.stackedBaseLine.LineStyle.Width = 1.0;
             this.stackedBaseLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             this.stackedBaseLine.AllowUserInteraction = false;
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             this.stackedBaseLine.ShowInLegendBox = false;
             this.stackedBaseLine.Behind = true;
 
-            this.StackSegment.ConstantLines.Add(this.stackedBaseLine);
+            this.OwnerView.ConstantLines.Add(this.stackedBaseLine);
 
             // Initialize clipping
             pointLineSeriesIndicator.LimitYToStackSegment = stackedBaseLine.LimitYToStackSegment = LimitYToStackSegment;
@@ -74,13 +74,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(this.pointLineSeriesIndicator, LineWidth, LineColor);
 
             // Fixed starting range 0 to 100, so the zero base line sits at the lower edge.
-            this.SegmentAxisY.SetRange(0.0, 100.0);
-            this.SegmentAxisY.Title.Text = Title;
+            this.yAxisSeg.SetRange(0.0, 100.0);
+            this.yAxisSeg.Title.Text = Title;
 
-            stackedAxisLabel = new AxisLabel(ParentChart, axisXIndicator, SegmentAxisY);
-            stackedAxisLabel.SetLabelColor(this.LineColor);
-            stackedAxisLabel.SetLimitToStackSegment(LimitYToStackSegment);
-            ParentChart.IndicatorAxisLabels.Add(stackedAxisLabel);
+            stackedAxisLabel = new ValueLabelLine(OwnerChart, axisXIndicator, yAxisSeg);
+            stackedAxisLabel.SetValueLabelStyle(this.LineColor);
+            stackedAxisLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(stackedAxisLabel);
 
             // Set last, so deferred property work runs only once the series, line and label all
             // exist.
@@ -95,13 +95,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Called when this indicator is assigned to a source chart. The method will instantiate and initialize all the
         /// necessary containers and components for this indicator.
         /// </summary>
-        internal override void InitializeHost(TradingChart _ownerChart)
+        internal override void CompleteWithChart(TradingChart _ownerChart)
         {
             // Base call first, because ParentChart comes from the host assignment.
-            base.InitializeHost(_ownerChart);
+            base.CompleteWithChart(_ownerChart);
 
             // The axisX used in indicator calculations is the same as source charts axisX2
-            this.axisXIndicator = ParentChart.AxisX2;
+            this.axisXIndicator = OwnerChart.xAxisMain;
 
             // Needs axisXIndicator already set.
             this.InitializeIndicator();
@@ -111,25 +111,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Removes all the child components of this indicator from the hosting chart. This method will
         /// be called automatically by internal program events and there's no need to call this manually.
         /// </summary>
-        internal override void RemoveHostComponents()
+        internal override void OnRemove()
         {
-            this.StackSegment.PointLineSeries.Remove(this.pointLineSeriesIndicator);
+            this.OwnerView.PointLineSeries.Remove(this.pointLineSeriesIndicator);
             this.pointLineSeriesIndicator.Dispose();
             // The base line is owned by this indicator, so it is removed and disposed alongside
             // the series.
-            this.StackSegment.ConstantLines.Remove(this.stackedBaseLine);
+            this.OwnerView.ConstantLines.Remove(this.stackedBaseLine);
             this.stackedBaseLine.Dispose();
 
-            stackedAxisLabel.Remove();
+            stackedAxisLabel.Close();
 
             // Base teardown last, because StackSegment is still used above.
-            base.RemoveHostComponents();
+            base.OnRemove();
         }
 
         /// <summary>
         /// Gets the description of the indicator.
         /// </summary>
-        internal override string GetDescription(SeriesBaseXY _seriesSource)
+        internal override string GetSeriesTitle(SeriesBaseXY _seriesSource)
         {
             return this.Title;
         }
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="_seriesSource">Source series the indicator is receiving data from</param>
         /// <returns>Required amount of datapoints</returns>
-        internal override int GetRequiredAveragePointCount(SeriesBaseXY _seriesSource = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY _seriesSource = null)
         {
             // This is the count of leading points with no result from the last calculation. It is
             // 0 before any calculation or after a null result.
@@ -168,26 +168,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The count is read before the input may be replaced, so a replacement of a different
             // length skews the invalid count.
             int sourceCount = _sourceValues.Length;
-            this.sourceDataOffset = 0;
+            this.indicatorOffset = 0;
             double[] result;
 
-            if (this.sourceIndicator != null)
+            if (this._source != null)
             {
-                double[][] indicatorValues = this.sourceIndicator.GetIndicatorValues();
+                double[][] indicatorValues = this._source.GetIndicatorValues();
                 // An invalid value index falls back to the first output instead of throwing.
-                if (this.sourceIndicatorValueIndex < 0 || this.sourceIndicatorValueIndex + 1 > indicatorValues.Length)
+                if (this._seriesIndex < 0 || this._seriesIndex + 1 > indicatorValues.Length)
                 {
-                    this.sourceIndicatorValueIndex = 0;
+                    this._seriesIndex = 0;
                 }
-                _sourceValues = indicatorValues[this.sourceIndicatorValueIndex];
+                _sourceValues = indicatorValues[this._seriesIndex];
                 // The source indicator's offset is carried over, so X positions chain through
                 // stacked indicators.
-                this.sourceDataOffset = this.sourceIndicator.sourceDataOffset;
+                this.indicatorOffset = this._source.indicatorOffset;
             }
-            else if (this.sourceOhlcField.HasValue)
+            else if (this._ohlcField.HasValue)
             {
-                OhlcData[] data = ParentChart.GetCurrentData();
-                switch (this.sourceOhlcField.Value)
+                OhlcData[] data = OwnerChart.GetCurrentData();
+                switch (this._ohlcField.Value)
                 {
                     case OhlcField.Open:
                         _sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // X is shifted by the warm-up count plus the inherited offset. Example: X 3,
                     // 13 invalid points and offset 0 give 16.
-                    xValues[i] = _xValues[i] + this.lastInvalidDatapointCount + this.sourceDataOffset;
+                    xValues[i] = _xValues[i] + this.lastInvalidDatapointCount + this.indicatorOffset;
                 }
                 this.pointLineSeriesIndicator.AddPoints(xValues, _yValues, false);
                 // Label takes the last value. It relies on a non-empty Y array.
@@ -253,16 +253,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // All chart indicators are told about the update, so anything using this one as its
             // source can recalculate.
-            foreach (Indicator indicator in ParentChart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.OnSourceIndicatorUpdated(this);
+                indicator.SignalDataChange(this);
             }
             this.OnIndicatorUpdated();
         }
 
-        internal override void SetValueLabelType(ValueLabelType _valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType _valueLabelType)
         {
-            this.stackedAxisLabel.SetValueLabelType(_valueLabelType);
+            this.stackedAxisLabel.ConfigValueLabelType(_valueLabelType);
         }
 
         #endregion
@@ -342,10 +342,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Execute change on chart thread
-            indicator.PerformOnChartThreadIfInitialized(delegate()
+            indicator.Begin_InternalChange(delegate()
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.pointLineSeriesIndicator, indicator.LineWidth, (Color)_e.NewValue);
-                indicator.stackedAxisLabel.SetLabelColor((Color)_e.NewValue);
+                indicator.stackedAxisLabel.SetValueLabelStyle((Color)_e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });                       
         }
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Execute change on chart thread
-            indicator.PerformOnChartThreadIfInitialized(delegate()
+            indicator.Begin_InternalChange(delegate()
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.pointLineSeriesIndicator, (double)_e.NewValue, indicator.LineColor);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -377,11 +377,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Execute change on chart thread
-            indicator.PerformOnChartThreadIfInitialized(delegate()
+            indicator.Begin_InternalChange(delegate()
             {
                 indicator.pointLineSeriesIndicator.LimitYToStackSegment = (bool)_e.NewValue;
                 indicator.stackedBaseLine.LimitYToStackSegment = (bool)_e.NewValue;
-                indicator.stackedAxisLabel.SetLimitToStackSegment((bool)_e.NewValue);
+                indicator.stackedAxisLabel.SetHidden((bool)_e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             }); 
         }

@@ -3,12 +3,10 @@ using System.ComponentModel;
 using System.Windows.Media;
 
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Licensing;
 using ElvaRo.WPF.Trader.Routines;
 using System.Windows;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Trader.TechnicalIndicators;
-using ElvaRo.WPF.Trader.Definitions;
 
 
 
@@ -20,7 +18,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Represents a Chande Momentum Oscillator indicator used in technical analysis of stocks.
     /// </summary>
     /// =======================================================================================
-    public class ChandeMomentumOscillator : SegmentIndicator, ISingleLineIndicator
+    public class ChandeMomentumOscillator : SegmentIndicator
     {
         #region Dependency Properties
 
@@ -65,19 +63,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             typeof(ChandeMomentumOscillator),
             new PropertyMetadata
             (
-              AppearanceSettings.IndicatorGreen,
+              Definitions.AppearanceSettings.IndicatorGreen,
               new PropertyChangedCallback((d, e) =>
                 {
                     ChandeMomentumOscillator cmo = (ChandeMomentumOscillator)d;
                     if (cmo.pointLineSeries == null) { return; }
                     // Style changes go through ExecuteChartUpdate so the line, the label colour
                     // and the refresh are applied together as one chart update.
-                    cmo.ExecuteChartUpdate(() =>
+                    cmo.Begin_InternalChange(() =>
                     {
                         // The new colour is taken from the event arguments and not from LineColor,
                         // so the style matches the value being set.
                         ChartRoutines.UpdateLineAndPointStyle(cmo.pointLineSeries, cmo.LineWidth, (Color)e.NewValue);
-                        cmo.lastValueDataLabel.SetValueLabelColorAs((Color)e.NewValue);
+                        cmo.lastValueDataLabel.SetValueLabelStyle((Color)e.NewValue);
                         cmo.Update(IndicatorUpdateFlags.Appearance);
                     });
                 })
@@ -100,7 +98,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     ChandeMomentumOscillator cmo = (ChandeMomentumOscillator)d;
                     if (cmo.pointLineSeries == null) { return; }
-                    cmo.ExecuteChartUpdate(() =>
+                    cmo.Begin_InternalChange(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(cmo.pointLineSeries, (double)e.NewValue, cmo.LineColor);
                         cmo.Update(IndicatorUpdateFlags.Appearance);
@@ -125,10 +123,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     ChandeMomentumOscillator cmo = (ChandeMomentumOscillator)d;
                     if (cmo.pointLineSeries == null) { return; }
-                    cmo.ExecuteChartUpdate(() =>
+                    cmo.Begin_InternalChange(() =>
                     {
                         cmo.pointLineSeries.LimitYToStackSegment = (bool)e.NewValue;
-                        cmo.lastValueDataLabel.SetLimitYRangeToStackSegment((bool)e.NewValue);
+                        cmo.lastValueDataLabel.SetHidden((bool)e.NewValue);
                         cmo.Update(IndicatorUpdateFlags.Appearance);
                     });
                 })
@@ -149,7 +147,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Setting LineColor here runs its callback, but pointLineSeries is still null at this
             // point, so the callback returns without touching any visuals.
             Title = "Chande Momentum Oscillator";
-            LineColor = AppearanceSettings.IndicatorGreen;
+            LineColor = Definitions.AppearanceSettings.IndicatorGreen;
         }
 
         #endregion
@@ -160,7 +158,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries pointLineSeries;
         internal ConstantLine constantLine;
         internal AxisX axisX;
-        internal IndicatorValueLabel lastValueDataLabel;
+        internal ValueLabelLine lastValueDataLabel;
         /// <summary>
         /// This is the number of leading source samples that have no oscillator value. The first
         /// computed value lines up with source index first_value_index.
@@ -175,22 +173,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitializeSeriesAndAxes()
         {
-            pointLineSeries = new PointLineSeries(chart, axisX, panel);
+            pointLineSeries = new PointLineSeries(OwnerView, axisX, panel);
             pointLineSeries.LineStyle.Width = LineWidth;
             pointLineSeries.Title.Text = Title;
             pointLineSeries.Tag = this;
-            chart.PointLineSeries.Add(pointLineSeries);
+            OwnerView.PointLineSeries.Add(pointLineSeries);
 
-            constantLine = new ConstantLine(chart, axisX, panel);
+            constantLine = new ConstantLine(OwnerView, axisX, panel);
             constantLine.LineStyle.Width = 1.0;
-            constantLine.LineStyle.Color = AppearanceSettings.MacdBaseLineColor;
+            constantLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             constantLine.AllowUserInteraction = false;
             // The zero line is drawn behind the data. It marks the midpoint of the oscillator's
             // fixed range.
             constantLine.Value = 0.0;
             constantLine.ShowInLegendBox = false;
             constantLine.Behind = true;
-            chart.ConstantLines.Add(constantLine);
+            OwnerView.ConstantLines.Add(constantLine);
 
             // The series and the zero line take the same clipping setting so they stay consistent.
             // The LimitYToStackSegment callback updates only the series and the label, not this
@@ -205,10 +203,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             panel.Title.Text = Title;
 
             // Create a label to show the last value of the indicator. 
-            lastValueDataLabel = new IndicatorValueLabel(quotesChart, axisX, panel);			
-            lastValueDataLabel.SetValueLabelColorAs(LineColor);
-            lastValueDataLabel.SetLimitYRangeToStackSegment(this.LimitYToStackSegment);			
-            quotesChart.LastValueLabels.Add(lastValueDataLabel);			
+            lastValueDataLabel = new ValueLabelLine(OwnerChart, axisX, panel);			
+            lastValueDataLabel.SetValueLabelStyle(LineColor);
+            lastValueDataLabel.SetHidden(this.LimitYToStackSegment);			
+            OwnerChart.volumeGridLines.Add(lastValueDataLabel);			
 			
             // Setting has_series marks the visuals as created. RemoveVisuals expects all three
             // objects to exist.
@@ -220,12 +218,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region Private Methods
 
-        internal override void SetTradingChart(TradingChart value)
+        internal override void CompleteWithChart(TradingChart value)
         {
-            base.SetTradingChart(value);
+            base.CompleteWithChart(value);
             // axisX must be assigned before InitializeSeriesAndAxes, because every visual is built
             // on this shared quotes X axis.
-            axisX = quotesChart.AxisX;
+            axisX = OwnerChart.xAxisMain;
             InitializeSeriesAndAxes();
         }        
 
@@ -233,25 +231,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Each series is removed from its chart collection before it is disposed, so the chart
         /// never holds a disposed object. The base cleanup runs last.
         /// </summary>
-        internal override void RemoveVisuals()
+        internal override void OnRemove()
         {
-            chart.PointLineSeries.Remove(pointLineSeries);
+            OwnerView.PointLineSeries.Remove(pointLineSeries);
             pointLineSeries.Dispose();
 
-            chart.ConstantLines.Remove(constantLine);
+            OwnerView.ConstantLines.Remove(constantLine);
             constantLine.Dispose();
 
-            lastValueDataLabel.Dispose();        
+            lastValueDataLabel.Close();        
         
-            base.RemoveVisuals();
+            base.OnRemove();
         }
 
-        internal override string GetName(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }        
         
-        internal override int GetListIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return first_value_index;
         }
@@ -293,25 +291,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			
 			// The offset is reset on every run, so a source indicator that has since been removed
 			// leaves no stale shift behind.
-			source_length_diff = 0;
+			indicatorOffset = 0;
 
-            if (sourceIndicator != null)
+            if (_source != null)
             {
-                double[][] values_from_indicator = sourceIndicator.GetIndicatorValues();
+                double[][] values_from_indicator = _source.GetIndicatorValues();
 
                 // An index outside the source's output arrays falls back to the first line, and
                 // the field keeps that corrected index.
-                if (sourceIndicatorIndex < 0 || sourceIndicatorIndex + 1 > values_from_indicator.Length) { sourceIndicatorIndex = 0; }
-                values = values_from_indicator[sourceIndicatorIndex];
+                if (_seriesIndex < 0 || _seriesIndex + 1 > values_from_indicator.Length) { _seriesIndex = 0; }
+                values = values_from_indicator[_seriesIndex];
 				
 				// The source's own offset is inherited so that indicators chained on indicators
 				// still line up on the X axis.
-				source_length_diff = sourceIndicator.source_length_diff;
+				indicatorOffset = _source.indicatorOffset;
             }
-            else if (useThisField.HasValue)
+            else if (_ohlcField.HasValue)
             {
-                OhlcData[] sources = quotesChart.GetCurrentData();
-                switch (useThisField)
+                OhlcData[] sources = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         values = OhlcDataRoutines.GetOpenValuesFromOhlcData(sources);
@@ -374,7 +372,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // Each point is shifted by the warm-up offset plus the inherited source
                     // offset, so the point at index i sits under source bar i + first_value_index
                     // + source_length_diff.
-                    arg_x_values[i] = xValues[i] + first_value_index + source_length_diff;
+                    arg_x_values[i] = xValues[i] + first_value_index + indicatorOffset;
                 }
                 pointLineSeries.AddPoints(arg_x_values, yValues, false);
 
@@ -389,19 +387,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
            
             // Update dependent indicators.
-            foreach (Indicator indicator in quotesChart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
                 // Every indicator on the chart is notified. Each one decides for itself whether
                 // this indicator is its source.
-                indicator.sourceIndicatorUpdated(this);
+                indicator.SignalDataChange(this);
             }
             
             this.SegmentChanged();
         }
 
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {                      
-            lastValueDataLabel.SetValueLabelType(labelType);
+            lastValueDataLabel.ConfigValueLabelType(labelType);
         }
         #endregion
         #endregion

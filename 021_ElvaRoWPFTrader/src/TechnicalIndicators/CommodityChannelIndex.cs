@@ -4,13 +4,11 @@ using System.ComponentModel;
 using System.Windows.Media;
 
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Licensing;
 using ElvaRo.WPF.Trader.Routines;
 using System.Windows;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Trader.TechnicalIndicators;
-using ElvaRo.WPF.Trader.Definitions;
 
 
 
@@ -22,7 +20,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Represents a Commodity Channel Index indicator used in technical analysis of stocks.
     /// </summary>
     /// =======================================================================================
-    public class CommodityChannelIndex : SegmentIndicator, ISingleLineIndicator
+    public class CommodityChannelIndex : SegmentIndicator
     {
         #region Dependency Properties
 
@@ -63,15 +61,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             typeof(CommodityChannelIndex),
             new PropertyMetadata
             (
-                AppearanceSettings.IndicatorBlue,
+                Definitions.AppearanceSettings.IndicatorBlue,
                 new PropertyChangedCallback((d, e) =>
                 {
                     CommodityChannelIndex cci = (CommodityChannelIndex)d;
                     if (cci.pointLineSeries == null) { return; }
-                    cci.ExecuteChartUpdate(() =>
+                    cci.Begin_InternalChange(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(cci.pointLineSeries, cci.LineWidth, (Color)e.NewValue);
-                        cci.last_value_data_label.SetValueLabelColorAs((Color)e.NewValue);
+                        cci.last_value_data_label.SetValueLabelStyle((Color)e.NewValue);
                         cci.Update(IndicatorUpdateFlags.Appearance);
                     });
                 })
@@ -94,7 +92,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     CommodityChannelIndex cci = (CommodityChannelIndex)d;
                     if (cci.pointLineSeries == null) { return; }
-                    cci.ExecuteChartUpdate(() =>
+                    cci.Begin_InternalChange(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(cci.pointLineSeries, (double)e.NewValue, cci.LineColor);
                         cci.Update(IndicatorUpdateFlags.Appearance);
@@ -121,7 +119,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // The level callbacks check the band rather than the line, because only the
                     // band draws these levels.
                     if (cci.band == null) { return; }
-                    cci.ExecuteChartUpdate(() =>
+                    cci.Begin_InternalChange(() =>
                     {
                         // The new value is taken from the event arguments while the other bound is
                         // read from its property, so the band always receives both bounds in the
@@ -149,7 +147,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     CommodityChannelIndex cci = (CommodityChannelIndex)d;
                     if (cci.band == null) { return; }
-                    cci.ExecuteChartUpdate(() =>
+                    cci.Begin_InternalChange(() =>
                     {
                         // The oversold level is the lower bound, so it goes into the first
                         // argument of SetValues.
@@ -171,12 +169,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             typeof(CommodityChannelIndex),
             new PropertyMetadata
             (
-                Color.FromArgb(40, AppearanceSettings.IndicatorBlue.R, AppearanceSettings.IndicatorBlue.G, AppearanceSettings.IndicatorBlue.B),
+                Color.FromArgb(40, Definitions.AppearanceSettings.IndicatorBlue.R, Definitions.AppearanceSettings.IndicatorBlue.G, Definitions.AppearanceSettings.IndicatorBlue.B),
                 new PropertyChangedCallback((d, e) =>
                 {
                     CommodityChannelIndex cci = (CommodityChannelIndex)d;
                     if (cci.band == null) { return; }
-                    cci.ExecuteChartUpdate(() =>
+                    cci.Begin_InternalChange(() =>
                     {
                         cci.band.Fill.Color = (Color)e.NewValue;
                         cci.Update(IndicatorUpdateFlags.Appearance);
@@ -203,12 +201,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // Both the line and the band must exist, because this setting applies to the
                     // two of them together.
                     if (cci.pointLineSeries == null || cci.band == null) { return; }
-                    cci.ExecuteChartUpdate(() =>
+                    cci.Begin_InternalChange(() =>
                     {
                         // The series and the band share one assignment so their clipping setting
                         // cannot diverge.
                         cci.pointLineSeries.LimitYToStackSegment = cci.band.LimitYToStackSegment = (bool)e.NewValue;
-                        cci.last_value_data_label.SetLimitYRangeToStackSegment((bool)e.NewValue);
+                        cci.last_value_data_label.SetHidden((bool)e.NewValue);
                         cci.Update(IndicatorUpdateFlags.Appearance);
                     });
                 })
@@ -229,7 +227,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// Setting LineColor here runs its callback, which returns early because
 			// pointLineSeries is still null during construction.
 			Title = "Commodity Channel Index";
-            LineColor = AppearanceSettings.IndicatorBlue;		
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;		
         }
 
         #endregion
@@ -240,7 +238,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries pointLineSeries;
         internal Band band;
         internal AxisX axisX;
-        internal IndicatorValueLabel last_value_data_label;
+        internal ValueLabelLine last_value_data_label;
         /// <summary>
         /// This is the number of leading source samples that have no CCI value. It is used to shift
         /// the plotted X positions.
@@ -255,13 +253,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitializeSeriesAndAxes()
         {
-            pointLineSeries = new PointLineSeries(chart, axisX, panel);
+            pointLineSeries = new PointLineSeries(OwnerView, axisX, panel);
             pointLineSeries.LineStyle.Width = LineWidth;
             pointLineSeries.Title.Text = Title;
             pointLineSeries.Tag = this;
-            chart.PointLineSeries.Add(pointLineSeries);
+            OwnerView.PointLineSeries.Add(pointLineSeries);
                         
-            band = new Band(chart, axisX, panel);
+            band = new Band(OwnerView, axisX, panel);
             // The band is bound to the Y axis, so it spans the oversold to overbought value range
             // across the whole width of the segment.
             band.Binding = AxisBinding.YAxis;
@@ -273,7 +271,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             band.ShowInLegendBox = false;
             band.AllowUserInteraction = false;
             band.Tag = this;            
-            chart.Bands.Add(band);          
+            OwnerView.Bands.Add(band);          
 
             // The line and the band start with the same clipping setting, and the callback keeps
             // them in step afterwards.
@@ -286,10 +284,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             panel.Title.Text = Title;
             
             // Create a label to show the last value of the indicator. 
-            last_value_data_label = new IndicatorValueLabel(quotesChart, axisX, panel);
-            last_value_data_label.SetValueLabelColorAs(LineColor);
-            last_value_data_label.SetLimitYRangeToStackSegment(this.LimitYToStackSegment);
-            quotesChart.LastValueLabels.Add(last_value_data_label);
+            last_value_data_label = new ValueLabelLine(OwnerChart, axisX, panel);
+            last_value_data_label.SetValueLabelStyle(LineColor);
+            last_value_data_label.SetHidden(this.LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(last_value_data_label);
             
             has_series = true;
         }
@@ -298,12 +296,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region Private Methods
 
-        internal override void SetTradingChart(TradingChart value)
+        internal override void CompleteWithChart(TradingChart value)
         {
-            base.SetTradingChart(value);
+            base.CompleteWithChart(value);
             // axisX must be set before InitializeSeriesAndAxes, because all visuals are created on
             // it.
-            axisX = quotesChart.AxisX;
+            axisX = OwnerChart.xAxisMain;
             InitializeSeriesAndAxes();
         }
 
@@ -311,25 +309,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Each visual is removed from its chart collection before it is disposed. The base cleanup
         /// comes last.
         /// </summary>
-        internal override void RemoveVisuals()
+        internal override void OnRemove()
         {
-            chart.PointLineSeries.Remove(pointLineSeries);
+            OwnerView.PointLineSeries.Remove(pointLineSeries);
             pointLineSeries.Dispose();
 
-            chart.Bands.Remove(band);
+            OwnerView.Bands.Remove(band);
             band.Dispose();
 
-            last_value_data_label.Dispose();       
+            last_value_data_label.Close();       
         
-            base.RemoveVisuals();
+            base.OnRemove();
         }
 
-        internal override string GetName(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }        
 
-        internal override int GetListIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return first_value_index;
         }
@@ -368,24 +366,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The offset is reset on every run, so no shift is left over from a source indicator
             // that has been removed.
-            source_length_diff = 0;
-            if (sourceIndicator != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                double[][] values_from_indicator = sourceIndicator.GetIndicatorValues();
+                double[][] values_from_indicator = _source.GetIndicatorValues();
 
                 // An out-of-range source line index falls back to 0, and the field keeps the
                 // corrected index.
-                if (sourceIndicatorIndex < 0 || sourceIndicatorIndex + 1 > values_from_indicator.Length) { sourceIndicatorIndex = 0; }
-                values = values_from_indicator[sourceIndicatorIndex];
+                if (_seriesIndex < 0 || _seriesIndex + 1 > values_from_indicator.Length) { _seriesIndex = 0; }
+                values = values_from_indicator[_seriesIndex];
 
                 // The source's own offset is inherited so that chained indicators stay aligned on
                 // the X axis.
-                source_length_diff = sourceIndicator.source_length_diff;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (useThisField.HasValue)
+            else if (_ohlcField.HasValue)
             {
-                OhlcData[] sources = quotesChart.GetCurrentData();
-                switch (useThisField)
+                OhlcData[] sources = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         values = OhlcDataRoutines.GetOpenValuesFromOhlcData(sources);
@@ -447,7 +445,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Each point is shifted by the warm-up offset plus the source offset, so the
                     // point at index i plots at bar i + first_value_index + source_length_diff.
-                    arg_x_values[i] = xValues[i] + first_value_index + source_length_diff;
+                    arg_x_values[i] = xValues[i] + first_value_index + indicatorOffset;
                 }
                 pointLineSeries.AddPoints(arg_x_values, yValues, false);
                 
@@ -460,19 +458,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }            
 
             // Update dependent indicators.
-            foreach (Indicator indicator in quotesChart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
                 // All indicators are told this one has updated, so any that use it as their source
                 // can recalculate.
-                indicator.sourceIndicatorUpdated(this);
+                indicator.SignalDataChange(this);
             }
             
             this.SegmentChanged();
         }
 
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {            
-            last_value_data_label.SetValueLabelType(labelType);
+            last_value_data_label.ConfigValueLabelType(labelType);
         }
         #endregion
         #endregion

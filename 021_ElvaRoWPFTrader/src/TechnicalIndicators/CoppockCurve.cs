@@ -3,24 +3,22 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using Definitions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Trader;
 using System.ComponentModel;
 using ElvaRo.WPF.Trader.Routines;
-using ElvaRo.WPF.Trader.TechnicalIndicators.Properties;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
     /// <summary>
     /// Represents a Coppock Curve indicator.
     /// </summary>
-    public class CoppockCurve : SegmentIndicator, lhjoc
+    public class CoppockCurve : SegmentIndicator
     {
         internal PointLineSeries lineSeries;
         internal AxisX xAxis;
-        internal lhjob valueLabel;
+        internal ValueLabelLine valueLabel;
         internal int indexOffset;
         private const string IndicatorName = "Coppock Curve";
         #region Public Properties and Dependency Properties
@@ -151,7 +149,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// LineColor dependency property.
         /// </summary>
         public static readonly DependencyProperty LineColorProperty =
-            DependencyProperty.Register(Resources.Indicator_LineColor, typeof(Color), typeof(CoppockCurve), new PropertyMetadata(AppearanceSettings.IndicatorBlue, LineColorChanged));
+            DependencyProperty.Register(Resources.Indicator_LineColor, typeof(Color), typeof(CoppockCurve), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, LineColorChanged));
 
         /// <summary>
         /// LineWidth dependency property.
@@ -174,7 +172,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             Title = Resources.CoppockCurve;
             // The colour is set explicitly even though it matches the registered default.
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
         #endregion
         #region Internal Methods
@@ -183,58 +181,58 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void CreateSeries()
         {
-            this.lineSeries = new PointLineSeries(this.olquy, this.xAxis, this.olqva);
+            this.lineSeries = new PointLineSeries(this.OwnerView, this.xAxis, this.yAxisSeg);
             this.lineSeries.LineStyle.Width = this.LineWidth;
             this.lineSeries.Title.Text = this.Title;
             // Tag points back to the indicator, so code that only holds the series can find its
             // owner.
             this.lineSeries.Tag = this;
-            this.olquy.PointLineSeries.Add(this.lineSeries);
+            this.OwnerView.PointLineSeries.Add(this.lineSeries);
             // This is set after the series is added to the view, along with the clipping setting
             // that the label mirrors below.
             this.lineSeries.LimitYToStackSegment = this.LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(this.lineSeries, this.LineWidth, this.LineColor);
             // The axis starts at a fixed 0 to 100 range. Curve values are not bounded to it.
-            this.olqva.SetRange(0.0, 100.0);
-            this.olqva.Title.Text = this.Title;
-            this.valueLabel = new lhjob(this.olqux, this.xAxis, this.olqva);
-            this.valueLabel.olqvl(LineColor);
-            this.valueLabel.olqvm(LimitYToStackSegment);
-            this.olqux.olqxp.Add(this.valueLabel);
+            this.yAxisSeg.SetRange(0.0, 100.0);
+            this.yAxisSeg.Title.Text = this.Title;
+            this.valueLabel = new ValueLabelLine(this.OwnerChart, this.xAxis, this.yAxisSeg);
+            this.valueLabel.SetValueLabelStyle(LineColor);
+            this.valueLabel.SetHidden(LimitYToStackSegment);
+            this.OwnerChart.volumeGridLines.Add(this.valueLabel);
             // Marks the indicator as having created its visuals.
-            this.olrzn = true;
+            this.IsInitialized = true;
         }
         /// <summary>
         /// Adds a series of type PointLineSeries to the chart's view.
         /// </summary>
         /// <param name="tradingChart">The chart to add the indicator to.</param>
-        internal override void olscp(TradingChart tradingChart)
+        internal override void CompleteWithChart(TradingChart tradingChart)
         {
-            base.olscp(tradingChart);
+            base.CompleteWithChart(tradingChart);
             // The X axis must be taken from the chart before CreateSeries, which passes it to both
             // the series and the label.
-            this.xAxis = this.olqux.olquz;
+            this.xAxis = this.OwnerChart.xAxisMain;
             this.CreateSeries();
         }
 
         /// <summary>
         /// Removes indicator from the chart's view. It won't be visible anymore
         /// </summary>
-        internal override void olsnk()
+        internal override void OnRemove()
         {
             // Remove the series from the view before disposing it, so the view never holds a
             // disposed series, then let the base class finish detaching.
-            this.olquy.PointLineSeries.Remove(this.lineSeries);
+            this.OwnerView.PointLineSeries.Remove(this.lineSeries);
             this.lineSeries.Dispose();
-            this.valueLabel.olqvh();
-            base.olsnk();
+            this.valueLabel.Close();
+            base.OnRemove();
         }
 
         /// <summary>
         /// Gets the description of the indicator.
         /// </summary>
         /// <returns>The description of the indicator as string value.</returns>
-        internal override string olscs(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
@@ -243,7 +241,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Gets the index offset used by indicator values.
         /// </summary>
         /// <returns>The index offset as an integer value.</returns>
-        internal override int olscr(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return (this.indexOffset);
         }
@@ -275,23 +273,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[][] temp = this.olrzo.GetIndicatorValues();
                 // An out-of-range row index falls back to row 0 rather than throwing. The stored
                 // index is overwritten, so the fallback persists.
-                if (this.olrzq < 0 || this.olrzq + 1 > temp.Length)
+                if (this._seriesIndex < 0 || this._seriesIndex + 1 > temp.Length)
                 {
-                    this.olrzq = 0;
+                    this._seriesIndex = 0;
                 }
                 // When chained to another indicator, its output replaces the prices argument
                 // entirely.
-                prices = temp[this.olrzq];
+                prices = temp[this._seriesIndex];
                 // Inherit the source indicator's own shift so this curve lines up with the bars
                 // that source was drawn against.
                 this.olrzr = olrzo.olrzr;
             }
-            else if (this.olrzp != null)//Calculate with ohlc data
+            else if (this._ohlcField != null)//Calculate with ohlc data
             {
                 // OHLC data is read from the chart itself, so the prices argument is ignored on
                 // this path. An unmatched field leaves prices unchanged.
-                var dataTemp = this.olqux.GetCurrentData();
-                switch (this.olrzp)
+                var dataTemp = this.OwnerChart.GetCurrentData();
+                switch (this._ohlcField)
                 {
                     case OhlcField.Open:
                         prices = OhlcDataRoutines.GetOpenValuesFromOhlcData(dataTemp);
@@ -357,20 +355,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 this.lineSeries.AddPoints(lineXValues, results, false);
                 // The label shows the latest value, which is the last element of results, so
                 // results must not be empty here.
-                valueLabel.olqvk(results[results.Length - 1]);
+                valueLabel.SetValue(results[results.Length - 1]);
             }
             else
             {
                 // Without data the label receives Double.MaxValue rather than a real value.
-                valueLabel.olqvk(Double.MaxValue);
+                valueLabel.SetValue(Double.MaxValue);
             }
 
 
             // Every indicator on the chart is notified after this one changes, so indicators that
             // use this curve as their source can recalculate.
-            foreach (var item in this.olqux.Indicators)
+            foreach (var item in this.OwnerChart.Indicators)
             {
-                item.olrzu(this);
+                item.SignalDataChange(this);
             }
             this.olsnx();
         }
@@ -379,9 +377,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Set the label type to paint in the axis
         /// </summary>
         /// <param name="labelType">Flags of the type of the label.</param>
-        internal override void olsnl(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            this.valueLabel.olqvj(labelType);
+            this.valueLabel.ConfigValueLabelType(labelType);
         }
         #endregion
         #region Dependency Property Change Methods
@@ -428,12 +426,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (curve.lineSeries == null)
                 return;
             // Appearance changes run through olrzt, while period changes call Update directly.
-            curve.olrzt(() =>
+            curve.Begin_InternalChange(() =>
             {
                 // The width is read from the property and the colour from the event, so the other
                 // style setting is kept.
                 ChartRoutines.UpdateLineAndPointStyle(curve.lineSeries, curve.LineWidth, (Color)e.NewValue);
-                curve.valueLabel.olqvl((Color)e.NewValue);
+                curve.valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 curve.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -443,7 +441,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             CoppockCurve curve = (CoppockCurve)d;
             if (curve.lineSeries == null)
                 return;
-            curve.olrzt(() =>
+            curve.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(curve.lineSeries, (double)e.NewValue, curve.LineColor);
                 curve.Update(IndicatorUpdateFlags.Appearance);
@@ -456,10 +454,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             CoppockCurve curve = (CoppockCurve)d;
             if (curve.lineSeries == null)
                 return;
-            curve.olrzt(() =>
+            curve.Begin_InternalChange(() =>
             {
                 curve.lineSeries.LimitYToStackSegment = (Boolean)e.NewValue;
-                curve.valueLabel.olqvm((Boolean)e.NewValue);
+                curve.valueLabel.SetHidden((Boolean)e.NewValue);
                 curve.Update(IndicatorUpdateFlags.Appearance);
 
             });

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -27,7 +26,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public static readonly DependencyProperty ScaleProperty = DependencyProperty.Register("Scale", typeof(double), typeof(EaseOfMovement), new PropertyMetadata(100000000.0, ScaleChanged));
 
         // The name of value which indicates the color of the indicator line in this indicator
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(EaseOfMovement), new PropertyMetadata(AppearanceSettings.IndicatorPale, LineColorChanged));
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(EaseOfMovement), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorPale, LineColorChanged));
 
         // The name of the value which indicates the width of the indicator line in this indicator
         public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register("LineWidth", typeof(double), typeof(EaseOfMovement), new PropertyMetadata(2.0, LineWidthChanged));
@@ -42,7 +41,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal AxisX axisX;
 
         // The level indicator used to show the current level of this indicator
-        internal ExtraXAxisIndicator valueIndicator;
+        internal ValueLabelLine valueIndicator;
 
         // The offset of segment indicator in original scale, used when displaying stacked sub segments
         // such as the elements inside a StackedLine or StackedBandIndicator
@@ -155,7 +154,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The title is set before Attach, because the series title, the axis title and GetID
             // all read it.
             Title = "EOM";
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         // Adds the segment indicators elements to the chart
@@ -163,48 +162,48 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The line uses the chart's shared X axis and this indicator's own segment axis. axisX
             // must be set before this call, which is why Attach assigns it first.
-            easeOfMovementLine = new PointLineSeries(view, axisX, segmentAxis);
+            easeOfMovementLine = new PointLineSeries(OwnerView, axisX, yAxisSeg);
 
             easeOfMovementLine.LineStyle.Width = LineWidth;
             easeOfMovementLine.Title.Text = Title;
             // Tag points the series back to this indicator, so code that holds only the series can
             // find its owner.
             easeOfMovementLine.Tag = this;
-            view.PointLineSeries.Add(easeOfMovementLine);
+            OwnerView.PointLineSeries.Add(easeOfMovementLine);
             easeOfMovementLine.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(easeOfMovementLine, LineWidth, LineColor);
             // The segment starts at a fixed 0 to 100 range, whatever the indicator's values are.
-            segmentAxis.SetRange(0d, 100d);
-            segmentAxis.Title.Text = Title;
+            yAxisSeg.SetRange(0d, 100d);
+            yAxisSeg.Title.Text = Title;
 
             // Add a level indicator to the extra X axis to show the indicators current value
-            valueIndicator = new ExtraXAxisIndicator(chart, axisX, segmentAxis);
-            valueIndicator.SetStyle(LineColor);
-            valueIndicator.SetClipping(LimitYToStackSegment);
-            chart.extraXAxisIndicators.Add(valueIndicator);
+            valueIndicator = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            valueIndicator.SetValueLabelStyle(LineColor);
+            valueIndicator.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueIndicator);
 
             // Flag that we have created our graphical elements
             graphicalElementsCreated = true;
         }
 
         // Called when the indicator is added to the chart
-        internal override void Attach(TradingChart Chart)
+        internal override void CompleteWithChart(TradingChart Chart)
         {
-            base.Attach(Chart);
+            base.CompleteWithChart(Chart);
             // The shared X axis is only available after base.Attach has linked the chart.
-            axisX = chart.axisX;
+            axisX = OwnerChart.xAxisMain;
             AddIndicatorToChart();
         }
 
         // Gets the unique ID of this indicator instance
-        internal override string GetID(SeriesBaseXY parentSeries)
+        internal override string GetSeriesTitle(SeriesBaseXY parentSeries)
         {
             // The ID is the title alone, so two instances with the same title return the same ID.
             return Title;
         }
 
         // Gets the base calculation offset for this indicator
-        internal override int GetCalculationOffset(SeriesBaseXY parentSeries = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY parentSeries = null)
         {
             return EaseOfMovementOffset;
         }
@@ -229,33 +228,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int valueCount = valueBuffer.Length;
             // The margin is reset on every calculation, so it stays zero unless a source indicator
             // supplies one.
-            OriginalLeftMargin = 0;
+            indicatorOffset = 0;
 
             // Check if calculations are made on another indicator
-            if (sourceIndicator != null)
+            if (_source != null)
             {
-                double[][] indicatorValues = sourceIndicator.GetIndicatorValues();
+                double[][] indicatorValues = _source.GetIndicatorValues();
 
                 // Check if the source indicators update buffer index has been changed
-                if (sourceUpdateBufferIndex < 0 || sourceUpdateBufferIndex + 1 > indicatorValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
-                    sourceUpdateBufferIndex = 0;
+                    _seriesIndex = 0;
                 }
 
-                valueBuffer = indicatorValues[sourceUpdateBufferIndex];
+                valueBuffer = indicatorValues[_seriesIndex];
                 // Taking the source's margin carries its own left shift through, so values
                 // computed from an indicator stay aligned with that indicator's points.
-                OriginalLeftMargin = sourceIndicator.OriginalLeftMargin;
+                indicatorOffset = _source.indicatorOffset;
             }
             // Calculations are made on the series
-            else if (offsetPoint.HasValue)
+            else if (_ohlcField.HasValue)
             {
-                OhlcData[] data = chart.GetCurrentData();
+                OhlcData[] data = OwnerChart.GetCurrentData();
 
                 // Any other field value leaves the buffer as the high values that were passed in.
                 // The chosen field replaces only the high input; low and volume always come from
                 // the arguments.
-                switch (offsetPoint)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         valueBuffer = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -316,7 +315,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // margin, so the first value lines up with the bar it was computed from rather
                 // than with the first bar. The loop reads valuesX up to valuesY.Length, so valuesX
                 // must be at least as long as valuesY.
-                for (int i = 0; i < valuesY.Length; i++) pointsXValues[i] = valuesX[i] + EaseOfMovementOffset + OriginalLeftMargin;
+                for (int i = 0; i < valuesY.Length; i++) pointsXValues[i] = valuesX[i] + EaseOfMovementOffset + indicatorOffset;
 
                 // Add all points at once to the segment indicator
                 easeOfMovementLine.AddPoints(pointsXValues, valuesY, false);
@@ -331,11 +330,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Update the main chart in case this indicator is used as a source indicator
-            foreach (Indicator indicator in chart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
                 // Every chart indicator is offered this one as a possible source, so indicators
                 // built on it can recalculate after its values change.
-                indicator.CheckIfUsingAnotherIndicator(this);
+                indicator.SignalDataChange(this);
             }
 
             // Notify the chart that conversion of world to screen coordinates necessary
@@ -343,21 +342,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         // Removes this indicator from the chart
-        internal override void RemoveIndicatorFromChart()
+        internal override void OnRemove()
         {
             // The series is removed from the view before it is disposed, so the view no longer
             // holds a disposed series.
-            view.PointLineSeries.Remove(easeOfMovementLine);
+            OwnerView.PointLineSeries.Remove(easeOfMovementLine);
             easeOfMovementLine.Dispose();
-            valueIndicator.Remove();
+            valueIndicator.Close();
             // Base cleanup runs last, after this indicator's own elements have been released.
-            base.RemoveIndicatorFromChart();
+            base.OnRemove();
         }
 
         // Sets the style of the value indicator related to this indicator
-        internal override void SetValueIndicatorStyle(ValueLabelType valueIndicatorType)
+        internal override void SetValueLabelStyle(ValueLabelType valueIndicatorType)
         {
-            valueIndicator.SetValueLabelType(valueIndicatorType);
+            valueIndicator.ConfigValueLabelType(valueIndicatorType);
         }
 
         #region DependencyValues
@@ -418,13 +417,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // Update the line style related to this indicator with the new line color
                 ChartRoutines.UpdateLineAndPointStyle(indicator.easeOfMovementLine, indicator.LineWidth, (Color)e.NewValue);
-                indicator.valueIndicator.SetStyle((Color)e.NewValue);
+                indicator.valueIndicator.SetValueLabelStyle((Color)e.NewValue);
 
                 // Notify the chart that the indicator appearance need to be updated
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             };
 
-            indicator.UpdateOnce(updateStyle);
+            indicator.Begin_InternalChange(updateStyle);
         }
 
         // Called when the value in LineWidth has been changed
@@ -442,7 +441,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             };
 
-            indicator.UpdateOnce(updateStyle);
+            indicator.Begin_InternalChange(updateStyle);
         }
 
         // Called when the value in LimitYToStackSegment has been changed
@@ -456,13 +455,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // Update the clipping of the line and the value indicator related to this indicator
                 indicator.easeOfMovementLine.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.valueIndicator.SetClipping((bool)e.NewValue);
+                indicator.valueIndicator.SetHidden((bool)e.NewValue);
 
                 // Notify the chart that the indicator appearance need to be updated
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             };
 
-            indicator.UpdateOnce(updateStyle);
+            indicator.Begin_InternalChange(updateStyle);
         }
 
         #endregion

@@ -4,7 +4,6 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes; 
 using ElvaRo.WPF.Charting.SeriesXY; 
 using ElvaRo.WPF.Charting.Titles; 
-using ElvaRo.WPF.Trader.Definitions; 
 using ElvaRo.WPF.Trader.Routines; 
 using System.Windows; 
 using System.Windows.Media; 
@@ -14,13 +13,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary> 
     /// Calculate the Ehler Fisher Transform and add it to the LanneRen® stock chart ` <see cref="TradingChart"/> ` . 
     /// </summary> 
-    public class EhlerFisherTransform : SegmentIndicator, IPostEvalIndicator 
+    public class EhlerFisherTransform : SegmentIndicator 
     { 
         internal PointLineSeries fisherSeries; 
         internal PointLineSeries signalSeries; 
         internal AxisX xAxis; 
-        internal ValueLabel fisherValueLabel; 
-        internal ValueLabel signalValueLabel; 
+        internal ValueLabelLine fisherValueLabel; 
+        internal ValueLabelLine signalValueLabel; 
         /// <summary>
         /// indexOffset is recomputed by CalculateValues and read by UpdateSeries and
         /// GetSeriesOffset, so it must be set before the series are refilled.
@@ -55,13 +54,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The ` <see cref="DependencyProperty"/>  ` of the LineColor property. 
         /// </summary> 
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(EncodedStrings.Get(33461), typeof(Color), typeof(EhlerFisherTransform), 
-                                                                                                 new PropertyMetadata(AppearanceSettings.IndicatorBlue, OnLineColorChanged)); 
+                                                                                                 new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, OnLineColorChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the SignalLineColor property. 
         /// </summary> 
         public static readonly DependencyProperty SignalLineColorProperty = DependencyProperty.Register(EncodedStrings.Get(33487), typeof(Color), typeof(EhlerFisherTransform), 
-                                                                                                       new PropertyMetadata(AppearanceSettings.IndicatorSignalDark, OnSignalLineColorChanged)); 
+                                                                                                       new PropertyMetadata(Definitions.AppearanceSettings.IndicatorSignalDark, OnSignalLineColorChanged)); 
 
         /// <summary> 
         /// The ` <see cref="DependencyProperty"/>  ` of the LineWidth property. 
@@ -86,23 +85,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The colors are set explicitly even though they match the defaults. At this point the
             // series do not exist, so the change callbacks return early and only the values are
             // stored.
-            LineColor = AppearanceSettings.IndicatorBlue; 
-            SignalLineColor = AppearanceSettings.IndicatorSignalDark; 
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue; 
+            SignalLineColor = Definitions.AppearanceSettings.IndicatorSignalDark; 
         } 
 
         private void CreateSeries() 
         { 
-            fisherSeries = new PointLineSeries(View, xAxis, YAxis); 
+            fisherSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg); 
             fisherSeries.LineStyle.Width = LineWidth; 
             fisherSeries.Title.Text = Title; 
             fisherSeries.Tag = this; 
-            View.PointLineSeries.Add(fisherSeries); 
+            OwnerView.PointLineSeries.Add(fisherSeries); 
 
-            signalSeries = new PointLineSeries(View, xAxis, YAxis); 
+            signalSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg); 
             signalSeries.LineStyle.Width = LineWidth; 
             signalSeries.Title.Text = EncodedStrings.Get(33341); 
             signalSeries.Tag = this; 
-            View.PointLineSeries.Add(signalSeries); 
+            OwnerView.PointLineSeries.Add(signalSeries); 
 
             // Both series share one clipping setting. The value labels below are given the same
             // value so they clip the same way as their lines.
@@ -111,46 +110,46 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(signalSeries, LineWidth, SignalLineColor); 
 
             // The y axis starts at a fixed 0 to 100 range when the series are created.
-            YAxis.SetRange(0, 100); 
-            YAxis.Title.Text = Title; 
+            yAxisSeg.SetRange(0, 100); 
+            yAxisSeg.Title.Text = Title; 
 
             // Each value label uses the same x and y axes as its line and takes that line's color.
             // The color callbacks keep the line and its label in step.
-            fisherValueLabel = new ValueLabel(OwnerChart, xAxis, YAxis); 
-            fisherValueLabel.SetColor(LineColor); 
-            fisherValueLabel.SetLimitYToStackSegment(LimitYToStackSegment); 
-            OwnerChart.ValueLabels.Add(fisherValueLabel); 
+            fisherValueLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg); 
+            fisherValueLabel.SetValueLabelStyle(LineColor); 
+            fisherValueLabel.SetHidden(LimitYToStackSegment); 
+            OwnerChart.volumeGridLines.Add(fisherValueLabel); 
 
-            signalValueLabel = new ValueLabel(OwnerChart, xAxis, YAxis); 
-            signalValueLabel.SetColor(SignalLineColor); 
-            signalValueLabel.SetLimitYToStackSegment(LimitYToStackSegment); 
-            OwnerChart.ValueLabels.Add(signalValueLabel); 
+            signalValueLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg); 
+            signalValueLabel.SetValueLabelStyle(SignalLineColor); 
+            signalValueLabel.SetHidden(LimitYToStackSegment); 
+            OwnerChart.volumeGridLines.Add(signalValueLabel); 
 
             // This flag is set only after both series and both labels exist and have been added to
             // the chart.
             IndicatorAdded = true; 
         } 
 
-        internal override void AttachToChart(TradingChart chart) 
+        internal override void CompleteWithChart(TradingChart chart) 
         { 
             // The base call must come first because it supplies OwnerChart. The x axis must be
             // read before CreateSeries, which passes it to every series and label.
-            base.AttachToChart(chart); 
-            xAxis = OwnerChart.XAxis; 
+            base.CompleteWithChart(chart); 
+            xAxis = OwnerChart.xAxisMain; 
             CreateSeries(); 
         } 
 
-        internal override void DetachFromChart() 
+        internal override void OnRemove() 
         { 
             // Each series is removed from the view before it is disposed. The base detach runs
             // last because the removals above still use View.
-            View.PointLineSeries.Remove(fisherSeries); 
+            OwnerView.PointLineSeries.Remove(fisherSeries); 
             fisherSeries.Dispose(); 
-            View.PointLineSeries.Remove(signalSeries); 
+            OwnerView.PointLineSeries.Remove(signalSeries); 
             signalSeries.Dispose(); 
-            fisherValueLabel.Dispose(); 
-            signalValueLabel.Dispose(); 
-            base.DetachFromChart(); 
+            fisherValueLabel.Close(); 
+            signalValueLabel.Close(); 
+            base.OnRemove(); 
         } 
 
         internal override string GetSeriesTitle(SeriesBaseXY series) 
@@ -163,7 +162,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return Title; 
         } 
 
-        internal override int GetSeriesOffset(SeriesBaseXY series = null) 
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null) 
         { 
             // The signal series lags the Fisher series by SignalPeriodCount - 1 samples. This
             // matches how UpdateSeries slices the x values for the signal line.
@@ -193,29 +192,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // DataOffset is reset on every calculation so an offset from an earlier source
             // indicator does not carry over. It is set again below only when a source indicator is
             // used.
-            DataOffset = 0; 
+            indicatorOffset = 0; 
 
-            if (SourceIndicator != null) 
+            if (_source != null) 
             { 
-                var sourceValues = SourceIndicator.GetIndicatorValues(); 
+                var sourceValues = _source.GetIndicatorValues(); 
 
                 // An out-of-range SourceValueIndex is reset to 0 and kept, so the first output
                 // array of the source indicator is used from then on.
-                if (SourceValueIndex < 0 || SourceValueIndex + 1 > sourceValues.Length) 
-                    SourceValueIndex = 0; 
+                if (_seriesIndex < 0 || _seriesIndex + 1 > sourceValues.Length) 
+                    _seriesIndex = 0; 
 
-                inputValues = sourceValues[SourceValueIndex]; 
+                inputValues = sourceValues[_seriesIndex]; 
                 // The source indicator's values already start DataOffset samples into the data.
                 // That offset is inherited so the x positions line up with the price data.
-                DataOffset = SourceIndicator.DataOffset; 
+                indicatorOffset = _source.indicatorOffset; 
             } 
-            else if (SourceField.HasValue) 
+            else if (_ohlcField.HasValue) 
             { 
                 // Any field not listed in the switch leaves inputValues as primaryValues.
                 var data = OwnerChart.GetCurrentData(); 
 
-                if (SourceField.HasValue) 
-                    switch (SourceField.Value) 
+                if (_ohlcField.HasValue) 
+                    switch (_ohlcField.Value) 
                     { 
                         case OhlcField.Open: inputValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data); break; 
                         case OhlcField.High: inputValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data); break; 
@@ -261,7 +260,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // drawn at x = 25.
                 var shiftedX = new double[fisherValues.Length]; 
                 for (int i = 0; i < fisherValues.Length; i++) 
-                    shiftedX[i] = xValues[i] + indexOffset + DataOffset; 
+                    shiftedX[i] = xValues[i] + indexOffset + indicatorOffset; 
 
                 fisherSeries.AddPoints(shiftedX, fisherValues, false); 
 
@@ -275,34 +274,34 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     var signalX = new double[shiftedX.Length - SignalPeriodCount + 1]; 
                     Array.Copy(sourceArray: shiftedX, sourceIndex: SignalPeriodCount - 1, destinationArray: signalX, destinationIndex: 0, length: signalX.Length); 
                     signalSeries.AddPoints(signalX, signalValues, false); 
-                    signalValueLabel.Update(signalValues[signalValues.Length - 1]); 
+                    signalValueLabel.SetValue(signalValues[signalValues.Length - 1]); 
                 } 
                 else 
-                    signalValueLabel.Update(double.MaxValue); 
+                    signalValueLabel.SetValue(double.MaxValue); 
 
-                fisherValueLabel.Update(fisherValues[fisherValues.Length - 1]); 
+                fisherValueLabel.SetValue(fisherValues[fisherValues.Length - 1]); 
             } 
             else 
             { 
                 // With no x or Fisher values both series stay empty, and both labels receive
                 // double.MaxValue instead of a number.
-                fisherValueLabel.Update(double.MaxValue); 
-                signalValueLabel.Update(double.MaxValue); 
+                fisherValueLabel.SetValue(double.MaxValue); 
+                signalValueLabel.SetValue(double.MaxValue); 
             } 
 
             // Dependent indicators are told only after both series have been refilled, so any of
             // them that read GetIndicatorValues see the new values.
             foreach (var indicator in OwnerChart.Indicators) 
-                indicator.OnSourceIndicatorUpdated(this); 
+                indicator.SignalDataChange(this); 
 
             OnValuesUpdated(); 
         } 
 
-        internal override void SetValueLabelQueryType(ValueLabelType queryType) 
+        internal override void SetValueLabelStyle(ValueLabelType queryType) 
         { 
             // Both labels always share the same query type.
-            fisherValueLabel.SetQueryType(queryType); 
-            signalValueLabel.SetQueryType(queryType); 
+            fisherValueLabel.ConfigValueLabelType(queryType); 
+            signalValueLabel.ConfigValueLabelType(queryType); 
         } 
 
         /// <summary> 
@@ -451,10 +450,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The style change and the appearance update run together inside one RunChartUpdate
             // call.
-            indicator.RunChartUpdate(() => 
+            indicator.Begin_InternalChange(() => 
             { 
                 ChartRoutines.UpdateLineAndPointStyle(indicator.fisherSeries, indicator.LineWidth, (Color)e.NewValue); 
-                indicator.fisherValueLabel.SetColor((Color)e.NewValue); 
+                indicator.fisherValueLabel.SetValueLabelStyle((Color)e.NewValue); 
                 indicator.Update(IndicatorUpdateFlags.Appearance); 
             }); 
         } 
@@ -465,10 +464,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.fisherSeries == null || indicator.signalSeries == null) 
                 return; 
 
-            indicator.RunChartUpdate(() => 
+            indicator.Begin_InternalChange(() => 
             { 
                 ChartRoutines.UpdateLineAndPointStyle(indicator.signalSeries, indicator.LineWidth, (Color)e.NewValue); 
-                indicator.signalValueLabel.SetColor((Color)e.NewValue); 
+                indicator.signalValueLabel.SetValueLabelStyle((Color)e.NewValue); 
                 indicator.Update(IndicatorUpdateFlags.Appearance); 
             }); 
         } 
@@ -479,7 +478,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.fisherSeries == null || indicator.signalSeries == null) 
                 return; 
 
-            indicator.RunChartUpdate(() => 
+            indicator.Begin_InternalChange(() => 
             { 
                 // Both lines share one width, so both series are restyled, each keeping its own
                 // color.
@@ -495,14 +494,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.fisherSeries == null || indicator.signalSeries == null) 
                 return; 
 
-            indicator.RunChartUpdate(() => 
+            indicator.Begin_InternalChange(() => 
             { 
                 // Lines and labels are switched together so a label is never clipped differently
                 // from its line.
                 indicator.fisherSeries.LimitYToStackSegment = (bool)e.NewValue; 
                 indicator.signalSeries.LimitYToStackSegment = (bool)e.NewValue; 
-                indicator.fisherValueLabel.SetLimitYToStackSegment((bool)e.NewValue); 
-                indicator.signalValueLabel.SetLimitYToStackSegment((bool)e.NewValue); 
+                indicator.fisherValueLabel.SetHidden((bool)e.NewValue); 
+                indicator.signalValueLabel.SetHidden((bool)e.NewValue); 
                 indicator.Update(IndicatorUpdateFlags.Appearance); 
             }); 
         } 

@@ -10,7 +10,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Creates a two line indicator to help identify market sentiment and potential market turning points using the Elder-Ray Index.
     /// </summary>
-    public class ElderRayIndex : SegmentIndicator, ITwoLineIndicator
+    public class ElderRayIndex : SegmentIndicator
     {
 
         /// <summary>
@@ -57,10 +57,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // CreateSeries ensures.
                 if (t.bullSeries == null)
                     return;
-                t.olrzt(() =>
+                t.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(t.bullSeries, t.LineWidth, (Color)e.NewValue);
-                    t.bullTrendLine.olqvl((Color)e.NewValue);
+                    t.bullTrendLine.SetValueLabelStyle((Color)e.NewValue);
                     t.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -74,10 +74,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 ElderRayIndex t = (ElderRayIndex)o;
                 if (t.bearSeries == null)
                     return;
-                t.olrzt(() =>
+                t.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(t.bearSeries, t.LineWidth, (Color)e.NewValue);
-                    t.bearTrendLine.olqvl((Color)e.NewValue);
+                    t.bearTrendLine.SetValueLabelStyle((Color)e.NewValue);
                     t.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 ElderRayIndex t = (ElderRayIndex)o;
                 if (t.bullSeries == null || t.bearSeries == null)
                     return;
-                t.olrzt(() =>
+                t.Begin_InternalChange(() =>
                 {
                     // One width is shared by both lines, so each series is restyled with its own
                     // current colour.
@@ -111,14 +111,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 if (t.bullSeries == null || t.bearSeries == null)
                     return;
 
-                t.olrzt(() =>
+                t.Begin_InternalChange(() =>
                 {
                     t.bullSeries.LimitYToStackSegment = (bool)e.NewValue;
                     t.bearSeries.LimitYToStackSegment = (bool)e.NewValue;
                     // Clipping is kept the same on the series and their marker lines, so a marker
                     // cannot show outside a segment its line is clipped to.
-                    t.bullTrendLine.olqvm((bool)e.NewValue);
-                    t.bearTrendLine.olqvm((bool)e.NewValue);
+                    t.bullTrendLine.SetHidden((bool)e.NewValue);
+                    t.bearTrendLine.SetHidden((bool)e.NewValue);
 
                     t.Update(IndicatorUpdateFlags.Appearance);
                 });
@@ -127,8 +127,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries bullSeries;
         internal PointLineSeries bearSeries;
         internal AxisX xAxis;
-        internal TrendLine bullTrendLine;
-        internal TrendLine bearTrendLine;
+        internal ValueLabelLine bullTrendLine;
+        internal ValueLabelLine bearTrendLine;
         internal int dataOffset;
 
         private const string DefaultTitle = "Elder-Ray Index";
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void CreateSeries()
         {
-            bullSeries = new PointLineSeries(olquy, xAxis, olqva)
+            bullSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg)
             {
                 LineStyle =
                 {
@@ -166,9 +166,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 Tag = this
             };
 
-            olquy.PointLineSeries.Add(bullSeries);
+            OwnerView.PointLineSeries.Add(bullSeries);
 
-            bearSeries = new PointLineSeries(olquy, xAxis, olqva)
+            bearSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg)
             {
                 LineStyle =
                 {
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 Tag = this
             };
 
-            olquy.PointLineSeries.Add(bearSeries);
+            OwnerView.PointLineSeries.Add(bearSeries);
 
             // Clipping, width and colour are applied after construction from the current property
             // values. This picks up anything set before the chart was attached.
@@ -192,22 +192,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The y axis starts at 0 to 100. Bear power is usually negative, so this range is only
             // an initial value.
-            olqva.SetRange(0, 100);
+            yAxisSeg.SetRange(0, 100);
 
-            olqva.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
 
-            bullTrendLine = new TrendLine(olqux, xAxis, olqva);
-            bullTrendLine.olqvl(BullLineColor);
-            bullTrendLine.olqvm(LimitYToStackSegment);
-            olqux.olqxp.Add(bullTrendLine);
+            bullTrendLine = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+            bullTrendLine.SetValueLabelStyle(BullLineColor);
+            bullTrendLine.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(bullTrendLine);
 
 
-            bearTrendLine = new TrendLine(olqux, xAxis, olqva);
-            bearTrendLine.olqvl(BearLineColor);
-            bearTrendLine.olqvm(LimitYToStackSegment);
-            olqux.olqxp.Add(bearTrendLine);
+            bearTrendLine = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+            bearTrendLine.SetValueLabelStyle(BearLineColor);
+            bearTrendLine.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(bearTrendLine);
 
-            olrzn = true;
+            IsInitialized = true;
         }
 
         /// <summary>
@@ -317,10 +317,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The base is attached first because the chart's x axis is read from it before the series
         /// are built.
         /// </summary>
-        internal override void olscp(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.olscp(chart);
-            xAxis = olqux.olquz;
+            base.CompleteWithChart(chart);
+            xAxis = OwnerChart.xAxisMain;
             CreateSeries();
         }
 
@@ -328,24 +328,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Everything CreateSeries added is removed and disposed before the base detaches. It
         /// assumes the series were created, so it must follow olscp.
         /// </summary>
-        internal override void olsnk()
+        internal override void OnRemove()
         {
-            olquy.PointLineSeries.Remove(bullSeries);
+            OwnerView.PointLineSeries.Remove(bullSeries);
             bullSeries.Dispose();
 
-            olquy.PointLineSeries.Remove(bearSeries);
+            OwnerView.PointLineSeries.Remove(bearSeries);
             bearSeries.Dispose();
 
-            bullTrendLine.olqvh();
-            bearTrendLine.olqvh();
+            bullTrendLine.Close();
+            bearTrendLine.Close();
 
-            base.olsnk();
+            base.OnRemove();
         }
 
         /// <summary>
         /// Series that are not one of the two lines get the indicator title.
         /// </summary>
-        internal override string olscs(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             if (series == bullSeries)
             {
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return this.Title;
         }
 
-        internal override int olscr(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return dataOffset;
         }
@@ -383,23 +383,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int valueCount = xValues.Length;
             //olrzo is chained indicator's reference
             //olrzq is it's series index
-            olrzr = 0;
-            if (olrzo != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                var ivals = olrzo.GetIndicatorValues();
+                var ivals = _source.GetIndicatorValues();
                 // A series index that is negative or past the end of the chained indicator's
                 // arrays falls back to the first series instead of throwing.
-                if (olrzq < 0 || olrzq + 1 > ivals.Length)
-                    olrzq = 0;
-                xValues = ivals[olrzq];
+                if (_seriesIndex < 0 || _seriesIndex + 1 > ivals.Length)
+                    _seriesIndex = 0;
+                xValues = ivals[_seriesIndex];
                 //so that elder ray places its calculation after these in indicator
                 //array
-                olrzr = olrzo.olrzr;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (olrzp != null)
+            else if (_ohlcField != null)
             {
-                var ohlcData = olqux.GetCurrentData();
-                switch (olrzp)
+                var ohlcData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         xValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -452,38 +452,38 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // be at least that long.
                 var nxValues = new double[bullPower.Length];
                 for (var i = 0; i < bullPower.Length; i++)
-                    nxValues[i] = xValues[i] + dataOffset + olrzr;
+                    nxValues[i] = xValues[i] + dataOffset + indicatorOffset;
 
                 bullSeries.AddPoints(nxValues, bullPower, false);
                 bearSeries.AddPoints(nxValues, bearPower, false);
 
                 // The marker lines sit at the most recent bull and bear values. Each is read from
                 // its own array, so both arrays need at least one element here.
-                bullTrendLine.olqvk(bullPower[bullPower.Length - 1]);
-                bearTrendLine.olqvk(bearPower[bearPower.Length - 1]);
+                bullTrendLine.SetValue(bullPower[bullPower.Length - 1]);
+                bearTrendLine.SetValue(bearPower[bearPower.Length - 1]);
             }
             else
             {
                 // With no data, the marker lines are parked at double.MaxValue instead of being
                 // left at stale values.
-                bullTrendLine.olqvk(double.MaxValue);
-                bearTrendLine.olqvk(double.MaxValue);
+                bullTrendLine.SetValue(double.MaxValue);
+                bearTrendLine.SetValue(double.MaxValue);
             }
 
             // Every indicator on the chart is told this one changed, so indicators chained to it
             // can recompute.
-            foreach (Indicator indicator in olqux.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.olrzu(this);
+                indicator.SignalDataChange(this);
             }
 
             olsnx();
         }
 
-        internal override void olsnl(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            bullTrendLine.olqvj(labelType);
-            bearTrendLine.olqvj(labelType);
+            bullTrendLine.ConfigValueLabelType(labelType);
+            bearTrendLine.ConfigValueLabelType(labelType);
         }
     }
 }

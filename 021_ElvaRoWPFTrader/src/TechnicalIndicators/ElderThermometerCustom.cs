@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// <summary>
 	/// Indicator: ElderThermometerCustom.
 	/// </summary>
-	public class ElderThermometerCustom : SegmentIndicator, ILegend
+	public class ElderThermometerCustom : SegmentIndicator, ILineSettings
 	{
 
 		#region Attributes
@@ -35,13 +35,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal VerticalBarsStat
 			VBS;
 
-		internal ThermometerLineLegend
+		internal ambjx
 			tll;
 
 		private ElvaRo.WPF.Charting.SeriesXY.BarSeries
 			barS;
 
-		internal ValueIcon
+		internal ValueLabelLine
 			valueLbl;
 
 		internal double[]
@@ -142,36 +142,36 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		private void CreateComponents()
 		{
-			upLine = new ElvaRo.WPF.Charting.SeriesXY.LineCollection(chartsView, xAxis, yAxis);
+			upLine = new ElvaRo.WPF.Charting.SeriesXY.LineCollection(OwnerView, xAxis, yAxisSeg);
 			upLine.Tag = this;
 			upLine.Highlight = Highlight.None;
 			upLine.LineStyle.Color = BullColor;
 			upLine.Title.Text = Title;
 			upLine.AllowUserInteraction = false;
 			upLine.LimitYToStackSegment = LimitYToStackSegment;
-			chartsView.LineCollections.Add(upLine);
+			OwnerView.LineCollections.Add(upLine);
 
-			downLine = new ElvaRo.WPF.Charting.SeriesXY.LineCollection(chartsView, xAxis, yAxis);
+			downLine = new ElvaRo.WPF.Charting.SeriesXY.LineCollection(OwnerView, xAxis, yAxisSeg);
 			downLine.Tag = this;
 			downLine.Highlight = Highlight.None;
 			downLine.LineStyle.Color = BearColor;
 			downLine.Title.Text = Title;
 			downLine.AllowUserInteraction = false;
 			downLine.LimitYToStackSegment = LimitYToStackSegment;
-			chartsView.LineCollections.Add(downLine);
+			OwnerView.LineCollections.Add(downLine);
 
-			yAxis.Title.Text = Title;
+			yAxisSeg.Title.Text = Title;
 
-			barS = new ElvaRo.WPF.Charting.SeriesXY.BarSeries(chartsView, xAxis, yAxis);
+			barS = new ElvaRo.WPF.Charting.SeriesXY.BarSeries(OwnerView, xAxis, yAxisSeg);
 			barS.Fill.Style = RectFillStyle.ColorOnly;
 			barS.Fill.GradientFill = GradientFill.Solid;
 			barS.AllowUserInteraction = false;
-			chartsView.BarSeries.Add(barS);
+			OwnerView.BarSeries.Add(barS);
 
-			valueLbl = new ValueIcon(oChartsView, xAxis, yAxis);
-			valueLbl.SetColor(BullColor);
-			valueLbl.SetLimitYToStackSegment(LimitYToStackSegment);
-			oChartsView.ValueIcons.Add(valueLbl);
+			valueLbl = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+			valueLbl.SetValueLabelStyle(BullColor);
+			valueLbl.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(valueLbl);
 
 			Initialized = true;
 		}
@@ -179,39 +179,39 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// Removes indicator graphics from given chart.
 		/// </summary>
-		internal override void _RemoveComponents()
+		internal override void OnRemove()
 		{
-			chartsView.LineCollections.Remove(upLine);
+			OwnerView.LineCollections.Remove(upLine);
 			upLine.Dispose();
 
-			chartsView.LineCollections.Remove(downLine);
+			OwnerView.LineCollections.Remove(downLine);
 			downLine.Dispose();
 
-			chartsView.BarSeries.Remove(barS);
+			OwnerView.BarSeries.Remove(barS);
 			barS.Dispose();
 
-			valueLbl.Remove();
+			valueLbl.Close();
 
-			base._RemoveComponents();
+			base.OnRemove();
 		}
 
 		/// <summary>
 		/// Add indicator to chart.
 		/// </summary>
-		internal override void _AddToChart(TradingChart instance)
+		internal override void CompleteWithChart(TradingChart instance)
 		{
-			base._AddToChart(instance);
+			base.CompleteWithChart(instance);
 
-			this.xAxis = oChartsView.AxisX;
+			this.xAxis = OwnerChart.xAxisMain;
 			CreateComponents();
 		}
 
-		internal override string _GetDescription(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
 
-		internal override int _GetOffset(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return offset;
 		}
@@ -234,22 +234,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			//get sourcearray from parent indicator if it exists
 			indicatorOffset = 0;
-			if (SourceIndicator != null)
+			if (_source != null)
 			{
-				double[][] parentValues = SourceIndicator.GetIndicatorValues();
+				double[][] parentValues = _source.GetIndicatorValues();
 				// An out-of-range array index is reset to 0 and the property keeps that value, so
 				// a stale index cannot throw when the parent yields fewer arrays.
-				if (SourceIndicatorArrayIndex < 0 || SourceIndicatorArrayIndex + 1 > parentValues.Length)
-					SourceIndicatorArrayIndex = 0;
-				sourceArray = parentValues[SourceIndicatorArrayIndex];
+				if (_seriesIndex < 0 || _seriesIndex + 1 > parentValues.Length)
+					_seriesIndex = 0;
+				sourceArray = parentValues[_seriesIndex];
 				// The parent's own lag is carried over so the bars here line up with the parent's
 				// first plotted bar.
-				indicatorOffset = SourceIndicator.indicatorOffset;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (SourceOhlcField.HasValue)
+			else if (_ohlcField.HasValue)
 			{
-				OhlcData[] data = oChartsView.GetCurrentData();
-				switch (SourceOhlcField)
+				OhlcData[] data = OwnerChart.GetCurrentData();
+				switch (_ohlcField)
 				{
 					case OhlcField.Open:
 						sourceArray = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -338,10 +338,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 				// A new legend object is built on every call; ILegend.GetLineLegend hands out
 				// whichever one was built last, or null before the first call.
-				tll = new ThermometerLineLegend();
-				tll.XVals = xvalues2;
-				tll.YVals = allValues;
-				tll.Legends = new LineCollection[allValues.Length];
+				tll = new ambjx();
+				tll.bbiil = xvalues2;
+				tll.bbiim = allValues;
+				tll.bbiin = new LineCollection[allValues.Length];
 
 				// array2 holds one vertical segment per bar, in the same order as xvalues2 and
 				// allValues, so index i in the loop below picks the matching segment.
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 						array2[0]
 					};
 
-				tll.Legends[0] = upLine;
+				tll.bbiin[0] = upLine;
 
 				List<SegmentLine> list2 = new List<SegmentLine>();
 				for (int i = 1; i < xvalues2.Length; i++)
@@ -361,12 +361,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					if (yvalues[i] != 0 && yvalues2[i] == 0)
 					{
 						list.Add(array2[i]);
-						tll.Legends[i] = upLine;
+						tll.bbiin[i] = upLine;
 					}
 					else
 					{
 						list2.Add(array2[i]);
-						tll.Legends[i] = downLine;
+						tll.bbiin[i] = downLine;
 					}
 				}
 				upLine.Lines = list.ToArray();
@@ -380,12 +380,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				if (yvalues[yvalues.Length - 1] != 0)
 				{
 					valueLbl.SetValue(yvalues[yvalues.Length - 1]);
-					valueLbl.SetColor(BullColor);
+					valueLbl.SetValueLabelStyle(BullColor);
 				}
 				else
 				{
 					valueLbl.SetValue(yvalues2[yvalues2.Length - 1]);
-					valueLbl.SetColor(BearColor);
+					valueLbl.SetValueLabelStyle(BearColor);
 				}
 
 			}
@@ -397,17 +397,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// Every indicator on the chart is told to refresh its legend entry for this indicator
 			// after the bars change.
-			foreach (Indicator indi in oChartsView.Indicators)
+			foreach (Indicator indi in OwnerChart.Indicators)
 			{
-				indi.UpdateIndicatorsLegend(this);
+				indi.SignalDataChange(this);
 			}
 
 			bool b;
-			yAxis.Fit(0, out b, false, false);
+			yAxisSeg.Fit(0, out b, false, false);
 		}
 
 		//Gets the optimal Line Width for Up-down bars.
-		Single ILegend.GetOptimalLineWidth()
+		Single ILineSettings.GetWidth()
 		{
 			Single singleWidth = 10;
 			// Width is the pixel spacing between neighbouring bars, floored. Example: a
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		}
 
 		//Draws the Up-down bars with the given Width.
-		void ILegend.DetermineLineWidth(Single Margin)
+		void ILineSettings.SetWidth(Single Margin)
 		{
 			// Floor minus 0.5 mirrors the gap rule in GetOptimalLineWidth. Example: a margin of
 			// 7.8 gives a width of 6.5.
@@ -446,19 +446,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		}
 
 		//Changes the color and the title of the bar series.
-		void ILegend.ChangeColorTitle(Color C, string NewTitle)
+		void ILineSettings.SetColor(Color C, string NewTitle)
 		{
 			this.barS.Fill.Color = C;
 			this.barS.Title.Text = NewTitle;
 		}
 
 		//Return the Visibility in boolean type.
-		bool ILegend.GetVisibility()
+		bool ILineSettings.IsVisible()
 		{
 			return true;
 		}
 
-		ThermometerLineLegend ILegend.GetLineLegend()
+		ambjx ILineSettings.GetOwner()
 		{
 			return this.tll;
 		}
@@ -467,9 +467,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Sets label visibility.
 		/// </summary>
 		/// <param name="value"></param>
-		internal override void SetLabelVisibility(ValueLabelType value)
+		internal override void SetValueLabelStyle(ValueLabelType value)
 		{
-			this.valueLbl.SetVisibility(value);
+			this.valueLbl.SetEnabled(value);
 		}
 
 		#endregion Methods
@@ -496,12 +496,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			var indi = (ElderThermometerCustom)o;
 			if (indi.upLine == null) return;
 
-			indi.Invoke(delegate
+			indi.Begin_InternalChange(delegate
 			{
 				// The label is recoloured only if it is not currently showing the bear colour,
 				// meaning the latest bar is an up bar.
-				if (indi.valueLbl != null && indi.valueLbl.Line.LineStyle.Color != indi.BearColor)
-					indi.valueLbl.SetColor((Color)e.NewValue);
+				if (indi.valueLbl != null && indi.valueLbl.LineObject.LineStyle.Color != indi.BearColor)
+					indi.valueLbl.SetValueLabelStyle((Color)e.NewValue);
 
 				indi.upLine.LineStyle.Color = (Color)e.NewValue;
 				indi.Update(IndicatorUpdateFlags.Appearance);
@@ -513,11 +513,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			var indi = (ElderThermometerCustom)o;
 			if (indi.downLine == null) return;
 
-			indi.Invoke(delegate{
+			indi.Begin_InternalChange(delegate{
 				// Mirrors the bull callback: the label takes the new colour only if it is not
 				// currently showing the bull colour.
-				if (indi.valueLbl != null && indi.valueLbl.Line.LineStyle.Color != indi.BullColor)
-					indi.valueLbl.SetColor((Color)e.NewValue);
+				if (indi.valueLbl != null && indi.valueLbl.LineObject.LineStyle.Color != indi.BullColor)
+					indi.valueLbl.SetValueLabelStyle((Color)e.NewValue);
 
 				indi.downLine.LineStyle.Color = (Color)e.NewValue;
 				indi.Update(IndicatorUpdateFlags.Appearance);
@@ -530,12 +530,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			ElderThermometerCustom indi = (ElderThermometerCustom)o;
 			if (indi.upLine == null || indi.downLine == null) return;
 
-			indi.Invoke(delegate
+			indi.Begin_InternalChange(delegate
 			{
 				// The up and down collections always share one clip setting, and the label gets
 				// the same value.
 				indi.upLine.LimitYToStackSegment = indi.downLine.LimitYToStackSegment = (bool)e.NewValue;
-				indi.valueLbl.SetLimitYToStackSegment((bool)e.NewValue);
+				indi.valueLbl.SetHidden((bool)e.NewValue);
 				indi.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}

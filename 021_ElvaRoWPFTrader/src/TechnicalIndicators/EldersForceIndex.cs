@@ -7,7 +7,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -16,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// Elder's Force Index is a technical indicator that uses price and volume to assess the power
 	/// behind a move or identify possible turning points.
 	/// </summary>
-	public class EldersForceIndex : SegmentIndicator, IVolumeIndicator
+	public class EldersForceIndex : SegmentIndicator
 	{
 		/// <summary>
 		/// DependencyProperty for <see cref="PeriodCount"/> property.
@@ -54,7 +53,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// DependencyProperty for <see cref="LineColor"/> property.
 		/// </summary>
 		public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
-			"LineColor", typeof(Color), typeof(EldersForceIndex), new PropertyMetadata(AppearanceSettings.IndicatorRed, LineColorChangedCallback)
+			"LineColor", typeof(Color), typeof(EldersForceIndex), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorRed, LineColorChangedCallback)
 		);
 
 		/// <summary>
@@ -74,10 +73,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				return;
 			// Series styling is changed on the chart thread, because the property may be set from
 			// another thread.
-			indicator.InvokeOnChartThread(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.internalSeries, indicator.LineWidth, (Color)e.NewValue);
-				indicator.inStackSeries.SetLineColor((Color) e.NewValue);
+				indicator.inStackSeries.SetValueLabelStyle((Color) e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -105,7 +104,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			EldersForceIndex indicator = (EldersForceIndex) d;
 			if (indicator.internalSeries == null)
 				return;
-			indicator.InvokeOnChartThread(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.internalSeries, (double)e.NewValue, indicator.LineColor);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -137,11 +136,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// written below.
 			if (indicator.internalSeries == null || indicator.efiCenterLine == null)
 				return;
-			indicator.InvokeOnChartThread(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				// The series and the zero line share one clipping setting so they never disagree.
 				indicator.internalSeries.LimitYToStackSegment = indicator.efiCenterLine.LimitYToStackSegment = (bool)e.NewValue;
-				indicator.inStackSeries.SetLimitYToStackSegment((bool) e.NewValue);
+				indicator.inStackSeries.SetHidden((bool) e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -150,7 +149,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal ConstantLine efiCenterLine;
 		internal AxisX stackAxisX;
 
-		internal EldersForceInStackSeries inStackSeries;
+		internal ValueLabelLine inStackSeries;
 		internal int yOffset = 0;
 
 		private const string ColumnName = "EFI";
@@ -162,73 +161,73 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		public EldersForceIndex() : base(null, null)
 		{
 			Title = "Elder's Force Index";
-			LineColor = AppearanceSettings.IndicatorRed;
+			LineColor = Definitions.AppearanceSettings.IndicatorRed;
 		}
 
 		private void InitializeIndicator()
 		{
 			// Create internalSeries
-			internalSeries = new PointLineSeries(parentChartBase, stackAxisX, internalValueAxis);
+			internalSeries = new PointLineSeries(OwnerView, stackAxisX, yAxisSeg);
 			internalSeries.LineStyle.Width = LineWidth;
 			internalSeries.Title.Text = Title;
 			internalSeries.Tag = this;
-			parentChartBase.PointLineSeries.Add(internalSeries);
+			OwnerView.PointLineSeries.Add(internalSeries);
 
 			// Create center line
-			efiCenterLine = new ConstantLine(parentChartBase, stackAxisX, internalValueAxis);
+			efiCenterLine = new ConstantLine(OwnerView, stackAxisX, yAxisSeg);
 			efiCenterLine.LineStyle.Width = 1;
-			efiCenterLine.LineStyle.Color = AppearanceSettings.MacdBaseLineColor;
+			efiCenterLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
 			efiCenterLine.AllowUserInteraction = false;
 			// This is a fixed zero line that the force index crosses. The user cannot drag it.
 			efiCenterLine.Value = 0;
 			efiCenterLine.ShowInLegendBox = false;
 			efiCenterLine.Behind = true;
-			parentChartBase.ConstantLines.Add(efiCenterLine);
+			OwnerView.ConstantLines.Add(efiCenterLine);
 
 			internalSeries.LimitYToStackSegment = efiCenterLine.LimitYToStackSegment = LimitYToStackSegment;
 			ChartRoutines.UpdateLineAndPointStyle(internalSeries, LineWidth, LineColor);
 
-			internalValueAxis.Title.Text = Title;
-			internalValueAxis.AutoFormatLabels = false;
-			internalValueAxis.RangeChanged += ValueAxis_RangeChanged;
+			yAxisSeg.Title.Text = Title;
+			yAxisSeg.AutoFormatLabels = false;
+			yAxisSeg.RangeChanged += ValueAxis_RangeChanged;
 
-			inStackSeries = new EldersForceInStackSeries(stackBase, stackAxisX, internalValueAxis);
-			inStackSeries.SetLineColor(LineColor);
-			inStackSeries.SetLimitYToStackSegment(LimitYToStackSegment);
-			stackBase.EldersForceInIndicators.Add(inStackSeries);
+			inStackSeries = new ValueLabelLine(OwnerChart, stackAxisX, yAxisSeg);
+			inStackSeries.SetValueLabelStyle(LineColor);
+			inStackSeries.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(inStackSeries);
 
 			// This asks the base class to collect data as part of setup.
 			collectDataInConstructor = true;
 		}
 
-		internal override void AddToChart(TradingChart tradingChart)
+		internal override void CompleteWithChart(TradingChart tradingChart)
 		{
-			base.AddToChart(tradingChart);
+			base.CompleteWithChart(tradingChart);
 			// The x axis comes from the stack set up by the base call. InitializeIndicator needs
 			// it, so the order of these three steps matters.
-			stackAxisX = stackBase.stackAxisX;
+			stackAxisX = OwnerChart.xAxisMain;
 			InitializeIndicator();
 		}
 
-		internal override void RemoveFromChart()
+		internal override void OnRemove()
 		{
 			// The handler is detached first so that no format change fires on an axis whose series
 			// is being torn down.
-			internalValueAxis.RangeChanged -= ValueAxis_RangeChanged;
-			parentChartBase.PointLineSeries.Remove(internalSeries);
+			yAxisSeg.RangeChanged -= ValueAxis_RangeChanged;
+			OwnerView.PointLineSeries.Remove(internalSeries);
 			internalSeries.Dispose();
-			parentChartBase.ConstantLines.Remove(efiCenterLine);
+			OwnerView.ConstantLines.Remove(efiCenterLine);
 			efiCenterLine.Dispose();
-			inStackSeries.Dispose();
-			base.RemoveFromChart();
+			inStackSeries.Close();
+			base.OnRemove();
 		}
 
-		internal override string GetValueDescription(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
 
-		internal override int GetYOffsetInRows(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return yOffset;
 		}
@@ -246,7 +245,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		private void ValueAxis_RangeChanged(object sender, RangeChangedEventArgs e)
 		{
-			string formatString = ChartRoutines.GetRecommmendedLabelFormatString(e.Axis);
+			string formatString = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
 			// Rendering is cancelled only when the format actually changes, so the axis redraws
 			// once with the new labels. Without this check, every range change would cancel a
 			// frame.
@@ -262,24 +261,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			int count = openValues.Length;
 
 			// Handling relation
-			indicatorXOffset = 0;
+			indicatorOffset = 0;
 			// A linked indicator takes precedence over a selected price field. Its x shift is
 			// inherited so this series lines up with the one it is computed from.
-			if (relation != null)
+			if (_source != null)
 			{
-				double[][] relValues = relation.GetIndicatorValues();
+				double[][] relValues = _source.GetIndicatorValues();
 				// An out-of-range column falls back to the first column, and the field is
 				// overwritten. A later valid column choice is needed to move away from 0.
-				if (columnIndex < 0 || columnIndex + 1 > relValues.Length)
-					columnIndex = 0;
-				openValues = relValues[columnIndex];
-				indicatorXOffset = relation.indicatorXOffset;
+				if (_seriesIndex < 0 || _seriesIndex + 1 > relValues.Length)
+					_seriesIndex = 0;
+				openValues = relValues[_seriesIndex];
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (dataSelector != null)
+			else if (_ohlcField != null)
 			{
-				OhlcData[] parentData = stackBase.GetCurrentData();
+				OhlcData[] parentData = OwnerChart.GetCurrentData();
 				// An unmatched selector leaves the caller's openValues in place.
-				switch (dataSelector)
+				switch (_ohlcField)
 				{
 					case OhlcField.Open: openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(parentData); break;
 					case OhlcField.High: openValues = OhlcDataRoutines.GetHighValuesFromOhlcData(parentData); break;
@@ -313,28 +312,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				// indicatorValues.Length entries of xValues are read.
 				double[] offsettedXArray = new double[indicatorValues.Length];
 				for (int i = 0; i < indicatorValues.Length; i++)
-					offsettedXArray[i] = xValues[i] + yOffset + indicatorXOffset;
+					offsettedXArray[i] = xValues[i] + yOffset + indicatorOffset;
 
 				internalSeries.AddPoints(offsettedXArray, indicatorValues, false);
 
-				inStackSeries.SetCurrentValue(indicatorValues[indicatorValues.Length - 1]);
+				inStackSeries.SetValue(indicatorValues[indicatorValues.Length - 1]);
 			}
 			else
-				inStackSeries.SetCurrentValue(Double.MaxValue);
+				inStackSeries.SetValue(Double.MaxValue);
 
 			// Siblings may take their input from this indicator, so they are re-resolved only
 			// after the new points are in place.
-			foreach (Indicator sibling in stackBase.Indicators)
+			foreach (Indicator sibling in OwnerChart.Indicators)
 			{
-				sibling.ResolveRelationDependency(this);
+				sibling.SignalDataChange(this);
 			}
 
 			OnChartSynchronizationEvent();
 		}
 
-		internal override void ApplyLabelGenerator(ValueLabelType labelType)
+		internal override void SetValueLabelStyle(ValueLabelType labelType)
 		{
-			inStackSeries.SetLabelGenerator(labelType);
+			inStackSeries.ConfigValueLabelType(labelType);
 		}
 	}
 }

@@ -36,12 +36,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         
         private void InitializeComponents()
         {
-            valueLine = new LabelAndLine(OwnerChart, _xAxis, _yAxis);
+            valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
 
-            valueLine.UpdateColor(Color);
-            valueLine.UpdateLimitToSegment(LimitYToStackSegment);
+            valueLine.SetValueLabelStyle(Color);
+            valueLine.SetHidden(LimitYToStackSegment);
 
-            OwnerChart._valueLines.Add(valueLine);
+            OwnerChart.volumeGridLines.Add(valueLine);
 
             // Set last, so property callbacks routed through Begin_InternalChange do nothing until
             // the value line exists.
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Reset to the main segment and zero offset on every run, so a previous
             // segment-indicator source does not leave the line on its axis.
             _lineSeries.AssignYAxisIndex = 0;
-            valueLine.UpdateYAxisIndex(0);
+            valueLine.SetSelectedYAxis(0);
             indicatorOffset = 0;
             
             if (_source != null)
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 if (_source is SegmentIndicator)
                 {
                     _lineSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
-                    valueLine.UpdateYAxisIndex(_source.GetVisibleSegmentIndex());
+                    valueLine.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
                 }
 
                 // Inherits the source's own offset so the line stays aligned with the source's

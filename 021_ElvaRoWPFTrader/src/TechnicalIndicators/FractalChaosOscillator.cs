@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// For technical analysis of the Fractal Chaos Oscillator and Fractal Chaos Bands.
 	/// https://www.investopedia.com/terms/b/bw-fractalchaosbands.asp
 	/// </summary>
-	public class FractalChaosOscillator : SegmentIndicator, ISegmentIndicator
+	public class FractalChaosOscillator : SegmentIndicator
 	{
 		/// <summary>
 		/// Creates the LineSeries used to visualize the Fractal Chaos Oscillator Values.
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// The ThresholdGroup of this indicator.
 		/// </summary>
-		internal ThresholdGroup thresholdGroup;
+		internal ValueLabelLine thresholdGroup;
 		/// <summary>
 		/// The amount of calculated values that is dropped because the formula requires values from earlier items.
 		/// </summary>
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		private void CreateView()
 		{
 			//Creates a new line series and adds it to the chart's point-line series collection.
-			pointLineSeries = new PointLineSeries(chart, xAxis, yAxis)
+			pointLineSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg)
 			{
 				LineStyle = { Width = LineWidth },
 				Title = { Text = Title },
@@ -143,21 +143,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			};
 			// The series must be in the chart's collection before its style is set and before
 			// FreeReferences can remove it again.
-			chart.PointLineSeries.Add(pointLineSeries);
+			OwnerView.PointLineSeries.Add(pointLineSeries);
 			pointLineSeries.LimitYToStackSegment = LimitYToStackSegment;
 			ChartRoutines.UpdateLineAndPointStyle(pointLineSeries, LineWidth, LineColor);
 
 			// The oscillator's scale is fixed to -1 to +1, so the Y axis is pinned here rather
 			// than fitted to the data.
-			yAxis.SetRange(-1, 1);
-			yAxis.Title.Text = this.Title;
+			yAxisSeg.SetRange(-1, 1);
+			yAxisSeg.Title.Text = this.Title;
 
-			thresholdGroup = new ThresholdGroup(chartOwner, xAxis, yAxis);
-			thresholdGroup.UpdateColor(LineColor);
-			thresholdGroup.UpdatePositionToStack(LimitYToStackSegment);
+			thresholdGroup = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+			thresholdGroup.SetValueLabelStyle(LineColor);
+			thresholdGroup.SetHidden(LimitYToStackSegment);
 			// Registers the group with the owner chart so its value label is handled with the
 			// other indicators' labels.
-			chartOwner.thresholdGroups.Add(thresholdGroup);
+			OwnerChart.volumeGridLines.Add(thresholdGroup);
 
 			// Set last, so the indicator counts as ready only after the series, axis and threshold
 			// group all exist.
@@ -169,40 +169,40 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// Called for initializing when the chart is assigned. Most goes for the Stacked Indicator user.
 		/// </summary>
-		internal override void AssignToChart(TradingChart chart)
+		internal override void CompleteWithChart(TradingChart chart)
 		{
 			// base.AssignToChart must run first; chartOwner, chart and yAxis come from it, and
 			// CreateView uses all of them plus xAxis.
-			base.AssignToChart(chart);
-			xAxis = chartOwner.xAxis;
+			base.CompleteWithChart(chart);
+			xAxis = OwnerChart.xAxisMain;
 			CreateView();
 		}
 
 		/// <summary>
 		/// Called for freeing some references to let the GC free memory.
 		/// </summary>
-		internal override void FreeReferences()
+		internal override void OnRemove()
 		{
 			// Removed from the chart before Dispose, so the chart never holds a disposed series;
 			// base.FreeReferences runs last because the lines above still use chart.
-			chart.PointLineSeries.Remove(pointLineSeries);
+			OwnerView.PointLineSeries.Remove(pointLineSeries);
 			pointLineSeries.Dispose();
 			
-			thresholdGroup.FreeXAxisReference();
-			base.FreeReferences();
+			thresholdGroup.Close();
+			base.OnRemove();
 		}
 
 		/// <summary>
 		/// Creates a case sensitive unique identifier.
 		/// </summary>
-		internal override string GetUniqueKey(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			// The key is the Title alone, so two instances with the same Title produce the same
 			// key.
 			return Title;
 		}
 
-		internal override int GetResultOffset(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return resultOffset;
 		}
@@ -240,27 +240,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			int originalValuesCount = originalValues.Length;
 			// Reset on every calculation so an offset from a former source indicator does not
 			// carry over.
-			valueOffset = 0;
+			indicatorOffset = 0;
 			double[] results;
-			if (usedIndicatorInSource != null)
+			if (_source != null)
 			{
-				double[][] sourceIndicatorValues = usedIndicatorInSource.GetIndicatorValues();
+				double[][] sourceIndicatorValues = _source.GetIndicatorValues();
 				// An index outside the source's arrays falls back to the first array instead of
 				// throwing.
-				if (usedIndicatorValuesIndex < 0 || usedIndicatorValuesIndex + 1 > sourceIndicatorValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > sourceIndicatorValues.Length)
 				{
-					usedIndicatorValuesIndex = 0;
+					_seriesIndex = 0;
 				}
 
-				originalValues = sourceIndicatorValues[usedIndicatorValuesIndex];
+				originalValues = sourceIndicatorValues[_seriesIndex];
 				// Inherits the source's shift so these results line up with the source's own
 				// shifted X positions.
-				valueOffset = usedIndicatorInSource.valueOffset;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (usedPriceInSource.HasValue)
+			else if (_ohlcField.HasValue)
 			{
-				OhlcData[] currentData = chartOwner.GetCurrentData();
-				switch (usedPriceInSource.Value)
+				OhlcData[] currentData = OwnerChart.GetCurrentData();
+				switch (_ohlcField.Value)
 				{
 					case OhlcField.Open:
 						originalValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData);
@@ -317,31 +317,31 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					// Example: xValues[i] = 10, resultOffset = 4 and valueOffset = 2 put the point
 					// at X = 16. The loop runs over yValues.Length, so xValues must hold at least
 					// that many items.
-					updatedXValues[i] = xValues[i] + resultOffset + valueOffset;
+					updatedXValues[i] = xValues[i] + resultOffset + indicatorOffset;
 				}
 
 				pointLineSeries.AddPoints(updatedXValues, yValues, false);
 				// The value label shows the newest result, which is the last item.
-				thresholdGroup.Update(yValues[yValues.Length - 1]);
+				thresholdGroup.SetValue(yValues[yValues.Length - 1]);
 			}
 			else
 			{
 				// double.MaxValue is passed when there is no data, instead of a real value.
-				thresholdGroup.Update(double.MaxValue);
+				thresholdGroup.SetValue(double.MaxValue);
 			}
 
 			// Runs after the points are added, because dependents read this indicator through
 			// GetIndicatorValues, which returns the series' Y values.
-			foreach (Indicator indicator in chartOwner.Indicators)
+			foreach (Indicator indicator in OwnerChart.Indicators)
 			{
-				indicator.UpdateIndicatorInSource(this);
+				indicator.SignalDataChange(this);
 			}
 
 			// Reapplied after every data update so the axis stays at -1 to +1.
-			yAxis.SetRange(-1, 1);
+			yAxisSeg.SetRange(-1, 1);
 		}
 
-		internal override void SetValueLabelVisibility(ValueLabelType labelType)
+		internal override void SetValueLabelStyle(ValueLabelType labelType)
 		{
 			thresholdGroup.UpdateValueLabelVisibility(labelType);
 		}
@@ -374,10 +374,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 			// Appearance changes are run through UpdateOnDispatcherThread because they touch chart
 			// objects.
-			fco.UpdateOnDispatcherThread(() =>
+			fco.Begin_InternalChange(() =>
 			{
 				ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(fco.pointLineSeries, fco.LineWidth, (Color)e.NewValue);
-				fco.thresholdGroup.UpdateColor((Color)e.NewValue);
+				fco.thresholdGroup.SetValueLabelStyle((Color)e.NewValue);
 				fco.Update(IndicatorUpdateFlags.Appearance);
 			});
 
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			fco.UpdateOnDispatcherThread(() =>
+			fco.Begin_InternalChange(() =>
 			{
 				ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(fco.pointLineSeries, (double)e.NewValue, fco.LineColor);
 				fco.Update(IndicatorUpdateFlags.Appearance);
@@ -404,10 +404,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			fco.UpdateOnDispatcherThread(() =>
+			fco.Begin_InternalChange(() =>
 			{
 				fco.pointLineSeries.LimitYToStackSegment = (bool)e.NewValue;
-				fco.thresholdGroup.UpdatePositionToStack((bool)e.NewValue);
+				fco.thresholdGroup.SetHidden((bool)e.NewValue);
 				fco.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}

@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// <summary>
 	/// Created by A.P. Gopalakrishnan, the Gopalakrishnan Range Index (GAPO) is an indicator that measures price volatility and can be used to identify market ranges.
 	/// </summary>
-	public class GopalakrishnanRangeIndex : SegmentIndicator, ISegmentIndicator
+	public class GopalakrishnanRangeIndex : SegmentIndicator
 	{
 		/// <summary>
 		/// Creates the LineSeries used to visualize the GopalakrishnanRangeIndex Values.
@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// The ThresholdGroup of this indicator.
 		/// </summary>
-		internal ThresholdGroup thresholdGroup;
+		internal ValueLabelLine thresholdGroup;
 		/// <summary>
 		/// The amount of calculated values that is dropped because the formula requires values from earlier items.
 		/// </summary>
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		private void CreateView()
 		{
 			//Creates a new line series and adds it to the chart's point-line series collection.
-			pointLineSeries = new PointLineSeries(chart, xAxis, yAxis)
+			pointLineSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg)
 			{
 				LineStyle = { Width = LineWidth },
 				Title = { Text = Title },
@@ -138,21 +138,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			};
 			// The series must be in the chart's collection before styling and before
 			// FreeReferences removes it.
-			chart.PointLineSeries.Add(pointLineSeries);
+			OwnerView.PointLineSeries.Add(pointLineSeries);
 			pointLineSeries.LimitYToStackSegment = LimitYToStackSegment;
 			ChartRoutines.UpdateLineAndPointStyle(pointLineSeries, LineWidth, LineColor);
 
 			// Only the starting range; after each data update UpdateYAxisIntervalType takes over
 			// the Y axis instead of this fixed range.
-			yAxis.SetRange(0, 100);
-			yAxis.Title.Text = this.Title;
+			yAxisSeg.SetRange(0, 100);
+			yAxisSeg.Title.Text = this.Title;
 
-			thresholdGroup = new ThresholdGroup(chartOwner, xAxis, yAxis);
-			thresholdGroup.UpdateColor(LineColor);
-			thresholdGroup.UpdatePositionToStack(LimitYToStackSegment);
+			thresholdGroup = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+			thresholdGroup.SetValueLabelStyle(LineColor);
+			thresholdGroup.SetHidden(LimitYToStackSegment);
 			// Registers the group with the owner chart so its value label is handled with the
 			// other indicators' labels.
-			chartOwner.thresholdGroups.Add(thresholdGroup);
+			OwnerChart.volumeGridLines.Add(thresholdGroup);
 
 			// Set last, so the indicator counts as ready only after the series, axis and threshold
 			// group all exist.
@@ -164,40 +164,40 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// Called for initializing when the chart is assigned. Most goes for the Stacked Indicator user.
 		/// </summary>
-		internal override void AssignToChart(TradingChart chart)
+		internal override void CompleteWithChart(TradingChart chart)
 		{
 			// base.AssignToChart must run first; chartOwner, chart and yAxis come from it and
 			// CreateView needs them.
-			base.AssignToChart(chart);
-			xAxis = chartOwner.xAxis;
+			base.CompleteWithChart(chart);
+			xAxis = OwnerChart.xAxisMain;
 			CreateView();
 		}
 
 		/// <summary>
 		/// Called for freeing some references to let the GC free memory.
 		/// </summary>
-		internal override void FreeReferences()
+		internal override void OnRemove()
 		{
 			// Removed from the chart before Dispose; base.FreeReferences runs last because the
 			// lines above still use chart.
-			chart.PointLineSeries.Remove(pointLineSeries);
+			OwnerView.PointLineSeries.Remove(pointLineSeries);
 			pointLineSeries.Dispose();
 
-			thresholdGroup.FreeXAxisReference();
-			base.FreeReferences();
+			thresholdGroup.Close();
+			base.OnRemove();
 		}
 
 		/// <summary>
 		/// Creates a case sensitive unique identifier.
 		/// </summary>
-		internal override string GetUniqueKey(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			// The key is the Title alone, so two instances with the same Title produce the same
 			// key.
 			return Title;
 		}
 
-		internal override int GetResultOffset(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return resultOffset;
 		}
@@ -228,26 +228,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// chart's X count.
 			int originalValuesCount = originalValues.Length;
 			// Reset each time so a former source indicator's offset does not linger.
-			valueOffset = 0;
+			indicatorOffset = 0;
 			double[] results;
-			if (usedIndicatorInSource != null)
+			if (_source != null)
 			{
-				double[][] sourceIndicatorValues = usedIndicatorInSource.GetIndicatorValues();
+				double[][] sourceIndicatorValues = _source.GetIndicatorValues();
 				// An index outside the source's arrays falls back to the first array.
-				if (usedIndicatorValuesIndex < 0 || usedIndicatorValuesIndex + 1 > sourceIndicatorValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > sourceIndicatorValues.Length)
 				{
-					usedIndicatorValuesIndex = 0;
+					_seriesIndex = 0;
 				}
 
-				originalValues = sourceIndicatorValues[usedIndicatorValuesIndex];
+				originalValues = sourceIndicatorValues[_seriesIndex];
 				// Inherits the source's shift so results align with the source's shifted X
 				// positions.
-				valueOffset = usedIndicatorInSource.valueOffset;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (usedPriceInSource.HasValue)
+			else if (_ohlcField.HasValue)
 			{
-				OhlcData[] currentData = chartOwner.GetCurrentData();
-				switch (usedPriceInSource.Value)
+				OhlcData[] currentData = OwnerChart.GetCurrentData();
+				switch (_ohlcField.Value)
 				{
 					case OhlcField.Open:
 						originalValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData);
@@ -303,30 +303,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					// Example: xValues[i] = 20, resultOffset = 13 and valueOffset = 0 put the
 					// point at X = 33. The loop runs over yValues.Length, so xValues needs at
 					// least that many items.
-					updatedXValues[i] = xValues[i] + resultOffset + valueOffset;
+					updatedXValues[i] = xValues[i] + resultOffset + indicatorOffset;
 				}
 
 				pointLineSeries.AddPoints(updatedXValues, yValues, false);
 				// The value label shows the newest result, which is the last item.
-				thresholdGroup.Update(yValues[yValues.Length - 1]);
+				thresholdGroup.SetValue(yValues[yValues.Length - 1]);
 			}
 			else
 			{
 				// double.MaxValue is passed when there is no data, instead of a real value.
-				thresholdGroup.Update(double.MaxValue);
+				thresholdGroup.SetValue(double.MaxValue);
 			}
 
 			// Runs after the points are added, since dependents read the series' Y values through
 			// GetIndicatorValues.
-			foreach (Indicator indicator in chartOwner.Indicators)
+			foreach (Indicator indicator in OwnerChart.Indicators)
 			{
-				indicator.UpdateIndicatorInSource(this);
+				indicator.SignalDataChange(this);
 			}
 
 			UpdateYAxisIntervalType();
 		}
 
-		internal override void SetValueLabelVisibility(ValueLabelType labelType)
+		internal override void SetValueLabelStyle(ValueLabelType labelType)
 		{
 			thresholdGroup.UpdateValueLabelVisibility(labelType);
 		}
@@ -359,10 +359,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 			// Appearance changes are run through UpdateOnDispatcherThread because they touch chart
 			// objects.
-			gap.UpdateOnDispatcherThread(() =>
+			gap.Begin_InternalChange(() =>
 			{
 				ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(gap.pointLineSeries, gap.LineWidth, (Color)e.NewValue);
-				gap.thresholdGroup.UpdateColor((Color)e.NewValue);
+				gap.thresholdGroup.SetValueLabelStyle((Color)e.NewValue);
 				gap.Update(IndicatorUpdateFlags.Appearance);
 			});
 
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			gap.UpdateOnDispatcherThread(() =>
+			gap.Begin_InternalChange(() =>
 			{
 				ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(gap.pointLineSeries, (double)e.NewValue, gap.LineColor);
 				gap.Update(IndicatorUpdateFlags.Appearance);
@@ -389,10 +389,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			gap.UpdateOnDispatcherThread(() =>
+			gap.Begin_InternalChange(() =>
 			{
 				gap.pointLineSeries.LimitYToStackSegment = (bool)e.NewValue;
-				gap.thresholdGroup.UpdatePositionToStack((bool)e.NewValue);
+				gap.thresholdGroup.SetHidden((bool)e.NewValue);
 				gap.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}

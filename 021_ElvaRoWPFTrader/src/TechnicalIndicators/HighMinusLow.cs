@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// High Minus Low technical indicator.
     /// </summary>
-    public class HighMinusLow : SegmentIndicator, IValueLabelIndicator
+    public class HighMinusLow : SegmentIndicator
     {
         #region fields
 
@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private const string Abbreviation = "HML";
 
         internal AxisX XAxis; //x values accessor axis for the indicator
-        internal IndicatorValueLabel valueLabel; //Indicator dedicated X value label axis
+        internal ValueLabelLine valueLabel; //Indicator dedicated X value label axis
         internal int leftOutValueCount; //amount of historical values that is left out of the indicator values
 
         #endregion fields
@@ -42,23 +42,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void CreateSeries()
         {
-            lineSeries = new PointLineSeries(View, XAxis, YAxis);
+            lineSeries = new PointLineSeries(OwnerView, XAxis, yAxisSeg);
             lineSeries.LineStyle.Width = LineWidth;
             lineSeries.Title.Text = Title;
             lineSeries.Tag = this;
-            View.PointLineSeries.Add(lineSeries);
+            OwnerView.PointLineSeries.Add(lineSeries);
 
             lineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(lineSeries, LineWidth, LineColor);
 
             // A starting range of 0 to 100 is applied when the series is created.
-            YAxis.SetRange(0, 100);
-            YAxis.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
-            valueLabel = new IndicatorValueLabel(Chart, XAxis, YAxis);
-            valueLabel.SetColor(LineColor);
-            valueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            Chart.ValueLabels.Add(valueLabel);
+            valueLabel = new ValueLabelLine(OwnerChart, XAxis, yAxisSeg);
+            valueLabel.SetValueLabelStyle(LineColor);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
 
             // This is set last, only after the series and the value label are registered with the
             // chart.
@@ -68,12 +68,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         ///<summary>
         /// Called when indicator is added to a stack segment
         ///</summary>
-        internal override void AttachToChart(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.AttachToChart(chart);
+            base.CompleteWithChart(chart);
             // XAxis must be set before CreateSeries, which uses it for both the series and the
             // value label.
-            XAxis = Chart.XAxis;
+            XAxis = OwnerChart.xAxisMain;
 
             CreateSeries();
         }
@@ -81,16 +81,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         ///<summary>
         /// Called when indicator is cleared or removed from all the stack segments
         ///</summary>
-        internal override void DetachFromChart()
+        internal override void OnRemove()
         {
             // The series and the label are removed before base.DetachFromChart, because View and
             // Chart are read here and may not be reachable once the base has detached.
-            View.PointLineSeries.Remove(lineSeries);
+            OwnerView.PointLineSeries.Remove(lineSeries);
             lineSeries.Dispose();
 
-            valueLabel.Remove();
+            valueLabel.Close();
 
-            base.DetachFromChart();
+            base.OnRemove();
         }
 
         ///<inheritdoc/>
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         ///<inheritdoc/>
-        internal override int GetLeftOutValueCount(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return leftOutValueCount;
         }
@@ -124,27 +124,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The offset is reset on every calculation and is only set again when an indicator is
             // the source. A price field or the raw high values therefore always plot with no added
             // offset.
-            SourceOffset = 0;
+            indicatorOffset = 0;
 
-            if (SourceIndicator != null)
+            if (_source != null)
             {
-                double[][] indicatorValues = SourceIndicator.GetIndicatorValues();
+                double[][] indicatorValues = _source.GetIndicatorValues();
                 // An index outside the source's value arrays falls back to 0 and is written back,
                 // so the stored setting is corrected as well as the read.
-                if (SourceValueIndex < 0 || SourceValueIndex + 1 > indicatorValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
-                    SourceValueIndex = 0; //value out of range, default to the first one of the available values
+                    _seriesIndex = 0; //value out of range, default to the first one of the available values
                 }
-                values = indicatorValues[SourceValueIndex];
+                values = indicatorValues[_seriesIndex];
 
                 // The source's offset is inherited so that indicators chained on indicators add up
                 // their shifts along the chain.
-                SourceOffset = SourceIndicator.SourceOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (SourceField != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] ohlcData = Chart.GetCurrentData();
-                switch (SourceField)
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         values = ohlcData.GetOpenValuesFromOhlcData();
@@ -208,33 +208,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // source indicator's own offset, so the line stays aligned with the bars it
                     // was computed from. With xIndices[0] = 0, leftOutValueCount = 3 and
                     // SourceOffset = 2, the first point lands at x = 5.
-                    xValues[i] = xIndices[i] + leftOutValueCount + SourceOffset;
+                    xValues[i] = xIndices[i] + leftOutValueCount + indicatorOffset;
                 }
                 lineSeries.AddPoints(xValues, values, false);
 
                 // The label shows the last calculated value. This needs values to hold at least
                 // one entry, and xIndices to be at least as long as values.
-                valueLabel.UpdateValue(values[values.Length - 1]);
+                valueLabel.SetValue(values[values.Length - 1]);
             }
             else
             {
                 // With no data, the label gets double.MaxValue in place of a real last value.
-                valueLabel.UpdateValue(double.MaxValue);
+                valueLabel.SetValue(double.MaxValue);
             }
 
             // Every indicator on the chart is told about the change, so indicators using this one
             // as their source can recalculate from the new series.
-            foreach (Indicator indicator in Chart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.OnSourceIndicatorUpdated(this);
+                indicator.SignalDataChange(this);
             }
             NotifyDataUpdated();
         }
 
         ///<inheritdoc/>
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            valueLabel.SetLabelType(labelType);
+            valueLabel.ConfigValueLabelType(labelType);
         }
 
         #endregion methods
@@ -270,10 +270,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // when CreateSeries reads the property values.
                 if (c.lineSeries == null) { return; }
 
-                c.ExecuteAction(() =>
+                c.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(c.lineSeries, c.LineWidth, (Color)e.NewValue);
-                    c.valueLabel.SetColor((Color)e.NewValue);
+                    c.valueLabel.SetValueLabelStyle((Color)e.NewValue);
                     c.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var c = (HighMinusLow)d;
                 if (c.lineSeries == null) { return; }
 
-                c.ExecuteAction(() =>
+                c.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(c.lineSeries, (double)e.NewValue, c.LineColor);
                     c.Update(IndicatorUpdateFlags.Appearance);
@@ -342,10 +342,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var c = (HighMinusLow)d;
                 if (c.lineSeries == null) { return; }
 
-                c.ExecuteAction(() =>
+                c.Begin_InternalChange(() =>
                 {
                     c.lineSeries.LimitYToStackSegment = (bool)e.NewValue;
-                    c.valueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                    c.valueLabel.SetHidden((bool)e.NewValue);
                     c.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));

@@ -11,14 +11,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Historical Volatility Index for technical analysis.
     /// </summary>
-    public class HistoricalVolatilityIndex : SegmentIndicator, IValueLabelIndicator
+    public class HistoricalVolatilityIndex : SegmentIndicator
     {
         #region fields
         internal PointLineSeries lineSeries;
         private const string Abbreviation = "HVI";
 
         internal AxisX XAxis; //x values accessor axis for the indicator
-        internal IndicatorValueLabel valueLabel; //Indicator dedicated X value label axis
+        internal ValueLabelLine valueLabel; //Indicator dedicated X value label axis
         internal int leftOutValueCount; //amount of historical values that is left out of the indicator values
 
         #endregion fields
@@ -40,22 +40,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void CreateSeries()
         {
-            lineSeries = new PointLineSeries(View, XAxis, YAxis);
+            lineSeries = new PointLineSeries(OwnerView, XAxis, yAxisSeg);
             lineSeries.LineStyle.Width = LineWidth;
             lineSeries.Title.Text = Title;
             lineSeries.Tag = this;
-            View.PointLineSeries.Add(lineSeries);
+            OwnerView.PointLineSeries.Add(lineSeries);
 
             lineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(lineSeries, LineWidth, LineColor);
 
-            YAxis.SetRange(0, 100);
-            YAxis.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
-            valueLabel = new IndicatorValueLabel(Chart, XAxis, YAxis);
-            valueLabel.SetColor(LineColor);
-            valueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            Chart.ValueLabels.Add(valueLabel);
+            valueLabel = new ValueLabelLine(OwnerChart, XAxis, yAxisSeg);
+            valueLabel.SetValueLabelStyle(LineColor);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
 
             IsInitialized = true;
         }
@@ -63,11 +63,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         ///<summary>
         /// Called when indicator is added to a stack segment
         ///</summary>
-        internal override void AttachToChart(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.AttachToChart(chart);
+            base.CompleteWithChart(chart);
             // CreateSeries depends on XAxis, so it is assigned first.
-            XAxis = Chart.XAxis;
+            XAxis = OwnerChart.xAxisMain;
 
             CreateSeries();
         }
@@ -75,15 +75,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         ///<summary>
         /// Called when indicator is cleared or removed from all the stack segments
         ///</summary>
-        internal override void DetachFromChart()
+        internal override void OnRemove()
         {
             // Teardown runs before base.DetachFromChart, since it still depends on View and Chart.
-            View.PointLineSeries.Remove(lineSeries);
+            OwnerView.PointLineSeries.Remove(lineSeries);
             lineSeries.Dispose();
 
-            valueLabel.Remove();
+            valueLabel.Close();
 
-            base.DetachFromChart();
+            base.OnRemove();
         }
 
         ///<inheritdoc/>
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         ///<inheritdoc/>
-        internal override int GetLeftOutValueCount(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return leftOutValueCount;
         }
@@ -114,29 +114,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int valueCount = values.Length;
             // The offset is cleared on every calculation and is only set again when an indicator
             // is the source, so field and raw inputs plot unshifted.
-            SourceOffset = 0;
+            indicatorOffset = 0;
 
-            if (SourceIndicator != null)
+            if (_source != null)
             {
-                double[][] indicatorValues = SourceIndicator.GetIndicatorValues();
+                double[][] indicatorValues = _source.GetIndicatorValues();
                 // An index outside the available value arrays is reset to 0 and stored, so later
                 // calculations use the first array as well.
-                if (SourceValueIndex < 0 || SourceValueIndex + 1 > indicatorValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
-                    SourceValueIndex = 0; //value out of range, default to the first one of the available values
+                    _seriesIndex = 0; //value out of range, default to the first one of the available values
                 }
-                values = indicatorValues[SourceValueIndex];
+                values = indicatorValues[_seriesIndex];
 
                 // Inheriting the source's offset keeps chained indicators lined up with the bars,
                 // because each level adds its own left-out count on top of it.
-                SourceOffset = SourceIndicator.SourceOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (SourceField != null)
+            else if (_ohlcField != null)
             {
                 // A field source replaces the passed values with the chart's current data. An
                 // OhlcField value not listed here keeps the passed values.
-                OhlcData[] ohlcData = Chart.GetCurrentData();
-                switch (SourceField)
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         values = ohlcData.GetOpenValuesFromOhlcData();
@@ -201,32 +201,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // bar it belongs to. With PeriodCount 14 and 14 leading values dropped,
                     // result[0] is drawn at xIndices[0] + 14. This assumes xIndices has at least
                     // values.Length entries.
-                    xValues[i] = xIndices[i] + leftOutValueCount + SourceOffset;
+                    xValues[i] = xIndices[i] + leftOutValueCount + indicatorOffset;
                 }
                 lineSeries.AddPoints(xValues, values, false);
 
                 // The label shows the newest value, which needs at least one value to be present.
-                valueLabel.UpdateValue(values[values.Length - 1]);
+                valueLabel.SetValue(values[values.Length - 1]);
             }
             else
             {
                 // Without data, the label is given double.MaxValue instead of a last value.
-                valueLabel.UpdateValue(double.MaxValue);
+                valueLabel.SetValue(double.MaxValue);
             }
 
             // All chart indicators are notified so that any indicator using this one as its source
             // can recalculate.
-            foreach (Indicator indicator in Chart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.OnSourceIndicatorUpdated(this);
+                indicator.SignalDataChange(this);
             }
             NotifyDataUpdated();
         }
 
         ///<inheritdoc/>
-        internal override void SetValueLabelType(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            valueLabel.SetLabelType(labelType);
+            valueLabel.ConfigValueLabelType(labelType);
         }
         #endregion methods
 
@@ -376,12 +376,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // current colour when it runs.
                 if (c.lineSeries == null) { return; }
 
-                c.ExecuteAction(() =>
+                c.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(c.lineSeries, c.LineWidth, (Color)e.NewValue);
                     // The label colour is kept equal to the line colour so the label can be
                     // matched to its line.
-                    c.valueLabel.SetColor((Color)e.NewValue);
+                    c.valueLabel.SetValueLabelStyle((Color)e.NewValue);
                     c.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var c = (HistoricalVolatilityIndex)d;
                 if (c.lineSeries == null) { return; }
 
-                c.ExecuteAction(() =>
+                c.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(c.lineSeries, (double)e.NewValue, c.LineColor);
                     c.Update(IndicatorUpdateFlags.Appearance);
@@ -483,12 +483,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var c = (HistoricalVolatilityIndex)d;
                 if (c.lineSeries == null) { return; }
 
-                c.ExecuteAction(() =>
+                c.Begin_InternalChange(() =>
                 {
                     // The series and the label are given the same clipping setting, so the label
                     // follows the same axis range rule as its line.
                     c.lineSeries.LimitYToStackSegment = (bool)e.NewValue;
-                    c.valueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                    c.valueLabel.SetHidden((bool)e.NewValue);
                     c.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             if (OwnerChart != null)
             {
-                OwnerChart.UpdateIndicators(new List<Indicator>() { this }, flags);   
+                OwnerChart.AddIndicatorsAndCommitChanges(new List<Indicator>() { this }, flags);   
             }
         }
 
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _seriesIndex = seriesIndex;
 
             // Recalculated even when the source was rejected.
-            OwnerChart.UpdateIndicators(new List<Indicator>() { this }, IndicatorUpdateFlags.Data);
+            OwnerChart.AddIndicatorsAndCommitChanges(new List<Indicator>() { this }, IndicatorUpdateFlags.Data);
         }
                 
         /// <summary>
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _ohlcField = ohlcField;
             _seriesIndex = 0;
 
-            OwnerChart.UpdateIndicators(new List<Indicator>() { this }, IndicatorUpdateFlags.Data);
+            OwnerChart.AddIndicatorsAndCommitChanges(new List<Indicator>() { this }, IndicatorUpdateFlags.Data);
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 }
                 else
                 {
-                    OwnerChart.UpdateIndicators(new List<Indicator>() { this }, IndicatorUpdateFlags.Data);
+                    OwnerChart.AddIndicatorsAndCommitChanges(new List<Indicator>() { this }, IndicatorUpdateFlags.Data);
                 }               
             }
         }

@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// The batch refreshes the palette and axis ticks together, so the zones and ticks move
 			// as one.
-			indicator.BeginUpdate(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				indicator.UpdatePaletteSettings();
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			if ((double) e.NewValue < 0d) indicator.LowThreshold = 0d;
 			if ((double) e.NewValue > 100d) indicator.LowThreshold = 100d;
 
-			indicator.BeginUpdate(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				indicator.UpdatePaletteSettings();
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			var indicator = (IntradayMomentumIndex)obj;
 			if (indicator._dataLine == null) return;
 
-			indicator.BeginUpdate(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator._dataLine, (double)e.NewValue, indicator.Color);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -149,13 +149,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			var indicator = (IntradayMomentumIndex)obj;
 			if (indicator._dataLine == null) return;
 
-			indicator.BeginUpdate(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator._dataLine, indicator.LineWidth, (Color)e.NewValue);
 				indicator.UpdatePaletteSettings();
 				// The value label follows the middle-band colour, not the colour of the current
 				// zone.
-				indicator._valueLabel.SetColor((Color)e.NewValue);
+				indicator._valueLabel.SetValueLabelStyle((Color)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			var indicator = (IntradayMomentumIndex)obj;
 			if (indicator._dataLine == null) return;
 
-			indicator.BeginUpdate(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				indicator.UpdatePaletteSettings();
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			var indicator = (IntradayMomentumIndex)obj;
 			if (indicator._dataLine == null) return;
 
-			indicator.BeginUpdate(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				indicator.UpdatePaletteSettings();
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -231,12 +231,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			var indicator = (IntradayMomentumIndex) obj;
 			if (indicator._dataLine == null) return;
 
-			indicator.BeginUpdate(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				indicator._dataLine.LimitYToStackSegment = (bool) e.NewValue;
 				indicator._thresholdLineUpper.LimitYToStackSegment = (bool) e.NewValue;
 				indicator._thresholdLineLower.LimitYToStackSegment = (bool) e.NewValue;
-				indicator._valueLabel.SetLimitation((bool)e.NewValue);
+				indicator._valueLabel.SetHidden((bool)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal PointLineSeries _dataLine;
 		private ConstantLine _thresholdLineLower;
 		private ConstantLine _thresholdLineUpper;
-		internal ValueLabelCustom _valueLabel;
+		internal ValueLabelLine _valueLabel;
 
 		private const double DefaultHighThreshold = 70;
 		private const double DefaultLowThreshold = 30;
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		private void InitSeries()
 		{
-			_dataLine = new PointLineSeries(_chartXY, _refAxisX, _refAxisY) {Tag = this};
+			_dataLine = new PointLineSeries(OwnerView, _refAxisX, _refAxisY) {Tag = this};
 			_dataLine.Title.Text = Title;
 			_dataLine.Highlight = Highlight.None;
 			_dataLine.IncludeInAutoFit = false;
@@ -300,15 +300,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// These invisible constant lines at 0 and 100 take part in auto-fit, so the segment
 			// always spans the full 0..100 scale even though the data line is excluded from it.
-			_thresholdLineUpper = new ConstantLine(_chartXY, _refAxisX, _refAxisY) { Tag = this, Value = 100};
-			_chartXY.ConstantLines.Add(_thresholdLineUpper);
+			_thresholdLineUpper = new ConstantLine(OwnerView, _refAxisX, _refAxisY) { Tag = this, Value = 100};
+			OwnerView.ConstantLines.Add(_thresholdLineUpper);
 
-			_thresholdLineLower = new ConstantLine(_chartXY, _refAxisX, _refAxisY) { Tag = this, Value = 0 };
-			_chartXY.ConstantLines.Add(_thresholdLineLower);
+			_thresholdLineLower = new ConstantLine(OwnerView, _refAxisX, _refAxisY) { Tag = this, Value = 0 };
+			OwnerView.ConstantLines.Add(_thresholdLineLower);
 
 			// Only lines tagged with this indicator are styled, leaving other indicators' constant
 			// lines untouched.
-			foreach (var constantline in _chartXY.ConstantLines)
+			foreach (var constantline in OwnerView.ConstantLines)
 			{
 				if (constantline.Tag != this) continue;
 				constantline.IncludeInAutoFit = true;
@@ -326,42 +326,42 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_refAxisY.SetRange(0, 100);
 			_refAxisY.Title.Text = Title;
 
-			_chartXY.PointLineSeries.Add(_dataLine);
+			OwnerView.PointLineSeries.Add(_dataLine);
 			ChartRoutines.UpdateLineAndPointStyle(_dataLine, LineWidth, Color);
 			UpdatePaletteSettings();
 
-			_valueLabel = new ValueLabelCustom(_tradingChart, _refAxisX, _refAxisY);
-			_valueLabel.SetColor(Color);
-			_valueLabel.SetLimitation(LimitYToStackSegment);
+			_valueLabel = new ValueLabelLine(OwnerChart, _refAxisX, _refAxisY);
+			_valueLabel.SetValueLabelStyle(Color);
+			_valueLabel.SetHidden(LimitYToStackSegment);
 
-			_tradingChart.ValueLabelsCustom.Add(_valueLabel);
+			OwnerChart.volumeGridLines.Add(_valueLabel);
 			_initializedGfx = true;
 		}
 
-		internal override void InitializeGfx(TradingChart tradingChart)
+		internal override void CompleteWithChart(TradingChart tradingChart)
 		{
-			base.InitializeGfx(tradingChart);
-			_refAxisX = _tradingChart.AxisX;
+			base.CompleteWithChart(tradingChart);
+			_refAxisX = OwnerChart.xAxisMain;
 			InitSeries();
 		}
 
-		internal override void CleanUpGfx()
+		internal override void OnRemove()
 		{
 			// Everything is removed from the chart collections before it is disposed, and this
 			// happens before the base cleanup releases the shared chart references.
-			_chartXY.ConstantLines.Remove(_thresholdLineUpper);
-			_chartXY.ConstantLines.Remove(_thresholdLineLower);
-			_chartXY.PointLineSeries.Remove(_dataLine);
+			OwnerView.ConstantLines.Remove(_thresholdLineUpper);
+			OwnerView.ConstantLines.Remove(_thresholdLineLower);
+			OwnerView.PointLineSeries.Remove(_dataLine);
 			_dataLine.Dispose();
 			_thresholdLineUpper.Dispose();
 			_thresholdLineLower.Dispose();
-			_valueLabel.Dispose();
+			_valueLabel.Close();
 		
 
-			base.CleanUpGfx();
+			base.OnRemove();
 		}
 
-		internal override string GetLegendCaptionForSeries(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
@@ -392,25 +392,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// This is reset to zero each time and is only taken from the source indicator when one
 			// is set, so values from price data get no extra shift.
-			_sourceOffsetDiff = 0;
+			indicatorOffset = 0;
 
-			if (_dataSeries != null)
+			if (_source != null)
 			{
-				double[][] dataSeriesValues = _dataSeries.GetIndicatorValues();
+				double[][] dataSeriesValues = _source.GetIndicatorValues();
 
 				// An out-of-range value index falls back to the source's first output series
 				// instead of throwing.
-				if (_valueId < 0 || _valueId + 1 > dataSeriesValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > dataSeriesValues.Length)
 				{
-					_valueId = 0;
+					_seriesIndex = 0;
 				}
-				inputValues = dataSeriesValues[_valueId];
-				_sourceOffsetDiff = _dataSeries._sourceOffsetDiff;
+				inputValues = dataSeriesValues[_seriesIndex];
+				indicatorOffset = _source.indicatorOffset;
 			}
 			else if (_ohlcField != null)
 			{
 				// If no closevalues were supplied, extract them from OHLC data
-				OhlcData[] currentOhlcData = _tradingChart.GetCurrentData();
+				OhlcData[] currentOhlcData = OwnerChart.GetCurrentData();
 				// If _ohlcField holds a value not listed here, inputValues stays as closeValues.
 				switch (_ohlcField)
 				{
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			return imiValues;
 		}
 
-		internal override int _getOffsetDiff(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return OffsetDiff;
 		}
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					// the bar it was computed for; the result holds fewer points than the input.
 					// Example: 100 inputs giving 87 values gives OffsetDiff 13, so value 0 is
 					// drawn at x[0]+13.
-					newXValues[i] = xValues[i] + OffsetDiff + _sourceOffsetDiff;
+					newXValues[i] = xValues[i] + OffsetDiff + indicatorOffset;
 				}
 				_dataLine.AddPoints(newXValues, yValues, false);
 				// The label shows the newest value. A non-null but empty yValues would make this
@@ -518,9 +518,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// Every indicator on the chart is told of the update, so any that read this one's
 			// values can recompute.
-			foreach (var indicator in _tradingChart.Indicators)
+			foreach (var indicator in OwnerChart.Indicators)
 			{
-				indicator._updateLinkedIndicator(this);
+				indicator.SignalDataChange(this);
 			}
 		
 			// The axis is pinned to 0..100 after every data update, so it keeps the fixed scale
@@ -528,9 +528,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_refAxisY.SetRange(0, 100);
 		}
 
-		internal override void SetValueLabelType(ValueLabelType type)
+		internal override void SetValueLabelStyle(ValueLabelType type)
 		{
-			_valueLabel.SetType(type);
+			_valueLabel.ConfigValueLabelType(type);
 		}
 	}
 }

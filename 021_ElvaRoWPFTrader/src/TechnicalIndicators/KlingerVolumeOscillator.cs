@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Drawing element for Klinger Oscillator.
     /// </summary>
-    public class KlingerVolumeOscillator : SegmentIndicator, IStackSeries
+    public class KlingerVolumeOscillator : SegmentIndicator, ILineSettings
     {
         #region Constants
 
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Used to find member collapse when zooming.
         /// </summary>
-        internal SegmentIndicatorHitStat FHistogramHitStat;
+        internal ambjx FHistogramHitStat;
 
         // Chart items.
         /// <summary>
@@ -102,12 +102,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// The value mouse over/click info hit stat used to pick right member of many.
         /// </summary>
-        internal SeriesMouseHitStat FKVOHitStat;
+        internal ValueLabelLine FKVOHitStat;
 
         /// <summary>
         /// The value mouse over/click info hit stat used to pick right member of many.
         /// </summary>
-        internal SeriesMouseHitStat FSignalHitStat;
+        internal ValueLabelLine FSignalHitStat;
 
         #endregion
 
@@ -134,13 +134,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Initializes indicator.
         /// </summary>
         /// <param name="aChart">TradingChart.</param>
-        internal override void Initialize(TradingChart aChart)
+        internal override void CompleteWithChart(TradingChart aChart)
         {
-            base.Initialize(aChart);
+            base.CompleteWithChart(aChart);
 
             // The indicator shares the chart's X axis, so its points line up with the price bars.
             // The Y axis comes from the base segment.
-            AxisX = FChart.AxisX;
+            AxisX = OwnerChart.xAxisMain;
 
             // Create series
             CreateSeries();
@@ -151,38 +151,38 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         void CreateSeries()
         {
-            line = new PointLineSeries(FChart.ViewXY, AxisX, AxisY);
+            line = new PointLineSeries(OwnerChart.ViewXY1, AxisX, AxisY);
             line.Tag = this;
             line.Title.Text = Title;
             line.AllowUserInteraction = false;
-            FChart.ViewXY.PointLineSeries.Add(line);
+            OwnerChart.ViewXY1.PointLineSeries.Add(line);
 
             // Create series
-            signalLine = new PointLineSeries(FChart.ViewXY, AxisX, AxisY);
+            signalLine = new PointLineSeries(OwnerChart.ViewXY1, AxisX, AxisY);
             signalLine.Tag = this;
             signalLine.Title.Text = SignalTitle;
             signalLine.AllowUserInteraction = false;
-            FChart.ViewXY.PointLineSeries.Add(signalLine);
+            OwnerChart.ViewXY1.PointLineSeries.Add(signalLine);
 
-            histogramLine = new LineCollection(FChart.ViewXY, AxisX, AxisY);
+            histogramLine = new LineCollection(OwnerChart.ViewXY1, AxisX, AxisY);
             histogramLine.Tag = this;
             histogramLine.Title.Text = Title;
             histogramLine.AllowUserInteraction = false;
             histogramLine.Behind = true;
             histogramLine.LineStyle.Color = HistogramColor;
-            FChart.ViewXY.LineCollections.Add(histogramLine);
+            OwnerChart.ViewXY1.LineCollections.Add(histogramLine);
 
-            histogramSeries = new BarSeries(FChart.ViewXY, AxisX, AxisY);
+            histogramSeries = new BarSeries(OwnerChart.ViewXY1, AxisX, AxisY);
             // The bar series fill is a single solid colour. AssignAppearance later replaces this
             // colour and the title when the indicator is used as a stack container.
             histogramSeries.Fill.Style = RectFillStyle.ColorOnly;
             histogramSeries.Fill.GradientFill = GradientFill.Solid;
             histogramSeries.Fill.Color = HistogramColor;
             histogramSeries.AllowUserInteraction = false;
-            FChart.ViewXY.BarSeries.Add(histogramSeries);
+            OwnerChart.ViewXY1.BarSeries.Add(histogramSeries);
 
             // 'Zero' line.
-            zeroLine = new ConstantLine(FChart.ViewXY, AxisX, AxisY);
+            zeroLine = new ConstantLine(OwnerChart.ViewXY1, AxisX, AxisY);
             zeroLine.LineStyle.Width = 2;
             zeroLine.LineStyle.Color = Definitions.AppearanceSettings.BasicLine;
             zeroLine.AllowUserInteraction = false;
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             zeroLine.Value = 0;
             zeroLine.ShowInLegendBox = false;
             zeroLine.Title.Text = "Zero";
-            FChart.ViewXY.ConstantLines.Add(zeroLine);
+            OwnerChart.ViewXY1.ConstantLines.Add(zeroLine);
 
             AxisY.Title.Text = Title;
             AxisY.AutoFormatLabels = false;
@@ -204,16 +204,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // line are always clipped together.
             line.LimitYToStackSegment = histogramLine.LimitYToStackSegment = zeroLine.LimitYToStackSegment = signalLine.LimitYToStackSegment = LimitYToStackSegment;
 
-            FKVOHitStat = new SeriesMouseHitStat(FChart, AxisX, AxisY);
-            FKVOHitStat.LineColor = KVOLineColor;
+            FKVOHitStat = new ValueLabelLine(OwnerChart, AxisX, AxisY);
+            FKVOHitStat.SetValueLabelStyle(KVOLineColor);
             // The hit stats get the same clipping as the lines, so the cursor value label stays
             // within the same area as the line it belongs to.
-            FKVOHitStat.OnLimitYToStackSegmentUpdated(LimitYToStackSegment);
-            FChart.FHitStats.Add(FKVOHitStat);
-            FSignalHitStat = new SeriesMouseHitStat(FChart, AxisX, AxisY);
-            FSignalHitStat.LineColor = SignalLineColor;
-            FSignalHitStat.OnLimitYToStackSegmentUpdated(LimitYToStackSegment);
-            FChart.FHitStats.Add(FSignalHitStat);
+            FKVOHitStat.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(FKVOHitStat);
+            FSignalHitStat = new ValueLabelLine(OwnerChart, AxisX, AxisY);
+            FSignalHitStat.SetValueLabelStyle(SignalLineColor);
+            FSignalHitStat.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(FSignalHitStat);
 
             // This flag is set only after every series and hit stat exists.
             isInitialized = true;
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Deletes the indicator and all of it's resources from the chart.
         /// </summary>
-        internal override void DeleteFromChart()
+        internal override void OnRemove()
         {
             // The handler is detached before the series are removed, so a range change during
             // teardown does not reformat the labels of an axis that is being emptied.
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Remove series
             if (line != null)
             {
-                FChart.ViewXY.PointLineSeries.Remove(line);
+                OwnerChart.ViewXY1.PointLineSeries.Remove(line);
                 line.Dispose();
                 line = null;
             }
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Remove series
             if (signalLine != null)
             {
-                FChart.ViewXY.PointLineSeries.Remove(signalLine);
+                OwnerChart.ViewXY1.PointLineSeries.Remove(signalLine);
                 signalLine.Dispose();
                 signalLine = null;
             }
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Remove series
             if (histogramLine != null)
             {
-                FChart.ViewXY.LineCollections.Remove(histogramLine);
+                OwnerChart.ViewXY1.LineCollections.Remove(histogramLine);
                 histogramLine.Dispose();
                 histogramLine = null;
             }
@@ -255,23 +255,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Remove series
             if (histogramSeries != null)
             {
-                FChart.ViewXY.BarSeries.Remove(histogramSeries);
+                OwnerChart.ViewXY1.BarSeries.Remove(histogramSeries);
                 histogramSeries.Dispose();
                 histogramSeries = null;
             }
 
             if (zeroLine != null)
             {
-                FChart.ViewXY.ConstantLines.Remove(zeroLine);
+                OwnerChart.ViewXY1.ConstantLines.Remove(zeroLine);
                 zeroLine.Dispose();
                 zeroLine = null;
             }
 
-            FKVOHitStat.Dispose();
-            FSignalHitStat.Dispose();
+            FKVOHitStat.Close();
+            FSignalHitStat.Close();
 
             // The base removal runs last, after this indicator's own items are gone from the view.
-            base.DeleteFromChart();
+            base.OnRemove();
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         void AxisY_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string fmt = ChartRoutines.GetNumberFormatForAxis(e.Axis);
+            string fmt = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
 
             if (e.Axis.GetLabelsFormat() != fmt)
             {
@@ -303,26 +303,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The offset is reset on every calculation so that a previously chained source
             // indicator does not leave a stale shift. It is overwritten only when a source
             // indicator is set.
-            SourceDataOffset = 0;
+            indicatorOffset = 0;
 
             // Source Indicator is given. Get the value set to base remove values.
-            if (FBaseValueIndicator != null)
+            if (_source != null)
             {
-                double[][] fastIndicatorValues = FBaseValueIndicator.GetIndicatorValues();
+                double[][] fastIndicatorValues = _source.GetIndicatorValues();
 
                 // An output index outside the source indicator's outputs is written back as 0. The
                 // property is therefore changed permanently, not just for this call.
-                if (BaseValueIndicatorOutputIndex < 0 || BaseValueIndicatorOutputIndex + 1 > fastIndicatorValues.Length) BaseValueIndicatorOutputIndex = 0;
+                if (_seriesIndex < 0 || _seriesIndex + 1 > fastIndicatorValues.Length) _seriesIndex = 0;
                 // A source indicator takes precedence over a base data field. When neither is set,
                 // the segment positions themselves are passed as the source values.
-                aSourceValues = fastIndicatorValues[BaseValueIndicatorOutputIndex];
-                SourceDataOffset = FBaseValueIndicator.SourceDataOffset;
+                aSourceValues = fastIndicatorValues[_seriesIndex];
+                indicatorOffset = _source.indicatorOffset;
             }
             // Master series is given. Get data values from master values.
-            else if (FBaseDataField != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] ohlcDataList = FChart.GetCurrentData();
-                switch (FBaseDataField)
+                OhlcData[] ohlcDataList = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: aSourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcDataList); break;
                     case OhlcField.High: aSourceValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcDataList); break;
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // that produced no value, plus the source indicator's own offset. For example,
                     // 200 segment positions and 166 oscillator values give FOffValues 34, so the
                     // first value is drawn at aSegmentPositions[0] + 34 (+ SourceDataOffset).
-                    positions[i] = aSegmentPositions[i] + FOffValues + SourceDataOffset;
+                    positions[i] = aSegmentPositions[i] + FOffValues + indicatorOffset;
                 }
 
                 // Plot lines 
@@ -421,10 +421,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 List<PointDouble2D> histogramVerticalBarPoints = new List<PointDouble2D>();
                 // A fresh hit stat is made on each draw, so a holder of the previous one keeps the
                 // old positions and values.
-                FHistogramHitStat = new SegmentIndicatorHitStat();
-                FHistogramHitStat.Positions = histogramPositions;
-                FHistogramHitStat.Values = histogramValues;
-                FHistogramHitStat.ValueRecords = new LineCollection[histograms];
+                FHistogramHitStat = new ambjx();
+                FHistogramHitStat.bbiil = histogramPositions;
+                FHistogramHitStat.bbiim = histogramValues;
+                FHistogramHitStat.bbiin = new LineCollection[histograms];
                 for (int i = 0; i < histograms; i++)
                 {
                     double histValue = histogramValues[i];
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     histogramVerticalBarPoints.Add(histPoint1);
                     // Every bar maps to the same line collection, because the histogram is drawn
                     // as one collection of segments.
-                    FHistogramHitStat.ValueRecords[i] = histogramLine;
+                    FHistogramHitStat.bbiin[i] = histogramLine;
                 }
 
                 // The bars are drawn as vertical segments from the 0 baseline up or down to each
@@ -457,9 +457,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Each indicator on the chart is told that this one has redrawn, so their cursor value
             // searches can take the new data into account.
-            foreach (Indicator tool in FChart.Indicators)
+            foreach (Indicator tool in OwnerChart.Indicators)
             {
-                tool.OnNotifyChartForCursorValueSearch(this);
+                tool.SignalDataChange(this);
             }
             bool shift;
             // Needs to be done if values change drastically
@@ -468,12 +468,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
 
-        #region IStackSeries Members
+        #region ILineSettings Members
 
         /// <summary>
         /// Adjusts the histogram line width.
         /// </summary>
-        void IStackSeries.AdjustLineWidth(float lineWidth)
+        void ILineSettings.SetWidth(float lineWidth)
         {
             // The width is rounded up to whole pixels. For example, 2.3 becomes 3, so bars are
             // never drawn thinner than the width requested.
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Returns the width of the 'line' that represents the indicator, in pixels.
         /// </summary>
-        float IStackSeries.GetLineWidth()
+        float ILineSettings.GetWidth()
         {
             // This is the pixel distance between neighbouring histogram bars, taken as the span
             // from the first to the last bar divided by the number of gaps. For example, bars
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Sets the color and title, which are used to represent the volume bar, in the price chart.
         /// </summary>
-        void IStackSeries.AssignAppearance(Color color, string edgeTitle)
+        void ILineSettings.SetColor(Color color, string edgeTitle)
         {
             histogramSeries.Fill.Color = color;
             histogramSeries.Title.Text = edgeTitle;
@@ -518,18 +518,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// That means, can the height of the bars be limited to the height of the series, 
         /// or does it automatically scale according to the amount of extra volume.
         /// </summary>
-        bool IStackSeries.IsContainer()
+        bool ILineSettings.IsVisible()
         {
             // The histogram height is limited to its own segment, so volume can be stacked on it.
             return true;
         }
 
         // Actual vertical bar values and positions. It is used to find data that is closest to location where the mouse is pointed.
-        SegmentIndicatorHitStat IStackSeries.GetHistogramHitStat()
+        ambjx ILineSettings.GetOwner()
         {
             return FHistogramHitStat;
         }
-        #endregion IStackSeries Members
+        #endregion ILineSettings Members
 
         /// <summary>
         /// Gets the indicator's values in an array.
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Returns the special indicator series are using in their own offset compared of all source data.
         /// </summary>
         /// <param name="series"></param>
-        internal override int GetIndicatorOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             // Each drawn series reports its own leading-bar offset, because the signal and
             // histogram start later than the oscillator. Any other series gets 0.
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Returns the proper title for the given series
         /// </summary>
         /// <param name="series"></param>
-        internal override string ProvideSeriesTitleForSpecialSeries(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             // A series that does not belong to this indicator falls back to the main title.
             if (series == histogramLine) return HistogramTitle;
@@ -582,11 +582,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Sets the way the value is displayed when the mouse cursor is over the indicator.
         /// </summary>
-        internal override void SetValueLabelType(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
             // Both cursor labels always use the same display type.
-            FKVOHitStat.SetValueLabelType(type);
-            FSignalHitStat.SetValueLabelType(type);
+            FKVOHitStat.ConfigValueLabelType(type);
+            FSignalHitStat.ConfigValueLabelType(type);
         }
 
         #endregion
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     indicator.FChart.Dispatcher.Invoke(new Action(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(indicator.line, indicator.LineWidth, (System.Windows.Media.Color)e.NewValue);
-                        indicator.FKVOHitStat.LineColor = (System.Windows.Media.Color)e.NewValue;
+                        indicator.FKVOHitStat.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
                         indicator.Update(IndicatorUpdateFlags.Appearance);
                     }), null);
                 }
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     indicator.FChart.Dispatcher.Invoke(new Action(delegate()
                     {
                         ChartRoutines.UpdateLineAndPointStyle(indicator.signalLine, indicator.LineWidth, (System.Windows.Media.Color)e.NewValue);
-                        indicator.FSignalHitStat.LineColor = (System.Windows.Media.Color)e.NewValue;
+                        indicator.FSignalHitStat.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
                         indicator.Update(IndicatorUpdateFlags.Appearance);
                     }), null);
                 }
@@ -930,8 +930,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         // The new clipping mode is applied to every drawn item and to both hit
                         // stats together, the same as in CreateSeries.
                         indicator.line.LimitYToStackSegment = indicator.zeroLine.LimitYToStackSegment = indicator.histogramLine.LimitYToStackSegment = indicator.signalLine.LimitYToStackSegment = (bool)e.NewValue;
-                        indicator.FKVOHitStat.OnLimitYToStackSegmentUpdated((bool)e.NewValue);
-                        indicator.FSignalHitStat.OnLimitYToStackSegmentUpdated((bool)e.NewValue);
+                        indicator.FKVOHitStat.SetHidden((bool)e.NewValue);
+                        indicator.FSignalHitStat.SetHidden((bool)e.NewValue);
                         indicator.Update(IndicatorUpdateFlags.Appearance);
                     }), null);
                 }

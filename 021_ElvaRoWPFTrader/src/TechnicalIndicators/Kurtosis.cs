@@ -6,7 +6,7 @@ using System.Windows;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
-    public partial class Kurtosis : SegmentIndicator, IChartIndicator
+    public partial class Kurtosis : SegmentIndicator
     {
         /// <summary>
         /// Default for the MovingAverageType dependency property, kept as a const so the
@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal PointLineSeries kurtosisSeries;
         internal Charting.Axes.AxisX axisX;
-        internal SegmentIndicatorLabelInternal indicatorLabelInternal;
+        internal ValueLabelLine indicatorLabelInternal;
         internal int startIndex = 0;
 
         /// <summary>
@@ -46,11 +46,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void CreateObjects()
         {
             // Create point line series object.
-            kurtosisSeries = new PointLineSeries(axisYForAll, axisX, axisYForData);
+            kurtosisSeries = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             kurtosisSeries.LineStyle.Width = LineWidth;
             kurtosisSeries.Title.Text = Title;
             kurtosisSeries.Tag = this;
-            axisYForAll.PointLineSeries.Add(kurtosisSeries);
+            OwnerView.PointLineSeries.Add(kurtosisSeries);
             // Callbacks only change the flag on an existing series, so the series needs the
             // initial value here as well.
             kurtosisSeries.LimitYToStackSegment = LimitYToStackSegment;
@@ -59,14 +59,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(kurtosisSeries, LineWidth, LineColor);
 
             // Setup y-axis.
-            axisYForData.SetRange(0, 100);
-            axisYForData.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
             // Create indicator label.
-            indicatorLabelInternal = new SegmentIndicatorLabelInternal(indicatorCanvas, axisX, axisYForData);
-            indicatorLabelInternal.SetLabelColor(LineColor);
-            indicatorLabelInternal.SetLimitYToStackSegment(LimitYToStackSegment);
-            indicatorCanvas.labelObjects.Add(indicatorLabelInternal);
+            indicatorLabelInternal = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            indicatorLabelInternal.SetValueLabelStyle(LineColor);
+            indicatorLabelInternal.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(indicatorLabelInternal);
 
             // Update.
             isCreated = true;
@@ -76,13 +76,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The base attach must run first, because indicatorCanvas, and with it the x-axis, comes
         /// from it.
         /// </summary>
-        internal override void Attach(TradingChart attachToTradingChart)
+        internal override void CompleteWithChart(TradingChart attachToTradingChart)
         {
             // Attach.
-            base.Attach(attachToTradingChart);
+            base.CompleteWithChart(attachToTradingChart);
 
             // Get x-axis.
-            axisX = indicatorCanvas.xAxis;
+            axisX = OwnerChart.xAxisMain;
 
             // Create objects.
             CreateObjects();
@@ -93,25 +93,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// reference to a disposed series. The base detach runs last because the steps before it
         /// still use axisYForAll.
         /// </summary>
-        internal override void Detach()
+        internal override void OnRemove()
         {
             // Dispose series.
-            axisYForAll.PointLineSeries.Remove(kurtosisSeries);
+            OwnerView.PointLineSeries.Remove(kurtosisSeries);
             kurtosisSeries.Dispose();
 
             // Dispose indicator label.
-            indicatorLabelInternal.Dispose();
+            indicatorLabelInternal.Close();
 
             // Detach.
-            base.Detach();
+            base.OnRemove();
         }
 
-        internal override string GetLabelText(Charting.SeriesXY.SeriesBaseXY targetSeries)
+        internal override string GetSeriesTitle(Charting.SeriesXY.SeriesBaseXY targetSeries)
         {
             return Title;
         }
 
-        internal override int GetStartIndex(Charting.SeriesXY.SeriesBaseXY targetSeries = null)
+        internal override int GetFirstPointIndex(Charting.SeriesXY.SeriesBaseXY targetSeries = null)
         {
             return startIndex;
         }
@@ -138,32 +138,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int numberOfValues = valuesArray.Length;
             // Reset on each run, so the offset from an earlier source never carries over once the
             // source is cleared.
-            dataValuesBaseIndexOffset = 0;
+            indicatorOffset = 0;
 
-            if (dataValuesSource != null)
+            if (_source != null)
             {
                 // Get values from another indicator.
-                double[][] targetValues = dataValuesSource.GetIndicatorValues();
+                double[][] targetValues = _source.GetIndicatorValues();
 
                 // Ensure index is valid.
-                if (dataValuesSourceSeriesIndex < 0 || dataValuesSourceSeriesIndex + 1 > targetValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > targetValues.Length)
                 {
-                    dataValuesSourceSeriesIndex = 0;
+                    _seriesIndex = 0;
                 }
 
                 // Replace original values with source indicator values.
-                valuesArray = targetValues[dataValuesSourceSeriesIndex];
+                valuesArray = targetValues[_seriesIndex];
                 // Inherits the source's own offset, so chained indicators keep lining up with the
                 // original bars.
-                dataValuesBaseIndexOffset = dataValuesSource.dataValuesBaseIndexOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (dataValuesSourceOhlcFieldNullable.HasValue)
+            else if (_ohlcField.HasValue)
             {
                 // Get OHLC fields from current data.
-                OhlcData[] ohlcData = indicatorCanvas.GetCurrentData();
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
 
                 // Arrange.
-                switch (dataValuesSourceOhlcFieldNullable)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         valuesArray = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] offsetXValues = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    offsetXValues[i] = xValues[i] + startIndex + dataValuesBaseIndexOffset;
+                    offsetXValues[i] = xValues[i] + startIndex + indicatorOffset;
                 }
 
                 // Update.
@@ -247,27 +247,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 }
 
                 // Check if mouse is hovering.
-                indicatorLabelInternal.MouseUpdate(yValues[yValues.Length - 1]);
+                indicatorLabelInternal.SetValue(yValues[yValues.Length - 1]);
             }
             else
             {
                 // Update last visible point value so that it is out of scope.
-                indicatorLabelInternal.MouseUpdate(double.MaxValue);
+                indicatorLabelInternal.SetValue(double.MaxValue);
             }
 
             // Update forced indicators.
-            foreach (Indicator indicator in indicatorCanvas.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.ForceUpdateFromIndicator(this);
+                indicator.SignalDataChange(this);
             }
 
             // Trigger custom logic.
             FinalizeUpdateData();
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            indicatorLabelInternal.SetTextValueLabelType(valueLabelType);
+            indicatorLabelInternal.ConfigValueLabelType(valueLabelType);
         }
     }
 }

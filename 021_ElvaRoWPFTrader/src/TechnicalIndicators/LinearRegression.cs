@@ -1,13 +1,12 @@
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 using System;
 using System.Windows;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
-    public partial class LinearRegression : SegmentIndicator, IChartIndicator
+    public partial class LinearRegression : SegmentIndicator
     {
         /// <summary>
         /// Used in the property descriptions; Title is set separately in the constructor.
@@ -15,13 +14,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private const string INDICATOR_NAME = "Linear Regression R2";
         // Property & event backing variables.
         public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(nameof(PeriodCount), typeof(int), typeof(LinearRegression), new PropertyMetadata(14, PropertyChangedCallback_PeriodCount));
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(nameof(LineColor), typeof(System.Windows.Media.Color), typeof(LinearRegression), new PropertyMetadata(AppearanceSettings.IndicatorBlue, PropertyChangedCallback_LineColor));
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(nameof(LineColor), typeof(System.Windows.Media.Color), typeof(LinearRegression), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, PropertyChangedCallback_LineColor));
         public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register(nameof(LineWidth), typeof(double), typeof(LinearRegression), new PropertyMetadata((double)2, PropertyChangedCallback_LineWidth));
         public static readonly DependencyProperty LimitYToStackSegmentProperty = DependencyProperty.Register(nameof(LimitYToStackSegment), typeof(bool), typeof(LinearRegression), new PropertyMetadata(true, PropertyChangedCallback_LimitYToStackSegment));
 
         internal PointLineSeries linearRegressionSeries;
         internal Charting.Axes.AxisX axisX;
-        internal SegmentIndicatorLabelInternal indicatorLabelInternal;
+        internal ValueLabelLine indicatorLabelInternal;
         internal int startIndex = 0;
         /// <summary>
         /// Companion indicators created in CreateObjects and added to the same canvas. This
@@ -38,7 +37,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // Init properties.
             Title = "Linear Regression R2";
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         /// <summary>
@@ -48,11 +47,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void CreateObjects()
         {
             // Create point line series object.
-            linearRegressionSeries = new PointLineSeries(axisYForAll, axisX, axisYForData);
+            linearRegressionSeries = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             linearRegressionSeries.LineStyle.Width = LineWidth;
             linearRegressionSeries.Title.Text = Title;
             linearRegressionSeries.Tag = this;
-            axisYForAll.PointLineSeries.Add(linearRegressionSeries);
+            OwnerView.PointLineSeries.Add(linearRegressionSeries);
             linearRegressionSeries.LimitYToStackSegment = LimitYToStackSegment;
 
 
@@ -60,22 +59,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(linearRegressionSeries, LineWidth, LineColor);
 
             // Setup y-axis.
-            axisYForData.SetRange(0, 100);
-            axisYForData.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
             // Create L.R. slope indicator.
             lrSlope = new LinearRegressionSlope();
-            indicatorCanvas.Indicators.Add(lrSlope);
+            OwnerChart.Indicators.Add(lrSlope);
 
             // Create L.R. intercept indicator.
             lrIntercept = new LinearRegressionIF();
-            indicatorCanvas.Indicators.Add(lrIntercept);
+            OwnerChart.Indicators.Add(lrIntercept);
 
             // Create indicator label.
-            indicatorLabelInternal = new SegmentIndicatorLabelInternal(indicatorCanvas, axisX, axisYForData);
-            indicatorLabelInternal.SetLabelColor(LineColor);
-            indicatorLabelInternal.SetLimitYToStackSegment(LimitYToStackSegment);
-            indicatorCanvas.labelObjects.Add(indicatorLabelInternal);
+            indicatorLabelInternal = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            indicatorLabelInternal.SetValueLabelStyle(LineColor);
+            indicatorLabelInternal.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(indicatorLabelInternal);
 
             // Update.
             isCreated = true;
@@ -85,13 +84,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The base attach must run first, because indicatorCanvas, and with it the x-axis, comes
         /// from it.
         /// </summary>
-        internal override void Attach(TradingChart attachToTradingChart)
+        internal override void CompleteWithChart(TradingChart attachToTradingChart)
         {
             // Attach.
-            base.Attach(attachToTradingChart);
+            base.CompleteWithChart(attachToTradingChart);
 
             // Get x-axis.
-            axisX = indicatorCanvas.xAxis;
+            axisX = OwnerChart.xAxisMain;
 
             // Create objects.
             CreateObjects();
@@ -101,33 +100,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The series is removed from the axis before it is disposed. The companion indicators are
         /// removed through the canvas while it is still there, before the base detach.
         /// </summary>
-        internal override void Detach()
+        internal override void OnRemove()
         {
             // Dispose series.
-            axisYForAll.PointLineSeries.Remove(linearRegressionSeries);
+            OwnerView.PointLineSeries.Remove(linearRegressionSeries);
             linearRegressionSeries.Dispose();
-            indicatorLabelInternal.Dispose();
+            indicatorLabelInternal.Close();
 
             // Dispose L.R. indicators.
             if (lrSlope != null)
             {
-                indicatorCanvas.RemoveAndDisposeIndicator(lrSlope);
+                OwnerChart.RemoveAndDisposeIndicator(lrSlope);
             }
             if (lrIntercept != null)
             {
-                indicatorCanvas.RemoveAndDisposeIndicator(lrIntercept);
+                OwnerChart.RemoveAndDisposeIndicator(lrIntercept);
             }
 
             // Detach.
-            base.Detach();
+            base.OnRemove();
         }
 
-        internal override string GetLabelText(Charting.SeriesXY.SeriesBaseXY targetSeries)
+        internal override string GetSeriesTitle(Charting.SeriesXY.SeriesBaseXY targetSeries)
         {
             return Title;
         }
 
-        internal override int GetStartIndex(Charting.SeriesXY.SeriesBaseXY targetSeries = null)
+        internal override int GetFirstPointIndex(Charting.SeriesXY.SeriesBaseXY targetSeries = null)
         {
             return startIndex;
         }
@@ -152,41 +151,41 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // Cache/reset.
             int numberOfValues = valuesArray.Length;
-            dataValuesBaseIndexOffset = 0;
+            indicatorOffset = 0;
 
             // Picking the companion slope or intercept as the data source is ruled out. The source
             // is cleared and stored as cleared, so the calculation falls back to the OHLC field or
             // the values passed in.
-            if (dataValuesSource == lrSlope || dataValuesSource == lrIntercept)
+            if (_source == lrSlope || _source == lrIntercept)
             {
                 // Prevent calculating from slope or intercept as it will be null valued.
-                dataValuesSource = null;
-                dataValuesSourceSeriesIndex = 0;
+                _source = null;
+                _seriesIndex = 0;
             }
-            else if (dataValuesSource != null)
+            else if (_source != null)
             {
                 // Get values from another indicator.
-                double[][] targetValues = dataValuesSource.GetIndicatorValues();
+                double[][] targetValues = _source.GetIndicatorValues();
 
                 // Ensure index is valid.
-                if (dataValuesSourceSeriesIndex < 0 || dataValuesSourceSeriesIndex + 1 > targetValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > targetValues.Length)
                 {
-                    dataValuesSourceSeriesIndex = 0;
+                    _seriesIndex = 0;
                 }
 
                 // Replace original values with source indicator values.
-                valuesArray = targetValues[dataValuesSourceSeriesIndex];
+                valuesArray = targetValues[_seriesIndex];
                 // Inherits the source's base offset, so chained results stay lined up with the
                 // original bars.
-                dataValuesBaseIndexOffset = dataValuesSource.dataValuesBaseIndexOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (dataValuesSourceOhlcFieldNullable.HasValue)
+            else if (_ohlcField.HasValue)
             {
                 // Get OHLC fields from current data.
-                OhlcData[] ohlcData = indicatorCanvas.GetCurrentData();
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
 
                 // Arrange.
-                switch (dataValuesSourceOhlcFieldNullable)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         valuesArray = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -245,34 +244,34 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] offsetXValues = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    offsetXValues[i] = xValues[i] + startIndex + dataValuesBaseIndexOffset;
+                    offsetXValues[i] = xValues[i] + startIndex + indicatorOffset;
                 }
 
                 // Update.
                 linearRegressionSeries.AddPoints(offsetXValues, yValues, false);
 
                 // Check if mouse is hovering.
-                indicatorLabelInternal.MouseUpdate(yValues[yValues.Length - 1]);
+                indicatorLabelInternal.SetValue(yValues[yValues.Length - 1]);
             }
             else
             {
                 // Update last visible point value so that it is out of scope.
-                indicatorLabelInternal.MouseUpdate(double.MaxValue);
+                indicatorLabelInternal.SetValue(double.MaxValue);
             }
 
             // Update forced indicators.
-            foreach (Indicator indicator in indicatorCanvas.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.ForceUpdateFromIndicator(this);
+                indicator.SignalDataChange(this);
             }
 
             // Trigger custom logic.
             FinalizeUpdateData();
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            indicatorLabelInternal.SetTextValueLabelType(valueLabelType);
+            indicatorLabelInternal.ConfigValueLabelType(valueLabelType);
         }
     }
 }

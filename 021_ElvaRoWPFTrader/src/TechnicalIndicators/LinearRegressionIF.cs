@@ -7,7 +7,6 @@ using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Trader.Routines;
-using ElvaRo.WPF.Trader.TechnicalIndicators.IndicatorFunctions;
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -15,12 +14,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Represents the Linear Regression (slope + intercept).
     /// </summary>
-    public class LinearRegressionIF : SegmentIndicator, IndicatorFunctions.ILinearRegression
+    public class LinearRegressionIF : SegmentIndicator
     {
         internal PointLineSeries s_regIntercept, s_regForecast;
         internal AxisX axisX;
         const string indicatorType = "LR Intercept";
-        internal IndicatorFunctions.YAxisAnnotation YAnnotation_regIntercept, YAnnotation_regForecast;
+        internal ValueLabelLine YAnnotation_regIntercept, YAnnotation_regForecast;
 
         internal int firstValueIndex = 0;
 
@@ -41,18 +40,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         void CreateSeries()
         {
             //LR intercept
-            s_regIntercept = new PointLineSeries(chView, axisX, axisY);
+            s_regIntercept = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             s_regIntercept.LineStyle.Width = LineWidth;
             s_regIntercept.Title.Text = Title;
             s_regIntercept.Tag = this;
-            chView.PointLineSeries.Add(s_regIntercept);
+            OwnerView.PointLineSeries.Add(s_regIntercept);
 
             //LR forecast
-            s_regForecast = new PointLineSeries(chView, axisX, axisY);
+            s_regForecast = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             s_regForecast.LineStyle.Width = LineWidth;
             s_regForecast.Title.Text = "Linear Regression (forecast)";
             s_regForecast.Tag = this;
-            chView.PointLineSeries.Add(s_regForecast);
+            OwnerView.PointLineSeries.Add(s_regForecast);
 
             // Both lines and both markers take the same clipping setting, so they stay consistent
             // within the segment.
@@ -64,17 +63,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
             // This is only an initial Y range for the segment's axis.
-            axisY.SetRange(0.0, 100.0);
-            axisY.Title.Text = "Linear regression";
+            yAxisSeg.SetRange(0.0, 100.0);
+            yAxisSeg.Title.Text = "Linear regression";
 
-            YAnnotation_regIntercept = new IndicatorFunctions.YAxisAnnotation(stack, axisX, axisY);   //Y annotation
-            YAnnotation_regIntercept.SetMarkerStyle(LineColorIntercept);
-            YAnnotation_regIntercept.SetRangeUpdateFlag(LimitYToStackSegment);
+            YAnnotation_regIntercept = new ValueLabelLine(stack, axisX, yAxisSeg);   //Y annotation
+            YAnnotation_regIntercept.SetValueLabelStyle(LineColorIntercept);
+            YAnnotation_regIntercept.SetHidden(LimitYToStackSegment);
             stack.Annotations.Add(YAnnotation_regIntercept);
 
-            YAnnotation_regForecast = new IndicatorFunctions.YAxisAnnotation(stack, axisX, axisY);   //Y annotation - forecast
-            YAnnotation_regForecast.SetMarkerStyle(LineColorForecast);
-            YAnnotation_regForecast.SetRangeUpdateFlag(LimitYToStackSegment);
+            YAnnotation_regForecast = new ValueLabelLine(stack, axisX, yAxisSeg);   //Y annotation - forecast
+            YAnnotation_regForecast.SetValueLabelStyle(LineColorForecast);
+            YAnnotation_regForecast.SetHidden(LimitYToStackSegment);
             stack.Annotations.Add(YAnnotation_regForecast);
 
             // Adding the annotations changes the stack's width, so a resize is requested.
@@ -86,9 +85,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The base call must come first, because it provides stack, chView and axisY. axisX must
         /// be taken from the stack before CreateSeries uses it.
         /// </summary>
-        internal override void SetChartView(TradingChart chartView)
+        internal override void CompleteWithChart(TradingChart chartView)
         {
-            base.SetChartView(chartView);
+            base.CompleteWithChart(chartView);
 
             axisX = stack.AxisX;
 
@@ -101,25 +100,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Each series is removed from the chart before it is disposed, and the base cleanup runs
         /// last, after this indicator's own objects are released.
         /// </summary>
-        internal override void RemoveStatic()
+        internal override void OnRemove()
         {
-            chView.PointLineSeries.Remove(s_regIntercept);
+            OwnerView.PointLineSeries.Remove(s_regIntercept);
             s_regIntercept.Dispose();
 
-            chView.PointLineSeries.Remove(s_regForecast);
+            OwnerView.PointLineSeries.Remove(s_regForecast);
             s_regForecast.Dispose();
 
-            YAnnotation_regIntercept.Dispose();
-            YAnnotation_regForecast.Dispose();
+            YAnnotation_regIntercept.Close();
+            YAnnotation_regForecast.Close();
 
-            base.RemoveStatic();
+            base.OnRemove();
         }
 
 
         /// <summary>
         /// Any series other than the forecast, including null, is reported under Title.
         /// </summary>
-        internal override string GetSerieName(SeriesBaseXY serie)
+        internal override string GetSeriesTitle(SeriesBaseXY serie)
         {
             if (serie == s_regForecast)
                 return "Linear Regression (forecast)";
@@ -132,7 +131,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Both series share one displacement, which keeps them in step with the X shift applied in
         /// ConnectPoints.
         /// </summary>
-        internal override int GetDisplacement(SeriesBaseXY serie = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY serie = null)
         {
             return firstValueIndex;
         } 
@@ -182,20 +181,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 s_regForecast.AddPoints(displX, arrLRForecast, false);
                 
                 // Each axis marker shows the last, newest value of its own line.
-                YAnnotation_regIntercept.SetMarkerValue(arrLRIntercept[arrLRIntercept.Length-1]);
-                YAnnotation_regForecast.SetMarkerValue(arrLRForecast[arrLRForecast.Length-1]);
+                YAnnotation_regIntercept.SetValue(arrLRIntercept[arrLRIntercept.Length-1]);
+                YAnnotation_regForecast.SetValue(arrLRForecast[arrLRForecast.Length-1]);
             }
             else
             {
                 // With no data, both markers are set to double.MaxValue instead of keeping the
                 // previous value.
-                YAnnotation_regIntercept.SetMarkerValue(double.MaxValue);                
-                YAnnotation_regForecast.SetMarkerValue(double.MaxValue);                
+                YAnnotation_regIntercept.SetValue(double.MaxValue);                
+                YAnnotation_regForecast.SetValue(double.MaxValue);                
             }
 
             //Redraw Indicators
             foreach (Indicator i in stack.Indicators)
-                i.UpdateIndicator(this);
+                i.SignalDataChange(this);
 
             // The markers are positioned only after the other indicators in the stack have been
             // redrawn against the new points.
@@ -203,10 +202,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
 
-        internal override void SetValueLabels(ValueLabelType vlt)
+        internal override void SetValueLabelStyle(ValueLabelType vlt)
         {
-            YAnnotation_regIntercept.SetValueMode(vlt);
-            YAnnotation_regForecast.SetValueMode(vlt);
+            YAnnotation_regIntercept.ConfigValueLabelType(vlt);
+            YAnnotation_regForecast.ConfigValueLabelType(vlt);
         }
 
 
@@ -242,12 +241,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (instance.s_regIntercept == null)    //Not created yet
                 return;
 
-            instance.onStylingChanged(delegate
+            instance.Begin_InternalChange(delegate
                 //Set line color 
                 {
                     // e.NewValue is used here; the line width is read from the current property.
                     ChartRoutines.UpdateLineAndPointStyle(instance.s_regIntercept, instance.LineWidth, (System.Windows.Media.Color)e.NewValue);                    
-                    instance.YAnnotation_regIntercept.SetMarkerStyle((System.Windows.Media.Color)e.NewValue);
+                    instance.YAnnotation_regIntercept.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
 
                     //Update Indicator
                     instance.Update(IndicatorUpdateFlags.Appearance);
@@ -280,11 +279,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (instance.s_regForecast == null)    //Not created yet
                 return;
 
-            instance.onStylingChanged(delegate
+            instance.Begin_InternalChange(delegate
                 //Set line color 
                 {
                     ChartRoutines.UpdateLineAndPointStyle(instance.s_regForecast, instance.LineWidth, (System.Windows.Media.Color)e.NewValue);                    
-                    instance.YAnnotation_regForecast.SetMarkerStyle((System.Windows.Media.Color)e.NewValue);
+                    instance.YAnnotation_regForecast.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
 
                     //Update Indicator
                     instance.Update(IndicatorUpdateFlags.Appearance);
@@ -324,7 +323,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (instance.s_regIntercept == null || instance.s_regForecast == null)
                 return;
 
-            instance.onStylingChanged(delegate
+            instance.Begin_InternalChange(delegate
             {
                 ChartRoutines.UpdateLineAndPointStyle(instance.s_regIntercept, (double)e.NewValue, instance.LineColorIntercept);
                 ChartRoutines.UpdateLineAndPointStyle(instance.s_regForecast, (double)e.NewValue, instance.LineColorForecast);
@@ -368,15 +367,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (instance.s_regIntercept == null || instance.s_regForecast == null)    //Not created yet
                 return;
 
-            instance.onStylingChanged(delegate
+            instance.Begin_InternalChange(delegate
             {
                 //Set new value
                 instance.s_regIntercept.LimitYToStackSegment = 
                 instance.s_regForecast.LimitYToStackSegment = (bool)e.NewValue;
 
                 // The markers follow the same clipping flag as the lines.
-                instance.YAnnotation_regIntercept.SetRangeUpdateFlag((bool)e.NewValue);
-                instance.YAnnotation_regForecast.SetRangeUpdateFlag((bool)e.NewValue);
+                instance.YAnnotation_regIntercept.SetHidden((bool)e.NewValue);
+                instance.YAnnotation_regForecast.SetHidden((bool)e.NewValue);
 
                 //Update Indicator
                 instance.Update(IndicatorUpdateFlags.Appearance);

@@ -7,7 +7,6 @@ using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Trader.Routines;
-using ElvaRo.WPF.Trader.TechnicalIndicators.IndicatorFunctions;
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -15,13 +14,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Represents the Linear Regression Slope.
     /// </summary>
-    public class LinearRegressionSlope : SegmentIndicator, ILinearRegression
+    public class LinearRegressionSlope : SegmentIndicator
     {
         //Fields
         internal PointLineSeries s_regSlope;
         internal AxisX axisX;
         const string indicatorType = "LR Slope";
-        internal YAxisAnnotation YAnnotation;
+        internal ValueLabelLine YAnnotation;
 
 
         public LinearRegressionSlope()
@@ -41,11 +40,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         void CreateSeries()
         {
 
-            s_regSlope = new PointLineSeries(chView, axisX, axisY);
+            s_regSlope = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             s_regSlope.LineStyle.Width = LineWidth;
             s_regSlope.Title.Text = Title;
             s_regSlope.Tag = this;
-            chView.PointLineSeries.Add(s_regSlope);
+            OwnerView.PointLineSeries.Add(s_regSlope);
 
             // The line and the marker share one clipping setting.
             s_regSlope.LimitYToStackSegment = LimitYToStackSegment;
@@ -55,13 +54,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
            
 
             // This is only an initial Y range for this segment's axis.
-            axisY.SetRange(0.0, 100.0); //Y is bounded by default
-            axisY.Title.Text = Title;
+            yAxisSeg.SetRange(0.0, 100.0); //Y is bounded by default
+            yAxisSeg.Title.Text = Title;
 
                                 
-            YAnnotation = new YAxisAnnotation(stack, axisX, axisY);   //Y annotation
-            YAnnotation.SetMarkerStyle(LineColor);            
-            YAnnotation.SetRangeUpdateFlag(LimitYToStackSegment);
+            YAnnotation = new ValueLabelLine(stack, axisX, yAxisSeg);   //Y annotation
+            YAnnotation.SetValueLabelStyle(LineColor);            
+            YAnnotation.SetHidden(LimitYToStackSegment);
             stack.Annotations.Add(YAnnotation);
             
 
@@ -73,9 +72,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// base.SetChartView must run first, because CreateSeries needs stack, chView and axisY.
         /// axisX must also be assigned before CreateSeries.
         /// </summary>
-        internal override void SetChartView(TradingChart chartView)
+        internal override void CompleteWithChart(TradingChart chartView)
         {
-            base.SetChartView(chartView);
+            base.CompleteWithChart(chartView);
 
             axisX = stack.AxisX;
 
@@ -88,19 +87,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The series is removed from the chart before being disposed, and the base cleanup runs
         /// last.
         /// </summary>
-        internal override void RemoveStatic()
+        internal override void OnRemove()
         {
-            chView.PointLineSeries.Remove(s_regSlope);
+            OwnerView.PointLineSeries.Remove(s_regSlope);
             s_regSlope.Dispose();
 
-            YAnnotation.Dispose();
+            YAnnotation.Close();
 
-            base.RemoveStatic();
+            base.OnRemove();
         }
 
 
 
-        internal override string GetSerieName(SeriesBaseXY serie)
+        internal override string GetSeriesTitle(SeriesBaseXY serie)
         {
             return Title;
         }
@@ -109,7 +108,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// The displacement matches the X shift applied in ConnectPoints.
         /// </summary>
-        internal override int GetDisplacement(SeriesBaseXY serie = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY serie = null)
         {
             return firstValueIndex;
         } 
@@ -152,27 +151,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 s_regSlope.AddPoints(displX, arrLR, false);
              
-                YAnnotation.SetMarkerValue(arrLR[arrLR.Length-1]);
+                YAnnotation.SetValue(arrLR[arrLR.Length-1]);
             }
             else
             {                
                 // With no data, the marker is set to double.MaxValue instead of showing the old
                 // value.
-                YAnnotation.SetMarkerValue(double.MaxValue);
+                YAnnotation.SetValue(double.MaxValue);
             }
 
             //Redraw Indicators
             foreach (Indicator i in stack.Indicators)
-                i.UpdateIndicator(this);
+                i.SignalDataChange(this);
 
             // The marker is placed only after the other indicators in the stack have been redrawn.
             positionYAnnotation();
         }
 
 
-        internal override void SetValueLabels(ValueLabelType vlt)
+        internal override void SetValueLabelStyle(ValueLabelType vlt)
         {                        
-            YAnnotation.SetValueMode(vlt);
+            YAnnotation.ConfigValueLabelType(vlt);
         }
 
 
@@ -205,11 +204,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (instance.s_regSlope == null)    //Not created yet
                 return;
 
-            instance.onStylingChanged(delegate
+            instance.Begin_InternalChange(delegate
                 //Set line color 
                 {
                     ChartRoutines.UpdateLineAndPointStyle(instance.s_regSlope, instance.LineWidth, (System.Windows.Media.Color)e.NewValue);                    
-                    instance.YAnnotation.SetMarkerStyle((System.Windows.Media.Color)e.NewValue);
+                    instance.YAnnotation.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
 
                     //Update Indicator
                     instance.Update(IndicatorUpdateFlags.Appearance);
@@ -249,7 +248,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (instance.s_regSlope == null)
                 return;
 
-            instance.onStylingChanged(delegate
+            instance.Begin_InternalChange(delegate
             {
                 ChartRoutines.UpdateLineAndPointStyle(instance.s_regSlope, (double)e.NewValue, instance.LineColor);
                
@@ -291,11 +290,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (instance.s_regSlope == null)    //Not created yet
                 return;
 
-            instance.onStylingChanged(delegate
+            instance.Begin_InternalChange(delegate
             {
                 //Set new value
                 instance.s_regSlope.LimitYToStackSegment = (bool)e.NewValue;
-                instance.YAnnotation.SetRangeUpdateFlag((bool)e.NewValue);
+                instance.YAnnotation.SetHidden((bool)e.NewValue);
                                 
 
                 //Update Indicator

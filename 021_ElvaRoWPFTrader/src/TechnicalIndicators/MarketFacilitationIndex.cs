@@ -6,7 +6,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Helpers;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -15,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Market facilitation index drawn as vertical bars, split across four line collections by a
     /// per-bar type id, each with its own color.
     /// </summary>
-    public class MarketFacilitationIndex : SegmentIndicator, IIndicatorClipping
+    public class MarketFacilitationIndex : SegmentIndicator, ILineSettings
     {
         #region field
 
@@ -27,13 +26,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal LineCollection _priceDownVolumeDownLineCollection;
 
         internal VerticalBarsStat _verticalBarsStat;
-        internal ColorRangeLegend _colorRangeLegend;
+        internal ambjx _colorRangeLegend;
 
         private BarSeries _legend;
 
         internal double[] _indicatorValues;
         internal int _indicatorValuesStartCorrection;
-        internal ValueLabel _valueLabel;
+        internal ValueLabelLine _valueLabel;
 
         #endregion
 
@@ -71,57 +70,57 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void InitializeChartObjects()
         {
             // lines
-            _priceUpVolumeUpLineCollection = new LineCollection(_chart, _axisX, _axisY);
+            _priceUpVolumeUpLineCollection = new LineCollection(OwnerView, _axisX, yAxisSeg);
             _priceUpVolumeUpLineCollection.Tag = this;
             _priceUpVolumeUpLineCollection.Highlight = Highlight.None;
             _priceUpVolumeUpLineCollection.Title.Text = Title;
             _priceUpVolumeUpLineCollection.AllowUserInteraction = false;
             _priceUpVolumeUpLineCollection.LimitYToStackSegment = LimitYToStackSegment;
-            _chart.LineCollections.Add(_priceUpVolumeUpLineCollection);
+            OwnerView.LineCollections.Add(_priceUpVolumeUpLineCollection);
 
-            _fadeSeries = new LineCollection(_chart, _axisX, _axisY);
+            _fadeSeries = new LineCollection(OwnerView, _axisX, yAxisSeg);
             _fadeSeries.Tag = this;
             _fadeSeries.Highlight = Highlight.None;
             _fadeSeries.Title.Text = Title;
             _fadeSeries.AllowUserInteraction = false;
             _fadeSeries.LimitYToStackSegment = LimitYToStackSegment;
-            _chart.LineCollections.Add(_fadeSeries);
+            OwnerView.LineCollections.Add(_fadeSeries);
 
-            _fakeSeries = new LineCollection(_chart, _axisX, _axisY);
+            _fakeSeries = new LineCollection(OwnerView, _axisX, yAxisSeg);
             _fakeSeries.Tag = this;
             _fakeSeries.Highlight = Highlight.None;
             _fakeSeries.Title.Text = Title;
             _fakeSeries.AllowUserInteraction = false;
             _fakeSeries.LimitYToStackSegment = LimitYToStackSegment;
-            _chart.LineCollections.Add(_fakeSeries);
+            OwnerView.LineCollections.Add(_fakeSeries);
 
-            _priceDownVolumeDownLineCollection = new LineCollection(_chart, _axisX, _axisY);
+            _priceDownVolumeDownLineCollection = new LineCollection(OwnerView, _axisX, yAxisSeg);
             _priceDownVolumeDownLineCollection.Tag = this;
             _priceDownVolumeDownLineCollection.Highlight = Highlight.None;
             _priceDownVolumeDownLineCollection.Title.Text = Title;
             _priceDownVolumeDownLineCollection.AllowUserInteraction = false;
             _priceDownVolumeDownLineCollection.LimitYToStackSegment = LimitYToStackSegment;
-            _chart.LineCollections.Add(_priceDownVolumeDownLineCollection);
+            OwnerView.LineCollections.Add(_priceDownVolumeDownLineCollection);
 
             _priceUpVolumeUpLineCollection.LineStyle.Color = Colors.Green;
             _fadeSeries.LineStyle.Color = Colors.Maroon;
             _fakeSeries.LineStyle.Color = Colors.Blue;
             _priceDownVolumeDownLineCollection.LineStyle.Color = Colors.Fuchsia;
 
-            _axisY.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
 
             // color range
-            _legend = new BarSeries(_chart, _axisX, _axisY);
+            _legend = new BarSeries(OwnerView, _axisX, yAxisSeg);
             _legend.Fill.Style = RectFillStyle.ColorOnly;
             _legend.Fill.GradientFill = GradientFill.Solid;
             _legend.AllowUserInteraction = false;
-            _chart.BarSeries.Add(_legend);
+            OwnerView.BarSeries.Add(_legend);
 
             // price value label
-            _valueLabel = new ValueLabel(_chartObjectProvider, _axisX, _axisY);
-            _valueLabel.SetColors(Color.FromArgb(255, 0, 80, 0));
-            _valueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            _chartObjectProvider.ValueLabels.Add(_valueLabel);
+            _valueLabel = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
+            _valueLabel.SetValueLabelStyle(Color.FromArgb(255, 0, 80, 0));
+            _valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_valueLabel);
 
             _isInitialized = true;
         }
@@ -131,46 +130,46 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region IndicatorBase members
 
-        internal override void Remove()
+        internal override void OnRemove()
         {
             // Each series is removed from the chart before it is disposed.
-            this._chart.LineCollections.Remove(_priceUpVolumeUpLineCollection);
+            this.OwnerView.LineCollections.Remove(_priceUpVolumeUpLineCollection);
             this._priceUpVolumeUpLineCollection.Dispose();
 
-            this._chart.LineCollections.Remove(_fadeSeries);
+            this.OwnerView.LineCollections.Remove(_fadeSeries);
             this._fadeSeries.Dispose();
 
-            this._chart.LineCollections.Remove(_fakeSeries);
+            this.OwnerView.LineCollections.Remove(_fakeSeries);
             this._fakeSeries.Dispose();
 
-            this._chart.LineCollections.Remove(_priceDownVolumeDownLineCollection);
+            this.OwnerView.LineCollections.Remove(_priceDownVolumeDownLineCollection);
             this._priceDownVolumeDownLineCollection.Dispose();
 
-            this._chart.BarSeries.Remove(_legend);
+            this.OwnerView.BarSeries.Remove(_legend);
             this._legend.Dispose();
 
             // price value label
-            _valueLabel.RemoveChartObjects();
+            _valueLabel.Close();
 
-            base.Remove();
+            base.OnRemove();
         }
 
-        internal override void SetChartAndPane(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.SetChartAndPane(chart);
+            base.CompleteWithChart(chart);
 
             // AxisX must be taken before InitializeChartObjects, since every series and the label
             // are built on it.
-            _axisX = _chartObjectProvider.AxisX;
+            _axisX = OwnerChart.xAxisMain;
             InitializeChartObjects();
         }
 
-        internal override string GetIndicatorLegend(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetLegendIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return _indicatorValuesStartCorrection;
         }
@@ -198,26 +197,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var inputData = times;
             var inputDataLength = inputData.Length;
-            _inputDataStartCorrection = 0;
+            indicatorOffset = 0;
 
             // check for secondary Indicator
-            if (_indicator != null)
+            if (_source != null)
             {
-                var indicatorValuess = _indicator.GetIndicatorValues();
+                var indicatorValuess = _source.GetIndicatorValues();
                 // A channel that is negative or past the source's channel count falls back to
                 // channel 0 instead of indexing out of range.
-                if (_indicatorChannel < 0 || _indicatorChannel + 1 > indicatorValuess.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValuess.Length)
                 {
-                    _indicatorChannel = 0;
+                    _seriesIndex = 0;
                 }
-                inputData = indicatorValuess[_indicatorChannel];
-                _inputDataStartCorrection = _indicator._updateStartCorrection;
+                inputData = indicatorValuess[_seriesIndex];
+                indicatorOffset = _source.indicatorOffset;
             }
             // check for input OhlcField
-            else if (_sourceOhlcField != null)
+            else if (_ohlcField != null)
             {
-                var ohlcData = _chartObjectProvider.GetCurrentData();
-                switch (_sourceOhlcField)
+                var ohlcData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: inputData = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData); break;
                     case OhlcField.High: inputData = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData); break;
@@ -267,7 +266,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // with the input element it was computed from. For example, times[0] = 0 with
                     // a value correction of 1 and an input correction of 0 places the first bar at
                     // 1.
-                    modTimes[i] = times[i] + _indicatorValuesStartCorrection + _inputDataStartCorrection;
+                    modTimes[i] = times[i] + _indicatorValuesStartCorrection + indicatorOffset;
                 }
 
                 var n = modTimes.Length;
@@ -275,11 +274,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _verticalBarsStat.LastX = modTimes[n - 1];
                 _verticalBarsStat.Count = n;
 
-                _colorRangeLegend = new ColorRangeLegend();
-                _colorRangeLegend.XValues = modTimes;
-                _colorRangeLegend.YValues = highs;
+                _colorRangeLegend = new ambjx();
+                _colorRangeLegend.bbiil = modTimes;
+                _colorRangeLegend.bbiim = highs;
                 // The array holds one entry per bar, in the same order as XValues and YValues.
-                _colorRangeLegend.LineCollections = new LineCollection[highs.Length];
+                _colorRangeLegend.bbiin = new LineCollection[highs.Length];
 
                 var lines = ChartRoutines.MakeLineCollectionVerticalBars(0, modTimes, highs);
                 var up = new List<SegmentLine>();
@@ -291,44 +290,44 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (typeId[i] == 1)
                     {
                         up.Add(lines[i]);
-                        _colorRangeLegend.LineCollections[i] = _priceUpVolumeUpLineCollection;
+                        _colorRangeLegend.bbiin[i] = _priceUpVolumeUpLineCollection;
 
                         // The value label takes the color of the last bar's category. A bar whose
                         // typeId is not 1 to 4 joins no collection, and its LineCollections entry
                         // stays null.
                         if (i == modTimes.Length - 1)
                         {
-                            _valueLabel.SetColors(_priceUpVolumeUpLineCollection.LineStyle.Color);
+                            _valueLabel.SetValueLabelStyle(_priceUpVolumeUpLineCollection.LineStyle.Color);
                         }
                     }
                     else if (typeId[i] == 2)
                     {
                         fake.Add(lines[i]);
-                        _colorRangeLegend.LineCollections[i] = _fakeSeries;
+                        _colorRangeLegend.bbiin[i] = _fakeSeries;
 
                         if (i == modTimes.Length - 1)
                         {
-                            _valueLabel.SetColors(_fakeSeries.LineStyle.Color);
+                            _valueLabel.SetValueLabelStyle(_fakeSeries.LineStyle.Color);
                         }
                     }
                     else if (typeId[i] == 3)
                     {
                         middle.Add(lines[i]);
-                        _colorRangeLegend.LineCollections[i] = _priceDownVolumeDownLineCollection;
+                        _colorRangeLegend.bbiin[i] = _priceDownVolumeDownLineCollection;
 
                         if (i == modTimes.Length - 1)
                         {
-                            _valueLabel.SetColors(_priceDownVolumeDownLineCollection.LineStyle.Color);
+                            _valueLabel.SetValueLabelStyle(_priceDownVolumeDownLineCollection.LineStyle.Color);
                         }
                     }
                     else if (typeId[i] == 4)
                     {
                         down.Add(lines[i]);
-                        _colorRangeLegend.LineCollections[i] = _fadeSeries;
+                        _colorRangeLegend.bbiin[i] = _fadeSeries;
 
                         if (i == modTimes.Length - 1)
                         {
-                            _valueLabel.SetColors(_fadeSeries.LineStyle.Color);
+                            _valueLabel.SetValueLabelStyle(_fadeSeries.LineStyle.Color);
                         }
                     }
                 }
@@ -349,22 +348,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // check for dependence
-            foreach (Indicator indicator in _chartObjectProvider.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.IndicatorDataChanged(this);
+                indicator.SignalDataChange(this);
             }
 
             bool ignoreDuplicatedValues;
             // The Y axis is refitted because the bar heights have just been replaced.
-            _axisY.Fit(0, out ignoreDuplicatedValues, false, false);
+            yAxisSeg.Fit(0, out ignoreDuplicatedValues, false, false);
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            _valueLabel.SetValueLabelType(valueLabelType);
+            _valueLabel.ConfigValueLabelType(valueLabelType);
         }
 
-        float IIndicatorClipping.CalculateMaxPointWidth()
+        float ILineSettings.GetWidth()
         {
             var maxWidth = 10f;
 
@@ -392,7 +391,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return maxWidth;
         }
 
-        void IIndicatorClipping.SetPointWidthValue(float width)
+        void ILineSettings.SetWidth(float width)
         {
             // The width is floored and then trimmed by half a pixel, the same way as in
             // CalculateMaxPointWidth. For example, 9.5 gives 9 - 0.5 = 8.5 px. All four
@@ -403,19 +402,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _priceDownVolumeDownLineCollection.LineStyle.Width = Math.Floor(width) - 0.5;
         }
 
-        void IIndicatorClipping.UpdateColorRangeLegend(Color legendColor, string title)
+        void ILineSettings.SetColor(Color legendColor, string title)
         {
             _legend.Fill.Color = legendColor;
             _legend.Title.Text = title;
         }
 
-        bool IIndicatorClipping.IsColorRangeLegendUsed()
+        bool ILineSettings.IsVisible()
         {
             // This indicator always reports a color range legend.
             return true;
         }
 
-        ColorRangeLegend IIndicatorClipping.GetColorRangeLegend()
+        ambjx ILineSettings.GetOwner()
         {
             return _colorRangeLegend;
         }
@@ -436,14 +435,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Changes to chart objects are deferred through QueueAction, not applied directly in
             // the property callback.
-            MarketFacilitationIndex.QueueAction(delegate ()
+            MarketFacilitationIndex.Begin_InternalChange(delegate ()
             {
                 // Chained assignment: both collections receive the same new value.
                 MarketFacilitationIndex._priceUpVolumeUpLineCollection.LimitYToStackSegment = MarketFacilitationIndex._fadeSeries.LimitYToStackSegment = (bool)e.NewValue;
 
                 MarketFacilitationIndex._fakeSeries.LimitYToStackSegment = MarketFacilitationIndex._priceDownVolumeDownLineCollection.LimitYToStackSegment = (bool)e.NewValue;
 
-                MarketFacilitationIndex._valueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                MarketFacilitationIndex._valueLabel.SetHidden((bool)e.NewValue);
                 MarketFacilitationIndex.Update(IndicatorUpdateFlags.Appearance);
             });
         }

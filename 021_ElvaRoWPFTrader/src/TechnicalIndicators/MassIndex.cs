@@ -5,8 +5,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
-using ElvaRo.WPF.Trader.Helpers;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -14,7 +12,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Mass index drawn as a single line in its own segment, with a latest-value label.
     /// </summary>
-    public class MassIndex : SegmentIndicator, ILineIndicator
+    public class MassIndex : SegmentIndicator
     {
         #region constructor
 
@@ -22,7 +20,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // default values
             Title = IndicatorTitle;
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
         #endregion
 
@@ -32,7 +30,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries _pointLineSeries;
         internal AxisX _axisX;
 
-        internal ValueLabel _valueLabel;
+        internal ValueLabelLine _valueLabel;
         internal int _indicatorValuesStartCorrection;
         #endregion
 
@@ -114,10 +112,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Color changes go to both the line and the value label so the two stay matched.
-            MassIndex.QueueAction(delegate()
+            MassIndex.Begin_InternalChange(delegate()
             {
                 ChartRoutines.UpdateLineAndPointStyle(MassIndex._pointLineSeries, MassIndex.LineWidth, (Color)e.NewValue);
-                MassIndex._valueLabel.SetColors((Color)e.NewValue);
+                MassIndex._valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 MassIndex.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -130,7 +128,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            MassIndex.QueueAction(delegate()
+            MassIndex.Begin_InternalChange(delegate()
             {
                 ChartRoutines.UpdateLineAndPointStyle(MassIndex._pointLineSeries, (double)e.NewValue, MassIndex.LineColor);
                 MassIndex.Update(IndicatorUpdateFlags.Appearance);
@@ -145,10 +143,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            MassIndex.QueueAction(delegate()
+            MassIndex.Begin_InternalChange(delegate()
             {
                 MassIndex._pointLineSeries.LimitYToStackSegment = (bool)e.NewValue;
-                MassIndex._valueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                MassIndex._valueLabel.SetHidden((bool)e.NewValue);
                 MassIndex.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -158,59 +156,59 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         #region IndicatorBase members
         private void InitializeChartObjects()
         {
-            _pointLineSeries = new PointLineSeries(_chart, _axisX, _axisY);
+            _pointLineSeries = new PointLineSeries(OwnerView, _axisX, yAxisSeg);
             _pointLineSeries.LineStyle.Width = LineWidth;
             _pointLineSeries.Title.Text = Title;
             _pointLineSeries.Tag = this;
-            _chart.PointLineSeries.Add(_pointLineSeries);
+            OwnerView.PointLineSeries.Add(_pointLineSeries);
             _pointLineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth, LineColor);
 
             // The Y axis starts at a fixed 0..100 range.
-            _axisY.SetRange(0, 100);
-            _axisY.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
             // price value label
-            _valueLabel = new ValueLabel(_chartObjectProvider, _axisX, _axisY);
-            _valueLabel.SetColors(LineColor);
-            _valueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            _chartObjectProvider.ValueLabels.Add(_valueLabel);
+            _valueLabel = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
+            _valueLabel.SetValueLabelStyle(LineColor);
+            _valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_valueLabel);
 
             _isInitialized = true;
         }
 
-        internal override void SetChartAndPane(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.SetChartAndPane(chart);
+            base.CompleteWithChart(chart);
 
-            _axisX = _chartObjectProvider.AxisX;
+            _axisX = OwnerChart.xAxisMain;
             InitializeChartObjects();
         }
 
-        internal override void Remove()
+        internal override void OnRemove()
         {
-            this._chart.PointLineSeries.Remove(_pointLineSeries);
+            this.OwnerView.PointLineSeries.Remove(_pointLineSeries);
             this._pointLineSeries.Dispose();
 
             // price value label
-            _valueLabel.RemoveChartObjects();
+            _valueLabel.Close();
 
-            base.Remove();
+            base.OnRemove();
         }
 
-        internal override string GetIndicatorLegend(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetLegendIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return _indicatorValuesStartCorrection;
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            _valueLabel.SetValueLabelType(valueLabelType);
+            _valueLabel.ConfigValueLabelType(valueLabelType);
         }
         #endregion
 
@@ -233,25 +231,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var inputData = highs;
             var inputDataLength = inputData.Length;
-            _inputDataStartCorrection = 0;
+            indicatorOffset = 0;
 
             // check for secondary Indicator
-            if (_indicator != null)
+            if (_source != null)
             {
-                var indicatorValues = _indicator.GetIndicatorValues();
+                var indicatorValues = _source.GetIndicatorValues();
                 // An out-of-range channel falls back to channel 0.
-                if (_indicatorChannel < 0 || _indicatorChannel + 1 > indicatorValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
-                    _indicatorChannel = 0;
+                    _seriesIndex = 0;
                 }
-                inputData = indicatorValues[_indicatorChannel];
-                _inputDataStartCorrection = _indicator._updateStartCorrection;
+                inputData = indicatorValues[_seriesIndex];
+                indicatorOffset = _source.indicatorOffset;
             }
             // check for input OhlcField
-            else if (_sourceOhlcField != null)
+            else if (_ohlcField != null)
             {
-                var ohlcData = _chartObjectProvider.GetCurrentData();
-                switch (_sourceOhlcField)
+                var ohlcData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: inputData = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData); break;
                     case OhlcField.High: inputData = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData); break;
@@ -294,7 +292,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // X values are shifted by both start corrections so each point sits at the
                     // input element it came from. For example, times[0] = 0 with a value
                     // correction of 24 puts the first point at 24.
-                    modTimes[i] = times[i] + _indicatorValuesStartCorrection + _inputDataStartCorrection;
+                    modTimes[i] = times[i] + _indicatorValuesStartCorrection + indicatorOffset;
                 }
 
                 _pointLineSeries.AddPoints(modTimes, values, false);
@@ -308,11 +306,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // check for dependence
-            foreach (Indicator indicator in _chartObjectProvider.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
                 // Dependents are notified after the series holds the new points, since
                 // GetIndicatorValues reads them back from it.
-                indicator.IndicatorDataChanged(this);
+                indicator.SignalDataChange(this);
             }
 
             UpdateChart();
@@ -324,7 +322,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register("PeriodCount", typeof(int), typeof(MassIndex), new PropertyMetadata(25, PeriodCountPropertyChanged));
 
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(MassIndex), new PropertyMetadata(AppearanceSettings.IndicatorBlue, LineColorPropertyChanged));
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(MassIndex), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, LineColorPropertyChanged));
 
         public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register("LineWidth", typeof(double), typeof(MassIndex), new PropertyMetadata(2d, LineWidthPropertyChanged));
 

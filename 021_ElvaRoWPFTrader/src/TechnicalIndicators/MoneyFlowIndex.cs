@@ -4,7 +4,6 @@ using ElvaRo.WPF.Charting.Axes;
 using System.Windows.Media;
 using System.Collections.Generic;
 using System.ComponentModel;
-using ElvaRo.WPF.Charting.Interaction;
 using System.Windows;
 using ElvaRo.WPF.Trader.Properties;
 using ElvaRo.WPF.Trader.Routines;
@@ -15,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Money Flow Index is a technical oscillator.
     /// </summary>
-    public class MoneyFlowIndex : SegmentIndicator, IOscillator
+    public class MoneyFlowIndex : SegmentIndicator
     {       
         #region dependency properties
 
@@ -176,7 +175,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private AxisX _xAxis;
         
         private ElvaRo.WPF.Charting.SeriesXY.PointLineSeries _mfiseries;                           
-        internal LabelAndLine valueLine;             
+        internal ValueLabelLine valueLine;             
         internal int firstIndicatorPointIndex;
         private const string DefaultIndicatorTitle = "MFI";
 
@@ -202,7 +201,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series is drawn on this indicator's own segment axis and on the chart-wide X
             // axis, which CompleteWithChart must set first.
-            _mfiseries = new PointLineSeries(OwnerView, _xAxis, _yAxis);
+            _mfiseries = new PointLineSeries(OwnerView, _xAxis, yAxisSeg);
             _mfiseries.Tag = this;
             _mfiseries.Title.Text = Title;
             // Display-only line with no highlight and no user interaction.
@@ -213,11 +212,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _mfiseries.LimitYToStackSegment = LimitYToStackSegment;            
             OwnerView.PointLineSeries.Add(_mfiseries);
                                                 
-            _yAxis.Title.Text = Title;
-            _yAxis.CustomTicksEnabled = true;
+            yAxisSeg.Title.Text = Title;
+            yAxisSeg.CustomTicksEnabled = true;
             // MFI values span 0 to 100, so the axis is fixed to that range rather than fitted to
             // the data.
-            _yAxis.SetRange(0, 100);
+            yAxisSeg.SetRange(0, 100);
 
             ChartRoutines.UpdateLineAndPointStyle(_mfiseries, LineWidth, Color);
 
@@ -225,10 +224,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             UpdateCustomTicks();
             
             ////////////////////////////////Value label/line
-            valueLine = new LabelAndLine(OwnerChart, _xAxis, _yAxis);
-            valueLine.UpdateColor(Color);
-            valueLine.UpdateLimitToSegment(LimitYToStackSegment);
-            OwnerChart._valueLines.Add(valueLine);
+            valueLine = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            valueLine.SetValueLabelStyle(Color);
+            valueLine.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLine);
 
             // Set last so property callbacks going through Begin_InternalChange run only once the
             // series, ticks and value line all exist.
@@ -243,14 +242,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal void UpdateCustomTicks()
         {            
-            ChartRoutines.DisposeAllAndClear(_yAxis.CustomTicks);
+            ChartRoutines.DisposeAllAndClear(yAxisSeg.CustomTicks);
 
-            _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis, 0, "0", 8, true, _yAxis.MajorDivTickStyle.Color, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
-            _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis, OversoldRange, OversoldRange.ToString("0"), 8, true, OversoldColor, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
-            _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis, OverboughtRange, OverboughtRange.ToString("0"), 8, true, OverboughtColor, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
-            _yAxis.CustomTicks.Add(new CustomAxisTick(_yAxis, 100, "100", 8, true, _yAxis.MajorDivTickStyle.Color, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, "0", 8, true, yAxisSeg.MajorDivTickStyle.Color, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OversoldRange, OversoldRange.ToString("0"), 8, true, OversoldColor, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OverboughtRange, OverboughtRange.ToString("0"), 8, true, OverboughtColor, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 100, "100", 8, true, yAxisSeg.MajorDivTickStyle.Color, ElvaRo.WPF.Charting.CustomTickStyle.GridAndText));
 
-            _yAxis.InvalidateCustomTicks();
+            yAxisSeg.InvalidateCustomTicks();
         }
         #region internal methods (accessible within the dll)
 
@@ -262,7 +261,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             OwnerView.PointLineSeries.Remove(_mfiseries);
             _mfiseries.Dispose();
-            valueLine.Dispose();
+            valueLine.Close();
             base.OnRemove();
         }
         internal override void CompleteWithChart(TradingChart chart)
@@ -271,7 +270,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Shared chart X axis. It must be assigned before InitializeComponents builds the
             // series on it.
-            _xAxis = OwnerChart._xAxis;
+            _xAxis = OwnerChart.xAxisMain;
             InitializeComponents();
         }
         internal override string GetSeriesTitle(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series)
@@ -376,12 +375,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _mfiseries.AddPoints(dateValuesOffset, mfiValues, false);
                 
                 // The label follows the most recent value.
-                valueLine.UpdatePosition(mfiValues[mfiValues.Length - 1]);
+                valueLine.SetValue(mfiValues[mfiValues.Length - 1]);
             }
             else
             {
                 // With no values, the label is moved to a position far outside the 0 to 100 range.
-                valueLine.UpdatePosition(double.MaxValue);
+                valueLine.SetValue(double.MaxValue);
             }
             
             // Notify dependencies
@@ -394,12 +393,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             
             // Reapplied after the new points so the scale stays fixed at 0 to 100.
-            _yAxis.SetRange(0, 100.0);
+            yAxisSeg.SetRange(0, 100.0);
         }
 
         internal override void SetValueLabelStyle(ValueLabelType newStyle)
         {
-            valueLine.UpdateStyle(newStyle);
+            valueLine.ConfigValueLabelType(newStyle);
         }
 
 
@@ -465,7 +464,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             indicator.Begin_InternalChange(() =>
             {                
                 ChartRoutines.UpdateLineAndPointStyle(indicator._mfiseries, indicator.LineWidth, (Color)e.NewValue);
-                indicator.valueLine.UpdateColor((Color)e.NewValue);
+                indicator.valueLine.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -523,7 +522,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // The series and value label are kept in step so both clip to the segment the same
                 // way.
                 indicator._mfiseries.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.valueLine.UpdateLimitToSegment((bool)e.NewValue);
+                indicator.valueLine.SetHidden((bool)e.NewValue);
 
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });

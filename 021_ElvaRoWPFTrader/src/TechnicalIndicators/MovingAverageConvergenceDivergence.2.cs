@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
 
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 using ElvaRo.WPF.Charting.SeriesXY;
 

@@ -10,7 +10,6 @@ using System.ComponentModel;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -18,7 +17,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Class for Moving Average Convergence Divergence (MACD). 
     /// </summary>
-    public partial class MovingAverageConvergenceDivergence : SegmentIndicator, IBarIndicator
+    public partial class MovingAverageConvergenceDivergence : SegmentIndicator, ILineSettings
     {
         #region Private fields
 
@@ -43,10 +42,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private double[] histogramData;
 
         private VerticalBarsStat barsStat;
-        private SegmentsOfLines segmentsOfLines;
+        private ambjx segmentsOfLines;
 
-        internal SegmentIndicatorLabel macdLabel;
-        internal SegmentIndicatorLabel signalLabel;
+        internal ValueLabelLine macdLabel;
+        internal ValueLabelLine signalLabel;
 
         private const string DefaultTitle = "MACD";
         private const string DefaultMacdTitle = "MACD";
@@ -68,13 +67,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             SignalTitle = "Signal";
             HistogramTitle = "Histogram Signal - MACD";
 
-            BaseLineColor = AppearanceSettings.MacdBaseLineColor;
-            MacdLineColor = AppearanceSettings.IndicatorCyan;
-            SignalLineColor = AppearanceSettings.IndicatorSignalLight;
-            HistogramPositiveStrongColor = AppearanceSettings.MacdHistogramPositiveStrong;
-            HistogramPositiveWeakColor = AppearanceSettings.MacdHistogramPositiveWeak;
-            HistogramNegativeStrongColor = AppearanceSettings.MacdHistogramNegativeStrong;
-            HistogramNegativeWeakColor = AppearanceSettings.MacdHistogramNegativeWeak;
+            BaseLineColor = Definitions.AppearanceSettings.MacdBaseLineColor;
+            MacdLineColor = Definitions.AppearanceSettings.IndicatorCyan;
+            SignalLineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
+            HistogramPositiveStrongColor = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
+            HistogramPositiveWeakColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
+            HistogramNegativeStrongColor = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;
+            HistogramNegativeWeakColor = Definitions.AppearanceSettings.MacdHistogramNegativeWeak;
         }
 
         #endregion
@@ -85,12 +84,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Attaching is skipped when the chart has no X axis, leaving every series null; property
         /// callbacks then do nothing.
         /// </summary>
-        internal override void Attach(TradingChart tradingChart)
+        internal override void CompleteWithChart(TradingChart tradingChart)
         {
-            if (tradingChart.xAxis == null)
+            if (tradingChart.xAxisMain == null)
                 return;
 
-            base.Attach(tradingChart);
+            base.CompleteWithChart(tradingChart);
 
             xAxis = this.tradingChart.xAxis;
 
@@ -104,72 +103,72 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitStaticVisuals()
         {
-            if (viewXY == null)
+            if (OwnerView == null)
                 return;
 
-            macdLine = new PointLineSeries(viewXY, xAxis, yAxis);
+            macdLine = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
             macdLine.Tag = this;
             macdLine.Title.Text = MacdTitle;
             macdLine.Highlight = Highlight.None;
             macdLine.AllowUserInteraction = false;
-            viewXY.PointLineSeries.Add(macdLine);
+            OwnerView.PointLineSeries.Add(macdLine);
 
-            signalLine = new PointLineSeries(viewXY, xAxis, yAxis);
+            signalLine = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
             signalLine.Tag = this;
             signalLine.Title.Text = SignalTitle;
             signalLine.Highlight = Highlight.None;
             signalLine.AllowUserInteraction = false;
-            viewXY.PointLineSeries.Add(signalLine);
+            OwnerView.PointLineSeries.Add(signalLine);
 
-            histogramPositiveStrong = new LineCollection(viewXY, xAxis, yAxis);
+            histogramPositiveStrong = new LineCollection(OwnerView, xAxis, yAxisSeg);
             histogramPositiveStrong.Tag = this;
             histogramPositiveStrong.Title.Text = Title;
             histogramPositiveStrong.Highlight = Highlight.None;
             // Histogram collections are drawn behind the MACD and signal lines.
             histogramPositiveStrong.Behind = true;
             histogramPositiveStrong.AllowUserInteraction = false;
-            viewXY.LineCollections.Add(histogramPositiveStrong);
+            OwnerView.LineCollections.Add(histogramPositiveStrong);
 
-            histogramPositiveWeak = new LineCollection(viewXY, xAxis, yAxis);
+            histogramPositiveWeak = new LineCollection(OwnerView, xAxis, yAxisSeg);
             histogramPositiveWeak.Tag = this;
             histogramPositiveWeak.Title.Text = Title;
             histogramPositiveWeak.Highlight = Highlight.None;
             histogramPositiveWeak.Behind = true;
             histogramPositiveWeak.AllowUserInteraction = false;
-            viewXY.LineCollections.Add(histogramPositiveWeak);
+            OwnerView.LineCollections.Add(histogramPositiveWeak);
 
-            histogramNegativeStrong = new LineCollection(viewXY, xAxis, yAxis);
+            histogramNegativeStrong = new LineCollection(OwnerView, xAxis, yAxisSeg);
             histogramNegativeStrong.Tag = this;
             histogramNegativeStrong.Title.Text = Title;
             histogramNegativeStrong.Highlight = Highlight.None;
             histogramNegativeStrong.Behind = true;
             histogramNegativeStrong.AllowUserInteraction = false;
-            viewXY.LineCollections.Add(histogramNegativeStrong);
+            OwnerView.LineCollections.Add(histogramNegativeStrong);
 
-            histogramNegativeWeak = new LineCollection(viewXY, xAxis, yAxis);
+            histogramNegativeWeak = new LineCollection(OwnerView, xAxis, yAxisSeg);
             histogramNegativeWeak.Tag = this;
             histogramNegativeWeak.Title.Text = Title;
             histogramNegativeWeak.Highlight = Highlight.None;
             histogramNegativeWeak.Behind = true;
             histogramNegativeWeak.AllowUserInteraction = false;
-            viewXY.LineCollections.Add(histogramNegativeWeak);
+            OwnerView.LineCollections.Add(histogramNegativeWeak);
 
-            histogramBars = new BarSeries(viewXY, xAxis, yAxis);
+            histogramBars = new BarSeries(OwnerView, xAxis, yAxisSeg);
             histogramBars.Fill.Style = RectFillStyle.ColorOnly;
             histogramBars.Fill.GradientFill = GradientFill.Solid;
             histogramBars.AllowUserInteraction = false;
-            viewXY.BarSeries.Add(histogramBars);
+            OwnerView.BarSeries.Add(histogramBars);
 
-            zeroLine = new ConstantLine(viewXY, xAxis, yAxis);
+            zeroLine = new ConstantLine(OwnerView, xAxis, yAxisSeg);
             zeroLine.LineStyle.Width = 1;
             zeroLine.AllowUserInteraction = false;
             // The zero line marks the baseline the histogram bars rise from.
             zeroLine.Value = 0;
             zeroLine.ShowInLegendBox = false;
             zeroLine.Title.Text = "Zero line";
-            viewXY.ConstantLines.Add(zeroLine);
+            OwnerView.ConstantLines.Add(zeroLine);
 
-            yAxis.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
 
             zeroLine.LineStyle.Color = BaseLineColor;
 
@@ -186,15 +185,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             histogramPositiveStrong.LimitYToStackSegment = histogramPositiveWeak.LimitYToStackSegment = LimitYToStackSegment;
             histogramNegativeStrong.LimitYToStackSegment = histogramNegativeWeak.LimitYToStackSegment = LimitYToStackSegment;
 
-            macdLabel = new SegmentIndicatorLabel(tradingChart, xAxis, yAxis);
-            macdLabel.SetLineColor(MacdLineColor);
-            macdLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            tradingChart.SegmentIndicatorLabels.Add(macdLabel);
+            macdLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+            macdLabel.SetValueLabelStyle(MacdLineColor);
+            macdLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(macdLabel);
 
-            signalLabel = new SegmentIndicatorLabel(tradingChart, xAxis, yAxis);
-            signalLabel.SetLineColor(SignalLineColor);
-            signalLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-            tradingChart.SegmentIndicatorLabels.Add(signalLabel);
+            signalLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+            signalLabel.SetValueLabelStyle(SignalLineColor);
+            signalLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(signalLabel);
 
             // Marks that this indicator supplies its own Y value labels.
             hasYLabels = true;
@@ -204,38 +203,38 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Every series created in InitStaticVisuals is removed from the view and disposed, then
         /// the labels are detached, before the base class releases its own state.
         /// </summary>
-        internal override void Detach()
+        internal override void OnRemove()
         {
-            viewXY.PointLineSeries.Remove(macdLine);
+            OwnerView.PointLineSeries.Remove(macdLine);
             macdLine.Dispose();
 
-            viewXY.PointLineSeries.Remove(signalLine);
+            OwnerView.PointLineSeries.Remove(signalLine);
             signalLine.Dispose();
 
-            viewXY.LineCollections.Remove(histogramNegativeStrong);
+            OwnerView.LineCollections.Remove(histogramNegativeStrong);
             histogramNegativeStrong.Dispose();
 
-            viewXY.LineCollections.Remove(histogramNegativeWeak);
+            OwnerView.LineCollections.Remove(histogramNegativeWeak);
             histogramNegativeWeak.Dispose();
 
-            viewXY.LineCollections.Remove(histogramPositiveWeak);
+            OwnerView.LineCollections.Remove(histogramPositiveWeak);
             histogramPositiveWeak.Dispose();
 
-            viewXY.LineCollections.Remove(histogramPositiveStrong);
+            OwnerView.LineCollections.Remove(histogramPositiveStrong);
             histogramPositiveStrong.Dispose();
 
-            viewXY.BarSeries.Remove(histogramBars);
+            OwnerView.BarSeries.Remove(histogramBars);
             histogramBars.Dispose();
 
-            viewXY.ConstantLines.Remove(zeroLine);
+            OwnerView.ConstantLines.Remove(zeroLine);
             zeroLine.Dispose();
 
 
-            macdLabel.Detach();
+            macdLabel.Close();
 
-            signalLabel.Detach();
+            signalLabel.Close();
 
-            base.Detach();
+            base.OnRemove();
         }
 
         internal bool CalculateIndicatorValue(double[] inValues, int panid, int xOffset, int dataCount,
@@ -244,25 +243,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Offsets below are measured against the length of the array passed in, taken before
             // inValues may be replaced by another indicator's output or an OHLC field.
             int inValCount = inValues.Length;
-            offsetValue = 0;
+            indicatorOffset = 0;
 
             // A source indicator takes priority over an OHLC field; its own offsetValue is carried
             // forward so this indicator's points line up with the bars that source started from.
-            if (actuallyUseIndicator != null)
+            if (_source != null)
             {
-                double[][] indVals = actuallyUseIndicator.GetIndicatorValues();
+                double[][] indVals = _source.GetIndicatorValues();
                 // An out-of-range source index falls back to the first value array of that
                 // indicator.
-                if (actuallyUseIndexForInValues < 0 || actuallyUseIndexForInValues + 1 > indVals.Length)
-                    actuallyUseIndexForInValues = 0;
-                inValues = indVals[actuallyUseIndexForInValues];
-                offsetValue = actuallyUseIndicator.offsetValue;
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indVals.Length)
+                    _seriesIndex = 0;
+                inValues = indVals[_seriesIndex];
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (actuallyUseData != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] ohlcData = tradingChart.GetCurrentData();
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
                 // An unmatched field leaves inValues as passed in.
-                switch (actuallyUseData)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         inValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -346,7 +345,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // from a source indicator.
                 double[] xValues = new double[macdValues.Length];
                 for (int i = 0; i < macdValues.Length; i++)
-                    xValues[i] = indX[i] + macdOffset + offsetValue;
+                    xValues[i] = indX[i] + macdOffset + indicatorOffset;
 
                 // Kept so GetIndicatorValues can return the histogram, which is split across four
                 // collections and has no single series to read back.
@@ -382,10 +381,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 // segmentsOfLines records, per bar, which of the four collections it was drawn in,
                 // so callers of GetSegmentsOfLines can match bars to colours.
-                segmentsOfLines = new SegmentsOfLines();
-                segmentsOfLines.x = histogramXValues;
-                segmentsOfLines.y = histogramValues;
-                segmentsOfLines.lc = new LineCollection[histogramCount];
+                segmentsOfLines = new ambjx();
+                segmentsOfLines.bbiil = histogramXValues;
+                segmentsOfLines.bbiim = histogramValues;
+                segmentsOfLines.bbiin = new LineCollection[histogramCount];
 
                 for (int i = 0; i < histogramCount; i++)
                 {
@@ -400,12 +399,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         if (i > 0 && histVal < histogramValues[i - 1])
                         {
                             negativeStrongPoints.Add(inputp);
-                            segmentsOfLines.lc[i] = histogramNegativeStrong;
+                            segmentsOfLines.bbiin[i] = histogramNegativeStrong;
                         }
                         else
                         {
                             negativeWeakPoints.Add(inputp);
-                            segmentsOfLines.lc[i] = histogramNegativeWeak;
+                            segmentsOfLines.bbiin[i] = histogramNegativeWeak;
                         }
                     }
                     else
@@ -413,12 +412,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         if (i > 0 && histVal > histogramValues[i - 1])
                         {
                             positiveStrongPoints.Add(inputp);
-                            segmentsOfLines.lc[i] = histogramPositiveStrong;
+                            segmentsOfLines.bbiin[i] = histogramPositiveStrong;
                         }
                         else
                         {
                             positiveWeakPoints.Add(inputp);
-                            segmentsOfLines.lc[i] = histogramPositiveWeak;
+                            segmentsOfLines.bbiin[i] = histogramPositiveWeak;
                         }
                     }
                 }
@@ -450,27 +449,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Every indicator on the chart is told about this one so that any sharing its Y axis
             // can adjust.
-            foreach (Indicator ind in tradingChart.Indicators)
+            foreach (Indicator ind in OwnerChart.Indicators)
             {
-                ind.UpdateYAxes(this);
+                ind.SignalDataChange(this);
             }
 
             bool ef = false;
             // The Y axis is refitted after new values are set so that the new range is visible.
-            yAxis.Fit(0, out ef, false, false);
+            yAxisSeg.Fit(0, out ef, false, false);
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            macdLabel.SetValueLabelType(valueLabelType);
-            signalLabel.SetValueLabelType(valueLabelType);
+            macdLabel.ConfigValueLabelType(valueLabelType);
+            signalLabel.ConfigValueLabelType(valueLabelType);
         }
 
         /// <summary>
         /// Pixel distance between neighbouring bars, clamped to 1..10. For example, bars whose
         /// first and last X lie 300 pixels apart with 31 bars give 10.
         /// </summary>
-        float IBarIndicator.GetHistogramLineLength()
+        float ILineSettings.GetWidth()
         {
             if (xAxis == null)
                 return 0;
@@ -488,7 +487,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Width is rounded up, so 2.3 becomes 3. Returns early before the visuals exist.
         /// </summary>
-        void IBarIndicator.SetBarLineWidth(float width)
+        void ILineSettings.SetWidth(float width)
         {
             if (histogramPositiveStrong == null)
                 return;
@@ -502,17 +501,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             histogramNegativeWeak.LineStyle.Width = roundedWidth;
         }
         
-        void IBarIndicator.SetBarAppearance(Color color, string title) 
+        void ILineSettings.SetColor(Color color, string title) 
         {
             histogramBars.Fill.Color = color;
             histogramBars.Title.Text = title;
         }
 
-        bool IBarIndicator.GetMajorValueLine()
+        bool ILineSettings.IsVisible()
         {
             return true;
         }
-        SegmentsOfLines IBarIndicator.GetSegmentsOfLines()
+        ambjx ILineSettings.GetOwner()
         {
             return segmentsOfLines;
         }
@@ -521,7 +520,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Returns how many leading input bars a series skips, so a caller can map a series point
         /// back to its bar. Series not owned here report zero.
         /// </summary>
-        internal override int GetSeriesOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             if (series == histogramPositiveStrong || series == histogramPositiveWeak ||
                 series == histogramNegativeWeak || series == histogramNegativeStrong)
@@ -668,7 +667,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         public static readonly DependencyProperty MacdLineColorProperty =
                 DependencyProperty.Register("MacdLineColor", typeof(Color), typeof(MovingAverageConvergenceDivergence),
-                new PropertyMetadata(AppearanceSettings.IndicatorCyan, new PropertyChangedCallback(OnMacdLineColorChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.IndicatorCyan, new PropertyChangedCallback(OnMacdLineColorChanged)));
         /// <summary>
         /// Property to get/set the Signal line color.
         /// </summary>
@@ -680,7 +679,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         public static readonly DependencyProperty SignalLineColorProperty =
                 DependencyProperty.Register("SignalLineColor", typeof(Color), typeof(MovingAverageConvergenceDivergence),
-                new PropertyMetadata(AppearanceSettings.IndicatorSignalLight, new PropertyChangedCallback(OnSignalLineColorChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.IndicatorSignalLight, new PropertyChangedCallback(OnSignalLineColorChanged)));
         /// <summary>
         /// Property to get/set the base line color.
         /// </summary>
@@ -692,7 +691,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         public static readonly DependencyProperty BaseLineColorProperty =
                 DependencyProperty.Register("BaseLineColor", typeof(Color), typeof(MovingAverageConvergenceDivergence),
-                new PropertyMetadata(AppearanceSettings.MacdBaseLineColor, new PropertyChangedCallback(OnBaseLineColorChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.MacdBaseLineColor, new PropertyChangedCallback(OnBaseLineColorChanged)));
         /// <summary>
         /// Property to get/set the strong positive color for Histogram.
         /// </summary>
@@ -704,7 +703,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         public static readonly DependencyProperty HistogramPositiveStrongColorProperty =
                 DependencyProperty.Register("HistogramPositiveStrongColor", typeof(Color), typeof(MovingAverageConvergenceDivergence),
-                new PropertyMetadata(AppearanceSettings.MacdHistogramPositiveStrong, new PropertyChangedCallback(OnHistogramPositiveStrongColorChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramPositiveStrong, new PropertyChangedCallback(OnHistogramPositiveStrongColorChanged)));
         /// <summary>
         /// Property to get/set the weak positive color for Histogram.
         /// </summary>
@@ -716,7 +715,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         public static readonly DependencyProperty HistogramPositiveWeakColorProperty =
                 DependencyProperty.Register("HistogramPositiveWeakColor", typeof(Color), typeof(MovingAverageConvergenceDivergence),
-                new PropertyMetadata(AppearanceSettings.MacdHistogramPositiveWeak, new PropertyChangedCallback(OnHistogramPositiveWeakColorChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramPositiveWeak, new PropertyChangedCallback(OnHistogramPositiveWeakColorChanged)));
         /// <summary>
         /// Property to get/set the strong negative color for Histogram.
         /// </summary>
@@ -728,7 +727,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         public static readonly DependencyProperty HistogramNegativeStrongColorProperty =
                 DependencyProperty.Register("HistogramNegativeStrongColor", typeof(Color), typeof(MovingAverageConvergenceDivergence),
-                new PropertyMetadata(AppearanceSettings.MacdHistogramNegativeStrong, new PropertyChangedCallback(OnHistogramNegativeStrongColorChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramNegativeStrong, new PropertyChangedCallback(OnHistogramNegativeStrongColorChanged)));
         /// <summary>
         /// Property to get/set the weak negative color for Histogram.
         /// </summary>
@@ -740,7 +739,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         public static readonly DependencyProperty HistogramNegativeWeakColorProperty =
                 DependencyProperty.Register("HistogramNegativeWeakColor", typeof(Color), typeof(MovingAverageConvergenceDivergence),
-                new PropertyMetadata(AppearanceSettings.MacdHistogramNegativeWeak, new PropertyChangedCallback(OnHistogramNegativeWeakColorChanged)));
+                new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramNegativeWeak, new PropertyChangedCallback(OnHistogramNegativeWeakColorChanged)));
 
         /// <summary>
         /// Property indicating whether indicator is clipped outside the specific segment or not.

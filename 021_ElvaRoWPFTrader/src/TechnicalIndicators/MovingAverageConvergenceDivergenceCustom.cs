@@ -5,12 +5,9 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Data;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Trader.Routines;
-using Color = System.Windows.Media.Color;
-using DashStyle = ElvaRo.WPF.Charting.DashStyle;
 using Point = System.Windows.Point;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -18,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Technical analysis indicator that shows stock value convergence and divergence between chosen two moving averages.
     /// </summary>
-    public class MovingAverageConvergenceDivergenceCustom : SegmentIndicator, IHistogramViewableIndicator
+    public class MovingAverageConvergenceDivergenceCustom : SegmentIndicator, ILineSettings
     {
         #region Private attributes
 
@@ -72,7 +69,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// returned through IHistogramViewableIndicator.GetHistogramValues and stays null until
         /// UpdateUi first draws data.
         /// </summary>
-        internal HistogramBarValues HistogramBarValues;
+        internal ambjx HistogramBarValues;
 
         private AxisX axisX;
 
@@ -119,12 +116,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Checkbox for MACD
         /// </summary>
-        internal CheckboxNValues checkBoxNValuesM;
+        internal ValueLabelLine checkBoxNValuesM;
 
         /// <summary>
         /// Checkbox for Signal
         /// </summary>
-        internal CheckboxNValues checkBoxNValuesS;
+        internal ValueLabelLine checkBoxNValuesS;
 
         /// <summary>
         /// These strings seed both the constructor assignments and the DependencyProperty defaults
@@ -168,13 +165,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Sets the chart for this indicator.
         /// </summary>
         /// <param name="chart">Chart.</param>
-        internal override void SetChart(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base call must come first because it supplies ownerChart, which the next line
             // reads. InitDrawables in turn needs axisX to be set.
-            base.SetChart(chart);
+            base.CompleteWithChart(chart);
 
-            axisX = ownerChart.TradingAxis;
+            axisX = OwnerChart.TradingAxis;
 
             InitDrawables();
         }
@@ -182,41 +179,41 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Removes the chart for this indicator.
         /// </summary>
-        internal override void RemoveChart()
+        internal override void OnRemove()
         {
             // Each element is removed from the paint area before it is disposed, so the chart
             // never holds a disposed series.
-            ownerChart.ChartPaintArea.PointLineSeries.Remove(seriesMacd);
+            OwnerChart.ViewXY1.PointLineSeries.Remove(seriesMacd);
             seriesMacd.Dispose();
 
-            ownerChart.ChartPaintArea.PointLineSeries.Remove(seriesSignal);
+            OwnerChart.ViewXY1.PointLineSeries.Remove(seriesSignal);
             seriesSignal.Dispose();
 
-            ownerChart.ChartPaintArea.LineCollections.Remove(seriesHistogramNegativeStrong);
+            OwnerChart.ViewXY1.LineCollections.Remove(seriesHistogramNegativeStrong);
             seriesHistogramNegativeStrong.Dispose();
 
-            ownerChart.ChartPaintArea.LineCollections.Remove(seriesHistogramNegativeWeak);
+            OwnerChart.ViewXY1.LineCollections.Remove(seriesHistogramNegativeWeak);
             seriesHistogramNegativeWeak.Dispose();
 
-            ownerChart.ChartPaintArea.LineCollections.Remove(seriesHistogramPositiveWeak);
+            OwnerChart.ViewXY1.LineCollections.Remove(seriesHistogramPositiveWeak);
             seriesHistogramPositiveWeak.Dispose();
 
-            ownerChart.ChartPaintArea.LineCollections.Remove(seriesHistogramPositiveStrong);
+            OwnerChart.ViewXY1.LineCollections.Remove(seriesHistogramPositiveStrong);
             seriesHistogramPositiveStrong.Dispose();
 
-            ownerChart.ChartPaintArea.BarSeries.Remove(seriesHistogram);
+            OwnerChart.ViewXY1.BarSeries.Remove(seriesHistogram);
             seriesHistogram.Dispose();
 
-            ownerChart.ChartPaintArea.ConstantLines.Remove(constLineBaseAt0);
+            OwnerChart.ViewXY1.ConstantLines.Remove(constLineBaseAt0);
             constLineBaseAt0.Dispose();
 
             // The value-label checkboxes were added to ownerChart.CheckBoxNValuesArray in
             // InitDrawables and are detached here alongside the series.
-            checkBoxNValuesM.RemoveChart();
-            checkBoxNValuesS.RemoveChart();
+            checkBoxNValuesM.Close();
+            checkBoxNValuesS.Close();
 
             // The base is called last because every step above still uses ownerChart.
-            base.RemoveChart();
+            base.OnRemove();
 
         }
 
@@ -226,9 +223,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void InitDrawables()
         {
             // Moving average line
-            seriesMacd = new PointLineSeries(ownerChart.ChartPaintArea,
+            seriesMacd = new PointLineSeries(OwnerChart.ViewXY1,
                 axisX,
-                axisY)
+                yAxisSeg)
             {
                 Tag = this,
                 Title = { Text = MacdTitle },
@@ -237,26 +234,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             };
             // The MACD and signal series share axisY with the histogram collections and the zero
             // line, so all parts of the indicator scale together.
-            ownerChart.ChartPaintArea.PointLineSeries.Add(seriesMacd);
+            OwnerChart.ViewXY1.PointLineSeries.Add(seriesMacd);
 
-            seriesSignal = new PointLineSeries(ownerChart.ChartPaintArea,
+            seriesSignal = new PointLineSeries(OwnerChart.ViewXY1,
                 axisX,
-                axisY)
+                yAxisSeg)
             {
                 Tag = this,
                 Title = { Text = SignalTitle },
                 Highlight = Highlight.Off,
                 AllowUserInteraction = false
             };
-            ownerChart.ChartPaintArea.PointLineSeries.Add(seriesSignal);
+            OwnerChart.ViewXY1.PointLineSeries.Add(seriesSignal);
 
 
             // There are four separate collections so each bar class can have its own colour. A bar
             // is placed in exactly one of them in UpdateUi. Behind = true draws the bars beneath
             // the MACD and signal lines.
-            seriesHistogramPositiveStrong = new LineCollection(ownerChart.ChartPaintArea,
+            seriesHistogramPositiveStrong = new LineCollection(OwnerChart.ViewXY1,
                 axisX,
-                axisY)
+                yAxisSeg)
             {
                 Tag = this,
                 Title = { Text = Title },
@@ -264,11 +261,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 Behind = true,
                 AllowUserInteraction = false
             };
-            ownerChart.ChartPaintArea.LineCollections.Add(seriesHistogramPositiveStrong);
+            OwnerChart.ViewXY1.LineCollections.Add(seriesHistogramPositiveStrong);
 
-            seriesHistogramPositiveWeak = new LineCollection(ownerChart.ChartPaintArea,
+            seriesHistogramPositiveWeak = new LineCollection(OwnerChart.ViewXY1,
                 axisX,
-                axisY)
+                yAxisSeg)
             {
                 Tag = this,
                 Title = { Text = Title },
@@ -276,11 +273,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 Behind = true,
                 AllowUserInteraction = false
             };
-            ownerChart.ChartPaintArea.LineCollections.Add(seriesHistogramPositiveWeak);
+            OwnerChart.ViewXY1.LineCollections.Add(seriesHistogramPositiveWeak);
 
-            seriesHistogramNegativeStrong = new LineCollection(ownerChart.ChartPaintArea,
+            seriesHistogramNegativeStrong = new LineCollection(OwnerChart.ViewXY1,
                 axisX,
-                axisY)
+                yAxisSeg)
             {
                 Tag = this,
                 Title = { Text = Title },
@@ -288,11 +285,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 Behind = true,
                 AllowUserInteraction = false
             };
-            ownerChart.ChartPaintArea.LineCollections.Add(seriesHistogramNegativeStrong);
+            OwnerChart.ViewXY1.LineCollections.Add(seriesHistogramNegativeStrong);
 
-            seriesHistogramNegativeWeak = new LineCollection(ownerChart.ChartPaintArea,
+            seriesHistogramNegativeWeak = new LineCollection(OwnerChart.ViewXY1,
                 axisX,
-                axisY)
+                yAxisSeg)
             {
                 Tag = this,
                 Title = { Text = Title },
@@ -300,19 +297,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 Behind = true,
                 AllowUserInteraction = false
             };
-            ownerChart.ChartPaintArea.LineCollections.Add(seriesHistogramNegativeWeak);
+            OwnerChart.ViewXY1.LineCollections.Add(seriesHistogramNegativeWeak);
 
             // Dummy Histogram series
-            seriesHistogram = new BarSeries(ownerChart.ChartPaintArea, axisX, axisY);
+            seriesHistogram = new BarSeries(OwnerChart.ViewXY1, axisX, yAxisSeg);
             // This series never receives bar data. It exists only so the histogram has a legend
             // entry, and SetHistogramLegendStyle sets its fill colour and title.
             seriesHistogram.Fill.Style = RectFillStyle.ColorOnly;
             seriesHistogram.Fill.GradientFill = GradientFill.Solid;
             seriesHistogram.AllowUserInteraction = false;
-            ownerChart.ChartPaintArea.BarSeries.Add(seriesHistogram);
+            OwnerChart.ViewXY1.BarSeries.Add(seriesHistogram);
 
             // Base line at 0 value.
-            constLineBaseAt0 = new ConstantLine(ownerChart.ChartPaintArea, axisX, axisY)
+            constLineBaseAt0 = new ConstantLine(OwnerChart.ViewXY1, axisX, yAxisSeg)
             {
                 LineStyle =
                 {
@@ -326,10 +323,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             };
             // The zero line is the baseline for the histogram bars, which
             // MakeLineCollectionVerticalBars is given as 0 in UpdateUi.
-            ownerChart.ChartPaintArea.ConstantLines.Add(constLineBaseAt0);
+            OwnerChart.ViewXY1.ConstantLines.Add(constLineBaseAt0);
 
             // Updates axis title text.
-            axisY.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
 
             // Update the visualization
             ChartRoutines.UpdateLineAndPointStyle(seriesMacd, LineWidth, MacdLineColor);
@@ -354,17 +351,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             //////////////////////////////////////////
             // CheckboxNValues
 
-            checkBoxNValuesM = new CheckboxNValues(ownerChart, axisX, axisY);
+            checkBoxNValuesM = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
             // The checkbox colours must follow the line colours. MacdLineColor and SignalLineColor
             // update them again when they change.
-            checkBoxNValuesM.seriesColorUpdate(MacdLineColor);
-            checkBoxNValuesM.setLimitYToStackSegment(LimitYToStackSegment);
-            ownerChart.CheckBoxNValuesArray.Add(checkBoxNValuesM);
+            checkBoxNValuesM.SetValueLabelStyle(MacdLineColor);
+            checkBoxNValuesM.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(checkBoxNValuesM);
 
-            checkBoxNValuesS = new CheckboxNValues(ownerChart, axisX, axisY);
-            checkBoxNValuesS.seriesColorUpdate(SignalLineColor);
-            checkBoxNValuesS.setLimitYToStackSegment(LimitYToStackSegment);
-            ownerChart.CheckBoxNValuesArray.Add(checkBoxNValuesS);
+            checkBoxNValuesS = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            checkBoxNValuesS.SetValueLabelStyle(SignalLineColor);
+            checkBoxNValuesS.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(checkBoxNValuesS);
 
             // From here on the series fields are non-null, so the property callbacks stop
             // returning early.
@@ -388,29 +385,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // This is reset on each run so that a stale parent offset does not shift the X
             // positions after the parent is detached.
-            ParentOffset = 0;
+            indicatorOffset = 0;
 
-            if (ParentIndicator != null)
+            if (_source != null)
             {
                 // This indicator is enhancing (overlaying) parent indicator values
-                var values = ParentIndicator.GetIndicatorValues();
+                var values = _source.GetIndicatorValues();
                 // An out-of-range line index falls back to the parent's first value line instead
                 // of indexing outside the array.
-                if (ParentIndicatorChartIndex < 0 || ParentIndicatorChartIndex + 1 > values.Length)
-                    ParentIndicatorChartIndex = 0;
+                if (_seriesIndex < 0 || _seriesIndex + 1 > values.Length)
+                    _seriesIndex = 0;
 
-                dataPoints = values[ParentIndicatorChartIndex];
+                dataPoints = values[_seriesIndex];
                 // The parent's own offset is carried over so this indicator lines up with the
                 // parent's first plotted X, not the first OHLC bar.
-                ParentOffset = ParentIndicator.ParentOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (ParentIndicatorSource.HasValue)
+            else if (_ohlcField.HasValue)
             {
                 // This indicator is applying calculations on OHLC data values other than Close
-                var currentData = ownerChart.GetCurrentData();
+                var currentData = OwnerChart.GetCurrentData();
                 // If the field matches none of the cases, dataPoints keeps the values passed in by
                 // the caller.
-                switch (ParentIndicatorSource)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         dataPoints = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData);
@@ -502,7 +499,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // MACD value at X 25.
                 var macdPoints = new double[macd.Length];
                 for (var i = 0; i < macd.Length; i++)
-                    macdPoints[i] = xValues[i] + FirstIndexInSeriesMacd + ParentOffset;
+                    macdPoints[i] = xValues[i] + FirstIndexInSeriesMacd + indicatorOffset;
 
                 // This is kept for GetIndicatorValues, which reads the histogram from this field
                 // rather than from a series.
@@ -542,13 +539,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var histPointsNeg1 = new List<PointDouble2D>();
                 var histPointsNeg2 = new List<PointDouble2D>();
 
-                HistogramBarValues = new HistogramBarValues();
-                HistogramBarValues.Xvalues = histogramPoints;
-                HistogramBarValues.Yvalues = histogram;
+                HistogramBarValues = new ambjx();
+                HistogramBarValues.bbiil = histogramPoints;
+                HistogramBarValues.bbiim = histogram;
                 // This records, per bar index, which collection drew the bar. It is filled in the
                 // same order as histogramPoints, so index i in all three arrays refers to the same
                 // bar.
-                HistogramBarValues.lineCollectionvalues = new LineCollection[histLength];
+                HistogramBarValues.bbiin = new LineCollection[histLength];
 
                 for (var i = 0; i < histLength; i++)
                 {
@@ -565,23 +562,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         if (i > 0 && y < histogram[i - 1])
                         {
                             histPointsNeg1.Add(point);
-                            HistogramBarValues.lineCollectionvalues[i] = seriesHistogramNegativeStrong;
+                            HistogramBarValues.bbiin[i] = seriesHistogramNegativeStrong;
                         }
                         else
                         {
                             histPointsNeg2.Add(point);
-                            HistogramBarValues.lineCollectionvalues[i] = seriesHistogramNegativeWeak;
+                            HistogramBarValues.bbiin[i] = seriesHistogramNegativeWeak;
                         }
                     }
                     else if (i > 0 && y > histogram[i - 1])     // positive increasing
                     {
                         histPointsPos1.Add(point);
-                        HistogramBarValues.lineCollectionvalues[i] = seriesHistogramPositiveStrong;
+                        HistogramBarValues.bbiin[i] = seriesHistogramPositiveStrong;
                     }
                     else // positive decreasing
                     {
                         histPointsPos2.Add(point);
-                        HistogramBarValues.lineCollectionvalues[i] = seriesHistogramPositiveWeak;
+                        HistogramBarValues.bbiin[i] = seriesHistogramPositiveWeak;
                     }
                 }
 
@@ -597,14 +594,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 seriesHistogramNegativeWeak.LineStyle.Width = lineWidth;
 
                 //CheckboxNValues
-                checkBoxNValuesM.lastValueChange(macd[macd.Length - 1]);
-                checkBoxNValuesS.lastValueChange(signal[signal.Length - 1]);
+                checkBoxNValuesM.SetValue(macd[macd.Length - 1]);
+                checkBoxNValuesS.SetValue(signal[signal.Length - 1]);
             }
             else
             {
                 //CheckboxNValues
-                checkBoxNValuesM.lastValueChange(double.MaxValue);
-                checkBoxNValuesS.lastValueChange(double.MaxValue);
+                checkBoxNValuesM.SetValue(double.MaxValue);
+                checkBoxNValuesS.SetValue(double.MaxValue);
 
             }
 
@@ -614,27 +611,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Updates segments, axes (crucial since the indicator falls within
             // range that must be described with an additional segment).
-            foreach (var indicator in ownerChart.Indicators)
-                indicator.OnParentIndicatorUpdated(this);
+            foreach (var indicator in OwnerChart.Indicators)
+                indicator.SignalDataChange(this);
 
 
             bool limitToView = false;
             // The Y axis is refitted after the new values are drawn, so the range covers them.
-            axisY.Fit(0, out limitToView, false, false);
+            yAxisSeg.Fit(0, out limitToView, false, false);
         }
 
         /// <summary>
         /// Sets value label mode for every UI element that uses.
         /// </summary>
         /// <param name="mode">Value label mode.</param>
-        internal override void SetValueLabelMode(ValueLabelType mode)
+        internal override void SetValueLabelStyle(ValueLabelType mode)
         {
-            checkBoxNValuesM.setValueLabelType(mode);
-            checkBoxNValuesS.setValueLabelType(mode);
+            checkBoxNValuesM.ConfigValueLabelType(mode);
+            checkBoxNValuesS.ConfigValueLabelType(mode);
         }
 
         //IHistogramViewableIndicator
-        void IHistogramViewableIndicator.SetHistogramLineWidth(float lineWidth)
+        void ILineSettings.SetWidth(float lineWidth)
         {
             // Widths are rounded up to whole units; for example, 2.3 becomes 3. All four
             // collections get the same width.
@@ -645,7 +642,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             seriesHistogramNegativeWeak.LineStyle.Width = width;
         }
 
-        float IHistogramViewableIndicator.GetHistogramBarSpacing()
+        float ILineSettings.GetWidth()
         {
             // This is the average pixel distance between adjacent bars, clamped to the range 1 to
             // 10. For example, a first bar at 100 px, a last bar at 500 px and 41 bars give 400 /
@@ -658,19 +655,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return barSpacing;
         }
 
-        void IHistogramViewableIndicator.SetHistogramLegendStyle(Color color, string name)
+        void ILineSettings.SetColor(Color color, string name)
         {
             seriesHistogram.Fill.Color = color;
             seriesHistogram.Title.Text = name;
         }
 
-        bool IHistogramViewableIndicator.HasHistogram()
+        bool ILineSettings.IsVisible()
         {
             // This indicator always reports a histogram, even before any data has been drawn.
             return true;
         }
 
-        HistogramBarValues IHistogramViewableIndicator.GetHistogramValues()
+        ambjx ILineSettings.GetOwner()
         {
             return HistogramBarValues;
         }
@@ -695,7 +692,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="series">Only SeriesXY supported as indicator parts. If null or not part of the indicator, zero is returned.</param>
         /// <returns>Offset of the first value of the given series.</returns>
-        internal override int GetIndicatorValuesOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             // All four colour collections belong to one histogram, so they share the histogram
             // offset. Identity comparison means any other series, or null, yields 0.
@@ -715,7 +712,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="series">Only SeriesXY supported as indicator parts. If null or not part of the indicator, the indicator title is used.</param>
         /// <returns>Title of the given series.</returns>
-        internal override string GetIndicatorValueTitle(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             // The histogram collections carry the indicator Title as their series title, so the
             // histogram title is resolved here instead.
@@ -1134,7 +1131,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // The series styles are changed through InvokeOnUiThread, so the property can
                     // be set from any thread. The new width comes from e.NewValue because it is
                     // the value being applied.
-                    macd.InvokeOnUiThread(() =>
+                    macd.Begin_InternalChange(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(macd.seriesMacd, (double)e.NewValue, macd.MacdLineColor);
                         ChartRoutines.UpdateLineAndPointStyle(macd.seriesSignal, (double)e.NewValue, macd.SignalLineColor);
@@ -1157,12 +1154,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     || macd.seriesHistogramNegativeWeak == null)
                     return;
 
-                macd.InvokeOnUiThread(() =>
+                macd.Begin_InternalChange(() =>
                 {
                     // The MACD line and its value checkbox are recoloured together so they stay
                     // matched.
                     ChartRoutines.UpdateLineAndPointStyle(macd.seriesMacd, macd.LineWidth, (Color)e.NewValue);
-                    macd.checkBoxNValuesM.seriesColorUpdate((Color)e.NewValue);
+                    macd.checkBoxNValuesM.SetValueLabelStyle((Color)e.NewValue);
                     macd.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -1182,12 +1179,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     || macd.seriesHistogramNegativeWeak == null)
                     return;
 
-                macd.InvokeOnUiThread(() =>
+                macd.Begin_InternalChange(() =>
                 {
                     // The signal line and its checkbox are recoloured together so they stay
                     // matched.
                     ChartRoutines.UpdateLineAndPointStyle(macd.seriesSignal, macd.LineWidth, (Color)e.NewValue);
-                    macd.checkBoxNValuesS.seriesColorUpdate((Color)e.NewValue);
+                    macd.checkBoxNValuesS.SetValueLabelStyle((Color)e.NewValue);
                     macd.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -1207,7 +1204,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     || macd.seriesHistogramNegativeWeak == null)
                     return;
 
-                macd.InvokeOnUiThread(() =>
+                macd.Begin_InternalChange(() =>
                 {
                     // Only the zero line uses this colour.
                     macd.constLineBaseAt0.LineStyle.Color = (Color)e.NewValue;
@@ -1231,7 +1228,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         || macd.seriesHistogramNegativeWeak == null)
                         return;
 
-                    macd.InvokeOnUiThread(() =>
+                    macd.Begin_InternalChange(() =>
                     {
                         // The new colour only affects bars in this class. Bars move between
                         // classes on each UpdateUi.
@@ -1256,7 +1253,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         || macd.seriesHistogramNegativeWeak == null)
                         return;
 
-                    macd.InvokeOnUiThread(() =>
+                    macd.Begin_InternalChange(() =>
                     {
                         macd.seriesHistogramPositiveWeak.LineStyle.Color = (Color)e.NewValue;
                         macd.Update(IndicatorUpdateFlags.Appearance);
@@ -1279,7 +1276,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         || macd.seriesHistogramNegativeWeak == null)
                         return;
 
-                    macd.InvokeOnUiThread(() =>
+                    macd.Begin_InternalChange(() =>
                     {
                         macd.seriesHistogramNegativeStrong.LineStyle.Color = (Color)e.NewValue;
                         macd.Update(IndicatorUpdateFlags.Appearance);
@@ -1302,7 +1299,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         || macd.seriesHistogramNegativeWeak == null)
                         return;
 
-                    macd.InvokeOnUiThread(() =>
+                    macd.Begin_InternalChange(() =>
                     {
                         macd.seriesHistogramNegativeWeak.LineStyle.Color = (Color)e.NewValue;
                         macd.Update(IndicatorUpdateFlags.Appearance);
@@ -1323,7 +1320,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         || macd.seriesHistogramNegativeWeak == null)
                         return;
 
-                    macd.InvokeOnUiThread(() =>
+                    macd.Begin_InternalChange(() =>
                     {
                         // This must reach the same set of drawables that InitDrawables configured,
                         // or parts of the indicator would clip differently.
@@ -1337,8 +1334,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         macd.seriesHistogramNegativeWeak.LimitYToStackSegment = (bool)e.NewValue;
 
                         // The checkbox labels follow the same clipping setting as the lines.
-                        macd.checkBoxNValuesM.setLimitYToStackSegment((bool)e.NewValue);
-                        macd.checkBoxNValuesS.setLimitYToStackSegment((bool)e.NewValue);
+                        macd.checkBoxNValuesM.SetHidden((bool)e.NewValue);
+                        macd.checkBoxNValuesS.SetHidden((bool)e.NewValue);
 
                         macd.Update(IndicatorUpdateFlags.Appearance);
                     });

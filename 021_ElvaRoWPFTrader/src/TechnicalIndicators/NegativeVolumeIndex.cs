@@ -9,10 +9,10 @@ using System.Windows.Media;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
-	public class NegativeVolumeIndex : SegmentIndicator, IValueLabelIndicator { 
+	public class NegativeVolumeIndex : SegmentIndicator { 
 		internal PointLineSeries lineSeries; 
 		internal AxisX axisX; 
-		internal ValueLabel valueLabel; 
+		internal ValueLabelLine valueLabel; 
 		internal int indexOffset; 
 		private const string ShortName = "NVI";
 
@@ -28,45 +28,45 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		private void CreateSeries()
 		{
-			lineSeries = new PointLineSeries(viewXY, axisX, axisY);
+			lineSeries = new PointLineSeries(OwnerView, axisX, yAxisSeg);
 			lineSeries.LineStyle.Width = LineWidth;
 			lineSeries.Title.Text = Title;
 			lineSeries.Tag = this;
-			viewXY.PointLineSeries.Add(lineSeries);
+			OwnerView.PointLineSeries.Add(lineSeries);
 			lineSeries.LimitYToStackSegment = LimitYToStackSegment;
 
 			ChartRoutines.UpdateLineAndPointStyle(lineSeries, LineWidth, LineColor);
 
-			axisY.Title.Text = Title;
+			yAxisSeg.Title.Text = Title;
 
-			valueLabel = new ValueLabel(chart, axisX, axisY);
-			valueLabel.SetColor(LineColor);
-			valueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-			chart.valueLabels.Add(valueLabel);
+			valueLabel = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+			valueLabel.SetValueLabelStyle(LineColor);
+			valueLabel.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(valueLabel);
 
 			isCreated = true;
 		}
 
-		internal override void AttachToChart(TradingChart tradingChart)
+		internal override void CompleteWithChart(TradingChart tradingChart)
 		{
-			base.AttachToChart(tradingChart);
+			base.CompleteWithChart(tradingChart);
 
-			axisX = chart.axisX;
+			axisX = OwnerChart.xAxisMain;
 
 			CreateSeries();
 		}
 
-		internal override void DetachFromChart()
+		internal override void OnRemove()
 		{
 			if (lineSeries != null)
 			{
-				viewXY.PointLineSeries.Remove(lineSeries);
+				OwnerView.PointLineSeries.Remove(lineSeries);
 				lineSeries.Dispose();
 			}
 			// The label is removed unconditionally, so detach assumes CreateSeries ran.
-			valueLabel.Remove();
+			valueLabel.Close();
 
-			base.DetachFromChart();
+			base.OnRemove();
 		}
 
 		internal override string GetSeriesTitle(SeriesBaseXY series)
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			return Title;
 		}
 
-		internal override int GetIndexOffset(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return indexOffset;
 		}
@@ -95,24 +95,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			int count = closeValues.Length;
 			// Reset before the source checks so a stale offset from an earlier source indicator
 			// never carries over when plain price data is used.
-			dataOffset = 0;
+			indicatorOffset = 0;
 
-			if (sourceIndicator != null)
+			if (_source != null)
 			{			
-				double[][] indValues = sourceIndicator.GetIndicatorValues();
+				double[][] indValues = _source.GetIndicatorValues();
 				// An out-of-range index falls back to the first value array and is written back,
 				// so later calls read the same array.
-				if (sourceValueIndex < 0 || sourceValueIndex + 1 > indValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > indValues.Length)
 				{
-					sourceValueIndex = 0;
+					_seriesIndex = 0;
 				}
-				closeValues = indValues[sourceValueIndex];
-				dataOffset = sourceIndicator.dataOffset;
+				closeValues = indValues[_seriesIndex];
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (sourceField != null)
+			else if (_ohlcField != null)
 			{ 
-				OhlcData[] currentData = chart.GetCurrentData();
-				switch (sourceField.Value)
+				OhlcData[] currentData = OwnerChart.GetCurrentData();
+				switch (_ohlcField.Value)
 				{
 					case OhlcField.Open: 
 						closeValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData); 
@@ -162,30 +162,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				{
 					// Each point is moved right by the output gap plus the source's own offset.
 					// Example: index 5, indexOffset 1, dataOffset 3 puts it at X 9.
-					xValues[n] = indexValues[n] + indexOffset + dataOffset;
+					xValues[n] = indexValues[n] + indexOffset + indicatorOffset;
 				}
 				lineSeries.AddPoints(xValues, indicatorValues, false);
 
 				// The label shows the newest value. An empty, non-null array would throw here.
-				valueLabel.SetYValue(indicatorValues[indicatorValues.Length - 1]);
+				valueLabel.SetValue(indicatorValues[indicatorValues.Length - 1]);
 			}
 			else
 			{
 				// MaxValue is passed when there is nothing to show in place of a real value.
-				valueLabel.SetYValue(double.MaxValue);
+				valueLabel.SetValue(double.MaxValue);
 			}
 			// Dependants recompute only after this series holds the new points, because they read
 			// it through GetIndicatorValues.
-			foreach (Indicator item in chart.Indicators)
+			foreach (Indicator item in OwnerChart.Indicators)
 			{
-				item.SourceIndicatorUpdated(this);
+				item.SignalDataChange(this);
 			}
 			NotifyValuesUpdated();
 		}
 
-		internal override void SetValueLabelType(ValueLabelType valueLabelType)
+		internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
 		{
-			valueLabel.SetLabelType(valueLabelType);
+			valueLabel.ConfigValueLabelType(valueLabelType);
 		}
 
 		[Description("Gets or sets the color of the Negative Volume Index line.")]
@@ -220,10 +220,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			indicator.InvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.lineSeries, indicator.LineWidth, (Color)e.NewValue);
-				indicator.valueLabel.SetColor((Color)e.NewValue);
+				indicator.valueLabel.SetValueLabelStyle((Color)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			indicator.InvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.lineSeries, (double)e.NewValue, indicator.LineColor);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -249,10 +249,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			indicator.InvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				indicator.lineSeries.LimitYToStackSegment = (bool)e.NewValue;
-				indicator.valueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+				indicator.valueLabel.SetHidden((bool)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}

@@ -9,10 +9,10 @@ using System.Windows.Media;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
-	public class OnBalanceVolume : SegmentIndicator, IValueLabelIndicator { 
+	public class OnBalanceVolume : SegmentIndicator { 
 		internal PointLineSeries lineSeries; 
 		internal AxisX axisX; 
-		internal ValueLabel valueLabel; 
+		internal ValueLabelLine valueLabel; 
 		internal int indexOffset; 
 		private const string ShortName = "OBV";
         
@@ -25,53 +25,53 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		private void CreateSeries()
 		{
 			// Unlike the NVI version, the width is applied only through UpdateLineAndPointStyle.
-			lineSeries = new PointLineSeries(viewXY, axisX, axisY);
+			lineSeries = new PointLineSeries(OwnerView, axisX, yAxisSeg);
 			lineSeries.Title.Text = Title;
 			lineSeries.Tag = this;
-			viewXY.PointLineSeries.Add(lineSeries);
+			OwnerView.PointLineSeries.Add(lineSeries);
 			lineSeries.LimitYToStackSegment = LimitYToStackSegment;
 
 			ChartRoutines.UpdateLineAndPointStyle(lineSeries, LineWidth, LineColor);
 
-			axisY.Title.Text = Title;
+			yAxisSeg.Title.Text = Title;
 			// Auto-formatting is switched off because AxisY_RangeChanged sets the label format
 			// itself.
-			axisY.AutoFormatLabels = false;
+			yAxisSeg.AutoFormatLabels = false;
 			// This handler must be removed in DetachFromChart, or the axis keeps the indicator
 			// alive and keeps reformatting.
-			axisY.RangeChanged += AxisY_RangeChanged;
+			yAxisSeg.RangeChanged += AxisY_RangeChanged;
 
-			valueLabel = new ValueLabel(chart, axisX, axisY);
-			valueLabel.SetColor(LineColor);
-			valueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
-			chart.valueLabels.Add(valueLabel);
+			valueLabel = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+			valueLabel.SetValueLabelStyle(LineColor);
+			valueLabel.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(valueLabel);
 
 			isCreated = true;
 		}
 
-		internal override void AttachToChart(TradingChart tradingChart)
+		internal override void CompleteWithChart(TradingChart tradingChart)
 		{
-			base.AttachToChart(tradingChart);
+			base.CompleteWithChart(tradingChart);
 
-			axisX = chart.axisX;
+			axisX = OwnerChart.xAxisMain;
 
 			CreateSeries();
 		}
 
-		internal override void DetachFromChart()
+		internal override void OnRemove()
 		{
 			// Unhooked first, while axisY is still the one hooked in CreateSeries, before the base
 			// detach.
-			axisY.RangeChanged -= AxisY_RangeChanged;
+			yAxisSeg.RangeChanged -= AxisY_RangeChanged;
 
 			if (lineSeries != null)
 			{
-				viewXY.PointLineSeries.Remove(lineSeries);
+				OwnerView.PointLineSeries.Remove(lineSeries);
 				lineSeries.Dispose();
 			}
-			valueLabel.Remove();
+			valueLabel.Close();
 
-			base.DetachFromChart();
+			base.OnRemove();
 		}
 
 		internal override string GetSeriesTitle(SeriesBaseXY series)
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			return Title;
 		}
 
-		internal override int GetIndexOffset(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return indexOffset;
 		}
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		private void AxisY_RangeChanged(object renderOptions, RangeChangedEventArgs rangeChangedEventArgs)
 		{
-			string newFormat = ChartRoutines.GetAxisLabelsFormat(rangeChangedEventArgs.Axis);
+			string newFormat = ChartRoutines.GetKMBLabelTextForAxisY(rangeChangedEventArgs.Axis);
 			if (rangeChangedEventArgs.Axis.GetLabelsFormat() != newFormat)
 			{
 				// Cancelling avoids drawing one frame with the outdated label format.
@@ -113,24 +113,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			int count = closeValues.Length;
 			// Cleared so a previous source indicator's offset does not remain when price data is
 			// used.
-			dataOffset = 0;
+			indicatorOffset = 0;
 
-			if (sourceIndicator != null)
+			if (_source != null)
 			{			
-				double[][] indValues = sourceIndicator.GetIndicatorValues();
+				double[][] indValues = _source.GetIndicatorValues();
 				// An invalid index is reset to 0 and kept, so the first array of the source is
 				// used from then on.
-				if (sourceValueIndex < 0 || sourceValueIndex + 1 > indValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > indValues.Length)
 				{
-					sourceValueIndex = 0;
+					_seriesIndex = 0;
 				}
-				closeValues = indValues[sourceValueIndex];
-				dataOffset = sourceIndicator.dataOffset;
+				closeValues = indValues[_seriesIndex];
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (sourceField != null)
+			else if (_ohlcField != null)
 			{ 
-				OhlcData[] currentData = chart.GetCurrentData();
-				switch (sourceField.Value)
+				OhlcData[] currentData = OwnerChart.GetCurrentData();
+				switch (_ohlcField.Value)
 				{
 					case OhlcField.Open: 
 						closeValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentData); 
@@ -181,29 +181,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				{
 					// X is the bar index plus both offsets. Example: index 2, indexOffset 1,
 					// dataOffset 4 gives X 7.
-					xValues[n] = indexValues[n] + indexOffset + dataOffset;
+					xValues[n] = indexValues[n] + indexOffset + indicatorOffset;
 				}
 				lineSeries.AddPoints(xValues, indicatorValues, false);
 
 				// The label tracks the last value. A non-null empty array would throw.
-				valueLabel.SetYValue(indicatorValues[indicatorValues.Length - 1]);
+				valueLabel.SetValue(indicatorValues[indicatorValues.Length - 1]);
 			}
 			else
 			{
-				valueLabel.SetYValue(double.MaxValue);
+				valueLabel.SetValue(double.MaxValue);
 			}
 			// Dependants are told only after this series is refilled, since they read its Y
 			// values.
-			foreach (Indicator item in chart.Indicators)
+			foreach (Indicator item in OwnerChart.Indicators)
 			{
-				item.SourceIndicatorUpdated(this);
+				item.SignalDataChange(this);
 			}
 			NotifyValuesUpdated();
 		}
 
-		internal override void SetValueLabelType(ValueLabelType valueLabelType)
+		internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
 		{
-			valueLabel.SetLabelType(valueLabelType);
+			valueLabel.ConfigValueLabelType(valueLabelType);
 		}
 
 		[Description("Gets or sets the color of the On-Balance Volume line.")]
@@ -238,10 +238,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			indicator.InvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.lineSeries, indicator.LineWidth, (Color)e.NewValue);
-				indicator.valueLabel.SetColor((Color)e.NewValue);
+				indicator.valueLabel.SetValueLabelStyle((Color)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			indicator.InvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.lineSeries, (double)e.NewValue, indicator.LineColor);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -267,10 +267,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				return;
 			}
-			indicator.InvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				indicator.lineSeries.LimitYToStackSegment = (bool)e.NewValue;
-				indicator.valueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+				indicator.valueLabel.SetHidden((bool)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}

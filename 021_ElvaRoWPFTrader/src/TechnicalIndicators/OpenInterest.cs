@@ -7,19 +7,18 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Trader.Routines;
-using ElvaRo.WPF.Trader.Definitions;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
     /// <summary>
     /// Represents the open interest technical indicator.
     /// </summary>
-    public class OpenInterest : SegmentIndicator, IValueLabelIndicator
+    public class OpenInterest : SegmentIndicator
     {
         AxisX axisX;
         PointLineSeries opiValueSeries;
 
-        internal OpenInterestValueLabel valueLabel;
+        internal ValueLabelLine valueLabel;
 
         const double DEFAULT_LINE_WIDTH = 2;
 
@@ -30,7 +29,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The identifier of the <see cref="Color"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty ColorProperty = DependencyProperty.Register("Color", typeof(Color), typeof(OpenInterest),
-            new PropertyMetadata(AppearanceSettings.IndicatorPale, ColorChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.IndicatorPale, ColorChanged));
 
         private static void ColorChanged(DependencyObject fastLine, DependencyPropertyChangedEventArgs e)
         {
@@ -41,12 +40,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator.opiValueSeries == null) return;
 
             // The style changes are done through Invoke, so a property may be set from any thread.
-            indicator.Invoke(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.opiValueSeries, indicator.LineWidth, (Color)e.NewValue);
                 // The value label is created in the same call as the series, so it is set whenever
                 // the series is set.
-                indicator.valueLabel.SetColor((Color)e.NewValue);
+                indicator.valueLabel.SetValueLabelStyle((Color)e.NewValue);
 
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             }
@@ -67,7 +66,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // when it runs.
             if (indicator.opiValueSeries == null) return;
 
-            indicator.Invoke(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // The series width is a float, so the boxed double is unboxed first and then
                 // narrowed.
@@ -92,10 +91,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // LimitYToStackSegment for both the series and the value label.
             if (indicator.opiValueSeries == null) return;
 
-            indicator.Invoke(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.opiValueSeries.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.valueLabel.SetLimitYToChartArea((bool)e.NewValue);
+                indicator.valueLabel.SetHidden((bool)e.NewValue);
 
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             }
@@ -113,7 +112,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public OpenInterest() : base(null, null)
         {
             Title = "Open Interest";
-            Color = AppearanceSettings.IndicatorPale;
+            Color = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         #endregion
@@ -128,7 +127,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void CreateSeries()
         {
             //add indicator series for managing open interest 
-            opiValueSeries = new PointLineSeries(stackPanel, axisX, yAxis);
+            opiValueSeries = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             opiValueSeries.Tag = this;
             opiValueSeries.Title.Text = Title;
             opiValueSeries.Highlight = ElvaRo.WPF.Charting.Highlight.None;
@@ -137,24 +136,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             opiValueSeries.LineStyle.Width = (float)LineWidth;
             opiValueSeries.LimitYToStackSegment = LimitYToStackSegment;
             
-            stackPanel.PointLineSeries.Add(opiValueSeries);
+            OwnerView.PointLineSeries.Add(opiValueSeries);
 
             //configure axisY
-            yAxis.Title.Text = Title;
-            yAxis.AutoFormatLabels = false;
+            yAxisSeg.Title.Text = Title;
+            yAxisSeg.AutoFormatLabels = false;
             // A starting range of 0 to 1000 that stays until AddValues fits the axis to real data.
-            yAxis.SetRange(0, 1000);
+            yAxisSeg.SetRange(0, 1000);
             // Unsubscribed in Free; if Update ran twice without Free, the handler would be
             // attached twice.
-            yAxis.RangeChanged += yAxis_RangeChanged;
+            yAxisSeg.RangeChanged += yAxis_RangeChanged;
 
             ChartRoutines.UpdateLineAndPointStyle(opiValueSeries, LineWidth, Color);
 
             //add value label
-            valueLabel = new OpenInterestValueLabel(chart, axisX, yAxis);
-            valueLabel.SetColor(Color);
-            valueLabel.SetLimitYToChartArea(LimitYToStackSegment);
-            chart.valueLabels.Add(valueLabel);
+            valueLabel = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            valueLabel.SetValueLabelStyle(Color);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
 
             // Must be set last, so the indicator counts as created only once the series and label
             // are in place.
@@ -163,31 +162,31 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         //clean up
-        internal override void Free()
+        internal override void OnRemove()
         {
             // Detaches the handler before the axis is freed by the base class.
-            yAxis.RangeChanged -= yAxis_RangeChanged;
+            yAxisSeg.RangeChanged -= yAxis_RangeChanged;
 
-            stackPanel.PointLineSeries.Remove(opiValueSeries);
+            OwnerView.PointLineSeries.Remove(opiValueSeries);
             opiValueSeries.Dispose();
 
-            valueLabel.Free();
+            valueLabel.Close();
 
-            base.Free();
+            base.OnRemove();
         }
 
-        internal override void Update(TradingChart mainChart)
+        internal override void CompleteWithChart(TradingChart mainChart)
         {
-            base.Update(mainChart);
+            base.CompleteWithChart(mainChart);
 
             // axisX must be taken from the chart before CreateSeries, which passes it to the
             // series and the value label.
-            axisX = chart.axisX;
+            axisX = OwnerChart.xAxisMain;
             CreateSeries();
         }
 
 
-        internal override string GetIndicatorString(SeriesBaseXY baseValueSeries)
+        internal override string GetSeriesTitle(SeriesBaseXY baseValueSeries)
         {
             return Title;
         }
@@ -253,7 +252,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // Recomputes the default number format from the new range on every range change,
             // because AutoFormatLabels is turned off when the axis is set up.
-            string labelsFormat = ChartRoutines.GetAxisYDefaultNumberFormat(e.Axis);
+            string labelsFormat = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
 
             if (e.Axis.GetLabelsFormat() != labelsFormat)
             {
@@ -279,21 +278,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             opiValueSeries.LineStyle.Width = newWidth;
             // Takes the last element as the current value; an empty opiValues array throws here.
-            valueLabel.UpdateLabel(opiValues[opiValues.Length - 1]);
+            valueLabel.SetValue(opiValues[opiValues.Length - 1]);
             
             // Other indicators may mark entry values based on this series, so they are refreshed
             // after the points change.
-            foreach (Indicator indicator in chart.Indicators)
-                indicator.RefreshEntryValueMark(this);
+            foreach (Indicator indicator in OwnerChart.Indicators)
+                indicator.SignalDataChange(this);
 
             bool changed;
             // Fits the Y axis to the new points; the changed result is not used.
-            yAxis.Fit(0, out changed, false, false);
+            yAxisSeg.Fit(0, out changed, false, false);
         }
 
-        internal override void SetValueLabelType(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            valueLabel.SetValueType(type);
+            valueLabel.ConfigValueLabelType(type);
         }
 
         #endregion

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// vertical bars from a zero line, with markers for the latest values. Its input is one OHLC
     /// field or one output of another indicator's segment.
     /// </summary>
-    public class PercentagePriceOscillator : SegmentIndicator, IHistoLine
+    public class PercentagePriceOscillator : SegmentIndicator, ILineSettings
     {
         private const int defaultSignalPeriodCount = 9;
         private const int defaultShortPeriodCount = 12;
@@ -35,15 +35,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal int histogramXShift = 0;
         internal VerticalBarsStat histogramVerticalBarsStat;
-        internal LineCollectionWSV lineCollectionWSV;
+        internal ambjx lineCollectionWSV;
         private AxisX axisX;
         private PointLineSeries ppoLine;
         private PointLineSeries signalLine;
         private LineCollection lineCollection;
         internal ConstantLine constantLine;
         private BarSeries barSeries;
-        internal SegmentLinePatternIndicatorMarker ppoMarker;
-        internal SegmentLinePatternIndicatorMarker signalMarker;
+        internal ValueLabelLine ppoMarker;
+        internal ValueLabelLine signalMarker;
         private const string defaultTitle = "PPO";
         private const string defaultSignalTitle = "Signal";
         private const string defaultHistogramTitle = "Histogram PPO - Signal";
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // The change runs inside a chart update so that the title and the appearance
                     // refresh are applied together.
-                    indicator.RunInChartUpdate(del);
+                    indicator.Begin_InternalChange(del);
                 }
             }));
 
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 };
                 if (indicator.ppoLine != null && indicator.signalLine != null && indicator.constantLine != null && indicator.lineCollection != null)
                 {
-                    indicator.RunInChartUpdate(del);
+                    indicator.Begin_InternalChange(del);
                 }
             }));
 
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 };
                 if (indicator.ppoLine != null && indicator.signalLine != null && indicator.constantLine != null && indicator.lineCollection != null)
                 {
-                    indicator.RunInChartUpdate(del);
+                    indicator.Begin_InternalChange(del);
                 }
             }));
 
@@ -158,12 +158,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     ChartRoutines.UpdateLineAndPointStyle(indicator.ppoLine, indicator.LineWidth, (Color)e.NewValue);
                     // The marker follows the PPO line colour so that the latest-value label
                     // matches its line.
-                    indicator.ppoMarker.SetColor((Color)e.NewValue);
+                    indicator.ppoMarker.SetValueLabelStyle((Color)e.NewValue);
                     indicator.Update(IndicatorUpdateFlags.Appearance);
                 };
                 if (indicator.ppoLine != null && indicator.signalLine != null && indicator.constantLine != null && indicator.lineCollection != null)
                 {
-                    indicator.RunInChartUpdate(del);
+                    indicator.Begin_InternalChange(del);
                 }
             }));
 
@@ -175,12 +175,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     ChartRoutines.UpdateLineAndPointStyle(indicator.signalLine, indicator.LineWidth, (Color)e.NewValue);
                     // The marker follows the signal line colour for the same reason.
-                    indicator.signalMarker.SetColor((Color)e.NewValue);
+                    indicator.signalMarker.SetValueLabelStyle((Color)e.NewValue);
                     indicator.Update(IndicatorUpdateFlags.Appearance);
                 };
                 if (indicator.ppoLine != null && indicator.signalLine != null && indicator.constantLine != null && indicator.lineCollection != null)
                 {
-                    indicator.RunInChartUpdate(del);
+                    indicator.Begin_InternalChange(del);
                 }
             }));
 
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 };
                 if (indicator.ppoLine != null && indicator.signalLine != null && indicator.constantLine != null && indicator.lineCollection != null)
                 {
-                    indicator.RunInChartUpdate(del);
+                    indicator.Begin_InternalChange(del);
                 }
             }));
 
@@ -211,13 +211,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // get the same value below, so nothing drawn by this indicator differs in
                     // clipping.
                     indicator.ppoLine.LimitYToStackSegment = indicator.signalLine.LimitYToStackSegment = indicator.constantLine.LimitYToStackSegment = indicator.lineCollection.LimitYToStackSegment = (bool)e.NewValue;
-                    indicator.ppoMarker.SetLimitYToStackSegment((bool)e.NewValue);
-                    indicator.signalMarker.SetLimitYToStackSegment((bool)e.NewValue);
+                    indicator.ppoMarker.SetHidden((bool)e.NewValue);
+                    indicator.signalMarker.SetHidden((bool)e.NewValue);
                     indicator.Update(IndicatorUpdateFlags.Appearance);
                 };
                 if (indicator.ppoLine != null && indicator.signalLine != null && indicator.constantLine != null && indicator.lineCollection != null)
                 {
-                    indicator.RunInChartUpdate(del);
+                    indicator.Begin_InternalChange(del);
                 }
             }));
 
@@ -240,13 +240,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Connect Indicator-object to Chart-object
         /// </summary>
-        internal override void Connect(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.Connect(chart);
+            base.CompleteWithChart(chart);
 
             // `axisX` must be set before `InitializeObjects`, because every series and marker is
             // created on this axis.
-            axisX = tradingChart.axisX;
+            axisX = OwnerChart.xAxisMain;
 
             // The graphic objects are created only once the chart is connected, because they need
             // its chart and y axis.
@@ -259,39 +259,39 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void InitializeObjects()
         {
             // create new line series for PPO
-            ppoLine = new PointLineSeries(chart, axisX, axisValueY);
+            ppoLine = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             ppoLine.Tag = this;
             ppoLine.Title.Text = Title;
             ppoLine.AllowUserInteraction = false;
-            chart.PointLineSeries.Add(ppoLine);
+            OwnerView.PointLineSeries.Add(ppoLine);
 
             // create new line series signal
-            signalLine = new PointLineSeries(chart, axisX, axisValueY);
+            signalLine = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             signalLine.Tag = this;
             signalLine.Title.Text = SignalTitle;
             signalLine.AllowUserInteraction = false;
-            chart.PointLineSeries.Add(signalLine);
+            OwnerView.PointLineSeries.Add(signalLine);
 
             // create new lines
-            lineCollection = new LineCollection(chart, axisX, axisValueY);
+            lineCollection = new LineCollection(OwnerView, axisX, yAxisSeg);
             lineCollection.Tag = this;
             lineCollection.Title.Text = Title;
             lineCollection.AllowUserInteraction = false;
             // The histogram is drawn behind the PPO and signal lines.
             lineCollection.Behind = true;
             lineCollection.LineStyle.Color = HistogramColor;
-            chart.LineCollections.Add(lineCollection);
+            OwnerView.LineCollections.Add(lineCollection);
 
             // create bar series
-            barSeries = new BarSeries(chart, axisX, axisValueY);
+            barSeries = new BarSeries(OwnerView, axisX, yAxisSeg);
             barSeries.Fill.Style = RectFillStyle.ColorOnly;
             barSeries.Fill.GradientFill = GradientFill.Solid;
             barSeries.Fill.Color = HistogramColor;
             barSeries.AllowUserInteraction = false;
-            chart.BarSeries.Add(barSeries);
+            OwnerView.BarSeries.Add(barSeries);
 
             // create a constant line 
-            constantLine = new ConstantLine(chart, axisX, axisValueY);
+            constantLine = new ConstantLine(OwnerView, axisX, yAxisSeg);
             constantLine.LineStyle.Width = 2;
             constantLine.LineStyle.Color = Definitions.AppearanceSettings.BasicLine;
             constantLine.AllowUserInteraction = false;
@@ -299,9 +299,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             constantLine.Value = 0.0;
             constantLine.ShowInLegendBox = false;
             constantLine.Title.Text = "0";
-            chart.ConstantLines.Add(constantLine);
+            OwnerView.ConstantLines.Add(constantLine);
 
-            axisValueY.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
 
             // Line style is applied after the series are created, because these calls change
             // existing series.
@@ -310,15 +310,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             ppoLine.LimitYToStackSegment = signalLine.LimitYToStackSegment = constantLine.LimitYToStackSegment = lineCollection.LimitYToStackSegment = LimitYToStackSegment;
 
-            ppoMarker = new SegmentLinePatternIndicatorMarker(tradingChart, axisX, axisValueY);
-            ppoMarker.SetColor(PPOLineColor);
-            ppoMarker.SetLimitYToStackSegment(LimitYToStackSegment);
-            tradingChart.indicatorMarkers.Add(ppoMarker);
+            ppoMarker = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            ppoMarker.SetValueLabelStyle(PPOLineColor);
+            ppoMarker.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(ppoMarker);
 
-            signalMarker = new SegmentLinePatternIndicatorMarker(tradingChart, axisX, axisValueY);
-            signalMarker.SetColor(SignalLineColor);
-            signalMarker.SetLimitYToStackSegment(LimitYToStackSegment);
-            tradingChart.indicatorMarkers.Add(signalMarker);
+            signalMarker = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            signalMarker.SetValueLabelStyle(SignalLineColor);
+            signalMarker.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(signalMarker);
 
             // Setting this flag last means it is raised only after every series and marker has
             // been added.
@@ -328,29 +328,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Disconnect Indicator-object from Chart
         /// </summary>
-        internal override void Disconnect()
+        internal override void OnRemove()
         {
             // remove objects
-            chart.PointLineSeries.Remove(ppoLine);
+            OwnerView.PointLineSeries.Remove(ppoLine);
             ppoLine.Dispose();
 
-            chart.PointLineSeries.Remove(signalLine);
+            OwnerView.PointLineSeries.Remove(signalLine);
             signalLine.Dispose();
 
-            chart.LineCollections.Remove(lineCollection);
+            OwnerView.LineCollections.Remove(lineCollection);
             lineCollection.Dispose();
 
-            chart.BarSeries.Remove(barSeries);
+            OwnerView.BarSeries.Remove(barSeries);
             barSeries.Dispose();
 
-            chart.ConstantLines.Remove(constantLine);
+            OwnerView.ConstantLines.Remove(constantLine);
             constantLine.Dispose();
 
-            ppoMarker.Dispose();
-            signalMarker.Dispose();
+            ppoMarker.Close();
+            signalMarker.Close();
 
             // The base class is disconnected last, after this indicator's own objects are gone.
-            base.Disconnect();
+            base.OnRemove();
         }
 
         /// <summary>
@@ -373,26 +373,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // This is reset on every calculation, so the extra x offset applies only while another
             // indicator's segment is the source. Price-field input leaves it at 0.
-            sourceTypeInOperation = 0;
-            if (segment != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                double[][] OhlcSegmentGetIndicatorValues = segment.GetIndicatorValues();
+                double[][] OhlcSegmentGetIndicatorValues = _source.GetIndicatorValues();
                 // An out-of-range source index is reset to 0, and the reset persists. After the
                 // source segment's output count shrinks, the first output series is used.
-                if (inputSegmentIndex < 0 || inputSegmentIndex + 1 > OhlcSegmentGetIndicatorValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > OhlcSegmentGetIndicatorValues.Length)
                 {
-                    inputSegmentIndex = 0;
+                    _seriesIndex = 0;
                 }
-                inData = OhlcSegmentGetIndicatorValues[inputSegmentIndex];
+                inData = OhlcSegmentGetIndicatorValues[_seriesIndex];
                 // The source segment's own offset is taken over, so a chained indicator is shifted
                 // as far as its source is.
-                sourceTypeInOperation = segment.sourceTypeInOperation;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
-            if (inputOhlcField.HasValue)
+            if (_ohlcField.HasValue)
             {
-                OhlcData[] data = tradingChart.GetCurrentData();
-                switch (inputOhlcField)
+                OhlcData[] data = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         inData = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // `sourceTypeInOperation`. This aligns the first output with the input sample
                     // it belongs to. Only the first `outputPPO.Length` entries of `inputXArray`
                     // are read, so it must be at least that long.
-                    fullWidthInputX[i] = inputXArray[i] + xShift + sourceTypeInOperation;
+                    fullWidthInputX[i] = inputXArray[i] + xShift + indicatorOffset;
                 }
                 ppoLine.AddPoints(fullWidthInputX, outputPPO, false);
 
@@ -498,18 +498,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 histogramVerticalBarsStat.LastX = histogramInputXArray[histogramWidth - 1];
                 histogramVerticalBarsStat.Count = histogramWidth;
                 List<PointDouble2D> positions = new List<PointDouble2D>();
-                lineCollectionWSV = new LineCollectionWSV();
-                lineCollectionWSV.positions = histogramInputXArray;
-                lineCollectionWSV.values = outputHistogram;
+                lineCollectionWSV = new ambjx();
+                lineCollectionWSV.bbiil = histogramInputXArray;
+                lineCollectionWSV.bbiim = outputHistogram;
                 // Every entry refers to the same `LineCollection`. The array length matches
                 // `positions` and `values`, so consumers can index all three in parallel.
-                lineCollectionWSV.lineCollections = new LineCollection[histogramWidth];
+                lineCollectionWSV.bbiin = new LineCollection[histogramWidth];
                 for (int i = 0; i < histogramWidth; i++)
                 {
                     double posY = outputHistogram[i];
                     PointDouble2D pos = new PointDouble2D(histogramInputXArray[i], posY);
                     positions.Add(pos);
-                    lineCollectionWSV.lineCollections[i] = lineCollection;
+                    lineCollectionWSV.bbiin[i] = lineCollection;
                 }
 
                 // The bars are vertical segments from y = 0 up or down to each histogram value.
@@ -519,43 +519,43 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 lineCollection.LineStyle.Width = lineWidth;
                 // The markers show the newest value of each line, taken from the last array
                 // element.
-                ppoMarker.UpdateValue(outputPPO[outputPPO.Length - 1]);
-                signalMarker.UpdateValue(outputSignal[outputSignal.Length - 1]);
+                ppoMarker.SetValue(outputPPO[outputPPO.Length - 1]);
+                signalMarker.SetValue(outputSignal[outputSignal.Length - 1]);
             }
             else
             {
                 // `Double.MaxValue` is passed in place of a value when any of the outputs is
                 // missing.
-                ppoMarker.UpdateValue(Double.MaxValue);
-                signalMarker.UpdateValue(Double.MaxValue);
+                ppoMarker.SetValue(Double.MaxValue);
+                signalMarker.SetValue(Double.MaxValue);
             }
 
             // Every indicator in the chart is told that this one changed, so views that depend on
             // its output are rebuilt.
             Update(IndicatorUpdateFlags.Appearance);
-            foreach (ElvaRo.WPF.Trader.TechnicalIndicators.Indicator indicator in tradingChart.Indicators)
+            foreach (ElvaRo.WPF.Trader.TechnicalIndicators.Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.ResetIndicatorView(this);
+                indicator.SignalDataChange(this);
             }
             bool yAxisInversed = false;
             // The y axis is refitted after new values are plotted so the redrawn data is fitted
             // into view.
-            axisValueY.Fit(0, out yAxisInversed, false, false);
+            yAxisSeg.Fit(0, out yAxisInversed, false, false);
         }
 
         /// <summary>
         /// Implements interface
         /// </summary>
-        internal override void UpdateLabelType(ValueLabelType newType)
+        internal override void SetValueLabelStyle(ValueLabelType newType)
         {
-            ppoMarker.UpdateLabelType(newType);
-            signalMarker.UpdateLabelType(newType);
+            ppoMarker.ConfigValueLabelType(newType);
+            signalMarker.ConfigValueLabelType(newType);
         }
 
         /// <summary>
         /// Change Width of lines
         /// </summary>
-        void IHistoLine.SetLineWidth(float width)
+        void ILineSettings.SetWidth(float width)
         {
             // The width is rounded up to a whole value, for example 1.2 becomes 2, so a fractional
             // width never draws thinner than requested.
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             lineCollection.LineStyle.Width = roundedWidth;
         }
 
-        float IHistoLine.GetBarMaxBodyWidth()
+        float ILineSettings.GetWidth()
         {
             // This gives the average pixel spacing between neighbouring histogram bars, clamped to
             // 1..10. For example, if the first bar is at 100 px, the last at 400 px and there are
@@ -575,19 +575,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return barWidth;
         }
 
-        void IHistoLine.UpdateHistogramColors(Color color, string titleName)
+        void ILineSettings.SetColor(Color color, string titleName)
         {
             barSeries.Fill.Color = color;
             barSeries.Title.Text = titleName;
         }
 
-        bool IHistoLine.IsDataAvailableForHistogram()
+        bool ILineSettings.IsVisible()
         {
             // This always returns true, whether or not values have been calculated.
             return true;
         }
 
-        LineCollectionWSV IHistoLine.GetLineCollectionWSV()
+        ambjx ILineSettings.GetOwner()
         {
             // This is null until `UpdateGraphicsWithValues` has run with complete outputs.
             return lineCollectionWSV;
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Get x-axis shift of indicator values
         /// </summary>
         /// <param name="series"></param>
-        internal override int GetShiftOfSeriesPoints(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             // Each series reports its own shift, because the three outputs start at different
             // samples.
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Get legend box text shown in legend box
         /// </summary>
         /// <param name="series"></param>
-        internal override string GetLegendBoxTextOfSeriesPoints(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             if (series == lineCollection)
             {

@@ -2,7 +2,6 @@ using System;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 using System.ComponentModel;
 using System.Windows;
@@ -22,7 +21,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal PointLineSeries _pointLineSeries;
         internal AxisX _axisX;
-        internal StackSegment _indicatorSegment;
+        internal ValueLabelLine _indicatorSegment;
         internal int _indicatorsStartIndex;
         private const string PVI = "PVI";
 
@@ -33,57 +32,57 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             : base(null, null)
         {
             Title = PVI;
-            LineColor = AppearanceSettings.UpperLine;
+            LineColor = Definitions.AppearanceSettings.UpperLine;
         }
 
         private void InternalDraw()
         {
-            _pointLineSeries = new PointLineSeries(_chartX, _axisX, _axisY)
+            _pointLineSeries = new PointLineSeries(OwnerView, _axisX, yAxisSeg)
             {
                 LineStyle = { Width = LineWidth },
                 Title = { Text = Title },
                 Tag = this
             };
-            _chartX.PointLineSeries.Add(_pointLineSeries);
+            OwnerView.PointLineSeries.Add(_pointLineSeries);
             _pointLineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth, LineColor);
             
             // No Y range is set here, unlike the performance index, so the axis keeps whatever
             // range it already has.
-            _axisY.Title.Text = Title;
-            _indicatorSegment = new StackSegment(_trader, _axisX, _axisY);
-            _indicatorSegment.UpdateSegmentColors(LineColor);
-            _indicatorSegment.SetSegmentYToStackSegment(LimitYToStackSegment);
-            _trader._segments.Add(_indicatorSegment);
+            yAxisSeg.Title.Text = Title;
+            _indicatorSegment = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
+            _indicatorSegment.SetValueLabelStyle(LineColor);
+            _indicatorSegment.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_indicatorSegment);
             _drawn = true;
         }
 
-        internal override void Draw(TradingChart concreteTrader)
+        internal override void CompleteWithChart(TradingChart concreteTrader)
         {
-            base.Draw(concreteTrader);
-            _axisX = _trader._axisX;
+            base.CompleteWithChart(concreteTrader);
+            _axisX = OwnerChart.xAxisMain;
             InternalDraw();
         }
 
-        internal override void RemoveFromChart()
+        internal override void OnRemove()
         {
             // The null check lets the indicator be removed even if it was never drawn; the segment
             // is still destroyed unconditionally.
             if (_pointLineSeries != null)
             {
-                _chartX.PointLineSeries.Remove(_pointLineSeries);
+                OwnerView.PointLineSeries.Remove(_pointLineSeries);
                 _pointLineSeries.Dispose();
             }
-            _indicatorSegment.DestroySegment();
-            base.RemoveFromChart();
+            _indicatorSegment.Close();
+            base.OnRemove();
         }
 
-        internal override string GetIndicatorName(SeriesBaseXY concreteSeries)
+        internal override string GetSeriesTitle(SeriesBaseXY concreteSeries)
         {
             return Title;
         }
 
-        internal override int GetIndicatorStartIndex(SeriesBaseXY concreteSeries = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY concreteSeries = null)
         {
             return _indicatorsStartIndex;
         }
@@ -103,28 +102,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal double[] PositiveVolumeIndex_Calculate(double[] concreteData, double[] concreteVolumeData)
         {
             var length = concreteData.Length;
-            _inputOffset = 0;
-            if (_indicatorLink != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                var sourceValues = _indicatorLink.GetIndicatorValues();
+                var sourceValues = _source.GetIndicatorValues();
 
                 // A link index outside the linked indicator's output falls back to its first value
                 // array, so the lookup cannot run past its end.
-                if (_linkSourceIndex < 0 || _linkSourceIndex + 1 > sourceValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > sourceValues.Length)
                 {
-                    _linkSourceIndex = 0;
+                    _seriesIndex = 0;
                 }
 
-                concreteData = sourceValues[_linkSourceIndex];
+                concreteData = sourceValues[_seriesIndex];
                 // The linked indicator's own offset is inherited so this line stays aligned with
                 // the bars that indicator was computed from.
-                _inputOffset = _indicatorLink._inputOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
             {
                 if (_valueField.HasValue)
                 {
-                    var ohlcData = _trader.GetCurrentData();
+                    var ohlcData = OwnerChart.GetCurrentData();
                     // An OhlcField not listed here leaves the passed price data in use.
                     switch (_valueField.Value)
                     {
@@ -179,28 +178,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Each X value is shifted by the skipped leading bars and the inherited link
                     // offset, e.g. x 4 with start index 1 and offset 0 is drawn at bar 5.
-                    newYData[i] = xData[i] + _indicatorsStartIndex + _inputOffset;
+                    newYData[i] = xData[i] + _indicatorsStartIndex + indicatorOffset;
                 }
                 _pointLineSeries.AddPoints(newYData, yData, false);
                 // The label shows the newest value; an empty yData would fail here on index -1.
-                _indicatorSegment.UpdateLabelValue(yData[yData.Length - 1]);
+                _indicatorSegment.SetValue(yData[yData.Length - 1]);
             }
             else
             {
-                _indicatorSegment.UpdateLabelValue(double.MaxValue);
+                _indicatorSegment.SetValue(double.MaxValue);
             }
             // Indicators linked to this one read its series values, so they are refreshed only
             // after the new points are added.
-            foreach (var item in _trader.Indicators)
+            foreach (var item in OwnerChart.Indicators)
             {
-                item.RefreshLinkedIndicators(this);
+                item.SignalDataChange(this);
             }
             RefreshIndicatorDataRange();
         }
 
-        internal override void RefreshSegmentLabelValues(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            _indicatorSegment.SetSegmentValueLabelType(type);
+            _indicatorSegment.ConfigValueLabelType(type);
         }
 
         /// <summary>
@@ -216,7 +215,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Dependency Property.
         /// </summary>
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
-          "LineColor", typeof(Color), typeof(PositiveVolumeIndex), new PropertyMetadata(AppearanceSettings.UpperLine,
+          "LineColor", typeof(Color), typeof(PositiveVolumeIndex), new PropertyMetadata(Definitions.AppearanceSettings.UpperLine,
             new PropertyChangedCallback(OnLineColorPropertyChange)));
 
         /// <summary>
@@ -230,10 +229,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            concreteIndicator.SafeChartAction(() =>
+            concreteIndicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(concreteIndicator._pointLineSeries, concreteIndicator.LineWidth, (Color)e.NewValue);
-                concreteIndicator._indicatorSegment.UpdateSegmentColors((Color)e.NewValue);
+                concreteIndicator._indicatorSegment.SetValueLabelStyle((Color)e.NewValue);
                 concreteIndicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -262,7 +261,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            concreteIndicator.SafeChartAction(() =>
+            concreteIndicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(concreteIndicator._pointLineSeries, (double)e.NewValue, concreteIndicator.LineColor);
                 concreteIndicator.Update(IndicatorUpdateFlags.Appearance);
@@ -294,10 +293,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
             // The series and the segment both carry the clipping flag and are kept in step.
-            concreteIndicator.SafeChartAction(() =>
+            concreteIndicator.Begin_InternalChange(() =>
             {
                 concreteIndicator._pointLineSeries.LimitYToStackSegment = (bool)e.NewValue;
-                concreteIndicator._indicatorSegment.SetSegmentYToStackSegment((bool)e.NewValue);
+                concreteIndicator._indicatorSegment.SetHidden((bool)e.NewValue);
                 concreteIndicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Segment indicator that plots the Pretty Good Oscillator as one line with a value marker on
     /// its own Y axis. The chart objects exist only between Initialize and UnInitialize.
     /// </summary>
-    public class PrettyGoodOscillator : SegmentIndicator, IValueMarker
+    public class PrettyGoodOscillator : SegmentIndicator
     {
         public static readonly DependencyProperty PeriodCountMAProperty = DependencyProperty.Register(
             "PeriodCountMA", typeof(int), typeof(PrettyGoodOscillator),
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal PointLineSeries m_pglsPGO;
         internal AxisX m_axX;
-        internal IndicatorMarkerValue m_mrkValue;
+        internal ValueLabelLine m_mrkValue;
 
         /// <summary>
         /// Number of leading bars the calculation drops, e.g. 100 closes giving 87 results gives
@@ -127,54 +127,54 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void AfterConstructor()
         {
-            m_pglsPGO = new PointLineSeries(m_axY, m_axX, m_genericAxisY);
+            m_pglsPGO = new PointLineSeries(OwnerView, m_axX, yAxisSeg);
             m_pglsPGO.LineStyle.Width = LineWidth;
             m_pglsPGO.Title.Text = Title;
             m_pglsPGO.Tag = this;
-            m_axY.PointLineSeries.Add(m_pglsPGO);
+            OwnerView.PointLineSeries.Add(m_pglsPGO);
             m_pglsPGO.LimitYToStackSegment = LimitYToStackSegment;
 
             ChartRoutines.UpdateLineAndPointStyle(m_pglsPGO, LineWidth, LineColor);
             // The oscillator's Y axis starts at a fixed 0 to 100 range rather than one fitted to
             // the data.
-            m_genericAxisY.SetRange(0, 100);
-            m_genericAxisY.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
-            m_mrkValue = new IndicatorMarkerValue(m_ctrChart, m_axX, m_genericAxisY);
-            m_mrkValue.UpdateMarkerStyle(LineColor);
-            m_mrkValue.UpdateLimitMarkerToSegment(LimitYToStackSegment);
+            m_mrkValue = new ValueLabelLine(OwnerChart, m_axX, yAxisSeg);
+            m_mrkValue.SetValueLabelStyle(LineColor);
+            m_mrkValue.SetHidden(LimitYToStackSegment);
             // Registering the marker with the chart lets the chart restyle it along with the other
             // indicator value markers.
-            m_ctrChart.lstIndValueMarkers.Add(m_mrkValue);
+            OwnerChart.volumeGridLines.Add(m_mrkValue);
 
             m_blnIsInitializing = true;
         }
 
-        internal override void Initialize(TradingChart ctrChart)
+        internal override void CompleteWithChart(TradingChart ctrChart)
         {
             // Base initialization has to come first; it sets m_ctrChart, which the next line
             // reads.
-            base.Initialize(ctrChart);
-            m_axX = m_ctrChart.m_axX;
+            base.CompleteWithChart(ctrChart);
+            m_axX = OwnerChart.xAxisMain;
             AfterConstructor();
         }
 
-        internal override void UnInitialize()
+        internal override void OnRemove()
         {
             // Removes the series from the axis before disposing it, so the axis never holds a
             // disposed series.
-            m_axY.PointLineSeries.Remove(m_pglsPGO);
+            OwnerView.PointLineSeries.Remove(m_pglsPGO);
             m_pglsPGO.Dispose();
-            m_mrkValue.Dispose();
-            base.UnInitialize();
+            m_mrkValue.Close();
+            base.OnRemove();
         }
 
-        internal override String GetValueMarkerLabel(SeriesBaseXY seriesBaseXY)
+        internal override String GetSeriesTitle(SeriesBaseXY seriesBaseXY)
         {
             return Title;
         }
 
-        internal override int GetValueMarkerBarOffset(SeriesBaseXY seriesBaseXY = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY seriesBaseXY = null)
         {
             return m_iBarOffset;
         }
@@ -197,24 +197,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // substituted input. A shorter source indicator output is made up for by
             // m_iValueOffset instead.
             Int32 iDLength = dValues_.Length;
-            m_iValueOffset = 0;
+            indicatorOffset = 0;
 
-            if (m_indSourceIndicator != null)
+            if (_source != null)
             {
-                Double[][] dSource_ = m_indSourceIndicator.GetIndicatorValues();
+                Double[][] dSource_ = _source.GetIndicatorValues();
                 // An out-of-range source index falls back to the source's first output series, and
                 // the field is overwritten so the fallback sticks.
-                if (m_iSourceIndex < 0 || (m_iSourceIndex + 1) > dSource_.Length)
-                    m_iSourceIndex = 0;
-                dValues_ = dSource_[m_iSourceIndex];
+                if (_seriesIndex < 0 || (_seriesIndex + 1) > dSource_.Length)
+                    _seriesIndex = 0;
+                dValues_ = dSource_[_seriesIndex];
                 // Inherits the source indicator's own shift so the values stay aligned with the
                 // bars they came from.
-                m_iValueOffset = m_indSourceIndicator.m_iValueOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (m_ohlMemberSource != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] oData_ = m_ctrChart.GetCurrentData();
-                switch (m_ohlMemberSource)
+                OhlcData[] oData_ = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: dValues_ = OhlcDataRoutines.GetOpenValuesFromOhlcData(oData_); break;
                     case OhlcField.High: dValues_ = OhlcDataRoutines.GetHighValuesFromOhlcData(oData_); break;
@@ -257,30 +257,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Shifts each point right by the dropped warm-up bars plus the source's
                     // offset. Example: X 0 with bar offset 13 and value offset 0 plots at bar 13.
-                    dXValues_[i] = XValues[i] + m_iBarOffset + m_iValueOffset;
+                    dXValues_[i] = XValues[i] + m_iBarOffset + indicatorOffset;
                 }
                 m_pglsPGO.AddPoints(dXValues_, YValues, false);
-                m_mrkValue.UpdateMarkerPosition(YValues[YValues.Length - 1]);
+                m_mrkValue.SetValue(YValues[YValues.Length - 1]);
             }
             else
             {
                 // With no data, the marker is moved to Double.MaxValue instead of to a real value.
-                m_mrkValue.UpdateMarkerPosition(Double.MaxValue);
+                m_mrkValue.SetValue(Double.MaxValue);
             }
 
             // Lets every chart indicator replot if it takes this one as its source. This must come
             // after the new points are added so they read the current values.
-            foreach (Indicator indInd_ in m_ctrChart.Indicators)
+            foreach (Indicator indInd_ in OwnerChart.Indicators)
             {
-                indInd_.PlotIndicator(this);
+                indInd_.SignalDataChange(this);
             }
 
             FireChanging();
         }
 
-        internal override void UpdateIndicatorValueLabelStyle(ValueLabelType ltLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType ltLabelType)
         {
-            m_mrkValue.UpdateMarkerLabelStyle(ltLabelType);
+            m_mrkValue.ConfigValueLabelType(ltLabelType);
         }
 
         private static void PeriodCountMAPropertyChanged(DependencyObject depObject, DependencyPropertyChangedEventArgs e)
@@ -329,12 +329,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             // Style changes are marshalled to the dispatcher because the callback may fire from a
             // thread other than the chart's.
-            indInd_.PerformOnDispatcher(() =>
+            indInd_.Begin_InternalChange(() =>
             {
                 // Uses the new colour from the event args together with the current width, so
                 // width and colour stay consistent.
                 ChartRoutines.UpdateLineAndPointStyle(indInd_.m_pglsPGO, indInd_.LineWidth, (Color)e.NewValue);
-                indInd_.m_mrkValue.UpdateMarkerStyle((Color)e.NewValue);
+                indInd_.m_mrkValue.SetValueLabelStyle((Color)e.NewValue);
                 indInd_.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             PrettyGoodOscillator indInd_ = (PrettyGoodOscillator)depObject;
             if (indInd_.m_pglsPGO == null)
                 return;
-            indInd_.PerformOnDispatcher(() =>
+            indInd_.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indInd_.m_pglsPGO, (Double)e.NewValue, indInd_.LineColor);
                 indInd_.Update(IndicatorUpdateFlags.Appearance);
@@ -356,11 +356,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             PrettyGoodOscillator indInd_ = (PrettyGoodOscillator)depObject;
             if (indInd_.m_pglsPGO == null)
                 return;
-            indInd_.PerformOnDispatcher(() =>
+            indInd_.Begin_InternalChange(() =>
             {
                 // The series and its value marker are kept in step, so both clip or both do not.
                 indInd_.m_pglsPGO.LimitYToStackSegment = (Boolean)e.NewValue;
-                indInd_.m_mrkValue.UpdateLimitMarkerToSegment((Boolean)e.NewValue);
+                indInd_.m_mrkValue.SetHidden((Boolean)e.NewValue);
                 indInd_.Update(IndicatorUpdateFlags.Appearance);
             });
         }

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Segment indicator that plots Price Volume Trend as one line with a value marker. Its Y axis
     /// has no fixed range, and the label format follows the magnitude of the range.
     /// </summary>
-    public class PriceVolumeTrend : SegmentIndicator, IValueMarker
+    public class PriceVolumeTrend : SegmentIndicator
     {
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
             "LineColor", typeof(Color), typeof(PriceVolumeTrend),
@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal PointLineSeries m_pglsPVT;
         internal AxisX m_axX;
-        internal IndicatorMarkerValue m_mrkValue;
+        internal ValueLabelLine m_mrkValue;
 
         /// <summary>
         /// Leading bars the calculation drops. Plotted X values are shifted by this to align
@@ -69,56 +69,56 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void AfterConstructor()
         {           
-            m_pglsPVT = new PointLineSeries(m_axY, m_axX, m_genericAxisY);
+            m_pglsPVT = new PointLineSeries(OwnerView, m_axX, yAxisSeg);
             m_pglsPVT.LineStyle.Width = LineWidth;
             m_pglsPVT.Title.Text = Title;
             m_pglsPVT.Tag = this;
-            m_axY.PointLineSeries.Add(m_pglsPVT);
+            OwnerView.PointLineSeries.Add(m_pglsPVT);
             m_pglsPVT.LimitYToStackSegment = LimitYToStackSegment;
 
             ChartRoutines.UpdateLineAndPointStyle(m_pglsPVT, LineWidth, LineColor);
-            m_genericAxisY.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
             // Automatic label formatting is turned off because the RangeChanged handler sets the
             // number format itself.
-            m_genericAxisY.AutoFormatLabels = false;
+            yAxisSeg.AutoFormatLabels = false;
             // Subscribed here and unsubscribed first thing in UnInitialize, so the handler never
             // runs on a torn-down indicator.
-            m_genericAxisY.RangeChanged += m_genericAxisY_RangeChanged;
+            yAxisSeg.RangeChanged += m_genericAxisY_RangeChanged;
 
-            m_mrkValue = new IndicatorMarkerValue(m_ctrChart, m_axX, m_genericAxisY);
-            m_mrkValue.UpdateMarkerStyle(LineColor);
-            m_mrkValue.UpdateLimitMarkerToSegment(LimitYToStackSegment);
-            m_ctrChart.lstIndValueMarkers.Add(m_mrkValue);
+            m_mrkValue = new ValueLabelLine(OwnerChart, m_axX, yAxisSeg);
+            m_mrkValue.SetValueLabelStyle(LineColor);
+            m_mrkValue.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(m_mrkValue);
 
             m_blnIsInitializing = true;
         }
 
-        internal override void Initialize(TradingChart ctrChart)
+        internal override void CompleteWithChart(TradingChart ctrChart)
         {
-            base.Initialize(ctrChart);
-            m_axX = m_ctrChart.m_axX;
+            base.CompleteWithChart(ctrChart);
+            m_axX = OwnerChart.xAxisMain;
             AfterConstructor();
         }
 
-        internal override void UnInitialize()
+        internal override void OnRemove()
         {
-            m_genericAxisY.RangeChanged -= m_genericAxisY_RangeChanged;
+            yAxisSeg.RangeChanged -= m_genericAxisY_RangeChanged;
             // Guarded because UnInitialize may run when AfterConstructor never created the series.
             if (m_pglsPVT != null)
             {
-                m_axY.PointLineSeries.Remove(m_pglsPVT);
+                OwnerView.PointLineSeries.Remove(m_pglsPVT);
                 m_pglsPVT.Dispose();
             }
-            m_mrkValue.Dispose();
-            base.UnInitialize();
+            m_mrkValue.Close();
+            base.OnRemove();
         }
 
-        internal override String GetValueMarkerLabel(SeriesBaseXY seriesBaseXY)
+        internal override String GetSeriesTitle(SeriesBaseXY seriesBaseXY)
         {
             return Title;
         }
 
-        internal override int GetValueMarkerBarOffset(SeriesBaseXY seriesBaseXY = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY seriesBaseXY = null)
         {
             return m_iBarOffset;
         }
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void m_genericAxisY_RangeChanged(Object sender, RangeChangedEventArgs e)
         {
-            String sFormat_ = ChartRoutines.GetLabelsNumberFormatForProperMaximalValue(e.Axis);
+            String sFormat_ = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
             if (e.Axis.GetLabelsFormat() != sFormat_)
             {
                 e.CancelRendering = true;
@@ -153,22 +153,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The offset is based on the close array length; any substituted source is aligned
             // through m_iValueOffset.
             Int32 iDLength = dValues_.Length;
-            m_iValueOffset = 0;
+            indicatorOffset = 0;
 
 
-            if (m_indSourceIndicator != null)
+            if (_source != null)
             {
-                Double[][] dSource_ = m_indSourceIndicator.GetIndicatorValues();
+                Double[][] dSource_ = _source.GetIndicatorValues();
                 // An invalid source index falls back to the first output series and is stored.
-                if (m_iSourceIndex < 0 || (m_iSourceIndex + 1) > dSource_.Length)
-                    m_iSourceIndex = 0;
-                dValues_ = dSource_[m_iSourceIndex];
-                m_iValueOffset = m_indSourceIndicator.m_iValueOffset;
+                if (_seriesIndex < 0 || (_seriesIndex + 1) > dSource_.Length)
+                    _seriesIndex = 0;
+                dValues_ = dSource_[_seriesIndex];
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (m_ohlMemberSource != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] oData_ = m_ctrChart.GetCurrentData();
-                switch (m_ohlMemberSource)
+                OhlcData[] oData_ = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: dValues_ = OhlcDataRoutines.GetOpenValuesFromOhlcData(oData_); break;
                     case OhlcField.High: dValues_ = OhlcDataRoutines.GetHighValuesFromOhlcData(oData_); break;
@@ -210,29 +210,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Shifts by the dropped bars plus the source's own offset so each value lands
                     // on its bar.
-                    dXValues_[i] = XValues[i] + m_iBarOffset + m_iValueOffset;
+                    dXValues_[i] = XValues[i] + m_iBarOffset + indicatorOffset;
                 }
                 m_pglsPVT.AddPoints(dXValues_, YValues, false);
-                m_mrkValue.UpdateMarkerPosition(YValues[YValues.Length - 1]);
+                m_mrkValue.SetValue(YValues[YValues.Length - 1]);
             }
             else
             {
                 // With no data, the marker is moved to Double.MaxValue.
-                m_mrkValue.UpdateMarkerPosition(Double.MaxValue);
+                m_mrkValue.SetValue(Double.MaxValue);
             }
 
             // Dependent indicators replot after the new points are in place.
-            foreach (Indicator indInd_ in m_ctrChart.Indicators)
+            foreach (Indicator indInd_ in OwnerChart.Indicators)
             {
-                indInd_.PlotIndicator(this);
+                indInd_.SignalDataChange(this);
             }
 
             FireChanging();
         }
 
-        internal override void UpdateIndicatorValueLabelStyle(ValueLabelType ltLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType ltLabelType)
         {
-            m_mrkValue.UpdateMarkerLabelStyle(ltLabelType);
+            m_mrkValue.ConfigValueLabelType(ltLabelType);
         }
 
         private static void LineColorPropertyChanged(DependencyObject depObject, DependencyPropertyChangedEventArgs e)
@@ -242,10 +242,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             // Appearance changes run on the dispatcher because the series and marker belong to the
             // chart's UI thread.
-            indInd_.PerformOnDispatcher(() =>
+            indInd_.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indInd_.m_pglsPVT, indInd_.LineWidth, (Color)e.NewValue);
-                indInd_.m_mrkValue.UpdateMarkerStyle((Color)e.NewValue);
+                indInd_.m_mrkValue.SetValueLabelStyle((Color)e.NewValue);
                 indInd_.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             PriceVolumeTrend indInd_ = (PriceVolumeTrend)depObject;
             if (indInd_.m_pglsPVT == null)
                 return;
-            indInd_.PerformOnDispatcher(() =>
+            indInd_.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indInd_.m_pglsPVT, (Double)e.NewValue, indInd_.LineColor);
                 indInd_.Update(IndicatorUpdateFlags.Appearance);
@@ -267,10 +267,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             PriceVolumeTrend indInd_ = (PriceVolumeTrend)depObject;
             if (indInd_.m_pglsPVT == null)
                 return;
-            indInd_.PerformOnDispatcher(() =>
+            indInd_.Begin_InternalChange(() =>
             {
                 indInd_.m_pglsPVT.LimitYToStackSegment = (Boolean)e.NewValue;
-                indInd_.m_mrkValue.UpdateLimitMarkerToSegment((Boolean)e.NewValue);
+                indInd_.m_mrkValue.SetHidden((Boolean)e.NewValue);
                 indInd_.Update(IndicatorUpdateFlags.Appearance);
             });
         }

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// PNO is based on prime number theory that has been designed to find the reversal of a trend before it happens. 
     /// It is a time-based cyclical indicator represented by values that range from 0 to 100%.
     /// </summary>
-    public class PrimeNumberOscillator : SegmentIndicator, ITradingChartReceiver
+    public class PrimeNumberOscillator : SegmentIndicator
     {
         // DEPENDENCY PROPERTIES //
         #region --- Dependency properties ---
@@ -79,13 +79,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // move to main thread and update values
-            pno.olrzt(() =>
+            pno.Begin_InternalChange(() =>
             {
                 // update values
                 ChartRoutines.UpdateLineAndPointStyle(pno.pnoSeries, pno.LineWidth, (Color)e.NewValue);
                 // The value label keeps its own color, so it must be recolored here, not only the
                 // line.
-                pno.valueLabel.olqvl((Color)e.NewValue);
+                pno.valueLabel.SetValueLabelStyle((Color)e.NewValue);
 
                 // update values
                 pno.Update(IndicatorUpdateFlags.Appearance);
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // move to main thread and update values
-            pno.olrzt(() =>
+            pno.Begin_InternalChange(() =>
             {
                 // The new width comes from the event args while the color is read from the
                 // property, so a color set earlier is kept.
@@ -116,13 +116,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // move to main thread and update values
-            pno.olrzt(() =>
+            pno.Begin_InternalChange(() =>
             {
                 // update values
                 pno.pnoSeries.LimitYToStackSegment = (bool)e.NewValue;
                 // The label is clipped the same way as the series so both stay in the same
                 // segment.
-                pno.valueLabel.olqvm((bool)e.NewValue);
+                pno.valueLabel.SetHidden((bool)e.NewValue);
 
                 // update values
                 pno.Update(IndicatorUpdateFlags.Appearance);
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries pnoSeries;
         internal ConstantLine zeroLine;
         internal AxisX xAxis;
-        internal ValueLabelX valueLabel;
+        internal ValueLabelLine valueLabel;
         internal int valueOffset;
 
         // Name of the indicator.
@@ -162,46 +162,46 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series is created on the indicator's own Y axis and the shared X axis stored in
             // olscp, which must run first.
-            pnoSeries = new PointLineSeries(olquy, xAxis, olqva);
+            pnoSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
             pnoSeries.LineStyle.Width = LineWidth;
             pnoSeries.Title.Text = Title;
             // Tag points back to this indicator so code holding only the series can find its
             // owner.
             pnoSeries.Tag = this;
-            olquy.PointLineSeries.Add(pnoSeries);
+            OwnerView.PointLineSeries.Add(pnoSeries);
             pnoSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(pnoSeries, LineWidth, LineColor);
             
-            zeroLine = new ConstantLine(olquy, xAxis, olqva);
+            zeroLine = new ConstantLine(OwnerView, xAxis, yAxisSeg);
             zeroLine.LineStyle.Width = 1.5;
             zeroLine.LineStyle.Color = Definitions.AppearanceSettings.BasicLine;
             zeroLine.AllowUserInteraction = false;
             zeroLine.Value = 0;
             zeroLine.ShowInLegendBox = false;
-            olquy.ConstantLines.Add(zeroLine);
+            OwnerView.ConstantLines.Add(zeroLine);
             // The Y axis is fixed to 0..100, the oscillator's percent range.
-            olqva.SetRange(0, 100);
-            olqva.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
-            valueLabel = new ValueLabelX(olqux, xAxis, olqva);
-            valueLabel.olqvl(LineColor);
-            valueLabel.olqvm(LimitYToStackSegment);
-            olqux.olqxp.Add(valueLabel);
+            valueLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+            valueLabel.SetValueLabelStyle(LineColor);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
             // Set last, after every node exists.
-            olrzn = true;
+            IsInitialized = true;
         }
 
         /// <summary>
         /// Attaches the indicator to the given chart and initializes its drawing nodes.
         /// </summary>
         /// <param name="chart">The chart the indicator belongs to.</param>
-        internal override void olscp(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base call must come first; it sets up the chart fields read on the next line.
-            base.olscp(chart);
+            base.CompleteWithChart(chart);
 
             // store values
-            xAxis = olqux.olquz;
+            xAxis = OwnerChart.xAxisMain;
 
             // Nodes are built only after xAxis is stored, because every node needs it.
             InitializeNodes();
@@ -209,27 +209,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Disposes all nodes related to drawing the indicator.
         /// </summary>
-        internal override void olsnk()
+        internal override void OnRemove()
         {
             // Each node is removed from its chart collection before disposal so the chart never
             // keeps a disposed object.
-            olquy.PointLineSeries.Remove(pnoSeries);
+            OwnerView.PointLineSeries.Remove(pnoSeries);
             pnoSeries.Dispose();
 
-            olquy.ConstantLines.Remove(zeroLine);
+            OwnerView.ConstantLines.Remove(zeroLine);
             zeroLine.Dispose();
 
-            valueLabel.olqvh();
+            valueLabel.Close();
 
             // The base is torn down last, after the nodes that use its chart objects.
-            base.olsnk();
+            base.OnRemove();
         }
 
-        internal override string olscs(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
-        internal override int olscr(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return valueOffset;
         }
@@ -254,32 +254,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The extra offset is reset each run and only taken from a source indicator when one
             // is set.
-            olrzr = 0;
+            indicatorOffset = 0;
 
-            if (olrzo != null)
+            if (_source != null)
             {
                 // Get a reference to dependency indicator
-                double[][] pricesLine = olrzo.GetIndicatorValues();
+                double[][] pricesLine = _source.GetIndicatorValues();
 
                 // Fall back to the first line if dependency index is out of range
-                if (olrzq < 0 || olrzq + 1 > pricesLine.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > pricesLine.Length)
                 {
-                    olrzq = 0;
+                    _seriesIndex = 0;
                 }
 
                 // The source indicator's line replaces the prices passed in; origPriceCount still
                 // holds the original length.
-                prices = pricesLine[olrzq];
+                prices = pricesLine[_seriesIndex];
 
                 // Sync with some other indicators and their offsets
-                olrzr = olrzo.olrzr;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (olrzp != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] data = olqux.GetCurrentData();
+                OhlcData[] data = OwnerChart.GetCurrentData();
 
                 // A field outside these cases leaves the passed-in prices unchanged.
-                switch (olrzp)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         prices = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // With no data, the label gets double.MaxValue instead of a real value.
             if (xValues == null || yValues == null)
             {
-                valueLabel.olqvk(double.MaxValue);
+                valueLabel.SetValue(double.MaxValue);
             }
             else
             {
@@ -341,28 +341,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Each X is shifted by this indicator's offset plus the source indicator's
                     // offset, so the line lines up with the bars it came from.
-                    values[i] = xValues[i] + valueOffset + olrzr;
+                    values[i] = xValues[i] + valueOffset + indicatorOffset;
                 }
                 pnoSeries.AddPoints(values, yValues, false);
 
                 // The label shows the last, newest value. An empty yValues array would throw here.
-                valueLabel.olqvk(yValues[yValues.Length - 1]);
+                valueLabel.SetValue(yValues[yValues.Length - 1]);
             }
 
             // Notify other indicators that use this indicator
-            foreach (Indicator indicator in olqux.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
                 // Every indicator on the chart is told this one changed, so those that use it as a
                 // source can recompute.
-                indicator.olrzu(this);
+                indicator.SignalDataChange(this);
             }
 
             olsnx();
         }
 
-        internal override void olsnl(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            valueLabel.olqvj(valueLabelType);
+            valueLabel.ConfigValueLabelType(valueLabelType);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// a visual representation of bullish or bearish sentiment in the market. A positive or negative value, and the size of 
     /// the bar are indicative of the gain or loss.
     /// </summary>
-    public class QStick : SegmentIndicator, ITradingChartReceiver
+    public class QStick : SegmentIndicator
     {
         // DEPENDENCY PROPERTIES //
         #region --- Dependency properties ---
@@ -137,12 +137,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // move to main thread and update values
-            qs.olrzt(() =>
+            qs.Begin_InternalChange(() =>
             {
                 // update values
                 ChartRoutines.UpdateLineAndPointStyle(qs.qStickSeries, qs.LineWidth, (Color)e.NewValue);
                 // The value label keeps its own color and must be updated along with the line.
-                qs.valueLabel.olqvl((Color)e.NewValue);
+                qs.valueLabel.SetValueLabelStyle((Color)e.NewValue);
 
                 // update values
                 qs.Update(IndicatorUpdateFlags.Appearance);
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // move to main thread and update values
-            qs.olrzt(() =>
+            qs.Begin_InternalChange(() =>
             {
                 // The new width comes from the event args while the color is read from the
                 // property, so the current color is kept.
@@ -172,12 +172,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // move to main thread and update values
-            qs.olrzt(() =>
+            qs.Begin_InternalChange(() =>
             {
                 // update values
                 qs.qStickSeries.LimitYToStackSegment = (bool)e.NewValue;
                 // The label follows the same clipping setting as the series.
-                qs.valueLabel.olqvm((bool)e.NewValue);
+                qs.valueLabel.SetHidden((bool)e.NewValue);
 
                 // update values
                 qs.Update(IndicatorUpdateFlags.Appearance);
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal PointLineSeries qStickSeries;
         internal AxisX xAxis;
-        internal ValueLabelX valueLabel;
+        internal ValueLabelLine valueLabel;
         internal int valueOffset;
         private const MovingAverageType DefaultMovingAverageType = MovingAverageType.SimpleMovingAverage;
 
@@ -216,38 +216,38 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void InitializeNodes()
         {
             // Needs xAxis, which olscp sets before calling this.
-            qStickSeries = new PointLineSeries(olquy, xAxis, olqva);
+            qStickSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
             qStickSeries.LineStyle.Width = LineWidth;
             qStickSeries.Title.Text = Title;
             // Tag lets code holding only the series find this indicator.
             qStickSeries.Tag = this;
-            olquy.PointLineSeries.Add(qStickSeries);
+            OwnerView.PointLineSeries.Add(qStickSeries);
             qStickSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(qStickSeries, LineWidth, LineColor);
 
             // The Y axis starts fixed at 0..100. QStick values are open/close differences and can
             // be negative, so they can fall outside this range.
-            olqva.SetRange(0, 100);
-            olqva.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
-            valueLabel = new ValueLabelX(olqux, xAxis, olqva);
-            valueLabel.olqvl(LineColor);
-            valueLabel.olqvm(LimitYToStackSegment);
-            olqux.olqxp.Add(valueLabel);
-            olrzn = true;
+            valueLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+            valueLabel.SetValueLabelStyle(LineColor);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
+            IsInitialized = true;
         }
 
         /// <summary>
         /// Attaches the indicator to the given chart and initializes its drawing nodes.
         /// </summary>
         /// <param name="chart">The chart the indicator belongs to.</param>
-        internal override void olscp(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base call comes first because it provides the chart fields read next.
-            base.olscp(chart);
+            base.CompleteWithChart(chart);
 
             // store values
-            xAxis = olqux.olquz;
+            xAxis = OwnerChart.xAxisMain;
 
             // Must run after xAxis is stored.
             InitializeNodes();
@@ -255,24 +255,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Disposes all nodes related to drawing the indicator.
         /// </summary>
-        internal override void olsnk()
+        internal override void OnRemove()
         {
             // The series is taken out of the chart before disposal; this indicator has no zero
             // line to remove.
-            olquy.PointLineSeries.Remove(qStickSeries);
+            OwnerView.PointLineSeries.Remove(qStickSeries);
             qStickSeries.Dispose();
 
-            valueLabel.olqvh();
+            valueLabel.Close();
 
             // The base teardown runs last.
-            base.olsnk();
+            base.OnRemove();
         }
 
-        internal override string olscs(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
-        internal override int olscr(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return valueOffset;
         }
@@ -299,32 +299,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int origPriceCount = prices.Length;
 
             // Reset so a stale offset is not used when there is no source indicator.
-            olrzr = 0;
+            indicatorOffset = 0;
 
-            if (olrzo != null)
+            if (_source != null)
             {
                 // Get a reference to dependency indicator
-                double[][] pricesLine = olrzo.GetIndicatorValues();
+                double[][] pricesLine = _source.GetIndicatorValues();
 
                 // Fall back to the first line if dependency index is out of range
-                if (olrzq < 0 || olrzq + 1 > pricesLine.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > pricesLine.Length)
                 {
-                    olrzq = 0;
+                    _seriesIndex = 0;
                 }
 
                 // Only prices is replaced; openPrices always stays as the caller passed it, so
                 // both arrays may differ in length.
-                prices = pricesLine[olrzq];
+                prices = pricesLine[_seriesIndex];
 
                 // Sync with some other indicators and their offsets
-                olrzr = olrzo.olrzr;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (olrzp != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] data = olqux.GetCurrentData();
+                OhlcData[] data = OwnerChart.GetCurrentData();
 
                 // Any other field leaves prices as passed in.
-                switch (olrzp)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         prices = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // With no data, the label is set to double.MaxValue instead of a value.
             if (qsXValues == null || qsYValues == null)
             {
-                valueLabel.olqvk(double.MaxValue);
+                valueLabel.SetValue(double.MaxValue);
             }
             else
             {
@@ -386,27 +386,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Shift by this indicator's offset plus the source indicator's offset so each
                     // point sits on its bar.
-                    values[i] = qsXValues[i] + valueOffset + olrzr;
+                    values[i] = qsXValues[i] + valueOffset + indicatorOffset;
                 }
                 qStickSeries.AddPoints(values, qsYValues, false);
 
                 // The label shows the newest value. An empty array would throw here.
-                valueLabel.olqvk(qsYValues[qsYValues.Length - 1]);
+                valueLabel.SetValue(qsYValues[qsYValues.Length - 1]);
             }
 
             // Notify other indicators that use this indicator
-            foreach (Indicator indicator in olqux.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
                 // Indicators that use this one as a source are told to recompute.
-                indicator.olrzu(this);
+                indicator.SignalDataChange(this);
             }
 
             olsnx();
         }
 
-        internal override void olsnl(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            valueLabel.olqvj(valueLabelType);
+            valueLabel.ConfigValueLabelType(valueLabelType);
         }
     }
 }

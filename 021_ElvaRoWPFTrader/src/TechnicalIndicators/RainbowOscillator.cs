@@ -10,7 +10,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Indicator showing series of Moving Average -indicators with same averaging method, but different time period.
     /// </summary>
-    public class RainbowOscillator : SegmentIndicator, IIndicatorHL
+    public class RainbowOscillator : SegmentIndicator, ILineSettings
     {
         #region Variables
         private Charting.Axes.AxisX _axisX;
@@ -19,13 +19,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal Charting.SeriesXY.LineCollection _indicatorNegSeries;
         internal Charting.SeriesXY.HighLowSeries _indicatorLoSeries;
         internal VerticalBarsStat _myStat;
-        internal TechIndicatorSeriesReconstruct _myVerticalBarsReconstruct;
+        internal Charting.SeriesXY.ambjx _myVerticalBarsReconstruct;
 
         private Charting.SeriesXY.BarSeries _indicatorBarSeries = null;
 
-        internal TechIndicSlot _historicalBarIndicSlot;
-        internal TechIndicSlot _indicLoBarIndicSlot;
-        internal TechIndicSlot _indicHiBarIndicSlot;
+        internal ValueLabelLine _historicalBarIndicSlot;
+        internal ValueLabelLine _indicLoBarIndicSlot;
+        internal ValueLabelLine _indicHiBarIndicSlot;
         #endregion
 
         #region Indicator values and offset
@@ -68,26 +68,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         #region Methods
         private void _initPosSeriesAndNegSeries()
         {
-            _indicatorPosSeries = new Charting.SeriesXY.LineCollection(_ownerStack, _axisX, _axisY);
+            _indicatorPosSeries = new Charting.SeriesXY.LineCollection(OwnerView, _axisX, yAxisSeg);
             _indicatorPosSeries.Tag = this;
             _indicatorPosSeries.Highlight = Charting.Highlight.None;
             _indicatorPosSeries.LineStyle.Color = PositiveColor;
             _indicatorPosSeries.Title.Text = this.Title;
             _indicatorPosSeries.AllowUserInteraction = false;
             _indicatorPosSeries.LimitYToStackSegment = LimitYToStackSegment;
-            _ownerStack.LineCollections.Add(_indicatorPosSeries);
+            OwnerView.LineCollections.Add(_indicatorPosSeries);
 
-            _indicatorNegSeries = new Charting.SeriesXY.LineCollection(_ownerStack, _axisX, _axisY);
+            _indicatorNegSeries = new Charting.SeriesXY.LineCollection(OwnerView, _axisX, yAxisSeg);
             _indicatorNegSeries.Tag = this;
             _indicatorNegSeries.Highlight = Charting.Highlight.None;
             _indicatorNegSeries.LineStyle.Color = NegativeColor;
             _indicatorNegSeries.Title.Text = this.Title;
             _indicatorNegSeries.AllowUserInteraction = false;
             _indicatorNegSeries.LimitYToStackSegment = LimitYToStackSegment;
-            _ownerStack.LineCollections.Add(_indicatorNegSeries);
+            OwnerView.LineCollections.Add(_indicatorNegSeries);
 
             // Create all the series and add to stack collections.
-            _indicatorLoSeries = new Charting.SeriesXY.HighLowSeries(_ownerStack, _axisX, _axisY);
+            _indicatorLoSeries = new Charting.SeriesXY.HighLowSeries(OwnerView, _axisX, yAxisSeg);
             _indicatorLoSeries.Tag = this;
             _indicatorLoSeries.AllowUserInteraction = false;
             _indicatorLoSeries.CursorTrackEnabled = true;
@@ -108,33 +108,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _indicatorLoSeries.LineStyleLow.Color = NegativeColor;
             _indicatorLoSeries.LineStyleLow.Width = (float)LineWidth;
             _indicatorLoSeries.LimitYToStackSegment = LimitYToStackSegment;
-            _ownerStack.HighLowSeries.Add(_indicatorLoSeries);
+            OwnerView.HighLowSeries.Add(_indicatorLoSeries);
 
-            _axisY.Title.Text = this.Title;
+            yAxisSeg.Title.Text = this.Title;
 
             // series used for drawing historical bars.
-            _indicatorBarSeries = new Charting.SeriesXY.BarSeries(_ownerStack, _axisX, _axisY);
+            _indicatorBarSeries = new Charting.SeriesXY.BarSeries(OwnerView, _axisX, yAxisSeg);
             _indicatorBarSeries.Fill.Style = Charting.RectFillStyle.FullRect;
             _indicatorBarSeries.Fill.GradientFill = Charting.GradientFill.Solid;
             _indicatorBarSeries.AllowUserInteraction = false;
-            _ownerStack.BarSeries.Add(_indicatorBarSeries);
+            OwnerView.BarSeries.Add(_indicatorBarSeries);
 
             // Three value slots are made: the last oscillator value, the last high and the last
             // low. Each starts in the color of the line it labels.
-            _historicalBarIndicSlot = new TechIndicSlot(_tradeingChart, _axisX, _axisY);
-            _historicalBarIndicSlot.setColor(PositiveColor);
-            _historicalBarIndicSlot.setLimitYToSegment(LimitYToStackSegment);
-            _tradeingChart._BarIndicSlots.Add(_historicalBarIndicSlot);
+            _historicalBarIndicSlot = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
+            _historicalBarIndicSlot.SetValueLabelStyle(PositiveColor);
+            _historicalBarIndicSlot.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_historicalBarIndicSlot);
 
-            _indicHiBarIndicSlot = new TechIndicSlot(_tradeingChart, _axisX, _axisY);
-            _indicHiBarIndicSlot.setColor(PositiveColor);
-            _indicHiBarIndicSlot.setLimitYToSegment(LimitYToStackSegment);
-            _tradeingChart._BarIndicSlots.Add(_indicHiBarIndicSlot);
+            _indicHiBarIndicSlot = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
+            _indicHiBarIndicSlot.SetValueLabelStyle(PositiveColor);
+            _indicHiBarIndicSlot.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_indicHiBarIndicSlot);
 
-            _indicLoBarIndicSlot = new TechIndicSlot(_tradeingChart, _axisX, _axisY);
-            _indicLoBarIndicSlot.setColor(NegativeColor);
-            _indicLoBarIndicSlot.setLimitYToSegment(LimitYToStackSegment);
-            _tradeingChart._BarIndicSlots.Add(_indicLoBarIndicSlot);
+            _indicLoBarIndicSlot = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
+            _indicLoBarIndicSlot.SetValueLabelStyle(NegativeColor);
+            _indicLoBarIndicSlot.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_indicLoBarIndicSlot);
 
             // Set only after every series and slot exists; the property handlers use those objects
             // once they are created.
@@ -148,41 +148,41 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// stack never holds a disposed series. The base dispose runs last, after all owned objects
         /// are released.
         /// </summary>
-        internal override void dispose()
+        internal override void OnRemove()
         {
-            _ownerStack.LineCollections.Remove(_indicatorPosSeries);
+            OwnerView.LineCollections.Remove(_indicatorPosSeries);
             _indicatorPosSeries.Dispose();
 
-            _ownerStack.LineCollections.Remove(_indicatorNegSeries);
+            OwnerView.LineCollections.Remove(_indicatorNegSeries);
             _indicatorNegSeries.Dispose();
 
-            _ownerStack.HighLowSeries.Remove(_indicatorLoSeries);
+            OwnerView.HighLowSeries.Remove(_indicatorLoSeries);
             _indicatorLoSeries.Dispose();
 
-            _ownerStack.BarSeries.Remove(_indicatorBarSeries);
+            OwnerView.BarSeries.Remove(_indicatorBarSeries);
             _indicatorBarSeries.Dispose();
 
-            _historicalBarIndicSlot.Dispose();
-            _indicHiBarIndicSlot.Dispose();
-            _indicLoBarIndicSlot.Dispose();
+            _historicalBarIndicSlot.Close();
+            _indicHiBarIndicSlot.Close();
+            _indicLoBarIndicSlot.Close();
 
-            base.dispose();
+            base.OnRemove();
         }
 
         /// <summary>
         /// The base initialize must run first; the series creation below uses the chart, owner
         /// stack and Y axis that it sets up.
         /// </summary>
-        internal override void initialize(TradingChart ownerTradingChart)
+        internal override void CompleteWithChart(TradingChart ownerTradingChart)
         {
-            base.initialize(ownerTradingChart);
+            base.CompleteWithChart(ownerTradingChart);
 
-            _axisX = _tradeingChart._axisX;
+            _axisX = OwnerChart.xAxisMain;
 
             _initPosSeriesAndNegSeries();
         }
 
-        internal override string ownerStackTitle(Charting.SeriesXY.SeriesBaseXY series)
+        internal override string GetSeriesTitle(Charting.SeriesXY.SeriesBaseXY series)
         {
             return Title;
         }
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Number of source ticks before the first indicator value, as set by
         /// prepareValuesForApply.
         /// </summary>
-        internal override int getTicksBefore(Charting.SeriesXY.SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(Charting.SeriesXY.SeriesBaseXY series = null)
         {
             return _valuesTickOffsetFromSourceBeginning;
         }
@@ -225,11 +225,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Reset on every call, so an offset from an earlier basis indicator does not survive a
             // switch back to raw data.
-            _calcBasisExtraOffset = 0;
+            indicatorOffset = 0;
 
-            if (_calcBasisIndicator != null)
+            if (_source != null)
             {
-                double[][] myCalcBasisIndicatorValues = _calcBasisIndicator.GetIndicatorValues();
+                double[][] myCalcBasisIndicatorValues = _source.GetIndicatorValues();
 
                 // An out-of-range line index falls back to the first value array, so a stale index
                 // never reads past the basis indicator's array set. The corrected index is written
@@ -246,13 +246,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // Offsets chain: when this indicator is computed from another indicator, that
                 // indicator's own extra offset is inherited. This keeps the x positions aligned
                 // with the original source.
-                _calcBasisExtraOffset = _calcBasisIndicator._calcBasisExtraOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
             {
                 if (_calcBasisOhlc != null)
                 {
-                    OhlcData[] myOhlcData = _tradeingChart.GetCurrentData();
+                    OhlcData[] myOhlcData = OwnerChart.GetCurrentData();
 
                     switch (_calcBasisOhlc)
                     {
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 for (int i = 0; i < closeA.Length; i++)
                 {
-                    myX[i] = closeCalcBasisData[i] + _valuesTickOffsetFromSourceBeginning + _calcBasisExtraOffset;
+                    myX[i] = closeCalcBasisData[i] + _valuesTickOffsetFromSourceBeginning + indicatorOffset;
                 }
 
                 #region Update stock chart
@@ -332,18 +332,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _myStat.LastX = myX[myX.Length - 1];
                 _myStat.Count = myPoints;
 
-                _myVerticalBarsReconstruct = new TechIndicatorSeriesReconstruct();
-                _myVerticalBarsReconstruct.xSeries = myX;
-                _myVerticalBarsReconstruct.ySeries = closeA;
+                _myVerticalBarsReconstruct = new Charting.SeriesXY.ambjx();
+                _myVerticalBarsReconstruct.bbiil = myX;
+                _myVerticalBarsReconstruct.bbiim = closeA;
 
-                _myVerticalBarsReconstruct._segmentArrays = new Charting.SeriesXY.LineCollection[closeA.Length];
+                _myVerticalBarsReconstruct.bbiin = new Charting.SeriesXY.LineCollection[closeA.Length];
 
                 // One vertical bar per point, starting from zero.
                 Charting.SegmentLine[] myLines = ChartRoutines.MakeLineCollectionVerticalBars(0, myX, closeA);
 
                 var buyLines = new List<Charting.SegmentLine>();
                 buyLines.Add(myLines[0]);
-                _myVerticalBarsReconstruct._segmentArrays[0] = _indicatorPosSeries;
+                _myVerticalBarsReconstruct.bbiin[0] = _indicatorPosSeries;
 
                 var sellLines = new List<Charting.SegmentLine>();
                 for (int i = 1; i < myX.Length; i++)
@@ -354,21 +354,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (closeA[i] >= 0)
                     {
                         buyLines.Add(myLines[i]);
-                        _myVerticalBarsReconstruct._segmentArrays[i] = _indicatorPosSeries;
+                        _myVerticalBarsReconstruct.bbiin[i] = _indicatorPosSeries;
                         // The historical value slot takes the color of the newest bar only, so it
                         // tracks the sign of the last value.
                         if (i == myX.Length - 1)
                         {
-                            _historicalBarIndicSlot.setColor(PositiveColor);
+                            _historicalBarIndicSlot.SetValueLabelStyle(PositiveColor);
                         }
                     }
                     else
                     {
                         sellLines.Add(myLines[i]);
-                        _myVerticalBarsReconstruct._segmentArrays[i] = _indicatorNegSeries;
+                        _myVerticalBarsReconstruct.bbiin[i] = _indicatorNegSeries;
                         if (i == myX.Length - 1)
                         {
-                            _historicalBarIndicSlot.setColor(NegativeColor);
+                            _historicalBarIndicSlot.SetValueLabelStyle(NegativeColor);
                         }
                     }
                 }
@@ -388,9 +388,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 _indicatorLoSeries.Points = myHiLoPoints;
 
-                _historicalBarIndicSlot.setValue(closeA[closeA.Length - 1]);
-                _indicHiBarIndicSlot.setValue(hiA[hiA.Length - 1]);
-                _indicLoBarIndicSlot.setValue(loA[loA.Length - 1]);
+                _historicalBarIndicSlot.SetValue(closeA[closeA.Length - 1]);
+                _indicHiBarIndicSlot.SetValue(hiA[hiA.Length - 1]);
+                _indicLoBarIndicSlot.SetValue(loA[loA.Length - 1]);
 
                 #endregion
 
@@ -401,37 +401,37 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _indicatorLoSeries.Clear();
                 // double.MaxValue is written to the value slots when there is nothing to show,
                 // instead of leaving the last value from an earlier calculation.
-                _historicalBarIndicSlot.setValue(double.MaxValue);
-                _indicHiBarIndicSlot.setValue(double.MaxValue);
-                _indicLoBarIndicSlot.setValue(double.MaxValue);
+                _historicalBarIndicSlot.SetValue(double.MaxValue);
+                _indicHiBarIndicSlot.SetValue(double.MaxValue);
+                _indicLoBarIndicSlot.SetValue(double.MaxValue);
             }
 
             // Every indicator on the chart is notified after this one changes. Indicators computed
             // from this one can then recalculate from the new arrays.
-            foreach (Indicator myInd in _tradeingChart.Indicators)
+            foreach (Indicator myInd in OwnerChart.Indicators)
             {
-                myInd.triggerIndicatorUpdate(this);
+                myInd.SignalDataChange(this);
             }
 
             bool ignoredBool = false;
             // The Y axis is refit after every apply, because the oscillator range changes with its
             // settings and the data.
-            _axisY.Fit(0, out ignoredBool, false, false);
+            yAxisSeg.Fit(0, out ignoredBool, false, false);
         }
         #endregion
 
-        #region IIndicatorHL
-        internal override void setValueLabelsDisplay(ValueLabelType valueLabelsDisplay)
+        #region ILineSettings
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelsDisplay)
         {
-            _historicalBarIndicSlot.setValuelabelType(valueLabelsDisplay);
-            _indicHiBarIndicSlot.setValuelabelType(valueLabelsDisplay);
-            _indicLoBarIndicSlot.setValuelabelType(valueLabelsDisplay);
+            _historicalBarIndicSlot.ConfigValueLabelType(valueLabelsDisplay);
+            _indicHiBarIndicSlot.ConfigValueLabelType(valueLabelsDisplay);
+            _indicLoBarIndicSlot.ConfigValueLabelType(valueLabelsDisplay);
         }
 
         /// <summary>
         /// Bar width in pixels, derived from the X spacing of the drawn points.
         /// </summary>
-        float IIndicatorHL.getBarWidth()
+        float ILineSettings.GetWidth()
         {
             float myMaxBarWidthPx = 10;
             // With one point or none there is no spacing to measure, so the 10 px default is used.
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return myMaxBarWidthPx;
         }
 
-        void IIndicatorHL.setHistoricalBarWidth(float histBarPx)
+        void ILineSettings.SetWidth(float histBarPx)
         {
             // Floor minus half a pixel matches the gap rule in getBarWidth, so bars drawn as thick
             // vertical lines do not touch.
@@ -460,19 +460,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _indicatorNegSeries.LineStyle.Width = Math.Floor(histBarPx) - 0.5f;
         }
 
-        void IIndicatorHL.setColorAndTitle(Color clr, string name)
+        void ILineSettings.SetColor(Color clr, string name)
         {
             _indicatorBarSeries.Fill.Color = clr;
             _indicatorBarSeries.Title.Text = name;
         }
 
-        bool IIndicatorHL.getUsePosNeg()
+        bool ILineSettings.IsVisible()
         {
             // Bars in this indicator are always split into a positive and a negative series.
             return true;
         }
 
-        TechIndicatorSeriesReconstruct IIndicatorHL.getReconstructData()
+        Charting.SeriesXY.ambjx ILineSettings.GetOwner()
         {
             return _myVerticalBarsReconstruct;
         }
@@ -666,19 +666,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The change is deferred until the owner stack is valid, because it touches series and
             // slots that belong to that stack.
-            myTarget._runActionAfterOwnerStackValid(() =>
+            myTarget.Begin_InternalChange(() =>
             {
                 // The slot is recolored only when it is not currently showing the negative color,
                 // that is, when the newest bar is not negative. A color change then never hides a
                 // negative last value.
-                if (myTarget._historicalBarIndicSlot != null && myTarget._historicalBarIndicSlot._historicSlot.LineStyle.Color != myTarget.NegativeColor)
-                    myTarget._historicalBarIndicSlot.setColor((Color)e.NewValue);
+                if (myTarget._historicalBarIndicSlot != null && myTarget._historicalBarIndicSlot.LineObject.LineStyle.Color != myTarget.NegativeColor)
+                    myTarget._historicalBarIndicSlot.SetValueLabelStyle((Color)e.NewValue);
 
                 Color newColor = (Color)e.NewValue;
                 myTarget._indicatorPosSeries.LineStyle.Color = newColor;
                 myTarget._indicatorLoSeries.LineStyleHigh.Color = newColor;
                 myTarget._indicatorLoSeries.ExceedColor = Color.FromArgb(50, newColor.R, newColor.G, newColor.B);
-                myTarget._indicHiBarIndicSlot.setColor((Color)e.NewValue);
+                myTarget._indicHiBarIndicSlot.SetValueLabelStyle((Color)e.NewValue);
                 myTarget.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -695,18 +695,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (myTarget._indicatorNegSeries == null)
                 return;
 
-            myTarget._runActionAfterOwnerStackValid(() =>
+            myTarget.Begin_InternalChange(() =>
             {
                 // Mirror of the positive case: the slot is recolored only when the newest bar is
                 // not showing the positive color.
-                if (myTarget._historicalBarIndicSlot != null && myTarget._historicalBarIndicSlot._historicSlot.LineStyle.Color != myTarget.PositiveColor)
-                    myTarget._historicalBarIndicSlot.setColor((Color)e.NewValue);
+                if (myTarget._historicalBarIndicSlot != null && myTarget._historicalBarIndicSlot.LineObject.LineStyle.Color != myTarget.PositiveColor)
+                    myTarget._historicalBarIndicSlot.SetValueLabelStyle((Color)e.NewValue);
 
                 Color newColor = (Color)e.NewValue;
                 myTarget._indicatorNegSeries.LineStyle.Color = newColor;
                 myTarget._indicatorLoSeries.LineStyleLow.Color = newColor;
                 myTarget._indicatorLoSeries.DeceedColor = Color.FromArgb(50, newColor.R, newColor.G, newColor.B);
-                myTarget._indicLoBarIndicSlot.setColor((Color)e.NewValue);
+                myTarget._indicLoBarIndicSlot.SetValueLabelStyle((Color)e.NewValue);
                 myTarget.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Deferred until the owner stack is valid, because it changes a series that belongs to
             // that stack.
-            myTarget._runActionAfterOwnerStackValid(() =>
+            myTarget.Begin_InternalChange(() =>
             {
                 if ((bool)e.NewValue)
                     myTarget._indicatorLoSeries.Fill.Style = Charting.RectFillStyle.FullRect;
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (myTarget._indicatorLoSeries == null)
                 return;
 
-            myTarget._runActionAfterOwnerStackValid(() =>
+            myTarget.Begin_InternalChange(() =>
             {
                 myTarget._indicatorLoSeries.LineStyleHigh.Width = (double)e.NewValue;
                 myTarget._indicatorLoSeries.LineStyleLow.Width = (double)e.NewValue;
@@ -774,16 +774,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (myTarget._indicatorPosSeries == null || myTarget._indicatorNegSeries == null || myTarget._indicatorLoSeries == null)
                 return;
 
-            myTarget._runActionAfterOwnerStackValid(() =>
+            myTarget.Begin_InternalChange(() =>
             {
                 // Clipping is applied to every series and all three value slots, so no part of the
                 // indicator draws outside its segment while the rest is clipped.
                 myTarget._indicatorPosSeries.LimitYToStackSegment = myTarget._indicatorNegSeries.LimitYToStackSegment = (bool)e.NewValue;
                 myTarget._indicatorLoSeries.LimitYToStackSegment = (bool)e.NewValue;
 
-                myTarget._historicalBarIndicSlot.setLimitYToSegment((bool)e.NewValue);
-                myTarget._indicHiBarIndicSlot.setLimitYToSegment((bool)e.NewValue);
-                myTarget._indicLoBarIndicSlot.setLimitYToSegment((bool)e.NewValue);
+                myTarget._historicalBarIndicSlot.SetHidden((bool)e.NewValue);
+                myTarget._indicHiBarIndicSlot.SetHidden((bool)e.NewValue);
+                myTarget._indicLoBarIndicSlot.SetHidden((bool)e.NewValue);
 
                 myTarget.Update(IndicatorUpdateFlags.Appearance);
             });

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// This shows the high and low walk index as two lines in their own stacked segment, each with
 	/// a last-value label. Its input can be price fields or another indicator's output.
 	/// </summary>
-	public class RandomWalkIndex : SegmentIndicator, IValueLabelIndicator
+	public class RandomWalkIndex : SegmentIndicator
 	{
 		[Description("The number of time periods used to calculate the Random Walk Index.")]
 		[DefaultValue(typeof(int), "14")]
@@ -92,10 +92,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			if (indicator.rwiHighSeries == null) return;
 			// Style changes run through ChartInvokeAction so the chart objects are touched from
 			// the chart's side, not from the caller of the setter.
-			indicator.ChartInvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.rwiHighSeries, indicator.LineWidth, (System.Windows.Media.Color)e.NewValue);
-				indicator.rwiHighLabel.UpdateAnnotationStyle((System.Windows.Media.Color)e.NewValue);
+				indicator.rwiHighLabel.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -104,10 +104,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			RandomWalkIndex indicator = (RandomWalkIndex)obj;
 			if (indicator.rwiLowSeries == null) return;
-			indicator.ChartInvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.rwiLowSeries, indicator.LineWidth, (System.Windows.Media.Color)e.NewValue);
-				indicator.rwiLowLabel.UpdateAnnotationStyle((System.Windows.Media.Color)e.NewValue);
+				indicator.rwiLowLabel.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			RandomWalkIndex indicator = (RandomWalkIndex)obj;
 			// Width is applied to both lines, and each line keeps its own current colour.
 			if (indicator.rwiHighSeries == null || indicator.rwiLowSeries == null) return;
-			indicator.ChartInvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator.rwiHighSeries, (double)e.NewValue, indicator.RWIHighColor);
 				ChartRoutines.UpdateLineAndPointStyle(indicator.rwiLowSeries, (double)e.NewValue, indicator.RWILowColor);
@@ -129,12 +129,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			RandomWalkIndex indicator = (RandomWalkIndex)obj;
 			if (indicator.rwiHighSeries == null || indicator.rwiLowSeries == null) return;
-			indicator.ChartInvokeAction(() =>
+			indicator.Begin_InternalChange(() =>
 			{
 				indicator.rwiHighSeries.LimitYToStackSegment = (bool)e.NewValue;
 				indicator.rwiLowSeries.LimitYToStackSegment = (bool)e.NewValue;
-				indicator.rwiHighLabel.SetShowOutsideYStackSegment((bool)e.NewValue);
-				indicator.rwiLowLabel.SetShowOutsideYStackSegment((bool)e.NewValue);
+				indicator.rwiHighLabel.SetHidden((bool)e.NewValue);
+				indicator.rwiLowLabel.SetHidden((bool)e.NewValue);
 				indicator.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -144,8 +144,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal PointLineSeries rwiLowSeries;
 
 		internal AxisX xAxis;
-		internal IndicatorValueLabel rwiHighLabel;
-		internal IndicatorValueLabel rwiLowLabel;
+		internal ValueLabelLine rwiHighLabel;
+		internal ValueLabelLine rwiLowLabel;
 
 		internal int startIndex;
 
@@ -166,17 +166,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		void CreateSeries()
 		{
-			rwiHighSeries = new PointLineSeries(viewXY, xAxis, yAxis);
+			rwiHighSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
 			rwiHighSeries.LineStyle.Width = LineWidth;
 			rwiHighSeries.Title.Text = LegendRWI + "H";
 			rwiHighSeries.Tag = this;
-			viewXY.PointLineSeries.Add(rwiHighSeries);
+			OwnerView.PointLineSeries.Add(rwiHighSeries);
 
-			rwiLowSeries = new PointLineSeries(viewXY, xAxis, yAxis);
+			rwiLowSeries = new PointLineSeries(OwnerView, xAxis, yAxisSeg);
 			rwiLowSeries.LineStyle.Width = LineWidth;
 			rwiLowSeries.Title.Text = LegendRWI + "L";
 			rwiLowSeries.Tag = this;
-			viewXY.PointLineSeries.Add(rwiLowSeries);
+			OwnerView.PointLineSeries.Add(rwiLowSeries);
 
 			// The clip setting must match the labels' SetShowOutsideYStackSegment, or a line and
 			// its label would disagree when the value leaves the segment.
@@ -186,28 +186,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			ChartRoutines.UpdateLineAndPointStyle(rwiLowSeries, LineWidth, RWILowColor);
 
 			// Configure Y-Axis.
-			yAxis.SetRange(0, 100);
-			yAxis.Title.Text = Title;
+			yAxisSeg.SetRange(0, 100);
+			yAxisSeg.Title.Text = Title;
 
 			// Create value labels.
-			rwiHighLabel = new IndicatorValueLabel(parentChart, xAxis, yAxis);
-			rwiHighLabel.UpdateAnnotationStyle(RWIHighColor);
-			rwiHighLabel.SetShowOutsideYStackSegment(LimitYToStackSegment);
-			parentChart.valueLabels.Add(rwiHighLabel);
+			rwiHighLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+			rwiHighLabel.SetValueLabelStyle(RWIHighColor);
+			rwiHighLabel.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(rwiHighLabel);
 
-			rwiLowLabel = new IndicatorValueLabel(parentChart, xAxis, yAxis);
-			rwiLowLabel.UpdateAnnotationStyle(RWILowColor);
-			rwiLowLabel.SetShowOutsideYStackSegment(LimitYToStackSegment);
-			parentChart.valueLabels.Add(rwiLowLabel);
+			rwiLowLabel = new ValueLabelLine(OwnerChart, xAxis, yAxisSeg);
+			rwiLowLabel.SetValueLabelStyle(RWILowColor);
+			rwiLowLabel.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(rwiLowLabel);
 
 			// This marks the indicator as ready only after both series and both labels exist.
 			updateComplete = true;
 		}
 
-		internal override void OnAddIndicator(TradingChart tradingChart)
+		internal override void CompleteWithChart(TradingChart tradingChart)
 		{
-			base.OnAddIndicator(tradingChart);
-			xAxis = parentChart.xAxis;
+			base.CompleteWithChart(tradingChart);
+			xAxis = OwnerChart.xAxisMain;
 			CreateSeries();
 		}
 
@@ -215,19 +215,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Each series is detached from the view before it is disposed. The base cleanup runs last,
 		/// after this indicator's chart objects are gone.
 		/// </summary>
-		internal override void OnRemoveIndicator()
+		internal override void OnRemove()
 		{
-			viewXY.PointLineSeries.Remove(rwiHighSeries);
+			OwnerView.PointLineSeries.Remove(rwiHighSeries);
 			rwiHighSeries.Dispose();
-			viewXY.PointLineSeries.Remove(rwiLowSeries);
+			OwnerView.PointLineSeries.Remove(rwiLowSeries);
 			rwiLowSeries.Dispose();
-			rwiHighLabel.Remove();
-			rwiLowLabel.Remove();
+			rwiHighLabel.Close();
+			rwiLowLabel.Close();
 
-			base.OnRemoveIndicator();
+			base.OnRemove();
 		}
 
-		internal override string GetIndicatorText(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			// Legend text matches the series titles set in CreateSeries.
 			if (series == rwiHighSeries) return LegendRWI + "H";
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			return Title;
 		}
 
-		internal override int GetIndicatorStartIndex(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return startIndex;
 		}
@@ -258,22 +258,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			double[] calculatedValues = xValues;
 			int length = calculatedValues.Length;
 
-			valueOffset = 0.0;
-			if (valueIndicator != null)
+			indicatorOffset = 0.0;
+			if (_source != null)
 			{
-				double[][] values = valueIndicator.GetIndicatorValues();
+				double[][] values = _source.GetIndicatorValues();
 				// An out-of-range output index falls back to the source's first output array, and
 				// the fallback is stored.
-				if (valueIndicatorValueIndex < 0 || valueIndicatorValueIndex + 1 > values.Length) valueIndicatorValueIndex = 0;
-				calculatedValues = values[valueIndicatorValueIndex];
+				if (_seriesIndex < 0 || _seriesIndex + 1 > values.Length) _seriesIndex = 0;
+				calculatedValues = values[_seriesIndex];
 				// The source's own offset is inherited so that this output lines up with the bars
 				// the source was drawn against.
-				valueOffset = valueIndicator.valueOffset;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (ohlcCalculatedValues != null)
+			else if (_ohlcField != null)
 			{
-				OhlcData[] data = parentChart.GetCurrentData();
-				switch (ohlcCalculatedValues)
+				OhlcData[] data = OwnerChart.GetCurrentData();
+				switch (_ohlcField)
 				{
 					case OhlcField.Open: calculatedValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data); break;
 					case OhlcField.High: calculatedValues = OhlcDataRoutines.GetHighValuesFromOhlcData(data); break;
@@ -309,33 +309,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] xMapping = new double[yValues.Length];
 				// Point i sits at bar xValues[i] plus the skipped lead-in and any inherited
 				// offset. xValues must hold at least as many entries as yValues.
-				for (int i = 0; i < yValues.Length; i++) xMapping[i] = xValues[i] + startIndex + valueOffset;
+				for (int i = 0; i < yValues.Length; i++) xMapping[i] = xValues[i] + startIndex + indicatorOffset;
 				rwiHighSeries.AddPoints(xMapping, yValues, false);
 				rwiLowSeries.AddPoints(xMapping, yHVAlues, false);
-				rwiHighLabel.UpdateRealTimeAnnotation(yValues[yValues.Length - 1]);
-				rwiLowLabel.UpdateRealTimeAnnotation(yHVAlues[yHVAlues.Length - 1]);
+				rwiHighLabel.SetValue(yValues[yValues.Length - 1]);
+				rwiLowLabel.SetValue(yHVAlues[yHVAlues.Length - 1]);
 			}
 			else
 			{
 				// When there is no data, both labels are given double.MaxValue instead of a real
 				// last value.
-				rwiHighLabel.UpdateRealTimeAnnotation(double.MaxValue);
-				rwiLowLabel.UpdateRealTimeAnnotation(double.MaxValue);
+				rwiHighLabel.SetValue(double.MaxValue);
+				rwiLowLabel.SetValue(double.MaxValue);
 			}
 
 			// Dependents are notified only after both series hold the new points, because they
 			// read them through GetIndicatorValues.
-			foreach (Indicator indicator in parentChart.Indicators)
+			foreach (Indicator indicator in OwnerChart.Indicators)
 			{
-				indicator.updateDependentIndicatorValues(this);
+				indicator.SignalDataChange(this);
 			}
 			OnIndicatorUpdated();
 		}
 
-		internal override void setIndicatorValueLabelType(ValueLabelType type)
+		internal override void SetValueLabelStyle(ValueLabelType type)
 		{
-			rwiHighLabel.SetValueLabelType(type);
-			rwiLowLabel.SetValueLabelType(type);
+			rwiHighLabel.ConfigValueLabelType(type);
+			rwiLowLabel.ConfigValueLabelType(type);
 		}
 	}
 }

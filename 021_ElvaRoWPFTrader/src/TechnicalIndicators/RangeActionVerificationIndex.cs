@@ -8,7 +8,6 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 #pragma warning disable 1591 // XML-comment
@@ -25,7 +24,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// dividing the difference by the value of the 65-period SMA. 
     /// By convention the result is multiplied by 100.
     /// </remarks>
-    public class RangeActionVerificationIndex : SegmentIndicator, IStackableIndicator
+    public class RangeActionVerificationIndex : SegmentIndicator
     {
         #region Dependency properties
 
@@ -42,7 +41,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public static readonly DependencyProperty MovingAverageLongProperty = DependencyProperty.Register("MovingAverageLong", typeof(MovingAverageType), typeof(RangeActionVerificationIndex), new PropertyMetadata(MovingAverageType.SimpleMovingAverage, DependencyProperty_MovingAverageLongChanged));
 
         /// <summary>Dependency property for <see cref="RangeActionVerificationIndex.LineColor"/></summary>
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(RangeActionVerificationIndex), new PropertyMetadata(AppearanceSettings.IndicatorGreen, DependencyProperty_LineColorChanged));
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(RangeActionVerificationIndex), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorGreen, DependencyProperty_LineColorChanged));
 
         /// <summary>Dependency property for <see cref="RangeActionVerificationIndex.LineWidth"/></summary>
         public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register("LineWidth", typeof(double), typeof(RangeActionVerificationIndex), new PropertyMetadata(2.0, DependencyProperty_LineWidthChanged));
@@ -176,7 +175,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal ElvaRo.WPF.Charting.SeriesXY.PointLineSeries line;
         internal AxisX axisX;
-        internal ValueLabelRA valueLabelRA;
+        internal ValueLabelLine valueLabelRA;
         /// <summary>
         /// Number of source points that have no output value, so the line starts that many X steps
         /// to the right. Set by CalculateIndicator and read by UpdateChartObjects.
@@ -198,7 +197,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public RangeActionVerificationIndex() : base(null, null)
         {
             Title = Strings.IndicatorTitle_RAVI;
-            LineColor = AppearanceSettings.IndicatorGreen;
+            LineColor = Definitions.AppearanceSettings.IndicatorGreen;
         }
         #endregion       
 
@@ -206,13 +205,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series is bound to this indicator's own stack segment, so it draws in its
             // segment and not on the price area.
-            line = new ElvaRo.WPF.Charting.SeriesXY.PointLineSeries(YAxis, axisX, exStackSegment);
+            line = new ElvaRo.WPF.Charting.SeriesXY.PointLineSeries(OwnerView, axisX, exStackSegment);
             line.LineStyle.Width = LineWidth;
             line.Title.Text = Title;
             // Tag points back to this indicator so code holding only the series can find its
             // owner.
             line.Tag = this;
-            YAxis.PointLineSeries.Add(line);
+            OwnerView.PointLineSeries.Add(line);
             line.LimitYToStackSegment = LimitYToStackSegment;
 
             ChartRoutines.UpdateLineAndPointStyle(line, LineWidth, LineColor);
@@ -222,43 +221,43 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             exStackSegment.SetRange(0.0, 100.0);
             exStackSegment.Title.Text = Title;
 
-            valueLabelRA = new ValueLabelRA(ownerChart, axisX, exStackSegment);
-            valueLabelRA.SetBorderColor(LineColor);
-            valueLabelRA.SetLimitYToStackSegment(LimitYToStackSegment);
-            ownerChart.ValueLabels.Add(valueLabelRA);
+            valueLabelRA = new ValueLabelLine(OwnerChart, axisX, exStackSegment);
+            valueLabelRA.SetValueLabelStyle(LineColor);
+            valueLabelRA.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabelRA);
 
             // Set last, after the series and the value label exist, so attached-state code never
             // sees missing objects.
             isChartAttached = true;
         }
 
-        internal override void AttachControl(TradingChart ownerChart)
+        internal override void CompleteWithChart(TradingChart ownerChart)
         {
             // The base call must run first because it assigns ownerChart, which CreateChartObjects
             // uses.
-            base.AttachControl(ownerChart);
-            axisX = ownerChart.axisX;
+            base.CompleteWithChart(ownerChart);
+            axisX = ownerChart.xAxisMain;
             CreateChartObjects();
         }
 
-        internal override void DetachControl()
+        internal override void OnRemove()
         {
             // Remove the series from the axis before disposing it, so the axis never holds a
             // disposed series.
-            YAxis.PointLineSeries.Remove(line);
+            OwnerView.PointLineSeries.Remove(line);
             line.Dispose();
-            valueLabelRA.Dispose();
+            valueLabelRA.Close();
 
             // Base detach runs last, since the removals above still need YAxis.
-            base.DetachControl();
+            base.OnRemove();
         }
 
-        internal override string GetSeriesLabel(SeriesBaseXY sourceData = null)
+        internal override string GetSeriesTitle(SeriesBaseXY sourceData = null)
         {
             return Title;
         }
 
-        internal override int GetIndicatorPointOffsetX(SeriesBaseXY sourceData = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY sourceData = null)
         {
             return pointOffsetX;
         }
@@ -283,31 +282,31 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int fullSize = sourceData.Length;
             // Reset on each call so an indicator that is no longer stacked does not keep a
             // parent's shift.
-            offset = 0;
+            indicatorOffset = 0;
 
-            if (stackedParentIndicator != null)
+            if (_source != null)
             {
-                double[][] refData = stackedParentIndicator.GetIndicatorValues();
+                double[][] refData = _source.GetIndicatorValues();
 
                 // An index outside the parent's value arrays falls back to the first array.
-                if (stackedReferenceRef < 0 || stackedReferenceRef + 1 > refData.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > refData.Length)
                 {
-                    stackedReferenceRef = 0;
+                    _seriesIndex = 0;
                 }
 
-                sourceData = refData[stackedReferenceRef];
+                sourceData = refData[_seriesIndex];
                 // The parent's output already starts later than the main data, so its shift is
                 // added to ours.
-                offset = stackedParentIndicator.offset;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
-            if (stackedSourceDataType != null)
+            if (_ohlcField != null)
             {
                 // Not stacked on an indicator but on a chosen OHLC field: read that field from the
                 // chart's current data.
-                OhlcData[] curData = ownerChart.GetCurrentData();
+                OhlcData[] curData = OwnerChart.GetCurrentData();
 
-                switch (stackedSourceDataType)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: sourceData = OhlcDataRoutines.GetOpenValuesFromOhlcData(curData); break;
                     case OhlcField.High: sourceData = OhlcDataRoutines.GetHighValuesFromOhlcData(curData); break;
@@ -349,7 +348,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // The X shift is this indicator's warm-up plus the parent's offset when
                     // stacked.
-                    xValuesCopy[i] = xValues[i] + pointOffsetX + offset;
+                    xValuesCopy[i] = xValues[i] + pointOffsetX + indicatorOffset;
                 }
 
                 line.AddPoints(xValuesCopy, yValues, false);
@@ -365,17 +364,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             
             // Every indicator is told this one changed, so indicators stacked on it recalculate
             // from the new values.
-            foreach (var indicator in ownerChart.Indicators)
+            foreach (var indicator in OwnerChart.Indicators)
             {
-                indicator.UpdateStackedIndicators(this);
+                indicator.SignalDataChange(this);
             }
 
             Redraw();
         }
 
-        internal override void SetLabelsVisibility(ValueLabelType flags)
+        internal override void SetValueLabelStyle(ValueLabelType flags)
         {
-            valueLabelRA.SetFlags(flags);
+            valueLabelRA.ConfigValueLabelType(flags);
         }
         #endregion
 
@@ -399,7 +398,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.PeriodCountShort = 1;
             }
 
-            indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Data);
+            indicator.Update(IndicatorUpdateFlags.Data);
         }
 
         private static void DependencyProperty_PeriodCountLongChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -417,7 +416,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.PeriodCountLong = 1;
             }
 
-            indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Data);
+            indicator.Update(IndicatorUpdateFlags.Data);
         }
 
         private static void DependencyProperty_MovingAverageShortChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -429,7 +428,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Data);
+            indicator.Update(IndicatorUpdateFlags.Data);
         }
 
         private static void DependencyProperty_MovingAverageLongChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -441,7 +440,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Data);
+            indicator.Update(IndicatorUpdateFlags.Data);
         }
 
         private static void DependencyProperty_LineColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -455,14 +454,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Appearance changes go through ExecuteOnAttach because they touch the series and the
             // label directly.
-            indicator.ExecuteOnAttach(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // The width is read from the property and the color from the event, because the
                 // property may not hold the new value yet during the callback.
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.line, indicator.LineWidth, (Color)e.NewValue);
 
-                indicator.valueLabelRA.SetBorderColor((Color)e.NewValue);
-                indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Appearance);
+                indicator.valueLabelRA.SetValueLabelStyle((Color)e.NewValue);
+                indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
 
@@ -475,11 +474,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.ExecuteOnAttach(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // The new width comes from the event and the current color from the property.
                 ChartRoutines.UpdateLineAndPointStyle(indicator.line, (double)e.NewValue, indicator.LineColor);
-                indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Appearance);
+                indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
 
@@ -492,13 +491,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.ExecuteOnAttach(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // Series and label are clipped together so the label follows the line's clipping.
                 indicator.line.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.valueLabelRA.SetLimitYToStackSegment((bool)e.NewValue);
+                indicator.valueLabelRA.SetHidden((bool)e.NewValue);
 
-                indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Appearance);
+                indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
 

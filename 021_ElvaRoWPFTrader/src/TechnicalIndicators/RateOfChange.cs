@@ -6,12 +6,10 @@ using System.Windows.Media;
 
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.PointMarkers;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Charting.Titles;
 
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 
 #pragma warning disable 1591 // XML-comment
@@ -25,7 +23,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// The Rate of Change indicator shows the change of value for a given time period.
     /// It can be used as a trend-following indicator.
     /// </remarks>
-    public class RateOfChange : SegmentIndicator, IStackableIndicator
+    public class RateOfChange : SegmentIndicator
     {
         #region Dependency properties
 
@@ -33,7 +31,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register("PeriodCount", typeof(int), typeof(RateOfChange), new PropertyMetadata(9, DependencyProperty_PeriodCountChanged));
 
         /// <summary>Dependency property for <see cref="RateOfChange.LineColor"/></summary>
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(RateOfChange), new PropertyMetadata(AppearanceSettings.IndicatorCyan, DependencyProperty_LineColorChanged));
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(RateOfChange), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorCyan, DependencyProperty_LineColorChanged));
 
         /// <summary>Dependency property for <see cref="RateOfChange.LineWidth"/></summary>
         public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register("LineWidth", typeof(double), typeof(RateOfChange), new PropertyMetadata(2.0, DependencyProperty_LineWidthChanged));
@@ -115,7 +113,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal ElvaRo.WPF.Charting.SeriesXY.PointLineSeries line;
         internal AxisX axisX;
-        internal ValueLabelRA valueLabelROC;
+        internal ValueLabelLine valueLabelROC;
         /// <summary>
         /// Number of source points with no output, so the line starts that many X steps to the
         /// right.
@@ -137,17 +135,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The title set here is copied to the series and the segment when the chart objects
             // are created.
             Title = Strings.IndicatorTitle_ROC;
-            LineColor = AppearanceSettings.IndicatorCyan;
+            LineColor = Definitions.AppearanceSettings.IndicatorCyan;
         }
         #endregion
 
         private void CreateChartObjects()
         {
-            line = new ElvaRo.WPF.Charting.SeriesXY.PointLineSeries(YAxis, axisX, exStackSegment);
+            line = new ElvaRo.WPF.Charting.SeriesXY.PointLineSeries(OwnerView, axisX, exStackSegment);
             line.LineStyle.Width = LineWidth;
             line.Title.Text = Title;
             line.Tag = this;
-            YAxis.PointLineSeries.Add(line);
+            OwnerView.PointLineSeries.Add(line);
             line.LimitYToStackSegment = LimitYToStackSegment;
 
             ChartRoutines.UpdateLineAndPointStyle(line, LineWidth, LineColor);
@@ -156,39 +154,39 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             exStackSegment.SetRange(0.0, 100.0);
             exStackSegment.Title.Text = Title;
 
-            valueLabelROC = new ValueLabelRA(ownerChart, axisX, exStackSegment);
-            valueLabelROC.SetBorderColor(LineColor);
-            valueLabelROC.SetLimitYToStackSegment(LimitYToStackSegment);
-            ownerChart.ValueLabels.Add(valueLabelROC);
+            valueLabelROC = new ValueLabelLine(OwnerChart, axisX, exStackSegment);
+            valueLabelROC.SetValueLabelStyle(LineColor);
+            valueLabelROC.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabelROC);
 
             // Set only after the series and the label exist.
             isChartAttached = true;
         }
 
-        internal override void AttachControl(TradingChart ownerChart)
+        internal override void CompleteWithChart(TradingChart ownerChart)
         {
             // Base attach first, because it supplies ownerChart and the segment used below.
-            base.AttachControl(ownerChart);
-            axisX = ownerChart.axisX;
+            base.CompleteWithChart(ownerChart);
+            axisX = ownerChart.xAxisMain;
             CreateChartObjects();
         }
 
-        internal override void DetachControl()
+        internal override void OnRemove()
         {
             // Detach from the axis before disposing, and call the base last.
-            YAxis.PointLineSeries.Remove(line);
+            OwnerView.PointLineSeries.Remove(line);
             line.Dispose();
-            valueLabelROC.Dispose();
+            valueLabelROC.Close();
             
-            base.DetachControl();
+            base.OnRemove();
         }
 
-        internal override string GetSeriesLabel(SeriesBaseXY sourceData = null)
+        internal override string GetSeriesTitle(SeriesBaseXY sourceData = null)
         {
             return Title;
         }
 
-        internal override int GetIndicatorPointOffsetX(SeriesBaseXY sourceData = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY sourceData = null)
         {
             return pointOffsetX;
         }
@@ -210,28 +208,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal double[] CalculateIndicator(double[] sourceData, int periodCount)
         {
             int fullSize = sourceData.Length;
-            offset = 0;
+            indicatorOffset = 0;
 
-            if (stackedParentIndicator != null)
+            if (_source != null)
             {
-                double[][] refData = stackedParentIndicator.GetIndicatorValues();
+                double[][] refData = _source.GetIndicatorValues();
 
                 // A reference index outside the parent's arrays falls back to the first array.
-                if (stackedReferenceRef < 0 || stackedReferenceRef + 1 > refData.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > refData.Length)
                 {                    
-                    stackedReferenceRef = 0;
+                    _seriesIndex = 0;
                 }
 
-                sourceData = refData[stackedReferenceRef];
+                sourceData = refData[_seriesIndex];
                 // Inherits the parent's X shift so the stacked line lines up with it.
-                offset = stackedParentIndicator.offset;
+                indicatorOffset = _source.indicatorOffset;
             }
             else
-                if (stackedSourceDataType != null)
+                if (_ohlcField != null)
                 {
-                    OhlcData[] curData = ownerChart.GetCurrentData();
+                    OhlcData[] curData = OwnerChart.GetCurrentData();
 
-                    switch (stackedSourceDataType)
+                    switch (_ohlcField)
                     {
                         case OhlcField.Open: sourceData = OhlcDataRoutines.GetOpenValuesFromOhlcData(curData); break;
                         case OhlcField.High: sourceData = OhlcDataRoutines.GetHighValuesFromOhlcData(curData); break;
@@ -270,7 +268,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    plotValues[i] = xValues[i] + pointOffsetX + offset;
+                    plotValues[i] = xValues[i] + pointOffsetX + indicatorOffset;
                 }
 
                 line.AddPoints(plotValues, yValues, false);
@@ -285,17 +283,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             
             // Indicators stacked on this one refresh from the new values.
-            foreach (var indicator in ownerChart.Indicators)
+            foreach (var indicator in OwnerChart.Indicators)
             {
-                indicator.UpdateStackedIndicators(this);
+                indicator.SignalDataChange(this);
             }
 
             Redraw();
         }
 
-        internal override void SetLabelsVisibility(ValueLabelType flags)
+        internal override void SetValueLabelStyle(ValueLabelType flags)
         {
-            valueLabelROC.SetFlags(flags);
+            valueLabelROC.ConfigValueLabelType(flags);
         }
         #endregion
 
@@ -316,7 +314,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator.PeriodCount = 1;
             }
 
-            indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Data);
+            indicator.Update(IndicatorUpdateFlags.Data);
         }
 
         private static void DependencyProperty_LineColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -328,13 +326,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.ExecuteOnAttach(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // The new color is taken from the event, not from the property.
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.line, indicator.LineWidth, (Color)e.NewValue);
 
-                indicator.valueLabelROC.SetBorderColor((Color)e.NewValue);
-                indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Appearance);
+                indicator.valueLabelROC.SetValueLabelStyle((Color)e.NewValue);
+                indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
 
@@ -347,10 +345,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.ExecuteOnAttach(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.line, (double)e.NewValue, indicator.LineColor);
-                indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Appearance);
+                indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
 
@@ -363,12 +361,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
             }
 
-            indicator.ExecuteOnAttach(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.line.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.valueLabelROC.SetLimitYToStackSegment((bool)e.NewValue);
+                indicator.valueLabelROC.SetHidden((bool)e.NewValue);
 
-                indicator.Update(ElvaRo.WPF.Trader.Definitions.IndicatorUpdateFlags.Appearance);
+                indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
 

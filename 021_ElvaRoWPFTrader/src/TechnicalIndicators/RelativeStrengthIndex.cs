@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// The relative strength index technical indicator calculates a ratio of upward price movements to downward
     /// price movements by comparing the average of gains and losses in a given period.
     /// </summary>
-    public class RelativeStrengthIndex : SegmentIndicator, IValueLabelIndicator
+    public class RelativeStrengthIndex : SegmentIndicator
     {
         #region Dependency properties
         /// <summary>
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // an update, so the thresholds are refreshed twice.
                 if ((double)e.NewValue < 0) _this.HighThreshold = 0;
                 if ((double)e.NewValue > 100) _this.HighThreshold = 100;
-                _this.Dispatch(() =>
+                _this.Begin_InternalChange(() =>
                 {
                     _this.UpdateThresholds();
                     _this.Update(IndicatorUpdateFlags.Appearance);
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // HighThreshold.
                 if ((double)e.NewValue < 0) _this.LowThreshold = 0;
                 if ((double)e.NewValue > 100) _this.LowThreshold = 100;
-                _this.Dispatch(() =>
+                _this.Begin_InternalChange(() =>
                 {
                     _this.UpdateThresholds();
                     _this.Update(IndicatorUpdateFlags.Appearance);
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 RelativeStrengthIndex _this = (RelativeStrengthIndex)d;
                 if (_this._lineSeries == null) return;
-                _this.Dispatch(() =>
+                _this.Begin_InternalChange(() =>
                 {
                     // Width and colour are applied together, so the current Color is passed along
                     // with the new width.
@@ -135,13 +135,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 RelativeStrengthIndex _this = (RelativeStrengthIndex)d;
                 if (_this._lineSeries == null) return;
-                _this.Dispatch(() =>
+                _this.Begin_InternalChange(() =>
                 {
                     ChartRoutines.UpdateLineAndPointStyle(_this._lineSeries, _this.LineWidth, (Color)e.NewValue);
                     // The middle palette step uses Color, so the thresholds are refreshed when it
                     // changes.
                     _this.UpdateThresholds();
-                    _this._valueLabel.SetColor((Color)e.NewValue);
+                    _this._valueLabel.SetValueLabelStyle((Color)e.NewValue);
                     _this.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 RelativeStrengthIndex _this = (RelativeStrengthIndex)d;
                 if (_this._lineSeries == null) return;
-                _this.Dispatch(() =>
+                _this.Begin_InternalChange(() =>
                 {
                     _this.UpdateThresholds();
                     _this.Update(IndicatorUpdateFlags.Appearance);
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 RelativeStrengthIndex _this = (RelativeStrengthIndex)d;
                 if (_this._lineSeries == null) return;
-                _this.Dispatch(() =>
+                _this.Begin_InternalChange(() =>
                 {
                     _this.UpdateThresholds();
                     _this.Update(IndicatorUpdateFlags.Appearance);
@@ -206,12 +206,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 RelativeStrengthIndex _this = (RelativeStrengthIndex)d;
                 if (_this._lineSeries == null) return;
-                _this.Dispatch(() =>
+                _this.Begin_InternalChange(() =>
                 {
                     _this._lineSeries.LimitYToStackSegment = (bool)e.NewValue;
                     _this._topLine.LimitYToStackSegment = (bool)e.NewValue;
                     _this._bottomLine.LimitYToStackSegment = (bool)e.NewValue;
-                    _this._valueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                    _this._valueLabel.SetHidden((bool)e.NewValue);
                     _this.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         ConstantLine _topLine;
         ConstantLine _bottomLine;
 
-        internal IndicatorValueLabel _valueLabel;
+        internal ValueLabelLine _valueLabel;
 
         const double DefaultHighThreshold = 70.0;
         const double DefaultLowThreshold = 30.0;
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // _xAxis must be set before this runs, since OnAttached assigns it just before calling
             // CreateSeries.
-            _lineSeries = new PointLineSeries(View, _xAxis, YAxis);
+            _lineSeries = new PointLineSeries(OwnerView, _xAxis, YAxis);
             _lineSeries.Tag = this;
             _lineSeries.Title.Text = Title;
             _lineSeries.Highlight = Highlight.None;
@@ -282,19 +282,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Lines at 100 and 0 are included in auto-fit but drawn transparent, so they only keep
             // the full 0–100 band in the fitted range.
-            _topLine = new ConstantLine(View, _xAxis, YAxis);
+            _topLine = new ConstantLine(OwnerView, _xAxis, YAxis);
             _topLine.Tag = this;
             _topLine.Value = 100;
-            View.ConstantLines.Add(_topLine);
+            OwnerView.ConstantLines.Add(_topLine);
 
-            _bottomLine = new ConstantLine(View, _xAxis, YAxis);
+            _bottomLine = new ConstantLine(OwnerView, _xAxis, YAxis);
             _bottomLine.Tag = this;
             _bottomLine.Value = 0;
-            View.ConstantLines.Add(_bottomLine);
+            OwnerView.ConstantLines.Add(_bottomLine);
 
             // The loop picks out only the lines tagged with this indicator. Constant lines owned
             // by other indicators in the same view are left alone.
-            foreach (ConstantLine constantLine in View.ConstantLines)
+            foreach (ConstantLine constantLine in OwnerView.ConstantLines)
             {
                 if (constantLine.Tag == this)
                 {
@@ -314,28 +314,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             YAxis.SetRange(0, 100.0);
             YAxis.Title.Text = Title;
 
-            View.PointLineSeries.Add(_lineSeries);
+            OwnerView.PointLineSeries.Add(_lineSeries);
 
             ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, Color);
 
             UpdateThresholds();
 
-            _valueLabel = new IndicatorValueLabel(Chart, _xAxis, YAxis);
-            _valueLabel.SetColor(Color);
-            _valueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
+            _valueLabel = new ValueLabelLine(OwnerChart, _xAxis, YAxis);
+            _valueLabel.SetValueLabelStyle(Color);
+            _valueLabel.SetHidden(LimitYToStackSegment);
 
-            Chart.ValueLabels.Add(_valueLabel);
+            OwnerChart.volumeGridLines.Add(_valueLabel);
 
             IsCreated = true;
         }
         #endregion
 
         #region Event handling
-        internal override void OnAttached(TradingChart tradingChart)
+        internal override void CompleteWithChart(TradingChart tradingChart)
         {
-            base.OnAttached(tradingChart);
+            base.CompleteWithChart(tradingChart);
 
-            _xAxis = Chart.XAxis;
+            _xAxis = OwnerChart.xAxisMain;
 
             CreateSeries();
         }
@@ -343,18 +343,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Assumes CreateSeries succeeded. If there was no Y axis, these fields are null.
         /// </summary>
-        internal override void OnDetached()
+        internal override void OnRemove()
         {
-            View.ConstantLines.Remove(_topLine);
-            View.ConstantLines.Remove(_bottomLine);
-            View.PointLineSeries.Remove(_lineSeries);
+            OwnerView.ConstantLines.Remove(_topLine);
+            OwnerView.ConstantLines.Remove(_bottomLine);
+            OwnerView.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
             _topLine.Dispose();
             _bottomLine.Dispose();
 
-            _valueLabel.Remove();
+            _valueLabel.Close();
             
-            base.OnDetached();
+            base.OnRemove();
         }
 
         internal override string GetSeriesTitle(SeriesBaseXY series)
@@ -388,23 +388,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Reset on every calculation so a stale offset from a previously attached source
             // indicator does not shift the line.
-            SourceOffset = 0;
-            if (SourceIndicator != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                double[][] values = SourceIndicator.GetIndicatorValues();
+                double[][] values = _source.GetIndicatorValues();
                 // An index outside the source indicator's value arrays falls back to the first
                 // array instead of throwing. The reset is written back to SourceValueIndex, so it
                 // sticks.
-                if (SourceValueIndex < 0 || SourceValueIndex + 1 > values.Length) SourceValueIndex = 0;
-                dataToUse = values[SourceValueIndex];
+                if (_seriesIndex < 0 || _seriesIndex + 1 > values.Length) _seriesIndex = 0;
+                dataToUse = values[_seriesIndex];
                 // When chained to another indicator, that indicator's own offset is carried over
                 // and added to the X values in SetData alongside _dataOffset.
-                SourceOffset = SourceIndicator.SourceOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (SourceField != null)
+            else if (_ohlcField != null)
             {
-                var data = Chart.GetCurrentData();
-                switch (SourceField)
+                var data = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: dataToUse = OhlcDataRoutines.GetOpenValuesFromOhlcData(data); break;
                     case OhlcField.High: dataToUse = OhlcDataRoutines.GetHighValuesFromOhlcData(data); break;
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return rsi;
         }
 
-        internal override int GetValueOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return _dataOffset;
         }
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // Each point is shifted by both offsets so it sits over the bar it was computed
                 // for. With a source value at x = 5, _dataOffset 14 and SourceOffset 0, the point
                 // is drawn at x = 19. xAxisValues must be at least as long as yAxisValues.
-                for (int i = 0; i < yAxisValues.Length; i++) valuesX[i] = xAxisValues[i] + _dataOffset + SourceOffset;
+                for (int i = 0; i < yAxisValues.Length; i++) valuesX[i] = xAxisValues[i] + _dataOffset + indicatorOffset;
 
                 _lineSeries.AddPoints(valuesX, yAxisValues, false);
                 // The label shows the newest value, so an empty yAxisValues array would fail here.
@@ -492,16 +492,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Other indicators may take this one as their source, so each is told the data
             // changed.
-            foreach (var indicator in Chart.Indicators)
-                indicator.OnIndicatorDataChanged(this);
+            foreach (var indicator in OwnerChart.Indicators)
+                indicator.SignalDataChange(this);
 
             // The axis is pinned back to 0–100 after every data load.
             YAxis.SetRange(0, 100.0);
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            _valueLabel.SetLabelType(valueLabelType);
+            _valueLabel.ConfigValueLabelType(valueLabelType);
         }
     }
 }

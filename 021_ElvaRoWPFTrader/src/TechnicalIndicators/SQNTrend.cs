@@ -6,7 +6,6 @@ using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Trader;
 using ElvaRo.WPF.Trader.Routines;
 using ElvaRo.WPF.Charting;
-using ElvaRo.WPF.Charting.VisualObjects;
 using System.ComponentModel;
 using System.Collections.Generic;
 
@@ -16,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// Segment indicator that plots the SQN trend of a price field, or of another indicator's
 	/// output, with fixed reference lines at 1, 3, 5 and 7.
 	/// </summary>
-	public class SQNTrend : SegmentIndicator, IIndicatorLabel
+	public class SQNTrend : SegmentIndicator
 	{
 		#region CONSTANTS
 		private const MovingAverageType INIT_MOVING_AVERAGE_TYPE = MovingAverageType.SimpleMovingAverage;
@@ -86,10 +85,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 						  if (ind._sqn == null) return;
 						  // Chart objects are changed through ProcessOnUI, since they belong to
 						  // the UI thread.
-						  ind.ProcessOnUI(delegate
+						  ind.Begin_InternalChange(delegate
 						  {
 							  ChartRoutines.UpdateLineAndPointStyle(ind._sqn, ind.LineWidth, (Color)e.NewValue);
-							  ind.valueLabel.Color = (Color)e.NewValue;
+							  ind.valueLabel.SetValueLabelStyle((Color)e.NewValue);
 							  ind.Update(IndicatorUpdateFlags.Appearance);
 						  });
 					  }));
@@ -110,7 +109,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					  {
 						  SQNTrend ind = (SQNTrend)sender;
 						  if (ind._sqn == null) return;
-						  ind.ProcessOnUI(delegate
+						  ind.Begin_InternalChange(delegate
 						  {
 							  ChartRoutines.UpdateLineAndPointStyle(ind._sqn, (double)e.NewValue, ind.LineColor);
 							  ind.Update(IndicatorUpdateFlags.Appearance);
@@ -135,12 +134,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					SQNTrend ind = (SQNTrend)sender;
 					if (ind._sqn == null)
 						return;
-					ind.ProcessOnUI(delegate
+					ind.Begin_InternalChange(delegate
 					{
 						// The line and its value label share the clipping setting; the reference
 						// lines always stay unclipped.
 						ind._sqn.LimitYToStackSegment = (bool)e.NewValue;
-						ind.valueLabel.LimitYToSegment = (bool)e.NewValue;
+						ind.valueLabel.SetHidden((bool)e.NewValue);
 						ind.Update(IndicatorUpdateFlags.Appearance);
 					});
 				}));
@@ -155,7 +154,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal ConstantLine _cl3;
 		internal AxisX _xAxis;
 
-		internal ValueLabel valueLabel;
+		internal ValueLabelLine valueLabel;
 		/// <summary>
 		/// Number of leading input points with no output value; used to shift X positions and
 		/// reported as the start index.
@@ -178,16 +177,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		private void UpdateSeries()
 		{
-			_sqn = new PointLineSeries(_chart, _xAxis, _yAxis);
+			_sqn = new PointLineSeries(OwnerView, _xAxis, yAxisSeg);
 			_sqn.LineStyle.Width = LineWidth;
 			_sqn.Title.Text = Title;
 			_sqn.Tag = this;
-			_chart.PointLineSeries.Add(_sqn);
+			OwnerView.PointLineSeries.Add(_sqn);
 
 			// The reference lines ignore user interaction, stay out of the legend, sit behind the
 			// data and are left out of auto-fit, so they never change the Y range the SQN line
 			// gets.
-			_cl0 = new ConstantLine(_chart, _xAxis, _yAxis);
+			_cl0 = new ConstantLine(OwnerView, _xAxis, yAxisSeg);
 			_cl0.LineStyle.Width = 1.0;
 			_cl0.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
 			_cl0.AllowUserInteraction = false;
@@ -196,9 +195,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_cl0.Behind = true;
 			_cl0.LimitYToStackSegment = false;
 			_cl0.IncludeInAutoFit = false;
-			_chart.ConstantLines.Add(_cl0);
+			OwnerView.ConstantLines.Add(_cl0);
 
-			_cl1 = new ConstantLine(_chart, _xAxis, _yAxis);
+			_cl1 = new ConstantLine(OwnerView, _xAxis, yAxisSeg);
 			_cl1.LineStyle.Width = 1.0;
 			_cl1.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
 			_cl1.AllowUserInteraction = false;
@@ -207,9 +206,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_cl1.Behind = true;
 			_cl1.LimitYToStackSegment = false;
 			_cl1.IncludeInAutoFit = false;
-			_chart.ConstantLines.Add(_cl1);
+			OwnerView.ConstantLines.Add(_cl1);
 
-			_cl2 = new ConstantLine(_chart, _xAxis, _yAxis);
+			_cl2 = new ConstantLine(OwnerView, _xAxis, yAxisSeg);
 			_cl2.LineStyle.Width = 1.0;
 			_cl2.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
 			_cl2.AllowUserInteraction = false;
@@ -218,9 +217,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_cl2.Behind = true;
 			_cl2.LimitYToStackSegment = false;
 			_cl2.IncludeInAutoFit = false;
-			_chart.ConstantLines.Add(_cl2);
+			OwnerView.ConstantLines.Add(_cl2);
 
-			_cl3 = new ConstantLine(_chart, _xAxis, _yAxis);
+			_cl3 = new ConstantLine(OwnerView, _xAxis, yAxisSeg);
 			_cl3.LineStyle.Width = 1.0;
 			_cl3.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
 			_cl3.AllowUserInteraction = false;
@@ -229,26 +228,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_cl3.Behind = true;
 			_cl3.LimitYToStackSegment = false;
 			_cl3.IncludeInAutoFit = false;
-			_chart.ConstantLines.Add(_cl3);
+			OwnerView.ConstantLines.Add(_cl3);
 
 			// Clipping is applied after the reference lines are created, and only to the SQN line.
 			_sqn.LimitYToStackSegment = LimitYToStackSegment;
 			ChartRoutines.UpdateLineAndPointStyle(_sqn, LineWidth, LineColor);
 			// Initial Y range only; later data refreshes may change it.
-			_yAxis.SetRange(0, 100);
-			_yAxis.Title.Text = Title;
-			valueLabel = new ValueLabel(_dataSource, _xAxis, _yAxis);
-			valueLabel.Color = LineColor;
-			valueLabel.LimitYToSegment = LimitYToStackSegment;
-			_dataSource.SeriesList.Add(valueLabel);
+			yAxisSeg.SetRange(0, 100);
+			yAxisSeg.Title.Text = Title;
+			valueLabel = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+			valueLabel.SetValueLabelStyle(LineColor);
+			valueLabel.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(valueLabel);
 
 			_needsInitialization = true;
 		}
 
-		internal override void AttachToStack(TradingChart ownerChart)
+		internal override void CompleteWithChart(TradingChart ownerChart)
 		{
-			base.AttachToStack(ownerChart);
-			_xAxis = _dataSource._xAxis;
+			base.CompleteWithChart(ownerChart);
+			_xAxis = OwnerChart.xAxisMain;
 			UpdateSeries();
 		}
 
@@ -256,28 +255,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Every series created in UpdateSeries is removed from the chart before it is disposed; a
 		/// series added there must also be released here.
 		/// </summary>
-		internal override void DetachFromStack()
+		internal override void OnRemove()
 		{
-			_chart.PointLineSeries.Remove(_sqn);
+			OwnerView.PointLineSeries.Remove(_sqn);
 			_sqn.Dispose();
-			_chart.ConstantLines.Remove(_cl0);
+			OwnerView.ConstantLines.Remove(_cl0);
 			_cl0.Dispose();
-			_chart.ConstantLines.Remove(_cl1);
+			OwnerView.ConstantLines.Remove(_cl1);
 			_cl1.Dispose();
-			_chart.ConstantLines.Remove(_cl2);
+			OwnerView.ConstantLines.Remove(_cl2);
 			_cl2.Dispose();
-			_chart.ConstantLines.Remove(_cl3);
+			OwnerView.ConstantLines.Remove(_cl3);
 			_cl3.Dispose();
-			valueLabel.DetachFromStack();
-			base.DetachFromStack();
+			valueLabel.Close();
+			base.OnRemove();
 		}
 
-		internal override string GenerateFullTitle(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
 
-		internal override int GenerateStartIndex(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return _valuesAddedFromStart;
 		}
@@ -296,21 +295,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// Measured before the input may be replaced, so the leading gap counts against the
 			// passed array.
 			int valuesSize = values.Length;
-			_dataOffset = 0;
+			indicatorOffset = 0;
 			
-			if (_indicatorValuesInput != null)
+			if (_source != null)
 			{
-				double[][] parentIndicatorValues = _indicatorValuesInput.GetIndicatorValues();
+				double[][] parentIndicatorValues = _source.GetIndicatorValues();
 				// An out-of-range output index falls back to the parent's first output.
-				if (_parentIndicatorSelectedOutput < 0 || _parentIndicatorSelectedOutput + 1 > parentIndicatorValues.Length) _parentIndicatorSelectedOutput = 0;
-				values = parentIndicatorValues[_parentIndicatorSelectedOutput];
+				if (_seriesIndex < 0 || _seriesIndex + 1 > parentIndicatorValues.Length) _seriesIndex = 0;
+				values = parentIndicatorValues[_seriesIndex];
 				// The parent's offset is carried over so chained indicators stay aligned on X.
-				_dataOffset = _indicatorValuesInput._dataOffset;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (_dataInput.HasValue)
+			else if (_ohlcField.HasValue)
 			{
-				OhlcData[] ohlc = _dataSource.GetCurrentData();
-				switch (_dataInput)
+				OhlcData[] ohlc = OwnerChart.GetCurrentData();
+				switch (_ohlcField)
 				{
 					case OhlcField.Open:
 						values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlc);
@@ -357,28 +356,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				{
 					// Example: gap 19 and parent offset 5 place the first result, at xValues[0]=0,
 					// at X=24.
-					xValuesCopy[i] = xValues[i] + _valuesAddedFromStart + _dataOffset;
+					xValuesCopy[i] = xValues[i] + _valuesAddedFromStart + indicatorOffset;
 				}
 				_sqn.AddPoints(xValuesCopy, yValues, false);
 				// An empty yValues array would make this index -1.
-				valueLabel.Refresh(yValues[yValues.Length - 1]);
+				valueLabel.SetValue(yValues[yValues.Length - 1]);
 			}
 			else
 			{
 				// double.MaxValue is passed in place of a value when there is no data.
-				valueLabel.Refresh(double.MaxValue);
+				valueLabel.SetValue(double.MaxValue);
 			}
 			// Dependent indicators are refreshed after this line holds the new points.
-			foreach (Indicator indicator in _dataSource.Indicators)
+			foreach (Indicator indicator in OwnerChart.Indicators)
 			{
-				indicator.RefreshInputDependent(this);
+				indicator.SignalDataChange(this);
 			}
 			RefreshSegment();
 		}
 
-		internal override void SetValueLabelType(ValueLabelType valueType)
+		internal override void SetValueLabelStyle(ValueLabelType valueType)
 		{
-			valueLabel.SetValueLabelType(valueType);
+			valueLabel.ConfigValueLabelType(valueType);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Schaff Trend Cycle calculates momentum visually in a chart. It can be thought of as a fusion of Moving Average Convergence/Divergence (MACD) and Stochastics with faster trend changes and more user-friendly zero lines. The zero lines for STC are more visually quantifiable, median and standard deviation are used in normalizing the input data. 
     /// </summary>
-    public class SchaffTrendCycle : SegmentIndicator, ILowerAreaLabelIndicator
+    public class SchaffTrendCycle : SegmentIndicator
     {
         #region Data members
         private const double DefaultLineWidth = 2d;
@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Value label shown in the lower label area.
         /// </summary>
-        internal LabelLowerAreaSeries _labelLowerAreaSeries;
+        internal ValueLabelLine _labelLowerAreaSeries;
 
         /// <summary>
         /// Gets or sets the long period count for MACD calculations.
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // Update appearance
-            ind.Invoke(() =>
+            ind.Begin_InternalChange(() =>
             {
                 // The new width comes from the event arguments, while the color is read from the
                 // current property value, so both are applied together.
@@ -563,12 +563,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // Update appearance
-            ind.Invoke(() =>
+            ind.Begin_InternalChange(() =>
             {
                 // The line and the value label are recolored together so the label keeps matching
                 // the line.
                 ChartRoutines.UpdateLineAndPointStyle(ind._pointLineSeries, ind.LineWidth, (Color)eventArgs.NewValue);
-				ind._labelLowerAreaSeries.SetColor((Color)eventArgs.NewValue);
+				ind._labelLowerAreaSeries.SetValueLabelStyle((Color)eventArgs.NewValue);
 
                 ind.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -602,12 +602,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // Update appearance
-            ind.Invoke(() =>
+            ind.Begin_InternalChange(() =>
             {
               // The line and its label are clipped the same way, so the label cannot show outside
               // a segment the line is limited to.
               ind._pointLineSeries.LimitYToStackSegment = (bool)eventArgs.NewValue;
-              ind._labelLowerAreaSeries.SetLimitYToStackSegment((bool)eventArgs.NewValue);
+              ind._labelLowerAreaSeries.SetHidden((bool)eventArgs.NewValue);
 
               ind.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -639,14 +639,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// System calls this method automatically. Main purpose is to give the instance references to PointLineSeries and indicator's axis so they can be shared with StackedIndicators.
         /// </summary>
         /// <param name="ownerChart">Reference to the owner chart.</param>
-        internal override void Setup(TradingChart ownerChart)
+        internal override void CompleteWithChart(TradingChart ownerChart)
         {
             // The base setup runs first because _viewXY, _axisY and _ownerChart, which are used
             // below, come from it.
-            base.Setup(ownerChart);
+            base.CompleteWithChart(ownerChart);
 
             // Take the X axis from the owner chart
-            _axisX = _ownerChart._axisX;
+            _axisX = OwnerChart.xAxisMain;
 
             SetupPointLineSeries();
         }
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series needs the shared X axis, so SetupPointLineSeries must run after _axisX is
             // taken from the owner chart.
-            _pointLineSeries = new PointLineSeries(_viewXY, _axisX, _axisY);
+            _pointLineSeries = new PointLineSeries(OwnerView, _axisX, yAxisSeg);
 
             // The tag lets code holding only the series find the indicator that owns it.
             _pointLineSeries.Tag = (object)this;
@@ -668,9 +668,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _pointLineSeries.Highlight = Highlight.Off; //Indicator should not be visually highlighted if user interacts with something in the chart
             _pointLineSeries.AllowUserInteraction = false;    //Disable direct user interaction
             _pointLineSeries.LimitYToStackSegment = LimitYToStackSegment;
-            _viewXY.PointLineSeries.Add(_pointLineSeries);
+            OwnerView.PointLineSeries.Add(_pointLineSeries);
 
-            _axisY.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
 
             ChartRoutines.UpdateLineAndPointStyle(_pointLineSeries, LineWidth, LineColor);
 
@@ -678,12 +678,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// class.
 			_secondaryAxisSetup = true;
 
-			_labelLowerAreaSeries = new LabelLowerAreaSeries(_ownerChart, _axisX, _axisY);
-			_labelLowerAreaSeries.SetColor(LineColor);
-			_labelLowerAreaSeries.SetLimitYToStackSegment(LimitYToStackSegment);
+			_labelLowerAreaSeries = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
+			_labelLowerAreaSeries.SetValueLabelStyle(LineColor);
+			_labelLowerAreaSeries.SetHidden(LimitYToStackSegment);
 			// The label is registered with the owner chart so that it is drawn in the lower label
 			// area; RemoveIndicator disposes it.
-			_ownerChart.LabelLowerAreaSeries.Add(_labelLowerAreaSeries);
+			OwnerChart.volumeGridLines.Add(_labelLowerAreaSeries);
         }
 
 
@@ -704,30 +704,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The inherited shift is reset on every calculation so that a value left over from a
             // previously followed indicator is not kept when the source changes.
-            _baseIndicatorTimeShift = 0;
+            indicatorOffset = 0;
 
-            if (IndicatorToFollow != null)
+            if (_source != null)
             {
-                double[][] indicatorValues = IndicatorToFollow.GetIndicatorValues();
+                double[][] indicatorValues = _source.GetIndicatorValues();
 
                 // An out-of-range array index falls back to the first value array rather than
                 // throwing. This writes the corrected index back to the property.
-                if (IndicatorValueArrayIndex < 0 || (IndicatorValueArrayIndex + 1 > indicatorValues.Length))
-                    IndicatorValueArrayIndex = 0;
+                if (_seriesIndex < 0 || (_seriesIndex + 1 > indicatorValues.Length))
+                    _seriesIndex = 0;
 
-                calculatedTimeSeries = indicatorValues[IndicatorValueArrayIndex];
+                calculatedTimeSeries = indicatorValues[_seriesIndex];
                 // When following another indicator, its own time shift is carried over because its
                 // values already start later than the price data; the two offsets are added
                 // together when the line is drawn.
-                _baseIndicatorTimeShift = IndicatorToFollow._baseIndicatorTimeShift;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (TimeSeriesToUse != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] ohlcData = _ownerChart.GetCurrentData();
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
 
                 // A field not covered by these cases leaves calculatedTimeSeries as the price
                 // values.
-                switch (TimeSeriesToUse)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         {
@@ -804,25 +804,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // Move x values to right if needed
                 double[] xValuesShifted = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
-                    xValuesShifted[i] = xValues[i] + _indicatorValueStartIndex + _baseIndicatorTimeShift;
+                    xValuesShifted[i] = xValues[i] + _indicatorValueStartIndex + indicatorOffset;
 
                 _pointLineSeries.AddPoints(xValuesShifted, yValues, false);
 				// The label shows the newest value, which is the last item. An empty but non-null
 				// yValues array would make this index -1 and throw.
-				_labelLowerAreaSeries.UpdateValue(yValues[yValues.Length - 1]);
+				_labelLowerAreaSeries.SetValue(yValues[yValues.Length - 1]);
             }
             else
             {
 				// double.MaxValue is passed when there is no data, in place of a real value.
-				_labelLowerAreaSeries.UpdateValue(double.MaxValue);
+				_labelLowerAreaSeries.SetValue(double.MaxValue);
             }
 
             // Update all other indicators that may use this indicator as a base indicator for themselves
-            foreach (Indicator indicaor in _ownerChart.Indicators)
+            foreach (Indicator indicaor in OwnerChart.Indicators)
             {
                 // Indicators that follow this one read its values, so they are told to refresh
                 // after the line data has been replaced.
-                indicaor.UpdateReferencesOfOtherIndicators(this);
+                indicaor.SignalDataChange(this);
             }
 
             // Update the current value label position
@@ -833,26 +833,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Change the location of the value labels of this indicator. Needed when stacking indicators.
         /// </summary>
 		/// <param name="newValueLabelType">New value label type.</param>
-        internal override void UpdateValueLabelLocation(ValueLabelType newValueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType newValueLabelType)
         {
 			// The label series handles its own move to the new location type.
-			_labelLowerAreaSeries.UpdateValueLabelLocation(newValueLabelType);
+			_labelLowerAreaSeries.ConfigValueLabelType(newValueLabelType);
         }
 
 
         /// <summary>
         /// Indicator has been removed, dispose indicator specific graphic components. Indicator cannot be used after calling this method.
         /// </summary>
-        internal override void RemoveIndicator()
+        internal override void OnRemove()
         {
             // The series is detached from the view before it is disposed, so the chart never holds
             // a disposed series.
-            _viewXY.PointLineSeries.Remove(_pointLineSeries);
+            OwnerView.PointLineSeries.Remove(_pointLineSeries);
             _pointLineSeries.Dispose();
-			_labelLowerAreaSeries.Dispose();
+			_labelLowerAreaSeries.Close();
 
             // The base removal runs last, after the indicator's own series are gone.
-            base.RemoveIndicator();
+            base.OnRemove();
         }
 
         /// <summary>
@@ -860,14 +860,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="baseIndicator">Base indicator for calculations if exists.</param>
         /// <returns>Index where the indicator values start.</returns>
-        internal override int GetBaseIndicatorTimeShift(SeriesBaseXY baseIndicator = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY baseIndicator = null)
         {
             // Only this indicator's own start index is returned here; the inherited shift from a
             // followed indicator is not included.
             return _indicatorValueStartIndex;
         }
 
-        internal override string GetBaseIndicatorTitle(SeriesBaseXY baseIndicator)
+        internal override string GetSeriesTitle(SeriesBaseXY baseIndicator)
         {
             return Title;
         }

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
-using ElvaRo.WPF.Trader.Elements;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -104,7 +102,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// The dependency property for the line color.
         /// </summary>
-        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(SchaffTrendCycleSignal), new PropertyMetadata(AppearanceSettings.IndicatorPale, LineColorChangedStatic));
+        public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register("LineColor", typeof(Color), typeof(SchaffTrendCycleSignal), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorPale, LineColorChangedStatic));
 
         /// <summary>
         /// The dependency property for limiting Y-axis.
@@ -140,7 +138,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private AxisX _axisX;
         private PointLineSeries _line;
 
-        internal SchaffTrendCycleSignalOverride _segmentValueLabelHandler;
+        internal ValueLabelLine _segmentValueLabelHandler;
 
         private const string DefaultTitle = "STC Signal";
 
@@ -156,17 +154,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The title is set here so the axis and series titles in Init pick it up. Setting the
             // colour before OnAdd does not restyle anything, because _line is still null.
             Title = "STC Signal";
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
         #endregion constructors
 
         #region Methods
 
-        internal override void OnAdd(TradingChart tradingChart)
+        internal override void CompleteWithChart(TradingChart tradingChart)
         {
             // The base call comes first because TradingChart and IndicatorAxisY are read
             // afterwards in this method and in Init.
-            base.OnAdd(tradingChart);
+            base.CompleteWithChart(tradingChart);
 
             // The line always uses the chart's first X axis.
             _axisX = TradingChart.ViewXY.XAxes[0];
@@ -179,7 +177,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // This builds the series on the indicator's own Y axis and adds it to the chart. It
             // then builds the segment value label handler and registers it with the stacked bar,
             // so that OnRemove can undo both.
-            _line = new PointLineSeries(TradingChart.ViewXY, _axisX, IndicatorAxisY);
+            _line = new PointLineSeries(TradingChart.ViewXY, _axisX, yAxisSeg);
             _line.Tag = this;
             _line.Title.Text = Title;
             _line.Highlight = Highlight.None;
@@ -188,14 +186,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _line.LimitYToStackSegment = LimitYToStackSegment;
             TradingChart.ViewXY.PointLineSeries.Add(_line);
 
-            IndicatorAxisY.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
             ChartRoutines.UpdateLineAndPointStyle(_line, LineWidth, LineColor);
 
             // The label handler receives the same colour and clipping settings as the line. Their
             // property callbacks later keep the two in step.
-            _segmentValueLabelHandler = new SchaffTrendCycleSignalOverride(TradingChart, _axisX, IndicatorAxisY);
-            _segmentValueLabelHandler.SetSeriesColor(LineColor);
-            _segmentValueLabelHandler.LimitYToStackSegment(LimitYToStackSegment);
+            _segmentValueLabelHandler = new ValueLabelLine(TradingChart, _axisX, yAxisSeg);
+            _segmentValueLabelHandler.SetValueLabelStyle(LineColor);
+            _segmentValueLabelHandler.SetHidden(LimitYToStackSegment);
             TradingChart.StackedHorizontalBar.ValueLabelHandlerOverrides.Add(_segmentValueLabelHandler);
 
             // The value label update is suspended right after the series and label handler are
@@ -211,7 +209,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             TradingChart.ViewXY.PointLineSeries.Remove(_line);
             _line.Dispose();
 
-            _segmentValueLabelHandler.Remove();
+            _segmentValueLabelHandler.Close();
 
             base.OnRemove();
         }
@@ -226,29 +224,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // This is reset to 0 before the sources are checked, so the OHLC-field and default
             // paths leave no offset from an earlier source indicator. Only the indicator-source
             // branch sets it to a non-zero value.
-            AdditionalDataStartIndex = 0;
+            indicatorOffset = 0;
             
-            if (_additionalDataIndicator != null)
+            if (_source != null)
             {
-                var chartIndicatorValueArrays = _additionalDataIndicator.GetIndicatorValues();
+                var chartIndicatorValueArrays = _source.GetIndicatorValues();
 
                 // An index outside the source indicator's arrays is written back as 0, so that the
                 // property itself is corrected. For example, a source with 2 arrays and index 2
                 // falls back to array 0. The source must return at least one array, or the read
                 // below fails.
-                if (AdditionalDataSeriesIndex < 0 || AdditionalDataSeriesIndex + 1 > chartIndicatorValueArrays.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > chartIndicatorValueArrays.Length)
                 {
-                    AdditionalDataSeriesIndex = 0;
+                    _seriesIndex = 0;
                 }
-                valueArray = chartIndicatorValueArrays[AdditionalDataSeriesIndex];
-                AdditionalDataStartIndex = _additionalDataIndicator.AdditionalDataStartIndex;
+                valueArray = chartIndicatorValueArrays[_seriesIndex];
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (_additionalDataOhlcField != null)
+            else if (_ohlcField != null)
             {
                 var tempOhlcDataArray = TradingChart.GetCurrentData();
                 // Only the listed OHLC fields replace valueArray. Any other value leaves
                 // targetValues in use.
-                switch (_additionalDataOhlcField)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         valueArray = OhlcDataRoutines.GetOpenValuesFromOhlcData(tempOhlcDataArray);
@@ -305,44 +303,44 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // offset of the source indicator. For example, targetValues[0] = 0, a step of
                     // 50 and a source start index of 10 put the first point at x = 60.
                     // targetValues must hold at least firstValues.Length entries.
-                    xValues[j] = targetValues[j] + IndexStepAfterFirstChartIndex + AdditionalDataStartIndex;
+                    xValues[j] = targetValues[j] + IndexStepAfterFirstChartIndex + indicatorOffset;
                 }
 
                 _line.AddPoints(xValues, firstValues, false);
                 // The label shows the newest value, so firstValues must not be empty here. A
                 // zero-length array would make the index -1.
-                _segmentValueLabelHandler.AddLabel(firstValues[firstValues.Length - 1]);
+                _segmentValueLabelHandler.SetValue(firstValues[firstValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed as the value when there is no data to show.
-                _segmentValueLabelHandler.AddLabel(double.MaxValue);
+                _segmentValueLabelHandler.SetValue(double.MaxValue);
             }
 
             // Other indicators may use this one as their source. They are told only after the line
             // has been refilled, so GetIndicatorValues returns the new values.
             foreach (var indicator in TradingChart.Indicators)
             {
-                indicator.UpdateAdditionalDataTargets(this);
+                indicator.SignalDataChange(this);
             }
             
             UpdateSegmentIndicatorValues();
         }
 
-        internal override void UpdateValueTextLabels(ValueLabelType valueType)
+        internal override void SetValueLabelStyle(ValueLabelType valueType)
         {
-            _segmentValueLabelHandler.UpdateValueTextLabels(valueType);
+            _segmentValueLabelHandler.ConfigValueLabelType(valueType);
         }
         
         /// <summary>
         /// The same shift applies to every series of this indicator. targetSeries is ignored.
         /// </summary>
-        internal override int GetStepDiff(SeriesBaseXY targetSeries = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY targetSeries = null)
         {
             return IndexStepAfterFirstChartIndex;
         }
 
-        internal override string GetValueLabelPostfix(SeriesBaseXY targetSeries)
+        internal override string GetSeriesTitle(SeriesBaseXY targetSeries)
         {
             return Title;
         }
@@ -566,7 +564,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         /// <summary>
         /// <para>- Gets or sets the line color.</para>
-        /// <para>Default value: AppearanceSettings.IndicatorPale</para>
+        /// <para>Default value: Definitions.AppearanceSettings.IndicatorPale</para>
         /// </summary>
         [Description("Gets or sets the line color.")]
         public Color LineColor
@@ -814,7 +812,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The restyle is deferred through DoBeginInvoke. The new width is taken from
             // e.NewValue, captured now, but the colour is read from LineColor when the action
             // runs.
-            schaffTrendCycleSignal.DoBeginInvoke(() =>
+            schaffTrendCycleSignal.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(schaffTrendCycleSignal._line, (double)e.NewValue, schaffTrendCycleSignal.LineColor);
                 schaffTrendCycleSignal.Update(IndicatorUpdateFlags.Appearance);
@@ -833,10 +831,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The colour is deferred like the width. Both the line and the value label get the
             // captured new colour, so the two stay matched. The width is read when the action
             // runs.
-            schaffTrendCycleSignal.DoBeginInvoke(() =>
+            schaffTrendCycleSignal.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(schaffTrendCycleSignal._line, schaffTrendCycleSignal.LineWidth, (Color)e.NewValue);
-                schaffTrendCycleSignal._segmentValueLabelHandler.SetSeriesColor((Color)e.NewValue);
+                schaffTrendCycleSignal._segmentValueLabelHandler.SetValueLabelStyle((Color)e.NewValue);
                 schaffTrendCycleSignal.Update(IndicatorUpdateFlags.Appearance);
             });
 
@@ -852,10 +850,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Both the series and its value label get the same clipping flag, so that the label is
             // clipped like the line.
-            schaffTrendCycleSignal.DoBeginInvoke(() =>
+            schaffTrendCycleSignal.Begin_InternalChange(() =>
             {
                 schaffTrendCycleSignal._line.LimitYToStackSegment = (bool)e.NewValue;
-                schaffTrendCycleSignal._segmentValueLabelHandler.LimitYToStackSegment((bool)e.NewValue);
+                schaffTrendCycleSignal._segmentValueLabelHandler.SetHidden((bool)e.NewValue);
                 schaffTrendCycleSignal.Update(IndicatorUpdateFlags.Appearance);
             });
 

@@ -6,9 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Numeric;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Numeric;
 using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
@@ -43,7 +41,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            source.BeginUpdate(() =>
+            source.Begin_InternalChange(() =>
                 {
                     if ((PriceChartType)e.NewValue == PriceChartType.Candlestick)
                     {
@@ -57,11 +55,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         // otherwise.
                         if (source.Parent.GetFirstDataSeriesColor() == source.PositiveColor)
                         {
-                            source._indicatorLineConverter.UpdateLineStyle(source.PositiveColor);
+                            source._indicatorLineConverter.SetValueLabelStyle(source.PositiveColor);
                         }
                         else
                         {
-                            source._indicatorLineConverter.UpdateLineStyle(source.NegativeColor);
+                            source._indicatorLineConverter.SetValueLabelStyle(source.NegativeColor);
                         }
                     }
                     else if ((PriceChartType)e.NewValue == PriceChartType.Bars)
@@ -73,11 +71,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         source._pieceWiseAreaSeries.Visible = false;
                         if (source.Parent.GetFirstDataSeriesColor() == source.PositiveColor)
                         {
-                            source._indicatorLineConverter.UpdateLineStyle(source.PositiveColor);
+                            source._indicatorLineConverter.SetValueLabelStyle(source.PositiveColor);
                         }
                         else
                         {
-                            source._indicatorLineConverter.UpdateLineStyle(source.NegativeColor);
+                            source._indicatorLineConverter.SetValueLabelStyle(source.NegativeColor);
                         }
                     }
                     else if ((PriceChartType)e.NewValue == PriceChartType.Line)
@@ -86,7 +84,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                         source._lineSeries.Visible = true;
                         source._pieceWiseAreaSeries.Visible = false;
-                        source._indicatorLineConverter.UpdateLineStyle(source.LineColor);
+                        source._indicatorLineConverter.SetValueLabelStyle(source.LineColor);
                     }
                     else if ((PriceChartType)e.NewValue == PriceChartType.Mountain)
                     {
@@ -96,7 +94,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                         source._lineSeries.Visible = true;
                         source._pieceWiseAreaSeries.Visible = true;
-                        source._indicatorLineConverter.UpdateLineStyle(source.LineColor);
+                        source._indicatorLineConverter.SetValueLabelStyle(source.LineColor);
                     }
                 });
         }
@@ -123,7 +121,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            source.BeginUpdate(() =>
+            source.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(source._lineSeries, source.LineWidth, (Color)e.NewValue);
 
@@ -135,7 +133,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // rather than the line colour.
                 if (source.SeriesType == PriceChartType.Line || source.SeriesType == PriceChartType.Mountain)
                 {
-                    source._indicatorLineConverter.UpdateLineStyle((Color)e.NewValue);
+                    source._indicatorLineConverter.SetValueLabelStyle((Color)e.NewValue);
                 }
                 
                 source.Update(IndicatorUpdateFlags.Appearance);    
@@ -164,15 +162,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            source.BeginUpdate(() =>
+            source.Begin_InternalChange(() =>
             {
                 if (source.SeriesType == PriceChartType.Candlestick || source.SeriesType == PriceChartType.Bars)
                 {
                     // The marker is recoloured only when it is not currently showing the negative
                     // colour, so a marker set for a falling last bar keeps its colour.
-                    if (source._indicatorLineConverter != null && source._indicatorLineConverter._constantLine.LineStyle.Color != source.NegativeColor)
+                    if (source._indicatorLineConverter != null && source._indicatorLineConverter.LineObject.LineStyle.Color != source.NegativeColor)
                     {
-                        source._indicatorLineConverter.UpdateLineStyle((Color)e.NewValue);
+                        source._indicatorLineConverter.SetValueLabelStyle((Color)e.NewValue);
                     }
                 }
 
@@ -208,15 +206,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            source.BeginUpdate(() =>
+            source.Begin_InternalChange(() =>
             {
                 if (source.SeriesType == PriceChartType.Candlestick || source.SeriesType == PriceChartType.Bars)
                 {
                     // The marker is recoloured only when it is not currently showing the positive
                     // colour, so a marker set for a rising last bar keeps its colour.
-                    if (source._indicatorLineConverter != null && source._indicatorLineConverter._constantLine.LineStyle.Color != source.PositiveColor)
+                    if (source._indicatorLineConverter != null && source._indicatorLineConverter.LineObject.LineStyle.Color != source.PositiveColor)
                     {
-                        source._indicatorLineConverter.UpdateLineStyle((Color)e.NewValue);
+                        source._indicatorLineConverter.SetValueLabelStyle((Color)e.NewValue);
                     }
                 }
 
@@ -251,7 +249,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            source.BeginUpdate(() =>
+            source.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(source._lineSeries, (double)e.NewValue, source.LineColor);
 
@@ -313,13 +311,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 return;
             }
-            source.BeginUpdate(() =>
+            source.Begin_InternalChange(() =>
                     {
                         // The area series is not changed here; it is created with clipping on and
                         // keeps it.
                         source._lineSeries.LimitYToStackSegment = (bool)e.NewValue;
                         source._stockSeries.LimitYToStackSegment = (bool)e.NewValue;
-                        source._indicatorLineConverter.UpdateLimitYToStackSegment((bool)e.NewValue);
+                        source._indicatorLineConverter.SetHidden((bool)e.NewValue);
                         source.Update(IndicatorUpdateFlags.Appearance);
                     });
         }
@@ -328,7 +326,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal AreaSeries _pieceWiseAreaSeries;
         internal StockSeries _stockSeries;
 
-        internal IndicatorLineConverter _indicatorLineConverter;
+        internal ValueLabelLine _indicatorLineConverter;
 
         internal OhlcData[] _ohlcValues;
 
@@ -366,13 +364,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
 
-        internal override void Attach(TradingChart parentChart)
+        internal override void CompleteWithChart(TradingChart parentChart)
         {
-            base.Attach(parentChart);
+            base.CompleteWithChart(parentChart);
 
             // The X axis must be taken from the parent before AttachDynamicAxes, because every
             // series is built on it.
-            _xAxis = Parent._xAxis;
+            _xAxis = OwnerChart.xAxisMain;
 
             AttachDynamicAxes();
         }
@@ -384,7 +382,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // A hidden axis with auto fit, zooming and panning all off, so its range is set only
             // by SetHighlighting.
-            _yAxis = new AxisY(View);
+            _yAxis = new AxisY(OwnerView);
             _yAxis.Visible = false;
             _yAxis.AllowAutoYFit = false;
             _yAxis.AutoFormatLabels = false;
@@ -393,9 +391,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _yAxis.AxisColor = Color.FromArgb(0, 0, 0, 0);
             _yAxis.CustomTicksEnabled = true;
 
-            View.YAxes.Add(_yAxis);
+            OwnerView.YAxes.Add(_yAxis);
 
-            _lineSeries = new PointLineSeries(View, _xAxis, _yAxis);
+            _lineSeries = new PointLineSeries(OwnerView, _xAxis, _yAxis);
             _lineSeries.Tag = this;
             _lineSeries.Title.Text = Title;
             _lineSeries.AllowUserInteraction = false;
@@ -412,9 +410,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // removal.
             _lineSeries.MouseDown += new MouseEventHandler(_lineSeries_MouseDown);
             
-            View.PointLineSeries.Add(_lineSeries);
+            OwnerView.PointLineSeries.Add(_lineSeries);
 
-            _pieceWiseAreaSeries = new AreaSeries(View, _xAxis, _yAxis);
+            _pieceWiseAreaSeries = new AreaSeries(OwnerView, _xAxis, _yAxis);
             _pieceWiseAreaSeries.Tag = this;
             
             _pieceWiseAreaSeries.AllowUserInteraction = false;
@@ -435,9 +433,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             _pieceWiseAreaSeries.MouseDown += new MouseEventHandler(_lineSeries_MouseDown);
             
-            View.AreaSeries.Add(_pieceWiseAreaSeries);
+            OwnerView.AreaSeries.Add(_pieceWiseAreaSeries);
 
-            _stockSeries = new StockSeries(View, _xAxis, _yAxis);
+            _stockSeries = new StockSeries(OwnerView, _xAxis, _yAxis);
             _stockSeries.Tag = this;
             _stockSeries.Title.Text = Title;
             _stockSeries.AllowUserInteraction = false;
@@ -461,15 +459,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             _stockSeries.MouseDown += new MouseEventHandler(_lineSeries_MouseDown);
             
-            View.StockSeries.Add(_stockSeries);
+            OwnerView.StockSeries.Add(_stockSeries);
 
-            _indicatorLineConverter = new IndicatorLineConverter(Parent, _xAxis, _yAxis);
-            _indicatorLineConverter.UpdateLineStyle(LineColor);
-            _indicatorLineConverter.UpdateLimitYToStackSegment(LimitYToStackSegment);
+            _indicatorLineConverter = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _indicatorLineConverter.SetValueLabelStyle(LineColor);
+            _indicatorLineConverter.SetHidden(LimitYToStackSegment);
 
             // Registering the marker with the parent's horizontal line list lets the parent manage
             // it with the other indicator lines.
-            Parent._indicatorPageHorizontalLines.Add(_indicatorLineConverter);
+            OwnerChart.volumeGridLines.Add(_indicatorLineConverter);
 
             // Set only after every series and the marker exist.
             Attached = true;
@@ -482,12 +480,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 if (MessageBox.Show("Are you sure you want to remove secondary symbol " + Title + " from the chart?", Title, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    Detach();
+                    OnRemove();
                 }
             }
         }
 
-        internal override string UpdateList(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
@@ -495,7 +493,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// The symbol always belongs to the main segment, index 0.
         /// </summary>
-        internal override int GetSegmentIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return 0;
         }
@@ -521,25 +519,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Detaches secondary symbol from parent.
         /// </summary>
-        internal override void Detach()
+        internal override void OnRemove()
         {
             // Each series and the axis are removed from the view before being disposed;
             // base.Detach runs last.
-            View.PointLineSeries.Remove(_lineSeries);
+            OwnerView.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
 
-            View.AreaSeries.Remove(_pieceWiseAreaSeries);
+            OwnerView.AreaSeries.Remove(_pieceWiseAreaSeries);
             _pieceWiseAreaSeries.Dispose();
 
-            View.StockSeries.Remove(_stockSeries);
+            OwnerView.StockSeries.Remove(_stockSeries);
             _stockSeries.Dispose();
 
-            View.YAxes.Remove(_yAxis);
+            OwnerView.YAxes.Remove(_yAxis);
             _yAxis.Dispose();
 
-            _indicatorLineConverter.Detach();
+            _indicatorLineConverter.Close();
 
-            base.Detach();
+            base.OnRemove();
         }
 
         /// <summary>
@@ -550,7 +548,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             if (flag)
             {
-                int axisIndex = View.YAxes.IndexOf(_yAxis);
+                int axisIndex = OwnerView.YAxes.IndexOf(_yAxis);
 
                 // All three series are moved onto the hidden axis so that they share the scaling
                 // computed below.
@@ -578,9 +576,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // scaled by the ratio of the two prices. Example: segment 90..110, overlap
                     // value 100, anchor 50 gives ratio 0.5 and an axis range of 45..55, so both
                     // symbols show the same percentage moves from that point.
-                    double leftRange = (Parent._overlapValue - Parent._segment1.Minimum);
-                    double rightRange = (Parent._segment1.Maximum - Parent._overlapValue);
-                    double normalizeRatio = (_trackingMultiple / Parent._overlapValue);
+                    double leftRange = (OwnerChart._overlapValue - OwnerChart._segment1.Minimum);
+                    double rightRange = (OwnerChart._segment1.Maximum - OwnerChart._overlapValue);
+                    double normalizeRatio = (_trackingMultiple / OwnerChart._overlapValue);
                     _yAxis.SetRange(_trackingMultiple - leftRange * normalizeRatio,
                                    _trackingMultiple + rightRange * normalizeRatio);
                 }
@@ -607,7 +605,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Every path through this method reaches EndUpdate below, so the update batch is
             // always closed.
-            Parent.BeginUpdate();
+            OwnerChart.BeginUpdate();
             _lineSeries.Clear();
             _pieceWiseAreaSeries.Clear();
             _stockSeries.Clear();
@@ -651,27 +649,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     };
                 }
 
-                _stockSeries.AddPoints(Parent.ConvertTimeTagsToTicks(rebasedOhlcValues), true);
+                _stockSeries.AddPoints(OwnerChart.ConvertTimeTagsToTicks(rebasedOhlcValues), true);
 
                 // The last-price marker shows the final close.
-                _indicatorLineConverter.UpdateValue(closingValues[closingValues.Length - 1]);
+                _indicatorLineConverter.SetValue(closingValues[closingValues.Length - 1]);
 
                 if (SeriesType == PriceChartType.Candlestick || SeriesType == PriceChartType.Bars)
                 {
                     // An unchanged last bar (open equal to close) counts as positive.
                     if (rebasedOhlcValues[rebasedOhlcValues.Length - 1].Open <= rebasedOhlcValues[rebasedOhlcValues.Length - 1].Close)
                     {
-                        _indicatorLineConverter.UpdateLineStyle(PositiveColor);
+                        _indicatorLineConverter.SetValueLabelStyle(PositiveColor);
 
                     }
                     else
                     {
-                        _indicatorLineConverter.UpdateLineStyle(NegativeColor);
+                        _indicatorLineConverter.SetValueLabelStyle(NegativeColor);
                     }
                 }
                 else if(SeriesType == PriceChartType.Line || SeriesType == PriceChartType.Mountain)
                 {
-                    _indicatorLineConverter.UpdateLineStyle(LineColor);    
+                    _indicatorLineConverter.SetValueLabelStyle(LineColor);    
                 }                       
                 
                 // Must be stored before SetHighlighting, which reads these closes to pick the
@@ -681,14 +679,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             else
             {
-                _indicatorLineConverter.UpdateValue(double.MaxValue);
+                _indicatorLineConverter.SetValue(double.MaxValue);
             }
-            Parent.EndUpdate();
+            OwnerChart.EndUpdate();
         }
 
-        internal override void SetValueLabelType(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            _indicatorLineConverter.UpdateValueLabelType(type);
+            _indicatorLineConverter.ConfigValueLabelType(type);
         }
     }
 }

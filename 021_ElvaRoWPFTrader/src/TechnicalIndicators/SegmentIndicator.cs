@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				{
 					SegmentIndicator tmpIndicator = (SegmentIndicator)o;
 					if (tmpIndicator.ySegment == null) return;
-					tmpIndicator.UpdateChart(delegate
+					tmpIndicator.Begin_InternalChange(delegate
 					{
 						if ((double)e.NewValue < 0) tmpIndicator.ySegment.Height = 1;
 						else tmpIndicator.ySegment.Height = (double)e.NewValue;
@@ -64,9 +64,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 		}
 
-		internal override void Init(TradingChart tradingchart)
+		internal override void CompleteWithChart(TradingChart tradingchart)
 		{
-			base.Init(tradingchart);
+			base.CompleteWithChart(tradingchart);
 			InitSegment();
 		}
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		private void uiCloseButton_MouseClick(object sender, MouseEventArgs e)
 		{
-			Destroy();
+			OnRemove();
 		}
 
 		private void divLine_MouseDown(object sender, MouseEventArgs e)
@@ -300,12 +300,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Returns this indicator's axis index, which other indicators use as their
 		/// AssignYAxisIndex.
 		/// </summary>
-		internal override int GetCurrentMaxSeriesCount()
+		internal override int GetVisibleSegmentIndex()
 		{
 			return OwnerView.YAxes.FindIndex(delegate (AxisY ay) { return ay == yAxisSeg; });
 		}
 
-		internal override void Destroy()
+		internal override void OnRemove()
 		{
 			// Every removal is batched in one update, so the chart never draws a half-removed
 			// segment.
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			OwnerView.Annotations.Remove(uiCloseButton);
 			uiCloseButton.MouseClick -= uiCloseButton_MouseClick;
 			uiCloseButton.Dispose();
-			base.Destroy();
+			base.OnRemove();
 			OwnerChart.EndUpdate();
 		}
 

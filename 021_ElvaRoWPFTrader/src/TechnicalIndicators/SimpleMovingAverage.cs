@@ -20,16 +20,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			// The link series is made after base Init, which sets the owner chart and the axes
 			// used here.
-			lnkSMA = new LinkMovingAverage(OwnerChart, _xAxis, _yAxis);
-			lnkSMA.SetColor(Color);
-			lnkSMA.SetLimitYToStackSeg(LimitYToStackSegment);
-			OwnerChart.Series.Add(lnkSMA);
-			refreshed = true;
+			valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+			valueLine.SetValueLabelStyle(Color);
+			valueLine.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(valueLine);
+			IsInitialized = true;
 		}
 
-		internal override void Init(TradingChart tradingchart)
+		internal override void CompleteWithChart(TradingChart tradingchart)
 		{
-			base.Init(tradingchart);
+			base.CompleteWithChart(tradingchart);
 			InitSMA();
 		}
 
@@ -37,43 +37,43 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Returns the SMA of the chosen input and sets xStartIndex. The output is shorter than the
 		/// input by the length of the warm-up window.
 		/// </summary>
-		internal override double[] GetInputData(double[] baseValues, int distance)
+		internal override double[] Calculate(double[] baseValues, int distance)
 		{
 			int baseLength = baseValues.Length;
 
 			//Reset output parameters.
 			_lineSeries.AssignYAxisIndex = 0;
-			lnkSMA.SetAssignYAxisIndex(0);
-			outputDecimals = 0;
+			valueLine.SetSelectedYAxis(0);
+			indicatorOffset = 0;
 
 			//Use other indicator as data.
-			if (otherIndicator != null)
+			if (_source != null)
 			{
-				double[][] otherValues = otherIndicator.GetIndicatorValues();
+				double[][] otherValues = _source.GetIndicatorValues();
 				// An output index that is out of range falls back to the first output.
-				if (otherIndicatorOutputIndex < 0 || otherIndicatorOutputIndex + 1 > otherValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > otherValues.Length)
 				{
-					otherIndicatorOutputIndex = 0;
+					_seriesIndex = 0;
 				}
 
-				baseValues = otherValues[otherIndicatorOutputIndex];
+				baseValues = otherValues[_seriesIndex];
 				//Use: AssignYaxisIndex
-				if (otherIndicator is SegmentIndicator)
+				if (_source is SegmentIndicator)
 				{
 					// The SMA is drawn on the source indicator's own segment axis, so the two
 					// lines share one scale.
-					_lineSeries.AssignYAxisIndex = otherIndicator.GetCurrentMaxSeriesCount();
-					lnkSMA.SetAssignYAxisIndex(otherIndicator.GetCurrentMaxSeriesCount());
+					_lineSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+					valueLine.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
 				}
 				//Use: The same decimals.
-				outputDecimals = otherIndicator.outputDecimals;
+				indicatorOffset = _source.indicatorOffset;
 			}
 			//Use data set from source data.
-			else if (dataSource.HasValue)
+			else if (_ohlcField.HasValue)
 			{
 				OhlcData[] currentOhlcData = OwnerChart.GetCurrentData();
 
-				switch (dataSource)
+				switch (_ohlcField)
 				{
 					case OhlcField.Open:
 						baseValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentOhlcData);
@@ -100,8 +100,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			double[] output = TechnicalAnalysisRoutines.CalculateSimpleMovingAverage(baseValues, distance);
 
 			//Calculate X Start Index.
-			if (output != null) xStartIndex = baseLength - output.Length;
-			else xStartIndex = 0;
+			if (output != null) firstIndicatorPointIndex = baseLength - output.Length;
+			else firstIndicatorPointIndex = 0;
 
 			return output;
 		}

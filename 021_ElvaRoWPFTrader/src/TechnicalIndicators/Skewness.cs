@@ -6,7 +6,6 @@ using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Trader;
 using ElvaRo.WPF.Trader.Routines;
 using ElvaRo.WPF.Charting;
-using ElvaRo.WPF.Charting.VisualObjects;
 using System.ComponentModel;
 using System.Collections.Generic;
 
@@ -16,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Segment indicator that plots the skewness of a price field, or of another indicator's
     /// output, as one line in its own chart segment with a value label at the right edge.
     /// </summary>
-    public class Skewness : SegmentIndicator, IIndicatorLabel
+    public class Skewness : SegmentIndicator
     {
 
         #region CONSTANTS
@@ -87,11 +86,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 if (ind._skewness == null) return;
                 // Series and label changes run through ProcessOnUI, since chart objects belong to
                 // the UI thread and the property may be set from elsewhere.
-                ind.ProcessOnUI(delegate
+                ind.Begin_InternalChange(delegate
                 {
                     ChartRoutines.UpdateLineAndPointStyle(ind._skewness, ind.LineWidth, (Color)e.NewValue);
                     // The value label follows the line colour so the two stay visually paired.
-                    ind.valueLabel.Color = (Color)e.NewValue;
+                    ind.valueLabel.SetValueLabelStyle((Color)e.NewValue);
                     ind.Update(IndicatorUpdateFlags.Appearance);
                 });
             }));
@@ -112,7 +111,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 Skewness ind = (Skewness)sender;
                 if (ind._skewness == null) return;
-                ind.ProcessOnUI(delegate
+                ind.Begin_InternalChange(delegate
                 {
                     ChartRoutines.UpdateLineAndPointStyle(ind._skewness, (double)e.NewValue, ind.LineColor);
                     ind.Update(IndicatorUpdateFlags.Appearance);
@@ -137,12 +136,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     Skewness ind = (Skewness)sender;
                     if (ind._skewness == null)
                         return;
-                    ind.ProcessOnUI(delegate
+                    ind.Begin_InternalChange(delegate
                     {
                         // Clipping is kept in step on both the line and its value label; setting
                         // only one would let them disagree at the segment edge.
                         ind._skewness.LimitYToStackSegment = (bool)e.NewValue;
-                        ind.valueLabel.LimitYToSegment = (bool)e.NewValue;
+                        ind.valueLabel.SetHidden((bool)e.NewValue);
                         ind.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }));
@@ -153,7 +152,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries _skewness;
         internal AxisX _xAxis;
 
-        internal ValueLabel valueLabel;
+        internal ValueLabelLine valueLabel;
 		/// <summary>
 		/// Number of leading input points with no output value; used to shift X positions and
 		/// reported as the start index.
@@ -180,50 +179,50 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void UpdateSeries()
         {
-            _skewness = new PointLineSeries(_chart, _xAxis, _yAxis);
+            _skewness = new PointLineSeries(OwnerView, _xAxis, yAxisSeg);
             _skewness.LineStyle.Width = LineWidth;
             _skewness.Title.Text = Title;
             _skewness.Tag = this;
-            _chart.PointLineSeries.Add(_skewness);
+            OwnerView.PointLineSeries.Add(_skewness);
 
             _skewness.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_skewness, LineWidth, LineColor);
             // Initial Y range only; later data refreshes may change it.
-            _yAxis.SetRange(0, 100);
-            _yAxis.Title.Text = Title;
-            valueLabel = new ValueLabel(_dataSource, _xAxis, _yAxis);
-            valueLabel.Color = LineColor;
-            valueLabel.LimitYToSegment = LimitYToStackSegment;
-            _dataSource.SeriesList.Add(valueLabel);
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
+            valueLabel = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            valueLabel.SetValueLabelStyle(LineColor);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
 
             // Flags the indicator so the next update performs a full first-time calculation.
             _needsInitialization = true;
         }
 
-        internal override void AttachToStack(TradingChart ownerChart)
+        internal override void CompleteWithChart(TradingChart ownerChart)
         {
-            base.AttachToStack(ownerChart);
+            base.CompleteWithChart(ownerChart);
             // The X axis is shared with the data source, so indicator points line up with the
             // price bars.
-            _xAxis = _dataSource._xAxis;
+            _xAxis = OwnerChart.xAxisMain;
             UpdateSeries();
         }
 
-        internal override void DetachFromStack()
+        internal override void OnRemove()
         {
             // Removes from the chart before disposing, so the chart never holds a disposed series.
-            _chart.PointLineSeries.Remove(_skewness);
+            OwnerView.PointLineSeries.Remove(_skewness);
             _skewness.Dispose();
-            valueLabel.DetachFromStack();
-            base.DetachFromStack();
+            valueLabel.Close();
+            base.OnRemove();
         }
 
-		internal override string GenerateFullTitle(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
 
-		internal override int GenerateStartIndex(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			return _valuesAddedFromStart;
 		}
@@ -242,23 +241,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// Length is taken from the passed array before it may be replaced, so the leading-gap
 			// count is measured against that array, not the replacement input.
 			int valuesSize = values.Length;
-            _dataOffset = 0;
+            indicatorOffset = 0;
             
-			if (_indicatorValuesInput != null)
+			if (_source != null)
             {
-                double[][] parentIndicatorValues = _indicatorValuesInput.GetIndicatorValues();
+                double[][] parentIndicatorValues = _source.GetIndicatorValues();
                 // An out-of-range output index falls back to the parent's first output instead of
                 // throwing.
-                if (_parentIndicatorSelectedOutput < 0  ||  _parentIndicatorSelectedOutput+1 > parentIndicatorValues.Length) _parentIndicatorSelectedOutput = 0;
-                values = parentIndicatorValues[_parentIndicatorSelectedOutput];
+                if (_seriesIndex < 0  ||  _seriesIndex+1 > parentIndicatorValues.Length) _seriesIndex = 0;
+                values = parentIndicatorValues[_seriesIndex];
                 // Inherits the parent's offset so a chain of indicators stays aligned on X; for
                 // example a parent offset of 19 is added to this indicator's own lead.
-                _dataOffset = _indicatorValuesInput._dataOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (_dataInput.HasValue)
+            else if (_ohlcField.HasValue)
             {
-				OhlcData[] ohlc = _dataSource.GetCurrentData();
-                switch (_dataInput)
+				OhlcData[] ohlc = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlc);
@@ -311,30 +310,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
 					// Example: with 19 leading values skipped and offset 0, the first result at
 					// xValues[0]=0 is drawn at X=19, under the bar it was computed for.
-					xValuesCopy[i] = xValues[i] + _valuesAddedFromStart + _dataOffset;
+					xValuesCopy[i] = xValues[i] + _valuesAddedFromStart + indicatorOffset;
                 }                
                 _skewness.AddPoints(xValuesCopy, yValues, false);
 				// The label shows the newest value; an empty yValues array would make this index
 				// -1.
-				valueLabel.Refresh(yValues[yValues.Length - 1]);
+				valueLabel.SetValue(yValues[yValues.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed in place of a value when there is no data.
-                valueLabel.Refresh(double.MaxValue);
+                valueLabel.SetValue(double.MaxValue);
             }
             // Indicators reading this one as input are refreshed after the new points are in
             // place.
-            foreach (Indicator indicator in _dataSource.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.RefreshInputDependent(this);
+                indicator.SignalDataChange(this);
             }
             RefreshSegment();
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueType)
+        internal override void SetValueLabelStyle(ValueLabelType valueType)
         {
-            valueLabel.SetValueLabelType(valueType);
+            valueLabel.ConfigValueLabelType(valueType);
         }
     }
 }

@@ -12,13 +12,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// Standard Deviation calculates the deviation between an average and each price within a specific time period.
 	/// Helpful in measuring and describing the volatility of each market.
 	/// </summary>
-	public class StandardDeviation : SegmentIndicator, IStackedSegmentIndicator
+	public class StandardDeviation : SegmentIndicator
 	{
 		#region fields
 		//Generics
 		internal PointLineSeries pls_StandardDev;
 		internal AxisX axisX;
-		internal StackedValueLabel stackedValueLabel;
+		internal ValueLabelLine stackedValueLabel;
 		internal int firstSourceValueIndex;
 		private const MovingAverageType INDICATOR_TYPE = MovingAverageType.None;
 		private const string STANDARD_DEV_STRING = "Standard Dev.";
@@ -53,10 +53,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// The segment's Y range starts at a fixed 0 to 100.
 			segmentIndicatorAxisY.SetRange( 0, 100 );
 			segmentIndicatorAxisY.Title.Text = Title;
-			stackedValueLabel = new StackedValueLabel( parentChart, axisX, segmentIndicatorAxisY );
-			stackedValueLabel.SetBackgroundColor( LineColor );
-			stackedValueLabel.SetLimitYToStackSegment( LimitYToStackSegment );
-			parentChart.stackedValueLabels.Add( stackedValueLabel );
+			stackedValueLabel = new ValueLabelLine( OwnerChart, axisX, segmentIndicatorAxisY );
+			stackedValueLabel.SetValueLabelStyle( LineColor );
+			stackedValueLabel.SetHidden( LimitYToStackSegment );
+			OwnerChart.volumeGridLines.Add( stackedValueLabel );
 			isInitialized = true;
 		}
 		#endregion
@@ -66,32 +66,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// The base call must come first because it sets parentChart, which supplies the X axis
 		/// used by the series.
 		/// </summary>
-		internal override void AddedToChart( TradingChart tc )
+		internal override void CompleteWithChart( TradingChart tc )
 		{
-			base.AddedToChart( tc );
-			axisX = parentChart.axisX;
+			base.CompleteWithChart( tc );
+			axisX = OwnerChart.xAxisMain;
 			InitializeSeries();
 		}
 		/// <summary>
 		/// The series is removed from the chart before it is disposed, and the base teardown runs
 		/// last.
 		/// </summary>
-		internal override void RemovedFromChart()
+		internal override void OnRemove()
 		{
 			FinanceChart.PointLineSeries.Remove( pls_StandardDev );
 			pls_StandardDev.Dispose();
-			stackedValueLabel.Dispose();
+			stackedValueLabel.Close();
 
-			base.RemovedFromChart();
+			base.OnRemove();
 		}
-		internal override string GetValueOfNearestDataPoint( SeriesBaseXY series )
+		internal override string GetSeriesTitle( SeriesBaseXY series )
 		{
 			return Title;
 		}
 		/// <summary>
 		/// Tells the chart how many leading OHLC points have no value in this indicator.
 		/// </summary>
-		internal override int GetNumberOfSourceDataRemovedFromTheFirstOhlcDataPoint( SeriesBaseXY series = null )
+		internal override int GetFirstPointIndex( SeriesBaseXY series = null )
 		{
 			return firstSourceValueIndex;
 		}
@@ -112,27 +112,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// indicator's output or another OHLC field.
 			int oldValuesSize = closeData.Length;
 
-			skippedValues = 0;
+			indicatorOffset = 0;
 			// An attached source indicator takes priority over the OHLC field choice. When neither
 			// is set, the caller's array is used unchanged.
-			if ( sourceIndicator_My != null )
+			if ( _source != null )
 			{
-				double[][] sourceValues = sourceIndicator_My.GetIndicatorValues();
+				double[][] sourceValues = _source.GetIndicatorValues();
 				// An out-of-range variable index falls back to the source's first output array
 				// rather than throwing. The corrected index is kept for later calls.
-				if ( sourceValues_VarIndex < 0 || sourceValues_VarIndex + 1 > sourceValues.Length )
+				if ( _seriesIndex < 0 || _seriesIndex + 1 > sourceValues.Length )
 				{
-					sourceValues_VarIndex = 0;
+					_seriesIndex = 0;
 				}
-				closeData = sourceValues[sourceValues_VarIndex];
+				closeData = sourceValues[_seriesIndex];
 				// The source's own leading skip is carried over, so this line stays aligned in
 				// time with the source it was computed from.
-				skippedValues = sourceIndicator_My.skippedValues;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if ( otherInputValues.HasValue )
+			else if ( _ohlcField.HasValue )
 			{
-				OhlcData[] ohlclist = parentChart.GetCurrentData();
-				switch ( otherInputValues.Value )
+				OhlcData[] ohlclist = OwnerChart.GetCurrentData();
+				switch ( _ohlcField.Value )
 				{
 					case OhlcField.Open:
 						closeData = OhlcDataRoutines.GetOpenValuesFromOhlcData( ohlclist );
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				{
 					// For example, with x = 0, an offset of 19 and 5 skipped points, the point is
 					// drawn at 24.
-					sdValuesXTime[i] = xValues[i] + firstSourceValueIndex + skippedValues;
+					sdValuesXTime[i] = xValues[i] + firstSourceValueIndex + indicatorOffset;
 				}
 				pls_StandardDev.AddPoints( sdValuesXTime, yValues, false );
 				// The label shows the most recent value. The array is assumed to be non-empty.
@@ -201,13 +201,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// source can recalculate.
 			foreach ( Indicator i in FinanceChart.Indicators )
 			{
-				i.ReportBaseChanged( this );
+				i.SignalDataChange( this );
 			}
 			TriggerBaseChanged();
 		}
-		internal override void SetValueLabelType( ValueLabelType valueLabelType )
+		internal override void SetValueLabelStyle( ValueLabelType valueLabelType )
 		{
-			stackedValueLabel.SetValueLabelType( valueLabelType );
+			stackedValueLabel.ConfigValueLabelType( valueLabelType );
 		}
 		#endregion
 
@@ -322,10 +322,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			if ( si.pls_StandardDev == null ) return;
 			// Series and label changes are routed to the chart's thread, since they touch UI
 			// objects.
-			si.InvokeInThreadOfParentChartOrCurrentIfNotDispatched( delegate ()
+			si.Begin_InternalChange( delegate ()
 			{
 				ChartRoutines.UpdateLineAndPointStyle( si.pls_StandardDev, si.LineWidth, ( Color ) e.NewValue );
-				si.stackedValueLabel.SetBackgroundColor( ( Color ) e.NewValue );
+				si.stackedValueLabel.SetValueLabelStyle( ( Color ) e.NewValue );
 				si.Update( IndicatorUpdateFlags.Appearance );
 			} );
 		}
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			StandardDeviation si = ( StandardDeviation ) d;
 			if ( si.pls_StandardDev == null ) return;
-			si.InvokeInThreadOfParentChartOrCurrentIfNotDispatched( delegate ()
+			si.Begin_InternalChange( delegate ()
 			{
 				// Only the line style is refreshed; the label is not affected by width.
 				ChartRoutines.UpdateLineAndPointStyle( si.pls_StandardDev, ( double ) e.NewValue, si.LineColor );
@@ -365,11 +365,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			StandardDeviation si = ( StandardDeviation ) d;
 			if ( si.pls_StandardDev == null ) return;
-			si.InvokeInThreadOfParentChartOrCurrentIfNotDispatched( delegate ()
+			si.Begin_InternalChange( delegate ()
 			{
 				// The line and the value label are clipped together so that they stay consistent.
 				si.pls_StandardDev.LimitYToStackSegment = ( bool ) e.NewValue;
-				si.stackedValueLabel.SetLimitYToStackSegment( ( bool ) e.NewValue );
+				si.stackedValueLabel.SetHidden( ( bool ) e.NewValue );
 				si.Update( IndicatorUpdateFlags.Appearance );
 			} );
 		}

@@ -13,13 +13,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// Standard Error calculates the standard deviation between an average and actual values during a period.
 	/// Allows a person to see how trustworthy the average value is.
 	/// </summary>
-	public class StandardError : SegmentIndicator, IStackedSegmentIndicator
+	public class StandardError : SegmentIndicator
 	{
 		#region fields
 		//Generics
 		internal PointLineSeries pls_StdErr;
 		internal AxisX axisX;
-		internal StackedValueLabel stackedValueLabel;
+		internal ValueLabelLine stackedValueLabel;
 		internal int firstSourceValueIndex;
 		private const string STDERR_STRING = "Standard Error";
 		private const MovingAverageType INDICATOR_TYPE = MovingAverageType.None;
@@ -54,10 +54,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// The Y range is fixed at 0 to 100 initially.
 			segmentIndicatorAxisY.SetRange( 0, 100 );
 			segmentIndicatorAxisY.Title.Text = Title;
-			stackedValueLabel = new StackedValueLabel( parentChart, axisX, segmentIndicatorAxisY );
-			stackedValueLabel.SetBackgroundColor( LineColor );
-			stackedValueLabel.SetLimitYToStackSegment( LimitYToStackSegment );
-			parentChart.stackedValueLabels.Add( stackedValueLabel );
+			stackedValueLabel = new ValueLabelLine( OwnerChart, axisX, segmentIndicatorAxisY );
+			stackedValueLabel.SetValueLabelStyle( LineColor );
+			stackedValueLabel.SetHidden( LimitYToStackSegment );
+			OwnerChart.volumeGridLines.Add( stackedValueLabel );
 			isInitialized = true;
 		}
 		#endregion
@@ -66,28 +66,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// The base call must run first so that parentChart is available for the X axis.
 		/// </summary>
-		internal override void AddedToChart( TradingChart tc )
+		internal override void CompleteWithChart( TradingChart tc )
 		{
-			base.AddedToChart( tc );
-			axisX = parentChart.axisX;
+			base.CompleteWithChart( tc );
+			axisX = OwnerChart.xAxisMain;
 			InitializeSeries();
 		}
 		/// <summary>
 		/// The series is detached from the chart, then disposed, and the base teardown runs last.
 		/// </summary>
-		internal override void RemovedFromChart()
+		internal override void OnRemove()
 		{
 			FinanceChart.PointLineSeries.Remove( pls_StdErr );
 			pls_StdErr.Dispose();
-			stackedValueLabel.Dispose();
+			stackedValueLabel.Close();
 
-			base.RemovedFromChart();
+			base.OnRemove();
 		}
-		internal override string GetValueOfNearestDataPoint( SeriesBaseXY series )
+		internal override string GetSeriesTitle( SeriesBaseXY series )
 		{
 			return Title;
 		}
-		internal override int GetNumberOfSourceDataRemovedFromTheFirstOhlcDataPoint( SeriesBaseXY series = null )
+		internal override int GetFirstPointIndex( SeriesBaseXY series = null )
 		{
 			return firstSourceValueIndex;
 		}
@@ -110,27 +110,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// The length is taken before any substitution, so the offset is measured against the
 			// caller's data, not against a source indicator's output.
 			int oldValuesSize = closeData.Length;
-			skippedValues = 0;
+			indicatorOffset = 0;
 			// A source indicator takes priority over the OHLC field choice. With neither set, the
 			// caller's array is used as is.
-			if ( sourceIndicator_My != null )
+			if ( _source != null )
 			{
-				double[][] sourceValues = sourceIndicator_My.GetIndicatorValues();
+				double[][] sourceValues = _source.GetIndicatorValues();
 				// An invalid variable index resets to 0 and stays reset, so later calls read the
 				// source's first output.
-				if ( sourceValues_VarIndex < 0 || sourceValues_VarIndex + 1 > sourceValues.Length )
+				if ( _seriesIndex < 0 || _seriesIndex + 1 > sourceValues.Length )
 				{
-					sourceValues_VarIndex = 0;
+					_seriesIndex = 0;
 				}
-				closeData = sourceValues[sourceValues_VarIndex];
+				closeData = sourceValues[_seriesIndex];
 				// The inherited skip keeps this line aligned with the source indicator's first
 				// drawn point.
-				skippedValues = sourceIndicator_My.skippedValues;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if ( otherInputValues.HasValue )
+			else if ( _ohlcField.HasValue )
 			{
-				OhlcData[] ohlclist = parentChart.GetCurrentData();
-				switch ( otherInputValues.Value )
+				OhlcData[] ohlclist = OwnerChart.GetCurrentData();
+				switch ( _ohlcField.Value )
 				{
 					case OhlcField.Open:
 						closeData = OhlcDataRoutines.GetOpenValuesFromOhlcData( ohlclist );
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				{
 					// For example, with x = 2, an offset of 13 and 0 skipped points, the point is
 					// drawn at 15.
-					sdValuesXTime[i] = xValues[i] + firstSourceValueIndex + skippedValues;
+					sdValuesXTime[i] = xValues[i] + firstSourceValueIndex + indicatorOffset;
 				}
 				pls_StdErr.AddPoints( sdValuesXTime, yValues, false );
 				// The label takes the last value, which assumes a non-empty result.
@@ -195,13 +195,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			// change.
 			foreach ( Indicator i in FinanceChart.Indicators )
 			{
-				i.ReportBaseChanged( this );
+				i.SignalDataChange( this );
 			}
 			TriggerBaseChanged();
 		}
-		internal override void SetValueLabelType( ValueLabelType valueLabelType )
+		internal override void SetValueLabelStyle( ValueLabelType valueLabelType )
 		{
-			stackedValueLabel.SetValueLabelType( valueLabelType );
+			stackedValueLabel.ConfigValueLabelType( valueLabelType );
 		}
 		#endregion
 
@@ -316,10 +316,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			StandardError si = ( StandardError ) d;
 			if ( si.pls_StdErr == null ) return;
 			// UI objects are updated on the chart's dispatcher thread.
-			si.InvokeInThreadOfParentChartOrCurrentIfNotDispatched( delegate ()
+			si.Begin_InternalChange( delegate ()
 			{
 				ChartRoutines.UpdateLineAndPointStyle( si.pls_StdErr, si.LineWidth, ( Color ) e.NewValue );
-				si.stackedValueLabel.SetBackgroundColor( ( Color ) e.NewValue );
+				si.stackedValueLabel.SetValueLabelStyle( ( Color ) e.NewValue );
 				si.Update( IndicatorUpdateFlags.Appearance );
 			} );
 		}
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			StandardError si = ( StandardError ) d;
 			if ( si.pls_StdErr == null ) return;
-			si.InvokeInThreadOfParentChartOrCurrentIfNotDispatched( delegate ()
+			si.Begin_InternalChange( delegate ()
 			{
 				ChartRoutines.UpdateLineAndPointStyle( si.pls_StdErr, ( double ) e.NewValue, si.LineColor );
 				si.Update( IndicatorUpdateFlags.Appearance );
@@ -358,11 +358,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			StandardError si = ( StandardError ) d;
 			if ( si.pls_StdErr == null ) return;
-			si.InvokeInThreadOfParentChartOrCurrentIfNotDispatched( delegate ()
+			si.Begin_InternalChange( delegate ()
 			{
 				// The series and the label are switched together so that both clip the same way.
 				si.pls_StdErr.LimitYToStackSegment = ( bool ) e.NewValue;
-				si.stackedValueLabel.SetLimitYToStackSegment( ( bool ) e.NewValue );
+				si.stackedValueLabel.SetHidden( ( bool ) e.NewValue );
 				si.Update( IndicatorUpdateFlags.Appearance );
 			} );
 		}

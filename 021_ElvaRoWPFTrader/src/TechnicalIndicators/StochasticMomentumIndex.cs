@@ -1,6 +1,5 @@
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 using System;
 using System.Collections.Generic;
@@ -13,7 +12,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// Stochastic Momentum Index Oscillator
     /// </summary>
-    public class StochasticMomentumIndex : SegmentIndicator, IOscillator
+    public class StochasticMomentumIndex : SegmentIndicator
     {
         #region Properties
 
@@ -98,7 +97,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             nameof(OscillatorLineColor),
             typeof(Color),
             typeof(StochasticMomentumIndex),
-            new PropertyMetadata(AppearanceSettings.IndicatorBlue, OnOscillatorLineColorPropertyChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, OnOscillatorLineColorPropertyChanged));
 
         /// <summary>
         /// Identifies the <see cref="MovingAverageLineColor"/> dependency property.
@@ -107,7 +106,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             nameof(MovingAverageLineColor),
             typeof(Color),
             typeof(StochasticMomentumIndex),
-            new PropertyMetadata(AppearanceSettings.IndicatorCyan, OnMovingAverageLineColorPropertyChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.IndicatorCyan, OnMovingAverageLineColorPropertyChanged));
 
         /// <summary>
         /// Identifies the <see cref="OverboughtColor"/> dependency property.
@@ -116,7 +115,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             nameof(OverboughtColor),
             typeof(Color),
             typeof(StochasticMomentumIndex),
-            new PropertyMetadata(AppearanceSettings.RsiHighColor, OnOverboughtColorPropertyChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.RsiHighColor, OnOverboughtColorPropertyChanged));
 
         /// <summary>
         /// Identifies the <see cref="OversoldColor"/> dependency property.
@@ -125,7 +124,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             nameof(OversoldColor),
             typeof(Color),
             typeof(StochasticMomentumIndex),
-            new PropertyMetadata(AppearanceSettings.RsiLowColor, OnOversoldColorPropertyChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.RsiLowColor, OnOversoldColorPropertyChanged));
 
         /// <summary>
         /// Identifies the <see cref="LineWidth"/> dependency property.
@@ -306,8 +305,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal ElvaRo.WPF.Charting.SeriesXY.PointLineSeries oscPoints;
         internal ElvaRo.WPF.Charting.SeriesXY.PointLineSeries maPoints;
         internal ElvaRo.WPF.Charting.Axes.AxisX xAxisInternal;
-        internal CrossOverIndicationSeries crossOverIndicationSeries;
-        internal CrossOverIndicationSeries crossOverIndicationSeriesMA;
+        internal ValueLabelLine crossOverIndicationSeries;
+        internal ValueLabelLine crossOverIndicationSeriesMA;
         /// <summary>
         /// These indexes hold the number of leading input bars without an oscillator value or
         /// signal value. They are set by CalculateIndicatorValues.
@@ -329,28 +328,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The handlers for these colors return early at this point, because the series do not
             // exist until SetChart runs.
             Title = Strings.StochasticMomentumIndexTitle;
-            OscillatorLineColor = AppearanceSettings.IndicatorBlue;
-            MovingAverageLineColor = AppearanceSettings.IndicatorCyan;
-            OverboughtColor = AppearanceSettings.RsiHighColor;
-            OversoldColor = AppearanceSettings.RsiLowColor;
+            OscillatorLineColor = Definitions.AppearanceSettings.IndicatorBlue;
+            MovingAverageLineColor = Definitions.AppearanceSettings.IndicatorCyan;
+            OverboughtColor = Definitions.AppearanceSettings.RsiHighColor;
+            OversoldColor = Definitions.AppearanceSettings.RsiLowColor;
         }
 
 
         private void AddChartObjects()
         {
             // Oscillator:
-            oscPoints = new PointLineSeries(this.stackPanel, this.xAxisInternal, this.yAxisInternal);
+            oscPoints = new PointLineSeries(this.OwnerView, this.xAxisInternal, this.yAxisSeg);
             // The width is also passed to UpdateLineAndPointStyle below.
             oscPoints.LineStyle.Width = LineWidth;
             oscPoints.Title.Text = this.Title;
             oscPoints.Tag = this;
-            this.stackPanel.PointLineSeries.Add(oscPoints);
+            this.OwnerView.PointLineSeries.Add(oscPoints);
             // MA:
-            maPoints = new PointLineSeries(this.stackPanel, this.xAxisInternal, this.yAxisInternal);
+            maPoints = new PointLineSeries(this.OwnerView, this.xAxisInternal, this.yAxisSeg);
             maPoints.LineStyle.Width = LineWidth;
             maPoints.Title.Text = Strings.MovingAverageTitle;
             maPoints.Tag = this;
-            this.stackPanel.PointLineSeries.Add(maPoints);
+            this.OwnerView.PointLineSeries.Add(maPoints);
 
             // Both lines use the same clipping setting. The cross-over markers below get it as
             // well.
@@ -361,20 +360,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Ticks are placed at -100, the oversold level, the overbought level and 100 through
             // UpdateCustomTicks.
-            this.yAxisInternal.SetRange(0, 100);
-            this.yAxisInternal.Title.Text = this.Title;
-            this.yAxisInternal.CustomTicksEnabled = true;
+            this.yAxisSeg.SetRange(0, 100);
+            this.yAxisSeg.Title.Text = this.Title;
+            this.yAxisSeg.CustomTicksEnabled = true;
 
             // CrossOver indication:
-            crossOverIndicationSeries = new CrossOverIndicationSeries(this.bottomPanel, xAxisInternal, this.yAxisInternal);
-            crossOverIndicationSeries.SetLineColor(this.OscillatorLineColor);
-            crossOverIndicationSeries.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            this.bottomPanel.yStackAxes.Add(crossOverIndicationSeries);
+            crossOverIndicationSeries = new ValueLabelLine(this.OwnerChart, xAxisInternal, this.yAxisSeg);
+            crossOverIndicationSeries.SetValueLabelStyle(this.OscillatorLineColor);
+            crossOverIndicationSeries.SetHidden(this.LimitYToStackSegment);
+            this.OwnerChart.volumeGridLines.Add(crossOverIndicationSeries);
 
-            crossOverIndicationSeriesMA = new CrossOverIndicationSeries(this.bottomPanel, xAxisInternal, this.yAxisInternal);
-            crossOverIndicationSeriesMA.SetLineColor(this.MovingAverageLineColor);
-            crossOverIndicationSeriesMA.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            this.bottomPanel.yStackAxes.Add(crossOverIndicationSeriesMA);
+            crossOverIndicationSeriesMA = new ValueLabelLine(this.OwnerChart, xAxisInternal, this.yAxisSeg);
+            crossOverIndicationSeriesMA.SetValueLabelStyle(this.MovingAverageLineColor);
+            crossOverIndicationSeriesMA.SetHidden(this.LimitYToStackSegment);
+            this.OwnerChart.volumeGridLines.Add(crossOverIndicationSeriesMA);
 
             UpdateCustomTicks();
 
@@ -385,48 +384,48 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The existing ticks are disposed and cleared before the new ones are added, so
             // repeated updates do not stack duplicate ticks.
-            ChartRoutines.DisposeAllAndClear(this.yAxisInternal.CustomTicks);
+            ChartRoutines.DisposeAllAndClear(this.yAxisSeg.CustomTicks);
             // The outer ticks at -100 and 100 use the axis major tick color. The inner ticks use
             // the overbought and oversold colors.
-            this.yAxisInternal.CustomTicks.Add(new Charting.Axes.CustomAxisTick(this.yAxisInternal, -100, Strings.MinusHundred, 8, true, this.yAxisInternal.MajorDivTickStyle.Color, default(CustomTickStyle)));
-            this.yAxisInternal.CustomTicks.Add(new Charting.Axes.CustomAxisTick(this.yAxisInternal, OversoldRange, OversoldRange.ToString(Strings.NumberFormat), 8, true, OversoldColor, default(CustomTickStyle)));
-            this.yAxisInternal.CustomTicks.Add(new Charting.Axes.CustomAxisTick(this.yAxisInternal, OverboughtRange, OverboughtRange.ToString(Strings.NumberFormat), 8, true, OverboughtColor, default(CustomTickStyle)));
-            this.yAxisInternal.CustomTicks.Add(new Charting.Axes.CustomAxisTick(this.yAxisInternal, 100, Strings.Hundred, 8, true, this.yAxisInternal.MajorDivTickStyle.Color, default(CustomTickStyle)));
+            this.yAxisSeg.CustomTicks.Add(new Charting.Axes.CustomAxisTick(this.yAxisSeg, -100, Strings.MinusHundred, 8, true, this.yAxisSeg.MajorDivTickStyle.Color, default(CustomTickStyle)));
+            this.yAxisSeg.CustomTicks.Add(new Charting.Axes.CustomAxisTick(this.yAxisSeg, OversoldRange, OversoldRange.ToString(Strings.NumberFormat), 8, true, OversoldColor, default(CustomTickStyle)));
+            this.yAxisSeg.CustomTicks.Add(new Charting.Axes.CustomAxisTick(this.yAxisSeg, OverboughtRange, OverboughtRange.ToString(Strings.NumberFormat), 8, true, OverboughtColor, default(CustomTickStyle)));
+            this.yAxisSeg.CustomTicks.Add(new Charting.Axes.CustomAxisTick(this.yAxisSeg, 100, Strings.Hundred, 8, true, this.yAxisSeg.MajorDivTickStyle.Color, default(CustomTickStyle)));
             // The axis has to be invalidated for the replaced tick list to be drawn.
-            this.yAxisInternal.InvalidateCustomTicks();
+            this.yAxisSeg.InvalidateCustomTicks();
         }
 
-        internal override void SetChart(TradingChart tc)
+        internal override void CompleteWithChart(TradingChart tc)
         {
-            base.SetChart(tc);
+            base.CompleteWithChart(tc);
             // The x axis has to be taken from the panel before AddChartObjects, because every
             // series is constructed with it.
-            this.xAxisInternal = this.bottomPanel.xAxisInt;
+            this.xAxisInternal = this.OwnerChart.xAxisMain;
 
             AddChartObjects();
         }
 
-        internal override void RemoveChartObjects()
+        internal override void OnRemove()
         {
             // Each series is removed from the panel before it is disposed.
-            this.stackPanel.PointLineSeries.Remove(oscPoints);
+            this.OwnerView.PointLineSeries.Remove(oscPoints);
             this.oscPoints.Dispose();
-            this.stackPanel.PointLineSeries.Remove(maPoints);
+            this.OwnerView.PointLineSeries.Remove(maPoints);
             this.maPoints.Dispose();
-            this.crossOverIndicationSeries.Remove();
-            this.crossOverIndicationSeriesMA.Remove();
+            this.crossOverIndicationSeries.Close();
+            this.crossOverIndicationSeriesMA.Close();
             // The base class is called last, after this indicator's own series have been removed.
-            base.RemoveChartObjects();
+            base.OnRemove();
         }
 
-        internal override string GetIndicatorName(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series)
+        internal override string GetSeriesTitle(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series)
         {
             // Any other series, including null, is named as the oscillator.
             if (series == this.maPoints) return Strings.SignalLevelTooltip;
             return Strings.OscillatorLevel;
         }
 
-        internal override int GetIndicatorStartIndex(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series = null)
         {
             // Any other series, including null, uses the oscillator start index.
             if (series == this.maPoints) return maStartIndex;
@@ -456,23 +455,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The offset is reset on every calculation, so it does not carry over after a parent
             // indicator is removed.
-            dataLineAddOffset = 0;
-            if (dependentIndicatorChain != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                double[][] values = dependentIndicatorChain.GetIndicatorValues();
+                double[][] values = _source.GetIndicatorValues();
                 // An out-of-range line selection falls back to the first line of the parent
                 // output, and the corrected index is stored for later calculations.
-                if (dependentIndicatorChainSelectedLine < 0 || (dependentIndicatorChainSelectedLine + 1) > values.Length) dependentIndicatorChainSelectedLine = 0;
-                prices = values[dependentIndicatorChainSelectedLine];
+                if (_seriesIndex < 0 || (_seriesIndex + 1) > values.Length) _seriesIndex = 0;
+                prices = values[_seriesIndex];
                 // The parent's own offset is inherited so that this indicator's points line up on
                 // the same bars as the parent's points.
-                dataLineAddOffset = dependentIndicatorChain.dataLineAddOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (sourceDataField.HasValue)
+            else if (_ohlcField.HasValue)
             {
-                OhlcData[] data = this.bottomPanel.GetCurrentData();
+                OhlcData[] data = this.OwnerChart.GetCurrentData();
                 // A field not listed here leaves prices as xindex.
-                switch (sourceDataField)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open: prices = OhlcDataRoutines.GetOpenValuesFromOhlcData(data); break;
                     case OhlcField.High: prices = OhlcDataRoutines.GetHighValuesFromOhlcData(data); break;
@@ -520,7 +519,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 double[] oscXData = new double[values.Length];
                 // Add offset necessary for indicators containing other indicators and clone
-                for (int i = 0; i < values.Length; i++) oscXData[i] = xindex[i] + this.oscStartIndex + this.dataLineAddOffset;
+                for (int i = 0; i < values.Length; i++) oscXData[i] = xindex[i] + this.oscStartIndex + this.indicatorOffset;
 
                 this.oscPoints.AddPoints(oscXData, values, false);
                 if (values2 != null)
@@ -555,19 +554,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Update all hanging Indicators:
-            foreach (Indicator ind in this.bottomPanel.Indicators)
+            foreach (Indicator ind in this.OwnerChart.Indicators)
             {
-                ind.CalculateAndDrawIndicator(this);
+                ind.SignalDataChange(this);
             }
             // After drawing, the axis is set to -100..100, replacing the 0..100 range set when the
             // chart objects were created.
-            this.yAxisInternal.SetRange(-100, 100);
+            this.yAxisSeg.SetRange(-100, 100);
         }
 
-        internal override void SetValueLabelType(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            this.crossOverIndicationSeries.SetValueLabelType(type);
-            this.crossOverIndicationSeriesMA.SetValueLabelType(type);
+            this.crossOverIndicationSeries.ConfigValueLabelType(type);
+            this.crossOverIndicationSeriesMA.ConfigValueLabelType(type);
         }
 
 
@@ -656,7 +655,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             StochasticMomentumIndex stochasticOscillator = (StochasticMomentumIndex)obj;
             // The overbought level is drawn as a custom tick, so the ticks are rebuilt with the
             // new value.
-            stochasticOscillator.ChartUpdate(() =>
+            stochasticOscillator.Begin_InternalChange(() =>
             {
                 stochasticOscillator.UpdateCustomTicks();
                 stochasticOscillator.Update(IndicatorUpdateFlags.Appearance);
@@ -666,7 +665,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnOversoldRangePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             StochasticMomentumIndex stochasticOscillator = (StochasticMomentumIndex)obj;
-            stochasticOscillator.ChartUpdate(() =>
+            stochasticOscillator.Begin_InternalChange(() =>
             {
                 stochasticOscillator.UpdateCustomTicks();
                 stochasticOscillator.Update(IndicatorUpdateFlags.Appearance);
@@ -678,12 +677,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             StochasticMomentumIndex stochasticOscillator = (StochasticMomentumIndex)obj;
             if (stochasticOscillator.oscPoints == null)
                 return;
-            stochasticOscillator.ChartUpdate(() =>
+            stochasticOscillator.Begin_InternalChange(() =>
             {
                 // The cross-over marker for the oscillator uses the same color as the oscillator
                 // line.
                 ChartRoutines.UpdateLineAndPointStyle(stochasticOscillator.oscPoints, stochasticOscillator.LineWidth, (Color)e.NewValue);
-                stochasticOscillator.crossOverIndicationSeries.SetLineColor((Color)e.NewValue);
+                stochasticOscillator.crossOverIndicationSeries.SetValueLabelStyle((Color)e.NewValue);
                 stochasticOscillator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -693,12 +692,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             StochasticMomentumIndex stochasticOscillator = (StochasticMomentumIndex)obj;
             if (stochasticOscillator.maPoints == null)
                 return;
-            stochasticOscillator.ChartUpdate(() =>
+            stochasticOscillator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(stochasticOscillator.maPoints, stochasticOscillator.LineWidth, (Color)e.NewValue);
                 // The cross-over marker for the signal line uses the same color as the signal
                 // line.
-                stochasticOscillator.crossOverIndicationSeriesMA.SetLineColor((Color)e.NewValue);
+                stochasticOscillator.crossOverIndicationSeriesMA.SetValueLabelStyle((Color)e.NewValue);
                 stochasticOscillator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -706,7 +705,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnOverboughtColorPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             StochasticMomentumIndex stochasticOscillator = (StochasticMomentumIndex)obj;
-            stochasticOscillator.ChartUpdate(() =>
+            stochasticOscillator.Begin_InternalChange(() =>
             {
                 // The overbought color is used only by the custom ticks, so they are rebuilt.
                 stochasticOscillator.UpdateCustomTicks();
@@ -717,7 +716,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnOversoldColorPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             StochasticMomentumIndex stochasticOscillator = (StochasticMomentumIndex)obj;
-            stochasticOscillator.ChartUpdate(() =>
+            stochasticOscillator.Begin_InternalChange(() =>
             {
                 stochasticOscillator.UpdateCustomTicks();
                 stochasticOscillator.Update(IndicatorUpdateFlags.Appearance);
@@ -729,7 +728,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             StochasticMomentumIndex stochasticOscillator = (StochasticMomentumIndex)obj;
             if (stochasticOscillator.oscPoints == null || stochasticOscillator.maPoints == null)
                 return;
-            stochasticOscillator.ChartUpdate(() =>
+            stochasticOscillator.Begin_InternalChange(() =>
             {
                 // The new width is read from the event arguments. The colors come from the current
                 // property values.
@@ -744,12 +743,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             StochasticMomentumIndex stochasticOscillator = (StochasticMomentumIndex)obj;
             if (stochasticOscillator.oscPoints == null || stochasticOscillator.maPoints == null)
                 return;
-            stochasticOscillator.ChartUpdate(() =>
+            stochasticOscillator.Begin_InternalChange(() =>
             {
                 // The series and both cross-over markers share one clipping setting.
                 stochasticOscillator.oscPoints.LimitYToStackSegment = stochasticOscillator.maPoints.LimitYToStackSegment = (bool)e.NewValue;
-                stochasticOscillator.crossOverIndicationSeries.SetLimitYToStackSegment((bool)e.NewValue);
-                stochasticOscillator.crossOverIndicationSeriesMA.SetLimitYToStackSegment((bool)e.NewValue);
+                stochasticOscillator.crossOverIndicationSeries.SetHidden((bool)e.NewValue);
+                stochasticOscillator.crossOverIndicationSeriesMA.SetHidden((bool)e.NewValue);
                 stochasticOscillator.Update(IndicatorUpdateFlags.Appearance);
             });
         }

@@ -9,7 +9,6 @@ using ElvaRo.WPF.Charting.Primitives;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Trader.Routines;
-using ElvaRo.WPF.Trader.Definitions;
 using System.Windows.Markup;
 
 
@@ -21,7 +20,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries pointLineSeriesMA;
 
         internal AxisX axisX;
-        internal AxisYHighlight highlightOsc, highlightMA;
+        internal ValueLabelLine highlightOsc, highlightMA;
 
         internal int OscStartIndex = 0;
 
@@ -32,10 +31,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             :base(null, null)
         {
             Title = STOCH_OSCILLATOR;
-            OscillatorLineColor = AppearanceSettings.IndicatorBlue;
-            MovingAverageLineColor = AppearanceSettings.IndicatorCyan;
-            OverboughtColor = AppearanceSettings.RsiHighColor;
-            OversoldColor = AppearanceSettings.RsiLowColor;
+            OscillatorLineColor = Definitions.AppearanceSettings.IndicatorBlue;
+            MovingAverageLineColor = Definitions.AppearanceSettings.IndicatorCyan;
+            OverboughtColor = Definitions.AppearanceSettings.RsiHighColor;
+            OversoldColor = Definitions.AppearanceSettings.RsiLowColor;
         }
 
         /// <summary>
@@ -46,21 +45,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void OscillatorAttached()
         {
             //create the line series
-            pointLineSeriesOsc = new PointLineSeries(viewXY, axisX, valueAxis)
+            pointLineSeriesOsc = new PointLineSeries(OwnerView, axisX, yAxisSeg)
             {
                 LineStyle = { Width = LineWidth },
                 Title = { Text = Title },
                 Tag = this,
             };
-            viewXY.PointLineSeries.Add(pointLineSeriesOsc);
+            OwnerView.PointLineSeries.Add(pointLineSeriesOsc);
 
-            pointLineSeriesMA = new PointLineSeries(viewXY, axisX, valueAxis)
+            pointLineSeriesMA = new PointLineSeries(OwnerView, axisX, yAxisSeg)
             {
                 LineStyle = { Width = LineWidth },
                 Title = { Text = STR_MA },
                 Tag = this,
             };
-            viewXY.PointLineSeries.Add(pointLineSeriesMA);
+            OwnerView.PointLineSeries.Add(pointLineSeriesMA);
 
             // Apply stack segment limiting only to line series.
             pointLineSeriesOsc.LimitYToStackSegment = pointLineSeriesMA.LimitYToStackSegment = LimitYToStackSegment;
@@ -71,20 +70,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
             // Style the Y axis.
-            valueAxis.SetRange(0, 100);
-            valueAxis.Title.Text = Title;
-            valueAxis.CustomTicksEnabled = true;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
+            yAxisSeg.CustomTicksEnabled = true;
 
             // Create the Axis Highlights
-            highlightOsc = new AxisYHighlight(chartView, axisX, valueAxis);
-            highlightOsc.UpdateColor(OscillatorLineColor);
-            highlightOsc.UpdateLimitStackSegment(LimitYToStackSegment);
-            chartView.AxisYHighlights.Add(highlightOsc);
+            highlightOsc = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            highlightOsc.SetValueLabelStyle(OscillatorLineColor);
+            highlightOsc.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(highlightOsc);
 
-            highlightMA = new AxisYHighlight(chartView, axisX, valueAxis);
-            highlightMA.UpdateColor(MovingAverageLineColor);
-            highlightMA.UpdateLimitStackSegment(LimitYToStackSegment);
-            chartView.AxisYHighlights.Add(highlightMA);
+            highlightMA = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            highlightMA.SetValueLabelStyle(MovingAverageLineColor);
+            highlightMA.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(highlightMA);
 
             UpdateCustomTicks();
             _hasInitialized = true;
@@ -94,26 +93,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The existing ticks are disposed and cleared first, so repeated calls from the range
             // and color callbacks replace the four ticks instead of adding more.
-            ChartRoutines.DisposeAllAndClear(valueAxis.CustomTicks);
+            ChartRoutines.DisposeAllAndClear(yAxisSeg.CustomTicks);
 
             // Fixed ticks mark 0 and 100, and the overbought and oversold ticks follow the current
             // properties and colors.
-            valueAxis.CustomTicks.Add(new CustomAxisTick(valueAxis, 0, STOCH_OSC_LOW, 8, true, valueAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
-            valueAxis.CustomTicks.Add(new CustomAxisTick(valueAxis, OversoldRange, OversoldRange.ToString(STOCH_OSC_LOW), 8, true, OversoldColor, CustomTickStyle.TickAndGrid));
-            valueAxis.CustomTicks.Add(new CustomAxisTick(valueAxis, OverboughtRange, OverboughtRange.ToString(STOCH_OSC_LOW), 8, true, OverboughtColor, CustomTickStyle.TickAndGrid));
-            valueAxis.CustomTicks.Add(new CustomAxisTick(valueAxis, 100, STOCH_OSC_HIGH, 8, true, valueAxis.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, STOCH_OSC_LOW, 8, true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OversoldRange, OversoldRange.ToString(STOCH_OSC_LOW), 8, true, OversoldColor, CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OverboughtRange, OverboughtRange.ToString(STOCH_OSC_LOW), 8, true, OverboughtColor, CustomTickStyle.TickAndGrid));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 100, STOCH_OSC_HIGH, 8, true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.TickAndGrid));
 
-            valueAxis.InvalidateCustomTicks();
+            yAxisSeg.InvalidateCustomTicks();
         }
 
         /// <summary>
         /// After the base handling, the series and highlights are built against the chart view's
         /// current X axis.
         /// </summary>
-        internal override void OscillatorDeselected(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.OscillatorDeselected(chart);
-            axisX = chartView.AxisX;
+            base.CompleteWithChart(chart);
+            axisX = OwnerChart.xAxisMain;
             OscillatorAttached();
     }
 
@@ -121,24 +120,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Removes and disposes both series and both highlights before base handling.
         /// OscillatorAttached must run again before the data or change callbacks use them.
         /// </summary>
-        internal override void OscillatorSelected()
+        internal override void OnRemove()
         {
-            viewXY.PointLineSeries.Remove(pointLineSeriesOsc);
+            OwnerView.PointLineSeries.Remove(pointLineSeriesOsc);
             pointLineSeriesOsc.Dispose();
-            viewXY.PointLineSeries.Remove(pointLineSeriesMA);
+            OwnerView.PointLineSeries.Remove(pointLineSeriesMA);
             pointLineSeriesMA.Dispose();
-            highlightOsc.Dispose();
-            highlightMA.Dispose();
-            base.OscillatorSelected();
+            highlightOsc.Close();
+            highlightMA.Close();
+            base.OnRemove();
         }
 
-        internal override string GetDisplayText(SeriesBaseXY sender)
+        internal override string GetSeriesTitle(SeriesBaseXY sender)
         {
             // Any sender other than the MA series, including null, is labeled as the oscillator.
             return sender == pointLineSeriesMA ? STR_MA : STR_OSC;
         }
 
-        internal override int GetNumIndicatorDataErrors(SeriesBaseXY sender = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY sender = null)
         {
             if (sender == pointLineSeriesMA)
                 return OscStartIndex + MovingAveragePeriods - 1;
@@ -168,27 +167,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             double[] values = xData;
             int valuesLength = values.Length;
-            extraTimeElements = 0;
+            indicatorOffset = 0;
             // An input indicator takes precedence over an OHLC field. With neither set, xData
             // itself is the value source.
-            if (inputIndicator != null)
+            if (_source != null)
             {
-                var inputValues = inputIndicator.GetIndicatorValues();
+                var inputValues = _source.GetIndicatorValues();
                 // A stale or out-of-range index into the input indicator's value arrays falls back
                 // to the first array, and the fallback is kept in inputIndicatorIndex.
-                if (inputIndicatorIndex < 0 || inputIndicatorIndex + 1 > inputValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > inputValues.Length)
                 {
-                    inputIndicatorIndex = 0;
+                    _seriesIndex = 0;
                 }
-                values = inputValues[inputIndicatorIndex];
+                values = inputValues[_seriesIndex];
                 // An input indicator may itself start late, so its offset is carried over and
                 // added to the X positions in UpdateOscillatorData.
-                extraTimeElements = inputIndicator.extraTimeElements;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (inputOhlcField.HasValue)
+            else if (_ohlcField.HasValue)
             {
-                OhlcData[] ohlc = chartView.GetCurrentData();
-                switch (inputOhlcField.Value)
+                OhlcData[] ohlc = OwnerChart.GetCurrentData();
+                switch (_ohlcField.Value)
                 {
                     case OhlcField.Open:
                         values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlc);
@@ -248,7 +247,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // The shift is OscStartIndex plus extraTimeElements. Example: 20 input bars,
                     // 14-period oscillator producing 7 values, OscStartIndex 13: the first
                     // oscillator value lands at xData[0] + 13, the 14th bar.
-                    xValues[i] = xData[i] + OscStartIndex + extraTimeElements;
+                    xValues[i] = xData[i] + OscStartIndex + indicatorOffset;
                 }
                 pointLineSeriesOsc.AddPoints(xValues, value, false);
                 if (ma != null)
@@ -259,35 +258,35 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     double[] maXValues = new double[xValues.Length - MovingAveragePeriods + 1];
                     Array.Copy(xValues, MovingAveragePeriods - 1, maXValues, 0, maXValues.Length);
                     pointLineSeriesMA.AddPoints(maXValues, ma, false);
-                    highlightMA.UpdateValue(ma[ma.Length - 1]);
+                    highlightMA.SetValue(ma[ma.Length - 1]);
                 } 
                 else
                 {
                     // Double.MaxValue is passed to the highlight when there is no current value to
                     // show.
-                    highlightMA.UpdateValue(Double.MaxValue);
+                    highlightMA.SetValue(Double.MaxValue);
                 }
-                highlightOsc.UpdateValue(value[value.Length - 1]);
+                highlightOsc.SetValue(value[value.Length - 1]);
             }
             else
             {
-                highlightOsc.UpdateValue(Double.MaxValue);
-                highlightMA.UpdateValue(Double.MaxValue);
+                highlightOsc.SetValue(Double.MaxValue);
+                highlightMA.SetValue(Double.MaxValue);
             }
 
-            foreach (var indicator in chartView.Indicators)
+            foreach (var indicator in OwnerChart.Indicators)
             {
-                indicator.UpdateCrossHairIndicator(this);
+                indicator.SignalDataChange(this);
             }
 
             // Force the axis to our range or it will overflow.
-            valueAxis.SetRange(0, 100);
+            yAxisSeg.SetRange(0, 100);
         }
 
-        internal override void UpdateValueLabelType(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            highlightOsc.UpdateValueLabelType(type);
-            highlightMA.UpdateValueLabelType(type);
+            highlightOsc.ConfigValueLabelType(type);
+            highlightMA.ConfigValueLabelType(type);
         }
 
         /// <summary>
@@ -454,27 +453,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         public static readonly DependencyProperty OscillatorLineColorProperty
             = DependencyProperty.Register(OSC_LINE_COLOR, typeof(Color), typeof(StochasticOscillator),
-            new PropertyMetadata(AppearanceSettings.IndicatorBlue, OnOscillatorLineColorChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, OnOscillatorLineColorChanged));
         /// <summary>
         /// Dependency Property backing the MovingAverageLineColor property.
         /// </summary>
         public static readonly DependencyProperty MovingAverageLineColorProperty
             = DependencyProperty.Register(MA_LINE_COLOR, typeof(Color), typeof(StochasticOscillator),
-            new PropertyMetadata(AppearanceSettings.IndicatorCyan, OnMovingAverageLineColorChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.IndicatorCyan, OnMovingAverageLineColorChanged));
 
         /// <summary>
         /// Dependency Property backing the OverboughtColor property.
         /// </summary>
         public static readonly DependencyProperty OverboughtColorProperty
             = DependencyProperty.Register(OVERBOUGHT_COLOR, typeof(Color), typeof(StochasticOscillator),
-            new PropertyMetadata(AppearanceSettings.RsiHighColor, OnOverboughtColorChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.RsiHighColor, OnOverboughtColorChanged));
 
         /// <summary>
         /// Dependency Property backing the OversoldColor property.
         /// </summary>
         public static readonly DependencyProperty OversoldColorProperty
             = DependencyProperty.Register(OVERSOLD_COLOR, typeof(Color), typeof(StochasticOscillator),
-            new PropertyMetadata(AppearanceSettings.RsiLowColor, OnOversoldColorChanged));
+            new PropertyMetadata(Definitions.AppearanceSettings.RsiLowColor, OnOversoldColorChanged));
 
         /// <summary>
         /// Dependency Property backing the LineWidth property.
@@ -526,7 +525,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             var stochOsc = (StochasticOscillator)d;
             // Range changes only rebuild ticks and restyle, because the oscillator values
             // themselves do not depend on these levels.
-            stochOsc.ExecuteOnChartSafely(() =>
+            stochOsc.Begin_InternalChange(() =>
                                               {
                                                   stochOsc.UpdateCustomTicks();
                                                   stochOsc.Update(IndicatorUpdateFlags.Appearance);
@@ -536,7 +535,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnOversoldRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var stochOsc = (StochasticOscillator)d;
-            stochOsc.ExecuteOnChartSafely(() =>
+            stochOsc.Begin_InternalChange(() =>
                                               {
                                                   stochOsc.UpdateCustomTicks();
                                                   stochOsc.Update(IndicatorUpdateFlags.Appearance);
@@ -550,11 +549,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // OscillatorAttached styles the lines.
             if (stochOsc.pointLineSeriesOsc == null)
                 return;
-            stochOsc.ExecuteOnChartSafely(() =>
+            stochOsc.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(stochOsc.pointLineSeriesOsc, stochOsc.LineWidth,
                                                       (Color)e.NewValue);
-                stochOsc.highlightOsc.UpdateColor((Color)e.NewValue);
+                stochOsc.highlightOsc.SetValueLabelStyle((Color)e.NewValue);
                 stochOsc.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -564,11 +563,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             var stochOsc = (StochasticOscillator)d;
             if (stochOsc.pointLineSeriesMA == null)
                 return;
-            stochOsc.ExecuteOnChartSafely(() =>
+            stochOsc.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(stochOsc.pointLineSeriesMA, stochOsc.LineWidth,
                                                       (Color)e.NewValue);
-                stochOsc.highlightMA.UpdateColor((Color)e.NewValue);
+                stochOsc.highlightMA.SetValueLabelStyle((Color)e.NewValue);
                 stochOsc.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -576,7 +575,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnOverboughtColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var stochOsc = (StochasticOscillator)d;
-            stochOsc.ExecuteOnChartSafely(()=>
+            stochOsc.Begin_InternalChange(()=>
                                               {
                                                   stochOsc.UpdateCustomTicks();
                                                   stochOsc.Update(IndicatorUpdateFlags.Appearance);
@@ -586,7 +585,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnOversoldColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var stochOsc = (StochasticOscillator)d;
-            stochOsc.ExecuteOnChartSafely(() =>
+            stochOsc.Begin_InternalChange(() =>
                                               {
                                                   stochOsc.UpdateCustomTicks();
                                                   stochOsc.Update(IndicatorUpdateFlags.Appearance);
@@ -599,7 +598,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             var stochOsc = (StochasticOscillator)d;
             if (stochOsc.pointLineSeriesOsc == null || stochOsc.pointLineSeriesMA == null)
                 return;
-            stochOsc.ExecuteOnChartSafely(() =>
+            stochOsc.Begin_InternalChange(() =>
                                               {
                                                   // The new width is read from the event, while each
                                                   // line keeps its current color.
@@ -618,14 +617,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             var stochOsc = (StochasticOscillator)d;
             if (stochOsc.pointLineSeriesOsc == null || stochOsc.pointLineSeriesMA == null)
                 return;
-            stochOsc.ExecuteOnChartSafely(() =>
+            stochOsc.Begin_InternalChange(() =>
                 {
                     // The series and both highlights get the same clipping setting, matching
                     // OscillatorAttached.
                     stochOsc.pointLineSeriesOsc.LimitYToStackSegment =
                     stochOsc.pointLineSeriesMA.LimitYToStackSegment = (bool)e.NewValue;
-                    stochOsc.highlightOsc.UpdateLimitStackSegment((bool)e.NewValue);
-                    stochOsc.highlightMA.UpdateLimitStackSegment((bool)e.NewValue);
+                    stochOsc.highlightOsc.SetHidden((bool)e.NewValue);
+                    stochOsc.highlightMA.SetHidden((bool)e.NewValue);
                     stochOsc.Update(IndicatorUpdateFlags.Appearance);
                 });
         }

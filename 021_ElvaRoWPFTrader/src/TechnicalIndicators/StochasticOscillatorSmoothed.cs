@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Cursors;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Trader.Routines;
 
@@ -25,8 +24,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries fastOscillatorLine;
         internal PointLineSeries movingAverageLine;
         internal AxisX axisX;
-        internal AxisLimitLine oscillatorPriceAxisLimit;
-        internal AxisLimitLine movingAveragePriceAxisLimit;
+        internal ValueLabelLine oscillatorPriceAxisLimit;
+        internal ValueLabelLine movingAveragePriceAxisLimit;
         /// <summary>
         /// Number of leading input points that have no oscillator value. It shifts the oscillator's
         /// X values and the cursor readout so the line ends at the last input bar.
@@ -63,16 +62,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void CreateStochasticOscillatorAndMAIndicatorSeries()
         {
-            fastOscillatorLine = new PointLineSeries(chart, axisX, segmentPriceAxis);
+            fastOscillatorLine = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             fastOscillatorLine.LineStyle.Width = LineWidth;
             fastOscillatorLine.Title.Text = indicatorTitle;
             fastOscillatorLine.Tag = this;
-            chart.PointLineSeries.Add(fastOscillatorLine);
-            movingAverageLine = new PointLineSeries(chart, axisX, segmentPriceAxis);
+            OwnerView.PointLineSeries.Add(fastOscillatorLine);
+            movingAverageLine = new PointLineSeries(OwnerView, axisX, yAxisSeg);
             movingAverageLine.LineStyle.Width = LineWidth;
             movingAverageLine.Title.Text = maTitle;
             movingAverageLine.Tag = this;
-            chart.PointLineSeries.Add(movingAverageLine);
+            OwnerView.PointLineSeries.Add(movingAverageLine);
             // One chained assignment gives both series the same clipping setting.
             // LimitYToStackSegmentPropertyChangedCallback keeps them in step after that.
             fastOscillatorLine.LimitYToStackSegment = movingAverageLine.LimitYToStackSegment = LimitYToStackSegment;
@@ -80,19 +79,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(movingAverageLine, LineWidth, MovingAverageLineColor);
             // The oscillator is bounded to 0–100, so the axis is fixed rather than fitted to the
             // data.
-            segmentPriceAxis.SetRange(0, 100);
-            segmentPriceAxis.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
             // Custom ticks must be enabled before UpdateCustomValueTicks adds the level ticks, or
             // the added ticks would not be used by the axis.
-            segmentPriceAxis.CustomTicksEnabled = true;
-            oscillatorPriceAxisLimit = new AxisLimitLine(dataSource, axisX, segmentPriceAxis);
-            oscillatorPriceAxisLimit.SetLineColor(OscillatorLineColor);
-            oscillatorPriceAxisLimit.SetLimitYToStackSegment(LimitYToStackSegment);
-            dataSource.AxisLimitLines.Add(oscillatorPriceAxisLimit);
-            movingAveragePriceAxisLimit = new AxisLimitLine(dataSource, axisX, segmentPriceAxis);
-            movingAveragePriceAxisLimit.SetLineColor(MovingAverageLineColor);
-            movingAveragePriceAxisLimit.SetLimitYToStackSegment(LimitYToStackSegment);
-            dataSource.AxisLimitLines.Add(movingAveragePriceAxisLimit);
+            yAxisSeg.CustomTicksEnabled = true;
+            oscillatorPriceAxisLimit = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            oscillatorPriceAxisLimit.SetValueLabelStyle(OscillatorLineColor);
+            oscillatorPriceAxisLimit.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(oscillatorPriceAxisLimit);
+            movingAveragePriceAxisLimit = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+            movingAveragePriceAxisLimit.SetValueLabelStyle(MovingAverageLineColor);
+            movingAveragePriceAxisLimit.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(movingAveragePriceAxisLimit);
             UpdateCustomValueTicks();
             // Set last, after every series and limit line exists.
             indicatorInitialized = true;
@@ -104,37 +103,37 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal void UpdateCustomValueTicks()
         {
-            ChartRoutines.DisposeAllAndClear(segmentPriceAxis.CustomTicks);
-            segmentPriceAxis.CustomTicks.Add(new CustomAxisTick(segmentPriceAxis, 0, "0", 8, true, segmentPriceAxis.MajorDivTickStyle.Color, CustomTickStyle.Tick));
-            segmentPriceAxis.CustomTicks.Add(new CustomAxisTick(segmentPriceAxis, OversoldRange, OversoldRange.ToString("0"), 8, true, OversoldColor, CustomTickStyle.Tick));
-            segmentPriceAxis.CustomTicks.Add(new CustomAxisTick(segmentPriceAxis, OverboughtRange, OverboughtRange.ToString("0"), 8, true, OverboughtColor, CustomTickStyle.Tick));
-            segmentPriceAxis.CustomTicks.Add(new CustomAxisTick(segmentPriceAxis, 100, "100", 8, true, segmentPriceAxis.MajorDivTickStyle.Color, CustomTickStyle.Tick));
-            segmentPriceAxis.InvalidateCustomTicks();
+            ChartRoutines.DisposeAllAndClear(yAxisSeg.CustomTicks);
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, "0", 8, true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.Tick));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OversoldRange, OversoldRange.ToString("0"), 8, true, OversoldColor, CustomTickStyle.Tick));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OverboughtRange, OverboughtRange.ToString("0"), 8, true, OverboughtColor, CustomTickStyle.Tick));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 100, "100", 8, true, yAxisSeg.MajorDivTickStyle.Color, CustomTickStyle.Tick));
+            yAxisSeg.InvalidateCustomTicks();
         }
-        internal override void InitIndicator(TradingChart tradingChart)
+        internal override void CompleteWithChart(TradingChart tradingChart)
         {
             // The base call must run first, because it sets dataSource, which the next line reads.
-            base.InitIndicator(tradingChart);
-            axisX = dataSource.axisX;
+            base.CompleteWithChart(tradingChart);
+            axisX = OwnerChart.xAxisMain;
             CreateStochasticOscillatorAndMAIndicatorSeries();
         }
-        internal override void DestroyIndicator()
+        internal override void OnRemove()
         {
             // Each series is removed from the chart before it is disposed, so the chart never
             // keeps a disposed series.
-            chart.PointLineSeries.Remove(fastOscillatorLine);
+            OwnerView.PointLineSeries.Remove(fastOscillatorLine);
             fastOscillatorLine.Dispose();
-            chart.PointLineSeries.Remove(movingAverageLine);
+            OwnerView.PointLineSeries.Remove(movingAverageLine);
             movingAverageLine.Dispose();
-            oscillatorPriceAxisLimit.Dispose();
-            movingAveragePriceAxisLimit.Dispose();
-            base.DestroyIndicator();
+            oscillatorPriceAxisLimit.Close();
+            movingAveragePriceAxisLimit.Close();
+            base.OnRemove();
         }
         /// <summary>
         /// Returns the %D title for the moving average line. Any other series, including null, gets
         /// the indicator title.
         /// </summary>
-        internal override string GetCursorAbbr(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             if (series == movingAverageLine)
             {
@@ -146,7 +145,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Returns the number of leading bars the given line skips, so the cursor can map a bar
         /// index to that line's value.
         /// </summary>
-        internal override int GetCursorValueOffsetForSeries(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             if (series == movingAverageLine)
             {
@@ -175,10 +174,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int highestPossibleOutputCount = indicatorXValues.Length;
             // Reset on every run, so a value from an earlier parent indicator does not survive
             // after the parent is removed.
-            appliedPriceDataPriceField = 0;
-            if (appliedPriceIndicator != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                var indicatorDataPoints = appliedPriceIndicator.GetIndicatorValues();
+                var indicatorDataPoints = _source.GetIndicatorValues();
                 // An index outside the parent's output arrays falls back to the first array. The
                 // corrected index is stored, so later runs use it too.
                 if ((appliedPriceIndicatorIndex < 0) || (appliedPriceIndicatorIndex + 1 > indicatorDataPoints.Length))
@@ -186,14 +185,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 appliedPriceData = indicatorDataPoints[appliedPriceIndicatorIndex];
                 // Carried over from the parent so that this indicator's X values are shifted by
                 // the same amount as the parent's.
-                appliedPriceDataPriceField = appliedPriceIndicator.appliedPriceDataPriceField;
+                indicatorOffset = _source.indicatorOffset;
             }
             
-            else if (priceField != null)
+            else if (_ohlcField != null)
             {
-                var currentOhlcData = dataSource.GetCurrentData();
+                var currentOhlcData = OwnerChart.GetCurrentData();
                 // A priceField value not listed here keeps the X values as the input.
-                switch (priceField.Value)
+                switch (_ohlcField.Value)
                 {
                     case OhlcField.Open: appliedPriceData = OhlcDataRoutines.GetOpenValuesFromOhlcData(currentOhlcData); break;
                     case OhlcField.High: appliedPriceData = OhlcDataRoutines.GetHighValuesFromOhlcData(currentOhlcData); break;
@@ -236,7 +235,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // Each X value is shifted by the leading gap and by the field inherited from
                     // an applied-price parent, which is 0 when there is none. The first %K value
                     // then lines up with the bar it belongs to.
-                    offsettedIndicatorXValues[i] = indicatorXValues[i] + oscillatorlineXOffset + appliedPriceDataPriceField;
+                    offsettedIndicatorXValues[i] = indicatorXValues[i] + oscillatorlineXOffset + indicatorOffset;
                 }
                 fastOscillatorLine.AddPoints(offsettedIndicatorXValues, indicatorYValues, false);
                 if (indicatorMaYValues != null)
@@ -265,17 +264,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             // Indicators that take their input from this one get a chance to update their limits
             // after these values change.
-            foreach (var indicator in dataSource.Indicators)
+            foreach (var indicator in OwnerChart.Indicators)
             {
-                indicator.UpdateLimitsFromParent(this);
+                indicator.SignalDataChange(this);
             }
             // The axis range is set again after the data changes, to keep the pane at 0–100.
-            segmentPriceAxis.SetRange(0, 100);
+            yAxisSeg.SetRange(0, 100);
         }
-        internal override void UpdateLabelTypeInAxisLimits(ValueLabelType labelType)
+        internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            oscillatorPriceAxisLimit.SetLabelPointerType(labelType);
-            movingAveragePriceAxisLimit.SetLabelPointerType(labelType);
+            oscillatorPriceAxisLimit.ConfigValueLabelType(labelType);
+            movingAveragePriceAxisLimit.ConfigValueLabelType(labelType);
         }
         /// <summary>
         /// Gets or sets the period count used to calculate the oscillator values.
@@ -461,7 +460,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             var indicator = (StochasticOscillatorSmoothed)source;
 
             // Rebuilding ticks changes axis objects, so it runs on the chart thread.
-            indicator.ExecuteOnChartThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.UpdateCustomValueTicks();
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -470,7 +469,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OversoldRangePropertyChangedCallback(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (StochasticOscillatorSmoothed)source;
-            indicator.ExecuteOnChartThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.UpdateCustomValueTicks();
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -482,12 +481,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Only the oscillator series is checked. Its axis limit is created in the same method
             // right after it, so both exist once InitIndicator has run.
             if (indicator.fastOscillatorLine == null) { return; }
-            indicator.ExecuteOnChartThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // The new colour comes from the event, because the stored property may be read
                 // later than the change inside the lambda.
                 ChartRoutines.UpdateLineAndPointStyle(indicator.fastOscillatorLine, indicator.LineWidth, (Color)e.NewValue);
-                indicator.oscillatorPriceAxisLimit.SetLineColor((Color)e.NewValue);
+                indicator.oscillatorPriceAxisLimit.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -495,10 +494,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var indicator = (StochasticOscillatorSmoothed)source;
             if (indicator.movingAverageLine == null) { return; }
-            indicator.ExecuteOnChartThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.movingAverageLine, indicator.LineWidth, (Color)e.NewValue);
-                indicator.movingAveragePriceAxisLimit.SetLineColor((Color)e.NewValue);
+                indicator.movingAveragePriceAxisLimit.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -509,7 +508,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OverboughtColorPropertyChangedCallback(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (StochasticOscillatorSmoothed)source;
-            indicator.ExecuteOnChartThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.UpdateCustomValueTicks();
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -518,7 +517,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OversoldColorPropertyChangedCallback(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (StochasticOscillatorSmoothed)source;
-            indicator.ExecuteOnChartThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.UpdateCustomValueTicks();
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -531,7 +530,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var indicator = (StochasticOscillatorSmoothed)source;
             if (indicator.fastOscillatorLine == null || indicator.movingAverageLine == null) { return; }
-            indicator.ExecuteOnChartThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(indicator.fastOscillatorLine, (double)e.NewValue, indicator.OscillatorLineColor);
                 ChartRoutines.UpdateLineAndPointStyle(indicator.movingAverageLine, (double)e.NewValue, indicator.MovingAverageLineColor);
@@ -546,12 +545,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var indicator = (StochasticOscillatorSmoothed)source;
             if (indicator.fastOscillatorLine == null || indicator.movingAverageLine == null) { return; }
-            indicator.ExecuteOnChartThread(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator.fastOscillatorLine.LimitYToStackSegment = (bool)e.NewValue;
                 indicator.movingAverageLine.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.oscillatorPriceAxisLimit.SetLimitYToStackSegment((bool)e.NewValue);
-                indicator.movingAveragePriceAxisLimit.SetLimitYToStackSegment((bool)e.NewValue);
+                indicator.oscillatorPriceAxisLimit.SetHidden((bool)e.NewValue);
+                indicator.movingAveragePriceAxisLimit.SetHidden((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }

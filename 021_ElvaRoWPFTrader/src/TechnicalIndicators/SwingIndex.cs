@@ -1,4 +1,3 @@
-using Definitions;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
@@ -15,11 +14,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// label on the same axis. Input is Close by default, or the field in s_field, or another
     /// indicator's output.
     /// </summary>
-    public class SwingIndex : SegmentIndicator, IStackableIndicator
+    public class SwingIndex : SegmentIndicator
     {
         internal PointLineSeries s_dataSeries;
         internal AxisX s_demoXAxis;
-        internal LastValueIndicatorLabel s_lastValueIndicatorLabel;
+        internal ValueLabelLine s_lastValueIndicatorLabel;
         /// <summary>
         /// Count of input samples with no output value (input length minus result length). It is
         /// added to X so the last value lines up with the last input sample.
@@ -35,7 +34,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public SwingIndex() : base (null, null)
         {
             Title = DefaultTitle;
-            LineColor = AppearanceSettings.IndicatorBlue;
+            LineColor = Definitions.AppearanceSettings.IndicatorBlue;
         }
 
         /// <summary>
@@ -78,7 +77,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// appearance changes, so no recalculation is needed.
         /// </summary>
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
-            "LineColor", typeof(Color), typeof(SwingIndex), new PropertyMetadata(AppearanceSettings.IndicatorBlue, (d, e) =>
+            "LineColor", typeof(Color), typeof(SwingIndex), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorBlue, (d, e) =>
             {
                 var self = (SwingIndex)d;
 
@@ -175,54 +174,54 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitIndicatorSeries()
         {
-            s_dataSeries = new PointLineSeries(s_chart.ViewXY, s_demoXAxis, PrimaryAxisY);
+            s_dataSeries = new PointLineSeries(OwnerChart.ViewXY1, s_demoXAxis, yAxisSeg);
             s_dataSeries.LineStyle.Width = LineWidth;
             s_dataSeries.Title.Text = Title;
             // The Tag lets chart-side code map the series back to this indicator.
             s_dataSeries.Tag = this;
-            s_chart.ViewXY.PointLineSeries.Add(s_dataSeries);
+            OwnerChart.ViewXY1.PointLineSeries.Add(s_dataSeries);
             s_dataSeries.LimitYToStackSegment = LimitYToStackSegment;
 
             ChartRoutines.UpdateLineAndPointStyle(s_dataSeries, LineWidth, LineColor);
-            PrimaryAxisY.Title.Text = Title;
-            s_lastValueIndicatorLabel = new LastValueIndicatorLabel(s_chart, s_demoXAxis, PrimaryAxisY);
-            s_lastValueIndicatorLabel.UpdateLabelAppearance(LineColor);
-            s_lastValueIndicatorLabel.LimitYToStackSegment = LimitYToStackSegment;
-            s_chart.BottomDrawingGroup.Add(s_lastValueIndicatorLabel);
+            yAxisSeg.Title.Text = Title;
+            s_lastValueIndicatorLabel = new ValueLabelLine(OwnerChart, s_demoXAxis, yAxisSeg);
+            s_lastValueIndicatorLabel.SetValueLabelStyle(LineColor);
+            s_lastValueIndicatorLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(s_lastValueIndicatorLabel);
 
             IsInitialized = true;
         }
 
-        internal override void InternalInitialize(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.InternalInitialize(chart);
+            base.CompleteWithChart(chart);
             // The X axis must be taken before InitIndicatorSeries, which builds the series on it.
-            s_demoXAxis = s_chart.DemoXAxis;
+            s_demoXAxis = OwnerChart.xAxisMain;
             InitIndicatorSeries();
         }
 
-        internal override void ClearTechnicalIndicator()
+        internal override void OnRemove()
         {
             // The series may be null if initialization never ran. The label is disposed without
             // such a check.
             if (this.s_dataSeries != null)
             {
-                s_chart.ViewXY.PointLineSeries.Remove(s_dataSeries);
+                OwnerChart.ViewXY1.PointLineSeries.Remove(s_dataSeries);
                 s_dataSeries.Dispose();
             }
-            s_lastValueIndicatorLabel.Dispose();
+            s_lastValueIndicatorLabel.Close();
 
             // Base cleanup runs last, after this class has removed what it added to the chart.
-            base.ClearTechnicalIndicator();
+            base.OnRemove();
         }
 
-        internal override string GetAppropriateAxisNameLabel(SeriesBaseXY dataSeries)
+        internal override string GetSeriesTitle(SeriesBaseXY dataSeries)
         {
             return Title;
         }
         /// <summary> Returns amount of points not visible e.g.end value correction</summary>
         /// <param name="dataSeries">Not in use.</param>
-        internal override int GetEndCorrection(SeriesBaseXY dataSeries = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY dataSeries = null)
         {
             return s_endCorrection;
         }
@@ -250,11 +249,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var indicatorValues = s_indicatorInput.GetIndicatorValues();
                 // An out-of-range output index falls back to 0, the first output of the input
                 // indicator.
-                if (indicatorValues_index < 0 || indicatorValues_index + 1 > indicatorValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
-                    indicatorValues_index = 0;
+                    _seriesIndex = 0;
                 }
-                inputData = indicatorValues[indicatorValues_index];
+                inputData = indicatorValues[_seriesIndex];
                 // Inherits the input indicator's X shift so this line stays aligned with its
                 // source.
                 InputValuesCorrection = s_indicatorInput.InternalInputValuesCorrection;
@@ -265,7 +264,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // leaves it unchanged.
                 if (this.s_field != null)
                 {
-                    var data = this.s_chart.GetCurrentData();
+                    var data = this.OwnerChart.GetCurrentData();
                     switch (s_field)
                     {
                         case OhlcField.Open:
@@ -324,27 +323,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 }
                 s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, resetDataSets: false);
                 // An empty values array would fail here at index -1.
-                s_lastValueIndicatorLabel.UpdateLabelValue(values[values.Length - 1]);
+                s_lastValueIndicatorLabel.SetValue(values[values.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is nothing to show.
-                s_lastValueIndicatorLabel.UpdateLabelValue(double.MaxValue);
+                s_lastValueIndicatorLabel.SetValue(double.MaxValue);
             }
 
             // Dependent indicators are notified after this series is refilled, so they read the
             // new values.
-            foreach (Indicator technicalIndicator in s_chart.Indicators)
+            foreach (Indicator technicalIndicator in OwnerChart.Indicators)
             {
-                technicalIndicator.InputIndicatorUpdated(this);
+                technicalIndicator.SignalDataChange(this);
             }
 
             RecalculateMouseOverDataSeries();
         }
 
-        internal override void UpdateValuesFormat(ValueLabelType _valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType _valueLabelType)
         {
-            s_lastValueIndicatorLabel.SetValueLabelType(_valueLabelType);
+            s_lastValueIndicatorLabel.ConfigValueLabelType(_valueLabelType);
         }
     }
 }

@@ -1,4 +1,3 @@
-using Definitions;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.WPF.Trader.Routines;
@@ -16,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             Title = "TSMA";
             PeriodCount = 25;
-            Color = AppearanceSettings.MovingAverageBlue;
+            Color = Definitions.AppearanceSettings.MovingAverageBlue;
         }
 
         /// <summary>
@@ -25,17 +24,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitIndicatorSeries()
         {
-            s_lastValueIndicatorLabel = new LastValueIndicatorLabel(s_chart, _xAxis, _yAxis);
-            s_lastValueIndicatorLabel.UpdateLabelAppearance(Color);
-            s_lastValueIndicatorLabel.LimitYToStackSegment = LimitYToStackSegment;
-            s_chart.BottomDrawingGroup.Add(s_lastValueIndicatorLabel);
+            valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            valueLine.SetValueLabelStyle(Color);
+            valueLine.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLine);
 
             IsInitialized = true;
         }
 
-        internal override void InternalInitialize(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.InternalInitialize(chart);
+            base.CompleteWithChart(chart);
             InitIndicatorSeries();
         }
 
@@ -43,7 +42,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The data length is taken before the input is replaced, so s_endCorrection is measured
         /// against the original data.
         /// </summary>
-        internal override double[] CalculateIndicatorValues(double[] data, int periodCount)
+        internal override double[] Calculate(double[] data, int periodCount)
         {
             var dataLength = data.Length;
             // The line and label are reset to axis 0 on every run, so they return to the main axis
@@ -51,34 +50,34 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _lineSeries.AssignYAxisIndex = 0;
 
             //If external data are provided, use them instead of Ochl values
-            s_lastValueIndicatorLabel.AssignYAxisIndex = 0;
+            valueLine.SetSelectedYAxis(0);
 
-            InputValuesCorrection = 0;
-            if (s_indicatorInput != null) //Use another indicator as input
+            indicatorOffset = 0;
+            if (_source != null) //Use another indicator as input
             {
-                var indicatorValues = s_indicatorInput.GetIndicatorValues();
-                if (indicatorValues_index < 0 || indicatorValues_index + 1 > indicatorValues.Length)
+                var indicatorValues = _source.GetIndicatorValues();
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
-                    indicatorValues_index = 0;
+                    _seriesIndex = 0;
                 }
-                data = indicatorValues[indicatorValues_index];
+                data = indicatorValues[_seriesIndex];
 
                 // Both the line and the label follow a segment input to its axis, so values are
                 // drawn on the input's scale.
-                if (s_indicatorInput is SegmentIndicator)
+                if (_source is SegmentIndicator)
                 {
-                    _lineSeries.AssignYAxisIndex = s_indicatorInput.GetSegmentIndex();
-                    s_lastValueIndicatorLabel.AssignYAxisIndex = s_indicatorInput.GetSegmentIndex();
+                    _lineSeries.AssignYAxisIndex = _source.GetFirstPointIndex();
+                    valueLine.SetSelectedYAxis(_source.GetFirstPointIndex());
                 }
                 // Inherits the input's X shift so the average lines up with its source.
-                InputValuesCorrection = s_indicatorInput.InternalInputValuesCorrection;
+                indicatorOffset = _source.indicatorOffset;
             }
             else //Use Ohlc data as input values
             {
-                if (this.s_field != null)
+                if (this._ohlcField != null)
                 {
-                    var ohlcData = this.s_chart.GetCurrentData();
-                    switch (s_field)
+                    var ohlcData = this.OwnerChart.GetCurrentData();
+                    switch (_ohlcField)
                     {
                         case OhlcField.Open:
                             data = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -109,11 +108,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             var values = TechnicalAnalysisRoutines.CalculateTimeSeriesMovingAverage(data, periodCount);
             if (values != null)
             {
-                s_endCorrection = dataLength - values.Length;
+                firstIndicatorPointIndex = dataLength - values.Length;
             }
             else
             {
-                s_endCorrection = 0;
+                firstIndicatorPointIndex = 0;
             }
 
             return values;

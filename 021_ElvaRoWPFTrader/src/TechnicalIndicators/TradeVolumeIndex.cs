@@ -1,4 +1,3 @@
-using Definitions;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
@@ -14,11 +13,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Trade volume index line drawn in its own stacked segment. Close can be replaced by another
     /// indicator's output or by s_field, but Volume always comes from the argument.
     /// </summary>
-    public class TradeVolumeIndex : SegmentIndicator, IStackableIndicator
+    public class TradeVolumeIndex : SegmentIndicator
     {
         internal PointLineSeries s_dataSeries;
         internal AxisX s_demoXAxis;
-        internal LastValueIndicatorLabel s_lastValueIndicatorLabel;
+        internal ValueLabelLine s_lastValueIndicatorLabel;
         /// <summary>
         /// Starts at 1 until the first calculation sets it from the real result length.
         /// </summary>
@@ -32,7 +31,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public TradeVolumeIndex() : base(null, null)
         {
             Title = DefaultTitle;
-            LineColor = AppearanceSettings.IndicatorPale;
+            LineColor = Definitions.AppearanceSettings.IndicatorPale;
         }
 
         /// <summary>
@@ -70,7 +69,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Recolors both the line and the label so they match. Appearance only.
         /// </summary>
         public static readonly DependencyProperty LineColorProperty = DependencyProperty.Register(
-            "LineColor", typeof(Color), typeof(TradeVolumeIndex), new PropertyMetadata(AppearanceSettings.IndicatorPale, (d, e) =>
+            "LineColor", typeof(Color), typeof(TradeVolumeIndex), new PropertyMetadata(Definitions.AppearanceSettings.IndicatorPale, (d, e) =>
             {
                 var self = (TradeVolumeIndex)d;
 
@@ -166,59 +165,59 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void InitIndicatorSeries()
         {
-            s_dataSeries = new PointLineSeries(s_chart.ViewXY, s_demoXAxis, PrimaryAxisY);
+            s_dataSeries = new PointLineSeries(OwnerChart.ViewXY1, s_demoXAxis, yAxisSeg);
             s_dataSeries.LineStyle.Width = LineWidth;
             s_dataSeries.Title.Text = Title;
             s_dataSeries.Tag = this;
-            s_chart.ViewXY.PointLineSeries.Add(s_dataSeries);
+            OwnerChart.ViewXY1.PointLineSeries.Add(s_dataSeries);
             s_dataSeries.LimitYToStackSegment = LimitYToStackSegment;
 
             //Set style
             ChartRoutines.UpdateLineAndPointStyle(s_dataSeries, LineWidth, LineColor);
-            PrimaryAxisY.Title.Text = Title;
+            yAxisSeg.Title.Text = Title;
             // Automatic label formatting is turned off. RangeChanged sets the label number format
             // instead.
-            PrimaryAxisY.AutoFormatLabels = false;
+            yAxisSeg.AutoFormatLabels = false;
             // This subscription must be removed in ClearTechnicalIndicator.
-            PrimaryAxisY.RangeChanged += RangeChanged;
+            yAxisSeg.RangeChanged += RangeChanged;
 
-            s_lastValueIndicatorLabel = new LastValueIndicatorLabel(s_chart, s_demoXAxis, PrimaryAxisY);
-            s_lastValueIndicatorLabel.UpdateLabelAppearance(LineColor);
-            s_lastValueIndicatorLabel.LimitYToStackSegment = LimitYToStackSegment;
-            s_chart.BottomDrawingGroup.Add(s_lastValueIndicatorLabel);
+            s_lastValueIndicatorLabel = new ValueLabelLine(OwnerChart, s_demoXAxis, yAxisSeg);
+            s_lastValueIndicatorLabel.SetValueLabelStyle(LineColor);
+            s_lastValueIndicatorLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(s_lastValueIndicatorLabel);
 
             IsInitialized = true;
         }
 
-        internal override void InternalInitialize(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.InternalInitialize(chart);
-            s_demoXAxis = s_chart.DemoXAxis;
+            base.CompleteWithChart(chart);
+            s_demoXAxis = OwnerChart.xAxisMain;
             InitIndicatorSeries();
         }
 
-        internal override void ClearTechnicalIndicator()
+        internal override void OnRemove()
         {
             // Unsubscribes first so the axis holds no handler into a cleared indicator.
-            PrimaryAxisY.RangeChanged -= RangeChanged;
+            yAxisSeg.RangeChanged -= RangeChanged;
             if (this.s_dataSeries != null)
             {
-                s_chart.ViewXY.PointLineSeries.Remove(s_dataSeries);
+                OwnerChart.ViewXY1.PointLineSeries.Remove(s_dataSeries);
                 s_dataSeries.Dispose();
             }
-            s_lastValueIndicatorLabel.Dispose();
+            s_lastValueIndicatorLabel.Close();
 
             // Base cleanup runs after this class has removed its own chart objects.
-            base.ClearTechnicalIndicator();
+            base.OnRemove();
         }
 
-        internal override string GetAppropriateAxisNameLabel(SeriesBaseXY dataSeries)
+        internal override string GetSeriesTitle(SeriesBaseXY dataSeries)
         {
             return Title;
         }
         /// <summary> Returns amount of points not visible e.g.end value correction</summary>
         /// <param name="dataSeries">Not in use.</param>
-        internal override int GetEndCorrection(SeriesBaseXY dataSeries = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY dataSeries = null)
         {
             return s_endCorrection;
         }
@@ -235,7 +234,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string numFormat = ChartRoutines.GetRangeChangedNumberFormatting(e.Axis);
+            string numFormat = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
             if (e.Axis.GetLabelsFormat() != numFormat)
             {
                 e.CancelRendering = true;
@@ -255,11 +254,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 var indicatorValues = s_indicatorInput.GetIndicatorValues();
                 // An invalid output index falls back to the first output.
-                if (indicatorValues_index < 0 || indicatorValues_index + 1 > indicatorValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
                 {
-                    indicatorValues_index = 0;
+                    _seriesIndex = 0;
                 }
-                Close = indicatorValues[indicatorValues_index];
+                Close = indicatorValues[_seriesIndex];
                 // Inherits the input indicator's X shift for alignment.
                 InputValuesCorrection = s_indicatorInput.InternalInputValuesCorrection;
             }
@@ -267,7 +266,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 if (this.s_field != null)
                 {
-                    var data = this.s_chart.GetCurrentData();
+                    var data = this.OwnerChart.GetCurrentData();
                     switch (s_field)
                     {
                         case OhlcField.Open:
@@ -325,26 +324,26 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 }
                 s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, resetDataSets: false);
                 // An empty values array would fail here at index -1.
-                s_lastValueIndicatorLabel.UpdateLabelValue(values[values.Length - 1]);
+                s_lastValueIndicatorLabel.SetValue(values[values.Length - 1]);
             }
             else
             {
                 // double.MaxValue is passed when there is nothing to show.
-                s_lastValueIndicatorLabel.UpdateLabelValue(double.MaxValue);
+                s_lastValueIndicatorLabel.SetValue(double.MaxValue);
             }
 
             // Dependents are notified only after the series has been refilled.
-            foreach (Indicator technicalIndicator in s_chart.Indicators)
+            foreach (Indicator technicalIndicator in OwnerChart.Indicators)
             {
-                technicalIndicator.InputIndicatorUpdated(this);
+                technicalIndicator.SignalDataChange(this);
             }
 
             RecalculateMouseOverDataSeries();
         }
 
-        internal override void UpdateValuesFormat(ValueLabelType _valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType _valueLabelType)
         {
-            s_lastValueIndicatorLabel.SetValueLabelType(_valueLabelType);
+            s_lastValueIndicatorLabel.ConfigValueLabelType(_valueLabelType);
         }
 
     }

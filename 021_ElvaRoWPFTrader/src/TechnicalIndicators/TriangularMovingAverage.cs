@@ -21,9 +21,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			Color = Definitions.AppearanceSettings.MovingAverageBlue;
 		}
 
-		internal override void InitInternal(TradingChart tradingChart)
+		internal override void CompleteWithChart(TradingChart tradingChart)
 		{
-			base.InitInternal(tradingChart);
+			base.CompleteWithChart(tradingChart);
 
 			AddMovingAverageLineSeries();
 		}
@@ -32,53 +32,53 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			// The marker is registered with the chart so that it shows the line's latest value on
 			// the axis.
-			_lastValueMarker = new LastValueMarker(TradingChart, _xAxis, _yAxis);
-			_lastValueMarker.SetColor(Color);
-			_lastValueMarker.UseLimitToStackSegment(LimitYToStackSegment);
-			TradingChart.LastValueMarkers.Add(_lastValueMarker);
+			valueLine = new ValueLabelLine(TradingChart, _xAxis, _yAxis);
+			valueLine.SetValueLabelStyle(Color);
+			valueLine.SetHidden(LimitYToStackSegment);
+			TradingChart.LastValueMarkers.Add(valueLine);
 
-			_series_Created = true;
+			IsInitialized = true;
 		}
 
-		internal override double[] GetIndicatorValues(double[] sourceValues, int sourcePeriodCount)
+		internal override double[] Calculate(double[] sourceValues, int sourcePeriodCount)
 		{
 			// The offset is measured against the length of the array passed in, even when
 			// sourceValues is replaced below by another indicator's values or an OHLC field.
 			int sourceValuesCount = sourceValues.Length;
 
 			_lineSeries.AssignYAxisIndex = 0;
-			_lastValueMarker.SetYAxisIndex(0);
+			valueLine.SetSelectedYAxis(0);
 
-			_yOffset = 0;
+			indicatorOffset = 0;
 			// A seed indicator takes precedence over an OHLC field; when neither is set, the
 			// values passed in are used as they are.
-			if (_indicatorToCalculateOnSeedInt != null)
+			if (_source != null)
 			{
-				double[][] indicatorValues = _indicatorToCalculateOnSeedInt.GetIndicatorValues();
+				double[][] indicatorValues = _source.GetIndicatorValues();
 				// An out-of-range series index is reset to 0, so this indicator falls back to the
 				// seed indicator's first output series.
-				if (_selectedIndicatorValueSeriesIndex < 0 || _selectedIndicatorValueSeriesIndex + 1 > indicatorValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
 				{
-					_selectedIndicatorValueSeriesIndex = 0;
+					_seriesIndex = 0;
 				}
 
-				sourceValues = indicatorValues[_selectedIndicatorValueSeriesIndex];
+				sourceValues = indicatorValues[_seriesIndex];
 
-				SegmentIndicator segmentIndicator = _indicatorToCalculateOnSeedInt as SegmentIndicator;
+				SegmentIndicator segmentIndicator = _source as SegmentIndicator;
 				if (segmentIndicator != null)
 				{
 					// The line and its marker follow the seed segment indicator's Y axis, so both
 					// are drawn in that indicator's segment.
-					_lineSeries.AssignYAxisIndex = segmentIndicator.GetYAxisIndex();
-					_lastValueMarker.SetYAxisIndex(segmentIndicator.GetYAxisIndex());
+					_lineSeries.AssignYAxisIndex = segmentIndicator.GetVisibleSegmentIndex();
+					valueLine.SetSelectedYAxis(segmentIndicator.GetVisibleSegmentIndex());
 				}
 
-				_yOffset = _indicatorToCalculateOnSeedInt._yOffset;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (_valueType.HasValue)
+			else if (_ohlcField.HasValue)
 			{
 				OhlcData[] ohlcDatas = TradingChart.GetCurrentData();
-				switch (_valueType)
+				switch (_ohlcField)
 				{
 					case OhlcField.Open:
 						sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcDatas);
@@ -107,11 +107,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				// Leading source points that the average cannot cover. For example, 100 inputs and
 				// 81 outputs give an offset of 19.
-				_sourceValueOffset = sourceValuesCount - values.Length;
+				firstIndicatorPointIndex = sourceValuesCount - values.Length;
 			}
 			else
 			{
-				_sourceValueOffset = 0;
+				firstIndicatorPointIndex = 0;
 			}
 
 			return values;

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// <summary>
 	/// Triple exponential average.
 	/// </summary>
-	public class TripleExponentialAverage : SegmentIndicator, IOptionalMessage
+	public class TripleExponentialAverage : SegmentIndicator
 	{
 		#region Dependency properties
 		/// <summary>
@@ -46,8 +46,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal PointLineSeries _signalSeries;
 		internal ConstantLine _constantLine;
 		internal AxisX _xAxis;
-		internal LastValueMarker _lastValueMarker_1;
-		internal LastValueMarker _lastValueMarker_2;
+		internal ValueLabelLine _lastValueMarker_1;
+		internal ValueLabelLine _lastValueMarker_2;
 		internal int _sourceValueOffset = 0;
 		private const string TechnicalIndicatorTitle = "TRIX";
 		#endregion
@@ -134,12 +134,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// The chart objects are changed through ExecuteInMasterThread because the property may
 			// be set from another thread.
-			source.ExecuteInMasterThread(() =>
+			source.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(source._sourceSeries, source.LineWidth, (Color)e.NewValue);
 				// Only the TRIX line and its marker take LineColor; the signal line keeps
 				// IndicatorSignalDark.
-				source._lastValueMarker_1.SetColor((Color)e.NewValue);
+				source._lastValueMarker_1.SetValueLabelStyle((Color)e.NewValue);
 				source.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				return;
 			}
 
-			source.ExecuteInMasterThread(() =>
+			source.Begin_InternalChange(() =>
 			{
 				ChartRoutines.UpdateLineAndPointStyle(source._sourceSeries, (double)e.NewValue, source.LineColor);
 				// Width applies to both lines, but the signal line is always restyled with its
@@ -212,11 +212,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				return;
 			}
 
-			source.ExecuteInMasterThread(() =>
+			source.Begin_InternalChange(() =>
 			{
 				source._signalSeries.Visible = (bool)e.NewValue;
 				// The signal line's axis marker is hidden together with the signal line.
-				source._lastValueMarker_2.SetVisible((bool)e.NewValue);
+				source._lastValueMarker_2.SetEnabled((bool)e.NewValue);
 				source.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -250,12 +250,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				return;
 			}
 
-			source.ExecuteInMasterThread(() =>
+			source.Begin_InternalChange(() =>
 			{
 				source._sourceSeries.LimitYToStackSegment = (bool)e.NewValue;
 				source._signalSeries.LimitYToStackSegment = (bool)e.NewValue;
-				source._lastValueMarker_1.UseLimitToStackSegment((bool)e.NewValue);
-				source._lastValueMarker_2.UseLimitToStackSegment((bool)e.NewValue);
+				source._lastValueMarker_1.SetHidden((bool)e.NewValue);
+				source._lastValueMarker_2.SetHidden((bool)e.NewValue);
 				source.Update(IndicatorUpdateFlags.Appearance);
 			});
 		}
@@ -263,19 +263,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		private void AddLinesToChart()
 		{
-			_sourceSeries = new PointLineSeries(_viewXY, _xAxis, _yAxis);
+			_sourceSeries = new PointLineSeries(OwnerView, _xAxis, yAxisSeg);
 			_sourceSeries.LineStyle.Width = LineWidth;
 			_sourceSeries.Title.Text = Title;
 			_sourceSeries.Tag = this;
-			_viewXY.PointLineSeries.Add(_sourceSeries);
+			OwnerView.PointLineSeries.Add(_sourceSeries);
 
-			_signalSeries = new PointLineSeries(_viewXY, _xAxis, _yAxis);
+			_signalSeries = new PointLineSeries(OwnerView, _xAxis, yAxisSeg);
 			_signalSeries.LineStyle.Width = LineWidth;
 			_signalSeries.Title.Text = StringData.TechnicalIndicatorTitle.TAG3;
 			_signalSeries.Tag = this;
-			_viewXY.PointLineSeries.Add(_signalSeries);
+			OwnerView.PointLineSeries.Add(_signalSeries);
 
-			_constantLine = new ConstantLine(_viewXY, _xAxis, _yAxis);
+			_constantLine = new ConstantLine(OwnerView, _xAxis, yAxisSeg);
 			_constantLine.ShowInLegendBox = false;
 			_constantLine.AllowUserInteraction = false;
 			// The zero line is always clipped to the segment, whatever LimitYToStackSegment is set
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			_constantLine.LineStyle.Pattern = LinePattern.Dot2;
 			_constantLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
 			_constantLine.Value = 0;
-			_viewXY.ConstantLines.Add(_constantLine);
+			OwnerView.ConstantLines.Add(_constantLine);
 
 			_sourceSeries.LimitYToStackSegment = _signalSeries.LimitYToStackSegment = LimitYToStackSegment;
 
@@ -294,27 +294,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// This is only the starting range; CheckForAutoFit after each data update may change
 			// it.
-			_yAxis.SetRange(0, 100);
+			yAxisSeg.SetRange(0, 100);
 
-			_yAxis.Title.Text = Title;
+			yAxisSeg.Title.Text = Title;
 			
 			// Source
-			_lastValueMarker_1 = new LastValueMarker(TradingChart, _xAxis, _yAxis);
-			_lastValueMarker_1.SetColor(LineColor);
-			_lastValueMarker_1.UseLimitToStackSegment(LimitYToStackSegment);
+			_lastValueMarker_1 = new ValueLabelLine(TradingChart, _xAxis, yAxisSeg);
+			_lastValueMarker_1.SetValueLabelStyle(LineColor);
+			_lastValueMarker_1.SetHidden(LimitYToStackSegment);
 			TradingChart.LastValueMarkers.Add(_lastValueMarker_1);
 
-			_lastValueMarker_2 = new LastValueMarker(TradingChart, _xAxis, _yAxis);
-			_lastValueMarker_2.SetColor(Definitions.AppearanceSettings.IndicatorSignalDark);
-			_lastValueMarker_2.UseLimitToStackSegment(LimitYToStackSegment);
+			_lastValueMarker_2 = new ValueLabelLine(TradingChart, _xAxis, yAxisSeg);
+			_lastValueMarker_2.SetValueLabelStyle(Definitions.AppearanceSettings.IndicatorSignalDark);
+			_lastValueMarker_2.SetHidden(LimitYToStackSegment);
 			TradingChart.LastValueMarkers.Add(_lastValueMarker_2);
 
 			_series_Created = true;
 		}
 
-		internal override void InitInternal(TradingChart tradingChart)
+		internal override void CompleteWithChart(TradingChart tradingChart)
 		{
-			base.InitInternal(tradingChart);
+			base.CompleteWithChart(tradingChart);
 
 			_xAxis = TradingChart.XAxis;
 
@@ -325,24 +325,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Each series and the constant line are removed from the view before they are disposed,
 		/// and the base is cleaned up last.
 		/// </summary>
-		internal override void Remove()
+		internal override void OnRemove()
 		{
-			_viewXY.PointLineSeries.Remove(_sourceSeries);
+			OwnerView.PointLineSeries.Remove(_sourceSeries);
 			_sourceSeries.Dispose();
 
-			_viewXY.PointLineSeries.Remove(_signalSeries);
+			OwnerView.PointLineSeries.Remove(_signalSeries);
 			_signalSeries.Dispose();
 
-			_viewXY.ConstantLines.Remove(_constantLine);
+			OwnerView.ConstantLines.Remove(_constantLine);
 			_constantLine.Dispose();
 
-			_lastValueMarker_1.Dispose();
-			_lastValueMarker_2.Dispose();
+			_lastValueMarker_1.Close();
+			_lastValueMarker_2.Close();
 
-			base.Remove();
+			base.OnRemove();
 		}
 
-		internal override string GetOptionalMessage(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			if (series == _signalSeries)
 			{
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// The x offset depends on which line is asked for: the TRIX line or the signal line.
 		/// </summary>
-		internal override int GetSourceValueOffset(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			if (series == _signalSeries)
 			{
@@ -384,25 +384,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			int sourceValuesCount = sourceValues.Length;
 
-			_yOffset = 0;
-			if (_indicatorToCalculateOnSeedInt != null)
+			indicatorOffset = 0;
+			if (_source != null)
 			{
-				double[][] indicatorValues = _indicatorToCalculateOnSeedInt.GetIndicatorValues();
+				double[][] indicatorValues = _source.GetIndicatorValues();
 				// An out-of-range series index falls back to series 0 of the seed indicator.
-				if (_selectedIndicatorValueSeriesIndex < 0 || _selectedIndicatorValueSeriesIndex + 1 > indicatorValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > indicatorValues.Length)
 				{
-					_selectedIndicatorValueSeriesIndex = 0;
+					_seriesIndex = 0;
 				}
 
-				sourceValues = indicatorValues[_selectedIndicatorValueSeriesIndex];
+				sourceValues = indicatorValues[_seriesIndex];
 				// Unlike the moving average, the Y axis stays this indicator's own, even when the
 				// seed is a segment indicator.
-				_yOffset = _indicatorToCalculateOnSeedInt._yOffset;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (_valueType.HasValue)
+			else if (_ohlcField.HasValue)
 			{
 				OhlcData[] ohlcDatas = TradingChart.GetCurrentData();
-				switch (_valueType)
+				switch (_ohlcField)
 				{
 					case OhlcField.Open:
 						sourceValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcDatas);
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				{
 					// The x position is the source offset plus the warm-up skip plus the seed's y
 					// offset. sourceOffsets needs at least values_1.Length entries.
-					xValues[n] = sourceOffsets[n] + _sourceValueOffset + _yOffset;
+					xValues[n] = sourceOffsets[n] + _sourceValueOffset + indicatorOffset;
 				}
 
 				_sourceSeries.AddPoints(xValues, values_1, false);
@@ -464,21 +464,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					Array.Copy(xValues, 8, xValues_correct, 0, xValues_correct.Length);
 					_signalSeries.AddPoints(xValues_correct, values_2, false);
 
-					_lastValueMarker_2.UpdateValue(values_2[values_2.Length - 1]);
+					_lastValueMarker_2.SetValue(values_2[values_2.Length - 1]);
 				}
 				else
 				{
 					// Double.MaxValue is used as the value when there is nothing to show on the
 					// marker.
-					_lastValueMarker_2.UpdateValue(Double.MaxValue);
+					_lastValueMarker_2.SetValue(Double.MaxValue);
 				}
 
-				_lastValueMarker_1.UpdateValue(values_1[values_1.Length - 1]);
+				_lastValueMarker_1.SetValue(values_1[values_1.Length - 1]);
 			}
 			else
 			{
-				_lastValueMarker_1.UpdateValue(Double.MaxValue);
-				_lastValueMarker_2.UpdateValue(Double.MaxValue);
+				_lastValueMarker_1.SetValue(Double.MaxValue);
+				_lastValueMarker_2.SetValue(Double.MaxValue);
 			}
 
 			// Every chart indicator is notified, so any indicator calculated on this one can
@@ -494,10 +494,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// The TRIX marker and the signal marker always use the same label type.
 		/// </summary>
-		internal override void UpdateLastValueAppearance(ValueLabelType valueLabelType)
+		internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
 		{
-			_lastValueMarker_1.UpdateValueLabelType(valueLabelType);
-			_lastValueMarker_2.UpdateValueLabelType(valueLabelType);
+			_lastValueMarker_1.ConfigValueLabelType(valueLabelType);
+			_lastValueMarker_2.ConfigValueLabelType(valueLabelType);
 		}
 
 	}

@@ -1,6 +1,5 @@
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 using System;
 using System.ComponentModel;
@@ -18,8 +17,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal PointLineSeries _signalLineSeries;
         internal AxisX _logicAxisX;
 
-        internal OwnValueLabelSegmentIndicator _ownValueLabel;
-        internal OwnValueLabelSegmentIndicator _ownValueLabelSignal;
+        internal ValueLabelLine _ownValueLabel;
+        internal ValueLabelLine _ownValueLabelSignal;
 
         internal int _trueStrengthIndexOffsetOnLogicAxisX = 0;
         internal int _signalLineOffsetOnLogicAxisX = 0;
@@ -342,7 +341,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             "LineColor",
             typeof(Color),
             typeof(TrueStrengthIndex),
-            new PropertyMetadata(AppearanceSettings.IndicatorCyan, OnLineColorChanged)
+            new PropertyMetadata(Definitions.AppearanceSettings.IndicatorCyan, OnLineColorChanged)
         );
 
 
@@ -356,12 +355,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Style changes are deferred until the chart has finished its current update, so the
             // series are not touched mid-update.
-            self.DoWhenChartIsUpdated(() =>
+            self.Begin_InternalChange(() =>
             {
                 // The TSI line keeps the shared LineWidth; only its colour changes here.
                 ChartRoutines.UpdateLineAndPointStyle(self._trueStrengthIndexLineSeries, self.LineWidth, (Color)e.NewValue);
                 // The value label takes the line's colour so the two can be matched visually.
-                self._ownValueLabel.UpdateAppearance((Color)e.NewValue);
+                self._ownValueLabel.SetValueLabelStyle((Color)e.NewValue);
 
                 self.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -390,7 +389,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             "SignalLineColor",
             typeof(Color),
             typeof(TrueStrengthIndex),
-            new PropertyMetadata(AppearanceSettings.IndicatorSignalLight, OnSignalLineColorChanged)
+            new PropertyMetadata(Definitions.AppearanceSettings.IndicatorSignalLight, OnSignalLineColorChanged)
         );
 
 
@@ -402,11 +401,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             TrueStrengthIndex self = (TrueStrengthIndex)sender;
             if (self._trueStrengthIndexLineSeries == null || self._signalLineSeries == null) { return; }
 
-            self.DoWhenChartIsUpdated(() =>
+            self.Begin_InternalChange(() =>
             {
                 // The signal line keeps the shared LineWidth; only its colour changes here.
                 ChartRoutines.UpdateLineAndPointStyle(self._signalLineSeries, self.LineWidth, (Color)e.NewValue);
-                self._ownValueLabelSignal.UpdateAppearance((Color)e.NewValue);
+                self._ownValueLabelSignal.SetValueLabelStyle((Color)e.NewValue);
 
                 self.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -448,7 +447,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             TrueStrengthIndex self = (TrueStrengthIndex)sender;
             if (self._trueStrengthIndexLineSeries == null || self._signalLineSeries == null) { return; }
 
-            self.DoWhenChartIsUpdated(() =>
+            self.Begin_InternalChange(() =>
             {
                 // One width applies to both lines, and each keeps its own colour.
                 ChartRoutines.UpdateLineAndPointStyle(self._trueStrengthIndexLineSeries, (double)e.NewValue, self.LineColor);
@@ -494,13 +493,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             TrueStrengthIndex self = (TrueStrengthIndex)sender;
             if (self._trueStrengthIndexLineSeries == null || self._signalLineSeries == null) { return; }
 
-            self.DoWhenChartIsUpdated(() =>
+            self.Begin_InternalChange(() =>
             {
                 // Both lines and both value labels get the same clipping, so they never disagree
                 // about the segment bounds.
                 self._trueStrengthIndexLineSeries.LimitYToStackSegment = self._signalLineSeries.LimitYToStackSegment = (bool)e.NewValue;
-                self._ownValueLabel.SetLimitYToStackSegment((bool)e.NewValue);
-                self._ownValueLabelSignal.SetLimitYToStackSegment((bool)e.NewValue);
+                self._ownValueLabel.SetHidden((bool)e.NewValue);
+                self._ownValueLabelSignal.SetHidden((bool)e.NewValue);
 
                 self.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -521,8 +520,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // handlers return early at that point, so only the stored values are set.
             this.Title = _titleDefault;
 
-            this.LineColor = AppearanceSettings.IndicatorCyan;
-            this.SignalLineColor = AppearanceSettings.IndicatorSignalLight;
+            this.LineColor = Definitions.AppearanceSettings.IndicatorCyan;
+            this.SignalLineColor = Definitions.AppearanceSettings.IndicatorSignalLight;
         }
 
 
@@ -534,20 +533,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private void CreateIndicatorSeries()
         {
             #region True Strength Index line
-            _trueStrengthIndexLineSeries = new PointLineSeries(this._chart, _logicAxisX, this._stackSegment._yAxis);
+            _trueStrengthIndexLineSeries = new PointLineSeries(this.OwnerView, _logicAxisX, this.yAxisSeg);
             _trueStrengthIndexLineSeries.LineStyle.Width = LineWidth;
             _trueStrengthIndexLineSeries.Title.Text = this.Title;
             // Tag points back to this indicator so code handling a series can find its owner.
             _trueStrengthIndexLineSeries.Tag = this;
-            _chart.PointLineSeries.Add(_trueStrengthIndexLineSeries);
+            OwnerView.PointLineSeries.Add(_trueStrengthIndexLineSeries);
             #endregion
 
             #region Signal line
-            _signalLineSeries = new PointLineSeries(this._chart, _logicAxisX, this._stackSegment._yAxis);
+            _signalLineSeries = new PointLineSeries(this.OwnerView, _logicAxisX, this.yAxisSeg);
             _signalLineSeries.LineStyle.Width = LineWidth;
             _signalLineSeries.Title.Text = _signalLineTitle;
             _signalLineSeries.Tag = this;
-            _chart.PointLineSeries.Add(_signalLineSeries);
+            OwnerView.PointLineSeries.Add(_signalLineSeries);
             #endregion
 
             // Creation copies the current property values, because any property changes made
@@ -558,20 +557,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ChartRoutines.UpdateLineAndPointStyle(_signalLineSeries, this.LineWidth, this.SignalLineColor);
 
             // 0 to 100 is only the starting Y range for the segment.
-            this._stackSegment._yAxis.SetRange(0, 100);
-            this._stackSegment._yAxis.Title.Text = Title;
+            this.yAxisSeg.SetRange(0, 100);
+            this.yAxisSeg.Title.Text = Title;
 
             // Each line has its own value label so the last TSI value and the last signal value
             // are shown separately.
-            this._ownValueLabel = new OwnValueLabelSegmentIndicator(this._stackSegment, _logicAxisX, this._stackSegment._yAxis);
-            this._ownValueLabel.UpdateAppearance(this.LineColor);
-            this._ownValueLabel.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            this._stackSegment.OwnValueLabels.Add(this._ownValueLabel);
+            this._ownValueLabel = new ValueLabelLine(this.OwnerChart, _logicAxisX, this.yAxisSeg);
+            this._ownValueLabel.SetValueLabelStyle(this.LineColor);
+            this._ownValueLabel.SetHidden(this.LimitYToStackSegment);
+            this.OwnerChart.volumeGridLines.Add(this._ownValueLabel);
 
-            this._ownValueLabelSignal = new OwnValueLabelSegmentIndicator(this._stackSegment, _logicAxisX, this._stackSegment._yAxis);
-            this._ownValueLabelSignal.UpdateAppearance(this.SignalLineColor);
-            this._ownValueLabelSignal.SetLimitYToStackSegment(this.LimitYToStackSegment);
-            this._stackSegment.OwnValueLabels.Add(this._ownValueLabelSignal);
+            this._ownValueLabelSignal = new ValueLabelLine(this.OwnerChart, _logicAxisX, this.yAxisSeg);
+            this._ownValueLabelSignal.SetValueLabelStyle(this.SignalLineColor);
+            this._ownValueLabelSignal.SetHidden(this.LimitYToStackSegment);
+            this.OwnerChart.volumeGridLines.Add(this._ownValueLabelSignal);
 
             // Marks the series as created, which later updates can check.
             _isSeriesCreated = true;
@@ -582,11 +581,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The base call must run first, because it provides _stackSegment and _chart, which the
         /// series creation uses.
         /// </summary>
-        internal override void OnAddedtoSegment(TradingChart owner)
+        internal override void CompleteWithChart(TradingChart owner)
         {
-            base.OnAddedtoSegment(owner);
+            base.CompleteWithChart(owner);
 
-            this._logicAxisX = _stackSegment._logicAxisX;
+            this._logicAxisX = OwnerChart.xAxisMain;
 
             this.CreateIndicatorSeries();
         }
@@ -596,19 +595,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Each series is removed from the chart before it is disposed, and the base removal runs
         /// last after this indicator's own objects are released.
         /// </summary>
-        internal override void RemoveFromSegment()
+        internal override void OnRemove()
         {
-            this._chart.PointLineSeries.Remove(this._trueStrengthIndexLineSeries);
+            this.OwnerView.PointLineSeries.Remove(this._trueStrengthIndexLineSeries);
             this._trueStrengthIndexLineSeries.Dispose();
 
-            this._chart.PointLineSeries.Remove(this._signalLineSeries);
+            this.OwnerView.PointLineSeries.Remove(this._signalLineSeries);
             this._signalLineSeries.Dispose();
 
-            this._ownValueLabel.Dispose();
+            this._ownValueLabel.Close();
 
-            this._ownValueLabelSignal.Dispose();
+            this._ownValueLabelSignal.Close();
 
-            base.RemoveFromSegment();
+            base.OnRemove();
         }
 
 
@@ -631,7 +630,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Each line has its own X offset, because the signal line starts later than the TSI line.
         /// With no series given, the TSI offset is returned.
         /// </summary>
-        internal override int GetOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             if (series == this._signalLineSeries)
             {
@@ -666,33 +665,33 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The pre-offset is cleared each time, so a source that was earlier based on another
             // indicator does not leave a stale shift behind.
-            this._inPreOffsetOnLogicAxisX = 0; // reset in-pre offset.
+            this.indicatorOffset = 0; // reset in-pre offset.
 
             // First check if this is based on some other indicator
-            if (this._inputBasedOnonIndicator != null)
+            if (this._source != null)
             {
-                var indicatorValues = this._inputBasedOnonIndicator.GetIndicatorValues();
+                var indicatorValues = this._source.GetIndicatorValues();
 
                 // An index that is negative or past the source's series count falls back to series
                 // 0. For example, index 1 on a source with a single series becomes 0.
-                if (this._inputBasedOnSeriesIndex < 0
-                    || this._inputBasedOnSeriesIndex + 1 > indicatorValues.Length)
+                if (this._seriesIndex < 0
+                    || this._seriesIndex + 1 > indicatorValues.Length)
                 {
                     // incorrect series index used, default to first series.
-                    this._inputBasedOnSeriesIndex = 0;
+                    this._seriesIndex = 0;
                 }
 
-                inputArray = indicatorValues[this._inputBasedOnSeriesIndex];
+                inputArray = indicatorValues[this._seriesIndex];
                 // The source indicator's own lead-in shift is carried over, so this indicator's
                 // points line up with the bars that the source values belong to.
-                this._inPreOffsetOnLogicAxisX = this._inputBasedOnonIndicator._inPreOffsetOnLogicAxisX;
+                this.indicatorOffset = this._source.indicatorOffset;
             }
-            else if (this._inputBasedOnField != null)
+            else if (this._ohlcField != null)
             {
-                OhlcData[] barChartData = this._stackSegment.GetCurrentData();
+                OhlcData[] barChartData = this.OwnerChart.GetCurrentData();
 
                 // A field that matches none of these cases leaves inputArray as it was passed in.
-                switch (this._inputBasedOnField)
+                switch (this._ohlcField)
                 {
                     case OhlcField.Open:
                         inputArray = OhlcDataRoutines.GetOpenValuesFromOhlcData(barChartData);
@@ -763,7 +762,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Each X value is shifted by this indicator's own offset plus the inherited
                     // pre-offset, so the first TSI point sits at the first bar that has a value.
-                    xValues[i] = inputArray[i] + this._trueStrengthIndexOffsetOnLogicAxisX + this._inPreOffsetOnLogicAxisX;
+                    xValues[i] = inputArray[i] + this._trueStrengthIndexOffsetOnLogicAxisX + this.indicatorOffset;
                 }
 
                 this._trueStrengthIndexLineSeries.AddPoints(xValues, trueStrengthIndexValues, false);
@@ -782,30 +781,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                     // The label shows the newest value, which is the last element. This assumes
                     // the signal array is not empty.
-                    this._ownValueLabelSignal.UpdateOwnValueLabelValue(signalLineValues[signalLineValues.Length - 1]);
+                    this._ownValueLabelSignal.SetValue(signalLineValues[signalLineValues.Length - 1]);
                 }
                 else
                 {
                     // Double.MaxValue is passed when there is no value for the label to show.
-                    this._ownValueLabelSignal.UpdateOwnValueLabelValue(Double.MaxValue);
+                    this._ownValueLabelSignal.SetValue(Double.MaxValue);
                 }
 
 
                 // This assumes the TSI array holds at least one value.
-                this._ownValueLabel.UpdateOwnValueLabelValue(trueStrengthIndexValues[trueStrengthIndexValues.Length - 1]);
+                this._ownValueLabel.SetValue(trueStrengthIndexValues[trueStrengthIndexValues.Length - 1]);
             }
             else
             {
-                this._ownValueLabel.UpdateOwnValueLabelValue(Double.MaxValue);
-                this._ownValueLabelSignal.UpdateOwnValueLabelValue(Double.MaxValue);
+                this._ownValueLabel.SetValue(Double.MaxValue);
+                this._ownValueLabelSignal.SetValue(Double.MaxValue);
             }
 
 
             // Every indicator in the segment is told about the change, because some may take their
             // input from this indicator's values.
-            foreach (Indicator indicator in this._stackSegment.Indicators)
+            foreach (Indicator indicator in this.OwnerChart.Indicators)
             {
-                indicator.UpdateIndicatorOnOtherIndicatorValueChanged(this);
+                indicator.SignalDataChange(this);
             }
 
             // The mouse status is refreshed so values shown under the cursor reflect the new data.
@@ -816,10 +815,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Both labels always share one label type.
         /// </summary>
-        internal override void UpdateValueLabelType(ValueLabelType v)
+        internal override void SetValueLabelStyle(ValueLabelType v)
         {
-            this._ownValueLabel.UpdateValueLabelType(v);
-            this._ownValueLabelSignal.UpdateValueLabelType(v);
+            this._ownValueLabel.ConfigValueLabelType(v);
+            this._ownValueLabelSignal.ConfigValueLabelType(v);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		private const string _abbreviation = "TMF";
 		internal PointLineSeries TmfSeries;
 		internal AxisX AxisX;
-		internal ValueLabelPanel ValueLabelPanel;
+		internal ValueLabelLine ValueLabelPanel;
 		internal int TmfOffset;
 
 		#endregion Private fields (5)
@@ -133,13 +133,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				return;
 
 			// Prevent chaos by forcing execution on the form's main thread!
-			instanceBeingChanged.InvokeOnFormThread(delegate
+			instanceBeingChanged.Begin_InternalChange(delegate
 			{
 				// Update line color
 				ChartRoutines.UpdateLineAndPointStyle(instanceBeingChanged.TmfSeries, instanceBeingChanged.LineWidth, (System.Windows.Media.Color)e.NewValue);
 
 				// Update ValueLabelPanel
-				instanceBeingChanged.ValueLabelPanel.SetColor((System.Windows.Media.Color)e.NewValue);
+				instanceBeingChanged.ValueLabelPanel.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
 
 				// Update indicator
 				instanceBeingChanged.Update(IndicatorUpdateFlags.Appearance);
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				return;
 
 			// Prevent chaos by forcing execution on the form's main thread!
-			instanceBeingChanged.InvokeOnFormThread(delegate
+			instanceBeingChanged.Begin_InternalChange(delegate
 			{
 				// Update line width
 				ChartRoutines.UpdateLineAndPointStyle(instanceBeingChanged.TmfSeries, (double)e.NewValue, instanceBeingChanged.LineColor);
@@ -169,13 +169,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				return;
 
 			// Prevent chaos by forcing execution on the form's main thread!
-			instanceBeingChanged.InvokeOnFormThread(delegate
+			instanceBeingChanged.Begin_InternalChange(delegate
 			{
 				// Update indicator
 				instanceBeingChanged.TmfSeries.LimitYToStackSegment = (bool)e.NewValue;
 
 				// Update valuelabel
-				instanceBeingChanged.ValueLabelPanel.SetLimitYtStackSegment((bool)e.NewValue);
+				instanceBeingChanged.ValueLabelPanel.SetHidden((bool)e.NewValue);
 
 
 				// Update indicator
@@ -201,9 +201,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			PriceChart.AxisY.Title.Text = Title;
 
 			// Create ValueLabelPanel
-			ValueLabelPanel = new ValueLabelPanel(ChartPanel,AxisX,PriceChart.AxisY);
-			ValueLabelPanel.SetColor(LineColor);
-			ValueLabelPanel.SetLimitYtStackSegment(LimitYToStackSegment);
+			ValueLabelPanel = new ValueLabelLine(ChartPanel,AxisX,PriceChart.AxisY);
+			ValueLabelPanel.SetValueLabelStyle(LineColor);
+			ValueLabelPanel.SetHidden(LimitYToStackSegment);
 			ChartPanel.ValueLabelPanels.Add(ValueLabelPanel);
 
 			// Marks the indicator as ready only after the series and value label exist, since both
@@ -220,9 +220,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Initialize method
 		/// </summary>
 		/// <param name="priceChart"></param>
-		internal override void Init(TradingChart priceChart)
+		internal override void CompleteWithChart(TradingChart priceChart)
 		{
-			base.Init(priceChart);
+			base.CompleteWithChart(priceChart);
 
 			// Distribute references
 			this.AxisX = PriceChart.AxisX;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		}
 
-		internal override void DeInit()
+		internal override void OnRemove()
 		{
 			// Remove from series list
 			PriceChart.PointLineSeries.Remove(TmfSeries);
@@ -242,17 +242,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			TmfSeries.Dispose();
 
 			// Remove valuelabelpanel
-			ValueLabelPanel.Dispose();
+			ValueLabelPanel.Close();
 
-			base.DeInit();
+			base.OnRemove();
 		}
 
-		internal override string GetOverlayAbbreviation(SeriesBaseXY series)
+		internal override string GetSeriesTitle(SeriesBaseXY series)
 		{
 			return Title;
 		}
 
-		internal override int GetStartIndex(SeriesBaseXY series = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY series = null)
 		{
 			// The first bar index that has a TMF value. It is 0 until values have been calculated.
 			return TmfOffset;
@@ -284,27 +284,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// Reset on every recalculation so a previous chain's offset never leaks into an
 			// unchained run.
-			ParentSlaveIndexOffset = 0;
+			indicatorOffset = 0;
 
 			// Chain to/from other indicator
-			if (ChainFromIndicator != null)
+			if (_source != null)
 			{
-				double[][] allValues = ChainFromIndicator.GetIndicatorValues();
+				double[][] allValues = _source.GetIndicatorValues();
 				// If we have chain index issue, reset to stop crashing
-				if (ChainFromIndicatorValueIndex < 0 || ChainFromIndicatorValueIndex + 1 > allValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > allValues.Length)
 				{
-					ChainFromIndicatorValueIndex = 0;
+					_seriesIndex = 0;
 				}
-				oV = allValues[ChainFromIndicatorValueIndex];
+				oV = allValues[_seriesIndex];
 				// Inherits the parent's offset so this series stays aligned with the bars that the
 				// chained values came from.
-				ParentSlaveIndexOffset = ChainFromIndicator.ParentSlaveIndexOffset;
+				indicatorOffset = _source.indicatorOffset;
 			}
-			else if (ChainFromField.HasValue)
+			else if (_ohlcField.HasValue)
 			{
 				OhlcData[] ohlcData = PriceChart.GetCurrentData();
 
-				switch (ChainFromField)
+				switch (_ohlcField)
 				{
 					case OhlcField.Open:
 						oV = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -369,17 +369,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					// warm-up bars, and ParentSlaveIndexOffset adds the chained parent's own
 					// shift. For example, with 100 bars and 80 results, result 0 plots at
 					// xValues[0] + 20. xValues must hold at least yValues.Length entries.
-					xV[n] = xValues[n] + TmfOffset + ParentSlaveIndexOffset;
+					xV[n] = xValues[n] + TmfOffset + indicatorOffset;
 				}
 				TmfSeries.AddPoints(xV, yValues, false);
 
 				// The label shows the latest TMF value. This assumes yValues is non-empty.
-				ValueLabelPanel.SetCurrentValue(yValues[yValues.Length - 1]);
+				ValueLabelPanel.SetValue(yValues[yValues.Length - 1]);
 			}
 			else
 			{
 				// Make sure value label hides
-				ValueLabelPanel.SetCurrentValue(double.MaxValue);
+				ValueLabelPanel.SetValue(double.MaxValue);
 			}
 
 			// ParentSlaveIndexOffset changes, update all chained indicators
@@ -392,9 +392,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		}
 
-		internal override void OnSetValueLabelFormat(ValueLabelType valueLabelType)
+		internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
 		{
-			ValueLabelPanel.SetFormat(valueLabelType);
+			ValueLabelPanel.ConfigValueLabelType(valueLabelType);
 		}
 
 

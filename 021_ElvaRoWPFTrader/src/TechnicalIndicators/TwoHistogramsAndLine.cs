@@ -6,7 +6,6 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Trader.Definitions;
 using ElvaRo.WPF.Trader.Routines;
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
@@ -16,7 +15,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     public static readonly DependencyProperty LineWidthProperty =
       DependencyProperty.Register(StringTable.LineWidth, typeof(double), typeof(TwoHistogramsAndLine), new PropertyMetadata(2.0, LineWidthPropertyChanged));
     public static readonly DependencyProperty LineColorProperty =
-      DependencyProperty.Register(StringTable.LineColor, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
+      DependencyProperty.Register(StringTable.LineColor, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.LineSeriesColor, LineColorPropertyChanged));
     public static readonly DependencyProperty LineSeriesTitleProperty =
       DependencyProperty.Register(StringTable.LineSeriesTitle, typeof(string), typeof(TwoHistogramsAndLine), new PropertyMetadata(StringTable.LineIndicator, LineSeriesTitlePropertyChanged));
     public static readonly DependencyProperty HistogramWidth1Property =
@@ -24,9 +23,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     public static readonly DependencyProperty HistogramWidth2Property =
       DependencyProperty.Register(StringTable.HistogramWidth2, typeof(double), typeof(TwoHistogramsAndLine), new PropertyMetadata(5.0, HistogramWidth2PropertyChanged));
     public static readonly DependencyProperty HistogramColor1Property =
-      DependencyProperty.Register(StringTable.HistogramColor1, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(AppearanceSettings.MacdHistogramPositiveStrong, HistogramColor1PropertyChanged));
+      DependencyProperty.Register(StringTable.HistogramColor1, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramPositiveStrong, HistogramColor1PropertyChanged));
     public static readonly DependencyProperty HistogramColor2Property =
-      DependencyProperty.Register(StringTable.HistogramColor2, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(AppearanceSettings.MacdHistogramNegativeStrong, HistogramColor2PropertyChanged));
+      DependencyProperty.Register(StringTable.HistogramColor2, typeof(Color), typeof(TwoHistogramsAndLine), new PropertyMetadata(Definitions.AppearanceSettings.MacdHistogramNegativeStrong, HistogramColor2PropertyChanged));
     public static readonly DependencyProperty HistogramTitle1Property =
       DependencyProperty.Register(StringTable.HistogramTitle1, typeof(string), typeof(TwoHistogramsAndLine), new PropertyMetadata(StringTable.Histogram, HistogramTitle1PropertyChanged));
     public static readonly DependencyProperty HistogramTitle2Property =
@@ -42,9 +41,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     PointLineSeries lineSeries;
     LineCollection histogramSeries1;
     LineCollection histogramSeries2;
-    internal LimitLine lineSeriesLimit;
-    internal LimitLine histogramSeries1Limit;
-    internal LimitLine histogramSeries2Limit;
+    internal ValueLabelLine lineSeriesLimit;
+    internal ValueLabelLine histogramSeries1Limit;
+    internal ValueLabelLine histogramSeries2Limit;
     internal DateTime[] lineXValues;
     internal DateTime[] histogram1XValues;
     internal DateTime[] histogram2XValues;
@@ -52,9 +51,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       : base(null, null)
     {
       Title = StringTable.TwoHistogramsAndLineIndicator;
-      LineColor = AppearanceSettings.LineSeriesColor;
-      HistogramColor1 = AppearanceSettings.MacdHistogramPositiveStrong;
-      HistogramColor2 = AppearanceSettings.MacdHistogramNegativeStrong;
+      LineColor = Definitions.AppearanceSettings.LineSeriesColor;
+      HistogramColor1 = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
+      HistogramColor2 = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;
     }
 
     /// <summary>
@@ -63,18 +62,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// </summary>
     void CreateSeries()
     {
-      lineSeries = new PointLineSeries(innerChart, axisX, axisY) { Tag = this };
+      lineSeries = new PointLineSeries(OwnerView, axisX, yAxisSeg) { Tag = this };
       lineSeries.Title.Text = LineSeriesTitle;
       lineSeries.Highlight = Highlight.None;
       lineSeries.AllowUserInteraction = true;
       lineSeries.LineStyle.Width = (float)LineWidth;
       lineSeries.LimitYToStackSegment = LimitYToStackSegment;
       // Starts the segment's Y axis at 0..100 until data is added.
-      axisY.SetRange(0, 100);
-      axisY.Title.Text = Title;
-      innerChart.PointLineSeries.Add(lineSeries);
+      yAxisSeg.SetRange(0, 100);
+      yAxisSeg.Title.Text = Title;
+      OwnerView.PointLineSeries.Add(lineSeries);
       ChartRoutines.UpdateLineAndPointStyle(lineSeries, LineWidth, LineColor);
-      histogramSeries1 = new LineCollection(innerChart, axisX, axisY) { Tag = this };
+      histogramSeries1 = new LineCollection(OwnerView, axisX, yAxisSeg) { Tag = this };
       histogramSeries1.Highlight = Highlight.None;
       histogramSeries1.AllowUserInteraction = false;
       // Draws the histograms behind the line series.
@@ -83,8 +82,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       histogramSeries1.LineStyle.Width = HistogramWidth1;
       histogramSeries1.LineStyle.Color = HistogramColor1;
       histogramSeries1.Title.Text = HistogramTitle1;
-      innerChart.LineCollections.Add(histogramSeries1);
-      histogramSeries2 = new LineCollection(innerChart, axisX, axisY) { Tag = this };
+      OwnerView.LineCollections.Add(histogramSeries1);
+      histogramSeries2 = new LineCollection(OwnerView, axisX, yAxisSeg) { Tag = this };
       histogramSeries2.Highlight = Highlight.None;
       histogramSeries2.AllowUserInteraction = false;
       histogramSeries2.Behind = true;
@@ -92,52 +91,52 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       histogramSeries2.LineStyle.Width = HistogramWidth2;
       histogramSeries2.LineStyle.Color = HistogramColor2;
       histogramSeries2.Title.Text = HistogramTitle2;
-      innerChart.LineCollections.Add(histogramSeries2);
-      lineSeriesLimit = new LimitLine(chart, axisX, axisY);
-      lineSeriesLimit.SetColor(LineColor);
-      lineSeriesLimit.SetLimitToSegment(LimitYToStackSegment);
+      OwnerView.LineCollections.Add(histogramSeries2);
+      lineSeriesLimit = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+      lineSeriesLimit.SetValueLabelStyle(LineColor);
+      lineSeriesLimit.SetHidden(LimitYToStackSegment);
       // Markers stay hidden until the matching Add method supplies data.
-      lineSeriesLimit.SetAllowShow(false);
-      chart.YLimitLines.Add(lineSeriesLimit);
-      histogramSeries1Limit = new LimitLine(chart, axisX, axisY);
+      lineSeriesLimit.SetEnabled(false);
+      OwnerChart.volumeGridLines.Add(lineSeriesLimit);
+      histogramSeries1Limit = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
       // Histogram markers start in the line colour. AddHistogram and the colour properties replace
       // it.
-      histogramSeries1Limit.SetColor(LineColor);
-      histogramSeries1Limit.SetLimitToSegment(LimitYToStackSegment);
-      histogramSeries1Limit.SetAllowShow(false);
-      chart.YLimitLines.Add(histogramSeries1Limit);
-      histogramSeries2Limit = new LimitLine(chart, axisX, axisY);
-      histogramSeries2Limit.SetColor(LineColor);
-      histogramSeries2Limit.SetLimitToSegment(LimitYToStackSegment);
-      histogramSeries2Limit.SetAllowShow(false);
-      chart.YLimitLines.Add(histogramSeries2Limit);
+      histogramSeries1Limit.SetValueLabelStyle(LineColor);
+      histogramSeries1Limit.SetHidden(LimitYToStackSegment);
+      histogramSeries1Limit.SetEnabled(false);
+      OwnerChart.volumeGridLines.Add(histogramSeries1Limit);
+      histogramSeries2Limit = new ValueLabelLine(OwnerChart, axisX, yAxisSeg);
+      histogramSeries2Limit.SetValueLabelStyle(LineColor);
+      histogramSeries2Limit.SetHidden(LimitYToStackSegment);
+      histogramSeries2Limit.SetEnabled(false);
+      OwnerChart.volumeGridLines.Add(histogramSeries2Limit);
       isInitialized = true;
     }
     /// <summary>
     /// axisX must be taken from the chart before CreateSeries, which builds every series on it.
     /// </summary>
-    internal override void AfterAdded(TradingChart mChart)
+    internal override void CompleteWithChart(TradingChart mChart)
     {
-      base.AfterAdded(mChart);
-      axisX = chart.axisX;
+      base.CompleteWithChart(mChart);
+      axisX = OwnerChart.xAxisMain;
       CreateSeries();
     }
     /// <summary>
     /// Each series is removed from the chart before it is disposed. The base cleanup runs last,
     /// after everything this class created is gone.
     /// </summary>
-    internal override void BeforeRemoved()
+    internal override void OnRemove()
     {
-      innerChart.PointLineSeries.Remove(lineSeries);
+      OwnerView.PointLineSeries.Remove(lineSeries);
       lineSeries.Dispose();
-      innerChart.LineCollections.Remove(histogramSeries1);
+      OwnerView.LineCollections.Remove(histogramSeries1);
       histogramSeries1.Dispose();
-      innerChart.LineCollections.Remove(histogramSeries2);
+      OwnerView.LineCollections.Remove(histogramSeries2);
       histogramSeries2.Dispose();
-      lineSeriesLimit.Dispose();
-      histogramSeries1Limit.Dispose();
-      histogramSeries2Limit.Dispose();
-      base.BeforeRemoved();
+      lineSeriesLimit.Close();
+      histogramSeries1Limit.Close();
+      histogramSeries2Limit.Close();
+      base.OnRemove();
     }
     /// <summary>
     /// Titles are read from the properties at call time, so the title change handlers only need to
@@ -187,9 +186,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       // paired with their dates, and the left/right placement below depends on this ascending
       // order.
       Array.Sort(xValues, yValues);
-      chart.BeginUpdate();
-      double[] chartXValues = chart.GetAppendedVirtualSeriesXValues();
-      OhlcData[] ohlcData = chart.GetOhlcData();
+      OwnerChart.BeginUpdate();
+      double[] chartXValues = OwnerChart.GetAppendedVirtualSeriesXValues();
+      OhlcData[] ohlcData = OwnerChart.GetOhlcData();
       if (chartXValues != null && ohlcData != null)
       {
         DateTime[] chartDateTimes = new DateTime[ohlcData.Length];
@@ -221,7 +220,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
           {
             // Dates inside the candle range are mapped by the chart. Whether they land exactly on
             // a candle depends on DateTimeToXValue.
-            xValuesList.Add(chart.DateTimeToXValue(xValues[i]));
+            xValuesList.Add(OwnerChart.DateTimeToXValue(xValues[i]));
           }
         }
         if (histogramIndex == 1)
@@ -234,10 +233,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
           // Setting the property also runs HistogramColor1PropertyChanged, which recolours the
           // series and the marker.
           HistogramColor1 = color;
-          histogramSeries1Limit.SetAllowShow(true);
+          histogramSeries1Limit.SetEnabled(true);
           // yValues must not be empty, because the marker reads its last element.
-          histogramSeries1Limit.SetCurrentValue(yValues[yValues.Length - 1]);
-          histogramSeries1Limit.SetColor(color);
+          histogramSeries1Limit.SetValue(yValues[yValues.Length - 1]);
+          histogramSeries1Limit.SetValueLabelStyle(color);
         }
         else if (histogramIndex == 2)
         {
@@ -249,9 +248,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
           histogramSeries2.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xValuesList.ToArray(), yValues);
           histogramSeries2.LineStyle.Width = barWidth;
           HistogramColor2 = color;
-          histogramSeries2Limit.SetAllowShow(true);
-          histogramSeries2Limit.SetCurrentValue(yValues[yValues.Length - 1]);
-          histogramSeries2Limit.SetColor(color);
+          histogramSeries2Limit.SetEnabled(true);
+          histogramSeries2Limit.SetValue(yValues[yValues.Length - 1]);
+          histogramSeries2Limit.SetValueLabelStyle(color);
         }
       }
       else //No virtual X axis.
@@ -269,9 +268,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
           histogramSeries1.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, calculatedXValues, yValues);
           histogramSeries1.LineStyle.Width = barWidth;
           HistogramColor1 = color;
-          histogramSeries1Limit.SetAllowShow(true);
-          histogramSeries1Limit.SetCurrentValue(yValues[yValues.Length - 1]);
-          histogramSeries1Limit.SetColor(color);
+          histogramSeries1Limit.SetEnabled(true);
+          histogramSeries1Limit.SetValue(yValues[yValues.Length - 1]);
+          histogramSeries1Limit.SetValueLabelStyle(color);
         }
         else if (histogramIndex == 2)
         {
@@ -280,16 +279,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
           histogramSeries2.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, calculatedXValues, yValues);
           histogramSeries2.LineStyle.Width = barWidth;
           HistogramColor2 = color;
-          histogramSeries2Limit.SetAllowShow(true);
-          histogramSeries2Limit.SetCurrentValue(yValues[yValues.Length - 1]);
-          histogramSeries2Limit.SetColor(color);
+          histogramSeries2Limit.SetEnabled(true);
+          histogramSeries2Limit.SetValue(yValues[yValues.Length - 1]);
+          histogramSeries2Limit.SetValueLabelStyle(color);
         }
       }
       // Applies stacking or unstacking for the current HistogramsStacked value. When one histogram
       // is still empty, it only parks both markers at double.MaxValue.
       ProcessHistograms();
       UpdateLimitLines();
-      chart.EndUpdate();
+      OwnerChart.EndUpdate();
     }
     /// <summary>
     /// Adds line data to the line series.
@@ -300,14 +299,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <param name="color">Color of the line series.</param>
     public void AddLine(DateTime[] xValues, double[] yValues, double lineWidth, Color color)
     {
-      chart.BeginUpdate();
+      OwnerChart.BeginUpdate();
       // Clears the existing points so that this call replaces the line data instead of appending
       // to it.
       lineSeries.Points = null;
       Array.Sort(xValues);
       lineXValues = xValues;
-      double[] chartXValues = chart.GetAppendedVirtualSeriesXValues();
-      OhlcData[] ohlcData = chart.GetOhlcData();
+      double[] chartXValues = OwnerChart.GetAppendedVirtualSeriesXValues();
+      OhlcData[] ohlcData = OwnerChart.GetOhlcData();
       if (chartXValues != null && ohlcData != null)
       {
         DateTime[] chartDateTimes = new DateTime[ohlcData.Length];
@@ -333,7 +332,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
           }
           else
           {
-            xValuesList.Add(chart.DateTimeToXValue(xValues[i]));
+            xValuesList.Add(OwnerChart.DateTimeToXValue(xValues[i]));
           }
         }
         lineSeries.AddPoints(xValuesList.ToArray(), yValues, false);
@@ -348,12 +347,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         lineSeries.AddPoints(calculatedXValues, yValues, false);
       }
       ChartRoutines.UpdateLineAndPointStyle(lineSeries, lineWidth, color);
-      lineSeriesLimit.SetAllowShow(true);
+      lineSeriesLimit.SetEnabled(true);
       // yValues must not be empty, because the marker shows the last value.
-      lineSeriesLimit.SetCurrentValue(yValues[yValues.Length - 1]);
-      lineSeriesLimit.SetColor(color);
+      lineSeriesLimit.SetValue(yValues[yValues.Length - 1]);
+      lineSeriesLimit.SetValueLabelStyle(color);
       UpdateLimitLines();
-      chart.EndUpdate();
+      OwnerChart.EndUpdate();
     }
     /// <summary>
     /// With skipAdd true, this always takes the unstacking branch, whatever HistogramsStacked is
@@ -365,8 +364,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       // double.MaxValue and no bar is changed.
       if (histogramSeries1.Lines.Length == 0 || histogramSeries2.Lines.Length == 0)
       {
-        histogramSeries1Limit.SetCurrentValue(double.MaxValue);
-        histogramSeries2Limit.SetCurrentValue(double.MaxValue);
+        histogramSeries1Limit.SetValue(double.MaxValue);
+        histogramSeries2Limit.SetValue(double.MaxValue);
         return;
       }
       if (HistogramsStacked && !skipAdd)
@@ -403,8 +402,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       }
       // The markers take the top of the last bar. For a stacked histogram 1, this is the stacked
       // top, not its own value.
-      histogramSeries1Limit.SetCurrentValue(histogramSeries1.Lines[histogramSeries1.Lines.Length - 1].BY);
-      histogramSeries2Limit.SetCurrentValue(histogramSeries2.Lines[histogramSeries2.Lines.Length - 1].BY);
+      histogramSeries1Limit.SetValue(histogramSeries1.Lines[histogramSeries1.Lines.Length - 1].BY);
+      histogramSeries2Limit.SetValue(histogramSeries2.Lines[histogramSeries2.Lines.Length - 1].BY);
       histogramSeries1.InvalidateData();
     }
     /// <summary>
@@ -431,24 +430,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       if (testXValues != null && indicatorValues != null)
       {
         lineSeries.AddPoints(testXValues, indicatorValues, false);
-        lineSeriesLimit.SetCurrentValue(indicatorValues[indicatorValues.Length - 1]);
+        lineSeriesLimit.SetValue(indicatorValues[indicatorValues.Length - 1]);
       }
       else
-        lineSeriesLimit.SetCurrentValue(double.MaxValue);
-      foreach (Indicator indicator in chart.Indicators)
+        lineSeriesLimit.SetValue(double.MaxValue);
+      foreach (Indicator indicator in OwnerChart.Indicators)
       {
-        indicator.SetSyncLimitLines(this);
+        indicator.SignalDataChange(this);
       }
       UpdateLimitLines();
     }
     /// <summary>
     /// Applies the same label type to all three value markers.
     /// </summary>
-    internal override void SetLimitLineValueLabelType(ValueLabelType type)
+    internal override void SetValueLabelStyle(ValueLabelType type)
     {
-      histogramSeries1Limit.SetValueLabelType(type);
-      histogramSeries2Limit.SetValueLabelType(type);
-      lineSeriesLimit.SetValueLabelType(type);
+      histogramSeries1Limit.ConfigValueLabelType(type);
+      histogramSeries2Limit.ConfigValueLabelType(type);
+      lineSeriesLimit.ConfigValueLabelType(type);
     }
     #region DependencyProperties
     [Description("Gets or sets the width of the indicator line.")]
@@ -529,7 +528,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         return;
       // Defers the restyle through ProcessSuspendedAction. Before the series exist, the change is
       // only stored in the property and is used by CreateSeries.
-      indicatorObj.ProcessSuspendedAction(delegate ()
+      indicatorObj.Begin_InternalChange(delegate ()
       {
         ChartRoutines.UpdateLineAndPointStyle(indicatorObj.lineSeries, (double)e.NewValue, indicatorObj.LineColor);
         indicatorObj.Update(IndicatorUpdateFlags.Appearance);
@@ -541,11 +540,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       var indicatorObj = (TwoHistogramsAndLine)obj;
       if (indicatorObj.lineSeries == null)
         return;
-      indicatorObj.ProcessSuspendedAction(delegate ()
+      indicatorObj.Begin_InternalChange(delegate ()
       {
         ChartRoutines.UpdateLineAndPointStyle(indicatorObj.lineSeries, indicatorObj.LineWidth, (Color)e.NewValue);
         // Keeps the line marker in the same colour as the line.
-        indicatorObj.lineSeriesLimit.SetColor((Color)e.NewValue);
+        indicatorObj.lineSeriesLimit.SetValueLabelStyle((Color)e.NewValue);
         indicatorObj.Update(IndicatorUpdateFlags.Appearance);
       });
     }
@@ -563,7 +562,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       var indicatorObj = (TwoHistogramsAndLine)obj;
       if (indicatorObj.histogramSeries1 == null)
         return;
-      indicatorObj.ProcessSuspendedAction(delegate ()
+      indicatorObj.Begin_InternalChange(delegate ()
       {
         // The new width is applied to the existing bars. The LineCollection uses it as its bar
         // thickness.
@@ -577,7 +576,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       var indicatorObj = (TwoHistogramsAndLine)obj;
       if (indicatorObj.histogramSeries2 == null)
         return;
-      indicatorObj.ProcessSuspendedAction(delegate ()
+      indicatorObj.Begin_InternalChange(delegate ()
       {
         indicatorObj.histogramSeries2.LineStyle.Width = (double)e.NewValue;
         indicatorObj.Update(IndicatorUpdateFlags.Appearance);
@@ -589,11 +588,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       var indicatorObj = (TwoHistogramsAndLine)obj;
       if (indicatorObj.histogramSeries1 == null)
         return;
-      indicatorObj.ProcessSuspendedAction(delegate ()
+      indicatorObj.Begin_InternalChange(delegate ()
       {
         indicatorObj.histogramSeries1.LineStyle.Color = (Color)e.NewValue;
         // The marker colour follows the histogram colour.
-        indicatorObj.histogramSeries1Limit.SetColor((Color)e.NewValue);
+        indicatorObj.histogramSeries1Limit.SetValueLabelStyle((Color)e.NewValue);
         indicatorObj.Update(IndicatorUpdateFlags.Appearance);
       });
     }
@@ -603,10 +602,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       var indicatorObj = (TwoHistogramsAndLine)obj;
       if (indicatorObj.histogramSeries2 == null)
         return;
-      indicatorObj.ProcessSuspendedAction(delegate ()
+      indicatorObj.Begin_InternalChange(delegate ()
       {
         indicatorObj.histogramSeries2.LineStyle.Color = (Color)e.NewValue;
-        indicatorObj.histogramSeries2Limit.SetColor((Color)e.NewValue);
+        indicatorObj.histogramSeries2Limit.SetValueLabelStyle((Color)e.NewValue);
         indicatorObj.Update(IndicatorUpdateFlags.Appearance);
       });
     }
@@ -635,7 +634,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       // Both histograms must exist before they can be restacked.
       if (indicatorObj.histogramSeries1 == null || indicatorObj.histogramSeries2 == null)
         return;
-      indicatorObj.ProcessSuspendedAction(delegate ()
+      indicatorObj.Begin_InternalChange(delegate ()
       {
         // Restacks or unstacks the current bars for the new value. With one histogram empty, this
         // only parks the markers.
@@ -649,16 +648,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       var indicatorObj = (TwoHistogramsAndLine)obj;
       if (indicatorObj.lineSeries == null || indicatorObj.histogramSeries1 == null || indicatorObj.histogramSeries2 == null)
         return;
-      indicatorObj.ProcessSuspendedAction(delegate ()
+      indicatorObj.Begin_InternalChange(delegate ()
       {
         // Clipping is switched together for the three series and the three markers, so that none
         // of them is drawn outside the segment while the others are clipped.
         indicatorObj.lineSeries.LimitYToStackSegment =
         indicatorObj.histogramSeries1.LimitYToStackSegment =
         indicatorObj.histogramSeries2.LimitYToStackSegment = (bool)e.NewValue;
-        indicatorObj.lineSeriesLimit.SetLimitToSegment((bool)e.NewValue);
-        indicatorObj.histogramSeries1Limit.SetLimitToSegment((bool)e.NewValue);
-        indicatorObj.histogramSeries2Limit.SetLimitToSegment((bool)e.NewValue);
+        indicatorObj.lineSeriesLimit.SetHidden((bool)e.NewValue);
+        indicatorObj.histogramSeries1Limit.SetHidden((bool)e.NewValue);
+        indicatorObj.histogramSeries2Limit.SetHidden((bool)e.NewValue);
         indicatorObj.Update(IndicatorUpdateFlags.Appearance);
       });
     }

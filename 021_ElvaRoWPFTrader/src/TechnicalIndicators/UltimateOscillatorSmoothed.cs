@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		// Segment axes
 		internal AxisX _xAxisSegment;
-		internal ValueLabelSet _valueLabelSet;
+		internal ValueLabelLine _valueLabelSet;
 
 		// Number of leading periods without a calculated value
 		internal int _emptyPeriodCount;
@@ -48,22 +48,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		private void AddNewIndicator()
 		{
 			// Line series
-			_lineSeries = new PointLineSeries(_tradingChart.ChartXY, _xAxisSegment, _yAxis);
+			_lineSeries = new PointLineSeries(OwnerChart.ViewXY1, _xAxisSegment, yAxisSeg);
 			_lineSeries.LineStyle.Width = LineWidth;
 			_lineSeries.Title.Text = Title;
 			// The tag links the series back to this indicator.
 			_lineSeries.Tag = this;
-			_tradingChart.ChartXY.PointLineSeries.Add(_lineSeries);
+			OwnerChart.ViewXY1.PointLineSeries.Add(_lineSeries);
 			_lineSeries.LimitYToStackSegment = LimitYToStackSegment;
 			ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
 			// Y axis is fixed to 0..100, the range this oscillator is drawn in.
-			_yAxis.SetRange(0, 100);
-			_yAxis.Title.Text = Title;
+			yAxisSeg.SetRange(0, 100);
+			yAxisSeg.Title.Text = Title;
 			// Value label set
-			_valueLabelSet = new ValueLabelSet(_tradingChart, _xAxisSegment, _yAxis);
-			_valueLabelSet.UpdateLabelColor(LineColor);
-			_valueLabelSet.LimitYToStackSegment = LimitYToStackSegment;
-			_tradingChart.ValueLabelSets.Add(_valueLabelSet);
+			_valueLabelSet = new ValueLabelLine(OwnerChart, _xAxisSegment, yAxisSeg);
+			_valueLabelSet.SetValueLabelStyle(LineColor);
+			_valueLabelSet.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(_valueLabelSet);
 			// _isCreated is set last, after the series and label set exist.
 			_isCreated = true;
 		}
@@ -76,12 +76,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Initializes the indicator on the given chart.
 		/// </summary>
 		/// <param name="chart">Chart the indicator belongs to.</param>
-		internal override void OnInitial(TradingChart chart)
+		internal override void CompleteWithChart(TradingChart chart)
 		{
-			base.OnInitial(chart);
+			base.CompleteWithChart(chart);
 			// The segment X axis must be taken from the chart before AddNewIndicator builds the
 			// series on it.
-			_xAxisSegment = _tradingChart.XAxisSegment;
+			_xAxisSegment = OwnerChart.XAxisSegment;
 
 			AddNewIndicator();
 		}
@@ -89,18 +89,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// Removes the indicator's components from the chart.
 		/// </summary>
-		internal override void OnDisposed()
+		internal override void OnRemove()
 		{
 			// Line series
-			_tradingChart.ChartXY.PointLineSeries.Remove(_lineSeries);
+			OwnerChart.ViewXY1.PointLineSeries.Remove(_lineSeries);
 			// The series is removed from the chart's collection before it is disposed, so the
 			// chart never holds a disposed series.
 			_lineSeries.Dispose();
 
-			_valueLabelSet.Dispose();
+			_valueLabelSet.Close();
 
 			// The base cleanup runs last, after this indicator's own components are released.
-			base.OnDisposed();
+			base.OnRemove();
 		}
 
 		/// <summary>
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		/// <param name="dependency">Dependent series.</param>
 		/// <returns></returns>
-		internal override string GetStackDependencyValue(SeriesBaseXY dependency)
+		internal override string GetSeriesTitle(SeriesBaseXY dependency)
 		{
 			// The title serves as the stacking key, so two indicators with the same title share
 			// one key.
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		/// <param name="dependency">Dependent series.</param>
 		/// <returns></returns>
-		internal override int GetStartingPoint(SeriesBaseXY dependency = null)
+		internal override int GetFirstPointIndex(SeriesBaseXY dependency = null)
 		{
 			// This is valid only after CalculateValuesUOS has run; before that it is 0.
 			return _emptyPeriodCount;
@@ -154,27 +154,27 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			int masterLength = masterValues.Length;
 
 			// Assign possible offset from indicator dependencies
-			_offset = 0;
+			indicatorOffset = 0;
 			// Assign from indicator source
-			if (_sourceInd != null)
+			if (_source != null)
 			{
-				double[][] indValues = _sourceInd.GetIndicatorValues();
+				double[][] indValues = _source.GetIndicatorValues();
 				// An out-of-range source domain falls back to the first value array of the source
 				// indicator, and the reset is stored so that later calculations use it too.
-				if (_sourceDomain < 0 || _sourceDomain + 1 > indValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > indValues.Length)
 				{
-					_sourceDomain = 0;
+					_seriesIndex = 0;
 				}
-				masterValues = indValues[_sourceDomain];
+				masterValues = indValues[_seriesIndex];
 				// The source indicator's own horizontal shift is inherited, so this line stays
 				// aligned with the series it was computed from.
-				_offset = _sourceInd._offset;
+				indicatorOffset = _source.indicatorOffset;
 			}
 			// Assign from primary data
-			else if (_sourceOHLC != null)
+			else if (_ohlcField != null)
 			{
-				OhlcData[] data = _tradingChart.GetCurrentData();
-				switch (_sourceOHLC)
+				OhlcData[] data = OwnerChart.GetCurrentData();
+				switch (_ohlcField)
 				{
 					case OhlcField.Open:
 						masterValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -250,24 +250,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					// offset. With xValues[0] = 0, 27 empty periods and offset 0, the first point
 					// lands at x = 27. This reads xValues by result index, so xValues must hold at
 					// least yValues.Length entries.
-					calculatedXValues[i] = xValues[i] + _emptyPeriodCount + _offset;
+					calculatedXValues[i] = xValues[i] + _emptyPeriodCount + indicatorOffset;
 				}
 				// Add new values
 				_lineSeries.AddPoints(calculatedXValues, yValues, false);
 				// Update value label
-				_valueLabelSet.UpdateLabelValue(yValues[yValues.Length - 1]);
+				_valueLabelSet.SetValue(yValues[yValues.Length - 1]);
 			}
 			else
 			{
 				// Update value label with an impossible value, so it is hidden
-				_valueLabelSet.UpdateLabelValue(double.MaxValue);
+				_valueLabelSet.SetValue(double.MaxValue);
 			}
 
 			// Other indicators are notified only after the new points are in the series, because
 			// they read them through GetIndicatorValues.
-			foreach (Indicator ind in _tradingChart.Indicators)
+			foreach (Indicator ind in OwnerChart.Indicators)
 			{
-				ind.UpdateDependencyValues(this);
+				ind.SignalDataChange(this);
 			}
 
 			// Dependency update
@@ -278,10 +278,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Updates the ValueLabelType to be shown on chart.
 		/// </summary>
 		/// <param name="valueType">ValueLabelType to be used.</param>
-		internal override void UpdateValueLabelType(ValueLabelType valueType)
+		internal override void SetValueLabelStyle(ValueLabelType valueType)
 		{
 			// Value label set
-			_valueLabelSet.UpdateLabelType(valueType);
+			_valueLabelSet.ConfigValueLabelType(valueType);
 		}
 
 		#endregion
@@ -558,12 +558,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 
 			// Call from the dispatcher queue, since this is an UI thread things
-			indicator.RunInDispatcher(delegate
+			indicator.Begin_InternalChange(delegate
 			{
 				// The width is read from the property at execution time, while the color comes
 				// from the event arguments.
 				ChartRoutines.UpdateLineAndPointStyle(indicator._lineSeries, indicator.LineWidth, (Color)e.NewValue);
-				indicator._valueLabelSet.UpdateLabelColor((Color)e.NewValue);
+				indicator._valueLabelSet.SetValueLabelStyle((Color)e.NewValue);
 
 				// Refresh values
 				indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 
 			// Call from the dispatcher queue, since this is an UI thread things
-			indicator.RunInDispatcher(delegate
+			indicator.Begin_InternalChange(delegate
 			{
 				ChartRoutines.UpdateLineAndPointStyle(indicator._lineSeries, (double)e.NewValue, indicator.LineColor);
 
@@ -613,11 +613,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			}
 
 			// Call from the dispatcher queue, since this is an UI thread things
-			indicator.RunInDispatcher(delegate
+			indicator.Begin_InternalChange(delegate
 			{
 				// The series and the value label are kept in step so that both clip the same way.
 				indicator._lineSeries.LimitYToStackSegment = (bool)e.NewValue;
-				indicator._valueLabelSet.LimitYToStackSegment = (bool)e.NewValue;
+				indicator._valueLabelSet.SetHidden((bool)e.NewValue);
 
 				// Refresh values
 				indicator.Update(IndicatorUpdateFlags.Appearance);

@@ -32,14 +32,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		private void AddNewIndicator()
 		{
 			// Value label set
-			_valueLabelSet = new ValueLabelSet(_tradingChart, _xAxis, _yAxis);
+			valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
 			// The label set uses the base class _xAxis and _yAxis, which base.OnInitial is
 			// expected to have prepared.
-			_valueLabelSet.UpdateLabelColor(Color);
-			_valueLabelSet.LimitYToStackSegment = LimitYToStackSegment;
-			_tradingChart.ValueLabelSets.Add(_valueLabelSet);
+			valueLine.SetValueLabelStyle(Color);
+			valueLine.SetHidden(LimitYToStackSegment);
+			OwnerChart.volumeGridLines.Add(valueLine);
 
-			_isCreated = true;
+			IsInitialized = true;
 		}
 
 		#endregion
@@ -50,9 +50,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// Initializes the indicator on the given chart.
 		/// </summary>
 		/// <param name="chart">Chart the indicator belongs to.</param>
-		internal override void OnInitial(TradingChart chart)
+		internal override void CompleteWithChart(TradingChart chart)
 		{
-			base.OnInitial(chart);
+			base.CompleteWithChart(chart);
 
 			// The base initialization must run first, since the label set here depends on its axes
 			// and chart.
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <param name="xValues"></param>
 		/// <param name="periodCount"></param>
 		/// <returns></returns>
-		internal override double[] CalculateValues(double[] xValues, int periodCount)
+		internal override double[] Calculate(double[] xValues, int periodCount)
 		{
 			// Assign data sources
 			double[] masterValues = xValues;
@@ -73,37 +73,37 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			// Assign correct yAxis for SegmentIndicator or StandardIndicator
 			_lineSeries.AssignYAxisIndex = 0;
-			_valueLabelSet.AssignYAxisIndex(0);
+			valueLine.SetSelectedYAxis(0);
 
 			// Assign possible offset from indicator dependencies
-			_offset = 0;
+			indicatorOffset = 0;
 			// Assign from indicator source
-			if (_sourceInd != null)
+			if (_source != null)
 			{
-				double[][] indValues = _sourceInd.GetIndicatorValues();
+				double[][] indValues = _source.GetIndicatorValues();
 				// An out-of-range domain is reset to the first value array of the source, and the
 				// reset is stored.
-				if (_sourceDomain < 0 || _sourceDomain + 1 > indValues.Length)
+				if (_seriesIndex < 0 || _seriesIndex + 1 > indValues.Length)
 				{
-					_sourceDomain = 0;
+					_seriesIndex = 0;
 				}
-				masterValues = indValues[_sourceDomain];
-				if (_sourceInd is SegmentIndicator)
+				masterValues = indValues[_seriesIndex];
+				if (_source is SegmentIndicator)
 				{
 					// A segment-indicator source lives in its own stacked segment, so this average
 					// is drawn on that segment's axis to share its scale.
-					_lineSeries.AssignYAxisIndex = ((SegmentIndicator)_sourceInd).StackAxisIndex;
-					_valueLabelSet.AssignYAxisIndex(((SegmentIndicator)_sourceInd).StackAxisIndex);
+					_lineSeries.AssignYAxisIndex = ((SegmentIndicator)_source).GetVisibleSegmentIndex();
+					valueLine.SetSelectedYAxis(((SegmentIndicator)_source).GetVisibleSegmentIndex());
 				}
 				// The source's horizontal shift is inherited, so the average lines up with its
 				// input.
-				_offset = _sourceInd._offset;
+				indicatorOffset = _source.indicatorOffset;
 			}
 			// Assign from primary data
-			else if (_sourceOHLC != null)
+			else if (_ohlcField != null)
 			{
-				OhlcData[] data = _tradingChart.GetCurrentData();
-				switch (_sourceOHLC)
+				OhlcData[] data = OwnerChart.GetCurrentData();
+				switch (_ohlcField)
 				{
 					case OhlcField.Open:
 						masterValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -141,12 +141,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				// The leading gap is the xValues length minus the number of results. For example,
 				// 100 bars and 91 results give 9.
-				_emptyPeriodCount = masterLength - returnValues.Length;
+				firstIndicatorPointIndex = masterLength - returnValues.Length;
 			}
 			else
 			{
 				// With a null result, dependents see no leading gap.
-				_emptyPeriodCount = 0;
+				firstIndicatorPointIndex = 0;
 			}
 
 			return returnValues;

@@ -23,18 +23,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The line is added to the chart's collection and marked as created before any data is
             // computed, so it exists when the first calculation runs.
-            this.olrfh = new lhjob(this.olqux, this._xAxis, this._yAxis);
-            this.olrfh.olqvl(this.Color);
-            this.olrfh.olqvm(this.LimitYToStackSegment);
-            this.olqux.olqxp.Add(this.olrfh);
-            this.olrzn = true;
+            this.valueLine = new ValueLabelLine(this.OwnerChart, this._xAxis, this._yAxis);
+            this.valueLine.SetValueLabelStyle(this.Color);
+            this.valueLine.SetHidden(this.LimitYToStackSegment);
+            this.OwnerChart.volumeGridLines.Add(this.valueLine);
+            this.IsInitialized = true;
         }
 
 
-        internal override void olscp(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // Base setup runs first because the series is built on the axes it provides.
-            base.olscp(chart);
+            base.CompleteWithChart(chart);
             this.CreateSeries();
         }
 
@@ -52,39 +52,39 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The source is chosen in this order: another indicator if set, else a price field, else
         /// the values passed in.
         /// </summary>
-        internal override double[] olrfl(double[] values, int periodCount)
+        internal override double[] Calculate(double[] values, int periodCount)
         {
             int n = values.Length;
             // Reset to the main Y axis first, so that a source that is no longer a segment
             // indicator leaves nothing behind.
             this._lineSeries.AssignYAxisIndex = 0;
-            this.olrfh.olqvi(0);
-            this.olrzr = 0;
-            if (this.olrzo != null)
+            this.valueLine.SetSelectedYAxis(0);
+            this.indicatorOffset = 0;
+            if (this._source != null)
             {
-                double[][] sourceValues = this.olrzo.GetIndicatorValues();
+                double[][] sourceValues = this._source.GetIndicatorValues();
                 // An output index that is negative or past the source's last output falls back to
                 // its first output.
-                if (this.olrzq < 0 || this.olrzq + 1 > sourceValues.Length)
+                if (this._seriesIndex < 0 || this._seriesIndex + 1 > sourceValues.Length)
                 {
-                    this.olrzq = 0;
+                    this._seriesIndex = 0;
                 }
-                values = sourceValues[this.olrzq];
+                values = sourceValues[this._seriesIndex];
                 // The line is drawn on the same axis as a segment source, so it shares that
                 // source's scale.
-                if (this.olrzo is SegmentIndicator)
+                if (this._source is SegmentIndicator)
                 {
-                    this._lineSeries.AssignYAxisIndex = this.olrzo.olsnw();
-                    this.olrfh.olqvi(this.olrzo.olsnw());
+                    this._lineSeries.AssignYAxisIndex = this._source.GetVisibleSegmentIndex();
+                    this.valueLine.SetSelectedYAxis(this._source.GetVisibleSegmentIndex());
                 }
                 // The source's offset value is carried over so this line lines up with the source
                 // it follows.
-                this.olrzr = this.olrzo.olrzr;
+                this.indicatorOffset = this._source.indicatorOffset;
             }
-            else if (this.olrzp != null)
+            else if (this._ohlcField != null)
             {
-                OhlcData[] currentData = this.olqux.GetCurrentData();
-                OhlcField? ohlcField = this.olrzp;
+                OhlcData[] currentData = this.OwnerChart.GetCurrentData();
+                OhlcField? ohlcField = this._ohlcField;
                 if (ohlcField != null)
                 {
                     // An OhlcField value not listed here leaves the passed-in values unchanged.
@@ -116,11 +116,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // values and 92 results give 8. A null result gives 0.
             if (result != null)
             {
-                this.olrfi = n - result.Length;
+                this.firstIndicatorPointIndex = n - result.Length;
             }
             else
             {
-                this.olrfi = 0;
+                this.firstIndicatorPointIndex = 0;
             }
             return result;
         }

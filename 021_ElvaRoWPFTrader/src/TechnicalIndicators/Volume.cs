@@ -12,12 +12,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// Volume bars, scaled into the bottom quarter of the Y axis. Bars for rising and falling
 	/// periods sit in two line collections so each set keeps its own colour.
 	/// </summary>
-	public class Volume : Indicator, lhjod
+	public class Volume : Indicator, ILineSettings
 	{
         internal LineCollection olsbi;
         internal LineCollection olsbj;
         internal VerticalBarsStat olrhf;
-        internal lhjoa olrhg;
+        internal ambjx olrhg;
         private BarSeries _barSeries;
         internal int olrfi;
         internal double[] olsbk;
@@ -31,63 +31,63 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
 
-        internal override void olscp(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.olscp(chart);
-            this._xAxis = this.olqux.olquz;
-            this._yAxis = this.olqux.olqwg;
+            base.CompleteWithChart(chart);
+            this._xAxis = this.OwnerChart.xAxisMain;
+            this._yAxis = this.OwnerChart.yAxisMain;
             this.CreateSeries();
         }
 
 
         private void CreateSeries()
         {
-            this.olsbi = new LineCollection(this.olquy, this._xAxis, this._yAxis);
+            this.olsbi = new LineCollection(this.OwnerView, this._xAxis, this._yAxis);
             this.olsbi.Tag = this;
             this.olsbi.Highlight = Highlight.Off;
             // Alpha 150 makes the bars partly see-through so price data behind them stays visible.
-            this.olsbi.LineStyle.Color = Color.FromArgb(150, this.olqux.olqwi.FillUp.Color.R, this.olqux.olqwi.FillUp.Color.G, this.olqux.olqwi.FillUp.Color.B);
+            this.olsbi.LineStyle.Color = Color.FromArgb(150, this.OwnerChart.stockSeries.FillUp.Color.R, this.OwnerChart.stockSeries.FillUp.Color.G, this.OwnerChart.stockSeries.FillUp.Color.B);
             this.olsbi.Title.Text = this.Title;
             this.olsbi.AllowUserInteraction = false;
             // Bars are excluded from auto-fit, so their height never changes the price axis range.
             this.olsbi.IncludeInAutoFit = false;
             this.olsbi.ShowInLegendBox = false;
             this.olsbi.LimitYToStackSegment = true;
-            this.olquy.LineCollections.Add(this.olsbi);
-            this.olsbj = new LineCollection(this.olquy, this._xAxis, this._yAxis);
+            this.OwnerView.LineCollections.Add(this.olsbi);
+            this.olsbj = new LineCollection(this.OwnerView, this._xAxis, this._yAxis);
             this.olsbj.Tag = this;
             this.olsbj.Highlight = Highlight.Off;
-            this.olsbj.LineStyle.Color = Color.FromArgb(150, this.olqux.olqwi.FillDown.Color.R, this.olqux.olqwi.FillDown.Color.G, this.olqux.olqwi.FillDown.Color.B);
+            this.olsbj.LineStyle.Color = Color.FromArgb(150, this.OwnerChart.stockSeries.FillDown.Color.R, this.OwnerChart.stockSeries.FillDown.Color.G, this.OwnerChart.stockSeries.FillDown.Color.B);
             this.olsbj.Title.Text = this.Title;
             this.olsbj.AllowUserInteraction = false;
             this.olsbj.IncludeInAutoFit = false;
             this.olsbj.ShowInLegendBox = false;
             this.olsbj.LimitYToStackSegment = true;
-            this.olquy.LineCollections.Add(this.olsbj);
-            this._barSeries = new BarSeries(this.olquy, this._xAxis, this._yAxis);
+            this.OwnerView.LineCollections.Add(this.olsbj);
+            this._barSeries = new BarSeries(this.OwnerView, this._xAxis, this._yAxis);
             this._barSeries.Fill.Style = RectFillStyle.ColorOnly;
             this._barSeries.Fill.GradientFill = GradientFill.Solid;
-            this._barSeries.Fill.Color = this.olqux.olqwi.FillUp.Color;
+            this._barSeries.Fill.Color = this.OwnerChart.stockSeries.FillUp.Color;
             this._barSeries.AllowUserInteraction = false;
             this._barSeries.Title.Text = "VolumeIndicatorSeries";
-            this.olquy.BarSeries.Add(this._barSeries);
-            this.olrzn = true;
+            this.OwnerView.BarSeries.Add(this._barSeries);
+            this.IsInitialized = true;
         }
 
 
-        internal override int olsnw()
+        internal override int GetVisibleSegmentIndex()
         {
-            return this.olquy.YAxes.FindIndex(new Predicate<ElvaRo.WPF.Charting.Axes.AxisY>(this.IsOwnYAxis));
+            return this.OwnerView.YAxes.FindIndex(new Predicate<ElvaRo.WPF.Charting.Axes.AxisY>(this.IsOwnYAxis));
         }
 
 
-        internal override string olscs(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return this.Title;
         }
 
 
-        internal override int olscr(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return this.olrfi;
         }
@@ -105,15 +105,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Each series is removed from the chart before it is disposed, and base cleanup runs last.
         /// </summary>
-        internal override void olsnk()
+        internal override void OnRemove()
         {
-            this.olquy.LineCollections.Remove(this.olsbi);
+            this.OwnerView.LineCollections.Remove(this.olsbi);
             this.olsbi.Dispose();
-            this.olquy.LineCollections.Remove(this.olsbj);
+            this.OwnerView.LineCollections.Remove(this.olsbj);
             this.olsbj.Dispose();
-            this.olquy.BarSeries.Remove(this._barSeries);
+            this.OwnerView.BarSeries.Remove(this._barSeries);
             this._barSeries.Dispose();
-            base.olsnk();
+            base.OnRemove();
         }
 
 
@@ -153,10 +153,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 this.olrhf.FirstX = xValues[0];
                 this.olrhf.LastX = xValues[count - 1];
                 this.olrhf.Count = count;
-                this.olrhg = new lhjoa();
-                this.olrhg.olqul = xValues;
-                this.olrhg.olqum = scaled;
-                this.olrhg.olqun = new LineCollection[scaled.Length];
+                this.olrhg = new ambjx();
+                this.olrhg.bbiil = xValues;
+                this.olrhg.bbiim = scaled;
+                this.olrhg.bbiin = new LineCollection[scaled.Length];
                 // Bars start at 0, or lower when the axis minimum is below zero, so they reach the
                 // bottom of the visible axis.
                 SegmentLine[] bars = ChartRoutines.MakeLineCollectionVerticalBars(Math.Min(0.0, this._yAxis.Minimum), xValues, scaled);
@@ -169,12 +169,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         upLines.Add(bars[k]);
                         // This records which collection holds the bar at each index, for later
                         // lookup by index.
-                        this.olrhg.olqun[k] = this.olsbi;
+                        this.olrhg.bbiin[k] = this.olsbi;
                     }
                     else
                     {
                         downLines.Add(bars[k]);
-                        this.olrhg.olqun[k] = this.olsbj;
+                        this.olrhg.bbiin[k] = this.olsbj;
                     }
                 }
                 this.olsbi.Lines = upLines.ToArray();
@@ -182,9 +182,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 this.Update(IndicatorUpdateFlags.Appearance);
                 // Other indicators are told about the new data after it is set, so they read the
                 // updated volumes.
-                foreach (Indicator indicator in this.olqux.Indicators)
+                foreach (Indicator indicator in this.OwnerChart.Indicators)
                 {
-                    indicator.olrzu(this);
+                    indicator.SignalDataChange(this);
                 }
             }
         }
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// reduced by 0.5 to leave a gap between bars. For example, 200 px across 21 points gives
         /// 10, then 9.5. Widths below 1 become 1 without the 0.5 reduction.
         /// </summary>
-        float lhjod.olsnn()
+        float ILineSettings.GetWidth()
         {
             float width = 10f;
             if (this.olrhf.Count > 1)
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
 
-        void lhjod.olsnp(float width)
+        void ILineSettings.SetWidth(float width)
         {
             // The width is floored before the 0.5 reduction, so 9.7 becomes 8.5.
             this.olsbi.LineStyle.Width = Math.Floor(width) - 0.5;
@@ -259,20 +259,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
 
-        void lhjod.olsnr(Color color, string title)
+        void ILineSettings.SetColor(Color color, string title)
         {
             this._barSeries.Fill.Color = color;
             this._barSeries.Title.Text = title;
         }
 
 
-        bool lhjod.olsnt()
+        bool ILineSettings.IsVisible()
         {
             return true;
         }
 
 
-        lhjoa lhjod.olsnv()
+        ambjx ILineSettings.GetOwner()
         {
             return this.olrhg;
         }

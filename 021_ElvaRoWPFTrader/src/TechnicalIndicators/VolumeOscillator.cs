@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// Technical indicator which derives from Indicator class.
     /// </summary>
     /// <remarks>VolumeOscillator indicator is displayed together with one technical analysis (TA) tool on a subchart</remarks>
-    public class VolumeOscillator : SegmentIndicator, IVerticalBarsIndicator
+    public class VolumeOscillator : SegmentIndicator, ILineSettings
     {
         #region Properties
 
@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                     // Series objects are touched only on the UI thread, because the property may
                     // be set from another thread.
-                    that.InvokeOnUIThread(() =>
+                    that.Begin_InternalChange(() =>
                     {
                         that.lineCollectionHistogram.Title.Text = (string)e.NewValue;
                         that.Update(IndicatorUpdateFlags.Appearance);
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
                     { return; }
 
-                    that.InvokeOnUIThread(() =>
+                    that.Begin_InternalChange(() =>
                     {
                         // Width changes restyle both lines, and each line keeps its own current
                         // colour.
@@ -211,11 +211,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
                     { return; }
 
-                    that.InvokeOnUIThread(() =>
+                    that.Begin_InternalChange(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(that.pointLineSeriesVO, that.LineWidth, (Color)e.NewValue);
                         // The value label keeps the same colour as the oscillator line.
-                        that.volLineWithValueLabel.SetPenStyleColor((Color)e.NewValue);
+                        that.volLineWithValueLabel.SetValueLabelStyle((Color)e.NewValue);
                         that.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }));
@@ -236,10 +236,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
                     { return; }
 
-                    that.InvokeOnUIThread(() =>
+                    that.Begin_InternalChange(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(that.pointLineSeriesSignal, that.LineWidth, (Color)e.NewValue);
-                        that.signalLineWithValueLabel.SetPenStyleColor((Color)e.NewValue);
+                        that.signalLineWithValueLabel.SetValueLabelStyle((Color)e.NewValue);
                         that.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }));
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
                     { return; }
 
-                    that.InvokeOnUIThread(() =>
+                    that.Begin_InternalChange(() =>
                     {
                         that.lineCollectionHistogram.LineStyle.Color = (Color)e.NewValue;
                         that.Update(IndicatorUpdateFlags.Appearance);
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     VolumeOscillator that = (VolumeOscillator)d;
                     if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
                     { return; }
-                    that.InvokeOnUIThread(() =>
+                    that.Begin_InternalChange(() =>
                     {
                         that.Update(IndicatorUpdateFlags.Data);
                     });
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
                     { return; }
 
-                    that.InvokeOnUIThread(() =>
+                    that.Begin_InternalChange(() =>
                     {
                         that.pointLineSeriesSignal.Title.Text = (string)e.NewValue;
                         that.Update(IndicatorUpdateFlags.Appearance);
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (that.pointLineSeriesSignal == null || that.pointLineSeriesVO == null || that.constantLine == null || that.lineCollectionHistogram == null)
                     { return; }
 
-                    that.InvokeOnUIThread(() =>
+                    that.Begin_InternalChange(() =>
                     {
                         // The clipping setting is applied to every visual of the indicator so they
                         // stay consistent. The bar series and the labels are handled separately.
@@ -342,8 +342,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                             that.lineCollectionHistogram.LimitYToStackSegment = 
                             that.constantLine.LimitYToStackSegment = 
                             (bool)e.NewValue;
-                        that.volLineWithValueLabel.SetLimitYToStackSegment((bool)e.NewValue);
-                        that.signalLineWithValueLabel.SetLimitYToStackSegment((bool)e.NewValue);
+                        that.volLineWithValueLabel.SetHidden((bool)e.NewValue);
+                        that.signalLineWithValueLabel.SetHidden((bool)e.NewValue);
                         that.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }));
@@ -380,9 +380,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         #region Internal implementation
-        internal VerticalBarsLineLabel volLineWithValueLabel, signalLineWithValueLabel;
+        internal ValueLabelLine volLineWithValueLabel, signalLineWithValueLabel;
         internal VerticalBarsStat verticalData;
-        internal VerticalBarsDataSegmented verticalDataHistogram;
+        internal ambjx verticalDataHistogram;
         internal int currentValueCount = 0;
         internal int currentSignalCount = 0;
         internal int currentHistogramCount = 0;
@@ -391,47 +391,47 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Assigns indicator to given TradingChart and creates required data collection.
         /// </summary>
         /// <param name="chart">TradingChart for indicator to be assigned to</param>
-        internal override void AssignToTradingChart(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.AssignToTradingChart(chart);
+            base.CompleteWithChart(chart);
 
             // The sub-chart shares the price canvas X axis so indicator bars line up with price
             // bars. This must be set before CreateIndicator, which uses axisXSub.
-            axisXSub = priceCanvas.MainAxisX;
+            axisXSub = OwnerChart.MainAxisX;
             CreateIndicator();
         }
 
         void CreateIndicator()
         {
-            pointLineSeriesVO = new PointLineSeries(chartSub, axisXSub, axisYSub);
+            pointLineSeriesVO = new PointLineSeries(OwnerView, axisXSub, yAxisSeg);
             pointLineSeriesVO.Tag = this;
             pointLineSeriesVO.Title.Text = Title;
             pointLineSeriesVO.AllowUserInteraction = false;
-            chartSub.PointLineSeries.Add(pointLineSeriesVO);
+            OwnerView.PointLineSeries.Add(pointLineSeriesVO);
 
-            pointLineSeriesSignal = new PointLineSeries(chartSub, axisXSub, axisYSub);
+            pointLineSeriesSignal = new PointLineSeries(OwnerView, axisXSub, yAxisSeg);
             pointLineSeriesSignal.Tag = this;
             pointLineSeriesSignal.Title.Text = SignalTitle;
             pointLineSeriesSignal.AllowUserInteraction = false;
-            chartSub.PointLineSeries.Add(pointLineSeriesSignal);
+            OwnerView.PointLineSeries.Add(pointLineSeriesSignal);
 
             // The histogram is drawn as a line collection behind the lines.
-            lineCollectionHistogram = new LineCollection(chartSub, axisXSub, axisYSub);
+            lineCollectionHistogram = new LineCollection(OwnerView, axisXSub, yAxisSeg);
             lineCollectionHistogram.Tag = this;
             lineCollectionHistogram.Title.Text = Title;
             lineCollectionHistogram.AllowUserInteraction = false;
             lineCollectionHistogram.Behind = true;
             lineCollectionHistogram.LineStyle.Color = HistogramColor;
-            chartSub.LineCollections.Add(lineCollectionHistogram);
+            OwnerView.LineCollections.Add(lineCollectionHistogram);
 
-            seriesHistogram = new BarSeries(chartSub, axisXSub, axisYSub);
+            seriesHistogram = new BarSeries(OwnerView, axisXSub, yAxisSeg);
             seriesHistogram.Fill.Style = RectFillStyle.ColorOnly;
             seriesHistogram.Fill.GradientFill = GradientFill.Solid;
             seriesHistogram.Fill.Color = HistogramColor;
             seriesHistogram.AllowUserInteraction = false;
-            chartSub.BarSeries.Add(seriesHistogram);
+            OwnerView.BarSeries.Add(seriesHistogram);
 
-            constantLine = new ConstantLine(chartSub, axisXSub, axisYSub);
+            constantLine = new ConstantLine(OwnerView, axisXSub, yAxisSeg);
             constantLine.LineStyle.Width = 2;
             constantLine.LineStyle.Color = Definitions.AppearanceSettings.MacdBaseLineColor;
             constantLine.AllowUserInteraction = false;
@@ -439,13 +439,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             constantLine.Value = 0.0;
             constantLine.ShowInLegendBox = false;
             constantLine.Title.Text = Strings.UserInterface.LongLabel_ZeroLeve2;
-            chartSub.ConstantLines.Add(constantLine);
+            OwnerView.ConstantLines.Add(constantLine);
 
-            axisYSub.Title.Text = Title;
-            axisYSub.AutoFormatLabels = false;
+            yAxisSeg.Title.Text = Title;
+            yAxisSeg.AutoFormatLabels = false;
             // This handler must be removed in UnassignFromTradingChart, or the axis would keep the
             // indicator alive.
-            axisYSub.RangeChanged += new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
+            yAxisSeg.RangeChanged += new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
 
             ChartRoutines.UpdateLineAndPointStyle(pointLineSeriesVO, LineWidth, VOLineColor);
             ChartRoutines.UpdateLineAndPointStyle(pointLineSeriesSignal, LineWidth, SignalLineColor);
@@ -456,14 +456,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 constantLine.LimitYToStackSegment =
                 LimitYToStackSegment;
 
-            volLineWithValueLabel = new VerticalBarsLineLabel(this.priceCanvas, this.axisXSub, this.axisYSub);
-            volLineWithValueLabel.SetPenStyleColor(VOLineColor);
-            volLineWithValueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
+            volLineWithValueLabel = new ValueLabelLine(this.priceCanvas, this.axisXSub, this.yAxisSeg);
+            volLineWithValueLabel.SetValueLabelStyle(VOLineColor);
+            volLineWithValueLabel.SetHidden(LimitYToStackSegment);
             this.priceCanvas.LineLabels.Add(volLineWithValueLabel);
 
-            signalLineWithValueLabel = new VerticalBarsLineLabel(this.priceCanvas, this.axisXSub, this.axisYSub);
-            signalLineWithValueLabel.SetPenStyleColor(SignalLineColor);
-            signalLineWithValueLabel.SetLimitYToStackSegment(LimitYToStackSegment);
+            signalLineWithValueLabel = new ValueLabelLine(this.priceCanvas, this.axisXSub, this.yAxisSeg);
+            signalLineWithValueLabel.SetValueLabelStyle(SignalLineColor);
+            signalLineWithValueLabel.SetHidden(LimitYToStackSegment);
             this.priceCanvas.LineLabels.Add(signalLineWithValueLabel);
 
             // IsValid is set only after every series and label exists.
@@ -473,35 +473,35 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Unassigns indicator from TradingChart.
         /// </summary>
-        internal override void UnassignFromTradingChart()
+        internal override void OnRemove()
         {
             // Unsubscribing first stops range events from reaching a half-disposed indicator.
-            axisYSub.RangeChanged -= new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
+            yAxisSeg.RangeChanged -= new AxisBase.RangeChangedEventHandler(AxisY_RangeChanged);
 
-            chartSub.PointLineSeries.Remove(pointLineSeriesVO);
+            OwnerView.PointLineSeries.Remove(pointLineSeriesVO);
             pointLineSeriesVO.Dispose();
 
-            chartSub.PointLineSeries.Remove(pointLineSeriesSignal);
+            OwnerView.PointLineSeries.Remove(pointLineSeriesSignal);
             pointLineSeriesSignal.Dispose();
 
-            chartSub.LineCollections.Remove(lineCollectionHistogram);
+            OwnerView.LineCollections.Remove(lineCollectionHistogram);
             lineCollectionHistogram.Dispose();
 
-            chartSub.BarSeries.Remove(seriesHistogram);
+            OwnerView.BarSeries.Remove(seriesHistogram);
             seriesHistogram.Dispose();
 
-            chartSub.ConstantLines.Remove(constantLine);
+            OwnerView.ConstantLines.Remove(constantLine);
             constantLine.Dispose();
 
-            volLineWithValueLabel.UnassignFromAxes();
-            signalLineWithValueLabel.UnassignFromAxes();
+            volLineWithValueLabel.Close();
+            signalLineWithValueLabel.Close();
             // The base class is unassigned last, after this indicator's own series are removed.
-            base.UnassignFromTradingChart();
+            base.OnRemove();
         }
 
         void AxisY_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string currentFormat = ChartRoutines.OptimalMarksFormatter(e.Axis);
+            string currentFormat = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
             if (e.Axis.GetLabelsFormat() != currentFormat)
             {
                 // When the label format changes, this render pass is cancelled so the axis redraws
@@ -527,25 +527,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // This is reset on every run, so a leftover shift from an earlier parent never stays
             // in effect once the parent is gone.
-            prependedForPriceCanvasValues = 0;
-            if (indicatorParent != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                double[][] indVal = indicatorParent.GetIndicatorValues();
+                double[][] indVal = _source.GetIndicatorValues();
                 // An out-of-range output index falls back to the parent's first output and is
                 // stored, so later runs use it too.
-                if (desiredOutputIndex < 0 || desiredOutputIndex + 1 > indVal.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > indVal.Length)
                 {
-                    desiredOutputIndex = 0;
+                    _seriesIndex = 0;
                 }
                 // A parent indicator takes precedence over inputSource. The OHLC field is only
                 // used when there is no parent.
-                usedValues = indVal[desiredOutputIndex];
-                prependedForPriceCanvasValues = indicatorParent.prependedForPriceCanvasValues;
+                usedValues = indVal[_seriesIndex];
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (inputSource.HasValue)
+            else if (_ohlcField.HasValue)
             {
-                OhlcData[] data = priceCanvas.GetCurrentData();
-                switch (inputSource)
+                OhlcData[] data = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         usedValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // could not produce, plus the parent indicator's own prepended count, so each
                     // output lands under the bar it belongs to. Only the first volValues.Length
                     // entries of values are read, so values must hold at least that many.
-                    xValues[i] = values[i] + currentValueCount + prependedForPriceCanvasValues;
+                    xValues[i] = values[i] + currentValueCount + indicatorOffset;
                 }
                 pointLineSeriesVO.AddPoints(xValues, volValues, false);
 
@@ -645,10 +645,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 List<PointDouble2D> lst = new List<PointDouble2D>();
                 // A new data object is built on each update, so GetVertBarsDataHistrogram returns
                 // the latest snapshot and never a half-filled one.
-                this.verticalDataHistogram = new VerticalBarsDataSegmented();
-                this.verticalDataHistogram.xValues = xValuesHistogram;
-                this.verticalDataHistogram.values = histogramValues;
-                this.verticalDataHistogram.lineCollections = new LineCollection[tmpHistogramCount];
+                this.verticalDataHistogram = new ambjx();
+                this.verticalDataHistogram.bbiil = xValuesHistogram;
+                this.verticalDataHistogram.bbiim = histogramValues;
+                this.verticalDataHistogram.bbiin = new LineCollection[tmpHistogramCount];
                 
                 for (int i = 0; i < tmpHistogramCount; i++)
                 {
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     lst.Add(p);
                     // Every bar points to the same single line collection, so colouring is done
                     // per collection rather than per bar.
-                    this.verticalDataHistogram.lineCollections[i] = lineCollectionHistogram;
+                    this.verticalDataHistogram.bbiin[i] = lineCollectionHistogram;
                 }
 
 
@@ -678,20 +678,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
             Update(IndicatorUpdateFlags.Appearance);
             //let parent know, to support cascading updates
-            foreach (Indicator child in priceCanvas.Indicators)
+            foreach (Indicator child in OwnerChart.Indicators)
             {
-                child.ParentUpdated(this);
+                child.SignalDataChange(this);
             }
             bool rescaled;
             // The Y axis is refitted last, once all series hold their new points.
-            axisYSub.Fit(0, out rescaled, false, false);
+            yAxisSeg.Fit(0, out rescaled, false, false);
         }
 
 
-        internal override void SetValueLabelType(ValueLabelType current)
+        internal override void SetValueLabelStyle(ValueLabelType current)
         {
-            this.volLineWithValueLabel.SetLabelType(current);
-            this.signalLineWithValueLabel.SetLabelType(current);
+            this.volLineWithValueLabel.ConfigValueLabelType(current);
+            this.signalLineWithValueLabel.ConfigValueLabelType(current);
         }
 
         #endregion
@@ -702,14 +702,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region Implementing VBS interface
 
-        void IVerticalBarsIndicator.AdjustLineWidth(float lineWidth)
+        void ILineSettings.SetWidth(float lineWidth)
         {
             // Widths are rounded up so fractional bar widths never draw thinner than computed.
             float w = (float)Math.Ceiling(lineWidth);
             lineCollectionHistogram.LineStyle.Width = w;
         }
 
-        float IVerticalBarsIndicator.GetCalculatedLineWidth()
+        float ILineSettings.GetWidth()
         {
             // This gives the pixel distance per bar across the visible histogram, clamped to
             // 1..10. A Count of 1 divides by zero, and in float arithmetic that gives infinity or
@@ -720,17 +720,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return tmp;
         }
 
-        void IVerticalBarsIndicator.AdjustColor(Color newColor, string newLegend)
+        void ILineSettings.SetColor(Color newColor, string newLegend)
         {
             this.seriesHistogram.Fill.Color = newColor;
             this.seriesHistogram.Title.Text = newLegend;
         }
 
-        bool IVerticalBarsIndicator.IsDarkTheme()
+        bool ILineSettings.IsVisible()
         {
             return true;
         }
-        VerticalBarsDataSegmented IVerticalBarsIndicator.GetVertBarsDataHistrogram() 
+        ambjx ILineSettings.GetOwner() 
         {
             return this.verticalDataHistogram;
         }
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return new double[][] { pointLineSeriesVO.GetYValues(), pointLineSeriesSignal.GetYValues(), hv };
         }
 
-        internal override int GetSubSeriesPrependPointCount(SeriesBaseXY ssbxy = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY ssbxy = null)
         {
             // Each series reports its own leading gap so hit-testing and labels can map points
             // back to bars.
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return 0;
         }
 
-        internal override string GetTitleForSeriesBaseXY(SeriesBaseXY ssbxy)
+        internal override string GetSeriesTitle(SeriesBaseXY ssbxy)
         {
             if (ssbxy == lineCollectionHistogram)
             {

@@ -12,11 +12,11 @@ using ElvaRo.WPF.Trader.Routines;
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
-    public class VolumeRateOfChange : SegmentIndicator, IValueLabelHook
+    public class VolumeRateOfChange : SegmentIndicator
     {
         internal PointLineSeries _lineSeries;
         internal AxisX _xAxis;
-        internal ValueLabel _valueLabel;
+        internal ValueLabelLine _valueLabel;
         internal int offset;
         private const string DefaultTitle = "VROC";
 
@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void initLineSeries()
         {
-            _lineSeries = new PointLineSeries(_segment, _xAxis, _yAxis)
+            _lineSeries = new PointLineSeries(OwnerView, _xAxis, yAxisSeg)
             {
                 LineStyle =
                 {
@@ -38,43 +38,43 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 Title = {Text = Title},
                 Tag = this
             };
-            _segment.PointLineSeries.Add(_lineSeries);
+            OwnerView.PointLineSeries.Add(_lineSeries);
             _lineSeries.LimitYToStackSegment = LimitYToStackSegment;
 
             ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
-            _yAxis.SetRange(0, 100);
-            _yAxis.Title.Text = Title;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = Title;
 
-            _valueLabel = new ValueLabel(_chart, _xAxis, _yAxis);
-            _valueLabel.setColor(LineColor);
-            _valueLabel.setLimitoStackSegment(LimitYToStackSegment);
-            _chart.ValueLabels.Add(_valueLabel);
+            _valueLabel = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            _valueLabel.SetValueLabelStyle(LineColor);
+            _valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_valueLabel);
 
             _innerInitComplete = true;
         }
 
-        internal override void OnChartSet(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.OnChartSet(chart);
-            _xAxis = _chart.XAxis;
+            base.CompleteWithChart(chart);
+            _xAxis = OwnerChart.xAxisMain;
             initLineSeries();
         }
 
         internal override void OnRemove()
         {
-            _segment.PointLineSeries.Remove(_lineSeries);
+            OwnerView.PointLineSeries.Remove(_lineSeries);
             _lineSeries.Dispose();
 
-            _valueLabel.Dispose();
+            _valueLabel.Close();
             base.OnRemove();
         }
 
-        internal override string OnIndicatorAsked(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int GetStartOffset(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return offset;
         }
@@ -103,30 +103,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Reset on every run so a previous input indicator's shift does not carry over when
             // the input is switched to raw data.
-            this._indatOffset = 0;
+            this.indicatorOffset = 0;
 
-            if (this._inputIndicator != null)
+            if (this._source != null)
             {
-                double[][] values2d = this._inputIndicator.GetIndicatorValues();
+                double[][] values2d = this._source.GetIndicatorValues();
 
                 // An index outside the input indicator's value sets falls back to the first set
                 // instead of throwing. The fallback is written back into the field.
-                if (_inputIndicatorIndex < 0 || _inputIndicatorIndex + 1 > values2d.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > values2d.Length)
                 {
-                    _inputIndicatorIndex = 0;
+                    _seriesIndex = 0;
                 }
 
-                values = values2d[_inputIndicatorIndex];
+                values = values2d[_seriesIndex];
 
                 // Inherits the input indicator's own leading shift so this line stays aligned on
                 // the X axis when indicators are chained.
-                _indatOffset = _inputIndicator._indatOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (_inputData.HasValue)
+            else if (_ohlcField.HasValue)
             {
-                OhlcData[] ohlcData = this._chart.GetCurrentData();
+                OhlcData[] ohlcData = this.OwnerChart.GetCurrentData();
 
-                switch (_inputData)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         values = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -177,30 +177,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Shifts each point right by the periods the calculation consumed plus any
                     // shift inherited from an input indicator.
-                    xX[i] = xValues[i] + offset + _indatOffset;
+                    xX[i] = xValues[i] + offset + indicatorOffset;
                 }
                 _lineSeries.AddPoints(xX, result, false);
                 // The axis label shows the newest value only. An empty result array would throw
                 // here.
-                _valueLabel.setValue(result[result.Length - 1]);
+                _valueLabel.SetValue(result[result.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is passed when there is no result, in place of a real value.
-                _valueLabel.setValue(Double.MaxValue);
+                _valueLabel.SetValue(Double.MaxValue);
             }
             // Every indicator on the chart is notified, since other indicators may use this one as
             // their input.
-            foreach (Indicator indicator in _chart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.onStackChange(this);
+                indicator.SignalDataChange(this);
             }
             PRIVATE_onStackChanged();
         }
 
-        internal override void OnValueLabelTypeChanged(ValueLabelType val)
+        internal override void SetValueLabelStyle(ValueLabelType val)
         {
-            _valueLabel.setVLabelType(val);
+            _valueLabel.ConfigValueLabelType(val);
         }
 
         /// <summary>
@@ -264,10 +264,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator._lineSeries == null) return;
             // The style change and the label colour are applied together inside exec, followed by
             // an appearance-only update.
-            indicator.exec(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(indicator._lineSeries, indicator.LineWidth, (Color)e.NewValue);
-                indicator._valueLabel.setColor((Color)e.NewValue);
+                indicator._valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var indicator = (VolumeRateOfChange)d;
             if (indicator._lineSeries == null) return;
-            indicator.exec(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 ElvaRo.WPF.Trader.Routines.ChartRoutines.UpdateLineAndPointStyle(indicator._lineSeries, (double)e.NewValue, indicator.LineColor);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -287,10 +287,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var indicator = (VolumeRateOfChange)d;
             if (indicator._lineSeries == null) return;
-            indicator.exec(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator._lineSeries.LimitYToStackSegment = (bool)e.NewValue;
-                indicator._valueLabel.setLimitoStackSegment((bool)e.NewValue);
+                indicator._valueLabel.SetHidden((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }

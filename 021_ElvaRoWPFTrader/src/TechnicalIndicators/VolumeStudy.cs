@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     ///     Displays the traded volume for each data point as vertical bars.
     /// </summary>
-    public class VolumeStudy : SegmentIndicator, IBarIndicatorExtraIn
+    public class VolumeStudy : SegmentIndicator, ILineSettings
     {
         /// <summary>
         /// Volume bars are drawn as vertical line segments in two collections so each bar can take
@@ -34,10 +34,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal LineCollection _barSeries2;
 
-        internal ValueLabel _valueLabel;
+        internal ValueLabelLine _valueLabel;
         internal double[] results;
         internal VerticalBarsStat _stat;
-        internal MyExtraData _data;
+        internal ambjx _data;
         private BarSeries extraSeries;
         private const string DefaultTitle = "Volume";
         private static Color AppColor = Definitions.DeepYellow;
@@ -51,12 +51,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void initCollections()
         {
-            if(_segment == null)
+            if(OwnerView == null)
             {
                 return;
             }
             // UP collection
-            _barSeries = new LineCollection(_segment, _xAxis, _yAxis)
+            _barSeries = new LineCollection(OwnerView, _xAxis, yAxisSeg)
             {
                 Tag = this,
                 Highlight = Highlight.None,
@@ -66,10 +66,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 LimitYToStackSegment = LimitYToStackSegment
             };
 
-            _segment.LineCollections.Add(_barSeries);
+            OwnerView.LineCollections.Add(_barSeries);
 
             // DOWN collection
-            _barSeries2 = new LineCollection(_segment, _xAxis, _yAxis)
+            _barSeries2 = new LineCollection(OwnerView, _xAxis, yAxisSeg)
             {
                 Tag = this,
                 Highlight = Highlight.None,
@@ -79,49 +79,49 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 LimitYToStackSegment = LimitYToStackSegment
             };
 
-            _segment.LineCollections.Add(_barSeries2);
+            OwnerView.LineCollections.Add(_barSeries2);
 
-            _yAxis.Title.Text = Title;
-            _yAxis.AutoFormatLabels = false;
-            _yAxis.RangeChanged += OnRangeChanged;
+            yAxisSeg.Title.Text = Title;
+            yAxisSeg.AutoFormatLabels = false;
+            yAxisSeg.RangeChanged += OnRangeChanged;
 
-            extraSeries = new BarSeries(_segment, _xAxis, _yAxis);
+            extraSeries = new BarSeries(OwnerView, _xAxis, yAxisSeg);
             extraSeries.Fill.Style = RectFillStyle.ColorOnly;
             extraSeries.Fill.GradientFill = GradientFill.Linear;
             extraSeries.AllowUserInteraction = false;
-            _segment.BarSeries.Add(extraSeries);
+            OwnerView.BarSeries.Add(extraSeries);
 
-            _valueLabel = new ValueLabel(_chart, _xAxis, _yAxis);
-            _valueLabel.setColor(Color);
-            _valueLabel.setLimitoStackSegment(LimitYToStackSegment);
-            _chart.ValueLabels.Add(_valueLabel);
+            _valueLabel = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            _valueLabel.SetValueLabelStyle(Color);
+            _valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_valueLabel);
             _innerInitComplete = true;
         }
 
         internal override void OnRemove()
         {
-            _yAxis.RangeChanged -= OnRangeChanged;
-            _segment.LineCollections.Remove(_barSeries);
+            yAxisSeg.RangeChanged -= OnRangeChanged;
+            OwnerView.LineCollections.Remove(_barSeries);
             _barSeries.Dispose();
 
-            _segment.LineCollections.Remove(_barSeries2);
+            OwnerView.LineCollections.Remove(_barSeries2);
             _barSeries2.Dispose();
 
-            _segment.BarSeries.Remove(extraSeries);
+            OwnerView.BarSeries.Remove(extraSeries);
             extraSeries.Dispose();
 
-            _valueLabel.Dispose();
+            _valueLabel.Close();
             base.OnRemove();
         }
 
-        internal override void OnChartSet(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.OnChartSet(chart);
-            _xAxis = _chart.XAxis;
+            base.CompleteWithChart(chart);
+            _xAxis = OwnerChart.xAxisMain;
             initCollections();
         }
 
-        internal override string OnIndicatorAsked(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void OnRangeChanged(object sender, RangeChangedEventArgs e)
         {
-            var newLabels = ElvaRo.WPF.Trader.Routines.ChartRoutines.GetVolumeLabels(e.Axis);
+            var newLabels = ElvaRo.WPF.Trader.Routines.ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
             if (e.Axis.GetLabelsFormat() != newLabels) {
                 // Rendering is cancelled when the label format changes, so the axis is not drawn
                 // with stale labels. Assigning the format then raises a new range change, which
@@ -168,12 +168,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _stat.LastX = xValues[newLength-1];
             _stat.Count = newLength;
 
-            _data = new MyExtraData();
-            _data.Xvalues = xValues;
-            _data.BarResults = result;
+            _data = new ambjx();
+            _data.bbiil = xValues;
+            _data.bbiim = result;
             // LcArray maps each bar index to the collection that draws it, so callers of
             // GetExtraData can find a bar's colour group.
-            _data.LcArray = new LineCollection[result.Length];
+            _data.bbiin = new LineCollection[result.Length];
 
             var lines = ElvaRo.WPF.Trader.Routines.ChartRoutines.MakeLineCollectionVerticalBars(0d, xValues, result);
 
@@ -188,19 +188,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (bools[i] == false)
                     {
                         downLines.Add(lines[i]);
-                        _data.LcArray[i] = _barSeries2;
+                        _data.bbiin[i] = _barSeries2;
                         if (i == xValues.Length - 1)
                         {
-                            _valueLabel.setColor(Definitions.AppearanceSettings.CandleDownColor);
+                            _valueLabel.SetValueLabelStyle(Definitions.AppearanceSettings.CandleDownColor);
                         }
                     }
                     else
                     {
                         upLines.Add(lines[i]);
-                        _data.LcArray[i] = _barSeries;
+                        _data.bbiin[i] = _barSeries;
                         if (i == xValues.Length - 1)
                         {
-                            _valueLabel.setColor(Definitions.AppearanceSettings.CandleUpColor);
+                            _valueLabel.SetValueLabelStyle(Definitions.AppearanceSettings.CandleUpColor);
                         }
                     }
                 }
@@ -212,37 +212,37 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _barSeries.Lines = lines;
                 for (int i = 0; i < result.Length; i++)
                 {
-                    _data.LcArray[i] = _barSeries;
+                    _data.bbiin[i] = _barSeries;
                 }
-                _valueLabel.setColor(Color);
+                _valueLabel.SetValueLabelStyle(Color);
             }
 
             // Here the value label always shows the latest volume, and an empty result would
             // throw.
-            _valueLabel.setValue(result[result.Length - 1]);
+            _valueLabel.SetValue(result[result.Length - 1]);
             Update(IndicatorUpdateFlags.Appearance);
 
-            foreach (Indicator indicator in _chart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
-                indicator.onStackChange(this);
+                indicator.SignalDataChange(this);
             }
 
             bool mutedYAxis = false;
             // The Y axis is refitted starting at zero, so bars always grow from a visible
             // baseline.
-            _yAxis.Fit(0, out mutedYAxis, false, false);
+            yAxisSeg.Fit(0, out mutedYAxis, false, false);
         }
 
-        internal override void OnValueLabelTypeChanged(ValueLabelType val)
+        internal override void SetValueLabelStyle(ValueLabelType val)
         {
-            _valueLabel.setVLabelType(val);
+            _valueLabel.ConfigValueLabelType(val);
         }
 
         /// <summary>
         /// Bar width is the pixel distance between neighbouring X values, capped to the range 1 to
         /// 10. Example: bars 40 px apart give 10. Bars 7.3 px apart floor to 7, then become 6.5.
         /// </summary>
-        float IBarIndicatorExtraIn.GetBarWidth()
+        float ILineSettings.GetWidth()
         {
             float xBW = 10f;
             if (this._stat.Count > 1)
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return xBW;
         }
 
-        void IBarIndicatorExtraIn.InformSegBarWidthRes(float calcBarWidth)
+        void ILineSettings.SetWidth(float calcBarWidth)
         {
             if (_barSeries == null)
             {
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _barSeries2.LineStyle.Width = Math.Floor(calcBarWidth) - 0.5f;
         }
 
-        void IBarIndicatorExtraIn.InformSegAppearance(Color appColor, string appTitle)
+        void ILineSettings.SetColor(Color appColor, string appTitle)
         {
             if(extraSeries == null)
             {
@@ -289,13 +289,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             extraSeries.Title.Text = appTitle;
         }
 
-        bool IBarIndicatorExtraIn.UseTwoColors()
+        bool ILineSettings.IsVisible()
         {
             // Always returns true, whatever the TwoColors property holds.
             return true;
         }
 
-        MyExtraData IBarIndicatorExtraIn.GetExtraData()
+        ambjx ILineSettings.GetOwner()
         {
             return _data;
         }
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var indicator = (VolumeStudy)d;
             if (indicator._barSeries == null || indicator._barSeries2 == null) return;
-            indicator.exec(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // Only the up collection's colour follows the mode. The down collection keeps the
                 // candle-down colour at all times.
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var indicator = (VolumeStudy)d;
             if (indicator._barSeries == null) return;
-            indicator.exec(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 // The colour is applied to the up collection even in two-colour mode. The value
                 // label is recoloured only in single-colour mode, where CalculateComplete does not
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator._barSeries.LineStyle.Color = (Color)e.NewValue;
                 if (indicator.TwoColors == false)
                 {
-                    indicator._valueLabel.setColor((Color)e.NewValue);
+                    indicator._valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 }
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -376,10 +376,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             var indicator = (VolumeStudy)d;
             if (indicator._barSeries == null || indicator._barSeries2 == null) return;
-            indicator.exec(() =>
+            indicator.Begin_InternalChange(() =>
             {
                 indicator._barSeries.LimitYToStackSegment = indicator._barSeries2.LimitYToStackSegment = (bool)e.NewValue;
-                indicator._valueLabel.setLimitoStackSegment((bool)e.NewValue);
+                indicator._valueLabel.SetHidden((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }

@@ -13,19 +13,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             Color = Definitions.AppearanceSettings.OverlayPale;
         }
 
-        internal override void OnChartSet(TradingChart chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.OnChartSet(chart);
+            base.CompleteWithChart(chart);
             initAxisLabel();
         }
 
         private void initAxisLabel()
         {
-            _valueLabel = new ValueLabel(_chart, _xAxis, _yAxis);
-            _valueLabel.setColor(Color);
-            _valueLabel.setLimitoStackSegment(LimitYToStackSegment);
-            _chart.ValueLabels.Add(_valueLabel);
-            _innerInitComplete = true;
+            valueLine = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            valueLine.SetValueLabelStyle(Color);
+            valueLine.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLine);
+            IsInitialized = true;
         }
 
         /// <summary>
@@ -39,37 +39,37 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Resets the line and label to the price axis. An input indicator drawn in its own
             // segment then moves both onto that segment's axis.
             this._lineSeries.AssignYAxisIndex = 0;
-            this._valueLabel.setYAxisInd(0);
+            this.valueLine.SetSelectedYAxis(0);
 
-            this._indatOffset = 0;
+            this.indicatorOffset = 0;
 
-            if (this._inputIndicator != null)
+            if (this._source != null)
             {
-                double[][] values = this._inputIndicator.GetIndicatorValues();
+                double[][] values = this._source.GetIndicatorValues();
 
                 // An out-of-range index falls back to the first value set, and the fallback is
                 // stored.
-                if (_inputIndicatorIndex < 0 || _inputIndicatorIndex + 1 > values.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > values.Length)
                 {
-                    _inputIndicatorIndex = 0;
+                    _seriesIndex = 0;
                 }
 
-                xValues = values[_inputIndicatorIndex];
+                xValues = values[_seriesIndex];
 
-                if(this._inputIndicator is SegmentIndicator)
+                if(this._source is SegmentIndicator)
                 {
-                    this._lineSeries.AssignYAxisIndex = _inputIndicator.GetYAxisIndex();
-                    this._valueLabel.setYAxisInd(_inputIndicator.GetYAxisIndex());
+                    this._lineSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    this.valueLine.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
                 }
 
-                _indatOffset = _inputIndicator._indatOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (_inputData.HasValue)
+            else if (_ohlcField.HasValue)
             {
                 // convert types to double[]
-                OhlcData[] ohlcData = this._chart.GetCurrentData();
+                OhlcData[] ohlcData = this.OwnerChart.GetCurrentData();
 
-                switch (_inputData)
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         xValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -97,11 +97,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {                
                 // Example: with 100 points and period 20, a result of 81 values gives an offset of
                 // 19.
-                offset = totalCount - result.Length;
+                firstIndicatorPointIndex = totalCount - result.Length;
             }
             else
             {
-                offset = 0;
+                firstIndicatorPointIndex = 0;
             }
             return result;
         }

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal PointLineSeries seriesOfLines;
         internal AxisX XAxis;
-        internal ValueLabel valueLabel;
+        internal ValueLabelLine valueLabel;
         internal int paddingIndex;
         private const string ShortTitle = "WAD";
 
@@ -38,9 +38,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 // The style change is queued, not applied at once, so it runs together with the
                 // pending data update.
-                indicator.RegisterDataUpdatePending(() => {
+                indicator.Begin_InternalChange(() => {
                     ChartRoutines.UpdateLineAndPointStyle(indicator.seriesOfLines, indicator.LineWidth, (Color)e.NewValue);
-                    indicator.valueLabel.SetColor((Color)e.NewValue);
+                    indicator.valueLabel.SetValueLabelStyle((Color)e.NewValue);
 
                     indicator.Update(IndicatorUpdateFlags.Appearance);
                 });
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var indicator = (WilliamsAccumulationDistribution)d;
                 if (indicator.seriesOfLines == null) return;
 
-                indicator.RegisterDataUpdatePending(() => {
+                indicator.Begin_InternalChange(() => {
                     ChartRoutines.UpdateLineAndPointStyle(indicator.seriesOfLines, (double)e.NewValue, indicator.LineColor);
 
                     indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var indicator = (WilliamsAccumulationDistribution)d;
                 if (indicator.seriesOfLines == null) return;
 
-                indicator.RegisterDataUpdatePending(() => {
+                indicator.Begin_InternalChange(() => {
                     // Volume changes the computed values, so this needs a Data update, not just an
                     // Appearance one.
                     indicator.Update(IndicatorUpdateFlags.Data);
@@ -87,11 +87,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var indicator = (WilliamsAccumulationDistribution)d;
                 if (indicator.seriesOfLines == null) return;
 
-                indicator.RegisterDataUpdatePending(() => {
+                indicator.Begin_InternalChange(() => {
                     // Both the series and the value label must get the same clipping so that they
                     // stay consistent.
                     indicator.seriesOfLines.LimitYToStackSegment = (bool)e.NewValue;
-                    indicator.valueLabel.ApplyStackSegmentClipping((bool)e.NewValue);
+                    indicator.valueLabel.SetHidden((bool)e.NewValue);
 
                     indicator.Update(IndicatorUpdateFlags.Appearance);
                 });
@@ -165,25 +165,25 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void InitSeries()
         {
-            seriesOfLines = new PointLineSeries(segment, XAxis, YAxis);
+            seriesOfLines = new PointLineSeries(OwnerView, XAxis, yAxisSeg);
             seriesOfLines.LineStyle.Width = this.LineWidth;
             seriesOfLines.Title.Text = this.Title;
             seriesOfLines.Tag = this;
-            segment.PointLineSeries.Add(seriesOfLines);
+            OwnerView.PointLineSeries.Add(seriesOfLines);
             seriesOfLines.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(seriesOfLines, LineWidth, LineColor);
             
             // This is a starting range used until data arrives.
-            YAxis.SetRange(0, 100);
-            YAxis.Title.Text = this.Title;
-            YAxis.AutoFormatLabels = false;
+            yAxisSeg.SetRange(0, 100);
+            yAxisSeg.Title.Text = this.Title;
+            yAxisSeg.AutoFormatLabels = false;
             // This subscription is removed in OnClear; each InitSeries adds a new one.
-            YAxis.RangeChanged += YAxis_RangeChanged;
+            yAxisSeg.RangeChanged += YAxis_RangeChanged;
 
-            valueLabel = new ValueLabel(chart, XAxis, YAxis);
-            valueLabel.SetColor(LineColor);
-            valueLabel.ApplyStackSegmentClipping(LimitYToStackSegment);
-            chart.ValueLabels.Add(valueLabel);
+            valueLabel = new ValueLabelLine(OwnerChart, XAxis, yAxisSeg);
+            valueLabel.SetValueLabelStyle(LineColor);
+            valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(valueLabel);
             // The flag marks that the label exists and can receive values and type changes.
             valueLabelInitialized = true;
         }
@@ -192,30 +192,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region Protected methods
 
-        internal override void OnSetChart(TradingChart trace)
+        internal override void CompleteWithChart(TradingChart trace)
         {
             // The base call must come first: InitSeries uses the chart, segment and YAxis that it
             // sets up.
-            base.OnSetChart(trace);
+            base.CompleteWithChart(trace);
             
-            XAxis = chart.xAxis;
+            XAxis = OwnerChart.xAxisMain;
 
             InitSeries();
         }
 
-        internal override void OnClear()
+        internal override void OnRemove()
         {
             // Unsubscribe and detach the series from the segment before disposing it, so that
             // neither the axis nor the segment refers to a disposed object.
-            YAxis.RangeChanged -= YAxis_RangeChanged;
-            segment.PointLineSeries.Remove(seriesOfLines);
+            yAxisSeg.RangeChanged -= YAxis_RangeChanged;
+            OwnerView.PointLineSeries.Remove(seriesOfLines);
             seriesOfLines.Dispose();
-            valueLabel.Dispose();
+            valueLabel.Close();
             
-            base.OnClear();
+            base.OnRemove();
         }
 
-        internal override string GetSeriesLegendText(SeriesBaseXY trace)
+        internal override string GetSeriesTitle(SeriesBaseXY trace)
         {
             return this.Title;
         }
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// This is the value computed by the last CalculateValues call, and is 0 before any
         /// calculation.
         /// </summary>
-        internal override int GetIndicatorPaddingIndex(SeriesBaseXY trace = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY trace = null)
         {
             return paddingIndex;
         }
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         void YAxis_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            var labelsFormat = ChartRoutines.GetLabelsFormatForRange(e.Axis);
+            var labelsFormat = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
             if (e.Axis.GetLabelsFormat() != labelsFormat)
             {
                 // The label format changes while the range is changing, so this frame is not
@@ -266,28 +266,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int valuesLength = valuesToCalculate.Length;
             // Reset on every calculation. The offset is only non-zero when the values come from a
             // leader indicator.
-            leaderIndicatorOffset = 0;
+            indicatorOffset = 0;
 
-            if (indicatorLeader != null)
+            if (_source != null)
             {
-                var primaryValues = indicatorLeader.GetIndicatorValues();
+                var primaryValues = _source.GetIndicatorValues();
 
                 // An out-of-range property id falls back to the leader's first output array. For
                 // example, if the leader returns two arrays and the id is 5, array 0 is used.
-                if (indicatorLeaderPropertyId < 0 || indicatorLeaderPropertyId + 1 > primaryValues.Length)
+                if (_seriesIndex < 0 || _seriesIndex + 1 > primaryValues.Length)
                 {
-                    indicatorLeaderPropertyId = 0;
+                    _seriesIndex = 0;
                 }
 
-                valuesToCalculate = primaryValues[indicatorLeaderPropertyId];
+                valuesToCalculate = primaryValues[_seriesIndex];
                 // Take over the leader's own offset so that chained indicators stay aligned with
                 // the bars that the first indicator in the chain started from.
-                leaderIndicatorOffset = indicatorLeader.leaderIndicatorOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (indicatorLeaderField != null)
+            else if (_ohlcField != null)
             {
-                var data = chart.GetCurrentData();
-                switch (indicatorLeaderField)
+                var data = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         valuesToCalculate = OhlcDataRoutines.GetOpenValuesFromOhlcData(data);
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // The X position adds the padding and the leader offset, so the points start
                     // at the first bar that actually has a value.
-                    shiftedXValues[i] = valuesCalculated[i] + paddingIndex + leaderIndicatorOffset;
+                    shiftedXValues[i] = valuesCalculated[i] + paddingIndex + indicatorOffset;
                 }
 
                 seriesOfLines.AddPoints(shiftedXValues, xValues, false);
@@ -361,16 +361,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Followers are notified only after this series holds the new points, so they read
             // current values through GetIndicatorValues.
-            foreach (Indicator tr in chart.Indicators)
+            foreach (Indicator tr in OwnerChart.Indicators)
             {
-                tr.OnLeaderUpdated(this);
+                tr.SignalDataChange(this);
             }
             InvalidateUserInterface();
         }
 
-        internal override void SetValueLabelType(ValueLabelType valueLabelType)
+        internal override void SetValueLabelStyle(ValueLabelType valueLabelType)
         {
-            valueLabel.SetValueLabelType(valueLabelType);
+            valueLabel.ConfigValueLabelType(valueLabelType);
         }
         #endregion
     }

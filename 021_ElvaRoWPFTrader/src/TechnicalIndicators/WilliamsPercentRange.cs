@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     WilliamsPercentRange stochastic = (WilliamsPercentRange)sender;
                     // The tick rebuild and the redraw go through ExecuteAction together, so a
                     // level change updates both the marks and the display.
-                    stochastic.ExecuteAction(() =>
+                    stochastic.Begin_InternalChange(() =>
                     {
                         stochastic.UpdateCustomTicks();
                         stochastic.Update(IndicatorUpdateFlags.Appearance);
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 (sender, e) =>
                 {
                     WilliamsPercentRange WilliamsPercentR = (WilliamsPercentRange)sender;
-                    WilliamsPercentR.ExecuteAction(() =>
+                    WilliamsPercentR.Begin_InternalChange(() =>
                     {
                         WilliamsPercentR.UpdateCustomTicks();
                         WilliamsPercentR.Update(IndicatorUpdateFlags.Appearance);
@@ -102,13 +102,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     WilliamsPercentRange williamsPercentR = (WilliamsPercentRange)sender;
                     if (williamsPercentR._indicator == null)
                         return;
-                    williamsPercentR.ExecuteAction(() =>
+                    williamsPercentR.Begin_InternalChange(() =>
                     {
                         // The line and the value label both take the new color, so that they stay
                         // matched.
                         Routines.ChartRoutines.UpdateLineAndPointStyle(williamsPercentR._indicator
                             , williamsPercentR.LineWidth, (System.Windows.Media.Color)e.NewValue);
-                        williamsPercentR._valueLabel.SetForegroundColor((System.Windows.Media.Color)e.NewValue);
+                        williamsPercentR._valueLabel.SetValueLabelStyle((System.Windows.Media.Color)e.NewValue);
                         williamsPercentR.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }));
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 (sender, e) =>
                 {
                     WilliamsPercentRange stochastic = (WilliamsPercentRange)sender;
-                    stochastic.ExecuteAction(() =>
+                    stochastic.Begin_InternalChange(() =>
                     {
                         stochastic.UpdateCustomTicks();
                         stochastic.Update(IndicatorUpdateFlags.Appearance);
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 (sender, e) =>
                 {
                     WilliamsPercentRange stochastic = (WilliamsPercentRange)sender;
-                    stochastic.ExecuteAction(() =>
+                    stochastic.Begin_InternalChange(() =>
                     {
                         stochastic.UpdateCustomTicks();
                         stochastic.Update(IndicatorUpdateFlags.Appearance);
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     WilliamsPercentRange williamsPercentR = (WilliamsPercentRange)sender;
                     if (williamsPercentR._indicator == null)
                         return;
-                    williamsPercentR.ExecuteAction(() =>
+                    williamsPercentR.Begin_InternalChange(() =>
                     {
                         Routines.ChartRoutines.UpdateLineAndPointStyle(williamsPercentR._indicator
                             , (double)e.NewValue, williamsPercentR.LineColor);
@@ -197,11 +197,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     WilliamsPercentRange williamsPercentR = (WilliamsPercentRange)sender;
                     if (williamsPercentR._indicator == null)
                         return;
-                    williamsPercentR.ExecuteAction(() =>
+                    williamsPercentR.Begin_InternalChange(() =>
                     {
                         williamsPercentR._indicator.LimitYToStackSegment = (bool)e.NewValue;
                         // The clipping setting applies to both the series and its value label.
-                        williamsPercentR._valueLabel.SetLimitToSegment((bool)e.NewValue);
+                        williamsPercentR._valueLabel.SetHidden((bool)e.NewValue);
                         williamsPercentR.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }));
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal PointLineSeries _indicator;
         internal AxisX _axisX;
-        internal IndicatorValueLabel _valueLabel;
+        internal ValueLabelLine _valueLabel;
         internal int _startOffset;
 
         public WilliamsPercentRange()
@@ -226,11 +226,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             // The series is tagged with this indicator so that chart code can map a series back to
             // its owner.
-            _indicator = new PointLineSeries(_view, _axisX, _axisY);
+            _indicator = new PointLineSeries(OwnerView, _axisX, yAxisSeg);
             _indicator.LineStyle.Width = LineWidth;
             _indicator.Title.Text = Title;
             _indicator.Tag = this;
-            _view.PointLineSeries.Add(_indicator);
+            OwnerView.PointLineSeries.Add(_indicator);
             // LimitYToStackSegment is applied here at creation, because its change callback
             // returns early until the series exists.
             _indicator.LimitYToStackSegment = LimitYToStackSegment;
@@ -238,15 +238,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // The Y axis is fixed to the full -100 to 0 range of the indicator rather than fitted
             // to the data.
-            _axisY.SetRange(-100, 0);
-            _axisY.Title.Text = Title;
-            _axisY.CustomTicksEnabled = true;
+            yAxisSeg.SetRange(-100, 0);
+            yAxisSeg.Title.Text = Title;
+            yAxisSeg.CustomTicksEnabled = true;
             // The value label shares the indicator's axes and starts in the line color, so the two
             // stay matched.
-            _valueLabel = new IndicatorValueLabel(_chart, _axisX, _axisY);
-            _valueLabel.SetForegroundColor(LineColor);
-            _valueLabel.SetLimitToSegment(LimitYToStackSegment);
-            _chart.ValueLabels.Add(_valueLabel);
+            _valueLabel = new ValueLabelLine(OwnerChart, _axisX, yAxisSeg);
+            _valueLabel.SetValueLabelStyle(LineColor);
+            _valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_valueLabel);
 
             UpdateCustomTicks();
 
@@ -260,41 +260,41 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // The existing ticks are disposed and cleared before new ones are added. This method
             // runs on every change of level or color, so without this step the ticks would pile
             // up.
-            ChartRoutines.DisposeAllAndClear(_axisY.CustomTicks);
-            _axisY.CustomTicks.Add(new CustomAxisTick(_axisY, 0, "F", 8,
-                true, _axisY.MajorDivTickStyle.Color));
+            ChartRoutines.DisposeAllAndClear(yAxisSeg.CustomTicks);
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, 0, "F", 8,
+                true, yAxisSeg.MajorDivTickStyle.Color));
             // The oversold and overbought levels are drawn as ticks in their own colors, labeled
             // with two decimals. For example, -80 is shown as "-80.00".
-            _axisY.CustomTicks.Add(new CustomAxisTick(_axisY, OversoldRange, OversoldRange.ToString("F"), 8, true, OversoldColor));
-            _axisY.CustomTicks.Add(new CustomAxisTick(_axisY, OverboughtRange, OverboughtRange.ToString("F"), 8, true, OverboughtColor));
-            _axisY.CustomTicks.Add(new CustomAxisTick(_axisY, -100, "Overbought", 8, true
-                , _axisY.MajorDivTickStyle.Color));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OversoldRange, OversoldRange.ToString("F"), 8, true, OversoldColor));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, OverboughtRange, OverboughtRange.ToString("F"), 8, true, OverboughtColor));
+            yAxisSeg.CustomTicks.Add(new CustomAxisTick(yAxisSeg, -100, "Overbought", 8, true
+                , yAxisSeg.MajorDivTickStyle.Color));
             // Custom tick changes are applied only after this call.
-            _axisY.InvalidateCustomTicks();
+            yAxisSeg.InvalidateCustomTicks();
         }
 
-        internal override void Initialize(TradingChart tradingChart)
+        internal override void CompleteWithChart(TradingChart tradingChart)
         {
-            base.Initialize(tradingChart);
+            base.CompleteWithChart(tradingChart);
             // The X axis comes from the chart and must be set before InitializeChart builds the
             // series on it.
-            _axisX = _chart._axisX;
+            _axisX = OwnerChart.xAxisMain;
             InitializeChart();
         }
 
-        internal override void Deinitialize()
+        internal override void OnRemove()
         {
             // The series is removed from the view before it is disposed, so the view never holds a
             // disposed series.
-            _view.PointLineSeries.Remove(_indicator);
+            OwnerView.PointLineSeries.Remove(_indicator);
             _indicator.Dispose();
-            _valueLabel.Dispose();
+            _valueLabel.Close();
             // The base class is deinitialized last, after this indicator's own chart objects are
             // gone.
-            base.Deinitialize();
+            base.OnRemove();
         }
 
-        internal override string GetXAxisText(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// This reports how many leading input points have no indicator value.
         /// </summary>
-        internal override int GetStartIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return _startOffset;
         }
@@ -319,24 +319,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int length = inputValues.Length;
             // The offset is cleared first, so that it stays 0 when the input is raw price data
             // rather than another indicator.
-            _inputDataModifierOffset = 0;
-            if (_inputMath != null)
+            indicatorOffset = 0;
+            if (_source != null)
             {
-                double[][] res = _inputMath.GetIndicatorValues();
+                double[][] res = _source.GetIndicatorValues();
                 // An out-of-range output index from the source indicator falls back to its first
                 // output array, so the lookup below cannot go out of bounds.
-                if (_inputDataIndex < 0 || _inputDataIndex + 1 > res.Length)
-                    _inputDataIndex = 0;
-                inputValues = res[_inputDataIndex];
+                if (_seriesIndex < 0 || _seriesIndex + 1 > res.Length)
+                    _seriesIndex = 0;
+                inputValues = res[_seriesIndex];
                 // When this indicator reads another indicator's output, that output already starts
                 // later than the price data. Its offset is carried over so that the two offsets
                 // add up when points are placed.
-                _inputDataModifierOffset = _inputMath._inputDataModifierOffset;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (_inputDataSource != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] data = _chart.GetCurrentData();
-                switch (_inputDataSource)
+                OhlcData[] data = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         inputValues = data.GetOpenValuesFromOhlcData();
@@ -388,29 +388,29 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 double[] x = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
-                    x[i] = xValues[i] + _startOffset + _inputDataModifierOffset;
+                    x[i] = xValues[i] + _startOffset + indicatorOffset;
                 _indicator.AddPoints(x, yValues, false);
-                _valueLabel.UpdateLocation(yValues[yValues.Length - 1]);
+                _valueLabel.SetValue(yValues[yValues.Length - 1]);
             }
             else
             {
                 // With no data, the label is given double.MaxValue, which lies far outside the
                 // fixed -100 to 0 scale.
-                _valueLabel.UpdateLocation(double.MaxValue);
+                _valueLabel.SetValue(double.MaxValue);
             }
 
             /* Update each indicator's location. */
-            foreach (Indicator i in _chart.Indicators)
-                i.MoveInstruments(this);
+            foreach (Indicator i in OwnerChart.Indicators)
+                i.SignalDataChange(this);
 
             // Williams %R always lies between -100 and 0. The axis range is reset after every data
             // update so that it keeps this fixed scale whatever the data does.
-            _axisY.SetRange(-100, 0);
+            yAxisSeg.SetRange(-100, 0);
         }
 
-        internal override void UpdateValueLabelType(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            _valueLabel.UpdateType(type);
+            _valueLabel.ConfigValueLabelType(type);
         }
     }
 }

@@ -5,9 +5,7 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Series2D;
 using ElvaRo.WPF.Charting.Annotations;
-using ElvaRo.WPF.Charting.Cursors;
 using ElvaRo.WPF.Trader.Routines;
 using ChartRoutines = ElvaRo.WPF.Trader.Routines.ChartRoutines;
 
@@ -16,11 +14,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// A class representing the Williams Variable Accumulation/Distribution technical indicator.
     /// </summary>
-    public class WilliamsVariableAccumulationDistribution : SegmentIndicator, ISegmentIndicatorInternal
+    public class WilliamsVariableAccumulationDistribution : SegmentIndicator
     {
         internal PointLineSeries m_lineSeries;
         internal AxisX m_indicatorX;
-        internal ValueLabel m_valueLabel;
+        internal ValueLabelLine m_valueLabel;
         internal int m_firstCalculatedBarIndex;
 
         private const MovingAverageType DefaultMovingAverageType = MovingAverageType.WeightedMovingAverage;
@@ -133,10 +131,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // Appearance changes touch chart objects, so they are marshalled onto the main thread.
-            wvad.RunOnMainThread(() =>
+            wvad.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(wvad.m_lineSeries, wvad.LineWidth, (Color)a.NewValue);
-                wvad.m_valueLabel.SetColor((Color)a.NewValue);
+                wvad.m_valueLabel.SetValueLabelStyle((Color)a.NewValue);
                 wvad.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -170,7 +168,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (wvad.m_lineSeries == null)
                 return;
 
-            wvad.RunOnMainThread(() =>
+            wvad.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(wvad.m_lineSeries, (double)a.NewValue, wvad.LineColor);
                 wvad.Update(IndicatorUpdateFlags.Appearance);
@@ -206,10 +204,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (wvad.m_lineSeries == null)
                 return;
 
-            wvad.RunOnMainThread(() =>
+            wvad.Begin_InternalChange(() =>
             {
                 wvad.m_lineSeries.LimitYToStackSegment = (bool)a.NewValue;
-                wvad.m_valueLabel.SetLimitToStackSegment((bool)a.NewValue);
+                wvad.m_valueLabel.SetHidden((bool)a.NewValue);
 
                 wvad.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -224,30 +222,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void CreateSeries()
         {
-            m_lineSeries = new PointLineSeries(ParentChart, m_indicatorX, m_axisYRange);
+            m_lineSeries = new PointLineSeries(OwnerView, m_indicatorX, yAxisSeg);
 
             m_lineSeries.LineStyle.Width = LineWidth;
             m_lineSeries.Title.Text = Title;
             m_lineSeries.Tag = this;
 
-            ParentChart.PointLineSeries.Add(m_lineSeries);
+            OwnerView.PointLineSeries.Add(m_lineSeries);
             m_lineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(m_lineSeries, LineWidth, LineColor);
 
             // Sets an initial range of 0 to 100 for the segment axis.
-            m_axisYRange.SetRange(0.0, 100.0);
-            m_axisYRange.Title.Text = Title;
+            yAxisSeg.SetRange(0.0, 100.0);
+            yAxisSeg.Title.Text = Title;
             // Automatic label formatting is turned off because AxisYRange_RangeChanged sets the
             // label format itself.
-            m_axisYRange.AutoFormatLabels = false;
+            yAxisSeg.AutoFormatLabels = false;
             // Unsubscribed in OnRemoveSegmentIndicator. Without that, the removed indicator would
             // stay attached to the axis.
-            m_axisYRange.RangeChanged += AxisYRange_RangeChanged;
+            yAxisSeg.RangeChanged += AxisYRange_RangeChanged;
 
-            m_valueLabel = new ValueLabel(m_parentChart, m_indicatorX, m_axisYRange);
-            m_valueLabel.SetColor(LineColor);
-            m_valueLabel.SetLimitToStackSegment(LimitYToStackSegment);
-            m_parentChart.ValueLabels.Add(m_valueLabel);
+            m_valueLabel = new ValueLabelLine(OwnerChart, m_indicatorX, yAxisSeg);
+            m_valueLabel.SetValueLabelStyle(LineColor);
+            m_valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(m_valueLabel);
             m_created = true;
         }
 
@@ -255,11 +253,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The X axis must be taken from the parent chart before CreateSeries, which passes it to
         /// the series and the label.
         /// </summary>
-        internal override void OnCreateSegmentIndicator(TradingChart tradingChart)
+        internal override void CompleteWithChart(TradingChart tradingChart)
         {
-            base.OnCreateSegmentIndicator(tradingChart);
+            base.CompleteWithChart(tradingChart);
 
-            m_indicatorX = m_parentChart.xAxis;
+            m_indicatorX = OwnerChart.xAxisMain;
 
             CreateSeries();
         }
@@ -268,21 +266,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Undoes CreateSeries: detaches the handler, removes the series from the chart and
         /// disposes it along with the label, before the base class cleans up the segment.
         /// </summary>
-        internal override void OnRemoveSegmentIndicator()
+        internal override void OnRemove()
         {
-            m_axisYRange.RangeChanged -= AxisYRange_RangeChanged;
-            ParentChart.PointLineSeries.Remove(m_lineSeries);
+            yAxisSeg.RangeChanged -= AxisYRange_RangeChanged;
+            OwnerView.PointLineSeries.Remove(m_lineSeries);
             m_lineSeries.Dispose();
-            m_valueLabel.Dispose();
-            base.OnRemoveSegmentIndicator();
+            m_valueLabel.Close();
+            base.OnRemove();
         }
 
-        internal override string OnGetIndicatorName(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int OnGetStartIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return m_firstCalculatedBarIndex;
         }
@@ -301,7 +299,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void AxisYRange_RangeChanged(object sender, RangeChangedEventArgs e)
         {
-            string format = ChartRoutines.CalculateFormattedAxisRange(e.Axis);
+            string format = ChartRoutines.GetKMBLabelTextForAxisY(e.Axis);
 
             if (e.Axis.GetLabelsFormat() != format)
             {
@@ -327,24 +325,24 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             int doublesLength = doubles.Length;
             // Reset on every call so a shift left by an earlier source does not carry over. It
             // becomes non-zero only when chained to another indicator.
-            m_tickMovement = 0;
+            indicatorOffset = 0;
 
-            if (m_indicator_source != null)
+            if (_source != null)
             {
-                double[][] values = m_indicator_source.GetIndicatorValues();
+                double[][] values = _source.GetIndicatorValues();
                 // An index outside the source's series falls back to the first series, and the
                 // field keeps that corrected value from then on.
-                if (m_inputSeriesIndex < 0 || m_inputSeriesIndex + 1 > values.Length)
-                    m_inputSeriesIndex = 0;
-                doubles = values[m_inputSeriesIndex];
+                if (_seriesIndex < 0 || _seriesIndex + 1 > values.Length)
+                    _seriesIndex = 0;
+                doubles = values[_seriesIndex];
                 // Takes over the source's shift so that this line lines up on the X axis with the
                 // source it reads from.
-                m_tickMovement = m_indicator_source.m_tickMovement;
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (m_inputDataSeries != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] ohlcData = m_parentChart.GetCurrentData();
-                switch (m_inputDataSeries)
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                         case OhlcField.Open:
                             doubles = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -398,30 +396,30 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // Each point is shifted right past the warm-up bars and by the source's shift.
                     // For example, indexes[0] = 0 with a start index of 19 places the first value
                     // at X = 19.
-                    yIndexes[i] = indexes[i] + m_firstCalculatedBarIndex + m_tickMovement;
+                    yIndexes[i] = indexes[i] + m_firstCalculatedBarIndex + indicatorOffset;
                 }
                 m_lineSeries.AddPoints(yIndexes, result, false);
                 // Only the newest value is shown on the label. An empty result array would make
                 // this index -1.
-                m_valueLabel.UpdateValueText(result[result.Length - 1]);
+                m_valueLabel.SetValue(result[result.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is handed to the label when there is no data to show.
-                m_valueLabel.UpdateValueText(Double.MaxValue);
+                m_valueLabel.SetValue(Double.MaxValue);
             }
 
-            foreach (Indicator i in m_parentChart.Indicators)
+            foreach (Indicator i in OwnerChart.Indicators)
             {
-                i.OnIndicatorChanged(this);
+                i.SignalDataChange(this);
             }
 
             RefreshLegendText();
         }
 
-        internal override void OnSetSegmentIndicatorLabelType(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            m_valueLabel.SetLabelType(type);
+            m_valueLabel.ConfigValueLabelType(type);
         }
     }
 }

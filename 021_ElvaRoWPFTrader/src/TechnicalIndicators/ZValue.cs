@@ -5,9 +5,7 @@ using System.Windows.Media;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
-using ElvaRo.WPF.Charting.Series2D;
 using ElvaRo.WPF.Charting.Annotations;
-using ElvaRo.WPF.Charting.Cursors;
 using ElvaRo.WPF.Trader.Routines;
 using ChartRoutines = ElvaRo.WPF.Trader.Routines.ChartRoutines;
 
@@ -16,11 +14,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// A class representing the Z-Value technical indicator.
     /// </summary>
-    public class ZValue : SegmentIndicator, ISegmentIndicatorInternal
+    public class ZValue : SegmentIndicator
     {
         internal PointLineSeries m_lineSeries;
         internal AxisX m_indicatorX;
-        internal ValueLabel m_valueLabel;
+        internal ValueLabelLine m_valueLabel;
         internal int m_firstCalculatedBarIndex;
 
         private const string IndicatorName = "Z-Value";
@@ -133,10 +131,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 return;
 
             // Chart objects are updated on the main thread.
-            zValue.RunOnMainThread(() =>
+            zValue.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(zValue.m_lineSeries, zValue.LineWidth, (Color)a.NewValue);
-                zValue.m_valueLabel.SetColor((Color)a.NewValue);
+                zValue.m_valueLabel.SetValueLabelStyle((Color)a.NewValue);
                 zValue.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -170,7 +168,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (zValue.m_lineSeries == null)
                 return;
 
-            zValue.RunOnMainThread(() =>
+            zValue.Begin_InternalChange(() =>
             {
                 ChartRoutines.UpdateLineAndPointStyle(zValue.m_lineSeries, (double)a.NewValue, zValue.LineColor);
                 zValue.Update(IndicatorUpdateFlags.Appearance);
@@ -206,10 +204,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (zValue.m_lineSeries == null)
                 return;
 
-            zValue.RunOnMainThread(() =>
+            zValue.Begin_InternalChange(() =>
             {
                 zValue.m_lineSeries.LimitYToStackSegment = (bool)a.NewValue;
-                zValue.m_valueLabel.SetLimitToStackSegment((bool)a.NewValue);
+                zValue.m_valueLabel.SetHidden((bool)a.NewValue);
 
                 zValue.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -223,35 +221,35 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         private void CreateSeries()
         {
-            m_lineSeries = new PointLineSeries(ParentChart, m_indicatorX, m_axisYRange);
+            m_lineSeries = new PointLineSeries(OwnerView, m_indicatorX, yAxisSeg);
 
             m_lineSeries.LineStyle.Width = LineWidth;
             m_lineSeries.Title.Text = Title;
             m_lineSeries.Tag = this;
 
-            ParentChart.PointLineSeries.Add(m_lineSeries);
+            OwnerView.PointLineSeries.Add(m_lineSeries);
             m_lineSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(m_lineSeries, LineWidth, LineColor);
 
             // Sets an initial segment range of 0 to 100.
-            m_axisYRange.SetRange(0.0, 100.0);
-            m_axisYRange.Title.Text = Title;
+            yAxisSeg.SetRange(0.0, 100.0);
+            yAxisSeg.Title.Text = Title;
 
-            m_valueLabel = new ValueLabel(m_parentChart, m_indicatorX, m_axisYRange);
-            m_valueLabel.SetColor(LineColor);
-            m_valueLabel.SetLimitToStackSegment(LimitYToStackSegment);
-            m_parentChart.ValueLabels.Add(m_valueLabel);
+            m_valueLabel = new ValueLabelLine(OwnerChart, m_indicatorX, yAxisSeg);
+            m_valueLabel.SetValueLabelStyle(LineColor);
+            m_valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(m_valueLabel);
             m_created = true;
         }
 
         /// <summary>
         /// The X axis must be assigned before CreateSeries uses it.
         /// </summary>
-        internal override void OnCreateSegmentIndicator(TradingChart tradingChart)
+        internal override void CompleteWithChart(TradingChart tradingChart)
         {
-            base.OnCreateSegmentIndicator(tradingChart);
+            base.CompleteWithChart(tradingChart);
 
-            m_indicatorX = m_parentChart.xAxis;
+            m_indicatorX = OwnerChart.xAxisMain;
 
             CreateSeries();
         }
@@ -260,20 +258,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Removes and disposes the series and the label that CreateSeries made, then lets the base
         /// class clean up.
         /// </summary>
-        internal override void OnRemoveSegmentIndicator()
+        internal override void OnRemove()
         {
-            ParentChart.PointLineSeries.Remove(m_lineSeries);
+            OwnerView.PointLineSeries.Remove(m_lineSeries);
             m_lineSeries.Dispose();
-            m_valueLabel.Dispose();
-            base.OnRemoveSegmentIndicator();
+            m_valueLabel.Close();
+            base.OnRemove();
         }
 
-        internal override string OnGetIndicatorName(SeriesBaseXY series)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
             return Title;
         }
 
-        internal override int OnGetStartIndex(SeriesBaseXY series = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             return m_firstCalculatedBarIndex;
         }
@@ -299,22 +297,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // index is measured against that array and not against the replacement.
             int doublesLength = doubles.Length;
             // Reset on each call so a shift from an earlier source does not carry over.
-            m_tickMovement = 0;
+            indicatorOffset = 0;
 
-            if (m_indicator_source != null)
+            if (_source != null)
             {
-                double[][] values = m_indicator_source.GetIndicatorValues();
+                double[][] values = _source.GetIndicatorValues();
                 // An index outside the source's series falls back to the first series, and the
                 // field keeps that corrected value.
-                if (m_inputSeriesIndex < 0 || m_inputSeriesIndex + 1 > values.Length)
-                    m_inputSeriesIndex = 0;
-                doubles = values[m_inputSeriesIndex];
-                m_tickMovement = m_indicator_source.m_tickMovement;
+                if (_seriesIndex < 0 || _seriesIndex + 1 > values.Length)
+                    _seriesIndex = 0;
+                doubles = values[_seriesIndex];
+                indicatorOffset = _source.indicatorOffset;
             }
-            else if (m_inputDataSeries != null)
+            else if (_ohlcField != null)
             {
-                OhlcData[] ohlcData = m_parentChart.GetCurrentData();
-                switch (m_inputDataSeries)
+                OhlcData[] ohlcData = OwnerChart.GetCurrentData();
+                switch (_ohlcField)
                 {
                     case OhlcField.Open:
                         doubles = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
@@ -365,28 +363,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // Shifts each point past the warm-up bars and by the source's shift. For
                     // example, indexes[0] = 0 with a start index of 19 gives X = 19.
-                    yIndexes[i] = indexes[i] + m_firstCalculatedBarIndex + m_tickMovement;
+                    yIndexes[i] = indexes[i] + m_firstCalculatedBarIndex + indicatorOffset;
                 }
                 m_lineSeries.AddPoints(yIndexes, result, false);
-                m_valueLabel.UpdateValueText(result[result.Length - 1]);
+                m_valueLabel.SetValue(result[result.Length - 1]);
             }
             else
             {
                 // Double.MaxValue is passed to the label when there is nothing to show.
-                m_valueLabel.UpdateValueText(Double.MaxValue);
+                m_valueLabel.SetValue(Double.MaxValue);
             }
 
-            foreach (Indicator i in m_parentChart.Indicators)
+            foreach (Indicator i in OwnerChart.Indicators)
             {
-                i.OnIndicatorChanged(this);
+                i.SignalDataChange(this);
             }
 
             RefreshLegendText();
         }
 
-        internal override void OnSetSegmentIndicatorLabelType(ValueLabelType type)
+        internal override void SetValueLabelStyle(ValueLabelType type)
         {
-            m_valueLabel.SetLabelType(type);
+            m_valueLabel.ConfigValueLabelType(type);
         }
     }
 }

@@ -15,6 +15,7 @@ using ElvaRo.WPF.Trader.Routines;
 using ElvaRo.WPF.Trader.SpecialCharts;
 using ElvaRo.WPF.Trader.TechnicalIndicators;
 using Point = System.Windows.Point;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Trader.TradingDataCursors
 {
@@ -676,9 +677,9 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 			  nearestSeries = stockSeries;
 			  // When the mouse is on a candle, that candle wins without a distance test and
 			  // replaces any nearer indicator found before.
-			  temoprayIndex = ((OhlcBarTag)sdata.Tag).DataSource;
+			  temoprayIndex = ((ElvaRo.WPF.Charting.Tools.SeriesIndex)sdata.Tag).Index;
 			  nearesrX = ((AxisBase)view.XAxes[stockSeries.AssignXAxisIndex]).DateTimeToAxisValue(sdata.Date);
-			  nearesrY = OhlcDataRoutines.GetOhlcField(ref sdata, OhlcField);
+			  nearesrY = OhlcDataRoutines.GetOhlcValue(ref sdata, OhlcField);
 
 			  isGreen = sdata.Close > sdata.Open;
 
@@ -704,7 +705,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 				AxisY y = view.YAxes[stockSeries.AssignYAxisIndex];
 				AxisX x = view.XAxes[stockSeries.AssignXAxisIndex];
 
-				double yValAtXCoord = OhlcDataRoutines.GetOhlcField(ref sdata, OhlcField);
+				double yValAtXCoord = OhlcDataRoutines.GetOhlcValue(ref sdata, OhlcField);
 				float curYValAtXCoordPx = y.ValueToCoord(yValAtXCoord, true);
 
 				double curXValAtXCoordVAl = selectedBarIndices[sampleIndex];
@@ -939,18 +940,18 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 	  }
 
 	  /// <summary> Find the nearest line series. </summary>
-	  private bool solveY(double mouseAxisValueX, SolveBaseBase noBaseBaseAtAll, out int yeah, out double yvalatx, out double closestY, out LineCollection theseries)
+	  private bool solveY(double mouseAxisValueX, ElvaRo.WPF.Charting.SeriesXY.ambjx noBaseBaseAtAll, out int yeah, out double yvalatx, out double closestY, out LineCollection theseries)
 	  {
 		yeah = -1;
 		theseries = null;
 		yvalatx = 0;
 		closestY = 0;
-		if (noBaseBaseAtAll == null || noBaseBaseAtAll.baseBase.Length == 0)
+		if (noBaseBaseAtAll == null || noBaseBaseAtAll.bbiil.Length == 0)
 		  return false;
 
 		double temporaryDistance = double.MaxValue;
 		//solve the Y value at a certain X value, with the result of S1
-		var smp = noBaseBaseAtAll.baseBase;
+		var smp = noBaseBaseAtAll.bbiil;
 		int count = smp.Length;
 		yeah = -1;
 		for (int i = 0; i < count; i++)
@@ -974,8 +975,8 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 		if (yeah >= 0)
 		{
 		  yvalatx = smp[yeah];
-		  closestY = noBaseBaseAtAll.baseBase2[yeah];
-		  theseries = noBaseBaseAtAll.baseBase3[yeah];
+		  closestY = noBaseBaseAtAll.bbiim[yeah];
+		  theseries = noBaseBaseAtAll.bbiin[yeah];
 		  return true;
 		}
 		return false;
@@ -1074,7 +1075,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 		}
 
 		// background color
-		double lum = col.CalculateLuminance();
+		double lum = ColorRoutines.CalculateLuminance(col);
 
 		// Colors that are too bright are darkened and colors that are too dark are lightened, so
 		// the label borders stay visible against the dark label fill.

@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// seeds m_colorZoomBoxUI in InitializeThis.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorZoomBoxRD = ChartTools.ColorToRD(DefaultColors.ZoomRectangleFill);
+        internal ColorRD m_colorZoomBoxRD = ChartExtensions.ColorToRD(DefaultColors.ZoomRectangleFill);
 
         #endregion
         #region Constructors --------------
@@ -125,10 +125,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void InitializeThis()
         {
             m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-            ChartTools.ColorToUIandRenderingDefinitions(ref m_lineStyleEdgeZoomIn.m_colorRD, ChartTools.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
+            ChartTools.ColorToUIandRenderingDefinitions(ref m_lineStyleEdgeZoomIn.m_colorRD, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
 
             m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-            ChartTools.ColorToUIandRenderingDefinitions(ref m_lineStyleEdgeZoomOut.m_colorRD, ChartTools.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
+            ChartTools.ColorToUIandRenderingDefinitions(ref m_lineStyleEdgeZoomOut.m_colorRD, ChartExtensions.ColorToRD(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
 
             InitRectangleZoomingThreshold();
 
@@ -287,10 +287,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Rendering colors are not serialized, so they are rebuilt here from the UI colors.
             // This assumes both edge line styles came back from the stream as non-null.
-            m_colorZoomBoxRD = ChartTools.ColorToRD(m_colorZoomBoxUI);
+            m_colorZoomBoxRD = ChartExtensions.ColorToRD(m_colorZoomBoxUI);
 
-            m_lineStyleEdgeZoomIn.m_colorRD = ChartTools.ColorToRD(m_lineStyleEdgeZoomIn.m_colorUI);
-            m_lineStyleEdgeZoomOut.m_colorRD = ChartTools.ColorToRD(m_lineStyleEdgeZoomOut.m_colorUI);
+            m_lineStyleEdgeZoomIn.m_colorRD = ChartExtensions.ColorToRD(m_lineStyleEdgeZoomIn.m_colorUI);
+            m_lineStyleEdgeZoomOut.m_colorRD = ChartExtensions.ColorToRD(m_lineStyleEdgeZoomOut.m_colorUI);
         }
         #endregion
 
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 bool old = m_bAutoFit;
                 m_bAutoFit = value;
 				// Passes 1 only when AutoFit actually changed, and 0 otherwise.
-				InvalidateAndResetView(this, this, (old == m_bAutoFit) ? 0u : 1u, "");
+				ExecPropertyChanged(this, this, (old == m_bAutoFit) ? 0u : 1u, "");
             }
         }
         #endregion
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     // Writes the UI and rendering copies together so they cannot drift apart.
                     ChartTools.ColorToUIandRenderingDefinitions(ref m_colorZoomBoxUI, value, ref m_colorZoomBoxRD);
-                    InvalidateAndResetView(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
                 }
             }
         }
@@ -450,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 if (SetLineStyleEdgeZoomIn(value))
-                    InvalidateAndResetView(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 if (SetLineStyleEdgeZoomOut(value))
-                    InvalidateAndResetView(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion
@@ -500,7 +500,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (m_bDrawFrontCrossWhenZoomingOut != value)
                 {
                     m_bDrawFrontCrossWhenZoomingOut = value;
-                    InvalidateAndResetView(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
                 }
             }
         }
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // Zoom padding changes the client area, so an XY-style owner recalculates its size
                 // before the redraw.
                 if (m_viewOwner is ViewBase) ((ViewBase)m_viewOwner).UpdateClientSize();
-                InvalidateAndResetView(this, this, 0, null);
+                ExecPropertyChanged(this, this, 0, null);
             }
         }
         #endregion

@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				uint uiUIE = this.SetAspectRatioValue(value);
-				CalculateProperty(this, this, uiUIE, "");
+				ExecPropertyChanged(this, this, uiUIE, "");
 			}
 			
 		}
@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				uint uiUIE = this.SetManualAspectRatioWHValue(value);
-				CalculateProperty(this, this, uiUIE, "");
+				ExecPropertyChanged(this, this, uiUIE, "");
 			}
 			
 		}
@@ -343,7 +343,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					this.m_iXAxisIndex = iIndexMax;
 				}
-				CalculateProperty(this, this, 0U, "");
+				ExecPropertyChanged(this, this, 0U, "");
 			}
 			
 		}
@@ -381,7 +381,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					this.m_iYAxisIndex = iIndexMax;
 				}
-				CalculateProperty(this, this, 0U, "");
+				ExecPropertyChanged(this, this, 0U, "");
 			}
 			
 		}

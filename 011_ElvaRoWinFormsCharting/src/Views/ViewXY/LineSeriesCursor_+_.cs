@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 				if (m_axisX != oldAxis)
 				{
-					SeriesChange(this, this, 0, "");
+					ExecPropertyChanged(this, this, 0, "");
 				}
 			}
 			// An unusable chart stores the index unchecked; it is resolved later by

@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bThinHairCross = value;
-				SeriesChange(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				m_bHairCrossColorMixing = value;
-				SeriesChange(this, this, 0, "");
+				ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion

@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             c.AssignTarget(newVal);
             // The target is assigned first, so listeners see a camera that already follows the new
             // target.
-            c.NotifyPropertyChanged(0u, null);
+            c.InvalidateChart(0u, null);
         }
         /// <summary>
         /// True maps to OrthographicLegacy, false to Perspective. The guards avoid setting a value
@@ -1440,7 +1440,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 case OrientationModes.XYZ_Mixed:
                     {
-                        MathRoutines.GetLocationParameters(OrientationModes.XYZ_Mixed, new double[] {m_dRotationX.DegToRad(), m_dRotationY.DegToRad(),
+                        MathRoutines.AnglesToCameraVectors(OrientationModes.XYZ_Mixed, new double[] {m_dRotationX.DegToRad(), m_dRotationY.DegToRad(),
                             m_dRotationZ.DegToRad()}, out _, out Vector3 vectorUpView);
                         this.vectorUpView = vectorUpView;
                         return;
@@ -1449,7 +1449,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         // In ZXY_Extrinsic, the horizontal drag axis is derived from the up column
                         // of the current view.
-                        var vectorUp_interm = MathRoutines.GetUpVector(VectorExtensions.ToNormalizedVector3(relV.Column2));
+                        var vectorUp_interm = MathRoutines.SolveNearestUnitAxis(VectorExtensions.ToNormalizedVector3(relV.Column2));
                         this.vectorUpView = vectorUp_interm;
                         return;
                     }
@@ -1612,7 +1612,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 up = m_eOrientationMode == OrientationModes.XYZ_Mixed ? vectorUpView : VectorExtensions.ToNormalizedVector3(matView.Column2);
             }
-            double[] angles = MathRoutines.GetRotationAngles(m_eOrientationMode, direction, up);
+            double[] angles = MathRoutines.CameraVectorsToAngles(m_eOrientationMode, direction, up);
             m_dRotationX = angles[0].RadToDeg();
             m_dRotationY = angles[1].RadToDeg();
             m_dRotationZ = angles[2].RadToDeg();
@@ -1651,7 +1651,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             double rotX = m_dRotationX.DegToRad();
             double rotZ = m_dRotationZ.DegToRad();
             Vector3 target = VectorExtensions.ToVector3(m_target);
-            MathRoutines.GetLocationParameters(m_eOrientationMode, new double[] { rotX, rotY, rotZ }, out Vector3 dirVec, out Vector3 vecUp);
+            MathRoutines.AnglesToCameraVectors(m_eOrientationMode, new double[] { rotX, rotY, rotZ }, out Vector3 dirVec, out Vector3 vecUp);
             // The camera sits behind the target along the view direction. For example, direction
             // (0,0,1), distance 200 and target (0,0,0) give the position (0,0,-200).
             Vector3 offset = dirVec * (float)(-m_dViewDistance);

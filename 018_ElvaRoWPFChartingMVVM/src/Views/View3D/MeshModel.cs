@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             MeshModel m = (MeshModel)(object)d;
             System.Windows.Media.Color o = (System.Windows.Media.Color)e.NewValue;
             if (m.m_colorWireframeUI == o) return;
-            ChartTools.SetColor(ref m.m_colorWireframeUI, o, ref m.m_colorWireframe);
+            ChartTools.SetColorAndUpdateColorRD(ref m.m_colorWireframeUI, o, ref m.m_colorWireframe);
             // The flag must be set before the call, because UpdateWireframeWithSingleColor returns
             // early when a clone exists and no update is pending.
             m.m_bWireframeRequiresUpdate = true;

@@ -258,9 +258,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         protected void OnDeserialized(StreamingContext context)
         {
             // Rebuilds the non-serialized render colors from the serialized WPF colors.
-            this.m_colorArrowX = m_colorArrowXUI.GetColorRD();
-            this.m_colorArrowY = m_colorArrowYUI.GetColorRD();
-            this.m_colorArrowZ = m_colorArrowZUI.GetColorRD();
+            this.m_colorArrowX = m_colorArrowXUI.ToColorRD();
+            this.m_colorArrowY = m_colorArrowYUI.ToColorRD();
+            this.m_colorArrowZ = m_colorArrowZUI.ToColorRD();
         }
         #endregion
 
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         /// <summary>
         /// Same pattern as the x-axis callback, for the y-axis color.
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         /// <summary>
         /// Same pattern as the x-axis callback, for the z-axis color.
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         /// <summary>
         /// Exact double comparison, so only an identical value is skipped. There is no range check,
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             val.m_dArrowLength = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         /// <summary>
         /// As with the length, any width including zero or negative is stored.
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             val.m_dArrowWidth = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnVisible(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             val.m_bArrowVisible = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
 
         #endregion callbacks

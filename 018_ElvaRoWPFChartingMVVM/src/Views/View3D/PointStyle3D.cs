@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             val.m_shape = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnShapeType(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             val.m_shapeType = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnShape2DChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             val.SetShape2D(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnSize3D(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return; ;
             }
             val.SetSize(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnDetailLevel(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             val.m_iDetailLevel = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnRotation3D(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return; ;
             }
             val.SetRotation3D(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
 
         /// <summary>

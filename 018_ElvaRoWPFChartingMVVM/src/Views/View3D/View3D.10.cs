@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				{
 					// The old list stops pointing at this view before its events are removed, so
 					// it cannot report its changes here after the swap.
-					oldList.m_owner.Target = null;
+					oldList.m_ownerView.Target = null;
 					// Without this step a collection that was swapped out would still raise events
 					// into this view.
 					oldList.DetachEvents();
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				{
 					// The collection's owner is set before events are attached, so a handler that
 					// fires during attachment finds its owner.
-					newList.m_owner.Target = view;
+					newList.m_ownerView.Target = view;
 					newList.AttachEvents();
 					// Each model already in the list is given its owner here. Models added later
 					// are presumably handled through the events attached above. Models in the old

@@ -495,8 +495,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // rdColor because the first AssignColor overwrites it; without the temporary copy,
                 // both dimensions would end up with the Dim2 color.
                 ColorRD rdColor = m_wallBack.m_rdColorWallGridDim1;
-                ChartTools.AssignColor(ref m_wallBack.m_rdColorWallGridDim1, m_wallBack.m_rdColorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
-                ChartTools.AssignColor(ref m_wallBack.m_rdColorWallGridDim2, rdColor, ref m_wallBack.m_colorWallGridDim2UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_rdColorWallGridDim1, m_wallBack.m_rdColorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_rdColorWallGridDim2, rdColor, ref m_wallBack.m_colorWallGridDim2UI);
                 m_wallBack.m_wallGridStrips = GridStrips3D.YOnXY;
 
                 m_wallBack.SetCurrentValue(WallBase.VisibleProperty, m_wallBack.m_bVisible);
@@ -524,8 +524,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // The same Dim1/Dim2 color swap as for the back wall is done here, using this
                 // wall's own Dim1 color as the temporary copy.
                 rdColor = m_wallFront.m_rdColorWallGridDim1;
-                ChartTools.AssignColor(ref m_wallFront.m_rdColorWallGridDim1, m_wallFront.m_rdColorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
-                ChartTools.AssignColor(ref m_wallFront.m_rdColorWallGridDim2, rdColor, ref m_wallFront.m_colorWallGridDim2UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_rdColorWallGridDim1, m_wallFront.m_rdColorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
+                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_rdColorWallGridDim2, rdColor, ref m_wallFront.m_colorWallGridDim2UI);
                 m_wallFront.m_wallGridStrips = GridStrips3D.YOnXY;
 
                 m_wallFront.SetCurrentValue(WallBase.VisibleProperty, m_wallFront.m_bVisible);
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         // Each model is removed from the 3D scene before it is disposed. The list
                         // is then cleared, so it holds no disposed models.
-                        model.Remove3D();
+                        model.FreeDrawData();
                         model.Dispose();
                     }
                     this.m_listMeshModels.Clear();
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     foreach (VolumeModel modelBox in this.m_listVolumeModels)
                     {
-                        modelBox.Remove3D();
+                        modelBox.FreeDrawData();
                         modelBox.Dispose();
                     }
                     this.m_listVolumeModels.Clear();

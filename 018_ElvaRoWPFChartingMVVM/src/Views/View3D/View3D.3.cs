@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             AxesSwitched();
 
             // Update theme.
-            HandleFirstThemePropertySet();
+            FreeAxesDrawData();
         }
 
         private void AxisZ3DSecondaryHandleSwitched(AxisZ3D oZAxisNew)
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             AxesSwitched();
 
             // Update theme.
-            HandleFirstThemePropertySet();
+            FreeAxesDrawData();
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_zoomPanOptions != null)
                 m_zoomPanOptions.Create(this);
             else
-                CreateDefaultZoomPanOptions3D();
+                CreateZoomPanOptions();
         }
 
         /// <summary>
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Zoom and pan options are applied again only when a reference to them exists; margin
             // changes alone do nothing more in that case.
-            if (_azoomPanOptionsRef != null)
+            if (m_chart != null)
             {
                 ApplyZoomPanOptions();
             }

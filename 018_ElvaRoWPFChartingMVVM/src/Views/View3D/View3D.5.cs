@@ -19,6 +19,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.Common.InternalEnums;
 
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
@@ -216,13 +217,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 if (m_legendBox3D != null && m_legendBox3D.m_bVisible)
                 {
-                    InvalidateLegendBoxRenderObjects();
+                    FreeAllLegendBoxIconData();
                 }
             }
             if (sender is Camera3D)
             {
                 InvalidateRenderObjectsUsingAxes();
-                FreeSkyboxRenderObjects(RenderingDeviceType.TypeDirectX);
+                FreeSkyboxRenderObjects(FreeDrawDataReason.PropertyChanged);
                 InvalidateRenderObjectsUsingWalls();
                 bView3DNeedsRepositioning = true;
                 if (((ChildPropertyChangedFlags)propertyFlags).HasFlag(ChildPropertyChangedFlags.View3DRotationAndOrZoomChanged))
@@ -232,15 +233,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (childSender is BarViewOptions3D)
             {
-                RefreshBarSeriesWidthAndDepth(false);
+                FreeAllSeriesDrawData(false);
             }
             if (childSender == m_dimensions)
             {
                 InvalidateRenderObjectsUsingAxes();
                 InvalidateRenderObjectsUsingWalls();
-                RefreshBarSeriesWidthAndDepth(false);
+                FreeAllSeriesDrawData(false);
                 InvalidateAxisScroll3D();
-                FreeSkyboxRenderObjects(RenderingDeviceType.TypeDirectX);
+                FreeSkyboxRenderObjects(FreeDrawDataReason.PropertyChanged);
                 InvalidateHorizontalAxisBarSeriesPositions();
                 InvalidateBarSpacingRenderObjects();
                 foreach (SeriesBase3D series in GetAll3DSeries())
@@ -263,24 +264,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // frees its draw data.
                 if ((propertyFlags & (uint)ChildPropertyChangedFlags.View3DAnnotationLocationChanged) == (uint)ChildPropertyChangedFlags.View3DAnnotationLocationChanged)
                 {
-                    CheckOnLockAxisLocationUpdate(annotation, propertyName, this);
+                    ChangeAnnotationOrder(annotation, propertyName, this);
                 }
                 else
                 {
-                    annotation.FreeDrawData(RenderingDeviceType.TypeNone);
+                    annotation.FreeDrawData(FreeDrawDataReason.TypeNone);
                 }
             }
             // The legend is invalidated whenever it is visible and its appearance or position will
             // change, whichever child raised the change.
             if (m_legendBox3D != null && m_legendBox3D.m_bVisible && WillLegendBoxAppearanceOrPositionChange())
             {
-                InvalidateLegendBoxRenderObjects();
+                FreeAllLegendBoxIconData();
             }
 
             // The view-changed flag invalidates the legend even when it is hidden.
             if ((propertyFlags & (uint)ChildPropertyChangedFlags.View3DViewChanged) == (uint)ChildPropertyChangedFlags.View3DViewChanged)
             {
-                InvalidateLegendBoxRenderObjects();
+                FreeAllLegendBoxIconData();
             }
 
             // The camera and size events are raised only after every invalidation above has run.
@@ -323,11 +324,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         //
         // InvalidateRenderObjects
         //
-        internal void InvalidateRenderObjects(RenderingDeviceType device)
+        internal void InvalidateRenderObjects(FreeDrawDataReason device)
         {
             // The device type is stored before FreeDrawData, because the skybox and the data
             // cursor are freed for m_renderingCurrentDeviceType.
-            m_renderingCurrentDeviceType = device;
+            m_freeDrawDataReason = device;
             FreeDrawData();
         }
 
@@ -343,13 +344,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             InvalidateRenderObjectsUsingAxes();
             InvalidateRenderObjectsUsingWalls();
-            InvalidateLegendBoxRenderObjects();
-            FreePolygon3DsRenderObjects();
+            FreeAllLegendBoxIconData();
+            PendingFreeLegendBoxIconData();
             InvalidateAxisScroll3D();
-            RefreshBarSeriesWidthAndDepth(false);
+            FreeAllSeriesDrawData(false);
             InvalidateHorizontalAxisBarSeriesPositions();
             InvalidateBarSpacingRenderObjects();
-            FreeSkyboxRenderObjects(m_renderingCurrentDeviceType);
+            FreeSkyboxRenderObjects(m_freeDrawDataReason);
             if (_directXVolumeShaderTexture != null)
             {
                 _directXVolumeShaderTexture.FreeDrawData();
@@ -389,12 +390,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // axes.
                         if (polygon.m_axisX == null || polygon.m_axisY == null || polygon.m_axisZ == null)
                         {
-                            polygon.UpdatePolygonAxises(this);
+                            polygon.SetSubNodeOwners(this);
                         }
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (polygon.m_axisX == axis || polygon.m_axisY == axis || polygon.m_axisZ == axis)
                         {
-                            polygon.InvalidateRenderObjects();
+                            polygon.FreeDrawData();
                         }
                     }
                 }
@@ -415,11 +416,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // changed axis.
                         if (mesh.m_axisX == null || mesh.m_axisY == null || mesh.m_axisZ == null)
                         {
-                            mesh.UpdatePolygonAxises(this);
+                            mesh.SetSubNodeOwners(this);
                         }
                         if (mesh.m_axisX == axis || mesh.m_axisY == axis || mesh.m_axisZ == axis)
                         {
-                            mesh.InvalidateRenderObjects();
+                            mesh.FreeDrawData();
                         }
                     }
                 }
@@ -441,12 +442,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // changed axis.
                         if (volume.m_axisX == null || volume.m_axisY == null || volume.m_axisZ == null)
                         {
-                            volume.UpdatePolygonAxises(this);
+                            volume.SetSubNodeOwners(this);
                         }
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (volume.m_axisX == axis || volume.m_axisY == axis || volume.m_axisZ == axis)
                         {
-                            volume.InvalidateRenderObjects();
+                            volume.FreeDrawData();
                         }
                     }
                 }
@@ -455,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Frees all axis render objects
         /// </summary>
-        internal override void InvalidateRenderObjectsUsingAxes()
+        internal override void FreeAxesDrawData()
         {
             FreeAxisRenderObjects(m_XAxisPrimary3D);
             FreeAxisRenderObjects(m_XAxisSecondary3D);
@@ -485,27 +486,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (m_wallBack != null)
             {
-                m_wallBack.InvalidateRenderObjects();
+                m_wallBack.FreeDrawData();
             }
             if (m_wallFront != null)
             {
-                m_wallFront.InvalidateRenderObjects();
+                m_wallFront.FreeDrawData();
             }
             if (m_wallLeft != null)
             {
-                m_wallLeft.InvalidateRenderObjects();
+                m_wallLeft.FreeDrawData();
             }
             if (m_wallRight != null)
             {
-                m_wallRight.InvalidateRenderObjects();
+                m_wallRight.FreeDrawData();
             }
             if (m_wallTop != null)
             {
-                m_wallTop.InvalidateRenderObjects();
+                m_wallTop.FreeDrawData();
             }
             if (m_wallBottom != null)
             {
-                m_wallBottom.InvalidateRenderObjects();
+                m_wallBottom.FreeDrawData();
             }
             // Resets the MovePoint cache key, so the next move recomputes its plane.
             _mMoveOldAxisValue = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
@@ -563,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (useDIP)
             {
                 // The conversion writes the pixel values back into x and y.
-                UserInteractiveObject.ConvertDIPToP(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
             return PositionOverGraph(new CoordXY(x, y));
         }
@@ -582,8 +583,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int x = p.X;
             int y = p.Y;
 
-            if (x < m_iMarginLeft || x > theLightningChart.ChartWidth - m_iMarginRight ||
-                y < m_iMarginTop || y > theLightningChart.ChartHeight - m_iMarginBottom)
+            if (x < m_iMarginLeft || x > m_chart.m_iClientSizeW - m_iMarginRight ||
+                y < m_iMarginTop || y > m_chart.m_iClientSizeH - m_iMarginBottom)
             {
                 return false;
             }
@@ -625,19 +626,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.DeviceButtonClicked(eventArguments, eventType, chart);
             bool bUserInteractive = !m_bUserInteractiveDeviceIsOverGraph;
 
-            Double2 d2 = theLightningChart.RelativeDevicePosition;
+            Double2 d2 = m_chart.RelativeDevicePosition;
 
             // Device coordinates are truncated to whole pixels. The legend box bounds test below
             // is inclusive on all four sides.
             int iDeviceX = (int)d2.X;
             int iDeviceY = (int)d2.Y;
 
-            if (theLightningChart.m_title.m_bVisible && theLightningChart.m_title.m_bUserInteraction)
+            if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
-                theLightningChart.m_title.HandleDeviceButtonClicked(eventArguments, eventType, InteractionContext.ActiveView, true, bUserInteractive, false);
-                if (theLightningChart.m_title.m_deviceActionStatus != UserInteractiveObject.DeviceActionStatus.None)
+                m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bUserInteractive, false);
+                if (m_chart.m_title.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
                 {
-                    m_currentDevice.InteractiveObject = theLightningChart.m_title;
+                    m_mousedObject.Item = m_chart.m_title;
                     return true;
                 }
             }
@@ -690,10 +691,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return true;
                 }
 
-                m_legendBox3D.HandleDeviceButtonClicked(eventArguments, eventType, InteractionContext.ActiveView, false, bUserInteractive, false);
-                if (m_legendBox3D.m_deviceActionStatus != UserInteractiveObject.DeviceActionStatus.None)
+                m_legendBox3D.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bUserInteractive, false);
+                if (m_legendBox3D.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
                 {
-                    m_currentDevice.InteractiveObject = m_legendBox3D;
+                    m_mousedObject.Item = m_legendBox3D;
                     return true;
                 }
             }
@@ -703,10 +704,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             for (int iCore = (m_listAnnotations.Count - 1); iCore >= 0; iCore--)
             {
                 Annotations.Annotation3D ann = m_listAnnotations[iCore];
-                ann.HandleDeviceButtonClicked(eventArguments, eventType, InteractionContext.ActiveView, false, bUserInteractive, false);
-                if (ann.m_deviceActionStatus != UserInteractiveObject.DeviceActionStatus.None)
+                ann.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bUserInteractive, false);
+                if (ann.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
                 {
-                    m_currentDevice.InteractiveObject = ann;
+                    m_mousedObject.Item = ann;
                     #region Single Annotation Selecting Mode
                     // Only one annotation stays current. Any others are cleared and their draw
                     // data freed.
@@ -718,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             if (ia != ann && ia.m_bIsCurrentAnnotation)
                             {
                                 ia.m_bIsCurrentAnnotation = false;
-                                ia.FreeDrawData(RenderingDeviceType.TypeNone);
+                                ia.FreeDrawData(FreeDrawDataReason.TypeNone);
                                 bNeedsRepaint = true;
                             }
                         }
@@ -740,53 +741,53 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             var axisTitles = GetAllAxesTitles(null);
             foreach (Titles.AxisTitle3D axisTitle in axisTitles)
             {
-                axisTitle.HandleDeviceButtonClicked(eventArguments, eventType, InteractionContext.ActiveView, false, bUserInteractive, false);
-                if (axisTitle.m_deviceActionStatus != UserInteractiveObject.DeviceActionStatus.None)
+                axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bUserInteractive, false);
+                if (axisTitle.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
                 {
-                    m_currentDevice.InteractiveObject = axisTitle;
+                    m_mousedObject.Item = axisTitle;
                     return true;
                 }
             }
 
             // 3D objects are picked only after every 2D overlay element has declined the press.
             // The ray is kept in m_rayCasted.
-            m_rayCasted = Create3DRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
-            UserInteractiveObject objectAt = PositionObjectFinder3D(eventArguments, m_rayCasted) as UserInteractiveObject;
+            m_pickRay = Create3DRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
+            UserInteractiveObject objectAt = PositionObjectFinder3D(eventArguments, m_pickRay) as UserInteractiveObject;
             if (objectAt != null)
             {
                 if (objectAt is Axis3DBase)
                 {
-                    (objectAt as Axis3DBase).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    (objectAt as Axis3DBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is WallBase)
                 {
-                    (objectAt as WallBase).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    (objectAt as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is SeriesBase3D)
                 {
-                    (objectAt as SeriesBase3D).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    (objectAt as SeriesBase3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is MeshModel)
                 {
-                    (objectAt as MeshModel).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    (objectAt as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is VolumeModel)
                 {
-                    (objectAt as VolumeModel).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    (objectAt as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is Rectangle3D)
                 {
-                    (objectAt as Rectangle3D).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    (objectAt as Rectangle3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is Polygon3D)
                 {
-                    (objectAt as Polygon3D).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    (objectAt as Polygon3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 // The handler's return value is ignored here. The action status decides whether
                 // the object claims the press.
-                if (objectAt.m_deviceActionStatus != UserInteractiveObject.DeviceActionStatus.None)
+                if (objectAt.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
                 {
-                    m_currentDevice.InteractiveObject = objectAt;
+                    m_mousedObject.Item = objectAt;
                     return true;
                 }
             }
@@ -808,14 +809,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             bool bViewNeedsUpdate = true;
             bool bFoundObjectForDevice = false;
-            AxisDragMode3D dragAction = m_axisDragMode;
+            ZoomBoxStyle dragAction = m_axisDragMode;
             // Releasing during an axis drag or zoom-out only completes that action. The release is
             // not passed on to any other object.
-            if (m_axisDragMode != AxisDragMode3D.None)
+            if (m_axisDragMode != ZoomBoxStyle.None)
             {
                 switch (m_axisDragMode)
                 {
-                    case AxisDragMode3D.DragAxis:
+                    case ZoomBoxStyle.DragAxis:
                         // Math.Min and Math.Max order the drag corners, so the resulting range
                         // does not depend on drag direction. Example: start X 40 and stop X -20
                         // give the same pixel pair (-20, 40) as the reverse drag. The value at the
@@ -845,7 +846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         m_ZAxisSecondary3D.SetRange(dMaximumZ, dMinimumZ);
 
                         break;
-                    case AxisDragMode3D.ZoomOut:
+                    case ZoomBoxStyle.ZoomOut:
                         if (m_zoomOutMode == UserInteractiveDeviceButtonAction3D.ZoomXY)
                         {
                             ZoomOut(m_XAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
@@ -892,12 +893,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         break;
                 }
 
-                m_axisDragMode = AxisDragMode3D.None;
+                m_axisDragMode = ZoomBoxStyle.None;
                 // dragAction is never None in this branch, so this always returns true.
                 return dragAction != m_axisDragMode;
             }
 
-            Double2 d2 = theLightningChart.RelativeDevicePosition;
+            Double2 d2 = m_chart.RelativeDevicePosition;
 
             int iDeviceX = (int)d2.X;
             int iDeviceY = (int)d2.Y;
@@ -905,9 +906,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Unlike a press, a release is given to every element in turn. The handlers report
             // back through the bViewNeedsUpdate and bFoundObjectForDevice refs instead of ending
             // the search.
-            if (theLightningChart.m_title.m_bVisible && theLightningChart.m_title.m_bUserInteraction)
+            if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
-                HandleDeviceButtonUpAction(eventArguments, eventType, bUserInteractive, ref bViewNeedsUpdate, ref bFoundObjectForDevice, theLightningChart.m_title);
+                HandleDeviceButtonUpAction(eventArguments, eventType, bUserInteractive, ref bViewNeedsUpdate, ref bFoundObjectForDevice, m_chart.m_title);
             }
 
             HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, bUserInteractive, ref bViewNeedsUpdate, ref bFoundObjectForDevice);
@@ -986,15 +987,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 Boolean bAxisTitleActionMode = false;
                 HandleDeviceButtonUpAction(eventArguments, eventType, bUserInteractive, ref bViewNeedsUpdate, ref bAxisTitleActionMode, axisTitle);
                 // A title that was pressed but not dragged stops being the current object.
-                if (m_currentDevice.InteractiveObject == axisTitle && !axisTitle.m_bAxisTitleDragged)
+                if (m_mousedObject.Item == axisTitle && !axisTitle.m_bAxisTitleDragged)
                 {
-                    m_currentDevice.InteractiveObject = null;
+                    m_mousedObject.Item = null;
                 }
                 bFoundObjectForDevice |= bAxisTitleActionMode;
             }
 
-            m_rayCasted = Create3DRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
-            UserInteractiveObject foundObject = PositionObjectFinder3D(eventArguments, m_rayCasted) as UserInteractiveObject;
+            m_pickRay = Create3DRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
+            UserInteractiveObject foundObject = PositionObjectFinder3D(eventArguments, m_pickRay) as UserInteractiveObject;
 
             m_camera.UpdateViewMatrix();
             bool bIsInteractive = false;
@@ -1002,31 +1003,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 if (foundObject is Axis3DBase)
                 {
-                    bIsInteractive = (foundObject as Axis3DBase).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    bIsInteractive = (foundObject as Axis3DBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is WallBase)
                 {
-                    bIsInteractive = (foundObject as WallBase).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    bIsInteractive = (foundObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is SeriesBase3D)
                 {
-                    bIsInteractive = (foundObject as SeriesBase3D).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    bIsInteractive = (foundObject as SeriesBase3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is MeshModel)
                 {
-                    bIsInteractive = (foundObject as MeshModel).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    bIsInteractive = (foundObject as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is VolumeModel)
                 {
-                    bIsInteractive = (foundObject as VolumeModel).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    bIsInteractive = (foundObject as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is Rectangle3D)
                 {
-                    bIsInteractive = (foundObject as Rectangle3D).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    bIsInteractive = (foundObject as Rectangle3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is Polygon3D)
                 {
-                    bIsInteractive = (foundObject as Polygon3D).HandleDeviceButton3D(eventArguments, eventType, m_rayCasted, InteractionContext.UserInteractionEnabled);
+                    bIsInteractive = (foundObject as Polygon3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 if (bIsInteractive)
                 {
@@ -1037,9 +1038,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         SetInteractiveObjectToIdle(foundObject);
                     }
                     // An object claimed by an earlier handler keeps priority over the 3D pick.
-                    if (m_currentDevice.InteractiveObject == null)
+                    if (m_mousedObject.Item == null)
                     {
-                        m_currentDevice.InteractiveObject = foundObject;
+                        m_mousedObject.Item = foundObject;
                     }
                     bViewNeedsUpdate = false;
                     bFoundObjectForDevice = true;

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         #region --- Hidden methods ---
 
         /// <inheritdoc/>
-        internal override void DeviceButtonUp()
+        internal override void ResetViewPanAndRotateState()
         {
             // The base handling runs first, and then this view's rotate, pan and zoom state is
             // reset.
@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         private void Autozoom(Axis3DBase axis, double zoom)
         {
-            if (axis.ScaleType == AxisScaleType.Linear)
+            if (axis.ScaleType == ScaleType.Linear)
             {
                 // Half of the current span. Example: min 0, max 10 gives 5, the pivot is 5, and
                 // zoom 0.5 yields the range 2.5 to 7.5.
@@ -234,10 +234,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Find the (other) object below the mouse cursor
-            m_vDevCoordsInXY = ConvertScreenCoordsToRay(global::VectorConverter.ToVector2(overWhichGraphDisplay));
+            m_pickRay = ConvertScreenCoordsToRay(global::VectorConverter.ToVector2(overWhichGraphDisplay));
             // Only the nearest ray-cast hit is offered. An object behind it never gets the press,
             // even if the nearest one declines it.
-            if (FindObjectUnderMouseCursor(eventArguments, m_vDevCoordsInXY) is UserInteractiveObject u && HandleDeviceButtonDownAction(eventArguments, bMouseOutsideGraph, u))
+            if (FindObjectUnderMouseCursor(eventArguments, m_pickRay) is UserInteractiveObject u && HandleDeviceButtonDownAction(eventArguments, bMouseOutsideGraph, u))
             {
                 return true;
             }
@@ -559,11 +559,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // the cursor for the chart. All other items fall back to the base handling.
             if ((UserInteractiveObject)item is Axis3DBase axis)
             {
-                axis.CalculateMouseInteractionInfo(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_vDevCoordsInXY, global::InteractionMode.Default);
+                axis.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, global::InteractionMode.Default);
 
-                if (axis.m_mouseCursor != CursorType.Arrow && LightningChart.m_interactiveObjectUnderMouseCursor == null)
+                if (axis.m_interactionState != UserInteractiveObject.Arrow && LightningChart.Item == null)
                 {
-                    LightningChart.m_interactiveObjectUnderMouseCursor = item;
+                    LightningChart.Item = item;
 
                     // The previously current object is returned to idle before the newly claimed
                     // one replaces it.
@@ -582,11 +582,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if ((UserInteractiveObject)item is Rectangle3D rect)
             {
-                rect.CalculateMouseInteractionInfo(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_vDevCoordsInXY, global::InteractionMode.Default);
+                rect.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, global::InteractionMode.Default);
 
-                if (rect.m_mouseCursor != CursorType.Arrow && LightningChart.m_interactiveObjectUnderMouseCursor == null)
+                if (rect.m_interactionState != UserInteractiveObject.Arrow && LightningChart.Item == null)
                 {
-                    LightningChart.m_interactiveObjectUnderMouseCursor = item;
+                    LightningChart.Item = item;
 
                     if (this.m_interactiveObjCurr != item)
                     {
@@ -603,11 +603,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if ((UserInteractiveObject)item is Polygon3D polygon)
             {
-                polygon.CalculateMouseInteractionInfo(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_vDevCoordsInXY, global::InteractionMode.Default);
+                polygon.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, global::InteractionMode.Default);
 
-                if (polygon.m_mouseCursor != CursorType.Arrow && LightningChart.m_interactiveObjectUnderMouseCursor == null)
+                if (polygon.m_interactionState != UserInteractiveObject.Arrow && LightningChart.Item == null)
                 {
-                    LightningChart.m_interactiveObjectUnderMouseCursor = item;
+                    LightningChart.Item = item;
 
                     if (this.m_interactiveObjCurr != item)
                     {

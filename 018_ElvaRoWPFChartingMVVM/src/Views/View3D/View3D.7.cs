@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments,
             UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (chart == null || m_surface == null)
+            if (chart == null || m_owner == null)
             {
                 return false;
             }
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         }
                         if (bEventHandled)
                         {
-                            m_legendBox3D.m_prevUserInteractionState = m_legendBox3D.m_interactionState;
+                            m_legendBox3D.m_enumPrevState = m_legendBox3D.m_interactionState;
                             m_legendBox3D.m_bMouseOverLegendBubbleOnce = true;
 
                             // The legend box becomes current only if no other object already holds
@@ -277,9 +277,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     // When a different object takes over, the previously hovered one is put back
                     // to idle, so only one object shows hover state.
-                    if (uiObjectOverPrev != null && uiObjectOverPrev != uiObjectOver)
+                    if (m_prevMousedObject != null && m_prevMousedObject != uiObjectOver)
                     {
-                        ViewBase.SetInteractiveObjectToIdle(uiObjectOverPrev as UserInteractiveObject);
+                        ViewBase.SetInteractiveObjectToIdle(m_prevMousedObject as UserInteractiveObject);
                     }
                     return true;
                 }
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (series != null)
             {
-                m_legendBox3D.SeriesLegendMouseOver(highlighted, series);
+                m_legendBox3D.invokeSeriesTitle(highlighted, series);
             }
         }
 
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             ///
             /// Check other objects that may want to handle the wheel events. First axes, since they have higher priority.
             /// E.g. User mouse scrolling pans axis lines under the mouse.
-            if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.NothingReserved)
+            if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
             {
                 Double2 mouseLocation = m_chart.AreaLocationIn;
                 int x = (int)mouseLocation.X;
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         float line = 0f;
                         // The hit test only picks the object. IsMouseOver confirms that the
                         // pointer is actually on the axis before any pan or zoom happens.
-                        if (axis.IsMouseOver(m_vCurUserInteractiveDeviceLocIn3D, out line))
+                        if (axis.HitTestAxisLine(m_vCurUserInteractiveDeviceLocIn3D, out line))
                         {
                             // A positive Delta counts as forward. A zero Delta is treated the same
                             // as a backward step.
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             ///
             /// Then check if current object wants to handle the mouse wheel events.
-            if (!m_bDebugRender3DToBitmap && m_uiObjectCurrent != null)
+            if (!m_bRotationInProgress && m_uiObjectCurrent != null)
             {
                 UserInteractiveObject uiObjectCurrent = m_uiObjectCurrent;
                 bool bObjectHandlesWheel = (uiObjectCurrent.m_interactionState != UserInteractiveObject.InteractionState.IdleOver &&
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 if (bObjectHandlesWheel)
                 {
-                    uiObjectCurrent.HandleWheelScrolled(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, InteractionResult.Forced,
+                    uiObjectCurrent.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, InteractionResult.Forced,
                         false, bScreenWasOutsideOfGraph, false);
                     // The event is claimed only if the object is still not Idle after handling the
                     // wheel.
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_chart.m_iUIEventInteractionSync++;
             }
             axis.SetRange(value, value + range);
-            axis.LogAxisRangeZoomPanEvent(minBefore, maxBefore);
+            axis.CheckAndRestoreAxisRangeOnPan(minBefore, maxBefore);
             lock (m_chart.m_syncObject)
             {
                 m_chart.m_iUIEventInteractionSync--;
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             double magnitudeHalf = magnitude / 2;
             double start = 0;
             double end = 0;
-            if (axis.m_scaleType == AxisScaleType.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 // valueCenter is where valueAt sits relative to the middle of the axis magnitude.
                 // The new span is split around realStart in the ratio (1 - valueCenter) to
@@ -1059,7 +1059,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.StartPanZoom(x, y, cameraAction);
             // The switch reads m_CameraActionOnScreen after the base call has run. It records the
             // starting range of the two primary axes that span the pan plane, as A and B.
-            switch (m_CameraActionOnScreen)
+            switch (m_userInteractiveDeviceAction)
             {
                 // different cases is shown in order to easier understanding.
                 case UserInteractiveDeviceButtonAction3D.Pan:

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal override void PanCamera(SharpDX.Vector3 diffVector, int currentX, int currentY)
         {
-            m_eZoomBoxStyle = LineType.None;
+            m_eZoomBoxStyle = ZoomBoxStyle.None;
 
             // Only the pan modes change anything here. None and Rotate fall through with no
             // effect, and zoom modes are not listed.
@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         if (this.CalcUI3DHoverRayXZ(ref m_pickRay, out SharpDX.Vector3 v3DGlobalCurrent))
                         {
                             // X axis
-                            if (m_XAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                            if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                             {
                                 // Linear pan converts both the drag start anbmk and the current
                                 // hit point to axis values. It then shifts the range saved at drag
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             }
 
                             // Z axis
-                            if (m_ZAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                            if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                             {
                                 double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                                 double dZCurrent = m_ZAxisPrimary3D.GetValueAtPointZ(v3DGlobalCurrent.Z, m_dimensions.m_dDepth);
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (this.CalcUI3DHoverRayXY(ref m_pickRay, out SharpDX.Vector3 currentLocationVectorInt))
                     {
                         // X axis
-                        if (m_XAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                        if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                             double dXCurrent = m_XAxisPrimary3D.GetValueAtPointX(currentLocationVectorInt.X, m_dimensions.m_dWidth);
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         }
 
                         // Y axis
-                        if (m_YAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                        if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dYCurrent = m_YAxisPrimary3D.GetValueAtPointY(currentLocationVectorInt.Y, m_dimensions.m_dHeight);
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (this.CalcUI3DHoverRayYZ(ref m_pickRay, out SharpDX.Vector3 currentVectorInt))
                     {
                         // Y axis
-                        if (m_YAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                        if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dYCurrent = m_YAxisPrimary3D.GetValueAtPointY(currentVectorInt.Y, m_dimensions.m_dHeight);
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         }
 
                         // Z axis
-                        if (m_ZAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
+                        if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
                             double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                             double dZCurrent = m_ZAxisPrimary3D.GetValueAtPointZ(currentVectorInt.Z, m_dimensions.m_dDepth);
@@ -239,11 +239,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal override void Rectangle(int currentX, int currentY)
         {
-            m_eZoomBoxStyle = LineType.None;
+            m_eZoomBoxStyle = ZoomBoxStyle.None;
 
             // When right-to-left drags are set to take no action, no frame is drawn and anbmg
             // stays None.
-            if (currentX < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.NoAction)
+            if (currentX < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.Off)
             {
                 return;
             }
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             float width2 = (float)(m_dimensions.m_dWidth / 2.0);
             float height2 = (float)(m_dimensions.m_dHeight / 2.0);
             float depth2 = (float)(m_dimensions.m_dDepth / 2.0);
-            ZoomFrameDirection zoomFrameDirection = ZoomFrameDirection.Xy;
+            Plane3D zoomFrameDirection = Plane3D.XY;
 
             // Frames smaller than the threshold on either screen axis are skipped. A click or a
             // slight drag therefore does not show a zoom frame.
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
             {
-                zoomFrameDirection = ZoomFrameDirection.Xz;
+                zoomFrameDirection = Plane3D.XZ;
                 if (!this.CalcUI3DHoverRayXZ(ref m_pickRay, out SharpDX.Vector3 vector3DCurrent))
                 {
                     return;
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
             {
-                zoomFrameDirection = ZoomFrameDirection.Yz;
+                zoomFrameDirection = Plane3D.YZ;
                 if (!this.CalcUI3DHoverRayYZ(ref m_pickRay, out SharpDX.Vector3 currentLocationVector))
                 {
                     return;
@@ -424,12 +424,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
                     this.CalcUI3DHoverRayXZ(ref m_pickRay, out currentLocationVector))
                 {
-                    zoomFrameDirection = ZoomFrameDirection.Xz;
+                    zoomFrameDirection = Plane3D.XZ;
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY &&
                     this.CalcUI3DHoverRayXY(ref m_pickRay, out currentLocationVector))
                 {
-                    zoomFrameDirection = ZoomFrameDirection.Xy;
+                    zoomFrameDirection = Plane3D.XY;
                 }
                 else
                 {
@@ -471,12 +471,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY &&
                     this.CalcUI3DHoverRayXY(ref m_pickRay, out currentLocationVector))
                 {
-                    zoomFrameDirection = ZoomFrameDirection.Xy;
+                    zoomFrameDirection = Plane3D.XY;
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
                   this.CalcUI3DHoverRayYZ(ref m_pickRay, out currentLocationVector))
                 {
-                    zoomFrameDirection = ZoomFrameDirection.Yz;
+                    zoomFrameDirection = Plane3D.YZ;
                 }
                 else
                 {
@@ -517,12 +517,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
                     this.CalcUI3DHoverRayXZ(ref m_pickRay, out vector3DCurrentTag))
                 {
-                    zoomFrameDirection = ZoomFrameDirection.Xz;
+                    zoomFrameDirection = Plane3D.XZ;
                 }
                 else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
                     this.CalcUI3DHoverRayYZ(ref m_pickRay, out vector3DCurrentTag))
                 {
-                    zoomFrameDirection = ZoomFrameDirection.Yz;
+                    zoomFrameDirection = Plane3D.YZ;
                 }
                 else
                 {
@@ -563,26 +563,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Every other drag is drawn solid with the zoom-in style.
             if (currentX < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.ZoomOut)
             {
-                m_eZoomBoxStyle = LineType.Dashed;
+                m_eZoomBoxStyle = ZoomBoxStyle.Out;
             }
             else
             {
-                m_eZoomBoxStyle = LineType.Solid;
+                m_eZoomBoxStyle = ZoomBoxStyle.In;
             }
 
-            if (m_eZoomBoxStyle == LineType.Solid)
+            if (m_eZoomBoxStyle == ZoomBoxStyle.In)
             {
                 m_chartOwner.m_rd.UpdateZoomRectangle(ref anbme, ref anbmf,
                     m_eZoomBoxStyle, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
-                    m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.PatternType)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
-                    (ElvaRo.RenderingDefinitions.AntiAliasing)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_lfWidth, zoomFrameDirection);
+                    m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_lfWidth, zoomFrameDirection);
             }
             else
             {
                 m_chartOwner.m_rd.UpdateZoomRectangle(ref anbme, ref anbmf,
                     m_eZoomBoxStyle, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
-                    m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.PatternType)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
-                    (ElvaRo.RenderingDefinitions.AntiAliasing)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_lfWidth, zoomFrameDirection);
+                    m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_lfWidth, zoomFrameDirection);
             }
         }
 
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         axis3D.m_title.m_fill.m_bitmapFill.DisposeBitmap();
                     }
 
-                    axis3D.m_title.m_fill.ConvertGradientToBitmap();
+                    axis3D.m_title.m_fill.Dispose();
                 }
             }
 
@@ -745,9 +745,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     foreach (MeshModel mm in m_listMeshModels)
                     {
-                        if (mm.m_textureViewXY != null)
+                        if (mm.m_mesh != null)
                         {
-                            mm.m_textureViewXY.m_iSVTexture.DisposeNativeResources();
+                            mm.m_mesh.DrawData.DisposeNativeResources();
                         }
                     }
                 }

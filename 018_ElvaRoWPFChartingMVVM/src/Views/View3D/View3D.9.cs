@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		}
 		#region Methods
 
-		internal override void Constructor_PostOperations()
+		internal override void CreateDataCursor()
 		{
 			// Every view starts with its own data cursor, created after construction.
 			m_dataCursor = new DataCursor3D(this);
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_XAxisPrimary3D == axis)
 				return;
 			instance.m_XAxisPrimaryThreeChanged(axis);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_XAxisSecondary3D == axis)
 				return;
 			instance.m_XAxisSecondary3DChanged(axis);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 		}
 
 		static void OnYAxisPrimaryInstance1Changed(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_YAxisPrimary3D == axis)
 				return;
 			instance.m_YAxisPrimary3DChanged(axis);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_YAxisSecondary3D == axis)
 				return;
 			instance.m_YAxisSecondary3DChanged(axis);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 		}
 
 		static void OnZAxisPrimaryInstance1Changed(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_ZAxisPrimary3D == axis)
 				return;
 			instance.m_ZAxisPrimary3DChanged(axis);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_ZAxisSecondary3D == axis)
 				return;
 			instance.m_ZAxisSecondary3DChanged(axis);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_wallLeft == wall && wall != null)
 				return;
 			instance.m_wallLeftChanged(wall);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 		}
 
 		static void s_OnWallYZRightChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_wallRight == wall && wall != null)
 				return;
 			instance.m_wallRightChanged(wall);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_wallBack == wall && wall != null)
 				return;
 			instance.m_wallBackChanged(wall);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_wallFront == wall && wall != null)
 				return;
 			instance.m_wallFrontChanged(wall);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_wallTop == wall && wall != null)
 				return;
 			instance.m_wallTopChanged(wall);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_wallBottom == wall && wall != null)
 				return;
 			instance.m_wallBottomChanged(wall);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				return;
 			instance.m_bClipDrawingOnAxesRange = clipOutsideRange;
 			instance.m_clipOutsideRangeModified();
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 		}
 
 
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (SurfaceMeshSeries3D series in newSeriesCollection)
 						series.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (SurfaceGridSeries3D series in newSeriesCollection)
 						series.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (WaterfallSeries3D series in newSeriesCollection)
 						series.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (PointLineSeries3D series in newSeriesCollection)
 						series.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (BarSeries3D series in newSeriesCollection)
 						series.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (MeshModel model in newModelCollection)
 						model.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (Rectangle3D rectangle in newRectangleCollection)
 						rectangle.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3D annotationThreeD in newAnnotationCollection)
 						annotationThreeD.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 					foreach (Polygon3D polygonThree in newcollection)
 						polygonThree.SetOwner(instance);
 				}
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -805,7 +805,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				// Lights are the only collection whose change sets m_frameBox11UpToDate, and it is
 				// set before the redraw request.
 				instance.m_frameBox11UpToDate = true;
-				instance.Arb1(0u, null);
+				instance.InvalidateChart(0u, null);
 			}
 		}
 
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// before the redraw.
 			instance.m_barViewOptionChanged(displayOptions);
 			instance.m_viewOptionsChanged(false);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 		}
 		static void s_OnDisplayOptionsThreeChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				return;
 			instance.m_orientationArrowsOptionChanged(displayOptions);
 			instance.m_viewOptionsChanged(false);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 		}
 
 		static void OnLegendBoxChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
@@ -841,7 +841,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_legendBox3D == legendBox && legendBox != null)
 				return;
 			instance.m_legendBox3DChanged(legendBox);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 		}
 
 		internal static void s_OnZoomPanOptionsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (instance.m_zoomPanOptions == zoomBand && zoomBand != null)
 				return;
 			instance.m_zoomPanOptions3DChanged(zoomBand);
-			instance.Arb1(0u, null);
+			instance.InvalidateChart(0u, null);
 
 		}
 		#endregion Properties

@@ -157,23 +157,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // reported through m_chart.
             try
             {
-                ChartTools.BytesBitmap bytesBitmap = ChartTools.LoadImgAt32BGRABytesFrame(filePath);
+                ChartTools.BytesBitmap bytesBitmap = ChartTools.LoadMap(filePath);
 
                 this.LoadFromBytesBitmap(bytesBitmap, amountOfSlices);
             }
             catch (OutOfMemoryException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, 
+                this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, 
                     "Not enough memory to execute this action.", "", false, e);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
+                this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
                     "Failed to find file", "", false, e);
             }
             catch (System.IO.DirectoryNotFoundException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
+                this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
                     "Failed to find file", "", false, e);
             }
         }
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_imgFrames = imgs;
 
-            ChartTools.BytesBitmap[] ret = ChartTools.BitmapFrametoBytesBitmaps(m_imgFrames);
+            ChartTools.BytesBitmap[] ret = ChartTools.GetBaseProviders(m_imgFrames);
 
             if (ret != null)
             {
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             try
             {
-                ChartTools.BytesBitmap[] slices = ChartTools.LoadBytesBitmapsFromPath(folderPath);
+                ChartTools.BytesBitmap[] slices = ChartTools.GetBaseProvidersFromFolder(folderPath);
 
                 if (slices != null)
                 {
@@ -222,22 +222,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "Not enough memory to execute this action.", e.StackTrace, false, e);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Failed to find folder.", e.StackTrace, false, e);
             }
             catch (System.IO.DirectoryNotFoundException e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Failed to find folder.", e.StackTrace, false, e);
             }
             catch (Exception e)
             {
-                this.m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     e.Message, e.StackTrace, false, e);
             }
         }
@@ -1244,7 +1244,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal void ProcessChartResize()
         {
-            if (ChartTools.ChartCheck(m_chart, false) && m_chart.m_renderEngine != null)
+            if (ChartTools.IsValidRef(m_chart, false) && m_chart.m_rd != null)
             {
                 // Dispose volume, so that array is recreated on new size
                 DisposeVolume();
@@ -1313,7 +1313,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal void HandleImageData()
         {
-            if (m_chart.m_renderEngine != null && m_imgData != null)
+            if (m_chart.m_rd != null && m_imgData != null)
             {
                 try
                 {
@@ -1321,13 +1321,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // Otherwise only the cheaper settings updates below run.
                     if (m_imgOutOfDate)
                     {
-                        int maxXYSize = m_chart.m_renderEngine.System3DLimits_Max_XY_Size;
+                        int maxXYSize = m_chart.m_rd.System3DLimits_Max_XY_Size;
                         // A slice wider or taller than the engine's limit is reported as a warning
                         // and not uploaded. For example, with a limit of 2048, a 4096x512 slice
                         // map fails this check.
                         if (maxXYSize < m_width || maxXYSize < m_height)
                         {
-                            m_chart.HandleMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                            m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                                 "Volume model supports max square size " + maxXYSize.ToString() + ", but slice size is [" + m_width + "," + m_height + "], visualization broken.", "", false, null);
                         }
                         else
@@ -1336,11 +1336,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // is a new one created.
                             if (m_shader != null)
                             {
-                                m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModel(m_shader, m_imgData, m_width, m_height, m_amountOfSlices);
+                                m_chart.m_rd.UpdateVolume(m_shader, m_imgData, m_width, m_height, m_amountOfSlices);
                             }
                             else
                             {
-                                m_shader = m_chart.m_renderEngine.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
+                                m_shader = m_chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                             }
                         }
                         // This flag is cleared even after the size warning, so the warning appears
@@ -1352,7 +1352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // current.
                     if (m_shader == null)
                     {
-                        m_shader = m_chart.m_renderEngine.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
+                        m_shader = m_chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                     }
 
                     // If creation returned null, there is nothing to configure, and the model
@@ -1363,7 +1363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                     // Sampling-rate settings go to the engine as raw fields, so
                     // m_samplingRateOptions and its range must not be null here.
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelRenderSettings(
+                    m_chart.m_rd.UpdateVolumeSamplingRateOptions(
                         m_shader,
                         m_samplingRateOptions.m_enabled,
                         m_samplingRateOptions.m_manualSamplingRate,
@@ -1372,17 +1372,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         m_samplingRateOptions.m_samplingRateRange.m_max,
                         m_samplingRateOptions.m_inerthness);
 
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelBrightness(
+                    m_chart.m_rd.UpdateVolumeBrtightness(
                         m_shader,
                         (float)m_brightness.m_dR,
                         (float)m_brightness.m_dG,
                         (float)m_brightness.m_dB);
 
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelRayFunction(
+                    m_chart.m_rd.UpdateVolumeRayFunction(
                         m_shader,
                         m_rayFunction);
 
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelDarkness(
+                    m_chart.m_rd.UpdateVolumeDarkness(
                         m_shader,
                         (float)m_darkness.m_dR,
                         (float)m_darkness.m_dG,
@@ -1390,7 +1390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                     // Slice range and thresholds are narrowed from double to float per channel, in
                     // the order min XYZ/RGB then max XYZ/RGB.
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelSliceRange(
+                    m_chart.m_rd.UpdateVolumeSliceRange(
                         m_shader,
                         (float)m_sliceRange.m_min.m_dX,
                         (float)m_sliceRange.m_min.m_dY,
@@ -1398,7 +1398,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         (float)m_sliceRange.m_max.m_dX,
                         (float)m_sliceRange.m_max.m_dY,
                         (float)m_sliceRange.m_max.m_dZ);
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelThreshold(
+                    m_chart.m_rd.UpdateVolumeThreashold(
                         m_shader,
                         (float)m_threshold.m_min.m_dR,
                         (float)m_threshold.m_min.m_dG,
@@ -1408,7 +1408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         (float)m_threshold.m_max.m_dB);
                     // The clip range is always sent. The trailing flag decides whether the engine
                     // applies it.
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelClipRange(
+                    m_chart.m_rd.UpdateColorToClip(
                         m_shader,
                         (float)this.m_ColorRangeToClip.m_min.m_dR,
                         (float)this.m_ColorRangeToClip.m_min.m_dG,
@@ -1418,13 +1418,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         (float)this.m_ColorRangeToClip.m_max.m_dB, 
                         this.m_ClipColorRange
                         );
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelOpacity(
+                    m_chart.m_rd.UpdateVolumeOpacity(
                         m_shader, 
                         (float)this.m_opacity);
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelSmoothness(
+                    m_chart.m_rd.UpdateVolumeSmoothness(
                         m_shader,
                         (float)this.m_smoothness);
-                    m_chart.m_renderEngine.UpdateDirectX11AppBufferPerVolumeModelEmptySpaceSkip(
+                    m_chart.m_rd.UpdateVolumeEmptySpaceSkippingSamplingRate(
                         m_shader,
                         this.m_emptySpaceSkipping);
                 }
@@ -1432,7 +1432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     // Any failure while uploading is reported as recoverable, so the chart keeps
                     // rendering. The model matrix below is still updated after a failure.
-                    m_chart.HandleMessage(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "Cannot render volumes", e.StackTrace, false, e);
+                    m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "Cannot render volumes", e.StackTrace, false, e);
                 }
 
                 // The matrix needs the View3D owner for axis offsets. Without an owner,
@@ -1459,7 +1459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Ignore if important parts needed to generate matrix are not yet initialized
             // This should not happen, but added for security
-            if (m_rotation == null || m_position == null || owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_chart == null || m_chart.m_renderEngine == null)
+            if (m_rotation == null || m_position == null || owner == null || m_XAxisFinal == null || m_YAxisFinal == null || m_ZAxisFinal == null || m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
@@ -1543,7 +1543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The engine tests the shader's volume data, so picking reflects the rendered voxels,
             // not just the bounding box.
-            if (m_chart.m_renderEngine.CheckIfRayHit3DVolume(m_shader, x, y, transformedRay, null, null, out distanceInt, true))
+            if (m_chart.m_rd.IsMouseOverVolumeData(m_shader, x, y, transformedRay, null, null, out distanceInt, true))
             {
                 distance = distanceInt;
                 return true;

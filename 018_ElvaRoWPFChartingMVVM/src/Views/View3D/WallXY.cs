@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 double[] vlocations = new double[0];
 
                 if (xAxis.m_bCustomTicksEnabled)
-                    vlocations = GetWallGridLocationsFromCustomTicks(xAxis.m_listSortedCustomGrids);
+                    vlocations = GetCustomTickValues(xAxis.m_listSortedCustomGrids);
                 else
                     vlocations = GetWallGridDivisions(xAxis);
 
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 double[] vlocations = new double[0];
 
                 if (yAxis.m_bCustomTicksEnabled)
-                    vlocations = GetWallGridLocationsFromCustomTicks(yAxis.m_listSortedCustomGrids);
+                    vlocations = GetCustomTickValues(yAxis.m_listSortedCustomGrids);
                 else
                     vlocations = GetWallGridDivisions(yAxis);
 
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The flag has to be set before UpdateRenderingCache so that the refresh rebuilds the
             // grid geometry.
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_yGridAxis = ysrc;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_wallGridStrips = gridstrip;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 
@@ -438,12 +438,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // same ColorRD does not cause a redraw.
             ColorRD rd = ((Color)e.NewValue).ToColorRD();
 
-            if (wallGrid.m_primaryGridStripColorRD == rd)
+            if (wallGrid.m_colorWallGridDim2 == rd)
                 return;
 
-            wallGrid.m_primaryGridStripColorRD = rd;
+            wallGrid.m_colorWallGridDim2 = rd;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 
@@ -456,12 +456,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             ColorRD rd = ((Color)e.NewValue).ToColorRD();
 
-            if (wallGrid.m_secondaryGridStripColorRD == rd)
+            if (wallGrid.m_colorWallGridDim2 == rd)
                 return;
 
-            wallGrid.m_secondaryGridStripColorRD = rd;
+            wallGrid.m_colorWallGridDim2 = rd;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 

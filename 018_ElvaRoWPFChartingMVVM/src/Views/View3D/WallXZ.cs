@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (xAxis != null && xAxis.m_gridLData != null)
             {
-                double[] vlocations = xAxis.m_bCustomTicksEnabled ? GetWallGridLocationsFromCustomTicks(xAxis.m_listSortedCustomGrids) : GetWallGridDivisions(xAxis);
+                double[] vlocations = xAxis.m_bCustomTicksEnabled ? GetCustomTickValues(xAxis.m_listSortedCustomGrids) : GetWallGridDivisions(xAxis);
                 
                 int count = vlocations.Length;
 
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // with positions mapped over the depth.
             if (zAxis != null && zAxis.m_gridLData != null)
             {
-                double[] vlocations = zAxis.m_bCustomTicksEnabled ? GetWallGridLocationsFromCustomTicks(zAxis.m_listSortedCustomGrids) : GetWallGridDivisions(zAxis);
+                double[] vlocations = zAxis.m_bCustomTicksEnabled ? GetCustomTickValues(zAxis.m_listSortedCustomGrids) : GetWallGridDivisions(zAxis);
 
                 int count = vlocations.Length;
 
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The flag must be set before UpdateRenderingCache so that the refresh rebuilds the
             // geometry.
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_zGridAxis = zsrc;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             wallGrid.m_wallGridStrips = gridstrip;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 
@@ -421,12 +421,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // redraw.
             ColorRD rd = ((Color)e.NewValue).ToColorRD();
 
-            if (wallGrid.m_primaryGridStripColorRD == rd)
+            if (wallGrid.m_colorWallGridDim2 == rd)
                 return;
 
-            wallGrid.m_primaryGridStripColorRD = rd;
+            wallGrid.m_colorWallGridDim2 = rd;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 
@@ -439,12 +439,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             ColorRD rd = ((Color)e.NewValue).ToColorRD();
 
-            if (wallGrid.m_secondaryGridStripColorRD == rd)
+            if (wallGrid.m_colorWallGridDim2 == rd)
                 return;
 
-            wallGrid.m_secondaryGridStripColorRD = rd;
+            wallGrid.m_colorWallGridDim2 = rd;
 
-            wallGrid.m_bUpdateGrid = true;
+            wallGrid.m_bIsDrawDataDirty = true;
             wallGrid.UpdateRenderingCache(0, null);
         }
 

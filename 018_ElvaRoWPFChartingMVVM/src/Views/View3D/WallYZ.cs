@@ -6,6 +6,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using SharpDX;
 using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.Common.InternalEnums;
 using Color = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
@@ -399,8 +400,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             wall.m_yGridAxis = newVal;
             // Marks the wall for recalculation before observers are notified, so a refresh
             // triggered by the notification sees the new grid axis.
-            wall.m_bDirty = true;
-            wall.NotifyChanged(0, null);
+            wall.m_bIsDrawDataDirty = true;
+            wall.InvalidateChart(0, null);
         }
 
         internal static void OnZGridAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -413,8 +414,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             wall.m_zGridAxis = newVal;
-            wall.m_bDirty = true;
-            wall.NotifyChanged(0, null);
+            wall.m_bIsDrawDataDirty = true;
+            wall.InvalidateChart(0, null);
         }
 
         internal static void OnGridStripsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -429,8 +430,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             wall.m_wallGridStrips = newVal;
-            wall.m_bDirty = true;
-            wall.NotifyChanged(0, null);
+            wall.m_bIsDrawDataDirty = true;
+            wall.InvalidateChart(0, null);
         }
 
         internal static void OnGridStripColorYChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -447,8 +448,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Y strips use the first strip colour slot and Z strips use the second; this matches
             // m_gridsInfo1 for the Y axis and m_gridsInfo2 for the Z axis.
             wall.m_gridStripColor1 = argb;
-            wall.m_bDirty = true;
-            wall.NotifyChanged(0, null);
+            wall.m_bIsDrawDataDirty = true;
+            wall.InvalidateChart(0, null);
         }
 
         internal static void OnGridStripColorZChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -461,8 +462,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             wall.m_gridStripColor2 = argb;
-            wall.m_bDirty = true;
-            wall.NotifyChanged(0, null);
+            wall.m_bIsDrawDataDirty = true;
+            wall.InvalidateChart(0, null);
         }
 
         /// <summary>

@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             base.Dispose(disposing);
         }
         [NonSerialized]
-        internal RenderingEngine.RenderingEngineBase.smchy m_materialData;
+        internal RenderingEngine.RenderingEngineBase.Material m_materialData;
         /// <summary>
         /// The backing fields and m_materialData are filled before SetCurrentValue runs, so the
         /// change callbacks fired by SetCurrentValue compare against values that are already
@@ -136,15 +136,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         /// </summary>
         private void InternalConstructorCode()
         {
-            this.m_materialData.amvok = RenderingDefinitions.ColorRD.White;
+            this.m_materialData.m_diffuseColor = RenderingDefinitions.ColorRD.White;
             this.m_ambientColor = RenderingDefinitions.ColorRD.Black;
             this.m_materialData.amvoj = this.m_ambientColor;
             this.m_emissiveColor = RenderingDefinitions.ColorRD.Black;
-            this.m_materialData.amwvw = this.m_emissiveColor;
+            this.m_materialData.m_emissiveColor = this.m_emissiveColor;
             this.m_specularColor = RenderingDefinitions.ColorRD.LightGray;
-            this.m_materialData.amvol = this.m_specularColor;
+            this.m_materialData.m_specularColor = this.m_specularColor;
             this.m_power = 5;
-            this.m_materialData.amwvx = (float)this.m_power;
+            this.m_materialData.m_fSpecularPower = (float)this.m_power;
             // SetCurrentValue changes the effective value without replacing a local value or
             // binding, so the constructor's colours override the registered metadata defaults.
             this.SetCurrentValue(AmbientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_ambientColor));
@@ -225,12 +225,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            this.m_materialData.amvok = RenderingDefinitions.ColorRD.White;
+            this.m_materialData.m_diffuseColor = RenderingDefinitions.ColorRD.White;
             this.m_materialData.amvoj = this.m_ambientColor = RenderingDefinitions.ColorRD.Black;
-            this.m_materialData.amwvw = this.m_emissiveColor = RenderingDefinitions.ColorRD.Black;
-            this.m_materialData.amvol = this.m_specularColor = RenderingDefinitions.ColorRD.LightGray;
+            this.m_materialData.m_emissiveColor = this.m_emissiveColor = RenderingDefinitions.ColorRD.Black;
+            this.m_materialData.m_specularColor = this.m_specularColor = RenderingDefinitions.ColorRD.LightGray;
             this.m_power = 5;
-            this.m_materialData.amwvx = (float)this.m_power;
+            this.m_materialData.m_fSpecularPower = (float)this.m_power;
         }
 
         private void SetAmbientColor(RenderingDefinitions.ColorRD color)
@@ -241,12 +241,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         private void SetEmissiveColor(RenderingDefinitions.ColorRD color)
         {
             this.m_emissiveColor = color;
-            this.m_materialData.amwvw = this.m_emissiveColor;
+            this.m_materialData.m_emissiveColor = this.m_emissiveColor;
         }
         private void SetSpecularColor(RenderingDefinitions.ColorRD color)
         {
             this.m_specularColor = color;
-            this.m_materialData.amvol = this.m_specularColor;
+            this.m_materialData.m_specularColor = this.m_specularColor;
         }
 
         internal static void OnAmbientColorChanged(DependencyObject rdd, DependencyPropertyChangedEventArgs e)
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             material.m_power = value;
             // The render data holds the power as a float, so it keeps less precision than the
             // double in the property.
-            material.m_materialData.amwvx = (float)material.m_power;
+            material.m_materialData.m_fSpecularPower = (float)material.m_power;
             material.InvalidateChart(0u, null);
         }
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 {
@@ -117,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             _viewPie3D_InitZoomPanOptions();
             // Existing lights are disposed before the defaults replace them, so their resources
             // are released.
-            DisposeHelper.DisposeAndClearList(m_listLights);
+            m_listLights.DisposeAndClearList(m_listLights);
             m_listLights = CreateDefaultLights();
             Annotations = new Annotation3DPieCollection();
             Values = new PieSliceCollection();
@@ -285,9 +286,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         /// Set the free draw data type
         /// </summary>
         /// <param name="freeDrawDataType"></param>
-        internal void SetFreeDrawDataType(FreeDrawDataType freeDrawDataType)
+        internal void SetFreeDrawDataType(FreeDrawDataReason freeDrawDataType)
         {
-            m_eFreeDrawDataType = freeDrawDataType;
+            m_freeDrawDataReason = freeDrawDataType;
             FreeDrawData();
         }
 
@@ -308,8 +309,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 foreach (PieSlice pieItem in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                 {
                     pieItem.m_bDrawFill = true;
-                    DisposeHelper.DisposeList(pieItem.m_meshFillBuffers);
-                    pieItem.m_meshFillBuffers = null;
+                    m_listLights.DisposeList(pieItem.m_ddLegendIcon);
+                    pieItem.m_ddLegendIcon = null;
                     if (pieItem.m_fill != null)
                     {
                         pieItem.m_fill.FreeDrawData();
@@ -320,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation in (IList<ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie>)m_listAnnotations ?? new ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie[ 0 ])
                 {
-                    annotation.FreeDrawData(m_eFreeDrawDataType);
+                    annotation.FreeDrawData(m_freeDrawDataReason);
                 }
             }
         }
@@ -330,16 +331,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal override void FreeAllSeriesDrawData(bool bDirectXModeForShaderEffect = false)
         {
             // The shader-effect path keeps its resources and only frees the rest of the draw data.
-            FreeDrawData(bDirectXModeForShaderEffect ? FreeDrawDataType.ShaderEffectsNoRecreate : FreeDrawDataType.AnnotationsNoRecreate);
+            FreeDrawData(bDirectXModeForShaderEffect ? FreeDrawDataReason.RenderingEngineChanged : FreeDrawDataReason.SizeChanged);
         }
 
         #region overrides from View3DBase
 
-        internal override void FreeBackBuffer()
+        internal override void FreeAxesDrawData()
         {
         }
 
-        internal override void FreeDrawData(FreeDrawDataType eDFreeDataTypeFlags = FreeDrawDataType.Default)
+        internal override void FreeDrawData(FreeDrawDataReason eDFreeDataTypeFlags = FreeDrawDataReason.Undefined)
         {
             base.FreeDrawData(eDFreeDataTypeFlags);
             if (m_listAnnotations == null)
@@ -389,9 +390,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             UserInteractiveObject userInteractiveObjectFromDeviceState = null;
             // An object that captured the device on an earlier event gets first refusal, unless it
             // is idle, hovered or released.
-            if (!m_isDragStarted && m_listener.m_intObjDeviceState is UserInteractiveObject)
+            if (!m_isDragStarted && m_mousedObject.Item is UserInteractiveObject)
             {
-                UserInteractiveObject userInteractiveObject = m_listener.m_intObjDeviceState as UserInteractiveObject;
+                UserInteractiveObject userInteractiveObject = m_mousedObject.Item as UserInteractiveObject;
                 if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle && userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Release)
                 {
                     userInteractiveObjectFromDeviceState = userInteractiveObject;
@@ -401,12 +402,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     }
                     // When the capturing object declines the move, capture is dropped so the
                     // normal hit order below can run.
-                    m_listener.m_intObjDeviceState = null;
+                    m_mousedObject.Item = null;
                 }
                 else if (userInteractiveObject.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                 {
                     // An idle capturing object releases capture.
-                    m_listener.m_intObjDeviceState = null;
+                    m_mousedObject.Item = null;
                 }
             }
             if (m_parentViewControlPanel.m_title.m_bVisible && m_parentViewControlPanel.m_title.m_bUserInteraction && m_parentViewControlPanel.m_title != userInteractiveObjectFromDeviceState && HandleDeviceMoveAction(eventArguments, handleDeviceMoveAction, m_parentViewControlPanel.m_title))
@@ -469,11 +470,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     // holds it.
                     if (flag2)
                     {
-                        m_legendBox3DPie.m_iDeviceEditStateMove = m_legendBox3DPie.m_interactionState;
+                        m_legendBox3DPie.m_enumPrevState = m_legendBox3DPie.m_interactionState;
                         m_legendBox3DPie.m_bPieContentsInInteractionState = true;
-                        if (m_listener.m_intObjDeviceState == null)
+                        if (m_mousedObject.Item == null)
                         {
-                            m_listener.m_intObjDeviceState = m_legendBox3DPie;
+                            m_mousedObject.Item = m_legendBox3DPie;
                         }
                         m_legendBox3DPie.m_bHandleDeviceMove = true;
                         return true;
@@ -543,11 +544,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             // The 3D pick ray is stored on the view because slice handlers read
             // m_vcGraphicsHitTestRay.
-            m_vcGraphicsHitTestRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
-            object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_vcGraphicsHitTestRay);
+            m_pickRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
+            object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_pickRay);
             if (positionInAllPiesAbsolute is PieSlice)
             {
-                if (HandleDeviceMoveAction(eventArguments, eventType, positionInAllPiesAbsolute as PieSlice, SizeObjectActionScheme.BoundariesAffected))
+                if (HandleDeviceMoveAction(eventArguments, eventType, positionInAllPiesAbsolute as PieSlice, PositionOverStatus.Unknown))
                 {
                     return true;
                 }
@@ -556,7 +557,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 foreach (PieSlice item4 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                 {
-                    if (item4 != userInteractiveObjectFromDeviceState && HandleDeviceMoveAction(eventArguments, eventType, item4, SizeObjectActionScheme.BoundariesAffected))
+                    if (item4 != userInteractiveObjectFromDeviceState && HandleDeviceMoveAction(eventArguments, eventType, item4, PositionOverStatus.Unknown))
                     {
                         return true;
                     }
@@ -570,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             if (pieItem != null)
             {
-                m_legendBox3DPie.UpdateLegendBoxObjectState(bState, pieItem);
+                m_legendBox3DPie.RaiseSeriesTitleDeviceMoveOverOnOff(bState, pieItem);
             }
         }
 
@@ -660,8 +661,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     }
                 }
             }
-            m_vcGraphicsHitTestRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
-            object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_vcGraphicsHitTestRay);
+            m_pickRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
+            object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_pickRay);
             // A press on a slice that it handles stops here, so no rotate or pan starts.
             if (positionInAllPiesAbsolute is UserInteractiveObject && HandleDeviceButtonDownAction(eventArguments, handleDeviceMoveAction, positionInAllPiesAbsolute as UserInteractiveObject))
             {
@@ -710,10 +711,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             int num2 = (int) deviceCoords.Y;
             if (m_parentViewControlPanel.m_title.m_bVisible && m_parentViewControlPanel.m_title.m_bUserInteraction)
             {
-                m_parentViewControlPanel.m_title.HandleMouseButtonClick(eventArguments, eventType, SizeObjectActionScheme.BoundariesAffected, selection: true, handleDeviceMoveAction, false);
+                m_parentViewControlPanel.m_title.HandleMouseButtonClick(eventArguments, eventType, PositionOverStatus.Unknown, selection: true, handleDeviceMoveAction, false);
                 if (m_parentViewControlPanel.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_listener.m_intObjDeviceState = m_parentViewControlPanel.m_title;
+                    m_mousedObject.Item = m_parentViewControlPanel.m_title;
                     return true;
                 }
             }
@@ -756,20 +757,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     return true;
                 }
-                m_legendBox3DPie.HandleMouseButtonClick(eventArguments, eventType, SizeObjectActionScheme.BoundariesAffected, selection: false, handleDeviceMoveAction, false);
+                m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.BoundariesAffected, selection: false, handleDeviceMoveAction, false);
                 if (m_legendBox3DPie.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_listener.m_intObjDeviceState = m_legendBox3DPie;
+                    m_mousedObject.Item = m_legendBox3DPie;
                     return true;
                 }
             }
             for (int num3 = ((m_listAnnotations != null) ? m_listAnnotations.Count : 0) - 1; 0 <= num3; num3--)
             {
                 ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation = m_listAnnotations[ num3 ];
-                annotation.HandleMouseButtonClick(eventArguments, eventType, SizeObjectActionScheme.BoundariesAffected, selection: false, false, false);
+                annotation.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, selection: false, false, false);
                 if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_listener.m_intObjDeviceState = annotation;
+                    m_mousedObject.Item = annotation;
                     // Selecting an annotation deselects every other one. A property change is
                     // raised only if some selection actually moved.
                     if (annotation.m_bSelected)
@@ -780,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                             if (annotation2 != annotation && annotation2.m_bSelected)
                             {
                                 annotation2.m_bSelected = false;
-                                annotation2.FreeDrawData(FreeDrawDataType.None);
+                                annotation2.FreeDrawData(FreeDrawDataReason.None);
                                 flag = true;
                             }
                         }
@@ -797,26 +798,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 foreach (PieSlice item3 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                 {
                     ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3D title = item3.m_title;
-                    title.HandleMouseButtonClick(eventArguments, eventType, SizeObjectActionScheme.BoundariesAffected, selection: true, handleDeviceMoveAction, false);
+                    title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.BoundariesAffected, selection: true, handleDeviceMoveAction, false);
                     if (title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        m_listener.m_intObjDeviceState = title;
+                        m_mousedObject.Item = title;
                         return true;
                     }
                 }
             }
-            m_vcGraphicsHitTestRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
-            object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_vcGraphicsHitTestRay);
+            m_pickRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
+            object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_pickRay);
             if (positionInAllPiesAbsolute is UserInteractiveObject)
             {
                 UserInteractiveObject userInteractiveObject = (UserInteractiveObject)positionInAllPiesAbsolute;
                 if (userInteractiveObject is PieSlice)
                 {
-                    (userInteractiveObject as PieSlice).HandleMouseButtonClick(eventArguments, eventType, m_vcGraphicsHitTestRay, SizeObjectActionScheme.NoBoundariesAffected);
+                    (userInteractiveObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_listener.m_intObjDeviceState = userInteractiveObject;
+                    m_mousedObject.Item = userInteractiveObject;
                     return true;
                 }
             }
@@ -899,17 +900,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     HandleDeviceButtonUpAction(eventArguments, eventType, handleDeviceMoveAction, ref bRenderRequired, ref flag, item3.m_title);
                 }
             }
-            m_vcGraphicsHitTestRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
+            m_pickRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
             // The hit test runs again on release rather than reusing the press result, so the
             // slice under the pointer at release time gets the click.
-            object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_vcGraphicsHitTestRay);
+            object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_pickRay);
             if (positionInAllPiesAbsolute is UserInteractiveObject)
             {
                 UserInteractiveObject userInteractiveObject = (UserInteractiveObject)positionInAllPiesAbsolute;
                 bool flag2 = false;
                 if (userInteractiveObject is PieSlice)
                 {
-                    flag2 = ((PieSlice)userInteractiveObject).HandleMouseButtonClick(eventArguments, eventType, m_vcGraphicsHitTestRay, SizeObjectActionScheme.NoBoundariesAffected);
+                    flag2 = ((PieSlice)userInteractiveObject).InteractiveDeviceStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 if (flag2)
                 {
@@ -921,9 +922,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     }
                     // An object that already holds device capture keeps it; the slice takes
                     // capture only if it is free.
-                    if (m_listener.m_intObjDeviceState == null)
+                    if (m_mousedObject.Item == null)
                     {
-                        m_listener.m_intObjDeviceState = userInteractiveObject;
+                        m_mousedObject.Item = userInteractiveObject;
                     }
                     // A handled slice click ends the render request and marks the release as
                     // handled for the caller.
@@ -949,14 +950,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             bool handleDeviceMoveAction = !m_bUserInteractiveDeviceIsOverGraph;
-            if (!m_isDragStarted && m_listener.m_intObjDeviceState is UserInteractiveObject)
+            if (!m_isDragStarted && m_mousedObject.Item is UserInteractiveObject)
             {
-                UserInteractiveObject userInteractiveObject = m_listener.m_intObjDeviceState as UserInteractiveObject;
+                UserInteractiveObject userInteractiveObject = m_mousedObject.Item as UserInteractiveObject;
                 // A captured object in an active state gets the wheel first, as a click of type
                 // WheelScrolled. It consumes the wheel only if it stays non-idle.
                 if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    userInteractiveObject.HandleMouseButtonClick(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, SizeObjectActionScheme.BoundariesAffected, selection: false, handleDeviceMoveAction, false);
+                    userInteractiveObject.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, PositionOverStatus.BoundariesAffected, selection: false, handleDeviceMoveAction, false);
                     if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
@@ -971,12 +972,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
 
-        internal override bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs deviceState, UserInteractiveDeviceEventType deviceEvent, UserInteractiveObject obj, SizeObjectActionScheme sizeActionScheme)
+        internal override bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs deviceState, UserInteractiveDeviceEventType deviceEvent, UserInteractiveObject obj, PositionOverStatus sizeActionScheme)
         {
             bool result = false;
             if (obj is PieSlice)
             {
-                (obj as PieSlice).HandleMouseButtonClick(deviceState, deviceEvent, m_vcGraphicsHitTestRay, sizeActionScheme);
+                (obj as PieSlice).InteractiveDeviceStateChanged(deviceState, deviceEvent, m_pickRay, sizeActionScheme);
             }
             else
             {
@@ -984,24 +985,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             // These states keep or take device capture and mark the move as handled. IdleOver
             // keeps capture only for the current capture holder.
-            if ((obj == m_listener.m_intObjDeviceState && obj.m_interactionState == UserInteractiveObject.InteractionState.IdleOver) || obj.m_interactionState == UserInteractiveObject.InteractionState.Drag || obj.m_interactionState == UserInteractiveObject.InteractionState.Resize || obj.m_interactionState == UserInteractiveObject.InteractionState.Rotate || obj.m_interactionState == UserInteractiveObject.InteractionState.Selecting || obj.m_interactionState == UserInteractiveObject.InteractionState.ContextMenuSelecting || obj.m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || obj.m_interactionState == UserInteractiveObject.InteractionState.Selected)
+            if ((obj == m_mousedObject.Item && obj.m_interactionState == UserInteractiveObject.InteractionState.IdleOver) || obj.m_interactionState == UserInteractiveObject.InteractionState.Drag || obj.m_interactionState == UserInteractiveObject.InteractionState.Resize || obj.m_interactionState == UserInteractiveObject.InteractionState.Rotate || obj.m_interactionState == UserInteractiveObject.InteractionState.Selecting || obj.m_interactionState == UserInteractiveObject.InteractionState.ContextMenuSelecting || obj.m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || obj.m_interactionState == UserInteractiveObject.InteractionState.Selected)
             {
                 obj.m_bHandleDeviceMove = true;
                 result = true;
-                if (m_listener.m_intObjDeviceState == null)
+                if (m_mousedObject.Item == null)
                 {
-                    m_listener.m_intObjDeviceState = obj;
+                    m_mousedObject.Item = obj;
                 }
             }
             else if (obj.m_interactionState == UserInteractiveObject.InteractionState.IdleOver || obj.m_interactionState == UserInteractiveObject.InteractionState.Release)
             {
-                if (m_listener.m_intObjDeviceState == null)
+                if (m_mousedObject.Item == null)
                 {
-                    m_listener.m_intObjDeviceState = obj;
+                    m_mousedObject.Item = obj;
                 }
                 result = true;
             }
-            else if (obj.m_interactionState == UserInteractiveObject.InteractionState.Idle && m_listener.m_intObjDeviceState == obj)
+            else if (obj.m_interactionState == UserInteractiveObject.InteractionState.Idle && m_mousedObject.Item == obj)
             {
                 // An idle annotation keeps capture while it stays selected; any other idle object
                 // releases it.
@@ -1009,21 +1010,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     if (!(obj as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase).m_bSelected)
                     {
-                        m_listener.m_intObjDeviceState = null;
+                        m_mousedObject.Item = null;
                     }
                 }
                 else
                 {
-                    m_listener.m_intObjDeviceState = null;
+                    m_mousedObject.Item = null;
                 }
             }
             return result;
         }
 
 
-        internal override void AutoRefreshResetParams()
+        internal override void ResetViewPanAndRotateState()
         {
-            base.AutoRefreshResetParams();
+            base.ResetViewPanAndRotateState();
             // The drag state is reset on the view the panel holds, which can be a different
             // instance from this one.
             m_parentViewControlPanel.m_viewPie3D.m_eShiftDragAction = UserInteractiveDeviceButtonAction3D.None;
@@ -1100,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             m_dimensions.m_dHeight *= num;
             // The cached bounding box depends on the dimensions just changed, so it must be reset
             // before the change notification.
-            m_dimensions.ResetBoundingBox();
+            m_dimensions.UpdateDPValues();
             ChildPropertyChanged(this, this, 1024u);
         }
         /// <summary>
@@ -1115,9 +1116,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         /// <summary>
         /// Fetch all local axis vertices
         /// </summary>
-        internal override List<SharpDX.Vector3> GetAxisCalcVertices()
+        internal override List<SharpDX.Vector3> GetZoomToFitPoints()
         {
-            List<SharpDX.Vector3> list = base.GetAxisCalcVertices();
+            List<SharpDX.Vector3> list = base.GetZoomToFitPoints();
             float num = (float)m_dimensions.m_dWidth;
             float num2 = (float)m_dimensions.m_dHeight;
             float num3 = (float)m_dimensions.m_dDepth;
@@ -1386,7 +1387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // The legend is aligned after the base sets the viewport size, and the pie buffers are
             // freed last so they rebuild at the new size.
             base.InitializeOpenGL(iiWidth, iiHeight);
-            _viewPie3D_AlignLegendBoxes();
+            CalcCameraProjectionScaling();
             FreePieDrawData();
         }
 
@@ -1520,7 +1521,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             if (viewPie35.m_enumPieStyle != vpp)
             {
                 viewPie35.m_enumPieStyle = vpp;
-                viewPie35.AxisLayoutHasChanged(1024u, null);
+                viewPie35.InvalidateChart(1024u, null);
             }
         }
         ////////////////////////////////////
@@ -1535,7 +1536,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             if (viewPie34.m_dExplodePercent != num3)
             {
                 viewPie34.m_dExplodePercent = num3;
-                viewPie34.AxisLayoutHasChanged(1024u, null);
+                viewPie34.InvalidateChart(1024u, null);
             }
         }
         ////////////////////////////////////
@@ -1550,7 +1551,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             if (viewPie33.m_dDonutInnerPercent != num2)
             {
                 viewPie33.m_dDonutInnerPercent = num2;
-                viewPie33.AxisLayoutHasChanged(1024u, null);
+                viewPie33.InvalidateChart(1024u, null);
             }
         }
         ////////////////////////////////////
@@ -1586,7 +1587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 }
                 // The sum must be current before the layout change triggers a redraw.
                 viewPie32._UpdatePieSum();
-                viewPie32.AxisLayoutHasChanged(1024u, null);
+                viewPie32.InvalidateChart(1024u, null);
             }
         }
         ////////////////////////////////////
@@ -1602,7 +1603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // property.
             viewPie31.m_dimensions.m_dHeight = num;
             viewPie31.m_dimensions.SetCurrentValue(SizeDoubleXYZ.HeightProperty, viewPie31.m_dimensions.m_dHeight);
-            viewPie31.AxisLayoutHasChanged(1024u, null);
+            viewPie31.InvalidateChart(1024u, null);
         }
         ////////////////////////////////////
         internal static void _titlesStyle_PropertyChanged(DependencyObject sourceDp, DependencyPropertyChangedEventArgs e)
@@ -1613,7 +1614,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             ViewPie3D viewPie30 = (ViewPie3D)sourceDp;
             viewPie30.m_titlesStyle = (PieTitleStyle)e.NewValue;
-            viewPie30.AxisLayoutHasChanged(0u, null);
+            viewPie30.InvalidateChart(0u, null);
         }
         ////////////////////////////////////
         internal static void _titlesNumberFormat_PropertyChanged(DependencyObject sourceDp, DependencyPropertyChangedEventArgs e)
@@ -1624,7 +1625,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             ViewPie3D viewPie29 = (ViewPie3D)sourceDp;
             viewPie29.m_strTitlesNumberFormat = (string)e.NewValue;
-            viewPie29.AxisLayoutHasChanged(0u, null);
+            viewPie29.InvalidateChart(0u, null);
         }
         ////////////////////////////////////
         internal static void _pieRounding_PropertyChanged(DependencyObject sourceDp, DependencyPropertyChangedEventArgs e)
@@ -1636,7 +1637,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             ViewPie3D viewPie28 = (ViewPie3D)sourceDp;
             double num = (double)e.NewValue;
             viewPie28.m_dRoundingPercentage = num;
-            viewPie28.AxisLayoutHasChanged(1024u, null);
+            viewPie28.InvalidateChart(1024u, null);
         }
         ////////////////////////////////////
         internal static void _pieFirstStartAngle_PropertyChanged(DependencyObject sourceDp, DependencyPropertyChangedEventArgs e)
@@ -1647,7 +1648,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             ViewPie3D viewPie27 = (ViewPie3D)sourceDp;
             viewPie27.m_dStartAngle = (double)e.NewValue;
-            viewPie27.AxisLayoutHasChanged(1024u, null);
+            viewPie27.InvalidateChart(1024u, null);
         }
         ////////////////////////////////////
         internal static void _pieLightingScheme_PropertyChanged(DependencyObject sourceDp, DependencyPropertyChangedEventArgs e)
@@ -1660,7 +1661,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             viewPie26.m_lightingScheme = (LightingScheme)e.NewValue;
             // The lights are rebuilt from the scheme before the layout change is raised.
             viewPie26.SetPredefinedLightingScheme(viewPie26.m_lightingScheme);
-            viewPie26.AxisLayoutHasChanged(1024u, null);
+            viewPie26.InvalidateChart(1024u, null);
         }
         ////////////////////////////////////
         internal static void _pieAnnotationList_PropertyChanged(DependencyObject sourceDp, DependencyPropertyChangedEventArgs e)
@@ -1691,7 +1692,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                         item.SetSubNodeOwners(viewPie25);
                     }
                 }
-                viewPie25.AxisLayoutHasChanged(0u, null);
+                viewPie25.InvalidateChart(0u, null);
             }
         }
         ////////////////////////////////////
@@ -1703,7 +1704,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             ViewPie3D viewPie24 = (ViewPie3D)sourceDp;
             viewPie24._SetPieMaterial((MaterialPie3D)e.NewValue);
-            viewPie24.AxisLayoutHasChanged(1024u, null);
+            viewPie24.InvalidateChart(1024u, null);
         }
         ////////////////////////////////////
         internal static void _3dPieLegend_PropertyChanged(DependencyObject sourceDp, DependencyPropertyChangedEventArgs e)
@@ -1714,7 +1715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             ViewPie3D viewPie23 = (ViewPie3D)sourceDp;
             viewPie23._SetPieLegend3DPie((LegendBoxPie3D)e.NewValue);
-            viewPie23.AxisLayoutHasChanged(1024u, null);
+            viewPie23.InvalidateChart(1024u, null);
         }
         ////////////////////////////////////
         internal static void _zoomPanOptions_PropertyChanged(DependencyObject sourceDp, DependencyPropertyChangedEventArgs e)
@@ -1732,7 +1733,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 return;
             }
             viewPie22._ChangeZoomPanOptions(zoomPanOptionsPie3D);
-            viewPie22.AxisLayoutHasChanged(0u, null);
+            viewPie22.InvalidateChart(0u, null);
         }
 
         #endregion 

@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             legendBoxCore.m_enumCategorization = value;
             // Passes the same flag, 16, as a category font change. Colour and scale changes pass
             // 0.
-            legendBoxCore.SeriesChanged(16u, null);
+            legendBoxCore.InvalidateChart(16u, null);
         }
 
         [System.ComponentModel.DescriptionAttribute("Gets or sets category font. This is a dependency property.")]
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             legendBoxCore.m_fontCategoryRef = value;
             legendBoxCore.m_fontFamilyCategoryRef = FontTools.ToFontData(legendBoxCore.m_fontCategoryRef);
 
-            legendBoxCore.SeriesChanged(16u, null);
+            legendBoxCore.InvalidateChart(16u, null);
         }
 
         [System.ComponentModel.DescriptionAttribute("Gets or sets category title color. This is a dependency property.")]
@@ -246,9 +246,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // m_pixelIntColor.
             if (legendBoxCore.m_colorCategoryUI == value) return;
 
-            ChartTools.SetColor(ref legendBoxCore.m_colorCategoryUI, value, ref legendBoxCore.m_pixelIntColor);
+            ChartTools.SetColorAndUpdateColorRD(ref legendBoxCore.m_colorCategoryUI, value, ref legendBoxCore.m_colorCategory);
 
-            legendBoxCore.SeriesChanged(0u, null);
+            legendBoxCore.InvalidateChart(0u, null);
         }
         #endregion
         #region Scale
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             LegendBoxSurfaces value = (LegendBoxSurfaces)e.NewValue;
             if (legendBox.m_scale == value) return;
             legendBox.UpdateScaleCore(value);
-            legendBox.SeriesChanged(0u, null);
+            legendBox.InvalidateChart(0u, null);
         }
 
         #endregion

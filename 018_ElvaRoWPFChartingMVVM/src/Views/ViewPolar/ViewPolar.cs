@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <summary>
         /// Create supporting classes.
         /// </summary>
-        internal override void CreateContent()
+        internal override void CreateDataCursor()
         {
             m_dataCursor = new DataCursorPolar(this);
             // SetCurrentValue stores the cursor without overwriting a binding. The DataCursor
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         {
                             // Each axis needs the current rotated center before hit testing,
                             // because its position relative to the pointer depends on it.
-                            m_listAxesPolar[i].PointCenterRotatedMargins = m_pointCenterRotatedMargins;//Warning: this is not thread-safely since it modifies the state of the class object.
+                            m_listAxesPolar[i].PointCenterRotatedMargins = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
                             UserInteractiveObject o = m_listAxesPolar[i];
                             HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, o);
                         }
@@ -301,16 +301,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         for (i = count - 1; 0 <= i; i--)
                         {
                             var axis = m_listAxesPolar[i];
-                            axis.PointCenterRotatedMargins = m_pointCenterRotatedMargins;//Warning: this is not thread-safely since it modifies the state of the class object.
+                            axis.PointCenterRotatedMargins = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
                             // The axis decides whether it is clicked by running its move handling
                             // at the click position. It counts as clicked only if it reports both
                             // an interaction state and a mouse-over part.
-                            axis.HandleDeviceMoved(eventArguments, eventType, DeviceCoordinateUnits.Percentage, false, bIsOutsideGraphArea, false);
-                            if (axis.m_interactionState != InteractionState.None && axis.m_mouseOverState != ElvaRo.WPF.ChartingMVVM.Axes.AxisRoundBase.EnumCase.M_NONE)
+                            axis.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Percentage, false, bIsOutsideGraphArea, false);
+                            if (axis.m_interactionState != InteractionState.None && axis.m_mouseOverState != ElvaRo.WPF.ChartingMVVM.Axes.AxisRoundBase.MouseOverState.Free)
                             {
                                 // The first axis that matches, searching from top to bottom,
                                 // becomes the clicked object. Axes under it are not tested.
-                                m_deviceInteraction.m_devMouseButtonClickedObject = axis;
+                                m_mousedObject.Item = axis;
                                 return true;
                             }
                         }
@@ -323,10 +323,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         for (i = m_listPolarLineSeries.Count - 1; 0 <= i; i--)
                         {
                             var lineseries = m_listPolarLineSeries[i];
-                            lineseries.HandleDeviceMoved(eventArguments, eventType, DeviceCoordinateUnits.Percentage, false, bIsOutsideGraphArea, false);
+                            lineseries.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Percentage, false, bIsOutsideGraphArea, false);
                             if (lineseries.m_interactionState != InteractionState.None)
                             {
-                                m_deviceInteraction.m_devMouseButtonClickedObject = lineseries;
+                                m_mousedObject.Item = lineseries;
                                 return true;
                             }
 
@@ -338,10 +338,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         for (i = m_listAreaSeriesPolar.Count - 1; 0 <= i; i--)
                         {
                             var areaseries = m_listAreaSeriesPolar[i];
-                            areaseries.HandleDeviceMoved(eventArguments, eventType, DeviceCoordinateUnits.Percentage, false, bIsOutsideGraphArea, false);
+                            areaseries.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Percentage, false, bIsOutsideGraphArea, false);
                             if (areaseries.m_interactionState != InteractionState.None)
                             {
-                                m_deviceInteraction.m_devMouseButtonClickedObject = areaseries;
+                                m_mousedObject.Item = areaseries;
                                 return true;
                             }
 
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // has left does not keep it.
             foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
             {
-                axis.m_mouseOverState = ElvaRo.WPF.ChartingMVVM.Axes.AxisRoundBase.EnumCase.M_NONE;
+                axis.m_mouseOverState = ElvaRo.WPF.ChartingMVVM.Axes.AxisRoundBase.MouseOverState.Free;
             }
         }
         /// <summary>
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     for (int i = m_listAxesPolar.Count - 1; 0 <= i; i--)
                     {
                         ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase iaPolar = m_listAxesPolar[i];
-                        iaPolar.PointCenterRotatedMargins = m_pointCenterRotatedMargins;//Warning: this is not thread-safely since it modifies the state of the class object.
+                        iaPolar.PointCenterRotatedMargins = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
                         // The object that already handled the move is skipped, so it is not
                         // processed twice in one pass.
                         if (iaPolar != mibHandled)
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 bool bCan_I_Rotate = m_zoomPanOptions.m_axisRotateAction == PolarAxisRotateAction.Rotate;
                 bool bCan_I_Pan = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Pan;
                 bool bCan_I_Zoom = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Zoom;
-                PointInt mousePos = Global.ViewToChartPxPoint(new ElvaRo.RenderingDefinitions.Double2(eventArguments.Position.X, eventArguments.Position.Y), SizeDimensionUnits.Percentage);
+                PointInt mousePos = m_listAxesPolar.ViewToChartPxPoint(new ElvaRo.RenderingDefinitions.Double2(eventArguments.Position.X, eventArguments.Position.Y), SizeDimensionUnits.Percentage);
                 int mouseX = mousePos.X;
                 int mouseY = mousePos.Y;
                 bool bZoomIn = 0.0 < eventArguments.Delta;
@@ -458,8 +458,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                             axis.m_dAngleOriginUI += (bZoomIn ^ axis.m_bReversed) ? 1 : -1;//Positive angle goes counterclockwise (CCW).
                             // The radian value must be derived again from the degree value every
                             // time, so the two stay in step before SetAngleGeom uses them.
-                            axis.m_dAngleOriginValue = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);//Positive angle goes counterclockwise (CCW).
-                            axis.SetAngleGeom();
+                            axis.m_dAngleOrigin = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);//Positive angle goes counterclockwise (CCW).
+                            axis.UpdateAngleAxisDrawn();
                             // SetCurrentValue updates the dependency property without replacing a
                             // local binding. This keeps AngleOrigin in line with the internal
                             // field.
@@ -491,8 +491,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
                     {
                         axis.m_dAngleOriginUI += (bZoomIn ^ axis.m_bReversed) ? 1 : -1;//Positive angle goes counterclockwise (CCW).
-                        axis.m_dAngleOriginValue = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);//Positive angle goes counterclockwise (CCW).
-                        axis.SetAngleGeom();
+                        axis.m_dAngleOrigin = MathRoutines.DegreesAsRadians(axis.m_dAngleOriginUI);//Positive angle goes counterclockwise (CCW).
+                        axis.UpdateAngleAxisDrawn();
                         axis.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase.AngleOriginProperty, axis.m_dAngleOriginUI);
                         axis.m_bCoordCalcNeeded = true;
                     }
@@ -599,9 +599,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// Free view drawing data, including the polar event markers.
         /// </summary>
         /// <param name="creatingDeviceOrDisposing"></param>
-        internal override void FreeViewDrawData(bool creatingDeviceOrDisposing = false)
+        internal override void FreeAllSeriesDrawData(bool creatingDeviceOrDisposing = false)
         {
-            base.FreeViewDrawData(creatingDeviceOrDisposing);
+            base.FreeAllSeriesDrawData(creatingDeviceOrDisposing);
             if (m_listEventMarkers != null)
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.PolarEventMarker eventm in m_listEventMarkers)
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             FreeAxisAffectingCalculations();
             if (m_legendBox != null && m_legendBox.m_bVisible)
             {
-                RefreshLegendBox();
+                FreeAllLegendBoxIconData();
             }
             // res is worked out before m_iAxisCount is updated. Otherwise it would always be
             // false.
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <summary>
         /// Free any axes that were affecting state calculations.
         /// </summary>
-        internal override void FreeAxisAffectingCalculations()
+        internal override void FreeAxesDrawData()
         {
             if (m_listAxesPolar != null)
             {
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         #endregion
 
         #region Drawing and RENDERING / COORDINATE TRANSFORMATION
-        internal override ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor CreateDataCursorFor()
+        internal override ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor GetDataCursor()
         {
             return m_dataCursor;
         }        
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             
             if (m_listAxesPolar != null)
             {
-                var originalCenterPoint = m_pointCenterRotatedMargins;
+                var originalCenterPoint = DrawingCenter;
                 // Each axis starts from the zoomed natural diameter. Unless an axis reuses the
                 // previous diameter, the outward label height of the axis before it is taken off
                 // first. This nests the axes inward one after another. For example, with a natural
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     // of the label font.
                     RectangleD labelsRectSize = chart2D.m_funcStringSize("Aagj69", axisPolar.m_labelsFont);
                     axisPolar.SetLabelsOutwardHeight(labelsRectSize.Height);
-                    prevLabelsOutwardH = axisPolar.LabelsOutwardHeight;
+                    prevLabelsOutwardH = axisPolar.m_dDiameterInc;
                     axisPolar.m_bAfterAutofit = true;
                     axisPolar.m_bAfterAutofitAxisOrigin = true;
                 }
@@ -875,21 +875,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector s in m_listSectors)
                     {
-                        s.m_bMakeSectorPointsNeeded = true;
+                        s.m_bIsDrawDataDirty = true;
                     }
                 }
             }
-            var prevCenter = m_pointCenterRotatedMargins;
+            var prevCenter = DrawingCenter;
             base.HandleViewChanged();
             // Axes are told the new center only if the base update moved it, which saves work on
             // every view change.
-            if (prevCenter != m_pointCenterRotatedMargins)
+            if (prevCenter != DrawingCenter)
             {
                 if (m_listAxesPolar != null)
                 {
                     foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
                     {
-                        axis.PointCenterRotatedMargins = m_pointCenterRotatedMargins;
+                        axis.PointCenterRotatedMargins = DrawingCenter;
                     }
                 }
             }
@@ -940,7 +940,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
 
             ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar = m_listAxesPolar[AxisIndex];
-            PointFloat rightMarginF = Global.FloatMaxXY(m_viewSizePx);
+            PointFloat rightMarginF = m_listAxesPolar.FloatMaxXY(m_viewSizePx);
             leftTopCorner = axisPolar.CoordToValue(new PointFloat(0f, 0f), false);
             rightTopCorner = axisPolar.CoordToValue(new PointFloat(rightMarginF.X, 0f), false);
             rightBottomCorner = axisPolar.CoordToValue(rightMarginF, false);

@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (m_listSectors != null 
                 && m_listSectors.Count != m_iPreviousTimerSectorCount)
             {
-                MakeDataRangeDirtyCore(false);
+                FreeAllSeriesDrawData(false);
 
                 if (m_legendBox != null && m_legendBox.m_bVisible)
                     OnLegendBoxChanged();
@@ -412,16 +412,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <summary>
         /// Internal method for transform chart to default state.
         /// </summary>
-        internal override void TransformToActiveScreen()
+        internal override void PendingFreeLegendBoxIconData()
         {
-            base.TransformToActiveScreen();
+            base.PendingFreeLegendBoxIconData();
 
             #region Sectors
             if (m_listSectors != null)
             {
                 foreach (Sector sector in (IList<Sector>)m_listSectors ?? new Sector[] { })
                 {
-                    sector.RecalculateDimensions();
+                    sector.FreeLegendBoxIconData();
                 }
             }
             #endregion
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     {
                         if (sector.m_axisMagnitude == arg0)
                         {
-                            sector.ClearRadialAmplitudeLabelMedium();
+                            sector.FreeDrawData();
                         }
                     }
                 }
@@ -521,14 +521,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 if (m_listSectors != null)
                 {
                     foreach (Sector sector in (IList<Sector>)m_listSectors ?? new Sector[] { })
-                        sector.RecalculateDimensions();
+                        sector.FreeLegendBoxIconData();
                 }
             }
 
             if (arg0 is Sector && (inAction & (int) OnChartActionEnum.SectorRecalculateTextBricks) == (int) OnChartActionEnum.SectorRecalculateTextBricks)
             {
                 Sector sector = (Sector)arg0;
-                sector.ClearRadialAmplitudeLabelMedium();
+                sector.FreeDrawData();
             }
 
             base.ChildPropertyChanged(arg0, arg1, inAction, sActionName);
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                                     sector.SetCurrentValue(Sector.VisibleProperty, sector.m_bVisible);
                                 }
 
-                                sector.ClearRadialAmplitudeLabelMedium();
+                                sector.FreeDrawData();
                                 bExit = true;
                                 bContinueBaseHandling = false;
                                 break;
@@ -723,10 +723,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     var itm = m_listSectors[i];
                     if (itm.m_bIsBehind != front)
                     {
-                        itm.OnMouseMoved(eventArguments, eventType, DeviceDefaults.None, false, bIsOutsideGraphArea, false);
+                        itm.InteractiveDeviceStateChanged(eventArguments, eventType, DeviceDefaults.None, false, bIsOutsideGraphArea, false);
                         // A sector counts as hit when its move test found a cursor type. It is
                         // then recorded as the surface device point and the search stops.
-                        if (itm.isDevicePointFound != eCursorType.NONE)
+                        if (itm.m_interactionState != UserInteractiveObject.NONE)
                         {
                             SurfaceDevicePoint.Sector = itm;
                             return true;
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// </summary>
         /// <param name="bReverse">Flag for stating should enumerator return elements in reverse order</param>
         /// <returns>Collection of markers</returns>
-        internal override IEnumerator<RoundEventMarkerBase> GetIEnumeratorMarkers(bool bReverse = false)
+        internal override IEnumerator<RoundEventMarkerBase> GetEventMarkerEnumerator(bool bReverse = false)
         {
             if (m_listEventMarkers != null)
             {
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return null;
         }
 
-        internal override ListEnumeratorAnnotationsBelongView<AnnotationRound> GetIEnumeratorAnnotationsBelongView(
+        internal override ListEnumeratorAnnotationsBelongView<AnnotationRound> GetAnnotations(
             bool bReverse = false)
         {
             ListEnumeratorAnnotationsBelongView<AnnotationRound> enm;
@@ -1113,8 +1113,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <param name="iCoordY">Mouse Y coordinate</param>
         protected void WheelZoomOnAxis(bool zoomIn, AxisPolar axis, int iCoordX, int iCoordY)
         {
-            var outerCircleX = axis.m_centerCircleCoordinates.X;
-            var outerCircleY = axis.m_centerCircleCoordinates.Y;
+            var outerCircleX = axis.CenterPoint.X;
+            var outerCircleY = axis.CenterPoint.Y;
             var outerCircleRadius = axis.m_dAxDiameter / 2;
 
             // The inner circle radius is a percentage of the outer radius, e.g. 20 % of a 200 px
@@ -1173,7 +1173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // The final graph rectangle is the view size minus margins and zoom padding on each
             // side. Example: width 800, margins 10/10 and padding 20/20 give X = 30 and width 740.
             // It dereferences m_zoomPanOptions with no null check.
-            m_recFinalGraphSize = new RectangleRD((float)(m_margins.Left + m_zoomPanOptions.m_ppZoomPadding.Left), (float)(m_margins.Top + m_zoomPanOptions.m_ppZoomPadding.Top), (float)(m_sizeCurrent.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left - m_zoomPanOptions.m_ppZoomPadding.Right), (float)(m_sizeCurrent.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom));
+            m_rectZoomPadArea = new RectangleRD((float)(m_margins.Left + m_zoomPanOptions.m_ppZoomPadding.Left), (float)(m_margins.Top + m_zoomPanOptions.m_ppZoomPadding.Top), (float)(ViewSize.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left - m_zoomPanOptions.m_ppZoomPadding.Right), (float)(ViewSize.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom));
         }
 
         protected override Thickness GetZoomPadding()
@@ -1287,7 +1287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 view.m_listAreaSeriesPolar = new AreaSeriesPolarCollection();
             }
-            view.MakeDataRangeDirtyCore(false);
+            view.FreeAllSeriesDrawData(false);
             view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
         }
 
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         eventMarker.SetSubNodeOwners(view);
                     }
                 }
-                view.MakeDataRangeDirtyCore(false);
+                view.FreeAllSeriesDrawData(false);
                 view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
             }
         }

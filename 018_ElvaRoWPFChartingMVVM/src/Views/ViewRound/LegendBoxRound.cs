@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		private void Construct()
 		{
 			// Sets the UI color and its render-side copy together so the two start in step.
-			ChartTools.SetColor(ref m_colorCategoryUI, DefaultColors.LegendBoxCategory, ref m_colorCategory);
+			ChartTools.SetColorAndUpdateColorRD(ref m_colorCategoryUI, DefaultColors.LegendBoxCategory, ref m_colorCategory);
 		}
 		protected override void Dispose(bool disposing)
 		{

@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			SetCurrentValue(AxisProperty, new AxisSmith(this));
 		}
 
-		internal override void AllocIndicator2()
+		internal override void CreateDataCursor()
 		{
 			m_dataCursor = new DataCursorSmith(this);
 			SetCurrentValue(DataCursorProperty, m_dataCursor);
@@ -134,11 +134,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 		internal override bool SetSubNodeOwners(IChartNodeInt parent)
 		{
-			LightningChart oldParentChart = ParentChart;
+			LightningChart oldParentChart = m_chart;
 			bool bRetVal = base.SetSubNodeOwners(parent);
 			// True only when this call changed the parent chart; the view geometry is then
 			// recomputed once the axis and zoom center have their defaults.
-			bool bInstanceAttached = !ReferenceEquals(oldParentChart, ParentChart);
+			bool bInstanceAttached = !ReferenceEquals(oldParentChart, m_chart);
 			if (m_Axis != null)
 			{
 				bRetVal |= m_Axis.SetSubNodeOwners(this);
@@ -176,9 +176,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				// it redraws once.
 				if (!m_bSettingZoomCenter)
 				{
-					ParentChart.SuspendFullDrawing();
+					m_chart.BeginUpdateInternal();
 					SetZoomCenterStarting(startingZoomCenterSmith);
-					ParentChart.ResumeFullDrawing(true);
+					m_chart.EndUpdateInternal(true);
 				}
 			}
 
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			{
 				// The axis center can only be set after UpdateViewLayout has placed the plot
 				// center.
-				m_Axis.m_ptCenter = plotMainLogicalCenter;
+				m_Axis.m_ptCenter = DrawingCenter;
 			}
 
 			if (m_listSmithLineSeries != null)
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					// Series points are cached in pixel space and go stale with any change of
 					// diameter or center.
-					series.m_bPointsDirty = true;
+					series.m_bIsDrawDataDirty = true;
 				}
 			}
 		}
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		protected override void UserDeviceCheckStarting()
 		{
 			// Hover state is cleared before each input check; this assumes an axis is present.
-			m_Axis.m_mouseOverState = AxisRoundBase.AxisMouseOverState.none;
+			m_Axis.m_mouseOverState = AxisRoundBase.MouseOverState.none;
 			base.UserDeviceCheckStarting();
 		}
 
@@ -272,14 +272,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			// Pixel (0,0) and the draw size give the corners of the visible area; these methods
 			// assume an axis is present.
 			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
-			rightBottomCorner = m_Axis.CoordToValue(new PointFloat(m_drawSize), false);
+			rightBottomCorner = m_Axis.CoordToValue(new PointFloat(ViewSize), false);
 		}
 		/// <summary>
 		/// Gets left top, right top, right bottom, left bottom corners of current view in smith units.
 		/// </summary>
 		public void GetViewCornerValues(out PointSmith leftTopCorner, out PointSmith rightTopCorner, out PointSmith rightBottomCorner, out PointSmith leftBottomCorner)
 		{
-			PointFloat dsize = ChartUtils.SizeToPointFloat(m_drawSize);
+			PointFloat dsize = ChartUtils.SizeToPointFloat(ViewSize);
 			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
 			rightTopCorner = m_Axis.CoordToValue(new PointFloat(dsize.X, 0), false);
 			rightBottomCorner = m_Axis.CoordToValue(dsize, false);
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
             pts.ToUnitReference(m_Axis.m_dRefValue); //!This is extremely important.
 
             //! Map point to unit circle.
-            PointUnitCircle puc = new PointUnitCircle(m_Axis.ValueToUnitCoord(pts));
+            PointUnitCircle puc = new PointUnitCircle(m_Axis.NormValueToUCValue(pts));
 
             // The flag makes ZoomCenterChanged and xNotifyPropChange skip their write-back while
             // the base class moves the center, so the update does not loop back into itself.
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if(m_Axis == null)
 				throw new ArgumentException(StringTable.Get(60952));
 			//! Convert puc zoom center to point smith.
-			PointSmith val = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(unitCenter.GetPoint()));
+			PointSmith val = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(unitCenter.GetDataPoint()));
             // Inverse of the conversion in SetZoomCenterStarting: the unit-circle value is moved
             // back into the axis reference space before it is written to the public zoom center.
             val.FromUnitReference(m_Axis.m_dRefValue); //!This is extremely important.
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					if(eventMarker.m_symbol != null)
 					{
-						eventMarker.m_symbol.xFreeBitmaps();
+						eventMarker.m_symbol.DisposeTextures();
 					}
 				}
 			}
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					if (series.m_title != null && series.m_title.m_fill != null && series.m_title.m_fill.m_bitmapFill != null)
 					{
-						series.m_title.m_fill.m_bitmapFill.FreeBitmap();
+						series.m_title.m_fill.m_bitmapFill.DisposeTexture();
 					}
 				}
 			}
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			List<SeriesBaseRound> serList = GetRoundSeries();
 			foreach (SeriesBaseRound series in serList)
 			{
-				if (!series.m_bDisposed && series.m_bShowInLegendBox)
+				if (!series.IsDisposed && series.m_bShowInLegendBox)
 				{
 					titles.Add(series.m_title.m_strTitleText);
 				}
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			}
 		}
 
-		internal override DataCursor.DataCursor QuGetIndicator()
+		internal override DataCursor.DataCursor GetDataCursor()
 		{
 			return m_dataCursor;
 		}
@@ -740,11 +740,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
             if (base.DeviceButtonClickCheck(type, eventArguments, eventType, bIsOutsideGraphArea, Front)) return true;
             if (type == View2D.ObjectType.axis)
             {
-                m_Axis.HandleUserInteraction(eventArguments, eventType, DeviceInteraction.Click, false, bIsOutsideGraphArea, false);
-                if (m_Axis.m_legendBoxInteractiveState != AxisBase.LegendBoxInteractiveState.none)
+                m_Axis.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Click, false, bIsOutsideGraphArea, false);
+                if (m_Axis.m_interactionState != AxisBase.InteractionState.none)
                 {
                     // The axis captures the device while a legend-box interaction is in progress.
-                    m_deviceState.m_capturedObject = m_Axis;
+                    m_mousedObject.Item = m_Axis;
                     return true;
                 }
             }
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			bool bIntervene = (BeforePanning != null && m_Axis != null);
 			if (bIntervene)
 			{
-				PointSmith tempNewCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(newCenter.GetPoint()));
+				PointSmith tempNewCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(newCenter.GetDataPoint()));
 				tempNewCenter.FromUnitReference(m_Axis.m_dRefValue);
 
 				BeforePanningSmithEventArgs args = new BeforePanningSmithEventArgs();
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			bool bIntervene = (Panned != null && m_Axis != null);
 			if (bIntervene)
 			{
-				PointSmith tempOldCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(oldCenter.GetPoint()));
+				PointSmith tempOldCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(oldCenter.GetDataPoint()));
 				tempOldCenter.FromUnitReference(m_Axis.m_dRefValue);
 
 				PannedSmithEventArgs args = new PannedSmithEventArgs();

@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 temp._timer.Stop();
             }
 
-            temp.ChangeNotify(0, null);
+            temp.InvalidateChart(0, null);
         }
 
         private static void TargetAllYAxesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -21,8 +21,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     {
       // The field still holds the old value at this point, so the auto margins are invalidated
       // only on a real change and only when the view allows updates.
-      if ((true == OwnerView.IsUpdateAllowed(false)) && (m_bAutoAdjustMargins != value))
-        OwnerView.InvalidateAutoMargins(false);
+      if ((true == m_chart.IsValidRef(false)) && (m_bAutoAdjustMargins != value))
+        m_chart.FreeAllDrawData(false);
       m_bAutoAdjustMargins = value;
     }
 
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
         if (null != al.Owner)
           (al.Owner as ViewXY).CheckLegendItemHierarchy();
-        al.HandleFieldValuesChanged();
+        al.InvalidateChart();
       }
 
     }
@@ -319,8 +319,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (null == owner) return false;
       // The owner view may not be linked yet, so this links it from the passed owner. If it is
       // still missing after that, nothing can be laid out.
-      if (null == OwnerView) SetSubNodeOwners(owner);
-      if (null == OwnerView)
+      if (null == m_chart) SetSubNodeOwners(owner);
+      if (null == m_chart)
         return false;
       if (null == m_listYAxisSegments) return false;
       // Holds the index of the last segment, not the count. An empty collection gives -1, and the
@@ -343,15 +343,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       // The pixel height shared among the segments: the view height minus the top and bottom
       // margins, one gap between each pair of non-empty segments, and 2 pixels for the one-pixel
       // insets at the top and bottom. For example, 600 - 30 - 50 - (3 - 1) * 20 - 2 = 478.
-      double m_dAvailableHeights = OwnerView.m_iAvailableHeight - owner.m_iMarginTop - owner.m_iMarginBottom - (iNonEmptySegmentsCount - 1) * m_iSegmentsGap - 2;
+      double m_dAvailableHeights = m_chart.m_iAvailableHeight - owner.m_iMarginTop - owner.m_iMarginBottom - (iNonEmptySegmentsCount - 1) * m_iSegmentsGap - 2;
       // The legend box margin arrays are indexed per segment, so they must have at least as many
       // entries as there are segments.
       if (owner.m_bAutoSpaceLegendBoxes)
       {
         for (int i = 0; i <= iSegmentsCount; i++)
         {
-          m_dAvailableHeights -= OwnerView.LegendBox.m_arMarginTop[i];
-          m_dAvailableHeights -= OwnerView.LegendBox.m_arMarginBottom[i];
+          m_dAvailableHeights -= m_chart.LegendBox.m_arMarginTop[i];
+          m_dAvailableHeights -= m_chart.LegendBox.m_arMarginBottom[i];
         }
       }
       // Clamped so that a view too small for its margins and gaps gives zero-height segments
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       {
         if (owner.m_bAutoSpaceLegendBoxes)
         {
-          iTop += (int)OwnerView.LegendBox.m_arMarginTop[i];
+          iTop += (int)m_chart.LegendBox.m_arMarginTop[i];
         }
         bSomethingChanged |= m_listYAxisSegments[i].m_Top != iTop;
         m_listYAxisSegments[i].m_Top = iTop;
@@ -375,41 +375,41 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         // Proportional share, rounded to the nearest pixel. With weights 1, 1 and 2 (total 4) and
         // 478 pixels, the first gets (int)(0.25 * 478 + 0.5) = 120.
         m_iHeight = (int)(m_listYAxisSegments[i].m_dHeight / dTotalHeight * m_dAvailableHeights + 0.5);
-        bSomethingChanged |= m_listYAxisSegments[i].m_Height != m_iHeight;
-        m_listYAxisSegments[i].m_Height = m_iHeight;
+        bSomethingChanged |= m_listYAxisSegments[i].m_iClientSizeH != m_iHeight;
+        m_listYAxisSegments[i].m_iClientSizeH = m_iHeight;
         // Only a segment with height adds its height and a gap to the running top. This matches
         // the non-empty count used for the gaps at the top of the method.
-        if (0 < m_listYAxisSegments[i].m_Height)
+        if (0 < m_listYAxisSegments[i].m_iClientSizeH)
         {
-          iTop += m_listYAxisSegments[i].m_Height;
+          iTop += m_listYAxisSegments[i].m_iClientSizeH;
           iTop += m_iSegmentsGap;
         }
         if (owner.m_bAutoSpaceLegendBoxes)
         {
-          iTop += (int)OwnerView.LegendBox.m_arMarginBottom[i];
+          iTop += (int)m_chart.LegendBox.m_arMarginBottom[i];
         }
       }
       if (owner.m_bAutoSpaceLegendBoxes)
       {
-        iTop += (int)OwnerView.LegendBox.m_arMarginTop[iSegmentsCount];
+        iTop += (int)m_chart.LegendBox.m_arMarginTop[iSegmentsCount];
       }
       // Continuing the example, the segments start at 31 and 171, and the last starts at 311.
       bSomethingChanged |= m_listYAxisSegments[iSegmentsCount].m_Top != iTop;
       m_listYAxisSegments[iSegmentsCount].m_Top = iTop;
       // The last segment reaches down to one pixel above the bottom margin, but only if its Height
       // is positive. In the example, 600 - 50 - 311 - 1 = 238, which equals 478 - 120 - 120.
-      m_iHeight = m_listYAxisSegments[iSegmentsCount].Height > 0 ? OwnerView.m_iAvailableHeight - owner.m_iMarginBottom - iTop - 1 : 0;
+      m_iHeight = m_listYAxisSegments[iSegmentsCount].Height > 0 ? m_chart.m_iAvailableHeight - owner.m_iMarginBottom - iTop - 1 : 0;
       if (owner.m_bAutoSpaceLegendBoxes)
       {
-        m_iHeight -= (int)OwnerView.LegendBox.m_arMarginBottom[iSegmentsCount];
+        m_iHeight -= (int)m_chart.LegendBox.m_arMarginBottom[iSegmentsCount];
       }
-      bSomethingChanged |= m_listYAxisSegments[iSegmentsCount].m_Height != m_iHeight;
-      m_listYAxisSegments[iSegmentsCount].m_Height = m_iHeight;
+      bSomethingChanged |= m_listYAxisSegments[iSegmentsCount].m_iClientSizeH != m_iHeight;
+      m_listYAxisSegments[iSegmentsCount].m_iClientSizeH = m_iHeight;
 
       // Legend margins or a small view can push the remaining height below zero, so it is clamped
       // here. The change flag above was computed before this clamp.
-      if (m_listYAxisSegments[iSegmentsCount].m_Height < 0)
-        m_listYAxisSegments[iSegmentsCount].m_Height = 0;
+      if (m_listYAxisSegments[iSegmentsCount].m_iClientSizeH < 0)
+        m_listYAxisSegments[iSegmentsCount].m_iClientSizeH = 0;
       return bSomethingChanged;
     }
 
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (sender.m_bXAxisTitleAutoplacement == newValue) return;
       sender.m_bXAxisTitleAutoplacement = newValue;
       // Title placement affects the margins, so the auto margins are flagged for recalculation.
-      sender.HandleFieldValuesChanged(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
     }
     #endregion
 
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       bool newValue = (bool)e.NewValue;
       if (sender.m_bYAxisTitleAutoplacement == newValue) return;
       sender.m_bYAxisTitleAutoplacement = newValue;
-      sender.HandleFieldValuesChanged(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
     }
     #endregion
 
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       bool newValue = (bool)e.NewValue;
       if (sender.m_bAutoAdjustMargins == newValue) return;
       sender.ResetValues(newValue);
-      sender.HandleFieldValuesChanged(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
     }
     #endregion
 
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       double newValue = (double)e.NewValue;
       if (sender.m_dAutoAdjustAxisGap == newValue) return;
       sender.m_dAutoAdjustAxisGap = newValue;
-      sender.HandleFieldValuesChanged(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
     }
     #endregion
 
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       YAxisAutoPlacement newValue = (YAxisAutoPlacement)e.NewValue;
       if (sender.m_YAxisAutoPlacement == newValue) return;
       sender.m_YAxisAutoPlacement = newValue;
-      sender.HandleFieldValuesChanged(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
     }
     #endregion
 
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       XAxisAutoPlacement newValue = (XAxisAutoPlacement)e.NewValue;
       if (sender.m_XAxisAutoPlacement == newValue) return;
       sender.m_XAxisAutoPlacement = newValue;
-      sender.HandleFieldValuesChanged(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
     }
     #endregion
 
@@ -524,9 +524,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       // ratio on an existing view triggers the revert.
       if ((sender.m_YAxesLayout == YAxesLayout.Stacked || sender.m_YAxesLayout == YAxesLayout.Segmented)
         && (null != v && null != v.m_zoomPanOptions && null != v.m_zoomPanOptions.m_aspectRatio
-        && v.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatios.Free))
+        && v.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Free))
       {
-        sender.OwnerView.PostMessage(
+        sender.m_chart.PostMessage(
           MessageSeverity.Warning,
           MessageType.InvalidPropertySetting,
           sender,
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         v.CheckLegendItemHierarchy();
         v.CheckYAxesHierarchy(false);
       }
-      sender.HandleFieldValuesChanged();
+      sender.InvalidateChart();
     }
     #endregion
 
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         (sender.Owner as ViewXY).CheckYAxesHierarchy(false);
         (sender.Owner as ViewXY).CheckLegendItemHierarchy();
       }
-      sender.HandleFieldValuesChanged();
+      sender.InvalidateChart();
     }
     /// <summary>SegmentsGap coerce callback</summary>
     internal static object Coerce_SegmentsGap(DependencyObject o, object value)
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       bool newValue = (bool)e.NewValue;
       if (sender.m_bAutoShrinkSegmentsGap == newValue) return;
       sender.m_bAutoShrinkSegmentsGap = newValue;
-      sender.HandleFieldValuesChanged(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
     }
     #endregion
 
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       sender.m_iYGridAxisIndex = newValue;
       if (null != sender.Owner)
         (sender.Owner as ViewXY).CheckLegendItemHierarchy();
-      sender.HandleFieldValuesChanged();
+      sender.InvalidateChart();
     }
     #endregion
 
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       sender.m_iXGridAxisIndex = newValue;
       if (null != sender.Owner)
         (sender.Owner as ViewXY).CheckLegendItemHierarchy();
-      sender.HandleFieldValuesChanged();
+      sender.InvalidateChart();
     }
     #endregion
 
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       sender.m_axisGridStrips = newValue;
       if (null != sender.Owner)
         (sender.Owner as ViewXY).CheckLegendItemHierarchy();
-      sender.HandleFieldValuesChanged();
+      sender.InvalidateChart();
     }
     #endregion
 
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       sender.m_gridVisibilityOrder = newValue;
       if (null != sender.Owner)
         (sender.Owner as ViewXY).CheckLegendItemHierarchy();
-      sender.HandleFieldValuesChanged();
+      sender.InvalidateChart();
     }
     #endregion
     #endregion

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			Color value = (Color)e.NewValue;
 			if (settings.m_colorXUI == value)
 				return;
-			ChartTools.SetColor(ref settings.m_colorXUI, value, ref settings.m_colorDisplayX);
+			ChartTools.SetColorAndUpdateColorRD(ref settings.m_colorXUI, value, ref settings.m_colorDisplayX);
             settings.OnPropertyChanged();
 		}
 		internal Color m_colorXUI;
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			Color value = (Color)e.NewValue;
 			if (settings.m_colorYUI == value)
 				return;
-			ChartTools.SetColor(ref settings.m_colorYUI, value, ref settings.m_colorDisplayY);
+			ChartTools.SetColorAndUpdateColorRD(ref settings.m_colorYUI, value, ref settings.m_colorDisplayY);
             settings.OnPropertyChanged();
         }
 		internal Color m_colorYUI;

@@ -270,12 +270,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// </summary>
 		private void InitFontCategory()
 		{
-			m_fontCategory = FontManager.Create(AxesDefaults.m_font);
+			m_fontCategory = DefaultFonts.Create(FontUsage.LegendBoxXYCategory);
 			if (m_fontCategoryRef != null)
 			{
 				m_fontCategoryRef.Dispose();
 			}
-			m_fontCategoryRef = ChartTools.CreateFont(m_fontCategory, this);
+			m_fontCategoryRef = ChartTools.ToPlatFont(m_fontCategory, this);
 			SetCurrentValue(CategoryFontProperty, m_fontCategoryRef);
 		}
 
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (legendBoxXY.m_enumCategorization != legendBoxCategorization)
 			{
 				legendBoxXY.m_enumCategorization = legendBoxCategorization;
-				legendBoxXY.NotifyPropertyChanged(16u, null);
+				legendBoxXY.InvalidateChart(16u, null);
 			}
 		}
 
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				{
 					legendBoxXY.m_fontCategoryRef.SetParent(legendBoxXY);
 				}
-				legendBoxXY.NotifyPropertyChanged(16u, null);
+				legendBoxXY.InvalidateChart(16u, null);
 			}
 		}
 
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				// Both colour fields are passed by ref so they are updated together in one call.
 				ChartTools.SetColorRD(ref legendBoxXY.m_colorCategoryUI, color, ref legendBoxXY.m_colorCategory);
-				legendBoxXY.NotifyPropertyChanged(0u, null);
+				legendBoxXY.InvalidateChart(0u, null);
 			}
 		}
 
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (legendBoxXY.m_legendBoxIntensityScale != intensityScales)
 			{
 				legendBoxXY.SetIntensityScales(intensityScales);
-				legendBoxXY.NotifyPropertyChanged(0u, null);
+				legendBoxXY.InvalidateChart(0u, null);
 			}
 		}
 
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				legendBoxXY.m_iSegmentIndex = num;
 				// Passes the same notification flag as AlignmentInVerticalMarginChanged, not the
 				// one used by colour, scale or gap alignment changes.
-				legendBoxXY.NotifyPropertyChanged(1048576u, null);
+				legendBoxXY.InvalidateChart(1048576u, null);
 			}
 		}
 
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (legendBoxXY.m_alignmentInSegmentGap != alignmentInSegmentGap)
 			{
 				legendBoxXY.m_alignmentInSegmentGap = alignmentInSegmentGap;
-				legendBoxXY.NotifyPropertyChanged(0u, null);
+				legendBoxXY.InvalidateChart(0u, null);
 			}
 		}
 
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (legendBoxXY.m_alignmentInVerticalMargin != alignmentInVerticalMargin)
 			{
 				legendBoxXY.m_alignmentInVerticalMargin = alignmentInVerticalMargin;
-				legendBoxXY.NotifyPropertyChanged(1048576u, null);
+				legendBoxXY.InvalidateChart(1048576u, null);
 			}
 		}
 

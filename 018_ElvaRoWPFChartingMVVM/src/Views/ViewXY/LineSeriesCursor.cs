@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // The axis index is taken from the owner's list only when the owner has a parent
             // owner. An axis missing from the list, or a missing list, gives -1. Otherwise the
             // index stays at its default of 0.
-            if (owner.m_parentOwner != null)
+            if (owner.m_owner != null)
             {
                 m_iAssignXAxisIndex = owner.m_listXAxes != null ? owner.m_listXAxes.IndexOf(axisX) : -1;
             }
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // the same instance and returns early, without signalling the owner during
             // construction.
             this.m_lineStyle = new LineStyle(this);
-            ChartTools.CalculateColorsForPrimitive(ref this.m_lineStyle.m_color, DefaultColors.SeriesForBlackBackGround.Cursor, ref this.m_lineStyle.m_colorUI);
+            ChartTools.CalculateColorsForPrimitive(ref this.m_lineStyle.m_color, DefaultColors.LineSeriesCursor.Cursor, ref this.m_lineStyle.m_colorUI);
             this.m_lineStyle.m_dWidth = 5;
             this.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, this.m_lineStyle.m_colorUI);
             this.m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, this.m_lineStyle.m_dWidth);
@@ -134,8 +134,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_pointStyle.m_dWidth = 16;
             // Alpha 150 of 255 gives semi-transparent black and white colours for the two parts of
             // the tracking marker.
-            ChartTools.CalculateColorsForPrimitive(ref this.m_pointStyle.m_color1, ColorRD.FromArgb(150, ColorRD.Black), ref this.m_pointStyle.m_color1UI);
-            ChartTools.CalculateColorsForPrimitive(ref this.m_pointStyle.m_color2, ColorRD.FromArgb(150, ColorRD.White), ref this.m_pointStyle.m_color2UI);
+            ChartTools.CalculateColorsForPrimitive(ref this.m_pointStyle.m_color1RD, ColorRD.FromArgb(150, ColorRD.Black), ref this.m_pointStyle.m_color1UI);
+            ChartTools.CalculateColorsForPrimitive(ref this.m_pointStyle.m_color2RD, ColorRD.FromArgb(150, ColorRD.White), ref this.m_pointStyle.m_color2UI);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.ShapeProperty, this.m_pointStyle.m_enumShape);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.AngleProperty, this.m_pointStyle.m_dAngle);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, this.m_pointStyle.m_dBorderWidth);
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         public ViewXY OwnerView
         {
             // This is null when the parent owner is not a ViewXY.
-            get { return this.m_parentOwner as ViewXY; }
+            get { return this.m_owner as ViewXY; }
         }
 
         #endregion public properties
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // comparisons use the same units as the stored areas.
             if (useDIP)
             {
-                ConvertMousePositionFromDIP(ref x, ref y);
+                ConvertDIPsToPixels(ref x, ref y);
             }
             bool isOver = false;
             // The main area is widened horizontally by the grab padding on both sides, but not
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // used only for the reset to idle at the end of this method.
             bool retVal = base.ProcessMouseEvents(eventArgs, eventType, graphicsCore, true, isDeviceOver, mouseButtonsPressed);
 
-            if (InternalInteractionState == InteractionState.Drag)
+            if (m_interactionState == InteractionState.Drag)
             {
                 bool forceRepaint = false;
                 //Dragging
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     if (eventType == UserInteractiveDeviceEventType.ButtonClicked || eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked || eventType == UserInteractiveDeviceEventType.ButtonUp)
                     {
-                        InternalInteractionState = InteractionState.Idle; // Lost focus
+                        m_interactionState = InteractionState.Idle; // Lost focus
                         ForceRepaint = true;
                         return true;
                     }
@@ -691,13 +691,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 // A repaint is needed when the value moved, when the interaction state changed, or
                 // when a series' solved point changed while the value stayed the same.
-                ForceRepaint = ((oldXValue != this.m_dXValue) || (InternalInteractionState != ePreviousState) || (forceRepaint && oldXValue == this.m_dXValue));
+                ForceRepaint = ((oldXValue != this.m_dXValue) || (m_interactionState != ePreviousState) || (forceRepaint && oldXValue == this.m_dXValue));
             } // end if
 
             // Reset back to idle from selected state.
-            if (!isIdleMove && !DragFromCenter && this.InternalInteractionState != InteractionState.Drag && this.InternalInteractionState != InteractionState.Selecting && this.InternalInteractionState != InteractionState.Idle)
+            if (!isIdleMove && !DragFromCenter && this.m_interactionState != InteractionState.Drag && this.m_interactionState != InteractionState.Selecting && this.m_interactionState != InteractionState.Idle)
             {
-                InternalInteractionState = InteractionState.Idle;
+                m_interactionState = InteractionState.Idle;
             } // end if
 
             return retVal;
@@ -710,11 +710,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // The split cursor is shown only when dragging is allowed and the cursor is
                 // hovered, dragged, selected or being released.
                 if (
-                    this.InternalInteractionState == InteractionState.IdleOver ||
-                    this.InternalInteractionState == InteractionState.Drag ||
-                    this.InternalInteractionState == InteractionState.Selecting ||
-                    this.InternalInteractionState == InteractionState.Selected ||
-                    this.InternalInteractionState == InteractionState.Release
+                    this.m_interactionState == InteractionState.IdleOver ||
+                    this.m_interactionState == InteractionState.Drag ||
+                    this.m_interactionState == InteractionState.Selecting ||
+                    this.m_interactionState == InteractionState.Selected ||
+                    this.m_interactionState == InteractionState.Release
                     )
                 {
                     SetChartCursor(MouseCursors.VSplit);
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_iAssignXAxisIndex == value)
                 return;
             cursor.AssignXAxisIndexProxy(value);
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnLineStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_lineStyle == value)
                 return;
             cursor.SetLineStyleProxy(value);
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnThinHairCrossChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (component.m_bThinHairCross == value)
                 return;
             component.m_bThinHairCross = value;
-            component.SignalOwnerWithResetChanges(0, null);
+            component.InvalidateChart(0, null);
         }
 
         internal static void OnHairCrossColorMixingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (component.m_bHairCrossColorMixing == value)
                 return;
             component.m_bHairCrossColorMixing = value;
-            component.SignalOwnerWithResetChanges(0, null);
+            component.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_enumStyle == value)
                 return;
             cursor.m_enumStyle = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnTrackPointChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_pointStyle == value)
                 return;
             cursor.SetTrackPointProxy(value);
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnFullHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_bFullHeight == value)
                 return;
             cursor.m_bFullHeight = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnSnapToPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Switching snapping on or off also clears the flag that marks the position as set by
             // dragging.
             cursor.m_bPositionSetByDrag = false;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnIndicateTrackingYRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_bIndicateTrackYRange == value)
                 return;
             cursor.m_bIndicateTrackYRange = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -895,7 +895,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_bVisible == value)
                 return;
             cursor.m_bVisible = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnBehindChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_bBehind == value)
                 return;
             cursor.m_bBehind = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         internal static void OnGrabPaddingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -915,7 +915,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (cursor.m_dMouseGrabPadding == value)
                 return;
             cursor.m_dMouseGrabPadding = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0, null);
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Convert color to UI representation.
             #region Convert color to UI representation.
 
-            this.m_colorUI = m_rdColor.ToColor();
+            this.m_colorUI = m_rdColor.ToPlatColor();
             // m_colorUI is assigned before SetCurrentValue, so OnColorPropertyChanged sees an
             // equal value and returns without calling Update. SetCurrentValue also leaves any
             // local value or binding in place. The starting Color therefore comes from m_rdColor,
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_labelX = new MiniScaleTitle(this);
 
             // Init default values.
-            ChartTools.SetColor(ref this.m_labelX.m_rdColor, ColorRD.DarkCyan, ref this.m_labelX.m_colorUI);
+            ChartTools.SetColor(ref this.m_labelX.m_color, ColorRD.DarkCyan, ref this.m_labelX.m_colorUI);
 
             // The X label is aligned Far and the Y label Center, both 5 units from their line. The
             // fields and the dependency properties below are given the same values so they agree
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // The color is read back from m_rdColor after ChartTools.SetColor has filled both
             // color fields, so the property value matches them.
-            this.m_labelX.SetCurrentValue(TitleBase.ColorProperty, this.m_labelX.m_rdColor.ToColor());
+            this.m_labelX.SetCurrentValue(TitleBase.ColorProperty, this.m_labelX.m_color.ToColor());
             this.m_labelX.SetCurrentValue(MiniScaleTitle.AlignProperty, this.m_labelX.m_enumAlign);
             this.m_labelX.SetCurrentValue(MiniScaleTitle.DistanceProperty, this.m_labelX.m_iDistance);
 
@@ -184,12 +184,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_labelY = new MiniScaleTitle(this);
 
             // Init default values.
-            ChartTools.SetColor(ref this.m_labelY.m_rdColor, ColorRD.DarkCyan, ref this.m_labelY.m_colorUI);
+            ChartTools.SetColor(ref this.m_labelY.m_color, ColorRD.DarkCyan, ref this.m_labelY.m_colorUI);
 
             this.m_labelY.m_enumAlign = Alignment.Center;
             this.m_labelY.m_iDistance = 5;
 
-            this.m_labelY.SetCurrentValue(TitleBase.ColorProperty, this.m_labelY.m_rdColor.ToColor());
+            this.m_labelY.SetCurrentValue(TitleBase.ColorProperty, this.m_labelY.m_color.ToColor());
             this.m_labelY.SetCurrentValue(MiniScaleTitle.AlignProperty, this.m_labelY.m_enumAlign);
             this.m_labelY.SetCurrentValue(MiniScaleTitle.DistanceProperty, this.m_labelY.m_iDistance);
 
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.m_bVisible = value;
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -383,10 +383,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return;
 
             // Store new value.
-            ChartTools.SetColor(ref node.m_colorUI, value, ref node.m_rdColor);
+            ChartTools.SetColorAndUpdateColorRD(ref node.m_colorUI, value, ref node.m_rdColor);
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.m_enumDirection = value;
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.m_bShowX = value;
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.m_bShowY = value;
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.SetPreferredSize(value);
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.m_iThickness = value;
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.m_enumVertAlign = value;
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.m_enumHorizAlign = value;
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.SetOffset(value);
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.SetLabelX(value);
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>
@@ -880,7 +880,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             node.SetLabelY(value);
 
             // Update.
-            node.Update();
+            node.InvalidateChart();
         }
 
         /// <summary>

@@ -450,33 +450,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // as in the other layer type. The texture is created lazily at the chart's outer image
             // size, and an existing texture is reused at its current size.
             ViewXY ownerView = m_ownerViewXY;
-            if (ownerView != null && ChartContainment.ContainedAndEnabled(ownerView.m_chart, false))
+            if (ownerView != null && m_chart.IsValidRef(ownerView.m_chart, false))
             {
                 LightningChart chart = ownerView.m_chart;
                 if (chart.m_rd != null)
                 {
                     IRenderingEngine rd = chart.m_rd;
-                    if (rd.SupportsD3D())
+                    if (rd.IsValidDevice())
                     {
                         // The outer render target must be fetched before slot 0 is switched, so
                         // that it can be bound again after the clear.
-                        int outerD3DRenderTargetTexture = rd.GetD3DRenderTargetTexture();
+                        int outerD3DRenderTargetTexture = rd.GetRenderTarget();
                         if (m_iOffscreenTexture < 0)
                         {
-                            m_iOffscreenTexture = rd.CreateOffscreenRenderTargetTexture(chart.m_nOuterImageWidth, chart.m_nOuterImageHeight);
+                            m_iOffscreenTexture = rd.CreateRenderTargetTexture(chart.m_iClientSizeW, chart.m_iClientSizeH);
                         }
 
-                        rd.ModifyD3DRenderTargetTexture(0, ref m_iOffscreenTexture, false);
+                        rd.SetRenderTarget(0, ref m_iOffscreenTexture, false);
                         // Clears to m_clearColorRD, which is transparent from InternalInit, with
                         // depth 1.0 and stencil 0.
-                        rd.ClearD3DRenderTargetTexture(m_clearColorRD, 1.0f, 0);
-                        rd.ModifyD3DRenderTargetTexture(0, ref outerD3DRenderTargetTexture, true);
+                        rd.Clear(m_clearColorRD, 1.0f, 0);
+                        rd.SetRenderTarget(0, ref outerD3DRenderTargetTexture, true);
                     }
                     else
                     {
                         // Without D3D support there is nothing to clear into, so any offscreen
                         // texture is released instead.
-                        ChartContainment.ReleaseD3DResources(m_chart, ref m_iOffscreenTexture);
+                        m_chart.DisposeTexture(m_chart, ref m_iOffscreenTexture);
                     }
                 }
 
@@ -529,10 +529,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_palette.CreateNonserializableData();
             m_palette.m_dMinValue = 0;
 
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(0, 0, 0, 0).ToWpfColor(), 0));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 0, 0, 255).ToWpfColor(), 30.0));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 255, 0).ToWpfColor(), 60.0));
-            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 0, 0).ToWpfColor(), 100.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(0, 0, 0, 0).ToPlatColor(), 0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 0, 0, 255).ToPlatColor(), 30.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 255, 0).ToPlatColor(), 60.0));
+            m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 0, 0).ToPlatColor(), 100.0));
             SetCurrentValue(ValueRangePaletteProperty, m_palette);
             m_palette.SetSubNodeOwners(this);
 		}
@@ -552,11 +552,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             base.HandleDeviceClosing();
             if (0 <= m_integrationTexture)
             {
-                ChartContainment.ReleaseD3DResources(m_chart, ref m_integrationTexture);
+                m_chart.DisposeTexture(m_chart, ref m_integrationTexture);
             }
             if (0 <= m_backbufferTextureForRendering)
             {
-                ChartContainment.ReleaseD3DResources(m_chart, ref m_backbufferTextureForRendering);
+                m_chart.DisposeTexture(m_chart, ref m_backbufferTextureForRendering);
             }
         }
 

@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		public void Clear()
 		{
 			// Clearing is deferred: it sets m_bClearPending and runs an empty render pass.
-			Clear(ColorRD.Transparent.ToWpfColor());
+			Clear(ColorRD.Transparent.ToPlatColor());
 		}
 		/// <summary>
 		/// Clears rendered area with specified color.
@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Also releases m_oldTexture, if one is still held.
             if (0 <= m_oldTexture)
             {
-                ChartContainment.ReleaseD3DResources(m_chart, ref m_oldTexture);
+                m_chart.DisposeTexture(m_chart, ref m_oldTexture);
             }
         }
 
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return;
             }
 
-            if (0 <= m_iOffscreenTexture && !(null == m_ownerViewXY) && ChartContainment.ContainedAndEnabled(m_ownerViewXY.m_chart, false) && null != m_ownerViewXY.m_chart.m_rd)
+            if (0 <= m_iOffscreenTexture && !(null == m_ownerViewXY) && m_chart.IsValidRef(m_ownerViewXY.m_chart, false) && null != m_ownerViewXY.m_chart.m_rd)
 			{
                 // m_iOffscreenTexture is set to -1 before _CreateLowLevelData, so that call
                 // creates a new texture instead of releasing the old one. The old one is released
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				m_iOffscreenTexture = -1;
                 m_bAlphaMultiplyPending = true;
                 _CreateLowLevelData();
-                ChartContainment.ReleaseD3DResources(m_chart, ref m_oldTexture);
+                m_chart.DisposeTexture(m_chart, ref m_oldTexture);
                 m_fAlphaFactor = 1;
 
 			}

@@ -110,20 +110,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		{
             if (0 <= m_iOffscreenTexture)
             {
-                ChartContainment.ReleaseD3DResources(m_chart, ref m_iOffscreenTexture);
+                m_chart.DisposeTexture(m_chart, ref m_iOffscreenTexture);
             }
 
-			if(ChartContainment.ContainedAndEnabled(m_chart, false))
+			if(m_chart.IsValidRef(m_chart, false))
 			{
-				m_iWidth = m_chart.m_nOuterImageWidth;
-				m_iHeight = m_chart.m_nOuterImageHeight;
+				m_iWidth = m_chart.m_iClientSizeW;
+				m_iHeight = m_chart.m_iClientSizeH;
 
                 
 
                 IRenderingEngine re = GetRenderingEngineFromOwner();
                 if (re != null)
                 {
-                    m_iOffscreenTexture = re.CreateOffscreenRenderTargetTexture(m_iWidth, m_iHeight);
+                    m_iOffscreenTexture = re.CreateRenderTargetTexture(m_iWidth, m_iHeight);
                     m_bTexturePresentedOnBackbufferAtLeastOnce = false;
                 }
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // Only pulls a driver handle when a texture exists and the chart has a rendering
             // engine.
-            if (0 <= m_iOffscreenTexture && ChartContainment.ContainedAndEnabled(m_chart, false) && null != m_chart.m_rd)
+            if (0 <= m_iOffscreenTexture && m_chart.IsValidRef(m_chart, false) && null != m_chart.m_rd)
             {
                 m_renderTextureHandleCreatedByDriver = m_chart.m_rd.PullTexture(m_iOffscreenTexture);
             }
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			PersistentRenderingResult ret = PersistentRenderingResult.Ok;
 			try
 			{
-				if(m_ownerViewXY != null && m_ownerViewXY.m_managedRenderThread != null)
+				if(m_ownerViewXY != null && m_ownerViewXY.m_owner != null)
 				{
                     if(this is PersistentSeriesRenderingLayer)
                     {
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // has been presented at least once.
                         if (!m_bAlphaMultiplyPending && m_bTexturePresentedOnBackbufferAtLeastOnce && !m_bTextureRecreatingCloneFromOldTexture && !m_bClearPending && null != m_ownerViewXY.m_chart.m_rd && 0 <= m_iOffscreenTexture)
                         {
-                            bool normalTextureResimulation = (!m_ownerViewXY.m_chart.m_rd.AlwaysRecreateRenderTargetTextures() && m_ownerViewXY.m_chart.m_rd.SupportsOnlyRGB565RenderTargetTextures() && m_ownerViewXY.m_chart.m_rd.GetGPUVendorID() != 0);
+                            bool normalTextureResimulation = (!m_ownerViewXY.m_chart.m_rd.ReusingAATextureAsRenderTargetSupported() && m_ownerViewXY.m_chart.m_rd.IsAntiAliasSupported() && m_ownerViewXY.m_chart.m_rd.AntiAliasFactor() != 0);
 
 							if (normalTextureResimulation)
 							{
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 								m_bTextureRecreatingCloneFromOldTexture = true;
 								_CreateLowLevelData();
 							
-								ChartContainment.ReleaseD3DResources(m_chart, ref psrl.m_oldTexture);
+								m_chart.DisposeTexture(m_chart, ref psrl.m_oldTexture);
 							}
                         }
                     }
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						// Series bound to another X axis are skipped and the result becomes
 						// InvalidXAxis, but matching series are still rendered.
-						if(pl.m_xAxis == m_xAxis)
+						if(pl.m_axisX == m_xAxis)
 						{
 							rendered.Add(pl);
 						}
@@ -215,9 +215,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						}
                         // This changes the caller's series: a fully transparent fill colour is
                         // replaced with white.
-                        if (pl.m_lineStyle.m_fillColor.A == 0)
+                        if (pl.m_lineStyle.m_color.A == 0)
                         {
-                            pl.m_lineStyle.m_fillColor = ColorRD.White;
+                            pl.m_lineStyle.m_color = ColorRD.White;
                         }
                     }
 
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// </summary>
         internal void RequestRendering()
         {
-            if (ChartContainment.ContainedAndEnabled(m_chart, false))
+            if (m_chart.IsValidRef(m_chart, false))
             {
                 m_chart.RequestRendering();
             }
@@ -258,11 +258,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // driver texture handle is dropped with them.
             if (0 <= m_iOffscreenTexture)
             {
-                ChartContainment.ReleaseD3DResources(m_chart, ref m_iOffscreenTexture);
+                m_chart.DisposeTexture(m_chart, ref m_iOffscreenTexture);
             }
             if (0 <= m_iOffscreenTextureRow)
             {
-                ChartContainment.ReleaseD3DResources(m_chart, ref m_iOffscreenTextureRow);
+                m_chart.DisposeTexture(m_chart, ref m_iOffscreenTextureRow);
             }
             m_renderTextureHandleCreatedByDriver = null;
         }

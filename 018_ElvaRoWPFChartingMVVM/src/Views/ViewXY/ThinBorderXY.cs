@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (obj.GetRenderBehindSeries() != newval)
             {
                 obj.m_RenderBehindSeries = newval;
-                obj.Update(0u, null);
+                obj.InvalidateChart(0u, null);
             }
         }
     }

@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					// old colour and a new one keeps the default of zero.
 					if (anasd)
 					{
-						anasb[row][i].amsyu = ExtensionsClass.amvqd(anase.m_data[row, i].Color);
+						anasb[row][i].amsyu = ExtensionsClass.ToArgb(anase.m_data[row, i].Color);
 					}
 					else if (amuun)
 					{
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					anasb[row][i].amsza = (float)System.Math.Floor((double)(anash - (float)((amuuz[row, i].Y - anasi.m_dMinimum) * -anasc) + 0.5f));
 					if (anasd)
 					{
-						anasb[row][i].amsyu = ExtensionsClass.amvqd(anase.m_data[row, i].Color);
+						anasb[row][i].amsyu = ExtensionsClass.ToArgb(anase.m_data[row, i].Color);
 					}
 					else if (amuun)
 					{
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					anasb[row][i].amsza = (float)System.Math.Floor((double)(anash + (float)anasj - 1f - (float)((amuuz[row, i].Y - anasi.m_dMinimum) * anasc) + 0.5f));
 					if (anasd)
 					{
-						anasb[row][i].amsyu = ExtensionsClass.amvqd(anase.m_data[row, i].Color);
+						anasb[row][i].amsyu = ExtensionsClass.ToArgb(anase.m_data[row, i].Color);
 					}
 					else if (amuun)
 					{
@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					anasb[row][i].amsza = anash + (float)((anasi.LogClamp(val) - anasi.m_dLogMinimum) * (anasj - 1f) / (anasi.m_dLogMaximum - anasi.m_dLogMinimum));
 					if (anasd)
 					{
-						anasb[row][i].amsyu = ExtensionsClass.amvqd(anase.m_data[row, i].Color);
+						anasb[row][i].amsyu = ExtensionsClass.ToArgb(anase.m_data[row, i].Color);
 					}
 					else if (amuun)
 					{
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					anasb[row][i].amsza = anash + anasj - 1f - (float)((anasi.LogClamp(val) - anasi.m_dLogMinimum) * (anasj - 1f) / (anasi.m_dLogMaximum - anasi.m_dLogMinimum));
 					if (anasd)
 					{
-						anasb[row][i].amsyu = ExtensionsClass.amvqd(anase.m_data[row, i].Color);
+						anasb[row][i].amsyu = ExtensionsClass.ToArgb(anase.m_data[row, i].Color);
 					}
 					else if (amuun)
 					{

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY {
                         // Per-point colors take priority over the shared color. When neither flag
                         // is set, the existing vertex color is left unchanged.
                         if (amtlg.anasd) {
-                            vertex->amsyu = ExtensionsClass.amvqd(amtlg.anase.m_data[columnIndex, row].Color);
+                            vertex->amsyu = ExtensionsClass.ToArgb(amtlg.anase.m_data[columnIndex, row].Color);
                         } else if (amtlg.amuun) {
                             vertex->amsyu = amtlg.anasf;
                         }
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY {
                     // + 100. A Range of zero gives an infinite or NaN position.
                     Context.anasb[columnIndex][row].amsyz = Context.amtlc.m_iMarginLeft + (float)((Context.anasg.LogClamp(x) - Minimum) * Length / Range);
                     if (Context.anasd) {
-                        Context.anasb[columnIndex][row].amsyu = ExtensionsClass.amvqd(Context.anase.m_data[columnIndex, row].Color);
+                        Context.anasb[columnIndex][row].amsyu = ExtensionsClass.ToArgb(Context.anase.m_data[columnIndex, row].Color);
                     } else if (Context.amuun) {
                         Context.anasb[columnIndex][row].amsyu = Context.anasf;
                     }
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY {
                     // Screen Y grows downward, so the scaled distance is subtracted from Bottom.
                     context.anasb[columnIndex][row].amsyz = Bottom - (float)((context.anasg.LogClamp(x) - Scaled.Minimum) * Scaled.Length / Scaled.Range);
                     if (context.anasd) {
-                        context.anasb[columnIndex][row].amsyu = ExtensionsClass.amvqd(context.anase.m_data[columnIndex, row].Color);
+                        context.anasb[columnIndex][row].amsyu = ExtensionsClass.ToArgb(context.anase.m_data[columnIndex, row].Color);
                     } else if (context.amuun) {
                         context.anasb[columnIndex][row].amsyu = context.anasf;
                     }
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY {
                     Context.anasb[columnIndex][row].amsyz = Bottom - (float)((point.X - Context.amyjl) * Context.amyjn);
                     Context.anasb[columnIndex][row].amsyy = (float)point.Value;
                     if (Context.anasd) {
-                        Context.anasb[columnIndex][row].amsyu = ExtensionsClass.amvqd(Context.anase.m_data[columnIndex, row].Color);
+                        Context.anasb[columnIndex][row].amsyu = ExtensionsClass.ToArgb(Context.anase.m_data[columnIndex, row].Color);
                     } else if (Context.amuun) {
                         Context.anasb[columnIndex][row].amsyu = Context.anasf;
                     }

@@ -8,6 +8,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Titles;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
@@ -113,8 +114,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool xyAspectRatio = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             // A modifier counts only when the matching option is enabled. Shift gives X zoom, Ctrl
             // gives Y zoom, and both together give XY zoom.
-            bool shiftDown = !xyAspectRatio && m_zoomPanOptions.m_bShiftEnabled && (modifierKeys & ModKeys.amwkg) != 0;
-            bool ctrlDown = !xyAspectRatio && m_zoomPanOptions.m_bCtrlEnabled && (modifierKeys & ModKeys.amwkf) != 0;
+            bool shiftDown = !xyAspectRatio && m_zoomPanOptions.m_bShiftEnabled && (modifierKeys & ModKeys.Shift) != 0;
+            bool ctrlDown = !xyAspectRatio && m_zoomPanOptions.m_bCtrlEnabled && (modifierKeys & ModKeys.Control) != 0;
 
             bool pointerSetToZoom = false;
 
@@ -162,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return anabi == trkou.anabo;
         }
 
-        internal void UpdateCursorOnInputEvent(tasnq inputEvent, ModKeys modifierKeys, KeyEventType eventType)
+        internal void UpdateCursorOnInputEvent(CommonKey inputEvent, ModKeys modifierKeys, KeyEventType eventType)
         {
             if (m_owner == null)
                 return;
@@ -175,11 +176,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // these two event types.
             if (m_mousedObject.Item == null)
             {
-                if (eventType == KeyEventType.amvha || eventType == KeyEventType.amvhb)
+                if (eventType == KeyEventType.Up || eventType == KeyEventType.Press)
                 {
                     // A zoom pointer is considered only when some button action is Zoom or wheel
                     // zooming is not amzeg.
-                    if (userInteractionLMBMW || m_zoomPanOptions.m_mouseWheelZooming != trygi.amzeg)
+                    if (userInteractionLMBMW || m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off)
                     {
                         UpdateZoomCursor(modifierKeys);
                     }
@@ -530,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (annot != annotation && annot.m_bSelected)
                                 {
                                     annot.m_bSelected = false;
-                                    annot.FreeDrawData(FreeDrawDataReason.amwld);
+                                    annot.FreeDrawData(FreeDrawDataReason.MouseEvent);
                                     broughtToTop = true;
                                 }
                             }
@@ -796,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (annot != annotation && annot.m_bSelected)
                                 {
                                     annot.m_bSelected = false;
-                                    annot.FreeDrawData(FreeDrawDataReason.amwld);
+                                    annot.FreeDrawData(FreeDrawDataReason.MouseEvent);
                                     broughtToTop = true;
                                 }
                             }

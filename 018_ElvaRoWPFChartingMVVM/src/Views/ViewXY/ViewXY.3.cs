@@ -31,16 +31,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             for (int i = 0; i < listSeriesOver.Count; i++)
             {
                 SeriesBaseXY seriesItem = listSeriesOver[i];
-                seriesItem.UserDeviceEvent(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false);
+                seriesItem.InteractiveDeviceStateChanged(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false);
 
-                if (seriesItem.InteractionStateCurrent != UserInteractiveObject.InteractionState.Idle)
+                if (seriesItem.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     anySeriesOver = true;
 
                     // The first band that highlights content areas takes the focus and ends the
                     // scan, so series after it in the list get no event on this release and are
                     // never counted in the return value.
-                    if (bandItemWithHiglightContent == null && seriesItem is Band && (seriesItem as Band).HighlightContentAreasOnMouseOver)
+                    if (bandItemWithHiglightContent == null && seriesItem is Band && (seriesItem as Band).m_bMouseOverResizeEdge)
                     {
                         bandItemWithHiglightContent = seriesItem as Band;
                         break;
@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         firstSerie = seriesItem;
                     }
-                    else if (seriesItem.InteractionStateCurrent != UserInteractiveObject.InteractionState.Idle)
+                    else if (seriesItem.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         listUnfocusedSeries.Add(seriesItem);
                     }
@@ -118,17 +118,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (m_interactionObjectLastState is UserInteractiveObject)
                             {
                                 UserInteractiveObject objectLastState = m_interactionObjectLastState as UserInteractiveObject;
-                                if (objectLastState.InteractionStateCurrent == UserInteractiveObject.InteractionState.Idle)
+                                if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                                 {
                                     if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                                     {
-                                        m_chartObjectUMDownOn = null;
+                                        m_prevMousedObject = null;
                                     }
                                     m_interactionObjectLastState = firstSerie;
                                 }
-                                else if (objectLastState.InteractionStateCurrent == UserInteractiveObject.InteractionState.Drag)
+                                else if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                                 {
-                                    if (objectLastState.IsMouseOver)
+                                    if (objectLastState.HitTestAxisLine)
                                     {
                                         SetInteractiveObjectToIdle(firstSerie);
                                     }
@@ -163,27 +163,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (m_interactionObjectLastState is UserInteractiveObject)
                 {
                     UserInteractiveObject objectLastState = m_interactionObjectLastState as UserInteractiveObject;
-                    if (objectLastState.InteractionStateCurrent == UserInteractiveObject.InteractionState.Idle)
+                    if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                     {
                         if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                         {
-                            m_chartObjectUMDownOn = null;
+                            m_prevMousedObject = null;
                         }
                     }
-                    else if (objectLastState.InteractionStateCurrent == UserInteractiveObject.InteractionState.Drag)
+                    else if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                     {
-                        if (!objectLastState.IsMouseOver)
+                        if (!objectLastState.HitTestAxisLine)
                         {
                             SetInteractiveObjectToIdle(objectLastState);
                         }
-                        else if (objectLastState != m_chartObjectUMDownOn)
+                        else if (objectLastState != m_prevMousedObject)
                         {
-                            SetInteractiveObjectToIdle(m_chartObjectUMDownOn as UserInteractiveObject);
+                            SetInteractiveObjectToIdle(m_prevMousedObject as UserInteractiveObject);
                         }
                     }
-                    else if (objectLastState != m_chartObjectUMDownOn)
+                    else if (objectLastState != m_prevMousedObject)
                     {
-                        SetInteractiveObjectToIdle(m_chartObjectUMDownOn as UserInteractiveObject);
+                        SetInteractiveObjectToIdle(m_prevMousedObject as UserInteractiveObject);
                     }
                 }
             }
@@ -319,15 +319,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // chart titles
-            int iNbTitles = m_listChartTitles.Count;
+            int iNbTitles = m_listSeriesTitles.Count;
             if (m_internalViewState != trkou.Zooming && 0 < iNbTitles)
             {
                 for (int i = iNbTitles - 1; 0 <= i; i--)
                 {
-                    if (m_listChartTitles[i].m_title != null)
+                    if (m_listSeriesTitles[i].m_titleRelated != null)
                     {
                         HandleDeviceButtonUpAction(eventArguments, eventType, bButtonUpOverGraph,
-                                ref bStateNeverUsed, ref bInteractiveSomething, m_listChartTitles[i].m_title as TitleBase);
+                                ref bStateNeverUsed, ref bInteractiveSomething, m_listSeriesTitles[i].m_titleRelated as TitleBase);
                     }
                 }
             }
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             {
                                 bInteractiveSomething = true;
                             }
-                            if (axisItem.UserDeviceEvent(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false))
+                            if (axisItem.InteractiveDeviceStateChanged(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false))
                             {
                                 // The first axis that responds becomes the holder; any later
                                 // responding axis is set back to idle.
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 bInteractiveSomething = true;
                             }
                             // Set on every visible axis, whether or not it responded.
-                            axisItem.m_bInteractionActive = true;
+                            axisItem.m_bDontUpdateOnPan = true;
                         }
                     }
 
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         AxisXYBase axisItem = listAxes[i];
                         if (axisItem != null)
                         {
-                            axisItem.UserDeviceEvent(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false);
+                            axisItem.InteractiveDeviceStateChanged(eventArguments, eventType, NodeTreeXY.TraversingState.NothingDone, true, bButtonUpOverGraph, false);
                             if (axisItem.ViewState == AxisXYBase.AxisViewState.OverGraphNotAnopak && axisItem.m_bAllowSeriesDragDrop)
                             {
                                 // i indexes the combined list, with Y axes first. The series is
@@ -533,9 +533,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (anakz.m_iAssignYAxisIndex != i)
                                 {
                                     anakz.AssignYAxisIndex = i;
-                                    AssureYAxisScalesEncompassAllSeries();
+                                    FreeAllLegendBoxIconData();
                                     anakz.InteractionStateCurrent = UserInteractiveObject.InteractionState.Idle;
-                                    ((IChartNodeInt)m_chart).NodeEvent(this, anakz, 1, "");
+                                    ((IChartNodeInt)m_chart).ChildPropertyChanged(this, anakz, 1, "");
                                 }
 
                                 if (m_chart.m_chartManager != null)

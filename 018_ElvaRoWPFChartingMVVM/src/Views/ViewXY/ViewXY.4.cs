@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 else
                 {
                     AxisX xAxis1 = analn.amysn;
-                    float zeroCoord = xAxis1.GetCoord(xAxis1.m_dZoomOrigin, false); // relative to the graph
+                    float zeroCoord = xAxis1.ValueToCoordNonDPI(xAxis1.m_dZoomOrigin, false); // relative to the graph
                     bool bDownIsBeforeOrigin = analn.anaru.X < zeroCoord;
                     // m_ZoomMouseUpLocation is overwritten with stopX further down, so here it
                     // still holds the stop point from the previous call. The rectangle is marked
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     int zeroCoord = startY;
                     AxisY yAxis = analn.anarw;
-                    if (yAxis != null) zeroCoord = (int)yAxis.GetCoord(yAxis.m_dZoomOrigin);
+                    if (yAxis != null) zeroCoord = (int)yAxis.ValueToCoordNonDPI(yAxis.m_dZoomOrigin);
                     // The rectangle is marked right only for a leftward drag whose stop point lies
                     // past the Y zoom origin's coordinate. Without a Y axis, startY is used as the
                     // origin.
@@ -367,8 +367,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
 
-            minX = (int)axisX.GetCoord(axisX.m_dZoomOrigin - diff, false);
-            maxX = (int)axisX.GetCoord(axisX.m_dZoomOrigin + diff, false);
+            minX = (int)axisX.ValueToCoordNonDPI(axisX.m_dZoomOrigin - diff, false);
+            maxX = (int)axisX.ValueToCoordNonDPI(axisX.m_dZoomOrigin + diff, false);
 
             // Sorting keeps minX <= maxX in pixels whatever direction GetCoord maps values.
             ChartTools.SortPair(minX, maxX, out minX, out maxX);
@@ -446,8 +446,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 axisMax = axisY.m_dZoomOrigin + preDiff;
             }
 
-            minY = (int)(axisY.GetCoord(axisMin));
-            maxY = (int)(axisY.GetCoord(axisMax));
+            minY = (int)(axisY.ValueToCoordNonDPI(axisMin));
+            maxY = (int)(axisY.ValueToCoordNonDPI(axisMax));
             // Pixel order is made independent of the direction in which GetCoord maps values.
             ChartTools.SortPair(minY, maxY, out minY, out maxY);
           
@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             yAxisPreRendering = GetFirstValidYAxisFromUserInteractiveWork(startValue);
             if (yAxisPreRendering != null)
             {
-                int nAroundValue = (int)yAxisPreRendering.GetCoord(yAxisPreRendering.m_dZoomOrigin);
+                int nAroundValue = (int)yAxisPreRendering.ValueToCoordNonDPI(yAxisPreRendering.m_dZoomOrigin);
 
                 firstStartValue = stopValue;
                 int diff = nAroundValue - firstStartValue;
@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // Precondition: m_iLegendBoxIndex is a valid index. The count check only
                     // guards an empty list.
-                    m_listLegendBoxes[refSeriesForLegend.m_iLegendBoxIndex].UpdateValuesForUserInteraction(bMouseDown, refSeriesForLegend);
+                    m_listLegendBoxes[refSeriesForLegend.m_iLegendBoxIndex].RaiseSeriesTitleDeviceMoveOverOnOff(bMouseDown, refSeriesForLegend);
                 }
             }
         }

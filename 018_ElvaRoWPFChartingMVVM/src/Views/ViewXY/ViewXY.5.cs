@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 return false;
             }
-            PointInt position = ElvaRo.Common.InternalExtensions.InternalExtensions.amwim(m_chart.amxoj(eventArguments, false), global::tasnn.amutx);
+            PointInt position = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.amxoj(eventArguments, false), global::tasnn.amutx);
             // The converted pointer position is kept in amtbt.amxaz. The zoom center below reads
             // it from there, so it must be stored first.
             m_chart.amxaz = new Double2(position.X, position.Y);
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 IList<AxisY> yAxes = m_listYAxes;
                 foreach (AxisY axisY in yAxes ?? global::tasph<AxisY>.amsyy)
                 {
-                    if (axisY.m_bVisible && axisY.m_bUserInteraction && axisY.angpq(x, y))
+                    if (axisY.m_bVisible && axisY.m_bUserInteraction && axisY.IsPositionOver(x, y))
                     {
                         overYAxis = true;
                         break;
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // Panning goes ahead in only two cases. With Pan, the pointer must be
                             // over this very axis. With PanAll, it must be over any Y axis. Every
                             // other case skips to the next axis.
-                            if ((!panOnly || !axisY.angpq(x, y)) && !(!panOnly && overYAxis))
+                            if ((!panOnly || !axisY.IsPositionOver(x, y)) && !(!panOnly && overYAxis))
                             {
                                 continue;
                             }
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             // The value under the pointer stays fixed. It is read at pixel y
                             // within the graph segment before the range changes.
-                            if (zoomOnly && axisY.angpq(x, y) || !zoomOnly && overYAxis)
+                            if (zoomOnly && axisY.IsPositionOver(x, y) || !zoomOnly && overYAxis)
                             {
                                 axisY.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
                                 double value = axisY.anfcp(y, segmentTop, segmentHeight);
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 IList<AxisX> xAxes = m_listXAxes;
                 foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
                 {
-                    if (axisX.m_bVisible && axisX.m_bUserInteraction && axisX.angpq(x, y))
+                    if (axisX.m_bVisible && axisX.m_bUserInteraction && axisX.IsPositionOver(x, y))
                     {
                         overXAxis = true;
                         break;
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         if (pan && axisX.m_bPanningEnabled)
                         {
-                            if ((!panOnly || !axisX.angpq(x, y)) && !(!panOnly && overXAxis))
+                            if ((!panOnly || !axisX.IsPositionOver(x, y)) && !(!panOnly && overXAxis))
                             {
                                 continue;
                             }
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // With ZoomAll, every zoomable X axis is zoomed around the pointer's x
                             // once the pointer is over any X axis. With Zoom, only the axis under
                             // the pointer is zoomed, and then the call returns.
-                            if (zoomOnly && axisX.angpq(x, y) || !zoomOnly && overXAxis)
+                            if (zoomOnly && axisX.IsPositionOver(x, y) || !zoomOnly && overXAxis)
                             {
                                 ZoomXAxisByWheel(deltaPositive, axisX, x);
                                 m_mousedObject.Item = axisX;
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Zoom shift/ctrl.
             global::ModKeys modifierKeys = m_chart.amxpp();
             anane(modifierKeys);
-            bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatios.Off;
+            bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             // Modifier keys pressed with mouse wheel.
             bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.amxpp() & global::ModKeys.amwkg) != 0;
             bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.amxpp() & global::ModKeys.amwkf) != 0;
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     zoomVertical = false;
                 }
-                PointInt zoomCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.amwim(m_chart.amxaz, global::tasnn.amutx);
+                PointInt zoomCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.amxaz, global::tasnn.amutx);
                 // A locked aspect ratio overrides the modifier keys and the zoom setting, so both
                 // directions always zoom together.
                 if (aspectRatioLocked)
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 // anezm receives the limits from before SetRange, which is why they are captured
                 // first.
-                axis.anezm(oldMinimum, oldMaximum);
+                axis.CheckAndRestoreAxisRangeOnPan(oldMinimum, oldMaximum);
             }
             else
             {
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 double oldMinimum = axis.m_dMinimum;
                 double oldMaximum = axis.m_dMaximum;
                 axis.SetRange(newMinimum, newMaximum);
-                axis.anezm(oldMinimum, oldMaximum);
+                axis.CheckAndRestoreAxisRangeOnPan(oldMinimum, oldMaximum);
             }
         }
         /// <summary>
@@ -636,15 +636,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             {
                                                 // A hit on a layer whose entry in m_map.andsr is
                                                 // null is ignored, and the search goes on.
-                                                if (m_map.andsr[layer] != null)
+                                                if (m_map.m_aLayers[layer] != null)
                                                 {
                                                     m_map.andth = line;
                                                     m_map.m_iMouseOverMapItemLayer = layer;
                                                     m_map.SetCurrentValue(Map.UserInteractiveDeviceOverMapItemLayerProperty, layer);
                                                     // Refresh last mouse over draw data.
-                                                    m_map.andti = m_map.andsr[layer];
+                                                    m_map.m_mouseOverLayer = m_map.m_aLayers[layer];
                                                     bool fillVisible = false; bool showLine = false;
-                                                    switch (m_map.andti.m_layerType)
+                                                    switch (m_map.m_mouseOverLayer.m_layerType)
                                                     {
                                                         case MapLayer.LayerType.Lake:
                                                             fillVisible = m_map.m_lakeOptions.m_bFillVisible;
@@ -653,23 +653,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                             fillVisible = m_map.m_landOptions.m_bFillVisible;
                                                             showLine = m_map.m_landOptions.m_bShowLine; break;
                                                         case MapLayer.LayerType.River:
-                                                            showLine = (m_map.andti as LineLayer).m_lineDrawStyle != Map.DrawStyle.Hidden; break;
+                                                            showLine = (m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off; break;
                                                         case MapLayer.LayerType.Road:
-                                                            showLine = (m_map.andti as LineLayer).m_lineDrawStyle != Map.DrawStyle.Hidden; break;
+                                                            showLine = (m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off; break;
                                                         case MapLayer.LayerType.Other:
                                                             fillVisible = m_map.m_otherOptions.m_bFillVisible;
                                                             showLine = m_map.m_otherOptions.m_bShowLine; break;
                                                     }
                                                     // The Individual line draw style turns showLine on,
                                                     // whatever the switch set.
-                                                    if (m_map.andti is RegionLayer)
+                                                    if (m_map.m_mouseOverLayer is RegionLayer)
                                                     {
-                                                        if (((m_map.andti as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                        if (((m_map.m_mouseOverLayer as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
                                                         {
                                                             showLine = true;
                                                         }
                                                     }
-                                                    else if (m_map.andti is LineLayer && ((m_map.andti as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                    else if (m_map.m_mouseOverLayer is LineLayer && ((m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
                                                     {
                                                         showLine = true;
                                                     }
@@ -697,30 +697,30 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     if (region.DrawMinX <= fx && fx <= region.DrawMaxX && region.DrawMinY <= fy && fy <= region.DrawMaxY)
                                     {
                                         // Check for each RectangleF and optionally Region.
-                                        if (region.andzo != null)
+                                        if (region.m_rectVisualBoundingBox != null)
                                         {
                                             // The rectangle tests come first. The exact test on
                                             // andzm runs only for a point inside one of the
                                             // rectangles in andzo.
-                                            for (int rectIndex = 0; rectIndex < region.andzo.Length; rectIndex++)
+                                            for (int rectIndex = 0; rectIndex < region.m_rectVisualBoundingBox.Length; rectIndex++)
                                             {
-                                                RectangleRD rect = region.andzo[rectIndex];
+                                                RectangleRD rect = region.m_rectVisualBoundingBox[rectIndex];
                                                 if (rect.Left <= fx && fx <= rect.Right && rect.Top <= fy && fy <= rect.Bottom)
                                                 {
-                                                    if (m_chart.m_rd.IsMouseOverDrawData(region.andzm, fx, fy))
+                                                    if (m_chart.m_rd.IsMouseOverDrawData(region.m_ddDrawDataAreaCombined, fx, fy))
                                                     {
-                                                        if (m_map.andsr[layer] != null)
+                                                        if (m_map.m_aLayers[layer] != null)
                                                         {
                                                             m_map.andth = region;
                                                             m_map.m_iMouseOverMapItemLayer = layer;
                                                             m_map.SetCurrentValue(Map.UserInteractiveDeviceOverMapItemLayerProperty, layer);
                                                             // Refresh last mouse over draw data.
-                                                            m_map.andti = m_map.andsr[layer];
+                                                            m_map.m_mouseOverLayer = m_map.m_aLayers[layer];
                                                             bool fillVisible = false; bool showLine = false;
                                                             // River and Road are not listed here. For those
                                                             // layers, showLine is set only by the Individual
                                                             // draw style below, and fill stays off.
-                                                            switch (m_map.andti.m_layerType)
+                                                            switch (m_map.m_mouseOverLayer.m_layerType)
                                                             {
                                                                 case MapLayer.LayerType.Lake:
                                                                     fillVisible = m_map.m_lakeOptions.m_bFillVisible;
@@ -732,14 +732,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                                     fillVisible = m_map.m_otherOptions.m_bFillVisible;
                                                                     showLine = m_map.m_otherOptions.m_bShowLine; break;
                                                             }
-                                                            if (m_map.andti is RegionLayer)
+                                                            if (m_map.m_mouseOverLayer is RegionLayer)
                                                             {
-                                                                if (((m_map.andti as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                                if (((m_map.m_mouseOverLayer as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
                                                                 {
                                                                     showLine = true;
                                                                 }
                                                             }
-                                                            else if (m_map.andti is LineLayer && ((m_map.andti as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                            else if (m_map.m_mouseOverLayer is LineLayer && ((m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
                                                             {
                                                                 showLine = true;
                                                             }
@@ -803,13 +803,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             ananl();
             anabi = trkou.anabo;
             anaoh(deltaX, deltaY, lax, lay, false);
-            anaoi();
+            FireBeforePanningEvent();
             if (!analu)
             {
                 // anaop gets copies of the lists. It runs only when analu is false.
                 anaop(new List<AxisX>(lax), new List<AxisY>(lay));
                 anabi = trkou.anabp;
-                anaoj();
+                FirePannedEvent();
             }
             // This is reached on every path past the zero-delta check, so the view reports
             // unlocked again.
@@ -836,12 +836,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             anabi = trkou.anabo;
             // Unlike Pan, the caller supplies the axis lists, and no intervals are collected here.
             anaoh(deltaX, deltaY, xAxes, yAxes, true);
-            anaoi();
+            FireBeforePanningEvent();
             if (!analu)
             {
                 anaop(new List<AxisX>(xAxes), new List<AxisY>(yAxes));
                 anabi = trkou.anabp;
-                anaoj();
+                FirePannedEvent();
             }
             anabi = trkou.amwmd;
         }
@@ -893,8 +893,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     axisX.anflk = axisX.m_dMinimum;
                     axisX.anfll = axisX.m_dMaximum;
-                    axisX.aneyb = axisX.m_dMinimum;
-                    axisX.aneyc = axisX.m_dMaximum;
+                    axisX.m_dBeforePanMin = axisX.m_dMinimum;
+                    axisX.m_dBeforePanMax = axisX.m_dMaximum;
                     axisX.m_iMouseDownX = x;
                     axisX.amzbw = y;
                 }
@@ -910,8 +910,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     axisY.anflk = axisY.m_dMinimum;
                     axisY.anfll = axisY.m_dMaximum;
-                    axisY.aneyb = axisY.m_dMinimum;
-                    axisY.aneyc = axisY.m_dMaximum;
+                    axisY.m_dBeforePanMin = axisY.m_dMinimum;
+                    axisY.m_dBeforePanMax = axisY.m_dMaximum;
                     axisY.m_iMouseDownX = x;
                     axisY.amzbw = y;
                 }

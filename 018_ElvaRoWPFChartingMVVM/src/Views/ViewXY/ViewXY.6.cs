@@ -95,8 +95,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // kept, so the axis does not move this step.
                                 if(double.IsInfinity(min) || double.IsInfinity(max))
                                 {
-                                    min = x_axis.aneyb;
-                                    max = x_axis.aneyc;
+                                    min = x_axis.m_dBeforePanMin;
+                                    max = x_axis.m_dBeforePanMax;
                                 }
                             }
                             else
@@ -123,8 +123,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
                         // Only the target range is written here; the axis minimum and maximum are
                         // left unchanged by this method.
-                        x_axis.aneyb = min;
-                        x_axis.aneyc = max;
+                        x_axis.m_dBeforePanMin = min;
+                        x_axis.m_dBeforePanMax = max;
                     }
                 }
             }
@@ -134,8 +134,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // including axes with panning disabled, so stale targets are not applied later.
                 foreach (AxisX x_axis in xAxes)
                 {
-                    x_axis.aneyb = x_axis.m_dMinimum;
-                    x_axis.aneyc = x_axis.m_dMaximum;
+                    x_axis.m_dBeforePanMin = x_axis.m_dMinimum;
+                    x_axis.m_dBeforePanMax = x_axis.m_dMaximum;
                 }
             }
             if (panVertical && panY != 0)
@@ -156,8 +156,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             Double adjust = this.anapi(y_axis, 0, panY, -1, -1d);
                             Double min = y_axis.anflk;
                             Double dif = y_axis.m_dMaximum - y_axis.m_dMinimum;
-                            y_axis.aneyb = min + adjust;
-                            y_axis.aneyc = min + adjust + dif;
+                            y_axis.m_dBeforePanMin = min + adjust;
+                            y_axis.m_dBeforePanMax = min + adjust + dif;
                         }
                         else
                         {
@@ -170,8 +170,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             //are floored in the CoordWindowToValueWindow code (= there are known issues with the value range proportions and view location)...
                             //Note 2! the 'view location' issues are resolved by using the stored previous pixel diff between the original
                             //recorded coord and the current pixel coord, see rounding below...
-                            float mincoord = y_axis.anfco(y_axis.anflk, graphtopcoord, graphsize);
-                            float maxcoord = y_axis.anfco(y_axis.anfll, graphtopcoord, graphsize);
+                            float mincoord = y_axis.ValueToCoord(y_axis.anflk, graphtopcoord, graphsize);
+                            float maxcoord = y_axis.ValueToCoord(y_axis.anfll, graphtopcoord, graphsize);
                             //...first move upwards...
                             Double min = y_axis.anfcp(mincoord - panY, graphtopcoord, graphsize);
                             Double max = y_axis.anfcp(maxcoord - panY, graphtopcoord, graphsize);
@@ -180,8 +180,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (double.IsInfinity(max) || double.IsInfinity(min))
                             {
                                 //...don't return the value to its original position in case the difference between this pixel value and the original is known...
-                                min = y_axis.anfcp((int)mincoord - y_axis.anflp, graphtopcoord, graphsize);
-                                max = y_axis.anfcp((int)maxcoord - y_axis.anflp, graphtopcoord, graphsize);
+                                min = y_axis.CoordToValue((int)mincoord - y_axis.anflp, graphtopcoord, graphsize);
+                                max = y_axis.CoordToValue((int)maxcoord - y_axis.anflp, graphtopcoord, graphsize);
                             }
                             else
                             {
@@ -214,8 +214,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // it was so rounding does not creep it upwards.
                             if (!y_axis.aneyg)
                             {
-                                y_axis.aneyb = min;
-                                y_axis.aneyc = max;
+                                y_axis.m_dBeforePanMin = min;
+                                y_axis.m_dBeforePanMax = max;
                             }
                         }
                     }
@@ -227,12 +227,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // done for the X-axes.
                 foreach (AxisY y_axis in yAxes ?? new List<AxisY>())
                 {
-                    y_axis.aneyb = y_axis.m_dMinimum;
-                    y_axis.aneyc = y_axis.m_dMaximum;
+                    y_axis.m_dBeforePanMin = y_axis.m_dMinimum;
+                    y_axis.m_dBeforePanMax = y_axis.m_dMaximum;
                 }
             }
             // The view is refreshed only after all axis targets have been updated.
-            amxmd(false);
+            FreeAllSeriesDrawData(false);
             // smart resolution
             if (m_autoLabelLocator != null)
             {
@@ -270,8 +270,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     rangeDef.Axis = x_axis;
                     rangeDef.OldMin = x_axis.m_dMinimum;
                     rangeDef.OldMax = x_axis.m_dMaximum;
-                    rangeDef.NewMin = x_axis.aneyb;
-                    rangeDef.NewMax = x_axis.aneyc;
+                    rangeDef.NewMin = x_axis.m_dBeforePanMin;
+                    rangeDef.NewMax = x_axis.m_dBeforePanMax;
                     list_ranges_x.Add(rangeDef);
                 }
             }
@@ -284,8 +284,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     rangeDef.Axis = y_axis;
                     rangeDef.OldMin = y_axis.m_dMinimum;
                     rangeDef.OldMax = y_axis.m_dMaximum;
-                    rangeDef.NewMin = y_axis.aneyb;
-                    rangeDef.NewMax = y_axis.aneyc;
+                    rangeDef.NewMin = y_axis.m_dBeforePanMin;
+                    rangeDef.NewMax = y_axis.m_dBeforePanMax;
                     list_ranges_y.Add(rangeDef);
                 }
             }
@@ -761,8 +761,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             {
                                                 ApplyZoomedRanges(null, this.m_listYAxes != null ? new List<AxisY>(this.m_listYAxes) : null);
                                             }
-                                            amxmd(false);
-                                            amxmc();
+                                            FreeAllSeriesDrawData(false);
+                                            FreeAxesDrawData();
                                             if (m_autoLabelLocator != null)
                                                 m_autoLabelLocator.anaei();
                                             anaoz();
@@ -874,8 +874,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (anals == false)
                             {
                                 ApplyZoomedRanges(this.m_listXAxes, this.m_listYAxes);
-                                amxmd(false);
-                                amxmc();
+                                FreeAllSeriesDrawData(false);
+                                FreeAxesDrawData();
                                 if (this.m_autoLabelLocator != null)
                                     m_autoLabelLocator.anaei();
                                 this.anaoz();
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 //If the zoomed axis is Map visible axis, set the Map for redraw process.
                 if (this.m_map != null) {
                     // A map that uses this axis is flagged for redraw before the new range is set.
-                    if (this.m_map.m_xAxis == axis || this.m_map.m_yAxis == axis) {
+                    if (this.m_map.m_axisX == axis || this.m_map.m_axisY == axis) {
                         this.m_map.andta = true;
                     }
                 }

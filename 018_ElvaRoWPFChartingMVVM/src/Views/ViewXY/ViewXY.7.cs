@@ -362,9 +362,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <summary>
         /// Resets anabi to trkou.amwmd after the base handling.
         /// </summary>
-        internal override void angme()
+        internal override void ResetInteractedObjectState()
         {
-            base.angme();
+            base.ResetInteractedObjectState();
             anabi = trkou.amwmd;
         }
 
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             rowState.amyjn = 0;
             rowState.anasc = 0;
 
-            rowState.anasf = ColorRD.White.amvqd();
+            rowState.anasf = ColorRD.White.ToArgb();
 
             if (axisX.m_scaleType == ScaleType.Linear && axisY.m_scaleType == ScaleType.Linear)
             {

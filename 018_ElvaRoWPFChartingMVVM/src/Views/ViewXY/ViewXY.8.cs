@@ -24,6 +24,7 @@ using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System.ComponentModel;
 using System.Windows;
 using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
@@ -86,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             int yaCount = 0;
             // Usable plot height: chart height minus top and bottom margins, less one more pixel
             // at each edge. Example: height 600, margins 40 and 30 give 528.
-            info.GraphHeight = m_chart.m_Height - m_iMarginBottom - m_iMarginTop - 2;
+            info.GraphHeight = m_chart.m_iClientSizeH - m_iMarginBottom - m_iMarginTop - 2;
             // The first segment starts one pixel below the top margin. This is only a default;
             // later steps overwrite it when any segment tops exist.
             info.FirstSegmentTop = m_iMarginTop + 1;
@@ -195,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Reset the data fit status.
-            m_chart.ResetFitStatusForAxes();
+            m_chart.BeginUpdateInternal();
 
             FreeAllSeriesDrawData(false);
 
@@ -203,14 +204,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // data is not used. Animation is suppressed for this fit.
             if( m_map != null && m_map.m_mapType != MapType.NoMap )
             {
-                double xMin = m_map.m_fMapXMinimum;
-                double xMax = m_map.m_fMapXMaximum;
-                double yMin = m_map.m_fMapYMinimum;
-                double yMax = m_map.m_fMapYMaximum;
+                double xMin = m_map.m_dMinLongitude;
+                double xMax = m_map.m_dMaxLongitude;
+                double yMin = m_map.m_dMinLatitude;
+                double yMax = m_map.m_dMaxLatitude;
                 m_map.m_bIgnoreAnimation = true;
                 m_map.Fit(xMin, yMin, xMax, yMax);
             }
-            else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.NoCorrection)
+            else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off)
             {
                 // X-axes.
 
@@ -220,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // Axes with no fit data first reconnect to the series list, so the fit
                         // sees the series assigned to them.
-                        if (axisX.m_seriesFitData == null)
+                        if (axisX.m_owner == null)
                         {
                             axisX.HandleConnectionsToSeriesList(this);
                         }
@@ -236,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         bool dm;
                         bool IgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
-                        if (axisY.m_seriesFitData == null)
+                        if (axisY.m_owner == null)
                         {
                             axisY.HandleConnectionsToSeriesList(this);
                         }
@@ -245,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
             }
-            else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.NoCorrection)
+            else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
             {
                 AspectRatioOptions aro = m_zoomPanOptions.m_aspectRatio;
                 // If either configured axis index is out of range, the view is only refreshed and
@@ -267,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 
                 // Physical width-to-height ratio of the plot area in pixels. Example: 800 wide by
                 // 400 high gives 2.
-                double aPhysical = (double)(m_chart.m_Width - m_iMarginLeft - m_iMarginRight) / (double)(m_chart.m_Height - m_iMarginTop - m_iMarginBottom);
+                double aPhysical = (double)(m_chart.m_iClientSizeW - m_iMarginLeft - m_iMarginRight) / (double)(m_chart.m_iClientSizeH - m_iMarginTop - m_iMarginBottom);
                 ViewAspectRatio viewAspectRatio = aro.m_aspectRatio;
                 if (viewAspectRatio == ViewAspectRatio.Manual)
                 {
@@ -488,16 +489,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.ModifyGDIZoomRectDataSize();
+                m_zoomPanOptions.FreeDrawData();
             }
             if (m_listCursors != null)
             {
                 foreach (LineSeriesCursor cursor in m_listCursors)
                 {
-                    if (cursor.m_serieLabelHookers != null)
+                    if (cursor.m_dd != null)
                     {
-                        cursor.m_serieLabelHookers.Dispose();
-                        cursor.m_serieLabelHookers = null;
+                        cursor.m_dd.Dispose();
+                        cursor.m_dd = null;
                     }
                 }
             }
@@ -515,11 +516,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (this.m_zoomPanOptions.ZoomOutRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomOutRectFill.ModifyGDIZoomRectDataSize();
+                    this.m_zoomPanOptions.ZoomOutRectFill.FreeDrawData();
                 }
                 if (this.m_zoomPanOptions.ZoomRectFill != null)
                 {
-                    this.m_zoomPanOptions.ZoomRectFill.ModifyGDIZoomRectDataSize();
+                    this.m_zoomPanOptions.ZoomRectFill.FreeDrawData();
                 }
             }
             base.FreeZoomDrawData();
@@ -551,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_autoLabelLocator != null)
             {
-                if (m_autoLabelLocator.m_LabelLocatorJob != null)
+                if (m_autoLabelLocator.m_listItems != null)
                 {
                     // A running label locator job is stopped before its inputs are freed.
                     // Recalculation is then flagged further below.
@@ -671,7 +672,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             RectangleZoomMode rectangleZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
             // Aspect correction needs both axes to change together. Any one-direction rectangle
             // zoom is therefore turned into a zoom in both directions.
-            if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.NoCorrection && rectangleZoomMode
+            if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off && rectangleZoomMode
             != RectangleZoomMode.HorizontalAndVertical)
             {
                 rectangleZoomMode = RectangleZoomMode.HorizontalAndVertical;
@@ -830,7 +831,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             foreach (MapItem mapItem in maction)
                             {
-                                m_map.ActionForMapItem(mapItem);
+                                m_map.FreeMapItemResources(mapItem);
                             }
                         }
                     }
@@ -862,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 if (m_axisMarkTickVerticalHashUppermostSegments != null)
                 {
-                    m_axisMarkTickVerticalHashUppermostSegments.DisposeAllAndClear<ILineDraw>();
+                    m_axisMarkTickVerticalHashUppermostSegments.DisposeAllAndClear<BatchTextDrawItem>();
                 }
                 if (m_listChartEventMarkers != null)
                 {
@@ -874,19 +875,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 if (m_lineMarkTickVerticalSegments != null)
                 {
-                    m_lineMarkTickVerticalSegments.DisposeAllAndClear<ILineDraw>();
+                    m_lineMarkTickVerticalSegments.DisposeAllAndClear<BatchTextDrawItem>();
                 }
                 if (m_lineMarkTickHorizontalSegments != null)
                 {
-                    m_lineMarkTickHorizontalSegments.DisposeAllAndClear<ILineDraw>();
+                    m_lineMarkTickHorizontalSegments.DisposeAllAndClear<BatchTextDrawItem>();
                 }
                 if (m_lineMarkTickAxisTitlesUppermost != null)
                 {
-                    m_lineMarkTickAxisTitlesUppermost.DisposeAllAndClear<ILineDraw>();
+                    m_lineMarkTickAxisTitlesUppermost.DisposeAllAndClear<BatchTextDrawItem>();
                 }
                 if (m_lineMarkTickSegmentAreaDelimiters != null)
                 {
-                    m_lineMarkTickSegmentAreaDelimiters.DisposeAllAndClear<ILineDraw>();
+                    m_lineMarkTickSegmentAreaDelimiters.DisposeAllAndClear<BatchTextDrawItem>();
                 }
                 if (m_rectangle_ChartEvents != null)
                 {
@@ -947,10 +948,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // These lists are rebuilt after deserialization, and so are the pool and history.
             // Later code adds to the tick lists without checking for null.
-            this.m_lineMarkTickHorizontalSegments = new List<ILineDraw>(50);
-            this.m_lineMarkTickVerticalSegments = new List<ILineDraw>(50);
-            this.m_lineMarkTickAxisTitlesUppermost = new List<ILineDraw>(50);
-            this.m_axisMarkTickVerticalHashUppermostSegments = new List<ILineDraw>(50);
+            this.m_lineMarkTickHorizontalSegments = new List<BatchTextDrawItem>(50);
+            this.m_lineMarkTickVerticalSegments = new List<BatchTextDrawItem>(50);
+            this.m_lineMarkTickAxisTitlesUppermost = new List<BatchTextDrawItem>(50);
+            this.m_axisMarkTickVerticalHashUppermostSegments = new List<BatchTextDrawItem>(50);
             this.m_bDeserialized = true;
             this.m_graphicsStructPool = new ViewXY.GraphicsStructPool();
             this.m_rangeChangeHistory = new Stack<List<RangeChangeInfo>>(10);

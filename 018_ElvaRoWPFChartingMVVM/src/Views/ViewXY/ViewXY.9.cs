@@ -108,8 +108,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					// cached amxab is cleared in either case.
 					if (m_axisLayout is object && m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
 					{
-						amxmc();
-						amxmd(false);
+						FreeAxesDrawData();
+						FreeAllSeriesDrawData(false);
 					}
 
 					if (m_chart.IsValidRef(false))
@@ -192,8 +192,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						// After a Y axis change with auto margins, amxmc runs before amxmd. The X
 						// axis branch calls only amxmc.
-						amxmc();
-						amxmd(false);
+						FreeAxesDrawData();
+						FreeAllSeriesDrawData(false);
 						if (m_chart.IsValidRef(false))
 							m_chart.amxab = null;
 					}
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 					if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 					{
-						amxmc();
+						FreeAxesDrawData();
 						if (m_chart.IsValidRef(false))
 							m_chart.amxab = null;
 					}
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 				else if (owner is LegendBoxBase)
 				{
-					anglz();
+					FreeAllLegendBoxIconData();
 				}
 				else if (owner is AnnotationXY)
 				{
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				// frees its own draw data.
 				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 				{
-					amxmc();
+					FreeAxesDrawData();
 					if (m_chart.IsValidRef(false))
 						m_chart.amxab = null;
 				}
@@ -262,10 +262,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 			else if (child is AxisLayout)
 			{
-				amxmc();
+				FreeAxesDrawData();
 
 				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
-					amxmd(false);
+					FreeAllSeriesDrawData(false);
 
 				if (m_chart.IsValidRef(false))
 					m_chart.amxab = null;
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			bool avGotChanges = base.SetSubNodeOwners(node);
 
 			// A missing label locator is created here and always counts as a change.
-			if (m_autoLabelLocator is null) { anamr(); avGotChanges = true; }
+			if (m_autoLabelLocator is null) { CreateAutoLabelLocator(); avGotChanges = true; }
 
 			if (m_barViewOptions is object) avGotChanges |= m_barViewOptions.SetSubNodeOwners(this);
 			if (m_zoomPanOptions is object) avGotChanges |= m_zoomPanOptions.SetSubNodeOwners(this);
@@ -579,14 +579,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			// stored counts together.
 			if (yAxisCount != m_iPreviousTimerRoundYAxisCount || xAxisCount != m_iPreviousTimerRoundXAxisCount)
 			{
-				amxmc();
-				anglz();
-				amxmd(false);
+				FreeAxesDrawData();
+				FreeAllLegendBoxIconData();
+				FreeAllSeriesDrawData(false);
 				m_iPreviousTimerRoundYAxisCount = yAxisCount;
 				m_iPreviousTimerRoundXAxisCount = xAxisCount;
 				avGotChanges = true;
 
-				if (m_chart is object) m_chart.amxmo();
+				if (m_chart is object) m_chart.UpdateHintText();
 			}
 
 			IList<SeriesBaseXY> allSeries = GetAll2DSeries();
@@ -637,8 +637,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					}
 				}
 
-				if (bLegendBoxVisible) anglz();
-				amxmd(false);
+				if (bLegendBoxVisible) FreeAllLegendBoxIconData();
+				FreeAllSeriesDrawData(false);
 				anakx = allSeriesCount;
 				avGotChanges = true;
 			}
@@ -692,11 +692,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 			// Order matters: segment info and analx are refreshed before the layout steps that
 			// follow.
-			amxmc();
+			FreeAxesDrawData();
 			anapu();
 			anapl();
-			anglz();
-			amxmd(false);
+			FreeAllLegendBoxIconData();
+			FreeAllSeriesDrawData(false);
 			anapm(FreeDrawDataReason.amwle);
 			anapj();
 		}

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// binding on DataCursorProperty intact, whereas SetValue would overwrite it with a local
         /// value.
         /// </summary>
-        internal override void angly()
+        internal override void CreateDataCursor()
         {
             if (m_dataCursor != null)
             {
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal static void anaqj(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ViewXY view = (ViewXY)d;
-            view.ananb((ZoomPanOptions)e.NewValue);
+            view.SetZoomPanOptions((ZoomPanOptions)e.NewValue);
         }
 
         /// <summary>
@@ -180,9 +180,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     // Runs only when axes were actually attached, so it always sees the new
                     // collection.
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                     if (view.m_chart != null)
-                        view.m_chart.amxmo();
+                        view.m_chart.UpdateHintText();
                 }
                 // These run even when the new collection is null, so they must tolerate a view
                 // with no Y axes.
@@ -219,9 +219,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         item.SetSubNodeOwners(view);
                     }
 
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                     if (view.m_chart != null)
-                        view.m_chart.amxmo();
+                        view.m_chart.UpdateHintText();
                 }
                 view.CheckAndUpdateSeriesXAxis();
 
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         item.SetSubNodeOwners(view);
                     }
 
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                 }
                 view.InvalidateChart(0, null);
             }
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         item.SetSubNodeOwners(view);
                     }
 
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                 }
                 view.InvalidateChart(0, null);
             }
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         item.SetSubNodeOwners(view);
                     }
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                 }
                 view.InvalidateChart(0, null);
             }
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         item.SetSubNodeOwners(view);
                     }
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                 }
                 view.InvalidateChart(0, null);
             }
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         item.SetSubNodeOwners(view);
                     }
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                 }
                 view.InvalidateChart(0, null);
             }
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         item.SetSubNodeOwners(view);
                     }
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                 }
                 view.InvalidateChart(0, null);
             }
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         item.SetSubNodeOwners(view);
                     }
-                    view.amxmc();
+                    view.FreeAxesDrawData();
                 }
                 view.InvalidateChart(0, null);
             }

@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             CreateBarViewOptions();
             CreateAxisLayout();
             CreateBorder();
-            CreateDefaultObjects();
+            CreateDataCursor();
             this.Maps = new Map();
             m_listPersistentSeriesRenderingLayers = new List<PersistentSeriesRenderingLayerBase>();
             this.Annotations = new AnnotationXYCollection();
@@ -236,11 +236,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <summary>
         /// Creates the borders object and resizes the inner borders.
         /// </summary>
-        internal override void CreateBordersObject()
+        internal override void Initialize()
         {
             // The base border object is created first, so the inner borders are resized against
             // the object that now exists.
-            base.CreateBordersObject();
+            base.Initialize();
             ResizeInnerBorders();
         }
         /// <summary>
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_axisLayout.Dispose();
             m_axisLayout = value;
             if (m_axisLayout != null)
-                m_axisLayout.SetParentNode(this);
+                m_axisLayout.SetSubNodeOwners(this);
             else
             {
                 // A null assignment is never kept. A fresh default layout replaces it, so
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 CreateAxisLayout();
                 // Only the axis layout path invalidates layout after recreating the default,
                 // because axis placement depends on it.
-                InvalidateLayout();
+                FreeAxesDrawData();
             }
         }
         private void AttachBarViewOptionsObject(BarViewOptions value)
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_barViewOptions.Dispose();
             m_barViewOptions = value;
             if (m_barViewOptions != null)
-                m_barViewOptions.SetParentNode(this);
+                m_barViewOptions.SetSubNodeOwners(this);
             else
             {
                 // Null falls back to a new default object, so the bar options are never left
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_tbMarginBorder.Dispose();
             m_tbMarginBorder = value;
             if (m_tbMarginBorder != null)
-                m_tbMarginBorder.SetParentNode(this);
+                m_tbMarginBorder.SetSubNodeOwners(this);
             else
             {
                 // A null border is replaced by a new ThinBorderXY rather than stored.
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_autoLabelLocator.Dispose();
             m_autoLabelLocator = value;
             if (m_autoLabelLocator != null)
-                m_autoLabelLocator.SetParentNode(this);
+                m_autoLabelLocator.SetSubNodeOwners(this);
             else
                 CreateAutoLabelLocator();
         }
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_zoomPanOptions.Dispose();
             m_zoomPanOptions = value;
             if (m_zoomPanOptions != null)
-                m_zoomPanOptions.SetParentNode(this);
+                m_zoomPanOptions.SetSubNodeOwners(this);
             else
                 CreateZoomPanOptions();
         }
@@ -494,11 +494,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // A series with no X axis assigned is re-parented to this view first. Calling
                     // this method can therefore change series state, not just read it.
-                    if (ps2D.m_assignedAxisX == null)
-                        ps2D.SetParentNode(this);
+                    if (ps2D.m_axisX == null)
+                        ps2D.SetSubNodeOwners(this);
                     // Matching is by reference. A series whose axis is still null after
                     // re-parenting is returned only when axisX is null too.
-                    if (ps2D.m_assignedAxisX == axisX)
+                    if (ps2D.m_axisX == axisX)
                         listDataSeries.Add(ps2D);
                 }
             }
@@ -542,9 +542,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // Same rule as for line series: an unassigned intensity series is re-parented
                     // before its axis is compared.
-                    if (ps2D.m_assignedAxisX == null)
-                        ps2D.SetParentNode(this);
-                    if (ps2D.m_assignedAxisX == axisX)
+                    if (ps2D.m_axisX == null)
+                        ps2D.SetSubNodeOwners(this);
+                    if (ps2D.m_axisX == axisX)
                         listDataSeries.Add(ps2D);
                 }
             }
@@ -608,9 +608,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // An unassigned high-low or area series is re-parented before its axis is
                     // compared, so the result reflects the axis it gets from this view.
-                    if (hl2D.m_assignedAxisX == null)
-                        hl2D.SetParentNode(this);
-                    if (hl2D.m_assignedAxisX == axisX)
+                    if (hl2D.m_axisX == null)
+                        hl2D.SetSubNodeOwners(this);
+                    if (hl2D.m_axisX == axisX)
                         listDataSeries.Add(hl2D);
                 }
             }
@@ -624,13 +624,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         public bool IsPositionOverGraphArea(int x, int y)
         {
             // When there is no chart, no scaling is applied and x and y are tested as given.
-            if (m_chartInternal != null)
+            if (m_chart != null)
             {
                 // Multiplying by the inverse DPI factors rescales the input, and the int cast
                 // truncates toward zero. With an inverse factor of 0.8, x = 101 becomes 80.8 and
                 // then 80. Without a chart the coordinates are used unchanged.
-                x = (int)(x * m_chartInternal.DpiXInverse);
-                y = (int)(y * m_chartInternal.DpiYInverse);
+                x = (int)(x * m_chart.DpiXInverse);
+                y = (int)(y * m_chart.m_fDPIYCoeff);
 
             }
             return PositionOverGraph(new CoordXY(x, y));

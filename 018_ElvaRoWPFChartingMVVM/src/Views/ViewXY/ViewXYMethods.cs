@@ -25,22 +25,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // zoom-ended event.
                 if (info.Count > 0)
                 {
-                    lock (m_renderContext.m_object)
+                    lock (m_chart.m_object)
                     {
                         // The UI update lock counter is raised under the render context lock so
                         // that restoring several axes shows up as one change. It must be lowered
                         // again on every path, which is why the decrement below mirrors this
                         // block.
-                        ++m_renderContext.m_uiLockUpdate;
+                        ++m_chart.m_uiLockUpdate;
                     }
                     foreach (RangeChangeInfo i in info)
                     {
                         // Only the assigned limits are restored here. The following updates turn
                         // them into effective ranges and may correct them.
-                        i.Axis.m_assignedMinimum = i.OldMin;
-                        i.Axis.m_assignedMaximum = i.OldMax;
+                        i.Axis.m_dBeforeZoomMin = i.OldMin;
+                        i.Axis.m_dBeforeZoomMax = i.OldMax;
                     }
-                    UpdateXAndYAxesAtArrange(m_listXAxes, m_listYAxes, false, false);
+                    FireBeforeZoomingEvent(m_listXAxes, m_listYAxes, false, false);
                     if (!IsEditingLicense)
                     {
                         // Copies of the axis lists are passed, so the range correction works on a
@@ -48,15 +48,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         UpdateAndCorrectAxesRanges(
                             (m_listXAxes != null) ? new List<AxisX>(m_listXAxes) : null,
                             (m_listYAxes != null) ? new List<AxisY>(m_listYAxes) : null);
-                        AttemptFinalAxesUpdate();
+                        FireAfterZoomingEvent();
                     }
-                    lock (m_renderContext.m_object)
+                    lock (m_chart.m_object)
                     {
-                        --m_renderContext.m_uiLockUpdate;
+                        --m_chart.m_uiLockUpdate;
                     }
                     if (!IsEditingLicense && m_bAutoBlockInteractionDuringChartZoomingOperation)
                     {
-                        OnChartZoomingEnded(this, this, MouseStatus.OverAxes, "");
+                        ChildPropertyChanged(this, this, UserInteractiveObject.OverAxes, "");
                     }
                 }
             }
@@ -330,9 +330,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <returns>Measured text dimensions</returns>
         public PointInt MeasureText(string text, WpfFont font)
         {
-            if (m_renderContext == null)
+            if (m_chart == null)
                 return new PointInt(0, 0);
-            return m_renderContext.MeasureText(text, font);
+            return m_chart.MeasureText(text, font);
         }
         #endregion
 
@@ -342,9 +342,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             base.internal_OnRender();
             // A non-negative value means a logo texture is held. The texture is reset after each
             // render so that it is recreated later.
-            if (m_renderContext != null && m_map != null && m_map.m_logoTexture >= 0)
+            if (m_chart != null && m_map != null && m_map.m_logoTexture >= 0)
             {
-                TceDll.ResetTexture(m_renderContext, ref m_map.m_logoTexture);
+                m_chart.DisposeTexture(m_chart, ref m_map.m_logoTexture);
             }
             // force the intensity grid series dirty
             if (m_listIntensityGridSeries != null &&
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (axis.m_title != null && axis.m_title.m_fill != null 
                     && axis.m_title.m_fill.m_bitmapFill != null)
                 {
-                    axis.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    axis.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (AxisY axis in m_listYAxes ?? Array.Empty<AxisY>())
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (axis.m_title != null && axis.m_title.m_fill != null 
                     && axis.m_title.m_fill.m_bitmapFill != null)
                 {
-                    axis.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    axis.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             // notify bands background to re-acquire texture control id if necessary
@@ -392,12 +392,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (band.m_fill != null && band.m_fill.m_bitmapFill != null)
                 {
-                    band.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    band.m_fill.m_bitmapFill.DisposeTexture();
                 }
                 if (band.m_title != null && band.m_title.m_fill != null 
                     && band.m_title.m_fill.m_bitmapFill != null)
                 {
-                    band.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    band.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (ChartEventMarker marker in m_listChartEventMarkers ?? Array.Empty<ChartEventMarker>())
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (marker.m_symbol != null)
                 {
                     // notify event marker symbols to re-acquire texture control id if necessary
-                    marker.m_symbol.EnsureTextureFromFileIsUpdated();
+                    marker.m_symbol.DisposeTextures();
                 }
             }
             foreach (AreaSeries area in m_listAreaSeries ?? Array.Empty<AreaSeries>())
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (area.m_title != null && area.m_title.m_fill != null 
                     && area.m_title.m_fill.m_bitmapFill != null)
                 {
-                    area.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    area.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (BarSeries bar in m_listBarSeries ?? Array.Empty<BarSeries>())
@@ -421,12 +421,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // notify bar background to re-acquire texture control id if necessary
                 if (bar.m_fill != null && bar.m_fill.m_bitmapFill != null)
                 {
-                    bar.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    bar.m_fill.m_bitmapFill.DisposeTexture();
                 }
                 if (bar.m_title != null && bar.m_title.m_fill != null 
                     && bar.m_title.m_fill.m_bitmapFill != null)
                 {
-                    bar.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    bar.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (ConstantLine data in m_listConstantLineSeries ?? Array.Empty<ConstantLine>())
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (FreeformPointLineSeries data in m_listFreeformPointLineSeries ?? Array.Empty<FreeformPointLineSeries>())
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (HighLowSeries data in m_listHighLowSeries ?? Array.Empty<HighLowSeries>())
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (IntensityGridSeries data in m_listIntensityGridSeries ?? Array.Empty<IntensityGridSeries>())
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (IntensityMeshSeries data in m_listIntensityMeshSeries ?? Array.Empty<IntensityMeshSeries>())
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (LineCollection data in m_listLineCollections ?? Array.Empty<LineCollection>())
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (PointLineSeries data in m_listPointLineSeries ?? Array.Empty<PointLineSeries>())
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (PolygonSeries data in m_listPolygonSeries ?? Array.Empty<PolygonSeries>())
@@ -490,12 +490,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_fill != null && data.m_fill.m_bitmapFill != null)
                 {
                     // notify polygon background to re-acquire texture control id if necessary
-                    data.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_fill.m_bitmapFill.DisposeTexture();
                 }
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (SampleDataSeries data in m_listSampleDataSeries ?? Array.Empty<SampleDataSeries>())
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
             foreach (StockSeries data in m_listStockStickSeries ?? Array.Empty<StockSeries>())
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             base.SizeChanged(_iWidth, _iHeight);
             // Only a width change marks these series dirty. A height-only change just updates the
             // stored size.
-            if (m_viewSize.Width != _iWidth)
+            if (m_rectSize.Width != _iWidth)
             {
                 if (m_listLiteFreeformLineSeries != null)
                 {
@@ -545,19 +545,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
             }
-            m_viewSize.Width = _iWidth;
-            m_viewSize.Height = _iHeight;
+            m_rectSize.Width = _iWidth;
+            m_rectSize.Height = _iHeight;
         }
         internal bool CalculateAxesXYBounds()
         {
             // The render context may be created lazily by the template hook. At design time it can
             // still be missing after that call, so both checks are needed.
-            if (m_renderContext == null)
+            if (m_chart == null)
             {
                 viewXY_onApplyTemplate(this);
             }
             // It may not exist at design-time
-            if (m_renderContext == null)
+            if (m_chart == null)
             {
                 return false;
             }
@@ -581,14 +581,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // because they are indexed below. Until they do, the layout is skipped and no change
             // is reported.
             if (i < 0 || (m_bAutoSpaceLegendBoxes &&
-                m_renderContext.m_spaceAround.m_spaceBefore == null))
+                m_chart.m_spaceAround.m_spaceBefore == null))
             {
                 return false;
             }
             // Two pixels are reserved, matching the one-pixel offset from the top margin added to
             // iPos and the one pixel kept above the bottom margin in the last-chunk calculation.
             // The height is kept at least 1 so the layout never works with zero or negative space.
-            float fAvailableHeight = m_renderContext.m_iHeight -
+            float fAvailableHeight = m_chart.m_iHeight -
                 m_iMarginTop - m_iMarginBottom - 2;
             if (fAvailableHeight < 1.0)
             {
@@ -606,9 +606,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             // In the layered layout every axis shares the same area, so only the
                             // first entry of the spacing arrays applies.
-                            fAvailableHeight -= m_renderContext.m_spaceAround.m_spaceBefore[0];
-                            fAvailableHeight -= m_renderContext.m_spaceAround.m_spaceAfter[0];
-                            iPos += (int)m_renderContext.m_spaceAround.m_spaceBefore[0];
+                            fAvailableHeight -= m_chart.m_spaceAround.m_spaceBefore[0];
+                            fAvailableHeight -= m_chart.m_spaceAround.m_spaceAfter[0];
+                            iPos += (int)m_chart.m_spaceAround.m_spaceBefore[0];
                         }
                         for (int index = 0; index < m_listYAxes.Count; index++)
                         {
@@ -633,8 +633,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             for (int ut = 0; ut <= i; ut++)
                             {
-                                fAvailableHeight -= m_renderContext.m_spaceAround.m_spaceBefore[ut];
-                                fAvailableHeight -= m_renderContext.m_spaceAround.m_spaceAfter[ut];
+                                fAvailableHeight -= m_chart.m_spaceAround.m_spaceBefore[ut];
+                                fAvailableHeight -= m_chart.m_spaceAround.m_spaceAfter[ut];
                             }
                         }
                         fAvailableHeight = fAvailableHeight / m_listYAxes.Count;
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             if (m_bAutoSpaceLegendBoxes)
                             {
-                                iPos += (int)m_renderContext.m_spaceAround.m_spaceBefore[index];
+                                iPos += (int)m_chart.m_spaceAround.m_spaceBefore[index];
                             }
                             // When the exact position has run more than one pixel ahead of the
                             // truncated running total, this axis gets one extra pixel. For
@@ -700,19 +700,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             fTotal += (fAvailableHeight + iGap);
                             if (m_bAutoSpaceLegendBoxes)
                             {
-                                iPos += (int)m_renderContext.m_spaceAround.m_spaceAfter[index];
+                                iPos += (int)m_chart.m_spaceAround.m_spaceAfter[index];
                             }
                         }
                         // last
                         if (m_bAutoSpaceLegendBoxes)
                         {
-                            iPos += (int)m_renderContext.m_spaceAround.m_spaceBefore[i];
+                            iPos += (int)m_chart.m_spaceAround.m_spaceBefore[i];
                         }
                         // The last axis takes whatever remains down to the bottom margin rather
                         // than a computed chunk, which absorbs any rounding remainder from the
                         // truncated heights above. It is clamped to zero if the earlier axes have
                         // already overrun the view.
-                        float fLastChunk = m_renderContext.m_iHeight - m_iMarginBottom - iPos - 1;
+                        float fLastChunk = m_chart.m_iHeight - m_iMarginBottom - iPos - 1;
                         if (fLastChunk < 0.0)
                         {
                             fLastChunk = 0;
@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // Space after the last axis is subtracted only after its height has
                             // been set. The result can go negative, and the clamp after the switch
                             // catches that.
-                            m_listYAxes[i].m_heightInternal -= (int)m_renderContext.m_spaceAround.m_spaceAfter[i];
+                            m_listYAxes[i].m_heightInternal -= (int)m_chart.m_spaceAround.m_spaceAfter[i];
                         }
                     }
                     break;
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // Both values are reset before the computation. Hidden axes add nothing to
                         // m_fAllXAxesHeight, and their previous values are left unchanged.
                         axis.m_internalWidthCalculated = -1;
-                        axis.m_internalStartCalculated = -1;
+                        axis.m_fValueLabelMaxSize = -1;
                         axis.m_internalWidthCalculated = axis.ComputeXAxisTotalHeight(
                             m_axisLayout, index, axis.m_dMinimum, axis.m_dMaximum,
                             comp, iWidth, false);

@@ -22,14 +22,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // A missing view or rendering definition gives false before the base class is called.
-            if (m_viewProperties == null || m_viewProperties.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
             // The base result is ignored, and handling continues whatever it returned.
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 
-            RenderingDefinitions.Double2 dmhd = m_viewProperties.m_mouseLoc;
+            RenderingDefinitions.Double2 dmhd = m_chart.m_mouseLoc;
             // The position is truncated to int, so 10.2 and 10.8 both give 10.
             int iMouseX = (int)dmhd.X;
             int iMouseY = (int)dmhd.Y;
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool bMouseOverView = !m_bUserInteractiveDeviceIsOverGraph;
             UserInteractiveObject subjectInteractiveObject = null;
             // All three annotation passes use this count, which is taken before any handler runs.
-            int iNumberOfZoomPanOperationVisual = m_viewProperties.m_zoomPanOperationsVisual.Count;
+            int iNumberOfZoomPanOperationVisual = m_chart.m_zoomPanOperationsVisual.Count;
             // The hit-test chain runs only when no zoom or pan action is under way. During a pan
             // that has not yet reached the threshold, the move falls through to the series checks
             // below.
@@ -54,33 +54,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // If the primary button is held and nothing is active, the chart manager's
                 // interactive series becomes active. A drag can then continue on that series even
                 // though no hit test claimed it.
-                if (m_globalInteractions.m_activeInteractiveObject == null && m_viewProperties.ChartManager != null)
+                if (m_mousedObject.Item == null && m_chart.ChartManager != null)
                 {
-                    SeriesBaseXY interactiveSeries = m_viewProperties.ChartManager.m_interactiveSeries;
+                    SeriesBaseXY interactiveSeries = m_chart.ChartManager.m_interactiveSeries;
                     if (eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary) && interactiveSeries != null)
                     {
-                        m_globalInteractions.m_activeInteractiveObject = interactiveSeries;
+                        m_mousedObject.Item = interactiveSeries;
                     }
                 }
 
                 // An active object keeps priority while it is in any state other than Idle,
                 // IdleOver or Release. It becomes the subject, and every later pass skips it, so
                 // it cannot be handled twice.
-                if (m_globalInteractions.m_activeInteractiveObject is UserInteractiveObject)
+                if (m_mousedObject.Item is UserInteractiveObject)
                 {
-                    UserInteractiveObject iobj = m_globalInteractions.m_activeInteractiveObject as UserInteractiveObject;
-                    if (iobj.m_InteractionState != UserInteractiveObject.InteractionState.IdleOver &&
-                        iobj.m_InteractionState != UserInteractiveObject.InteractionState.Idle &&
-                        iobj.m_InteractionState != UserInteractiveObject.InteractionState.Release)
+                    UserInteractiveObject iobj = m_mousedObject.Item as UserInteractiveObject;
+                    if (iobj.m_interactionState != UserInteractiveObject.InteractionState.IdleOver &&
+                        iobj.m_interactionState != UserInteractiveObject.InteractionState.Idle &&
+                        iobj.m_interactionState != UserInteractiveObject.InteractionState.Release)
                     {
                         subjectInteractiveObject = iobj;
 
                         if (HandleDeviceMoveAction(eventArguments, bMouseOverView, iobj))
                         {
-                            if (m_globalInteractions.m_activeInteractiveObject is SeriesBaseXY)
+                            if (m_mousedObject.Item is SeriesBaseXY)
                             {
-                                SeriesBaseXY series = m_globalInteractions.m_activeInteractiveObject as SeriesBaseXY;
-                                if (series.m_InteractionState == UserInteractiveObject.InteractionState.Drag)
+                                SeriesBaseXY series = m_mousedObject.Item as SeriesBaseXY;
+                                if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                                 {
                                     m_draggedSeries = series;
                                 }
@@ -92,9 +92,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // A dragged series under a chart manager is reported with the
                                 // truncated pointer position. The method then returns at once, so
                                 // the axis scroll and divider checks are skipped.
-                                if (m_viewProperties.m_chartManager != null && m_draggedSeries != null)
+                                if (m_chart.m_chartManager != null && m_draggedSeries != null)
                                 {
-                                    m_viewProperties.m_chartManager.ManagerChartPositionChanged(m_viewProperties, this, series, new PointInt(iMouseX, iMouseY));
+                                    m_chart.m_chartManager.ManagerChartPositionChanged(m_chart, this, series, new PointInt(iMouseX, iMouseY));
                                     return true;
                                 }
                                 else if (!HandleDeviceMoveActionForAxisScroll(eventArguments, eventType, bMouseOverView))
@@ -102,9 +102,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     CheckMouseOverAxesDividers(eventArguments, eventType, bMouseOverView);
                                 }
                             }
-                            else if (m_globalInteractions.m_activeInteractiveObject is AxisXYBase)
+                            else if (m_mousedObject.Item is AxisXYBase)
                             {
-                                AxisXYBase ax = m_globalInteractions.m_activeInteractiveObject as AxisXYBase;
+                                AxisXYBase ax = m_mousedObject.Item as AxisXYBase;
                                 if (ax.m_state == AxisXYBase.AxisState.Pan)
                                 {
                                     // Panning an axis marks the map data invalid so that it
@@ -119,11 +119,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     // m_dZeroLogClamp.
                                     if (ax.m_scaleType == ScaleType.Linear)
                                     {
-                                        ax.m_bReverseDrag = false;
+                                        ax.m_bDontUpdateOnPan = false;
                                     }
                                     else
                                     {
-                                        ax.m_bReverseDrag = ax.m_dMinimum <= ax.m_dZeroLogClamp;
+                                        ax.m_bDontUpdateOnPan = ax.m_dMinimum <= ax.m_dZeroLogClamp;
                                     }
                                 }
                                 else if (ax.m_state == AxisXYBase.AxisState.Zoom || ax.m_state == AxisXYBase.AxisState.AngleZoom)
@@ -144,12 +144,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             // The active object did not claim the move, so it loses its priority
                             // and the normal search below decides.
-                            m_globalInteractions.m_activeInteractiveObject = null;
+                            m_mousedObject.Item = null;
                         }
                     }
-                    else if (iobj.m_InteractionState == UserInteractiveObject.InteractionState.Idle)
+                    else if (iobj.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                     {
-                        m_globalInteractions.m_activeInteractiveObject = null;
+                        m_mousedObject.Item = null;
                     }
                 }
 
@@ -158,8 +158,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // flagged behind. false is passed instead of bMouseOverView.
                 for (int iZoomPanOperationVisual = iNumberOfZoomPanOperationVisual - 1; 0 <= iZoomPanOperationVisual; iZoomPanOperationVisual--)
                 {
-                    AnnotationXY uivo = m_viewProperties.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
-                    if ((uivo.m_bVisible && !uivo.m_bBehind && !uivo.m_bRenderBehindAxes) || (uivo == m_globalInteractions.m_activeInteractiveObject))
+                    AnnotationXY uivo = m_chart.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
+                    if ((uivo.m_bVisible && !uivo.m_bBehind && !uivo.m_bRenderBehindAxes) || (uivo == m_mousedObject.Item))
                     {
                         if (this.HandleDeviceMoveAction(eventArguments, false, uivo))
                         {
@@ -170,8 +170,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 // The view title is tested only when user interaction is enabled on it, and never
                 // when it is the subject.
-                if (m_viewProperties.m_title != null && m_viewProperties.m_title.m_bVisible && m_viewProperties.m_title.m_bUserInteraction &&
-                    subjectInteractiveObject != m_viewProperties.m_title && HandleDeviceMoveAction(eventArguments, bMouseOverView, m_viewProperties.m_title))
+                if (m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction &&
+                    subjectInteractiveObject != m_chart.m_title && HandleDeviceMoveAction(eventArguments, bMouseOverView, m_chart.m_title))
                 {
                     // Detected movement on view title.
                     return true;
@@ -214,10 +214,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     //Checking LB-items bypassing HandleDeviceMoveAction:
                                     IList<SeriesBaseXY> allSeries = GetAll2DSeries();
                                     bool bItemHighlighted = false;
-                                    int iChartSeries = m_viewProperties.m_iCurrentLegendBoxChartSeries;
+                                    int iChartSeries = m_chart.m_iCurrentLegendBoxChartSeries;
                                     // The current legend box chart series is -1 during the scan
                                     // and is restored afterwards.
-                                    m_viewProperties.m_iCurrentLegendBoxChartSeries = -1;
+                                    m_chart.m_iCurrentLegendBoxChartSeries = -1;
                                     lb.m_bLegendBoxTitleMouseOver = false;
                                     foreach (SeriesBaseXY series in allSeries)
                                     {
@@ -253,17 +253,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             ReportSeriesEngagedChange(bEngagedNew, lboSeries);
                                         }
                                     }
-                                    m_viewProperties.m_iCurrentLegendBoxChartSeries = iChartSeries;
+                                    m_chart.m_iCurrentLegendBoxChartSeries = iChartSeries;
 
                                     // A highlighted item ends the search. The legend box becomes
                                     // active only when no other object already is.
                                     if (bItemHighlighted)
                                     {
-                                        lb.m_PreviousInteractionState = lb.m_InteractionState;
+                                        lb.m_enumPrevState = lb.m_interactionState;
                                         lb.m_bLegendBoxTitleMouseOver = true;
-                                        if (m_globalInteractions.m_activeInteractiveObject == null)
+                                        if (m_mousedObject.Item == null)
                                         {
-                                            m_globalInteractions.m_activeInteractiveObject = lb;
+                                            m_mousedObject.Item = lb;
                                         }
                                         return true;
                                     }
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // When the title mouse-over flag is still set and the box has gone
                                 // Idle, every series highlight is released and the flag is
                                 // cleared.
-                                if (lb.m_bLegendBoxTitleMouseOver && lb.m_InteractionState == UserInteractiveObject.InteractionState.Idle)
+                                if (lb.m_bLegendBoxTitleMouseOver && lb.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                                 {
                                     foreach (SeriesBaseXY series in this.GetAll2DSeries())
                                     {
@@ -314,9 +314,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
 
-                if (m_viewProperties.m_quickScaleOperationsVisual != null)
+                if (m_chart.m_quickScaleOperationsVisual != null)
                 {
-                    AnnotationXY chartStatisticsTable = m_viewProperties.m_quickScaleOperationsVisual;
+                    AnnotationXY chartStatisticsTable = m_chart.m_quickScaleOperationsVisual;
                     // The quick scale visual is interactive only while this check runs. Both flags
                     // are reset afterwards on either outcome. When the move is not handled, the
                     // visual is also forced to Idle.
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                     chartStatisticsTable.m_bUserInteraction = false;
                     chartStatisticsTable.m_bMouseDownEventDetected = false;
-                    chartStatisticsTable.m_InteractionState = UserInteractiveObject.InteractionState.Idle;
+                    chartStatisticsTable.m_interactionState = UserInteractiveObject.InteractionState.Idle;
                 }
 
                 // Check the axes:
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // With both set, it is tested only after series and behind cursors.
                 for (int iZoomPanOperationVisual = iNumberOfZoomPanOperationVisual - 1; 0 <= iZoomPanOperationVisual; iZoomPanOperationVisual--)
                 {
-                    AnnotationXY uivo = m_viewProperties.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
+                    AnnotationXY uivo = m_chart.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
                     if (uivo.m_bVisible && (uivo.m_bBehind ^ uivo.m_bRenderBehindAxes) && uivo != subjectInteractiveObject &&
                         HandleDeviceMoveAction(eventArguments, false, uivo))
                     {
@@ -370,11 +370,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
 
-                for (int iTitle = viewTitles.Count - 1; 0 <= iTitle; iTitle--)
+                for (int iTitle = m_listSeriesTitles.Count - 1; 0 <= iTitle; iTitle--)
                 {
-                    if (viewTitles[iTitle].m_Title != null)
+                    if (m_listSeriesTitles[iTitle].m_titleRelated != null)
                     {
-                        TitleBase title = viewTitles[iTitle].m_Title as TitleBase;
+                        TitleBase title = m_listSeriesTitles[iTitle].m_titleRelated as TitleBase;
                         if (title.m_bVisible && title != subjectInteractiveObject &&
                             HandleDeviceMoveAction(eventArguments, bMouseOverView, title))
                         {
@@ -485,10 +485,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // When a cursor is active, only that cursor is tested in this front pass and the
                 // other cursors are not tested at all. Cursors flagged behind wait until after the
                 // series.
-                if (m_globalInteractions.m_activeInteractiveObject is LineSeriesCursor)
+                if (m_mousedObject.Item is LineSeriesCursor)
                 {
                     // Check first the engaged cursor in case of overlapping:
-                    LineSeriesCursor cursor = m_globalInteractions.m_activeInteractiveObject as LineSeriesCursor;
+                    LineSeriesCursor cursor = m_mousedObject.Item as LineSeriesCursor;
                     if (cursor.m_bVisible && cursor != subjectInteractiveObject &&
                         !cursor.m_bBehind && HandleDeviceMoveAction(eventArguments, bMouseOverView, cursor))
                     {
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 // The event type is set to Zooming before the threshold test, so it stays Zooming
                 // even when a move is too short to draw.
-                m_rectangleZoomingDefinition.m_eventType = RectangleZoomEventType.Zooming;
+                m_rectangleZoomingDefinition.m_eventType = ViewXY.Zooming;
                 switch (m_zoomPanOptions.m_rectangleZoomMode)
                 {
                     case RectangleZoomMode.HorizontalAndVertical:
@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 this.SetRectangleZoomRectangle(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
                 // If SetRectangleZoomRectangle leaves the event type Idle, nothing is drawn and
                 // the move is still consumed.
-                if (m_rectangleZoomingDefinition.m_eventType == RectangleZoomEventType.Idle)
+                if (m_rectangleZoomingDefinition.m_eventType == ViewXY.Idle)
                 {
                     return true;
                 }
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // A right-to-left drag draws the zoom-out shape unless the right-to-left action is
                 // set to zoom in.
                 if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.RectangleZoomIn &&
-                    m_rectangleZoomingDefinition.m_eventType == RectangleZoomEventType.ZoomingRightToLeft)
+                    m_rectangleZoomingDefinition.m_eventType == ViewXY.ZoomingRightToLeft)
                 {
                     // The four points are the end points of the two diagonals: (x1,y1)-(x2,y2),
                     // then (x1,y2)-(x2,y1).
@@ -772,20 +772,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // close it.
                     PointFloat[] pnPoint = new PointFloat[] { new PointFloat(x1, y1), new PointFloat(x2, y1),
                         new PointFloat(x2, y2), new PointFloat(x1, y2), new PointFloat(x1, y1)};
-                    m_viewProperties.m_rd.Graphics_PlotLineArray(GraphicsLayer.Default, ref m_ptSeriesMouseZoomZoomOut, pnPointBackLeft, true,
+                    m_chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref m_ptSeriesMouseZoomZoomOut, pnPointBackLeft, true,
                         (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
-                        (PatternStyle)m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern,
+                        (LinePattern)m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern,
                         m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
                         (LineAntialias)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing,
-                        m_zoomPanOptions.m_zoomOutRectLine.m_bwLineColor.AsUInt(),
+                        m_zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(),
                         m_zoomPanOptions.m_zoomOutRectLine.m_iThickLineHintPx
                         , true, false);
-                    m_viewProperties.m_rd.Graphics_PlotLineArray(GraphicsLayer.Default, ref m_ptSeriesMouseZoomZoomIn, pnPoint, false,
+                    m_chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref m_ptSeriesMouseZoomZoomIn, pnPoint, false,
                         (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
-                        (PatternStyle)m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern,
+                        (LinePattern)m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern,
                         m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
                         (LineAntialias)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing,
-                        m_zoomPanOptions.m_zoomOutRectLine.m_bwLineColor.AsUInt(),
+                        m_zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(),
                         m_zoomPanOptions.m_zoomOutRectLine.m_iThickLineHintPx
                         , true, false);
                     m_rectZoomBackground = RectangleRD.Empty;
@@ -812,16 +812,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         m_ptSeriesMouseZoomZoomIn.Dispose();
                     }
 
-                    m_ptSeriesMouseZoomZoomIn = m_viewProperties.m_rd.Graphics_PlotRectangle(m_rectZoomBackground,
+                    m_ptSeriesMouseZoomZoomIn = m_chart.m_rd.MakeBorderRectDrawData(m_rectZoomBackground,
                         false,
                         (float)m_zoomPanOptions.m_zoomRectLine.m_dWidth,
-                        (PatternStyle)m_zoomPanOptions.m_zoomRectLine.m_enumPattern,
+                        (LinePattern)m_zoomPanOptions.m_zoomRectLine.m_enumPattern,
                         m_zoomPanOptions.m_zoomRectLine.m_iPatternScale,
                         (LineAntialias)m_zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing,
-                        (uint)m_zoomPanOptions.m_zoomRectLine.m_bwLineColor.AsUInt(),
+                        (uint)m_zoomPanOptions.m_zoomRectLine.m_color.ToArgb(),
                         m_zoomPanOptions.m_zoomRectLine.m_iThickLineHintPx);
                 }
-                (m_viewProperties as IChartNodeInt).ChartReportsAttentionNeeded(this, this, 0, "");
+                (m_chart as IChartNodeInt).ChildPropertyChanged(this, this, 0, "");
                 return true;
             }
 
@@ -862,16 +862,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     bool bPanY = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Vertical;
                     if (m_map != null)
                     {
-                        m_map.MarkPanDirection(iMouseX, bPanX, iMouseY, bPanY);
+                        m_map.Pan(iMouseX, bPanX, iMouseY, bPanY);
                     }
 
-                    ManageCrossPanningLayoutOnPan();
+                    FireBeforePanningEvent();
                     // While fast panning is active, the containing rectangles and axis number
                     // formats are not recomputed on each move.
                     if (!m_pointsFastPanningIsActive)
                     {
                         ComputeContainingRectangleForXYSeriesAfterDraggingTheGraph();
-                        ComputeAxesNumberFormatsAndUnits();
+                        FirePannedEvent();
                     }
                     if (m_map != null)
                     {
@@ -907,7 +907,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
                         // Only the first band that reports mouse-over on its band area can be
                         // activated.
-                        if (bandToBeActivated == null && s is Band && (s as Band).m_bBandDetectedMouseOver)
+                        if (bandToBeActivated == null && s is Band && (s as Band).m_bMouseOverResizeEdge)
                         {
                             bandToBeActivated = s as Band;
                             if (subjectInteractiveObject == null)
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
                         // Mark non active series to get idle state in case they are detecting mouse events, but are not used (band)
-                        if (s != firstSeries && s != bandToBeActivated && s.m_InteractionState != UserInteractiveObject.InteractionState.Idle)
+                        if (s != firstSeries && s != bandToBeActivated && s.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
                             seriesInactive.Add(s);
                         }
@@ -935,23 +935,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (firstSeries != null)
             {
                 // The first series becomes active only when nothing else is active.
-                if (m_globalInteractions.m_activeInteractiveObject == null)
+                if (m_mousedObject.Item == null)
                 {
-                    m_globalInteractions.m_activeInteractiveObject = firstSeries;
+                    m_mousedObject.Item = firstSeries;
                 }
 
                 foreach (SeriesBaseXY s in seriesInactive)
                 {
                     // The object last processed by global touch is never idled here.
-                    if (s != m_lastGlobalTouchProcessedObject)
+                    if (s != m_prevMousedObject)
                     {
                         ViewBase.SetInteractiveObjectToIdle(s);
                     }
                 }
                 // When another object stays active, the first series is put back to Idle.
-                if (firstSeries != m_globalInteractions.m_activeInteractiveObject)
+                if (firstSeries != m_mousedObject.Item)
                 {
-                    firstSeries.m_InteractionState = UserInteractiveObject.InteractionState.Idle;
+                    firstSeries.m_interactionState = UserInteractiveObject.InteractionState.Idle;
                 }
                 return true;
             }
@@ -962,9 +962,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Engaged cursor second in case it is on top of anything else and is not previously detected by MouseDown: (as the device move typically detected on mouse down by cursors and cursor cursor tests, depending on what supported in the cursor)
-            if (m_globalInteractions.m_activeInteractiveObject is LineSeriesCursor)
+            if (m_mousedObject.Item is LineSeriesCursor)
             {
-                LineSeriesCursor cursor = m_globalInteractions.m_activeInteractiveObject as LineSeriesCursor;
+                LineSeriesCursor cursor = m_mousedObject.Item as LineSeriesCursor;
                 if (cursor.m_bVisible && cursor != subjectInteractiveObject &&
                     cursor.m_bBehind && HandleDeviceMoveAction(eventArguments, bMouseOverView, cursor))
                 {
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Check call-backs to annotations behind the series:
             for (int iZoomPanOperationVisual = iNumberOfZoomPanOperationVisual - 1; 0 <= iZoomPanOperationVisual; iZoomPanOperationVisual--)
             {
-                AnnotationXY uivo = m_viewProperties.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
+                AnnotationXY uivo = m_chart.m_zoomPanOperationsVisual[iZoomPanOperationVisual];
                 if (uivo.m_bVisible && uivo.m_bBehind && uivo.m_bRenderBehindAxes && uivo != subjectInteractiveObject &&
                     HandleDeviceMoveAction(eventArguments, bMouseOverView, uivo))
                 {

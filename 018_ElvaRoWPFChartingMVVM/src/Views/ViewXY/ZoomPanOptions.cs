@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // Only warns and changes nothing. With an aspect ratio active, Horizontal and Vertical
             // modes give way to the aspect ratio. Without a chart the conflict is silent.
-            if (m_aspectRatio != null && m_aspectRatio.m_aspectRatio != AspectRatio.Disabled)
+            if (m_aspectRatio != null && m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
             {
                 switch (m_rectangleZoomMode)
                 {

@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM.tools.Primitives
     internal struct MaterialData
     {
 
-        public MaterialData(ElvaRo.RenderingEngine.RenderingEngineBase.smchy renderingModule, tasjl image)
+        public MaterialData(ElvaRo.RenderingEngine.RenderingEngineBase.Material renderingModule, tasjl image)
         {
             this.RenderingModule =
               renderingModule;
@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM.tools.Primitives
               image;
         }
 
-        public ElvaRo.RenderingEngine.RenderingEngineBase.smchy RenderingModule;
+        public ElvaRo.RenderingEngine.RenderingEngineBase.Material RenderingModule;
 
         public ElvaRo.WPF.ChartingMVVM.tools.Primitives.TextureReference Texture;
 

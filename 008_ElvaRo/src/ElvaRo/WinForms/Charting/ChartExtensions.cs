@@ -586,10 +586,10 @@ namespace ElvaRo.WinForms.Charting
             switch(dash)
                 {
                 case LinePattern.Solid: return LinePattern.Solid;
-                case LinePattern.wsovx: return LinePattern.Dash;
-                case LinePattern.wsovy: return LinePattern.DashDot;
-                case LinePattern.wsovv: return LinePattern.Dot;
-                case LinePattern.wsowa: return LinePattern.SmallDot;
+                case LinePattern.Dash: return LinePattern.Dash;
+                case LinePattern.DashDot: return LinePattern.DashDot;
+                case LinePattern.Dot: return LinePattern.Dot;
+                case LinePattern.SmallDot: return LinePattern.SmallDot;
                 }
             // Unlisted dash styles fall back to Solid.
             return LinePattern.Solid;
@@ -1572,10 +1572,10 @@ namespace ElvaRo.WinForms.Charting
             switch(pattern)
                 {
                 case LinePattern.Solid: return LinePattern.Solid;
-                case LinePattern.Dash: return LinePattern.wsovx;
-                case LinePattern.DashDot: return LinePattern.wsovy;
-                case LinePattern.Dot: return LinePattern.wsovv;
-                case LinePattern.SmallDot: return LinePattern.wsowa;
+                case LinePattern.Dash: return LinePattern.Dash;
+                case LinePattern.DashDot: return LinePattern.DashDot;
+                case LinePattern.Dot: return LinePattern.Dot;
+                case LinePattern.SmallDot: return LinePattern.SmallDot;
                 }
             // Unlisted patterns fall back to the solid dash.
             return LinePattern.Solid;
@@ -1586,10 +1586,10 @@ namespace ElvaRo.WinForms.Charting
             switch(pattern)
                 {
                 case LinePattern.Solid: return LinePattern.Solid;
-                case LinePattern.Dash: return LinePattern.wsovv;
+                case LinePattern.Dash: return LinePattern.Dot;
                 case LinePattern.DashDot: return LinePattern.wsovz;
                 case LinePattern.Dot: return LinePattern.wsovw;
-                case LinePattern.SmallDot: return LinePattern.wsowa;
+                case LinePattern.SmallDot: return LinePattern.SmallDot;
                 }
             // This maps patterns to a different set of dash members than ToLineDash; choose the
             // one the renderer expects.

@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Charting
 				LightningChart chart = null;
 				if (node != null)
 				{
-					chart = node.OwnerChart;
+					chart = node.m_Chart;
 				}
 				if (chart == null)
 				{

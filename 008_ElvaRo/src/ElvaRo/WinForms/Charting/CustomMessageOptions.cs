@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             options._foregroundColor = newValue;
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             options._backgroundColor = newValue;
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace ElvaRo.WinForms.Charting
                 options.m_renderFont = jjkrh.mttmd(options.m_font);
             }
 
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             options._SetChartMessageAsCustomMessage = newValue;
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             options.m_offset = newValue;
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>

@@ -168,12 +168,12 @@ namespace ElvaRo.WinForms.Charting
 		private void SetColor(Color color)
         {
             m_colorUI = color;
-            this.m_color = InternalTools.ToColorRD(m_colorUI);
+            this.m_color = ChartExtensions.ColorToRD(m_colorUI);
         }
         private void SetGradientColor(Color color)
         {
             m_colorGradientUI = color;
-            this.m_colorGradient = InternalTools.ToColorRD(m_colorGradientUI);
+            this.m_colorGradient = ChartExtensions.ColorToRD(m_colorGradientUI);
         }
 		
 

@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			
 			m_colorUI = value;
-			m_color = InternalTools.ToColorRD(m_colorUI);
+			m_color = ChartExtensions.ColorToRD(m_colorUI);
 		}
 		protected override void Dispose(bool disposing)
 		{
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting
             : base(owner)
         {
             #region LabelsColor field
-        this.m_colLabelColorUI = InternalTools.ToColor(m_colLabelColor);
+        this.m_colLabelColorUI = ChartExtensions.ToColor(m_colLabelColor);
         #endregion
         }
 
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting
 			if (m_colLabelColorUI != value) 
 			{
 				m_colLabelColorUI = value;
-				m_colLabelColor = InternalTools.ToColorRD(m_colLabelColorUI);
+				m_colLabelColor = ChartExtensions.ColorToRD(m_colLabelColorUI);
 				return true;
 			} 
 			else 
@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Charting
 		private void m_OnDeserializedMethod(StreamingContext notUsed)
 		{
 			// The render-side colour is not serialized and is rebuilt from the UI colour.
-			m_colLabelColor = InternalTools.ToColorRD(m_colLabelColorUI);
+			m_colLabelColor = ChartExtensions.ColorToRD(m_colLabelColorUI);
 		}
 		#endregion
         #endregion

@@ -581,12 +581,12 @@ namespace ElvaRo.WinForms.Charting
 					// the first loop, but they still reach the second loop below.
 					if (wallBase.natza < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wallBase.m_bFullTransparent)
 					{
-						ibipo(wallBase);
+						RenderWall(wallBase);
 					}
 				}
 				else if (wallBase.natza >= this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wallBase.m_bFullTransparent)
 				{
-					ibipo(wallBase);
+					RenderWall(wallBase);
 				}
 			}
 			// The view's default material and the lighting-off state are restored between the two
@@ -603,12 +603,12 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (wall.natza < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
 						{
-							ibipp(wall);
+							RenderWallGrid(wall);
 						}
 					}
 					else if (wall.natza >= this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
 					{
-						ibipp(wall);
+						RenderWallGrid(wall);
 					}
 				}
 			}

@@ -623,7 +623,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 13);
                             }
                         }
-                        ibipr(series);
+                        SetWireframePaletteShaderParameters(series);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                         if (series.nauov)
@@ -704,7 +704,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 13);
                             }
                         }
-                        ibipr(series);
+                        SetWireframePaletteShaderParameters(series);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                         if (series.nauov)

@@ -863,7 +863,7 @@ namespace ElvaRo.WinForms.Charting
 
             int fontHeight = ibihg();
 
-            ibirq(legendBox, left, top, legendBox.natnk.cyjlf, legendBox.natnk.cyjlg,
+            DrawLegendBox(legendBox, left, top, legendBox.natnk.cyjlf, legendBox.natnk.cyjlg,
                 fontHeight, useSecondaryRenderer);
 
             // The box is drawn even when there are no entries to put in it.
@@ -923,7 +923,7 @@ namespace ElvaRo.WinForms.Charting
                     // that consume one move the item index forward.
                     if (titleEntries[entryIndex].vfljk)
                     {
-                        ibirc(legendBox, left, top, fontHeight,
+                        AddLegendItemTitle(legendBox, left, top, fontHeight,
                             scrollX,
                             scrollY, column, row,
                             legendBox.natnk.cyjlk, rowHeight,
@@ -939,7 +939,7 @@ namespace ElvaRo.WinForms.Charting
                         ColorRD m_titleFontColor = legendBox.m_bUseSeriesTitlesColors
                             ? item.Title.m_color
                             : legendBox.natmj;
-                        ibiqz(legendBox, legendBox.natnr, left, top, fontHeight, scrollX,
+                        CalculateItemLayout(legendBox, legendBox.natnr, left, top, fontHeight, scrollX,
                             scrollY, column, row,
                             legendBox.natnk.cyjlk, rowHeight,
                             legendBox.natnk.cyjll,
@@ -948,7 +948,7 @@ namespace ElvaRo.WinForms.Charting
                             out var itemTop, out var itemWidth, out var itemHeight, out var scaleLeft, out var scaleTop);
                         if (renderWithScale && item.RenderWithScale)
                         {
-                            ibirf(spanLayout, legendBox, column, row, scaleLeft,
+                            DrawPaletteLegendItem(spanLayout, legendBox, column, row, scaleLeft,
                                 scaleTop, itemLeft, itemTop, item,
                                 fontHeight, titleEntries, vertexStorage, useSecondaryRenderer);
                         }

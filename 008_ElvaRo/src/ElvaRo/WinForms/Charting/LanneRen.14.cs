@@ -20,6 +20,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 
 using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.RenderingEngines.Gdi;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -121,7 +122,7 @@ namespace ElvaRo.WinForms.Charting
             float fltToneHeight0 = (int)dNextToneHeight;
             dNextToneHeight -= fltToneHeight0;//fractional part of Height
             RectangleRD rctTone = new RectangleRD(fltLocalX, fltLocalY, fltToneHeight0, fltToneDepth);
-            Fill fill = ibiru(solidFillStyle, vrp, listSteps, clrToneColor, 0, true, false);
+            Fill fill = CreateFillFromSurfaceFillStyle(solidFillStyle, vrp, listSteps, clrToneColor, 0, true, false);
 
             float fltGridWidth = (float)szGrid.Width;
             float fltGridHeight = (float)szGrid.Height;
@@ -173,9 +174,9 @@ namespace ElvaRo.WinForms.Charting
                 // The separator sits right after the first tone. Its coordinates are truncated to
                 // integers to match the pixel-snapped tones.
                 rctTone = new RectangleRD((float)((int)(fltLocalX + fltToneHeight0)), (float)((int)(fltLocalY)), fltFrameThickness, fltToneDepth);
-                // The fill object is reused for the separator, with its colour taken from ibiro
+                // The fill object is reused for the separator, with its colour taken from GetSeriesTitleColor
                 // and its style forced to a solid plain colour.
-                fill.m_color = ibiro(item, 0);
+                fill.m_color = GetSeriesTitleColor(item, 0);
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
 
@@ -262,7 +263,7 @@ namespace ElvaRo.WinForms.Charting
                 // replaced.
                 if (fill != null)
                     fill.Dispose();
-                fill = ibiru(solidFillStyle, vrp, listSteps, clrToneColor, a, true, false);
+                fill = CreateFillFromSurfaceFillStyle(solidFillStyle, vrp, listSteps, clrToneColor, a, true, false);
                 rc = rctTone;
                 if (ibiqq(legendBox, ref rc, false))
                 {
@@ -307,7 +308,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // Inner boundary labels that would overlap an already placed label are dropped,
                 // not moved.
-                if (a < iSteps - 1 && !ibiri(textRects, rctTextLabel))
+                if (a < iSteps - 1 && !IntersectsAnyTextItem(textRects, rctTextLabel))
                 {
                     if (listSteps[a - 1].m_bShowLegendLabel)
                     {
@@ -322,9 +323,9 @@ namespace ElvaRo.WinForms.Charting
 
                     rctTextLabel1.Location = new PointFloat((int)(fltX + fltToneHeight0 + fltFrameThickness), (int)fltY);
 
-                    if (listSteps[a - 1].m_bShowLegendLabel && !ibiri(textRects, rctTextLabel))
+                    if (listSteps[a - 1].m_bShowLegendLabel && !IntersectsAnyTextItem(textRects, rctTextLabel))
                     {
-                        if (!ibiri(new List<gtayc>() { new gtayc(strLabel, rctTextLabel, false) }, rctTextLabel1))
+                        if (!IntersectsAnyTextItem(new List<gtayc>() { new gtayc(strLabel, rctTextLabel, false) }, rctTextLabel1))
                         {
                             textRects.Add(new gtayc(strLabel, rctTextLabel, false));
                             textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj, true));
@@ -337,7 +338,7 @@ namespace ElvaRo.WinForms.Charting
                 if (fltFrameThickness > 0f && a < iSteps - 1)
                 {
                     rctTone = new RectangleRD((float)((int)(x + fltLocX + fltToneHeight0)), (float)((int)(y + fltLocY)), fltFrameThickness, fltToneDepth);
-                    fill.m_color = ibiro(item, a);
+                    fill.m_color = GetSeriesTitleColor(item, a);
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -363,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
             if (fltFrameThickness > 0f && 0 < iSteps)
             {
                 rctTone = new RectangleRD((float)((int)(x + fltLocX - fltFrameThickness)), (float)((int)(y + fltLocY)), fltFrameThickness, fltToneDepth);
-                fill.m_color = ibiro(item, iSteps - 1);
+                fill.m_color = GetSeriesTitleColor(item, iSteps - 1);
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 fill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -677,22 +678,22 @@ namespace ElvaRo.WinForms.Charting
 
                     // In the vertical layout, dot wireframes start one tone height above y, and
                     // the tone width is trimmed by half a grid cell.
-                    list = ibirk(false, x, y - toneHeight, gridWidth, gridHeight, toneWidth - gridWidth / 2.0f, toneHeight, wireframeType, ls.natja, steps, stepIndex, false, flip, useOverlayRenderer);
+                    list = CreatePalettedDots(false, x, y - toneHeight, gridWidth, gridHeight, toneWidth - gridWidth / 2.0f, toneHeight, wireframeType, ls.natja, steps, stepIndex, false, flip, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.DotsPalettedByY:
                 case SurfaceWireframeType3D.DotsPalettedByValue:
-                    list = ibirk(false, x, y - toneHeight, gridWidth, gridHeight, toneWidth - gridWidth / 2.0f, toneHeight, wireframeType, ls.natja, steps, stepIndex, gradient, flip, useOverlayRenderer);
+                    list = CreatePalettedDots(false, x, y - toneHeight, gridWidth, gridHeight, toneWidth - gridWidth / 2.0f, toneHeight, wireframeType, ls.natja, steps, stepIndex, gradient, flip, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.DotsSourcePointColored:
-                    list = ibirl(false, x, y - toneHeight, toneWidth - gridWidth / 2.0f, toneHeight, gridWidth, gridHeight, useOverlayRenderer);
+                    list = CreateSpectrumDots(false, x, y - toneHeight, toneWidth - gridWidth / 2.0f, toneHeight, gridWidth, gridHeight, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.Wireframe:
                 case SurfaceWireframeType3D.WireframePalettedByY:
                 case SurfaceWireframeType3D.WireframePalettedByValue:
-                    list = ibirm(x, y, toneWidth, toneHeight, gridWidth, gridHeight, wireframeType, steps, stepIndex, ls, gradient, flip, useOverlayRenderer);
+                    list = CreatePalettedWireframeDownward(x, y, toneWidth, toneHeight, gridWidth, gridHeight, wireframeType, steps, stepIndex, ls, gradient, flip, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.WireframeSourcePointColored:
-                    list = ibirp(x, y, toneWidth, toneHeight, gridWidth, gridHeight, wireframeType, ls, useOverlayRenderer);
+                    list = CreateSpectrumWireframeColumns(x, y, toneWidth, toneHeight, gridWidth, gridHeight, wireframeType, ls, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.None:
                 default:
@@ -716,22 +717,22 @@ namespace ElvaRo.WinForms.Charting
                 case SurfaceWireframeType3D.Dots:
                     // In the horizontal layout the tone height is trimmed by half a grid cell for
                     // dot wireframes. Colouring is never gradient for plain Dots.
-                    list = ibirk(true, x, y, gridWidth, gridHeight, toneWidth, toneHeight - gridHeight / 2.0f, wireframeType, ls.natja, steps, stepIndex, false, false, useOverlayRenderer);
+                    list = CreatePalettedDots(true, x, y, gridWidth, gridHeight, toneWidth, toneHeight - gridHeight / 2.0f, wireframeType, ls.natja, steps, stepIndex, false, false, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.DotsPalettedByY:
                 case SurfaceWireframeType3D.DotsPalettedByValue:
-                    list = ibirk(true, x, y, gridWidth, gridHeight, toneWidth, toneHeight - gridHeight / 2.0f, wireframeType, ls.natja, steps, stepIndex, gradient, false, useOverlayRenderer);
+                    list = CreatePalettedDots(true, x, y, gridWidth, gridHeight, toneWidth, toneHeight - gridHeight / 2.0f, wireframeType, ls.natja, steps, stepIndex, gradient, false, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.DotsSourcePointColored:
-                    list = ibirl(true, x, y, toneWidth, toneHeight, gridWidth, gridHeight, useOverlayRenderer);
+                    list = CreateSpectrumDots(true, x, y, toneWidth, toneHeight, gridWidth, gridHeight, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.Wireframe:
                 case SurfaceWireframeType3D.WireframePalettedByY:
                 case SurfaceWireframeType3D.WireframePalettedByValue:
-                    list = ibirn(x, y, toneWidth, toneHeight, gridWidth, gridHeight, wireframeType, steps, stepIndex, ls, gradient, useOverlayRenderer);
+                    list = CreatePalettedWireframe(x, y, toneWidth, toneHeight, gridWidth, gridHeight, wireframeType, steps, stepIndex, ls, gradient, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.WireframeSourcePointColored:
-                    list = ibirj(x, y, toneWidth, toneHeight, gridWidth, gridHeight, wireframeType, ls, useOverlayRenderer);
+                    list = CreateSpectrumWireframeRows(x, y, toneWidth, toneHeight, gridWidth, gridHeight, wireframeType, ls, useOverlayRenderer);
                     break;
                 case SurfaceWireframeType3D.None:
                 default:
@@ -746,7 +747,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // The checkbox is drawn last, after the item header, tones and unit texts, so nothing
             // else paints over it.
-            ibirh(legendBox, x, y, item, textRects, textLabels, useOverlayRenderer);
+            LayoutLegendTitleLines(legendBox, x, y, item, textRects, textLabels, useOverlayRenderer);
 
             if (horizontal)
                 DrawPaletteTonesHorizontal(x, y, labelOffsetY, item, legendBox, textRects, textLabels, useOverlayRenderer);

@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Charting {
 			//Release existing DirectX resources from memory.
 			this.m_viewPie3D.myxmo();
 
-			this.ibiko(this.m_viewPie3D);
+			this.RenderCustomMessage(this.m_viewPie3D);
 		}
 
 		/// <summary>
@@ -844,7 +844,7 @@ namespace ElvaRo.WinForms.Charting {
 				this.UpdateRoundViewValue();
 				RectangleRD rdInner = this.m_viewPolar.ixkxr();
 
-				this.ibism(this.m_viewPolar);
+				this.DrawImage_ViewRound_FillGraph(this.m_viewPolar);
 
 				//Grid
 				this.DrawPolarGrids(true);
@@ -895,7 +895,7 @@ namespace ElvaRo.WinForms.Charting {
 			m_rd.EnableAntiAlias(false);
 			this.m_viewPolar.myxmo();
 
-			this.ibiko(this.m_viewPolar);		
+			this.RenderCustomMessage(this.m_viewPolar);		
 		}
 
 		/// <summary>

@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							axPolar.m_title.m_rectText = this.lmtgt(axPolar.m_title.m_strTitleText, axPolar.m_title.m_font);
 						}
-						ElvaRo.RenderingEngine.ICoreText titleText = this.ibisn(view, axPolar, axPolar.m_title, centerPoint, axPolar.navaf, dAmplitudeAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
+						ElvaRo.RenderingEngine.ICoreText titleText = this.CreateAxisTitleSolid(view, axPolar, axPolar.m_title, centerPoint, axPolar.navaf, dAmplitudeAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
 						view.natsv.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(titleText, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - axPolar.m_title.m_rectText.Width / 2, titlePos.Y - axPolar.m_title.m_rectText.Height / 2, axPolar.m_title.m_rectText.Width, axPolar.m_title.m_rectText.Height);
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							axPolar.m_units.m_rectText = this.lmtgt(axPolar.m_units.m_strTitleText, axPolar.m_units.m_font);
 						}
-						ElvaRo.RenderingEngine.ICoreText unitsText = this.ibisn(view, axPolar, axPolar.m_units, centerPoint, axPolar.navaf, dAngularAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
+						ElvaRo.RenderingEngine.ICoreText unitsText = this.CreateAxisTitleSolid(view, axPolar, axPolar.m_units, centerPoint, axPolar.navaf, dAngularAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
 						view.natsv.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat unitsPos = this.ibimb(unitsText, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectUnits = new RectangleRD(unitsPos.X - axPolar.m_units.m_rectText.Width / 2, unitsPos.Y - axPolar.m_units.m_rectText.Height / 2, axPolar.m_units.m_rectText.Width, axPolar.m_units.m_rectText.Height);
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							item.m_title.ChangeParentChartNode(item);
 						}
-						this.ibiso(axPolar, item);
+						this.DrawSeriesTitle(axPolar, item);
 					}
 					// Restore old fill color
 					if (bHighlight && seriesPolar != null)
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					continue;
 				}
-				this.ibisp(annotation, ref textHandles);
+				this.DrawAnnotation(annotation, ref textHandles);
 			}
 			// Draw all titles I have generated
 			this.m_rd.DrawRotatedStringBatch(textHandles, false);

@@ -218,11 +218,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
 						{
-							ibiwh(xAxis);
+							BeginPersistentLayerRendering(xAxis);
 						}
 						if (xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
 						{
-							ibiwi(xAxis);
+							BeginPersistentSeriesLayerRendering(xAxis);
 						}
 					}
 					if (!recalculateRectangleDataProjections && _featureNumbers[2] > 0)
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			#endregion
 
-			ibimy();
+			RefreshAnnotations();
 			// The cached resource is created once, from the graph area at that moment, and then
 			// reused across frames.
 			if (lmtke == null)
@@ -347,11 +347,11 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
 					{
-						ibiwh(xAxis);
+						BeginPersistentLayerRendering(xAxis);
 					}
 					if (!xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
 					{
-						ibiwi(xAxis);
+						BeginPersistentSeriesLayerRendering(xAxis);
 					}
 				}
 			}
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// These are drawn after the data and the front grid, so they appear on top of the
 			// series.
-			ibiwj(true);
+			BeginPersistentIntensityLayerRendering(true);
 			ibivz(true, false, true);
 
 			m_rd.SetClipRect(RectangleRD.Empty);
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting
 				m_viewXY.m_dataCursor.ChangeParentChartNode(m_viewXY);
 				RenderDataCursor(m_viewXY.m_dataCursor, mousePosition, true);
 			}
-			ibiko(m_viewXY);
+			RenderCustomMessage(m_viewXY);
 			m_viewXY.m_bResizing = false;
 			m_viewXY.myxmo();
 			lmtbx = false;

@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Charting
             // The state changes only when the engine's xwzeg result matches the event.
             if (message.MessageType == EngineMessageType.FrontBufferAvailable)
 			{
-				if (m_rd.xwzeg())
+				if (m_rd.IsReadyForDrawing())
 					lmtfr = dgjsz.phltk;
 
                 this.FullRepaint();
@@ -547,7 +547,7 @@ namespace ElvaRo.WinForms.Charting
             }
 			else if (message.MessageType == EngineMessageType.FrontBufferNotAvailable)
 			{
-                if (!m_rd.xwzeg())
+                if (!m_rd.IsReadyForDrawing())
 				{
 				    lmtfr = dgjsz.phltp;
 				    if (m_timerRenderDeviceRecreater != null)

@@ -15,6 +15,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using ElvaRo.RenderingEngines.Gdi;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -213,7 +214,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 					}
 					if (bSecondary) {
-						ibjam(minimum, maximum, series, iType);
+						DrawSeriesEventMarkers(minimum, maximum, series, iType);
 					} else {
 						DrawSeriesEventMarkers(minimum, maximum, series, iType, iIndex);
 					}

@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 return layout;
             }
-            // When natko is set, placement is handed to ibjbl or ibiwr, and none of the margin or
+            // When natko is set, placement is handed to ibjbl or GetDataPositionedTitleLocation, and none of the margin or
             // padding logic below is applied.
             if (this.m_title.m_bDraggedByUser)
             {
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    layout.Location = this.ibiwr(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign);
+                    layout.Location = this.GetDataPositionedTitleLocation(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign);
                 }
                 return layout;
             }

@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 if (useRenderingEngine)
                                 {
-                                    ibiwn(axisX, null, firstBreak);
+                                    DrawScaleBreakX(axisX, null, firstBreak);
                                 }
                                 else
                                 {

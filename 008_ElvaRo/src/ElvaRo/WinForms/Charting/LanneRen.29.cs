@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting {
 								bool bAggressiveRectClipping = false;
 								for (int k = 0; k < nDrawCount; k++) {
 									if (bRebuildSurfaceDrawData) {
-										ibiws(intensityGridSeries.m_palette, k == 1);
+										SetPaletteShaderValues(intensityGridSeries.m_palette, k == 1);
 									}
 
 									// Stays iyneb when no fill style branch matches.
@@ -873,9 +873,9 @@ namespace ElvaRo.WinForms.Charting {
 					sLineSeries.ChangeParentChartNode(m_viewXY);
 				}
 			}
-			// ibixc is called only when at least one series qualifies.
+			// ProcessLineSeries is called only when at least one series qualifies.
 			if (0 < listValidLineSeries.Count) {
-				ibixc(listValidLineSeries, iAuxIndex, dAuxValue, iPass, dMin, dMax, bForceRebuild);
+				ProcessLineSeries(listValidLineSeries, iAuxIndex, dAuxValue, iPass, dMin, dMax, bForceRebuild);
 			}
 		}
 	}

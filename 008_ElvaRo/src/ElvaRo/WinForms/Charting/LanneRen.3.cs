@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Charting
                                         // has restored state.
                                         if ((e as ChartException).ExceptionInfo.ChartMessageInfo.MessageType == MessageType.CancelSVGRendering)
                                         {
-                                            ibiku(this, this, 0u, "");
+                                            ExecPropertyChanged(this, this, 0u, "");
                                             ChartTools.whynr(lmtdp);
 
                                             object lockRendering = m_renderingStateLock;
@@ -957,14 +957,14 @@ namespace ElvaRo.WinForms.Charting
                             else if (m_chartType == ElvaRo.WinForms.Charting.ActiveView.ViewPolar)
                             {
                                 if (staticFeatureNumbers[6] > 0)
-                                    ibisa();
+                                    DrawViewPolar();
                                 else
                                     licensingLine = global::gtbbp.ljpln(44199);
                             }
                             else if (m_chartType == ElvaRo.WinForms.Charting.ActiveView.ViewSmith)
                             {
                                 if (staticFeatureNumbers[5] > 0)
-                                    ibisq();
+                                    DrawViewSmith();
                                 else
                                     licensingLine = global::gtbbp.ljpln(44172);
                             }
@@ -973,7 +973,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (staticFeatureNumbers[4] > 0)
                                 {
                                     lmtbs = m_viewPie3D;
-                                    ibirx();
+                                    DrawViewPie3D();
                                 }
                                 else
                                     licensingLine = global::gtbbp.ljpln(44245);
@@ -1300,7 +1300,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (lmtgl == false && ChartMessage != null)
             {
-                ibikt(lmtgf, lmtgg, lmtgg.ToString(), lmtgi, lmtgj, this, lmtgh, lmtgk, null);
+                RaiseChartMessage(lmtgf, lmtgg, lmtgg.ToString(), lmtgi, lmtgj, this, lmtgh, lmtgk, null);
             }
 
             lmtik = false;

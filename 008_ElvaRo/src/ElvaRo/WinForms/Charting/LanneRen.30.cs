@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// With more than one series, ibixh runs concurrently for different series. Anything it
+        /// With more than one series, UpdatePointLineSeriesDrawData runs concurrently for different series. Anything it
         /// touches outside its own series must allow that. A single series runs on the calling
         /// thread.
         /// </summary>
@@ -173,13 +173,13 @@ namespace ElvaRo.WinForms.Charting
             {
                 Parallel.For(0, count, SM.DefaultParallelOptions, delegate (int index)
                 {
-                    ibixh(seriesList[index], layer, xMin, xMax, factor, areaIndex, forceUpdate);
+                    UpdatePointLineSeriesDrawData(seriesList[index], layer, xMin, xMax, factor, areaIndex, forceUpdate);
                 });
                 return;
             }
             for (int index = 0; index < count; index++)
             {
-                ibixh(seriesList[index], layer, xMin, xMax, factor, areaIndex, forceUpdate);
+                UpdatePointLineSeriesDrawData(seriesList[index], layer, xMin, xMax, factor, areaIndex, forceUpdate);
             }
         }
 
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// The same rule as ProcessLineSeries applies, with ibixi running concurrently per series.
+        /// The same rule as ProcessLineSeries applies, with UpdateStockSeriesDrawData running concurrently per series.
         /// </summary>
         private void ProcessStockSeries(IList<StockSeries> seriesList, int areaIndex, double factor, int layer, AxisX axisX, double xMin, double xMax)
         {
@@ -221,13 +221,13 @@ namespace ElvaRo.WinForms.Charting
             {
                 Parallel.For(0, count, SM.DefaultParallelOptions, delegate (int index)
                 {
-                    ibixi(seriesList[index], layer, axisX, xMin, xMax, factor, areaIndex);
+                    UpdateStockSeriesDrawData(seriesList[index], layer, axisX, xMin, xMax, factor, areaIndex);
                 });
                 return;
             }
             for (int index = 0; index < count; index++)
             {
-                ibixi(seriesList[index], layer, axisX, xMin, xMax, factor, areaIndex);
+                UpdateStockSeriesDrawData(seriesList[index], layer, axisX, xMin, xMax, factor, areaIndex);
             }
         }
 

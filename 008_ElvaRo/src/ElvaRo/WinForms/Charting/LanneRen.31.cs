@@ -167,14 +167,14 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// Each group is drawn in pass 1 with the axis minimum as reference, then in
 					// pass 0. High-low series come before the other series.
-					this.ibixd(highLowSeries, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum);
+					this.ProcessHighLowSeries(highLowSeries, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum);
 					this.ibixj(highLowSeries, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1);
 				}
 				if (otherSeries.Count > 0)
 				{
 					bool plotFromYZero = axisX.xqrnb(0);
-					this.ibixc(otherSeries, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum, plotFromYZero);
-					this.ibixf(otherSeries, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1, -1);
+					this.ProcessLineSeries(otherSeries, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum, plotFromYZero);
+					this.DrawLineSeriesList(otherSeries, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1, -1);
 				}
 			}
 		}
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting
 						stepCount
 					}));
 					this.m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(87431));
-					this.ibiws(persistentSeriesRenderingIntensityLayer.m_palette, false);
+					this.SetPaletteShaderValues(persistentSeriesRenderingIntensityLayer.m_palette, false);
 					int paletteMode = 1;
 					if (persistentSeriesRenderingIntensityLayer.m_palette.m_type == PaletteType.Gradient)
 					{
@@ -652,9 +652,9 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 			}
-			// ibixe receives the whole filtered list before any series is clipped and drawn one by
+			// ProcessStockSeries receives the whole filtered list before any series is clipped and drawn one by
 			// one.
-			this.ibixe(stockSeriesList, mode, reference, pass, axisX, minimum, maximum);
+			this.ProcessStockSeries(stockSeriesList, mode, reference, pass, axisX, minimum, maximum);
 			RectangleRD graphRect;
 			if (pass == 0)
 			{

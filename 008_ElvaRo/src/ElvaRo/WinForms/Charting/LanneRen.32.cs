@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting
 
 						// A bitmap handle is made when none exists yet (negative) or when xwzfe
 						// reports on the current one.
-						if ((serie.m_fill.m_enumStyle == RectFillStyle.Bitmap || serie.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && null != serie.m_fill.m_bitmapFill.m_image && (0 > serie.m_fill.m_bitmapFill.m_iImageSurfaceIx || m_rd.IsTextureDisposed(serie.m_fill.m_bitmapFill.m_iImageSurfaceIx)))
+						if ((serie.m_fill.m_enumStyle == RectFillStyle.Bitmap || serie.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && null != serie.m_fill.m_bitmapFill.m_img && (0 > serie.m_fill.m_bitmapFill.m_iImageSurfaceIx || m_rd.IsTextureDisposed(serie.m_fill.m_bitmapFill.m_iImageSurfaceIx)))
 						{
 							serie.m_fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(serie.m_fill.m_bitmapFill.m_IImageFileRef, serie.m_fill.m_bitmapFill.m_iImageAlpha);
 						}
@@ -357,14 +357,14 @@ namespace ElvaRo.WinForms.Charting
 
 						foreach (Fill fill in serie.nauan.fbhiz)
 						{
-							if (fill.natjf != null)
+							if (fill.m_brush != null)
 							{
-								fill.natjf.MarkVertexDataDirty();
+								fill.m_brush.MarkVertexDataDirty();
 							}
 
-							if (fill.natjh != null)
+							if (fill.m_brushGradient != null)
 							{
-								fill.natjh.MarkVertexDataDirty();
+								fill.m_brushGradient.MarkVertexDataDirty();
 							}
 						}
 

@@ -537,7 +537,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 
 			// High-low series are added before area series, which fixes the order in which they
-			// reach ibixd.
+			// reach ProcessHighLowSeries.
 			IList<HighLowSeriesBase> seriesList = new List<HighLowSeriesBase>();
 			for (int index = 0, count = m_viewXY.m_listHighLowSeries.Count; index < count; index++)
 			{
@@ -558,7 +558,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 
 			if (0 < seriesList.Count)
-				ibixd(seriesList, drawIndex, ratio, renderPass, minimum, maximum);
+				ProcessHighLowSeries(seriesList, drawIndex, ratio, renderPass, minimum, maximum);
 		}
 
 		private void RenderHighLowSeriesOfAxis(AxisX axisX, double minimum, double maximum, int renderPass, double ratio,

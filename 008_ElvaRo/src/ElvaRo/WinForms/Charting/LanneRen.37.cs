@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting
 							pointFound = true;
 
 							var digitalResult = new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-							this.ibizd(axisX, rangeMin, rangeMax, cursor, trackPoints, ref nearestFound, ref nearestValue, cursorValue, ref nearestDistance, lineSeries, lineSeries.m_lineStyle.natja, ref trackCoord, ref solveResult, ref digitalResult, true);
+							this.DrawSeriesCursorTrack(axisX, rangeMin, rangeMax, cursor, trackPoints, ref nearestFound, ref nearestValue, cursorValue, ref nearestDistance, lineSeries, lineSeries.m_lineStyle.natja, ref trackCoord, ref solveResult, ref digitalResult, true);
 						} // each ViewXY LineSeries
 
 						#region Render sample data series point tracking
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting
 						blockSeriesList.bwlsj(this.m_viewXY.m_listDigitalLineSeries);
 						foreach (ElvaRo.WinForms.Charting.SeriesXY.BlockSeriesBase blockSeries in blockSeriesList)
 						{
-							this.ibizc(axisX, rangeMin, rangeMax, cursor, trackPoints, cursorCoord, ref nearestFound, ref nearestValue, cursorValue, ref nearestDistance, blockSeries, false);
+							this.TrackSeriesCursor(axisX, rangeMin, rangeMax, cursor, trackPoints, cursorCoord, ref nearestFound, ref nearestValue, cursorValue, ref nearestDistance, blockSeries, false);
 						}
 
 						foreach (var highLowSeries in this.m_viewXY.GetAllHighLowSeries())

@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Charting
 							lineStyle.Dispose();
                         }
 						//Draw series specific graphs to visible area.
-						ibjam(axisX.m_dMinimum, axisX.m_dMaximum, neSeries, 0);
+						DrawSeriesEventMarkers(axisX.m_dMinimum, axisX.m_dMaximum, neSeries, 0);
 
                         // Free draw data, if there is any.
                         neSeries.FreeDrawData( false );
@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // Error bars are drawn under the same clip as the line; the region
                                 // is reset after drawing when clip areas were applied.
-                                List<DrawDataGdi> neErrorBarPaths = ibjal(series, minimum, maximum, 0, minimum, 0);
+                                List<DrawDataGdi> neErrorBarPaths = CreateErrorBarGeometries(series, minimum, maximum, 0, minimum, 0);
 								if(clipAfter)
 								{
 									this.lmtlq.dycla(secondaryClipArea);
@@ -681,7 +681,7 @@ namespace ElvaRo.WinForms.Charting
 							DrawData.Dispose(neClippingRegion);
 
 							//Draw series specific graphs to visible area.
-							ibjam(minimum, maximum, series, 0);
+							DrawSeriesEventMarkers(minimum, maximum, series, 0);
 
 							// Set all to zero.
 							this.lmtlq.dyckd();
@@ -939,7 +939,7 @@ namespace ElvaRo.WinForms.Charting
 								// If frame rendering...
 								if ( needToInitializeRenderingElements )
 								{
-									this.ibjam( minimum, maximum, ser, drawIndex );
+									this.DrawSeriesEventMarkers( minimum, maximum, ser, drawIndex );
 								}
 							}
 						}

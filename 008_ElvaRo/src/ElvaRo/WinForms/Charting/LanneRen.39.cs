@@ -774,7 +774,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (this.m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical)
             {
-                this.ibjau(axisX, graphArea, axisSegment);
+                this.RenderBarSeries(axisX, graphArea, axisSegment);
             }
         }
     }

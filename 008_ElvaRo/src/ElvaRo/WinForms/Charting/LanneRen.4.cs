@@ -263,11 +263,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if ((((angle % 90) == 0) && focus1.X == 0.5) && focus1.Y == 0.5)
                     {
-                        m_rd.MakeRectangle(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                        m_rd.MakeRectangle(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.m_brushGradient);
                     }
                     else
                     {
-                        m_rd.MakeRectangle(focus, center1, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                        m_rd.MakeRectangle(focus, center1, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.m_brushGradient);
                     }
                 }
                 else
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
                             MathRoutines.DegreesAsRadians(angle),
                             rectW, rectH,
                             bf.m_color, bf.m_colorGradient,
-                            maxSize, ref bf.natjh);
+                            maxSize, ref bf.m_brushGradient);
                     }
                     else
                     {
@@ -300,12 +300,12 @@ namespace ElvaRo.WinForms.Charting
                             bf.m_color, bf.m_colorGradient,
                             maxSize / 2f + 1,
                             ref pointsYxzc, ref rectq,
-                            ref bf.natjh);
+                            ref bf.m_brushGradient);
                     }
                 }
 
                 m_rd.ClearStencil(m_opacity, 0);
-                m_rd.DrawDataAsStencil(bf.natjh);
+                m_rd.DrawDataAsStencil(bf.m_brushGradient);
             }
 
             var width = rect.Width;
@@ -398,11 +398,11 @@ namespace ElvaRo.WinForms.Charting
                         {
                             // The cylindrical brush is given the second colour at both ends and
                             // the first in the middle.
-                            m_rd.MakeCylinder(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.m_colorGradient, bf.m_color, bf.m_colorGradient, ref bf.natjf);
+                            m_rd.MakeCylinder(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.m_colorGradient, bf.m_color, bf.m_colorGradient, ref bf.m_brush);
                         }
                         else if (bf.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.m_color, bf.m_colorGradient, ref bf.natjf);
+                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, width, height, (float)teta, bf.m_color, bf.m_colorGradient, ref bf.m_brush);
                         }
                         else
                         {
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting
                                     MathRoutines.DegreesAsRadians(angle),
                                     rectW, rectH,
                                     bf.m_color, bf.m_colorGradient,
-                                    maxSize, ref bf.natjf);
+                                    maxSize, ref bf.m_brush);
                             }
                             else
                             {
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting
                                     bf.m_color, bf.m_colorGradient,
                                     maxSize / 2f + 1,
                                     ref pointsYxzc, ref rectq,
-                                    ref bf.natjf);
+                                    ref bf.m_brush);
                             }
                         }
                         break;
@@ -448,19 +448,19 @@ namespace ElvaRo.WinForms.Charting
                         // only valid for an axis-aligned angle with a centred focus.
                         if ((angle % 90) == 0 && focus1.X == 0.5 && focus1.Y == 0.5)
                         {
-                            m_rd.MakeRectangle(rect, angle, bf.m_color, bf.m_color, ref bf.natjf);
+                            m_rd.MakeRectangle(rect, angle, bf.m_color, bf.m_color, ref bf.m_brush);
                         }
                         else
                         {
-                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, rectW, rectH, (float)angle, bf.m_color, bf.m_color, ref bf.natjf);
+                            m_rd.MakeRectangle(new global::ElvaRo.RenderingDefinitions.PointFloat(focusPoint.X, focusPoint.Y), center1, rectW, rectH, (float)angle, bf.m_color, bf.m_color, ref bf.m_brush);
                         }
                         break;
                     }
             }
 
-            if (bf.natjf != null)
+            if (bf.m_brush != null)
             {
-                m_rd.DrawWithDrawData(bf.natjf);
+                m_rd.DrawWithDrawData(bf.m_brush);
             }
 
             // Closes the mask pass opened at the start of the method; both must stay paired.
@@ -505,11 +505,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if ((angle % 90) == 0)
                     {
-                        m_rd.MakeRectangle(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                        m_rd.MakeRectangle(rect, angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.m_brushGradient);
                     }
                     else
                     {
-                        m_rd.MakeRectangle(focus, center, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.natjh);
+                        m_rd.MakeRectangle(focus, center, rectW, rectH, (float)angle, global::ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.ColorRD.White, ref bf.m_brushGradient);
                     }
                 }
                 else
@@ -524,7 +524,7 @@ namespace ElvaRo.WinForms.Charting
                             MathRoutines.DegreesAsRadians(angle),
                             rectW, rectH,
                             bf.m_color, bf.m_colorGradient,
-                            maxSize, ref bf.natjh);
+                            maxSize, ref bf.m_brushGradient);
                     }
                     else
                     {
@@ -538,12 +538,12 @@ namespace ElvaRo.WinForms.Charting
                             bf.m_color, bf.m_colorGradient,
                             maxSize / 2f + 1,
                             ref pointsYxzc, ref rectq,
-                            ref bf.natjh);
+                            ref bf.m_brushGradient);
                     }
                 }
 
                 m_rd.ClearStencil(m_opacity, 0);
-                m_rd.DrawDataAsStencil(bf.natjh);
+                m_rd.DrawDataAsStencil(bf.m_brushGradient);
             }
 
             sizeTariW = rect.Width;
@@ -613,11 +613,11 @@ namespace ElvaRo.WinForms.Charting
                         var temp = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                         if (bf.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.MakeCylinder(temp, center, width, height, (float)teta, bf.m_colorGradient, bf.m_color, bf.m_colorGradient, ref bf.natjf);
+                            m_rd.MakeCylinder(temp, center, width, height, (float)teta, bf.m_colorGradient, bf.m_color, bf.m_colorGradient, ref bf.m_brush);
                         }
                         else if (bf.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(temp, center, width, height, (float)teta, bf.m_color, bf.m_colorGradient, ref bf.natjf);
+                            m_rd.MakeRectangle(temp, center, width, height, (float)teta, bf.m_color, bf.m_colorGradient, ref bf.m_brush);
                         }
                         else
                         {
@@ -636,7 +636,7 @@ namespace ElvaRo.WinForms.Charting
                                     MathRoutines.DegreesAsRadians(angle),
                                     rectW, rectH,
                                     bf.m_color, bf.m_colorGradient,
-                                    maxSize, ref bf.natjf);
+                                    maxSize, ref bf.m_brush);
                             }
                             else
                             {
@@ -650,7 +650,7 @@ namespace ElvaRo.WinForms.Charting
                                     bf.m_color, bf.m_colorGradient,
                                     maxSize / 2f + 1,
                                     ref points, ref rectq,
-                                    ref bf.natjf);
+                                    ref bf.m_brush);
                             }
                         }
                         break;
@@ -659,20 +659,20 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if ((angle % 90) == 0)
                         {
-                            m_rd.MakeRectangle(rect, angle, bf.m_color, bf.m_color, ref bf.natjf);
+                            m_rd.MakeRectangle(rect, angle, bf.m_color, bf.m_color, ref bf.m_brush);
                         }
                         else
                         {
                             var temp = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                            m_rd.MakeRectangle(temp, center, rectW, rectH, (float)angle, bf.m_color, bf.m_color, ref bf.natjf);
+                            m_rd.MakeRectangle(temp, center, rectW, rectH, (float)angle, bf.m_color, bf.m_color, ref bf.m_brush);
                         }
                         break;
                     }
             }
 
-            if (bf.natjf != null)
+            if (bf.m_brush != null)
             {
-                m_rd.DrawWithDrawData(bf.natjf);
+                m_rd.DrawWithDrawData(bf.m_brush);
             }
 
             if (bSizeTariConvert)
@@ -820,8 +820,8 @@ namespace ElvaRo.WinForms.Charting
             // Background fill and resource are freed even when no rendering engine exists.
             if (m_fillBackground != null)
             {
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.natjf);
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.natjh);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.m_brush);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.m_brushGradient);
             }
 
             if (m_backgroundResource != null)

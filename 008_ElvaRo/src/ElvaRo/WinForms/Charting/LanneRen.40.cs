@@ -6,6 +6,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using ElvaRo.RenderingEngines.Gdi;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -257,7 +258,7 @@ namespace ElvaRo.WinForms.Charting
                         }
 
                         // The original colours are saved before highlighting tints the per-bar
-                        // fills, then written back after ibjav draws. This keeps the tint from
+                        // fills, then written back after DrawStacks draws. This keeps the tint from
                         // carrying into the next draw.
                         int fillCount = series.nauan.fbhiz.Count;
                         ColorRD color1 = series.m_fill.m_color;
@@ -318,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
                             lmtlq.dycla(seriesClip);
                         }
 
-                        ibjav(series.nauan.fbhix, series.nauan.fbhiz, 0, (float)series.m_dBorderWidth, series.natku, false, BorderType.Inner);
+                        DrawStacks(series.nauan.fbhix, series.nauan.fbhiz, 0, (float)series.m_dBorderWidth, series.natku, false, BorderType.Inner);
                         // m_enumGradientFillType is not reset here because the highlight branches
                         // only assigned it its own saved value.
                         if (highlighted)

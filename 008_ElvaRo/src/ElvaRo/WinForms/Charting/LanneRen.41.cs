@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting
                 lmtlq.ClipRegion_Begin();
 
                 //scale breaks
-                ibjar(dely_annotation.navfg);
+                AddMaskGeometry(dely_annotation.navfg);
 
                 lmtlq.ClipRegion_Add(r2d);
 
@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting
                 //scale breaks
                 if (dely_annotation.navff != null && dely_annotation.m_fill.m_enumStyle != EnumRectangleFill.Invisible && dely_annotation.pablr()) {
                     lmtlq.ClipRegion_Begin();
-                    ibjar(dely_annotation.navff);
+                    AddMaskGeometry(dely_annotation.navff);
                     lmtlq.ClipRegion_Add(r2d);
                     lmtlq.ClipRegion_End();
                     RectangleRD fillRectangle = new RectangleRD(

@@ -845,8 +845,8 @@ namespace ElvaRo.WinForms.Charting
                 // Moves smaller than the minimum distance times the sensitivity are ignored. The
                 // previous points are not updated, so small steps add up until they pass the
                 // limit.
-                if (MathRoutines.npnyj(globalTouchIntPoints[0], globalTouchIntPointsPrev[0]) +
-                    MathRoutines.npnyj(globalTouchIntPoints[1], globalTouchIntPointsPrev[1]) <
+                if (MathRoutines.DistanceOfPoints(globalTouchIntPoints[0], globalTouchIntPointsPrev[0]) +
+                    MathRoutines.DistanceOfPoints(globalTouchIntPoints[1], globalTouchIntPointsPrev[1]) <
                     globalTouchMinDistance * _sensitivity)
                 {
                     return true;
@@ -879,9 +879,9 @@ namespace ElvaRo.WinForms.Charting
                         globalTouchFrameCnt++;
                     }
 
-                    float _rate = MathRoutines.npnyj(globalTouchIntPoints_NEW[0],
+                    float _rate = MathRoutines.DistanceOfPoints(globalTouchIntPoints_NEW[0],
                         globalTouchIntPoints_NEW[1]) /
-                        MathRoutines.npnyj(globalTouchIntPoints[0],
+                        MathRoutines.DistanceOfPoints(globalTouchIntPoints[0],
                         globalTouchIntPoints[1]);
 
                     if (m_chartType == ActiveView.View2D)
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WinForms.Charting
                 if (paint_enabled)
                 {
                     // Repaint and notify listeners only when some step changed the view.
-                    ibiku(this, this, _flags, "");
+                    ExecPropertyChanged(this, this, _flags, "");
 
                     lock (m_multiTouchLockObj)
                     {

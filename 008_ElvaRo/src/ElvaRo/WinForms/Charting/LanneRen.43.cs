@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_colorTheme = value;
                 ApplyColorTheme(value);
-                ibiku(this, this, 1024u, "");
+                ExecPropertyChanged(this, this, 1024u, "");
             }
         }
 
@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting
                     m_listHorizontalScrollBars = new HorizontalScrollBarList();
                 }
 
-                ibikp(this);
+                RefreshCallback(this);
             }
         }
 
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 lmtgw = value;
-                ibiku(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Charting
                     m_listVerticalScrollBars = new VerticalScrollBarList();
                 }
 
-                ibikp(this);
+                RefreshCallback(this);
             }
         }
         
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibigg(value);
-                ibikp(this);
+                RefreshCallback(this);
                 
             }
         }
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting
                     ibifw();                    
                 }
                 ibigv();
-                ibikp(this);
+                RefreshCallback(this);
             }
         }
 
@@ -259,7 +259,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibigl(value);
-                ibikp(this);
+                RefreshCallback(this);
             }
         }
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibigi(value);                
-                ibikp(this);
+                RefreshCallback(this);
             }
         }
 
@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibigj(value);
-                ibikp(this);
+                RefreshCallback(this);
 
             }
 
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibigk(value as ViewSmith);
-                ibikp(this);
+                RefreshCallback(this);
 
             }
         }
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibigm(value);
-                ibikp(this);
+                RefreshCallback(this);
 
             }
         }
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibign(value);
-                ibikp(this);
+                RefreshCallback(this);
 
             }
         }
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibigp(value);
-                ibiku(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ibigo(value);
-                ibiku(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -659,7 +659,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             m_dLastZoomFactor3DView = zoom;
 
-                            ibiku(this, this, 0, "");
+                            ExecPropertyChanged(this, this, 0, "");
                         }
                     }
                     // Updated even when zoom is disabled, so the next ratio is always taken
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
                             // The horizontal delta is negated before being passed to Pan, while
                             // the vertical delta is passed unchanged.
                             m_viewXY.Pan(-size.Width, size.Height);
-                            ibiku(this, this, 0, "");
+                            ExecPropertyChanged(this, this, 0, "");
                         }
                         else if (m_chartType == global::ElvaRo.WinForms.Charting.ActiveView.View3D || m_chartType == global::ElvaRo.WinForms.Charting.ActiveView.ViewPie3D)
                         {
@@ -699,7 +699,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 lmtbs.ysdbf(pt.X, pt.Y);
                             }
-                            ibiku(this, this, 0, "");
+                            ExecPropertyChanged(this, this, 0, "");
                         }
                     }
                     // The last location is stored even when pan is disabled, so later deltas never

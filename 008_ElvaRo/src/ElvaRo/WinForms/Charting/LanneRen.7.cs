@@ -208,8 +208,8 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listXAxes[i].m_minorGrid.m_color, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewXY.m_listXAxes[i].m_minorGrid.m_colorUI);
                     }
                 }
                 // Y axes get their own array, so the first Y axis takes the same generated colour
@@ -244,8 +244,8 @@ namespace ElvaRo.WinForms.Charting
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_scaleNib.m_colorRD, lineColor.CalculateGradient(ColorRD.White, 30.0), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), majorTickAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorRD, WithAlpha(tickColor.ToColor(), minorTickAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
-                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorGrid.m_colorRD, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, WithAlpha(tickColor.ToColor(), majorGridAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listYAxes[i].m_minorGrid.m_color, WithAlpha(tickColor.ToColor(), minorGridAlpha).ColorToRD(), ref viewXY.m_listYAxes[i].m_minorGrid.m_colorUI);
                     }
                 }
                 if (viewXY.m_listAnnotations != null)
@@ -551,7 +551,7 @@ namespace ElvaRo.WinForms.Charting
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, legendTextColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleRD);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, legendCheckBoxColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxRD);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, legendCheckMarkColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkRD);
-                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, legendShadowColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorRD);
+                            ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, legendShadowColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_shadow.color);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, legendSeriesValueColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueRD);
                             ChartTools.AssignColorUI(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, legendUnitsColor.ToColor(), ref viewXY.m_listLegendBoxes[i].m_colorUnitsRD);
                         }
@@ -597,8 +597,8 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColorUI(ref axes[i].m_minorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), minorTickAlpha), ref axes[i].m_minorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_labelsFontColorUI, labelColor.ToColor(), ref axes[i].m_labelsFontColorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.CalculateGradient(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.m_colorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_majorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), majorGridAlpha), ref axes[i].m_majorGrid.m_colorRD);
-                    ChartTools.AssignColorUI(ref axes[i].m_minorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), minorGridAlpha), ref axes[i].m_minorGrid.m_colorRD);
+                    ChartTools.AssignColorUI(ref axes[i].m_majorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), majorGridAlpha), ref axes[i].m_majorGrid.m_color);
+                    ChartTools.AssignColorUI(ref axes[i].m_minorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), minorGridAlpha), ref axes[i].m_minorGrid.m_color);
                 }
                 // The back wall's current specular power is passed through unchanged. The other
                 // wall material colours and the grid strips come from the theme.
@@ -718,7 +718,7 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesTitleRD, legendTextColor, ref view3D.m_legendBox3D.m_colorSeriesTitleUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckBoxRD, legendCheckBoxColor, ref view3D.m_legendBox3D.m_colorCheckBoxUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorCheckMarkRD, legendCheckMarkColor, ref view3D.m_legendBox3D.m_colorCheckMarkUI);
-                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_shadow.m_colorRD, legendShadowColor, ref view3D.m_legendBox3D.m_shadow.m_colorUI);
+                ChartTools.AssignColor(ref view3D.m_legendBox3D.m_shadow.color, legendShadowColor, ref view3D.m_legendBox3D.m_shadow.m_colorUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorSeriesValueRD, legendSeriesValueColor, ref view3D.m_legendBox3D.m_colorSeriesValueUI);
                 ChartTools.AssignColor(ref view3D.m_legendBox3D.m_colorUnitsRD, legendUnitsColor, ref view3D.m_legendBox3D.m_colorUnitsUI);
             }
@@ -899,7 +899,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesTitleRD, legendTextColor, ref viewPolar.m_legendBox.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckBoxRD, legendCheckBoxColor, ref viewPolar.m_legendBox.m_colorCheckBoxUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorCheckMarkRD, legendCheckMarkColor, ref viewPolar.m_legendBox.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_shadow.m_colorRD, legendShadowColor, ref viewPolar.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_legendBox.m_shadow.color, legendShadowColor, ref viewPolar.m_legendBox.m_shadow.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorSeriesValueRD, legendSeriesValueColor, ref viewPolar.m_legendBox.m_colorSeriesValueUI);
                     ChartTools.AssignColor(ref viewPolar.m_legendBox.m_colorUnitsRD, legendUnitsColor, ref viewPolar.m_legendBox.m_colorUnitsUI);
                 }
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesTitleRD, legendTextColor, ref viewSmith.m_legendBox.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckBoxRD, legendCheckBoxColor, ref viewSmith.m_legendBox.m_colorCheckBoxUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorCheckMarkRD, legendCheckMarkColor, ref viewSmith.m_legendBox.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_shadow.m_colorRD, legendShadowColor, ref viewSmith.m_legendBox.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_legendBox.m_shadow.color, legendShadowColor, ref viewSmith.m_legendBox.m_shadow.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorSeriesValueRD, legendSeriesValueColor, ref viewSmith.m_legendBox.m_colorSeriesValueUI);
                     ChartTools.AssignColor(ref viewSmith.m_legendBox.m_colorUnitsRD, legendUnitsColor, ref viewSmith.m_legendBox.m_colorUnitsUI);
                 }
@@ -1060,7 +1060,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleRD, legendTextColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesTitleUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxRD, legendCheckBoxColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckBoxUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorCheckMarkRD, legendCheckMarkColor, ref viewPie3D.m_legendBox3DPie.m_colorCheckMarkUI);
-                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_shadow.m_colorRD, legendShadowColor, ref viewPie3D.m_legendBox3DPie.m_shadow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_shadow.color, legendShadowColor, ref viewPie3D.m_legendBox3DPie.m_shadow.m_colorUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorSeriesValueRD, legendSeriesValueColor, ref viewPie3D.m_legendBox3DPie.m_colorSeriesValueUI);
                     ChartTools.AssignColor(ref viewPie3D.m_legendBox3DPie.m_colorUnitsRD, legendUnitsColor, ref viewPie3D.m_legendBox3DPie.m_colorUnitsUI);
                 }

@@ -327,26 +327,26 @@ namespace ElvaRo.WinForms.Charting
                     if (rLyr.m_drawStyleRegion == ElvaRo.WinForms.Charting.Maps.Map.DrawStyle.Individual)
                     {
                         //Individual region settings                        
-                        if (region.m_fillArea.natjf != null)
+                        if (region.m_fillArea.m_brush != null)
                         {
-                            region.m_fillArea.natjf.MarkVertexDataDirty();
+                            region.m_fillArea.m_brush.MarkVertexDataDirty();
                         }
-                        if (region.m_fillArea.natjh != null)
+                        if (region.m_fillArea.m_brushGradient != null)
                         {
-                            region.m_fillArea.natjh.MarkVertexDataDirty();
+                            region.m_fillArea.m_brushGradient.MarkVertexDataDirty();
                         }
                         ibivn(rect, region.m_fillArea, false);
                     }
                     else if (rLyr.m_drawStyleRegion == ElvaRo.WinForms.Charting.Maps.Map.DrawStyle.Options)
                     {
                         //General settings by map layer type
-                        if (layerFill.natjf != null)
+                        if (layerFill.m_brush != null)
                         {
-                            layerFill.natjf.MarkVertexDataDirty();
+                            layerFill.m_brush.MarkVertexDataDirty();
                         }
-                        if (layerFill.natjh != null)
+                        if (layerFill.m_brushGradient != null)
                         {
-                            layerFill.natjh.MarkVertexDataDirty();
+                            layerFill.m_brushGradient.MarkVertexDataDirty();
                         }
                         ibivn(rect, layerFill, false);
                     }
@@ -358,13 +358,13 @@ namespace ElvaRo.WinForms.Charting
                     lmtcm.m_enumGradientFillType = GradientFill.Solid;
                 }
 
-                if (lmtcm.natjf != null)
+                if (lmtcm.m_brush != null)
                 {
-                    lmtcm.natjf.MarkVertexDataDirty();
+                    lmtcm.m_brush.MarkVertexDataDirty();
                 }
-                if (lmtcm.natjh != null)
+                if (lmtcm.m_brushGradient != null)
                 {
-                    lmtcm.natjh.MarkVertexDataDirty();
+                    lmtcm.m_brushGradient.MarkVertexDataDirty();
                 }
                 // The highlight fill is drawn only for the hovered region, with highlighting
                 // enabled and highlight passed as true. The layer loop passes false.

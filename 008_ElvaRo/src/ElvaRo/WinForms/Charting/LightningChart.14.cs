@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngines.Gdi;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -254,7 +256,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// labelStep is the stride between labelled ticks when custom ticks are off. For
 				// example, with a step of 3, ticks 0, 3, 6 and so on get labels.
-				var labelStep = ibiwo(state.pwndr, state.pwnds, state.pwndt, labelFormat, state.pwndz, tickValues, tickCount, labelState.txyvz, lmtgt, ref labelState.txyvw, ref labelState.txyvx);
+				var labelStep = GetXLabelsStep(state.pwndr, state.pwnds, state.pwndt, labelFormat, state.pwndz, tickValues, tickCount, labelState.txyvz, lmtgt, ref labelState.txyvw, ref labelState.txyvx);
 				// lastLabelEdge holds the pixel edge of the last accepted label, used to reject
 				// overlaps. It starts just outside the first edge, and that edge is the right side
 				// when the axis is reversed.
@@ -1142,7 +1144,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (hardwareRendering)
 						{
-							ibiwn(state.pwndr, segment, scaleBreak);
+							DrawScaleBreakX(state.pwndr, segment, scaleBreak);
 						}
 						else
 						{
@@ -1174,8 +1176,8 @@ namespace ElvaRo.WinForms.Charting
 						{
 							onTop = true;
 						}
-						var majorExtent = ibiwm(state.pwndr, state.pwndr.m_majorTickStyle, onTop, true);
-						var minorExtent = ibiwm(state.pwndr, state.pwndr.m_minorTickStyle, onTop, false);
+						var majorExtent = GetTickLength(state.pwndr, state.pwndr.m_majorTickStyle, onTop, true);
+						var minorExtent = GetTickLength(state.pwndr, state.pwndr.m_minorTickStyle, onTop, false);
 						// The title offset clears the largest of the axis thickness, the major
 						// tick, and the minor tick plus 2, then adds the title spacing, the label
 						// gap and the label height when labels are shown.

@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting;
 using System.Linq;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -275,7 +276,7 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         // false selects the upper fill; the lower fill below
                                         // passes true.
-                                        ibizg(series, false);
+                                        RenderHighLowSeriesFill(series, false);
                                         if (includeHidden && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
                                             m_rd.SetDepthStencilSurface(clip2);
@@ -332,7 +333,7 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         // The saved clip object is restored here but, unlike the
                                         // upper fill, not passed to the second restore call.
-                                        ibizg(series, true);
+                                        RenderHighLowSeriesFill(series, true);
                                         if (includeHidden && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
                                             m_rd.SetDepthStencilSurface(clip2);
@@ -652,7 +653,7 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         m_rd.ClearDataFromStencil(lineAnimationClipGeometry);
                                     }
-                                    ibizg(series, false);
+                                    RenderHighLowSeriesFill(series, false);
                                 }
                                 geometry = m_rd.CombineDrawData(series.naueg, false, true, false);
                                 if (geometry != null)
@@ -666,7 +667,7 @@ namespace ElvaRo.WinForms.Charting
                                     {
                                         m_rd.ClearDataFromStencil(lineAnimationClipGeometry);
                                     }
-                                    ibizg(series, true);
+                                    RenderHighLowSeriesFill(series, true);
                                 }
 
                                 // Line color

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting;
 
@@ -720,11 +721,11 @@ public sealed partial class LightningChart : UserControl
 				}
 				if (band.m_enumBinding == AxisBinding.YAxis)
 				{
-					ibiyd(band, secondaryPass, axisX, layer, rangeMin, rangeMax, pass, clipRect, scaleBreak, overlayActive, axisY, drawBounds);
+					DrawHorizontalBand(band, secondaryPass, axisX, layer, rangeMin, rangeMax, pass, clipRect, scaleBreak, overlayActive, axisY, drawBounds);
 				}
 				else
 				{
-					ibiye(band, secondaryPass, axisX, layer, rangeMin, rangeMax, pass, clipRect, scaleBreak, overlayActive, drawBounds);
+					DrawVerticalBand(band, secondaryPass, axisX, layer, rangeMin, rangeMax, pass, clipRect, scaleBreak, overlayActive, drawBounds);
 				}
 				// natjj is set only on the highlighted path. Restoring only in that case covers
 				// every colour change made above.

@@ -145,7 +145,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                     {
                                         RenderPrimitive polygonInstance = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
                                         polygonInstance.SetPoints(ps.m_aFillPolygone);
-                                        polygonInstance.SolidBrush = new SolidBrush(RenderUtils.ToColor(ps.m_fill.m_color));
+                                        polygonInstance.SolidBrush = new SolidBrush(ChartExtensions.ToColor(ps.m_fill.m_color));
                                         lmtlq.DrawPrimitive(polygonInstance, true);
                                         polygonInstance.Dispose();
                                     }
@@ -650,7 +650,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
             RenderPrimitive p1 = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
             PointFloat[] array = ReducePointsOutsideGraph(vertexPoints);
             p1.SetPoints(array);
-            p1.SolidBrush = new SolidBrush(RenderUtils.ToColor(fill.m_color));
+            p1.SolidBrush = new SolidBrush(ChartExtensions.ToColor(fill.m_color));
             return p1;
         }
 

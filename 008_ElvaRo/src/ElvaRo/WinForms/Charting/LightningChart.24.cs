@@ -13,6 +13,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.RenderingDefinitions;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using ElvaRo.RenderingEngines.Gdi;
 
 
 namespace ElvaRo.WinForms.Charting
@@ -299,8 +300,8 @@ namespace ElvaRo.WinForms.Charting
 					{
 						barLength -= lineWidth;
 					}
-					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)x, y + (float)lineWidth, (float)axis.m_miniScale.m_iThickness, (float)barLength), axis.m_miniScale.natja);
-					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x - tickSpan / 2 + axis.m_miniScale.m_iThickness / 2), y, (float)tickSpan, (float)lineWidth), axis.m_miniScale.natja);
+					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)x, y + (float)lineWidth, (float)axis.m_miniScale.m_iThickness, (float)barLength), axis.m_miniScale.m_c);
+					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x - tickSpan / 2 + axis.m_miniScale.m_iThickness / 2), y, (float)tickSpan, (float)lineWidth), axis.m_miniScale.m_c);
 					int endTickWidth = tickLength;
 					// The bottom tick is short where the X bar meets the Y bar at the corner. It
 					// is full width when there is no X bar or the X bar crosses the middle.
@@ -308,7 +309,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						endTickWidth = tickSpan;
 					}
-					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x - tickSpan / 2 + axis.m_miniScale.m_iThickness / 2), y + (float)scaleHeight - (float)lineWidth, (float)endTickWidth, (float)lineWidth), axis.m_miniScale.natja);
+					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x - tickSpan / 2 + axis.m_miniScale.m_iThickness / 2), y + (float)scaleHeight - (float)lineWidth, (float)endTickWidth, (float)lineWidth), axis.m_miniScale.m_c);
 					if (axis.m_miniScale.m_labelY.m_bVisible)
 					{
 						string text = axis.m_miniScale.natpm.ToString(axis.m_miniScale.natpo) + " " + axis.m_units.m_strTitleText;
@@ -392,12 +393,12 @@ namespace ElvaRo.WinForms.Charting
 						startTickY = barY - (float)(tickSpan / 2) + (float)(axis.m_miniScale.m_iThickness / 2);
 						startTickHeight = tickSpan;
 					}
-					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)barX, barY, (float)barLength, (float)axis.m_miniScale.m_iThickness), axis.m_miniScale.natja);
+					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)barX, barY, (float)barLength, (float)axis.m_miniScale.m_iThickness), axis.m_miniScale.m_c);
 					if (drawStartTick)
 					{
-						this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)x, startTickY, (float)lineWidth, (float)startTickHeight), axis.m_miniScale.natja);
+						this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)x, startTickY, (float)lineWidth, (float)startTickHeight), axis.m_miniScale.m_c);
 					}
-					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x + scaleWidth - lineWidth), barY - (float)(tickSpan / 2) + (float)(axis.m_miniScale.m_iThickness / 2), (float)lineWidth, (float)tickSpan), axis.m_miniScale.natja);
+					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x + scaleWidth - lineWidth), barY - (float)(tickSpan / 2) + (float)(axis.m_miniScale.m_iThickness / 2), (float)lineWidth, (float)tickSpan), axis.m_miniScale.m_c);
 					if (axis.m_miniScale.m_labelX.m_bVisible)
 					{
 						string text = axis.m_miniScale.natpl.ToString(axis.m_miniScale.natpn) + " " + xAxis.m_units.m_strTitleText;

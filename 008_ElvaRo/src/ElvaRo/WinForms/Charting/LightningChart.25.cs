@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Captures the arguments of one ibixh call so that each series can be processed by index.
+        /// Captures the arguments of one UpdatePointLineSeriesDrawData call so that each series can be processed by index.
         /// The same pattern is used by the next two classes.
         /// </summary>
         private sealed class dgjto
@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void odtgy(int index)
             {
-                this.lwtau.ibixh(this.lwtav[index], this.lwtaw, this.lwtax, this.lwtay, this.lwtaz, this.lwtba, this.lwtbb);
+                this.lwtau.UpdatePointLineSeriesDrawData(this.lwtav[index], this.lwtaw, this.lwtax, this.lwtay, this.lwtaz, this.lwtba, this.lwtbb);
             }
         }
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void pbbrg(int index)
             {
-                this.pmhmj.ibixi(this.pmhmk[index], this.pmhml, this.pmhmm, this.pmhmn, this.pmhmo, this.pmhmp, this.pmhmq);
+                this.pmhmj.UpdateStockSeriesDrawData(this.pmhmk[index], this.pmhml, this.pmhmm, this.pmhmn, this.pmhmo, this.pmhmp, this.pmhmq);
             }
         }
 

@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.Charting
 				};
 				throw new ChartException(this, messageInfo, true);
 			}
-			foreach (ViewBase item in ibinb())
+			foreach (ViewBase item in GetArrayOfNoneNullViews())
 			{
 				if (item != null && lmtgw._SetChartMessageAsCustomMessage && severity >= lmtgw.CustomMessageSeverity)
 				{
@@ -541,7 +541,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			int num = 0;
 			bool flag = false;
-			foreach (ViewBase item in ibinb())
+			foreach (ViewBase item in GetArrayOfNoneNullViews())
 			{
 				if (item.m_customMessages.Count > 0)
 				{

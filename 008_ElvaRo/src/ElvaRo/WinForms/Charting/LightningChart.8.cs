@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
                 lAxisThicknessSharp = (float)axis.m_dAxisThickness;
 
                 // lthicknesstickmajor and ltickminorthickness hold the major and minor tick line
-                // lengths. lthickness and lthicknessminor are filled by ibipg or ibiph.
+                // lengths. lthickness and lthicknessminor are filled by SetTickThickness or SetTitleThickness.
                 float lthicknesstickmajor = 0,
                     lthickness = 0,
                     lthicknessminor = 0,
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
 
-                // A missing tick style leaves its line length at 0, and ibipf then receives a zero
+                // A missing tick style leaves its line length at 0, and SetAxisPosition then receives a zero
                 // length.
                 if (axis.m_majorTickStyle != null)
                 { lthicknesstickmajor = axis.m_majorTickStyle.m_iLineLength; }
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting
                 // between, fixes the two shift components that do not move along the axis, sets
                 // lthicknessplus and the tick thicknesses, and sets the title and units offsets.
                 // In every branch the alignment passed on is the one that shifts by the full
-                // thickness: Outside goes to ibipg, Inside goes to ibiph.
+                // thickness: Outside goes to SetTickThickness, Inside goes to SetTitleThickness.
                 if (axis.m_dimension == AxisDimension3D.X)
                 {
                     AxisX3D tmpX = (AxisX3D)axis;
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             // Outside title alignments move the title in the direction of this
                             // location's sign in rangecentering2 below (here +Y for TopFront).
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -343,7 +343,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -376,7 +376,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -451,7 +451,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -526,7 +526,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -609,7 +609,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -759,7 +759,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -801,7 +801,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -834,7 +834,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -885,7 +885,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -918,7 +918,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -960,7 +960,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -1068,7 +1068,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -1110,7 +1110,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibiph(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
+                            SetTitleThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Inside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -1143,7 +1143,7 @@ namespace ElvaRo.WinForms.Charting
                                 lthicknessplus = -lAxisThicknessSharp / 2.0f;
                             }
 
-                            ibipg(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
+                            SetTickThickness(axis, out lthickness, out lthicknessminor, AxisAlignment3D.Outside);
 
                             if (ltitlebytickmajorbylengthright)
                             {
@@ -1178,9 +1178,9 @@ namespace ElvaRo.WinForms.Charting
                     lMajorTickStart, lMajorTickEnd, lMinorTickStart, lMinorTickEnd,
                     lBoundsMin, lBoundsMax;
 
-                // ibipf derives every corner from the two ends, the plane and the thickness
+                // SetAxisPosition derives every corner from the two ends, the plane and the thickness
                 // values. All boxes and buffers below use only its outputs.
-                ibipf(axis, lAxisStartCornerLight, lAxisEndCornerLight, startplane, lAxisThicknessSharp,
+                SetAxisPosition(axis, lAxisStartCornerLight, lAxisEndCornerLight, startplane, lAxisThicknessSharp,
                     lthicknessplus, lthicknesstickmajor, lthickness, ltickminorthickness, lthicknessminor,
                     out lAxisCorner1, out lAxisCorner2, out lAxisCorner3, out lAxisCorner4,
                     out lHandleCorner1, out lHandleCorner2, out lHandleCorner3, out lHandleCorner4,

@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting
                 item.whdeu(RectangleRD.Empty);
             }
 
-            ibirb(legendBox, checkBoxX, checkBoxY, item, export);
+            DrawLegendCheckbox(legendBox, checkBoxX, checkBoxY, item, export);
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting
         private void ibiqu(int left, int top, int labelOffset, ILegendBoxItem item, LegendBoxBase legendBox, List<gtayc> labels, List<BatchTextDrawItem> textItems, bool export = false)
         {
             SeriesBase3D series3D = item as SeriesBase3D;
-            bool reversed = series3D != null ? series3D.natwb.m_bReversed : false;
+            bool reversed = series3D != null ? series3D.m_YAxis.m_bReversed : false;
             ColorRD toneColor = item.ToneColor;
             SurfaceFillStyle fillStyle = item.SurfaceFillStyle;
             ValueRangePalette palette = item.Palette;
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting
             float bottom = top + y + rowHeight;
             float topY = top + baseY;
             RectangleRD rect = new RectangleRD(barX, top + y, barWidth, rowHeight);
-            Fill fill = ibiru(fillStyle, palette, steps, toneColor, 0, false, reversed);
+            Fill fill = CreateFillFromSurfaceFillStyle(fillStyle, palette, steps, toneColor, 0, false, reversed);
             RectangleRD clipRect = rect;
             float gridWidth = (float)gridSize.Width;
             float gridHeight = (float)gridSize.Height;
@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Charting
                     ibiqv(fillStyle, rect, fill, roundedClip, true);
                     RectangleRD previousClip = lmtlq.dyckz();
                     lmtlq.dycla(clipRect);
-                    ibira(item, barX, top + y + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, 0, reversed, export);
+                    DrawToneWireframeVertical(item, barX, top + y + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, 0, reversed, export);
                     lmtlq.dycla(previousClip);
                 }
             }
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting
                     this.ibiqv(fillStyle, rect, fill, clipRect, false);
                     RectangleRD previousClip = m_rd.GetClipRect();
                     m_rd.SetClipRect(clipRect);
-                    ibira(item, barX, top + y + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, 0, reversed, false);
+                    DrawToneWireframeVertical(item, barX, top + y + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, 0, reversed, false);
                     m_rd.SetClipRect(previousClip);
                 }
             }
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting
 
                 rect = new RectangleRD((int)barX, (int)(top + y), barWidth, contourWidth);
                 // The separator is drawn with the same Fill object, changed to a solid colour.
-                fill.m_color = ibiro(item, 0);
+                fill.m_color = GetSeriesTitleColor(item, 0);
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
 
@@ -472,7 +472,7 @@ namespace ElvaRo.WinForms.Charting
                     fill.Dispose();
                 }
 
-                fill = ibiru(fillStyle, palette, steps, toneColor, index, false, reversed);
+                fill = CreateFillFromSurfaceFillStyle(fillStyle, palette, steps, toneColor, index, false, reversed);
                 clipRect = rect;
                 if (export)
                 {
@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Charting
                         this.ibiqv(fillStyle, rect, fill, clipRect, export);
                         RectangleRD previousClip = lmtlq.dyckz();
                         lmtlq.dycla(clipRect);
-                        ibira(item, barX, labelY + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, index, reversed, export);
+                        DrawToneWireframeVertical(item, barX, labelY + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, index, reversed, export);
                         lmtlq.dycla(previousClip);
                     }
                 }
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting
                         this.ibiqv(fillStyle, rect, fill, clipRect, false);
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(clipRect);
-                        ibira(item, barX, labelY + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, index, reversed, false);
+                        DrawToneWireframeVertical(item, barX, labelY + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, index, reversed, false);
                         m_rd.SetClipRect(previousClip);
                     }
                 }
@@ -515,7 +515,7 @@ namespace ElvaRo.WinForms.Charting
                     if (index < count - 1)
                     {
                         rect = new RectangleRD((int)barX, (int)labelY, barWidth, contourWidth);
-                        fill.m_color = ibiro(item, index);
+                        fill.m_color = GetSeriesTitleColor(item, index);
                         fill.m_enumStyle = RectFillStyle.ColorOnly;
                         fill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -546,7 +546,7 @@ namespace ElvaRo.WinForms.Charting
 
                 labelRect.Location = new PointFloat((int)labelX, (int)labelY);
                 // A label is skipped if it would overlap a label that is already placed.
-                if (index < count - 1 && !ibiri(labels, labelRect))
+                if (index < count - 1 && !IntersectsAnyTextItem(labels, labelRect))
                 {
                     if (steps[index - 1].m_bShowLegendLabel)
                     {
@@ -573,12 +573,12 @@ namespace ElvaRo.WinForms.Charting
 
 
                     lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
-                    if (steps[index - 1].m_bShowLegendLabel && !ibiri(labels, labelRect))
+                    if (steps[index - 1].m_bShowLegendLabel && !IntersectsAnyTextItem(labels, labelRect))
                     {
                         List<gtayc> candidates = new List<gtayc>();
                         candidates.Add(new gtayc(label, labelRect, false));
 
-                        if (!ibiri(candidates, lastLabelRect))
+                        if (!IntersectsAnyTextItem(candidates, lastLabelRect))
                         {
                             labels.Add(new gtayc(label, labelRect, false));
                             textItems.Add(new BatchTextDrawItem(
@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Charting
                         rect = new RectangleRD((int)barX, top + baseY + barHeight, barWidth, contourWidth);
                     }
 
-                    fill.m_color = ibiro(item, count - 1);
+                    fill.m_color = GetSeriesTitleColor(item, count - 1);
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
 

@@ -12,6 +12,12 @@ namespace ElvaRo.WinForms.Charting
 {
 	public sealed partial class LightningChart
 	{
+		/// <summary> The chart's own pieces call the change relay by its member name. </summary>
+		internal void ExecPropertyChanged(object sender, object changedItem, uint transactionCode, string details)
+		{
+			((IChartNodeInt)this).ExecPropertyChanged(sender, changedItem, transactionCode, details);
+		}
+
 		void IChartNodeInt.ExecPropertyChanged(object sender, object changedItem, uint transactionCode, string details)
 		{
 			// With no effect intensity the change always repaints. Otherwise it repaints only when

@@ -700,7 +700,7 @@ namespace ElvaRo.WinForms.Charting
                 // This call performs the render synchronously on the calling thread, which is why
                 // the state can be restored immediately after it returns. If it throws, the
                 // restore lines below are skipped and the chart keeps the export state.
-                ChildPropertyChanged(this, this, 1024u, "");
+                ExecPropertyChanged(this, this, 1024u, "");
 
                 //Restore state and end update.
                 lmtfo = false;
@@ -1697,13 +1697,13 @@ namespace ElvaRo.WinForms.Charting
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD rectStencil = rect;
 
-                        m_rd.MakeRectangle(rectStencil, objectAngle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
+                        m_rd.MakeRectangle(rectStencil, objectAngle, ColorRD.White, ColorRD.White, ref fill.m_brushGradient);
                     }
                     else
                     {
 
                         m_rd.MakeRectangle(anchorComponentStencil, ctrStencil, w, h, (float)objectAngle, ColorRD.White, ColorRD.White,
-                            ref fill.m_ddStencil);
+                            ref fill.m_brushGradient);
                     }
                 }
                 else
@@ -1720,7 +1720,7 @@ namespace ElvaRo.WinForms.Charting
                         w = (float)(w * Math.Sqrt(2)) + 1;
                         h = (float)(h * Math.Sqrt(2)) + 1;
                         m_rd.MakeEllipseSectorDrawData(ctrStencil, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
-                             w, h, fill.m_color, fill.m_colorGradient, minDimension, ref fill.m_ddStencil);
+                             w, h, fill.m_color, fill.m_colorGradient, minDimension, ref fill.m_brushGradient);
                     }
                     else
                     {
@@ -1729,13 +1729,13 @@ namespace ElvaRo.WinForms.Charting
 
 
                         m_rd.MakeCircleSectorDrawData(ctrStencil, 0, Math.PI * 2, 0, 0, minDimension / 2.0f,
-                                 fill.m_color, fill.m_colorGradient, minDimension / 2 + 1f, ref texCoords, ref texRect, ref fill.m_ddStencil);
+                                 fill.m_color, fill.m_colorGradient, minDimension / 2 + 1f, ref texCoords, ref texRect, ref fill.m_brushGradient);
                     }
                 }
                 // The stencil is cleared before the new shape is written, so a shape left from an
                 // earlier fill cannot affect this clip.
                 m_rd.ClearStencil(lmtfs, 0);
-                m_rd.DrawDataAsStencil(fill.m_ddStencil);
+                m_rd.DrawDataAsStencil(fill.m_brushGradient);
             }
             // The fill centre starts at the rectangle centre. Gradient types then shift it by the
             // anchor, just as the stencil was shifted.
@@ -1830,11 +1830,11 @@ namespace ElvaRo.WinForms.Charting
                             // The cylinder gets the gradient colour at both edges and the main
                             // colour in the middle.
                             m_rd.MakeCylinder(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), ctr, fillW, fillH,
-                               (float)gradWithAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                               (float)gradWithAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_brush);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), ctr, fillW, fillH, (float)gradWithAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                            m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), ctr, fillW, fillH, (float)gradWithAngle, fill.m_color, fill.m_colorGradient, ref fill.m_brush);
                         }
                         else
                         {
@@ -1854,7 +1854,7 @@ namespace ElvaRo.WinForms.Charting
                                 w = (int)(w * Math.Sqrt(2)) + 1;
                                 h = (int)(h * Math.Sqrt(2)) + 1;
                                 m_rd.MakeEllipseSectorDrawData(ctr, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
-                                     w, h, fill.m_color, fill.m_colorGradient, minRectDimension, ref fill.m_ddFill);
+                                     w, h, fill.m_color, fill.m_colorGradient, minRectDimension, ref fill.m_brush);
                             }
                             else
                             {
@@ -1866,7 +1866,7 @@ namespace ElvaRo.WinForms.Charting
                                 // outer value extends the gradient slightly past the edge.
                                 m_rd.MakeCircleSectorDrawData(ctr, 0, Math.PI * 2, 0, 0, minRectDimension / 2,
                                          fill.m_color, fill.m_colorGradient, (minRectDimension / 2) + 1, ref texCoords, ref texRect,
-                                        ref fill.m_ddFill);
+                                        ref fill.m_brush);
                             }
                         }
                         break;
@@ -1878,18 +1878,18 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (objectAngle % 90 == 0 && anchor.X == 0.5 && anchor.Y == 0.5)
                 {
-                    m_rd.MakeRectangle(rect, objectAngle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+                    m_rd.MakeRectangle(rect, objectAngle, fill.m_color, fill.m_color, ref fill.m_brush);
                 }
                 else
                 {
                     m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), ctr, w, h, (float)objectAngle, fill.m_color, fill.m_color,
-                       ref fill.m_ddFill);
+                       ref fill.m_brush);
                 }
             }
             // Draw data may stay null if no branch built it, so drawing is skipped in that case.
-            if (fill.m_ddFill != null)
+            if (fill.m_brush != null)
             {
-                m_rd.DrawWithDrawData(fill.m_ddFill);
+                m_rd.DrawWithDrawData(fill.m_brush);
             }
 
             // The stencil is disabled after drawing so that later primitives are not clipped to
@@ -1930,13 +1930,13 @@ namespace ElvaRo.WinForms.Charting
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD rectStencil = rect;
 
-                        m_rd.MakeRectangle(rectStencil, objectAngle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
+                        m_rd.MakeRectangle(rectStencil, objectAngle, ColorRD.White, ColorRD.White, ref fill.m_brushGradient);
                     }
                     else
                     {
 
                         m_rd.MakeRectangle(anchorStencil, ctrStencil, w, h, (float)objectAngle, ColorRD.White, ColorRD.White,
-                            ref fill.m_ddStencil);
+                            ref fill.m_brushGradient);
                     }
                 }
                 else
@@ -1948,7 +1948,7 @@ namespace ElvaRo.WinForms.Charting
                         w = (float)(w * Math.Sqrt(2)) + 1;
                         h = (float)(h * Math.Sqrt(2)) + 1;
                         m_rd.MakeEllipseSectorDrawData(ctrStencil, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
-                             w, h, fill.m_color, fill.m_colorGradient, minDimension, ref fill.m_ddStencil);
+                             w, h, fill.m_color, fill.m_colorGradient, minDimension, ref fill.m_brushGradient);
                     }
                     else
                     {
@@ -1957,11 +1957,11 @@ namespace ElvaRo.WinForms.Charting
 
 
                         m_rd.MakeCircleSectorDrawData(ctrStencil, 0, Math.PI * 2, 0, 0, minDimension / 2.0f,
-                                 fill.m_color, fill.m_colorGradient, minDimension / 2 + 1f, ref texCoords, ref texRect, ref fill.m_ddStencil);
+                                 fill.m_color, fill.m_colorGradient, minDimension / 2 + 1f, ref texCoords, ref texRect, ref fill.m_brushGradient);
                     }
                 }
                 m_rd.ClearStencil(lmtfs, 0);
-                m_rd.DrawDataAsStencil(fill.m_ddStencil);
+                m_rd.DrawDataAsStencil(fill.m_brushGradient);
             }
 
             ElvaRo.RenderingDefinitions.PointFloat ctr =
@@ -2041,11 +2041,11 @@ namespace ElvaRo.WinForms.Charting
                         {
                             // The cylinder and linear fills are centred on imgCtr, the rectangle's
                             // own centre, with the enlarged bounding size.
-                            m_rd.MakeCylinder(anchorComponent, imgCtr, scaledH, scaledW, (float)gradWithAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                            m_rd.MakeCylinder(anchorComponent, imgCtr, scaledH, scaledW, (float)gradWithAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_brush);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(anchorComponent, imgCtr, scaledH, scaledW, (float)gradWithAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                            m_rd.MakeRectangle(anchorComponent, imgCtr, scaledH, scaledW, (float)gradWithAngle, fill.m_color, fill.m_colorGradient, ref fill.m_brush);
                         }
                         else
                         {
@@ -2064,7 +2064,7 @@ namespace ElvaRo.WinForms.Charting
                                 w = (int)(w * Math.Sqrt(2)) + 1;
                                 h = (int)(h * Math.Sqrt(2)) + 1;
                                 m_rd.MakeEllipseSectorDrawData(ctr, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
-                                     w, h, fill.m_color, fill.m_colorGradient, minRectDimension, ref fill.m_ddFill);
+                                     w, h, fill.m_color, fill.m_colorGradient, minRectDimension, ref fill.m_brush);
                             }
                             else
                             {
@@ -2074,7 +2074,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 m_rd.MakeCircleSectorDrawData(ctr, 0, Math.PI * 2, 0, 0, minRectDimension / 2,
                                          fill.m_color, fill.m_colorGradient, (minRectDimension / 2) + 1, ref texCoords, ref texRect,
-                                        ref fill.m_ddFill);
+                                        ref fill.m_brush);
                             }
                         }
                         break;
@@ -2084,17 +2084,17 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (objectAngle % 90 == 0)
                 {
-                    m_rd.MakeRectangle(rect, objectAngle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+                    m_rd.MakeRectangle(rect, objectAngle, fill.m_color, fill.m_color, ref fill.m_brush);
                 }
                 else
                 {
                     ElvaRo.RenderingDefinitions.PointFloat anchorComponent = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                    m_rd.MakeRectangle(anchorComponent, ctr, w, h, (float)objectAngle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+                    m_rd.MakeRectangle(anchorComponent, ctr, w, h, (float)objectAngle, fill.m_color, fill.m_color, ref fill.m_brush);
                 }
             }
-            if (fill.m_ddFill != null)
+            if (fill.m_brush != null)
             {
-                m_rd.DrawWithDrawData(fill.m_ddFill);
+                m_rd.DrawWithDrawData(fill.m_brush);
             }
             if (enableStencil)
             {

@@ -9,7 +9,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Registers or replaces the clip box for one owner. Argument order per axis does not
         /// matter: x1 = 5 and x2 = -3 store -3..5. A null owner is ignored. Storing a box triggers
-        /// a refresh through ibikp.
+        /// a refresh through RefreshCallback.
         /// </summary>
         internal void SetSectionClipBounds3D(object owner, float x1, float x2, float y1, float y2, float z1, float z2)
         {
@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting
             bounds.dpulz = Math.Max(z1, z2);
             lmtjj[owner] = bounds;
 
-            ibikp(this);
+            RefreshCallback(this);
         }
 
         internal bool TryGetSectionClipBounds3D(object owner, out LightningChart.dgjtc bounds)
@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Charting
             ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series = owner as ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D;
             if (series != null)
             {
-                if (!ibins(series))
+                if (!VerifySeriesBelongsToAndOptionallySetUpCachedAxesIfNeeded(series))
                 {
                     return false;
                 }
@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting
             else
             {
                 ElvaRo.WinForms.Charting.Views.View3D.MeshModel model = owner as ElvaRo.WinForms.Charting.Views.View3D.MeshModel;
-                if (!ibint(model))
+                if (!VerifyModelBelongsToAndOptionallySetUpCachedAxesIfNeeded(model))
                 {
                     return false;
                 }
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (lmtjj.Remove(owner))
             {
-                ibikp(this);
+                RefreshCallback(this);
             }
         }
 
@@ -210,7 +210,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             lmtjj.Clear();
-            ibikp(this);
+            RefreshCallback(this);
         }
 
         /// <summary>
@@ -607,7 +607,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_view3D.CalcCameraProjectionScaling();
             m_view3D.myxmo();
-            ibiko(m_view3D);
+            RenderCustomMessage(m_view3D);
         }
 
         /// <summary>
@@ -637,7 +637,7 @@ namespace ElvaRo.WinForms.Charting
             AddVisibleWall3D(walls, m_view3D.m_wallLeft);
             AddVisibleWall3D(walls, m_view3D.m_wallRight);
 
-            m_view3D.natwz = ibipl(walls, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+            m_view3D.natwz = GetVisibleWallsSorted(walls, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
             m_view3D.m_bSortingDirty = false;
         }
 

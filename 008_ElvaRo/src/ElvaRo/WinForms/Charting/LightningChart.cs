@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting
 			// lmtgb is set before ibiku so the flag is already in place for that call.
 			lmtgb = true;
 
-			ibiku(this, this, 0, null);
+			ExecPropertyChanged(this, this, 0, null);
 		}
 
 		void ibijn()
@@ -1353,7 +1353,7 @@ namespace ElvaRo.WinForms.Charting
 			if (!lmtiz.hevmp())
 				ibijs();
 
-			ibirt();
+			ClearAllLegendHighlighting();
 		}
 
 		void ibijv(object sender, EventArgs e)

@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting {
             // Manual placement overrides the point computed above and may also change both
             // alignments.
             if (m_title.m_bDraggedByUser) {
-                PointFloat manualPoint = this.ibiwr(m_title, ref vertAlign, ref horizAlign);
+                PointFloat manualPoint = this.GetDataPositionedTitleLocation(m_title, ref vertAlign, ref horizAlign);
                 point.X = manualPoint.X;
                 point.Y = manualPoint.Y;
             }

@@ -6,6 +6,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.RenderingEngines.Gdi;
 
 namespace ElvaRo.WinForms.Charting;
 
@@ -245,7 +246,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		else
 		{
-			ibjav(rects, fills, 0, borderWidth, band.m_colorBorder, false, band.m_borderType);
+			DrawStacks(rects, fills, 0, borderWidth, band.m_colorBorder, false, band.m_borderType);
 		}
 		if (band.m_title.m_bVisible)
 		{
@@ -428,7 +429,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		else
 		{
-			ibjav(rects, fills, 0, (float)band.m_dBorderWidth, band.m_colorBorder, false, band.m_borderType);
+			DrawStacks(rects, fills, 0, (float)band.m_dBorderWidth, band.m_colorBorder, false, band.m_borderType);
 		}
 		// Widening for an outer border is done after drawing, so it affects only the recorded
 		// hit/title rectangles and not the fill.

@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 setColor(value);
-                onChartNodeChanged(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_dMaxValue = value;
-                onChartNodeChanged(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_bShowLegendLabel = value;
-                onChartNodeChanged(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_sCustomLegendLabelText = value;
-                onChartNodeChanged(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 

@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // Each setter notifies on its own, so changing X and Y one by one sends two
             // notifications; SetValues sends one.
-            set { m_dX = value; NotifyOwnerOfModification(this, this); }
+            set { m_dX = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dX; }
         }
 
@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Y value")]
         public double Y
         {
-            set { m_dY = value; NotifyOwnerOfModification(this, this); }
+            set { m_dY = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dY; }
         }
 
@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting
             // Both values are written before the single notification.
             m_dX = x;
             m_dY = y;
-            NotifyOwnerOfModification(this, this);
+            ExecPropertyChanged(this, this, 0, null);
         }
 
         public override string ToString()

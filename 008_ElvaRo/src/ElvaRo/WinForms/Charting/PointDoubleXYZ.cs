@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // Setters each notify on their own; SetValues sends one notification for all three
             // values.
-            set { m_dX = value; NotifyOwnerOfModification(this, this); }
+            set { m_dX = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dX; }
         }
 
@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Y value")]
         public double Y
         {
-            set { m_dY = value; NotifyOwnerOfModification(this, this); }
+            set { m_dY = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dY; }
         }
 
@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Z value")]
         public double Z
         {
-            set { m_dZ = value; NotifyOwnerOfModification(this, this); }
+            set { m_dZ = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dZ; }
         }
 
@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Charting
             m_dX = x;
             m_dY = y;
             m_dZ = z;
-            NotifyOwnerOfModification(this, this);
+            ExecPropertyChanged(this, this, 0, null);
         }
 
         public override string ToString()

@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting
                 m_Y = MathRoutines.DegreesAsRadians(value);
                 // Unlike the internal m_Angle setter, the public setter notifies the owner of the
                 // change.
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
         }
 
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_X = value;
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
         }
 
@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting
             // without notifying, then one notification follows.
             m_Angle = angleUi;
             m_Amplitude = amplitude;
-            NotifyOwnerOfModification(this, this);
+            ExecPropertyChanged(this, this, 0, null);
         }
 
         public override string ToString()

@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("R value")]
         public double R
         {
-            set { m_dR = value; NotifyOwnerOfModification(this, this); }
+            set { m_dR = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dR; }
         }
 
@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("G value")]
         public double G
         {
-            set { m_dG = value; NotifyOwnerOfModification(this, this); }
+            set { m_dG = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dG; }
         }
 
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("B value")]
         public double B
         {
-            set { m_dB = value; NotifyOwnerOfModification(this, this); }
+            set { m_dB = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dB; }
         }
 
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting
             m_dR = r;
             m_dG = g;
             m_dB = b;
-            NotifyOwnerOfModification(this, this);
+            ExecPropertyChanged(this, this, 0, null);
         }
 
         public override string ToString()

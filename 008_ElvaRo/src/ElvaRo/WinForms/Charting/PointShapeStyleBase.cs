@@ -171,20 +171,20 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void UpdateUiColors()
         {
-            this.m_color1UI = ChartTools.FromArgbRD(m_color1);
-            this.m_color2UI = ChartTools.FromArgbRD(m_color2);
-            this.m_color3UI = ChartTools.FromArgbRD(m_color3);
-            this.m_colorBitmapImageTintUI = ChartTools.FromArgbRD(m_colorBitmapImageTint);
-            this.m_colorBorderUI = ChartTools.FromArgbRD(m_colorBorder);
+            this.m_color1UI = ChartExtensions.ToColor(m_color1);
+            this.m_color2UI = ChartExtensions.ToColor(m_color2);
+            this.m_color3UI = ChartExtensions.ToColor(m_color3);
+            this.m_colorBitmapImageTintUI = ChartExtensions.ToColor(m_colorBitmapImageTint);
+            this.m_colorBorderUI = ChartExtensions.ToColor(m_colorBorder);
         }
 
         internal void UpdateRDColors()
         {
-            this.m_color1 = ChartTools.ToArgbRD(m_color1UI);
-            this.m_color2 = ChartTools.ToArgbRD(m_color2UI);
-            this.m_color3 = ChartTools.ToArgbRD(m_color3UI);
-            this.m_colorBitmapImageTint = ChartTools.ToArgbRD(m_colorBitmapImageTintUI);
-            this.m_colorBorder = ChartTools.ToArgbRD(m_colorBorderUI);
+            this.m_color1 = ChartExtensions.ColorToRD(m_color1UI);
+            this.m_color2 = ChartExtensions.ColorToRD(m_color2UI);
+            this.m_color3 = ChartExtensions.ColorToRD(m_color3UI);
+            this.m_colorBitmapImageTint = ChartExtensions.ColorToRD(m_colorBitmapImageTintUI);
+            this.m_colorBorder = ChartExtensions.ColorToRD(m_colorBorderUI);
         }
 
         /// <summary>
@@ -342,10 +342,10 @@ namespace ElvaRo.WinForms.Charting
         private void OnDeserialized(StreamingContext context)
         {
             // Rebuilds the non-serialized rendering colours from the serialized UI colours.
-            m_colorBorder = ChartTools.ToArgbRD(m_colorBorderUI);
-            m_color1 = ChartTools.ToArgbRD(m_color1UI);
-            m_color2 = ChartTools.ToArgbRD(m_color2UI);
-            m_color3 = ChartTools.ToArgbRD(m_color3UI);
+            m_colorBorder = ChartExtensions.ColorToRD(m_colorBorderUI);
+            m_color1 = ChartExtensions.ColorToRD(m_color1UI);
+            m_color2 = ChartExtensions.ColorToRD(m_color2UI);
+            m_color3 = ChartExtensions.ColorToRD(m_color3UI);
             // The tint uses FixColor on its own non-serialized field rather than converting from
             // m_colorBitmapImageTintUI.
             m_colorBitmapImageTint = ChartTools.FixColor(m_colorBitmapImageTint);
@@ -379,8 +379,8 @@ namespace ElvaRo.WinForms.Charting
             m_color3UI = color3;
             // Save style.
             this.Set(shape,
-                ChartTools.ToArgbRD(color1), ChartTools.ToArgbRD(color2), ChartTools.ToArgbRD(color3),
-                ChartTools.ToArgbRD(borderColor), width, height, borderWidth, angle, bodyThickness,
+                ChartExtensions.ColorToRD(color1), ChartExtensions.ColorToRD(color2), ChartExtensions.ColorToRD(color3),
+                ChartExtensions.ColorToRD(borderColor), width, height, borderWidth, angle, bodyThickness,
                 gradientFill, linearGradientDirection, bitmapImage);
         }
 
@@ -397,7 +397,7 @@ namespace ElvaRo.WinForms.Charting
                 // Saves the new value as the user's size too, so a later switch away from a bitmap
                 // shape keeps it.
                 this.UpdateSetted(false);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
         }
 
@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_dHeight = value;
                 this.UpdateSetted(false);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
         }
         /// <summary>
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting
                 // SetColor gets both the UI and the rendering fields by ref, so the two stay
                 // paired.
                 ChartTools.AssignColorUI(ref m_color1UI, value, ref m_color1);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_color1UI; }
         }
@@ -440,7 +440,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ChartTools.AssignColorUI(ref m_color2UI, value, ref m_color2);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_color2UI; }
         }
@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ChartTools.AssignColorUI(ref m_color3UI, value, ref m_color3);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_color3UI; }
         }
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Point rotation angle in degrees.")]
         public double Angle
         {
-            set { m_dAngle = value; NotifyOwnerOfModification(this, this); }
+            set { m_dAngle = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_dAngle; }
         }
 
@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Gradient direction.")]
         public Direction LinearGradientDirection
         {
-            set { m_enumLinearGradientDirection = value; NotifyOwnerOfModification(this, this); }
+            set { m_enumLinearGradientDirection = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_enumLinearGradientDirection; }
         }
 
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Gradient fill.")]
         public GradientFillPoint GradientFill
         {
-            set { m_enumGradientFill = value; NotifyOwnerOfModification(this, this); }
+            set { m_enumGradientFill = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_enumGradientFill; }
         }
 
@@ -500,7 +500,7 @@ namespace ElvaRo.WinForms.Charting
                 // Negative values become 0; for example -2 is stored as 0.
                 if (value < 0.0) value = 0.0;
                 m_dBorderWidth = value;
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_dBorderWidth; }
         }
@@ -515,7 +515,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (value < 0.0) value = 0.0;
                 m_dBodyThickness = value;
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_dBodyThickness; }
         }
@@ -529,7 +529,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ChartTools.AssignColorUI(ref m_colorBorderUI, value, ref m_colorBorder);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_colorBorderUI; }
         }
@@ -543,7 +543,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 SetShape(value);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_enumShape; }
         }
@@ -558,7 +558,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 AssignImage(value);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_bitmapImage; }
         }
@@ -571,7 +571,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // A change releases only the image texture, so it is rebuilt with the new alpha;
             // setting the same value does not notify.
-            set { if (value != m_iBitmapAlphaLevel) { m_iBitmapAlphaLevel = value; if (0 <= m_iTextureResourceImage) ChartTools.ReleaseColorResource(PointChart, ref m_iTextureResourceImage); NotifyOwnerOfModification(this, this); } }
+            set { if (value != m_iBitmapAlphaLevel) { m_iBitmapAlphaLevel = value; if (0 <= m_iTextureResourceImage) ChartTools.ReleaseColorResource(PointChart, ref m_iTextureResourceImage); ExecPropertyChanged(this, this, 0, null); } }
             get { return m_iBitmapAlphaLevel; }
         }
 
@@ -584,7 +584,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 ChartTools.AssignColorUI(ref m_colorBitmapImageTintUI, value, ref m_colorBitmapImageTint);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_colorBitmapImageTintUI; }
         }
@@ -598,7 +598,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 SetUseImageSize(value);
-                NotifyOwnerOfModification(this, this);
+                ExecPropertyChanged(this, this, 0, null);
             }
             get { return m_bUseImageSize; }
         }
@@ -609,7 +609,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Anti-aliased point.")]
         public bool Antialiasing
         {
-            set { m_bAntialiasing = value; NotifyOwnerOfModification(this, this); }
+            set { m_bAntialiasing = value; ExecPropertyChanged(this, this, 0, null); }
             get { return m_bAntialiasing; }
         }
     }

@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting
             m_X = X;
             // Uses the four-argument notification overload, passing 0u and null, unlike the other
             // point types.
-            NotifyOwnerOfModification(this, this, 0u, null);
+            ExecPropertyChanged(this, this, 0u, null);
         }
         /// <summary>
         /// Sets X and Y.
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting
         {
             m_Y = src.m_Y;
             m_X = src.m_X;
-            NotifyOwnerOfModification(this, this, 0u, null);
+            ExecPropertyChanged(this, this, 0u, null);
         }
         /// <summary>
         /// Copies the coordinates without notifying, for internal updates where the owner must not
@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_Y = value;
-                NotifyOwnerOfModification(this, this, 0u, null);
+                ExecPropertyChanged(this, this, 0u, null);
             }
         }
 
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_X = value;
-                NotifyOwnerOfModification(this, this, 0u, null);
+                ExecPropertyChanged(this, this, 0u, null);
             }
         }
     }

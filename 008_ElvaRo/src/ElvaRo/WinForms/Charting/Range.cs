@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Charting
         {
             m_min = min;
             m_max = max;
-            NotifyChange(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
         
         /// <summary>

@@ -105,8 +105,8 @@ namespace ElvaRo.WinForms.Charting
 			m_backgroundFill = new Fill(this);
 			m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
 			
-			ChartTools.ColorRDToColorUI(ref m_backgroundFill.rd__colorRD, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_Color), ref m_backgroundFill.m_colorUI);
-			ChartTools.ColorRDToColorUI(ref m_backgroundFill.rd__colorGradientRD, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor), ref m_backgroundFill.m_colorGradientUI);
+			ChartTools.AssignColor(ref m_backgroundFill.rd__colorRD, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_Color), ref m_backgroundFill.m_colorUI);
+			ChartTools.AssignColor(ref m_backgroundFill.rd__colorGradientRD, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor), ref m_backgroundFill.m_colorGradientUI);
 			m_backgroundFill.m_dGradientDirection = 90;
 		}
 		void InitializeBorder()
@@ -114,8 +114,8 @@ namespace ElvaRo.WinForms.Charting
 			if (m_border != null)
 				m_border.Dispose();
 			m_border = new Border(this);
-			ChartTools.ColorRDToColorUI(ref m_border.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color1), ref m_border.m_color1UI);
-			ChartTools.ColorRDToColorUI(ref m_border.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color2), ref m_border.m_color2UI);
+			ChartTools.AssignColor(ref m_border.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color1), ref m_border.m_color1UI);
+			ChartTools.AssignColor(ref m_border.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_Border_Color2), ref m_border.m_color2UI);
 			m_border.m_dWidth = 2;
 			m_border.m_style = BorderType.Outer;
 		}
@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting
 			m_lineStyle = new LineStyle(this);
 			m_lineStyle.m_dWidth = 1;
 			m_lineStyle.m_iPatternScale = 1;
-			ChartTools.ColorRDToColorUI(ref m_lineStyle.rd__colorRD, ColorRD.Black, ref m_lineStyle.m_colorUI);
+			ChartTools.AssignColor(ref m_lineStyle.rd__colorRD, ColorRD.Black, ref m_lineStyle.m_colorUI);
 			m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
 			m_lineStyle.m_enumLineJoinStyle = LineJoinStyle.Miter;
 			m_lineStyle.m_enumPattern = LinePattern.Dot;
@@ -172,12 +172,12 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (m_buttonOptions != null) m_buttonOptions.Dispose();
 			m_buttonOptions = new ScrollButtonOptions(this);
-			ChartTools.ColorRDToColorUI(ref m_buttonOptions.m_buttonShape.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_BorderColor), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-			ChartTools.ColorRDToColorUI(ref m_buttonOptions.m_buttonShape.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color1), ref m_buttonOptions.m_buttonShape.m_color1UI);
-			ChartTools.ColorRDToColorUI(ref m_buttonOptions.m_buttonShape.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color2), ref m_buttonOptions.m_buttonShape.m_color2UI);
-			ChartTools.ColorRDToColorUI(ref m_buttonOptions.m_symbol.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1), ref m_buttonOptions.m_symbol.m_color1UI);
-			ChartTools.ColorRDToColorUI(ref m_buttonOptions.m_symbol.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.ColorRDToColorUI(ref m_buttonOptions.m_symbol.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_BorderColor), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color1), ref m_buttonOptions.m_buttonShape.m_color1UI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_buttonShape.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Color2), ref m_buttonOptions.m_buttonShape.m_color2UI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_symbol.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1), ref m_buttonOptions.m_symbol.m_color1UI);
+			ChartTools.AssignColor(ref m_buttonOptions.m_symbol.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.AssignColor(ref m_buttonOptions.m_symbol.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
 		}
 
@@ -186,9 +186,9 @@ namespace ElvaRo.WinForms.Charting
 			if (m_scrollThumbOptions != null) m_scrollThumbOptions.Dispose();
 			m_scrollThumbOptions = new ScrollThumbOptions(this);
 			m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-			ChartTools.ColorRDToColorUI(ref m_scrollThumbOptions.m_buttonShape.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-			ChartTools.ColorRDToColorUI(ref m_scrollThumbOptions.m_buttonShape.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-			ChartTools.ColorRDToColorUI(ref m_scrollThumbOptions.m_buttonShape.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.rd__borderColor, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.rd__color1, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+			ChartTools.AssignColor(ref m_scrollThumbOptions.m_buttonShape.rd__color2, ChartExtensions.ColorToRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
 		}
 
 		void SetBackgroundFill(Fill value)

@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting
           : base(owner)
         {
             Initdata();
-            SetColor(ColorConversions.ToColor(color));
+            SetColor(ChartExtensions.ToColor(color));
         }
         #region Functions related to disposal.
 
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting
         private void SetColor(Color value)
         {
             m_colorUI = value;
-            color = ColorConversions.ToColorRD(m_colorUI);
+            color = ChartExtensions.ColorToRD(m_colorUI);
         }
 
         /// <summary>

@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Charting
             if (x.Parent is Titles.TitleBase)
             {
                 Titles.TitleBase title = x.Parent as ElvaRo.WinForms.Charting.Titles.TitleBase;
-                title.m_fontXREx = RenderFontHelper.CreateRenderFont(title.m_fontRef);
+                title.m_font = RenderFontHelper.CreateRenderFont(title.m_fontRef);
                 // -1 marks the height as unknown so it is measured again.
                 title.m_fHeight = -1f;  // undefined
 

@@ -1392,14 +1392,14 @@ namespace ElvaRo.WinForms.Charting
 			case LinePattern.Solid:
 				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
-			case LinePattern.wsovx:
+			case LinePattern.Dash:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
 					(float)(patternScale * 2)
 				};
 				break;
-			case LinePattern.wsovy:
+			case LinePattern.DashDot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
@@ -1408,14 +1408,14 @@ namespace ElvaRo.WinForms.Charting
 					(float)patternScale
 				};
 				break;
-			case LinePattern.wsovv:
+			case LinePattern.Dot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					width,
 					width * (float)patternScale
 				};
 				break;
-			case LinePattern.wsowa:
+			case LinePattern.SmallDot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)patternScale,
@@ -1458,14 +1458,14 @@ namespace ElvaRo.WinForms.Charting
 			case LinePattern.Solid:
 				geometry.m_pen.DashStyle = DashStyle.Solid;
 				break;
-			case LinePattern.wsovx:
+			case LinePattern.Dash:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
 					(float)(patternScale * 2)
 				};
 				break;
-			case LinePattern.wsovy:
+			case LinePattern.DashDot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)(patternScale * 2),
@@ -1474,14 +1474,14 @@ namespace ElvaRo.WinForms.Charting
 					(float)patternScale
 				};
 				break;
-			case LinePattern.wsovv:
+			case LinePattern.Dot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					width,
 					width * (float)patternScale
 				};
 				break;
-			case LinePattern.wsowa:
+			case LinePattern.SmallDot:
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)patternScale,
@@ -3697,7 +3697,7 @@ namespace ElvaRo.WinForms.Charting
 
 		internal void dyclt(PointFloatRD anchor, PointFloatRD position, SizeFloat size, BitmapFill fill, double angle, float margin)
 		{
-			if (fill.m_image == null || this.m_owner == null || this.m_chart == null)
+			if (fill.m_img == null || this.m_owner == null || this.m_chart == null)
 			{
 				return;
 			}
@@ -3708,8 +3708,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			float width = size.Width;
 			float height = size.Height;
-			float imageWidth = fill.m_image.Width;
-			float imageHeight = fill.m_image.Height;
+			float imageWidth = fill.m_img.Width;
+			float imageHeight = fill.m_img.Height;
 			int tileTriangleCount = 0;
 			if (margin < 0f)
 			{
@@ -3731,7 +3731,7 @@ namespace ElvaRo.WinForms.Charting
 					this.hjsza.Transform = new Matrix();
 					this.hjsza.RotateTransform((float)(-angle));
 					this.hjsza.TranslateTransform(position.X + exportOffsetX, position.Y + exportOffsetY, MatrixOrder.Append);
-					this.hjsza.DrawImage(fill.m_image, left, top, drawWidth, drawHeight);
+					this.hjsza.DrawImage(fill.m_img, left, top, drawWidth, drawHeight);
 					this.hjsza.Transform = exportTransform;
 					return;
 				}
@@ -3741,7 +3741,7 @@ namespace ElvaRo.WinForms.Charting
 				this.hjsyz.Transform = new Matrix();
 				this.hjsyz.RotateTransform((float)(-angle));
 				this.hjsyz.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
-				this.hjsyz.DrawImage(fill.m_image, left, top, drawWidth, drawHeight);
+				this.hjsyz.DrawImage(fill.m_img, left, top, drawWidth, drawHeight);
 				this.hjsyz.Transform = transform;
 				return;
 			}
@@ -3762,11 +3762,11 @@ namespace ElvaRo.WinForms.Charting
 					if (imageHeight < height || imageWidth < width)
 					{
 						this.hjsza.ScaleTransform(width / imageWidth, height / imageHeight);
-						this.hjsza.DrawImage(fill.m_image, left, top, imageWidth, imageHeight);
+						this.hjsza.DrawImage(fill.m_img, left, top, imageWidth, imageHeight);
 					}
 					else
 					{
-						this.hjsza.DrawImage(fill.m_image, left, top, width, height);
+						this.hjsza.DrawImage(fill.m_img, left, top, width, height);
 					}
 					this.hjsza.Transform = exportTransform;
 					return;
@@ -3780,11 +3780,11 @@ namespace ElvaRo.WinForms.Charting
 				if (imageHeight < height || imageWidth < width)
 				{
 					this.hjsyz.ScaleTransform(width / imageWidth, height / imageHeight);
-					this.hjsyz.DrawImage(fill.m_image, left, top, imageWidth, imageHeight);
+					this.hjsyz.DrawImage(fill.m_img, left, top, imageWidth, imageHeight);
 				}
 				else
 				{
-					this.hjsyz.DrawImage(fill.m_image, left, top, width, height);
+					this.hjsyz.DrawImage(fill.m_img, left, top, width, height);
 				}
 				this.hjsyz.Transform = transform;
 				return;
@@ -3846,7 +3846,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							float tileX = tiles[k].X;
 							float tileY = tiles[k].Y;
-							this.hjsza.DrawImage(fill.m_image, tileX, tileY, imageWidth, imageHeight);
+							this.hjsza.DrawImage(fill.m_img, tileX, tileY, imageWidth, imageHeight);
 						}
 						this.hjsza.Transform = exportTransform;
 						return;
@@ -3861,7 +3861,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						float tileX = tiles[l].X;
 						float tileY = tiles[l].Y;
-						this.hjsyz.DrawImage(fill.m_image, tileX, tileY, imageWidth, imageHeight);
+						this.hjsyz.DrawImage(fill.m_img, tileX, tileY, imageWidth, imageHeight);
 					}
 					this.hjsyz.Transform = transform;
 				}
@@ -3879,7 +3879,7 @@ namespace ElvaRo.WinForms.Charting
 				float srcBottom = 1f;
 				gtawf.dyclu(width, height, ref srcLeft, ref srcTop, ref srcRight, ref srcBottom, imageWidth, imageHeight);
 				RectangleF srcRect = new RectangleF(srcLeft * imageWidth, srcTop * imageHeight, (srcRight - srcLeft) * imageWidth, (srcBottom - srcTop) * imageHeight);
-				Image image = fill.m_image;
+				Image image = fill.m_img;
 				if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 				{
 					Matrix exportTransform = this.hjsza.Transform;
@@ -4379,7 +4379,7 @@ namespace ElvaRo.WinForms.Charting
 				segments.upvrj(pointData, sampleData, pointChunks, layout);
 			}
 			int seriesCount = layout.Color.Length;
-			if (layout.npywn)
+			if (layout.RequireRefresh)
 			{
 				float[] widths = new float[seriesCount];
 				for (int i = 0; i < seriesCount; i++)

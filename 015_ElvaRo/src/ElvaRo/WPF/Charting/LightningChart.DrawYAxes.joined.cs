@@ -1133,6 +1133,57 @@ namespace ElvaRo.WPF.Charting
                     m_rd.DrawWithDrawData(drawItem.axisY.m_ddMajorTicks);
                   } // end of major ticks drawing
 
+                  // Scale nibs (016 DrawYAxes' nib pass, joined in Session 9; 015 names: m_color = m_colorRD, m_iActiveEffectCount =
+                  // rbixa, m_colorBlinkGradient = rbiwi): drawn at both segment ends while mouse scaling is allowed; the top one is
+                  // the maximum unless the axis is reversed. Their rectangles are where the axis takes a press to scale that end.
+                  if (drawItem.axisY.AllowMouseScaling(this.m_viewXY))
+                  {
+                    float nibX = x;
+                    if (drawItem.axisY.m_enumAlignment == AlignmentHorizontal.Left)
+                      nibX = (float)(x - drawItem.axisY.m_scaleNib.m_size.m_dWidth);
+                    else if (drawItem.axisY.m_enumAlignment == AlignmentHorizontal.Center)
+                      nibX = x - (float)(drawItem.axisY.m_scaleNib.m_size.m_dWidth / 2);
+                    RD.RectangleRD rectNibTop = new RD.RectangleRD(nibX, fGraphSegmentTop,
+                      (float)drawItem.axisY.m_scaleNib.m_size.Width, (float)drawItem.axisY.m_scaleNib.m_size.Height);
+                    RD.RectangleRD rectNibBottom = new RD.RectangleRD(nibX,
+                      (float)(fGraphSegmentTop + fGraphSegmentHeight - drawItem.axisY.m_scaleNib.m_size.Height),
+                      (float)drawItem.axisY.m_scaleNib.m_size.Width, (float)drawItem.axisY.m_scaleNib.m_size.Height);
+
+                    drawItem.axisY.m_rectScaleNibMax = drawItem.axisY.m_bReversed ? rectNibBottom : rectNibTop;
+                    m_rd.DrawRect(drawItem.axisY.m_rectScaleNibMax, drawItem.axisY.m_scaleNib.m_colorRD);
+                    RD.ColorRD nibInnerColor = drawItem.axisY.m_scaleNib.m_colorRD.CalculateGradient(RD.ColorRD.Black, 50);
+                    if (drawItem.axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMaxNib
+                        || drawItem.axisY.m_eOverlapState == AxisXYBase.OverlapState.NibMax)
+                    {
+                      if (drawItem.axisY.m_mouseHighlight == Highlight.Simple)
+                        nibInnerColor = drawItem.axisY.m_scaleNib.m_colorRD.CalculateGradient(RD.ColorRD.White, 50);
+                      else if (drawItem.axisY.m_mouseHighlight == Highlight.Blink)
+                      {
+                        rbixa++;
+                        nibInnerColor = drawItem.axisY.m_scaleNib.m_colorRD.CalculateGradient(rbiwi, 50);
+                      }
+                    }
+                    m_rd.DrawRect(new RD.RectangleRD(drawItem.axisY.m_rectScaleNibMax.X + 1, drawItem.axisY.m_rectScaleNibMax.Y + 1,
+                      drawItem.axisY.m_rectScaleNibMax.Width - 2, drawItem.axisY.m_rectScaleNibMax.Height - 2), nibInnerColor);
+
+                    drawItem.axisY.m_rectScaleNibMin = drawItem.axisY.m_bReversed ? rectNibTop : rectNibBottom;
+                    m_rd.DrawRect(drawItem.axisY.m_rectScaleNibMin, drawItem.axisY.m_scaleNib.m_colorRD);
+                    nibInnerColor = drawItem.axisY.m_scaleNib.m_colorRD.CalculateGradient(RD.ColorRD.Black, 50);
+                    if (drawItem.axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMinNib
+                        || drawItem.axisY.m_eOverlapState == AxisXYBase.OverlapState.NibMin)
+                    {
+                      if (drawItem.axisY.m_mouseHighlight == Highlight.Simple)
+                        nibInnerColor = drawItem.axisY.m_scaleNib.m_colorRD.CalculateGradient(RD.ColorRD.White, 50);
+                      else if (drawItem.axisY.m_mouseHighlight == Highlight.Blink)
+                      {
+                        rbixa++;
+                        nibInnerColor = drawItem.axisY.m_scaleNib.m_colorRD.CalculateGradient(rbiwi, 50);
+                      }
+                    }
+                    m_rd.DrawRect(new RD.RectangleRD(drawItem.axisY.m_rectScaleNibMin.X + 1, drawItem.axisY.m_rectScaleNibMin.Y + 1,
+                      drawItem.axisY.m_rectScaleNibMin.Width - 2, drawItem.axisY.m_rectScaleNibMin.Height - 2), nibInnerColor);
+                  }
+
 
                   // axis title
 

@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void InitializeFont()
         {
             // The render font comes first because m_font is derived from it.
-            this.m_renderFont = jjktk.mttta(this.m_defaultFontSize);
+            this.m_renderFont = DefaultFonts.Create(this.m_defaultFontSize);
             this.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(this.m_renderFont, this);
             this.SetCurrentValue(FontProperty, m_font);
         }

@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             options.m_ShowHints = (HintsVisible)e.NewValue;
             // Chart is null while the options are not attached to a chart, so the refresh there is
             // skipped and only the change notification below is sent.
-            if (((IChartNodeInt)options).Chart != null) ((IChartNodeInt)options).Chart.mtver();
+            if (((IChartNodeInt)options).Chart != null) ((IChartNodeInt)options).Chart.UpdateHintText();
             options.ChildPropertyChanged(options, options, 0u, null);
         }
         public static readonly DependencyProperty ShowHintsProperty = DependencyProperty.Register(global::jjkxj.mudtt(19690), typeof(HintsVisible), typeof(ChartOptions),

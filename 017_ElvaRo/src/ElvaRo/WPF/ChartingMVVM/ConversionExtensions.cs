@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		// 
 		//   Converts the given border type into the ChartingMVVM.BorderType-enum and returns the result.
 		//
-		internal static ElvaRo.WPF.ChartingMVVM.BorderType AsCShapeEnum(this RenderingBorderType value)
+		internal static ElvaRo.WPF.ChartingMVVM.BorderType AsCShapeEnum(this BorderType value)
 		{
 			// The cast maps members by their numeric value, not by name, so both enums must keep
 			// the same underlying values for every border style.

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         void SetColorUI(Color value)
         {
             m_colorUI = value;
-            m_color = Tools.ConvertFromUIColor(m_colorUI);
+            m_color = ChartTools.ConvertFromUIColor(m_colorUI);
         }
 
         #endregion

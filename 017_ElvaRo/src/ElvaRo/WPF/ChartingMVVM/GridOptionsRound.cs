@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // SetLabelColorUI finds the value unchanged when SetCurrentValue calls back, so
             // construction raises no change notification.
-            m_colLabelColorUI = Tools.ConvertFromNetColor(m_colLabelColor);
+            m_colLabelColorUI = ChartTools.ConvertFromNetColor(m_colLabelColor);
             SetCurrentValue(GridOptionsRound.LabelsColorProperty, this.m_colLabelColorUI);
 
         }
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_colLabelColorUI != value)
             {
                 this.m_colLabelColorUI = value;
-                this.m_colLabelColor = Tools.ConvertFromUIColor(m_colLabelColorUI);
+                this.m_colLabelColor = ChartTools.ConvertFromUIColor(m_colLabelColorUI);
                 return true;
             }
             else
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void DeserializeData(StreamingContext context)
         {
             // Re-derives the rendering label colour, which serialization skips.
-            m_colLabelColor = Tools.ConvertFromUIColor(m_colLabelColorUI);
+            m_colLabelColor = ChartTools.ConvertFromUIColor(m_colLabelColorUI);
         }
         #endregion
         
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The width is stored after a cast to float.
             options.m_dLineWidth = (float)value;
-            options.DependencyChanged((uint)ChangeType.Change, null);
+            options.InvalidateChart((uint)ChangeType.Change, null);
         }
         /// <summary>
         /// Values below double.Epsilon, including zero and negatives, are raised to double.Epsilon,
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             GridOptionsRound options = (GridOptionsRound)d;
             if (options.SetLabelColorUI((System.Windows.Media.Color)e.NewValue))
             {
-                options.DependencyChanged((uint)ChangeType.Change, null);
+                options.InvalidateChart((uint)ChangeType.Change, null);
             }
         }
 

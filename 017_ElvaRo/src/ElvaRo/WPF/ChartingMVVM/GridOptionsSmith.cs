@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Null entries in the collection are skipped.
                     if (d != null)
-                        bRetVal |= d.IsCompletelyTranslated(this);
+                        bRetVal |= d.SetSubNodeOwners(this);
                 }
             }
             m_bIsGridlineSettingsDirty = bRetVal;
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_GridSource != source)
             {
                 m_GridSource = source;
-                DependencyChanged(this, this, (uint)ChangeType.Change, "");
+                InvalidateChart(this, this, (uint)ChangeType.Change, "");
             }
         }
 
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     foreach (GridOptionsSmithExtraLine val in newVals)
                     {
                         // Each line is checked against this grid right after attaching.
-                        val.IsCompletelyTranslated(gos);
+                        val.SetSubNodeOwners(gos);
                     }
 
 
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 gos.m_bIsGridlineSettingsDirty = true;
                 // Replacing the list is reported as Change_Translation, not as a plain Change.
-                gos.DependencyChanged((uint)ChangeType.Change_Translation, null);
+                gos.InvalidateChart((uint)ChangeType.Change_Translation, null);
             }
 
 
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             options.m_bLabelsVisible = lVisible;
             // Label visibility is reported as Change_Translation, unlike the plain Change used for
             // line styling.
-            options.DependencyChanged((uint)ChangeType.Change_Translation, null);
+            options.InvalidateChart((uint)ChangeType.Change_Translation, null);
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (IsHighlighted() != bHighlighted)
             {
                 this.InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                this.DependencyChanged(this, this, (uint)ChangeType.Internal_Change, "");
+                this.InvalidateChart(this, this, (uint)ChangeType.Internal_Change, "");
             }
         }
 
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (IsHighlighted() != bHighlighted)
             {
                 InvokeHighlightedStateChangedEvent(HighlightStateSource.UserSet);
-                this.DependencyChanged(this, this, (uint)ChangeType.Internal_Change, "");
+                this.InvalidateChart(this, this, (uint)ChangeType.Internal_Change, "");
             }
         }
         /// <summary>
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // An invisible item is never highlighted. Otherwise it is highlighted when set by
             // code, or when hovered or legend-box highlighted while Highlight is not None.
-            return this.m_bVisible && (((m_mouseHighlight != (Highlight.None) && (this.m_bMouseOver || this.m_bLegendBoxHighlight))) || this.m_bUserSetHighlight);
+            return this.m_bVisible && (((m_mouseHighlight != (Highlight.None) && (this.m_bMouseIsOver || this.m_bLegendBoxHighlight))) || this.m_bUserSetHighlight);
         }
         #endregion
         #region Public Dependency Properties
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (item.m_mouseHighlight == highlight)
                 return;
             item.m_mouseHighlight = highlight;
-            item.DependencyChanged((uint)ChangeType.Change, null);
+            item.InvalidateChart((uint)ChangeType.Change, null);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Returns false without raising the event when Tools.CheckBackreference rejects
             // EventManager.
-            if (Tools.CheckBackreference(EventManager, false))
+            if (ChartTools.CheckBackreference(EventManager, false))
             {
                 HighlightedStateEventArgs newArgs = new HighlightedStateEventArgs(this, source, IsHighlighted());
                 return EventManager.InvokeEvent(HighlightedStateChanged, new object[] { this, newArgs });
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         void IHighlightingItemInt.SetLegendBoxHighlight(bool highlight)
         {
-            this.m_bMouseOver = highlight;
+            this.m_bMouseIsOver = highlight;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (IsHighlighted() != bHighlighted)
             {
                 this.InvokeHighlightedStateChangedEvent(HighlightStateSource.LegendBox);
-                this.DependencyChanged(this, this, (uint)ChangeType.Internal_Change, "");
+                this.InvalidateChart(this, this, (uint)ChangeType.Internal_Change, "");
             }
         }
         #endregion

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal override void muegk(ChartNode node)
         {
-            if (m_bInList && m_ownerNode != null &&  m_ownerNode.Chart != null &&  m_ownerNode.Chart.m_listHorizontalScrollBars != null)
+            if (m_bIsDisposedByOwner && m_ownerNode != null &&  m_ownerNode.Chart != null &&  m_ownerNode.Chart.m_listHorizontalScrollBars != null)
                 m_ownerNode.Chart.m_listHorizontalScrollBars.Remove(node as HorizontalScrollBar);
 
         }
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             scrollBar.m_alignment = enValue;
             // Alignment changes are reported as Change_Layout rather than a plain Change.
-            scrollBar.DependencyChanged((uint)ChangeType.Change_Layout, null);
+            scrollBar.InvalidateChart((uint)ChangeType.Change_Layout, null);
         }
 
         /// <summary>

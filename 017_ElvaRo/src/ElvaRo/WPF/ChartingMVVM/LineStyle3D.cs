@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ColorRD m_color = (DefaultColors.mtulo[0]).mttis();
 
         [NonSerialized]
-        internal int m_iColor = ExtensionsClass.mtssf(DefaultColors.mtulo[0]);
+        internal int m_iColor = ExtensionsClass.ToArgb(DefaultColors.mtulo[0]);
         
         [NonSerialized]
         internal global::ElvaRo.RenderingDefinitions.LineJointMitering m_lineState;

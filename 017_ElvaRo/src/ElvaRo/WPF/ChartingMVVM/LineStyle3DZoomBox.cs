@@ -38,10 +38,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// with DefaultColors.mtulo[0].
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_color = (DefaultColors.mtukd).mttis();
+        internal ColorRD m_color = (DefaultColors.ZoomRectangle).mttis();
 
         [NonSerialized]
-        internal int m_iColor = ExtensionsClass.mtssf(DefaultColors.mtukd);
+        internal int m_iColor = ExtensionsClass.ToArgb(DefaultColors.ZoomRectangle);
         
 
         /// <summary>

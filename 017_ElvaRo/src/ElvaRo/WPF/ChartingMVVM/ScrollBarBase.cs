@@ -1067,19 +1067,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_buttonOptions != null)
                 m_buttonOptions.Dispose();
             m_buttonOptions = new ScrollButtonOptions(this);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.mtwny, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_colorBorder, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
             ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
             ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.mtwny, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_colorBorder, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtwny));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color1));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_colorBorder));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color1RD));
             m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color2));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color1));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color1RD));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color2));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.mtwny));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_colorBorder));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, m_buttonOptions.m_symbol.m_dBorderWidth);
             SetCurrentValue(ButtonOptionsProperty, m_buttonOptions);
         }
@@ -1090,12 +1090,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = new ScrollThumbOptions(this);
             m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.mtwny, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_colorBorder, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color1RD, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
             ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
             m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtwny));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color1));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_colorBorder));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color1RD));
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color2));
             SetCurrentValue(ScrollThumbOptionsProperty, m_scrollThumbOptions);
         }
@@ -1614,26 +1614,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // _None states. These never change the value.
                 if (eventType == UserInteractiveDeviceEventType.ButtonDown)
                 {
-                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Press_None :
-                        UserInteractiveObject.InteractionState.Context_ScrollBar_Press_Context;
+                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting :
+                        UserInteractiveObject.InteractionState.ContextMenuSelecting;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
                 {
-                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Click_None :
-                        UserInteractiveObject.InteractionState.Context_ScrollBar_Click_Context;
+                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelected :
+                        UserInteractiveObject.InteractionState.ContextMenuSelected;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
                 {
-                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Click2_None :
-                        UserInteractiveObject.InteractionState.Context_ScrollBar_Click2_Context;
+                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonOpen :
+                        UserInteractiveObject.InteractionState.ContextMenuOpen;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Release_None :
-                        UserInteractiveObject.InteractionState.Context_ScrollBar_Release_Context;
+                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonRelease :
+                        UserInteractiveObject.InteractionState.ContextMenuRelease;
                     changed = true;
                 }
             }
@@ -1741,17 +1741,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The buttons and the thumb are tested before the bounds rectangle because they lie
             // inside it. The rectangle test includes its edges.
-            if (m_chart.m_rd.mueay(m_upButtonGeometry, x, y))
+            if (m_chart.m_rd.IsMouseOverDrawData(m_upButtonGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.upButton;
                 return true;
             }
-            else if (m_chart.m_rd.mueay(m_downButtonGeometry, x, y))
+            else if (m_chart.m_rd.IsMouseOverDrawData(m_downButtonGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.downButton;
                 return true;
             }
-            else if (m_chart.m_rd.mueay(m_thumbGeometry, x, y))
+            else if (m_chart.m_rd.IsMouseOverDrawData(m_thumbGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.scrollBox;
                 return true;

@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// that int form. Because this is a struct, setting PointColor on a copy, such as an
 			// element read from a List, leaves the stored element unchanged.
 			get { return ElvaRo.RenderingDefinitions.ColorRD.FromArgb( m_iColor ).ToPlatColor();  }
-			set { m_iColor = value.mtssf(); }
+			set { m_iColor = value.ToArgb(); }
 		}
 		/// <summary>
 		/// Hands out the stored int as it is, without the conversion PointColor applies on read.
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_Amplitude = amplitude;
 			m_Value = value;
 			Tag = null;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 		/// <summary>
 		/// Constructor.
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_Amplitude = amplitude;
 			m_Value = value;
 			Tag = tag;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 
 		/// <summary>
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_Amplitude = amplitude;
 			m_Value = (float)amplitude;
 			Tag = null;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 		/// <summary>
 		/// Constructor. Constructor uses amplitude as value.
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_Amplitude = amplitude;
 			m_Value = (float)amplitude;
 			Tag = tag;
-			m_iColor = color.mtssf();
+			m_iColor = color.ToArgb();
 		}
 
 		#endregion Constructors

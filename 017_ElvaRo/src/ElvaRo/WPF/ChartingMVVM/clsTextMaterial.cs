@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             get { return new ColorRD(color); }
             // Color writes do not mark the style dirty, because color takes no part in validity.
-            set { color = value.mtssf(); }
+            set { color = value.ToArgb(); }
         }
         public int ColorValue
         {

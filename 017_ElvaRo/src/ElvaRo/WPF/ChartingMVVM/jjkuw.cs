@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // any accessor.
             m_chartLeakCounter = CreatedCount - AliveCount - DisposedCount;
             m_debuggerAttached = System.Diagnostics.Debugger.IsAttached;
-            m_isDPIAware = DpiHelper.IsDpiAwarenessEnabled();
+            m_isDPIAware = DpiHelper.CheckIsProcessDPIAware();
             m_deploymentKeyChanged = LightningChart.IsDeploymentKeyChanged();
             // With a null chart, only the process-wide fields are filled. The rest keep their
             // default values.
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 m_lastEngineInitResults = chart.GetLastEngineInitResults();
                 m_globalRenderOptions = chart.m_renderOptions;
-                m_lastErrorHandled = chart.IsLastErrorHandled();
+                m_lastErrorHandled = chart.GetLastErrorHandled();
                 m_throwChartErrorsEnabled = chart.m_chartOptions.ThrowChartExceptions;
                 m_chartType = chart.m_chartType;
                 m_actualWidth = chart.ActualWidth;
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_chartScreenPosition = new PointDouble(p.X, p.Y);
                 m_isPixelAlignmentOn = chart.IsPixelAlignmentOn();
                 m_isPixelAlignmentOK = chart.IsPixelAlignmentOK();
-                m_pixelAlignmentOffsetIsFinal = chart.IsPixelAlignmentOffsetFinal();
+                m_pixelAlignmentOffsetIsFinal = chart.PixelAlignmentOffsetIsFinal();
                 m_pixelAlignmentOffset = chart.PixelAlignmentOffset();
             }
         }

@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             AssignedPolarAxis.CoordToAxisValues((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
-            m_locationAxisValues.m_dAngle = dAngle;
+            m_locationAxisValues.m_Angle = dAngle;
             m_locationAxisValues.Amplitude = dAmplitude;
             m_locationAxisValues.NotifyValueChanged();
         }
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
                 AssignedPolarAxis.CoordToAxisValues((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
-                m_locationAxisValues.m_dAngle = dAngle;
+                m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
             }
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
                 AssignedPolarAxis.CoordToAxisValues(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
-                m_locationAxisValues.m_dAngle = dAngle;
+                m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
             }
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
                     AssignedPolarAxis.CoordToAxisValues((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
-                    m_pnTargetAxisValues.m_dAngle = dAngle;
+                    m_pnTargetAxisValues.m_Angle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
                     m_pnTargetAxisValues.NotifyValueChanged();
                 }
@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 TargetChangedByUserPolarEventArgs args = new TargetChangedByUserPolarEventArgs();
                 args.Annotation = this;
-                args.Angle = m_pnTargetAxisValues.m_dAngle;
+                args.Angle = m_pnTargetAxisValues.m_Angle;
                 // Handlers may set CancelRendering, and the value is copied back through the ref
                 // parameter to the caller.
                 args.CancelRendering = cancelRendering;
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 LocationAxisValuesChangedByUserPolarEventArgs args = new LocationAxisValuesChangedByUserPolarEventArgs();
                 args.Annotation = this;
-                args.Angle = m_locationAxisValues.m_dAngle;
+                args.Angle = m_locationAxisValues.m_Angle;
                 args.CancelRendering = cancelRendering;
                 args.Radius = m_locationAxisValues.Amplitude;
                 LocationAxisValuesChangedByUser(this, args);

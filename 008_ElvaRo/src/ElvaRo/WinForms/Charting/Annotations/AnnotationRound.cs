@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 iChange |= 0x8000;
             }
 
-            NotifyChange(this, this, iChange, "");
+            ExecPropertyChanged(this, this, iChange, "");
         }
 
         internal override bool ChangeParentChartNode(IChartNodeInt owner)

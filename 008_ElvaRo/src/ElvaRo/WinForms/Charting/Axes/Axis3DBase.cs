@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else if (m_valueType == AxisValueType.Time)
             {
-                string timeFormat = AxisBase.muctw(m_dMaximum - m_dMinimum);
+                string timeFormat = AxisBase.GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
                 if (m_dMaximum >= 0.0)
                 {
                     DateTime time = DateTime.MaxValue;
@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else if (m_valueType == AxisValueType.DateTime)
             {
-                string dateFormat = AxisBase.muctw(m_dMaximum - m_dMinimum);
+                string dateFormat = AxisBase.GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
                 if (m_dMaximum >= 0.0)
                 {
                     DateTime date = DateTime.MaxValue;
@@ -1105,7 +1105,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     double newLogMinimum = GetDraggedLogValue(view, ray, m_dDragStartMinimum);
                     if (m_bMouseDragSnapToDiv)
                     {
-                        newLogMinimum = ChartTools.mtuec(newLogMinimum, m_dLogBase);
+                        newLogMinimum = ChartTools.RoundToNearestLog(newLogMinimum, m_dLogBase);
                     }
                     bool clamped = false;
                     // Dragging the minimum below the log clamp pins it at m_dZeroLogClamp. If the
@@ -1148,7 +1148,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     double newLogMaximum = GetDraggedLogValue(view, ray, m_dDragStartMaximum);
                     if (m_bMouseDragSnapToDiv)
                     {
-                        newLogMaximum = ChartTools.mtuec(newLogMaximum, m_dLogBase);
+                        newLogMaximum = ChartTools.RoundToNearestLog(newLogMaximum, m_dLogBase);
                     }
                     // The maximum has no log clamp here. Keeping it strictly above the minimum is
                     // enough, because the minimum is already at least the clamp.
@@ -1577,9 +1577,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         public double[] GetMajorTicks()
         {
-            if (mucrn != null)
+            if (m_aTickValuesMajor0 != null)
             {
-                return mucrn;
+                return m_aTickValuesMajor0;
             }
             if (m_scaleType == ScaleType.Linear)
             {

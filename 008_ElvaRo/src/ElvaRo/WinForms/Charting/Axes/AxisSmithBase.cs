@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
             m_AngularTickStyle = new AxisTickStyleRound(this);
             m_AngularTickStyle.m_iLineLength = 8;
-            ChartTools.amypp(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.natja);
+            ChartTools.AssignColor(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.natja);
             m_AngularTickStyle.m_enumAlignment = Alignment.Near;
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_GridOptionsReal = new GridOptionsSmith(this);
             // The real grid uses the default axis colour at one third of its alpha.
             ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A / 3, (int)DefaultColors.AxisMajorDivTick.R, (int)DefaultColors.AxisMajorDivTick.G, (int)DefaultColors.AxisMajorDivTick.B);
-            ChartTools.amypq(ref m_GridOptionsReal.m_color, colorGrid, ref m_GridOptionsReal.m_colorUI);
+            ChartTools.AssignColor(ref m_GridOptionsReal.m_color, colorGrid, ref m_GridOptionsReal.m_colorUI);
         }
 
         protected virtual void CreateGridOptionsImg()
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_GridOptionsImg = new GridOptionsSmith(this);
             // The imaginary grid copies its colour from the real grid, so CreateGridOptionsReal
             // must run before this method. m_GridOptionsReal must not be null here.
-            ChartTools.amypq(ref m_GridOptionsImg.m_color, m_GridOptionsReal.m_color, ref m_GridOptionsImg.m_colorUI);
+            ChartTools.AssignColor(ref m_GridOptionsImg.m_color, m_GridOptionsReal.m_color, ref m_GridOptionsImg.m_colorUI);
         }
         
 
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             base.CreateGridOptionsAngular();
             // The angular grid uses a quarter of its own alpha and starts hidden.
-            ChartTools.amypq(ref m_gridOptionsAngular.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.m_color.A / 4, m_gridOptionsAngular.m_color), ref m_gridOptionsAngular.m_colorUI);
+            ChartTools.AssignColor(ref m_gridOptionsAngular.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.m_color.A / 4, m_gridOptionsAngular.m_color), ref m_gridOptionsAngular.m_colorUI);
             m_gridOptionsAngular.Visible = false;
         }
         

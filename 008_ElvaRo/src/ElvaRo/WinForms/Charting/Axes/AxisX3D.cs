@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				// request; otherwise the next paint could reuse geometry built for the old
 				// location.
 				FreeDrawData();
-				Invalidate(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				// still discards drawing data and triggers a redraw.
 				m_orientationPlane = value;
 				FreeDrawData();
-				Invalidate(this, this, 0u, "");
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 		#endregion

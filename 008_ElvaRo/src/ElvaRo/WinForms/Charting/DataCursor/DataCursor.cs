@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			// The rendering pen color is derived from the UI color and has to be set together with
 			// it. The label fill below follows the same rule.
 			this.m_labelBorderStyle.m_color1UI = DefaultColors.DataCursorBorder;
-			this.m_labelBorderStyle.m_penColor1 = RenderingUtils.ToRenderingColor(this.m_labelBorderStyle.m_color1UI);
+			this.m_labelBorderStyle.m_color1 = ChartExtensions.ColorToRD(this.m_labelBorderStyle.m_color1UI);
 			this.m_labelBorderStyle.m_dWidth = 2.0;
 	
 			m_nMappedLabelFont = FontMapper.MapFont(GDIFactory.DefaultFont);
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
 			m_labelFill = new Fill(this);
 			m_labelFill.m_colorUI = DefaultColors.DataCursorLabelFill1;
-			this.m_labelFill.m_brushColor1 = RenderingUtils.ToRenderingColor(this.m_labelFill.m_colorUI);
+			this.m_labelFill.m_color = ChartExtensions.ColorToRD(this.m_labelFill.m_colorUI);
 
 			m_bShowHaircross = true;
 			m_bShowLabels = true;
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			bool lastValue = m_bVisible;
 			m_bVisible = value;
 			if (value != lastValue)
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 		}
 
 		internal virtual void SetTrackingActive(bool value)
@@ -682,11 +682,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 					// uses the plain border style.
 					if (iRenderer is DirectXGraphicsWrapper)
 					{
-						m_drawContext.DrawRectangleDirectX(drawingRect, originAnchor, this.m_results.m_backGround, false, RectangleRD.Empty, angle, RenderingUtils.ToDirectXBorderType(this.m_results.m_border.m_style), borderWidth, this.m_results.m_border.m_penColor1, this.m_results.m_border.m_penColor2);
+						m_drawContext.DrawRectangleDirectX(drawingRect, originAnchor, this.m_results.m_backGround, false, RectangleRD.Empty, angle, RenderingUtils.ToDirectXBorderType(this.m_results.m_border.m_style), borderWidth, this.m_results.m_border.m_color1, this.m_results.m_border.m_penColor2);
 					}
 					else
 					{
-						m_drawContext.DrawRectangle(drawingRect, originAnchor, this.m_results.m_backGround, false, RectangleRD.Empty, angle, this.m_results.m_border.m_style, borderWidth, this.m_results.m_border.m_penColor1, this.m_results.m_border.m_penColor2, false, false);
+						m_drawContext.DrawRectangle(drawingRect, originAnchor, this.m_results.m_backGround, false, RectangleRD.Empty, angle, this.m_results.m_border.m_style, borderWidth, this.m_results.m_border.m_color1, this.m_results.m_border.m_penColor2, false, false);
 					}
 
 					PointFloat regionRasterLocation_LT = drawRect.Location;
@@ -862,7 +862,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 							startPoint += displacementPixel;
 							endPoint += displacementPixel;
 							iRenderer.DrawLine_RD(new PointFloat[] { startPoint, endPoint }, (float)(borderWidth/2d), PointShape.Rectangle, 1, DashStyle.Solid, 
-								this.m_results.m_border.m_penColor1.Color, DashCap.Flat);
+								this.m_results.m_border.m_color1.Color, DashCap.Flat);
 							// Horizontal separators go only between groups, never after the last
 							// one.
 							if (1 < this.m_results.m_resultGroups.Count && a < this.m_results.m_resultGroups.Count - 1) {
@@ -875,7 +875,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 								startPoint += displacementPixel;
 								endPoint += displacementPixel;
 								iRenderer.DrawLine_RD(new PointFloat[] { startPoint, endPoint }, (float)(borderWidth/2d), PointShape.Rectangle, 1, DashStyle.Solid, 
-									this.m_results.m_border.m_penColor1.Color, DashCap.Flat);
+									this.m_results.m_border.m_color1.Color, DashCap.Flat);
 							}
 						} else if (this.m_bShowColorIndicator) {
 							regionRasterLocation_LT.Y += sizeRD.Height;
@@ -1032,7 +1032,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			set
 			{
 				m_bShowLabels = value;
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 
@@ -1049,7 +1049,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			set
 			{
 				m_bShowColorIndicator = value;
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 
@@ -1066,7 +1066,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			set
 			{
 				m_bShowTag = value;
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 
@@ -1083,7 +1083,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			set
 			{
 				m_strTag = value;
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 
@@ -1100,7 +1100,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			set
 			{
 				m_bShowTrackingPoint = value;
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			set
 			{
 				m_bShowHaircross = value;
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 
@@ -1134,7 +1134,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			set
 			{
 				m_bShowResultTable = value;
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 		#endregion Basic
@@ -1155,7 +1155,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 				// Setting a different font disposes the previous one. A caller must not reuse a
 				// font after replacing it.
 				SetLabelFont(value);
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 		#endregion Design
@@ -1175,7 +1175,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			{
 				// The previous ResultTable is disposed when a different instance is assigned.
 				SetResults(value);
-				OnChange(this, this);
+				ExecPropertyChanged(this, this, 0, null);
 			}
 		}
 

@@ -412,21 +412,21 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         private void init()
         {
             m_backGround = new Fill(this);
-            ChartTools.amypq(ref m_backGround.m_color, ChartExtensions.ColorToRD(DefaultColors.amyrz), ref m_backGround.m_colorUI);
+            ChartTools.AssignColor(ref m_backGround.m_color, ChartExtensions.ColorToRD(DefaultColors.amyrz), ref m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.amypq(ref m_border.m_color1, ChartExtensions.ColorToRD(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.amypq(ref m_border.m_color2, ChartExtensions.ColorToRD(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.AssignColor(ref m_border.m_color1, ChartExtensions.ColorToRD(DefaultColors.amyrx), ref m_border.m_color1UI);
+            ChartTools.AssignColor(ref m_border.m_color2, ChartExtensions.ColorToRD(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
             m_titleFontRD = global::taspg.amwqd(global::taspf.amyxa);
             m_titleFont = ChartExtensions.ToFont(m_titleFontRD, this);
             m_dataRowFontRD = global::taspg.amwqd(global::taspf.amyxb);
             m_dataRowFont = ChartExtensions.ToFont(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
-            ChartTools.amypq(ref m_textColor, ChartExtensions.ColorToRD(DefaultColors.amyse), ref m_textColorUI);
+            ChartTools.AssignColor(ref m_textColor, ChartExtensions.ColorToRD(DefaultColors.amyse), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
             // return early when they already match, so nothing is disposed or rebuilt here.
             UpdateDependencyProperties();

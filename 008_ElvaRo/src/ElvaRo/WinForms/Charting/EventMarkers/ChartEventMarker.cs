@@ -122,9 +122,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_symbol = new PointShapeStyle(this);
 
             // Defaults
-            ChartTools.InitColor(ref m_symbol.m_color1UI, Color.Red, ref m_symbol.m_color1);
-            ChartTools.InitColor(ref m_symbol.m_color2UI, Color.Black, ref m_symbol.m_color2);
-            ChartTools.InitColor(ref m_symbol.m_color3UI, Color.Yellow, ref m_symbol.m_color3);
+            ChartTools.AssignColorUI(ref m_symbol.m_color1UI, Color.Red, ref m_symbol.m_color1);
+            ChartTools.AssignColorUI(ref m_symbol.m_color2UI, Color.Black, ref m_symbol.m_color2);
+            ChartTools.AssignColorUI(ref m_symbol.m_color3UI, Color.Yellow, ref m_symbol.m_color3);
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumShape = Shape.Rectangle;
             m_symbol.m_dHeight = 10.0;

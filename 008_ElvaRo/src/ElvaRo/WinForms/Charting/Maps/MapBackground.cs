@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 // Re-read on every change, so m_owner follows the current Owner rather than the
                 // cached one.
-                m_owner = this.Owner as Map;
+                m_owner = this.m_owner as Map;
                 m_owner.ApplyBackgrounds(false);
 
                 base.ExecPropertyChanged(this, sender2, flags, propertyStr);
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (m_owner == null)
             {
                 bRet = true;
-                m_owner = this.Owner as Map;
+                m_owner = this.m_owner as Map;
             }
 
             return bRet;

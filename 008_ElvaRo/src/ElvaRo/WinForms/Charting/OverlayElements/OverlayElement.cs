@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
     {
       if (m_shadow != null)m_shadow.Dispose();
       m_shadow = new Shadow(this);
-      ChartTools.AssignColorUI(ref m_shadow.m_color, RenderingDefinitions.ColorRD.FromArgb(100, RenderingDefinitions.ColorRD.Black), ref m_shadow.m_colorUI);
+      ChartTools.AssignColorUI(ref m_shadow.color, RenderingDefinitions.ColorRD.FromArgb(100, RenderingDefinitions.ColorRD.Black), ref m_shadow.m_colorUI);
       m_shadow.m_offset.m_iX = 2;
       m_shadow.m_offset.m_iY = 2;
       m_shadow.m_bVisible = true;

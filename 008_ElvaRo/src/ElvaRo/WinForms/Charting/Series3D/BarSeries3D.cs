@@ -457,13 +457,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_valueLabelStyle.m_bVisible = false;
             m_valueLabelStyle.m_strTitleText = "";
             m_valueLabelStyle.m_dAngle = 0.0;
-            ChartTools.amypq(ref m_valueLabelStyle.m_color, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
+            ChartTools.AssignColor(ref m_valueLabelStyle.m_color, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
             m_valueLabelStyle.m_border.m_style = BorderType.Outer;
             m_valueLabelStyle.m_border.m_dWidth = 2.0;
             m_valueLabelStyle.m_fill.m_enumStyle = RectFillStyle.ColorOnly;
             m_valueLabelStyle.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.amypq(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
-            ChartTools.amypq(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
+            ChartTools.AssignColor(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
             m_valueLabelStyle.m_shadow.m_style = TextShadowStyle.Off;
             m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
             m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
@@ -487,8 +487,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_title = new SeriesTitle3DBar(this, global::taspf.amyvx);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
-            ChartTools.amypq(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
-            ChartTools.amypq(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_shadow.m_style = TextShadowStyle.Off;

@@ -1171,7 +1171,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         // natje selects NaN as the break marker. Otherwise any coordinate exactly equal to
         // m_dValue breaks the line.
-        if (m_dataBreaking.natje)
+        if (m_dataBreaking.m_bNaNValue)
         {
           // Skip NaN values
           while (index < whdff() && (double.IsNaN(pnt.X) || double.IsNaN(pnt.Y) || double.IsNaN(pnt.Z)))
@@ -2430,8 +2430,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       RenderingDefinitions.PointFloat p2,
       RenderingDefinitions.PointFloat p)
     {
-      float fLen1 = MathRoutines.npnyj(p1, p);
-      float fLen2 = MathRoutines.npnyj(p2, p);
+      float fLen1 = MathRoutines.DistanceOfPoints(p1, p);
+      float fLen2 = MathRoutines.DistanceOfPoints(p2, p);
 
       // The ratio is the distance to p1 divided by the sum of the distances to both ends. Example:
       // 3 pixels from p1 and 1 from p2 gives 0.75. When both distances are zero the result is 0,
@@ -2469,12 +2469,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
       if (this.m_iPointCount < 1 || m_bVisible == false || ((this.m_bLineVisible == false && this.m_bPointsVisible == false) ||
         m_bEnableCursorTracking == false))
       {
-        return PointDouble3D.jbjgv;
+        return PointDouble3D.NaN;
       }
 
       View3D owner = this.m_Parent as View3D;
 
-      PointDouble3D valueResult = PointDouble3D.jbjgv;
+      PointDouble3D valueResult = PointDouble3D.NaN;
       locatedPoint = PointFloat.NaN;
 
       bool bUpdate = this.m_bPositionsChanged;
@@ -2723,7 +2723,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // nothing works without data points
       if (this.m_iPointCount < 1 || m_bVisible == false || (this.m_bLineVisible == false && this.m_bPointsVisible == false))
       {
-        return PointDouble3D.jbjgv;
+        return PointDouble3D.NaN;
       }
 
       PointFloat3DWithIndex[] positionsInside = null;
@@ -2756,7 +2756,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           {
             RenderingDefinitions.PointFloat3D tp = ChartExtensions.IndexedToPoint3D(positionsInside[i]);
             RenderingDefinitions.PointFloat3D closestPoint;
-            float fDist = MathRoutines.npnyo(ray3D, tp, out closestPoint);
+            float fDist = MathRoutines.RDPointDistanceFromRay(ray3D, tp, out closestPoint);
             if (fDist < fBestDist)
             {
               fBestDist = fDist;
@@ -2782,10 +2782,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
           float fDistToSegment = MathRoutines.npnyp(ray3D, tp0, tp1, out closestToSegment);
 
           RenderingDefinitions.PointFloat3D closestToPoint1;
-          float fDistToPoint1 = MathRoutines.npnyo(ray3D, tp0, out closestToPoint1);
+          float fDistToPoint1 = MathRoutines.RDPointDistanceFromRay(ray3D, tp0, out closestToPoint1);
 
           RenderingDefinitions.PointFloat3D closestToPoint2;
-          float fDistToPoint2 = MathRoutines.npnyo(ray3D, tp1, out closestToPoint2);
+          float fDistToPoint2 = MathRoutines.RDPointDistanceFromRay(ray3D, tp1, out closestToPoint2);
 
           // Start point is closer than the segment and the best distance so far
           if (fDistToPoint1 < fDistToSegment && fDistToPoint1 < fBestDist)
@@ -2831,7 +2831,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         }
       }
 
-      return PointDouble3D.jbjgv;
+      return PointDouble3D.NaN;
     }
 
     /// <summary>

@@ -878,7 +878,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 m_dContourLineWidth = value;
 
                 _invalidateLegendBox();
-                _onPropertyChanged(this, this, 64, "");
+                ExecPropertyChanged(this, this, 64, "");
             }
         }
 
@@ -896,7 +896,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 m_contourLineType = value;
 
                 _invalidateLegendBox();
-                _onPropertyChanged(this, this, 64, "");
+                ExecPropertyChanged(this, this, 64, "");
             }
         }
 
@@ -933,7 +933,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_fillStyle = value;
 
-                _onPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 _setBitmapFill(value);
 
-                _onPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -1037,7 +1037,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_wireframeType = value;
 
-                _onPropertyChanged(this, this, 64, "");
+                ExecPropertyChanged(this, this, 64, "");
             }
         }
 
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_bSmoothShading = value;
 
-                _onPropertyChanged(this, this, 32 + 64, "");
+                ExecPropertyChanged(this, this, 32 + 64, "");
             }
         }
 

@@ -403,7 +403,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_contourLineType = value;
 
-                _onPropertyChanged(this, this, 64, "");
+                ExecPropertyChanged(this, this, 64, "");
             }
         }
 
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_wireframeType = value;
 
-                _onPropertyChanged(this, this, 64, "");
+                ExecPropertyChanged(this, this, 64, "");
             }
         }
 
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_bSmoothShading = value;
 
-                _onPropertyChanged(this, this, 32 + 64, "");
+                ExecPropertyChanged(this, this, 32 + 64, "");
             }
         }
 
@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_fillStyle = value;
 
-                _onPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 _setBitmapFill(value);
 
-                _onPropertyChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 

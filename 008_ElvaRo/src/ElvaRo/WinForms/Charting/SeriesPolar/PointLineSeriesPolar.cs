@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			ColorRD result;
 			// With the LineStyle colour style and a subscriber, the colour comes from the
 			// handler's last output when CalcColor succeeds; otherwise the base rule applies.
-			if (m_ColorStyle == PolarColorStyle.LineStyle && IsCustomLinePointColorsAndShapingSubscribedTo() && ChartTools.CalcColor(m_coordsAndColorSetByUser, m_colorsSetByUser, m_iLineColorArgb, out result))
+			if (m_ColorStyle == PolarColorStyle.LineStyle && IsCustomLinePointColorsAndShapingSubscribedTo() && ChartTools.AssignColor(m_coordsAndColorSetByUser, m_colorsSetByUser, m_iLineColorArgb, out result))
 			{
 				return result;
 			}

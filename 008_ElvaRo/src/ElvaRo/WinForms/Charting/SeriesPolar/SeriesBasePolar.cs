@@ -736,7 +736,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             // The change is raised outside the lock, so handlers do not run while it is held.
             if(invalidateChart)
-                OnSeriesBaseChanged(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 
             return m_iPointCount;
         }

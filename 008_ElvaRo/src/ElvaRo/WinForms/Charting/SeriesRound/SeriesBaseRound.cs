@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			ChartTools.SetValueItemUI(ref m_title.m_colorUI, System.Drawing.Color.Red, ref m_title.m_colorRD);
 			// Shadow colour is black at alpha 200 of 255, which is partly transparent, offset 1
 			// pixel right and 1 pixel down.
-			ChartTools.SetValueItem(ref m_title.m_shadow.m_colorRD, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+			ChartTools.SetValueItem(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;

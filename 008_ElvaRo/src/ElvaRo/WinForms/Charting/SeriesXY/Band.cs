@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // The default fill is semi-transparent (alpha 150 out of 255), shading from silver to
             // gray, so series behind it stay visible.
             ChartTools.AssignColor(ref m_fill.m_color, ColorRD.FromArgb(150, ColorRD.Silver), ref m_fill.m_colorUI);
-            ChartTools.AssignColor(ref m_fill.m_gradientColor, ColorRD.FromArgb(150, ColorRD.Gray), ref m_fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref m_fill.m_colorGradient, ColorRD.FromArgb(150, ColorRD.Gray), ref m_fill.m_colorGradientUI);
         }
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // fill
             m_fill.m_color = Tools.ToColorRD(m_fill.m_colorUI);
-            m_fill.m_gradientColor = Tools.ToColorRD(m_fill.m_colorGradientUI);
+            m_fill.m_colorGradient = Tools.ToColorRD(m_fill.m_colorGradientUI);
             
         }
 

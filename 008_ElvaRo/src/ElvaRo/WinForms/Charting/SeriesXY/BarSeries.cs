@@ -1179,21 +1179,21 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Result coordinates - may need to be changed for reverse
                 if (isHorizontal)
                 {
-                    retResult.m_X = retY;
+                    retResult.X = retY;
                     tempResult.Y = pt.Y;
                     // Convert back to VALUE space because of conversions that may have happened with graph coords
                     double tempY;
                     // The Y pixel is converted back to a value so the returned point is in axis
                     // value space, like the X result.
                     m_axisY.ConvertCoordToValueRT(tempResult.Y, out tempY);
-                    retResult.m_Y = tempY;
+                    retResult.Y = tempY;
                 }
                 else
                 {
                     tempResult.X = pt.X;
                     // Result data point
-                    retResult.m_X = x;
-                    retResult.m_Y = retY;
+                    retResult.X = x;
+                    retResult.Y = retY;
                 }
             }
 

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+using ElvaRo.RenderingEngines.Gdi;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -712,7 +713,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal override PointDouble2D GetPoint(int index)
         {
             PointDouble2D pt;
-            if (0 <= index && index < whdff() && uwnvk(index, out pt))
+            if (0 <= index && index < GetPointCount() && uwnvk(index, out pt))
             {
                 return pt;
             }
@@ -1379,9 +1380,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 renderData.NewStartIndex[seriesIndex] = naubj;
                 renderData.NewEndIndex[seriesIndex] = naubn;
                 renderData.AxisMin[seriesIndex, 0] = ((naubk != null) ? naubk[naubj, 0] : minX);
-                renderData.npywm[seriesIndex] = 0;
+                renderData.RenderIndex[seriesIndex] = 0;
                 renderData.RenderCount[seriesIndex] = renderData.PointCount[seriesIndex];
-                renderData.npywn = true;
+                renderData.RequireRefresh = true;
             }
             else
             {
@@ -1393,9 +1394,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 renderData.NewStartIndex[seriesIndex] = nauau;
                 renderData.NewEndIndex[seriesIndex] = nauav;
                 renderData.AxisMin[seriesIndex, 0] = minX;
-                renderData.npywm[seriesIndex] = nauax;
+                renderData.RenderIndex[seriesIndex] = nauax;
                 renderData.RenderCount[seriesIndex] = nauaz;
-                renderData.npywn = naucg;
+                renderData.RequireRefresh = naucg;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
                 // sends new samples.

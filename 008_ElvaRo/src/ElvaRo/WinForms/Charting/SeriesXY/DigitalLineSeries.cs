@@ -1836,7 +1836,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 
 					ElvaRo.RenderingDefinitions.PointFloat tpixel = viewXY.nihqp(tpt.m_X, tpt.m_Y, yTop, graphHeight, natkp, natkq);
-					float fDist = MathRoutines.npnyj(tpixel, position);
+					float fDist = MathRoutines.DistanceOfPoints(tpixel, position);
 					if (fDist < fMinDist)
 					{
 						fMinDist = fDist;

@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public SeriesPoint[] Points
 		{
 			get { return m_aPoints; }
-			set { SetPoints(value); BroadcastDataChanged(this, this, 32u, ""); }
+			set { SetPoints(value); ExecPropertyChanged(this, this, 32u, ""); }
 		}
 		/// <summary>
 		/// Series points.
@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public PointsType PointsType
 		{
 			get { return m_pointsType; }
-			set { if (value != m_pointsType) { SetPointsType(value); BroadcastDataChanged(this, this, 32u, ""); } }
+			set { if (value != m_pointsType) { SetPointsType(value); ExecPropertyChanged(this, this, 32u, ""); } }
 		}
 		/// <summary>
 		/// Series points with error tolerance indicators.
@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public SeriesErrorPoint[] PointsWithErrors
 		{
 			get { return m_aPointsWithErrors; }
-			set { SetPointsWithErrors(value); BroadcastDataChanged(this, this, 32u, ""); }
+			set { SetPointsWithErrors(value); ExecPropertyChanged(this, this, 32u, ""); }
 		}
 		/// <summary>
 		/// Error bars.
@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public ErrorBarSettings ErrorBars
 		{
 			get { return m_errorBarSettings; }
-			set { SetErrorBarSettings(value); BroadcastDataChanged(this, this, 32u, ""); }
+			set { SetErrorBarSettings(value); ExecPropertyChanged(this, this, 32u, ""); }
 		}
 		/// <summary>
 		/// Limit point count by dropping oldest points.
@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public bool PointCountLimitEnabled
 		{
 			get { return m_bPointCountLimitEnabled; }
-			set {SetPointCountLimitEnabled(value); BroadcastDataChanged(this, this, 32u, ""); }
+			set {SetPointCountLimitEnabled(value); ExecPropertyChanged(this, this, 32u, ""); }
 		}
 		/// <summary>
 		/// Point count limit.
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			get { return m_iPointCountLimit; }
 			// Values below 1 are clamped to 1, so the ring buffer arithmetic never takes a modulo
 			// by zero.
-			set { if(value<1) value=1; SetPointCountLimit(value); BroadcastDataChanged(this, this, 32u, ""); }
+			set { if(value<1) value=1; SetPointCountLimit(value); ExecPropertyChanged(this, this, 32u, ""); }
 		}
 		/// <summary>
 		/// Index of oldest point in Points array.
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public PointColoringTarget IndividualPointColoring
 		{
 			get { return m_eColoringSource; }
-			set {SetColoringSoure(value); BroadcastDataChanged(this, this, 0u, null); }
+			set {SetColoringSoure(value); ExecPropertyChanged(this, this, 0u, null); }
 		}
 		/// <summary>
 		/// Cursor tracking enabled.
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public bool CursorTrackEnabled
 		{
 			get { return m_bEnableCursorTracking; }
-			set { m_bEnableCursorTracking = value; BroadcastDataChanged(this, this, 0u, ""); }
+			set { m_bEnableCursorTracking = value; ExecPropertyChanged(this, this, 0u, ""); }
 		}
 
 		/// <summary> Type of points. </summary>

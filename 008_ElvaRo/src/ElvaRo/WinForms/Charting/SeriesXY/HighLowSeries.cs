@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Raised after the lock is released, so DataChanged handlers run without holding
             // m_oLockPoints.
-            RaiseDataChanged(this, this, 0u, "");
+            ExecPropertyChanged(this, this, 0u, "");
         }
 
         #region I/O

@@ -192,17 +192,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         private void privSetDeceedColor(System.Drawing.Color c)
         {
             m_colorDeceedUI = c;
-            m_colorDeceed = ChartRenderHelper.ToColorRD(m_colorDeceedUI);
+            m_colorDeceed = ChartExtensions.ColorToRD(m_colorDeceedUI);
         }
         private void privSetExceedColor(System.Drawing.Color c)
         {
             m_colorExceedUI = c;
-            m_colorExceed = ChartRenderHelper.ToColorRD(m_colorExceedUI);
+            m_colorExceed = ChartExtensions.ColorToRD(m_colorExceedUI);
         }
         private void privSetSimpleHighlightColor(System.Drawing.Color c)
         {
             m_colorSimpleHighlightUI = c;
-            m_colorSimpleHighlight = ChartRenderHelper.ToColorRD(m_colorSimpleHighlightUI);
+            m_colorSimpleHighlight = ChartExtensions.ColorToRD(m_colorSimpleHighlightUI);
         }
         private void privSetIndividualPointColoring(PointColoringTarget c)
         {
@@ -213,16 +213,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
         private void RecalculateFlexibleUIColors()
         {
-            m_colorDeceedUI = ChartRenderHelper.ToSystemColor(m_colorDeceed);
-            m_colorExceedUI = ChartRenderHelper.ToSystemColor(m_colorExceed);
-            m_colorSimpleHighlightUI = ChartRenderHelper.ToSystemColor(m_colorSimpleHighlight);
+            m_colorDeceedUI = ChartExtensions.ToColor(m_colorDeceed);
+            m_colorExceedUI = ChartExtensions.ToColor(m_colorExceed);
+            m_colorSimpleHighlightUI = ChartExtensions.ToColor(m_colorSimpleHighlight);
         }
 
         private void RecalculateGenericColors()
         {
-            m_colorDeceed = ChartRenderHelper.ToColorRD(m_colorDeceedUI);
-            m_colorExceed = ChartRenderHelper.ToColorRD(m_colorExceedUI);
-            m_colorSimpleHighlight = ChartRenderHelper.ToColorRD(m_colorSimpleHighlightUI);
+            m_colorDeceed = ChartExtensions.ColorToRD(m_colorDeceedUI);
+            m_colorExceed = ChartExtensions.ColorToRD(m_colorExceedUI);
+            m_colorSimpleHighlight = ChartExtensions.ColorToRD(m_colorSimpleHighlightUI);
         }
 
         #endregion
@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if(m_fill != null)
 				m_fill.Dispose();
 			m_fill = new Fill(this);
-			ChartTools.SetupFillColor(ref m_fill.m_color, ColorRD.Yellow, ref m_fill.m_colorUI);
+			ChartTools.AssignColor(ref m_fill.m_color, ColorRD.Yellow, ref m_fill.m_colorUI);
 		}
 
         protected virtual void CreateReversedFill() 
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if(m_fillReverse != null)
 				m_fillReverse.Dispose();
 			m_fillReverse = new Fill(this);
-			ChartTools.SetupFillColor(ref m_fillReverse.m_color, ColorRD.Purple, ref m_fillReverse.m_colorUI);
+			ChartTools.AssignColor(ref m_fillReverse.m_color, ColorRD.Purple, ref m_fillReverse.m_colorUI);
         }
 
 		protected override void CreateLineStyle()
@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			base.CreateLineStyle();
 			m_lineStyle.m_dWidth = 2;
 			m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-			ChartTools.SetupFillColor(ref m_lineStyle.natja, ColorRD.Lime, ref m_lineStyle.m_colorUI);
+			ChartTools.AssignColor(ref m_lineStyle.natja, ColorRD.Lime, ref m_lineStyle.m_colorUI);
 		}	
 		
 		protected override void CreateTitle()
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.m_fontDescriptor = FontDescriptorFactory.Create(FontDescriptorPreset.Default);
             m_title.m_fontRef = ChartRenderHelper.CreateFont(m_title.m_fontDescriptor, m_title);
             
-			ChartTools.SetupFillColor(ref m_title.m_colorRD, ColorRD.Black, ref m_title.m_colorUI);
+			ChartTools.AssignColor(ref m_title.m_colorRD, ColorRD.Black, ref m_title.m_colorUI);
 		}
 
 		internal override bool GetSeriesName(out string strLegendText)
@@ -2883,7 +2883,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bAntialias = value;
-				SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartElementData, "");
+				ExecPropertyChanged(this, this, PropLevels.ChartElementData, "");
 			}
 		}
 
@@ -2900,7 +2900,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 m_bScrollModeShiftPixelRounding = value;
                 // Notifies only on a real change.
                 if (wasEnabled != m_bScrollModeShiftPixelRounding)
-				    SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartElementData, "");
+				    ExecPropertyChanged(this, this, PropLevels.ChartElementData, "");
 			}
 		}
 
@@ -2914,7 +2914,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				privSetFillEx(value);
-				SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartElementData, "");
+				ExecPropertyChanged(this, this, PropLevels.ChartElementData, "");
 			}
 		}
 
@@ -2928,7 +2928,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				privSetExceedColor(value);
-				SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartElementData, "");
+				ExecPropertyChanged(this, this, PropLevels.ChartElementData, "");
 			}
 		}
 
@@ -2942,7 +2942,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				privSetDeceedColor(value);
-				SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartElementData, "");
+				ExecPropertyChanged(this, this, PropLevels.ChartElementData, "");
 			}
 		}
 
@@ -2956,7 +2956,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 privSetSimpleHighlightColor(value);
-                SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartGraphicsUi, "");
+                ExecPropertyChanged(this, this, PropLevels.ChartGraphicsUi, "");
             }
         }
 
@@ -2970,7 +2970,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_bUseLimits = value;
-				SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartElementData, "");
+				ExecPropertyChanged(this, this, PropLevels.ChartElementData, "");
 			}
 		}
 
@@ -2984,7 +2984,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_dExceedLimit = value;
-				SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartElementData, "");
+				ExecPropertyChanged(this, this, PropLevels.ChartElementData, "");
 			}
 		}
 
@@ -2998,7 +2998,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			set
 			{
 				m_dDeceedLimit = value;
-				SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.ChartElementData, "");
+				ExecPropertyChanged(this, this, PropLevels.ChartElementData, "");
 			}
 		}
 
@@ -3028,7 +3028,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_bEnableCursorTracking = value;
-                SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.None, "");
+                ExecPropertyChanged(this, this, PropLevels.None, "");
             }
         }
 
@@ -3050,7 +3050,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (m_bContinuousOverScaleBreak != value)
                 {
                     m_bContinuousOverScaleBreak = value;
-                    SeriesCommon_NotifyParentOfVisualUpdate(this, this, PropLevels.None, null); 
+                    ExecPropertyChanged(this, this, PropLevels.None, null); 
                 }
             }
         }

@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
             series.UpdateTitle(title);
-            series.mtvhe(0, null);
+            series.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -657,7 +657,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
             series.UpdateLineStyle(lineStyle);
-            series.mtvhe(32, null);
+            series.InvalidateChart(32, null);
         }
 
         /// <summary>
@@ -678,7 +678,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 series.m_aLineSegments = lines;
                 series.muagi();
             }
-            series.mtvhe(32, null);
+            series.InvalidateChart(32, null);
         }
 
         /// <summary>
@@ -693,7 +693,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
             series.m_bBehind = behind;
-            series.mtvhe(0, null);
+            series.InvalidateChart(0, null);
         }
 
         #endregion
@@ -783,7 +783,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     // Adds 0.5 and truncates to round the value to the nearest pixel column. On a
                     // reversed axis one pixel is taken off so the pixel matches the drawn line.
-                    float coordX = m_axisX.mtyav(ax, false, range) + 0.5f;
+                    float coordX = m_axisX.ValueToCoordNonDPI(ax, false, range) + 0.5f;
                     if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         PointFloat pointA;
                         pointA.X = (int)coordX;
-                        pointA.Y = (float)Math.Floor(m_axisY.mtyav(ay) + 0.5);
+                        pointA.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(ay) + 0.5);
                         float distA = MathRoutines.mtwka(position, pointA);
                         // Uses <= so that when distances tie, the later end point wins. B is
                         // tested after A, so B wins over A of the same segment.
@@ -807,7 +807,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                     }
 
-                    coordX = m_axisX.mtyav(bx, false, range) + 0.5f;
+                    coordX = m_axisX.ValueToCoordNonDPI(bx, false, range) + 0.5f;
                     if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
@@ -816,7 +816,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         PointFloat pointB;
                         pointB.X = (int)coordX;
-                        pointB.Y = (float)Math.Floor(m_axisY.mtyav(by) + 0.5);
+                        pointB.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(by) + 0.5);
                         float distB = MathRoutines.mtwka(position, pointB);
                         if (distB <= minDistance)
                         {
@@ -1304,7 +1304,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 highlight.m_dWidth = m_lineStyle.m_dWidth + extraThickness;
                 highlight.m_enumPattern = m_lineStyle.m_enumPattern;
                 highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
-                highlight.mtwja = m_lineStyle.mtwja;
+                highlight.natjn = m_lineStyle.natjn;
                 highlight.natja = m_lineStyle.natja.ivhfx(c, 50);
                 highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 

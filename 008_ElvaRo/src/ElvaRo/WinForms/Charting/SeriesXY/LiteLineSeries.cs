@@ -430,7 +430,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		{
 			block = high;
 			indexInBlock = lastIndex;
-			return whdff() - 1;
+			return GetPointCount() - 1;
 		}
 		// The live blocks wrap around the ring (the newest block index is below the oldest). The
 		// search is narrowed to the half of the ring whose first X is not above x.

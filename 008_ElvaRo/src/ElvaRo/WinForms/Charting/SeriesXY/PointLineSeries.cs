@@ -771,7 +771,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             CommitChangesToPoints();
             if (invalidateChart)
             {
-                InvalidateSeriesData(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
             return m_iPointsArrayUsedSize;
         }
@@ -860,7 +860,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             CommitChangesToErrorPoints();
             if (invalidateChart)
             {
-                InvalidateSeriesData(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
             return m_iPointsArrayUsedSize;
         }
@@ -1277,7 +1277,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_iShowFromPointIndex_XMinIndexSecond = 0;
             base.Clear();
             CleanUpGeometryLists();
-            InvalidateSeriesData(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
         /// <summary>
         /// Finds the first point index at or after startXValue. The search walks outward from the

@@ -244,8 +244,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_pointStyle.Dispose();
 
 			m_pointStyle = new PointShapeStyle(this);
-			ChartTools.SetColorPair(ref m_pointStyle.m_color1, ColorRD.Red, ref m_pointStyle.m_color1UI);
-			ChartTools.SetColorPair(ref m_pointStyle.m_color2, ColorRD.Black, ref m_pointStyle.m_color2UI);
+			ChartTools.AssignColor(ref m_pointStyle.m_color1, ColorRD.Red, ref m_pointStyle.m_color1UI);
+			ChartTools.AssignColor(ref m_pointStyle.m_color2, ColorRD.Black, ref m_pointStyle.m_color2UI);
 			m_pointStyle.m_enumLinearGradientDirection = Direction.None;
 			m_pointStyle.m_enumShape = Shape.Circle;
 			m_pointStyle.m_dHeight = 10;
@@ -276,12 +276,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			int iAlpha = 255;
 			m_palette.ClearSteps();
 
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, RenderHelper.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Blue)), 0));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, RenderHelper.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Teal)), 10));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, RenderHelper.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Green)), 20));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, RenderHelper.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Gold)), 30));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, RenderHelper.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Red)), 50));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, RenderHelper.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.White)), 100));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Blue)), 0));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Teal)), 10));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Green)), 20));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Gold)), 30));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Red)), 50));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.White)), 100));
 			m_palette.m_type = PaletteType.Gradient;
 		}
 
@@ -1614,7 +1614,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (m_bUsePalette && m_palette != null)
 			{
 				m_palette.GetColorByValue(m_dCursorValueY, out color);
-				return RenderHelper.ToColorRD(color);
+				return ChartExtensions.ColorToRD(color);
 			}
 			ColorRD colorIndividualCheck;
 			if (this.IsCustomColoringAndShapingUsed() && ChartTools.TryGetColorAtCoord(this.m_aCustomCoords, this.m_aiCustomColors, this.m_cursorCoordX, out colorIndividualCheck))

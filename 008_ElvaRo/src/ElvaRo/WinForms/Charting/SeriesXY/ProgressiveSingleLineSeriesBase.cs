@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 m_axisX.TransformPixelAxisToValue((int)xCoord, out double usingVal, convertDIPtoPx: false);
                                 m_axisY.TransformPixelAxisToValue(useXAlwaysForIndex, out double usingValY);
                                 ret = new PointDouble2D(usingVal, usingValY);
-                                m_dCursorValueY = ret.m_Y;
+                                m_dCursorValueY = ret.Y;
                                 return ret;
                             }
                         }
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             m_axisX.TransformPixelAxisToValue((int)solveRes.NearestX, out double newXVal, convertDIPtoPx: false);
                             m_axisY.TransformPixelAxisToValue(useYVal, out double newYVal);
                             ret = new PointDouble2D(newXVal, newYVal);
-                            m_dCursorValueY = ret.m_Y;
+                            m_dCursorValueY = ret.Y;
                             return ret;
                         }
                     }

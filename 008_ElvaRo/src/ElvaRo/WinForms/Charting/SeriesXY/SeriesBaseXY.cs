@@ -1067,7 +1067,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         PointDouble2D geta = GetPoint(digitalSolve.MinIndex);
                         // In the opposite branches blockSeries is dereferenced without a null
                         // check, unlike the non-opposite branches.
-                        value = (int)yAxis.ValueToCoordPx(geta.m_Y + blockSeries.m_dOffset);
+                        value = (int)yAxis.ValueToCoordPx(geta.Y + blockSeries.m_dOffset);
                     }
                     else
                     {
@@ -1220,10 +1220,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal void CalculateStepLine(PointDouble2D p1, PointDouble2D p2, bool ContinuousOverScaleBreak, out float width, out float height, out float rectLeft, out float rectRight, out float rectTop, out float rectBottom, Lcal scaleBreakInfo = null)
         {
-            rectLeft = xAxis.GetPixelCoordinate(p1.m_X, ContinuousOverScaleBreak, scaleBreakInfo);
-            rectRight = xAxis.GetPixelCoordinate(p2.m_X, ContinuousOverScaleBreak, scaleBreakInfo);
-            rectTop = yAxis.ValueToCoordPx(p1.m_Y);
-            rectBottom = yAxis.ValueToCoordPx(p2.m_Y);
+            rectLeft = xAxis.GetPixelCoordinate(p1.X, ContinuousOverScaleBreak, scaleBreakInfo);
+            rectRight = xAxis.GetPixelCoordinate(p2.X, ContinuousOverScaleBreak, scaleBreakInfo);
+            rectTop = yAxis.ValueToCoordPx(p1.Y);
+            rectBottom = yAxis.ValueToCoordPx(p2.Y);
 
             if (rectRight < rectLeft)
             {
@@ -2872,8 +2872,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         xAxis.GetDataCoordinateY((int)returnPoint.X, out double tempX, false);
                         yAxis.GetDataCoordinateY(returnPoint.Y, out double tempY);
-                        xy.m_X = tempX;
-                        xy.m_Y = tempY;
+                        xy.X = tempX;
+                        xy.Y = tempY;
                     }
                 }
                 else
@@ -2946,7 +2946,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // avoiding the pixel-to-data round trip.
                             if (point1X == point2X)
                             {
-                                xy.m_X = point1X;
+                                xy.X = point1X;
                                 returnPoint.X = _p1x;
                             }
                             else
@@ -2956,7 +2956,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                             if (point1Y == point2Y)
                             {
-                                xy.m_Y = point1Y;
+                                xy.Y = point1Y;
                                 returnPoint.Y = temp1.Y;
                             }
                             else
@@ -2983,9 +2983,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (dp1 < orig_p1)
             {
                 xAxis.GetDataCoordinateY((int)returnPoint.X, out double tempX, false);
-                xy.m_X = tempX;
+                xy.X = tempX;
                 yAxis.GetDataCoordinateY(returnPoint.Y, out double tempY);
-                xy.m_Y = tempY;
+                xy.Y = tempY;
             }
 
             return x1;

@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			// 3D axis titles cannot be dragged; the read-only AllowDragging property below exposes
 			// this fixed value.
 			m_bAllowDragging = false;
-			ChartTools.cyjff(ref m_colorUI, this.DefaultColors.AxisTitle, ref this.m_color);
+			ChartTools.AssignColor(ref m_colorUI, this.DefaultColors.AxisTitle, ref this.m_color);
 		}
 
 		protected override void Dispose(bool disposing)

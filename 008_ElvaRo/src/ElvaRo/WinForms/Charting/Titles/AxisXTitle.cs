@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 			// Shadow color is black at alpha 200, adjusted by the text color, with a 1,1 pixel
 			// drop offset.
-			ChartTools.cyjff(ref m_shadow.m_colorUI, 
+			ChartTools.AssignColor(ref m_shadow.m_colorUI, 
 				ChartExtensions.ToColor(this.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0),
 					90.0)), ref m_shadow.m_color);
             m_shadow.m_style = TextShadowStyle.DropShadow;

@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			this.m_dAngle = 0.0;
 			// CalcColor takes both the DIP colour and the rendering colour by ref, so the two are
 			// set together.
-			ChartTools.CalcColor(ref this.m_colorUI_DIP, ColorRD.Red, ref this.m_colorUI);
+			ChartTools.AssignColor(ref this.m_colorUI_DIP, ColorRD.Red, ref this.m_colorUI);
 			CreateOffset();
 		}
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			// The base shadow must exist before its fields are overwritten. Alpha 200 of 255 gives
 			// a partly transparent black, dropped 1 px right and 1 px down.
 			base.CreateShadow();
-			ChartTools.CalcColor(ref this.m_shadow.m_colorUI_DIP, ColorRD.FromArgb(200, ColorRD.Black), ref this.m_shadow.m_colorUI);
+			ChartTools.AssignColor(ref this.m_shadow.m_colorUI_DIP, ColorRD.FromArgb(200, ColorRD.Black), ref this.m_shadow.m_colorUI);
 			this.m_shadow.m_style = TextShadowStyle.DropShadow;
 			this.m_shadow.m_offset.m_iX = 1;
 			this.m_shadow.m_offset.m_iY = 1;

@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 // Read before the flag is overwritten, so both branches can detect a change of
                 // state.
-                bool bWasOver = series.m_bMouseOver;
+                bool bWasOver = series.m_bOver;
                 // Title hover uses the holder's current mouse coordinate as the press point, so
                 // both points given to the rectangle test are the live position.
                 if (legendBox.m_bHighlightSeriesWhenMouseOverTitle
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     // Rendering is only requested on entry to the hover state; moving within the
                     // title does not trigger a new frame.
                     legendBox.m_bRenderingRequired = !bWasOver;
-                    series.m_bMouseOver = true;
+                    series.m_bOver = true;
                     // Cached draw data is freed only on a state change, so the item rebuilds once
                     // with or without its highlight instead of on every mouse move.
                     if(!bWasOver)
@@ -150,8 +150,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     // Cleared whenever the pointer is not over the title, or when highlighting is
                     // off.
-                    series.m_bMouseOver = false;
-                    if (bWasOver != series.m_bMouseOver)
+                    series.m_bOver = false;
+                    if (bWasOver != series.m_bOver)
                     {
                         // Still points the legend box at this item when the hover ends, so the
                         // item that was highlighted is redrawn without the highlight.

@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				return;
 
 			// Keeps m_ColorUI and the render colour anaba in step; both must change together.
-			ChartTools.amypp( ref This.m_ColorUI, NewValue, ref This.anaba );
+			ChartTools.AssignColor( ref This.m_ColorUI, NewValue, ref This.anaba );
             
 			This.InvalidateChart( 0, null );
 		}
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			: base( Owner )
 		{
 			m_Visible = Visible;
-			ChartTools.amypp( ref m_ColorUI, DefaultColors.amytl, ref anaba );
+			ChartTools.AssignColor( ref m_ColorUI, DefaultColors.amytl, ref anaba );
 		}
 
 		[OnDeserialized]

@@ -155,8 +155,8 @@ namespace ElvaRo.WinForms.Charting.Views
 				m_fillGraph.Dispose();
 
 			m_fillGraph = new Fill( this );
-			ChartTools.amypp( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.m_color );
-			ChartTools.amypp( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.m_colorGradient );
+			ChartTools.AssignColor( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.m_color );
+			ChartTools.AssignColor( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.m_colorGradient );
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
 			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
 			// that existing bindings are not overwritten.
@@ -222,10 +222,10 @@ namespace ElvaRo.WinForms.Charting.Views
 					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
 					// with factor 1.5 gives X = 40. Values are truncated to whole units.
 					rect.X = (int)( m_iMarginLeft / m_Chart.m_fDPIXCoeff );
-					rect.Y = (int)( m_iMarginTop / m_Chart.dpi_y );
+					rect.Y = (int)( m_iMarginTop / m_Chart.m_fDPIYCoeff );
                     // Size is the client extent minus both margins, clamped at zero when the
                     // margins exceed it.
-                    rect.Height =  Math.Max( (int)((m_Chart.amwzc - m_iMarginTop - m_iMarginBottom) / m_Chart.dpi_y), 0 );
+                    rect.Height =  Math.Max( (int)((m_Chart.amwzc - m_iMarginTop - m_iMarginBottom) / m_Chart.m_fDPIYCoeff), 0 );
 					rect.Width =  Math.Max( (int)((m_Chart.amwzb - m_iMarginLeft - m_iMarginRight) / m_Chart.m_fDPIXCoeff), 0 );                    
 				}
 				else

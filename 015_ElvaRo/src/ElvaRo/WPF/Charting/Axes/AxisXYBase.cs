@@ -1,5 +1,6 @@
 // AxisXYBase: the base that AxisX and AxisY name; declared nowhere in 015/023. It sits on AxisBase and
-// holds the members that the views reach through it, joined from 016's AxisXYBase where the callers use them.
+// holds the members that the views reach through it, joined from 016's AxisXYBase where the callers use them
+// (Reversed: the setter of m_bReversed, which AxisX, the views and the map read).
 namespace ElvaRo.WPF.Charting.Axes
 {
     using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
@@ -62,6 +63,32 @@ namespace ElvaRo.WPF.Charting.Axes
         internal MouseOverArea m_eMouseOverArea = MouseOverArea.None;
         internal bool m_bMouseDragSnapToDiv;
         internal bool m_bReversed;
+
+        /// <summary>
+        /// Reversed axis: the low values are at the far end. This is a dependency property.
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty ReversedProperty = System.Windows.DependencyProperty.Register("Reversed",
+            typeof(bool), typeof(AxisXYBase), new System.Windows.PropertyMetadata(false, ReversedChanged));
+
+        /// <summary>Gets or sets if the axis is reversed. This is a dependency property.</summary>
+        [System.ComponentModel.Description("Gets or sets if the axis is reversed. Set true to have the low values at the far end. This is a dependency property.")]
+        public bool Reversed
+        {
+            get { return (bool)GetValue(ReversedProperty); }
+            set { SetValue(ReversedProperty, value); }
+        }
+
+        internal static void ReversedChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            AxisXYBase axis = (AxisXYBase)d;
+            bool newValue = (bool)e.NewValue;
+            if (axis.m_bReversed == newValue)
+            {
+                return;
+            }
+            axis.m_bReversed = newValue;
+            axis.SetProperty(0u, null);
+        }
 
         /// <summary>
         /// Allows axis scaling by user interactive device, dragging the scale nibs. This is a dependency property.
@@ -340,6 +367,98 @@ namespace ElvaRo.WPF.Charting.Axes
         internal bool IsCoordOverAxis(double x, double y)
         {
             return m_rectAxisLine.Contains((float)x, (float)y);
+        }
+
+        /// <summary>
+        /// True when the position is on the axis line or, while mouse scaling is allowed, on a scale nib: the rectangles
+        /// that the chart stores when it draws the axis. No part declares the XY axes' own hit test and device handler;
+        /// both are written from their readers (the axis highlight and nib passes, ViewXY's press, move and release
+        /// handlers and the series drop), in the polar axis' form (AxisPolarBase.InteractiveDeviceStateChanged).
+        /// </summary>
+        public override bool IsPositionOver(int x, int y, bool useDIP = false)
+        {
+            if (useDIP)
+                ConvertIntPairToPx(ref x, ref y);
+            return GetOverlapState(x, y) != OverlapState.NotOver;
+        }
+
+        private OverlapState GetOverlapState(int x, int y)
+        {
+            // The nibs are checked before the line, as the polar axis does, so they win where the areas overlap.
+            if (m_bAllowMouseScaling && m_rectScaleNibMin.Contains(x, y))
+                return OverlapState.NibMin;
+            if (m_bAllowMouseScaling && m_rectScaleNibMax.Contains(x, y))
+                return OverlapState.NibMax;
+            return IsCoordOverAxis(x, y) ? OverlapState.RectLine : OverlapState.NotOver;
+        }
+
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
+        {
+            if (!m_bVisible)
+                return false;
+            bool changed = base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, dontAllowCursorChange, isOutsideGraphArea, isCursorInsideResizingMargin);
+
+            m_eOverlapState = m_bMouseIsOver ? GetOverlapState(m_iMouseX, m_iMouseY) : OverlapState.NotOver;
+            // A series dragged with the primary button onto the line, and released there, drops on this axis.
+            m_eDragDropState = (m_eOverlapState == OverlapState.RectLine && m_enumMouseActionState == AxisAction.Idle
+                && (eventType == UserInteractiveDeviceEventType.ButtonUp || eventArgs.IsButtonPressed(UserInteractiveDeviceButton.Primary)))
+                ? DragDropState.SeriesOver : DragDropState.Normal;
+
+            if (m_interactionState == InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.ButtonDown)
+            {
+                // A press on the line scrolls the axis, a press on a nib scales that end; the range and the press
+                // position are kept, and every move is measured from them.
+                if (m_eOverlapState == OverlapState.RectLine && m_bAllowMouseScrolling)
+                    m_enumMouseActionState = AxisAction.DraggingAxis;
+                else if (m_eOverlapState == OverlapState.NibMin)
+                    m_enumMouseActionState = AxisAction.DraggingMinNib;
+                else if (m_eOverlapState == OverlapState.NibMax)
+                    m_enumMouseActionState = AxisAction.DraggingMaxNib;
+                else
+                    m_enumMouseActionState = AxisAction.Idle;
+                m_dPanStartMin = m_dMinimum;
+                m_dPanStartMax = m_dMaximum;
+                m_iMouseDownX = m_iMouseX;
+                m_iMouseDownY = m_iMouseY;
+                return true;
+            }
+
+            if (m_enumMouseActionState != AxisAction.Idle && eventType == UserInteractiveDeviceEventType.Moved
+                && (m_interactionState == InteractionState.Selecting || m_interactionState == InteractionState.Drag))
+            {
+                m_interactionState = InteractionState.Drag;
+                // Pixels moved towards the larger values (right on an X axis, up on a Y axis; the other way when reversed),
+                // as a value shift of the range kept at the press: the value under the pointer follows it.
+                bool horizontal = this is AxisX;
+                double pixels = horizontal ? m_iMouseX - m_iMouseDownX : m_iMouseDownY - m_iMouseY;
+                double length = horizontal ? m_rectAxisLine.Width : m_rectAxisLine.Height;
+                if (length <= 0)
+                    return true;
+                if (m_bReversed)
+                    pixels = -pixels;
+                bool log = m_scaleType == ScaleType.Logarithmic && 0 < m_dPanStartMin;
+                double min = log ? System.Math.Log(m_dPanStartMin, m_dLogBase) : m_dPanStartMin;
+                double max = log ? System.Math.Log(m_dPanStartMax, m_dLogBase) : m_dPanStartMax;
+                double delta = pixels * (max - min) / length;
+                if (m_bMouseDragSnapToDiv && !log)
+                    delta = ChartTools.RoundToNearestInterval(delta, m_dMajorDivMagnitude);
+                if (m_enumMouseActionState != AxisAction.DraggingAxis && m_scaleNib != null && m_scaleNib.m_bReversed)
+                    delta = -delta;
+                double newMin = m_enumMouseActionState == AxisAction.DraggingMaxNib ? min : min - delta;
+                double newMax = m_enumMouseActionState == AxisAction.DraggingMinNib ? max : max - delta;
+                if (newMin < newMax)
+                {
+                    if (log)
+                        SetRange(System.Math.Pow(m_dLogBase, newMin), System.Math.Pow(m_dLogBase, newMax));
+                    else
+                        SetRange(newMin, newMax);
+                }
+                return true;
+            }
+
+            if (eventType == UserInteractiveDeviceEventType.ButtonUp)
+                m_enumMouseActionState = AxisAction.Idle;
+            return changed;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
 	using ElvaRo.WPF.ChartingMVVM.Views.View3D;
@@ -62,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		public Annotation3DPie(Views.ViewPie3D.ViewPie3D owner)
 			: base(owner)
 		{
-			m_viewOwner = owner;
+			m_ownerView = owner;
 
 			InitStyle();
 		}
@@ -71,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		{
 			// Default crosshair color is yellow at alpha 150 of 255. SetCurrentValue pushes it to
 			// the UI without replacing a local value or binding.
-			ChartTools.SetEditableColor(ref m_lineStyleTargetCrosshair.m_colorObject, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Yellow), ref m_lineStyleTargetCrosshair.m_colorUI);
+			ChartTools.SetEditableColor(ref m_lineStyleTargetCrosshair.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Yellow), ref m_lineStyleTargetCrosshair.m_colorUI);
 			m_lineStyleTargetCrosshair.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleTargetCrosshair.m_colorUI);
 		}
 
@@ -155,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				vtxData[i] = new ElvaRo.RenderingDefinitions.PointFloat(vPxl.X, vPxl.Y);
 			}
 
-			m_geomTargetLines = ow.m_chartRenderer.m_rd.CreateGeometryFigureSegments(vtxData, true, (float)m_lineStyleTargetCrosshair.m_dWidth, m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.m_colorObject.GetColorRD(), m_lineStyleTargetCrosshair.m_bAlphaEnabled, false, false, true);
+			m_geomTargetLines = ow.m_chart.m_rd.MakeLineDrawData(vtxData, true, (float)m_lineStyleTargetCrosshair.m_dWidth, m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.m_color.ToArgb(), m_lineStyleTargetCrosshair.m_bAlphaEnabled, false, false, true);
 		}
 
 		/// <summary>
@@ -176,8 +177,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				var vPosPrev = new SharpDX.Vector3((float)m_pnTargetAxisValues.m_dX, (float)m_pnTargetAxisValues.m_dY, (float)m_pnTargetAxisValues.m_dZ);
 
 				// The pie viewport is made current before the screen point is turned into a ray.
-				vpi.m_chartRenderer.m_viewportDimsCur = vpi.m_chartRenderer.m_viewPie3D;
-				SharpDX.Ray vRay = vpi.Mouse3DPositionValueFromScreenpix(new SharpDX.Vector2(x, y));
+				vpi.m_chart.m_activeView3D = vpi.m_chart.m_viewPie3D;
+				SharpDX.Ray vRay = vpi.CreatePickRay(new SharpDX.Vector2(x, y));
 				_wheelMoveDir = new SharpDX.Vector3(vRay.Direction.X, vRay.Direction.Y, vRay.Direction.Z); // Ray direction
 				_wheelMoveDir.Normalize();
 
@@ -194,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 					m_pnTargetAxisValues.m_dX = scene.m_center3D.X;
 					m_pnTargetAxisValues.m_dY = scene.m_center3D.Y;
 					m_pnTargetAxisValues.m_dZ = scene.m_center3D.Z;
-					m_pnTargetAxisValues.FireChartChanged();
+					m_pnTargetAxisValues.UpdateDPValues();
 
 					return;
 				}
@@ -222,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 					m_pnTargetAxisValues.m_dX = (double)vColPoint.X;
 					m_pnTargetAxisValues.m_dY = (double)vColPoint.Y;
 					m_pnTargetAxisValues.m_dZ = (double)vColPoint.Z;
-					m_pnTargetAxisValues.FireChartChanged();
+					m_pnTargetAxisValues.UpdateDPValues();
 
 					return;
 				}
@@ -272,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			Views.ViewPie3D.ViewPie3D vpi = m_owner as Views.ViewPie3D.ViewPie3D;
 
 			// Change Axis position.
-			SharpDX.Ray vRay = vpi.Mouse3DPositionValueFromScreenpix(new SharpDX.Vector2(m_iMouseX, m_iMouseY));
+			SharpDX.Ray vRay = vpi.CreatePickRay(new SharpDX.Vector2(m_iMouseX, m_iMouseY));
 			_wheelMoveDir.X = vRay.Direction.X;
 			_wheelMoveDir.Y = vRay.Direction.Y;
 			_wheelMoveDir.Z = vRay.Direction.Z;
@@ -282,21 +283,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			m_pnTargetAxisValues.m_dX += _wheelMoveDir.X * m_dWheelChange;
 			m_pnTargetAxisValues.m_dY += _wheelMoveDir.Y * m_dWheelChange;
 			m_pnTargetAxisValues.m_dZ += _wheelMoveDir.Z * m_dWheelChange;
-			m_pnTargetAxisValues.FireChartChanged();
+			m_pnTargetAxisValues.UpdateDPValues();
 
 			// Listeners are notified only after all three coordinates have been updated.
 			SendUserInteractiveDeviceEvent(this, this, 0, "");
 		}
 
 
-		internal override void FreeDrawData(PropertySerializationGenerationType drawType = PropertySerializationGenerationType.BEFORE_SERIALIZATION)
+		internal override void PropertyChanged(FreeDrawDataReason drawType = FreeDrawDataReason.None)
 		{
 			if (this.m_geomTargetLines != null)
 			{
 				ElvaRo.Helpers.RenderingHelperRD.DisposeComObject(ref this.m_geomTargetLines);
 			}
 			// The crosshair geometry is released before the base frees its own draw data.
-			base.FreeDrawData(drawType);
+			base.PropertyChanged(drawType);
 		}
 
 
@@ -346,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
 			// The base coordinate system is mirrored above, so listeners see a consistent state
 			// when notified.
-			source.SendConfigChangeEvent(0, null);
+			source.InvalidateChart(0, null);
 		}
 
 		/// <summary>

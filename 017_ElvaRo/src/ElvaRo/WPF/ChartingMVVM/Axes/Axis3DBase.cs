@@ -421,12 +421,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		private void CreateTitle()
 		{
-			m_title = new AxisTitle3D(this, FontUsage.mtumb);
+			m_title = new AxisTitle3D(this, FontUsage.Axis3DTitle);
 			m_title.m_strTitleText = "";
 			m_title.m_dAngle = 0.0;
-			ChartTools.SetColor(ref m_title.m_colorUI, DefaultColors.mtujr, ref m_title.m_color);
-			ColorRD colorRD = m_title.m_color.mtssg(new ColorRD(200, 0, 0, 0), 50.0);
-            ChartTools.SetColor(ref m_title.m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorRD), ref m_title.m_shadow.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
+			ColorRD colorRD = m_title.m_color.CalculateGradient(new ColorRD(200, 0, 0, 0), 50.0);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorRD), ref m_title.m_shadow.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -448,13 +448,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		private void CreateUnits()
 		{
-			m_units = new AxisTitle3D(this, FontUsage.mtumc);
+			m_units = new AxisTitle3D(this, FontUsage.Axis3DUnits);
 			m_units.m_bVisible = false;
 			m_units.m_dAngle = 0.0;
 			m_units.m_dDistanceToAxis = 8.0;
 			m_units.m_strTitleText = "";
 			m_units.m_alignment = AxisTitleAlignment3D.OutsideEnd;
-			ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.SetCurrentValue(TitleBase.VisibleProperty, m_units.m_bVisible);
             m_units.SetCurrentValue(TitleBase.AngleProperty, m_units.m_dAngle);
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void CreateMajorTickStyle()
 		{
 			base.CreateMajorTickStyle();
-            ChartTools.SetColor(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.m_color);
 			m_majorTickStyle.m_iLineLength = 2;
 			m_majorTickStyle.m_enumAlignment = Alignment.Far;
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void CreateMinorTickStyle()
 		{
 			base.CreateMinorTickStyle();
-            ChartTools.SetColor(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.m_color);
 			m_minorTickStyle.m_iLineLength = 1;
 			m_minorTickStyle.m_enumAlignment = Alignment.Far;
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_majorGrid.m_bVisible = true;
 			m_majorGrid.m_enumPattern = LinePattern.Solid;
 			System.Windows.Media.Color color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
-            ChartTools.SetColor(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.m_color);
             m_majorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_majorGrid.m_bVisible);
             m_majorGrid.SetCurrentValue(GridOptions.PatternProperty, m_majorGrid.m_enumPattern);
             m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, m_majorGrid.m_colorUI);
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_minorGrid.m_bVisible = true;
 			m_minorGrid.m_enumPattern = LinePattern.Solid;
 			System.Windows.Media.Color color = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 8, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B);
-            ChartTools.SetColor(ref m_minorGrid.m_colorUI, color, ref m_minorGrid.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_minorGrid.m_colorUI, color, ref m_minorGrid.m_color);
             m_minorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_minorGrid.m_bVisible);
             m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, m_minorGrid.m_colorUI);
             m_minorGrid.SetCurrentValue(GridOptions.PatternProperty, m_minorGrid.m_enumPattern);
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal double CoordToAxisValue(double coord, double size)
 		{
 			double valuePerUnit = 0.0;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				double range = m_dMaximum - m_dMinimum;
 				if (size != 0.0)
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal float AxisValueToCoord(double value, double size)
 		{
 			double unitsPerValue = 0.0;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				if (m_dMaximum - m_dMinimum != 0.0)
 				{
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				coords = new float[values.Length];
 			}
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				double unitsPerValue = 0.0;
 				if (m_dMaximum - m_dMinimum != 0.0)
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				coords = new float[conversion.RowCount, conversion.ColumnCount];
 			}
 			conversion.Result = coords;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				conversion.Scale = 0.0;
 				if (m_dMaximum - m_dMinimum != 0.0)
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             else if (m_valueType == AxisValueType.Time)
             {
-                string timeFormat = AxisBase.muctw(m_dMaximum - m_dMinimum);
+                string timeFormat = AxisBase.GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
                 if (m_dMaximum >= 0.0)
                 {
                     DateTime time = DateTime.MaxValue;
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             else if (m_valueType == AxisValueType.DateTime)
             {
-                string dateFormat = AxisBase.muctw(m_dMaximum - m_dMinimum);
+                string dateFormat = AxisBase.GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
                 if (m_dMaximum >= 0.0)
                 {
                     DateTime date = DateTime.MaxValue;
@@ -960,7 +960,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 error = "Division spacing not calculable";
                 return null;
             }
-            return muctr(divSpacing, m_dMinimum, m_dMaximum, out error);
+            return CalculateTicksFromMinStep(divSpacing, m_dMinimum, m_dMaximum, out error);
         }
 
         /// <summary>
@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_dragMode == DragMode.ScaleMinimum)
             {
                 m_interactionState = UserInteractiveObject.InteractionState.Drag;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
                     {
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     double newLogMinimum = GetDraggedLogValue(view, ray, m_dDragStartMinimum);
                     if (m_bMouseDragSnapToDiv)
                     {
-                        newLogMinimum = ChartTools.mtuec(newLogMinimum, m_dLogBase);
+                        newLogMinimum = ChartTools.RoundToNearestLog(newLogMinimum, m_dLogBase);
                     }
                     bool clamped = false;
                     // Dragging the minimum below the log clamp pins it at m_dZeroLogClamp. If the
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             else if (m_dragMode == DragMode.ScaleMaximum)
             {
                 m_interactionState = UserInteractiveObject.InteractionState.Drag;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
                     {
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     double newLogMaximum = GetDraggedLogValue(view, ray, m_dDragStartMaximum);
                     if (m_bMouseDragSnapToDiv)
                     {
-                        newLogMaximum = ChartTools.mtuec(newLogMaximum, m_dLogBase);
+                        newLogMaximum = ChartTools.RoundToNearestLog(newLogMaximum, m_dLogBase);
                     }
                     // The maximum has no log clamp here. Keeping it strictly above the minimum is
                     // enough, because the minimum is already at least the clamp.
@@ -1188,7 +1188,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 double newMinimum = oldMinimum;
                 double newMaximum = oldMaximum;
                 bool clamped = false;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     // On a linear scale, GetDragValues converts both ray hits with the drag-start
                     // range, so delta is a value difference in the original scale. For example,
@@ -1258,7 +1258,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 }
                 // This is called with the range from before this event, so it always runs after a
                 // scroll move, whether or not SetRange changed anything.
-                mucua(oldMinimum, oldMaximum);
+                CheckAndRestoreAxisRangeOnPan(oldMinimum, oldMaximum);
             }
 
             // When neither button is down, any drag state left over from a missed button-up is
@@ -1575,11 +1575,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// </summary>
         public double[] GetMajorTicks()
         {
-            if (mucrn != null)
+            if (m_aTickValuesMajor0 != null)
             {
-                return mucrn;
+                return m_aTickValuesMajor0;
             }
-            if (m_scaleType == AxisScaleType.Linear)
+            if (m_scaleType == ScaleType.Linear)
             {
                 double[] array = new double[m_iGridDivCount + 1];
                 double step = (m_dMaximum - m_dMinimum) / (double)m_iGridDivCount;
@@ -1591,7 +1591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 array[m_iGridDivCount] = m_dMaximum;
                 return array;
             }
-            return mucto();
+            return CalculateMajorTicksLog();
         }
 
         internal double RayToAxisValue(SharpDX.Ray ray)
@@ -1699,9 +1699,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             AllowScalingProperty = DependencyProperty.Register("AllowScaling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScalingChanged));
             AllowScrollingProperty = DependencyProperty.Register("AllowScrolling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScrollingChanged));
             DragSnapToDivProperty = DependencyProperty.Register("DragSnapToDiv", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(false, OnDragSnapToDivChanged));
-            LabelTicksGapProperty = ChartNode.RegisterDependencyProperty<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.mucux, AxisBase.mucwc, AxisBase.mucvv);
-            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.mtwrk, new ChartNode.CoerceValueDelegate(AxisBase.mtwry).Invoke));
-            AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.mucuw, new ChartNode.CoerceValueDelegate(AxisBase.mucwb).Invoke));
+            LabelTicksGapProperty = ChartNode.RegisterDependencyProperty<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.LabelTicksGapChanged, AxisBase.CoerceLabelTicksGap, AxisBase.ValidateLabelTicksGap);
+            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.MaximumChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceMaximum).Invoke));
+            AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.AxisThicknessChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceAxisThickness).Invoke));
         }
 
 		internal static void OnCornerAlignmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1822,7 +1822,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void Construct()
 		{
 			base.Construct();
-            mucsd = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujm);
+            m_axisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujm);
 			m_dAxisThickness = 0.5;
 			m_alignment = AxisAlignment3D.Outside;
 			m_dMinimum = 0.0;
@@ -1832,7 +1832,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			CreateTitle();
 			CreateUnits();
 			CreateDragNib();
-            SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mucsd));
+            SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_axisColor));
             SetCurrentValue(AxisBase.AxisThicknessProperty, m_dAxisThickness);
             SetCurrentValue(AxisBase.MinimumProperty, m_dMinimum);
             SetCurrentValue(AxisBase.MaximumProperty, m_dMaximum);

@@ -94,10 +94,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucwq);
             if (CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_View))
                 return;
-            this.mtsnr = m_chart.amxcp(_prj._0x5294262f2d815d68, this.m_labelsFont);
+            this.m_rectTextMeasured = m_chart.amxcp(_prj._0x5294262f2d815d68, this.m_labelsFont);
             // Label height is measured from a fixed sample string so the reserved margin does not
             // depend on the actual values.
-            this.mucwm((float)this.mtsnr.Height);
+            this.mucwm((float)this.m_rectTextMeasured.Height);
             double axisLength = this.m_dGridDiameterMax;
             if (!this.m_bVisible || axisLength < 1)
                 return;
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 }
             }
             mucyg.mttkg();
-            this.mucyg = this.m_chart.m_rd.MakeLineDrawData(rawLinePnts, true, (float)this.m_iAxisThickness, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.mucsd.mtssf(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+            this.mucyg = this.m_chart.m_rd.MakeLineDrawData(rawLinePnts, true, (float)this.m_iAxisThickness, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_axisColor.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             if (this.m_majorTickStyle != null && this.m_majorTickStyle.m_bVisible) {
                 this.mucwr.mttkg();
                 this.mucwr = this.m_chart.m_rd.MakeLineDrawData(rawTickPnts, true, (float)this.m_majorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_majorTickStyle.m_color.mtssf(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);

@@ -48,8 +48,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         void OnDeserialized(StreamingContext context)
         {
             mStyles = new Styles(this, double.NaN);
-            mStyles.mCustomGridLines[Logic.ToIndex(SmithGridAxis.Imaginary)] = m_GridOptionsImg.CustomGridLines;
-            mStyles.mCustomGridLines[Logic.ToIndex(SmithGridAxis.Real)] = m_GridOptionsReal.CustomGridLines;
+            mStyles.mCustomGridLines[Logic.ToIndex(GridLineType.Imaginary)] = m_GridOptionsImg.CustomGridLines;
+            mStyles.mCustomGridLines[Logic.ToIndex(GridLineType.Real)] = m_GridOptionsReal.CustomGridLines;
         }
         #endregion
 
@@ -67,8 +67,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_limitSkip = 2;
             m_limitInc = -1;
             base.Construct();
-            mStyles.mCustomGridLines[Logic.ToIndex(SmithGridAxis.Imaginary)] = m_GridOptionsImg.CustomGridLines;
-            mStyles.mCustomGridLines[Logic.ToIndex(SmithGridAxis.Real)] = m_GridOptionsReal.CustomGridLines;
+            mStyles.mCustomGridLines[Logic.ToIndex(GridLineType.Imaginary)] = m_GridOptionsImg.CustomGridLines;
+            mStyles.mCustomGridLines[Logic.ToIndex(GridLineType.Real)] = m_GridOptionsReal.CustomGridLines;
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             // Stops quietly when the axis is hidden or any renderer part is missing, so nothing
             // below needs its own null checks.
-            if (!m_bVisible || CheckIfInvalidRefAndComplain(mRenderer) || CheckIfInvalidRefAndComplain(mRenderer.mTexts) || CheckIfInvalidRefAndComplain(mRenderer.m_rd))
+            if (!m_bVisible || CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_chart.mTexts) || CheckIfInvalidRefAndComplain(m_chart.m_rd))
             {
                 return;
             }
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             double plotRadius = plotWidth / 2;
 
             // Measures a fixed string in the label font before any drawing.
-            mRenderer.mTexts.Invoke(ChartLocalization.smith13, m_labelsFont);
+            m_chart.mTexts.Invoke(ChartLocalization.smith13, m_labelsFont);
             RectangleRD plotRect = m_ViewBase.mPlotAreaRect;
             // A plot narrower than one pixel has nothing to draw. The label font has still been
             // measured at this point.
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 double thickness = m_iAxisThickness;
                 // The outer circle is drawn one axis thickness beyond the plot radius, so its
                 // stroke sits just outside the plotted area.
-                mRenderer.m_rd.UpdateArcByCenterAndRadius(mCenter, 0.0, 2 * Math.PI, 0.0, 0.0, (plotWidth / 2) + thickness, mAxisColor, mAxisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref mPolylineRangeRing);
+                m_chart.m_rd.UpdateArcByCenterAndRadius(mCenter, 0.0, 2 * Math.PI, 0.0, 0.0, (plotWidth / 2) + thickness, mAxisColor, mAxisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref mPolylineRangeRing);
             }
             double[] realValues = null;
             double[] imagValues = null;
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             
                             if (m_GridOptionsReal.Source.HasFlag(GridLineSource.Custom))
                             {
-                                gridInfos.AddList(styles.GenerateExtraGridInfos(SmithGridAxis.Real, plotRect));
+                                gridInfos.AddList(styles.GenerateExtraGridInfos(GridLineType.Real, plotRect));
                             }
                         }
                         if (m_GridOptionsImg.Visible)
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             }
                             if (m_GridOptionsImg.Source.HasFlag(GridLineSource.Custom))
                             {
-                                gridInfos.AddList(styles.GenerateExtraGridInfos(SmithGridAxis.Imaginary, plotRect));
+                                gridInfos.AddList(styles.GenerateExtraGridInfos(GridLineType.Imaginary, plotRect));
                             }
                         }
                         PolylineCacheItem gridLine = null;
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             {
                                 // The axis options decide label visibility and the default text
                                 // color, even for lines that carry their own original style.
-                                gridOptions = gridInfo.mOrientation == SmithGridAxis.Imaginary ? m_GridOptionsImg : m_GridOptionsReal;
+                                gridOptions = gridInfo.mOrientation == GridLineType.Imaginary ? m_GridOptionsImg : m_GridOptionsReal;
 
                                 LineStyle lineStyle;
                                 ColorRD textColor;
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                                 }
                                 else
                                 {
-                                    lineStyle = (gridInfo.mOrientation == SmithGridAxis.Imaginary ? imagLineStyle : realLineStyle);
+                                    lineStyle = (gridInfo.mOrientation == GridLineType.Imaginary ? imagLineStyle : realLineStyle);
                                     textColor = gridOptions.m_ColorText;
                                 }
 
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             RectangleRD pointsBounds = new RectangleRD();
 
             PolylineCacheItem item = null;
-            mRenderer.m_rd.UpdatePolylineArrayByCenterAndRadius(center, ChartExtensions.DegToRad(gridInfo.mCircle.mStartAngle),
+            m_chart.m_rd.UpdatePolylineArrayByCenterAndRadius(center, ChartExtensions.DegToRad(gridInfo.mCircle.mStartAngle),
                 ChartExtensions.DegToRad(gridInfo.mCircle.mEndAngle), 0.0, 0.0, Math.Abs(radius), lineStyle.mPenLineColor, lineStyle.mPenLineColor, lineStyle.m_dWidth, false, Logic.Convert(lineStyle.Pattern), lineStyle.PatternScale, ref points, ref pointsBounds, ref item);
 
             return item;
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     }
                 }
 
-                RectangleRD textBounds = mRenderer.mTexts.Invoke(labelText, font);
+                RectangleRD textBounds = m_chart.mTexts.Invoke(labelText, font);
 
                 if (gridIndex == GridIndex.real)
                 {
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     // Imaginary labels run tangent to their circle, a quarter turn from the polar
                     // angle. Positive angles turn back and others turn forward.
                     textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
+                    labelRect = m_chart.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
 
                     double offset = (Logic.GetExtent(labelRect) / 2f).ToDouble();
                     // The label is pushed outward by half its extent, so it sits beside the
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     polarAngle = ChartExtensions.RadToDeg(Math.Atan2((double)(-1f * (labelPosition.Y - circleCenter.Y)), (double)(labelPosition.X - circleCenter.X)));
                     textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
 
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
+                    labelRect = m_chart.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
                     labelPosition = Logic.GetCenter(labelRect);
 
                     visible = labelPosition.DistanceSquared(mCenter) < Math.Pow(radius, 2);
@@ -720,13 +720,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             PointFloat[] drawPos = null;
             RectangleRD drawBounds = new RectangleRD();
-            mRenderer.m_rd.UpdatePolylineArrayByCenterAndRadius(circleCenter, ChartExtensions.DegToRad(startAngle), ChartExtensions.DegToRad(endAngle), 0.0, 0.0, Math.Abs(circleRadius), lineStyle.mPenLineColor, lineStyle.mPenLineColor, lineStyle.m_dWidth, false, Logic.Convert(lineStyle.Pattern), lineStyle.m_iPatternScale, ref drawPos, ref drawBounds, ref myLine);
+            m_chart.m_rd.UpdatePolylineArrayByCenterAndRadius(circleCenter, ChartExtensions.DegToRad(startAngle), ChartExtensions.DegToRad(endAngle), 0.0, 0.0, Math.Abs(circleRadius), lineStyle.mPenLineColor, lineStyle.mPenLineColor, lineStyle.m_dWidth, false, Logic.Convert(lineStyle.Pattern), lineStyle.m_iPatternScale, ref drawPos, ref drawBounds, ref myLine);
 
             if (visible)
             {
                 // The text is measured again, and labelRect is overwritten with its unrotated size
                 // before it is passed to the text item.
-                labelRect = mRenderer.mTexts.Invoke(labelText, font);
+                labelRect = m_chart.mTexts.Invoke(labelText, font);
 
                 labelOut = new RendererText(
                     m_AngularTickStyle               ,
@@ -841,7 +841,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             if (!m_bAutoFormatLabels)
             {
-                if (gridInfo.mOrientation == SmithGridAxis.Imaginary)
+                if (gridInfo.mOrientation == GridLineType.Imaginary)
                 {
                     var imgArgs = new SupplyCustomImgStringEventArgs(shownValue, this);
                     imgArgs.ImgValueAsString = labelText;
@@ -864,12 +864,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             bool visible = true;
 
             RendererText label = null;
-            RectangleRD textBounds = mRenderer.mTexts.Invoke(labelText, font);
+            RectangleRD textBounds = m_chart.mTexts.Invoke(labelText, font);
             RectangleRD labelRect;
             double polarAngle;
             double textAngle;
 
-            if (gridInfo.mOrientation == SmithGridAxis.Real)
+            if (gridInfo.mOrientation == GridLineType.Real)
             {
                 labelRect = new RectangleRD(labelPosition.X - textBounds.Height / 2f, labelPosition.Y - textBounds.Width - mAxisLine.Height, textBounds.Height, textBounds.Width);
                 polarAngle = 0;
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 polarAngle = ChartExtensions.RadToDeg(Math.Atan2(-1 * circleRadius - (labelPosition.Y - mCenter.Y), labelPosition.X - mCenter.X - radius));
                 textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
-                labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
+                labelRect = m_chart.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
 
                 double offset = (Logic.GetExtent(labelRect) / 2f).ToDouble();
                 // The push-out direction follows the sign of the info's Y direction, not the
@@ -902,14 +902,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 visible = labelPosition.DistanceSquared(mCenter) < Math.Pow(radius, 2);
                 if (visible)
                 {
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
+                    labelRect = m_chart.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new PointFloat(0.5f, 0.5f), labelPosition);
                     labelPosition = Logic.GetCenter(labelRect);
                 }
             }
 
             if (visible)
             {
-                mRenderer.mTexts.Invoke(labelText, font);
+                m_chart.mTexts.Invoke(labelText, font);
 
                 label = new RendererText(
                     gridInfo                    ,
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         void DrawLine(PointFloat start, PointFloat end, ColorRD color)
         {
             var line = CreateLine(start, end, color);
-            m_View.mRenderer.m_rd.DrawPolyLine(line);
+            m_View.m_chart.m_rd.DrawPolyLine(line);
             line.Dispose();
         }
 
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             var points = new PointFloat[] { start, end };
 
-            return m_View.mRenderer.m_rd.CreatePolyLine(points, false, 5f, LineType2D.Solid, 1, LineEndStyle.None, color.ToUInt(), PlotAreaColorMarkingStyle.NA, false, false, true);
+            return m_View.m_chart.m_rd.CreatePolyLine(points, false, 5f, LineType2D.Solid, 1, LineEndStyle.None, color.ToUInt(), PlotAreaColorMarkingStyle.NA, false, false, true);
         }
 
         /// <summary>
@@ -951,12 +951,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// </summary>
         internal virtual void UpdateRendererRanges()
         {
-            if (CheckIfInvalidRefAndComplain(mRenderer) || CheckIfInvalidRefAndComplain(m_View))
+            if (CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_View))
             {
                 return;
             }
 
-            mRenderer.mTexts.Invoke(ChartLocalization.ledge36, m_labelsFont);
+            m_chart.mTexts.Invoke(ChartLocalization.ledge36, m_labelsFont);
 
             // The effective width is used here, unlike the rebuild above. A width under one pixel
             // skips the layout.
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // The previous axis polyline is disposed before it is replaced, so each layout pass
             // does not leave the old one behind.
             Logic.DisposeIfNotNull(mPolylineAxis);
-            mPolylineAxis = mRenderer.m_rd.CreatePolyLine(axisPoints, true, (float)m_iAxisThickness, LineType2D.Solid, 1, LineEndStyle.Arrow, mAxisColor.ToUInt(), PlotAreaColorMarkingStyle.NA, true, false, true);
+            mPolylineAxis = m_chart.m_rd.CreatePolyLine(axisPoints, true, (float)m_iAxisThickness, LineType2D.Solid, 1, LineEndStyle.Arrow, mAxisColor.ToUInt(), PlotAreaColorMarkingStyle.NA, true, false, true);
 
             bShowDial = false;
         }

@@ -236,11 +236,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		protected virtual void CreateUnits()
 		{
-			m_units = new AxisXTitle(this, FontUsage.mtumi);
+			m_units = new AxisXTitle(this, FontUsage.Default);
 			m_units.m_strTitleText = "Units";
 			m_units.m_dAngle = 0.0;
 			m_units.m_bVisible = false;
-			ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
 			m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
 			m_units.m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Right;
@@ -375,10 +375,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			else
 			{
 				int labelWidth;
-				labelInfo.mtwyj = muctp(minimum, maximum, graphWidth, out labelWidth);
+				labelInfo.mtwyj = CalculateTickSpace(minimum, maximum, graphWidth, out labelWidth);
 			}
 
-			double[] result = muctr(labelInfo.mtwyj, minimum, maximum, out format);
+			double[] result = CalculateTicksFromMinStep(labelInfo.mtwyj, minimum, maximum, out format);
 			labelInfo.mtwyg = format;
 			return result;
 		}
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			int num2 = Math.Max(mucri, num);
 			// Labels are sized as a string of zeros, the digit count plus 3, with 8 px padding.
-			mucri = (int)AxisBase.mucuh(new string('0', num2 + 3), m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width + 8;
+			mucri = (int)AxisBase.CalculateSizeOfString(new string('0', num2 + 3), m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width + 8;
 			// Divisions that fit: plot width divided by the padded label width. With 400 px, 40 px
 			// labels and 25% spacing, 400 / 50 gives 8.
 			int num3 = (int)((double)graphWidth / ((double)mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num5++;
 				}
 
-				mucri = (int)AxisBase.mucuh(new string('0', num5 + 3), m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width + 8;
+				mucri = (int)AxisBase.CalculateSizeOfString(new string('0', num5 + 3), m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width + 8;
 				num3 = (int)((double)graphWidth / ((double)mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 				if (num3 <= 1)
 				{
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private double CalculateAutoDivSpacing(int graphWidth, double minimum, double maximum)
 		{
 			double num = maximum - minimum;
-			string text = mucti() ? AxisBase.muctw(num) : mucth();
+			string text = IsLabelTimeFormat() ? AxisBase.GetTimeFormatByVisibleRange(num) : GetDefaultLabelFormat();
 			bool isValid;
 			string val = mucub(minimum, text, text, out isValid);
 			string val2 = mucub(maximum, text, text, out isValid);
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				val = val2 = new string('0', length);
 			}
 
-			float width = AxisBase.mucuh((length < length2) ? val2 : val, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width;
+			float width = AxisBase.CalculateSizeOfString((length < length2) ? val2 : val, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width;
 			int num2 = (int)((double)graphWidth / ((double)width * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 			double num3 = 1E+12;
 			double num4;
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				int num6 = (int)Math.Round(Math.Log10(num5));
 				num4 = muctt(num5, num6);
 				double num7 = minimum % num4;
-				if (!mucti())
+				if (!IsLabelTimeFormat())
 				{
 					double num8 = minimum - num7;
 					double num9 = num8 + num4;
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					if (num11 <= 0 || num3 < num5)
 					{
 						double x = num5;
-						mucts(num5, ref text, ref x, double.NaN);
+						CalculateAutolabelsFormat(num5, ref text, ref x, double.NaN);
 					}
 				}
 
@@ -523,8 +523,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				val2 = mucub(maximum - num7, text, text, out isValid);
 			}
 
-			width = (float)((double)AxisBase.mucuh(val, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
-			float num14 = (float)((double)AxisBase.mucuh(val2, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+			width = (float)((double)AxisBase.CalculateSizeOfString(val, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+			float num14 = (float)((double)AxisBase.CalculateSizeOfString(val2, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
 			width = Math.Max(width, num14);
 			float num15 = Math.Abs(m_iLastGraphWidth - graphWidth);
 			float num16 = Math.Abs(m_fLastLabelMaxWidth - width);
@@ -555,9 +555,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				num4 = muctt(num4, num17);
 				// A spacing from 1 up to 1E+12 on a plain number axis switches back to the default
 				// format, dropping the decimals chosen for fractional spacing.
-				if (1.0 <= num4 && num4 <= num3 && !mucti() && !muctj())
+				if (1.0 <= num4 && num4 <= num3 && !IsLabelTimeFormat() && !muctj())
 				{
-					text = mucth();
+					text = GetDefaultLabelFormat();
 				}
 			}
 
@@ -615,11 +615,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			string text;
 			if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime || m_valueType == AxisValueType.Number)
 			{
-				text = mucub(value, mucsn, mucsm, out var _);
+				text = FormatAxisValue(value, mucsn, mucsm, out var _);
 			}
 			else
 			{
-				text = AxisBase.muctz(value, mucsm, AxisDimension.X, m_cdDIT, m_valueType);
+				text = AxisBase.FormatValueToMapCoordinate(value, mucsm, AxisDimension.X, m_cdDIT, m_valueType);
 			}
 
 			if (m_chart == null)
@@ -2006,7 +2006,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						PointLineSeries pointLineSeries = series as PointLineSeries;
 						if (pointLineSeries.m_iPointCount > 0)
 						{
-							if (pointLineSeries.m_pointsType == PointLineSeriesPointsType.OnlyValues)
+							if (pointLineSeries.m_pointsType == PointsType.Points)
 							{
 								// Scrolling keeps data back to KeepLevel/10 of a range before the
 								// minimum. For example, KeepLevel 5 with range 100 keeps points
@@ -2121,7 +2121,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					PointLineSeries pointLineSeries2 = series as PointLineSeries;
 					if (pointLineSeries2.m_iPointCount > 0)
 					{
-						if (pointLineSeries2.m_pointsType == PointLineSeriesPointsType.OnlyValues)
+						if (pointLineSeries2.m_pointsType == PointsType.Points)
 						{
 							// Triggered mode keeps three full ranges of history before the minimum
 							// and trims data only up to that point.
@@ -2300,7 +2300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The cached axis height is reused while it is set and the labels are hidden, or while
 			// they are visible with a known height. The segment layout resets both caches to -1 to
 			// force a new measurement.
-			if (0f <= muddf && (!m_bLabelsVisible || (m_bLabelsVisible && 0f < mucsg)))
+			if (0f <= muddf && (!m_bLabelsVisible || (m_bLabelsVisible && 0f < m_fValueLabelMaxSize)))
 			{
 				return muddf;
 			}
@@ -2316,7 +2316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// Labels are measured again when the label height is unknown or no widths are
 				// cached.
-				if (mucsg <= 0f || mudde.Count < 1)
+				if (m_fValueLabelMaxSize <= 0f || mudde.Count < 1)
 				{
 					m_aMajorGrid = null;
 					if (m_bAutoFormatLabels)
@@ -2329,12 +2329,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						else
 						{
 							int labelWidth;
-							num = muctp(minimum, maximum, graphWidth, out labelWidth);
+							num = CalculateTickSpace(minimum, maximum, graphWidth, out labelWidth);
 						}
 
 						double x = num;
 						string format = "0.000";
-						mucts(num, ref format, ref x, double.NaN);
+						CalculateAutolabelsFormat(num, ref format, ref x, double.NaN);
 						if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
 						{
 							m_drawingSettings.mtwyb.mtwyi = format;
@@ -2364,7 +2364,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						for (int i = 0; i < num2; i++)
 						{
 							double gridValue = m_aMajorGrid[i];
-							string text = mucub(gridValue, m_drawingSettings.mtwyb.mtwyi, m_drawingSettings.mtwyb.mtwyh, out var _);
+							string text = FormatAxisValue(gridValue, m_drawingSettings.mtwyb.mtwyi, m_drawingSettings.mtwyb.mtwyh, out var _);
 							if (!string.IsNullOrEmpty(text))
 							{
 								mudde.Add(MeasureLabel(text, measureText, labelsFont));
@@ -2375,13 +2375,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							// End-point labels use the number format picked for the minimum for
 							// both ends, so both ends get the same format.
-							string text2 = mucub(minimum, m_drawingSettings.mtwyb.mtwyi, mucud(minimum), out var _);
+							string text2 = FormatAxisValue(minimum, m_drawingSettings.mtwyb.mtwyi, GetAxisEndPointLabelFormat(minimum), out var _);
 							if (!string.IsNullOrEmpty(text2))
 							{
 								mudde.Insert(0, MeasureLabel(text2, measureText, labelsFont));
 							}
 
-							text2 = mucub(maximum, m_drawingSettings.mtwyb.mtwyi, mucud(minimum), out var _);
+							text2 = FormatAxisValue(maximum, m_drawingSettings.mtwyb.mtwyi, GetAxisEndPointLabelFormat(minimum), out var _);
 							if (!string.IsNullOrEmpty(text2))
 							{
 								mudde.Add(MeasureLabel(text2, measureText, labelsFont));
@@ -2394,18 +2394,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 					else
 					{
-						mucsg = 0f;
+						m_fValueLabelMaxSize = 0f;
 					}
 				}
 
-				val = mucsg;
+				val = m_fValueLabelMaxSize;
 			}
 
 			if (m_title != null && m_title.m_bVisible)
 			{
 				if (m_title.mtznu.Width < 0f)
 				{
-					m_title.mtznu = AxisBase.mucuh(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureText);
+					m_title.mtznu = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureText);
 				}
 
 				muddb = m_title.mtznu.Height;
@@ -2419,7 +2419,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (m_units.mtznu.Width < 0f)
 				{
-					m_units.mtznu = AxisBase.mucuh(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureText);
+					m_units.mtznu = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureText);
 				}
 
 				muddc = m_units.mtznu.Height;
@@ -2444,7 +2444,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (m_bCustomTicksEnabled)
 			{
-				num3 = Math.Max(num3, mucug());
+				num3 = Math.Max(num3, GetCustomAxisMaxTickLength());
 			}
 
 			int num4 = 0;
@@ -2593,11 +2593,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else if (flag)
 			{
-				array = mucto();
+				array = CalculateMajorTicksLog();
 			}
 			else
 			{
-				array = muctn(minimum, maximum, graphWidth);
+				array = CalculateMajorTicks(minimum, maximum, graphWidth);
 			}
 
 			return array;
@@ -2773,7 +2773,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						// The color array holds two entries per tick, one for each line end, and
 						// is trimmed to the same count as the values.
-						if (customTicks[i].m_style == CustomTickStyle.Both || customTicks[i].m_style == CustomTickStyle.Tick)
+						if (customTicks[i].m_style == CustomTickStyle.TickAndGrid || customTicks[i].m_style == CustomTickStyle.Tick)
 						{
 							lengths[num] = customTicks[i].m_iLength;
 							maxLength = Math.Max(lengths[num], maxLength);
@@ -2814,7 +2814,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							continue;
 						}
 
-						if (customGrids[j].m_style == CustomTickStyle.Both || customGrids[j].m_style == CustomTickStyle.Grid)
+						if (customGrids[j].m_style == CustomTickStyle.TickAndGrid || customGrids[j].m_style == CustomTickStyle.Grid)
 						{
 							colors[num3] = customGrids[j].m_color.mtssf();
 							double dValue2 = customGrids[j].m_dValue;
@@ -2892,7 +2892,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_drawingSettings.mtwyb.mtwyi = mucsn;
 				if (m_bAutoFormatLabels)
 				{
-					if (mucti())
+					if (IsLabelTimeFormat())
 					{
 						m_drawingSettings.mtwyb.mtwyg = mucsn;
 					}
@@ -3033,7 +3033,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					mucri = -1;
 					widestSegment.mtwyq = mudea(widestSegment.Minimum, widestSegment.Maximum, (int)widestSegment.DrawRectangle.Width);
 					muddf = -1f;
-					mucsg = -1f;
+					m_fValueLabelMaxSize = -1f;
 					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_chart.amxcp, (int)widestSegment.DrawRectangle.Width);
 				}
 
@@ -3043,7 +3043,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					if (!(item3 == widestSegment))
 					{
 						muddf = -1f;
-						mucsg = -1f;
+						m_fValueLabelMaxSize = -1f;
 						muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), item3.Minimum, item3.Maximum, m_chart.amxcp, (int)item3.DrawRectangle.Width);
 						if (!m_bCustomTicksEnabled)
 						{
@@ -3079,7 +3079,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				muddf = -1f;
-				mucsg = -1f;
+				m_fValueLabelMaxSize = -1f;
 				// muddz may rewrite the label formats, so they are saved and restored around it to
 				// keep the user's formats for the single segment.
 				string numberFormat = mucsm;
@@ -3583,7 +3583,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				breaks.DisposeAllAndClear();
 				// mtybb converts 100 px to values, here using the plot width minus break gaps, so
 				// mudgb is the value per pixel.
-				mudgb = (double)view.mtybb(this, 100, 100, (int)(m_chart.mtvys - gapSum), valueRange) / 100.0;
+				mudgb = (double)view.mtybb(this, 100, 100, (int)(m_chart.m_iClientSizeW - gapSum), valueRange) / 100.0;
 				num2 = mudgb * (double)num;
 				bool flag = false;
 				if (scaleBreak != null)
@@ -3735,7 +3735,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				mudgb = (double)view.mtybb(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.mtuyw - m_chart.mtuyy, -1.0) / 100.0;
+				mudgb = (double)view.mtybb(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.m_iMarginLeft - m_chart.m_iMarginRight, -1.0) / 100.0;
 				num2 = mudgb * (double)num;
 			}
 
@@ -3819,8 +3819,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// The usable pixel span runs from one past the left margin to one before the right
 			// margin.
-			int num = m_chart.mturn + 1;
-			int num2 = m_chart.m_iClientSizeW - m_chart.mturo - 1;
+			int num = m_chart.m_iMarginLeft + 1;
+			int num2 = m_chart.m_iClientSizeW - m_chart.m_iMarginRight - 1;
 			double num3 = m_drawingSettings.mtwyb.mtwyk;
 			int num4 = -1;
 			global::tasqq segment;
@@ -3985,8 +3985,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		internal double mudep(int coord)
 		{
-			int num = m_chart.mturn + 1;
-			int num2 = m_chart.m_iClientSizeW - m_chart.mturo - 1;
+			int num = m_chart.m_iMarginLeft + 1;
+			int num2 = m_chart.m_iClientSizeW - m_chart.m_iMarginRight - 1;
 			double num3 = m_drawingSettings.mtwyb.mtwyk;
 			int num4 = -1;
 			global::tasqq segment;
@@ -4200,7 +4200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				for (int k = 0; k < values.Length; k++)
 				{
-					string text = mucub(values[k], labelInfo.mtwyi, labelInfo.mtwyh, out var _);
+					string text = FormatAxisValue(values[k], labelInfo.mtwyi, labelInfo.mtwyh, out var _);
 					mudde.Add(m_chart.amxcp(text, m_labelsFont).Width);
 				}
 			}
@@ -4710,7 +4710,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void Construct()
 		{
 			base.Construct();
-			ChartTools.SetColor(ref m_axisColorUI, DefaultColors.mtujl, ref mucsd);
+			ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.XAxis, ref m_axisColor);
 			m_valueType = AxisValueType.Number;
 			m_cursorNibScaleDrag = MouseCursors.SizeWE;
 			m_bKeepDivCount = false;
@@ -4726,7 +4726,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			CreateTriggering();
 			CreateTitle();
 			CreateUnits();
-			SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mucsd));
+			SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_axisColor));
 			SetCurrentValue(AxisX.ValueTypeProperty, m_valueType);
 			// Initial field values are pushed into the dependency properties so that the
 			// properties and fields start out equal.
@@ -5026,9 +5026,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					empty = measureText(text, font);
 				}
 
-				if (mucsg < empty.Height)
+				if (m_fValueLabelMaxSize < empty.Height)
 				{
-					mucsg = empty.Height;
+					m_fValueLabelMaxSize = empty.Height;
 				}
 
 				return empty.Width;
@@ -5042,16 +5042,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					empty2 = measureText(text, font);
 				}
 
-				if (mucsg < empty2.Width)
+				if (m_fValueLabelMaxSize < empty2.Width)
 				{
-					mucsg = empty2.Width;
+					m_fValueLabelMaxSize = empty2.Width;
 				}
 
 				return empty2.Height;
 			}
 
-			SizeFloat sizeFloat = AxisBase.mucuh(text, font, m_dLabelsAngle, measureText);
-			mucsg = Math.Max(mucsg, sizeFloat.Height);
+			SizeFloat sizeFloat = AxisBase.CalculateSizeOfString(text, font, m_dLabelsAngle, measureText);
+			m_fValueLabelMaxSize = Math.Max(m_fValueLabelMaxSize, sizeFloat.Height);
 			return sizeFloat.Width;
 		}
 

@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 						viewSource.m_listIntensityGridSeries.Remove(_seriesIG);
 						// The grid is prepared for rendering in its new view before the move is
 						// reported as done.
-						_seriesIG.PrepareGridForRender();
+						_seriesIG.FreeLegendBoxIconData();
 						return true;
 					}
 				}
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 				{
 					viewTarget.m_listIntensityMeshSeries.Add(_seriesIM);
 					viewSource.m_listIntensityMeshSeries.Remove(_seriesIM);
-					_seriesIM.PrepareGridForRender();
+					_seriesIM.FreeLegendBoxIconData();
 					return true;
 				}
 			}

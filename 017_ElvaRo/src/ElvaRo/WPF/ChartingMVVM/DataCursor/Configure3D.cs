@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // field.
             vw.m_XAxisArrowBackground = (ColorRD)(Color)e.NewValue;
             // Tells the owner this node changed so the chart can update.
-            vw.NotifyChanged(0u, null);
+            vw.InvalidateChart(0u, null);
         }
 
         #endregion --- XAxisArrowBackground ---
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             Configure3D vw = (Configure3D)d;
             vw.m_YAxisArrowBackground = (ColorRD)(Color)e.NewValue;
-            vw.NotifyChanged(0u, null);
+            vw.InvalidateChart(0u, null);
         }
         #endregion --- YAxisArrowBackground ---
 
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             Configure3D vw = (Configure3D)d;
             vw.m_ZAxisArrowBackground = (ColorRD)(Color)e.NewValue;
-            vw.NotifyChanged(0u, null);
+            vw.InvalidateChart(0u, null);
         }
         #endregion --- ZAxisArrowBackground ---
 
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bXAxisArrowUseSeriesColor = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bYAxisArrowUseSeriesColor = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bZAxisArrowUseSeriesColor = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bXAxisArrowVisible = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bYAxisArrowVisible = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bZAxisArrowVisible = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bYAxisLineVisible = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bXAxisLineVisible = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 vw.m_bZAxisLineVisible = (bool)e.NewValue;
-                vw.NotifyChanged(0u, null);
+                vw.InvalidateChart(0u, null);
             }
         }
 

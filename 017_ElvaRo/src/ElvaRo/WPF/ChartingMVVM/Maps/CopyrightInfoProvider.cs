@@ -272,8 +272,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // for bounding box check
             float left = (float)map.mtywy.m_dMinimum;
             float right = (float)map.mtywy.m_dMaximum;
-            float bottom = (float)map.m_yAxis.m_dMinimum;
-            float top = (float)map.m_yAxis.m_dMaximum;
+            float bottom = (float)map.m_axisY.m_dMinimum;
+            float top = (float)map.m_axisY.m_dMaximum;
             // Saves the current view extent; these fields are not read elsewhere in this class.
             lonMin = left; latMin = bottom; lonMax = right; latMax = top;
             // Top is the largest latitude, so the height is negative; for latitudes 40 to 50 the

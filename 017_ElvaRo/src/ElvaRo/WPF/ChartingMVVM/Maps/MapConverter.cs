@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 {           
                     // A failed conversion deletes its temp file and clears mStreamFileName, so
                     // GetConvertedMap then has no file to open.
-                    ChartTools.DeleteFile( mStreamFileName );                   
+                    ChartTools.TryDelete( mStreamFileName );                   
                     mStreamFileName = null;
                 }                
                 catch { }

@@ -12,6 +12,7 @@ using System.Windows.Threading;
 
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.Common.InternalEnums;
 using IDDContainer = ElvaRo.WPF.ChartingMVVM.Charting.IDDContainer;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps
@@ -588,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         [NonSerialized] private System.Windows.Threading.DispatcherTimer m_drawTimer;
         [NonSerialized] private System.Diagnostics.Stopwatch m_fetchStopwatch;
         [NonSerialized] private System.DateTime m_lastRequestTime;
-        [NonSerialized] private TileFetcher[] m_fetchers;
+        [NonSerialized] private TileProvider[] m_fetchers;
         [NonSerialized] private int m_iActiveFetcherCount;
         [NonSerialized] private int m_iNextFetcher;
         [NonSerialized] private int m_iFetcherCount;
@@ -599,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         [NonSerialized] internal int m_iZoomLevel;
 
         [NonSerialized]
-        internal ImageBuffer m_emblemImage = InternalChartTools.CreateImageBuffer(ChartTools.ImageFromResourceFullName(typeof(PointDouble).Namespace + ".Images.emblem.png", Assembly.GetExecutingAssembly()));
+        internal m_bitmapData m_emblemImage = InternalChartTools.CreateImageBuffer(ChartTools.ImageFromResourceFullName(typeof(PointDouble).Namespace + ".Images.emblem.png", Assembly.GetExecutingAssembly()));
         [NonSerialized] internal int m_iRedrawIntervalMs = 2000;
         [NonSerialized] internal int m_iRequestCycle = 1;
         [NonSerialized] private int m_iFirstTileX = -1000;
@@ -678,7 +679,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // dispatcher cannot reach a disposed layer.
             if (disposing)
             {
-                ReleaseDrawData(ReleaseReason.Dispose);
+                ReleaseDrawData(FreeDrawDataReason.Disposing);
 
                 if (m_drawTimer != null)
                 {
@@ -740,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                         {
                             // Textures can only be freed while m_map is still set; m_map is
                             // cleared after this block.
-                            InternalChartTools.FreeTexture(m_map.OwnerView.Chart, ref i);
+                            InternalChartTools.FreeTexture(m_map.m_ownerView.m_chart, ref i);
                         }
                         m_texturesToFree.RemoveAt(0);
                     }
@@ -763,9 +764,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         }
         void IDDContainer.FreeDrawData()
         {
-            ReleaseDrawData(ReleaseReason.FreeDrawData);
+            ReleaseDrawData(FreeDrawDataReason.PropertyChanged);
         }
-        internal void ReleaseDrawData(ReleaseReason reason)
+        internal void ReleaseDrawData(FreeDrawDataReason reason)
         {
             foreach (Object obj in m_tileCache.Values)
             {
@@ -858,7 +859,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 int i = m_texturesToFree[0];
                 if (0 <= i)
                 {
-                    InternalChartTools.FreeTexture(m_map.OwnerView.Chart, ref i);
+                    InternalChartTools.FreeTexture(m_map.m_ownerView.m_chart, ref i);
                 }
                 m_texturesToFree.RemoveAt(0);
             }
@@ -890,12 +891,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             if (m_fetchers != null)
             {
-                foreach (TileFetcher fetcher in m_fetchers)
+                foreach (TileProvider fetcher in m_fetchers)
                 {
                     fetcher.Dispose();
                 }
             }
-            m_fetchers = new TileFetcher[m_iActiveFetcherCount];
+            m_fetchers = new TileProvider[m_iActiveFetcherCount];
             for (int i = 0; i < m_iActiveFetcherCount; i++)
             {
                 m_fetchers[i] = new TileFetcher(this, i);
@@ -1203,7 +1204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                     // it was invalidated (by Reload or InvalidateTiles) or its
                                     // earlier fetch failed. Tiles that are Loaded or Pending are
                                     // left alone.
-                                    if (tile.State == Tile.TileState.Invalidated || tile.State == Tile.TileState.Failed)
+                                    if (tile.State == Tile.TileState.RequireRefresh || tile.State == Tile.TileState.Failed)
                                     {
                                         tilePositionsToAdd.Add(new PointInt(x, y));
                                     }
@@ -1227,7 +1228,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 // Every worker is paused while the queues are filled, so no worker starts on a
                 // half-built batch. The workers are started again below, once all tiles are
                 // enqueued.
-                foreach (TileFetcher worker in this.m_fetchers)
+                foreach (TileProvider worker in this.m_fetchers)
                 {
                     worker.SetRunning(false);
                 }
@@ -1255,7 +1256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                 this.m_lastRequestTime = requestTime;
 
-                foreach (TileFetcher worker in this.m_fetchers)
+                foreach (TileProvider worker in this.m_fetchers)
                 {
                     worker.Start();
                 }
@@ -1286,7 +1287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             return (tile != null && tile.State == Tile.TileState.Loaded && tile.ZoomLevel == zoomLevel &&
                 tile.TileLayerType == layerType && tile.TileX == tilePositionX && tile.TileY == tilePositionY &&
-                tile.ImageBuffer != null);
+                tile.m_bitmapData != null);
         }
 
         private void CancelTiles(Hashtable tiles)
@@ -1384,7 +1385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                 int pendingCount = 0;
                 // The total of queued tiles is summed here but never read.
-                foreach (TileFetcher worker in this.m_fetchers)
+                foreach (TileProvider worker in this.m_fetchers)
                 {
                     pendingCount += worker.GetPendingCount();
                 }
@@ -1445,11 +1446,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         private void StopDrawTimer()
         {
-            if (this.m_map == null || this.m_map.Chart == null || this.m_drawTimer == null)
+            if (this.m_map == null || this.m_map.m_chart == null || this.m_drawTimer == null)
                 return;
-            if (!this.m_map.Chart.Dispatcher.CheckAccess())
+            if (!this.m_map.m_chart.Dispatcher.CheckAccess())
             {
-                this.m_map.Chart.Dispatcher.BeginInvoke(new Action(OnStopDrawTimer));
+                this.m_map.m_chart.Dispatcher.BeginInvoke(new Action(OnStopDrawTimer));
             }
             else
             {
@@ -1476,11 +1477,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     this.m_drawTimer.Interval = new System.TimeSpan(0, 0, 0, 0, requestTimerPeriod);
                 }
             }
-            if (this.m_map == null || this.m_map.OwnerView == null || this.m_map.OwnerView.Chart == null)
+            if (this.m_map == null || this.m_map.m_ownerView == null || this.m_map.m_ownerView.m_chart == null)
                 return;
-            if (!this.m_map.Chart.Dispatcher.CheckAccess())
+            if (!this.m_map.m_chart.Dispatcher.CheckAccess())
             {
-                this.m_map.Chart.Dispatcher.BeginInvoke(new System.Windows.Forms.MethodInvoker(OnStartDrawTimer));
+                this.m_map.m_chart.Dispatcher.BeginInvoke(new System.Windows.Forms.MethodInvoker(OnStartDrawTimer));
             }
             else
             {
@@ -1568,7 +1569,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                 // A Cancelled state is consumed here and turned back to Idle, so only one draw is
                 // skipped.
-                if (!m_bVisible || m_map == null || m_map.OwnerView == null || m_map.OwnerView.Chart == null || m_iTilesX <= 0 || m_iTilesY <= 0 || m_fetchState == FetchState.Cancelled)
+                if (!m_bVisible || m_map == null || m_map.m_ownerView == null || m_map.m_ownerView.m_chart == null || m_iTilesX <= 0 || m_iTilesY <= 0 || m_fetchState == FetchState.Cancelled)
                 {
                     lock (m_stateLock)
                     {
@@ -1581,13 +1582,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 }
                 // The axis conversions and the render device calls need the chart's UI thread, so
                 // calls from any other thread draw nothing.
-                if (!m_map.Chart.Dispatcher.CheckAccess())
+                if (!m_map.m_chart.Dispatcher.CheckAccess())
                 {
                     return;
                 }
 
                 RectangleRD rd = new RectangleRD();
-                LightningChart chart = m_map.OwnerView.Chart;
+                LightningChart chart = m_map.m_ownerView.m_chart;
                 int tileZoomLevel = m_iZoomLevel;
                 LayerType layerType = m_layerType;
 
@@ -1620,7 +1621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 if (maxx < endTileY)
                     endTileY = maxx;
 
-                AxisX axisX = m_map.XAxis;
+                AxisX axisX = m_map.m_xAxis;
                 AxisY axisY = m_map.YAxis;
 
                 int xPos = int.MinValue;
@@ -1771,7 +1772,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                 {
                                     // This null check comes after lock(tile.DrawLock), so it does
                                     // not guard that lock.
-                                    if (tile != null && 0 <= tile.TextureIndex)
+                                    if (tile != null && 0 <= tile.m_texture)
                                     {
                                         if (tile.State == Tile.TileState.Failed)
                                         {
@@ -1785,12 +1786,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                         xExt = (int)(axisX.ValueToCoord(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - xPos);
 
                                         if (useRenderDevice)
-                                            chart.m_rd.DrawTexture(tile.TextureIndex, xPos, yPos, xExt, yExt);
+                                            chart.m_rd.DrawTexture(tile.m_texture, xPos, yPos, xExt, yExt);
                                         else
                                         {
                                             rd.Location = new PointFloat(xPos, yPos);
                                             rd.Size = new SizeFloat(xExt, yExt);
-                                            DrawBitmap(rd, chart, invertedX, invertedY, tile.ImageBuffer);
+                                            DrawBitmap(rd, chart, invertedX, invertedY, tile.m_bitmapData);
                                         }
                                     }
                                 }
@@ -1844,7 +1845,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                 noNewTiles = false;
 
                                 newTiles.Add(tile);
-                                if (tile.ImageBuffer == null)
+                                if (tile.m_bitmapData == null)
                                 {
                                     continue;
                                 }
@@ -1899,21 +1900,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                         // first draw or after the image has changed. FreeTexture
                                         // is called first so that an old texture is not left
                                         // behind.
-                                        if (tile.TextureInvalid || tile.TextureIndex == -1)
+                                        if (tile.TextureInvalid || tile.m_texture == -1)
                                         {
-                                            if (tile.ImageBuffer != null)
+                                            if (tile.m_bitmapData != null)
                                             {
                                                 // Load when first needed.
-                                                tile.FreeTexture(false);
-                                                tile.TextureIndex = chart.m_rd.CreateTexture(tile.ImageBuffer, 255);
+                                                tile.DisposeTexture(false);
+                                                tile.m_texture = chart.m_rd.CreateTexture(tile.m_bitmapData, 255);
                                                 tile.TextureInvalid = false;
                                             }
                                         }
 
-                                        if (0 <= tile.TextureIndex)
+                                        if (0 <= tile.m_texture)
                                         {
                                             l++;
-                                            chart.m_rd.DrawTexture(tile.TextureIndex, xPos, yPos, xExt, yExt, invertedX, invertedY);
+                                            chart.m_rd.DrawTexture(tile.m_texture, xPos, yPos, xExt, yExt, invertedX, invertedY);
                                         }
                                     }
                                 }
@@ -1923,7 +1924,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                     rd.Size = new SizeFloat(xExt, yExt);
                                     try
                                     {
-                                        DrawBitmap(rd, chart, invertedX, invertedY, tile.ImageBuffer);
+                                        DrawBitmap(rd, chart, invertedX, invertedY, tile.m_bitmapData);
                                     }
                                     catch
                                     {
@@ -1951,7 +1952,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 if ((!noNewTiles && 0 < l) ||
                     (0 < newTiles.Count && this.m_fetchState != FetchState.Blocked && l == 0))
                 {
-                    foreach (TileFetcher worker in this.m_fetchers)
+                    foreach (TileProvider worker in this.m_fetchers)
                     {
                         worker.SetRunning(false);
                     }
@@ -1960,15 +1961,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     int whichWorker = m_iNextFetcher;
                     foreach (Tile tile in newTiles)
                     {
-                        if (tile.State != Tile.TileState.Invalidated && tile.State != Tile.TileState.Failed)
+                        if (tile.State != Tile.TileState.RequireRefresh && tile.State != Tile.TileState.Failed)
                         {
-                            tile.State = Tile.TileState.Pending;
+                            tile.State = Tile.TileState.Idle;
                         }
                         // A failed tile is moved to Invalidated and requeued. Since Invalidated is
                         // left unchanged, it is never turned into Pending.
                         if (tile.State == Tile.TileState.Failed)
                         {
-                            tile.State = Tile.TileState.Invalidated;
+                            tile.State = Tile.TileState.RequireRefresh;
                         }
                         tile.FetcherIndex = whichWorker;
                         tile.RequestTime = ne;
@@ -1981,7 +1982,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     this.m_lastRequestTime = ne;
                     this.m_iTilesPending = newTiles.Count;
 
-                    foreach (TileFetcher worker in this.m_fetchers)
+                    foreach (TileProvider worker in this.m_fetchers)
                     {
                         worker.Start();
                     }
@@ -2004,7 +2005,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// drawn to the metafile renderer for EMF exports (only while exporting) or to the export
         /// Graphics. It is always disposed afterwards.
         /// </summary>
-        private void DrawBitmap(RectangleRD rd, LightningChart chart, bool invertedX, bool invertedY, ImageBuffer imageBuffer)
+        private void DrawBitmap(RectangleRD rd, LightningChart chart, bool invertedX, bool invertedY, m_bitmapData imageBuffer)
         {
             if (chart != null && chart.ExportTarget != null && imageBuffer != null)
             {
@@ -2082,7 +2083,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     Tile tile = de.Value as Tile;
                     if (tile != null)
                     {
-                        tile.State = Tile.TileState.Invalidated;
+                        tile.State = Tile.TileState.RequireRefresh;
                     }
                 }
             }
@@ -2125,7 +2126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             bool isChanged = false;
             if (m_fetchers != null)
             {
-                foreach (TileFetcher worker in m_fetchers)
+                foreach (TileProvider worker in m_fetchers)
                 {
                     isChanged |= worker.SetOwner(this);
                 }
@@ -2188,11 +2189,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             this.m_iActiveFetcherCount = this.m_iFetcherCount;
 
-            if (m_map != null && m_map.OwnerNode != null && InternalChartTools.IsChartAlive(m_map.OwnerView.Chart, false))
+            if (m_map != null && m_map.m_owner != null && InternalChartTools.IsChartAlive(m_map.m_ownerView.m_chart, false))
             {
-                lock (m_map.OwnerView.Chart.StateLock)
+                lock (m_map.m_ownerView.m_chart.StateLock)
                 {
-                    if (m_map.OwnerView.Chart.State == LightningChart.ChartState.Disposing)
+                    if (m_map.m_ownerView.m_chart.State == LightningChart.ChartState.Disposing)
                     {
                         lock (this.m_oIsInCPC)
                         {
@@ -2202,11 +2203,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     }
                 }
 
-                if (!m_map.Chart.Dispatcher.CheckAccess())
+                if (!m_map.m_chart.Dispatcher.CheckAccess())
                 {
                     // The map is notified on the chart's UI thread. m_map is checked again inside
                     // the callback because Dispose may have cleared it before the callback runs.
-                    m_map.Chart.Dispatcher.BeginInvoke(new System.Action(() =>
+                    m_map.m_chart.Dispatcher.BeginInvoke(new System.Action(() =>
                     {
                         if (m_map != null)
                         {

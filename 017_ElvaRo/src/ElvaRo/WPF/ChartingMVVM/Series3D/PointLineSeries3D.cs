@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             if (m_lineStyle != null) m_lineStyle.Dispose();
             m_lineStyle = new LineStyle3D(this);
-            ChartTools.SetColor(ref m_lineStyle.m_colorRD, ColorRD.Yellow, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColor(ref m_lineStyle.m_color, ColorRD.Yellow, ref m_lineStyle.m_colorUI);
             this.SetCurrentValue(LineStyleProperty, m_lineStyle);
         }
 
@@ -144,15 +144,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_title = new SeriesTitle3D(this, Chart3D.BillBoardOrientation.Shapes_2D_Screen);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0;
-            ChartTools.SetColor(ref m_title.m_colorRD, ColorRD.Red, ref m_title.m_colorUI);
-            ChartTools.SetColor(ref m_title.m_shadow.m_colorRD, ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColor(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_color, ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_strTitleText = Guid.NewGuid().ToString();
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_title.m_shadow.m_colorRD.ToMediaColor());
+            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_title.m_shadow.m_color.ToMediaColor());
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             typedThing.NotifyProperyChange();
 
             if (newValue == PointsType3D.CompactPoints && typedThing.IndividualPointColors && typedThing.m_chart != null)
-                typedThing.m_chart.ReportMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, typedThing, "Individual point colors is not supported for CompactPoint type points.");
+                typedThing.m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, typedThing, "Individual point colors is not supported for CompactPoint type points.");
         }
 
         internal static void OnPointCountPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             typedThing.NotifyProperyChange();
 
             if (newValue && typedThing.m_pointsType == PointsType3D.CompactPoints && typedThing.m_chart != null)
-                typedThing.m_chart.ReportMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, typedThing, "Individual point sizes is not supported for CompactPoint type points.");
+                typedThing.m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, typedThing, "Individual point sizes is not supported for CompactPoint type points.");
         }
 
         internal static void OnIndividualPointSizesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 if (null != m_chart)
                 {
-                    m_chart.ReportMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Point array supplied but series point type is not 'Points'");
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Point array supplied but series point type is not 'Points'");
                 }
 
                 return nPointCountInside;
@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             lock (objRendererLock)
             {
-                m_requiresRecalculation = true;
+                m_bIsDrawDataDirty = true;
                 m_bMinMaxCalculated = false;
                 var bArrayIncreased = false;
 
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         catch (OutOfMemoryException ex)
                         {
                             if (null != m_chart)
-                                m_chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "OutOfMemoryException occurred", ex.StackTrace, false, ex);
+                                m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "OutOfMemoryException occurred", ex.StackTrace, false, ex);
 
                             return nPointCountInside;
                         }
@@ -809,7 +809,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 if (null != m_chart)
                 {
-                    m_chart.ReportMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Point array supplied but series point type is not 'Compact points'");
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Point array supplied but series point type is not 'Compact points'");
                 }
 
                 return nPointCountCompact;
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             lock (objRendererLock)
             {
-                m_requiresRecalculation = true;
+                m_bIsDrawDataDirty = true;
                 m_bMinMaxCalculated = false;
                 var bArrayIncreased = false;
 
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         catch (OutOfMemoryException ex)
                         {
                             if (null != m_chart)
-                                m_chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "OutOfMemoryException occurred", ex.StackTrace, false, ex);
+                                m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "OutOfMemoryException occurred", ex.StackTrace, false, ex);
 
                             return nPointCountCompact;
                         }
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 if (null != m_chart)
                 {
-                    m_chart.ReportMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Point array supplied but series point type is not 'CompactPointsColor'");
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Point array supplied but series point type is not 'CompactPointsColor'");
                 }
 
                 return nPointCountCompactColored;
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             lock (objRendererLock)
             {
-                m_requiresRecalculation = true;
+                m_bIsDrawDataDirty = true;
                 m_bMinMaxCalculated = false;
                 var bArrayIncreased = false;
 
@@ -927,7 +927,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         catch (OutOfMemoryException ex)
                         {
                             if (null != m_chart)
-                                m_chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "OutOfMemoryException occurred (dll member: AddPoints)", ex.StackTrace, false, ex);
+                                m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "OutOfMemoryException occurred (dll member: AddPoints)", ex.StackTrace, false, ex);
 
                             return nPointCountCompactColored;
                         }
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             lock (objRendererLock)
             {
-                m_requiresRecalculation = true;
+                m_bIsDrawDataDirty = true;
                 m_points = new SeriesPoint3D[0];
                 m_pointsCompact = new SeriesPointCompact3D[0];
                 m_pointsCompactColored = new SeriesPointCompactColored3D[0];
@@ -1050,23 +1050,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             if (m_chart == null || m_chart.m_rd == null) return;
 
-            if (this.m_xAxis3d == null || this.m_yAxis3d == null || this.m_zAxis3d == null)
+            if (this.m_xAxis == null || this.m_yAxis == null || this.m_zAxis == null)
             {
-                GetAxis();
+                UpdateAxesFromOwner();
             }
 
-            m_chart.m_rd.FreeResource(ref m_lineDrawData);
+            m_chart.m_rd.DisposeIndexBuffer(ref m_lineDrawData);
             RenderData.Free(ref m_lineRenderData);
             RenderData.Free(ref m_pointDrawData);
             m_pointWMatrices = null;
             m_lineWMatrices = null;
             m_boundingBoxesInstances = null;
 
-            m_bDrawPointsInBackground = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+            m_bRequireOrderingOfTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
 
             if ((!this.m_bLineVisible) && (!this.m_bPointsVisible)) return;
 
-            m_requiresRecalculation = false;
+            m_bIsDrawDataDirty = false;
 
             ElvaRo.RenderingEngine.IRenderingEngine transformer = m_chart.m_rd;
 
@@ -1112,11 +1112,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     if (plotIndividualPointColors)
                     {
                         PrepareColorsIfNeeded();
-                        m_pointDrawData = m_chart.m_rd.DrawPointsInPixels(m_pointsInPixels, m_colorsArr, maxCount);
+                        m_pointDrawData = m_chart.m_rd.MakePointDrawData3D(m_pointsInPixels, m_colorsArr, maxCount);
                     }
                     else
                     {
-                        m_pointDrawData = m_chart.m_rd.DrawPointsInPixels(m_pointsInPixels, 
+                        m_pointDrawData = m_chart.m_rd.MakePointDrawData3D(m_pointsInPixels, 
                             m_material.m_diffuseColor.m_colorRD, maxCount);
                     }
                 }
@@ -1182,7 +1182,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     }
 
 
-                    var pp = m_pointStyle.CheckAndReloadStaticResources();
+                    var pp = m_pointStyle.ToPointShapeData();
                     // Check shape2d bitmap resource
                     if (m_pointStyle.m_shapeType == ShapeType.Shape3D)
                     {
@@ -1192,12 +1192,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     {
                         if (m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
                         {
-                            pp.DownSampledTextureID = m_chart.m_rd.DownSampleBitmap(m_pointStyle.m_shape2D.m_strBitmapFilePath, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
-                            m_pointStyle.m_shape2D.m_textureID = pp.DownSampledTextureID;
+                            pp.DownSampledTextureID = m_chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.m_bitmapData, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
+                            m_pointStyle.m_shape2D.m_texture = pp.DownSampledTextureID;
                         }
                     }
 
-                    m_chart.m_rd.DrawPointsInPixels(ref m_pointDrawData, pointsXYZ, pointColors, pointsXY, pointsXYZScales, pp, useSpriteExpansion: m_bUseGSForPixelRendering);
+                    m_chart.m_rd.MakePointDrawData3D(ref m_pointDrawData, pointsXYZ, pointColors, pointsXY, pointsXYZScales, pp, useSpriteExpansion: m_bUseGSForPixelRendering);
                 }
 
                 if (m_bUserInteraction && m_pointStyle.m_shapeType == ShapeType.Shape3D)
@@ -1216,13 +1216,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 bool bChangeToPixels = false;
 
                     // Standard line is rendered too thin with image based chart rendering (iterable)
-                if (m_chart.m_rd.GetRenderQueueType() == RenderingQueueType.Iterable && m_chart.m_bRenderChartToImage == true && m_lineStyle.m_enumLineOptimization == LineOptimization.Standard)
+                if (m_chart.m_rd.GetDirectX() == RenderingQueueType.Iterable && m_chart.m_bRenderChartToImage == true && m_lineStyle.m_enumLineOptimization == LineOptimization.Normal)
                 {
                     bChangeToPixels = true;
                     m_lineStyle.m_dWidth = -m_lineStyle.m_dWidth;
                 }
 
-                if ((m_lineStyle.m_enumLineOptimization != LineOptimization.Standard)
+                if ((m_lineStyle.m_enumLineOptimization != LineOptimization.Normal)
                     && (m_lineStyle.m_enumPattern == LinePattern.Solid))
                 {
                     RenderData.Free(ref m_pointModelData);
@@ -1231,9 +1231,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     // 40.
                     int edgeCount = (int)(20f * fLineWidthSave);
                     if (edgeCount < 3) edgeCount = 3;
-                    m_pointModelData = transformer.SetupP3D_InstanceModel(fLineWidthSave, edgeCount, edgeCount);
+                    m_pointModelData = transformer.CreateSphere(fLineWidthSave, edgeCount, edgeCount);
 
-                    transformer.InitResource(this.m_pointModelData, m_lineStyle.m_colorRD);
+                    transformer.InitResource(this.m_pointModelData, m_lineStyle.m_color);
                     if (m_lineWMatrices == null || m_lineWMatrices.Length < iPointCountTemp)
                     {
                         m_lineWMatrices = new SharpDX.Matrix[iPointCountTemp];
@@ -1325,11 +1325,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
                 if (m_bMultiColorLine)
                 {
-                    m_lineRenderData = m_chart.m_rd.DrawLinePoints(R3Points, clipDrawingEnabled, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.AntiAliasing)m_lineStyle.m_enumAntiAliasing, m_colorsArr, m_lineStyle.m_iBackColorArgb);
+                    m_lineRenderData = m_chart.m_rd.MakeLineDrawData3D(R3Points, clipDrawingEnabled, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_colorsArr, m_lineStyle.m_iBackColorArgb);
                 }
                 else
                 {
-                    m_lineRenderData = m_chart.m_rd.DrawLinePoints(R3Points, clipDrawingEnabled, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.AntiAliasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_colorRD, m_lineStyle.m_iBackColorArgb);
+                    m_lineRenderData = m_chart.m_rd.MakeLineDrawData3D(R3Points, clipDrawingEnabled, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color, m_lineStyle.m_iBackColorArgb);
                 }
 
                 if (bChangeToPixels)
@@ -1382,9 +1382,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #endregion
         #region Renderer free drawdata method
-        internal override void FreeDataBufferGraphics()
+        internal override void FreeLegendBoxIconData()
         {
-            base.FreeDataBufferGraphics();
+            base.FreeLegendBoxIconData();
             RenderData.Free(ref m_dataBufferGraphics);
             RenderData.Free(ref m_pcbPointInstance);
             RenderData.Free(ref m_pscbGraphics);
@@ -1399,10 +1399,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             RenderData.Free(ref m_lineRenderData);
             RenderData.Free(ref m_pointDrawData);
             RenderData.Free(ref m_instanceBuffer);
-            if (m_pointStyle != null && m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_textureID >= 0)
-                m_chart.FreeBitmapTexture(ref m_pointStyle.m_shape2D.m_textureID);
+            if (m_pointStyle != null && m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_texture >= 0)
+                m_chart.DisposeTexture(ref m_pointStyle.m_shape2D.m_texture);
 
-            m_requiresRecalculation = true;
+            m_bIsDrawDataDirty = true;
             m_bMinMaxCalculated = false;
 
             m_colorsArr = null;
@@ -1475,16 +1475,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             overLine = false;
             overPoint = false;
 
-            if (m_chart == null || m_chart.m_userInteractiveDeviceHandler == null)
+            if (m_chart == null || m_chart.m_view3D == null)
                 return false;
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipsToDevices(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
 
 
-            Ray ray = m_chart.m_userInteractiveDeviceHandler.CalculateRayUsingForwardProjection(new Vector2(x, y));
+            Ray ray = m_chart.m_view3D.CalculateRayUsingForwardProjection(new Vector2(x, y));
 
             float hitDistance;
             var prevInteraction = m_bUserInteraction;
@@ -1517,9 +1517,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return false;
             }
 
-            if (this.m_xAxis3d == null || this.m_yAxis3d == null || this.m_zAxis3d == null)
+            if (this.m_xAxis == null || this.m_yAxis == null || this.m_zAxis == null)
             {
-                GetAxis();
+                UpdateAxesFromOwner();
             }
 
             hitDistance = float.MaxValue;
@@ -1735,7 +1735,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             var dist = MathRoutines.PointDistanceFromLine(projP1, projP2, mousePos, out intersectionPoint, out t);
 
             float lineWidth = (float)this.m_lineStyle.m_dWidth;
-            if (m_lineStyle.m_enumLineOptimization == LineOptimization.Standard)
+            if (m_lineStyle.m_enumLineOptimization == LineOptimization.Normal)
             {
                 lineWidth = 1;
             }
@@ -1785,7 +1785,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 PointDouble3D p = GetPointInternal(ref i);
                 if (p.X != Double.MinValue || p.Y != Double.MinValue || p.Z != Double.MinValue)
                 {
-                    rPointsList.Add(new SharpDX.Vector3(m_xAxis3d.ValueTo3DWorldCoord(p.X), m_yAxis3d.ValueTo3DWorldCoord(p.Y), m_zAxis3d.ValueTo3DWorldCoord(p.Z)));
+                    rPointsList.Add(new SharpDX.Vector3(m_xAxis.ValueTo3DWorldCoord(p.X), m_yAxis.ValueTo3DWorldCoord(p.Y), m_zAxis.ValueTo3DWorldCoord(p.Z)));
                 }
             }
         }
@@ -2072,7 +2072,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     SeriesPoint3D[] segment = new SeriesPoint3D[] { new SeriesPoint3D(nearestPoint.X, nearestPoint.Y, nearestPoint.Z), new SeriesPoint3D(nextPoint.X, nextPoint.Y, nextPoint.Z) };
                     CoordXYZ[] worldCoords = view3d.ConvertSeriesPointsTo3DWorldCoords(this, segment);
                     PointFloat3D worldPoint;
-                    MathRoutines.RayDistanceFromLineSegment(m_chart.m_userInteractiveDeviceHandler.CalculateRayUsingForwardProjection(mousePos.ToVector2()), worldCoords[0].ToPointFloat3D(), worldCoords[1].ToPointFloat3D(), out worldPoint);
+                    MathRoutines.RayDistanceFromLineSegment(m_chart.m_view3D.CalculateRayUsingForwardProjection(mousePos.ToVector2()), worldCoords[0].ToPointFloat3D(), worldCoords[1].ToPointFloat3D(), out worldPoint);
                     result = view3d.Convert3DWorldCoordToSeriesValue(this, worldPoint.X, worldPoint.Y, worldPoint.Z);
                 }
             }
@@ -2124,7 +2124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             try
             {
-                ChartTools.LoadFromCSV_Line parserLine = null;
+                ChartTools.CsvLineReader parserLine = null;
 
                 if (m_pointsType == PointsType3D.Points)
                 {
@@ -2205,13 +2205,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
                 // Parsed points replace the series data only if the whole load reports success. A
                 // failed load leaves the existing points untouched.
-                var pars = ChartTools.LoadFromCSV(file, separator, parserLine);
+                var pars = ChartTools.ReadCsvFile(file, separator, parserLine);
                 bRetVal = pars.Item1;
             }
             catch (System.Exception e)
             {
                 bRetVal = false;
-                m_chart.ReportMessage(MessageSeverity.Information, MessageType.LoadingFromFileFailed, this, "Loading aborted: " + e.ToString(), e.StackTrace, false, e);
+                m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.LoadingFromFileFailed, this, "Loading aborted: " + e.ToString(), e.StackTrace, false, e);
             }
 
             if (bRetVal)
@@ -2543,9 +2543,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         }
         #endregion
 
-        internal override ColorRD GetHitTestColor()
+        internal override ColorRD GetTitleTextColor()
         {
-            return m_title.m_colorRD;
+            return m_title.m_color;
         }
 
         internal override string GetDescriptionText()
@@ -2561,7 +2561,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             if (m_bCursorBetweenPoints || !m_bPointsVisible)
             {
-                return m_lineStyle.m_colorRD;
+                return m_lineStyle.m_color;
             }
 
             switch (m_pointsType)
@@ -2587,7 +2587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return m_material.m_diffuseColorUI.ToColorRD();
             }
-            return m_pointStyle.m_shape2D.m_colorRD;
+            return m_pointStyle.m_shape2D.m_color;
         }
 
         #region Non-Serialized members

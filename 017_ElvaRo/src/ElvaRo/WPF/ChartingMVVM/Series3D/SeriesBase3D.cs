@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // On MouseDown the "last" position is the press point itself; for other events it is
             // the previous position, so the difference between the two is the movement since the
             // last event.
-            if (eventType == UserInteractiveDeviceEventType.MouseDown)
+            if (eventType == UserInteractiveDeviceEventType.ButtonDown)
             {
                 this.m_iLastMouseX = num;
                 this.m_iLastMouseY = num2;
@@ -567,20 +567,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_enumPrevState = m_interactionState;
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
             {
-                m_bMouseOver = true;
+                m_bMouseIsOver = true;
             }
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
-                m_bMouseOver = false;
+                m_bMouseIsOver = false;
             }
             // Only when the caller gives no over or not-over result does the series run its own
             // ray hit test; the distance it returns is not used here.
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float t = 0f;
-                m_bMouseOver = this.IsPositionOver(m_iMouseX, m_iMouseY, ray, out t, false);
+                m_bMouseIsOver = this.IsPositionOver(m_iMouseX, m_iMouseY, ray, out t, false);
             }
-            if (m_bMouseOver)
+            if (m_bMouseIsOver)
             {
                 HandleOver();
             }

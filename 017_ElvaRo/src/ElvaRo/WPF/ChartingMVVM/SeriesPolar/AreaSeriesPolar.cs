@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         {
             base.Construct();
             // The field is set before the property, so FillColorPropertyChanged returns early.
-            SetFillColor(fillColor.ToColor());
+            SetFillColor(fillColor.ToPlatColor());
             SetCurrentValue(FillColorProperty, m_fillColorUI);
         }
         private void SetFillColor(Color color)
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         internal override void muegk(ChartNode senderAxis)
         {
-            if (isAttached_ && OwnerView_ != null && OwnerView_.Chart != null && OwnerView_.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
+            if (IsDisposed && OwnerView_ != null && OwnerView_.Chart != null && OwnerView_.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
                 OwnerView_.Chart.m_viewPolar.m_listAreaSeriesPolar.Remove((AreaSeriesPolar)senderAxis);
         }
         #endregion
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             // The render colour is always derived from the UI colour, so the two never drift
             // apart.
             source.SetFillColor(color);
-            source.Ownership_Access(48u, null);
+            source.InvalidateChart(48u, null);
         }
 
 		#endregion

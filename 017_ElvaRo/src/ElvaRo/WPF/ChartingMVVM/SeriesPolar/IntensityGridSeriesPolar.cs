@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				}
 				// The renderer receives the original block plus the full matrix size, not the
 				// merged matrix.
-				this.m_chart.m_rd.muebw(ref this.m_renderData, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
+				this.m_chart.m_rd.UpdateIntensityPolarPartialDrawData(ref this.m_renderData, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
 				this.ChildPropertyChanged(this, this, 0u, "");
 			}
 		}
@@ -153,25 +153,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
 		internal void UpdateGeometry()
 		{
-			this.m_center = this.mtwmx.muczq;
-			this.m_dRadius = (double)this.mtwmx.m_dGridDiameterMax / 2.0;
+			this.m_center = this.m_axisPolar.muczq;
+			this.m_dRadius = (double)this.m_axisPolar.m_dGridDiameterMax / 2.0;
 			double beginAngle;
 			double endAngle;
 			// With a reversed axis both ends are negated, not swapped, before the axis rendered
 			// angle is added.
-			if (this.mtwmx.m_bReversed)
+			if (this.m_axisPolar.m_bReversed)
 			{
-				beginAngle = -this.m_dBeginAngleRad + this.mtwmx.m_dAngularAxisRenderedAngleRad;
-				endAngle = -this.m_dEndAngleRad + this.mtwmx.m_dAngularAxisRenderedAngleRad;
+				beginAngle = -this.m_dBeginAngleRad + this.m_axisPolar.m_dAngularAxisRenderedAngleRad;
+				endAngle = -this.m_dEndAngleRad + this.m_axisPolar.m_dAngularAxisRenderedAngleRad;
 			}
 			else
 			{
-				beginAngle = this.m_dBeginAngleRad + this.mtwmx.m_dAngularAxisRenderedAngleRad;
-				endAngle = this.m_dEndAngleRad + this.mtwmx.m_dAngularAxisRenderedAngleRad;
+				beginAngle = this.m_dBeginAngleRad + this.m_axisPolar.m_dAngularAxisRenderedAngleRad;
+				endAngle = this.m_dEndAngleRad + this.m_axisPolar.m_dAngularAxisRenderedAngleRad;
 			}
 			this.m_fRenderBeginAngle = (float)beginAngle;
-			this.m_dMinAmplitudeRadius = this.m_center.mtsmw(this.mtwmx.mucxg(beginAngle, this.m_dMinAmplitude, false));
-			this.m_dMaxAmplitudeRadius = this.m_center.mtsmw(this.mtwmx.mucxg(beginAngle, this.m_dMaxAmplitude, false));
+			this.m_dMinAmplitudeRadius = this.m_center.mtsmw(this.m_axisPolar.mucxg(beginAngle, this.m_dMinAmplitude, false));
+			this.m_dMaxAmplitudeRadius = this.m_center.mtsmw(this.m_axisPolar.mucxg(beginAngle, this.m_dMaxAmplitude, false));
 			if (this.m_aData != null)
 			{
 				// Steps count the gaps between samples, so 361 angle rows over 0 to 2π give a step
@@ -199,11 +199,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		{
 			// Rebuilds only when mtwmx and mtqcj exist, mucyh is at least 1, a matrix exists and
 			// mtyin is set.
-			if (this.mtwmx == null || this.m_chart == null)
+			if (this.m_axisPolar == null || this.m_chart == null)
 			{
 				return;
 			}
-			if (this.mtwmx.m_dGridDiameterMax < 1.0)
+			if (this.m_axisPolar.m_dGridDiameterMax < 1.0)
 			{
 				return;
 			}
@@ -264,9 +264,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar viewPolar = owner as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
 			// The axis is taken from the owner's list only once, while none is assigned, and only
 			// for a non-negative m_iAssignPolarAxisIndex, which must lie within m_listAxesPolar.
-			if (viewPolar != null && this.mtwmx == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_chart, false) && 0 <= this.m_iAssignPolarAxisIndex)
+			if (viewPolar != null && this.m_axisPolar == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_chart, false) && 0 <= this.m_iAssignPolarAxisIndex)
 			{
-				this.mtwmx = viewPolar.m_listAxesPolar[this.m_iAssignPolarAxisIndex];
+				this.m_axisPolar = viewPolar.m_listAxesPolar[this.m_iAssignPolarAxisIndex];
 				changed = true;
 			}
 			return changed;
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			{
 				return result;
 			}
-			PointPolar pointPolar = this.mtwmx.CoordToValue(global::jjkrh.mtrcw(coord), false);
+			PointPolar pointPolar = this.m_axisPolar.CoordToValue(global::jjkrh.mtrcw(coord), false);
 			// The axis gives the angle in degrees; it is converted to radians to compare with the
 			// stored range.
 			double angle = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.DegToRad(pointPolar.mtwnt);
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 					distance = 0f;
 					this.m_iCursorAngleIndex = angleIndex;
 					this.m_iCursorAmplitudeIndex = amplitudeIndex;
-					nearestCoord = this.mtwmx.mucxg(angle, amplitude, false);
+					nearestCoord = this.m_axisPolar.mucxg(angle, amplitude, false);
 				}
 			}
 			return result;

@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         public Sector(Views.ViewPolar.ViewPolar owner, Axes.AxisPolar axisPolar)
             : base(owner)
         {
-            mtwmx = axisPolar;
+            m_axisPolar = axisPolar;
 
             // IndexOf yields −1 when the axis is not in the owner's list. Without an owner or an
             // axis, the index falls back to 0.
@@ -193,12 +193,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
             bool bChanged = base.SetSubNodeOwners(parent);
-            if (0 <= m_iAssignPolarAxisIndex && mtwmx == null)
+            if (0 <= m_iAssignPolarAxisIndex && m_axisPolar == null)
             {
                 if (m_chart == null)
                     return false;
                 mtyin = true;
-                mtwmx = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 bChanged = true;
             }
 
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         {
             if (m_title != null)
                 m_title.Dispose();
-            m_title = new Titles.PolarSectorTitle(this, FontUsage.mtumn);
+            m_title = new Titles.PolarSectorTitle(this, FontUsage.PolarSectorTitle);
             // The shadow is attached to the title, not to the sector.
             m_title.m_shadow.SetSubNodeOwners(m_title);
             m_title.m_bVisible = false;
@@ -809,24 +809,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             int n = (int)e.NewValue;
             if (sector.m_owner != null)
             {
-                Axes.AxisPolar axisOld = sector.mtwmx;
+                Axes.AxisPolar axisOld = sector.m_axisPolar;
                 if (n == -1)
                 {
-                    sector.mtwmx = null;
+                    sector.m_axisPolar = null;
                 }
                 else if (n >= 0 && n < sector.m_chart.m_viewPolar.m_listAxesPolar.Count)
                 {
-                    sector.mtwmx = sector.m_chart.m_viewPolar.m_listAxesPolar[n];
+                    sector.m_axisPolar = sector.m_chart.m_viewPolar.m_listAxesPolar[n];
                 }
                 else
                 {
                     throw new Exception(jjkxj.mudtt(59645));
                 }
-                if (sector.mtwmx != axisOld)
+                if (sector.m_axisPolar != axisOld)
                 {
                     sector.InvalidateChart(32 + 64, null); // render component
                 }
-                sector.m_iAssignPolarAxisIndex = sector.mtwmx != null ? n : -1;
+                sector.m_iAssignPolarAxisIndex = sector.m_axisPolar != null ? n : -1;
             }
         }
         static internal void mtvxh(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -991,7 +991,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if (m_interactionState == InteractionState.Selecting)
             {
                 double assy;
-                mtwmx.mucxh(m_iMouseX, m_iMouseY, mtwmx.m_dGridDiameterMax / 2, out m_dDragStartAngle, out assy, false);
+                m_axisPolar.mucxh(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out m_dDragStartAngle, out assy, false);
                 m_dDragBeginAngle = m_dBeginAngle;
                 m_dDragEndAngle = m_dEndAngle;
             }
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             {
                 double x = 0;
                 double y;
-                mtwmx.mucxh(m_iMouseX, m_iMouseY, mtwmx.m_dGridDiameterMax / 2, out x, out y, false);
+                m_axisPolar.mucxh(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out x, out y, false);
                 // Both edges shift by the same delta, which keeps the span. For a press at 0.5 rad
                 // and a pointer now at 0.8 rad, a sector from 0 to 0.5 moves to 0.3 to 0.8.
                 double xp = x - m_dDragStartAngle;
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
                 m_bRefreshDraw = true;
             }
-            else if (m_interactionState == InteractionState.Release && m_bMouseOver == false)
+            else if (m_interactionState == InteractionState.Release && m_bMouseIsOver == false)
             {
                 m_interactionState = InteractionState.Idle;
             }
@@ -1050,7 +1050,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
             // Hidden sectors and sectors without an assigned axis are never hit.
-            if (mtwmx == null || !m_bVisible)
+            if (m_axisPolar == null || !m_bVisible)
                 return false;
             if (useDIP)
                 DraggableObject.mtwmo(ref x, ref y);
@@ -1059,13 +1059,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             double posAmplitude = 0;
             // The pointer is converted with the same radius argument, half of mucyh, that the drag
             // code uses.
-            mtwmx.mucxh(x, y, mtwmx.m_dGridDiameterMax / 2, out posAngle, out posAmplitude, false);
+            m_axisPolar.mucxh(x, y, m_axisPolar.m_dGridDiameterMax / 2, out posAngle, out posAmplitude, false);
             // With InnerCircle clipping, points inside the axis' inner circle never count as over
             // the sector. These are points below the axis minimum, or above its maximum when
             // amplitude is reversed.
             if (m_CenterClipping == CenterClipping.InnerCircle)
             {
-                if (!mtwmx.m_bAmplitudeReversed && posAmplitude < mtwmx.m_dMinAmplitude || mtwmx.m_bAmplitudeReversed && posAmplitude > mtwmx.m_dMaxAmplitude)
+                if (!m_axisPolar.m_bAmplitudeReversed && posAmplitude < m_axisPolar.m_dMinAmplitude || m_axisPolar.m_bAmplitudeReversed && posAmplitude > m_axisPolar.m_dMaxAmplitude)
                     return false;
             }
 
@@ -1143,38 +1143,38 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         internal void mtyqa()
         {
-            if (mtwmx == null || m_chart == null)
+            if (m_axisPolar == null || m_chart == null)
                 return;
 
             // mucyh is twice the axis radius, as the next lines show. Below 1 the geometry is
             // skipped, which leaves the previous values in place and mtyin still set.
-            if (mtwmx.m_dGridDiameterMax < 1)
+            if (m_axisPolar.m_dGridDiameterMax < 1)
                 return;
 
-            m_pointCenter = mtwmx.muczq;
-            m_dAxisRadius = mtwmx.m_dGridDiameterMax / 2;
+            m_pointCenter = m_axisPolar.muczq;
+            m_dAxisRadius = m_axisPolar.m_dGridDiameterMax / 2;
 
             double minAmplitude = 0;
             double maxAmplitude = 0;
-            if (mtwmx != null)
+            if (m_axisPolar != null)
             {
                 double ri = 0;
                 double ro = 0;
-                mtwmx.mucxf(out ri, out ro);
+                m_axisPolar.mucxf(out ri, out ro);
                 // On a reversed amplitude axis the roles swap: the inner radius comes from
                 // MaxAmplitude and the outer from MinAmplitude. Each is then limited according to
                 // CenterClipping.
-                if (mtwmx.m_bAmplitudeReversed)
+                if (m_axisPolar.m_bAmplitudeReversed)
                 {
                     if (this.m_CenterClipping == CenterClipping.InnerCircle)
                     {
-                        minAmplitude = Math.Min(m_dMaxAmplitude, mtwmx.m_dMaxAmplitude);
-                        maxAmplitude = Math.Min(m_dMinAmplitude, mtwmx.m_dMaxAmplitude);
+                        minAmplitude = Math.Min(m_dMaxAmplitude, m_axisPolar.m_dMaxAmplitude);
+                        maxAmplitude = Math.Min(m_dMinAmplitude, m_axisPolar.m_dMaxAmplitude);
                     }
                     else if (this.m_CenterClipping == CenterClipping.Center)
                     {
-                        minAmplitude = Math.Min(m_dMaxAmplitude, (m_dAxisRadius / ro + mtwmx.m_dMinAmplitude));
-                        maxAmplitude = Math.Min(m_dMinAmplitude, (m_dAxisRadius / ro + mtwmx.m_dMinAmplitude));
+                        minAmplitude = Math.Min(m_dMaxAmplitude, (m_dAxisRadius / ro + m_axisPolar.m_dMinAmplitude));
+                        maxAmplitude = Math.Min(m_dMinAmplitude, (m_dAxisRadius / ro + m_axisPolar.m_dMinAmplitude));
                     }
                     else
                     {
@@ -1190,13 +1190,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     // unchanged.
                     if (this.m_CenterClipping == CenterClipping.InnerCircle)
                     {
-                        minAmplitude = Math.Max(m_dMinAmplitude, mtwmx.m_dMinAmplitude);
-                        maxAmplitude = Math.Max(m_dMaxAmplitude, mtwmx.m_dMinAmplitude);
+                        minAmplitude = Math.Max(m_dMinAmplitude, m_axisPolar.m_dMinAmplitude);
+                        maxAmplitude = Math.Max(m_dMaxAmplitude, m_axisPolar.m_dMinAmplitude);
                     }
                     else if (this.m_CenterClipping == CenterClipping.Center)
                     {
-                        minAmplitude = Math.Max(m_dMinAmplitude, (m_dAxisRadius / -ro + mtwmx.m_dMaxAmplitude));
-                        maxAmplitude = Math.Max(m_dMaxAmplitude, (m_dAxisRadius / -ro + mtwmx.m_dMaxAmplitude));
+                        minAmplitude = Math.Max(m_dMinAmplitude, (m_dAxisRadius / -ro + m_axisPolar.m_dMaxAmplitude));
+                        maxAmplitude = Math.Max(m_dMaxAmplitude, (m_dAxisRadius / -ro + m_axisPolar.m_dMaxAmplitude));
                     }
                     else
                     {
@@ -1205,8 +1205,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     }
                 }
 
-                m_dInnerRadius = m_pointCenter.mtsmw(mtwmx.mucxg(m_dBeginAngle, minAmplitude, false));
-                m_dOuterRadius = m_pointCenter.mtsmw(mtwmx.mucxg(m_dEndAngle, maxAmplitude, false));
+                m_dInnerRadius = m_pointCenter.mtsmw(m_axisPolar.mucxg(m_dBeginAngle, minAmplitude, false));
+                m_dOuterRadius = m_pointCenter.mtsmw(m_axisPolar.mucxg(m_dEndAngle, maxAmplitude, false));
             }
 
             double rotateBeginBorder = 0;
@@ -1218,9 +1218,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             {
                 // The radii are adjusted only under the same amplitude test that later decides
                 // whether the border is drawn, so the radii and the drawn outline agree.
-                if (mtwmx.m_bAmplitudeReversed || m_dMaxAmplitude >= minAmplitude)
+                if (m_axisPolar.m_bAmplitudeReversed || m_dMaxAmplitude >= minAmplitude)
                 {
-                    if (!mtwmx.m_bAmplitudeReversed || m_dMinAmplitude <= minAmplitude)
+                    if (!m_axisPolar.m_bAmplitudeReversed || m_dMinAmplitude <= minAmplitude)
                     {
                         switch (m_edgeStyle)
                         {
@@ -1253,17 +1253,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 }
             }
 
-            if (mtwmx.m_bReversed)
+            if (m_axisPolar.m_bReversed)
             {
                 // A reversed angular axis runs the other way, so both angles are negated before
                 // the axis' rendered start angle is added.
-                begin = (-m_dBeginAngle + mtwmx.m_dAngularAxisRenderedAngleRad);
-                end = (-m_dEndAngle + mtwmx.m_dAngularAxisRenderedAngleRad);
+                begin = (-m_dBeginAngle + m_axisPolar.m_dAngularAxisRenderedAngleRad);
+                end = (-m_dEndAngle + m_axisPolar.m_dAngularAxisRenderedAngleRad);
             }
             else
             {
-                begin = (m_dBeginAngle + mtwmx.m_dAngularAxisRenderedAngleRad);
-                end = (m_dEndAngle + mtwmx.m_dAngularAxisRenderedAngleRad);
+                begin = (m_dBeginAngle + m_axisPolar.m_dAngularAxisRenderedAngleRad);
+                end = (m_dEndAngle + m_axisPolar.m_dAngularAxisRenderedAngleRad);
             }
 
             // The renderer always receives begin no greater than end. Negating the angles on a
@@ -1290,7 +1290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                         colorAct = m_chart.mtuqh;
                         break;
                     case Highlight.Simple:
-                        colorAct = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujj);
+                        colorAct = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                         break;
                 }
             }
@@ -1300,7 +1300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             double rad1;
             double rad2;
-            mtwmx.mucyw(out rad1, out rad2, m_dInnerRadius, m_dOuterRadius, m_bClipInsideGraph);
+            m_axisPolar.mucyw(out rad1, out rad2, m_dInnerRadius, m_dOuterRadius, m_bClipInsideGraph);
             var radDiff = rad2 - rad1;
             // A band thinner than zero by no more than the rounding accuracy of 0.0001 is still
             // drawn. A thinner band is skipped, which leaves ptsBorder null, so no border is drawn
@@ -1326,9 +1326,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if (ptsBorder != null && width > 0 && m_edgeStyle != BorderStyle.None)
             {
-                if (mtwmx.m_bAmplitudeReversed || m_dMaxAmplitude >= minAmplitude)
+                if (m_axisPolar.m_bAmplitudeReversed || m_dMaxAmplitude >= minAmplitude)
                 {
-                    if (!mtwmx.m_bAmplitudeReversed || m_dMinAmplitude <= minAmplitude)
+                    if (!m_axisPolar.m_bAmplitudeReversed || m_dMinAmplitude <= minAmplitude)
                     {
                         muatc = m_chart.m_rd.MakeLineDrawData(ptsBorder, false, (float)width, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern),
                             m_lineStyleBorder.m_iPatternScale, (LineAntialias)this.m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.m_lineState, true, false, true);

@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         protected SeriesBasePolar(ViewPolar owner, AxisPolar axisPolar): base(owner)
         {
-            _axisPolar = axisPolar;
+            m_axisPolar = axisPolar;
 
             if(axisPolar != null && owner != null)
             {
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             // Lazily binds the axis from the owner view when no axis reference exists yet. An
             // index of -1 means the series is deliberately unassigned.
-            if(_axisPolar == null && m_chart != null && 0 <= m_iAssignPolarAxisIndex)
+            if(m_axisPolar == null && m_chart != null && 0 <= m_iAssignPolarAxisIndex)
             {
                 ViewPolar view = owner as ViewPolar;
 
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 {
                     // This assumes the index is within view.m_listAxesPolar. Unlike the later
                     // lookup, there is no Count check here.
-                    _axisPolar = view.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                    m_axisPolar = view.m_listAxesPolar[m_iAssignPolarAxisIndex];
                     bAxisCheckOK = true;
                 }
             }
@@ -93,13 +93,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             // Both sides of the comparison below read the same field, so the first clause is
             // always false. Reassignment therefore happens only when _axisPolar is still null.
-            IChartNodeInt tAxisOwner = _xAxisCartesian;
+            IChartNodeInt tAxisOwner = m_owner;
 
 
             // If assigned axis index has been changed via PPT or Win Forms assign property and it does not match with the axis reference it dos not related to it. 
             // Let it make re-assign:
 
-            if( (m_iAssignPolarAxisIndex >= 0 && tAxisOwner != _xAxisCartesian) || _axisPolar == null)
+            if( (m_iAssignPolarAxisIndex >= 0 && tAxisOwner != m_owner) || m_axisPolar == null)
             {
                 if(m_chart == null)
                 {
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     // whatever base.CheckAxes returned.
                     if(m_chart.m_viewPolar.m_listAxesPolar != null && m_chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
                     {
-                        _axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                        m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                         bAxisCheckOK = true;
                     }
                 }
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         {
             // Without an axis or styles nothing can be drawn. In that case the previous graphics
             // and m_PreCalculatedPF are left untouched.
-            if(_axisPolar == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
+            if(m_axisPolar == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
             {
                 return;
             }
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             RenderingDefinitions.PointFloat[] tempPolarPointsF = null;
 
 
-            _axisPolar.GetChartCalculationInfo(out double dXScreenCalcMult, out double dYScreenCalcMult);
+            m_axisPolar.GetChartCalculationInfo(out double dXScreenCalcMult, out double dYScreenCalcMult);
 
 
             // Check if the line is closed or the series is an area
@@ -235,20 +235,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 // Center clipping when amplitude is not reversed. Amplitudes below the max
                 // amplitude offset by half the plot margin (converted to data units through the
                 // screen multiplier) are drawn at that boundary amplitude instead.
-                if(m_centerClipping != ElvaRo.WPF.ChartingMVVM.CenterClipping.Off && !_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude)))
+                if(m_centerClipping != ElvaRo.WPF.ChartingMVVM.CenterClipping.None && !m_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (m_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude)))
                 {
                     // The clipped position goes only into the drawing buffer. m_PreCalculatedPF[i]
                     // keeps its earlier value for clipped points, so the cursor does not track
                     // them at the clipped spot.
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, _axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
-                else if(m_centerClipping != ElvaRo.WPF.ChartingMVVM.CenterClipping.Off && _axisPolar.AmplitudeReversed && currentPoint.Amplitude > (_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude))
+                else if(m_centerClipping != ElvaRo.WPF.ChartingMVVM.CenterClipping.None && m_axisPolar.AmplitudeReversed && currentPoint.Amplitude > (m_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude))
                 {
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, _axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
                 else
                 {
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, currentPoint.Amplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, currentPoint.Amplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                     m_PreCalculatedPF[i].X = x;
                     m_PreCalculatedPF[i].Y = y;
                 }
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if(isArea)
             {
-                m_aSeriesSurfaceGraphics = m_chart.m_rd.MakeSeriesSurface(_axisPolar.m_fZLineCoord, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, _axisPolar.m_bReversed);
+                m_aSeriesSurfaceGraphics = m_chart.m_rd.MakeCenteredTriangleDrawData(m_axisPolar.CenterPoint, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, m_axisPolar.m_bReversed);
             }
 
 
@@ -379,9 +379,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 {
                     // If the bitmap handle is missing or was disposed by the renderer, it is
                     // reloaded before the point definition is built.
-                    if(m_pointStyle.m_iBitmapImageIndex < 0 || true == m_chart.m_rd.IsD2DBitmapDisposed(m_pointStyle.m_iBitmapImageIndex))
+                    if(m_pointStyle.m_iBitmapResourceIndex < 0 || true == m_chart.m_rd.IsTextureDisposed(m_pointStyle.m_iBitmapResourceIndex))
                     {
-                        m_pointStyle.m_iBitmapImageIndex = m_chart.m_rd.CreateTexture(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                        m_pointStyle.m_iBitmapResourceIndex = m_chart.m_rd.CreateTexture(m_pointStyle.m_renderingBitmap, m_pointStyle.m_iBitmapAlphaLevel);
                     }
                 }
 
@@ -391,14 +391,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
                 // This is a second chance when the converted info still lacks an image index. It
                 // can also apply the image's own size.
-                if(m_pointStyle.Shape == Shape.Bitmap && info.imageIndex < 0 && m_pointStyle.m_bmpImage != null)
+                if(m_pointStyle.Shape == Shape.Bitmap && info.imageIndex < 0 && m_pointStyle.m_renderingBitmap != null)
                 {
-                    info.imageIndex = m_chart.m_rd.CreateTexture(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                    info.imageIndex = m_chart.m_rd.CreateTexture(m_pointStyle.m_renderingBitmap, m_pointStyle.m_iBitmapAlphaLevel);
 
                     if(m_pointStyle.m_bUseImageSize)
                     {
-                        info.width = m_pointStyle.m_iImageWidth;
-                        info.height = m_pointStyle.m_iImageHeight;
+                        info.width = m_pointStyle.m_iBitmapWidth;
+                        info.height = m_pointStyle.m_iBitmapHeight;
                     }
                 }
 
@@ -415,14 +415,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     }
                     else
                     {
-                        hColor = RenderingDefinitionConverter.ToRDColorFrom24BitColor(DefaultColors.Orange);
+                        hColor = RenderingDefinitionConverter.ToRDColorFrom24BitColor(DefaultColors.SimpleHighlightGradient);
                     }
 
                     // All three gradient stops get the same boosted highlight colour, so a
                     // highlighted marker is drawn with a single colour.
-                    info.colorGradient1 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-                    info.colorGradient2 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-                    info.colorGradient3 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
+                    info.colorGradient1 = m_pointStyle.m_color1RD.CalculateGradient(hColor, 50.0).Color;
+                    info.colorGradient2 = m_pointStyle.m_color1RD.CalculateGradient(hColor, 50.0).Color;
+                    info.colorGradient3 = m_pointStyle.m_color1RD.CalculateGradient(hColor, 50.0).Color;
                     info.borderColorGradient = m_pointStyle.m_borderColor.ToColorGradientWithBoost(hColor, 50.0).Color;
 
                     // Highlighted markers grow by 2 pixels in each direction.
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     info.height += 2;
                 }
 
-                m_chart.m_rd.GeneratePoints(ref m_aPointGraphicsTransposed, tempPolarPointsF, info, !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                m_chart.m_rd.MakeShapeListDrawData(ref m_aPointGraphicsTransposed, tempPolarPointsF, info, !m_bUserInteraction, false, null, PointColoringTarget.Off);
             }
 
             // This is reached only after a full rebuild. Early returns above leave the redraw flag
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         {
             // Delegates the search to the polar view. Both outputs are NaN when the series has no
             // axis or view.
-            AxisPolar angleAxis = _axisPolar;
+            AxisPolar angleAxis = m_axisPolar;
             ViewRoundBase polarView = null;
             if(angleAxis != null)
             {
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             // The target file is removed first, so a failure during writing leaves no stale old
             // content behind.
-            ChartTools.DeleteFile(file);
+            ChartTools.TryDelete(file);
 
             using(StreamWriter writer = File.CreateText(file))
             {
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     char separator1, separator2;
                     // separator1 separates the fields and separator2 is the decimal separator.
                     // They are kept distinct so that values such as 1,5 stay unambiguous.
-                    ChartTools.GetCsvSeparators(separator, out separator1, out separator2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separator1, out separator2);
 
                     writer.WriteLine("Angle" + separator1.ToString() + " ah");
 
@@ -619,13 +619,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
         public virtual bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            bool success = ChartTools.CanReadFile(file);
+            bool success = ChartTools.FileExists(file);
             if(success == false)
                 return false;
 
             var pointsList = new List<PolarSeriesPoint>();
             char separator1;
-            ChartTools.GetCsvSeparators(separator, out separator1, out char temp);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separator1, out char temp);
 
             try
             {
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     return true;
                 }
 
-                var ret = ChartTools.LoadStreamOperation(file, separator, parseLine);
+                var ret = ChartTools.ReadCsvFile(file, separator, parseLine);
                 if(ret.Item1 == true)
                 {
                     // Assigning Points replaces the whole data set through the property callback,
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 {
                     if(SolveNearestDataPointByCoord((double)ptScreenLocationParam.X, (double)ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
                     {
-                        var scr = _axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
+                        var scr = m_axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
                         ptNearestPixelLocation = new RenderingDefinitions.PointFloat(scr.X, scr.Y);
                         xyzNearestData = new PointDouble3D(newNearestRelativeX, newNearestRelativeY, double.NaN);
                         return xyzNearestData;
@@ -782,7 +782,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     //check if mouse cursor is over point
                     //(user can see point very close to point itself)
                     int incrementAfterHighlight = 0;
-                    if(m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.Highlight.Off)
+                    if(m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.Highlight.None)
                     {
                         // With highlight enabled, the hit box grows by 2 pixels on each side to
                         // match the enlarged marker.
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                             // point wins.
                             ptNearestPixelLocation = new RenderingDefinitions.PointFloat(ptScreenLocationParam.X, ptScreenLocationParam.Y);
                             xyzNearestData = new PointDouble3D(tempPolarPoints[i].m_Angle, tempPolarPoints[i].m_Amplitude, double.NaN);
-                            fMinTotalDistance = MathRoutines.DistanceBetweenPointsSize(ptScreenLocationParam, ptNearestPixelLocation);
+                            fMinTotalDistance = MathRoutines.DistanceOfPoints(ptScreenLocationParam, ptNearestPixelLocation);
                             bLabelPointMatch = true;
                             m_iNearestIndex = i;
                         }
@@ -826,8 +826,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                         var p1 = m_PreCalculatedPF[m];
                         var p2 = m_PreCalculatedPF[m + 1];
 
-                        float fDistance1 = MathRoutines.DistanceBetweenPointsSize(p1, ptScreenLocationParam);
-                        float fDistance2 = MathRoutines.DistanceBetweenPointsSize(p2, ptScreenLocationParam);
+                        float fDistance1 = MathRoutines.DistanceOfPoints(p1, ptScreenLocationParam);
+                        float fDistance2 = MathRoutines.DistanceOfPoints(p2, ptScreenLocationParam);
 
                         if(fDistance1 <= fMinTotalDistance)
                         {
@@ -870,8 +870,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                         }
                         else
                         {
-                            float fDistancep1ToMouseCursor = MathRoutines.DistanceBetweenPointsSize(p1, ptScreenLocationParam);
-                            float fDistancep2ToMouseCursor = MathRoutines.DistanceBetweenPointsSize(p2, ptScreenLocationParam);
+                            float fDistancep1ToMouseCursor = MathRoutines.DistanceOfPoints(p1, ptScreenLocationParam);
+                            float fDistancep2ToMouseCursor = MathRoutines.DistanceOfPoints(p2, ptScreenLocationParam);
 
                             if(fDistancep1ToMouseCursor <= fMinTotalDistance)
                             {
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             // the vertex index, or -1 after a segment projection.
             if(fMinTotalDistance < float.MaxValue)
             {
-                var cdc = _axisPolar.CoordToValue(ptNearestPixelLocation.ToPointFloat(), false);
+                var cdc = m_axisPolar.CoordToValue(ptNearestPixelLocation.ToPointFloat(), false);
                 xyzNearestData = new PointDouble3D(cdc.Angle, cdc.Amplitude, iPointIndex);
             }
 
@@ -967,15 +967,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if(polarseries.m_chart != null)
             {
-                AxisPolar originalAxis = polarseries._axisPolar;
+                AxisPolar originalAxis = polarseries.m_axisPolar;
 
                 if(polarseries.m_iAssignPolarAxisIndex == -1)
                 {
-                    polarseries._axisPolar = null;
+                    polarseries.m_axisPolar = null;
                 }
                 else if(polarseries.m_iAssignPolarAxisIndex >= 0 && polarseries.m_iAssignPolarAxisIndex < polarseries.m_chart.m_viewPolar.m_listAxesPolar.Count)
                 {
-                    polarseries._axisPolar = polarseries.m_chart.m_viewPolar.m_listAxesPolar[polarseries.m_iAssignPolarAxisIndex];
+                    polarseries.m_axisPolar = polarseries.m_chart.m_viewPolar.m_listAxesPolar[polarseries.m_iAssignPolarAxisIndex];
                 }
                 else
                 {
@@ -984,7 +984,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     throw new Exception("PolarSeries2D.AssignPolarAxisIndexProperty changed: this PolarSeries2D object does not have a valid AxisPolar index. Index assignment failed.");
                 }
 
-                if(polarseries._axisPolar != originalAxis)
+                if(polarseries.m_axisPolar != originalAxis)
                 {
                     // A change notification fires only when the resolved axis reference actually
                     // changed.

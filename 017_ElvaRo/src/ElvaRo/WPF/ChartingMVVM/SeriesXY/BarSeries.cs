@@ -187,8 +187,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_fill.Dispose();
             
             m_fill = new Fill(this);
-            ChartTools.SetColorRD(ref m_fill.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukn), ref m_fill.m_colorUI);
-            ChartTools.SetColorRD(ref m_fill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukn), ref m_fill.m_colorGradientUI);
+            ChartTools.SetColorRD(ref m_fill.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorUI);
+            ChartTools.SetColorRD(ref m_fill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Bars), ref m_fill.m_colorGradientUI);
             m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             SetCurrentValue(FillProperty, m_fill);
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             foreach (RectangleRD rr in m_barRenderingData.mtwys)
             {
                 if (0 < clipRect.Width)
-                    rr.mtsnm(clipRect);
+                    rr.GetVisibleXSegment(clipRect);
                 if (0 < rr.Width)
                     m_listHitRects.Add(rr);
             }
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                 selectedValue = m_dBaseLevel;
                             else
                                 selectedValue = m_barRenderingData.m_values[i];
-                            yPointUIXY.Y = m_axisY.mtyav(selectedValue);
+                            yPointUIXY.Y = m_axisY.ValueToCoordNonDPI(selectedValue);
                         }
                     }
                 }

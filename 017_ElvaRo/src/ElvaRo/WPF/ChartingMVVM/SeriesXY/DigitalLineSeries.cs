@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     double lasty = lastBitVal ? m_dDigitalHigh : m_dDigitalLow;
                     double yval = curBitVal ? m_dDigitalHigh : m_dDigitalLow;
 
-                    if (edge == TriggeringEdge.Rising)
+                    if (edge == TriggeringEdge.Raising)
                     {
                         if (lasty < trigLevelY && yval >= trigLevelY)
                         {
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_mouseHighlight == ElvaRo.WPF.ChartingMVVM.Highlight.Blink)
                     return;
-                HighlightUtils.ToColorRD(DefaultColors.mtujj);
+                HighlightUtils.ToColorRD(DefaultColors.SimpleHighlightGradient);
             }
         }
 
@@ -1608,7 +1608,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     // One point only.
                     float minpos = m_axisX.mtyav(point.m_X, false);
-                    float p1pos = m_axisY.mtyav(point.m_Y + m_dOffset);
+                    float p1pos = m_axisY.ValueToCoordNonDPI(point.m_Y + m_dOffset);
 
                     return new DigitalLineSeriesCoordinateSolveResult
                     {
@@ -1934,7 +1934,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             if ((reversedX == true && currentPixels <= xPixels && xPixels <= lastPixels) ||
                                 (reversedX == false && lastPixels <= xPixels && xPixels <= currentPixels))
                             {
-                                PointFloat p1 = new PointFloat(lastPixels, m_axisY.mtyav(lastValY));
+                                PointFloat p1 = new PointFloat(lastPixels, m_axisY.ValueToCoordNonDPI(lastValY));
                                 PointFloat p2 = new PointFloat(currentPixels, p1.Y);
                                 outPointPixels = mtzsk(p1, p2, yVis, bounds, segmentIndex, i - 1, i, pointPixels, ref mindist, out myRetPnt);
 
@@ -1985,7 +1985,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                 }
 
-                outPoint.Y = m_axisY.mtyav(myRetPnt.m_Y);
+                outPoint.Y = m_axisY.ValueToCoordNonDPI(myRetPnt.m_Y);
 
             }
             outPointPixels = outPoint;

@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// setter logic on its own array.
 			if (fplSeries.m_aPoints == newPoints) return;
 			fplSeries.SetPointsInternal(newPoints);
-			fplSeries.muejy();
+			fplSeries.OnPointsChanged();
 			fplSeries.InvalidateChart(32u, null);
 		}
 
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// series.
 			if (fplSeries.m_aPointsWithErrors == newPoints) return;
 			fplSeries.SetPointsWithErrorsInternal(newPoints);
-			fplSeries.muejy();
+			fplSeries.OnPointsChanged();
 			fplSeries.InvalidateChart(32u, null);
 		}
 
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							
 							SetCurrentValue(OldestPointIndexProperty, 0);
-							muejy();
+							OnPointsChanged();
 						return;
 					}
 					else if (existingPointCount < m_iPointCountLimit)
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 						}
 						m_iIndexOfFirstPointInArray = 0;
-						muejy();
+						OnPointsChanged();
 						SetCurrentValue(OldestPointIndexProperty, 0); return;
 					}
 				}
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						m_aPointsWithErrors = sepArray;
 						UpdatePointsWithErrorsBinding();
 					}
-					muejy();
+					OnPointsChanged();
 				}
 			}
 		}
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bHasScrolled;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
 			mtzrt = true;
-			muejy();
+			OnPointsChanged();
 
 			// The property is written outside the lock. The equality guard in the change callback
 			// keeps this from rebuilding the series.
@@ -1488,7 +1488,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				// Values are in Log scales, use Coords instead
 				float coordX = m_axisX.ValueToCoord(xValue, true);
-				float coordY = m_axisY.mtyav(yValue);
+				float coordY = m_axisY.ValueToCoordNonDPI(yValue);
 				float coordXpoint, coordYpoint;
 
 				float minDist = float.MaxValue;
@@ -1499,12 +1499,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					if (pointsType == PointsType.Points)
 					{
 						x = m_axisX.ValueToCoord(SeriesPoints[i].X, true);
-						y = m_axisY.mtyav(SeriesPoints[i].Y);
+						y = m_axisY.ValueToCoordNonDPI(SeriesPoints[i].Y);
 					}
 					else
 					{
 						x = m_axisX.ValueToCoord(ErrorPoints[i].X, true);
-						y = m_axisY.mtyav(ErrorPoints[i].Y);
+						y = m_axisY.ValueToCoordNonDPI(ErrorPoints[i].Y);
 					}
 					coordXpoint = x - coordX;
 					coordYpoint = y - coordY;
@@ -2106,7 +2106,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 				if (passIndex == 0)
 					foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawInfo in muajx)
-						drawInfo.mtqts();
+						drawInfo.DisposeAndClear();
 				else
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(muajy);
 				m_stat.XMax = double.MinValue;
@@ -2153,7 +2153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// When line breaking is active, every accepted point after the first is written twice.
 			// The chunk then holds start and end pairs for each segment, so the arrays are sized
 			// for twice the point count.
-			bool mayDuplicateDataPoints = mualb();
+			bool mayDuplicateDataPoints = IsDataBreakingEnabled();
 			PointFloat[] result = null;
 			int[] pointLocations = null;
 			try
@@ -2237,7 +2237,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					// 2-stop breaking requires duplication of split datapoint.
 					bool triggersBreakingValue = false;
-					if (m_dataBreaking.mtuir) // NaN
+					if (m_dataBreaking.m_bValueIsNaN) // NaN
 					{
 						if (ChartTools.IsNaN(xValueActual) || ChartTools.IsNaN(yValueActual)) triggersBreakingValue = true;
 					}
@@ -2589,7 +2589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// The parallel loop is used only without line breaking, because every input index
 				// then maps to its own output slot. With breaking, skipped points compact the
 				// output through the shared counter z, which needs the sequential loop.
-				if (!mualb())
+				if (!IsDataBreakingEnabled())
 				{
 					// No line breaking: convert all points in parallel
 					Parallel.For(0, pointCount, global::jjkim.mtpwk, index =>
@@ -2670,7 +2670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						}
 
 						// Break line
-						if (m_dataBreaking.mtuir) // NaN
+						if (m_dataBreaking.m_bValueIsNaN) // NaN
 						{
 							if (ChartTools.IsNaN(xValueActual) || ChartTools.IsNaN(yValueActual)) continue;
 						}
@@ -3076,7 +3076,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						xCoord = iResult.NearestX;
 						PointDouble2D sep = GetSeriesDataPointFromIndex(iResult.MinIndex + iResult.PointCount - 1);
-						yCoordinate = (int)m_axisY.mtyav(sep.m_Y);
+						yCoordinate = (int)m_axisY.ValueToCoordNonDPI(sep.m_Y);
 					}
 				}
 			}
@@ -3087,7 +3087,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return yCoordinate;
 		}
 
-		internal void UpdateLinePen() => m_linePen = ChartTools.mttva(m_lineStyle);
+		internal void UpdateLinePen() => m_linePen = ChartTools.CalcPolyLineStyleDrawDataInfo(m_lineStyle);
 		
 		/// <summary>
 		/// Resets every incremental start index to 0, so the next draw converts all points again,
@@ -3378,7 +3378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// Convert data point values to DIP's
 				currentPxSeparated.X = reversedX ? m_axisX.mtyav(sep.m_X, false, null) + 0.5f - 1 : m_axisX.mtyav(sep.m_X, false, null) + 0.5f;
 				if (float.IsNaN(currentPxSeparated.X)) continue;
-				currentPxSeparated.Y = (float)Math.Floor(m_axisY.mtyav(sep.m_Y) + 0.5f);
+				currentPxSeparated.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(sep.m_Y) + 0.5f);
 
 				float dist = MathRoutines.RelativeDistanceOfPoints(currentPxSeparated, curPosInDip);
 				if (dist < minDist)
@@ -3432,7 +3432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			// - Series data breaking settings
 			bool hasVisibleDataBreaking = m_dataBreaking != null && m_dataBreaking.m_bEnabled;
-			bool isDataBreakingArbitary = hasVisibleDataBreaking && m_dataBreaking.mtuir;
+			bool isDataBreakingArbitary = hasVisibleDataBreaking && m_dataBreaking.m_bValueIsNaN;
 			double breakingValue = hasVisibleDataBreaking ? m_dataBreaking.m_dValue : 0; // If no visible data-breaking, unused value
 			// Walks consecutive pairs. x1 and y1 always carry the previous point forward,
 			// including on every early continue.
@@ -3549,7 +3549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		private void EvaluateJunction(double x1, double y1, PointFloat coord, global::tasqq verticalSegment, ref float minDist, ref PointFloat minDistResult, ref PointDouble2D minDistClosestPoint)
 		{
 			float px = m_axisX.mtyav(x1, false, verticalSegment);
-			float py = m_axisY.mtyav(y1);
+			float py = m_axisY.ValueToCoordNonDPI(y1);
 
 			PointFloat junction = new PointFloat(px, py);
 			float dist = MathRoutines.RelativeDistanceOfPoints(coord, junction);

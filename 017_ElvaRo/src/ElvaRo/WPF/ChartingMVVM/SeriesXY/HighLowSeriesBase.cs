@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
@@ -134,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_title.m_fontRef.Dispose();
             }
 
-            m_title.m_font = jjktk.mttta(FontUsage.mtums);
+            m_title.m_font = DefaultFonts.Create(FontUsage.HighLowSeriesBaseTitle);
             m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.m_font, m_title);
             ChartTools.SetColorRD(ref m_title.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
@@ -217,13 +218,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         GetSeriesDataXFromIndex(index, out pointX, out pointLow, out pointHigh);
                         leftX = m_axisX.mtyav(pointX, false, viewport);
-                        leftLow = m_axisY.mtyav(pointLow);
-                        leftHigh = m_axisY.mtyav(pointHigh);
+                        leftLow = m_axisY.ValueToCoordNonDPI(pointLow);
+                        leftHigh = m_axisY.ValueToCoordNonDPI(pointHigh);
 
                         GetSeriesDataXFromIndex(index + 1, out pointX, out pointLow, out pointHigh);
                         rightX = m_axisX.mtyav(pointX, false, viewport);
-                        rightLow = m_axisY.mtyav(pointLow);
-                        rightHigh = m_axisY.mtyav(pointHigh);
+                        rightLow = m_axisY.ValueToCoordNonDPI(pointLow);
+                        rightHigh = m_axisY.ValueToCoordNonDPI(pointHigh);
 
                         // Both lines are interpolated by the same fraction. For example, leftX
                         // 100, rightX 110 and x 104 give 0.4, so a low moving from 50 to 60 gives
@@ -245,13 +246,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     GetSeriesDataXFromIndex(index, out pointX, out pointLow, out pointHigh);
                     leftX = m_axisX.mtyav(pointX, false, viewport);
-                    leftLow = m_axisY.mtyav(pointLow);
-                    leftHigh = m_axisY.mtyav(pointHigh);
+                    leftLow = m_axisY.ValueToCoordNonDPI(pointLow);
+                    leftHigh = m_axisY.ValueToCoordNonDPI(pointHigh);
 
                     GetSeriesDataXFromIndex(index + 1, out pointX, out pointLow, out pointHigh);
                     rightX = m_axisX.mtyav(pointX, false, viewport);
-                    rightLow = m_axisY.mtyav(pointLow);
-                    rightHigh = m_axisY.mtyav(pointHigh);
+                    rightLow = m_axisY.ValueToCoordNonDPI(pointLow);
+                    rightHigh = m_axisY.ValueToCoordNonDPI(pointHigh);
 
                     dx = rightX - leftX;
                     lowCoord = leftLow + (((x - leftX) / dx) * (rightLow - leftLow));
@@ -816,7 +817,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double visibleYMin = double.MaxValue;
                 double visibleYMax = double.MinValue;
 
-                muale(this, ref visibleYMin, ref visibleYMax, m_iPointCount - 1);
+                UpdateVisibleStatistics(this, ref visibleYMin, ref visibleYMax, m_iPointCount - 1);
                 int visibleCount = 0;
                 bool stoppedAtMax = false;
                 double x = 0;
@@ -831,8 +832,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 float lastCoordX = 0;
                 double roundedX = 0;
                 double yRange = segmentHeight - 1d;
-                bool useBreaking = mualb();
-                bool breakOnNaN = useBreaking && m_dataBreaking.mtuir;
+                bool useBreaking = IsDataBreakingEnabled();
+                bool breakOnNaN = useBreaking && m_dataBreaking.m_bValueIsNaN;
                 for (int i = startIndex; i < m_iPointCount; i++)
                 {
                     // Counted before the break checks, so points skipped by data breaking and the
@@ -1103,7 +1104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < items.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = items[i];
-                if (m_chart.m_rd.muebc(item, out value))
+                if (m_chart.m_rd.GetFirstXCoord(item, out value))
                 {
                     if (seekMin && value < min)
                     {
@@ -1680,13 +1681,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 bool reversed = m_axisX.m_bReversed;
                 if (reversed)
                 {
-                    if (sectionPoints[low].mtsof <= x)
+                    if (sectionPoints[low].iX <= x)
                     {
                         ApplyCoordinateResult(ref result, sectionPoints[low]);
                         return;
                     }
 
-                    if (x <= sectionPoints[high].mtsof)
+                    if (x <= sectionPoints[high].iX)
                     {
                         ApplyCoordinateResult(ref result, sectionPoints[high]);
                         return;
@@ -1694,13 +1695,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    if (x <= sectionPoints[low].mtsof)
+                    if (x <= sectionPoints[low].iX)
                     {
                         ApplyCoordinateResult(ref result, sectionPoints[low]);
                         return;
                     }
 
-                    if (sectionPoints[high].mtsof <= x)
+                    if (sectionPoints[high].iX <= x)
                     {
                         ApplyCoordinateResult(ref result, sectionPoints[high]);
                         return;
@@ -1712,7 +1713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 while (true)
                 {
                     DrawColumnForArea midPoint = sectionPoints[mid];
-                    if (x < midPoint.mtsof)
+                    if (x < midPoint.iX)
                     {
                         if (reversed)
                         {
@@ -1723,7 +1724,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             high = mid;
                         }
                     }
-                    else if (midPoint.mtsof < x)
+                    else if (midPoint.iX < x)
                     {
                         if (reversed)
                         {
@@ -1744,7 +1745,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // mid, so the gap would never drop below one.
                     if (high - low < 2)
                     {
-                        if (Math.Abs(sectionPoints[low].mtsof - x) < Math.Abs(sectionPoints[high].mtsof - x))
+                        if (Math.Abs(sectionPoints[low].iX - x) < Math.Abs(sectionPoints[high].iX - x))
                         {
                             ApplyCoordinateResult(ref result, sectionPoints[low]);
                             return;
@@ -1770,46 +1771,46 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         private void ApplyCoordinateResult(ref LineSeriesCoordinateSolveResult result, DrawColumnForArea point)
         {
-            result.MinIndex = point.mtqra;
-            result.NearestX = point.mtsof;
-            result.PointCount = point.mtsog;
+            result.MinIndex = point.iMinIndex;
+            result.NearestX = point.iX;
+            result.PointCount = point.iPointsInColumn;
             result.SolveStatus = LineSeriesSolveStatus.OK;
             if (m_axisY.m_bReversed)
             {
                 if (this is HighLowSeries)
                 {
-                    if (0 <= point.mtsop)
+                    if (0 <= point.iReverseCount)
                     {
                         // normal polarity
-                        result.CoordTop = point.mtsoi;
-                        result.CoordBottom = point.mtsoj;
+                        result.CoordTop = point.fHighMinY;
+                        result.CoordBottom = point.fLowMaxY;
                     }
                     else
                     {
                         // reverse polarity
-                        result.CoordTop = point.mtsok;
-                        result.CoordBottom = point.mtsoh;
+                        result.CoordTop = point.fLowMinY;
+                        result.CoordBottom = point.fHighMaxY;
                     }
                 }
                 else
                 {
-                    result.CoordTop = point.mtsoh;
-                    result.CoordBottom = point.mtsoi;
+                    result.CoordTop = point.fHighMaxY;
+                    result.CoordBottom = point.fHighMinY;
                 }
             }
             else
             {
-                if (0 <= point.mtsop)
+                if (0 <= point.iReverseCount)
                 {
                     // normal polarity
-                    result.CoordTop = point.mtsok;
-                    result.CoordBottom = point.mtsoh;
+                    result.CoordTop = point.fLowMinY;
+                    result.CoordBottom = point.fHighMaxY;
                 }
                 else
                 {
                     // reverse polarity
-                    result.CoordTop = point.mtsoi;
-                    result.CoordBottom = point.mtsoj;
+                    result.CoordTop = point.fHighMinY;
+                    result.CoordBottom = point.fLowMaxY;
                 }
             }
         }
@@ -2208,7 +2209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < m_ddLineListHigh0.Count; i++)
             {
-                if (m_ddLineListHigh0[i].mtwti(x, y, m_chart.m_rd))
+                if (m_ddLineListHigh0[i].IsPointInside(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
@@ -2217,7 +2218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < mtzyj.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = mtzyj[i];
-                if (m_chart.m_rd.mueay(item, x, y))
+                if (m_chart.m_rd.IsMouseOverDrawData(item, x, y))
                 {
                     return true;
                 }
@@ -2225,7 +2226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyg.Count; i++)
             {
-                if (mtzyg[i].mtwti(x, y, m_chart.m_rd))
+                if (mtzyg[i].IsPointInside(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
@@ -2234,7 +2235,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < mtzyh.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = mtzyh[i];
-                if (m_chart.m_rd.mueay(item, x, y))
+                if (m_chart.m_rd.IsMouseOverDrawData(item, x, y))
                 {
                     return true;
                 }
@@ -2366,7 +2367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // mtzrn and muajp are indices into m_points, so they are shifted by the deleted
                 // count. Both are clamped to -1, which for muajp makes the next drawing pass
                 // search its start again.
-                muejy();
+                OnPointsChanged();
                 mtzrn -= deleteCount;
                 if (mtzrn < -1)
                 {
@@ -2605,7 +2606,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 while (low != high)
                 {
                     int mid = (int)Math.Ceiling(((double)low + (double)high) / 2);
-                    if (x < sectionPoints[mid].mtsof)
+                    if (x < sectionPoints[mid].iX)
                     {
                         low = mid;
                     }
@@ -2620,7 +2621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 while (low != high)
                 {
                     int mid = (int)Math.Ceiling(((double)low + (double)high) / 2);
-                    if (x < sectionPoints[mid].mtsof)
+                    if (x < sectionPoints[mid].iX)
                     {
                         high = mid - 1;
                     }

@@ -296,8 +296,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     public ImageLayer(IChartNode owner, AxisX axisX, AxisY axisY)
         : base(owner)
     {
-      xAxis = axisX;
-      yAxis = axisY;
+      m_axisX = axisX;
+      m_axisY = axisY;
       Construct();
     }
 
@@ -369,13 +369,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="imageData">Image with its position and size.</param>
     public void AddImageData(LayerImageData imageData)
     {
-      imageData.m_bitmap = ChartTools.ConvertToChartBitmap(imageData.Image);
-      if (imageData.m_bitmap == null || m_listImageLayerWrappers == null)
+      imageData.m_bitmapData = ChartTools.ConvertToChartBitmap(imageData.Image);
+      if (imageData.m_bitmapData == null || m_listImageLayerWrappers == null)
       {
         return;
       }
       imageData.Image = null;
-      imageData.m_index = -1;
+      imageData.m_texture = -1;
       double left = imageData.PositionX - imageData.SizeX / 2;
       double right = imageData.PositionX + imageData.SizeX / 2;
       double top = imageData.PositionY + imageData.SizeY / 2;
@@ -452,11 +452,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         () => new Tuple<double, double, double, double>(double.MaxValue, double.MinValue, double.MinValue, double.MaxValue),
         (i, state, bounds) =>
         {
-          if (imageData[i].m_bitmap == null)
+          if (imageData[i].m_bitmapData == null)
           {
-            imageData[i].m_bitmap = ChartTools.ConvertToChartBitmap(imageData[i].Image);
+            imageData[i].m_bitmapData = ChartTools.ConvertToChartBitmap(imageData[i].Image);
             imageData[i].Image = null;
-            imageData[i].m_index = -1;
+            imageData[i].m_texture = -1;
           }
           double left = imageData[i].PositionX - imageData[i].SizeX / 2;
           double top = imageData[i].PositionY + imageData[i].SizeY / 2;
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         m_title.Dispose();
       }
 
-      m_title = new SeriesTitle(this, TitleType.ImageLayer);
+      m_title = new SeriesTitle(this, FontUsage.ImageLayerTitle);
       m_title.m_strTitleText = "ImageLayer1";
       SetCurrentValue(TitleProperty, m_title);
       SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
@@ -913,8 +913,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // centre. Paint relies on this when rendInterval is not 0.
             wrapper.AddImage(new LayerImageData(tileLeft, tileTop, tileRight - tileLeft, tileTop - tileBottom, (BitmapFrame)null)
             {
-              m_bitmap = bitmap,
-              m_index = -1
+              m_bitmapData = bitmap,
+              m_texture = -1
             });
             m_hasData = true;
             // Interlocked is needed because tiles finish on several threads at once.
@@ -991,7 +991,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
           LayerImageData currData = layers[j].m_listLayerImages[i];
 
-          if (currData.m_bitmap == null)
+          if (currData.m_bitmapData == null)
           {
             continue;
           }
@@ -1098,8 +1098,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       }
 
       // Calculate pixel resolution as axis ranges, its quick way to check width
-      double axisRange = this.yAxis.m_dMaximum - this.yAxis.m_dMinimum;
-      double pixelResolution = axisRange / (this.m_chart.m_iRenderHeight - m_chart.m_iMarginBottom - m_chart.m_iMarginTop);
+      double axisRange = this.m_axisY.m_dMaximum - this.m_axisY.m_dMinimum;
+      double pixelResolution = axisRange / (this.m_chart.m_iClientSizeH - m_chart.m_iMarginBottom - m_chart.m_iMarginTop);
 
       int imageLayerSufficientIndex = 0;
       double imageLayerSufficientDistance = double.MaxValue;
@@ -1143,11 +1143,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           {
             if (images[i] != null)
             {
-              if (images[i].m_index < 0)
+              if (images[i].m_texture < 0)
               {
-                if (images[i].m_bitmap != null)
+                if (images[i].m_bitmapData != null)
                 {
-                  if (images[i].m_bitmap.GetPixels(false) != null && 0 < images[i].m_bitmap.GetSize().Width)
+                  if (images[i].m_bitmapData.GetPixels(false) != null && 0 < images[i].m_bitmapData.GetSize().Width)
                   {
                     // 255 is passed as the alpha for the registered bitmap.
                     wrapper.m_listLayerImages[i].m_index = renderingEngine.RegisterBitmap(wrapper.m_listLayerImages[i].m_bitmap, 255);
@@ -1202,7 +1202,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       int areaLeft = m_chart.m_iMarginLeft;
       int areaRight = m_chart.m_iRenderWidth - m_chart.m_iMarginRight;
       int areaTop = m_chart.m_iMarginTop;
-      int areaBottom = m_chart.m_iRenderHeight - m_chart.m_iMarginBottom;
+      int areaBottom = m_chart.m_iClientSizeH - m_chart.m_iMarginBottom;
 
       bool isDirectX = renderingEngine.GetRenderingType() == RenderingType.DirectX;
       if (isDirectX)
@@ -1214,7 +1214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           renderingEngine.SetCurrentToDefault();
           // Orthographic projection maps the render area to pixel coordinates with Y pointing
           // down, which matches the Value2Pixel results passed to DrawImage.
-          renderingEngine.SetCurrentPSParameter("Projection", SharpDX.Matrix.OrthoOffCenterLH(0f, (float)m_chart.m_iRenderWidth, (float)m_chart.m_iRenderHeight, 0f, 0f, 1f));
+          renderingEngine.SetCurrentPSParameter("Projection", SharpDX.Matrix.OrthoOffCenterLH(0f, (float)m_chart.m_iRenderWidth, (float)m_chart.m_iClientSizeH, 0f, 0f, 1f));
           renderingEngine.SetCurrentPSParameter("SourceBlend", 23);
           renderingEngine.SetCurrentPSParameter("DestinationBlend", 8);
         }
@@ -1238,11 +1238,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       for (int iDL = 0; iDL < iCount; iDL++)
       {
         // Image not registered yet
-        if (imageData[iDL].m_index < 0)
+        if (imageData[iDL].m_texture < 0)
         {
           // An unregistered image with a real bitmap triggers another frame, so that it gets drawn
           // once registered.
-          if (imageData[iDL].m_bitmap == null || 0 < imageData[iDL].m_bitmap.GetSize().Width)
+          if (imageData[iDL].m_bitmapData == null || 0 < imageData[iDL].m_bitmapData.GetSize().Width)
           {
             m_chart.FrameRequest = 1;
           }
@@ -1256,19 +1256,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         // top-left corner, as written in ConvertImageToSubLayer.
         if (rendInterval == 0)
         {
-          left = MathRoutines.RoundToInt(xAxis.Value2Pixel(imageData[iDL].PositionX - (imageData[iDL].SizeX / 2), false, null));
-          width = MathRoutines.RoundToInt(xAxis.Value2Pixel(imageData[iDL].PositionX + imageData[iDL].SizeX / 2, false, null)) - left;
+          left = MathRoutines.RoundToInt(m_axisX.Value2Pixel(imageData[iDL].PositionX - (imageData[iDL].SizeX / 2), false, null));
+          width = MathRoutines.RoundToInt(m_axisX.Value2Pixel(imageData[iDL].PositionX + imageData[iDL].SizeX / 2, false, null)) - left;
 
-          top = MathRoutines.RoundToInt(yAxis.Value2Pixel(imageData[iDL].PositionY + imageData[iDL].SizeY / 2));
-          height = MathRoutines.RoundToInt(yAxis.Value2Pixel(imageData[iDL].PositionY - imageData[iDL].SizeY / 2)) - top;
+          top = MathRoutines.RoundToInt(m_axisY.Value2Pixel(imageData[iDL].PositionY + imageData[iDL].SizeY / 2));
+          height = MathRoutines.RoundToInt(m_axisY.Value2Pixel(imageData[iDL].PositionY - imageData[iDL].SizeY / 2)) - top;
         }
         else
         {
-          left = MathRoutines.RoundToInt(xAxis.Value2Pixel(imageData[iDL].PositionX, false, null));
-          width = MathRoutines.RoundToInt(xAxis.Value2Pixel(imageData[iDL].PositionX + imageData[iDL].SizeX, false, null)) - left;
+          left = MathRoutines.RoundToInt(m_axisX.Value2Pixel(imageData[iDL].PositionX, false, null));
+          width = MathRoutines.RoundToInt(m_axisX.Value2Pixel(imageData[iDL].PositionX + imageData[iDL].SizeX, false, null)) - left;
 
-          top = MathRoutines.RoundToInt(yAxis.Value2Pixel(imageData[iDL].PositionY));
-          height = MathRoutines.RoundToInt(yAxis.Value2Pixel(imageData[iDL].PositionY - imageData[iDL].SizeY)) - top;
+          top = MathRoutines.RoundToInt(m_axisY.Value2Pixel(imageData[iDL].PositionY));
+          height = MathRoutines.RoundToInt(m_axisY.Value2Pixel(imageData[iDL].PositionY - imageData[iDL].SizeY)) - top;
 
         }
         // Check width negativity
@@ -1304,10 +1304,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         if (isDirectX)
         {
-          SizeFloat imageSize = imageData[iDL].m_bitmap.GetSize();
+          SizeFloat imageSize = imageData[iDL].m_bitmapData.GetSize();
           renderingEngine.SetCurrentPSParameter("SizeXY", new PointFloat(imageSize.Width, imageSize.Height));
         }
-        renderingEngine.DrawImage(imageData[iDL].m_index, left, top, width, height);
+        renderingEngine.DrawImage(imageData[iDL].m_texture, left, top, width, height);
       }// End of for loop going trough all images
 
       if (isDirectX)
@@ -1346,7 +1346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       // of its height, inset by 2 pixels.
       int width = (iconWidth - 4) / 2;
       int height = (iconHeight - 4) / 4;
-      ColorRD setColor = RenderHelper.ToColorRD(this.m_colorIconRectUI);
+      ColorRD setColor = m_colorSimpleHighlight.ToColorRD(this.m_colorIconRectUI);
 
       // posY arrives as the vertical centre of the icon and is moved to its top.
       posY -= iconHeight / 2;
@@ -1438,9 +1438,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       points[i++] = new PointFloat(xRight + width, y + height);
     }
 
-    internal override void FreeUIMemory()
+    internal override void FreeLegendBoxIconData()
     {
-      base.FreeUIMemory();
+      base.FreeLegendBoxIconData();
 
       if (m_painterIconUI != null)
       {
@@ -1476,7 +1476,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
               {
                 if (m_chart != null)
                 {
-                  RenderHelper.UnregisterBitmap(m_chart, ref bitmapIndex);
+                  m_colorSimpleHighlight.UnregisterBitmap(m_chart, ref bitmapIndex);
                 }
 
                 // An index of -1 marks the image as unregistered, which Paint and
@@ -1514,7 +1514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
               int bitmapIndex = imageLayerWrapper.m_listLayerImages[j].m_index;
               if (m_chart != null)
               {
-                RenderHelper.UnregisterBitmap(m_chart, ref bitmapIndex);
+                m_colorSimpleHighlight.UnregisterBitmap(m_chart, ref bitmapIndex);
               }
               imageLayerWrapper.m_listLayerImages[j].m_index = -1;
             }

@@ -318,11 +318,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // Disposes the buffers first, then nulls every field in both paths, so that a
                 // finalizer-path call leaves no references behind.
-                VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
-                VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
+                VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOff);
+                VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOn);
                 m_listPointsCacheHighlightOff.DisposeAllAndClear();
                 RenderHelper.NullSafeDispose(m_bufContextStrokeHighlightOff);
-                VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
+                VariableBuffer.DisposeAndNull(ref m_bufContextStrokeHighlightOn);
                 if (m_polyLineHighlightOff != null)
                 {
                     m_polyLineHighlightOff.Dispose();
@@ -735,14 +735,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Detect if pointer is over line segments.
             foreach (VariableBufferGroup value in m_listPointsCacheHighlightOff)
             {
-                if (value.mtwti(x, y, m_chart.m_rd))
+                if (value.IsPointInside(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
             }
 
             // Detect if pointer is over marker (only center annotation point).
-            if (m_chart.m_rd.mueay(m_bufContextStrokeHighlightOn, x, y))
+            if (m_chart.m_rd.IsMouseOverDrawData(m_bufContextStrokeHighlightOn, x, y))
             {
                 return true;
             }
@@ -809,7 +809,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         PointFloat pointA;
                         pointA.X = (int)coordX;
-                        pointA.Y = (float)Math.Floor(m_axisY.mtyav(ay) + 0.5);
+                        pointA.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(ay) + 0.5);
                         float distA = MathRoutines.RelativeDistanceOfPoints(position, pointA);
                         // Uses <= so that when distances tie, the later end point wins. B is
                         // tested after A, so B wins over A of the same segment.
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         PointFloat pointB;
                         pointB.X = (int)coordX;
-                        pointB.Y = (float)Math.Floor(m_axisY.mtyav(by) + 0.5);
+                        pointB.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(by) + 0.5);
                         float distB = MathRoutines.RelativeDistanceOfPoints(position, pointB);
                         if (distB <= minDistance)
                         {
@@ -949,7 +949,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
 
-            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+            ev.ValuesToCoords(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Finds the buffer group for the current X axis segment, or creates one. Each X axis
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // draw line
             if (IsHighlighted())
             {
-                RenderHelper.ToColorRD(DefaultColors.mtujj);
+                RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
 
                 // Highlighted segments are drawn 2 units wider than the line style width.
                 float dx = 0;
@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    RenderHelper.ToColorRD(DefaultColors.mtujj);
+                    RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
                     dx = 2;
                 }
 
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.m_color.mtssf());
+                      m_lineStyle.m_color.ToArgb());
 
                     m_listPointsCacheHighlightOff[index].mtwyz(first);
                     if (index == 0)
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.m_color.mtssf());
+                      m_lineStyle.m_color.ToArgb());
                 }
             }
             else
@@ -1044,7 +1044,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.m_color.mtssf());
+                      m_lineStyle.m_color.ToArgb());
 
                     m_listPointsCacheHighlightOff[index].mtwyz(first);
                     if (index == 0)
@@ -1063,7 +1063,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.m_color.mtssf());
+                      m_lineStyle.m_color.ToArgb());
                 }
             }
 
@@ -1132,8 +1132,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat aCoord = ev.ValueToCoordNonDPI(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.ValueToCoordNonDPI(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1166,8 +1166,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat aCoord = ev.ValueToCoordNonDPI(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.ValueToCoordNonDPI(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1290,13 +1290,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
             PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
-            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+            ev.ValuesToCoords(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Create segment marker collection.
             if (IsHighlighted())
             {
-                ColorRD c = RenderHelper.ToColorRD(DefaultColors.mtujj);
+                ColorRD c = RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
                 float extraThickness = 0;
 
                 if (m_mouseHighlight == Highlight.Blink)
@@ -1306,7 +1306,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
-                    c = RenderHelper.ToColorRD(DefaultColors.mtujj);
+                    c = RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
                     extraThickness = 2;
                 }
                 else
@@ -1320,17 +1320,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 highlight.m_enumPattern = m_lineStyle.m_enumPattern;
                 highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
                 highlight.m_lineState = m_lineStyle.m_lineState;
-                highlight.m_color = m_lineStyle.m_color.mtssg(c, 50);
+                highlight.m_color = m_lineStyle.m_color.CalculateGradient(c, 50);
                 highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 
                 if (yAxisIndex == 0)
                 {
-                    m_polyLineHighlightOff = m_chart.m_rdGDI.mttdo(
+                    m_polyLineHighlightOff = m_chart.m_rdGDI.MakeLineDrawData(
                       aPointsCoords, true, highlight, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_chart.m_rdGDI.mttdo(
+                    m_polyLineHighlightOn = m_chart.m_rdGDI.MakeLineDrawData(
                       aPointsCoords, true, highlight, true);
                 }
                 // The temporary style is owned here and disposed once the markers are built.
@@ -1340,12 +1340,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    m_polyLineHighlightOff = m_chart.m_rdGDI.mttdo(
+                    m_polyLineHighlightOff = m_chart.m_rdGDI.MakeLineDrawData(
                       aPointsCoords, true, m_lineStyle, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_chart.m_rdGDI.mttdo(
+                    m_polyLineHighlightOn = m_chart.m_rdGDI.MakeLineDrawData(
                       aPointsCoords, true, m_lineStyle, true);
                 }
             }
@@ -1384,7 +1384,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (userCleared)
                 {
                     m_listPointsCacheHighlightOff.DisposeAllAndClear();
-                    VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOff);
+                    VariableBuffer.DisposeAndNull(ref m_bufContextStrokeHighlightOff);
                 }
                 else
                 {
@@ -1407,7 +1407,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (userCleared)
                 {
-                    VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
+                    VariableBuffer.DisposeAndNull(ref m_bufContextStrokeHighlightOn);
                 }
                 muagb = true;
             }
@@ -1419,15 +1419,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             mtuov(1, disposing);
             if (m_title != null)
             {
-                m_title.mtznt = RectangleRD.Empty;
-                m_title.mtsnr = RectangleRD.Empty;
+                m_title.m_rectDraw = RectangleRD.Empty;
+                m_title.m_rectTextMeasured = RectangleRD.Empty;
             }
         }
 
         internal override void FreeLegendBoxIconData()
         {
-            VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
-            VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
+            VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOff);
+            VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOn);
             base.FreeLegendBoxIconData();
         }
 

@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           return;
         }
 
-        ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujj);
+        ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
       }
     }
 

@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         internal override void muegk(ChartNode prop)
         {
-            if (OwnerAlive
+            if (m_bIsDisposedByOwner
                 && m_owner.Chart != null
                 && m_owner.Chart.m_viewXY.m_listPointLineSeries != null)
             {
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         void SetPoints(SeriesPoint[] aPoints)
         {
             int iPtCount = (aPoints != null ? aPoints.Length : 0);
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 this.m_points = aPoints;
                 m_bPointsCreatedByDesignerRandomizer = false;
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return m_iPointCount;
             }
             // Realloc array
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 if (m_points == null || m_iPointCount + points.Length > m_points.Length)
                 {
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return m_iPointCount;
             }
             // Realloc array
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 if (m_pointsWithErrors == null || m_iPointCount + points.Length > m_pointsWithErrors.Length)
                 {
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>Array containing X axis values.</returns>
         public double[] GetXValues()
         {
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 double[] values = new double[m_iPointCount];
                 if (m_pointsType == PointsType.Points)
@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>Array containing Y axis values.</returns>
         public double[] GetYValues()
         {
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 double[] values = new double[m_iPointCount];
                 if (m_pointsType == PointsType.Points)
@@ -966,7 +966,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Indices outside 0 to the used count minus 1 are ignored without an error.
             if (index < m_iPointCount && index >= 0)
             {
-                lock (m_lockAxisTransformValues)
+                lock (m_lockPointsChanged)
                 {
                     m_points[index].X = xValue;
                 }
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public bool CheckDataPointsAreInAscendingOrder()
         {
             if (m_iPointCount <= 1) return true;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 if (m_pointsType == PointsType.Points)
                 {
@@ -1010,7 +1010,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (index < m_iPointCount && index >= 0)
             {
-                lock (m_lockAxisTransformValues)
+                lock (m_lockPointsChanged)
                 {
                     m_points[index].Y = yValue;
                 }
@@ -1024,7 +1024,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="xValue">X-value to determine data point to be dropped.</param>
         public void DeletePointsBeforeX(double xValue)
         {
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 int iDropLen = 0;
                 if (m_pointsType == PointsType.Points)
@@ -1065,7 +1065,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_stat.PointCount = m_iPointCount;
                     // The drop length is passed as a negative offset, so the cached draw data is
                     // shifted to match the new array positions.
-                    DropFromDrawData(-iDropLen);
+                    ShiftDataIndices(-iDropLen);
                     if (m_iPointCount > 0)
                     {
                         m_stat.XMin = m_points[0].X;
@@ -1105,7 +1105,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_pointsWithErrors = aPoints;
                     m_iPointCount -= iDropLen;
                     m_stat.PointCount = m_iPointCount;
-                    DropFromDrawData(-iDropLen);
+                    ShiftDataIndices(-iDropLen);
                     if (m_iPointCount > 0)
                     {
                         m_stat.XMin = m_pointsWithErrors[0].X;
@@ -1192,7 +1192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             ClipGeometries(m_aXMarkerFillGeometries, axisX.m_bReversed, fCoord);
             ClipGeometries(m_aXMarkerPenGeometriesSecondIndex, axisX.m_bReversed, fCoord);
             ClipGeometries(m_aXMarkerFillGeometriesSecondIndex, axisX.m_bReversed, fCoord);
-            ClipBaseGeometriesAtX(axisX, xValue);
+            CleanAffectedNeighbours(axisX, xValue);
         }
         private void ClipGeometries(List<RenderPrimitive> geometries, bool bReversed, float fCoord)
         {
@@ -1204,11 +1204,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (bReversed)
                 {
-                    m_chart.m_rd.TrimGeometryReversed(geometries[i], fCoord);
+                    m_chart.m_rd.DeleteRenderingDataAfterX(geometries[i], fCoord);
                 }
                 else
                 {
-                    m_chart.m_rd.TrimGeometry(geometries[i], fCoord);
+                    m_chart.m_rd.DeleteRenderingDataBeforeX(geometries[i], fCoord);
                 }
             }
         }
@@ -1231,7 +1231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         public override void Clear()
         {
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 if (m_pointsType == PointsType.Points)
                 {
@@ -1386,7 +1386,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public bool SeekTriggerPos(out double trigPosX, double trigLevel, double seekStartX, double seekEndX, TriggeringEdge edge)
         {
             trigPosX = 0;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 for (int i = 1; i < m_iPointCount; i++)
                 {
@@ -1411,7 +1411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         break;
                     }
-                    if (edge == TriggeringEdge.Rising)
+                    if (edge == TriggeringEdge.Raising)
                     {
                         // A rising edge needs the previous point strictly below the level and the
                         // current point at or above it. A value that sits exactly on the level
@@ -1594,7 +1594,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < geometries.Count; i++)
             {
                 RenderPrimitive geometry = geometries[i];
-                if (m_chart.m_rd.GetOldestAndNewestYPixel(geometry, out fY))
+                if (m_chart.m_rd.GetFirstXCoord(geometry, out fY))
                 {
                     if (bNotReversed && fY < fMin)
                     {
@@ -1670,7 +1670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int iUpper = m_iPointCount - 1;
             double xVal = 0;
             int iCurrentIndex;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 while (true)
                 {
@@ -1990,16 +1990,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>True if the loading was succesful</returns>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.CheckFileExists(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
             char cSep1;
             char cSep2;
-            ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
             List<SeriesPoint> aPtList = new List<SeriesPoint>();
             List<SeriesErrorPoint> aPtList2 = new List<SeriesErrorPoint>();
-            ChartTools.CsvLineHandler updateValuesWithRow = null;
+            ChartTools.CsvLineReader updateValuesWithRow = null;
             if (m_pointsType == PointsType.Points)
             {
                 updateValuesWithRow = (s) =>
@@ -2034,7 +2034,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return true;
                 };
             }
-            if (ChartTools.ReadLinesFromCSVFile(file, separator, updateValuesWithRow).Item1)
+            if (ChartTools.ReadCsvFile(file, separator, updateValuesWithRow).Item1)
             {
                 if (m_pointsType == PointsType.Points)
                 {
@@ -2059,7 +2059,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             bool bRet = false;
-            ChartTools.EnsureFolderByFilen(file);
+            ChartTools.TryDelete(file);
             // File.CreateText overwrites an existing file. Only the used prefix of the active
             // array is written, after a header row.
             using (StreamWriter fu_cWriter = File.CreateText(file))
@@ -2068,15 +2068,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     char cSep1;
                     char cSep2;
-                    ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
                     if (m_points != null)
                     {
                         fu_cWriter.WriteLine("X" + cSep1.ToString() + "Y");
                         for (int i = 0; i < m_iPointCount; i++)
                         {
                             string str = string.Format("{0}" + cSep1.ToString() + "{1}",
-                                ChartTools.FormatDoubleForExport(m_points[i].X, cSep2),
-                                ChartTools.FormatDoubleForExport(m_points[i].Y, cSep2)
+                                ChartTools.DoubleValueToLineCSV(m_points[i].X, cSep2),
+                                ChartTools.DoubleValueToLineCSV(m_points[i].Y, cSep2)
                                 );
                             fu_cWriter.WriteLine(str);
                         }
@@ -2087,7 +2087,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     SeriesErrorPoint fu_pterr;
                     char cSep1;
                     char cSep2;
-                    ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
                     fu_cWriter.WriteLine("X" + cSep1.ToString()
                         + "Y" + cSep1.ToString()
                         + "X error minus" + cSep1.ToString()
@@ -2100,12 +2100,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         string str = string.Format("{0}" + cSep1.ToString() 
                             + "{1}" + cSep1.ToString() 
                             + "{2}" + cSep1.ToString() + "{3}" + cSep1.ToString() + "{4}" + cSep1.ToString() + "{5}",
-                            ChartTools.FormatDoubleForExport(fu_pterr.X, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.Y, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorXMinus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorXPlus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorYMinus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorYPlus, cSep2)
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.X, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.Y, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorXMinus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorXPlus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorYMinus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorYPlus, cSep2)
                             );
                         fu_cWriter.WriteLine(str);
                     }
@@ -2149,7 +2149,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             return m_pointsWithErrors[index].Y;
         }
-        internal override PointDouble2D GetDataPointValue(int index)
+        internal override PointDouble2D GetDataPoint(int index)
         {
             bool bBreakingEnabled = m_dataBreaking != null && m_dataBreaking.m_bEnabled;
             // With data breaking on, a point that is a break value is returned as NaN, NaN. A NaN
@@ -2159,7 +2159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (bBreakingEnabled)
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bValueIsNaN)
                     {
                         if (double.IsNaN(m_points[index].X) || double.IsNaN(m_points[index].Y))
                         {
@@ -2177,7 +2177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (bBreakingEnabled)
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bValueIsNaN)
                     {
                         if (double.IsNaN(m_pointsWithErrors[index].X) || double.IsNaN(m_pointsWithErrors[index].Y))
                         {
@@ -2191,7 +2191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 return new PointDouble2D(m_pointsWithErrors[index].X, m_pointsWithErrors[index].Y);
             }
-            return base.GetDataPointValue(index);
+            return base.GetDataPoint(index);
         }
         #endregion
 
@@ -2273,13 +2273,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_pointsType == PointsType.Points)
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bValueIsNaN)
                     {
                         int index = m_iPointCount - 1;
                         fu_dRight = m_points[index].X;
                         // Trailing break points are skipped. If all points are breaks, the X at
                         // index 0 is returned anyway.
-                        while ((ChartTools.DoubleIsNaN(fu_dRight) || ChartTools.DoubleIsNaN(m_points[index].Y)) && 0 < index)
+                        while ((ChartTools.IsNaN(fu_dRight) || ChartTools.IsNaN(m_points[index].Y)) && 0 < index)
                         {
                             fu_dRight = m_points[--index].X;
                         }
@@ -2297,11 +2297,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bValueIsNaN)
                     {
                         int index = m_iPointCount - 1;
                         fu_dRight = m_pointsWithErrors[index].X;
-                        while ((ChartTools.DoubleIsNaN(fu_dRight) || ChartTools.DoubleIsNaN(m_pointsWithErrors[index].Y)) && 0 < index)
+                        while ((ChartTools.IsNaN(fu_dRight) || ChartTools.IsNaN(m_pointsWithErrors[index].Y)) && 0 < index)
                         {
                             fu_dRight = m_pointsWithErrors[--index].X;
                         }
@@ -2444,8 +2444,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool bXLogScale = m_axisX.m_scaleType == ScaleType.Logarithmic;
             bool bYLogScale = m_axisY.m_scaleType == ScaleType.Logarithmic;
             bool bScaleBreaksActive = false;
-            double dXMinLog = m_axisX.GetLogValue(beginView);
-            double dXMaxLog = m_axisX.GetLogValue(endView);
+            double dXMinLog = m_axisX.LogClamp(beginView);
+            double dXMaxLog = m_axisX.LogClamp(endView);
             // The pixel span of the Y segment, minus one, so the axis maximum maps onto the top
             // pixel row.
             double dYPixelRange = fPoHe - 1.0;
@@ -2459,20 +2459,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 dYConversion = dYPixelRange / (dYMax - dYMin);
             }
-            if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.m_scaleBreakLayout != null)
+            if (callId == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_scaleBreakLayout != null)
             {
                 bScaleBreaksActive = true;
-                dChartXPos_Min = m_axisX.m_activeSegment.m_screenRect.Left;
-                dChartXPos_Max = m_axisX.m_activeSegment.m_screenRect.Right;
+                dChartXPos_Min = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                dChartXPos_Max = m_axisX.m_activeAxisRange.DrawRectangle.Right;
                 dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
-                dChartWidth = m_axisX.m_activeSegment.m_screenRect.Width;
-                beginView = m_axisX.m_activeSegment.m_dMin;
-                endView = m_axisX.m_activeSegment.m_dMax;
+                dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+                beginView = m_axisX.m_activeAxisRange.Minimum;
+                endView = m_axisX.m_activeAxisRange.Maximum;
             }
             int iStartIndex = -1;
             PointFloat[] aPtFu = null;
             bool bColored = m_eColoringSource != PointColoringTarget.Off;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 double dLastX;
                 if (m_pointsType == PointsType.Points)
@@ -2567,7 +2567,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double dVisibleYMin = double.MaxValue;
                 double dVisibleYMax = double.MinValue;
                 // The visible Y range is seeded through this helper before any points are scanned.
-                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointCount - 1);
+                UpdateVisibleStatistics(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointCount - 1);
                 double dY = 0;
                 double dX = 0;
                 int iVisibleCount = 0;
@@ -2616,9 +2616,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // pixel, which leaves a gap in the line.
                     if (bDataBreakEnabled)
                     {
-                        if (m_dataBreaking.m_bBreakInValues)
+                        if (m_dataBreaking.m_bValueIsNaN)
                         {
-                            if (ChartTools.DoubleIsNaN(dX) || ChartTools.DoubleIsNaN(dY))
+                            if (ChartTools.IsNaN(dX) || ChartTools.IsNaN(dY))
                             {
                                 continue;
                             }
@@ -2729,11 +2729,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (bAxisXReversed)
                         {
-                            fXCoord = (float)(dChartXPos_Max - (m_axisX.GetLogValue(dX) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            fXCoord = (float)(dChartXPos_Max - (m_axisX.LogClamp(dX) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
                         }
                         else
                         {
-                            fXCoord = (float)(dChartXPos_Min + (m_axisX.GetLogValue(dX) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            fXCoord = (float)(dChartXPos_Min + (m_axisX.LogClamp(dX) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
                         }
                     }
                     else if (bAxisXReversed)
@@ -2748,12 +2748,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (bAxisYReversed)
                         {
-                            aPtFu[iCount].Y = (int)(fPoY + (float)((m_axisY.GetLogValue(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
+                            aPtFu[iCount].Y = (int)(fPoY + (float)((m_axisY.LogClamp(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
                         }
                         else
                         {
                             aPtFu[iCount].Y = (int)(fPoY + fPoHe - 1f -
-                                (float)((m_axisY.GetLogValue(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
+                                (float)((m_axisY.LogClamp(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
                         }
                     }
                     else if (bAxisYReversed)
@@ -2891,8 +2891,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double dYMax = m_axisY.m_dMaximum;
             bool bYLogScale = m_axisY.m_scaleType == ScaleType.Logarithmic;
             bool bXLogScale = m_axisX.m_scaleType == ScaleType.Logarithmic;
-            double dXMinLog = m_axisX.GetLogValue(beginView);
-            double dXMaxLog = m_axisX.GetLogValue(endView);
+            double dXMinLog = m_axisX.LogClamp(beginView);
+            double dXMaxLog = m_axisX.LogClamp(endView);
             if (endView - beginView != 0)
             {
                 dXConversion = (totalWidth - 1 - marginLeft - marginRight) / (endView - beginView);
@@ -2901,19 +2901,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 dYConversion = (fPoHe - 1f) / (dYMax - dYMin);
             }
-            if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.m_scaleBreakLayout != null)
+            if (callId == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_scaleBreakLayout != null)
             {
-                dChartXPos_Min = m_axisX.m_activeSegment.m_screenRect.Left;
-                dChartXPos_Max = m_axisX.m_activeSegment.m_screenRect.Right;
+                dChartXPos_Min = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                dChartXPos_Max = m_axisX.m_activeAxisRange.DrawRectangle.Right;
                 dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
-                dChartWidth = m_axisX.m_activeSegment.m_screenRect.Width;
-                beginView = m_axisX.m_activeSegment.m_dMin;
-                endView = m_axisX.m_activeSegment.m_dMax;
+                dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+                beginView = m_axisX.m_activeAxisRange.Minimum;
+                endView = m_axisX.m_activeAxisRange.Maximum;
             }
             int iStartIndex = -1;
             SeriesErrorPoint[] aResult = null;
             double dYPixelRange = fPoHe - 1.0;
-            lock (m_lockAxisTransformValues)
+            lock (m_lockPointsChanged)
             {
                 double dSeekFrom = beginView;
                 if (drawFromX > dSeekFrom)
@@ -2964,7 +2964,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 aResult = new SeriesErrorPoint[m_iPointCount - iStartIndex + 1];
                 double dVisibleYMin = double.MaxValue;
                 double dVisibleYMax = double.MinValue;
-                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointCount - 1);
+                UpdateVisibleStatistics(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointCount - 1);
                 float fXCoord = 0f;
                 int iCount = 0;
                 int iVisibleCount = 0;
@@ -2988,18 +2988,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (bAxisXReversed)
                         {
-                            fXCoord = (float)(dChartXPos_Max - (m_axisX.GetLogValue(pt.X) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            fXCoord = (float)(dChartXPos_Max - (m_axisX.LogClamp(pt.X) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
                             // On a log axis an error span does not scale linearly, so each bar end
                             // is projected on its own and the distance from the point is taken.
                             // This is why X - ErrorXMinus must stay positive.
-                            aResult[iCount].ErrorXMinus = fXCoord - (float)(dChartXPos_Max - (m_axisX.GetLogValue(pt.X - pt.ErrorXMinus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
-                            aResult[iCount].ErrorXPlus = (float)(dChartXPos_Max - (m_axisX.GetLogValue(pt.X + pt.ErrorXPlus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog)) - fXCoord;
+                            aResult[iCount].ErrorXMinus = fXCoord - (float)(dChartXPos_Max - (m_axisX.LogClamp(pt.X - pt.ErrorXMinus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            aResult[iCount].ErrorXPlus = (float)(dChartXPos_Max - (m_axisX.LogClamp(pt.X + pt.ErrorXPlus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog)) - fXCoord;
                         }
                         else
                         {
-                            fXCoord = (float)(dChartXPos_Min + (m_axisX.GetLogValue(pt.X) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
-                            aResult[iCount].ErrorXMinus = fXCoord - (float)(dChartXPos_Min + (m_axisX.GetLogValue(pt.X - pt.ErrorXMinus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
-                            aResult[iCount].ErrorXPlus = (float)(dChartXPos_Min + (m_axisX.GetLogValue(pt.X + pt.ErrorXPlus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog)) - fXCoord;
+                            fXCoord = (float)(dChartXPos_Min + (m_axisX.LogClamp(pt.X) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            aResult[iCount].ErrorXMinus = fXCoord - (float)(dChartXPos_Min + (m_axisX.LogClamp(pt.X - pt.ErrorXMinus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog));
+                            aResult[iCount].ErrorXPlus = (float)(dChartXPos_Min + (m_axisX.LogClamp(pt.X + pt.ErrorXPlus) - dXMinLog) * (dChartWidth - 1.0) / (dXMaxLog - dXMinLog)) - fXCoord;
                         }
                     }
                     else if (bAxisXReversed)
@@ -3021,15 +3021,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         double dLogRange = m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum;
                         if (bAxisYReversed)
                         {
-                            aResult[iCount].Y = fPoY + (float)((m_axisY.GetLogValue(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange);
-                            aResult[iCount].ErrorYMinus = fPoY + (float)((m_axisY.GetLogValue(dY - pt.ErrorYMinus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange) - aResult[iCount].Y;
-                            aResult[iCount].ErrorYPlus = aResult[iCount].Y - (fPoY + (float)((m_axisY.GetLogValue(dY + pt.ErrorYPlus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange));
+                            aResult[iCount].Y = fPoY + (float)((m_axisY.LogClamp(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange);
+                            aResult[iCount].ErrorYMinus = fPoY + (float)((m_axisY.LogClamp(dY - pt.ErrorYMinus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange) - aResult[iCount].Y;
+                            aResult[iCount].ErrorYPlus = aResult[iCount].Y - (fPoY + (float)((m_axisY.LogClamp(dY + pt.ErrorYPlus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange));
                         }
                         else
                         {
-                            aResult[iCount].Y = fPoY + fPoHe - 1f - (float)((m_axisY.GetLogValue(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange);
-                            aResult[iCount].ErrorYMinus = fPoY + fPoHe - 1f - (float)((m_axisY.GetLogValue(dY - pt.ErrorYMinus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange) - aResult[iCount].Y;
-                            aResult[iCount].ErrorYPlus = aResult[iCount].Y - (fPoY + fPoHe - 1f - (float)((m_axisY.GetLogValue(dY + pt.ErrorYPlus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange));
+                            aResult[iCount].Y = fPoY + fPoHe - 1f - (float)((m_axisY.LogClamp(dY) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange);
+                            aResult[iCount].ErrorYMinus = fPoY + fPoHe - 1f - (float)((m_axisY.LogClamp(dY - pt.ErrorYMinus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange) - aResult[iCount].Y;
+                            aResult[iCount].ErrorYPlus = aResult[iCount].Y - (fPoY + fPoHe - 1f - (float)((m_axisY.LogClamp(dY + pt.ErrorYPlus) - m_axisY.m_dLogMinimum) * dYPixelRange / dLogRange));
                         }
                     }
                     else if (bAxisYReversed)

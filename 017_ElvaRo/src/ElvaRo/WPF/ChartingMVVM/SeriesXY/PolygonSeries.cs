@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override void muegk(ChartNode objData)
         {
-            if (m_isSerieAddedToChart && m_ownerModel != null && m_ownerModel.Chart != null && m_ownerModel.Chart.m_viewXY.m_listPolygonSeries != null)
+            if (IsDisposed && m_ownerModel != null && m_ownerModel.Chart != null && m_ownerModel.Chart.m_viewXY.m_listPolygonSeries != null)
             {
                 // The series is removed from the view's polygon list only if it was added to a
                 // chart.
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // Statistics stay invalid until the first drawing pass fills them.
             this.m_stat.StatDataValid = false;
-            ConstructColorBasedOnUI(RenderHelper.ColorRDToColor(m_colorSimpleHighlightRD));
+            ConstructColorBasedOnUI(m_colorSimpleHighlight.ColorRDToColor(m_colorSimpleHighlightRD));
 
             // SetCurrentValue changes the effective value without replacing bindings set on these
             // properties.
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private void ConstructColorBasedOnUI(Color state)
         {
             m_colorSimpleHighlightUI = state;
-            m_colorSimpleHighlightRD = RenderHelper.ColorToColorRD(m_colorSimpleHighlightUI);
+            m_colorSimpleHighlightRD = m_colorSimpleHighlight.ColorToColorRD(m_colorSimpleHighlightUI);
         }
 
         /// <summary>
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override ColorRD GetTitleColor()
         {
-            return m_title.m_colorRD;
+            return m_title.m_color;
         }
 
         /// <summary>
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // writes the single _MainThread fields, which IsPositionOver also checks.
             if ((null == m_axisY)
                 || (null == m_axisX)
-                || (null == m_ownerChartViewModel.m_viewXY))
+                || (null == m_chart.m_viewXY))
             {
                 return;
             }
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // pass stay as they are.
             if ((lastNumberOfVertices < 1)
                 || !m_bVisible
-                || (m_ownerChartViewModel == null))
+                || (m_chart == null))
             {
                 return;
             }
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     myPoints = m_aPoints;
                 }
 
-                m_ownerChartViewModel.m_viewXY.ConvertPointArrayToPointFinalXY(indexOfDrawingThread, myPoints, offsetX, offsetY, minValuesSegmentAxes, maxValuesSegmentAxes, m_axisX, m_axisY, ref m_apolygonPointsXY);
+                m_chart.m_viewXY.ConvertPointArrayToPointFinalXY(indexOfDrawingThread, myPoints, offsetX, offsetY, minValuesSegmentAxes, maxValuesSegmentAxes, m_axisX, m_axisY, ref m_apolygonPointsXY);
 
                 //- index of the render data of the current segment
                 int ind = GetRenderDataIndex();
@@ -597,12 +597,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (m_mouseHighlight == Highlight.Simple)
                         {
-                            childHighlightColor = m_lineStyle.m_color.GetHighlightedColor(RenderHelper.ColorToColorRD(DefaultColors.DefaultUIColorForHighlight), 50.0).ToArgb();
+                            childHighlightColor = m_lineStyle.m_color.GetHighlightedColor(m_colorSimpleHighlight.ColorToColorRD(DefaultColors.DefaultUIColorForHighlight), 50.0).ToArgb();
                         }
                         else
                         {
-                            m_ownerChartViewModel.m_iHighlightCount++;
-                            childHighlightColor = m_lineStyle.m_color.GetHighlightedColor(m_ownerChartViewModel.m_colorHighlight, 50.0).ToArgb();
+                            m_chart.m_iHighlightCount++;
+                            childHighlightColor = m_lineStyle.m_color.GetHighlightedColor(m_chart.m_colorHighlight, 50.0).ToArgb();
                         }
                     }
 
@@ -610,8 +610,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         //- Render thread
 
-                        PrimitiveMdx lsManagedData = m_ownerChartViewModel.m_rd.AllocateLineStripMdx(m_apolygonPointsXY, false, (float)this.m_lineStyle.m_dWidth,
-                            RenderHelper.ToRdLinePattern(this.m_lineStyle.m_enumPattern),
+                        PrimitiveMdx lsManagedData = m_chart.m_rd.AllocateLineStripMdx(m_apolygonPointsXY, false, (float)this.m_lineStyle.m_dWidth,
+                            m_colorSimpleHighlight.ToRdLinePattern(this.m_lineStyle.m_enumPattern),
                             this.m_lineStyle.m_iPatternScale,
                             (RdLineAntialias)this.m_lineStyle.m_enumAntiAliasing,
                             childHighlightColor,
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         m_lineStrip_Border[ind].SetData(lsManagedData);
 
                         //- Line copy with 1px width
-                        lsManagedData = m_ownerChartViewModel.m_rd.AllocateLineStripMdx(m_apolygonPointsXY, false, 1f,
+                        lsManagedData = m_chart.m_rd.AllocateLineStripMdx(m_apolygonPointsXY, false, 1f,
                             RdLinePattern.Solid,
                             this.m_lineStyle.m_iPatternScale,
                             (RdLineAntialias)this.m_lineStyle.m_enumAntiAliasing,
@@ -633,8 +633,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         //- Update thread
 
-                        m_lineStrip_MainThread = m_ownerChartViewModel.m_rd.AllocateLineStripMdx(m_apolygonPointsXY, false, (float)this.m_lineStyle.m_dWidth,
-                            RenderHelper.ToRdLinePattern(this.m_lineStyle.m_enumPattern),
+                        m_lineStrip_MainThread = m_chart.m_rd.AllocateLineStripMdx(m_apolygonPointsXY, false, (float)this.m_lineStyle.m_dWidth,
+                            m_colorSimpleHighlight.ToRdLinePattern(this.m_lineStyle.m_enumPattern),
                             this.m_lineStyle.m_iPatternScale,
                             (RdLineAntialias)this.m_lineStyle.m_enumAntiAliasing,
                             childHighlightColor,
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             true, false, false);
 
                         //- Line copy with 1px width
-                        m_lineStrip_MainThread1px = m_ownerChartViewModel.m_rd.AllocateLineStripMdx(m_apolygonPointsXY, false, 1f,
+                        m_lineStrip_MainThread1px = m_chart.m_rd.AllocateLineStripMdx(m_apolygonPointsXY, false, 1f,
                             RdLinePattern.Solid,
                             this.m_lineStyle.m_iPatternScale,
                             (RdLineAntialias)this.m_lineStyle.m_enumAntiAliasing,
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 PointFloat[] displayPoints = null;
 
                 //- bounding box corners in screen coordinates
-                m_ownerChartViewModel.m_viewXY.ConvertPointArrayToPointFinalXY(indexOfDrawingThread, aPoints0, offsetX, offsetY, minValuesSegmentAxes, maxValuesSegmentAxes, m_axisX, m_axisY, ref displayPoints);
+                m_chart.m_viewXY.ConvertPointArrayToPointFinalXY(indexOfDrawingThread, aPoints0, offsetX, offsetY, minValuesSegmentAxes, maxValuesSegmentAxes, m_axisX, m_axisY, ref displayPoints);
 
                 //- Make BBox out of the points
                 if (0 == indexOfDrawingThread) //- Render thread
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
 
                 //- Conversion to display coordinates for the whole polygon
-                m_ownerChartViewModel.m_viewXY.ConvertPointArrayToPointFinalXY(indexOfDrawingThread, m_aPoints, offsetX, offsetY, minValuesSegmentAxes, maxValuesSegmentAxes, m_axisX, m_axisY, ref m_polygonTriangles);
+                m_chart.m_viewXY.ConvertPointArrayToPointFinalXY(indexOfDrawingThread, m_aPoints, offsetX, offsetY, minValuesSegmentAxes, maxValuesSegmentAxes, m_axisX, m_axisY, ref m_polygonTriangles);
 
                 FixPolygonTriangles(ref m_polygonTriangles);
 
@@ -714,12 +714,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                     // The flag is true when exactly one axis is reversed: one mirror flips the
                     // winding of the screen triangles, and two mirrors cancel out.
-                    m_ownerChartViewModel.m_rd.AllocatePolygonMdx(ref polygonManagedData00, m_polygonTriangles, ColorRD.White, m_axisY.m_bReversed ^ m_axisX.m_bReversed);
+                    m_chart.m_rd.AllocatePolygonMdx(ref polygonManagedData00, m_polygonTriangles, ColorRD.White, m_axisY.m_bReversed ^ m_axisX.m_bReversed);
                     m_polygon_region[ind].SetData(polygonManagedData00);
                 }
                 else
                 {
-                    m_ownerChartViewModel.m_rd.AllocatePolygonMdx(ref m_polygon_MainThread, m_polygonTriangles, ColorRD.White, m_axisY.m_bReversed ^ m_axisX.m_bReversed);
+                    m_chart.m_rd.AllocatePolygonMdx(ref m_polygon_MainThread, m_polygonTriangles, ColorRD.White, m_axisY.m_bReversed ^ m_axisX.m_bReversed);
                 }
             }//- lock
         }
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (null != this.m_fill)
             {
-                this.m_fill.FreeRenderData();
+                this.m_fill.PropertyChanged();
             }
         }
 
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (null != this.m_fill)
             {
-                this.m_fill.FreeRenderData();
+                this.m_fill.PropertyChanged();
             }
         }
 
@@ -899,9 +899,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal void FreeLightningChartResource()
         {
             //- free previously assigned texture resources
-            if (0 <= m_fill.m_bitmapFill.m_iTextureID)
+            if (0 <= m_fill.m_bitmapFill.m_texture)
             {
-                RenderHelper.FreeTextureMdx(m_ownerChartViewModel, ref m_fill.m_bitmapFill.m_iTextureID);
+                m_colorSimpleHighlight.FreeTextureMdx(m_chart, ref m_fill.m_bitmapFill.m_texture);
             }
         }
 
@@ -1012,7 +1012,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>true when object has been found on the given position.</returns>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (m_ownerChartViewModel == null || m_ownerChartViewModel.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
@@ -1063,26 +1063,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // update-thread one. The 1px border strips are not tested.
             foreach (ViewportPrimitive item in m_polygon_region)
             {
-                if (item.IsPositionOver(x, y, m_ownerChartViewModel.m_rd))
+                if (item.IsPositionOver(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
             }
 
-            if (m_ownerChartViewModel.m_rd.IsPositionOverPrimitive(m_polygon_MainThread, x, y))
+            if (m_chart.m_rd.IsMouseOverDrawData(m_polygon_MainThread, x, y))
             {
                 return true;
             }
 
             foreach (ViewportPrimitive item in m_lineStrip_Border)
             {
-                if (item.IsPositionOver(x, y, m_ownerChartViewModel.m_rd))
+                if (item.IsPositionOver(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
             }
 
-            if (m_ownerChartViewModel.m_rd.IsPositionOverPrimitive(m_lineStrip_MainThread, x, y))
+            if (m_chart.m_rd.IsMouseOverDrawData(m_lineStrip_MainThread, x, y))
             {
                 return true;
             }
@@ -1373,15 +1373,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     while (y2 != null)
                     {
                         PointFloat intersectionPoint;
-                        if (MathRoutines.twoLineSegmentsIntersection(x1.Value, x2.Value, y1.Value, y2.Value, out intersectionPoint))
+                        if (MathRoutines.LineIntersection(x1.Value, x2.Value, y1.Value, y2.Value, out intersectionPoint))
                         {
                             PointFloat t = x1.Value;
                             // A crossing that equals an endpoint of the edge is not inserted, so
                             // touching at a vertex adds no extra point to that edge.
-                            if (!t.PointIsEqual(intersectionPoint))
+                            if (!t.EqualPosition(intersectionPoint))
                             {
                                 t = x2.Value;
-                                if (!t.PointIsEqual(intersectionPoint))
+                                if (!t.EqualPosition(intersectionPoint))
                                 {
                                     originalPolygon.AddAfter(x1, intersectionPoint);
                                     // x2 now refers to the inserted crossing, so later y edges are
@@ -1391,10 +1391,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             }
 
                             t = y1.Value;
-                            if (!t.PointIsEqual(intersectionPoint))
+                            if (!t.EqualPosition(intersectionPoint))
                             {
                                 t = y2.Value;
-                                if (!t.PointIsEqual(intersectionPoint))
+                                if (!t.EqualPosition(intersectionPoint))
                                 {
                                     // The crossing goes into both edges. The same point then
                                     // appears twice in the ring, which is what the split pass
@@ -1623,7 +1623,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < m_polygon_region.Count; i++)
                 {
-                    if (m_polygon_region[i].Matches(m_axisX.m_renderContext))
+                    if (m_polygon_region[i].Matches(m_axisX.m_activeAxisRange))
                     {
                         index = i;
                         break;
@@ -1635,7 +1635,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < m_lineStrip_Border.Count; i++)
                 {
-                    if (m_lineStrip_Border[i].Matches(m_axisX.m_renderContext))
+                    if (m_lineStrip_Border[i].Matches(m_axisX.m_activeAxisRange))
                     {
                         index = i;
                         break;
@@ -1647,7 +1647,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < m_lineStrip_Border1px.Count; i++)
                 {
-                    if (m_lineStrip_Border1px[i].Matches(m_axisX.m_renderContext))
+                    if (m_lineStrip_Border1px[i].Matches(m_axisX.m_activeAxisRange))
                     {
                         index = i;
                         break;
@@ -1659,9 +1659,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // starts as a default value until ConstructSeriesDrawingData sets it.
             if (index < 0)
             {
-                m_polygon_region.Add(new ViewportPrimitive(m_axisX.m_renderContext));
-                m_lineStrip_Border1px.Add(new ViewportPrimitive(m_axisX.m_renderContext));
-                m_lineStrip_Border.Add(new ViewportPrimitive(m_axisX.m_renderContext));
+                m_polygon_region.Add(new ViewportPrimitive(m_axisX.m_activeAxisRange));
+                m_lineStrip_Border1px.Add(new ViewportPrimitive(m_axisX.m_activeAxisRange));
+                m_lineStrip_Border.Add(new ViewportPrimitive(m_axisX.m_activeAxisRange));
                 m_rectBB.Add(default(RectangleRD));
                 index = m_polygon_region.Count - 1;
             }
@@ -1707,7 +1707,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>Fill color.</returns>
         internal override ColorRD GetFillColor()
         {
-            return m_fill.m_colorRD;
+            return m_fill.m_color;
         }
 
         /// <summary>
@@ -1763,7 +1763,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         PointFloat point = m_apolygonPointsXY[i];
                         if (!m_bLimitYToStackSegment || bounds.Contains(point))
                         {
-                            float pointDistance = MathRoutines.Distance(position, point);
+                            float pointDistance = MathRoutines.RelativeDistanceOfPoints(position, point);
                             if (pointDistance < minDistance)
                             {
                                 minDistance = pointDistance;
@@ -1775,7 +1775,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                 }
             }
-            else if (MathRoutines.IsPointInsideTriangles(position, m_polygonTriangles))
+            else if (MathRoutines.PointInsidePolygon(position, m_polygonTriangles))
             {
                 double valueX;
                 m_axisX.CoordToValue((int)position.X, out valueX, false);
@@ -1968,7 +1968,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.m_bAntialias = newValue;
-            series.ReportPropertyChanged(32u, null);
+            series.InvalidateChart(32u, null);
         }
 
         /// <summary>
@@ -1987,7 +1987,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             polSeries.SetTitle(newValue);
-            polSeries.ReportPropertyChanged(0u, null);
+            polSeries.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -2006,7 +2006,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.SetFill(newValue);
-            series.ReportPropertyChanged(0u, null);
+            series.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -2026,7 +2026,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             series.SetBorder(newLineStyle);
-            series.ReportPropertyChanged(0u, null);
+            series.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -2045,7 +2045,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.m_bBorderVisible = newValue;
-            series.ReportPropertyChanged(32u, null);
+            series.InvalidateChart(32u, null);
         }
 
         /// <summary>
@@ -2064,7 +2064,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.m_intersectionsAllowed = newValue;
-            series.ReportPropertyChanged(32u, null);
+            series.InvalidateChart(32u, null);
         }
 
         /// <summary>
@@ -2089,7 +2089,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // PointCount mirrors the stored count so a change of size raises its own property
             // notification.
             series.SetCurrentValue(PointCountProperty, series.lastNumberOfVertices);
-            series.ReportPropertyChanged(32u, null);
+            series.InvalidateChart(32u, null);
         }
 
         /// <summary>
@@ -2108,7 +2108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             polySeries.ConstructColorBasedOnUI(newValue);
-            polySeries.ReportPropertyChanged(32u, null);
+            polySeries.InvalidateChart(32u, null);
         }
 
         /// <summary>
@@ -2127,7 +2127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.m_bBehind = newValue;
-            series.ReportPropertyChanged(0u, null);
+            series.InvalidateChart(0u, null);
         }
 
         #endregion

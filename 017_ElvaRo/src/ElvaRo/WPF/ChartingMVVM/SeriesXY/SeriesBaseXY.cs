@@ -1048,12 +1048,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (m_enumPrevState != UserInteractiveObject.InteractionState.Idle)
 				{
-					if (m_bMouseOver && Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) <= 5)
+					if (m_bMouseIsOver && Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) <= 5)
 					{
 						m_interactionState = eventType == UserInteractiveDeviceEventType.ButtonClicked ?
 							UserInteractiveObject.InteractionState.Click : UserInteractiveObject.InteractionState.DoubleClick;
 					}
-					else if (!m_bMouseOver)
+					else if (!m_bMouseIsOver)
 					{
 						m_interactionState = UserInteractiveObject.InteractionState.Idle;
 					}
@@ -1072,11 +1072,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 				if (m_enumPrevState != UserInteractiveObject.InteractionState.Idle)
 				{
-					if (m_bMouseOver && Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) <= 5)
+					if (m_bMouseIsOver && Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) <= 5)
 					{
 						m_interactionState = UserInteractiveObject.InteractionState.Release;
 					}
-					else if (!m_bMouseOver)
+					else if (!m_bMouseIsOver)
 					{
 						m_interactionState = UserInteractiveObject.InteractionState.Idle;
 					}
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					flags = flags | 64u;
 					if (this is FreeformPointLineSeries)
 					{
-						((FreeformPointLineSeries)this).mttva();
+						((FreeformPointLineSeries)this).CalcPolyLineStyleDrawDataInfo();
 					}
 				}
 				else if (source is Fill)
@@ -1669,7 +1669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						PointFloat p;
 						float dSq, dTo;
 
-						dSq = MathRoutines.mtwkd(p1, p2, position, out p, out dTo);
+						dSq = MathRoutines.PointDistanceFromLineSquared(p1, p2, position, out p, out dTo);
 						// A NaN distance means the perpendicular foot falls outside the segment,
 						// so each endpoint is tried directly.
 						if (float.IsNaN(dSq))
@@ -2018,13 +2018,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								!(range.m_End <= last1))
 							{
 								last1 = range.m_End;
-								float clippedRngTo = m_axisY.mtyav(last1);
+								float clippedRngTo = m_axisY.ValueToCoordNonDPI(last1);
 
 								RectangleRD recYRange = default(RectangleRD);
 								float dCoordY;
 								recYRange.X = dataRange.DrawRectangle.Left;
 								recYRange.Width = dataRange.DrawRectangle.Width;
-								dCoordY = m_axisY.mtyav(range.m_Begin);
+								dCoordY = m_axisY.ValueToCoordNonDPI(range.m_Begin);
 								if (yReversed)
 								{
 									recYRange.Height = dCoordY - nextY2;
@@ -2072,8 +2072,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								var clipArea = muanm[i];
 								if (clipArea.m_ClipDirection == ClipDirection.Y)
 								{
-									top1 = m_axisY.mtyav(clipArea.m_Begin);
-									dTemp = m_axisY.mtyav(clipArea.m_End);
+									top1 = m_axisY.ValueToCoordNonDPI(clipArea.m_Begin);
+									dTemp = m_axisY.ValueToCoordNonDPI(clipArea.m_End);
 
 									if (dTemp <= bottom1 && bottom1 <= top1)
 									{
@@ -2270,11 +2270,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				return float.NaN;
 			}
-			p1.Y = (float)Math.Floor(m_axisY.mtyav(y1) + 0.5);
+			p1.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(y1) + 0.5);
 
 			PointFloat p2;
 			p2.X = (int)dCoordX_1;
-			p2.Y = (float)Math.Floor(m_axisY.mtyav(y2) + 0.5);
+			p2.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(y2) + 0.5);
 
 			RectangleRD clipArea = dataRange.DrawRectangle;
 			if (limitToSegment)
@@ -2309,7 +2309,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 					PointFloat p;
 					float dTo;
-					float dSq = MathRoutines.mtwkd(p1, p2, position, out p, out dTo);
+					float dSq = MathRoutines.PointDistanceFromLineSquared(p1, p2, position, out p, out dTo);
 					if (float.IsNaN(dSq))
 					{
 						dSq = MathRoutines.RelativeDistanceOfPoints(position, p1);
@@ -2731,7 +2731,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					if (digital)
 					{
 						p1 = GetSeriesDataPointFromIndex(digitalResult.MinIndex);
-						iDataPointIndex = (int)m_axisY.mtyav(p1.m_Y + block.m_dOffset);
+						iDataPointIndex = (int)m_axisY.ValueToCoordNonDPI(p1.m_Y + block.m_dOffset);
 					}
 					else
 					{
@@ -2752,7 +2752,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							p.m_Y += block.m_dOffset;
 						}
-						iDataPointIndex = (int)m_axisY.mtyav(p.m_Y);
+						iDataPointIndex = (int)m_axisY.ValueToCoordNonDPI(p.m_Y);
 					}
 					else if (iNearestIdxMin1 < count - 1)
 					{
@@ -2764,11 +2764,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// an interpolated value.
 							if (Math.Abs(p1.m_X - temp) <= Math.Abs(p2.m_X - temp))
 							{
-								iDataPointIndex = (int)m_axisY.mtyav(p1.m_Y + block.m_dOffset);
+								iDataPointIndex = (int)m_axisY.ValueToCoordNonDPI(p1.m_Y + block.m_dOffset);
 							}
 							else
 							{
-								iDataPointIndex = (int)m_axisY.mtyav(p2.m_Y + block.m_dOffset);
+								iDataPointIndex = (int)m_axisY.ValueToCoordNonDPI(p2.m_Y + block.m_dOffset);
 							}
 						}
 						else
@@ -2803,7 +2803,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							p.m_Y += block.m_dOffset;
 						}
-						iDataPointIndex = (int)m_axisY.mtyav(p.m_Y);
+						iDataPointIndex = (int)m_axisY.ValueToCoordNonDPI(p.m_Y);
 					}
 				}
 				else
@@ -2818,11 +2818,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							if (p1.m_X <= temp)
 							{
-								iDataPointIndex = (int)m_axisY.mtyav(p1.m_Y + block.m_dOffset);
+								iDataPointIndex = (int)m_axisY.ValueToCoordNonDPI(p1.m_Y + block.m_dOffset);
 							}
 							else
 							{
-								iDataPointIndex = (int)m_axisY.mtyav(p2.m_Y + block.m_dOffset);
+								iDataPointIndex = (int)m_axisY.ValueToCoordNonDPI(p2.m_Y + block.m_dOffset);
 							}
 						}
 						else
@@ -2851,7 +2851,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							p.m_Y += block.m_dOffset;
 						}
-						iDataPointIndex = (int)m_axisY.mtyav(p.m_Y);
+						iDataPointIndex = (int)m_axisY.ValueToCoordNonDPI(p.m_Y);
 					}
 				}
 				#endregion mouse over
@@ -2868,8 +2868,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			startX = m_axisX.mtyav(p1.m_X, continuous, dataRange);
 			endX = m_axisX.mtyav(p2.m_X, continuous, dataRange);
-			startY = m_axisY.mtyav(p1.m_Y);
-			endY = m_axisY.mtyav(p2.m_Y);
+			startY = m_axisY.ValueToCoordNonDPI(p1.m_Y);
+			endY = m_axisY.ValueToCoordNonDPI(p2.m_Y);
 
 			// The endpoints are ordered by X so the slope is always taken left to right.
 			if (endX < startX)

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             // The colour UI field and its converted form are both set up before the Color property
             // gets its current value.
-            ChartTools.SetColor(ref m_colorUI, DefaultColors.mtujr, ref m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_colorUI, DefaultColors.AxisTitle, ref m_color);
             // SetCurrentValue keeps any local value or binding that is set later from being
             // overwritten.
             SetCurrentValue(TitleBase.ColorProperty, m_colorUI);

@@ -877,19 +877,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_horizontalScrollBar.m_border.m_dWidth = 1;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6d;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6d;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill = GradientFillPoint.Solid;
             // The arrow symbol takes the fill's gradient colour, which is why mtxgt must also run
             // when the fill changes.
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             // The thumb is not auto-sized. Its fixed thickness of 6 fits inside the bar's 8
             // pixels.
             m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
             ChartTools.SetColorRD(ref m_horizontalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
@@ -908,15 +908,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_verticalScrollBar.m_border.m_dWidth = 1;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6d;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6d;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.SetColorRD(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
             ChartTools.SetColorRD(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
@@ -949,18 +949,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color1, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
                 ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color2, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
-                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
 
             if (m_verticalScrollBar != null)
             {
                 ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color1, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
                 ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color2, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
-                ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.SetColorRD(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.SetColorRD(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
         }
 
@@ -975,8 +975,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_fill.Dispose();
             }
             m_fill = new Fill(this);
-            ChartTools.SetColor(ref m_fill.m_colorUI, DefaultColors.mtujv, ref m_fill.m_color);
-            ChartTools.SetColor(ref m_fill.m_colorGradientUI, DefaultColors.mtujw, ref m_fill.m_colorGradient);
+            ChartTools.SetColor(ref m_fill.m_colorUI, DefaultColors.LegendBox, ref m_fill.m_color);
+            ChartTools.SetColor(ref m_fill.m_colorGradientUI, DefaultColors.LegendBoxGradient, ref m_fill.m_colorGradient);
             m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             this.SetCurrentValue(FillProperty, (object)m_fill);
@@ -993,7 +993,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_shadow.Dispose();
             }
             m_shadow = new Shadow(this);
-            ChartTools.SetColor(ref m_shadow.m_colorUI, DefaultColors.mtujx, ref m_shadow.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_shadow.m_colorUI, DefaultColors.LegendBoxShadow, ref m_shadow.m_color);
             m_shadow.m_offset.m_iX = 2;
             m_shadow.m_offset.m_iY = 2;
             m_shadow.m_bVisible = true;
@@ -1372,7 +1372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             double dY = y;
             // mtwmu marks the box as placed by dragging. angla then copies the offset into the
             // position fields, and mtxhi clears the flag when leaving Manual position.
-            mtwmu = true;
+            m_bDraggedByUser = true;
 
             if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
@@ -1394,7 +1394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 else if (m_chart.m_chartType == ActiveView.ViewPolar)
                 {
-                    AxisPolar axisPolar = mtwmx;
+                    AxisPolar axisPolar = m_axisPolar;
                     if (axisPolar == null)
                     {
                         axisPolar = m_chart.m_viewPolar.m_listAxesPolar[0];
@@ -1479,13 +1479,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (!m_bAutoSize)
                 {
-                    if ((m_fill.m_colorGradient != m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1 || mtwny != m_horizontalScrollBar.m_border.m_color1))
+                    if ((m_fill.m_colorGradient != m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD || mtwny != m_horizontalScrollBar.m_border.m_color1))
                     {
                         mtxgt();
                     }
                 }
                 // A dragged box keeps its offset as its position in the copy.
-                if (mtwmu)
+                if (m_bDraggedByUser)
                 {
                     mtxgf = m_offset.X;
                     mtxge = m_offset.Y;
@@ -1604,8 +1604,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         // mtwqe is the bar rectangle stored by the last scroll bar render. Until
                         // the first render it is the default rectangle, and the zone widens by
                         // zero.
-                        int scrollBarHeight = (int)(m_horizontalScrollBar != null ? m_horizontalScrollBar.mtwqe.Height : 0);
-                        int scrollBarWidth = (int)(m_verticalScrollBar != null ? m_verticalScrollBar.mtwqe.Width : 0);
+                        int scrollBarHeight = (int)(m_horizontalScrollBar != null ? m_horizontalScrollBar.m_scrollBarBounds.Height : 0);
+                        int scrollBarWidth = (int)(m_verticalScrollBar != null ? m_verticalScrollBar.m_scrollBarBounds.Width : 0);
 
                         // The bottom-right zone is tested first and is larger than the other
                         // handles. It reaches inward by the scroll bar thickness plus the border,
@@ -1907,44 +1907,44 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             // Save for up-to-date attributes
-            scrollBar.mtwqe = new RectangleRD(xpos, ypos, barWidth, height);
+            scrollBar.m_scrollBarBounds = new RectangleRD(xpos, ypos, barWidth, height);
 
             // Render the scroll bar
             //////////////////////////////
             // Pointer buttons refreshing 
             //
-            if (scrollBar.mtwpy == null || scrollBar.mtwpz == null)
+            if (scrollBar.m_upButtonGeometry == null || scrollBar.m_downButtonGeometry == null)
             {
                 // Pressed or hovered buttons are drawn by swapping the normal and mouse-over
                 // colours for one draw and restoring them right after. The stored options
                 // therefore keep their configured colours.
-                var tmpColor_buttonColor = scrollBar.m_buttonOptions.m_buttonShape.m_color1;
+                var tmpColor_buttonColor = scrollBar.m_buttonOptions.m_buttonShape.m_color1RD;
                 var tmpColor_mouseOverColor = scrollBar.m_buttonOptions.m_buttonShape.m_color2;
 
-                if (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsg && scrollBar.mtwpw == ScrollBarBase.cyano.mtwsc)
+                if (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked && scrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.upButton)
                 {
-                    scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref scrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
-                scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
 
-                if (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsh && scrollBar.mtwpw == ScrollBarBase.cyano.mtwsd)
+                if (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked && scrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.downButton)
                 {
-                    scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref scrollBar.mtwpz, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
-                scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
             }
             // Arrows
-            if (scrollBar.mtwqa == null || scrollBar.mtwqb == null)
+            if (scrollBar.m_upArrowGeometry == null || scrollBar.m_downArrowGeometry == null)
             {
                 // Save the current angle
                 float tmpFloat_angle = (float)scrollBar.m_buttonOptions.m_symbol.m_dAngle;
@@ -1957,7 +1957,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 int shiftY = 0;
 
                 // The arrow of a pressed or hovered button is offset by one pixel on both axes.
-                if (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsg)
+                if (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked)
                 {
                     shiftX = 1;
                     shiftY = 1;
@@ -1967,9 +1967,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     // The bitmap symbol is reloaded into the engine when mtqro is negative or when
                     // mtrqc returns true for it.
-                    if (scrollBar.m_buttonOptions.m_symbol.m_texture < 0 || engine.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_texture))
+                    if (scrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex < 0 || engine.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex))
                     {
-                        scrollBar.m_buttonOptions.m_symbol.m_texture = engine.CreateTexture(scrollBar.m_buttonOptions.m_symbol.mtubm, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        scrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = engine.CreateTexture(scrollBar.m_buttonOptions.m_symbol.m_renderingBitmap, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
 
@@ -1981,7 +1981,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 shiftX = 0;
                 shiftY = 0;
 
-                if (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsh)
+                if (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked)
                 {
                     shiftX = 1; shiftY = 1;
                 }
@@ -1989,17 +1989,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 engine.MakeShapeListDrawData(ref scrollBar.mtwqb, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
-            if (scrollBar.mtwqc == null)
+            if (scrollBar.m_thumbGeometry == null)
             {
-                var tmpColor_buttonColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+                var tmpColor_buttonColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD;
                 var tmpColor_mouseOverColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
                 // The thumb counts as hovered either through mtwpx or while the bar is Selecting
                 // with mtwpw on the thumb. Colours are swapped only for that draw.
-                bool tmpBoolean_isMouseOver = (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsi || (scrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && scrollBar.mtwpw == ScrollBarBase.cyano.mtwse));
+                bool tmpBoolean_isMouseOver = (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (scrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && scrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.mtwse));
 
                 if (tmpBoolean_isMouseOver)
                 {
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
                     scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
@@ -2009,7 +2009,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 if (tmpBoolean_isMouseOver)
                 {
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                     scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
                 }
             }
@@ -2034,15 +2034,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // for the oval style, so each draw starts with it off.
                 engine.EnableAntiAlias(true);
             }
-            engine.DrawWithDrawData(scrollBar.mtwpy);
-            engine.DrawWithDrawData(scrollBar.mtwpz);
+            engine.DrawWithDrawData(scrollBar.m_upButtonGeometry);
+            engine.DrawWithDrawData(scrollBar.m_downButtonGeometry);
 
             if (!ovalButtons)
             {
                 engine.EnableAntiAlias(true);
             }
-            engine.DrawWithDrawData(scrollBar.mtwqa);
-            engine.DrawWithDrawData(scrollBar.mtwqb);
+            engine.DrawWithDrawData(scrollBar.m_upArrowGeometry);
+            engine.DrawWithDrawData(scrollBar.m_downArrowGeometry);
             engine.EnableAntiAlias(false);
             if (thumbVisible)
             {
@@ -2050,7 +2050,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     engine.EnableAntiAlias(true);
                 }
-                engine.DrawWithDrawData(scrollBar.mtwqc);
+                engine.DrawWithDrawData(scrollBar.m_thumbGeometry);
                 if (scrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
                     engine.EnableAntiAlias(false);
@@ -2166,11 +2166,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             //=======ScrollBar Border begin============
 
             // Save for up-to-date attributes
-            m_verticalScrollBar.mtwqe = new RectangleRD(xpos, ypos, dWidth, dY);
+            m_verticalScrollBar.m_scrollBarBounds = new RectangleRD(xpos, ypos, dWidth, dY);
 
             //=======ScrollBar Border end============
 
-            if (m_verticalScrollBar.mtwpv && m_verticalScrollBar.mtwqd == null)
+            if (m_verticalScrollBar.m_bHasKeyFocus && m_verticalScrollBar.m_focusGeometry == null)
             {
                 // The outline is enlarged by half its line width, plus the bar border when the
                 // border style is Outer, so the stroke lies outside the bar. It is built only when
@@ -2183,43 +2183,43 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     borderWidthOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
                 }
 
-                global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.mtwqd);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.m_focusGeometry);
 
-                m_verticalScrollBar.mtwqd = engine.muefp(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.m_color.mtssf(), m_verticalScrollBar.m_lineStyle.m_lineState);
+                m_verticalScrollBar.m_focusGeometry = engine.MakeBorderRectDrawData(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.m_color.ToArgb(), m_verticalScrollBar.m_lineStyle.m_lineState);
             }
 
             //////////////////////////////
             // Pointer buttons refreshing 
             //
-            if (m_verticalScrollBar.mtwpy == null || m_verticalScrollBar.mtwpz == null)
+            if (m_verticalScrollBar.m_upButtonGeometry == null || m_verticalScrollBar.m_downButtonGeometry == null)
             {
-                var tmpColor_buttonColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1;
+                var tmpColor_buttonColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD;
                 var tmpColor_mouseOverColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2;
 
-                if (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsg && m_verticalScrollBar.mtwpw == ScrollBarBase.cyano.mtwsc)
+                if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.upButton)
                 {
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
 
-                if (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsh && m_verticalScrollBar.mtwpw == ScrollBarBase.cyano.mtwsd)
+                if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.downButton)
                 {
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpz, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
             }
             // Arrows
-            if (m_verticalScrollBar.mtwqa == null || m_verticalScrollBar.mtwqb == null)
+            if (m_verticalScrollBar.m_upArrowGeometry == null || m_verticalScrollBar.m_downArrowGeometry == null)
             {
                 // Save the current angle
                 float bottomButtonAngle = (float)m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle;
@@ -2231,16 +2231,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 int shiftX = 0;
                 int shiftY = 0;
 
-                if (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsg)
+                if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked)
                 {
                     shiftX = 1; shiftY = 1;
                 }
 
                 if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
                 {
-                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture < 0 || engine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture))
+                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex < 0 || engine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex))
                     {
-                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.mtubm, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.m_renderingBitmap, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
 
@@ -2252,7 +2252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 shiftX = 0;
                 shiftY = 0;
 
-                if (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsh)
+                if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked)
                 {
                     shiftX = 1; shiftY = 1;
                 }
@@ -2260,15 +2260,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqb, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, bottombuttonPosY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
-            if (m_verticalScrollBar.mtwqc == null)
+            if (m_verticalScrollBar.m_thumbGeometry == null)
             {
-                var tmpColor_buttonColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+                var tmpColor_buttonColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD;
                 var tmpColor_mouseOverColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
-                bool tmpBoolean_isMouseOver = (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsi || (m_verticalScrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_verticalScrollBar.mtwpw == ScrollBarBase.cyano.mtwse));
+                bool tmpBoolean_isMouseOver = (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (m_verticalScrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.mtwse));
 
                 if (tmpBoolean_isMouseOver)
                 {
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD = tmpColor_mouseOverColor;
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
@@ -2276,14 +2276,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 if (tmpBoolean_isMouseOver)
                 {
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
                 }
             }
 
-            if (m_verticalScrollBar.mtwpv)
+            if (m_verticalScrollBar.m_bHasKeyFocus)
             {
-                engine.DrawWithDrawData(m_verticalScrollBar.mtwqd);
+                engine.DrawWithDrawData(m_verticalScrollBar.m_focusGeometry);
             }
 
             // The background rectangle is positioned with a center point
@@ -2302,15 +2302,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 engine.EnableAntiAlias(true);
             }
-            engine.DrawWithDrawData(m_verticalScrollBar.mtwpy);
-            engine.DrawWithDrawData(m_verticalScrollBar.mtwpz);
+            engine.DrawWithDrawData(m_verticalScrollBar.m_upButtonGeometry);
+            engine.DrawWithDrawData(m_verticalScrollBar.m_downButtonGeometry);
 
             if (!ovalButtons)
             {
                 engine.EnableAntiAlias(true);
             }
-            engine.DrawWithDrawData(m_verticalScrollBar.mtwqa);
-            engine.DrawWithDrawData(m_verticalScrollBar.mtwqb);
+            engine.DrawWithDrawData(m_verticalScrollBar.m_upArrowGeometry);
+            engine.DrawWithDrawData(m_verticalScrollBar.m_downArrowGeometry);
             engine.EnableAntiAlias(false);
             if (thumbVisible)
             {
@@ -2318,7 +2318,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     engine.EnableAntiAlias(true);
                 }
-                engine.DrawWithDrawData(m_verticalScrollBar.mtwqc);
+                engine.DrawWithDrawData(m_verticalScrollBar.m_thumbGeometry);
                 if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
                 {
                     engine.EnableAntiAlias(false);
@@ -2351,11 +2351,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             int tmpInt_B = color.B;
             if (R != 255 && tmpInt_G != 255 && tmpInt_B != 255)
             {
-                return color.mtssg(ColorRD.White, 50d);
+                return color.CalculateGradient(ColorRD.White, 50d);
             }
             else
             {
-                return color.mtssg(ColorRD.Black, 50d);
+                return color.CalculateGradient(ColorRD.Black, 50d);
             }
         }
         #endregion
@@ -2520,7 +2520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             if (legendBox.m_position == LegendBoxPosition.Manual)
             {
-                legendBox.mtwmu = false;
+                legendBox.m_bDraggedByUser = false;
             }
 
             legendBox.m_position = position;
@@ -2631,7 +2631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.SetColor(ref legendBox.m_colorCheckBoxUI, value, ref legendBox.mtxfs);
+            ChartTools.SetColorAndUpdateColorRD(ref legendBox.m_colorCheckBoxUI, value, ref legendBox.mtxfs);
             legendBox.InvalidateChart(16u, null);
         }
 
@@ -2657,7 +2657,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.SetColor(ref legendBox.m_colorCheckMarkUI, value, ref legendBox.mtxft);
+            ChartTools.SetColorAndUpdateColorRD(ref legendBox.m_colorCheckMarkUI, value, ref legendBox.mtxft);
             legendBox.InvalidateChart(16u, null);
         }
 
@@ -2703,7 +2703,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.SetColor(ref legendBox.m_colorSeriesTitleUI, value, ref legendBox.mtxfu);
+            ChartTools.SetColorAndUpdateColorRD(ref legendBox.m_colorSeriesTitleUI, value, ref legendBox.mtxfu);
             legendBox.InvalidateChart(16u, null);
         }
 
@@ -2743,7 +2743,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.SetColor(ref legendBox.m_colorSeriesValueUI, value, ref legendBox.mtxfv);
+            ChartTools.SetColorAndUpdateColorRD(ref legendBox.m_colorSeriesValueUI, value, ref legendBox.mtxfv);
             legendBox.InvalidateChart(16u, null);
         }
 
@@ -2777,7 +2777,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.SetColor(ref legendBox.m_colorUnitsUI, value, ref legendBox.mtxfw);
+            ChartTools.SetColorAndUpdateColorRD(ref legendBox.m_colorUnitsUI, value, ref legendBox.mtxfw);
             legendBox.InvalidateChart(16u, null);
         }
 
@@ -2846,7 +2846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.SetColor(ref legendBox.m_colorBorderUI, value, ref legendBox.mtwny);
+            ChartTools.SetColorAndUpdateColorRD(ref legendBox.m_colorBorderUI, value, ref legendBox.mtwny);
             legendBox.InvalidateChart(16u, null);
         }
 
@@ -2896,7 +2896,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.SetColor(ref legendBox.m_colorHighlightSeriesTitleUI, value, ref legendBox.mtxfr);
+            ChartTools.SetColorAndUpdateColorRD(ref legendBox.m_colorHighlightSeriesTitleUI, value, ref legendBox.mtxfr);
             legendBox.InvalidateChart(0u, null);
         }
 

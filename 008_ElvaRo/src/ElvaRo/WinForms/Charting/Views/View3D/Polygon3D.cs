@@ -1099,7 +1099,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             polygon.SetRotation(newValue);
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         internal static void OnXAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             polygon.SetXAxisBinding(newValue);
-            polygon.mtvhe(96u);
+            polygon.InvalidateChart(96u);
         }
         internal static void OnYAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1123,7 +1123,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             polygon.SetYAxisBinding(newValue);
-            polygon.mtvhe(4192u);
+            polygon.InvalidateChart(4192u);
         }
         internal static void OnZAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1135,7 +1135,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             polygon.SetZAxisBinding(newValue);
-            polygon.mtvhe(96u);
+            polygon.InvalidateChart(96u);
         }
         internal static void OnMaterialChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             polygon.SetMaterial(newValue);
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         internal static void OnPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             polygon.SetPoints(newValue);
-            polygon.mtvhe(32u);
+            polygon.InvalidateChart(32u);
         }
         internal static void OnYMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1175,7 +1175,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             polygon.m_dYMin = newValue;
             // The Y limits are built into the vertex heights, so a change invalidates the mesh.
             polygon.mtuov();
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         internal static void OnYMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1188,7 +1188,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             polygon.m_dYMax = newValue;
             polygon.mtuov();
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1201,7 +1201,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Only the flag changes here; the mesh is kept.
             polygon.m_bVisible = newValue;
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         private struct PickInfo
         {

@@ -47,13 +47,13 @@ using SCG = System.Collections.Generic;
     {
       // Axes are bound lazily. whdei is expected to fill natwa, natwb and natwc before they are
       // read.
-      if (series.natwa == null || series.natwb == null || series.natwc == null)
+      if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
       {
         series.whdei();
       }
 
-      return new PointDouble3D(series.natwa.cakvy(x, this.m_dimensions.m_dWidth), series.natwb.cakvy(y, this.m_dimensions.m_dHeight),
-        series.natwc.cakvy(z, this.m_dimensions.m_dDepth));
+      return new PointDouble3D(series.m_XAxis.cakvy(x, this.m_dimensions.m_dWidth), series.m_YAxis.cakvy(y, this.m_dimensions.m_dHeight),
+        series.m_ZAxis.cakvy(z, this.m_dimensions.m_dDepth));
     }
 
     /// <summary>
@@ -81,9 +81,9 @@ using SCG = System.Collections.Generic;
     public PointDouble3D ConvertSeriesValueRangesTo3DWorldRanges(SeriesBase3D series, double xValueRange, double yValueRange,
                                 double zValueRange)
     {
-      if (series.natwa.m_scaleType == ScaleType.Logarithmic ||
-          series.natwb.m_scaleType == ScaleType.Logarithmic ||
-          series.natwc.m_scaleType == ScaleType.Logarithmic)
+      if (series.m_XAxis.m_scaleType == ScaleType.Logarithmic ||
+          series.m_YAxis.m_scaleType == ScaleType.Logarithmic ||
+          series.m_ZAxis.m_scaleType == ScaleType.Logarithmic)
       {
         // The range is measured as the span between -range/2 and +range/2, which needs negative
         // values that a logarithmic axis cannot map.
@@ -107,7 +107,7 @@ using SCG = System.Collections.Generic;
     /// <returns>New screen coordinate.</returns>
     public PointInt ConvertSeriesValueToScreenCoord(SeriesBase3D series, double x, double y, double z)
     {
-      if (series.natwa == null || series.natwb == null || series.natwc == null)
+      if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
       {
         series.whdei();
       }
@@ -115,8 +115,8 @@ using SCG = System.Collections.Generic;
       RectangleRD r = this.m_rectfMarginArea;
       float width = r.Width;
       float height = r.Height;
-      var vectorTransformed = Vector3.TransformCoordinate(new Vector3(series.natwa.cakwa(x, this.m_dimensions.m_dWidth),
-                                        series.natwb.cakwa(y, this.m_dimensions.m_dHeight), series.natwc.cakwa(z, this.m_dimensions.m_dDepth)),
+      var vectorTransformed = Vector3.TransformCoordinate(new Vector3(series.m_XAxis.cakwa(x, this.m_dimensions.m_dWidth),
+                                        series.m_YAxis.cakwa(y, this.m_dimensions.m_dHeight), series.m_ZAxis.cakwa(z, this.m_dimensions.m_dDepth)),
         this.m_camera.matViewProjection);
       // Maps normalized device coordinates in -1..1 to pixels. Y is flipped because screen Y grows
       // downward. For example, with width 800 and left margin 20, X = 0 gives 420 and X = 1 gives
@@ -212,9 +212,9 @@ using SCG = System.Collections.Generic;
       b.tibxk = b3dModelRectangle.Left;
       b.tibxm = b3dModelRectangle.Top;
 
-      b.tibww = (AxisX3D)series.natwa;
-      AxisY3D b1 = (AxisY3D)series.natwb;
-      b.tibxh = (AxisZ3D)series.natwc;
+      b.tibww = (AxisX3D)series.m_XAxis;
+      AxisY3D b1 = (AxisY3D)series.m_YAxis;
+      b.tibxh = (AxisZ3D)series.m_ZAxis;
       b.tibwt = this.m_dimensions.m_dWidth;
       b.tibwz = this.m_dimensions.m_dHeight;
       b.tibxe = this.m_dimensions.m_dDepth;
@@ -261,7 +261,7 @@ using SCG = System.Collections.Generic;
         b.tibwn = l.illcq();
         if (b.tibwn)
         {
-          b.tibwo = l.m_dataBreaking.natje;
+          b.tibwo = l.m_dataBreaking.m_bNaNValue;
           b.tibwp = l.m_dataBreaking.m_dValue;
         }
 
@@ -408,7 +408,7 @@ using SCG = System.Collections.Generic;
       b.xywln = points;
       b.xywlw = b.xywln.GetLength(0);
       b.xywlv = b.xywln.GetLength(1);
-      b.xywlt = (AxisY3D)series.natwb;
+      b.xywlt = (AxisY3D)series.m_YAxis;
       b.xywlu = this.m_dimensions.m_dHeight;
       b.xywlr = b.xywlt.m_dMinimum;
       // Only the Y axis is mapped here. A zero Y range gives scale 0, which avoids a division by
@@ -454,16 +454,16 @@ using SCG = System.Collections.Generic;
         return null;
       }
 
-      if (series.natwa == null || series.natwb == null || series.natwc == null)
+      if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
       {
         series.whdei();
       }
 
       aebqo b = new aebqo();
       b.alhxk = points;
-      b.alhxw = series.natwa;
-      b.alhxy = series.natwb;
-      b.alhya = series.natwc;
+      b.alhxw = series.m_XAxis;
+      b.alhxy = series.m_YAxis;
+      b.alhya = series.m_ZAxis;
       b.alhxn = 0;
       b.alhxq = 0;
       b.alhxt = 0;

@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             }
                         }
                         if (otherAnnotationDeactivated == true)
-                            InvokePropertyChangedEvent(this, this, 0u, "");
+                            ExecPropertyChanged(this, this, 0u, "");
                     }
                     return true;
                 }

@@ -671,9 +671,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 foreach (MeshModel meshModel in m_listMeshModels)
                 {
-                    if (meshModel.m_meshModelRS != null)
+                    if (meshModel.m_mesh != null)
                     {
-                        meshModel.m_meshModelRS.m_meshModel.UpdateMaterialColors();
+                        meshModel.m_mesh.m_meshModel.UpdateMaterialColors();
                     }
                 }
             }

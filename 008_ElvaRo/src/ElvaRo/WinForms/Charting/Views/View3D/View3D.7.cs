@@ -765,7 +765,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             set
             {
                 SetDataCursor3D(value);
-                Refresh(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
         }
 

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             get { return Conv.ColorConv.ColorRD_to_Color(m_ambientColor); }
             // The Set helper updates both the field and the render-side copy before listeners are
             // notified with change flag 0.
-            set { SetAmbientColor(Conv.ColorConv.Color_to_ColorRD(value)); PropertiesChanged(this, this, 0); }
+            set { SetAmbientColor(Conv.ColorConv.Color_to_ColorRD(value)); ExecPropertyChanged(this, this, 0, null); }
         }
 
         // Emissive color
@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         public System.Drawing.Color EmissiveColor
         {
             get { return Conv.ColorConv.ColorRD_to_Color(m_emissiveColor); }
-            set { SetEmissiveColor(Conv.ColorConv.Color_to_ColorRD(value)); PropertiesChanged(this, this, 0); }
+            set { SetEmissiveColor(Conv.ColorConv.Color_to_ColorRD(value)); ExecPropertyChanged(this, this, 0, null); }
         }
 
         // Specular color
@@ -57,7 +57,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         public System.Drawing.Color SpecularColor
         {
             get { return Conv.ColorConv.ColorRD_to_Color(m_specularColor); }
-            set { SetSpecularColor(Conv.ColorConv.Color_to_ColorRD(value)); PropertiesChanged(this, this, 0); }
+            set { SetSpecularColor(Conv.ColorConv.Color_to_ColorRD(value)); ExecPropertyChanged(this, this, 0, null); }
         }
 
         // Specular power
@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             get { return m_power; }
             // The render copy is a float, so precision is lost; for example 5.1 is stored as
             // 5.0999999.
-            set { m_power = value; mt_rcpie3d.m_fSpecularPower = (float)m_power; PropertiesChanged(this, this, 0); }
+            set { m_power = value; mt_rcpie3d.m_fSpecularPower = (float)m_power; ExecPropertyChanged(this, this, 0, null); }
         }
 
         #endregion public properties

@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         {
             get { return m_title; }
             // Change flag 1024 is raised for title, alignment, colour, value and explode changes.
-            set { SetTitle(value); PropertiesChanged(this, this, 1024); }
+            set { SetTitle(value); ExecPropertyChanged(this, this, 1024, null); }
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         public AlignmentPie3DTitle TitleAlignment
         {
             get { return m_titleAlign; }
-            set { m_titleAlign = value; PropertiesChanged(this, this, 1024); }
+            set { m_titleAlign = value; ExecPropertyChanged(this, this, 1024, null); }
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         {
             get { return m_colorPieUI; }
             // CalcColor keeps the UI colour and the render colour mt_colorPie in step.
-            set { ChartTools.CalcColor(ref m_colorPieUI, value, ref mt_colorPie); PropertiesChanged(this, this, 1024); }
+            set { ChartTools.AssignColorUI(ref m_colorPieUI, value, ref mt_colorPie); ExecPropertyChanged(this, this, 1024, null); }
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         public double Value
         {
             get { return m_dValue; }
-            set { SetValue(value); PropertiesChanged(this, this, 1024); }
+            set { SetValue(value); ExecPropertyChanged(this, this, 1024, null); }
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         public bool Explode
         {
             get { return m_bExplode; }
-            set { m_bExplode = value; PropertiesChanged(this, this, 1024); }
+            set { m_bExplode = value; ExecPropertyChanged(this, this, 1024, null); }
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             get { return m_bBlinkOnMouseOver; }
             // Blink changes use change flag 32, which is narrower than the 1024 used for
             // geometry-affecting properties.
-            set { m_bBlinkOnMouseOver = value; PropertiesChanged(this, this, 32); }
+            set { m_bBlinkOnMouseOver = value; ExecPropertyChanged(this, this, 32, null); }
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         {
             get { return m_bShowInLegendBox; }
             // Legend visibility changes use change flag 16.
-            set { m_bShowInLegendBox = value; PropertiesChanged(this, this, 16); }
+            set { m_bShowInLegendBox = value; ExecPropertyChanged(this, this, 16, null); }
         }
 
         #endregion public properties
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                 m_ownerDevice.Values.Add(this);
 
             // The colour is applied after the slice is added to Values.
-            ChartTools.CalcColor(ref m_colorPieUI, color, ref mt_colorPie);
+            ChartTools.AssignColorUI(ref m_colorPieUI, color, ref mt_colorPie);
         }
 
         /// <summary>
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             // visible.
             m_title = new SeriesTitle3D(this, TitleAlignmentY.Center);
             m_title.m_strTitleText = LightningChart.ChartUtil.ResStr("PieSliceTitle");
-            ChartTools.CalcColor(ref m_title.mt_colorText, RenderingDefinitions.ColorRD.White, ref m_title.m_colorUI);
+            ChartTools.AssignColor(ref m_title.mt_colorText, RenderingDefinitions.ColorRD.White, ref m_title.m_colorUI);
             m_title.m_bVisible = true;
         }
 

@@ -286,8 +286,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 m_fillGraph.Dispose();
             }
             m_fillGraph = new Fill(this);
-            ChartTools.SetColorProgressive(ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_colorCache);
-            ChartTools.SetColorProgressive(ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradientCache);
+            ChartTools.SetColorProgressive(ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color);
+            ChartTools.SetColorProgressive(ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient);
             m_fillGraph.m_enumGradientFillType = GradientFill.Radial;
         }
 

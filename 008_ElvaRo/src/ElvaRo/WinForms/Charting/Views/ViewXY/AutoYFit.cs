@@ -1000,7 +1000,7 @@ public class ErrorBarSettings: ChartNode
 		}
 		set
 		{
-			ChartTools.CalcColor( ref m_colorXUI, value, ref a_clrXErrorBarColor );
+			ChartTools.AssignColorUI( ref m_colorXUI, value, ref a_clrXErrorBarColor );
 			NotifyChanges( this, this, StdChanges.Version, "" );
 		}
 	}
@@ -1017,7 +1017,7 @@ public class ErrorBarSettings: ChartNode
 		}
 		set
 		{
-			ChartTools.CalcColor( ref m_colorYUI, value, ref a_clrYErrorBarColor );
+			ChartTools.AssignColorUI( ref m_colorYUI, value, ref a_clrYErrorBarColor );
 			NotifyChanges( this, this, StdChanges.Version, "" );
 		}
 	}

@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 natqv = true;
                 FreeZoomDrawData();
                 _statModifier = StatModifier.NoChange;
-                onChartOperationCase(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -483,7 +483,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             if (!natqv && natqw)
             {
-                onChartOperationCase(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 

@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 if (bDiisFoo)
                                 {
                                     //repaint diagram
-                                    DrawDiagram(this, this, 0, "");
+                                    ExecPropertyChanged(this, this, 0, "");
                                 }
                             }
                         }                        
@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     if (bDiisFoo)
                                     {
                                         //repaint diagram
-                                        DrawDiagram(this, this, 0, "");
+                                        ExecPropertyChanged(this, this, 0, "");
                                     }
                                 }
                             }

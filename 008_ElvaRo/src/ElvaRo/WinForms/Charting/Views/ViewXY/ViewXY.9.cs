@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // this test the touch pixels are divided by the DPI scale.
             if (this.natqg == null && this.natqf == null)
             {
-                if (!this.IsPositionOverGraphArea((int)(firstTouch.X / m_Chart.m_miDPIWidth), (int)(firstTouch.Y / m_Chart.m_miDPIHeight)) || !this.IsPositionOverGraphArea((int)(secondTouch.X / m_Chart.m_miDPIWidth), (int)(secondTouch.Y / m_Chart.m_miDPIHeight)))
+                if (!this.IsPositionOverGraphArea((int)(firstTouch.X / m_Chart.m_fDPIXCoeff), (int)(firstTouch.Y / m_Chart.m_fDPIYCoeff)) || !this.IsPositionOverGraphArea((int)(secondTouch.X / m_Chart.m_fDPIXCoeff), (int)(secondTouch.Y / m_Chart.m_fDPIYCoeff)))
                 {
                     return;
                 }
@@ -860,8 +860,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // fractions are truncated.
             if (UseDIP)
             {
-                zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_Chart.m_miDPIWidth);
-                zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.m_miDPIHeight);
+                zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_Chart.m_fDPIXCoeff);
+                zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.m_fDPIYCoeff);
             }
             zoomAboutGivenPoint(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
             // After the zoom the cursor returns to its default state and the chart is rendered.

@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             optThis.m_enumViewGrouping = enumNewValue;
-            optThis.InvalidateParent(0u, null);
+            optThis.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             optThis.m_dStackSum = dNewValue;
-            optThis.InvalidateParent(0u, null);
+            optThis.InvalidateChart(0u, null);
         }
         /// <summary>
         /// Called when bar spacing property changed.
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             optThis.m_dBarSpacing = dNewValue;
-            optThis.InvalidateParent(0u, null);
+            optThis.InvalidateChart(0u, null);
 
         }
 
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             optThis.m_dIndexGroupingFitGroupDistance = dNewValue;
-            optThis.InvalidateParent(0u, null);
+            optThis.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
             optThis.m_dIndexGroupingFitGroupSideMargins = dNewValue;
-            optThis.InvalidateParent(0u, null);
+            optThis.InvalidateChart(0u, null);
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 if (0 <= this.m_nHolderID)
                 {
-                    BitmapHolderTools.ReleaseHolder(m_chartOwner, ref m_nHolderID);
+                    InternalExtensions.ReleaseHolder(m_chartOwner, ref m_nHolderID);
                 }
             }
             this.m_objImage = null;
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             this.m_objImage = value;
             if (0 <= m_nHolderID)
             {
-                BitmapHolderTools.ReleaseHolder(m_chartOwner, ref m_nHolderID);
+                InternalExtensions.ReleaseHolder(m_chartOwner, ref m_nHolderID);
             }
             if (m_objImage != null)
                 m_pixels = ChartTools.GetBitmapFramePixels(m_objImage);
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (value != m_iImageAlpha)
             {
                 m_iImageAlpha = value;
-                BitmapHolderTools.ReleaseHolder(m_chartOwner, ref m_nHolderID);
+                InternalExtensions.ReleaseHolder(m_chartOwner, ref m_nHolderID);
                 ChildPropertyChanged(this, this, 0u, "");
             }
         }
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // the release.
             if (m_chartOwner != null && m_nHolderID >= 0)
             {
-                BitmapHolderTools.ReleaseHolder(m_chartOwner, ref m_nHolderID);
+                InternalExtensions.ReleaseHolder(m_chartOwner, ref m_nHolderID);
             }
         }
 
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The pixel cache is refreshed before the parent redraws, so the redraw sees the new
             // image.
             fillEdit.Init_HolderID(objImage);
-            fillEdit.InvalidateParent(0u, null);
+            fillEdit.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Antialias goes through InvalidateParent, unlike the mirror flags, so it does not
             // pass through the Invalidate override of this class.
             fillEdit.m_bAntialias = bNewValue;
-            fillEdit.InvalidateParent(0u, null);
+            fillEdit.InvalidateChart(0u, null);
         }
 
         #endregion Impl

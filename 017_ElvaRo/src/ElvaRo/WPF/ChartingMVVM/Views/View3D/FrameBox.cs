@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private static void LineColorPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             FrameBox source = d as FrameBox;
-            int _value = ((Color)e.NewValue).ToInt();
+            int _value = ((Color)e.NewValue).ToArgb();
             source.LineColorIntBinding = _value;
         }
 

@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [OnDeserialized]
         private void onDeserialized(StreamingContext context)
         {
-            m_colorCategory = m_colorCategoryUI.ToLeviathanColor();
+            m_colorCategory = m_colorCategoryUI.ToColorRD();
             m_categoryText1 = "";
             m_categoryText2 = "";
             m_categoryText3 = "";
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void handleCategroyColor(Color color3D)
         {
             m_colorCategoryUI = color3D;
-            m_colorCategory = m_colorCategoryUI.ToLeviathanColor();
+            m_colorCategory = m_colorCategoryUI.ToColorRD();
         }
 
         #endregion

@@ -578,14 +578,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             int colorArgb = m_material.m_material.m_diffuseColor.mtssf();
-            RenderingEngineBase.xwbyz materialParams = new RenderingEngineBase.xwbyz();
-            materialParams.mtsqk = m_material.m_material.mtsqk;
+            RenderingEngineBase.Material materialParams = new RenderingEngineBase.Material();
+            materialParams.m_ambientColor = m_material.m_material.mtsqk;
             materialParams.m_diffuseColor = m_material.m_material.m_diffuseColor;
-            materialParams.mttyy = m_material.m_material.mttyy;
-            materialParams.mtsqm = m_material.m_material.mtsqm;
-            materialParams.mttyz = (float)m_material.SpecularPower;
-            m_dd = m_chart.m_rd.mudwx(vertices, colorArgb, materialParams, out mtyzm);
-            mtzaj = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+            materialParams.m_emissiveColor = m_material.m_material.mttyy;
+            materialParams.m_specularColor = m_material.m_material.mtsqm;
+            materialParams.m_fSpecularPower = (float)m_material.SpecularPower;
+            m_dd = m_chart.m_rd.MakePolygon3DDrawData(vertices, colorArgb, materialParams, out mtyzm);
+            m_bRequireOrderingOfTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             mtyin = false;
         }
         private void UpdateLocalPoints(View3DBase view)
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             }
 
-            m_chart.m_rd.mttgz(m_dd, ref mtqck, ref m_hitTestPositions, ref m_hitTestNormals);
+            m_chart.m_rd.UpdatePolygon3DMousePoints(m_dd, ref mtqck, ref m_hitTestPositions, ref m_hitTestNormals);
         }
         /// <summary>
         /// Material values are read into the render call when the mesh is built, so a change
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
-                if (m_chart.m_rd != null && m_chart.m_rd.mueaz(m_dd, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
+                if (m_chart.m_rd != null && m_chart.m_rd.IsPositionOverDrawData(m_dd, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
                 {
                     return true;
                 }
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_bRefreshDraw = false;
             // For move events the current position also becomes the last position. For other
             // events the previous position is kept as the last one.
-            if (eventType == UserInteractiveDeviceEventType.Move)
+            if (eventType == UserInteractiveDeviceEventType.Moved)
             {
                 m_iLastMouseX = mouseX;
                 m_iLastMouseY = mouseY;
@@ -905,19 +905,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Only global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown runs a hit test; the other two states set the over flag directly.
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
             {
-                m_bMouseOver = true;
+                m_bMouseIsOver = true;
             }
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
-                m_bMouseOver = false;
+                m_bMouseIsOver = false;
             }
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float distance = 0f;
                 Vector3 hitPoint;
-                m_bMouseOver = IsPositionOver(m_iMouseX, m_iMouseY, ray, out distance, out hitPoint);
+                m_bMouseIsOver = IsPositionOver(m_iMouseX, m_iMouseY, ray, out distance, out hitPoint);
             }
-            if (m_bMouseOver)
+            if (m_bMouseIsOver)
             {
                 HandleOver();
             }

@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		public virtual void FreeDrawData()
 		{
 			View3D view = m_owner as View3D;
-			if (view == null || view.m_rendererInitData == null || view.m_rendererInitData.m_rd == null)
+			if (view == null || view.m_chart == null || view.m_chart.m_rd == null)
 				return;
 
 			// Buffers and texture are released only while the view's renderer exists; otherwise
@@ -611,8 +611,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// A negative index means no cached texture. The index is passed by ref so the free
 			// call can update it.
-			if (m_rectangleFill.m_iTextureCacheIndex >= 0)
-				RenderingEngine.FreeTextureCache(m_rendererInitData, ref m_rectangleFill.m_iTextureCacheIndex);
+			if (m_rectangleFill.m_texture >= 0)
+				RenderingEngine.FreeTextureCache(m_chart, ref m_rectangleFill.m_texture);
 		}
 		#endregion
 
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		internal void GenerateDrawData()
 		{
 			View3D view = m_owner as View3D;
-			if (view == null || view.m_rendererInitData == null || view.m_rendererInitData.m_rd == null)
+			if (view == null || view.m_chart == null || view.m_chart.m_rd == null)
 				return;
 
 			// The resolved axes are not serialized and stay null until an owner View3D is known,
@@ -638,13 +638,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// Width and height are passed raw and are not mapped through any axis, so the size is
 			// in scene units while the center is in axis values. Layout.Original maps to Original
 			// tiling, and every other layout maps to Tiled.
-			view.m_rendererInitData.m_rd.GenerateRectangle3D(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha,
-			m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == Appearance.Layout.Original ? TilingType.Original : TilingType.Tiled,
-			m_rectangleFill.m_color1, m_rectangleFill.m_color2, m_rectangleFill.m_color3, m_rectangleFill.m_iTileCountWidth,
-			m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material, view.m_camera.m_camera, ref m_rectangleFill.m_iTextureCacheIndex, ref m_drawData);
+			view.m_chart.m_rd.MakeRectangleDrawData3D(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha,
+			m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Layout.Original ? TilingType.Original : TilingType.Tiled,
+			m_rectangleFill.m_iImageWidth, m_rectangleFill.m_color2, m_rectangleFill.m_bitmapData, m_rectangleFill.m_iTileCountWidth,
+			m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material, view.m_camera.m_camera, ref m_rectangleFill.m_texture, ref m_drawData);
 
 			// Transparency is requested only in OrderingTriangles mode.
-			m_transparencyRequested = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+			m_bRequireOrderingOfTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
 			m_rectangleFillNeesUpdate = false;
 
 		}
@@ -724,9 +724,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			// Positions are pushed only once draw data exists. UpdatePositions fills the two point
 			// caches that GetRayHit later uses for hit testing.
-			if (m_drawData == null || m_rendererInitData == null || m_rendererInitData.m_rd == null)
+			if (m_drawData == null || m_chart == null || m_chart.m_rd == null)
 				return;
-			m_rendererInitData.m_rd.UpdatePositions(m_drawData, ref m_rectangleOrientation, ref m_pointsCache1R, ref m_pointsCache2R);
+			m_chart.m_rd.UpdatePolygon3DMousePoints(m_drawData, ref m_rectangleOrientation, ref m_pointsCache1R, ref m_pointsCache2R);
 		}
 
 		/// <summary>
@@ -774,13 +774,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// <returns> true if rectangle is positioned over at specified coordinates; otherwise false. </returns>
 		public override bool IsPositionOver(int x, int y, bool useDIP = false)
 		{
-			if (m_rendererInitData == null || !m_bUserInteraction || m_rendererInitData.m_rayCaster == null)
+			if (m_chart == null || !m_bUserInteraction || m_chart.m_view3D == null)
 				return false;
 
 			// The ray is built in device pixels, so DIP input is converted first.
 			if (useDIP)
 				UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
-			Ray ray = m_rendererInitData.m_rayCaster.CreateRay(new Vector2(x, y));
+			Ray ray = m_chart.m_view3D.CreateRay(new Vector2(x, y));
 
 			float pDistance;
 
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				return false;
 
 			Vector3 intersection;
-			return (RenderingEngine.UsesMouseInteractivity(m_rendererInitData, false) && m_rendererInitData.m_rd != null && m_rendererInitData.m_rd.GetRayHit(m_drawData, x, y, RAY, m_pointsCache1R, m_pointsCache2R, out pDistance, out intersection, true));
+			return (RenderingEngine.UsesMouseInteractivity(m_chart, false) && m_chart.m_rd != null && m_chart.m_rd.GetRayHit(m_drawData, x, y, RAY, m_pointsCache1R, m_pointsCache2R, out pDistance, out intersection, true));
 		}
 
 		internal virtual bool UserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType deviceEvent, Ray RAY, UserInteractionCheck status)
@@ -818,12 +818,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				return false;
 			}
 
-			if (m_owner == null || m_rendererInitData == null || m_rendererInitData.m_rd == null)
+			if (m_owner == null || m_chart == null || m_chart.m_rd == null)
 				return false;
 
 			m_deviceEventArgs = e;
 			m_userInteractiveDeviceEventType = deviceEvent;
-			Double2 mousePos = m_rendererInitData.mousePosition;
+			Double2 mousePos = m_chart.mousePosition;
 			int positionX = (int)mousePos.X;
 			int positionY = (int)mousePos.Y;
 
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// On MouseDown the last position equals the current one, so the first move delta is
 			// zero. Other events shift the previous position into the last position.
-			if (deviceEvent == UserInteractiveDeviceEventType.MouseDown)
+			if (deviceEvent == UserInteractiveDeviceEventType.ButtonDown)
 			{
 				m_iLastMouseX = positionX;
 				m_iLastMouseY = positionY;

@@ -203,13 +203,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void Init()
         {
             m_materialSpecular = new RenderingEngineBase.Material();
-            m_materialSpecular.Ambient = ColorRD.FromArgb(0);
-            m_materialSpecular.Emissive = ColorRD.FromArgb(0);
-            m_materialSpecular.Diffuse = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Specular = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Power = 1f;
+            m_materialSpecular.m_ambientColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_emissiveColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_diffuseColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_specularColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_fSpecularPower = 1f;
 
-            m_materialDiffuse.Diffuse = ColorRD.White;
+            m_materialDiffuse.m_diffuseColor = ColorRD.White;
 
             //Default settings
             Margins = new Thickness(0, 0, 0, 0);
@@ -559,16 +559,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (series == null)
                 return null; //Series not added to chart --> can't calculate
 
-            Axis3DBase xAxis = series.m_xAxis;
-            Axis3DBase yAxis = series.m_yAxis;
-            Axis3DBase zAxis = series.m_zAxis;
+            Axis3DBase xAxis = series.m_axisX;
+            Axis3DBase yAxis = series.m_axisY;
+            Axis3DBase zAxis = series.m_axisZ;
 
             bool bIsDataBreaking = series.IsDataBreakingEnabled();
             bool bIsDataBreakingModeNan = false;
             double dDataBreakingValue = 0;
             if (bIsDataBreaking)
             {
-                bIsDataBreakingModeNan = series.m_dataBreaking.IsNaNMode;
+                bIsDataBreakingModeNan = series.m_dataBreaking.m_bValueIsNaN;
                 dDataBreakingValue = series.m_dataBreaking.m_dValue;
             }
 
@@ -965,7 +965,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
             }
 
-            if (scheme == LightingScheme.DirectionalAndPointOfLight)
+            if (scheme == LightingScheme.Default)
             {
                 Light3D dl1 = new Light3D(this, bEnableCreatedLights);
                 dl1.m_type = LightType.Directional;
@@ -1417,7 +1417,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return false;
             }
 
-            float[] result = MathRoutines.MaxProjectionDistances(directions, points);
+            float[] result = MathRoutines.GetMaxDistancesToVectors(directions, points);
 
             tHitDistances = result;
             return true;
@@ -1570,8 +1570,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             float fHorizontalParam, fVerticalParam;
-            Vector3 vHorizontalIntersection = MathRoutines.IntersectLines(-vDirRight, vPointRight, vNormalLeft, vPointLeft, out fHorizontalParam);
-            Vector3 vVerticalIntersection = MathRoutines.IntersectLines(-vDirTop, vPointTop, vNormalBottom, vPointBottom, out fVerticalParam);
+            Vector3 vHorizontalIntersection = MathRoutines.VectorPlaneIntersection(-vDirRight, vPointRight, vNormalLeft, vPointLeft, out fHorizontalParam);
+            Vector3 vVerticalIntersection = MathRoutines.VectorPlaneIntersection(-vDirTop, vPointTop, vNormalBottom, vPointBottom, out fVerticalParam);
 
             Vector3 vCorrection, vNewPosition;
             // The intersection farther from the origin is the position that fits the extent
@@ -1591,7 +1591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             float fTargetParam;
             // The new target is where the forward line through the new position meets the forward
             // line through the old target. The view direction is kept unchanged.
-            Vector3 vNewTarget = MathRoutines.IntersectLines(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
+            Vector3 vNewTarget = MathRoutines.VectorPlaneIntersection(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
             m_camera.SetCameraView(vNewPosition, vNewTarget, new Vector3());
         }
 
@@ -1642,7 +1642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (anno.m_bShown)
                 {
                     // Only a shown annotation that is hovered or selected is moved in Z.
-                    if (anno.CurrentState == UserInteractiveObject.InteractionState.IdleOver || anno.CurrentState == UserInteractiveObject.InteractionState.Selected)
+                    if (anno.m_interactionState == UserInteractiveObject.InteractionState.IdleOver || anno.m_interactionState == UserInteractiveObject.InteractionState.Selected)
                     {
                         anno.AdjustSelectedAnnotationTargetZ(zChange);
                         ChildPropertyChanged(anno, anno, 0, "");
@@ -1911,42 +1911,42 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             bool bHandled = false;
             if (interactiveObject is Axis3DBase)
-                (interactiveObject as Axis3DBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Axis3DBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is WallBase)
-                (interactiveObject as WallBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is SeriesBase3D)
-                (interactiveObject as SeriesBase3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as SeriesBase3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is MeshModel)
-                (interactiveObject as MeshModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is VolumeModel)
-                (interactiveObject as VolumeModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Rectangle3D)
-                (interactiveObject as Rectangle3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Rectangle3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Polygon3D)
-                (interactiveObject as Polygon3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Polygon3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else
                 return base.HandleDeviceMoveAction(eventArguments, false, interactiveObject);
 
             // Dragging, resizing or rotating marks the object as moved by the user. Any listed
             // state, or an always-handled object, counts as handled.
-            if (interactiveObject.CurrentState == UserInteractiveObject.InteractionState.IdleOver
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Drag
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Resize
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Rotate
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Selecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.ContextMenuSelecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
-                || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Selected)
+            if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.IdleOver
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Resize
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Rotate
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Selecting
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.ContextMenuSelecting
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting
+                || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Selected)
             {
-                if (interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Drag
-                    || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Resize
-                    || interactiveObject.CurrentState == UserInteractiveObject.InteractionState.Rotate)
+                if (interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag
+                    || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Resize
+                    || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Rotate)
                 {
                     interactiveObject.m_bMovedByUser = true;
                 }
                 bHandled = true;
             }
-            else if (interactiveObject.m_bAlwaysHandled)
+            else if (interactiveObject.m_bMouseIsOver)
             {
                 bHandled = true;
             }
@@ -2035,13 +2035,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
             m_materialDefault = new RenderingEngineBase.Material();
             m_materialSpecular = new RenderingEngineBase.Material();
-            m_materialSpecular.Ambient = ColorRD.FromArgb(0);
-            m_materialSpecular.Emissive = ColorRD.FromArgb(0);
-            m_materialSpecular.Diffuse = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Specular = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Power = 1f;
+            m_materialSpecular.m_ambientColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_emissiveColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_diffuseColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_specularColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_fSpecularPower = 1f;
             m_materialDiffuse = new RenderingEngineBase.Material();
-            m_materialDiffuse.Diffuse = ColorRD.White;
+            m_materialDiffuse.m_diffuseColor = ColorRD.White;
         }
 
         #endregion

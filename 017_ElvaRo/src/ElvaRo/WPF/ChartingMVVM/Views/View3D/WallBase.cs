@@ -7,6 +7,7 @@ using System.ComponentModel;
 using SharpDX;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.Common.InternalEnums;
 using Color = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
@@ -45,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [field: NonSerialized] internal Vector3 m_vWallNormal = new Vector3(0f, 1f, 0f);
         internal bool m_bAutoHide = true;
         internal double m_dThickness = 2d;
-        internal WallGridStrips m_wallGridStrips = WallGridStrips.SwitchEvery;
+        internal WallGridStrip m_wallGridStrips = WallGridStrip.Both;
         [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = DefaultColors.WallGridStripColor1.ConvertFromWpf();
         [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = DefaultColors.WallGridStripColor2.ConvertFromWpf();
 
@@ -66,15 +67,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             UpdateDefaultMaterial();
             m_bUserInteraction = false;
             // Updating wall grid strip color from color to wpf color because of serialization problem
-            m_colorWallGridDim1UI = m_colorWallGridDim1.GetWpfColor();
-            m_colorWallGridDim2UI = m_colorWallGridDim2.GetWpfColor();
+            m_colorWallGridDim1UI = m_colorWallGridDim1.ToPlatColor();
+            m_colorWallGridDim2UI = m_colorWallGridDim2.ToPlatColor();
             SetCurrentValue(AllowUserInteractionProperty, m_bUserInteraction);
             SetWallNormal();
         }
         // Setting normal vector
         private void SetWallNormal()
         {
-            if (this.ChartInternal != null)
+            if (this.m_owner != null)
             {
                 // The normal is only set once the wall is attached to a chart; until then it keeps
                 // the default up vector.
@@ -88,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void UpdateDefaultMaterial()
         {
             m_material = new Material3D(this);
-            m_material.SetMaterial(DefaultColors.ChartContentBackground);
+            m_material.SetMaterial(DefaultColors.Walls);
             SetCurrentValue(WallBase.MaterialProperty, m_material);
         }
 
@@ -114,8 +115,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_bRecalculateRequired = true;
             m_vWallNormal = new Vector3(0f, 1f, 0f);
             // The render colors are rebuilt from the WPF colors, which are the serialized copies.
-            m_colorWallGridDim1 = m_colorWallGridDim1UI.ConvertFromWpf();
-            m_colorWallGridDim2 = m_colorWallGridDim2UI.ConvertFromWpf();
+            m_colorWallGridDim1 = m_colorWallGridDim1UI.ToColorRD();
+            m_colorWallGridDim2 = m_colorWallGridDim2UI.ToColorRD();
             SetWallNormal();
         }
 
@@ -192,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return;
                 }
 
-                View3D viewInternal = ChartInternal as View3D;
+                View3D viewInternal = m_owner as View3D;
 
                 float width = (float)viewInternal.m_dimensions.m_dWidth;
                 float height = (float)viewInternal.m_dimensions.m_dHeight;
@@ -365,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                     (Driver_LinePattern)xAxis.m_majorGrid.m_enumPattern,
                                     xAxis.m_majorGrid.m_iPatternScale,
                                     VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                    xAxis.m_majorGrid.m_xColor1,
+                                    xAxis.m_majorGrid.m_color,
                                     BufferUsageStratergy.BufferUsageStratergy_Dynamic);
                             }
                         }
@@ -384,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 (Driver_LinePattern)xAxis.m_minorGrid.m_enumPattern,
                                 xAxis.m_minorGrid.m_iPatternScale,
                                 VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                xAxis.m_minorGrid.m_xColor1,
+                                xAxis.m_minorGrid.m_color,
                                 BufferUsageStratergy.BufferUsageStratergy_Dynamic);
                         }
                     }
@@ -419,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                     (Driver_LinePattern)yAxis.m_majorGrid.m_enumPattern,
                                     yAxis.m_majorGrid.m_iPatternScale,
                                     VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                    yAxis.m_majorGrid.m_xColor1,
+                                    yAxis.m_majorGrid.m_color,
                                     BufferUsageStratergy.BufferUsageStratergy_Dynamic);
                             }
                         }
@@ -436,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 (Driver_LinePattern)yAxis.m_minorGrid.m_enumPattern,
                                 yAxis.m_minorGrid.m_iPatternScale,
                                 VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                yAxis.m_minorGrid.m_xColor1,
+                                yAxis.m_minorGrid.m_color,
                                 BufferUsageStratergy.BufferUsageStratergy_Dynamic);
                         }
                     }
@@ -485,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 if (list.Count != axis.m_listSortedCustomAxisTicks.Count)
                 {
-                    axis.AdjustCustomAxisTickCollection();
+                    axis.UpdateSortedCustomAxisTickList();
                     list = axis.m_listSortedCustomAxisTicks;
                 }
 
@@ -570,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         double prev = list[i].m_dValue;
                         if (axis.m_dMinimum <= prev && prev <= axis.m_dMaximum)
                         {
-                            customAxisTicks[count++] = list[i].m_xColor1;
+                            customAxisTicks[count++] = list[i].m_color;
                             customAxisTicks[count] = customAxisTicks[count - 1];
                             count++;
                         }
@@ -591,7 +592,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal Axis3DBase GetAxisX()
         {
-            View3D view = ChartInternal as View3D;
+            View3D view = m_owner as View3D;
 
             if (view == null)
             {
@@ -648,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal Axis3DBase GetAxisY()
         {
-            View3D view = ChartInternal as View3D;
+            View3D view = m_owner as View3D;
 
             if (view == null)
             {
@@ -827,8 +828,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (startPoints1 != null)
             {
-                if (m_wallGridStrips == WallGridStrips.SwitchEvery
-                    || m_wallGridStrips == WallGridStrips.SwitchEveryDimOne)
+                if (m_wallGridStrips == WallGridStrip.Both
+                    || m_wallGridStrips == WallGridStrip.SwitchEveryDimOne)
                 {
                     startPoints1Count = startPoints1.Length;
                 }
@@ -836,8 +837,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (startPoints2 != null)
             {
-                if (m_wallGridStrips == WallGridStrips.SwitchEvery
-                    || m_wallGridStrips == WallGridStrips.SwitchEveryDimTwo)
+                if (m_wallGridStrips == WallGridStrip.Both
+                    || m_wallGridStrips == WallGridStrip.SwitchEveryDimTwo)
                 {
                     startPoints2Count = startPoints2.Length;
                 }
@@ -1695,14 +1696,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// will return false if boundary value is cut or its over min/max.
         /// </summary>
         /// <param name="axis">The axis to calculate.</param>
-        internal bool WallRecalculateGridLinePositions(Axis3DBase axis, int count, WallGridStrips stripTypeGridDim2)
+        internal bool WallRecalculateGridLinePositions(Axis3DBase axis, int count, WallGridStrip stripTypeGridDim2)
         {
             bool bRecalculateRequired = false;
             double position = 0;
             // A count below one leaves the axis flag untouched and returns its current value.
             if (count < 1) // Gridcount should be at least one at this point.
             {
-                return axis.m_bRecalculateRequired;
+                return axis.m_bIsDrawDataDirty;
             }
             else if (count < 2)
             {
@@ -1721,7 +1722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else
                 {
-                    first = axis.m_dAxisTicks[0];
+                    first = axis.m_aTickValuesMajor0[0];
                 }
 
                 // Worked example for a linear axis: with strip spacing 10, dMax is 20; a first
@@ -1764,7 +1765,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                 }               
 
-                axis.m_bRecalculateRequired = bRecalculateRequired;
+                axis.m_bIsDrawDataDirty = bRecalculateRequired;
             
                 return bRecalculateRequired;
             }
@@ -1773,7 +1774,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // Strips are only checked when this wall alternates in the dimension passed as
                 // stripTypeGridDim2 or in both; otherwise the result stays false and the position
                 // stays zero.
-                if (m_wallGridStrips == WallGridStrips.SwitchEvery || m_wallGridStrips == stripTypeGridDim2)
+                if (m_wallGridStrips == WallGridStrip.Both || m_wallGridStrips == stripTypeGridDim2)
                 {
                     double[] vals = null;
 
@@ -1783,7 +1784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                     else
                     {
-                        vals = axis.m_dAxisTicks;
+                        vals = axis.m_aTickValuesMajor0;
                     }
 
                     bool bZero = false;
@@ -1929,7 +1930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The axis flag is stored as the inverse of the returned value, so the axis is marked
             // for recalculation exactly when no strip shift is needed; the grid strip distance is
             // always overwritten with the spacing computed above.
-            axis.m_bRecalculateRequired = !bRecalculateRequired;
+            axis.m_bIsDrawDataDirty = !bRecalculateRequired;
             axis.m_dGridStripDistance = position;
             return bRecalculateRequired;
         }
@@ -1959,7 +1960,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </remarks>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (!(ChartInternal is View3D) || m_drawingLayers == null || m_drawingLayers.m_rd == null)
+            if (!(m_owner is View3D) || m_drawingLayers == null || m_drawingLayers.m_rd == null)
             {
                 return false;
             }
@@ -2062,9 +2063,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector3 v2CalibratedCameraNormal = new Vector3();
 
             bool hide = false;
-            if (ChartInternal != null)
+            if (m_owner != null)
             {
-                View3D view = ChartInternal as View3D;
+                View3D view = m_owner as View3D;
                 float width = (float)view.m_dimensions.m_dWidth;
                 float height = (float)view.m_dimensions.m_dHeight;
                 float depth = (float)view.m_dimensions.m_dDepth;
@@ -2197,7 +2198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             List<double> list = new List<double>();
 
             // Duplicate tick values are dropped and the first occurrence order is kept.
-            foreach (double v in axis.m_dAxisTicks)
+            foreach (double v in axis.m_aTickValuesMajor0)
             {
                 if (!list.Contains(v))
                 {
@@ -2233,7 +2234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <returns><see cref="Color"/></returns>
         public Color GetGridStripColor1()
         {
-            return m_colorWallGridDim1.GetWpfColor();
+            return m_colorWallGridDim1.ToPlatColor();
         }
 
         /// <summary>
@@ -2242,7 +2243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <returns><see cref="Color"/></returns>
         public Color GetGridStripColor2()
         {
-            return m_colorWallGridDim2.GetWpfColor();
+            return m_colorWallGridDim2.ToPlatColor();
         }
 
         /// <summary>
@@ -2255,7 +2256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Gets grid strip color from wpf color
             m_colorWallGridDim1UI = color;
             // Sets grid strip color from wpf color to color because of serialization problem
-            m_colorWallGridDim1 = m_colorWallGridDim1UI.ConvertFromWpf();
+            m_colorWallGridDim1 = m_colorWallGridDim1UI.ToColorRD();
 
             if (this is WallXY)
             {
@@ -2284,7 +2285,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Gets grid strip color from wpf color
             m_colorWallGridDim2UI = color;
             // Sets grid strip color from wpf color to color because of serialization problem
-            m_colorWallGridDim2 = m_colorWallGridDim2UI.ConvertFromWpf();
+            m_colorWallGridDim2 = m_colorWallGridDim2UI.ToColorRD();
 
             if (this is WallXY)
             {

@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // reallocation is requested only when the color actually changes.
                 if (value != zoomPanOptionsObj.m_colorZoomBoxUI)
                 {
-                    ChartTools.SetColor(ref zoomPanOptionsObj.m_colorZoomBoxUI, value, ref zoomPanOptionsObj.mtzll);
+                    ChartTools.SetColorAndUpdateColorRD(ref zoomPanOptionsObj.m_colorZoomBoxUI, value, ref zoomPanOptionsObj.mtzll);
                     zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
                 }
             }));
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_lineStyleEdgeZoomOut = null;
             m_rectangleZoomingThreshold = null;
             // Drops the reference used by GetAutoFitRange to enumerate series.
-            mtxvy = null;
+            m_owner = null;
             base.Dispose(disposing);
         }
 
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // When no series exist, these zero points are returned together with false.
             minimum = new PointDouble3D();
             maximum = new PointDouble3D();
-            List<SeriesBase3D> listSeries = mtxvy.muehz();
+            List<SeriesBase3D> listSeries = m_owner.muehz();
             if (0 < listSeries.Count)
             {
                 // The accumulators start inverted so that the first series reporting values sets
@@ -634,18 +634,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void InitializeDefaults()
         {
             m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomIn.m_color, ChartTools.mttis(DefaultColors.mtukd), ref m_lineStyleEdgeZoomIn.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomIn.m_color, ChartTools.mttis(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
             m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomOut.m_color, ChartTools.mttis(DefaultColors.mtukd), ref m_lineStyleEdgeZoomOut.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomOut.m_color, ChartTools.mttis(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
             // The threshold default is created before the zoom box color is set. The color line
             // below reads mtzll, which is already initialized by its field initializer.
             SetDefaultRectangleZoomingThreshold();
             m_colorZoomBoxUI = ChartTools.mttmc(mtzll);
 
-            m_lineStyleEdgeZoomIn.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.mtukd);
+            m_lineStyleEdgeZoomIn.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.ZoomRectangle);
             this.SetCurrentValue(ZoomInBoxLineStyleProperty, m_lineStyleEdgeZoomIn);
 
-            m_lineStyleEdgeZoomOut.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.mtukd);
+            m_lineStyleEdgeZoomOut.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.ZoomRectangle);
             this.SetCurrentValue(ZoomOutBoxLineStyleProperty, m_lineStyleEdgeZoomOut);
 
             this.SetCurrentValue(ZoomBoxColorProperty, m_colorZoomBoxUI);

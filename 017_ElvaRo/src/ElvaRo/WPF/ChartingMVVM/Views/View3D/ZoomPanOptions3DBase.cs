@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // only the field changes.
             if (zoomPanOptions.m_owner is View3DBase)
             {
-                (zoomPanOptions.m_owner as View3DBase).mtxnp();
+                (zoomPanOptions.m_owner as View3DBase).MarginChangeByClipping();
             }
         }
 

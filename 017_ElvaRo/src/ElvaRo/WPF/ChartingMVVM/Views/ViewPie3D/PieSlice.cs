@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             Init();
 
-            m_colorPieUI = ChartTools.ColorRDToColor(m_colorPie);
+            m_colorPieUI = ChartTools.ToPlatColor(m_colorPie);
             SetCurrentValue(ColorProperty, m_colorPieUI);
         }
 
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             // The slice leaves the owner's pie list only when it belongs to a pie view and the
             // whole chain to that list is present.
-            if (xBelongsToViewPie && m_chartNode != null && m_chartNode.Chart != null && m_chartNode.Chart.m_viewPie3D.m_listPieItems != null)
+            if (IsDisposed && m_chartNode != null && m_chartNode.Chart != null && m_chartNode.Chart.m_viewPie3D.m_listPieItems != null)
             {
                 m_chartNode.Chart.m_viewPie3D.m_listPieItems.Remove(node as PieSlice);
             }
@@ -282,15 +282,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             //Initialize design objects.
 
-            m_title = new SeriesTitle3D(this, FontUsage.mtunb);
+            m_title = new SeriesTitle3D(this, FontUsage.PieSliceTitle);
             // The title fields are written before the dependency properties, in the same order the
             // callbacks rely on.
             m_title.m_strTitleText = jjkxj.mudtt(47686);
-            ChartTools.SetValueR(ref m_title.m_colorTitle, ColorRD.White, ref m_title.m_colorUI);
+            ChartTools.SetValueR(ref m_title.m_color, ColorRD.White, ref m_title.m_colorUI);
             m_title.m_bVisible = true;
 
             m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartTools.ColorRDToColor(m_title.m_colorTitle));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartTools.ToPlatColor(m_title.m_color));
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             // m_title is already assigned, so OnTitlePropertyChanged returns without notifying.
             SetCurrentValue(TitleProperty, m_title);
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 case PieStyle3D.Pie:
                     int vertexCountPie = (int)(edgeSize * 4) + 2;
-                    m_vp.m_vertBuffCommon = m_chart.m_rd.mudwv(rx, height, edgeSize, nSlices, vertexCountPie, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_indicesCommon, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
+                    m_vp.m_vertBuffCommon = m_chart.m_rd.MakePieSliceDrawData3D(rx, height, edgeSize, nSlices, vertexCountPie, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_pointCenter, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
                     break;
 
                 case PieStyle3D.Donut:
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     // has no such cap.
                     edgeSize = System.Math.Min(edgeSize, donutInnerHeight);
                     int vertexCountDonut = (int)(edgeSize * 4) + 2;
-                    m_vp.m_vertBuffCommon = m_chart.m_rd.mudww(rx, donutInnerRadius, height, edgeSize, nSlices, vertexCountDonut, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_indicesCommon, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
+                    m_vp.m_vertBuffCommon = m_chart.m_rd.MakePieSliceDrawData3DTorus(rx, donutInnerRadius, height, edgeSize, nSlices, vertexCountDonut, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_pointCenter, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
                     break;
             }
         }
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 return false;
             }
 
-            float flag = m_chart.m_rd.mttge(m_bExplode, m_vAfterExplode, m_vp.m_vertBuffCommon, ref ray1, m_viewPie.m_camera.m_v3ViewPoint, out m_vPickedPosition, out m_fMouseCollisionDistance);
+            float flag = m_chart.m_rd.IsMouseOver3DPieSlice(m_bExplode, m_vAfterExplode, m_vp.m_vertBuffCommon, ref ray1, m_viewPie.m_camera.m_v3ViewPoint, out m_vPickedPosition, out m_fMouseCollisionDistance);
 
             // A result of float.MaxValue means no hit. Any smaller value is the hit distance.
             if (flag < float.MaxValue)
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             if (m_viewPie != null)
             {
-                m_viewPie.mttkt();
+                m_viewPie.FreeAllDrawData();
             }
         }
 

@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // With this unset, the result is an empty range and the method returns false. The
             // minimum is double.MaxValue and the maximum is double.MinValue on every axis, so any
             // later min/max merge replaces both.
-            if (m_isAxisInside == null)
+            if (m_owner == null)
             {
                 minimum = new PointDouble3D(double.MaxValue, double.MaxValue, double.MaxValue);
                 maximum = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // All-zero points are what the caller gets when the view has no series.
             minimum = new PointDouble3D();
             maximum = new PointDouble3D();
-            List<Series3D.SeriesBase3D> ary = m_owner.GetSeries();
+            List<Series3D.SeriesBase3D> ary = m_owner.GetAllSeries();
             if (0 < ary.Count)
             {
                 double dMinX = double.MaxValue;

@@ -98,18 +98,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
 		private void FInitTitle()
 		{
-			m_title = new RoundSeriesTitle(this, ChartDefaults.RoundSeriesTitle);
+			m_title = new RoundSeriesTitle(this, FontUsage.SeriesBaseRoundTitle);
 			
             // Each field is set first and then pushed through SetCurrentValue below, so the field
             // and the dependency property hold the same value from the start.
             m_title.m_bVisible = false;
             m_title.m_strTitleText = GetType().Name;
             m_title.m_dAngle = 0.0;
-			ChartTools.SetColorHelper(ref m_title.m_colorUI, Colors.Red, ref m_title.m_colorOrig);
+			ChartTools.SetColorHelper(ref m_title.m_colorUI, Colors.Red, ref m_title.m_color);
 			// The argument order is reversed compared with the line above, so the drop colour
 			// lands in m_colorOrig first and is copied to m_colorUI, which is what the
 			// DropColorProperty push below reads.
-			ChartTools.SetColorHelper(ref m_title.m_shadow.m_colorOrig, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+			ChartTools.SetColorHelper(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
             {
                 // The palette is reference counted, so the item registers itself as one more
                 // holder rather than taking sole ownership.
-                m_palette.AddReference(this);
+                m_palette.SetSubNodeOwners(this);
             }
             else // Never accept null palette
             {
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
             vrt.FAssignAndOwnValueRangePalette(palette);
             // A new palette changes colours only, so a restyle is requested rather than a full
             // data rebuild.
-            vrt.AddDirtyFlags(RenderEventFlags.RestylingRequired, null);
+            vrt.InvalidateChart(RenderEventFlags.RestylingRequired, null);
         }
 
         internal static void FOnLegendBoxOrderIndexPropertyChanged(DependencyObject dpObj, DependencyPropertyChangedEventArgs e)
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			item.m_iLegendBoxOrderIndex = new_val;
 			// Only the legend text ordering depends on this index, so only the Text flag is
 			// raised.
-			item.AddDirtyFlags(RenderEventFlags.Text, null);
+			item.InvalidateChart(RenderEventFlags.Text, null);
         }
 
 		#endregion Dependency properties... 

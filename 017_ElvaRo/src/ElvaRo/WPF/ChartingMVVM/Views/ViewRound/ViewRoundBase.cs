@@ -11,6 +11,7 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 using RD_DX=ElvaRo.RenderingDefinitions;
 using System.Collections;
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 {
@@ -49,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			ViewBase.MarginsProperty.OverrideMetadata(typeof(ViewRoundBase), new PropertyMetadata(
 				new Thickness(10d, 30d, 10d, 10d),
 				new PropertyChangedCallback(ViewBase.mtxnz),
-				new CoerceValueCallback(new ChartNode.CoerceValueDelegate(ViewBase.mtxoa).Invoke)));
+				new CoerceValueCallback(new ChartNode.CoerceValueDelegate(ViewBase.CoerceMargins).Invoke)));
 		}
 
 		/// <summary>
@@ -235,8 +236,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.m_fillGraph.Dispose();
 			}
 			this.m_fillGraph=new Fill((IChartNode)this);
-			ChartTools.SetColor(ref this.m_fillGraph.m_colorUI, DefaultColors.mtukk, ref this.m_fillGraph.m_color);
-			ChartTools.SetColor(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.mtukl, ref this.m_fillGraph.m_colorGradient);
+			ChartTools.SetColor(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
+			ChartTools.SetColor(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
 			this.m_fillGraph.SetCurrentValue(Fill.ColorProperty, this.m_fillGraph.m_colorUI);
 			this.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, this.m_fillGraph.m_colorGradientUI);
@@ -264,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				foreach (object annotation in this.GetAnnotations(false))
 				{
 					ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound=(ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound)annotation;
-					annotationRound.Dispose();
+					annotationRound.Disposing();
 				}
 				if (this.mtyjg!=null)
 				{
@@ -300,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
 		internal void mtuov(jjkru freeMode)
 		{
-			this.mtxnh=freeMode;
+			this.m_freeDrawDataReason=freeMode;
 			this.FreeDrawData();
 		}
 
@@ -350,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				foreach (object annotation in annotations)
 				{
-					((ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound)annotation).FreeDrawData(freeMode);
+					((ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound)annotation).PropertyChanged(freeMode);
 				}
 			}
 		}
@@ -363,9 +364,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 		}
 
-		internal override void muehg()
+		internal override void PendingFreeLegendBoxIconData()
 		{
-			base.muehg();
+			base.PendingFreeLegendBoxIconData();
 			foreach (RoundItemBase b in this.GetAllSeries())
 			{
 				b.FreeLegendBoxIconData();
@@ -748,7 +749,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtyjo(RectangleXYF rect)
 		{
-			MathRoutines.mtwko(ref rect);
+			MathRoutines.MakeRectPositive(ref rect);
 			RD_DX::PointFloat graphSize=this.mtxoc;
 			RD_DX::PointFloat rectSize=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(rect);
 			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.m_rectfMarginArea) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.m_rectfMarginArea) / graphSize * rectSize / 2f;
@@ -936,17 +937,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					(sender as AxisRoundBase).FreeDrawData();
 					foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.GetAnnotations(false))
 					{
-						if (annotationRound.mtwmx!=sender && annotationRound.mtwmy!=sender)
+						if (annotationRound.m_axisPolar!=sender && annotationRound.m_axisSmith!=sender)
 						{
 							continue;
 						}
-						annotationRound.FreeDrawData(jjkru.mtrbe);
+						annotationRound.PropertyChanged(jjkru.mtrbe);
 					}
 					foreach (SeriesBaseRound series in this.GetAllSeries())
 					{
 						// For Smith series the second axis reference is also checked, so a series
 						// bound to the changed axis through either of its two axes is rebuilt.
-						if (series.mtwmx!=sender && !(series is ElvaRo.WPF.ChartingMVVM.SeriesSmith.SeriesBaseSmith && (series as ElvaRo.WPF.ChartingMVVM.SeriesSmith.SeriesBaseSmith).mtwmy==sender))
+						if (series.m_axisPolar!=sender && !(series is ElvaRo.WPF.ChartingMVVM.SeriesSmith.SeriesBaseSmith && (series as ElvaRo.WPF.ChartingMVVM.SeriesSmith.SeriesBaseSmith).m_axisSmith==sender))
 						{
 							continue;
 						}
@@ -963,7 +964,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				}
 				else
 				{
-					annotationRou.FreeDrawData(jjkru.mtrbe);
+					annotationRou.PropertyChanged(jjkru.mtrbe);
 				}
 			}
 			// Flag 1024 covers everything flag 1 does, and also frees the annotations and the
@@ -1127,7 +1128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				// the press first.
 				for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
 				{
-					if (this.mtyjg[i].mtsob is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjg[i].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
+					if (this.mtyjg[i].m_objectRelated is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjg[i].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
 					{
 						return true;
 					}
@@ -1291,9 +1292,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
 			{
-				if (this.mtyjg[i].mtsob is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase)
+				if (this.mtyjg[i].m_objectRelated is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase)
 				{
-					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase title=this.mtyjg[i].mtsob as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
+					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase title=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
 					this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, title);
 				}
 			}
@@ -1422,7 +1423,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				bExit = bExit | this.mtxni.Item==item;
 				AxisPolarBase axisPolarBase=item as AxisPolarBase;
-				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.mbsgg.mteuj)
+				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.MouseOverState.mteuj)
 				{
 					if (!bMousedObjectFirst)
 					{
@@ -1487,7 +1488,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						while (enumerator.MoveNext())
 						{
-							if (!((ILegendBoxObjectContainer)enumerator.Current).GetLegendBoxObject().mtxkl(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().mtxkl(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1497,7 +1498,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					else if (!this.m_legendBox.m_bMoveFromSeriesTitle)
 					{
 						while (enumerator.MoveNext()) {
-							if (!((ILegendBoxObjectContainer)enumerator.Current).GetLegendBoxObject().mtxkm(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().mtxkm(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1534,7 +1535,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 								continue;
 							}
 							other.mtwlz=false;
-							other.FreeDrawData(jjkru.mtrbe);
+							other.PropertyChanged(jjkru.mtrbe);
 							deselected=true;
 						}
 						if (deselected)
@@ -1550,11 +1551,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				for (int i=count - 1; 0 <= i; i--)
 				{
-					if (!(this.mtyjg[i].mtsob is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
+					if (!(this.mtyjg[i].m_objectRelated is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
 					{
 						continue;
 					}
-					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase=this.mtyjg[i].mtsob as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
+					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
 					titleBase.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
 					if (titleBase.m_interactionState==0)
 					{
@@ -1699,7 +1700,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 								ChartNode current=(ChartNode)enumerator.Current;
 								UserInteractiveObject interactiveItem=enumerator.Current as UserInteractiveObject;
 								IHighlightingItemInt highlightingItem=enumerator.Current as HighlightingItemBase;
-								LegendBoxObject legendBoxObject=(current is ILegendBoxObjectContainer ? (current as ILegendBoxObjectContainer).GetLegendBoxObject() : null);
+								LegendBoxObject legendBoxObject=(current is ILegendBoxObjectContainer ? (current as ILegendBoxObjectContainer).getLegendBoxObject() : null);
 								bool highlightedAfter=false;
 								if (interactiveItem!=null && legendBoxObject!=null)
 								{
@@ -1785,11 +1786,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				}
 				for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
 				{
-					if (!(this.mtyjg[i].mtsob is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
+					if (!(this.mtyjg[i].m_objectRelated is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
 					{
 						continue;
 					}
-					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase=this.mtyjg[i].mtsob as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
+					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase=this.mtyjg[i].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
 					if (!titleBase.m_bVisible || titleBase==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, titleBase))
 					{
 						continue;
@@ -1875,9 +1876,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.mtxmm);
 					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.mtxml=RD_DX::RectangleRD.Empty;
-					this.mtxmm=this.m_chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.m_lineState);
+					this.mtxmm=this.m_chart.m_rd.MakeBorderRectDrawData(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomRectLine.m_lineState);
 				}
-				((IChartNodeInt)this.m_chart).ChildPropertyChanged(this, this, 0u, "");
+				((IChartNodeInt)this.m_chart).OnPropertyChanged(this, this, 0u, "");
 				return true;
 			}
 			// The pan starts only after the cursor has moved at least the pan threshold on either
@@ -2139,7 +2140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			// The angle range 0 to 2π makes a full circle. When the inner and outer radii are
 			// equal, the shape is a filled disc rather than a ring.
-			this.m_chart.m_rd.mudxx(this.m_ptCenter, 0, 6.283185307179586, 0, 0, outerRadius, RD_DX::ColorRD.White, RD_DX::ColorRD.White, innerRadius, ref pointFloatArray, ref rectangleRD, ref mask);
+			this.m_chart.m_rd.MakeCircleSectorDrawData(this.m_ptCenter, 0, 6.283185307179586, 0, 0, outerRadius, RD_DX::ColorRD.White, RD_DX::ColorRD.White, innerRadius, ref pointFloatArray, ref rectangleRD, ref mask);
 			this.m_contentMask=mask;
 			this.m_bContentMaskDirty=false;
 			return this.m_contentMask;
@@ -2233,7 +2234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			RectangleXYF rectangleXYF=new RectangleXYF((float)startX, (float)startY, (float)(stopX - startX), (float)(stopY - startY));
 			this.NormalizeZoomRectangle(ref rectangleXYF);
 			RightToLeftZoomActionRound rightToLeftZoomActionRound=zoomPanOptions.m_rightToLeftZoomAction;
-			if (stopX < startX && rightToLeftZoomActionRound!=RightToLeftZoomActionRound.DoNothing)
+			if (stopX < startX && rightToLeftZoomActionRound!=RightToLeftZoomActionRound.Off)
 			{
 				if (rightToLeftZoomActionRound==RightToLeftZoomActionRound.PopFromZoomStack)
 				{
@@ -2385,7 +2386,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			RD_DX::PointFloat padding=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeAsRDPF(this.GetZoomPadding());
 			double zoomScale=(double)System.Math.Min(this.m_rectfMarginArea.Size.Width - padding.X, this.m_rectfMarginArea.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
 			double radius=this.CalcRadius(zoomScale);
-			RD_DX::PointFloat offset=jjkrh.mttjn(this.m_rectfMarginArea) - jjkrh.mttjn(this.mtxnd);
+			RD_DX::PointFloat offset=jjkrh.mttjn(this.m_rectfMarginArea) - jjkrh.mttjn(this.m_rectZoomPadArea);
 			offset.Y = offset.Y * -1;
 			RD_DX::PointFloat center=offset / (float)radius;
 			this.SetZoomScale((double)((float)zoomScale), true);

@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		#endregion
 
 		#region EventMarkers
-		internal override IEnumerator<RoundEventMarkerBase> GetEventMarkers(bool reversed = false)
+		internal override IEnumerator<RoundEventMarkerBase> GetEventMarkerEnumerator(bool reversed = false)
 		{
 			// Returns null, not an empty enumerator, when the marker list is missing, so callers
 			// must check for null.
@@ -293,8 +293,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 					for (index = count - 1; 0 <= index; index--)
 					{
 						SeriesBaseRound series = m_listSmithLineSeries[index];
-						series.HandleDeviceAction(eventArguments, eventType, DeviceActionHandling.Default, false, bIsOutsideGraphArea, false);
-						if (series.DATMode != ElvaRo.WPF.ChartingMVVM.ActionMode.None)
+						series.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Default, false, bIsOutsideGraphArea, false);
+						if (series.m_interactionState != ElvaRo.WPF.ChartingMVVM.ActionMode.None)
 						{
 							m_deviceInteraction.ClickedObject = series;
 							return true;
@@ -315,12 +315,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				int count = m_listEventMarkers.Count;
 				// StoringToImage.Count is raised while the markers are recalculated and lowered
 				// afterwards. Code that reads this counter can tell the recalculation is running.
-				if (StoringToImage != null) StoringToImage.Count++;
+				if (m_chart != null) m_chart.Count++;
 				for (int i = 0; i < count; i++)
 				{
 					m_listEventMarkers[i].ValidRecalc(true);
 				}
-				if (StoringToImage != null) StoringToImage.Count--;
+				if (m_chart != null) m_chart.Count--;
 			}
 			base.MoveCoordinateSystem();
 		}
@@ -500,11 +500,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			// The base class sets m_margins first, and the bounds below are built from them.
 			base.CalcMarginEffects();
 
-			m_drawPlotAreaBounds = new RectangleRD(
+			m_rectZoomPadArea = new RectangleRD(
 				(float)(m_margins.Left + m_zoomPanOptions.m_ppZoomPadding.Left),
 				(float)(m_margins.Top + m_zoomPanOptions.m_ppZoomPadding.Top),
-				(float)(m_ownSize.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left - m_zoomPanOptions.m_ppZoomPadding.Right),
-				(float)(m_ownSize.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom)
+				(float)(ViewSize.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left - m_zoomPanOptions.m_ppZoomPadding.Right),
+				(float)(ViewSize.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom)
 				);
 		}
 

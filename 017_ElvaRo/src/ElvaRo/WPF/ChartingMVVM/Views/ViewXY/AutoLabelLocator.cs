@@ -1062,7 +1062,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     return false;
                 }
 
-                RectangleRD bounds = title.m_paintBounds;
+                RectangleRD bounds = title.m_rectDraw;
                 float centerX = ( bounds.Left + bounds.Right ) / 2f;
                 float centerY = ( bounds.Top + bounds.Bottom ) / 2f;
                 float halfWidth = bounds.Width / 2f;
@@ -1361,13 +1361,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         private List< PointFloat > m_SeriesData_onCrossingPoints( ItemData data, ConstantLine line )
         {
             List< PointFloat > list = new List< PointFloat >( 50 );
-            RectangleRD bounds = line.m_paintBounds;
+            RectangleRD bounds = line.m_rectDraw;
             int width = (int)data.m_renderParams.m_size.Width;
             int height = (int)data.m_renderParams.m_size.Height;
 
-            int right = m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width / 2;
+            int right = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - width / 2;
             int top = m_chart.m_viewXY.m_iMarginTop + height;
-            int bottom = m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height;
+            int bottom = m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - height;
 
             // A row above the line is used only if the line's top lies within the vertical range
             // that leaves room for a title. The row below uses its own range shifted by one title
@@ -1408,9 +1408,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             float width = data.m_renderParams.m_size.Width;
             float height = data.m_renderParams.m_size.Height;
             float left = m_chart.m_viewXY.m_iMarginLeft;
-            float right = m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width;
+            float right = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - width;
             float top = m_chart.m_viewXY.m_iMarginTop;
-            float bottom = m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height;
+            float bottom = m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - height;
             PointFloat corner = new PointFloat();
             RectangleRD graphRect = series.m_axisX.m_segment.m_graphRect;
 
@@ -1478,11 +1478,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 RectangleRD bar = series.m_renderData.m_listBarRects[ index ];
                 float x = ( bar.Left + bar.Right ) / 2f;
 
-                if( !( x < m_chart.m_viewXY.m_iMarginLeft ) && !( m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight < x ) )
+                if( !( x < m_chart.m_viewXY.m_iMarginLeft ) && !( m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight < x ) )
                 {
                     for( float y = bar.Bottom + height / 2f; bar.Top - height < y; y -= height )
                     {
-                        if( !( y < m_chart.m_viewXY.m_iMarginTop + height / 2f ) && !( m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height / 2f < y ) )
+                        if( !( y < m_chart.m_viewXY.m_iMarginTop + height / 2f ) && !( m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - height / 2f < y ) )
                         {
                             list.Add( new PointFloat( x, y ) );
                         }
@@ -1510,9 +1510,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             float height = data.m_renderParams.m_size.Height;
             float width = data.m_renderParams.m_size.Width;
             float minX = m_chart.m_viewXY.m_iMarginLeft + width / 2f;
-            float maxX = m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width / 2f;
+            float maxX = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - width / 2f;
             float minY = m_chart.m_viewXY.m_iMarginTop + height / 2f;
-            float maxY = m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height / 2f;
+            float maxY = m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - height / 2f;
 
             if( ( points != null ) && ( points.Length != 0 ) )
             {
@@ -1550,8 +1550,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         float x = points[ index ].X;
                         float y = points[ index ].Y;
 
-                        if( ( m_chart.m_viewXY.m_iMarginLeft < x ) && ( x < m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width )
-                            && ( m_chart.m_viewXY.m_iMarginTop + height < y ) && ( y < m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height ) )
+                        if( ( m_chart.m_viewXY.m_iMarginLeft < x ) && ( x < m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - width )
+                            && ( m_chart.m_viewXY.m_iMarginTop + height < y ) && ( y < m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - height ) )
                         {
                             list.Add( new PointFloat( x, y ) );
                             break;
@@ -1591,9 +1591,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             float height = data.m_renderParams.m_size.Height;
             float width = data.m_renderParams.m_size.Width;
             float minX = m_chart.m_viewXY.m_iMarginLeft + width / 2f;
-            float maxX = m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width / 2f;
+            float maxX = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - width / 2f;
             float minY = m_chart.m_viewXY.m_iMarginTop + height / 2f;
-            float maxY = m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height / 2f;
+            float maxY = m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - height / 2f;
 
             if( ( points != null ) && ( points.Length != 0 ) )
             {
@@ -1624,8 +1624,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         float x = points[ index ].X;
                         float y = points[ index ].Y;
 
-                        if( ( m_chart.m_viewXY.m_iMarginLeft < x ) && ( x < m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight - width )
-                            && ( m_chart.m_viewXY.m_iMarginTop + height < y ) && ( y < m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom - height ) )
+                        if( ( m_chart.m_viewXY.m_iMarginLeft < x ) && ( x < m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight - width )
+                            && ( m_chart.m_viewXY.m_iMarginTop + height < y ) && ( y < m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - height ) )
                         {
                             list.Add( new PointFloat( x, y ) );
                             break;
@@ -1651,7 +1651,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             if( series.m_bSegmentData )
             {
-                if( series.m_segmentValues != null )
+                if( series.m_aBinPoints != null )
                 {
                     int first = series.FindSegmentIndex( series.m_axisX.m_dMinimum );
                     int last = series.FindSegmentIndex( series.m_axisX.m_dMaximum );
@@ -1662,10 +1662,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     for( int index = first; index <= last; index++ )
                     {
-                        points[ pointIndex ].X = series.m_axisX.ValueToCoordInternal( series.m_segmentValues[ index, 0 ], false, null );
+                        points[ pointIndex ].X = series.m_axisX.ValueToCoordInternal( series.m_aBinPoints[ index, 0 ], false, null );
                         points[ pointIndex ].Y = series.m_axisY.ValueToCoordInternal( series.m_segmentValues[ index, 1 ] );
                         pointIndex++;
-                        points[ pointIndex ].X = series.m_axisX.ValueToCoordInternal( series.m_segmentValues[ index, 2 ], false, null );
+                        points[ pointIndex ].X = series.m_axisX.ValueToCoordInternal( series.m_aBinPoints[ index, 2 ], false, null );
                         points[ pointIndex ].Y = series.m_axisY.ValueToCoordInternal( series.m_segmentValues[ index, 3 ] );
                         pointIndex++;
                     }
@@ -1688,11 +1688,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 PointFloat[] points = new PointFloat[ last - first + 1 ];
                 int pointIndex = 0;
-                int blockStart = series.m_aBlockIndices[ first ];
+                int blockStart = series.m_aSampleIndex[ first ];
 
                 for( int index = first; index <= last; index++ )
                 {
-                    points[ pointIndex ].X = series.m_axisX.ValueToCoordInternal( series.GetXValue( index ), false, null );
+                    points[ pointIndex ].X = series.m_axisX.ValueToCoordInternal( series.GetSeriesXFromIndex( index ), false, null );
 
                     double valueY;
                     // The loop stops at the first Y value that cannot be read. Any array slots
@@ -1803,7 +1803,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 // High and low coordinates are joined into one array, high points first. Crossing
                 // and overlap tests then treat them as one polyline.
-                points = ( pointLineSeries as HighLowSeriesBase ).GetHighLowCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_chart.m_iWidth, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, out lowPoints, 0d, out indices );
+                points = ( pointLineSeries as HighLowSeriesBase ).GetHighLowCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, out lowPoints, 0d, out indices );
 
                 if( lowPoints != null )
                 {
@@ -1816,7 +1816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             else
             {
                 List< int[] > indices = null;
-                List< PointFloat[] > segments = pointLineSeries.GetLineCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_chart.m_iWidth, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, (double)pointLineSeries.m_lineWidth, false, out indices, false );
+                List< PointFloat[] > segments = pointLineSeries.GetLineCoords( pointLineSeries.m_axisX.m_dMinimum, pointLineSeries.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, pointLineSeries.m_axisX.m_dMinimum, 1, (double)pointLineSeries.m_lineWidth, false, out indices, false );
                 List< PointFloat > allPoints = new List< PointFloat >();
 
                 if( segments != null )
@@ -2222,11 +2222,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 return false;
             }
-            if( m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom < rect.Top )
+            if( m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom < rect.Top )
             {
                 return false;
             }
-            if( m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight < rect.Left )
+            if( m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight < rect.Left )
             {
                 return false;
             }
@@ -2245,11 +2245,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 return false;
             }
-            if( m_chart.m_iHeight - m_chart.m_viewXY.m_iMarginBottom < point.Y )
+            if( m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom < point.Y )
             {
                 return false;
             }
-            if( m_chart.m_iWidth - m_chart.m_viewXY.m_iMarginRight < point.X )
+            if( m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight < point.X )
             {
                 return false;
             }
@@ -2271,7 +2271,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         private static RectangleRD m_OnDrawCalculateTitle( TitleBase title )
         {
-            return title.m_paintBounds;
+            return title.m_rectDraw;
         }
 
         /// <summary>
@@ -2381,7 +2381,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 title = curTitle;
             }
 
-            size = title.m_size;
+            size = title.m_rectFTextMeasured;
         }
 
         /// <summary>
@@ -2509,8 +2509,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 listItems.Add( temp );
                                 // Paint bounds are stored as integers. They are what m_IsCrossing
                                 // and the other locators compare against on later passes.
-                                title.m_paintBounds = new RectangleRD( (int)( rect.Left ), (int)( rect.Top ), (int)( rect.Width ), (int)( rect.Height ) );
-                                title.m_prevPaintBounds = title.m_paintBounds;
+                                title.m_rectDraw = new RectangleRD( (int)( rect.Left ), (int)( rect.Top ), (int)( rect.Width ), (int)( rect.Height ) );
+                                title.m_prevPaintBounds = title.m_rectDraw;
 
                                 ( renderParams.m_item2 as TitleBase ).OnPaintBoundsChanged();
 
@@ -2679,10 +2679,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     var renderParams = m_listItems[index].m_renderParams;
                     renderParams.m_color = title.m_color;
-                    var bTest = RenderHelper.IsDifferent( renderParams.m_alignment, title.m_alignment )
+                    var bTest = m_colorSimpleHighlight.IsDifferent( renderParams.m_alignment, title.m_alignment )
                          || ( renderParams.m_strings != title.m_strTitleText );
 
-                    renderParams.m_alignment = RenderHelper.Clone(title.m_alignment);
+                    renderParams.m_alignment = m_colorSimpleHighlight.Clone(title.m_alignment);
                     renderParams.m_strings = title.m_strTitleText;
                     if ( bTest == false )
                     {
